@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+using Newtonsoft.Json;
+
+namespace Daten.Basis.Dms.ecoDms.DTOs
+{
+	/// <summary>
+	/// JSON object whose keys and values are both read as strings.
+	/// </summary>
+	[JsonObject]
+	public class EcoDmsArchives : Dictionary<string, string>
+	{
+	}
+}

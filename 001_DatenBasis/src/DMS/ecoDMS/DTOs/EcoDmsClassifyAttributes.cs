@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+using Newtonsoft.Json;
+
+namespace Daten.Basis.Dms.ecoDms.DTOs
+{
+	/// <summary>
+	/// Attribute names mapped to string values, serialised as a flat JSON object.
+	/// </summary>
+	[JsonObject]
+	public class EcoDmsClassifyAttributes : Dictionary<string, string>
+	{
+	}
+}

@@ -1,0 +1,12 @@
+using Newtonsoft.Json;
+using System.Collections.Generic;
+
+
+namespace Daten.Basis.Dms.ecoDms.DTOs
+{
+	/// <summary>
+	/// Deserialized as a plain list of strings.
+	/// </summary>
+	[JsonObject]
+	public class EcoDmsLicenseInfo : List<string> { }
+}

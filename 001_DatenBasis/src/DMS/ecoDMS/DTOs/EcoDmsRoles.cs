@@ -1,0 +1,12 @@
+using Newtonsoft.Json;
+using System.Collections.Generic;
+
+
+namespace Daten.Basis.Dms.ecoDms.DTOs
+{
+	/// <summary>
+	/// Deserialized as a plain list of role names.
+	/// </summary>
+	[JsonObject]
+	public class EcoDmsRoles : List<string> { }
+}

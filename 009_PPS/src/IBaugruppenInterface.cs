@@ -1,0 +1,22 @@
+using System.Windows.Forms;
+using DatabaseLibrary;
+using WindowsControlLibrary.SpecialControls.Einheiten;
+using DatabaseLibrary.Tasks;
+
+
+namespace PPS
+{
+    /// <summary>
+    /// Both members are read-only here, whereas IMaterialInterface exposes the same names with
+    /// setters.
+    /// </summary>
+    public interface IBaugruppenInterface
+    {
+  
+            string Bezeichnung
+        { get; }
+  
+            string Nummer
+        { get; }
+    }
+}

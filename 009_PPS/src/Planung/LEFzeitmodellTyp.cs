@@ -1,0 +1,30 @@
+using PPS.Ressourcen.Maschinen;
+using System.Windows.Forms;
+using WindowsControlLibrary.Simulation;
+using WindowsControlLibrary.Interfaces;
+using WindowsControlLibrary.SpecialControls.Einheiten;
+using DatabaseLibrary;
+using PPS.Planung.Terminierung.FlsTerminierung.Datenklassen;
+using DatabaseLibrary.Tasks;
+using PPS.Planung.Terminierung.FlsTerminierung;
+using WawiModul;
+using FiBuModul;
+using DatabaseLibrary.Utility;
+using PPS.Fertigungsaufträge;
+
+namespace PPS.Planung
+{
+    /// <summary>
+    /// No explicit values are given: EINZELTAG is 0 and KEIN is 5. Reordering the members changes
+    /// their numbers.
+    /// </summary>
+    public enum LEFzeitmodellTyp
+    {
+        EINZELTAG,
+        WOCHENTAG,
+        SAMSTAG,
+        SONNTAG,
+        FEIERTAG,
+        KEIN
+    }
+}

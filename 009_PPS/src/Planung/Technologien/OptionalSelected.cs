@@ -1,0 +1,29 @@
+using System.Windows.Forms;
+using DatabaseLibrary;
+using DatabaseLibrary.DBControl;
+using PPS.Planung.Terminierung.FlsTerminierung.Datenklassen;
+using WindowsControlLibrary.SpecialControls.Einheiten;
+using DatabaseLibrary.Utility;
+using WindowsControlLibrary.Interfaces;
+using PPS.Enumerations;
+using WindowsControlLibrary.Simulation;
+using FiBuModul;
+using WawiModul;
+using IPPS.Technologien;
+
+
+
+namespace PPS.Planung.Technologien
+{
+    public enum OptionalSelected 
+    {
+        /// <summary>
+        /// NonOptional is 0 and therefore the default. The numbers are explicit, so keep them fixed
+        /// when adding members.
+        /// </summary>
+        NonOptional = 0,
+        OptionalAndNonSelected = 1,
+        OptionalAndSelected = 2,
+        OptionalAndNonSelectedVariante = 3
+    };
+}

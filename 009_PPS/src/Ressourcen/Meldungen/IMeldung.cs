@@ -1,0 +1,24 @@
+using System.Windows.Forms;
+using PPS.Ressourcen.Mitarbeiter;
+using PPS.Fertigungsaufträge;
+using WindowsControlLibrary.SpecialControls.Einheiten;
+using PPS.Planung.Arbeitsgänge;
+using PPS.Ressourcen.Maschinen;
+using PPS.Planung.Terminierung;
+using WindowsControlLibrary.Simulation;
+
+namespace PPS.Ressourcen.Meldungen
+{
+    /// <summary>
+    /// Interface zu Meldungen im Zusammenhang mit Wartung von Maschinen
+    /// </summary>
+    public interface IMeldung
+    {
+        /// <summary>
+        /// Wartung
+        /// </summary>
+        PPS.Ressourcen.Maschinen.Wartung Wartung
+        { get; set; }
+
+    }
+}

@@ -1,0 +1,342 @@
+using FormularModul;
+using System;
+using System.Collections;
+using System.Data;
+using System.Text;
+using AnlagenBuchhaltung.Abschreibungsplan;
+using AnlagenBuchhaltung.AnlageTeile;
+using AnlagenBuchhaltung.AnlagenGüter;
+using DatabaseLibrary;
+using FormularModul.Formularmasken;
+using WaWi.Geschäftspartner;
+using WindowsControlLibrary;
+using WindowsControlLibrary.Benutzerverwaltung;
+using WindowsControlLibrary.Globalization;
+using WindowsControlLibrary.Mandanten;
+
+namespace AnlagenBuchhaltung.Berichte
+{
+	/// <summary>
+	/// Builds the asset additions report for the range von..bis, with one row per asset, and
+	/// returns the preview form loaded with that data.
+	/// </summary>
+	public class ZugängeDruck
+	{
+		public static PreviewForm Zugänge(System.DateTime von, System.DateTime bis, string query, bool nurNeuzugänge)
+		{
+			DataSet dataSet = new DataSet("Anlagespiegel");
+			DataTable dataTable = new DataTable("Anlagespiegel");
+			DataColumn dataColumn = dataTable.Columns.Add("Inventarnummer", typeof (string));
+			DataColumn dataColumn2 = dataTable.Columns.Add("Bezeichnung", typeof (string));
+			DataColumn dataColumn3 = dataTable.Columns.Add("Anschaffungsdatum", typeof (System.DateTime));
+			DataColumn dataColumn4 = dataTable.Columns.Add("Anschaffungskosten", typeof (decimal));
+			DataColumn dataColumn5 = dataTable.Columns.Add("Laufzeit", typeof (int));
+			DataColumn dataColumn6 = dataTable.Columns.Add("AfaSatz", typeof (decimal));
+			DataColumn dataColumn7 = dataTable.Columns.Add("AfaArt", typeof (string));
+			DataColumn dataColumn8 = dataTable.Columns.Add("Zugänge", typeof (decimal));
+			DataColumn dataColumn9 = dataTable.Columns.Add("Abgänge", typeof (decimal));
+			DataColumn dataColumn10 = dataTable.Columns.Add("Zuschreibungen", typeof (decimal));
+			DataColumn dataColumn11 = dataTable.Columns.Add("Abschreibungen", typeof (decimal));
+			DataColumn dataColumn12 = dataTable.Columns.Add("RestbuchwertVorperiode", typeof (decimal));
+			DataColumn dataColumn13 = dataTable.Columns.Add("Restbuchwert", typeof (decimal));
+			DataColumn dataColumn14 = dataTable.Columns.Add("AbschreibungenPeriode", typeof (decimal));
+			DataColumn dataColumn15 = dataTable.Columns.Add("Anlagekonto", typeof(int));
+			DataColumn dataColumn16 = dataTable.Columns.Add("Kategorie", typeof(string));
+			DataColumn dataColumn17 = dataTable.Columns.Add("Unterkategorie", typeof(string));
+			dataSet.Tables.Add(dataTable);
+			StringBuilder stringBuilder = new StringBuilder();
+			// Assets are read by asset account number and then purchase date, so table rows come
+			// grouped by account. The LEFT JOINs keep assets that have no category or account; for
+			// those, Nummer is later written as 0.
+			stringBuilder.Append("SELECT a.anlagegutID, sk.Nummer ");
+			stringBuilder.Append("FROM anlagegut a ");
+			stringBuilder.Append("LEFT JOIN anlagenkategorien k ON a.KategorieID = k.KategorieID ");
+			stringBuilder.Append("LEFT JOIN sachkonto sk ON k.AnlageKontoID = sk.SachkontoID ");
+			stringBuilder.Append("ORDER BY sk.Nummer ASC, dateKaufdatum ASC");
+			query = stringBuilder.ToString();
+			using (IDataReaderEx dataReaderEx = DbConnection.Current.getResultReaderEx(query))
+			{
+				while (dataReaderEx.Read())
+				{
+					Anlagengut anlagengut = new Anlagengut(dataReaderEx.GetInt32("anlagegutID"));
+					AbschreibungsplanListe abschreibungsplanListe = new AbschreibungsplanListe(anlagengut, bis.Month == 0 ? PeriodenTyp.Jährlich : PeriodenTyp.Monatlich);
+					decimal num = 0m;
+					decimal num2 = 0m;
+					decimal num3 = 0m;
+					decimal num4 = 0m;
+					decimal num5 = 0m;
+					decimal num6 = 0m;
+					decimal num7 = 0m;
+					decimal num8 = 0m;
+					foreach (AbschreibungsPeriode current in abschreibungsplanListe.AbschreibungsPerioden)
+					{
+						// Opening book value is the value at the end of the month before von. For
+						// example, von in March 2024 takes period 2024/3, and von in January 2024
+						// takes period 2023/12.
+						if (von.Month == 1 && current.Jahr == von.Year - 1 && current.Monat == 12)
+						{
+							num7 = current.Buchwert;
+						}
+						else if (von.Month > 1 && current.Jahr == von.Year && current.Monat == von.Month - 1)
+						{
+							num7 = current.Buchwert;
+						}
+						else if (von.Year > anlagengut.EndeAbschreibung.Year && anlagengut.Restwert > 0m)
+						{
+							num7 = abschreibungsplanListe.AbschreibungsPerioden[abschreibungsplanListe.AbschreibungsPerioden.GetLength(0) - 1].Buchwert;
+						}
+						// A range of a single month takes only that month's depreciation.
+						// Otherwise every month from von's month to bis's month is summed,
+						// including unscheduled and special depreciation. For example,
+						// 2023-11..2024-02 sums 2023/11, 2023/12, 2024/1 and 2024/2.
+						if (von.Year == bis.Year && von.Month == bis.Month && current.Jahr == von.Year && current.Monat == von.Month)
+						{
+							num6 = current.Abschreibungsbetrag + current.AußerplanmäßgigeAbschreibungen + current.Sonderabschreibungen;
+						}
+						else if (current.Jahr >= von.Year && current.Jahr <= bis.Year)
+						{
+							if (current.Jahr == bis.Year)
+							{
+								if (current.Monat <= bis.Month)
+								{
+									num6 += current.Abschreibungsbetrag + current.AußerplanmäßgigeAbschreibungen + current.Sonderabschreibungen;
+								}
+							}
+							else if (current.Jahr == von.Year)
+							{
+								if (current.Monat >= von.Month)
+								{
+									num6 += current.Abschreibungsbetrag + current.AußerplanmäßgigeAbschreibungen + current.Sonderabschreibungen;
+								}
+							}
+							else
+							{
+								num6 += current.Abschreibungsbetrag + current.AußerplanmäßgigeAbschreibungen + current.Sonderabschreibungen;
+							}
+						}
+					}
+					// This second pass collects disposals, additions and cost within the range. A
+					// scrapping or sale in range sets disposals to the full acquisition cost and
+					// ends the pass, so later additions are not counted.
+					foreach (AbschreibungsPeriode current2 in abschreibungsplanListe.AbschreibungsPerioden)
+					{
+						if (von.Year == bis.Year && von.Month == bis.Month && current2.Jahr == von.Year && current2.Monat == von.Month)
+						{
+							if (current2.Verschrottung > 0m)
+							{
+								num = anlagengut.Anschaffungskosten;
+								break;
+							}
+							if (current2.Verkauf > 0m)
+							{
+								num = anlagengut.Anschaffungskosten;
+								break;
+							}
+							num += current2.Abgänge;
+							num5 += current2.Zugänge;
+							// Acquisition cost is taken from the last period reached in the range.
+							num8 = current2.Anschaffungskosten;
+							continue;
+						}
+						else if (current2.Jahr >= von.Year && current2.Jahr <= bis.Year)
+						{
+							if (current2.Jahr == bis.Year && bis.Year != von.Year)
+							{
+								if (current2.Monat <= bis.Month)
+								{
+									if (current2.Verschrottung > 0m)
+									{
+										num = anlagengut.Anschaffungskosten;
+										break;
+									}
+									if (current2.Verkauf > 0m)
+									{
+										num = anlagengut.Anschaffungskosten;
+										break;
+									}
+									num += current2.Abgänge;
+									num5 += current2.Zugänge;
+									num8 = current2.Anschaffungskosten;
+									continue;
+								}
+								else
+								{
+									continue;
+								}
+							}
+							else if (current2.Jahr == von.Year && von.Year != bis.Year)
+							{
+								if (current2.Monat >= von.Month)
+								{
+									if (current2.Verschrottung > 0m)
+									{
+										num = anlagengut.Anschaffungskosten;
+										break;
+									}
+									if (current2.Verkauf > 0m)
+									{
+										num = anlagengut.Anschaffungskosten;
+										break;
+									}
+									num += current2.Abgänge;
+									num5 += current2.Zugänge;
+									num8 = current2.Anschaffungskosten;
+									continue;
+								}
+								else
+								{
+									continue;
+								}
+							}
+							else
+							{
+								if (current2.Jahr != von.Year || von.Year != bis.Year || current2.Monat < von.Month || current2.Monat > bis.Month)
+								{
+									continue;
+								}
+								if (current2.Verschrottung > 0m)
+								{
+									num = anlagengut.Anschaffungskosten;
+									break;
+								}
+								if (current2.Verkauf > 0m)
+								{
+									num = anlagengut.Anschaffungskosten;
+									break;
+								}
+								num += current2.Abgänge;
+								num5 += current2.Zugänge;
+								num8 = current2.Anschaffungskosten;
+								continue;
+							}
+						}
+						else
+						{
+							// Periods before von's year still set the cost, so an asset with no
+							// period in range shows its earlier cost.
+							if (current2.Jahr >= von.Year || current2.Jahr >= bis.Year)
+							{
+								continue;
+							}
+							num8 = current2.Anschaffungskosten;
+						}
+					}
+					// Scheduled depreciation is accumulated up to bis's month, and the loop stops
+					// there. So the write-up is only that month's value, and the book value is the
+					// one at bis. If the plan has no period for bis, the last period's book value
+					// remains.
+					foreach (AbschreibungsPeriode current3 in abschreibungsplanListe.AbschreibungsPerioden)
+					{
+						if (current3.Jahr < bis.Year || (current3.Jahr == bis.Year && current3.Monat <= bis.Month))
+						{
+							num3 += current3.Abschreibungsbetrag;
+						}
+						num4 = current3.Buchwert;
+						if (current3.Jahr == bis.Year && current3.Monat == bis.Month)
+						{
+							num2 = current3.Zuschreibungen;
+							break;
+						}
+					}
+					// If depreciation starts in bis's year and the purchase month is not after
+					// bis's month, the asset's acquisition cost is counted as an addition.
+					if (bis.Year == anlagengut.BeginnAbschreibung.Year)
+					{
+						int month = bis.Month;
+						System.DateTime datum = anlagengut.DateKaufdatum.Datum;
+						if (month >= datum.Month)
+						{
+							num5 += anlagengut.Anschaffungskosten;
+						}
+					}
+					// These four are rounded to whole units with halves away from zero: 12.5
+					// becomes 13 and -12.5 becomes -13. Additions, disposals, write-ups and cost
+					// stay unrounded.
+					num6 = System.Math.Round(num6, 0, MidpointRounding.AwayFromZero);
+					num7 = System.Math.Round(num7, 0, MidpointRounding.AwayFromZero);
+					num3 = System.Math.Round(num3, 0, MidpointRounding.AwayFromZero);
+					num4 = System.Math.Round(num4, 0, MidpointRounding.AwayFromZero);
+					bool flag = false;
+					// An asset is listed if its purchase date lies in the range. Unless only new
+					// additions are wanted, it is also listed if any of its parts was bought in
+					// the range.
+					if (anlagengut.DateKaufdatum >= von && anlagengut.DateKaufdatum <= bis)
+					{
+						flag = true;
+					}
+					else
+					{
+						flag = false;
+						if (!nurNeuzugänge)
+						{
+							foreach (AnlageTeil current4 in anlagengut.Bestandteile)
+							{
+								if (current4.DateKaufdatum >= von && current4.DateKaufdatum <= bis)
+								{
+									flag = true;
+								}
+							}
+						}
+					}
+					if (!flag)
+					{
+						continue;
+					}
+					System.Data.DataRow dataRow = dataTable.NewRow();
+					dataRow[dataColumn] = anlagengut.InventarNr;
+					dataRow[dataColumn2] = anlagengut.Bezeichnung;
+					dataRow[dataColumn3] = anlagengut.BeginnAbschreibung;
+					dataRow[dataColumn4] = num8;
+					dataRow[dataColumn5] = anlagengut.Nutzungsdauer;
+					dataRow[dataColumn6] = anlagengut.GetAfaSatz(bis.Year);
+					dataRow[dataColumn8] = num5;
+					dataRow[dataColumn9] = num;
+					dataRow[dataColumn10] = num2;
+					dataRow[dataColumn11] = num3;
+					dataRow[dataColumn14] = num6;
+					dataRow[dataColumn13] = num4;
+					dataRow[dataColumn12] = num7;
+					dataRow[dataColumn15] = dataReaderEx.GetNullsafeInt("Nummer", 0);
+					dataRow[dataColumn16] = anlagengut.Kategorie.GetParent().KategorieName;
+					dataRow[dataColumn17] = anlagengut.Kategorie.KategorieName;
+					string text = "";
+					int id = anlagengut.GetAbschreibungsMethode(bis.Year).ID;
+					// ID 3 and any ID not listed leave the method text empty.
+					switch (id)
+					{
+					case 0:
+						text = Sprachtools.Translate("linear");
+						break;
+					case 1:
+						text = Sprachtools.Translate("degressiv");
+						break;
+					case 2:
+						text = Sprachtools.Translate("nach Leist.");
+						break;
+					case 3:
+						text = "";
+						break;
+					case 4:
+						text = Sprachtools.Translate("GWG sofort");
+						break;
+					case 5:
+						text = Sprachtools.Translate("GWG-Pool");
+						break;
+					}
+					dataRow[dataColumn7] = text;
+					dataTable.Rows.Add(dataRow);
+				}
+			}
+			ArrayList arrayList = new ArrayList();
+			arrayList.Add(new FormParam("Periode", Sprachtools.Translate("von ") + von.Date.ToShortDateString() + Sprachtools.Translate(" bis ") + bis.Date.ToShortDateString()));
+			arrayList.Add(new FormParam("Mandant", Mandant.Current.Firma1));
+			arrayList.Add(new FormParam("iso_sprache", User.Current.Sprache.IsoCode.Code));
+			PreviewForm previewForm = new PreviewForm();
+			previewForm.DataSet = dataSet;
+			previewForm.DatenbankAnmeldung = true;
+			previewForm.KomplettesDataSet = true;
+			previewForm.Laden(ModulNummer.Rechnungswesen, Maske.Rechnungswesen, SubMaske.Anlagenbuchhaltung, 0, null, -1, 0, false, true, arrayList);
+			return previewForm;
+		}
+	}
+}

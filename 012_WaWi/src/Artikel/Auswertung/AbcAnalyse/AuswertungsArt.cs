@@ -1,0 +1,8 @@
+namespace WaWi.Artikel.Auswertung.AbcAnalyse
+{
+    public enum AuswertungsArt
+    {
+        Umsatz,
+        Rohertrag
+    }
+}

@@ -1,0 +1,9 @@
+namespace WaWi.Artikel.Auswertung.AbcAnalyse
+{
+    public enum BerechnungsArt
+    {
+        ProzentualGesamtumsatz,
+        VomGesamtumsatz,
+        EinfacherUmsatzvergleich
+    }
+}

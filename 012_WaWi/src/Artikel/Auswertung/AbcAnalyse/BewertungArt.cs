@@ -1,0 +1,8 @@
+namespace WaWi.Artikel.Auswertung.AbcAnalyse
+{
+    public enum BewertungArt
+    {
+        Absolut,
+        Relativ
+    }
+}

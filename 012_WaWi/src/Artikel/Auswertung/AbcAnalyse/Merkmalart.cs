@@ -1,0 +1,9 @@
+namespace WaWi.Artikel.Auswertung.AbcAnalyse
+{
+    public enum Merkmalart
+    {
+        Qualität,
+        Termintreue,
+        Mengentreue
+    }
+}

@@ -1,0 +1,15 @@
+using DatabaseLibrary;
+
+namespace WaWi.Artikel.Inventur
+{
+    //----------------------------------------------
+    // 	Klasse: InventurHistoryHelper
+    //----------------------------------------------
+    public class InventurHistoryHelper
+	{
+		//-------------------------
+		private InventurHistoryHelper()
+		{
+		}
+	}
+}

@@ -1,0 +1,12 @@
+namespace WaWi.Belege.Allgemein
+{
+    /// <summary>
+    /// Filters documents by XML export state.
+    /// </summary>
+    public enum XMLsuchmodus
+    {
+        ALLE,
+        NurExportierte,
+        NichtExportierte
+    }
+}

@@ -1,0 +1,572 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using DatabaseLibrary;
+using DatabaseLibrary.Base;
+using Daten.Basis.Dms.ecoDMS;
+using WaWi.Belege;
+using WaWi.Belege.Auswahl;
+using WaWi.Belege.Interfaces;
+using WaWi.Belege.Auswahl.Bestellungen.Artikelpositionen;
+using WindowsControlLibrary;
+using WaWi.Belege.Auftrag;
+using WaWi.Belege.Rechnungen;
+using WaWi.Belege.Tools;
+using WaWi.Belege.Wareneingang;
+using WaWi.Auswertung;
+using WindowsControlLibrary.Misc;
+using WaWi.Artikel.Lagerverwaltung;
+using WaWi.Artikel.Lagerverwaltung.Lagerhistory;
+using WindowsControlLibrary.Belege;
+using WindowsControlLibrary.Interfaces;
+using WindowsControlLibrary.Generics;
+using WindowsControlLibrary.Controls.TabellenControl;
+using WindowsControlLibrary.Controls.TabellenControl.ListView;
+using WindowsControlLibrary.Controls.TabellenControl.ListView.Events;
+using WindowsControlLibrary.Controls.TabellenControl.ColumnChooser;
+using WindowsControlLibrary.SpecialControls.Einheiten;
+using WindowsControlLibrary.SpecialControls.EcoDms;
+using WindowsControlLibrary.Globalization;
+using WaWi.Geschäftspartner;
+using WindowsControlLibrary.Basis;
+using WindowsControlLibrary.Controls;
+using WaWi.Artikel;
+using WaWi.Anfragen.Angebote;
+using WaWi.Anfragen.Anfragen;
+using WaWi.Anfragen.Anfragen_MLP;
+using WaWi.Belege.DTO;
+using WaWi.Belege.WaWiEinrichtung;
+
+namespace WaWi.Belege.Base
+{
+    /// <summary>
+    /// Basisklasse für alle Belege (nicht-interface, nicht-enum)
+    /// </summary>
+    public abstract partial class BelegBase : BelegExt, IBeleg, IDatensatzExt, IDatensatz, IDatabaseRow, ILockableDatensatz2, ILockableDatensatz, ILagerbewegung, IDisposable
+    {
+        public static WertEinheit BerechneGesamtGewicht(
+            IBeleg Beleg,
+            Einheit Einheit)
+        {
+            // Takes the passed unit or, when it is null, the weight unit from the document's
+            // configuration. The result is expressed in that unit.
+            Einheit einheit = EinheitenTabelle.GetEinheitByID(Einheit?.ID ?? Beleg.Wawieinrichtung.GewichtseinheitID);
+            // Only the unit is taken over from the document's total weight. The value is reset to
+            // zero before the positions are summed.
+            WertEinheit wertEinheit1 = new WertEinheit(Beleg.Gesamtgewicht).Convert(einheit);
+            wertEinheit1.Wert = Decimal.Zero;
+            foreach (IArtikelPosition artikelPosition in (IEnumerable<IArtikelPosition>)Beleg.ArtikelPositionen)
+            {
+                // A stored total weight on a position takes priority. A bill of materials is
+                // weighed from its parts, and any other position is calculated from its quantity.
+                if (artikelPosition.GewichtGesamt != null && artikelPosition.GewichtGesamt.Wert != Decimal.Zero)
+                {
+                    WertEinheit gewichtGesamt = artikelPosition.GewichtGesamt;
+                    // A position weight is converted only when its unit differs, so the addition
+                    // is always done in a single unit.
+                    if (artikelPosition.GewichtGesamt.AktEinheit.ID != wertEinheit1.AktEinheit.ID)
+                        gewichtGesamt = artikelPosition.GewichtGesamt.Convert(wertEinheit1.AktEinheit);
+                    wertEinheit1 += gewichtGesamt;
+                }
+                else if (artikelPosition.PositionsTyp == PositionsTyp.Stückliste)
+                    wertEinheit1 += artikelPosition.BerechneStücklistenGewicht(artikelPosition.Stückliste, artikelPosition.Menge);
+                else
+                {
+                    WertEinheit wertEinheit2 = Belege.PositionsGewichtBerechnen(artikelPosition, Beleg, artikelPosition.Menge).Convert(einheit);
+                    wertEinheit1 += wertEinheit2;
+                }
+            }
+            return wertEinheit1;
+        }
+
+        public static EcoDmsDokument EcoDokumentErstellen(IBeleg Beleg, bool ERechnung)
+        {
+            EcoDmsDokument ecoDmsDokument = new EcoDmsDokument();
+            long? nullable = new long?();
+            // A main document uses its own number. Any other document uses the number of the main
+            // document behind its first position. With no positions the field is left empty.
+            if (BelegTypen.IstHauptbeleg(Beleg.BelegTyp))
+                nullable = new long?(Beleg.BelegNummer);
+            else if (Beleg.ArtikelPositionen != null && Beleg.ArtikelPositionen.Count > 0)
+                nullable = new long?(Beleg.ArtikelPositionen[0].BestellungsPosition.Beleg.BelegNummer);
+            string s1 = Sprachtools.Translate("[{0}] Dokument <ecodms> zu {1} {2} zugeordnet.", (object)DateTime.Now.ToString(), (object)Beleg.BelegTyp.ToString(), (object)Beleg.BelegNummer);
+            string str1 = Beleg.Ansprechpartner?.VollName ?? string.Empty;
+            string str2 = Beleg.Geschäftspartner?.FirmBez1 ?? string.Empty;
+            WaWi.Geschäftspartner.Geschäftspartner geschäftspartner = Beleg.Geschäftspartner;
+            string s2;
+            if (geschäftspartner == null)
+            {
+                s2 = (string)null;
+            }
+            else
+            {
+                long num2 = geschäftspartner.Nummer;
+                s2 = num2.ToString();
+            }
+            if (s2 == null)
+                s2 = string.Empty;
+            string str3 = s2;
+            // The invoice number is filled only for invoice documents and is empty otherwise.
+            string str4 = BelegTypen.IstRechnungsbeleg(Beleg.BelegTyp) ? Beleg.BelegNummer.ToString() : string.Empty;
+            ecoDmsDokument.Hauptbelegnummer = nullable.HasValue ? nullable.ToString() : "";
+            ecoDmsDokument.Beschreibung = s1;
+            ecoDmsDokument.Ansprechpartnername = str1;
+            ecoDmsDokument.Firma = str2;
+            ecoDmsDokument.Kundennummer = str3;
+            ecoDmsDokument.Rechnungsnummer = str4;
+            ecoDmsDokument.Belegnummer = Beleg.BelegNummer.ToString();
+            ecoDmsDokument.BelegDatum = new DateTime?(Beleg.BelegDatum.Datum);
+            ecoDmsDokument.ERechnung = ERechnung;
+            return ecoDmsDokument;
+        }
+
+        /// <summary>
+        /// Sucht die Proformarechnungen zum Beleg und ermittelt,
+        /// ob alle bezahlt sind und welcher Betrag bezahlt wurde.
+        /// </summary>
+        public static bool Finde_Proformarechnungen(
+          IBeleg Beleg,
+          out bool IstBezahlt,
+          out Decimal GezahlterBetrag,
+          out List<ProformaRechnungen> ProformaRechnung)
+        {
+            // The list is created again on the next line no matter what the type is, so a proforma
+            // invoice gets no special handling here.
+            if (BelegTypen.IstProformarechnung(Beleg.BelegTyp))
+                ProformaRechnung = new List<ProformaRechnungen>();
+            ProformaRechnung = new List<ProformaRechnungen>();
+            // Main documents are matched through their order positions (BestellungID), other
+            // documents through their own purchase positions. Either way the query reaches every
+            // proforma invoice sharing an order position, and GROUP BY returns each invoice once.
+            string command = BelegTypen.IstHauptbeleg(Beleg.BelegTyp) ? "SELECT pr.fpBezahlt,pr.BelegID AS ID,pr.bBezahlt,pr.bBezahlt,pr.BelegNummer,pr.BelegTyp,pr.dateAusgang,pr.fpProformarechnungsbetrag FROM bestellungartikelpositionen rpos,einkaufartikelpositionen prpos,einkaufbeleg pr WHERE rpos.BestellungID=? AND rpos.BestellungArtikelPositionenID=prpos.BestellungArtikelPositionenID AND (pr.BelegTyp=? OR pr.BelegTyp=?) AND prpos.BelegID=pr.BelegID GROUP by pr.BelegID" : "SELECT pr.fpBezahlt,pr.BelegID AS ID,pr.bBezahlt,pr.BelegNummer,pr.BelegTyp,pr.dateAusgang,pr.fpProformarechnungsbetrag  FROM einkaufartikelpositionen rpos,einkaufartikelpositionen prpos,einkaufbeleg pr WHERE rpos.BelegID=? AND rpos.BestellungArtikelPositionenID=prpos.BestellungArtikelPositionenID AND (pr.BelegTyp=? OR pr.BelegTyp=?) AND prpos.BelegID=pr.BelegID GROUP by pr.BelegID";
+            using (IDataReaderEx resultReaderEx = DbConnection.Current.getResultReaderEx(command, new Parameter("BelegID", (object)Beleg.ID), new Parameter("BelegTyp", (object)BelegTyp.Proformarechnung), new Parameter("BelegTyp", (object)BelegTyp.ProformarechnungAusgangsrechnung)))
+            {
+                if (resultReaderEx.Read())
+                {
+                    // The first row sets the starting values. IstBezahlt can then only turn false,
+                    // and every following row's paid amount is added. Example: two invoices that
+                    // paid 100 and 50 give GezahlterBetrag 150.
+                    IstBezahlt = resultReaderEx.GetBoolean("bBezahlt");
+                    GezahlterBetrag = resultReaderEx.GetNullsafeDecimal("fpBezahlt");
+                    ProformaRechnungen proformaRechnungen = new ProformaRechnungen()
+                    {
+                        BelegNummer = resultReaderEx.GetNullsafeString("BelegNummer"),
+                        BelegTyp = (BelegTyp)resultReaderEx.GetInt32("BelegTyp"),
+                        BelegDatum = resultReaderEx.GetDateTime("dateAusgang").ToShortDateString(),
+                        ProformaRechnungBetrag = resultReaderEx.GetNullsafeDecimal("fpProformarechnungsbetrag"),
+                        BezahlterBetrag = resultReaderEx.GetNullsafeDecimal("fpBezahlt")
+                    };
+                    ProformaRechnung.Add(proformaRechnungen);
+                    while (resultReaderEx.Read())
+                    {
+                        if (!resultReaderEx.GetBoolean("bBezahlt"))
+                            IstBezahlt = false;
+                        ProformaRechnungen proformaRechnungen2 = new ProformaRechnungen()
+                        {
+                            BelegNummer = resultReaderEx.GetNullsafeString("BelegNummer"),
+                            BelegTyp = (BelegTyp)resultReaderEx.GetInt32("BelegTyp"),
+                            BelegDatum = resultReaderEx.GetDateTime("dateAusgang").ToShortDateString(),
+                            ProformaRechnungBetrag = resultReaderEx.GetNullsafeDecimal("fpProformarechnungsbetrag"),
+                            BezahlterBetrag = resultReaderEx.GetNullsafeDecimal("fpBezahlt")
+                        };
+                        ProformaRechnung.Add(proformaRechnungen2);
+                        GezahlterBetrag += resultReaderEx.GetNullsafeDecimal("fpBezahlt");
+                    }
+                    return true;
+                }
+                // If no linked proforma invoice exists, the result is false, not paid, amount 0,
+                // and the list is empty.
+                IstBezahlt = false;
+                GezahlterBetrag = new Decimal();
+                return false;
+            }
+        }
+
+        public static BelegTyp GetBelegTyp(DbConnection DBConn, int BelegID)
+        {
+            object databaseRow = DBConn.getScalar("SELECT BelegTyp FROM einkaufbeleg WHERE BelegID=" + BelegID.ToString());
+            // An unknown BelegID returns type 0.
+            return databaseRow != null ? (BelegTyp)Convert.ToInt32(databaseRow) : (BelegTyp)0;
+        }
+
+        public static List<string> GetPPSconstraints(IList<IArtikelPosition> PosList)
+        {
+            List<string> stringList = new List<string>();
+            // Any exception while collecting ends the search quietly. The messages gathered up to
+            // that point are still returned.
+            try
+            {
+                foreach (IArtikelPosition pos in (IEnumerable<IArtikelPosition>)PosList)
+                {
+                    int[] numArray = pos.ConstraintFeAuftragBelegZuordnungIDs();
+                    if (numArray != null)
+                    {
+                        foreach (int idFeAuftragBelegZuordnung in numArray)
+                        {
+                            LightweightFertigungsauftrag byFeAuftragBelegZuordnung = LightweightFertigungsauftrag.GetByFeAuftragBelegZuordnung(idFeAuftragBelegZuordnung);
+                            if (byFeAuftragBelegZuordnung != null)
+                                stringList.Add(Sprachtools.Translate("Position {0} ist Fertigungsauftrag {1} zugeordnet.", (object)pos.BelegPositionsNummer, (object)byFeAuftragBelegZuordnung.VolleNummer));
+                        }
+                    }
+                    int fremdleistungId = pos.ConstraintFremdleistungID();
+                    // A Fremdleistung ID of 0 means the position is not linked to one.
+                    if (fremdleistungId != 0)
+                    {
+                        LightweightFertigungsauftrag byFremdleistung = LightweightFertigungsauftrag.GetByFremdleistung(fremdleistungId);
+                        if (byFremdleistung != null)
+                        {
+                            if (pos != null)
+                                stringList.Add(Sprachtools.Translate("Position {0} ist einer Fremdleistung in Fertigungsauftrag {1} zugeordnet.", (object)pos.BelegPositionsNummer, (object)byFremdleistung.VolleNummer));
+                            else
+                                stringList.Add(Sprachtools.Translate("Eine Textposition ist einer Fremdleistung in Fertigungsauftrag {0} zugeordnet.", (object)byFremdleistung.VolleNummer));
+                        }
+                    }
+                }
+            }
+            catch
+            {
+            }
+            return stringList;
+        }
+
+        /// <summary>
+        /// Für diesen Belegtyp muss für alle verknüpften HB der Status geprüft werden
+        /// </summary>
+        public void HauptBelege_KomplettPrüfung()
+        {
+            foreach (int bestellungID in HauptBelege.BelegIDs)
+            {
+                // The shared controller is created again if it was disposed before or during the
+                // loop, so each linked main document can still be loaded.
+                if (belegController.IsDisposed)
+                    belegController = BelegController.CreateBelegControllerStrong();
+                KomplettPrüfung(belegController.Lade_Beleg(bestellungID, false));
+            }
+        }
+
+        public static bool IsAbschlagsrechnung(IBeleg Beleg)
+        {
+            // Only Rechnung and Eingangsrechnung carrying the Abschlagsforderung key count here,
+            // plus every proforma invoice type.
+            return ((Beleg.BelegTyp == BelegTyp.Rechnung || Beleg.BelegTyp == BelegTyp.Eingangsrechnung) && Beleg.TypSchlüssel == TypSchlüssel.Abschlagsforderung || BelegTypen.IstProformarechnung(Beleg.BelegTyp));
+        }
+
+        /// <summary>
+        /// Komplettprüfung:
+        /// Prüft in Datenbank, ob ein Beleg abgeschlossen ist
+        /// Abgeschlossen heißt:
+        /// - Mindestens eine Position angegeben
+        /// - Alle Positionen vollständig abgerufen
+        /// </summary>
+        public static void KomplettPrüfung(BelegBase Beleg)
+        {
+            if (Beleg == null)
+                throw new ArgumentNullException();
+            bool flag1 = true;
+            bool flag2 = true;
+            bool flag3 = true;
+            bool flag4 = true;
+            BelegTyp belegTyp = Beleg.belegTyp;
+            // Cancellation, invoice and credit-note documents, Retoure and EingangAbnahmeschein
+            // skip every check. All four flags stay true for them, so they are stored as received
+            // and closed.
+            if (!BelegTypen.IstStornobeleg(belegTyp) && !BelegTypen.IstRechnungsbeleg(belegTyp) && !BelegTypen.IstGutschriftbeleg(belegTyp) && belegTyp != BelegTyp.Retoure && belegTyp != BelegTyp.EingangAbnahmeschein)
+            {
+                DbConnection current = DbConnection.Current;
+                int ID = Beleg.ID;
+                int num1 = 0;
+                int num2 = 0;
+                // A template document is never marked as goods received or invoiced. Its Vorgang
+                // status stays false because no positions were counted.
+                if (BelegTypen.IstVorlagebeleg(Beleg.BelegTyp))
+                {
+                    flag1 = false;
+                    flag4 = false;
+                }
+                else if (BelegTypen.IstHauptbeleg(belegTyp))
+                {
+                    using (IDataReaderEx resultReaderEx = current.getResultReaderEx("SELECT COUNT(*) AS Cnt,IFNULL(SUM(IF(fpAbgerufeneMenge<>fpMenge,1,0)),0) AS NichtKomplett,IFNULL(SUM(IF(fpInRechnung<>fpMenge,1,0)),0) AS NichtInRechnung FROM bestellungartikelpositionen WHERE BestellungID=" + ID.ToString()))
+                    {
+                        if (resultReaderEx.Read())
+                        {
+                            num1 = resultReaderEx.GetNullsafeInt("Cnt", 0);
+                            // A main document with no positions counts as neither delivered nor
+                            // invoiced.
+                            if (num1 > 0)
+                            {
+                                if (resultReaderEx.GetInt32("NichtKomplett") > 0)
+                                    flag1 = false;
+                                if (resultReaderEx.GetInt32("NichtInRechnung") > 0)
+                                    flag4 = false;
+                            }
+                            else
+                            {
+                                flag1 = false;
+                                flag4 = false;
+                            }
+                        }
+                    }
+                }
+                else
+                {
+                    string str1 = " eap.fpAbgerufeneMenge <> eap.fpMenge";
+                    string str2 = " eap.fpAbgerufeneMenge = eap.fpMenge";
+                    string query = "SELECT COUNT(*) FROM einkaufartikelpositionen eap JOIN bestellungartikelpositionen bap ON eap.BestellungArtikelPositionenID=bap.BestellungArtikelPositionenID AND eap.BelegID = " + ID.ToString() + " WHERE ";
+                    // For inquiries there is no separate delivery check. The delivery flag simply
+                    // mirrors the call-off result.
+                    if (belegTyp == BelegTyp.AusgangAnfrage || belegTyp == BelegTyp.EingangAnfrage)
+                    {
+                        if (Convert.ToInt32(current.getScalar(query + str1)) != 0)
+                            flag1 = false;
+                        flag2 = flag1;
+                    }
+                    else
+                    {
+                        string oneOf = "=";
+                        string str4 = "<>";
+                        // The {0} placeholder is filled with "=" for the goods check and with "<>"
+                        // for the delivery check. This selects positions with or without bit 2 of
+                        // LagerbelegeErzeugen set.
+                        string format = " (bap.LagerbelegeErzeugen&" + 2.ToString() + " {0} 0)";
+                        // For an Auftragsbestätigung, return positions are left out of the goods
+                        // check only, not out of the delivery check.
+                        string str5 = belegTyp == BelegTyp.Auftragsbestätigung ? " eap.bRetourePos<>1 AND " : "";
+                        string str6 = teilabfrageKomplettprüfung(belegTyp, false, format, str1, str2);
+                        string command = string.Format(query + str5 + str6, (object)oneOf);
+                        if (Convert.ToInt32(current.getScalar(command)) != 0)
+                            flag1 = false;
+                        string str7 = teilabfrageKomplettprüfung(belegTyp, true, format, str1, str2);
+                        string str9 = string.Format(query + str7, (object)str4);
+                        if (Convert.ToInt32(current.getScalar(str9)) != 0)
+                            flag2 = false;
+                    }
+                    string str10 = "e";
+                    using (IDataReaderEx resultReaderEx = current.getResultReaderEx("SELECT COUNT(*) AS Cnt,IFNULL(SUM(IF(" + str10 + ".fpMenge<>" + str10 + ".fpInRechnung,1,0)),0) AS NichtKomplett FROM einkaufartikelpositionen e WHERE e.BelegID=" + ID.ToString()))
+                    {
+                        if (resultReaderEx.Read())
+                        {
+                            num2 = resultReaderEx.GetInt32("Cnt");
+                            if (resultReaderEx.GetInt32("NichtKomplett") > 0)
+                                flag4 = false;
+                        }
+                    }
+                    bool flag5 = Beleg.BelegTyp == BelegTyp.Auftragsbestätigung | Beleg.BelegTyp == BelegTyp.Lieferschein | Beleg.BelegTyp == BelegTyp.Rücksendung | Beleg.BelegTyp == BelegTyp.Lieferscheinstorno | Beleg.BelegTyp == BelegTyp.Gutschrift;
+                    // For these types, an open invoice quantity is checked again on the linked
+                    // order positions while ignoring their return positions. The result then
+                    // replaces flag4 and the position count.
+                    if (!flag4 & flag5)
+                    {
+                        string str11 = "b";
+                        using (IDataReaderEx resultReaderEx = current.getResultReaderEx("SELECT COUNT(*) AS Cnt,IFNULL(SUM(IF(" + str11 + ".fpMenge<>" + str11 + ".fpInRechnung AND " + str11 + ".bRetourePos = 0,1,0)),0) AS NichtKomplett FROM einkaufartikelpositionen e JOIN bestellungartikelpositionen b ON b.BestellungartikelpositionenID=e.BestellungartikelpositionenID WHERE e.BelegID=" + ID.ToString()))
+                        {
+                            if (resultReaderEx.Read())
+                            {
+                                num2 = resultReaderEx.GetInt32("Cnt");
+                                flag4 = resultReaderEx.GetInt32("NichtKomplett") == 0;
+                            }
+                        }
+                    }
+                }
+                int num3 = 0;
+                int num4 = 0;
+                // Counts return positions up to the first non-return position, then stops, so num4
+                // is at most 1. It only tells whether every position is a return position.
+                foreach (IArtikelPosition artikelPosition in (IEnumerable<IArtikelPosition>)Beleg.ArtikelPositionen)
+                {
+                    if (artikelPosition.IstRetourePos)
+                        ++num3;
+                    else
+                    {
+                        ++num4;
+                        break;
+                    }
+                }
+                // Status is false whenever neither query found a position (num1 and num2 both 0).
+                // A Retoure, or an Auftragsbestätigung whose goods are complete and whose
+                // positions are only return positions, counts as closed. Everything else is
+                // decided by Belege.VorgangIsAbgeschlossen from the goods, invoice and delivery
+                // flags.
+                flag3 = num1 != 0 || num2 != 0 ? (belegTyp != BelegTyp.Retoure ? (!(flag1 && belegTyp == BelegTyp.Auftragsbestätigung && (num4 == 0 && num3 > 0)) ? Belege.VorgangIsAbgeschlossen(belegTyp, flag1, flag4, flag2) : true) : true) : false;
+            }
+            // Nothing is written when all three stored flags already match the computed values.
+            // Saving takes place only on an actual change.
+            if (Beleg.RechnungErhalten == flag4 && Beleg.VorgangAbgeschlossen == flag3 && Beleg.WareErhalten == (flag1 & flag2))
+                return;
+            bool flag6 = false;
+            // A document that is not in edit mode is put into temporary edit mode for the quick
+            // save and left again afterwards. A document the caller already has in edit mode stays
+            // in edit mode.
+            if (!Beleg.Editiermodus)
+            {
+                Beleg.SetTempEditiermodus(Beleg, true);
+                flag6 = true;
+            }
+            Beleg.RechnungErhalten = flag4;
+            Beleg.VorgangAbgeschlossen = flag3;
+            Beleg.WareErhalten = flag1 & flag2;
+            Beleg.QuickSave(QuickSaveEnumBeleg.StatusFlags);
+            if (!flag6)
+                return;
+            Beleg.LeaveEditmode(false, (IBeleg)null);
+        }
+
+        public static Decimal MaxAbschlagsMenge(BelegTyp QuellBelegTyp, TypSchlüssel QbTypSchlüssel, BelegTyp ZielBelegTyp, TypSchlüssel ZbTypSchlüssel, IArtikelPosition Pos, bool WarnungenAnzeigen)
+        {
+            Decimal num2 = new Decimal();
+            Decimal num3;
+            // Once something has been invoiced, the limit is the quantity not yet invoiced. It is
+            // capped at the quantity not yet called off. Example: Menge 10, InRechnung 4,
+            // AbgerufeneMenge 7 gives Clamp(6, 0, 3) = 3.
+            if (Pos.InRechnung > Decimal.Zero)
+            {
+                num3 = FMath.Clamp(Pos.Menge - Pos.InRechnung, Decimal.Zero, Pos.Menge - Pos.AbgerufeneMenge);
+            }
+            else
+            {
+                Decimal abschlagsmenge1 = Pos.Abschlagsmenge;
+                Decimal abschlagsmenge2 = Pos.BestellungsPosition.Abschlagsmenge;
+                Decimal num4 = Pos.BestellungsPosition.Menge - abschlagsmenge2;
+                Decimal num5 = Pos.Menge - abschlagsmenge1;
+                if (BelegTypen.IstHauptbeleg(QuellBelegTyp))
+                {
+                    num2 = abschlagsmenge2;
+                    num3 = FMath.Clamp(Pos.Menge - num2, Decimal.Zero, Pos.Menge - Pos.AbgerufeneMenge);
+                }
+                else if (Pos.BestellungsPosition.Menge - abschlagsmenge2 - num5 < Decimal.Zero)
+                    num3 = FMath.Clamp(Math.Min(num4, num5), Decimal.Zero, Pos.Menge - Pos.AbgerufeneMenge);
+                else
+                {
+                    num2 = abschlagsmenge1;
+                    num3 = FMath.Clamp(Pos.Menge - num2, Decimal.Zero, Pos.Menge - Pos.AbgerufeneMenge);
+                }
+            }
+            // For these cases the quantity already placed on order-acceptance documents for this
+            // position is subtracted. The result can be negative.
+            if (QuellBelegTyp == BelegTyp.Ausgangsrechnung || QuellBelegTyp == BelegTyp.Eingangsgutschrift || BelegTypen.IstProformarechnung(ZielBelegTyp))
+            {
+                BelegTyp belegTyp = !BelegTypen.IstEinkaufbeleg(ZielBelegTyp) ? BelegTyp.Bestellannahme : BelegTyp.EingangBestellannahme;
+                string str1 = "SELECT SUM(fpMenge) \r\nFROM einkaufartikelpositionen eap \r\nLEFT JOIN einkaufbeleg eb ON eb.BelegID = eap.BelegID \r\n" + string.Format("WHERE BestellungArtikelPositionenID = {0} AND eb.BelegTyp = {1}", (object)Pos.ID, (object)(int)belegTyp);
+                IList singleColumn = DbConnection.Current.getSingleColumn(str1);
+                Decimal num1 = new Decimal();
+                if (singleColumn != null && singleColumn.Count > 0 && singleColumn[0] != null)
+                    num1 = Convert.ToDecimal(singleColumn[0]);
+                return num3 - num1;
+            }
+            bool flag;
+            if (BelegTypen.IstVerkaufbeleg(QuellBelegTyp))
+            {
+                flag = Pos.Beleg.BelegTyp == BelegTyp.Auftragsbestätigung;
+            }
+            else
+            {
+                flag = Pos.EinkaufKonsignation && QuellBelegTyp == BelegTyp.Gutschrift || !Pos.EinkaufKonsignation && (QuellBelegTyp == BelegTyp.Lieferscheinstorno || QuellBelegTyp == BelegTyp.Lieferschein && !Pos.Beleg.EinlagerungErzeugen);
+            }
+            if (flag)
+            {
+                // The partial quantity is also limited by the regular transfer maximum for the
+                // target type.
+                Decimal val1 = PositionsToolkit.MaxÜberführungsMenge(Pos, ZielBelegTyp, ZbTypSchlüssel, false);
+                Decimal num7 = Math.Min(num3, val1);
+                return num7;
+            }
+            if (QuellBelegTyp == BelegTyp.Rechnung || QuellBelegTyp == BelegTyp.Eingangsrechnung)
+            {
+                if (QbTypSchlüssel == TypSchlüssel.Abschlagsforderung && (ZielBelegTyp == BelegTyp.Rechnung || QuellBelegTyp == BelegTyp.Eingangsrechnung) && ZbTypSchlüssel == TypSchlüssel.Abschlagsforderung)
+                    return Pos.Menge - Pos.InRechnung;
+            }
+            return 0M;
+        }
+
+        public Decimal MaxRückführungsmenge(IArtikelPosition Pos)
+        {
+            return Pos.MaxMenge - (BelegTypen.IstRechnungsbeleg(this.belegTyp) ? Pos.InRechnung : Pos.AbgerufeneMenge);
+        }
+
+        public static Decimal MaxÜberführungsMenge(BelegTyp QuellBeleg, BelegTyp ZielBeleg, TypSchlüssel ZB_TypSchlüssel, IArtikelPosition Pos, bool WarnungenAnzeigen)
+        {
+            if (BelegTypen.IstStornobeleg(ZielBeleg) && Pos.Beleg.IstGaebBeleg)
+            {
+                int[] hautbelegIds = Belegdruck.GetHautbelegIDs(Pos.Beleg);
+                if (hautbelegIds != null && hautbelegIds.Length != 0)
+                {
+                    Dictionary<int, GaebPosition> gaebPositionen = GaebSupport.ABRUndStornobelege(Pos.Beleg.ID, Pos.Beleg.BelegDatum, hautbelegIds[0], out ZephirDataTable _, "0", "0", true, false, true, true, false);
+                    // A GAEB document linked to main documents cannot be cancelled once ABR or
+                    // cancellation positions exist for it. More than one entry, or a single entry
+                    // with a valid ID, blocks it.
+                    if (gaebPositionen != null && (gaebPositionen.Count == 1 && DatensatzToolkit.IsValidID(gaebPositionen.Keys.First()) || gaebPositionen.Count > 1))
+                        return 0M;
+                }
+            }
+            Decimal num = PositionsToolkit.MaxÜberführungsMenge(Pos, QuellBeleg, ZB_TypSchlüssel, false);
+            // Return targets are limited only by the quantity not yet returned, which replaces the
+            // general maximum.
+            if (BelegTypen.IstRetoureauftrag(ZielBeleg))
+                num = Pos.Menge - Pos.RetoureMenge;
+            else if (BelegTyp.Rücksendung == ZielBeleg)
+                num = Pos.Menge - Pos.RetoureMenge;
+            bool hautpbelegübergabe = BelegTypen.IstHauptbeleg(Pos.Beleg.BelegTyp);
+            // Each step of the transfer chain may only lower the quantity, and it never goes below
+            // zero.
+            foreach (BelegTyp Typ in Überführungskette(Pos.Beleg, ZielBeleg))
+            {
+                Decimal val2 = MaxÜberführungsmenge(Typ, Pos, WarnungenAnzeigen, hautpbelegübergabe, ZB_TypSchlüssel);
+                num = FMath.Clamp(num, Decimal.Zero, val2);
+            }
+            return num;
+        }
+
+        public static Decimal MaxÜberführungsmenge(BelegTyp Typ, IArtikelPosition Pos, bool WarnungenAnzeigen, bool Hautpbelegübergabe, TypSchlüssel ZB_TypSchlüssel = TypSchlüssel.Undefiniert)
+        {
+            // Picking lists and order confirmations are limited by delivery availability only when
+            // the position neither creates a storage posting for goods nor needs a picking slip.
+            // All other types use the general transfer maximum.
+            if ((Typ == BelegTyp.Kommissionierliste | Typ == BelegTyp.Auftragsbestätigung) && (Pos.EinlagerungErzeugen && Pos.PositionsTyp == PositionsTyp.Ware) || Typ != BelegTyp.Kommissionierliste && (Typ != BelegTyp.Auftragsbestätigung || Pos.RüstscheinErzeugen))
+                return PositionsToolkit.MaxÜberführungsMenge(Pos, Typ, ZB_TypSchlüssel, Hautpbelegübergabe);
+            if (ZB_TypSchlüssel == TypSchlüssel.Abschlagsforderung)
+                return Pos.Menge - Pos.Abschlagsmenge;
+            Decimal val1 = Pos.Menge - Pos.AbgerufeneMenge;
+            Decimal lieferMenge = Pos.GetMaxLieferMenge(LieferbarkeitsTyp.Total, WarnungenAnzeigen, true);
+            // The deliverable quantity is capped at the quantity not yet called off. The
+            // comparison uses its absolute value, so a negative deliverable quantity within that
+            // range is returned unchanged.
+            if (Math.Abs(lieferMenge) > val1)
+                return val1;
+            return lieferMenge;
+        }
+
+        public static bool Prüfe_ob_EinlagerungsscheinErzeugen(IBeleg B)
+        {
+            if (B.Positionen.Count > 0)
+            {
+                foreach (IPosition position in (IEnumerable<IPosition>)B.Positionen)
+                {
+                    // Pickup positions from stock never need a storage slip.
+                    if (position is IArtikelPosition artikelPosition && (artikelPosition.EinlagerungErzeugen && artikelPosition.PositionsTyp != PositionsTyp.ArtikelLager_Abholung))
+                        return true;
+                }
+            }
+            return false;
+        }
+
+        public static bool Prüfe_ob_RüstscheinErzeugen(IBeleg B)
+        {
+            if (B.Positionen.Count > 0)
+            {
+                foreach (IPosition position in (IEnumerable<IPosition>)B.Positionen)
+                {
+                    if (position is IArtikelPosition artikelPosition && artikelPosition.RüstscheinErzeugen)
+                        return true;
+                }
+            }
+            return false;
+        }
+
+        public static void SetKonsistenzprüfungstoleranz(Decimal Toleranz)
+        {
+            // The tolerance is given in percent and stored as a fraction. Example: 2 gives 0.02.
+            konsistenzprüfungstoleranz = Toleranz / 100M;
+        }
+    }
+}

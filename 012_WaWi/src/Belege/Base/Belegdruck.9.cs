@@ -1,0 +1,14 @@
+namespace WaWi.Belege.Base {
+    public partial class Belegdruck {
+        /// <summary>
+        /// Explicit values 0–4 fix each reason's number, so keep them unchanged.
+        /// </summary>
+        public enum Zollgrund{
+            keiner = 0,
+            Verkauf =1,
+            Rücksendung=2,
+            Muster=3,
+            etc=4
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace WindowsControlLibrary.Base.Helper
+{
+    /// <summary>
+    /// Implicit values: ZEPHIR_Avenue 0 through Admin 4. Appending new members keeps existing
+    /// numbers.
+    /// </summary>
+    public enum HandBuchTyp { ZEPHIR_Avenue, WaWi, PPS, FiBu, Admin }
+}

@@ -1,0 +1,44 @@
+using System;
+using WindowsControlLibrary.Base;
+using WindowsControlLibrary.Globalization;
+namespace WindowsControlLibrary.Belege
+{
+	/// <summary>
+	/// The declared order sets the underlying values 0 to 5; reordering the members changes the
+	/// stored numbers.
+	/// </summary>
+	public enum ExportType
+	{
+		Artikel,
+		Textzeilen,
+		ArtikelTextzeilen,
+		MarkierteArtikel,
+		MarkierteArtikelUndTextzeilen,
+		OhnePositionen,
+	}
+	public static class ExportTypeExtensions
+	{
+		public static string GetBezeichnung(this ExportType Type)
+		{
+			switch (Type)
+			{
+				case ExportType.Artikel:
+					return "Artikel".Translate();
+				case ExportType.ArtikelTextzeilen:
+					return "Artikel und Textzeilen".Translate();
+				case ExportType.Textzeilen:
+					return "Textzeilen".Translate();
+				case ExportType.MarkierteArtikel:
+					return "Markierte Artikel".Translate();
+				case ExportType.MarkierteArtikelUndTextzeilen:
+					return "Markierte Artikel und Textzeilen".Translate();
+				case ExportType.OhnePositionen:
+					return "Ohne Positionen".Translate();
+				default:
+					// Only values outside the declared members get here, for example an integer
+					// cast to ExportType.
+					throw new Exception();
+			}
+		}
+	}
+}

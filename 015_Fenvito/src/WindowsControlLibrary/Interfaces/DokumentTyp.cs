@@ -1,0 +1,11 @@
+namespace WindowsControlLibrary.Interfaces
+{
+	/// <summary>
+	/// 0 is email and 1 is letter; the numbers may be stored.
+	/// </summary>
+	public enum DokumentTyp
+	{
+		EMail = 0,
+		Brief = 1
+	}
+}

@@ -1,0 +1,20 @@
+namespace WindowsControlLibrary.BaseControls
+{
+    partial class FenvitoTabPage
+    {
+        private System.ComponentModel.IContainer components = null;
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        private void InitializeComponent()
+        {
+        }
+    }
+}

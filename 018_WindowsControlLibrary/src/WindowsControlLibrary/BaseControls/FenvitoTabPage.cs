@@ -1,0 +1,30 @@
+using System.Windows.Forms;
+using System.ComponentModel.Design;
+using WindowsControlLibrary.Validierung;
+using WindowsControlLibrary.Base;
+using Daten;
+using DatabaseLibrary;
+using WindowsControlLibrary.Customizing;
+using WindowsControlLibrary.Interfaces;
+using System.Xml.Serialization;
+using System.Xml.Schema;
+using WindowsControlLibrary.Globalization;
+using CustomizingModul.Controls;
+using WindowsControlLibrary.Logging;
+using Fenvito.Core.Interfaces;
+
+namespace WindowsControlLibrary.BaseControls
+{
+    public partial class FenvitoTabPage : System.Windows.Forms.TabPage
+    {
+        /// <summary>
+        /// Tab page that only runs its designer initialization and reads the current user, leaving
+        /// all other behavior to TabPage.
+        /// </summary>
+        public FenvitoTabPage()
+        {
+            InitializeComponent();
+            var tmp = Benutzerverwaltung.User.Current;
+        }
+    }
+}

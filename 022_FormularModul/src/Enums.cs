@@ -1,0 +1,29 @@
+using CrystalDecisions.CrystalReports.Engine;
+using Daten.Dispatching;
+using FormularModul.CRXI_R2;
+using MapiSupport.SmtpMail;
+using WindowsControlLibrary.Interfaces;
+
+namespace FormularModul
+{
+    public delegate void ReportDocumentErzeugtHandler(object sender, ReportDocumentErzeugtEventArgs args);
+
+    /// <summary>
+    /// Note that Immer and Nie have swapped values compared with PostbuchKontaktOption, so the two
+    /// enums must not be cast into each other.
+    /// </summary>
+    public enum EmailKontaktOption
+    {
+        Fragen = 0,
+        Nie = 1,
+        Immer = 2
+    }
+
+    public enum PostbuchKontaktOption
+    {
+        Fragen = 0,
+        Immer = 1,
+        Nie = 2
+    }
+
+}
