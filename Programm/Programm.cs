@@ -1,0 +1,12 @@
+using System;
+
+namespace Programm
+{
+    static class Programm
+    {
+        [STAThread]
+        static void Main()
+        {
+        }
+    }
+}
