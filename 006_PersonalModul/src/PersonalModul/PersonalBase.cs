@@ -120,7 +120,7 @@ namespace PersonalModul
 			// A new record starts active with today's entry date, and its period closings are
 			// picked relative to that date.
 			this.NochAktiv = true;
-			this.EintrittsDatum = (FenvitoDate)dbConn.GetDate();
+			this.EintrittsDatum = (ZephirDate)dbConn.GetDate();
 			this.SetPeriodenabschluss(this.EintrittsDatum.Datum);
 			// A fresh address object is created here so that SavePrä always has an address to save
 			// for a new person.
@@ -350,11 +350,11 @@ namespace PersonalModul
 		/// <summary>
 		/// Eintrittsdatum
 		/// </summary>
-		public FenvitoDate EintrittsDatum { get; set; }
+		public ZephirDate EintrittsDatum { get; set; }
 		/// <summary>
 		/// Austrittsdatum
 		/// </summary>
-		public FenvitoDate AustrittsDatum { get; set; }
+		public ZephirDate AustrittsDatum { get; set; }
 
 		public FiBuModul.Kostenstelle.Kostenstelle aktKostenstelle { get; set; } = null;
 
@@ -621,8 +621,8 @@ namespace PersonalModul
 			this.KostenträgerID = rd.GetNullsafeInt("KostentraegerID");
 			this.SozialversNr = rd.GetString("sozialvers_nr");
 			this.SteuerID = rd.GetNullsafeString("SteuerID");
-			this.EintrittsDatum = (FenvitoDate)rd.GetFenvitoDate("dateEintritt");
-			this.AustrittsDatum = (FenvitoDate)rd.GetFenvitoDate("dateAustritt");
+			this.EintrittsDatum = (ZephirDate)rd.GetZephirDate("dateEintritt");
+			this.AustrittsDatum = (ZephirDate)rd.GetZephirDate("dateAustritt");
 			this.AnschriftID = rd.GetNullsafeInt("AnschriftID");
 			this.BereichID = rd.GetNullsafeInt("BereichID");
 			this.AustrittsGrundID = rd.GetNullsafeInt("AusGrundId");
@@ -897,8 +897,8 @@ namespace PersonalModul
 					// The dates are written back so that a defaulted exit date is saved too. A
 					// work history entry then records the period that has ended.
 					NochAktiv = false;
-					EintrittsDatum = (FenvitoDate)eintrittsDatum;
-					AustrittsDatum = (FenvitoDate)austrittsDatum;
+					EintrittsDatum = (ZephirDate)eintrittsDatum;
+					AustrittsDatum = (ZephirDate)austrittsDatum;
 					Save();
 					Arbeitshistorie ah = new Arbeitshistorie(ID, this.PersonalArt, eintrittsDatum, austrittsDatum);
 					ah.Save();
@@ -946,7 +946,7 @@ namespace PersonalModul
 			// Reactivation starts a new period with today as the entry date and clears the exit
 			// data.
 			NochAktiv = true;
-			EintrittsDatum = (FenvitoDate)dbConn.GetDate();
+			EintrittsDatum = (ZephirDate)dbConn.GetDate();
 			AustrittsDatum = null;
 			AustrittsGrund = "";
 			AustrittsGrundID = 0;

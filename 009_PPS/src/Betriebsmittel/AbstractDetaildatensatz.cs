@@ -143,11 +143,11 @@ public abstract class AbstractDetaildatensatz : IPPSKostenobjekt
 
     public virtual DateTime AngelegtAm { get; protected set; }
 
-    public virtual FenvitoDate LetzteÄnderung { get; protected set; }
+    public virtual ZephirDate LetzteÄnderung { get; protected set; }
 
-    public virtual FenvitoDate GültigVon { get; set; }
+    public virtual ZephirDate GültigVon { get; set; }
 
-    public virtual FenvitoDate GültigBis { get; set; }
+    public virtual ZephirDate GültigBis { get; set; }
 
     public virtual Kostenstelle KST
     {

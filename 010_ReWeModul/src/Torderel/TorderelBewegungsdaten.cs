@@ -19,11 +19,11 @@ namespace Torderel
 		private DbConnection dbConn;
 		private DataRowLocker rowVersionInfo;
 
-		private FenvitoDate datum;
-		private FenvitoDate datumFälligkeit;
-		private FenvitoDate datumLeistung;
-		private FenvitoDate datumSteuerPeriode;
-		private FenvitoDate datumExport;
+		private ZephirDate datum;
+		private ZephirDate datumFälligkeit;
+		private ZephirDate datumLeistung;
+		private ZephirDate datumSteuerPeriode;
+		private ZephirDate datumExport;
 		
 		private TorderelSchema typ;
 		
@@ -85,7 +85,7 @@ namespace Torderel
 			belegFeld2 = "";
 			beleglink = "";
 			
-			datum = new FenvitoDate(dbConn.GetDate());
+			datum = new ZephirDate(dbConn.GetDate());
 			datumFälligkeit = null;
 			datumLeistung = null;
 			datumSteuerPeriode = null;
@@ -175,31 +175,31 @@ namespace Torderel
 
 		#region Properties
 
-		public FenvitoDate Datum
+		public ZephirDate Datum
 		{
 			get {return datum;}
 			set {datum = value;}
 		}
 
-		public FenvitoDate DatumExport
+		public ZephirDate DatumExport
 		{
 			get {return datumExport;}
 			set {datumExport = value;}
 		}
 		
-		public FenvitoDate DatumFälligkeit
+		public ZephirDate DatumFälligkeit
 		{
 			get {return datumFälligkeit;}
 			set {datumFälligkeit = value;}
 		}
 		
-		public FenvitoDate DatumLeistung
+		public ZephirDate DatumLeistung
 		{
 			get {return datumLeistung;}
 			set {datumLeistung = value;}
 		}
 		
-		public FenvitoDate DatumSteuerPeriode
+		public ZephirDate DatumSteuerPeriode
 		{
 			get {return datumSteuerPeriode;}
 			set {datumSteuerPeriode = value;}
@@ -552,14 +552,14 @@ namespace Torderel
 				beleglink = reader.GetNullsafeString("aBeleglink");
 				datedatum = reader.GetInt32("dateDatum");
 				// A stored 0 means "no date" and becomes null. Any other value is split by
-				// IntToFenvitoDateParameter into year, month and day, in that order, for the
+				// IntToZephirDateParameter into year, month and day, in that order, for the
 				// DateTime constructor.
 				if(datedatum == 0)
 					datum = null;
 				else
 				{
-					int[] datumTeile = FenvitoDate.IntToFenvitoDateParameter(datedatum);
-					datum = new FenvitoDate(new DateTime(datumTeile[0],datumTeile[1],datumTeile[2]));
+					int[] datumTeile = ZephirDate.IntToZephirDateParameter(datedatum);
+					datum = new ZephirDate(new DateTime(datumTeile[0],datumTeile[1],datumTeile[2]));
 				}
 				
 				dateFälligkeitsdatum = reader.GetInt32("dateFaellig");
@@ -567,8 +567,8 @@ namespace Torderel
 					datumFälligkeit = null;
 				else
 				{
-					int[] datumFälligkeitTeile = FenvitoDate.IntToFenvitoDateParameter(dateFälligkeitsdatum);
-					datumFälligkeit = new FenvitoDate(new DateTime(datumFälligkeitTeile[0],datumFälligkeitTeile[1],datumFälligkeitTeile[2]));
+					int[] datumFälligkeitTeile = ZephirDate.IntToZephirDateParameter(dateFälligkeitsdatum);
+					datumFälligkeit = new ZephirDate(new DateTime(datumFälligkeitTeile[0],datumFälligkeitTeile[1],datumFälligkeitTeile[2]));
 				}
 				
 				dateLeistungsdatum = reader.GetInt32("dateLeistungsDatum");
@@ -576,8 +576,8 @@ namespace Torderel
 					datumLeistung = null;
 				else
 				{
-					int[] datumLeistungTeile = FenvitoDate.IntToFenvitoDateParameter(dateLeistungsdatum);
-					datumLeistung = new FenvitoDate(new DateTime(datumLeistungTeile[0],datumLeistungTeile[1],datumLeistungTeile[2]));
+					int[] datumLeistungTeile = ZephirDate.IntToZephirDateParameter(dateLeistungsdatum);
+					datumLeistung = new ZephirDate(new DateTime(datumLeistungTeile[0],datumLeistungTeile[1],datumLeistungTeile[2]));
 				}
 				
 				dateSteuerPeriodeDatum = reader.GetInt32("dateSteuerPeriodeDatum");
@@ -585,8 +585,8 @@ namespace Torderel
 					datumSteuerPeriode = null;
 				else
 				{
-					int[] datumSteuerPeridoeTeile = FenvitoDate.IntToFenvitoDateParameter(dateSteuerPeriodeDatum);
-					datumSteuerPeriode = new FenvitoDate(new DateTime(datumSteuerPeridoeTeile[0],datumSteuerPeridoeTeile[1],datumSteuerPeridoeTeile[2]));
+					int[] datumSteuerPeridoeTeile = ZephirDate.IntToZephirDateParameter(dateSteuerPeriodeDatum);
+					datumSteuerPeriode = new ZephirDate(new DateTime(datumSteuerPeridoeTeile[0],datumSteuerPeridoeTeile[1],datumSteuerPeridoeTeile[2]));
 				}
 				
 				periodenID = reader.GetNullsafeInt("PeriodeID", 0);
@@ -613,7 +613,7 @@ namespace Torderel
 				splitbuchung = reader.GetInt32("eSplitbuchung");
 				festschreibekennzeichen = reader.GetBoolean("bFestschreibekennzeichen");
 				DateTime? export = reader.GetNullableDateTime("dateExport");
-				datumExport = export.HasValue ? (FenvitoDate)export.Value : null;
+				datumExport = export.HasValue ? (ZephirDate)export.Value : null;
 			}
 		}
 
@@ -654,10 +654,10 @@ namespace Torderel
 				// datum is not checked for null before .Datum is read. A record loaded with
 				// dateDatum 0 has datum null and fails here unless a date is set first. The other
 				// three dates are stored as 0 when they are null.
-				datedatum = FenvitoDate.FenvitoDateToInt(datum.Datum);
-				dateFälligkeitsdatum = datumFälligkeit == null ? 0 : FenvitoDate.FenvitoDateToInt(datumFälligkeit.Datum);
-				dateLeistungsdatum = datumLeistung == null ? 0 : FenvitoDate.FenvitoDateToInt(datumLeistung.Datum);
-				dateSteuerPeriodeDatum = datumSteuerPeriode == null ? 0 : FenvitoDate.FenvitoDateToInt(datumSteuerPeriode.Datum);
+				datedatum = ZephirDate.ZephirDateToInt(datum.Datum);
+				dateFälligkeitsdatum = datumFälligkeit == null ? 0 : ZephirDate.ZephirDateToInt(datumFälligkeit.Datum);
+				dateLeistungsdatum = datumLeistung == null ? 0 : ZephirDate.ZephirDateToInt(datumLeistung.Datum);
+				dateSteuerPeriodeDatum = datumSteuerPeriode == null ? 0 : ZephirDate.ZephirDateToInt(datumSteuerPeriode.Datum);
 				
 				Parameter[] param = new Parameter[]
 				{

@@ -17,7 +17,7 @@ public class Gesamtmehrwertumstellung
     private DbConnection dbConn;
 
     private FiBuModul.FiBuEinrichtung.FiBuParameter fibuParam;
-    public FenvitoDate Umstellungsdatum;
+    public ZephirDate Umstellungsdatum;
 
     /// <summary>
     /// Liste der Mehrwertsteuerumstellungen
@@ -104,7 +104,7 @@ public class Gesamtmehrwertumstellung
             bool Ermäßigt = erg.GetBoolean("bErmaesigt");
 
             // Every row overwrites the date, so with several rows the last one read wins.
-            Umstellungsdatum = erg.GetFenvitoDate("dateUmstellung");
+            Umstellungsdatum = erg.GetZephirDate("dateUmstellung");
 
             if (Ermäßigt)
             {

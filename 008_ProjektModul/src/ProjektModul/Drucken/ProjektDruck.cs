@@ -318,8 +318,8 @@ namespace ProjektModul.Drucken
                     foreach (IKontakt K in (IKontakt[]) ObjectSupport.InvokeStaticMethod(Dlls.Daten_Wawi, "WaWi.Geschäftspartner.MarketingModul.Kontakt", "ProjektKontakte", new object[]
                     {
                         P,
-                        KontakteVon == DateTime.MinValue ? null : new FenvitoDate(KontakteVon),
-                        KontakteBis == DateTime.MinValue ? null : new FenvitoDate(KontakteBis)
+                        KontakteVon == DateTime.MinValue ? null : new ZephirDate(KontakteVon),
+                        KontakteBis == DateTime.MinValue ? null : new ZephirDate(KontakteBis)
                     }))
                     {
                         DataRow R = t.NewRow();
@@ -428,8 +428,8 @@ namespace ProjektModul.Drucken
                     string Q = (string) ObjectSupport.InvokeStaticMethod(Dlls.Daten_Wawi, "WaWi.Belege.Allgemein.BelegSuche", "ProjektBelegeLaden", new object[]
                     {
                         PR.ID,
-                        BelegeVon == DateTime.MinValue ? null : new FenvitoDate(BelegeVon),
-                        BelegeBis == DateTime.MinValue ? null : new FenvitoDate(BelegeBis)
+                        BelegeVon == DateTime.MinValue ? null : new ZephirDate(BelegeVon),
+                        BelegeBis == DateTime.MinValue ? null : new ZephirDate(BelegeBis)
                     });
                     using (IDataReaderEx RD = DbConnection.Current.getResultReaderEx(Q))
                     {

@@ -73,7 +73,7 @@ namespace PPS.Fertigungsaufträge.Fremdleistung
         /// <param name="EV"></param>
         public static void BestellungAuslösen(
             IRabatt Rabatt,
-            FenvitoDate LieferTermin,
+            ZephirDate LieferTermin,
             FertigungsauftragPosition FAP,
             object Artikel,
             string RTFNotiz,
@@ -158,7 +158,7 @@ namespace PPS.Fertigungsaufträge.Fremdleistung
         private static void BestellungAuslösen(
             IRabatt Rabatt,
             decimal EKPProEKEinheitMW,
-            FenvitoDate LieferTermin,
+            ZephirDate LieferTermin,
             FertigungsauftragPosition FAP,
             object Artikel,
             string RTFNotiz,

@@ -393,7 +393,7 @@ namespace PPS.Planung.Disposition
                 // Automatic planning needs a requested start date, so the current database time is
                 // used when none is set.
                 if (Fertigungsauftrag.WunschStart == null)
-                    Fertigungsauftrag.WunschStart = (FenvitoDate)DbConnection.GetDateTime(false);
+                    Fertigungsauftrag.WunschStart = (ZephirDate)DbConnection.GetDateTime(false);
 
                 try
                 {

@@ -69,7 +69,7 @@ namespace PPS.Ressourcen.Maschinen
 		private decimal sonstigeKostenJahr;
 		private decimal instandhaltungKostenJahr;
 
-		private DatabaseLibrary.FenvitoDate datumStillegung;
+		private DatabaseLibrary.ZephirDate datumStillegung;
 		private bool maschineStillgelegt;
 
 		private Anlagengut anlagenGut;
@@ -86,7 +86,7 @@ namespace PPS.Ressourcen.Maschinen
 			set { maschineStillgelegt = value; }
 		}
 
-		public DatabaseLibrary.FenvitoDate DatumStillegung
+		public DatabaseLibrary.ZephirDate DatumStillegung
 		{
 			get { return datumStillegung; }
 			set { datumStillegung = value; }
@@ -583,7 +583,7 @@ namespace PPS.Ressourcen.Maschinen
 				serienNummer = r.GetString( "aSeriennummer" );
 				AngelegtAm = r.GetDateTime( "dateAngelegtAm" );
 
-				LetzteÄnderung = r.GetFenvitoDate( "dateLetzteAenderung" );
+				LetzteÄnderung = r.GetZephirDate( "dateLetzteAenderung" );
 
 				DetailDatensatzID = r.GetInt32( "DetailID" );
 				langtextID = r.GetNullsafeInt( "LangtextID" );
@@ -610,7 +610,7 @@ namespace PPS.Ressourcen.Maschinen
 				sonstigeKostenStundeBearbeiten = r.GetDecimal( "fpSonstKostenStundeBearbeiten" );
 				sonstigeKostenJahr = r.GetDecimal( "fpSonstKostenJahr" );
 				instandhaltungKostenJahr = r.GetDecimal( "fpInstandhaltungKostenJahr" );
-				datumStillegung = DbConnection.DBStringToFenvitoDate( r["dateStillgelegt"] );
+				datumStillegung = DbConnection.DBStringToZephirDate( r["dateStillgelegt"] );
 				maschineStillgelegt = r.GetBoolean( "bArchiv" );
 
 				var agId = r.GetNullsafeInt( "anlagenGutID" );
@@ -708,7 +708,7 @@ namespace PPS.Ressourcen.Maschinen
 			zielMaschine.instandhaltungKostenJahr = instandhaltungKostenJahr;
 			zielMaschine.Kostenobjekt = Kostenobjekt.Copy( Kostenobjekt );
 			zielMaschine.laufzeitTageProJahr = new WertEinheit( laufzeitTageProJahr );
-			zielMaschine.LetzteÄnderung = new FenvitoDate( dbConn.GetDate() );
+			zielMaschine.LetzteÄnderung = new ZephirDate( dbConn.GetDate() );
 			zielMaschine.matchCode = matchCode;
 			zielMaschine.NutzungsdauerKalkulatorisch = NutzungsdauerKalkulatorisch;
 			zielMaschine.rüstenStundenProTag = new WertEinheit( rüstenStundenProTag );

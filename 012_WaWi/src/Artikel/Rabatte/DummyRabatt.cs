@@ -52,9 +52,9 @@ namespace WaWi.Artikel.Rabatte {
             }
         }
 
-        public FenvitoDate DateBis { get; set; }
+        public ZephirDate DateBis { get; set; }
 
-        public FenvitoDate DateVon { get; set; }
+        public ZephirDate DateVon { get; set; }
 
         public WaWiEinheit Einheit {
             get {

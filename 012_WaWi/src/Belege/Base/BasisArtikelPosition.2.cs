@@ -471,13 +471,13 @@ namespace WaWi.Belege.Base
             if ((sourceBelegTyp == BelegTyp.Angebot && beleg.BelegTyp == BelegTyp.Bestellung) || (sourceBelegTyp == BelegTyp.RetoureAngebot && beleg.BelegTyp == BelegTyp.Retourebestellung))
             {
                 if (QuellPos.FälligkeitsDatum2 != null)
-                    FälligkeitsDatum = (FenvitoDate)(beleg.BelegDatum.Datum + (QuellPos.FälligkeitsDatum2.Datum - QuellPos.Beleg.BelegDatum.Datum));
+                    FälligkeitsDatum = (ZephirDate)(beleg.BelegDatum.Datum + (QuellPos.FälligkeitsDatum2.Datum - QuellPos.Beleg.BelegDatum.Datum));
             }
             else if (sourceBelegTyp == BelegTyp.Retourebestellung && beleg.BelegTyp == BelegTyp.Retourebestellung)
             {
                 // Return order to return order moves the normal due date the same way. Here
                 // FälligkeitsDatum is assumed to be set.
-                FälligkeitsDatum = (FenvitoDate)(beleg.BelegDatum.Datum + (QuellPos.FälligkeitsDatum.Datum - QuellPos.Beleg.BelegDatum.Datum));
+                FälligkeitsDatum = (ZephirDate)(beleg.BelegDatum.Datum + (QuellPos.FälligkeitsDatum.Datum - QuellPos.Beleg.BelegDatum.Datum));
             }
             else
             {

@@ -24,8 +24,8 @@ namespace WaWi.Belege.Base
             var artpos_lieferdatum = (druckans & WindowsControlLibrary.Belege.ArtikelDruckAnsicht.Fälligkeitsdatum) != 0;
             bool einzelterminAnzeigen = true;
             bool fälligkeiten_gleich = true;
-            DatabaseLibrary.FenvitoDate fälligkeit = null;
-            DatabaseLibrary.FenvitoDate bestätigt = null;
+            DatabaseLibrary.ZephirDate fälligkeit = null;
+            DatabaseLibrary.ZephirDate bestätigt = null;
 
             if (alleArtPos.Count > 1)
             {

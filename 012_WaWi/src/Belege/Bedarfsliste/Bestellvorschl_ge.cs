@@ -529,7 +529,7 @@ namespace WaWi.Belege.Bedarfsliste
                         // The delivery buffer moves the due date earlier. Example: a date on the
                         // 20th with a 3-day buffer becomes the 17th.
                         lieferfrist = Util.AddDays(lieferfrist, -lieferzeitpuffer);
-                        einkaufsvorschlag.Lieferfrist = (FenvitoDate)lieferfrist;
+                        einkaufsvorschlag.Lieferfrist = (ZephirDate)lieferfrist;
                     }
                 }
                 catch { }
@@ -550,7 +550,7 @@ namespace WaWi.Belege.Bedarfsliste
                 }
 
                 ArtikelBestandsbedingung artikelBestandsbedingung = new ArtikelBestandsbedingung(Bedarfsliste.GetString("GPbez"), Bedarfsliste.GetNullsafeInt("KundenID", 0), 0, Bedarfsliste.GetDecimal("Menge"),
-                    (FenvitoDate)lieferfrist, Bedarfsliste.GetString("Belegnummer"), belegid, 0);
+                    (ZephirDate)lieferfrist, Bedarfsliste.GetString("Belegnummer"), belegid, 0);
                 artikelBestandsbedingung.BelegPosID = Bedarfsliste.GetNullsafeInt("BapID", 0);
                 // Order confirmations still in progress are listed as purchase orders. All other
                 // documents are listed as orders.
@@ -654,7 +654,7 @@ namespace WaWi.Belege.Bedarfsliste
                         einkaufsvorschlag.Lager = l;
                 }
                 //Vorlaufzeit Berücksichtigung bei Kunden / Lieferantenartikeln
-                FenvitoDate zd = rec.GetFenvitoDate("Lieferfrist");
+                ZephirDate zd = rec.GetZephirDate("Lieferfrist");
                 //Prüfung auf die Vorlaufzeitberücksichtigung Bst.Min,Bst.Norm,Bst.Max
                 if (TageVorVorlauf != -1)
                 {
@@ -889,7 +889,7 @@ namespace WaWi.Belege.Bedarfsliste
                     }
 
                     WertEinheit dlzoff = WE.GetWertEinheit(rec, "fpOffsetBestell");
-                    FenvitoDate Termin = (FenvitoDate)rec.GetDateTime("dateTermin");
+                    ZephirDate Termin = (ZephirDate)rec.GetDateTime("dateTermin");
                     if (Termin != null)
                     {
                         // DateTime.MinValue stands for no date, and such dates are not shifted.

@@ -25,7 +25,7 @@ namespace WaWi.Belege.Konsignation
 		private Konsignationsliste konsignationsliste;
 		private FolgeArtikelPosition artikelposition;
 		private WindowsControlLibrary.Belege.BelegTyp belegTyp;
-		private DatabaseLibrary.FenvitoDate datum;
+		private DatabaseLibrary.ZephirDate datum;
 		public VerbrauchsobjektListe verbrauchsobjektliste;
 
 		private bool einkaufkonsignation;
@@ -121,7 +121,7 @@ namespace WaWi.Belege.Konsignation
 			set { this.belegTyp = value; }
 		}
 
-		public DatabaseLibrary.FenvitoDate Datum
+		public DatabaseLibrary.ZephirDate Datum
 		{
 			get { return this.datum; }
 			set { this.datum = value; }

@@ -374,7 +374,7 @@ namespace WaWi.Belege.WaWiEinrichtung
 			var anzahl = 0;
 			if(AngebotePreisanfragenArchivierenAb > 0)
 			{
-				var von = new FenvitoDate(dbConn.GetDate().AddMonths(-AngebotePreisanfragenArchivierenAb));
+				var von = new ZephirDate(dbConn.GetDate().AddMonths(-AngebotePreisanfragenArchivierenAb));
 				anzahl += ArchiviereBeleg(
 					new List<BelegTyp>(new[]
 					                   	{
@@ -393,7 +393,7 @@ namespace WaWi.Belege.WaWiEinrichtung
 				Belege.Remove(BelegTyp.Angebot);
 				Belege.Remove(BelegTyp.Preisanfrage);
 				
-				var Vordatum = new FenvitoDate(dbConn.GetDate().AddMonths(-BelegeArchivierenAb));
+				var Vordatum = new ZephirDate(dbConn.GetDate().AddMonths(-BelegeArchivierenAb));
 				anzahl += ArchiviereBeleg(Belege, true, null, Vordatum);
 			}
 			return anzahl;
@@ -408,7 +408,7 @@ namespace WaWi.Belege.WaWiEinrichtung
 		/// <param name="Bis">Bis-Datum (eingeschlossen)</param>
 		/// <param name="NurAbgeschlossene"></param>
 		/// <returns>Anzahl archivierter Belege</returns>
-		public int ArchiviereBeleg(List<BelegTyp> BelegTypen, bool Archiv, FenvitoDate Von, FenvitoDate Bis, bool NurAbgeschlossene = true)
+		public int ArchiviereBeleg(List<BelegTyp> BelegTypen, bool Archiv, ZephirDate Von, ZephirDate Bis, bool NurAbgeschlossene = true)
 		{
 			// An empty type list archives nothing and touches no table, so 0 is returned.
 			if(BelegTypen.Count <= 0)

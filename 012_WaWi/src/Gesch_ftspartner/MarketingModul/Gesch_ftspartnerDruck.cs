@@ -353,7 +353,7 @@ public class GeschäftspartnerDruck
             // A date left at DateTime.MinValue counts as unset and is passed as null, leaving that
             // end of the range open; the search covers purchase and sales and loads only the most
             // recent matching documents.
-            string query = BelegSuche.BelegeLaden("", null, gp, null, 0, (BelegeVon != DateTime.MinValue) ? new FenvitoDate(BelegeVon) : null, (BelegeBis != DateTime.MinValue) ? new FenvitoDate(BelegeBis) : null, WaWiBereich.EinkaufUndVerkauf, suchBelegZusammenfassung: true, nurIDsLaden: true, findeAktuellste: true, Suchart.AlleFelder, BelegTyp.Alle, null, LEFsuchmodus.Equals, XMLsuchmodus.ALLE, false, false);
+            string query = BelegSuche.BelegeLaden("", null, gp, null, 0, (BelegeVon != DateTime.MinValue) ? new ZephirDate(BelegeVon) : null, (BelegeBis != DateTime.MinValue) ? new ZephirDate(BelegeBis) : null, WaWiBereich.EinkaufUndVerkauf, suchBelegZusammenfassung: true, nurIDsLaden: true, findeAktuellste: true, Suchart.AlleFelder, BelegTyp.Alle, null, LEFsuchmodus.Equals, XMLsuchmodus.ALLE, false, false);
             using (IDataReaderEx reader = DbConnection.Current.getResultReaderEx(query))
             {
                 while (reader.Read())
@@ -644,7 +644,7 @@ public class GeschäftspartnerDruck
         {
             if (GeschäftspartnerKontakte)
             {
-                foreach (Kontakt kontakt in Kontakt.GeschäftspartnerKontakte(gp, (KontakteVon != DateTime.MinValue) ? new FenvitoDate(KontakteVon) : null, (KontakteBis != DateTime.MinValue) ? new FenvitoDate(KontakteBis) : null))
+                foreach (Kontakt kontakt in Kontakt.GeschäftspartnerKontakte(gp, (KontakteVon != DateTime.MinValue) ? new ZephirDate(KontakteVon) : null, (KontakteBis != DateTime.MinValue) ? new ZephirDate(KontakteBis) : null))
                 {
                     // This condition reduces to NurAusgewähltenKontaktAnzeigen && kontakt.ID !=
                     // aktuellerKontakt.ID, so with the option on only the contact with the current
@@ -671,7 +671,7 @@ public class GeschäftspartnerDruck
             }
             foreach (WaWi.Geschäftspartner.Ansprechpartner.Ansprechpartner ansprechpartner in AnspListe(gp))
             {
-                foreach (Kontakt anspKontakt in Kontakt.AnsprechpartnerKontakte(ansprechpartner, (AnspKontakteVon != DateTime.MinValue) ? new FenvitoDate(AnspKontakteVon) : null, (AnspKontakteBis != DateTime.MinValue) ? new FenvitoDate(AnspKontakteBis) : null))
+                foreach (Kontakt anspKontakt in Kontakt.AnsprechpartnerKontakte(ansprechpartner, (AnspKontakteVon != DateTime.MinValue) ? new ZephirDate(AnspKontakteVon) : null, (AnspKontakteBis != DateTime.MinValue) ? new ZephirDate(AnspKontakteBis) : null))
                 {
                     // Contact person contacts are added only while NurAusgewähltenKontaktAnzeigen
                     // is on, and then without the ID check used for partner contacts above.
@@ -719,12 +719,12 @@ public class GeschäftspartnerDruck
     }
 
     /// <summary>
-    /// Converts a FenvitoDate to its DateTime and null to DBNull; any other value is returned
+    /// Converts a ZephirDate to its DateTime and null to DBNull; any other value is returned
     /// unchanged.
     /// </summary>
     private object NullConvert(object Obj)
     {
-        if (!(Obj is FenvitoDate datum))
+        if (!(Obj is ZephirDate datum))
         {
             if (Obj == null)
             {
@@ -903,7 +903,7 @@ public class GeschäftspartnerDruck
             // Appointments are loaded from the PIM module by reflection on a static method, so a
             // changed name or signature there fails only at run time; the cast needs the result to
             // be an ITermin array.
-            ITermin[] termine = (ITermin[])ObjectSupport.InvokeStaticMethod(Dlls.Daten_Pim, "PIMModul.Termin", "GeschäftspartnerTermine", gp.ID, (TermineVon != DateTime.MinValue) ? new FenvitoDate(TermineVon) : null, (TermineBis != DateTime.MinValue) ? new FenvitoDate(TermineBis) : null);
+            ITermin[] termine = (ITermin[])ObjectSupport.InvokeStaticMethod(Dlls.Daten_Pim, "PIMModul.Termin", "GeschäftspartnerTermine", gp.ID, (TermineVon != DateTime.MinValue) ? new ZephirDate(TermineVon) : null, (TermineBis != DateTime.MinValue) ? new ZephirDate(TermineBis) : null);
             foreach (ITermin termin in termine)
             {
                 DataRow dataRow = dtTermine.NewRow();

@@ -23,7 +23,7 @@ namespace Logistik.Fuhrpark
 	/// </summary>
 	public class Erinnerung : DatabaseLibrary.Base.IDatensatz, DatabaseLibrary.IDatabaseRow
 	{
-		public FenvitoDate datum;
+		public ZephirDate datum;
 
 		private DbConnection dbConn;
 
@@ -143,7 +143,7 @@ namespace Logistik.Fuhrpark
 				{
 					fahrzeugID = iDataReaderEx.GetInt32("FahrzeugID");
 					erinnerung = iDataReaderEx.GetString("aErinnerung");
-					datum = iDataReaderEx.GetFenvitoDate("dateErinnerungsdatum");
+					datum = iDataReaderEx.GetZephirDate("dateErinnerungsdatum");
 					kmStand = iDataReaderEx.GetDecimal("fpKmStand");
 					anzeigen = iDataReaderEx.GetBoolean("eAnzeigen");
 					art = ErinnerungsArt.GetByID(iDataReaderEx.GetInt16("eArt"));

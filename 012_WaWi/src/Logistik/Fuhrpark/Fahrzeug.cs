@@ -91,7 +91,7 @@ namespace Logistik.Fuhrpark
 
 		private short isleasing;
 
-		private FenvitoDate beginnafa;
+		private ZephirDate beginnafa;
 
 		private int dauerafa;
 
@@ -133,7 +133,7 @@ namespace Logistik.Fuhrpark
 			}
 		}
 
-		public FenvitoDate BeginnAfA
+		public ZephirDate BeginnAfA
 		{
 			get
 			{
@@ -819,7 +819,7 @@ namespace Logistik.Fuhrpark
             ust = RD.GetDecimal("fpUST");
             ustvorabzug = RD.GetDecimal("fpUSTVorabzug");
             isleasing = RD.GetInt16("bIsLeasing");
-            beginnafa = RD.GetFenvitoDate("dateBeginnAfA");
+            beginnafa = RD.GetZephirDate("dateBeginnAfA");
             dauerafa = RD.GetInt32("DauerAfA");
             // NULL keys arrive as 0 and are turned into -1 so GetSaveParameter writes NULL back,
             // not leave the column out.

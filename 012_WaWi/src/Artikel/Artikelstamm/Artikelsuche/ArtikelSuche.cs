@@ -32,10 +32,10 @@ namespace WaWi.Artikel.Artikelstamm.Artikelsuche
         /// </summary>
         public SuchePPSinWaWi PpsSuchfilter { get; set; } = SuchePPSinWaWi.Alle;
         private readonly TableColumn[] resultColumns;
-        private FenvitoDate _dateAngelegtBis;
-        private FenvitoDate _dateAngelegtVon;
-        private FenvitoDate _dateGeändertBis;
-        private FenvitoDate _dateGeändertVon;
+        private ZephirDate _dateAngelegtBis;
+        private ZephirDate _dateAngelegtVon;
+        private ZephirDate _dateGeändertBis;
+        private ZephirDate _dateGeändertVon;
         /// <summary>
         /// Static, so it applies to every instance. When false, item numbers are compared as
         /// numbers through "(0 + ...)" instead of as text.
@@ -932,8 +932,8 @@ namespace WaWi.Artikel.Artikelstamm.Artikelsuche
         /// </summary>
         public void VorauswahlTreffen(String ArtNrVon, String ArtNrBis, String ArtNr2Von,
             String ArtNr2Bis, String MatchcodeVon, String MatchcodeBis,
-            FenvitoDate DateAngelegtVon, FenvitoDate DateAngelegtBis, FenvitoDate DateGeändertVon,
-            FenvitoDate DateBearbeitetBis)
+            ZephirDate DateAngelegtVon, ZephirDate DateAngelegtBis, ZephirDate DateGeändertVon,
+            ZephirDate DateBearbeitetBis)
         {
             _artNrVon = string.IsNullOrEmpty(ArtNrVon) ? null : ArtNrVon;
             _artNrBis = string.IsNullOrEmpty(ArtNrBis) ? null : ArtNrBis;

@@ -1,0 +1,44 @@
+using System.Collections;
+using System.Collections.Generic;
+
+namespace DatabaseLibrary
+{
+    /// <summary>
+    /// Liste von <see cref="Parameter"/>n, die schrittweise aufgebaut und mit ToArray() übergeben wird.
+    /// </summary>
+    public class ParameterArray : IEnumerable<Parameter>
+    {
+        private readonly List<Parameter> liste = new List<Parameter>();
+
+        public ParameterArray()
+        {
+        }
+
+        public ParameterArray(params Parameter[] Parameter)
+        {
+            AddRange(Parameter);
+        }
+
+        public int Count => liste.Count;
+
+        public void Add(Parameter Parameter) => liste.Add(Parameter);
+
+        public void AddIf(bool Bedingung, Parameter Parameter)
+        {
+            if (Bedingung) liste.Add(Parameter);
+        }
+
+        public void AddRange(IEnumerable<Parameter> Parameter)
+        {
+            if (Parameter != null) liste.AddRange(Parameter);
+        }
+
+        public void Clear() => liste.Clear();
+
+        public Parameter[] ToArray() => liste.ToArray();
+
+        public IEnumerator<Parameter> GetEnumerator() => liste.GetEnumerator();
+
+        IEnumerator IEnumerable.GetEnumerator() => liste.GetEnumerator();
+    }
+}
