@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using Daten;
 using DatabaseLibrary;
 using DatabaseLibrary.Misc;
-using DatenbankDesktopConsole;
 using Tools;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.BugReporterDialoge;

@@ -12,7 +12,7 @@ namespace Logik
         /// <summary>
         /// Die SInstanz der Logic.
         /// </summary>
-        public new static VerweisManager Instanz => (VerweisManager)Daten.VerweisManager.Instanz;
+        public new static VerweisManager Instanz { get => (VerweisManager)Daten.VerweisManager.Instanz; set => Daten.VerweisManager.Instanz = value; }
 
         /// <summary>
         ///  Konstruktor.

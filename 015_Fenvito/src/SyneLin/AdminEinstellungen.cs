@@ -5,7 +5,7 @@ using CallaTia.Basis;
 using Microsoft.Win32;
 using Daten;
 using Tools;
-using Tools.ZephirPaket;
+using static Tools.ZephirPaket;
 
 namespace SyneLin
 {

@@ -21,7 +21,7 @@ using Daten.Wartung.MandantenWartung;
 using Daten.Basis.Adminstuff;
 using Daten.Basis.Formulare;
 using Tools.ProcessHelper;
-using Tools.ZephirPaket;
+using static Tools.ZephirPaket;
 
 namespace SyneLin
 {

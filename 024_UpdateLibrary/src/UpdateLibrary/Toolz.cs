@@ -7,7 +7,7 @@ using System.Diagnostics;
 using System.Windows.Forms;
 using WindowsControlLibrary.Bzip2;
 using Daten;
-using Tools.ZephirPaket;
+using static Tools.ZephirPaket;
 using System.Reflection;
 
 namespace UpdateLibrary

@@ -1,0 +1,15 @@
+using System;
+
+namespace Daten
+{
+    /// <summary>
+    /// Eine Stufe mit bekannter Anzahl Schritten; jeder Schritt beginnt mit <see cref="BeginIncrement"/>.
+    /// </summary>
+    public interface IProgressIncrement : IDisposable
+    {
+        void BeginIncrement();
+
+        /// <summary>Setzt den Text der Stufe; mit Untertext die zweite Zeile (null leert sie).</summary>
+        void SetText(string Text, bool Untertext = false);
+    }
+}
