@@ -3,9 +3,9 @@ using System.Diagnostics.CodeAnalysis;
 namespace System.Runtime.CompilerServices
 {
 	/// <summary>
-	/// Supplies the helper the C# compiler uses for range slicing on arrays, such as array[1..3].
+	/// Slices an array by a Range (renamed from RuntimeHelpers so that the framework type stays visible; the tree slices no arrays).
 	/// </summary>
-	public static class RuntimeHelpers
+	public static class SubArrayHelper
 	{
 		[SuppressMessage( "Microsoft.Naming", "CA1720:IdentifiersShouldNotContainTypeNames", MessageId = "T" )]
 		public static T[] GetSubArray<T>( T[] array, Range range )

@@ -1,0 +1,16 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace WindowsControlLibrary.Interop
+{
+	/// <summary>
+	/// Kopf jeder WM_NOTIFY-Nachricht (Win32 NMHDR).
+	/// </summary>
+	[StructLayout( LayoutKind.Sequential )]
+	public struct NMHDR
+	{
+		public IntPtr hwndFrom;
+		public IntPtr idFrom;
+		public int code;
+	}
+}
