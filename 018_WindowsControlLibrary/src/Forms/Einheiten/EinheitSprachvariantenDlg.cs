@@ -180,7 +180,7 @@ if(User.Current == null)return;
             {
                 if (tabart1.SelectedTab?.Controls.Count > 0)
                 {
-                    var rtb = tabart1.SelectedTab.Controls[0] as ZephirRichTextBox;
+                    var rtb = tabart1.SelectedTab.Controls[0] as FenvitoRichTextBox;
                     if( rtb != null )
                     {
                         rtb.Protected = true;
@@ -244,7 +244,7 @@ if(User.Current == null)return;
                     // is read.
                     if (tp != tabart1.tabPageNeu)
                     {
-                        if (tp.Controls[0] is ZephirRichTextBox)
+                        if (tp.Controls[0] is FenvitoRichTextBox)
                             AppendMenu(tp.Controls[0].ContextMenu);
 
                         // Only the symbol tabs get the tab context menu, because only their
@@ -257,7 +257,7 @@ if(User.Current == null)return;
             {
                 foreach (TabPage tp in tabart2.TabPages)
                 {
-                    if (tp != tabart2.tabPageNeu && tp.Controls[0] is ZephirRichTextBox)
+                    if (tp != tabart2.tabPageNeu && tp.Controls[0] is FenvitoRichTextBox)
                         AppendMenu(tp.Controls[0].ContextMenu);
                 }
             }
@@ -265,7 +265,7 @@ if(User.Current == null)return;
             {
                 foreach (TabPage tp in tabart3.TabPages)
                 {
-                    if (tp != tabart3.tabPageNeu && tp.Controls[0] is ZephirRichTextBox)
+                    if (tp != tabart3.tabPageNeu && tp.Controls[0] is FenvitoRichTextBox)
                         AppendMenu(tp.Controls[0].ContextMenu);
                 }
             }
@@ -361,14 +361,14 @@ if(User.Current == null)return;
                         // rather than an empty text.
                         if (Einheit != null && Einheit.SystemEigen && tabart1.tabpageneuSyn.Controls.Count > 0)
                         {
-                            var rtb = tabart1.tabpageneuSyn.Controls[0] as ZephirRichTextBox;
+                            var rtb = tabart1.tabpageneuSyn.Controls[0] as FenvitoRichTextBox;
                             if( rtb != null)
                             {
                                 rtb.Rtf = RichTextConverter.ConvertToRtfIfNot(Einheit.Einheitenzeichen);
                             }
                         }
 
-                        if (tabart1.tabpageneuSyn.Controls[0] is ZephirRichTextBox)
+                        if (tabart1.tabpageneuSyn.Controls[0] is FenvitoRichTextBox)
                             AppendMenu(tabart1.tabpageneuSyn.Controls[0].ContextMenu);
 
                         tabart1.tabpageneuSyn.ContextMenu = tabart1.sprachTabContextMenu;
@@ -390,7 +390,7 @@ if(User.Current == null)return;
                             tabart2.sprachtextneuSyn = new SprachText(tabart2.mehrsprachenText, sa.SprachID, sa.Sprache);
                             tabart2.tabpageneuSyn = tabart2.NeuenSprachTabErzeugen(tabart2.sprachtextneuSyn.Sprache, "", tabart2.sprachtextneuSyn);
 
-                            if (tabart2.tabpageneuSyn.Controls[0] is ZephirRichTextBox)
+                            if (tabart2.tabpageneuSyn.Controls[0] is FenvitoRichTextBox)
                                 AppendMenu(tabart2.tabpageneuSyn.Controls[0].ContextMenu);
 
                             tabart2.tabpageneuSyn.ContextMenu = tabart2.sprachTabContextMenu;
@@ -410,7 +410,7 @@ if(User.Current == null)return;
                             tabart3.sprachtextneuSyn = new SprachText(tabart3.mehrsprachenText, sa.SprachID, sa.Sprache);
                             tabart3.tabpageneuSyn = tabart3.NeuenSprachTabErzeugen(tabart3.sprachtextneuSyn.Sprache, "", tabart3.sprachtextneuSyn);
 
-                            if (tabart3.tabpageneuSyn.Controls[0] is ZephirRichTextBox)
+                            if (tabart3.tabpageneuSyn.Controls[0] is FenvitoRichTextBox)
                                 AppendMenu(tabart3.tabpageneuSyn.Controls[0].ContextMenu);
 
                             tabart3.tabpageneuSyn.ContextMenu = tabart3.sprachTabContextMenu;
@@ -577,7 +577,7 @@ if(User.Current == null)return;
                 {
                     if (tabart1.SelectedTab?.Controls.Count > 0)
                     {
-                        var rtb = tabart1.SelectedTab.Controls[0] as ZephirRichTextBox;
+                        var rtb = tabart1.SelectedTab.Controls[0] as FenvitoRichTextBox;
                         if (rtb != null)
                         {
                             rtb.Protected = true;

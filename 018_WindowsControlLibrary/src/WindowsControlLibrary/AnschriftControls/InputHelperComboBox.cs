@@ -86,7 +86,7 @@ namespace WindowsControlLibrary.AnschriftControls
 		protected int dy;
 		protected object lastMessageFrom;
 		private IContainer components;
-		protected ZephirVirtualListView_OBSOLETE lvList;
+		protected FenvitoVirtualListView_OBSOLETE lvList;
 
 		public InputHelperPopup()
 		{
@@ -193,7 +193,7 @@ namespace WindowsControlLibrary.AnschriftControls
 
 		private void InitializeComponent()
 		{
-			this.lvList = new ZephirVirtualListView_OBSOLETE();
+			this.lvList = new FenvitoVirtualListView_OBSOLETE();
 			this.SuspendLayout();
 
 			this.lvList.AllowColumnReorder = true;

@@ -39,9 +39,9 @@ namespace WindowsControlLibrary.BankenControls
 		private WindowsControlLibrary.BaseControls.ZephirTextBox tbBLZ;
 		private WindowsControlLibrary.BaseControls.ZephirTextBox tbSWIFT;
 		private WindowsControlLibrary.BaseControls.ZephirTextBox tbName;
-		private WindowsControlLibrary.BaseControls.ZephirRichTextBox rtbNotizen;
+		private WindowsControlLibrary.BaseControls.FenvitoRichTextBox rtbNotizen;
 		private System.Windows.Forms.TabPage tabPage1;
-		private WindowsControlLibrary.BaseControls.ZephirTabControl tcFormular;
+		private WindowsControlLibrary.BaseControls.FenvitoTabControl tcFormular;
 		private System.Windows.Forms.GroupBox groupBox2;
 		private System.Windows.Forms.GroupBox groupBox1;
 		private WindowsControlLibrary.BaseControls.ZephirTextBox tbFax;
@@ -910,7 +910,7 @@ namespace WindowsControlLibrary.BankenControls
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(BankenFormular));
             this.gbBank = new System.Windows.Forms.GroupBox();
             this.cbGeschützt = new WindowsControlLibrary.BaseControls.ZephirCheckBox();
-            this.rtbNotizen = new WindowsControlLibrary.BaseControls.ZephirRichTextBox();
+            this.rtbNotizen = new WindowsControlLibrary.BaseControls.FenvitoRichTextBox();
             this.tbName = new WindowsControlLibrary.BaseControls.ZephirTextBox();
             this.tbSWIFT = new WindowsControlLibrary.BaseControls.ZephirTextBox();
             this.tbBLZ = new WindowsControlLibrary.BaseControls.ZephirTextBox();
@@ -921,7 +921,7 @@ namespace WindowsControlLibrary.BankenControls
             this.laNotitz = new WindowsControlLibrary.BaseControls.ZephirLabel();
             this.laBank = new WindowsControlLibrary.BaseControls.ZephirLabel();
             this.ucSuchPanel = new WindowsControlLibrary.BankenControls.BankSuchPanel();
-            this.tcFormular = new WindowsControlLibrary.BaseControls.ZephirTabControl();
+            this.tcFormular = new WindowsControlLibrary.BaseControls.FenvitoTabControl();
             this.tabPage1 = new System.Windows.Forms.TabPage();
             this.groupBox1 = new System.Windows.Forms.GroupBox();
             this.tbMail = new WindowsControlLibrary.SpecialControls.EMailTextBox();

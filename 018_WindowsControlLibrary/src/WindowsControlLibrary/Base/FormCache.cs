@@ -10,7 +10,7 @@ namespace WindowsControlLibrary.Base
 {
     public static class FormCache
     {
-        public static bool IstAktiv => FenvitoEinrichtung.FenvitoEinrichtung.GetEinrichtung().FormCache;
+        public static bool IstAktiv => ZephirEinrichtung.ZephirEinrichtung.GetEinrichtung().FormCache;
         internal static List<Eintrag> cachedForms = new List<Eintrag>();
 
         static FormCache()

@@ -1,11 +1,10 @@
-using FenvitoFormToolkit;
 using DatabaseLibrary.Base;
 using System;
 using System.Windows.Forms;
 using System.ComponentModel;
 using Daten;
 using System.Drawing;
-using FenvitoFormSplitter;
+using ZephirFormSplitter;
 using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.BaseControls;
 using WindowsControlLibrary.Base.Helper;
@@ -518,13 +517,13 @@ namespace WindowsControlLibrary.Base
 		#region Windows Form Designer Generated Code
 		protected Panel panelDetails;
 
-		protected FenvitoSplitter splitterDetails;
+		protected ZephirSplitter splitterDetails;
 
 
 		private void InitializeComponent()
 		{
 			this.panelDetails = new System.Windows.Forms.Panel();
-			this.splitterDetails = new WindowsControlLibrary.BaseControls.FenvitoSplitter();
+			this.splitterDetails = new WindowsControlLibrary.BaseControls.ZephirSplitter();
 			this.buttonpanel.SuspendLayout();
 			this.SuspendLayout();
 			// 

@@ -28,7 +28,7 @@ namespace WindowsControlLibrary.Base {
     public class MdiToolbarForm : MdiBaseForm
     {
         public static bool wirdGeschlossen = false;
-        public static readonly FenvitoTastenBelegung TastenBelegung = new FenvitoTastenBelegung();
+        public static readonly ZephirTastenBelegung TastenBelegung = new ZephirTastenBelegung();
 
         public static bool SchnelldruckVorschauDeaktiv { get; set; } = false;
 
@@ -546,7 +546,7 @@ namespace WindowsControlLibrary.Base {
             UpdateToolTip(tsLöschen, "Entf");
             UpdateToolTip(tsBeenden, "ESC");
 
-            toolTip.SetToolTip(buOK, Sprachtools.Translate("{0} oder Strg+Enter", FenvitoTastenBelegung.GetKey(FenvitoKeyActions.Allgemein_Speichern).ToString()));
+            toolTip.SetToolTip(buOK, Sprachtools.Translate("{0} oder Strg+Enter", ZephirTastenBelegung.GetKey(ZephirKeyActions.Allgemein_Speichern).ToString()));
             toolTip.SetToolTip(buAbbrechen, Sprachtools.Translate("ESC"));
 
             if (this.TabControl != null)
@@ -1704,13 +1704,13 @@ namespace WindowsControlLibrary.Base {
         private void itemMenu_Popup(object sender, EventArgs e)
         {
             Trace.WriteLine("itemMenu_Popup");
-            miNeu.Text = Sprachtools.Translate("Neu\t{0}", FenvitoTastenBelegung.GetKey(FenvitoKeyActions.Allgemein_Neu));
-            miBearbeiten.Text = Sprachtools.Translate("Bearbeiten\t{0}", FenvitoTastenBelegung.GetKey(FenvitoKeyActions.Allgemein_Bearbeiten));
+            miNeu.Text = Sprachtools.Translate("Neu\t{0}", ZephirTastenBelegung.GetKey(ZephirKeyActions.Allgemein_Neu));
+            miBearbeiten.Text = Sprachtools.Translate("Bearbeiten\t{0}", ZephirTastenBelegung.GetKey(ZephirKeyActions.Allgemein_Bearbeiten));
             miLöschen.Text = Sprachtools.Translate("Löschen");
             miLöschen.Shortcut = Shortcut.Del;
             miKopieren.Text = Sprachtools.Translate("Kopieren");
             miKopieren.Shortcut = Shortcut.ShiftF5;
-            miDrucken.Text = Sprachtools.Translate("Drucken\t{0}", FenvitoTastenBelegung.GetKey(FenvitoKeyActions.Allgemein_Drucken));
+            miDrucken.Text = Sprachtools.Translate("Drucken\t{0}", ZephirTastenBelegung.GetKey(ZephirKeyActions.Allgemein_Drucken));
         }
 
         /// <summary>
@@ -1719,7 +1719,7 @@ namespace WindowsControlLibrary.Base {
         /// </summary>
         protected virtual void lv_ItemActivate(object sender, EventArgs e)
         {
-            if (SuchDialogModus && ProfilWindowProvider.ProfilWindow.CurrentParameter.SplitterStatus == FenvitoFormSplitter.SplitterStatus.Maximized)
+            if (SuchDialogModus && ProfilWindowProvider.ProfilWindow.CurrentParameter.SplitterStatus == ZephirFormSplitter.SplitterStatus.Maximized)
             {
                 DialogResult = DialogResult.OK;
                 Close();
@@ -2091,7 +2091,7 @@ namespace WindowsControlLibrary.Base {
                 return true;
             }
             
-            if (keyData == FenvitoTastenBelegung.GetKey(FenvitoKeyActions.Allgemein_Hilfe))
+            if (keyData == ZephirTastenBelegung.GetKey(ZephirKeyActions.Allgemein_Hilfe))
             {
                 OnHilfe();
                 
@@ -2099,7 +2099,7 @@ namespace WindowsControlLibrary.Base {
             }
             // 0x20000 is the Control modifier bit of Keys, so Ctrl plus the help key shows the
             // permission set.
-            if ((int)keyData == ((int)FenvitoTastenBelegung.GetKey(FenvitoKeyActions.Allgemein_Hilfe) | 0x20000))
+            if ((int)keyData == ((int)ZephirTastenBelegung.GetKey(ZephirKeyActions.Allgemein_Hilfe) | 0x20000))
             {
                 VerweisManager.SendeNachricht_OBSOLETE(PermSet.ToString(), Sprachtools.S_FENVITO_Sicherheit, MessageBoxButtons.OK,
                     MessageBoxIcon.Asterisk);
@@ -2107,7 +2107,7 @@ namespace WindowsControlLibrary.Base {
                 return true;
             }
 
-            if (keyData == FenvitoTastenBelegung.GetKey(FenvitoKeyActions.Allgemein_Abbrechen))
+            if (keyData == ZephirTastenBelegung.GetKey(ZephirKeyActions.Allgemein_Abbrechen))
             {
                 DialogResult = DialogResult.OK;
                 Close();
@@ -2115,7 +2115,7 @@ namespace WindowsControlLibrary.Base {
                 return false;
             }
 
-            if (keyData == FenvitoTastenBelegung.GetKey(FenvitoKeyActions.Allgemein_Speichern))
+            if (keyData == ZephirTastenBelegung.GetKey(ZephirKeyActions.Allgemein_Speichern))
              {
                 
                 // In search dialog mode save confirms the dialog instead of saving, unless neither
@@ -2136,7 +2136,7 @@ namespace WindowsControlLibrary.Base {
                 return true;
             }
 
-            if (keyData == FenvitoTastenBelegung.GetKey(FenvitoKeyActions.Allgemein_Suchen))
+            if (keyData == ZephirTastenBelegung.GetKey(ZephirKeyActions.Allgemein_Suchen))
             {
                 
                 if (SuchPanel == null)
@@ -2146,27 +2146,27 @@ namespace WindowsControlLibrary.Base {
 
                 return true;
             }
-            if (keyData == FenvitoTastenBelegung.GetKey(FenvitoKeyActions.Allgemein_Bearbeiten))
+            if (keyData == ZephirTastenBelegung.GetKey(ZephirKeyActions.Allgemein_Bearbeiten))
             {
                 OnBearbeiten();
 
                 return true;
             }
 
-            if (keyData == FenvitoTastenBelegung.GetKey(FenvitoKeyActions.Allgemein_Kopieren))
+            if (keyData == ZephirTastenBelegung.GetKey(ZephirKeyActions.Allgemein_Kopieren))
             {
                 OnKopieren();
 
                 return true;
             }
-            if (keyData == FenvitoTastenBelegung.GetKey(FenvitoKeyActions.Allgemein_Neu) || keyData == FenvitoTastenBelegung.GetKey(FenvitoKeyActions.Allgemein_Neu2))
+            if (keyData == ZephirTastenBelegung.GetKey(ZephirKeyActions.Allgemein_Neu) || keyData == ZephirTastenBelegung.GetKey(ZephirKeyActions.Allgemein_Neu2))
             {
                 AktivesControlValidieren();
                 OnNeu();
 
                 return true;
             }
-            if (keyData == FenvitoTastenBelegung.GetKey(FenvitoKeyActions.Allgemein_Listenwechsel))
+            if (keyData == ZephirTastenBelegung.GetKey(ZephirKeyActions.Allgemein_Listenwechsel))
             {
                 if (SuchPanel == null)
                     return false;
@@ -2175,14 +2175,14 @@ namespace WindowsControlLibrary.Base {
 
                 return true;
             }
-            if (keyData == FenvitoTastenBelegung.GetKey(FenvitoKeyActions.Allgemein_Drucken))
+            if (keyData == ZephirTastenBelegung.GetKey(ZephirKeyActions.Allgemein_Drucken))
             {
                 AktivesControlValidieren();
                 OnDrucken();
 
                 return true;
             }
-            if (keyData == FenvitoTastenBelegung.GetKey(FenvitoKeyActions.Allgemein_Schnelldruck))
+            if (keyData == ZephirTastenBelegung.GetKey(ZephirKeyActions.Allgemein_Schnelldruck))
             {
                 OnSchnelldrucken();
 
@@ -2190,7 +2190,7 @@ namespace WindowsControlLibrary.Base {
             }
             // In edit mode ESC prompts to save and leaves edit mode only when the prompt allows
             // it; outside edit mode ESC closes the form.
-            if (keyData == FenvitoTastenBelegung.GetKey(FenvitoKeyActions.Allgemein_ESC))
+            if (keyData == ZephirTastenBelegung.GetKey(ZephirKeyActions.Allgemein_ESC))
             {
                 if (Datensatz != null && IsEditiermodus)
                 {
@@ -2207,15 +2207,15 @@ namespace WindowsControlLibrary.Base {
 
                 return true;
             }
-            if (keyData == FenvitoTastenBelegung.GetKey(FenvitoKeyActions.Allgemein_Naechster))
+            if (keyData == ZephirTastenBelegung.GetKey(ZephirKeyActions.Allgemein_Naechster))
             {
                 return Nächster();
             }
-            if (keyData == FenvitoTastenBelegung.GetKey(FenvitoKeyActions.Allgemein_Voriger))
+            if (keyData == ZephirTastenBelegung.GetKey(ZephirKeyActions.Allgemein_Voriger))
             {
                 return Voriger();
             }
-            if (keyData == FenvitoTastenBelegung.GetKey(FenvitoKeyActions.Allgemein_Loeschen))
+            if (keyData == ZephirTastenBelegung.GetKey(ZephirKeyActions.Allgemein_Loeschen))
             {
                 // Delete only acts when the list has focus or a derived form set
                 // löschenPassthrough, so Del in a text field still deletes text.
@@ -2228,14 +2228,14 @@ namespace WindowsControlLibrary.Base {
 
                 return false;
             }
-            if (keyData == FenvitoTastenBelegung.GetKey(FenvitoKeyActions.Allgemein_Vollbild))
+            if (keyData == ZephirTastenBelegung.GetKey(ZephirKeyActions.Allgemein_Vollbild))
             {
                 SwitchDetailPanel(null);
 
                 return true;
             }
 
-            if (keyData == FenvitoTastenBelegung.GetKey(FenvitoKeyActions.Allgemein_Refresh))
+            if (keyData == ZephirTastenBelegung.GetKey(ZephirKeyActions.Allgemein_Refresh))
             {
                 Neuladen();
             }
@@ -2243,7 +2243,7 @@ namespace WindowsControlLibrary.Base {
             {
                 // Ctrl plus a digit selects a tab page; -1 means the key is not such a
                 // combination.
-                var showTabPage = FenvitoTastenBelegung.GetTabPageSelection(keyData);
+                var showTabPage = ZephirTastenBelegung.GetTabPageSelection(keyData);
                 if (showTabPage != -1)
                 {
                     FenvitoDialogHelper.SelectTabPage(this, showTabPage);

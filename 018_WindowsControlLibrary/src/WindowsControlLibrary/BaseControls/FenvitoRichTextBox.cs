@@ -27,7 +27,7 @@ using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Interfaces;
 using WindowsControlLibrary.Misc;
 using WindowsControlLibrary.SpecialControls;
-using WindowsControlLibrary.FenvitoEinrichtung;
+using WindowsControlLibrary.ZephirEinrichtung;
 using CallaTia;
 using CallaTia.Basis;
 
@@ -41,7 +41,7 @@ namespace WindowsControlLibrary.BaseControls {
   /// customizable context menus. The control supports Windows image insertion and dynamic
   /// changes to fonts, color palettes, and language-sensitive menu options. All features are designed to facilitate
   /// seamless integration into forms or desktop applications requiring enhanced rich-text capabilities.</remarks>
-  public class FenvitoRichTextBox : RichTextBox, IFenvitoControl, IProtectableControl, IContentChangeableControl, IValidatableControl, IEmptyableControl, IProtectableSperre {
+  public class FenvitoRichTextBox : RichTextBox, IZephirControl, IProtectableControl, IContentChangeableControl, IValidatableControl, IEmptyableControl, IProtectableSperre {
     // declaration of fields
     private static readonly int[] iTabs;
     private readonly System.Timers.Timer Timer = new System.Timers.Timer(500);

@@ -68,7 +68,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
         private GroupBox gbKontaktdaten;
         private ZephirLabel laBenutzer;
         private TabPage tpVertraulich;
-        private ZephirTabControl tcBenutzer;
+        private FenvitoTabControl tcBenutzer;
         private ZephirComboBox cobBenutzertyp;
         private EditableComboBox cobVorwHandy;
         private ZephirTextBox tbHandyNr;
@@ -2575,7 +2575,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
         private void InitializeComponent()
         {
             ComponentResourceManager resources = new ComponentResourceManager(typeof(BenutzerverwaltungsFormular));
-            this.tcBenutzer = new ZephirTabControl();
+            this.tcBenutzer = new FenvitoTabControl();
             this.tpAllgemein = new TabPage();
             this.gbBenutzer = new GroupBox();
             this.ucBenutzerDummy = new WindowsControlLibrary.Base.BasePicker();

@@ -17,9 +17,9 @@ public class FinanzamtFormular : MdiSplitterForm
 {
     private Finanzamt finanzamt;
 
-    private IFenvitoLinkControl? linklabel;
+    private IZephirLinkControl? linklabel;
 
-    private IFenvitoLinkControl? maillabel;
+    private IZephirLinkControl? maillabel;
 
     private bool inserting;
     private bool suche;
@@ -66,12 +66,12 @@ public class FinanzamtFormular : MdiSplitterForm
         ucSuchPanel.SucheBeginnen();
         ChangedHandlerInstallieren(tcFormular);
 
-        maillabel = (IFenvitoLinkControl?)ObjectSupport.ObjectLoader(WindowsControlLibrary.Interfaces.Dlls.Forms_Basis_Formulare, "FormularModul.FenvitoLinkControl");
+        maillabel = (IZephirLinkControl?)ObjectSupport.ObjectLoader(WindowsControlLibrary.Interfaces.Dlls.Forms_Basis_Formulare, "FormularModul.FenvitoLinkControl");
         // The placeholder labels are swapped for link controls loaded at runtime. The casts assume
-        // the loader returns an IFenvitoLinkControl.
+        // the loader returns an IZephirLinkControl.
         ObjectSupport.SwapControls(laEmail, (Control)maillabel);
 
-        linklabel = (IFenvitoLinkControl?)ObjectSupport.ObjectLoader(WindowsControlLibrary.Interfaces.Dlls.Forms_Basis_Formulare, "FormularModul.FenvitoLinkControl");
+        linklabel = (IZephirLinkControl?)ObjectSupport.ObjectLoader(WindowsControlLibrary.Interfaces.Dlls.Forms_Basis_Formulare, "FormularModul.FenvitoLinkControl");
         ObjectSupport.SwapControls(laWeb, (Control)linklabel);
 
         // Each link control is bound to the text box it reads its target from.
@@ -411,41 +411,41 @@ public class FinanzamtFormular : MdiSplitterForm
         this.tcFormular = new WindowsControlLibrary.BaseControls.FenvitoTabControl();
         this.tpFinanzamt = new System.Windows.Forms.TabPage();
         this.gbBank = new System.Windows.Forms.GroupBox();
-        this.fenvitoTextBox1 = new WindowsControlLibrary.BaseControls.FenvitoTextBox();
-        this.tbIban = new WindowsControlLibrary.BaseControls.FenvitoTextBox();
-        this.tbBLZ = new WindowsControlLibrary.BaseControls.FenvitoTextBox();
-        this.tbKontonummer = new WindowsControlLibrary.BaseControls.FenvitoTextBox();
-        this.tbBezeichnung = new WindowsControlLibrary.BaseControls.FenvitoTextBox();
+        this.fenvitoTextBox1 = new WindowsControlLibrary.BaseControls.ZephirTextBox();
+        this.tbIban = new WindowsControlLibrary.BaseControls.ZephirTextBox();
+        this.tbBLZ = new WindowsControlLibrary.BaseControls.ZephirTextBox();
+        this.tbKontonummer = new WindowsControlLibrary.BaseControls.ZephirTextBox();
+        this.tbBezeichnung = new WindowsControlLibrary.BaseControls.ZephirTextBox();
         this.laBIC = new System.Windows.Forms.Label();
-        this.laIban = new WindowsControlLibrary.BaseControls.FenvitoLabel();
-        this.laBLZ = new WindowsControlLibrary.BaseControls.FenvitoLabel();
-        this.laBez = new WindowsControlLibrary.BaseControls.FenvitoLabel();
-        this.laKontoNr = new WindowsControlLibrary.BaseControls.FenvitoLabel();
+        this.laIban = new WindowsControlLibrary.BaseControls.ZephirLabel();
+        this.laBLZ = new WindowsControlLibrary.BaseControls.ZephirLabel();
+        this.laBez = new WindowsControlLibrary.BaseControls.ZephirLabel();
+        this.laKontoNr = new WindowsControlLibrary.BaseControls.ZephirLabel();
         this.gbKontakt = new System.Windows.Forms.GroupBox();
-        this.tbWeb = new WindowsControlLibrary.BaseControls.FenvitoTextBox();
+        this.tbWeb = new WindowsControlLibrary.BaseControls.ZephirTextBox();
         this.tbMail = new WindowsControlLibrary.SpecialControls.EMailTextBox();
-        this.tbFax = new WindowsControlLibrary.BaseControls.FenvitoTextBox();
-        this.tbTelefon = new WindowsControlLibrary.BaseControls.FenvitoTextBox();
-        this.laWeb = new WindowsControlLibrary.BaseControls.FenvitoLabel();
-        this.laEmail = new WindowsControlLibrary.BaseControls.FenvitoLabel();
-        this.laFax = new WindowsControlLibrary.BaseControls.FenvitoLabel();
-        this.laTelefon = new WindowsControlLibrary.BaseControls.FenvitoLabel();
+        this.tbFax = new WindowsControlLibrary.BaseControls.ZephirTextBox();
+        this.tbTelefon = new WindowsControlLibrary.BaseControls.ZephirTextBox();
+        this.laWeb = new WindowsControlLibrary.BaseControls.ZephirLabel();
+        this.laEmail = new WindowsControlLibrary.BaseControls.ZephirLabel();
+        this.laFax = new WindowsControlLibrary.BaseControls.ZephirLabel();
+        this.laTelefon = new WindowsControlLibrary.BaseControls.ZephirLabel();
         this.gbAnschrift = new System.Windows.Forms.GroupBox();
-        this.tbPostfach = new WindowsControlLibrary.BaseControls.FenvitoTextBox();
-        this.tbOrt = new WindowsControlLibrary.BaseControls.FenvitoTextBox();
-        this.tbPlz = new WindowsControlLibrary.BaseControls.FenvitoTextBox();
-        this.laOrt = new WindowsControlLibrary.BaseControls.FenvitoLabel();
-        this.laPLZ = new WindowsControlLibrary.BaseControls.FenvitoLabel();
-        this.laPostfach = new WindowsControlLibrary.BaseControls.FenvitoLabel();
-        this.tbStrasse = new WindowsControlLibrary.BaseControls.FenvitoTextBox();
-        this.laStrasse = new WindowsControlLibrary.BaseControls.FenvitoLabel();
+        this.tbPostfach = new WindowsControlLibrary.BaseControls.ZephirTextBox();
+        this.tbOrt = new WindowsControlLibrary.BaseControls.ZephirTextBox();
+        this.tbPlz = new WindowsControlLibrary.BaseControls.ZephirTextBox();
+        this.laOrt = new WindowsControlLibrary.BaseControls.ZephirLabel();
+        this.laPLZ = new WindowsControlLibrary.BaseControls.ZephirLabel();
+        this.laPostfach = new WindowsControlLibrary.BaseControls.ZephirLabel();
+        this.tbStrasse = new WindowsControlLibrary.BaseControls.ZephirTextBox();
+        this.laStrasse = new WindowsControlLibrary.BaseControls.ZephirLabel();
         this.gbAllgemein = new System.Windows.Forms.GroupBox();
-        this.tbErgaezung = new WindowsControlLibrary.BaseControls.FenvitoTextBox();
-        this.laErgaenzung = new WindowsControlLibrary.BaseControls.FenvitoLabel();
-        this.tbName = new WindowsControlLibrary.BaseControls.FenvitoTextBox();
-        this.laName = new WindowsControlLibrary.BaseControls.FenvitoLabel();
-        this.tbNummer = new WindowsControlLibrary.BaseControls.FenvitoTextBox();
-        this.laNummer = new WindowsControlLibrary.BaseControls.FenvitoLabel();
+        this.tbErgaezung = new WindowsControlLibrary.BaseControls.ZephirTextBox();
+        this.laErgaenzung = new WindowsControlLibrary.BaseControls.ZephirLabel();
+        this.tbName = new WindowsControlLibrary.BaseControls.ZephirTextBox();
+        this.laName = new WindowsControlLibrary.BaseControls.ZephirLabel();
+        this.tbNummer = new WindowsControlLibrary.BaseControls.ZephirTextBox();
+        this.laNummer = new WindowsControlLibrary.BaseControls.ZephirLabel();
         this.panelDetails.SuspendLayout();
         this.splitterDetails.SuspendLayout();
         this.buttonpanel.SuspendLayout();
@@ -899,37 +899,37 @@ public class FinanzamtFormular : MdiSplitterForm
     private System.Windows.Forms.GroupBox gbAllgemein;
     private System.Windows.Forms.GroupBox gbKontakt;
     private System.Windows.Forms.GroupBox gbAnschrift;
-    private WindowsControlLibrary.BaseControls.FenvitoLabel laNummer;
-    private WindowsControlLibrary.BaseControls.FenvitoTextBox tbErgaezung;
-    private WindowsControlLibrary.BaseControls.FenvitoLabel laErgaenzung;
-    private WindowsControlLibrary.BaseControls.FenvitoTextBox tbName;
-    private WindowsControlLibrary.BaseControls.FenvitoLabel laName;
-    private WindowsControlLibrary.BaseControls.FenvitoTextBox tbNummer;
-    private WindowsControlLibrary.BaseControls.FenvitoTextBox tbStrasse;
-    private WindowsControlLibrary.BaseControls.FenvitoLabel laStrasse;
-    private WindowsControlLibrary.BaseControls.FenvitoLabel laOrt;
-    private WindowsControlLibrary.BaseControls.FenvitoLabel laPLZ;
-    private WindowsControlLibrary.BaseControls.FenvitoTextBox tbPlz;
-    private WindowsControlLibrary.BaseControls.FenvitoLabel laFax;
-    private WindowsControlLibrary.BaseControls.FenvitoLabel laTelefon;
-    private WindowsControlLibrary.BaseControls.FenvitoTextBox tbFax;
-    private WindowsControlLibrary.BaseControls.FenvitoTextBox tbTelefon;
-    private WindowsControlLibrary.BaseControls.FenvitoLabel laWeb;
-    private WindowsControlLibrary.BaseControls.FenvitoLabel laEmail;
+    private WindowsControlLibrary.BaseControls.ZephirLabel laNummer;
+    private WindowsControlLibrary.BaseControls.ZephirTextBox tbErgaezung;
+    private WindowsControlLibrary.BaseControls.ZephirLabel laErgaenzung;
+    private WindowsControlLibrary.BaseControls.ZephirTextBox tbName;
+    private WindowsControlLibrary.BaseControls.ZephirLabel laName;
+    private WindowsControlLibrary.BaseControls.ZephirTextBox tbNummer;
+    private WindowsControlLibrary.BaseControls.ZephirTextBox tbStrasse;
+    private WindowsControlLibrary.BaseControls.ZephirLabel laStrasse;
+    private WindowsControlLibrary.BaseControls.ZephirLabel laOrt;
+    private WindowsControlLibrary.BaseControls.ZephirLabel laPLZ;
+    private WindowsControlLibrary.BaseControls.ZephirTextBox tbPlz;
+    private WindowsControlLibrary.BaseControls.ZephirLabel laFax;
+    private WindowsControlLibrary.BaseControls.ZephirLabel laTelefon;
+    private WindowsControlLibrary.BaseControls.ZephirTextBox tbFax;
+    private WindowsControlLibrary.BaseControls.ZephirTextBox tbTelefon;
+    private WindowsControlLibrary.BaseControls.ZephirLabel laWeb;
+    private WindowsControlLibrary.BaseControls.ZephirLabel laEmail;
     private WindowsControlLibrary.SpecialControls.EMailTextBox tbMail;
-    private WindowsControlLibrary.BaseControls.FenvitoTextBox tbWeb;
-    private WindowsControlLibrary.BaseControls.FenvitoTextBox tbOrt;
-    private WindowsControlLibrary.BaseControls.FenvitoLabel laPostfach;
-    private WindowsControlLibrary.BaseControls.FenvitoTextBox tbPostfach;
+    private WindowsControlLibrary.BaseControls.ZephirTextBox tbWeb;
+    private WindowsControlLibrary.BaseControls.ZephirTextBox tbOrt;
+    private WindowsControlLibrary.BaseControls.ZephirLabel laPostfach;
+    private WindowsControlLibrary.BaseControls.ZephirTextBox tbPostfach;
     private System.Windows.Forms.GroupBox gbBank;
-    private WindowsControlLibrary.BaseControls.FenvitoLabel laIban;
-    private WindowsControlLibrary.BaseControls.FenvitoLabel laBLZ;
-    private WindowsControlLibrary.BaseControls.FenvitoLabel laBez;
-    private WindowsControlLibrary.BaseControls.FenvitoLabel laKontoNr;
-    private WindowsControlLibrary.BaseControls.FenvitoTextBox fenvitoTextBox1;
-    private WindowsControlLibrary.BaseControls.FenvitoTextBox tbIban;
-    private WindowsControlLibrary.BaseControls.FenvitoTextBox tbBLZ;
-    private WindowsControlLibrary.BaseControls.FenvitoTextBox tbKontonummer;
-    private WindowsControlLibrary.BaseControls.FenvitoTextBox tbBezeichnung;
+    private WindowsControlLibrary.BaseControls.ZephirLabel laIban;
+    private WindowsControlLibrary.BaseControls.ZephirLabel laBLZ;
+    private WindowsControlLibrary.BaseControls.ZephirLabel laBez;
+    private WindowsControlLibrary.BaseControls.ZephirLabel laKontoNr;
+    private WindowsControlLibrary.BaseControls.ZephirTextBox fenvitoTextBox1;
+    private WindowsControlLibrary.BaseControls.ZephirTextBox tbIban;
+    private WindowsControlLibrary.BaseControls.ZephirTextBox tbBLZ;
+    private WindowsControlLibrary.BaseControls.ZephirTextBox tbKontonummer;
+    private WindowsControlLibrary.BaseControls.ZephirTextBox tbBezeichnung;
     private System.Windows.Forms.Label laBIC;
 }

@@ -7,7 +7,7 @@ namespace WindowsControlLibrary.KategorienControls
     /// <summary>
     /// ComboBox für alle möglichen Kategorien.
     /// </summary>
-    public class KategorieComboBox : FenvitoComboBox
+    public class KategorieComboBox : ZephirComboBox
     {
         bool loaded = false;
         private System.ComponentModel.IContainer components;

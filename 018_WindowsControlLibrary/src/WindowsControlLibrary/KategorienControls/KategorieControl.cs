@@ -9,13 +9,13 @@ using WindowsControlLibrary.BaseControls;
 
 namespace WindowsControlLibrary.KategorienControls
 {
-    public class KategorieControl : FenvitoUserControl
+    public class KategorieControl : ZephirUserControl
     {
         IList nodeList;
         string suchText = "";
         private System.ComponentModel.IContainer components;
-        private FenvitoTextBox tbSuche;
-        private FenvitoButton buNext;
+        private ZephirTextBox tbSuche;
+        private ZephirButton buNext;
         public KategorieTreeView tvKategorien;
         private Label label1;
 
@@ -172,8 +172,8 @@ namespace WindowsControlLibrary.KategorienControls
             this.components = new System.ComponentModel.Container();
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(KategorieControl));
             this.tvKategorien = new KategorieTreeView();
-            this.tbSuche = new WindowsControlLibrary.BaseControls.FenvitoTextBox();
-            this.buNext = new WindowsControlLibrary.BaseControls.FenvitoButton();
+            this.tbSuche = new WindowsControlLibrary.BaseControls.ZephirTextBox();
+            this.buNext = new WindowsControlLibrary.BaseControls.ZephirButton();
             this.label1 = new System.Windows.Forms.Label();
             this.SuspendLayout();
             // 

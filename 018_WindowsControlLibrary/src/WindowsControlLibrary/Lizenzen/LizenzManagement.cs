@@ -447,12 +447,12 @@ namespace WindowsControlLibrary.Lizenzen
       this.columnHeader2 = new System.Windows.Forms.ColumnHeader();
       this.columnHeader3 = new System.Windows.Forms.ColumnHeader();
       this.fenvitoListView1 = new WindowsControlLibrary.BaseControls.ListViewControl.BaseListView();
-      this.label1 = new WindowsControlLibrary.BaseControls.FenvitoLabel();
-      this.label2 = new WindowsControlLibrary.BaseControls.FenvitoLabel();
-      this.label3 = new WindowsControlLibrary.BaseControls.FenvitoLabel();
-      this.label4 = new WindowsControlLibrary.BaseControls.FenvitoLabel();
+      this.label1 = new WindowsControlLibrary.BaseControls.ZephirLabel();
+      this.label2 = new WindowsControlLibrary.BaseControls.ZephirLabel();
+      this.label3 = new WindowsControlLibrary.BaseControls.ZephirLabel();
+      this.label4 = new WindowsControlLibrary.BaseControls.ZephirLabel();
       this.groupBox1 = new System.Windows.Forms.GroupBox();
-      this.fenvitoLabel1 = new WindowsControlLibrary.BaseControls.FenvitoLabel();
+      this.fenvitoLabel1 = new WindowsControlLibrary.BaseControls.ZephirLabel();
       this.ckbAktiveLizenzen = new System.Windows.Forms.CheckBox();
       this.lbHinweis = new System.Windows.Forms.Label();
       this.buttonpanel.SuspendLayout();
@@ -667,13 +667,13 @@ namespace WindowsControlLibrary.Lizenzen
       }
     #endregion
 
-    private FenvitoLabel label1;
-    private FenvitoLabel label2;
-    private FenvitoLabel label3;
-    private FenvitoLabel label4;
+    private ZephirLabel label1;
+    private ZephirLabel label2;
+    private ZephirLabel label3;
+    private ZephirLabel label4;
     private System.Windows.Forms.GroupBox groupBox1;
     private System.Windows.Forms.Label lbHinweis;
-    private FenvitoLabel fenvitoLabel1;
+    private ZephirLabel fenvitoLabel1;
     private System.Windows.Forms.CheckBox ckbAktiveLizenzen;
 
     private void ckbAktiveLizenzen_CheckedChanged( object sender, EventArgs e )

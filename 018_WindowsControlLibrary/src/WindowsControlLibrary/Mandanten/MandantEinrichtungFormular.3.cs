@@ -20,7 +20,7 @@ namespace WindowsControlLibrary.Mandanten
             if (!User.Current.PrüfungAndereNutzerAngmeldet(Globalization.Sprachtools.Translate("DMS-Aktivierung / DMS-Deaktiverung nicht möglich"), true))
                 return;
 
-            var progressDlg = new Daten.FenvitoProgressDialog(this, Daten.ProgressDialogTyp.Intern, buAktivierungDmsSchnittstelle.Checked ? Globalization.Sprachtools.Translate("DMS-Schnittstelle deaktivieren") : Globalization.Sprachtools.Translate("DMS-Schnittstelle aktivieren"));
+            var progressDlg = new Daten.ZephirProgressDialog(this, Daten.ProgressDialogTyp.Intern, buAktivierungDmsSchnittstelle.Checked ? Globalization.Sprachtools.Translate("DMS-Schnittstelle deaktivieren") : Globalization.Sprachtools.Translate("DMS-Schnittstelle aktivieren"));
             progressDlg.Run(new Action(() => {
                 try
                 {
@@ -140,7 +140,7 @@ namespace WindowsControlLibrary.Mandanten
                 return;
             }
 
-            var progressDlg = new Daten.FenvitoProgressDialog(this, Daten.ProgressDialogTyp.Intern, Globalization.Sprachtools.Translate("Verbindung zum DMS-Server testen"));
+            var progressDlg = new Daten.ZephirProgressDialog(this, Daten.ProgressDialogTyp.Intern, Globalization.Sprachtools.Translate("Verbindung zum DMS-Server testen"));
 
             progressDlg.Run(new Action(() =>
             {
@@ -225,7 +225,7 @@ namespace WindowsControlLibrary.Mandanten
                 if (migrationsOptionenDlg.ShowDialog(this) != DialogResult.Yes)
                     return;
                 
-                var progressDialog = new Daten.FenvitoProgressDialog(this, Daten.ProgressDialogTyp.Intern, Globalization.Sprachtools.Translate("Migriere DMS-Dokumente..."));
+                var progressDialog = new Daten.ZephirProgressDialog(this, Daten.ProgressDialogTyp.Intern, Globalization.Sprachtools.Translate("Migriere DMS-Dokumente..."));
                 progressDialog.Run(new Action(() => {
                     try
                     {

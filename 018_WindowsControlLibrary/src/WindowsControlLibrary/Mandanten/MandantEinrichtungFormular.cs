@@ -30,7 +30,7 @@ namespace WindowsControlLibrary.Mandanten
 
         #region Steuerelemente
         private System.ComponentModel.IContainer components;
-        private WindowsControlLibrary.BaseControls.ZephirTabControl tabControl1;
+        private WindowsControlLibrary.BaseControls.FenvitoTabControl tabControl1;
         private System.Windows.Forms.GroupBox groupBox1;
         private WindowsControlLibrary.AnschriftControls.AnschriftControl anschriftsFeld1;
         private WindowsControlLibrary.BaseControls.ZephirTextBox tbFirma2;
@@ -156,14 +156,14 @@ namespace WindowsControlLibrary.Mandanten
         private System.Windows.Forms.Button buVerbindungstest;
         private System.Windows.Forms.GroupBox gbpConEinstellungen;
         private System.Windows.Forms.GroupBox gbBasketAbweichend;
-        private Forms._BaseControls.TextBox.ZephirPasswortTextbox tbBasketPasswortProfil;
+        private Forms._BaseControls.TextBox.FenvitoPasswortTextbox tbBasketPasswortProfil;
         private WindowsControlLibrary.BaseControls.ZephirTextBox tbBasketEmailProfil;
         private System.Windows.Forms.Label laBasketPasswortProfil;
         private System.Windows.Forms.Label laBasketEmailProfil;
-        private Forms._BaseControls.TextBox.ZephirPasswortTextbox tbBasketClientID;
+        private Forms._BaseControls.TextBox.FenvitoPasswortTextbox tbBasketClientID;
         private WindowsControlLibrary.BaseControls.ZephirTextBox tbBasketEmail;
-        private Forms._BaseControls.TextBox.ZephirPasswortTextbox tbBasketGatekeeperID;
-        private Forms._BaseControls.TextBox.ZephirPasswortTextbox tbBasketPasswort;
+        private Forms._BaseControls.TextBox.FenvitoPasswortTextbox tbBasketGatekeeperID;
+        private Forms._BaseControls.TextBox.FenvitoPasswortTextbox tbBasketPasswort;
         private System.Windows.Forms.Label laBasketPasswort;
         private System.Windows.Forms.Label laBasketGatekeeperID;
         private System.Windows.Forms.Label laBasketEmail;
@@ -188,17 +188,17 @@ namespace WindowsControlLibrary.Mandanten
         private WindowsControlLibrary.BaseControls.ZephirTextBox tbShopwareUrl;
         private WindowsControlLibrary.BaseControls.ZephirTextBox tbShopwareClientID;
         private WindowsControlLibrary.BaseControls.ZephirTextBox tbShopwareBenutzer;
-        private Forms._BaseControls.TextBox.ZephirPasswortTextbox tbShopwareClientSecret;
-        private Forms._BaseControls.TextBox.ZephirPasswortTextbox tbShopwarePasswort;
+        private Forms._BaseControls.TextBox.FenvitoPasswortTextbox tbShopwareClientSecret;
+        private Forms._BaseControls.TextBox.FenvitoPasswortTextbox tbShopwarePasswort;
         private System.Windows.Forms.Label laShopwareUrl;
         private System.Windows.Forms.Label laShopwareClientID;
         private System.Windows.Forms.Label laShopwareClientSecret;
         private System.Windows.Forms.Label laShopwareBenutzer;
         private System.Windows.Forms.Label laShopwarePasswort;
         private WindowsControlLibrary.BaseControls.ZephirTextBox tbShopwareClientIDProfil;
-        private Forms._BaseControls.TextBox.ZephirPasswortTextbox tbShopwareClientSecretProfil;
+        private Forms._BaseControls.TextBox.FenvitoPasswortTextbox tbShopwareClientSecretProfil;
         private WindowsControlLibrary.BaseControls.ZephirTextBox tbShopwareBenutzerProfil;
-        private Forms._BaseControls.TextBox.ZephirPasswortTextbox tbShopwarePasswortProfil;
+        private Forms._BaseControls.TextBox.FenvitoPasswortTextbox tbShopwarePasswortProfil;
         private System.Windows.Forms.Label laShopwareClientIDProfil;
         private System.Windows.Forms.Label laShopwareClientSecretProfil;
         private System.Windows.Forms.Label laShopwareBenutzerProfil;

@@ -7,10 +7,10 @@ using WindowsControlLibrary.BaseControls;
 
 namespace WindowsControlLibrary.Misc
 {
-    public class PasswordPrüfDialog : FenvitoDialog
+    public class PasswordPrüfDialog : ZephirDialog
     {
         private System.ComponentModel.IContainer components;
-        private FenvitoLabel label1;
+        private ZephirLabel label1;
         private TextBox tbPassword;
         private string[] passwords;
 
@@ -109,7 +109,7 @@ namespace WindowsControlLibrary.Misc
 		#region Vom Windows Form-Designer generierter Code
         private void InitializeComponent()
         {
-            this.label1 = new WindowsControlLibrary.BaseControls.FenvitoLabel();
+            this.label1 = new WindowsControlLibrary.BaseControls.ZephirLabel();
             this.tbPassword = new System.Windows.Forms.TextBox();
             this.SuspendLayout();
             // 

@@ -11,7 +11,7 @@ namespace WindowsControlLibrary.SpecialControls
 {
 	[ToolboxItem(false)]
     [Obsolete]
-	public class EditableVirtualListView_OBSOLETE : ZephirVirtualListView_OBSOLETE, ICommandableControl
+	public class EditableVirtualListView_OBSOLETE : FenvitoVirtualListView_OBSOLETE, ICommandableControl
 	{
 		private VirtualListViewEditEventHandler newItem;
 

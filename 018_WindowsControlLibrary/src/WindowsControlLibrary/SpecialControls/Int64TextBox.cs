@@ -13,7 +13,7 @@ namespace WindowsControlLibrary.SpecialControls
 	/// The Int64TextBox control only accepts numeric values.
 	/// </summary>
 	[DesignerCategory("Form")]
-    public class Int64TextBox : FenvitoTextBox
+    public class Int64TextBox : ZephirTextBox
     {
         public System.Windows.Forms.Control ErrorProviderHost;
 

@@ -20,7 +20,7 @@ namespace WindowsControlLibrary.SpecialControls;
 /// <summary>
 /// Summary description for MehrsprachenTextTab.
 /// </summary>
-public class MehrsprachenTextTab : ZephirTabControl, IZephirControl, IProtectableControl, IContentChangeableControl, IValidatableControl, IEmptyableControl, ICommandableControl
+public class MehrsprachenTextTab : FenvitoTabControl, IZephirControl, IProtectableControl, IContentChangeableControl, IValidatableControl, IEmptyableControl, ICommandableControl
 {
     public new event EventHandler StateChanged;
 
@@ -328,7 +328,7 @@ public class MehrsprachenTextTab : ZephirTabControl, IZephirControl, IProtectabl
         {
             try
             {
-                return (SelectedTab.Controls[0] as ZephirRichTextBox)?.Rtf;
+                return (SelectedTab.Controls[0] as FenvitoRichTextBox)?.Rtf;
             }
             catch
             {
@@ -346,14 +346,14 @@ public class MehrsprachenTextTab : ZephirTabControl, IZephirControl, IProtectabl
         return "";
     }
 
-    private ZephirRichTextBox GetAktiveRichTextBox()
+    private FenvitoRichTextBox GetAktiveRichTextBox()
     {
         if (SelectedTab == null || SelectedTab == tabPageNeu || SelectedTab.Controls.Count == 0)
         {
             return null;
         }
 
-        return SelectedTab.Controls[0] as ZephirRichTextBox;
+        return SelectedTab.Controls[0] as FenvitoRichTextBox;
     }
 
     private SprachText GetAktiverSprachText()
@@ -384,7 +384,7 @@ public class MehrsprachenTextTab : ZephirTabControl, IZephirControl, IProtectabl
 
     private void SetzeAktuellesRtf(string rtf)
     {
-        ZephirRichTextBox aktiveRichTextBox = GetAktiveRichTextBox();
+        FenvitoRichTextBox aktiveRichTextBox = GetAktiveRichTextBox();
         // When the text is the same nothing happens, so two-way binding does not loop and
         // ContentChanged is not raised with nothing changed.
         if (aktiveRichTextBox == null || aktiveRichTextBox.Rtf == rtf)
@@ -416,7 +416,7 @@ public class MehrsprachenTextTab : ZephirTabControl, IZephirControl, IProtectabl
         MeldeAktuelleEigenschaftenGeändert();
     }
 
-    private void ÜbernehmeAktivenTextNachSprachText(ZephirRichTextBox richTextBox)
+    private void ÜbernehmeAktivenTextNachSprachText(FenvitoRichTextBox richTextBox)
     {
         if (richTextBox?.Tag is SprachText sprachText)
         {
@@ -504,10 +504,10 @@ public class MehrsprachenTextTab : ZephirTabControl, IZephirControl, IProtectabl
 
     public void SelectRTB(int index)
     {
-        // noEvents is held only while focus is set. TabPages[index] must hold a ZephirRichTextBox,
+        // noEvents is held only while focus is set. TabPages[index] must hold a FenvitoRichTextBox,
         // otherwise the cast gives null and Focus throws.
         noEvents = true;
-        ZephirRichTextBox zephirRichTextBox = TabPages[index].Controls[0] as ZephirRichTextBox;
+        FenvitoRichTextBox zephirRichTextBox = TabPages[index].Controls[0] as FenvitoRichTextBox;
         zephirRichTextBox.AcceptsTab = true;
         zephirRichTextBox.Focus();
         noEvents = false;
@@ -563,7 +563,7 @@ public class MehrsprachenTextTab : ZephirTabControl, IZephirControl, IProtectabl
 
     public TabPage NeuenSprachTabErzeugen(string Title, string Newrtf, SprachText ST)
     {
-        ZephirRichTextBox zephirRichTextBox = new ZephirRichTextBox();
+        FenvitoRichTextBox zephirRichTextBox = new FenvitoRichTextBox();
         zephirRichTextBox.FontVorgabe(voreinstellung);
         zephirRichTextBox.Empty();
         zephirRichTextBox.Font = DefaultFont;
@@ -615,24 +615,24 @@ public class MehrsprachenTextTab : ZephirTabControl, IZephirControl, IProtectabl
             // The translation is used as a regular expression against the text. If it is already
             // in the text, nothing is added. Characters in it that are special in a regex can
             // throw, and that case leads to the message below.
-            if (Regex.IsMatch(((ZephirRichTextBox)SelectedTab.Controls[0]).Text, Uebersetzung))
+            if (Regex.IsMatch(((FenvitoRichTextBox)SelectedTab.Controls[0]).Text, Uebersetzung))
             {
                 Uebersetzung = "";
             }
-            else if (((ZephirRichTextBox)SelectedTab.Controls[0]).Text == "")
+            else if (((FenvitoRichTextBox)SelectedTab.Controls[0]).Text == "")
             {
-                ((ZephirRichTextBox)SelectedTab.Controls[0]).Text = Uebersetzung;
+                ((FenvitoRichTextBox)SelectedTab.Controls[0]).Text = Uebersetzung;
             }
             else
             {
-                ((ZephirRichTextBox)SelectedTab.Controls[0]).Text = ((ZephirRichTextBox)SelectedTab.Controls[0]).Text + "\r\n" + Uebersetzung;
+                ((FenvitoRichTextBox)SelectedTab.Controls[0]).Text = ((FenvitoRichTextBox)SelectedTab.Controls[0]).Text + "\r\n" + Uebersetzung;
             }
         }
         catch (Exception ex)
         {
             VerweisManager.SendeNachricht(Sprachtools.Translate("Bitte, geben Sie eine Übersetzung für diesen Text selbst ein. Der Text enthält eine Zeichenfolge, deren automatische Übersetzung einen Programmfehler verursachen könnte."));
             Console.WriteLine("Bitte, geben Sie eine Übersetzung für diesen Text selbst ein. Der Text enthält eine Zeichenfolge, deren automatische Übersetzung einen Programmfehler verursachen könnte.", ex);
-            ((ZephirRichTextBox)SelectedTab.Controls[0]).Text = ((ZephirRichTextBox)SelectedTab.Controls[0]).Text ?? "";
+            ((FenvitoRichTextBox)SelectedTab.Controls[0]).Text = ((FenvitoRichTextBox)SelectedTab.Controls[0]).Text ?? "";
         }
     }
 
@@ -650,7 +650,7 @@ public class MehrsprachenTextTab : ZephirTabControl, IZephirControl, IProtectabl
         {
             if (TabPages[i].Controls.Count > 0)
             {
-                ZephirRichTextBox zephirRichTextBox = (ZephirRichTextBox)TabPages[i].Controls[0];
+                FenvitoRichTextBox zephirRichTextBox = (FenvitoRichTextBox)TabPages[i].Controls[0];
                 zephirRichTextBox.IsKommunikation = true;
                 zephirRichTextBox.IsBeschreibung = true;
                 zephirRichTextBox.OnTextChangedComplete();
@@ -662,11 +662,11 @@ public class MehrsprachenTextTab : ZephirTabControl, IZephirControl, IProtectabl
     {
         ArrayList arrayList = new ArrayList();
         // Index 0 is tabPageNeu and has no rich text box. Every other page must hold a
-        // ZephirRichTextBox tagged with a SprachText.
+        // FenvitoRichTextBox tagged with a SprachText.
         for (int i = 1; i < TabPages.Count; i++)
         {
             Control control = TabPages[i].Controls[0];
-            ZephirRichTextBox zephirRichTextBox = (ZephirRichTextBox)control;
+            FenvitoRichTextBox zephirRichTextBox = (FenvitoRichTextBox)control;
             string text = zephirRichTextBox.Rtf;
             // The limit is SIZELIMIT (1 MiB of RTF). The method returns without writing the
             // following tabs and without the deletion pass, while tabs before this one are already
@@ -754,7 +754,7 @@ public class MehrsprachenTextTab : ZephirTabControl, IZephirControl, IProtectabl
             return;
         }
 
-        SprachText sprachText = (SprachText)((ZephirRichTextBox)sender).Tag;
+        SprachText sprachText = (SprachText)((FenvitoRichTextBox)sender).Tag;
         if (sprachText == null)
         {
             return;
@@ -796,9 +796,9 @@ public class MehrsprachenTextTab : ZephirTabControl, IZephirControl, IProtectabl
                 lastTabPageIndex = TabPages.Count - 1;
             }
 
-            if (!Protected && SelectedTab != null && TabPages[lastTabPageIndex].Controls.Count == 1 && TabPages[lastTabPageIndex].Controls[0] is ZephirRichTextBox && PaletteMehrsprache != null && SelectedTab.Controls.Count == 1 && SelectedTab.Controls[0] is ZephirRichTextBox)
+            if (!Protected && SelectedTab != null && TabPages[lastTabPageIndex].Controls.Count == 1 && TabPages[lastTabPageIndex].Controls[0] is FenvitoRichTextBox && PaletteMehrsprache != null && SelectedTab.Controls.Count == 1 && SelectedTab.Controls[0] is FenvitoRichTextBox)
             {
-                ZephirRichTextBox rtb = SelectedTab.Controls[0] as ZephirRichTextBox;
+                FenvitoRichTextBox rtb = SelectedTab.Controls[0] as FenvitoRichTextBox;
                 PaletteMehrsprache.RichtextboxPalette = rtb;
             }
 
@@ -916,7 +916,7 @@ public class MehrsprachenTextTab : ZephirTabControl, IZephirControl, IProtectabl
     {
         // Always translates from the first language tab (index 1) into the selected tab, using the
         // tab captions as the languages.
-        string uebersetzung = Sprache.WebTranslateMulti(((ZephirRichTextBox)TabPages[1].Controls[0]).Text, TabPages[1].Text, SelectedTab.Text);
+        string uebersetzung = Sprache.WebTranslateMulti(((FenvitoRichTextBox)TabPages[1].Controls[0]).Text, TabPages[1].Text, SelectedTab.Text);
         RTBUebersetzungskontrolle(uebersetzung);
     }
 
@@ -927,7 +927,7 @@ public class MehrsprachenTextTab : ZephirTabControl, IZephirControl, IProtectabl
     /// <param name="e"></param>
     public void RTBUmweguebersetzer(object sender, EventArgs e)
     {
-        string uebersetzung = Sprache.umwegUebersetzer(((ZephirRichTextBox)TabPages[1].Controls[0]).Text, TabPages[1].Text, SelectedTab.Text);
+        string uebersetzung = Sprache.umwegUebersetzer(((FenvitoRichTextBox)TabPages[1].Controls[0]).Text, TabPages[1].Text, SelectedTab.Text);
         RTBUebersetzungskontrolle(uebersetzung);
     }
 
@@ -986,10 +986,10 @@ public class MehrsprachenTextTab : ZephirTabControl, IZephirControl, IProtectabl
         // On every content change the spell check runs over all tabs, and font validation is armed
         // again only while unprotected.
         RechtschreibPrufung();
-        ((ZephirRichTextBox)sender).Validierung = false;
+        ((FenvitoRichTextBox)sender).Validierung = false;
         if (!Protected)
         {
-            ((ZephirRichTextBox)sender).Validierung = true;
+            ((FenvitoRichTextBox)sender).Validierung = true;
         }
     }
 
@@ -1001,7 +1001,7 @@ public class MehrsprachenTextTab : ZephirTabControl, IZephirControl, IProtectabl
     /// <param name="e"></param>
     private void ZRTB_Validating(object sender, CancelEventArgs e)
     {
-        if (noEvents || isProtected || sender == null || !(sender is ZephirRichTextBox) || !((ZephirRichTextBox)sender).Validierung)
+        if (noEvents || isProtected || sender == null || !(sender is FenvitoRichTextBox) || !((FenvitoRichTextBox)sender).Validierung)
         {
             return;
         }
@@ -1011,7 +1011,7 @@ public class MehrsprachenTextTab : ZephirTabControl, IZephirControl, IProtectabl
             return;
         }
 
-        ZephirRichTextBox zephirRichTextBox = (ZephirRichTextBox)sender;
+        FenvitoRichTextBox zephirRichTextBox = (FenvitoRichTextBox)sender;
         if ((zephirRichTextBox != null && !zephirRichTextBox.Validierung) || zephirRichTextBox.Text == null)
         {
             return;
@@ -1094,7 +1094,7 @@ public class MehrsprachenTextTab : ZephirTabControl, IZephirControl, IProtectabl
                 }
 
                 VerweisManager.SendeNachricht_OBSOLETE(Sprachtools.Translate("Der eingefügte Text hat eine unbekannte Schriftart:\n{0}Diese Schriftart wird automatisch in die Schrifart Ihrer Voreinstellung umgewandelt.Bitte benutzen Sie gegebenenfalls die Palette, um den Text neu zu formatieren.", text), Sprachtools.S_Hinweis, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
-                ((ZephirRichTextBox)sender).Validierung = false;
+                ((FenvitoRichTextBox)sender).Validierung = false;
             }
         }
 

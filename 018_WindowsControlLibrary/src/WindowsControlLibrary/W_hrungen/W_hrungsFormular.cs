@@ -41,7 +41,7 @@ namespace WindowsControlLibrary.Währungen {
 		private IntegerTextBox tbNK;
 		private DecimalTextBox tbKursMandantenwährung;
 		private ImageList imageList1;
-		private ZephirTabControl tcFormular;
+		private FenvitoTabControl tcFormular;
 		private WährungsSuchPanel ucSuchPanel;
 		private TabPage tabKurse;
 		private ZephirLabel label3;
@@ -790,7 +790,7 @@ namespace WindowsControlLibrary.Währungen {
 			this.components = new System.ComponentModel.Container();
 			System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(WährungsFormular));
 			this.imageList1 = new System.Windows.Forms.ImageList(this.components);
-			this.tcFormular = new WindowsControlLibrary.BaseControls.ZephirTabControl();
+			this.tcFormular = new WindowsControlLibrary.BaseControls.FenvitoTabControl();
 			this.tcWährung = new System.Windows.Forms.TabPage();
 			this.focusableGroupBox1 = new WindowsControlLibrary.BaseControls.FocusableGroupBox();
 			this.lFremdwährungskurs = new WindowsControlLibrary.BaseControls.ZephirLabel();

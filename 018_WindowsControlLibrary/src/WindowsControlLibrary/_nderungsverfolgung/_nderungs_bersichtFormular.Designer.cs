@@ -49,7 +49,7 @@ namespace WindowsControlLibrary.Änderungsverfolgung
             this.label2 = new System.Windows.Forms.Label();
             this.cobModul = new WindowsControlLibrary.BaseControls.ZephirComboBox();
             this.groupBox1 = new System.Windows.Forms.GroupBox();
-            this.vlvHistory = new WindowsControlLibrary.SpecialControls.ZephirVirtualListView_OBSOLETE();
+            this.vlvHistory = new WindowsControlLibrary.SpecialControls.FenvitoVirtualListView_OBSOLETE();
             this.chModul = new System.Windows.Forms.ColumnHeader();
             this.chDatensatz = new System.Windows.Forms.ColumnHeader();
             this.chDate = new System.Windows.Forms.ColumnHeader();

@@ -38,7 +38,7 @@ namespace WindowsControlLibrary.Änderungsverfolgung
         private BaseControls.ZephirComboBox cobModul;
         private GroupBox groupBox1;
         private System.Windows.Forms.ToolBarButton buAufräumen;
-        private SpecialControls.ZephirVirtualListView_OBSOLETE vlvHistory;
+        private SpecialControls.FenvitoVirtualListView_OBSOLETE vlvHistory;
         private ColumnHeader chModul;
         private ColumnHeader chDatensatz;
         private ColumnHeader chDate;

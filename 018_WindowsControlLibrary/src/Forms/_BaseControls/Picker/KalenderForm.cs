@@ -13,7 +13,7 @@ namespace Forms._BaseControls.Picker;
 
         private System.ComponentModel.IContainer components;
 
-        private WindowsControlLibrary.BaseControls.FenvitoMonthCalendar fenvitoMonthCalendar;
+        private WindowsControlLibrary.BaseControls.ZephirMonthCalendar fenvitoMonthCalendar;
 
         #endregion
 
@@ -30,7 +30,7 @@ namespace Forms._BaseControls.Picker;
         #region Property
 
         public System.DateTime SelectedValue => fenvitoMonthCalendar.SelectionStart;
-        public WindowsControlLibrary.BaseControls.FenvitoMonthCalendar FenvitoMonthCalendar => fenvitoMonthCalendar;
+        public WindowsControlLibrary.BaseControls.ZephirMonthCalendar FenvitoMonthCalendar => fenvitoMonthCalendar;
 
         #endregion
 
@@ -108,7 +108,7 @@ namespace Forms._BaseControls.Picker;
 
         private void InitializeComponent()
         {
-            fenvitoMonthCalendar = new WindowsControlLibrary.BaseControls.FenvitoMonthCalendar();
+            fenvitoMonthCalendar = new WindowsControlLibrary.BaseControls.ZephirMonthCalendar();
             SuspendLayout();
             // 
             // fenvitoMonthCalendar

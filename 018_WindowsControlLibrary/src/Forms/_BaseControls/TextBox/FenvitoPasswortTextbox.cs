@@ -9,15 +9,15 @@ namespace Forms._BaseControls.TextBox;
 /// Composite control: a text box masked with '*' and a button that reveals the entry only while it
 /// is held down.
 /// </summary>
-public class FenvitoPasswortTextbox : FenvitoUserControl
+public class FenvitoPasswortTextbox : ZephirUserControl
     {
         #region Felder
 
         private bool protected4;
 
-        internal FenvitoTextBox tbText;
+        internal ZephirTextBox tbText;
 
-        internal FenvitoButton buShow;
+        internal ZephirButton buShow;
 
         private ImageList iconList;
 
@@ -127,8 +127,8 @@ public class FenvitoPasswortTextbox : FenvitoUserControl
         {
             components = new System.ComponentModel.Container();
             var resources = new System.ComponentModel.ComponentResourceManager(typeof(FenvitoPasswortTextbox));
-            tbText = new FenvitoTextBox();
-            buShow = new FenvitoButton();
+            tbText = new ZephirTextBox();
+            buShow = new ZephirButton();
             iconList = new ImageList(components);
             SuspendLayout();
             // 

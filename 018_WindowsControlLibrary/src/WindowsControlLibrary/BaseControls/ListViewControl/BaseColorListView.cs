@@ -92,7 +92,7 @@ public class BaseColorListView : ListView
         get
         {
             if (!onlyWrapperClass.HasValue)
-                onlyWrapperClass = this is TreeListView || this is ZephirHyperGrid || this is ZephirVirtualListView_OBSOLETE;
+                onlyWrapperClass = this is TreeListView || this is ZephirHyperGrid || this is FenvitoVirtualListView_OBSOLETE;
             // Even a non-wrapper type acts as a wrapper until colouring is enabled.
             return onlyWrapperClass.Value || !enableColorListView;
         }

@@ -147,13 +147,13 @@ namespace WindowsControlLibrary.BaseControls.ListViewControl
             Init();                                 
             columnHeaderContextMenu.Popup += new EventHandler(ColumnHeaderContextMenu_Popup);
 
-            if (!(this is ZephirVirtualListView_OBSOLETE))
+            if (!(this is FenvitoVirtualListView_OBSOLETE))
             {
                 miSuchen = new MenuItem(Sprachtools.Translate("Suchen\tStrg+F"), OnSuchen) { MergeOrder = 1 };
                 contextMenu.MenuItems.Add(miSuchen);
             }
 
-            miDrucken = new MenuItem(this is ZephirVirtualListView_OBSOLETE ? Sprachtools.Translate("Eingeschränkter Listendruck\tStrg+D") : Sprachtools.Translate("Listendruck\tStrg+D"), OnDrucken);
+            miDrucken = new MenuItem(this is FenvitoVirtualListView_OBSOLETE ? Sprachtools.Translate("Eingeschränkter Listendruck\tStrg+D") : Sprachtools.Translate("Listendruck\tStrg+D"), OnDrucken);
             miExcelExport = new MenuItem(Sprachtools.Translate("Export nach Microsoft® Excel®"), OnExcel);
             miDrucken.MergeOrder = 1;
 
@@ -603,7 +603,7 @@ namespace WindowsControlLibrary.BaseControls.ListViewControl
             {
                 // In a virtual list an entry without a matching item is removed at the first
                 // position past the internal list.
-                if (Tag != null && DeleteItemNachIndex && this is ZephirVirtualListView_OBSOLETE temp && ((ListViewItemCollection2)(object)temp.Items).Count > ((ListViewItemCollection2)(object)temp.Items).InternalListCount)
+                if (Tag != null && DeleteItemNachIndex && this is FenvitoVirtualListView_OBSOLETE temp && ((ListViewItemCollection2)(object)temp.Items).Count > ((ListViewItemCollection2)(object)temp.Items).InternalListCount)
                 {
                     DeleteItem(((ListViewItemCollection2)(object)temp.Items).InternalListCount);
                     return true;
@@ -1685,7 +1685,7 @@ namespace WindowsControlLibrary.BaseControls.ListViewControl
 
                     ZDictionary<string, ColumnHeader> columnNames;
 
-                    if (GetType().Equals(typeof(ZephirVirtualListView_OBSOLETE)))
+                    if (GetType().Equals(typeof(FenvitoVirtualListView_OBSOLETE)))
                     {
                         columnNames = ExtractColumnNamesEx();
 
@@ -2006,7 +2006,7 @@ namespace WindowsControlLibrary.BaseControls.ListViewControl
 
         protected virtual void OnSuchen()
         {
-            if (this is ZephirVirtualListView_OBSOLETE)
+            if (this is FenvitoVirtualListView_OBSOLETE)
                 return;
 
             if (!sucheErmöglichen)
@@ -2538,7 +2538,7 @@ namespace WindowsControlLibrary.BaseControls.ListViewControl
             SetColumnOrder(ColumnWidths, PhysicalIndices, Visibilities);
 
             // "this != null" is always true here.
-            if (SortierreihenfolgeAusDB && AllowSorting && !(this is ZephirVirtualListView_OBSOLETE) && this != null)
+            if (SortierreihenfolgeAusDB && AllowSorting && !(this is FenvitoVirtualListView_OBSOLETE) && this != null)
             {
                 using (DataReaderEx dr = dbConn.getResultReaderEx($"SELECT s.SortColumnIdx,s.bAsc FROM listviews l,listviewcolumnsort s WHERE l.aName=" + DbTools.ValueToDBValue(ListViewName(this)) + $" AND l.ListViewID=s.ListViewID AND s.ProfileID={user.ProfileID}"))
                 {
@@ -3187,7 +3187,7 @@ namespace WindowsControlLibrary.BaseControls.ListViewControl
                 SelectAll();
                 return true;
             }
-            else if (!(this is ZephirVirtualListView_OBSOLETE))
+            else if (!(this is FenvitoVirtualListView_OBSOLETE))
             {
                 if (keyData == ZephirTastenBelegung.GetKey(ZephirKeyActions.PageDown))
                 {

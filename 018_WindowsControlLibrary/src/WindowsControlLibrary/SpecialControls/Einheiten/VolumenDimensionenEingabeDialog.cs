@@ -15,29 +15,29 @@ namespace WindowsControlLibrary.SpecialControls.Einheiten
 /// Dialog that computes a volume from box edges or a sphere radius and adds a waste percentage.
 /// Callers read the result through Volumen after the dialog closes.
 /// </summary>
-public class VolumenDimensionenEingabeDialog : WindowsControlLibrary.Base.FenvitoDialog
+public class VolumenDimensionenEingabeDialog : WindowsControlLibrary.Base.ZephirDialog
 {
 private System.ComponentModel.Container components = null;
 private decimal volumen;
 private GroupBox groupBox1;
 private GroupBox groupBox2;
 private WindowsControlLibrary.SpecialControls.DecimalTextBox dtbVerschnitt;
-private WindowsControlLibrary.BaseControls.FenvitoLabel label4;
+private WindowsControlLibrary.BaseControls.ZephirLabel label4;
 private PictureBox pbQuader;
 private WindowsControlLibrary.SpecialControls.DecimalTextBox dtbQuaderB;
 private WindowsControlLibrary.SpecialControls.DecimalTextBox dtbQuaderA;
-private WindowsControlLibrary.BaseControls.FenvitoLabel label2;
-private WindowsControlLibrary.BaseControls.FenvitoLabel label1;
+private WindowsControlLibrary.BaseControls.ZephirLabel label2;
+private WindowsControlLibrary.BaseControls.ZephirLabel label1;
 private WindowsControlLibrary.SpecialControls.DecimalTextBox dtbQuaderC;
-private WindowsControlLibrary.BaseControls.FenvitoLabel label3;
-private WindowsControlLibrary.BaseControls.FenvitoRadioButton rbKugel;
+private WindowsControlLibrary.BaseControls.ZephirLabel label3;
+private WindowsControlLibrary.BaseControls.ZephirRadioButton rbKugel;
 private WindowsControlLibrary.SpecialControls.DecimalTextBox dtbKugelR;
-private WindowsControlLibrary.BaseControls.FenvitoLabel label5;
+private WindowsControlLibrary.BaseControls.ZephirLabel label5;
 private PictureBox pbKugel;
-private WindowsControlLibrary.BaseControls.FenvitoRadioButton rbQuader;
+private WindowsControlLibrary.BaseControls.ZephirRadioButton rbQuader;
 private GroupBox groupBox3;
 private WindowsControlLibrary.SpecialControls.DecimalTextBox dtbErgebnis;
-private WindowsControlLibrary.BaseControls.FenvitoLabel label6;
+private WindowsControlLibrary.BaseControls.ZephirLabel label6;
 
 public VolumenDimensionenEingabeDialog()
 	{
@@ -185,23 +185,23 @@ protected override void Dispose( bool disposing )
       System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(VolumenDimensionenEingabeDialog));
       this.groupBox1 = new System.Windows.Forms.GroupBox();
       this.dtbKugelR = new WindowsControlLibrary.SpecialControls.DecimalTextBox();
-      this.label5 = new WindowsControlLibrary.BaseControls.FenvitoLabel();
+      this.label5 = new WindowsControlLibrary.BaseControls.ZephirLabel();
       this.pbKugel = new System.Windows.Forms.PictureBox();
-      this.rbKugel = new WindowsControlLibrary.BaseControls.FenvitoRadioButton();
+      this.rbKugel = new WindowsControlLibrary.BaseControls.ZephirRadioButton();
       this.dtbQuaderC = new WindowsControlLibrary.SpecialControls.DecimalTextBox();
-      this.label3 = new WindowsControlLibrary.BaseControls.FenvitoLabel();
+      this.label3 = new WindowsControlLibrary.BaseControls.ZephirLabel();
       this.dtbQuaderB = new WindowsControlLibrary.SpecialControls.DecimalTextBox();
       this.dtbQuaderA = new WindowsControlLibrary.SpecialControls.DecimalTextBox();
-      this.label2 = new WindowsControlLibrary.BaseControls.FenvitoLabel();
-      this.label1 = new WindowsControlLibrary.BaseControls.FenvitoLabel();
-      this.rbQuader = new WindowsControlLibrary.BaseControls.FenvitoRadioButton();
+      this.label2 = new WindowsControlLibrary.BaseControls.ZephirLabel();
+      this.label1 = new WindowsControlLibrary.BaseControls.ZephirLabel();
+      this.rbQuader = new WindowsControlLibrary.BaseControls.ZephirRadioButton();
       this.pbQuader = new System.Windows.Forms.PictureBox();
       this.groupBox2 = new System.Windows.Forms.GroupBox();
       this.dtbVerschnitt = new WindowsControlLibrary.SpecialControls.DecimalTextBox();
-      this.label4 = new WindowsControlLibrary.BaseControls.FenvitoLabel();
+      this.label4 = new WindowsControlLibrary.BaseControls.ZephirLabel();
       this.groupBox3 = new System.Windows.Forms.GroupBox();
       this.dtbErgebnis = new WindowsControlLibrary.SpecialControls.DecimalTextBox();
-      this.label6 = new WindowsControlLibrary.BaseControls.FenvitoLabel();
+      this.label6 = new WindowsControlLibrary.BaseControls.ZephirLabel();
       this.buttonPanel.SuspendLayout();
       this.groupBox1.SuspendLayout();
       ((System.ComponentModel.ISupportInitialize)(this.pbKugel)).BeginInit();
@@ -558,5 +558,5 @@ protected override void Dispose( bool disposing )
 
     }// private void InitializeComponent()
 #endregion
-  }// public class VolumenDimensionenEingabeDialog : WindowsControlLibrary.Base.FenvitoDialog
+  }// public class VolumenDimensionenEingabeDialog : WindowsControlLibrary.Base.ZephirDialog
 }// namespace WindowsControlLibrary.SpecialControls.Einheiten

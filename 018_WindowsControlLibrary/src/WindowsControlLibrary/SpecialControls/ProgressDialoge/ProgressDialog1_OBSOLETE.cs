@@ -14,7 +14,7 @@ namespace WindowsControlLibrary.SpecialControls.ProgressDialoge;
 /// Dialog whose work runs on a background thread started on load; the setters can be called from
 /// that thread.
 /// </summary>
-public class ProgressDialog1_OBSOLETE : FenvitoBaseDialog, IProgressDialog1_OBSLETE
+public class ProgressDialog1_OBSOLETE : ZephirBaseDialog, IProgressDialog1_OBSLETE
 {
 	public delegate void CloseDialogDelegate(bool abrorted);
 	public delegate void HideMe_Delegate();
@@ -32,7 +32,7 @@ public class ProgressDialog1_OBSOLETE : FenvitoBaseDialog, IProgressDialog1_OBSL
 	private readonly System.ComponentModel.IContainer components;
 	private Button buAbbrechen;
 	private System.Drawing.Point p = new System.Drawing.Point(0, 0);
-	private FenvitoLabel label;
+	private ZephirLabel label;
 	public ProgressBar ProgressBar;
 
 	public event OnStartThread StartThread;
@@ -225,7 +225,7 @@ public class ProgressDialog1_OBSOLETE : FenvitoBaseDialog, IProgressDialog1_OBSL
 	private void InitializeComponent()
 	{
 		this.ProgressBar = new ProgressBar();
-		this.label = new WindowsControlLibrary.BaseControls.FenvitoLabel();
+		this.label = new WindowsControlLibrary.BaseControls.ZephirLabel();
 		this.buAbbrechen = new Button();
 		this.SuspendLayout();
 		this.ProgressBar.Anchor = ((AnchorStyles.Top | AnchorStyles.Left) | AnchorStyles.Right);

@@ -13,13 +13,13 @@ namespace WindowsControlLibrary.SpecialControls.ProgressDialoge;
 /// Synchronous dialog: members touch the controls directly, so they must be called on the UI
 /// thread.
 /// </summary>
-public class ProgressDialog3_OBSOLETE : FenvitoBaseDialog, IProgressDialog3_OBSOLETE
+public class ProgressDialog3_OBSOLETE : ZephirBaseDialog, IProgressDialog3_OBSOLETE
 {
 	private volatile bool aborted;
 	private readonly System.ComponentModel.IContainer components;
 	private Button buAbbrechen;
 	private bool CancelBtn = true;
-	private FenvitoLabel label;
+	private ZephirLabel label;
 	public ProgressBar ProgressBar;
 
 	public ProgressDialog3_OBSOLETE()
@@ -135,7 +135,7 @@ public class ProgressDialog3_OBSOLETE : FenvitoBaseDialog, IProgressDialog3_OBSO
 	private void InitializeComponent()
 	{
 		this.ProgressBar = new ProgressBar();
-		this.label = new WindowsControlLibrary.BaseControls.FenvitoLabel();
+		this.label = new WindowsControlLibrary.BaseControls.ZephirLabel();
 		this.buAbbrechen = new Button();
 		this.SuspendLayout();
 		this.ProgressBar.Anchor = AnchorStyles.Top;
