@@ -1,0 +1,79 @@
+using System;
+using System.ComponentModel;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace WindowsControlLibrary.Base
+{
+	/// <summary>
+	/// Basis aller modalen Dialoge (ZephirDialog, ZephirCustomButtonDlg, Such- und Fortschrittsdialoge).
+	/// Stellt den ToolTip kp, die im Designer gespeicherte Lage und Größe (FormLocation/FormSize) und den
+	/// Einstiegspunkt BenutzereinstellungenLaden bereit, der beim Laden des Dialogs aufgerufen wird.
+	/// </summary>
+	public class ZephirBaseDialog : Form
+	{
+		private IContainer components;
+
+		/// <summary>
+		/// ToolTip des Dialogs, z.B. für die Tastenkürzel der Schaltflächen.
+		/// </summary>
+		protected ToolTip kp;
+
+		public ZephirBaseDialog()
+		{
+			components = new Container();
+			kp = new ToolTip(components);
+			ShowInTaskbar = false;
+			StartPosition = FormStartPosition.CenterParent;
+		}
+
+		/// <summary>
+		/// Lage des Dialogs, wie der Designer sie speichert.
+		/// </summary>
+		[Browsable(true)]
+		public Point FormLocation
+		{
+			get { return Location; }
+			set { Location = value; }
+		}
+
+		/// <summary>
+		/// Äußere Größe des Dialogs, wie der Designer sie speichert.
+		/// </summary>
+		[Browsable(true)]
+		public Size FormSize
+		{
+			get { return Size; }
+			set { Size = value; }
+		}
+
+		/// <summary>
+		/// Gibt an, ob der Dialog mit OK bestätigt werden darf (ZephirDialog: der OK-Button ist sichtbar,
+		/// aktiv und nicht geschützt).
+		/// </summary>
+		protected virtual bool DialogResultOKAllowed => true;
+
+		/// <summary>
+		/// Wird beim Laden des Dialogs aufgerufen, um die letztgewählten Werte und die Anordnung wiederherzustellen.
+		/// Die Basisklasse enthält noch keine Implementierung.
+		/// </summary>
+		protected virtual void BenutzereinstellungenLaden()
+		{
+		}
+
+		protected override void OnLoad(EventArgs e)
+		{
+			// Im Designer gibt es keine Benutzereinstellungen.
+			if (!DesignMode)
+				BenutzereinstellungenLaden();
+			base.OnLoad(e);
+		}
+
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing && components != null)
+				components.Dispose();
+			base.Dispose(disposing);
+		}
+	}
+}
