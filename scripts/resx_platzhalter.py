@@ -1,0 +1,76 @@
+#!/usr/bin/env python3
+# Erzeugt .resx-Dateien mit leeren Platzhalterbildern (transparentes 16x16-PNG) und -symbolen (16x16-ICO)
+# fuer jede Klasse in 018/021, die ueber ComponentResourceManager/ResourceManager(typeof(X)) Bilder oder Symbole
+# liest, sowie Forms/Properties/Resources.resx. Texte (GetString) bekommen keinen Eintrag (sie liefern null).
+# Schreibt die EmbeddedResource-Liste (mit LogicalName <Namespace>.<Klasse>.resources) nach Programm/Ressourcen.props.
+import base64, os, re, struct, zlib, glob, sys
+root = os.path.dirname(os.path.dirname(os.path.abspath(__file__)))
+
+def png(w=16, h=16):
+    roh = b''.join(b'\x00' + b'\x00\x00\x00\x00' * w for _ in range(h))
+    def chunk(t, d):
+        return struct.pack('>I', len(d)) + t + d + struct.pack('>I', zlib.crc32(t + d) & 0xffffffff)
+    return b'\x89PNG\r\n\x1a\n' + chunk(b'IHDR', struct.pack('>IIBBBBB', w, h, 8, 6, 0, 0, 0)) + \
+        chunk(b'IDAT', zlib.compress(roh)) + chunk(b'IEND', b'')
+
+def ico(w=16, h=16):
+    xor = b'\x00\x00\x00\x00' * w * h
+    andmask = b'\xff\xff\x00\x00' * h  # 16 px = 2 Bytes, auf 4 Bytes aufgefuellt; alles transparent
+    bih = struct.pack('<IiiHHIIiiII', 40, w, h * 2, 1, 32, 0, len(xor) + len(andmask), 0, 0, 0, 0)
+    bild = bih + xor + andmask
+    return struct.pack('<HHH', 0, 1, 1) + struct.pack('<BBBBHHII', w, h, 0, 0, 1, 32, len(bild), 22) + bild
+
+PNG = base64.b64encode(png()).decode()
+ICO = base64.b64encode(ico()).decode()
+KOPF = '''<?xml version="1.0" encoding="utf-8"?>
+<root>
+  <resheader name="resmimetype"><value>text/microsoft-resx</value></resheader>
+  <resheader name="version"><value>2.0</value></resheader>
+  <resheader name="reader"><value>System.Resources.ResXResourceReader, System.Windows.Forms, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b77a5c561934e089</value></resheader>
+  <resheader name="writer"><value>System.Resources.ResXResourceWriter, System.Windows.Forms, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b77a5c561934e089</value></resheader>
+'''
+def eintrag(name, art):
+    typ, daten = ('System.Drawing.Icon, System.Drawing', ICO) if art == 'Icon' else ('System.Drawing.Bitmap, System.Drawing', PNG)
+    return f'''  <data name="{name}" type="{typ}, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a" mimetype="application/x-microsoft.net.object.bytearray.base64">
+    <value>{daten}</value>
+  </data>
+'''
+def resx(pfad, eintraege):
+    with open(pfad, 'w', encoding='utf-8') as f:
+        f.write(KOPF + ''.join(eintrag(n, a) for n, a in sorted(eintraege.items())) + '</root>\n')
+
+aufruf = re.compile(r'\(\s*\(?\s*(?:System\.Drawing\.|System\.Windows\.Forms\.)?(Image|Icon|Bitmap|ImageListStreamer)\s*\)\s*\(?\s*(\w+)\.GetObject\(\s*"([^"]+)"')
+items = []
+for datei in sorted(glob.glob(os.path.join(root, '01[8]_*/src/**/*.cs'), recursive=True) + glob.glob(os.path.join(root, '021_*/src/**/*.cs'), recursive=True)):
+    s = open(datei, encoding='utf-8-sig', errors='replace').read()
+    m = re.search(r'ResourceManager\(\s*typeof\(\s*([\w.]+)\s*\)', s)
+    if not m:
+        continue
+    klasse = m.group(1).split('.')[-1]
+    ns = re.search(r'^\s*namespace\s+([\w.]+)', s, re.M)
+    if not ns or not re.search(r'\b(class|struct)\s+' + klasse + r'\b', s):
+        continue
+    eintraege = {k: ('Icon' if t == 'Icon' else 'Image') for t, _, k in aufruf.findall(s) if t != 'ImageListStreamer'}
+    ziel = os.path.join(os.path.dirname(datei), klasse + '.resx')
+    resx(ziel, eintraege)
+    items.append((os.path.relpath(ziel, os.path.join(root, 'Programm')), f'{ns.group(1)}.{klasse}.resources'))
+
+# Forms.Properties.Resources
+namen = set()
+for datei in glob.glob(os.path.join(root, '0*/src/**/*.cs'), recursive=True):
+    namen |= set(re.findall(r'Forms\.Properties\.Resources\.(\w+)', open(datei, encoding='utf-8', errors='replace').read()))
+    if 'using Forms.Properties;' in open(datei, encoding='utf-8', errors='replace').read():
+        namen |= set(re.findall(r'(?<![\w.])Resources\.(\w+)', open(datei, encoding='utf-8', errors='replace').read()))
+namen.discard('ResourceManager'); namen.discard('Culture')
+ziel = os.path.join(root, '018_WindowsControlLibrary/src/Forms/Properties/Resources.resx')
+os.makedirs(os.path.dirname(ziel), exist_ok=True)
+eintraege = {n: 'Image' for n in namen}
+eintraege['ZephirIcon'] = 'Icon'
+resx(ziel, eintraege)
+items.append((os.path.relpath(ziel, os.path.join(root, 'Programm')), 'Forms.Properties.Resources.resources'))
+with open(os.path.join(root, 'Programm/Ressourcen.props'), 'w', encoding='utf-8') as f:
+    f.write('<Project>\n  <!-- erzeugt von scripts/resx_platzhalter.py -->\n  <ItemGroup>\n')
+    for pfad, name in items:
+        f.write(f'    <EmbeddedResource Include="{pfad}" LogicalName="{name}" />\n')
+    f.write('  </ItemGroup>\n</Project>\n')
+print(len(items), 'resx;', 'Forms.Properties.Resources:', sorted(namen))
