@@ -1,0 +1,24 @@
+using Microsoft.Win32;
+
+namespace WindowsControlLibrary.Mandanten
+{
+    /// <summary>
+    /// Zugang zur Mandantendatenbank (Benutzer und Kennwort des Clients). Die Werte stehen in den
+    /// Einstellungen (HKCU\SOFTWARE\Valnefen\ZEPHIR, Werte "User" und "Password"); ohne Eintrag gilt
+    /// der Benutzer MandantenServerHelper.MANDANTEN_USER mit leerem Kennwort.
+    /// </summary>
+    internal static class ZugangsDaten
+    {
+        private const string RegistryPfad = @"SOFTWARE\Valnefen\ZEPHIR";
+
+        public static (string User, string Pass) Reticulum()
+        {
+            using (RegistryKey rk = Registry.CurrentUser.OpenSubKey(RegistryPfad))
+            {
+                string user = rk?.GetValue("User")?.ToString();
+                string pass = rk?.GetValue("Password")?.ToString();
+                return (string.IsNullOrEmpty(user) ? MandantenServerHelper.MANDANTEN_USER : user, pass ?? "");
+            }
+        }
+    }
+}

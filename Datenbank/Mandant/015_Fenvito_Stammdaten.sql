@@ -1,0 +1,94 @@
+-- Mandantendatenbank, Teil 015_Fenvito: Stammdaten, laufende Nummern, Sprachtexte und Änderungsverlauf.
+-- Ergänzt 015_Fenvito.sql (Anmeldung, Benutzer, Mandant); legt nur Tabellen an, die dort fehlen.
+-- Spaltentypen nach den Namensvorsilben (a… Text, b… Schalter, fp… Dezimal, date… Datum/Zeit, e… Aufzählung, …ID Zahl).
+
+CREATE TABLE IF NOT EXISTS laufendenummern (
+  aBez VARCHAR(100) NOT NULL PRIMARY KEY,
+  aBeschreibung VARCHAR(255) NOT NULL DEFAULT '',
+  aWert VARCHAR(100) NOT NULL DEFAULT '1',
+  bAlpha TINYINT(1) NOT NULL DEFAULT 0,
+  bAllowAlpha TINYINT(1) NOT NULL DEFAULT 0,
+  maxLen INT NOT NULL DEFAULT 20,
+  eKategorie INT NOT NULL DEFAULT 0,
+  NummernIndex INT NOT NULL DEFAULT 0
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS belegnummern_pool (
+  Belegnummer VARCHAR(100) NOT NULL,
+  Belegtyp INT NOT NULL,
+  Jahr INT NULL,
+  DateAusgang DATETIME NULL,
+  PRIMARY KEY (Belegtyp, Belegnummer)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS waehrung (
+  WaehrungID INT NOT NULL PRIMARY KEY,
+  aWaehrung VARCHAR(100) NOT NULL DEFAULT '',
+  aKuerzel VARCHAR(10) NOT NULL DEFAULT '',
+  fpKurs DECIMAL(18,6) NOT NULL DEFAULT 1,
+  Nachkommastellen INT NOT NULL DEFAULT 2,
+  aWKZ VARCHAR(10) NOT NULL DEFAULT '',
+  dateRefDatum DATETIME NULL,
+  dateAktDatum DATETIME NULL
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS history (
+  HistoryID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  eHistoryModul INT NOT NULL,
+  DatensatzID INT NULL,
+  eStatus INT NOT NULL,
+  aFeld VARCHAR(255) NOT NULL DEFAULT '',
+  aWert TEXT NULL,
+  dateZeit DATETIME NOT NULL,
+  UserID INT NOT NULL,
+  KEY (eHistoryModul, DatensatzID)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS bank (
+  BankID INT NOT NULL PRIMARY KEY,
+  AnschriftID INT NULL,
+  BBID INT NULL,
+  aBankName VARCHAR(255) NOT NULL DEFAULT '',
+  aBLZ VARCHAR(20) NOT NULL DEFAULT '',
+  aSWIFT VARCHAR(20) NOT NULL DEFAULT '',
+  aEmail VARCHAR(255) NOT NULL DEFAULT '',
+  aNotizen TEXT NULL,
+  aFax VARCHAR(50) NOT NULL DEFAULT '',
+  aWeb VARCHAR(255) NOT NULL DEFAULT '',
+  aVorwahl VARCHAR(20) NOT NULL DEFAULT '',
+  aTelefon VARCHAR(50) NOT NULL DEFAULT '',
+  aAnsprechpartner VARCHAR(255) NOT NULL DEFAULT ''
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS stringkey (
+  StringKeyID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  aKey VARCHAR(255) NOT NULL,
+  MaxPixelBreite INT NOT NULL DEFAULT 100000,
+  Version INT NOT NULL DEFAULT 1,
+  hCRC32 INT UNSIGNED NULL,
+  ZpAv_Version VARCHAR(20) NULL,
+  UNIQUE KEY (aKey)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4 COLLATE=utf8mb4_bin;
+
+CREATE TABLE IF NOT EXISTS sprachstring (
+  SprachStringID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  StringKeyID INT NOT NULL,
+  MandantenspracheID INT NOT NULL,
+  aText TEXT NULL,
+  aTextupdate TEXT NULL,
+  aComment VARCHAR(255) NULL,
+  hCRC32 INT UNSIGNED NULL,
+  UNIQUE KEY (StringKeyID, MandantenspracheID)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS stringkeysourcefiles (
+  FileID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  Filepath VARCHAR(255) NOT NULL,
+  UNIQUE KEY (Filepath)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS sprachstringfile (
+  StringKeyID INT NOT NULL,
+  FileID INT NOT NULL,
+  PRIMARY KEY (StringKeyID, FileID)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
