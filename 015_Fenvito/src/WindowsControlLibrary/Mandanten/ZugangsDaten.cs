@@ -5,11 +5,12 @@ namespace WindowsControlLibrary.Mandanten
     /// <summary>
     /// Zugang zur Mandantendatenbank (Benutzer und Kennwort des Clients). Die Werte stehen in den
     /// Einstellungen (HKCU\SOFTWARE\Valnefen\ZEPHIR, Werte "User" und "Password"); ohne Eintrag gilt
-    /// der Benutzer MandantenServerHelper.MANDANTEN_USER mit leerem Kennwort.
+    /// der Benutzer "client" (MandantenServerHelper.MANDANTEN_USER) mit leerem Kennwort.
     /// </summary>
     internal static class ZugangsDaten
     {
         private const string RegistryPfad = @"SOFTWARE\Valnefen\ZEPHIR";
+        private const string StandardUser = "client";
 
         public static (string User, string Pass) Reticulum()
         {
@@ -17,7 +18,7 @@ namespace WindowsControlLibrary.Mandanten
             {
                 string user = rk?.GetValue("User")?.ToString();
                 string pass = rk?.GetValue("Password")?.ToString();
-                return (string.IsNullOrEmpty(user) ? MandantenServerHelper.MANDANTEN_USER : user, pass ?? "");
+                return (string.IsNullOrEmpty(user) ? StandardUser : user, pass ?? "");
             }
         }
     }
