@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.BugReporterDialoge;
-using WindowsControlLibrary.Dialoge;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Misc;
 

@@ -1,6 +1,5 @@
 using DatabaseLibrary;
 using Daten;
-using Daten.Base.Mandanten;
 using Daten.Services;
 using System;
 using System.Collections.Generic;

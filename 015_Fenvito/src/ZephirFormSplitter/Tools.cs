@@ -6,7 +6,6 @@ namespace ZephirFormSplitter {
     using System.Windows.Forms;
     using DatabaseLibrary;
     using DatabaseLibrary.Base;
-    using WaWi.Kern.Kern.Base;
     using WindowsControlLibrary.Base;
     using WindowsControlLibrary.Benutzerverwaltung;
     using WindowsControlLibrary.Misc;

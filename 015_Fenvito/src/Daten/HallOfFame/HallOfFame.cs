@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using WindowsControlLibrary.Globalization;
-using WindowsControlLibrary.Forms.Base;
 
 namespace Daten.HallOfFame
 {

@@ -9,13 +9,11 @@ using System.Net.NetworkInformation;
 using System.Threading;
 using System.Collections.Generic;
 using WindowsControlLibrary.Base;
-using WindowsControlLibrary.Forms.Messages;
 using WindowsControlLibrary.Misc;
 using SyneLin;
 using CallaTia;
 using WindowsControlLibrary.Globalization;
 using System.Text;
-using WindowsControlLibrary.Forms.Base;
 
 namespace Daten.Services
 {

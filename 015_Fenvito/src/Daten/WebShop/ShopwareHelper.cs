@@ -3,7 +3,6 @@ using System;
 using DatabaseLibrary;
 using Daten.Basis;
 using Daten._Interfaces.Wawi;
-using Valnefen.HttpSupport.Base;
 
 namespace Daten.WebShop {
    public class ShopwareHelper {

@@ -6,14 +6,6 @@ using DatabaseLibrary.Columns;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Belege;
 
-using WindowsControlLibrary.Artikel;
-using WindowsControlLibrary.Buchhaltung;
-using WindowsControlLibrary.Personen;
-using WindowsControlLibrary.Controls;
-using WindowsControlLibrary.Controls.Suche;
-using WindowsControlLibrary.Formulare.Basis;
-using WindowsControlLibrary.Import;
-using WindowsControlLibrary.SQL.DB;
 using Microsoft.Win32;
 
 namespace WindowsControlLibrary.Benutzerverwaltung {

@@ -25,17 +25,11 @@ using System.Windows.Forms;
 using WindowsControlLibrary.AnschriftControls;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Belege;
-using WindowsControlLibrary.Escher;
 using WindowsControlLibrary.Globalization;
-using WindowsControlLibrary.Identitaetsprojekt;
 using WindowsControlLibrary.Interfaces;
-using WindowsControlLibrary.Inventuren;
-using WindowsControlLibrary.Kasse;
 using WindowsControlLibrary.LaufendeNummern;
-using WindowsControlLibrary.Literale;
 using WindowsControlLibrary.Mandanten;
 using WindowsControlLibrary.Misc;
-using WindowsControlLibrary.Nachschlageassistent;
 using WindowsControlLibrary.ZephirEinrichtung;
 using CallaTia.Basis;
 

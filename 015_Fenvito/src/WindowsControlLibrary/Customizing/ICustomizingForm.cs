@@ -1,4 +1,3 @@
-using WindowsControlLibrary.DataView;
 using DatabaseLibrary;
 
 namespace WindowsControlLibrary.Customizing

@@ -2,7 +2,6 @@ using System;
 using Daten;
 using DatabaseLibrary;
 using DatabaseLibrary.Misc;
-using WindowsControlLibrary.Base.Steuerung;
 using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Interfaces;

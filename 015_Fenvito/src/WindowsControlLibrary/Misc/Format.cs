@@ -5,7 +5,6 @@ using DatabaseLibrary;
 
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Globalization;
-using WindowsControlLibrary.Objektprovider;
 using WindowsControlLibrary.SpecialControls.Einheiten;
 using WindowsControlLibrary.Währungen;
 using WindowsControlLibrary.ZephirEinrichtung;

@@ -1,5 +1,4 @@
 using Basics.BaseEnvironment;
-using WindowsControlLibrary.SilbeModule.EditorModul;
 using WindowsControlLibrary.Base.Helper;
 using WindowsControlLibrary.SpecialControls;
 using WindowsControlLibrary.ZephirEinrichtung;

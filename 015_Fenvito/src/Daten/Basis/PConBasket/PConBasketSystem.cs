@@ -1,6 +1,5 @@
 using System;
 using WindowsControlLibrary.Base;
-using WindowsControlLibrary.Extensions;
 using WindowsControlLibrary.Globalization;
 
 namespace Daten.Basis.PConBasket

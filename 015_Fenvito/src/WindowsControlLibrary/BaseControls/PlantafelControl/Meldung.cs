@@ -1,10 +1,8 @@
 using DatabaseLibrary.Classes;
 using System.Collections.Generic;
 using System.Linq;
-using WindowsControlLibrary.BaseControls.PlantafelControl.Scripting;
 using static WindowsControlLibrary.BaseControls.PlantafelControl.PlantafelDimensionEinstellungen;
 using Tools;
-using WindowsControlLibrary.Dialoge;
 
 namespace WindowsControlLibrary.BaseControls.PlantafelControl {
     /// <summary>

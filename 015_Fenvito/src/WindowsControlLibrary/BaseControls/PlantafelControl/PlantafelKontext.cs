@@ -4,8 +4,6 @@ using System.Data;
 using System.Linq;
 using System.Threading;
 using WindowsControlLibrary.Base;
-using WindowsControlLibrary.Base.Attributes;
-using WindowsControlLibrary.DataComponents.QuerySupport;
 using static WindowsControlLibrary.BaseControls.PlantafelControl.PlantafelTools;
 using Timer = System.Threading.Timer;
 

@@ -6,8 +6,6 @@ using System.Drawing;
 using DatabaseLibrary.Tools;
 using DatabaseLibrary;
 using WindowsControlLibrary.Base;
-using WindowsControlLibrary.JTControls;
-using WindowsControlLibrary.Extensions;
 
 #nullable enable
 

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Globalization;
 using System.Linq;
-using WindowsControlLibrary.Application;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Misc;
 

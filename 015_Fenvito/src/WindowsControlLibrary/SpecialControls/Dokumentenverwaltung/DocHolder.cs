@@ -2,10 +2,8 @@ using System;
 using System.Windows.Forms;
 
 using WindowsControlLibrary.Base;
-using WindowsControlLibrary.Dokumentenverwaltung;
 using WindowsControlLibrary.Globalization;
 
-using WindowsControlLibrary.SpecialControls.Tables;
 using DatabaseLibrary;
 using WindowsControlLibrary.SpecialControls.Einheiten;
 using WindowsControlLibrary;

@@ -5,9 +5,7 @@ using System.Linq;
 
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Belege;
-using WindowsControlLibrary.Basisdialoge;
 using WindowsControlLibrary.Benutzerverwaltung;
-using WindowsControlLibrary.Datenbank;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Misc;
 using WindowsControlLibrary.Änderungsverfolgung;

@@ -10,8 +10,6 @@ using DatabaseLibrary;
 using System.Data.SqlClient;
 using System.Data.Odbc;
 using DatabaseLibrary.Base;
-using WindowsControlLibrary.Projektsystem;
-using WindowsControlLibrary.Temp;
 
 namespace WindowsControlLibrary.SpecialControls.Einheiten
     {

@@ -1,6 +1,5 @@
 using System;
 using WindowsControlLibrary.SpecialControls.Einheiten;
-using WindowsControlLibrary.Temp;
 
 namespace WindowsControlLibrary.SpecialControls.Einheiten
     {

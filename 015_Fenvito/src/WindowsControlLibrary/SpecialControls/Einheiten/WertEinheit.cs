@@ -3,7 +3,6 @@ using DatabaseLibrary;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Globalization;
 
-using WindowsControlLibrary.SpecialControls.Tables;
 using WindowsControlLibrary.ZephirEinrichtung;
 using WindowsControlLibrary;
 
