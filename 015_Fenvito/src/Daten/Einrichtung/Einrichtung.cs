@@ -6,7 +6,7 @@ namespace Daten.Einrichtung
 {
     public interface IProfilAuswahlFormView
     {
-        List<IProfil> Profile { get; set; }
+        List<IProfilAuswahlItem> Profile { get; set; }
     }
 
     /// <summary>
