@@ -1,3 +1,4 @@
+using DatabaseLibrary;
 using Microsoft.Win32;
 
 namespace WindowsControlLibrary.Mandanten
@@ -9,14 +10,13 @@ namespace WindowsControlLibrary.Mandanten
     /// </summary>
     internal static class ZugangsDaten
     {
-        private const string RegistryPfad = @"SOFTWARE\Valnefen\ZEPHIR";
         private const string StandardUser = "client";
 
         public static (string User, string Pass) Reticulum()
         {
-            using (RegistryKey rk = Registry.CurrentUser.OpenSubKey(RegistryPfad))
+            using (RegistryKey rk = Registry.CurrentUser.OpenSubKey(DbConnectionRaw.RK_BASE))
             {
-                string user = rk?.GetValue("User")?.ToString();
+                string user = rk?.GetValue(DbConnectionRaw.RK_USER)?.ToString();
                 string pass = rk?.GetValue("Password")?.ToString();
                 return (string.IsNullOrEmpty(user) ? StandardUser : user, pass ?? "");
             }
