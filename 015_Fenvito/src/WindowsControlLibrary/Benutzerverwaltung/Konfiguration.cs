@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
-using DatabaseLibrary.Columns;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Belege;
 

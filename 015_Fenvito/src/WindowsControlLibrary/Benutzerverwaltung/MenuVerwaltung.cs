@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using WindowsControlLibrary.Base;
 using DatabaseLibrary;
 using System.Collections;
-using DatabaseLibrary.Columns;
 
 namespace WindowsControlLibrary.Benutzerverwaltung {
 

@@ -10,7 +10,7 @@ using System.Text;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Base.Helper;
 using WindowsControlLibrary.Benutzerverwaltung;
-using WindowsControlLibrary.Dal;
+using DatabaseLibrary.Dal;
 using WindowsControlLibrary.Mandanten;
 using WindowsControlLibrary.Misc;
 using WindowsControlLibrary.ZephirEinrichtung;

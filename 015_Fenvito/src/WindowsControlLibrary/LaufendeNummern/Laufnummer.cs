@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.Data;
 using DatabaseLibrary;
-using MC = WindowsControlLibrary.Dal;
+using MC = DatabaseLibrary.Dal;
 using WindowsControlLibrary.Globalization;
 
 namespace WindowsControlLibrary.LaufendeNummern

@@ -1,6 +1,4 @@
 using System;
-using Basics.Attributes;
-using Basics.Enums;
 
 // ReSharper disable once CheckNamespace
 namespace WindowsControlLibrary.Misc

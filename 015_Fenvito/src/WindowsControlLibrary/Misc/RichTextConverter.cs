@@ -1,4 +1,3 @@
-using Basics.BaseEnvironment;
 using WindowsControlLibrary.Base.Helper;
 using WindowsControlLibrary.SpecialControls;
 using WindowsControlLibrary.ZephirEinrichtung;
