@@ -2,18 +2,9 @@ using System;
 using System.Windows.Forms;
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
-using DatabaseLibrary.Columns;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Belege;
 
-using WindowsControlLibrary.Artikel;
-using WindowsControlLibrary.Buchhaltung;
-using WindowsControlLibrary.Personen;
-using WindowsControlLibrary.Controls;
-using WindowsControlLibrary.Controls.Suche;
-using WindowsControlLibrary.Formulare.Basis;
-using WindowsControlLibrary.Import;
-using WindowsControlLibrary.SQL.DB;
 using Microsoft.Win32;
 
 namespace WindowsControlLibrary.Benutzerverwaltung {
