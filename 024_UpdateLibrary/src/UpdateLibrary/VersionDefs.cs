@@ -110,7 +110,7 @@ namespace UpdateLibrary
 
 	public enum StatusTag
 	{
-		None = 0, Checked = 1, Equal = 2, Not_Equal = 3, Add = 4, Drop = 5, Modify = 6, Ren_Mdfy = 7, Rename = 8, Updated = 9, Ignore = 10
+		None = 0, Checked = 1, Equal = 2, Not_Equal = 3, Add = 4, Drop = 5, Modify = 6, Ren_Mdfy = 7, Rename = 8, Updated = 9, Ignore = 10, Cstm = 11
 	}
 
 	/// <summary>

@@ -1,0 +1,15 @@
+#!/bin/bash
+# Setzt aus dem mitgelieferten Mandanten-Schema (Datenbank/Mandant/*.sql) die Datei
+# empty_<version>.dump.sql zusammen, die DatenbankManager.ErstelleMandanten ausfuehrt.
+# Aufruf: scripts/mandant-dump.sh ZIELDATEI VERSION   (ZIELDATEI z.B. <DatenbankOrdner>/<Paket>/empty_1-0-0.dump.sql)
+set -e
+cd "$(dirname "$0")/.."
+ziel="$1"; version="$2"
+mkdir -p "$(dirname "$ziel")"
+{
+  echo "-- TYPE=DUMP"
+  echo "-- PARTS=DUMP_STRUCTURE|DUMP_DATA"
+  echo "-- DB-VERSION=$version"
+  echo "-- SOURCE=\"127.0.0.1\";\"3306\";\"MYSQL\";\"empty\";\"empty\";\"\""
+  for f in Datenbank/Mandant/*.sql; do cat "$f"; echo; done
+} > "$ziel"
