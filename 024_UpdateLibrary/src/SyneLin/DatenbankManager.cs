@@ -757,7 +757,7 @@ namespace SyneLin
                 if (MeQuelle.Schnittstelle != DB_INTERFACE.MYSQL)
                     throw new Exception("Das Datenbankinterface '" + MeQuelle.Schnittstelle + "' wird noch nicht unterstützt.");
 
-                var exePath = Path.Combine(mandantenListe.AdminEinstellungen.BinaryOrdner, "mysqldump.exe");
+                var exePath = UpdHelper.LadeProgrammPfad(mandantenListe.AdminEinstellungen.BinaryOrdner, "mysqldump.exe");
 
                 if (!File.Exists(exePath))
                     throw new Exception($"Die Datei '{exePath}' konnte nicht gefunden werden. Bitte überprüfen sie die Voreinstellungen.");
@@ -983,7 +983,7 @@ namespace SyneLin
                 if (MeZiel.Schnittstelle != DB_INTERFACE.MYSQL)
                     throw new Exception("Das Datenbankinterface '" + MeZiel.Schnittstelle + "' wird noch nicht unterstützt.");
 
-                var exePath = Path.Combine(mandantenListe.AdminEinstellungen.BinaryOrdner, "mysql.exe");
+                var exePath = UpdHelper.LadeProgrammPfad(mandantenListe.AdminEinstellungen.BinaryOrdner, "mysql.exe");
 
                 if (!File.Exists(exePath))
                     throw new Exception($"Die Datei '{exePath}' konnte nicht gefunden werden,\nbitte überprüfen sie die Voreinstellungen.");

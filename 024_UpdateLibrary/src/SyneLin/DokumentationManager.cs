@@ -1,5 +1,4 @@
 using Daten;
-using Daten.Telefonkonferenzen;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -16,25 +15,12 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using OSW.ComsodeScreenCapture;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Benutzerverwaltung;
-using WindowsControlLibrary.DataRepositories;
 using WindowsControlLibrary.Globalization;
-using WindowsControlLibrary.Logging;
-using WindowsControlLibrary.Python;
-using WindowsControlLibrary.UserControls;
-using SyneLin.Formulare.Startbildschirm;
 using Tools;
-using Tools.Database;
-using Tools.Security;
-using Daten.Universell;
 using Exception = System.Exception;
 using Task = System.Threading.Tasks.Task;
-using WindowsControlLibrary.Support;
-using SyneLin.Formulare.Grundservices.FenvitoUpdate;
-using WindowsControlLibrary.Base.Formulare;
-using Tools.VersionHandling;
 
 namespace SyneLin
 {

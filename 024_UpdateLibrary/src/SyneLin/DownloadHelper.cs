@@ -5,19 +5,15 @@ using System.Text;
 using System.Data;
 
 using Tools;
-using Tools.Database;
-using Tools.Security;
 
 using Daten;
 
-using Tools.Security.Extension;
 using System.IO;
 
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Misc;
 using System.Threading;
 using WindowsControlLibrary.Base;
-using Tools.Utilities.ExtensionMethods;
 
 namespace SyneLin
 {

@@ -4,7 +4,7 @@ using Daten.Basis;
 using Daten.Services;
 using FormularModul;
 using FormularModul.CRXI_R2;
-using FormularModul.Formularmasken;
+using static FormularModul.Formularmasken;
 using Mehrsprachigkeit;
 using Tools;
 using System;

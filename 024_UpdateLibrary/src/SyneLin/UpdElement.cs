@@ -3,18 +3,14 @@ using System.Linq;
 using System.Data;
 
 using Tools;
-using Tools.Database;
-using Tools.Security;
 
 using Daten;
 
-using Tools.Security.Extension;
 
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Misc;
 using WindowsControlLibrary.Base;
 using System.Web;
-using Tools.Utilities.ExtensionMethods;
 using System.Text.RegularExpressions;
 
 namespace SyneLin

@@ -4,7 +4,6 @@ using System.Data;
 using DatabaseLibrary;
 using System.Windows.Forms;
 using System.IO;
-using WindowsControlLibrary.Dal;
 
 using Fenvito.Dal.Schema;
 

@@ -13,7 +13,8 @@ namespace SyneLin
 	/// <summary>
 	/// Zugriff auf den Update-Server: Ordner auflisten (Verzeichnisliste mit Zeitstempel, wie sie
 	/// stubs/UpdateServer liefert), Dateien laden. Die Adressen der Pakete im Code werden auf den
-	/// Server aus der Einstellung HKCU\SOFTWARE\Valnefen\DB_Update "UpdateServer" umgelenkt.
+	/// Server aus der Einstellung HKCU\SOFTWARE\Valnefen\DB_Update "UpdateServer" umgelenkt;
+	/// die Pfade von mysql/mysqldump stehen im selben Schlüssel.
 	/// </summary>
 	public static class UpdHelper
 	{
@@ -44,6 +45,13 @@ namespace SyneLin
 		/// Ob diese Station Pakete des Test-Kanals abrufen darf (Einstellung "TestKanalZugriff" = 1).
 		/// </summary>
 		public static bool TestKanalZugriff => Einstellung("TestKanalZugriff", "0") == "1";
+
+		/// <summary>
+		/// Pfad eines Datenbank-Werkzeugs (mysql.exe, mysqldump.exe): die Einstellung gleichen Namens
+		/// (z.B. /usr/bin/mysql), sonst die Datei im Ordner BinaryOrdner.
+		/// </summary>
+		public static string LadeProgrammPfad(string BinaryOrdner, string Programm)
+			=> Einstellung(Programm, Path.Combine(BinaryOrdner, Programm));
 
 		/// <summary>
 		/// Lenkt die Platzhalter-Adressen des Codes auf den eingestellten Server um.
