@@ -1,4 +1,3 @@
-using ConsoleApp_OAuth2;
 using Newtonsoft.Json.Linq;
 using Shopware_6.Data.Base;
 using Shopware_6.Data.Interfaces;

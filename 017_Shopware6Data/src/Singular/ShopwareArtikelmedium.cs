@@ -1,4 +1,3 @@
-using Valnefen.CS.Extensions;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Shopware_6.Base;

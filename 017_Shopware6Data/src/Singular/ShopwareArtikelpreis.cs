@@ -1,15 +1,9 @@
-using Valnefen.CS.Extensions;
-using Valnefen.HttpSupport;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Shopware_6.Base;
 using Shopware_6.Data.Base;
-using Shopware_6.Data.Extensions;
 using Shopware_6.Data.Filter;
 using Shopware_6.Data.Plural;
-using Shopware_6.Data.Singular.Base;
-using Shopware_6.Data.Singular.Base.Interfaces;
-using Shopware_6.Data.Singular.Base.Typen;
 using Shopware_6.Json;
 using System;
 using System.IO;

@@ -1,11 +1,9 @@
-using Valnefen.HttpSupport.HttpHelperSupport;
 using Newtonsoft.Json;
 using Shopware_6.Base;
 using Shopware_6.Data.Base;
 using Shopware_6.Data.Filter;
 using Shopware_6.Data.Interfaces;
 using Shopware_6.Data.Plural;
-using Shopware_6.Extensions;
 using Shopware_6.Json;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,3 @@
-using Valnefen.HttpSupport.Base;
-using Valnefen.HttpSupport.HttpHelperSupport;
 using Newtonsoft.Json;
 using Shopware_6.Base;
 using Shopware_6.Data.Base;

@@ -1,5 +1,3 @@
-using Valnefen.HttpSupport.Base;
-using Valnefen.HttpSupport.HttpHelperSupport;
 using Newtonsoft.Json;
 using Shopware_6.Base;
 using Shopware_6.Data.Base;
@@ -99,7 +97,7 @@ namespace Shopware_6.Data.Singular
             ShopwareHersteller pm = new ShopwareHersteller()
             {
                 Name = Name,
-                SpracheId = Valnefen.HttpSupport.Base.GuidHelper.FromHexString(HttpHelper.SwLanguageIdx)
+                SpracheId = Guid.Parse(HttpHelper.SwLanguageIdx)
             };
 
             // If, AutoSave...

@@ -1,4 +1,3 @@
-using Valnefen.DataSupport;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Shopware_6.Base;
@@ -38,7 +37,7 @@ namespace Shopware_6.Data.Singular
         public Guid? ParentId;
 
         [JsonProperty("translated")]
-        internal ShopwareTranslateD? Translated;
+        internal ShopwareProdukteinheit.ShopwareTranslateD? Translated;
 
         [JsonProperty("products")]
         public JArray? Products;

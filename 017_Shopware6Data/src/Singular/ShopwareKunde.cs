@@ -1,5 +1,3 @@
-using Valnefen.BaseSupport;
-using Valnefen.CurrencySupport;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Shopware_6.Base;

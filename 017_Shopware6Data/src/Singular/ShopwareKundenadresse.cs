@@ -1,5 +1,3 @@
-using Valnefen.BaseSupport;
-using Valnefen.CurrencySupport;
 using Newtonsoft.Json;
 using Shopware_6.Base;
 using Shopware_6.Data.Base;

@@ -1,10 +1,5 @@
-using Valnefen.BaseSupport;
-using Valnefen.CurrencySupport;
-using Valnefen.DataSupport;
-using Valnefen.HttpSupport;
 using Newtonsoft.Json;
 using Shopware_6.Base;
-using Shopware_6.Base.Filter;
 using Shopware_6.Data.Base;
 using Shopware_6.Data.Interfaces;
 using Shopware_6.Json;

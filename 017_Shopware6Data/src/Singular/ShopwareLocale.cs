@@ -1,4 +1,3 @@
-using Valnefen.CurrencySupport;
 using Newtonsoft.Json;
 using Shopware_6.Data.Base;
 

@@ -6,7 +6,6 @@ using System.Collections.ObjectModel;
 using System.Net.Http;
 using System.Runtime.ExceptionServices;
 using System.Threading.Tasks;
-using API.Webshop.Steuerung;
 using Shopware_6.Data.Interfaces;
 
 
@@ -63,10 +62,10 @@ namespace Shopware_6.Base
             return result;
         }
 
-        public static T Load<T>(Guid ObjectId) where T : class, IObjectLoaderSupport, new()
+        public static T Load<T>(Guid ID) where T : class, IObjectLoaderSupport, new()
         {
             var HttpClientWrapper = HttpHelper.GetHttpClientWrapperJson();
-            var result = AdminApi_Loader.Load<T>(HttpClientWrapper.HttpClient, GuidHelper.ToHexString(ObjectId));
+            var result = AdminApi_Loader.Load<T>(HttpClientWrapper.HttpClient, GuidHelper.ToHexString(ID));
 
             // Rückgabe
             HttpHelper.ReturnHttpClientWrapperJson(HttpClientWrapper);

@@ -1,9 +1,8 @@
-using Zennelio.Standart.IO;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using Shopware_6.Data.Base;
 using Shopware_6.Data.Interfaces;
 using Shopware_6.OAuth2;
-using Shopware_6.Shops.Management.Dublikat;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -30,7 +29,8 @@ namespace Shopware_6.Base
         {
             Error = -1,
             NoContent = 0,
-            Content = 1
+            Content = 1,
+            UnableToDecode = 2
         }
 
         public const string _action = "_action/";
@@ -779,7 +779,7 @@ namespace Shopware_6.Base
             return result;
         }
 
-        public static bool Speichern_Neu<T>(string URI, T Value, out T Result, bool Standardsprache, bool Filtern = false)
+        public static bool Speichern_Neu<T>(string URI, T Value, out T Result, bool Standardsprache = true, bool Filtern = false)
             where T : class, IObjectId, new()
         {
             // Entities without an id get a new Guid before posting, so the POST creates a record
