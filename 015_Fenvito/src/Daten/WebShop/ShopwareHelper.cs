@@ -3,7 +3,7 @@ using System;
 using DatabaseLibrary;
 using Daten.Basis;
 using Daten._Interfaces.Wawi;
-using Valnefen.HttpSupport.Base;
+using Shopware_6.Base;
 
 namespace Daten.WebShop {
    public class ShopwareHelper {
@@ -36,7 +36,7 @@ namespace Daten.WebShop {
             pa ??= new ParameterArray();
             // Parameters are only added for values that are present, so the SQL must not require
             // SwGuid or SwTimestamp.
-            pa.Add(new Parameter("SwGuid", GuidHelper.ToByteArray(ZpDataset.ShopwareId)));
+            pa.Add(new Parameter("SwGuid", GuidHelper.ToByteArray(ZpDataset.ShopwareId.Value)));
          }
          if(ZpDataset.ShopwareTsUTC.HasValue) {
             pa ??= new ParameterArray();

@@ -110,6 +110,16 @@ namespace Shopware_6.OAuth2
 			return RequestToken(out ts, HostUri) ? ts.AuthHeaderValue : null;
 		}
 
+		/// <summary>
+		/// Vergisst das Token der Shop-Wurzel, damit die nächste Anmeldung die aktuellen Zugangsdaten schickt.
+		/// Mit einer Client-ID nur dann, wenn das Token für diese Client-ID geholt wurde.
+		/// </summary>
+		public static void ClearCache(string HostUri, string ClientID)
+		{
+			if (ClientID == null || ClientID == clientId)
+				tokens.TryRemove(basisUri(HostUri), out _);
+		}
+
 		private static string basisUri(string HostUri)
 			=> (HostUri ?? "").TrimEnd('/') + "/";
 	}

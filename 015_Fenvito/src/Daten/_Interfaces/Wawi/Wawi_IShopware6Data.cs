@@ -1,5 +1,5 @@
 using System;
-using Shopware_6.Data.Singular.ShopwareStateMachineState;
+using static Shopware_6.Data.Singular.ShopwareStateMachineState;
 
 namespace Daten._Interfaces.Wawi
 {

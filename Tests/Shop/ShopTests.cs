@@ -1,0 +1,113 @@
+using Newtonsoft.Json.Linq;
+using Shopware_6.Data.Base;
+using Shopware_6.Data.Singular;
+using Stubs.Shopware6;
+using System;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using Xunit;
+
+namespace Tests.Shop
+{
+    // Startet den Shopware-Ersatz auf 127.0.0.1 (freier Port), meldet sich an und lädt die Nachschlagelisten.
+    public class ShopFixture : IDisposable
+    {
+        public const string ClientId = "SWIAERSATZ", Secret = "ersatz-geheim";
+        public ShopwareErsatz Server { get; }
+
+        public ShopFixture()
+        {
+            var l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            Server = new ShopwareErsatz(port, ClientId, Secret).Start();
+            Anmelden();
+            Basics.Init();
+        }
+
+        public void Anmelden() => new ShopwareService(Server.HostUri, ClientId, Secret);
+
+        public void Dispose() => Server.Dispose();
+    }
+
+    // Shop-Anbindung (Teil 017) gegen den Ersatz-Server
+    public class ShopTests : IClassFixture<ShopFixture>
+    {
+        private readonly ShopFixture fx;
+
+        public ShopTests(ShopFixture fx) => this.fx = fx;
+
+        [Fact]
+        public void AnmeldungLädtNachschlagelisten()
+        {
+            Assert.Equal("6.5.8.0", Basics.ShopwareVersion);
+            Assert.Equal("de-DE", Basics.Deutsch.LoCaLe.IetfLanguageTag);
+            Assert.Equal(2, Basics.Taxes.Length);
+            Assert.Equal(Basics.Currencies.Single().Id, Basics.EuroId);
+            Assert.Equal(3, Basics.StateMchn.Length);
+            // die fehlenden Preisregeln legt Init im Shop an
+            Assert.Contains(fx.Server.Alle("rule"), r => (string)r["name"] == "eBay-Preisliste");
+            Assert.True(Basics.StandardPreisregel.Gültig);
+        }
+
+        [Fact]
+        public void BestellungLesenUndZustandÄndern()
+        {
+            var s = fx.Server;
+            var lieferId = s.Hinzufügen("order-delivery", new JObject { ["stateId"] = s.ZustandId("order_delivery.state", "open") });
+            var zahlungId = s.Hinzufügen("order-transaction", new JObject { ["stateId"] = s.ZustandId("order_transaction.state", "open") });
+            var id = s.Hinzufügen("order", new JObject
+            {
+                ["orderNumber"] = "10001",
+                ["orderDateTime"] = "2024-05-02T10:00:00.000+00:00",
+                ["stateId"] = s.ZustandId("order.state", "open"),
+                ["currencyId"] = Basics.EuroId.ToString("N"),
+                ["amountTotal"] = 35.70m,
+                ["primaryOrderDeliveryId"] = lieferId,
+                ["primaryOrderTransactionId"] = zahlungId,
+                ["lineItems"] = new JArray(
+                    new JObject { ["id"] = ShopwareErsatz.NeueId(), ["label"] = "Schraube", ["quantity"] = 10, ["unitPrice"] = 1.5m, ["totalPrice"] = 15m, ["position"] = 1 },
+                    new JObject { ["id"] = ShopwareErsatz.NeueId(), ["label"] = "Mutter", ["quantity"] = 20, ["unitPrice"] = 0.75m, ["totalPrice"] = 15m, ["position"] = 2 })
+            });
+
+            var b = ShopwareBestellung.GetOrder(Guid.Parse(id));
+
+            Assert.Equal("10001", b.Bestellnummer);
+            Assert.Equal(new[] { 10m, 20m }, b.Bestellpositionen.Select(p => (decimal)p.Menge));
+            Assert.Equal("in_progress", b.SetOrderState(ShopwareStateMachineState.ShopwareOrderStateTransition.process).TechnicalName);
+            Assert.Equal("paid", b.SetOrderTransactionState(ShopwareStateMachineState.ShopwareOrderTransactionTransition.paid).TechnicalName);
+            Assert.Equal(s.ZustandId("order.state", "in_progress"), (string)s.Holen("order", id)["stateId"]);
+            Assert.Equal(s.ZustandId("order_transaction.state", "paid"), (string)s.Holen("order-transaction", zahlungId)["stateId"]);
+            Assert.Equal("shipped", b.SetOrderDeliveryState(ShopwareStateMachineState.ShopwareOrderDeliveryStateTransition.ship).TechnicalName);
+        }
+
+        [Fact]
+        public void KategorieSchreibenUndZurücklesen()
+        {
+            var katalog = Basics.Categories.Single();
+            var neu = ShopwareKategorie.Neue_Produktkategorie("Schrauben", katalog.Id);
+
+            neu.Update_AfterCategoryId("Schrauben und Muttern");
+            var gelesen = Shopware_6.Base.AdminApi_Loader.Load<ShopwareKategorie>(neu.Id);
+
+            Assert.Equal("Schrauben und Muttern", gelesen.Bezeichnung);
+            Assert.Equal(katalog.Id, gelesen.ParentId);
+            Assert.True(gelesen.IsPage);
+        }
+
+        [Fact]
+        public void FalschesGeheimnisWirdAbgewiesen()
+        {
+            try
+            {
+                Assert.Throws<InvalidOperationException>(() => new ShopwareService(fx.Server.HostUri, ShopFixture.ClientId, "falsch"));
+            }
+            finally
+            {
+                fx.Anmelden();
+            }
+        }
+    }
+}
