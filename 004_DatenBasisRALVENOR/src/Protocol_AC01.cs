@@ -4,7 +4,6 @@ using System;
 using System.IO;
 using System.Text;
 
-using Zephir.Tools.Basis;
 
 namespace Daten.Basis.RALVENOR
   {

@@ -1,5 +1,3 @@
-using DatabaseLibrary.DBMisc;
-using DatenModulBasis;
 using System;
 using System.IO;
 using System.Text;

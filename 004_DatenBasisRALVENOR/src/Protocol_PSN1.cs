@@ -1,4 +1,3 @@
-using DatabaseLibrary.DBMisc;
 using WindowsControlLibrary.Misc;
 using System;
 

@@ -1,7 +1,6 @@
 using System;
 using Basis = Daten.Basis;
 using RALVENOR = Daten.Basis.RALVENOR;
-using DatabaseLibrary.DBMisc;
 
 namespace Daten.Basis.RALVENOR {
 	/// <summary>

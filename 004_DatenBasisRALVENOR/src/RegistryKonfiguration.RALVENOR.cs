@@ -4,7 +4,6 @@ using CallaTia.Basis;
 
 using System;
 
-using Zephir.Tools.Basis;
 using Daten.Basis.IPC;
 
 namespace Daten.Basis.RALVENOR

@@ -9,7 +9,7 @@ using Tools.Basis._Logging;
 namespace Valnefen.Support
 {
     /// <summary>用于调试的小类</summary>
-    public static class DebugHelper
+    public static partial class DebugHelper
     {
         public const int DefaultBytesProZeile = 32;
         // *** Aux *** //

@@ -1,6 +1,6 @@
 using System;
 
-namespace Api.Ipc
+namespace Daten.Basis.IPC
 {
     /// <summary>
     /// Base for pipe status and key-exchange codes; every instance goes through the KVP

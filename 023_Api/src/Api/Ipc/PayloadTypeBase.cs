@@ -3,7 +3,7 @@ using Valnefen.Support;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace Api.Ipc
+namespace Daten.Basis.IPC
 {
     /// <summary>
     /// Basic payload data types; the byte constants are the type codes, and Convert maps a byte

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace Api.Ipc
+namespace Daten.Basis.IPC
 {
     /// <summary>
     /// Base for payload types; lookups are limited to KVPs carrying the given IPC attributes.

@@ -5,7 +5,6 @@ using System.Text;
 
 using Daten.Basis.IPC;
 using System.Collections.Concurrent;
-using Zephir.Tools.Basis;
 
 namespace Daten.Basis.IPC
   {

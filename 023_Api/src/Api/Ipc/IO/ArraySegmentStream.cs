@@ -5,7 +5,7 @@ using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
 
-namespace Api.Ipc.IO
+namespace Daten.Basis.IPC.IO
 {
     /// <summary>
     /// Stream made of appended byte segments. Written arrays are referenced, not copied, so callers

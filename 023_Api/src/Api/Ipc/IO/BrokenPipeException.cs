@@ -1,6 +1,6 @@
 using System;
 
-namespace Api.Ipc.IO
+namespace Daten.Basis.IPC.IO
 {
     /// <summary>
     /// Carries the BrokenPipe status, so Status.InspectException maps this exception to -12.

@@ -11,8 +11,8 @@ using Valnefen.Support;
 using MsgLevel = Valnefen.Support.DebugHelper.MsgLevel;
 using eExcp = Valnefen.Support.DebugHelper.eExcp;
 
-using Api.Ipc;
-using Api.Ipc.IO;
+using Daten.Basis.IPC;
+using Daten.Basis.IPC.IO;
 
 //================================================
 // Reader & Writer    PNet !!

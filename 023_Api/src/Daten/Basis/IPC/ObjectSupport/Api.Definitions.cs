@@ -3,7 +3,6 @@ using System.IO;
 using System.Net.WebSockets;
 
 using Valnefen.Support;
-using Api.Ipc;
 
 namespace Daten.Basis.IPC.ObjectSupport
 {

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading;
 using DatabaseLibrary.Misc;
 
-using Api.Ipc;
 
 namespace Daten.Basis.IPC.ObjectSupport
 {
@@ -192,7 +191,7 @@ public static class WaitHandle_STA
   }
 }
 }
-namespace Api.Ipc
+namespace Daten.Basis.IPC
 {
 using System;
 using System.Linq;
@@ -276,7 +275,7 @@ public class Ralvenor_StatusIPCAttribute : StatusIPCAttribute
 }
 
 }
-namespace Api.Ipc
+namespace Daten.Basis.IPC
 {
 using System;
 using System.Collections.Specialized;

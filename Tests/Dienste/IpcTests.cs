@@ -1,0 +1,94 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using ConcurrentMessageQueue;
+using Daten.Basis.IPC;
+using Daten.Basis.RALVENOR;
+using Xunit;
+
+namespace Tests.Dienste
+{
+    public class IpcTests
+    {
+        /// <summary>Füllt die einfachen beschreibbaren Eigenschaften mit Werten ungleich dem Vorgabewert; abgelehnte Werte bleiben aus.</summary>
+        private static void Fuelle(object o)
+        {
+            foreach (var p in o.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance).Where(p => p.CanWrite && p.GetIndexParameters().Length == 0))
+            {
+                var t = Nullable.GetUnderlyingType(p.PropertyType) ?? p.PropertyType;
+                object v = t == typeof(Guid) ? Guid.NewGuid()
+                    : t == typeof(string) ? "Zeit-Ä " + p.Name
+                    : t == typeof(int) ? 4711 : t == typeof(short) ? (short)12 : t == typeof(long) ? 99L
+                    : t == typeof(uint) ? 17u : t == typeof(ulong) ? 1234567UL : t == typeof(byte) ? (byte)3
+                    : t == typeof(bool) ? true : t == typeof(double) ? 1.5
+                    : t == typeof(DateTime) ? new DateTime(2024, 5, 6, 7, 8, 9)
+                    : null;
+                if (t.IsEnum)
+                {
+                    // Der höchste Wert, den der Setter annimmt.
+                    foreach (var e in Enum.GetValues(t).Cast<object>().Reverse())
+                        try { p.SetValue(o, e); break; } catch (TargetInvocationException) { }
+                    continue;
+                }
+                if (v == null) continue;
+                try { p.SetValue(o, v); } catch (TargetInvocationException) { }
+            }
+        }
+
+        [Theory]
+        [InlineData(typeof(Protocol_AC01))] [InlineData(typeof(Protocol_AC09))] [InlineData(typeof(Protocol_ASC1))]
+        [InlineData(typeof(Protocol_DF01))] [InlineData(typeof(Protocol_EVT1))] [InlineData(typeof(Protocol_EVT2))]
+        [InlineData(typeof(Protocol_LST1))] [InlineData(typeof(Protocol_MND1))] [InlineData(typeof(Protocol_PSN1))]
+        [InlineData(typeof(Protocol_RQ01))] [InlineData(typeof(Protocol_RQ02))] [InlineData(typeof(Protocol_RQ03))]
+        [InlineData(typeof(Protocol_RQ04))] [InlineData(typeof(Protocol_SLD1))] [InlineData(typeof(Protocol_TR01))]
+        [InlineData(typeof(Protocol_TRM1))]
+        public void Protokollsatz_geschrieben_und_gelesen_bleibt_gleich(Type typ)
+        {
+            var satz = (Protocol_Base)Activator.CreateInstance(typ);
+            Fuelle(satz);
+            byte[] bytes = satz.Serialize();
+            Assert.True(bytes.Length >= 4, "Serialize lieferte nichts");
+            Assert.Equal(satz.ProtocolName, Protocol_Base.DecodeHeader(bytes.Take(4).ToArray()));
+
+            var gelesen = (Protocol_Base)Activator.CreateInstance(typ);
+            Assert.True(gelesen.Deserialize(bytes));
+            Assert.Equal(bytes, gelesen.Serialize());
+        }
+
+        [Fact]
+        public void Fremder_Satzkopf_wird_abgewiesen()
+        {
+            var tr = new Protocol_TR01 { LfdNr = 5 };
+            Assert.False(new Protocol_TRM1().Deserialize(tr.Serialize()));
+        }
+
+        [Fact]
+        public void Zwei_Nachrichten_gehen_in_Reihenfolge_durch_die_Warteschlange()
+        {
+            var queue = new ConcurrentSingleMessageQueue<string>();
+            var server = new ConcurrentSingleMessageQueueServer(queue);
+            var client = new ConcurrentSingleMessageQueueClient(queue);
+            server.Run();
+            client.Run();
+            try
+            {
+                client.PushText("erste");
+                Assert.True(server.QueueSema.Wait(5000));
+                client.PushText("zweite");
+                Assert.True(server.QueueSema.Wait(5000));
+                Assert.True(server.QueueTxt.TryDequeue(out string a));
+                Assert.True(server.QueueTxt.TryDequeue(out string b));
+                Assert.Equal(new[] { "erste", "zweite" }, new[] { a, b });
+            }
+            finally { queue.Clear(); }
+        }
+
+        [Fact]
+        public void Status_wird_ueber_ID_und_Kurztext_gefunden()
+        {
+            Assert.Same(NamedPipe_KVP.Status.BrokenPipe, NamedPipe_KVP.DecodeError("-12"));
+            Assert.Same(IpcTimeAttendanceCmd.GetTimeRecords, KVP.GetByShortString("GREC"));
+            Assert.Same(NamedPipe_KVP.Status.BrokenPipe, NamedPipe_KVP.Status.InspectException(new BrokenPipeException()));
+        }
+    }
+}
