@@ -16,7 +16,7 @@ namespace Shopware_6.Data.Plural
         /// <summary>
         /// Shopware Cache-Mode
         /// </summary>
-        public override CacheMode Cache => Data.Base.CacheMode.None;
+        public override CacheMode Cache => Data.CacheMode.None;
 
         /// <summary>
         /// Immer 100%

@@ -120,7 +120,7 @@ namespace Daten.WebShop {
                if(kvps.Any())
                   State = kvps.First().Key;
                else
-                  State = ShopwareOrderDeliveryStateMachine.Undefined;
+                  State = ShopwareOrderDeliveryStateMachine._Invalid;
             }
          }
 
@@ -158,7 +158,7 @@ namespace Daten.WebShop {
                if(kvps.Any())
                   State = kvps.First().Key;
                else
-                  State = ShopwareOrderStateMachine.Undefined;
+                  State = ShopwareOrderStateMachine._Invalid;
             }
          }
          #endregion
@@ -195,7 +195,7 @@ namespace Daten.WebShop {
                if(kvps.Any())
                   State = kvps.First().Key;
                else
-                  State = ShopwareOrderTransactionStateMachine.Undefined;
+                  State = ShopwareOrderTransactionStateMachine._Invalid;
             }
          }
 
