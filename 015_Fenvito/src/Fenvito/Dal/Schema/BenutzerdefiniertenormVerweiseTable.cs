@@ -1,6 +1,5 @@
 using System;
 
-using DatabaseLibrary.Sql;
 using DatabaseLibrary.Dal;
 
 namespace Fenvito.Dal.Schema

@@ -5,8 +5,6 @@ using System.Data.SqlClient;
 using Tools;
 using DatabaseLibrary;
 using DatabaseLibrary.Dal;
-using DatabaseLibrary.Forms;
-using Zephir.Zalrorio;
 
 namespace Fenvito.Dal.Schema
 {

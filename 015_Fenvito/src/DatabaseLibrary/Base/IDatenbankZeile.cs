@@ -1,0 +1,9 @@
+namespace DatabaseLibrary.Base
+{
+    /// <summary>
+    /// Deutscher Name von <see cref="IDatabaseRow"/>: Zeile einer Datenbanktabelle mit ganzzahligem Primärschlüssel.
+    /// </summary>
+    public interface IDatenbankZeile : IDatabaseRow
+    {
+    }
+}

@@ -1,0 +1,19 @@
+using DatabaseLibrary.Dal;
+
+namespace Fenvito.Dal.Schema
+{
+    /// <summary>
+    /// Der Tabellentyp für die Tabelle mandantensprache.
+    /// </summary>
+    public sealed class MandantenspracheTable : Table
+    {
+        public readonly TableColumn SprachID;
+        public readonly TableColumn aBezeichnung;
+
+        public MandantenspracheTable(string alias) : base("mandantensprache", alias)
+        {
+            SprachID = new TableColumn(this, "SprachID");
+            aBezeichnung = new TableColumn(this, "aBezeichnung");
+        }
+    }
+}

@@ -1,0 +1,340 @@
+-- Mandantendatenbank, Teil 015_Fenvito: Tabellen der Datenbankschicht, der Anmeldung, der Benutzer,
+-- des Mandanten und der Stammdaten von 015. Spaltennamen aus Fenvito.Dal.Schema und dem SQL im Code,
+-- Typen nach den Namensvorsilben (a… Text, b… Flag, fp… Dezimal, date… Datum/Zeit, e… Enum, …ID Zahl).
+-- Die Dateien unter Datenbank/Mandant/ werden nacheinander in der leeren Mandantendatenbank ausgeführt.
+
+CREATE TABLE IF NOT EXISTS `user` (
+  `UserID` INT NOT NULL AUTO_INCREMENT,
+  `AnschriftID` INT,
+  `BereicheID` INT,
+  `PersID` INT,
+  `aUserName` VARCHAR(255),
+  `aUsernummer` VARCHAR(255),
+  `aName` VARCHAR(255),
+  `aVName` VARCHAR(255),
+  `aFunktion` VARCHAR(255),
+  `aAbteilung` VARCHAR(255),
+  `aVorTel` VARCHAR(255),
+  `aTel` VARCHAR(255),
+  `aFax` VARCHAR(255),
+  `aVorHandy` VARCHAR(255),
+  `aHandy` VARCHAR(255),
+  `aEmail` VARCHAR(255),
+  `dateAngelegt` DATETIME,
+  `dateLtzAenderung` DATETIME,
+  `bGesperrt` TINYINT(1) NOT NULL DEFAULT 0,
+  `CurrentIP` VARCHAR(255),
+  `CurrentPort` INT,
+  `bEingeloggt` TINYINT(1) NOT NULL DEFAULT 0,
+  `dateEingeloggt` DATETIME,
+  `Rechte_UsrGrpMnd` BLOB,
+  `MenuVersID` INT,
+  `MenuBitArray` BLOB,
+  `blobRollenRechte` LONGBLOB,
+  `logins` INT,
+  `eTyp` INT,
+  `aSMTP_User` VARCHAR(255),
+  `blobSMTP_Password` LONGBLOB,
+  `eEmailBilder` INT,
+  PRIMARY KEY (`UserID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `sprache` (
+  `glSprachID` INT NOT NULL AUTO_INCREMENT,
+  `aSprache` VARCHAR(255),
+  `bDefault` TINYINT(1) NOT NULL DEFAULT 0,
+  `ISO639_2B` VARCHAR(255),
+  `csvDefaultCultureNames` VARCHAR(255),
+  PRIMARY KEY (`glSprachID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `bereiche` (
+  `BereicheID` INT NOT NULL AUTO_INCREMENT,
+  `typID` INT,
+  `aBez` VARCHAR(255),
+  `aBemerkung` TEXT,
+  `lft` VARCHAR(255),
+  `rgt` VARCHAR(255),
+  `root` VARCHAR(255),
+  `VersionHash` VARCHAR(64),
+  `LeiterID` INT,
+  `WerkbereichID` INT,
+  `bDefault` TINYINT(1) NOT NULL DEFAULT 0,
+  `AnschriftID` INT,
+  `WaehrungID` INT,
+  `fpEnergietarif` DECIMAL(20,6),
+  `eNiederlassungstyp` INT,
+  `bEigeneAnschrift` TINYINT(1) NOT NULL DEFAULT 0,
+  `aEmail` VARCHAR(255),
+  `aWeb` VARCHAR(255),
+  PRIMARY KEY (`BereicheID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `benutzergruppen` (
+  `GruppenID` INT NOT NULL AUTO_INCREMENT,
+  `aName` VARCHAR(255),
+  `aBeschreibung` TEXT,
+  `blobRollenRechte` LONGBLOB,
+  PRIMARY KEY (`GruppenID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `benutzergruppenref` (
+  `RootID` INT NOT NULL,
+  `NodeID` INT,
+  `blobRef` LONGBLOB,
+  PRIMARY KEY (`RootID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `user_gruppen` (
+  `UserID` INT NOT NULL,
+  `GruppenID` INT,
+  `blobRef` LONGBLOB,
+  PRIMARY KEY (`UserID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `menuliste` (
+  `MenuVersID` INT NOT NULL AUTO_INCREMENT,
+  `Liste` VARCHAR(255),
+  PRIMARY KEY (`MenuVersID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `settingskey` (
+  `SettingsKeyID` INT NOT NULL AUTO_INCREMENT,
+  `aKey` VARCHAR(255),
+  PRIMARY KEY (`SettingsKeyID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `usereinstellungen` (
+  `SettingsKeyID` INT NOT NULL,
+  `ProgrammModulID` INT,
+  `Value` VARCHAR(255),
+  `ProfileID` INT,
+  PRIMARY KEY (`SettingsKeyID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `sequencers` (
+  `ID` INT NOT NULL AUTO_INCREMENT,
+  `Name` VARCHAR(255),
+  UNIQUE KEY `Name` (`Name`),
+  `Value_I32` INT,
+  `Value_I64` BIGINT,
+  PRIMARY KEY (`ID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `laufendenummern` (
+  `aBez` INT NOT NULL,
+  `aBeschreibung` TEXT,
+  `aWert` VARCHAR(255),
+  `bAlpha` TINYINT(1) NOT NULL DEFAULT 0,
+  `bAllowAlpha` TINYINT(1) NOT NULL DEFAULT 0,
+  `maxlen` VARCHAR(255),
+  `eTyp` INT,
+  `eKategorie` INT,
+  `nummernindex` VARCHAR(255),
+  PRIMARY KEY (`aBez`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `globalregistry` (
+  `RegistryID` INT NOT NULL AUTO_INCREMENT,
+  `aName` VARCHAR(255),
+  `aValue` VARCHAR(255),
+  `eGroup` INT,
+  `UserID` INT,
+  `DateTimeChanged` DATETIME,
+  PRIMARY KEY (`RegistryID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `lockedtables` (
+  `LockedTableID` INT NOT NULL,
+  `aTabelle` VARCHAR(255),
+  `UserID` INT,
+  `Version` VARCHAR(255),
+  PRIMARY KEY (`LockedTableID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `history` (
+  `HistoryID` INT NOT NULL AUTO_INCREMENT,
+  `UserID` INT,
+  `dateZeit` DATETIME,
+  `eStatus` INT,
+  `aFeld` VARCHAR(255),
+  `aWert` VARCHAR(255),
+  PRIMARY KEY (`HistoryID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `anrede` (
+  `AnredeID` INT NOT NULL AUTO_INCREMENT,
+  `aAnrede` VARCHAR(255),
+  `aBriefanrede` VARCHAR(255),
+  PRIMARY KEY (`AnredeID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `land` (
+  `LandID` INT NOT NULL AUTO_INCREMENT,
+  `SprachID` INT,
+  `aLandname` VARCHAR(255),
+  `aVorwahl` VARCHAR(255),
+  `aKrzZeichen` VARCHAR(255),
+  `WaehrungID` INT,
+  `LandArtID` INT,
+  `LandRegionID` INT,
+  `BundeslandBezeichnungID` INT,
+  `VersionHash` VARCHAR(64),
+  `blobFlagge` LONGBLOB,
+  `aIntrastatKrzZeichen` VARCHAR(255),
+  `Druckflags` VARCHAR(255),
+  `aLandnameENG` VARCHAR(255),
+  `aLandnameSPA` VARCHAR(255),
+  `aLandnameFRE` VARCHAR(255),
+  `csvLangTags` VARCHAR(255),
+  `aISO3166_A3` VARCHAR(255),
+  `SwGuid` INT,
+  `SwTimestamp` VARCHAR(255),
+  PRIMARY KEY (`LandID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `bundesland` (
+  `BundID` INT NOT NULL AUTO_INCREMENT,
+  `LandID` INT,
+  `aBundname` VARCHAR(255),
+  `aIntrastatKuerzel` VARCHAR(255),
+  `aBundnameENG` VARCHAR(255),
+  `aBundnameSPA` VARCHAR(255),
+  `aBundnameFRE` VARCHAR(255),
+  `aISO3166` VARCHAR(255),
+  `aERechnungKolumbienCode` VARCHAR(255),
+  PRIMARY KEY (`BundID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `ort` (
+  `BundID` INT,
+  `LandID` INT,
+  `aOrt` VARCHAR(255),
+  `aPLZ` VARCHAR(255),
+  `aVorwahl` VARCHAR(255),
+  `bBenutzerdefiniert` TINYINT(1) NOT NULL DEFAULT 0
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `bank` (
+  `BankID` INT NOT NULL AUTO_INCREMENT,
+  `aSWIFT` VARCHAR(255),
+  `aBankname` VARCHAR(255),
+  `aBLZ` VARCHAR(255),
+  `AnschriftID` INT,
+  `aVorwahl` VARCHAR(255),
+  `aTelefon` VARCHAR(255),
+  `aFax` VARCHAR(255),
+  `aEMail` VARCHAR(255),
+  `aWeb` VARCHAR(255),
+  `aNotizen` TEXT,
+  `aAnsprechpartner` VARCHAR(255),
+  `BBID` INT,
+  `BBFlag` VARCHAR(255),
+  `Status` VARCHAR(255),
+  `YearQrt` VARCHAR(255),
+  `VersionHash` VARCHAR(64),
+  `aNeueBLZ` VARCHAR(255),
+  PRIMARY KEY (`BankID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `kategorien` (
+  `KategorienID` INT NOT NULL AUTO_INCREMENT,
+  `aBez` VARCHAR(255),
+  `lft` VARCHAR(255),
+  `rgt` VARCHAR(255),
+  `root` VARCHAR(255),
+  `LieferantID` INT,
+  `aFullSubPath` VARCHAR(255),
+  PRIMARY KEY (`KategorienID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `textmodul` (
+  `GLTEXTMODULID` INT NOT NULL AUTO_INCREMENT,
+  `ATEXTNR` VARCHAR(255),
+  `ACODE` VARCHAR(255),
+  `ABEZEICHNUNG` VARCHAR(255),
+  `TexteID` INT,
+  `VersionHash` VARCHAR(64),
+  PRIMARY KEY (`GLTEXTMODULID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `mandant` (
+  `MandID` INT NOT NULL AUTO_INCREMENT,
+  `aFirm1` VARCHAR(255),
+  `aFirm2` VARCHAR(255),
+  `aStrasse` VARCHAR(255),
+  `aPLZ` VARCHAR(20),
+  `aOrt` VARCHAR(255),
+  `LandID` INT,
+  `SprachID` INT,
+  `WaehrungID` INT,
+  `FinanzamtID` INT,
+  `bSperre` TINYINT(1) NOT NULL DEFAULT 0,
+  `aZephirVersion` VARCHAR(50),
+  PRIMARY KEY (`MandID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `mandantensprache` (
+  `MandantenspracheID` INT NOT NULL AUTO_INCREMENT,
+  `SprachID` INT,
+  `aCultureName` VARCHAR(20),
+  `aBezeichnung` TEXT,
+  `Version` INT NOT NULL DEFAULT 0,
+  PRIMARY KEY (`MandantenspracheID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `waehrung` (
+  `WaehrungID` INT NOT NULL AUTO_INCREMENT,
+  `aKuerzel` VARCHAR(10),
+  `aBezeichnung` VARCHAR(255),
+  `fpKurs` DECIMAL(20,6),
+  `bStandard` TINYINT(1) NOT NULL DEFAULT 0,
+  PRIMARY KEY (`WaehrungID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `profiles` (
+  `ProfileID` INT NOT NULL AUTO_INCREMENT,
+  `UserID` INT,
+  `aName` VARCHAR(255),
+  `bDefault` TINYINT(1) NOT NULL DEFAULT 0,
+  `bProtected` TINYINT(1) NOT NULL DEFAULT 0,
+  `MandSprachID` INT,
+  PRIMARY KEY (`ProfileID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `dbverbindungen` (
+  `ConnID` INT NOT NULL AUTO_INCREMENT,
+  `aIP` VARCHAR(64),
+  `UID` INT,
+  `aHost` VARCHAR(255),
+  `aComment` VARCHAR(255),
+  `aUserName` VARCHAR(255),
+  `dateLogin` DATETIME,
+  `dateLogout` DATETIME,
+  `MandantenspracheID` INT,
+  `ThreadID` BIGINT,
+  `Ticks` BIGINT,
+  `UserID` INT,
+  PRIMARY KEY (`ConnID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `userkonfig` (
+  `UserKonfigID` INT NOT NULL AUTO_INCREMENT,
+  `UserID` INT,
+  `aSchluessel` VARCHAR(255),
+  `aWert` TEXT,
+  PRIMARY KEY (`UserKonfigID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `programmmodul` (
+  `ProgrammmodulID` INT NOT NULL AUTO_INCREMENT,
+  `aBezeichnung` VARCHAR(255),
+  PRIMARY KEY (`ProgrammmodulID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `belegnummern_pool` (
+  `ID` INT NOT NULL AUTO_INCREMENT,
+  `aBez` VARCHAR(255),
+  `Nummer` BIGINT,
+  PRIMARY KEY (`ID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

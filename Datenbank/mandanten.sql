@@ -1,0 +1,34 @@
+-- Zentrale Datenbank `mandanten`: die Liste der Mandanten (Mandantendatenbanken) und die Lizenztabellen.
+-- Spalten nach MandantenServerHelper/MandantenEintrag und CallaTia.MainLizenz.
+
+CREATE TABLE IF NOT EXISTS `mandanten` (
+  `MandID` INT NOT NULL AUTO_INCREMENT,
+  `aName` VARCHAR(255),
+  `aDbName` VARCHAR(64) NOT NULL,
+  `aHostname_IP` VARCHAR(255),
+  `Port` INT NOT NULL DEFAULT 3306,
+  `eInterface` INT NOT NULL DEFAULT 1,
+  `bSperre` TINYINT(1) NOT NULL DEFAULT 0,
+  `aZephirVersion` VARCHAR(50),
+  `aClientVersion` VARCHAR(50),
+  `aUpdatePfad` VARCHAR(255),
+  `bUpdates` TINYINT(1) NOT NULL DEFAULT 0,
+  `ePatchStadium` INT NOT NULL DEFAULT 0,
+  `aWartungsname` VARCHAR(255),
+  PRIMARY KEY (`MandID`),
+  UNIQUE KEY `aDbName` (`aDbName`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `seckeytable_v4` (
+  `ID` INT NOT NULL AUTO_INCREMENT,
+  `blobKey` LONGBLOB,
+  PRIMARY KEY (`ID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `aktive_lizenzen_v4` (
+  `ID` INT NOT NULL AUTO_INCREMENT,
+  `aStation` VARCHAR(255),
+  `aBenutzer` VARCHAR(255),
+  `dateAngemeldet` DATETIME,
+  PRIMARY KEY (`ID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

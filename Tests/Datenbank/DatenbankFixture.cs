@@ -1,0 +1,47 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using DatabaseLibrary;
+
+namespace Tests.Datenbank
+{
+    // Eigene Mandantendatenbank je Testlauf (aus Datenbank/Mandant/*.sql) mit eigenem Konto; danach gelöscht.
+    public sealed class DatenbankFixture : IDisposable
+    {
+        public readonly string Name = "test_db_" + Guid.NewGuid().ToString("N").Substring(0, 10);
+        private readonly string passwort = Guid.NewGuid().ToString("N");
+        public readonly DbConnection Db;
+
+        public DatenbankFixture()
+        {
+            string wurzel = Path.GetDirectoryName(typeof(DatenbankFixture).Assembly.Location);
+            while (!Directory.Exists(Path.Combine(wurzel, "Datenbank", "Mandant"))) wurzel = Path.GetDirectoryName(wurzel);
+            string schema = "";
+            foreach (var f in Directory.GetFiles(Path.Combine(wurzel, "Datenbank", "Mandant"), "*.sql"))
+                schema += File.ReadAllText(f) + "\n";
+            Mysql($"CREATE DATABASE `{Name}` CHARACTER SET utf8mb4; USE `{Name}`;\n{schema}\n" +
+                  $"CREATE USER '{Name}'@'127.0.0.1' IDENTIFIED BY '{passwort}'; GRANT ALL ON `{Name}`.* TO '{Name}'@'127.0.0.1';");
+            Db = new DbConnection(new DbConnectionRaw(Name, "127.0.0.1", 3306, Name, passwort));
+        }
+
+        private static void Mysql(string sql)
+        {
+            var psi = new ProcessStartInfo("mysql", "--protocol=socket -uroot")
+            { RedirectStandardInput = true, RedirectStandardError = true, UseShellExecute = false };
+            using (var p = Process.Start(psi))
+            {
+                p.StandardInput.Write(sql);
+                p.StandardInput.Close();
+                string fehler = p.StandardError.ReadToEnd();
+                p.WaitForExit();
+                if (p.ExitCode != 0) throw new InvalidOperationException("mysql: " + fehler);
+            }
+        }
+
+        public void Dispose()
+        {
+            Db.Close();
+            Mysql($"DROP DATABASE IF EXISTS `{Name}`; DROP USER IF EXISTS '{Name}'@'127.0.0.1';");
+        }
+    }
+}

@@ -1,0 +1,16 @@
+#!/bin/bash
+# Legt auf dem lokalen MariaDB-Server die zentrale Datenbank "mandanten" und eine Mandantendatenbank an
+# (mehrfach aufrufbar): bash scripts/db-setup.sh [Mandantendatenbank] [Bezeichnung]
+# Die Mandantendatenbank entsteht aus Datenbank/Mandant/*.sql (in Namensfolge), die zentrale aus Datenbank/mandanten.sql.
+set -e
+cd "$(dirname "$0")/.."
+DB="${1:-mand1}"
+NAME="${2:-$DB}"
+MYSQL="mysql --protocol=socket -uroot"
+bash scripts/db-start.sh
+$MYSQL -e "CREATE DATABASE IF NOT EXISTS \`mandanten\` CHARACTER SET utf8mb4"
+$MYSQL mandanten < Datenbank/mandanten.sql
+$MYSQL -e "CREATE DATABASE IF NOT EXISTS \`$DB\` CHARACTER SET utf8mb4"
+cat Datenbank/Mandant/*.sql | $MYSQL "$DB"
+$MYSQL mandanten -e "INSERT IGNORE INTO mandanten (aName, aDbName, aHostname_IP, Port, eInterface) VALUES ('$NAME', '$DB', '127.0.0.1', 3306, 1)"
+echo "Datenbanken mandanten und $DB bereit."
