@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using Daten;
 using Tools;
-using WindowsControlLibrary.Attributes;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.BaseControls;
 

@@ -2,7 +2,6 @@ using System.Drawing.Imaging;
 using System.Windows.Forms;
 using Daten._Enumerationen._Zephir;
 using DatabaseLibrary;
-using Forms.ImageHandling;
 using WindowsControlLibrary;
 using DatabaseLibrary._Enumerations;
 using WindowsControlLibrary.Base;

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 
 using Daten;
 
-using WindowsControlLibrary.Competion;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Interfaces;
 using WindowsControlLibrary.Misc;

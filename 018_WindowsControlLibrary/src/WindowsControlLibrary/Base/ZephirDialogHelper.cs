@@ -14,8 +14,6 @@ using Logik.Basis.Dms;
 using WindowsControlLibrary.BankenControls.KontenControls;
 using WindowsControlLibrary.BaseControls;
 using WindowsControlLibrary.Benutzerverwaltung;
-using WindowsControlLibrary.Buchhaltung;
-using WindowsControlLibrary.Controls;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Mgmt.Personal;
 using WindowsControlLibrary.Misc;

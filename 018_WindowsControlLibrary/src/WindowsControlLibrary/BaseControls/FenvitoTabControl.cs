@@ -14,8 +14,6 @@ using System.Xml.Schema;
 
 using DatabaseLibrary;
 using WindowsControlLibrary.Base.Helper;
-using WindowsControlLibrary.Validierung;
-using WindowsControlLibrary.Globalisierung;
 using WindowsControlLibrary.Interfaces;
 using Daten;
 

@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 using System.ComponentModel.Design;
-using WindowsControlLibrary.Validierung;
 using WindowsControlLibrary.Base;
 using Daten;
 using DatabaseLibrary;
@@ -10,7 +9,6 @@ using System.Xml.Serialization;
 using System.Xml.Schema;
 using WindowsControlLibrary.Globalization;
 using CustomizingModul.Controls;
-using WindowsControlLibrary.Logging;
 using Fenvito.Core.Interfaces;
 
 namespace WindowsControlLibrary.BaseControls

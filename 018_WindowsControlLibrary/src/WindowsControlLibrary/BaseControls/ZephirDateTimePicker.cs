@@ -11,7 +11,6 @@ namespace WindowsControlLibrary.BaseControls
 	using Forms;
 	using Forms._BaseControls.Picker;
 	using Globalization;
-	using BaseForms;
 	using Misc;
 
 	public class ZephirDateTimePicker : UserControl, IZephirControl, IProtectableControl, IContentChangeableControl, IValidatableControl, IProtectedHelperMessageEnabled, IProtectableSperre, IEmptyableControl

@@ -7,7 +7,6 @@ using DatabaseLibrary.Base;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.BaseControls;
 using WindowsControlLibrary.Benutzerverwaltung;
-using WindowsControlLibrary.Dokumentenanzeige;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Interfaces;
 

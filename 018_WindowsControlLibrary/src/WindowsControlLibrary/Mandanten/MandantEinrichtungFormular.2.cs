@@ -12,7 +12,6 @@ using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.FinanzamtControls;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Misc;
-using WindowsControlLibrary.StandardControls;
 using Daten.Basis.Dms;
 using Daten.Basis.Dms.ecoDms.DTOs;
 using Logik.Basis.Dms.ecoDMS;

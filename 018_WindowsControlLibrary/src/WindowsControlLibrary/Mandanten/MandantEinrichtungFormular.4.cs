@@ -6,7 +6,6 @@ using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Base.Helper;
 using WindowsControlLibrary.BaseControls;
 using WindowsControlLibrary.Benutzerverwaltung;
-using WindowsControlLibrary.FileService;
 using WindowsControlLibrary.Globalization;
 using Zephir.FileService.Client;
 

@@ -4,7 +4,6 @@ using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Base.Helper;
 using Daten;
 using Tools;
-using WindowsControlLibrary.Extensions;
 
 namespace WindowsControlLibrary.Notifications {
     public partial class BasisPopupForm : ZephirBaseDialog {

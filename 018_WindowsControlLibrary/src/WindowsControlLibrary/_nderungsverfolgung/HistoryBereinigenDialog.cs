@@ -7,7 +7,6 @@ using WindowsControlLibrary.Base;
 using WindowsControlLibrary.BaseControls;
 using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.Globalization;
-using WindowsControlLibrary.Globalization.TMP;
 using WindowsControlLibrary.Misc;
 
 namespace WindowsControlLibrary.Änderungsverfolgung

@@ -12,7 +12,6 @@ using WindowsControlLibrary.BaseControls;
 using WindowsControlLibrary.BaseControls.ListViewControl;
 using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.Globalization;
-using WindowsControlLibrary.Globalization.TMP;
 using WindowsControlLibrary.Misc;
 
 namespace WindowsControlLibrary.Änderungsverfolgung

@@ -10,8 +10,6 @@ using Daten;
 using WindowsControlLibrary.BaseControls.ListViewControl;
 using WindowsControlLibrary.Base.Helper;
 using WindowsControlLibrary.Benutzerverwaltung;
-using WindowsControlLibrary.DataBinding;
-using WindowsControlLibrary.Formatting;
 using WindowsControlLibrary.Globalization;
 
 namespace WindowsControlLibrary.Änderungsverfolgung

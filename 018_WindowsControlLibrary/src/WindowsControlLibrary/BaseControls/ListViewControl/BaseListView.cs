@@ -18,7 +18,6 @@ using System.Text.RegularExpressions;
 using System.Linq;
 using DatabaseLibrary;
 using Daten;                                     
-using WindowsControlLibrary.APIs;
 using WindowsControlLibrary.Belege;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Benutzerverwaltung;

@@ -17,7 +17,6 @@ using System.Windows.Forms;
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
 using Daten;
-using WindowsControlLibrary.APIs;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Belege;
 using WindowsControlLibrary.Benutzerverwaltung;

@@ -1,5 +1,4 @@
 using Daten;
-using Forms.Errors;
 using Forms.Notifications;
 using meinWelt.Windows.Views;
 using System;

@@ -10,7 +10,6 @@ using WindowsControlLibrary.BaseControls;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.Globalization;
-using WindowsControlLibrary.Waren;
 
 
 namespace WindowsControlLibrary.SpecialControls.Einheiten
