@@ -1,0 +1,73 @@
+using System;
+using System.Diagnostics;
+using System.Windows.Forms;
+using WindowsControlLibrary.BaseControls;
+using WindowsControlLibrary.BaseControls.ListViewControl;
+using Xunit;
+
+namespace Tests.Steuerelemente
+{
+    // Windows Forms braucht unter Mono einen X-Server: ohne DISPLAY startet die Klasse ein eigenes Xvfb.
+    public class XvfbAnzeige : IDisposable
+    {
+        private readonly Process xvfb;
+
+        public XvfbAnzeige()
+        {
+            if (!string.IsNullOrEmpty(Environment.GetEnvironmentVariable("DISPLAY")))
+                return;
+            string anzeige = ":" + (90 + Process.GetCurrentProcess().Id % 400);
+            xvfb = Process.Start(new ProcessStartInfo("Xvfb", anzeige + " -nolisten tcp") { UseShellExecute = false });
+            System.Threading.Thread.Sleep(1000);
+            Environment.SetEnvironmentVariable("DISPLAY", anzeige);
+        }
+
+        public void Dispose()
+        {
+            if (xvfb != null && !xvfb.HasExited)
+                xvfb.Kill();
+        }
+    }
+
+    // Regeln der Steuerelemente, auf denen Dialoge und Listen aufbauen
+    public class SteuerelementeTests : IClassFixture<XvfbAnzeige>
+    {
+        [Fact]
+        public void GesammelteEintraegeErscheinenErstBeimAnzeigen()
+        {
+            using (var lv = new ListView())
+            {
+                var items = new ListViewItemsBase(lv.Items);
+                items.AddOptimiert(new ListViewItem("a"));
+                items.AddOptimiert(new ListViewItem("b"));
+                Assert.Empty(lv.Items);
+                items.ShowAddedListViewItems();
+                Assert.Equal(new[] { "a", "b" }, new[] { lv.Items[0].Text, lv.Items[1].Text });
+
+                items.AddOptimiert(new ListViewItem("c"));
+                items.ClearALL();
+                items.ShowAddedListViewItems();
+                Assert.Empty(lv.Items);
+            }
+        }
+
+        [Fact]
+        public void GeschuetzterButtonLoestKeinenClickAusUndBehaeltEnabled()
+        {
+            using (var bu = new ZephirButton())
+            {
+                int clicks = 0;
+                bu.Click += (s, e) => clicks++;
+                bu.Protected = true;
+                bu.Enabled = false;          // während des Schutzes nur gemerkt
+                bu.PerformClick();
+                Assert.Equal(0, clicks);
+                bu.Protected = false;
+                Assert.False(bu.Enabled);    // der gemerkte Zustand gilt wieder
+                bu.Enabled = true;
+                bu.PerformClick();
+                Assert.Equal(1, clicks);
+            }
+        }
+    }
+}
