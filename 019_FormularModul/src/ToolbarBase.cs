@@ -1556,7 +1556,7 @@ namespace FormularModul
         }
         this.toolStrip1.Enabled = true;
         this.crystalViewer.Focus();
-        if (this.crystalViewer.ViewerType == CRViewerType.NET)
+        if (this.crystalViewer.ViewerType == CRViewerType.dotNet)
         {
           // The 20 only serves as the current factor in the event args. It gives the handler a
           // factor that differs from the stored zoom, so the combo text is refreshed for the .NET
@@ -1600,7 +1600,7 @@ namespace FormularModul
           str = Sprachtools.Translate("Seitenbreite");
         else if (e.NewZoomFactor == 2 || (int) this.specZoomLevel == 2 || this.crystalViewer.ZoomLevel2 == (short) 2)
           str = Sprachtools.Translate("Ganze Seite");
-        else if ((int) this.specZoomLevel == -1 && this.kbase.CRViewerType == CRViewerType.NET)
+        else if ((int) this.specZoomLevel == -1 && this.kbase.CRViewerType == CRViewerType.dotNet)
         {
           this.zoom = Convert.ToInt16((int) e.NewZoomFactor);
           str = this.zoom.ToString() + "%";

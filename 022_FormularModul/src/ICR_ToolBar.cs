@@ -39,7 +39,7 @@ namespace FormularModul
         Point Location { get; set; }
         Size Size { get; set; }
         DockStyle Dock { get; set; }
-        FenvitoMailMessage EmailHeader { get; set; }
+        ZephirMailMessage EmailHeader { get; set; }
         ArrayList DocParams { get; set; }
         bool AutoZoom { get; set; }
         bool Ausgedruckt { get; set; }

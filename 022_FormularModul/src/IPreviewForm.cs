@@ -27,7 +27,7 @@ namespace FormularModul
         
         EMailAdresse EMailEmpfänger { get; set; }
 
-        FenvitoMailMessage MailMessage { get; set; }
+        ZephirMailMessage MailMessage { get; set; }
 
         IToolbarBase ToolbarBase { get; }
 
@@ -90,7 +90,7 @@ namespace FormularModul
             User user, ModulNummer ModulID,
             Formularmasken.Maske MaskeID,
             Formularmasken.SubMaske SubMaskeID,
-            int Variante, ArrayList DocParams, DataSet ds, FenvitoMailMessage EMHeader,
+            int Variante, ArrayList DocParams, DataSet ds, ZephirMailMessage EMHeader,
             bool komplettesDataset, ReportDocumentErzeugtHandler reportDocumentErzeugt,
             System.Collections.Generic.List<int> Orte, int SprachID,
             int FormularID, bool EmailModalÖffnen, bool TempdateienLöschen,

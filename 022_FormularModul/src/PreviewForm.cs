@@ -29,7 +29,7 @@ using WindowsControlLibrary.Misc;
 using WindowsControlLibrary.Parameter;
 
 using FormularModul.CRXI_R2;
-using Formularmasken = Daten.Basis.Formulare.Formularmasken;
+using Formularmasken = FormularModul.Formularmasken;
 
 #pragma warning disable CS0618 // Typ oder Element ist veraltet
 #pragma warning disable CA1416

@@ -16,7 +16,7 @@ namespace FormularModul
             return KernelBase.CreateKernel().LoadFormular(FormularID, out Timestamp);
         }
 
-        public static ReportDocumentHolder LoadReport(ModulNummer Modul, Daten.Basis.Formulare.Formularmasken.Maske Maske, Daten.Basis.Formulare.Formularmasken.SubMaske Submaske, Int32 Variante, out DateTime Timestamp)
+        public static ReportDocumentHolder LoadReport(ModulNummer Modul, FormularModul.Formularmasken.Maske Maske, FormularModul.Formularmasken.SubMaske Submaske, Int32 Variante, out DateTime Timestamp)
         {
             // Combines the four parts into the single form id that the kernel expects.
             return LoadReport(Daten.Tools.EncodeID(Modul, Maske, Submaske, Variante), out Timestamp);

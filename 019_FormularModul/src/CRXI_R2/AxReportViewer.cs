@@ -92,7 +92,7 @@ namespace FormularModul.CRXI_R2
 
         [Browsable(false)]
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-        public CRViewerType ViewerType => CRViewerType.AX;
+        public CRViewerType ViewerType => CRViewerType.ActiveX;
 
         [Browsable(false)]
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]

@@ -61,14 +61,14 @@ namespace FormularModul.CRXI_R2
 		private Dictionary<string, FormParam> docParms = new Dictionary<string, FormParam>(StringComparer.OrdinalIgnoreCase);
 
 		internal KernelAx():
-			base(CRViewerType.Ax)
+			base(CRViewerType.ActiveX)
 		{
 			StartTick = DateTime.Now;
 			Trace.WriteLine("Laaaaaaaaaaaaaaaaden");
 			Trace.WriteLineIf(logKernelBase, "KernelAx::.ctor(1)", "|\\/|");
 		}
 		internal KernelAx(bool bFormulartor):
-			base(CRViewerType.Ax, bFormulartor)
+			base(CRViewerType.ActiveX, bFormulartor)
 		{
 			Trace.WriteLineIf(logKernelBase, "KernelAx::.ctor(2)", "|\\/|");
 		}
@@ -403,7 +403,7 @@ namespace FormularModul.CRXI_R2
 		{
 			Trace.WriteLineIf(logKernelBase, "KernelAx::LoadFormularFromFile", "|\\/|");
 			CRAXDRT.Report Rpt = (CRAXDRT.Report)m_appl.OpenReport(FileName, null);
-			ReportDocumentHolder RDH = new ReportDocumentHolder(CRViewerType.Ax, Rpt, FileName, ParamName, FormID);
+			ReportDocumentHolder RDH = new ReportDocumentHolder(CRViewerType.ActiveX, Rpt, FileName, ParamName, FormID);
 			return RDH;
 		}
 		/// <summary>
@@ -476,7 +476,7 @@ namespace FormularModul.CRXI_R2
 
 						// This temporary holder only lets SetParameter work on the subreport; it
 						// has no file name and no form id.
-						ReportDocumentHolder RDH2 = new ReportDocumentHolder(CRViewerType.Ax, Srpt, "", "", 0);
+						ReportDocumentHolder RDH2 = new ReportDocumentHolder(CRViewerType.ActiveX, Srpt, "", "", 0);
 						SetParameter(RDH2, false);
 						Trace.WriteLine(idxSec.ToString() + " <> " + idxObj.ToString(), ">>>");
 					}

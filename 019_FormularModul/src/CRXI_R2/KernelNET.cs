@@ -91,7 +91,7 @@ namespace FormularModul.CRXI_R2
 		}
 
 		internal KernelNET()
-			: base(CRViewerType.CRXI_NET)
+			: base(CRViewerType.dotNet)
 		{
 			StartTick = DateTime.Now;
 
@@ -100,7 +100,7 @@ namespace FormularModul.CRXI_R2
 		}
 
 		internal KernelNET(bool bFormulartor)
-			: base(CRViewerType.CRXI_NET, bFormulartor)
+			: base(CRViewerType.dotNet, bFormulartor)
 		{
 			Trace.WriteLineIf(logKernelBase, "KernelNET::.ctor(2)", "|\\/|");
 		}
@@ -432,7 +432,7 @@ namespace FormularModul.CRXI_R2
 			ReportDocument CRFormular = new ReportDocument();
 			CRFormular.Load(FileName);
 
-			return new ReportDocumentHolder(CRViewerType.CRXI_NET, CRFormular, FileName, ParamName, FormID);
+			return new ReportDocumentHolder(CRViewerType.dotNet, CRFormular, FileName, ParamName, FormID);
 		}
 
 		/// <summary>
@@ -1315,7 +1315,7 @@ namespace FormularModul.CRXI_R2
 			}
 		}
 
-		FenvitoMailMessage IKernel.EmailHeader
+		ZephirMailMessage IKernel.EmailHeader
 		{
 			get
 			{

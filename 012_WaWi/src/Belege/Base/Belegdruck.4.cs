@@ -32,7 +32,7 @@ namespace WaWi.Belege.Base;
 
 public partial class Belegdruck
 {
-    private FenvitoMailMessage EmailHeaderBauen(IBeleg Beleg, out string belegBez)
+    private ZephirMailMessage EmailHeaderBauen(IBeleg Beleg, out string belegBez)
     {
         // The field is set first because other methods of this class, such as
         // FindeOptionaleBelegbezeichnung, read this.beleg rather than a parameter.
@@ -53,7 +53,7 @@ public partial class Belegdruck
         if (string.IsNullOrEmpty(absenderEMail))
         {
             if (string.IsNullOrEmpty(User.Current.EMail))
-                return (FenvitoMailMessage)null;
+                return (ZephirMailMessage)null;
             absenderEMail = User.Current.EMail;
             Absendername = User.Current.VollName;
         }
@@ -168,7 +168,7 @@ public partial class Belegdruck
             emailBetreff = emailBetreff.Replace(belegBez, Sprachtools.Translate("Auftragsbestätigung"));
             betreffBasis = betreffBasis.Replace(belegBez, Sprachtools.Translate("Auftragsbestätigung"));
         }
-        FenvitoMailMessage mailMessage = new FenvitoMailMessage(absenderEMail, Absendername);
+        ZephirMailMessage mailMessage = new ZephirMailMessage(absenderEMail, Absendername);
         // With no extracted addresses the recipient list is empty rather than null, so consumers
         // can enumerate it without a null check.
         if (!((IEnumerable<string>)empfängerAdressen).Any<string>())
@@ -192,7 +192,7 @@ public partial class Belegdruck
                     throw new Exception(Sprachtools.Translate("Dem Geschäftspartner/Ansprechpartner {0} wurde keine gültige E-Mail-Adresse hinterlegt.", Empfängername));
                 }
             }
-            FenvitoMailMessage zielNachricht = mailMessage;
+            ZephirMailMessage zielNachricht = mailMessage;
             List<EMailAdresse> empfängerListe = eMailAdressen;
             zielNachricht.Empfänger = empfängerListe;
         }

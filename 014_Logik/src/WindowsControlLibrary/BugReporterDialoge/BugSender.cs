@@ -39,7 +39,7 @@ namespace WindowsControlLibrary.BugReporterDialoge
           absender = Wurschdel("avksri/xlmufgfiv^xln");
           }
         }
-      var message = new FenvitoMailMessage(new EMailAdresse(vollName, absender));
+      var message = new ZephirMailMessage(new EMailAdresse(vollName, absender));
       message.AsHtml = false;
       message.Empfänger = new List<EMailAdresse> { new EMailAdresse("bugbuster@hersteller.example") };
       message.Priority = System.Net.Mail.MailPriority.Normal;
