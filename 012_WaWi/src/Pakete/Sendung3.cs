@@ -1300,7 +1300,7 @@ namespace WaWi.Pakete
                string msg = Sprachtools.Translate("Für die Verwendung von Packplänen wurde eine unpassende Sendungsposition übergeben.\r\n\r\nErwartete Verpackung laut Packplan: {0}\r\nErhaltene Verpackung: {1}",
                   PPos.Artikel.Artikelnummer + " (" + PPos.Artikel.Bezeichnung + ")",
                   S3p.Artikel.Artikelnummer + " (" + S3p.Artikel.Bezeichnung + ")");
-               throw new FenvitoIllegalOperationException(msg);
+               throw new ZephirIllegalOperationException(msg);
             }
 
             // Index 0 is not filled here. Only the outer levels with i > 0 are filled.
@@ -1354,7 +1354,7 @@ namespace WaWi.Pakete
                         "Für die Verwendung von Packplänen wurde eine unpassende Sendungsposition übergeben.\r\n\r\nErwartete Verpackung laut Packplan: {0}\r\nErhaltene Verpackung: {1}",
                         PPos.Artikel.Artikelnummer + " (" + PPos.Artikel.Bezeichnung + ")",
                         Sprachtools.Translate("Keine gültige Verpackung gefunden"));
-                  throw new FenvitoIllegalOperationException(msg);
+                  throw new ZephirIllegalOperationException(msg);
                }
             }
          }

@@ -113,7 +113,7 @@ namespace Mehrsprachigkeit
         {
             // IDs 0 and -1 count as no key chosen and stop the save.
             if (iStringKeyID == -1 || iStringKeyID == 0)
-                throw new FenvitoIllegalOperationException(Sprachtools.Translate("falsche Eingabe"));
+                throw new ZephirIllegalOperationException(Sprachtools.Translate("falsche Eingabe"));
         }
     }
 }

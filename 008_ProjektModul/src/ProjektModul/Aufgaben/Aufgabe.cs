@@ -218,7 +218,7 @@ namespace ProjektModul.Aufgaben
 			set
 			{
 				if (value == null)
-					throw new FenvitoIllegalOperationException(Sprachtools.Translate("Bitte legen Sie einen Verantwotlichen fest."));
+					throw new ZephirIllegalOperationException(Sprachtools.Translate("Bitte legen Sie einen Verantwotlichen fest."));
 
 				History.OnUpdateValue(Sprachtools.Translate("Verantwortlicher"), verantwortlicher, value);
 				verantwortlicher = value;
@@ -371,32 +371,32 @@ namespace ProjektModul.Aufgaben
 		protected override void SavePrä(bool OnlyIfModified)
 		{
 			if (string.IsNullOrWhiteSpace(nummer))
-				throw new FenvitoIllegalOperationException(Sprachtools.Translate("Bitte geben Sie eine Nummer an."));
+				throw new ZephirIllegalOperationException(Sprachtools.Translate("Bitte geben Sie eine Nummer an."));
 
 			// Project numbers must be purely numeric unless the project number series is set to
 			// alphanumeric.
 			if (IsProjektaufgabe && !LaufnummerAlpha.GetIsSetToAlphaFromDB(NummerTyp.Projekte.ToString()) && !Int32.TryParse(nummer, out var a))
-				throw new FenvitoIllegalOperationException(Sprachtools.Translate("Die Nummer darf nur Ziffern enthalten."));
+				throw new ZephirIllegalOperationException(Sprachtools.Translate("Die Nummer darf nur Ziffern enthalten."));
 
 			if (string.IsNullOrWhiteSpace(bezeichnung))
-				throw new FenvitoIllegalOperationException(Sprachtools.Translate("Bitte geben Sie eine Bezeichnung an."));
+				throw new ZephirIllegalOperationException(Sprachtools.Translate("Bitte geben Sie eine Bezeichnung an."));
 
 			if (VerantwortlicherLight.Item2 == default)
-				throw new FenvitoIllegalOperationException(Sprachtools.Translate("Bitte legen Sie einen Verantwortlichen fest."));
+				throw new ZephirIllegalOperationException(Sprachtools.Translate("Bitte legen Sie einen Verantwortlichen fest."));
 
 			// A null end does not fail this comparison, so a task without an end is accepted; an
 			// end equal to the start is rejected.
 			if (start >= ende)
-				throw new FenvitoIllegalOperationException(Sprachtools.Translate("Der geplante Start muss vor dem geplanten Ende liegen."));
+				throw new ZephirIllegalOperationException(Sprachtools.Translate("Der geplante Start muss vor dem geplanten Ende liegen."));
 
 			if (IsProjektaufgabe && OberaufgabeID != null)
-				throw new FenvitoIllegalOperationException(Sprachtools.Translate("Einer Projektaufgabe kann keine Oberaufgabe zugeordnet werden."));
+				throw new ZephirIllegalOperationException(Sprachtools.Translate("Einer Projektaufgabe kann keine Oberaufgabe zugeordnet werden."));
 
 			if (ID == OberaufgabeID)
-				throw new FenvitoIllegalOperationException(Sprachtools.Translate("Eine Aufgabe kann nicht sich selbst als Oberaufgabe zugeordnet werden."));
+				throw new ZephirIllegalOperationException(Sprachtools.Translate("Eine Aufgabe kann nicht sich selbst als Oberaufgabe zugeordnet werden."));
 
 			if (Status == null)
-				throw new FenvitoIllegalOperationException(Sprachtools.Translate("Bitte legen Sie den Aufgabenstatus fest."));
+				throw new ZephirIllegalOperationException(Sprachtools.Translate("Bitte legen Sie den Aufgabenstatus fest."));
 
 			if (Status.AufgabeGeschlossen)
 			{
@@ -404,11 +404,11 @@ namespace ProjektModul.Aufgaben
 				// task itself is excluded because its own stored status may still differ from the
 				// new one.
 				if (Node.AllRekursiv.Where(w => w.ID != ID).Any(a => !a.Aufgabe.Status.AufgabeGeschlossen))
-					throw new FenvitoIllegalOperationException(Sprachtools.Translate("Ungültiger Status. Aufgabe kann nicht geschlossen werden da noch nicht alle Unteraufgaben geschlossen sind."));
+					throw new ZephirIllegalOperationException(Sprachtools.Translate("Ungültiger Status. Aufgabe kann nicht geschlossen werden da noch nicht alle Unteraufgaben geschlossen sind."));
 			}
 			else if (Node.Parent?.Aufgabe.Status.AufgabeGeschlossen == true)
 			{
-				throw new FenvitoIllegalOperationException(Sprachtools.Translate("Ungültiger Status. Aufgabe kann nicht reaktiviert werden, solange eine Oberaufgabe geschlossen ist."));
+				throw new ZephirIllegalOperationException(Sprachtools.Translate("Ungültiger Status. Aufgabe kann nicht reaktiviert werden, solange eine Oberaufgabe geschlossen ist."));
 			}
 		}
 

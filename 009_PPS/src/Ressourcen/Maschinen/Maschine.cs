@@ -834,7 +834,7 @@ namespace PPS.Ressourcen.Maschinen
 				dbConn.Rollback_OBSOLETE();
 				throw new ApplicationException( Sprachtools.Translate( "Die Maschinennummer ist bereits vergeben.\nBitte wählen Sie eine andere aus." ) );
 			}
-			catch( FenvitoIllegalOperationException ex )
+			catch( ZephirIllegalOperationException ex )
 			{
 				dbConn.Rollback_OBSOLETE();
 				throw new ApplicationException( ex.Message );

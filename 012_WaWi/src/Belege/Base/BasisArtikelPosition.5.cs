@@ -1199,7 +1199,7 @@ namespace WaWi.Belege.Base
 				(menge != Abrufmenge)
 				)
 			{
-				throw new FenvitoIllegalOperationException(Sprachtools.Translate("Es ist kein Teilabruf (Menge <> 1) zulässig, da die Stückliste mindestens einen seriennummernpflichtigen Artikel besitzt."));
+				throw new ZephirIllegalOperationException(Sprachtools.Translate("Es ist kein Teilabruf (Menge <> 1) zulässig, da die Stückliste mindestens einen seriennummernpflichtigen Artikel besitzt."));
 			}
 		}
 

@@ -469,7 +469,7 @@ namespace WaWi.Belege.Base {
             foreach (IPositionsEinzelObjekt obj in this.VorgängerPosition.EinzelObjekte) {
                 if (obj.ÜberführungsMenge != 0) { // Ignorieren von bereits volständig überführten Objekten
                     if (Math.Abs(obj.ÜberführungsMenge) > Math.Abs(PositionsEinzelObjekt.MaxÜberführungsmenge(obj, this.beleg.BelegTyp))) {
-                        throw new FenvitoIllegalOperationException(Sprachtools.Translate("Diese Seriennummer wurde bereits überführt.", Array.Empty<object>()));
+                        throw new ZephirIllegalOperationException(Sprachtools.Translate("Diese Seriennummer wurde bereits überführt.", Array.Empty<object>()));
                     }
                     new FolgePositionsObjekt(this, obj);
                 }

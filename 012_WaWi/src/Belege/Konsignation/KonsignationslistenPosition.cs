@@ -419,7 +419,7 @@ namespace WaWi.Belege.Konsignation
 		{
 			if( Pos == null )
 			{
-				throw new FenvitoIllegalOperationException( Sprachtools.Translate( "Es wurde keine Belegposition zur Überprüfung übergeben." ) );
+				throw new ZephirIllegalOperationException( Sprachtools.Translate( "Es wurde keine Belegposition zur Überprüfung übergeben." ) );
 			}
 
 			Message = string.Empty;

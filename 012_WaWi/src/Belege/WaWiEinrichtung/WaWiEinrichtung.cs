@@ -560,7 +560,7 @@ namespace WaWi.Belege.WaWiEinrichtung
 		public void Delete()
 		{
 			// There is exactly one settings row, and it cannot be deleted.
-			throw new DatabaseLibrary.Base.FenvitoIllegalOperationException();
+			throw new DatabaseLibrary.Base.ZephirIllegalOperationException();
 		}
 
 		public void Discard()

@@ -863,7 +863,7 @@ namespace Logistik.Fuhrpark
 		{
 			if (marke == "" || typ == "" || kennzeichen == "" || halterName == "")
 			{
-				throw new FenvitoIllegalOperationException(Sprachtools.Translate("Die Felder : Marke Typ\nKennzeichen und Halter dürfen nicht leer sein"));
+				throw new ZephirIllegalOperationException(Sprachtools.Translate("Die Felder : Marke Typ\nKennzeichen und Halter dürfen nicht leer sein"));
 			}
             if (anschriftHalter.Straße == "" || anschriftHalter.Plz == "" || anschriftHalter.Ort == "")
 			{

@@ -198,7 +198,7 @@ namespace WindowsControlLibrary.Base {
                     // ignored
                 }
             }
-            throw new FenvitoIllegalOperationException(Sprachtools.Translate("Achtung! Die aufzurufende Formularklasse besitzt kein eigenes Icon."));
+            throw new ZephirIllegalOperationException(Sprachtools.Translate("Achtung! Die aufzurufende Formularklasse besitzt kein eigenes Icon."));
         }
 
         /// <summary>

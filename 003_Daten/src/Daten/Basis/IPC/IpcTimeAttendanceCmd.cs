@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using Daten.Basis.RALVENOR;
+using Api.Ipc;
 
 namespace Daten.Basis.IPC
 {

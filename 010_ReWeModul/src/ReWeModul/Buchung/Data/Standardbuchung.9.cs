@@ -275,7 +275,7 @@ namespace ReWeModul.Buchung.Data
                 // Torderel Verbuchung in der Bewegungsdatenbank Zahlungen aktiviert?
                 if (torderelAktiv && Herkunft == FiBuModul.Base.Herkunft.Torderel)
                 {
-                    throw new FenvitoIllegalOperationException(Sprachtools.Translate("Die TORDEREL-Schnittstelle war beim Buchen aktiv!"));
+                    throw new ZephirIllegalOperationException(Sprachtools.Translate("Die TORDEREL-Schnittstelle war beim Buchen aktiv!"));
                 }
 
                 object tmp = null;
@@ -305,7 +305,7 @@ namespace ReWeModul.Buchung.Data
                         // is a combined payment and must not be removed here.
                         if (int.Parse(dbConn.gettext(strsql)) > 1)
                         {
-                            throw new FenvitoIllegalOperationException(Sprachtools.Translate("Sammelzahlungen können nicht gelöscht werden."));
+                            throw new ZephirIllegalOperationException(Sprachtools.Translate("Sammelzahlungen können nicht gelöscht werden."));
                         }
                     }
                     aktZahlung = new Zahlung(user, ZahlungID.IsValidID() ? ZahlungID : Convert.ToInt32(tmp));

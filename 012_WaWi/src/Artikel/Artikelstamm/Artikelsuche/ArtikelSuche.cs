@@ -469,7 +469,7 @@ namespace WaWi.Artikel.Artikelstamm.Artikelsuche
                 {
                     // Also reached for ArtNr_Zeichnungsnr_Vers in the outsourced variant, which
                     // lacks that branch.
-                    throw new FenvitoIllegalOperationException(Sprachtools.Translate("Unbekanntes Suchfeld: {0}",
+                    throw new ZephirIllegalOperationException(Sprachtools.Translate("Unbekanntes Suchfeld: {0}",
                         ArtikelSuchfelder));
                 }
             }
@@ -815,7 +815,7 @@ namespace WaWi.Artikel.Artikelstamm.Artikelsuche
             }
             else
             {
-                throw new FenvitoIllegalOperationException(Sprachtools.Translate("Unbekanntes Suchfeld: {0}",
+                throw new ZephirIllegalOperationException(Sprachtools.Translate("Unbekanntes Suchfeld: {0}",
                     ArtikelSuchfelder));
             }
 

@@ -108,7 +108,7 @@ namespace WaWi.Artikel.Artikelstamm.Folgeverarbeitung
             // it.
             if (parentArtikel == null)
             {
-                throw new FenvitoIllegalOperationException();
+                throw new ZephirIllegalOperationException();
             }
 
             Parameter[] pp = new Parameter[] { 

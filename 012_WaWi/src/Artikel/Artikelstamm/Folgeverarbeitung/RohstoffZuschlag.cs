@@ -110,7 +110,7 @@ namespace WaWi.Artikel.Artikelstamm.Folgeverarbeitung
             // gewichtsmerker.
             if (parentArtikel == null || gewichtsanteil == decimal.Zero || rohstoffPreis == null || gewichtsmerker == decimal.Zero)
             {
-                throw new FenvitoIllegalOperationException(Sprachtools.Translate("Bitte gültige Werte eingeben"));
+                throw new ZephirIllegalOperationException(Sprachtools.Translate("Bitte gültige Werte eingeben"));
             }
 
             Parameter[] pp = new Parameter[]{
