@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using Daten.Basis.RALVENOR;
-using Api.Ipc;
 
 namespace Daten.Basis.IPC
 {
