@@ -121,18 +121,18 @@ ORDER BY KID,Nummer");
         }
     }
 
-    public FenvitoDataTable LoadDataFromDB(string SQL, out int ErgebnisCode)
+    public ZephirDataTable LoadDataFromDB(string SQL, out int ErgebnisCode)
     {
         // ErgebnisCode: 1 on success, -1 on a query error (logged to Trace, table is null), 0 only
         // if it never got that far.
-        FenvitoDataTable Zdt = null;
+        ZephirDataTable Zdt = null;
         ErgebnisCode = 0;
 
         try
         {
             // Makes query errors throw, so the catch below can see them.
             dbConn.EnableExceptions();
-            Zdt = new FenvitoDataTable(dbConn, SQL);
+            Zdt = new ZephirDataTable(dbConn, SQL);
             ErgebnisCode = 1;
         }
         catch (Exception ex)
@@ -159,7 +159,7 @@ ORDER BY KID,Nummer");
         }
     }
 
-    public string Process(FenvitoDataTable Zdt, bool Deutsch, char Trennzeichen)
+    public string Process(ZephirDataTable Zdt, bool Deutsch, char Trennzeichen)
     {
         // Der String CSV wird mit einer Grundgröße von 100.000 angelegt, später bis auf max. 2 GB zusätzlich erweitert
         StringBuilder CSV = new(100000);

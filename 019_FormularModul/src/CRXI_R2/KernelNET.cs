@@ -1380,12 +1380,12 @@ namespace FormularModul.CRXI_R2
 			return LoadFormularFromDatei(Formular, filename, FormID);
 		}
 
-		ReportDocumentHolder IKernel.LoadFormularFromDB(ref FenvitoDataTable zdt, int ID, bool Resync)
+		ReportDocumentHolder IKernel.LoadFormularFromDB(ref ZephirDataTable zdt, int ID, bool Resync)
 		{
 			return LoadFormularFromDB(ref zdt, ID, Resync);
 		}
 
-		ReportDocumentHolder IKernel.LoadFormularFromFile(ref FenvitoDataTable zdt, bool bNew, string filename, int FormID)
+		ReportDocumentHolder IKernel.LoadFormularFromFile(ref ZephirDataTable zdt, bool bNew, string filename, int FormID)
 		{
 			return LoadFormularFromFile(ref zdt, bNew, filename, FormID);
 		}

@@ -377,7 +377,7 @@ namespace UpdateLibrary
                             AbfrageFelder2 = AbfrageFelder;
                         }
 
-                        var zdt = new FenvitoDataTable(DBRef, "SELECT " + AbfrageFelder2 +
+                        var zdt = new ZephirDataTable(DBRef, "SELECT " + AbfrageFelder2 +
                             " FROM " + t.tabellenname);
 
                         var liL1_itm = new strukkyL1();
@@ -701,7 +701,7 @@ namespace UpdateLibrary
             if (dbConnB == null)
                 dbConnB = new DbConnection(new DbConnectionRaw("mand1", "localhost", 3306, "root", ""));
 
-            zdtB = new FenvitoDataTable(dbConnB, "urlaubsarten", "SELECT * FROM urlaubsarten", a_cd,
+            zdtB = new ZephirDataTable(dbConnB, "urlaubsarten", "SELECT * FROM urlaubsarten", a_cd,
                 new string[] { "UArtID" });
 
             int iStatus = zdtB.GetOrdinal("-Status-");
@@ -811,7 +811,7 @@ namespace UpdateLibrary
         };
 
         private static DbConnection dbConnB;
-        private static FenvitoDataTable zdtB;
+        private static ZephirDataTable zdtB;
 
         public static void Prepper2(strukkyL1 A)
         {

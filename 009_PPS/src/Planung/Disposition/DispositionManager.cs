@@ -565,7 +565,7 @@ namespace PPS.Planung.Disposition
 
                     List<Entnahmevorschlag> ents = new List<Entnahmevorschlag>();
 
-                    FenvitoDataTable dt = new FenvitoDataTable(dbc, sqlEv);
+                    ZephirDataTable dt = new ZephirDataTable(dbc, sqlEv);
                     while (!dt.EOF)
                     {
                         ents.Add(new Entnahmevorschlag(dt.GetInt32("EntnahmevorschlagID")));
@@ -605,8 +605,8 @@ namespace PPS.Planung.Disposition
                     FAStatiChanger.Disponiert2ErstelltTerminiert(Fertigungsauftrag);
                 }
 
-                FenvitoDataTable dt2 =
-                    new FenvitoDataTable(dbc,
+                ZephirDataTable dt2 =
+                    new ZephirDataTable(dbc,
                         "SELECT PositionID,AuftragID,LagerplatzID,ROUND(-SUM(fpMenge),4) AS fpMenge,fpMengeWE FROM entnahmeeinlagerungzuo WHERE bDurchgefuehrt IN (1,3) AND bEntnahme=1 GROUP BY PositionID,LagerplatzID HAVING fpMenge<>0");
                 while (!dt2.EOF)
                 {

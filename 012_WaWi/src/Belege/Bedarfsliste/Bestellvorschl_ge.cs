@@ -373,8 +373,8 @@ namespace WaWi.Belege.Bedarfsliste
                 "JOIN bestellungartikelpositionen bapBE ON zuo.BE_BAP=bapBE.BestellungArtikelPositionenID" +
                 string.Format(" WHERE zuo.Status<>{0} AND bapAU.fpMenge>0 AND bapAU.fpAbgerufeneMenge<bapAU.fpMenge", (int)Status.Ungültig) +
                 " ORDER BY zuo.AU_BAP";
-            FenvitoDataTable Koppler = new FenvitoDataTable(DbConnection.Current, selStr2);
-            FenvitoDataTable Bedarfsliste = new FenvitoDataTable(DbConnection.Current, selStr);
+            ZephirDataTable Koppler = new ZephirDataTable(DbConnection.Current, selStr2);
+            ZephirDataTable Bedarfsliste = new ZephirDataTable(DbConnection.Current, selStr);
             Bedarfsliste.First();
             Dictionary<int, decimal> xy = new Dictionary<int, decimal>();
             // Coupling is only checked when there are open positions to mark.

@@ -118,7 +118,7 @@ namespace WaWi.Belege.WaWiEinrichtung
 		/// <summary>
 		/// Enthält die Einstellungen für das jeweilige Format
 		/// </summary>
-		private FenvitoDataTable dtBelegDruckeinstellungen;
+		private ZephirDataTable dtBelegDruckeinstellungen;
 
 		private Kostenstelle defaultKSTEK;
 		private Kostenstelle defaultKSTVK;
@@ -798,7 +798,7 @@ namespace WaWi.Belege.WaWiEinrichtung
 			// The lock helper and the print-settings table are recreated on every load. This
 			// discards any unsaved changes to print settings.
 			rowVersionInfo = CreateRowVersionInfo();
-			dtBelegDruckeinstellungen = new FenvitoDataTable(dbConn, "belegdruckeinstellungen", "SELECT * FROM belegdruckeinstellungen", null, "DruckAnsichtsOptionenID");
+			dtBelegDruckeinstellungen = new ZephirDataTable(dbConn, "belegdruckeinstellungen", "SELECT * FROM belegdruckeinstellungen", null, "DruckAnsichtsOptionenID");
 		}
 
 		public string PositionsnummerFormatieren(int Posnummer)

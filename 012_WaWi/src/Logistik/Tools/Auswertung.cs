@@ -364,7 +364,7 @@ public class Auswertung
         }
 
         statement = statement + " ORDER BY " + ftab.DatetimeAbfahrt.ColumnName + " ASC";
-        FenvitoDataTable fahrten = new FenvitoDataTable(dbConn, statement);
+        ZephirDataTable fahrten = new ZephirDataTable(dbConn, statement);
         // Throws when the filters leave no trips. This also keeps kmGesamt below from being zero
         // on this path.
         if (fahrten.RowCount < 1)
@@ -443,7 +443,7 @@ public class Auswertung
         dtKosten.Columns.Add("USTAbs", typeof(decimal));
         dtKosten.Columns.Add("NettoBetrag", typeof(decimal));
         dtKosten.Columns.Add("count", typeof(int));
-        FenvitoDataTable ereignisse = new FenvitoDataTable(dbConn, "select * from " + ergtab.TableName + " where " + ergtab.FahrzeugID.ColumnName + " = " + fahrzeugID + " and " + ergtab.DatetimeDatum.ColumnName + " > '" + FBToolkit.MakeDBDateString(von) + "' AND " + ergtab.DatetimeDatum.ColumnName + " < '" + FBToolkit.MakeDBDateString(bis) + "' order by " + ergtab.DatetimeDatum.ColumnName + " asc");
+        ZephirDataTable ereignisse = new ZephirDataTable(dbConn, "select * from " + ergtab.TableName + " where " + ergtab.FahrzeugID.ColumnName + " = " + fahrzeugID + " and " + ergtab.DatetimeDatum.ColumnName + " > '" + FBToolkit.MakeDBDateString(von) + "' AND " + ergtab.DatetimeDatum.ColumnName + " < '" + FBToolkit.MakeDBDateString(bis) + "' order by " + ergtab.DatetimeDatum.ColumnName + " asc");
         for (int i = 0; i < ereignisse.RowCount; i++)
         {
             decimal netto = (decimal)ereignisse[i, ergtab.fpKosten.ColumnName];
@@ -500,7 +500,7 @@ public class Auswertung
         decimal kmWA = Convert.ToDecimal(dbConn.gettext("SELECT SUM(" + ftab.fpEntfernung.ColumnName + ") FROM " + ftab.TableName + " WHERE " + ftab.FahrzeugID.ColumnName + " = " + fz.ID + " AND " + ftab.bStorniert.ColumnName + " = 0 AND " + ftab.bVerbucht.ColumnName + " = 1 AND " + ftab.DatetimeAbfahrt.ColumnName + " > '" + FBToolkit.MakeDBDateString(von) + "' AND " + ftab.DatetimeAnkunft.ColumnName + " < '" + FBToolkit.MakeDBDateString(bis) + "' AND " + ftab.NutzungsID.ColumnName + " = " + NutzungsArt.Wohnung.ID));
         // Column 0 is the VAT part of each gross amount, kosten × ust/(100+ust). For example 119
         // at 19 gives 19, read by index because the column is unnamed.
-        FenvitoDataTable kosten = new FenvitoDataTable(dbConn, "SELECT (" + ergtab.fpKosten.ColumnName + " * (" + ergtab.fpUST.ColumnName + " /(100 + " + ergtab.fpUST.ColumnName + "))), " + ergtab.fpKosten.ColumnName + ", " + ergtab.fpUST.ColumnName + " FROM " + ergtab.TableName + " WHERE " + ergtab.FahrzeugID.ColumnName + " = " + fz.ID + " AND " + ergtab.DatetimeDatum.ColumnName + " > '" + FBToolkit.MakeDBDateString(von) + "' AND " + ergtab.DatetimeDatum.ColumnName + " < '" + FBToolkit.MakeDBDateString(bis) + "'");
+        ZephirDataTable kosten = new ZephirDataTable(dbConn, "SELECT (" + ergtab.fpKosten.ColumnName + " * (" + ergtab.fpUST.ColumnName + " /(100 + " + ergtab.fpUST.ColumnName + "))), " + ergtab.fpKosten.ColumnName + ", " + ergtab.fpUST.ColumnName + " FROM " + ergtab.TableName + " WHERE " + ergtab.FahrzeugID.ColumnName + " = " + fz.ID + " AND " + ergtab.DatetimeDatum.ColumnName + " > '" + FBToolkit.MakeDBDateString(von) + "' AND " + ergtab.DatetimeDatum.ColumnName + " < '" + FBToolkit.MakeDBDateString(bis) + "'");
         decimal kostenBrutto = 0m;
         decimal ustGesamt = 0m;
         for (int i = 0; i < kosten.RowCount; i++)

@@ -79,7 +79,7 @@ public class TransportSoftware
 	{
 		// A missing row leaves every field at its default, so ID stays 0 and the text properties
 		// stay null.
-		FenvitoDataTable fenvitoDataTable = new FenvitoDataTable(dbConn, "TransportSoftware", "select * from TransportSoftware where TransportSoftwareId = " + ID, null, new string[] { "TransportSoftwareId" });
+		ZephirDataTable fenvitoDataTable = new ZephirDataTable(dbConn, "TransportSoftware", "select * from TransportSoftware where TransportSoftwareId = " + ID, null, new string[] { "TransportSoftwareId" });
 		if (fenvitoDataTable.RowCount != 0)
 		{
 			programmPfad = ((DataRecordEx)fenvitoDataTable).GetString("aProgrammPfad");

@@ -494,11 +494,11 @@ namespace WindowsControlLibrary.SpecialControls
 		public void addItem(int Belegid, string Sql)
 		{
 			List<ListViewItem> list = new List<ListViewItem>();
-			FenvitoDataTable fenvitoDataTable = new FenvitoDataTable(this.dbConn, Sql);
+			ZephirDataTable fenvitoDataTable = new ZephirDataTable(this.dbConn, Sql);
 			int columnCount = fenvitoDataTable.ColumnCount;
 			ListViewItem[] array = new ListViewItem[this.SeachRegion + 1];
 			object[] array2 = new object[this.SeachRegion + 1];
-			foreach (FenvitoDataRow current in fenvitoDataTable)
+			foreach (ZephirDataRow current in fenvitoDataTable)
 			{
 				string[] array3 = new string[columnCount];
 				this.lviNeu = new ListViewItem(array3);
@@ -547,11 +547,11 @@ namespace WindowsControlLibrary.SpecialControls
 		/// </summary>
 		public void addoldItems(int Länge, string SQL)
 		{
-			FenvitoDataTable fenvitoDataTable = new FenvitoDataTable(this.dbConn, SQL);
+			ZephirDataTable fenvitoDataTable = new ZephirDataTable(this.dbConn, SQL);
 			int columnCount = fenvitoDataTable.ColumnCount;
 			int ordinal = fenvitoDataTable.GetOrdinal(this._pidx_);
 			int num = 1;
-			foreach (FenvitoDataRow current in fenvitoDataTable)
+			foreach (ZephirDataRow current in fenvitoDataTable)
 			{
 				string[] array = new string[columnCount];
 				ListViewItem listViewItem = new ListViewItem(array);
@@ -848,7 +848,7 @@ namespace WindowsControlLibrary.SpecialControls
 			{
 				text4 += this.OrderBy();
 			}
-			FenvitoDataTable fenvitoDataTable = new FenvitoDataTable(this.dbConn, text4);
+			ZephirDataTable fenvitoDataTable = new ZephirDataTable(this.dbConn, text4);
 			IList singleRow_Raw = this.dbConn.getSingleRow_Raw("SELECT FOUND_ROWS()", new Parameter[0]);
 			this.Results = Convert.ToInt32(singleRow_Raw[0]);
 			int columnCount = fenvitoDataTable.ColumnCount;
@@ -858,7 +858,7 @@ namespace WindowsControlLibrary.SpecialControls
 			string text5;
 			try
 			{
-				foreach (FenvitoDataRow current in fenvitoDataTable)
+				foreach (ZephirDataRow current in fenvitoDataTable)
 				{
 					string[] array = new string[columnCount];
 					this.FillRow(ref array, current);
@@ -1046,7 +1046,7 @@ namespace WindowsControlLibrary.SpecialControls
 		/// value is used. A date at midnight is shown as a short date only, and JSON text is shown
 		/// in the user's language.
 		/// </summary>
-		private void FillRow(ref string[] STR, FenvitoDataRow DR)
+		private void FillRow(ref string[] STR, ZephirDataRow DR)
 		{
 			for (int i = 0; i < this.maxFields; i++)
 			{
@@ -1416,10 +1416,10 @@ namespace WindowsControlLibrary.SpecialControls
 			}
 			try
 			{
-				FenvitoDataTable fenvitoDataTable;
+				ZephirDataTable fenvitoDataTable;
 				if (this.dbType == DB_TYPE.SQLServerDotNet)
 				{
-					fenvitoDataTable = new FenvitoDataTable(this.dbConn, text);
+					fenvitoDataTable = new ZephirDataTable(this.dbConn, text);
 					IList singleRow_Raw = this.dbConn.getSingleRow_Raw("SELECT FOUND_ROWS()", new Parameter[0]);
 					this.Results = Convert.ToInt32(singleRow_Raw[0]);
 				}
@@ -1432,7 +1432,7 @@ namespace WindowsControlLibrary.SpecialControls
 					// After MOVE ABSOLUTE IFrom, the FETCH below returns rows starting right after
 					// that position.
 					this.dbConn.nonquery("MOVE ABSOLUTE " + IFrom.ToString() + " IN " + this.dbCursor, new Parameter[0]);
-					fenvitoDataTable = new FenvitoDataTable(this.dbConn, "FETCH " + num2.ToString() + " FROM " + this.dbCursor);
+					fenvitoDataTable = new ZephirDataTable(this.dbConn, "FETCH " + num2.ToString() + " FROM " + this.dbCursor);
 				}
 				int num5 = IFrom;
 				int columnCount = fenvitoDataTable.ColumnCount;
@@ -1446,7 +1446,7 @@ namespace WindowsControlLibrary.SpecialControls
 				{
 					this.Init_vcfa();
 				}
-				foreach (FenvitoDataRow current in fenvitoDataTable)
+				foreach (ZephirDataRow current in fenvitoDataTable)
 				{
 					string[] array = new string[columnCount];
 					ListViewItem listViewItem;
@@ -2434,21 +2434,21 @@ namespace WindowsControlLibrary.SpecialControls
 				if (!flag2)
 				{
 					List<ListViewItem> list = new List<ListViewItem>();
-					FenvitoDataTable fenvitoDataTable;
+					ZephirDataTable fenvitoDataTable;
 					if (this.dbType == DB_TYPE.SQLServerDotNet)
 					{
-						fenvitoDataTable = new FenvitoDataTable(this.dbConn, text);
+						fenvitoDataTable = new ZephirDataTable(this.dbConn, text);
 					}
 					else
 					{
-						fenvitoDataTable = new FenvitoDataTable(this.dbConn, "FETCH " + num.ToString() + " FROM " + this.dbCursor);
+						fenvitoDataTable = new ZephirDataTable(this.dbConn, "FETCH " + num.ToString() + " FROM " + this.dbCursor);
 					}
 					// The target slot is the absolute row minus FirstIndex, so the fetched rows
 					// land at their cache positions after the shifts above.
 					int num6 = num2 - this.FirstIndex;
 					int columnCount = fenvitoDataTable.ColumnCount;
 					int ordinal = fenvitoDataTable.GetOrdinal(this._pidx_);
-					foreach (FenvitoDataRow current in fenvitoDataTable)
+					foreach (ZephirDataRow current in fenvitoDataTable)
 					{
 						string[] array = new string[columnCount];
 						ListViewItem listViewItem;

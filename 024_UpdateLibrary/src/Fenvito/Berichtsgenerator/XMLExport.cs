@@ -176,7 +176,7 @@ namespace Fenvito.Berichtsgenerator
 		{
 			#region Query-Deklaration
 
-			FenvitoDataTable brtable = new FenvitoDataTable(Dbc,
+			ZephirDataTable brtable = new ZephirDataTable(Dbc,
 														"SELECT b.*, f.aName AS aFormularName FROM benutzerreport b LEFT JOIN formulare f ON f.FormularID=b.FormularID WHERE " +
 															"BenutzerReportID=" + ReportTableID.ToString());
 			// An unknown report ID counts as an error, not as a cancel.
@@ -222,11 +222,11 @@ namespace Fenvito.Berichtsgenerator
 			TabellenQuery.Where((tjt.BenutzerReportID == ReportTableID) | (fct.BenutzerReportID == ReportTableID));
 			TabellenQuery.OrderBy(tbt.TabelleID, DatabaseLibrary.Dal.SortOrder.Ascending);
 
-			FenvitoDataTable Tables = new FenvitoDataTable(Dbc,TabellenQuery.QueryString);
+			ZephirDataTable Tables = new ZephirDataTable(Dbc,TabellenQuery.QueryString);
 
 			// The UNION collects fields used in conditions and fields used as join columns. The
 			// Fields_JoinColumnID and Fields_CondFieldID relations need both kinds.
-			FenvitoDataTable Fields = new FenvitoDataTable(Dbc, "(" +
+			ZephirDataTable Fields = new ZephirDataTable(Dbc, "(" +
 														"SELECT d.* FROM datenbankfelder d JOIN filtercondition f ON f." + fct.FieldID.ColumnName + 
 														"=d." + dft.DatenbankfeldID.ColumnName + " WHERE f." + fct.BenutzerReportID.ColumnName + "=" + ReportTableID.ToString() + 
 														") UNION DISTINCT (" +
@@ -235,9 +235,9 @@ namespace Fenvito.Berichtsgenerator
 														") ORDER BY " + dft.DatenbankfeldID.ColumnName);
 			// Sorting by join type first puts the rows in a base order. The loop below then fixes
 			// forward references.
-			FenvitoDataTable JoinTables = new FenvitoDataTable(Dbc, "SELECT j.* FROM tablejoin j WHERE " + tjt.BenutzerReportID.ColumnName + "=" +
+			ZephirDataTable JoinTables = new ZephirDataTable(Dbc, "SELECT j.* FROM tablejoin j WHERE " + tjt.BenutzerReportID.ColumnName + "=" +
 												ReportTableID.ToString() + " ORDER BY " + tjt.eJoinType.ColumnName + "," + tjt.TableJoinID.ColumnName + "," + tjt.JoinTableID.ColumnName);
-			FenvitoDataTable Conditions = new FenvitoDataTable(Dbc, "SELECT f.* FROM filtercondition f WHERE " + fct.BenutzerReportID.ColumnName + "=" + ReportTableID);
+			ZephirDataTable Conditions = new ZephirDataTable(Dbc, "SELECT f.* FROM filtercondition f WHERE " + fct.BenutzerReportID.ColumnName + "=" + ReportTableID);
 			#endregion
 
 			Version v = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version;
@@ -271,7 +271,7 @@ namespace Fenvito.Berichtsgenerator
 			int iidx = JoinTables.GetOrdinal(tjt.JoinTableID.ColumnName);
 			for (int LoopCounter = 0; LoopCounter < 20; LoopCounter++)
 			{
-				FenvitoDataRow dr;
+				ZephirDataRow dr;
 				int cur;
 				int id;
 				bool alldone = true;
@@ -408,7 +408,7 @@ namespace Fenvito.Berichtsgenerator
 			DataTable dtj = ds.Tables["JoinTables"];
 			DataTable dtc = ds.Tables["Conditions"];
 
-			FenvitoDataTable vztr;
+			ZephirDataTable vztr;
 			System.Text.StringBuilder sb = new System.Text.StringBuilder("(");
 			foreach (DataRow dr in dt.Rows)
 				sb.AppendFormat("'{0}',", SqlText(dr["Name"]));
@@ -416,7 +416,7 @@ namespace Fenvito.Berichtsgenerator
 			sb[sb.Length - 1] = ')';
 
 			int TableID;
-			vztr = new FenvitoDataTable(Dbc, "SELECT " + tbt.TabelleID.ColumnName + ", " + tbt.aTabellenName.ColumnName + 
+			vztr = new ZephirDataTable(Dbc, "SELECT " + tbt.TabelleID.ColumnName + ", " + tbt.aTabellenName.ColumnName + 
 												" FROM tabelle WHERE " + tbt.aTabellenName.ColumnName + " IN " + sb.ToString());
 			Dictionary<int,int> tabmap = new Dictionary<int,int>(dt.Rows.Count);
 			foreach (DataRow dr in dt.Rows)
@@ -489,7 +489,7 @@ namespace Fenvito.Berichtsgenerator
 				bool fdone = false;
 				// WHERE FALSE loads an empty table with the column layout only. TableJoinID is
 				// passed as the key column so the generated IDs can be read back after Update.
-				FenvitoDataTable jtab = new FenvitoDataTable(Dbc, "tablejoin", "SELECT * FROM tablejoin WHERE FALSE", null,
+				ZephirDataTable jtab = new ZephirDataTable(Dbc, "tablejoin", "SELECT * FROM tablejoin WHERE FALSE", null,
 						new string[] { tjt.TableJoinID.ColumnName });
 				foreach (DataRow dr in dtj.Rows)
 				{

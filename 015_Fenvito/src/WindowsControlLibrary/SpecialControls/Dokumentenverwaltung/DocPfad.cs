@@ -18,7 +18,7 @@ namespace WindowsControlLibrary.SpecialControls.Dokumentenverwaltung
         /// This table is created once and shared by all instances. Save writes back through it, so
         /// it keeps pointing at the row that was loaded.
         /// </summary>
-        static FenvitoDataTable zdt;
+        static ZephirDataTable zdt;
         readonly User user;
         public readonly MirroredDictionary<int, string> DocPfadZuordnung = new MirroredDictionary<int, string>();
         /// <summary>
@@ -145,7 +145,7 @@ namespace WindowsControlLibrary.SpecialControls.Dokumentenverwaltung
 
             if (zdt == null)
             {
-                zdt = new FenvitoDataTable(user.Datenbankverbindung, "DokumentenPfade", "SELECT * FROM DokumentenPfade", null, new string[] { "ID" });
+                zdt = new ZephirDataTable(user.Datenbankverbindung, "DokumentenPfade", "SELECT * FROM DokumentenPfade", null, new string[] { "ID" });
             }
 
             // With no stored row, every area gets a fixed default under c:\temp\. For example,

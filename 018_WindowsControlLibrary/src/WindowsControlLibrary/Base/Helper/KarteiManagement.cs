@@ -103,7 +103,7 @@ namespace WindowsControlLibrary.Base.Helper
             if (TabControl != null)
             {
                 string filter = "SELECT * FROM DynKartei WHERE aTabControlGuid='" + ((FenvitoTabControl)this.TabControl).ControlGuid.ToString() + "'";
-                FenvitoDataTable dt = new FenvitoDataTable(DbConnection.Current, filter);
+                ZephirDataTable dt = new ZephirDataTable(DbConnection.Current, filter);
                 while (!dt.EOF)
                 {
                     TabPage TCneu = new TabPage();

@@ -247,7 +247,7 @@ namespace WindowsControlLibrary.SpecialControls.Einheiten {
 			Fenvito.Dal.Schema.PpseinheitTable et = Fenvito.Dal.Schema.Tables.Ppseinheit;
 			// Only categories below 7 are exported. Importieren reads back with the same filter,
 			// so rows of other categories never take part in the round trip.
-			FenvitoDataTable mand = new(DbConn, "SELECT * FROM " + et.TableName + " WHERE " + et.KategorieID.ColumnName + "<" + 7 + " ORDER BY " + et.KategorieID.ColumnName + "," + et.fpFaktor.ColumnName);
+			ZephirDataTable mand = new(DbConn, "SELECT * FROM " + et.TableName + " WHERE " + et.KategorieID.ColumnName + "<" + 7 + " ORDER BY " + et.KategorieID.ColumnName + "," + et.fpFaktor.ColumnName);
 			mand.First();
 
 			while (mand.EOF == false) {
@@ -337,7 +337,7 @@ namespace WindowsControlLibrary.SpecialControls.Einheiten {
 			Dictionary<string, int> einheitenxxx = new Dictionary<string, int>();
 
 			Fenvito.Dal.Schema.PpseinheitTable et = Fenvito.Dal.Schema.Tables.Ppseinheit;
-			FenvitoDataTable mand = new(DbConn, et.TableName, "SELECT *" + " FROM " + et.TableName + " WHERE " + et.KategorieID.ColumnName + "<" + 7 + " ORDER BY " + et.KategorieID.ColumnName + "," + et.fpFaktor.ColumnName, null, new string[] {et.PrimaryKey.ColumnName});
+			ZephirDataTable mand = new(DbConn, et.TableName, "SELECT *" + " FROM " + et.TableName + " WHERE " + et.KategorieID.ColumnName + "<" + 7 + " ORDER BY " + et.KategorieID.ColumnName + "," + et.fpFaktor.ColumnName, null, new string[] {et.PrimaryKey.ColumnName});
 
 			mand.First();
 
