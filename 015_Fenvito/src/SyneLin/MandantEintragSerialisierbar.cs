@@ -1,4 +1,3 @@
-using Tools.Sql;
 
 namespace SyneLin
 {

@@ -1,7 +1,6 @@
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
 using DatabaseLibrary.Misc;
-using DatabaseLibrary.Sql;
 using Daten;
 using Daten.Properties;
 using Microsoft.Win32;
