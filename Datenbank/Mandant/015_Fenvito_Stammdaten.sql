@@ -1,65 +1,41 @@
--- Mandantendatenbank, Teil 015_Fenvito: Stammdaten, laufende Nummern, Sprachtexte und Änderungsverlauf.
--- Ergänzt 015_Fenvito.sql (Anmeldung, Benutzer, Mandant); legt nur Tabellen an, die dort fehlen.
+-- Mandantendatenbank, Teil 015_Fenvito: laufende Nummern, Währungen, Änderungsverlauf und Sprachtexte.
+-- Läuft nach 015_Fenvito.sql (Anmeldung, Benutzer, Mandant, Stammdaten-Grundtabellen): legt nur Tabellen an, die dort
+-- fehlen, und ergänzt dort angelegte Tabellen um die Spalten und Spaltentypen, mit denen 015 sie liest und schreibt
+-- (Laufnummer, LaufendeNummer, Währung, DatensatzHistory/HistoryEntry, Belegnummern-Pool).
 -- Spaltentypen nach den Namensvorsilben (a… Text, b… Schalter, fp… Dezimal, date… Datum/Zeit, e… Aufzählung, …ID Zahl).
 
-CREATE TABLE IF NOT EXISTS laufendenummern (
-  aBez VARCHAR(100) NOT NULL PRIMARY KEY,
-  aBeschreibung VARCHAR(255) NOT NULL DEFAULT '',
-  aWert VARCHAR(100) NOT NULL DEFAULT '1',
-  bAlpha TINYINT(1) NOT NULL DEFAULT 0,
-  bAllowAlpha TINYINT(1) NOT NULL DEFAULT 0,
-  maxLen INT NOT NULL DEFAULT 20,
-  eKategorie INT NOT NULL DEFAULT 0,
-  NummernIndex INT NOT NULL DEFAULT 0
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+-- laufendenummern: aBez ist der Name des Nummernkreises (Zeilen werden über aBez=? gefunden)
+ALTER TABLE laufendenummern
+  MODIFY aBez VARCHAR(100) NOT NULL,
+  MODIFY aBeschreibung VARCHAR(255) NOT NULL DEFAULT '',
+  MODIFY aWert VARCHAR(100) NOT NULL DEFAULT '1',
+  MODIFY maxlen INT NOT NULL DEFAULT 20,
+  MODIFY eKategorie INT NOT NULL DEFAULT 0,
+  MODIFY nummernindex INT NOT NULL DEFAULT 0;
 
-CREATE TABLE IF NOT EXISTS belegnummern_pool (
-  Belegnummer VARCHAR(100) NOT NULL,
-  Belegtyp INT NOT NULL,
-  Jahr INT NULL,
-  DateAusgang DATETIME NULL,
-  PRIMARY KEY (Belegtyp, Belegnummer)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+-- belegnummern_pool: freie Belegnummern je Belegtyp (und Jahr)
+ALTER TABLE belegnummern_pool
+  ADD COLUMN IF NOT EXISTS Belegnummer VARCHAR(100) NULL,
+  ADD COLUMN IF NOT EXISTS Belegtyp INT NULL,
+  ADD COLUMN IF NOT EXISTS Jahr INT NULL,
+  ADD COLUMN IF NOT EXISTS DateAusgang DATETIME NULL;
 
-CREATE TABLE IF NOT EXISTS waehrung (
-  WaehrungID INT NOT NULL PRIMARY KEY,
-  aWaehrung VARCHAR(100) NOT NULL DEFAULT '',
-  aKuerzel VARCHAR(10) NOT NULL DEFAULT '',
-  fpKurs DECIMAL(18,6) NOT NULL DEFAULT 1,
-  Nachkommastellen INT NOT NULL DEFAULT 2,
-  aWKZ VARCHAR(10) NOT NULL DEFAULT '',
-  dateRefDatum DATETIME NULL,
-  dateAktDatum DATETIME NULL
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+-- waehrung: Spalten, die Währung lädt und speichert
+ALTER TABLE waehrung
+  ADD COLUMN IF NOT EXISTS aWaehrung VARCHAR(100) NOT NULL DEFAULT '',
+  ADD COLUMN IF NOT EXISTS Nachkommastellen INT NOT NULL DEFAULT 2,
+  ADD COLUMN IF NOT EXISTS aWKZ VARCHAR(10) NOT NULL DEFAULT '',
+  ADD COLUMN IF NOT EXISTS dateRefDatum DATETIME NULL,
+  ADD COLUMN IF NOT EXISTS dateAktDatum DATETIME NULL;
 
-CREATE TABLE IF NOT EXISTS history (
-  HistoryID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-  eHistoryModul INT NOT NULL,
-  DatensatzID INT NULL,
-  eStatus INT NOT NULL,
-  aFeld VARCHAR(255) NOT NULL DEFAULT '',
-  aWert TEXT NULL,
-  dateZeit DATETIME NOT NULL,
-  UserID INT NOT NULL,
-  KEY (eHistoryModul, DatensatzID)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+-- history: Modul und Datensatz eines Eintrags (HistoryEntry.LadeSpeicherParameter)
+ALTER TABLE history
+  ADD COLUMN IF NOT EXISTS eHistoryModul INT NOT NULL DEFAULT 0,
+  ADD COLUMN IF NOT EXISTS DatensatzID INT NULL,
+  MODIFY aWert TEXT NULL,
+  ADD INDEX IF NOT EXISTS Modul_Datensatz (eHistoryModul, DatensatzID);
 
-CREATE TABLE IF NOT EXISTS bank (
-  BankID INT NOT NULL PRIMARY KEY,
-  AnschriftID INT NULL,
-  BBID INT NULL,
-  aBankName VARCHAR(255) NOT NULL DEFAULT '',
-  aBLZ VARCHAR(20) NOT NULL DEFAULT '',
-  aSWIFT VARCHAR(20) NOT NULL DEFAULT '',
-  aEmail VARCHAR(255) NOT NULL DEFAULT '',
-  aNotizen TEXT NULL,
-  aFax VARCHAR(50) NOT NULL DEFAULT '',
-  aWeb VARCHAR(255) NOT NULL DEFAULT '',
-  aVorwahl VARCHAR(20) NOT NULL DEFAULT '',
-  aTelefon VARCHAR(50) NOT NULL DEFAULT '',
-  aAnsprechpartner VARCHAR(255) NOT NULL DEFAULT ''
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-
+-- Sprachtexte: Schlüssel, Texte je Mandantensprache, Quelldateien der Schlüssel
 CREATE TABLE IF NOT EXISTS stringkey (
   StringKeyID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
   aKey VARCHAR(255) NOT NULL,
