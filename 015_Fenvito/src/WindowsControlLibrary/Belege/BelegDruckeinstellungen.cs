@@ -1,4 +1,3 @@
-using Booking;
 using System;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Globalization;

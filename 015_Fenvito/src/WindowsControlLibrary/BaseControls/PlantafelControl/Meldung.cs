@@ -1,4 +1,3 @@
-using DatabaseLibrary.Classes;
 using System.Collections.Generic;
 using System.Linq;
 using static WindowsControlLibrary.BaseControls.PlantafelControl.PlantafelDimensionEinstellungen;
