@@ -268,7 +268,7 @@ namespace Dienst
 										VerweisManager.SendException(ex, null, null, null, null, $"ZEF-Import für {ressourceTyp} {personalID}", false, Daten.MessageOutput.ServiceLog);
 									}
 								}
-								VerweisManager.SendMessage($"Ralvenor-Daten erfolgreich abgerufen. {lfdEintraege} neue Ereignisse wurden importiert.", messageOutput: Daten.MessageOutput.ServiceLog);
+								VerweisManager.SendMessage($"Ralvenor-Daten erfolgreich abgerufen. {lfdEintraege} neue Ereignisse wurden importiert.", output: Daten.MessageOutput.ServiceLog);
 								return true;
 							}
 						}
@@ -284,7 +284,7 @@ namespace Dienst
 			}
 			catch (Exception ex)
 			{
-				VerweisManager.SendException(ex, $"Abruf der Ralvenor-Daten fehlgeschlagen. {ex.Message}", messageOutput: MessageOutput.ServiceLog);
+				VerweisManager.SendException(ex, $"Abruf der Ralvenor-Daten fehlgeschlagen. {ex.Message}", output: MessageOutput.ServiceLog);
 				return false;
 			}
 		}
@@ -396,12 +396,12 @@ namespace Dienst
 					}
 				}
 
-				VerweisManager.SendMessage($"Zeitwirtschaftsmeldungen erfolgreich aktualisiert.", messageOutput: Daten.MessageOutput.ServiceLog);
+				VerweisManager.SendMessage($"Zeitwirtschaftsmeldungen erfolgreich aktualisiert.", output: Daten.MessageOutput.ServiceLog);
 				return true;
 			}
 			catch (Exception ex)
 			{
-				VerweisManager.SendException(ex, "Aktualisierung der Zeitwirtschaftsmeldungen fehlgeschlagen. " + ex.Message, messageOutput: MessageOutput.ServiceLog);
+				VerweisManager.SendException(ex, "Aktualisierung der Zeitwirtschaftsmeldungen fehlgeschlagen. " + ex.Message, output: MessageOutput.ServiceLog);
 				return false;
 			}
 		}

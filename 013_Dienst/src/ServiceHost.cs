@@ -93,14 +93,14 @@ namespace Dienst {
         if (ZephirService.ZephirServiceTyp!=ServiceTask.ZephirServiceTyp) {
           throw new Exception("der ZephirServiceTyp stimmt nicht überein.");
         }
-        VerweisManager.SendMessage("Benutzeranmeldung erfolgreich", versionsdaten: "Version: "+VersionHelper.Format(CurrentAnwendung.Version, true)+", User: "+User.Current.Username+", Connection: "+DbConnection.Current.ToStringConnection());
+        VerweisManager.SendMessage("Benutzeranmeldung erfolgreich", anhaengText: "Version: "+VersionHelper.Format(CurrentAnwendung.Version, true)+", User: "+User.Current.Username+", Connection: "+DbConnection.Current.ToStringConnection());
         return true;
       }
       catch (Exception ex) {
         // Clearing the profile and task after a failure lets the next pass retry the whole login.
         this.ZephirService=null;
         this.ServiceTask=null;
-        VerweisManager.SendException(ex, "Benutzeranmeldung fehlgeschlagen", versionsdaten: "Version: "+VersionHelper.Format(CurrentAnwendung.Version, true));
+        VerweisManager.SendException(ex, "Benutzeranmeldung fehlgeschlagen", Zusatzinfo: "Version: "+VersionHelper.Format(CurrentAnwendung.Version, true));
         ServiceManager.Logout(hauptLizenz, false);
         return false;
       }
@@ -155,7 +155,7 @@ namespace Dienst {
                     ZephirService.SetAliveSuccess(this.ZephirService.ZephirServiceTyp, this.ServiceNameLaufzeit);
                   }
                   catch (Exception ex1) {
-                    VerweisManager.SendException(ex1, versionsdaten: "Ping fehlgeschlagen");
+                    VerweisManager.SendException(ex1, Nachricht: "Ping fehlgeschlagen");
                   }
                 }
                 else {
@@ -180,7 +180,7 @@ namespace Dienst {
         // Rethrowing makes the start fail visibly instead of leaving a service without a loop.
         throw;
       }
-      VerweisManager.SendMessage("Dienst '"+ServiceNameLaufzeit+"' gestartet", versionsdaten: "SERVICE_INTERVALL_MINUTEN: "+servicePauseInMinuten.ToString());
+      VerweisManager.SendMessage("Dienst '"+ServiceNameLaufzeit+"' gestartet", anhaengText: "SERVICE_INTERVALL_MINUTEN: "+servicePauseInMinuten.ToString());
     }
     /// <summary>Beendet den Dienst (mit Ausgabe von Systemmeldungen).</summary>
     public void Stop() {

@@ -108,7 +108,7 @@ namespace WaWi.Rechnungsbücher
 				{
 					// Errors on single documents are only counted, then reported together once the
 					// run finishes.
-					VerweisManager.Instanz.RunProgressManager(AlleVerbuchenStarten, ProgressDialogTyp.GaugeOnly);
+					VerweisManager.Instanz.StarteProgressManager(AlleVerbuchenStarten, ProgressDialogTyp.GaugeOnly);
 
 					if(errorCount != 0)
 						throw new ApplicationException(Sprachtools.Translate(
@@ -228,7 +228,7 @@ namespace WaWi.Rechnungsbücher
 				// jetzt weichenstellen. rd ist jetzt in der Klasse definiert
 				using(rd = dbConn.getResultReaderEx(merker))
 				{
-					VerweisManager.Instanz.RunProgressManager(AlleVerbuchenStarten, ProgressDialogTyp.GaugeOnly);
+					VerweisManager.Instanz.StarteProgressManager(AlleVerbuchenStarten, ProgressDialogTyp.GaugeOnly);
 
 					if(errorCount != 0)
 						throw new ApplicationException(Sprachtools.Translate(

@@ -144,8 +144,8 @@ namespace Logik
             => throw new NotImplementedException();
 
         /// <inheritdoc/>
-        public override MessageResult<(bool ImportBeschränken, bool ZimExportOhneSignatur)> ShowDokKopierDialog()
-            => new MessageResult<(bool ImportBeschränken, bool ZimExportOhneSignatur)>(MessageOption.OK, (false, false));
+        public override MessageResult<(bool dateienVerzeichnisseKopieren, bool vorlagenVerzeichnisKopieren)> ShowDokKopierDialog()
+            => new MessageResult<(bool dateienVerzeichnisseKopieren, bool vorlagenVerzeichnisKopieren)>(MessageOption.OK, (false, false));
 
         /// <inheritdoc/>
         public override MessageOption ShowKeineFreieSpracheDialog(string Überschrift, string Nachricht) => MessageOption.OK;
@@ -198,7 +198,7 @@ namespace Logik
         }
 
         /// <inheritdoc/>
-        public override void StaretProgressbar_OBSOLETE(Form Elter, string Titel)
+        public override void StartProgressbar_OBSOLETE(Form Elter, string Titel)
         {
         }
 

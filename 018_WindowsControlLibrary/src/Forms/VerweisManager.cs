@@ -637,7 +637,7 @@ namespace Forms
       /// This calls ResumeProgressbar rather than a start method, so it behaves exactly like the
       /// two-argument ResumeProgressbar_OBSOLETE.
       /// </summary>
-      public override void StaretProgressbar_OBSOLETE(Form Elter, String Titel)
+      public override void StartProgressbar_OBSOLETE(Form Elter, String Titel)
       {
          WindowsControlLibrary.SpecialControls.ProgressDialoge.ProgressDialogAsync_OBSOLETE.ResumeProgressbar(Elter, Titel);
       }

@@ -35,7 +35,7 @@ namespace WaWi.Artikel.Artikelstamm
                     // Quick printing looks the report up by an ID built from the user-list module,
                     // not from ModulID. The preview path uses ModulID directly.
                     int ID = FormularModul.Tools.EncodeID(ModulNummer.Benutzerlisten, MaskeID, SubmaskeID, VarianteID);
-                    Daten.VerweisManager.Instanz.RunProgressManager(
+                    Daten.VerweisManager.Instanz.StarteProgressManager(
                         (IProgressDialog progressDialog) =>
                         {
                             CRXI_R2.KernelBase b = CRXI_R2.KernelBase.CreateKernel();

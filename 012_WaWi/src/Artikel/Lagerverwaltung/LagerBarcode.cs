@@ -84,7 +84,7 @@ namespace WaWi.Artikel.Lagerverwaltung
                     // Quick print always encodes against the Benutzerlisten module, whatever
                     // ModulID is passed in.
                     int nDrittelID = FormularModul.Tools.EncodeID(ModulNummer.Benutzerlisten, MaskeID, SubmaskeID, VarianteID);
-                    VerweisManager.Instanz.RunProgressManager(delegate (IProgressDialog progressDialog)
+                    VerweisManager.Instanz.StarteProgressManager(delegate (IProgressDialog progressDialog)
                     {
                         KernelBase.CreateKernel().QuickPrint(progressDialog, nDrittelID, (string)null, DocParams, Existing: true, Silent: true, null, dsLager, null, "");
                     }, ProgressDialogTyp.Synchron);

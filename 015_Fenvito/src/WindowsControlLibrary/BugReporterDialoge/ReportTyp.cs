@@ -6,6 +6,7 @@ namespace WindowsControlLibrary.BugReporterDialoge
 	public enum ReportTyp
 	{
 		Bug = 0,
-		Vorschlag = 1
+		Vorschlag = 1,
+		Server = 2
 	}
 }

@@ -246,7 +246,7 @@ namespace WindowsControlLibrary.Mandanten
                     // Image format errors are thrown again instead of going to the dialog.
                     if (ex is BadImageFormatException) { throw; }
                     else if (ex?.InnerException is BadImageFormatException) { throw ex.InnerException; }
-                    if (!ZeigeFehlerDialog || !VerweisManager.Instanz.ShowVerbindungsFehlerDialog(ex, "zum Lizenz-/Index-Server".Translate(), ref Server, ref Port, ref User, ref Pass, ref tName, ZeigeSaveDialog: true)) { return null; }
+                    if (!ZeigeFehlerDialog || !VerweisManager.Instanz.ShowVerbindungsFehlerDialog(ex, "zum Lizenz-/Index-Server".Translate(), ref Server, ref Port, ref User, ref Pass, ref tName, ServerPortEditieren: true)) { return null; }
                 }
             }
             return DbcMandanten;

@@ -163,7 +163,7 @@ public class ToolTipHelper
                     }
                     catch (Exception ex)
                     {
-                        VerweisManager.SendeAusnahme(ex, extradaten: "ToolTipHelper Control " + control.Name);
+                        VerweisManager.SendeAusnahme(ex, Zusatzinfo: "ToolTipHelper Control " + control.Name);
                     }
                 }
             }

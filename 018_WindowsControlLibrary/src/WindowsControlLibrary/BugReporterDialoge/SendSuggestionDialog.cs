@@ -32,7 +32,7 @@ namespace WindowsControlLibrary.BugReporterDialoge
                      if( User.Current == null ) return;
                      ActiveControl = tbKurzbeschreibung;
                      reporter = new BugReporter(
-                            ReportTyp.Wunsch, null);
+                            ReportTyp.Vorschlag, null);
                      OkButton.Click += new EventHandler(OkButton_Click);
                      AbbrechenButton.Click += new EventHandler(AbbrechenButton_Click);
                      cobPriority.Items.AddRange( new string[]

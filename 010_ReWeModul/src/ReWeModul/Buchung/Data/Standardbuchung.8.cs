@@ -643,7 +643,7 @@ namespace ReWeModul.Buchung.Data
                     // A hard validation stays silent and only returns the result to the caller.
                     if (!ValidierungHart)
                     {
-                        Daten.VerweisManager.SendMessage(fehlermeldung, handler:Daten.MessageOutput.MessageBox);
+                        Daten.VerweisManager.SendMessage(fehlermeldung, output:Daten.MessageOutput.MessageBox);
                     }
                 }
 
