@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Threading;
 using System.Windows.Forms;
 using Daten;
-using Daten.Log;
 using WindowsControlLibrary.Base;
 using Timer = System.Threading.Timer;
 

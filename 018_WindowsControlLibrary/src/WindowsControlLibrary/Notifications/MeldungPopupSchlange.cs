@@ -8,9 +8,6 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using WindowsControlLibrary.Base;
 using Daten;
-using Daten.Extension;
-using Daten.Log;
-using WindowsControlLibrary.Notifications.Vorlagen.Meldung;
 
 namespace WindowsControlLibrary.Notifications {
     /// <summary>
