@@ -196,10 +196,10 @@ namespace UpdateLibrary
                 sb.Append("`" + s + "`,");
             sb[sb.Length - 1] = ')';
 
-            if (Delete != Integrity.No)
+            if (Delete != Integrity.None)
                 sb.Append(" ON DELETE " + Restriktionzuweisen(Delete));
 
-            if (Update != Integrity.No)
+            if (Update != Integrity.None)
                 sb.Append(" ON UPDATE " + Restriktionzuweisen(Update));
             
             return sb.Append(",\r\n").ToString();
