@@ -14,18 +14,28 @@ namespace Tests.Aktualisierung
     public class AktualisierungTests
     {
         static readonly string Lauf = "upd_" + Guid.NewGuid().ToString("N").Substring(0, 8);
+        static readonly string Passwort = Guid.NewGuid().ToString("N");
 
-        // Verbindung wie die anderen Datenbank-Tests (Konto aus scripts/db-start.sh)
-        static DbConnection Verbinde(string Datenbank)
-            => new DbConnection(new DbConnectionRaw(DB_INTERFACE.MYSQL, Datenbank, "127.0.0.1", 3306,
-                Environment.GetEnvironmentVariable("ZEPHIR_TEST_USER") ?? "zephir_test",
-                Environment.GetEnvironmentVariable("ZEPHIR_TEST_PASSWORT") ?? "zephir_test"));
+        // Datenbanken und Konto legt root über den Socket an (wie Tests/Datenbank/DatenbankFixture)
+        static void Mysql(string sql)
+        {
+            var psi = new System.Diagnostics.ProcessStartInfo("mysql", "--protocol=socket -uroot")
+            { RedirectStandardInput = true, RedirectStandardError = true, UseShellExecute = false };
+            using (var p = System.Diagnostics.Process.Start(psi))
+            {
+                p.StandardInput.Write(sql);
+                p.StandardInput.Close();
+                string fehler = p.StandardError.ReadToEnd();
+                p.WaitForExit();
+                if (p.ExitCode != 0) throw new InvalidOperationException("mysql: " + fehler);
+            }
+        }
 
         static DbConnection NeueDatenbank(string Name, params string[] Sql)
         {
-            var server = Verbinde("mysql");
-            server.nonquery("CREATE DATABASE `" + Name + "`");
-            var dbc = Verbinde(Name);
+            Mysql($"CREATE DATABASE `{Name}`; CREATE USER IF NOT EXISTS '{Lauf}'@'127.0.0.1' IDENTIFIED BY '{Passwort}'; " +
+                  $"GRANT ALL ON `{Name}`.* TO '{Lauf}'@'127.0.0.1';");
+            var dbc = new DbConnection(new DbConnectionRaw(Name, "127.0.0.1", 3306, Lauf, Passwort));
             foreach (var s in Sql)
                 dbc.nonquery(s);
             return dbc;
@@ -33,9 +43,9 @@ namespace Tests.Aktualisierung
 
         static void Lösche(params string[] Namen)
         {
-            var server = Verbinde("mysql");
             foreach (var n in Namen)
-                server.nonquery("DROP DATABASE IF EXISTS `" + n + "`");
+                Mysql($"DROP DATABASE IF EXISTS `{n}`;");
+            Mysql($"DROP USER IF EXISTS '{Lauf}'@'127.0.0.1';");
         }
 
         [Fact]
