@@ -98,6 +98,47 @@ namespace Tests.Shop
         }
 
         [Fact]
+        public void KundeMitAdressenLesen()
+        {
+            var s = fx.Server;
+            var land = Basics.Counties.Single();
+            var kundeId = ShopwareErsatz.NeueId();
+            var re = s.Hinzufügen("customer-address", new JObject { ["customerId"] = kundeId, ["countryId"] = land.Id.ToString("N"), ["firstName"] = "Anna", ["lastName"] = "Muster", ["street"] = "Hauptstr. 1", ["zipcode"] = "80331", ["city"] = "München" });
+            var vs = s.Hinzufügen("customer-address", new JObject { ["customerId"] = kundeId, ["countryId"] = land.Id.ToString("N"), ["firstName"] = "Anna", ["lastName"] = "Muster", ["street"] = "Lagerweg 5", ["zipcode"] = "85748", ["city"] = "Garching", ["company"] = "Muster GmbH" });
+            s.Hinzufügen("customer", new JObject { ["id"] = kundeId, ["customerNumber"] = "K-1000", ["firstName"] = "Anna", ["lastName"] = "Muster", ["accountType"] = "business", ["defaultBillingAddressId"] = re, ["defaultShippingAddressId"] = vs });
+
+            var k = ShopwareKunde.Laden(Guid.Parse(kundeId));
+
+            Assert.Equal("K-1000", k.Kundennummer);
+            Assert.True(k.Gewerblich);
+            Assert.Equal("Hauptstr. 1", k.RechnungsAdresse.Strasse);
+            Assert.Equal("Garching", k.VersandAdresse.Stadt);
+            Assert.Equal("Muster GmbH", k.VersandAdresse.Firma);
+            Assert.Equal("DE", k.VersandAdresse.Land.IsoCode);
+        }
+
+        [Fact]
+        public void HerstellerUndMediumSchreibenUndZurücklesen()
+        {
+            var s = fx.Server;
+            var h = ShopwareHersteller.Neu("Schraubenwerk");
+            var übersetzung = s.Alle("product-manufacturer-translation").Single(t => (string)t["productManufacturerId"] == h.Id.ToString("N"));
+            Assert.Equal("Schraubenwerk", (string)übersetzung["name"]);
+            Assert.Equal(Basics.Deutsch.Id.ToString("N"), (string)übersetzung["languageId"]);
+            Assert.Equal("Schraubenwerk", Shopware_6.Base.AdminApi_Loader.Load<ShopwareHersteller>(h.Id).Name);
+
+            var m = ShopwareMedium.Neu("Logo.PNG", Basics.MediaFolders.Single().Id);
+            var bild = new byte[] { 0x89, 0x50, 0x4E, 0x47, 1, 2, 3 };
+            Assert.True(Shopware_6.Base.HttpHelper.MediumHochladen(m.Id, bild, m.Dateierweiterung, "Logo.png"));
+            var gelesen = ShopwareMedium.Laden(m.Id);
+
+            Assert.Equal("Logo", gelesen.Dateiname);
+            Assert.Equal("png", gelesen.Dateierweiterung);
+            Assert.Equal(bild.Length, gelesen.Dateigröße);
+            Assert.Equal(bild, s.Uploads[m.Id.ToString("N")]);
+        }
+
+        [Fact]
         public void FalschesGeheimnisWirdAbgewiesen()
         {
             try
