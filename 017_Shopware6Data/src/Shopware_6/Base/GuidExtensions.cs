@@ -1,4 +1,5 @@
 using System;
+using System.Text;
 
 namespace Shopware_6.Base
 {
@@ -8,5 +9,16 @@ namespace Shopware_6.Base
 	public static class GuidExtensions
 	{
 		public static string ToHexString(this Guid Value) => GuidHelper.ToHexString(Value);
+
+		/// <summary>
+		/// GUID aus einer binär gespeicherten Spalte (z.B. SwGuid, geschrieben mit <see cref="GuidHelper.ToByteArray(Guid)"/>),
+		/// die als ANSI-Text (ein Zeichen je Byte, Codepage 1252) gelesen wurde. Leer oder null gibt null.
+		/// </summary>
+		public static Guid? FromBinaryAnsiString(this string Value)
+		{
+			if (string.IsNullOrEmpty(Value))
+				return null;
+			return GuidHelper.FromByteArray(Encoding.GetEncoding(1252).GetBytes(Value));
+		}
 	}
 }
