@@ -87,7 +87,7 @@ namespace Daten.Basis.ZeitClient
                                 // The table is read only once per process, because secUserPass is
                                 // static and cleared afterwards. Later calls reuse the cached
                                 // secCredits.
-                                FenvitoDataTable Pei = new(DbConnection.Current, "SELECT * FROM personaleinrichtung");
+                                ZephirDataTable Pei = new(DbConnection.Current, "SELECT * FROM personaleinrichtung");
                                 Pei.First();
                                 if (Pei.RowCount > 0)
                                 {

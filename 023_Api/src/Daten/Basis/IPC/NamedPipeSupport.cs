@@ -36,9 +36,9 @@ namespace Daten.Basis.IPC
         public static void Console_WriteLine(string Text, bool Immer = false) => Trace.WriteLine(NPTag + Text);
         public static void Console_Splitter_WriteLine() => Trace.WriteLine(NPTag + new string('-', 40));
 
-        public static void Enter_Method(string MethodName, string Aux = null) => DebugHelper.Enter_Method(false, MethodName, Aux, NPTag);
-        public static void Leave_Method(string MethodName, string Aux = null) => DebugHelper.Leave_Method(false, MethodName, Aux, NPTag);
-        public static void Notify_Method(string MethodName, string Aux = null) => DebugHelper.Notify_Method(false, MethodName, Aux, NPTag);
-        public static void Catch_Method(string MethodName, Exception Exc, string Aux = null) => DebugHelper.Catch_Method(true, MethodName, Exc, Aux, NPTag, conti: true);
+        public static void Enter_Method(string MethodName, string Aux = null, string DogTag = null) => DebugHelper.Enter_Method(false, MethodName, Aux, DogTag ?? NPTag);
+        public static void Leave_Method(string MethodName, string Aux = null, string DogTag = null) => DebugHelper.Leave_Method(false, MethodName, Aux, DogTag ?? NPTag);
+        public static void Notify_Method(string MethodName, string Aux = null, string DogTag = null) => DebugHelper.Notify_Method(false, MethodName, Aux, DogTag ?? NPTag);
+        public static void Catch_Method(string MethodName, Exception Exc, string Aux = null, string DogTag = null) => DebugHelper.Catch_Method(true, MethodName, Exc, Aux, DogTag ?? NPTag, conti: true);
     }
 }
