@@ -1,5 +1,5 @@
-using Api.Ipc;
-using Api.Ipc.IO;
+using Daten.Basis.IPC;
+using Daten.Basis.IPC.IO;
 using Daten.Basis.NamedPipe;
 using MapiSupport.Mapi;
 using System.IO;

@@ -1,4 +1,4 @@
-using Api.Ipc;
+using Daten.Basis.IPC;
 using MapiSupport.Mapi;
 using Daten.Basis.NamedPipe;
 

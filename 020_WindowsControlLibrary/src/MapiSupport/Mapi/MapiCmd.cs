@@ -1,4 +1,4 @@
-using Api.Ipc;
+using Daten.Basis.IPC;
 using System.Diagnostics.CodeAnalysis;
 using Microsoft.Win32;
 using Daten.Basis.NamedPipe;

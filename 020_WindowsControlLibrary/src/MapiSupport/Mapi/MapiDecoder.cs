@@ -1,7 +1,7 @@
 using System;
 using System.Text;
 using System.IO;
-using Api.Ipc;
+using Daten.Basis.IPC;
 using System.Windows.Forms;
 using Daten.Basis.NamedPipe;
 

@@ -1,4 +1,4 @@
-using Api.Ipc;
+using Daten.Basis.IPC;
 using MapiSupport.Mapi;
 using Tools;
 using System;

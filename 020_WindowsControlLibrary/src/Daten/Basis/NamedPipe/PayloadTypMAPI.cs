@@ -1,4 +1,4 @@
-using Api.Ipc;
+using Daten.Basis.IPC;
 
 namespace Daten.Basis.NamedPipe
 {
