@@ -2096,9 +2096,9 @@ namespace FormularModul
 			{
 				rtbSignatur.Rtf = RichTextConverter.ConvertToRtfIfNot(signatur);
 				User.Profile.EmailSignatur = signatur;
-				User.Profile.AktiviereEditiermodus();
-				User.Profile.SpeichereDatensatz();
-				User.Profile.VerlasseEditiermodus();
+				User.Profile.QueryEditmode();
+				User.Profile.Save();
+				User.Profile.LeaveEditmode();
 			}
 			else
 			{

@@ -99,7 +99,7 @@ public partial class SchnelldruckEinrichtung : WindowsControlLibrary.Base.MdiSpl
 	{
 		// Rows not yet saved have no database ID, and their list item is tagged -1, so -1 finds
 		// that item.
-		int id = datensatz.IstNeu ? -1 : zdtDruckerparameter.GetInt32("DruckerParamID");
+		int id = datensatz.IsNew ? -1 : zdtDruckerparameter.GetInt32("DruckerParamID");
 		System.Diagnostics.Trace.WriteLine(id.ToString() + " / " + zdtDruckerparameter.Cursor.ToString() + " / " + zdtDruckerparameter.RowCount.ToString(), "DEL");
 		zdtDruckerparameter.DeleteRow();
 		zdtDruckerparameter.Update();
@@ -410,7 +410,7 @@ public partial class SchnelldruckEinrichtung : WindowsControlLibrary.Base.MdiSpl
 
 	private void SetModified()
 	{
-		datensatz.SetzeModifiziert();
+		datensatz.SetModified();
 		tsSpeichern.Enabled = true;
 		tsVerwerfen.Enabled = true;
 	}
@@ -504,7 +504,7 @@ public partial class SchnelldruckEinrichtung : WindowsControlLibrary.Base.MdiSpl
 		{
 			errorProvider1.SetError((Control)userPicker, "");
 		}
-		datensatz.SpeichereDatensatz();
+		datensatz.Save();
 		zdtDruckerparameter["FormularID"] = formularPicker.FormularID;
 		// A UserID of 0 or -1 means the row applies to all users and is stored as NULL.
 		zdtDruckerparameter["UserID"] = ((usr != -1) && (usr != 0)) ? ((object)usr) : ((object)DBNull.Value);
@@ -624,8 +624,8 @@ public partial class SchnelldruckEinrichtung : WindowsControlLibrary.Base.MdiSpl
 	{
 		if(base.IsEditiermodus)
 		{
-			tsSpeichern.Enabled = datensatz.Modifiziert;
-			tsVerwerfen.Enabled = datensatz.Modifiziert;
+			tsSpeichern.Enabled = datensatz.Modified;
+			tsVerwerfen.Enabled = datensatz.Modified;
 			formularPicker.Protected = false;
 			userPicker.Protected = !bAdmin;
 			cbFormTyp.Protected = cbFormTyp.Items.Count == 0;
@@ -647,7 +647,7 @@ public partial class SchnelldruckEinrichtung : WindowsControlLibrary.Base.MdiSpl
 	{
 		SwitchButtons(1); ProtectControls(true);
 		// A new record that was never saved is removed again from the table and the list.
-		if(datensatz.IstNeu)
+		if(datensatz.IsNew)
 		{
 			Delete();
 			datensatz.Löschen();

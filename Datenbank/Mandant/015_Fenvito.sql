@@ -122,15 +122,15 @@ CREATE TABLE IF NOT EXISTS `sequencers` (
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 CREATE TABLE IF NOT EXISTS `laufendenummern` (
-  `aBez` INT NOT NULL,
-  `aBeschreibung` TEXT,
-  `aWert` VARCHAR(255),
+  `aBez` VARCHAR(100) NOT NULL,
+  `aBeschreibung` VARCHAR(255) NOT NULL DEFAULT '',
+  `aWert` VARCHAR(100) NOT NULL DEFAULT '1',
   `bAlpha` TINYINT(1) NOT NULL DEFAULT 0,
   `bAllowAlpha` TINYINT(1) NOT NULL DEFAULT 0,
-  `maxlen` VARCHAR(255),
+  `maxlen` INT NOT NULL DEFAULT 20,
   `eTyp` INT,
-  `eKategorie` INT,
-  `nummernindex` VARCHAR(255),
+  `eKategorie` INT NOT NULL DEFAULT 0,
+  `nummernindex` INT NOT NULL DEFAULT 0,
   PRIMARY KEY (`aBez`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
@@ -158,8 +158,11 @@ CREATE TABLE IF NOT EXISTS `history` (
   `dateZeit` DATETIME,
   `eStatus` INT,
   `aFeld` VARCHAR(255),
-  `aWert` VARCHAR(255),
-  PRIMARY KEY (`HistoryID`)
+  `aWert` TEXT,
+  `eHistoryModul` INT NOT NULL DEFAULT 0,
+  `DatensatzID` INT,
+  PRIMARY KEY (`HistoryID`),
+  KEY `Modul_Datensatz` (`eHistoryModul`, `DatensatzID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 CREATE TABLE IF NOT EXISTS `anrede` (
@@ -289,6 +292,11 @@ CREATE TABLE IF NOT EXISTS `waehrung` (
   `aBezeichnung` VARCHAR(255),
   `fpKurs` DECIMAL(20,6),
   `bStandard` TINYINT(1) NOT NULL DEFAULT 0,
+  `aWaehrung` VARCHAR(100) NOT NULL DEFAULT '',
+  `Nachkommastellen` INT NOT NULL DEFAULT 2,
+  `aWKZ` VARCHAR(10) NOT NULL DEFAULT '',
+  `dateRefDatum` DATETIME,
+  `dateAktDatum` DATETIME,
   PRIMARY KEY (`WaehrungID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
@@ -336,5 +344,9 @@ CREATE TABLE IF NOT EXISTS `belegnummern_pool` (
   `ID` INT NOT NULL AUTO_INCREMENT,
   `aBez` VARCHAR(255),
   `Nummer` BIGINT,
+  `Belegnummer` VARCHAR(100),
+  `Belegtyp` INT,
+  `Jahr` INT,
+  `DateAusgang` DATETIME,
   PRIMARY KEY (`ID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

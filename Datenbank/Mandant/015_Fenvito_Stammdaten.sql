@@ -4,37 +4,6 @@
 -- (Laufnummer, LaufendeNummer, Währung, DatensatzHistory/HistoryEntry, Belegnummern-Pool).
 -- Spaltentypen nach den Namensvorsilben (a… Text, b… Schalter, fp… Dezimal, date… Datum/Zeit, e… Aufzählung, …ID Zahl).
 
--- laufendenummern: aBez ist der Name des Nummernkreises (Zeilen werden über aBez=? gefunden)
-ALTER TABLE laufendenummern
-  MODIFY aBez VARCHAR(100) NOT NULL,
-  MODIFY aBeschreibung VARCHAR(255) NOT NULL DEFAULT '',
-  MODIFY aWert VARCHAR(100) NOT NULL DEFAULT '1',
-  MODIFY maxlen INT NOT NULL DEFAULT 20,
-  MODIFY eKategorie INT NOT NULL DEFAULT 0,
-  MODIFY nummernindex INT NOT NULL DEFAULT 0;
-
--- belegnummern_pool: freie Belegnummern je Belegtyp (und Jahr)
-ALTER TABLE belegnummern_pool
-  ADD COLUMN IF NOT EXISTS Belegnummer VARCHAR(100) NULL,
-  ADD COLUMN IF NOT EXISTS Belegtyp INT NULL,
-  ADD COLUMN IF NOT EXISTS Jahr INT NULL,
-  ADD COLUMN IF NOT EXISTS DateAusgang DATETIME NULL;
-
--- waehrung: Spalten, die Währung lädt und speichert
-ALTER TABLE waehrung
-  ADD COLUMN IF NOT EXISTS aWaehrung VARCHAR(100) NOT NULL DEFAULT '',
-  ADD COLUMN IF NOT EXISTS Nachkommastellen INT NOT NULL DEFAULT 2,
-  ADD COLUMN IF NOT EXISTS aWKZ VARCHAR(10) NOT NULL DEFAULT '',
-  ADD COLUMN IF NOT EXISTS dateRefDatum DATETIME NULL,
-  ADD COLUMN IF NOT EXISTS dateAktDatum DATETIME NULL;
-
--- history: Modul und Datensatz eines Eintrags (HistoryEntry.LadeSpeicherParameter)
-ALTER TABLE history
-  ADD COLUMN IF NOT EXISTS eHistoryModul INT NOT NULL DEFAULT 0,
-  ADD COLUMN IF NOT EXISTS DatensatzID INT NULL,
-  MODIFY aWert TEXT NULL,
-  ADD INDEX IF NOT EXISTS Modul_Datensatz (eHistoryModul, DatensatzID);
-
 -- Sprachtexte: Schlüssel, Texte je Mandantensprache, Quelldateien der Schlüssel
 CREATE TABLE IF NOT EXISTS stringkey (
   StringKeyID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,

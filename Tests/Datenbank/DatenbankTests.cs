@@ -105,5 +105,39 @@ namespace Tests.Datenbank
                 Assert.Null(rd.GetZephirDate("dateLogout"));
             }
         }
+
+        [Fact]
+        public void ZephirDataTableSchreibtNeueGeaenderteUndGeloeschteZeilen()
+        {
+            var zdt = new ZephirDataTable(db, "waehrung", "SELECT w.*, 1 AS Hilf FROM waehrung w WHERE aKuerzel LIKE 'Z_T%'",
+                new[] { new ColumnDescriptor("object") }, "WaehrungID");
+            Assert.True(zdt.EOF && zdt.BOF);
+            zdt.AddRow();
+            zdt["aKuerzel"] = "ZAT";
+            zdt["object"] = this;
+            zdt.AddRow();
+            zdt["aKuerzel"] = "ZBT";
+            zdt["fpKurs"] = 2.5m;
+            Assert.True(zdt.Update(true));
+            int idA = zdt.GetDataRow(0).GetInt32("WaehrungID");
+            Assert.True(idA > 0 && zdt.GetInt32("WaehrungID") == idA + 1);
+            Assert.False(zdt.IsTableModified());
+
+            // Ändern, Löschen und erneutes Einlesen: geschrieben werden nur die Spalten der Tabelle, über den Schlüssel
+            Assert.True(zdt.Locate("aKuerzel", "ZAT"));
+            zdt["fpKurs"] = 1.5m;
+            zdt["Hilf"] = 7;
+            zdt.Last();
+            zdt.DeleteRow();
+            zdt.Update();
+            zdt.Resync();
+            Assert.Equal(1, zdt.RowCount);
+            Assert.Equal(idA, zdt.GetInt32("WaehrungID"));
+            Assert.Equal(1.5m, zdt.GetDecimal("fpKurs"));
+            Assert.Null(zdt["aBezeichnung"]);
+            Assert.Equal("-", zdt.GetNullsafeString("aBezeichnung", "-"));
+            Assert.Throws<InvalidCastException>(() => zdt.GetString("aBezeichnung"));
+            Assert.Null(zdt["object"]);
+        }
     }
 }

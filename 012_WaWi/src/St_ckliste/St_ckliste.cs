@@ -12,6 +12,7 @@ using Daten;
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
 using DatensatzToolkit = DatabaseLibrary.Base.DatensatzToolkit;
+using DbConnection = DatabaseLibrary.DbConnection;
 using FiBuModul.FiBuEinrichtung;
 using WindowsControlLibrary.Änderungsverfolgung;
 using WindowsControlLibrary.Base.Helper;

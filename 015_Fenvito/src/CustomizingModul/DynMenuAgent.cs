@@ -85,7 +85,7 @@ namespace CustomizingModul
 			this.aKlasse = AktDynSynapse.aKlasse;
 			this.aBeschreibung = AktDynSynapse.aBeschreibung;
 			this.aBeschriftung = AktDynSynapse.aBeschriftung;
-			SpeichereDatensatz();
+			Save();
 		}
 
 		public DynSynapse(WindowsControlLibrary.Benutzerverwaltung.User User, int DynSynapseID)
@@ -115,7 +115,7 @@ namespace CustomizingModul
 			}
 		}
 
-		public bool IstNeu
+		public bool IsNew
 		{
 			get
 			{
@@ -123,7 +123,7 @@ namespace CustomizingModul
 			}
 		}
 
-		public bool Modifiziert
+		public bool Modified
 		{
 			get
 			{
@@ -142,7 +142,7 @@ namespace CustomizingModul
 
 		#region Öffentliche Methoden
 
-		public bool AktiviereEditiermodus()
+		public bool QueryEditmode()
 		{
 			try
 			{
@@ -201,9 +201,9 @@ namespace CustomizingModul
 		/// Takes the edit lock first; if the delete fails, for example because the row is still
 		/// referenced, the error shown says it is in use.
 		/// </summary>
-		public void Löschen()
+		public void Delete()
 		{
-			this.AktiviereEditiermodus();
+			this.QueryEditmode();
 			// Wenn die synapse nirgends verwendet wird (in keiner Tabelle), dann darf sie gelöscht werden.
 			try
 			{
@@ -220,12 +220,12 @@ namespace CustomizingModul
 			}
 		}
 
-		public void SetzeModifiziert()
+		public void SetModified()
 		{
 			modifiziert = true;
 		}
 
-		public void SpeichereDatensatz()
+		public void Save()
 		{
 			try
 			{
@@ -263,7 +263,7 @@ namespace CustomizingModul
 			}
 		}
 
-		public void VerlasseEditiermodus()
+		public void LeaveEditmode()
 		{
 			rowVersionInfo.LeaveEditmode();
 		}
@@ -271,11 +271,11 @@ namespace CustomizingModul
 		/// <summary>
 		/// Discarding a record that was never saved removes the row that the constructor inserted.
 		/// </summary>
-		public void Verwerfen()
+		public void Discard()
 		{
 			if (istneu)
 			{
-				this.Löschen();
+				this.Delete();
 			}
 			modifiziert = false;
 		}
@@ -344,7 +344,7 @@ namespace CustomizingModul
 			this.aText = AktDynMenu.aText;
 			this.aDll = AktDynMenu.aDll;
 			this.aClass = AktDynMenu.aClass;
-			SpeichereDatensatz();
+			Save();
 		}
 		#endregion
 
@@ -366,7 +366,7 @@ namespace CustomizingModul
 			}
 		}
 
-		public bool IstNeu
+		public bool IsNew
 		{
 			get
 			{
@@ -374,7 +374,7 @@ namespace CustomizingModul
 			}
 		}
 
-		public bool Modifiziert
+		public bool Modified
 		{
 			get
 			{
@@ -393,7 +393,7 @@ namespace CustomizingModul
 
 		#region Öffentliche Methoden
 
-		public bool AktiviereEditiermodus()
+		public bool QueryEditmode()
 		{
 			try
 			{
@@ -438,9 +438,9 @@ namespace CustomizingModul
 			rowVersionInfo = ErstelleRowVersionInfo();
 		}
 
-		public void Löschen()
+		public void Delete()
 		{
-			this.AktiviereEditiermodus();
+			this.QueryEditmode();
 			// Wenn die Synapse nirgends verwendet wird (in keiner Tabelle), dann darf sie gelöscht werden.
 			try
 			{
@@ -457,12 +457,12 @@ namespace CustomizingModul
 			}
 		}
 
-		public void SetzeModifiziert()
+		public void SetModified()
 		{
 			modifiziert = true;
 		}
 
-		public void SpeichereDatensatz()
+		public void Save()
 		{
 			try
 			{
@@ -488,16 +488,16 @@ namespace CustomizingModul
 			}
 		}
 
-		public void VerlasseEditiermodus()
+		public void LeaveEditmode()
 		{
 			rowVersionInfo.LeaveEditmode();
 		}
 
-		public void Verwerfen()
+		public void Discard()
 		{
 			if (istneu)
 			{
-				this.Löschen();
+				this.Delete();
 			}
 			modifiziert = false;
 		}

@@ -78,7 +78,7 @@ namespace CustomizingModul
             this.aKlasse = AktSynapse.aKlasse;
             this.aBeschreibung = AktSynapse.aBeschreibung;
             this.bEnabled = AktSynapse.bEnabled;
-            SpeichereDatensatz();
+            Save();
         }
 
 		public Synapse(User User, int SynapseID)
@@ -100,17 +100,17 @@ namespace CustomizingModul
 			get{return gelöscht;}
 		}
 
-		public bool IstNeu
+		public bool IsNew
 		{
 			get{return istneu;}
 		}
 
-		public bool Modifiziert
+		public bool Modified
 		{
 			get{return modifiziert;}
 		}
 
-		public bool AktiviereEditiermodus()
+		public bool QueryEditmode()
 		{
 			try
 			{
@@ -156,11 +156,11 @@ namespace CustomizingModul
 			rowVersionInfo = ErstelleRowVersionInfo();
 		}
 
-		public void Löschen()
+		public void Delete()
 		{
 			// The lock is requested before the delete; a false result is not checked, so the
 			// delete still runs.
-			AktiviereEditiermodus();
+			QueryEditmode();
 
 			try
 			{
@@ -181,13 +181,13 @@ namespace CustomizingModul
 			}
 		}
 
-		public void SetzeModifiziert()
+		public void SetModified()
 		{
 			this.modifiziert=true;
 		}
 
 
-		public void SpeichereDatensatz()
+		public void Save()
 		{
 			try
 			{
@@ -220,18 +220,18 @@ namespace CustomizingModul
 			}
 		}
 
-		public void VerlasseEditiermodus()
+		public void LeaveEditmode()
 		{
 			rowVersionInfo.LeaveEditmode();
 		}
 
-		public void Verwerfen()
+		public void Discard()
 		{
 			// A new record already has a row from its constructor, so discarding it deletes that
 			// row.
-			if (IstNeu)
+			if (IsNew)
 			{
-				this.Löschen();
+				this.Delete();
 			}
 			this.modifiziert=false;
 		}

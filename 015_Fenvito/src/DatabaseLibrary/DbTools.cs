@@ -71,6 +71,7 @@ namespace DatabaseLibrary
                 case IFormattable f when Wert is decimal || Wert is double || Wert is float || Wert is int || Wert is long || Wert is short || Wert is byte || Wert is uint || Wert is ulong || Wert is ushort || Wert is sbyte:
                     return f.ToString(null, CultureInfo.InvariantCulture);
                 case IDatabaseRow r: return r.ID.ToString(CultureInfo.InvariantCulture);
+                case WindowsControlLibrary.Base.EnumWrapper ew: return ew.ID.ToString(CultureInfo.InvariantCulture);
                 default: return "'" + Escape(Convert.ToString(Wert, CultureInfo.InvariantCulture)) + "'";
             }
         }

@@ -65,6 +65,7 @@ namespace DatabaseLibrary
                 if (v is ZephirDate zd) v = zd.Datum;
                 if (v is DateTime dt && Type == OdbcType.Date) v = dt.Date;
                 if (v is IDatabaseRow row) v = row.ID;
+                if (v is WindowsControlLibrary.Base.EnumWrapper ew) v = ew.ID;
                 if (v is Enum) v = Convert.ToInt32(v);
                 return v;
             }

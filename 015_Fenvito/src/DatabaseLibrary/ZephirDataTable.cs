@@ -405,6 +405,8 @@ namespace DatabaseLibrary
                         werte.Add(new Parameter(spalten[i].Name, z.Werte[i]));
                 if (z.IsNew)
                 {
+                    // leere Spalten bekommen beim Einfügen den Vorgabewert der Tabelle
+                    werte.RemoveAll(p => p.Value == null);
                     bool vergeben = AutoLeer(z, autoSpalte);
                     if (vergeben) werte.RemoveAll(p => string.Equals(p.Name, Keys[0], StringComparison.OrdinalIgnoreCase));
                     if (vergeben)
@@ -414,10 +416,13 @@ namespace DatabaseLibrary
                 }
                 else if (z.IsModified)
                 {
+                    // nur die Spalten, deren Wert sich seit dem Laden/Speichern geändert hat
+                    werte.RemoveAll(w => Equals(z.Werte[GetOrdinal(w.Name)], z.Original[GetOrdinal(w.Name)]));
                     var p = new List<Parameter>();
                     string where = Bedingung(z, p);
                     string set = string.Join(",", werte.Select(w => "`" + w.Name + "`=?"));
-                    dbConn.nonquery("UPDATE " + TableName + " SET " + set + " WHERE " + where, werte.Concat(p).ToArray());
+                    if (werte.Count > 0)
+                        dbConn.nonquery("UPDATE " + TableName + " SET " + set + " WHERE " + where, werte.Concat(p).ToArray());
                 }
                 z.SetRowUnmodified();
             }

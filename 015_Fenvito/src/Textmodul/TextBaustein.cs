@@ -139,7 +139,7 @@ namespace Textmodul
         /// <summary>
         /// Ruft ab, ob der Datensatz ein neuer Datensatz ist.
         /// </summary>
-        public bool IstNeu
+        public bool IsNew
         {
             get { return isnew; }
         }
@@ -147,7 +147,7 @@ namespace Textmodul
         /// <summary>
         /// Ruft ab, ob der Datensatz verändert wurde.
         /// </summary>
-        public bool Modifiziert
+        public bool Modified
         {
             get { return modified; }
         }
@@ -188,7 +188,7 @@ namespace Textmodul
         /// <summary>
         /// Der Datensatz wird da er modifiziert wurde beim Speichern von der Datenbank aktualisiert.
         /// </summary>
-        public void SetzeModifiziert()
+        public void SetModified()
         {
             modified = true;
         }
@@ -196,7 +196,7 @@ namespace Textmodul
         /// <summary>
         /// Speichert den Datensatz
         /// </summary>
-        public void SpeichereDatensatz()
+        public void Save()
         {
             try
             {
@@ -227,7 +227,7 @@ namespace Textmodul
         /// <summary>
         /// Löscht den Zugehörigen Datensatz von der Datenbank.
         /// </summary>
-        public void Löschen()
+        public void Delete()
         {
             try
             {
@@ -251,14 +251,14 @@ namespace Textmodul
         /// <summary>
         /// Verwirft Änderungen am Datensatz.
         /// </summary>
-        public void Verwerfen()
+        public void Discard()
         {
             modified = false;
             // A new, unsaved block already exists in the database from the constructor, so
             // discarding it deletes the row.
             if (isnew)
             {
-                Löschen();
+                Delete();
                 return;
             }
         }

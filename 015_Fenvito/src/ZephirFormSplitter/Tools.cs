@@ -138,7 +138,7 @@ namespace ZephirFormSplitter {
                     }
 
                     if(CurrentParameter.SplitterStatus != value) {
-                        SetzeModifiziert();
+                        SetModified();
                         CurrentParameter.SplitterStatus = value;
                     }
                 }
@@ -147,7 +147,7 @@ namespace ZephirFormSplitter {
 
         public bool SuppressSave { get; set; }
 
-        public bool Modifiziert { get; private set; }
+        public bool Modified { get; private set; }
 
         public bool MdiAbgehängt { get; set; }
 
@@ -233,12 +233,12 @@ namespace ZephirFormSplitter {
                 }
             }
             // Cleared even when nothing was read, so loading alone never triggers a save.
-            Modifiziert = false;
+            Modified = false;
         }
 
-        public void SpeichereDatensatz() {
+        public void Save() {
             // UPDATE only, which depends on Load having inserted the row first.
-            if(!Modifiziert || SuppressSave || ModulID == 0 || User.Current?.Datenbankverbindung?.State != ConnectionState.Open) {
+            if(!Modified || SuppressSave || ModulID == 0 || User.Current?.Datenbankverbindung?.State != ConnectionState.Open) {
                 return;
             }
 
@@ -246,12 +246,12 @@ namespace ZephirFormSplitter {
                 $"ProfilID={User.ProfileID} AND ProgrammModulID={ModulID} AND eModus={(int)Modus}",
                 GetSaveParameter());
 
-            Modifiziert = false;
+            Modified = false;
         }
 
         public void SetCurrentWindowStatus(ProfilWindowStatus Status) {
             if(Status != CurrentWindowStatus) {
-                SetzeModifiziert();
+                SetModified();
                 switch(Status) {
                     case ProfilWindowStatus.Maximized:
                         CurrentParameter = MaximizedParameter;
@@ -263,8 +263,8 @@ namespace ZephirFormSplitter {
             }
         }
 
-        public void SetzeModifiziert() {
-            Modifiziert = true;
+        public void SetModified() {
+            Modified = true;
         }
 
         /// <summary>

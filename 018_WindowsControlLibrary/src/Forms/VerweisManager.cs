@@ -107,7 +107,7 @@ namespace Forms
             if (Form is MdiToolbarForm toolbarForm && toolbarForm.DatabaseRow is IDatensatz iDatensatz)
             {
                temp += String.Format("/ID: {0} /Modified: {1} /IsNew: {2} ",
-                              iDatensatz.ID, iDatensatz.Modifiziert, iDatensatz.IstNeu);
+                              iDatensatz.ID, iDatensatz.Modified, iDatensatz.IsNew);
 
                if (iDatensatz is ILockableDatensatz iSperrbarerDatensatz)
                {

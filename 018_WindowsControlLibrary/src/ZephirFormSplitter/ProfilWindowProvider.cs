@@ -321,7 +321,7 @@ namespace ZephirFormSplitter
                                 // profile.
                                 Form.Hide();
                                 WindowsControlLibrary.Base.MdiHelper.MdiChildAbhängen((MdiBaseForm)Form);
-                                ProfilWindow.SetzeModifiziert();
+                                ProfilWindow.SetModified();
                                 ProfilWindow.MdiAbgehängt = true;
                             }
                         }
@@ -333,7 +333,7 @@ namespace ZephirFormSplitter
                                 Layout_Off();
                                 Form.Hide();
                                 WindowsControlLibrary.Base.MdiHelper.MdiChildAnhängen((MdiBaseForm)Form);
-                                ProfilWindow.SetzeModifiziert();
+                                ProfilWindow.SetModified();
                                 ProfilWindow.MdiAbgehängt = false;
                             }
                         }
@@ -369,7 +369,7 @@ namespace ZephirFormSplitter
                 {
                     if (ProfilWindow.CurrentWindowStatus == ProfilWindowStatus.Normal)
                     {
-                        ProfilWindow.SetzeModifiziert();
+                        ProfilWindow.SetModified();
                         ProfilWindow.NormalParameter.FormLocation = Form.Location;
                     }
                     else if (Form.MdiParent == null)
@@ -382,7 +382,7 @@ namespace ZephirFormSplitter
                         newLoc.Offset(30, 30);
                         if (Screen.GetWorkingArea(ProfilWindow.NormalParameter.FormLocation) != Screen.GetWorkingArea(newLoc))
                         {
-                            ProfilWindow.SetzeModifiziert();
+                            ProfilWindow.SetModified();
                             ProfilWindow.NormalParameter.FormLocation = newLoc;
                         }
                     }
@@ -392,7 +392,7 @@ namespace ZephirFormSplitter
                 // overwrites the normal size.
                 if (ProfilWindow.CurrentWindowStatus == ProfilWindowStatus.Normal && ProfilWindow.NormalParameter.ClientSize != Form.ClientSize)
                 {
-                    ProfilWindow.SetzeModifiziert();
+                    ProfilWindow.SetModified();
                     ProfilWindow.NormalParameter.ClientSize = Form.ClientSize;
                 }
             }
@@ -412,7 +412,7 @@ namespace ZephirFormSplitter
                 {
                     // nur wenn das Fenster aktiv ist, soll es sich in das ProfilWindow speichern
                     if (Form.MdiParent == null || Form == Form.MdiParent.ActiveMdiChild)
-                        ProfilWindow.SpeichereDatensatz();
+                        ProfilWindow.Save();
                 }
             }
             // The flag is cleared even when Loaded is false, so a suppression does not carry over

@@ -300,7 +300,7 @@ namespace ZephirFormSplitter
             base.OnWindowChanged(OnlyCheckWindowState, AlsoCheckMdiAnAbgehängt);
             // Re-applying the status after a bounds change keeps the SasMin and PatMin widths tied
             // to the new client width.
-            if (ProfilWindow.Modifiziert || ProfilWindow.CurrentWindowStatus == ProfilWindowStatus.Maximiert)
+            if (ProfilWindow.Modified || ProfilWindow.CurrentWindowStatus == ProfilWindowStatus.Maximiert)
                 SetSplitterStatus(ProfilWindow.CurrentSplitterStatus);
 
 			Speichern(true);
@@ -323,7 +323,7 @@ namespace ZephirFormSplitter
             // A width of 0, such as from a hidden panel, is not stored as DetailWidth.
             if (SplitterSupport.DetailPanel.Width > 0 && ProfilWindow.CurrentParameter.DetailWidth != SplitterSupport.DetailPanel.Width)
             {
-                ProfilWindow.SetzeModifiziert();
+                ProfilWindow.SetModified();
                 ProfilWindow.CurrentParameter.DetailWidth = SplitterSupport.DetailPanel.Width;
                 // While SetSplitterStatus is running, the status it is setting is not overwritten
                 // by re-detection.

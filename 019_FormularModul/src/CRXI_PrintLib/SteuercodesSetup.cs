@@ -339,7 +339,7 @@ namespace FormularModul.CRXI_PrintLib
 
             // A record that was never saved has no row to delete. Discarding it removes its
             // placeholder list entry instead.
-            if (cc.IstNeu)
+            if (cc.IsNew)
             {
                 // frisch angelegt, aber niemals gespeichert
                 Verwerfen();
@@ -646,7 +646,7 @@ namespace FormularModul.CRXI_PrintLib
 		#region Functions Neu
 		protected override void Neu()
 		{
-			if (cc != null && cc.Modifiziert)
+			if (cc != null && cc.Modified)
 			{
 				if (!this.Speicherabfrage())
 					return;
@@ -681,7 +681,7 @@ namespace FormularModul.CRXI_PrintLib
 
 			// The name is checked for uniqueness only when it is new or has changed, so saving an
 			// unchanged record never matches itself.
-			if (cc.IstNeu || cc.Name != ztbName.Text)
+			if (cc.IsNew || cc.Name != ztbName.Text)
 			{
 				string result = base.DbConn.gettext("SELECT CCID FROM steuerbefehle WHERE aName LIKE '" + ztbName.Text.Replace("'", "''") + "'");
 				
@@ -765,9 +765,9 @@ namespace FormularModul.CRXI_PrintLib
             ListViewItem itemToChange;
             // A new record is found in the search list by the placeholder tag -1 set in Neu. After
             // saving, the tag is replaced by the real ID so later lookups by cc.ID find it.
-            if (cc.IstNeu)
+            if (cc.IsNew)
             {
-                cc.SpeichereDatensatz();
+                cc.Save();
                 itemToChange = ccSuchPanel1.lvCC.FindByTag(-1);
                 // ID initialisieren, sobald neu
                 itemToChange.Tag = cc.ID;
@@ -775,7 +775,7 @@ namespace FormularModul.CRXI_PrintLib
             }
             else
             {
-                cc.SpeichereDatensatz();
+                cc.Save();
                 itemToChange = ccSuchPanel1.lvCC.FindByTag(cc.ID);
             }
 
@@ -796,7 +796,7 @@ namespace FormularModul.CRXI_PrintLib
 		{
 			// STAT_BEARBEITEN becomes STAT_MODIFIZIERT the first time the record reports changes.
 			// This is what enables Save and Discard.
-			if (cur_status == (int)GlobStatus.STAT_BEARBEITEN && cc.Modifiziert) cur_status = (int)GlobStatus.STAT_MODIFIZIERT;
+			if (cur_status == (int)GlobStatus.STAT_BEARBEITEN && cc.Modified) cur_status = (int)GlobStatus.STAT_MODIFIZIERT;
 			
 			switch(cur_status)
 			{
@@ -837,7 +837,7 @@ namespace FormularModul.CRXI_PrintLib
 		{
 			Maske_Schützen(2);
 
-			if (cc.IstNeu)
+			if (cc.IsNew)
 			{
                 ListViewItem itemToChange = ccSuchPanel1.lvCC.FindByTag(-1);
                 if (itemToChange != null)
@@ -868,7 +868,7 @@ namespace FormularModul.CRXI_PrintLib
 			// Changes are only offered for saving when a user changes the selection. While
 			// IsLoading is set, programmatic selection changes skip the save prompt and do not
 			// leave edit mode.
-			if (!IsLoading && cc != null && cc.Modifiziert)
+			if (!IsLoading && cc != null && cc.Modified)
 			{
 				if (!this.Speicherabfrage())
 					return;
@@ -889,12 +889,12 @@ namespace FormularModul.CRXI_PrintLib
 			// A fresh CC_Custom is loaded by list text, except while a new, unsaved record is
 			// selected. That keeps the unsaved object instead of looking it up by its placeholder
 			// name.
-			if (cc == null || (cc != null && !cc.IstNeu))
+			if (cc == null || (cc != null && !cc.IsNew))
 				cc = new CC_Custom(this.ccSuchPanel1.lvCC.SelectedItems[0].Text, true);
 
 			Maske_Laden(cc);
 
-			if(cc != null && cc.IstNeu)
+			if(cc != null && cc.IsNew)
 			{
 				cur_status = (int)GlobStatus.STAT_MODIFIZIERT;
 			}
@@ -938,7 +938,7 @@ namespace FormularModul.CRXI_PrintLib
 				zlvAvlPrinter.Items.Remove(item);
 				zlvAsgPrinter.Items.Add(item);
 			}
-			this.cc.SetzeModifiziert();
+			this.cc.SetModified();
 			UpdateButtons();
 		}
 
@@ -950,7 +950,7 @@ namespace FormularModul.CRXI_PrintLib
 				zlvAsgPrinter.Items.Remove(item);
 				zlvAvlPrinter.Items.Add(item);
 			}
-			this.cc.SetzeModifiziert();
+			this.cc.SetModified();
 			UpdateButtons();
 		}
 
@@ -960,7 +960,7 @@ namespace FormularModul.CRXI_PrintLib
 			ListViewItem item = this.zlvAsgPrinter.SelectedItems[0];
 			zlvAsgPrinter.Items.Remove(item);
 			zlvAvlPrinter.Items.Add(item);
-			cc.SetzeModifiziert();
+			cc.SetModified();
 			UpdateButtons();
 		}
 
@@ -970,7 +970,7 @@ namespace FormularModul.CRXI_PrintLib
 			ListViewItem item = this.zlvAvlPrinter.SelectedItems[0];
 			zlvAvlPrinter.Items.Remove(item);
 			zlvAsgPrinter.Items.Add(item);
-			cc.SetzeModifiziert();
+			cc.SetModified();
 			UpdateButtons();
 		}
 

@@ -61,7 +61,7 @@ namespace FormularModul.CRXI_PrintLib
         public string Underline_On;
         public string Unidir;
 
-        public bool IstNeu
+        public bool IsNew
         {
             get
             {
@@ -69,7 +69,7 @@ namespace FormularModul.CRXI_PrintLib
             }
         }
 
-        public bool Modifiziert
+        public bool Modified
         {
             get
             {
@@ -95,24 +95,24 @@ namespace FormularModul.CRXI_PrintLib
         /// Deletes the row and writes the change to the database straight away, not through
         /// SpeichereDatensatz.
         /// </summary>
-        public void Löschen()
+        public void Delete()
         {
             this.zdt.DeleteRow();
             this.zdt.Update();
             this.modified = false;
         }
 
-        public void Verwerfen()
+        public void Discard()
         {
             this.modified = false;
         }
 
-        public virtual void SpeichereDatensatz()
+        public virtual void Save()
         {
             this.modified = false;
         }
 
-        public void SetzeModifiziert()
+        public void SetModified()
         {
             this.modified = true;
         }

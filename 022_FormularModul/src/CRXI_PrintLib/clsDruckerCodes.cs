@@ -420,7 +420,7 @@ namespace FormularModul.CRXI_PrintLib
 			return BaseCC.MoveRel_Y(YPos);
 		}
 
-		public override void SpeichereDatensatz()
+		public override void Save()
 		{
 			SaveConfig();
 		}

@@ -6,7 +6,7 @@ using System.Data;
 
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
-using DatabaseLibrary.Base.DatensatzToolkit;
+using static DatabaseLibrary.Base.DatensatzToolkit;
 using DatabaseLibrary.Base.OberflächenDefinition;
 using DatabaseLibrary.Base.QueryToolkit;
 

@@ -11,17 +11,6 @@ using WindowsControlLibrary.Globalization;
 
 namespace DatabaseLibrary.Base
 	{
-	public interface IDatensatz
-		{
-		Boolean Editiermodus { get; }
-		Boolean Deleted { get; }
-		DatensatzHistory History { get; }
-		Boolean IstNeu { get; }
-		Boolean Modifiziert { get; }
-		void SpeichereDatensatz();
-		void Verwerfen();
-		}
-
 	/// <summary>
 	/// Datensatz, der ein Schlüsselfeld (PrimaryKey) besitzt, auf dessen Basis ein Datensatz geladen werden kann.
 	/// </summary>
@@ -53,7 +42,7 @@ namespace DatabaseLibrary.Base
 			user = User.Current;
 			this.Parent = Parent;
 			// New records start as modified so the first save always inserts.
-			Modifiziert = true;
+			Modified = true;
 			History?.LogDatensatzErstellt(null, false);
 			}
 
@@ -88,13 +77,13 @@ namespace DatabaseLibrary.Base
 		[ZephirNonSerialisable]
 		public Boolean Deleted { get; protected set; }
 		[ZephirNonSerialisable]
-		public virtual Boolean Editiermodus => !Deleted && IstNeu | (Parent is ILockableDatensatz p ? p.Editiermodus : (Parent is Datensatz d ? d.Editiermodus : true)); // Parent ist wg. Child-Datensätzen mit sperrbarem Parent
+		public virtual Boolean Editiermodus => !Deleted && IsNew | (Parent is ILockableDatensatz p ? p.Editiermodus : (Parent is Datensatz d ? d.Editiermodus : true)); // Parent ist wg. Child-Datensätzen mit sperrbarem Parent
 
 		[ZephirNonSerialisable]
-		public Boolean IstNeu => ID == -1 || isnewWhileSavePost;
+		public Boolean IsNew => ID == -1 || isnewWhileSavePost;
 
 		[ZephirNonSerialisable]
-		public virtual Boolean Modifiziert { get; protected set; }
+		public virtual Boolean Modified { get; protected set; }
 
 		[ZephirNonSerialisable]
 		public virtual DatensatzHistory History { get; protected set; }
@@ -115,7 +104,7 @@ namespace DatabaseLibrary.Base
 				if (ds.Read())
 					{
 					LoadFields(ds);
-					Modifiziert = false;
+					Modified = false;
 					}
 				else
 					{
@@ -136,12 +125,12 @@ namespace DatabaseLibrary.Base
 			LadeSpeicherParameter());
 			}
 
-		public virtual void Löschen()
+		public virtual void Delete()
 			{
 			var tableDefinition = TabellenDefinition;
 			if (Deleted) throw new ZephirIllegalOperationException(
 				Sprachtools.Translate("Der {0}-Datensatz war bereits gelöscht.", tableDefinition.DatensatzBezeichnung));
-			else if (IstNeu) { History?.Discard(); Deleted = true; OnDeleted?.Invoke(this, EventArgs.Empty); }
+			else if (IsNew) { History?.Discard(); Deleted = true; OnDeleted?.Invoke(this, EventArgs.Empty); }
 			else
 				{
 				using (var transaction = Transaction.Wrap(dbConn))
@@ -175,21 +164,21 @@ namespace DatabaseLibrary.Base
 				}
 			}
 
-		public virtual void Verwerfen() => Discard(true);
+		public virtual void Discard() => Discard(true);
 
 		public virtual void Discard(bool OnlyIfModified)
 			{
 			History?.Discard();
 			// Discarding a new record deletes it, while a saved one is reloaded from the database.
-			if (IstNeu) Löschen();
-			else if (!OnlyIfModified || Modifiziert) Load();
+			if (IsNew) Delete();
+			else if (!OnlyIfModified || Modified) Load();
 			}
 
-		public virtual void SpeichereDatensatz() => Save(false);
+		public virtual void Save() => Save(false);
 
 		public virtual void Save(bool OnlyIfModified)
 			{
-			// isnewWhileSavePost ist nur im Save benutzen! IstNeu kann nie auf false gesetzt werden, wegen Transaktion.
+			// isnewWhileSavePost ist nur im Save benutzen! IsNew kann nie auf false gesetzt werden, wegen Transaktion.
 			var tableDefinition = TabellenDefinition;
 			String BezeichungDatensatz = tableDefinition.DatensatzBezeichnung;
 			if (!Editiermodus) throw new ZephirIllegalOperationException(
@@ -202,20 +191,20 @@ namespace DatabaseLibrary.Base
 					{
 					SavePrä(OnlyIfModified);
 					// If the transaction rolls back after Hinzufügen, ID already holds the new
-					// value. isnewWhileSavePost stays true, so IstNeu remains true.
-					if (IstNeu)
+					// value. isnewWhileSavePost stays true, so IsNew remains true.
+					if (IsNew)
 						{
 						isnewWhileSavePost = true;
 						Hinzufügen();
 						}
-					else if (!OnlyIfModified || Modifiziert)
+					else if (!OnlyIfModified || Modified)
 						Aktualisieren();
 					SavePost(OnlyIfModified);
 					isnewWhileSavePost = false;
 					History?.Save();
 					// Cleared only after SavePost and history succeed, so a failed save leaves the
 					// record modified.
-					Modifiziert = false;
+					Modified = false;
 					}
 				catch (ZephirDuplicateEntryException er)
 					{
@@ -242,7 +231,7 @@ namespace DatabaseLibrary.Base
 				}
 			}
 
-		public void SetzeModifiziert() => Modifiziert = true;
+		public void SetModified() => Modified = true;
 
 		public void LoadFields(IDataReaderEx RD)
 			{
@@ -260,7 +249,7 @@ namespace DatabaseLibrary.Base
 			}
 
 		///<summary>
-		///Events innerhalb <see cref="Löschen"/>
+		///Events innerhalb <see cref="Delete"/>
 		///</summary>
 		public event EventHandler OnDeleted;
 		///<summary>
@@ -282,7 +271,7 @@ namespace DatabaseLibrary.Base
 		protected virtual void SavePost(Boolean OnlyIfModified)
 			{
 			}
-		public void SetModifiedFalse() => Modifiziert = false;
+		public void SetModifiedFalse() => Modified = false;
 		}
 
 	public abstract class LockableDatensatz : Datensatz, ILockableDatensatz
@@ -308,13 +297,13 @@ namespace DatabaseLibrary.Base
 			}
 
 		[ZephirNonSerialisable]
-		public override Boolean Editiermodus => !Deleted && (IstNeu || (rowLocker?.Editiermodus ?? false)); // Parent wird nicht mir hinzugefgt, wegen Child-Datensätzen mit sperrbarem Parent
+		public override Boolean Editiermodus => !Deleted && (IsNew || (rowLocker?.Editiermodus ?? false)); // Parent wird nicht mir hinzugefgt, wegen Child-Datensätzen mit sperrbarem Parent
 
 		public Boolean VersionVerändert => rowLocker?.VersionChanged ?? false;
 
-		public virtual Boolean AktiviereEditiermodus()
+		public virtual Boolean QueryEditmode()
 			{
-			if (IstNeu) return false;
+			if (IsNew) return false;
 			try
 				{
 				if (rowLocker != null && rowLocker.QueryEditmode())
@@ -357,10 +346,10 @@ namespace DatabaseLibrary.Base
 			rowLocker.QueryEditmode();
 			}
 
-		public void VerlasseEditiermodus()
+		public void LeaveEditmode()
 			{
 			// New or deleted records hold no lock to release.
-			if (rowLocker != null && !IstNeu && !Deleted)
+			if (rowLocker != null && !IsNew && !Deleted)
 				rowLocker.LeaveEditmode();
 			}
 		}

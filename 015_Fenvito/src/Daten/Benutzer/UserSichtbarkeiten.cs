@@ -58,9 +58,9 @@ namespace Daten.Benutzer
             // istneu must be true before SpeichereDatensatz runs, so that it inserts the row and
             // takes the generated ID. dbConn must be set before that call too.
             istneu = true;
-            SetzeModifiziert();
+            SetModified();
             this.dbConn = DbConnection.Current;
-            SpeichereDatensatz();
+            Save();
         }
 
         /// <summary>
@@ -101,8 +101,8 @@ namespace Daten.Benutzer
                 this.userID = value.GetNullSafeID();
             }
         }
-        public bool IstNeu => istneu;
-        public bool Modifiziert => modifiziert;
+        public bool IsNew => istneu;
+        public bool Modified => modifiziert;
         public int ID { get => id; set => id = value; }
 
         public int ReferenzID
@@ -119,7 +119,7 @@ namespace Daten.Benutzer
         public int WiederkehrendeBuchungID { get => wiederkehrendeBuchungID; set => wiederkehrendeBuchungID = value; }
         public int UserID { get => userID; set => userID = value; }
 
-        public void Löschen()
+        public void Delete()
         {
             try
             {
@@ -150,12 +150,12 @@ namespace Daten.Benutzer
             }
         }
 
-        public void SetzeModifiziert()
+        public void SetModified()
         {
             modifiziert = true;
         }
 
-        public void SpeichereDatensatz()
+        public void Save()
         {
             try
             {
@@ -187,7 +187,7 @@ namespace Daten.Benutzer
             }
         }
 
-        public void Verwerfen()
+        public void Discard()
         { }
 
         /// <summary>
@@ -204,7 +204,7 @@ namespace Daten.Benutzer
                     break;
                 index++;
             }
-            Sichbarkeit.Löschen();
+            Sichbarkeit.Delete();
             _list.RemoveAt(index);
             return _list;
         }
@@ -262,14 +262,14 @@ namespace Daten.Benutzer
             }
             else if (alt != null && neu != null)
             {
-                alt.Löschen();
+                alt.Delete();
                 _list.RemoveAt(indexAlt);
             }
             else if (alt != null)
             {
-                alt.SetzeModifiziert();
+                alt.SetModified();
                 alt.User = UserNeu;
-                alt.SpeichereDatensatz();
+                alt.Save();
             }
             return _list;
         }

@@ -65,8 +65,8 @@ namespace Daten.Einheiten
 
         public List<string> Einheitenzeichen_Liste => jsonEz.Values;
 
-        public bool IstNeu => isnew;
-        public bool Modifiziert => modified;
+        public bool IsNew => isnew;
+        public bool Modified => modified;
 
         public int EinheitenID
         {
@@ -116,12 +116,12 @@ namespace Daten.Einheiten
 
         #region Methoden
 
-        public void Löschen()
+        public void Delete()
         {
             dbConn.DeleteRow("ppseinheitzusatzeichen", "ID=" + id.ToString());
         }
 
-        public void Verwerfen()
+        public void Discard()
         {
             // es wird hier nichts zurückgesetzt, weil das garnicht sinnvoll gemacht werden kann.
             modified = false;
@@ -143,7 +143,7 @@ namespace Daten.Einheiten
             }
         }
 
-        public void SpeichereDatensatz()
+        public void Save()
         {
             try
             {
@@ -179,7 +179,7 @@ namespace Daten.Einheiten
             }
         }
 
-        public void SetzeModifiziert()
+        public void SetModified()
         {
             modified = true;
         }

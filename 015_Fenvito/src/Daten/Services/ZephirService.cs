@@ -19,11 +19,11 @@ namespace Daten.Services
 {
     public class ZephirService : IDatensatz, IDatenbankZeile
     {
-        public ZephirService(ZephirServiceTyp ZephirServiceTyp, bool IstNeu)
+        public ZephirService(ZephirServiceTyp ZephirServiceTyp, bool IsNew)
         {
             this.ZephirServiceTyp = ZephirServiceTyp;
             dbConn = DbConnection.Current;
-            this.IstNeu = IstNeu;
+            this.IsNew = IsNew;
         }
 
         public Version Version { get; set; }
@@ -35,12 +35,12 @@ namespace Daten.Services
         /// The service type ID is the row key.
         /// </summary>
         int IDatenbankZeile.ID { get { return ZephirServiceTyp.ID; } }
-        public bool IstNeu { get; private set; }
+        public bool IsNew { get; private set; }
         /// <summary>
         /// True when PcIdentifier matches one of the MAC addresses reported for this machine.
         /// </summary>
         public bool IstInstallerPc { get { return UniqueComputerInfo.GetAllMacAddresses().Contains(PcIdentifier); } }
-        public bool Modifiziert { get; private set; }
+        public bool Modified { get; private set; }
         /// <summary>
         /// A service counts as running while its last report plus the interval plus 10 minutes is
         /// not earlier than database time. With SERVICE_INTERVALL_MINUTEN = 1, a report at 10:00
@@ -70,16 +70,16 @@ namespace Daten.Services
             };
         }
 
-        public void SpeichereDatensatz()
+        public void Save()
         {
             // A new row is inserted whether or not it was modified. An existing row is written
             // only after SetzeModifiziert, matched by service type alone.
-            if (IstNeu)
+            if (IsNew)
                 dbConn.InsertValues("zephirService", LadeSpeicherParameter());
-            else if (Modifiziert)
+            else if (Modified)
                 dbConn.UpdateValues("zephirService", string.Format("eZephirAnwendung = {0}", ZephirServiceTyp.ID), LadeSpeicherParameter());
             // Modifiziert is cleared after either branch, and also when nothing was written.
-            Modifiziert = false;
+            Modified = false;
         }
 
         public void LadeErneutLetzteAusführung()
@@ -90,7 +90,7 @@ namespace Daten.Services
             ZeitLetzteAusführung = (result == null) ? null : (DateTime?)Convert.ToDateTime(result);
         }
 
-        public void Löschen()
+        public void Delete()
         {
             dbConn.DeleteRow("zephirService", string.Format("eZephirAnwendung = {0}", ZephirServiceTyp.ID));
         }
@@ -98,14 +98,14 @@ namespace Daten.Services
         /// <summary>
         /// Discarding pending changes is not supported, so this always throws.
         /// </summary>
-        void IDatensatz.Verwerfen()
+        void IDatensatz.Discard()
         {
             throw new NotSupportedException();
         }
 
-        public void SetzeModifiziert()
+        public void SetModified()
         {
-            Modifiziert = true;
+            Modified = true;
         }
 
         public static Dictionary<ZephirServiceTyp, ZephirService> Laden(string Where = null)

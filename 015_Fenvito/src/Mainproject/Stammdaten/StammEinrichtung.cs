@@ -57,8 +57,8 @@ namespace Mainproject.Stammdaten
         /// </summary>
         public bool Deleted { get { return false;} }
         public bool Editiermodus { get { return rowVersionInfo.Editiermodus; }}
-        public bool IstNeu { get { return false; }}
-		public bool Modifiziert { get { return modified; } }
+        public bool IsNew { get { return false; }}
+		public bool Modified { get { return modified; } }
         public int ID {get{ return EINRICHTUNG_ID; }		}
         #endregion
 
@@ -68,12 +68,12 @@ namespace Mainproject.Stammdaten
             return new DataRowLocker(user, "lagereinrichtung", "LagerEinrichtungID", ID);
         }
 
-        public void Löschen()
+        public void Delete()
 		{
 			throw new ZephirIllegalOperationException();        
 		}
 		
-		public void VerlasseEditiermodus()
+		public void LeaveEditmode()
 		{
 			rowVersionInfo.LeaveEditmode();
 		}
@@ -97,7 +97,7 @@ namespace Mainproject.Stammdaten
 		/// <summary>
 		/// Reloads after taking the lock, so edits begin from the current stored state.
 		/// </summary>
-		public bool AktiviereEditiermodus()
+		public bool QueryEditmode()
 		{
 			try
 			{
@@ -117,7 +117,7 @@ namespace Mainproject.Stammdaten
 			}
 		}
 
-		public void Verwerfen()
+		public void Discard()
 		{
 			modified = false;
 		}
@@ -125,7 +125,7 @@ namespace Mainproject.Stammdaten
 		/// <summary>
 		/// All running numbers are saved in one transaction; if one fails, none are stored.
 		/// </summary>
-		public void SpeichereDatensatz()
+		public void Save()
 		{
 			try
 			{
@@ -147,7 +147,7 @@ namespace Mainproject.Stammdaten
 			}
 		}
 
-		public void SetzeModifiziert()
+		public void SetModified()
 		{
 			modified = true;
 		}

@@ -98,7 +98,7 @@ namespace Stammdaten.Anreden
             }
         }
 
-        public bool IstNeu
+        public bool IsNew
         {
             get
             {
@@ -106,7 +106,7 @@ namespace Stammdaten.Anreden
             }
         }
 
-        public bool Modifiziert
+        public bool Modified
         {
             get
             {
@@ -269,7 +269,7 @@ namespace Stammdaten.Anreden
             Geschlecht = AktAnrede.Geschlecht;
             Briefanrede = AktAnrede.Briefanrede;
             Textanrede = AktAnrede.Textanrede;
-            SpeichereDatensatz();
+            Save();
         }
 
         public Anrede(User User, int AnredeID)
@@ -280,7 +280,7 @@ namespace Stammdaten.Anreden
             Laden();
         }
 
-        public bool AktiviereEditiermodus()
+        public bool QueryEditmode()
         {
             try
             {
@@ -318,10 +318,10 @@ namespace Stammdaten.Anreden
             };
         }
 
-        public void Löschen()
+        public void Delete()
         {
             // Takes the lock first; if the lock is refused, the delete still runs.
-            AktiviereEditiermodus();
+            QueryEditmode();
             try
             {
                 dbConn.BeginTransaction();
@@ -356,7 +356,7 @@ namespace Stammdaten.Anreden
             rowVersionInfo.Modifiziere();
         }
 
-        public void SpeichereDatensatz()
+        public void Save()
         {
             try
             {
@@ -374,23 +374,23 @@ namespace Stammdaten.Anreden
             }
         }
 
-        public void SetzeModifiziert()
+        public void SetModified()
         {
             modified = true;
         }
 
-        public void VerlasseEditiermodus()
+        public void LeaveEditmode()
         {
             rowVersionInfo.LeaveEditmode();
         }
 
-        public void Verwerfen()
+        public void Discard()
         {
             // A record that was never saved is removed from the database, because the constructor
             // already inserted its row.
             if (isnew)
             {
-                Löschen();
+                Delete();
             }
             modified = false;
         }

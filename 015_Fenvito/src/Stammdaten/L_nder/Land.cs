@@ -280,7 +280,7 @@ namespace Stammdaten.Länder
             bool flag = true;
             // A new record created in a language other than German still needs the key column
             // filled, so the name is written once here and the default branch below skips it.
-            if (base.IstNeu && code != "ger")
+            if (base.IsNew && code != "ger")
             {
                 parameterArray2.Add(new Parameter(t.aLandname, ländername));
                 flag = false;

@@ -83,7 +83,7 @@ namespace Stammdaten.Rohstoffpreise
 		/// <summary>
 		/// Sagt aus ob es ein neuer Datensatz ist, der noch nicht gespeichert wurde.
 		/// </summary>
-		public bool IstNeu
+		public bool IsNew
 		{
 			get
 			{
@@ -94,7 +94,7 @@ namespace Stammdaten.Rohstoffpreise
 		/// <summary>
 		/// Sagt aus ob der Datensatz verändert wurde.
 		/// </summary>
-		public bool Modifiziert
+		public bool Modified
 		{
 			get
 			{
@@ -154,7 +154,7 @@ namespace Stammdaten.Rohstoffpreise
 			set { bezeichnung = value; }
 		}
 
-		public void Löschen()
+		public void Delete()
 		{
 			try
 			{
@@ -168,12 +168,12 @@ namespace Stammdaten.Rohstoffpreise
 			}
 		}
 
-		public void Verwerfen()
+		public void Discard()
 		{
 			modified = false;
 		}
 
-		public void SpeichereDatensatz()
+		public void Save()
 		{
 			ParameterArray Felder = new ParameterArray();
 
@@ -187,7 +187,7 @@ namespace Stammdaten.Rohstoffpreise
 				);
 
 			// The insert returns the new ID, after which IstNeu is false and later saves update.
-			if (IstNeu)
+			if (IsNew)
 			{
 				id = DbConnection.Current.InsertValues_ID("rohstoffpreise", Felder);
 			}
@@ -197,7 +197,7 @@ namespace Stammdaten.Rohstoffpreise
 			}
 		}
 
-		public void SetzeModifiziert()
+		public void SetModified()
 		{
 			modified = true;
 		}

@@ -163,7 +163,7 @@ namespace WindowsControlLibrary.BankenControls
             }
         }
 
-        public bool IstNeu
+        public bool IsNew
         {
             get
             {
@@ -171,7 +171,7 @@ namespace WindowsControlLibrary.BankenControls
             }
         }
 
-        public bool Modifiziert
+        public bool Modified
         {
             get
             {
@@ -329,11 +329,11 @@ namespace WindowsControlLibrary.BankenControls
             return new DataRowLocker(this.user, "bank", "BankID", this.ID);
         }
 
-        public void Löschen()
+        public void Delete()
         {
             // Takes the edit lock before deleting, so the row is not removed while someone else
             // has it open.
-            this.AktiviereEditiermodus();
+            this.QueryEditmode();
             try
             {
                 this.dbConn.BeginTransaction();
@@ -351,13 +351,13 @@ namespace WindowsControlLibrary.BankenControls
             }
         }
 
-        public void Verwerfen()
+        public void Discard()
         {
             // A new bank already has a row from its constructor, so discarding it deletes that
             // row. An existing bank only loses its modified flag and is not reloaded.
             if (this.isnew)
             {
-                this.Löschen();
+                this.Delete();
             }
             this.modified = false;
         }
@@ -370,7 +370,7 @@ namespace WindowsControlLibrary.BankenControls
             }
         }
 
-        public void VerlasseEditiermodus()
+        public void LeaveEditmode()
         {
             this.rowVersionInfo.LeaveEditmode();
         }
@@ -401,7 +401,7 @@ namespace WindowsControlLibrary.BankenControls
             this.rowVersionInfo = this.CreateRowVersionInfo();
         }
 
-        public bool AktiviereEditiermodus()
+        public bool QueryEditmode()
         {
             try
             {
@@ -421,7 +421,7 @@ namespace WindowsControlLibrary.BankenControls
             }
         }
 
-        public void SpeichereDatensatz()
+        public void Save()
         {
             try
             {
@@ -442,7 +442,7 @@ namespace WindowsControlLibrary.BankenControls
             }
         }
 
-        public void SetzeModifiziert()
+        public void SetModified()
         {
             this.modified = true;
         }
@@ -481,7 +481,7 @@ namespace WindowsControlLibrary.BankenControls
                     Ansprechpartner = Ansprechpartner ?? "",
                     Swift = Swift ?? ""
                 };
-                bank.SpeichereDatensatz();
+                bank.Save();
                 return bank;
             }
             // An existing bank is loaded as stored, and the passed-in details are ignored rather
@@ -508,7 +508,7 @@ namespace WindowsControlLibrary.BankenControls
                     Ansprechpartner = Ansprechpartner ?? "",
                     Swift = Swift ?? ""
                 };
-                bank.SpeichereDatensatz();
+                bank.Save();
                 return bank;
             }
             return new Bank(Convert.ToInt32(scalar));

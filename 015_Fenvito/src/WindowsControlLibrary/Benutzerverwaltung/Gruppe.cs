@@ -68,12 +68,12 @@ namespace WindowsControlLibrary.Benutzerverwaltung
             get { return editierModus; }
         }
 
-        public bool IstNeu
+        public bool IsNew
         {
             get { return isnew; }
         }
 
-        public bool Modifiziert
+        public bool Modified
         {
             get { return modified; }
         }
@@ -137,7 +137,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
             isnew = true;
         }
 
-        public void Löschen()
+        public void Delete()
         {
             int GruppenID = this.ID;
 
@@ -185,7 +185,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
 
             curCursor = -1;
             modified = false;
-            VerlasseEditiermodus();
+            LeaveEditmode();
         }
 
         public void Dispose()
@@ -216,7 +216,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
             return Gruppeneu;
         }
 
-        public void VerlasseEditiermodus()
+        public void LeaveEditmode()
         {
             Unlock();
             editierModus = false;
@@ -285,7 +285,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
 
         #endregion
 
-        public bool AktiviereEditiermodus()
+        public bool QueryEditmode()
         {
             bool Refreshed = false;
 
@@ -417,13 +417,13 @@ namespace WindowsControlLibrary.Benutzerverwaltung
             }
         }
 
-        public void Verwerfen()
+        public void Discard()
         {
             var slctId = "";
 
             if (isnew)
             {
-                Löschen();
+                Delete();
                 curCursor = -1;
             }
             else
@@ -434,7 +434,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
                 slctId = zdtGroup.GetString(0);
             }
 
-            VerlasseEditiermodus();
+            LeaveEditmode();
             Refresh_Grp(true);
 
             if (!isnew)
@@ -444,7 +444,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
             modified = false;
         }
 
-        public void SpeichereDatensatz()
+        public void Save()
         {
             try
             {
@@ -545,7 +545,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
             return curCursor;
         }
 
-        public void SetzeModifiziert()
+        public void SetModified()
         {
             modified = true;
         }

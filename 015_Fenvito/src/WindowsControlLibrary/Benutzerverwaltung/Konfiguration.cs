@@ -147,11 +147,11 @@ namespace WindowsControlLibrary.Benutzerverwaltung {
 
         #endregion
         #region IDatensatz Implementation
-        public void Löschen() {
+        public void Delete() {
             throw new ZephirIllegalOperationException();
         }
 
-        public bool IstNeu {
+        public bool IsNew {
             get {
                 return false;
             }
@@ -162,7 +162,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung {
         /// The in-memory flag covers changes the table cannot see, such as profile texts or an
         /// explicit SetzeModifiziert call.
         /// </summary>
-        public bool Modifiziert {
+        public bool Modified {
             get {
                 return modified || zdt.IsTableModified();
             }
@@ -173,13 +173,13 @@ namespace WindowsControlLibrary.Benutzerverwaltung {
         /// Reloading rebuilds the table from the database, which discards unsaved edits. The flag
         /// is cleared after the reload because Laden1 does not reset it.
         /// </summary>
-        public void Verwerfen() {
+        public void Discard() {
             Laden1();
             Laden2();
             modified = false;
         }
 
-        void IDatensatz.SpeichereDatensatz() {
+        void IDatensatz.Save() {
         }
 
 
@@ -241,7 +241,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung {
         }
         #endregion
 
-        public void SetzeModifiziert() {
+        public void SetModified() {
             modified = true;
         }
 

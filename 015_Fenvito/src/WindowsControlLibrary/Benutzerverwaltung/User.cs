@@ -185,7 +185,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
             GeändertAm = new ZephirDate(Now);
             ID = 0;
             anschrift = new Anschrift(true);
-            IstNeu = true;
+            IsNew = true;
             laufNummer = new LaufnummerAlpha(NummerTyp.User, Current.table, "aUsernummer", null);
             UserNummer = laufNummer.Nummer;
             Benutzertyp = Benutzertyp.Manuell;
@@ -713,8 +713,8 @@ namespace WindowsControlLibrary.Benutzerverwaltung
 
         public string IP { get; }
         public string Host { get; }
-        public bool IstNeu { get; private set; }
-        public bool Modifiziert { get; private set; }
+        public bool IsNew { get; private set; }
+        public bool Modified { get; private set; }
         public int PersonID { get; set; }
 
         public PersonalTable PersonalTable =>
@@ -1103,14 +1103,14 @@ namespace WindowsControlLibrary.Benutzerverwaltung
 
         /// <summary> Löscht das aktuelle Benutzerverwaltungsobjekt und alle Verweise auf dieses Objekt (z.B. auch die
         ///         Anschrift)  </summary>
-        public void Löschen()
+        public void Delete()
         {
             try
             {
                 Datenbankverbindung.BeginTransaction();
-                if (!IstNeu)
+                if (!IsNew)
                     DeleteUser(Username);
-                else IstNeu = false;
+                else IsNew = false;
 
                 Anschrift.Delete();
                 Datenbankverbindung.Commit();
@@ -1452,7 +1452,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
                 {
                     try
                     {
-                        if (konfig?.Modifiziert == true)
+                        if (konfig?.Modified == true)
                             konfig.Save();
                         Datenbankverbindung.EnableExceptions();
                         Datenbankverbindung.nonquery($"UPDATE {table} SET bEingeloggt=0,CurrentPort=0 WHERE UserID={ID}");
@@ -1591,9 +1591,9 @@ namespace WindowsControlLibrary.Benutzerverwaltung
                 GeneratePricipal();
         }
 
-        public void Verwerfen()
+        public void Discard()
         {
-            Modifiziert = false;
+            Modified = false;
         }
 
         public void ReloadSprache() => ReloadSprache(Profile.MandSprachID);
@@ -1768,7 +1768,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
                 throw new SecurityException(Sprachtools.Translate("Anforderung für Hauptberechtigung (Rolle: {0}) fehlgeschlagen.", Rolle.Name));
         }
 
-        void IDatensatz.SpeichereDatensatz()
+        void IDatensatz.Save()
         {
         }
 
@@ -1776,14 +1776,14 @@ namespace WindowsControlLibrary.Benutzerverwaltung
         {
             BitArray saveFlags = new BitArray(8);
             saveFlags.SetAll(false);
-            bool IstNeu_BAK = IstNeu;
+            bool IstNeu_BAK = IsNew;
             int ID_BAK = ID;
             try
             {
                 Datenbankverbindung.BeginTransaction();
                 Anschrift.Save();
                 //Neuer Benutzer
-                if (IstNeu)
+                if (IsNew)
                 {
                     if (CheckUser(username, true))
                     {
@@ -1801,7 +1801,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
                     {
                         bNewPassword = false;
                         saveFlags.Set(1, true);
-                        IstNeu = false;
+                        IsNew = false;
                         ID = neueID;
                     }
                 }
@@ -1897,13 +1897,13 @@ namespace WindowsControlLibrary.Benutzerverwaltung
                 }
                 Datenbankverbindung.Commit();
                 if (!DoSaveException)
-                    Modifiziert = false;
+                    Modified = false;
                 return true;
             }
             catch (Exception ex)
             {
                 Datenbankverbindung.Rollback();
-                IstNeu = IstNeu_BAK;
+                IsNew = IstNeu_BAK;
                 ID = ID_BAK;
                 if (saveFlags.Get(1))
                     DeleteUser(username);
@@ -1922,7 +1922,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
 
         public bool Set_User_Password(string Username, string Password)
         {
-            if (IstNeu)
+            if (IsNew)
             {
                 username = PublicCryptoClass.Unicode2Ansi_String(Username);
                 EncryptedLogin = username;
@@ -2022,9 +2022,9 @@ namespace WindowsControlLibrary.Benutzerverwaltung
             catch { }
         }
 
-        public void SetzeModifiziert()
+        public void SetModified()
         {
-            Modifiziert = true;
+            Modified = true;
         }
 
         public override string ToString()

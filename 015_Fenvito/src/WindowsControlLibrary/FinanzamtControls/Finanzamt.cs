@@ -225,7 +225,7 @@ namespace WindowsControlLibrary.FinanzamtControls
                 rowVersionInfo = CreateRowVersionInfo();
                 // The return value is ignored, so a refused lock does not stop construction; the
                 // loaded values then replace the defaults of the empty row.
-                AktiviereEditiermodus();
+                QueryEditmode();
             }
             catch (Exception e)
             {
@@ -319,7 +319,7 @@ namespace WindowsControlLibrary.FinanzamtControls
         /// <summary>
         /// ruft dieses Finanzamt auf den Bearbeitungsmodus ab.
         /// </summary>
-        public bool AktiviereEditiermodus()
+        public bool QueryEditmode()
         {
             try
             {
@@ -345,7 +345,7 @@ namespace WindowsControlLibrary.FinanzamtControls
         /// <summary>
         /// Verlässt den Bearbeitungsmodus für diesen Datensatz.
         /// </summary>
-        public void VerlasseEditiermodus()
+        public void LeaveEditmode()
         {
             rowVersionInfo.LeaveEditmode();
         }
@@ -361,7 +361,7 @@ namespace WindowsControlLibrary.FinanzamtControls
         /// <summary>
         /// Speichert den aktuellen Datensatz
         /// </summary>
-        public void SpeichereDatensatz()
+        public void Save()
         {
             try
             {
@@ -403,11 +403,11 @@ namespace WindowsControlLibrary.FinanzamtControls
         /// <summary>
         /// dient zum Löschen eines Finanzamtes.
         /// </summary>
-        public void Löschen()
+        public void Delete()
         {
             // The lock is requested before deleting, but the result is ignored, so deletion also
             // proceeds when the lock is refused.
-            AktiviereEditiermodus();
+            QueryEditmode();
             try
             {
                 dbconn.BeginTransaction();
@@ -427,12 +427,12 @@ namespace WindowsControlLibrary.FinanzamtControls
         /// <summary>
         /// Verwirft alle Änderungen der aktuellen Instanz.
         /// </summary>
-        public void Verwerfen()
+        public void Discard()
         {
             // A new instance already has a committed row from the constructor, so discarding it
             // has to delete that row. For an existing record, nothing is reloaded.
             if (isnew)
-                Löschen();
+                Delete();
 
             modified = false;
         }
@@ -440,7 +440,7 @@ namespace WindowsControlLibrary.FinanzamtControls
         /// <summary>
         /// Setzt den Wert für Modifiziert auf true.
         /// </summary>
-        public void SetzeModifiziert()
+        public void SetModified()
         {
             modified = true;
         }
@@ -448,7 +448,7 @@ namespace WindowsControlLibrary.FinanzamtControls
         /// <summary>
         /// Gibt an, ob der aktuelle Eintrag verändert wurde.
         /// </summary>
-        public bool Modifiziert
+        public bool Modified
         {
             get { return modified; }
         }
@@ -456,7 +456,7 @@ namespace WindowsControlLibrary.FinanzamtControls
         /// <summary>
         /// Gibt an, ob es sich um einen neuen Eintrag handelt.
         /// </summary>
-        public bool IstNeu
+        public bool IsNew
         {
             get { return isnew; }
         }

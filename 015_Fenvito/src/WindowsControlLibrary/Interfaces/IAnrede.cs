@@ -6,8 +6,8 @@ namespace WindowsControlLibrary.Interfaces
 	public interface IAnrede : ICustomizedRecord
 	{
 		bool Deleted { get; }
-		bool IstNeu { get; }
-		bool Modifiziert { get; }
+		bool IsNew { get; }
+		bool Modified { get; }
 
 		int ID { get; }
 
@@ -23,11 +23,11 @@ namespace WindowsControlLibrary.Interfaces
 		/// <summary>
 		/// Returns bool, so entering edit mode can fail and callers must check it.
 		/// </summary>
-		bool AktiviereEditiermodus();
+		bool QueryEditmode();
 		string[] GeschlechterListing();
 		void Laden();
-		void Löschen();
-		void VerlasseEditiermodus();
-		void Verwerfen();
+		void Delete();
+		void LeaveEditmode();
+		void Discard();
 	}
 }

@@ -24,8 +24,8 @@ namespace WindowsControlLibrary.Interfaces
 		string MatchCode { get; set; }
 		string Nummer { get; set; }
 
-		void Löschen();
-		void SpeichereDatensatz();
+		void Delete();
+		void Save();
 		/// <summary>
 		/// SaveInsert sits beside SpeichereDatensatz as an insert call.
 		/// </summary>

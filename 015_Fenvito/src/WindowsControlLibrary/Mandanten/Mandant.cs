@@ -284,7 +284,7 @@ namespace WindowsControlLibrary.Mandanten
       }
     }
 
-    public bool Modifiziert { get { return modified; } private set { modified = value; } }
+    public bool Modified { get { return modified; } private set { modified = value; } }
 
     public bool QStGewinnBefreit
     {
@@ -854,7 +854,7 @@ LIMIT 1";
     /// <summary>
     /// Setzt den Mandant auf Modifiziert
     /// </summary>
-    public void SetzeModifiziert()
+    public void SetModified()
     {
       modified = true;
     }
@@ -869,7 +869,7 @@ LIMIT 1";
     /// mandant row in one transaction. Any exception is only traced and rolled back. The caller is
     /// not told, and Modifiziert then stays as it was.
     /// </summary>
-    public void SpeichereDatensatz()
+    public void Save()
     {
       try
       {
@@ -941,7 +941,7 @@ LIMIT 1";
       }
     }
 
-    public void Verwerfen()
+    public void Discard()
     {
       LoadMandant( user );
       modified = false;

@@ -233,16 +233,16 @@ namespace WindowsControlLibrary.Währungen
             }
         }
 
-        public bool IstNeu => isnew;
+        public bool IsNew => isnew;
         public bool Deleted => deleted;
-        public bool Modifiziert => modified;
+        public bool Modified => modified;
         public User User { get => user; set => user = value; }
 
         #endregion Properties
 
         #region öffentliche Methoden
 
-        public void Löschen()
+        public void Delete()
         {
             try
             {
@@ -262,18 +262,18 @@ namespace WindowsControlLibrary.Währungen
             }
         }
 
-        public void Verwerfen()
+        public void Discard()
         {
             // A new currency was only reserved, so discarding it removes any row already inserted
             // under that ID.
             if (isnew)
-                Löschen();
+                Delete();
 
             modified = false;
             this.History.Discard();
         }
 
-        public void SpeichereDatensatz()
+        public void Save()
         {
             try
             {
@@ -310,7 +310,7 @@ namespace WindowsControlLibrary.Währungen
             }
         }
 
-        public void SetzeModifiziert()
+        public void SetModified()
         {
             modified = true;
         }

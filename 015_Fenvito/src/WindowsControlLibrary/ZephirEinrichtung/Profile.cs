@@ -285,7 +285,7 @@ namespace WindowsControlLibrary.ZephirEinrichtung
 		}
 
 		[ZephirNonSerialisable]
-		public bool IstNeu { get { return id == 0; } }
+		public bool IsNew { get { return id == 0; } }
 
 		public bool Machine
 		{
@@ -303,7 +303,7 @@ namespace WindowsControlLibrary.ZephirEinrichtung
 		/// Liefert einen Wert, der angibt, ob der Datensatz noch nicht gespeichert wurde. Die Modifikation von Datenbankfeldern ist dabei unerheblich.
 		/// </summary>
 		[ZephirNonSerialisable]
-		public bool Modifiziert { get { return modifiziert; } }
+		public bool Modified { get { return modifiziert; } }
 
 		public bool Protected
 		{
@@ -622,7 +622,7 @@ namespace WindowsControlLibrary.ZephirEinrichtung
 		#endregion
 
 		#region Methods
-		public bool AktiviereEditiermodus()
+		public bool QueryEditmode()
 		{
 			return drlock?.QueryEditmode() ?? false;
 		}
@@ -908,10 +908,10 @@ namespace WindowsControlLibrary.ZephirEinrichtung
 			};
 			
 			// Das neue Profil speichern
-			p.SpeichereDatensatz();
+			p.Save();
 			// The lock taken while saving a new profile is released before the raw copy statements
 			// run.
-			p.VerlasseEditiermodus();
+			p.LeaveEditmode();
 			String newProfileID = p.id.ToString();
 
 			dbConn.nonquery(QueryErsteller(typeof(ListviewcolumnindicesTable), null, newProfileID));
@@ -1014,7 +1014,7 @@ namespace WindowsControlLibrary.ZephirEinrichtung
 			}
 		}
 
-		public void Löschen()
+		public void Delete()
 		{
 			if (id > 0)
 			{
@@ -1027,7 +1027,7 @@ namespace WindowsControlLibrary.ZephirEinrichtung
 				}
 
 				// The result of taking the lock is not checked before the delete.
-				AktiviereEditiermodus();
+				QueryEditmode();
 				dbConn.nonquery(string.Format("DELETE FROM profiles WHERE ProfileID={0}", id));
 				drlock = null;
 				modifiziert = false;
@@ -1059,7 +1059,7 @@ namespace WindowsControlLibrary.ZephirEinrichtung
 		/// <summary>
 		/// Setzt die interne Modifiziert-Membervariable auf TRUE.
 		/// </summary>
-		public void SetzeModifiziert()
+		public void SetModified()
 		{
 			// Only the first change is passed on to the lock.
 			if (!modifiziert)
@@ -1073,7 +1073,7 @@ namespace WindowsControlLibrary.ZephirEinrichtung
 		/// <summary>
 		/// ILockableDatabaseClass-Interface.
 		/// </summary>
-		public void SpeichereDatensatz()
+		public void Save()
 		{
 			int AlteID;
 			Speichern(out AlteID);
@@ -1088,7 +1088,7 @@ namespace WindowsControlLibrary.ZephirEinrichtung
 		{
 			// New records and callers that pass SkipEditMode may save without holding the lock;
 			// all others must be in edit mode.
-			if (!IstNeu && !Editiermodus && !SkipEditMode)
+			if (!IsNew && !Editiermodus && !SkipEditMode)
 				throw new DatabaseLibrary.Base.ZephirIllegalOperationException(Sprachtools.Translate("Der Datensatz war nicht im Editiermodus."));
 			string str = zjBezeichnung.JSON;
 			if (str != zdt.GetString(iBezeichnung))
@@ -1264,7 +1264,7 @@ namespace WindowsControlLibrary.ZephirEinrichtung
 		/// <summary>
 		/// Schließt den Editiermodus (und gibt den Datensatz frei).
 		/// </summary>
-		public void VerlasseEditiermodus()
+		public void LeaveEditmode()
 		{
 			try
 			{
@@ -1280,7 +1280,7 @@ namespace WindowsControlLibrary.ZephirEinrichtung
 		/// <summary>
 		/// Setzt die interne Modifiziert-Membervariable zurück (kein Datenbankrollback!)
 		/// </summary>
-		public  void Verwerfen()
+		public  void Discard()
 		{
 			modifiziert = false;
 		}
@@ -1308,12 +1308,12 @@ namespace WindowsControlLibrary.ZephirEinrichtung
 				{
 					result = User.Current.Profile;
 					if (!result.Editiermodus)
-						result.AktiviereEditiermodus();
+						result.QueryEditmode();
 				}
 				else
 				{
 					result = new Profile();
-					result.SpeichereDatensatz();
+					result.Save();
 				}
 
 				int Idx = DS.Tables.IndexOf("Header");
@@ -1520,8 +1520,8 @@ namespace WindowsControlLibrary.ZephirEinrichtung
 
 				// Saving again writes the header values set above; the profile must still be in
 				// edit mode or new, otherwise Speichern throws.
-				result.SpeichereDatensatz();
-				result.VerlasseEditiermodus();
+				result.Save();
+				result.LeaveEditmode();
 
 				transaction.Commit();
 				return result;
@@ -1549,7 +1549,7 @@ namespace WindowsControlLibrary.ZephirEinrichtung
 			{
 				result = new Profile();
 				result.UserID = ProfileUserID;
-				result.SpeichereDatensatz();
+				result.Save();
 			}
 			else
 				result = new Profile(Convert.ToInt32(oProfileID), ProfileUser);

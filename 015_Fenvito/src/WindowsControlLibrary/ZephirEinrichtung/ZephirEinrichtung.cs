@@ -221,12 +221,12 @@ namespace WindowsControlLibrary.ZephirEinrichtung
 
         public Boolean HtmlDeaktiviert{ get; set; }
 
-        public Boolean IstNeu
+        public Boolean IsNew
         {
             get {return false;}
         }
 
-        public Boolean Modifiziert
+        public Boolean Modified
         {
             get {return this.modified;}
         }
@@ -467,19 +467,19 @@ namespace WindowsControlLibrary.ZephirEinrichtung
 
         #region Methoden
 
-        public void Löschen()
+        public void Delete()
         {
             // The settings record cannot be deleted.
             throw new ZephirIllegalOperationException();
         }
 
         /// <summary>Setzt den Änderungsstatus des Datensatzes zurück</summary>
-        public void Verwerfen()
+        public void Discard()
         {
             this.modified = false;
         }
 
-        public void VerlasseEditiermodus()
+        public void LeaveEditmode()
         {
             this.rowVersionInfo.LeaveEditmode();
         }
@@ -605,7 +605,7 @@ namespace WindowsControlLibrary.ZephirEinrichtung
         /// mit der Methode VerlasseEditiermodus wieder verlassen werden.
         /// </summary>
         /// <exception cref="ApplicationException">Der Editiermodus ist durch jemand anderen belegt</exception>
-        public Boolean AktiviereEditiermodus()
+        public Boolean QueryEditmode()
         {
             // Only once the lock is held is the record reloaded, so that editing starts from the
             // stored state and not from the cached one. Font presets are reloaded in both cases.
@@ -627,7 +627,7 @@ namespace WindowsControlLibrary.ZephirEinrichtung
             }
         }
 
-        public void SpeichereDatensatz()
+        public void Save()
         {
             try
             {
@@ -671,7 +671,7 @@ namespace WindowsControlLibrary.ZephirEinrichtung
             }
         }
 
-        public void SetzeModifiziert()
+        public void SetModified()
         {
             this.modified = true;
         }

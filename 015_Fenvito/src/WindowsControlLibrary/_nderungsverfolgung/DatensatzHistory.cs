@@ -187,7 +187,7 @@ namespace WindowsControlLibrary.Änderungsverfolgung
                 sessionEntries.Add(HistoryEntry);
                 if (InstantSave)
                 {
-                    HistoryEntry.SpeichereDatensatz();
+                    HistoryEntry.Save();
                 }
                 else
                 {
@@ -298,7 +298,7 @@ namespace WindowsControlLibrary.Änderungsverfolgung
                 {
                     item.Wert = item.Wert.Substring(0, 97) + "...";
                 }
-                item.SpeichereDatensatz();
+                item.Save();
             }
             unsavedEntries.Clear();
         }

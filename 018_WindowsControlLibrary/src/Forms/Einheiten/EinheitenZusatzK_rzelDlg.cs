@@ -65,7 +65,7 @@ namespace Forms.Einheiten
                 einheitenZusatzKürzel.Einheitenzeichen = ztbEinheitenzeichen.Text;
                 // The entry is saved before the dialog closes with OK, so the caller can read the
                 // saved entry through EinheitenZusatzKürzel.
-                einheitenZusatzKürzel.SpeichereDatensatz();
+                einheitenZusatzKürzel.Save();
                 DialogResult = DialogResult.OK;
                 Close();
             }

@@ -153,7 +153,7 @@ namespace WindowsControlLibrary.BankenControls
 
                 // With allowFlag set, a loaded record goes straight into edit mode.
                 if (allowFlag)
-                    bank.AktiviereEditiermodus();
+                    bank.QueryEditmode();
 
                 UpdateButtons();
             }
@@ -171,7 +171,7 @@ namespace WindowsControlLibrary.BankenControls
 
 			try
 			{
-				if (bank.AktiviereEditiermodus())
+				if (bank.QueryEditmode())
 					MaskenLaden();
 
 				Editiermodus(true);
@@ -604,7 +604,7 @@ namespace WindowsControlLibrary.BankenControls
 
                 try
                 {
-                    bank.SpeichereDatensatz();
+                    bank.Save();
                     UpdateButtons();
 
                     ZephirSqlListView lv = ucSuchPanel.BankListView;
@@ -639,7 +639,7 @@ namespace WindowsControlLibrary.BankenControls
 
 		protected override void UpdateButtons()
 		{
-			bool Modified			= bank != null && (bank.Modifiziert || bank.IstNeu);
+			bool Modified			= bank != null && (bank.Modified || bank.IsNew);
 			tsVerwerfen.Enabled		= Modified;
 			tsSpeichern.Enabled		= Modified;
 			tsBearbeiten.Enabled	= bank != null && !IsEditiermodus;
@@ -647,7 +647,7 @@ namespace WindowsControlLibrary.BankenControls
             tsKopieren.Enabled      = bank != null;
 
 			// The number field is editable only for a record that has not been saved yet.
-			if (bank != null && bank.IstNeu)
+			if (bank != null && bank.IsNew)
 				tbBankNr.Protected	= false;
 			else
 				tbBankNr.Protected	= true;

@@ -104,7 +104,7 @@ namespace WindowsControlLibrary.Base
 			try
 			{
 				if (datensatzEx != null)
-					if (datensatzEx.AktiviereEditiermodus())
+					if (datensatzEx.QueryEditmode())
 					{
 						TabLoader.AlleTabpagesAufUngeladenZurücksetzen();
 						MaskenLaden();
@@ -233,7 +233,7 @@ namespace WindowsControlLibrary.Base
 
 		protected override void UpdateButtons()
 		{
-			if (Datensatz != null && Datensatz.Modifiziert)
+			if (Datensatz != null && Datensatz.Modified)
 			{
 				tsSpeichern.Enabled = true;
 				tsVerwerfen.Enabled = true;
@@ -348,7 +348,7 @@ namespace WindowsControlLibrary.Base
 				TabLoader.AlleTabpagesLaden(true);
 
 				DatenÜbernehmen();
-				Datensatz.SpeichereDatensatz();
+				Datensatz.Save();
 				UpdateListViewItemImpl(aktItem);
 
 				UpdateButtons();
@@ -410,7 +410,7 @@ namespace WindowsControlLibrary.Base
 				// With allowFlag set, every loaded record goes straight into edit mode and the
 				// form is not cleared when nothing is selected.
 				if (allowFlag)
-					datensatzEx.AktiviereEditiermodus();
+					datensatzEx.QueryEditmode();
 			}
 			catch (ApplicationException ex)
 			{

@@ -274,7 +274,7 @@ namespace WindowsControlLibrary.Base {
                     Editiermodus(false);
                 }
             }
-            (Datensatz as ILockableDatensatz)?.VerlasseEditiermodus();
+            (Datensatz as ILockableDatensatz)?.LeaveEditmode();
             UpdateButtons();
         }
 
@@ -437,9 +437,9 @@ namespace WindowsControlLibrary.Base {
         {
             if (Datensatz != null)
             {
-                if (!Datensatz.Modifiziert && !IsLoading && IsEditiermodus && !allowFlag && !Disposing)
+                if (!Datensatz.Modified && !IsLoading && IsEditiermodus && !allowFlag && !Disposing)
                 {
-                    Datensatz.SetzeModifiziert();
+                    Datensatz.SetModified();
                     UpdateButtons();
                 }
             }
@@ -488,7 +488,7 @@ namespace WindowsControlLibrary.Base {
                 var lockableData = Datensatz as ILockableDatensatz;
                 if (lockableData != null && lockableData.Editiermodus)
                 {
-                    lockableData.VerlasseEditiermodus();
+                    lockableData.LeaveEditmode();
                 }
             }
 
@@ -725,7 +725,7 @@ namespace WindowsControlLibrary.Base {
 
         protected virtual void OnAutoLeaveEditmode()
         {
-            (Datensatz as ILockableDatensatz)?.VerlasseEditiermodus();
+            (Datensatz as ILockableDatensatz)?.LeaveEditmode();
         }
         /// <summary>
         /// Actions run only with write rights and when the button is currently enabled, visible and
@@ -1126,7 +1126,7 @@ namespace WindowsControlLibrary.Base {
                 // prompt.
                 if ((Datensatz as Datensatz)?.Deleted == true)
                     return true;
-                if (Datensatz?.Modifiziert ?? false)
+                if (Datensatz?.Modified ?? false)
                 {
                     dialoggeöffnet = true;
                     switch (VerweisManager.SendeNachricht_OBSOLETE(Sprachtools.Translate("Möchten Sie die vorgenommenen Änderungen speichern?"),
@@ -1174,7 +1174,7 @@ namespace WindowsControlLibrary.Base {
         /// </summary>
         protected bool SpeicherabfrageOhneVerwerfen()
         {
-            if (Datensatz == null || !Datensatz.Modifiziert) return true;
+            if (Datensatz == null || !Datensatz.Modified) return true;
             switch (VerweisManager.SendeNachricht_OBSOLETE(Sprachtools.Translate("Möchten Sie die vorgenommenen Änderungen speichern?"),
                 Sprachtools.S_Speichern, MessageBoxButtons.OKCancel, MessageBoxIcon.Question,
                 MessageBoxDefaultButton.Button1))

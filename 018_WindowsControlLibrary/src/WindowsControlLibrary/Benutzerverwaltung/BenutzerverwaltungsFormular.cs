@@ -520,7 +520,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
 
             if (Datensatz != null && this.IsEditiermodus)
             {
-                this.Datensatz.SetzeModifiziert();
+                this.Datensatz.SetModified();
             }
 
             UpdateButtons();
@@ -762,12 +762,12 @@ namespace WindowsControlLibrary.Benutzerverwaltung
             {
                 // Standardprofil erzeugen
                 var pr = this.selUser.Profile.Kopiere();
-                pr.AktiviereEditiermodus();
+                pr.QueryEditmode();
                 pr.Bezeichnung = newLogin;
                 pr.Standard = true;
                 pr.UserID = newID;
-                pr.SpeichereDatensatz();
-                pr.VerlasseEditiermodus();
+                pr.Save();
+                pr.LeaveEditmode();
 
                 // den neuen User im Suchgitter anzeigen
                 ListViewItem item = new ListViewItem(newPwd);
@@ -1009,7 +1009,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
 
             // The mask is shown for existing users. For a new user it is shown only when something
             // has already been typed, so that a new record starts with empty fields.
-            if (!this.selUser.IstNeu || (this.tbPW.Text != "") || (this.tbPW2.Text != ""))
+            if (!this.selUser.IsNew || (this.tbPW.Text != "") || (this.tbPW2.Text != ""))
             {
 
                 tbPW.Text = s;
@@ -1115,7 +1115,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
             // is reached.
             if (!this.User.Rechte.HasPermission(RechteAccess.Permission64) ||
                     !this.PermSet.Create ||
-                    (this.IsEditiermodus && this.Datensatz.Modifiziert) ||
+                    (this.IsEditiermodus && this.Datensatz.Modified) ||
                     CheckDemoConstraints())
             {
                 return;
@@ -1166,7 +1166,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
             this.Editiermodus(true);
             // The record is always marked as modified, so Save is available even when no field has
             // been touched.
-            this.Datensatz.SetzeModifiziert(); // Wir setzen uns immer modifiziert, da beim Laden schon der Standard-Benutzer angelegt wird
+            this.Datensatz.SetModified(); // Wir setzen uns immer modifiziert, da beim Laden schon der Standard-Benutzer angelegt wird
 
             this.SwitchButtons(2);
         }
@@ -1351,7 +1351,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
 
             anschriftsFeld1.ValidateAndAcceptChanges();
 
-            if (!this.selUser.IstNeu && this.selUser.Username != this.tbUser.Text)
+            if (!this.selUser.IsNew && this.selUser.Username != this.tbUser.Text)
             {
                 // Umbenennen des Users
                 if (this.User.Rechte.HasPermission(RechteAccess.Permission4))
@@ -1423,7 +1423,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
                 bool doChgPass = !bPWneu;
                 // A new user always stores the field text, even when it is untouched, so that a
                 // password value is always written.
-                if (this.bPWneu == false || this.selUser.IstNeu)
+                if (this.bPWneu == false || this.selUser.IsNew)
                 {
                     selUser.EncryptedPassword = tbPW.Text;
                     if (selUser.Username == this.User.Username)
@@ -1456,7 +1456,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
                         // The default profile is linked to the user the first time it is saved
                         // without an owner. It is named after the full name, or after the login
                         // when the full name is empty.
-                        if (p.AktiviereEditiermodus())
+                        if (p.QueryEditmode())
                         {
                             if (!p.UserID.HasValue)
                             {
@@ -1465,7 +1465,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
                                 p.Bezeichnung = String.IsNullOrEmpty(vn) ? selUser.Username : vn;
                                 p.Standard = true;    // Laut Rechtekonzept nicht protected
                             }
-                            p.SpeichereDatensatz();
+                            p.Save();
 
                         }
                     }
@@ -1475,12 +1475,12 @@ namespace WindowsControlLibrary.Benutzerverwaltung
                     }
                     finally
                     {
-                        p.VerlasseEditiermodus();
+                        p.LeaveEditmode();
                     }
                 }
 
                 // Ist der Datensatz nach dem Speichern noch modifiziert, ist das Speichern fehlgeschlagen
-                if (selUser.Modifiziert)
+                if (selUser.Modified)
                 {
                     this.tbUser.Focus();
                     return false;
@@ -1676,12 +1676,12 @@ namespace WindowsControlLibrary.Benutzerverwaltung
             if (selUser.ID != 0 && benutzerneu)
             {
                 var p = this.selUser.Profile.Kopiere();
-                p.AktiviereEditiermodus();
+                p.QueryEditmode();
                 p.Bezeichnung = this.selUser.Username;
                 p.Standard = true;    // Laut Rechtekonzept nicht protected
                 p.UserID = selUser.ID;
-                p.SpeichereDatensatz();
-                p.VerlasseEditiermodus();
+                p.Save();
+                p.LeaveEditmode();
                 benutzerneu = false;
             }
 
@@ -1769,8 +1769,8 @@ namespace WindowsControlLibrary.Benutzerverwaltung
         {
             if (this.IsEditiermodus)
             {
-                this.tsSpeichern.Enabled = Datensatz.Modifiziert;
-                this.tsVerwerfen.Enabled = Datensatz.Modifiziert;
+                this.tsSpeichern.Enabled = Datensatz.Modified;
+                this.tsVerwerfen.Enabled = Datensatz.Modified;
             }
 
             else
@@ -1795,7 +1795,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
         /// </summary>
         private bool UserSchließen()
         {
-            if (selUser != null && this.Datensatz.Modifiziert &&
+            if (selUser != null && this.Datensatz.Modified &&
                     VerweisManager.SendeNachricht_OBSOLETE(Sprachtools.Translate("Möchten Sie die vorgenommenen Änderungen speichern?"),
                     Sprachtools.S_Speichern, MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
             {
@@ -1849,7 +1849,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
                 this.Datensatz.Verwerfen();
                 // An unsaved new user is deleted outright and its placeholder row is removed from
                 // the list.
-                if (this.selUser.IstNeu)
+                if (this.selUser.IsNew)
                 {
                     this.selUser.Löschen();
                     benutzerID = 0;
@@ -1897,7 +1897,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
                 this.zephirListView1.MultiSelect = true;
                 this.zephirListView1.EndUpdate();
                 this.zephirListView2.EndUpdate();
-                this.Datensatz.SetzeModifiziert();
+                this.Datensatz.SetModified();
                 this.UpdateButtons();
 
                 this.refreshGrpTree = true;
@@ -1935,7 +1935,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
                 this.zephirListView2.MultiSelect = true;
                 this.zephirListView1.EndUpdate();
                 this.zephirListView2.EndUpdate();
-                this.Datensatz.SetzeModifiziert();
+                this.Datensatz.SetModified();
                 this.UpdateButtons();
 
                 this.refreshGrpTree = true;
@@ -1963,7 +1963,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
                 {
                     this.zephirListView1.SelectedItems[0].Selected = false;
                 }
-                this.Datensatz.SetzeModifiziert();
+                this.Datensatz.SetModified();
                 this.UpdateButtons();
                 this.refreshGrpTree = true;
                 this.effRoRe_Changed = true;
@@ -1995,7 +1995,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
                     this.zephirListView2.SelectedItems[0].Selected = false;
                 }
 
-                this.Datensatz.SetzeModifiziert();
+                this.Datensatz.SetModified();
                 this.UpdateButtons();
                 this.refreshGrpTree = true;
                 this.effRoRe_Changed = true;
@@ -2229,7 +2229,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
                 this.refreshGrpTree = true;
                 if (this.ucSuchPanel.UserListView.SelectedItems != null && this.ucSuchPanel.UserListView.SelectedItems.Count > 0)
                 {
-                    if (selUser != null && selUser.IstNeu)
+                    if (selUser != null && selUser.IsNew)
                     {
                         this.aktBenutzertyp = this.selUser.Benutzertyp;
                         this.benutzerID = this.selUser.PersonID;
@@ -2271,7 +2271,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
 
             if (this.selUser != null)
             {
-                if (this.selUser.IstNeu)
+                if (this.selUser.IsNew)
                 {
                     this.aktBenutzertyp = this.selUser.Benutzertyp;
                     this.benutzerID = this.selUser.PersonID;
@@ -2309,7 +2309,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
 
         private void pictureHolder1_ContentChanged(object sender, EventArgs e)
         {
-            this.selUser.SetzeModifiziert();
+            this.selUser.SetModified();
             UpdateButtons();
 
             if (this.pictureHolder1.ImageData == null)
@@ -2333,7 +2333,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
             this.effRoRe_Changed = true;
 
             this.selUser.blobRollenRechte = Rolle.RollenToBlob(this.rollenRechte1.dictRollenRechte);
-            this.selUser.SetzeModifiziert();
+            this.selUser.SetModified();
             this.UpdateButtons();
         }
 
@@ -2355,7 +2355,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
                     this.bPW2neu = false;
                     this.tbPW2.Text = "";
                 }
-                this.Datensatz.SetzeModifiziert();
+                this.Datensatz.SetModified();
             }
         }
 
@@ -2414,7 +2414,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
                     this.bSMTP_PWneu = false;
                     this.tbSMTP_Password.Text = "";
                 }
-                this.Datensatz.SetzeModifiziert();
+                this.Datensatz.SetModified();
                 this.UpdateButtons();
             }
         }
@@ -2509,7 +2509,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
             {
                 this.menuVerwaltung.ba[(int)e.Node.Tag] = e.Node.Checked;
             }
-            this.selUser.SetzeModifiziert();
+            this.selUser.SetModified();
             this.UpdateButtons();
         }
 

@@ -95,7 +95,7 @@ public class FinanzamtFormular : MdiSplitterForm
         {
             // The mask is reloaded only when activating edit mode succeeds, so it shows the
             // record's current state.
-            if(finanzamt.AktiviereEditiermodus())
+            if(finanzamt.QueryEditmode())
             {
                 MaskenLaden();
             }
@@ -277,7 +277,7 @@ public class FinanzamtFormular : MdiSplitterForm
 
         try
         {
-            finanzamt.SpeichereDatensatz();
+            finanzamt.Save();
             UpdateButtons();
             // While this is true, FinanzamtListview_SelectedIndexChanged returns at once, so the
             // selection changes caused by the reload below do not prompt to save or replace the
@@ -319,7 +319,7 @@ public class FinanzamtFormular : MdiSplitterForm
     {
         // Save and Discard are offered only while the record has unsaved changes or is new. New is
         // blocked in exactly that state, so pending changes must be saved or discarded first.
-        bool datenModified = finanzamt != null && (finanzamt.Modifiziert || finanzamt.IstNeu);
+        bool datenModified = finanzamt != null && (finanzamt.Modified || finanzamt.IsNew);
         tsVerwerfen.Enabled = datenModified && PermSet.Write;
         tsSpeichern.Enabled = datenModified && PermSet.Write;
         tsNeu.Enabled = !datenModified && PermSet.Write;
@@ -339,7 +339,7 @@ public class FinanzamtFormular : MdiSplitterForm
 
         // Discarding only applies in edit mode with changes. Otherwise this call switches the mask
         // into edit mode instead.
-        if(IsEditiermodus && finanzamt.Modifiziert)
+        if(IsEditiermodus && finanzamt.Modified)
         {
             finanzamt.Verwerfen();
             MaskenLaden();
@@ -381,7 +381,7 @@ public class FinanzamtFormular : MdiSplitterForm
             BearbeitenVerlassen(true);
             // The old record leaves edit mode before the field is replaced with a record loaded by
             // the ID stored in the item's Tag. The Tag must hold an int.
-            finanzamt?.VerlasseEditiermodus();
+            finanzamt?.LeaveEditmode();
             finanzamt = new Finanzamt((int)ucSuchPanel.FinanzamtListview.SelectedItems[0].Tag!);
             BearbeitenVerlassen(false);
             MaskenLaden();

@@ -410,7 +410,7 @@ namespace WindowsControlLibrary.Mandanten
             mandant.ShopwareErstelldatumBestellung = dateShopwareErstelldatum.Checked ? dateShopwareErstelldatum.Value : (DateTime?)null;
             #endregion
 
-            mandant.SpeichereDatensatz();
+            mandant.Save();
 
             mandant.ReloadMandantSprache(User);
 
@@ -425,7 +425,7 @@ namespace WindowsControlLibrary.Mandanten
             {
                 // The profile must be put into edit mode before the assignments and marked
                 // modified before saving. Edit mode is left only after the save.
-                User.Current.Profile.AktiviereEditiermodus();
+                User.Current.Profile.QueryEditmode();
                 User.Current.Profile.pConBasketEmail = tbBasketEmailProfil.Text;
                 User.Current.Profile.pConBasketPasswort = tbBasketPasswortProfil.Text;
                 // Same rule as for the mandant: no selection, -1, is stored as 0.
@@ -434,9 +434,9 @@ namespace WindowsControlLibrary.Mandanten
                 User.Current.Profile.ShopwareClientSecret = tbShopwareClientSecretProfil.Text;
                 User.Current.Profile.ShopwareBenutzer = tbShopwareBenutzerProfil.Text;
                 User.Current.Profile.ShopwarePasswort = tbShopwarePasswortProfil.Text;
-                User.Current.Profile.SetzeModifiziert();
-                User.Current.Profile.SpeichereDatensatz();
-                User.Current.Profile.VerlasseEditiermodus();
+                User.Current.Profile.SetModified();
+                User.Current.Profile.Save();
+                User.Current.Profile.LeaveEditmode();
             }
 
             // Refreshes the Shopware protection and status after saving, using the values just
@@ -485,8 +485,8 @@ namespace WindowsControlLibrary.Mandanten
             {
                 tsBearbeiten.Enabled = false;
                 // Save and Discard are only available after a real change to the mandant.
-                tsSpeichern.Enabled = mandant.Modifiziert;
-                tsVerwerfen.Enabled = mandant.Modifiziert;
+                tsSpeichern.Enabled = mandant.Modified;
+                tsVerwerfen.Enabled = mandant.Modified;
                 tsDrucken.Enabled = r_read;
             }
             else
@@ -678,7 +678,7 @@ namespace WindowsControlLibrary.Mandanten
                 {
                     if (IsEditiermodus)
                     {
-                        mandant.SpeichereDatensatz();
+                        mandant.Save();
                         DatensatzWurdeVerändert();
                     }
                 }

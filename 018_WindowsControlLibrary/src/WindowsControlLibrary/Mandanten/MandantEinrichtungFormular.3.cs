@@ -110,17 +110,17 @@ namespace WindowsControlLibrary.Mandanten
                         {
                             // Only combo boxes are checked, and each one's Tag must hold an
                             // assignment. Only modified assignments are written back.
-                            if (ctrl is ComboBox && ((Daten.Basis.Dms.ecoDMS.EcoDMSDokumentArtZuordnung)ctrl.Tag).Modifiziert)
+                            if (ctrl is ComboBox && ((Daten.Basis.Dms.ecoDMS.EcoDMSDokumentArtZuordnung)ctrl.Tag).Modified)
                             {
-                                ((Daten.Basis.Dms.ecoDMS.EcoDMSDokumentArtZuordnung)ctrl.Tag).SpeichereDatensatz();
+                                ((Daten.Basis.Dms.ecoDMS.EcoDMSDokumentArtZuordnung)ctrl.Tag).Save();
                             }
                         }
 
                         foreach (Control ctrl in dlg.pSonst.Controls)
                         {
-                            if (ctrl is ComboBox && ((Daten.Basis.Dms.ecoDMS.EcoDMSDokumentArtZuordnung)ctrl.Tag).Modifiziert)
+                            if (ctrl is ComboBox && ((Daten.Basis.Dms.ecoDMS.EcoDMSDokumentArtZuordnung)ctrl.Tag).Modified)
                             {
-                                ((Daten.Basis.Dms.ecoDMS.EcoDMSDokumentArtZuordnung)ctrl.Tag).SpeichereDatensatz();
+                                ((Daten.Basis.Dms.ecoDMS.EcoDMSDokumentArtZuordnung)ctrl.Tag).Save();
                             }
                         }
                     }
@@ -261,7 +261,7 @@ namespace WindowsControlLibrary.Mandanten
                 {
                     if (qsd.ShowDialog(this) == DialogResult.OK)
                     {
-                        mandant.SetzeModifiziert();
+                        mandant.SetModified();
                         UpdateButtons();
                     }
                 }
@@ -447,7 +447,7 @@ namespace WindowsControlLibrary.Mandanten
             // Marks the record as changed before ImageData is taken over, so the change is
             // registered even when the image is removed.
             DatensatzWurdeVerändert();
-            mandant.SetzeModifiziert();
+            mandant.SetModified();
             mandant.ImageData = pictureHolder1.ImageData;
             if (mandant.ImageData == null)
             {

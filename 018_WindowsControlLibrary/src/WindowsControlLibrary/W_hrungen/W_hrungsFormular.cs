@@ -231,7 +231,7 @@ namespace WindowsControlLibrary.Währungen {
 					wÜbern.KursmandantenWährung = u.KursMandantenwährung;
 					wÜbern.Referenzdatum = Referenzdatum;
 					wÜbern.Aktualisierungsdatum = User.Datenbankverbindung.GetDateTime();
-					wÜbern.SpeichereDatensatz();
+					wÜbern.Save();
 				} else {
 					lostWährungen += u.Kurzbezeichnung + " " + u.WährungBezeichnung + " " + u.WährungsLand + "\n";
 				}
@@ -543,7 +543,7 @@ namespace WindowsControlLibrary.Währungen {
 				GleicheKurseAb();
 				KurseNeuAbgefragt = false;
 			}
-			if (währung != null && währung.Modifiziert) {
+			if (währung != null && währung.Modified) {
 				foreach (TabPage tp in tcFormular.TabPages) {
 					if (!ValidateAllControls(tp)) {
 						return false;
@@ -561,7 +561,7 @@ namespace WindowsControlLibrary.Währungen {
 					währung.WKZ = tbWKZ.Text;
 					währung.Referenzdatum = dateReferenzdatum.SelectedValue_OBSOLETE.Datum;
 					währung.Aktualisierungsdatum = dtAktualisierungsdatum.SelectedValue_OBSOLETE;
-					währung.SpeichereDatensatz();
+					währung.Save();
 
 					UpdateListViewItem();
 
@@ -584,7 +584,7 @@ namespace WindowsControlLibrary.Währungen {
 		protected override void UpdateButtons() {
 			// Saving is also enabled when only fetched rates are pending and no currency is being
 			// edited.
-			if ((währung != null && währung.Modifiziert) || KurseNeuAbgefragt) {
+			if ((währung != null && währung.Modified) || KurseNeuAbgefragt) {
 				tsSpeichern.Enabled = true;
 				tsVerwerfen.Enabled = true;
 			} else {

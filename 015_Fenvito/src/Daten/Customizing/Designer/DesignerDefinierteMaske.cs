@@ -157,7 +157,7 @@ namespace Daten.Customizing.Designer
             {
                 DesignerDefinierteFeld FeldCopy = Feld.CreateCopy();
                 FeldCopy.MaskenID = this.ID;
-                FeldCopy.SpeichereDatensatz();
+                FeldCopy.Save();
             }
             Felder = DesignerDefinierteFeld.LoadByMaskenID(ID);
         }

@@ -15,6 +15,6 @@ namespace WindowsControlLibrary.BaseControls.PlantafelControl
         /// </summary>
         string ZeilenTextFilter { get; }
 
-        void SpeichereDatensatz();
+        void Save();
     }
 }

@@ -22,7 +22,7 @@ public class PlantafelElementEinstellungen : IDatensatz, IDatenbankZeile
         onModified = OnModifiziert;
         // Loading from the database here means that constructing an instance for a key without a
         // row inserts that row.
-        Verwerfen();
+        Discard();
     }
 
     public PlantafelDimension PlantafelDimension { get; }
@@ -44,8 +44,8 @@ public class PlantafelElementEinstellungen : IDatensatz, IDatenbankZeile
 
     public bool IsSchraffiert { get; set; }
     public bool ZeileIsAusgeblendet { get; set; }
-    public bool Modifiziert { get; private set; }
-    bool IDatensatz.IstNeu => false;
+    public bool Modified { get; private set; }
+    bool IDatensatz.IsNew => false;
 
     int IDatenbankZeile.ID => throw new NotSupportedException();
 
@@ -69,19 +69,19 @@ public class PlantafelElementEinstellungen : IDatensatz, IDatenbankZeile
 
     #region IDatensatz Implementierung
 
-    public void SpeichereDatensatz()
+    public void Save()
     {
         // Only modified entries are written, but the flag is cleared in either case.
-        if (Modifiziert)
+        if (Modified)
         {
             dbConn.UpdateValues("plantafelElementEinstellungen",
                 $"aKey = '{SqlKey}' AND ePlantafelDimension = {PlantafelDimension.ID}", GetSaveParameter());
         }
 
-        Modifiziert = false;
+        Modified = false;
     }
 
-    public void Löschen()
+    public void Delete()
     {
         dbConn.DeleteRow("plantafelElementEinstellungen",
             $"aKey = '{SqlKey}' AND ePlantafelDimension = {(int)PlantafelDimension}");
@@ -90,10 +90,10 @@ public class PlantafelElementEinstellungen : IDatensatz, IDatenbankZeile
     /// <summary>
     /// Drops unsaved changes by reloading from the database and clearing the modified flag.
     /// </summary>
-    public void Verwerfen()
+    public void Discard()
     {
         using var measure = DatabaseLibrary.Tools.Measure.UsingSpan("PlantafelElementEinstellungen.Discard");
-        Modifiziert = false;
+        Modified = false;
         using var res = dbConn.getResultReaderEx(
             $"SELECT * FROM plantafelElementEinstellungen WHERE aKey = '{SqlKey}' AND ePlantafelDimension = {(int)PlantafelDimension}");
         if (res.Read())
@@ -119,9 +119,9 @@ public class PlantafelElementEinstellungen : IDatensatz, IDatenbankZeile
     /// Marks the entry for the next save and notifies the owner through the callback passed to the
     /// constructor.
     /// </summary>
-    public void SetzeModifiziert()
+    public void SetModified()
     {
-        Modifiziert = true;
+        Modified = true;
         this.onModified?.Invoke();
     }
 

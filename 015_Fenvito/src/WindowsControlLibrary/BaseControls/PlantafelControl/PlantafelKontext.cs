@@ -201,7 +201,7 @@ namespace WindowsControlLibrary.BaseControls.PlantafelControl
 
         public void SpeichereEinstellungen()
         {
-            PlantafelEinstellungen.SpeichereDatensatz();
+            PlantafelEinstellungen.Save();
             // Every dimension's settings are saved, not only those of the current row dimension,
             // so edits made under other dimensions are kept too.
             foreach (var PlantafelDimensionEinstellungen in PlantafelDimensionEinstellungenDictionary.Values)

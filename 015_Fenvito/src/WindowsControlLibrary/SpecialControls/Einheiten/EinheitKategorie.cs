@@ -440,7 +440,7 @@ namespace WindowsControlLibrary.SpecialControls.Einheiten
             }
         }
 
-        public bool IstNeu
+        public bool IsNew
         {
             get
             {
@@ -448,7 +448,7 @@ namespace WindowsControlLibrary.SpecialControls.Einheiten
             }
         }
 
-        public bool Modifiziert
+        public bool Modified
         {
             get
             {
@@ -897,7 +897,7 @@ namespace WindowsControlLibrary.SpecialControls.Einheiten
         /// The row is deleted outside a transaction, and the unit is then removed from the table's
         /// list. The name tuple is looked up by the loaded name.
         /// </summary>
-        public void Löschen()
+        public void Delete()
         {
             DbConnection.Current.DeleteRow("ppseinheit", "einheitID=" + this.id);
             this.einheiten.RemoveEinheit(this);
@@ -946,7 +946,7 @@ namespace WindowsControlLibrary.SpecialControls.Einheiten
         /// <summary>
         /// Clears only the modified flag. Changed values stay in the object.
         /// </summary>
-        public void Verwerfen()
+        public void Discard()
         {
             this.modified = false;
         }
@@ -956,7 +956,7 @@ namespace WindowsControlLibrary.SpecialControls.Einheiten
         /// translation, all on one connection transaction. Only the duplicate-entry error rolls
         /// back here, and it is rethrown as ApplicationException.
         /// </summary>
-        public void SpeichereDatensatz()
+        public void Save()
         {
             User CurUser = User.Current;
             var conn = CurUser.Datenbankverbindung;
@@ -1062,7 +1062,7 @@ namespace WindowsControlLibrary.SpecialControls.Einheiten
             //*****************TRANSAKTION BEENDEN*****************
         }
 
-        public void SetzeModifiziert()
+        public void SetModified()
         {
             this.modified = true;
         }

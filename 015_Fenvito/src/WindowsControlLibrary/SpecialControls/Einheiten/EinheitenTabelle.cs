@@ -444,7 +444,7 @@ namespace WindowsControlLibrary.SpecialControls.Einheiten
             Kilometer.Kategorie = EinheitKategorie.Volumen;
             // The new unit is persisted, but this code does not add it to aktEinheitenliste's
             // dictionary.
-            Kilometer.SpeichereDatensatz();
+            Kilometer.Save();
             return Kilometer;
             }
         /// <summary>

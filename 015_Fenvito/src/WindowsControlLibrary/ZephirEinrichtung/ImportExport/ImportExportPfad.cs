@@ -24,9 +24,9 @@ public class ImportExportPfad : IDatensatz, IDatenbankZeile
 
 	public PfadTyp PfadTyp => mPfadTyp;
 
-	public bool IstNeu => mID == 0;
+	public bool IsNew => mID == 0;
 
-	public bool Modifiziert => isModified;
+	public bool Modified => isModified;
 
 	public int ID => mID;
 
@@ -94,7 +94,7 @@ public class ImportExportPfad : IDatensatz, IDatenbankZeile
 		return new ImportExportPfad(mID, mPfadTyp, mPfad, mBezeichnung);
 	}
 
-	public void Löschen()
+	public void Delete()
 	{
 		// Rows that were never saved are not deleted. Afterwards ID is 0, so a later save inserts
 		// the row again.
@@ -106,12 +106,12 @@ public class ImportExportPfad : IDatensatz, IDatenbankZeile
 		mID = 0;
 	}
 
-	public void Verwerfen()
+	public void Discard()
 	{
 		isModified = false;
 	}
 
-	public void SpeichereDatensatz()
+	public void Save()
 	{
 		List<Parameter> list = new List<Parameter>();
 		Parameter[] parameter = null;
@@ -133,7 +133,7 @@ public class ImportExportPfad : IDatensatz, IDatenbankZeile
 		isModified = false;
 	}
 
-	public void SetzeModifiziert()
+	public void SetModified()
 	{
 		isModified = true;
 	}

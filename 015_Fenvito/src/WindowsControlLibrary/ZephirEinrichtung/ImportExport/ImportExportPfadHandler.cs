@@ -115,20 +115,20 @@ public class ImportExportPfadHandler
 	{
 		foreach (ImportExportPfad mExportPfad in mExportPfade)
 		{
-			mExportPfad.SpeichereDatensatz();
+			mExportPfad.Save();
 		}
 	}
 
 	private void SpeichereImportPfad()
 	{
-		mImportPfad.SpeichereDatensatz();
+		mImportPfad.Save();
 	}
 
 	public void SpeicherePfade()
 	{
 		SpeichereExportPfade();
 		// Throws when no import path was loaded or set, because mImportPfad is still null.
-		mImportPfad.SpeichereDatensatz();
+		mImportPfad.Save();
 	}
 
 	public void SetzeUndSpeichereExportPfade(List<ImportExportPfad> ExportPfade)

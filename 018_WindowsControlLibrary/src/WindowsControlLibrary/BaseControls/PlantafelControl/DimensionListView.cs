@@ -88,7 +88,7 @@ namespace WindowsControlLibrary.BaseControls.PlantafelControl
 							if (Kontext.PlantafelFokus.FokusElement?.GetDimensionElement(this.PlantafelDimension, Kontext) is IDimensionElement element
 								&& element.Einstellungen.Kommentar != tbKommentar.Text)
 							{
-								element.Einstellungen.SetzeModifiziert();
+								element.Einstellungen.SetModified();
 								element.Einstellungen.Kommentar = tbKommentar.Text;
 							}
 						}

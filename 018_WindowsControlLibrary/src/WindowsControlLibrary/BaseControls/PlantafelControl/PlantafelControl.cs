@@ -963,7 +963,7 @@ namespace WindowsControlLibrary.BaseControls.PlantafelControl
                         var backColor = global::Forms.Picker.ZephirColorDialog.Show(colorElement.Einstellungen.BackgroundColor);
                         if (backColor != null)
                         {
-                            colorElement.Einstellungen.SetzeModifiziert();
+                            colorElement.Einstellungen.SetModified();
                             colorElement.Einstellungen.BackgroundColor = backColor.Value;
                             this.Refresh();
                         }
@@ -988,7 +988,7 @@ namespace WindowsControlLibrary.BaseControls.PlantafelControl
                 {
                     try
                     {
-                        colorElement.Einstellungen.SetzeModifiziert();
+                        colorElement.Einstellungen.SetModified();
                         colorElement.Einstellungen.IsSchraffiert = !colorElement.Einstellungen.IsSchraffiert;
                         this.Refresh();
                     }

@@ -656,7 +656,7 @@ namespace WindowsControlLibrary.SpecialControls.Einheiten {
 					return false;
 				}
 
-				if (aktEinheit.IstNeu == false && aktEinheit.Kategorie != cobKategorie.SelectedItem as EinheitKategorie && VerweisManager.SendeNachricht_OBSOLETE(Sprachtools.Translate("Soll die Kategorie wirklich von '{0}' auf '{1}' umgestellt werden?", aktEinheit.Kategorie.Bezeichnung, ((EinheitKategorie) cobKategorie.SelectedItem).Bezeichnung), Sprachtools.Translate("Einheit speichern"), MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) ==
+				if (aktEinheit.IsNew == false && aktEinheit.Kategorie != cobKategorie.SelectedItem as EinheitKategorie && VerweisManager.SendeNachricht_OBSOLETE(Sprachtools.Translate("Soll die Kategorie wirklich von '{0}' auf '{1}' umgestellt werden?", aktEinheit.Kategorie.Bezeichnung, ((EinheitKategorie) cobKategorie.SelectedItem).Bezeichnung), Sprachtools.Translate("Einheit speichern"), MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) ==
 				    DialogResult.No) {
 					return false;
 				}
@@ -671,7 +671,7 @@ namespace WindowsControlLibrary.SpecialControls.Einheiten {
 				aktEinheit.CodeElektronischeRechnung = tbCodeElektrRechnung.Text;
 
 				// Sprachvariante
-				if (aktEinheit.IstNeu) {
+				if (aktEinheit.IsNew) {
 					aktEinheit.Bezeichnung = ucEinheitPanel.ztbBezeichnung.Text;
 				}
 
@@ -697,7 +697,7 @@ namespace WindowsControlLibrary.SpecialControls.Einheiten {
 						break;
 				}
 
-				aktEinheit.SpeichereDatensatz();
+				aktEinheit.Save();
 
 				UpdateListView();
 				UpdateButtons();
@@ -722,8 +722,8 @@ namespace WindowsControlLibrary.SpecialControls.Einheiten {
 				tsLöschen.Enabled = IsEditiermodus == false;
 				tsKopieren.Enabled = IsEditiermodus == false;
 				tsBearbeiten.Enabled = IsEditiermodus == false;
-				tsSpeichern.Enabled = aktEinheit.Modifiziert;
-				tsVerwerfen.Enabled = aktEinheit.Modifiziert;
+				tsSpeichern.Enabled = aktEinheit.Modified;
+				tsVerwerfen.Enabled = aktEinheit.Modified;
 			}
 			else {
 				tsBearbeiten.Enabled = IsEditiermodus;
@@ -830,28 +830,28 @@ namespace WindowsControlLibrary.SpecialControls.Einheiten {
 
 		private void cbGesperrt_CheckedChanged(object sender, EventArgs e) {
 			if (IsLoading == false && IsEditiermodus && aktEinheit != null) {
-				aktEinheit.SetzeModifiziert();
+				aktEinheit.SetModified();
 				UpdateButtons();
 			}
 		}
 
 		private void cbStandardeinheit_CheckedChanged(object sender, EventArgs e) {
 			if (IsLoading == false && IsEditiermodus && aktEinheit != null) {
-				aktEinheit.SetzeModifiziert();
+				aktEinheit.SetModified();
 				UpdateButtons();
 			}
 		}
 
 		private void cbSystemeinheit_CheckedChanged(object sender, EventArgs e) {
 			if (IsLoading == false && IsEditiermodus && aktEinheit != null) {
-				aktEinheit.SetzeModifiziert();
+				aktEinheit.SetModified();
 				UpdateButtons();
 			}
 		}
 
 		private void cobKategorie_SelectedIndexChanged(object sender, EventArgs e) {
 			if (IsLoading == false && IsEditiermodus && aktEinheit != null) {
-				aktEinheit.SetzeModifiziert();
+				aktEinheit.SetModified();
 				UpdateButtons();
 			}
 
@@ -968,14 +968,14 @@ namespace WindowsControlLibrary.SpecialControls.Einheiten {
 
 		private void tbCodeElektrRechnung_TextChanged(object sender, EventArgs e) {
 			if (IsLoading == false && IsEditiermodus && aktEinheit != null) {
-				aktEinheit.SetzeModifiziert();
+				aktEinheit.SetModified();
 				UpdateButtons();
 			}
 		}
 
 		private void tbFaktor_TextChanged(object sender, EventArgs e) {
 			if (IsLoading == false && IsEditiermodus && aktEinheit != null) {
-				aktEinheit.SetzeModifiziert();
+				aktEinheit.SetModified();
 				UpdateButtons();
 			}
 		}
