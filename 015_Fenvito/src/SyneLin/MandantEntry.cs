@@ -185,7 +185,7 @@ namespace SyneLin
         /// <summary>
         /// True as well when no last instance is known, since null never equals the host.
         /// </summary>
-        public bool IsRemoteHost => AdminEinstellungen.LastInstanz?.Server != this.Host || AdminEinstellungen.LastInstanz?.Port != this.Port;
+        public bool IsRemoteHost => AdminEinstellungen.LetzteInstanz?.Server != this.Host || AdminEinstellungen.LetzteInstanz?.Port != this.Port;
 
         public bool VerifiziereBeiProgrammstart { get; set; }
 

@@ -3,19 +3,6 @@ using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Globalization;
 namespace WindowsControlLibrary.Belege
 {
-	/// <summary>
-	/// The declared order sets the underlying values 0 to 5; reordering the members changes the
-	/// stored numbers.
-	/// </summary>
-	public enum ExportType
-	{
-		Artikel,
-		Textzeilen,
-		ArtikelTextzeilen,
-		MarkierteArtikel,
-		MarkierteArtikelUndTextzeilen,
-		OhnePositionen,
-	}
 	public static class ExportTypeExtensions
 	{
 		public static string GetBezeichnung(this ExportType Type)

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows.Forms;
 
 using Tools;
-using Tools.Security;
 using DatabaseLibrary;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Globalization;

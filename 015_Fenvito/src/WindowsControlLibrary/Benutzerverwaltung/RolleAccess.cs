@@ -16,6 +16,23 @@ namespace WindowsControlLibrary.Benutzerverwaltung
 		WriteX = Read | Write,
 		CreateX = WriteX | Create,
 		DeleteX = CreateX | Delete,
-		Full = DeleteX
+		Full = DeleteX,
+		All = Full,
+		// Deutsche Namen der vier Rechte (Benutzer- und Gruppenrechte)
+		Lesen = Read,
+		Schreiben = Write,
+		Lesen_Erlaubt = Read,
+		Schreiben_Erlaubt = Write,
+		Erstellen_Erlaubt = Create,
+		Löschen_Erlaubt = Delete,
+		// Oberes Halbbyte: in der Gruppe entzogene Rechte; wirksam ist (Recht & ~(Entzug >> 4)), siehe User.Read_User_Gruppen
+		Lesen_Erlaubt_Gelehnt = 16,
+		Schreiben_Erlaubt_Gelehnt = 32,
+		Erstellen_Erlaubt_Gelehnt = 64,
+		Löschen_Erlaubt_Gelehnt = 128,
+		Read_Granted = Lesen_Erlaubt_Gelehnt,
+		Write_Granted = Schreiben_Erlaubt_Gelehnt,
+		Create_Granted = Erstellen_Erlaubt_Gelehnt,
+		Delete_Granted = Löschen_Erlaubt_Gelehnt
 	}
 }

@@ -153,7 +153,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
                 externerEMailClient = EmailClients.SMTP;
                 ExternerEMailClient_64Bit = false;
                 // Da dies so grundlegend für die Kommunikation ist, soll der Fehler auf jeden Fall erst mal angezeigt werden.
-                VerweisManager.SendeAusnahme(ex, @"ZEPHIR MAPI Client aus Registry abrufen", null, null, null, null, false, MessageOutput.Dialog + MessageOutput.Debugger + MessageOutput.Tracer);
+                VerweisManager.SendeAusnahme(ex, @"ZEPHIR MAPI Client aus Registry abrufen", null, null, null, null, false, MessageOutput.Dialog | MessageOutput.Debugger | MessageOutput.Tracer);
 
             }
             try
@@ -1997,9 +1997,9 @@ namespace WindowsControlLibrary.Benutzerverwaltung
                 if (Convert.ToInt32(conn.getScalar("SELECT COUNT(*) FROM usereinstellungen ue JOIN settingskey sk ON ue.settingskeyID=sk.SettingsKeyID AND sk.aKey=" + DbTools.ValueToDBValue(Keyname) + " JOIN programmmodul pm ON ue.ProgrammModulID=pm.ProgrammModulID AND pm.aModul=" + DbTools.ValueToDBValue(Module_Fullname) + " WHERE ue.ProfileID=" + ProfileID)) == 0)
                 {
                     object schl = conn.getScalar("SELECT SettingsKeyID FROM settingskey WHERE aKey=" + DbTools.ValueToDBValue(Keyname));
-                    int iSchl = schl == null ? conn.InsertValues_ID("settingskey", new("aKey", Keyname)) : Convert.ToInt32(schl);
+                    int iSchl = schl == null ? conn.InsertValues_ID("settingskey", new Parameter("aKey", Keyname)) : Convert.ToInt32(schl);
                     object mod = conn.getScalar("SELECT ProgrammModulID FROM programmmodul WHERE aModul=" + DbTools.ValueToDBValue(Module_Fullname));
-                    int iMod = mod == null ? conn.InsertValues_ID("ProgrammModul", new("aModul", Module_Fullname)) : Convert.ToInt32(mod);
+                    int iMod = mod == null ? conn.InsertValues_ID("ProgrammModul", new Parameter("aModul", Module_Fullname)) : Convert.ToInt32(mod);
                     conn.InsertValues("usereinstellungen", new("ProfileID", ProfileID), new("ProgrammModulID", iMod), new("SettingsKeyID", iSchl), new("Value", Val));
                 }
                 else if (conn.DbType == DB_TYPE.MySql)

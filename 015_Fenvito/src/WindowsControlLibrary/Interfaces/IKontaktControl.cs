@@ -8,7 +8,7 @@ namespace WindowsControlLibrary.Interfaces
 	public interface IKontaktControl
 	{		
 		TeilnehmerTyp TeilnehmerTyp { get; set; }
-		KontaktArt KontaktArt { get; set; }
+		Daten.Wawi._Enumerationen.Kontaktart KontaktArt { get; set; }
 		bool MarketingLizenzAbfragen { get; set; }
 		int ProjektID { get; set; }
 		int TeilnehmerID { get; set; }

@@ -75,7 +75,7 @@ namespace WindowsControlLibrary.Misc
 				return "";
 			}
 			// Passes null for the time option, so a time is shown only when one is set.
-			return Format.Date( Date.Datum, null );
+			return Format.Date( (DateTime?)Date.Datum, null );
 		}
 
 		/// <summary>

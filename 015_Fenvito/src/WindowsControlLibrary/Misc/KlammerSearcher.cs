@@ -298,9 +298,9 @@ namespace WindowsControlLibrary.Misc
                             int result2 = sFN.Length;
                             bool b = false;
 
-                            foreach (string zFN in sFN.Reverse())
+                            foreach (string zFN in Enumerable.Reverse(sFN))
                             {
-                                foreach (string zFL in sFL.Reverse())
+                                foreach (string zFL in Enumerable.Reverse(sFL))
                                 {
                                     if (String.Equals(zFN, zFL))
                                     {
@@ -341,7 +341,7 @@ namespace WindowsControlLibrary.Misc
                             // word and the entry has more than one word.
                             if (sFN.Length <= 1)
                             {
-                                foreach (var zFH in sFL.Reverse())
+                                foreach (var zFH in Enumerable.Reverse(sFL))
                                 {
                                     if (!String.Equals(FontName, zFH))
                                     {

@@ -1,6 +1,6 @@
 using System.Data;
 
-using Fenvito.Dal.Schema.Tables;
+using static Fenvito.Dal.Schema.Tables;
 
 using Tools;
 

@@ -239,8 +239,8 @@ namespace WindowsControlLibrary.Strukturen
         {
             // The separator is rejected in labels because it would split a label into two path
             // segments.
-            if (Newlabel.IndexOfAny(KategorieTools.Separators) != -1)
-                throw new ApplicationException(Sprachtools.Translate("Die Bezeichnung darf keines der folgenden Zeichen enthalten: {0}.", KategorieTools.Separators[0]));
+            if (Newlabel.IndexOfAny(StrukturTools.Separators) != -1)
+                throw new ApplicationException(Sprachtools.Translate("Die Bezeichnung darf keines der folgenden Zeichen enthalten: {0}.", StrukturTools.Separators[0]));
             zjBezeichnung.SetString(Newlabel);
             dbConn.UpdateValues("strukturtyp", "StrukturTypID=" + ID.ToString(), new Parameter("aBezeichnung", zjBezeichnung.JSON));
             Bezeichnung = Newlabel;

@@ -176,7 +176,7 @@ namespace WindowsControlLibrary.ZephirEinrichtung
 				if (profilUser == null)
 				{
 					if (UserID.HasValue)
-						profilUser = new User(UserID.Value, someDataLoaded: false);
+						profilUser = new User(UserID.Value, Rechteladen: false);
 				}
 				return profilUser;
 			}

@@ -201,7 +201,7 @@ namespace WindowsControlLibrary.Änderungsverfolgung
         /// </summary>
         public void Delete(string DatensatzBezeichnung = null)
         {
-            DbConnection.Current.nonquery(" DELETE FROM history" +
+            DatabaseLibrary.DbConnection.Current.nonquery(" DELETE FROM history" +
                                       " WHERE eHistoryModul = " + HistoryModul.ID + " AND DatensatzID=" + Datensatz.ID);
             sessionEntries.Clear();
             unsavedEntries.Clear();
@@ -220,7 +220,7 @@ namespace WindowsControlLibrary.Änderungsverfolgung
             {
                 histEntries.Insert(0, histentry);
             }
-            using (IDataReaderEx dbread = DbConnection.Current.getResultReaderEx(HistoryModul.GetHistoryQuery(null, null, null, null, Datensatz.ID, true)))
+            using (IDataReaderEx dbread = DatabaseLibrary.DbConnection.Current.getResultReaderEx(HistoryModul.GetHistoryQuery(null, null, null, null, Datensatz.ID, true)))
             {
                 while (dbread.Read())
                 {
@@ -315,7 +315,7 @@ namespace WindowsControlLibrary.Änderungsverfolgung
             {
                 case null: str = string.Empty; break;
                 case string s: str = s; break;
-                case DateTime dt: str = Format.Date(dt); break;
+                case DateTime dt: str = Format.Date((DateTime?)dt); break;
                 case ZephirDate zn: str = Format.Date(zn); break;
                 case bool b: str = b ? "Ja" : "Nein"; break;
                 default: str = Obj.ToString(); break;

@@ -12,7 +12,6 @@ using WindowsControlLibrary.Änderungsverfolgung;
 using DatabaseLibrary;
 using DatabaseLibrary.JSON;
 using Tools;
-using Tools.Security;
 
 namespace WindowsControlLibrary.SpecialControls.Einheiten
 {
