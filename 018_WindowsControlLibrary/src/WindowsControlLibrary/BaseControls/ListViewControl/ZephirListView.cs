@@ -34,7 +34,7 @@ using WindowsControlLibrary.SpecialControls.TreeListView;
 namespace WindowsControlLibrary.BaseControls.ListViewControl
 {
     [ToolboxItem(false)]
-    public class ZephirListView : ColorListView, IProtectableControl, IEmptyableControl
+    public class ZephirListView : BaseColorListView, IProtectableControl, IEmptyableControl
     {
         protected const int HDN_FIRST = -300;
 
