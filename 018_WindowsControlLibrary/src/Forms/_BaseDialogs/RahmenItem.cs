@@ -1,6 +1,5 @@
 using System.Drawing.Imaging;
 using System.Windows.Forms;
-using Daten._Enumerationen._Zephir;
 using DatabaseLibrary;
 using WindowsControlLibrary;
 using DatabaseLibrary._Enumerations;

@@ -2,7 +2,6 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using Tools.Basis._Interfaces;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Misc;
 

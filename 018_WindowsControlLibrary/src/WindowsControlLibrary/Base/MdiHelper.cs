@@ -9,13 +9,7 @@ using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Interfaces;
 using WindowsControlLibrary.Misc;
 
-using WindowsForms.Basis.Dms.UserControls;
-using WindowsForms.Esf.UserControls;
-using WindowsForms.Wawi.UserControls.Artikel;
-using WindowsForms.Wawi.UserControls.Artikelbestellung;
-using Tools.Basis._Interfaces;
 using WindowsControlLibrary.BaseControls;
-using Tools.Basis.Misc;
 
 namespace WindowsControlLibrary.Base
 {

@@ -2,24 +2,17 @@ using System;
 using System.Windows.Forms;
 
 using Daten;
-using Daten.Basis.Asm;
-using Daten.Basis.Asm.Source;
 using Daten.Basis.Dms;
-using Daten.Basis.Verkaufsrechnung;
 using Daten.Mgmt.Personal;
 
-using Logik.Basis.Asm;
 using Logik.Basis.Dms;
 
 using WindowsControlLibrary.BankenControls.KontenControls;
 using WindowsControlLibrary.BaseControls;
 using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.Globalization;
-using WindowsControlLibrary.Mgmt.Personal;
 using WindowsControlLibrary.Misc;
 
-using WindowsForms.Basis.Asm.UserControls;
-using WindowsForms.Dms.UserControls;
 
 using Tools.Basis;
 

@@ -17,10 +17,8 @@ using WindowsControlLibrary.Base.Helper;
 using WindowsControlLibrary.Interfaces;
 using Daten;
 
-using CustomizingModul.Controls;
 using System.IO.Pipes;
 using System.Security.AccessControl;
-using Fenvito.Core.Interfaces;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Customizing;
 using WindowsControlLibrary.SpecialControls;

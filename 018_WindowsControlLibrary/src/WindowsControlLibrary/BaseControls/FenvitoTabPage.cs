@@ -8,8 +8,6 @@ using WindowsControlLibrary.Interfaces;
 using System.Xml.Serialization;
 using System.Xml.Schema;
 using WindowsControlLibrary.Globalization;
-using CustomizingModul.Controls;
-using Fenvito.Core.Interfaces;
 
 namespace WindowsControlLibrary.BaseControls
 {

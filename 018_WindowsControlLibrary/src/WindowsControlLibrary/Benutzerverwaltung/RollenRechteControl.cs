@@ -1,4 +1,3 @@
-using SharedApp;
 using System;
 using System.ComponentModel;
 using System.Collections.Generic;

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using DatabaseLibrary;
 using WindowsControlLibrary.Base;
-using WindowsControlLibrary.BaseControls.ContextMenuControl;
 
 namespace WindowsControlLibrary.Benutzerverwaltung
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using Daten;
-using Daten.DatabaseContext;
 using CallaTia.Basis;
 using DatabaseLibrary.Base;
 using WindowsControlLibrary.Base;

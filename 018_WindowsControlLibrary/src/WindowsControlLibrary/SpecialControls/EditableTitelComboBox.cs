@@ -6,7 +6,6 @@ using DatabaseLibrary.Base;
 using DatabaseLibrary;
 using System.Data;
 using Daten;
-using Daten.Basis.Database;
 
 namespace WindowsControlLibrary.SpecialControls
 {

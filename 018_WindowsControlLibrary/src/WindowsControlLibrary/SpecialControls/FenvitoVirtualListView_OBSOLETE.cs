@@ -24,7 +24,6 @@ using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Interop;
 using WindowsControlLibrary.Mandanten;
 using WindowsControlLibrary.SpecialControls.ProgressDialoge;
-using winclientSC;
 namespace WindowsControlLibrary.SpecialControls
 {
 	[ToolboxItem(false)]

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using System.Drawing;
 using Daten._Enumerationen.Benutzer;
 using System.Diagnostics;
-using Daten.Database;
 using Daten.Basis;
 
 namespace _FORMS._BaseForms

@@ -2,7 +2,6 @@ namespace Forms.Dokumentenverwaltung.Dms
 {
     using System;
     using System.Windows.Forms;
-    using Basisklasse.Dokumentenverwaltung.Ecodms;
     using WindowsControlLibrary.Benutzerverwaltung;
 
     /// <summary>

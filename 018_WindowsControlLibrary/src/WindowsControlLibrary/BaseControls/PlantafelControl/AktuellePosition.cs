@@ -3,8 +3,6 @@ using System.Windows.Forms;
 using System.Drawing;
 using Newtonsoft.Json;
 using Tools;
-using Tools.Database;
-using Tools.DatenObjekte;
 
 namespace WindowsControlLibrary.BaseControls.PlantafelControl {
 	public class AktuellePosition {

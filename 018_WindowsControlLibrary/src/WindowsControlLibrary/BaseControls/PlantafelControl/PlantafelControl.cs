@@ -1,6 +1,5 @@
 using Daten;
 using Forms.Notifications;
-using meinWelt.Windows.Views;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -11,7 +10,6 @@ using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Base.Helper;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Misc;
-using WindowsControlLibrary.Picker.BaseForms;
 
 namespace WindowsControlLibrary.BaseControls.PlantafelControl
 {

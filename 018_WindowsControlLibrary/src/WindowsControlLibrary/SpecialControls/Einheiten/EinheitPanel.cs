@@ -4,7 +4,6 @@ using System.Windows.Forms;
 
 using WindowsControlLibrary.BaseControls;
 using WindowsControlLibrary.Benutzerverwaltung;
-using Zephir.Data;
 using CallaTia;
 
 namespace WindowsControlLibrary.SpecialControls.Einheiten

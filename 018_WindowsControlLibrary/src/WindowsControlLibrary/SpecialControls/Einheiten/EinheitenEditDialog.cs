@@ -10,7 +10,6 @@ using DatabaseLibrary;
 using DatabaseLibrary.Base;
 using DatabaseLibrary.JSON;
 using Tools;
-using Tools.Database;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.Globalization;

@@ -6,7 +6,6 @@ using WindowsControlLibrary.Base;
 using WindowsControlLibrary.BaseControls;
 using WindowsControlLibrary.Benutzerverwaltung;
 
-using WindowsControlLibrary.Properties;
 
 namespace WindowsControlLibrary.SpecialControls.ProgressDialoge;
 
