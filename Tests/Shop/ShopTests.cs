@@ -1,7 +1,10 @@
+using DatabaseLibrary;
+using Daten.WebShop;
 using Newtonsoft.Json.Linq;
 using Shopware_6.Data.Base;
 using Shopware_6.Data.Singular;
 using Stubs.Shopware6;
+using Tests.Datenbank;
 using System;
 using System.Linq;
 using System.Net;
@@ -33,11 +36,24 @@ namespace Tests.Shop
     }
 
     // Shop-Anbindung (Teil 017) gegen den Ersatz-Server
-    public class ShopTests : IClassFixture<ShopFixture>
+    public class ShopTests : IClassFixture<ShopFixture>, IClassFixture<DatenbankFixture>
     {
         private readonly ShopFixture fx;
+        private readonly DbConnection db;
 
-        public ShopTests(ShopFixture fx) => this.fx = fx;
+        public ShopTests(ShopFixture fx, DatenbankFixture dbf)
+        {
+            this.fx = fx;
+            db = dbf.Db;
+        }
+
+        // ERP-Datensatz mit den Shopware-Feldern (SwGuid, SwTimestamp, SwJson)
+        private class Beleg : Daten._Interfaces.Wawi.IShopware
+        {
+            public Guid? ShopwareId { get; set; }
+            public DateTime? ShopwareTsUTC { get; set; }
+            public string ShopwareJson { get; set; }
+        }
 
         [Fact]
         public void AnmeldungLädtNachschlagelisten()
@@ -81,6 +97,36 @@ namespace Tests.Shop
             Assert.Equal(s.ZustandId("order.state", "in_progress"), (string)s.Holen("order", id)["stateId"]);
             Assert.Equal(s.ZustandId("order_transaction.state", "paid"), (string)s.Holen("order-transaction", zahlungId)["stateId"]);
             Assert.Equal("shipped", b.SetOrderDeliveryState(ShopwareStateMachineState.ShopwareOrderDeliveryStateTransition.ship).TechnicalName);
+        }
+
+        [Fact]
+        public void BestellzustandAmBelegSpeichern()
+        {
+            var s = fx.Server;
+            var id = s.Hinzufügen("order", new JObject { ["orderNumber"] = "10002", ["stateId"] = s.ZustandId("order.state", "open") });
+            var b = ShopwareBestellung.GetOrder(Guid.Parse(id));
+            var zustand = b.SetOrderState(ShopwareStateMachineState.ShopwareOrderStateTransition.process);
+
+            var daten = new Shopware6Data();
+            daten.Order_State.State = ShopwareStateMachineState.ShopwareOrderState2.DictTnSms[zustand.TechnicalName];
+            daten.Order_State.TimestampUtc = new DateTime(2024, 5, 2, 10, 0, 0, DateTimeKind.Utc);
+            var beleg = new Beleg { ShopwareId = b.Id, ShopwareTsUTC = daten.Order_State.TimestampUtc, ShopwareJson = daten.Serialize() };
+            // SwGuid als ANSI-Text (16 Bytes, latin1), so wie FromBinaryAnsiString es zurückliest
+            db.nonquery("CREATE TABLE IF NOT EXISTS sw_beleg (ID INT AUTO_INCREMENT PRIMARY KEY, SwGuid VARCHAR(16) CHARACTER SET latin1, SwTimestamp VARCHAR(30), SwJson TEXT)");
+            var pa = new ParameterArray();
+            ShopwareHelper.AppendFields4Shopware(beleg, ref pa, true);
+            int nr = db.InsertValues_ID("sw_beleg", pa.ToArray());
+
+            var gelesen = new Beleg();
+            using (var rd = db.getResultReaderEx("SELECT * FROM sw_beleg WHERE ID=?", new Parameter("ID", nr)))
+            {
+                Assert.True(rd.Read());
+                ShopwareHelper.LoadShopwareFields(gelesen, rd, true);
+            }
+
+            Assert.Equal(b.Id, gelesen.ShopwareId);
+            Assert.False(ShopwareHelper.HatZeitabweichung(gelesen, beleg.ShopwareTsUTC.Value));
+            Assert.Equal(ShopwareStateMachineState.ShopwareOrderStateMachine.In_Progress, Shopware6Data.Deserialize(gelesen.ShopwareJson).Order_State.State);
         }
 
         [Fact]

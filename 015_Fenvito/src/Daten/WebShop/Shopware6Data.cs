@@ -15,6 +15,8 @@ namespace Daten.WebShop {
       [JsonIgnore]
       public bool SendState2Db { get; set; } = true;
 
+      public Shopware6Data() : this(true) { }
+
       /// <summary>
       /// With Init false, the sub objects exist but keep their default State and MinValue
       /// timestamps, and no Init is run on them.
