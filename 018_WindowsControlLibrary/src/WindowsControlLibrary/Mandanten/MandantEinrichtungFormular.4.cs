@@ -1,5 +1,4 @@
 using Daten;
-using Daten.Filter;
 using System;
 using System.Xml.Serialization;
 using WindowsControlLibrary.Base;
@@ -7,7 +6,6 @@ using WindowsControlLibrary.Base.Helper;
 using WindowsControlLibrary.BaseControls;
 using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.Globalization;
-using Zephir.FileService.Client;
 
 namespace WindowsControlLibrary.Mandanten
 {
