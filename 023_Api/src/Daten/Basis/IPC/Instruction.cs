@@ -11,6 +11,7 @@ namespace Daten.Basis.IPC
     public class Instruction
     {
         private static int letzteNummer;
+        private static readonly System.Collections.Generic.List<IPCAttribute> rahmenAttribute = new() { CommandIPCAttribute.A, StatusIPCAttribute.A };
 
         public KVP C_Command { get; private set; }
         public int Sequence { get; private set; }
@@ -76,7 +77,8 @@ namespace Daten.Basis.IPC
             byte typ = br.ReadByte();
             byte[] daten = br.ReadBytes(br.ReadInt32());
             if (br.ReadByte() != (byte)Ende) throw new InvalidDataException("Rahmenende fehlt");
-            KVP cmd = KVP.GetByID(id, Attribute) ?? KVP.GetByID(id);
+            // Ohne passendes Attribut gilt jedes Kommando oder jeder Status, nie ein Payload-Typ gleicher ID (Bool = 10 = HELO).
+            KVP cmd = KVP.GetByID(id, Attribute ?? rahmenAttribute) ?? KVP.GetByID(id, rahmenAttribute);
             return new Instruction(cmd, seq, typ, daten);
         }
     }

@@ -24,7 +24,7 @@ namespace Daten.Basis.IPC.Security
         /// <summary>
         /// ECDH-Schlüsselmaterial bis zur Kopplung
         /// </summary>
-        private ECDiffieHellmanCng cng;
+        private EcdhP521 cng;
         /// <summary>
         /// Zähler
         /// </summary>
@@ -75,8 +75,8 @@ namespace Daten.Basis.IPC.Security
                 Guid = Guid.NewGuid();                
                 // KeyArray must be a CNG ECC private blob; this instance derives the shared key
                 // itself.
-                cng = new ECDiffieHellmanCng(CngKey.Import(KeyArray, CngKeyBlobFormat.EccPrivateBlob));
-                publicKey = cng.PublicKey.ToByteArray();               
+                cng = EcdhP521.Import(KeyArray);
+                publicKey = cng.PublicBlob;               
             }
             else
             {
@@ -110,17 +110,13 @@ namespace Daten.Basis.IPC.Security
                     using BinaryReader br = new(fs); 
                     // The whole file is read as one ECC private blob; a file of 2 GB or more would
                     // overflow the int cast.
-                    cng = new ECDiffieHellmanCng(CngKey.Import(br.ReadBytes((int)fs.Length), CngKeyBlobFormat.EccPrivateBlob));
+                    cng = EcdhP521.Import(br.ReadBytes((int)fs.Length));
                 }
                 else
                 {
-                    cng = new ECDiffieHellmanCng(521)
-                    {
-                        KeyDerivationFunction = ECDiffieHellmanKeyDerivationFunction.Hash,
-                        HashAlgorithm = CngAlgorithm.Sha256
-                    };
+                    cng = new EcdhP521();
                 }
-                publicKey = cng.PublicKey.ToByteArray();
+                publicKey = cng.PublicBlob;
             }
             else
             {
@@ -192,7 +188,7 @@ namespace Daten.Basis.IPC.Security
             Counterpart = CounterPart ?? throw new ArgumentNullException();
             // The counterpart's public key must be an ECC public blob of the same curve as this
             // instance's key.
-            sharedKey = cng.DeriveKeyMaterial(CngKey.Import(Counterpart.publicKey, CngKeyBlobFormat.EccPublicBlob));
+            sharedKey = cng.DeriveKeyMaterial(Counterpart.publicKey);
             // Private key material is released as soon as the shared key exists; from here on the
             // instance can only encrypt and decrypt.
             cng.Dispose();
