@@ -1,7 +1,10 @@
 using System;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using ConcurrentMessageQueue;
+using Daten.Basis.ZeitClient;
+using Stubs.Zeitserver;
 using Daten.Basis.IPC;
 using Daten.Basis.RALVENOR;
 using Xunit;
@@ -90,5 +93,33 @@ namespace Tests.Dienste
             Assert.Same(IpcTimeAttendanceCmd.GetTimeRecords, KVP.GetByShortString("GREC"));
             Assert.Same(NamedPipe_KVP.Status.BrokenPipe, NamedPipe_KVP.Status.InspectException(new BrokenPipeException()));
         }
-    }
+    
+
+        [Fact]
+        public void Kommen_am_Terminal_kommt_ueber_den_ZeitClient_an()
+        {
+            using var server = new ZeitserverErsatz("Test" + Guid.NewGuid().ToString("N").Substring(0, 8)).Start();
+            Guid person = Guid.NewGuid();
+            server.Stempeln(Guid.NewGuid(), GUID.Gehen, DateTime.Now);
+            var kommen = server.Stempeln(person, GUID.Kommen, new DateTime(2024, 3, 4, 7, 58, 0));
+
+            var zc = ZeitClient.Create(".", server.PipeBasis.Split('\\')[1]);
+            Assert.Equal(NamedPipe_KVP.Status.OK, zc.Status);
+            // Die Pipe kennt keine Lesezeitgrenze: hängt eine Seite, scheitert der Test statt zu warten.
+            var lauf = Task.Run(() =>
+            {
+                Assert.True(zc.LogonProcess(server.MandantGuid));
+                Assert.True(zc.Ping());
+                Assert.Equal(NamedPipe_KVP.Status.OK, zc.Do_GetTimeRecordsEx(person, out var records, LfdNr: 1));
+                return Assert.Single(records);
+            });
+            try
+            {
+                Assert.True(lauf.Wait(30000), "Zeitserver-Sitzung hängt");
+                var tr = lauf.Result;
+                Assert.Equal((kommen.LfdNr, kommen.Zeitstempel, GUID.Kommen, ZeitRecordTyp.Kommen), (tr.LfdNr, tr.Zeitstempel, tr.EreignisGuid, tr.Typ));
+            }
+            finally { if (lauf.IsCompleted) zc.Disconnect(true); }
+        }
+}
 }
