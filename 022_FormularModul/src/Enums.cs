@@ -1,5 +1,4 @@
 using CrystalDecisions.CrystalReports.Engine;
-using Daten.Dispatching;
 using FormularModul.CRXI_R2;
 using MapiSupport.SmtpMail;
 using WindowsControlLibrary.Interfaces;

@@ -6,8 +6,6 @@ using System.Windows.Forms;
 using CrystalDecisions.CrystalReports.Engine;
 using CrystalDecisions.Shared;
 using Daten.Basis.Dms;
-using Daten.Dispatching;
-using Daten.FK_Dispatching;
 using MapiSupport.SmtpMail;
 using WindowsControlLibrary.Belege;
 using WindowsControlLibrary.Benutzerverwaltung;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Drawing.Printing;
 using CrystalDecisions.CrystalReports.Engine;
 using Daten;
-using CrystalDecisions.Shared;
 using System.Diagnostics;
 using WindowsControlLibrary.Globalization;
 

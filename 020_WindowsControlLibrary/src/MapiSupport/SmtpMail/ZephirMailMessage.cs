@@ -314,7 +314,7 @@ namespace MapiSupport.SmtpMail
                 List<AdressObjekt> SubCCListe = ErstelleListeMitItems(CCListe, 50);
                 List<AdressObjekt> SubBCCListe = ErstelleListeMitItems(BCCListe, 50);
 
-                if (User.ExternerEMailClient == EmailClients.David)
+                if (User.ExternerEMailClient == EmailClients.TobitDavid)
                 {
                     DavidSmtpMailMessage OutlookMail = new DavidSmtpMailMessage
                     {
@@ -358,7 +358,7 @@ namespace MapiSupport.SmtpMail
 
                     result = OutlookMail.Send();
                 }
-                else if (User.ExternerEMailClient == EmailClients.ZefixSMTP)
+                else if (User.ExternerEMailClient == EmailClients.SMTP)
                 {
                     ZephirSmtpMailMessage ZEPHIRMail = new ZephirSmtpMailMessage
                     {
@@ -451,7 +451,7 @@ namespace MapiSupport.SmtpMail
                             return false;
                         }
                         OutlookMAPI OMAPI;
-                        if (User.ExternerEMailClient == EmailClients.OutlookMAPI2010)
+                        if (User.ExternerEMailClient == EmailClients.Extern)
                         {
                             StringBuilder dateien = new StringBuilder();
                             foreach (var anhang in AnhängeDateinamen)

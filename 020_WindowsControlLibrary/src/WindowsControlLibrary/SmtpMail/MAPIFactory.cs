@@ -37,13 +37,13 @@ public sealed class MAPIFactory
     {
         switch (WindowsControlLibrary.Benutzerverwaltung.User.ExternerEMailClient)
         {
-            case WindowsControlLibrary.Benutzerverwaltung.EmailClients.KeinEmailClient:
+            case WindowsControlLibrary.Benutzerverwaltung.EmailClients.SMTP:
                 return null;
 
             case WindowsControlLibrary.Benutzerverwaltung.EmailClients.MicrosoftOutlook:
                 return outlookMAPI ?? (outlookMAPI = new OutlookMAPI());
 
-            case WindowsControlLibrary.Benutzerverwaltung.EmailClients.ExchangeServer:
+            case WindowsControlLibrary.Benutzerverwaltung.EmailClients.MicrosoftExchange:
                 return exchangeMAPI ?? (exchangeMAPI = new SmtpExchange());
 
             default:

@@ -13,7 +13,6 @@ using System.Text.RegularExpressions;
 using System.Web;
 using Daten;
 using Daten._Datentypen;
-using Daten.Extensions;
 using MapiSupport.Mapi;
 using Microsoft.Office.Interop.Outlook;
 using WindowsControlLibrary.Mandanten;
@@ -100,7 +99,7 @@ namespace WindowsControlLibrary.SmtpMail
                 // A sender entry never becomes a recipient. If an Outlook account matches the
                 // address (compared case-insensitively), that account sends the mail; otherwise
                 // the mail is sent on behalf of the address.
-                if ( Type == MAPIBase.RcpType.ORIG_TYPE && app != null )
+                if ( Type == MAPIBase.RcpType.Originator && app != null )
                 {
                     bool found = false;
 

@@ -8,7 +8,6 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Windows.Forms;
 using Daten;
-using Daten.Extensions;
 using WindowsControlLibrary.Mandanten;
 using KVP_MAPI_IPC_CLIENT = MAPI_NamedPipe.MapiNpClient;
 

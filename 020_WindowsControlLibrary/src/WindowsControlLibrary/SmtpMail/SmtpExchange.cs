@@ -23,7 +23,7 @@ namespace WindowsControlLibrary.SmtpMail
         public bool AddRecip(string Name, string Addr, MAPIBase.RcpType Type)
         {
             var mailadress = new MailAddress(Addr, Name);
-            if (Type == MAPIBase.RcpType.ORIG_TYPE)
+            if (Type == MAPIBase.RcpType.Originator)
             {
                 // A sender entry sets From. A second sender entry replaces the first.
                 msg.From = mailadress;

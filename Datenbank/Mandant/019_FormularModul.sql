@@ -1,0 +1,30 @@
+-- Mandantendatenbank, Teil 019/022 FormularModul: Formularvorlagen (bzip2-komprimierte Berichtsdateien
+-- in blobDaten) und ihre Unterberichte. Spalten aus Fenvito.Dal.Schema.FormulareTable/FormulartorSubrptTable
+-- und dem SQL in KernelBase, FormularSuchPanel und PaketManager; aName hält die mehrsprachige Bezeichnung (JSON).
+
+CREATE TABLE IF NOT EXISTS `formulare` (
+  `FormularID` INT NOT NULL,
+  `FormularGrpID` INT,
+  `aName` TEXT,
+  `aFilename` VARCHAR(255),
+  `aMatchcode` VARCHAR(255),
+  `aFormcodes` VARCHAR(255),
+  `aFilialdateiXML` TEXT,
+  `bGesperrt` TINYINT(1) NOT NULL DEFAULT 0,
+  `blobDaten` LONGBLOB,
+  `Timestamp` DATETIME,
+  `Version` INT NOT NULL DEFAULT 0,
+  `SpracheID` INT,
+  `BereicheID` INT,
+  `GueltigAb` DATETIME,
+  `GueltigBis` DATETIME,
+  PRIMARY KEY (`FormularID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `formulartor_subrpt` (
+  `SubRptID` INT NOT NULL AUTO_INCREMENT,
+  `aName` VARCHAR(255),
+  `aFilename` VARCHAR(255),
+  `blobDaten` LONGBLOB,
+  PRIMARY KEY (`SubRptID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
