@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data;
+using System.Linq;
 using System.Text;
 using MySqlConnector;
 
@@ -63,8 +64,27 @@ namespace DatabaseLibrary
         public string Database { get; private set; }
         public string Server { get; }
         public uint Port { get; }
-        public string User { get; }
-        public string Password { get; }
+        public string User { get; private set; }
+        public string Password { get; private set; }
+
+        /// <summary>Die Verbindung des Datenbanktreibers.</summary>
+        public object Real_DB_Connection => verbindung;
+
+        /// <summary>Neue (verschlüsselte) Anmeldedaten nach einer Kennwortänderung; sie gelten für die nächste Verbindung (Reconnect).</summary>
+        public void SetEncryptedData(string Login, string Passwort)
+        {
+            User = Login;
+            Password = Passwort;
+        }
+
+        private const int LOG_LÄNGE = 50;
+        private readonly Queue<string> befehlsLog = new Queue<string>();
+
+        /// <summary>Die zuletzt ausgeführten Befehle (höchstens 50), älteste zuerst.</summary>
+        public List<string> GetCommandStrings()
+        {
+            lock (befehlsLog) return befehlsLog.ToList();
+        }
         public bool EnableExceptionsPermanent { get; set; }
 
         public ConnectionState State => verbindung.State;
@@ -109,6 +129,11 @@ namespace DatabaseLibrary
         /// </summary>
         internal MySqlCommand Befehl(string Sql, Parameter[] Parameter)
         {
+            lock (befehlsLog)
+            {
+                befehlsLog.Enqueue(Sql);
+                if (befehlsLog.Count > LOG_LÄNGE) befehlsLog.Dequeue();
+            }
             var cmd = new MySqlCommand { Connection = verbindung, Transaction = transaktion };
             if (Parameter == null || Parameter.Length == 0)
             {

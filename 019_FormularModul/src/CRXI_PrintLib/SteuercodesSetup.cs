@@ -356,7 +356,7 @@ namespace FormularModul.CRXI_PrintLib
                 item.Items.Remove(deleteItem);
             }
 
-            cc.Löschen();
+            cc.Delete();
 
             // index is -1 when the record had no list entry. In that case, or when the list is now
             // empty, the form is cleared. Otherwise the neighbour at the same position is
@@ -851,7 +851,7 @@ namespace FormularModul.CRXI_PrintLib
 				this.cc = null;
 				return;
 			}
-			cc.Verwerfen();
+			cc.Discard();
 		}
 		#endregion
         #endregion

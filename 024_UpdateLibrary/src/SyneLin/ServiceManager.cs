@@ -164,7 +164,7 @@ namespace SyneLin
 					{
 					}
 				}
-				ZephirService.Löschen();
+				ZephirService.Delete();
 				ZephirService = null;
 				// Reload so the tenant's service list no longer contains the deleted entry.
 				MandantenEintrag.ZephirServices = ZephirService.Laden();

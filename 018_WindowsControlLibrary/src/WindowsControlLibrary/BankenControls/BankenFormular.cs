@@ -492,7 +492,7 @@ namespace WindowsControlLibrary.BankenControls
 			{
 				try
 				{
-					bank.Löschen();
+					bank.Delete();
 					ucSuchPanel.BankListView.Neuladen<int>(true, null);
 				}
 				catch (ZephirConstraintException ze)
@@ -507,7 +507,7 @@ namespace WindowsControlLibrary.BankenControls
 							// the bank goes, then the orphaned bankverbindung rows are removed,
 							// and finally every bankverbindungen group left without members.
 							DbConn.nonquery("UPDATE bankverbindung SET BankID=NULL WHERE BankID=" + bank.ID);
-							bank.Löschen();
+							bank.Delete();
 
 							DbConn.DeleteMultipleRows("bankverbindung", "BankID IS NULL");
 
@@ -672,7 +672,7 @@ namespace WindowsControlLibrary.BankenControls
 		protected override void Verwerfen()
 		{
 			Editiermodus(false);
-			bank.Verwerfen();
+			bank.Discard();
 
 			// Discarding a never-saved record marks it deleted, so its list entry is removed
 			// instead of reloading the mask.

@@ -219,7 +219,7 @@ namespace WindowsControlLibrary.Base
 					// item is then removed by its Tag, which UpdateListViewItemImpl set to this
 					// ID.
 					int id = Datensatz.ID;
-					Datensatz.Löschen();
+					Datensatz.Delete();
 					DatensatzAufNullSetzen();
 					AktivesListView.DeleteItemByTag(id);
 				}
@@ -310,7 +310,7 @@ namespace WindowsControlLibrary.Base
 
 			try
 			{
-				Datensatz.Verwerfen();
+				Datensatz.Discard();
 				Editiermodus(false);
 				// Discarding a record that reports Deleted, which Neu and Kopieren can produce,
 				// removes its list item; otherwise the item is refreshed with the reverted values.

@@ -864,9 +864,9 @@ namespace WindowsControlLibrary.Benutzerverwaltung
                         {
                             return;
                         }
-                        profile.Löschen();
+                        profile.Delete();
                     }
-                    this.selUser.Löschen();
+                    this.selUser.Delete();
                 }
                 catch (Exception ex)
                 {
@@ -1846,12 +1846,12 @@ namespace WindowsControlLibrary.Benutzerverwaltung
             if (this.selUser != null)
             {
                 this.Editiermodus(false);
-                this.Datensatz.Verwerfen();
+                this.Datensatz.Discard();
                 // An unsaved new user is deleted outright and its placeholder row is removed from
                 // the list.
                 if (this.selUser.IsNew)
                 {
-                    this.selUser.Löschen();
+                    this.selUser.Delete();
                     benutzerID = 0;
                     this.ucSuchPanel.UserListView.DeleteItemByTag(this.selUser.UserID, true);
                 }

@@ -180,7 +180,7 @@ public class FinanzamtFormular : MdiSplitterForm
          {
             try
             {
-                finanzamt.Löschen();
+                finanzamt.Delete();
                 // The list is reloaded so the deleted office disappears from the search results.
                 ucSuchPanel.FinanzamtListview.Neuladen<int>(true, null);
             }
@@ -341,7 +341,7 @@ public class FinanzamtFormular : MdiSplitterForm
         // into edit mode instead.
         if(IsEditiermodus && finanzamt.Modified)
         {
-            finanzamt.Verwerfen();
+            finanzamt.Discard();
             MaskenLaden();
             Editiermodus(false);
             // After discarding, a record flagged Deleted is also removed from the list so the list

@@ -640,7 +640,7 @@ namespace WindowsControlLibrary.Mandanten
         {
             // Changes are discarded first, then edit mode is left before reloading. This way
             // MaskenLaden and UpdateShopwareControls see the non-editing state.
-            mandant.Verwerfen();
+            mandant.Discard();
             Editiermodus(false);
             MaskenLaden();
             UpdateButtons();

@@ -393,7 +393,7 @@ namespace WindowsControlLibrary.Währungen {
 					// The ID is kept before the record is released, so that the matching list row
 					// can still be removed.
 					int deletedID = währung.ID;
-					währung.Löschen();
+					währung.Delete();
 					währung = null;
 					ucSuchPanel.WährungsListView.DeleteItemByTag(deletedID, true);
 				}
@@ -625,7 +625,7 @@ namespace WindowsControlLibrary.Währungen {
 
 			try {
 				if (tcFormular.SelectedTab == tcWährung) {
-					währung.Verwerfen();
+					währung.Discard();
 					Editiermodus(false);
 					if (währung.Deleted) {
 						ucSuchPanel.WährungsListView.DeleteItemByTag(währung.ID, true);

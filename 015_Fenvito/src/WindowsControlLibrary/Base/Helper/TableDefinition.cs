@@ -48,7 +48,10 @@ namespace WindowsControlLibrary.Base.Helper
 
         /// <param name="DatensatzBezeichnung">Bezeichnung des entsprechenden Datensatzes für Logfiles, Excepticons, etc</param>
         public TableDefinition(Table Table, string DatensatzBezeichnung, string TableAlias = null, string SelectFromJoin = null)
-            : this(Table.TableName, Table.PrimaryKey.ColumnName, DatensatzBezeichnung, TableAlias, SelectFromJoin) { }
+            : this(Table.TableName, Table.PrimaryKey.ColumnName, DatensatzBezeichnung, TableAlias, SelectFromJoin) { this.Table = Table; }
+
+        /// <summary>Die Schema-Tabelle, falls die Definition mit ihr angelegt wurde.</summary>
+        public Table Table { get; }
 
         /// <summary>
         /// Aktualisiert die Caches dieser Tabelle mit einem neuen oder aktualisierten Datensatz dieses Typs.

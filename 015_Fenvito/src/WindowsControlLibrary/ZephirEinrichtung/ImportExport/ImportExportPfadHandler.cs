@@ -107,7 +107,7 @@ public class ImportExportPfadHandler
 	{
 		foreach (ImportExportPfad Pfad in Pfade)
 		{
-			Pfad.Löschen();
+			Pfad.Delete();
 		}
 	}
 

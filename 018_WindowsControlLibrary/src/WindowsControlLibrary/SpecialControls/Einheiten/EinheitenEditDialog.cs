@@ -513,7 +513,7 @@ namespace WindowsControlLibrary.SpecialControls.Einheiten {
 
 			if (VerweisManager.SendeNachricht_OBSOLETE(Sprachtools.Translate("Möchten sie diese Einheit wirklich löschen?"), Sprachtools.S_Achtung, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) == DialogResult.Yes) {
 				try {
-					aktEinheit.Löschen();
+					aktEinheit.Delete();
 					ucEinheiten.EinheitenListView.DeleteItem(ucEinheiten.EinheitenListView.SelectedItems[0], true);
 				}
 				catch (FenvitoConstraintException ze) {
@@ -769,7 +769,7 @@ namespace WindowsControlLibrary.SpecialControls.Einheiten {
 				return;
 			}
 
-			aktEinheit.Verwerfen();
+			aktEinheit.Discard();
 			aktEinheit.History.Enabled = false;
 			Editiermodus(false);
 		}
@@ -898,7 +898,7 @@ namespace WindowsControlLibrary.SpecialControls.Einheiten {
 		private void lvAlternativeinheitenzeichen_ItemLöschen(object sender, ListViewEditEventArgs e) {
 			try {
 				if (e.Lvi?.Tag is EinheitenZusatzKürzel EinheitenZusatzKürzel) {
-					EinheitenZusatzKürzel.Löschen();
+					EinheitenZusatzKürzel.Delete();
 					aktEinheit.EinheitenZusatzKürzels.Remove(EinheitenZusatzKürzel);
 					lvAlternativeinheitenzeichen.Items.Remove(e.Lvi);
 				}
