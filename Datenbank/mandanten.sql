@@ -29,6 +29,12 @@ CREATE TABLE IF NOT EXISTS `aktive_lizenzen_v4` (
   `ID` INT NOT NULL AUTO_INCREMENT,
   `aStation` VARCHAR(255),
   `aBenutzer` VARCHAR(255),
+  `UserID` INT,
+  `ConnID` INT,
+  `aDatenbank` VARCHAR(255),
+  `LizenzCode` INT,
+  `aSprache` VARCHAR(16),
   `dateAngemeldet` DATETIME,
+  `dateAlive` DATETIME,
   PRIMARY KEY (`ID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

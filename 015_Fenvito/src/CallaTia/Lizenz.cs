@@ -24,6 +24,9 @@ namespace CallaTia
 
         internal Hasp Sitzung { get; }
 
+        /// <summary>Die Zeile in mandanten.aktive_lizenzen_v4, die den Platz als belegt führt (0: keine).</summary>
+        internal int BelegungsID { get; set; }
+
         /// <summary>Die Lizenz wurde nur für die Prüfung beim Start geöffnet.</summary>
         internal bool Init { get; private set; }
 
@@ -56,7 +59,8 @@ namespace CallaTia
                 if (Erste || !Sitzung.IsLoggedIn())
                     status = Sitzung.Login(Lizenzen.VendorCode);
             }
-            Lizenzen.Merke(status);
+            if (Lizenzen.Merke(status) == LizenzStatus.OK)
+                Lizenzen.Lebt(this);
         }
     }
 }

@@ -12,6 +12,7 @@ using CallaTia.Interfaces;
 using DatabaseLibrary;
 using DatabaseLibrary.Misc;
 using Microsoft.Win32;
+using WindowsControlLibrary.Mandanten;
 
 namespace CallaTia
 {
@@ -51,6 +52,16 @@ namespace CallaTia
         private static bool? demoDongle;
         private static IUser user;
         private static string userCultureName;
+        private static uint keyServerPort;
+        private static DbConnectionRaw dbcMandanten_;
+
+        /// <summary>Ein Benutzer, der gerade eine Lizenz hält.</summary>
+        public class AktiverUser
+        {
+            public int UserID { get; set; }
+
+            public string UserName { get; set; }
+        }
 
         #region Status
 
@@ -113,7 +124,89 @@ namespace CallaTia
         /// </summary>
         public static void InitConnection(DB_INTERFACE Interface, string Server, uint Port)
         {
+            if (KeyServer != Server || keyServerPort != Port)
+                dbcMandanten_ = null;
             KeyServer = Server;
+            keyServerPort = Port;
+        }
+
+        /// <summary>
+        /// Die Verbindung zur zentralen Datenbank "mandanten" am Server aus <see cref="InitConnection"/>;
+        /// dort stehen die belegten Lizenzen (aktive_lizenzen_v4).
+        /// </summary>
+        public static DbConnectionRaw dbcMandanten
+        {
+            get
+            {
+                if (dbcMandanten_ == null)
+                {
+                    (string benutzer, string kennwort) = ZugangsDaten.Reticulum();
+                    dbcMandanten_ = new DbConnectionRaw("mandanten", KeyServer, keyServerPort, benutzer, kennwort);
+                }
+                return dbcMandanten_;
+            }
+        }
+
+        /// <summary>
+        /// SQL-Bedingung für die belegten Lizenzen, deren Sitzung noch lebt (das Alive-Signal kommt
+        /// jede Minute; nach drei verpassten gilt die Lizenz als frei).
+        /// </summary>
+        public static string AliveCondition(DbConnectionRaw Verbindung) => "dateAlive > NOW() - INTERVAL 3 MINUTE";
+
+        /// <summary>Die Benutzer, die in der Mandanten-Datenbank gerade eine Lizenz halten.</summary>
+        public static List<AktiverUser> GetAktiveUsers(string Datenbank, DbConnectionRaw Verbindung = null)
+        {
+            var liste = new List<AktiverUser>();
+            using (DataReaderEx r = (Verbindung ?? dbcMandanten).getResultReaderEx(
+                "SELECT DISTINCT UserID, aBenutzer FROM mandanten.aktive_lizenzen_v4 WHERE aDatenbank = @db AND " + AliveCondition(Verbindung),
+                new Parameter("db", Datenbank)))
+            {
+                while (r.Read())
+                    liste.Add(new AktiverUser { UserID = r.GetInt32("UserID"), UserName = r.GetString("aBenutzer") });
+            }
+            return liste;
+        }
+
+        /// <summary>Das letzte Alive-Signal der Verbindung des Benutzers (null ohne belegte Lizenz).</summary>
+        public static DateTime? GetConnAliveTS(int ConnID, int UserID)
+            => AliveZeit("ConnID = @wert", ConnID, UserID);
+
+        /// <summary>Das letzte Alive-Signal des Benutzers in der Mandanten-Datenbank.</summary>
+        public static DateTime? GetConnAliveTS(string Datenbank, int UserID)
+            => AliveZeit("aDatenbank = @wert", Datenbank, UserID);
+
+        private static DateTime? AliveZeit(string Bedingung, object Wert, int UserID)
+        {
+            object t = dbcMandanten.getScalar("SELECT MAX(dateAlive) FROM mandanten.aktive_lizenzen_v4 WHERE " + Bedingung + " AND UserID = @user",
+                new Parameter("wert", Wert), new Parameter("user", UserID));
+            return t == null || t is DBNull ? (DateTime?)null : Convert.ToDateTime(t);
+        }
+
+        /// <summary>Trägt die geöffnete Lizenz als belegt ein (mit Benutzer, Verbindung und Sprache).</summary>
+        private static int Belege(LizenzTyp Typ)
+        {
+            if (user == null)
+                return 0;
+            return new DbConnection(dbcMandanten).InsertValues_ID("mandanten.aktive_lizenzen_v4",
+                new Parameter("aStation", StationKey), new Parameter("aBenutzer", user.Username),
+                new Parameter("UserID", user.ID), new Parameter("ConnID", user.VerbindungsID),
+                new Parameter("aDatenbank", user.Datenbankverbindung?.Database), new Parameter("LizenzCode", GetFeatureID(Typ)),
+                new Parameter("aSprache", userCultureName ?? string.Empty),
+                new Parameter("dateAngemeldet", DateTime.Now), new Parameter("dateAlive", DateTime.Now));
+        }
+
+        /// <summary>Meldet, dass die belegte Lizenz noch lebt.</summary>
+        internal static void Lebt(Lizenz Lizenz)
+        {
+            if (Lizenz.BelegungsID != 0)
+                dbcMandanten.nonquery("UPDATE mandanten.aktive_lizenzen_v4 SET dateAlive = NOW() WHERE ID = @id", new Parameter("id", Lizenz.BelegungsID));
+        }
+
+        private static void Freigeben(Lizenz Lizenz)
+        {
+            Merke(Lizenz.Sitzung.Logout());
+            if (Lizenz.BelegungsID != 0)
+                dbcMandanten.nonquery("DELETE FROM mandanten.aktive_lizenzen_v4 WHERE ID = @id", new Parameter("id", Lizenz.BelegungsID));
         }
 
         /// <summary>Der angemeldete Benutzer, für den Lizenzen geöffnet werden.</summary>
@@ -342,7 +435,7 @@ namespace CallaTia
                 if (LastError != LizenzStatus.OK)
                     return null;
 
-                Lizenz lizenz = new Lizenz(Typ, sitzung, KeyServer);
+                Lizenz lizenz = new Lizenz(Typ, sitzung, KeyServer) { BelegungsID = Belege(Typ) };
                 offen.Add(lizenz);
                 Trace.WriteLine($"Lizenz {Typ} geöffnet ({user?.Username})");
                 return lizenz;
@@ -364,7 +457,7 @@ namespace CallaTia
                 if (MitZeitsperre)
                     gehalten.Add((Lizenz, DateTime.Now));
                 else
-                    Merke(Lizenz.Sitzung.Logout());
+                    Freigeben(Lizenz);
                 Aufräumen(false);
             }
         }
@@ -377,7 +470,7 @@ namespace CallaTia
                 foreach (var g in gehalten.Where(g => g.Lizenz.Typ == Typ).ToList())
                 {
                     gehalten.Remove(g);
-                    g.Lizenz.Sitzung.Logout();
+                    Freigeben(g.Lizenz);
                 }
             }
         }
@@ -392,13 +485,14 @@ namespace CallaTia
             {
                 Aufräumen(true);
                 foreach (Lizenz l in offen)
-                    l.Sitzung.Logout();
+                    Freigeben(l);
                 offen.Clear();
 
                 if (CloseConnection)
                 {
                     KeyServer = null;
                     user = null;
+                    dbcMandanten_ = null;
                     lizenzDaten = null;
                     demoDongle = null;
                 }
@@ -411,7 +505,7 @@ namespace CallaTia
             foreach (var g in gehalten.Where(g => Alle || DateTime.Now - g.Geschlossen > Zeitsperre).ToList())
             {
                 gehalten.Remove(g);
-                g.Lizenz.Sitzung.Logout();
+                Freigeben(g.Lizenz);
             }
         }
 

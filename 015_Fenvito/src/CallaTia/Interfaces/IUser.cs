@@ -11,6 +11,8 @@ namespace CallaTia.Interfaces
 
         string Username { get; }
 
+        int ID { get; }
+
         /// <summary>Die ID der Verbindung in der Tabelle dbverbindungen.</summary>
         int VerbindungsID { get; }
     }
