@@ -37,6 +37,9 @@ namespace DatabaseLibrary
 
         public Parameter[] ToArray() => liste.ToArray();
 
+        /// <summary>Damit die Liste überall übergeben werden kann, wo Parameter[] (params) erwartet wird.</summary>
+        public static implicit operator Parameter[](ParameterArray Liste) => Liste?.ToArray();
+
         public IEnumerator<Parameter> GetEnumerator() => liste.GetEnumerator();
 
         IEnumerator IEnumerable.GetEnumerator() => liste.GetEnumerator();

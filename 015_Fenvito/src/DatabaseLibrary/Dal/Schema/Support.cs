@@ -58,7 +58,7 @@ namespace DatabaseLibrary.Dal.Schema
 				foreach (System.Type type in types)
 					{
 					// Only types directly in Zephir.Dal.Schema count as tables.
-					if (type.Namespace == "Zephir.Dal.Schema")
+					if (type.Namespace == "Fenvito.Dal.Schema")
 						{
 						tableNames.Add(type.Name);
 						dictTables.Add(type.Name, type);

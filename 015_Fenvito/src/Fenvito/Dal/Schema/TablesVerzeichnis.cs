@@ -62,6 +62,7 @@ namespace Fenvito.Dal.Schema
         public static readonly LieferantenartikelhistoryzuordnungTable Lieferantenartikelhistoryzuordnung = new LieferantenartikelhistoryzuordnungTable(null);
         public static readonly LieferantenartikelkategorienzuordnungTable Lieferantenartikelkategorienzuordnung = new LieferantenartikelkategorienzuordnungTable(null);
         public static readonly LieferantenartikelstammTable Lieferantenartikelstamm = new LieferantenartikelstammTable(null);
+        public static readonly MandantTable Mandant = new MandantTable(null);
         public static readonly MandantenspracheTable Mandantensprache = new MandantenspracheTable(null);
         public static readonly OrtTable Ort = new OrtTable(null);
         public static readonly PersonalTable Personal = new PersonalTable(null);
