@@ -29,7 +29,7 @@ namespace CallaTia
         private const string RK_BASE = @"SOFTWARE\Valnefen\ZEPHIR";
 
         /// <summary>Features ab dieser Nummer sind die erweiterten Merkmale (<see cref="CheckExtendedFeature(int)"/>).</summary>
-        private const int ErweiterteMerkmale = 0x10000;
+        private const uint ErweiterteMerkmale = 0xF000;
 
         /// <summary>Hersteller-ID der Demo-Dongles der Dongle-Schnittstelle.</summary>
         private const string DemoVendorID = "37515";
@@ -46,7 +46,7 @@ namespace CallaTia
         private static readonly List<(Lizenz Lizenz, DateTime Geschlossen)> gehalten = new List<(Lizenz, DateTime)>();
 
         /// <summary>Die Anzahl der Lizenzen je Feature-Nummer (null: noch nicht gelesen).</summary>
-        private static Dictionary<int, int> lizenzDaten;
+        private static Dictionary<uint, int> lizenzDaten;
         private static DateTime endDatum = DateTime.MinValue;
         private static string globalLastError = string.Empty;
         private static bool? demoDongle;
@@ -190,7 +190,7 @@ namespace CallaTia
             return new DbConnection(dbcMandanten).InsertValues_ID("mandanten.aktive_lizenzen_v4",
                 new Parameter("aStation", StationKey), new Parameter("aBenutzer", user.Username),
                 new Parameter("UserID", user.ID), new Parameter("ConnID", user.VerbindungsID),
-                new Parameter("aDatenbank", user.Datenbankverbindung?.Database), new Parameter("LizenzCode", GetFeatureID(Typ)),
+                new Parameter("aDatenbank", user.Datenbankverbindung?.Database), new Parameter("LizenzCode", (int)GetFeatureID(Typ)),
                 new Parameter("aSprache", userCultureName ?? string.Empty),
                 new Parameter("dateAngemeldet", DateTime.Now), new Parameter("dateAlive", DateTime.Now));
         }
@@ -277,7 +277,7 @@ namespace CallaTia
         {
             lock (sperre)
             {
-                var daten = new Dictionary<int, int>();
+                var daten = new Dictionary<uint, int>();
                 endDatum = DateTime.MinValue;
                 globalLastError = string.Empty;
 
@@ -292,7 +292,7 @@ namespace CallaTia
                     {
                         foreach (XElement f in XDocument.Parse(xml).Descendants("feature"))
                         {
-                            int id = (int)f.Attribute("id");
+                            uint id = (uint)f.Attribute("id");
                             string max = (string)f.Attribute("maxlogins");
                             daten[id] = max == "unlimited" ? int.MaxValue : int.TryParse(max, out int n) ? n : 0;
 
@@ -311,7 +311,7 @@ namespace CallaTia
         }
 
         /// <summary>Liest die Lizenzdaten, falls noch nicht geschehen.</summary>
-        private static Dictionary<int, int> Daten
+        private static Dictionary<uint, int> Daten
         {
             get
             {
@@ -340,8 +340,11 @@ namespace CallaTia
 
         #region Lizenzen zählen
 
-        /// <summary>Die Feature-Nummer des Lizenztyps auf dem Dongle (0 ist das Grund-Feature).</summary>
-        public static int GetFeatureID(LizenzTyp Typ)
+        /// <summary>
+        /// Die Feature-Nummer des Lizenztyps auf dem Dongle: die unteren 16 Bit des Werts (0 ist das
+        /// Grund-Feature).
+        /// </summary>
+        public static uint GetFeatureID(LizenzTyp Typ)
         {
             switch (Typ)
             {
@@ -350,7 +353,7 @@ namespace CallaTia
                 case LizenzTyp.NullLizenz:
                     return 0;
                 default:
-                    return (int)Typ;
+                    return (uint)Typ & 0xFFFF;
             }
         }
 
@@ -358,16 +361,16 @@ namespace CallaTia
         public static int GetLicenseCount(LizenzTyp Typ) => Anzahl(GetFeatureID(Typ));
 
         /// <summary>Wie viele Lizenzen des Features der Dongle der geöffneten Lizenz hält.</summary>
-        public static int Get_LicCount(Lizenz Lizenz, int FeatureID) => Lizenz == null ? 0 : Anzahl(FeatureID);
+        public static int Get_LicCount(Lizenz Lizenz, uint FeatureID) => Lizenz == null ? 0 : Anzahl(FeatureID);
 
-        private static int Anzahl(int FeatureID)
+        private static int Anzahl(uint FeatureID)
         {
             lock (sperre)
                 return Daten.TryGetValue(FeatureID, out int n) ? n : 0;
         }
 
         /// <summary>Das erweiterte Merkmal Nr ist lizenziert.</summary>
-        public static bool CheckExtendedFeature(int Nr) => Nr >= 0 && Anzahl(ErweiterteMerkmale + Nr) > 0;
+        public static bool CheckExtendedFeature(int Nr) => Nr >= 0 && Nr < 0x0FC0 && Anzahl(ErweiterteMerkmale + (uint)Nr) > 0;
 
         public static bool CheckExtendedFeature(Lizenzmodul Modul) => CheckExtendedFeature((int)Modul);
 
@@ -430,7 +433,7 @@ namespace CallaTia
                     return wieder;
                 }
 
-                Hasp sitzung = new Hasp(HaspFeature.FromFeature(GetFeatureID(Typ)));
+                Hasp sitzung = new Hasp(HaspFeature.FromFeature((int)GetFeatureID(Typ)));
                 LastError = Merke(sitzung.Login(VendorCode, Bereich));
                 if (LastError != LizenzStatus.OK)
                     return null;

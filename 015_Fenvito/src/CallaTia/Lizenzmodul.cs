@@ -7,5 +7,8 @@ namespace CallaTia
     public enum Lizenzmodul
     {
         Separater_Ansprechpartner = 11,
+        SchnittstelleWaWiPPS = 12,
+        XMLLager = 13,
+        Technologie_AG_Einstellung = 14,
     }
 }

@@ -6,7 +6,6 @@ using DatabaseLibrary;
 using CallaTia.Benutzerverwaltung;
 using CallaTia.Interfaces;
 using CallaTia.Basis;
-using Tools.Objektzugriff;
 using Daten;
 
 namespace CallaTia

@@ -3124,7 +3124,7 @@ namespace PPS.Planung.Technologien
 		{
 			string textEnde = string.Empty;
 
-			if (Lizenzen.CheckExtendedFeature(LizenzFlags.Technologie_AG_Einstellung))
+			if (Lizenzen.CheckExtendedFeature(Lizenzmodul.Technologie_AG_Einstellung))
 			{
 				string Kurztext = Sprachtools.Translate("Kurztext");
 				string Langtext = Sprachtools.Translate("Langtext");

@@ -35,11 +35,11 @@ namespace WaWi.Belege.Serials
             // document.
             if (PPS || Stückliste)
             {
-                SerialvergabeMoeglichKeineLager = Lizenzen.CheckExtendedFeature(Lizenzen.Module.SchnittstelleWaWiPPS) && ChargenPflicht && Einrichtung.ChargenNrVorschlag && Einrichtung.ChaotischeLagerführung;
+                SerialvergabeMoeglichKeineLager = Lizenzen.CheckExtendedFeature(Lizenzmodul.SchnittstelleWaWiPPS) && ChargenPflicht && Einrichtung.ChargenNrVorschlag && Einrichtung.ChaotischeLagerführung;
             }
             else
             {
-                SerialvergabeMoeglichKeineLager = Lizenzen.CheckExtendedFeature(Lizenzen.Module.SchnittstelleWaWiPPS)
+                SerialvergabeMoeglichKeineLager = Lizenzen.CheckExtendedFeature(Lizenzmodul.SchnittstelleWaWiPPS)
                               && Einrichtung.ChargenNrVorschlag
                               && Einrichtung.ChaotischeLagerführung
                               && Obj2.Position.BasisArtikel.SerienNrVerw == Artikel.Artikelstamm.SerienNrVerw.Keine

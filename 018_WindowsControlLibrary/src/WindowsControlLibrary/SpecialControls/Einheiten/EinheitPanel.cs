@@ -61,7 +61,7 @@ namespace WindowsControlLibrary.SpecialControls.Einheiten
 
 			// The symbol stays editable for a system unit only when Einheit.super is set, the
 			// XMLLager licence is present and user ID 1 is logged in.
-			if (Einheit.super & Editable==true && Lizenzen.CheckExtendedFeature(Lizenzen.Lizenzierungsmodul.XMLLager) && User.Current.UserID==1)
+			if (Einheit.super & Editable==true && Lizenzen.CheckExtendedFeature(Lizenzmodul.XMLLager) && User.Current.UserID==1)
 				ztbEinheitenzeichen.Protected=!Editable;
 			else
 				ztbEinheitenzeichen.Protected=!Editable | Systemeigen;
