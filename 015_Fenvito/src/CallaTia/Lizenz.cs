@@ -27,6 +27,11 @@ namespace CallaTia
         /// <summary>Die Zeile in mandanten.aktive_lizenzen_v4, die den Platz als belegt führt (0: keine).</summary>
         internal int BelegungsID { get; set; }
 
+        /// <summary>Die Sitzung auf dem Dongle besteht noch (das letzte Alive-Signal kam an).</summary>
+        public bool bValid => gültig && Sitzung.IsLoggedIn();
+
+        private bool gültig = true;
+
         /// <summary>Die Lizenz wurde nur für die Prüfung beim Start geöffnet.</summary>
         internal bool Init { get; private set; }
 
@@ -59,7 +64,8 @@ namespace CallaTia
                 if (Erste || !Sitzung.IsLoggedIn())
                     status = Sitzung.Login(Lizenzen.VendorCode);
             }
-            if (Lizenzen.Merke(status) == LizenzStatus.OK)
+            gültig = Lizenzen.Merke(status) == LizenzStatus.OK;
+            if (gültig)
                 Lizenzen.Lebt(this);
         }
     }
