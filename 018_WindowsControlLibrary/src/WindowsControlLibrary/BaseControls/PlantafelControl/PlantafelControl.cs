@@ -1,6 +1,5 @@
 using Daten;
 using Forms.Notifications;
-using meinWelt.Windows.Views;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -11,7 +10,6 @@ using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Base.Helper;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Misc;
-using WindowsControlLibrary.Picker.BaseForms;
 
 namespace WindowsControlLibrary.BaseControls.PlantafelControl
 {
@@ -963,7 +961,7 @@ namespace WindowsControlLibrary.BaseControls.PlantafelControl
                         var backColor = global::Forms.Picker.ZephirColorDialog.Show(colorElement.Einstellungen.BackgroundColor);
                         if (backColor != null)
                         {
-                            colorElement.Einstellungen.SetzeModifiziert();
+                            colorElement.Einstellungen.SetModified();
                             colorElement.Einstellungen.BackgroundColor = backColor.Value;
                             this.Refresh();
                         }
@@ -988,7 +986,7 @@ namespace WindowsControlLibrary.BaseControls.PlantafelControl
                 {
                     try
                     {
-                        colorElement.Einstellungen.SetzeModifiziert();
+                        colorElement.Einstellungen.SetModified();
                         colorElement.Einstellungen.IsSchraffiert = !colorElement.Einstellungen.IsSchraffiert;
                         this.Refresh();
                     }
