@@ -39,7 +39,7 @@ namespace Stammdaten.Anreden
 
             public static Geschlechter GetByID(int Val)
             {
-                return (Geschlechter)EnumWrapper.GetByID(typeof(Geschlechter), (object)Val);
+                return (Geschlechter)EnumWrapper.GetByID(typeof(Geschlechter), Val);
             }
         }
 

@@ -28,7 +28,7 @@ namespace Stammdaten.Länder
 
         public static LandArt GetByID(int val)
         {
-            return (LandArt)EnumWrapper.GetByID(typeof(LandArt), (object)val);
+            return (LandArt)EnumWrapper.GetByID(typeof(LandArt), val);
         }
     }
 }
