@@ -79,7 +79,7 @@ namespace Stammdaten.Länder
 
             // A new state created in a non-German language still needs the base name column, so it
             // is filled with the entered name and not written again below.
-            if (IstNeu && LangIso != "ger")
+            if (IsNew && LangIso != "ger")
             {
                 param.Add(new Parameter(t.aBundname, bundeslandname));
                 WriteDE = false;
@@ -127,7 +127,7 @@ namespace Stammdaten.Länder
 
         protected override void SavePost(bool OnlyIfModified)
         {
-            if (IstNeu)
+            if (IsNew)
             {
                 // A new state gets a translation key and value whose key and text are both the
                 // entered name.

@@ -203,7 +203,7 @@ namespace Stammdaten.Länder
                 ländername_old = ländername;
             };
             // A new record counts as modified and user-defined from the start.
-            Modifiziert = true;
+            Modified = true;
             DruckFlags = 1;
         }
 
@@ -343,7 +343,7 @@ namespace Stammdaten.Länder
         {
             // A new record creates the translation key and a value for the user's language, both
             // from the entered name.
-            if (IstNeu)
+            if (IsNew)
             {
                 Sprachtools.Upsert_Key(ländername, ländername, "datenbank\\land", out int keyId);
                 Sprachtools.Upsert_Value(dbConn, keyId, ländername, ländername, "", "datenbank\\land", User.Current.Sprache.ID);
