@@ -12,6 +12,7 @@ using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Misc;
 using SyneLin;
 using CallaTia;
+using CallaTia.Basis;
 using WindowsControlLibrary.Globalization;
 using System.Text;
 
@@ -65,7 +66,7 @@ namespace Daten.Services
                 new Parameter("aPcIdentifier", PcIdentifier),
                 new Parameter("aServicePath", ServicePfad),
                 new Parameter("aPcName", PcName),
-                new Parameter("aVersion", Version.Format(true)),
+                new Parameter("aVersion", VersionHelper.Format(Version, true)),
                 new Parameter("dtAliveSuccess", ZeitLetzteAusführung)
             };
         }
@@ -126,7 +127,7 @@ namespace Daten.Services
                         PcIdentifier = reader.GetString("aPcIdentifier"),
                         ServicePfad = reader.GetString("aServicePath"),
                         PcName = reader.GetString("aPcName"),
-                        Version = reader.GetString("aVersion").TryParse(true),
+                        Version = VersionHelper.TryParse(reader.GetString("aVersion"), true),
                         ZeitLetzteAusführung = (reader.IsDBNull("dtAliveSuccess")) ? null : (DateTime?)reader.GetDateTime("dtAliveSuccess"),
                     };
                     // Dictionary.Add throws on a duplicate key, so the selected rows may hold at
@@ -182,7 +183,7 @@ namespace Daten.Services
                             if (!server.WirdAusgeführt)
                                 VerweisManager.SendeNachricht(
                                     Sprachtools.Translate("Der Dienst '{0}' hat seit {1} Stunden keine positive Rückmeldung erbracht. Bitte informieren Sie Ihren Systemadministrator.",
-                                        server.AnzeigeName, (jetzt - (server.ZeitLetzteAusführung ?? DateTime.MinValue)).TotalHours.Round(1, MidpointRounding.AwayFromZero)), server.ZephirServiceTyp.Bezeichnung);
+                                        server.AnzeigeName, Math.Round((jetzt - (server.ZeitLetzteAusführung ?? DateTime.MinValue)).TotalHours, 1, MidpointRounding.AwayFromZero)), server.ZephirServiceTyp.Bezeichnung);
                         var mEintrag = new MandantenEintrag(DbConnection.Current, true);
                         // Missing services are not reported on the test patch channel.
                         if (mEintrag.PatchKanal != Tools.PatchKanal.Test)

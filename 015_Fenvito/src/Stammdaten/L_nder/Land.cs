@@ -228,7 +228,7 @@ namespace Stammdaten.Länder
 
         public static System.Nullable<int> LandIdLaden(System.Guid id)
         {
-            object scalar = DbConnection.Current.getScalar("SELECT LandID FROM land WHERE SwGuid=0x" + Valnefen.HttpSupport.Base.GuidHelper.ToHexString(id));
+            object scalar = DbConnection.Current.getScalar("SELECT LandID FROM land WHERE SwGuid=0x" + Shopware_6.Base.GuidHelper.ToHexString(id));
             // A non-int scalar is accepted as it is, while an int must be positive; 0 or a
             // negative ID means not found.
             if (scalar != null && (!(scalar is int) || (int)scalar > 0))

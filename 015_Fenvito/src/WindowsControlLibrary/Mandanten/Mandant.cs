@@ -947,6 +947,16 @@ LIMIT 1";
       modified = false;
     }
 
+    /// <summary>
+    /// Der Mandant wird immer aus seiner vorhandenen Zeile geladen, nie neu angelegt.
+    /// </summary>
+    bool IDatensatz.IsNew => false;
+
+    /// <summary>
+    /// Die Mandantenzeile bleibt, solange es die Mandantendatenbank gibt; gelöscht wird der ganze Mandant in der Verwaltung.
+    /// </summary>
+    void IDatensatz.Delete() => throw new ZephirIllegalOperationException("Der Mandant kann nicht gelöscht werden.");
+
     #endregion
   }
 }
