@@ -12,7 +12,6 @@ using WindowsControlLibrary.Änderungsverfolgung;
 using DatabaseLibrary;
 using DatabaseLibrary.JSON;
 using Tools;
-using Tools.Security;
 
 namespace WindowsControlLibrary.SpecialControls.Einheiten
 {
@@ -440,7 +439,7 @@ namespace WindowsControlLibrary.SpecialControls.Einheiten
             }
         }
 
-        public bool IstNeu
+        public bool IsNew
         {
             get
             {
@@ -448,7 +447,7 @@ namespace WindowsControlLibrary.SpecialControls.Einheiten
             }
         }
 
-        public bool Modifiziert
+        public bool Modified
         {
             get
             {
@@ -897,7 +896,7 @@ namespace WindowsControlLibrary.SpecialControls.Einheiten
         /// The row is deleted outside a transaction, and the unit is then removed from the table's
         /// list. The name tuple is looked up by the loaded name.
         /// </summary>
-        public void Löschen()
+        public void Delete()
         {
             DbConnection.Current.DeleteRow("ppseinheit", "einheitID=" + this.id);
             this.einheiten.RemoveEinheit(this);
@@ -946,7 +945,7 @@ namespace WindowsControlLibrary.SpecialControls.Einheiten
         /// <summary>
         /// Clears only the modified flag. Changed values stay in the object.
         /// </summary>
-        public void Verwerfen()
+        public void Discard()
         {
             this.modified = false;
         }
@@ -956,7 +955,7 @@ namespace WindowsControlLibrary.SpecialControls.Einheiten
         /// translation, all on one connection transaction. Only the duplicate-entry error rolls
         /// back here, and it is rethrown as ApplicationException.
         /// </summary>
-        public void SpeichereDatensatz()
+        public void Save()
         {
             User CurUser = User.Current;
             var conn = CurUser.Datenbankverbindung;
@@ -1062,7 +1061,7 @@ namespace WindowsControlLibrary.SpecialControls.Einheiten
             //*****************TRANSAKTION BEENDEN*****************
         }
 
-        public void SetzeModifiziert()
+        public void SetModified()
         {
             this.modified = true;
         }
