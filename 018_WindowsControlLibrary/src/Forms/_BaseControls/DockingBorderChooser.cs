@@ -27,7 +27,7 @@ public class DockingBorderChooser : UserControl
 	private ZephirRadioButton radioBorderOben;
 	private ZephirRadioButton radioBorderRechts;
 	private ZephirRadioButton radioBorderUnten;
-	private Label label1;
+	private System.Windows.Forms.Label label1;
 
 	#endregion
 

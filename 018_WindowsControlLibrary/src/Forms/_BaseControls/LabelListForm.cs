@@ -46,7 +46,7 @@ public class LabelListForm : Form
 	{
 		// Copies the boxes into a list first because removing from Controls while enumerating it
 		// would change the collection underneath the loop.
-		foreach (TextBox item in new List<TextBox>(itemPanel.Controls.OfType<TextBox>()))
+		foreach (System.Windows.Forms.TextBox item in new List<System.Windows.Forms.TextBox>(itemPanel.Controls.OfType<System.Windows.Forms.TextBox>()))
 		{
 			itemPanel.Controls.Remove(item);
 		}
@@ -66,9 +66,9 @@ public class LabelListForm : Form
 		miBearbeiten.Shortcut = Shortcut.F4;
 	}
 
-	private TextBox CreateItem(string text)
+	private System.Windows.Forms.TextBox CreateItem(string text)
 	{
-		TextBox tb = new TextBox();
+		System.Windows.Forms.TextBox tb = new System.Windows.Forms.TextBox();
 		tb.Text = text;
 		tb.ReadOnly = true;
 		tb.BorderStyle = BorderStyle.FixedSingle;
@@ -89,7 +89,7 @@ public class LabelListForm : Form
 		{
 			if (!(this == null) && !(itemPanel == null) && e.Button == MouseButtons.Left)
 			{
-				foreach (TextBox item in itemPanel.Controls.OfType<TextBox>())
+				foreach (System.Windows.Forms.TextBox item in itemPanel.Controls.OfType<System.Windows.Forms.TextBox>())
 				{
 					item.BackColor = SystemColors.Window;
 					item.ForeColor = SystemColors.ControlText;
@@ -117,7 +117,7 @@ public class LabelListForm : Form
 		}
 		foreach (string itemTexte in ItemTexte)
 		{
-			TextBox value2 = CreateItem(itemTexte);
+			System.Windows.Forms.TextBox value2 = CreateItem(itemTexte);
 			itemPanel.Controls.Add(value2);
 		}
 		itemPanel.VerticalScroll.Value = Math.Min(value, itemPanel.VerticalScroll.Maximum);
@@ -128,7 +128,7 @@ public class LabelListForm : Form
 	private void miBearbeiten_Click(object sender, EventArgs e)
 	{
 		Control sourceControl = contextMenu.SourceControl;
-		if (sourceControl is TextBox tb)
+		if (sourceControl is System.Windows.Forms.TextBox tb)
 		{
 			string originalText = tb.Text;
 			// Edits are written back by position; duplicate texts resolve to the first match, and
@@ -168,7 +168,7 @@ public class LabelListForm : Form
 	private void miLöschen_Click(object sender, EventArgs e)
 	{
 		Control sourceControl = contextMenu.SourceControl;
-		if (sourceControl is TextBox textBox)
+		if (sourceControl is System.Windows.Forms.TextBox textBox)
 		{
 			// Removes the first entry with this text, then rebuilds every box from the collection.
 			ItemTexte.Remove(textBox.Text);
@@ -179,7 +179,7 @@ public class LabelListForm : Form
 	private void miKopieren_Click(object sender, EventArgs e)
 	{
 		Control sourceControl = contextMenu.SourceControl;
-		if (sourceControl is TextBox textBox)
+		if (sourceControl is System.Windows.Forms.TextBox textBox)
 		{
 			Clipboard.SetText(textBox.Text);
 		}

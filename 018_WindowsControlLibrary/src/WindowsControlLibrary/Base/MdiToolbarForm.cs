@@ -399,12 +399,12 @@ namespace WindowsControlLibrary.Base {
 
         public void ChangedHandlerDeinstallieren(Control Container)
         {
-            FenvitoDialogHelper.ChangedHandlerDeinstallieren(Container, DatensatzWurdeVerändert);
+            ZephirDialogHelper.ChangedHandlerDeinstallieren(Container, DatensatzWurdeVerändert);
         }
 
         public void ChangedHandlerInstallieren(Control Container)
         {
-            FenvitoDialogHelper.ChangedHandlerInstallieren(Container, DatensatzWurdeVerändert);
+            ZephirDialogHelper.ChangedHandlerInstallieren(Container, DatensatzWurdeVerändert);
         }
 
         public void ClickHandlerInstallieren(Control Ctrl)
@@ -600,7 +600,7 @@ namespace WindowsControlLibrary.Base {
                 IsLoading = true;
                 var ie = IsEditiermodus;
                 IsEditiermodus = false;
-                FenvitoDialogHelper.LeereMaskeLaden(Container, Ausnahme);
+                ZephirDialogHelper.LeereMaskeLaden(Container, Ausnahme);
                 IsEditiermodus = ie;
 
                 Customizing?.DatensatzLeeren();
@@ -1487,7 +1487,7 @@ namespace WindowsControlLibrary.Base {
 
         protected bool ValidateAllControls(Control C)
         {
-            return FenvitoDialogHelper.ValidateAllControls(C);
+            return ZephirDialogHelper.ValidateAllControls(C);
         }
 
         protected virtual void Verwerfen()
@@ -2246,7 +2246,7 @@ namespace WindowsControlLibrary.Base {
                 var showTabPage = ZephirTastenBelegung.GetTabPageSelection(keyData);
                 if (showTabPage != -1)
                 {
-                    FenvitoDialogHelper.SelectTabPage(this, showTabPage);
+                    ZephirDialogHelper.SelectTabPage(this, showTabPage);
                 }
             }
 

@@ -361,8 +361,8 @@ namespace WindowsControlLibrary.Mandanten
         {
             // Everything on the DMS tab is editable only for a system other than the file system.
             // The general group then follows edit mode on its own.
-            FenvitoDialogHelper.SetEditable(tpDMS, (cobDmsSystem.SelectedValue as Daten.Basis.Dms.DmsSystem) != Daten.Basis.Dms.DmsSystem.Dateisystem);
-            FenvitoDialogHelper.SetEditable(groupBoxDmsAllgemein, IsEditiermodus);
+            ZephirDialogHelper.SetEditable(tpDMS, (cobDmsSystem.SelectedValue as Daten.Basis.Dms.DmsSystem) != Daten.Basis.Dms.DmsSystem.Dateisystem);
+            ZephirDialogHelper.SetEditable(groupBoxDmsAllgemein, IsEditiermodus);
             buecoDmsLizenz.Enabled = (cobDmsSystem.SelectedValue as Daten.Basis.Dms.DmsSystem) == Daten.Basis.Dms.DmsSystem.EcoDMS;            
             UpdateDmsButtons();
         }

@@ -76,7 +76,7 @@ public class FenvitoPasswortTextbox : ZephirUserControl
                 protected4 = value;
                 // Protected also makes the whole control read-only through the helper. The getter
                 // only returns the stored flag.
-                FenvitoDialogHelper.SetEditable(this, !value);
+                ZephirDialogHelper.SetEditable(this, !value);
             }
         }
 
