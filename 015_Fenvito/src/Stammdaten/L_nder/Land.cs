@@ -203,7 +203,7 @@ namespace Stammdaten.Länder
                 ländername_old = ländername;
             };
             // A new record counts as modified and user-defined from the start.
-            Modifiziert = true;
+            Modified = true;
             DruckFlags = 1;
         }
 
@@ -228,7 +228,7 @@ namespace Stammdaten.Länder
 
         public static System.Nullable<int> LandIdLaden(System.Guid id)
         {
-            object scalar = DbConnection.Current.getScalar("SELECT LandID FROM land WHERE SwGuid=0x" + Valnefen.HttpSupport.Base.GuidHelper.ToHexString(id));
+            object scalar = DbConnection.Current.getScalar("SELECT LandID FROM land WHERE SwGuid=0x" + Shopware_6.Base.GuidHelper.ToHexString(id));
             // A non-int scalar is accepted as it is, while an int must be positive; 0 or a
             // negative ID means not found.
             if (scalar != null && (!(scalar is int) || (int)scalar > 0))
@@ -343,7 +343,7 @@ namespace Stammdaten.Länder
         {
             // A new record creates the translation key and a value for the user's language, both
             // from the entered name.
-            if (IstNeu)
+            if (IsNew)
             {
                 Sprachtools.Upsert_Key(ländername, ländername, "datenbank\\land", out int keyId);
                 Sprachtools.Upsert_Value(dbConn, keyId, ländername, ländername, "", "datenbank\\land", User.Current.Sprache.ID);
