@@ -34,6 +34,14 @@ namespace Logik.Web.REST
             jsonSerialisierungKonfig = new JsonSerializerSettings { MissingMemberHandling = MissingMemberHandling.Error, };
         }
 
+        /// <summary>
+        /// Konstruktor mit den Vorgaben: echtes Dateisystem, Wiederholung nach einer Sekunde, Kreisbrecher mit einer Minute.
+        /// </summary>
+        public ApiBaseClient(HttpClient HttpClient, IFileSystem DateiSystem = null)
+            : this(HttpClient, DateiSystem ?? new FileSystem(), new RetryPolicy(TimeSpan.FromSeconds(1)), new CircuitBreaker(TimeSpan.FromMinutes(1)))
+        {
+        }
+
         protected void AntwortAuswerten(HttpResponseMessage Antwort)
         {
             if (Antwort != null)
