@@ -1,7 +1,8 @@
 // Ersatz (Stand-in) für den Zeiterfassungs-Server und seine Terminals: eine lokale Named Pipe
 // "VALNEFEN\<Name>\Slot_Info" nennt den freien Slot, auf "VALNEFEN\<Name>\Slot01" laufen Begrüßung,
 // Schlüsseltausch (ECDH P-521, danach AES) und die Kommandos, die die Jobs brauchen: NOOP, UMND,
-// GREC (Zeitbuchungen), EXIT, LOFF. Buchungen kommen über Stempeln() statt von Terminals.
+// GREC (Zeitbuchungen), SREC (Buchung melden), GLEL/GGEL/GVEL (Ereignisliste Kommen, Gehen, Pause),
+// EXIT, LOFF. Buchungen kommen über Stempeln() oder SREC statt von Terminals.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -151,6 +152,24 @@ namespace Stubs.Zeitserver
                     Send_ACK(ins, NamedPipeSupport.Join_w_ArgSplt(IpcStatus.SendData.Value, Protocol_TR01.NameStc));
                     Lies(); // RDRY des Clients
                     Protocol_TR01.SendRecords(ins, this, liste, Protocol_TR01.MaxRecordsPerDataBlock);
+                    return true;
+                }
+                if (cmd == IpcTimeAttendanceCmd.SetTimeRecord)
+                {
+                    var evt = new Protocol_EVT1();
+                    if (!evt.Deserialize(ins.Payload)) { Send_ACK_NACK(NamedPipe_KVP.Status.WrongPayload, ins); return true; }
+                    server.Stempeln(evt.PersonGuid, evt.EventGuid, DateTime.Now);
+                    Send_ACK(ins, null);
+                    return true;
+                }
+                if (cmd == IpcTimeAttendanceCmd.GetLocalEventList || cmd == IpcTimeAttendanceCmd.GetGlobalEventList || cmd == IpcTimeAttendanceCmd.GetVisualEventList)
+                {
+                    short pos = 0;
+                    var liste = new[] { (GUID.Kommen, "Kommen"), (GUID.Gehen, "Gehen"), (GUID.Pause, "Pause") }
+                        .Select(e => new Protocol_LST1 { EventGuid = e.Item1, EventName = e.Item2, Position = ++pos }).ToList();
+                    Send_ACK(ins, NamedPipeSupport.Join_w_ArgSplt(IpcStatus.SendData.Value, Protocol_LST1.NameStc));
+                    Lies(); // RDRY des Clients
+                    Protocol_LST1.SendRecords(ins, this, liste, 50);
                     return true;
                 }
                 Send_ACK_NACK(NamedPipe_KVP.Status.InvCommand, ins);
