@@ -14,7 +14,7 @@ namespace WindowsControlLibrary.Export.Excel
         private Application myApp;
         private Workbook myWorkBook;
         private Worksheet mySheet;
-        private Range myRange;
+        private Microsoft.Office.Interop.Excel.Range myRange;
 
         public ExcelConnection()
         {
