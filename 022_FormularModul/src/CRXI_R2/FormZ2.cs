@@ -3,11 +3,9 @@ using System.Drawing.Printing;
 using Daten.Basis;
 using CrystalDecisions.CrystalReports.Engine;
 using Daten;
-using FormularModul.CCR_XIR2_Views;
 using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Mandanten;
-using static FormularModul.Errorhandling.Err;
 
 namespace FormularModul.CRXI_R2
 {

@@ -1,9 +1,5 @@
 using System;
 using DatabaseLibrary;
-using DatabaseLibrary.JSON;
-using WindowsControlLibrary.Benutzerverwaltung;
-using WindowsControlLibrary.Globalization;
-using WindowsControlLibrary.SpecialControls;
 
 namespace FormularModul
 {
@@ -12,9 +8,12 @@ namespace FormularModul
     /// Dateiname, Formcodes, Sprache, Stand (Timestamp/Version) und die mehrsprachige Bezeichnung
     /// (aName als JSON).
     /// </summary>
-    public class Formular
+    public partial class Formular
     {
         private readonly DbConnection dbConn;
+
+        /// <summary>Die mehrsprachige Bezeichnung, wie sie in aName steht (JSON).</summary>
+        private string bezeichnungJson = "";
 
         public int ID { get; set; }
         public int? FormularGrpID { get; set; }
@@ -25,12 +24,11 @@ namespace FormularModul
         public ZephirDate Änderungsdatum { get; set; }
         public int Version { get; set; }
         public int? SpracheID { get; set; }
-        public MehrsprachenText BezeichnungSprachText { get; set; }
         public bool IstNeu { get; private set; } = true;
 
         public Formular()
         {
-            dbConn = User.Current?.Datenbankverbindung ?? DbConnection.Current;
+            dbConn = DbConnection.Current;
         }
 
         /// <summary>
@@ -54,24 +52,9 @@ namespace FormularModul
                 Änderungsdatum = r.IsDBNull(6) ? null : new ZephirDate(r.GetDateTime(6));
                 Version = r.IsDBNull(7) ? 0 : r.GetInt32(7);
                 SpracheID = r.IsDBNull(8) ? null : r.GetInt32(8);
-                BezeichnungSprachText = new MehrsprachenText(false) { JsonModus = true };
-                if (name.Length > 0)
-                {
-                    ZJson json = new ZJson(IsoCode.GER, name);
-                    foreach (IsoCode iso in json.IsoCodeKeys)
-                        BezeichnungSprachText[Sprache.GetSprachId(iso)] = json.GetString(iso);
-                }
+                bezeichnungJson = name;
                 IstNeu = false;
             }
-        }
-
-        /// <summary>
-        /// Setzt die Bezeichnung in der Sprache SprachID.
-        /// </summary>
-        public void SetBezeichnung(string Bezeichnung, int SprachID)
-        {
-            BezeichnungSprachText ??= new MehrsprachenText(false) { JsonModus = true };
-            BezeichnungSprachText[SprachID] = Bezeichnung;
         }
 
         /// <summary>
@@ -79,10 +62,11 @@ namespace FormularModul
         /// </summary>
         public void SpeichereDatensatz()
         {
+            BezeichnungÜbernehmen();
             var werte = new[]
             {
                 new Parameter("FormularGrpID", (object)FormularGrpID ?? DBNull.Value),
-                new Parameter("aName", BezeichnungSprachText?.JSON_String ?? ""),
+                new Parameter("aName", bezeichnungJson ?? ""),
                 new Parameter("aFilename", Dateiname),
                 new Parameter("aFormcodes", Formcode),
                 new Parameter("bGesperrt", Gesperrt),
@@ -102,5 +86,8 @@ namespace FormularModul
             else
                 dbConn.UpdateValues("formulare", "FormularID=" + ID, werte);
         }
+
+        /// <summary>Überträgt eine geänderte mehrsprachige Bezeichnung nach <see cref="bezeichnungJson"/>.</summary>
+        partial void BezeichnungÜbernehmen();
     }
 }
