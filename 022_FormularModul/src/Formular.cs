@@ -38,8 +38,8 @@ namespace FormularModul
         {
             this.ID = ID;
             using (DataReaderEx r = dbConn.getResultReaderEx(
-                "SELECT FormularGrpID, aName, aFilename, aFormcodes, bGesperrt, blobDaten, Timestamp, Version, SpracheID FROM formulare WHERE FormularID=@id",
-                new Parameter("@id", ID)))
+                "SELECT FormularGrpID, aName, aFilename, aFormcodes, bGesperrt, blobDaten, Timestamp, Version, SpracheID FROM formulare WHERE FormularID=?",
+                new Parameter("FormularID", ID)))
             {
                 if (!r.Read())
                     return;
