@@ -1,7 +1,6 @@
 using System.Windows.Forms;
 using DatabaseLibrary;
 using WindowsControlLibrary.SpecialControls.Einheiten;
-using DatabaseLibrary.Tasks;
 
 
 namespace PPS

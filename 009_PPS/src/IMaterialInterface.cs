@@ -1,7 +1,5 @@
 using System.Windows.Forms;
 using DatabaseLibrary;
-using DatabaseLibrary.Tasks;
-using DatabaseLibrary.Utility;
 using PPS.Planung.Technologien;
 using PPS.Planung.Technologien.PositionenUndCollections;
 

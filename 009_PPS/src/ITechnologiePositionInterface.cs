@@ -1,8 +1,6 @@
 using System.Windows.Forms;
 using DatabaseLibrary;
-using DatabaseLibrary.Tasks;
 using DatabaseLibrary.Base;
-using DatabaseLibrary.Utility;
 using PPS.Planung.Technologien;
 
 

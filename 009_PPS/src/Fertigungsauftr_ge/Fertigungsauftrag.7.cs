@@ -10,7 +10,6 @@ using System.Data;
 using System.Windows.Forms;
 using WindowsControlLibrary.Base;
 using DatabaseLibrary;
-using DatabaseLibrary.Helpers;
 using DatabaseLibrary.Tools;
 using PPS.Konstanten;
 using PPS.Planung.Arbeitsgänge;

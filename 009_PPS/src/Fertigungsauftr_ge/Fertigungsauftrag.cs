@@ -39,10 +39,8 @@ using PPS.Arbeitskraefte;
 using PPS.Organisationseinheiten;
 using PPS.Fertigungaufträge.Kopiersystem;
 using DatabaseLibrary;
-using DatabaseLibrary.Delegates;
 using DatabaseLibrary.Base;
 using WindowsControlLibrary.LaufendeNummern;
-using DatabaseLibrary.Auswertungscheck.CheckDAL;
 
 namespace PPS.Fertigungsaufträge
 {

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Linq;
 using DatabaseLibrary.Base;
-using DatabaseLibrary.Settings;
 
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Globalization;

@@ -5,11 +5,9 @@ using WindowsControlLibrary.Interfaces;
 using WindowsControlLibrary.SpecialControls.Einheiten;
 using DatabaseLibrary;
 using PPS.Planung.Terminierung.FlsTerminierung.Datenklassen;
-using DatabaseLibrary.Tasks;
 using PPS.Planung.Terminierung.FlsTerminierung;
 using WawiModul;
 using FiBuModul;
-using DatabaseLibrary.Utility;
 using PPS.Fertigungsaufträge;
 
 namespace PPS.Planung

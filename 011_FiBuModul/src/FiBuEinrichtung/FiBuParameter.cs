@@ -7,8 +7,6 @@ using System.Text;
 using Daten;
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
-using DatabaseLibrary.Dal.Entity;
-using DatabaseLibrary.Dal.NameValueConversions;
 using DatabaseLibrary.Dal.Schema;
 using FiBuModul.Base;
 using FiBuModul.Buchungsperiode;

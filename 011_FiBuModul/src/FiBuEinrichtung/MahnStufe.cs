@@ -8,7 +8,6 @@ using Tools;
 using WindowsControlLibrary.Benutzerverwaltung;
 using DatabaseLibrary.Base;
 using DatabaseLibrary.ORM;
-using DatabaseLibrary.ORM.Migration;
 
 using Ansprechpartner = FiBuModul.DebKred.Ansprechpartner;
 

@@ -9,7 +9,6 @@ using WindowsControlLibrary.Base;
 using DatabaseLibrary.Base;
 using WindowsControlLibrary.Änderungsverfolgung;
 using DatabaseLibrary.ORM;
-using DatabaseLibrary.ORM.Migration;
 
 using Permissions=System.Security.Permissions;
 using System.Data.SqlTypes;

@@ -10,7 +10,6 @@ using WindowsControlLibrary.Base;
 using DatabaseLibrary.Base;
 using WindowsControlLibrary.Änderungsverfolgung;
 using DatabaseLibrary.ORM;
-using DatabaseLibrary.ORM.Migration;
 
 using System.Collections.Generic;
 using Permissions=System.Security.Permissions;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using DatabaseLibrary;
-using DatabaseLibrary.FieldHelper;
 using Mgmt.EinsatzPlanung;
 using WindowsControlLibrary.Base.Helper;
 using WindowsControlLibrary.Globalization;

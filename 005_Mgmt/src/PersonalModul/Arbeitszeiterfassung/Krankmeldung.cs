@@ -1,5 +1,4 @@
 using DatabaseLibrary;
-using DatabaseLibrary.FieldHelper;
 using Mgmt.EinsatzPlanung;
 using PersonalModul.PersonalEinrichtung.Urlaubsart;
 using System;

@@ -13,7 +13,6 @@ using WindowsControlLibrary.Controls.Containers;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Misc;
 using PersonalModul;
-using DatabaseLibrary.Utilities;
 using Daten;
 
 namespace Mgmt.Kalender

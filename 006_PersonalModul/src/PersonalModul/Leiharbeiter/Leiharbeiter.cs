@@ -1,5 +1,4 @@
 using DatabaseLibrary;
-using DatabaseLibrary.ExtensionMethods;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
-using DatabaseLibrary.SqlBuilder;
 using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Misc;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Daten.Basis.Allgemein;
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
-using DatabaseLibrary.Wawi;
 using WaWi.Belege.Base;
 using WaWi.Belege.Bedarfsliste;
 using WaWi.Belege.Interfaces;

@@ -1,9 +1,7 @@
 using System.Windows.Forms;
 using DatabaseLibrary;
-using DatabaseLibrary.DBControl;
 using PPS.Planung.Terminierung.FlsTerminierung.Datenklassen;
 using WindowsControlLibrary.SpecialControls.Einheiten;
-using DatabaseLibrary.Utility;
 using WindowsControlLibrary.Interfaces;
 using PPS.Enumerations;
 using WindowsControlLibrary.Simulation;

@@ -2,7 +2,6 @@ using System;
 using AnlagenBuchhaltung.AnlagenGüter;
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
-using DatabaseLibrary.Logging;
 using WaWi.Geschäftspartner;
 using WindowsControlLibrary;
 using WindowsControlLibrary.Base;

@@ -16,7 +16,6 @@ using FiBuModul.Sachkonto;
 using FiBuModul.Kostenstelle;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.LaufendeNummern;
-using DatabaseLibrary.Reports;
 using Daten.Basis.Dms;
 using Daten.Basis.Dms.ecoDMS;
 using WindowsControlLibrary.Interfaces;

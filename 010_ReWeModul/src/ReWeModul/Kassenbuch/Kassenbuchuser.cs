@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
-using DatabaseLibrary.Sql;
 using WindowsControlLibrary;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Base.Helper;

@@ -7,8 +7,6 @@ using System.Data;
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
 using static DatabaseLibrary.Base.DatensatzToolkit;
-using DatabaseLibrary.Base.OberflächenDefinition;
-using DatabaseLibrary.Base.QueryToolkit;
 
 using WaWi.Artikel.Artikelstamm;
 using WaWi.Artikel.Artikelstamm.Folgeverarbeitung;

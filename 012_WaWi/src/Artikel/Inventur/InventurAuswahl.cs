@@ -10,7 +10,6 @@ using WindowsControlLibrary.LaufendeNummern;
 using WindowsControlLibrary.SpecialControls.ProgressDialoge;
 using WaWi.Artikel.Lagerverwaltung;
 using WaWi.Artikel.Lagerverwaltung.Konsistenzcheck;
-using DatabaseLibrary.Util.Collections;
 using Daten.Wawi.Artikel.Artikelstamm;
 using WindowsControlLibrary;
 using WindowsControlLibrary.Globalization;

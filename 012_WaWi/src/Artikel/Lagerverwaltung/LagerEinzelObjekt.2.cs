@@ -9,7 +9,6 @@ using DatabaseLibrary.Base;
 using Zdaten= DatabaseLibrary;
 using DbConnection = DatabaseLibrary.DbConnection;
 
-using DatabaseLibrary.Cache;
 using Daten;
 using Daten.Base;
 using Daten.Cache;

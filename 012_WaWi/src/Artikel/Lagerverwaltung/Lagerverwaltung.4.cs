@@ -5,11 +5,7 @@ using Daten;
 
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
-using DatabaseLibrary.Database;
 using DatabaseLibrary.Designer;
-using DatabaseLibrary.Designer.Base;
-using DatabaseLibrary.Mediator;
-using DatabaseLibrary.Security;
 using ReportManagement;
 using WaWi;
 using WaWi.Artikel.Artikelstamm;

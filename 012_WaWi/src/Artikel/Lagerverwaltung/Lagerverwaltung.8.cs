@@ -7,7 +7,6 @@ using Api.Zugferd;
 using CrystalDecisions.CrystalReports.Engine;
 using CrystalDecisions.Shared;
 using DatabaseLibrary.Base;
-using DatabaseLibrary.Exceptions;
 using Daten;
 using Daten.Base;
 using Reflector;

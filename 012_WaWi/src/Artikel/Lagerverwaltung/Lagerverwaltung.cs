@@ -1,6 +1,5 @@
 using WindowsControlLibrary.Belege;
 using DatabaseLibrary;
-using DatabaseLibrary.Datenbank;
 using WaWi.Artikel;
 using WaWi.Geschäftspartner;
 using WaWi.Belege.Serials;

@@ -3,7 +3,6 @@ using DatabaseLibrary;
 using WindowsControlLibrary.Base;
 using WaWi.Artikel.Lagerverwaltung;
 using WaWi.Artikel.Lagerverwaltung.Bestandsmanagement;
-using DatabaseLibrary.Attributes;
 using static DatabaseLibrary.BaseParts;
 using WindowsControlLibrary.Globalization;
 using WaWi.Artikel.Lagerverwaltung.Lagerhistory;

@@ -20,8 +20,6 @@ using WindowsControlLibrary.Misc.MenuStrip;
 using WindowsControlLibrary.Base.Filterkette;
 using WaWi.Belege.Base;
 using WaWi.Geschäftspartner;
-using DatabaseLibrary.CRM.Geschäftspartner;
-using DatabaseLibrary.Flex;
 using WaWi.Geschäftspartner.Ansprechpartner;
 using WindowsControlLibrary.Belege;
 using WindowsControlLibrary.Benutzerverwaltung;

@@ -36,7 +36,6 @@ using FiBuModul.Kontenrahmen;
 using ProjektModul;
 using WaWi.Belege.Serials.FiBu;
 using WaWi.Belege.Lagerplätze;
-using DatabaseLibrary.Controls.DatabaseMergeableComboBox.Interface;
 
 namespace WaWi.Belege.Base
 {

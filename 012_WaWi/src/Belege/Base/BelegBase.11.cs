@@ -5,7 +5,6 @@ using System.Data;
 using Daten;
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
-using DatabaseLibrary.Lanalyse;
 using WaWi.Artikel.Lagerverwaltung.Lagerhistory;
 using WaWi.Artikel.Lager;
 using WaWi.Artikel.Lieferantenkatalog;

@@ -1,6 +1,5 @@
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
-using DatabaseLibrary.Base.v2_0;
 using System;
 using WaWi.Artikel.Lagerverwaltung.Lagerhistory;
 using WaWi.Artikel.Lagerverwaltung.Lagerplanung;

@@ -1,8 +1,6 @@
 using Basis.Daten;
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
-using DatabaseLibrary.Kommunikation;
-using DatabaseLibrary.LVArtikel;
 using DatabaseLibrary.Misc;
 using FiBuModul;
 using FiBuModul.Steuerschlüssel.Basis;

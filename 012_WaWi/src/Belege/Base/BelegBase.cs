@@ -10,7 +10,6 @@ using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
-using DatabaseLibrary.Collections;
 using DatabaseLibrary.Misc;
 using DatenbankDirektZugriff;
 using fibu.General;

@@ -4,7 +4,6 @@ using System.Data;
 using System.Globalization;
 using System.Linq;
 using DatabaseLibrary;
-using DatabaseLibrary.MySql;
 using Daten;
 using Daten.Basis;
 using Daten.Converter.Math;

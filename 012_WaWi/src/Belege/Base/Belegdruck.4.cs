@@ -2,8 +2,6 @@
 using CrystalDecisions.CrystalReports.Engine;
 using CrystalDecisions.Shared;
 using DatabaseLibrary;
-using DatabaseLibrary.CachedTables;
-using DatabaseLibrary.Parameters;
 using global::WindowsControlLibrary.AnschriftControls;
 using global::WindowsControlLibrary.Belege;
 using global::WindowsControlLibrary.Benutzerverwaltung;

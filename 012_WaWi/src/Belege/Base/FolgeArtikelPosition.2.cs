@@ -21,7 +21,6 @@ using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Misc;
 using Daten;
-using DatabaseLibrary.Sql;
 using WaWi.Artikel.Lagerverwaltung;
 using WaWi.Stückliste;
 using FiBuModul.FiBuEinrichtung;

@@ -1,6 +1,5 @@
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
-using DatabaseLibrary.Daten;
 using WaWi.Belege.Interfaces;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Belege;

@@ -6,7 +6,6 @@ using Oid = System.Int32;
 using Daten;
 using Daten.Wawi;
 using DatabaseLibrary;
-using DatabaseLibrary.Reporting;
 using WindowsControlLibrary;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Belege;

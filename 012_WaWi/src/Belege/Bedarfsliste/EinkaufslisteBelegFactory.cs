@@ -2,7 +2,6 @@ using AllgemeineStatistik.Allgemein;
 using Daten;
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
-using DatabaseLibrary.Expressions;
 using FiBuModul;
 using FiBuModul.MWST;
 using FiBuModul.Steuerschlüssel;

@@ -7,8 +7,6 @@ using Daten.Mgmt.Projekt;
 using DatabaseLibrary;
 using DatabaseLibrary.Database;
 using DatabaseLibrary.Dal;
-using DatabaseLibrary.Database.Criterias;
-using DatabaseLibrary.IO;
 using DatabaseLibrary.Misc;
 using FiBuModul.FiBuEinrichtung;
 using FiBuModul.Kreditkarten;

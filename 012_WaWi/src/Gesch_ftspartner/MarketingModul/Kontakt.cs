@@ -4,7 +4,6 @@ using System.Data;
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
 using DatabaseLibrary.JSON;
-using DatabaseLibrary.SqlCommandStr;
 
 using WaWi.Geschäftspartner.Ansprechpartner;
 using WaWi.Postbuch;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using DatabaseLibrary;
 using DatabaseLibrary.Dal;
-using DatabaseLibrary.Query;
 using Logistik.Fuhrpark;
 using WindowsControlLibrary;
 using WindowsControlLibrary.AnschriftControls;

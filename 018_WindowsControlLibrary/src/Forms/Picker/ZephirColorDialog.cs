@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using DatabaseLibrary;
-using DatabaseLibrary._Enumerations;
 using WindowsControlLibrary;
 using WindowsControlLibrary.Benutzerverwaltung;
 

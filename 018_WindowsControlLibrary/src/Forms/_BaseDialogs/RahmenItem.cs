@@ -2,7 +2,6 @@ using System.Drawing.Imaging;
 using System.Windows.Forms;
 using DatabaseLibrary;
 using WindowsControlLibrary;
-using DatabaseLibrary._Enumerations;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.Globalization;

@@ -8,7 +8,6 @@ using System.Windows.Forms;
 using Daten;
 using DatabaseLibrary;
 using DatabaseLibrary.Dal;
-using DatabaseLibrary.Design;
 using DatabaseLibrary.Misc;
 using DatabaseLibrary.Tools;
 using Forms._Helper;

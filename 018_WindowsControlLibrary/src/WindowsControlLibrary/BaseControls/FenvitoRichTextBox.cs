@@ -1,6 +1,5 @@
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
-using DatabaseLibrary.SpecificImplementations;
 using Daten;
 using Daten.Basis;
 using System;

@@ -1,6 +1,5 @@
 using DatabaseLibrary;
 using DatabaseLibrary.JSON;
-using DatabaseLibrary.PostgreSQL;
 using DatabaseLibrary.Tools;
 using Daten;
 using System;

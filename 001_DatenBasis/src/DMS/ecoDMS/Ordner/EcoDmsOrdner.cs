@@ -5,7 +5,6 @@ using System.Windows.Forms;
 
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
-using DatabaseLibrary.Comparer;
 
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Benutzerverwaltung;

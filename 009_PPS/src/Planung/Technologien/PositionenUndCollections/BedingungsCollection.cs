@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using DatabaseLibrary;
-using DatabaseLibrary.Datenbankstrukturen;
 using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.Globalization;
 using ArbeitsgangModul;

@@ -6,7 +6,6 @@ using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Misc;
 using WindowsControlLibrary.SpecialControls.Einheiten;
-using DatabaseLibrary.Accounting;
 using DatabaseLibrary.JSON;
 
 namespace PPS.Planung.Technologien.PositionenUndCollections

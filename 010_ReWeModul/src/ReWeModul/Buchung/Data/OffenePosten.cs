@@ -9,7 +9,6 @@ using WindowsControlLibrary.Misc;
 using FiBuModul.Base;
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
-using DatabaseLibrary.Query;
 using WaWi.Geschäftspartner;
 using FiBuModul.Zahlungsbedingungen;
 using FiBuModul.FiBuEinrichtung;

@@ -1,6 +1,5 @@
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
-using DatabaseLibrary.Data;
 using FiBuModul.Base;
 using FiBuModul.Basis;
 using FiBuModul.Buchung;
@@ -29,7 +28,6 @@ using WindowsControlLibrary.Interfaces;
 using WaWi.Mahnung;
 using WaWi.Belege.Interfaces;
 using WaWi.Belege.Enums;
-using DatabaseLibrary.Helper;
 using WindowsControlLibrary.Base.Helper;
 
 namespace ReWeModul.Buchung.Data

@@ -19,7 +19,6 @@ using WindowsControlLibrary.Globalization;
 using FiBuModul.Etikettendruck;
 using FiBuModul.FiBuEinrichtung;
 using WaWi.Datenbasis;
-using DatabaseLibrary.Categories;
 using ReWeModul.Buchung.Logik;
 using WindowsControlLibrary.Interfaces;
 

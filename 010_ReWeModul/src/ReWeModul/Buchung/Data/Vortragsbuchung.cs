@@ -1,6 +1,5 @@
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
-using DatabaseLibrary.Personal;
 using FiBuModul.Anlagen;
 using FiBuModul.Base;
 using FiBuModul.Buchungsperiode;

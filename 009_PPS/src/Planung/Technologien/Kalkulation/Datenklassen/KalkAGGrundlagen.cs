@@ -12,7 +12,6 @@ using WindowsControlLibrary.Interfaces;
 using WindowsControlLibrary.SpecialControls.Einheiten;
 using WindowsControlLibrary.ZephirEinrichtung;
 using WaWi.Artikel.Artikelstamm;
-using DatabaseLibrary.Log;
 using Fenvito.Dal;
 using DatabaseLibrary.Base;
 

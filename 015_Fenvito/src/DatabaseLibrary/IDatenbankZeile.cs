@@ -1,4 +1,4 @@
-namespace DatabaseLibrary.Base
+namespace DatabaseLibrary
 {
     /// <summary>
     /// Deutscher Name von <see cref="IDatabaseRow"/>: Zeile einer Datenbanktabelle mit ganzzahligem Primärschlüssel.
