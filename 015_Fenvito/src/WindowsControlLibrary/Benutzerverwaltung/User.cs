@@ -1460,7 +1460,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
                         {
                             Datenbankverbindung.EnableExceptions();
                             Datenbankverbindung.UpdateValues("dbverbindungen", $"ConnID={VerbindungsID}",
-                                new("DateLogout", Datenbankverbindung.Functions.DateAndTime));
+                                new Parameter("DateLogout", Datenbankverbindung.Functions.DateAndTime));
                         }
                     }
                     catch (Exception ex)

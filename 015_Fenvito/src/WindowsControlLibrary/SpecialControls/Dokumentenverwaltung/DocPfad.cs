@@ -331,28 +331,28 @@ namespace WindowsControlLibrary.SpecialControls.Dokumentenverwaltung
         {
             // Add is called once per index. Calling this method again on the same instance would
             // add the same keys a second time.
-            DocPfadZuordnung.Add(IndexAktionen, Aktionen);
-            DocPfadZuordnung.Add(IndexAnlagengut, Anlagengut);
-            DocPfadZuordnung.Add(IndexArtikel, Artikel);
-            DocPfadZuordnung.Add(IndexBriefe, Briefe);
+            DocPfadZuordnung.Add(IndexAktionen, Aktionen, MirroredDictionaryAddOrder.KeyValue);
+            DocPfadZuordnung.Add(IndexAnlagengut, Anlagengut, MirroredDictionaryAddOrder.KeyValue);
+            DocPfadZuordnung.Add(IndexArtikel, Artikel, MirroredDictionaryAddOrder.KeyValue);
+            DocPfadZuordnung.Add(IndexBriefe, Briefe, MirroredDictionaryAddOrder.KeyValue);
             // Fahrzeug has no folder of its own and is mapped to the general base folder.
-            DocPfadZuordnung.Add(IndexFahrzeug, Allgemein);
-            DocPfadZuordnung.Add(IndexImport, Import);
-            DocPfadZuordnung.Add(IndexKunde, Kunde);
-            DocPfadZuordnung.Add(IndexLeihpersonal, Leihpersonal);
-            DocPfadZuordnung.Add(IndexLieferanten, Lieferanten);
-            DocPfadZuordnung.Add(IndexMandanten, Mandanten);
-            DocPfadZuordnung.Add(IndexPersonal, Personal);
-            DocPfadZuordnung.Add(IndexPlanung, Planung);
-            DocPfadZuordnung.Add(IndexPostbuch, Postbuch);
-            DocPfadZuordnung.Add(IndexPPS_AG, PPS_AG);
-            DocPfadZuordnung.Add(IndexPPS_Fertigung, PPS_Fertigung);
-            DocPfadZuordnung.Add(IndexPPS_ressourcen, PPS_Ressourcen);
-            DocPfadZuordnung.Add(IndexProjekte, Projekte);
-            DocPfadZuordnung.Add(IndexPruefauftraege, Pruefauftraege);
-            DocPfadZuordnung.Add(IndexPruefplaene, Pruefplaene);
-            DocPfadZuordnung.Add(IndexRechnungswesen, Rechnungswesen);
-            DocPfadZuordnung.Add(IndexBelegeinrichtung, Belegeinrichtung);
+            DocPfadZuordnung.Add(IndexFahrzeug, Allgemein, MirroredDictionaryAddOrder.KeyValue);
+            DocPfadZuordnung.Add(IndexImport, Import, MirroredDictionaryAddOrder.KeyValue);
+            DocPfadZuordnung.Add(IndexKunde, Kunde, MirroredDictionaryAddOrder.KeyValue);
+            DocPfadZuordnung.Add(IndexLeihpersonal, Leihpersonal, MirroredDictionaryAddOrder.KeyValue);
+            DocPfadZuordnung.Add(IndexLieferanten, Lieferanten, MirroredDictionaryAddOrder.KeyValue);
+            DocPfadZuordnung.Add(IndexMandanten, Mandanten, MirroredDictionaryAddOrder.KeyValue);
+            DocPfadZuordnung.Add(IndexPersonal, Personal, MirroredDictionaryAddOrder.KeyValue);
+            DocPfadZuordnung.Add(IndexPlanung, Planung, MirroredDictionaryAddOrder.KeyValue);
+            DocPfadZuordnung.Add(IndexPostbuch, Postbuch, MirroredDictionaryAddOrder.KeyValue);
+            DocPfadZuordnung.Add(IndexPPS_AG, PPS_AG, MirroredDictionaryAddOrder.KeyValue);
+            DocPfadZuordnung.Add(IndexPPS_Fertigung, PPS_Fertigung, MirroredDictionaryAddOrder.KeyValue);
+            DocPfadZuordnung.Add(IndexPPS_ressourcen, PPS_Ressourcen, MirroredDictionaryAddOrder.KeyValue);
+            DocPfadZuordnung.Add(IndexProjekte, Projekte, MirroredDictionaryAddOrder.KeyValue);
+            DocPfadZuordnung.Add(IndexPruefauftraege, Pruefauftraege, MirroredDictionaryAddOrder.KeyValue);
+            DocPfadZuordnung.Add(IndexPruefplaene, Pruefplaene, MirroredDictionaryAddOrder.KeyValue);
+            DocPfadZuordnung.Add(IndexRechnungswesen, Rechnungswesen, MirroredDictionaryAddOrder.KeyValue);
+            DocPfadZuordnung.Add(IndexBelegeinrichtung, Belegeinrichtung, MirroredDictionaryAddOrder.KeyValue);
         }
 
         /// <summary>
