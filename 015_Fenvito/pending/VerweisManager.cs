@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Threading;
 using System.Windows.Forms;
 using DatabaseLibrary;
-using SyneLin;
 using Tools;
 using WindowsControlLibrary.Globalization;
 
@@ -15,7 +14,7 @@ namespace Daten
     /// Die Anwendung setzt beim Start eine Instanz (Forms, Dienst oder Konsole), die entscheidet,
     /// wie eine Nachricht ausgegeben wird.
     /// </summary>
-    public abstract class VerweisManager
+    public abstract partial class VerweisManager
     {
         /// <summary>
         /// Die Instanz der laufenden Anwendung.
@@ -168,18 +167,11 @@ namespace Daten
 
         public abstract MessageOption ShowMandantenEintragAbfrageForm(string Text);
 
-        /// <summary>Fragt die Daten eines neuen Mandanten ab (nach der Vorlage).</summary>
-        public abstract bool ShowNeuerMandantDialog(string Titel, MandantenEintrag MeVorlage, out MandantenEintrag MeNeu,
-            out string ZephirPasswort, bool ErlaubeDefinitionZumImport, bool NurLesen = false);
-
         /// <summary>Eine Nachricht mit dem Kästchen "nicht mehr anzeigen"; der Wert ist dessen Zustand.</summary>
         public abstract MessageResult<bool> ShowNichtMehrAnzeigenDialog(string AnzeigeNachricht, string AnzeigeÜberschrift, string NichtNochmalAnzeigeText,
             MessageOptions NachrichtenOptionen, bool NichtNochmalStandard = false, bool GroßesFenster = false, Point? ButtonLocation = null);
 
         public abstract string ShowPasswortEingabeDialog(string Überschrift);
-
-        /// <summary>Lässt eine Sprache aus der Tabelle wählen; der Wert ist ihre ID.</summary>
-        public abstract MessageResult<int?> ShowSprachwahlDialog(string Nachricht, ZephirDataTable ZdtSprache, Sprache Sprache, IsoCode IsoCode);
 
         /// <summary>
         /// Zeigt einen Verbindungsfehler und lässt die freigegebenen Verbindungsdaten ändern; true,
