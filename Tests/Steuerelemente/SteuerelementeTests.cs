@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.Windows.Forms;
 using WindowsControlLibrary.BaseControls;
 using WindowsControlLibrary.BaseControls.ListViewControl;
+using WindowsControlLibrary.SpecialControls;
 using Xunit;
 
 namespace Tests.Steuerelemente
@@ -67,6 +68,46 @@ namespace Tests.Steuerelemente
                 bu.Enabled = true;
                 bu.PerformClick();
                 Assert.Equal(1, clicks);
+            }
+        }
+            [Fact]
+        public void FortschrittsfensterMeldetFehlerDerArbeitNachDemSchliessen()
+        {
+            using (var dlg = new Daten.ZephirProgressDialog(null, Daten.ProgressDialogTyp.Marquee, "Test"))
+            {
+                int guiThread = System.Threading.Thread.CurrentThread.ManagedThreadId, arbeitsThread = guiThread;
+                var fehler = Assert.Throws<InvalidOperationException>(() => dlg.Run(() =>
+                {
+                    arbeitsThread = System.Threading.Thread.CurrentThread.ManagedThreadId;
+                    using (var stufe = dlg.UseIncrement(3, "Artikel", "werden importiert"))
+                        stufe.BeginIncrement();
+                    throw new InvalidOperationException("kaputt");
+                }));
+                Assert.Equal("kaputt", fehler.Message);
+                Assert.NotEqual(guiThread, arbeitsThread);
+                Assert.False(dlg.Visible);
+            }
+        }
+
+        [Fact]
+        public void BildfeldVerkleinertZuGrosseBilderImSeitenverhaeltnis()
+        {
+            byte[] Png(int b, int h)
+            {
+                using (var bmp = new System.Drawing.Bitmap(b, h))
+                using (var ms = new System.IO.MemoryStream())
+                {
+                    bmp.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
+                    return ms.ToArray();
+                }
+            }
+            using (var ph = new PictureHolder { Größeändern = true, Maxbreite = 128, Maxhöhe = 152 })
+            {
+                byte[] klein = Png(100, 50);
+                Assert.Same(klein, ph.BildBytes(klein));
+                using (var ms = new System.IO.MemoryStream(ph.BildBytes(Png(400, 200))))
+                using (var bild = System.Drawing.Image.FromStream(ms))
+                    Assert.Equal(new System.Drawing.Size(128, 64), bild.Size);
             }
         }
     }
