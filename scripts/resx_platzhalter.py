@@ -43,7 +43,7 @@ aufruf = re.compile(r'\(\s*\(?\s*(?:System\.Drawing\.|System\.Windows\.Forms\.)?
 items = []
 for datei in sorted(glob.glob(os.path.join(root, '01[8]_*/src/**/*.cs'), recursive=True) + glob.glob(os.path.join(root, '021_*/src/**/*.cs'), recursive=True)):
     s = open(datei, encoding='utf-8-sig', errors='replace').read()
-    m = re.search(r'ResourceManager\(\s*typeof\(\s*([\w.]+)\s*\)', s)
+    m = re.search(r'(?:ResourceManager\s*|ResourceManager\s+\w+\s*=\s*new\s*)\(\s*typeof\s*\(\s*([\w.]+)\s*\)', s)
     if not m:
         continue
     klasse = m.group(1).split('.')[-1]
