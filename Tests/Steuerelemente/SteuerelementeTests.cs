@@ -110,5 +110,37 @@ namespace Tests.Steuerelemente
                     Assert.Equal(new System.Drawing.Size(128, 64), bild.Size);
             }
         }
+            [Fact]
+        public void FensterDerSteuerelementeteileOeffnenOhneFehlendeRessource()
+        {
+            // Jedes Fenster und Steuerelement aus 018/021 mit parameterlosem Konstruktor wird angelegt und
+            // angezeigt; ohne angemeldeten Benutzer läuft dabei nur InitializeComponent, das die Ressourcen liest.
+            var teile = new[] { "WindowsControlLibrary.", "Forms.", "SyneLin.", "ZephirFormSplitter." };
+            var fehlend = new System.Collections.Generic.List<string>();
+            int geöffnet = 0;
+            foreach (Type t in typeof(ZephirButton).Assembly.GetTypes())
+            {
+                if (t.IsAbstract || t.ContainsGenericParameters || !typeof(Control).IsAssignableFrom(t) || t.GetConstructor(Type.EmptyTypes) == null
+                    || !System.Linq.Enumerable.Any(teile, n => (t.Namespace + ".").StartsWith(n)))
+                    continue;
+                try
+                {
+                    using (var c = (Control)Activator.CreateInstance(t))
+                    {
+                        if (c is Form f) { f.Show(); f.Close(); }
+                        else using (var träger = new Form()) { träger.Controls.Add(c); träger.Show(); träger.Close(); }
+                        geöffnet++;
+                    }
+                }
+                catch (Exception ex)
+                {
+                    for (Exception e = ex; e != null; e = e.InnerException)
+                        if (e is System.Resources.MissingManifestResourceException || e is System.IO.FileNotFoundException)
+                            fehlend.Add(t.FullName + ": " + e.Message);
+                }
+            }
+            Assert.NotEqual(0, geöffnet);
+            Assert.Empty(fehlend);
+        }
     }
 }
