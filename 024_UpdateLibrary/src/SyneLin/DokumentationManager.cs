@@ -30,17 +30,17 @@ namespace SyneLin
 		/// The cache lies under the per-user local application data folder, in subfolders named by
 		/// the package and documentation keys.
 		/// </summary>
-		public static string LokalerOrdner { get; } = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), FenvitoPaket.Fenvito.UniqueKey, FenvitoPaket.Dokumentation.UniqueKey);
+		public static string LokalerOrdner { get; } = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), ZephirPaket.Fenvito.UniqueKey, ZephirPaket.Dokumentation.UniqueKey);
 
 		public List<Dokument> Dokumente { get; set; } = [];
 
-		public FenvitoDokumentation FenvitoDokumentation { get; }
+		public ZephirDokumentation FenvitoDokumentation { get; }
 
 		public IsoCode AktuelleSprache { get; }
 
 		public string? AnfrageError { get; set; }
 
-		public DokumentationManager(IProgressDialog ProgressDialog, FenvitoDokumentation FenvitoDokumentation, bool IstAdminConsole, bool Anfrage = true)
+		public DokumentationManager(IProgressDialog ProgressDialog, ZephirDokumentation FenvitoDokumentation, bool IstAdminConsole, bool Anfrage = true)
 		{
 			this.FenvitoDokumentation = FenvitoDokumentation;
 
@@ -59,7 +59,7 @@ namespace SyneLin
 		/// <summary>
 		/// This constructor always queries the external archive. AktuelleSprache stays unset here.
 		/// </summary>
-		public DokumentationManager(IProgressDialog ProgressDialog, FenvitoDokumentation FenvitoDokumentation, bool IstAdminConsole, string ExternUPD, string ElementMuster, List<Regex> UrlErgänzen)
+		public DokumentationManager(IProgressDialog ProgressDialog, ZephirDokumentation FenvitoDokumentation, bool IstAdminConsole, string ExternUPD, string ElementMuster, List<Regex> UrlErgänzen)
 		{
 			this.FenvitoDokumentation = FenvitoDokumentation;
 
@@ -70,7 +70,7 @@ namespace SyneLin
 		{
 			using (ProgressDialog.UseIndefinit("Dokumente vom Typ '{0}' werden abgerufen".Translate(FenvitoDokumentation.Bezeichnung)))
 			{
-				string UpdPfad = "https://upd.example/" + FenvitoPaket.Dokumentation.PaketKey + "/" + FenvitoDokumentation.UpdFolder;
+				string UpdPfad = "https://upd.example/" + ZephirPaket.Dokumentation.PaketKey + "/" + FenvitoDokumentation.UpdFolder;
 				List<UpdElement> UpdElemente;
 				try
 				{
@@ -175,7 +175,7 @@ namespace SyneLin
 			}
 		}
 
-		public static void DownloadAktuelles(FenvitoDokumentation FenvitoDokumentation, bool IstAdminConsole, bool ErlaubeAndereVariante = true)
+		public static void DownloadAktuelles(ZephirDokumentation FenvitoDokumentation, bool IstAdminConsole, bool ErlaubeAndereVariante = true)
 		{
 			// Download im Hintergrund
 			new Thread(() =>
@@ -199,12 +199,12 @@ namespace SyneLin
 		public static List<Dokument> LadeNews(IProgressDialog ProgressDialog, out string? AnfrageError, bool IstAdminConsole)
 		{
 			using (ProgressDialog.UseIndefinit("Dokument '{0}' abrufen".Translate(
-				(CurrentAnwendung.RalvenorStandloneModus ? FenvitoDokumentation.NewsRalvenor : FenvitoDokumentation.News).Bezeichnung)))
+				(CurrentAnwendung.RalvenorStandloneModus ? ZephirDokumentation.NewsRalvenor : ZephirDokumentation.News).Bezeichnung)))
 			{
 				var deutschSprachkürzel = IsoCode.GER;
 				var dokumentationManager = new DokumentationManager(
 					ProgressDialog,
-					CurrentAnwendung.RalvenorStandloneModus ? FenvitoDokumentation.NewsRalvenor : FenvitoDokumentation.News,
+					CurrentAnwendung.RalvenorStandloneModus ? ZephirDokumentation.NewsRalvenor : ZephirDokumentation.News,
 					IstAdminConsole);
 				AnfrageError = dokumentationManager.AnfrageError;
 				// Keeps one entry per version, preferring the current language and then German, so
@@ -219,7 +219,7 @@ namespace SyneLin
 		public static List<DokumentationManager.Dokument> LadeecoDMSHandbücher(IProgressDialog ProgressDialog, out string? AnfrageFehler, bool IstAdminConsole)
 		{
 			using (ProgressDialog.UseIndefinit("Dokument '{0}' abrufen".Translate(
-					(CurrentAnwendung.RalvenorStandloneModus ? FenvitoDokumentation.NewsRalvenor : FenvitoDokumentation.News).Bezeichnung)))
+					(CurrentAnwendung.RalvenorStandloneModus ? ZephirDokumentation.NewsRalvenor : ZephirDokumentation.News).Bezeichnung)))
 			{
 				// These patterns are passed to SucheExternenOrdner for the external archive
 				// listing.
@@ -231,7 +231,7 @@ namespace SyneLin
 
 				var dokumentationManager = new DokumentationManager(
 					ProgressDialog,
-					FenvitoDokumentation.ecoDMS,
+					ZephirDokumentation.ecoDMS,
 					IstAdminConsole,
 					"https://downloadarchive.ecodms.de/ecoDMS/",
 					"_ecodms_",
@@ -243,7 +243,7 @@ namespace SyneLin
 			}
 		}
 
-		public static void ÖffneAktuelles(IProgressDialog ProgressDialog, FenvitoDokumentation FenvitoDokumentation, bool IstAdminConsole, bool ErlaubeAndereVariante = true)
+		public static void ÖffneAktuelles(IProgressDialog ProgressDialog, ZephirDokumentation FenvitoDokumentation, bool IstAdminConsole, bool ErlaubeAndereVariante = true)
 		{
 			try
 			{
@@ -259,7 +259,7 @@ namespace SyneLin
 
 		public class Dokument(DokumentationManager Elter, UpdElement UpdElement)
 		{
-			public FenvitoDokumentation FenvitoDokumentation => Elter.FenvitoDokumentation;
+			public ZephirDokumentation FenvitoDokumentation => Elter.FenvitoDokumentation;
 
 			public UpdElement UpdElement { get; } = UpdElement;
 
