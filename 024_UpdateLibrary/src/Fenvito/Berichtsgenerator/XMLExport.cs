@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using DatabaseLibrary;
+using DatabaseLibrary.Dal;
 using System.Windows.Forms;
 using System.IO;
 
