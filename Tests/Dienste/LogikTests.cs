@@ -1,7 +1,13 @@
+using System;
+using System.Data;
 using System.IO;
+using System.Linq;
+using System.Xml.Linq;
 using System.Xml;
 using System.Xml.Serialization;
 using Logik.Import.Xml.TextReaders;
+using WindowsControlLibrary.BaseControls.ListViewControl;
+using WindowsControlLibrary.Export.Excel;
 using Xunit;
 
 namespace Tests.Dienste
@@ -22,5 +28,32 @@ namespace Tests.Dienste
             var l = (Lieferung)serializer.Deserialize(reader);
             Assert.Equal(("Schraube M8", 250), (l.Artikel, l.Menge));
         }
-    }
+    
+
+        [Fact]
+        public void Excel_XML_Export_schreibt_Kopf_Typen_und_Datumsstil()
+        {
+            var dt = new DataTable("Lager");
+            dt.Columns.Add("Artikel", typeof(string));
+            dt.Columns.Add("Menge", typeof(int));
+            dt.Columns.Add("Eingang", typeof(DateTime)).ExtendedProperties["SubTyp"] = ZephirColumnTypes.DATE;
+            dt.Columns.Add("Gebucht", typeof(DateTime));
+            dt.Rows.Add("Schraube M8", 250, new DateTime(2024, 5, 6), new DateTime(2024, 5, 6, 7, 8, 9));
+            var ds = new DataSet();
+            ds.Tables.Add(dt);
+            string datei = Path.GetTempFileName();
+            try
+            {
+                ExcelExportXml.DatenexportExcelXML(ds, datei, false);
+                XNamespace ss = "urn:schemas-microsoft-com:office:spreadsheet";
+                var zeilen = XDocument.Load(datei).Descendants(ss + "Worksheet").Single(w => (string)w.Attribute(ss + "Name") == "Lager").Descendants(ss + "Row").ToList();
+                Assert.Equal(new[] { "Artikel", "Menge", "Eingang", "Gebucht" }, zeilen[0].Descendants(ss + "Data").Select(d => d.Value));
+                var zellen = zeilen[1].Elements(ss + "Cell").ToList();
+                Assert.Equal(new[] { "String", "Number", "DateTime", "DateTime" }, zellen.Select(c => (string)c.Element(ss + "Data").Attribute(ss + "Type")));
+                Assert.StartsWith("ShortDate", (string)zellen[2].Attribute(ss + "StyleID"));
+                Assert.StartsWith("DateTime", (string)zellen[3].Attribute(ss + "StyleID"));
+            }
+            finally { File.Delete(datei); }
+        }
+}
 }

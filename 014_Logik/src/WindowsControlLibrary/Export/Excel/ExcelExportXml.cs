@@ -631,7 +631,7 @@ namespace WindowsControlLibrary.Export.Excel
             {
                 // The prefix chosen here must match a family written by DateTimeStyleErstellen,
                 // ShortDateStyleErstellen or LongTimeStyleErstellen.
-                string dateFormat = ZpColTyp != null && (WindowsControlLibrary.BaseControls.ListViewControl.ZephirColumnTypes)ZpColTyp == WindowsControlLibrary.BaseControls.ListViewControl.ZephirColumnTypes.Date ? "ShortDate" : "DateTime";
+                string dateFormat = ZpColTyp != null && (WindowsControlLibrary.BaseControls.ListViewControl.ZephirColumnTypes)ZpColTyp == WindowsControlLibrary.BaseControls.ListViewControl.ZephirColumnTypes.DATE ? "ShortDate" : "DateTime";
 
                 if (even)
                     return dateFormat + (Protect ? ExcelExportXml.DateTimeProtectedEvenStyle : ExcelExportXml.DateTimeUnprotectedEvenStyle);
