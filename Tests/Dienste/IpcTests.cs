@@ -1,11 +1,18 @@
 using System;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Net.WebSockets;
 using System.Reflection;
+using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using ConcurrentMessageQueue;
 using Daten.Basis.ZeitClient;
 using Stubs.Zeitserver;
+using Valnefen.RalvenorCore.WebSocketLibrary;
 using Daten.Basis.IPC;
+using Daten.Basis.IPC.IO;
 using Daten.Basis.RALVENOR;
 using Xunit;
 
@@ -120,6 +127,54 @@ namespace Tests.Dienste
                 Assert.Equal((kommen.LfdNr, kommen.Zeitstempel, GUID.Kommen, ZeitRecordTyp.Kommen), (tr.LfdNr, tr.Zeitstempel, tr.EreignisGuid, tr.Typ));
             }
             finally { if (lauf.IsCompleted) zc.Disconnect(true); }
+        }
+
+        /// <summary>Kleinster WebSocket-Server (Monos HttpListener kann keine WebSockets): Handschlag, dann die erste Nachricht mit "echo:" davor zurück.</summary>
+        private static Task<string> EchoWebSocketServer(TcpListener Listener) => Task.Run(() =>
+        {
+            using var c = Listener.AcceptTcpClient();
+            var s = c.GetStream();
+            var kopf = "";
+            while (!kopf.EndsWith("\r\n\r\n")) kopf += (char)s.ReadByte();
+            var key = kopf.Split(new[] { "\r\n" }, StringSplitOptions.None).First(z => z.StartsWith("Sec-WebSocket-Key:", StringComparison.OrdinalIgnoreCase)).Substring(18).Trim();
+            var accept = Convert.ToBase64String(System.Security.Cryptography.SHA1.Create().ComputeHash(Encoding.ASCII.GetBytes(key + "258EAFA5-E914-47DA-95CA-C5AB0DC85B11")));
+            var h = Encoding.ASCII.GetBytes($"HTTP/1.1 101 Switching Protocols\r\nUpgrade: websocket\r\nConnection: Upgrade\r\nSec-WebSocket-Accept: {accept}\r\n\r\n");
+            s.Write(h, 0, h.Length);
+            s.ReadByte();
+            int len = s.ReadByte() & 0x7F;
+            var maske = new byte[4];
+            s.Read(maske, 0, 4);
+            var daten = new byte[len];
+            for (int n = 0; n < len; n++) daten[n] = (byte)(s.ReadByte() ^ maske[n % 4]);
+            var text = Encoding.UTF8.GetString(daten);
+            var antwort = Encoding.UTF8.GetBytes("echo:" + text);
+            s.Write(new byte[] { 0x82, (byte)antwort.Length }.Concat(antwort).ToArray(), 0, antwort.Length + 2);
+            s.Flush();
+            Thread.Sleep(500);
+            return text;
+        });
+
+        [Fact]
+        public void WebSocket_Relais_bringt_Pipe_Daten_zum_Server_und_die_Antwort_zurueck()
+        {
+            var tcp = new TcpListener(IPAddress.Loopback, 0);
+            tcp.Start();
+            try
+            {
+                var server = EchoWebSocketServer(tcp);
+                var pp2ws = new ArraySegmentStream();
+                var ws2pp = new ArraySegmentStream();
+                using var client = new RalvenorCore_WebSocket_Client(pp2ws, ws2pp);
+                Assert.True(client.Connect(new Uri($"ws://127.0.0.1:{((IPEndPoint)tcp.LocalEndpoint).Port}/")));
+                client.DoWork();
+                var puffer = new byte[64];
+                var lesen = ws2pp.ReadAsync(puffer, 0, puffer.Length, CancellationToken.None);
+                pp2ws.Write(Encoding.UTF8.GetBytes("GREC"));
+                Assert.True(lesen.Wait(10000), "keine Antwort im Rückweg");
+                Assert.Equal("GREC", server.Result);
+                Assert.Equal("echo:GREC", Encoding.UTF8.GetString(puffer, 0, lesen.Result));
+            }
+            finally { tcp.Stop(); }
         }
 }
 }
