@@ -8,8 +8,11 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using ConcurrentMessageQueue;
+using DatabaseLibrary;
 using Daten.Basis.ZeitClient;
+using Logik.Mgmt;
 using Stubs.Zeitserver;
+using Tests.Datenbank;
 using Valnefen.RalvenorCore.WebSocketLibrary;
 using Daten.Basis.IPC;
 using Daten.Basis.IPC.IO;
@@ -175,6 +178,39 @@ namespace Tests.Dienste
                 Assert.Equal("echo:GREC", Encoding.UTF8.GetString(puffer, 0, lesen.Result));
             }
             finally { tcp.Stop(); }
+        }
+
+        [Fact]
+        public void RalvenorClient_liest_Buchungen_und_Ereignisse_und_meldet_ein_Gehen()
+        {
+            string name = "Test" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            using var server = new ZeitserverErsatz(name).Start();
+            using var f = new DatenbankFixture();
+            f.Db.nonquery("CREATE TABLE IF NOT EXISTS personaleinrichtung (EinrichtungID INT PRIMARY KEY, RalvenorServer VARCHAR(255), RalvenorMandantGuid VARCHAR(36))");
+            f.Db.nonquery("INSERT INTO personaleinrichtung (EinrichtungID, RalvenorServer, RalvenorMandantGuid) VALUES (1, '', @g)", new Parameter("g", server.MandantGuid.ToString()));
+            var alt = DbConnection.Current.ReplaceMainConnection(f.Db.Datenbankverbindung);
+            RegistryKonfiguration.Instance.Pipename = name;
+            Guid person = Guid.NewGuid();
+            server.Stempeln(person, GUID.Kommen, new DateTime(2024, 3, 4, 7, 58, 0));
+            server.Stempeln(person, GUID.Pause, new DateTime(2024, 3, 4, 12, 0, 0));
+            try
+            {
+                var lauf = Task.Run(() =>
+                {
+                    using var rc = new RalvenorClient();
+                    rc.Connect();
+                    var ab2 = rc.GetDaten(person, 2);
+                    rc.LoadEvents(EventContext.Unterbrechungen, true);
+                    rc.SendEvent(person, GUID.Gehen, ZeitRecordTyp.Automatisch_AppStart);
+                    return (ab2, rc.RalvenorEvents.Select(e => e.EventGuid).ToList(), rc.GetDaten(person, 0));
+                });
+                Assert.True(lauf.Wait(30000), "Zeitserver-Sitzung hängt");
+                var (ab2, ereignisse, alle) = lauf.Result;
+                Assert.Equal(GUID.Pause, Assert.Single(ab2).EreignissGuid);
+                Assert.Contains(GUID.Kommen, ereignisse);
+                Assert.Equal(new[] { GUID.Kommen, GUID.Pause, GUID.Gehen }, alle.Select(b => b.EreignissGuid));
+            }
+            finally { DbConnection.Current.ReplaceMainConnection(alt); }
         }
 }
 }

@@ -156,9 +156,9 @@ namespace Stubs.Zeitserver
                 }
                 if (cmd == IpcTimeAttendanceCmd.SetTimeRecord)
                 {
-                    var evt = new Protocol_EVT1();
-                    if (!evt.Deserialize(ins.Payload)) { Send_ACK_NACK(NamedPipe_KVP.Status.WrongPayload, ins); return true; }
-                    server.Stempeln(evt.PersonGuid, evt.EventGuid, DateTime.Now);
+                    var tr = new Protocol_TR01();
+                    if (!tr.Deserialize(ins.Payload)) { Send_ACK_NACK(NamedPipe_KVP.Status.WrongPayload, ins); return true; }
+                    server.Stempeln(tr.PersonGuid, tr.EreignisGuid, tr.Zeitstempel);
                     Send_ACK(ins, null);
                     return true;
                 }

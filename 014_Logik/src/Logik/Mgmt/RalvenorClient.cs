@@ -86,8 +86,8 @@ namespace Logik.Mgmt
         public void SendEvent(Guid PersonGuid, Guid EventGuid, ZeitRecordTyp Typ)
         {
             var zc = Verbunden();
-            var evt = new Protocol_EVT1 { EventGuid = EventGuid, PersonGuid = PersonGuid, MandantGuid = zc.MandantGuid, ZeitRecordTyp = Typ, Eingabequelle = Eingabequelle.Remote };
-            if (!zc.Do_Send_ChangeEvent(evt, out KVP status))
+            var buchung = new Protocol_TR01 { Zeitstempel = DateTime.Now, MandantGuid = zc.MandantGuid, PersonGuid = PersonGuid, EreignisGuid = EventGuid, Typ = Typ, Eingabequelle = Eingabequelle.Remote };
+            if (!zc.Do_SetTimeRecordEx(buchung, out KVP status))
                 throw new InvalidOperationException($"Ereignis für {PersonGuid} nicht gemeldet: {status}");
         }
 
