@@ -1,11 +1,21 @@
 using System;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Net.WebSockets;
 using System.Reflection;
+using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using ConcurrentMessageQueue;
+using DatabaseLibrary;
 using Daten.Basis.ZeitClient;
+using Logik.Mgmt;
 using Stubs.Zeitserver;
+using Tests.Datenbank;
+using Valnefen.RalvenorCore.WebSocketLibrary;
 using Daten.Basis.IPC;
+using Daten.Basis.IPC.IO;
 using Daten.Basis.RALVENOR;
 using Xunit;
 
@@ -120,6 +130,87 @@ namespace Tests.Dienste
                 Assert.Equal((kommen.LfdNr, kommen.Zeitstempel, GUID.Kommen, ZeitRecordTyp.Kommen), (tr.LfdNr, tr.Zeitstempel, tr.EreignisGuid, tr.Typ));
             }
             finally { if (lauf.IsCompleted) zc.Disconnect(true); }
+        }
+
+        /// <summary>Kleinster WebSocket-Server (Monos HttpListener kann keine WebSockets): Handschlag, dann die erste Nachricht mit "echo:" davor zurück.</summary>
+        private static Task<string> EchoWebSocketServer(TcpListener Listener) => Task.Run(() =>
+        {
+            using var c = Listener.AcceptTcpClient();
+            var s = c.GetStream();
+            var kopf = "";
+            while (!kopf.EndsWith("\r\n\r\n")) kopf += (char)s.ReadByte();
+            var key = kopf.Split(new[] { "\r\n" }, StringSplitOptions.None).First(z => z.StartsWith("Sec-WebSocket-Key:", StringComparison.OrdinalIgnoreCase)).Substring(18).Trim();
+            var accept = Convert.ToBase64String(System.Security.Cryptography.SHA1.Create().ComputeHash(Encoding.ASCII.GetBytes(key + "258EAFA5-E914-47DA-95CA-C5AB0DC85B11")));
+            var h = Encoding.ASCII.GetBytes($"HTTP/1.1 101 Switching Protocols\r\nUpgrade: websocket\r\nConnection: Upgrade\r\nSec-WebSocket-Accept: {accept}\r\n\r\n");
+            s.Write(h, 0, h.Length);
+            s.ReadByte();
+            int len = s.ReadByte() & 0x7F;
+            var maske = new byte[4];
+            s.Read(maske, 0, 4);
+            var daten = new byte[len];
+            for (int n = 0; n < len; n++) daten[n] = (byte)(s.ReadByte() ^ maske[n % 4]);
+            var text = Encoding.UTF8.GetString(daten);
+            var antwort = Encoding.UTF8.GetBytes("echo:" + text);
+            s.Write(new byte[] { 0x82, (byte)antwort.Length }.Concat(antwort).ToArray(), 0, antwort.Length + 2);
+            s.Flush();
+            Thread.Sleep(500);
+            return text;
+        });
+
+        [Fact]
+        public void WebSocket_Relais_bringt_Pipe_Daten_zum_Server_und_die_Antwort_zurueck()
+        {
+            var tcp = new TcpListener(IPAddress.Loopback, 0);
+            tcp.Start();
+            try
+            {
+                var server = EchoWebSocketServer(tcp);
+                var pp2ws = new ArraySegmentStream();
+                var ws2pp = new ArraySegmentStream();
+                using var client = new RalvenorCore_WebSocket_Client(pp2ws, ws2pp);
+                Assert.True(client.Connect(new Uri($"ws://127.0.0.1:{((IPEndPoint)tcp.LocalEndpoint).Port}/")));
+                client.DoWork();
+                var puffer = new byte[64];
+                var lesen = ws2pp.ReadAsync(puffer, 0, puffer.Length, CancellationToken.None);
+                pp2ws.Write(Encoding.UTF8.GetBytes("GREC"));
+                Assert.True(lesen.Wait(10000), "keine Antwort im Rückweg");
+                Assert.Equal("GREC", server.Result);
+                Assert.Equal("echo:GREC", Encoding.UTF8.GetString(puffer, 0, lesen.Result));
+            }
+            finally { tcp.Stop(); }
+        }
+
+        [Fact]
+        public void RalvenorClient_liest_Buchungen_und_Ereignisse_und_meldet_ein_Gehen()
+        {
+            string name = "Test" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            using var server = new ZeitserverErsatz(name).Start();
+            using var f = new DatenbankFixture();
+            f.Db.nonquery("CREATE TABLE IF NOT EXISTS personaleinrichtung (EinrichtungID INT PRIMARY KEY, RalvenorServer VARCHAR(255), RalvenorMandantGuid VARCHAR(36))");
+            f.Db.nonquery("INSERT INTO personaleinrichtung (EinrichtungID, RalvenorServer, RalvenorMandantGuid) VALUES (1, '', @g)", new Parameter("g", server.MandantGuid.ToString()));
+            var alt = DbConnection.Current.ReplaceMainConnection(f.Db.Datenbankverbindung);
+            RegistryKonfiguration.Instance.Pipename = name;
+            Guid person = Guid.NewGuid();
+            server.Stempeln(person, GUID.Kommen, new DateTime(2024, 3, 4, 7, 58, 0));
+            server.Stempeln(person, GUID.Pause, new DateTime(2024, 3, 4, 12, 0, 0));
+            try
+            {
+                var lauf = Task.Run(() =>
+                {
+                    using var rc = new RalvenorClient();
+                    rc.Connect();
+                    var ab2 = rc.GetDaten(person, 2);
+                    rc.LoadEvents(EventContext.Unterbrechungen, true);
+                    rc.SendEvent(person, GUID.Gehen, ZeitRecordTyp.Automatisch_AppStart);
+                    return (ab2, rc.RalvenorEvents.Select(e => e.EventGuid).ToList(), rc.GetDaten(person, 0));
+                });
+                Assert.True(lauf.Wait(30000), "Zeitserver-Sitzung hängt");
+                var (ab2, ereignisse, alle) = lauf.Result;
+                Assert.Equal(GUID.Pause, Assert.Single(ab2).EreignissGuid);
+                Assert.Contains(GUID.Kommen, ereignisse);
+                Assert.Equal(new[] { GUID.Kommen, GUID.Pause, GUID.Gehen }, alle.Select(b => b.EreignissGuid));
+            }
+            finally { DbConnection.Current.ReplaceMainConnection(alt); }
         }
 }
 }
