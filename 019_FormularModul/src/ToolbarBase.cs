@@ -10,7 +10,7 @@ using DatabaseLibrary;
 using DatabaseLibrary.JSON;
 using DatabaseLibrary.Misc;
 using FormularModul.CRXI_R2;
-using Formularmasken;
+using static FormularModul.Formularmasken;
 using Logik.Basis.Dms;
 using Logik.Basis.Dms.ecoDMS;
 using MapiSupport.SmtpMail;
@@ -33,7 +33,6 @@ using WindowsControlLibrary.Base.Helper;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Interfaces;
 using WindowsControlLibrary.Misc;
-using WindowsControlLibrary.PDFA;
 using IBeleg = WaWi.Belege.Interfaces.IBeleg;
 
 namespace FormularModul

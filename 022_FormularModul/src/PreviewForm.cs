@@ -19,14 +19,10 @@ using CrystalDecisions.CrystalReports.Engine;
 using CrystalDecisions.Shared;
 using WindowsControlLibrary;
 using WindowsControlLibrary.Belege;
-using WindowsControlLibrary.Belege.EM_Clients;
 using WindowsControlLibrary.Benutzerverwaltung;
-using WindowsControlLibrary.Generic;
 using WindowsControlLibrary.Interfaces;
 using WindowsControlLibrary.Mandanten;
-using WindowsControlLibrary.Mandanten.Faxausgangkonto;
 using WindowsControlLibrary.Misc;
-using WindowsControlLibrary.Parameter;
 
 using FormularModul.CRXI_R2;
 using Formularmasken = FormularModul.Formularmasken;

@@ -28,3 +28,16 @@ CREATE TABLE IF NOT EXISTS `formulartor_subrpt` (
   `blobDaten` LONGBLOB,
   PRIMARY KEY (`SubRptID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Steuercodes der Nadel- und Etikettendrucker (CC_Custom): Basissatz, Codepage, Codes (Textzeilen "Name=Wert")
+-- und die Drucker, denen der Satz zugeordnet ist (eine Zeile je Drucker).
+CREATE TABLE IF NOT EXISTS `steuerbefehle` (
+  `CCID` INT NOT NULL AUTO_INCREMENT,
+  `aName` VARCHAR(255),
+  `aBaseCC` VARCHAR(255),
+  `Codepage` INT NOT NULL DEFAULT 0,
+  `tCodes` MEDIUMBLOB,
+  `tBeschreibung` TEXT,
+  `tDruckerzuordnung` TEXT,
+  PRIMARY KEY (`CCID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

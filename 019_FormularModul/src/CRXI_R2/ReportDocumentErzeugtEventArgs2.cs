@@ -1,7 +1,6 @@
 using Daten;
 using Daten.Basis;
 using Daten.Basis.Formulare;
-using Daten.Basis.Mapi;
 using Daten.Wawi;
 using Forms.Basis;
 using Forms.Basis.Formulare;

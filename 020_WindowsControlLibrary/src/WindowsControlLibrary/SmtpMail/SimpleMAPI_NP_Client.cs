@@ -166,7 +166,7 @@ namespace WindowsControlLibrary.SmtpMail
 
 		public bool Logon(string UserProfile, string Password, IntPtr hwnd)
 		{
-			if (Api.Ipc.NamedPipe_KVP.Status.OK != mailClient.Logon(UserProfile, Password))
+			if (Daten.Basis.IPC.NamedPipe_KVP.Status.OK != mailClient.Logon(UserProfile, Password))
 				return false;
 			else
 				return true;
@@ -174,7 +174,7 @@ namespace WindowsControlLibrary.SmtpMail
 
 		public bool Logoff()
 		{
-			if (Api.Ipc.NamedPipe_KVP.Status.OK != mailClient.Logoff())
+			if (Daten.Basis.IPC.NamedPipe_KVP.Status.OK != mailClient.Logoff())
 				return false;
 			else
 				return true;
@@ -182,7 +182,7 @@ namespace WindowsControlLibrary.SmtpMail
 
 		public bool AddRecip(string name, string addr, MAPIBase.RcpType type)
 		{
-			if (Api.Ipc.NamedPipe_KVP.Status.OK != mailClient.AddRecipient(name, addr, type))
+			if (Daten.Basis.IPC.NamedPipe_KVP.Status.OK != mailClient.AddRecipient(name, addr, type))
 				return false;
 			else
 				return true;

@@ -3,9 +3,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
-using DatabaseLibrary.Containers;
 using DatabaseLibrary.JSON;
-using DatabaseLibrary.String;
 using FormularModul;
 using WindowsControlLibrary.Benutzerverwaltung;
 
