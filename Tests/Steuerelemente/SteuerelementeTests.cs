@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.Windows.Forms;
 using WindowsControlLibrary.BaseControls;
 using WindowsControlLibrary.BaseControls.ListViewControl;
+using WindowsControlLibrary.SpecialControls;
 using Xunit;
 
 namespace Tests.Steuerelemente
@@ -68,6 +69,78 @@ namespace Tests.Steuerelemente
                 bu.PerformClick();
                 Assert.Equal(1, clicks);
             }
+        }
+            [Fact]
+        public void FortschrittsfensterMeldetFehlerDerArbeitNachDemSchliessen()
+        {
+            using (var dlg = new Daten.ZephirProgressDialog(null, Daten.ProgressDialogTyp.Marquee, "Test"))
+            {
+                int guiThread = System.Threading.Thread.CurrentThread.ManagedThreadId, arbeitsThread = guiThread;
+                var fehler = Assert.Throws<InvalidOperationException>(() => dlg.Run(() =>
+                {
+                    arbeitsThread = System.Threading.Thread.CurrentThread.ManagedThreadId;
+                    using (var stufe = dlg.UseIncrement(3, "Artikel", "werden importiert"))
+                        stufe.BeginIncrement();
+                    throw new InvalidOperationException("kaputt");
+                }));
+                Assert.Equal("kaputt", fehler.Message);
+                Assert.NotEqual(guiThread, arbeitsThread);
+                Assert.False(dlg.Visible);
+            }
+        }
+
+        [Fact]
+        public void BildfeldVerkleinertZuGrosseBilderImSeitenverhaeltnis()
+        {
+            byte[] Png(int b, int h)
+            {
+                using (var bmp = new System.Drawing.Bitmap(b, h))
+                using (var ms = new System.IO.MemoryStream())
+                {
+                    bmp.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
+                    return ms.ToArray();
+                }
+            }
+            using (var ph = new PictureHolder { Größeändern = true, Maxbreite = 128, Maxhöhe = 152 })
+            {
+                byte[] klein = Png(100, 50);
+                Assert.Same(klein, ph.BildBytes(klein));
+                using (var ms = new System.IO.MemoryStream(ph.BildBytes(Png(400, 200))))
+                using (var bild = System.Drawing.Image.FromStream(ms))
+                    Assert.Equal(new System.Drawing.Size(128, 64), bild.Size);
+            }
+        }
+            [Fact]
+        public void FensterDerSteuerelementeteileOeffnenOhneFehlendeRessource()
+        {
+            // Jedes Fenster und Steuerelement aus 018/021 mit parameterlosem Konstruktor wird angelegt und
+            // angezeigt; ohne angemeldeten Benutzer läuft dabei nur InitializeComponent, das die Ressourcen liest.
+            var teile = new[] { "WindowsControlLibrary.", "Forms.", "SyneLin.", "ZephirFormSplitter." };
+            var fehlend = new System.Collections.Generic.List<string>();
+            int geöffnet = 0;
+            foreach (Type t in typeof(ZephirButton).Assembly.GetTypes())
+            {
+                if (t.IsAbstract || t.ContainsGenericParameters || !typeof(Control).IsAssignableFrom(t) || t.GetConstructor(Type.EmptyTypes) == null
+                    || !System.Linq.Enumerable.Any(teile, n => (t.Namespace + ".").StartsWith(n)))
+                    continue;
+                try
+                {
+                    using (var c = (Control)Activator.CreateInstance(t))
+                    {
+                        if (c is Form f) { f.Show(); f.Close(); }
+                        else using (var träger = new Form()) { träger.Controls.Add(c); träger.Show(); träger.Close(); }
+                        geöffnet++;
+                    }
+                }
+                catch (Exception ex)
+                {
+                    for (Exception e = ex; e != null; e = e.InnerException)
+                        if (e is System.Resources.MissingManifestResourceException || e is System.IO.FileNotFoundException)
+                            fehlend.Add(t.FullName + ": " + e.Message);
+                }
+            }
+            Assert.NotEqual(0, geöffnet);
+            Assert.Empty(fehlend);
         }
     }
 }
