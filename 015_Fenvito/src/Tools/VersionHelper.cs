@@ -10,7 +10,7 @@ namespace Tools {
 
         public static readonly Version NullVersion = new Version(0, 0, 0, 0);
 
-        public static string Format(Version Version, bool MitRevision, char Trennzeichen = '.') {
+        public static string Format(this Version Version, bool MitRevision, char Trennzeichen = '.') {
             if (Version == null)
                 return null;
             var t = Trennzeichen;
@@ -20,14 +20,14 @@ namespace Tools {
         }
 
         /// <summary>Die Version mit der Revision ersetzt (fehlende Stellen werden 0).</summary>
-        public static Version Convert(Version Version, int Revision) {
+        public static Version Convert(this Version Version, int Revision) {
             if (Version == null)
                 return null;
             return new Version(Version.Major, Version.Minor, Math.Max(Version.Build, 0), Revision);
         }
 
         /// <summary>Die Version aus dem Text, oder null wenn er keine ist.</summary>
-        public static Version TryParse(string Text, bool MitRevision) {
+        public static Version TryParse(this string Text, bool MitRevision) {
             if (string.IsNullOrWhiteSpace(Text) || !Version.TryParse(Text.Trim(), out var v))
                 return null;
             return MitRevision ? Convert(v, Math.Max(v.Revision, 0)) : new Version(v.Major, v.Minor, Math.Max(v.Build, 0));

@@ -98,6 +98,29 @@ namespace DatabaseLibrary.JSON
 
         public ZJson Clone() => new ZJson(isoCode, JSON);
 
+        /// <summary>Ersatztext, wenn die Sprache keinen eigenen hat: der Text für alle Sprachen, sonst der erste vorhandene.</summary>
+        public string GetTempString() => GetString(Joker) ?? Values.FirstOrDefault() ?? "";
+
+        /// <summary>
+        /// ID der Zeile der Tabelle, deren mehrsprachiger Text in der Sprache (oder als Text für alle Sprachen)
+        /// gleich dem Text ist; 0, wenn es keine gibt.
+        /// </summary>
+        public static int FindID(DbConnection Db, IsoCode IsoCode, string Tabelle, string IdSpalte, string TextSpalte, string Text)
+        {
+            if (string.IsNullOrEmpty(Text))
+                return 0;
+            using (var dr = Db.getResultReaderEx("SELECT " + IdSpalte + ", " + TextSpalte + " FROM " + Tabelle))
+            {
+                while (dr.Read())
+                {
+                    var z = new ZJson(IsoCode, dr.GetNullsafeString(TextSpalte));
+                    if (z.GetString(IsoCode) == Text || z.GetString(Joker) == Text)
+                        return dr.GetInt32(IdSpalte);
+                }
+            }
+            return 0;
+        }
+
         public override string ToString() => JSON;
 
         /// <summary>Ist der Text ein mehrsprachiges JSON-Objekt?</summary>

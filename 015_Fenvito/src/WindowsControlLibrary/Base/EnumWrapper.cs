@@ -20,13 +20,17 @@ namespace WindowsControlLibrary.Base
 
         public EnumWrapper(int ID, string Bezeichnung) : this(ID, Bezeichnung, true) { }
 
-        public EnumWrapper(int ID, string Bezeichnung, string ToolTip) : this(ID, Bezeichnung, true, ToolTip) { }
+        public EnumWrapper(int ID, string Bezeichnung, string ToolTip) : this(ID, Bezeichnung, true)
+        {
+            this.ToolTip = ToolTip;
+        }
 
-        public EnumWrapper(int ID, string Bezeichnung, bool autoAdd, string ToolTip = null, object Tag = null)
+        /// <param name="GenericName">unübersetzter Name (Schlüssel der Übersetzung); ohne Angabe die Bezeichnung</param>
+        public EnumWrapper(int ID, string Bezeichnung, bool autoAdd, string GenericName = null, object Tag = null)
         {
             this.ID = ID;
             this.Bezeichnung = Bezeichnung;
-            this.ToolTip = ToolTip;
+            this.GenericName = GenericName ?? Bezeichnung;
             this.Tag = Tag;
 
             if (autoAdd)
@@ -44,13 +48,18 @@ namespace WindowsControlLibrary.Base
         /// Kopie eines Wertes als schlichter EnumWrapper (gleiche ID und Bezeichnung), z. B. zum
         /// Vergleich über die ID.
         /// </summary>
-        public EnumWrapper(EnumWrapper Wert) : this(Wert.ID, Wert.Bezeichnung, false, Wert.ToolTip) { }
+        public EnumWrapper(EnumWrapper Wert) : this(Wert.ID, Wert.Bezeichnung, false, Wert.GenericName)
+        {
+            ToolTip = Wert.ToolTip;
+        }
 
         public int ID { get; protected set; }
 
         public string Bezeichnung { get; protected set; }
 
         public string ToolTip { get; protected set; }
+
+        public string GenericName { get; protected set; }
 
         public object Tag { get; set; }
 
@@ -89,6 +98,18 @@ namespace WindowsControlLibrary.Base
             var erg = (EnumWrapper[])Array.CreateInstance(Typ, liste.Count);
             for (int i = 0; i < liste.Count; i++)
                 erg[i] = liste[i];
+            return erg;
+        }
+
+        /// <summary>
+        /// Die Werte mit einer ID unter dem Trennindex, dazu die ersten Anzahl Werte ab dem Trennindex.
+        /// </summary>
+        public static EnumWrapper[] GetValues(Type Typ, int Trennindex, int Anzahl)
+        {
+            var auswahl = GetValues(Typ).Where(w => w.ID < Trennindex + Anzahl).ToList();
+            var erg = (EnumWrapper[])Array.CreateInstance(Typ, auswahl.Count);
+            for (int i = 0; i < auswahl.Count; i++)
+                erg[i] = auswahl[i];
             return erg;
         }
 

@@ -14,5 +14,8 @@ namespace WindowsControlLibrary.Misc
         public ZDictionary(IEqualityComparer<TKey> Vergleich) : base(Vergleich) { }
 
         public ZDictionary(IDictionary<TKey, TValue> Quelle) : base(Quelle) { }
+
+        /// <summary>Fügt den Wert hinzu oder ersetzt den vorhandenen.</summary>
+        public void Add_Update(TKey Schlüssel, TValue Wert) => this[Schlüssel] = Wert;
     }
 }
