@@ -6,7 +6,7 @@ namespace DatabaseLibrary
     /// Eine Zeile einer <see cref="ZephirDataTable"/>. Jede Zuweisung über den Indexer markiert die Zeile
     /// als geändert; <see cref="ZephirDataTable.Update(bool)"/> schreibt sie zurück.
     /// </summary>
-    public class ZephirDataRow : ZephirDataRecord
+    public class ZephirDataRow : DataRecordEx
     {
         internal object[] Werte;
         /// <summary>Werte beim Laden bzw. letzten Speichern (für die WHERE-Bedingung des Updates).</summary>

@@ -13,7 +13,7 @@ namespace DatabaseLibrary
     /// neue, geänderte und gelöschte Zeilen zurück; geschrieben werden nur die Spalten, die aus dieser Tabelle
     /// stammen (keine Hilfsspalten, keine <see cref="SetHilfsfelder"/>).
     /// </summary>
-    public class ZephirDataTable : ZephirDataRecord, IEnumerable
+    public class ZephirDataTable : DataRecordEx, IEnumerable
     {
         private readonly DbConnection dbConn;
         private readonly ColumnDescriptor[] beschreibungen;

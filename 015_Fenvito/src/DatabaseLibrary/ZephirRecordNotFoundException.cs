@@ -7,6 +7,10 @@ namespace DatabaseLibrary
     /// </summary>
     public class ZephirRecordNotFoundException : ApplicationException
     {
+        public ZephirRecordNotFoundException() : base("Der Datensatz wurde in der Datenbank nicht gefunden.")
+        {
+        }
+
         public ZephirRecordNotFoundException(string Message) : base(Message)
         {
         }

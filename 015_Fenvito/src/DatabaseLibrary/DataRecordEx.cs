@@ -6,11 +6,11 @@ using System.IO;
 namespace DatabaseLibrary
 {
     /// <summary>
-    /// Gemeinsame Getter von <see cref="ZephirDataRow"/> und <see cref="ZephirDataTable"/> (dort für die aktuelle Zeile).
+    /// Gemeinsame Getter von <see cref="DataReaderEx"/>, <see cref="ZephirDataRow"/> und <see cref="ZephirDataTable"/> (dort für die aktuelle Zeile).
     /// Ein NULL-Wert wird als <see langword="null"/> gehalten; die typisierten Getter werfen dann eine
     /// <see cref="InvalidCastException"/>, GetNullsafe* liefern den Vorgabewert, GetNullable* <see langword="null"/>.
     /// </summary>
-    public abstract class ZephirDataRecord : IDataRecordEx
+    public abstract class DataRecordEx : IDataRecordEx
     {
         /// <summary>Wert der Spalte in der aktuellen Zeile (<see langword="null"/> bei NULL).</summary>
         protected abstract object Feld(int i);
