@@ -1,0 +1,188 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using DatabaseLibrary;
+using Fenvito.Dal.Schema;
+using WindowsControlLibrary.Benutzerverwaltung;
+using WindowsControlLibrary.Globalization;
+using WindowsControlLibrary.LaufendeNummern;
+using WindowsControlLibrary.Währungen;
+using Xunit;
+
+namespace Tests.Fenvito
+{
+    // Eigener Mandant je Testlauf (Datenbank/Mandant/*.sql) mit dem Datenbankkonto des Anwenders "admin",
+    // wie User es anmeldet (CryptoClass-Name und -Kennwort); danach Datenbank und Konten gelöscht.
+    public sealed class MandantFixture : IDisposable
+    {
+        public readonly string Name = "test_fen_" + Guid.NewGuid().ToString("N").Substring(0, 10);
+        public readonly string Passwort = Guid.NewGuid().ToString("N").Substring(0, 12);
+        private readonly string prüfPasswort = Guid.NewGuid().ToString("N");
+        public readonly DbConnection Prüfung;
+
+        public MandantFixture()
+        {
+            string wurzel = Path.GetDirectoryName(typeof(MandantFixture).Assembly.Location);
+            while (!Directory.Exists(Path.Combine(wurzel, "Datenbank", "Mandant"))) wurzel = Path.GetDirectoryName(wurzel);
+            string schema = "";
+            foreach (var f in Directory.GetFiles(Path.Combine(wurzel, "Datenbank", "Mandant"), "*.sql"))
+                schema += File.ReadAllText(f) + "\n";
+            User.GetCryptedUser(Name, "admin", Passwort, out _, out string kontoName, out string kontoPasswort);
+            Mysql($"CREATE DATABASE `{Name}` CHARACTER SET utf8mb4; USE `{Name}`;\n{schema}\n" +
+                  $"INSERT INTO mandant (aBezeichnung) VALUES ('Testmandant');\n" +
+                  $"INSERT INTO user (aUserName, logins, eTyp) VALUES ('admin', 0, 0);\n" +
+                  $"CREATE USER '{kontoName}'@'%' IDENTIFIED BY '{kontoPasswort}';\n" +
+                  $"GRANT ALL PRIVILEGES ON *.* TO '{kontoName}'@'%' WITH GRANT OPTION;\n" +
+                  $"CREATE USER '{Name}'@'127.0.0.1' IDENTIFIED BY '{prüfPasswort}'; GRANT ALL ON `{Name}`.* TO '{Name}'@'127.0.0.1';");
+            Prüfung = new DbConnection(new DbConnectionRaw(Name, "127.0.0.1", 3306, Name, prüfPasswort));
+        }
+
+        public User Anmelden() => new User(new LogonData(DB_INTERFACE.MySql, "127.0.0.1", Name, 3306, "admin", Passwort));
+
+        public static string Mysql(string sql)
+        {
+            var psi = new ProcessStartInfo("mysql", "--protocol=socket -uroot -N")
+            { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
+            using (var p = Process.Start(psi))
+            {
+                p.StandardInput.Write(sql);
+                p.StandardInput.Close();
+                string aus = p.StandardOutput.ReadToEnd(), fehler = p.StandardError.ReadToEnd();
+                p.WaitForExit();
+                if (p.ExitCode != 0) throw new InvalidOperationException("mysql: " + fehler);
+                return aus;
+            }
+        }
+
+        public void Dispose()
+        {
+            User.Current?.LogoutEx(false);
+            Prüfung.Close();
+            // alle Konten dieses Mandanten: CryptoClass-Namen aus "<Anwender>@<Mandant>"
+            string konten = "";
+            foreach (string u in new[] { "admin", "tester", "tester2" })
+                konten += $"DROP USER IF EXISTS '{CryptoClass.Crypt(u + "@" + Name)}'@'%';\n";
+            Mysql($"DROP DATABASE IF EXISTS `{Name}`; DROP USER IF EXISTS '{Name}'@'127.0.0.1';\n" + konten);
+        }
+    }
+
+    // Anmeldung, Benutzerverwaltung, Übersetzung, laufende Nummern und Stammdaten auf MariaDB (hinter der Anmeldung)
+    public class FenvitoTests : IClassFixture<MandantFixture>
+    {
+        private readonly MandantFixture m;
+
+        public FenvitoTests(MandantFixture f) => m = f;
+
+        [Fact]
+        public void AnmeldungUndAbmeldungMitVerbindungseintrag()
+        {
+            User u = m.Anmelden();
+            try
+            {
+                Assert.Same(u, User.Current);
+                Assert.Equal(1L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM dbverbindungen WHERE UserID=? AND dateLogout IS NULL", new Parameter("id", u.ID))));
+                Assert.Equal("1", m.Prüfung.gettext("SELECT bEingeloggt FROM user WHERE UserID=?", new Parameter("id", u.ID)));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+            Assert.Null(User.Current);
+            Assert.Equal(0L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM dbverbindungen WHERE UserID=? AND dateLogout IS NULL", new Parameter("id", u.ID))));
+            Assert.Equal("0", m.Prüfung.gettext("SELECT bEingeloggt FROM user WHERE UserID=?", new Parameter("id", u.ID)));
+        }
+
+        [Fact]
+        public void BenutzerAnlegenUmbenennenLoeschenMitDatenbankkonto()
+        {
+            User admin = m.Anmelden();
+            try
+            {
+                var neu = new User();
+                Assert.True(neu.Set_User_Password("tester", "geheim1"));
+                Assert.True(neu.Save());
+                Assert.Equal(1L, Konten("tester"));
+                Assert.Equal(neu.ID, Convert.ToInt32(m.Prüfung.getScalar("SELECT UserID FROM user WHERE aUserName='tester'")));
+
+                Assert.True(neu.Set_User_Password("tester2", "geheim2"));
+                Assert.Equal(0L, Konten("tester"));
+                Assert.Equal(1L, Konten("tester2"));
+                Assert.Equal("tester2", m.Prüfung.gettext("SELECT aUserName FROM user WHERE UserID=?", new Parameter("id", neu.ID)));
+
+                neu.Delete();
+                Assert.Equal(0L, Konten("tester2"));
+                Assert.Null(m.Prüfung.gettext("SELECT aUserName FROM user WHERE UserID=?", new Parameter("id", neu.ID)));
+            }
+            finally
+            {
+                admin.LogoutEx(true);
+            }
+        }
+
+        private long Konten(string anwender) =>
+            long.Parse(MandantFixture.Mysql($"SELECT COUNT(*) FROM mysql.user WHERE User='{CryptoClass.Crypt(anwender + "@" + m.Name)}' AND Host='%';").Trim());
+
+        [Fact]
+        public void UebersetzungInDerSpracheDesAnwendersSonstDerSchluessel()
+        {
+            User admin = m.Anmelden();
+            try
+            {
+                m.Prüfung.nonquery("INSERT INTO sprache (glSprachID, aSprache, ISO639_2B) VALUES (2, 'Englisch', 'eng')");
+                int mandSprache = m.Prüfung.InsertValues_ID("mandantensprache", new Parameter("SprachID", 2), new Parameter("aCultureName", "en-GB"));
+                int schlüssel = m.Prüfung.InsertValues_ID("stringkey", new Parameter("aKey", Sprachtools.KeyKonvertieren_V3("Kunde", Domain.Frei)));
+                m.Prüfung.InsertValues("sprachstring", new Parameter("StringKeyID", schlüssel), new Parameter("MandantenspracheID", mandSprache), new Parameter("aText", "Customer"));
+
+                admin.ReloadSprache(mandSprache);
+                Assert.Equal("Customer", Sprachtools.Translate("Kunde"));
+                Assert.Equal("Lieferant 7", Sprachtools.Translate("Lieferant {0}", 7));
+            }
+            finally
+            {
+                admin.LogoutEx(true);
+            }
+            Assert.Equal("Kunde", Sprachtools.Translate("Kunde"));
+        }
+
+        [Fact]
+        public void LaufendeNummerZweimalOhneLueckeUndWiederholung()
+        {
+            User admin = m.Anmelden();
+            try
+            {
+                m.Prüfung.nonquery("INSERT INTO laufendenummern (aBez, aWert) VALUES ('TestNr', '100')");
+                string erste = Laufnummer.GetLaufendeNummer("TestNr", Tables.Bank, Tables.Bank.aBLZ);
+                m.Prüfung.InsertValues("bank", new Parameter("aBLZ", erste));
+                string zweite = Laufnummer.GetLaufendeNummer("TestNr", Tables.Bank, Tables.Bank.aBLZ);
+                Assert.Equal("100", erste);
+                Assert.Equal("101", zweite);
+            }
+            finally
+            {
+                admin.LogoutEx(true);
+            }
+        }
+
+        [Fact]
+        public void WaehrungGespeichertGeaendertGelesenMitVerlauf()
+        {
+            User admin = m.Anmelden();
+            try
+            {
+                var w = new Währung(admin) { Kurzbez = "NOK", Bezeichnung = "Krone", WKZ = "NOK" };
+                w.Save();
+                w.Bezeichnung = "Norwegische Krone";
+                w.Save();
+                Währung.CacheDataFromDB_Währung = true;
+                Währung gelesen = Währung.GetByID(w.ID);
+                Assert.Equal("Norwegische Krone", gelesen.Bezeichnung);
+                Assert.Equal("NOK", gelesen.Kurzbez);
+                Assert.True(Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM history WHERE DatensatzID=?", new Parameter("id", w.ID))) >= 1);
+            }
+            finally
+            {
+                admin.LogoutEx(true);
+            }
+        }
+    }
+}
