@@ -1,0 +1,10 @@
+namespace WindowsControlLibrary.BaseControls
+{
+	/// <summary>Das Tastaturereignis des Rasters, aus dem ein Ereignis weitergereicht wird.</summary>
+	public enum OriginalKeyEvent
+	{
+		Preview,
+		Pressed,
+		Up
+	}
+}
