@@ -35,7 +35,7 @@ namespace Daten.Services
         /// <summary>
         /// The service type ID is the row key.
         /// </summary>
-        int IDatenbankZeile.ID { get { return ZephirServiceTyp.ID; } }
+        int IDatabaseRow.ID { get { return ZephirServiceTyp.ID; } }
         public bool IsNew { get; private set; }
         /// <summary>
         /// True when PcIdentifier matches one of the MAC addresses reported for this machine.

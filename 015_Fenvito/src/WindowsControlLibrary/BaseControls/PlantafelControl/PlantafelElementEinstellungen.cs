@@ -47,7 +47,7 @@ public class PlantafelElementEinstellungen : IDatensatz, IDatenbankZeile
     public bool Modified { get; private set; }
     bool IDatensatz.IsNew => false;
 
-    int IDatenbankZeile.ID => throw new NotSupportedException();
+    int IDatabaseRow.ID => throw new NotSupportedException();
 
     /// <summary>
     /// A new brush is created on every access, so the caller owns it and must dispose it.
