@@ -360,3 +360,21 @@ CREATE TABLE IF NOT EXISTS `belegnummern_pool` (
   `DateAusgang` DATETIME,
   PRIMARY KEY (`ID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `perflog` (
+  `PerflogID` INT NOT NULL AUTO_INCREMENT,
+  `UserID` INT,
+  `eGroup` VARCHAR(255),
+  `dateZeitstempel` DATETIME,
+  `Milliseconds` INT,
+  `aText` TEXT,
+  `aSpare1` VARCHAR(255),
+  `aSpare2` VARCHAR(255),
+  PRIMARY KEY (`PerflogID`)
+);
+
+CREATE TABLE IF NOT EXISTS `farbtabelle` (
+  `FarbID` INT NOT NULL AUTO_INCREMENT,
+  `ProfileID` INT,
+  PRIMARY KEY (`FarbID`)
+);

@@ -95,9 +95,9 @@ namespace DatabaseLibrary
         }
 
         /// <summary>Liste als SQL-Tupel, z.B. (1,2,3).</summary>
-        public static string Tuple2String<T>(IEnumerable<T> Werte) => "(" + string.Join(",", Werte.Select(w => ValueToDBValue(w))) + ")";
+        public static string Tuple2String<T>(this IEnumerable<T> Werte) => "(" + string.Join(",", Werte.Select(w => ValueToDBValue(w))) + ")";
 
-        public static string Tuple2String(IEnumerable Werte) => Tuple2String(Werte.Cast<object>());
+        public static string Tuple2String(this IEnumerable Werte) => Tuple2String(Werte.Cast<object>());
 
         /// <summary>Liste in Tupel zu höchstens <paramref name="Größe"/> Werten aufgeteilt.</summary>
         public static IEnumerable<string> Tuple2String<T>(IEnumerable<T> Werte, int Größe)

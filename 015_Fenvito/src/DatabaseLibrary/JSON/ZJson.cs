@@ -98,6 +98,9 @@ namespace DatabaseLibrary.JSON
 
         public ZJson Clone() => new ZJson(isoCode, JSON);
 
+        /// <summary>Entfernt alle Texte.</summary>
+        public void Clear() => JSON = null;
+
         /// <summary>Ersatztext, wenn die Sprache keinen eigenen hat: der Text für alle Sprachen, sonst der erste vorhandene.</summary>
         public string GetTempString() => GetString(Joker) ?? Values.FirstOrDefault() ?? "";
 

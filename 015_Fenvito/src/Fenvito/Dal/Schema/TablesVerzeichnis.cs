@@ -92,6 +92,8 @@ namespace Fenvito.Dal.Schema
         public static readonly VerladungTable Verladung = new VerladungTable(null);
         public static readonly VertreterTable Vertreter = new VertreterTable(null);
         public static readonly WaehrungTable Waehrung = new WaehrungTable(null);
+        public static readonly PerflogTable Perflog = new PerflogTable(null);
+        public static readonly FibuparameterTable Fibuparameter = new FibuparameterTable(null);
         public static readonly WaehrunghistoryzuordnungTable Waehrunghistoryzuordnung = new WaehrunghistoryzuordnungTable(null);
         public static readonly ZahlungsbedingungenTable Zahlungsbedingungen = new ZahlungsbedingungenTable(null);
     }

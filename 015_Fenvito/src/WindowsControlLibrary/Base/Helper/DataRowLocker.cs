@@ -319,7 +319,7 @@ namespace WindowsControlLibrary.Base.Helper
         /// throws. Pass false to raise the version in memory and let a later commit or
         /// LeaveEditmode store it.
         /// </summary>
-        public void Modify(bool CommitChanges)
+        public void Modify(bool CommitChanges = true)
         {
             if (!this.editiermodus && !this.tempEditiermodus)
             {
