@@ -1,0 +1,110 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using DatabaseLibrary;
+using Daten;
+using UpdateLibrary;
+using WindowsControlLibrary.Mandanten;
+using Xunit;
+
+namespace Tests.Aktualisierung
+{
+    // Datenbank-Aktualisierung (024): Skript-Generator und Strukturvergleich Referenz -> Mandant.
+    // Jeder Test arbeitet in eigenen Datenbanken (upd_<lauf>_...), die er am Ende löscht.
+    public class AktualisierungTests
+    {
+        static readonly string Lauf = "upd_" + Guid.NewGuid().ToString("N").Substring(0, 8);
+        static readonly string Passwort = Guid.NewGuid().ToString("N");
+
+        // Datenbanken und Konto legt root über den Socket an (wie Tests/Datenbank/DatenbankFixture)
+        static void Mysql(string sql)
+        {
+            var psi = new System.Diagnostics.ProcessStartInfo("mysql", "--protocol=socket -uroot")
+            { RedirectStandardInput = true, RedirectStandardError = true, UseShellExecute = false };
+            using (var p = System.Diagnostics.Process.Start(psi))
+            {
+                p.StandardInput.Write(sql);
+                p.StandardInput.Close();
+                string fehler = p.StandardError.ReadToEnd();
+                p.WaitForExit();
+                if (p.ExitCode != 0) throw new InvalidOperationException("mysql: " + fehler);
+            }
+        }
+
+        static DbConnection NeueDatenbank(string Name, params string[] Sql)
+        {
+            Mysql($"CREATE DATABASE `{Name}`; CREATE USER IF NOT EXISTS '{Lauf}'@'127.0.0.1' IDENTIFIED BY '{Passwort}'; " +
+                  $"GRANT ALL ON `{Name}`.* TO '{Lauf}'@'127.0.0.1';");
+            var dbc = new DbConnection(new DbConnectionRaw(Name, "127.0.0.1", 3306, Lauf, Passwort));
+            foreach (var s in Sql)
+                dbc.nonquery(s);
+            return dbc;
+        }
+
+        static void Lösche(params string[] Namen)
+        {
+            foreach (var n in Namen)
+                Mysql($"DROP DATABASE IF EXISTS `{n}`;");
+            Mysql($"DROP USER IF EXISTS '{Lauf}'@'127.0.0.1';");
+        }
+
+        [Fact]
+        public void SkriptMitVariablenBisExitScript()
+        {
+            string db = Lauf + "_gen";
+            var skript = Path.GetTempFileName();
+            try
+            {
+                var dbc = NeueDatenbank(db);
+                File.WriteAllText(skript,
+                    "$VAR_ON$\r\n" +
+                    "CREATE TABLE $TABELLE$ (ID INT NOT NULL PRIMARY KEY, aName VARCHAR(20));\r\n" +
+                    "INSERT INTO $TABELLE$ VALUES (1, '$NAME$');\r\n" +
+                    "$VAR_OFF$\r\n" +
+                    "$EXIT_SCRIPT$;\r\n" +
+                    "INSERT INTO t1 VALUES (2, 'zwei');\r\n");
+
+                var sl = new SortedList<string, string> { { "$TABELLE$", "t1" }, { "$NAME$", "eins" } };
+                int ergebnis = new Generator(dbc).Start_Update(sl, new string[0], new[] { skript });
+
+                Assert.Equal(1, ergebnis); // $EXIT_SCRIPT$ beendet das Skript
+                Assert.Equal("eins", dbc.gettext("SELECT aName FROM t1 WHERE ID=1"));
+                Assert.Equal("1", dbc.gettext("SELECT COUNT(*) FROM t1"));
+            }
+            finally
+            {
+                File.Delete(skript);
+                Lösche(db);
+            }
+        }
+
+        [Fact]
+        public void NeueSpalteDerReferenzKommtInDenMandanten()
+        {
+            string refDb = Lauf + "_ref", mandDb = Lauf + "_mand";
+            try
+            {
+                var referenz = NeueDatenbank(refDb,
+                    "CREATE TABLE mandant (MandantID INT NOT NULL PRIMARY KEY, aZephirVersion VARCHAR(20)) ENGINE=InnoDB",
+                    "INSERT INTO mandant VALUES (1, '1.0.1')",
+                    "CREATE TABLE artikel (ArtikelID INT NOT NULL AUTO_INCREMENT PRIMARY KEY, aName VARCHAR(40), fpPreis DECIMAL(12,2)) ENGINE=InnoDB");
+                var mandant = NeueDatenbank(mandDb,
+                    "CREATE TABLE mandant (MandantID INT NOT NULL PRIMARY KEY, aZephirVersion VARCHAR(20)) ENGINE=InnoDB",
+                    "INSERT INTO mandant VALUES (1, '1.0.0')",
+                    "CREATE TABLE artikel (ArtikelID INT NOT NULL AUTO_INCREMENT PRIMARY KEY, aName VARCHAR(40)) ENGINE=InnoDB",
+                    "INSERT INTO artikel (aName) VALUES ('Schraube')");
+
+                var paar = new DatenbankPaar(referenz, mandant, null, new Version(1, 0, 1), false, false, false, false, false);
+                Assert.False(paar.TabulaRasa(ProgressDialogNone.Instanz, true));
+                paar.TueUpdateDatenbank(ProgressDialogNone.Instanz);
+
+                Assert.Equal("1", mandant.gettext("SELECT COUNT(*) FROM information_schema.COLUMNS WHERE TABLE_SCHEMA='" + mandDb + "' AND TABLE_NAME='artikel' AND COLUMN_NAME='fpPreis'"));
+                Assert.Equal("Schraube", mandant.gettext("SELECT aName FROM artikel"));
+            }
+            finally
+            {
+                Lösche(refDb, mandDb);
+            }
+        }
+    }
+}
