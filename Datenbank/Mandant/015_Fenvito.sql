@@ -378,3 +378,11 @@ CREATE TABLE IF NOT EXISTS `farbtabelle` (
   `ProfileID` INT,
   PRIMARY KEY (`FarbID`)
 );
+
+CREATE TABLE IF NOT EXISTS `tablechanged` (
+  `TableName` VARCHAR(64) NOT NULL,
+  `UserID` INT,
+  `nVersion` INT NOT NULL DEFAULT 0,
+  `datetimeChanged` DATETIME,
+  PRIMARY KEY (`TableName`)
+);

@@ -33,6 +33,8 @@ namespace DatabaseLibrary
             if (Parameter != null) liste.AddRange(Parameter);
         }
 
+        public void AddRange(params Parameter[] Parameter) => AddRange((IEnumerable<Parameter>)Parameter);
+
         public void Clear() => liste.Clear();
 
         public Parameter[] ToArray() => liste.ToArray();

@@ -1052,7 +1052,7 @@ namespace WindowsControlLibrary.SpecialControls.Einheiten
                 History.Save();
                 bezeichnung_old = bezeichnung;
             }
-            catch (DatabaseLibrary.Base.ZephirDuplicateEntryException dex)
+            catch (DatabaseLibrary.ZephirDuplicateEntryException dex)
             {
 
                 conn.Rollback();
