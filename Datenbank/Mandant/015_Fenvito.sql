@@ -27,12 +27,12 @@ CREATE TABLE IF NOT EXISTS `user` (
   `CurrentPort` INT,
   `bEingeloggt` TINYINT(1) NOT NULL DEFAULT 0,
   `dateEingeloggt` DATETIME,
-  `Rechte_UsrGrpMnd` BLOB,
-  `MenuVersID` INT,
+  `Rechte_UsrGrpMnd` INT NOT NULL DEFAULT 0,
+  `MenuVersID` INT NOT NULL DEFAULT 0,
   `MenuBitArray` BLOB,
   `blobRollenRechte` LONGBLOB,
-  `logins` INT,
-  `eTyp` INT,
+  `logins` INT NOT NULL DEFAULT 0,
+  `eTyp` INT NOT NULL DEFAULT 1,
   `aSMTP_User` VARCHAR(255),
   `blobSMTP_Password` LONGBLOB,
   `eEmailBilder` INT,
@@ -56,7 +56,7 @@ CREATE TABLE IF NOT EXISTS `bereiche` (
   `lft` VARCHAR(255),
   `rgt` VARCHAR(255),
   `root` VARCHAR(255),
-  `VersionHash` VARCHAR(64),
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
   `LeiterID` INT,
   `WerkbereichID` INT,
   `bDefault` TINYINT(1) NOT NULL DEFAULT 0,
@@ -94,7 +94,7 @@ CREATE TABLE IF NOT EXISTS `user_gruppen` (
 
 CREATE TABLE IF NOT EXISTS `menuliste` (
   `MenuVersID` INT NOT NULL AUTO_INCREMENT,
-  `Liste` VARCHAR(255),
+  `Liste` MEDIUMTEXT,
   PRIMARY KEY (`MenuVersID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
@@ -182,7 +182,7 @@ CREATE TABLE IF NOT EXISTS `land` (
   `LandArtID` INT,
   `LandRegionID` INT,
   `BundeslandBezeichnungID` INT,
-  `VersionHash` VARCHAR(64),
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
   `blobFlagge` LONGBLOB,
   `aIntrastatKrzZeichen` VARCHAR(255),
   `Druckflags` VARCHAR(255),
@@ -191,8 +191,9 @@ CREATE TABLE IF NOT EXISTS `land` (
   `aLandnameFRE` VARCHAR(255),
   `csvLangTags` VARCHAR(255),
   `aISO3166_A3` VARCHAR(255),
-  `SwGuid` INT,
-  `SwTimestamp` VARCHAR(255),
+  `SwGuid` BINARY(16),
+  `SwTimestamp` DATETIME(3),
+  `SwJson` MEDIUMTEXT,
   PRIMARY KEY (`LandID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
@@ -235,7 +236,7 @@ CREATE TABLE IF NOT EXISTS `bank` (
   `BBFlag` VARCHAR(255),
   `Status` VARCHAR(255),
   `YearQrt` VARCHAR(255),
-  `VersionHash` VARCHAR(64),
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
   `aNeueBLZ` VARCHAR(255),
   PRIMARY KEY (`BankID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
@@ -257,7 +258,7 @@ CREATE TABLE IF NOT EXISTS `textmodul` (
   `ACODE` VARCHAR(255),
   `ABEZEICHNUNG` VARCHAR(255),
   `TexteID` INT,
-  `VersionHash` VARCHAR(64),
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
   PRIMARY KEY (`GLTEXTMODULID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
@@ -266,15 +267,33 @@ CREATE TABLE IF NOT EXISTS `mandant` (
   `aFirm1` VARCHAR(255),
   `aFirm2` VARCHAR(255),
   `aFirmenkurzbez` VARCHAR(255),
+  `bFirmenKurzbezAnzeigen` TINYINT(1) NOT NULL DEFAULT 0,
   `AnschriftID` INT,
+  `BankVerbindungenID` INT,
+  `KredID` INT,
   `aVorwahl` VARCHAR(50),
   `aTelefon` VARCHAR(100),
   `aFax` VARCHAR(100),
-  `aEmail` VARCHAR(255),
+  `aEMail` VARCHAR(255),
   `aWeb` VARCHAR(255),
+  `aNotizen` TEXT,
+  `aVorstand1` VARCHAR(255),
+  `aVorstand2` VARCHAR(255),
   `aSteuerNr` VARCHAR(100),
+  `eSteuerNrArt` INT NOT NULL DEFAULT 0,
   `aUmstID` VARCHAR(100),
+  `eUStIDArt` INT NOT NULL DEFAULT 0,
+  `aWirtschaftsID` VARCHAR(100),
+  `Wirtschaftstaetigkeit` INT,
+  `aEORI` VARCHAR(100),
+  `aGlaeubigerID` VARCHAR(100),
   `aHandelsregister` VARCHAR(255),
+  `aTransportversicherung` VARCHAR(255),
+  `eSteuerregelung` INT NOT NULL DEFAULT 0,
+  `eSteuerzahlerTyp` INT NOT NULL DEFAULT 0,
+  `bQStGewinnBefreit` TINYINT(1) NOT NULL DEFAULT 0,
+  `bQStGwStBefreit` TINYINT(1) NOT NULL DEFAULT 0,
+  `bQStMwStBefreit` TINYINT(1) NOT NULL DEFAULT 0,
   `aStrasse` VARCHAR(255),
   `aPLZ` VARCHAR(20),
   `aOrt` VARCHAR(255),
@@ -282,6 +301,33 @@ CREATE TABLE IF NOT EXISTS `mandant` (
   `SprachID` INT,
   `WaehrungID` INT,
   `FinanzamtID` INT,
+  `BUFA_Nr` INT NOT NULL DEFAULT -1,
+  `KonfiguratorID` INT,
+  `Einrichtungsstatus` INT NOT NULL DEFAULT 0,
+  `aSMTP_Server` VARCHAR(255),
+  `SMTP_Port` INT NOT NULL DEFAULT 0,
+  `SMTP_Auth` INT NOT NULL DEFAULT 0,
+  `aClientIDBasket` BLOB,
+  `aEmailBasket` BLOB,
+  `aGatekeeperIDBasket` BLOB,
+  `aPasswortBasket` BLOB,
+  `bShopwareAktiv` TINYINT(1) NOT NULL DEFAULT 0,
+  `eShopwareVersion` INT NOT NULL DEFAULT 0,
+  `aShopwareHost` VARCHAR(255),
+  `ShopwarePort` INT,
+  `aShopwareUri` VARCHAR(255),
+  `aShopwareBenutzer` VARCHAR(255),
+  `aShopwarePasswort` VARCHAR(255),
+  `aShopwareAccessKey` VARCHAR(255),
+  `aShopwareClientID` VARCHAR(255),
+  `aShopwareClientSecret` VARCHAR(255),
+  `fpShopwareImportIntervallMinuten` DECIMAL(15,4) NOT NULL DEFAULT 0,
+  `fpShopwareZeitabweichungSekunden` DECIMAL(15,4) NOT NULL DEFAULT 0,
+  `dateShopwareErstelldatumBestellung` DATETIME,
+  `fpEnergieTarif` DECIMAL(15,4) NOT NULL DEFAULT 0,
+  `timeOfflineBegin` DATETIME NOT NULL DEFAULT '2000-01-01 00:00:00',
+  `timeOfflineEnd` DATETIME NOT NULL DEFAULT '2000-01-01 00:00:00',
+  `blBild` MEDIUMBLOB,
   `bSperre` TINYINT(1) NOT NULL DEFAULT 0,
   `aZephirVersion` VARCHAR(50),
   PRIMARY KEY (`MandID`)
@@ -291,8 +337,10 @@ CREATE TABLE IF NOT EXISTS `mandantensprache` (
   `MandantenspracheID` INT NOT NULL AUTO_INCREMENT,
   `SprachID` INT,
   `aCultureName` VARCHAR(20),
+  `ISO639_2B` VARCHAR(3),
   `aBezeichnung` TEXT,
   `Version` INT NOT NULL DEFAULT 0,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
   PRIMARY KEY (`MandantenspracheID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
@@ -314,9 +362,48 @@ CREATE TABLE IF NOT EXISTS `profiles` (
   `ProfileID` INT NOT NULL AUTO_INCREMENT,
   `UserID` INT,
   `aName` VARCHAR(255),
+  `aBezeichnung` TEXT,
+  `aBeschreibung` TEXT,
   `bDefault` TINYINT(1) NOT NULL DEFAULT 0,
   `bProtected` TINYINT(1) NOT NULL DEFAULT 0,
   `MandSprachID` INT,
+  `HintergrundFarbe` INT NOT NULL DEFAULT 0,
+  `BildID` INT,
+  `LogoTransparenz` TINYINT UNSIGNED NOT NULL DEFAULT 70,
+  `aAllgText` TEXT,
+  `SearchDelay` INT NOT NULL DEFAULT 1000,
+  `eTaskgroesse` INT NOT NULL DEFAULT 0,
+  `ExportPfadERechnung` VARCHAR(255),
+  `aEmailSignatur` TEXT,
+  `bRechtschrKommunikation` TINYINT(1) NOT NULL DEFAULT 0,
+  `bRechtschrBeschreibungen` TINYINT(1) NOT NULL DEFAULT 0,
+  `bOFML` TINYINT(1) NOT NULL DEFAULT 0,
+  `PConBasketEmail` BLOB,
+  `PConBasketPasswort` BLOB,
+  `PConBasketClientID` BLOB,
+  `PConBasketGatekeeperID` BLOB,
+  `PConBasketSessionID` VARCHAR(255),
+  `PConBasketServiceURL` VARCHAR(255),
+  `KonfiguratorID` INT,
+  `bWebshop` TINYINT(1) NOT NULL DEFAULT 0,
+  `aShopwareClientID` VARCHAR(255),
+  `aShopwareClientSecret` VARCHAR(255),
+  `aShopwareBenutzer` VARCHAR(255),
+  `aShopwarePasswort` VARCHAR(255),
+  `aPcIdHash` VARCHAR(255),
+  `aTSP` VARCHAR(255),
+  `aTapiExternModifizierer` VARCHAR(255),
+  `bEnableTapiPopup` TINYINT(1) NOT NULL DEFAULT 1,
+  `bAutoDocking` TINYINT(1) NOT NULL DEFAULT 0,
+  `DockSeiteID` INT NOT NULL DEFAULT 3,
+  `DockAbstand` INT NOT NULL DEFAULT 5,
+  `bEmailanhangAutomatik` TINYINT(1) NOT NULL DEFAULT 0,
+  `ScannerID` INT,
+  `eNotificationLocation` INT,
+  `bArAuswahlDialogErweitert` TINYINT(1) NOT NULL DEFAULT 0,
+  `dateCreated` DATETIME,
+  `dateModified` DATETIME,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
   PRIMARY KEY (`ProfileID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
@@ -386,3 +473,25 @@ CREATE TABLE IF NOT EXISTS `tablechanged` (
   `datetimeChanged` DATETIME,
   PRIMARY KEY (`TableName`)
 );
+
+CREATE TABLE IF NOT EXISTS `anschrift` (
+  `AnschriftID` INT NOT NULL AUTO_INCREMENT,
+  `BundeslandID` INT,
+  `LandID` INT,
+  `aBundesland` VARCHAR(255),
+  `aOrt` VARCHAR(255),
+  `aPLZ` VARCHAR(255),
+  `aPostfach` VARCHAR(255),
+  `aStrasse` VARCHAR(255),
+  `SwGuid` BINARY(16),
+  `SwTimestamp` DATETIME(3),
+  `SwJson` MEDIUMTEXT,
+  PRIMARY KEY (`AnschriftID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Grunddaten eines leeren Mandanten: die eine Mandantenzeile mit ihrer Anschrift (Land Deutschland) und der Mandantensprache Deutsch
+INSERT IGNORE INTO `sprache` (`glSprachID`, `aSprache`, `ISO639_2B`) VALUES (1, 'Deutsch', 'ger');
+INSERT IGNORE INTO `mandantensprache` (`MandantenspracheID`, `SprachID`, `aCultureName`, `ISO639_2B`) VALUES (1, 1, 'de-DE', 'ger');
+INSERT IGNORE INTO `land` (`LandID`, `SprachID`, `aLandname`, `aVorwahl`, `aKrzZeichen`, `aIntrastatKrzZeichen`, `aISO3166_A3`) VALUES (1, 1, 'Deutschland', '+49', 'D', 'DE', 'DEU');
+INSERT IGNORE INTO `anschrift` (`AnschriftID`, `LandID`) VALUES (1, 1);
+INSERT IGNORE INTO `mandant` (`MandID`, `aFirm1`, `SprachID`, `AnschriftID`) VALUES (1, 'Mandant', 1, 1);

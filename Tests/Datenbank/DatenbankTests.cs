@@ -30,7 +30,7 @@ namespace Tests.Datenbank
                 Assert.Equal("", rd.GetNullsafeString("aBezeichnung"));
                 Assert.Equal("-", rd.GetNullsafeString("aBezeichnung", "-"));
                 Assert.Equal(1.25m, rd.GetNullsafeDecimal("fpKurs"));
-                Assert.Throws<InvalidCastException>(() => rd.GetString("aBezeichnung"));
+                Assert.Null(rd.GetString("aBezeichnung"));
                 Assert.False(rd.Read());
             }
             using (var rd = db.getResultReaderEx("SELECT NULL AS n, 7 AS s"))
@@ -136,7 +136,7 @@ namespace Tests.Datenbank
             Assert.Equal(1.5m, zdt.GetDecimal("fpKurs"));
             Assert.Null(zdt["aBezeichnung"]);
             Assert.Equal("-", zdt.GetNullsafeString("aBezeichnung", "-"));
-            Assert.Throws<InvalidCastException>(() => zdt.GetString("aBezeichnung"));
+            Assert.Null(zdt.GetString("aBezeichnung"));
             Assert.Null(zdt["object"]);
         }
     }

@@ -8,7 +8,7 @@ namespace DatabaseLibrary
     /// <summary>
     /// Gemeinsame Getter von <see cref="DataReaderEx"/>, <see cref="ZephirDataRow"/> und <see cref="ZephirDataTable"/> (dort für die aktuelle Zeile).
     /// Ein NULL-Wert wird als <see langword="null"/> gehalten; die typisierten Getter werfen dann eine
-    /// <see cref="InvalidCastException"/>, GetNullsafe* liefern den Vorgabewert, GetNullable* <see langword="null"/>.
+    /// <see cref="InvalidCastException"/> (GetString liefert <see langword="null"/>), GetNullsafe* liefern den Vorgabewert, GetNullable* <see langword="null"/>.
     /// </summary>
     public abstract class DataRecordEx : IDataRecordEx
     {
@@ -73,9 +73,11 @@ namespace DatabaseLibrary
         public double GetDouble(int i) => Convert.ToDouble(Wert(i), CultureInfo.InvariantCulture);
         public decimal GetDecimal(int i) => Convert.ToDecimal(Wert(i), CultureInfo.InvariantCulture);
         public DateTime GetDateTime(int i) => Convert.ToDateTime(Wert(i), CultureInfo.InvariantCulture);
+        /// <summary>Text der Spalte; bei NULL <see langword="null"/> (neue Zeilen einer <see cref="ZephirDataTable"/> sind leer, und ihre Aufrufer vergleichen den Text).</summary>
         public string GetString(int i)
         {
-            object v = Wert(i);
+            object v = Feld(i);
+            if (v == null || v is DBNull) return null;
             return v is byte[] b ? System.Text.Encoding.UTF8.GetString(b) : Convert.ToString(v, CultureInfo.InvariantCulture);
         }
         public IDataReader GetData(int i) => throw new NotSupportedException();

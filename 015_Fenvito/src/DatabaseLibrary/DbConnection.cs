@@ -118,9 +118,9 @@ namespace DatabaseLibrary
             => Raw.getSingleColumn_Raw(Sql, Parameter).Cast<object>().Where(o => !(o is DBNull)).Select(o => Convert.ToInt32(o)).ToList();
         public IList getSingleRow_Raw(string Sql, params Parameter[] Parameter) => Raw.getSingleRow_Raw(Sql, Parameter);
 
-        /// <summary>Alle Spalten der ersten Zeile als Text (NULL wird ""); leer, wenn es keine Zeile gibt.</summary>
+        /// <summary>Alle Spalten der ersten Zeile als Text (NULL wird ""); <see langword="null"/>, wenn es keine Zeile gibt.</summary>
         public IList getSingleRow(string Sql, params Parameter[] Parameter)
-            => Raw.getSingleRow_Raw(Sql, Parameter).Cast<object>().Select(o => o is DBNull ? "" : Convert.ToString(o)).ToList();
+            => Raw.getSingleRow_Raw(Sql, Parameter)?.Cast<object>().Select(o => o is DBNull ? "" : Convert.ToString(o)).ToList();
 
         /// <summary>Alle Zeilen, jede als Liste ihrer Werte.</summary>
         public IList[] getmore(string Sql, params Parameter[] Parameter)
@@ -144,8 +144,14 @@ namespace DatabaseLibrary
 
         private static Parameter[] Gebunden(IEnumerable<Parameter> Parameter) => Parameter.Where(p => !(p.Value is Expression)).ToArray();
 
+        /// <summary>
+        /// Tabellennamen stehen im Schema klein; der Code schreibt sie teils groß (z.B. "Anschrift"), wie es ein Server
+        /// mit lower_case_table_names=1 annimmt. Die Schreibhelfer geben den Namen daher klein weiter.
+        /// </summary>
+        private static string Tab(string Tabelle) => Tabelle.ToLowerInvariant();
+
         public int InsertValues(string Tabelle, params Parameter[] Parameter)
-            => nonquery("INSERT INTO " + Tabelle + " (" + Spalten(Parameter) + ") VALUES (" + Werte(Parameter) + ")", Gebunden(Parameter));
+            => nonquery("INSERT INTO " + Tab(Tabelle) + " (" + Spalten(Parameter) + ") VALUES (" + Werte(Parameter) + ")", Gebunden(Parameter));
 
         /// <summary>Fügt die Zeile ein und liefert den vergebenen AUTO_INCREMENT-Wert.</summary>
         public int InsertValues_ID(string Tabelle, params Parameter[] Parameter) => (int)InsertValues_ID64(Tabelle, Parameter);
@@ -159,14 +165,14 @@ namespace DatabaseLibrary
         public int UpdateValues(string Tabelle, string Bedingung, params Parameter[] Parameter)
         {
             string set = string.Join(",", Parameter.Select(p => "`" + p.Name + "`=" + (p.Value is Expression e ? e.ExpressionString : "?")));
-            return nonquery("UPDATE " + Tabelle + " SET " + set + (string.IsNullOrEmpty(Bedingung) ? "" : " WHERE " + Bedingung), Gebunden(Parameter));
+            return nonquery("UPDATE " + Tab(Tabelle) + " SET " + set + (string.IsNullOrEmpty(Bedingung) ? "" : " WHERE " + Bedingung), Gebunden(Parameter));
         }
 
         public int UpdateValues(string Tabelle, string Bedingung, ParameterArray Parameter) => UpdateValues(Tabelle, Bedingung, Parameter.ToArray());
 
-        public void DeleteRow(string Tabelle, string Bedingung) => nonquery("DELETE FROM " + Tabelle + " WHERE " + Bedingung);
+        public void DeleteRow(string Tabelle, string Bedingung) => nonquery("DELETE FROM " + Tab(Tabelle) + " WHERE " + Bedingung);
 
-        public int DeleteMultipleRows(string Tabelle, string Bedingung) => nonquery("DELETE FROM " + Tabelle + " WHERE " + Bedingung);
+        public int DeleteMultipleRows(string Tabelle, string Bedingung) => nonquery("DELETE FROM " + Tab(Tabelle) + " WHERE " + Bedingung);
 
         /// <summary>Größter Wert der Spalte plus eins (1 bei leerer Tabelle).</summary>
         public int NextAvailableID(string Tabelle, string Spalte) => Convert.ToInt32(getScalar("SELECT IFNULL(MAX(" + Spalte + "),0)+1 FROM " + Tabelle));
@@ -179,7 +185,7 @@ namespace DatabaseLibrary
         {
             string auswahl = string.Join(",", Parameter.Select(p => p.Value == null ? "`" + p.Name + "`" : p.Value is Expression e ? e.ExpressionString : "?"));
             var gebunden = Parameter.Where(p => p.Value != null && !(p.Value is Expression)).ToArray();
-            return nonquery("INSERT INTO " + Ziel + " (" + Spalten(Parameter) + ") SELECT " + auswahl + " FROM " + Quelle
+            return nonquery("INSERT INTO " + Tab(Ziel) + " (" + Spalten(Parameter) + ") SELECT " + auswahl + " FROM " + Quelle
                 + (string.IsNullOrEmpty(Bedingung) ? "" : " WHERE " + Bedingung), gebunden);
         }
 
@@ -191,12 +197,12 @@ namespace DatabaseLibrary
 
         public byte[] ReadBlob(string Tabelle, string Spalte, string IDSpalte, int ID)
         {
-            object o = getScalar("SELECT " + Spalte + " FROM " + Tabelle + " WHERE " + IDSpalte + "=?", new Parameter(IDSpalte, ID));
+            object o = getScalar("SELECT " + Spalte + " FROM " + Tab(Tabelle) + " WHERE " + IDSpalte + "=?", new Parameter(IDSpalte, ID));
             return o as byte[];
         }
 
         public void WriteBlob(string Tabelle, string Spalte, string IDSpalte, int ID, byte[] Daten)
-            => nonquery("UPDATE " + Tabelle + " SET " + Spalte + "=? WHERE " + IDSpalte + "=?", new Parameter(Spalte, Daten), new Parameter(IDSpalte, ID));
+            => nonquery("UPDATE " + Tab(Tabelle) + " SET " + Spalte + "=? WHERE " + IDSpalte + "=?", new Parameter(Spalte, Daten), new Parameter(IDSpalte, ID));
 
         public void UnlockTables() => nonquery("UNLOCK TABLES");
         #endregion

@@ -229,14 +229,16 @@ namespace DatabaseLibrary
             return liste;
         }
 
-        /// <summary>Alle Spalten der ersten Zeile mit den Werten, wie sie der Server liefert; leer, wenn es keine Zeile gibt.</summary>
+        /// <summary>Alle Spalten der ersten Zeile mit den Werten, wie sie der Server liefert; <see langword="null"/>, wenn es keine Zeile gibt (die Aufrufer prüfen darauf).</summary>
         public IList getSingleRow_Raw(string Sql, params Parameter[] Parameter)
         {
-            var liste = new List<object>();
             using (var rd = getResultReaderEx(Sql, Parameter))
-                if (rd.Read())
-                    for (int i = 0; i < rd.FieldCount; i++) liste.Add(rd.GetValue(i));
-            return liste;
+            {
+                if (!rd.Read()) return null;
+                var liste = new List<object>();
+                for (int i = 0; i < rd.FieldCount; i++) liste.Add(rd.GetValue(i));
+                return liste;
+            }
         }
 
         public void LockTables(string Tabelle, string Rest) => nonquery("LOCK TABLES " + Tabelle + " " + Rest);

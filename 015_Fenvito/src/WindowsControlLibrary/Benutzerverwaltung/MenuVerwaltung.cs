@@ -230,7 +230,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung {
         /// <returns></returns>
         public bool Load_ExpandMenuList(int ID) {
             menu_list.Clear();
-            String strSQL = "SELECT Liste FROM Menuliste WHERE MenuVersID=" + ID.ToString();
+            String strSQL = "SELECT Liste FROM menuliste WHERE MenuVersID=" + ID.ToString();
             String s = dbConn.gettext(strSQL);
             if (s == null) return false;
 

@@ -1408,7 +1408,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
         {
             try
             {
-                Datenbankverbindung.Datenbankverbindung.LockTables("benutzergruppen", "READ, benutzergruppenRef READ, user READ, user_gruppen READ");
+                Datenbankverbindung.Datenbankverbindung.LockTables("benutzergruppen", "READ, benutzergruppenref READ, user READ, user_gruppen READ");
 
                 zdtGroups = new ZephirDataTable(Datenbankverbindung, "SELECT GruppenID,blobRollenRechte FROM benutzergruppen");
                 zdtGroups.First();
@@ -1648,7 +1648,9 @@ namespace WindowsControlLibrary.Benutzerverwaltung
                     Datenbankverbindung.nonquery($"UPDATE {table} SET aUserName={DbTools.ValueToDBValue(New_name)} WHERE aUserName={DbTools.ValueToDBValue(username)}");
                     string where = $" WHERE User='{crypt_user}' AND Host='%'";
                     string userFilter = $" SET User='{cNew_name}'{where}";
-                    Datenbankverbindung.nonquery($"UPDATE mysql.user SET User='{cNew_name}',Password=" + CryptoClass.MySqlHashPassword(cNew_pass) + where);
+                    // mysql.user ist ab MariaDB 10.4 eine Sicht: umbenennen und Kennwort setzen über RENAME USER/SET PASSWORD
+                    Datenbankverbindung.nonquery($"RENAME USER '{crypt_user}'@'%' TO '{cNew_name}'@'%'");
+                    Datenbankverbindung.nonquery($"SET PASSWORD FOR '{cNew_name}'@'%' = " + CryptoClass.MySqlHashPassword(cNew_pass));
                     if (Datenbankverbindung.gettext("SHOW TABLES FROM mysql LIKE 'user_info'") != null)
                         Datenbankverbindung.nonquery($"UPDATE mysql.user_info SET User='{cNew_name}' WHERE User='{crypt_user}'");
                     Datenbankverbindung.nonquery("UPDATE mysql.db" + userFilter);

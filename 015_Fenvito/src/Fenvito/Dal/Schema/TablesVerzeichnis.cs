@@ -14,6 +14,7 @@ namespace Fenvito.Dal.Schema
         public static readonly ArtikelkategorienzuordnungTable Artikelkategorienzuordnung = new ArtikelkategorienzuordnungTable(null);
         public static readonly AufgabenTable Aufgaben = new AufgabenTable(null);
         public static readonly AufgabenhistoryzuordnungTable Aufgabenhistoryzuordnung = new AufgabenhistoryzuordnungTable(null);
+        public static readonly BankTable Bank = new BankTable(null);
         public static readonly BasisartikelTable Basisartikel = new BasisartikelTable(null);
         public static readonly BasisartikelBilderTable BasisartikelBilder = new BasisartikelBilderTable(null);
         public static readonly BeleghistoryzuordnungTable Beleghistoryzuordnung = new BeleghistoryzuordnungTable(null);

@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
+using CallaTia.Basis;
 using DatabaseLibrary;
 using Fenvito.Dal.Schema;
 using WindowsControlLibrary.Benutzerverwaltung;
@@ -29,8 +32,9 @@ namespace Tests.Fenvito
                 schema += File.ReadAllText(f) + "\n";
             User.GetCryptedUser(Name, "admin", Passwort, out _, out string kontoName, out string kontoPasswort);
             Mysql($"CREATE DATABASE `{Name}` CHARACTER SET utf8mb4; USE `{Name}`;\n{schema}\n" +
-                  $"INSERT INTO mandant (aBezeichnung) VALUES ('Testmandant');\n" +
-                  $"INSERT INTO user (aUserName, logins, eTyp) VALUES ('admin', 0, 0);\n" +
+                  $"UPDATE mandant SET aFirm1='Testmandant';\n" +
+                  $"INSERT INTO anschrift (aOrt, LandID) VALUES ('Teststadt', 1);\n" +
+                  $"INSERT INTO user (aUserName, logins, eTyp, AnschriftID) VALUES ('admin', 0, 1, LAST_INSERT_ID());\n" +
                   $"CREATE USER '{kontoName}'@'%' IDENTIFIED BY '{kontoPasswort}';\n" +
                   $"GRANT ALL PRIVILEGES ON *.* TO '{kontoName}'@'%' WITH GRANT OPTION;\n" +
                   $"CREATE USER '{Name}'@'127.0.0.1' IDENTIFIED BY '{prüfPasswort}'; GRANT ALL ON `{Name}`.* TO '{Name}'@'127.0.0.1';");
@@ -81,7 +85,7 @@ namespace Tests.Fenvito
             {
                 Assert.Same(u, User.Current);
                 Assert.Equal(1L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM dbverbindungen WHERE UserID=? AND dateLogout IS NULL", new Parameter("id", u.ID))));
-                Assert.Equal("1", m.Prüfung.gettext("SELECT bEingeloggt FROM user WHERE UserID=?", new Parameter("id", u.ID)));
+                Assert.True(Convert.ToBoolean(m.Prüfung.getScalar("SELECT bEingeloggt FROM user WHERE UserID=?", new Parameter("id", u.ID))));
             }
             finally
             {
@@ -89,7 +93,7 @@ namespace Tests.Fenvito
             }
             Assert.Null(User.Current);
             Assert.Equal(0L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM dbverbindungen WHERE UserID=? AND dateLogout IS NULL", new Parameter("id", u.ID))));
-            Assert.Equal("0", m.Prüfung.gettext("SELECT bEingeloggt FROM user WHERE UserID=?", new Parameter("id", u.ID)));
+            Assert.False(Convert.ToBoolean(m.Prüfung.getScalar("SELECT bEingeloggt FROM user WHERE UserID=?", new Parameter("id", u.ID))));
         }
 
         [Fact]
@@ -99,6 +103,9 @@ namespace Tests.Fenvito
             try
             {
                 var neu = new User();
+                // wie die Benutzerverwaltung: die Rollenrechte des Formulars als Blob (hier keine Rolle)
+                typeof(User).GetField("blobRollenRechte", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .SetValue(neu, Rolle.RollenToBlob(new Dictionary<Rolle, RolleAccess>()));
                 Assert.True(neu.Set_User_Password("tester", "geheim1"));
                 Assert.True(neu.Save());
                 Assert.Equal(1L, Konten("tester"));
@@ -169,7 +176,7 @@ namespace Tests.Fenvito
             User admin = m.Anmelden();
             try
             {
-                var w = new Währung(admin) { Kurzbez = "NOK", Bezeichnung = "Krone", WKZ = "NOK" };
+                var w = new Währung(admin) { Kurzbez = "NOK", Bezeichnung = "Krone", WKZ = "NOK", Referenzdatum = DateTime.Today, Aktualisierungsdatum = new ZephirDate(DateTime.Today) };
                 w.Save();
                 w.Bezeichnung = "Norwegische Krone";
                 w.Save();
