@@ -13,7 +13,6 @@ using Daten.Basis.RALVENOR;
 using Logik.Mgmt;
 using Newtonsoft.Json;
 using Tools;
-using Tools.Database;
 using WindowsControlLibrary;
 using WindowsControlLibrary.Misc;
 using Benutzerverwaltung = WindowsControlLibrary.Benutzerverwaltung;

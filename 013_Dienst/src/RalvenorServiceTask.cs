@@ -10,7 +10,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Tools;
-using Tools.PersonalArt;
 using WindowsControlLibrary.Belege;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Globalization;

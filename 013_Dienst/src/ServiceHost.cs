@@ -17,6 +17,7 @@ using WindowsControlLibrary.Globalization;
 using CallaTia;
 using CallaTia.Basis;
 using SyneLin;
+using VerweisManager = Daten.VerweisManager;
 
 namespace Dienst {
   #region Public class - ServiceHost
@@ -68,7 +69,7 @@ namespace Dienst {
         else {
           // Doubling single quotes keeps the name inside the SQL literal; SingleOrDefault throws
           // if more than one profile has this name.
-          ZephirService=ZephirService.Load("WHERE aServiceName = '"+(ServiceNameLaufzeit??"").Replace("'", "''")+"'").Values.SingleOrDefault();
+          ZephirService=ZephirService.Laden("WHERE aServiceName = '"+(ServiceNameLaufzeit??"").Replace("'", "''")+"'").Values.SingleOrDefault();
           if (ZephirService==null) {
             throw new InvalidOperationException("DB-Eintrag für ZEPHIR Service '"+ServiceNameLaufzeit+"' existiert nicht. Service muss neu installiert werden.");
           }
@@ -152,7 +153,7 @@ namespace Dienst {
                 this.ServiceTask.RunWennNötig();
                 if (this.ServiceTask.LetzteAusführungErfolgreich) {
                   try {
-                    ZephirService.SetAliveSuccess(this.ZephirService.ZephirServiceTyp, this.ServiceNameLaufzeit);
+                    ZephirService.SetzeAliveErfolg(this.ZephirService.ZephirServiceTyp, this.ServiceNameLaufzeit);
                   }
                   catch (Exception ex1) {
                     VerweisManager.SendException(ex1, Nachricht: "Ping fehlgeschlagen");

@@ -6,6 +6,11 @@ using System.Xml.Linq;
 using System.Xml;
 using System.Xml.Serialization;
 using Logik.Import.Xml.TextReaders;
+using Logik.Web.REST;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Threading;
 using WindowsControlLibrary.BaseControls.ListViewControl;
 using WindowsControlLibrary.Export.Excel;
 using Xunit;
@@ -54,6 +59,29 @@ namespace Tests.Dienste
                 Assert.StartsWith("DateTime", (string)zellen[3].Attribute(ss + "StyleID"));
             }
             finally { File.Delete(datei); }
+        }
+        class RestClient : ApiBaseClient
+        {
+            public RestClient(RetryPolicy r, CircuitBreaker k) : base(new HttpClient(), null, r, k) { }
+        }
+
+        [Fact]
+        public void REST_Wiederholung_und_Kreisbrecher_oeffnen_nach_wiederholten_Fehlern()
+        {
+            // Ein Server, der jede Verbindung sofort schließt: jede Anfrage scheitert.
+            var tcp = new TcpListener(IPAddress.Loopback, 0);
+            tcp.Start();
+            int versuche = 0;
+            var annahme = new Thread(() => { try { while (true) { var c = tcp.AcceptTcpClient(); Interlocked.Increment(ref versuche); c.Close(); } } catch (SocketException) { } }) { IsBackground = true };
+            annahme.Start();
+            try
+            {
+                var client = new RestClient(new RetryPolicy(TimeSpan.FromMilliseconds(10)), new CircuitBreaker(TimeSpan.FromMinutes(1)));
+                Assert.Throws<CircuitBreakerOpenException>(() => client.GetString($"http://127.0.0.1:{((IPEndPoint)tcp.LocalEndpoint).Port}/api/status"));
+                // drei Wiederholungen zu je drei Versuchen des Kreisbrechers
+                Assert.Equal(9, versuche);
+            }
+            finally { tcp.Stop(); }
         }
 }
 }
