@@ -25,6 +25,7 @@ namespace DatabaseLibrary
         private bool[] datenbankspalte = new bool[0];
         private readonly HashSet<string> hilfsfelder = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
         private int cursor = -1;
+        private int abfrageSpalten;
 
         public ZephirDataTable(DbConnection DbConn, string Query) : this(DbConn, null, Query, null, false)
         {
@@ -97,6 +98,7 @@ namespace DatabaseLibrary
                         ausTabelle.Add(TableName != null && !string.IsNullOrEmpty(basis) && string.Equals(basis, TableName, StringComparison.OrdinalIgnoreCase));
                         if (!ordinal.ContainsKey(name)) ordinal[name] = i;
                     }
+                    abfrageSpalten = neu.Count;
                     // Hilfsspalten, die nicht in der Abfrage stehen, werden angehängt
                     foreach (var b in beschreibungen)
                         if (!ordinal.ContainsKey(b.Name))
@@ -140,6 +142,11 @@ namespace DatabaseLibrary
         }
 
         public override int FieldCount => spalten.Count;
+
+        /// <summary>Zahl der Spalten aus der Abfrage; danach folgen <see cref="AuxColumnCount"/> angehängte Hilfsspalten.</summary>
+        public int ColumnCount => abfrageSpalten;
+        public int AuxColumnCount => spalten.Count - abfrageSpalten;
+        public ColumnDescriptor GetColumnDescr(int i) => spalten[i];
         public override string GetName(int i) => spalten[i].Name;
         public override Type GetFieldType(int i) => typen[i];
         public override int TryGetOrdinal(string Name) => Name != null && ordinal.TryGetValue(Name, out int i) ? i : -1;

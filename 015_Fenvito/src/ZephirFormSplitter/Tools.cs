@@ -267,6 +267,21 @@ namespace ZephirFormSplitter {
             Modified = true;
         }
 
+        // IDatensatz: the row is keyed by profile, module and mode and is created by Load, so it is never new.
+        public int ID => ModulID;
+
+        public bool IsNew => false;
+
+        public void Discard() {
+            Load();
+        }
+
+        public void Delete() {
+            if(ModulID != 0 && User.Current?.Datenbankverbindung?.State == ConnectionState.Open) {
+                DbConnection.Current.DeleteRow("profilwindows", $"ProfilID={User.ProfileID} AND ProgrammModulID={ModulID} AND eModus={(int)Modus}");
+            }
+        }
+
         /// <summary>
         /// Clamps a saved position and size into the visible area; size is clamped first so the
         /// position can then be moved to fit.

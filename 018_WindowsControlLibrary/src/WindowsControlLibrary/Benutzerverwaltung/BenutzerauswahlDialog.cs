@@ -86,9 +86,9 @@ namespace WindowsControlLibrary.Benutzerverwaltung
 			// Column types are set by index, so the array length follows the column count.
 			ZephirColumnTypes[] newType = new ZephirColumnTypes[lvBenutzer.Columns.Count];
 
-			newType[chNr.Index] = ZephirColumnTypes.Int;
-			newType[chName.Index] = ZephirColumnTypes.Str;
-			newType[chVorname.Index] = ZephirColumnTypes.Str;
+			newType[chNr.Index] = ZephirColumnTypes.INT;
+			newType[chName.Index] = ZephirColumnTypes.STRING;
+			newType[chVorname.Index] = ZephirColumnTypes.STRING;
 
 			lvBenutzer.SetColumnTypes(newType);
 			lvBenutzer.MultiSelect = MehrFachAuswahl;

@@ -65,9 +65,9 @@ namespace WindowsControlLibrary.Benutzerverwaltung
 
       lvGruppen.SetColumnTypes(new ZephirColumnTypes[]
         {
-        ZephirColumnTypes.NameType,
-        ZephirColumnTypes.StandardType,
-        ZephirColumnTypes.StandardType
+        ZephirColumnTypes.STRING,
+        ZephirColumnTypes.STRING,
+        ZephirColumnTypes.STRING
         });
 
       if (User.Current == null)

@@ -80,7 +80,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
             if (Benutzerverwaltung.User.Current == null) return;
             tbSuche.Text = "*";
             // The number column is marked as string-typed for the list view.
-            lvBenutzer.SetzeSpaltenTypen((chNr.Index, ZephirColumnTypes.String));
+            lvBenutzer.SetzeSpaltenTypen((chNr.Index, ZephirColumnTypes.STRING));
             cobSuchArt.Items.Clear();
             cobSuchArt.Items.AddRange(new object[] { strAlleFelder, strNr, strVorname, strNachname, strBenutzername });
             cobSuchArt.SelectedIndex = 0;

@@ -19,7 +19,7 @@ using WindowsControlLibrary.SpecialControls;
 using CallaTia;
 using CallaTia.Basis;
 
-namespace WindowsControlLibrary.Lizenzen
+namespace WindowsControlLibrary
   {
   public class LizenzManagement : Base.MdiToolbarForm
     {

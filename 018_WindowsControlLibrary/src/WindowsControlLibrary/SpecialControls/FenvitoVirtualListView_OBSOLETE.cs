@@ -787,22 +787,22 @@ namespace WindowsControlLibrary.SpecialControls
 					text = text2;
 					dictionary.Add(num2, text);
 					DataColumn dataColumn;
-					FenvitoColumnTypes fenvitoColumnTypes;
+					ZephirColumnTypes fenvitoColumnTypes;
 					if (this.Types != null)
 					{
 						fenvitoColumnTypes = this.Types[this.Columns[num2]];
 						switch (fenvitoColumnTypes)
 						{
-						case FenvitoColumnTypes.Date:
+						case ZephirColumnTypes.DATE:
 							dataColumn = dataTable.Columns.Add(text, typeof(DateTime));
 							break;
-						case FenvitoColumnTypes.DateTime:
+						case ZephirColumnTypes.DATETIME:
 							dataColumn = dataTable.Columns.Add(text, typeof(DateTime));
 							break;
-						case FenvitoColumnTypes.TimeSpan:
+						case ZephirColumnTypes.TIME:
 							dataColumn = dataTable.Columns.Add(text, typeof(TimeSpan));
 							break;
-						case FenvitoColumnTypes.Decimal:
+						case ZephirColumnTypes.DECIMAL:
 						{
 							// A decimal column becomes text if the first cached row holds "=" or
 							// the translated "Neu", since such cells cannot be parsed as numbers.
@@ -815,13 +815,13 @@ namespace WindowsControlLibrary.SpecialControls
 							dataColumn = (flag ? dataTable.Columns.Add(text, typeof(decimal)) : dataTable.Columns.Add(text, typeof(string)));
 							break;
 						}
-						case FenvitoColumnTypes.Integer:
+						case ZephirColumnTypes.INT:
 							dataColumn = dataTable.Columns.Add(text, typeof(int));
 							break;
-						case FenvitoColumnTypes.Boolean:
+						case ZephirColumnTypes.BOOLEAN:
 							dataColumn = dataTable.Columns.Add(text, typeof(bool));
 							break;
-						case FenvitoColumnTypes.String:
+						case ZephirColumnTypes.STRING:
 							dataColumn = dataTable.Columns.Add(text, typeof(string));
 							break;
 						default:
@@ -832,7 +832,7 @@ namespace WindowsControlLibrary.SpecialControls
 					else
 					{
 						dataColumn = dataTable.Columns.Add(text, typeof(string));
-						fenvitoColumnTypes = FenvitoColumnTypes.String;
+						fenvitoColumnTypes = ZephirColumnTypes.STRING;
 					}
 					dataColumn.ExtendedProperties.Add("SubTyp", fenvitoColumnTypes);
 				}
@@ -872,7 +872,7 @@ namespace WindowsControlLibrary.SpecialControls
 							if (dataColumn2 != null)
 							{
 								string text6;
-								if (this.Types != null && (this.Types[this.Columns[num4]] == FenvitoColumnTypes.Date || this.Types[this.Columns[num4]] == FenvitoColumnTypes.DateTime))
+								if (this.Types != null && (this.Types[this.Columns[num4]] == ZephirColumnTypes.DATE || this.Types[this.Columns[num4]] == ZephirColumnTypes.DATETIME))
 								{
 									// Placeholder and minimum dates and "-" are exported as empty
 									// cells.
@@ -2020,19 +2020,19 @@ namespace WindowsControlLibrary.SpecialControls
 		/// Date and DateTime columns without an explicit format get the current culture's short
 		/// date pattern, or short date plus long time. Decimal columns are left without a default.
 		/// </summary>
-		public override void SetColumnTypes(FenvitoColumnTypes[] TypeArray)
+		public override void SetColumnTypes(ZephirColumnTypes[] TypeArray)
 		{
 			base.SetColumnTypes(TypeArray);
 			this.Init_vcfa();
 			for (int i = 0; i < this.Columns.Count; i++)
 			{
-				if (this.vcfa[i] == null && TypeArray[i] != FenvitoColumnTypes.Decimal)
+				if (this.vcfa[i] == null && TypeArray[i] != ZephirColumnTypes.DECIMAL)
 				{
-					if (TypeArray[i] == FenvitoColumnTypes.Date)
+					if (TypeArray[i] == ZephirColumnTypes.DATE)
 					{
 						this.vcfa[i] = Thread.CurrentThread.CurrentCulture.DateTimeFormat.ShortDatePattern;
 					}
-					else if (TypeArray[i] == FenvitoColumnTypes.DateTime)
+					else if (TypeArray[i] == ZephirColumnTypes.DATETIME)
 					{
 						DateTimeFormatInfo dateTimeFormat = Thread.CurrentThread.CurrentCulture.DateTimeFormat;
 						this.vcfa[i] = dateTimeFormat.ShortDatePattern + " " + dateTimeFormat.LongTimePattern;

@@ -11,10 +11,8 @@ using global::Daten;
 using global::WindowsControlLibrary.Benutzerverwaltung;
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
-using global::WindowsControlLibrary.Status;
 using global::WindowsControlLibrary.BaseControls;
 using global::WindowsControlLibrary.Globalization;
-using global::Tools.Mails;
 using UpdateLibrary;
 using Tools;
 

@@ -114,7 +114,7 @@ namespace WindowsControlLibrary.Währungen {
 			}
 
 			lvKurse.SetColumnTypes(new WindowsControlLibrary.BaseControls.ListViewControl.ZephirColumnTypes[] {
-          BaseControls.ListViewControl.ZephirColumnTypes.Default, BaseControls.ListViewControl.ZephirColumnTypes.Number, BaseControls.ListViewControl.ZephirColumnTypes.Number});
+          BaseControls.ListViewControl.ZephirColumnTypes.STRING, BaseControls.ListViewControl.ZephirColumnTypes.Nummer, BaseControls.ListViewControl.ZephirColumnTypes.Nummer});
 
 			LeereMaskeLaden(tcWährung);
 			ucSuchPanel.tbSuchText.TextChanged += new EventHandler(ucSuchPanel.tbSuchText_TextChanged);

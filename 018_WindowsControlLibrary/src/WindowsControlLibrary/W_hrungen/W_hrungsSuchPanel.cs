@@ -67,11 +67,11 @@ namespace WindowsControlLibrary.Währungen
 			// There is one type per column, in header order: ISO code, name, rate, reference date,
 			// update date.
 			WährungsListView.SetColumnTypes(
-				ZephirColumnTypes.String,
-				ZephirColumnTypes.String,
-				ZephirColumnTypes.Number,
-				ZephirColumnTypes.Datum,
-				ZephirColumnTypes.DatumZeit);
+				ZephirColumnTypes.STRING,
+				ZephirColumnTypes.STRING,
+				ZephirColumnTypes.Nummer,
+				ZephirColumnTypes.DATE,
+				ZephirColumnTypes.DATETIME);
 		}
 		#endregion
 

@@ -173,7 +173,7 @@ namespace WindowsControlLibrary.Änderungsverfolgung
 			lvHistory.Columns[chPositionAlt.Index].Dispose();
 			lvHistory.Columns[chKundenpositionsnummer.Index].Dispose();
 			ZephirColumnTypes[] types = new ZephirColumnTypes[lvHistory.Columns.Count];
-			types[chDate.Index] = ZephirColumnTypes.Date;
+			types[chDate.Index] = ZephirColumnTypes.DATE;
 			lvHistory.SetColumnTypes(types);
 			FillCombo(list);
 			FillListView(list);
@@ -216,13 +216,13 @@ namespace WindowsControlLibrary.Änderungsverfolgung
 			lvHistory.Columns.Add(chArtikelnummer);
 			lvHistory.Columns.Add(chArtikelbezeichnung);
 			ZephirColumnTypes[] array = new ZephirColumnTypes[lvHistory.Columns.Count];
-			array[chDate.Index] = ZephirColumnTypes.Date;
-			array[chChange.Index] = ZephirColumnTypes.Numeric;
+			array[chDate.Index] = ZephirColumnTypes.DATE;
+			array[chChange.Index] = ZephirColumnTypes.Nummer;
 			array[chPosition.Index] = ZephirColumnTypes.Int32;
 			array[chPositionAlt.Index] = ZephirColumnTypes.Int32;
 			array[chKundenpositionsnummer.Index] = ZephirColumnTypes.Int32;
-			array[chArtikelnummer.Index] = ZephirColumnTypes.Text;
-			array[chArtikelbezeichnung.Index] = ZephirColumnTypes.Numeric;
+			array[chArtikelnummer.Index] = ZephirColumnTypes.STRING;
+			array[chArtikelbezeichnung.Index] = ZephirColumnTypes.Nummer;
 			lvHistory.SetColumnTypes(array);
 			// The single filter item keeps the combo at index 0; its change handler never reloads
 			// here because loading is still flagged.

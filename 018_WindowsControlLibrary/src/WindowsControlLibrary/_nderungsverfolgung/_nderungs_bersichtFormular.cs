@@ -120,7 +120,7 @@ namespace WindowsControlLibrary.Änderungsverfolgung
             cobÄnderung.ContentChanged += cobÄnderung_ContentChanged;
             // The column types follow the designer's column order: module, record, time, change,
             // user, status.
-            vlvHistory.SetColumnTypes(ZephirColumnTypes.String, ZephirColumnTypes.IdOfT, ZephirColumnTypes.Date, ZephirColumnTypes.String, ZephirColumnTypes.String, ZephirColumnTypes.String);
+            vlvHistory.SetColumnTypes(ZephirColumnTypes.STRING, ZephirColumnTypes.INT, ZephirColumnTypes.DATE, ZephirColumnTypes.STRING, ZephirColumnTypes.STRING, ZephirColumnTypes.STRING);
             Anzeigen();
             // This is set only after the first load. The handlers fired while the filters are
             // being filled above would otherwise reload the list several times during

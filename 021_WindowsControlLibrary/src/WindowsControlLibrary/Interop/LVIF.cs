@@ -13,6 +13,7 @@ namespace WindowsControlLibrary.Interop
 	public enum LVIF // Bedeutungen: https://msdn.microsoft.com/de-de/library/windows/desktop/bb761740(v=vs.85).aspx
 	{
 		LVIF_NULL = 0,
+		NONE = LVIF_NULL,
 		TEXT = 0x0001,          // The pszText member is valid or must be set
 		IMAGE = 0x0002,         // The iImage member is valid or must be set.
 		PARAM = 0x0004,         // The lParam member is valid or must be set

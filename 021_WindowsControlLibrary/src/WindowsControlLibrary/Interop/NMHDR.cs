@@ -10,7 +10,7 @@ namespace WindowsControlLibrary.Interop
 	public struct NMHDR
 	{
 		public IntPtr hwndFrom;
-		public IntPtr idFrom;
+		public int idFrom;
 		public int code;
 	}
 }

@@ -43,10 +43,10 @@ public class BankverbSuchPanel : UserControl
 	    if (User.Current != null)
 	    {
 	        // There is one type per column, in the order the columns are added to lvBankverb1.
-	        lvBankverb1.SetColumnTypes(ListViewControl.FenvitoColumnTypes.Text, ListViewControl.FenvitoColumnTypes.Text,
-	                                   ListViewControl.FenvitoColumnTypes.Text, ListViewControl.FenvitoColumnTypes.Text,
-	                                   ListViewControl.FenvitoColumnTypes.Text, ListViewControl.FenvitoColumnTypes.Text,
-	                                   ListViewControl.FenvitoColumnTypes.Text, ListViewControl.FenvitoColumnTypes.Text);
+	        lvBankverb1.SetColumnTypes(ListViewControl.ZephirColumnTypes.STRING, ListViewControl.ZephirColumnTypes.STRING,
+	                                   ListViewControl.ZephirColumnTypes.STRING, ListViewControl.ZephirColumnTypes.STRING,
+	                                   ListViewControl.ZephirColumnTypes.STRING, ListViewControl.ZephirColumnTypes.STRING,
+	                                   ListViewControl.ZephirColumnTypes.STRING, ListViewControl.ZephirColumnTypes.STRING);
 
 	        chStandard.Text = Sprachtools.TranslateDom(Domain.Fibu, "Std.");
 	    }

@@ -36,8 +36,8 @@ namespace WindowsControlLibrary.BankenControls.KreditkartenControls
             { return; }
             // Only the Gültig bis column gets a type (Date), so that column can be treated as a
             // date; the others keep the default enum value.
-            FenvitoColumnTypes[] zct = new FenvitoColumnTypes[lvKreditkarten.Columns.Count];
-            zct[chBis.Index] = FenvitoColumnTypes.Date;
+            ZephirColumnTypes[] zct = new ZephirColumnTypes[lvKreditkarten.Columns.Count];
+            zct[chBis.Index] = ZephirColumnTypes.DATE;
             lvKreditkarten.SetColumnTypes(zct);
             // Removes the day from the culture's short date pattern, e.g. "dd.MM.yyyy" becomes
             // "MM.yyyy", because cards show only month and year.

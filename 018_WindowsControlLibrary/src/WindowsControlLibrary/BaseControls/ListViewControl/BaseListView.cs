@@ -695,16 +695,15 @@ namespace WindowsControlLibrary.BaseControls.ListViewControl
 
                     hashCN.Add(CO_ix, fixCN);                                          
 
-                    if (Types != null && Types[Columns[CO_ix]] != ZephirColumnTypes.MengeEinheit)
+                    if (Types != null && Types[Columns[CO_ix]] != ZephirColumnTypes.EINHEIT)
                     {
                         nextType = Types[Columns[CO_ix]];
 
                         switch (nextType)
                         {
-                            case ZephirColumnTypes.Date: datacolumn = insTable.Columns.Add(fixCN, typeof(DateTime)); break;
-                            case ZephirColumnTypes.ShortDate: datacolumn = insTable.Columns.Add(fixCN, typeof(DateTime)); break;
-                            case ZephirColumnTypes.Time: datacolumn = insTable.Columns.Add(fixCN, typeof(TimeSpan)); break;
-                            case ZephirColumnTypes.Value:
+                            case ZephirColumnTypes.DATE: datacolumn = insTable.Columns.Add(fixCN, typeof(DateTime)); break;
+                            case ZephirColumnTypes.TIME: datacolumn = insTable.Columns.Add(fixCN, typeof(TimeSpan)); break;
+                            case ZephirColumnTypes.DECIMAL:
 
                                 bool num = true;
 
@@ -728,26 +727,26 @@ namespace WindowsControlLibrary.BaseControls.ListViewControl
 
                                 break;
                             
-                            case ZephirColumnTypes.Int: datacolumn = insTable.Columns.Add(fixCN, typeof(int)); break;
-                            case ZephirColumnTypes.Bool: datacolumn = insTable.Columns.Add(fixCN, typeof(bool)); break;
-                            case ZephirColumnTypes.MengeEinheit: datacolumn = insTable.Columns.Add(fixCN, typeof(string)); break;
-                            case ZephirColumnTypes.Number: datacolumn = insTable.Columns.Add(fixCN, typeof(string)); break;
-                            case ZephirColumnTypes.String: datacolumn = insTable.Columns.Add(fixCN, typeof(string)); break;
+                            case ZephirColumnTypes.INT: datacolumn = insTable.Columns.Add(fixCN, typeof(int)); break;
+                            case ZephirColumnTypes.BOOLEAN: datacolumn = insTable.Columns.Add(fixCN, typeof(bool)); break;
+                            case ZephirColumnTypes.EINHEIT: datacolumn = insTable.Columns.Add(fixCN, typeof(string)); break;
+                            case ZephirColumnTypes.Nummer: datacolumn = insTable.Columns.Add(fixCN, typeof(string)); break;
+                            case ZephirColumnTypes.STRING: datacolumn = insTable.Columns.Add(fixCN, typeof(string)); break;
                             default: datacolumn = insTable.Columns.Add(fixCN, typeof(string)); break;
                         }
                     }
-                    else if (Types != null && Types[Columns[CO_ix]] == ZephirColumnTypes.MengeEinheit)
+                    else if (Types != null && Types[Columns[CO_ix]] == ZephirColumnTypes.EINHEIT)
                     {
                         isQuantity = true;
                         datacolumn = insTable.Columns.Add(fixCN, typeof(decimal));
 
-                        nextType = ZephirColumnTypes.Value;
+                        nextType = ZephirColumnTypes.DECIMAL;
                         // A quantity column becomes two columns: the number, and " Einheit" with
                         // "Menge " removed from the name.
                         string NameEinheit = fixCN.Replace("Menge ", "") + " Einheit";
                         datacolumn = insTable.Columns.Add(NameEinheit, typeof(string));
 
-                        nextType = ZephirColumnTypes.String;
+                        nextType = ZephirColumnTypes.STRING;
 
                         if (firstRow)
                         {
@@ -767,7 +766,7 @@ namespace WindowsControlLibrary.BaseControls.ListViewControl
                     {
                         datacolumn = insTable.Columns.Add(fixCN, typeof(string));
 
-                        nextType = ZephirColumnTypes.String;
+                        nextType = ZephirColumnTypes.STRING;
                     }
 
                     datacolumn.ExtendedProperties.Add("SubTyp", nextType);
@@ -809,7 +808,7 @@ namespace WindowsControlLibrary.BaseControls.ListViewControl
 
                                 if (fixCol != null)
                                 {
-                                    nextType = Types != null ? Types[Columns[CO_ix]] : ZephirColumnTypes.String;
+                                    nextType = Types != null ? Types[Columns[CO_ix]] : ZephirColumnTypes.STRING;
 
                                     // A text position row writes its text once, into the first
                                     // string column. The other cells of that row are still filled
@@ -822,7 +821,7 @@ namespace WindowsControlLibrary.BaseControls.ListViewControl
                                     }
                                     else
                                     {
-                                        if (Types != null && (Types[Columns[CO_ix]] == ZephirColumnTypes.Date || Types[Columns[CO_ix]] == ZephirColumnTypes.ShortDate))
+                                        if (Types != null && (Types[Columns[CO_ix]] == ZephirColumnTypes.DATE || Types[Columns[CO_ix]] == ZephirColumnTypes.DATE))
                                         {
                                             sValue = LVI.SubItems[CO_ix].Text.Replace(C1, "").Replace(C2, "");
 
@@ -877,7 +876,7 @@ namespace WindowsControlLibrary.BaseControls.ListViewControl
                                                 insRow[fixCol] = DBNull.Value;
                                             }
                                         }
-                                        else if (fixCol.DataType == typeof(decimal) && nextType != ZephirColumnTypes.MengeEinheit)
+                                        else if (fixCol.DataType == typeof(decimal) && nextType != ZephirColumnTypes.EINHEIT)
                                         {
                                             // An ellipsis placeholder is exported as 0.
                                             isNullString = temptxt == "..." || temptxt == "…";
@@ -898,7 +897,7 @@ namespace WindowsControlLibrary.BaseControls.ListViewControl
                                                 insRow[fixCol] = Convert.ToDecimal(temptxt);
                                             }
                                         }
-                                        else if (fixCol.DataType == typeof(decimal) && nextType == ZephirColumnTypes.MengeEinheit)
+                                        else if (fixCol.DataType == typeof(decimal) && nextType == ZephirColumnTypes.EINHEIT)
                                         {
                                             isNullString = temptxt == "..." || temptxt == "…";
 
@@ -1460,7 +1459,7 @@ namespace WindowsControlLibrary.BaseControls.ListViewControl
 
         public virtual void ListenDruck()
         {
-            ObjectSupport.InvokeStaticMethod(Dlls.Forms_Basis_Formulare, $"FormularModul.{nameof(ListViewItemsStatic.ListViewDruck)}", nameof(ListViewItemsStatic.ListViewDrucken), this);
+            ObjectSupport.InvokeStaticMethod(Dlls.Forms_Basis_Formulare, "FormularModul.ListViewDruck", "ListViewDrucken", new object[] { this });
         }
 
         public string ListViewName(ListView LV)
@@ -1611,7 +1610,7 @@ namespace WindowsControlLibrary.BaseControls.ListViewControl
 
                         if (dr.Read())
                         {
-                            SortierSpalte = ((DataRecord)dr).GetInt32(0);
+                            SortierSpalte = ((DataRecordEx)dr).GetInt32(0);
                             akt_sortierRichtung = dr.GetSByte(1);
 
                             if (Sortieren)
@@ -1670,7 +1669,7 @@ namespace WindowsControlLibrary.BaseControls.ListViewControl
                             ListViewID = dbConn.InsertValues_ID("listviews", p);
                             SListViewID = ListViewID.ToString();
                         }
-                        catch (DatabaseLibrary.Base.ZephirDuplicateEntryException)
+                        catch (DatabaseLibrary.ZephirDuplicateEntryException)
                         {
                             SListViewID = dbConn.gettext("SELECT ListViewID FROM listviews WHERE aName=?", p);
                             ListViewID = Convert.ToInt32(SListViewID);
@@ -1704,7 +1703,7 @@ namespace WindowsControlLibrary.BaseControls.ListViewControl
 
                     if (columnNames.Count > 0)
                     {
-                        ZephirDataTable ldt = new ZephirDataTable(dbConn, "listviewcolumnindices", $"SELECT * FROM listviewcolumnindices WHERE ListViewID={SListViewID} AND ProfileID={user.ProfileID}", new ColumnDescriptor("oldVIndex", "int"), new string[] { "ListViewID", "PhysicalIndex" });
+                        ZephirDataTable ldt = new ZephirDataTable(dbConn, "listviewcolumnindices", $"SELECT * FROM listviewcolumnindices WHERE ListViewID={SListViewID} AND ProfileID={user.ProfileID}", new[] { new DatabaseLibrary.ColumnDescriptor("oldVIndex", "int") }, new string[] { "ListViewID", "PhysicalIndex" });
 
                         int ProfileIDOrdinal = ldt.GetOrdinal("ProfileID");
                         int ListViewIDOrdinal = ldt.GetOrdinal("ListViewID");
@@ -2418,7 +2417,7 @@ namespace WindowsControlLibrary.BaseControls.ListViewControl
 
             // Columns not listed default to String.
             for (int i = 0; i < ZCTArr.Length; i++) {
-                ZCTArr[i] = ZephirColumnTypes.String;
+                ZCTArr[i] = ZephirColumnTypes.STRING;
             }
 
             foreach ((int Spalte, ZephirColumnTypes Typ) in Types)
@@ -2543,7 +2542,7 @@ namespace WindowsControlLibrary.BaseControls.ListViewControl
                 {
                     if (dr.Read())
                     {
-                        SortierSpalte = ((DataRecord)dr).GetInt32(0);
+                        SortierSpalte = ((DataRecordEx)dr).GetInt32(0);
                         akt_sortierRichtung = dr.GetSByte(1);
                     }
                 }
@@ -2762,16 +2761,15 @@ namespace WindowsControlLibrary.BaseControls.ListViewControl
                         // Select comparator based on column type
                         var comparer = Types[Columns[Column]] switch
                         {
-                            ZephirColumnTypes.Number => (BaseComparer)new NummerComparer(Column, sortInAscendingOrder),
-                            ZephirColumnTypes.Int => new IntComparer(Column, sortInAscendingOrder),
-                            ZephirColumnTypes.String => new StringComparer(Column, sortInAscendingOrder),
-                            ZephirColumnTypes.Date => new DateComparer(Column, sortInAscendingOrder),
-                            ZephirColumnTypes.ShortDate => new DateComparer(Column, sortInAscendingOrder),
-                            ZephirColumnTypes.Value => new DecimalComparer(Column, sortInAscendingOrder),
-                            ZephirColumnTypes.MengeEinheit => new EinheitenComparer(Column, sortInAscendingOrder),
-                            ZephirColumnTypes.Tag => new TagComparer(Column, sortInAscendingOrder),
+                            ZephirColumnTypes.Nummer => (BaseComparer)new NummerComparer(Column, sortInAscendingOrder),
+                            ZephirColumnTypes.INT => new IntComparer(Column, sortInAscendingOrder),
+                            ZephirColumnTypes.STRING => new StringComparer(Column, sortInAscendingOrder),
+                            ZephirColumnTypes.DATE => new DateComparer(Column, sortInAscendingOrder),
+                            ZephirColumnTypes.DECIMAL => new DecimalComparer(Column, sortInAscendingOrder),
+                            ZephirColumnTypes.EINHEIT => new EinheitenComparer(Column, sortInAscendingOrder),
+                            ZephirColumnTypes.TAG => new TagComparer(Column, sortInAscendingOrder),
                             ZephirColumnTypes.MonatJahr => new MonatJahrComparer(Column, sortInAscendingOrder),
-                            ZephirColumnTypes.SachkontoNr => new SachkontoNrComparer(Column, sortInAscendingOrder),
+                            ZephirColumnTypes.SachkontoNummer => new SachkontoNrComparer(Column, sortInAscendingOrder),
                             ZephirColumnTypes.TypNummer => new TypNummerComparer(Column, sortInAscendingOrder),
                             _ => null
                         };

@@ -93,12 +93,12 @@ namespace WindowsControlLibrary.BaseControls.ListViewControl
 			Insert(IndexOf(Vorgänger), Item);
 		}
 
-		public void Remove(ListViewItem Item)
+		public virtual void Remove(ListViewItem Item)
 		{
 			list.Remove(Item);
 		}
 
-		public void RemoveAt(int Index)
+		public virtual void RemoveAt(int Index)
 		{
 			list.RemoveAt(Index);
 		}

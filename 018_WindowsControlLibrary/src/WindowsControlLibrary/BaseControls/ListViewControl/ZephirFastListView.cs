@@ -691,7 +691,7 @@ namespace WindowsControlLibrary.BaseControls.ListViewControl
         public virtual void InitSpalteDurchPfad<TDatensatz>(ColumnHeader Spaltenkopf, Func<TDatensatz, String> AnzeigePfad, Func<TDatensatz, Object> VergleichsPfad, Action<IVirtualItem<TDatensatz>, ListViewItem.ListViewSubItem, TDatensatz> LvsiAktion = null, Int32? SqlSelektierterIndex = null) =>
             InitSpalte(new ColumnDescriptor<TDatensatz, TDatensatz>(
                     Spaltenkopf,
-                    new ColumnType<TDatensatz>(AnzeigePfad, ZephirColumnTypes.Standard, null, VergleichsPfad),
+                    new ColumnType<TDatensatz>(AnzeigePfad, ZephirColumnTypes.STRING, null, VergleichsPfad),
                     item => item.Datensatz,
                     LvsiAktion,
                     SqlSelektierterIndex ?? Spaltenkopf.Index));

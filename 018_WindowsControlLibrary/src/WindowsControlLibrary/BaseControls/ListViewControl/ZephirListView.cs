@@ -809,14 +809,14 @@ namespace WindowsControlLibrary.BaseControls.ListViewControl
                         columnType = this.Types[this.Columns[spalte]];
                         switch (columnType)
                         {
-                            case ZephirColumnTypes.Date:
-                            case ZephirColumnTypes.DateTime:
+                            case ZephirColumnTypes.DATE:
+                            case ZephirColumnTypes.DATETIME:
                                 dataColumn = dataTable.Columns.Add(text, typeof(DateTime));
                                 break;
-                            case ZephirColumnTypes.Time:
+                            case ZephirColumnTypes.TIME:
                                 dataColumn = dataTable.Columns.Add(text, typeof(TimeSpan));
                                 break;
-                            case ZephirColumnTypes.Decimal:
+                            case ZephirColumnTypes.DECIMAL:
                             {
                                 // A Decimal column is exported as a number only when its first
                                 // real value has no "=" and no "new" marker; otherwise it is
@@ -846,10 +846,10 @@ namespace WindowsControlLibrary.BaseControls.ListViewControl
                                 }
                                 break;
                             }
-                            case ZephirColumnTypes.Int:
+                            case ZephirColumnTypes.INT:
                                 dataColumn = dataTable.Columns.Add(text, typeof(int));
                                 break;
-                            case ZephirColumnTypes.Boolean:
+                            case ZephirColumnTypes.BOOLEAN:
                                 dataColumn = dataTable.Columns.Add(text, typeof(bool));
                                 break;
                             default:
@@ -860,7 +860,7 @@ namespace WindowsControlLibrary.BaseControls.ListViewControl
                     else
                     {
                         dataColumn = dataTable.Columns.Add(text, typeof(string));
-                        columnType = ZephirColumnTypes.String;
+                        columnType = ZephirColumnTypes.STRING;
                     }
                     dataColumn.ExtendedProperties.Add("SubTyp", columnType);
                 }
@@ -901,7 +901,7 @@ namespace WindowsControlLibrary.BaseControls.ListViewControl
                                     else
                                     {
                                         string wert;
-                                        if (this.Types != null && (this.Types[this.Columns[spalte]] == ZephirColumnTypes.Date || this.Types[this.Columns[spalte]] == ZephirColumnTypes.DateTime))
+                                        if (this.Types != null && (this.Types[this.Columns[spalte]] == ZephirColumnTypes.DATE || this.Types[this.Columns[spalte]] == ZephirColumnTypes.DATETIME))
                                         {
                                             // Placeholder minimum dates in the listed formats
                                             // export as empty cells.
@@ -2421,7 +2421,7 @@ namespace WindowsControlLibrary.BaseControls.ListViewControl
             ZephirColumnTypes[] array = new ZephirColumnTypes[this.Columns.Count];
             for (int i = 0; i < array.Length; i++)
             {
-                array[i] = ZephirColumnTypes.String;
+                array[i] = ZephirColumnTypes.STRING;
             }
             foreach (ValueTuple<int, ZephirColumnTypes> valueTuple in Types)
             {
@@ -2704,37 +2704,37 @@ namespace WindowsControlLibrary.BaseControls.ListViewControl
                         IComparer itemSorter;
                         switch (columnType)
                         {
-                            case ZephirColumnTypes.Nummernkreis:
+                            case ZephirColumnTypes.Nummer:
                                 itemSorter = new ZephirListView.NummerComparer(Column, ascend);
                                 break;
-                            case ZephirColumnTypes.Int:
+                            case ZephirColumnTypes.INT:
                                 itemSorter = new ZephirListView.IntComparer(Column, ascend);
                                 break;
-                            case ZephirColumnTypes.String:
+                            case ZephirColumnTypes.STRING:
                                 itemSorter = new ZephirListView.StringComparer(Column, ascend);
                                 break;
-                            case ZephirColumnTypes.Date:
+                            case ZephirColumnTypes.DATE:
                                 itemSorter = new ZephirListView.DateComparer(Column, ascend);
                                 break;
-                            case ZephirColumnTypes.DateTime:
+                            case ZephirColumnTypes.DATETIME:
                                 itemSorter = new ZephirListView.DateComparer(Column, ascend);
                                 break;
-                            case ZephirColumnTypes.Decimal:
+                            case ZephirColumnTypes.DECIMAL:
                                 itemSorter = new ZephirListView.DecimalComparer(Column, ascend);
                                 break;
-                            case ZephirColumnTypes.Einheiten:
+                            case ZephirColumnTypes.EINHEIT:
                                 itemSorter = new ZephirListView.EinheitenComparer(Column, ascend);
                                 break;
-                            case ZephirColumnTypes.Tag:
+                            case ZephirColumnTypes.TAG:
                                 itemSorter = new ZephirListView.TagComparer(Column, ascend);
                                 break;
-                            case ZephirColumnTypes.MonJhr:
+                            case ZephirColumnTypes.MonatJahr:
                                 itemSorter = new ZephirListView.MonatJahrComparer(Column, ascend);
                                 break;
-                            case ZephirColumnTypes.SachkontoNr:
+                            case ZephirColumnTypes.SachkontoNummer:
                                 itemSorter = new ZephirListView.SachkontoNrComparer(Column, ascend);
                                 break;
-                            case ZephirColumnTypes.TypNr:
+                            case ZephirColumnTypes.TypNummer:
                                 itemSorter = new ZephirListView.TypNummerComparer(Column, ascend);
                                 break;
                             default:

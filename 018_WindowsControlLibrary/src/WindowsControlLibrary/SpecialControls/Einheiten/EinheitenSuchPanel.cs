@@ -59,14 +59,14 @@ public class EinheitenSuchPanel : SuchPanel
         // The array is indexed by each header's Index, so the mapping holds whatever order the
         // columns are added in.
         ZephirColumnTypes[] zephirColumnTypes = new ZephirColumnTypes[lvEinheiten.Columns.Count];
-        zephirColumnTypes[chEinheitenzeichen.Index] = ZephirColumnTypes.String;
-        zephirColumnTypes[chBezeichnung.Index] = ZephirColumnTypes.String;
-        zephirColumnTypes[chKategorie.Index] = ZephirColumnTypes.String;
-        zephirColumnTypes[chFaktor.Index] = ZephirColumnTypes.Decimal;
-        zephirColumnTypes[chStandard.Index] = ZephirColumnTypes.String;
-        zephirColumnTypes[chSystemeinheit.Index] = ZephirColumnTypes.String;
-        zephirColumnTypes[chGesperrt.Index] = ZephirColumnTypes.String;
-        zephirColumnTypes[chEinheitenKürzelERechnung.Index] = ZephirColumnTypes.String;
+        zephirColumnTypes[chEinheitenzeichen.Index] = ZephirColumnTypes.STRING;
+        zephirColumnTypes[chBezeichnung.Index] = ZephirColumnTypes.STRING;
+        zephirColumnTypes[chKategorie.Index] = ZephirColumnTypes.STRING;
+        zephirColumnTypes[chFaktor.Index] = ZephirColumnTypes.DECIMAL;
+        zephirColumnTypes[chStandard.Index] = ZephirColumnTypes.STRING;
+        zephirColumnTypes[chSystemeinheit.Index] = ZephirColumnTypes.STRING;
+        zephirColumnTypes[chGesperrt.Index] = ZephirColumnTypes.STRING;
+        zephirColumnTypes[chEinheitenKürzelERechnung.Index] = ZephirColumnTypes.STRING;
         lvEinheiten.SetColumnTypes(zephirColumnTypes);
     }
 
