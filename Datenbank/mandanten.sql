@@ -6,6 +6,7 @@ CREATE TABLE IF NOT EXISTS `mandanten` (
   `aName` VARCHAR(255),
   `aDbName` VARCHAR(64) NOT NULL,
   `aHostname_IP` VARCHAR(255),
+  `aBeschreibung` VARCHAR(255),
   `Port` INT NOT NULL DEFAULT 3306,
   `eInterface` INT NOT NULL DEFAULT 1,
   `bSperre` TINYINT(1) NOT NULL DEFAULT 0,
@@ -18,6 +19,7 @@ CREATE TABLE IF NOT EXISTS `mandanten` (
   PRIMARY KEY (`MandID`),
   UNIQUE KEY `aDbName` (`aDbName`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+ALTER TABLE `mandanten` ADD COLUMN IF NOT EXISTS `aBeschreibung` VARCHAR(255) AFTER `aHostname_IP`;
 
 CREATE TABLE IF NOT EXISTS `seckeytable_v4` (
   `ID` INT NOT NULL AUTO_INCREMENT,
