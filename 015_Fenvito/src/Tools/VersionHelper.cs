@@ -10,13 +10,21 @@ namespace Tools {
 
         public static readonly Version NullVersion = new Version(0, 0, 0, 0);
 
-        public static string Format(this Version Version, bool MitRevision, char Trennzeichen = '.') {
+        /// <summary>Die Version als Text; ohne Angabe ohne Revision (wie Datenbankversionen).</summary>
+        public static string Format(this Version Version, bool MitRevision = false, char Trennzeichen = '.') {
             if (Version == null)
                 return null;
             var t = Trennzeichen;
             return MitRevision
                 ? $"{Version.Major}{t}{Version.Minor}{t}{Math.Max(Version.Build, 0)}{t}{Math.Max(Version.Revision, 0)}"
                 : $"{Version.Major}{t}{Version.Minor}{t}{Math.Max(Version.Build, 0)}";
+        }
+
+        /// <summary>Die Hauptversion ohne Revision (drei Stellen), zum Vergleich von Paket- und Datenbankversionen.</summary>
+        public static Version Convert(this Version Version) {
+            if (Version == null)
+                return null;
+            return new Version(Version.Major, Version.Minor, Math.Max(Version.Build, 0));
         }
 
         /// <summary>Die Version mit der Revision ersetzt (fehlende Stellen werden 0).</summary>
