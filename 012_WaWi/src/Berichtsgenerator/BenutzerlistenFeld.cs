@@ -8,7 +8,6 @@ using DatabaseLibrary.JSON;
 using DatabaseLibrary.Dal;
 using WindowsControlLibrary.Berichtsgenerator;
 using WindowsControlLibrary.Benutzerverwaltung;
-using WindowsControlLibrary.Dal;
 using WindowsControlLibrary.Globalization;
 
 namespace WaWi.Berichtsgenerator

@@ -8,7 +8,6 @@ using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Base.Helper;
 using WindowsControlLibrary.Berichtsgenerator;
 using WindowsControlLibrary.Misc;
-using WindowsControlLibrary.Dal;
 using Fenvito.Dal;
 using Fenvito.Dal.Schema;
 

@@ -2,7 +2,6 @@ using WindowsControlLibrary.Base;
 using DatabaseLibrary.Dal;
 using Fenvito.Dal;
 using DatabaseLibrary.Base;
-using Support.Base;
 
 using WindowsControlLibrary.Berichtsgenerator;
 

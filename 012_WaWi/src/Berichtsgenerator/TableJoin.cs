@@ -7,7 +7,6 @@ using DatabaseLibrary;
 using DatabaseLibrary.Base;
 using DatabaseLibrary.Dal;
 using WindowsControlLibrary.Base.Helper;
-using WindowsControlLibrary.Dal;
 using WindowsControlLibrary.Globalization;
 using Fenvito.Dal.Schema;
 

@@ -1,16 +1,11 @@
 using System;
-using CrystalDecisions.CrystalReports.Engine;
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
-using DatenBasis.Basis.BaseDataClass.Auftragsdaten;
-using DatenBasis.MahnwesenBase;
 using FiBuModul;
 using FiBuModul.Base;
 using PersonalModul;
-using PersonalModul.Anstellung;
 using WaWi.Geschäftspartner;
 using WaWi.Geschäftspartner.Ansprechpartner;
-using WaWi.Geschäftspartner.Konten;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.BankenControls.KontenControls;
 using WindowsControlLibrary.Globalization;

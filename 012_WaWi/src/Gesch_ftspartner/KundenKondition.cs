@@ -6,7 +6,6 @@ using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Belege;
 using WaWi.Belege.Interfaces;
-using WindowsControlLibrary.Werkzeuge;
 
 namespace WaWi.Geschäftspartner
 {

@@ -10,7 +10,6 @@ using WaWi.Belege.Interfaces;
 using WaWi.Pakete;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.SpecialControls.Einheiten;
-using WindowsControlLibrary.SpecialControls.Utilities;
 
 namespace WaWi.Pakete
 {

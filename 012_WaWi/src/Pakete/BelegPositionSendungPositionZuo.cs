@@ -4,7 +4,6 @@ using System.Text;
 using DatabaseLibrary;
 using WaWi.Belege.Interfaces;
 using WindowsControlLibrary.Benutzerverwaltung;
-using WaWi.Belege.Basis.DomainModel;
 using DatabaseLibrary.JSON;
 using WaWi.Belege.Base;
 using WindowsControlLibrary.Belege;

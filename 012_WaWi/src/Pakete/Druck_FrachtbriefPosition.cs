@@ -1,5 +1,4 @@
 using Daten.Basis;
-using Daten.Basis.Dokumente;
 using WindowsControlLibrary.SpecialControls.Einheiten;
 
 namespace WaWi.Pakete

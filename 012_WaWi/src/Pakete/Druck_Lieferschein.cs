@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections;
 using System.Data;
 
-using Microsoft.Win32;
 
 using WindowsControlLibrary.SpecialControls.Einheiten;
 using WindowsControlLibrary.Mandanten;
@@ -13,12 +12,9 @@ using DatabaseLibrary;
 using MapiSupport.SmtpMail;
 
 using FormularModul;
-using FormularModul.Formularmasken;
 
 using WaWi.Belege.Interfaces;
 using WaWi.Belege.Base;
-using WaWi.Artikel.Artikel;
-using WaWi.Einstellungen;
 
 using System.IO;
 

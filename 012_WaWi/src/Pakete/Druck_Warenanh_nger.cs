@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using WaWi.Artikel.Artikelstamm;
 using System.Data;
-using Microsoft.Win32;
 using FormularModul;
 using System.IO;
-using FormularModul.Formularmasken;
 using DatabaseLibrary;
 using static WaWi.Belege.Interfaces;
 

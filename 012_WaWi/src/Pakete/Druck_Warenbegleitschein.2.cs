@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using DatabaseLibrary;
 using FormularModul;
-using FormularModul.Formularmasken;
 using WaWi.Pakete;
 
 namespace WaWi.Pakete

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Data.Common;
 using Daten.Basis;
-using Daten.Basis.Dokumente;
 using WindowsControlLibrary.Base;
 using WaWi.Belege.Interfaces;
 

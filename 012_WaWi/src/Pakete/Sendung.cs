@@ -19,8 +19,6 @@ using DatabaseLibrary;
 using DatabaseLibrary.Base;
 using DatabaseLibrary.Misc;
 
-using Tools.Namespaces;
-using Tools.Extensions;
 
 namespace WaWi.Pakete
 {

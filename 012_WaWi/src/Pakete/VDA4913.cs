@@ -9,7 +9,6 @@ using WindowsControlLibrary.Globalization;
 
 using WaWi.Belege.Interfaces;
 using WindowsControlLibrary.Base;
-using WindowsControlLibrary.Text;
 using System.Data;
 
 namespace WaWi.Pakete

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 
 using Tools;
-using Tools.Database;
 using WaWi.Artikel.Artikelstamm;
 using Daten;
 using Daten.Rewe.Fibu;
@@ -10,7 +9,6 @@ using Daten.Mgmt.Personal;
 using Daten.Mgmt.Projekt;
 using Daten.Basis.Dms;
 
-using WindowsControlLibrary.Forms;
 using WindowsControlLibrary.SpecialControls.Einheiten;
 using WindowsControlLibrary.Globalization;
 

@@ -6,7 +6,6 @@ using System.Collections.Specialized;
 using System.Data;
 using System.Diagnostics.CodeAnalysis;
 using WindowsControlLibrary.Belege;
-using WindowsControlLibrary.Context.Basic;
 using WindowsControlLibrary.SpecialControls.Einheiten;
 using DatabaseLibrary;
 

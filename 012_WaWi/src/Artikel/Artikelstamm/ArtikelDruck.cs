@@ -5,7 +5,6 @@ using System.Linq;
 using System.Data;
 using FormularModul;
 using Daten.Basis.Dms;
-using MapiSupport.MapiMail;
 using WindowsControlLibrary.Benutzerverwaltung;
 using Daten;
 using WaWi.Belege.BaseGUI;

@@ -4,7 +4,6 @@ using System.Data.SqlClient;
 using DatabaseLibrary;
 using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.Globalization;
-using Wawi.Ausmass;
 using System.Data;
 using WindowsControlLibrary.SpecialControls.Einheiten;
 using DatabaseLibrary.JSON;

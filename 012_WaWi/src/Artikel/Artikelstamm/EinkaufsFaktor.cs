@@ -2,7 +2,6 @@ using DatabaseLibrary;
 using System;
 using System.Collections.Generic;
 using WindowsControlLibrary.SpecialControls.Einheiten;
-using WindowsControlLibrary.SpecialControls.Einheiten.WaWiEinheit;
 
 namespace WaWi.Artikel.Artikelstamm
 {

@@ -1,30 +1,8 @@
 using WindowsControlLibrary;
-using WindowsControlLibrary.Versions;
 using WindowsControlLibrary.Misc;
-using WindowsControlLibrary.Dateien;
-using WindowsControlLibrary.Trace;
-using WindowsControlLibrary.LagerEinrichtung.Versions;
-using WindowsControlLibrary.DatenbindungsManager;
-using WindowsControlLibrary.Rechnungswesen;
-using WindowsControlLibrary.Auftragswesen;
-using WindowsControlLibrary.AusAnbauPositionen;
-using WindowsControlLibrary.Artikelverwaltung;
-using WindowsControlLibrary.Personalverwaltung;
-using WindowsControlLibrary.SerienChargenIndex;
 using DatabaseLibrary;
-using WindowsControlLibrary.Informationsverwaltung;
-using WindowsControlLibrary.Zeitnachweis;
 using WindowsControlLibrary.Globalization;
-using WindowsControlLibrary.Projektverwaltung;
-using WindowsControlLibrary.Flow;
 using WindowsControlLibrary.Base;
-using WindowsControlLibrary.RichTextBoxenLink;
-using WindowsControlLibrary.DataAdapter;
-using WindowsControlLibrary.Mahnwesen;
-using WindowsControlLibrary.Telefonie;
-using WindowsControlLibrary.Adressen;
-using WindowsControlLibrary.Statistik;
-using WindowsControlLibrary.RichTextBoxLight;
 
 namespace WaWi.Artikel.Artikelstamm
 {

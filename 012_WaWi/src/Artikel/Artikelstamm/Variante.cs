@@ -18,9 +18,6 @@ namespace WaWi.Artikel.Artikelstamm
 	using System.Runtime.CompilerServices;
 	using System.Text;
 	using Tools;
-	using Tools.Database;
-	using Tools.Log;
-	using Tools.Security;
 	using WaWi.Artikel.Auswertung;
 	using WaWi.Artikel.Gebindeverwaltung;
 	using WaWi.Artikel.Lagerverwaltung;
@@ -36,14 +33,11 @@ namespace WaWi.Artikel.Artikelstamm
 	using WindowsControlLibrary.Base;
 	using WindowsControlLibrary.Belege;
 	using WindowsControlLibrary.Benutzerverwaltung;
-	using WindowsControlLibrary.Dal;
 	using WindowsControlLibrary.Globalization;
 	using WindowsControlLibrary.Interfaces;
-	using WindowsControlLibrary.Interfaces.Report;
 	using WindowsControlLibrary.LaufendeNummern;
 	using WindowsControlLibrary.Mandanten;
 	using WindowsControlLibrary.Misc;
-	using WindowsControlLibrary.Modulspezifisches.Report;
 	using WindowsControlLibrary.SpecialControls;
 	using WindowsControlLibrary.SpecialControls.Einheiten;
 	using WindowsControlLibrary.ZephirEinrichtung;

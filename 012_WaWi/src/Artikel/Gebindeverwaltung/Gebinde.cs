@@ -1,13 +1,9 @@
 using System.Linq;
 using System.Data;
-using WindowsControlLibrary.Client;
-using WindowsControlLibrary.Visual.AdvancedDataGrid;
 using System.Windows.Forms;
 using System;
-using WindowsControlLibrary.Client;
 using WindowsControlLibrary.SpecialControls.Einheiten;
 using WaWi.Artikel.Artikelstamm;
-using WaWi.Artikel.Kommissionieraufträge;
 using WindowsControlLibrary;
 using WindowsControlLibrary.LaufendeNummern;
 using WaWi.Artikel.Lagerverwaltung;

@@ -6,12 +6,9 @@ using DatabaseLibrary.Base;
 using WaWi.Geschäftspartner;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Benutzerverwaltung;
-using WindowsControlLibrary.DBSuche;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.KategorienControls;
 using WindowsControlLibrary.LaufendeNummern;
-using WindowsControlLibrary.Reporting;
-using WindowsControlLibrary.UI;
 using DatabaseLibrary;
 
 namespace WaWi.Artikel.GlobaleOptionen

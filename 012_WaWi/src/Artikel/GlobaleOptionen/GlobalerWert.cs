@@ -7,7 +7,6 @@ using System.IO;
 using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.LaufendeNummern;
-using WindowsControlLibrary.Reporting;
 
 namespace WaWi.Artikel.GlobaleOptionen
 {

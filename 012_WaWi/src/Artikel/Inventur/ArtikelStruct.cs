@@ -2,9 +2,7 @@ using WindowsControlLibrary.Base;
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
 using WaWi.Artikel.Artikelstamm;
-using WaWi.Artikel.Lagerverwaltung.Bestandsmanagement;
 using DatabaseLibrary.Attributes; // Für PreviousNameAttribute
-using static DatabaseLibrary.BaseParts;
 
 namespace WaWi.Artikel.Inventur
 {

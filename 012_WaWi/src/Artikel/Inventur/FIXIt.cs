@@ -6,7 +6,6 @@ using System.Linq;
 using System.Text;
 using WaWi.Artikel.Lagerverwaltung;
 using WaWi.Artikel.Lagerverwaltung.Lagerhistory;
-using WaWi.Optionen.Administration.DBMandanten;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.Globalization;

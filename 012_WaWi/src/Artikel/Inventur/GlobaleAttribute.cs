@@ -5,7 +5,6 @@ using System.Xml.Serialization;
 using DatabaseLibrary;
 using WaWi.Artikel.Artikelstamm.Folgeverarbeitung;
 using WaWi.Artikel.Lagerverwaltung.Lagerhistory;
-using WindowsControlLibrary.Extensions;
 using WaWi.Artikel.Lagerverwaltung; 
 using WaWi.Artikel.Lagerverwaltung.Lagerplanung;
 

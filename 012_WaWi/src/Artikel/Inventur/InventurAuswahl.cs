@@ -14,12 +14,9 @@ using Daten.Wawi.Artikel.Artikelstamm;
 using WindowsControlLibrary;
 using WindowsControlLibrary.Globalization;
 using Daten.Mgmt.Projekt;
-using Daten.Basis.Formulare.Kundenliste.Datensaetze;
 using System.Data;
 using Daten.Wawi.Artikel.Inventur;
 using WindowsControlLibrary.Misc;
-using Daten.Wawi.Auftragsmanagement.Verkauf;
-using Daten.Wawi.Lager;
 using Daten.Mgmt.Personal;
 using Daten.Basis;
 

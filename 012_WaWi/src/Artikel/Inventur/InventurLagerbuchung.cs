@@ -3,8 +3,6 @@ using System.Collections;
 using System.Data;
 using DatabaseLibrary;
 using Tools;
-using Tools.EventArguments;
-using Tools.SQLValues;
 using WindowsControlLibrary;
 using WindowsControlLibrary.Belege;
 using WindowsControlLibrary.Benutzerverwaltung;

@@ -8,7 +8,6 @@ using DatabaseLibrary;
 using WaWi.Artikel.Artikelstamm;
 using WaWi.Artikel.Lagerverwaltung;
 using WaWi.Artikel.Lagerverwaltung.Konsistenzcheck;
-using WaWi.Verkauf.Lieferscheine;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.Globalization;

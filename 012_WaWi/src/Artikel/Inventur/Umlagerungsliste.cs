@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using DatabaseLibrary;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Benutzerverwaltung;
-using WindowsControlLibrary.Controls;
 
 namespace WaWi.Artikel.Inventur {
     public class Umlagerungsliste {

@@ -4,7 +4,6 @@ using WaWi.Artikel.Lagerverwaltung;
 using WindowsControlLibrary.Benutzerverwaltung;
 using DatabaseLibrary;
 using WindowsControlLibrary;
-using WaWi.Artikel.Lagerverwaltung.LagerOrte;
 
 namespace WaWi.Artikel.Inventur
 {

@@ -1,6 +1,5 @@
 using System;
 using WaWi.Artikel.Artikelstamm;
-using WaWi.Basis;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Misc;

@@ -9,7 +9,6 @@ using DatabaseLibrary;
 using DatabaseLibrary.Base;
 using DatabaseLibrary.Misc;
 using WindowsControlLibrary.Base.Helper;
-using WindowsControlLibrary.EntityHandler;
 using WindowsControlLibrary.AnschriftControls;
 using WindowsControlLibrary.Belege;
 using WindowsControlLibrary.Benutzerverwaltung;

@@ -3,7 +3,6 @@ using System.Data;
 using System.Collections.Generic;
 using Daten;
 using Daten.Mgmt.Projekt;
-using Daten.Projekt;
 using WaWi.Artikel.Artikelstamm;
 using DatabaseLibrary;
 using WindowsControlLibrary.Base;
@@ -11,7 +10,6 @@ using WindowsControlLibrary.SpecialControls.Einheiten;
 using WindowsControlLibrary.Benutzerverwaltung;
 using DatabaseLibrary.Base;
 using Daten.Mgmt.Personal;
-using Daten.Personal;
 using DatabaseLibrary.Misc;
 using WindowsControlLibrary.Globalization;
 

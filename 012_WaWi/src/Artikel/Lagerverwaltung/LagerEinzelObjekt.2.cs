@@ -10,42 +10,15 @@ using Zdaten= DatabaseLibrary;
 using DbConnection = DatabaseLibrary.DbConnection;
 
 using Daten;
-using Daten.Base;
-using Daten.Cache;
 
 using ZBasis=Tools.Basis;
 
-using WaWi.Artikel.Lagerverwaltung.Base;
 using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Globalization;
-using WindowsControlLibrary.Base.Messages;
-using WaWi.Lieferanten;
-using WindowsControlLibrary.Forms;
-using WindowsControlLibrary.StandardFilter;
-using WindowsControlLibrary.Dokumentausgabe;
-using WindowsControlLibrary.Artikel;
-using WaWi.Einstellungen;
-using WaWi.Artikel.Belege;
-using WaWi.Rechnungsstellung;
-using WaWi.Kundendienst;
-using WindowsControlLibrary.Base.GridFunctions;
-using WindowsControlLibrary.Dokumente;
-using WaWi.Fibu.Basis.Klassen;
-using WindowsControlLibrary.Hyperlinks;
-using WindowsControlLibrary.Storages;
 using Tools.Basis;
-using WaWi.Artikel.Belege.Erfassung;
 using ParamFiBu = DatabaseLibrary.Parameter;
-using Daten.Basis.Formulare.Adressen;
-using WindowsControlLibrary.Forms.Base;
-using WindowsControlLibrary.Dokumente.Scanner;
-using Daten.Base.Dokument;
-using WaWi.Artikel.Reklamation;
 using Daten.Basis.Dms;
-using WindowsControlLibrary.Zephir_Dms.Dokumente;
-using WaWi.Artikel.Bestellungen;
-using WindowsControlLibrary.Artikel.Lagerverwaltung;
 using WaWi.Artikel.Lagerverwaltung;
 
 namespace WaWi.Artikel.Lagerverwaltung

@@ -3,13 +3,10 @@ using System.Collections.Generic;
 using System.Collections;
 using System.Data;
 using System.Text;
-using WaWi.Verbindungen;
-using WaWi.Verkauf;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.SpecialControls.Einheiten;
 using WindowsControlLibrary.Misc;
 using DatabaseLibrary;
-using WindowsControlLibrary.Misc.Extensions;
 using WindowsControlLibrary.Globalization;
 
 namespace WaWi.Artikel.Lagerverwaltung

@@ -4,7 +4,6 @@ using System.Data;
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
 using WaWi.Artikel.Artikelstamm;
-using WindowsControlLibrary.Basics;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.Globalization;

@@ -5,19 +5,12 @@ using Daten;
 
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
-using DatabaseLibrary.Designer;
-using ReportManagement;
 using WaWi;
 using WaWi.Artikel.Artikelstamm;
 using WaWi.Artikel.Lagerverwaltung.Lagerhistory;
 using WaWi.Artikel.Serials;
-using WaWi.AufPo;
-using WaWi.Basis;
-using WaWi.Mediator;
-using WaWi.Projekt;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Benutzerverwaltung;
-using WindowsControlLibrary.Controls;
 using WindowsControlLibrary.Globalization;
 
 namespace WaWi.Artikel.Lagerverwaltung

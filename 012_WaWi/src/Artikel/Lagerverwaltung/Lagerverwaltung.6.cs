@@ -5,8 +5,6 @@ using System.Collections.Generic;
 using System.Data;
 using WindowsControlLibrary.Belege;
 using WaWi.Artikel.Lagerverwaltung;
-using WaWi.Artikel.Lagerverwaltung.Reservierung.Cache;
-using WaWi.Artikel.Lagerverwaltung.Reservierung;
 using WindowsControlLibrary.Misc;
 using WaWi.Belege;
 using WaWi.Belege.Interfaces;

@@ -9,17 +9,14 @@ using WaWi.Artikel.Gebindeverwaltung;
 using WaWi.Artikel.Lagerverwaltung.Lagerhistory;
 using WaWi.Artikel.Serials;
 using WaWi.Belege.Base;
-using WaWi.Belege.Bestellung.Bestellung;
 using WaWi.Belege.Interfaces;
 using WaWi.Belege.Konsignation;
 using WaWi.Belege.Serials;
 using WaWi.Geschäftspartner;
-using WaWi.Produktion.Produktionsauftraege;
 using WaWi.Stückliste;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Belege;
 using WindowsControlLibrary.Globalization;
-using WindowsControlLibrary.Kassenbuch;
 
 namespace WaWi.Artikel.Lagerverwaltung
 {

@@ -3,35 +3,21 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using Api.Zugferd;
-using CrystalDecisions.CrystalReports.Engine;
-using CrystalDecisions.Shared;
 using DatabaseLibrary.Base;
 using Daten;
-using Daten.Base;
-using Reflector;
 using WaWi.Artikel.Artikelstamm;
-using WaWi.Artikel.Artikelverwaltung;
 using WaWi.Artikel.Lagerverwaltung.Lagerplanung;
-using WaWi.Artikel.Lagerverwaltung.Lagerservice;
-using WaWi.Artikel.Lagerverwaltung.Lagervorgänge;
 using WaWi.Artikel.Serials;
 using WaWi.Belege.Interfaces;
-using WaWi.Belege.Lieferschein;
-using WaWi.Rohstoffe.Rohstoff;
-using WaWi.Stücklisten.Stückliste;
 using WindowsControlLibrary;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Belege;
 using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.Globalization;
-using WindowsControlLibrary.Icons;
 using WindowsControlLibrary.Misc;
 using WindowsControlLibrary.ZephirEinrichtung;
 using DatabaseLibrary;
-using WaWi.Belege.Lieferschein.Services;
 using DatabaseLibrary.JSON;
-using WaWi.Belege.Einkaufbeleg.DataModel;
 #endregion
 
 namespace WaWi.Artikel.Lagerverwaltung

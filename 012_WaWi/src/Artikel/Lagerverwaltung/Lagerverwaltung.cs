@@ -7,7 +7,6 @@ using WaWi.Belege.WaWiEinrichtung;
 using WaWi.Artikel.Lagerverwaltung.Lagerhistory;
 using WaWi.Belege;
 using System.Windows.Forms;
-using ToolsLibrary.Security.Basis;
 
 
 namespace WaWi.Artikel.Lagerverwaltung
@@ -49,12 +48,12 @@ namespace WaWi.Artikel.Lagerverwaltung
         }
 
         private Lagerverwaltung(){}
-        public static int Aus_lagern_AO(WaWi.Artikel.ArtikelObjekt AO, EinkaufDaten EinkaufDaten, Bewegungsobjekt Bewegungsobjekt, WaWi.Geschäftspartner.Geschäftspartner Geschäftspartner, Option Option, ZephirDate MHD, Lagerhaltungsstrategien LHS, bool Kardex = false)
+        public static int Aus_lagern_AO(ArtikelObjekt AO, EinkaufDaten EinkaufDaten, Bewegungsobjekt Bewegungsobjekt, WaWi.Geschäftspartner.Geschäftspartner Geschäftspartner, Option Option, ZephirDate MHD, Lagerhaltungsstrategien LHS, bool Kardex = false)
         {
             // Overload that defaults the type to LEOTyp.Bestand.
             return Aus_lagern_AO(AO, EinkaufDaten, Bewegungsobjekt, Geschäftspartner, Option, LEOTyp.Bestand, MHD, LHS, Kardex);
         }
-        public static int Aus_lagern_AO(WaWi.Artikel.ArtikelObjekt AO, EinkaufDaten EinkaufDaten, Bewegungsobjekt Bewegungsobjekt, WaWi.Geschäftspartner.Geschäftspartner Geschäftspartner, Option Option, LEOTyp LeoTyp, ZephirDate MHD, Lagerhaltungsstrategien LHS, bool Kardex = false)
+        public static int Aus_lagern_AO(ArtikelObjekt AO, EinkaufDaten EinkaufDaten, Bewegungsobjekt Bewegungsobjekt, WaWi.Geschäftspartner.Geschäftspartner Geschäftspartner, Option Option, LEOTyp LeoTyp, ZephirDate MHD, Lagerhaltungsstrategien LHS, bool Kardex = false)
         {
             LagerPlatz lp = BestimmeLagerplatz(AO, Bewegungsobjekt);
 

@@ -1,5 +1,4 @@
 using WindowsControlLibrary.Base;
-using WindowsControlLibrary.UserControls;
 using WindowsControlLibrary.Globalization;
 
 namespace WaWi.Artikel.Serials

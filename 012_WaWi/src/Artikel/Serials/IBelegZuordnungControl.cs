@@ -2,8 +2,6 @@ using DatabaseLibrary.Base;
 using DatabaseLibrary;
 using WindowsControlLibrary.Base;
 using WaWi.Artikel.Lagerverwaltung;
-using WaWi.Artikel.Lagerverwaltung.Bestandsmanagement;
-using static DatabaseLibrary.BaseParts;
 using WindowsControlLibrary.Globalization;
 using WaWi.Artikel.Lagerverwaltung.Lagerhistory;
 using WaWi.Belege;

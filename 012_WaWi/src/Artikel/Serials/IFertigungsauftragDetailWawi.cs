@@ -1,16 +1,12 @@
 using System.Data.SqlClient;
 
 using WindowsControlLibrary;
-using WaWi.Artikel.Lagerverwaltung.Bestandsmanagement;
 using WaWi.Artikel.Artikelstamm;
 using WaWi.Belege;
 using WaWi.Artikel.Lagerverwaltung;
 using WindowsControlLibrary.Base;
-using Auftragsmodul;
-using WaWi.Artikel.Lagerhistory;
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
-using WindowsControlLibrary.Errors;
 using WaWi.Artikel.Serials;
 using WaWi.Belege.Interfaces;
 

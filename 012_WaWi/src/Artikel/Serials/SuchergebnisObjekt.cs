@@ -1,7 +1,6 @@
 using WindowsControlLibrary.SpecialControls.Einheiten;
 using System;
 using DatabaseLibrary;
-using WindowsControlLibrary.Egg;
 using WindowsControlLibrary.Misc;
 using WaWi.Artikel.Artikelstamm;
 using WaWi.Artikel.Lagerverwaltung;

@@ -3,7 +3,6 @@ using System.Text;
 using System.Data;
 
 using DatabaseLibrary;
-using WindowsControlLibrary.Egg;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.Globalization;
@@ -11,8 +10,6 @@ using DatabaseLibrary.Base;
 using WindowsControlLibrary.Base.Helper;
 using WindowsControlLibrary.LaufendeNummern;
 using WindowsControlLibrary.KategorienControls;
-using WindowsControlLibrary.Makros;
-using WindowsControlLibrary.SerienbriefEngine;
 using WindowsControlLibrary.Änderungsverfolgung;
 
 namespace WaWi.Artikel.Staffeldefinitionen

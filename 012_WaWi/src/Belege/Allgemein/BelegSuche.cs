@@ -7,17 +7,10 @@ using DatabaseLibrary;
 using DatabaseLibrary.Base;
 using FiBuModul.Base;
 using Tools;
-using Tools.Security.Rechtestufen;
 using WindowsControlLibrary;
 using WindowsControlLibrary.Interfaces;
 using WindowsControlLibrary.Base;
-using WindowsControlLibrary.ControlTools;
-using WindowsControlLibrary.DataComboBox;
 using WindowsControlLibrary.Misc;
-using WindowsControlLibrary.Base.UserSettings;
-using WindowsControlLibrary.NavigationControls;
-using WindowsControlLibrary.Misc.MenuStrip;
-using WindowsControlLibrary.Base.Filterkette;
 using WaWi.Belege.Base;
 using WaWi.Geschäftspartner;
 using WaWi.Geschäftspartner.Ansprechpartner;
@@ -26,10 +19,10 @@ using WindowsControlLibrary.Benutzerverwaltung;
 using WaWi.Belege.Interfaces;
 using WindowsControlLibrary.Globalization;
 using WaWi.Belege.Bedarfsliste;
-using Tools.Security.Exceptions;
 
 namespace WaWi.Belege.Allgemein
 {
+    using Geschäftspartner = WaWi.Geschäftspartner.Geschäftspartner;
 	/// <summary>
 	/// Static query builder for business documents in einkaufbeleg. It is never instantiated. Most
 	/// methods return SQL text; some run their own queries.

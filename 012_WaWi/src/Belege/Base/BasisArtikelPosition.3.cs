@@ -1,4 +1,3 @@
-using CrystalDecisions.ReportSource;
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
 using System;
@@ -7,38 +6,32 @@ using System.Collections.ObjectModel;
 using System.Diagnostics;
 using WaWi.Artikel;
 using WaWi.Artikel.Artikelstamm;
-using WaWi.Artikel.Artikelstamm.EAN;
 using WaWi.Artikel.Artikelstamm.Folgeverarbeitung;
-using WaWi.Artikel.Artikelstamm.Preispläne;
 using WaWi.Artikel.Kundenkatalog;
 using WaWi.Artikel.Lagerverwaltung;
 using WaWi.Artikel.Lagerverwaltung.Lagerplanung;
-using WaWi.Artikel.Lagerverwaltung.Module;
 using WaWi.Artikel.Lieferantenkatalog;
 using WaWi.Belege.Allgemein;
 using WaWi.Belege.Interfaces;
 using WaWi.Belege.Serials;
 using WaWi.Belege.WaWiEinrichtung;
-using WaWi.Drucken;
 using WaWi.Geschäftspartner;
 using WaWi.Geschäftspartner.ProvisionsgruppenModul;
-using WaWi.Personenkonten;
 using WaWi.Stückliste;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Belege;
 using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.SpecialControls.Einheiten;
-using Zephir.FiBu.Interfaces;
 using FiBuModul.FiBuEinrichtung;
 using FiBuModul.Steuerschlüssel;
-using FiBuModul.Kontenrahmen;
 using ProjektModul;
-using WaWi.Belege.Serials.FiBu;
-using WaWi.Belege.Lagerplätze;
 
 namespace WaWi.Belege.Base
 {
+    using Geschäftspartner = WaWi.Geschäftspartner.Geschäftspartner;
+    using Stückliste = WaWi.Stückliste.Stückliste;
+    using WaWiEinrichtung = WaWi.Belege.WaWiEinrichtung.WaWiEinrichtung;
     public partial class BasisArtikelPosition : IArtikelPosition, IPosition, IDatabaseRow, ILagerplanung, IDisposable
     {
         public WaWiEinheit WaWiEinheit

@@ -4,7 +4,6 @@ using DatabaseLibrary;
 using DatabaseLibrary.Base;
 using WindowsControlLibrary.Misc;
 using WaWi.Belege.Interfaces;
-using WaWi.Projektverwaltung;
 
 namespace WaWi.Belege.Base
 {

@@ -5,8 +5,6 @@ using DatabaseLibrary.Base;
 using DatabaseLibrary.Tools;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Belege;
-using WindowsControlLibrary.Belege.Gebindeverwaltung;
-using WindowsControlLibrary.Belege.SNCN.NeueSerienChargen;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Misc;
 using WindowsControlLibrary.SpecialControls.Einheiten;
@@ -16,23 +14,9 @@ using WaWi.Artikel.Gebindeverwaltung;
 using WaWi.Artikel.Lagerverwaltung;
 using WaWi.Artikel.Lagerverwaltung.Lagerplanung;
 using WaWi.Artikel.Serials;
-using WaWi.Base;
 using WaWi.Belege.Allgemein;
-using WaWi.Belege.Einkaufsbedarfsliste;
-using WaWi.Belege.Frachtbrief;
-using WaWi.Belege.Inventur;
 using WaWi.Belege.Interfaces;
-using WaWi.Belege.Mahnbrief;
-using WaWi.Belege.Nummernvergabe;
-using WaWi.Belege.Projekt;
-using WaWi.Belege.Custom;
-using WaWi.Belege.Vorschauen;
 using WaWi.Belege.Serials;
-using WaWi.Daten;
-using WaWi.FBezahlen;
-using WaWi.Preise;
-using WaWi.Rewe.Administration;
-using WaWi.Services;
 
 namespace WaWi.Belege.Base
 {

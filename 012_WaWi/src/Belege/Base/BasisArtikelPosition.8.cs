@@ -15,8 +15,6 @@ using Daten;
 using WaWi.Belege.Interfaces;
 using WaWi.Belege.Serials;
 using WaWi.Belege.WaWiEinrichtung;
-using WaWi.Kunden;
-using WaWi.Lieferanten;
 using WaWi.Stückliste;
 using WindowsControlLibrary;
 using WindowsControlLibrary.Belege;

@@ -6,13 +6,9 @@ using WaWi.Artikel.Lagerverwaltung;
 using WaWi.Artikel.Artikelstamm;
 using WaWi.Artikel.Gebindeverwaltung;
 using WaWi.Belege.Interfaces;
-using WaWi.Belege.Interfaces.VDA;
 using WaWi.Belege.Serials;
-using WaWi.Wipss.Globals;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Belege;
-using WindowsControlLibrary.Einheiten;
-using WindowsControlLibrary.DataBinding;
 
 namespace WaWi.Belege.Base
 {

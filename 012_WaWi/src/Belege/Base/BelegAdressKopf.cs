@@ -1,6 +1,5 @@
 using WaWi.Belege.Interfaces;
 using WaWi.Geschäftspartner;
-using WaWi.Geschäftspartner.Stammdaten;
 using WindowsControlLibrary.AnschriftControls;
 
 namespace WaWi.Belege.Base

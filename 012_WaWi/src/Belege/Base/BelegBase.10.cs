@@ -5,14 +5,11 @@ using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
-using PraxisIntegrationModell;
 using WaWi.Artikel.Lagerverwaltung.Lagerhistory;
 using WaWi.Belege.Interfaces;
 using WindowsControlLibrary.Änderungsverfolgung;
 using WindowsControlLibrary.Belege;
 using WindowsControlLibrary.Misc;
-using ZephirUI;
-using ZStört;
 
 namespace WaWi.Belege.Base
 {

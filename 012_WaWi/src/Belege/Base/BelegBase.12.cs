@@ -1,8 +1,6 @@
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
 using FiBuModul.FiBuEinrichtung;
-using FiBuModul.PostenArbeitsplatz.Exporte.Base;
-using FiBuModul.Rohertrag;
 using FiBuModul.Steuerschlüssel;
 using System;
 using System.Collections.Generic;
@@ -13,12 +11,8 @@ using WaWi.Belege.Allgemein;
 using WaWi.Belege.Interfaces;
 using WaWi.Geschäftspartner;
 using WaWi.Geschäftspartner.Ansprechpartner;
-using WindowsControlLibrary.Auswertungen;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Belege;
-using WindowsControlLibrary.Belege.Exports;
-using WindowsControlLibrary.Belege.Preislisten;
-using WindowsControlLibrary.Belege.Vorgaenger;
 using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Mandanten;
@@ -27,6 +21,7 @@ using WindowsControlLibrary.Währungen;
 
 namespace WaWi.Belege.Base
 {
+    using Geschäftspartner = WaWi.Geschäftspartner.Geschäftspartner;
 	public abstract partial class BelegBase : BelegExt, IBeleg
 	{
 		public void SetTempEditiermodus(IBeleg Hauptbeleg, int Version)

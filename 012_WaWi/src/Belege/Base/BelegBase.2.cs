@@ -4,19 +4,16 @@ using DatabaseLibrary.Base;
 using FiBuModul.Base;
 using FiBuModul.Kostenstelle;
 using FiBuModul.Sachkonto;
-using FiBuModul.Steuer;
 using FiBuModul.Zahlungsbedingungen;
 using PersonalModul;
 using Tools;
 using Tools.Basis;
-using Tools.Logging;
 using WindowsControlLibrary;
 using WindowsControlLibrary.AnschriftControls;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.Belege;
 using WindowsControlLibrary.BankenControls.KontenControls;
-using WindowsControlLibrary.Druckoptionen;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.SpecialControls;
 using WindowsControlLibrary.SpecialControls.Einheiten;
@@ -24,15 +21,12 @@ using WindowsControlLibrary.Währungen;
 using System;
 using System.Collections.Generic;
 using WaWi.Belege.Allgemein;
-using WaWi.Belege.ArtikelBeleg;
-using WaWi.Belege.Auftrag;
 using WaWi.Belege.Base;
 using WaWi.Belege.Interfaces;
 using WaWi.Belege.Verträge;
 using WaWi.Geschäftspartner;
 using WaWi.Geschäftspartner.Ansprechpartner;
 using WaWi.Geschäftspartner.ProvisionsgruppenModul;
-using WindowsControlLibrary.History;
 
 namespace WaWi.Belege.Base
 {

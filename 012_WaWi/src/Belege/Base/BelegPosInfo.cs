@@ -1,6 +1,5 @@
 using System;
 using DatabaseLibrary;
-using WindowsControlLibrary.Data;
 using WaWi.Belege.Interfaces;
 
 namespace WaWi.Belege.Base

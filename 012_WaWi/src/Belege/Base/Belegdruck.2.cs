@@ -1,5 +1,3 @@
-using Belege.Utils.Strukturen;
-using Daten.Basis.Utils;
 using DatabaseLibrary;
 using System;
 using WaWi.Belege.Interfaces;

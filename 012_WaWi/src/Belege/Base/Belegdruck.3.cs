@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using CrystalDecisions.CrystalReports.Engine;
 using DatabaseLibrary;
 
 using FormularModul;
@@ -14,19 +13,15 @@ using WindowsControlLibrary.Belege;
 using WindowsControlLibrary.Misc;
 using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.Mandanten;
-using ZephirUtils;
 using DatabaseLibrary.Base;
 using FiBuModul;
 using FiBuModul.Base;
-using FiBuModul.Kund;
 using FiBuModul.Zahlungsbedingungen;
 using WaWi.Geschäftspartner;
 using WaWi.Geschäftspartner.Ansprechpartner;
 using WaWi.Belege.Allgemein;
 using WaWi.Pakete;
 using WaWi.Belege.Zugferd;
-using Api.Zugferd;
-using WaWi.EcoDmsSupport;
 using Daten;
 using Daten.Basis.Dms;
 

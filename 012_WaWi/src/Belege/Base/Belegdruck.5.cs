@@ -11,26 +11,11 @@ using WaWi.Belege;
 using WaWi.Belege.Allgemein;
 using WaWi.Belege.Base;
 using WaWi.Belege.Interfaces;
-using WaWi.BelegeBasis;
-using WaWi.ControlLibrary;
-using WaWi.Datentypen;
-using WaWi.Ereignis;
-using WaWi.Interfaces;
-using WaWi.Mail;
-using WaWi.Spezial;
-using WaWi.Spezial.Attributes;
 using WindowsControlLibrary;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Belege;
-using WindowsControlLibrary.Controls;
-using WindowsControlLibrary.Formulare;
 using WindowsControlLibrary.Globalization;
-using WindowsControlLibrary.Mail;
 using WindowsControlLibrary.Misc;
-using WindowsControlLibrary.Security;
-using WindowsControlLibrary.Spezial.Belegdruck;
-using WindowsControlLibrary.Tools;
-using WindowsControlLibrary.Übersetzung;
 
 namespace WaWi.Belege.Base
 {

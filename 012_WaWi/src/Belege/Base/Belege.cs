@@ -16,7 +16,6 @@ using WaWi.Artikel.Artikelstamm;
 using WaWi.Artikel.Lagerverwaltung;
 using WaWi.Artikel.Lagerverwaltung.Lagerplanung;
 using WaWi.Belege.Allgemein;
-using WaWi.Belege.Einkauf;
 using WaWi.Belege.Interfaces;
 using WaWi.Belege.Serials;
 using WaWi.Belege.Verkauf;

@@ -11,7 +11,6 @@ using WaWi.Artikel;
 using WaWi.Belege.Allgemein;
 using WaWi.Belege.Interfaces;
 using WaWi.Belege.Serials;
-using WaWi.Einkauf.Bestellungabgeschlossen;
 using WindowsControlLibrary.Base.Helper;
 using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.Belege;

@@ -3,17 +3,11 @@ using DatabaseLibrary;
 using WaWi.Belege.Interfaces;
 using WaWi.Artikel.Lagerverwaltung.Lagerplanung;
 
-using WaWi.Bestellungen.Base;
 using WaWi.Belege.Base;
 using WindowsControlLibrary.Belege;
-using WindowsControlLibrary.Data;
 
 using Fenvito.Dal;
-using Fenvito.Dal.Erweiterungen;
-using Fenvito.Dal.Linq;
-using Fenvito.Dal.Parameterbereiche;
 using Fenvito.Dal.Schema;
-using Fenvito.Dal.Sql;
 
 using WindowsControlLibrary.Globalization;
 

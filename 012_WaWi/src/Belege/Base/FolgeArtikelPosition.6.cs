@@ -4,58 +4,28 @@ using System.Data;
 using System.Windows.Forms;
 
 using DatabaseLibrary;
-using DatabaseSelector;
-using DatabaseViewLibrary;
 
-using FormularEditor.Formulareditor.Datengeber;
-using FormularEditor.Formulareditor.Formulareditor;
 
 using Tools;
 using WindowsControlLibrary.Globalization;
-using Tools.Security;
 
-using Daten_Mgr.Projekte;
 
 using WindowsControlLibrary.Belege;
 using WindowsControlLibrary.Benutzerverwaltung;
-using WindowsControlLibrary.Mathematics;
-using WindowsControlLibrary.Utilities;
 
 using WaWi.Artikel.Artikelstamm;
-using WaWi.Artikel.Artikelsuche;
-using WaWi.Artikel.Chargen;
 using WaWi.Artikel.Gebindeverwaltung;
 using WaWi.Artikel.Kalkulation;
 using WaWi.Artikel.Lagerverwaltung;
 using WaWi.Artikel.Lagerverwaltung.Lagerhistory;
 using WaWi.Artikel.Lagerverwaltung.Lagerplanung;
 using WaWi.Artikel.Lieferantenkatalog;
-using WaWi.Artikel.Stuecklisten;
-using WaWi.Artikel.Tools;
 using WaWi.Belege.Base;
-using WaWi.Belege.Datensichten;
-using WaWi.Belege.DocumentPositions;
-using WaWi.Belege.DocumentTemplates;
-using WaWi.Belege.Ersatzteilliste;
-using WaWi.Belege.General;
 using WaWi.Belege.Interfaces;
 using WaWi.Belege.Konsignation;
-using WaWi.Belege.Linked_Documents;
-using WaWi.Belege.PositionTabPageControls;
-using WaWi.Belege.Readers;
 using WaWi.Belege.Serials;
-using WaWi.Belege.Specialized;
-using WaWi.Belege.Special_Documents;
-using WaWi.Belege.Tools;
-using WaWi.Einstellungen.Artikellisten;
-using WaWi.Geschäftspartner.Lieferantenadress;
 using WaWi.ImportExport.Kardex;
-using WaWi.ImportExport.Schnittstellen;
-using WaWi.ImportExport.Schnittstellen.Amazon.Database.Parsers;
-using WaWi.Kalkulations.APOSTEL2.Datensatz;
-using WaWi.Kalkulations.APOSTEL2.Formeln;
 
-using Api.Zugferd;
 
 namespace WaWi.Belege.Base
 {

@@ -4,11 +4,7 @@ using System.Data;
 using System.Windows.Forms;
 
 using Tools;
-using Tools.Database.Sql;
 
-using Daten.BondDaten;
-using Daten.Basis.Sql;
-using Tools.Datum;
 using DatabaseLibrary;
 using Warengruppen = Daten.WarengruppenDaten.Warengruppen;
 using LagerkorrekturDaten = Daten.WarenDaten.Lagerkorrektur;

@@ -3,7 +3,6 @@ using DatabaseLibrary.Base;
 using WaWi.Belege.Interfaces;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Belege;
-using WindowsControlLibrary.Daten;
 
 namespace WaWi.Belege.Base
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using DatabaseLibrary;
-using Daten.Basis.Interfaces;
 using WaWi.Belege.Interfaces;
 using WindowsControlLibrary.Misc;
 

@@ -6,8 +6,6 @@ using DatabaseLibrary;
 using WaWi.Belege.Interfaces;
 using WindowsControlLibrary.Belege;
 using WindowsControlLibrary.Misc;
-using WawiMainForm;
-using ZdxLib;
 
 namespace WaWi.Belege.Base
 {

@@ -2,7 +2,6 @@ using DatabaseLibrary;
 using DatabaseLibrary.Base;
 using FiBuModul.Base;
 using Tools;
-using WaWi.Beleg;
 using WaWi.Belege.Interfaces;
 using WindowsControlLibrary.Belege;
 

@@ -10,7 +10,6 @@ using WaWi.Artikel.Kundenkatalog;
 using WaWi.Artikel.Lagerverwaltung;
 using WaWi.Artikel.Lagerverwaltung.Lagerplanung;
 using WaWi.Artikel.Lieferantenkatalog;
-using WaWi.Base;
 using WaWi.Belege.Allgemein;
 using WaWi.Belege.Interfaces;
 using WaWi.Belege.Serials;

@@ -1,8 +1,6 @@
-using CrystalDecisions.Shared;
 using System;
 using System.Windows.Forms;
 using WaWi.Artikel.Artikelstamm;
-using WaWi.Kundenverbuende;
 using WaWi;
 
 namespace WaWi.Belege.BaseGUI

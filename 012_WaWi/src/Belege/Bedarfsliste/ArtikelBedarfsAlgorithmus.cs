@@ -1,15 +1,8 @@
 using DatabaseLibrary;
-using Lager;
 using WaWi.Artikel.Artikelstamm;
-using ScannerExchangeFormat;
 using Tools;
 using WindowsControlLibrary;
 using WindowsControlLibrary.Base;
-using WindowsControlLibrary.Abpacken;
-using WindowsControlLibrary.Formating;
-using WindowsControlLibrary.Setting;
-using WindowsControlLibrary.Literal;
-using WaWi.Belege.Position;
 using WindowsControlLibrary.Globalization;
 
 namespace WaWi.Belege.Bedarfsliste

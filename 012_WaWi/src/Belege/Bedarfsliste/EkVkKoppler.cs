@@ -11,22 +11,14 @@ using Screen = System.Windows.Forms.Screen;
 
 using DatabaseLibrary;
 
-using Lager;
 
 using Tools;
 
 using WindowsControlLibrary;
 using WindowsControlLibrary.Base;
-using WindowsControlLibrary.Literal;
-using WindowsControlLibrary.Setting;
-using WindowsControlLibrary.Formating;
 using WindowsControlLibrary.Globalization;
 
 using WaWi.Artikel.Artikelstamm;
-using WaWi.Artikel.Lager;
-using WaWi.Belege.Dokumentation;
-using WaWi.Belege.Einkauf;
-using WaWi.Belege.Position;
 using WaWi.Belege.Verkauf;
 
 namespace WaWi.Belege.Bedarfsliste

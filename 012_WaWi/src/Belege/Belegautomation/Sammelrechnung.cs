@@ -1,6 +1,5 @@
 using System;
 using WaWi.Belege.Base;
-using WaWi.Belege.Base.Express;
 using WaWi.Belege.Interfaces;
 
 using DatabaseLibrary;

@@ -2,28 +2,19 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Windows.Forms;
-using Daten.Basis.Settings;
 using Daten.Mgmt.Projekt;
 using DatabaseLibrary;
-using DatabaseLibrary.Database;
 using DatabaseLibrary.Dal;
 using DatabaseLibrary.Misc;
 using FiBuModul.FiBuEinrichtung;
-using FiBuModul.Kreditkarten;
 using Tools.Basis;
 using WaWi.Artikel;
 using WaWi.Artikel.Artikelstamm;
-using WaWi.Artikel.Bewegung;
 using WaWi.Artikel.Lagerverwaltung;
 using WaWi.Belege.Base;
-using WaWi.Bestellung;
-using WaWi.Dienstleistung;
-using WaWi.Einrichtung;
 using WindowsControlLibrary.Belege;
 using WindowsControlLibrary.SpecialControls;
 using WindowsControlLibrary.SpecialControls.Einheiten;
-using Zephir.Common;
-using Zephir.Sqls;
 
 namespace WaWi.Belege.ImportExport
 {

@@ -2,14 +2,12 @@ using System;
 using System.Data;
 
 using DatabaseLibrary;
-using Fenvito.Dal.Schema.Tables;
 
 using WindowsControlLibrary;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.SpecialControls.Einheiten;
 
 using WaWi.Belege.Base;
-using WaWi.Mandanten.Basis;
 
 using Tools;
 

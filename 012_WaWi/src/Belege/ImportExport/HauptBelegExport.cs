@@ -7,7 +7,6 @@ namespace WaWi.Belege.ImportExport
     using FiBuModul.FiBuEinrichtung;
     using FiBuModul.Zahlungsbedingungen;
 
-    using SystemTools.Serializer;
 
     using WaWi.Belege.Base;
     using WaWi.Belege.Interfaces;

@@ -11,7 +11,6 @@ namespace WaWi.Belege.ImportExport
     using WaWi.Artikel.Artikelstamm;
     using WaWi.Belege;
     using WaWi.Belege.Base;
-    using WaWi.Belege.Einkauf;
     using WaWi.Belege.Interfaces;
     using WaWi.Belege.Serials;
     using WaWi.Belege.Verkauf;

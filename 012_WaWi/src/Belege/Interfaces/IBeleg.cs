@@ -18,7 +18,6 @@ using WaWi.Artikel.Serials;
 using WaWi.Belege.Allgemein;
 using WaWi.Belege.Base;
 using WaWi.Belege.BaseGUI;
-using WaWi.Belege.GAEB.GAEBInfo;
 using WaWi.Belege.WaWiEinrichtung;
 using WaWi.Geschäftspartner;
 using WaWi.Geschäftspartner.Ansprechpartner;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using WaWi.VDA.Fahrzeugwerke;
 
 namespace WaWi.Belege.Interfaces
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using WaWi.Belege.Base;
 using WaWi.Belege.Interfaces;
-using WaWi.Base;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Belege;
 using WindowsControlLibrary.Globalization;

@@ -8,9 +8,7 @@ using WindowsControlLibrary.Belege;
 using WaWi.Artikel.Serials;
 using WaWi.Artikel.Lagerverwaltung;
 using WaWi.Artikel.Lagerverwaltung.Lagerhistory;
-using WaWi.Artikel.Konsignationsverwaltung;
 using WaWi.Belege.Base;
-using WaWi.Base;
 
 namespace WaWi.Belege.Konsignation
 {

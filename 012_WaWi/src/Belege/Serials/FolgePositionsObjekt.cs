@@ -9,24 +9,20 @@ using System.Linq;
 using System.Runtime.ExceptionServices;
 using System.Windows.Forms;
 using WaWi.Artikel.Artikelstamm;
-using WaWi.Artikel.Einheiten;
 using WaWi.Artikel.Lagerverwaltung;
 using WaWi.Artikel.Serials;
 using WaWi.Belege.Base;
 using WaWi.Belege.Interfaces;
 using WaWi.Belege.Konsignation;
 using WaWi.Geschäftspartner;
-using WindowsControlLibrary.Base.Extensions;
 using WindowsControlLibrary.Belege;
 using WindowsControlLibrary.Misc;
-using WindowsControlLibrary.Statistic;
-using WindowsControlLibrary.Tools;
-using WindowsControlLibrary.Zephir;
 using Fenvito.Dal.Schema;
 
 
 namespace WaWi.Belege.Serials
 {
+    using Geschäftspartner = WaWi.Geschäftspartner.Geschäftspartner;
     /// <summary>
     /// A single serial or batch object of a follow-up position. Quantity, storage location and link
     /// IDs live in its own data row. Serial, batch, dates, prices and partners are delegated to the

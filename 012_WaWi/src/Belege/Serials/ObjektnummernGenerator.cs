@@ -10,7 +10,6 @@ using WindowsControlLibrary.Misc;
 using WaWi.Artikel.Lagerverwaltung;
 using WaWi.Artikel.Serials;
 using WaWi.Belege.Interfaces;
-using WaWi.Berechnung;
 using WaWi.Belege.WaWiEinrichtung;
 using WaWi.Stückliste;
 using CallaTia;

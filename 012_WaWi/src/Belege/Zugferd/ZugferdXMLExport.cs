@@ -2,7 +2,6 @@ using DatabaseLibrary;
 using FiBuModul;
 using FiBuModul.Base;
 using FiBuModul.FiBuEinrichtung;
-using FiBuModul.Interfaces;
 using FiBuModul.Steuerschlüssel;
 using FiBuModul.Zahlungsbedingungen;
 using System;

@@ -1,5 +1,4 @@
 using Daten.Basis.Dms;
-using SchnittstellenLibrary.Latex;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using WaWi.Artikel.Lagerverwaltung;

@@ -5,7 +5,6 @@ using FiBuModul.Base;
 using WaWi.Artikel.Auswertung.AbcAnalyse;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Belege;
-using WindowsControlLibrary.Belege.Einkaufbeleg;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.KategorienControls;
 

@@ -1,4 +1,3 @@
-using WaWi.Common;
 using WindowsControlLibrary.AnschriftControls;
 using WindowsControlLibrary.Benutzerverwaltung;
 

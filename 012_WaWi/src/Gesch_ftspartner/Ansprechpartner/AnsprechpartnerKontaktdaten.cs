@@ -1,4 +1,3 @@
-using WaWi.Geschäftspartner.Kunde;
 using WindowsControlLibrary.Interfaces.Personen;
 using WindowsControlLibrary.AnschriftControls;
 

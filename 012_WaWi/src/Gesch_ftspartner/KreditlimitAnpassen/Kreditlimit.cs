@@ -1,12 +1,9 @@
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
 using Tools;
-using Daten.Wawi.Geschäftspartner.Bonitaet;
 using System.Collections.Generic;
 using System.Linq;
-using Zephir.Administration.Kundenbonitaet.KreditlimitAnpassen;
 using Fenvito.Dal;
-using Fenvito.Dal.Selections;
 
 namespace WaWi.Geschäftspartner.KreditlimitAnpassen
 {

@@ -6,18 +6,15 @@ using DatabaseLibrary;
 using DatabaseLibrary.Base;
 using Daten;
 using Daten.Basis.Formulare;
-using Daten.Import;
 using Daten.Wawi.Artikel.Artikelstamm;
 using Daten.Wawi.Belege;
 using Daten.Wawi.Belege.Base;
 using FiBuModul.Base;
-using WawiMdi.Geschäftspartner.Kundenbewertung;
 using WaWi.Artikel.Artikelstamm;
 using WaWi.Belege.Base;
 using WaWi.Geschäftspartner;
 using WindowsControlLibrary;
 using WindowsControlLibrary.Belege;
-using WindowsControlLibrary.Exceptions;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.KategorienControls;
 

@@ -4,8 +4,6 @@ using System.Linq;
 using Daten.Wawi.Geschäftspartner.Kundenbewertung;
 using Mgmt.Kalender;
 using DatabaseLibrary;
-using Daten.Wawi.Artikel.Artikelkonfiguration;
-using Daten.Wawi.Dispo_Verkauf.Dispoübersicht;
 using Tools;
 using WaWi.Artikel.Auswertung;
 using DatabaseLibrary.Base;

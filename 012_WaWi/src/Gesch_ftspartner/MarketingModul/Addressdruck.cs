@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Data;
 using FormularModul;
-using FormularModul.Formularmasken;
 using WindowsControlLibrary.KategorienControls;
 
 namespace WaWi.Geschäftspartner.MarketingModul

@@ -1,7 +1,6 @@
 using System.Windows.Forms;
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
-using WindowsControlLibrary.AufzahlungsModul;
 using WindowsControlLibrary.LaufendeNummern;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Benutzerverwaltung;

@@ -4,15 +4,11 @@ using System.Data;
 using System.Windows.Forms;
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
-using WaWi.Artikel.Stückliste;
 using WaWi.Artikel.Artikelstamm;
-using WaWi.Artikel.Preise;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Währungen;
-using WindowsControlLibrary.ZephirControls;
-using WindowsControlLibrary.ZephirControls.ZephirFormRekursiv;
 using WindowsControlLibrary.KategorienControls;
 
 namespace WaWi.Geschäftspartner.ProvisionsgruppenModul

@@ -3,8 +3,6 @@ using System.Collections;
 using System.Data;
 using System.Text;
 using WindowsControlLibrary.Base;
-using WindowsControlLibrary.DataDisplayControls;
-using WindowsControlLibrary.ErrorProvider;
 using WindowsControlLibrary.Interfaces;
 using Daten.Mgmt.Projekt;
 using DatabaseLibrary;

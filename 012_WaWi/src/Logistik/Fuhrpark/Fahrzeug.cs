@@ -6,7 +6,6 @@ using System.IO;
 using System.Text;
 using WindowsControlLibrary.AnschriftControls;
 using WindowsControlLibrary.Base;
-using WindowsControlLibrary.ErrorProvider;
 using WindowsControlLibrary.Interfaces;
 using WindowsControlLibrary.SpecialControls.Dokumentenverwaltung;
 using DatabaseLibrary;

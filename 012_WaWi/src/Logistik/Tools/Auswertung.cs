@@ -9,7 +9,6 @@ using WindowsControlLibrary.AnschriftControls;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.Globalization;
-using Fenvito.Dal.Adapter.Main;
 using Fenvito.Dal.Schema;
 
 namespace Logistik.Tools;

@@ -7,7 +7,6 @@ using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Mandanten;
 using Logistik.Fahrtenbücher;
-using Logistik.Personaldaten;
 
 using Fenvito.Dal.Schema;
 

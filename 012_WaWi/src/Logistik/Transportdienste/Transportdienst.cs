@@ -4,7 +4,6 @@ using DatabaseLibrary;
 using DatabaseLibrary.Base;
 using WindowsControlLibrary.AnschriftControls;
 using WindowsControlLibrary.Base.Helper;
-using WindowsControlLibrary.Base.Interfaces;
 using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Änderungsverfolgung;

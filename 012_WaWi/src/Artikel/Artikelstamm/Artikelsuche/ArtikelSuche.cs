@@ -1,19 +1,13 @@
 using System;
 using System.Collections.Generic;
-using Api.Zugferd;
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
 using DatabaseLibrary.Dal;
-using WaWi.Artikel.Variantenstamm;
-using WindowsControlLibrary.Dal;
-using WindowsControlLibrary.Forms.WindowSystem;
 using WindowsControlLibrary.KategorienControls;
 using WindowsControlLibrary.Misc;
 using WindowsControlLibrary.Globalization;
 using CallaTia;
 using CallaTia.Basis;
-using FenvitoUtils.Checks;
-using FenvitoUtils.Globalization;
 using Labels = WindowsControlLibrary.Globalization.Labels;
 
 namespace WaWi.Artikel.Artikelstamm.Artikelsuche

@@ -1,5 +1,4 @@
 using WindowsControlLibrary.Base;
-using WindowsControlLibrary.Extensions;
 using WindowsControlLibrary.Globalization;
 
 namespace WaWi.Artikel.Artikelstamm.Artikelsuche

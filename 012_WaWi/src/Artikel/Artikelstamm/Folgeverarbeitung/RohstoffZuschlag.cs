@@ -4,7 +4,6 @@ using DatabaseLibrary;
 using DatabaseLibrary.Base;
 using WaWi.Artikel.Artikelstamm.Folgeverarbeitung;
 using WaWi.Belege.Base;
-using WaWi.Stammdaten.Rohstoffpreise;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Misc;
 

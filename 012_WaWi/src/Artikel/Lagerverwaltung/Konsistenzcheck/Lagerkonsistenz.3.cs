@@ -8,10 +8,7 @@ using System.Windows.Forms;
 
 using Daten.Basis;
 
-using WaWi.Auftrag;
 using WaWi.Artikel;
-using WaWi.Preislisten;
-using WaWi.Artikel.Stueckliste;
 
 using Lager = WaWi.Artikel.Lageronline.Lager;
 
@@ -23,22 +20,7 @@ using DatabaseLibrary;
 using Daten.Basis.Formulare;
 
 using WindowsControlLibrary.Base;
-using WindowsControlLibrary.Cluster;
-using WindowsControlLibrary.Columnizer;
-using WindowsControlLibrary.Threading;
-using WindowsControlLibrary.Layouting;
-using WindowsControlLibrary.EasyDataView;
 using WindowsControlLibrary.Globalization;
-using WindowsControlLibrary.Clickbuttons;
-using WindowsControlLibrary.OutlookBar;
-using WindowsControlLibrary.DropMenu;
-using WindowsControlLibrary.DateTimeControls;
-using WindowsControlLibrary.NumberControls;
-using WindowsControlLibrary.Checkedbuttons;
-using WindowsControlLibrary.ShowDatabaseData;
-using WindowsControlLibrary.SpecialControls.ExcelAdapter.Classes;
-using WindowsControlLibrary.EasyWordBinding;
-using WindowsControlLibrary.Lists;
 
 namespace WaWi.Artikel.Lagerverwaltung.Konsistenzcheck
 {

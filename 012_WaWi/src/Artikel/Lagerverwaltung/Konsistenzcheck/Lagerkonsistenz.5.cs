@@ -7,7 +7,6 @@ using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Interfaces;
 
 using WaWi.Artikel.Lagerverwaltung.Lagerplanung;
-using WaWi.Artikel.Lagerverwaltung.WerteInventur;
 
 namespace WaWi.Artikel.Lagerverwaltung.Konsistenzcheck
 {

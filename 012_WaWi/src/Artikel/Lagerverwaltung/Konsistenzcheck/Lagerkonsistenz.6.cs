@@ -4,14 +4,9 @@ using System.Text;
 using DatabaseLibrary;
 using System.Diagnostics;
 using WaWi.Artikel.Artikelstamm;
-using WaWi.Artikel.BelegArtikel;
-using WaWi.Einkauf;
 using WindowsControlLibrary;
 using WaWi.Geschäftspartner;
-using WaWi.Verkauf.Belege;
 using Tools;
-using DBTables;
-using WaWi.Mietkaution;
 using WaWi.Artikel.Lagerverwaltung.Lagerhistory;
 
 namespace WaWi.Artikel.Lagerverwaltung.Konsistenzcheck

@@ -1,25 +1,7 @@
 using System.Windows.Forms;
-using CrystalDecisions.CrystalReports.Engine;
-using CrystalDecisions.Shared;
 using DatabaseLibrary;
 using Tools;
-using Tools.Security;
-using Tools.Threads;
-using Tools.Threads.Arguments;
-using Tools.Threads.Synchronization;
 using WindowsControlLibrary;
-using WindowsControlLibrary.Formulare.Funktionalitaeten.Menu;
-using WindowsControlLibrary.Detailsuche;
-using WindowsControlLibrary.Lookup.Artikel;
-using WindowsControlLibrary.Lookup.Belege;
-using WindowsControlLibrary.Lookup.Kunden;
-using WindowsControlLibrary.Lookup.Lieferanten;
-using WindowsControlLibrary.Lookup.Personal;
-using WindowsFormsLibrary.Controls;
-using WindowsFormsLibrary.Controls.Dock;
-using WindowsFormsLibrary.Controls.ListView;
-using WindowsFormsLibrary.Forms.Standard;
-using WindowsFormsLibrary.Misc;
 
 namespace WaWi.Artikel.Lagerverwaltung.Konsistenzcheck
 { 

@@ -4,7 +4,6 @@ using System.Text;
 using System.Windows.Forms;
 
 using Tools;
-using Tools.Data.SearchCriteria;
 
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
@@ -13,12 +12,7 @@ using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.SpecialControls.ProgressDialoge;
 
 using Daten;
-using Daten.Verweise;
-using Daten._Verweise.Kalkulation;
-using Daten.Wawi.Bestellungen;
-using Daten.Wawi.Lager;
 using Daten._Verweise.ProgressManager;
-using Daten.Wawi.Artikel.Stuecklisten;
 
 namespace WaWi.Artikel.Lagerverwaltung.Konsistenzcheck
 {

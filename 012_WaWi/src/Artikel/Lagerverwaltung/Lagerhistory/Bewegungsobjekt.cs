@@ -4,8 +4,6 @@ using DatabaseLibrary;
 
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Belege;
-using WindowsControlLibrary.Belege.Interfaces;
-using WindowsControlLibrary.Dokument;
 using WindowsControlLibrary.Globalization;
 
 namespace WaWi.Artikel.Lagerverwaltung.Lagerhistory

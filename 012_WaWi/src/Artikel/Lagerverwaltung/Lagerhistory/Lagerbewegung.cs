@@ -7,7 +7,6 @@ using WaWi.Geschäftspartner;
 
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Belege;
-using WindowsControlLibrary.Belege.Interfaces;
 using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.Globalization;
 

@@ -8,7 +8,6 @@ using WaWi.Artikel.Lagerverwaltung.Lagerplanung;
 using WindowsControlLibrary.Interfaces;
 using WindowsControlLibrary.Globalization;
 using DatabaseLibrary;
-using WaWi.Artikel.Lagerverwaltung.Bestandsmanagement;
 using WaWi.Belege.Interfaces;
 using System.Collections.ObjectModel;
 

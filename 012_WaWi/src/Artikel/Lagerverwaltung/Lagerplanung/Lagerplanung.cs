@@ -13,8 +13,6 @@ using Daten.Basis.Formulare;
 using Daten.Mgmt.Personal;
 
 using WaWi.Artikel.Artikelstamm;
-using WaWi.Artikel.Lagerverwaltung.Bestellanforderungen;
-using WaWi.Artikel.Lagerverwaltung.Common;
 using WaWi.Belege;
 using WaWi.Belege.Interfaces;
 
@@ -24,8 +22,6 @@ using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Misc;
 using WindowsControlLibrary.SpecialControls.Einheiten;
 using WindowsControlLibrary.ZephirEinrichtung;
-using WindowsControlLibrary.Misc.Dms;
-using WindowsControlLibrary.Misc.Formulare;
 
 namespace WaWi.Artikel.Lagerverwaltung.Lagerplanung
 {

@@ -14,7 +14,6 @@ using UserControl = System.Windows.Forms.UserControl;
 using DatabaseLibrary;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Belege;
-using WindowsControlLibrary.Dokument;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Misc;
 
@@ -22,16 +21,13 @@ using WaWi.Belege.Interfaces;
 using IMenge = WindowsControlLibrary.Belege.Interfaces.IMenge;
 
 using WaWi.Belege;
-using WaWi.Belege.Auftrag;
 using WaWi.Belege.Base;
-using WaWi.Belege.Einkauf;
 
 using WaWi.Artikel.Artikelstamm;
 using WaWi.Artikel.Kalkulation;
 using WaWi.Artikel.Lagerverwaltung;
 
 using WaWi.Geschäftspartner;
-using WaWi.Basis;
 
 namespace WaWi.Artikel.Lagerverwaltung.Lagerplanung
 {

@@ -7,7 +7,6 @@ using WindowsControlLibrary.Misc;
 
 using Tools;
 
-using WaWi.Artikel.Varianten;
 using WaWi.Artikel.Lagerverwaltung;
 using WindowsControlLibrary.Interfaces;
 

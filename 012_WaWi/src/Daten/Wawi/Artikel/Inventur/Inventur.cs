@@ -3,17 +3,12 @@ using System.Collections.Generic;
 using System.Data;
 
 using Daten;
-using Daten.Wawi.MassenDokumente;
 
 using DatabaseLibrary;
 
 using WaWi.Artikel.Inventur;
 using WaWi.Artikel.Lagerverwaltung;
-using WaWi.Artikel.Varianten;
-using WaWi.Beziehungen.Adressen;
-using WaWi.Belege.Einkauf;
 using WaWi.Belege.Serials;
-using WaWi.Personal;
 
 using WindowsControlLibrary;
 using WindowsControlLibrary.Base;

@@ -3,7 +3,6 @@ using System;
 using System.Text;
 using WaWi.Artikel.Inventur;
 using WaWi.Artikel.Lagerverwaltung;
-using WaWi.Cache;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.Globalization;

@@ -1,0 +1,9 @@
+namespace WaWi.Belege.GAEB
+{
+    /// <summary>
+    /// Ergebnis eines eingelesenen GAEB-Dokuments.
+    /// </summary>
+    public interface IGAEBImport
+    {
+    }
+}

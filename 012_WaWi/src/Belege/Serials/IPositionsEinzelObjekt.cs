@@ -1,0 +1,9 @@
+namespace WaWi.Belege.Serials
+{
+    /// <summary>
+    /// Ein Einzelobjekt (Serie, Charge, Zeichnungsnummer) einer Belegposition.
+    /// </summary>
+    public interface IPositionsEinzelObjekt
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace WaWi.Belege.Serials
+{
+    /// <summary>
+    /// Die Einzelobjekte einer Basis- oder Folgeartikelposition.
+    /// </summary>
+    public interface IPositionsObjektCollection
+    {
+    }
+}
