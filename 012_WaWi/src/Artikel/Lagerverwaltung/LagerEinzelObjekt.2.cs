@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 
-using YYYY=DatabaseLibrary.DatabaseBase;
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
 using Zdaten= DatabaseLibrary;
@@ -11,7 +10,6 @@ using DbConnection = DatabaseLibrary.DbConnection;
 
 using Daten;
 
-using ZBasis=Tools.Basis;
 
 using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.Base;

@@ -23,8 +23,6 @@ using WindowsControlLibrary.Belege;
 using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.Globalization;
 using Artikel = WaWi.Artikel.Artikelstamm.Artikel;
-using Zeichnung = WaWi.Artikel.Zeichnung.Zeichnung;
-using ZSP = Tools.DatabaseLegacy.ZephirShowProgress;
 
 namespace WaWi.Artikel.Lagerverwaltung
 {

@@ -40,7 +40,6 @@ namespace WaWi.Artikel.Lagerverwaltung
         /// </summary>
         public const int KEINEENTNAHME = 4;
 
-        private static bool lagerbestandsWarnungIgnorieren;
         public static bool LagerbestandsWarnungIgnorieren
         {
             get { return Lagerverwaltung.lagerbestandsWarnungIgnorieren; }

@@ -21,7 +21,6 @@ using WindowsControlLibrary.Belege;
 using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.SpecialControls.Einheiten;
-using Datenbank = CommonDatabaseLibrary.Datenbank;
 using OleDbParameter = DatabaseLibrary.Parameter;
 using ProjektModul;
 using DatabaseLibrary;

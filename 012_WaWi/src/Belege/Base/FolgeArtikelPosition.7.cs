@@ -6,14 +6,9 @@ using System.Windows.Forms;
 using Tools;
 
 using DatabaseLibrary;
-using Warengruppen = Daten.WarengruppenDaten.Warengruppen;
-using LagerkorrekturDaten = Daten.WarenDaten.Lagerkorrektur;
-using DataRow = Tools.Database.Sql.DataRow;
-using DataTable = Tools.Database.Sql.DataTable;
 using WaWi.Belege.Base;
 using WaWi.Belege.Interfaces;
 using WaWi.Artikel.Lagerverwaltung.Lagerplanung;
-using ArtikelLager = Daten.Basis.ArtikelLager;
 
 namespace WaWi.Belege.Base
 {

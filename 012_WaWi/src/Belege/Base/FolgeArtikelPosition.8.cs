@@ -10,7 +10,7 @@ using WaWi.Belege.Interfaces;
 using WaWi.Belege.Konsignation;
 using WaWi.Belege.Serials;
 using WaWi.ImportExport.Kardex;
-using WawiEinrichtung = WaWi.WawiEinrichtung;
+using WawiEinrichtung = WaWi.Belege.WaWiEinrichtung.WaWiEinrichtung;
 using WindowsControlLibrary.Belege;
 using WindowsControlLibrary.Benutzerverwaltung;
 

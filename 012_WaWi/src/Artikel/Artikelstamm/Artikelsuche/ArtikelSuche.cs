@@ -8,7 +8,6 @@ using WindowsControlLibrary.Misc;
 using WindowsControlLibrary.Globalization;
 using CallaTia;
 using CallaTia.Basis;
-using Labels = WindowsControlLibrary.Globalization.Labels;
 
 namespace WaWi.Artikel.Artikelstamm.Artikelsuche
 {

@@ -10,10 +10,8 @@ using Daten.Basis;
 
 using WaWi.Artikel;
 
-using Lager = WaWi.Artikel.Lageronline.Lager;
+using Lager = WaWi.Artikel.Lagerverwaltung.Lager;
 
-using WordExport = Daten.Basis.Mapi.WordExport;
-using ExcelExport = Daten.Basis.Mapi.ExcelExport;
 
 using DatabaseLibrary;
 

@@ -18,7 +18,6 @@ using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Misc;
 
 using WaWi.Belege.Interfaces;
-using IMenge = WindowsControlLibrary.Belege.Interfaces.IMenge;
 
 using WaWi.Belege;
 using WaWi.Belege.Base;
