@@ -3,7 +3,6 @@ using System.Data;
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
 using WindowsControlLibrary.Benutzerverwaltung;
-using WindowsControlLibrary.DataControls;
 
 namespace PersonalModul
 {

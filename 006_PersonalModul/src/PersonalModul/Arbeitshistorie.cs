@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Data;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Base.Helper;
-using WindowsControlLibrary.DataControls;
 using WindowsControlLibrary.Globalization;
 
 namespace PersonalModul

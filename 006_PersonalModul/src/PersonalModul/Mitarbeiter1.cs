@@ -244,7 +244,7 @@ namespace PersonalModul
 
         public override DatensatzHistory History => base.History ?? (base.History = new DatensatzHistory(HistoryModul.Mitarbeiter, this));
 
-        public override PersonalModul.Mgmt.EinsatzPlanung.RessourceTyp RessourceTyp => PersonalModul.Mgmt.EinsatzPlanung.RessourceTyp.Mitarbeiter;
+        public override global::Mgmt.EinsatzPlanung.RessourceTyp RessourceTyp => global::Mgmt.EinsatzPlanung.RessourceTyp.Mitarbeiter;
 
         public bool Bewerber { get; private set; }
         

@@ -20,7 +20,7 @@ namespace Mehrsprachigkeit
         private string sDeutsch = "";
         private string sSchlüssel = "";
 
-        public override TableDefinition TabellenDefinition { get; } = new TableDefinition(Fenvito.Dal.Schema.Tables.Stringkey, Sprachtools.Translate("Schlüssel"),
+        public override TableDefinition TableDefinition { get; } = new TableDefinition(Fenvito.Dal.Schema.Tables.Stringkey, Sprachtools.Translate("Schlüssel"),
                 "k", "SELECT k.aKey FROM StringKey k LEFT JOIN sprachstring s on k.StringKeyID=s.StringKeyID");
 
         /// <summary>
@@ -78,7 +78,7 @@ namespace Mehrsprachigkeit
         ///<summary>
         ///Liefert die Parameter zum Speichern des Datensatzes.
         ///</summary>
-        protected override Parameter[] LadeSpeicherParameter()
+        protected override Parameter[] GetSaveParameter()
         {
             // Both texts go to the same aText column; which one wins depends on how the base class
             // handles duplicate parameters.
@@ -95,7 +95,7 @@ namespace Mehrsprachigkeit
 
         //Zuweisungen an die einzelnen Datenfelder der Sprachverwaltungsklasse
         //und geben diese an Eigenschaften weiter.
-        protected override void LadeFelder(IDataReaderEx RD)
+        protected override void LoadFieldsRaw(IDataReaderEx RD)
         {
             sSchlüssel = RD.GetString(table.aKey.ColumnName);
             // Both text fields read the same column, so Deutsch and AusgeSprache get the same

@@ -5,11 +5,9 @@ using System.Linq;
 using PersonalModul.Arbeitszeiterfassung;
 using PersonalModul.PersonalEinrichtung;
 using Tools;
-using Tools.Globalization;
 using WindowsControlLibrary;
 using WindowsControlLibrary.Belege;
 using WindowsControlLibrary.Globalization;
-using Winterdienst.Zeitkonten;
 
 namespace Mgmt.EinsatzPlanung
 {

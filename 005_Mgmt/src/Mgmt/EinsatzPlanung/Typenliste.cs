@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Globalization;
-using WindowsControlLibrary.Model;
 
 namespace Mgmt.EinsatzPlanung
 {

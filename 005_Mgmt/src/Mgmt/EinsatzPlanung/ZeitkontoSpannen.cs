@@ -1,6 +1,5 @@
 namespace Mgmt.EinsatzPlanung;
 
-using Mgmt.Dienstplan;
 
 using WindowsControlLibrary.Globalization;
 

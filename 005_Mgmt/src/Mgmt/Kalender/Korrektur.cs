@@ -6,7 +6,6 @@ using DatabaseLibrary.Base;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Base.Helper;
 using WindowsControlLibrary.Belege;
-using WindowsControlLibrary.Extensions;
 using WindowsControlLibrary.Globalization;
 using static WindowsControlLibrary.Globalization.Sprachtools;
 

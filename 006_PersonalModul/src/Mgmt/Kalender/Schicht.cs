@@ -19,11 +19,12 @@ using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Base.Helper;
 using WindowsControlLibrary.Belege;
 using WindowsControlLibrary.Benutzerverwaltung;
-using WindowsControlLibrary.Controls.Suchen;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.KategorienControls;
 using WindowsControlLibrary.LaufendeNummern;
 using WindowsControlLibrary.Misc;
+using KategorienControls = WindowsControlLibrary.KategorienControls;
+using Änderungsverfolgung = WindowsControlLibrary.Änderungsverfolgung;
 
 #endregion
 

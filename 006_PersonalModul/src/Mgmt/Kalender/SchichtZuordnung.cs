@@ -2,7 +2,6 @@ using DatabaseLibrary;
 using DatabaseLibrary.Base;
 using DatabaseLibrary.JSON;
 using Mgmt.EinsatzPlanung;
-using Mgmt.Rewe.Fibu;
 using System;
 using System.Collections.Generic;
 using WindowsControlLibrary.Base;

@@ -11,6 +11,7 @@ using WindowsControlLibrary.Base.Helper;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Journal;
 using WindowsControlLibrary.Misc;
+using Control = System.Windows.Forms.Control;
 
 namespace PersonalModul.Arbeitszeiterfassung
 {
@@ -202,7 +203,7 @@ namespace PersonalModul.Arbeitszeiterfassung
 
 
 
-    [Journaltyp(" Krankmeldungskonto", Sprachtools.Translate_ToDo_, (int)Module.Personalwesen, 0)]
+    [Journaltyp(" Krankmeldungskonto", "Krankmeldungskonto", (int)Module.Personalwesen, 0)]
     public class Krankmeldungskonto
     {
         private EinsatzplanungRessource cache = null;
@@ -244,31 +245,31 @@ namespace PersonalModul.Arbeitszeiterfassung
 
 
 
-        [Journalfeld(Sprachtools.Translate_ToDo_, 0, typeof(Mitarbeiter))]
+        [Journalfeld("Mitarbeiter", 0, typeof(Mitarbeiter))]
         public int MitarbeiterID { get; }
-        [Journalfeld(Sprachtools.Translate_ToDo_, 1, typeof(Int32Control))]
+        [Journalfeld("Krankmeldungstage Vortrag", 1, typeof(Int32Control))]
         public int KrankmeldungTageVortrag { get; }
         public int? Abschlussjahr { get; }
 
 
 
 
-        [Journalfeld(Sprachtools.Translate_ToDo_, 10, typeof(Int32Control))]
+        [Journalfeld("Tage Vorjahre", 10, typeof(Int32Control))]
         public int TageVorjahre { get; private set; }
 
 
 
-        [Journalfeld(Sprachtools.Translate_ToDo_, 20, typeof(Int32Control))]
+        [Journalfeld("Tage lfd. Jahr", 20, typeof(Int32Control))]
         public int TageLfdJahr { get; private set; }
 
 
 
-        [Journalfeld(Sprachtools.Translate_ToDo_, 30, typeof(Int32Control))]
+        [Journalfeld("Tage Folgejahr", 30, typeof(Int32Control))]
         public int TageFolgejahr { get; private set; }
 
 
 
-        [Journalfeld(Sprachtools.Translate_ToDo_, 20, typeof(ListControl<Krankmeldung>))]
+        [Journalfeld("Offene Krankmeldungen", 20, typeof(ListControl<Krankmeldung>))]
         public List<Krankmeldung> KrankmeldungenOffen { get; private set; }
 
         public int KalendertageLetzte12Monate { get; private set; }
@@ -325,7 +326,7 @@ namespace PersonalModul.Arbeitszeiterfassung
 
 
 
-    [Journaltyp(" Urlaubskonto", Sprachtools.Translate_ToDo_, (int)Module.Personalwesen, (int)JournaltypOptions.IgnoreNavigationWarning)]
+    [Journaltyp(" Urlaubskonto", "Urlaubskonto", (int)Module.Personalwesen, (int)JournaltypOptions.IgnoreNavigationWarning)]
     public class Urlaubskonto
     {
         private (decimal TageVorjahr, decimal TageLfdJahr, decimal TageLfdJahrVorausAnDenFolgejahr, decimal TageVorjahrVorAusAnDenFolgejahr)? zeitkontoTage = null;
@@ -371,20 +372,20 @@ namespace PersonalModul.Arbeitszeiterfassung
         }
 
 
-        [Journalfeld(Sprachtools.Translate_ToDo_, 0, typeof(Mitarbeiter))]
+        [Journalfeld("Mitarbeiter", 0, typeof(Mitarbeiter))]
         public int MitarbeiterID { get; }
-        [Journalfeld(Sprachtools.Translate_ToDo_, 3, typeof(DecimalControl))]
+        [Journalfeld("Jahresurlaub", 3, typeof(DecimalControl))]
         public decimal JahresurlaubTage { get; }
-        [Journalfeld(Sprachtools.Translate_ToDo_, 4, typeof(DecimalControl))]
+        [Journalfeld("Zusatzurlaub", 4, typeof(DecimalControl))]
         public decimal ZusatzurlaubTage { get; }
-        [Journalfeld(Sprachtools.Translate_ToDo_, 5, typeof(DecimalControl))]
+        [Journalfeld("Urlaubsvortrag Vorjahr", 5, typeof(DecimalControl))]
         public decimal UrlaubVortragVorjahr { get; }
-        [Journalfeld(Sprachtools.Translate_ToDo_, 6, typeof(DecimalControl))]
+        [Journalfeld("Urlaubsvortrag verfallen", 6, typeof(DecimalControl))]
         public decimal UrlaubVortragVerfallen { get; }
         public int? Abschlussjahr { get; }
 
 
-        [Journalfeld(Sprachtools.Translate_ToDo_, 10, typeof(ListControl<Urlaub>))]
+        [Journalfeld("Offene Urlaube", 10, typeof(ListControl<Urlaub>))]
         public List<Urlaub> UrlaubeOffen { get; private set; }
 
 
@@ -394,14 +395,14 @@ namespace PersonalModul.Arbeitszeiterfassung
         /// the forfeited days, but never below zero. Example: 4 carried over with 6 forfeited gives
         /// 0.
         /// </summary>
-        [Journalfeld(Sprachtools.Translate_ToDo_, 20, typeof(DecimalControl))]
+        [Journalfeld("Urlaubsvortrag Saldo", 20, typeof(DecimalControl))]
         public decimal UrlaubVortragSaldo => UrlaubVortragVorjahr < 0 ? UrlaubVortragVorjahr : Math.Max(0, UrlaubVortragVorjahr - UrlaubVortragVerfallen);
-        [Journalfeld(Sprachtools.Translate_ToDo_, 20, typeof(DecimalControl))]
+        [Journalfeld("Urlaub gesamt", 20, typeof(DecimalControl))]
         public decimal UrlaubGesamt => JahresurlaubTage + ZusatzurlaubTage + UrlaubVortragSaldo;
-        [Journalfeld(Sprachtools.Translate_ToDo_, 21, typeof(DecimalControl))]
+        [Journalfeld("Urlaub gesamt Folgejahr", 21, typeof(DecimalControl))]
         public decimal UrlaubGesamtFolgejahr => JahresurlaubTage;
 
-        [Journalfeld(Sprachtools.Translate_ToDo_, 30, typeof(Control))]
+        [Journalfeld("Beanspruchte Tage", 30, typeof(Control))]
         public (decimal TageVorjahr, decimal TageLfdJahr, decimal TageLfdJahrVorausAnDenFolgejahr, decimal TageVorjahrVorAusAnDenFolgejahr) BeanspruchteTage
         {
             get
@@ -477,9 +478,9 @@ namespace PersonalModul.Arbeitszeiterfassung
         }
 
 
-        [Journalfeld(Sprachtools.Translate_ToDo_, 40, typeof(DecimalControl))]
+        [Journalfeld("Resturlaub", 40, typeof(DecimalControl))]
         public decimal Rest => UrlaubGesamt - BeanspruchteTage.TageLfdJahr - BeanspruchteTage.TageVorjahr;
-        [Journalfeld(Sprachtools.Translate_ToDo_, 41, typeof(DecimalControl))]
+        [Journalfeld("Resturlaub Folgejahr", 41, typeof(DecimalControl))]
         public decimal RestFolgejahr => UrlaubGesamtFolgejahr - BeanspruchteTage.TageVorjahrVorAusAnDenFolgejahr - BeanspruchteTage.TageLfdJahrVorausAnDenFolgejahr;
 
 

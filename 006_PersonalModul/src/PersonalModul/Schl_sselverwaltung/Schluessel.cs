@@ -9,7 +9,6 @@ using Daten.Mgmt.Personal.Gebäudemanagement;
 using WindowsControlLibrary.Änderungsverfolgung;
 using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.Globalization;
-using WindowsControlLibrary.Reports;
 
 namespace PersonalModul.Schlüsselverwaltung
 {

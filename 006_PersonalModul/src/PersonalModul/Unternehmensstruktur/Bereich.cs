@@ -13,9 +13,7 @@ using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.Interfaces;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Änderungsverfolgung;
-using WindowsControlLibrary.AnschriftBelege.Interfaces;
 using WindowsControlLibrary.AnschriftControls;
-using PersonalModul.Arbeitsplatz;
 using DatabaseLibrary.JSON;
 using DatabaseLibrary;
 

@@ -22,7 +22,7 @@ using WindowsControlLibrary.Misc;
 
 namespace ProjektModul.Aufgaben
 {
-	public class Aufgabe : LockableDatensatz, IAufgabe
+	public partial class Aufgabe : LockableDatensatz, IAufgabe
 	{
 		public override TableDefinition TableDefinition { get; } = new TableDefinition("aufgaben", "AufgabenID", Sprachtools.Translate("Aufgabe"), "a", " SELECT a.*, TRIM(CONCAT(IFNULL(p.aVName,l.aVName), ' ', IFNULL(p.aName,l.aName))) AS VerantwortlichName,pr.ProjektID,pr.bSperre FROM aufgaben a LEFT JOIN personal p ON a.BearbeiterID=p.PersID  LEFT JOIN Leiharbeiter l ON a.BearbeiterFremdpersonalID=l.LeihArbID  LEFT JOIN projekte pr ON pr.HauptaufgabenID = a.AufgabenID");
 

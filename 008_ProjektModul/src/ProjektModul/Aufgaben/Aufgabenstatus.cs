@@ -1,28 +1,15 @@
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
 using DatabaseLibrary.JSON;
-using QMSModul;
 using System.Linq;
 using System.Text;
-using WindowsControlLibrary.Base.XmlTranslate;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Benutzerverwaltung;
-using WindowsControlLibrary.Base.ControlBase;
 using WindowsControlLibrary.Base.Helper;
-using WindowsControlLibrary.Base.SortedObservableCollection;
-using WindowsControlLibrary.CalendarAddin;
-using WindowsControlLibrary.CalendarControl;
-using WindowsControlLibrary.Design;
-using WindowsControlLibrary.Global;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Misc;
 using System.Windows.Forms;
-using WindowsControlLibrary.Base.Security;
-using DocumentsModul;
-using WindowsControlLibrary.Base.DataTable;
 using PersonalModul;
-using WindowsControlLibrary.Base.Menu;
-using WindowsControlLibrary.Base.BaseForms;
 
 namespace ProjektModul.Aufgaben
 {

@@ -28,11 +28,11 @@ namespace DatabaseLibrary.Base
 		public Int32 ID { get; protected set; } = -1;
 
 		[ZephirNonSerialisable]
-		public abstract TableDefinition TabellenDefinition { get; }
+		public abstract TableDefinition TableDefinition { get; }
 
-		protected abstract DatabaseLibrary.Parameter[] LadeSpeicherParameter();
+		protected abstract DatabaseLibrary.Parameter[] GetSaveParameter();
 
-		protected abstract void LadeFelder(IDataReaderEx RD);
+		protected abstract void LoadFieldsRaw(IDataReaderEx RD);
 
 		/// <summary>
 		/// Ungültiger Datensatz, der noch gespeichert werden muss
@@ -93,7 +93,7 @@ namespace DatabaseLibrary.Base
 		/// </summary>
 		protected virtual void Load()
 			{
-			var tableDefinition = TabellenDefinition;
+			var tableDefinition = TableDefinition;
 			var tableAlias = tableDefinition.TableAlias;
 			using (var ds = dbConn.getResultReaderEx(string.Format(
 				"{0} WHERE {1}{2}={3}",
@@ -115,19 +115,19 @@ namespace DatabaseLibrary.Base
 					}
 			}
 
-		protected virtual void Hinzufügen() => ID = dbConn.InsertValues_ID(TabellenDefinition.TableName, LadeSpeicherParameter());
+		protected virtual void Hinzufügen() => ID = dbConn.InsertValues_ID(TableDefinition.TableName, GetSaveParameter());
 
 		protected virtual void Aktualisieren()
 			{
-			var tableDefinition = TabellenDefinition;
+			var tableDefinition = TableDefinition;
 			dbConn.UpdateValues(tableDefinition.TableName,
 			string.Format("{0}={1}", tableDefinition.PrimaryColumnName, ID),
-			LadeSpeicherParameter());
+			GetSaveParameter());
 			}
 
 		public virtual void Delete()
 			{
-			var tableDefinition = TabellenDefinition;
+			var tableDefinition = TableDefinition;
 			if (Deleted) throw new ZephirIllegalOperationException(
 				Sprachtools.Translate("Der {0}-Datensatz war bereits gelöscht.", tableDefinition.DatensatzBezeichnung));
 			else if (IsNew) { History?.Discard(); Deleted = true; OnDeleted?.Invoke(this, EventArgs.Empty); }
@@ -179,7 +179,7 @@ namespace DatabaseLibrary.Base
 		public virtual void Save(bool OnlyIfModified)
 			{
 			// isnewWhileSavePost ist nur im Save benutzen! IsNew kann nie auf false gesetzt werden, wegen Transaktion.
-			var tableDefinition = TabellenDefinition;
+			var tableDefinition = TableDefinition;
 			String BezeichungDatensatz = tableDefinition.DatensatzBezeichnung;
 			if (!Editiermodus) throw new ZephirIllegalOperationException(
 				Sprachtools.Translate("Der {0}-Datensatz befindet sich nicht im Bearbeitungsmodus.", BezeichungDatensatz));
@@ -240,7 +240,7 @@ namespace DatabaseLibrary.Base
 				// History is paused while loading, so field assignments from the database are not
 				// logged as changes.
 				if (History != null) History.Enabled = false;
-				LadeFelder(RD);
+				LoadFieldsRaw(RD);
 				}
 			finally
 				{
@@ -319,7 +319,7 @@ namespace DatabaseLibrary.Base
 				{
 				throw new ApplicationException(
 					Sprachtools.Translate("Der {0}-Datensatz kann nicht bearbeitet werden, da er bereits von {1} bearbeitet wird.",
-					TabellenDefinition.DatensatzBezeichnung, er.User.VollName));
+					TableDefinition.DatensatzBezeichnung, er.User.VollName));
 				}
 			}
 
@@ -333,7 +333,7 @@ namespace DatabaseLibrary.Base
 
 		private DataRowLocker ErstelleDatenRowLocker()
 			{
-			var tableDefinition = TabellenDefinition;
+			var tableDefinition = TableDefinition;
 			return new DataRowLocker(user, tableDefinition.TableName, tableDefinition.PrimaryColumnName, ID);
 			}
 

@@ -24,7 +24,7 @@ namespace Stammdaten.Länder
         public string Name_FR;
         private BundeslandTable t = Tables.Bundesland;
 
-        public override TableDefinition TabellenDefinition
+        public override TableDefinition TableDefinition
         {
             get;
         } = new TableDefinition(Tables.Bundesland, Sprachtools.Translate("Bundesland"), null, null);
@@ -69,7 +69,7 @@ namespace Stammdaten.Länder
             Sprachtools.DeleteTupel(bundeslandname, db_path, out FlagX _);
         }
 
-        protected override Parameter[] LadeSpeicherParameter()
+        protected override Parameter[] GetSaveParameter()
         {
             ParameterArray param = new ParameterArray(new Parameter(t.LandID, LandID));
 
@@ -112,10 +112,10 @@ namespace Stammdaten.Länder
 
         protected override void Hinzufügen()
         {
-            ID = dbConn.InsertValues_ID(t.TableName, LadeSpeicherParameter());
+            ID = dbConn.InsertValues_ID(t.TableName, GetSaveParameter());
         }
 
-        protected override void LadeFelder(IDataReaderEx RD)
+        protected override void LoadFieldsRaw(IDataReaderEx RD)
         {
             bundeslandname = RD.GetString(t.aBundname.ColumnName);
 

@@ -169,7 +169,7 @@ namespace Stammdaten.Länder
             }
         }
 
-        public override TableDefinition TabellenDefinition
+        public override TableDefinition TableDefinition
         {
             get
             {
@@ -262,7 +262,7 @@ namespace Stammdaten.Länder
             Sprachtools.DeleteTupel(ländername, db_path, out FlagX flag);
         }
 
-        protected override Parameter[] LadeSpeicherParameter()
+        protected override Parameter[] GetSaveParameter()
         {
             ParameterArray parameterArray = new ParameterArray();
             parameterArray.Add(new Parameter(t.SprachID, SpracheID));
@@ -312,7 +312,7 @@ namespace Stammdaten.Länder
             return parameterArray2.ToArray();
         }
 
-        protected override void LadeFelder(IDataReaderEx RD)
+        protected override void LoadFieldsRaw(IDataReaderEx RD)
         {
             Sprachkürzelcsv = RD.GetNullsafeString("csvDefaultCultureNames");
             Sprachkürzeliso = RD.GetNullsafeString("ISO639_2B");
@@ -367,7 +367,7 @@ namespace Stammdaten.Länder
                             iso = Name_EN;
                             break;
                         // Both "esp" and "spa" select the Spanish name here, while
-                        // LadeSpeicherParameter only handles "spa".
+                        // GetSaveParameter only handles "spa".
                         case "esp":
                         case "spa":
                             iso = Name_ES;

@@ -23,7 +23,7 @@ namespace Stammdaten.Orte
 		private string plz = "";
 		private string vorwahl = "";
 
-		public override TableDefinition TabellenDefinition
+		public override TableDefinition TableDefinition
 		{
 			get;
 		} = new TableDefinition(Tables.Ort,
@@ -144,7 +144,7 @@ namespace Stammdaten.Orte
 			}
 		}
 
-		protected override Parameter[] LadeSpeicherParameter()
+		protected override Parameter[] GetSaveParameter()
 		{
 			return new Parameter[]
 			{
@@ -157,7 +157,7 @@ namespace Stammdaten.Orte
 			};
 		}
 
-		protected override void LadeFelder(IDataReaderEx RD)
+		protected override void LoadFieldsRaw(IDataReaderEx RD)
 		{
 			ort = RD.GetString(table.aOrt.ColumnName);
 			plz = RD.GetString(table.aPLZ.ColumnName);

@@ -197,7 +197,7 @@ namespace WindowsControlLibrary.Globalization
 			}
 		}
 
-		public override TableDefinition TabellenDefinition { get; } = new TableDefinition(Tables.Mandantensprache, "Sprache", null, "SELECT * FROM mandantensprache LEFT JOIN sprache ON sprache.glSprachID = mandantensprache.SprachID");
+		public override TableDefinition TableDefinition { get; } = new TableDefinition(Tables.Mandantensprache, "Sprache", null, "SELECT * FROM mandantensprache LEFT JOIN sprache ON sprache.glSprachID = mandantensprache.SprachID");
 
 		public Sprache()
 		{
@@ -219,7 +219,7 @@ namespace WindowsControlLibrary.Globalization
 			return DictStrings[Key];
 		}
 
-		protected override Parameter[] LadeSpeicherParameter()
+		protected override Parameter[] GetSaveParameter()
 		{
 			return new Parameter[2]
 			{
@@ -303,7 +303,7 @@ namespace WindowsControlLibrary.Globalization
 			return string.Format(GetSprachString(Key, D), Variablen);
 		}
 
-		protected override void LadeFelder(IDataReaderEx RD)
+		protected override void LoadFieldsRaw(IDataReaderEx RD)
 		{
 			basisSprachID = ((IDataRecordEx)RD).GetInt32(mst.SprachID.ColumnName);
 			zjBezeichnung.JSON = ((IDataRecordEx)RD).GetString(mst.aBezeichnung.ColumnName);

@@ -14,7 +14,7 @@ namespace WindowsControlLibrary.Änderungsverfolgung
   public class HistoryEntry : Datensatz
   {
     /// <summary>
-    /// Backing field for Wert; LadeFelder writes it directly so loaded values skip the normalising
+    /// Backing field for Wert; LoadFieldsRaw writes it directly so loaded values skip the normalising
     /// setter.
     /// </summary>
     private string wert;
@@ -64,7 +64,7 @@ namespace WindowsControlLibrary.Änderungsverfolgung
     {
     }
 
-    public override Base.Helper.TableDefinition TabellenDefinition { get; } = new TableDefinition("history", "HistoryID", Globalization.Sprachtools.Translate("Historie"), null, null);
+    public override Base.Helper.TableDefinition TableDefinition { get; } = new TableDefinition("history", "HistoryID", Globalization.Sprachtools.Translate("Historie"), null, null);
 
 
     /// <summary>
@@ -203,7 +203,7 @@ namespace WindowsControlLibrary.Änderungsverfolgung
     /// <summary>
     /// Uses the raw backing field, so the value saved is the one already normalised by the setter.
     /// </summary>
-    protected override Parameter[] LadeSpeicherParameter()
+    protected override Parameter[] GetSaveParameter()
     {
       return new Parameter[]
       {
@@ -216,7 +216,7 @@ namespace WindowsControlLibrary.Änderungsverfolgung
         new Parameter("DatensatzID", Änderungsstatus == Änderungsverfolgung.Änderungsstatus.DatensatzGelöscht ? null : (object)this.DatensatzHistory.Datensatz.ID)
       };
     }
-    protected override void LadeFelder(IDataReaderEx RD)
+    protected override void LoadFieldsRaw(IDataReaderEx RD)
     {
       // aWert is read as German JSON and then translated, so stored values may differ from what
       // the Wert setter produced.

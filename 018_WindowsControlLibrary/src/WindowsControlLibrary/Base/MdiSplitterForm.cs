@@ -213,7 +213,7 @@ namespace WindowsControlLibrary.Base
 
 			try
 			{
-				if (VerweisManager.SendeNachricht_OBSOLETE($"{Sprachtools.Translate("Sind Sie sicher, dass der {0}-Datensatz gelöscht werden soll?", datensatzEx.TabellenDefinition.DatensatzBezeichnung)}", Sprachtools.S_Achtung, MessageBoxButtons.YesNo) == DialogResult.Yes)
+				if (VerweisManager.SendeNachricht_OBSOLETE($"{Sprachtools.Translate("Sind Sie sicher, dass der {0}-Datensatz gelöscht werden soll?", datensatzEx.TableDefinition.DatensatzBezeichnung)}", Sprachtools.S_Achtung, MessageBoxButtons.YesNo) == DialogResult.Yes)
 				{
 					// The ID is read before deleting and clearing the record, because the list
 					// item is then removed by its Tag, which UpdateListViewItemImpl set to this
@@ -262,7 +262,7 @@ namespace WindowsControlLibrary.Base
 			if (!tsKopieren.Enabled)
 				return;
 
-			if (VerweisManager.SendeNachricht_OBSOLETE($"{Sprachtools.Translate("{0} kopieren?", datensatzEx.TabellenDefinition.DatensatzBezeichnung)}", $"{Sprachtools.Translate("{0} Kopieren", datensatzEx.TabellenDefinition.DatensatzBezeichnung)}", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1) == DialogResult.Yes)
+			if (VerweisManager.SendeNachricht_OBSOLETE($"{Sprachtools.Translate("{0} kopieren?", datensatzEx.TableDefinition.DatensatzBezeichnung)}", $"{Sprachtools.Translate("{0} Kopieren", datensatzEx.TableDefinition.DatensatzBezeichnung)}", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1) == DialogResult.Yes)
 				try
 				{
 					BearbeitenVerlassen(true);

@@ -1,13 +1,10 @@
 using Daten;
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
-using Mgmt = PersonalModul.Mgmt;
 using System.Collections.Generic;
 using System.Linq;
 using System;
-using WindowsControlLibrary.Base.Events;
 using WindowsControlLibrary.Base.Helper;
-using WindowsControlLibrary.Base.Settings;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Misc;
 

@@ -1,11 +1,9 @@
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
-using Mgmt = PersonalModul.Mgmt;
 using System.Collections.Generic;
 using System.Linq;
 using System;
 using WindowsControlLibrary.Base.Helper;
-using WindowsControlLibrary.Base.Settings;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Misc;

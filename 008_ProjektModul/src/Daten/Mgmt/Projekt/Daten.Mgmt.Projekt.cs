@@ -2,13 +2,11 @@ using System.Data;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Tools.Database;
 using DatabaseLibrary;
 using Daten.Mgmt.Personal;
 using Daten.Basis;
 using Daten.Basis.Dms;
 using Daten.Basis.Formulare;
-using Daten.Basis.Mapi;
 
 namespace Daten.Mgmt.Projekt
 {

@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using WindowsControlLibrary.BaseControls.PlantafelControl;
-using WindowsControlLibrary.Forms;
 using WindowsControlLibrary.Globalization;
 using Tools;
 

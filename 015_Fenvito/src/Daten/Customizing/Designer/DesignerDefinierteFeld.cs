@@ -33,7 +33,7 @@ namespace Daten.Customizing.Designer
         public bool ReadOnlyOverride { get; set; }
         public TextAusrichtung TextAusrichtungOverride { get; set; }
 
-        public override WindowsControlLibrary.Base.Helper.TableDefinition TabellenDefinition => Definition;
+        public override WindowsControlLibrary.Base.Helper.TableDefinition TableDefinition => Definition;
 
         /// <summary>
         /// The copy carries no ID, so saving it writes a new row; the form's save relies on this to
@@ -60,7 +60,7 @@ namespace Daten.Customizing.Designer
             return Definition.Load(string.Format("WHERE MaskenID = {0}", maskenID), "ORDER BY " + Definition.PrimaryColumnName);
         }
 
-        protected override void LadeFelder(DatabaseLibrary.IDataReaderEx RD)
+        protected override void LoadFieldsRaw(DatabaseLibrary.IDataReaderEx RD)
         {
             MaskenID = RD.GetInt32("MaskenID");
             FieldId = RD.GetString("aFieldId");
@@ -74,7 +74,7 @@ namespace Daten.Customizing.Designer
             ReadOnlyOverride = !RD.IsDBNull("bReadOnlyOverride") && RD.GetBoolean("bReadOnlyOverride");
             TextAusrichtungOverride = (TextAusrichtung)(RD.IsDBNull("eTextAusrichtungOverride") ? 0 : RD.GetInt32("eTextAusrichtungOverride"));
         }
-        protected override DatabaseLibrary.Parameter[] LadeSpeicherParameter()
+        protected override DatabaseLibrary.Parameter[] GetSaveParameter()
         {
             return new[]
             {

@@ -86,7 +86,7 @@ namespace Daten.Customizing.Designer
             set => felder = value ?? new List<DesignerDefinierteFeld>();
         }
 
-        public override TableDefinition TabellenDefinition => Definition;
+        public override TableDefinition TableDefinition => Definition;
 
         /// <summary>
         /// The copy has no ID and keeps the default tab position of 1 rather than this form's
@@ -161,7 +161,7 @@ namespace Daten.Customizing.Designer
             }
             Felder = DesignerDefinierteFeld.LoadByMaskenID(ID);
         }
-        protected override void LadeFelder(IDataReaderEx RD)
+        protected override void LoadFieldsRaw(IDataReaderEx RD)
         {
             bezeichnung = RD.GetString("Bezeichnung");
             kategorienID = RD.GetNullableInt("KategorienID");
@@ -175,7 +175,7 @@ namespace Daten.Customizing.Designer
             tabPosition = RD.GetInt32("TabPosition");
         }
 
-        protected override Parameter[] LadeSpeicherParameter()
+        protected override Parameter[] GetSaveParameter()
         {
             return new Parameter[]
             {

@@ -1,4 +1,3 @@
-using Daten.Gen;
 using System.Data;
 
 namespace Daten.Mgmt.Personal.Gebäudemanagement.ImportExportXML

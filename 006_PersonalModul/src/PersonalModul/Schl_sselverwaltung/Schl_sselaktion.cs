@@ -1,0 +1,7 @@
+namespace PersonalModul.Schlüsselverwaltung
+{
+    /// <summary>Aktion, die mit einem Schlüssel ausgeführt wird (nur als Feld des Schlüssels gehalten).</summary>
+    public enum Schlüsselaktion
+    {
+    }
+}
