@@ -52,6 +52,7 @@ namespace Daten.Mgmt.Projekt
         /// elements apart without creating their settings.
         /// </summary>
         public bool EinstellungenLoaded => einstellungen != null;
+        bool IDimensionElement.EinstellungenGeladen => EinstellungenLoaded;
 
         public override string ToString()
         {
@@ -69,6 +70,8 @@ namespace Daten.Mgmt.Projekt
         bool IFokusElement.Deleted => false;
 
         public int SortIndex { get; set; }
+        public int ZeilenSortIndex { get; set; }
+        public int LevelSortIndex { get; set; }
 
         public bool DimensionElementIsAusgefiltert { get; set; }
         bool IDimensionElement.ZeileIsAusgefiltert { get; set; }
