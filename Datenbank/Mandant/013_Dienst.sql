@@ -1,0 +1,43 @@
+-- Mandantendatenbank, Teil 013_Dienst: Tabellen des ZEPHIR-Dienstes (Dienstprofile, Sitzungen der App)
+-- und die Einrichtungszeilen, die der Dienst beim Start liest (ZephirEinrichtung.Load).
+
+CREATE TABLE IF NOT EXISTS `zephirservice` (
+  `ZephirServiceID` INT NOT NULL AUTO_INCREMENT,
+  `eZephirAnwendung` INT NOT NULL,
+  `aServiceName` VARCHAR(255),
+  `aDisplayName` VARCHAR(255),
+  `aPcIdentifier` VARCHAR(255),
+  `aServicePath` VARCHAR(1024),
+  `aPcName` VARCHAR(255),
+  `aVersion` VARCHAR(50),
+  `dtAliveSuccess` DATETIME,
+  PRIMARY KEY (`ZephirServiceID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `appsessions` (
+  `AppSessionID` INT NOT NULL AUTO_INCREMENT,
+  `UserID` INT NOT NULL,
+  `aSessionKey` VARCHAR(255) NOT NULL,
+  `dateExpiration` DATE,
+  PRIMARY KEY (`AppSessionID`),
+  KEY (`UserID`, `aSessionKey`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `zephireinrichtung` (
+  `ZephirEinrichtungID` INT NOT NULL,
+  `MengenangabenNKS` INT NOT NULL DEFAULT 2,
+  `MengenAnzeigeMinNKS` INT NOT NULL DEFAULT 0,
+  `EinzelpreiseNKS` INT NOT NULL DEFAULT 2,
+  `EtikettenDruckerDPI` INT NOT NULL DEFAULT 203,
+  `aFernsteuerungsExecutable` VARCHAR(1024),
+  `AlternativSprachID` INT,
+  `aTobitServer` VARCHAR(255),
+  PRIMARY KEY (`ZephirEinrichtungID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+INSERT IGNORE INTO `zephireinrichtung` (`ZephirEinrichtungID`) VALUES (1);
+
+CREATE TABLE IF NOT EXISTS `wawieinrichtung` (
+  `WaWiEinrichtungID` INT NOT NULL,
+  `bAutomaticImport` TINYINT(1) NOT NULL DEFAULT 0,
+  PRIMARY KEY (`WaWiEinrichtungID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
