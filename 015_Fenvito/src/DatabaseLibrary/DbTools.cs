@@ -109,14 +109,14 @@ namespace DatabaseLibrary
 
         private static bool IstNull(object Wert) => Wert == null || Wert is DBNull;
 
-        public static int ToNullsafeInt(object Wert) => IstNull(Wert) ? 0 : Convert.ToInt32(Wert, CultureInfo.InvariantCulture);
-        public static string ToNullsafeString(object Wert) => IstNull(Wert) ? "" : Convert.ToString(Wert, CultureInfo.InvariantCulture);
-        public static decimal ToNullsafeDecimal(object Wert) => IstNull(Wert) ? 0m : Convert.ToDecimal(Wert, CultureInfo.InvariantCulture);
-        public static int? ToNullableInt(object Wert) => IstNull(Wert) ? (int?)null : Convert.ToInt32(Wert, CultureInfo.InvariantCulture);
+        public static int ToNullsafeInt(this object Wert, int Vorgabe = 0) => IstNull(Wert) ? Vorgabe : Convert.ToInt32(Wert, CultureInfo.InvariantCulture);
+        public static string ToNullsafeString(this object Wert, string Vorgabe = "") => IstNull(Wert) ? Vorgabe : Convert.ToString(Wert, CultureInfo.InvariantCulture);
+        public static decimal ToNullsafeDecimal(this object Wert, decimal Vorgabe = 0m) => IstNull(Wert) ? Vorgabe : Convert.ToDecimal(Wert, CultureInfo.InvariantCulture);
+        public static int? ToNullableInt(this object Wert) => IstNull(Wert) ? (int?)null : Convert.ToInt32(Wert, CultureInfo.InvariantCulture);
         public static long? ToNullableLong(object Wert) => IstNull(Wert) ? (long?)null : Convert.ToInt64(Wert, CultureInfo.InvariantCulture);
         public static decimal? ToNullableDecimal(object Wert) => IstNull(Wert) ? (decimal?)null : Convert.ToDecimal(Wert, CultureInfo.InvariantCulture);
-        public static bool? ToNullableBool(object Wert) => IstNull(Wert) ? (bool?)null : Convert.ToBoolean(Wert, CultureInfo.InvariantCulture);
-        public static DateTime? ToNullableDateTime(object Wert) => IstNull(Wert) ? (DateTime?)null : Convert.ToDateTime(Wert, CultureInfo.InvariantCulture);
+        public static bool? ToNullableBool(this object Wert) => IstNull(Wert) ? (bool?)null : Convert.ToBoolean(Wert, CultureInfo.InvariantCulture);
+        public static DateTime? ToNullableDateTime(this object Wert) => IstNull(Wert) ? (DateTime?)null : Convert.ToDateTime(Wert, CultureInfo.InvariantCulture);
 
         /// <summary>Fremdschlüssel: 0 oder kleiner wird NULL.</summary>
         public static object NullSafeID(int ID) => ID <= 0 ? (object)DBNull.Value : ID;

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Data;
 
 using Tools;
+using Util = Tools.Util;
 
 using Daten;
 

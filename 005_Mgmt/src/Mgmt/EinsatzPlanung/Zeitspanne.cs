@@ -193,7 +193,7 @@ namespace Mgmt.EinsatzPlanung
         /// <summary>
         /// Gibt einen Text für eine Zeitspanne zurück
         /// </summary>
-        public static string GetZeitspanneString(DateTime? Von, DateTime? Bis, bool IsDatum, string VonZusatz = null, string BisZusatz = null)
+        public static string GetZeitspanneString(DateTime? Von, DateTime? Bis, bool IsDatum = true, string VonZusatz = null, string BisZusatz = null)
         {
 
             // MinValue and MaxValue dates stand for an open end and are shown like null.

@@ -17,10 +17,10 @@ namespace Mgmt.Kalender;
 public class Korrektur : Datensatz
 {
 	public static TableDefinition<Korrektur> Definition { get; } = new TableDefinition<Korrektur>(
-		  Table: "pkorrektur",
-		  PrimaryKeyDB: "PKorrekturID",
-		  CreateObject: (id, load) => new Korrektur(id, load),
-		  Speech: Translate("Korrektur"));
+		  "pkorrektur",
+		  "PKorrekturID",
+		  (id, load) => new Korrektur(id, load),
+		  Translate("Korrektur"));
 
 	public Korrektur(Mgmt.EinsatzPlanung.RessourceTyp RessourceTyp, int RessourceID) : base()
 	{

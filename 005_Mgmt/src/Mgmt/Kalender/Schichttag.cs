@@ -18,9 +18,9 @@ namespace Mgmt.Kalender;
 public class Schichttag : Datensatz
 {
 	public static TableDefinition Table { get; } = new TableDefinition(
-		  Table: "schichttag",
-		  PrimaryKeyDB: "SchichttagID",
-		  Speech: Translate("Schichttag"));
+		  "schichttag",
+		  "SchichttagID",
+		  Translate("Schichttag"));
 
 	public Schichttag(Schicht Schicht, Wochentag Wochentag) : base()
 	{
@@ -113,7 +113,7 @@ public class Schichttag : Datensatz
 	/// <summary>
 	/// Missing validity dates are taken from this day; given dates are cut to the day.
 	/// </summary>
-	public Schichttag CreateCopy(Schicht TargetSchicht, DateTime? GültigVonDatum, DateTime? GültigBisDatum) => new Schichttag(TargetSchicht, this.Wochentag)
+	public Schichttag CreateCopy(Schicht TargetSchicht, DateTime? GültigVonDatum = null, DateTime? GültigBisDatum = null) => new Schichttag(TargetSchicht, this.Wochentag)
 	{
 		Schichtzeit = this.Schichtzeit,
 		Pause1 = this.Pause1,

@@ -18,10 +18,10 @@ namespace Mgmt.Kalender;
 public class ZeitwirtschaftMeldung : Datensatz
 {
 	public static TableDefinition<ZeitwirtschaftMeldung> Table { get; } = new TableDefinition<ZeitwirtschaftMeldung>(
-		  Table: "zeitwirtschaftMeldung",
-		  PrimaryKeyDB: "MeldungID",
-		  CreateObject: (id, load) => new ZeitwirtschaftMeldung(id, load),
-		  Speech: Translate("Zeitwirtschaftsmeldung"));
+		  "zeitwirtschaftMeldung",
+		  "MeldungID",
+		  (id, load) => new ZeitwirtschaftMeldung(id, load),
+		  Translate("Zeitwirtschaftsmeldung"));
 
 	public ZeitwirtschaftMeldung(
 		  Mgmt.EinsatzPlanung.RessourceTyp RessourceTyp,

@@ -85,7 +85,7 @@ namespace Mgmt.Kalender
         /// </summary>
         public bool IsGültig(DateTime GültigDatum) => GültigVonDatum <= GültigDatum.Date && GültigBisDatum >= GültigDatum.Date;
 
-        public SchichtZuordnung CreateCopy(Schichtplan Schichtplan, DateTime? GültigVonDatum, DateTime? GültigBisDatum)
+        public SchichtZuordnung CreateCopy(Schichtplan Schichtplan, DateTime? GültigVonDatum = null, DateTime? GültigBisDatum = null)
         {
             return new SchichtZuordnung(Schichtplan, Wochennummer, Wochentag)
             {
