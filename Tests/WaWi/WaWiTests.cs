@@ -1,0 +1,128 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Text;
+using CallaTia.Basis;
+using DatabaseLibrary;
+using Disposition.Verbrauchsgesteuert;
+using WaWi.ImportExport;
+using WindowsControlLibrary.Benutzerverwaltung;
+using Xunit;
+
+namespace Tests.WaWi
+{
+    // Eigener Mandant je Testlauf (Datenbank/Mandant/*.sql) mit dem Datenbankkonto des Anwenders "admin", wie User es
+    // anmeldet; die Tests melden ihn an wie das Programm (new User(LogonData)) und rufen dahinter die Jobs auf.
+    public sealed class WaWiMandant : IDisposable
+    {
+        public readonly string Name = "test_wawi_" + Guid.NewGuid().ToString("N").Substring(0, 10);
+        private readonly string passwort = Guid.NewGuid().ToString("N").Substring(0, 12);
+
+        public WaWiMandant()
+        {
+            string wurzel = Path.GetDirectoryName(typeof(WaWiMandant).Assembly.Location);
+            while (!Directory.Exists(Path.Combine(wurzel, "Datenbank", "Mandant"))) wurzel = Path.GetDirectoryName(wurzel);
+            string schema = "";
+            foreach (var f in Directory.GetFiles(Path.Combine(wurzel, "Datenbank", "Mandant"), "*.sql"))
+                schema += File.ReadAllText(f) + "\n";
+            User.GetCryptedUser(Name, "admin", passwort, out _, out string kontoName, out string kontoPasswort);
+            Mysql($"CREATE DATABASE `{Name}` CHARACTER SET utf8mb4; USE `{Name}`;\n{schema}\n" +
+                  "UPDATE mandant SET aFirm1='WaWi-Test';\n" +
+                  "INSERT INTO anschrift (aOrt, LandID) VALUES ('Teststadt', 1);\n" +
+                  "INSERT INTO user (aUserName, logins, eTyp, AnschriftID) VALUES ('admin', 0, 1, LAST_INSERT_ID());\n" +
+                  $"CREATE USER '{kontoName}'@'%' IDENTIFIED BY '{kontoPasswort}';\n" +
+                  $"GRANT ALL PRIVILEGES ON *.* TO '{kontoName}'@'%' WITH GRANT OPTION;");
+        }
+
+        public User Anmelden() => new User(new LogonData(DB_INTERFACE.MySql, "127.0.0.1", Name, 3306, "admin", passwort));
+
+        public void Sql(string sql) => Mysql($"USE `{Name}`;\n{sql}");
+
+        private static void Mysql(string sql)
+        {
+            var psi = new ProcessStartInfo("mysql", "--protocol=socket -uroot -N")
+            { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
+            using (var p = Process.Start(psi))
+            {
+                p.StandardInput.Write(sql);
+                p.StandardInput.Close();
+                p.StandardOutput.ReadToEnd();
+                string fehler = p.StandardError.ReadToEnd();
+                p.WaitForExit();
+                if (p.ExitCode != 0) throw new InvalidOperationException("mysql: " + fehler);
+            }
+        }
+
+        public void Dispose()
+        {
+            User.Current?.LogoutEx(false);
+            Mysql($"DROP DATABASE IF EXISTS `{Name}`; DROP USER IF EXISTS '{CryptoClass.Crypt("admin@" + Name)}'@'%';");
+        }
+    }
+
+    // Jobs der Warenwirtschaft hinter der Anmeldung
+    public class WaWiTests : IClassFixture<WaWiMandant>
+    {
+        private readonly WaWiMandant m;
+
+        public WaWiTests(WaWiMandant f) => m = f;
+
+        // Issue 9, Job 13: verbrauchsgesteuerte Disposition zählt nur Wareneingänge (BelegTyp 536870917) im Zeitraum,
+        // ohne Alternativpositionen, und nur für Artikel mit Dispositionstyp 2.
+        [Fact]
+        public void VerbrauchsDispositionSummiertWareneingaengeImZeitraum()
+        {
+            m.Sql("INSERT INTO ppseinheit (EinheitID, aEinheitenzeichen) VALUES (1, 'Stk');\n" +
+                  "INSERT INTO basisartikel (BasisArtikelID, VkEinheitID, eVkEinheitModus) VALUES (1, 1, 1);\n" +
+                  "INSERT INTO varianten (VariantenID, BasisArtikelID, aArtikelNummer, aBez, eDispositionsTyp) VALUES (1, 1, 'V-1', 'Schraube', 2), (2, 1, 'V-2', 'Mutter', 1);\n" +
+                  "INSERT INTO einkaufbeleg (BelegID, BelegTyp, dateAusgang) VALUES (1, 536870917, NOW() - INTERVAL 10 DAY), (2, 536870917, NOW() - INTERVAL 200 DAY);\n" +
+                  "INSERT INTO bestellungartikelpositionen (BestellungArtikelPositionenID, ArtikelID, fpMenge, eAlternativPosition) VALUES (1, 1, 5, 0), (2, 1, 100, 1), (3, 1, 7, 0), (4, 2, 9, 0);\n" +
+                  "INSERT INTO einkaufartikelpositionen (BelegID, BestellungArtikelPositionenID) VALUES (1, 1), (1, 2), (2, 3), (1, 4);");
+            User u = m.Anmelden();
+            try
+            {
+                string sql = new VerbrauchDispo(PrognoseVerfahrenAuswahl.GleitMittelwert, 3, 0, 0).GetQueryString();
+                var zeilen = u.Datenbankverbindung.getSingleColumn("SELECT CONCAT(VariantenID, ':', MengePeriode + 0) FROM (" + sql + ") x");
+                Assert.Equal(new[] { "1:5.000000" }, zeilen.Cast<object>().Select(z => z.ToString()).ToArray());
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Issue 11, Job 13: CSV-Export der Ansprechpartner (Vorlagen als DataSet-XML, Abfrage, CSV mit WAHR/FALSCH).
+        [Fact]
+        public void CsvExportDerAnsprechpartner()
+        {
+            m.Sql("INSERT INTO kunden (KundenID, Nummer) VALUES (1, 10001), (2, 0);\n" +
+                  "INSERT INTO ansprechpartner (KundenID, Nummer, aVName, aName, bPost) VALUES (1, 1, 'Erika', 'Muster', 1), (2, 1, 'Platz', 'Halter', 0);");
+            string vorlagen = Path.GetTempFileName(), datei = Path.GetTempFileName();
+            User u = m.Anmelden();
+            try
+            {
+                var exporter = new CSV_Exporter(u.Datenbankverbindung);
+                exporter.InitDataSet(vorlagen);
+                exporter.LoadDataSet(vorlagen);
+                Assert.Equal(new[] { "Kunden", "Ansprechpartner" }, exporter.GetTableNames().ToArray());
+                var zdt = exporter.LoadDataFromDB(exporter.GetSQL("Ansprechpartner"), out int ergebnis);
+                Assert.Equal(1, ergebnis);
+                string csv = exporter.Process(zdt, true, ';');
+                string[] zeilen = csv.TrimEnd().Split(new[] { Environment.NewLine }, StringSplitOptions.None);
+                Assert.Equal(2, zeilen.Length);
+                Assert.StartsWith("\"AnsprechpartnerID\";\"KundenID\";\"KdNr\";\"ApNr\"", zeilen[0]);
+                Assert.Contains(";\"Erika\";\"Muster\";", zeilen[1]);
+                Assert.Contains("\"WAHR\"", zeilen[1]);
+                Assert.True(exporter.SaveCSVdata(datei, csv, Encoding.UTF8));
+                Assert.Equal(csv, File.ReadAllText(datei, Encoding.UTF8));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+                File.Delete(vorlagen);
+                File.Delete(datei);
+            }
+        }
+    }
+}
