@@ -1,0 +1,14 @@
+namespace WaWi.Belege.GAEB
+{
+    /// <summary>
+    /// Auswahlkennung (XmlChoiceIdentifier) der GAEB-Elemente: der Elementname je Eintrag.
+    /// </summary>
+    public enum ItemChoiceTypes
+    {
+        Remark,
+        PerfDescr,
+        Item,
+        MarkupItem,
+        MastAgrItems,
+    }
+}

@@ -1,0 +1,13 @@
+namespace WaWi.Belege.GAEB
+{
+    /// <summary>
+    /// Auswahlkennung (XmlChoiceIdentifier) der GAEB-Elemente: der Elementname je Eintrag.
+    /// </summary>
+    public enum RefTypeChoices
+    {
+        RefBoQ,
+        RefLotNo,
+        RefLotGrNo,
+        RefItem,
+    }
+}
