@@ -229,7 +229,7 @@ namespace WaWi.Belege.Base
         public ZeichnungsnummerBehandlung ZeichnungsnummerBehandlung =>
             Belege.GetZeichnungsnummerBehandlung(beleg.BelegTyp, ZeichnungsNrVerw, einlagerungErzeugen, rüstscheinErzeugen);
 
-        public ZephirReadOnlyCollection EinzelObjekte
+        public IPositionsObjektCollection EinzelObjekte
         {
             get
             {

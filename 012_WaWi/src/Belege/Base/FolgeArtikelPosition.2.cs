@@ -59,7 +59,7 @@ namespace WaWi.Belege.Base
         /// <summary>
         /// The collection is created lazily on first access and then reused.
         /// </summary>
-        public virtual ZephirReadOnlyCollection EinzelObjekte => objekte ?? (objekte = new FolgePositionsObjektCollection(this));
+        public virtual IPositionsObjektCollection EinzelObjekte => objekte ?? (objekte = new FolgePositionsObjektCollection(this));
 
         public virtual Stückliste.Stückliste Stückliste
         {

@@ -377,7 +377,7 @@ namespace WaWi.Belege.Base
             }
         }
 
-        public override ZephirReadOnlyCollection EinzelObjekte
+        public override IPositionsObjektCollection EinzelObjekte
         {
             get
             {

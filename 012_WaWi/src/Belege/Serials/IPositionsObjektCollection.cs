@@ -1,9 +1,22 @@
+using System.Collections;
+
 namespace WaWi.Belege.Serials
 {
     /// <summary>
-    /// Die Einzelobjekte einer Basis- oder Folgeartikelposition.
+    /// Die Einzelobjekte (Serien-, Chargen-, Zeichnungsnummern) einer Basis- oder Folgeartikelposition.
     /// </summary>
-    public interface IPositionsObjektCollection
+    public interface IPositionsObjektCollection : IEnumerable
     {
+        IPositionsEinzelObjekt this[int Index] { get; }
+
+        int Count { get; }
+
+        decimal GesamtMenge { get; }
+
+        void Save();
+
+        void Save(bool Verify);
+
+        void Validate();
     }
 }
