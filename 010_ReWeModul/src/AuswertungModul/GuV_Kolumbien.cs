@@ -5,13 +5,11 @@ namespace AuswertungModul
     using System.Data;
     using DatabaseLibrary;
     using DatabaseLibrary.Base;
-    using DatenbasisModul;
     using FiBuModul;
     using FiBuModul.Base;
     using FiBuModul.Buchungsperiode;
     using FiBuModul.FiBuEinrichtung;
     using WindowsControlLibrary.Base;
-    using WindowsControlLibrary.Controls.Tables;
     using WindowsControlLibrary.Globalization;
 
     public class GuV_Kolumbien

@@ -5,18 +5,10 @@ using WERKZEUG = WindowsControlLibrary.Globalization.Sprachtools;
 using System.Linq;
 using System.Text;
 using Daten;
-using Tools.Database;
 using Tools;
 using Tools.Basis;
-using Daten.Base;
-using Daten.FiBuTools;
 using System.Data;
-using FiBuModul.Adressen.GenericFinder;
 using DatabaseLibrary.Base;
-using Tools.Mathematik;
-using MwstModul.GenericFinder;
-using MwstModul.Base;
-using GlobalisierungGenericObjectModul;
 using Methoden = MwstModul.Base.Methoden;
 using FiBuModul;
 #endregion

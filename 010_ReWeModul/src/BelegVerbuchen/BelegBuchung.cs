@@ -13,7 +13,6 @@ using FiBuModul.Base;
 using FiBuModul.Buchungsperiode;
 using FiBuModul.FiBuEinrichtung;
 using FiBuModul.Kostenstelle;
-using FiBuModul.Person;
 using FiBuModul.Sachkonto;
 using FiBuModul.Steuerschlüssel;
 using ReWeModul.Buchung.Data;
@@ -31,7 +30,6 @@ using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.LaufendeNummern;
 using WindowsControlLibrary.Mandanten;
-using WindowsControlLibrary.Masken;
 using WindowsControlLibrary.Misc;
 using WindowsControlLibrary.Währungen;
 

@@ -426,7 +426,7 @@ namespace FiBuModul.Base
 		/// <summary>
 		/// Gibt den Steuerschlüssel zurück
 		/// </summary>
-		public Steuerschlüssel Steuerschlüssel
+		public Steuerschlüssel.Steuerschlüssel Steuerschlüssel
 		{
 			get
 			{
@@ -985,7 +985,7 @@ namespace FiBuModul.Base
 				                         	("SELECT COUNT(DISTINCT b.BuchungID) FROM buchung b JOIN buchungsvorgang bv ON bv.BuchungID=b.BuchungID"
 				                         	 + string.Format(" WHERE (bv.KontoID={0} OR bv.GegenkontoID={1})", kontoID, kontoID)
 				                         	 + string.Format(" AND b.eHerkunft<>{0} AND b.PeriodeID>={1}",
-				                         	                 (int) BuchungsHerkunft.SaldoÜbernahme, AktJahr.ErstePeriodeID)
+				                         	                 (int) Herkunft.Bo, AktJahr.ErstePeriodeID)
 				                         	+ string.Format(" AND b.PeriodeID<={0} LIMIT 1", AktJahr.LetztePeriodeID)));
 			} // if
 
@@ -1165,7 +1165,7 @@ namespace FiBuModul.Base
 					var datensaetzeADD = new Dictionary<int, ILockableDatensatz3>();
 					datensaetzeADD.Add(ID, this);
 
-					mrl_psk.Init(datensaetzeADD);
+					mrl_psk.Init(datensaetzeADD, null);
 				} // if
 
 				// A locker set from outside makes this return false without locking. Locking is

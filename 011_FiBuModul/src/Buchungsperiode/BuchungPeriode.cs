@@ -630,7 +630,7 @@ namespace FiBuModul.Buchungsperiode
                     // Abschließen der Buchungsperiode
                     SachKonto.PeriodenAbschluss(user, this);
                     PersonKonto.PeriodenAbschluss(user.Datenbankverbindung);
-                    Kostenstelle.Kostenstelle.PeriodenAbschluss(user.Datenbankverbindung);
+                    FiBuModul.Kostenstelle.Kostenstelle.PeriodenAbschluss(user.Datenbankverbindung);
 
                     // Vorperiode löschen
                     try
@@ -825,7 +825,7 @@ namespace FiBuModul.Buchungsperiode
                     // The accounts are closed for the year before the period rows change status.
                     SachKonto.VorlJahresAbschluss(user);
                     PersonKonto.VorlJahresAbschluss(user.Datenbankverbindung);
-                    Kostenstelle.Kostenstelle.VorlJahresAbschluss(user.Datenbankverbindung);
+                    FiBuModul.Kostenstelle.Kostenstelle.VorlJahresAbschluss(user.Datenbankverbindung);
 
                     // Vorperiode löschen
                     BuchungPeriode vbp;

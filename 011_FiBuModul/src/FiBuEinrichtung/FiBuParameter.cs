@@ -1727,7 +1727,7 @@ namespace FiBuModul.FiBuEinrichtung
             {
                 // Counts only returns of the sales-tax type. The method returns false when the
                 // count is above GiltAb, and also whenever the chart is not Colombian.
-                IList idList = dbConn.getSingleColumn_Int32("Select Count(*) FROM ustva WHERE eSteuerart = " +  UStVoranmeldungSteuerart.Umsatzsteuer.ID.ToString());
+                IList idList = dbConn.getSingleColumn_Int32("Select Count(*) FROM ustva WHERE eSteuerart = " +  PeriodenAbschluss.Umsatzsteuer.UStVoranmeldungSteuerart.Umsatzsteuer.ID.ToString());
 
                 if (idList != null && idList.Count == 1 && Convert.ToInt32(idList[0]) > GiltAb)
                     return false;
@@ -2022,7 +2022,7 @@ namespace FiBuModul.FiBuEinrichtung
 
 				dbConn.Commit_OBSOLETE();
 			}
-			catch(DatabaseLibrary.Base.ZephirDuplicateEntryException) {
+			catch(DatabaseLibrary.ZephirDuplicateEntryException) {
                 throw new ApplicationException(Sprachtools.Translate("Fehler beim Speichern der Nummer aufgetreten!"));
             }
 			catch(Exception) {
@@ -2811,7 +2811,7 @@ namespace FiBuModul.FiBuEinrichtung
                 this.dbConn.Commit_OBSOLETE();
 			}
 			#endregion
-            catch (DatabaseLibrary.Base.ZephirConstraintException)
+            catch (DatabaseLibrary.ZephirConstraintException)
 			{
 				dbConn.Rollback_OBSOLETE();
                 throw new System.ApplicationException(Sprachtools.Translate("Die Kontenrahmenumstellung war nicht erfolgreich,\nda Sachkonten und Steuerschlüssel noch verwendet werden."));

@@ -253,7 +253,7 @@ namespace FiBuModul.FiBuEinrichtung
                 dbConn.nonquery("DELETE FROM geschaeftsjahr WHERE JahrID=" + this.jahrID,
                         null);
             }
-            catch (DatabaseLibrary.Base.ZephirConstraintException ex)
+            catch (DatabaseLibrary.ZephirConstraintException ex)
             {
                 throw new ApplicationException(Sprachtools.Translate("Der Steuerschlüssel kann nicht gelöscht werden, da er bereits verwendet wird."), ex);
             }

@@ -7,9 +7,7 @@ using WindowsControlLibrary.Base;
 using Tools;
 using WindowsControlLibrary.Benutzerverwaltung;
 using DatabaseLibrary.Base;
-using DatabaseLibrary.ORM;
 
-using Ansprechpartner = FiBuModul.DebKred.Ansprechpartner;
 
 
 namespace FiBuModul.FiBuEinrichtung

@@ -8,7 +8,6 @@ using Tools.Basis;
 using WindowsControlLibrary.Base;
 using DatabaseLibrary.Base;
 using WindowsControlLibrary.Änderungsverfolgung;
-using DatabaseLibrary.ORM;
 
 using Permissions=System.Security.Permissions;
 using System.Data.SqlTypes;

@@ -9,7 +9,6 @@ using Tools.Basis;
 using WindowsControlLibrary.Base;
 using DatabaseLibrary.Base;
 using WindowsControlLibrary.Änderungsverfolgung;
-using DatabaseLibrary.ORM;
 
 using System.Collections.Generic;
 using Permissions=System.Security.Permissions;

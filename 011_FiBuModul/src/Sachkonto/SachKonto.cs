@@ -734,7 +734,7 @@ namespace FiBuModul.Sachkonto
                             + " JOIN buchungsvorgang bv ON bv.buchungid = b.buchungID"
                             + " WHERE (bv.KontoID = " + kontoID.ToString()
                             + " OR bv.GegenkontoID = " + kontoID.ToString() + ")"
-                            + " AND b.eHerkunft <>" + (int)Buchungherkunft.Vortrag
+                            + " AND b.eHerkunft <>" + (int)FiBuModul.Base.Herkunft.Vortrag
                             + " AND b.PeriodeID >=" + AktJahr.ErstePeriodeID.ToString()
                             + " AND b.PeriodeID <=" + AktJahr.LetztePeriodeID.ToString()
                             + " LIMIT 1"));
@@ -1957,7 +1957,7 @@ namespace FiBuModul.Sachkonto
                 // inside the fiscal year range from the parameters. Month and year are checked
                 // separately, so a year that spans two calendar years matches months of both.
                 string wheresql = " AND sk.SKRNummer=" + FiPa.SKR.ID.ToString()
-                + " AND bu.eHerkunft<>" + ((int)Buchungherkunft.Vortrag).ToString()
+                + " AND bu.eHerkunft<>" + ((int)FiBuModul.Base.Herkunft.Vortrag).ToString()
                 + " AND bp.Monat BETWEEN " + FiPa.DateBeginnJahr.Month.ToString() + " AND " + FiPa.DateEndeJahr.Month.ToString()
                 + " AND bp.Jahr BETWEEN " + FiPa.DateBeginnJahr.Year.ToString() + " AND " + FiPa.DateEndeJahr.Year.ToString()
                 + " GROUP BY bv.Konto"

@@ -7,7 +7,7 @@ namespace AnlagenBuchhaltung.Abschreibungsplan
 	using AnlagenBuchhaltung.AnlagenGüter;
 	using DatabaseLibrary;
 	using FormularModul;
-	using FormularModul.Formularmasken;
+	using static FormularModul.Formularmasken;
 	using WindowsControlLibrary;
 	using WindowsControlLibrary.Base;
 	using WindowsControlLibrary.Benutzerverwaltung;

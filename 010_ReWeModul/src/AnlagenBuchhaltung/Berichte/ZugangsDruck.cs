@@ -7,7 +7,7 @@ using AnlagenBuchhaltung.Abschreibungsplan;
 using AnlagenBuchhaltung.AnlageTeile;
 using AnlagenBuchhaltung.AnlagenGüter;
 using DatabaseLibrary;
-using FormularModul.Formularmasken;
+using static FormularModul.Formularmasken;
 using WaWi.Geschäftspartner;
 using WindowsControlLibrary;
 using WindowsControlLibrary.Benutzerverwaltung;

@@ -115,7 +115,7 @@ public class Datevschlüssel : DatabaseLibrary.Base.IDatensatz, DatabaseLibrary.
     try {
       dbConn.nonquery("DELETE FROM Datevsteuerschluessel WHERE TorderelStSchlID = " + dstSchlID.ToString());
       
-    } catch (DatabaseLibrary.Base.ZephirConstraintException ex){
+    } catch (DatabaseLibrary.ZephirConstraintException ex){
       throw new ApplicationException(Sprachtools.Translate("Der Datevschlüssel kann nicht gelöscht werden da er bereits verwendet wird."),ex); 
     }
     
@@ -179,7 +179,7 @@ public class Datevschlüssel : DatabaseLibrary.Base.IDatensatz, DatabaseLibrary.
 
       dbConn.Commit_OBSOLETE();
 
-    } catch (DatabaseLibrary.Base.ZephirDuplicateEntryException)
+    } catch (DatabaseLibrary.ZephirDuplicateEntryException)
     {
       dbConn.Rollback_OBSOLETE();
       throw new ApplicationException(Sprachtools.Translate("Achtung die Datevschlüsselnummer ist bereits vergeben bitte wählen Sie eine andere Nummer."));
@@ -210,7 +210,7 @@ public class Datevschlüssel : DatabaseLibrary.Base.IDatensatz, DatabaseLibrary.
       dbConn.Commit_OBSOLETE();
     }
 
-    catch (DatabaseLibrary.Base.ZephirDuplicateEntryException)
+    catch (DatabaseLibrary.ZephirDuplicateEntryException)
     {
       dbConn.Rollback_OBSOLETE();
       throw new ApplicationException(Sprachtools.Translate("Achtung die Datevschlüsselnummer ist bereits vergeben bitte wählen Sie eine andere Nummer."));

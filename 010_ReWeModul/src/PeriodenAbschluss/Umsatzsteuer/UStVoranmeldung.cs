@@ -10,9 +10,9 @@ using WindowsControlLibrary.Belege;
 using WindowsControlLibrary.Globalization;
 using Daten;
 
-using PeriodenAbschluss.FiBuModul.Base;
-using PeriodenAbschluss.FiBuModul.Buchungsperiode;
-using PeriodenAbschluss.FiBuModul.FiBuEinrichtung;
+using FiBuModul.Base;
+using FiBuModul.Buchungsperiode;
+using FiBuModul.FiBuEinrichtung;
 using DatabaseLibrary.Base;
 
 using PeriodenAbschluss.Elster;
@@ -291,7 +291,7 @@ namespace PeriodenAbschluss.Umsatzsteuer {
 				message += Sprachtools.Translate("\r\rMöchten sie trotzdem mit der Erstellung fortfahren?");
 				DialogResult r1 = VerweisManager.SendMessage_OBSOLETE(message, "Achtung", MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button2);
 				if (r1 == DialogResult.No) {
-					throw new DatabaseLibrary.Base.ZephirRecordNotFoundException();
+					throw new DatabaseLibrary.ZephirRecordNotFoundException();
 				}
 			}
 			modified = true;
@@ -711,7 +711,7 @@ namespace PeriodenAbschluss.Umsatzsteuer {
                 query += " LEFT JOIN buchungsperiode bpz2 ON zb2.PeriodeID=bpz2.PeriodeID\n";
             }
 
-			query += " WHERE b.eHerkunft<>" + (int)Buchungstyp.Kassenbuch;
+			query += " WHERE b.eHerkunft<>" + (int)Herkunft.Kasse;
 
 			if (this.intervall == Abrechnungsintervall.Monatliche) {
 				// Normal mode counts only regular and position-less postings. The payment modes
@@ -1464,7 +1464,7 @@ namespace PeriodenAbschluss.Umsatzsteuer {
 							 "JOIN buchungsvorgang bvfolge ON bvfolge.BuchungID = b.BuchungID JOIN sachkonto " +
 							 "sksteuer ON bvfolge.KontoID = sksteuer.SachkontoID AND bvfolge.eKontoArtKonto = " +
 							 FiBuModul.Base.KontoArt.Sachkonto.ID + " AND sksteuer.eFunktion = " + FiBuModul.Base.KontoFunktion.KeineUmsatzbuchung.ID +
-							 " WHERE b.eHerkunft <> " + (int)Buchungstyp.Kassenbuch + "";
+							 " WHERE b.eHerkunft <> " + (int)Herkunft.Kasse + "";
 
 					if (this.intervall == Abrechnungsintervall.Vierteljährliche) {
 						sqlQuery = sqlQuery + " AND bp.jahr=" + this.Jahr + " AND bp.Quartal=" + this.Periode;

@@ -13,7 +13,6 @@ using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Base.Helper;
 using WindowsControlLibrary.Belege;
 using WindowsControlLibrary.Benutzerverwaltung;
-using WindowsControlLibrary.Dal;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.LaufendeNummern;
 using Fenvito.Dal.Schema;

@@ -7,8 +7,6 @@ using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Base.Helper;
 using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.Globalization;
-using WindowsControlLibrary.Security;
-using WindowsControlLibrary.Tools;
 
 namespace ReWeModul.Kassenbuch
 {

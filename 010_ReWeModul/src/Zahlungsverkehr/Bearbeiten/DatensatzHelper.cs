@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using System.Linq;
-using WindowsControlLibrary.Buchungen;
 using WindowsControlLibrary.Globalization;
 
 namespace Zahlungsverkehr.Bearbeiten

@@ -6,7 +6,6 @@ using Daten;
 using System.Windows.Forms;
 using WindowsControlLibrary.Benutzerverwaltung;
 using DatabaseLibrary;
-using ReWeModul.Buchung.Base;
 using ReWeModul.Buchung.Data;
 
 namespace Zahlungsverkehr.SEPA

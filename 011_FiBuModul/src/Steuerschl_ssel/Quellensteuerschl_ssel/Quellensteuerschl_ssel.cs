@@ -5,7 +5,6 @@ using System.Data;
 using System.Linq;
 using System.Text;
 using Stammdaten;
-using FiBuModul.Buchhaltung;
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
 using WindowsControlLibrary.Globalization;

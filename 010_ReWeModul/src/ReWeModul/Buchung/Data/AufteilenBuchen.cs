@@ -6,14 +6,10 @@ namespace ReWeModul.Buchung.Data
 	using DatabaseLibrary.Base;
 	using FiBuModul;
 	using FiBuModul.Base;
-	using FiBuModul.Berechnung;
-	using FiBuModul.Ermittlung;
 	using FiBuModul.FiBuEinrichtung;
 	using FiBuModul.Kostenstelle;
 	using FiBuModul.Sachkonto;
 	using FiBuModul.Steuerschlüssel;
-	using ReWeModul.Daten;
-	using ReWeModul.Daten.Buchung;
 	using WindowsControlLibrary.Base;
 	using WindowsControlLibrary.Belege;
 	using WindowsControlLibrary.Benutzerverwaltung;

@@ -4,7 +4,6 @@ using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.Base;
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
-using DatenWawi.Wareneingang;
 using System.Windows.Forms;
 using WindowsControlLibrary.Globalization;
 using FiBuModul.Base;

@@ -1,13 +1,9 @@
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
 using FiBuModul.Base;
-using FiBuModul.Basis;
-using FiBuModul.Buchung;
 using FiBuModul.Buchungsperiode;
 using FiBuModul.FiBuEinrichtung;
 using FiBuModul.Kostenstelle;
-using FiBuModul.Kostenträger;
-using FiBuModul.OP_Verwaltung;
 using FiBuModul.Sachkonto;
 using FiBuModul.Steuerschlüssel;
 using ReWeModul;
@@ -17,17 +13,13 @@ using System.Collections.Generic;
 
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Benutzerverwaltung;
-using WindowsControlLibrary.Basis;
 using WindowsControlLibrary.LaufendeNummern;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary;
 using WindowsControlLibrary.Währungen;
 using System.Linq;
-using WindowsControlLibrary.FormulareListen;
 using WindowsControlLibrary.Interfaces;
-using WaWi.Mahnung;
 using WaWi.Belege.Interfaces;
-using WaWi.Belege.Enums;
 using WindowsControlLibrary.Base.Helper;
 
 namespace ReWeModul.Buchung.Data

@@ -21,11 +21,8 @@ using Daten.Basis.Dms.ecoDMS;
 
 using FiBuModul.Base;
 using FiBuModul.Buchungsperiode;
-using FiBuModul.EUR.Constants;
 using FiBuModul.FiBuEinrichtung;
-using FiBuModul.Kontenplan;
 using FiBuModul.Kostenstelle;
-using FiBuModul.Kostentraeger;
 using FiBuModul.Steuerschlüssel;
 using FiBuModul.Zahlungsbedingungen;
 

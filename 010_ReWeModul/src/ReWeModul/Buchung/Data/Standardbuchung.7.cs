@@ -1,23 +1,15 @@
 using FiBuModul.Base;
-using ReWeModul.Base;
 using FiBuModul.Kostenstelle;
 using DatabaseLibrary;
+using DatabaseLibrary.Base;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Belege;
-using WindowsControlLibrary.BeleggenERatio;
-using WindowsControlLibrary.BeleggenERatio.Core;
-using WindowsControlLibrary.Currency;
-using WindowsControlLibrary.Formulare;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Interfaces;
-using WindowsControlLibrary.Kader;
 using WindowsControlLibrary.LaufendeNummern;
-using WindowsControlLibrary.NummernKreis;
 using WindowsControlLibrary.BankenControls.KontenControls;
-using WindowsControlLibrary.Mdf;
 using System;
 using System.Windows.Forms;
-using WindowsControlLibrary.Base.DynamicEnumeration;
 
 namespace ReWeModul.Buchung.Data
 {

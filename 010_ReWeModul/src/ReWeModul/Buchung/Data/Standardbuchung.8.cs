@@ -3,17 +3,11 @@ using System;
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
 using ReWeModul.Buchung.Data;
-using ReWeModul.Buchung.Views;
-using ReWeModul.CurrencyCalculator;
-using Daten.Basis.Interface.Belege;
-using Daten.Basis.Interface.Fibu;
 using FiBuModul.Base;
 using FiBuModul.Buchungsperiode;
 using FiBuModul.FiBuEinrichtung;
 using FiBuModul.Kostenstelle;
-using FiBuModul.Mahnung;
 using FiBuModul.Steuerschlüssel;
-using ReWeModul.Zahlungsverkehr.Data;
 using WindowsControlLibrary;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Belege;
@@ -21,9 +15,6 @@ using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.LaufendeNummern;
 using WindowsControlLibrary.Misc;
-using WindowsControlLibrary.Controls.Buchung;
-using WindowsControlLibrary.Controls.Buchung.WKBuchung;
-using WindowsControlLibrary.Controls.Buchung.Standardbuchung;
 
 using Daten;
 

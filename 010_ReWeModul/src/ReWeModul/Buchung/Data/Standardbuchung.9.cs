@@ -3,23 +3,14 @@ using System.Collections.Generic;
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
 using System.Runtime.CompilerServices;
-using Basis;
-using Basis.Dokumentenverwaltung;
-using FiBuModul.Einnahmenueberschuss;
-using ReWeModul.Torderel;
 using ReWeModul.Sitzung;
-using Steuer;
 using System.Data;
 using System.Text;
 using System.Windows.Forms;
-using WaWi.Versand;
 using CallaTia;
 using WindowsControlLibrary;
 using WindowsControlLibrary.Globalization;
-using FiBuModul.Etikettendruck;
 using FiBuModul.FiBuEinrichtung;
-using WaWi.Datenbasis;
-using ReWeModul.Buchung.Logik;
 using WindowsControlLibrary.Interfaces;
 
 namespace ReWeModul.Buchung.Data

@@ -1,10 +1,8 @@
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
-using FiBuModul.Anlagen;
 using FiBuModul.Base;
 using FiBuModul.Buchungsperiode;
 using FiBuModul.FiBuEinrichtung;
-using FiBuModul.Kassenbuch;
 using FiBuModul.Sachkonto;
 using ReWeModul.Sitzung;
 using System;

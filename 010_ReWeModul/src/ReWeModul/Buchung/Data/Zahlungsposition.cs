@@ -4,7 +4,6 @@ using System.Data;
 
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
-using WaWi.Fibu;
 using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.Globalization;
 using WaWi.Geschäftspartner;
