@@ -2,7 +2,6 @@ using DatabaseLibrary;
 using DatabaseLibrary.Base;
 using DatabaseLibrary.JSON;
 using Mgmt.EinsatzPlanung;
-using Mgmt.Rewe.Fibu;
 using System;
 using System.Collections.Generic;
 using WindowsControlLibrary.Base;
@@ -86,7 +85,7 @@ namespace Mgmt.Kalender
         /// </summary>
         public bool IsGültig(DateTime GültigDatum) => GültigVonDatum <= GültigDatum.Date && GültigBisDatum >= GültigDatum.Date;
 
-        public SchichtZuordnung CreateCopy(Schichtplan Schichtplan, DateTime? GültigVonDatum, DateTime? GültigBisDatum)
+        public SchichtZuordnung CreateCopy(Schichtplan Schichtplan, DateTime? GültigVonDatum = null, DateTime? GültigBisDatum = null)
         {
             return new SchichtZuordnung(Schichtplan, Wochennummer, Wochentag)
             {
