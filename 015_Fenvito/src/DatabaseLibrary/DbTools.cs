@@ -109,7 +109,7 @@ namespace DatabaseLibrary
 
         private static bool IstNull(object Wert) => Wert == null || Wert is DBNull;
 
-        public static int ToNullsafeInt(object Wert) => IstNull(Wert) ? 0 : Convert.ToInt32(Wert, CultureInfo.InvariantCulture);
+        public static int ToNullsafeInt(object Wert, int Vorgabe = 0) => IstNull(Wert) ? Vorgabe : Convert.ToInt32(Wert, CultureInfo.InvariantCulture);
         public static string ToNullsafeString(object Wert) => IstNull(Wert) ? "" : Convert.ToString(Wert, CultureInfo.InvariantCulture);
         public static decimal ToNullsafeDecimal(object Wert) => IstNull(Wert) ? 0m : Convert.ToDecimal(Wert, CultureInfo.InvariantCulture);
         public static int? ToNullableInt(object Wert) => IstNull(Wert) ? (int?)null : Convert.ToInt32(Wert, CultureInfo.InvariantCulture);

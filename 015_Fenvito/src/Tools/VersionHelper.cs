@@ -35,7 +35,7 @@ namespace Tools {
         }
 
         /// <summary>Die Version aus dem Text, oder null wenn er keine ist.</summary>
-        public static Version TryParse(this string Text, bool MitRevision) {
+        public static Version TryParse(this string Text, bool MitRevision = false) {
             if (string.IsNullOrWhiteSpace(Text) || !Version.TryParse(Text.Trim(), out var v))
                 return null;
             return MitRevision ? Convert(v, Math.Max(v.Revision, 0)) : new Version(v.Major, v.Minor, Math.Max(v.Build, 0));

@@ -239,7 +239,7 @@ namespace SyneLin
 				}
 				try
 				{
-					ZephirService = new ZephirService(ZephirServiceTyp);
+					ZephirService = new ZephirService(ZephirServiceTyp, true);
 					// The name becomes "<UniqueKey>.<n>", where n is one above the highest suffix
 					// found in the tenant's records and in the services on this machine. With
 					// "Key.1" and "Key.3" present the new name is "Key.4"; with none it is
@@ -331,7 +331,7 @@ namespace SyneLin
 							rgK.SetValue("User", rgKUser.GetValue("User", "client"));
 						}
 					}
-					ZephirService.SpeichereDatensatz();
+					ZephirService.Save();
 					this.MandantenEintrag.ZephirServices = Daten.Services.ZephirService.Laden();
 					Start();
 				}

@@ -9,6 +9,9 @@ namespace Daten
     {
         void BeginIncrement();
 
+        /// <summary>Beginnt den nächsten Schritt und zeigt sein Element (z. B. die Nummer) als Untertext.</summary>
+        void BeginIncrement(string Untertext);
+
         /// <summary>Setzt den Text der Stufe; mit Untertext die zweite Zeile (null leert sie).</summary>
         void SetText(string Text, bool Untertext = false);
     }

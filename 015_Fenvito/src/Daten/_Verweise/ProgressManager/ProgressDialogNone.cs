@@ -17,6 +17,8 @@ namespace Daten
 
         public void BeginIncrement() { }
 
+        public void BeginIncrement(string Untertext) { }
+
         public void SetText(string Text, bool Untertext = false) { }
 
         public void Dispose() { }

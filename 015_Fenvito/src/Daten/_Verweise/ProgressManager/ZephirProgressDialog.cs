@@ -224,6 +224,13 @@ namespace Daten
 				dialog.Anzeigen(this);
 			}
 
+			public void BeginIncrement(string Untertext)
+			{
+				Position++;
+				this.Untertext = Untertext;
+				dialog.Anzeigen(this);
+			}
+
 			public void SetText(string Text, bool Untertext = false)
 			{
 				if (Untertext)
