@@ -6,10 +6,8 @@ using ProjektModul.Aufgaben;
 using System;
 using System.Collections.Generic;
 using WindowsControlLibrary.BaseControls.PlantafelControl;
-using WindowsControlLibrary.BaseControls.PlantafelControl.PlantafelDimensionEinstellungen;
-using WindowsControlLibrary.Forms;
+using static WindowsControlLibrary.BaseControls.PlantafelControl.PlantafelDimensionEinstellungen;
 using WindowsControlLibrary.KategorienControls;
-using WindowsControlLibrary.ListFilterSortControl;
 using Tools;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Base;
@@ -54,6 +52,7 @@ namespace Daten.Mgmt.Projekt
         /// elements apart without creating their settings.
         /// </summary>
         public bool EinstellungenLoaded => einstellungen != null;
+        bool IDimensionElement.EinstellungenGeladen => EinstellungenLoaded;
 
         public override string ToString()
         {
@@ -71,6 +70,8 @@ namespace Daten.Mgmt.Projekt
         bool IFokusElement.Deleted => false;
 
         public int SortIndex { get; set; }
+        public int ZeilenSortIndex { get; set; }
+        public int LevelSortIndex { get; set; }
 
         public bool DimensionElementIsAusgefiltert { get; set; }
         bool IDimensionElement.ZeileIsAusgefiltert { get; set; }
