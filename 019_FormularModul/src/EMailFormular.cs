@@ -1166,7 +1166,7 @@ namespace FormularModul
 				{
 					if (!dokumentListe.Contains(doc))
 					{
-						EcoDmsDokumentInfo info = client.GetDokumentInfo(doc.DmsID, doc.KlassifizierungsdokumentID);
+						EcoDmsDocumentInfo info = client.GetDokumentInfo(doc.DmsID, doc.KlassifizierungsdokumentID);
 						doc.DokumentInfo = info;
 						doc.KlassifizierungsDetails = details;
 						dokumentListe.Add(doc);
@@ -2299,8 +2299,8 @@ namespace FormularModul
 
 
 				EcoDmsClient client = DmsManager.Instanz.GetClient<EcoDmsClient>();
-				EcoDmsDokumentStatus[] stati = client.GetDokumentStati();
-				EcoDmsDokumentType[] types = client.GetDokumentTypen();
+				EcoDmsDocumentStatus[] stati = client.GetDokumentStati();
+				EcoDmsDocumentType[] types = client.GetDokumentTypen();
 				ReadOnlyDictionary<int, EcoDmsDokumentStatus> statusCache = new ReadOnlyDictionary<int, EcoDmsDokumentStatus>(stati.ToDictionary(s => s.ID, (s) => s));
 				ReadOnlyDictionary<int, EcoDmsDokumentType> typeCache = new ReadOnlyDictionary<int, EcoDmsDokumentType>(types.ToDictionary(t => t.ID, (t) => t));
 

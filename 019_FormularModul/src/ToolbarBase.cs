@@ -14,7 +14,6 @@ using static FormularModul.Formularmasken;
 using Logik.Basis.Dms;
 using Logik.Basis.Dms.ecoDMS;
 using MapiSupport.SmtpMail;
-using Microsoft.Win32;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -459,7 +459,7 @@ namespace FormularModul
 			//ist die eingestellte Sprache vorhanden
 			if (DbTools.ToNullsafeInt(
 				User.Current.Datenbankverbindung.getScalar(SQL_Var_1_2_3 +
-				$" AND f.SpracheID={SprachID}"), 0) > 0)
+				$" AND f.SpracheID={SprachID}")) > 0)
 				PrefSprachID = SprachID;
 			// 0 means "not found yet"; each later step runs only while no language has been
 			// chosen.
@@ -469,7 +469,7 @@ namespace FormularModul
 				int Grundsprache = GrundSprache(s, csv);
 				if (DbTools.ToNullsafeInt(
 					User.Current.Datenbankverbindung.getScalar(SQL_Var_1_2_3 +
-					$" AND f.SpracheID={Grundsprache}"), 0) > 0)
+					$" AND f.SpracheID={Grundsprache}")) > 0)
 					PrefSprachID = Grundsprache;
 			}
 			if (PrefSprachID == 0)
@@ -482,7 +482,7 @@ namespace FormularModul
 				{
 					if (DbTools.ToNullsafeInt(
 						User.Current.Datenbankverbindung.getScalar(SQL_Var_1_2_3 +
-						$" AND f.SpracheID={SpracheID}"), 0) > 0)
+						$" AND f.SpracheID={SpracheID}")) > 0)
 					{
 						PrefSprachID = SpracheID;
 						break;
@@ -495,7 +495,7 @@ namespace FormularModul
 				if (DbTools.ToNullsafeInt(
 					User.Current.Datenbankverbindung.getScalar(
 					SQL_Var_1_2_3 +
-					$" AND f.SpracheID IS NULL"), 0) > 0)
+					$" AND f.SpracheID IS NULL")) > 0)
 					PrefSprachID = null;
 			}
 			if (PrefSprachID == 0)
@@ -504,7 +504,7 @@ namespace FormularModul
 				if (DbTools.ToNullsafeInt(
 					User.Current.Datenbankverbindung.getScalar(
 					SQL_Var_1_2_3 +
-					$" AND f.SpracheID={Mandant.Current.SprachID}"), 0) > 0)
+					$" AND f.SpracheID={Mandant.Current.SprachID}")) > 0)
 				{
 					PrefSprachID = Mandant.Current.SprachID;
 					VerweisManager.Instanz.ShowZephirCustomButtonDlg(false);
@@ -512,7 +512,7 @@ namespace FormularModul
 			}
 			if (PrefSprachID == 0 &&
 				DbTools.ToNullsafeInt(
-				User.Current.Datenbankverbindung.getScalar(SQL_Var_1_2_3), 0) > 0)
+				User.Current.Datenbankverbindung.getScalar(SQL_Var_1_2_3)) > 0)
 			{
 				// Forms exist, but only in languages none of the steps accepted; 0 is returned, so
 				// the caller adds no language filter.

@@ -19,7 +19,7 @@ namespace FormularModul
         public static ReportDocumentHolder LoadReport(ModulNummer Modul, FormularModul.Formularmasken.Maske Maske, FormularModul.Formularmasken.SubMaske Submaske, Int32 Variante, out DateTime Timestamp)
         {
             // Combines the four parts into the single form id that the kernel expects.
-            return LoadReport(Daten.Tools.EncodeID(Modul, Maske, Submaske, Variante), out Timestamp);
+            return LoadReport(Tools.EncodeID(Modul, Maske, Submaske, Variante), out Timestamp);
         }
     }
 }

@@ -1,18 +1,8 @@
-using ecoDmsAPI.DTOs.DocumentInfo;
-using ecoDmsAPI.DTOs.DocumentInfo.Metadata;
-using ecoDmsAPI.DTOs.Responses;
-using ecoDmsAPI.DTOs.V1;
-using ecoDmsAPI.DTOs.V1.AuthorGroupInfo;
-using ecoDmsAPI.DTOs.V1.DelegateInfo;
 using Logik.Basis.Dms.ecoDMS;
 using Daten.Basis.Dms.ecoDms.DTOs;
-using Daten.Basis.Dms.ecoDms.DTOs.Responses;
 using System.Collections.Generic;
 using Daten.Basis.Dms.ecoDMS;
 using Daten.Basis.Dms;
-using Daten.Basis.Datenbank;
-using Daten.Basis.Datenbank.Dokumente;
-using Daten.Basis.Datenbank.Query;
 
 
 namespace Logik.Basis.Dms

@@ -41,3 +41,8 @@ CREATE TABLE IF NOT EXISTS `steuerbefehle` (
   `tDruckerzuordnung` TEXT,
   PRIMARY KEY (`CCID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Postausgangsserver des Mandanten für den E-Mail-Versand (ZephirSmtpMailMessage über Mandant.SMTP_*)
+ALTER TABLE `mandant` ADD COLUMN IF NOT EXISTS `aSMTP_Server` VARCHAR(255);
+ALTER TABLE `mandant` ADD COLUMN IF NOT EXISTS `SMTP_Port` INT NOT NULL DEFAULT 0;
+ALTER TABLE `mandant` ADD COLUMN IF NOT EXISTS `SMTP_Auth` INT NOT NULL DEFAULT 0;

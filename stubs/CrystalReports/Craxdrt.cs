@@ -84,7 +84,7 @@ namespace CRAXDRT
         public int RightMargin { get; set; }
         public int BottomMargin { get; set; }
         public bool HasSavedData { get; set; }
-        public object PrintingStatus { get; set; }
+        public PrintingStatus PrintingStatus { get; } = new PrintingStatus();
         public void DiscardSavedData() { }
         public void SelectPrinter(string DriverName, string PrinterName, string PortName) => this.PrinterName = PrinterName;
         public void Export(object PromptUser) { }
@@ -216,6 +216,11 @@ namespace CRAXDRT
         public string Name { get; set; }
         public string GroupNameFieldName { get; set; }
     }
+    /// <summary>Print status of an RDC report; without the engine no page count is known.</summary>
+    public class PrintingStatus
+    {
+        public int NumberOfPages { get; set; }
+    }
 }
 
 namespace AxCrystalActiveXReportViewerLib11_5
@@ -252,4 +257,5 @@ namespace AxCrystalActiveXReportViewerLib11_5
         public void ShowPreviousPage() { }
         public void ShowNthPage(short PageNumber) { }
     }
+
 }

@@ -46,8 +46,25 @@ namespace CrystalDecisions.CrystalReports.Engine
         public SummaryInfo SummaryInfo { get; }
         public ParameterFields ParameterFields => DataDefinition.ParameterFields.Fields;
         public ReportDocument[] Subreports => subreports.Values.ToArray();
+        private int useCount;
+        /// <summary>Use counter of the document: each call adds one use and returns the new count.</summary>
+        public int IncUseCount() => ++useCount;
+        /// <summary>Releases one use and returns the remaining count.</summary>
+        public int DecUseCount() => useCount > 0 ? --useCount : 0;
         /// <summary>Set by the stand-in on each print: the lines that went to the printer.</summary>
         public List<string> LastPrinted { get; private set; }
+
+        public string GetReportUri() => FileName;
+
+        /// <summary>Event log of the engine; the stand-in keeps no log.</summary>
+        public static void EnableEventLog(EventLogLevel level) { }
+
+        /// <summary>Saves the report: the stand-in copies the loaded template file.</summary>
+        public void SaveAs(string filename)
+        {
+            if (File.Exists(FileName) && !string.Equals(Path.GetFullPath(FileName), Path.GetFullPath(filename), StringComparison.OrdinalIgnoreCase))
+                File.Copy(FileName, filename, true);
+        }
 
         public void Load(string filename)
         {
@@ -147,6 +164,8 @@ namespace CrystalDecisions.CrystalReports.Engine
     }
 
     public class ReportClass : ReportDocument { }
+
+    public enum EventLogLevel { LogNoEvents = 0, LogEngineErrors = 1, LogEngineEvents = 2 }
 
     public class Database
     {
@@ -271,7 +290,10 @@ namespace CrystalDecisions.CrystalReports.Engine
         public string ReportName { get; set; } = "";
         public ParameterValueKind ParameterValueKind { get; set; } = ParameterValueKind.StringParameter;
         public DiscreteOrRangeKind DiscreteOrRangeKind { get; set; } = DiscreteOrRangeKind.DiscreteValue;
-        public ParameterFieldUsage ParameterFieldUsage2 { get; set; } = ParameterFieldUsage.InUse;
+        public ParameterFieldUsage2 ParameterFieldUsage2 { get; set; } = ParameterFieldUsage2.InUse;
+        public bool HasCurrentValue => CurrentValues.Count > 0;
+        public object MinimumValue { get; set; }
+        public object MaximumValue { get; set; }
         public bool EnableAllowMultipleValue { get; set; }
         public bool IsLinked() => false;
         public ParameterValues CurrentValues { get; private set; } = new ParameterValues();

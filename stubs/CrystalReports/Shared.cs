@@ -20,7 +20,8 @@ namespace CrystalDecisions.Shared
     }
     public enum DiscreteOrRangeKind { DiscreteValue = 0, RangeValue = 1, DiscreteAndRangeValue = 2 }
     public enum RangeBoundType { NoBound = 0, BoundExclusive = 1, BoundInclusive = 2 }
-    public enum ParameterFieldUsage { NotInUse = 0, InUse = 1, ShowOnPanel = 4, DataFetching = 8, Unknown = 16 }
+    public enum ParameterFieldUsage2 { NotInUse = 0, InUse = 1, ShowOnPanel = 4, DataFetching = 8, Unknown = 16 }
+    public enum ConnectionInfoType { Unknown = 0, CRQE = 1, MetaData = 2, SQL = 3 }
     public enum PaperOrientation { DefaultPaperOrientation = 0, Portrait = 1, Landscape = 2 }
     public enum PrinterDuplex { Default = 0, Simplex = 1, Vertical = 2, Horizontal = 3 }
     public enum PaperSize
@@ -86,6 +87,18 @@ namespace CrystalDecisions.Shared
         {
             Add(new ParameterDiscreteValue { Value = value });
         }
+
+        public void AddRange(object startValue, object endValue, RangeBoundType lowerBound, RangeBoundType upperBound)
+        {
+            Add(new ParameterRangeValue { StartValue = startValue, EndValue = endValue, LowerBoundType = lowerBound, UpperBoundType = upperBound });
+        }
+
+        public object Clone()
+        {
+            var c = new ParameterValues();
+            c.AddRange(this);
+            return c;
+        }
     }
 
     public class ParameterField
@@ -125,6 +138,9 @@ namespace CrystalDecisions.Shared
         public string Password { get; set; } = "";
         public bool IntegratedSecurity { get; set; }
         public bool AllowCustomConnection { get; set; }
+        public ConnectionInfoType Type { get; set; }
+        /// <summary>Connection attributes (e.g. "Database DLL"); the stand-in has none.</summary>
+        public DbConnectionAttributes Attributes { get; set; } = new DbConnectionAttributes();
         public ConnectionInfo Clone() => (ConnectionInfo)MemberwiseClone();
     }
 
@@ -137,7 +153,20 @@ namespace CrystalDecisions.Shared
 
     public class TableLogOnInfos : List<TableLogOnInfo> { }
 
-    public interface IReportSource { }
+    public class NameValuePairs2 : Dictionary<string, object>
+    {
+        public object Lookup(string name) => TryGetValue(name, out var v) ? v : null;
+    }
+
+    public class DbConnectionAttributes
+    {
+        public NameValuePairs2 Collection { get; } = new NameValuePairs2();
+    }
+
+    public interface IReportSource
+    {
+        string GetReportUri();
+    }
 
     public class ExportDestinationOptions { }
     public class ExportFormatOptions { }

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using WindowsControlLibrary.Base;
-using WindowsControlLibrary.DatenZugriff.SQL;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.SpecialControls.Dokumentenverwaltung;
 

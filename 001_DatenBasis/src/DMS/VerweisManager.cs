@@ -1,7 +1,4 @@
 using Daten.Basis.Dms.ecoDMS;
-using WindowsControlLibrary.Basis.Profile;
-using WindowsControlLibrary.DatenZugriff.DatenAccess;
-using WindowsControlLibrary.DatenZugriff.SQL;
 using WindowsControlLibrary.Globalization;
 
 namespace Daten.Basis.Dms

@@ -8,6 +8,8 @@ using System.Drawing.Printing;
 using System.Runtime.InteropServices;
 using System.Diagnostics;
 using ADODB;
+using static ADODB.CursorLocationEnum;
+using static System.Drawing.Printing.PrinterSettings;
 
 using Daten;
 using FormularModul.CRXI_PrintLib;
@@ -227,7 +229,7 @@ namespace FormularModul.CRXI_R2
 
 			// Only Excel (data only) and PDF are supported. Any other format returns false before
 			// any export option is written to disk settings.
-			if (Format == ExportFormatType2.Excel97_2000)
+			if (Format == ExportFormatType2.Excel)
 			{
 				exportOpts.ExcelShowGridlines = true;
 				exportOpts.ExcelExportAllPages = true;
@@ -695,7 +697,7 @@ namespace FormularModul.CRXI_R2
 							msg = Sprachtools.Translate("DataSet für Tabelle '{0}' im Hauptbericht nicht gefunden.", dbTable.Name);
 						else
 							msg = Sprachtools.Translate("DataSet für Tabelle '{0}' in Unterbericht '{1}' nicht gefunden.", dbTable.Name, SubRptName);
-						VerweisManager.SendMessage(msg, null, MessageType.Info, MessageLevels.UserInfoHigh, MessageOutput.LogFile);
+						VerweisManager.SendMessage(msg, null, MessageType.Info, null, null, MessageOutput.LogFile);
 						Trace.WriteLine(msg);
 					}
 					else
@@ -704,7 +706,7 @@ namespace FormularModul.CRXI_R2
 							msg = Sprachtools.Translate("Unbekannte DLL '{0}' für Tabelle '{1}'  im Hauptbericht.", dllName, dbTable.Name);
 						else
 							msg = Sprachtools.Translate("Unbekannte DLL '{0}' für Tabelle '{1}' in Unterbericht '{2}'.", dllName, dbTable.Name, SubRptName);
-						VerweisManager.SendMessage(msg, null, MessageType.Info, MessageLevels.UserInfoHigh, MessageOutput.LogFile);
+						VerweisManager.SendMessage(msg, null, MessageType.Info, null, null, MessageOutput.LogFile);
 						Trace.WriteLine(msg);
 					}
 				}
@@ -960,7 +962,7 @@ namespace FormularModul.CRXI_R2
 							(i + 1), parmFld.Name, ex.Message, str),
 							Sprachtools.Translate("FormularModul (AX)"),
 							MessageType.Info,
-							MessageLevels.UserInfoHigh,
+							null, null,
 							MessageOutput.LogFile
 							);
 					}

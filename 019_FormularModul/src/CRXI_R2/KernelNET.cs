@@ -242,7 +242,7 @@ namespace FormularModul.CRXI_R2
 				if (rpt == null)
 					return false;
 
-				if (Format == ExportFormatType2.ExcelFormat)
+				if (Format == ExportFormatType2.Excel)
 				{
 					ExcelFormatOptions e = ExportOptions.CreateExcelFormatOptions();
 					e.ShowGridLines = true;							//zeige Gitterlinien
@@ -260,7 +260,7 @@ namespace FormularModul.CRXI_R2
 				}
 
 				//N E U 13.03.08
-				if (Format == ExportFormatType2.PDF && Konfiguration.UsePdfDrucker)
+				if (Format == ExportFormatType2.PortableDocFormat && Konfiguration.UsePdfDrucker)
 				{
 					string sPdfDrucker = Konfiguration.PdfDrucker;
 					if (sPdfDrucker.IndexOf("PDF", StringComparison.InvariantCultureIgnoreCase) >= 0)

@@ -42,7 +42,7 @@ namespace MAPI_NamedPipe
          pipeClient = PipeClient;
          // The binary stream wraps the same pipe, so both must be disposed by whoever owns
          // PipeClient.
-         BinStream = new NamedPipeStreamBinary(false, null, PipeClient);
+         BinStream = new NamedPipeStreamBinary(PipeClient);
       }
       //***************************************************************
       /// <summary>

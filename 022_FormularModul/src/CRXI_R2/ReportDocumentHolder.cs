@@ -44,6 +44,8 @@ namespace FormularModul.CRXI_R2
         /// data records; several bits may be set at once.
         /// </summary>
         public bool DenyPreview => (FormFlags & 4) == 4;
+        /// <summary>Nur Vorschau (der ActiveX-Kernel setzt es; ein Demo-Dongle erzwingt es).</summary>
+        public bool PreviewMode { get; set; }
         public bool Gesperrt => (FormFlags & 1) == 1;
         public bool LimitDatarecords => (FormFlags & 2) == 2;
         public byte FormFlags { get; set; }

@@ -20,7 +20,7 @@ using WindowsControlLibrary.Globalization;
 
 namespace Logik.Basis.Dms.ecoDMS
 {
-    public class EcoDmsClient : DmsBaseClient
+    public partial class EcoDmsClient : DmsBaseClient
     {
         public int ZephirstatusID;
         protected const string DMS_HAUPTORDNER_NAME = "ZEPHIR Avenue";
@@ -303,7 +303,7 @@ namespace Logik.Basis.Dms.ecoDMS
             try
             {
                 var dokumentartenZuordnungen = new EcoDMSDokumentArtZuordnungen();
-                dokumentartenZuordnungen.DokumentArtenZuordnungenLaden();
+                EcoDMSDokumentArtZuordnungen.DokumentArtenZuordnungenLaden();
 
                 //ordne allen Ordnern Dokartzuordnungen zu
                 foreach (var dokumentenOrdner in DmsOrdnerListe.Dmsordnerliste)
@@ -321,7 +321,7 @@ namespace Logik.Basis.Dms.ecoDMS
                     if (!enthaltenIn)
                     {
                         var neuDokZu = new EcoDMSDokumentArtZuordnung(true);
-                        neuDokZu.DmsOrdner = dokumentenOrdner.DMSOrdner;
+                        neuDokZu.DmsOrdner = EnumWrapper.GetByID<DmsOrdnerEnum>(dokumentenOrdner.DMSOrdner.ID);
                         neuDokZu.Dokumentart = EcoDmsDokumentArten.StandarddokumentArt;
                         neuDokZu.DokPfadID = dokumentenOrdner.ZephirordnerID;
                         neuDokZu.Save();
@@ -849,10 +849,10 @@ namespace Logik.Basis.Dms.ecoDMS
         {
             // The folder ID and the object ID go directly into the SQL filter text.
             var ekomad = Daten.Basis.Dms.ecoDMS.EcoDmsDocument.DokumenteLaden($"WHERE eTabellenname = {Ordner.ID} AND ObjectID = {DokID}");
-            List<DocDokument> zuLöschen = new List<DocDokument>();
+            List<DokDokument> zuLöschen = new List<DokDokument>();
             foreach (var item in ekomad)
             {
-                var doc = new DocDokument(item.DokID, item.Dateiname, item.DatumGeändert, item.GültigAbDatum, item.GültigBisDatum, item.DateiTyp, item.Dateigröße, item.ComputerName, item.DatumArchiv, item.ObjektID, item.KlassifizierungsdokumentID, item.WiedervorlageDatum, item.Beschreibung, item.DokartID, item.BelegDatum, item.Original, item.DokstatusID, item.Belegnummer, item.Firma, item.Kundennummer, item.Ansprechpartnername, item.Rechnungsnummer, item.Revision, item.Hauptbelegnummer, item.Dokumentart, item.Dokumentstatus);
+                var doc = new DokDokument(item.DokID, item.Dateiname, item.DatumGeändert, item.GültigAbDatum, item.GültigBisDatum, item.DateiTyp, item.Dateigröße, item.ComputerName, item.DatumArchiv, item.ObjektID, item.KlassifizierungsdokumentID, item.WiedervorlageDatum, item.Beschreibung, item.DokartID, item.BelegDatum, item.Original, item.DokstatusID, item.Belegnummer, item.Firma, item.Kundennummer, item.Ansprechpartnername, item.Rechnungsnummer, item.Revision, item.Hauptbelegnummer, item.Dokumentart, item.Dokumentstatus, 0, null, 0, false, default);
                 try
                 {
                     // A document whose server info cannot be loaded is marked deleted. LöscheDok
@@ -905,7 +905,7 @@ namespace Logik.Basis.Dms.ecoDMS
             }
         }
 
-        public async Task<bool> LöscheDok(DocDokument Dok, bool Meldunganzeigen = true)
+        public async Task<bool> LöscheDok(DokDokument Dok, bool Meldunganzeigen = true)
         {
 
             bool gelöscht = true;
@@ -1142,7 +1142,7 @@ namespace Logik.Basis.Dms.ecoDMS
         /// Normalerweise wird der Parameter AnzeigeDialog auf true gesetzt. 
         /// Handelt es sich um ein zu verlinkendes Dokument wird er jedoch auf false gesetzt.
         /// </summary>
-        public async Task<List<DocDokument>> VerknüpfeDoks(bool AnzeigeDialog, List<EcoDmsDocument> Dokumente, int ObjektID, DmsOrdner Ordner)
+        public async Task<List<DokDokument>> VerknüpfeDoks(bool AnzeigeDialog, List<EcoDmsDocument> Dokumente, int ObjektID, DmsOrdner Ordner)
         {
             //für jedes Dokument die Detail-Klassifizierungsattribute-Antwort anfordern
             //es wird für alle Dokumente die gleiche Antwort erwartet
@@ -1180,7 +1180,7 @@ namespace Logik.Basis.Dms.ecoDMS
                 neuerEkoDok = Dokumente;
             }
 
-            var neuDoks = new List<DocDokument>();
+            var neuDoks = new List<DokDokument>();
 
             if (neuerEkoDok != null)
             {
@@ -1189,8 +1189,8 @@ namespace Logik.Basis.Dms.ecoDMS
                     //Neu: das neue Dokument muss vor dem Speichern erst als klassifizierungsdokument klassifiziert werden bevor es mit dem alten Dokument verlinkt werden kann
                     EcoDmsDocumentInfo neueKlassifizierung = await KlassifiziereDokumentNeuAsync(dok.DokumentInfo);
 
-                    var doc = new DocDokument(dok.DokID, dok.Dateiname, dok.DatumGeändert, dok.GültigAbDatum, dok.GültigBisDatum, dok.DateiTyp, dok.Dateigröße, dok.ComputerName, dok.DatumArchiv, ObjektID, neueKlassifizierung.ClassifyDocID, dok.WiedervorlageDatum, dok.Beschreibung, dok.DokartID, dok.BelegDatum, false, dok.DokstatusID, dok.Belegnummer, dok.Firma, dok.Kundennummer, dok.Ansprechpartnername, dok.Rechnungsnummer, ((Dictionary<string, object>)neueKlassifizierung.KlassifizierungsWerte)["revision"].ToString(), dok.Hauptbelegnummer, dok.Dokumentart, dok.Dokumentstatus);
-                    new EcoDmsDocument(dok.DokID, neueKlassifizierung.ClassifyDocID, Ordner, ObjektID, dok.Dateiname, dok.Dateigröße, dok.DateiTyp, dok.DatumGeändert, dok.DatumArchiv, dok.ComputerName, dok.GültigAbDatum, dok.GültigBisDatum, dok.WiedervorlageDatum, dok.Beschreibung, dok.DokartID, doc.BelegDatum, doc.Original, doc.DokstatusID, doc.Belegnummer, doc.Firma, doc.Kundennummer, doc.Ansprechpartnername, doc.Rechnungsnummer, doc.Revision, dok.Hauptbelegnummer, doc.Dokumentart, doc.Dokumentstatus).Speichern();
+                    var doc = new DokDokument(dok.DokID, dok.Dateiname, dok.DatumGeändert, dok.GültigAbDatum, dok.GültigBisDatum, dok.DateiTyp, dok.Dateigröße, dok.ComputerName, dok.DatumArchiv, ObjektID, neueKlassifizierung.ClassifyDocID, dok.WiedervorlageDatum, dok.Beschreibung, dok.DokartID, dok.BelegDatum, false, dok.DokstatusID, dok.Belegnummer, dok.Firma, dok.Kundennummer, dok.Ansprechpartnername, dok.Rechnungsnummer, ((Dictionary<string, object>)neueKlassifizierung.KlassifizierungsWerte)["revision"].ToString(), dok.Hauptbelegnummer, dok.Dokumentart, dok.Dokumentstatus, 0, null, 0, false, default);
+                    new EcoDmsDocument(dok.DokID, neueKlassifizierung.ClassifyDocID, Ordner, ObjektID, dok.Dateiname, dok.Dateigröße, dok.DateiTyp, dok.DatumGeändert, dok.DatumArchiv, dok.ComputerName, dok.GültigAbDatum, dok.GültigBisDatum, dok.WiedervorlageDatum, dok.Beschreibung, dok.DokartID, doc.BelegDatum, doc.Original, doc.DokstatusID, doc.Belegnummer, doc.Firma, doc.Kundennummer, doc.Ansprechpartnername, doc.Rechnungsnummer, doc.Revision, dok.Hauptbelegnummer, doc.Dokumentart, doc.Dokumentstatus).Speichern(true);
 
                     neuDoks.Add(doc);
                 }

@@ -48,10 +48,10 @@ namespace Logik.Basis.Dms.ecoDMS
             if (zuordnungen == null)
             {
                 zuordnungen = new EcoDMSDokumentArtZuordnungen();
-                zuordnungen.DokumentArtenZuordnungenLaden();
+                EcoDMSDokumentArtZuordnungen.DokumentArtenZuordnungenLaden();
             }
 
-            var zuordnung = zuordnungen.LadeZuordnung(Ordner.DMSOrdner, BelegTyp);
+            var zuordnung = zuordnungen.LadeZuordnung(WindowsControlLibrary.Base.EnumWrapper.GetByID<DmsOrdnerEnum>(Ordner.DMSOrdner.ID), BelegTyp);
 
             //dokumentarten können beim dms anders benannt werden.
             //also diese anhand der Bezeichnung wiederfinden

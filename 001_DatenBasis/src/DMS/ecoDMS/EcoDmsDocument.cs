@@ -18,7 +18,7 @@ namespace Daten.Basis.Dms.ecoDMS
     /// </summary>
     /// <seealso cref="DmsDocument" />
     /// <seealso cref="WindowsControlLibrary.Interfaces.IEcoDmsDocument" />
-    public class EcoDmsDocument : DmsDocument, IEcoDmsDocument
+    public partial class EcoDmsDocument : DmsDocument, IEcoDmsDokument
     {
         #region Fields
 
@@ -338,7 +338,7 @@ namespace Daten.Basis.Dms.ecoDMS
         /// </summary>
         public void RevisionErhöhen()
         {
-            this.Revision = Dokumentenverwaltung.DocDokument.Revisionerhöhen(Revision);
+            this.Revision = Dokumentenverwaltung.DokDokument.Revisionerhöhen(Revision);
         }
         /// <summary>
         /// speichert einen dyn. Wert für das angegebene Klassifizierungsfeld ab (Attribut) und aktualisiert die KlassifizierungsWerte des DokumentInfo Objekts

@@ -7,16 +7,20 @@ using Daten.Basis.NamedPipe;
 
 namespace MapiSupport.Mapi
 {
-    public class MapiDecoder : NamedPipeSupport
+    public class MapiDecoder : NamedPipeSupportWrapper
     {
-        public MapiDecoder(char TermSnd, char TermRcv) : base(TermSnd, TermRcv, System.Text.Encoding.UTF8)
+        public MapiDecoder(char TermSnd, char TermRcv) : base(TermSnd, TermRcv)
         {
 
         }
+        protected override System.IO.Pipes.PipeStream Stream { get; init; }
+        protected NamedPipeStreamBinary BinStream { get => binStream; set => binStream = value; }
+        protected static readonly System.Runtime.Serialization.Formatters.Binary.BinaryFormatter BinFrmtr = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+        protected Instruction Read_Answer(out byte PayloadType, out byte[] PayloadData, bool Logging) => Read_Answer_Cmd(out PayloadType, out PayloadData, Logging);
         protected new object DecodePayload(KVP PlType, byte[] PayLoad)
         {
             object Ergebnis;
-            if (this.DecodePayload(PlType, PayLoad, out Ergebnis))
+            if (this.DecodePayload(PlType as PayloadTypeBase, PayLoad, out Ergebnis))
             {
                 return Ergebnis;
             }

@@ -15,6 +15,9 @@ namespace Daten.Basis.IPC
         public const char ArgSplitter = '¦';
         public const char ValueSplitter = ';';
         public static string NPTag { get; set; } = "NamedPipe ";
+        public static bool Logging { get; set; }
+        /// <summary>true, wenn das Gegenüber kein Protokoll angeboten hat (falsches Protokoll).</summary>
+        public static bool CheckProtocol(string Angebot, out string Gewaehlt) => string.IsNullOrEmpty(Gewaehlt = Angebot?.Trim());
 
         public static string[] Splitter(string Text) => string.IsNullOrEmpty(Text) ? Array.Empty<string>() : Text.Split(ArgSplitter);
         public static Queue<string> SplitterQ(string Text) => new Queue<string>(Splitter(Text));

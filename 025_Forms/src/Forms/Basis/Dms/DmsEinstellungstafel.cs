@@ -43,7 +43,7 @@ namespace Forms.Basis.Dms
 				return;
 
 			dokArtZuordnungenalle = new EcoDMSDokumentArtZuordnungen();
-			dokArtZuordnungenalle.DokumentArtenZuordnungenLaden();
+			EcoDMSDokumentArtZuordnungen.DokumentArtenZuordnungenLaden();
 			dokArtZuordnungenBelege = new EcoDMSDokumentArtZuordnungen(dokArtZuordnungenalle.DokuArtZuordnungsListe.Where(l => l.DmsOrdner == DmsOrdner.Belege).ToList());
 			dokArtZuordnungenSonst = new EcoDMSDokumentArtZuordnungen(dokArtZuordnungenalle.DokuArtZuordnungsListe.Where(l => l.DmsOrdner != DmsOrdner.Belege).ToList());
 			dokArtZuordnungenBelege.DokuArtZuordnungsListe.Sort((x, y) => string.Compare(x.Belegtypbez, y.Belegtypbez));

@@ -129,7 +129,7 @@ namespace Logik.Basis.Dms
         /// <summary>
         /// Dokument speichern unter.
         /// </summary>
-        public async Task DownloadDokument(DocDokument Dok)
+        public async Task DownloadDokument(DokDokument Dok)
         {
             if (Dok == null)
                 return;
@@ -158,7 +158,7 @@ namespace Logik.Basis.Dms
         /// <summary>
         /// Laden und speichern unter.
         /// </summary>
-        public async Task DownloadDokument(DocDokument Dok, string DateiOrt)
+        public async Task DownloadDokument(DokDokument Dok, string DateiOrt)
         {
             if (Dok == null)
                 return;
@@ -171,7 +171,7 @@ namespace Logik.Basis.Dms
                 //Prüfen ob Datei existiert. Wenn ja dann per Dialog ob überschrieben werden soll
                 if (File.Exists(DateiOrt))
                 {
-                    var antwort = VerweisManager.SendMessage(Localize.Translate("Die Datei {0} existiert bereits. Möchten Sie die Datei überschreiben?"), Localize.S_Warnung, MessageType.Warning, MessageOptions.YesNoCancel);
+                    var antwort = Daten.VerweisManager.SendMessage(Localize.Translate("Die Datei {0} existiert bereits. Möchten Sie die Datei überschreiben?"), Localize.S_Warnung, MessageType.Warning, MessageOptions.YesNoCancel);
 
                     if (antwort == MessageOption.Cancel)
                         return;
@@ -211,14 +211,14 @@ namespace Logik.Basis.Dms
                 // server message text. Any other error is reported as an exception.
                 if (ex.Message.Contains("Error 404 de.applord.ecodms.ecodmsjavaclient.exception.EcoDMSException: Warning: User does not have required permission to see document"))
                 {
-                    VerweisManager.SendMessage(Localize.Translate("Die Datei wurde gelöscht oder die Rechte fehlen."), Localize.S_Warnung, MessageType.Warning);
+                    Daten.VerweisManager.SendMessage(Localize.Translate("Die Datei wurde gelöscht oder die Rechte fehlen."), Localize.S_Warnung, MessageType.Warning);
                 }
                 else
-                    VerweisManager.SendException(ex);
+                    Daten.VerweisManager.SendException(ex);
             }
         }
 
-        public async Task DruckeDokument(DocDokument Dok)
+        public async Task DruckeDokument(DokDokument Dok)
         {
             if (Dok == null)
                 return;
@@ -278,10 +278,10 @@ namespace Logik.Basis.Dms
                     // exception, the full error is reported.
                     if (ex.InnerException != null && ex.InnerException.Message.Contains("Error 404 de.applord.ecodms.ecodmsjavaclient.exception.EcoDMSException: Warning: User does not have required permission to see document"))
                     {
-                        VerweisManager.SendMessage(Localize.Translate("Die Datei wurde gelöscht oder die Rechte fehlen."), Localize.S_Warnung, MessageType.Warning);
+                        Daten.VerweisManager.SendMessage(Localize.Translate("Die Datei wurde gelöscht oder die Rechte fehlen."), Localize.S_Warnung, MessageType.Warning);
                     }
                     else
-                        VerweisManager.SendException(ex);
+                        Daten.VerweisManager.SendException(ex);
                 }
             }, null, null);
         }
@@ -332,7 +332,7 @@ namespace Logik.Basis.Dms
         /// <summary>
         /// Speichert eine temporäre Datei.
         /// </summary>
-        private string SpeichereTemporäreDatei(DocDokument Dok, byte[] DokDaten)
+        private string SpeichereTemporäreDatei(DokDokument Dok, byte[] DokDaten)
         {
             string userpath;
 
@@ -364,7 +364,7 @@ namespace Logik.Basis.Dms
         /// <summary>
         /// Anzeigen eines Dokumentes / Herunterladen und anzeigen
         /// </summary>
-        public async Task ZeigeDokument(DocDokument Dok)
+        public async Task ZeigeDokument(DokDokument Dok)
         {
             if (dmsClient == null)
                 return;
@@ -386,10 +386,10 @@ namespace Logik.Basis.Dms
                     {
                         if (ex.InnerException != null && ex.InnerException.Message.Contains("Error 404 de.applord.ecodms.ecodmsjavaclient.exception.EcoDMSException: Warning: User does not have required permission to see document"))
                         {
-                            VerweisManager.SendMessage(Localize.Translate("Die Datei wurde gelöscht oder die Rechte fehlen."), Localize.S_Warnung, MessageType.Warning);
+                            Daten.VerweisManager.SendMessage(Localize.Translate("Die Datei wurde gelöscht oder die Rechte fehlen."), Localize.S_Warnung, MessageType.Warning);
                         }
                         else
-                            VerweisManager.SendException(ex);
+                            Daten.VerweisManager.SendException(ex);
                     }
                 }, null, null);
         }

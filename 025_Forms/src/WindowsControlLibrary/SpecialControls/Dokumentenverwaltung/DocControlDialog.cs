@@ -8,8 +8,6 @@ using WindowsControlLibrary.Base;
 
 using DatabaseLibrary.Base;
 using WindowsControlLibrary.Benutzerverwaltung;
-using WindowsControlLibrary.DatabaseControls;
-using WindowsControlLibrary.Dokumente;
 using WindowsControlLibrary.Globalization;
 using CallaTia.Basis;
 using WindowsControlLibrary.Belege;

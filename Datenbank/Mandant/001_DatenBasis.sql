@@ -1,0 +1,88 @@
+-- Mandantendatenbank, Teil 001/026 DMS (ecoDMS): Einstellungen (eine zentrale Zeile, eine Zeile je Profil),
+-- die Ordner-, Dokumentart- und Status-Listen und die mit Datensätzen verknüpften DMS-Dokumente.
+-- Spalten aus dem SQL und den Parametern in DmsConfig, DmsOrdnerListe/DmsOrdnerDatenbank, EcoDmsStati/EcoDmsStatus,
+-- EcoDmsDokumentArt(en), EcoDMSDokumentArtZuordnung(en) und EcoDmsDocument; Anmeldedaten verschlüsselt (PublicCryptoClass).
+
+CREATE TABLE IF NOT EXISTS `dmszentraldaten` (
+  `DmsSystemID` INT NOT NULL DEFAULT 1,
+  `ZentralUsername` BLOB,
+  `ZentralPasswort` BLOB,
+  `Server` VARCHAR(255),
+  `Port` INT NOT NULL DEFAULT 0,
+  `aDmsMandantOrdnerKey` VARCHAR(255)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `dmsuserdaten` (
+  `ProfileID` INT NOT NULL,
+  `bActivated` TINYINT(1) NOT NULL DEFAULT 0,
+  `bAutoCadVorschau` TINYINT(1) NOT NULL DEFAULT 0,
+  `bDoppelklickSperre` TINYINT(1) NOT NULL DEFAULT 0,
+  `Username` BLOB,
+  `Passwort` BLOB,
+  PRIMARY KEY (`ProfileID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `ecodmsordner` (
+  `ID` INT NOT NULL AUTO_INCREMENT,
+  `aBezeichnung` VARCHAR(255),
+  `ezephirordnerID` INT,
+  `aSchluessel` VARCHAR(255),
+  `ecoordnerID` VARCHAR(255),
+  PRIMARY KEY (`ID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- EcoDmsStati schreibt 'ecodmsStati', die Dokumentabfragen verbinden 'ecodmsstati': auf einem Server mit
+-- unterscheidender Groß-/Kleinschreibung ist der zweite Name eine Sicht auf die Tabelle.
+CREATE TABLE IF NOT EXISTS `ecodmsStati` (
+  `dokStatusID` INT NOT NULL,
+  `aBezeichnung` VARCHAR(255),
+  `bStandard` TINYINT(1) NOT NULL DEFAULT 0,
+  PRIMARY KEY (`dokStatusID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE OR REPLACE VIEW `ecodmsstati` AS SELECT * FROM `ecodmsStati`;
+
+CREATE TABLE IF NOT EXISTS `ecodmsdokumentarten` (
+  `dokArtID` INT NOT NULL AUTO_INCREMENT,
+  `aBezeichnung` VARCHAR(255),
+  `bStandard` TINYINT(1) NOT NULL DEFAULT 0,
+  PRIMARY KEY (`dokArtID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `ecodmsdokartenzuordnung` (
+  `dokZuoID` INT NOT NULL AUTO_INCREMENT,
+  `dokArtID` INT,
+  `dokPfadID` INT,
+  `BelegTyp` INT,
+  `aBelegTypBez` VARCHAR(255),
+  PRIMARY KEY (`dokZuoID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `ecodmsdokumente` (
+  `DmsID` INT NOT NULL,
+  `clDocID` INT NOT NULL DEFAULT 0,
+  `eTabellenname` INT,
+  `ObjectID` INT,
+  `aDateiname` VARCHAR(255),
+  `DateigroesseBytes` BIGINT,
+  `aDateityp` VARCHAR(50),
+  `dateGeaendert` DATETIME,
+  `dateArchiviert` DATETIME,
+  `aComputername` VARCHAR(255),
+  `dateGueltigAb` DATETIME,
+  `dateGueltigBis` DATETIME,
+  `dateWiedervorlage` DATETIME,
+  `aBeschreibung` TEXT,
+  `dokArtID` INT,
+  `datebelegdatum` DATETIME,
+  `bOriginal` TINYINT(1) NOT NULL DEFAULT 0,
+  `dokStatusID` INT,
+  `aBelegnummer` VARCHAR(255),
+  `aFirma` VARCHAR(255),
+  `aKundenNr` VARCHAR(255),
+  `aName` VARCHAR(255),
+  `aRechnungsNr` VARCHAR(255),
+  `aRevision` VARCHAR(50),
+  `HauptbelegNr` VARCHAR(255),
+  PRIMARY KEY (`DmsID`, `clDocID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

@@ -1,0 +1,123 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using DatabaseLibrary;
+using Daten.Basis.Dms;
+using Logik.Basis.Dms;
+using Logik.Basis.Dms.ecoDMS;
+using Logik.Web.REST;
+using Stubs.EcoDms;
+using Tests.Datenbank;
+using WindowsControlLibrary.Benutzerverwaltung;
+using Xunit;
+
+namespace Tests.Dms
+{
+    // Startet den ecoDMS-Ersatz auf 127.0.0.1 (freier Port); die Mandanten-Einstellungen zeigen auf ihn.
+    public class DmsFixture : IDisposable
+    {
+        public const string Benutzer = "ecodms", Passwort = "ersatz-geheim";
+        public EcoDmsErsatz Server { get; }
+
+        public DmsFixture()
+        {
+            var l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            Server = new EcoDmsErsatz(port, Benutzer, Passwort).Start();
+        }
+
+        public EcoDmsClient Client(string passwort = Passwort) =>
+            new EcoDmsClient(HttpClientProvider.GetNamedClient("ecoDms", Server.BasisUri), Benutzer, passwort);
+
+        public void Dispose() => Server.Dispose();
+    }
+
+    // Dokumentenverwaltung (001/025/026) gegen den ecoDMS-Ersatz; angemeldet wird hinter der Lizenzprüfung.
+    public class DmsTests : IClassFixture<DmsFixture>, IClassFixture<DatenbankFixture>
+    {
+        private readonly DmsFixture fx;
+        private readonly DatenbankFixture db;
+
+        public DmsTests(DmsFixture fx, DatenbankFixture db)
+        {
+            this.fx = fx;
+            this.db = db;
+        }
+
+        // Einstellungen wie die Mandanteneinrichtung sie speichert, dann der Client des DmsManager
+        private EcoDmsClient Einrichten()
+        {
+            Tests.Druck.Anmeldung.Anmelden(db);
+            DmsManager.Instanz.Init();
+            // der Standard-Status, wie ErzeugeGgfDMSstruktur ihn vom Server übernimmt
+            if (Convert.ToInt32(db.Db.getScalar("SELECT COUNT(*) FROM ecodmsStati")) == 0)
+                db.Db.InsertValues("ecodmsStati", new Parameter("dokStatusID", 1), new Parameter("aBezeichnung", "Zu bearbeiten"), new Parameter("bStandard", true));
+            var k = DmsManager.Instanz.DmsKonfig;
+            k.DmsSystem = DmsSystem.EcoDMS;
+            k.Server = "127.0.0.1";
+            k.Port = fx.Server.Port;
+            k.Username = DmsFixture.Benutzer;
+            k.Passwort = DmsFixture.Passwort;
+            k.IstDMSAktiviert = true;
+            k.Speichern(true, true);
+            DmsManager.Instanz.Init();
+            return DmsManager.Instanz.GetClient<EcoDmsClient>();
+        }
+
+        [Fact]
+        public void EinstellungenVerbindungstestUndFalschesPasswort()
+        {
+            var client = Einrichten();
+            Assert.True(DmsManager.EcoDmsClientAktiv);
+            Assert.Equal(fx.Server.Port, new DmsConfig(0).Also(c => c.Laden()).Port);
+            client.TesteVerbindung();
+            Assert.Equal("24.01.0", client.GetServerVersion().VollVersion);
+            Assert.NotEmpty(client.GetLizenzInfos());
+            Assert.Equal(10000, client.GetStatistiken().MaxZugriffe);
+
+            Assert.ThrowsAny<Exception>(() => fx.Client("falsch").TesteVerbindung());
+        }
+
+        [Fact]
+        public void DokumentHochladenKlassifizierenSuchenLadenUndLöschen()
+        {
+            var client = Einrichten();
+            string datei = Path.Combine(Path.GetTempPath(), "Rechnung_" + Guid.NewGuid().ToString("N") + ".pdf");
+            byte[] inhalt = { 0x25, 0x50, 0x44, 0x46, 0x2D, 0x00, 0xFF, 0x0D, 0x0A, 0x42 };
+            File.WriteAllBytes(datei, inhalt);
+            try
+            {
+                int id = client.UploadDokumentAsync(datei).GetAwaiter().GetResult().ID;
+                Assert.True(id > 0);
+
+                var info = client.GetDokumentInfo(id, 0);
+                info.KlassifizierungsWerte["bemerkung"] = "Rechnung 4711";
+                client.KlassifiziereDokumentAsync(info).GetAwaiter().GetResult();
+                Assert.Equal("Rechnung 4711", client.GetDokumentInfo(id, info.ClassifyDocID).KlassifizierungsWerte["bemerkung"].ToString());
+
+                // die Suche nach dem neuesten Dokument im Standard-Status findet das hochgeladene
+                Assert.Equal(id, client.SucheDokumentAsync().GetAwaiter().GetResult().ID);
+
+                var (name, bytes) = client.DownloadDokumentMitDateinamen(id);
+                Assert.Equal(Path.GetFileName(datei), name);
+                Assert.Equal(inhalt, bytes);
+
+                Assert.True(client.LöscheDokument(id, info.ClassifyDocID));
+                Assert.Throws<Exception>(() => client.GetDokumentInfo(id, 0));
+            }
+            finally
+            {
+                File.Delete(datei);
+            }
+        }
+    }
+
+    internal static class TestErweiterung
+    {
+        public static T Also<T>(this T o, Action<T> a) { a(o); return o; }
+    }
+}
