@@ -204,7 +204,7 @@ namespace Dienst
                                     throw new RequestException(HttpStatusCode.BadRequest, Nachricht: Globalization.Sprachtools.Translate("Der Benutzer ist nicht als Ralvenor-Melder registriert."), InnerException: ex);
                                 }
 
-                                if (!Util.HasFlag(reader.GetInt32("eOptionen"), (int)RalvenorOptionen.ZEPHIR_Meldung_anzeigen))
+                                if (!WindowsControlLibrary.Misc.Util.HasFlag(reader.GetInt32("eOptionen"), (int)RalvenorOptionen.ZEPHIR_Meldung_anzeigen))
                                     throw new RequestException(HttpStatusCode.BadRequest, Nachricht: Globalization.Sprachtools.Translate("Für den Ralvenor-Melder ist die Meldung per App inaktiv."));
 
                                 ralvenorClient.SendEvent(userGuid, guidEvent, ZeitRecordTyp.Automatisch_AppStart);
