@@ -6,6 +6,7 @@ namespace ZephirFormSplitter {
     using System.Windows.Forms;
     using DatabaseLibrary;
     using DatabaseLibrary.Base;
+    using DatabaseLibrary.Misc;
     using WindowsControlLibrary.Base;
     using WindowsControlLibrary.Benutzerverwaltung;
     using WindowsControlLibrary.Misc;

@@ -206,7 +206,7 @@ namespace ZephirFormSplitter
 				SplitterSupport.DetailPanel.SizeChanged += delegate { onDetailPanelSizeChanged(); };
 
             // im DetailSplitter Panel sollen Buttons angebracht werden
-            if (User.Current != null)
+            if (WindowsControlLibrary.Benutzerverwaltung.User.Current != null)
             {
                 // Four buttons: 0 shows or hides the detail panel, 1 minimises the detail area, 2
                 // minimises the search area, and 3 toggles restricted mode. Each is 26 px apart,
@@ -279,7 +279,7 @@ namespace ZephirFormSplitter
 
 			if (SplitterSupport != null && SplitterSupport.DetailSplitter != null && SplitterSupport.DetailSplitter.Controls != null)
                 SplitterSupport.DetailSplitter.Controls.AddRange(buttons);
-            if (User.Current != null && SplitterSupport != null && SplitterSupport.FormToolTip != null && buttons != null)
+            if (WindowsControlLibrary.Benutzerverwaltung.User.Current != null && SplitterSupport != null && SplitterSupport.FormToolTip != null && buttons != null)
             {
                 SplitterSupport.FormToolTip.SetToolTip(buttons[0], "Detailbereich ein-/ausblenden");
                 SplitterSupport.FormToolTip.SetToolTip(buttons[1], "Detailbereich minimieren");

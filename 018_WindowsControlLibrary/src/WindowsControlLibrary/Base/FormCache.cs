@@ -5,6 +5,7 @@ using System.Linq;
 using System.Windows.Forms;
 using Daten;
 using Logik;
+using VerweisManager = Daten.VerweisManager;
 
 namespace WindowsControlLibrary.Base
 {

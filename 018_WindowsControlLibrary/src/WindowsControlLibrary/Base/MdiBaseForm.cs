@@ -274,7 +274,7 @@ namespace WindowsControlLibrary.Base
 				foreach (var item in this.LizenzTypen)
 				{
 					if (Lizenzen.GetLicenseCount(item) == 0)
-						throw new LicenseException(item);
+						throw new CallaTia.LicenseException(item);
 				}
 
 				// false sorts before true and OrderBy keeps the given order otherwise, so a

@@ -338,7 +338,7 @@ namespace WindowsControlLibrary.Base
 
 			// Validation runs over the tab control when there is one, otherwise over the whole
 			// form; a failed check cancels the save and reports false.
-			if (!ValidateAllControls(TabControl ?? this))
+			if (!ValidateAllControls((Control)TabControl ?? this))
 				return false;
 
 			try

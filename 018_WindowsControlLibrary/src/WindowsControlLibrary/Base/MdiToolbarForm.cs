@@ -10,6 +10,7 @@ using System.Threading;
 using System.Windows.Forms;
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
+using DatabaseLibrary.Misc;
 using DatabaseLibrary.Tools;
 using Forms;
 using WindowsControlLibrary.BaseControls;
@@ -455,7 +456,7 @@ namespace WindowsControlLibrary.Base {
             try
             {
                 DbConn.DeleteMultipleRows("tabcontrolorder",
-                    "ProfileID=" + User.ProfileID + " AND aTabControlGuid=" + GetType().FullName.ValueToDBValue());
+                    "ProfileID=" + User.ProfileID + " AND aTabControlGuid=" + GetType().FullName.ToDBValue());
             }
             catch (Exception ex)
             {
@@ -981,12 +982,12 @@ namespace WindowsControlLibrary.Base {
 
             if (AktRolle != null && AktRolle != FormRolle)
             {
-                tsNeu.Enabled &= User.RollePermission(AktRolle, RolleAccess.Tabelle);
-                tsKopieren.Enabled &= User.RollePermission(AktRolle, RolleAccess.Tabelle);
-                tsDrucken.Enabled &= User.RollePermission(AktRolle, RolleAccess.Einsehen);
-                tsBearbeiten.Enabled &= User.RollePermission(AktRolle, RolleAccess.Aendern);
-                tsVerwerfen.Enabled &= User.RollePermission(AktRolle, RolleAccess.Aendern);
-                tsLöschen.Enabled &= User.RollePermission(AktRolle, RolleAccess.Löschen);
+                tsNeu.Enabled &= User.RollePermission(AktRolle, RolleAccess.Create);
+                tsKopieren.Enabled &= User.RollePermission(AktRolle, RolleAccess.Create);
+                tsDrucken.Enabled &= User.RollePermission(AktRolle, RolleAccess.Read);
+                tsBearbeiten.Enabled &= User.RollePermission(AktRolle, RolleAccess.Write);
+                tsVerwerfen.Enabled &= User.RollePermission(AktRolle, RolleAccess.Write);
+                tsLöschen.Enabled &= User.RollePermission(AktRolle, RolleAccess.Delete);
             }
         }
 
@@ -1015,7 +1016,7 @@ namespace WindowsControlLibrary.Base {
         {
             foreach (var r in Rollen)
                 if (r != null)
-                    if (User.RollePermission(r, RolleAccess.Einsehen))
+                    if (User.RollePermission(r, RolleAccess.Read))
                     {
                         AktRolle = r;
                         return;
@@ -1047,7 +1048,7 @@ namespace WindowsControlLibrary.Base {
                 else
                 {
                     var restriction = "ProfileID=" + User.ProfileID +
-                                      " AND aTabControlGuid=" + GetType().FullName.ValueToDBValue() + " AND TabIndex=";
+                                      " AND aTabControlGuid=" + GetType().FullName.ToDBValue() + " AND TabIndex=";
                     for (var i = 0; i < TabControl.TabPages.Count; i++)
                         DbConn.UpdateValues("tabcontrolorder",
                             restriction + i,
@@ -1378,7 +1379,7 @@ namespace WindowsControlLibrary.Base {
             if (e.ClickedItem == tsHilfe && (ModifierKeys & Keys.Control) == Keys.Control)
             {
                 VerweisManager.SendeNachricht_OBSOLETE(PermSet == null ? Sprachtools.Translate("Unbekannt") : PermSet.ToString(),
-                    Sprachtools.S_FENVITO_Sicherheit, MessageBoxButtons.OK,
+                    Sprachtools.S_ZEPHIR_Sicherheit, MessageBoxButtons.OK,
                     MessageBoxIcon.Asterisk);
             }
             else if (e.ClickedItem != tsBeenden)
@@ -1427,7 +1428,7 @@ namespace WindowsControlLibrary.Base {
             {
                 var tp = tuple.Item1;
                 var rolle = tuple.Item2;
-                if (!User.RollePermission(rolle, RolleAccess.Einsehen))
+                if (!User.RollePermission(rolle, RolleAccess.Read))
                     TCFormular.TabPages.Remove(tp);
             }
         }
@@ -2101,7 +2102,7 @@ namespace WindowsControlLibrary.Base {
             // permission set.
             if ((int)keyData == ((int)ZephirTastenBelegung.GetKey(ZephirKeyActions.Allgemein_Hilfe) | 0x20000))
             {
-                VerweisManager.SendeNachricht_OBSOLETE(PermSet.ToString(), Sprachtools.S_FENVITO_Sicherheit, MessageBoxButtons.OK,
+                VerweisManager.SendeNachricht_OBSOLETE(PermSet.ToString(), Sprachtools.S_ZEPHIR_Sicherheit, MessageBoxButtons.OK,
                     MessageBoxIcon.Asterisk);
                 
                 return true;

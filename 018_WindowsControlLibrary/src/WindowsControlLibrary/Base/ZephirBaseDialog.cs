@@ -61,6 +61,28 @@ namespace WindowsControlLibrary.Base
 		{
 		}
 
+		/// <summary>
+		/// Schaltet die Eingabefelder des Dialogs frei (Editmode) oder schützt sie: jedes schützbare Feld
+		/// (IProtectableControl) bekommt Protected = !Editmode; Felder mit gesetzter ProtectedSperre bleiben, wie sie sind.
+		/// </summary>
+		protected virtual void Editiermodus(bool Editmode)
+		{
+			Schützen(this, !Editmode);
+		}
+
+		private static void Schützen(Control Container, bool Geschützt)
+		{
+			foreach (Control C in Container.Controls)
+			{
+				if (C is BaseControls.IProtectableSperre PS && PS.ProtectedSperre)
+					continue;
+				if (C is BaseControls.IProtectableControl PC)
+					PC.Protected = Geschützt;
+				else
+					Schützen(C, Geschützt);
+			}
+		}
+
 		protected override void OnLoad(EventArgs e)
 		{
 			// Im Designer gibt es keine Benutzereinstellungen.

@@ -6,6 +6,7 @@ using DatabaseLibrary;
 using WindowsControlLibrary.Benutzerverwaltung;
 using Daten;
 using Logik;
+using VerweisManager = Daten.VerweisManager;
 using Tools;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.BaseControls;

@@ -9,6 +9,7 @@ using Tools;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Misc;
+using VerweisManager = Daten.VerweisManager;
 
 #nullable disable
 namespace WindowsControlLibrary.Base.Helper
@@ -87,7 +88,7 @@ namespace WindowsControlLibrary.Base.Helper
 						HilfeToolkit.dokumentPath = null;
 						VerweisManager.SendeAusnahme(ex, null, null, null, null, null, false, MessageOutput.MessageBox);
 					}
-				}), null, null);
+				}));
 			}
 			// Nothing is opened if the fetch failed.
 			if (HilfeToolkit.dokumentPath == null)
@@ -128,7 +129,7 @@ namespace WindowsControlLibrary.Base.Helper
 			}
 		}
 
-        public static string SprungmarkeAufräumen(string Sprungmarke)
+        public static string SprungmarkeAufräumen(this string Sprungmarke)
 		{
 			// Strips every non-word character, e.g. "Kunde-Liste 2" becomes "KundeListe2", then
 			// cuts to 40 characters.

@@ -96,6 +96,9 @@ namespace WindowsControlLibrary.SpecialControls.Dokumentenverwaltung
 		
 		public string GesetzterWurzelName { get; set; }
 
+		/// <summary>Der (erste) Wurzelknoten, den InsertDir anlegt; null, solange kein Verzeichnis gesetzt ist.</summary>
+		private TreeNode Root => Nodes.Count > 0 ? Nodes[0] : null;
+
 		/// <summary>
 		/// Called by OnBeforeExpand.
 		/// </summary>

@@ -99,11 +99,11 @@ namespace WindowsControlLibrary.SpecialControls.Dokumentenverwaltung
 
 			//buAbbrechen
 			buAbbrechen.Location = new System.Drawing.Point(232, 8);
-			toolTip.SetToolTip(buAbbrechen, "Escape");
+			kp.SetToolTip(buAbbrechen, "Escape");
 
 			//buOK
 			buOK.Location = new System.Drawing.Point(144, 8);
-			toolTip.SetToolTip(buOK, "F2 oder StrgEnter");
+			kp.SetToolTip(buOK, "F2 oder StrgEnter");
 
 			//buttonPanel
 			buttonPanel.Location = new System.Drawing.Point(0, 111);

@@ -612,7 +612,7 @@ namespace WindowsControlLibrary.SpecialControls.Einheiten {
 				return true;
 			}
 
-			VerweisManager.SendeNachricht_OBSOLETE(Sprachtools.Translate("Sie besitzen nicht die nötige Berechtigung, um diese Funktion ausführen zu können."), Sprachtools.S_FENVITO_Sicherheit, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+			VerweisManager.SendeNachricht_OBSOLETE(Sprachtools.Translate("Sie besitzen nicht die nötige Berechtigung, um diese Funktion ausführen zu können."), Sprachtools.S_ZEPHIR_Sicherheit, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
 			return false;
 		}
 
