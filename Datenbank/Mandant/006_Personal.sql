@@ -46,6 +46,7 @@ CREATE TABLE IF NOT EXISTS `schicht` (
   `bArchiv` TINYINT(1) NOT NULL DEFAULT 0,
   `eOptionen` INT NOT NULL DEFAULT 0,
   `dateGeaendert` DATETIME DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+  `VersionHash` BIGINT NOT NULL DEFAULT 0,
   PRIMARY KEY (`SchichtID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
@@ -76,6 +77,7 @@ CREATE TABLE IF NOT EXISTS `schichtplan` (
   `dateErstellt` DATETIME,
   `Color` INT,
   `dateGeaendert` DATETIME DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+  `VersionHash` BIGINT NOT NULL DEFAULT 0,
   PRIMARY KEY (`SchichtplanID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
@@ -118,6 +120,7 @@ CREATE TABLE IF NOT EXISTS `schichtabweichung` (
   `dateEnde` DATETIME,
   `MinutenVon` INT,
   `MinutenBis` INT,
+  `VersionHash` BIGINT NOT NULL DEFAULT 0,
   PRIMARY KEY (`SchichtabweichungID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
@@ -298,6 +301,7 @@ CREATE TABLE IF NOT EXISTS `personaleinrichtung` (
   `LohnprogrammExportPfad` VARCHAR(255),
   `eLohnabrechnungsmonate` INT NOT NULL DEFAULT 0,
   `eOptionen` INT NOT NULL DEFAULT 0,
+  `VersionHash` BIGINT NOT NULL DEFAULT 0,
   PRIMARY KEY (`EinrichtungID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
@@ -378,6 +382,7 @@ CREATE TABLE IF NOT EXISTS `termine` (
   `anzahltage` INT,
   `AnsprechpartnerID` INT,
   `OriginTerminID` INT,
+  `VersionHash` BIGINT NOT NULL DEFAULT 0,
   PRIMARY KEY (`TerminID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
@@ -409,6 +414,7 @@ CREATE TABLE IF NOT EXISTS `aufgaben` (
   `dateAbschluss` DATETIME,
   `KategorienID` INT,
   `eOptionen` INT NOT NULL DEFAULT 0,
+  `VersionHash` BIGINT NOT NULL DEFAULT 0,
   PRIMARY KEY (`AufgabenID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
@@ -453,5 +459,84 @@ CREATE TABLE IF NOT EXISTS `Projektstunden` (
   `ProjektRessourcenID` INT,
   `bBerechnet` TINYINT(1) NOT NULL DEFAULT 0,
   PRIMARY KEY (`ProjektstundenID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `standorte` (
+  `StandortID` INT NOT NULL AUTO_INCREMENT,
+  `aKennzeichen` VARCHAR(255),
+  `OrtID` INT,
+  `aBezeichnung` VARCHAR(255),
+  `bLeer` TINYINT(1) NOT NULL DEFAULT 0,
+  `BerechtigungsID` INT,
+  PRIMARY KEY (`StandortID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `gebaeude` (
+  `GebaeudeID` INT NOT NULL AUTO_INCREMENT,
+  `StandortID` INT,
+  `aKennzeichen` VARCHAR(255),
+  `aBezeichnung` VARCHAR(255),
+  `aStrasse` VARCHAR(255),
+  `bLeer` TINYINT(1) NOT NULL DEFAULT 0,
+  `BerechtigungsID` INT,
+  PRIMARY KEY (`GebaeudeID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `gebaeudebereiche` (
+  `GebaeudebereichID` INT NOT NULL AUTO_INCREMENT,
+  `GebaeudeID` INT,
+  `OberbereichID` INT,
+  `aBereicheTyp` VARCHAR(255),
+  `aKennzeichen` VARCHAR(255),
+  `aBezeichnung` VARCHAR(255),
+  `bLeer` TINYINT(1) NOT NULL DEFAULT 0,
+  `BerechtigungsID` INT,
+  PRIMARY KEY (`GebaeudebereichID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `raeume` (
+  `RaumID` INT NOT NULL AUTO_INCREMENT,
+  `GebaeudebereichID` INT,
+  `aKennzeichen` VARCHAR(255),
+  `aBezeichnung` VARCHAR(255),
+  `bLeer` TINYINT(1) NOT NULL DEFAULT 0,
+  `BerechtigungsID` INT,
+  PRIMARY KEY (`RaumID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `tueren` (
+  `TuerID` INT NOT NULL AUTO_INCREMENT,
+  `RaumID` INT,
+  `aKennzeichen` VARCHAR(255),
+  `aBezeichnung` VARCHAR(255),
+  `bLeer` TINYINT(1) NOT NULL DEFAULT 0,
+  `bDuplikat` TINYINT(1) NOT NULL DEFAULT 0,
+  `BerechtigungsID` INT,
+  PRIMARY KEY (`TuerID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `schliessberechtigungen` (
+  `BerechtigungsID` INT NOT NULL AUTO_INCREMENT,
+  `AnlagenID` INT,
+  `AnlagenTyp` INT,
+  `aKennzeichen` VARCHAR(255),
+  `aBezeichnung` VARCHAR(255),
+  `bLeer` TINYINT(1) NOT NULL DEFAULT 0,
+  PRIMARY KEY (`BerechtigungsID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `schliessungen` (
+  `GruppenID` INT NOT NULL AUTO_INCREMENT,
+  `aKennzeichen` VARCHAR(255),
+  `aBezeichnung` VARCHAR(255),
+  `bAdminBerechtigungen` TINYINT(1) NOT NULL DEFAULT 0,
+  PRIMARY KEY (`GruppenID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `schliessungen_zuo` (
+  `SchliessungenZuoID` INT NOT NULL AUTO_INCREMENT,
+  `GruppenID` INT,
+  `BerechtigungsID` INT,
+  PRIMARY KEY (`SchliessungenZuoID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 

@@ -10,6 +10,7 @@ namespace Tests.Personal
     // wie User es anmeldet (die Lizenzprüfung davor lehnt mit dem Dongle-Stand-in immer ab); danach gelöscht.
     public sealed class PersonalFixture : IDisposable
     {
+        public const int MandantBundesland = 9;
         public readonly string Name = "test_hr_" + Guid.NewGuid().ToString("N").Substring(0, 10);
         private readonly string passwort = Guid.NewGuid().ToString("N").Substring(0, 12);
         private readonly string konto;
@@ -24,7 +25,9 @@ namespace Tests.Personal
             User.GetCryptedUser(Name, "admin", passwort, out _, out konto, out string kontoPasswort);
             Mysql($"CREATE DATABASE `{Name}` CHARACTER SET utf8mb4; USE `{Name}`;\n{schema}\n" +
                   "INSERT INTO mandant (aFirm1) SELECT 'Testmandant' FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM mandant);\n" +
-                  "INSERT INTO user (aUserName, logins) VALUES ('admin', 0);\n" +
+                  $"UPDATE anschrift SET BundeslandID={MandantBundesland} WHERE AnschriftID IN (SELECT AnschriftID FROM mandant);\n" +
+                  "INSERT INTO anschrift (aOrt, LandID) VALUES ('Teststadt', 1);\n" +
+                  "INSERT INTO user (aUserName, logins, eTyp, AnschriftID) VALUES ('admin', 0, 1, LAST_INSERT_ID());\n" +
                   $"CREATE USER '{konto}'@'%' IDENTIFIED BY '{kontoPasswort}'; GRANT ALL PRIVILEGES ON `{Name}`.* TO '{konto}'@'%';");
         }
 

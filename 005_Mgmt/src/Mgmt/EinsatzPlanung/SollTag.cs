@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Linq;
 using PersonalModul.Arbeitszeiterfassung;
 using PersonalModul.PersonalEinrichtung;
+using Fehlzeitart = PersonalModul.PersonalEinrichtung.Fehlzeitart;
 using Tools;
 using WindowsControlLibrary;
 using WindowsControlLibrary.Belege;

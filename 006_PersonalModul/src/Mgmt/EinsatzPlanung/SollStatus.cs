@@ -1,4 +1,4 @@
-using PersonalModul.PersonalEinrichtung;
+using PersonalModul.PersonalEinrichtung.Fehlzeitart;
 
 using WindowsControlLibrary.Base;
 using Globalization = WindowsControlLibrary.Globalization;
@@ -18,8 +18,8 @@ namespace Mgmt.EinsatzPlanung
         public static readonly SollStatus Feiertag = new SollStatus(6, Globalization.Sprachtools.Translate(@"Feiertag"));
         public static readonly SollStatus FreierTag = new SollStatus(5, Globalization.Sprachtools.Translate(@"Freier Tag"));
         public static readonly SollStatus Krankmeldung = new SollStatus(7, AbwesenheitTyp.Krankmeldung.Bezeichnung);
-        public static readonly SollStatus FehlzeitEntschuldigt = new SollStatus(8, AbwesenheitTyp.Fehlzeit.Bezeichnung + @" " + Fehlzeitart.FehlzeitartTyp.Entschuldigt.Bezeichnung);
-        public static readonly SollStatus FehlzeitStundenabbau = new SollStatus(9, AbwesenheitTyp.Fehlzeit.Bezeichnung + @" " + Fehlzeitart.FehlzeitartTyp.Stundenabbau.Bezeichnung);
+        public static readonly SollStatus FehlzeitEntschuldigt = new SollStatus(8, AbwesenheitTyp.Fehlzeit.Bezeichnung + @" " + FehlzeitartTyp.Entschuldigt.Bezeichnung);
+        public static readonly SollStatus FehlzeitStundenabbau = new SollStatus(9, AbwesenheitTyp.Fehlzeit.Bezeichnung + @" " + FehlzeitartTyp.Stundenabbau.Bezeichnung);
         public static readonly SollStatus Urlaub = new SollStatus(10, AbwesenheitTyp.Urlaub.Bezeichnung);
 
     }

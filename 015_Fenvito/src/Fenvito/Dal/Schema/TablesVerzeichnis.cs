@@ -38,6 +38,13 @@ namespace Fenvito.Dal.Schema
         public static readonly FertigungsauftragpositionzeiterfassungTable Fertigungsauftragpositionzeiterfassung = new FertigungsauftragpositionzeiterfassungTable(null);
         public static readonly FilterconditionTable Filtercondition = new FilterconditionTable(null);
         public static readonly FremdleistungTable Fremdleistung = new FremdleistungTable(null);
+        // Gebäudemanagement (006): die XML-Import/-Export-Klassen greifen unter dem Namen der Tabellenklasse zu
+        public static readonly GebaeudeTable GebaeudeTable = new GebaeudeTable(null);
+        public static readonly GebaeudebereicheTable GebaeudebereicheTable = new GebaeudebereicheTable(null);
+        public static readonly RaeumeTable RaeumeTable = new RaeumeTable(null);
+        public static readonly SchliessberechtigungenTable SchliessberechtigungenTable = new SchliessberechtigungenTable(null);
+        public static readonly StandorteTable StandorteTable = new StandorteTable(null);
+        public static readonly TuerenTable TuerenTable = new TuerenTable(null);
         public static readonly GeschaeftspartnerhistoriezuordnungTable Geschaeftspartnerhistoriezuordnung = new GeschaeftspartnerhistoriezuordnungTable(null);
         public static readonly HistoryTable History = new HistoryTable(null);
         public static readonly InventurTable Inventur = new InventurTable(null);

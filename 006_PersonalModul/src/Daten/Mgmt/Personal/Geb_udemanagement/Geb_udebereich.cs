@@ -277,7 +277,7 @@ namespace Daten.Mgmt.Personal.Gebäudemanagement
                 {
                     // The stored type is JSON text keyed by language; it is read in the current
                     // user's language.
-                    return (new ZJson($"{User.Current.IsoCode}", bereichTyp).GetString());
+                    return (new ZJson(User.Current.IsoCode, bereichTyp).GetString());
                 }
                 return "";
             }

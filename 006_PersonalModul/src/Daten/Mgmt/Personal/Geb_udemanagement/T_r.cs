@@ -580,7 +580,7 @@ namespace Daten.Mgmt.Personal.Gebäudemanagement
         public static bool TürDuplikatExistiert(string kennzeichen)
         {
             // count ergibt max 2 (tür und duplikat mit selben Kennzeichen)
-            return (DbTools.ToNullsafeInt(DbConnection.Current.getScalar("SELECT COUNT(*) FROM tueren WHERE aKennzeichen='" + SqlText(kennzeichen) + "'"))??0) == 2;
+            return (DbTools.ToNullableInt(DbConnection.Current.getScalar("SELECT COUNT(*) FROM tueren WHERE aKennzeichen='" + SqlText(kennzeichen) + "'"))??0) == 2;
         }
 
         private static string SqlText(string text)
