@@ -17,10 +17,8 @@ done
 bash scripts/db-start.sh
 MYSQL="mysql --protocol=socket -uroot"
 
-# Datenbanken und erster Anwender, wenn sie fehlen
-if [ -z "$($MYSQL -N -e "SHOW DATABASES LIKE '$DB'")" ] || [ -z "$($MYSQL -N -e "SHOW DATABASES LIKE 'mandanten'")" ]; then
-  bash scripts/db-setup.sh "$DB"
-fi
+# Datenbanken (fehlende Tabellen) und erster Anwender; mehrfach ausfuehrbar
+bash scripts/db-setup.sh "$DB" >/dev/null
 $MYSQL "$DB" < Datenbank/Erster_Benutzer.sql
 # Zugang des Programms zur zentralen Datenbank (MandantenServerHelper: Benutzer "client")
 $MYSQL -e "CREATE USER IF NOT EXISTS 'client'@'localhost'; CREATE USER IF NOT EXISTS 'client'@'127.0.0.1';
@@ -42,4 +40,5 @@ csharp -e 'using (var k = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"SO
 if [ -n "$DISPLAY" ]; then
   exec mono Programm/bin/Debug/net48/Programm.exe
 fi
+echo "Ohne Bildschirm laeuft das Programm unter Xvfb (Meldungen als Trace hier); beenden mit Strg+C."
 exec xvfb-run -a mono Programm/bin/Debug/net48/Programm.exe
