@@ -12,5 +12,5 @@ $MYSQL -e "CREATE DATABASE IF NOT EXISTS \`mandanten\` CHARACTER SET utf8mb4"
 $MYSQL mandanten < Datenbank/mandanten.sql
 $MYSQL -e "CREATE DATABASE IF NOT EXISTS \`$DB\` CHARACTER SET utf8mb4"
 cat Datenbank/Mandant/*.sql | $MYSQL "$DB"
-$MYSQL mandanten -e "INSERT IGNORE INTO mandanten (aName, aDbName, aHostname_IP, Port, eInterface) VALUES ('$NAME', '$DB', '127.0.0.1', 3306, 1)"
+$MYSQL mandanten -e "INSERT IGNORE INTO mandanten (aName, aDbName, aHostname_IP, Port, eInterface) VALUES ('$NAME', '$DB', '127.0.0.1', 3306, 'MySql')"
 echo "Datenbanken mandanten und $DB bereit."

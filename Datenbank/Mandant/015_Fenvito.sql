@@ -489,9 +489,12 @@ CREATE TABLE IF NOT EXISTS `anschrift` (
   PRIMARY KEY (`AnschriftID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
--- Grunddaten eines leeren Mandanten: die eine Mandantenzeile mit ihrer Anschrift (Land Deutschland) und der Mandantensprache Deutsch
+-- Grunddaten eines leeren Mandanten: die eine Mandantenzeile mit ihrer Anschrift (Land Deutschland) und der Mandantensprache Deutsch, der Anwender admin
 INSERT IGNORE INTO `sprache` (`glSprachID`, `aSprache`, `ISO639_2B`) VALUES (1, 'Deutsch', 'ger');
 INSERT IGNORE INTO `mandantensprache` (`MandantenspracheID`, `SprachID`, `aCultureName`, `ISO639_2B`) VALUES (1, 1, 'de-DE', 'ger');
 INSERT IGNORE INTO `land` (`LandID`, `SprachID`, `aLandname`, `aVorwahl`, `aKrzZeichen`, `aIntrastatKrzZeichen`, `aISO3166_A3`) VALUES (1, 1, 'Deutschland', '+49', 'D', 'DE', 'DEU');
 INSERT IGNORE INTO `anschrift` (`AnschriftID`, `LandID`) VALUES (1, 1);
 INSERT IGNORE INTO `mandant` (`MandID`, `aFirm1`, `SprachID`, `AnschriftID`) VALUES (1, 'Mandant', 1, 1);
+-- der erste Anwender 'admin' (sein Datenbankkonto legt das Anlegen des Mandanten an, DatenbankManager.FügeRechteHinzu)
+INSERT IGNORE INTO `anschrift` (`AnschriftID`, `LandID`) VALUES (2, 1);
+INSERT IGNORE INTO `user` (`UserID`, `aUserName`, `eTyp`, `AnschriftID`) VALUES (1, 'admin', 1, 2);

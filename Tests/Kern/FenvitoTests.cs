@@ -33,8 +33,6 @@ namespace Tests.Fenvito
             User.GetCryptedUser(Name, "admin", Passwort, out _, out string kontoName, out string kontoPasswort);
             Mysql($"CREATE DATABASE `{Name}` CHARACTER SET utf8mb4; USE `{Name}`;\n{schema}\n" +
                   $"UPDATE mandant SET aFirm1='Testmandant';\n" +
-                  $"INSERT INTO anschrift (aOrt, LandID) VALUES ('Teststadt', 1);\n" +
-                  $"INSERT INTO user (aUserName, logins, eTyp, AnschriftID) VALUES ('admin', 0, 1, LAST_INSERT_ID());\n" +
                   $"CREATE USER '{kontoName}'@'%' IDENTIFIED BY '{kontoPasswort}';\n" +
                   $"GRANT ALL PRIVILEGES ON *.* TO '{kontoName}'@'%' WITH GRANT OPTION;\n" +
                   $"CREATE USER '{Name}'@'127.0.0.1' IDENTIFIED BY '{prüfPasswort}'; GRANT ALL ON `{Name}`.* TO '{Name}'@'127.0.0.1';");

@@ -61,6 +61,12 @@ namespace CallaTia
             public int UserID { get; set; }
 
             public string UserName { get; set; }
+
+            /// <summary>Der Rechner, an dem der Benutzer angemeldet ist.</summary>
+            public string Machine { get; set; }
+
+            /// <summary>Das Windows-Konto auf diesem Rechner.</summary>
+            public string WindowsUser { get; set; }
         }
 
         #region Status
@@ -158,11 +164,11 @@ namespace CallaTia
         {
             var liste = new List<AktiverUser>();
             using (DataReaderEx r = (Verbindung ?? dbcMandanten).getResultReaderEx(
-                "SELECT DISTINCT UserID, aBenutzer FROM mandanten.aktive_lizenzen_v4 WHERE aDatenbank = @db AND " + AliveCondition(Verbindung),
+                "SELECT DISTINCT UserID, aBenutzer, aRechner, aWindowsUser FROM mandanten.aktive_lizenzen_v4 WHERE aDatenbank = @db AND " + AliveCondition(Verbindung),
                 new Parameter("db", Datenbank)))
             {
                 while (r.Read())
-                    liste.Add(new AktiverUser { UserID = r.GetInt32("UserID"), UserName = r.GetString("aBenutzer") });
+                    liste.Add(new AktiverUser { UserID = r.GetInt32("UserID"), UserName = r.GetString("aBenutzer"), Machine = r.GetString("aRechner"), WindowsUser = r.GetString("aWindowsUser") });
             }
             return liste;
         }
@@ -189,6 +195,7 @@ namespace CallaTia
                 return 0;
             return new DbConnection(dbcMandanten).InsertValues_ID("mandanten.aktive_lizenzen_v4",
                 new Parameter("aStation", StationKey), new Parameter("aBenutzer", user.Username),
+                new Parameter("aRechner", Environment.MachineName), new Parameter("aWindowsUser", Environment.UserName),
                 new Parameter("UserID", user.ID), new Parameter("ConnID", user.VerbindungsID),
                 new Parameter("aDatenbank", user.Datenbankverbindung?.Database), new Parameter("LizenzCode", (int)GetFeatureID(Typ)),
                 new Parameter("aSprache", userCultureName ?? string.Empty),

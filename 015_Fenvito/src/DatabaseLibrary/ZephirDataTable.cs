@@ -241,6 +241,15 @@ namespace DatabaseLibrary
             return zeile;
         }
 
+        /// <summary>Hängt eine neue Zeile mit den Werten von <paramref name="Vorlage"/> an und setzt den Cursor darauf.</summary>
+        public ZephirDataRow AddDataRow(ZephirDataRow Vorlage)
+        {
+            var zeile = new ZephirDataRow(this, (object[])Vorlage.Werte.Clone(), true);
+            zeilen.Add(zeile);
+            cursor = zeilen.Count - 1;
+            return zeile;
+        }
+
         /// <summary>Fügt eine leere Zeile an der Position ein und setzt den Cursor darauf.</summary>
         public void InsertRow(int Zeile)
         {
@@ -392,6 +401,9 @@ namespace DatabaseLibrary
             else Schreiben();
             return true;
         }
+
+        /// <summary>Wie <see cref="Update(bool)"/> ohne eigene Transaktion; bei <see cref="TransMode.DontApply"/> in der des Aufrufers.</summary>
+        public bool Update(TransMode Modus) => Update(false);
 
         private void Schreiben()
         {

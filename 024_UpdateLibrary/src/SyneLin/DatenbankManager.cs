@@ -1442,7 +1442,8 @@ namespace SyneLin
 
             SW.WriteLine("/*!50002 DROP USER IF EXISTS '" + MysqlUser + "'@'%' */;");
             SW.WriteLine("DELETE FROM mysql.db WHERE User='" + MysqlUser + "' AND Host='%';");
-            SW.WriteLine("DELETE FROM mysql.user WHERE User='" + MysqlUser + "' AND Host='%';");
+            // mysql.user ist ab MariaDB 10.4 eine Sicht; die Konten stehen in mysql.global_priv
+            SW.WriteLine("DELETE FROM mysql.global_priv WHERE User='" + MysqlUser + "' AND Host='%';");
             SW.WriteLine("DELETE FROM mysql.tables_priv WHERE User='" + MysqlUser + "' AND Host='%';");
             SW.WriteLine("DELETE FROM mysql.columns_priv WHERE User='" + MysqlUser + "' AND Host='%';");
             SW.WriteLine("/*!50002 DELETE FROM mysql.procs_priv WHERE User='" + MysqlUser + "' AND Host='%' */;");

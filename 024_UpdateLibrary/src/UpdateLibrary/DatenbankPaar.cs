@@ -37,8 +37,9 @@ namespace UpdateLibrary
 		public ZephirDataTable zdtScripts;
 		public ZephirDataTable zdtTab;
 		public ZephirDataTable zdtUpd;
-		public SortedList<string, SortedList<string, string>> Tab_Field_Map;
-		public SortedList<string, string> Table_Mapping;
+		// leer, solange weder Update-Datenbank noch Definitionsdateien Umbenennungen liefern (Referenz aus einer lebenden Datenbank)
+		public SortedList<string, SortedList<string, string>> Tab_Field_Map = new SortedList<string, SortedList<string, string>>(new StringIComparer<string>());
+		public SortedList<string, string> Table_Mapping = new SortedList<string, string>(new StringIComparer<string>());
 		private List<string> script = new List<string>();
 		public SortedList<string, object> slx_minus = new SortedList<string, object>(512, new StringIComparer<string>());
 		public SortedList<string, object> slx_plus = new SortedList<string, object>(512, new StringIComparer<string>());
@@ -325,8 +326,8 @@ namespace UpdateLibrary
 					script.Add(scripts[Pos]);
 				}
 			}
-			// wenn manuell
-			else
+			// wenn manuell (ohne Update-Datenbank gibt es keine zusätzlichen Skripte)
+			else if (zdtScripts != null)
 			{
 				int akt_pos = zdtScripts.Cursor;
 

@@ -103,43 +103,43 @@ namespace UpdateLibrary
 
 		bool Stufe_0(bool BCheck)
 		{
-			VerweisManager.SendeNachricht("Stufe 0", null, null, null, null, MessageOutput.FileLog);
+			Daten.VerweisManager.SendeNachricht("Stufe 0", null, null, null, null, MessageOutput.FileLog);
 			return true;
 		}
 
 		bool Stufe_1(bool BCheck)
 		{
-			VerweisManager.SendeNachricht("Stufe 1", null, null, null, null, MessageOutput.FileLog);
+			Daten.VerweisManager.SendeNachricht("Stufe 1", null, null, null, null, MessageOutput.FileLog);
 			return true;
 		}
 
 		bool Stufe_2(bool BCheck)
 		{
-			VerweisManager.SendeNachricht("Stufe 2", null, null, null, null, MessageOutput.FileLog);
+			Daten.VerweisManager.SendeNachricht("Stufe 2", null, null, null, null, MessageOutput.FileLog);
 			return true;
 		}
 
 		bool Stufe_3(bool BCheck)
 		{
-			VerweisManager.SendeNachricht("Stufe 3", null, null, null, null, MessageOutput.FileLog);
+			Daten.VerweisManager.SendeNachricht("Stufe 3", null, null, null, null, MessageOutput.FileLog);
 			return true;
 		}
 
 		bool Stufe_4(bool BCheck)
 		{
-			VerweisManager.SendeNachricht("Stufe 4", null, null, null, null, MessageOutput.FileLog);
+			Daten.VerweisManager.SendeNachricht("Stufe 4", null, null, null, null, MessageOutput.FileLog);
 			return true;
 		}
 
 		bool Stufe_5(bool BCheck)
 		{
-			VerweisManager.SendeNachricht("Stufe 5", null, null, null, null, MessageOutput.FileLog);
+			Daten.VerweisManager.SendeNachricht("Stufe 5", null, null, null, null, MessageOutput.FileLog);
 			return true;
 		}
 
 		bool Stufe_6(bool BCheck)
 		{
-			VerweisManager.SendeNachricht("Stufe 6", null, null, null, null, MessageOutput.FileLog);
+			Daten.VerweisManager.SendeNachricht("Stufe 6", null, null, null, null, MessageOutput.FileLog);
 			return true;
 		}
 
@@ -188,7 +188,7 @@ namespace UpdateLibrary
 				catch (Exception Ex)
 				{
 					// OK continues the run (true); Cancel stops it (false).
-					return VerweisManager.SendeNachricht_OBSOLETE(Ex.Message, "Exception Stage " + Stufe.ToString(), System.Windows.Forms.MessageBoxButtons.OKCancel, System.Windows.Forms.MessageBoxIcon.Error) == System.Windows.Forms.DialogResult.OK;
+					return Daten.VerweisManager.SendeNachricht_OBSOLETE(Ex.Message, "Exception Stage " + Stufe.ToString(), System.Windows.Forms.MessageBoxButtons.OKCancel, System.Windows.Forms.MessageBoxIcon.Error) == System.Windows.Forms.DialogResult.OK;
 				}
 			else
 				return true;

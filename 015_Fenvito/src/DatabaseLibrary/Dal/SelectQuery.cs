@@ -16,12 +16,20 @@ namespace DatabaseLibrary.Dal
         private readonly List<string> bedingungen = new List<string>();
         private readonly List<string> sortierung = new List<string>();
         private bool sqlCache;
+        private bool distinct;
 
         public Functions Functions { get; } = new Functions();
 
         public SelectQuery SQL_Cache()
         {
             sqlCache = true;
+            return this;
+        }
+
+        /// <summary>Gleiche Ergebniszeilen nur einmal (SELECT DISTINCT).</summary>
+        public SelectQuery Distinct()
+        {
+            distinct = true;
             return this;
         }
 
@@ -66,6 +74,7 @@ namespace DatabaseLibrary.Dal
             get
             {
                 var sb = new StringBuilder("SELECT ");
+                if (distinct) sb.Append("DISTINCT ");
                 if (sqlCache) sb.Append("SQL_CACHE ");
                 sb.Append(auswahl.Count == 0 ? "*" : string.Join(",", auswahl));
                 if (von.Count > 0) sb.Append(" FROM ").Append(string.Join(",", von));

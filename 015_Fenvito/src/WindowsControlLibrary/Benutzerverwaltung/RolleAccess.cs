@@ -18,6 +18,8 @@ namespace WindowsControlLibrary.Benutzerverwaltung
 		DeleteX = CreateX | Delete,
 		Full = DeleteX,
 		All = Full,
+		// Verwalten/Erstellen/alles: das volle Recht (der Generator verlangt es für System_Mandant_Admin)
+		V_E_X = Full,
 		// Deutsche Namen der vier Rechte (Benutzer- und Gruppenrechte)
 		Lesen = Read,
 		Schreiben = Write,

@@ -12,6 +12,9 @@ namespace Daten
         /// <summary>Beginnt den nächsten Schritt und zeigt sein Element (z. B. die Nummer) als Untertext.</summary>
         void BeginIncrement(string Untertext);
 
+        /// <summary>Setzt den Stand der Stufe unmittelbar (z. B. gelesene MB); mit Untertext auch die zweite Zeile.</summary>
+        void SetIncrementValue(int Wert, string Untertext);
+
         /// <summary>Setzt den Text der Stufe; mit Untertext die zweite Zeile (null leert sie).</summary>
         void SetText(string Text, bool Untertext = false);
     }

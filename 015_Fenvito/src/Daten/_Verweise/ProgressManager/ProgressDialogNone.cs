@@ -19,6 +19,8 @@ namespace Daten
 
         public void BeginIncrement(string Untertext) { }
 
+        public void SetIncrementValue(int Wert, string Untertext) { }
+
         public void SetText(string Text, bool Untertext = false) { }
 
         public void Dispose() { }

@@ -231,6 +231,14 @@ namespace Daten
 				dialog.Anzeigen(this);
 			}
 
+			public void SetIncrementValue(int Wert, string Untertext)
+			{
+				Position = Wert;
+				if (Untertext != null)
+					this.Untertext = Untertext;
+				dialog.Anzeigen(this);
+			}
+
 			public void SetText(string Text, bool Untertext = false)
 			{
 				if (Untertext)

@@ -7,7 +7,7 @@ using UpdateLibrary;
 using WindowsControlLibrary.Mandanten;
 using Xunit;
 
-namespace Tests.Aktualisierung
+namespace Tests.Update
 {
     // Datenbank-Aktualisierung (024): Skript-Generator und Strukturvergleich Referenz -> Mandant.
     // Jeder Test arbeitet in eigenen Datenbanken (upd_<lauf>_...), die er am Ende löscht.
@@ -59,16 +59,16 @@ namespace Tests.Aktualisierung
                 File.WriteAllText(skript,
                     "$VAR_ON$\r\n" +
                     "CREATE TABLE $TABELLE$ (ID INT NOT NULL PRIMARY KEY, aName VARCHAR(20));\r\n" +
-                    "INSERT INTO $TABELLE$ VALUES (1, '$NAME$');\r\n" +
+                    "INSERT INTO $TABELLE$ VALUES ($NR$, '$NAME$');\r\n" +
                     "$VAR_OFF$\r\n" +
                     "$EXIT_SCRIPT$;\r\n" +
                     "INSERT INTO t1 VALUES (2, 'zwei');\r\n");
 
-                var sl = new SortedList<string, string> { { "$TABELLE$", "t1" }, { "$NAME$", "eins" } };
+                var sl = new SortedList<string, string> { { "$TABELLE$", "t1" }, { "$NR$", "1" }, { "$NAME$", "eins" } };
                 int ergebnis = new Generator(dbc).Start_Update(sl, new string[0], new[] { skript });
 
                 Assert.Equal(1, ergebnis); // $EXIT_SCRIPT$ beendet das Skript
-                Assert.Equal("eins", dbc.gettext("SELECT aName FROM t1 WHERE ID=1"));
+                Assert.Equal("$NAME$", dbc.gettext("SELECT aName FROM t1 WHERE ID=1")); // in Texten wird nichts ersetzt
                 Assert.Equal("1", dbc.gettext("SELECT COUNT(*) FROM t1"));
             }
             finally

@@ -1,0 +1,178 @@
+using System;
+using System.Diagnostics;
+using System.Drawing;
+using System.Threading;
+using System.Windows.Forms;
+using System.IO;
+using CallaTia.Basis;
+using DatabaseLibrary;
+using Daten;
+using Microsoft.Win32;
+using SyneLin;
+using Tools;
+using WindowsControlLibrary.Benutzerverwaltung;
+using WindowsControlLibrary.Globalization;
+using Xunit;
+
+namespace Tests.Update
+{
+    // Die Mandantenverwaltung (024 DatenbankManager) mit den echten mysql/mysqldump-Programmen: ein eigenes
+    // Verwaltungskonto und eigene Datenbanken je Lauf (upd_<lauf>_...), am Ende mit Konten und Mandanten-Zeilen gelöscht.
+    public class MandantTests : IDisposable
+    {
+        readonly string lauf = "upd_" + Guid.NewGuid().ToString("N").Substring(0, 8);
+        readonly string passwort = Guid.NewGuid().ToString("N");
+        readonly string ordner = Path.Combine(Path.GetTempPath(), "upd_" + Guid.NewGuid().ToString("N"));
+        readonly Daten.VerweisManager vorher = Daten.VerweisManager.Instanz;
+        readonly TestVerweisManager vm = new TestVerweisManager();
+        readonly MandantenListe liste;
+
+        // Dialoge der Mandantenverwaltung: der neue Mandant kommt aus dem Test, Fragen werden bejaht; alles andere wird hier nicht gebraucht
+        class TestVerweisManager : Daten.VerweisManager
+        {
+            public MandantenEintrag NeuerMandant;
+            public string ZephirPasswort;
+
+            public TestVerweisManager() : base(ZephirPaket.Admin) { }
+
+            protected override MessageOption SendeNachricht(ZephirMessage Nachricht, MessageOutput Ausgabe)
+            {
+                Console.WriteLine(Nachricht.AnzeigeNachricht);
+                return MessageOption.Yes;
+            }
+
+            public override bool ShowNeuerMandantDialog(string Titel, MandantenEintrag MeVorlage, out MandantenEintrag MeNeu,
+                out string ZephirPasswort, bool ErlaubeDefinitionZumImport, bool NurLesen = false)
+            {
+                MeNeu = NeuerMandant;
+                ZephirPasswort = this.ZephirPasswort;
+                return true;
+            }
+
+            public override void InvokeIfRequired(Delegate Funktion, bool SuspendProgressManager = false) => Funktion.DynamicInvoke();
+            public override MessageResult<int?> ShowSprachwahlDialog(string Nachricht, ZephirDataTable ZdtSprache, Sprache Sprache, IsoCode IsoCode) => throw new NotSupportedException();
+            public override SynchronizationContext HauptSynchronisationsInhalt => null;
+            public override bool Schnelldruck { get => false; set { } }
+            public override bool SchnelldruckVorschauDeaktiv => false;
+            public override string LadeBugReporterAnwendungsinformationen() => "";
+            public override void PerfLogger(object Obj, char Tag) { }
+            public override void StarteMitSemaphore(SemaphoreSlim Semaphore, Action Aktion, string Text = null) => throw new NotSupportedException();
+            public override void StarteProgressManager(Action<IProgressDialog> TueArbeit, ProgressDialogTyp ProgressDialogTyp) => throw new NotSupportedException();
+            public override void StartProgressbar_OBSOLETE(Form Elter, string Titel) { }
+            public override Form SuspendProgressbar_OBSOLETE() => null;
+            public override void ResumeProgressbar_OBSOLETE(Form Elter) { }
+            public override void ResumeProgressbar_OBSOLETE(Form Elter, string Titel) { }
+            public override void DisposeProgressbar_OBSOLETE() { }
+            public override string ShowDateiDialog(string Titel, string StandardExt, string Filter, string DateiName, string InitialOrdner) => throw new NotSupportedException();
+            public override MessageResult<(bool dateienVerzeichnisseKopieren, bool vorlagenVerzeichnisKopieren)> ShowDokKopierDialog() => throw new NotSupportedException();
+            public override MessageOption ShowKeineFreieSpracheDialog(string Überschrift, string Nachricht) => throw new NotSupportedException();
+            public override MessageOption ShowMandantenEintragAbfrageForm(string Text) => throw new NotSupportedException();
+            public override MessageResult<bool> ShowNichtMehrAnzeigenDialog(string AnzeigeNachricht, string AnzeigeÜberschrift, string NichtNochmalAnzeigeText,
+                MessageOptions NachrichtenOptionen, bool NichtNochmalStandard = false, bool GroßesFenster = false, Point? ButtonLocation = null) => throw new NotSupportedException();
+            public override string ShowPasswortEingabeDialog(string Überschrift) => throw new NotSupportedException();
+            public override bool ShowVerbindungsFehlerDialog(Exception Ex, string Bemerkung, ref string Server, ref uint Port, ref string User,
+                ref string Passwort, ref string Datenbank, bool ServerPortEditieren = false, bool DatenbankEditieren = false, bool UserPasswortEditieren = false) => throw Ex;
+        }
+
+        public MandantTests()
+        {
+            Mysql($"CREATE USER '{lauf}'@'127.0.0.1' IDENTIFIED BY '{passwort}'; GRANT ALL PRIVILEGES ON *.* TO '{lauf}'@'127.0.0.1' WITH GRANT OPTION;");
+            Mysql(File.ReadAllText(Path.Combine(Wurzel(), "Datenbank", "mandanten.sql")), "mandanten");
+            using (var k = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Valnefen\DB_Update"))
+            {
+                k.SetValue("mysql.exe", "/usr/bin/mysql");
+                k.SetValue("mysqldump.exe", "/usr/bin/mysqldump");
+            }
+            Directory.CreateDirectory(ordner);
+            // Laden() liest die Vorgabeordner unter Mono nicht (ProgramFilesX86 ist leer): nur der Datenordner zählt hier
+            var einstellungen = (AdminEinstellungen)Activator.CreateInstance(typeof(AdminEinstellungen), true);
+            einstellungen.DatenOrdner = ordner;
+            liste = new MandantenListe(einstellungen, Eintrag("mandanten"), new MandantenEintrag[0]);
+            Daten.VerweisManager.Instanz = vm;
+        }
+
+        MandantenEintrag Eintrag(string Datenbank) =>
+            new MandantenEintrag("127.0.0.1", 3306, DB_INTERFACE.MySql, Datenbank, Datenbank, lauf, passwort, false, "");
+
+        static string Wurzel()
+        {
+            string w = Path.GetDirectoryName(typeof(MandantTests).Assembly.Location);
+            while (!Directory.Exists(Path.Combine(w, "Datenbank", "Mandant"))) w = Path.GetDirectoryName(w);
+            return w;
+        }
+
+        static string Mysql(string Sql, string Datenbank = "")
+        {
+            var psi = new ProcessStartInfo("mysql", "--protocol=socket -uroot -N " + Datenbank)
+            { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
+            using (var p = Process.Start(psi))
+            {
+                p.StandardInput.Write(Sql);
+                p.StandardInput.Close();
+                string aus = p.StandardOutput.ReadToEnd(), fehler = p.StandardError.ReadToEnd();
+                p.WaitForExit();
+                if (p.ExitCode != 0) throw new InvalidOperationException("mysql: " + fehler);
+                return aus.Trim();
+            }
+        }
+
+        // Mandant aus dem mitgelieferten empty_<Version>.dump.sql (scripts/mandant-dump.sh) anlegen, wie "Mandant erstellen"
+        string LegeMandantAn(string Datenbank, Version Version)
+        {
+            var dump = Path.Combine(liste.AdminEinstellungen.DatenbankOrdner, ZephirPaket.Datenbank.LadePaketName(Version),
+                $"empty_{VersionHelper.Format(Version, false, '-')}.dump.sql");
+            var p = Process.Start(new ProcessStartInfo("bash", $"\"{Path.Combine(Wurzel(), "scripts", "mandant-dump.sh")}\" \"{dump}\" {Version}") { UseShellExecute = false });
+            p.WaitForExit();
+            vm.NeuerMandant = Eintrag(Datenbank);
+            vm.ZephirPasswort = "Start1";
+            Assert.True(new DatenbankManager(ProgressDialogNone.Instanz, liste).ErstelleMandanten(Version));
+            return Datenbank;
+        }
+
+        [Fact]
+        public void MandantAusDemLeerenDumpAnlegenUndAnmelden()
+        {
+            string db = LegeMandantAn(lauf + "_neu", new Version(1, 0, 0));
+
+            Assert.Equal("1", Mysql($"SELECT COUNT(*) FROM mandanten WHERE aDbName='{db}' AND aZephirVersion LIKE '1.0.0%'", "mandanten"));
+            var admin = new User(new LogonData(DB_INTERFACE.MySql, "127.0.0.1", db, 3306, "admin", "Start1"));
+            try
+            {
+                Assert.Same(admin, User.Current);
+                Assert.Equal(db, DbConnection.Current.Database);
+            }
+            finally
+            {
+                admin.LogoutEx(true);
+            }
+        }
+
+        [Fact]
+        public void SicherungWiederherstellen()
+        {
+            string db = LegeMandantAn(lauf + "_kopie", new Version(1, 0, 0));
+            var mandant = Eintrag(db);
+            Mysql("INSERT INTO waehrung (aKuerzel, aWaehrung, fpKurs) VALUES ('NOK', 'Krone', 11.5)", db);
+            Directory.CreateDirectory(liste.AdminEinstellungen.SicherungsOrdner);
+            string sicherung = Path.Combine(liste.AdminEinstellungen.SicherungsOrdner, db + "@127.0.0.1(3306).backup.sql");
+
+            var manager = new DatenbankManager(ProgressDialogNone.Instanz, liste);
+            Assert.True(manager.ErstelleSkript(mandant, true, sicherung));
+            Mysql("DELETE FROM waehrung; DROP TABLE anschrift;", db);
+            Assert.True(manager.StarteSkript(mandant, sicherung, false));
+
+            Assert.Equal("Krone", Mysql("SELECT aWaehrung FROM waehrung WHERE aKuerzel='NOK'", db));
+            Assert.Equal("2", Mysql("SELECT COUNT(*) FROM anschrift", db));
+        }
+
+        public void Dispose()
+        {
+            Daten.VerweisManager.Instanz = vorher;
+            foreach (var db in new[] { lauf + "_neu", lauf + "_kopie" })
+                Mysql($"DROP DATABASE IF EXISTS `{db}`; DELETE FROM mandanten.mandanten WHERE aDbName='{db}'; " +
+                      $"DROP USER IF EXISTS '{CryptoClass.Crypt("admin@" + db)}'@'%';");
+            Mysql($"DROP USER IF EXISTS '{lauf}'@'127.0.0.1';");
+            Directory.Delete(ordner, true);
+        }
+    }
+}
