@@ -282,8 +282,8 @@ namespace DatabaseLibrary
         public static ZephirDate DBStringToZephirDate(string Wert) => string.IsNullOrEmpty(Wert) ? null : new ZephirDate(DBStringToDate(Wert));
         public static string DecimalToDBDecimal(decimal Wert) => Wert.ToString(CultureInfo.InvariantCulture);
 
-        /// <summary>Text in einfachen Anführungszeichen, Sonderzeichen maskiert.</summary>
-        public static string Quote(string Wert) => "'" + DbTools.Escape(Wert) + "'";
+        /// <summary>Bezeichner (Datenbank-, Tabellen-, Spaltenname) in Backticks, z. B. `Port`; so rufen es alle Aufrufer.</summary>
+        public static string Quote(string Wert) => "`" + (Wert ?? "").Replace("`", "``") + "`";
         #endregion
     }
 }

@@ -174,6 +174,10 @@ namespace DatabaseLibrary
         {
             try
             {
+                // Nach Close öffnet die nächste Anweisung die Verbindung wieder (die Mandantenverwaltung prüft mit
+                // VerifiziereDatenbank, das schließt, und fragt danach über dieselbe Verbindung weiter ab).
+                if (verbindung.State == System.Data.ConnectionState.Closed)
+                    verbindung.Open();
                 using (var cmd = Befehl(Sql, Parameter))
                     return Aktion(cmd);
             }
