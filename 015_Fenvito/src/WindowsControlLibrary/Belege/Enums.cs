@@ -60,6 +60,9 @@ namespace WindowsControlLibrary.Belege
         /// </summary>
         AbrufAuftrag = -2147483637,
 
+        /// <summary>Abruf aus einer Vorlage (VK), derselbe Beleg wie <see cref="AbrufAuftrag"/> (Kürzel "AA").</summary>
+        AbrufVorlageBelegVK = AbrufAuftrag,
+
         AbrufKKL = 17,
 
         Angebot = -2147483647,
@@ -93,6 +96,9 @@ namespace WindowsControlLibrary.Belege
         VerbrauchsmeldungKBS = 15,
 
         VerschrottungVK = 18,
+
+        /// <summary>Kein Beleg: die Druckeinstellungen der Kundenstatistik (BelegDruckeinstellungen).</summary>
+        Kundenstatistik = 19,
 
         VorlageBelegVK = -2147483638,
 
