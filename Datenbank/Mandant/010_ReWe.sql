@@ -66,6 +66,10 @@ CREATE TABLE IF NOT EXISTS `fibuparameter` (
   `bVorsteuervortrag` TINYINT(1) NOT NULL DEFAULT 0,
   `fpVorsteuervortragBetrag` DECIMAL(18,4) NOT NULL DEFAULT 0,
   `KontoPostenKasse` INT NOT NULL DEFAULT 0,
+  `bAnhaenge` TINYINT(1) NOT NULL DEFAULT 0,
+  `bAutomatikVortragVorJahre` TINYINT(1) NOT NULL DEFAULT 0,
+  `bLoeschsperre` TINYINT(1) NOT NULL DEFAULT 0,
+  `bNeuNummerierung` TINYINT(1) NOT NULL DEFAULT 0,
   PRIMARY KEY (`FiBuParameterID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
@@ -106,30 +110,24 @@ CREATE TABLE IF NOT EXISTS `buchungsperiode` (
 
 CREATE TABLE IF NOT EXISTS `sachkonto` (
   `SachKontoID` INT NOT NULL AUTO_INCREMENT,
-  `Nummer` INT NOT NULL DEFAULT 0,
+  `Nummer` VARCHAR(20) NOT NULL DEFAULT '',
   `Jahr` INT NOT NULL DEFAULT 0,
   `SKRNummer` INT NOT NULL DEFAULT 0,
   `aBezeichnung` VARCHAR(255),
   `KontoKlasse` INT NOT NULL DEFAULT 0,
   `eFunktion` INT NOT NULL DEFAULT 0,
   `KategorieID` INT,
-  `StSchl` INT NOT NULL DEFAULT 0,
+  `StSchl` INT,
   `UStID` INT,
   `SubSachKontoID` INT,
   `FolgeMwStSachKontoID` INT,
   `FolgeVStSachKontoID` INT,
-  `BWA` INT NOT NULL DEFAULT 0,
-  `BWANR` INT NOT NULL DEFAULT 0,
-  `GuV` INT NOT NULL DEFAULT 0,
-  `GuVNR` INT NOT NULL DEFAULT 0,
-  `Bilanz1` INT NOT NULL DEFAULT 0,
-  `Bilanz1NR` INT NOT NULL DEFAULT 0,
-  `Bilanz2` INT NOT NULL DEFAULT 0,
-  `Bilanz2NR` INT NOT NULL DEFAULT 0,
-  `Bilanz3` INT NOT NULL DEFAULT 0,
-  `Bilanz3NR` INT NOT NULL DEFAULT 0,
-  `Bilanz4` INT NOT NULL DEFAULT 0,
-  `Bilanz4NR` INT NOT NULL DEFAULT 0,
+  `BWA` INT,
+  `GuV` INT,
+  `Bilanz1` INT,
+  `Bilanz2` INT,
+  `Bilanz3` INT,
+  `Bilanz4` INT,
   `bDatevsperre` TINYINT(1) NOT NULL DEFAULT 0,
   `bFolgebuchung` TINYINT(1) NOT NULL DEFAULT 0,
   `bKST` TINYINT(1) NOT NULL DEFAULT 0,
@@ -289,3 +287,64 @@ CREATE TABLE IF NOT EXISTS `zahlungsbedingungen` (
   PRIMARY KEY (`ZBedID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
+CREATE TABLE IF NOT EXISTS `datevstammdaten` (
+  `TorderelStammdatenID` INT NOT NULL AUTO_INCREMENT,
+  `Kennzeichen` BIGINT NOT NULL DEFAULT 0,
+  `KontoID` INT,
+  `aKennzeichenBezeichnung` VARCHAR(255),
+  `aWert` VARCHAR(255),
+  `bAusgelagert` TINYINT(1) NOT NULL DEFAULT 0,
+  `eDatenTyp` INT NOT NULL DEFAULT 0,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  PRIMARY KEY (`TorderelStammdatenID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+-- Mahnwesen-Einstellungen: die Schreibhelfer geben Tabellennamen klein weiter, gelesen wird sie als
+-- "MahnwesenEinrichtung"; auf einem Server mit Groß-/Kleinschreibung der Tabellennamen zeigt die Sicht
+-- unter diesem Namen auf die Tabelle.
+CREATE TABLE IF NOT EXISTS `mahnweseneinrichtung` (
+  `EinrichtungID` INT NOT NULL AUTO_INCREMENT,
+  `ArchivierenAb` INT NOT NULL DEFAULT 10,
+  `bAutomatischArchivieren` TINYINT(1) NOT NULL DEFAULT 0,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  PRIMARY KEY (`EinrichtungID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE OR REPLACE VIEW `MahnwesenEinrichtung` AS SELECT * FROM `mahnweseneinrichtung`;
+-- Sperrwarteschlange für Personen- und Sachkonten (MRL_Person_Sachkonto; bis zu 9 Zeilen je Eintrag)
+CREATE TABLE IF NOT EXISTS `mrl_pskontos` (
+  `PIdx` INT NOT NULL AUTO_INCREMENT,
+  `ID1` INT, `ID2` INT, `ID3` INT, `ID4` INT, `ID5` INT, `ID6` INT, `ID7` INT, `ID8` INT, `ID9` INT,
+  `State` INT NOT NULL DEFAULT 0,
+  `UserID` INT,
+  `ConnectionID` INT,
+  `TsCreated` DATETIME,
+  `TsLocked` DATETIME,
+  PRIMARY KEY (`PIdx`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+-- Zuordnungen der Sachkonten zu Bilanz-, BWA- und GuV-Positionen (beim Laden eines Sachkontos gelesen)
+CREATE TABLE IF NOT EXISTS `bilanzaufbau` (
+  `BilanzpositionID` INT NOT NULL AUTO_INCREMENT,
+  `Nummer` VARCHAR(20),
+  `aBezeichnung` VARCHAR(255),
+  PRIMARY KEY (`BilanzpositionID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `bwaaufbau` (
+  `BWApositionID` INT NOT NULL AUTO_INCREMENT,
+  `Nummer` VARCHAR(20),
+  `aBezeichnung` VARCHAR(255),
+  PRIMARY KEY (`BWApositionID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `guvpositionen` (
+  `GuVPositionID` INT NOT NULL AUTO_INCREMENT,
+  `GuVPosition` VARCHAR(20),
+  `aBezeichnung` VARCHAR(255),
+  `aGuVZeile` VARCHAR(255),
+  `GruppeID1` INT NOT NULL DEFAULT 0,
+  `GruppeID2` INT NOT NULL DEFAULT 0,
+  `GruppeID3` INT NOT NULL DEFAULT 0,
+  `GruppeID4` INT NOT NULL DEFAULT 0,
+  `GruppeID5` INT NOT NULL DEFAULT 0,
+  `fpBetrag` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpWert1` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpWert2` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  PRIMARY KEY (`GuVPositionID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

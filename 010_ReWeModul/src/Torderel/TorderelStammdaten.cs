@@ -179,7 +179,7 @@ namespace Torderel
 		/// <returns>Ein DataRowLocker-Objekt.</returns>
 		private DataRowLocker	CreateDataRowLocker()
 		{
-			return new DataRowLocker(user, "TorderelStammdaten", "TorderelStammdatenID", id);
+			return new DataRowLocker(user, "datevstammdaten", "TorderelStammdatenID", id);
 		}
 
 		#region IDatensatz Member
@@ -192,7 +192,7 @@ namespace Torderel
 				// lock held by another user also ends in the "still in use" message.
 				QueryEditmode();
 
-				dbConn.DeleteRow("TorderelStammdaten", "TorderelStammdatenID=" + id.ToString());
+				dbConn.DeleteRow("datevstammdaten", "TorderelStammdatenID=" + id.ToString());
 
 				isDeleted = true;
 				isModified = false;
@@ -225,7 +225,7 @@ namespace Torderel
 		/// </summary>
 		private void Load()
 		{
-			string	cmd = "SELECT * FROM TorderelStammdaten WHERE TorderelStammdatenID=" + id.ToString();
+			string	cmd = "SELECT * FROM datevstammdaten WHERE TorderelStammdatenID=" + id.ToString();
 
 			using (IDataReaderEx reader = dbConn.getResultReaderEx(cmd))
 			{
@@ -284,11 +284,11 @@ namespace Torderel
 
 				if (isNew)
 				{
-					id = dbConn.InsertValues_ID("TorderelStammdaten", parameters);
+					id = dbConn.InsertValues_ID("datevstammdaten", parameters);
 				}
 				else
 				{
-					dbConn.UpdateValues("TorderelStammdaten", "TorderelStammdatenID=" + id.ToString(), parameters);
+					dbConn.UpdateValues("datevstammdaten", "TorderelStammdatenID=" + id.ToString(), parameters);
 				}
 
 				isNew = false;
@@ -322,7 +322,7 @@ namespace Torderel
 
 				// Every debtor/creditor master record not yet flagged is marked as exported,
 				// whatever the given IDs are. This record's own field is not changed.
-				dbConn.UpdateValues("TorderelStammdaten",
+				dbConn.UpdateValues("datevstammdaten",
 					"bAusgelagert= 0 AND eDatenTyp= " + TorderelSchema.StammDebKred.ID.ToString(), parameters);
 				isModified = false;
 			}
@@ -352,7 +352,7 @@ namespace Torderel
 
 				// Same pattern as Save_Ausgelagert, but it applies to general ledger accounts and
 				// master records of the account type.
-				dbConn.UpdateValues("TorderelStammdaten",
+				dbConn.UpdateValues("datevstammdaten",
 					"bAusgelagert= 0 AND eDatenTyp= " + TorderelSchema.StammKonten.ID.ToString(), parameters);
 				isModified =false;
 			}

@@ -1,0 +1,112 @@
+using System;
+using DatabaseLibrary;
+using FiBuModul.Base;
+using FiBuModul.Buchungsperiode;
+using FiBuModul.Kostenstelle;
+using FiBuModul.Sachkonto;
+using Tests.Fenvito;
+using Torderel;
+using WindowsControlLibrary.Benutzerverwaltung;
+using Xunit;
+
+namespace Tests.ReWe
+{
+    // Finanzbuchhaltung (010/011) hinter der Anmeldung: Konten, Kostenstellen, Zahlungsbedingungen, Buchungsperioden
+    public class ReWeTests : IClassFixture<MandantFixture>, IDisposable
+    {
+        private readonly MandantFixture m;
+        private readonly User u;
+
+        public ReWeTests(MandantFixture f)
+        {
+            m = f;
+            // FiBu-Parameter wie nach der Einrichtung: SKR 3, Sachkonten vierstellig; eine aktuelle Periode 01/2026
+            if (Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM fibuparameter")) == 0)
+            {
+                m.Prüfung.nonquery("INSERT INTO fibuparameter (FiBuParameterID, eSKR, eKontonummern, bEingerichtet, GeschaeftsJahrID) VALUES (1, 3, 4, 1, 1)");
+                // die Steuerschlüssel lesen den Ort über ort.OrtID, die dem Schema von 015 noch fehlt
+                if (Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM information_schema.columns WHERE table_schema=DATABASE() AND table_name='ort' AND column_name='OrtID'")) == 0)
+                    m.Prüfung.nonquery("ALTER TABLE ort ADD COLUMN OrtID INT NOT NULL AUTO_INCREMENT PRIMARY KEY FIRST");
+                m.Prüfung.nonquery("INSERT INTO steuerschluessel (Nummer, aBezeichnung, SKRNummer, bAktiv) VALUES (0, 'ohne Steuer', 3, 1)");
+                m.Prüfung.nonquery("INSERT INTO geschaeftsjahr (JahrID, aBezeichnung, dateBeginn, dateEnde, eJahrTyp) VALUES (1, '2026', '2026-01-01', '2026-12-31', 1)");
+            }
+            u = m.Anmelden();
+        }
+
+        public void Dispose() => u.LogoutEx(true);
+
+        [Fact]
+        public void SachkontoUeberKontoFactoryAlsIKontoInterface()
+        {
+            int id = m.Prüfung.InsertValues_ID("sachkonto", new Parameter("Nummer", "1200"), new Parameter("SKRNummer", 3), new Parameter("Jahr", 2026),
+                new Parameter("aBezeichnung", "Bank"));
+
+            IKontoInterface konto = KontoFactory.CreateKonto(id, KontoArt.Sachkonto);
+            Assert.IsType<SachKonto>(konto);
+            Assert.Equal(1200, konto.KontoNr);
+            Assert.Equal("Bank", konto.Bezeichnung);
+            Assert.Same(KontoArt.Sachkonto, konto.KontoArt);
+        }
+
+        [Fact]
+        public void GesperrtePeriodeWeistBuchungAb()
+        {
+            var kst = new Kostenstelle(u, KstKtrTyp.Kostenstelle);
+            kst.Save();
+            var periode = Periode();
+            m.Prüfung.nonquery("UPDATE buchungsperiode SET bGesperrt=1 WHERE PeriodeID=?", new Parameter("id", periode.ID));
+            try
+            {
+                var gesperrt = new BuchungPeriode(u, periode.ID);
+                Assert.True(gesperrt.Gesperrt);
+                Assert.Throws<ApplicationException>(() => kst.UmsatzBuchen(null, 50m, 0m, gesperrt));
+                Assert.Equal(0m, Convert.ToDecimal(m.Prüfung.getScalar("SELECT fpUmsatzSollJahr FROM kostenstelle WHERE KostenstelleID=?", new Parameter("id", kst.ID))));
+            }
+            finally
+            {
+                m.Prüfung.nonquery("UPDATE buchungsperiode SET bGesperrt=0 WHERE PeriodeID=?", new Parameter("id", periode.ID));
+            }
+        }
+
+        [Fact]
+        public void KostenstelleAnlegenSpeichernUndLaden()
+        {
+            var kst = new Kostenstelle(u, KstKtrTyp.Kostenstelle);
+            kst.Bezeichnung = "Vertrieb";
+            kst.Save();
+            var ktr = new Kostenstelle(u, KstKtrTyp.Kostenträger);
+            ktr.Save();
+
+            var geladen = new Kostenstelle(u, kst.ID);
+            Assert.Equal("Vertrieb", geladen.Bezeichnung);
+            Assert.Same(KstKtrTyp.Kostenstelle, geladen.Typ);
+            // die Nummern zählen je Typ getrennt
+            Assert.Equal(kst.Nummer, ktr.Nummer);
+            Assert.True(geladen.NummerExist(kst.Nummer));
+        }
+
+        [Fact]
+        public void DatevStammdatenSpeichernLadenUndFeldlaengenPruefen()
+        {
+            var stamm = new TorderelStammdaten(TorderelSchema.StammDebKred);
+            stamm.Kennzeichen = 1234;
+            stamm.Wert = "Kunde Muster";
+            Assert.Contains("max. 3", TorderelStammdaten.FelderLängenPrüfen(stamm));
+            stamm.Kennzeichen = 123;
+            Assert.Equal("", TorderelStammdaten.FelderLängenPrüfen(stamm));
+            stamm.Save();
+
+            var geladen = new TorderelStammdaten(stamm.ID);
+            Assert.Same(TorderelSchema.StammDebKred, geladen.Typ);
+            Assert.Equal(123L, geladen.Kennzeichen);
+            Assert.Equal("Kunde Muster", geladen.Wert);
+        }
+
+        private BuchungPeriode Periode()
+        {
+            if (Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM buchungsperiode")) == 0)
+                return new BuchungPeriode(u, 2026, 1, 1);
+            return new BuchungPeriode(u, BPStatus.Aktuell);
+        }
+    }
+}
