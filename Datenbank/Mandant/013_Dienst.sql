@@ -32,6 +32,7 @@ CREATE TABLE IF NOT EXISTS `zephireinrichtung` (
   `aFernsteuerungsExecutable` VARCHAR(1024),
   `AlternativSprachID` INT,
   `aTobitServer` VARCHAR(255),
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
   PRIMARY KEY (`ZephirEinrichtungID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 INSERT IGNORE INTO `zephireinrichtung` (`ZephirEinrichtungID`) VALUES (1);
