@@ -142,5 +142,34 @@ namespace Tests.Steuerelemente
             Assert.NotEqual(0, geöffnet);
             Assert.Empty(fehlend);
         }
+        [Fact]
+        public void DokumentenordnerLegtUnterordnerAufDerPlatteUndUnterDerWurzelAn()
+        {
+            string basis = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "dokordner_" + Guid.NewGuid().ToString("N"));
+            System.IO.Directory.CreateDirectory(System.IO.Path.Combine(basis, "Angebote"));
+            try
+            {
+                using (var träger = new Form())
+                using (var tv = new WindowsControlLibrary.SpecialControls.Dokumentenverwaltung.DirectoryTreeView())
+                {
+                    träger.Controls.Add(tv);
+                    tv.GesetztesVerzeichnis = basis;
+                    tv.GesetzterWurzelName = "Belege";
+                    tv.GetDirs(false);
+                    Assert.Equal("Belege", tv.Nodes[0].Text);
+
+                    // ohne Auswahl kommt ein neuer Unterordner unter die Wurzel
+                    tv.SelectedNode = null;
+                    tv.AddDirectory2(basis, System.IO.Path.Combine(basis, "Rechnungen"), true);
+                    Assert.True(System.IO.Directory.Exists(System.IO.Path.Combine(basis, "Rechnungen")));
+                    Assert.Contains("Rechnungen", System.Linq.Enumerable.Select(System.Linq.Enumerable.Cast<TreeNode>(tv.Nodes[0].Nodes), n => n.Text));
+                    Assert.Equal("Rechnungen", tv.SelectedNode.Text);
+                }
+            }
+            finally
+            {
+                System.IO.Directory.Delete(basis, true);
+            }
+        }
     }
 }

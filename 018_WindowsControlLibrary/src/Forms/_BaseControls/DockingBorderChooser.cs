@@ -38,7 +38,7 @@ public class DockingBorderChooser : UserControl
 		// Without a current user, as in the designer, no default edge or size is applied.
 		if (User.Current == null) return;
 
-		this.SelectedBorder = DockingBorder.Unten;
+		this.SelectedBorder = DockingBorder.Bottom;
 		// The starting edge is recorded so setting it does not count as a change.
 		this._previous = this.SelectedBorder;
 		this.Size = new Size(197, 122);
@@ -67,10 +67,10 @@ public class DockingBorderChooser : UserControl
 	/// </summary>
 	private DockingBorder GetDockingBorder()
 	{
-		if (radioBorderRechts.Checked) return DockingBorder.Rechts;
-		if (radioBorderLinks.Checked) return DockingBorder.Links;
-		if (radioBorderOben.Checked) return DockingBorder.Oben;
-		return DockingBorder.Unten;
+		if (radioBorderRechts.Checked) return DockingBorder.Right;
+		if (radioBorderLinks.Checked) return DockingBorder.Left;
+		if (radioBorderOben.Checked) return DockingBorder.Top;
+		return DockingBorder.Bottom;
 	}
 
 	private void SetDockingBorder(DockingBorder Grenze)
@@ -79,26 +79,26 @@ public class DockingBorderChooser : UserControl
 
 		switch (Grenze)
 		{
-			case DockingBorder.Links:
+			case DockingBorder.Left:
 				radioBorderLinks.Checked = true;
-				current = DockingBorder.Links;
+				current = DockingBorder.Left;
 				break;
 
-			case DockingBorder.Rechts:
+			case DockingBorder.Right:
 				radioBorderRechts.Checked = true;
-				current = DockingBorder.Rechts;
+				current = DockingBorder.Right;
 				break;
 
-			case DockingBorder.Oben:
+			case DockingBorder.Top:
 				radioBorderOben.Checked = true;
-				current = DockingBorder.Oben;
+				current = DockingBorder.Top;
 				break;
 
-			case DockingBorder.Unten:
+			case DockingBorder.Bottom:
 			// Unknown values fall back to the bottom edge.
 			default:
 				radioBorderUnten.Checked = true;
-				current = DockingBorder.Unten;
+				current = DockingBorder.Bottom;
 				break;
 		}
 
@@ -117,10 +117,10 @@ public class DockingBorderChooser : UserControl
 		// CheckedChanged too.
 		if (sender is RadioButton rb && rb.Checked)
 		{
-			if (rb == radioBorderRechts) SetDockingBorder(DockingBorder.Rechts);
-			if (rb == radioBorderLinks) SetDockingBorder(DockingBorder.Links);
-			if (rb == radioBorderOben) SetDockingBorder(DockingBorder.Oben);
-			if (rb == radioBorderUnten) SetDockingBorder(DockingBorder.Unten);
+			if (rb == radioBorderRechts) SetDockingBorder(DockingBorder.Right);
+			if (rb == radioBorderLinks) SetDockingBorder(DockingBorder.Left);
+			if (rb == radioBorderOben) SetDockingBorder(DockingBorder.Top);
+			if (rb == radioBorderUnten) SetDockingBorder(DockingBorder.Bottom);
 		}
 	}
 

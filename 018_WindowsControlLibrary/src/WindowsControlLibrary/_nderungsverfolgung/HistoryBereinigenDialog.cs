@@ -51,7 +51,7 @@ namespace WindowsControlLibrary.Änderungsverfolgung
 			}
 			// Checked before anything is set up, so the admin role check comes before any date is
 			// read from the server.
-			User.Current.RollePermissionEx(Rolle.System_Admin, RolleAccess.Admin);
+			User.Current.RollePermissionEx(Rolle.System_Admin, RolleAccess.Full);
 			// Uses the database server's clock, not the local one, so nothing from the last month
 			// can be picked: with a server date of 15 March the latest choice is 15 February and
 			// the default is 15 March of the year before.
@@ -77,7 +77,7 @@ namespace WindowsControlLibrary.Änderungsverfolgung
 			{
 				return;
 			}
-			User.Current.RollePermissionEx(Rolle.System_Admin, RolleAccess.Admin);
+			User.Current.RollePermissionEx(Rolle.System_Admin, RolleAccess.Full);
 			// Without Sicherheit no upper bound is set, and the one-month notice label is hidden
 			// while the dialog is made shorter.
 			if (Sicherheit)

@@ -1124,7 +1124,7 @@ namespace WindowsControlLibrary.Misc
 
         private const int EM_SETCUEBANNER = 5377;
 
-        public static void SetPlaceholder(this TextBox TB, string PlatzhalterText, bool ZeigenWennFokus)
+        public static void SetPlaceholder(this TextBox TB, string PlatzhalterText, bool ZeigenWennFokus = false)
         {
             // Before the handle exists, the call does nothing and the cue text is lost. A WParam
             // of 1 keeps the text visible while the box has focus.
