@@ -7,6 +7,8 @@ namespace DatabaseLibrary
     {
         None = 0,
         Measure = 1,
+        // Paketstände, die die Paketverwaltung (024 PaketManager) selbst pflegt
+        Intern = 2,
         Performance = 4,
         Diagnose = 5,
         Admin = 6,

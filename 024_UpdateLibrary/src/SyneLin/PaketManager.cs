@@ -580,11 +580,11 @@ namespace SyneLin
                                             dmServices.Download(ProgressDialog, dmServices.AusgewähltePaket, Z.Key);
                                             foreach (var Z2 in Z)
                                             {
-                                                Z2.SetzeModifiziert();
+                                                Z2.SetModified();
                                                 Z2.Version = dmServices.AusgewähltePaket.Version;
                                                 if (Z2 != NeuerZephirService)
                                                 {
-                                                    Z2.SpeichereDatensatz();
+                                                    Z2.Save();
                                                 }
                                                 VerweisManager.SendeNachricht($"Service '{Z2.AnzeigeName}' von Mandant '{me.Bezeichnung}' gestempelt auf {dmServices.AusgewähltePaket.Version.Format(true)}.");
                                             }                                        
