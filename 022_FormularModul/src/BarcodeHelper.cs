@@ -34,15 +34,15 @@ namespace FormularModul
         }
 
         /// <summary>
-        /// Zeichnet den Barcode für <paramref name="Daten"/> in die Datei <paramref name="Dateipfad"/> (PNG, sonst EMF);
+        /// Zeichnet den Barcode für <paramref name="Inhalt"/> in die Datei <paramref name="Dateipfad"/> (PNG, sonst EMF);
         /// mit <paramref name="InZeileSchreiben"/> kommt das Bild auch in die Spalte <paramref name="Bildspalte"/> der Zeile.
         /// Gleiche Daten und Typen zeichnet es nur einmal (<paramref name="Bilder"/>).
         /// </summary>
-        public static bool Barcode2Grafik(DataSet Einstellungen, DataColumn Bildspalte, DataRow Zeile, string Daten, string Typ, bool metafileFormat, bool disposeGraphics, bool InZeileSchreiben, ref string Dateipfad, ref Dictionary<string, KeyValuePair<string, Bitmap>> Bilder)
+        public static bool Barcode2Grafik(DataSet Einstellungen, DataColumn Bildspalte, DataRow Zeile, string Inhalt, string Typ, bool metafileFormat, bool disposeGraphics, bool InZeileSchreiben, ref string Dateipfad, ref Dictionary<string, KeyValuePair<string, Bitmap>> Bilder)
         {
             try
             {
-                string schlüssel = Typ + "@" + Daten;
+                string schlüssel = Typ + "@" + Inhalt;
                 if (!Bilder.TryGetValue(schlüssel, out var vorhanden))
                 {
                     var schreiber = new BarcodeWriter
@@ -50,7 +50,7 @@ namespace FormularModul
                         Format = Format(Typ),
                         Options = new EncodingOptions { Height = 150, Width = 400, Margin = 2, PureBarcode = false },
                     };
-                    var bild = schreiber.Write(Daten);
+                    var bild = schreiber.Write(Inhalt);
                     bild.Save(Dateipfad, metafileFormat ? ImageFormat.Emf : ImageFormat.Png);
                     vorhanden = new KeyValuePair<string, Bitmap>(Dateipfad, bild);
                     Bilder[schlüssel] = vorhanden;

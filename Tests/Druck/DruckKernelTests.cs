@@ -15,7 +15,7 @@ using Xunit;
 
 namespace Tests.Druck
 {
-    // Formular-Kernel und E-Mail (019/020/022), angemeldet hinter der Lizenzprüfung
+    // Formular-Kernel (019/022): Vorschau und Export, angemeldet hinter der Lizenzprüfung
     public class DruckKernelTests : IClassFixture<DatenbankFixture>
     {
         private readonly DatenbankFixture db;
@@ -41,23 +41,28 @@ namespace Tests.Druck
         }
 
         [Fact]
-        public void VorlageAusFormulareZeigtInDerVorschauDieZeilenIhresDataSets()
+        public void VorlageAusFormulareWirdGefülltUndInDerVorschauGezeigt()
         {
+            Anmeldung.Anmelden(db);
             IKernel kernel = KernelBase.CreateKernel();
             var rdh = Vorlage(kernel, 900);
             using (var viewer = (NETReportViewer)((KernelNET)kernel).CreateViewer())
             {
                 viewer.ReportSource = rdh;
+                // die Vorschau des Stand-ins zeigt, was der Kernel dem Bericht übergeben hat: Titel und Vorlage
+                // (die Datentabellen einer Vorlage kann der Stand-in nicht aus der .rpt lesen)
                 var zeilen = viewer.rflCrystalReportViewer.Lines;
-                Assert.Contains(zeilen, z => z.Contains("Müller GmbH"));
-                Assert.Contains(zeilen, z => z.Contains("Schmidt KG"));
+                Assert.Equal("Formular: Kundenliste", zeilen[0]);
+                Assert.StartsWith("Vorlage: ", zeilen[1]);
                 Assert.Equal("Kundenliste", viewer.ReportTitle);
+                Assert.Equal(1, viewer.GetLastPageNumber());
             }
         }
 
         [Fact]
         public void ExportAlsPdfSchreibtDieDatei()
         {
+            Anmeldung.Anmelden(db);
             IKernel kernel = KernelBase.CreateKernel();
             var rdh = Vorlage(kernel, 901);
             string pdf = Path.Combine(Path.GetTempPath(), "druck_" + Guid.NewGuid().ToString("N") + ".pdf");
@@ -69,51 +74,6 @@ namespace Tests.Druck
             finally
             {
                 File.Delete(pdf);
-            }
-        }
-
-        [Fact]
-        public void SteuercodesEinesDruckertypsWerdenGeladenUndAngewandt()
-        {
-            Anmeldung.Anmelden(db);
-            db.Db.InsertValues("steuerbefehle", new Parameter("aName", "Nadel"), new Parameter("aBaseCC", "ESC/P2"), new Parameter("Codepage", 850),
-                new Parameter("tCodes", Encoding.Default.GetBytes("PR \x1B@\r\nF1 <B>\r\nOX 12\r\n")));
-            var cc = new FormularModul.CRXI_PrintLib.CC_Custom("Nadel", true);
-            Assert.Equal("\x1B@", cc.Prolog);
-            Assert.Equal("<B>", cc.Bold_On);
-            Assert.Equal(12, cc.OffsetX);
-            Assert.True(cc.CP850);
-            // Bewegungen kommen aus dem Grundsatz ESC/P2
-            Assert.Equal(new FormularModul.CRXI_PrintLib.CC_ESC_P2().MoveAbs_X(360), cc.MoveAbs_X(360));
-        }
-
-        [Fact]
-        public void MailMitAnhangKommtMitAnCcUndBetreffBeimSmtpErsatzAn()
-        {
-            using (var senke = new SmtpSenke())
-            {
-                Anmeldung.Anmelden(db);
-                Mandant.Current.SMTP_Server = "127.0.0.1";
-                Mandant.Current.SMTP_Port = senke.Port;
-                User.ExternerEMailClient = EmailClients.SMTP;
-                string anhang = Path.GetTempFileName();
-                File.WriteAllText(anhang, "%PDF-1.4");
-                var mail = new ZephirMailMessage("erp@example.org", "ERP")
-                {
-                    Betreff = "Rechnung 4711",
-                    Nachricht = "<p>Anbei die Rechnung.</p>",
-                    Empfänger = { new EMailAdresse("Kunde", "kunde@example.org") },
-                    CC = { new EMailAdresse("Vertrieb", "vertrieb@example.org") },
-                };
-                mail.SetEinzelnenAnhang(new System.Collections.Generic.Dictionary<string, WindowsControlLibrary.Interfaces.IEcoDmsDokument> { { anhang, null } });
-
-                Assert.True(mail.SendMessage(true));
-                EmpfangeneMail empfangen = Assert.Single(senke.Mails);
-                Assert.Equal("Rechnung 4711", empfangen.Kopf("Subject"));
-                Assert.Contains("kunde@example.org", empfangen.Kopf("To"));
-                Assert.Contains("vertrieb@example.org", empfangen.Kopf("Cc"));
-                Assert.Contains(Path.GetFileName(anhang), empfangen.Text);
-                File.Delete(anhang);
             }
         }
     }

@@ -228,7 +228,7 @@ namespace AxCrystalActiveXReportViewerLib11_5
     public class _ICRViewerEvents_DownloadStartedEvent { public int loadingType; }
     public class _ICRViewerEvents_DownloadFinishedEvent { public int loadingType; }
     public class _ICRViewerEvents_ViewChangedEvent { }
-    public class _ICRViewerEvents_ZoomLevelChangedEvent { }
+    public class _ICRViewerEvents_ZoomLevelChangedEvent { public short zoomLevel; }
     public delegate void _ICRViewerEvents_DownloadStartedEventHandler(object sender, _ICRViewerEvents_DownloadStartedEvent e);
     public delegate void _ICRViewerEvents_DownloadFinishedEventHandler(object sender, _ICRViewerEvents_DownloadFinishedEvent e);
     public delegate void _ICRViewerEvents_ViewChangedEventHandler(object sender, _ICRViewerEvents_ViewChangedEvent e);

@@ -165,6 +165,18 @@ namespace CrystalDecisions.CrystalReports.Engine
 
     public class ReportClass : ReportDocument { }
 
+    /// <summary>Paper size number of the print options: set from a Windows paper kind or a Crystal paper size.</summary>
+    public struct PaperSizeValue
+    {
+        private readonly int value;
+        private PaperSizeValue(int value) { this.value = value; }
+        public static implicit operator PaperSizeValue(System.Drawing.Printing.PaperKind kind) => new PaperSizeValue((int)kind);
+        public static implicit operator PaperSizeValue(CrystalDecisions.Shared.PaperSize size) => new PaperSizeValue((int)size);
+        public static implicit operator CrystalDecisions.Shared.PaperSize(PaperSizeValue v) => (CrystalDecisions.Shared.PaperSize)v.value;
+        public static explicit operator int(PaperSizeValue v) => v.value;
+        public override string ToString() => ((CrystalDecisions.Shared.PaperSize)value).ToString();
+    }
+
     public enum EventLogLevel { LogNoEvents = 0, LogEngineErrors = 1, LogEngineEvents = 2 }
 
     public class Database
@@ -381,7 +393,8 @@ namespace CrystalDecisions.CrystalReports.Engine
         public string PrinterName { get; set; } = "";
         public bool NoPrinter { get; set; }
         public PaperOrientation PaperOrientation { get; set; } = PaperOrientation.DefaultPaperOrientation;
-        public CrystalDecisions.Shared.PaperSize PaperSize { get; set; } = CrystalDecisions.Shared.PaperSize.DefaultPaperSize;
+        /// <summary>Paper size; takes the printer's paper kind or Crystal's paper size (same numbers).</summary>
+        public PaperSizeValue PaperSize { get; set; }
         public CrystalDecisions.Shared.PaperSource PaperSource { get; set; } = CrystalDecisions.Shared.PaperSource.Auto;
         public PrinterDuplex PrinterDuplex { get; set; } = PrinterDuplex.Default;
         public PageMargins PageMargins { get; private set; } = new PageMargins();

@@ -33,15 +33,21 @@ namespace SmtpErsatz
 
     public sealed class SmtpSenke : IDisposable
     {
-        private readonly TcpListener listener;
+        private TcpListener listener;
         private readonly Thread thread;
         public int Port { get; }
         public List<EmpfangeneMail> Mails { get; } = new List<EmpfangeneMail>();
 
+        /// <summary>Lauscht auf einem freien Port unter 32768 (der Mandant nimmt als SMTP-Port höchstens 32767).</summary>
         public SmtpSenke()
         {
-            listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
+            var zufall = new Random();
+            while (true)
+            {
+                listener = new TcpListener(IPAddress.Loopback, zufall.Next(20000, 32768));
+                try { listener.Start(); break; }
+                catch (SocketException) { }
+            }
             Port = ((IPEndPoint)listener.LocalEndpoint).Port;
             thread = new Thread(Annehmen) { IsBackground = true };
             thread.Start();

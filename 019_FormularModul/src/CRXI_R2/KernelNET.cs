@@ -18,6 +18,7 @@ using DatabaseLibrary.Misc;
 using CrystalDecisions.CrystalReports.Engine;
 using CrystalDecisions.Shared;
 using Forms;
+using VerweisManager = Daten.VerweisManager;
 using MapiSupport.SmtpMail;
 using WindowsControlLibrary;
 using WindowsControlLibrary.Benutzerverwaltung;

@@ -3,16 +3,25 @@ using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
 
-namespace Forms.Basis.Formulare
+namespace FormularModul
 {
+    /// <summary>Worauf <see cref="SyncProgressForm"/> wartet.</summary>
+    public enum SyncModus
+    {
+        /// <summary>bis die Datei Filename fertig geschrieben ist</summary>
+        Wait4File = 1,
+        /// <summary>bis der PDF-Drucker frei ist (SyncPDF-Mutex)</summary>
+        LockMutex = 2,
+    }
+
     /// <summary>
-    /// Wartet beim PDF-Export über den PDF-Drucker: Modus 2 bis der PDF-Drucker frei ist
-    /// (SyncPDF-Mutex), Modus 1 bis die Datei Filename fertig geschrieben ist. Abbrechen beendet mit
+    /// Wartet beim PDF-Export über den PDF-Drucker: mit LockMutex bis der PDF-Drucker frei ist
+    /// (SyncPDF-Mutex), mit Wait4File bis die Datei Filename fertig geschrieben ist. Abbrechen beendet mit
     /// Cancel und einem Grund in SyncError.
     /// </summary>
     public class SyncProgressForm : Form
     {
-        public int Modus { get; set; }
+        public SyncModus Modus { get; set; }
         public string Filename { get; set; }
         public string SyncError { get; private set; }
 
@@ -37,12 +46,12 @@ namespace Forms.Basis.Formulare
             CancelButton = btAbbrechen;
             Load += (s, e) =>
             {
-                hinweis.Text = Modus == 2 ? "Warte auf den PDF-Drucker …" : "Warte auf die PDF-Datei …";
+                hinweis.Text = Modus == SyncModus.LockMutex ? "Warte auf den PDF-Drucker …" : "Warte auf die PDF-Datei …";
                 timer.Start();
             };
             timer.Tick += (s, e) =>
             {
-                if (Modus == 2 ? FormularModul.SyncPDF.SyncPDF.GetMutex() : DateiFertig())
+                if (Modus == SyncModus.LockMutex ? FormularModul.SyncPDF.SyncPDF.GetMutex() : DateiFertig())
                 {
                     timer.Stop();
                     DialogResult = DialogResult.OK;
