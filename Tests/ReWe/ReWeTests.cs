@@ -124,6 +124,23 @@ namespace Tests.ReWe
         }
 
         [Fact]
+        public void GesperrtePeriodeNurOhneEndgueltigenJahresabschlussEntsperrt()
+        {
+            // zwei abgeschlossene Monate des Vorjahres: einer ohne, einer mit endgültigem Jahresabschluss
+            int offen = m.Prüfung.InsertValues_ID("buchungsperiode", new Parameter("JahrID", 1), new Parameter("Nummer", 1), new Parameter("Jahr", 2025),
+                new Parameter("Monat", 11), new Parameter("Quartal", 4), new Parameter("bGesperrt", true), new Parameter("eJahresabschluss", 0));
+            int endgültig = m.Prüfung.InsertValues_ID("buchungsperiode", new Parameter("JahrID", 1), new Parameter("Nummer", 1), new Parameter("Jahr", 2025),
+                new Parameter("Monat", 12), new Parameter("Quartal", 4), new Parameter("bGesperrt", true), new Parameter("eJahresabschluss", 2));
+
+            new BuchungPeriode(u, offen).PeriodeEntsperren();
+            new BuchungPeriode(u, endgültig).PeriodeEntsperren();
+
+            Assert.False(new BuchungPeriode(u, offen).Gesperrt);
+            Assert.Equal(BuchungsArt.keineBuchung, new BuchungPeriode(u, endgültig).BuchungsArt);
+            Assert.True(new BuchungPeriode(u, endgültig).Gesperrt);
+        }
+
+        [Fact]
         public void KostenstelleAnlegenSpeichernUndLaden()
         {
             var kst = new Kostenstelle(u, KstKtrTyp.Kostenstelle);
@@ -159,7 +176,7 @@ namespace Tests.ReWe
 
         private BuchungPeriode Periode()
         {
-            if (Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM buchungsperiode")) == 0)
+            if (Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM buchungsperiode WHERE eStatus=?", new Parameter("s", BPStatus.Aktuell.ID))) == 0)
                 return new BuchungPeriode(u, 2026, 1, 1);
             return new BuchungPeriode(u, BPStatus.Aktuell);
         }
