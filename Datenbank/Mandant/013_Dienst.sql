@@ -42,3 +42,18 @@ CREATE TABLE IF NOT EXISTS `wawieinrichtung` (
   `bAutomaticImport` TINYINT(1) NOT NULL DEFAULT 0,
   PRIMARY KEY (`WaWiEinrichtungID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `messagelog` (
+  `MessageLogID` INT NOT NULL AUTO_INCREMENT,
+  `eZephirAnwendung` INT,
+  `eMessageType` INT,
+  `eMessageOptions` INT,
+  `aDisplayMessage` TEXT,
+  `aDisplayCaption` VARCHAR(255),
+  `aLogMessage` MEDIUMTEXT,
+  `aLogException` MEDIUMTEXT,
+  `UserID` INT,
+  `dtLogzeit` DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
+  PRIMARY KEY (`MessageLogID`),
+  KEY (`dtLogzeit`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
