@@ -1,6 +1,6 @@
 #!/usr/bin/env python3
 # Erzeugt .resx-Dateien mit leeren Platzhalterbildern (transparentes 16x16-PNG) und -symbolen (16x16-ICO)
-# fuer jede Klasse in 018/021, die ueber ComponentResourceManager/ResourceManager(typeof(X)) Bilder oder Symbole
+# fuer jede Klasse im Build, die ueber ComponentResourceManager/ResourceManager(typeof(X)) Bilder oder Symbole
 # liest, sowie Forms/Properties/Resources.resx. Texte (GetString) bekommen keinen Eintrag (sie liefern null).
 # Schreibt die EmbeddedResource-Liste (mit LogicalName <Namespace>.<Klasse>.resources) nach Programm/Ressourcen.props.
 import base64, os, re, struct, zlib, glob, sys
@@ -41,7 +41,10 @@ def resx(pfad, eintraege):
 
 aufruf = re.compile(r'\(\s*\(?\s*(?:System\.Drawing\.|System\.Windows\.Forms\.)?(Image|Icon|Bitmap|ImageListStreamer)\s*\)\s*\(?\s*(\w+)\.GetObject\(\s*"([^"]+)"')
 items = []
-for datei in sorted(glob.glob(os.path.join(root, '01[8]_*/src/**/*.cs'), recursive=True) + glob.glob(os.path.join(root, '021_*/src/**/*.cs'), recursive=True)):
+ausgeschlossen = {l.split('#')[0].strip() for l in open(os.path.join(root, 'Programm', 'Ausgeschlossen.txt'), encoding='utf-8')}
+for datei in sorted(glob.glob(os.path.join(root, '0*/src/**/*.cs'), recursive=True)):
+    if os.path.relpath(datei, root) in ausgeschlossen:
+        continue
     s = open(datei, encoding='utf-8-sig', errors='replace').read()
     m = re.search(r'(?:ResourceManager\s*|ResourceManager\s+\w+\s*=\s*new\s*)\(\s*typeof\s*\(\s*([\w.]+)\s*\)', s)
     if not m:

@@ -7,7 +7,8 @@ bash scripts/db-start.sh
 dotnet build Tests/Tests.csproj -v q -clp:NoSummary -nologo
 RUNNER=$(ls -d "${NUGET_PACKAGES:-$HOME/.nuget/packages}"/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
 set +e
-mono "$RUNNER" Tests/bin/Debug/net48/Tests.dll -noappdomain -parallel none | tee /tmp/xunit-out.txt
+X=""; [ -z "$DISPLAY" ] && command -v xvfb-run >/dev/null && X="xvfb-run -a"
+$X mono "$RUNNER" Tests/bin/Debug/net48/Tests.dll -noappdomain -parallel none | tee /tmp/xunit-out.txt
 rc=${PIPESTATUS[0]}
 set -e
 line=$(grep -E 'Total: [0-9]+' /tmp/xunit-out.txt | tail -1)
