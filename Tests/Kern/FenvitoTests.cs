@@ -39,7 +39,11 @@ namespace Tests.Fenvito
             Prüfung = new DbConnection(new DbConnectionRaw(Name, "127.0.0.1", 3306, Name, prüfPasswort));
         }
 
-        public User Anmelden() => new User(new LogonData(DB_INTERFACE.MySql, "127.0.0.1", Name, 3306, "admin", Passwort));
+        public User Anmelden()
+        {
+            try { User.Current?.LogoutEx(false); } catch { } // ein Anwender, den ein früherer Test angemeldet ließ
+            return new User(new LogonData(DB_INTERFACE.MySql, "127.0.0.1", Name, 3306, "admin", Passwort));
+        }
 
         public static string Mysql(string sql)
         {

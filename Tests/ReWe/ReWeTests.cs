@@ -47,7 +47,11 @@ namespace Tests.ReWe
             Prüfung.nonquery("INSERT INTO geschaeftsjahr (JahrID, aBezeichnung, dateBeginn, dateEnde, eJahrTyp) VALUES (1, '2026', '2026-01-01', '2026-12-31', 1)");
         }
 
-        public User Anmelden() => new User(new LogonData(DB_INTERFACE.MySql, "127.0.0.1", Name, 3306, "admin", Passwort));
+        public User Anmelden()
+        {
+            try { User.Current?.LogoutEx(false); } catch { } // ein Anwender, den ein früherer Test angemeldet ließ
+            return new User(new LogonData(DB_INTERFACE.MySql, "127.0.0.1", Name, 3306, "admin", Passwort));
+        }
 
         public static string Mysql(string sql)
         {

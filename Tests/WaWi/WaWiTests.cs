@@ -35,7 +35,11 @@ namespace Tests.WaWi
                   $"GRANT ALL PRIVILEGES ON *.* TO '{kontoName}'@'%' WITH GRANT OPTION;");
         }
 
-        public User Anmelden() => new User(new LogonData(DB_INTERFACE.MySql, "127.0.0.1", Name, 3306, "admin", passwort));
+        public User Anmelden()
+        {
+            try { User.Current?.LogoutEx(false); } catch { } // ein Anwender, den ein früherer Test angemeldet ließ
+            return new User(new LogonData(DB_INTERFACE.MySql, "127.0.0.1", Name, 3306, "admin", passwort));
+        }
 
         public void Sql(string sql) => Mysql($"USE `{Name}`;\n{sql}");
 
