@@ -92,6 +92,7 @@ namespace Tests.Start
         {
             MainHelper.SetzeAnwendung();
             var mandant = new MandantenEintrag("127.0.0.1", 3306, DB_INTERFACE.MySql, m.Name, m.Name, null, null, false, "");
+            try { User.Current?.LogoutEx(false); } catch { } // ein Anwender, den ein früherer Test angemeldet ließ
             User admin = MainHelper.Anmelden(mandant, "admin", m.Passwort);
             try
             {

@@ -135,6 +135,7 @@ namespace Tests.Update
             string db = LegeMandantAn(lauf + "_neu", new Version(1, 0, 0));
 
             Assert.Equal("1", Mysql($"SELECT COUNT(*) FROM mandanten WHERE aDbName='{db}' AND aZephirVersion LIKE '1.0.0%'", "mandanten"));
+            try { User.Current?.LogoutEx(false); } catch { } // ein Anwender, den ein früherer Test angemeldet ließ
             var admin = new User(new LogonData(DB_INTERFACE.MySql, "127.0.0.1", db, 3306, "admin", "Start1"));
             try
             {

@@ -176,10 +176,14 @@ namespace DatabaseLibrary
             {
                 // Nach Close öffnet die nächste Anweisung die Verbindung wieder (die Mandantenverwaltung prüft mit
                 // VerifiziereDatenbank, das schließt, und fragt danach über dieselbe Verbindung weiter ab).
-                if (verbindung.State == System.Data.ConnectionState.Closed)
-                    verbindung.Open();
-                using (var cmd = Befehl(Sql, Parameter))
-                    return Aktion(cmd);
+                // eine Verbindung nimmt nur eine Anweisung zur Zeit an: Threads, die sie teilen, warten hier
+                lock (verbindung)
+                {
+                    if (verbindung.State == System.Data.ConnectionState.Closed)
+                        verbindung.Open();
+                    using (var cmd = Befehl(Sql, Parameter))
+                        return Aktion(cmd);
+                }
             }
             catch (MySqlException ex)
             {
