@@ -4,6 +4,7 @@ using Daten;
 using Logik;
 using Tools;
 using Xunit;
+using VerweisManager = Daten.VerweisManager;
 
 namespace Tests.Kern
 {
