@@ -9,6 +9,7 @@ using Fenvito.Dal.Schema;
 using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.LaufendeNummern;
+using WindowsControlLibrary.Misc;
 using WindowsControlLibrary.Währungen;
 using Xunit;
 
@@ -187,6 +188,34 @@ namespace Tests.Fenvito
                 Assert.Equal("Norwegische Krone", gelesen.Bezeichnung);
                 Assert.Equal("NOK", gelesen.Kurzbez);
                 Assert.True(Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM history WHERE DatensatzID=?", new Parameter("id", w.ID))) >= 1);
+            }
+            finally
+            {
+                admin.LogoutEx(true);
+            }
+        }
+
+        [Fact]
+        public void ArtikelbildErsetztDasStandardbildUndLegtEinNeuesAlsStandardAn()
+        {
+            m.Prüfung.nonquery("CREATE TABLE IF NOT EXISTS basisartikel_bilder (BasisArtikelBildID INT AUTO_INCREMENT PRIMARY KEY," +
+                " BasisArtikelID INT, aName VARCHAR(100), aTyp VARCHAR(20), bStandard INT, RahmenID INT NULL, Position INT DEFAULT 0, BLOBBILD LONGBLOB)");
+            int alt = m.Prüfung.InsertValues_ID("basisartikel_bilder", new Parameter("BasisArtikelID", 7), new Parameter("bStandard", 1),
+                new Parameter("Position", 2), new Parameter("BLOBBILD", new byte[] { 1 }));
+            User admin = m.Anmelden();
+            try
+            {
+                var bild = new BasisartikelImage(7);
+                Assert.Equal(new byte[] { 1 }, bild.ImageData);
+                bild.ImageData = new byte[] { 9, 9 };
+                bild.Save();
+                Assert.Equal(1L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM basisartikel_bilder WHERE BasisArtikelID=7")));
+                Assert.Equal(new byte[] { 9, 9 }, m.Prüfung.ReadBlob("basisartikel_bilder", "BLOBBILD", "BasisArtikelBildID", alt));
+
+                var neu = new BasisartikelImage(8) { ImageData = new byte[] { 3 } };
+                neu.Save();
+                Assert.Equal(5, Convert.ToInt32(m.Prüfung.getScalar("SELECT bStandard FROM basisartikel_bilder WHERE BasisArtikelID=8")));
+                Assert.Equal(new byte[] { 3 }, new BasisartikelImage(8).ImageData);
             }
             finally
             {
