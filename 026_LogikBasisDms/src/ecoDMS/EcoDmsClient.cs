@@ -454,7 +454,7 @@ namespace Logik.Basis.Dms.ecoDMS
                 //prüfe, ob Mandantenordner mit der ID aus der Datenbank auch noch in der DMS-Ordnerliste enthalten ist.
                 EcoDmsFolder mandantOrdner = null;
                 var existiertMandantenordner = false;
-                var mandantEintrag = new SyneLin.MandantEntry(DbConnection.Current, false);
+                var mandantEintrag = new SyneLin.MandantenEintrag(DbConnection.Current, false);
                 // With no stored client-folder key, the folder is searched by database name or
                 // description against its key or name. The result's ID is stored in the
                 // configuration. SingleOrDefault throws if more than one folder matches.
