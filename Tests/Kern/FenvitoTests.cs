@@ -17,7 +17,7 @@ namespace Tests.Fenvito
 {
     // Eigener Mandant je Testlauf (Datenbank/Mandant/*.sql) mit dem Datenbankkonto des Anwenders "admin",
     // wie User es anmeldet (CryptoClass-Name und -Kennwort); danach Datenbank und Konten gelöscht.
-    public sealed class MandantFixture : IDisposable
+    public class MandantFixture : IDisposable
     {
         public readonly string Name = "test_fen_" + Guid.NewGuid().ToString("N").Substring(0, 10);
         public readonly string Passwort = Guid.NewGuid().ToString("N").Substring(0, 12);

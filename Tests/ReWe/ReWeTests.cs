@@ -1,7 +1,4 @@
 using System;
-using System.Diagnostics;
-using System.IO;
-using CallaTia.Basis;
 using DatabaseLibrary;
 using FiBuModul.Base;
 using FiBuModul.Buchungsperiode;
@@ -13,31 +10,11 @@ using Xunit;
 
 namespace Tests.ReWe
 {
-    // Eigener Mandant je Testlauf (Datenbank/Mandant/*.sql) mit dem Datenbankkonto des Anwenders "admin",
-    // wie User es anmeldet (CryptoClass-Name und -Kennwort); danach Datenbank und Konten gelöscht.
-    public sealed class ReWeMandant : IDisposable
+    // Der Mandant von Tests.Fenvito.MandantFixture mit den FiBu-Stammdaten nach der Einrichtung.
+    public sealed class ReWeMandant : Tests.Fenvito.MandantFixture
     {
-        public readonly string Name = "test_rewe_" + Guid.NewGuid().ToString("N").Substring(0, 10);
-        public readonly string Passwort = Guid.NewGuid().ToString("N").Substring(0, 12);
-        private readonly string prüfPasswort = Guid.NewGuid().ToString("N");
-        public readonly DbConnection Prüfung;
-
         public ReWeMandant()
         {
-            string wurzel = Path.GetDirectoryName(typeof(ReWeMandant).Assembly.Location);
-            while (!Directory.Exists(Path.Combine(wurzel, "Datenbank", "Mandant"))) wurzel = Path.GetDirectoryName(wurzel);
-            string schema = "";
-            foreach (var f in Directory.GetFiles(Path.Combine(wurzel, "Datenbank", "Mandant"), "*.sql"))
-                schema += File.ReadAllText(f) + "\n";
-            User.GetCryptedUser(Name, "admin", Passwort, out _, out string kontoName, out string kontoPasswort);
-            Mysql($"CREATE DATABASE `{Name}` CHARACTER SET utf8mb4; USE `{Name}`;\n{schema}\n" +
-                  $"UPDATE mandant SET aFirm1='Testmandant';\n" +
-                  $"INSERT INTO anschrift (aOrt, LandID) VALUES ('Teststadt', 1);\n" +
-                  $"INSERT INTO user (aUserName, logins, eTyp, AnschriftID) VALUES ('admin', 0, 1, LAST_INSERT_ID());\n" +
-                  $"CREATE USER '{kontoName}'@'%' IDENTIFIED BY '{kontoPasswort}';\n" +
-                  $"GRANT ALL PRIVILEGES ON *.* TO '{kontoName}'@'%' WITH GRANT OPTION;\n" +
-                  $"CREATE USER '{Name}'@'127.0.0.1' IDENTIFIED BY '{prüfPasswort}'; GRANT ALL ON `{Name}`.* TO '{Name}'@'127.0.0.1';");
-            Prüfung = new DbConnection(new DbConnectionRaw(Name, "127.0.0.1", 3306, Name, prüfPasswort));
             // FiBu-Parameter wie nach der Einrichtung: SKR 3, Sachkonten vierstellig; eine aktuelle Periode 01/2026
             Prüfung.nonquery("INSERT INTO fibuparameter (FiBuParameterID, eSKR, eKontonummern, bEingerichtet, GeschaeftsJahrID) VALUES (1, 3, 4, 1, 1)");
             // die Steuerschlüssel lesen den Ort über ort.OrtID, die dem Schema von 015 noch fehlt
@@ -45,38 +22,6 @@ namespace Tests.ReWe
                 Prüfung.nonquery("ALTER TABLE ort ADD COLUMN OrtID INT NOT NULL AUTO_INCREMENT PRIMARY KEY FIRST");
             Prüfung.nonquery("INSERT INTO steuerschluessel (Nummer, aBezeichnung, SKRNummer, bAktiv) VALUES (0, 'ohne Steuer', 3, 1)");
             Prüfung.nonquery("INSERT INTO geschaeftsjahr (JahrID, aBezeichnung, dateBeginn, dateEnde, eJahrTyp) VALUES (1, '2026', '2026-01-01', '2026-12-31', 1)");
-        }
-
-        public User Anmelden()
-        {
-            try { User.Current?.LogoutEx(false); } catch { } // ein Anwender, den ein früherer Test angemeldet ließ
-            return new User(new LogonData(DB_INTERFACE.MySql, "127.0.0.1", Name, 3306, "admin", Passwort));
-        }
-
-        public static string Mysql(string sql)
-        {
-            var psi = new ProcessStartInfo("mysql", "--protocol=socket -uroot -N")
-            { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
-            using (var p = Process.Start(psi))
-            {
-                p.StandardInput.Write(sql);
-                p.StandardInput.Close();
-                string aus = p.StandardOutput.ReadToEnd(), fehler = p.StandardError.ReadToEnd();
-                p.WaitForExit();
-                if (p.ExitCode != 0) throw new InvalidOperationException("mysql: " + fehler);
-                return aus;
-            }
-        }
-
-        public void Dispose()
-        {
-            User.Current?.LogoutEx(false);
-            Prüfung.Close();
-            // alle Konten dieses Mandanten: CryptoClass-Namen aus "<Anwender>@<Mandant>"
-            string konten = "";
-            foreach (string u in new[] { "admin" })
-                konten += $"DROP USER IF EXISTS '{CryptoClass.Crypt(u + "@" + Name)}'@'%';\n";
-            Mysql($"DROP DATABASE IF EXISTS `{Name}`; DROP USER IF EXISTS '{Name}'@'127.0.0.1';\n" + konten);
         }
     }
 
