@@ -1,9 +1,7 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text;
-using CallaTia.Basis;
 using DatabaseLibrary;
 using Disposition.Verbrauchsgesteuert;
 using WaWi.ImportExport;
@@ -12,57 +10,11 @@ using Xunit;
 
 namespace Tests.WaWi
 {
-    // Eigener Mandant je Testlauf (Datenbank/Mandant/*.sql) mit dem Datenbankkonto des Anwenders "admin", wie User es
-    // anmeldet; die Tests melden ihn an wie das Programm (new User(LogonData)) und rufen dahinter die Jobs auf.
-    public sealed class WaWiMandant : IDisposable
+    // Der Mandant von Tests.Fenvito.MandantFixture; die Tests melden "admin" an wie das Programm (new User(LogonData))
+    // und rufen dahinter die Jobs auf.
+    public sealed class WaWiMandant : Tests.Fenvito.MandantFixture
     {
-        public readonly string Name = "test_wawi_" + Guid.NewGuid().ToString("N").Substring(0, 10);
-        private readonly string passwort = Guid.NewGuid().ToString("N").Substring(0, 12);
-
-        public WaWiMandant()
-        {
-            string wurzel = Path.GetDirectoryName(typeof(WaWiMandant).Assembly.Location);
-            while (!Directory.Exists(Path.Combine(wurzel, "Datenbank", "Mandant"))) wurzel = Path.GetDirectoryName(wurzel);
-            string schema = "";
-            foreach (var f in Directory.GetFiles(Path.Combine(wurzel, "Datenbank", "Mandant"), "*.sql"))
-                schema += File.ReadAllText(f) + "\n";
-            User.GetCryptedUser(Name, "admin", passwort, out _, out string kontoName, out string kontoPasswort);
-            Mysql($"CREATE DATABASE `{Name}` CHARACTER SET utf8mb4; USE `{Name}`;\n{schema}\n" +
-                  "UPDATE mandant SET aFirm1='WaWi-Test';\n" +
-                  "INSERT INTO anschrift (aOrt, LandID) VALUES ('Teststadt', 1);\n" +
-                  "INSERT INTO user (aUserName, logins, eTyp, AnschriftID) VALUES ('admin', 0, 1, LAST_INSERT_ID());\n" +
-                  $"CREATE USER '{kontoName}'@'%' IDENTIFIED BY '{kontoPasswort}';\n" +
-                  $"GRANT ALL PRIVILEGES ON *.* TO '{kontoName}'@'%' WITH GRANT OPTION;");
-        }
-
-        public User Anmelden()
-        {
-            try { User.Current?.LogoutEx(false); } catch { } // ein Anwender, den ein früherer Test angemeldet ließ
-            return new User(new LogonData(DB_INTERFACE.MySql, "127.0.0.1", Name, 3306, "admin", passwort));
-        }
-
         public void Sql(string sql) => Mysql($"USE `{Name}`;\n{sql}");
-
-        private static void Mysql(string sql)
-        {
-            var psi = new ProcessStartInfo("mysql", "--protocol=socket -uroot -N")
-            { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
-            using (var p = Process.Start(psi))
-            {
-                p.StandardInput.Write(sql);
-                p.StandardInput.Close();
-                p.StandardOutput.ReadToEnd();
-                string fehler = p.StandardError.ReadToEnd();
-                p.WaitForExit();
-                if (p.ExitCode != 0) throw new InvalidOperationException("mysql: " + fehler);
-            }
-        }
-
-        public void Dispose()
-        {
-            User.Current?.LogoutEx(false);
-            Mysql($"DROP DATABASE IF EXISTS `{Name}`; DROP USER IF EXISTS '{CryptoClass.Crypt("admin@" + Name)}'@'%';");
-        }
     }
 
     // Jobs der Warenwirtschaft hinter der Anmeldung
