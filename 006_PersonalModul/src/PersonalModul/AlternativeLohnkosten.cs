@@ -48,7 +48,7 @@ namespace PersonalModul
                 lohnkostenTabelle.Update(true);
                 dbConn.Commit_OBSOLETE();
             }
-            catch (DatabaseLibrary.Base.ZephirDuplicateEntryException e)
+            catch (DatabaseLibrary.ZephirDuplicateEntryException e)
             {
                 dbConn.Rollback_OBSOLETE();
                 throw new ApplicationException(e.Message);

@@ -76,6 +76,18 @@ namespace DatabaseLibrary
             }
         }
 
+        /// <summary>Wert als SQL-Literal im Format des ODBC-Typs: Date nur das Datum, Time nur die Uhrzeit, sonst wie <see cref="ValueToDBValue(object)"/>.</summary>
+        public static string ValueToDBValue(object Wert, System.Data.Odbc.OdbcType Typ)
+        {
+            if (Wert is ZephirDate z) Wert = z.Datum;
+            if (Wert is DateTime d && Typ == System.Data.Odbc.OdbcType.Date) return DateToDBValue(d);
+            if (Wert is DateTime t && Typ == System.Data.Odbc.OdbcType.Time) return "'" + t.ToString("HH:mm:ss", CultureInfo.InvariantCulture) + "'";
+            return ValueToDBValue(Wert);
+        }
+
+        /// <summary>Datum und Zeit als SQL-Literal in Anführungszeichen.</summary>
+        public static string ValueToDBValue(this DateTime Wert) => DateTimeToDBValueApostr(Wert);
+
         /// <summary>Datum in Anführungszeichen, z.B. '2024-03-01'.</summary>
         public static string DateToDBValue(DateTime Wert) => "'" + Wert.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture) + "'";
 

@@ -61,7 +61,7 @@ namespace Mgmt.EinsatzPlanung
 
       // A resource without an activity period covering this date is inactive; none of the shift,
       // holiday or absence accounts are filled then.
-      if (!Parent.Parent.Aktivität.Any(w => (w.Von ?? DateTime.MinValue) <= Parent.Datum && (w.Bis ?? DateTime.MaxValue) >= Parent.Datum))
+      if (!Parent.Parent.Aktivität.Any(w => (w.EintrittsDatum ?? DateTime.MinValue) <= Parent.Datum && (w.AustrittsDatum ?? DateTime.MaxValue) >= Parent.Datum))
         SetStatus(SollStatus.RessourceInaktiv, null, System.Drawing.Color.Gray);
 
       else if (SchichtplanZuordnung == null)

@@ -90,8 +90,15 @@ namespace Mgmt.EinsatzPlanung
         /// <summary>
         /// The number values 0 to 3 stand for the attendance states below.
         /// </summary>
-        IstStatus(int Val, string Bez) : base(Val, Bez)
-        { }
+        IstStatus(int Val, string Bez, string BezKurz = null) : base(Val, Bez)
+        {
+            this.BezKurz = BezKurz;
+        }
+
+        /// <summary>
+        /// Kurzbezeichnung für die Tageszelle; <see langword="null"/>: die Bezeichnung gilt.
+        /// </summary>
+        public string BezKurz { get; }
 
         /// <summary>
         /// Aus Datenhaltungssicht angelegt.
@@ -100,6 +107,7 @@ namespace Mgmt.EinsatzPlanung
             KeineAnwesenheit = new IstStatus(0, Sprachtools.Translate("Keine Anwesenheit")),
             Anwesenheit = new IstStatus(1, Sprachtools.Translate("Anwesenheit")),
             Unterbrechung = new IstStatus(2, Sprachtools.Translate("Unterbrechung")),
-            AnwesenheitBeendet = new IstStatus(3, Sprachtools.Translate("Anwesenheit beendet"));
+            AnwesenheitBeendet = new IstStatus(3, Sprachtools.Translate("Anwesenheit beendet")),
+            AnwesenheitErwartet = new IstStatus(4, Sprachtools.Translate("Anwesenheit erwartet"));
     }
 }

@@ -58,6 +58,11 @@ namespace Mgmt.EinsatzPlanung
         public virtual int Anwesenheit { get; set; }
 
         /// <summary>
+        /// Anrechenbare Anwesenheit (Terminalbuchungen im Arbeitszeitrahmen)
+        /// </summary>
+        public virtual int AnwesenheitAnrechenbare { get; set; }
+
+        /// <summary>
         /// Unterbrechung (private Zeit, nicht als Pause verbucht)
         /// </summary>
         public virtual int UnterbrechungPrivat { get; set; }
@@ -81,7 +86,7 @@ namespace Mgmt.EinsatzPlanung
         /// <summary>
         /// Ist-Saldo Gesamt
         /// </summary>
-        public int Ist { get => Anwesenheit - UnterbrechungPrivat; }
+        public int Ist { get => AnwesenheitAnrechenbare - UnterbrechungPrivat; }
 
         /// <summary>
         /// Ist-Soll-Saldo Gesamt

@@ -17,7 +17,11 @@ public class ZeitkontoSpannen : Zeitkonto {
 	public override int FehlzeitEntschuldigt => this.FehlzeitEntschuldigtCollection.Dauer;
 	public override int FehlzeitStundenabbau => this.FehlzeitStundenabbauCollection.Dauer;
 	public override int Krankmeldung => this.KrankmeldungCollection.Dauer;
-	public override int Anwesenheit => this.AnwesenheitCollection.Dauer;
+	public override int Anwesenheit => this.AnwesenheitGesamtCollection.Dauer;
+	/// <summary>
+	/// Attendance counted towards the account: total attendance cut to the working-time frame.
+	/// </summary>
+	public override int AnwesenheitAnrechenbare => SpanneCollection.GetSchnittmenge(this.AnwesenheitGesamtCollection, this.Arbeitszeitrahmen.ToCollection()).Dauer;
 	public override int UnterbrechungPrivat => this.UnterbrechungPrivatCollection.Dauer;
 	/// <summary>
 	/// Planned shift time: shift spans minus inactive, holiday and negative deviation spans, plus
@@ -39,7 +43,12 @@ public class ZeitkontoSpannen : Zeitkonto {
 	public SpanneCollection FehlzeitEntschuldigtCollection { get; } = new(SollStatus.FehlzeitEntschuldigt.Bezeichnung);
 	public SpanneCollection FehlzeitStundenabbauCollection { get; } = new(SollStatus.FehlzeitStundenabbau.Bezeichnung);
 	public SpanneCollection KrankmeldungCollection { get; } = new(SollStatus.Krankmeldung.Bezeichnung);
-	public SpanneCollection AnwesenheitCollection { get; } = new(Sprachtools.Translate("Anwesenheit"));
+	public SpanneCollection AnwesenheitGesamtCollection { get; } = new(Sprachtools.Translate("Anwesenheit"));
+	/// <summary>
+	/// Working-time frame of the day in minutes; without a working-time model it is unbounded. The
+	/// actual-day widens it by the approved early and late times.
+	/// </summary>
+	public Spanne Arbeitszeitrahmen { get; set; } = new(int.MinValue / 2, int.MaxValue / 2);
 	public SpanneCollection UnterbrechungPrivatCollection { get; } = new(Sprachtools.Translate("Unterbrechung Privat"));
 
 	private void Validate () {

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Drawing;
 using WindowsControlLibrary.Globalization;
+using _Enumerationen = Daten.Mgmt.Personal._Enumerationen;
 
 namespace Mgmt.EinsatzPlanung
 {

@@ -23,7 +23,7 @@ namespace Mgmt.EinsatzPlanung
 			this.RessourceTyp = RessourceTyp;
 			this.RessourceID = RessourceID;
 			this.Abwesenheiten = Abwesenheiten;
-			Anwesenheiten = PersonalTable is null || !PersonalID.HasValue ? new List<Anwesenheit>() : Anwesenheit.Load(PersonalTable, PersonalID.Value, StartDatum: Parent.StartDatum, EndeDatum: Parent.EndeDatum);
+			Anwesenheiten = PersonalTable is null || !PersonalID.HasValue ? new List<Anwesenheit>() : Anwesenheit.Load(PersonalTable, PersonalID.Value, VonDatum: Parent.StartDatum, BisDatum: Parent.EndeDatum);
 			Aktivität = PersonalTable is null || !PersonalID.HasValue ? new List<(DateTime?, DateTime?)>() : Arbeitshistorie.Load(PersonalTable, PersonalID.Value).Select(s => (EintrittsDatum: (DateTime?)s.EintrittsDatum, AustrittsDatum: (DateTime?)s.AustrittsDatum)).OrderBy(o => o.EintrittsDatum).ToList();
 			// The entry/exit dates passed in always come first, ahead of the work history sorted
 			// by entry date.

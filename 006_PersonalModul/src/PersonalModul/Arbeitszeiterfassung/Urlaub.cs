@@ -122,7 +122,7 @@ namespace PersonalModul.Arbeitszeiterfassung
             Urlaubsart = Urlaubsart.Cache.Get(rd.GetInt32("UrlaubsartID"));
             Erstellungsdatum = rd.GetDateTime("dateErstellt");
             var optionen = rd.GetInt32("eOptionen");
-            UnabhängigSchichtplan = optionen.HasFlag((int)UrlaubOptionen.UnabhängigSchichtplan);
+            UnabhängigSchichtplan = Util.HasFlag(optionen, (int)UrlaubOptionen.UnabhängigSchichtplan);
 
             // Rows from LoadAsArbeitskraft carry RessourcenHeaderID, so the request is bound to
             // that resource instead of to the employee.

@@ -162,7 +162,7 @@ namespace PersonalModul.Leiharbeiter
 
         public override TableDefinition TableDefinition => Definition;
 
-        public override DatensatzHistory History => base.History ?? (base.History = new DatensatzHistory(Beteiligungsart.Leiharbeiter, this));
+        public override DatensatzHistory History => base.History ?? (base.History = new DatensatzHistory(HistoryModul.Leiharbeiter, this));
         /// <summary>
         /// Converts the rate between hour and minute units before saving. If Kostensatz changed
         /// since load, it is stored as entered. If it did not change, it is rescaled to the

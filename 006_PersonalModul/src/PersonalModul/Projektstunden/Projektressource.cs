@@ -28,8 +28,8 @@ namespace PersonalModul.Projektstunden
         /// <summary>
         /// Liefert die Tabellendefinition der Datenbanktabelle auf welche die Datensatz-Klasse verweist.
         /// </summary>
-        public override TableDefinition TableDefinition { get; } = new TableDefinition("Projektressourcen", "ProjektRessourcenID", Sprachtools.Translate("Ressource"), tableAlias: "r",
-            sqlSelectStatement: "SELECT r.*, a.AufgabenNummer, a.Bezeichnung as AufgabenBezeichnung,TRIM(CONCAT(IFNULL(p.aVName,l.aVName), ' ', IFNULL(p.aName,l.aName))) AS PersonalName"
+        public override TableDefinition TableDefinition { get; } = new TableDefinition("Projektressourcen", "ProjektRessourcenID", Sprachtools.Translate("Ressource"), TableAlias: "r",
+            SelectFromJoin: "SELECT r.*, a.AufgabenNummer, a.Bezeichnung as AufgabenBezeichnung,TRIM(CONCAT(IFNULL(p.aVName,l.aVName), ' ', IFNULL(p.aName,l.aName))) AS PersonalName"
             + " FROM projektRessourcen r "
             + "LEFT JOIN personal p ON r.PersID=p.PersID  " + "LEFT JOIN Leiharbeiter l ON r.LeihArbID=l.LeihArbID  "
             + "JOIN aufgaben a ON a.AufgabenID = r.AufgabenID");

@@ -6,6 +6,7 @@ using System.Linq;
 using System;
 using WindowsControlLibrary.Base.Helper;
 using WindowsControlLibrary.Globalization;
+using static WindowsControlLibrary.Globalization.Sprachtools;
 using WindowsControlLibrary.Misc;
 
 namespace PersonalModul.PersonalEinrichtung.Personalabschluss

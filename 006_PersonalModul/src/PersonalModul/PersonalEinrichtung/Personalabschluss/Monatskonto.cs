@@ -5,7 +5,9 @@ using System.Linq;
 using System;
 using WindowsControlLibrary.Base.Helper;
 using WindowsControlLibrary.Base;
+using WindowsControlLibrary.Belege;
 using WindowsControlLibrary.Globalization;
+using static WindowsControlLibrary.Globalization.Sprachtools;
 using WindowsControlLibrary.Misc;
 
 namespace PersonalModul.PersonalEinrichtung.Personalabschluss

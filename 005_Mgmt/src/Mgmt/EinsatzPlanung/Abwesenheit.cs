@@ -37,6 +37,9 @@ namespace Mgmt.EinsatzPlanung
 
         public DateTime Erstellungsdatum { get; protected set; } = DateTime.Today;
 
+        /// <summary>Speichert die Abwesenheit (neu oder geändert).</summary>
+        public void Update() => Save();
+
         public virtual string GetZeitspanneString() => Zeitspanne.GetZeitspanneString(VonDatum, BisDatum);
 
         /// <summary>
