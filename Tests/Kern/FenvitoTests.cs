@@ -11,6 +11,7 @@ using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.LaufendeNummern;
 using WindowsControlLibrary.Misc;
 using WindowsControlLibrary.Währungen;
+using Stammdaten.Länder;
 using Xunit;
 
 namespace Tests.Fenvito
@@ -188,6 +189,37 @@ namespace Tests.Fenvito
                 Assert.Equal("Norwegische Krone", gelesen.Bezeichnung);
                 Assert.Equal("NOK", gelesen.Kurzbez);
                 Assert.True(Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM history WHERE DatensatzID=?", new Parameter("id", w.ID))) >= 1);
+            }
+            finally
+            {
+                admin.LogoutEx(true);
+            }
+        }
+
+        [Fact]
+        public void LandUeberDatensatzGespeichertGeladenGesperrtGeaendertGeloescht()
+        {
+            int währung = m.Prüfung.InsertValues_ID("waehrung", new Parameter("aKuerzel", "CHF"), new Parameter("fpKurs", 1), new Parameter("aWaehrung", "Franken"));
+            User admin = m.Anmelden();
+            try
+            {
+                var neu = new Land { Ländername = "Testland", KurzZeichen = "TL", SpracheID = 1, WährungID = währung };
+                neu.Save();
+                var geladen = new Land(neu.ID);
+                Assert.Equal("TL", geladen.KurzZeichen);
+                Assert.Equal(währung, geladen.WährungID);
+                Assert.False(geladen.Editiermodus);
+                // der neue Datensatz hält nach dem Speichern die Sperre, bis er sie abgibt
+                Assert.Throws<ApplicationException>(() => geladen.QueryEditmode());
+                neu.LeaveEditmode();
+                geladen.QueryEditmode();
+                Assert.True(geladen.Editiermodus);
+                geladen.KurzZeichen = "TX";
+                geladen.Save();
+                geladen.LeaveEditmode();
+                Assert.Equal("TX", m.Prüfung.gettext("SELECT aKrzZeichen FROM land WHERE LandID=?", new Parameter("id", neu.ID)));
+                geladen.Delete();
+                Assert.Null(m.Prüfung.gettext("SELECT aKrzZeichen FROM land WHERE LandID=?", new Parameter("id", neu.ID)));
             }
             finally
             {
