@@ -9,7 +9,6 @@ using Tools;
 using Tools.Basis;
 using System.Data;
 using DatabaseLibrary.Base;
-using Methoden = MwstModul.Base.Methoden;
 using FiBuModul;
 #endregion
 

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-
+using DatabaseLibrary;
 using DatabaseLibrary.Base;
 
 using WindowsControlLibrary.Base;
