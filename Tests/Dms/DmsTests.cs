@@ -3,6 +3,8 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading.Tasks;
+using Daten.Dokumentenverwaltung;
 using DatabaseLibrary;
 using Daten.Basis.Dms;
 using Logik.Basis.Dms;
@@ -54,8 +56,14 @@ namespace Tests.Dms
             Tests.Druck.Anmeldung.Anmelden(db);
             DmsManager.Instanz.Init();
             // der Standard-Status, wie ErzeugeGgfDMSstruktur ihn vom Server übernimmt
+            // (Stati und Dokumentarten wie auf dem Server, so fragt der Strukturaufbau nicht nach)
             if (Convert.ToInt32(db.Db.getScalar("SELECT COUNT(*) FROM ecodmsStati")) == 0)
+            {
                 db.Db.InsertValues("ecodmsStati", new Parameter("dokStatusID", 1), new Parameter("aBezeichnung", "Zu bearbeiten"), new Parameter("bStandard", true));
+                db.Db.InsertValues("ecodmsStati", new Parameter("dokStatusID", 2), new Parameter("aBezeichnung", "Erledigt"), new Parameter("bStandard", false));
+                db.Db.InsertValues("ecodmsdokumentarten", new Parameter("aBezeichnung", "Dokument"), new Parameter("bStandard", true));
+                db.Db.InsertValues("ecodmsdokumentarten", new Parameter("aBezeichnung", "Rechnung"), new Parameter("bStandard", false));
+            }
             var k = DmsManager.Instanz.DmsKonfig;
             k.DmsSystem = DmsSystem.EcoDMS;
             k.Server = "127.0.0.1";
@@ -112,6 +120,76 @@ namespace Tests.Dms
             finally
             {
                 File.Delete(datei);
+            }
+        }
+
+        [Fact]
+        public void OrdnerstrukturWirdEinmalAngelegt()
+        {
+            var client = Einrichten();
+            string konto = "dms_" + Guid.NewGuid().ToString("N").Substring(0, 10), pw = Guid.NewGuid().ToString("N");
+            string wurzel = Path.GetDirectoryName(typeof(DmsTests).Assembly.Location);
+            while (!Directory.Exists(Path.Combine(wurzel, "Datenbank", "Mandant"))) wurzel = Path.GetDirectoryName(wurzel);
+            Tests.Fenvito.MandantFixture.Mysql("CREATE DATABASE IF NOT EXISTS mandanten; USE mandanten;\n" + File.ReadAllText(Path.Combine(wurzel, "Datenbank", "mandanten.sql")) +
+                $"\nINSERT INTO mandanten (aName, aDbName, aHostname_IP, Port, eInterface) VALUES ('{db.Name}', '{db.Name}', '127.0.0.1', 3306, 'MySql');" +
+                $"\nCREATE USER '{konto}'@'127.0.0.1' IDENTIFIED BY '{pw}'; GRANT SELECT ON mandanten.* TO '{konto}'@'127.0.0.1';");
+            // der Mandanten-Server in den Einstellungen (HKCU), nach dem Test wie vorher
+            var werte = new[] { DbConnectionRaw.RK_SERVER, DbConnectionRaw.RK_USER, "Password" };
+            object[] vorher;
+            using (var rk = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(DbConnectionRaw.RK_BASE))
+            {
+                vorher = werte.Select(n => rk.GetValue(n)).ToArray();
+                rk.SetValue(werte[0], "127.0.0.1");
+                rk.SetValue(werte[1], konto);
+                rk.SetValue(werte[2], pw);
+            }
+            try
+            {
+
+                Task.Run(client.ErzeugeGgfDMSstruktur).GetAwaiter().GetResult();
+                int ordner = fx.Server.Ordner.Count;
+                int lokal = Convert.ToInt32(db.Db.getScalar("SELECT COUNT(*) FROM ecodmsordner WHERE ecoordnerID IS NOT NULL"));
+                // Hauptordner, Mandantenordner und ein Unterordner je lokalem Ordner
+                Assert.True(lokal > 0);
+                Assert.Equal(lokal + 2, ordner);
+                Assert.Single(fx.Server.Ordner, o => (string)o["foldername"] == db.Name);
+                Assert.False(string.IsNullOrEmpty(DmsManager.Instanz.DmsKonfig.DmsMandantOrdnerKey));
+
+                Task.Run(client.ErzeugeGgfDMSstruktur).GetAwaiter().GetResult();
+                Assert.Equal(ordner, fx.Server.Ordner.Count);
+            }
+            finally
+            {
+                using (var rk = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(DbConnectionRaw.RK_BASE))
+                    for (int i = 0; i < werte.Length; i++)
+                        if (vorher[i] == null) rk.DeleteValue(werte[i], false); else rk.SetValue(werte[i], vorher[i]);
+                Tests.Fenvito.MandantFixture.Mysql($"DELETE FROM mandanten.mandanten WHERE aDbName = '{db.Name}'; DROP USER IF EXISTS '{konto}'@'127.0.0.1';");
+            }
+        }
+
+        [Fact]
+        public void DokumentHerunterladenMitPdfEndung()
+        {
+            var client = Einrichten();
+            string ordner = Path.Combine(Path.GetTempPath(), "dms_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(ordner);
+            try
+            {
+                // ein als Bild benannter Scan, der ein PDF ist
+                string datei = Path.Combine(ordner, "Scan.png");
+                byte[] inhalt = System.Text.Encoding.ASCII.GetBytes("%PDF-1.4 Scan");
+                File.WriteAllBytes(datei, inhalt);
+                int id = client.UploadDokumentAsync(datei).GetAwaiter().GetResult().ID;
+
+                string ziel = Path.Combine(ordner, "Kopie.png");
+                new DmsFormularController(client, null).DownloadDokument(new DokDokument(new Daten.Basis.Dms.ecoDMS.EcoDmsDocument(id, 0)), ziel).GetAwaiter().GetResult();
+
+                Assert.False(File.Exists(ziel));
+                Assert.Equal(inhalt, File.ReadAllBytes(ziel + ".pdf"));
+            }
+            finally
+            {
+                Directory.Delete(ordner, true);
             }
         }
     }

@@ -283,7 +283,7 @@ namespace Logik.Basis.Dms
                     else
                         Daten.VerweisManager.SendException(ex);
                 }
-            }, null, null);
+            });
         }
 
 
@@ -391,7 +391,7 @@ namespace Logik.Basis.Dms
                         else
                             Daten.VerweisManager.SendException(ex);
                     }
-                }, null, null);
+                });
         }
     }
 }
