@@ -81,7 +81,7 @@ CREATE TABLE IF NOT EXISTS `schichtplan` (
   PRIMARY KEY (`SchichtplanID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
-CREATE TABLE IF NOT EXISTS `schichtZuordnung` (
+CREATE TABLE IF NOT EXISTS `schichtzuordnung` (
   `SchichtZuordnungID` INT NOT NULL AUTO_INCREMENT,
   `SchichtplanID` INT,
   `Wochennummer` INT,
@@ -92,7 +92,7 @@ CREATE TABLE IF NOT EXISTS `schichtZuordnung` (
   PRIMARY KEY (`SchichtZuordnungID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
-CREATE TABLE IF NOT EXISTS `schichtplanZuordnung` (
+CREATE TABLE IF NOT EXISTS `schichtplanzuordnung` (
   `SchichtplanZuordnungID` INT NOT NULL AUTO_INCREMENT,
   `SchichtplanSetID` INT,
   `SchichtplanID` INT,
@@ -124,7 +124,7 @@ CREATE TABLE IF NOT EXISTS `schichtabweichung` (
   PRIMARY KEY (`SchichtabweichungID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
-CREATE TABLE IF NOT EXISTS `zefAnwesenheit` (
+CREATE TABLE IF NOT EXISTS `zefanwesenheit` (
   `ZefAnwesenheitID` INT NOT NULL AUTO_INCREMENT,
   `PersonalID` INT,
   `LeiharbeiterID` INT,
@@ -141,7 +141,7 @@ CREATE TABLE IF NOT EXISTS `zefAnwesenheit` (
   PRIMARY KEY (`ZefAnwesenheitID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
-CREATE TABLE IF NOT EXISTS `zefUnterbrechung` (
+CREATE TABLE IF NOT EXISTS `zefunterbrechung` (
   `ZefUnterbrechungID` INT NOT NULL AUTO_INCREMENT,
   `ZefAnwesenheitID` INT,
   `MinutenVon` INT,
@@ -152,7 +152,7 @@ CREATE TABLE IF NOT EXISTS `zefUnterbrechung` (
   PRIMARY KEY (`ZefUnterbrechungID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
-CREATE TABLE IF NOT EXISTS `zefUnterbrechungsart` (
+CREATE TABLE IF NOT EXISTS `zefunterbrechungsart` (
   `ZefUnterbrechungsartID` INT NOT NULL AUTO_INCREMENT,
   `aBezeichnung` VARCHAR(255),
   `aBeschreibung` TEXT,
@@ -175,7 +175,7 @@ CREATE TABLE IF NOT EXISTS `pkorrektur` (
   PRIMARY KEY (`PKorrekturID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
-CREATE TABLE IF NOT EXISTS `zeitwirtschaftMeldung` (
+CREATE TABLE IF NOT EXISTS `zeitwirtschaftmeldung` (
   `MeldungID` INT NOT NULL AUTO_INCREMENT,
   `PersonalID` INT,
   `LeiharbeiterID` INT,
@@ -442,7 +442,7 @@ CREATE TABLE IF NOT EXISTS `aufgabenkommentar` (
   PRIMARY KEY (`AufgabenkommentarID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
-CREATE TABLE IF NOT EXISTS `Projektressourcen` (
+CREATE TABLE IF NOT EXISTS `projektressourcen` (
   `ProjektRessourcenID` INT NOT NULL AUTO_INCREMENT,
   `fpSollstunden` DECIMAL(18,4) NOT NULL DEFAULT 0,
   `AufgabenID` INT,
@@ -451,7 +451,7 @@ CREATE TABLE IF NOT EXISTS `Projektressourcen` (
   PRIMARY KEY (`ProjektRessourcenID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
-CREATE TABLE IF NOT EXISTS `Projektstunden` (
+CREATE TABLE IF NOT EXISTS `projektstunden` (
   `ProjektstundenID` INT NOT NULL AUTO_INCREMENT,
   `aBemerkungen` TEXT,
   `dateDatum` DATETIME,
@@ -540,3 +540,105 @@ CREATE TABLE IF NOT EXISTS `schliessungen_zuo` (
   PRIMARY KEY (`SchliessungenZuoID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
+
+-- Personalstamm (006 PersonalBase/Mitarbeiter): Spalten, die GetSaveParameter schreibt
+CREATE TABLE IF NOT EXISTS `personal` (
+  `PersID` INT NOT NULL AUTO_INCREMENT,
+  `SchichtModellSetID` INT,
+  `KostenstelleID` INT,
+  `KostentraegerID` INT,
+  `SteuerID` INT,
+  `sozialvers_nr` VARCHAR(255),
+  `dateEintritt` DATE,
+  `dateAustritt` DATE,
+  `aVName` VARCHAR(255),
+  `aName` VARCHAR(255),
+  `Matchcode` VARCHAR(255),
+  `Nummer` INT,
+  `AusGrundId` INT,
+  `AnredeID` INT,
+  `TitelID` INT,
+  `AbtID` INT,
+  `FunkID` INT,
+  `PersGrupID` INT,
+  `aVorw` VARCHAR(255),
+  `aTel` VARCHAR(255),
+  `aFaxVorw` VARCHAR(255),
+  `aFax` VARCHAR(255),
+  `aHandyVorw` VARCHAR(255),
+  `aHandy` VARCHAR(255),
+  `aPagerVorw` VARCHAR(255),
+  `aPager` VARCHAR(255),
+  `aEmail` VARCHAR(255),
+  `aWeb` VARCHAR(255),
+  `aPrivTelVorw` VARCHAR(255),
+  `aPrivTel` VARCHAR(255),
+  `aPrivFaxVorw` VARCHAR(255),
+  `aPrivFax` VARCHAR(255),
+  `aPrivHandyVorw` VARCHAR(255),
+  `aPrivHandy` VARCHAR(255),
+  `aPrivPagerVorw` VARCHAR(255),
+  `aPrivPager` VARCHAR(255),
+  `aPrivEmail` VARCHAR(255),
+  `bPPS` TINYINT(1) NOT NULL DEFAULT 0,
+  `eDokArt` INT NOT NULL DEFAULT 0,
+  `DokNr` INT,
+  `BereichID` INT,
+  `aText` TEXT,
+  `PMonatsabschlussID` INT,
+  `PJahresabschlussID` INT,
+  `fpStundenvortrag` DECIMAL(18,4),
+  `fpMaxUeberstunden` DECIMAL(18,4),
+  `fpMaxMinusstunden` DECIMAL(18,4),
+  `RalvenorUserGuid` VARCHAR(255),
+  `RalvenorLfdNummer` INT,
+  `eOptionen` INT NOT NULL DEFAULT 0,
+  `BankVerbindungenID` INT,
+  `faktor_vk_kalk` DECIMAL(18,4),
+  `Stundenlohn` DECIMAL(18,4),
+  `Vwl_monat` DECIMAL(18,4),
+  `Vwl_monat2` DECIMAL(18,4),
+  `fpKinderfreibetrag` DECIMAL(18,4),
+  `bKinderVorhanden` TINYINT(1) NOT NULL DEFAULT 0,
+  `bMinijob` TINYINT(1) NOT NULL DEFAULT 0,
+  `Lohnkosten_min` DECIMAL(18,4),
+  `Verrechnung` DECIMAL(18,4),
+  `rentenvers_nr` VARCHAR(255),
+  `dateGeburtstag` DATE,
+  `aGeburtsort` VARCHAR(255),
+  `KrankenkasseID` INT,
+  `LohngruppeID` INT,
+  `SteuerklasseID` INT,
+  `GehaltsgruppeID` INT,
+  `FamID` INT,
+  `bMitarbeiternochaktiv` TINYINT(1) NOT NULL DEFAULT 0,
+  `aGefahrtarifstelle` VARCHAR(255),
+  `bBewerber` TINYINT(1) NOT NULL DEFAULT 0,
+  `fpAnzUtage` DECIMAL(18,4),
+  `fpRestVJ` DECIMAL(18,4),
+  `fpZusatzurl` DECIMAL(18,4),
+  `fpVerfallenerUrl` DECIMAL(18,4),
+  `krankVortrag` INT,
+  `dateErstellt` DATETIME DEFAULT CURRENT_TIMESTAMP,
+  PRIMARY KEY (`PersID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Personal-Einrichtung: ein Datensatz mit ID 1 (PersonalEinrichtung.GetPersonalEinrichtung)
+INSERT IGNORE INTO `personaleinrichtung` (`EinrichtungID`, `alterDaten`, `RalvenorPause1Ab`, `RalvenorPause2Ab`, `RalvenorPause1`, `RalvenorPause2`, `FeiertagColor`, `FreierTagColor`, `KrankmeldungColor`, `FehlzeitEntschuldigtColor`, `FehlzeitStundenabbauColor`, `UrlaubColor`, `AnwesenheitBegonnenColor`, `UnterbrechungBegonnenColor`, `UnterbrechungDienstlichColor`, `AnwesenheitBeendetColor`, `AnwesenheitErwartetColor`, `RalvenorServiceIntervallMinuten`, `MeldungenIntervallMinuten`) VALUES (1, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0);
+
+-- nur ohne lower_case_table_names=1 (scripts/db-start.sh): das SQL im Code nennt diese Tabellen auch so
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `schichtZuordnung` AS SELECT * FROM `schichtzuordnung`', 'DO 0');
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `schichtplanZuordnung` AS SELECT * FROM `schichtplanzuordnung`', 'DO 0');
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `zefAnwesenheit` AS SELECT * FROM `zefanwesenheit`', 'DO 0');
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `zefUnterbrechung` AS SELECT * FROM `zefunterbrechung`', 'DO 0');
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `zefUnterbrechungsart` AS SELECT * FROM `zefunterbrechungsart`', 'DO 0');
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `zeitwirtschaftMeldung` AS SELECT * FROM `zeitwirtschaftmeldung`', 'DO 0');
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Maschinenmeldung` AS SELECT * FROM `maschinenmeldung`', 'DO 0');
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `PJahresabschluss` AS SELECT * FROM `pjahresabschluss`', 'DO 0');
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `PMonatsabschluss` AS SELECT * FROM `pmonatsabschluss`', 'DO 0');
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Aufgaben` AS SELECT * FROM `aufgaben`', 'DO 0');
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `projektRessourcen` AS SELECT * FROM `projektressourcen`', 'DO 0');
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `ProjektRessourcen` AS SELECT * FROM `projektressourcen`', 'DO 0');
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Projektressourcen` AS SELECT * FROM `projektressourcen`', 'DO 0');
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Projektstunden` AS SELECT * FROM `projektstunden`', 'DO 0');
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Personal` AS SELECT * FROM `personal`', 'DO 0');

@@ -41,6 +41,16 @@ namespace Tests.Personal
 
         private User angemeldet;
 
+        // Mitarbeiter als Zeile in personal (aktiv, kein Bewerber, eingetreten 2020); PersID 1 lässt die
+        // Einsatzplanung immer aus, sie bleibt belegt
+        public static int NeuerMitarbeiter(string Name, string Vorname)
+        {
+            var db = DbConnection.Current;
+            db.nonquery("INSERT IGNORE INTO personal (PersID, aName) VALUES (1, 'System')");
+            db.nonquery("INSERT INTO personal (aName, aVName, Nummer, dateEintritt, bMitarbeiternochaktiv) VALUES (?, ?, 1, '2020-01-01', 1)", new Parameter("n", Name), new Parameter("v", Vorname));
+            return db.getScalar("SELECT LAST_INSERT_ID()").ToNullsafeInt();
+        }
+
         private static void Mysql(string sql)
         {
             var psi = new ProcessStartInfo("mysql", "--protocol=socket -uroot")

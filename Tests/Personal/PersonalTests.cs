@@ -75,5 +75,43 @@ namespace Tests.Personal
             Assert.NotNull(verwaltung.CheckChildItems(geladen));
             Assert.Throws<ApplicationException>(() => geladen.Delete());
         }
+
+        [Fact]
+        public void AnwesenheitMitPrivaterUnterbrechungErgibtZeitkonto()
+        {
+            int persID = PersonalFixture.NeuerMitarbeiter("Muster", "Max");
+            var tag = new DateTime(2026, 3, 3);
+            var anw = new Anwesenheit(RessourceTyp.Mitarbeiter, persID) { SchichttagDatum = tag };
+            anw.SetVon(8 * 60, Erfassungsquelle.App);
+            anw.SetBis(16 * 60 + 30, Erfassungsquelle.App);
+            anw.Save();
+            var meldungen = new System.Collections.Generic.List<(Anwesenheit, string)>();
+            var pause = anw.UnterbrechungStart(tag.AddHours(12), null, meldungen, Erfassungsquelle.App);
+            pause.SetBis(12 * 60 + 45, Erfassungsquelle.App);
+            pause.Save();
+
+            var t = EinsatzplanungTag.Get(RessourceTyp.Mitarbeiter, persID, tag);
+            // 8:00–16:30 anwesend (510 min), davon 45 min private Unterbrechung
+            Assert.Equal(510, t.Zeitkonto.AnwesenheitAnrechenbare);
+            Assert.Equal(45, t.Zeitkonto.UnterbrechungPrivat);
+            Assert.Equal(465, t.Zeitkonto.Ist);
+            Assert.Equal(IstStatus.AnwesenheitBeendet, t.Ist.Status);
+        }
+
+        [Fact]
+        public void UeberschneidendeWartungDerMaschineWirdAbgelehnt()
+        {
+            const int maschine = 4711;
+            var wartung = new PPS.Ressourcen.Meldungen.Maschinenmeldung { RessourcenHeaderID = maschine };
+            wartung.UpdateMeldung(wartung, 1, new DateTime(2026, 5, 10), new DateTime(2026, 5, 5), "Inspektion", PPS.Enumerations.MaschinenmeldungTyp.Wartung);
+
+            var reparatur = new PPS.Ressourcen.Meldungen.Maschinenmeldung { RessourcenHeaderID = maschine };
+            Assert.Throws<ArgumentException>(() => reparatur.UpdateMeldung(reparatur, 1, new DateTime(2026, 5, 12), new DateTime(2026, 5, 8), "Lager", PPS.Enumerations.MaschinenmeldungTyp.Reparatur));
+            // danach angemeldet wird sie angenommen, und die Wartung zählt als Abwesenheit der Maschine
+            reparatur.UpdateMeldung(reparatur, 1, new DateTime(2026, 5, 14), new DateTime(2026, 5, 11), "Lager", PPS.Enumerations.MaschinenmeldungTyp.Reparatur);
+            var meldungen = PPS.Ressourcen.Meldungen.Maschinenmeldung.Load(maschine, new DateTime(2026, 5, 1), new DateTime(2026, 5, 31));
+            Assert.Equal(new[] { "Inspektion", "Lager" }, meldungen.Select(mm => mm.Bemerkungen).ToArray());
+            Assert.Equal(AbwesenheitTyp.Maschinenmeldung, meldungen[0].AbwesenheitTyp);
+        }
     }
 }
