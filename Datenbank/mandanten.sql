@@ -6,7 +6,6 @@ CREATE TABLE IF NOT EXISTS `mandanten` (
   `aName` VARCHAR(255),
   `aDbName` VARCHAR(64) NOT NULL,
   `aHostname_IP` VARCHAR(255),
-  `aBeschreibung` VARCHAR(255),
   `Port` INT NOT NULL DEFAULT 3306,
   `aBeschreibung` VARCHAR(255),
   `eInterface` VARCHAR(20) NOT NULL DEFAULT 'MySql',
@@ -25,7 +24,6 @@ CREATE TABLE IF NOT EXISTS `mandanten` (
 ALTER TABLE `mandanten` ADD COLUMN IF NOT EXISTS `aBeschreibung` VARCHAR(255) AFTER `Port`;
 ALTER TABLE `mandanten` MODIFY `eInterface` VARCHAR(20) NOT NULL DEFAULT 'MySql';
 UPDATE `mandanten` SET `eInterface`='MySql' WHERE `eInterface`='1';
-ALTER TABLE `mandanten` ADD COLUMN IF NOT EXISTS `aBeschreibung` VARCHAR(255) AFTER `aHostname_IP`;
 
 CREATE TABLE IF NOT EXISTS `seckeytable_v4` (
   `ID` INT NOT NULL AUTO_INCREMENT,

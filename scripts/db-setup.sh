@@ -10,6 +10,10 @@ MYSQL="mysql --protocol=socket -uroot"
 bash scripts/db-start.sh
 $MYSQL -e "CREATE DATABASE IF NOT EXISTS \`mandanten\` CHARACTER SET utf8mb4"
 $MYSQL mandanten < Datenbank/mandanten.sql
+# Zugang des Programms zur zentralen Datenbank (MandantenServerHelper: Benutzer "client")
+$MYSQL -e "CREATE USER IF NOT EXISTS 'client'@'localhost'; CREATE USER IF NOT EXISTS 'client'@'127.0.0.1';
+  GRANT SELECT ON mandanten.* TO 'client'@'localhost', 'client'@'127.0.0.1';
+  GRANT INSERT, UPDATE, DELETE ON mandanten.aktive_lizenzen_v4 TO 'client'@'localhost', 'client'@'127.0.0.1';"
 $MYSQL -e "CREATE DATABASE IF NOT EXISTS \`$DB\` CHARACTER SET utf8mb4"
 cat Datenbank/Mandant/*.sql | $MYSQL "$DB"
 $MYSQL mandanten -e "INSERT IGNORE INTO mandanten (aName, aDbName, aHostname_IP, Port, eInterface) VALUES ('$NAME', '$DB', '127.0.0.1', 3306, 'MySql')"

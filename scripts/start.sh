@@ -20,10 +20,6 @@ MYSQL="mysql --protocol=socket -uroot"
 # Datenbanken (fehlende Tabellen) und erster Anwender; mehrfach ausfuehrbar
 bash scripts/db-setup.sh "$DB" >/dev/null
 $MYSQL "$DB" < Datenbank/Erster_Benutzer.sql
-# Zugang des Programms zur zentralen Datenbank (MandantenServerHelper: Benutzer "client")
-$MYSQL -e "CREATE USER IF NOT EXISTS 'client'@'localhost'; CREATE USER IF NOT EXISTS 'client'@'127.0.0.1';
-  GRANT SELECT ON mandanten.* TO 'client'@'localhost', 'client'@'127.0.0.1';
-  GRANT INSERT, UPDATE, DELETE ON mandanten.aktive_lizenzen_v4 TO 'client'@'localhost', 'client'@'127.0.0.1';"
 # Datenbankkonto des Anwenders admin, wie User.GetCryptedUser es bildet (CryptoClass.Crypt: SHA-256, 32 Hex-Zeichen)
 crypt() { printf '%s' "$1" | sha256sum | cut -c1-32 | tr 'a-f' 'A-F'; }
 konto=$(crypt "admin@$DB")

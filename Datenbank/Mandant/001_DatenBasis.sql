@@ -40,7 +40,8 @@ CREATE TABLE IF NOT EXISTS `ecodmsStati` (
   PRIMARY KEY (`dokStatusID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
-CREATE OR REPLACE VIEW `ecodmsstati` AS SELECT * FROM `ecodmsStati`;
+-- nur ohne lower_case_table_names=1 (scripts/db-start.sh)
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `ecodmsstati` AS SELECT * FROM `ecodmsStati`', 'DO 0');
 
 CREATE TABLE IF NOT EXISTS `ecodmsdokumentarten` (
   `dokArtID` INT NOT NULL AUTO_INCREMENT,

@@ -308,7 +308,8 @@ CREATE TABLE IF NOT EXISTS `mahnweseneinrichtung` (
   `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
   PRIMARY KEY (`EinrichtungID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-CREATE OR REPLACE VIEW `MahnwesenEinrichtung` AS SELECT * FROM `mahnweseneinrichtung`;
+-- nur ohne lower_case_table_names=1 (scripts/db-start.sh)
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `MahnwesenEinrichtung` AS SELECT * FROM `mahnweseneinrichtung`', 'DO 0');
 -- Sperrwarteschlange für Personen- und Sachkonten (MRL_Person_Sachkonto; bis zu 9 Zeilen je Eintrag)
 CREATE TABLE IF NOT EXISTS `mrl_pskontos` (
   `PIdx` INT NOT NULL AUTO_INCREMENT,

@@ -28,8 +28,9 @@ namespace Tests.Dienste
         public void AppDienst_Anmeldung_ueber_HTTP_gibt_Sitzungsschluessel_und_info_antwortet_damit()
         {
             using var m = new MandantFixture();
-            // Der Testserver läuft mit lower_case_table_names=0; DataRowLocker liest "ZephirEinrichtung" so, wie es der Code schreibt.
-            m.Prüfung.nonquery("CREATE VIEW ZephirEinrichtung AS SELECT * FROM zephireinrichtung");
+            // Ein Server, der noch mit lower_case_table_names=0 läuft: DataRowLocker liest "ZephirEinrichtung" so, wie es der Code schreibt.
+            if (Convert.ToInt32(m.Prüfung.getScalar("SELECT @@lower_case_table_names")) == 0)
+                m.Prüfung.nonquery("CREATE VIEW ZephirEinrichtung AS SELECT * FROM zephireinrichtung");
             m.Prüfung.nonquery("INSERT INTO waehrung (aKuerzel, fpKurs, bStandard, aWaehrung) VALUES ('EUR', 1, 1, 'Euro')");
             m.Prüfung.nonquery("UPDATE mandant SET WaehrungID=LAST_INSERT_ID()");
             m.Prüfung.nonquery("UPDATE user SET aUsernummer='1' WHERE aUserName='admin'");
