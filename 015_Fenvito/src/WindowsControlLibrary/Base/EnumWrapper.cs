@@ -129,6 +129,9 @@ namespace WindowsControlLibrary.Base
         /// <summary>
         /// Bitfeld mit einem gesetzten Bit je Wert (Bit = ID), z. B. als Filtermaske "alles".
         /// </summary>
+        /// <summary>Das Bit dieses Werts in einem Bitfeld (1 &lt;&lt; ID), wie in <see cref="GetBitfeld{T}"/>.</summary>
+        public int Bit => 1 << ID;
+
         public static int GetBitfeld<T>() where T : EnumWrapper => GetValues<T>().Aggregate(0, (b, w) => b | (1 << w.ID));
 
         /// <summary>

@@ -11,10 +11,6 @@ namespace WindowsControlLibrary.Belege
         public static DateTime NächsterWochentag(this DateTime Datum, DayOfWeek Wochentag)
             => Datum.AddDays(((int)Wochentag - (int)Datum.DayOfWeek + 7) % 7);
 
-        /// <summary>Der Tag selbst, wenn er auf den Wochentag fällt, sonst der letzte solche Tag davor.</summary>
-        public static DateTime VorherigerWochentag(this DateTime Datum, DayOfWeek Wochentag)
-            => Datum.AddDays(-(((int)Datum.DayOfWeek - (int)Wochentag + 7) % 7));
-
         public static DateTime FirstDayInMonth(this DateTime Datum) => new DateTime(Datum.Year, Datum.Month, 1);
 
         public static DateTime LastDayInMonth(this DateTime Datum)

@@ -119,7 +119,7 @@ namespace WindowsControlLibrary.BaseControls.PlantafelControl
 				parent = parent.Parent;
 			}
 			if (!ZeilenObjekt.IsVisible)
-				return Globalization.Sprachtools.Translate("Die Zeile '{0}' ist ausgeblendet.", (ZeilenObjekt as ZeilenDimensionObjekt)?.ZeilenElement.GetBezeichnung(Kontext));
+				return Globalization.Sprachtools.Translate("Die Zeile '{0}' ist ausgeblendet.", (ZeilenObjekt as ZeilenDimensionObjekt)?.ZeilenElement.GetBezeichnung(Kontext, false));
 
 			// Scrolls only as far as needed, keeping a 10-pixel margin above or below the row.
 			if (this.ScrollOffsetY > ZeilenObjekt.LocationY)

@@ -131,6 +131,13 @@ namespace WindowsControlLibrary.BaseControls.PlantafelControl
 
     public class DatenObjekt : FokusObjekt
     {
+        public DatenObjekt(PlantafelKontext Kontext, IDatenElement DatenElement) : base(Kontext, DatenElement)
+        {
+        }
+
+        public override string Bezeichnung => DatenElement.GetDatenBezeichnung(Kontext, false);
+        public override DateTime StartZeit => DatenElement.StartZeit ?? default;
+        public override DateTime EndeZeit => DatenElement.EndeZeit ?? default;
         public IDatenElement DatenElement => (IDatenElement)FokusElement;
 
         public override string GetToolTip()

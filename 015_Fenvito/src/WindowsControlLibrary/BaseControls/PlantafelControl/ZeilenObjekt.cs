@@ -92,6 +92,7 @@ namespace WindowsControlLibrary.BaseControls.PlantafelControl {
                 return new[] { this }.Concat(Children.SelectMany(s => s.AllRekursiv));
             }
         }
+        public IEnumerable<ZeilenObjekt> ChildrenRekursiv() => Children.SelectMany(s => s.AllRekursiv);
         public bool IsVisible => (Parent == null || (Parent.IsVisible && Parent.IsAufgeklappt)) && (ZeilenObjekte.Kontext.PlantafelDimensionEinstellungen.ShowLeereZeilen || HasVisibleDatenElementeRekursiv);
         public int Ordnung {
             get {

@@ -366,7 +366,7 @@ namespace WindowsControlLibrary.BaseControls.PlantafelControl
         #endregion
 
         #region Constructors
-        public ZeitObjekt(ZeitObjektCollection ZeitObjekte, DateTime Start, DateTime Ende, string Bezeichnung, int FontSize, Color FontColor)
+        public ZeitObjekt(ZeitObjektCollection ZeitObjekte, DateTime Start, DateTime Ende, string Bezeichnung, float FontSize, Color FontColor)
         {
             this.ZeitObjekte = ZeitObjekte;
             this.bezeichnung = Bezeichnung;
