@@ -47,6 +47,7 @@ namespace Tests.Personal
         {
             var db = DbConnection.Current;
             db.nonquery("INSERT IGNORE INTO personal (PersID, aName) VALUES (1, 'System')");
+            db.nonquery("INSERT IGNORE INTO personaleinrichtung (EinrichtungID) VALUES (1)");
             db.nonquery("INSERT INTO personal (aName, aVName, Nummer, dateEintritt, bMitarbeiternochaktiv) VALUES (?, ?, 1, '2020-01-01', 1)", new Parameter("n", Name), new Parameter("v", Vorname));
             return db.getScalar("SELECT LAST_INSERT_ID()").ToNullsafeInt();
         }
