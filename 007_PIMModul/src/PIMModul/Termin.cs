@@ -212,7 +212,7 @@ namespace PIMModul
 			ohneUhrzeit = false;
 			TeilnehmerTyp = TeilnehmerTyp.Kein;
 			Priorität = Priorität.Mittel;
-			Anschrift = new Anschrift(InsertEnabled: true);
+			Anschrift = new Anschrift(Save: true);
 			TerminBeginn = DbConnection.Current.GetDate();
 			TerminEnde = DbConnection.Current.GetDate();
 			// This must run after TerminBeginn and TerminEnde are assigned, or the truncation
@@ -257,7 +257,7 @@ namespace PIMModul
 			Dringlichkeit = Termin.Dringlichkeit;
 			// A new Anschrift is built from the source's, so saving the copy writes its own
 			// address.
-			Anschrift = new Anschrift(Termin.Anschrift, InsertEnabled: true);
+			Anschrift = new Anschrift(Termin.Anschrift, Save: true);
 			AbsenderID = Termin.UserID;
 			if (!OhneInsert)
 			{
@@ -413,7 +413,7 @@ namespace PIMModul
 			AbsenderID = RD.GetNullsafeInt("AbsenderID", 0);
 			if (RD.GetNullsafeInt("AnschriftID", 0) == 0)
 			{
-				Anschrift = new Anschrift(InsertEnabled: true);
+				Anschrift = new Anschrift(Save: true);
 			}
 			else
 			{
@@ -505,7 +505,7 @@ namespace PIMModul
 		/// </summary>
 		public bool TerminVerpasst()
 		{
-			DateTime dateTime = DatabaseLibrary.DbConnection.Current.GetDateTime(AddSeconds: false);
+			DateTime dateTime = DatabaseLibrary.DbConnection.Current.GetDateTime();
 			if (Erledigt || (!(dateTime > TerminBeginn) || OhneUhrzeit) && (!(dateTime.Date > Datum) || !OhneUhrzeit))
 			{
 				return false;
@@ -585,7 +585,7 @@ namespace PIMModul
 				string expressionString2 = current.Functions.Time.ExpressionString;
 				_ = current.Functions.DateAndTime.ExpressionString;
 				current.EnableExceptions();
-				current.GetDateTime(AddSeconds: false);
+				current.GetDateTime();
 				// The date and time are compared with database-side expressions, so the server
 				// clock decides what is due, not the client clock.
 				string text = " SELECT * FROM termine WHERE bDeleted=0 AND UserID=" + User.Current.UserID + " AND bErledigt=0 AND (    (bErinnerung=0 AND dateDatum<" + expressionString + ") OR (bErinnerung=0 AND dateDatum=" + expressionString + " AND bOhneUhrzeit=0 AND dateUhrzeit<" + expressionString2 + ") OR (bErinnerung=0 AND dateDatum=" + expressionString + " AND bOhneUhrzeit=1) OR (bErinnerung=1 AND dateErinnerungDatum<" + expressionString + ") OR (bErinnerung=1 AND dateErinnerungDatum=" + expressionString + " AND dateErinnerungUhrzeit<" + expressionString2 + ")) ORDER BY dateErinnerungDatum, dateErinnerungUhrzeit";

@@ -179,7 +179,7 @@ namespace ProjektModul
 
 				dbConn.Commit_OBSOLETE();
 			}
-			catch(DatabaseLibrary.Base.ZephirConstraintException e)
+			catch(DatabaseLibrary.ZephirConstraintException e)
 			{
 				dbConn.Rollback_OBSOLETE();
 				throw new ApplicationException(e.Message);

@@ -226,7 +226,7 @@ namespace ProjektModul.Aufgaben
 			}
 		}
 
-		public string StartFormatted => Format.Date(Start, ExakterZeitpunkt);
+		public string StartFormatted => Format.Date((DateTime?)Start, ExakterZeitpunkt);
 		public string EndeFormatted => Format.Date(EndeKorrigiert, ExakterZeitpunkt);
 
 		private DateTime start;
@@ -434,7 +434,7 @@ namespace ProjektModul.Aufgaben
 		{
 			var ID = DbTools.ToNullableInt(DbConnection.Current.getScalar("SELECT AufgabenID FROM aufgaben WHERE AufgabenNummer=?", new Parameter("AufgabenNummer", Nummer)));
 			if (ID == null)
-				throw new FenvitoRecordNotFoundException(Sprachtools.Translate("Die Aufgabe konnte nicht gefunden werden."));
+				throw new ZephirRecordNotFoundException(Sprachtools.Translate("Die Aufgabe konnte nicht gefunden werden."));
 
 			return new Aufgabe(ID.Value);
 		}

@@ -11,5 +11,6 @@ namespace ProjektModul.Aufgaben
         Projekte,
         AufgabenOhneProjekte,
         AlleAufgaben,
+        ProjektlosAufgabenAusserhalb,
     }
 }

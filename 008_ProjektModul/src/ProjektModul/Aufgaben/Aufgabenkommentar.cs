@@ -81,7 +81,7 @@ namespace ProjektModul.Aufgaben
         WaWi.Geschäftspartner.TermineControl.Priorität IBenachrichtigung.Priorität => ((IBenachrichtigung)Aufgabe.Node).Priorität;
         DateTime IBenachrichtigung.Termin => ((IBenachrichtigung)Aufgabe.Node).Termin;
         bool IBenachrichtigung.Sound => ((IBenachrichtigung)Aufgabe.Node).Sound;
-        string IBenachrichtigung.Titel => Sprachtools.Translate("Kommentiert von {0}", ErstellerName + ", " + Format.Date(Erstellt, true));
+        string IBenachrichtigung.Titel => Sprachtools.Translate("Kommentiert von {0}", ErstellerName + ", " + Format.Date((DateTime?)Erstellt, true));
                 
         protected override void LoadFieldsRaw(IDataReaderEx rd)
         {
@@ -126,24 +126,24 @@ namespace ProjektModul.Aufgaben
 
                 var zielgruppen = new List<(PersonalTable, int)>();
 
-                if (BenachrichtigungAn.HasFlag(Zielgruppe.Verantwortlicher.Bit))
+                if (WindowsControlLibrary.Misc.Util.HasFlag(BenachrichtigungAn, Zielgruppe.Verantwortlicher.Bit))
                 {
                     zielgruppen.Add((aufgabe.VerantwortlicherLight.Item1, aufgabe.VerantwortlicherLight.Item2));
                 }
 
-                if (BenachrichtigungAn.HasFlag(Zielgruppe.OberaufgabeVerantwortlicher.Bit) && aufgabe.Node.Parent != null)
+                if (WindowsControlLibrary.Misc.Util.HasFlag(BenachrichtigungAn, Zielgruppe.OberaufgabeVerantwortlicher.Bit) && aufgabe.Node.Parent != null)
                 {
                     zielgruppen.Add((aufgabe.Node.Parent.Aufgabe.VerantwortlicherLight.Item1, aufgabe.Node.Parent.Aufgabe.VerantwortlicherLight.Item2));
                 }
 
-                if (BenachrichtigungAn.HasFlag(Zielgruppe.ProjektVerantwortlicher.Bit) && aufgabe.Node.ProjektElement != null)
+                if (WindowsControlLibrary.Misc.Util.HasFlag(BenachrichtigungAn, Zielgruppe.ProjektVerantwortlicher.Bit) && aufgabe.Node.ProjektElement != null)
                 {
                     zielgruppen.Add((aufgabe.Node.ProjektElement.Aufgabe.VerantwortlicherLight.Item1, aufgabe.Node.ProjektElement.Aufgabe.VerantwortlicherLight.Item2));
                 }
 
                 // Every ancestor is added up to the root. The direct parent may already be in the
                 // list from the parent-owner flag, and Distinct removes it later.
-                if (BenachrichtigungAn.HasFlag(Zielgruppe.AlleÜbergeordneteVerantwortliche.Bit))
+                if (WindowsControlLibrary.Misc.Util.HasFlag(BenachrichtigungAn, Zielgruppe.AlleÜbergeordneteVerantwortliche.Bit))
                 {
                     var parent = aufgabe.Node.Parent;
                     while (parent != null)
@@ -153,7 +153,7 @@ namespace ProjektModul.Aufgaben
                     }
                 }
 
-                if (BenachrichtigungAn.HasFlag(Zielgruppe.Ressourcen.Bit))
+                if (WindowsControlLibrary.Misc.Util.HasFlag(BenachrichtigungAn, Zielgruppe.Ressourcen.Bit))
                 {
                     // Resources without a personnel link are skipped because they cannot map to a
                     // user.

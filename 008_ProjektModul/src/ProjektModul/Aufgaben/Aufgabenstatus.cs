@@ -8,6 +8,7 @@ using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.Base.Helper;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Misc;
+using Misc = WindowsControlLibrary.Misc;
 using System.Windows.Forms;
 using PersonalModul;
 

@@ -198,7 +198,7 @@ namespace Daten.Mgmt.Projekt
 		{
 			string r = null;
 			// The project prefix is left out when rows or colours already show a project or task.
-			if (Lang && ProjektElement != null && Kontext.ZeilenDimension != PlantafelDimension.ProjektplanProjekt && Kontext.ColorDimension != PlantafelDimension.ProjektplanProjekt && Kontext.ZeilenDimension != PlantafelDimension.ProjektplanAufgabe && Kontext.ColorDimension != PlantafelDimension.ProjektplanAufgabe)
+			if (Lang && ProjektElement != null && Kontext.ZeilenDimension != PlantafelDimension.ProjektplanProjekt && Kontext.FarbDimension != PlantafelDimension.ProjektplanProjekt && Kontext.ZeilenDimension != PlantafelDimension.ProjektplanAufgabe && Kontext.FarbDimension != PlantafelDimension.ProjektplanAufgabe)
 				r += ProjektElement.GetBezeichnung(Kontext, false) + " • ";
 			r += GetBezeichnung(Kontext, Lang);
 			return r;
@@ -402,11 +402,11 @@ WHERE a.AufgabenID NOT IN (" + String.Join(",", r.Keys) + ") AND über.AufgabenI
 				.Where(w => !w.Aufgabe.Status.AufgabeGeschlossen)
 				.Where(w => w.ProjektElement == null || !w.ProjektElement.Aufgabe.ProjektSperre)
 				.Where(w =>
-					(w.Aufgabe.Status.StatusBenachrichtigungAn.HasFlag(Zielgruppe.Ressourcen.Bit) && aufgabenIDsRessourcen.Contains(w.ID)) ||
-					(w.Aufgabe.Status.StatusBenachrichtigungAn.HasFlag(Zielgruppe.Verantwortlicher.Bit) && Zielgruppe.Verantwortlicher.UserInZielgruppe(w.Aufgabe, Benutzerverwaltung.User.Current)) ||
-					(w.Aufgabe.Status.StatusBenachrichtigungAn.HasFlag(Zielgruppe.OberaufgabeVerantwortlicher.Bit) && Zielgruppe.OberaufgabeVerantwortlicher.UserInZielgruppe(w.Aufgabe, Benutzerverwaltung.User.Current)) ||
-					(w.Aufgabe.Status.StatusBenachrichtigungAn.HasFlag(Zielgruppe.AlleÜbergeordneteVerantwortliche.Bit) && Zielgruppe.AlleÜbergeordneteVerantwortliche.UserInZielgruppe(w.Aufgabe, Benutzerverwaltung.User.Current)) ||
-					(w.Aufgabe.Status.StatusBenachrichtigungAn.HasFlag(Zielgruppe.ProjektVerantwortlicher.Bit) && Zielgruppe.ProjektVerantwortlicher.UserInZielgruppe(w.Aufgabe, Benutzerverwaltung.User.Current)))
+					(WindowsControlLibrary.Misc.Util.HasFlag(w.Aufgabe.Status.StatusBenachrichtigungAn, Zielgruppe.Ressourcen.Bit) && aufgabenIDsRessourcen.Contains(w.ID)) ||
+					(WindowsControlLibrary.Misc.Util.HasFlag(w.Aufgabe.Status.StatusBenachrichtigungAn, Zielgruppe.Verantwortlicher.Bit) && Zielgruppe.Verantwortlicher.UserInZielgruppe(w.Aufgabe, Benutzerverwaltung.User.Current)) ||
+					(WindowsControlLibrary.Misc.Util.HasFlag(w.Aufgabe.Status.StatusBenachrichtigungAn, Zielgruppe.OberaufgabeVerantwortlicher.Bit) && Zielgruppe.OberaufgabeVerantwortlicher.UserInZielgruppe(w.Aufgabe, Benutzerverwaltung.User.Current)) ||
+					(WindowsControlLibrary.Misc.Util.HasFlag(w.Aufgabe.Status.StatusBenachrichtigungAn, Zielgruppe.AlleÜbergeordneteVerantwortliche.Bit) && Zielgruppe.AlleÜbergeordneteVerantwortliche.UserInZielgruppe(w.Aufgabe, Benutzerverwaltung.User.Current)) ||
+					(WindowsControlLibrary.Misc.Util.HasFlag(w.Aufgabe.Status.StatusBenachrichtigungAn, Zielgruppe.ProjektVerantwortlicher.Bit) && Zielgruppe.ProjektVerantwortlicher.UserInZielgruppe(w.Aufgabe, Benutzerverwaltung.User.Current)))
 				.Where(w => !w.Aufgabe.Status.StatusBenachrichtigungNurUnteraufgabenGeschlossen && !w.Aufgabe.Status.StatusBenachrichtigungNurAbschlussÜberschritten ||
 					w.Aufgabe.Status.StatusBenachrichtigungNurUnteraufgabenGeschlossen && w.Children.All(a => a.Aufgabe.Status.AufgabeGeschlossen) ||
 					w.Aufgabe.Status.StatusBenachrichtigungNurAbschlussÜberschritten && (w.Aufgabe.Ende ?? DateTime.MaxValue) < now)

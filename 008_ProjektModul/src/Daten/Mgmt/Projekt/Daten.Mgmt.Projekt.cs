@@ -338,7 +338,7 @@ namespace ProjektModul
 								" JOIN bestellungartikelpositionen bp ON bp.Bestellungartikelpositionenid = ep.Bestellungartikelpositionenid " +
 								" JOIN projekte p ON bp.ProjektID = p.projektID " +
 								" WHERE p.projektID = " + ID +
-								" AND e.BelegTyp = " + (int)Einkauf.BelegTyp.EingangsRechnung +
+								" AND e.BelegTyp = " + (int)WindowsControlLibrary.Belege.BelegTyp.Eingangsrechnung +
 								" AND e.dateErstellung >= '" + DbConnection.DateTimeToDBString(DatumVon) + "'" +
 								" AND e.dateErstellung <= '" + DbConnection.DateTimeToDBString(DatumBis) + "'" +
 								" AND e.bVerbucht = 1"
@@ -382,7 +382,7 @@ namespace ProjektModul
                                  " JOIN aufgaben a on a.AufgabenID=pr.HauptaufgabenID " +
                                  " WHERE a.AufgabenNummer=?"
                 , new DatabaseLibrary.Parameter("AufgabenNummer", Nummer)).ToNullableInt();
-            if (!pID.HasValue) { throw new DatabaseLibrary.Base.ZephirRecordNotFoundException(WindowsControlLibrary.Globalization.Sprachtools.Translate("Das Projekt konnte nicht gefunden werden.")); }
+            if (!pID.HasValue) { throw new DatabaseLibrary.ZephirRecordNotFoundException(WindowsControlLibrary.Globalization.Sprachtools.Translate("Das Projekt konnte nicht gefunden werden.")); }
             return new Projekt(pID.Value);
 
         }

@@ -11,6 +11,7 @@ using static WindowsControlLibrary.BaseControls.PlantafelControl.PlantafelDimens
 using WindowsControlLibrary.KategorienControls;
 using WindowsControlLibrary.Misc;
 using Tools;
+using Util = WindowsControlLibrary.Misc.Util;
 using WindowsControlLibrary.Base;
 
 namespace Daten.Mgmt.Projekt

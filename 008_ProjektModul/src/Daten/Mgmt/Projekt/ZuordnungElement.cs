@@ -68,7 +68,7 @@ namespace Daten.Mgmt.Projekt
             // task or person throws here.
             AufgabeElement = Kontext.AufgabenElemente[Projektressource.AufgabenID.Value];
 
-            RessourceElement = Kontext.RessourcenElemente[(Projektressource.PersonalLight.Value.PesonalTableID, Projektressource.PersonalLight.Value.PersonalID)];
+            RessourceElement = Kontext.RessourcenElemente[(Projektressource.PersonalLight.Value.PersonalTable, Projektressource.PersonalLight.Value.PersonalID)];
 
             IstStunden = Projektressource.IstStunden;
             SollStunden = Projektressource.SollStunden;
