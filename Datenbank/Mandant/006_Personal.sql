@@ -383,18 +383,19 @@ CREATE TABLE IF NOT EXISTS `termine` (
   `AnsprechpartnerID` INT,
   `OriginTerminID` INT,
   `VersionHash` BIGINT NOT NULL DEFAULT 0,
+  `bDeleted` TINYINT(1) NOT NULL DEFAULT 0,
   PRIMARY KEY (`TerminID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 CREATE TABLE IF NOT EXISTS `termineversendung` (
-  `TerminversendungID` INT NOT NULL AUTO_INCREMENT,
+  `SendeID` INT NOT NULL AUTO_INCREMENT,
   `UserID` INT,
   `AnUserID` INT,
   `TerminID` INT,
   `bBestatigt` TINYINT(1) NOT NULL DEFAULT 0,
   `bAngeschaut` TINYINT(1) NOT NULL DEFAULT 0,
   `neueTerminID` INT,
-  PRIMARY KEY (`TerminversendungID`)
+  PRIMARY KEY (`SendeID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 CREATE TABLE IF NOT EXISTS `aufgaben` (

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using DatabaseLibrary;
 using Daten.Mgmt.Kalender;
 using Daten.Mgmt.Personal.Gebäudemanagement;
 using Mgmt.EinsatzPlanung;
@@ -112,6 +113,27 @@ namespace Tests.Personal
             var meldungen = PPS.Ressourcen.Meldungen.Maschinenmeldung.Load(maschine, new DateTime(2026, 5, 1), new DateTime(2026, 5, 31));
             Assert.Equal(new[] { "Inspektion", "Lager" }, meldungen.Select(mm => mm.Bemerkungen).ToArray());
             Assert.Equal(AbwesenheitTyp.Maschinenmeldung, meldungen[0].AbwesenheitTyp);
+        }
+
+        [Fact]
+        public void TerminWirdAnZweitenBenutzerVersandt()
+        {
+            var db = DatabaseLibrary.DbConnection.Current;
+            db.nonquery("INSERT INTO user (aUserName, logins, eTyp, AnschriftID) SELECT 'kollege', 0, 1, AnschriftID FROM user WHERE UserID=?", new DatabaseLibrary.Parameter("id", WindowsControlLibrary.Benutzerverwaltung.User.Current.ID));
+            int kollege = db.getScalar("SELECT LAST_INSERT_ID()").ToNullsafeInt();
+            var termin = new PIMModul.Termin { Betreff = "Abstimmung", OhneUhrzeit = false, TerminBeginn = new DateTime(2026, 6, 2, 10, 0, 0), TerminEnde = new DateTime(2026, 6, 2, 11, 0, 0) };
+            termin.Save();
+
+            int absender = WindowsControlLibrary.Benutzerverwaltung.User.Current.ID;
+            Assert.True(PIMModul.Terminversand.TerminSenden(termin.ID, absender, kollege));
+            var versand = new PIMModul.Terminversand(db.getScalar("SELECT SendeID FROM termineversendung WHERE AnUserID=?", new DatabaseLibrary.Parameter("an", kollege)).ToNullsafeInt());
+            Assert.Equal(absender, versand.VonUserID);
+            Assert.Equal("Abstimmung", versand.Termin.Betreff);
+            Assert.False(versand.Angeschaut);
+            // der Empfänger nimmt an: gesehen und bestätigt werden gespeichert
+            versand.Angeschaut = versand.Angenommen = true;
+            versand.Save();
+            Assert.True(new PIMModul.Terminversand(versand.ID).Angenommen);
         }
     }
 }
