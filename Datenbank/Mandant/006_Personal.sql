@@ -625,6 +625,101 @@ CREATE TABLE IF NOT EXISTS `personal` (
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 
+-- Leiharbeiter (006 Leiharbeiter: Spalten von PersonalBase und die eigenen)
+CREATE TABLE IF NOT EXISTS `leiharbeiter` (
+  `LeihArbID` INT NOT NULL AUTO_INCREMENT,
+  `SchichtModellSetID` INT,
+  `KostenstelleID` INT,
+  `KostentraegerID` INT,
+  `SteuerID` INT,
+  `sozialvers_nr` VARCHAR(255),
+  `dateEintritt` DATE,
+  `dateAustritt` DATE,
+  `aVName` VARCHAR(255),
+  `aName` VARCHAR(255),
+  `Matchcode` VARCHAR(255),
+  `Nummer` INT,
+  `AusGrundId` INT,
+  `AnredeID` INT,
+  `TitelID` INT,
+  `AbtID` INT,
+  `FunkID` INT,
+  `PersGrupID` INT,
+  `aVorw` VARCHAR(255),
+  `aTel` VARCHAR(255),
+  `aFaxVorw` VARCHAR(255),
+  `aFax` VARCHAR(255),
+  `aHandyVorw` VARCHAR(255),
+  `aHandy` VARCHAR(255),
+  `aPagerVorw` VARCHAR(255),
+  `aPager` VARCHAR(255),
+  `aEmail` VARCHAR(255),
+  `aWeb` VARCHAR(255),
+  `aPrivTelVorw` VARCHAR(255),
+  `aPrivTel` VARCHAR(255),
+  `aPrivFaxVorw` VARCHAR(255),
+  `aPrivFax` VARCHAR(255),
+  `aPrivHandyVorw` VARCHAR(255),
+  `aPrivHandy` VARCHAR(255),
+  `aPrivPagerVorw` VARCHAR(255),
+  `aPrivPager` VARCHAR(255),
+  `aPrivEmail` VARCHAR(255),
+  `bPPS` TINYINT(1) NOT NULL DEFAULT 0,
+  `eDokArt` INT NOT NULL DEFAULT 0,
+  `DokNr` INT,
+  `BereichID` INT,
+  `aText` TEXT,
+  `PMonatsabschlussID` INT,
+  `PJahresabschlussID` INT,
+  `fpStundenvortrag` DECIMAL(18,4),
+  `fpMaxUeberstunden` DECIMAL(18,4),
+  `fpMaxMinusstunden` DECIMAL(18,4),
+  `RalvenorUserGuid` VARCHAR(255),
+  `RalvenorLfdNummer` INT,
+  `eOptionen` INT NOT NULL DEFAULT 0,
+  `KSatzEinheitID` INT,
+  `fpKostensatz` DECIMAL(18,4),
+  `bNochaktiv` TINYINT(1) NOT NULL DEFAULT 0,
+  `aLieferantNummer` VARCHAR(255),
+  `LieferantID` INT,
+  `dateErstellt` DATETIME DEFAULT CURRENT_TIMESTAMP,
+  PRIMARY KEY (`LeihArbID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Projekte (008): die Hauptaufgabe trägt Nummer und Bezeichnung
+CREATE TABLE IF NOT EXISTS `projekte` (
+  `ProjektID` INT NOT NULL AUTO_INCREMENT,
+  `bSperre` TINYINT(1) NOT NULL DEFAULT 0,
+  `aBezeichnungID` INT,
+  `HauptaufgabenID` INT,
+  `VorlageProjektID` INT,
+  PRIMARY KEY (`ProjektID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `projektplanung` (
+  `ProjektPlanungID` INT NOT NULL AUTO_INCREMENT,
+  `ProjektID` INT,
+  `Jahr` INT,
+  `fpPersonalkosten` DECIMAL(18,4),
+  `fpMaterialkosten` DECIMAL(18,4),
+  PRIMARY KEY (`ProjektPlanungID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Einstellungen Marketing/Projekte (008 MarketingEinrichtung, ein Datensatz mit ID 1)
+CREATE TABLE IF NOT EXISTS `marketingeinrichtung` (
+  `MarketingeinrichtungID` INT NOT NULL AUTO_INCREMENT,
+  `KontakteArchivierenAb` INT NOT NULL DEFAULT 0,
+  `BelegeInKontakteArchivieren` INT NOT NULL DEFAULT 0,
+  `eKontaktausrichtung` INT NOT NULL DEFAULT 0,
+  `ProjektplanTageZurueck` INT NOT NULL DEFAULT 0,
+  `ProjektplanTageVor` INT NOT NULL DEFAULT 0,
+  `TicketAdresse` VARCHAR(255),
+  `AufgabeDauerMinuten` INT NOT NULL DEFAULT 0,
+  `eOptionen` INT NOT NULL DEFAULT 0,
+  `VersionHash` BIGINT NOT NULL DEFAULT 0,
+  PRIMARY KEY (`MarketingeinrichtungID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
 -- nur ohne lower_case_table_names=1 (scripts/db-start.sh): das SQL im Code nennt diese Tabellen auch so
 EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `schichtZuordnung` AS SELECT * FROM `schichtzuordnung`', 'DO 0');
 EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `schichtplanZuordnung` AS SELECT * FROM `schichtplanzuordnung`', 'DO 0');
@@ -641,3 +736,5 @@ EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Proj
 EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Projektressourcen` AS SELECT * FROM `projektressourcen`', 'DO 0');
 EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Projektstunden` AS SELECT * FROM `projektstunden`', 'DO 0');
 EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Personal` AS SELECT * FROM `personal`', 'DO 0');
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Leiharbeiter` AS SELECT * FROM `leiharbeiter`', 'DO 0');
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Projekte` AS SELECT * FROM `projekte`', 'DO 0');

@@ -135,5 +135,26 @@ namespace Tests.Personal
             versand.Save();
             Assert.True(new PIMModul.Terminversand(versand.ID).Angenommen);
         }
+
+        [Fact]
+        public void ProjektMitAufgabenWirdGespeichertUndGeladen()
+        {
+            DbConnection.Current.nonquery("INSERT IGNORE INTO marketingeinrichtung (MarketingeinrichtungID) VALUES (1)");
+            // Verantwortlicher neuer Aufgaben ist der Mitarbeiter des angemeldeten Benutzers
+            int persID = PersonalFixture.NeuerMitarbeiter("Planer", "Paula");
+            var benutzer = WindowsControlLibrary.Benutzerverwaltung.User.Current;
+            benutzer.Benutzertyp = WindowsControlLibrary.Benutzerverwaltung.Benutzertyp.Mitarbeiter;
+            benutzer.PersonID = persID;
+            var projekt = new ProjektModul.Projekt { Bezeichnung = "Umbau Halle 2" };
+            projekt.Save();
+            var aufgabe = new ProjektModul.Aufgaben.Aufgabe(false) { Bezeichnung = "Statik prüfen" };
+            aufgabe.SetOberaufgabe(projekt.Hauptaufgabe.ID, projekt.Nummer);
+            aufgabe.Save();
+
+            var geladen = ProjektModul.Projekt.LoadByNummer(projekt.Nummer);
+            Assert.Equal("Umbau Halle 2", geladen.Bezeichnung);
+            Assert.True(geladen.Hauptaufgabe.IsProjektaufgabe);
+            Assert.Equal(new[] { "Umbau Halle 2", "Statik prüfen" }, geladen.Hauptaufgabe.Node.AllRekursiv.Select(a => a.Aufgabe.Bezeichnung).ToArray());
+        }
     }
 }
