@@ -6,12 +6,13 @@ export MONO_IOMAP=all
 bash scripts/db-start.sh
 dotnet build Tests/Tests.csproj -v q -clp:NoSummary -nologo
 RUNNER=$(ls -d "${NUGET_PACKAGES:-$HOME/.nuget/packages}"/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
+OUT=$(mktemp)
 set +e
 X=""; [ -z "$DISPLAY" ] && command -v xvfb-run >/dev/null && X="xvfb-run -a"
-$X mono "$RUNNER" Tests/bin/Debug/net48/Tests.dll -noappdomain -parallel none | tee /tmp/xunit-out.txt
+$X mono "$RUNNER" Tests/bin/Debug/net48/Tests.dll -noappdomain -parallel none | tee "$OUT"
 rc=${PIPESTATUS[0]}
 set -e
-line=$(grep -E 'Total: [0-9]+' /tmp/xunit-out.txt | tail -1)
+line=$(grep -aE 'Total: [0-9]+' "$OUT" | tail -1); rm -f "$OUT"
 total=$(echo "$line" | sed -E 's/.*Total: ([0-9]+).*/\1/')
 errors=$(echo "$line" | sed -E 's/.*Errors: ([0-9]+).*/\1/')
 failed=$(echo "$line" | sed -E 's/.*Failed: ([0-9]+).*/\1/')
