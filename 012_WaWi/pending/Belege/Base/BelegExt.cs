@@ -1,4 +1,6 @@
 using System;
+using DatabaseLibrary;
+using FiBuModul.Zahlungsbedingungen;
 using WaWi.Belege.Interfaces;
 using WaWi.Geschäftspartner.Ansprechpartner;
 using WindowsControlLibrary.Belege;
@@ -19,6 +21,19 @@ namespace WaWi.Belege.Base
 
         private IBeleg Beleg => (IBeleg)this;
 
+        // Von BelegBase (aus dem Beleg im Speicher) und Beleg_aus_DB (aus der Datenbankzeile) überschrieben.
+        public abstract BelegTyp BelegTyp { get; set; }
+        public abstract BruttoNetto BruttoNetto { get; set; }
+        public abstract ZephirDate BelegDatum { get; set; }
+        public abstract Währung Währung { get; set; }
+        public abstract int NksBelegwährung { get; set; }
+        public abstract Zahlungsbedingung Zahlungsbedingung { get; set; }
+        public abstract Steuerschlüsselwrapper Steuerschlüssel { get; }
+        public abstract decimal BelegRabatt { get; set; }
+        public abstract decimal EnergiekostenZuschlag { get; set; }
+        public abstract decimal SteuerBetrag { get; }
+        public abstract decimal SteuerBetragGaeb { get; set; }
+
         /// <summary>
         /// Nur für die Dauer einer Bearbeitung gemerkter Ansprechpartner; er wird nicht gespeichert.
         /// </summary>
@@ -26,6 +41,21 @@ namespace WaWi.Belege.Base
         {
             get => tempAnsprechpartner;
             set => tempAnsprechpartner = value;
+        }
+
+        /// <summary>
+        /// Summe der skontierbaren Artikelpositionen (Gesamtpreis netto), Grundlage des Skontos im Belegdruck.
+        /// </summary>
+        public decimal SkontierbarSumme
+        {
+            get
+            {
+                decimal summe = 0.0M;
+                foreach (IArtikelPosition pos in Beleg.ArtikelPositionen)
+                    if (pos.Skontierbar)
+                        summe += pos.GesamtPreisNetto;
+                return summe;
+            }
         }
 
         public bool DruckInBelegwährung => Beleg.BelegDruckeinstellungen != null

@@ -498,7 +498,7 @@ namespace WaWi.Belege.Base
             return num;
         }
 
-        public static Decimal MaxÜberführungsmenge(BelegTyp Typ, IArtikelPosition Pos, bool WarnungenAnzeigen, bool Hautpbelegübergabe, TypSchlüssel ZB_TypSchlüssel = TypSchlüssel.Undefiniert)
+        public static Decimal MaxÜberführungsmenge(BelegTyp Typ, IArtikelPosition Pos, bool WarnungenAnzeigen, bool Hautpbelegübergabe, TypSchlüssel ZB_TypSchlüssel = TypSchlüssel.Unknown)
         {
             // Picking lists and order confirmations are limited by delivery availability only when
             // the position neither creates a storage posting for goods nor needs a picking slip.

@@ -394,8 +394,8 @@ WHERE {belegID.ToString()} IN (e1.BelegID,e2.BelegID,e3.BelegID) ORDER BY 1"))
       }
       set { throw new NotImplementedException("Set Währung in Beleg_aus_DB ist noch nicht implementiert"); }
     }
-    public Belege.WaWiEinrichtung.WaWiEinrichtung Wawieinrichtung { get { throw new NotImplementedException("Get Wawieinrichtung in Beleg_aus_DB ist noch nicht implementiert"); } }
-    public Belege.GAEB.GAEBInfo.GAEBversion GaebVersion { get { throw new NotImplementedException("Beleg_aus_DB::get_GaebVersion ist noch nicht implementiert"); } set { throw new NotImplementedException("Beleg_aus_DB::set_GaebVersion ist noch nicht implementiert"); } }
+    public WaWi.Belege.WaWiEinrichtung.WaWiEinrichtung Wawieinrichtung { get { throw new NotImplementedException("Get Wawieinrichtung in Beleg_aus_DB ist noch nicht implementiert"); } }
+    public WaWi.Belege.GAEB.GAEBInfo.GAEBversion GaebVersion { get { throw new NotImplementedException("Beleg_aus_DB::get_GaebVersion ist noch nicht implementiert"); } set { throw new NotImplementedException("Beleg_aus_DB::set_GaebVersion ist noch nicht implementiert"); } }
     public Ansprechpartner RechnungAnsp { get { throw new NotImplementedException("Get RechnungAnsp in Beleg_aus_DB ist noch nicht implementiert"); } set { throw new NotImplementedException("Set RechnungAnsp in Beleg_aus_DB ist noch nicht implementiert"); } }
     public Geschäftspartner.Geschäftspartner RechnungGeschäftspartner
     {

@@ -15,14 +15,6 @@ namespace WaWi.Belege.Base
 
 
         /// <summary>
-        /// Get-only auto-property, so it can only be assigned in a constructor or initializer and
-        /// is fixed for the life of the instance.
-        /// </summary>
-        public IBeleg Beleg
-        {
-            get;
-        }
-        /// <summary>
         /// Builds the empty schema only; no rows are filled here. Each call replaces ds and every
         /// table and column field, so earlier references become detached.
         /// </summary>

@@ -11,6 +11,7 @@ using FiBuModul.Kostenstelle;
 
 using WaWi.Artikel.Artikelstamm;
 using WaWi.Artikel.Auswertung.AbcAnalyse;
+using AuswertungsArt = WaWi.Artikel.Auswertung.AbcAnalyse.AuswertungsArt;
 using WaWi.Artikel.Lagerverwaltung;
 using WaWi.Geschäftspartner.ProvisionsgruppenModul;
 using WaWi.Rechnungsbücher;
