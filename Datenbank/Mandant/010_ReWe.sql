@@ -348,3 +348,29 @@ CREATE TABLE IF NOT EXISTS `guvpositionen` (
   `fpWert2` DECIMAL(18,4) NOT NULL DEFAULT 0,
   PRIMARY KEY (`GuVPositionID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+-- Kennzahlen mit Texten je Sprache und ihren Bildern (AuswertungModul.Kennzahlen)
+CREATE TABLE IF NOT EXISTS `kennzahlen` (
+  `KZID` INT NOT NULL,
+  `KZNr` INT NOT NULL DEFAULT 0,
+  `aBezeichnung` VARCHAR(255) NOT NULL DEFAULT '',
+  `aDetailliert` VARCHAR(255) NOT NULL DEFAULT '',
+  `aText` TEXT,
+  `aOperand1` VARCHAR(255),
+  `aOperand2` VARCHAR(255),
+  `aOperand3` VARCHAR(255),
+  `aOperand4` VARCHAR(255),
+  `aTextENG` TEXT,
+  `aTextSPA` TEXT,
+  `aTextFRE` TEXT,
+  `eBearbeitungsstatus` TINYINT NOT NULL DEFAULT 0,
+  PRIMARY KEY (`KZID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `kennzahlen_bilder` (
+  `KennzahlenBildID` INT NOT NULL AUTO_INCREMENT,
+  `KZID` INT NOT NULL,
+  `blobBild` LONGBLOB,
+  `blobBildENG` LONGBLOB,
+  `blobBildSPA` LONGBLOB,
+  `blobBildFRE` LONGBLOB,
+  PRIMARY KEY (`KennzahlenBildID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

@@ -25,7 +25,7 @@ namespace Tests.ReWe
         }
     }
 
-    // Finanzbuchhaltung (010/011) hinter der Anmeldung: Konten, Kostenstellen, Buchungsperioden, DATEV-Stammdaten
+    // Finanzbuchhaltung (010/011) hinter der Anmeldung: Konten, Kostenstellen, Buchungsperioden, DATEV-Stammdaten, Kennzahlen
     public class ReWeTests : IClassFixture<ReWeMandant>, IDisposable
     {
         private readonly ReWeMandant m;
@@ -121,6 +121,30 @@ namespace Tests.ReWe
             Assert.Same(TorderelSchema.StammDebKred, geladen.Typ);
             Assert.Equal(123L, geladen.Kennzeichen);
             Assert.Equal("Kunde Muster", geladen.Wert);
+        }
+
+        [Fact]
+        public void KennzahlTexteUndBilderJeSpracheSpeichernUndLaden()
+        {
+            m.Prüfung.nonquery("INSERT INTO kennzahlen (KZID, KZNr, aBezeichnung, aDetailliert, aText) VALUES (7, 7, 'EKQ', 'Eigenkapitalquote', 'Anteil')");
+            var kz = new AuswertungModul.Kennzahlen.Kennzahlen(u, 7);
+            Assert.Equal("Eigenkapitalquote", kz.KZBezeichnung);
+            Assert.Null(kz.ImageDataDeutsch);
+            kz.TextEnglisch = "Equity ratio";
+            kz.ImageDataDeutsch = new byte[] { 1, 2, 3 };
+            kz.ImageDataSpan = new byte[] { 4 };
+            kz.Save();
+
+            var geladen = new AuswertungModul.Kennzahlen.Kennzahlen(u, 7);
+            Assert.Equal("Equity ratio", geladen.TextEnglisch);
+            Assert.Equal(new byte[] { 1, 2, 3 }, geladen.ImageDataDeutsch);
+            Assert.Equal(new byte[] { 4 }, geladen.ImageDataSpan);
+            Assert.Null(geladen.ImageDataEngli);
+            // erneutes Speichern schreibt in dieselbe Bildzeile der Kennzahl
+            geladen.ImageDataDeutsch = new byte[] { 9 };
+            geladen.Save();
+            Assert.Equal(1L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM kennzahlen_bilder WHERE KZID=7")));
+            Assert.Equal(new byte[] { 9 }, new AuswertungModul.Kennzahlen.Kennzahlen(u, 7).ImageDataDeutsch);
         }
 
         private BuchungPeriode Periode()
