@@ -5,6 +5,7 @@ using FiBuModul.Buchungsperiode;
 using FiBuModul.Kostenstelle;
 using FiBuModul.Sachkonto;
 using Torderel;
+using Zahlungsverkehr.Einrichtung;
 using WindowsControlLibrary.Benutzerverwaltung;
 using Xunit;
 
@@ -21,11 +22,16 @@ namespace Tests.ReWe
             if (Convert.ToInt64(Prüfung.getScalar("SELECT COUNT(*) FROM information_schema.columns WHERE table_schema=DATABASE() AND table_name='ort' AND column_name='OrtID'")) == 0)
                 Prüfung.nonquery("ALTER TABLE ort ADD COLUMN OrtID INT NOT NULL AUTO_INCREMENT PRIMARY KEY FIRST");
             Prüfung.nonquery("INSERT INTO steuerschluessel (Nummer, aBezeichnung, SKRNummer, bAktiv) VALUES (0, 'ohne Steuer', 3, 1)");
+            // Mandantenwährung Euro, wie sie die Einrichtung des Mandanten festlegt
+            int euro = Prüfung.InsertValues_ID("waehrung", new DatabaseLibrary.Parameter("aKuerzel", "EUR"), new DatabaseLibrary.Parameter("aBezeichnung", "Euro"),
+                new DatabaseLibrary.Parameter("fpKurs", 1m), new DatabaseLibrary.Parameter("bStandard", true), new DatabaseLibrary.Parameter("aWKZ", "EUR"),
+                new DatabaseLibrary.Parameter("dateRefDatum", new DateTime(2026, 1, 1)), new DatabaseLibrary.Parameter("dateAktDatum", new DateTime(2026, 1, 1)));
+            Prüfung.nonquery("UPDATE mandant SET WaehrungID=?", new DatabaseLibrary.Parameter("id", euro));
             Prüfung.nonquery("INSERT INTO geschaeftsjahr (JahrID, aBezeichnung, dateBeginn, dateEnde, eJahrTyp) VALUES (1, '2026', '2026-01-01', '2026-12-31', 1)");
         }
     }
 
-    // Finanzbuchhaltung (010/011) hinter der Anmeldung: Konten, Kostenstellen, Buchungsperioden, DATEV-Stammdaten, Kennzahlen
+    // Finanzbuchhaltung (010/011) hinter der Anmeldung: Konten, Kostenstellen, Buchungsperioden, DATEV-Stammdaten, Kennzahlen, Zahlungsvorschlag
     public class ReWeTests : IClassFixture<ReWeMandant>, IDisposable
     {
         private readonly ReWeMandant m;
@@ -146,6 +152,36 @@ namespace Tests.ReWe
             Assert.Equal(1L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM kennzahlen_bilder WHERE KZID=7")));
             Assert.Equal(new byte[] { 9 }, new AuswertungModul.Kennzahlen.Kennzahlen(u, 7).ImageDataDeutsch);
         }
+
+        [Fact]
+        public void ZahlungsvorschlagZiehtSkontoNurInnerhalbDerFrist()
+        {
+            int kunde = m.Prüfung.InsertValues_ID("kunden", new Parameter("Nummer", 10001), new Parameter("eTyp", GeschäftspartnerTyp.Kunde.ID));
+            int inFrist = Rechnung(kunde, "RE-1", DateTime.Today.AddDays(5));
+            int abgelaufen = Rechnung(kunde, "RE-2", DateTime.Today.AddDays(-5));
+
+            var parameter = ZahlParameter.GetZahlungsParameter(u);
+            parameter.QueryEditmode();
+            parameter.Save();
+            parameter.LeaveEditmode();
+
+            Assert.Equal(2.38m, Spalte<decimal>("fpSkontoAbzug", inFrist));
+            Assert.Equal(116.62m, Spalte<decimal>("fpZahlungsBetrag", inFrist));
+            Assert.Equal(0m, Spalte<decimal>("fpSkontoAbzug", abgelaufen));
+            Assert.Equal(119m, Spalte<decimal>("fpZahlungsBetrag", abgelaufen));
+            Assert.StartsWith("KNr. 10001 RNr. RE-1", Spalte<string>("aVerwZweck1", inFrist));
+        }
+
+        // Ausgangsrechnung über 119 an den Kunden, 2 % Skonto bis zum angegebenen Tag
+        private int Rechnung(int Kunde, string BelegNr, DateTime Skontofrist) =>
+            m.Prüfung.InsertValues_ID("offene_posten", new Parameter("KundenID", Kunde), new Parameter("aBelegNr1", BelegNr),
+                new Parameter("dateBelegDatum", DateTime.Today.AddDays(-10)), new Parameter("dateFaelligMitSK1", Skontofrist),
+                new Parameter("dateFaelligMitSK2", Skontofrist), new Parameter("dateFaelligOhneSK", DateTime.Today.AddDays(20)),
+                new Parameter("fpSkontoBetrag1", 2.38m), new Parameter("fpUmsatzSoll", 119m), new Parameter("fpRestbetragSoll", 119m),
+                new Parameter("eZahlungsart", ZahlungsArt.Überweisung.ID));
+
+        private T Spalte<T>(string Name, int OPID) =>
+            (T)Convert.ChangeType(m.Prüfung.getScalar("SELECT " + Name + " FROM offene_posten WHERE OPID=?", new Parameter("id", OPID)), typeof(T));
 
         private BuchungPeriode Periode()
         {
