@@ -12,6 +12,7 @@ using System.Windows.Forms;
 using Fenvito.Dal;
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
+using SortOrder = System.Windows.Forms.SortOrder;
 
 namespace WaWi.Berichtsgenerator
 {

@@ -5,7 +5,7 @@ using System.Data;
 using FormularModul;
 using System.IO;
 using DatabaseLibrary;
-using static WaWi.Belege.Interfaces;
+using WaWi.Belege.Interfaces;
 
 
 namespace WaWi.Pakete

@@ -265,7 +265,7 @@ public class FolgeartikelBelegzuordnung
 		{
 		//Konstruktor ist privat
 		}
-	public Belege.Base.BasisArtikelPosition Belegposition { get { return belegposition; } }
+	public WaWi.Belege.Base.BasisArtikelPosition Belegposition { get { return belegposition; } }
 	public bool Fix { get { return fix; } }
 	public bool Listenpreis { get { return listenpreis; } }
 	public decimal Menge { get { return menge; } }

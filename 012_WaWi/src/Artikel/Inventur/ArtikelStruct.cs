@@ -2,7 +2,6 @@ using WindowsControlLibrary.Base;
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
 using WaWi.Artikel.Artikelstamm;
-using DatabaseLibrary.Attributes; // Für PreviousNameAttribute
 
 namespace WaWi.Artikel.Inventur
 {

@@ -22,7 +22,6 @@ using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Belege;
 using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.Globalization;
-using Artikel = WaWi.Artikel.Artikelstamm.Artikel;
 
 namespace WaWi.Artikel.Lagerverwaltung
 {

@@ -6,6 +6,7 @@ namespace WaWi.Artikel.Lagerverwaltung
     public enum Option
     {
         Normal,
-        Rückgängig
+        Rückgängig,
+        None
     }
 }

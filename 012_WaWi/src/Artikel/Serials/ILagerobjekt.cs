@@ -8,7 +8,6 @@ using DatabaseLibrary;
 using DatabaseLibrary.Base;
 using WaWi.Artikel.Lagerverwaltung.Lagerhistory;
 using WindowsControlLibrary.Base;
-using DatabaseLibrary.Attributes; // Für PreviousNameAttribute
 
 namespace WaWi.Artikel.Serials
 {

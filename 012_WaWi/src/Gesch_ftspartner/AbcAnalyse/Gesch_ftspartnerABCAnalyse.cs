@@ -7,6 +7,7 @@ using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Belege;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.KategorienControls;
+using AuswertungsArt = WaWi.Artikel.Auswertung.AbcAnalyse.AuswertungsArt;
 
 namespace WaWi.Geschäftspartner.AbcAnalyse
 {

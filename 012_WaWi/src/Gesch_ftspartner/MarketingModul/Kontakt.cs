@@ -11,6 +11,7 @@ using WaWi.Postbuch;
 using WindowsControlLibrary;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Benutzerverwaltung;
+using Benutzerverwaltung = WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Interfaces;
 
@@ -325,6 +326,13 @@ namespace WaWi.Geschäftspartner.MarketingModul
       get { return anhang; }
       set { anhang = value; }
     }
+
+    /// <summary>
+    /// Vom E-Mail-Formular gesetzt: die Anhänge stammen aus der gesendeten E-Mail.
+    /// </summary>
+    public bool AnhangVonEmailForm { get; set; }
+
+    void WindowsControlLibrary.Interfaces.IKontakt.SpeichereDatensatz() => Save();
 
     public string AnsprechpartnerName
     {

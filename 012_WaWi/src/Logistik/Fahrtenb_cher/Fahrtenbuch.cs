@@ -8,6 +8,7 @@ using DatabaseLibrary.Base;
 using Logistik.Tools;
 using WindowsControlLibrary;
 using WindowsControlLibrary.AnschriftControls;
+using AnschriftControls = WindowsControlLibrary.AnschriftControls;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Base.Helper;
 using WindowsControlLibrary.Benutzerverwaltung;

@@ -6,7 +6,7 @@ namespace Logistik.Fuhrpark
     /// The vehicle picture, kept in the blobBild column of the fahrzeug row with the given
     /// FahrzeugID.
     /// </summary>
-    public class FahrzeugImage : FenvitoImage
+    public class FahrzeugImage : ZephirImage
 	{
 		/// <summary>
 		/// ID 0 marks a picture with no stored vehicle row yet.

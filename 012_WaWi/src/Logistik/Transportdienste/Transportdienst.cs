@@ -283,7 +283,7 @@ public class Transportdienst : LockableDatensatz
         anschrift = new Anschrift(RD.GetInt32(table.GlAnschriftID.ColumnName));
 		// Each row yields one Transportart built with this carrier, again discarding the result as
 		// in the parameterless constructor.
-		List<string> singleColumn = dbConn.getSingleColumn("select glTransportartenID from transportarten where gltransportdienstID=" + base.ID);
+		var singleColumn = dbConn.getSingleColumn("select glTransportartenID from transportarten where gltransportdienstID=" + base.ID);
 		foreach (string item in singleColumn)
 		{
 			new Transportart(this, int.Parse(item));
