@@ -447,3 +447,55 @@ CREATE TABLE IF NOT EXISTS `offene_posten` (
   `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
   PRIMARY KEY (`OPID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+-- Zahlungen mit ihren Positionen und deren Zuordnung zu offenen Posten (ReWeModul.Buchung.Data)
+CREATE TABLE IF NOT EXISTS `zahlung` (
+  `ZahlungID` INT NOT NULL AUTO_INCREMENT,
+  `LfdNummer` VARCHAR(50) NOT NULL DEFAULT '',
+  `BuchungID` INT,
+  `eZahlungsart` INT NOT NULL DEFAULT 0,
+  `eHerkunft` TINYINT NOT NULL DEFAULT 0,
+  `fpGesamtbetrag` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `AnzahlDatensaetze` INT NOT NULL DEFAULT 0,
+  `bVerbucht` TINYINT(1) NOT NULL DEFAULT 0,
+  `dateErstellt` DATE,
+  `dateFaellig` DATE,
+  `WaehrungID` INT NOT NULL DEFAULT 0,
+  `fpKurs` DECIMAL(18,6) NOT NULL DEFAULT 1,
+  `aIBAN` VARCHAR(50) NOT NULL DEFAULT '',
+  `aSWIFT` VARCHAR(20) NOT NULL DEFAULT '',
+  `bAWVMeldung` TINYINT(1) NOT NULL DEFAULT 0,
+  `Kontonummer` BIGINT NOT NULL DEFAULT 0,
+  `BLZ` BIGINT NOT NULL DEFAULT 0,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  PRIMARY KEY (`ZahlungID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `zahlungsposition` (
+  `ZahlungspositionID` INT NOT NULL AUTO_INCREMENT,
+  `ZahlungID` INT,
+  `fpBetrag` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpOPBetrag` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpSkonto` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `aVerwZweck1` VARCHAR(255) NOT NULL DEFAULT '',
+  `aVerwZweck2` VARCHAR(255) NOT NULL DEFAULT '',
+  `aVerwZweck3` VARCHAR(255) NOT NULL DEFAULT '',
+  `aVerwZweck4` VARCHAR(255) NOT NULL DEFAULT '',
+  `Kontonummer` BIGINT NOT NULL DEFAULT 0,
+  `BLZ` BIGINT NOT NULL DEFAULT 0,
+  `aKontoinhaber` VARCHAR(255) NOT NULL DEFAULT '',
+  `aFirmenname` VARCHAR(255) NOT NULL DEFAULT '',
+  `aFirmenname2` VARCHAR(255) NOT NULL DEFAULT '',
+  `aFirmenname3` VARCHAR(255) NOT NULL DEFAULT '',
+  `aKundenNummer` VARCHAR(50) NOT NULL DEFAULT '',
+  `aOrt` VARCHAR(255) NOT NULL DEFAULT '',
+  `aIBAN` VARCHAR(50) NOT NULL DEFAULT '',
+  `aSWIFT` VARCHAR(20) NOT NULL DEFAULT '',
+  PRIMARY KEY (`ZahlungspositionID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `opzahlungzuordnung` (
+  `OPZahlungID` INT NOT NULL AUTO_INCREMENT,
+  `OPID` INT,
+  `ZahlungspositionID` INT,
+  `fpZahlungsBetrag` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpSkontoabzug` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  PRIMARY KEY (`OPZahlungID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
