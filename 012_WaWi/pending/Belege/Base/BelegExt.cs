@@ -1,6 +1,7 @@
 using System;
 using DatabaseLibrary;
 using FiBuModul.Zahlungsbedingungen;
+using WaWi.Belege.BaseGUI;
 using WaWi.Belege.Interfaces;
 using WaWi.Geschäftspartner.Ansprechpartner;
 using WindowsControlLibrary.Belege;
@@ -17,6 +18,19 @@ namespace WaWi.Belege.Base
     /// </summary>
     public abstract class BelegExt
     {
+        /// <summary>
+        /// Ein Beleg führt höchstens drei Steuerschlüssel (Kopfspalten 1 bis 3).
+        /// </summary>
+        protected const int AnzahlSteuerschlüssel = 3;
+
+        // Von BelegBase (aus dem Beleg im Speicher) und Beleg_aus_DB (aus der Datenbankzeile) gesetzt.
+        protected int belegID;
+        protected decimal kurs;
+        protected int währungID;
+        protected Währung währung;
+        protected BelegDruckeinstellungen belegDruckeinstellungen;
+        protected Preisbasis preisbasisÜberführung;
+
         private Ansprechpartner tempAnsprechpartner;
 
         private IBeleg Beleg => (IBeleg)this;
@@ -33,6 +47,12 @@ namespace WaWi.Belege.Base
         public abstract decimal EnergiekostenZuschlag { get; set; }
         public abstract decimal SteuerBetrag { get; }
         public abstract decimal SteuerBetragGaeb { get; set; }
+
+        /// <summary>
+        /// Typschlüssel des Belegs (Standard, Abschlags-, Teilschluss-, Schlussrechnung, ...); BelegBase und Beleg_aus_DB
+        /// geben ihn mit "new" weiter.
+        /// </summary>
+        public TypSchlüssel TypSchlüssel { get; set; }
 
         /// <summary>
         /// Nur für die Dauer einer Bearbeitung gemerkter Ansprechpartner; er wird nicht gespeichert.

@@ -149,5 +149,19 @@ namespace WaWi.Belege.Interfaces
         bool bEkVkEinheitenUnterschiedlich { get; }
         bool bFaktorLagerZuEk { get; set; }
         bool bVerkaufseinheitAusgewählt { get; }
+        bool BeistellungOhneHilfslagerVerkauf { get; set; }
+        System.Collections.Generic.List<ArtikelObjekt> listPositionsCache { get; }
+        decimal GesamtPreisGaeb { get; set; }
+        bool LebenslaufErzeugen { get; set; }
+        decimal Abschlagswert { get; set; }
+        bool PositionsCache { get; set; }
+        IArtikelPosition GaebABRPos { get; set; }
+        decimal Überlieferungsmenge { get; set; }
+        System.Collections.Generic.List<int> VorgängerpositionenIDs { get; set; }
+        decimal GesamtPreisNettoGaeb { get; }
+        bool ExistiertSRE { get; set; }
+        ZephirDate MHD { get; set; }
+        bool IsBedarfsposition { get; set; }
+        bool Folgeartikel { get; set; }
     }
 }

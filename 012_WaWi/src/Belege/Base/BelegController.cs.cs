@@ -6,6 +6,7 @@ using WindowsControlLibrary.Base.Helper;
 using WindowsControlLibrary.Belege;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Misc;
+using WaWi.Belege.Einkauf;
 using WaWi.Belege.Interfaces;
 using WaWi.Belege.Verkauf;
 using DatabaseLibrary;

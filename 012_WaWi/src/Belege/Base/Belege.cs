@@ -16,6 +16,8 @@ using WaWi.Artikel.Artikelstamm;
 using WaWi.Artikel.Lagerverwaltung;
 using WaWi.Artikel.Lagerverwaltung.Lagerplanung;
 using WaWi.Belege.Allgemein;
+using Ansprechpartner = WaWi.Geschäftspartner.Ansprechpartner.Ansprechpartner;
+using WaWi.Belege.Einkauf;
 using WaWi.Belege.Interfaces;
 using WaWi.Belege.Serials;
 using WaWi.Belege.Verkauf;
