@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using DatabaseLibrary;
 using Disposition.Verbrauchsgesteuert;
+using Logistik.Transportdienste;
 using WaWi.ImportExport;
 using WindowsControlLibrary.Benutzerverwaltung;
 using Xunit;
@@ -78,6 +79,33 @@ namespace Tests.WaWi
                 u.LogoutEx(true);
                 File.Delete(vorlagen);
                 File.Delete(datei);
+            }
+        }
+
+        // Issue 11, Job 7: ein Transportdienst mit zwei Transportarten gespeichert und über den Matchcode wieder geladen.
+        [Fact]
+        public void TransportdienstMitTransportartenGespeichertUndGeladen()
+        {
+            User u = m.Anmelden();
+            try
+            {
+                var dienst = new Transportdienst { Bezeichnung = "Paketdienst Nord", MatchCode = "PNORD", Tel = "1234" }; 
+                dienst.Transportarten[0].Bezeichnung = "Express";
+                new Transportart(dienst).Bezeichnung = "Standard";
+                dienst.Save(); 
+                dienst.LeaveEditmode();
+
+                Transportdienst geladen = Transportdienst.LadenFromMatchcode(u, "PNORD"); 
+                Assert.Equal(dienst.ID, geladen.ID);
+                Assert.Equal("Paketdienst Nord", geladen.Bezeichnung);
+                Assert.Equal(new[] { "Express", "Standard" }, geladen.Transportarten.Select(t => t.Bezeichnung).OrderBy(b => b).ToArray());
+                Transportart art = Transportart.GetByID(geladen.Transportarten[0].ID);
+                Assert.Equal(dienst.ID, art.Transportdienst.ID);
+                Assert.Null(Transportdienst.LadenFromMatchcode(u, "GIBTESNICHT"));
+            }
+            finally
+            {
+                u.LogoutEx(true);
             }
         }
     }

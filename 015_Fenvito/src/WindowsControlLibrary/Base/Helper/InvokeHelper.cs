@@ -120,5 +120,5 @@ public static class InvokeHelper
         InvokeIfRequired((Delegate)Action, VersteckeProgressManager);
 
     public static T InvokeIfRequired<T>(Func<T> Func, bool SuspendProgressManager = false) =>
-        (T)InvokeIfRequired(Func, SuspendProgressManager);
+        (T)InvokeIfRequired((Delegate)Func, SuspendProgressManager);
 }

@@ -1,0 +1,55 @@
+-- Mandantendatenbank, Teil 012_WaWi (Logistik): Transportdienste und ihre Transportarten.
+-- Spaltennamen aus Fenvito.Dal.Schema (TransportdiensteTable) und dem SQL im Code.
+
+CREATE TABLE IF NOT EXISTS `transportdienste` (
+  `glTransportdienstID` INT NOT NULL AUTO_INCREMENT,
+  `glAnschriftID` INT,
+  `TransportSoftwareID` INT,
+  `aBezeichnung` VARCHAR(255),
+  `aNotizen` TEXT,
+  `aHomepage` VARCHAR(255),
+  `aMatchcode` VARCHAR(255),
+  `aVorw` VARCHAR(255),
+  `aTel` VARCHAR(255),
+  `aEmail` VARCHAR(255),
+  `aFaxVorw` VARCHAR(255),
+  `aFax` VARCHAR(255),
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  `aPreTrack` VARCHAR(255),
+  `aPostTrack` VARCHAR(255),
+  PRIMARY KEY (`glTransportdienstID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `transportarten` (
+  `glTransportartenID` INT NOT NULL AUTO_INCREMENT,
+  `glTransportdienstID` INT,
+  `aBezeichnung` VARCHAR(255),
+  `TexteID` INT,
+  PRIMARY KEY (`glTransportartenID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Mehrsprachige Texte der Transportarten (MehrsprachenText: Texte je Sprache unter einer TexteID aus textzuordnung)
+CREATE TABLE IF NOT EXISTS `textzuordnung` (
+  `TextzuordnungID` INT NOT NULL AUTO_INCREMENT,
+  PRIMARY KEY (`TextzuordnungID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `sprachtext` (
+  `TexteID` INT NOT NULL,
+  `SprachID` INT NOT NULL,
+  `aText` TEXT,
+  `eMehrsprachentextmodus` INT NOT NULL DEFAULT 0,
+  PRIMARY KEY (`TexteID`, `SprachID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- MehrsprachenText legt neue IDs in "Textzuordnung" an; nur ohne lower_case_table_names=1 (scripts/db-start.sh)
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Textzuordnung` AS SELECT * FROM `textzuordnung`', 'DO 0');
+
+-- Schriftvoreinstellungen, die MehrsprachenText beim Anlegen liest (ohne Zeile gelten die eingebauten Vorgaben)
+CREATE TABLE IF NOT EXISTS `schriftartvoreinstellungen` (
+  `SchriftartVoreinstellungsTypID` INT NOT NULL,
+  `FontSize` INT NOT NULL DEFAULT 11,
+  `SchriftFarbe` INT NOT NULL DEFAULT 0,
+  `aFontFamily` VARCHAR(255),
+  `UserID` INT
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
