@@ -31,7 +31,7 @@ namespace Tests.ReWe
         }
     }
 
-    // Finanzbuchhaltung (010/011) hinter der Anmeldung: Konten, Kostenstellen, Buchungsperioden, DATEV-Stammdaten, Kennzahlen, Zahlungsvorschlag
+    // Finanzbuchhaltung (010/011) hinter der Anmeldung: Konten, Kostenstellen, Buchungsperioden mit Monatsabschluss, DATEV-Stammdaten, Kennzahlen, Zahlungsvorschlag
     public class ReWeTests : IClassFixture<ReWeMandant>, IDisposable
     {
         private readonly ReWeMandant m;
@@ -182,6 +182,31 @@ namespace Tests.ReWe
 
         private T Spalte<T>(string Name, int OPID) =>
             (T)Convert.ChangeType(m.Prüfung.getScalar("SELECT " + Name + " FROM offene_posten WHERE OPID=?", new Parameter("id", OPID)), typeof(T));
+
+        [Fact]
+        public void MonatsabschlussSchiebtPeriodenUndUmsaetzeWeiter()
+        {
+            var aktuell = Periode();
+            int konto = m.Prüfung.InsertValues_ID("sachkonto", new Parameter("Nummer", "8401"), new Parameter("SKRNummer", 3), new Parameter("Jahr", 2026),
+                new Parameter("aBezeichnung", "Erlöse"), new Parameter("fpUmsatzHabenAktPeriode", 100m), new Parameter("fpUmsatzHabenFolgePeriode", 30m));
+            // eine Buchung der Periode in einer Sitzung; ihre ID merkt sich die abgeschlossene Periode
+            int sitzung = m.Prüfung.InsertValues_ID("sitzung", new Parameter("PeriodeID", aktuell.ID), new Parameter("aBezeichnung", "Januar"));
+            int buchung = m.Prüfung.InsertValues_ID("buchung", new Parameter("SitzungID", sitzung), new Parameter("PeriodeID", aktuell.ID), new Parameter("fpBetrag", 100m));
+
+            aktuell.PeriodeAbschliessen();
+
+            var abgeschlossen = new BuchungPeriode(u, aktuell.ID);
+            Assert.True(abgeschlossen.Gesperrt);
+            Assert.Same(BPStatus.Vorperiode, abgeschlossen.PeriodeStatus);
+            Assert.Equal(buchung, abgeschlossen.LtzBuchungID);
+            var neu = new BuchungPeriode(u, BPStatus.Aktuell);
+            Assert.Equal(aktuell.Monat % 12 + 1, neu.Monat);
+            Assert.Equal(neu.Monat % 12 + 1, new BuchungPeriode(u, BPStatus.Folgeperiode).Monat);
+            // die Umsätze rücken eine Periode nach: aktuelle -> Vorperiode, Folgeperiode -> aktuelle
+            Assert.Equal(100m, Convert.ToDecimal(m.Prüfung.getScalar("SELECT fpUmsatzHabenVorPeriode FROM sachkonto WHERE SachKontoID=?", new Parameter("id", konto))));
+            Assert.Equal(30m, Convert.ToDecimal(m.Prüfung.getScalar("SELECT fpUmsatzHabenAktPeriode FROM sachkonto WHERE SachKontoID=?", new Parameter("id", konto))));
+            Assert.Equal(0m, Convert.ToDecimal(m.Prüfung.getScalar("SELECT fpUmsatzHabenFolgePeriode FROM sachkonto WHERE SachKontoID=?", new Parameter("id", konto))));
+        }
 
         private BuchungPeriode Periode()
         {
