@@ -208,6 +208,27 @@ namespace Tests.ReWe
             Assert.Equal(0m, Convert.ToDecimal(m.Prüfung.getScalar("SELECT fpUmsatzHabenFolgePeriode FROM sachkonto WHERE SachKontoID=?", new Parameter("id", konto))));
         }
 
+        [Fact]
+        public void KontenrahmenUebernimmtBilanzUndGuVZuordnungAusDenReferenzbereichen()
+        {
+            string pfad = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "skr_" + Guid.NewGuid().ToString("N") + ".csv");
+            string[] referenz = { "Von;Bis;Bilanz;Modul;GuV", "4000;4999;;;G4", "8000;8999;P1;M;G1" };
+            string[] aktuell = { "Von;Bis;Bezeichnung;Bilanz;Modul;GuV", "8400;8400;Erlöse;;;", "8401;8401;Erlöse 7 %;A9;;", "1200;1200;Bank;;;" };
+            try
+            {
+                SKRAktualisierung.BilanzUndGuVZuordnen(referenz, aktuell, pfad);
+                string[] ergebnis = System.IO.File.ReadAllLines(pfad.Replace(".csv", "_BilanzGuv.csv"));
+                Assert.Equal("8400;8400;Erlöse;P1;M;G1", ergebnis[1]);
+                // schon zugeordnete Konten und Konten außerhalb aller Bereiche bleiben, wie sie sind
+                Assert.Equal("8401;8401;Erlöse 7 %;A9;;", ergebnis[2]);
+                Assert.Equal("1200;1200;Bank;;;", ergebnis[3]);
+            }
+            finally
+            {
+                System.IO.File.Delete(pfad.Replace(".csv", "_BilanzGuv.csv"));
+            }
+        }
+
         private BuchungPeriode Periode()
         {
             if (Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM buchungsperiode WHERE eStatus=?", new Parameter("s", BPStatus.Aktuell.ID))) == 0)
