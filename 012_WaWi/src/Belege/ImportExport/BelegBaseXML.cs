@@ -2,6 +2,7 @@ using System;
 using System.Data;
 
 using DatabaseLibrary;
+using static Fenvito.Dal.Schema.Tables;
 
 using WindowsControlLibrary;
 using WindowsControlLibrary.Base;

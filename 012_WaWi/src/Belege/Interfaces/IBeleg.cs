@@ -401,22 +401,22 @@ namespace WaWi.Belege.Interfaces
         /// the payment currency, GUI the display value and KAW the article catalogue currency;
         /// AnzNKS gives the number of decimal places of the result.
         /// </summary>
-        decimal BW_zu_GUI(decimal Wert, int AnzNKS, Währung Währung);
+        decimal BW_zu_GUI(decimal Wert, int AnzNKS, Währung Währung = null);
 
-        decimal GUI_zu_BW(decimal Wert, int AnzNKS, Währung Währung);
+        decimal GUI_zu_BW(decimal Wert, int AnzNKS, Währung Währung = null);
 
-        decimal GUI_zu_MW(decimal Wert, int AnzNKS, Währung Währung);
+        decimal GUI_zu_MW(decimal Wert, int AnzNKS, Währung Währung = null);
 
         decimal KAW_zu_GUI(decimal Wert, int AnzNKS, Währung KatArtWährung);
 
-        decimal MW_zu_GUI(decimal Wert, int AnzNKS, Währung Währung);
+        decimal MW_zu_GUI(decimal Wert, int AnzNKS, Währung Währung = null);
 
-        decimal Wert_BW2MW(decimal Wert, int AnzNKS, Währung Währung);
+        decimal Wert_BW2MW(decimal Wert, int AnzNKS, Währung Währung = null);
 
         /// <summary>
         /// Wandelt einen Wert von der Zahlungswährung in die DB-Währung (=Basiswährung) um
         /// </summary>
-        decimal Wert_MW2BW(decimal Wert, int AnzNKS, Währung Währung);
+        decimal Wert_MW2BW(decimal Wert, int AnzNKS, Währung Währung = null);
 
         /// <summary>
         /// Wandelt einen Wert von der DB-Währung (=Basiswährung) in die Anzeigewährung um
