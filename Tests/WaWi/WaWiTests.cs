@@ -5,6 +5,7 @@ using System.Text;
 using DatabaseLibrary;
 using Disposition.Verbrauchsgesteuert;
 using Logistik.Transportdienste;
+using WaWi.Geschäftspartner.ProvisionsgruppenModul;
 using WaWi.ImportExport;
 using WindowsControlLibrary.Benutzerverwaltung;
 using Xunit;
@@ -102,6 +103,36 @@ namespace Tests.WaWi
                 Transportart art = Transportart.GetByID(geladen.Transportarten[0].ID);
                 Assert.Equal(dienst.ID, art.Transportdienst.ID);
                 Assert.Null(Transportdienst.LadenFromMatchcode(u, "GIBTESNICHT"));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Issue 11, Job 2: eine Provisionsgruppe richtet sich nach ihrem ersten gespeicherten Eintrag (Marge -> NurMarge),
+        // und neue Einträge der wieder geladenen Gruppe übernehmen diese Basis.
+        [Fact]
+        public void ProvisionsgruppeFolgtDerBasisIhresErstenEintrags()
+        {
+            User u = m.Anmelden();
+            try
+            {
+                var gruppe = new Provisionsgruppen(u) { Bezeichnung = "Margengruppe" };
+                Assert.Equal(Gruppenart.Komplett, gruppe.Gruppenart);
+                var eintrag = new ProvisionsgruppenEintrag(gruppe) { ProvisionBasis = ProvisionBasis.Marge, BetragBis = 1000, ProvisionSatz = 5 };
+                gruppe.Provisionsgruppeneinträge.Add(eintrag);
+                Assert.Equal(Gruppenart.Komplett, gruppe.Gruppenart); // ungespeicherte Einträge zählen nicht
+                eintrag.Save();
+                gruppe.Save();
+
+                var geladen = new Provisionsgruppen(u, gruppe.Nummer);
+                Assert.Equal("Margengruppe", geladen.Bezeichnung);
+                Assert.Equal(Gruppenart.NurMarge, geladen.Gruppenart);
+                var zweiter = new ProvisionsgruppenEintrag(geladen);
+                Assert.Equal(ProvisionBasis.Marge, zweiter.ProvisionBasis);
+                zweiter.Reject();
+                Assert.Equal(1, Convert.ToInt32(m.Prüfung.getScalar("SELECT COUNT(*) FROM provisionsgruppeneintrag")));
             }
             finally
             {
