@@ -1,5 +1,5 @@
--- Mandantendatenbank, Teil 012_WaWi (Geschäftspartner): Provisionsgruppen und ihre Staffeleinträge.
--- Spaltennamen aus Fenvito.Dal.Schema (ProvisionsgruppenTable, ProvisionsgruppeneintragTable).
+-- Mandantendatenbank, Teil 012_WaWi (Geschäftspartner): Provisionsgruppen und ihre Staffeleinträge, Verkaufsgebiete.
+-- Spaltennamen aus Fenvito.Dal.Schema (ProvisionsgruppenTable, ProvisionsgruppeneintragTable) und dem SQL im Code.
 
 CREATE TABLE IF NOT EXISTS `provisionsgruppen` (
   `ProvisionsgruppenID` INT NOT NULL AUTO_INCREMENT,
@@ -23,6 +23,17 @@ CREATE TABLE IF NOT EXISTS `provisionsgruppeneintrag` (
   PRIMARY KEY (`ProvisionsgruppenEintragID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
--- Der Code schreibt die Tabellen auch als "Provisionsgruppen"/"ProvisionsgruppenEintrag"; nur ohne lower_case_table_names=1
+CREATE TABLE IF NOT EXISTS `verkaufsgebiete` (
+  `verkaufsgebietID` INT NOT NULL AUTO_INCREMENT,
+  `Nummer` BIGINT,
+  `aBezeichnung` VARCHAR(255),
+  `aBeschreibung` TEXT,
+  `blobBild` LONGBLOB,
+  PRIMARY KEY (`verkaufsgebietID`),
+  UNIQUE KEY (`Nummer`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Der Code schreibt die Tabellen auch als "Provisionsgruppen"/"ProvisionsgruppenEintrag"/"Verkaufsgebiete"; nur ohne lower_case_table_names=1
 EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Provisionsgruppen` AS SELECT * FROM `provisionsgruppen`', 'DO 0');
 EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `ProvisionsgruppenEintrag` AS SELECT * FROM `provisionsgruppeneintrag`', 'DO 0');
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Verkaufsgebiete` AS SELECT * FROM `verkaufsgebiete`', 'DO 0');

@@ -6,6 +6,7 @@ using DatabaseLibrary;
 using Disposition.Verbrauchsgesteuert;
 using Logistik.Transportdienste;
 using WaWi.Geschäftspartner.ProvisionsgruppenModul;
+using WaWi.Geschäftspartner.VerkaufsgebieteModul;
 using WaWi.ImportExport;
 using WindowsControlLibrary.Benutzerverwaltung;
 using Xunit;
@@ -133,6 +134,31 @@ namespace Tests.WaWi
                 Assert.Equal(ProvisionBasis.Marge, zweiter.ProvisionBasis);
                 zweiter.Reject();
                 Assert.Equal(1, Convert.ToInt32(m.Prüfung.getScalar("SELECT COUNT(*) FROM provisionsgruppeneintrag")));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Issue 11, Job 1: ein Verkaufsgebiet zieht seine Nummer, wird mit Bild gespeichert und über die Nummer wieder geladen.
+        [Fact]
+        public void VerkaufsgebietMitBildUeberNummerGeladen()
+        {
+            User u = m.Anmelden();
+            try
+            {
+                var gebiet = new Verkaufsgebiete(u) { Bezeichnung = "Nord", Beschreibung = "PLZ 2" };
+                gebiet.ImageData = new byte[] { 1, 2, 3 };
+                gebiet.Save();
+                var zweites = new Verkaufsgebiete(u);
+                Assert.NotEqual(gebiet.Nummer, zweites.Nummer);
+                zweites.Discard();
+
+                var geladen = new Verkaufsgebiete(u, gebiet.Nummer);
+                Assert.Equal(gebiet.ID, geladen.ID);
+                Assert.Equal("Nord", geladen.Bezeichnung);
+                Assert.Equal(new byte[] { 1, 2, 3 }, geladen.ImageData);
             }
             finally
             {

@@ -268,7 +268,7 @@ namespace WaWi.Pakete
                 // before this line runs.
                 Sendung.History.LogPositionGelöscht(WindowsControlLibrary.Globalization.Sprachtools.Translate("Paket"), Nummer.ToString(), true);
             }
-            catch (DatabaseLibrary.Base.ZephirDuplicateEntryException ee)
+            catch (DatabaseLibrary.ZephirDuplicateEntryException ee)
             {
                 dbConn.Rollback_OBSOLETE();
                 throw new ApplicationException(ee.Message);

@@ -191,7 +191,7 @@ namespace Logistik.Lieferbedingungen
 
                 modified = false;
             }
-            catch (DatabaseLibrary.Base.ZephirDuplicateEntryException)
+            catch (DatabaseLibrary.ZephirDuplicateEntryException)
             {
                 // A duplicate code is only shown to the user: no rollback, no rethrow, and
                 // modified stays as it was.

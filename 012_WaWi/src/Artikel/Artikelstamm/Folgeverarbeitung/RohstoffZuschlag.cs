@@ -4,6 +4,7 @@ using DatabaseLibrary;
 using DatabaseLibrary.Base;
 using WaWi.Artikel.Artikelstamm.Folgeverarbeitung;
 using WaWi.Belege.Base;
+using Stammdaten.Rohstoffpreise;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Misc;
 
