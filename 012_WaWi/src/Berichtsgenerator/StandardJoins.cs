@@ -1,6 +1,7 @@
 using WindowsControlLibrary.Base;
 using DatabaseLibrary.Dal;
 using Fenvito.Dal;
+using Schema = Fenvito.Dal.Schema;
 using DatabaseLibrary.Base;
 
 using WindowsControlLibrary.Berichtsgenerator;
