@@ -5,6 +5,7 @@ using FiBuModul.Buchungsperiode;
 using FiBuModul.Kostenstelle;
 using FiBuModul.Sachkonto;
 using Torderel;
+using FiBuModul.Zahlungsbedingungen;
 using Zahlungsverkehr.Einrichtung;
 using WindowsControlLibrary.Benutzerverwaltung;
 using Xunit;
@@ -227,6 +228,21 @@ namespace Tests.ReWe
             {
                 System.IO.File.Delete(pfad.Replace(".csv", "_BilanzGuv.csv"));
             }
+        }
+
+        [Fact]
+        public void FaelligkeitNachZahlungsbedingungMitUndOhneFixeTermine()
+        {
+            DateTime F(DateTime Datum, int Tage, bool Fix, bool Folgemonat) =>
+                Zahlungsbedingung.Fälligkeitsdatumausrechnen(new ZephirDate(Datum), Tage, Fix, Folgemonat).Datum;
+
+            Assert.Equal(new DateTime(2026, 3, 24), F(new DateTime(2026, 3, 10), 14, false, false));
+            // fixer Zahltag am 15.: vor dem 15. im selben Monat (mit Folgemonat im nächsten), danach im nächsten Monat
+            Assert.Equal(new DateTime(2026, 3, 15), F(new DateTime(2026, 3, 10), 15, true, false));
+            Assert.Equal(new DateTime(2026, 4, 15), F(new DateTime(2026, 3, 10), 15, true, true));
+            Assert.Equal(new DateTime(2026, 4, 15), F(new DateTime(2026, 3, 20), 15, true, false));
+            // Zahltag 30 im Februar: der letzte Tag des Monats
+            Assert.Equal(new DateTime(2026, 2, 28), F(new DateTime(2026, 2, 10), 30, true, false));
         }
 
         private BuchungPeriode Periode()
