@@ -624,3 +624,31 @@ CREATE TABLE IF NOT EXISTS `monatsabschluss` (
   `fpUmsatzSollJahr` DECIMAL(20,6) NOT NULL DEFAULT 0,
   PRIMARY KEY (`MonatsabschlussID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+-- Buchungsvorgänge: die Soll- und Habenzeilen einer Buchung je Konto (ReWeModul.Buchung.Data.Buchungsvorgang)
+CREATE TABLE IF NOT EXISTS `buchungsvorgang` (
+  `BuchungVorgangID` INT NOT NULL AUTO_INCREMENT,
+  `BuchungID` INT,
+  `Nummer` INT NOT NULL DEFAULT 0,
+  `Konto` INT,
+  `KontoID` INT,
+  `eKontoArtKonto` INT NOT NULL DEFAULT 0,
+  `GegenKonto` INT,
+  `GegenKontoID` INT,
+  `eKontoArtGegenKonto` INT NOT NULL DEFAULT 0,
+  `fpUmsatzSoll` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpUmsatzHaben` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `SteuerschluesselID` INT,
+  `fpSteuersatz` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `KostenstelleID` INT,
+  `KostentraegerID` INT,
+  `QStGewinnID` INT,
+  `QStMwStID` INT,
+  `QStGwStID` INT,
+  `OrtID` INT,
+  `aBelegNr1` VARCHAR(255) NOT NULL DEFAULT '',
+  `aBelegNr2` VARCHAR(255) NOT NULL DEFAULT '',
+  `aBuchungsText` VARCHAR(255) NOT NULL DEFAULT '',
+  `bTorderelAusgelagert` TINYINT(1) NOT NULL DEFAULT 0,
+  PRIMARY KEY (`BuchungVorgangID`),
+  KEY `BuchungID` (`BuchungID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
