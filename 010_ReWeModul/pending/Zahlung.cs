@@ -155,8 +155,8 @@ namespace ReWeModul.Buchung.Data
 				if (zahlungspositionen == null)
 				{
 					zahlungspositionen = new List<Zahlungsposition>();
-					foreach (object[] zeile in dbConn.getRows_Raw("SELECT ZahlungspositionID FROM zahlungsposition WHERE ZahlungID=? ORDER BY ZahlungspositionID", new Parameter("ZahlungID", id)))
-						zahlungspositionen.Add(new Zahlungsposition(user, Convert.ToInt32(zeile[0])));
+					foreach (object zeile in dbConn.getSingleColumn_Raw("SELECT ZahlungspositionID FROM zahlungsposition WHERE ZahlungID=? ORDER BY ZahlungspositionID", new Parameter("ZahlungID", id)))
+						zahlungspositionen.Add(new Zahlungsposition(user, Convert.ToInt32(zeile)));
 				}
 				return zahlungspositionen;
 			}

@@ -99,6 +99,7 @@ namespace Tests.ReWe
         [Fact]
         public void KostenstelleAnlegenSpeichernUndLaden()
         {
+            long kostenträger = Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM kostenstelle WHERE eTyp=?", new Parameter("t", KstKtrTyp.Kostenträger.ID)));
             var kst = new Kostenstelle(u, KstKtrTyp.Kostenstelle);
             kst.Bezeichnung = "Vertrieb";
             kst.Save();
@@ -108,8 +109,8 @@ namespace Tests.ReWe
             var geladen = new Kostenstelle(u, kst.ID);
             Assert.Equal("Vertrieb", geladen.Bezeichnung);
             Assert.Same(KstKtrTyp.Kostenstelle, geladen.Typ);
-            // die Nummern zählen je Typ getrennt
-            Assert.Equal(kst.Nummer, ktr.Nummer);
+            // die Nummern zählen je Typ getrennt (die Kostenstellen anderer Tests zählen bei den Kostenträgern nicht mit)
+            Assert.Equal(kostenträger + 1, ktr.Nummer);
             Assert.True(geladen.NummerExist(kst.Nummer));
         }
 
@@ -243,6 +244,37 @@ namespace Tests.ReWe
             Assert.Equal(new DateTime(2026, 4, 15), F(new DateTime(2026, 3, 20), 15, true, false));
             // Zahltag 30 im Februar: der letzte Tag des Monats
             Assert.Equal(new DateTime(2026, 2, 28), F(new DateTime(2026, 2, 10), 30, true, false));
+        }
+
+        [Fact]
+        public void KontoZuordnungDerKostenstelleBuchtUmsatzJePeriodeUndNimmtIhnZurueck()
+        {
+            var kst = new Kostenstelle(u, KstKtrTyp.Kostenstelle);
+            kst.Save();
+            var konto = new SachKonto(m.Prüfung.InsertValues_ID("sachkonto", new Parameter("Nummer", "4210"), new Parameter("SKRNummer", 3),
+                new Parameter("Jahr", 2026), new Parameter("aBezeichnung", "Miete")));
+            var aktuell = Periode();
+            var folge = new BuchungPeriode(u, BPStatus.Folgeperiode);
+
+            var zuordnung = new KstKontoZuordnung(u, kst, konto);
+            zuordnung.UmsatzBuchen(100m, 0m, aktuell);
+            zuordnung.UmsatzBuchen(0m, 40m, folge);
+            // dasselbe Paar lädt dieselbe Zuordnung
+            var geladen = new KstKontoZuordnung(u, kst, konto);
+            Assert.Equal(zuordnung.ID, geladen.ID);
+            Assert.Equal(new[] { 100m, 0m, 40m, 100m, 40m }, Umsätze(zuordnung.ID));
+
+            geladen.UmsatzLöschen(100m, 0m, aktuell);
+            Assert.Equal(new[] { 0m, 0m, 40m, 0m, 40m }, Umsätze(zuordnung.ID));
+        }
+
+        // Soll/Haben der aktuellen Periode, Haben der Folgeperiode, Soll/Haben des Jahres
+        private decimal[] Umsätze(int ID)
+        {
+            var z = m.Prüfung.getSingleRow_Raw("SELECT fpUmsatzSollAktPeriode, fpUmsatzHabenAktPeriode, fpUmsatzHabenFolgePeriode, fpUmsatzSollJahr, fpUmsatzHabenJahr FROM kstkontozuordnung WHERE KostenstelleKontoID=?", new Parameter("id", ID));
+            var werte = new decimal[z.Count];
+            for (int i = 0; i < z.Count; i++) werte[i] = Convert.ToDecimal(z[i]);
+            return werte;
         }
 
         private BuchungPeriode Periode()
