@@ -422,6 +422,8 @@ CREATE TABLE IF NOT EXISTS `dbverbindungen` (
   `UserID` INT,
   PRIMARY KEY (`ConnID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+-- SQL der Warenwirtschaft (ImportSperreHandler) nennt sie "dbVerbindungen"; nur ohne lower_case_table_names=1
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `dbVerbindungen` AS SELECT * FROM `dbverbindungen`', 'DO 0');
 
 CREATE TABLE IF NOT EXISTS `userkonfig` (
   `UserKonfigID` INT NOT NULL AUTO_INCREMENT,

@@ -165,5 +165,32 @@ namespace Tests.WaWi
                 u.LogoutEx(true);
             }
         }
+
+        // Issue 11, Job 13: die Importsperre einer anderen Arbeitsstation gilt für jeden Pfad mit demselben Dateinamen,
+        // bis deren Verbindung abgemeldet ist; dann räumt die nächste Prüfung sie weg.
+        [Fact]
+        public void ImportsperreEinerAnderenVerbindungBisZuDerenAbmeldung()
+        {
+            m.Sql("INSERT INTO user (UserID, aUserName) VALUES (900, 'lager2');\n" +
+                  "INSERT INTO dbverbindungen (ConnID, UserID, aUserName, dateLogin) VALUES (900, 900, 'lager2', NOW());\n" +
+                  "INSERT INTO importsperre (aDateiPfad, MandConnID) VALUES ('C:\\\\Import\\\\preise.csv', 900);");
+            User u = m.Anmelden();
+            try
+            {
+                Assert.True(ImportSperreHandler.Instance.IstSperreAktiv(@"D:\Andere\preise.csv", out string benutzer));
+                Assert.Equal("lager2", benutzer);
+                var fehler = Assert.Throws<ApplicationException>(() => ImportSperreHandler.Instance.SetzteSperre(@"C:\Import\preise.csv"));
+                Assert.Contains("lager2", fehler.Message);
+                Assert.False(ImportSperreHandler.Instance.IstSperreAktiv(@"C:\Import\kunden.csv", out _));
+
+                m.Sql("UPDATE dbverbindungen SET dateLogout=NOW() WHERE ConnID=900;");
+                Assert.False(ImportSperreHandler.Instance.IstSperreAktiv(@"C:\Import\preise.csv", out _));
+                Assert.Equal(0, Convert.ToInt32(m.Prüfung.getScalar("SELECT COUNT(*) FROM importsperre")));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
     }
 }

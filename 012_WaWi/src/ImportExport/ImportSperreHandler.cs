@@ -53,7 +53,7 @@ public class ImportSperreHandler
         // If the license list shows no active users, this user's own open connection is taken as
         // stale and its locks are deleted. The read assumes such a row exists; without one,
         // GetInt32 reads from an empty result.
-        if (CallaTia.Lizenzen.GetAktiveUsers(Mandant.Current.Database).Count == 0)
+        if (CallaTia.Lizenzen.GetAktiveUsers(Mandant.Current.Datenbank).Count == 0)
         {
             int userID;
             String dbAbfrage;

@@ -188,8 +188,8 @@ namespace WaWi.Artikel.Artikelstamm
                     this.MengeVK = dr.GetDecimal("fpMengeVK");
                     this.FaktorEkZuLager = dr.GetDecimal("fpFaktor");
                     this.bFaktorLagerZuEk = dr.GetBoolean("bFaktorVkZuEk");
-                    this.EinheitEK = new WaWiEinheit(EinheitenTabelle.GetEinheitByID(dr.GetInt32("EkEinheitID")), (WaWiEinheitModus)dr.GetInt32("eEkEinheitModus"));
-                    this.EinheitVK = new WaWiEinheit(EinheitenTabelle.GetEinheitByID(dr.GetInt32("VkEinheitID")), (WaWiEinheitModus)dr.GetInt32("eVkEinheitModus"));
+                    this.EinheitEK = new WaWiEinheit(EinheitenTabelle.LadeEinheitDurchID(dr.GetInt32("EkEinheitID")), (WaWiEinheitModus)dr.GetInt32("eEkEinheitModus"));
+                    this.EinheitVK = new WaWiEinheit(EinheitenTabelle.LadeEinheitDurchID(dr.GetInt32("VkEinheitID")), (WaWiEinheitModus)dr.GetInt32("eVkEinheitModus"));
                 }
             }
             catch (Exception)

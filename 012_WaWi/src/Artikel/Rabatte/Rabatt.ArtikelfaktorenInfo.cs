@@ -14,7 +14,7 @@ namespace WaWi.Artikel.Rabatte
         /// Defaults to the current client's currency; catalog prices are in this currency.
         /// </summary>
         private Währung währungKat = Mandant.Current.Währung;
-        public WertEinheit Lieferzeit = new WertEinheit(0, EinheitenTabelle.GetEinheitByID(14));
+        public WertEinheit Lieferzeit = new WertEinheit(0, EinheitenTabelle.LadeEinheitDurchID(14));
         public Einheit EinheitPPS = EinheitenTabelle.StückEinheit;
         public decimal PreisEkKatInKW;
         public decimal PreisEkStammInMW;

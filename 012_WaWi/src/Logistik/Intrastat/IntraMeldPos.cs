@@ -27,8 +27,8 @@ namespace Logistik.Intrastat
             // one unit.
             if (zdr.GetNullsafeInt("fpGewichtWE", 0) != 0)
             {
-                var WE = new WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit((decimal)zdr.GetDecimal("Eigenmasse"), WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.GetEinheitByID(zdr.GetNullsafeInt("fpGewichtWE", 0)));
-                WE.ConvertTo(WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.GetEinheitByID(19));
+                var WE = new WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit((decimal)zdr.GetDecimal("Eigenmasse"), WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.LadeEinheitDurchID(zdr.GetNullsafeInt("fpGewichtWE", 0)));
+                WE.ConvertTo(WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.LadeEinheitDurchID(19));
                 zdr["Eigenmasse"] = WE.Wert;
             }
             else

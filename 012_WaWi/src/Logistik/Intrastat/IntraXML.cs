@@ -99,7 +99,7 @@ namespace Logistik.Intrastat
 
 			GruppenKopf	+= EscapesequenzErstellen(at+2) + "<Party partyType=\"PSI\" partyRole=\"sender\">";
 			GruppenKopf	+= EscapesequenzErstellen(at+3) + "<partyId>" +mID+ "</partyId>";
-			GruppenKopf += EscapesequenzErstellen(at+3) + "<partyName>" + (Mandant.Current.Database)									+ "</partyName>";
+			GruppenKopf += EscapesequenzErstellen(at+3) + "<partyName>" + (Mandant.Current.Datenbank)									+ "</partyName>";
 			GruppenKopf += EscapesequenzErstellen(at+3) + "<interchangeAgreementId>"+ (aktIntrastat.Bemerkungen)						+ "</interchangeAgreementId>";
 			GruppenKopf += EscapesequenzErstellen(at+3) + "<Address>";
 			GruppenKopf += EscapesequenzErstellen(at+4) + "<streetName>" + (Mandant.Current.Anschrift.Straße)							+ "</streetName>";
