@@ -42,9 +42,6 @@ CREATE TABLE IF NOT EXISTS `sprachtext` (
   PRIMARY KEY (`TexteID`, `SprachID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
--- MehrsprachenText legt neue IDs in "Textzuordnung" an; nur ohne lower_case_table_names=1 (scripts/db-start.sh)
-EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Textzuordnung` AS SELECT * FROM `textzuordnung`', 'DO 0');
-
 -- Schriftvoreinstellungen, die MehrsprachenText beim Anlegen liest (ohne Zeile gelten die eingebauten Vorgaben)
 CREATE TABLE IF NOT EXISTS `schriftartvoreinstellungen` (
   `SchriftartVoreinstellungsTypID` INT NOT NULL,
