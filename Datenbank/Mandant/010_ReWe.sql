@@ -284,6 +284,7 @@ CREATE TABLE IF NOT EXISTS `zahlungsbedingungen` (
   `bFixTermine` TINYINT(1) NOT NULL DEFAULT 0,
   `bFolgemonat` TINYINT(1) NOT NULL DEFAULT 0,
   `bDatevsperre` TINYINT(1) NOT NULL DEFAULT 0,
+  `bTorderelAusgelagert` TINYINT(1) NOT NULL DEFAULT 0,
   PRIMARY KEY (`ZBedID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
@@ -651,4 +652,20 @@ CREATE TABLE IF NOT EXISTS `buchungsvorgang` (
   `bTorderelAusgelagert` TINYINT(1) NOT NULL DEFAULT 0,
   PRIMARY KEY (`BuchungVorgangID`),
   KEY `BuchungID` (`BuchungID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+-- DATEV-Bewegungsdaten der Zahlungsbedingungen bis zur Auslagerung (Torderel.TorderelZahlungsbedingungen)
+CREATE TABLE IF NOT EXISTS `datevzahlungsbedingungen` (
+  `TorderelZahlungsbedingungenID` INT NOT NULL AUTO_INCREMENT,
+  `ZBedID` INT,
+  `aBezeichnung` VARCHAR(255) NOT NULL DEFAULT '',
+  `NettoTage` INT NOT NULL DEFAULT 0,
+  `SkontoTage` INT NOT NULL DEFAULT 0,
+  `fpSkonto` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `SkontoTage2` INT NOT NULL DEFAULT 0,
+  `fpSkonto2` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `bFixTermine` TINYINT(1) NOT NULL DEFAULT 0,
+  `bFolgemonat` TINYINT(1) NOT NULL DEFAULT 0,
+  `bAusgelagert` TINYINT(1) NOT NULL DEFAULT 0,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  PRIMARY KEY (`TorderelZahlungsbedingungenID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

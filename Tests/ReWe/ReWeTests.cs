@@ -277,6 +277,21 @@ namespace Tests.ReWe
             return werte;
         }
 
+        [Fact]
+        public void DatevZahlungsbedingungBleibtVorgemerktBisZurAuslagerung()
+        {
+            int zbID = m.Prüfung.InsertValues_ID("zahlungsbedingungen", new Parameter("aMatchcode", "ZB-D1"), new Parameter("aBezeichnung", "30 Tage netto"),
+                new Parameter("NettoTage", 30));
+            var datev = new TorderelZahlungsbedingungen(new Zahlungsbedingung(u, zbID));
+            datev.Save();
+            Assert.Contains(TorderelZahlungsbedingungen.ZahlungsbedindungenLaden(0), d => d.ID == datev.ID && d.NettoTage == 30);
+
+            datev.Save_AusgelagertSachkonten(new[] { zbID });
+            Assert.DoesNotContain(TorderelZahlungsbedingungen.ZahlungsbedindungenLaden(0), d => d.ID == datev.ID);
+            Assert.Contains(TorderelZahlungsbedingungen.ZahlungsbedindungenLaden(1), d => d.ID == datev.ID);
+            Assert.Equal(1, Convert.ToInt32(m.Prüfung.getScalar("SELECT bTorderelAusgelagert FROM zahlungsbedingungen WHERE ZBedID=?", new Parameter("id", zbID))));
+        }
+
         private BuchungPeriode Periode()
         {
             if (Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM buchungsperiode WHERE eStatus=?", new Parameter("s", BPStatus.Aktuell.ID))) == 0)
