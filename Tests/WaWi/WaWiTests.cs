@@ -4,6 +4,9 @@ using System.Linq;
 using System.Text;
 using DatabaseLibrary;
 using Disposition.Verbrauchsgesteuert;
+using Logistik.Transportdienste;
+using WaWi.Geschäftspartner.ProvisionsgruppenModul;
+using WaWi.Geschäftspartner.VerkaufsgebieteModul;
 using WaWi.ImportExport;
 using WindowsControlLibrary.Benutzerverwaltung;
 using Xunit;
@@ -78,6 +81,115 @@ namespace Tests.WaWi
                 u.LogoutEx(true);
                 File.Delete(vorlagen);
                 File.Delete(datei);
+            }
+        }
+
+        // Issue 11, Job 7: ein Transportdienst mit zwei Transportarten gespeichert und über den Matchcode wieder geladen.
+        [Fact]
+        public void TransportdienstMitTransportartenGespeichertUndGeladen()
+        {
+            User u = m.Anmelden();
+            try
+            {
+                var dienst = new Transportdienst { Bezeichnung = "Paketdienst Nord", MatchCode = "PNORD", Tel = "1234" }; 
+                dienst.Transportarten[0].Bezeichnung = "Express";
+                new Transportart(dienst).Bezeichnung = "Standard";
+                dienst.Save(); 
+                dienst.LeaveEditmode();
+
+                Transportdienst geladen = Transportdienst.LadenFromMatchcode(u, "PNORD"); 
+                Assert.Equal(dienst.ID, geladen.ID);
+                Assert.Equal("Paketdienst Nord", geladen.Bezeichnung);
+                Assert.Equal(new[] { "Express", "Standard" }, geladen.Transportarten.Select(t => t.Bezeichnung).OrderBy(b => b).ToArray());
+                Transportart art = Transportart.GetByID(geladen.Transportarten[0].ID);
+                Assert.Equal(dienst.ID, art.Transportdienst.ID);
+                Assert.Null(Transportdienst.LadenFromMatchcode(u, "GIBTESNICHT"));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Issue 11, Job 2: eine Provisionsgruppe richtet sich nach ihrem ersten gespeicherten Eintrag (Marge -> NurMarge),
+        // und neue Einträge der wieder geladenen Gruppe übernehmen diese Basis.
+        [Fact]
+        public void ProvisionsgruppeFolgtDerBasisIhresErstenEintrags()
+        {
+            User u = m.Anmelden();
+            try
+            {
+                var gruppe = new Provisionsgruppen(u) { Bezeichnung = "Margengruppe" };
+                Assert.Equal(Gruppenart.Komplett, gruppe.Gruppenart);
+                var eintrag = new ProvisionsgruppenEintrag(gruppe) { ProvisionBasis = ProvisionBasis.Marge, BetragBis = 1000, ProvisionSatz = 5 };
+                gruppe.Provisionsgruppeneinträge.Add(eintrag);
+                Assert.Equal(Gruppenart.Komplett, gruppe.Gruppenart); // ungespeicherte Einträge zählen nicht
+                eintrag.Save();
+                gruppe.Save();
+
+                var geladen = new Provisionsgruppen(u, gruppe.Nummer);
+                Assert.Equal("Margengruppe", geladen.Bezeichnung);
+                Assert.Equal(Gruppenart.NurMarge, geladen.Gruppenart);
+                var zweiter = new ProvisionsgruppenEintrag(geladen);
+                Assert.Equal(ProvisionBasis.Marge, zweiter.ProvisionBasis);
+                zweiter.Reject();
+                Assert.Equal(1, Convert.ToInt32(m.Prüfung.getScalar("SELECT COUNT(*) FROM provisionsgruppeneintrag")));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Issue 11, Job 1: ein Verkaufsgebiet zieht seine Nummer, wird mit Bild gespeichert und über die Nummer wieder geladen.
+        [Fact]
+        public void VerkaufsgebietMitBildUeberNummerGeladen()
+        {
+            User u = m.Anmelden();
+            try
+            {
+                var gebiet = new Verkaufsgebiete(u) { Bezeichnung = "Nord", Beschreibung = "PLZ 2" };
+                gebiet.ImageData = new byte[] { 1, 2, 3 };
+                gebiet.Save();
+                var zweites = new Verkaufsgebiete(u);
+                Assert.NotEqual(gebiet.Nummer, zweites.Nummer);
+                zweites.Discard();
+
+                var geladen = new Verkaufsgebiete(u, gebiet.Nummer);
+                Assert.Equal(gebiet.ID, geladen.ID);
+                Assert.Equal("Nord", geladen.Bezeichnung);
+                Assert.Equal(new byte[] { 1, 2, 3 }, geladen.ImageData);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Issue 11, Job 13: die Importsperre einer anderen Arbeitsstation gilt für jeden Pfad mit demselben Dateinamen,
+        // bis deren Verbindung abgemeldet ist; dann räumt die nächste Prüfung sie weg.
+        [Fact]
+        public void ImportsperreEinerAnderenVerbindungBisZuDerenAbmeldung()
+        {
+            m.Sql("INSERT INTO user (UserID, aUserName) VALUES (900, 'lager2');\n" +
+                  "INSERT INTO dbverbindungen (ConnID, UserID, aUserName, dateLogin) VALUES (900, 900, 'lager2', NOW());\n" +
+                  "INSERT INTO importsperre (aDateiPfad, MandConnID) VALUES ('C:\\\\Import\\\\preise.csv', 900);");
+            User u = m.Anmelden();
+            try
+            {
+                Assert.True(ImportSperreHandler.Instance.IstSperreAktiv(@"D:\Andere\preise.csv", out string benutzer));
+                Assert.Equal("lager2", benutzer);
+                var fehler = Assert.Throws<ApplicationException>(() => ImportSperreHandler.Instance.SetzteSperre(@"C:\Import\preise.csv"));
+                Assert.Contains("lager2", fehler.Message);
+                Assert.False(ImportSperreHandler.Instance.IstSperreAktiv(@"C:\Import\kunden.csv", out _));
+
+                m.Sql("UPDATE dbverbindungen SET dateLogout=NOW() WHERE ConnID=900;");
+                Assert.False(ImportSperreHandler.Instance.IstSperreAktiv(@"C:\Import\preise.csv", out _));
+                Assert.Equal(0, Convert.ToInt32(m.Prüfung.getScalar("SELECT COUNT(*) FROM importsperre")));
+            }
+            finally
+            {
+                u.LogoutEx(true);
             }
         }
     }
