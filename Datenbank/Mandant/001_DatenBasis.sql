@@ -86,3 +86,10 @@ CREATE TABLE IF NOT EXISTS `ecodmsdokumente` (
   `HauptbelegNr` VARCHAR(255),
   PRIMARY KEY (`DmsID`, `clDocID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Die ältere Fassung der Klassen (EcoDmsDokument, EcoDmsOrdner/EcoDmsOrdnerStruktur) führt das Dokument und den
+-- Ordner eines Datensatzes mit DatensatzID, Unterordner, Datensatznummer und Folgedokument; Ordner mit Oberordner und Position.
+ALTER TABLE `ecodmsordner` ADD COLUMN IF NOT EXISTS `DatensatzID` INT, ADD COLUMN IF NOT EXISTS `OberordnerID` INT,
+  ADD COLUMN IF NOT EXISTS `Position` INT NOT NULL DEFAULT 0;
+ALTER TABLE `ecodmsdokumente` ADD COLUMN IF NOT EXISTS `DatensatzID` INT, ADD COLUMN IF NOT EXISTS `bERechnung` TINYINT(1) NOT NULL DEFAULT 0,
+  ADD COLUMN IF NOT EXISTS `UnterordnerID` INT, ADD COLUMN IF NOT EXISTS `aDatensatzNummer` VARCHAR(255), ADD COLUMN IF NOT EXISTS `FolgeDmsID` INT;

@@ -39,7 +39,7 @@ namespace Tests.Dms
     }
 
     // Dokumentenverwaltung (001/025/026) gegen den ecoDMS-Ersatz; angemeldet wird hinter der Lizenzprüfung.
-    public class DmsTests : IClassFixture<DmsFixture>, IClassFixture<DatenbankFixture>
+    public partial class DmsTests : IClassFixture<DmsFixture>, IClassFixture<DatenbankFixture>
     {
         private readonly DmsFixture fx;
         private readonly DatenbankFixture db;
@@ -123,17 +123,16 @@ namespace Tests.Dms
             }
         }
 
-        [Fact]
-        public void OrdnerstrukturWirdEinmalAngelegt()
+        // Der Mandantenordner trägt den Namen aus der zentralen Datenbank: eine Zeile für die Testdatenbank,
+        // ein eigenes Konto und der Mandanten-Server in den Einstellungen (HKCU), danach wie vorher.
+        private void MitMandantenServer(Action Aufruf)
         {
-            var client = Einrichten();
             string konto = "dms_" + Guid.NewGuid().ToString("N").Substring(0, 10), pw = Guid.NewGuid().ToString("N");
             string wurzel = Path.GetDirectoryName(typeof(DmsTests).Assembly.Location);
             while (!Directory.Exists(Path.Combine(wurzel, "Datenbank", "Mandant"))) wurzel = Path.GetDirectoryName(wurzel);
             Tests.Fenvito.MandantFixture.Mysql("CREATE DATABASE IF NOT EXISTS mandanten; USE mandanten;\n" + File.ReadAllText(Path.Combine(wurzel, "Datenbank", "mandanten.sql")) +
                 $"\nINSERT INTO mandanten (aName, aDbName, aHostname_IP, Port, eInterface) VALUES ('{db.Name}', '{db.Name}', '127.0.0.1', 3306, 'MySql');" +
                 $"\nCREATE USER '{konto}'@'127.0.0.1' IDENTIFIED BY '{pw}'; GRANT SELECT ON mandanten.* TO '{konto}'@'127.0.0.1';");
-            // der Mandanten-Server in den Einstellungen (HKCU), nach dem Test wie vorher
             var werte = new[] { DbConnectionRaw.RK_SERVER, DbConnectionRaw.RK_USER, "Password" };
             object[] vorher;
             using (var rk = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(DbConnectionRaw.RK_BASE))
@@ -145,18 +144,7 @@ namespace Tests.Dms
             }
             try
             {
-
-                Task.Run(client.ErzeugeGgfDMSstruktur).GetAwaiter().GetResult();
-                int ordner = fx.Server.Ordner.Count;
-                int lokal = Convert.ToInt32(db.Db.getScalar("SELECT COUNT(*) FROM ecodmsordner WHERE ecoordnerID IS NOT NULL"));
-                // Hauptordner, Mandantenordner und ein Unterordner je lokalem Ordner
-                Assert.True(lokal > 0);
-                Assert.Equal(lokal + 2, ordner);
-                Assert.Single(fx.Server.Ordner, o => (string)o["foldername"] == db.Name);
-                Assert.False(string.IsNullOrEmpty(DmsManager.Instanz.DmsKonfig.DmsMandantOrdnerKey));
-
-                Task.Run(client.ErzeugeGgfDMSstruktur).GetAwaiter().GetResult();
-                Assert.Equal(ordner, fx.Server.Ordner.Count);
+                Aufruf();
             }
             finally
             {
@@ -165,6 +153,23 @@ namespace Tests.Dms
                         if (vorher[i] == null) rk.DeleteValue(werte[i], false); else rk.SetValue(werte[i], vorher[i]);
                 Tests.Fenvito.MandantFixture.Mysql($"DELETE FROM mandanten.mandanten WHERE aDbName = '{db.Name}'; DROP USER IF EXISTS '{konto}'@'127.0.0.1';");
             }
+        }
+
+        [Fact]
+        public void OrdnerstrukturWirdEinmalAngelegt()
+        {
+            var client = Einrichten();
+            MitMandantenServer(() => Task.Run(client.ErzeugeGgfDMSstruktur).GetAwaiter().GetResult());
+            int ordner = fx.Server.Ordner.Count;
+            int lokal = Convert.ToInt32(db.Db.getScalar("SELECT COUNT(*) FROM ecodmsordner WHERE ecoordnerID IS NOT NULL"));
+            // Hauptordner, Mandantenordner und ein Unterordner je lokalem Ordner
+            Assert.True(lokal > 0);
+            Assert.Equal(lokal + 2, ordner);
+            Assert.Single(fx.Server.Ordner, o => (string)o["foldername"] == db.Name);
+            Assert.False(string.IsNullOrEmpty(DmsManager.Instanz.DmsKonfig.DmsMandantOrdnerKey));
+
+            MitMandantenServer(() => Task.Run(client.ErzeugeGgfDMSstruktur).GetAwaiter().GetResult());
+            Assert.Equal(ordner, fx.Server.Ordner.Count);
         }
 
         [Fact]

@@ -17,7 +17,7 @@ namespace Logik.Basis.Dms
     /// <summary>
     /// Kleine Hilfsmethoden für die Dokumentenverwaltung
     /// </summary>
-    public class DmsFormularController
+    public class DmsFormularController : IDmsFormularController
     {
         /// <summary>
         /// Verweis zum DmsClient dessen Templateordner gelesen werden soll

@@ -1,0 +1,36 @@
+// Wartet mit 026_LogikBasisDms/pending/ecoDMS/EcoDmsClient.Archiv.cs auf WaWi.Belege.Interfaces.IBeleg (IEcoDmsClient);
+// dann nach Tests/Dms/ verschieben. Lief mit einem Platzhalter für IBeleg grün.
+using System;
+using System.IO;
+using Daten.Basis.Dms;
+using Daten.Dokumentenverwaltung;
+using Xunit;
+
+namespace Tests.Dms
+{
+    public partial class DmsTests
+    {
+        [Fact]
+        public void GedruckterBelegWirdArchiviert()
+        {
+            var client = Einrichten();
+            MitMandantenServer(() => Task.Run(client.ErzeugeGgfDMSstruktur).GetAwaiter().GetResult());
+            string datei = Path.Combine(Path.GetTempPath(), "R_4711_" + Guid.NewGuid().ToString("N") + ".pdf");
+            File.WriteAllBytes(datei, System.Text.Encoding.ASCII.GetBytes("%PDF-1.4 Rechnung 4711"));
+            var doks = new System.Collections.ObjectModel.ObservableCollection<DokDokument>();
+
+            // wie der Belegdruck: die Datei des verbuchten Belegs, zusätzlich im Ordner seiner Buchung
+            client.ArchiviereNeueDokumente(null, false, true, DmsOrdnerEnum.Belege, null, new System.Collections.Generic.List<Tuple<int, string>> { Tuple.Create(0, datei) },
+                null, null, WindowsControlLibrary.Belege.BelegTyp.Eingangsrechnung, 4711, "4711", doks, false,
+                new System.Collections.Generic.Dictionary<DmsOrdnerEnum, System.Collections.Generic.List<int>> { [DmsOrdnerEnum.Standardbuchung] = new System.Collections.Generic.List<int> { 12 } });
+
+            Assert.False(File.Exists(datei));
+            var dok = Assert.Single(doks);
+            var info = client.GetDokumentInfo(dok.DmsID, dok.KlassifizierungsdokumentID);
+            Assert.Equal(DmsOrdnerEnum.Belege.LadeDmsOrdnerDatenbank().EcoOrdnerID, info.KlassifizierungsWerte["folder"].ToString());
+            Assert.Equal(Path.GetFileName(datei), info.KlassifizierungsWerte["bemerkung"].ToString());
+            Assert.Single(Daten.Basis.Dms.ecoDMS.EcoDmsDokument.DokumenteLaden($"WHERE dok.eTabellenname = {DmsOrdnerEnum.Belege.ID} AND dok.DatensatzID = 4711"));
+            Assert.Single(Daten.Basis.Dms.ecoDMS.EcoDmsDokument.DokumenteLaden($"WHERE dok.eTabellenname = {DmsOrdnerEnum.Standardbuchung.ID} AND dok.DatensatzID = 12"));
+        }
+    }
+}
