@@ -24,7 +24,6 @@ namespace FormularModul {
         private static string csModul = Sprachtools.Translate("Modul");
         private static string csName = Sprachtools.Translate("Name");
         private IsoCode iso;
-        private DbVariablenName dbvn;
         private bool bInitDone = false;
         private int counter;
         private int formularFilter;
