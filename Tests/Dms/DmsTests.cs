@@ -173,6 +173,36 @@ namespace Tests.Dms
         }
 
         [Fact]
+        public void LöschenBeachtetDieAufbewahrungsfrist()
+        {
+            var client = Einrichten();
+            string datei = Path.Combine(Path.GetTempPath(), "Beleg_" + Guid.NewGuid().ToString("N") + ".pdf");
+            File.WriteAllBytes(datei, System.Text.Encoding.ASCII.GetBytes("%PDF-1.4 Beleg"));
+            try
+            {
+                int id = client.UploadDokumentAsync(datei).GetAwaiter().GetResult().ID;
+                var info = client.GetDokumentInfo(id, 0);
+                var dok = new DokDokument(new Daten.Basis.Dms.ecoDMS.EcoDmsDocument(id, info.ClassifyDocID));
+
+                // "Rechnung" ist zehn Jahre ab heute aufzubewahren: das Löschen wird abgelehnt
+                info.KlassifizierungsWerte["docart"] = "2";
+                client.KlassifiziereDokumentAsync(info).GetAwaiter().GetResult();
+                Assert.False(Task.Run(() => client.LöscheDok(dok)).GetAwaiter().GetResult());
+                Assert.Equal(id, client.GetDokumentInfo(id, info.ClassifyDocID).ID);
+
+                // "Dokument" hat keine Frist
+                info.KlassifizierungsWerte["docart"] = "1";
+                client.KlassifiziereDokumentAsync(info).GetAwaiter().GetResult();
+                Assert.True(Task.Run(() => client.LöscheDok(dok)).GetAwaiter().GetResult());
+                Assert.Throws<Exception>(() => client.GetDokumentInfo(id, 0));
+            }
+            finally
+            {
+                File.Delete(datei);
+            }
+        }
+
+        [Fact]
         public void DokumentHerunterladenMitPdfEndung()
         {
             var client = Einrichten();
