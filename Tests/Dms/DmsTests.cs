@@ -173,6 +173,29 @@ namespace Tests.Dms
         }
 
         [Fact]
+        public void DokumentartEinesOrdnersInDerEinstellungstafelÄndern()
+        {
+            var client = Einrichten();
+            MitMandantenServer(() => Task.Run(client.ErzeugeGgfDMSstruktur).GetAwaiter().GetResult());
+            int rechnung = Convert.ToInt32(db.Db.getScalar("SELECT dokArtID FROM ecodmsdokumentarten WHERE aBezeichnung = 'Rechnung'"));
+
+            using (var tafel = new Forms.Basis.Dms.DmsEinstellungstafel())
+            {
+                var auswahl = tafel.pSonst.Controls.OfType<System.Windows.Forms.ComboBox>().First();
+                var zuordnung = (Daten.Basis.Dms.ecoDMS.EcoDMSDokumentArtZuordnung)auswahl.Tag;
+                Assert.False(zuordnung.Modified);
+                auswahl.SelectedValue = rechnung;
+                Assert.True(zuordnung.Modified);
+
+                // gespeichert wird, wie die Mandanteneinrichtung es nach OK tut: jede geänderte Zuordnung
+                foreach (var c in tafel.pSonst.Controls.OfType<System.Windows.Forms.ComboBox>())
+                    if (((Daten.Basis.Dms.ecoDMS.EcoDMSDokumentArtZuordnung)c.Tag).Modified)
+                        ((Daten.Basis.Dms.ecoDMS.EcoDMSDokumentArtZuordnung)c.Tag).Save();
+                Assert.Equal(rechnung, Convert.ToInt32(db.Db.getScalar("SELECT dokArtID FROM ecodmsdokartenzuordnung WHERE dokZuoID = " + zuordnung.ID)));
+            }
+        }
+
+        [Fact]
         public void LöschenBeachtetDieAufbewahrungsfrist()
         {
             var client = Einrichten();
