@@ -23,7 +23,7 @@ public class FormularEinrichtung2 : ZephirBaseDialog
 
     #region auto generated code
     System.ComponentModel.IContainer components;
-    ZephirTabControl tabControl1;
+    FenvitoTabControl tabControl1;
     TabPage tabPage1;
     TabPage tabPage2;
     GroupBox groupBox1;
@@ -193,7 +193,7 @@ public class FormularEinrichtung2 : ZephirBaseDialog
     {
         System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(FormularEinrichtung2));
         this.btOK = new System.Windows.Forms.Button();
-        this.tabControl1 = new WindowsControlLibrary.BaseControls.ZephirTabControl();
+        this.tabControl1 = new WindowsControlLibrary.BaseControls.FenvitoTabControl();
         this.tabPage1 = new System.Windows.Forms.TabPage();
         this.ckbCustomFormat = new System.Windows.Forms.CheckBox();
         this.labelCustomFormat = new System.Windows.Forms.Label();
