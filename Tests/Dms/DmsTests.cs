@@ -196,6 +196,34 @@ namespace Tests.Dms
         }
 
         [Fact]
+        public void VorhandenesDokumentMitEinemKundenVerknüpfen()
+        {
+            var client = Einrichten();
+            string datei = Path.Combine(Path.GetTempPath(), "Vertrag_" + Guid.NewGuid().ToString("N") + ".pdf");
+            File.WriteAllBytes(datei, System.Text.Encoding.ASCII.GetBytes("%PDF-1.4 Vertrag"));
+            try
+            {
+                int id = client.UploadDokumentAsync(datei).GetAwaiter().GetResult().ID;
+                int klassifizierung = client.GetDokumentInfo(id, 0).ClassifyDocID;
+
+                var neu = Task.Run(() => client.VerknüpfeDoks(false,
+                    new System.Collections.Generic.List<Daten.Basis.Dms.ecoDMS.EcoDmsDocument> { new Daten.Basis.Dms.ecoDMS.EcoDmsDocument(id, klassifizierung) },
+                    4711, DmsOrdner.Kunde)).GetAwaiter().GetResult();
+
+                // der Kunde bekommt eine eigene Klassifizierung desselben Dokuments und den lokalen Verweis darauf
+                var dok = Assert.Single(neu);
+                Assert.NotEqual(klassifizierung, dok.KlassifizierungsdokumentID);
+                Assert.Equal(id, client.GetDokumentInfo(id, dok.KlassifizierungsdokumentID).ID);
+                var lokal = Assert.Single(Daten.Basis.Dms.ecoDMS.EcoDmsDocument.DokumenteLaden($"WHERE dok.ObjectID = 4711 AND dok.eTabellenname = {DmsOrdner.Kunde.ID}"));
+                Assert.Equal(dok.KlassifizierungsdokumentID, lokal.KlassifizierungsdokumentID);
+            }
+            finally
+            {
+                File.Delete(datei);
+            }
+        }
+
+        [Fact]
         public void LöschenBeachtetDieAufbewahrungsfrist()
         {
             var client = Einrichten();
