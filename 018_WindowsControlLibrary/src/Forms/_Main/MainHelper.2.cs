@@ -44,7 +44,7 @@ namespace Forms._Main
                         {
                             Anmelden(dialog.Mandant, dialog.Benutzername, dialog.Passwort);
                             mainLizenz = new MainLizenz(User.Current);
-                            mainLizenz.Init(false, out _);
+                            mainLizenz.Init(false, out bool _);
                         }
                         catch (Exception ex)
                         {

@@ -409,7 +409,7 @@ namespace WindowsControlLibrary.BankenControls
 			}
 
 			String INSERT		= "INSERT INTO dbwartung (Zeitpunkt,eTyp,aVersion,aBemerkung) VALUES (NOW(),{0},'" + Mandant.Current.ZephirVersion + "','{1} BLZ_{2}')";
-			String Q			= String.Format(INSERT, (int)DbTyp.Wartung.Wartung, "Update", zeitstempel);
+			String Q			= String.Format(INSERT, (int)WartungTyp.Done, "Update", zeitstempel);
 
 			if (Export)
 			{
@@ -425,7 +425,7 @@ namespace WindowsControlLibrary.BankenControls
 
 				SW2.WriteLine("-- Einträge in die Wartungstabelle");
 				SW2.WriteLine(Q + ";");
-				SW2.WriteLine(String.Format(INSERT, (int)DbTyp.Wartung.Wartung, "Abschluß", zeitstempel) + ";");
+				SW2.WriteLine(String.Format(INSERT, (int)WartungTyp.Done, "Abschluß", zeitstempel) + ";");
 
 				SW2.Flush();
 
@@ -497,9 +497,9 @@ namespace WindowsControlLibrary.BankenControls
 				}
 				catch (ZephirConstraintException ze)
 				{
-					VerweisManager.SendeAusnahme(ze, MessageOutput.LogOnly);
+					VerweisManager.SendeAusnahme(ze, output: MessageOutput.LogOnly);
 
-					if (User.RollePermission(Rolle.FiBu_Admin, RolleAccess.Vollzugriff))
+					if (User.RollePermission(Rolle.FiBu_Admin, RolleAccess.Full))
 					{
 						if (VerweisManager.SendeNachricht_OBSOLETE(Globalization.Sprachtools.Translate("Der Bank-Datensatz wird bereits verwendet und sollte daher nicht gelöscht werden.\r\rMöchten sie den Löschvorgang trotzdem fortsetzen?\r(Alle zugehörigen Bankverbindungen werden dann gelöscht!)"), Globalization.Sprachtools.S_Warnung, MessageBoxButtons.YesNo, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button2) == DialogResult.Yes)
 						{
@@ -1031,7 +1031,7 @@ namespace WindowsControlLibrary.BankenControls
             this.rtbNotizen.HideSelection = false;
             this.rtbNotizen.IsBeschreibung = true;
             this.rtbNotizen.Location = new System.Drawing.Point(96, 88);
-            this.rtbNotizen.Maxspeicherplatz = ((uint)(0u));
+            this.rtbNotizen.Maxspeicherplatz = 0;
             this.rtbNotizen.Name = "rtbNotizen";
             this.rtbNotizen.Palette = null;
             this.rtbNotizen.Protected = false;

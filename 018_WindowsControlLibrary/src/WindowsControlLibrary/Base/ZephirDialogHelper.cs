@@ -296,7 +296,7 @@ namespace WindowsControlLibrary.Base
 						if (MdiForm == null)
 							_ = Forms.MainWindowHelper.MainWindow;
 
-						VerweisManager.SendeNachricht(PHME.ProtectedHelperMessage,
+						Daten.VerweisManager.SendeNachricht(PHME.ProtectedHelperMessage,
 							Sprachtools.Translate("Das Feld ist geschützt."));
 					}
 				}

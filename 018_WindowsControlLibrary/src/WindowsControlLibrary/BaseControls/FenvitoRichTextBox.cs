@@ -431,7 +431,7 @@ namespace WindowsControlLibrary.BaseControls {
             Palette = null;
           }
           // Protecting the box also closes an open palette.
-          BackColor = FenvitoColors.ProtectedBackColor;
+          BackColor = Misc.ZephirColors.ProtectedBackColor;
         }
         else {
           // originalHintergrund is assigned only in FontVorgabe; before that it holds
@@ -851,7 +851,7 @@ namespace WindowsControlLibrary.BaseControls {
         SelectionFont = Voreinstellung.Font;
         SelectionColor = Voreinstellung.SchriftFarbe;
         originalVordergrund = ForeColor;
-        originalHintergrund = FenvitoColors.DefaultBackColor;
+        originalHintergrund = Misc.ZephirColors.DefaultBackColor;
         // Modified is cleared so that applying the preset does not count as a user edit. The
         // background snapshot taken here is what Protected and LostFocus restore.
         Modified = false;
@@ -1722,7 +1722,7 @@ namespace WindowsControlLibrary.BaseControls {
           try {
             Image image = null;
             if (dialog.FileName.ToUpper().EndsWith(".ICO"))
-              image = Image.FromHicon(new Icon(dialog.FileName).Handle);
+              image = Bitmap.FromHicon(new Icon(dialog.FileName).Handle);
             else
               image = Image.FromFile(dialog.FileName);
 
@@ -2042,7 +2042,7 @@ namespace WindowsControlLibrary.BaseControls {
       if (!Protected) {
         // The focus colour applies only while the box is editable, and LostFocus restores the
         // FontVorgabe snapshot.
-        BackColor = FenvitoColors.FenvitoBackColor;
+        BackColor = Misc.ZephirColors.ZephirBackColor;
       }
     }
 

@@ -16,7 +16,7 @@ using DatabaseLibrary;
 using WindowsControlLibrary.Base.Helper;
 using WindowsControlLibrary.Interfaces;
 using Daten;
-
+using CustomizingModul.Controls;
 using System.IO.Pipes;
 using System.Security.AccessControl;
 using WindowsControlLibrary.Globalization;

@@ -56,6 +56,22 @@ namespace WindowsControlLibrary.BaseControls
 			}
 		}
 
+		/// <summary>
+		/// Löst den Button auch mit der Eingabetaste aus, wenn er den Fokus hat.
+		/// </summary>
+		[DefaultValue(false)]
+		public bool ReturnKeyClick { get; set; }
+
+		protected override bool ProcessDialogKey(Keys keyData)
+		{
+			if (ReturnKeyClick && keyData == Keys.Return && !isProtected)
+			{
+				PerformClick();
+				return true;
+			}
+			return base.ProcessDialogKey(keyData);
+		}
+
 		protected override void OnClick(EventArgs e)
 		{
 			if (isProtected)

@@ -224,7 +224,7 @@ namespace WindowsControlLibrary
 
           if( quantity20 != quantity10 )
             {
-            lvi.BackColor = FenvitoColors.SelectionColor_A;
+            lvi.BackColor = ZephirColors.SelectionColor_A;
             diff = true;
             }
 

@@ -33,7 +33,7 @@ namespace WindowsControlLibrary.Misc
         /// </summary>
         /// <param name="Nachricht">Die Nachricht, die angezeigt werden soll.</param>
         public ProtokollDialog(ZephirMessage Nachricht)
-            : this(Nachricht.AnzeigeNachricht, Nachricht.AnzeigeÜberschrift, Daten.MessageHelper.ZuNachrichtBoxButtons(Nachricht.Optionen))
+            : this(Nachricht.AnzeigeNachricht, Nachricht.AnzeigeÜberschrift, Daten.MessageExtensions.ZuNachrichtBoxButtons(Nachricht.Optionen))
         {
         }
 

@@ -2,6 +2,7 @@
 using System.ComponentModel;
 using System.Windows.Forms;
 using WindowsControlLibrary.BaseControls;
+using ListViewControl = WindowsControlLibrary.BaseControls.ListViewControl;
 using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.SpecialControls;

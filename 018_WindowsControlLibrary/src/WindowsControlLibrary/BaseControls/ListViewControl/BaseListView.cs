@@ -2393,7 +2393,7 @@ namespace WindowsControlLibrary.BaseControls.ListViewControl
         /// </summary>
         /// <param name="TypeArray">Ein Array aus Typen. Für jede Spalte ist hier ein passender Eintrag zu erstellen.
         /// Die Menge der Spalten wird aus der Eigenschaft Columns.Count ermittelt.</param>
-        public virtual void SetColumnTypes(ZephirColumnTypes[] TypeArray)
+        public virtual void SetColumnTypes(params ZephirColumnTypes[] TypeArray)
         {
             int c = Columns.Count;
 

@@ -59,18 +59,18 @@ namespace WindowsControlLibrary.BaseControls.ListViewControl
 		/// Has no SqlSelector, so values of these minute columns must be supplied some other way
 		/// than reading the row.
 		/// </summary>
-		public static readonly ColumnType<int> MinutenString = new ColumnType<int>(Formatter: m => Mgmt.EinsatzPlanung.Spanne.GetMinutenString(m, Mgmt.EinsatzPlanung.Spanne.StringFormat.HHmm), ZephirColumnType: ZephirColumnTypes.INT);
-		public static readonly ColumnType<int?> MinutenStringOffen = new ColumnType<int?>(Formatter: m => m == null ? Sprachtools.Translate("(offen)") : Mgmt.EinsatzPlanung.Spanne.GetMinutenString(m.Value, Mgmt.EinsatzPlanung.Spanne.StringFormat.HHmm), ZephirColumnType: ZephirColumnTypes.INT);
+		public static readonly ColumnType<int> MinutenString = new ColumnType<int>(Formatter: m => Mgmt.EinsatzPlanung.Spanne.GetMinutenString(m, Mgmt.EinsatzPlanung.Spanne.StringFormat.StundenMinuten), ZephirColumnType: ZephirColumnTypes.INT);
+		public static readonly ColumnType<int?> MinutenStringOffen = new ColumnType<int?>(Formatter: m => m == null ? Sprachtools.Translate("(offen)") : Mgmt.EinsatzPlanung.Spanne.GetMinutenString(m.Value, Mgmt.EinsatzPlanung.Spanne.StringFormat.StundenMinuten), ZephirColumnType: ZephirColumnTypes.INT);
 		/// <summary>
 		/// When Minuten has a value MinutenRef must have one too, or the Value access throws. A
 		/// null Minuten shows the translated open text.
 		/// </summary>
-		public static readonly ColumnType<(int? Minuten, int? MinutenRef)> MinutenStringOffenMitRef = new ColumnType<(int? Minuten, int? MinutenRef)>(Formatter: m => m.Minuten == null ? Sprachtools.Translate("(offen)") : Mgmt.EinsatzPlanung.Spanne.GetMinutenString(m.Minuten.Value, Mgmt.EinsatzPlanung.Spanne.StringFormat.HHmm) + " (" + Mgmt.EinsatzPlanung.Spanne.GetMinutenString(m.MinutenRef!.Value, Mgmt.EinsatzPlanung.Spanne.StringFormat.HHmm) + ")", ZephirColumnType: ZephirColumnTypes.INT);
+		public static readonly ColumnType<(int? Minuten, int? MinutenRef)> MinutenStringOffenMitRef = new ColumnType<(int? Minuten, int? MinutenRef)>(Formatter: m => m.Minuten == null ? Sprachtools.Translate("(offen)") : Mgmt.EinsatzPlanung.Spanne.GetMinutenString(m.Minuten.Value, Mgmt.EinsatzPlanung.Spanne.StringFormat.StundenMinuten) + " (" + Mgmt.EinsatzPlanung.Spanne.GetMinutenString(m.MinutenRef!.Value, Mgmt.EinsatzPlanung.Spanne.StringFormat.StundenMinuten) + ")", ZephirColumnType: ZephirColumnTypes.INT);
 		/// <summary>
 		/// Sorts by Minuten alone, so rows with equal Minuten but different MinutenRef keep no
 		/// defined order between them.
 		/// </summary>
-		public static readonly ColumnType<(int Minuten, int MinutenRef)> MinutenStringMitRef = new ColumnType<(int Minuten, int MinutenRef)>(Formatter: ele => Mgmt.EinsatzPlanung.Spanne.GetMinutenString(ele.Minuten, Mgmt.EinsatzPlanung.Spanne.StringFormat.HHmm) + " (" + Mgmt.EinsatzPlanung.Spanne.GetMinutenString(ele.MinutenRef, Mgmt.EinsatzPlanung.Spanne.StringFormat.HHmm) + ")", ZephirColumnType: ZephirColumnTypes.INT, Comparer: v => v.Minuten);
+		public static readonly ColumnType<(int Minuten, int MinutenRef)> MinutenStringMitRef = new ColumnType<(int Minuten, int MinutenRef)>(Formatter: ele => Mgmt.EinsatzPlanung.Spanne.GetMinutenString(ele.Minuten, Mgmt.EinsatzPlanung.Spanne.StringFormat.StundenMinuten) + " (" + Mgmt.EinsatzPlanung.Spanne.GetMinutenString(ele.MinutenRef, Mgmt.EinsatzPlanung.Spanne.StringFormat.StundenMinuten) + ")", ZephirColumnType: ZephirColumnTypes.INT, Comparer: v => v.Minuten);
 
 		/// <summary>
 		/// Sorts by the day of Zeitpunkt plus Minuten, ignoring its time of day; e.g. a date at
@@ -124,7 +124,7 @@ namespace WindowsControlLibrary.BaseControls.ListViewControl
 		/// <summary>
 		/// Reads value and unit from two adjacent select columns, i and i + 1.
 		/// </summary>
-		public static ColumnType<WertEinheit> WertEinheit(string? Format = null, string? NullText = null) => new ColumnType<WertEinheit>(v => v?.ToString(Format) ?? NullText, ZephirColumnTypes.EINHEIT, (dr, i) => dr!.GetWertEinheit(i, i + 1));
+		public static ColumnType<WertEinheit> WertEinheit(string? Format = null, string? NullText = null) => new ColumnType<WertEinheit>(v => v?.ToString(Format) ?? NullText, ZephirColumnTypes.EINHEIT, (dr, i) => WindowsControlLibrary.Misc.WE.GetWertEinheit(dr!, i, i + 1));
 	}
 
 	public class ColumnType<TValue> : ColumnType

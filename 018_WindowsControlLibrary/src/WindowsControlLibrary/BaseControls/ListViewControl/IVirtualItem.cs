@@ -16,6 +16,12 @@ namespace WindowsControlLibrary.BaseControls.ListViewControl
         object AngepassterTag { get; set; }
         /// <summary>Tooltip-Text je Spaltenindex</summary>
         Dictionary<int, string> TooltipTexte { get; }
+        /// <summary>Selektiert diesen Eintrag in seiner Liste</summary>
+        void Selektieren(bool Sicherbarkeit = true);
+        /// <summary>Verwirft das aufgebaute ListViewItem samt Tooltips; es wird beim nächsten Zugriff neu gebaut</summary>
+        void Entladen();
+        /// <summary>Liefert das ListViewItem, baut es bei Bedarf (neu) auf</summary>
+        ListViewItem LadeLvi();
     }
 
     /// <summary>Eintrag einer virtuellen Liste mit typisiertem Datensatz.</summary>
