@@ -1,4 +1,7 @@
 using System;
+using DatabaseLibrary;
+using FiBuModul.Zahlungsbedingungen;
+using WaWi.Belege.BaseGUI;
 using WaWi.Belege.Interfaces;
 using WaWi.Geschäftspartner.Ansprechpartner;
 using WindowsControlLibrary.Belege;
@@ -15,9 +18,41 @@ namespace WaWi.Belege.Base
     /// </summary>
     public abstract class BelegExt
     {
+        /// <summary>
+        /// Ein Beleg führt höchstens drei Steuerschlüssel (Kopfspalten 1 bis 3).
+        /// </summary>
+        protected const int AnzahlSteuerschlüssel = 3;
+
+        // Von BelegBase (aus dem Beleg im Speicher) und Beleg_aus_DB (aus der Datenbankzeile) gesetzt.
+        protected int belegID;
+        protected decimal kurs;
+        protected int währungID;
+        protected Währung währung;
+        protected BelegDruckeinstellungen belegDruckeinstellungen;
+        protected Preisbasis preisbasisÜberführung;
+
         private Ansprechpartner tempAnsprechpartner;
 
         private IBeleg Beleg => (IBeleg)this;
+
+        // Von BelegBase (aus dem Beleg im Speicher) und Beleg_aus_DB (aus der Datenbankzeile) überschrieben.
+        public abstract BelegTyp BelegTyp { get; set; }
+        public abstract BruttoNetto BruttoNetto { get; set; }
+        public abstract ZephirDate BelegDatum { get; set; }
+        public abstract Währung Währung { get; set; }
+        public abstract int NksBelegwährung { get; set; }
+        public abstract Zahlungsbedingung Zahlungsbedingung { get; set; }
+        public abstract Steuerschlüsselwrapper Steuerschlüssel { get; }
+        public abstract decimal BelegRabatt { get; set; }
+        public abstract decimal EnergiekostenZuschlag { get; set; }
+        public abstract decimal SteuerBetrag { get; }
+        public abstract decimal SteuerBetragGaeb { get; set; }
+
+        /// <summary>
+        /// Typschlüssel des Belegs (Standard, Abschlags-, Teilschluss-, Schlussrechnung, ...); BelegBase und Beleg_aus_DB
+        /// geben ihn mit "new" weiter.
+        /// </summary>
+        public TypSchlüssel TypSchlüssel { get; set; }
 
         /// <summary>
         /// Nur für die Dauer einer Bearbeitung gemerkter Ansprechpartner; er wird nicht gespeichert.
@@ -26,6 +61,21 @@ namespace WaWi.Belege.Base
         {
             get => tempAnsprechpartner;
             set => tempAnsprechpartner = value;
+        }
+
+        /// <summary>
+        /// Summe der skontierbaren Artikelpositionen (Gesamtpreis netto), Grundlage des Skontos im Belegdruck.
+        /// </summary>
+        public decimal SkontierbarSumme
+        {
+            get
+            {
+                decimal summe = 0.0M;
+                foreach (IArtikelPosition pos in Beleg.ArtikelPositionen)
+                    if (pos.Skontierbar)
+                        summe += pos.GesamtPreisNetto;
+                return summe;
+            }
         }
 
         public bool DruckInBelegwährung => Beleg.BelegDruckeinstellungen != null
