@@ -91,6 +91,21 @@ namespace Tests.Dms
         }
 
         [Fact]
+        public void NeuesProfilÜbernimmtDieAktivierungUndDieAnmeldungLiegtVerschlüsselt()
+        {
+            Einrichten();
+            // ein Profil ohne eigene Zeile: eingeschaltet, weil ein anderes Profil die Schnittstelle schon nutzt
+            var neu = new DmsConfig(777);
+            neu.Laden();
+            Assert.True(neu.IstDMSAktiviert);
+            Assert.Equal(1L, Convert.ToInt64(db.Db.getScalar("SELECT COUNT(*) FROM dmsuserdaten WHERE ProfileID = 777 AND bActivated = 1")));
+            Assert.Equal(DmsFixture.Passwort, neu.Passwort);
+            var gespeichert = db.Db.getScalar("SELECT ZentralPasswort FROM dmszentraldaten") as byte[];
+            Assert.NotNull(gespeichert);
+            Assert.DoesNotContain(DmsFixture.Passwort, System.Text.Encoding.UTF8.GetString(gespeichert));
+        }
+
+        [Fact]
         public void DokumentHochladenKlassifizierenSuchenLadenUndLöschen()
         {
             var client = Einrichten();
