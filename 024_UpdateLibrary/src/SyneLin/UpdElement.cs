@@ -3,7 +3,6 @@ using System.Linq;
 using System.Data;
 
 using Tools;
-using Util = Tools.Util;
 
 using Daten;
 

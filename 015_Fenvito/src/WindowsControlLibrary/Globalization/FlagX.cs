@@ -14,7 +14,17 @@ namespace WindowsControlLibrary.Globalization
         None                =   0x00000,
         User                =   0x00001,
         Developer           =   0x00002,        
+        /// <summary>
+        /// Flags der Sprachschlüssel (stringkey.Version, SprachTupel.Flags) für den Sprachimport in freien Bits;
+        /// NoUpdate ist 256 (SprachImport).
+        /// </summary>
+        Client              =   0x00004,
+        Cursor              =   0x00008,
+        Updated             =   0x00010,
+        Deleted             =   0x00020,
         Future              =   0x00040,
+        NoUserUpdate        =   0x00080,
+        NoUpdate            =   0x00100,
         Past2               =   0x00100,
         Future2             =   0x00200,
         ReadOnly            =   0x10000,

@@ -4,7 +4,7 @@ namespace WindowsControlLibrary.Misc
 {
 	/// <summary>
 	/// Kleine Helfer für Optionsbits, Vergleiche und Datumswerte.
-	/// (Nicht zu verwechseln mit Tools.Util der UpdateLibrary.)
+	/// Pfade und Zeitstempel: Util.2.cs.
 	/// </summary>
 	public static partial class Util
 	{

@@ -3,8 +3,11 @@ namespace Fenvito.Dal.Schema
     /// <summary>
     /// Verzeichnis der Schema-Tabellen (ohne Alias); jede Tabelle wird einmal angelegt.
     /// </summary>
-    public static class Tables
+    public class Tables
     {
+        // nur statische Felder; SprachImport legt per Reflexion eine Instanz an, um sie zu lesen
+        private Tables() { }
+
         public static readonly AngebotablehnungsgrundTable Angebotablehnungsgrund = new AngebotablehnungsgrundTable(null);
         public static readonly AnredeTable Anrede = new AnredeTable(null);
         public static readonly AnschriftTable Anschrift = new AnschriftTable(null);

@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 
-namespace Tools
+namespace WindowsControlLibrary.Misc
 {
 	/// <summary>
 	/// Kleine Helfer für Pfade, Zeitstempel und Regex-Muster.
