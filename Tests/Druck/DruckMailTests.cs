@@ -67,5 +67,21 @@ namespace Tests.Druck
                 File.Delete(anhang);
             }
         }
+
+        [Fact]
+        public void EmpfängerzeileWirdZerlegtUndGeprüft()
+        {
+            // "Name <Adresse>", "Name Adresse" und ein Eintrag ohne Adresse, getrennt mit ';'
+            var liste = WindowsControlLibrary.SmtpMail.EmailHelper.ExtractAddresses("Max Müller <max@firma.de>; Erika Muster erika@firma.de; ohne-at");
+            Assert.Equal(3, liste.Count);
+            Assert.Equal(("Max Müller", "max@firma.de"), (liste[0].Name, liste[0].Adresse));
+            Assert.Equal(("Erika Muster", "erika@firma.de"), (liste[1].Name, liste[1].Adresse));
+            Assert.True(string.IsNullOrEmpty(liste[2].Adresse));
+            Assert.Equal("ohne-at", liste[2].Error.Trim());
+
+            Assert.Null(WindowsControlLibrary.SmtpMail.EmailHelper.CheckValidAddress("max@firma.de, Erika Muster <erika@firma.de>"));
+            Assert.NotNull(WindowsControlLibrary.SmtpMail.EmailHelper.CheckValidAddress("max@firma..de"));
+            Assert.NotNull(WindowsControlLibrary.SmtpMail.EmailHelper.CheckValidAddress("max@firma@de"));
+        }
     }
 }
