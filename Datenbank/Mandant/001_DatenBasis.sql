@@ -40,7 +40,8 @@ CREATE TABLE IF NOT EXISTS `ecodmsStati` (
   PRIMARY KEY (`dokStatusID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
-CREATE OR REPLACE VIEW `ecodmsstati` AS SELECT * FROM `ecodmsStati`;
+-- nur ohne lower_case_table_names=1 (scripts/db-start.sh)
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `ecodmsstati` AS SELECT * FROM `ecodmsStati`', 'DO 0');
 
 CREATE TABLE IF NOT EXISTS `ecodmsdokumentarten` (
   `dokArtID` INT NOT NULL AUTO_INCREMENT,
@@ -86,3 +87,10 @@ CREATE TABLE IF NOT EXISTS `ecodmsdokumente` (
   `HauptbelegNr` VARCHAR(255),
   PRIMARY KEY (`DmsID`, `clDocID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Die ältere Fassung der Klassen (EcoDmsDokument, EcoDmsOrdner/EcoDmsOrdnerStruktur) führt das Dokument und den
+-- Ordner eines Datensatzes mit DatensatzID, Unterordner, Datensatznummer und Folgedokument; Ordner mit Oberordner und Position.
+ALTER TABLE `ecodmsordner` ADD COLUMN IF NOT EXISTS `DatensatzID` INT, ADD COLUMN IF NOT EXISTS `OberordnerID` INT,
+  ADD COLUMN IF NOT EXISTS `Position` INT NOT NULL DEFAULT 0;
+ALTER TABLE `ecodmsdokumente` ADD COLUMN IF NOT EXISTS `DatensatzID` INT, ADD COLUMN IF NOT EXISTS `bERechnung` TINYINT(1) NOT NULL DEFAULT 0,
+  ADD COLUMN IF NOT EXISTS `UnterordnerID` INT, ADD COLUMN IF NOT EXISTS `aDatensatzNummer` VARCHAR(255), ADD COLUMN IF NOT EXISTS `FolgeDmsID` INT;
