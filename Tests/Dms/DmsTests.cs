@@ -183,8 +183,13 @@ namespace Tests.Dms
             Assert.Single(fx.Server.Ordner, o => (string)o["foldername"] == db.Name);
             Assert.False(string.IsNullOrEmpty(DmsManager.Instanz.DmsKonfig.DmsMandantOrdnerKey));
 
+            // der zweite Lauf legt nichts mehr an, leert aber den Anzeigeordner heruntergeladener Dokumente
+            Directory.CreateDirectory(client.TempVerzeichnispfad);
+            string alt = Path.Combine(client.TempVerzeichnispfad, "ZephirDokument_" + Guid.NewGuid().ToString("N") + ".pdf");
+            File.WriteAllText(alt, "%PDF");
             MitMandantenServer(() => Task.Run(client.ErzeugeGgfDMSstruktur).GetAwaiter().GetResult());
             Assert.Equal(ordner, fx.Server.Ordner.Count);
+            Assert.False(File.Exists(alt));
         }
 
         [Fact]
