@@ -76,5 +76,32 @@ namespace Tests.Druck
                 File.Delete(pdf);
             }
         }
+
+        [Fact]
+        public void VorlageKommtAusDemCacheBisSichIhreVersionÄndert()
+        {
+            Anmeldung.Anmelden(db);
+            IKernel kernel = KernelBase.CreateKernel();
+            int id = new Random().Next(100000, 1000000);
+            db.Db.InsertValues("formulare", new Parameter("FormularID", id), new Parameter("aFilename", "Lieferschein.rpt"),
+                new Parameter("blobDaten", new byte[] { 1, 2, 3 }), new Parameter("Timestamp", new DateTime(2026, 12, 13, 8, 0, 0)), new Parameter("Version", 1));
+            try
+            {
+                Assert.Equal(new byte[] { 1, 2, 3 }, kernel.LoadDataFromCacheEx(id));
+
+                // gleiche Version und Zeit: die Kopie im Cache gilt, auch wenn die Zeile sich ändert
+                db.Db.UpdateValues("formulare", "FormularID = " + id, new Parameter("blobDaten", new byte[] { 4, 5, 6 }));
+                Assert.Equal(new byte[] { 1, 2, 3 }, kernel.LoadDataFromCacheEx(id));
+
+                // eine neue Version wird aus der Datenbank geladen
+                db.Db.UpdateValues("formulare", "FormularID = " + id, new Parameter("Version", 2));
+                Assert.Equal(new byte[] { 4, 5, 6 }, kernel.LoadDataFromCacheEx(id));
+            }
+            finally
+            {
+                foreach (var datei in Directory.GetFiles(User.AppDataPath + "\\Cache\\", id.ToString("X8") + "-*.czf"))
+                    File.Delete(datei);
+            }
+        }
     }
 }
