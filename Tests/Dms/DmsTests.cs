@@ -39,7 +39,7 @@ namespace Tests.Dms
     }
 
     // Dokumentenverwaltung (001/025/026) gegen den ecoDMS-Ersatz; angemeldet wird hinter der Lizenzprüfung.
-    public class DmsTests : IClassFixture<DmsFixture>, IClassFixture<DatenbankFixture>
+    public partial class DmsTests : IClassFixture<DmsFixture>, IClassFixture<DatenbankFixture>
     {
         private readonly DmsFixture fx;
         private readonly DatenbankFixture db;
@@ -91,6 +91,21 @@ namespace Tests.Dms
         }
 
         [Fact]
+        public void NeuesProfilÜbernimmtDieAktivierungUndDieAnmeldungLiegtVerschlüsselt()
+        {
+            Einrichten();
+            // ein Profil ohne eigene Zeile: eingeschaltet, weil ein anderes Profil die Schnittstelle schon nutzt
+            var neu = new DmsConfig(777);
+            neu.Laden();
+            Assert.True(neu.IstDMSAktiviert);
+            Assert.Equal(1L, Convert.ToInt64(db.Db.getScalar("SELECT COUNT(*) FROM dmsuserdaten WHERE ProfileID = 777 AND bActivated = 1")));
+            Assert.Equal(DmsFixture.Passwort, neu.Passwort);
+            var gespeichert = db.Db.getScalar("SELECT ZentralPasswort FROM dmszentraldaten") as byte[];
+            Assert.NotNull(gespeichert);
+            Assert.DoesNotContain(DmsFixture.Passwort, System.Text.Encoding.UTF8.GetString(gespeichert));
+        }
+
+        [Fact]
         public void DokumentHochladenKlassifizierenSuchenLadenUndLöschen()
         {
             var client = Einrichten();
@@ -123,17 +138,16 @@ namespace Tests.Dms
             }
         }
 
-        [Fact]
-        public void OrdnerstrukturWirdEinmalAngelegt()
+        // Der Mandantenordner trägt den Namen aus der zentralen Datenbank: eine Zeile für die Testdatenbank,
+        // ein eigenes Konto und der Mandanten-Server in den Einstellungen (HKCU), danach wie vorher.
+        private void MitMandantenServer(Action Aufruf)
         {
-            var client = Einrichten();
             string konto = "dms_" + Guid.NewGuid().ToString("N").Substring(0, 10), pw = Guid.NewGuid().ToString("N");
             string wurzel = Path.GetDirectoryName(typeof(DmsTests).Assembly.Location);
             while (!Directory.Exists(Path.Combine(wurzel, "Datenbank", "Mandant"))) wurzel = Path.GetDirectoryName(wurzel);
             Tests.Fenvito.MandantFixture.Mysql("CREATE DATABASE IF NOT EXISTS mandanten; USE mandanten;\n" + File.ReadAllText(Path.Combine(wurzel, "Datenbank", "mandanten.sql")) +
                 $"\nINSERT INTO mandanten (aName, aDbName, aHostname_IP, Port, eInterface) VALUES ('{db.Name}', '{db.Name}', '127.0.0.1', 3306, 'MySql');" +
                 $"\nCREATE USER '{konto}'@'127.0.0.1' IDENTIFIED BY '{pw}'; GRANT SELECT ON mandanten.* TO '{konto}'@'127.0.0.1';");
-            // der Mandanten-Server in den Einstellungen (HKCU), nach dem Test wie vorher
             var werte = new[] { DbConnectionRaw.RK_SERVER, DbConnectionRaw.RK_USER, "Password" };
             object[] vorher;
             using (var rk = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(DbConnectionRaw.RK_BASE))
@@ -145,18 +159,7 @@ namespace Tests.Dms
             }
             try
             {
-
-                Task.Run(client.ErzeugeGgfDMSstruktur).GetAwaiter().GetResult();
-                int ordner = fx.Server.Ordner.Count;
-                int lokal = Convert.ToInt32(db.Db.getScalar("SELECT COUNT(*) FROM ecodmsordner WHERE ecoordnerID IS NOT NULL"));
-                // Hauptordner, Mandantenordner und ein Unterordner je lokalem Ordner
-                Assert.True(lokal > 0);
-                Assert.Equal(lokal + 2, ordner);
-                Assert.Single(fx.Server.Ordner, o => (string)o["foldername"] == db.Name);
-                Assert.False(string.IsNullOrEmpty(DmsManager.Instanz.DmsKonfig.DmsMandantOrdnerKey));
-
-                Task.Run(client.ErzeugeGgfDMSstruktur).GetAwaiter().GetResult();
-                Assert.Equal(ordner, fx.Server.Ordner.Count);
+                Aufruf();
             }
             finally
             {
@@ -164,6 +167,109 @@ namespace Tests.Dms
                     for (int i = 0; i < werte.Length; i++)
                         if (vorher[i] == null) rk.DeleteValue(werte[i], false); else rk.SetValue(werte[i], vorher[i]);
                 Tests.Fenvito.MandantFixture.Mysql($"DELETE FROM mandanten.mandanten WHERE aDbName = '{db.Name}'; DROP USER IF EXISTS '{konto}'@'127.0.0.1';");
+            }
+        }
+
+        [Fact]
+        public void OrdnerstrukturWirdEinmalAngelegt()
+        {
+            var client = Einrichten();
+            MitMandantenServer(() => Task.Run(client.ErzeugeGgfDMSstruktur).GetAwaiter().GetResult());
+            int ordner = fx.Server.Ordner.Count;
+            int lokal = Convert.ToInt32(db.Db.getScalar("SELECT COUNT(*) FROM ecodmsordner WHERE ecoordnerID IS NOT NULL"));
+            // Hauptordner, Mandantenordner und ein Unterordner je lokalem Ordner
+            Assert.True(lokal > 0);
+            Assert.Equal(lokal + 2, ordner);
+            Assert.Single(fx.Server.Ordner, o => (string)o["foldername"] == db.Name);
+            Assert.False(string.IsNullOrEmpty(DmsManager.Instanz.DmsKonfig.DmsMandantOrdnerKey));
+
+            // der zweite Lauf legt nichts mehr an, leert aber den Anzeigeordner heruntergeladener Dokumente
+            Directory.CreateDirectory(client.TempVerzeichnispfad);
+            string alt = Path.Combine(client.TempVerzeichnispfad, "ZephirDokument_" + Guid.NewGuid().ToString("N") + ".pdf");
+            File.WriteAllText(alt, "%PDF");
+            MitMandantenServer(() => Task.Run(client.ErzeugeGgfDMSstruktur).GetAwaiter().GetResult());
+            Assert.Equal(ordner, fx.Server.Ordner.Count);
+            Assert.False(File.Exists(alt));
+        }
+
+        [Fact]
+        public void DokumentartEinesOrdnersInDerEinstellungstafelÄndern()
+        {
+            var client = Einrichten();
+            MitMandantenServer(() => Task.Run(client.ErzeugeGgfDMSstruktur).GetAwaiter().GetResult());
+            int rechnung = Convert.ToInt32(db.Db.getScalar("SELECT dokArtID FROM ecodmsdokumentarten WHERE aBezeichnung = 'Rechnung'"));
+
+            using (var tafel = new Forms.Basis.Dms.DmsEinstellungstafel())
+            {
+                var auswahl = tafel.pSonst.Controls.OfType<System.Windows.Forms.ComboBox>().First();
+                var zuordnung = (Daten.Basis.Dms.ecoDMS.EcoDMSDokumentArtZuordnung)auswahl.Tag;
+                Assert.False(zuordnung.Modified);
+                auswahl.SelectedValue = rechnung;
+                Assert.True(zuordnung.Modified);
+
+                // gespeichert wird, wie die Mandanteneinrichtung es nach OK tut: jede geänderte Zuordnung
+                foreach (var c in tafel.pSonst.Controls.OfType<System.Windows.Forms.ComboBox>())
+                    if (((Daten.Basis.Dms.ecoDMS.EcoDMSDokumentArtZuordnung)c.Tag).Modified)
+                        ((Daten.Basis.Dms.ecoDMS.EcoDMSDokumentArtZuordnung)c.Tag).Save();
+                Assert.Equal(rechnung, Convert.ToInt32(db.Db.getScalar("SELECT dokArtID FROM ecodmsdokartenzuordnung WHERE dokZuoID = " + zuordnung.ID)));
+            }
+        }
+
+        [Fact]
+        public void VorhandenesDokumentMitEinemKundenVerknüpfen()
+        {
+            var client = Einrichten();
+            string datei = Path.Combine(Path.GetTempPath(), "Vertrag_" + Guid.NewGuid().ToString("N") + ".pdf");
+            File.WriteAllBytes(datei, System.Text.Encoding.ASCII.GetBytes("%PDF-1.4 Vertrag"));
+            try
+            {
+                int id = client.UploadDokumentAsync(datei).GetAwaiter().GetResult().ID;
+                int klassifizierung = client.GetDokumentInfo(id, 0).ClassifyDocID;
+
+                var neu = Task.Run(() => client.VerknüpfeDoks(false,
+                    new System.Collections.Generic.List<Daten.Basis.Dms.ecoDMS.EcoDmsDocument> { new Daten.Basis.Dms.ecoDMS.EcoDmsDocument(id, klassifizierung) },
+                    4711, DmsOrdner.Kunde)).GetAwaiter().GetResult();
+
+                // der Kunde bekommt eine eigene Klassifizierung desselben Dokuments und den lokalen Verweis darauf
+                var dok = Assert.Single(neu);
+                Assert.NotEqual(klassifizierung, dok.KlassifizierungsdokumentID);
+                Assert.Equal(id, client.GetDokumentInfo(id, dok.KlassifizierungsdokumentID).ID);
+                var lokal = Assert.Single(Daten.Basis.Dms.ecoDMS.EcoDmsDocument.DokumenteLaden($"WHERE dok.ObjectID = 4711 AND dok.eTabellenname = {DmsOrdner.Kunde.ID}"));
+                Assert.Equal(dok.KlassifizierungsdokumentID, lokal.KlassifizierungsdokumentID);
+            }
+            finally
+            {
+                File.Delete(datei);
+            }
+        }
+
+        [Fact]
+        public void LöschenBeachtetDieAufbewahrungsfrist()
+        {
+            var client = Einrichten();
+            string datei = Path.Combine(Path.GetTempPath(), "Beleg_" + Guid.NewGuid().ToString("N") + ".pdf");
+            File.WriteAllBytes(datei, System.Text.Encoding.ASCII.GetBytes("%PDF-1.4 Beleg"));
+            try
+            {
+                int id = client.UploadDokumentAsync(datei).GetAwaiter().GetResult().ID;
+                var info = client.GetDokumentInfo(id, 0);
+                var dok = new DokDokument(new Daten.Basis.Dms.ecoDMS.EcoDmsDocument(id, info.ClassifyDocID));
+
+                // "Rechnung" ist zehn Jahre ab heute aufzubewahren: das Löschen wird abgelehnt
+                info.KlassifizierungsWerte["docart"] = "2";
+                client.KlassifiziereDokumentAsync(info).GetAwaiter().GetResult();
+                Assert.False(Task.Run(() => client.LöscheDok(dok)).GetAwaiter().GetResult());
+                Assert.Equal(id, client.GetDokumentInfo(id, info.ClassifyDocID).ID);
+
+                // "Dokument" hat keine Frist
+                info.KlassifizierungsWerte["docart"] = "1";
+                client.KlassifiziereDokumentAsync(info).GetAwaiter().GetResult();
+                Assert.True(Task.Run(() => client.LöscheDok(dok)).GetAwaiter().GetResult());
+                Assert.Throws<Exception>(() => client.GetDokumentInfo(id, 0));
+            }
+            finally
+            {
+                File.Delete(datei);
             }
         }
 
