@@ -586,8 +586,8 @@ CREATE TABLE IF NOT EXISTS `personal` (
   `DokNr` INT,
   `BereichID` INT,
   `aText` TEXT,
-  `PMonatsabschlussID` INT,
-  `PJahresabschlussID` INT,
+  `PMonatsabschlussID` INT NOT NULL DEFAULT 0,
+  `PJahresabschlussID` INT NOT NULL DEFAULT 0,
   `fpStundenvortrag` DECIMAL(18,4),
   `fpMaxUeberstunden` DECIMAL(18,4),
   `fpMaxMinusstunden` DECIMAL(18,4),
@@ -720,6 +720,55 @@ CREATE TABLE IF NOT EXISTS `marketingeinrichtung` (
   PRIMARY KEY (`MarketingeinrichtungID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
+-- Nachschlagetabellen des Personalstamms (ID und Bezeichnung)
+CREATE TABLE IF NOT EXISTS `austrittsgrund` (
+  `AusGrundID` INT NOT NULL AUTO_INCREMENT,
+  `aAustrittsgrund` VARCHAR(255),
+  PRIMARY KEY (`AusGrundID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `abteilung` (
+  `AbtID` INT NOT NULL AUTO_INCREMENT,
+  `aAbtName` VARCHAR(255),
+  PRIMARY KEY (`AbtID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `funktion` (
+  `FunkID` INT NOT NULL AUTO_INCREMENT,
+  `aFunktion` VARCHAR(255),
+  PRIMARY KEY (`FunkID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `personengruppe` (
+  `PersGrupID` INT NOT NULL AUTO_INCREMENT,
+  `aPersGrup` VARCHAR(255),
+  PRIMARY KEY (`PersGrupID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `gehaltsgruppe` (
+  `GehaltsgruppeID` INT NOT NULL AUTO_INCREMENT,
+  `aGehaltsgruppe` VARCHAR(255),
+  PRIMARY KEY (`GehaltsgruppeID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `lohngruppe` (
+  `LohngruppeID` INT NOT NULL AUTO_INCREMENT,
+  `aLohngruppe` VARCHAR(255),
+  PRIMARY KEY (`LohngruppeID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `steuerklasse` (
+  `SteuerklasseID` INT NOT NULL AUTO_INCREMENT,
+  `aSteuerklasse` VARCHAR(255),
+  PRIMARY KEY (`SteuerklasseID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `familienstand` (
+  `FamID` INT NOT NULL AUTO_INCREMENT,
+  `aFamilienstand` VARCHAR(255),
+  PRIMARY KEY (`FamID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Zeile 0 der Abschlüsse: der Erstabschluss (Monatsabschluss.ErstabschlussFestlegen), auf den neues Personal zeigt
+SET @hr_sql_mode = @@SESSION.sql_mode;
+SET SESSION sql_mode = CONCAT(@@SESSION.sql_mode, ',NO_AUTO_VALUE_ON_ZERO');
+INSERT IGNORE INTO `pmonatsabschluss` (`PMonatsabschlussID`, `Jahr`, `eMonat`) VALUES (0, 0, 0);
+INSERT IGNORE INTO `pjahresabschluss` (`PJahresabschlussID`, `Jahr`) VALUES (0, 0);
+SET SESSION sql_mode = @hr_sql_mode;
+
 -- nur ohne lower_case_table_names=1 (scripts/db-start.sh): das SQL im Code nennt diese Tabellen auch so
 EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `schichtZuordnung` AS SELECT * FROM `schichtzuordnung`', 'DO 0');
 EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `schichtplanZuordnung` AS SELECT * FROM `schichtplanzuordnung`', 'DO 0');
@@ -738,3 +787,6 @@ EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Proj
 EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Personal` AS SELECT * FROM `personal`', 'DO 0');
 EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Leiharbeiter` AS SELECT * FROM `leiharbeiter`', 'DO 0');
 EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Projekte` AS SELECT * FROM `projekte`', 'DO 0');
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Abteilung` AS SELECT * FROM `abteilung`', 'DO 0');
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Funktion` AS SELECT * FROM `funktion`', 'DO 0');
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Personengruppe` AS SELECT * FROM `personengruppe`', 'DO 0');
