@@ -7,6 +7,7 @@ using System.Xml;
 using System.Xml.Serialization;
 using Logik.Import.Xml.TextReaders;
 using Logik.Web.REST;
+using Mehrsprachigkeit;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
@@ -20,6 +21,16 @@ namespace Tests.Dienste
     public class LogikTests
     {
         public class Lieferung { public string Artikel { get; set; } public int Menge { get; set; } }
+
+        [Fact]
+        public void Sprachimport_verlangt_jeden_Platzhalter_und_gleicht_Umbrueche_und_Raender_an()
+        {
+            string übersetzung = " Customer {0} of {1}\n ";
+            Assert.Null(SprachImport.Plausi_Scanner_POST("Kunde {0} von {1}", ref übersetzung));
+            Assert.Equal("Customer {0} of {1}", übersetzung);
+            string lückenhaft = "Customer {0}";
+            Assert.Contains("{1}", SprachImport.Plausi_Scanner_POST("Kunde {0} von {1}", ref lückenhaft).Hinweis);
+        }
 
         [Fact]
         public void Xml_mit_fremdem_Namespace_wird_ohne_Namespace_gelesen()
