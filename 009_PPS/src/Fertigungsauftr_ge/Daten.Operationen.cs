@@ -5,7 +5,6 @@ using System.Diagnostics;
 using System.Linq;
 using System.Text;
 using PPS.Fertigungsaufträge.Enum;
-using PPS.Fertigungsaufträge.Tätigkeitsbericht;
 using WindowsControlLibrary;
 using WindowsControlLibrary.SpecialControls.Einheiten;
 using static WindowsControlLibrary.Base.EnumWrapper;

@@ -9,7 +9,6 @@ using PPS.Konstanten;
 using PPS.Planung.Arbeitsgänge;
 using PPS.Planung.Technologien;
 using PPS.Planung.Technologien.Kalkulation;
-using PPS.Planung.Technologien.Kalkulation.TechHistory;
 using PPS.Planung.Technologien.Logging;
 using PPS.Planung.Technologien.PositionenUndCollections;
 using PPS.Planung.Technologien.PositionenUndCollections.MaterialZuordnung;

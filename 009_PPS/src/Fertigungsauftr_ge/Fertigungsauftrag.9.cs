@@ -1,4 +1,3 @@
-using ControlLibraryExceptions.Concrete;
 using DatabaseLibrary;
 using PPS.Einrichtung;
 using PPS.Fertigungsaufträge.Druckoptionen;
@@ -13,17 +12,11 @@ using WaWi.Artikel.Artikelstamm;
 using WaWi.Artikel.Lagerverwaltung;
 using WaWi.Artikel.Lagerverwaltung.Lagerplanung;
 using WindowsControlLibrary.Base;
-using WindowsControlLibrary.CustomGui.PlanungsstatusAnzeige;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Interfaces;
 using WindowsControlLibrary.SpecialControls.Einheiten;
-using WindowsControlLibraryExceptions.Base;
-using WindowsControlLibraryExceptions.Concrete;
-using WindowsControlLibraryExceptions.Handling.AusnahmeProcessing;
-using WindowsControlLibraryExceptions.Handling.Exceptor;
 using Daten;
 using WindowsControlLibrary.Misc;
-using WindowsControlLibraryExceptions.Base.Handling;
 using System.Windows.Forms;
 
 namespace PPS.Fertigungsaufträge

@@ -13,47 +13,26 @@ namespace PPS.Fertigungsaufträge
 	using Daten.Basis;
 	using Daten.Basis.Formulare;
 	using Daten.Mgmt.Personal;
-	using Daten.Pps.Interfaces;
-	using Daten.Pps.Produktionsarbeitstag;
-	using Daten.Pps.ResultsDTO;
 	using Daten.Rewe.Fibu;
-	using Daten.Rewe.Kontenverwaltung.Konten;
-	using Daten.Rewe.Kostenstellen;
-	using Daten.Rewe.Kostenträger;
 
 	using DatabaseLibrary;
 	using DatabaseLibrary.Base;
-	using DatabaseLibrary.Query;
 
-	using PPS.BDE;
-	using PPS.Cachierer;
-	using PPS.Calculations;
-	using PPS.CommunicationManagement;
 	using PPS.Einrichtung;
 	using PPS.Fertigungsaufträge.Disposition;
 	using PPS.Fertigungsaufträge.Disposition.Programmgesteuert;
 	using PPS.Fertigungsaufträge.Lagerverwaltung;
-	using PPS.Helpers;
-	using PPS.Linq;
 	using PPS.Planung.Arbeitsgänge;
 	using PPS.Planung.Technologien;
-	using PPS.Planung.Technologien.CollectionsKalkulationsschema;
-	using PPS.Planung.Technologien.PositionenUndCollections.KalkulationsschemaPos;
 	using PPS.Planung.Technologien.PositionenUndCollections.MaterialZuordnung;
-	using PPS.Planung.Technologien.PositionenUndCollections.Preisermittlung;
-	using PPS.Reports;
 	using PPS.Ressourcen;
 	using PPS.Ressourcen.Maschinen;
 	using PPS.Ressourcen.Mitarbeiter;
 	using PPS.Ressourcen.Pool;
-	using PPS.Tools;
 
 	using WaWi.Artikel;
 	using WaWi.Artikel.Artikelstamm;
-	using WaWi.Artikel.Artikelstamm.Lookup;
 	using WaWi.Artikel.Lagerverwaltung;
-	using WaWi.Artikel.Lagerverwaltung.Enum;
-	using WaWi.Material.Lookup;
 
 	using WindowsControlLibrary.Base;
 	using WindowsControlLibrary.Benutzerverwaltung;

@@ -9,7 +9,6 @@ using PPS.Planung.Arbeitsgänge;
 using PPS.Planung.Technologien;
 using PPS.Planung.Technologien.PositionenUndCollections;
 using PPS.Planung.Technologien.PositionenUndCollections.MaterialZuordnung;
-using PPS.Planung.Technologien.Shoppingcart;
 using PPS.Produktionsartikel;
 using SystemTools.Wpf;
 using System;

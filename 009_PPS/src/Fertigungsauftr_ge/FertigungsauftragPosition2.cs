@@ -9,26 +9,21 @@ using DatabaseLibrary.Base;
 using PPS.Fertigungsaufträge.Disposition.Programmgesteuert;
 using PPS.Fertigungsaufträge.Fremdleistung;
 using PPS.Fertigungsaufträge.Lagerverwaltung;
-using PPS.Fertigungsaufträge.Lagerverwaltung.Trennung;
-using PPS.IO.Formulare.Words;
 using PPS.Planung.Technologien;
 using PPS.Planung.Technologien.PositionenUndCollections;
 using PPS.Planung.Technologien.PositionenUndCollections.MaterialZuordnung;
-using WaWi.Allgemein;
 using WaWi.Artikel;
 using WaWi.Artikel.Artikelstamm;
 using WaWi.Artikel.Lagerverwaltung;
 using WaWi.Artikel.Lagerverwaltung.Lagerplanung;
 using WaWi.Belege.Allgemein;
 using WaWi.Belege.Base;
-using WaWi.Basis.Kunden;
 using WindowsControlLibrary;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Belege;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Interfaces;
 using WindowsControlLibrary.SpecialControls.Einheiten;
-using WindowsControlLibrary.Technologie;
 using static WindowsControlLibrary.Globalization.Sprachtools;
 
 namespace PPS.Fertigungsaufträge

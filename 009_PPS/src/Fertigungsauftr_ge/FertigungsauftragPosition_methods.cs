@@ -1,7 +1,6 @@
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
 using PPS.Fertigungsaufträge.Enum;
-using PPS.Fertigungsaufträge.KapazitaetenPlanung;
 using PPS.Fertigungsaufträge.Lagerverwaltung;
 using PPS.Planung.Technologien;
 using PPS.Planung.Technologien.PositionenUndCollections;

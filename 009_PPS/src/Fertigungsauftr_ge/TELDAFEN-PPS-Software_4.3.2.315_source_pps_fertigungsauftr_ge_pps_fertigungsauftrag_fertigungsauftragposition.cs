@@ -4,12 +4,9 @@ using DatabaseLibrary.JSON;
 using PPS.Fertigungsaufträge;
 using PPS.Fertigungsaufträge.Disposition.Programmgesteuert;
 using PPS.Fertigungsaufträge.Enum;
-using PPS.Fertigungsaufträge.GelöschteFaps;
 using PPS.Fertigungsaufträge.Lagerverwaltung;
 using PPS.Ressourcen.Maschinen;
 using PPS.Ressourcen.Mitarbeiter;
-using PPS.Ressourcen.Pools;
-using PPS.Technologien;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -25,7 +22,6 @@ using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Interfaces;
-using WindowsControlLibrary.Interfaces.PPSLagerverwaltung;
 using WindowsControlLibrary.SpecialControls.Einheiten;
 namespace PPS.Fertigungsaufträge
 {

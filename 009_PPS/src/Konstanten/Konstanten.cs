@@ -1,5 +1,4 @@
 using System;
-using Tools.Database;
 using WindowsControlLibrary.Globalization;
 
 namespace PPS.Konstanten

@@ -1,12 +1,10 @@
 using PPS.Ressourcen.Maschinen;
 using System.Windows.Forms;
-using WindowsControlLibrary.Simulation;
 using WindowsControlLibrary.Interfaces;
 using WindowsControlLibrary.SpecialControls.Einheiten;
 using DatabaseLibrary;
 using PPS.Planung.Terminierung.FlsTerminierung.Datenklassen;
 using PPS.Planung.Terminierung.FlsTerminierung;
-using WawiModul;
 using FiBuModul;
 using PPS.Fertigungsaufträge;
 

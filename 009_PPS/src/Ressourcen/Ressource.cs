@@ -6,7 +6,7 @@ using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Interfaces;
 using PPS.Enumerations;
 using PPS.Konstanten;
-using PPS.Mgmt.EinsatzPlanung;
+using Mgmt.EinsatzPlanung;
 using PPS.Organisationseinheiten;
 using PPS.Planung;
 using PPS.Planung.Technologien.Logging;

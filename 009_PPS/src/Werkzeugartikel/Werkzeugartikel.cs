@@ -1,7 +1,5 @@
 using System;
 using PPS.Ressourcen.Werkzeug;
-using WaWi.Artikel.AutoNr;
-using WaWi.Artikel.ArtikelBase;
 using Halt = WaWi.Artikel.Artikelstamm;
 using WindowsControlLibrary.Belege;
 using WindowsControlLibrary.SpecialControls.Einheiten;

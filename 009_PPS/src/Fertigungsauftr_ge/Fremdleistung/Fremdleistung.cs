@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
-using Daten.Basis.Allgemein;
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
 using WaWi.Belege.Base;
 using WaWi.Belege.Bedarfsliste;
 using WaWi.Belege.Interfaces;
-using WaWi.Belege.Wareneingang;
 using WindowsControlLibrary.Base.Helper;
 using WindowsControlLibrary.Belege;
 using WindowsControlLibrary.Globalization;

@@ -12,7 +12,6 @@ using WaWi.Artikel.Serials;
 using WaWi.Geschäftspartner;
 using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.Globalization;
-using WindowsControlLibrary.Interfaces.PPSLagerverwaltung;
 using WindowsControlLibrary.Misc;
 using WindowsControlLibrary.SpecialControls.Einheiten;
 using LagerPlatz = WaWi.Artikel.Lagerverwaltung.LagerPlatz;

@@ -13,7 +13,6 @@ using CallaTia.Basis;
 using PPS.Einrichtung;
 using WindowsControlLibrary.Belege;
 using WindowsControlLibrary.Misc;
-using WaWi.Artikel.Fertigungsaufträge;
 using WindowsControlLibrary.Interfaces;
 using WaWi.Artikel.Lagerverwaltung;
 using System;

@@ -6,20 +6,10 @@ using WindowsControlLibrary.Interfaces;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary;
 using WindowsControlLibrary.ZephirEinrichtung;
-using PPS.Planung.Technologien.Arbeitsgänge;
-using PPS.Planung.FertigungsauftragsManager;
-using PPS.Mitarbeiter;
 using System.Windows.Forms;
-using WindowsControlLibrary.Controls.TerminierenWizard;
 using PPS.Planung.Technologien.Kalkulation;
-using PPS.Basis.Artikelstamm;
-using WindowsControlLibrary.Design;
 using DatabaseLibrary;
-using PPS.ZeitPlanung;
-using PPS.ZeitPlanung.Terminieren;
-using ZephirErpService;
 using PPS.Einrichtung;
-using PPS.Interfaces;
 
 namespace PPS.Fertigungsaufträge.Steuerung
 {

@@ -5,19 +5,14 @@ using System.Data;
 using System.Runtime.Serialization;
 using DatabaseLibrary;
 using PPS.Enumerations;
-using PPS.ProzessAblauf;
 using PPS.Ressourcen;
-using PPS.Ressourcen.HilfsRessourcen;
 using PPS.Ressourcen.Maschinen;
 using PPS.Ressourcen.Mitarbeiter;
 using PPS.Ressourcen.Pool;
 using PPS.Ressourcen.Werkzeug;
-using PPS.WaWi.Artikel;
-using PPS.WaWi.Geschäftspartner;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Misc;
 using WindowsControlLibrary.SpecialControls.Einheiten;
-using WindowsControlLibrary.SpecialControls.Schichtenkalender;
 
 namespace PPS.Planung.Arbeitsgänge
 {

@@ -4,20 +4,14 @@ using System.Data.SqlClient;
 using System.Data;
 
 using DatabaseLibrary;
-using Tools.Settings;
 
 using WindowsControlLibrary.SpecialControls.Einheiten;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Misc;
 
-using WaWi.WawiNummern;
 
 using PPS.Betriebsmittel;
-using PPS.CAM;
-using PPS.Stammdaten;
 using PPS.Enumerations;
-using PPS.Stammdaten.Arbeitsanweisung;
-using PPS.Bestand;
 using PPS.Planung.Arbeitsgänge.Interface;
 
 namespace PPS.Planung.Arbeitsgänge

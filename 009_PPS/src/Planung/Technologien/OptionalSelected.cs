@@ -4,10 +4,7 @@ using PPS.Planung.Terminierung.FlsTerminierung.Datenklassen;
 using WindowsControlLibrary.SpecialControls.Einheiten;
 using WindowsControlLibrary.Interfaces;
 using PPS.Enumerations;
-using WindowsControlLibrary.Simulation;
 using FiBuModul;
-using WawiModul;
-using IPPS.Technologien;
 
 
 

@@ -9,8 +9,6 @@ using System.Windows.Forms;
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
 using Daten;
-using Daten.Basis.Mapi;
-using Daten.Basis.Mapi.Deploy;
 using PPS.Enumerations;
 using PPS.Planung.Arbeitsgänge;
 using PPS.Planung.Technologien.Kalkulation;

@@ -1,16 +1,13 @@
 using System;
 using System.Linq;
-using Daten.Datenbasisobjekte;
 using Mgmt = Daten.Mgmt;
 using PPS.Fertigungsaufträge;
 using WindowsControlLibrary.Globalization;
 using DDL = Daten.Datenbank.DatabaseLibrary;
-using Daten.Objekte;
 using PPS.Planung.Terminierung;
 using DatabaseLibrary;
 using static PPS.Planung.Terminierung.FlsTerminierung.Enumarations;
 using PPS.Planung.Terminierung.FlsTerminierung;
-using WindowsControlLibrary.Model;
 using PPS.Planung.Terminierung.FlsTerminierung.Datenklassen;
 
 namespace PPS.Planung.Terminierung

@@ -1,15 +1,12 @@
 using System;
 using System.Collections.Generic;
-using Daten.Datenbasisobjekte;
 using Mgmt = Daten.Mgmt;
 using PPS.Fertigungsaufträge;
 using WindowsControlLibrary.Globalization;
 using DDL = Daten.Datenbank.DatabaseLibrary;
-using Daten.Objekte;
 using PPS.Planung.Terminierung;
 using DatabaseLibrary;
 using static PPS.Planung.Terminierung.FlsTerminierung.Enumarations;
-using WindowsControlLibrary.Model;
 using Daten;
 using System.Linq;
 

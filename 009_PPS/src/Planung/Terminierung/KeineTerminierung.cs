@@ -3,13 +3,9 @@ using Daten;
 using Daten.Mgmt;
 using Mgmt = Daten.Mgmt;
 using DDL = DatabaseLibrary;
-using Daten.Datenbasisobjekte;
 using DatabaseLibrary;
-using Daten.Datenbank.Datenklassen;
-using Daten.Objekte;
 using PPS.Fertigungsaufträge;
 using WindowsControlLibrary.Base;
-using PPS.Fertigungsaufträge.TechProg;
 using WindowsControlLibrary.Globalization;
 
 namespace PPS.Planung.Terminierung

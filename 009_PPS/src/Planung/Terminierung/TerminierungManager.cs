@@ -5,7 +5,6 @@ using DatabaseLibrary;
 using DatabaseLibrary.Tools;
 using PPS.Fertigungsaufträge;
 using Daten;
-using Tools.Messages;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Interfaces;

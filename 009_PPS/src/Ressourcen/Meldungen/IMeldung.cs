@@ -5,7 +5,6 @@ using WindowsControlLibrary.SpecialControls.Einheiten;
 using PPS.Planung.Arbeitsgänge;
 using PPS.Ressourcen.Maschinen;
 using PPS.Planung.Terminierung;
-using WindowsControlLibrary.Simulation;
 
 namespace PPS.Ressourcen.Meldungen
 {

@@ -3,7 +3,6 @@ using DatabaseLibrary.Base;
 using PPS.Konstanten;
 using PPS.Enumerations;
 
-using PPS.Hilfe;
 using WindowsControlLibrary;
 using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.Globalization;

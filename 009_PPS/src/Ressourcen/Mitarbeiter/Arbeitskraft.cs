@@ -13,7 +13,6 @@ using PPS.Planung;
 using PPS.Planung.Technologien.Logging;
 using FiBuModul.Kostenstelle;
 using PPS.Organisationseinheiten;
-using PPS.Plantafel.Element.Elementeinstellungen;
 using WindowsControlLibrary.Base.Helper;
 using WindowsControlLibrary.KategorienControls;
 using WindowsControlLibrary.Benutzerverwaltung;

@@ -10,7 +10,7 @@ using DatabaseLibrary.Base;
 using DatabaseLibrary.JSON;
 using DatabaseLibrary.Tools;
 using PPS.Konstanten;
-using PPS.Mgmt.EinsatzPlanung;
+using Mgmt.EinsatzPlanung;
 using PPS.Planung.Technologien.Logging;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Base.Helper;
@@ -306,8 +306,8 @@ namespace PPS.Ressourcen.Mitarbeiter {
 
             // Only the first listed member is compared with the newcomer, using today's database
             // date, so compatibility is checked against one member on one day.
-            PPS.Mgmt.EinsatzPlanung.EinsatzplanungTag tagVorhanden = PPS.Mgmt.EinsatzPlanung.EinsatzplanungTag.Get(PPS.Mgmt.EinsatzPlanung.RessourceTyp.Arbeitskraft, arbeitskraftListe[0].RessourcenHeaderID, dt, null);
-            PPS.Mgmt.EinsatzPlanung.EinsatzplanungTag tagHinzu = PPS.Mgmt.EinsatzPlanung.EinsatzplanungTag.Get(PPS.Mgmt.EinsatzPlanung.RessourceTyp.Arbeitskraft, NeuesMitglied.RessourcenHeaderID, dt, null);
+            Mgmt.EinsatzPlanung.EinsatzplanungTag tagVorhanden = Mgmt.EinsatzPlanung.EinsatzplanungTag.Get(Mgmt.EinsatzPlanung.RessourceTyp.Arbeitskraft, arbeitskraftListe[0].RessourcenHeaderID, dt, null);
+            Mgmt.EinsatzPlanung.EinsatzplanungTag tagHinzu = Mgmt.EinsatzPlanung.EinsatzplanungTag.Get(Mgmt.EinsatzPlanung.RessourceTyp.Arbeitskraft, NeuesMitglied.RessourcenHeaderID, dt, null);
 		
 			// Compares shift-plan IDs with null propagation, so two members with no shift-plan
 			// assignment count as having the same plan (null == null is true).

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
-using DatabaseLibrary.Tools.Measure;
+using static DatabaseLibrary.Tools.Measure;
 using PPS.Konstanten;
 using PPS.Planung;
 using PPS.Planung.Technologien.Logging;

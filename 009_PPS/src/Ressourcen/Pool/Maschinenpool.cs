@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
-using DatabaseLibrary.Tools.Measure;
+using static DatabaseLibrary.Tools.Measure;
 using PPS.Konstanten;
 using PPS.Ressourcen.Maschinen;
 using PPS.Planung.Technologien.Logging;

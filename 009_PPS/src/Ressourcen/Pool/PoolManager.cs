@@ -1,7 +1,6 @@
 using System;
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
-using WindowsControlLibrary.Database;
 using WindowsControlLibrary.Interfaces;
 using WindowsControlLibrary;
 using Parameter = DatabaseLibrary.Parameter;

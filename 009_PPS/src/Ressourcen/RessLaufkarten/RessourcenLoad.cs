@@ -5,7 +5,7 @@ using DatabaseLibrary;
 using DatabaseLibrary.JSON;
 using Daten;
 using FormularModul;
-using FormularModul.Formularmasken;
+using static FormularModul.Formularmasken;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.Globalization;

@@ -4,8 +4,6 @@ using Tasks = System.Threading.Tasks;
 
 using DatabaseLibrary;
 using Daten;
-using PPS.AnlagenBuchhaltung.AbuEinrichtung;
-using PPS.AnlagenBuchhaltung.Daten;
 using WindowsControlLibrary;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Mandanten;

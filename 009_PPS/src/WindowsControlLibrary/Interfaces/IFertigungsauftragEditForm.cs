@@ -1,4 +1,3 @@
-using WindowsControlLibrary.BaseControls.WindowForm;
 using System;
 using PPS.Fertigungsaufträge;
 

@@ -57,7 +57,7 @@ namespace WindowsControlLibrary.Base
 
         public string Bezeichnung { get; protected set; }
 
-        public string ToolTip { get; protected set; }
+        public virtual string ToolTip { get; set; }
 
         public string GenericName { get; protected set; }
 

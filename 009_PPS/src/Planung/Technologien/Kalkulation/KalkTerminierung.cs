@@ -11,7 +11,6 @@ using Tools;
 using WindowsControlLibrary;
 using WindowsControlLibrary.SpecialControls.Einheiten;
 using WindowsControlLibrary.Misc;
-using Tools.Basis.Formulare.MausEreignisse;
 
 using PPS.Planung.Technologien;
 using PPS.Fertigungsaufträge;

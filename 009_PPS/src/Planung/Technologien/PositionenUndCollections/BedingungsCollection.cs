@@ -3,8 +3,6 @@ using System.Collections;
 using DatabaseLibrary;
 using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.Globalization;
-using ArbeitsgangModul;
-using PPS.DatenbasisPPS.DocumentManagement;
 using System.Collections.Generic;
 
 namespace PPS.Planung.Technologien.PositionenUndCollections

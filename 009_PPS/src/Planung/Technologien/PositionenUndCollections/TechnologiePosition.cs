@@ -6,17 +6,13 @@ using System.Windows.Forms;
 using DatabaseLibrary;
 
 using WindowsControlLibrary.Customizing;
-using WindowsControlLibrary.ImportExport;
-using WindowsControlLibrary.Information.Misc;
 using WindowsControlLibrary.Interfaces;
 using WindowsControlLibrary.Misc;
 using WindowsControlLibrary.SpecialControls.Einheiten;
 using WindowsControlLibrary.ZephirEinrichtung;
 using WindowsControlLibrary.Benutzerverwaltung;
-using WindowsControlLibrary.Tools;
 
 using PPS.Planung.Technologien.PositionenUndCollections.MaterialZuordnung;
-using PPS.Planung.Tools;
 
 
 

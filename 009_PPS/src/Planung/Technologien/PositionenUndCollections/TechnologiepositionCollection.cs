@@ -9,7 +9,6 @@ using DatabaseLibrary;
 using PPS.Planung.Arbeitsgänge;
 using PPS.Planung.Technologien.Logging;
 using PPS.Planung.Technologien.PositionenUndCollections.MaterialZuordnung;
-using PPS.Planung.Technologien.ProcessDesign;
 using WindowsControlLibrary.Globalization;
 
 namespace PPS.Planung.Technologien.PositionenUndCollections

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Daten;
-using Daten.Datenklassen;
-using PPS.Datenbasisobjekte;
 
 using Mgmt = Daten.Mgmt;
 using PPS.Planung.Terminierung.FlsTerminierung.Datenklassen;

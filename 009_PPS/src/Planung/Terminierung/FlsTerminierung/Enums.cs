@@ -1,7 +1,6 @@
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Interfaces;
-using WindowsControlLibrary.Resources;
 using System;
 using System.Collections.Generic;
 

@@ -1,17 +1,12 @@
-using Common.Objects.Mappen;
-using Daten.Pps.Fertigungsaufträge;
 using DatabaseLibrary;
-using DevExpress.XtraReports.UI;
 using PPS.Fertigungsaufträge;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using WaWi.Berichtsgenerator.SpezialBerichte;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Interfaces;
 using WindowsControlLibrary.Misc;
 using WindowsControlLibrary.SpecialControls.Einheiten;
-using YTProduktSQLOLEDB;
 
 namespace Daten.Pps.Berichte.Spezialberichte
 {

@@ -1,14 +1,10 @@
 using DatabaseLibrary;
-using FAData;
-using Mainproject.Mehrzweckcombo;
 using Mainproject.Stammdaten;
 using PPS.Fertigungsaufträge;
 using System.Linq;
 using System;
 using System.Collections.Generic;
 using System.Data;
-using Tools.Preiskalkulation;
-using WaWi.Berichtsgenerator.SpezialBerichte;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Interfaces;
 using WindowsControlLibrary.Misc;

@@ -1,5 +1,4 @@
 using PPS.Planung.Technologien.Kalkulation.Datenklassen;
-using WawiModul;
 using DatabaseLibrary;
 using WindowsControlLibrary.SpecialControls.Einheiten;
 using PPS.Ressourcen.Maschinen;

@@ -1,18 +1,13 @@
 using System;
 using System.Collections;
 using System.Data;
-using DGH2010;
 using Tools.Basis;
-using Tools.Gui.SpecialControls.Einheiten;
 using Fenvito.Dal;
-using Zephir.Utility.Database;
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
 using PPS.Enumerations;
 using PPS.PPSUtils;
 using PPS.Planung.Technologien.Kalkulation.Datenklassen.KalkEinkaufspreisGrundlagen;
-using Tools.Basis.Allgemein;
-using Tools.Gui.Helper;
 using WaWi.Artikel.Artikelstamm;
 using WindowsControlLibrary;
 using WindowsControlLibrary.Base.Helper;
@@ -21,7 +16,6 @@ using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Mandanten;
 using WindowsControlLibrary.Misc;
 using WindowsControlLibrary.SpecialControls.Einheiten;
-using WindowsControlLibrary.Zephir;
 using DatabaseLibrary.Dal;
 using Kalkulator = WaWi.Artikel.Artikelstamm.Kalkulator;
 

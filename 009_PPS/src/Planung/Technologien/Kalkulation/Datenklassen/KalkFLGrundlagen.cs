@@ -1,13 +1,10 @@
 using System;
 using System.Collections.Generic;
 using Tools.Basis;
-using Tools.Gui.SpecialControls.Einheiten;
 using Fenvito.Dal;
-using Zephir.Utility.Database;
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
 using PPS.Planung.Technologien.Kalkulation.Datenklassen.KalkEinkaufspreisGrundlagen;
-using Tools.Gui.Helper;
 using WaWi.Artikel.Artikelstamm;
 using WindowsControlLibrary;
 using WindowsControlLibrary.Base.Helper;
@@ -16,7 +13,6 @@ using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Mandanten;
 using WindowsControlLibrary.Misc;
 using WindowsControlLibrary.SpecialControls.Einheiten;
-using WindowsControlLibrary.Zephir;
 using DatabaseLibrary.Dal;
 
 namespace PPS.Planung.Technologien.Kalkulation.Datenklassen

@@ -1,4 +1,3 @@
-using Daten.Wawi.Artikel.ArtikelArt;
 using DatabaseLibrary;
 using PPS.Planung.Arbeitsgänge;
 using PPS.Planung.Technologien;

@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using System.Text;
-using Daten.Basis.ArtikelInventur;
 using DatabaseLibrary;
 using Daten.Wawi;
 using PPS;

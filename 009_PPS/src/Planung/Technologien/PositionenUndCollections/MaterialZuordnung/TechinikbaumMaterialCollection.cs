@@ -11,7 +11,6 @@ using WindowsControlLibrary.SpecialControls.Einheiten;
 using WaWi.Artikel;
 using WaWi.Artikel.Artikelstamm;
 using WaWi.Artikel.Lagerverwaltung;
-using WaWi.Artikel.Stücklisten;
 using WaWi;
 
 namespace PPS.Planung.Technologien.PositionenUndCollections.MaterialZuordnung

@@ -13,10 +13,6 @@ using WindowsControlLibrary.Interfaces;
 using WindowsControlLibrary.Misc;
 
 using Daten.Basis;
-using Daten.Basis.Mapi;
-using Daten.Einrichtung.Elemente;
-using Daten.Mgmt.Tools;
-using Daten.Mgmt.Zugriff;
 
 using PPS.Einrichtung;
 using PPS.Fertigungsaufträge;

@@ -1,10 +1,5 @@
 using PPS.Fertigungsaufträge;
 using PPS.Fertigungsaufträge.Enum;
-using PPS.Grunddaten;
-using PPS.Product;
-using PPS.Rohstoffe;
-using PPS.TechnologischeDaten;
-using PPS.TechnologischeDaten.Enum;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,9 +8,7 @@ using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Interfaces;
 using WindowsControlLibrary.Misc;
-using WindowsControlLibrary.SpecialControls.Datums_und_Zeitauswahl;
 using WindowsControlLibrary.SpecialControls.Einheiten;
-using WindowsControlLibrary.DataGrid.SpecialColumns;
 namespace PPS.Planung.Terminierung.FlsTerminierung.Datenklassen
 {
     public class FlsFapAg : IFokusElement

@@ -7,7 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using WindowsControlLibrary.BaseControls.PlantafelControl;
-using WindowsControlLibrary.BaseControls.PlantafelControl.PlantafelDimensionEinstellungen;
+using static WindowsControlLibrary.BaseControls.PlantafelControl.PlantafelDimensionEinstellungen;
 using WindowsControlLibrary.Interfaces;
 using WindowsControlLibrary.SpecialControls.Einheiten;
 

@@ -1,5 +1,5 @@
 using Daten;
-using PPS.Mgmt.EinsatzPlanung;
+using Mgmt.EinsatzPlanung;
 using PPS.Planung.Technologien.Kalkulation;
 using System;
 using System.Collections.Generic;

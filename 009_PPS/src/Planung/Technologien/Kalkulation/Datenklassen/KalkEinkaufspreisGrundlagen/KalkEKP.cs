@@ -6,7 +6,6 @@ using DatabaseLibrary;
 using DatabaseLibrary.Base;
 using WindowsControlLibrary.Mandanten;
 using Fenvito.Dal.Schema;
-using WindowsControlLibrary.Datenklassen;
 using WindowsControlLibrary.Misc;
 using WindowsControlLibrary.SpecialControls.Einheiten;
 using WindowsControlLibrary.Base.Helper;
