@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using Mgmt = Daten.Mgmt;
 using PPS.Fertigungsaufträge;
 using WindowsControlLibrary.Globalization;
-using DDL = Daten.Datenbank.DatabaseLibrary;
 using PPS.Planung.Terminierung;
 using DatabaseLibrary;
-using static PPS.Planung.Terminierung.FlsTerminierung.Enumarations;
 using Daten;
 using System.Linq;
 

@@ -3,6 +3,7 @@ using PPS.Fertigungsaufträge;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using WaWi.Berichtsgenerator.SpezialBerichte;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Interfaces;
 using WindowsControlLibrary.Misc;

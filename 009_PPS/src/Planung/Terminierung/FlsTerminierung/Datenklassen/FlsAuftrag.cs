@@ -17,7 +17,6 @@ using Daten.Basis;
 using PPS.Einrichtung;
 using PPS.Fertigungsaufträge;
 
-using static Daten.PPS.DatenPPS;
 using System.Diagnostics.CodeAnalysis;
 
 namespace PPS.Planung.Terminierung.FlsTerminierung.Datenklassen

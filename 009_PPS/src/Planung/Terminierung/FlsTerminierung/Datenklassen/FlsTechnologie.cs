@@ -2,7 +2,6 @@ using System;
 
 using WindowsControlLibrary.BaseControls.PlantafelControl;
 using WindowsControlLibrary.Interfaces;
-using static Daten.Datenbasis;
 using static WindowsControlLibrary.BaseControls.PlantafelControl.PlantafelDimensionEinstellungen;
 
 namespace PPS.Planung.Terminierung.FlsTerminierung.Datenklassen {

@@ -1,0 +1,48 @@
+-- Mandantendatenbank, Teil 009 PPS: Änderungsprotokoll und Spezialberichte. Spaltennamen aus dem Code
+-- (History.SaveLogInfo, Spezialbericht, FaWerkbereichBericht) und Fenvito.Dal.Schema.LoggingtabelleTable.
+
+CREATE TABLE IF NOT EXISTS `loggingtabelle` (
+  `LogID` INT NOT NULL AUTO_INCREMENT,
+  `aUserName` VARCHAR(255),
+  `dateDatum` DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
+  `TabellenID` INT NOT NULL DEFAULT 0,
+  `DatensatzID` INT NOT NULL DEFAULT 0,
+  `aBemerkung` TEXT,
+  PRIMARY KEY (`LogID`),
+  KEY `Datensatz` (`TabellenID`, `DatensatzID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+-- die Abfragen des PPS schreiben den Namen gemischt (FROM LoggingTabelle)
+CREATE OR REPLACE VIEW `LoggingTabelle` AS SELECT * FROM `loggingtabelle`;
+
+CREATE TABLE IF NOT EXISTS `spezialberichte` (
+  `SpezialberichtID` INT NOT NULL AUTO_INCREMENT,
+  `eTyp` INT NOT NULL DEFAULT 0,
+  PRIMARY KEY (`SpezialberichtID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `fertigungsauftragfortschrittberichte` (
+  `BerichtID` INT NOT NULL,
+  `FortschrittVon` INT NOT NULL DEFAULT 0,
+  `FortschrittBis` INT NOT NULL DEFAULT 0,
+  `dateLieferterminVon` DATETIME,
+  `dateLieferterminBis` DATETIME,
+  PRIMARY KEY (`BerichtID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `fertigungsauftragfortschrittberichtkunden` (
+  `BerichtID` INT NOT NULL,
+  `KundenID` INT NOT NULL,
+  PRIMARY KEY (`BerichtID`, `KundenID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `fertigungsauftragfortschrittberichtartikel` (
+  `BerichtID` INT NOT NULL,
+  `ArtikelID` INT NOT NULL,
+  PRIMARY KEY (`BerichtID`, `ArtikelID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `fertigungsauftragfortschrittberichtwerkbereiche` (
+  `BerichtID` INT NOT NULL,
+  `WerkbereichID` INT NOT NULL,
+  PRIMARY KEY (`BerichtID`, `WerkbereichID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

@@ -1,0 +1,62 @@
+using System;
+using System.Linq;
+using DatabaseLibrary;
+using PPS.Planung.Technologien.Logging;
+using WindowsControlLibrary.Benutzerverwaltung;
+using Xunit;
+
+namespace Tests.PPS
+{
+    // Jobs der Produktionsplanung hinter der Anmeldung, im Mandanten von Tests.Fenvito.MandantFixture
+    public class PpsTests : IClassFixture<Tests.Fenvito.MandantFixture>
+    {
+        private readonly Tests.Fenvito.MandantFixture m;
+
+        public PpsTests(Tests.Fenvito.MandantFixture f) => m = f;
+
+        // Issue 12, Job 12: Änderungsprotokoll: ein Eintrag wird mit dem angemeldeten Anwender geschrieben und zum Datensatz gelesen.
+        [Fact]
+        public void AenderungsprotokollSchreibenUndLesen()
+        {
+            User u = m.Anmelden();
+            try
+            {
+                History.SaveLogInfo("Arbeitsgang 10 angelegt", 42, HistoryTables.Arbeitsgang);
+
+                var eintrag = Assert.Single(History.GetHistoryObjekteByID(HistoryTables.Arbeitsgang, 42, null));
+                Assert.Equal("Arbeitsgang 10 angelegt", eintrag.Bezeichnung);
+                Assert.Equal(u.VollName, eintrag.UserName);
+                Assert.Empty(History.GetHistoryObjekteByID(HistoryTables.Maschine, 42, null));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Regeln: Datensätze ohne ID werden nicht protokolliert; beim Fertigungsauftrag zählen nur Einträge,
+        // die mit der vollen Auftragsnummer beginnen oder enden.
+        [Fact]
+        public void FertigungsauftragHistorieNurZurVollenNummer()
+        {
+            User u = m.Anmelden();
+            try
+            {
+                History.SaveLogInfo("neu", 0, HistoryTables.Fertigungsauftrag);
+                Assert.Equal(0L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM LoggingTabelle WHERE DatensatzID = 0")));
+
+                History.SaveLogInfo("Kopiere Fertigungsauftrag 600.1", 7, HistoryTables.Fertigungsauftrag);
+                History.SaveLogInfo("600.1 abgeschlossen", 7, HistoryTables.Fertigungsauftrag);
+                History.SaveLogInfo("Fertigungsauftrag 600.12 geändert", 7, HistoryTables.Fertigungsauftrag);
+
+                var texte = History.GetHistoryObjekteByID(HistoryTables.Fertigungsauftrag, 7, "600.1").Select(h => h.Bezeichnung).OrderBy(t => t).ToList();
+                Assert.Equal(new[] { "600.1 abgeschlossen", "Kopiere Fertigungsauftrag 600.1" }, texte);
+                Assert.Equal(3, History.GetHistoryObjekteByID(HistoryTables.Fertigungsauftrag, 7, "").Count);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+    }
+}
