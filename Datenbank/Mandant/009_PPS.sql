@@ -11,8 +11,8 @@ CREATE TABLE IF NOT EXISTS `loggingtabelle` (
   PRIMARY KEY (`LogID`),
   KEY `Datensatz` (`TabellenID`, `DatensatzID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
--- die Abfragen des PPS schreiben den Namen gemischt (FROM LoggingTabelle)
-CREATE OR REPLACE VIEW `LoggingTabelle` AS SELECT * FROM `loggingtabelle`;
+-- die Abfragen des PPS schreiben den Namen gemischt (FROM LoggingTabelle); nur ohne lower_case_table_names=1 (scripts/db-start.sh)
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `LoggingTabelle` AS SELECT * FROM `loggingtabelle`', 'DO 0');
 
 CREATE TABLE IF NOT EXISTS `spezialberichte` (
   `SpezialberichtID` INT NOT NULL AUTO_INCREMENT,
