@@ -1342,15 +1342,15 @@ namespace PPS.Fertigungsaufträge
 
         #region Interface ICustomizedRecord
 
-        WindowsControlLibrary.Customizing.Record _customizing;
-        public WindowsControlLibrary.Interfaces.IData Data
+        WindowsControlLibrary.Customizing.Datensatz _customizing;
+        public WindowsControlLibrary.Interfaces.IDaten Data
         {
             get
             {
                 // The customizing record is created on first access and then reused.
                 if (this._customizing == null)
 
-                    this._customizing = new Record(this, Fenvito.Dal.Schema.Tables.Fertigungsauftrag);
+                    this._customizing = new WindowsControlLibrary.Customizing.Datensatz(this, Fenvito.Dal.Schema.Tables.Fertigungsauftrag);
 
                 return this._customizing;
             }

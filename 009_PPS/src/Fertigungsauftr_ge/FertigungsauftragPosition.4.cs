@@ -10,7 +10,7 @@ using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Misc;
 using WindowsControlLibrary.SpecialControls.Einheiten;
 using WindowsControlLibrary.Interfaces;
-using FenvitoEinrichtung = WindowsControlLibrary.FenvitoEinrichtung;
+using FenvitoEinrichtung = WindowsControlLibrary.ZephirEinrichtung;
 
 using Daten;
 using PPS.Enumerations;
@@ -146,10 +146,10 @@ namespace PPS.Fertigungsaufträge
 
 				// The quantity is rounded to the configured maximum number of decimals before any
 				// message or withdrawal, whether it was computed or prescribed.
-				EV.ZuEntnehmendeMenge.Wert = FMath.Round(EV.ZuEntnehmendeMenge.Wert, FenvitoEinrichtung.FenvitoEinrichtung.GetEinrichtung().MengenAngabenMaxNKS);
+				EV.ZuEntnehmendeMenge.Wert = FMath.Round(EV.ZuEntnehmendeMenge.Wert, FenvitoEinrichtung.ZephirEinrichtung.GetEinrichtung().MengenAngabenMaxNKS);
 
 				Daten.VerweisManager.SendMessage(BDE_MatBgPos.Nummer + " - " + BDE_MatBgPos.Bezeichnung);
-				Daten.VerweisManager.SendMessage(Sprachtools.Translate("Sollmenge: ") + "\t" + EV.ZuEntnehmendeMenge.ToString("n" + FenvitoEinrichtung.FenvitoEinrichtung.GetEinrichtung().MengenAngabenNKS_PPS));
+				Daten.VerweisManager.SendMessage(Sprachtools.Translate("Sollmenge: ") + "\t" + EV.ZuEntnehmendeMenge.ToString("n" + FenvitoEinrichtung.ZephirEinrichtung.GetEinrichtung().MengenAngabenNKS_PPS));
 
 				WaWi.Artikel.Artikelstamm.Variante VarArtikel = WaWi.Artikel.Artikelstamm.Variante.Load(BDE_MatBgPos.VariantenID);
 				// Customer-supplied, number-managed articles on a stock order are not withdrawn
@@ -196,7 +196,7 @@ namespace PPS.Fertigungsaufträge
 						Materialentnahmeschein.Positionen.Add(EEZ);
 					}
 
-					Daten.VerweisManager.SendMessage(Sprachtools.Translate("Automatisch entnommen: ") + "\t" + (ZuEntnehmendeMenge - EV.ZuEntnehmendeMenge).ToString("n" + FenvitoEinrichtung.FenvitoEinrichtung.GetEinrichtung().MengenAngabenNKS_PPS));
+					Daten.VerweisManager.SendMessage(Sprachtools.Translate("Automatisch entnommen: ") + "\t" + (ZuEntnehmendeMenge - EV.ZuEntnehmendeMenge).ToString("n" + FenvitoEinrichtung.ZephirEinrichtung.GetEinrichtung().MengenAngabenNKS_PPS));
 					if ((ZuEntnehmendeMenge - EV.ZuEntnehmendeMenge).Wert == 0
 						&& BDE_MatBgPos.Artikel.BasisArtikel.Bestandführung)
 					{
@@ -205,7 +205,7 @@ namespace PPS.Fertigungsaufträge
 
 					if (EV.ZuEntnehmendeMenge.Wert > 0)
 					{
-						Daten.VerweisManager.SendMessage(Sprachtools.Translate("Nicht genügend Lagerbestand am disponierten Lagerplatz vorhanden. Führen Sie die Entnahme der verbleibenden {0} manuell durch.", EV.ZuEntnehmendeMenge.ToString("n" + FenvitoEinrichtung.FenvitoEinrichtung.GetEinrichtung().MengenAngabenNKS_PPS)), null, MessageType.Warning, null, null, MessageOutput.ProgramInternalNotContext);
+						Daten.VerweisManager.SendMessage(Sprachtools.Translate("Nicht genügend Lagerbestand am disponierten Lagerplatz vorhanden. Führen Sie die Entnahme der verbleibenden {0} manuell durch.", EV.ZuEntnehmendeMenge.ToString("n" + FenvitoEinrichtung.ZephirEinrichtung.GetEinrichtung().MengenAngabenNKS_PPS)), null, MessageType.Warning, null, null, MessageOutput.ProgramInternalNotContext);
 						System.Windows.Forms.Form progressbar = VerweisManager.Instanz.SuspendProgressbar_OBSOLETE();
 						// The automatic part is posted before the dialog opens, so the dialog only
 						// deals with the remainder.
@@ -221,12 +221,12 @@ namespace PPS.Fertigungsaufträge
                             null,
 							false) == MessageOption.Ok)
 						{
-							Daten.VerweisManager.SendMessage(Sprachtools.Translate("Manuell entnommen: ") + "\t" + (MatBgFap.Entnahme - weTempEntnahmeAlt).ToString("n" + FenvitoEinrichtung.FenvitoEinrichtung.GetEinrichtung().MengenAngabenNKS_PPS));
+							Daten.VerweisManager.SendMessage(Sprachtools.Translate("Manuell entnommen: ") + "\t" + (MatBgFap.Entnahme - weTempEntnahmeAlt).ToString("n" + FenvitoEinrichtung.ZephirEinrichtung.GetEinrichtung().MengenAngabenNKS_PPS));
 						}
 
 						if ((EV.ZuEntnehmendeMenge - (MatBgFap.Entnahme - weTempEntnahmeAlt)).Wert > 0)
 						{
-							Daten.VerweisManager.SendMessage(Sprachtools.Translate("Verbleibende Menge: ") + "\t" + (EV.ZuEntnehmendeMenge - (MatBgFap.Entnahme - weTempEntnahmeAlt)).ToString("n" + FenvitoEinrichtung.FenvitoEinrichtung.GetEinrichtung().MengenAngabenNKS_PPS));
+							Daten.VerweisManager.SendMessage(Sprachtools.Translate("Verbleibende Menge: ") + "\t" + (EV.ZuEntnehmendeMenge - (MatBgFap.Entnahme - weTempEntnahmeAlt)).ToString("n" + FenvitoEinrichtung.ZephirEinrichtung.GetEinrichtung().MengenAngabenNKS_PPS));
 						}
 						Daten.VerweisManager.Instanz.ResumeProgressbar_OBSOLETE(progressbar);
 					}

@@ -3,7 +3,6 @@ namespace PPS.Planung.Technologien.Kalkulation
     using global::System;
     using global::Daten.Wawi;
     using global::Daten;
-    using global::WindowsControlLibrary.LogicLayer;
     using global::WindowsControlLibrary.SpecialControls.Einheiten;
 
     /// <summary>

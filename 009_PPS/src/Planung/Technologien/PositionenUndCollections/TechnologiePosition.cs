@@ -802,17 +802,17 @@ namespace PPS.Planung.Technologien.PositionenUndCollections{
 			get { return this.PosID; }
 		}
 
-		public WindowsControlLibrary.Interfaces.IData Data
+		public WindowsControlLibrary.Interfaces.IDaten Data
 		{
 			get
 			{
 				if(_customizing == null)
-					_customizing = new WindowsControlLibrary.Customizing.Record(this, Fenvito.Dal.Schema.Tables.Techposition);
+					_customizing = new WindowsControlLibrary.Customizing.Datensatz(this, Fenvito.Dal.Schema.Tables.Techposition);
 				return _customizing;
 			}
 		}
 
-		private WindowsControlLibrary.Customizing.Record _customizing = null;
+		private WindowsControlLibrary.Customizing.Datensatz _customizing = null;
 
 		#endregion
 

@@ -4,7 +4,6 @@ using System.Linq;
 
 using Daten;
 
-using Mgmt = Daten.Mgmt;
 using PPS.Planung.Terminierung.FlsTerminierung.Datenklassen;
 using WindowsControlLibrary.Misc;
 using WindowsControlLibrary.BaseControls.PlantafelControl;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using System.Xml.XPath;
-using ColumnDefinition = DatabaseLibrary.Dal.ColumnDefinition;
 using Table = DatabaseLibrary.Dal.Table;
 using TableDefinition = WindowsControlLibrary.Base.Helper.TableDefinition;
 using Fenvito.Dal;

@@ -2,7 +2,6 @@ using System;
 using System.Data.SqlClient;
 
 using System.Xml.XPath;
-using ColumnDefinition = DatabaseLibrary.Dal.ColumnDefinition;
 using Table = DatabaseLibrary.Dal.Table;
 using TableDefinition = WindowsControlLibrary.Base.Helper.TableDefinition;
 using Fenvito.Dal;
