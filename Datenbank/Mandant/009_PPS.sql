@@ -46,3 +46,15 @@ CREATE TABLE IF NOT EXISTS `fertigungsauftragfortschrittberichtwerkbereiche` (
   `WerkbereichID` INT NOT NULL,
   PRIMARY KEY (`BerichtID`, `WerkbereichID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Ausschussgründe (Ausschussgrund.Save/Laden); der Code ist eindeutig (Doppelter Code -> ZephirDuplicateEntryException)
+CREATE TABLE IF NOT EXISTS `ausschussgrund` (
+  `AusschussgrundID` INT NOT NULL AUTO_INCREMENT,
+  `aCode` VARCHAR(50),
+  `aBez` VARCHAR(255),
+  `aText` TEXT,
+  `TexteID` INT,
+  `spAGTexteID` INT,
+  PRIMARY KEY (`AusschussgrundID`),
+  UNIQUE KEY `aCode` (`aCode`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

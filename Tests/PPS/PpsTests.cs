@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using DatabaseLibrary;
+using PPS.Fertigungsaufträge.Auschussgruende;
 using PPS.Planung.Technologien.Logging;
 using WindowsControlLibrary.Benutzerverwaltung;
 using Xunit;
@@ -52,6 +53,31 @@ namespace Tests.PPS
                 var texte = History.GetHistoryObjekteByID(HistoryTables.Fertigungsauftrag, 7, "600.1").Select(h => h.Bezeichnung).OrderBy(t => t).ToList();
                 Assert.Equal(new[] { "600.1 abgeschlossen", "Kopiere Fertigungsauftrag 600.1" }, texte);
                 Assert.Equal(3, History.GetHistoryObjekteByID(HistoryTables.Fertigungsauftrag, 7, "").Count);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+        // Issue 12, Job 5: Ausschussgründe: angelegt, über den Code und über die Bezeichnung wiedergefunden;
+        // ein zweiter Grund mit demselben Code wird abgewiesen (Rollback, nichts gespeichert).
+        [Fact]
+        public void AusschussgrundAnlegenFindenDoppeltenCodeAbweisen()
+        {
+            User u = m.Anmelden();
+            try
+            {
+                var grund = new Ausschussgrund(u) { Code = "MASS", Bezeichnung = "Maßabweichung" };
+                grund.Save();
+                Assert.False(grund.IsNew);
+
+                Assert.Equal("Maßabweichung", Ausschussgrund.LadenFromMatchcode(u, "MASS").Bezeichnung);
+                Assert.Equal(grund.ID, Ausschussgrund.LadenOderErstellen(u, "Maßabweichung").ID);
+
+                var doppelt = new Ausschussgrund(u) { Code = "MASS", Bezeichnung = "Anderer Grund" };
+                doppelt.Save();
+                Assert.True(doppelt.IsNew);
+                Assert.Equal(1L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM ausschussgrund")));
             }
             finally
             {
