@@ -6,7 +6,7 @@ using PPS.Planung.Technologien.Logging;
 using WindowsControlLibrary.Benutzerverwaltung;
 using Xunit;
 
-namespace Tests.PPS
+namespace Tests.Pps
 {
     // Jobs der Produktionsplanung hinter der Anmeldung, im Mandanten von Tests.Fenvito.MandantFixture
     public class PpsTests : IClassFixture<Tests.Fenvito.MandantFixture>
