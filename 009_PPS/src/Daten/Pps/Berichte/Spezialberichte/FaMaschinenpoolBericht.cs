@@ -1,7 +1,4 @@
-using Common.Objects.Mappen;
-using Daten.Pps.Fertigungsaufträge;
 using DatabaseLibrary;
-using DevExpress.XtraReports.UI;
 using PPS.Fertigungsaufträge;
 using System;
 using System.Collections.Generic;
@@ -11,7 +8,6 @@ using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Interfaces;
 using WindowsControlLibrary.Misc;
 using WindowsControlLibrary.SpecialControls.Einheiten;
-using YTProduktSQLOLEDB;
 
 namespace Daten.Pps.Berichte.Spezialberichte
 {
