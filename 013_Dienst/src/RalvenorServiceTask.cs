@@ -27,7 +27,7 @@ namespace Dienst
 		protected override void SetIntervallMinuten()
 		{
 			var pe = PersonalEinrichtung.GetPersonalEinrichtung();
-			if (pe.VersionChanged)
+			if (pe.VersionVerändert)
 				PersonalEinrichtung.ResetCache();
 			// The base loop ticks every minute whenever either job is enabled. Run applies each
 			// job's own interval. 0 disables the task.
