@@ -8,6 +8,9 @@ using System.Text;
 using DatabaseLibrary;
 using Dienst;
 using Newtonsoft.Json;
+using SyneLin;
+using Tools;
+using WindowsControlLibrary.Benutzerverwaltung;
 using Tests.Fenvito;
 using Xunit;
 using ZephirEinrichtung = WindowsControlLibrary.ZephirEinrichtung.ZephirEinrichtung;
@@ -22,6 +25,23 @@ namespace Tests.Dienste
             var anfrage = new HttpRequestMessage(HttpMethod.Get, url);
             anfrage.Headers.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes(benutzer + ":" + kennwort)));
             return http.SendAsync(anfrage).Result;
+        }
+
+        [Fact]
+        public void Dienstanmeldung_im_Testmodus_endet_an_der_Lizenz_ohne_angemeldeten_Benutzer()
+        {
+            try { User.Current?.LogoutEx(false); } catch { }
+            ServiceManager.TestModus = (ZephirServiceTyp.WartungsService, "127.0.0.1", "mand1", "dienst", "geheim");
+            try
+            {
+                var ex = Assert.Throws<ApplicationException>(() => ServiceManager.Login("Wartung"));
+                Assert.Contains("(Code: ZP-1-NF)", ex.Message);
+                Assert.Null(User.Current);
+            }
+            finally
+            {
+                ServiceManager.TestModus = null;
+            }
         }
 
         [Fact]
