@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using DatabaseLibrary;
 using Daten.Mgmt.Kalender;
 using Daten.Mgmt.Personal.Gebäudemanagement;
 using Mgmt.EinsatzPlanung;
@@ -112,6 +113,48 @@ namespace Tests.Personal
             var meldungen = PPS.Ressourcen.Meldungen.Maschinenmeldung.Load(maschine, new DateTime(2026, 5, 1), new DateTime(2026, 5, 31));
             Assert.Equal(new[] { "Inspektion", "Lager" }, meldungen.Select(mm => mm.Bemerkungen).ToArray());
             Assert.Equal(AbwesenheitTyp.Maschinenmeldung, meldungen[0].AbwesenheitTyp);
+        }
+
+        [Fact]
+        public void TerminWirdAnZweitenBenutzerVersandt()
+        {
+            var db = DatabaseLibrary.DbConnection.Current;
+            db.nonquery("INSERT INTO user (aUserName, logins, eTyp, AnschriftID) SELECT 'kollege', 0, 1, AnschriftID FROM user WHERE UserID=?", new DatabaseLibrary.Parameter("id", WindowsControlLibrary.Benutzerverwaltung.User.Current.ID));
+            int kollege = db.getScalar("SELECT LAST_INSERT_ID()").ToNullsafeInt();
+            var termin = new PIMModul.Termin { Betreff = "Abstimmung", OhneUhrzeit = false, TerminBeginn = new DateTime(2026, 6, 2, 10, 0, 0), TerminEnde = new DateTime(2026, 6, 2, 11, 0, 0) };
+            termin.Save();
+
+            int absender = WindowsControlLibrary.Benutzerverwaltung.User.Current.ID;
+            Assert.True(PIMModul.Terminversand.TerminSenden(termin.ID, absender, kollege));
+            var versand = new PIMModul.Terminversand(db.getScalar("SELECT SendeID FROM termineversendung WHERE AnUserID=?", new DatabaseLibrary.Parameter("an", kollege)).ToNullsafeInt());
+            Assert.Equal(absender, versand.VonUserID);
+            Assert.Equal("Abstimmung", versand.Termin.Betreff);
+            Assert.False(versand.Angeschaut);
+            // der Empfänger nimmt an: gesehen und bestätigt werden gespeichert
+            versand.Angeschaut = versand.Angenommen = true;
+            versand.Save();
+            Assert.True(new PIMModul.Terminversand(versand.ID).Angenommen);
+        }
+
+        [Fact]
+        public void ProjektMitAufgabenWirdGespeichertUndGeladen()
+        {
+            DbConnection.Current.nonquery("INSERT IGNORE INTO marketingeinrichtung (MarketingeinrichtungID) VALUES (1)");
+            // Verantwortlicher neuer Aufgaben ist der Mitarbeiter des angemeldeten Benutzers
+            int persID = PersonalFixture.NeuerMitarbeiter("Planer", "Paula");
+            var benutzer = WindowsControlLibrary.Benutzerverwaltung.User.Current;
+            benutzer.Benutzertyp = WindowsControlLibrary.Benutzerverwaltung.Benutzertyp.Mitarbeiter;
+            benutzer.PersonID = persID;
+            var projekt = new ProjektModul.Projekt { Bezeichnung = "Umbau Halle 2" };
+            projekt.Save();
+            var aufgabe = new ProjektModul.Aufgaben.Aufgabe(false) { Bezeichnung = "Statik prüfen" };
+            aufgabe.SetOberaufgabe(projekt.Hauptaufgabe.ID, projekt.Nummer);
+            aufgabe.Save();
+
+            var geladen = ProjektModul.Projekt.LoadByNummer(projekt.Nummer);
+            Assert.Equal("Umbau Halle 2", geladen.Bezeichnung);
+            Assert.True(geladen.Hauptaufgabe.IsProjektaufgabe);
+            Assert.Equal(new[] { "Umbau Halle 2", "Statik prüfen" }, geladen.Hauptaufgabe.Node.AllRekursiv.Select(a => a.Aufgabe.Bezeichnung).ToArray());
         }
     }
 }

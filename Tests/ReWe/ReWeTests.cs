@@ -5,6 +5,8 @@ using FiBuModul.Buchungsperiode;
 using FiBuModul.Kostenstelle;
 using FiBuModul.Sachkonto;
 using Torderel;
+using FiBuModul.Zahlungsbedingungen;
+using Zahlungsverkehr.Einrichtung;
 using WindowsControlLibrary.Benutzerverwaltung;
 using Xunit;
 
@@ -21,11 +23,16 @@ namespace Tests.ReWe
             if (Convert.ToInt64(Prüfung.getScalar("SELECT COUNT(*) FROM information_schema.columns WHERE table_schema=DATABASE() AND table_name='ort' AND column_name='OrtID'")) == 0)
                 Prüfung.nonquery("ALTER TABLE ort ADD COLUMN OrtID INT NOT NULL AUTO_INCREMENT PRIMARY KEY FIRST");
             Prüfung.nonquery("INSERT INTO steuerschluessel (Nummer, aBezeichnung, SKRNummer, bAktiv) VALUES (0, 'ohne Steuer', 3, 1)");
+            // Mandantenwährung Euro, wie sie die Einrichtung des Mandanten festlegt
+            int euro = Prüfung.InsertValues_ID("waehrung", new DatabaseLibrary.Parameter("aKuerzel", "EUR"), new DatabaseLibrary.Parameter("aBezeichnung", "Euro"),
+                new DatabaseLibrary.Parameter("fpKurs", 1m), new DatabaseLibrary.Parameter("bStandard", true), new DatabaseLibrary.Parameter("aWKZ", "EUR"),
+                new DatabaseLibrary.Parameter("dateRefDatum", new DateTime(2026, 1, 1)), new DatabaseLibrary.Parameter("dateAktDatum", new DateTime(2026, 1, 1)));
+            Prüfung.nonquery("UPDATE mandant SET WaehrungID=?", new DatabaseLibrary.Parameter("id", euro));
             Prüfung.nonquery("INSERT INTO geschaeftsjahr (JahrID, aBezeichnung, dateBeginn, dateEnde, eJahrTyp) VALUES (1, '2026', '2026-01-01', '2026-12-31', 1)");
         }
     }
 
-    // Finanzbuchhaltung (010/011) hinter der Anmeldung: Konten, Kostenstellen, Buchungsperioden, DATEV-Stammdaten
+    // Finanzbuchhaltung (010/011) hinter der Anmeldung: Konten, Kostenstellen, Buchungsperioden mit Monatsabschluss, DATEV-Stammdaten, Kennzahlen, Zahlungsvorschlag
     public class ReWeTests : IClassFixture<ReWeMandant>, IDisposable
     {
         private readonly ReWeMandant m;
@@ -92,6 +99,7 @@ namespace Tests.ReWe
         [Fact]
         public void KostenstelleAnlegenSpeichernUndLaden()
         {
+            long kostenträger = Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM kostenstelle WHERE eTyp=?", new Parameter("t", KstKtrTyp.Kostenträger.ID)));
             var kst = new Kostenstelle(u, KstKtrTyp.Kostenstelle);
             kst.Bezeichnung = "Vertrieb";
             kst.Save();
@@ -101,8 +109,8 @@ namespace Tests.ReWe
             var geladen = new Kostenstelle(u, kst.ID);
             Assert.Equal("Vertrieb", geladen.Bezeichnung);
             Assert.Same(KstKtrTyp.Kostenstelle, geladen.Typ);
-            // die Nummern zählen je Typ getrennt
-            Assert.Equal(kst.Nummer, ktr.Nummer);
+            // die Nummern zählen je Typ getrennt (die Kostenstellen anderer Tests zählen bei den Kostenträgern nicht mit)
+            Assert.Equal(kostenträger + 1, ktr.Nummer);
             Assert.True(geladen.NummerExist(kst.Nummer));
         }
 
@@ -121,6 +129,167 @@ namespace Tests.ReWe
             Assert.Same(TorderelSchema.StammDebKred, geladen.Typ);
             Assert.Equal(123L, geladen.Kennzeichen);
             Assert.Equal("Kunde Muster", geladen.Wert);
+        }
+
+        [Fact]
+        public void KennzahlTexteUndBilderJeSpracheSpeichernUndLaden()
+        {
+            m.Prüfung.nonquery("INSERT INTO kennzahlen (KZID, KZNr, aBezeichnung, aDetailliert, aText) VALUES (7, 7, 'EKQ', 'Eigenkapitalquote', 'Anteil')");
+            var kz = new AuswertungModul.Kennzahlen.Kennzahlen(u, 7);
+            Assert.Equal("Eigenkapitalquote", kz.KZBezeichnung);
+            Assert.Null(kz.ImageDataDeutsch);
+            kz.TextEnglisch = "Equity ratio";
+            kz.ImageDataDeutsch = new byte[] { 1, 2, 3 };
+            kz.ImageDataSpan = new byte[] { 4 };
+            kz.Save();
+
+            var geladen = new AuswertungModul.Kennzahlen.Kennzahlen(u, 7);
+            Assert.Equal("Equity ratio", geladen.TextEnglisch);
+            Assert.Equal(new byte[] { 1, 2, 3 }, geladen.ImageDataDeutsch);
+            Assert.Equal(new byte[] { 4 }, geladen.ImageDataSpan);
+            Assert.Null(geladen.ImageDataEngli);
+            // erneutes Speichern schreibt in dieselbe Bildzeile der Kennzahl
+            geladen.ImageDataDeutsch = new byte[] { 9 };
+            geladen.Save();
+            Assert.Equal(1L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM kennzahlen_bilder WHERE KZID=7")));
+            Assert.Equal(new byte[] { 9 }, new AuswertungModul.Kennzahlen.Kennzahlen(u, 7).ImageDataDeutsch);
+        }
+
+        [Fact]
+        public void ZahlungsvorschlagZiehtSkontoNurInnerhalbDerFrist()
+        {
+            int kunde = m.Prüfung.InsertValues_ID("kunden", new Parameter("Nummer", 10001), new Parameter("eTyp", GeschäftspartnerTyp.Kunde.ID));
+            int inFrist = Rechnung(kunde, "RE-1", DateTime.Today.AddDays(5));
+            int abgelaufen = Rechnung(kunde, "RE-2", DateTime.Today.AddDays(-5));
+
+            var parameter = ZahlParameter.GetZahlungsParameter(u);
+            parameter.QueryEditmode();
+            parameter.Save();
+            parameter.LeaveEditmode();
+
+            Assert.Equal(2.38m, Spalte<decimal>("fpSkontoAbzug", inFrist));
+            Assert.Equal(116.62m, Spalte<decimal>("fpZahlungsBetrag", inFrist));
+            Assert.Equal(0m, Spalte<decimal>("fpSkontoAbzug", abgelaufen));
+            Assert.Equal(119m, Spalte<decimal>("fpZahlungsBetrag", abgelaufen));
+            Assert.StartsWith("KNr. 10001 RNr. RE-1", Spalte<string>("aVerwZweck1", inFrist));
+        }
+
+        // Ausgangsrechnung über 119 an den Kunden, 2 % Skonto bis zum angegebenen Tag
+        private int Rechnung(int Kunde, string BelegNr, DateTime Skontofrist) =>
+            m.Prüfung.InsertValues_ID("offene_posten", new Parameter("KundenID", Kunde), new Parameter("aBelegNr1", BelegNr),
+                new Parameter("dateBelegDatum", DateTime.Today.AddDays(-10)), new Parameter("dateFaelligMitSK1", Skontofrist),
+                new Parameter("dateFaelligMitSK2", Skontofrist), new Parameter("dateFaelligOhneSK", DateTime.Today.AddDays(20)),
+                new Parameter("fpSkontoBetrag1", 2.38m), new Parameter("fpUmsatzSoll", 119m), new Parameter("fpRestbetragSoll", 119m),
+                new Parameter("eZahlungsart", ZahlungsArt.Überweisung.ID));
+
+        private T Spalte<T>(string Name, int OPID) =>
+            (T)Convert.ChangeType(m.Prüfung.getScalar("SELECT " + Name + " FROM offene_posten WHERE OPID=?", new Parameter("id", OPID)), typeof(T));
+
+        [Fact]
+        public void MonatsabschlussSchiebtPeriodenUndUmsaetzeWeiter()
+        {
+            var aktuell = Periode();
+            int konto = m.Prüfung.InsertValues_ID("sachkonto", new Parameter("Nummer", "8401"), new Parameter("SKRNummer", 3), new Parameter("Jahr", 2026),
+                new Parameter("aBezeichnung", "Erlöse"), new Parameter("fpUmsatzHabenAktPeriode", 100m), new Parameter("fpUmsatzHabenFolgePeriode", 30m));
+            // eine Buchung der Periode in einer Sitzung; ihre ID merkt sich die abgeschlossene Periode
+            int sitzung = m.Prüfung.InsertValues_ID("sitzung", new Parameter("PeriodeID", aktuell.ID), new Parameter("aBezeichnung", "Januar"));
+            int buchung = m.Prüfung.InsertValues_ID("buchung", new Parameter("SitzungID", sitzung), new Parameter("PeriodeID", aktuell.ID), new Parameter("fpBetrag", 100m));
+
+            aktuell.PeriodeAbschliessen();
+
+            var abgeschlossen = new BuchungPeriode(u, aktuell.ID);
+            Assert.True(abgeschlossen.Gesperrt);
+            Assert.Same(BPStatus.Vorperiode, abgeschlossen.PeriodeStatus);
+            Assert.Equal(buchung, abgeschlossen.LtzBuchungID);
+            var neu = new BuchungPeriode(u, BPStatus.Aktuell);
+            Assert.Equal(aktuell.Monat % 12 + 1, neu.Monat);
+            Assert.Equal(neu.Monat % 12 + 1, new BuchungPeriode(u, BPStatus.Folgeperiode).Monat);
+            // die Umsätze rücken eine Periode nach: aktuelle -> Vorperiode, Folgeperiode -> aktuelle
+            Assert.Equal(100m, Convert.ToDecimal(m.Prüfung.getScalar("SELECT fpUmsatzHabenVorPeriode FROM sachkonto WHERE SachKontoID=?", new Parameter("id", konto))));
+            Assert.Equal(30m, Convert.ToDecimal(m.Prüfung.getScalar("SELECT fpUmsatzHabenAktPeriode FROM sachkonto WHERE SachKontoID=?", new Parameter("id", konto))));
+            Assert.Equal(0m, Convert.ToDecimal(m.Prüfung.getScalar("SELECT fpUmsatzHabenFolgePeriode FROM sachkonto WHERE SachKontoID=?", new Parameter("id", konto))));
+        }
+
+        [Fact]
+        public void KontenrahmenUebernimmtBilanzUndGuVZuordnungAusDenReferenzbereichen()
+        {
+            string pfad = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "skr_" + Guid.NewGuid().ToString("N") + ".csv");
+            string[] referenz = { "Von;Bis;Bilanz;Modul;GuV", "4000;4999;;;G4", "8000;8999;P1;M;G1" };
+            string[] aktuell = { "Von;Bis;Bezeichnung;Bilanz;Modul;GuV", "8400;8400;Erlöse;;;", "8401;8401;Erlöse 7 %;A9;;", "1200;1200;Bank;;;" };
+            try
+            {
+                SKRAktualisierung.BilanzUndGuVZuordnen(referenz, aktuell, pfad);
+                string[] ergebnis = System.IO.File.ReadAllLines(pfad.Replace(".csv", "_BilanzGuv.csv"));
+                Assert.Equal("8400;8400;Erlöse;P1;M;G1", ergebnis[1]);
+                // schon zugeordnete Konten und Konten außerhalb aller Bereiche bleiben, wie sie sind
+                Assert.Equal("8401;8401;Erlöse 7 %;A9;;", ergebnis[2]);
+                Assert.Equal("1200;1200;Bank;;;", ergebnis[3]);
+            }
+            finally
+            {
+                System.IO.File.Delete(pfad.Replace(".csv", "_BilanzGuv.csv"));
+            }
+        }
+
+        [Fact]
+        public void FaelligkeitNachZahlungsbedingungMitUndOhneFixeTermine()
+        {
+            DateTime F(DateTime Datum, int Tage, bool Fix, bool Folgemonat) =>
+                Zahlungsbedingung.Fälligkeitsdatumausrechnen(new ZephirDate(Datum), Tage, Fix, Folgemonat).Datum;
+
+            Assert.Equal(new DateTime(2026, 3, 24), F(new DateTime(2026, 3, 10), 14, false, false));
+            // fixer Zahltag am 15.: vor dem 15. im selben Monat (mit Folgemonat im nächsten), danach im nächsten Monat
+            Assert.Equal(new DateTime(2026, 3, 15), F(new DateTime(2026, 3, 10), 15, true, false));
+            Assert.Equal(new DateTime(2026, 4, 15), F(new DateTime(2026, 3, 10), 15, true, true));
+            Assert.Equal(new DateTime(2026, 4, 15), F(new DateTime(2026, 3, 20), 15, true, false));
+            // Zahltag 30 im Februar: der letzte Tag des Monats
+            Assert.Equal(new DateTime(2026, 2, 28), F(new DateTime(2026, 2, 10), 30, true, false));
+        }
+
+        [Fact]
+        public void KontoZuordnungDerKostenstelleBuchtUmsatzJePeriodeUndNimmtIhnZurueck()
+        {
+            var kst = new Kostenstelle(u, KstKtrTyp.Kostenstelle);
+            kst.Save();
+            var konto = new SachKonto(m.Prüfung.InsertValues_ID("sachkonto", new Parameter("Nummer", "4210"), new Parameter("SKRNummer", 3),
+                new Parameter("Jahr", 2026), new Parameter("aBezeichnung", "Miete")));
+            var aktuell = Periode();
+            var folge = new BuchungPeriode(u, BPStatus.Folgeperiode);
+
+            var zuordnung = new KstKontoZuordnung(u, kst, konto);
+            zuordnung.UmsatzBuchen(100m, 0m, aktuell);
+            zuordnung.UmsatzBuchen(0m, 40m, folge);
+            // dasselbe Paar lädt dieselbe Zuordnung
+            var geladen = new KstKontoZuordnung(u, kst, konto);
+            Assert.Equal(zuordnung.ID, geladen.ID);
+            Assert.Equal(new[] { 100m, 0m, 40m, 100m, 40m }, Umsätze(zuordnung.ID));
+
+            geladen.UmsatzLöschen(100m, 0m, aktuell);
+            Assert.Equal(new[] { 0m, 0m, 40m, 0m, 40m }, Umsätze(zuordnung.ID));
+        }
+
+        // Soll/Haben der aktuellen Periode, Haben der Folgeperiode, Soll/Haben des Jahres
+        private decimal[] Umsätze(int ID)
+        {
+            var z = m.Prüfung.getSingleRow_Raw("SELECT fpUmsatzSollAktPeriode, fpUmsatzHabenAktPeriode, fpUmsatzHabenFolgePeriode, fpUmsatzSollJahr, fpUmsatzHabenJahr FROM kstkontozuordnung WHERE KostenstelleKontoID=?", new Parameter("id", ID));
+            var werte = new decimal[z.Count];
+            for (int i = 0; i < z.Count; i++) werte[i] = Convert.ToDecimal(z[i]);
+            return werte;
+        }
+
+        [Fact]
+        public void DatevZahlungsbedingungBleibtVorgemerktBisZurAuslagerung()
+        {
+            int zbID = m.Prüfung.InsertValues_ID("zahlungsbedingungen", new Parameter("aMatchcode", "ZB-D1"), new Parameter("aBezeichnung", "30 Tage netto"),
+                new Parameter("NettoTage", 30));
+            var datev = new TorderelZahlungsbedingungen(new Zahlungsbedingung(u, zbID));
+            datev.Save();
+            Assert.Contains(TorderelZahlungsbedingungen.ZahlungsbedindungenLaden(0), d => d.ID == datev.ID && d.NettoTage == 30);
+
+            datev.Save_AusgelagertSachkonten(new[] { zbID });
+            Assert.DoesNotContain(TorderelZahlungsbedingungen.ZahlungsbedindungenLaden(0), d => d.ID == datev.ID);
+            Assert.Contains(TorderelZahlungsbedingungen.ZahlungsbedindungenLaden(1), d => d.ID == datev.ID);
+            Assert.Equal(1, Convert.ToInt32(m.Prüfung.getScalar("SELECT bTorderelAusgelagert FROM zahlungsbedingungen WHERE ZBedID=?", new Parameter("id", zbID))));
         }
 
         private BuchungPeriode Periode()
