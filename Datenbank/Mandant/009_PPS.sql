@@ -58,3 +58,19 @@ CREATE TABLE IF NOT EXISTS `ausschussgrund` (
   PRIMARY KEY (`AusschussgrundID`),
   UNIQUE KEY `aCode` (`aCode`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Werkbereiche (Organisationseinheiten/Werkbereich); die Nummer ist eindeutig, die Bezeichnung kommt vom verknüpften Bereich (bereiche.WerkbereichID)
+CREATE TABLE IF NOT EXISTS `werkbereich` (
+  `WerkbereichID` INT NOT NULL AUTO_INCREMENT,
+  `aWerkBereichNummer` VARCHAR(100),
+  `aMatchCode` VARCHAR(255),
+  `aBeschreibung` TEXT,
+  `dateErstelltAm` DATETIME,
+  `dateLetzteAenderung` DATETIME,
+  `KostenstelleID` INT,
+  `KostentraegerID` INT,
+  `bStandardwerkbereich` TINYINT(1) NOT NULL DEFAULT 0,
+  `fpFlaechenKostenProQm` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  PRIMARY KEY (`WerkbereichID`),
+  UNIQUE KEY `aWerkBereichNummer` (`aWerkBereichNummer`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using DatabaseLibrary;
 using PPS.Fertigungsaufträge.Auschussgruende;
+using PPS.Organisationseinheiten;
 using PPS.Planung.Technologien.Logging;
 using WindowsControlLibrary.Benutzerverwaltung;
 using Xunit;
@@ -78,6 +79,35 @@ namespace Tests.Pps
                 doppelt.Save();
                 Assert.True(doppelt.IsNew);
                 Assert.Equal(1L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM ausschussgrund")));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+        // Issue 12, Job 12: Werkbereich: neu mit laufender Nummer angelegt, gespeichert (Neuanlage im Änderungsprotokoll),
+        // über die Nummer mit seinem Bereich geladen; eine schon vergebene Nummer wird abgewiesen.
+        [Fact]
+        public void WerkbereichAnlegenLadenNummerEindeutig()
+        {
+            User u = m.Anmelden();
+            try
+            {
+                var wb = new Werkbereich();
+                wb.MatchCode = "MONT";
+                wb.Save();
+                Assert.Equal(1L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM loggingtabelle WHERE TabellenID = 11 AND DatensatzID = ?", new Parameter("id", wb.ID))));
+
+                m.Prüfung.nonquery("INSERT INTO bereiche (aBez, WerkbereichID) VALUES ('Montage', ?)", new Parameter("id", wb.ID));
+                var geladen = new Werkbereich(wb.Nummer);
+                Assert.Equal(wb.ID, geladen.ID);
+                Assert.Equal("MONT", geladen.MatchCode);
+                Assert.True(geladen.BereichID > 0);
+
+                var zweiter = new Werkbereich();
+                Assert.NotEqual(wb.Nummer, zweiter.Nummer);
+                zweiter.Nummer = wb.Nummer;
+                Assert.Throws<ApplicationException>(() => zweiter.Save());
             }
             finally
             {

@@ -74,6 +74,7 @@ namespace PPS.Planung.Terminierung.FlsTerminierung.Datenklassen {
 			set => _einstellungen = value;
 		}
 		public bool EinstellungenLoaded => _einstellungen != null;
+		bool IDimensionElement.EinstellungenGeladen => EinstellungenLoaded;
 		#endregion Properties
 
 		#region abstrakte Methoden
@@ -134,6 +135,8 @@ namespace PPS.Planung.Terminierung.FlsTerminierung.Datenklassen {
 		#region Implementierung von IDimensionControlElement
 		public virtual IDimensionElement ParentZeile { get; }
 		public int SortIndex { get; set; }
+		public int ZeilenSortIndex { get; set; }
+		public int LevelSortIndex { get; set; }
 		public virtual DateTime? StartZeitRekursiv { get; }
 		public virtual DateTime? EndeZeitRekursiv { get; }
 		IFokusElement IFokusElement.ParentOther => null;
