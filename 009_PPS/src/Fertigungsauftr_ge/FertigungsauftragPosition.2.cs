@@ -41,8 +41,6 @@ namespace PPS.Fertigungsaufträge
 	using WindowsControlLibrary.SpecialControls.Einheiten;
 
 	using IFertigungsauftragPosition = PPS.Fertigungsaufträge.IFertigungsauftragPosition;
-	using Lookupdaten = PPS.Tools.Lookupdaten;
-	using WaWiProzess = WaWi.Artikel.Artikelstamm.Prozess;
 
 	#endregion
 

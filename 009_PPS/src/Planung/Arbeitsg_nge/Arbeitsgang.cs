@@ -19,7 +19,7 @@ using WindowsControlLibrary.Misc;
 using WindowsControlLibrary.SpecialControls;
 using WindowsControlLibrary.SpecialControls.Einheiten;
 
-using Kostenobjekt = PPS.Planung.Technologien.Kostenobjekt;
+using Kostenobjekt = PPS.Planung.Kostenobjekt;
 
 namespace PPS.Planung.Arbeitsgänge
 {

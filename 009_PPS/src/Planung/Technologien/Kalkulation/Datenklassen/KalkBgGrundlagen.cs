@@ -17,7 +17,6 @@ using WindowsControlLibrary.Mandanten;
 using WindowsControlLibrary.Misc;
 using WindowsControlLibrary.SpecialControls.Einheiten;
 using DatabaseLibrary.Dal;
-using Kalkulator = WaWi.Artikel.Artikelstamm.Kalkulator;
 
 namespace PPS.Planung.Technologien.Kalkulation.Datenklassen
 {
