@@ -91,6 +91,21 @@ namespace Tests.Dms
         }
 
         [Fact]
+        public void NeuesProfilÜbernimmtDieAktivierungUndDieAnmeldungLiegtVerschlüsselt()
+        {
+            Einrichten();
+            // ein Profil ohne eigene Zeile: eingeschaltet, weil ein anderes Profil die Schnittstelle schon nutzt
+            var neu = new DmsConfig(777);
+            neu.Laden();
+            Assert.True(neu.IstDMSAktiviert);
+            Assert.Equal(1L, Convert.ToInt64(db.Db.getScalar("SELECT COUNT(*) FROM dmsuserdaten WHERE ProfileID = 777 AND bActivated = 1")));
+            Assert.Equal(DmsFixture.Passwort, neu.Passwort);
+            var gespeichert = db.Db.getScalar("SELECT ZentralPasswort FROM dmszentraldaten") as byte[];
+            Assert.NotNull(gespeichert);
+            Assert.DoesNotContain(DmsFixture.Passwort, System.Text.Encoding.UTF8.GetString(gespeichert));
+        }
+
+        [Fact]
         public void DokumentHochladenKlassifizierenSuchenLadenUndLöschen()
         {
             var client = Einrichten();
@@ -192,6 +207,34 @@ namespace Tests.Dms
                     if (((Daten.Basis.Dms.ecoDMS.EcoDMSDokumentArtZuordnung)c.Tag).Modified)
                         ((Daten.Basis.Dms.ecoDMS.EcoDMSDokumentArtZuordnung)c.Tag).Save();
                 Assert.Equal(rechnung, Convert.ToInt32(db.Db.getScalar("SELECT dokArtID FROM ecodmsdokartenzuordnung WHERE dokZuoID = " + zuordnung.ID)));
+            }
+        }
+
+        [Fact]
+        public void VorhandenesDokumentMitEinemKundenVerknüpfen()
+        {
+            var client = Einrichten();
+            string datei = Path.Combine(Path.GetTempPath(), "Vertrag_" + Guid.NewGuid().ToString("N") + ".pdf");
+            File.WriteAllBytes(datei, System.Text.Encoding.ASCII.GetBytes("%PDF-1.4 Vertrag"));
+            try
+            {
+                int id = client.UploadDokumentAsync(datei).GetAwaiter().GetResult().ID;
+                int klassifizierung = client.GetDokumentInfo(id, 0).ClassifyDocID;
+
+                var neu = Task.Run(() => client.VerknüpfeDoks(false,
+                    new System.Collections.Generic.List<Daten.Basis.Dms.ecoDMS.EcoDmsDocument> { new Daten.Basis.Dms.ecoDMS.EcoDmsDocument(id, klassifizierung) },
+                    4711, DmsOrdner.Kunde)).GetAwaiter().GetResult();
+
+                // der Kunde bekommt eine eigene Klassifizierung desselben Dokuments und den lokalen Verweis darauf
+                var dok = Assert.Single(neu);
+                Assert.NotEqual(klassifizierung, dok.KlassifizierungsdokumentID);
+                Assert.Equal(id, client.GetDokumentInfo(id, dok.KlassifizierungsdokumentID).ID);
+                var lokal = Assert.Single(Daten.Basis.Dms.ecoDMS.EcoDmsDocument.DokumenteLaden($"WHERE dok.ObjectID = 4711 AND dok.eTabellenname = {DmsOrdner.Kunde.ID}"));
+                Assert.Equal(dok.KlassifizierungsdokumentID, lokal.KlassifizierungsdokumentID);
+            }
+            finally
+            {
+                File.Delete(datei);
             }
         }
 
