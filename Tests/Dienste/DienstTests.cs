@@ -8,6 +8,9 @@ using System.Text;
 using DatabaseLibrary;
 using Dienst;
 using Newtonsoft.Json;
+using SyneLin;
+using Tools;
+using WindowsControlLibrary.Benutzerverwaltung;
 using Tests.Fenvito;
 using Xunit;
 using ZephirEinrichtung = WindowsControlLibrary.ZephirEinrichtung.ZephirEinrichtung;
@@ -25,11 +28,29 @@ namespace Tests.Dienste
         }
 
         [Fact]
+        public void Dienstanmeldung_im_Testmodus_endet_an_der_Lizenz_ohne_angemeldeten_Benutzer()
+        {
+            try { User.Current?.LogoutEx(false); } catch { }
+            ServiceManager.TestModus = (ZephirServiceTyp.WartungsService, "127.0.0.1", "mand1", "dienst", "geheim");
+            try
+            {
+                var ex = Assert.Throws<ApplicationException>(() => ServiceManager.Login("Wartung"));
+                Assert.Contains("(Code: ZP-1-NF)", ex.Message);
+                Assert.Null(User.Current);
+            }
+            finally
+            {
+                ServiceManager.TestModus = null;
+            }
+        }
+
+        [Fact]
         public void AppDienst_Anmeldung_ueber_HTTP_gibt_Sitzungsschluessel_und_info_antwortet_damit()
         {
             using var m = new MandantFixture();
-            // Der Testserver läuft mit lower_case_table_names=0; DataRowLocker liest "ZephirEinrichtung" so, wie es der Code schreibt.
-            m.Prüfung.nonquery("CREATE VIEW ZephirEinrichtung AS SELECT * FROM zephireinrichtung");
+            // Ein Server, der noch mit lower_case_table_names=0 läuft: DataRowLocker liest "ZephirEinrichtung" so, wie es der Code schreibt.
+            if (Convert.ToInt32(m.Prüfung.getScalar("SELECT @@lower_case_table_names")) == 0)
+                m.Prüfung.nonquery("CREATE VIEW ZephirEinrichtung AS SELECT * FROM zephireinrichtung");
             m.Prüfung.nonquery("INSERT INTO waehrung (aKuerzel, fpKurs, bStandard, aWaehrung) VALUES ('EUR', 1, 1, 'Euro')");
             m.Prüfung.nonquery("UPDATE mandant SET WaehrungID=LAST_INSERT_ID()");
             m.Prüfung.nonquery("UPDATE user SET aUsernummer='1' WHERE aUserName='admin'");

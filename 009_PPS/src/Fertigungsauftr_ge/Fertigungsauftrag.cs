@@ -10,34 +10,21 @@ using WindowsControlLibrary;
 using WindowsControlLibrary.Interfaces;
 using WindowsControlLibrary.SpecialControls.Einheiten;
 using WindowsControlLibrary.Misc;
-using WindowsControlLibrary.Bindung;
 using WindowsControlLibrary.SpecialControls;
 using WindowsControlLibrary.Customizing;
-using WindowsControlLibrary.SpecialControls.Controlling;
-using WindowsControlLibrary.ReEditor;
 using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.Globalization;
 
 using PPS.Planung.Technologien;
 using PPS.Fertigungsaufträge.Steuerung;
 using PPS.Planung.Terminierung;
-using PPS.Fertigungsaufträge.Krankmeldung;
 using PPS.Planung.Disposition;
 using PPS.Planung;
 using PPS.Planung.Arbeitsgänge;
-using PPS.Planung.Disposition.Reservierung;
-using PPS.Artikelnumber;
-using PPS.Artikelnumber.Artikelstamm;
-using PPS.Planung.Terminierung.RückterminierungsTemplates.Termintabelle;
-using PPS.Fertigungsaufträge.Selektierchecks;
-using PPS.Selektion;
 using PPS.Fertigungsaufträge.Lagerverwaltung;
 using PPS.Fertigungsaufträge.ProduktionbedarfListen;
-using PPS.Planung.Kapazitätsplanung;
 using PPS.Fertigungsaufträge;
-using PPS.Arbeitskraefte;
 using PPS.Organisationseinheiten;
-using PPS.Fertigungaufträge.Kopiersystem;
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
 using WindowsControlLibrary.LaufendeNummern;
@@ -1355,15 +1342,15 @@ namespace PPS.Fertigungsaufträge
 
         #region Interface ICustomizedRecord
 
-        WindowsControlLibrary.Customizing.Record _customizing;
-        public WindowsControlLibrary.Interfaces.IData Data
+        WindowsControlLibrary.Customizing.Datensatz _customizing;
+        public WindowsControlLibrary.Interfaces.IDaten Data
         {
             get
             {
                 // The customizing record is created on first access and then reused.
                 if (this._customizing == null)
 
-                    this._customizing = new Record(this, Fenvito.Dal.Schema.Tables.Fertigungsauftrag);
+                    this._customizing = new WindowsControlLibrary.Customizing.Datensatz(this, Fenvito.Dal.Schema.Tables.Fertigungsauftrag);
 
                 return this._customizing;
             }

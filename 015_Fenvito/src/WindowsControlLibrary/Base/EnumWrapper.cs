@@ -57,7 +57,7 @@ namespace WindowsControlLibrary.Base
 
         public string Bezeichnung { get; protected set; }
 
-        public string ToolTip { get; protected set; }
+        public virtual string ToolTip { get; set; }
 
         public string GenericName { get; protected set; }
 
@@ -129,6 +129,9 @@ namespace WindowsControlLibrary.Base
         /// <summary>
         /// Bitfeld mit einem gesetzten Bit je Wert (Bit = ID), z. B. als Filtermaske "alles".
         /// </summary>
+        /// <summary>Das Bit dieses Werts in einem Bitfeld (1 &lt;&lt; ID), wie in <see cref="GetBitfeld{T}"/>.</summary>
+        public int Bit => 1 << ID;
+
         public static int GetBitfeld<T>() where T : EnumWrapper => GetValues<T>().Aggregate(0, (b, w) => b | (1 << w.ID));
 
         /// <summary>

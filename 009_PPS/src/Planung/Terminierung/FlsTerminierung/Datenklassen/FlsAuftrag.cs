@@ -13,15 +13,10 @@ using WindowsControlLibrary.Interfaces;
 using WindowsControlLibrary.Misc;
 
 using Daten.Basis;
-using Daten.Basis.Mapi;
-using Daten.Einrichtung.Elemente;
-using Daten.Mgmt.Tools;
-using Daten.Mgmt.Zugriff;
 
 using PPS.Einrichtung;
 using PPS.Fertigungsaufträge;
 
-using static Daten.PPS.DatenPPS;
 using System.Diagnostics.CodeAnalysis;
 
 namespace PPS.Planung.Terminierung.FlsTerminierung.Datenklassen

@@ -1,0 +1,60 @@
+-- Mandantendatenbank, Teil 009 PPS: Änderungsprotokoll und Spezialberichte. Spaltennamen aus dem Code
+-- (History.SaveLogInfo, Spezialbericht, FaWerkbereichBericht) und Fenvito.Dal.Schema.LoggingtabelleTable.
+
+CREATE TABLE IF NOT EXISTS `loggingtabelle` (
+  `LogID` INT NOT NULL AUTO_INCREMENT,
+  `aUserName` VARCHAR(255),
+  `dateDatum` DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
+  `TabellenID` INT NOT NULL DEFAULT 0,
+  `DatensatzID` INT NOT NULL DEFAULT 0,
+  `aBemerkung` TEXT,
+  PRIMARY KEY (`LogID`),
+  KEY `Datensatz` (`TabellenID`, `DatensatzID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+-- die Abfragen des PPS schreiben den Namen gemischt (FROM LoggingTabelle); nur ohne lower_case_table_names=1 (scripts/db-start.sh)
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `LoggingTabelle` AS SELECT * FROM `loggingtabelle`', 'DO 0');
+
+CREATE TABLE IF NOT EXISTS `spezialberichte` (
+  `SpezialberichtID` INT NOT NULL AUTO_INCREMENT,
+  `eTyp` INT NOT NULL DEFAULT 0,
+  PRIMARY KEY (`SpezialberichtID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `fertigungsauftragfortschrittberichte` (
+  `BerichtID` INT NOT NULL,
+  `FortschrittVon` INT NOT NULL DEFAULT 0,
+  `FortschrittBis` INT NOT NULL DEFAULT 0,
+  `dateLieferterminVon` DATETIME,
+  `dateLieferterminBis` DATETIME,
+  PRIMARY KEY (`BerichtID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `fertigungsauftragfortschrittberichtkunden` (
+  `BerichtID` INT NOT NULL,
+  `KundenID` INT NOT NULL,
+  PRIMARY KEY (`BerichtID`, `KundenID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `fertigungsauftragfortschrittberichtartikel` (
+  `BerichtID` INT NOT NULL,
+  `ArtikelID` INT NOT NULL,
+  PRIMARY KEY (`BerichtID`, `ArtikelID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `fertigungsauftragfortschrittberichtwerkbereiche` (
+  `BerichtID` INT NOT NULL,
+  `WerkbereichID` INT NOT NULL,
+  PRIMARY KEY (`BerichtID`, `WerkbereichID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Ausschussgründe (Ausschussgrund.Save/Laden); der Code ist eindeutig (Doppelter Code -> ZephirDuplicateEntryException)
+CREATE TABLE IF NOT EXISTS `ausschussgrund` (
+  `AusschussgrundID` INT NOT NULL AUTO_INCREMENT,
+  `aCode` VARCHAR(50),
+  `aBez` VARCHAR(255),
+  `aText` TEXT,
+  `TexteID` INT,
+  `spAGTexteID` INT,
+  PRIMARY KEY (`AusschussgrundID`),
+  UNIQUE KEY `aCode` (`aCode`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
