@@ -85,7 +85,7 @@ namespace Forms._Main
 
             // SetApartmentState only succeeds before the thread has started, so this relies on the
             // apartment already being STA or not yet fixed.
-            Thread.CurrentThread.SetApartmentState(ApartmentState.STA);
+            if (Thread.CurrentThread.GetApartmentState() != ApartmentState.STA) Thread.CurrentThread.SetApartmentState(ApartmentState.STA);
             Thread.CurrentThread.Name = "MainWindow";
 
             if (this.initGui)
