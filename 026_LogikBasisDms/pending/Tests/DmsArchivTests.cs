@@ -2,6 +2,7 @@
 // dann nach Tests/Dms/ verschieben. Lief mit einem Platzhalter für IBeleg grün.
 using System;
 using System.IO;
+using System.Threading.Tasks;
 using Daten.Basis.Dms;
 using Daten.Dokumentenverwaltung;
 using Xunit;
