@@ -468,8 +468,8 @@ namespace WindowsControlLibrary.BaseControls
 
 			// The calendar's lower bound is the fixed MinKalenderDate, not MinDate; days before
 			// MinDate are rejected when the pick is set.
-			this.kalenderForm.ZephirMonthCalendar.MinDate = MinKalenderDate;
-			this.kalenderForm.ZephirMonthCalendar.MaxDate = MaxDate;
+			this.kalenderForm.FenvitoMonthCalendar.MinDate = MinKalenderDate;
+			this.kalenderForm.FenvitoMonthCalendar.MaxDate = MaxDate;
 			this.kalenderForm.Show(this, this.SelectedValue, this.PointToScreen(new Point(0, this.Height)));
 		}
 		public bool ValidateAndAcceptChanges()

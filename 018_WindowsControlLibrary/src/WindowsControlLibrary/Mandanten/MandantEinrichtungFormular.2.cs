@@ -17,6 +17,7 @@ using Daten.Basis.Dms.ecoDms.DTOs;
 using Logik.Basis.Dms.ecoDMS;
 using WindowsControlLibrary;
 using Daten.WebShop;
+using VerweisManager = Daten.VerweisManager;
 
 #endregion
 

@@ -89,7 +89,7 @@ namespace WindowsControlLibrary.Mandanten
                     // match the final state.
                     Base.Helper.InvokeHelper.InvokeIfRequired_OBSOLETE(this, () => { UpdateDmsButtons(); }, false);
                 }
-            }), null, null);
+            }));
         }
 
         private void buArchivierungstafel_Click(object sender, EventArgs e)
@@ -168,7 +168,7 @@ namespace WindowsControlLibrary.Mandanten
                 {
                     Daten.VerweisManager.SendeAusnahme(ex, Globalization.Sprachtools.Translate("Beim Verbindungsaufbau ist ein Fehler aufgetreten.") + "\n\n" + ex.Message);
                 }
-            }), null, null);
+            }));
         }
 
         private void buEndSession_Click(object sender, EventArgs e)
@@ -238,7 +238,7 @@ namespace WindowsControlLibrary.Mandanten
                     {
                         Daten.VerweisManager.SendeAusnahme(ex);
                     }
-                }), null, null);
+                }));
             }
         }
 

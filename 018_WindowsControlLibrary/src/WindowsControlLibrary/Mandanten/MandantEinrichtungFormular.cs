@@ -248,7 +248,7 @@ namespace WindowsControlLibrary.Mandanten
             // passed to the base form. It decides later whether the DMS system and its login can
             // be changed.
             adminModus = WindowsControlLibrary.Benutzerverwaltung.User.Current
-                        .RollePermission(Rolle.System_Admin,RolleAccess.ReadWrite);
+                        .RollePermission(Rolle.System_Admin,RolleAccess.WriteX);
             InitForm(null,tabControl1);
             // The read and write flags come from this form's own rights, which InitForm sets up,
             // so they are only read after it has run.
