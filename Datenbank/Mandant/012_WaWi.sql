@@ -233,8 +233,12 @@ CREATE TABLE IF NOT EXISTS `kunden` (
   `eTyp` INT NOT NULL DEFAULT 0,
   `aFirm2` VARCHAR(255),
   `aMatchCode` VARCHAR(255),
+  `eStatus` INT NOT NULL DEFAULT 0,
+  `bArchiv` TINYINT(1) NOT NULL DEFAULT 0,
   PRIMARY KEY (`KundenID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+-- Die Partnersuche nennt die Tabellen "Kunden" und "Ansprechpartner"; nur ohne lower_case_table_names=1
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Kunden` AS SELECT * FROM `kunden`', 'DO 0');
 
 CREATE TABLE IF NOT EXISTS `ansprechpartner` (
   `AnspID` INT NOT NULL AUTO_INCREMENT,
@@ -284,3 +288,4 @@ CREATE TABLE IF NOT EXISTS `ansprechpartner` (
   `aVDAzusatzdaten` VARCHAR(255),
   PRIMARY KEY (`AnspID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Ansprechpartner` AS SELECT * FROM `ansprechpartner`', 'DO 0');

@@ -490,6 +490,8 @@ CREATE TABLE IF NOT EXISTS `anschrift` (
   `SwJson` MEDIUMTEXT,
   PRIMARY KEY (`AnschriftID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+-- SQL der Warenwirtschaft (Partnersuche) nennt sie "Anschrift"; nur ohne lower_case_table_names=1
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Anschrift` AS SELECT * FROM `anschrift`', 'DO 0');
 
 -- Grunddaten eines leeren Mandanten: die eine Mandantenzeile mit ihrer Anschrift (Land Deutschland) und der Mandantensprache Deutsch, der Anwender admin
 INSERT IGNORE INTO `sprache` (`glSprachID`, `aSprache`, `ISO639_2B`) VALUES (1, 'Deutsch', 'ger');

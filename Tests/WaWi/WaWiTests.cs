@@ -5,6 +5,7 @@ using System.Text;
 using DatabaseLibrary;
 using Disposition.Verbrauchsgesteuert;
 using Logistik.Transportdienste;
+using WaWi.Geschäftspartner.Geschäftspartnersuche;
 using WaWi.Geschäftspartner.ProvisionsgruppenModul;
 using WaWi.Geschäftspartner.VerkaufsgebieteModul;
 using WaWi.ImportExport;
@@ -186,6 +187,32 @@ namespace Tests.WaWi
                 m.Sql("UPDATE dbverbindungen SET dateLogout=NOW() WHERE ConnID=900;");
                 Assert.False(ImportSperreHandler.Instance.IstSperreAktiv(@"C:\Import\preise.csv", out _));
                 Assert.Equal(0, Convert.ToInt32(m.Prüfung.getScalar("SELECT COUNT(*) FROM importsperre")));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Issue 11, Job 1: die Partnersuche findet den Kunden über den Namen seines Ansprechpartners (nur Kunden, ohne Archiv).
+        [Fact]
+        public void PartnersucheFindetKundenUeberAnsprechpartner()
+        {
+            m.Sql("INSERT INTO kunden (KundenID, Nummer, aFirm1, eTyp) VALUES (501, 20001, 'Muster GmbH', 1), (502, 20002, 'Lager AG', 2), (503, 20003, 'Alt KG', 1);\n" +
+                  "UPDATE kunden SET bArchiv=1 WHERE KundenID=503;\n" +
+                  "INSERT INTO ansprechpartner (KundenID, Nummer, aVName, aName) VALUES (501, 1, 'Erika', 'Wunderlich'), (502, 1, 'Hans', 'Wunderlich'), (503, 1, 'Otto', 'Wunderlich');");
+            User u = m.Anmelden();
+            try
+            {
+                var k = new global::Fenvito.Dal.Schema.KundenTable("k");
+                var suche = new GeschäftspartnerSuche(k.KundenID)
+                {
+                    GeschäftspartnerSuchfelder = GeschäftspartnerSuchfelder.Ansprechpartner,
+                    Suchtext = "Wunderlich",
+                    Kunden = true
+                };
+                var gefunden = u.Datenbankverbindung.getSingleColumn(suche.GetQueryString());
+                Assert.Equal(new[] { "501" }, gefunden.Cast<object>().Select(z => z.ToString()).ToArray());
             }
             finally
             {
