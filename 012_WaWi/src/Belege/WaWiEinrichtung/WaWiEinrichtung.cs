@@ -389,7 +389,7 @@ namespace WaWi.Belege.WaWiEinrichtung
 				// those two are handled by their own period above.
 				List<BelegTyp> Belege = new List<BelegTyp>();
 				foreach(BelegTyp btyp in Enum.GetValues(typeof(BelegTyp)))
-					Belege.Add(btyp);
+					if (!Belege.Contains(btyp)) Belege.Add(btyp);
 
 				Belege.Remove(BelegTyp.Angebot);
 				Belege.Remove(BelegTyp.Preisanfrage);
