@@ -207,6 +207,7 @@ namespace WaWi.Belege.Base
     public int[] ConstraintFeAuftragBelegZuordnungIDs() { throw new NotImplementedException("ConstraintFeAuftragBelegZuordnungIDs in Artikel_aus_DB ist noch nicht implementiert"); }
     public bool Direktlieferung { get { throw new NotImplementedException("Get Direktlieferung in Artikel_aus_DB ist noch nicht implementiert"); } set { throw new NotImplementedException("Set Direktlieferung in Artikel_aus_DB ist noch nicht implementiert"); } }
     public decimal EKP { get { return ekp; } set { ekp = value; } }
+    public decimal EinheitUmrechnungsFaktor { set { throw new NotImplementedException("Set EinheitUmrechnungsFaktor in Artikel_aus_DB ist noch nicht implementiert"); } }
     public decimal EinheitUmrechnungsFaktorZurAnzeige { get { throw new NotImplementedException("Get EinheitUmrechnungsFaktorZurAnzeige in Artikel_aus_DB ist noch nicht implementiert"); } }
     public decimal EinheitUmrechnungsFaktorZurBerechnung { get { throw new NotImplementedException("Get EinheitUmrechnungsFaktorZurBerechnung in Artikel_aus_DB ist noch nicht implementiert"); } }
     public bool EinkaufKonsignation { get { return einkaufKonsignation; } set { einkaufKonsignation = value; } }
@@ -242,6 +243,7 @@ namespace WaWi.Belege.Base
     public FiBuModul.Kostenstelle.Kostenstelle Kostenstelle { get { return kostenstelle; } set { kostenstelle = value; } }
     public FiBuModul.Kostenstelle.Kostenstelle Kostenträger { get { return kostenträger; } set { kostenträger = value; } }
     public WaWi.Artikel.Kundenkatalog.Kundenkatalog Kundenartikel { get { throw new NotImplementedException("Get Kundenartikel in Artikel_aus_DB ist noch nicht implementiert"); } set { throw new NotImplementedException("Set Kundenartikel in Artikel_aus_DB ist noch nicht implementiert"); } }
+    public string KundenPositionsNummer { get { throw new NotImplementedException("Get KundenPositionsNummer in Artikel_aus_DB ist noch nicht implementiert"); } }
     public string Kundenartikelnummer { get { throw new NotImplementedException("Get Kundenartikelnummer in Artikel_aus_DB ist noch nicht implementiert"); } set { throw new NotImplementedException("Set Kundenartikelnummer in Artikel_aus_DB ist noch nicht implementiert"); } }
     public string KurzText { get { throw new NotImplementedException("Get KurzText in Artikel_aus_DB ist noch nicht implementiert"); } set { throw new NotImplementedException("Set KurzText in Artikel_aus_DB ist noch nicht implementiert"); } }
     public bool Lagerbebucht { get { throw new NotImplementedException("Get Lagerbebucht in Artikel_aus_DB ist noch nicht implementiert"); } }

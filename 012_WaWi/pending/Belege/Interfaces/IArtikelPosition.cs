@@ -46,6 +46,10 @@ namespace WaWi.Belege.Interfaces
         int[] ConstraintFeAuftragBelegZuordnungIDs();
         bool Direktlieferung { get; set; }
         decimal EKP { get; set; }
+        /// <summary>Umrechnungsfaktor der Einheit (gesetzt beim Anlegen aus dem Basisartikel).</summary>
+        decimal EinheitUmrechnungsFaktor { set; }
+        /// <summary>Positionsnummer im Beleg des Kunden.</summary>
+        string KundenPositionsNummer { get; }
         decimal EinheitUmrechnungsFaktorZurAnzeige { get; }
         decimal EinheitUmrechnungsFaktorZurBerechnung { get; }
         bool EinkaufKonsignation { get; set; }

@@ -5,5 +5,7 @@ namespace WaWi.Belege.ImportExport
     /// </summary>
     public interface IPositionXML
     {
+        /// <summary>Position im Beleg (Sortierung beim Import).</summary>
+        int BelegPosition { get; }
     }
 }

@@ -625,6 +625,11 @@ namespace WindowsControlLibrary.Belege
         Ware = 870,
         Wareneingang = 880,
         Zusatzkosten = 890,
+
+        /// <summary>Positionsarten des Belegaustauschs (WaWi.Belege.ImportExport.Positionstyp).</summary>
+        Positionsrabatt = 900,
+        Positionsaufschlag = 910,
+        PositionsInformation = 920,
         #endregion Weitere Arten
     }
     #endregion PositionsTyp
