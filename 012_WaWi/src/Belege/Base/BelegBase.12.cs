@@ -38,7 +38,7 @@ namespace WaWi.Belege.Base
 			if (belegTyp != BelegTyp.Einkaufsangebot && belegTyp != BelegTyp.Bestellung)
 				return;
 			if (!DatensatzToolkit.Vergleich(this.firma, GP))
-				base.History.OnUpdateValue(Sprachtools.Translate("Geschäftspartner"), this.firma, GP);
+				this.History.OnUpdateValue(Sprachtools.Translate("Geschäftspartner"), this.firma, GP);
 			this.firma = GP;
 			geschäftspartnerID = DatensatzToolkit.GetNullSafeID(GP);
 			if (this.firma != null)

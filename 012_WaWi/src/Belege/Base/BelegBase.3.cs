@@ -26,7 +26,7 @@ namespace WaWi.Belege.Base
         // The partner is loaded lazily, only for a valid ID. After that the cached object is
         // returned, even if the ID changes through other paths.
         if (DatensatzToolkit.IsValidID(this.rechnunggeschäftspartnerID) && this.rechnunggeschäftspartner == null)
-          this.rechnunggeschäftspartner = base.GeschäftspartnerLaden(this.rechnunggeschäftspartnerID);
+          this.rechnunggeschäftspartner = this.GeschäftspartnerLaden(this.rechnunggeschäftspartnerID);
         return this.rechnunggeschäftspartner;
       }
 
