@@ -148,7 +148,7 @@ namespace Dienst
 												var letzeUnterbrechung = anwesenheit?.Unterbrechungen.LastOrDefault();
 												if (letzeUnterbrechung != null && letzeUnterbrechung.Bis == null)
 												{
-													letzeUnterbrechung.SetBis(bis: (int)(ele.ZeitstempelRs - anwesenheit.SchichttagDatum).TotalMinutes, erfassungsquelle: Erfassungsquelle.VonEingabequelle(ele.Typ)); //Kommen schließt Unterbrechung automatisch
+													letzeUnterbrechung.SetBis(Bis: (int)(ele.ZeitstempelRs - anwesenheit.SchichttagDatum).TotalMinutes, Erfassungsquelle: Erfassungsquelle.VonEingabequelle(ele.Typ)); //Kommen schließt Unterbrechung automatisch
 													continue;
 												}
 
@@ -189,7 +189,7 @@ namespace Dienst
 												// Start minute is relative to the shift day, so it
 												// can exceed 1440 or be negative when the shift day
 												// differs from the calendar date.
-												anwesenheit.SetVon((int)(ele.ZeitstempelRs - neueAnwesenheitDatum).TotalMinutes, erfassungsquelle: Erfassungsquelle.VonEingabequelle(ele.Typ));
+												anwesenheit.SetVon((int)(ele.ZeitstempelRs - neueAnwesenheitDatum).TotalMinutes, Erfassungsquelle: Erfassungsquelle.VonEingabequelle(ele.Typ));
 												neueAnwesenheiten.Add(anwesenheit);
 											}
 											else if (ele.EreignissGuid == Daten.Basis.RALVENOR.GUID.Gehen)
