@@ -29,7 +29,7 @@ CREATE TABLE IF NOT EXISTS `basisartikel` (
   `fpVKMenge` DECIMAL(20,6) NOT NULL DEFAULT 0,
   `fpFaktorVKzuPPS` DECIMAL(20,6) NOT NULL DEFAULT 0,
   `PPSEinheitID` INT,
-  `VersionHash` BIGINT UNSIGNED,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
   `eSerienNrVerw` INT NOT NULL DEFAULT 0,
   `eChargenNrVerw` INT NOT NULL DEFAULT 0,
   `eZeichnungsNrVerw` INT NOT NULL DEFAULT 0,
@@ -121,6 +121,7 @@ CREATE TABLE IF NOT EXISTS `varianten` (
   `fpPL5` DECIMAL(20,6) NOT NULL DEFAULT 0,
   `fpPL6` DECIMAL(20,6) NOT NULL DEFAULT 0,
   `eDispositionsTyp` INT NOT NULL DEFAULT 0,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
   PRIMARY KEY (`VariantenID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
@@ -235,6 +236,7 @@ CREATE TABLE IF NOT EXISTS `kunden` (
   `aMatchCode` VARCHAR(255),
   `eStatus` INT NOT NULL DEFAULT 0,
   `bArchiv` TINYINT(1) NOT NULL DEFAULT 0,
+  `blobBild` LONGBLOB,
   PRIMARY KEY (`KundenID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 -- Die Partnersuche nennt die Tabellen "Kunden" und "Ansprechpartner"; nur ohne lower_case_table_names=1
@@ -286,6 +288,7 @@ CREATE TABLE IF NOT EXISTS `ansprechpartner` (
   `aFrachtStrasse` VARCHAR(255),
   `aFrachtHausNr` VARCHAR(255),
   `aVDAzusatzdaten` VARCHAR(255),
+  `blobBild` LONGBLOB,
   PRIMARY KEY (`AnspID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Ansprechpartner` AS SELECT * FROM `ansprechpartner`', 'DO 0');

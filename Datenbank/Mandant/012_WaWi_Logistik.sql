@@ -27,26 +27,3 @@ CREATE TABLE IF NOT EXISTS `transportarten` (
   `TexteID` INT,
   PRIMARY KEY (`glTransportartenID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-
--- Mehrsprachige Texte der Transportarten (MehrsprachenText: Texte je Sprache unter einer TexteID aus textzuordnung)
-CREATE TABLE IF NOT EXISTS `textzuordnung` (
-  `TextzuordnungID` INT NOT NULL AUTO_INCREMENT,
-  PRIMARY KEY (`TextzuordnungID`)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-
-CREATE TABLE IF NOT EXISTS `sprachtext` (
-  `TexteID` INT NOT NULL,
-  `SprachID` INT NOT NULL,
-  `aText` TEXT,
-  `eMehrsprachentextmodus` INT NOT NULL DEFAULT 0,
-  PRIMARY KEY (`TexteID`, `SprachID`)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-
--- Schriftvoreinstellungen, die MehrsprachenText beim Anlegen liest (ohne Zeile gelten die eingebauten Vorgaben)
-CREATE TABLE IF NOT EXISTS `schriftartvoreinstellungen` (
-  `SchriftartVoreinstellungsTypID` INT NOT NULL,
-  `FontSize` INT NOT NULL DEFAULT 11,
-  `SchriftFarbe` INT NOT NULL DEFAULT 0,
-  `aFontFamily` VARCHAR(255),
-  `UserID` INT
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

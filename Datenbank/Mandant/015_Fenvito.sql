@@ -502,3 +502,26 @@ INSERT IGNORE INTO `mandant` (`MandID`, `aFirm1`, `SprachID`, `AnschriftID`) VAL
 -- der erste Anwender 'admin' (sein Datenbankkonto legt das Anlegen des Mandanten an, DatenbankManager.FügeRechteHinzu)
 INSERT IGNORE INTO `anschrift` (`AnschriftID`, `LandID`) VALUES (2, 1);
 INSERT IGNORE INTO `user` (`UserID`, `aUserName`, `eTyp`, `AnschriftID`) VALUES (1, 'admin', 1, 2);
+
+-- Mehrsprachige Texte (MehrsprachenText, z.B. der Transportarten: Texte je Sprache unter einer TexteID aus textzuordnung)
+CREATE TABLE IF NOT EXISTS `textzuordnung` (
+  `TextzuordnungID` INT NOT NULL AUTO_INCREMENT,
+  PRIMARY KEY (`TextzuordnungID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `sprachtext` (
+  `TexteID` INT NOT NULL,
+  `SprachID` INT NOT NULL,
+  `aText` TEXT,
+  `eMehrsprachentextmodus` INT NOT NULL DEFAULT 0,
+  PRIMARY KEY (`TexteID`, `SprachID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Schriftvoreinstellungen, die MehrsprachenText beim Anlegen liest (ohne Zeile gelten die eingebauten Vorgaben)
+CREATE TABLE IF NOT EXISTS `schriftartvoreinstellungen` (
+  `SchriftartVoreinstellungsTypID` INT NOT NULL,
+  `FontSize` INT NOT NULL DEFAULT 11,
+  `SchriftFarbe` INT NOT NULL DEFAULT 0,
+  `aFontFamily` VARCHAR(255),
+  `UserID` INT
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

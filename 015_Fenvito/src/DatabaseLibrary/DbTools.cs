@@ -131,13 +131,17 @@ namespace DatabaseLibrary
         public static DateTime? ToNullableDateTime(this object Wert) => IstNull(Wert) ? (DateTime?)null : Convert.ToDateTime(Wert, CultureInfo.InvariantCulture);
 
         /// <summary>Fremdschlüssel: 0 oder kleiner wird NULL.</summary>
-        public static object NullSafeID(int ID) => ID <= 0 ? (object)DBNull.Value : ID;
-        public static object NullSafeID(int? ID) => ID.HasValue ? NullSafeID(ID.Value) : DBNull.Value;
+        public static object NullSafeID(this int ID) => ID <= 0 ? (object)DBNull.Value : ID;
+        public static object NullSafeID(this int? ID) => ID.HasValue ? NullSafeID(ID.Value) : DBNull.Value;
+
+        /// <summary>Fremdschlüssel als Parameterwert (Belege: Vorgabe -1 oder 0 heißt "keiner"): 0 oder kleiner wird NULL.</summary>
+        public static object NullsafeInt(this int Wert) => NullSafeID(Wert);
 
         /// <summary>Fremdschlüssel: 0 wird NULL.</summary>
         public static object CheckDBNull0(int Wert) => Wert == 0 ? (object)DBNull.Value : Wert;
 
-        public static object NullSafeDecimal(decimal? Wert) => Wert.HasValue ? (object)Wert.Value : DBNull.Value;
+        public static object NullSafeDecimal(this decimal? Wert) => Wert.HasValue ? (object)Wert.Value : DBNull.Value;
+        public static object NullSafeDecimal(this decimal Wert) => Wert;
 
         /// <summary>Kultur zum Namen; ist er leer oder unbekannt, die erste gültige aus der Komma-Liste, sonst die aktuelle.</summary>
         public static CultureInfo GetCurrentCulture(string CultureName, string CsvKulturen)

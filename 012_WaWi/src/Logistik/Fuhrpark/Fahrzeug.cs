@@ -630,7 +630,7 @@ namespace Logistik.Fuhrpark
 		/// before this body does.
 		/// </summary>
 		public Fahrzeug(User User, int ID)
-            : base(ID, load: true)
+            : base(ID, Load: true)
 		{
 			währung = Logistik.Tools.FBToolkit.GetWährung();
 			image = new FahrzeugImage(ID);

@@ -15,10 +15,18 @@ namespace DatabaseLibrary.Dal
             Alias = alias;
         }
 
-        public string TableName { get; }
+        /// <summary>Name der Tabelle; Hilfstabellen (Berichtsgenerator) liefern je nach Arbeitsschritt ihren eigenen.</summary>
+        public virtual string TableName { get; }
 
         /// <summary>Alias in Abfragen oder <see langword="null"/>.</summary>
-        public string Alias { get; }
+        public virtual string Alias { get; }
+
+        /// <summary>
+        /// Dieselbe Tabelle unter einem anderen Alias (für Joins derselben Tabelle). Die Tabellenklasse wird
+        /// neu angelegt, damit ihre Spalten den neuen Alias tragen; jede Tabellenklasse hat dazu den
+        /// Konstruktor (alias).
+        /// </summary>
+        public Table CreateAlias(string alias) => (Table)System.Activator.CreateInstance(GetType(), alias);
 
         public TableColumn PrimaryKey
         {

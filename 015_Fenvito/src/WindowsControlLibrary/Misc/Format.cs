@@ -150,7 +150,7 @@ namespace WindowsControlLibrary.Misc
 		/// Formatiert die Angabe einer Menge zum Anzeigen.
 		/// </summary>
 		/// <param name="Wert">Der zu formatierende Wert.</param>
-		public static string Menge( decimal Wert )
+		public static string Menge( this decimal Wert )
 		{
 			int NKS = AnzahlNKS( Wert );
 
@@ -171,7 +171,7 @@ namespace WindowsControlLibrary.Misc
 		/// Formatiert die Angabe einer Menge zum Anzeigen.
 		/// </summary>
 		/// <param name="Wert">Der zu formatierende Wert.</param>
-		public static string Menge( decimal? Wert )
+		public static string Menge( this decimal? Wert )
 		{
 			return Wert == null ? string.Empty : Format.Menge( Wert.Value );
 		}

@@ -3,7 +3,7 @@ using System;
 namespace WindowsControlLibrary.Misc
 {
 	/// <summary>
-	/// Kleine Helfer für Optionsbits, Vergleiche und Datumswerte.
+	/// Kleine Helfer für Optionsbits, Vergleiche, Datumswerte und Schlüssel.
 	/// Pfade und Zeitstempel: Util.2.cs.
 	/// </summary>
 	public static partial class Util
@@ -35,5 +35,19 @@ namespace WindowsControlLibrary.Misc
 		public static System.Drawing.Point Subtract(System.Drawing.Point A, System.Drawing.Point B) => new System.Drawing.Point(A.X - B.X, A.Y - B.Y);
 
 		public static bool IsWochenende(DayOfWeek Tag) => Tag == DayOfWeek.Saturday || Tag == DayOfWeek.Sunday;
+
+		/// <summary>
+		/// Datum plus Tage, begrenzt auf <see cref="DateTime.MinValue"/>/<see cref="DateTime.MaxValue"/>, statt über den
+		/// Rand hinaus eine Ausnahme zu werfen (Fristen aus Einstellungswerten).
+		/// </summary>
+		public static DateTime AddDays(DateTime Datum, double Tage)
+		{
+			if (Tage < 0 && (Datum - DateTime.MinValue).TotalDays <= -Tage) return DateTime.MinValue;
+			if (Tage > 0 && (DateTime.MaxValue - Datum).TotalDays <= Tage) return DateTime.MaxValue;
+			return Datum.AddDays(Tage);
+		}
+
+		/// <summary>Zwei 32-Bit-Werte zu einem Schlüssel: Hoch in den oberen, Niedrig in den unteren 32 Bit.</summary>
+		public static ulong JoinUInt64(int Hoch, int Niedrig) => ((ulong)(uint)Hoch << 32) | (uint)Niedrig;
 	}
 }

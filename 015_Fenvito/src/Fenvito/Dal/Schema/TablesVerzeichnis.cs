@@ -23,8 +23,11 @@ namespace Fenvito.Dal.Schema
         public static readonly BeleghistoryzuordnungTable Beleghistoryzuordnung = new BeleghistoryzuordnungTable(null);
         public static readonly BenutzerreportTable Benutzerreport = new BenutzerreportTable(null);
         public static readonly BereicheTable Bereiche = new BereicheTable(null);
+        public static readonly BestellungartikelobjektTable Bestellungartikelobjekt = new BestellungartikelobjektTable(null);
         public static readonly BestellungartikelpositionenTable Bestellungartikelpositionen = new BestellungartikelpositionenTable(null);
         public static readonly BestellunglieferanschriftenTable Bestellunglieferanschriften = new BestellunglieferanschriftenTable(null);
+        public static readonly BestellungtextpositionenTable Bestellungtextpositionen = new BestellungtextpositionenTable(null);
+        public static readonly BonitaetTable Bonitaet = new BonitaetTable(null);
         public static readonly BuchungTable Buchung = new BuchungTable(null);
         public static readonly BuchungsperiodeTable Buchungsperiode = new BuchungsperiodeTable(null);
         public static readonly BuchungsvorgangTable Buchungsvorgang = new BuchungsvorgangTable(null);
@@ -36,11 +39,13 @@ namespace Fenvito.Dal.Schema
         public static readonly FahrtenbuchTable Fahrtenbuch = new FahrtenbuchTable(null);
         public static readonly FahrtenbuchreiseTable Fahrtenbuchreise = new FahrtenbuchreiseTable(null);
         public static readonly FahrtenbuchreisezuordnungTable Fahrtenbuchreisezuordnung = new FahrtenbuchreisezuordnungTable(null);
+        public static readonly FahrzeugTable Fahrzeug = new FahrzeugTable(null);
         public static readonly FahrzeugereignisseTable Fahrzeugereignisse = new FahrzeugereignisseTable(null);
         public static readonly FertigungsauftragTable Fertigungsauftrag = new FertigungsauftragTable(null);
         public static readonly FertigungsauftragpositionzeiterfassungTable Fertigungsauftragpositionzeiterfassung = new FertigungsauftragpositionzeiterfassungTable(null);
         public static readonly FilterconditionTable Filtercondition = new FilterconditionTable(null);
         public static readonly FremdleistungTable Fremdleistung = new FremdleistungTable(null);
+        public static readonly FremdleistungtechposzuoTable Fremdleistungtechposzuo = new FremdleistungtechposzuoTable(null);
         // Gebäudemanagement (006): die XML-Import/-Export-Klassen greifen unter dem Namen der Tabellenklasse zu
         public static readonly GebaeudeTable GebaeudeTable = new GebaeudeTable(null);
         public static readonly GebaeudebereicheTable GebaeudebereicheTable = new GebaeudebereicheTable(null);
@@ -53,7 +58,9 @@ namespace Fenvito.Dal.Schema
         public static readonly InventurTable Inventur = new InventurTable(null);
         public static readonly InventurhistoryzuordnungTable Inventurhistoryzuordnung = new InventurhistoryzuordnungTable(null);
         public static readonly KalkaggrundlagenTable Kalkaggrundlagen = new KalkaggrundlagenTable(null);
+        public static readonly KalkbggrundlagenTable Kalkbggrundlagen = new KalkbggrundlagenTable(null);
         public static readonly KalkekpTable Kalkekp = new KalkekpTable(null);
+        public static readonly KalkflgrundlagenTable Kalkflgrundlagen = new KalkflgrundlagenTable(null);
         public static readonly KalkmatgrundlagenTable Kalkmatgrundlagen = new KalkmatgrundlagenTable(null);
         public static readonly KalkresgrundlagenTable Kalkresgrundlagen = new KalkresgrundlagenTable(null);
         public static readonly KassenblattTable Kassenblatt = new KassenblattTable(null);
@@ -75,6 +82,7 @@ namespace Fenvito.Dal.Schema
         public static readonly LieferantenartikelstammTable Lieferantenartikelstamm = new LieferantenartikelstammTable(null);
         public static readonly MandantTable Mandant = new MandantTable(null);
         public static readonly MandantenspracheTable Mandantensprache = new MandantenspracheTable(null);
+        public static readonly MehrfachkalkulationTable Mehrfachkalkulation = new MehrfachkalkulationTable(null);
         public static readonly OrtTable Ort = new OrtTable(null);
         public static readonly PersonalTable Personal = new PersonalTable(null);
         public static readonly PpseinheitTable Ppseinheit = new PpseinheitTable(null);

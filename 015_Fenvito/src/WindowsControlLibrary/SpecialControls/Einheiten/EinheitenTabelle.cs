@@ -472,5 +472,21 @@ namespace WindowsControlLibrary.SpecialControls.Einheiten
             {
             aktEinheitenliste = new EinheitenTabelle();
             }
+
+        #region Get*-Namen der Lade*-Methoden (die Aufrufer in PPS und WaWi nutzen beide)
+
+        /// <summary>Wie <see cref="LadeEinheitDurchID(int)"/>.</summary>
+        public static Einheit GetEinheitByID(int ID) => LadeEinheitDurchID(ID);
+
+        /// <summary>Wie <see cref="LadeEinheitDurchMatchCode(string)"/>.</summary>
+        public static Einheit GetEinheitByMatchCode(string Code) => LadeEinheitDurchMatchCode(Code);
+
+        /// <summary>Wie <see cref="LadeStandardEinheit(EinheitKategorie)"/>.</summary>
+        public static Einheit GetStandardEinheit(EinheitKategorie E) => LadeStandardEinheit(E);
+
+        /// <summary>Wie <see cref="LadeKubikmeter"/>.</summary>
+        public static Einheit GetKubikmeter() => LadeKubikmeter();
+
+        #endregion
         }
     }
