@@ -7,6 +7,15 @@ namespace WaWi.Artikel.Lagerverwaltung
     {
         Normal,
         Rückgängig,
-        None
+        None,
+
+        /// <summary>Die gewöhnliche Buchung (Lagerplanung legt fehlende Einträge an).</summary>
+        Default = Normal,
+
+        /// <summary>Objekte werden der Buchung hinzugefügt (ihre Daten gehen an die gebuchte Charge zurück).</summary>
+        Hinzufügen = 3,
+
+        /// <summary>Abgleich einer Buchung (Einkauf und Produktion übernehmen die vollen Objektdaten).</summary>
+        Abgleich = 4
     }
 }

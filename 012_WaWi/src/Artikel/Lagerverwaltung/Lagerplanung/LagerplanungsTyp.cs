@@ -21,6 +21,12 @@ namespace WaWi.Artikel.Lagerverwaltung.Lagerplanung
         public static readonly LagerplanungsTyp Rücknahme = new LagerplanungsTyp(6, Sprachtools.TranslateDom(Domain.Artikel, "Rücknahme"));
         public static readonly LagerplanungsTyp Rückgabe = new LagerplanungsTyp(7, Sprachtools.TranslateDom(Domain.Artikel, "Rückgabe"));
         public static readonly LagerplanungsTyp Verliehen = new LagerplanungsTyp(8, Sprachtools.Translate("Verliehen"));
+        /// <summary>Andere Namen derselben Typen (dieselbe Instanz, kein eigener Wert).</summary>
+        public static readonly LagerplanungsTyp Verfuegt = Verfügt;
+        public static readonly LagerplanungsTyp InProduktion = Produziert;
+        public static readonly LagerplanungsTyp RetoureKunde = Rücknahme;
+        public static readonly LagerplanungsTyp RetoureLieferant = Rückgabe;
+        public static readonly LagerplanungsTyp LeihbestandKunde = Verliehen;
         public static readonly LagerplanungsTyp SPARE = new LagerplanungsTyp(99, Sprachtools.Translate("SPARE"));
 
         #region Konstruktor
