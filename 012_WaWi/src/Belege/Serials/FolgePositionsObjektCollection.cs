@@ -122,6 +122,12 @@ namespace WaWi.Belege.Serials
 			return new ZephirEnumerator(zdt);
 		}
 
+		System.Collections.Generic.IEnumerator<IPositionsEinzelObjekt> System.Collections.Generic.IEnumerable<IPositionsEinzelObjekt>.GetEnumerator()
+		{
+			foreach (IPositionsEinzelObjekt Objekt in this)
+				yield return Objekt;
+		}
+
 		public void Save()
 		{
 			Validate();

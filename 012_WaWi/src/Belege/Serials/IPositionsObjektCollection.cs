@@ -1,11 +1,12 @@
 using System.Collections;
+using System.Collections.Generic;
 
 namespace WaWi.Belege.Serials
 {
     /// <summary>
     /// Die Einzelobjekte (Serien-, Chargen-, Zeichnungsnummern) einer Basis- oder Folgeartikelposition.
     /// </summary>
-    public interface IPositionsObjektCollection : IEnumerable
+    public interface IPositionsObjektCollection : IEnumerable<IPositionsEinzelObjekt>
     {
         IPositionsEinzelObjekt this[int Index] { get; }
 
