@@ -172,6 +172,12 @@ namespace DatabaseLibrary
             set => zeilen[Zeile][Spalte] = value;
         }
 
+        public object this[int Zeile, string Spalte]
+        {
+            get => zeilen[Zeile][Spalte];
+            set => zeilen[Zeile][Spalte] = value;
+        }
+
         public ZephirDataRow GetDataRow(int Zeile) => zeilen[Zeile];
 
         internal int IndexOf(ZephirDataRow Zeile) => zeilen.IndexOf(Zeile);

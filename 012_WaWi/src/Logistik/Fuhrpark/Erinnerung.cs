@@ -129,7 +129,7 @@ namespace Logistik.Fuhrpark
             catch (Exception exc)
             {
                 dbConn.Rollback_OBSOLETE();
-                VerweisManager.SendException(exc);
+                Daten.VerweisManager.SendException(exc);
             }
         }
 
@@ -194,7 +194,7 @@ namespace Logistik.Fuhrpark
             catch (Exception exc)
             {
                 dbConn.Rollback_OBSOLETE();
-                VerweisManager.SendException(exc);
+                Daten.VerweisManager.SendException(exc);
             }
 
             // The appointment step is a separate transaction, so a failure here never undoes the
@@ -253,7 +253,7 @@ namespace Logistik.Fuhrpark
             catch (Exception exc)
             {
                 dbConn.Rollback_OBSOLETE();
-                VerweisManager.SendException(exc);
+                Daten.VerweisManager.SendException(exc);
             }
         }
 

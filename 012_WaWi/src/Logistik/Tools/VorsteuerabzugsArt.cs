@@ -21,6 +21,11 @@ public class VorsteuerabzugsArt : EnumWrapper
     {
     }
 
+    /// <summary>
+    /// Das Fahrzeug speichert die Art als Zahl (fpUSTVorabzug); die Fahrzeugauswertung vergleicht sie direkt mit den Arten.
+    /// </summary>
+    public static implicit operator decimal(VorsteuerabzugsArt Art) => Art.ID;
+
     public static VorsteuerabzugsArt GetByID(int val)
     {
         return (VorsteuerabzugsArt)EnumWrapper.GetByID(typeof(VorsteuerabzugsArt), val);

@@ -198,7 +198,7 @@ namespace WindowsControlLibrary.Interfaces
 		/// <summary>
 		/// Ruft eine statische Methode auf.
 		/// </summary>
-		public static object InvokeStaticMethod( Dlls dll, string className, string methodName, object[] args )
+		public static object InvokeStaticMethod( Dlls dll, string className, string methodName, params object[] args )
 		{
 			// An unknown class leaves objectType null, and the call below then throws
 			// NullReferenceException.
