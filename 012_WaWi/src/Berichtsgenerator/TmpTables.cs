@@ -1,3 +1,5 @@
+using WindowsControlLibrary.Belege;
+
 namespace WaWi.Berichtsgenerator
 {
     using System;

@@ -161,8 +161,8 @@ namespace WaWi.Belege.Base
 		///     Bestimmt ob die Einheit immer überschrieben werden soll, oder es hier schon eine
 		///     Einheit geben kann
 		/// </param>
-		public static void ArtikeldatenInPosÜbernehmen(IArtikelPosition Pos, Variante Artikel, bool IstFolgeartikel,
-		 IArtikelPosition OrigPos, bool Einheitüberschreiben)
+		public static void ArtikeldatenInPosÜbernehmen(IArtikelPosition Pos, Variante Artikel, bool IstFolgeartikel = false,
+		 IArtikelPosition OrigPos = null, bool Einheitüberschreiben = true)
 		{
 			Basisartikel BasisArt = Artikel.BasisArtikel;
 			Pos.Artikel = Artikel;
@@ -1797,7 +1797,7 @@ namespace WaWi.Belege.Base
 		/// <param name="NKS">Die Nachkommastellen, die zur Berechnung des Gesamtpreises herangezogen werden.</param>
 		/// <param name="Verkaufseinheitausgewählt"></param>
 		public static decimal PositionsGesamtpreisBerechnen(decimal Einzelpreis, decimal Einzelpreismenge, decimal Menge, decimal Rabatt, int NKS,
-		 bool Verkaufseinheitausgewählt)
+		 bool Verkaufseinheitausgewählt = false)
 		{
 			// With a sales unit, the price is per unit. Otherwise it is per Einzelpreismenge. Only
 			// the final result is rounded. Example: 25 per 10, Menge 4, discount 10% gives 10 - 1
