@@ -27,3 +27,13 @@ CREATE TABLE IF NOT EXISTS `transportarten` (
   `TexteID` INT,
   PRIMARY KEY (`glTransportartenID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Reisen des Fahrtenbuchs (Logistik.Reisen.Reise, FahrtenbuchreiseTable); ihre Fahrten stehen in fahrtenbuchreisezuordnung (ReiseID)
+CREATE TABLE IF NOT EXISTS `fahrtenbuchreise` (
+  `ReiseID` INT NOT NULL AUTO_INCREMENT,
+  `aNummer` VARCHAR(255),
+  `aReiseName` VARCHAR(255),
+  `DatetimeAufschlag` DATETIME,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  PRIMARY KEY (`ReiseID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using DatabaseLibrary;
 using Disposition.Verbrauchsgesteuert;
+using Logistik.Reisen;
 using Logistik.Transportdienste;
 using WaWi.Geschäftspartner.Geschäftspartnersuche;
 using WaWi.Geschäftspartner.ProvisionsgruppenModul;
@@ -105,6 +106,30 @@ namespace Tests.WaWi
                 Transportart art = Transportart.GetByID(geladen.Transportarten[0].ID);
                 Assert.Equal(dienst.ID, art.Transportdienst.ID);
                 Assert.Null(Transportdienst.LadenFromMatchcode(u, "GIBTESNICHT"));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Issue 11, Job 7: eine Reise des Fahrtenbuchs wird mit Nummer, Name und Aufschlag gespeichert und über ihre ID
+        // wieder geladen; ohne Namen nimmt sie keinen an.
+        [Fact]
+        public void ReiseGespeichertUndGeladen()
+        {
+            User u = m.Anmelden();
+            try
+            {
+                var reise = new Reise(u) { Nummer = "R-1", ReiseName = "Messe Hannover", Aufschlag = new ZephirDate(new DateTime(2026, 4, 20, 8, 30, 0)) };
+                Assert.Throws<ArgumentException>(() => reise.ReiseName = "");
+                reise.Save();
+                reise.LeaveEditmode();
+
+                var geladen = new Reise(u, reise.ID);
+                Assert.Equal("R-1", geladen.Nummer);
+                Assert.Equal("Messe Hannover", geladen.ReiseName);
+                Assert.Equal(new DateTime(2026, 4, 20, 8, 30, 0), geladen.Aufschlag.Datum);
             }
             finally
             {

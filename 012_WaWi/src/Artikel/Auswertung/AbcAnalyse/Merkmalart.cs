@@ -4,6 +4,8 @@ namespace WaWi.Artikel.Auswertung.AbcAnalyse
     {
         Qualität,
         Termintreue,
-        Mengentreue
+        Mengentreue,
+        // Kundenbewertung nennt die Qualität (Retouren, Gutschriften) Werktreue
+        Werktreue = Qualität
     }
 }
