@@ -10,6 +10,7 @@ using WindowsControlLibrary.KategorienControls;
 using WindowsControlLibrary.Globalization;
 using System.Windows.Forms;
 using Fenvito.Dal;
+using Schema = Fenvito.Dal.Schema;
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
 using SortOrder = System.Windows.Forms.SortOrder;
