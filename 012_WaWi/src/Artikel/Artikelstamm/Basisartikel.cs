@@ -48,7 +48,7 @@ namespace WaWi.Artikel.Artikelstamm
     /// </summary>
     public class Basisartikel : ILockableDatensatz, IDatensatz, IDatabaseRow, ICustomizedRecord, FiBuModul.Steuerschlüssel.Quellensteuerschlüssel.IBasisArtikel
     {
-        private Record _customizing;
+        private WindowsControlLibrary.Customizing.Datensatz _customizing;
 
         /* Local Fields */
         private User User = null;
@@ -357,10 +357,10 @@ namespace WaWi.Artikel.Artikelstamm
         /// <summary>
         /// Customizing-Daten des Datensatzes.
         /// </summary>
-        public IData Data
+        public IDaten Data
         {
             // The customizing record is created on first access and cached.
-            get { return _customizing ?? (_customizing = new Record(this, Fenvito.Dal.Schema.Tables.Basisartikel)); }
+            get { return _customizing ?? (_customizing = new WindowsControlLibrary.Customizing.Datensatz(this, Fenvito.Dal.Schema.Tables.Basisartikel)); }
         }
 
         private void Load(string Condition)
