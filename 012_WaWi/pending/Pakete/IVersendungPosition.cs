@@ -11,19 +11,17 @@ namespace WaWi.Pakete
 
         IVersendungPosition Parent { get; }
 
-        /// <summary>Verladung, zu der die Sendung gehört.</summary>
-        Verladung Verladung { get; }
-
-        /// <summary>Tiefe in der Sendung (die Sendung selbst ist die oberste Ebene).</summary>
+        /// <summary>Tiefe in der Sendung (die Sendung selbst 0, jede Unterposition eins mehr).</summary>
         int Level { get; }
 
-        /// <summary>Positionsnummer mit denen aller übergeordneten Ebenen.</summary>
-        string VollePositionsnummer { get; }
-
-        /// <summary>Menge einer Unterposition je Einheit dieser Ebene.</summary>
+        /// <summary>Menge je Sendung: das Produkt der Einzelmengen bis hierher.</summary>
         decimal FaktorUnterposition { get; }
 
-        /// <summary>Neue Unterposition dieser Ebene.</summary>
+        /// <summary>Positionsnummer mit denen aller Ebenen darüber (z.B. 1-2-1).</summary>
+        string VollePositionsnummer { get; }
+
+        Verladung Verladung { get; }
+
         Sendung3Position ErzeugePosition(Sendung3PositionTyp Typ);
 
         void PositionsnummernNeuVergeben();

@@ -1,14 +1,15 @@
 namespace DatabaseLibrary.Base
 {
     /// <summary>
-    /// Ein sperrbarer Datensatz, der auch dann als geändert markiert werden kann, wenn er es schon ist
-    /// (SetModifiedExt meldet die Änderung der Sperre jedes Mal, anders als SetModified).
+    /// Ein Datensatz, der auch dann als geändert markiert werden kann, wenn er es schon ist
+    /// (SetModifiedExt meldet die Änderung der Sperre jedes Mal, anders als SetModified). Er ist sperrbar: die Belege
+    /// (IBeleg) werden über diese Schnittstelle gesperrt, freigegeben und auf ihre Sperre geprüft.
     /// </summary>
-    public interface IDatensatzExt : ILockableDatensatz2
+    public interface IDatensatzExt : IDatensatz, ILockableDatensatz2
     {
         void SetModifiedExt();
 
-        /// <summary>1: dieser Benutzer hält die Sperre, -1: ein anderer angemeldeter Benutzer, 0: frei.</summary>
+        /// <summary>Prüft die Sperre in der Datenbank (wie DataRowLocker): 1 hält dieser Benutzer, -1 ein anderer angemeldeter, 0 niemand.</summary>
         sbyte CheckEditmode();
     }
 }
