@@ -23,6 +23,13 @@ namespace WaWi.Artikel.Lagerverwaltung.Lagerplanung
         public static readonly LagerplanungsTyp Verliehen = new LagerplanungsTyp(8, Sprachtools.Translate("Verliehen"));
         public static readonly LagerplanungsTyp SPARE = new LagerplanungsTyp(99, Sprachtools.Translate("SPARE"));
 
+        // Namen, unter denen die Lagerkonsistenzprüfung dieselben Arten anspricht (keine neuen Werte)
+        public static readonly LagerplanungsTyp InProduktion = Produziert;
+        public static readonly LagerplanungsTyp Verfuegt = Verfügt;
+        public static readonly LagerplanungsTyp LeihbestandKunde = Verliehen;
+        public static readonly LagerplanungsTyp RetoureKunde = Rücknahme;
+        public static readonly LagerplanungsTyp RetoureLieferant = Rückgabe;
+
         #region Konstruktor
 
         private LagerplanungsTyp(int id, string bez) : base(id, bez) { }
