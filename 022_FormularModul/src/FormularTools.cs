@@ -583,7 +583,20 @@ namespace FormularModul
 			m12,
 			m18 = 18,
 			m1000 = 1000,
-			m1001
+			m1001,
+
+			// Masken der Module (je Modul fortlaufend; gleiche Nummer in verschiedenen Modulen)
+			ListViewDruck = m1,                                 // WindowsControlLibrary
+			Differenzliste = m1, Umlagerungsbeleg = m2, Zählliste = m3,   // InventurModul
+			Artikel = m1, Mandantenstammdaten = m2,              // LagerModul
+			Belegdruck = m1, Vorstufe = m2, LesezeichenBelegArtikelPositionDruckvorlage = m3, // WaWiBelegeModul
+			Aktionsadressen = m1, Geschaeftspartner_Suche = m2,  // WaWi_Marketing
+			Ausstattung = m1,                                    // PersonalModul
+			Schnelldruck = m1, PPSDruckvorschauMaske = m2,       // PPSModul
+			Projektdruck = m1,                                   // ProjektModul
+			Wawi = m1, VDA_Lieferschein = m2, Warenanhänger = m3, Sendung = m4, Versand = m5, // LogistikModul
+			Benutzerlisten_Etiketten = m1,                       // Benutzerlisten
+			Rechnungswesen = m1, AnlagenSpiegelRechnungswesen = m2, Abschreibungsplan = m3 // Rechnungswesen
 		}
 
 		/// <summary>
@@ -641,6 +654,34 @@ namespace FormularModul
 			//+ 8 reserviert im November 2024
 			s59 = 59, //jetzt Lizenzkontrolle
 			s60 = 60, //Jugendliche bis 15 Jahre
+
+			// Untermasken je Maske fortlaufend ab s0 (Ziffern im Namen sind die Nummer)
+			Spalten = s0,                                        // ListViewDruck
+			Differenzliste_DifferenzListe = s0,                  // Differenzliste
+			Umlagerungsbeleg_Druckbeleg = s0, Umlagerungsbeleg_Druckbeleg_1 = s1, Umlagerungsbeleg_Druckbeleg_2 = s2,
+			Umlagerungsbeleg_Druckbeleg_3 = s3, Umlagerungsbeleg_Druckbeleg_4 = s4, Umlagerungsbeleg_Druckbeleg_5 = s5,
+			Umlagerungsbeleg_Druckbeleg_6 = s6, Umlagerungsbeleg_Druckbeleg_7 = s7, // Umlagerungsbeleg
+			Zählliste_ZählListe = s0, Zählliste_ZählListe_mP = s1, // Zählliste
+			Artikel_Label = s0, Artikel_Einzeldruck = s1,        // Artikel
+			bla_Mandantenstammdatenmaske = s0,                   // Mandantenstammdaten
+			Belegdruck = s0, Kassenbon = s1, Aufkleberdruck = s2, Zolldokument = s3, // Belegdruck
+			WaWi_BeleglisteGesamt = s0,                          // Vorstufe
+			PlatzhalterVertrag = s0,                             // LesezeichenBelegArtikelPositionDruckvorlage
+			Aktionsadressaten = s0,                              // Aktionsadressen
+			Druck = s0,                                          // Geschaeftspartner_Suche
+			Union = s0,                                          // Ausstattung
+			PPSTechDrafNeu = s0, PPSKalkulationDraf = s1,        // Schnelldruck
+			Mask = s0,                                           // PPSDruckvorschauMaske
+			Projektdruck = s0,                                   // Projektdruck
+			Frachtbrief = s0,                                    // Wawi
+			Normal = s0,                                         // VDA_Lieferschein
+			Warenanhänger = s0,                                  // Warenanhänger
+			Warenbegleitschein = s0,                             // Sendung
+			Htmlkopfzeile = s0,                                  // Versand
+			Benutzerlisten_Etiketten1 = s1, Benutzerlisten_Etiketten2 = s2, // Benutzerlisten_Etiketten
+			Anlagenbuchhaltung = s0,                             // Rechnungswesen
+			formNormal = s0,                                     // AnlagenSpiegelRechnungswesen
+			AbschreibungsplanMonatlich = s0, AbschreibungsplanJährlich = s1, // Abschreibungsplan
 		}
 	}
 }

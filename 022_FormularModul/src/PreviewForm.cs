@@ -97,6 +97,16 @@ namespace FormularModul
         }
 
         /// <summary>
+        /// Kurzform der Überladung darüber: E-Mail nicht modal, Temporärdateien löschen (false, true wie bei
+        /// allen anderen Aufrufern).
+        /// </summary>
+        public PreviewForm(User User, ModulNummer ModulID, Formularmasken.Maske MaskeID, Formularmasken.SubMaske SubMaskeID, int Variante
+                    , bool KomplettesDataset, List<int> Orte, int SprachID, DataSet DS, int FormularID) :
+            this(User, ModulID, MaskeID, SubMaskeID, Variante, KomplettesDataset, Orte, SprachID, DS, FormularID, false, true)
+        {
+        }
+
+        /// <summary>
         /// Overload that passes only DocParams and no DataSet. The report must then fetch its own
         /// data.
         /// </summary>
@@ -150,6 +160,20 @@ namespace FormularModul
         }
 
 
+
+        /// <summary>
+        /// Hauptkonstruktor ohne die beiden CSV-Sprachen, mit den Unterberichten als Array.
+        /// </summary>
+        public PreviewForm(User User, ModulNummer ModulID, Formularmasken.Maske MaskeID, Formularmasken.SubMaske SubMaskeID, int Variante,
+                                             ArrayList DocParams, string Parameter, DataSet DS, ZephirMailMessage EMHeader,
+                                             bool KomplettesDataset, bool BDirect, bool Wawischnelldruck,
+                                             ReportDocumentErzeugtHandler ReportDocumentErzeugt, List<int> Orte, int SprachID,
+                                             Daten.Basis.Dms.DmsOrdnerEnum DmsOrdner, int FormularID,
+                                             bool EmailModalÖffnen, bool TempdateienLöschen, SubreportDataSource[] Parms) :
+            this(User, ModulID, MaskeID, SubMaskeID, Variante, DocParams, Parameter, DS, EMHeader, KomplettesDataset, BDirect, Wawischnelldruck,
+                    ReportDocumentErzeugt, Orte, SprachID, DmsOrdner, FormularID, EmailModalÖffnen, TempdateienLöschen, string.Empty, string.Empty, Parms)
+        {
+        }
 
         /// <summary>
         /// Main constructor; every other overload with report settings ends here. BDirect and

@@ -11,6 +11,17 @@ namespace WindowsControlLibrary.Interfaces
 		Leiharbeiter = 3,
 		Ansprechpartner = 4,
 		SonstigeManuell = 5,
-		ManuellPersonal = 6
+		ManuellPersonal = 6,
+
+		// Namen der Aufrufer für dieselben Arten
+		Kunde = KundeInteressent,
+		Interessent = KundeInteressent,
+		EPartner = KundeInteressent,     // Partner eines Verkaufsbelegs (Adresstyp Kunde/Interessent)
+		Lieferant = LieferantHersteller,
+		GPartner = LieferantHersteller,  // Partner eines Einkaufsbelegs (Adresstyp Lieferant/Hersteller)
+		Mitarbeiter = PersonalBewerber,
+		Personal = PersonalBewerber,
+		Manuell = SonstigeManuell,
+		Empfänger = SonstigeManuell      // nur aus der Empfängerzeile, ohne Datensatz
 	}
 }
