@@ -52,6 +52,13 @@ namespace WindowsControlLibrary.Benutzerverwaltung
 		/// <summary>
 		/// Union of all composite groups; a new single flag is not covered until added here.
 		/// </summary>
-		Full = CurrentUser_Full | AllUser_Full | Groups_Full | CurrentMandant_Full
+		Full = CurrentUser_Full | AllUser_Full | Groups_Full | CurrentMandant_Full,
+
+		// Namen der Suchpanels und Formulare: Admin darf alle Benutzer verwalten, Viewer nur sich selbst sehen;
+		// Read-/WriteAccess sind die Rechte am aktuellen Mandanten (Mandanteneinrichtung).
+		Admin = AllUser_Full,
+		Viewer = CurrentUser_Read,
+		ReadAccess = CurrentMandant_Read,
+		WriteAccess = CurrentMandant_Write
 	}
 }

@@ -71,7 +71,7 @@ namespace WindowsControlLibrary.KategorienControls
             var entries = new List<object>();
             // In standalone mode only PersonalKategorien and, below, SchichtKategorien are
             // offered.
-            foreach (KategorieTyp t in KategorieTyp.GetValues().Where(w => !Tools.CurrentAnwendung.RalvenorStandloneModus || w == KategorieTyp.PersonalKategorien))
+            foreach (KategorieTyp t in KategorieTyp.GetValues().Where(w => !Tools.CurrentAnwendung.RalvenorStandloneModus || w == KategorieTyp.Personal))
             {
                 if (t != KategorieTyp.None)
                 {

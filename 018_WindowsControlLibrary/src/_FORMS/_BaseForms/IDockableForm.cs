@@ -18,6 +18,7 @@ namespace _FORMS._BaseForms
         Point FormLocation { get; set; }
         bool EnableDocking { get; }
         void SnapToBorder(IDockableForm Andockbar, DockingBorder Grenze);
+        void OnDockchildDockedOn(object sender, EventArgs e);
         void OnDockchildUndocked(object sender, EventArgs e);
         void OnDockingBorderChanged(object sender, EventArgs e);
     }
