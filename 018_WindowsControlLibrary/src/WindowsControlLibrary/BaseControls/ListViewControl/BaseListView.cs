@@ -1394,7 +1394,7 @@ namespace WindowsControlLibrary.BaseControls.ListViewControl
         {
             View = View.Details;
 
-            HeaderHandle = GetDlgItem(Handle, 0);
+            HeaderHandle = APIsUser32.GetDlgItem(Handle, 0);
             columnHeaderContextMenu = new ContextMenu();
 
             sortAsc = new MenuItem(Sprachtools.Translate("Aufsteigend sortieren"), Sort_Ascending);
