@@ -172,4 +172,33 @@ namespace Tests.Steuerelemente
             }
         }
     }
+
+    // Fenster über dem Mandanten: Wahl der Sprache für eine neue Sprachvariante (Formulare, Mehrsprachentexte)
+    public class SprachauswahlTests : IClassFixture<XvfbAnzeige>, IClassFixture<Tests.Fenvito.MandantFixture>
+    {
+        private readonly Tests.Fenvito.MandantFixture mandant;
+
+        public SprachauswahlTests(Tests.Fenvito.MandantFixture Mandant) { mandant = Mandant; }
+
+        private static string[] Sprachen(Form f) =>
+            System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Cast<object>(
+                System.Linq.Enumerable.Single(System.Linq.Enumerable.OfType<ListBox>(f.Controls)).Items), o => o.ToString()));
+
+        [Fact]
+        public void BietetDieMandantenspracheNurAufWunschAnUndLiefertDieGewaehlte()
+        {
+            Tests.Fenvito.MandantFixture.Mysql($"USE `{mandant.Name}`; INSERT INTO sprache (glSprachID, aSprache) VALUES (2, 'Englisch'); UPDATE mandant SET SprachID = 1;");
+            mandant.Anmelden();
+            using (var mit = new WindowsControlLibrary.Globalization.Sprachauswahl(DatabaseLibrary.DbConnection.Current, true))
+                Assert.Equal(new[] { "Deutsch", "Englisch" }, Sprachen(mit));
+
+            var ohne = new WindowsControlLibrary.Globalization.Sprachauswahl(DatabaseLibrary.DbConnection.Current, false);
+            ohne.Show();
+            Assert.Equal(new[] { "Englisch" }, Sprachen(ohne));
+            ohne.DialogResult = DialogResult.OK;
+            ohne.Close();
+            Assert.Equal(2, ohne.SprachID);
+            Assert.Equal("Englisch", ohne.Sprache);
+        }
+    }
 }

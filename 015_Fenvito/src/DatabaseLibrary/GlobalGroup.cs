@@ -12,6 +12,10 @@ namespace DatabaseLibrary
         Performance = 4,
         Diagnose = 5,
         Admin = 6,
-        Services = 7
+        Services = 7,
+        // Einstellungen ohne eigene Gruppe (Farbauswahl), der Basis (Freeze-Analyse) und das Protokoll des Datencaches
+        Default = 8,
+        Zephir_Basis = 9,
+        DataCache = 10
     }
 }

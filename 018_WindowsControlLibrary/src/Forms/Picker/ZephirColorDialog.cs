@@ -18,7 +18,7 @@ public static class ZephirColorDialog
 		using ColorDialog colorDialog = new ColorDialog();
 		// Custom colours are stored per user as a semicolon-separated list of integers; an entry
 		// that does not parse becomes 0.
-		string[] source = RegistryHelper.GlobalRegistryHelper.GetValueOrSet("CustomColors", User.Current.ID, GlobalGroup.Default, string.Empty).Split(new char[1] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+		string[] source = WindowsControlLibrary.RegistryHelper.GlobalRegistryHelper.GetValueOrSet("CustomColors", User.Current.ID, GlobalGroup.Default, string.Empty).Split(new char[1] { ';' }, StringSplitOptions.RemoveEmptyEntries);
 		colorDialog.CustomColors = source.Select(delegate(string s)
 		{
 			int result;
@@ -33,7 +33,7 @@ public static class ZephirColorDialog
 		{
 			// The custom colours are saved only on OK, so a cancelled dialog keeps the previously
 			// stored set.
-			RegistryHelper.GlobalRegistryHelper.SetValue("CustomColors", User.Current.ID, GlobalGroup.Default, string.Join(";", colorDialog.CustomColors));
+			WindowsControlLibrary.RegistryHelper.GlobalRegistryHelper.SetValue("CustomColors", User.Current.ID, GlobalGroup.Default, string.Join(";", colorDialog.CustomColors));
 			return colorDialog.Color;
 		}
 		return null;

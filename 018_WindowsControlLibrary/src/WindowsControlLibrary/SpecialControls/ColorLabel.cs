@@ -131,7 +131,7 @@ namespace WindowsControlLibrary.SpecialControls
 
             // A null result means the dialog was cancelled; then neither the colour nor
             // ContentChanged changes.
-            Color? curColor = WindowsControlLibrary.Forms.Picker.ZephirColorDialog.Show(this.BackColor);
+            Color? curColor = Forms.Picker.ZephirColorDialog.Show(this.BackColor);
             if (curColor != null)
             {
                 this.BackColor = (Color)curColor;
