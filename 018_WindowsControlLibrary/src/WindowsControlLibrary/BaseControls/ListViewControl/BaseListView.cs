@@ -1236,7 +1236,7 @@ namespace WindowsControlLibrary.BaseControls.ListViewControl
         public int[] GetColumnOrder()
         {
             int[] order = new int[Columns.Count];
-            SendMessage(Handle, LVM_GETCOLUMNORDERARRAY, Columns.Count, order);
+            foreach (ColumnHeader CH in Columns) order[CH.DisplayIndex] = CH.Index; // wie LVM_GETCOLUMNORDERARRAY, auch unter Mono
             return order;
         }
 
@@ -2334,7 +2334,7 @@ namespace WindowsControlLibrary.BaseControls.ListViewControl
 
         protected void SetColumnOrder()
         {
-            SendMessage(Handle, LVM_SETCOLUMNORDERARRAY, tempCO.Length, tempCO);
+            for (int i = 0; i < tempCO.Length; i++) Columns[tempCO[i]].DisplayIndex = i; // wie LVM_SETCOLUMNORDERARRAY, auch unter Mono
         }
 
         protected void SetColumnOrder(int[] ColumnWidths, int[] ColumnOrder, bool[] ColumnVisibilities)
