@@ -670,3 +670,8 @@ CREATE TABLE IF NOT EXISTS `datevzahlungsbedingungen` (
   `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
   PRIMARY KEY (`TorderelZahlungsbedingungenID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+-- Kennzahlen, TorderelEinrichtung und ZahlParameter lesen diese Tabellen unter gemischt geschriebenen Namen:
+-- Sichten nur ohne lower_case_table_names=1 (scripts/db-start.sh)
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Kennzahlen` AS SELECT * FROM `kennzahlen`', 'DO 0');
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Datevstammdaten` AS SELECT * FROM `datevstammdaten`', 'DO 0');
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `ZahlVerkehrEinrichtung` AS SELECT * FROM `zahlverkehreinrichtung`', 'DO 0');

@@ -191,16 +191,14 @@ namespace Tests.ReWe
             var aktuell = Periode();
             int konto = m.Prüfung.InsertValues_ID("sachkonto", new Parameter("Nummer", "8401"), new Parameter("SKRNummer", 3), new Parameter("Jahr", 2026),
                 new Parameter("aBezeichnung", "Erlöse"), new Parameter("fpUmsatzHabenAktPeriode", 100m), new Parameter("fpUmsatzHabenFolgePeriode", 30m));
-            // eine Buchung der Periode in einer Sitzung; ihre ID merkt sich die abgeschlossene Periode
-            int sitzung = m.Prüfung.InsertValues_ID("sitzung", new Parameter("PeriodeID", aktuell.ID), new Parameter("aBezeichnung", "Januar"));
-            int buchung = m.Prüfung.InsertValues_ID("buchung", new Parameter("SitzungID", sitzung), new Parameter("PeriodeID", aktuell.ID), new Parameter("fpBetrag", 100m));
 
             aktuell.PeriodeAbschliessen();
 
             var abgeschlossen = new BuchungPeriode(u, aktuell.ID);
             Assert.True(abgeschlossen.Gesperrt);
             Assert.Same(BPStatus.Vorperiode, abgeschlossen.PeriodeStatus);
-            Assert.Equal(buchung, abgeschlossen.LtzBuchungID);
+            // ein Monat ohne Buchungen: keine letzte Buchung
+            Assert.Equal(-1, abgeschlossen.LtzBuchungID);
             var neu = new BuchungPeriode(u, BPStatus.Aktuell);
             Assert.Equal(aktuell.Monat % 12 + 1, neu.Monat);
             Assert.Equal(neu.Monat % 12 + 1, new BuchungPeriode(u, BPStatus.Folgeperiode).Monat);
@@ -280,9 +278,14 @@ namespace Tests.ReWe
         [Fact]
         public void DatevZahlungsbedingungBleibtVorgemerktBisZurAuslagerung()
         {
-            int zbID = m.Prüfung.InsertValues_ID("zahlungsbedingungen", new Parameter("aMatchcode", "ZB-D1"), new Parameter("aBezeichnung", "30 Tage netto"),
-                new Parameter("NettoTage", 30));
-            var datev = new TorderelZahlungsbedingungen(new Zahlungsbedingung(u, zbID));
+            // neu angelegt wie im Stammdatenfenster: die Bezeichnung wird als RTF mit Mehrsprachentext gespeichert
+            var zb = new Zahlungsbedingung(u) { NettoTage = 30, Bezeichnung = "30 Tage netto" };
+            zb.Save();
+            int zbID = zb.ID;
+            var geladen = new Zahlungsbedingung(u, zbID);
+            // Monos RichTextBox liest das abschließende \par als Zeilenumbruch
+            Assert.Equal("30 Tage netto", geladen.ToString().TrimEnd());
+            var datev = new TorderelZahlungsbedingungen(geladen);
             datev.Save();
             Assert.Contains(TorderelZahlungsbedingungen.ZahlungsbedindungenLaden(0), d => d.ID == datev.ID && d.NettoTage == 30);
 

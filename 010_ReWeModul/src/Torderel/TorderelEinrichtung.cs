@@ -507,7 +507,7 @@ namespace Torderel
 			{
 				// For master data the Kennzeichen column is checked against the same length limit
 				// as accounts.
-				x = DbConnection.Current.gettext("SELECT MAX(kennzeichen) FROM datevstammdaten "
+				x = DbConnection.Current.gettext("SELECT MAX(kennzeichen) FROM Datevstammdaten "
 					+ "WHERE eDatenTyp = " + ((int)Typ).ToString());
 				if (x != null && x.Length > (einrichtung.kontoNr.ID + 1))
 				{

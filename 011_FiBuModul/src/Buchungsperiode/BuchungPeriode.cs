@@ -338,10 +338,10 @@ namespace FiBuModul.Buchungsperiode
         {
             get
             {
-                // MAX returns one row even when there are no bookings. The -1 fallback covers only
-                // a null result from getScalar.
+                // MAX returns one row holding NULL (DBNull from getScalar) when there are no bookings;
+                // both give -1.
                 object maxBuchungID = dbConn.getScalar("SELECT MAX(BuchungID) FROM buchung bu, sitzung si WHERE si.SitzungID=bu.SitzungID AND si.PeriodeID=" + periodeID);
-                if (maxBuchungID != null)
+                if (maxBuchungID != null && maxBuchungID != DBNull.Value)
                 {
                     return Convert.ToInt32(maxBuchungID);
                 }

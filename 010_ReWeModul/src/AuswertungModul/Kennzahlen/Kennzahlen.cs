@@ -177,7 +177,7 @@ namespace AuswertungModul.Kennzahlen
 			this.dbConn = user.Datenbankverbindung;
 			this.kzID = KZID;
 
-			using (IDataReaderEx dr = dbConn.getResultReaderEx("SELECT * FROM kennzahlen k " +
+			using (IDataReaderEx dr = dbConn.getResultReaderEx("SELECT * FROM Kennzahlen k " +
 				"LEFT JOIN kennzahlen_bilder kb ON kb.KZID = k.KZID " +
 				" WHERE k.KZID = " + this.kzID.ToString()))
 			{

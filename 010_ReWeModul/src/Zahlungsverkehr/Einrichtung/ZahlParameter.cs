@@ -254,7 +254,7 @@ namespace Zahlungsverkehr.Einrichtung
 		/// <returns></returns>
 		private DataRowLocker CreateRowVersionInfo()
 		{
-			return new DataRowLocker(user, "zahlverkehreinrichtung", "ZVEinrichtungID", ID);
+			return new DataRowLocker(user, "ZahlVerkehrEinrichtung", "ZVEinrichtungID", ID);
 		}
 
 		/// <summary>
@@ -280,7 +280,7 @@ namespace Zahlungsverkehr.Einrichtung
 		/// <seealso cref="Zahlungsverkehr.Einrichtung.ZahlParameter.GetZahlungsParameter">ZahlParameter.GetZahlungsParameter</seealso>
 		private void Load()
 		{
-			using (IDataReaderEx dr = dbConn.getResultReaderEx("select * from zahlverkehreinrichtung"))
+			using (IDataReaderEx dr = dbConn.getResultReaderEx("select * from ZahlVerkehrEinrichtung"))
 			{
 				if (dr.Read())
 				{
@@ -320,7 +320,7 @@ namespace Zahlungsverkehr.Einrichtung
 					// loads the object from this ID for the insert.
 					währungID					= Mandant.Current.WährungID;
 
-					dbConn.InsertValues("zahlverkehreinrichtung", 
+					dbConn.InsertValues("ZahlVerkehrEinrichtung", 
 					new Parameter("VorlaufTage", VorlaufTage), new Parameter("Zahlrhythmus", Zahlrhythmus), new Parameter("bSkontoAbzug", ImmerSkontoAbzug),
 					new Parameter("bOPzusammenfassen", OPzusammenfassen), new Parameter("eZahlvorschlag", Zahlvorschlag),
 					new Parameter("bVZweckAutomatisch", VZweckAutomatisch), new Parameter("bVZwKundenNr", VZwKundenNr), new Parameter("bVZwBelegNr", VZwBelegNr),
