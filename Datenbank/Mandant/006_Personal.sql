@@ -548,7 +548,7 @@ CREATE TABLE IF NOT EXISTS `personal` (
   `SchichtModellSetID` INT,
   `KostenstelleID` INT,
   `KostentraegerID` INT,
-  `SteuerID` INT,
+  `SteuerID` VARCHAR(50),
   `sozialvers_nr` VARCHAR(255),
   `dateEintritt` DATE,
   `dateAustritt` DATE,
@@ -557,8 +557,8 @@ CREATE TABLE IF NOT EXISTS `personal` (
   `Matchcode` VARCHAR(255),
   `Nummer` INT,
   `AusGrundId` INT,
-  `AnredeID` INT,
-  `TitelID` INT,
+  `AnredeID` INT NOT NULL DEFAULT 0,
+  `TitelID` INT NOT NULL DEFAULT 0,
   `AbtID` INT,
   `FunkID` INT,
   `PersGrupID` INT,
@@ -585,25 +585,26 @@ CREATE TABLE IF NOT EXISTS `personal` (
   `eDokArt` INT NOT NULL DEFAULT 0,
   `DokNr` INT,
   `BereichID` INT,
+  `AnschriftID` INT,
   `aText` TEXT,
   `PMonatsabschlussID` INT NOT NULL DEFAULT 0,
   `PJahresabschlussID` INT NOT NULL DEFAULT 0,
-  `fpStundenvortrag` DECIMAL(18,4),
+  `fpStundenvortrag` DECIMAL(18,4) NOT NULL DEFAULT 0,
   `fpMaxUeberstunden` DECIMAL(18,4),
   `fpMaxMinusstunden` DECIMAL(18,4),
   `RalvenorUserGuid` VARCHAR(255),
   `RalvenorLfdNummer` INT,
   `eOptionen` INT NOT NULL DEFAULT 0,
   `BankVerbindungenID` INT,
-  `faktor_vk_kalk` DECIMAL(18,4),
-  `Stundenlohn` DECIMAL(18,4),
-  `Vwl_monat` DECIMAL(18,4),
-  `Vwl_monat2` DECIMAL(18,4),
-  `fpKinderfreibetrag` DECIMAL(18,4),
+  `faktor_vk_kalk` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `Stundenlohn` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `Vwl_monat` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `Vwl_monat2` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpKinderfreibetrag` DECIMAL(18,4) NOT NULL DEFAULT 0,
   `bKinderVorhanden` TINYINT(1) NOT NULL DEFAULT 0,
   `bMinijob` TINYINT(1) NOT NULL DEFAULT 0,
-  `Lohnkosten_min` DECIMAL(18,4),
-  `Verrechnung` DECIMAL(18,4),
+  `Lohnkosten_min` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `Verrechnung` DECIMAL(18,4) NOT NULL DEFAULT 0,
   `rentenvers_nr` VARCHAR(255),
   `dateGeburtstag` DATE,
   `aGeburtsort` VARCHAR(255),
@@ -615,12 +616,13 @@ CREATE TABLE IF NOT EXISTS `personal` (
   `bMitarbeiternochaktiv` TINYINT(1) NOT NULL DEFAULT 0,
   `aGefahrtarifstelle` VARCHAR(255),
   `bBewerber` TINYINT(1) NOT NULL DEFAULT 0,
-  `fpAnzUtage` DECIMAL(18,4),
-  `fpRestVJ` DECIMAL(18,4),
-  `fpZusatzurl` DECIMAL(18,4),
-  `fpVerfallenerUrl` DECIMAL(18,4),
-  `krankVortrag` INT,
+  `fpAnzUtage` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpRestVJ` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpZusatzurl` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpVerfallenerUrl` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `krankVortrag` INT NOT NULL DEFAULT 0,
   `dateErstellt` DATETIME DEFAULT CURRENT_TIMESTAMP,
+  `VersionHash` BIGINT NOT NULL DEFAULT 0,
   PRIMARY KEY (`PersID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
@@ -671,7 +673,7 @@ CREATE TABLE IF NOT EXISTS `leiharbeiter` (
   `aText` TEXT,
   `PMonatsabschlussID` INT,
   `PJahresabschlussID` INT,
-  `fpStundenvortrag` DECIMAL(18,4),
+  `fpStundenvortrag` DECIMAL(18,4) NOT NULL DEFAULT 0,
   `fpMaxUeberstunden` DECIMAL(18,4),
   `fpMaxMinusstunden` DECIMAL(18,4),
   `RalvenorUserGuid` VARCHAR(255),
@@ -683,6 +685,7 @@ CREATE TABLE IF NOT EXISTS `leiharbeiter` (
   `aLieferantNummer` VARCHAR(255),
   `LieferantID` INT,
   `dateErstellt` DATETIME DEFAULT CURRENT_TIMESTAMP,
+  `VersionHash` BIGINT NOT NULL DEFAULT 0,
   PRIMARY KEY (`LeihArbID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
@@ -790,3 +793,28 @@ EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Proj
 EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Abteilung` AS SELECT * FROM `abteilung`', 'DO 0');
 EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Funktion` AS SELECT * FROM `funktion`', 'DO 0');
 EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Personengruppe` AS SELECT * FROM `personengruppe`', 'DO 0');
+
+-- Bankverbindungen eines Mitarbeiters (personal.BankVerbindungenID; 015 BankenControls.KontenControls.Bankverbindungen/Bankverbindung,
+-- die der Mitarbeiter beim Speichern mitspeichert); ein Satz je Konto, blobIBAN verschlüsselt, aIBAN nur alt
+CREATE TABLE IF NOT EXISTS `bankverbindungen` (
+  `BankverbindungenID` INT NOT NULL AUTO_INCREMENT,
+  `aKontoinhaber` VARCHAR(255),
+  PRIMARY KEY (`BankverbindungenID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `bankverbindung` (
+  `BankverbindungID` INT NOT NULL AUTO_INCREMENT,
+  `BankverbindungenID` INT,
+  `BankID` INT,
+  `eKontotyp` SMALLINT NOT NULL DEFAULT 0,
+  `aKontonummer` VARCHAR(100),
+  `aIBAN` VARCHAR(100),
+  `blobIBAN` BLOB,
+  `aSWIFT` VARCHAR(50),
+  `aBemerkung` TEXT,
+  `bStandard` TINYINT(1) NOT NULL DEFAULT 0,
+  `bIBANgeprueft` TINYINT(1) NOT NULL DEFAULT 0,
+  `bIBANverifiziertOP` TINYINT(1) NOT NULL DEFAULT 0,
+  PRIMARY KEY (`BankverbindungID`),
+  KEY `BankverbindungenID` (`BankverbindungenID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

@@ -74,3 +74,61 @@ CREATE TABLE IF NOT EXISTS `werkbereich` (
   PRIMARY KEY (`WerkbereichID`),
   UNIQUE KEY `aWerkBereichNummer` (`aWerkBereichNummer`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Kopf aller Ressourcen (Arbeitskraft, Maschine, Werkzeug, Pool): TypID ist der FapTyp, RessourcenID die ID in der
+-- Tabelle des Typs, eStatus der RessourcenStatus (3 = inaktiv); Arbeitskraft.Load, Maschine.Save, PersonalBase.CheckPpsArbeitskraft
+CREATE TABLE IF NOT EXISTS `ressourcenheader` (
+  `RessourcenHeaderID` INT NOT NULL AUTO_INCREMENT,
+  `RessourcenID` INT,
+  `TypID` INT NOT NULL DEFAULT 0,
+  `aNummer` VARCHAR(100),
+  `aBezeichnung` TEXT,
+  `aMatchCode` TEXT,
+  `eStatus` INT NOT NULL DEFAULT 0,
+  `WerkbereichID` INT,
+  `dateAngelegtAm` DATETIME,
+  `dateLetzteAenderung` DATETIME DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+  `VersionHash` BIGINT NOT NULL DEFAULT 0,
+  PRIMARY KEY (`RessourcenHeaderID`),
+  KEY `Typ` (`TypID`, `RessourcenID`),
+  KEY `aNummer` (`aNummer`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Kostendaten einer Ressource (Arbeitskraft/Maschine/Werkzeug.Save)
+CREATE TABLE IF NOT EXISTS `ressourcendetaildatensatz` (
+  `RessourcenDetailID` INT NOT NULL AUTO_INCREMENT,
+  `eStatus` INT NOT NULL DEFAULT 0,
+  `dateGueltigVon` DATETIME,
+  `dateGueltigBis` DATETIME,
+  `KostenstelleID` INT,
+  `KostentraegerID` INT,
+  `fpKostenFix` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpRuestkosten` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpStueckkosten` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  PRIMARY KEY (`RessourcenDetailID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Arbeitskraft des PPS zu einem Mitarbeiter (PersID), Leiharbeiter oder externen Lieferanten (Fenvito.Dal.Schema.ArbeitskraftTable)
+CREATE TABLE IF NOT EXISTS `arbeitskraft` (
+  `ArbeitskraftID` INT NOT NULL AUTO_INCREMENT,
+  `PersID` INT,
+  `LeiharbeiterID` INT,
+  `LieferantID` INT,
+  `UntertypID` INT,
+  `TeamID` INT,
+  `EinsatzortID` INT,
+  `DetailID` INT,
+  `RessourcenHeaderID` INT,
+  `aBemerkung` TEXT,
+  `aBemerkungHistory` TEXT,
+  `fpVkfaktor` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpLohnkosten` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpVkpreis` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `KostentraegerID` INT,
+  `KostenstelleID` INT,
+  `EinheitLohnID` INT,
+  PRIMARY KEY (`ArbeitskraftID`),
+  KEY `PersID` (`PersID`),
+  KEY `LeiharbeiterID` (`LeiharbeiterID`),
+  KEY `RessourcenHeaderID` (`RessourcenHeaderID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

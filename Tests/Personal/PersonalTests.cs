@@ -5,6 +5,8 @@ using Daten.Mgmt.Kalender;
 using Daten.Mgmt.Personal.Gebäudemanagement;
 using Mgmt.EinsatzPlanung;
 using Mgmt.Kalender;
+using PersonalModul.PersonalEinrichtung.Personalabschluss;
+using WindowsControlLibrary.Belege;
 using Xunit;
 
 namespace Tests.Personal
@@ -97,6 +99,35 @@ namespace Tests.Personal
             Assert.Equal(45, t.Zeitkonto.UnterbrechungPrivat);
             Assert.Equal(465, t.Zeitkonto.Ist);
             Assert.Equal(IstStatus.AnwesenheitBeendet, t.Ist.Status);
+        }
+
+        [Fact]
+        public void MonatsabschlussSchreibtMonatskontoUndVortrag()
+        {
+            int persID = PersonalFixture.NeuerMitarbeiter("Abschluss", "Anna");
+            var tag = new DateTime(2026, 3, 3);
+            var anw = new Anwesenheit(RessourceTyp.Mitarbeiter, persID) { SchichttagDatum = tag };
+            anw.SetVon(8 * 60, Erfassungsquelle.App);
+            anw.SetBis(12 * 60, Erfassungsquelle.App);
+            anw.Save();
+            new Korrektur(RessourceTyp.Mitarbeiter, persID) { Jahr = 2026, Monat = Monat.März, KontoMinuten = 30, Bezeichnung = "Nachtrag" }.Save();
+            Monatsabschluss.ErstabschlussFestlegen(new DateTime(2026, 3, 1));
+
+            var abschluss = new Monatsabschluss(2026, Monat.März);
+            abschluss.Save();
+            var ma = new PersonalModul.Mitarbeiter(persID);
+            Assert.Equal(new DateTime(2026, 2, 1), ma.Abschlussmonat);
+            abschluss.PersonAbschließen(ma);
+
+            // 240 min anwesend ohne Schicht, +30 min Korrektur; der Saldo geht als Vortrag in den April
+            var konto = Assert.Single(Monatskonto.Load(RessourceTyp.Mitarbeiter, persID, 2026, Monat.März));
+            Assert.Equal(240, konto.Zeitkonto.AnwesenheitAnrechenbare);
+            Assert.Equal(270, konto.Monatssaldo);
+            Assert.Equal(270, Monatskonto.GetVortragVormonate(RessourceTyp.Mitarbeiter, persID, new DateTime(2026, 4, 1)));
+            Assert.Equal(new DateTime(2026, 3, 1), new PersonalModul.Mitarbeiter(persID).Abschlussmonat);
+            Assert.Equal(new DateTime(2026, 4, 1), Monatsabschluss.GetLfdMonat());
+            // derselbe Monat ein zweites Mal wird abgelehnt
+            Assert.ThrowsAny<Exception>(() => abschluss.PersonAbschließen(new PersonalModul.Mitarbeiter(persID)));
         }
 
         [Fact]
