@@ -1,5 +1,4 @@
 using System.Windows.Forms;
-using PPS.Ressourcen.Mitarbeiter;
 using PPS.Fertigungsaufträge;
 using WindowsControlLibrary.SpecialControls.Einheiten;
 using PPS.Planung.Arbeitsgänge;
