@@ -2,7 +2,6 @@ using PPS.Planung.Technologien.Kalkulation.Datenklassen;
 using DatabaseLibrary;
 using WindowsControlLibrary.SpecialControls.Einheiten;
 using PPS.Ressourcen.Maschinen;
-using PPS.Ressourcen.Mitarbeiter;
 using PPS.Planung.Terminierung.FlsTerminierung.Datenklassen;
 using System.Windows.Forms;
 
