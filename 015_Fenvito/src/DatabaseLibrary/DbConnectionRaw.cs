@@ -109,18 +109,18 @@ namespace DatabaseLibrary
         public static uint GetTickCount() => unchecked((uint)Environment.TickCount);
         public static ulong GetTickCount64() => unchecked((ulong)(System.Diagnostics.Stopwatch.GetTimestamp() * 1000 / System.Diagnostics.Stopwatch.Frequency));
 
-        internal void BeginTransaction() => transaktion = verbindung.BeginTransaction();
+        // unter derselben Sperre wie Ausführen: der Finalizer eines DataRowLocker im Editiermodus schreibt auf
+        // dem Finalizer-Thread über dieselbe Verbindung (sonst "connection is already in use")
+        internal void BeginTransaction() { lock (verbindung) transaktion = verbindung.BeginTransaction(); }
 
         internal void Commit()
         {
-            var t = transaktion; transaktion = null;
-            t?.Commit();
+            lock (verbindung) { var t = transaktion; transaktion = null; t?.Commit(); }
         }
 
         internal void Rollback()
         {
-            var t = transaktion; transaktion = null;
-            t?.Rollback();
+            lock (verbindung) { var t = transaktion; transaktion = null; t?.Rollback(); }
         }
 
         /// <summary>
