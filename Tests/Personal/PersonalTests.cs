@@ -131,6 +131,26 @@ namespace Tests.Personal
         }
 
         [Fact]
+        public void InaktiveArbeitskraftDesPpsWirdMitDemMitarbeiterWiederVerfuegbar()
+        {
+            int persID = PersonalFixture.NeuerMitarbeiter("Werker", "Willi");
+            var db = DbConnection.Current;
+            db.nonquery("INSERT INTO ressourcenheader (TypID, eStatus) VALUES (4, 3)");
+            db.nonquery("INSERT INTO arbeitskraft (PersID, RessourcenHeaderID) VALUES (?, LAST_INSERT_ID())", new Parameter("p", persID));
+            var ma = new PersonalModul.Mitarbeiter(persID);
+            Assert.False(ma.AktiveArbeitskraftPPS);
+
+            ma.QueryEditmode();
+            ma.AktiveArbeitskraftPPS = true;
+            ma.Save();
+            ma.LeaveEditmode();
+            // Kopf der Arbeitskraft: verfügbar, Nummer und Name vom Mitarbeiter
+            var kopf = db.getSingleRow_Raw("SELECT eStatus, aNummer, aBezeichnung FROM ressourcenheader");
+            Assert.Equal(new object[] { 0, "P1", "Werker, Willi" }, kopf.Cast<object>().ToArray());
+            Assert.True(new PersonalModul.Mitarbeiter(persID).AktiveArbeitskraftPPS);
+        }
+
+        [Fact]
         public void UeberschneidendeWartungDerMaschineWirdAbgelehnt()
         {
             const int maschine = 4711;
