@@ -143,6 +143,9 @@ namespace DatabaseLibrary
         public static object NullSafeDecimal(this decimal? Wert) => Wert.HasValue ? (object)Wert.Value : DBNull.Value;
         public static object NullSafeDecimal(this decimal Wert) => Wert;
 
+        /// <summary>Text als Parameterwert: null wird NULL.</summary>
+        public static object NullsafeString(this string Wert) => Wert == null ? (object)DBNull.Value : Wert;
+
         /// <summary>Kultur zum Namen; ist er leer oder unbekannt, die erste gültige aus der Komma-Liste, sonst die aktuelle.</summary>
         public static CultureInfo GetCurrentCulture(string CultureName, string CsvKulturen)
         {

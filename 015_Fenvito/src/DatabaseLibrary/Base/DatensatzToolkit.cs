@@ -13,7 +13,7 @@ namespace DatabaseLibrary.Base
         /// <summary>
         /// Gleich, wenn beide fehlen oder beide dieselbe Datenbankzeile (gleiche ID) sind; andere Objekte werden mit Equals verglichen.
         /// </summary>
-        public static bool Vergleich(object A, object B)
+        public static bool Vergleich(this object A, object B)
         {
             if (ReferenceEquals(A, B)) return true;
             if (A == null || B == null) return false;

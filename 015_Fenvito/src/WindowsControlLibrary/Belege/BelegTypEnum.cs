@@ -9,7 +9,7 @@ namespace WindowsControlLibrary.Belege
 	/// Static helpers that classify BelegTyp values, either by bit flags or by fixed lists of
 	/// members.
 	/// </summary>
-	public class BelegTypen
+	public static class BelegTypen
 	{
 		#region Member
 
@@ -23,6 +23,11 @@ namespace WindowsControlLibrary.Belege
 		public const Int32 Hauptbeleg = unchecked((Int32) 0x80000000);
 		public const Int32 Hilfsflag_A = 0x10000000;
 		public const Int32 Rechnungsbeleg = 0x20000000;
+		/// <summary>
+		/// Stored values of the column Belegtyp in einkaufbeleg, for SQL text.
+		/// </summary>
+		public const Int32 Einkaufsrechnung = (Int32)BelegTyp.Eingangsrechnung;
+		public const Int32 Einkaufsgutschrift = (Int32)BelegTyp.GutschriftEK;
 
 		#endregion public
 
@@ -197,7 +202,7 @@ namespace WindowsControlLibrary.Belege
 		/// This is a bit test, not an equality test. It is true when Typ shares any bit with the
 		/// value of BelegTyp.Beistelllieferschein, which is used here as the purchasing mask.
 		/// </summary>
-		public static bool IstEinkaufbeleg(BelegTyp Typ)
+		public static bool IstEinkaufbeleg(this BelegTyp Typ)
 		{
 			return (Typ & BelegTyp.Beistelllieferschein) != 0;
 		}
@@ -222,7 +227,7 @@ namespace WindowsControlLibrary.Belege
 		/// in the enum range from Abschlagsrechnung to Schlussrechnung, so this depends on the
 		/// numeric order of those members.
 		/// </summary>
-		public static Boolean IstGAEB_Beleg(TypSchlüssel Schlüssel)
+		public static Boolean IstGAEB_Beleg(this TypSchlüssel Schlüssel)
 		{
 			switch (Schlüssel)
 			{
@@ -243,7 +248,7 @@ namespace WindowsControlLibrary.Belege
 
 		#region IstGAEB_Rechnung()
 
-		public static Boolean IstGAEB_Rechnung(TypSchlüssel Schlüssel)
+		public static Boolean IstGAEB_Rechnung(this TypSchlüssel Schlüssel)
 		{
 			switch (Schlüssel)
 			{
@@ -262,7 +267,7 @@ namespace WindowsControlLibrary.Belege
 		/// <summary>
 		/// This is the same as IstGAEB_Rechnung but without Abschlagsrechnung.
 		/// </summary>
-		public static Boolean IstGAEB_RechnungOhneABR(TypSchlüssel Schlüssel)
+		public static Boolean IstGAEB_RechnungOhneABR(this TypSchlüssel Schlüssel)
 		{
 			switch (Schlüssel)
 			{
@@ -291,7 +296,7 @@ namespace WindowsControlLibrary.Belege
 		/// This tests the sign bit. Any BelegTyp whose underlying value is negative counts as a
 		/// main document.
 		/// </summary>
-		public static Boolean IstHauptbeleg(BelegTyp Typ)
+		public static Boolean IstHauptbeleg(this BelegTyp Typ)
 		{
 			return (Typ & (BelegTyp)Hauptbeleg) != 0;
 		}
@@ -357,7 +362,7 @@ namespace WindowsControlLibrary.Belege
 		/// <summary>
 		/// This is true for any type with the 0x20000000 bit set, whatever its other bits are.
 		/// </summary>
-		public static Boolean IstRechnungsbeleg(BelegTyp Typ)
+		public static Boolean IstRechnungsbeleg(this BelegTyp Typ)
 		{
 			return (Typ & (BelegTyp)Rechnungsbeleg) != 0;
 		}
@@ -476,7 +481,7 @@ namespace WindowsControlLibrary.Belege
 
 		#region IstVerkaufbeleg()
 
-		public static bool IstVerkaufbeleg(BelegTyp Typ)
+		public static bool IstVerkaufbeleg(this BelegTyp Typ)
 		{
 			// Zero is treated as neither purchasing nor sales. Any nonzero value that shares no
 			// bit with the purchasing mask counts as sales.

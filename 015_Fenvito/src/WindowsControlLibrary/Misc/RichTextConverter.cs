@@ -110,7 +110,7 @@ namespace WindowsControlLibrary.Misc
             return sb.ToString();
         }
 
-        public static string ConcatRtf(string RTF1, string RTF2, Font Font = null, int? CursorIndex = null)
+        public static string ConcatRtf(this string RTF1, string RTF2, Font Font = null, int? CursorIndex = null)
         {
             if (RTF1 == null) { return RTF2; }
             if (RTF2 == null) { return RTF1; }

@@ -218,7 +218,7 @@ namespace WindowsControlLibrary.Misc;
     /// </summary>
     /// <param name="Val"></param>
     /// <returns></returns>
-    public static decimal Round_1c(decimal Val)
+    public static decimal Round_1c(this decimal Val)
     {
       return Round(Val, 2, RoundMode.AtLeastOneCent);
     }
