@@ -95,7 +95,7 @@ namespace DatabaseLibrary
         public static string DateTimeToDBValue(DateTime Wert) => Wert.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
 
         /// <summary>Datum und Zeit in Anführungszeichen.</summary>
-        public static string DateTimeToDBValueApostr(DateTime Wert) => "'" + DateTimeToDBValue(Wert) + "'";
+        public static string DateTimeToDBValueApostr(this DateTime Wert) => "'" + DateTimeToDBValue(Wert) + "'";
 
         /// <summary>Zeit als "hh:mm:ss" (aus TimeSpan, DateTime oder Text).</summary>
         public static string SafeTimeString(object Wert)

@@ -362,7 +362,7 @@ namespace WaWi.Belege.Base
             // With manual position numbers on a document that is not GAEB, only the shared list is
             // sorted. In every other case the article collection sorts and then rebuilds its own
             // order.
-            if (artPosCollBase is null || (beleg.BelegDruckeinstellungen.HasFlag(BelegDruckeinstellungen.ManuellePositionsnummern) && !beleg.IstGaebBeleg))
+            if (artPosCollBase is null || (beleg.BelegDruckeinstellungen.IsFlagSet(BelegDruckeinstellungen.ManuellePositionsnummern) && !beleg.IstGaebBeleg))
                 positionen.Sort(comparison);
             else
                 artPosCollBase.Sort(comparison);

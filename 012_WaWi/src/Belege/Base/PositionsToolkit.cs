@@ -6,6 +6,7 @@ using Oid = System.Int32;
 using Daten;
 using Daten.Wawi;
 using DatabaseLibrary;
+using DatabaseLibrary.Base;
 using WindowsControlLibrary;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Belege;

@@ -1772,7 +1772,7 @@ namespace WaWi.Belege.Base
             // shown. The same happens when no document is known.
             get
             {
-                if (Beleg?.BelegDruckeinstellungen.HasFlag(BelegDruckeinstellungen.ManuellePositionsnummern) ?? false)
+                if (Beleg?.BelegDruckeinstellungen.IsFlagSet(BelegDruckeinstellungen.ManuellePositionsnummern) ?? false)
                     return BelegPositionsNummerAlternativ;
                 return BelegPositionsNummer;
             }
