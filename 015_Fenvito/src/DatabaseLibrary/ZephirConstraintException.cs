@@ -7,6 +7,11 @@ namespace DatabaseLibrary
     /// </summary>
     public class ZephirConstraintException : ApplicationException
     {
+        /// <summary>Ohne Text: der Aufrufer wertet nur den Typ aus.</summary>
+        public ZephirConstraintException()
+        {
+        }
+
         public ZephirConstraintException(string Message) : base(Message)
         {
         }

@@ -7,6 +7,11 @@ namespace DatabaseLibrary
     /// </summary>
     public class ZephirDuplicateEntryException : ApplicationException
     {
+        /// <summary>Ohne Text: der Aufrufer wertet nur den Typ aus.</summary>
+        public ZephirDuplicateEntryException()
+        {
+        }
+
         public ZephirDuplicateEntryException(string Message) : base(Message)
         {
         }

@@ -17,5 +17,11 @@ namespace WindowsControlLibrary.Misc
 
         /// <summary>Fügt den Wert hinzu oder ersetzt den vorhandenen.</summary>
         public void Add_Update(TKey Schlüssel, TValue Wert) => this[Schlüssel] = Wert;
+
+        /// <summary>Schlüssel als Kopie: beim Durchlaufen darf das Dictionary geändert werden.</summary>
+        public TKey[] GetKeys() => new List<TKey>(Keys).ToArray();
+
+        /// <summary>Werte als Kopie: beim Durchlaufen darf das Dictionary geändert werden.</summary>
+        public TValue[] GetValues() => new List<TValue>(Values).ToArray();
     }
 }
