@@ -95,7 +95,7 @@ namespace DatabaseLibrary
         public static string DateTimeToDBValue(DateTime Wert) => Wert.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
 
         /// <summary>Datum und Zeit in Anführungszeichen.</summary>
-        public static string DateTimeToDBValueApostr(DateTime Wert) => "'" + DateTimeToDBValue(Wert) + "'";
+        public static string DateTimeToDBValueApostr(this DateTime Wert) => "'" + DateTimeToDBValue(Wert) + "'";
 
         /// <summary>Zeit als "hh:mm:ss" (aus TimeSpan, DateTime oder Text).</summary>
         public static string SafeTimeString(object Wert)
@@ -142,6 +142,9 @@ namespace DatabaseLibrary
 
         public static object NullSafeDecimal(this decimal? Wert) => Wert.HasValue ? (object)Wert.Value : DBNull.Value;
         public static object NullSafeDecimal(this decimal Wert) => Wert;
+
+        /// <summary>Text als Parameterwert: null wird NULL.</summary>
+        public static object NullsafeString(this string Wert) => Wert == null ? (object)DBNull.Value : Wert;
 
         /// <summary>Kultur zum Namen; ist er leer oder unbekannt, die erste gültige aus der Komma-Liste, sonst die aktuelle.</summary>
         public static CultureInfo GetCurrentCulture(string CultureName, string CsvKulturen)
