@@ -123,7 +123,7 @@ namespace WaWi.Berichtsgenerator
 				// ZephirRecordNotFoundException is thrown instead of returning null.
 				if (Feld.TableColumn.ColumnName == Col.ColumnName) return Feld;
 			}
-			throw new DatabaseLibrary.Base.ZephirRecordNotFoundException();
+			throw new DatabaseLibrary.ZephirRecordNotFoundException();
 		}
 
 		/// <summary>
@@ -305,7 +305,7 @@ namespace WaWi.Berichtsgenerator
 			{
 				if (T.id == ID) return T;
 			}
-			throw new DatabaseLibrary.Base.ZephirRecordNotFoundException();
+			throw new DatabaseLibrary.ZephirRecordNotFoundException();
 		}
 
 		internal static Table GetTable(string Tablename)

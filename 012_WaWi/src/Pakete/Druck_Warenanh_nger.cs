@@ -1,4 +1,5 @@
 using System;
+using Microsoft.Win32;
 using System.Collections.Generic;
 using WaWi.Artikel.Artikelstamm;
 using System.Data;

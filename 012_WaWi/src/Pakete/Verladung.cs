@@ -7,6 +7,7 @@ using DatabaseLibrary.Base;
 using FormularModul;
 using Logistik.Transportdienste;
 using WaWi.Artikel.Lagerverwaltung;
+using Lagerhistory = WaWi.Artikel.Lagerverwaltung.Lagerhistory;
 using WaWi.Belege;
 using WaWi.Belege.Interfaces;
 using WaWi.Geschäftspartner;

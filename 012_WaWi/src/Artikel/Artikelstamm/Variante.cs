@@ -21,6 +21,7 @@ namespace WaWi.Artikel.Artikelstamm
 	using WaWi.Artikel.Auswertung;
 	using WaWi.Artikel.Gebindeverwaltung;
 	using WaWi.Artikel.Lagerverwaltung;
+	using Lagerplanung = WaWi.Artikel.Lagerverwaltung.Lagerplanung;
 	using WaWi.Artikel.Lieferantenkatalog;
 	using WaWi.Artikel.Optionen;
 	using WaWi.Artikel.Rabatte;
@@ -3048,7 +3049,7 @@ namespace WaWi.Artikel.Artikelstamm
 					Variante v = dictCacheArtikel[VariantenID];
 					if (v == null)
 					{
-						throw new DatabaseLibrary.Base.ZephirRecordNotFoundException(Sprachtools.Translate("Der von Ihnen gesuchte Basisartikel existiert nicht."));
+						throw new DatabaseLibrary.ZephirRecordNotFoundException(Sprachtools.Translate("Der von Ihnen gesuchte Basisartikel existiert nicht."));
 					}
 					else
 					{

@@ -383,7 +383,7 @@ namespace WaWi.Artikel.Gebindeverwaltung
             }
             catch
             {
-                throw new DatabaseLibrary.Base.ZephirRecordNotFoundException(String.Concat(new string[] { "Beim Laden des Gebindes \"", neuesGebinde.Gebindenummer, " - ", neuesGebinde.Bezeichnung, "\" ist ein Fehler aufgetreten!" }));
+                throw new DatabaseLibrary.ZephirRecordNotFoundException(String.Concat(new string[] { "Beim Laden des Gebindes \"", neuesGebinde.Gebindenummer, " - ", neuesGebinde.Bezeichnung, "\" ist ein Fehler aufgetreten!" }));
             }
         }
 
@@ -436,7 +436,7 @@ namespace WaWi.Artikel.Gebindeverwaltung
             }
             catch
             {
-                throw new DatabaseLibrary.Base.ZephirRecordNotFoundException(String.Concat(new string[] { "Beim Laden des Gebindes \"", neuesGebinde.Gebindenummer, " - ", neuesGebinde.Bezeichnung, "\" ist ein Fehler aufgetreten!" }));
+                throw new DatabaseLibrary.ZephirRecordNotFoundException(String.Concat(new string[] { "Beim Laden des Gebindes \"", neuesGebinde.Gebindenummer, " - ", neuesGebinde.Bezeichnung, "\" ist ein Fehler aufgetreten!" }));
             }
         }
     }

@@ -361,7 +361,7 @@ namespace WaWi.Artikel.Lagerverwaltung
                 modified = false;
                 dbConn.Commit_OBSOLETE();
             }
-            catch (DatabaseLibrary.Base.ZephirConstraintException)
+            catch (DatabaseLibrary.ZephirConstraintException)
             {
                 dbConn.Rollback_OBSOLETE();
                 throw new System.ApplicationException(Sprachtools.Translate("Das Lager konnte nicht gelöscht werden, da es noch verwendet wird.", new object[0]));

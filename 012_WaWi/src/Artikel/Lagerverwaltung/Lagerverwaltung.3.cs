@@ -352,7 +352,7 @@ namespace WaWi.Artikel.Lagerverwaltung
                 }
                 catch (Exception)
                 {
-                    throw new DatabaseLibrary.Base.ZephirRecordNotFoundException(Sprachtools.Translate("Fehler beim Lesen aus Lagereinzelobjekt#{0} aufgetreten.", LagereinzelobjektID));
+                    throw new DatabaseLibrary.ZephirRecordNotFoundException(Sprachtools.Translate("Fehler beim Lesen aus Lagereinzelobjekt#{0} aufgetreten.", LagereinzelobjektID));
                 }
 
                 decimal BestandalterObjekte = lv.Bestand;
@@ -383,7 +383,7 @@ namespace WaWi.Artikel.Lagerverwaltung
                 DbTransaction.Commit();
                 donotrollback = true;
             }
-            catch (DatabaseLibrary.Base.ZephirRecordNotFoundException)
+            catch (DatabaseLibrary.ZephirRecordNotFoundException)
             {
                 throw;
             }

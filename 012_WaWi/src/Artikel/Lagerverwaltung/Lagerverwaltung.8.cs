@@ -134,7 +134,7 @@ namespace WaWi.Artikel.Lagerverwaltung
           conn.Commit_OBSOLETE();
           Commit = true;
         }
-        catch (DatabaseLibrary.Base.ZephirDeadLockException zdlex)
+        catch (DatabaseLibrary.ZephirDeadLockException zdlex)
         {
           VerweisManager.SendException(zdlex);
           // The post-decrement allows 11 attempts in total, not 10.

@@ -6,6 +6,7 @@ using System.Data;
 using System.Text;
 using WaWi.Artikel.Artikelstamm;
 using WaWi.Artikel.Lagerverwaltung;
+using Lagerplanung = WaWi.Artikel.Lagerverwaltung.Lagerplanung;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.KategorienControls;

@@ -37,7 +37,7 @@ bap.AusgangslagerplatzID,IF(bap.StuecklisteID IS NULL,0,-1) AS RefLagerplanungID
  bap.BestellungArtikelPositionenID BETWEEN {2} AND {3}
 {4} HAVING ABS(fpVerfuegt_Soll)>=1E-4 AND (VariantenID IS NOT NULL OR StklstPosID IS NOT NULL)",PosTypen,BelegTypen,pos_i,pos_i+this.stepBestellungArtikelPositionenID-1, this.ArtikelAnalyse ? " AND v.VariantenID = " + this.artikelID.ToString() : " " ));
                 pos_i += this.stepBestellungArtikelPositionenID;
-                this.PerformStep();
+                PerformStep();
             }
             
             if (this.debug) new ZephirDataTable(dbConn, "SELECT * FROM tmp_verfuegt");
@@ -129,7 +129,7 @@ ebk.BelegID AS FolgeBelegID,eap.EinkaufArtikelPositionenID AS FolgePositionsID
  bap.BestellungArtikelPositionenID BETWEEN {1} AND {2}
 {3} HAVING ABS(fpVerfuegt_Soll)>=1E-4 AND (VariantenID IS NOT NULL OR StklstPosID IS NOT NULL)",PosTypen,pos_i,pos_i+this.stepBestellungArtikelPositionenID-1, this.ArtikelAnalyse ? " AND v.VariantenID = " + this.artikelID.ToString() : " " ));
                 pos_i += this.stepBestellungArtikelPositionenID;
-                this.PerformStep();
+                PerformStep();
             }
             
             if (this.debug) new ZephirDataTable(dbConn, "SELECT * FROM tmp_verfuegt");
@@ -251,7 +251,7 @@ SELECT VariantenID,LagerPlatzID
             string a = "CREATE " + tmpTable + "TABLE tmp_{0}_wo_beleg ENGINE=MYISAM\n(SELECT v.VariantenID,IFNULL(fp{2}_Soll,0) AS fp{2}_Soll,v.fp{2}\nFROM varianten v\nLEFT JOIN\n(SELECT SUM(fp{3}_Soll{4}) AS fp{2}_Soll,VariantenID\nFROM tmp_{1}\nGROUP BY VariantenID) x ON x.VariantenID=v.VariantenID\nWHERE ABS(v.fp{2}-IFNULL(x.fp{2}_Soll,0))>=1E-4\n" + (this.ArtikelAnalyse ? " AND v.VariantenID = " + this.artikelID.ToString() : " " ) +" GROUP BY v.VariantenID) ";
             this.dbConn.nonquery(String.Format("DROP " + tmpTable + "TABLE IF EXISTS tmp_{0}_wo_beleg",S0));
             this.dbConn.nonquery(String.Format(a,S0,S1,S2,S3,S4));
-            this.PerformStep();
+            PerformStep();
         }
         
         

@@ -318,7 +318,7 @@ namespace WaWi.Artikel.Lagerverwaltung.Konsistenzcheck
         public decimal GetLagerMengeSummeAusLV(int Varid)
         {
             // The outer IFNULL turns the NULL SUM of a variant without stock rows into 0.
-            string sql = "SELECT IFNULL(Bestand,0) AS fpBestand FROM (\n SELECT SUM(lv.fpbestand) as Bestand FROM lagervariante lv\n JOIN lagerplatz pl ON pl.LagerplatzID=lv.LagerplatzID\n JOIN lagerbereich bereich ON bereich.LagerbereichID=pl.LagerbereichID" + this.Format_ZuIgnorierendeLager("AND bereich.eTyp NOT IN{0}") + " WHERE lv.VariantenID=" + Varid.ToString() + ") AS tab";
+            string sql = "SELECT IFNULL(Bestand,0) AS fpBestand FROM (\n SELECT SUM(lv.fpbestand) as Bestand FROM lagervariante lv\n JOIN lagerplatz pl ON pl.LagerplatzID=lv.LagerplatzID\n JOIN lagerbereich bereich ON bereich.LagerbereichID=pl.LagerbereichID" + Format_ZuIgnorierendeLager("AND bereich.eTyp NOT IN{0}") + " WHERE lv.VariantenID=" + Varid.ToString() + ") AS tab";
             using(DataReaderEx rdr = this.dbConn.getResultReaderEx(sql))
             { 
                 if (rdr.Read() == true)

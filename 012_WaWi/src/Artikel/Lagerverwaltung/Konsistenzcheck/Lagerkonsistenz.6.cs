@@ -78,7 +78,7 @@ namespace WaWi.Artikel.Lagerverwaltung.Konsistenzcheck
             {
                 dbConn.BeginTransaction_OBSOLETE();
                 int LPID;
-                Lagerkonsistenz.ArtikelImLager AiL = Lagerkonsistenz.GetArtikelZuVariante(liao.VariantenID);
+                Lagerkonsistenz.ArtikelImLager AiL = GetArtikelZuVariante(liao.VariantenID);
                 dt.First();
                 while (!dt.EOF)
                 {
@@ -134,7 +134,7 @@ namespace WaWi.Artikel.Lagerverwaltung.Konsistenzcheck
                 {
                     liao = LRO.liao;
 
-                    if (Lagerkonsistenz.CheckIfIncludes(LRO.lr, Lagerkonsistenz.Lagerreparaturart.LeoAnpassen))
+                    if (CheckIfIncludes(LRO.lr, Lagerkonsistenz.Lagerreparaturart.LeoAnpassen))
                     {
                         V = Variante.Load(liao.VariantenID);
 
@@ -181,10 +181,10 @@ namespace WaWi.Artikel.Lagerverwaltung.Konsistenzcheck
                         }
                     }
 
-                    if (Lagerkonsistenz.CheckIfIncludes(LRO.lr, Lagerkonsistenz.Lagerreparaturart.LvAnpassen))
+                    if (CheckIfIncludes(LRO.lr, Lagerkonsistenz.Lagerreparaturart.LvAnpassen))
                     {
                         List<LagerVariantenAnzeigeObjekt> LVL =
-                            Lagerkonsistenz.GetLagerVarianten(liao.VariantenID);
+                            GetLagerVarianten(liao.VariantenID);
                         string msg = "Bitte tragen Sie die aktuelle Menge in das zu korrigierende Lager ein!";
                         // The dialog only opens when stock variants exist. An empty list skips
                         // this repair and does not count as a cancel.
@@ -196,17 +196,17 @@ namespace WaWi.Artikel.Lagerverwaltung.Konsistenzcheck
                         }
                     }
 
-                    if (Lagerkonsistenz.CheckIfIncludes(LRO.lr, Lagerkonsistenz.Lagerreparaturart.BasisartikelAnpassen))
+                    if (CheckIfIncludes(LRO.lr, Lagerkonsistenz.Lagerreparaturart.BasisartikelAnpassen))
                     {
                         V = Variante.Load(liao.VariantenID);
                         Lagerkonsistenz.ArtikelImLager a =
-                            Lagerkonsistenz.GetArtikelZuVariante(liao.VariantenID);
+                            GetArtikelZuVariante(liao.VariantenID);
                         // The base article quantity is set to the sum over all its stock variants.
                         Lagerkonsistenz.KorrigiereBasisartikel(V.VariantenID,
-                            Lagerkonsistenz.GetLagerMengeSummeAusLV(LRO.liao.VariantenID));
+                            GetLagerMengeSummeAusLV(LRO.liao.VariantenID));
                     }
 
-                    if (Lagerkonsistenz.CheckIfIncludes(LRO.lr, Lagerkonsistenz.Lagerreparaturart.Lbwkorrigieren))
+                    if (CheckIfIncludes(LRO.lr, Lagerkonsistenz.Lagerreparaturart.Lbwkorrigieren))
                     {
                         KorrigiereLagerbewegung(LRO);
                     }
