@@ -78,6 +78,11 @@ namespace WaWi.Stückliste
 
 		public int EKFaktorID { get; set; }
 
+		/// <summary>
+		/// Artikel des Objekts; wird beim Buchen der Stückliste gesetzt (nicht in stklst_posobj gespeichert).
+		/// </summary>
+		public WaWi.Artikel.Artikelstamm.Variante Artikel { get; set; }
+
 		public string Serial { get; set; }
 		public string Charge { get; set; }
 		public string Zeichnungsnummer { get; set; }

@@ -806,7 +806,7 @@ namespace WaWi.Geschäftspartner
         {
             get
             {
-                if (zahlungDate == default)
+                if (zahlungDate == default(ZephirDate))
                 {
                     LetzteZahlungWerteLaden();
                 }
@@ -2157,7 +2157,7 @@ namespace WaWi.Geschäftspartner
                 #region
 
                 //SEPA - Mandat
-                if (geschäftspartnerTyp == GeschäftspartnerTyp.Kunde && sepamandat.datenbankoperation != SepaMandate.Datenbankoperation.keineänderung)
+                if (geschäftspartnerTyp == GeschäftspartnerTyp.Kunde && sepamandat.datenbankoperation != SepaMandate.Datenbankoperation.Nichts)
                 {
                     switch (sepamandat.datenbankoperation)
                     {

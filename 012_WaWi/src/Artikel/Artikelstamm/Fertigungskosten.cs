@@ -187,7 +187,7 @@ namespace WaWi.Artikel.Artikelstamm
         {
             try
             {
-                if (Speichertyp == EnumSpeichertyp.Löschen)
+                if (Speichertyp == EnumSpeichertyp.AlteLöschen)
                     DbConnection.Current.nonquery("DELETE FROM fertigungskosten WHERE VariantenID=" + VariantenID.ToString());
                 foreach (Fertigungskosten f in Liste)
                 {

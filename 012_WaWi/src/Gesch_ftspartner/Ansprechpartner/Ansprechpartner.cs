@@ -252,7 +252,7 @@ namespace WaWi.Geschäftspartner.Ansprechpartner
         /// The User argument is not used. The partner is resolved lazily through KundenID by the
         /// Firma property.
         /// </summary>
-        public Ansprechpartner(User User, int LAnspID) : this(null, LAnspID) { }
+        public Ansprechpartner(User User, int LAnspID) : this((Geschäftspartner)null, LAnspID) { }
         #endregion
 
         #endregion
