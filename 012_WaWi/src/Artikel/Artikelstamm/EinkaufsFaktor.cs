@@ -2,6 +2,7 @@ using DatabaseLibrary;
 using System;
 using System.Collections.Generic;
 using WindowsControlLibrary.SpecialControls.Einheiten;
+using static WindowsControlLibrary.SpecialControls.Einheiten.WaWiEinheit;
 
 namespace WaWi.Artikel.Artikelstamm
 {

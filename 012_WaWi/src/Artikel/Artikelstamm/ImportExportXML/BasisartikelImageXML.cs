@@ -5,6 +5,7 @@ using WindowsControlLibrary.SpecialControls.Einheiten;
 using DatabaseLibrary.Dal;
 using DatabaseLibrary;
 using Fenvito.Dal;
+using Schema = Fenvito.Dal.Schema;
 
 namespace WaWi.Artikel.Artikelstamm.ImportExportXML
 {

@@ -106,7 +106,7 @@ sp2.LagerplatzID,-4 AS RefLagerplanungID,tv.eTag
         private void Make_TmpVerfügt_HELPER_Verkaufskonsignation(string PosTypen)
         {
             int pos_i = 1;
-            var kundenkonsigantionslager = WaWi.Einstellungen.LagerManager.Get_LagerDefaultPlatz(Enums.LagerTyp.Kundenkonsignationslager);
+            var kundenkonsigantionslager = LagerManager.Get_LagerDefaultPlatz(LagerTyp.Kundenkonsignationslager);
             while (pos_i < this.maxBestellungArtikelPositionenID)
             {
                 // This reads sales consignment positions that have a follow-up order document. The
@@ -125,7 +125,7 @@ ebk.BelegID AS FolgeBelegID,eap.EinkaufArtikelPositionenID AS FolgePositionsID
  JOIN einkaufbeleg ebk ON ebk.BelegID = eap.BelegID
  LEFT JOIN varianten v ON v.VariantenID=bap.ArtikelID 
  LEFT JOIN basisartikel ba ON v.BasisartikelID=ba.BasisartikelID
- WHERE bap.ePositionsTyp IN({0})  AND bap.bVerkaufKonsignation = 1 AND bap.bEinkaufKonsignation = 0  AND ebk.BelegTyp ="+((int)Enums.BelegTyp.Auftrag).ToString() + this.sqlNurAbgeschlosseneBelege+ @" AND
+ WHERE bap.ePositionsTyp IN({0})  AND bap.bVerkaufKonsignation = 1 AND bap.bEinkaufKonsignation = 0  AND ebk.BelegTyp ="+((int)WindowsControlLibrary.Belege.BelegTyp.Auftrag).ToString() + this.sqlNurAbgeschlosseneBelege+ @" AND
  bap.BestellungArtikelPositionenID BETWEEN {1} AND {2}
 {3} HAVING ABS(fpVerfuegt_Soll)>=1E-4 AND (VariantenID IS NOT NULL OR StklstPosID IS NOT NULL)",PosTypen,pos_i,pos_i+this.stepBestellungArtikelPositionenID-1, this.ArtikelAnalyse ? " AND v.VariantenID = " + this.artikelID.ToString() : " " ));
                 pos_i += this.stepBestellungArtikelPositionenID;

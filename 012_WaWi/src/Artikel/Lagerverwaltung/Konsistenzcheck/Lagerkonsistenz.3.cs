@@ -551,7 +551,7 @@ namespace WaWi.Artikel.Lagerverwaltung.Konsistenzcheck
                 return dec;
             }
 
-            if (Soil == SuchOrtImLager.Lagervarianten)
+            if (Soil == SuchOrtImLager.Lagervariante)
             {
                 foreach (int i in Ail.VariantenIDs)
                 {

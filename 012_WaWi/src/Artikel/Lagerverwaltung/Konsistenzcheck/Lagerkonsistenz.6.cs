@@ -202,7 +202,7 @@ namespace WaWi.Artikel.Lagerverwaltung.Konsistenzcheck
                         Lagerkonsistenz.ArtikelImLager a =
                             GetArtikelZuVariante(liao.VariantenID);
                         // The base article quantity is set to the sum over all its stock variants.
-                        Lagerkonsistenz.KorrigiereBasisartikel(V.VariantenID,
+                        KorrigiereBasisartikel(V.VariantenID,
                             GetLagerMengeSummeAusLV(LRO.liao.VariantenID));
                     }
 

@@ -2,6 +2,7 @@ using System.Windows.Forms;
 using DatabaseLibrary;
 using Tools;
 using WindowsControlLibrary;
+using BelegType = WindowsControlLibrary.Belege.BelegTyp;
 
 namespace WaWi.Artikel.Lagerverwaltung.Konsistenzcheck
 { 
@@ -114,7 +115,7 @@ namespace WaWi.Artikel.Lagerverwaltung.Konsistenzcheck
 			int GROUPstep = stepBestellungArtikelPositionenID;
 			// All consignment rows are booked to the default place of the customer consignment
 			// store. The storage place on the position is ignored.
-			LagerPlatz kundenkonsignationslagerplatz = LagerManager.Get_LagerDefaultPlatz(DatenLager.TabelleDaten.Lager.LagerTyp.Kundenkonsignationslager);
+			LagerPlatz kundenkonsignationslagerplatz = LagerManager.Get_LagerDefaultPlatz(LagerTyp.Kundenkonsignationslager);
 
 			while (i < maxBestellungArtikelPositionenID)
 			{
