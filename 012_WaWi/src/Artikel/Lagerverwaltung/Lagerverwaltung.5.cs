@@ -8,6 +8,7 @@ using DatabaseLibrary.Base;
 using WaWi.Artikel;
 using WaWi.Artikel.Artikelstamm;
 using WaWi.Artikel.Gebindeverwaltung;
+using static WaWi.Artikel.Gebindeverwaltung.GebindeObjektZuordnungen;
 using WaWi.Artikel.Lagerverwaltung.Lagerhistory;
 using WaWi.Artikel.Serials;
 using WaWi.Belege;
