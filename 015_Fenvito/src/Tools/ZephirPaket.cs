@@ -57,8 +57,8 @@ namespace Tools {
         /// <summary>Ordnername einer Version, z. B. "Avenue 4.2.1.0".</summary>
         public string LadePaketName(Version Version) => PaketKey + " " + VersionHelper.Format(Version, HatRevision);
 
-        /// <summary>Suchmuster für die Ordner aller Versionen.</summary>
-        public string LadePaketMuster() => PaketKey + " *";
+        /// <summary>Suchmuster (Regex) für die Ordner aller Versionen, die Version in der Gruppe "version".</summary>
+        public string LadePaketMuster() => "^" + System.Text.RegularExpressions.Regex.Escape(PaketKey) + @" (?<version>\d+(\.\d+){1,3})$";
 
         public string LadeBezeichnungMitVersion(Version Version) => Bezeichnung + " " + VersionHelper.Format(Version, HatRevision);
     }

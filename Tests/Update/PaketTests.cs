@@ -1,0 +1,66 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using Microsoft.Win32;
+using SyneLin;
+using Tools;
+using Daten;
+using Xunit;
+
+namespace Tests.Update
+{
+    // Update-Pakete (024): der PaketManager findet ein Paket auf dem Update-Server-Ersatz
+    // (stubs/UpdateServer), lädt Index und Zip-Paket und entpackt sie in den Zielordner.
+    public class PaketTests
+    {
+        [Fact]
+        public void AdminPaketWirdGefundenGeladenUndEntpackt()
+        {
+            string wurzel = Path.GetDirectoryName(typeof(PaketTests).Assembly.Location);
+            while (!Directory.Exists(Path.Combine(wurzel, "stubs", "UpdateServer"))) wurzel = Path.GetDirectoryName(wurzel);
+            string server = Path.Combine(Path.GetTempPath(), "upd_" + Guid.NewGuid().ToString("N"));
+            string ziel = server + "_ziel";
+            string paketOrdner = Path.Combine(server, "Admin", "Admin 1.2.3.4");
+            Directory.CreateDirectory(paketOrdner);
+            Directory.CreateDirectory(ziel);
+            File.WriteAllText(Path.Combine(paketOrdner, "index.txt"), "Basis\tabc\t5\tlies.txt\n");
+            using (var zip = ZipFile.Open(Path.Combine(paketOrdner, "Basis.zip"), ZipArchiveMode.Create))
+            using (var w = new StreamWriter(zip.CreateEntry("lies.txt").Open()))
+                w.Write("Hallo");
+
+            var l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            var proz = Process.Start(new ProcessStartInfo("python3", $"\"{Path.Combine(wurzel, "stubs", "UpdateServer", "update_server.py")}\" \"{server}\" {port}") { UseShellExecute = false });
+            var schlüssel = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Valnefen\DB_Update");
+            var alt = schlüssel.GetValue("UpdateServer");
+            try
+            {
+                schlüssel.SetValue("UpdateServer", $"http://127.0.0.1:{port}/");
+                PaketManager pm = null;
+                for (int i = 0; pm == null; i++) // bis der Server lauscht
+                    try { pm = new PaketManager(ProgressDialogNone.Instanz, ZephirPaket.Admin, null, false); }
+                    catch (WebException) when (i < 50) { System.Threading.Thread.Sleep(100); }
+
+                var paket = pm.Pakete.Single();
+                Assert.Equal(new Version(1, 2, 3, 4), paket.Version);
+                string ordner = pm.Download(ProgressDialogNone.Instanz, paket, ziel);
+                Assert.Equal("Hallo", File.ReadAllText(Path.Combine(ordner, "lies.txt")));
+                Assert.True(File.Exists(Path.Combine(ordner, "index.txt")));
+            }
+            finally
+            {
+                if (alt == null) schlüssel.DeleteValue("UpdateServer", false); else schlüssel.SetValue("UpdateServer", alt);
+                schlüssel.Dispose();
+                proz.Kill();
+                Directory.Delete(server, true);
+                Directory.Delete(ziel, true);
+            }
+        }
+    }
+}
