@@ -37,11 +37,12 @@ namespace Tests.Update
             int port = ((IPEndPoint)l.LocalEndpoint).Port;
             l.Stop();
             var proz = Process.Start(new ProcessStartInfo("python3", $"\"{Path.Combine(wurzel, "stubs", "UpdateServer", "update_server.py")}\" \"{server}\" {port}") { UseShellExecute = false });
-            var schlüssel = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Valnefen\DB_Update");
-            var alt = schlüssel.GetValue("UpdateServer");
+            const string Schlüssel = @"SOFTWARE\Valnefen\DB_Update";
+            object alt;
+            using (var k = Registry.CurrentUser.CreateSubKey(Schlüssel)) alt = k.GetValue("UpdateServer");
             try
             {
-                schlüssel.SetValue("UpdateServer", $"http://127.0.0.1:{port}/");
+                using (var k = Registry.CurrentUser.CreateSubKey(Schlüssel)) k.SetValue("UpdateServer", $"http://127.0.0.1:{port}/");
                 PaketManager pm = null;
                 for (int i = 0; pm == null; i++) // bis der Server lauscht
                     try { pm = new PaketManager(ProgressDialogNone.Instanz, ZephirPaket.Admin, null, false); }
@@ -55,9 +56,9 @@ namespace Tests.Update
             }
             finally
             {
-                if (alt == null) schlüssel.DeleteValue("UpdateServer", false); else schlüssel.SetValue("UpdateServer", alt);
-                schlüssel.Dispose();
                 proz.Kill();
+                using (var k = Registry.CurrentUser.CreateSubKey(Schlüssel))
+                    if (alt == null) k.DeleteValue("UpdateServer", false); else k.SetValue("UpdateServer", alt);
                 Directory.Delete(server, true);
                 Directory.Delete(ziel, true);
             }
