@@ -19,29 +19,15 @@ namespace Tests.Datenbank
             string schema = "";
             foreach (var f in Directory.GetFiles(Path.Combine(wurzel, "Datenbank", "Mandant"), "*.sql"))
                 schema += File.ReadAllText(f) + "\n";
-            Mysql($"CREATE DATABASE `{Name}` CHARACTER SET utf8mb4; USE `{Name}`;\n{schema}\n" +
+            Tests.Fenvito.MandantFixture.Mysql($"CREATE DATABASE `{Name}` CHARACTER SET utf8mb4; USE `{Name}`;\n{schema}\n" +
                   $"CREATE USER '{Name}'@'127.0.0.1' IDENTIFIED BY '{passwort}'; GRANT ALL ON `{Name}`.* TO '{Name}'@'127.0.0.1';");
             Db = new DbConnection(new DbConnectionRaw(Name, "127.0.0.1", 3306, Name, passwort));
-        }
-
-        private static void Mysql(string sql)
-        {
-            var psi = new ProcessStartInfo("mysql", "--protocol=socket -uroot")
-            { RedirectStandardInput = true, RedirectStandardError = true, UseShellExecute = false };
-            using (var p = Process.Start(psi))
-            {
-                p.StandardInput.Write(sql);
-                p.StandardInput.Close();
-                string fehler = p.StandardError.ReadToEnd();
-                p.WaitForExit();
-                if (p.ExitCode != 0) throw new InvalidOperationException("mysql: " + fehler);
-            }
         }
 
         public void Dispose()
         {
             Db.Close();
-            Mysql($"DROP DATABASE IF EXISTS `{Name}`; DROP USER IF EXISTS '{Name}'@'127.0.0.1';");
+            Tests.Fenvito.MandantFixture.Mysql($"DROP DATABASE IF EXISTS `{Name}`; DROP USER IF EXISTS '{Name}'@'127.0.0.1';");
         }
     }
 }

@@ -44,7 +44,7 @@ namespace Tests.Start
             User.GetCryptedUser(Name, "admin", Passwort, out _, out string konto, out string kontoPasswort);
             try
             {
-                Mysql($"CREATE DATABASE `{Name}` CHARACTER SET utf8mb4; USE `{Name}`;\n{sql}\n" +
+                Tests.Fenvito.MandantFixture.Mysql($"CREATE DATABASE `{Name}` CHARACTER SET utf8mb4; USE `{Name}`;\n{sql}\n" +
                       "INSERT INTO menuliste (MenuVersID, Liste) VALUES (1, 'Datei>\\nBeenden<\\nFenster');\n" +
                       "UPDATE user SET MenuVersID = 1, MenuBitArray = 0x01 WHERE aUserName = 'admin';\n" +
                       $"CREATE USER '{konto}'@'%' IDENTIFIED BY '{kontoPasswort}';\n" +
@@ -57,24 +57,10 @@ namespace Tests.Start
             }
         }
 
-        private static void Mysql(string sql)
-        {
-            var psi = new ProcessStartInfo("mysql", "--protocol=socket -uroot")
-            { RedirectStandardInput = true, RedirectStandardError = true, UseShellExecute = false };
-            using (var p = Process.Start(psi))
-            {
-                p.StandardInput.Write(sql);
-                p.StandardInput.Close();
-                string fehler = p.StandardError.ReadToEnd();
-                p.WaitForExit();
-                if (p.ExitCode != 0) throw new InvalidOperationException("mysql: " + fehler);
-            }
-        }
-
         public void Dispose()
         {
             MainHelper.Abmelden();
-            Mysql($"DROP DATABASE IF EXISTS `{Name}`; DROP USER IF EXISTS '{CryptoClass.Crypt("admin@" + Name)}'@'%';");
+            Tests.Fenvito.MandantFixture.Mysql($"DROP DATABASE IF EXISTS `{Name}`; DROP USER IF EXISTS '{CryptoClass.Crypt("admin@" + Name)}'@'%';");
         }
     }
 

@@ -16,24 +16,9 @@ namespace Tests.Update
         static readonly string Lauf = "upd_" + Guid.NewGuid().ToString("N").Substring(0, 8);
         static readonly string Passwort = Guid.NewGuid().ToString("N");
 
-        // Datenbanken und Konto legt root über den Socket an (wie Tests/Datenbank/DatenbankFixture)
-        static void Mysql(string sql)
-        {
-            var psi = new System.Diagnostics.ProcessStartInfo("mysql", "--protocol=socket -uroot")
-            { RedirectStandardInput = true, RedirectStandardError = true, UseShellExecute = false };
-            using (var p = System.Diagnostics.Process.Start(psi))
-            {
-                p.StandardInput.Write(sql);
-                p.StandardInput.Close();
-                string fehler = p.StandardError.ReadToEnd();
-                p.WaitForExit();
-                if (p.ExitCode != 0) throw new InvalidOperationException("mysql: " + fehler);
-            }
-        }
-
         static DbConnection NeueDatenbank(string Name, params string[] Sql)
         {
-            Mysql($"CREATE DATABASE `{Name}`; CREATE USER IF NOT EXISTS '{Lauf}'@'127.0.0.1' IDENTIFIED BY '{Passwort}'; " +
+            Tests.Fenvito.MandantFixture.Mysql($"CREATE DATABASE `{Name}`; CREATE USER IF NOT EXISTS '{Lauf}'@'127.0.0.1' IDENTIFIED BY '{Passwort}'; " +
                   $"GRANT ALL ON `{Name}`.* TO '{Lauf}'@'127.0.0.1';");
             var dbc = new DbConnection(new DbConnectionRaw(Name, "127.0.0.1", 3306, Lauf, Passwort));
             foreach (var s in Sql)
@@ -44,8 +29,8 @@ namespace Tests.Update
         static void Lösche(params string[] Namen)
         {
             foreach (var n in Namen)
-                Mysql($"DROP DATABASE IF EXISTS `{n}`;");
-            Mysql($"DROP USER IF EXISTS '{Lauf}'@'127.0.0.1';");
+                Tests.Fenvito.MandantFixture.Mysql($"DROP DATABASE IF EXISTS `{n}`;");
+            Tests.Fenvito.MandantFixture.Mysql($"DROP USER IF EXISTS '{Lauf}'@'127.0.0.1';");
         }
 
         [Fact]
