@@ -37,3 +37,15 @@ CREATE TABLE IF NOT EXISTS `fahrtenbuchreise` (
   `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
   PRIMARY KEY (`ReiseID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Einstellungen der Logistik (Logistik.LogistikEinrichtung, LogistikeinrichtungTable): Vorgaben neuer Sendungen und Pakete
+CREATE TABLE IF NOT EXISTS `logistikeinrichtung` (
+  `TransportDienstID` INT,
+  `TransportArtID` INT,
+  `WrTransportArtID` INT,
+  `PackerID` INT,
+  `aDatenbank` VARCHAR(255),
+  `Direktversand` TINYINT,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  `aLieferabrufArchivPfad` VARCHAR(255)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

@@ -1704,7 +1704,7 @@ namespace WaWi.Pakete
                     {
                         VDAverwendungsschlüssel dummy;
                         string dummy1, dummy2;
-						FolgeArtikelPosition.VDAdatenAusKundenposition(reader.GetNullsafeString("akundenpositionsnummer"), out dummy2, out dummy1, out dummy);
+						BasisArtikelPosition.VDAdatenAusKundenposition(reader.GetNullsafeString("akundenpositionsnummer"), out dummy2, out dummy1, out dummy);
 						lieferschein = Sendung3Lieferschein.LadeLieferschein(reader.GetInt64("belegnummer").ToString(), reader.GetNullsafeString("apostfach"), reader.GetNullsafeString("astrasse"), reader.GetNullsafeString("aplz"), reader.GetNullsafeString("aort"), dummy1, dummy2, reader.GetNullsafeString("aVDAzusatzdaten"), reader.GetNullsafeString("avdacode"), VDAversandart.Kein, S.ID, true);
                     }
                     else

@@ -113,7 +113,7 @@ namespace WaWi.Pakete
 
 			// Every byte equal to 0x25 in the encoded output is rewritten to 0x0a; ErzeugeStream
 			// does the same, so any change must be made in both places.
-			byte[] C = EbcdicEncoding.GetEncoding("EBCDIC-AT-DE").GetBytes(content);
+			byte[] C = Encoding.GetEncoding(20273) /* EBCDIC Deutschland/Österreich (IBM273) */.GetBytes(content);
 			for (int i = 0; i < C.Length; i++)
 			{
 				if (C[i] == 0x25)
@@ -484,7 +484,7 @@ namespace WaWi.Pakete
 
 			// The stream holds the EBCDIC bytes of content. Line breaks are only present when
 			// Zeilenumbrüche was set before the records were rendered.
-			byte[] C = EbcdicEncoding.GetEncoding("EBCDIC-AT-DE").GetBytes(content);
+			byte[] C = Encoding.GetEncoding(20273) /* EBCDIC Deutschland/Österreich (IBM273) */.GetBytes(content);
 			for (int i = 0; i < C.Length; i++)
 			{
 				if (C[i] == 0x25)

@@ -1699,7 +1699,7 @@ namespace WaWi.Stückliste
 				// Editiermodus nicht möglich?
 				string zusatztext = "";
 				bool throwException = true;
-				if (drlock.CheckEditmode() == DataRowLocker.EditmodeStatus.Unlocked)
+				if (drlock.CheckEditmode() == 0 /* von niemandem gesperrt */)
 				{
 					try
 					{
@@ -2025,7 +2025,7 @@ namespace WaWi.Stückliste
 						StücklistenPosition stsp = new StücklistenPosition(stückliste,zdtStkLst.CurrentDataRow);
 						stsp.Beschreibung2 = "Art.Nr: " + stsp.Artikelnummer;
 
-						if (ProtokollCache.IsActive)
+						if (ProtokollCache.IstAktiv)
 						{
 							string txtTranslated = "'" + stsp.Bezeichnung + " (" + stsp.Beschreibung2 + ")'";
 							string message;

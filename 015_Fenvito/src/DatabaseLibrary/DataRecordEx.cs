@@ -68,6 +68,7 @@ namespace DatabaseLibrary
         public short GetInt16(int i) => Convert.ToInt16(Wert(i), CultureInfo.InvariantCulture);
         public int GetInt32(int i) => Convert.ToInt32(Wert(i), CultureInfo.InvariantCulture);
         public uint GetUInt32(int i) => Convert.ToUInt32(Wert(i), CultureInfo.InvariantCulture);
+        public ulong GetUInt64(int i) => Convert.ToUInt64(Wert(i), CultureInfo.InvariantCulture);
         public long GetInt64(int i) => Convert.ToInt64(Wert(i), CultureInfo.InvariantCulture);
         public float GetFloat(int i) => Convert.ToSingle(Wert(i), CultureInfo.InvariantCulture);
         public double GetDouble(int i) => Convert.ToDouble(Wert(i), CultureInfo.InvariantCulture);
@@ -111,6 +112,7 @@ namespace DatabaseLibrary
         public short GetInt16(string Name) => GetInt16(GetOrdinal(Name));
         public int GetInt32(string Name) => GetInt32(GetOrdinal(Name));
         public uint GetUInt32(string Name) => GetUInt32(GetOrdinal(Name));
+        public ulong GetUInt64(string Name) => GetUInt64(GetOrdinal(Name));
         public long GetInt64(string Name) => GetInt64(GetOrdinal(Name));
         public float GetFloat(string Name) => GetFloat(GetOrdinal(Name));
         public double GetDouble(string Name) => GetDouble(GetOrdinal(Name));

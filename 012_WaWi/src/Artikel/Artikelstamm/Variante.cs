@@ -381,7 +381,7 @@ namespace WaWi.Artikel.Artikelstamm
 				{
 					if (fo is WaWi.Artikel.Artikelstamm.Folgeverarbeitung.RohstoffZuschlag rzu)
 					{
-						temp.Add(rzu.Duplizierung(this));
+						temp.Add((WaWi.Artikel.Artikelstamm.Folgeverarbeitung.FolgeverarbeitungsObjekt)rzu.Duplizierung(this));
 					}
 				}
 
@@ -1750,7 +1750,7 @@ namespace WaWi.Artikel.Artikelstamm
 		public WaWi.Artikel.Artikelstamm.Folgeverarbeitung.Alternativartikel[] GetAlternativArtikel()
 		{
 			List<WaWi.Artikel.Artikelstamm.Folgeverarbeitung.Alternativartikel> returnValue = new List<WaWi.Artikel.Artikelstamm.Folgeverarbeitung.Alternativartikel>();
-			using (IDataReaderEx reader = User.Datenbankverbindung.getResultReaderEx("SELECT * FROM folgeartikel WHERE ArtikelID=" + ID + " AND eTyp=" + ((int)WaWi.Artikel.Artikelstamm.Folgeverarbeitung.FolgeverarbeitungsTyp.Alternativartikel)))
+			using (IDataReaderEx reader = User.Datenbankverbindung.getResultReaderEx("SELECT * FROM folgeartikel WHERE ArtikelID=" + ID + " AND eTyp=" + ((int)WaWi.Artikel.Artikelstamm.Folgeverarbeitung.FolgeverarbeitungsTyp.AlternativArtikel)))
 			{
 				while (reader.Read())
 				{
@@ -1962,7 +1962,7 @@ namespace WaWi.Artikel.Artikelstamm
 						ZephirEinrichtung einrichtung = ZephirEinrichtung.GetEinrichtung();
 						int belegID = reader.GetInt32("BelegID");
 						int posID = reader.GetInt32("PosID");
-						FolgeArtikelPosition fap = new FolgeArtikelPosition(BelegController.BelegKopfLaden(belegID), posID);
+						FolgeArtikelPosition fap = new FolgeArtikelPosition(BelegController.BelegKopfLaden(belegID, null), posID);
 						decimal epr = fap.VKpreis;
 						// The price is taken from the newest incoming invoice position; ties on
 						// date are broken by the highest document number.

@@ -8,6 +8,10 @@ namespace WaWi.Artikel.Rabatte
         Automatisch,
         EKstamm,
         Lager,
-        PPS
+        PPS,
+        /// <summary>Menge in Verkaufseinheiten (RabattCollection rechnet die Staffelgrenze mit den Faktoren aus Lieferantenkatalog und Einkaufsvorlage um).</summary>
+        VK,
+        /// <summary>Menge einer Technologieposition (009 Kalkulator).</summary>
+        Technologiemenge
     }
 }

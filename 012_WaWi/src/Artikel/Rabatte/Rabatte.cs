@@ -174,7 +174,7 @@ namespace WaWi.Artikel.Rabatte
             aKundenArtikelnummer = (string)DT.Rows[Index][DT.Columns[ColName_aKundenArtikelnummer]];
             // The currency column holds a short code, not an ID. An unknown code does not show an
             // error message.
-            Waehrung = Währung.LoadByKurzbez(((string)DT.Rows[Index][DT.Columns[ColName_Waehrung]]), ShowErrorOnMissingCurrency: false);
+            Waehrung = Währung.LoadByKurzbez(((string)DT.Rows[Index][DT.Columns[ColName_Waehrung]]), false);
             fpMinBestellwert = (decimal)DT.Rows[Index][DT.Columns[ColName_fpMinBestellwert]];
 		}
 

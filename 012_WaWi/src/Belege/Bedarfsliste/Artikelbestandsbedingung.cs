@@ -52,7 +52,7 @@ namespace WaWi.Belege.Bedarfsliste
             if (!LagerplanungID.IsValidID() || gpID.IsValidID() || schonGeladen)
                 return;
 
-            int belpostenTyp = (int)WindowsControlLibrary.Belege.BelPostenTyp.StklstArtikelposition;
+            int belpostenTyp = (int)WindowsControlLibrary.Belege.PositionsTyp.Artikel;
             string strsql =
             "SELECT BelegID, b.GeschaeftspartnerID, aLieferantenBez, BelegNummer, null AS fertigungsauftragsnummer, null AS faid, BelegTyp FROM einkaufbeleg b JOIN lagerplanung lp" +
                     " ON lp.LagerplanungID=" + LagerplanungID + " LEFT JOIN lagerplatz lz ON lp.lagerplatzID = lz.lagerplatzID" +
@@ -69,7 +69,7 @@ namespace WaWi.Belege.Bedarfsliste
                 " SELECT BelegID, b.GeschaeftspartnerID, aLieferantenBez, BelegNummer, null AS fertigungsauftragsnummer, null AS faid, b.BelegTyp FROM stklst_positionen sp2 JOIN lagerplanung lp" +
                     " ON lp.LagerplanungID=" + LagerplanungID + " LEFT JOIN lagerplatz lz ON lp.lagerplatzID = lz.lagerplatzID" +
                     " JOIN lagerort lo ON lo.LagerOrtID = lz.LagerOrtID AND lo.bBedarfsliste = 1" +
-                    " JOIN stklst_positionen sp1 ON sp2.StuecklistenID=sp1.artikelID AND sp1.art=" + (int)WindowsControlLibrary.Belege.BelPostenTyp.StklstBaugruppe +
+                    " JOIN stklst_positionen sp1 ON sp2.StuecklistenID=sp1.artikelID AND sp1.art=" + (int)WindowsControlLibrary.Belege.PositionsTyp.Stückliste +
                     " JOIN bestellungartikelpositionen bap ON sp1.StuecklistenID=bap.StuecklisteID" +
                     " JOIN einkaufbeleg b ON bap.BestellungID=b.BelegID" +
                     " WHERE sp2.Stklst_PosID=lp.StklstPosID AND sp2.art=" + belpostenTyp +

@@ -179,7 +179,7 @@ namespace WaWi.Belege.Bedarfsliste
 
             // Stock information for all collected articles is fetched in a single call. It returns
             // one row per article and storage place.
-            ExtendedLagerInfo[] exteLagerArt = Lagerverwaltung.GetLagerInfo(ArtikelIDList.ToArray());
+            ExtendedLagerInfo[] exteLagerArt = Lagerverwaltung.GetLagerInfo(ArtikelIDList.ToArray()).ToArray();
 
             foreach (var lagerART in exteLagerArt)
             {

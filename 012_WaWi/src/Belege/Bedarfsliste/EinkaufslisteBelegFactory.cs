@@ -374,7 +374,7 @@ namespace WaWi.Belege.Bedarfsliste
 				bPos.Lagerplanung_buchen(true, false);
 			}
 			//Fogeartikel aufnehmen
-			PositionsToolkit.FolgeartikelPositionenZuPositionEinfügen(null,bPos);
+			PositionsToolkit.FolgeartikelPositionenZuPositionEinfügen(null,bPos, bPos.RohstoffpreisAbfragen);
 			//Status der Einkaufsliste Setzen
 			Vorschlag.BestellungErstellt = bPos.Beleg.BelegTyp == BelegTyp.Bestellung;
 			Vorschlag.PreisanfrageErstellt = bPos.Beleg.BelegTyp == BelegTyp.Preisanfrage;
@@ -409,7 +409,7 @@ namespace WaWi.Belege.Bedarfsliste
 					Lieferant lieferant = new Lieferant(lieferantsid);
 					if (lieferant != null)
 					{
-						string sql = Allgemein.BelegSuche.BelegeLaden("*", null, lieferant, null, 0, null, null, FiBuModul.Base.WaWiBereich.Einkauf, false, false, false, Allgemein.Suchart.AlleFelder, BelegTyp, null, LEFsuchmodus.STARTSWITH, Allgemein.XMLsuchmodus.ALLE, false, false).Trim();
+						string sql = Allgemein.BelegSuche.BelegeLaden("*", null, lieferant, null, 0, null, null, FiBuModul.Base.WaWiBereich.Einkauf, false, false, false, Allgemein.Suchart.AlleFelder, BelegTyp, null, Allgemein.LEFsuchmodus.STARTSWITH, Allgemein.XMLsuchmodus.ALLE, false, false).Trim();
 
 						// Builds a count query from the search SQL: everything between the first
 						// seven characters ("SELECT ") and " FROM " is replaced by COUNT(*). The

@@ -707,7 +707,7 @@ namespace WaWi.Belege.Bedarfsliste
         /// by date and takes the highest projected level. Each mode caches its own result when
         /// Cached is set, and the two caches are independent.
         /// </summary>
-        public decimal BestellMengenVorschlagBerechnen(Boolean MitNullSchranke, Boolean Cached)
+        public decimal BestellMengenVorschlagBerechnen(Boolean MitNullSchranke, Boolean Cached = false)
         {
             if (Cached)
             {

@@ -960,7 +960,7 @@ namespace WaWi.Belege.Konsignation
                 
                 neuerBeleg.Geschäftspartner = Lieferant;
                 neuerBeleg.Ansprechpartner = Belege.Base.Belege.AnspVorauswahl(neuerBeleg.BelegTyp, Lieferant, true);
-                neuerBeleg.Steuerschlüssel[TypSchlüssel.Beliebig] = FiBuModul.Steuerschlüssel.Steuerschlüssel.GetStandardSchlüsselEK(neuerBeleg.Bearbeiter);
+                neuerBeleg.Steuerschlüssel[0] = FiBuModul.Steuerschlüssel.Steuerschlüssel.GetStandardSchlüsselEK(neuerBeleg.Bearbeiter);
                 BelegTyp[] fibuBelegTypen = new BelegTyp[] { BelegTyp.Auftrag };
                 KonvertButtons[0] = neuerBeleg;
 
@@ -1143,7 +1143,7 @@ namespace WaWi.Belege.Konsignation
                 neuerBeleg.Geschäftspartner = Kunde;
                 neuerBeleg.Ansprechpartner = Belege.Base.Belege.AnspVorauswahl(
                     neuerBeleg.BelegTyp, Kunde, true);
-                neuerBeleg.Steuerschlüssel[TypSchlüssel.Beliebig] = 
+                neuerBeleg.Steuerschlüssel[0] = 
                     FiBuModul.Steuerschlüssel.Steuerschlüssel.GetStandardSchlüsselVK(neuerBeleg.Bearbeiter);
                 
                 BelegTyp[] fibuBelegTypen = new BelegTyp[] { BelegTyp.Auftrag };

@@ -591,7 +591,7 @@ namespace WaWi.Belege.Verträge
 					spracheID = dbSpracheID == -1 ? User.Current.Sprache.ID : reader.GetInt32(dbSpracheID);
 					aktPeriode_Backup = aktPeriode;
 					sichtbarkeiten.Clear();
-					sichtbarkeiten = UserSichtbarkeiten.SichtbarkeitenLaden(id, Sichtbarkeitsart.Vertrag);
+					sichtbarkeiten = UserSichtbarkeiten.SichtbarkeitenLaden(id, Sichtbarkeitsart.Verträge);
 				}
 			}
 			Post_Init(true, false);
@@ -1065,7 +1065,7 @@ namespace WaWi.Belege.Verträge
 					id = dbConn.InsertValues_ID("vertraege", (Parameter[])parameterArray);
 					rowLocker = CreateDataRowLocker(token);
 					rowLocker.QueryEditmode(token);
-					UserSichtbarkeiten sichtbarkeit = new UserSichtbarkeiten(bearbeiterID, id, Sichtbarkeitsart.Vertrag);
+					UserSichtbarkeiten sichtbarkeit = new UserSichtbarkeiten(bearbeiterID, id, Sichtbarkeitsart.Verträge);
 					sichtbarkeiten.Clear();
 					sichtbarkeiten.Add(sichtbarkeit);
 					lfdnr.Save(Vertragsnummer);
@@ -1172,11 +1172,11 @@ namespace WaWi.Belege.Verträge
 		{
 			if (Bereich == FiBuModul.Base.WaWiBereich.Einkauf)
 			{
-				User.Current.RollePermissionEx(Rolle.WaWi_Einkauf_VerträgeGenerieren);
+				User.Current.RollePermissionEx(Rolle.WaWi_Einkauf_VerträgeGenerieren, RolleAccess.None);
 			}
 			else if (Bereich == FiBuModul.Base.WaWiBereich.Verkauf)
 			{
-				User.Current.RollePermissionEx(Rolle.WaWi_Verkauf_VerträgeGenerieren);
+				User.Current.RollePermissionEx(Rolle.WaWi_Verkauf_VerträgeGenerieren, RolleAccess.None);
 			}
 			else
 				throw new ArgumentException(Sprachtools.Translate("Bereich ungültig",new object[0]));

@@ -217,7 +217,7 @@ namespace WaWi.Geschäftspartner.AbcAnalyse
             decimal summeA;
             decimal summeB;
 
-            if (BerechnungsArt == BerechnungsArt.Prozentuale_Untergrenze)
+            if (BerechnungsArt == BerechnungsArt.ProzentualGesamtumsatz)
             {
                 //Summe in Prozent angeben ( zb 80% )
                 //Errechnen des Prozentual angegebenen Wertes von Gesamt.

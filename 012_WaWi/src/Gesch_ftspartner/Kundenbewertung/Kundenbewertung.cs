@@ -330,7 +330,7 @@ namespace WaWi.Geschäftspartner.Kundenbewertung
             sqlstring = sqlstring
                 + "LEFT JOIN anschrift a ON b.AnschriftID=a.AnschriftID \r\n"
                 + "LEFT JOIN einkaufbeleg bfolge ON eap.BelegID=bfolge.BelegID  \r\n"
-                + string.Format("WHERE b.BelegTyp={0} AND", (int)EinkaufbelegTyp.Bestellung);
+                + string.Format("WHERE b.BelegTyp={0} AND", (int)WindowsControlLibrary.Belege.BelegTyp.Bestellung);
 
             if (DatensatzToolkit.IsValidID(GeschäftspartnerIDVon))
             {
@@ -375,9 +375,9 @@ namespace WaWi.Geschäftspartner.Kundenbewertung
             // Keeps follow-ups that are orders, projects or invoices. It also keeps rows with no
             // follow-up (IS NULL), so orders with nothing delivered yet remain in the result.
             sqlstring = sqlstring
-                + "\n((bfolge.BelegTyp=" + (int)AuftragbelegTyp.Auftrag
+                + "\n((bfolge.BelegTyp=" + (int)WindowsControlLibrary.Belege.BelegTyp.Auftrag
                 + ") OR bfolge.BelegTyp=" + (int)ProjektbelegTyp.Projekt
-                + " \n  OR bfolge.BelegTyp=" + (int)VerkaufbelegTyp.Rechnung
+                + " \n  OR bfolge.BelegTyp=" + (int)WindowsControlLibrary.Belege.BelegTyp.Rechnung
                 + " OR bfolge.BelegTyp IS NULL) \n"
                 + "ORDER BY b.BelegID ASC, bap.BestellungArtikelPositionenID ASC";
 

@@ -149,7 +149,7 @@ namespace WaWi.Geschäftspartner.ProvisionsgruppenModul
             {
                 // Collects the IDs of all representative documents that are not yet booked
                 // (bVerbucht=0).
-                IEnumerable<string> belegeIDs = dbConn.getSingleColumn(@"SELECT BelegeID FROM vertreterbelege WHERE bVerbucht=0", null);
+                IEnumerable<string> belegeIDs = System.Linq.Enumerable.Select(System.Linq.Enumerable.Cast<object>(dbConn.getSingleColumn(@"SELECT BelegeID FROM vertreterbelege WHERE bVerbucht=0", null)), o => Convert.ToString(o));
 
                 // For each unbooked document, commission rows that are not closed
                 // (bAbgeschlossen=0) are deleted, and then the document row itself.

@@ -22,7 +22,7 @@ namespace WindowsControlLibrary.ZephirEinrichtung
     /// <summary>
     /// Zusammenfassung für die ZephirEinrichtung
     /// </summary>
-    public class ZephirEinrichtung : IDatensatz, IDatenbankZeile, ILockableDatensatz
+    public partial class ZephirEinrichtung : IDatensatz, IDatenbankZeile, ILockableDatensatz
     {
         /// <summary>Die Anzahl von Nachkommastellen für Währungsbeträge</summary>
         public const int DbWEMaxNachommastellen = 6;

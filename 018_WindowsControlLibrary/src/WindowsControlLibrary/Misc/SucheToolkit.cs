@@ -14,9 +14,17 @@ namespace WindowsControlLibrary.Misc
 		/// Ein "*" im Wort ist der Platzhalter, dann gilt das Muster genau so (z.B. "Bau*" beginnt mit "Bau");
 		/// ein führendes "+" vor einem solchen Muster wird entfernt. Ohne Wörter: (1=1).
 		/// </summary>
-		public static string GetSuchString(string[] Felder, string Suchtext)
+		public static string GetSuchString(string[] Felder, string Suchtext) => GetSuchString(Felder, Suchtext, false);
+
+		/// <summary>
+		/// Wie <see cref="GetSuchString(string[], string)"/>; mit <paramref name="GanzerText"/> gilt der ganze Suchtext
+		/// (ohne Ränder) als ein einziges Wort, auch wenn er Leerzeichen enthält (z.B. Serien- und Chargennummern).
+		/// </summary>
+		public static string GetSuchString(string[] Felder, string Suchtext, bool GanzerText)
 		{
-			string[] wörter = (Suchtext ?? "").Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+			string[] wörter = GanzerText
+				? ((Suchtext ?? "").Trim() == "" ? new string[0] : new[] { Suchtext.Trim() })
+				: (Suchtext ?? "").Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
 			if (wörter.Length == 0 || Felder == null || Felder.Length == 0)
 				return "(1=1)";
 			return string.Join(" AND ", wörter.Select(wort =>

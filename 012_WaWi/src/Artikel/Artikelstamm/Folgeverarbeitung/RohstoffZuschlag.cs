@@ -131,7 +131,7 @@ namespace WaWi.Artikel.Artikelstamm.Folgeverarbeitung
                     DbConnection.Current.UpdateValues("rohstoffaufpreis", "RohstoffaufpreisID=" + id, pp);
                 }
             }
-            catch (FenvitoDuplicateEntryException ex)
+            catch (ZephirDuplicateEntryException ex)
             {
                 throw new ApplicationException(Sprachtools.Translate("Es existiert bereits ein Rohstoffzuschlag für diesen Rohstoff in diesem Artikel"), ex);
             }

@@ -211,7 +211,7 @@ namespace WaWi.Artikel.Auswertung.AbcAnalyse
 			decimal num = ((AuswertungsArt == WaWi.Artikel.Auswertung.AbcAnalyse.AuswertungsArt.Rohertrag) ? gesamtrohertrag : gesamtumsatz);
 			decimal num2;
 			decimal num3;
-			if (BerechnungsArt == WaWi.Artikel.Auswertung.AbcAnalyse.BerechnungsArt.ProzentwertAusgeben)
+			if (BerechnungsArt == WaWi.Artikel.Auswertung.AbcAnalyse.BerechnungsArt.ProzentualGesamtumsatz)
 			{
 				// In percent mode A and B are shares of the total, so together they may not exceed
 				// 100. Whatever remains above them falls to C.

@@ -123,20 +123,20 @@ namespace Daten.Wawi.Artikel.Artikelstamm
                 "lagerplanung lp " +
                 "JOIN einkaufbeleg beleg ON lp.WaWiBelegID = beleg.BelegID " +
                 "WHERE lp.VariantenID = " + ArtikelID +
-                " AND (beleg.BelegTyp = " + ((int)BelegTypEigensch.Verfügung) +
-                " OR beleg.BelegTyp = " + ((int)BelegTypEigensch.Bestellung) + ") GROUP BY beleg.BelegTyp";
+                " AND (beleg.BelegTyp = " + ((int)WindowsControlLibrary.Belege.BelegTyp.Auftrags_Abrufbestellung_PPS) +
+                " OR beleg.BelegTyp = " + ((int)WindowsControlLibrary.Belege.BelegTyp.Abrufbestellung) + ") GROUP BY beleg.BelegTyp";
 
             using (IDataReaderEx abrufeDataReader = DbConnection.Current.getResultReaderEx(SqlAbrufe, null))
             {
                 while (abrufeDataReader.Read())
                 {
-                    if (abrufeDataReader.GetInt32("BelegTyp") == (int)BelegTypEigensch.Verfügung)
+                    if (abrufeDataReader.GetInt32("BelegTyp") == (int)WindowsControlLibrary.Belege.BelegTyp.Auftrags_Abrufbestellung_PPS)
                     {
                         // The sum is read as Int32, although fpMenge is summed and the field is
                         // decimal; when no row exists the value stays 0.
                         VerfügtAbruf = abrufeDataReader.GetInt32("menge");
                     }
-                    else if (abrufeDataReader.GetInt32("BelegTyp") == (int)BelegTypEigensch.Bestellung)
+                    else if (abrufeDataReader.GetInt32("BelegTyp") == (int)WindowsControlLibrary.Belege.BelegTyp.Abrufbestellung)
                     {
                         BestelltAbruf = abrufeDataReader.GetInt32("menge");
                     }
@@ -210,7 +210,7 @@ namespace Daten.Wawi.Artikel.Artikelstamm
                 {
                     // Errors are only reported; the figures computed up to the error point are
                     // kept, and InProduktionGesamt can stay 0.
-                    VerweisManager.SendException(ex);
+                    global::Daten.VerweisManager.SendException(ex);
                 }
             }
         }

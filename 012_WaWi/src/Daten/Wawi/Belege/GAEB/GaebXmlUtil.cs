@@ -86,17 +86,17 @@ namespace Daten.Wawi.Belege.GAEB
         {
             // This lookup is repeated in the else branch; with an unknown symbol it passes a null
             // unit to WaWiEinheit before the dialog is shown.
-            WaWiEinheit einheit = string.IsNullOrEmpty(Einheitenzeichen) ? WaWiEinheit.LeereEinheit : new WaWiEinheit(EinheitenZusatzKürzel.SucheEinheitVonAbkürzung(Einheitenzeichen));
+            WaWiEinheit einheit = string.IsNullOrEmpty(Einheitenzeichen) ? WaWiEinheit.LeereEinheit : new WaWiEinheit(EinheitenZusatzKürzel.SucheEinheitVonAbkürzung(Einheitenzeichen, true));
             if (string.IsNullOrEmpty(Einheitenzeichen))
             {
                 einheit = WaWiEinheit.LeereEinheit;
             }
             else
             {
-                Einheit tempEinheit = EinheitenZusatzKürzel.SucheEinheitVonAbkürzung(Einheitenzeichen);
+                Einheit tempEinheit = EinheitenZusatzKürzel.SucheEinheitVonAbkürzung(Einheitenzeichen, true);
                 if (tempEinheit is null)
                 {
-                    VerweisManager.SendMessage_OBSOLETE(Sprachtools.Translate("Einheit {0} wurde nicht gefunden. Bitte wählen Sie eine Einheit aus.", Einheitenzeichen), Sprachtools.Translate("Fehlende Einheit"), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                    global::Daten.VerweisManager.SendMessage_OBSOLETE(Sprachtools.Translate("Einheit {0} wurde nicht gefunden. Bitte wählen Sie eine Einheit aus.", Einheitenzeichen), Sprachtools.Translate("Fehlende Einheit"), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                     tempEinheit = VerweisManager.Instanz.ShowEinheitenAuswahlDialog();
                     if (!(tempEinheit is null))
                     {
