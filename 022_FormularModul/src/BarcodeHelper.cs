@@ -68,5 +68,49 @@ namespace FormularModul
                 return false;
             }
         }
+
+        /// <summary>
+        /// Zeichnet den Barcode <paramref name="Text"/> als Bild in <paramref name="Dateipfad"/> (PNG, sonst EMF):
+        /// <paramref name="Zoom"/> ist die Breite in Prozent einer Grundbreite von 2 Pixeln je Modul, <paramref name="Höhe"/>
+        /// die Bildhöhe in Pixeln, <paramref name="Rand"/> der Ruhebereich. <paramref name="Schriftart"/> ist die
+        /// Barcode-Schrift, in der das Formular den Klartext zeigt; das Bild braucht sie nicht. Die Etikettengröße ändert
+        /// das Bild nicht: das Formular skaliert es in seinen Rahmen.
+        /// </summary>
+        public static bool Barcode2Grafik(BarcodeTyp Typ, string Text, string Schriftart, int Zoom, bool metafileFormat, bool disposeGraphics, int Höhe, int Rand, ref string Dateipfad,
+            WaWi.Artikel.Artikelstamm.LabelSize Etikettengröße = WaWi.Artikel.Artikelstamm.LabelSize.Unknown)
+        {
+            try
+            {
+                var schreiber = new BarcodeWriter
+                {
+                    Format = Typ == BarcodeTyp.Code_39 ? BarcodeFormat.CODE_39 : BarcodeFormat.CODE_128,
+                    Options = new EncodingOptions { Height = Höhe, Margin = Rand, PureBarcode = true },
+                };
+                var matrix = schreiber.Encode(Text);
+                schreiber.Options.Width = matrix.Width * 2 * System.Math.Max(Zoom, 1) / 100;
+                using (Bitmap bild = schreiber.Write(Text))
+                    bild.Save(Dateipfad, metafileFormat ? ImageFormat.Emf : ImageFormat.Png);
+                return true;
+            }
+            catch (Exception ex)
+            {
+                Daten.ProtokollCache.FügeHinzuNachricht(new Daten.ZephirMessage(ex.Message, null, ex, null, Daten.MessageType.Error, null));
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Das Formular, das der Druck für Modul/Maske/Untermaske/Variante wählt (Tools.FormularIDAusgeben), hat eine
+        /// Filialdatei mit Barcode-Einstellungen: dann zeichnet der Kernel die Barcodebilder selbst aus den Datenfeldern
+        /// (KernelNET.Prep_Barcode), und der Aufrufer muss keine Bilddateien erzeugen.
+        /// </summary>
+        public static bool OnlyBarcodeDataSets(ModulNummer ModulID, Formularmasken.Maske Maske, Formularmasken.SubMaske SubMaske, int Variante = 0)
+        {
+            int formularID = Tools.FormularIDAusgeben(ModulID, Maske, SubMaske, Variante, null, -1, null);
+            if (formularID <= 0)
+                return false;
+            var filialdatei = DatabaseLibrary.DbConnection.Current.getScalar("SELECT aFilialdateiXML FROM formulare WHERE FormularID=@FormularID", new DatabaseLibrary.Parameter("@FormularID", formularID)) as string;
+            return IsSidecarData(filialdatei);
+        }
     }
 }

@@ -107,6 +107,16 @@ namespace FormularModul
         }
 
         /// <summary>
+        /// Kurzform mit DocParams und DataSet (Inventurdruck): kein bestimmtes Formular, E-Mail nicht modal,
+        /// Temporärdateien löschen.
+        /// </summary>
+        public PreviewForm(User User, ModulNummer ModulID, Formularmasken.Maske MaskeID, Formularmasken.SubMaske SubMaskeID, int Variante, ArrayList DocParams
+                    , List<int> Orte, int SprachID, DataSet DS) :
+            this(User, ModulID, MaskeID, SubMaskeID, Variante, DocParams, Orte, SprachID, DS, 0, false, true)
+        {
+        }
+
+        /// <summary>
         /// Overload that passes only DocParams and no DataSet. The report must then fetch its own
         /// data.
         /// </summary>
@@ -172,6 +182,19 @@ namespace FormularModul
                                              bool EmailModalÖffnen, bool TempdateienLöschen, SubreportDataSource[] Parms) :
             this(User, ModulID, MaskeID, SubMaskeID, Variante, DocParams, Parameter, DS, EMHeader, KomplettesDataset, BDirect, Wawischnelldruck,
                     ReportDocumentErzeugt, Orte, SprachID, DmsOrdner, FormularID, EmailModalÖffnen, TempdateienLöschen, string.Empty, string.Empty, Parms)
+        {
+        }
+
+        /// <summary>
+        /// Hauptkonstruktor-Kurzform des Belegdrucks: E-Mail nicht modal, Temporärdateien löschen, Unterberichte als Array.
+        /// </summary>
+        public PreviewForm(User User, ModulNummer ModulID, Formularmasken.Maske MaskeID, Formularmasken.SubMaske SubMaskeID, int Variante,
+                                             ArrayList DocParams, string Parameter, DataSet DS, ZephirMailMessage EMHeader,
+                                             bool KomplettesDataset, bool BDirect, bool Wawischnelldruck,
+                                             ReportDocumentErzeugtHandler ReportDocumentErzeugt, List<int> Orte, int SprachID,
+                                             Daten.Basis.Dms.DmsOrdnerEnum DmsOrdner, int FormularID, SubreportDataSource[] SubReportsVars) :
+            this(User, ModulID, MaskeID, SubMaskeID, Variante, DocParams, Parameter, DS, EMHeader, KomplettesDataset, BDirect, Wawischnelldruck,
+                    ReportDocumentErzeugt, Orte, SprachID, DmsOrdner, FormularID, false, true, string.Empty, string.Empty, SubReportsVars)
         {
         }
 

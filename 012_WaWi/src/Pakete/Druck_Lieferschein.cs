@@ -13,6 +13,7 @@ using DatabaseLibrary;
 using MapiSupport.SmtpMail;
 
 using FormularModul;
+using static FormularModul.Formularmasken;
 
 using WaWi.Belege.Interfaces;
 using WaWi.Belege.Base;

@@ -5,6 +5,7 @@ using WaWi.Artikel.Artikelstamm;
 using System.Data;
 using FormularModul;
 using System.IO;
+using static FormularModul.Formularmasken;
 using DatabaseLibrary;
 using WaWi.Belege.Interfaces;
 

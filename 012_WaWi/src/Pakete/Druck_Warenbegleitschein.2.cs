@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using DatabaseLibrary;
 using FormularModul;
+using static FormularModul.Formularmasken;
 using WaWi.Pakete;
 
 namespace WaWi.Pakete

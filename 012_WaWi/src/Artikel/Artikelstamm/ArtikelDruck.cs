@@ -37,12 +37,12 @@ namespace WaWi.Artikel.Artikelstamm
                     Daten.VerweisManager.Instanz.StarteProgressManager(
                         (IProgressDialog progressDialog) =>
                         {
-                            CRXI_R2.KernelBase b = CRXI_R2.KernelBase.CreateKernel();
-                            b.QuickPrint(progressDialog, ID, null, DocParams, true, true, null, DS, null, "", -1);
+                            var b = FormularModul.CRXI_R2.KernelBase.CreateKernel();
+                            b.QuickPrint(progressDialog, ID, null, DocParams, true, true, null, DS, null, "");
                         }, Daten.ProgressDialogTyp.SinglePhasenProgressbar_ReportLaden);
                     // Runs after RunProgressManager returns, so the files must still exist while
                     // the report is being loaded and printed.
-                    CRXI_R2.KernelBase.DeleteTempFiles(PictureFiles);
+                    FormularModul.CRXI_R2.KernelBase.DeleteTempFiles(PictureFiles);
                     return null;
                 }
                 else

@@ -29,7 +29,15 @@ namespace WaWi.Artikel.Artikelstamm
         L_54x30_600dpi,
         R_54x30_600dpi,
         L_54x30_203dpi,
-        R_54x30_203dpi
+        R_54x30_203dpi,
+        // Größen, die die Etikettendrucke je nach Drucker wählen (203 dpi: die erste, sonst die zweite);
+        // nur Übergabewerte an BarcodeHelper.Barcode2Grafik, nirgends gespeichert.
+        Grösse_100_70,
+        Grösse_50_35,
+        Label100X150,
+        LabelA4,
+        Large,
+        Medium
     }
 
     public enum BeistellartikelObjektTyp

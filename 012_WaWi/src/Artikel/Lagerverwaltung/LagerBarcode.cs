@@ -86,7 +86,7 @@ namespace WaWi.Artikel.Lagerverwaltung
                     int nDrittelID = FormularModul.Tools.EncodeID(ModulNummer.Benutzerlisten, MaskeID, SubmaskeID, VarianteID);
                     VerweisManager.Instanz.StarteProgressManager(delegate (IProgressDialog progressDialog)
                     {
-                        KernelBase.CreateKernel().QuickPrint(progressDialog, nDrittelID, (string)null, DocParams, Existing: true, Silent: true, null, dsLager, null, "");
+                        KernelBase.CreateKernel().QuickPrint(progressDialog, nDrittelID, (string)null, DocParams, true, true, null, dsLager, null, "");
                     }, ProgressDialogTyp.Synchron);
                     // Runs after the synchronous progress dialog has finished, so the printing
                     // pass has used the temp images before they are deleted.
@@ -95,7 +95,7 @@ namespace WaWi.Artikel.Lagerverwaltung
                 }
                 // With a preview, deleting the temp images is left to the form through
                 // TempPictureFiles.
-                return new PreviewForm(User.Current, ModulID, MaskeID, SubmaskeID, VarianteID, DocParams, Parameter, dsLager, null, SmtpTraceFlag: true, AsyncExecution: true, CrystallReports: true, null, null, -1, null, 0, dispose: false, autoPrint: true, new SubreportDataSource[0])
+                return new PreviewForm(User.Current, ModulID, MaskeID, SubmaskeID, VarianteID, DocParams, Parameter, dsLager, null, true, true, true, null, null, -1, null, 0, false, true, new SubreportDataSource[0])
                 {
                     TempPictureFiles = PictureFiles
                 };

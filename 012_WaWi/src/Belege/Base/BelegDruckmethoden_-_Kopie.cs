@@ -1,5 +1,6 @@
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
+using DatabaseLibrary.Dal;
 using Daten.Wawi.Belege.Base;
 using FiBuModul.Steuerschlüssel;
 using System;
@@ -997,7 +998,7 @@ namespace WaWi.Belege.Base
                             // these kinds.
                             var seriennummern = (drAnsicht & ArtikelDruckAnsicht.Seriennummern) != 0
                                                 && (ap.EinzelObjekte.Count != 0)
-                                                && (ap.ChargenBehandlung != ArtikelChargenBehandlung.Keine || ap.SerialBehandlung != ArtikelSerialnummernBehandlung.Keine || ap.ZeichnungsnummerBehandlung != ArtikelZeichnungsnummernBehandlung.Keine);
+                                                && (ap.ChargenBehandlung != ChargenBehandlung.Keine || ap.SerialBehandlung != SerialBehandlung.Keine || ap.ZeichnungsnummerBehandlung != ZeichnungsnummerBehandlung.Keine);
 
                             if ((drAnsicht & ArtikelDruckAnsicht.Seriennummern) != 0 && ap.PositionsTyp == PositionsTyp.Artikel && ap?.Stückliste != null && !(string.IsNullOrEmpty(ap.Stückliste.SL_Seriennummer)))
                             {

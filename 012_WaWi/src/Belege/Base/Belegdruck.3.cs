@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using CrystalDecisions.CrystalReports.Engine;
 using DatabaseLibrary;
 
 using FormularModul;
@@ -402,7 +403,7 @@ namespace WaWi.Belege.Base
                 if (beleg.TypSchlüssel == TypSchlüssel.Auftrag && kumuliert)
                 {
                     DatabaseLibrary.ZephirDataTable zdt;
-                    List<KeyValuePair<int, GaebPosition>> abrStornos = GaebSupport.ABRUndStornobelege(beleg.ID, beleg.BelegDatum,
+                    Dictionary<int, GaebPosition> abrStornos = GaebSupport.ABRUndStornobelege(beleg.ID, beleg.BelegDatum,
                         vorgängerBelegID, out zdt, "0", "0", false, false, true, true, true);
 
                     foreach (KeyValuePair<int, GaebPosition> abrStorno in abrStornos)

@@ -1,4 +1,6 @@
 #nullable disable
+using CrystalDecisions.CrystalReports.Engine;
+using CrystalDecisions.Shared;
 using DatabaseLibrary;
 using global::WindowsControlLibrary.AnschriftControls;
 using global::WindowsControlLibrary.Belege;

@@ -1,4 +1,7 @@
 using Daten;
+using CrystalDecisions.CrystalReports.Engine;
+using CrystalDecisions.ReportAppServer;
+using CrystalDecisions.Shared;
 using Daten.Basis.Dms;
 using Daten.Mgmt.Projekt;
 using Daten.Wawi;
@@ -32,6 +35,7 @@ using WindowsControlLibrary.Belege;
 using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Interfaces;
+using WindowsControlLibrary.PDFA;
 
 namespace WaWi.Belege.Base
 {
@@ -365,7 +369,7 @@ namespace WaWi.Belege.Base
 		/// beleg.EinlagerungErzeugen bzw. Apos.PositionsTyp
 		/// bzw. BelegTyp zurück
 		/// </summary>
-		private string LieferfristLabel(BelegTyp BelegTyp, IArtikelPosition Apos)
+		private string LieferfristLabel(BelegTyp BelegTyp, IArtikelPosition Apos = null)
 		{
 			// Storing and removal positions get their own label. Other positions fall through to
 			// the document-type switch, because their invoice types skip the "Fällig" branch and
@@ -546,7 +550,7 @@ namespace WaWi.Belege.Base
 								Ausgedruckt = true;
 								if (EintragOption == PostbuchKontaktOption.Pfad)
 								{
-									belegPDFPfad = form.ToolbarBase.SavePDF();
+									belegPDFPfad = form.ToolbarBase.SpeicherePDF();
 									// In Postbuch nur wenn gewünscht
 									Daten.Wawi.VerweisManager.Instanz.InsPostbuchEintragen(beleg, belegPDFPfad);
 								}
@@ -564,7 +568,7 @@ namespace WaWi.Belege.Base
 							// confirmed without logging it.
 							if ((Boolean)res.Value)
 							{
-								belegPDFPfad = form.ToolbarBase.SavePDF();
+								belegPDFPfad = form.ToolbarBase.SpeicherePDF();
 								Daten.Wawi.VerweisManager.Instanz.InsPostbuchEintragen(beleg, belegPDFPfad);
 							}
 						}

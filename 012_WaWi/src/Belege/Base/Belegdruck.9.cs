@@ -8,7 +8,11 @@ namespace WaWi.Belege.Base {
             Verkauf =1,
             Rücksendung=2,
             Muster=3,
-            etc=4
+            etc=4,
+            // Belegart, aus der ein Zolldokument gedruckt wird (Belegdruck.Drucken); nur im Speicher, nirgends gelesen oder gespeichert
+            Auftrag=5,
+            Angebot=6,
+            Bestellung=7
         }
     }
 }

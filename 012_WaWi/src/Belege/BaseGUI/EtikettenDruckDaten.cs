@@ -1,4 +1,5 @@
 using System;
+using CrystalDecisions.Shared;
 using System.Windows.Forms;
 using WaWi.Artikel.Artikelstamm;
 using WaWi;

@@ -11,9 +11,9 @@ public class BelegtypDruckparameter
     public int BelegBezTextID;
     public int BelegfussTextID;
     public BelegDruckeinstellungen BelegDruckeinstellungen = BelegDruckeinstellungen.KeineAnsicht;
-    public ArtikelDruckAnsicht ArtikelDruckAnsicht = ArtikelDruckAnsicht.Bezeichnung;
+    public ArtikelDruckAnsicht ArtikelDruckAnsicht = WindowsControlLibrary.Belege.ArtikelDruckAnsicht.SpaltenAnsicht;
     public int ID;
-    public ArtikelDruckAnsicht ArtikelDruckAnsichtVorbeleg = ArtikelDruckAnsicht.Bezeichnung;
+    public ArtikelDruckAnsicht ArtikelDruckAnsichtVorbeleg = WindowsControlLibrary.Belege.ArtikelDruckAnsicht.SpaltenAnsicht;
     public string AbsenderEMail = "";
     public string AbsenderName = "";
     public string Belegdruckbezeichnung = "";

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Data;
 using FormularModul;
+using static FormularModul.Formularmasken;
 using WindowsControlLibrary.KategorienControls;
 
 namespace WaWi.Geschäftspartner.MarketingModul

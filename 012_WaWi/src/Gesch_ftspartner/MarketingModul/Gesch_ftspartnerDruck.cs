@@ -8,9 +8,12 @@ using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Text;
+using CrystalDecisions.CrystalReports.Engine;
+using CrystalDecisions.Shared;
 using DatabaseLibrary;
 using FiBuModul.Base;
 using FormularModul;
+using static FormularModul.Formularmasken;
 using MapiSupport.SmtpMail;
 using PersonalModul;
 using Daten.Wawi;
@@ -496,7 +499,7 @@ public class GeschäftspartnerDruck
         dsTermine.Tables.Add(dtTermine);
         DataSet dsBelege = new DataSet("Belege");
         dsBelege.Tables.Add(dtBelege);
-        return new PreviewForm(User.Current, ModulNummer.WaWi_Marketing, Maske.Geschaeftspartner_Suche, SubMaske.Druck, 0, formParams, dsGeschäftspartner, null, null, null, -1, 0, allowSplitLineField: false, optimiert: true, new SubreportDataSource("AnsprechpartnerUnterbericht", dsAnsprechpartner), new SubreportDataSource("KontakteUnterbericht", dsKontakte), new SubreportDataSource("TermineUnterbericht", dsTermine), new SubreportDataSource("BelegeUnterbericht", dsBelege));
+        return new PreviewForm(User.Current, ModulNummer.WaWi_Marketing, Maske.Geschaeftspartner_Suche, SubMaske.Druck, 0, formParams, dsGeschäftspartner, null, null, null, -1, 0, false, true, new SubreportDataSource("AnsprechpartnerUnterbericht", dsAnsprechpartner), new SubreportDataSource("KontakteUnterbericht", dsKontakte), new SubreportDataSource("TermineUnterbericht", dsTermine), new SubreportDataSource("BelegeUnterbericht", dsBelege));
     }
 
     private void GeschäftspartnerFüllen(IList Geschäftspartner)

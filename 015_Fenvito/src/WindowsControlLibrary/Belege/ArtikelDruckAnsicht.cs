@@ -58,6 +58,12 @@ namespace WindowsControlLibrary.Belege
             PositionsgewichtEinzel = new ArtikelDruckAnsicht(67108864, Sprachtools.Translate("Einzelgewicht")),
             MHD = new ArtikelDruckAnsicht(134217728,Sprachtools.Translate("MHD")),
             Abmaße = new ArtikelDruckAnsicht(268435456, Sprachtools.Translate("Abmaße"));
+
+        /// <summary>
+        /// Keine Zusatzzeile: die Position nur in ihren Spalten. Die leere Maske 0 (alle Bits bis 0x1000_0000 sind
+        /// Optionen); Startwert neuer Belege und Belegtyp-Druckparameter, nicht in der Optionsliste (AutoAdd false).
+        /// </summary>
+        public static readonly ArtikelDruckAnsicht SpaltenAnsicht = new ArtikelDruckAnsicht(0, Sprachtools.Translate("Spaltenansicht"), false);
            
         public static implicit operator int(ArtikelDruckAnsicht A)
         {

@@ -51,6 +51,10 @@ namespace WindowsControlLibrary.Belege
 		/// them and stay a single bit.
 		/// </summary>
 		public static readonly BelegDruckeinstellungen Werkszeugnis = new BelegDruckeinstellungen((536870912), "Werkszeugnis".Translate());
+		/// <summary>
+		/// Keine Option gesetzt (leere Maske 0): Startwert der Belegtyp-Druckparameter, nicht in der Optionsliste (AutoAdd false).
+		/// </summary>
+		public static readonly BelegDruckeinstellungen KeineAnsicht = new BelegDruckeinstellungen((0), "Keine Ansicht".Translate(), false);
 		#region Konstruktoren
 		/// <summary>
 		/// Predefined options pass AutoAdd as true, so they are listed by GetValues and found by
