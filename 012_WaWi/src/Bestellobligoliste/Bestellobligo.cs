@@ -151,7 +151,7 @@ namespace WaWi.Bestellobligoliste
                 DbConnection.Current.getResultReaderEx(
                     "SELECT dateErstellung, BelegNummer FROM einkaufBeleg b JOIN EinkaufArtikelpositionen e on e.BelegID=b.BelegID JOIN BestellungArtikelPositionen p on e.BestellungArtikelPositionenID=p.BestellungArtikelPositionenID AND p.bestellungID=" +
                     rd.GetInt32("BelegID").ToString() + " AND Belegtyp=" +
-                    ((int) TeleBelegTyp.Wareneingang).ToString() + " ORDER BY dateErstellung ASC LIMIT 1"))
+                    ((int) WindowsControlLibrary.Belege.BelegTyp.Wareneingang).ToString() + " ORDER BY dateErstellung ASC LIMIT 1"))
             {
                 while (rd1.Read()) // Die Bestellung hat einen Wareneingang bekommen
                 {

@@ -139,7 +139,7 @@ namespace WaWi.Artikel.Inventur
 		/// </summary>
 		internal static bool LockRows(DbConnection DBConn, int InventurID)
 		{
-			if (DBConn.gettext("SELECT GET_LOCK('Inventur_" + Mandant.Current.Database + "',3)") != "1")
+			if (DBConn.gettext("SELECT GET_LOCK('Inventur_" + Mandant.Current.Datenbank + "',3)") != "1")
 			{
 				return false;
 			}
@@ -201,7 +201,7 @@ namespace WaWi.Artikel.Inventur
 
 		internal static void ReleaseLock(DbConnection DBConn)
 		{
-			DBConn.nonquery("DO RELEASE_LOCK('Inventur_" + Mandant.Current.Database + "')");
+			DBConn.nonquery("DO RELEASE_LOCK('Inventur_" + Mandant.Current.Datenbank + "')");
 			DBConn.nonquery("DROP TEMPORARY TABLE IF EXISTS tmp_var");
 		}
 

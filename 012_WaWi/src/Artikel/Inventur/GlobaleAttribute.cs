@@ -63,7 +63,12 @@ namespace WaWi.Artikel.Inventur
         /// <summary>
         /// Der höchste EKP der verwendeten Lagerplätze wird verwendet wenn eine Fehlmenge vorhanden ist.
         /// </summary>
-        GroessterEKP
+        GroessterEKP,
+        /// <summary>
+        /// Nur von der Zählliste (Feld fehler) verglichen: die Objekte mit dem höchsten EKP zuerst. Nichts im Programm
+        /// speichert diesen Wert in inventur.eFehlmengenwert.
+        /// </summary>
+        ZuwenigEinheiten
     }
 
     /// <summary>

@@ -217,7 +217,7 @@ namespace WaWi.Artikel.Inventur
 			ZuordList.Clear();
 			// Only Normalinventur (0) and Lagerbuchung (3) have selections; for any other kind the
 			// list stays empty.
-			switch (this.Art.ID)
+			switch ((int)this.Art)
             {
                 case 0://InventurArt.Normalinventur:
                     int zuordID;

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Windows.Forms;
 using DatabaseLibrary;
 using Daten;
+using VerweisManager = Daten.VerweisManager;
 using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.LaufendeNummern;
 using WindowsControlLibrary.SpecialControls.ProgressDialoge;

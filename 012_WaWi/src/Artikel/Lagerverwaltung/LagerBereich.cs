@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Collections.Generic;
 using Daten;
+using VerweisManager = Daten.VerweisManager;
 using Daten.Mgmt.Projekt;
 using WaWi.Artikel.Artikelstamm;
 using DatabaseLibrary;

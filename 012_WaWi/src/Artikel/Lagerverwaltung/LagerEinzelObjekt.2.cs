@@ -9,6 +9,7 @@ using Zdaten= DatabaseLibrary;
 using DbConnection = DatabaseLibrary.DbConnection;
 
 using Daten;
+using VerweisManager = Daten.VerweisManager;
 
 
 using WindowsControlLibrary.Benutzerverwaltung;

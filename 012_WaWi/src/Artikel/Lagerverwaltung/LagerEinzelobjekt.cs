@@ -186,7 +186,7 @@ namespace WaWi.Artikel.Lagerverwaltung
         }
 
         internal LagerEinzelobjekt(Variante Artikel, LagerPlatz LagerPlatz, decimal Menge, decimal EKP,
-            Geschäftspartner.Geschäftspartner GP, PositionsTyp Typ)
+            Geschäftspartner.Geschäftspartner GP = null, PositionsTyp Typ = PositionsTyp.Unbekannt)
         {
             DB = DbConnection.Current;
 
@@ -2074,7 +2074,7 @@ namespace WaWi.Artikel.Lagerverwaltung
         public static LEOList Suchen(Variante Artikel, string Serial, string Charge, string Zeichnungsnummer,
             string Version,
             LagerPlatz Lagerplatz, ZephirDate EKdate, ZephirDate Herstellungdate, ZephirDate Verfalldate, decimal EKP, LEOTyp LeoTyp,
-            Kunde K, ZephirDate MHD)
+            Kunde K = null, ZephirDate MHD = null)
         {
             return
                 Suchen(Artikel, Serial, Charge, Zeichnungsnummer, Version, Lagerplatz, EKdate, Herstellungdate,

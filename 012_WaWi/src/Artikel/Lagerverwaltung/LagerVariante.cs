@@ -511,7 +511,7 @@ namespace WaWi.Artikel.Lagerverwaltung
                                         + " AND v.VariantenID=" + VariantenID
                                         + " AND tech.aaddon=@Addon"
                                         ;
-            using (var aufträge = dbConn.getResultReaderEx(sqlrealebestimmung, new Parameter("Addon", variante.Addon ?? "")))
+            using (IDataReaderEx aufträge = dbConn.getResultReaderEx(sqlrealebestimmung, new Parameter("Addon", variante.Addon ?? "")))
             {
 
                 // These stay null until the first row, so with no open orders the cached fields

@@ -101,7 +101,7 @@ namespace WaWi.Artikel.Lagerverwaltung
         /// Numbers are required only for the modes set to LagerPlusVerkauf. If a mode requires a
         /// number and LagerObjekt is null, the check fails.
         /// </summary>
-        static void CheckNummernpflichtigeLeo(Variante Artikel, ILagerObjekt LagerObjekt, Option Option)
+        static void CheckNummernpflichtigeLeo(Variante Artikel, ILagerObjekt LagerObjekt, Option Option = Option.Normal)
         {
             // An undo without a storage object skips every number check.
             if (LagerObjekt == null && Option == Option.Rückgängig)

@@ -602,18 +602,18 @@ namespace WaWi.Artikel.Lagerverwaltung
 
 			// Numbers are taken over only when their numbering mode ranks above Verkauf, so
 			// numbers used for sales alone never reach the stock object.
-			if (BAS.SerienNrVerw > SerienNrVerw.Verkauf && LEO.Serial != LagerObjekt.Serial)
+			if ((int)BAS.SerienNrVerw > (int)SerienNrVerw.Verkauf && LEO.Serial != LagerObjekt.Serial)
 			{
 				LEO.Serial = LagerObjekt.Serial;
 				Update = true;
 			}
-			if (BAS.ChargenNrVerw > ChargenNrVerw.Verkauf && LEO.Charge != LagerObjekt.Charge)
+			if ((int)BAS.ChargenNrVerw > (int)ChargenNrVerw.Verkauf && LEO.Charge != LagerObjekt.Charge)
 			{
 				LEO.Charge = LagerObjekt.Charge;
 				LEO.EtikettenProCharge = LagerObjekt.EtikettenProCharge;
 				Update = true;
 			}
-			if (BAS.ZeichnungsNrVerw > ZeichnungsNrVerw.Verkauf || !string.IsNullOrEmpty(BAS.Zeichnungsnummer))
+			if ((int)BAS.ZeichnungsNrVerw > (int)ZeichnungsNrVerw.Verkauf || !string.IsNullOrEmpty(BAS.Zeichnungsnummer))
 			{
 				if (LEO.Version != LagerObjekt.Version || LEO.Zeichnungsnummer != LagerObjekt.Zeichnungsnummer)
 				{

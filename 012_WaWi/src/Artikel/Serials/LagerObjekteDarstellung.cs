@@ -8,7 +8,8 @@ namespace WaWi.Artikel.Serials
         ArtikelZusammenfassen,
         LagerorteZusammenfassen,
         LagerbereicheZusammenfassen,
-        LagerplätzeEinzeln
+        LagerplätzeEinzeln,
+        Automatisch
     }
 
 }

@@ -12,6 +12,10 @@ namespace WindowsControlLibrary.Benutzerverwaltung
 		Installation		= 0,
 		DbUpdate			= 1,
 		Done				= 2,
+		/// <summary>
+		/// Lagerbereinigung (Teilung der LEOs mit S/N); die Inventur-Rücksetzungen (FIXIt.LogUser) schreiben diesen Wert als 3.
+		/// </summary>
+		Initialisierung		= 3,
 		Job					= 4,
 		/// <summary>
 		/// 99 stays apart from the regular steps.

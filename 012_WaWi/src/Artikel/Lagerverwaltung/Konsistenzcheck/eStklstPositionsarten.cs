@@ -8,6 +8,10 @@ namespace WaWi.Artikel.Lagerverwaltung.Konsistenzcheck
     {
         Artikel = WindowsControlLibrary.Belege.PositionsTyp.Artikel,
         Stuecklisten = WindowsControlLibrary.Belege.PositionsTyp.Stückliste,
-        LieferantenArtikel = WindowsControlLibrary.Belege.PositionsTyp.Lieferantenartikel
+        LieferantenArtikel = WindowsControlLibrary.Belege.PositionsTyp.Lieferantenartikel,
+
+        /// <summary>Name, unter dem Lagerverwaltung (als StuecklistenPositionsArt) die Lieferantenartikel-Position nennt:
+        /// ihre ArtikelID ist eine lieferantenartikelstamm-ID.</summary>
+        LieferantenartikelStamm = LieferantenArtikel
     }
 }

@@ -170,7 +170,7 @@ namespace WaWi.Artikel.Lagerverwaltung.Lagerhistory
         {
             LagerBewegungBuchen(DBConn, Menge, MengeVorher, Lagerplatz.Bezeichnung, Lagerplatz.ID, Bewegungsobjekt, Artikel.Artikelnummer, Artikel.VariantenID, SerienNr, ChargenNr, ZeichnungsNr, Version, GebindeID, Einlagern, MHD);
         }
-        public static void LagerBewegungBuchen(DbConnection DBConn, decimal Menge, decimal MengeVorher, string LagerBezeichnung, int LagerplatzID, Bewegungsobjekt Bewegungsobjekt, string Artikelnummer, int VariantenID, string SerienNr, string ChargenNr, string ZeichnungsNr, string Version, string GebindeNr, bool Einlagern, DatabaseLibrary.ZephirDate MHD)
+        public static void LagerBewegungBuchen(DbConnection DBConn, decimal Menge, decimal MengeVorher, string LagerBezeichnung, int LagerplatzID, Bewegungsobjekt Bewegungsobjekt, string Artikelnummer, int VariantenID, string SerienNr, string ChargenNr, string ZeichnungsNr, string Version, string GebindeNr, bool Einlagern, DatabaseLibrary.ZephirDate MHD = null)
         {
             #region Methodenstart
 

@@ -840,7 +840,7 @@ WHERE VariantenID=" + Artikel.ID ).ToArray();
 			}
 		}
 
-		public static List<Lagerplanung> GetLagerplanungen2( string IDListe, bool VollständigLaden )
+		public static List<Lagerplanung> GetLagerplanungen2( string IDListe, bool VollständigLaden = false )
 		{
 			if( VollständigLaden )
 				return LoadLagerplanungen( @"SELECT lp.*,bap.dateFaellig2 
@@ -1169,7 +1169,7 @@ ORDER BY dateTermin ASC";
 		}
 
 		public static decimal VerfügbarerLagerbestand( int ArtikelID, LagerPlatz LagerPlatz,
-			IList<Lagerplanung> FilterLagerplanung )
+			IList<Lagerplanung> FilterLagerplanung = null )
 		{
 			return VerfügbarerLagerbestandAnDatum( ArtikelID, LagerPlatz, DateTime.Now, 0, true, FilterLagerplanung, null,
 				false,
@@ -1180,7 +1180,7 @@ ORDER BY dateTermin ASC";
 
 		public static decimal VerfügbarerLagerbestandAnDatum( int ArtikelID, LagerPlatz LagerPlatz, DateTime Termin,
 			int Priorität, bool KundenGleicherPrioritätIgnorieren, IList<Lagerplanung> FilterLagerplanung,
-			int[] LieferantIDs )
+			int[] LieferantIDs = null )
 		{
 			return VerfügbarerLagerbestandAnDatum( ArtikelID, LagerPlatz, Termin, Priorität,
 				KundenGleicherPrioritätIgnorieren, FilterLagerplanung, LieferantIDs, true, true, true, true );
