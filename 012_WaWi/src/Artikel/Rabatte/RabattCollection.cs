@@ -781,7 +781,7 @@ namespace WaWi.Artikel.Rabatte
         {
             return EinkaufArtikelStaffelpreise(Artikel, Menge, MitAuftragssperre, 0, KatalogartikelID, true, true);
         }
-        public static RabattCollection EinkaufArtikelStaffelpreiseNachTechpos(int TechposID, decimal Menge, MengenBezug MengenBezug, bool MitAuftragssperre, int LieferantenID)
+        public static RabattCollection EinkaufArtikelStaffelpreiseNachTechpos(int TechposID, decimal Menge, MengenBezug MengenBezug, bool MitAuftragssperre, int LieferantenID = 0)
         {
             RabattCollection res = new RabattCollection();
             res.defaultWerte.TechnologiePositionsID = TechposID;

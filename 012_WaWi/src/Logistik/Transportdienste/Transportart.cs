@@ -83,6 +83,14 @@ public class Transportart : IDatensatz, IDatabaseRow
 		return dienst.Transportarten.Find(t => t.ID == TransportartID);
 	}
 
+	/// <summary>
+	/// Ob es die Transportart (noch) gibt, z. B. nachdem das Speichern eines Verweises auf sie an einem Constraint scheiterte.
+	/// </summary>
+	public static bool ConfirmInDB(int ID)
+	{
+		return DbConnection.Current.getScalar("SELECT glTransportartenID FROM transportarten WHERE glTransportartenID=@ID", new Parameter("ID", ID)) != null;
+	}
+
 	public void Save()
 	{
 		Parameter[] para =
