@@ -153,6 +153,7 @@ CREATE TABLE IF NOT EXISTS `bestellungartikelpositionen` (
   `LagerplatzID` INT,
   `LieferanschriftID` INT,
   `LieferantenArtikelstammID` INT,
+  `ProjektID` INT,
   `StuecklisteID` INT,
   `VertreterID1` INT,
   `VertreterID2` INT,

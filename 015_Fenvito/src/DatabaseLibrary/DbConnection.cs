@@ -280,6 +280,8 @@ namespace DatabaseLibrary
         public static string DateToDBString(DateTime Wert) => DateTimeToDBString(Wert);
         public static DateTime DBStringToDate(string Wert) => DateTime.Parse(Wert, CultureInfo.InvariantCulture);
         public static ZephirDate DBStringToZephirDate(string Wert) => string.IsNullOrEmpty(Wert) ? null : new ZephirDate(DBStringToDate(Wert));
+        /// <summary>Spaltenwert eines Readers (DateTime, Text oder DBNull) als Datum; DBNull/null wird null.</summary>
+        public static ZephirDate DBStringToZephirDate(object Wert) => Wert is DateTime d ? new ZephirDate(d) : Wert == null || Wert is DBNull ? null : DBStringToZephirDate(Convert.ToString(Wert, CultureInfo.InvariantCulture));
         public static string DecimalToDBDecimal(decimal Wert) => Wert.ToString(CultureInfo.InvariantCulture);
 
         /// <summary>Bezeichner (Datenbank-, Tabellen-, Spaltenname) in Backticks, z. B. `Port`; so rufen es alle Aufrufer.</summary>

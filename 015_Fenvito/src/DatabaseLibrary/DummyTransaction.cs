@@ -8,7 +8,7 @@ namespace DatabaseLibrary
     /// </summary>
     public sealed class DummyTransaction : IDbTransaction
     {
-        public static readonly DummyTransaction Instance = new DummyTransaction();
+        public static readonly IDbTransaction Instance = new DummyTransaction();
 
         private DummyTransaction() { }
 

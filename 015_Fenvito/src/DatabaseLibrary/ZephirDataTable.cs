@@ -191,10 +191,12 @@ namespace DatabaseLibrary
         public void Next() { if (cursor < zeilen.Count) cursor++; }
         public void Prior() { if (cursor >= 0) cursor--; }
 
-        public void MoveTo(int Zeile)
+        /// <summary>Setzt den Cursor; true, wenn er danach auf einer Zeile steht.</summary>
+        public bool MoveTo(int Zeile)
         {
             if (Zeile < -1 || Zeile > zeilen.Count) throw new ArgumentOutOfRangeException(nameof(Zeile));
             cursor = Zeile;
+            return CurrentDataRow != null;
         }
 
         private static bool Gleich(object Wert, object Gesucht)

@@ -372,7 +372,7 @@ namespace FiBuModul.Steuerschlüssel.Quellensteuerschlüssel
 		}
 
 		public static Steuerschlüssel QuellensteuerschlüsselAusgabe( SchlüsselArt SchlüsselArt, IGeschäftspartner Geschäftspartner, IBasisArtikel BasisArtikel, bool Verkauf, FiBuModul.FiBuEinrichtung.FiBuParameter fibuParameter,
-			string OrtsnameGP, string OrtsnameNiederlassung, string OrtsnameMaster )
+			string OrtsnameGP = "", string OrtsnameNiederlassung = "", string OrtsnameMaster = "" )
 		{
 			Steuerschlüssel Ergebnis = null;
 			User user = WindowsControlLibrary.Benutzerverwaltung.User.Current;

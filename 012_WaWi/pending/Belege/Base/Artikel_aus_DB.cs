@@ -176,6 +176,7 @@ namespace WaWi.Belege.Base
     public decimal TempÜberführungsMenge { get { throw new NotImplementedException("Get TempÜberführungsMenge in Artikel_aus_DB ist noch nicht implementiert"); } set { throw new NotImplementedException("Set TempÜberführungsMenge in Artikel_aus_DB ist noch nicht implementiert"); } }
     public int VertragsPeriode { get { throw new NotImplementedException("Get VertragsPeriode in Artikel_aus_DB ist noch nicht implementiert"); } set { throw new NotImplementedException("Set VertragsPeriode in Artikel_aus_DB ist noch nicht implementiert"); } }
     public void Delete() { throw new NotImplementedException("Delete in Artikel_aus_DB ist noch nicht implementiert"); }
+    public void Delete(bool Bestandzurücksetzen, bool DeletingBeleg, bool IgnorePPSconstraints) { throw new NotImplementedException("Delete in Artikel_aus_DB ist noch nicht implementiert"); }
     public void Save() { throw new NotImplementedException("Save in Artikel_aus_DB ist noch nicht implementiert"); }
     public void SetPosition() { throw new NotImplementedException("SetPosition in Artikel_aus_DB ist noch nicht implementiert"); }
     public void SetPosition(bool BelegversionErhöhen) { throw new NotImplementedException("SetPosition in Artikel_aus_DB ist noch nicht implementiert"); }
@@ -248,7 +249,7 @@ namespace WaWi.Belege.Base
     public string KurzText { get { throw new NotImplementedException("Get KurzText in Artikel_aus_DB ist noch nicht implementiert"); } set { throw new NotImplementedException("Set KurzText in Artikel_aus_DB ist noch nicht implementiert"); } }
     public bool Lagerbebucht { get { throw new NotImplementedException("Get Lagerbebucht in Artikel_aus_DB ist noch nicht implementiert"); } }
     public IDatensatz LagerführungsDatensatz { get { throw new NotImplementedException("Get LagerführungsDatensatz in Artikel_aus_DB ist noch nicht implementiert"); } }
-    public void Lagerplanung_buchen(bool Planung, bool Negiert) { throw new NotImplementedException("Lagerplanung_buchen in Artikel_aus_DB ist noch nicht implementiert"); }
+    public void Lagerplanung_buchen(bool Planung, bool Negiert = false) { throw new NotImplementedException("Lagerplanung_buchen in Artikel_aus_DB ist noch nicht implementiert"); }
     public string LangText { get { throw new NotImplementedException("Get LangText in Artikel_aus_DB ist noch nicht implementiert"); } set { throw new NotImplementedException("Set LangText in Artikel_aus_DB ist noch nicht implementiert"); } }
     public Lieferanschrift Lieferanschrift { get { throw new NotImplementedException("Get Lieferanschrift in Artikel_aus_DB ist noch nicht implementiert"); } set { throw new NotImplementedException("Set Lieferanschrift in Artikel_aus_DB ist noch nicht implementiert"); } }
     public WaWi.Artikel.Lieferantenkatalog.Lieferantenkatalog Lieferantenartikel { get { throw new NotImplementedException("Get Lieferantenartikel in Artikel_aus_DB ist noch nicht implementiert"); } set { throw new NotImplementedException("Set Lieferantenartikel in Artikel_aus_DB ist noch nicht implementiert"); } }

@@ -44,6 +44,7 @@ namespace WaWi.Belege.Interfaces
         ChargenNrVerw ChargenNrVerw { get; }
         ChargenNrVerw ChargenNrVerwOhneArtikelLaden { get; set; }
         int[] ConstraintFeAuftragBelegZuordnungIDs();
+        void Delete(bool Bestandzurücksetzen, bool DeletingBeleg, bool IgnorePPSconstraints);
         bool Direktlieferung { get; set; }
         decimal EKP { get; set; }
         /// <summary>Umrechnungsfaktor der Einheit (gesetzt beim Anlegen aus dem Basisartikel).</summary>
@@ -89,7 +90,7 @@ namespace WaWi.Belege.Interfaces
         string KurzText { get; set; }
         bool Lagerbebucht { get; }
         IDatensatz LagerführungsDatensatz { get; }
-        void Lagerplanung_buchen(bool Planung, bool Negiert);
+        void Lagerplanung_buchen(bool Planung, bool Negiert = false);
         string LangText { get; set; }
         Lieferanschrift Lieferanschrift { get; set; }
         WaWi.Artikel.Lieferantenkatalog.Lieferantenkatalog Lieferantenartikel { get; set; }

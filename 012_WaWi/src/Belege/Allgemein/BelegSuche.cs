@@ -586,7 +586,7 @@ namespace WaWi.Belege.Allgemein
 		/// Finds the follow-up and related documents of BestellungID, using four UNION branches
 		/// plus the list of IDs collected first. Filter is inserted as raw SQL after AND.
 		/// </summary>
-		public static string FolgeBelegeQuery(int BestellungID, bool Komplette, string Filter, bool Archivierte)
+		public static string FolgeBelegeQuery(int BestellungID, bool Komplette, string Filter = "", bool Archivierte = false)
 		{
 			// Column order matters: ShowOnlyFirstABRs reads index 0 as BelegTyp and index 32 as
 			// BelegID.

@@ -250,7 +250,7 @@ namespace WaWi.Belege.Base
                 if (beleg == null)
                 {
                     Trace.WriteLine("BasisArtikelPosition.Beleg == null !!!", "><<\u0099°>");
-                    beleg = BelegController.BelegLaden(belegID, ladeBeleg: false);
+                    beleg = BelegController.BelegLaden(belegID, null, PositionenLaden: false);
                     ArtikelPositionsCollection rpc = beleg.ArtikelPositionen;
                     // Reloading the document attaches a fresh document whose position list holds
                     // its own copy of this row; the matching entry is located by ID so the
@@ -417,7 +417,7 @@ namespace WaWi.Belege.Base
                         try
                         {
                             LagerplanungLöschen2();
-                            Stückliste.Delete(user.Datenbankverbindung, stücklisteID: stücklisteID, projektID: 0);
+                            Stückliste.Delete(user.Datenbankverbindung, null, stücklisteID, 0);
                         }
                         catch (ApplicationException ae)
                         {

@@ -1141,7 +1141,7 @@ namespace WaWi.Belege.Base
 				{
 					try
 					{
-						Stückliste.Stückliste.Delete(dbConn, null, stücklisteID, 0);
+						global::WaWi.Stückliste.Stückliste.Delete(dbConn, null, stücklisteID, 0);
 					}
 					catch (ApplicationException)
 					{ }
@@ -1156,7 +1156,7 @@ namespace WaWi.Belege.Base
 				beleg.SetModified();
 				trans.Commit();
 			}
-			catch (DatabaseLibrary.Base.FenvitoConstraintException)
+			catch (ZephirConstraintException)
 			{
 				trans.Rollback();
 				string lovtbezeichnung = IgnorePPSconstraints ? "" : Sprachtools.Translate("Fertigungsauftrag oder ");

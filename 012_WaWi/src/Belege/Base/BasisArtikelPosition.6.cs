@@ -74,8 +74,8 @@ namespace WaWi.Belege.Base
       // confirmed date for orders and purchase orders; without a loaded document neither is set.
       if (this.beleg == null)
       {
-        this.FälligkeitsDatum2 = new ZephirDate?();
-        this.FälligkeitsDatumBestätigt = new ZephirDate?();
+        this.FälligkeitsDatum2 = null;
+        this.FälligkeitsDatumBestätigt = null;
       }
       else
       {
@@ -95,17 +95,17 @@ namespace WaWi.Belege.Base
         if (flag)
         {
           this.FälligkeitsDatum2 = RD.GetZephirDate("dateFaellig2");
-          this.FälligkeitsDatumBestätigt = new ZephirDate?();
+          this.FälligkeitsDatumBestätigt = null;
         }
         else if (this.beleg.BelegTyp == BelegTyp.Bestellung || this.beleg.BelegTyp == BelegTyp.Auftrag)
         {
-          this.FälligkeitsDatum2 = new ZephirDate?();
+          this.FälligkeitsDatum2 = null;
           this.FälligkeitsDatumBestätigt = RD.GetZephirDate("dateFaellig2");
         }
         else
         {
-          this.FälligkeitsDatum2 = new ZephirDate?();
-          this.FälligkeitsDatumBestätigt = new ZephirDate?();
+          this.FälligkeitsDatum2 = null;
+          this.FälligkeitsDatumBestätigt = null;
         }
       }
       this.stSchlID = RD.GetInt32("SteuerschluesselID");
@@ -370,7 +370,7 @@ namespace WaWi.Belege.Base
         catch (Exception ex)
         {
           transaction.Rollback();
-          VerweisManager.SendException(ex);
+          Daten.VerweisManager.SendException(ex);
         }
       }
     }
@@ -461,7 +461,7 @@ namespace WaWi.Belege.Base
           {
             try
             {
-              this.beleg.LeaveEditmode(false, (IPersistence) this.beleg);
+              this.beleg.LeaveEditmode(false, (IBeleg) this.beleg);
             }
             catch
             {

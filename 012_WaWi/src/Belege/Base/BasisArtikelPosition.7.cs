@@ -468,7 +468,7 @@ namespace WaWi.Belege.Base
 		/// and only the last error is rethrown after the valid texts are saved. The single &amp;
 		/// evaluates the update even when BelegVersionErhöhen is false.
 		/// </summary>
-		public void SaveTexte(bool NurSprachVarianten, bool BelegVersionErhöhen)
+		public void SaveTexte(bool NurSprachVarianten, bool BelegVersionErhöhen = false)
 		{
 			Exception E = null;
 			ParameterArray p = new ParameterArray();

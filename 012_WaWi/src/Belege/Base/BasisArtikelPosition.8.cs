@@ -23,6 +23,7 @@ using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.SpecialControls.Einheiten;
 using WindowsControlLibrary.ZephirEinrichtung;
 using WaWi.Belege.Bedarfsliste;
+using FolgeartikelBelegzuordnung = WaWi.Artikel.Artikelstamm.Folgeverarbeitung.FolgeartikelBelegzuordnung;
 
 namespace WaWi.Belege.Base
 {
@@ -292,16 +293,16 @@ namespace WaWi.Belege.Base
                             {
                                 // The indirect type subtracts the current stock, so only the
                                 // planned change up to the due date counts.
-                                akZugriffsMenge = Lagerplanung.VerfügbarerLagerbestandAnDatum(B0B.ArtikelID, B0B.LagerPlatz, ArtikelPosition.FälligkeitsDatum == null ? DateTime.Now : ArtikelPosition.FälligkeitsDatum.Datum, 0, einberechnen, ArtikelPosition.Lagerplanungen)- 
+                                akZugriffsMenge = Lagerplanung.VerfügbarerLagerbestandAnDatum(B0B.ArtikelID, B0B.LagerPlatz, ArtikelPosition.FälligkeitsDatum == null ? DateTime.Now : ArtikelPosition.FälligkeitsDatum.Datum, 0, einberechnen, ArtikelPosition.Lagerplanungen, null)- 
 									Lagerplanung.Bestand(B0B.ArtikelID, B0B.LagerPlatz,false,null,LEOTyp.Bestand);
                             }
                             else if (Typ == LieferbarkeitsTyp.Direkt)
                             {
-								akZugriffsMenge = Lagerplanung.VerfügbarerLagerbestandAnDatum(B0B.ArtikelID, B0B.LagerPlatz, ArtikelPosition.FälligkeitsDatum == null ? DateTime.Now : ArtikelPosition.FälligkeitsDatum.Datum, 0, einberechnen, ArtikelPosition.Lagerplanungen);									
+								akZugriffsMenge = Lagerplanung.VerfügbarerLagerbestandAnDatum(B0B.ArtikelID, B0B.LagerPlatz, ArtikelPosition.FälligkeitsDatum == null ? DateTime.Now : ArtikelPosition.FälligkeitsDatum.Datum, 0, einberechnen, ArtikelPosition.Lagerplanungen, null);									
 							}
                             else
                             {
-								akZugriffsMenge = Lagerplanung.VerfügbarerLagerbestandAnDatum(B0B.ArtikelID, B0B.LagerPlatz, ArtikelPosition.FälligkeitsDatum == null ? DateTime.Now : ArtikelPosition.FälligkeitsDatum.Datum, 0, einberechnen, ArtikelPosition.Lagerplanungen);
+								akZugriffsMenge = Lagerplanung.VerfügbarerLagerbestandAnDatum(B0B.ArtikelID, B0B.LagerPlatz, ArtikelPosition.FälligkeitsDatum == null ? DateTime.Now : ArtikelPosition.FälligkeitsDatum.Datum, 0, einberechnen, ArtikelPosition.Lagerplanungen, null);
 							}
                             if (ArtikelPosition.bVerkaufseinheitAusgewählt == false)
                             {

@@ -367,7 +367,7 @@ namespace WaWi.Belege.Base
                 }
             }
 
-        public void Lagerplanung_buchen(bool Planung, bool Negiert)
+        public void Lagerplanung_buchen(bool Planung, bool Negiert = false)
             {
             Lagerplanung_buchen(Planung, true, Negiert);
             }

@@ -720,7 +720,7 @@ namespace WaWi.Belege.Base
                 {
                     string s = belegTyp == BelegTyp.Auftragsbestätigung && DruckAsAUBestätigung ? Sprachtools.Translate("'Ausgedruckt' und 'Bestätigt'") : Sprachtools.Translate("'Ausgedruckt'");
                     string t = Sprachtools.Translate("Der Status für {0} konnte nicht gesetzt werden, da der Beleg bereits durch einen anderen Nutzer bearbeitet wird bzw. gesperrt wurde.", s);
-                    VerweisManager.SendMessage(t + "\n\n(" + Sprachtools.S_Ereignis + ":\n" + ex.Message + ")", Sprachtools.S_Achtung, MessageType.Warning);
+                    Daten.VerweisManager.SendMessage(t + "\n\n(" + Sprachtools.S_Ereignis + ":\n" + ex.Message + ")", Sprachtools.S_Achtung, MessageType.Warning);
                 }
             }
         }

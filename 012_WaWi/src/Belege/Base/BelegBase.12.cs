@@ -525,7 +525,7 @@ namespace WaWi.Belege.Base
 				belegTyp = BelegTyp.AuftragMinusMinusRückgabe;
 			else if (belegTyp == BelegTyp.RückFaKeNullFolge)
 				belegTyp = BelegTyp.RückFahNullAlt;
-			return WindowsControlLibrary.Belege.Vorgaenger.Belege.VorgängerBelegTypen(belegTyp);
+			return Belege.VorgängerBelegTypen(belegTyp);
 		}
 
 		public decimal WertAnzeigen(decimal Wert)

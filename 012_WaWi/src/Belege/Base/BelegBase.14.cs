@@ -173,7 +173,7 @@ public abstract partial class BelegBase : BelegExt, IBeleg, IDatensatzExt, IDate
     /// else is a Rundungsfehler. With a tolerance of 0.01 and Alt = 100, values from about 99.01 to
     /// 101 count as rounding differences.
     /// </summary>
-    public static KonsistenzFehlerTyp WertÜberprüfen(decimal Neu, decimal Alt, KonsistenzFehlerTyp Typ)
+    public static KonsistenzFehlerTyp WertÜberprüfen(decimal Neu, decimal Alt, KonsistenzFehlerTyp Typ = KonsistenzFehlerTyp.Anderes)
     {
         if (Neu == Alt)
         {

@@ -425,7 +425,7 @@ namespace WaWi.Belege.Base
                 {
                     DefaultVertreter1 = null;
                     DefaultVertreter2 = null;
-                    DefaultVertreterAnteil2 = 0.0;
+                    DefaultVertreterAnteil2 = 0;
                 }
                 // The type check runs after firma, geschäftspartnerID and possibly the
                 // representatives have already changed. A rejected partner therefore leaves the

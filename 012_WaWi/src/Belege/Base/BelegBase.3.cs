@@ -203,7 +203,7 @@ namespace WaWi.Belege.Base
       set
       {
         //Bestätigung kann nicht mehr auf Anfragen gesetzt werden
-        if (belegTyp == (BelegTyp)dbAnfrage ||
+        if (belegTyp == BelegTyp.Anfrage ||
           (BelegTypen.IstRetoureauftrag((BelegTyp)belegTyp)))
           this.fälligkeitsDatumBestätigt = null;
         else
@@ -507,7 +507,7 @@ namespace WaWi.Belege.Base
     {
       // This counts as an order confirmation print only for purchase requests whose print settings
       // carry EndgültigerDruck. The setter only toggles that bit and ignores the document type.
-      get { return belegTyp == ((BelegTyp)dbEinkaufsAnfrage) && (belegDruckeinstellungen & BelegDruckeinstellungen.EndgültigerDruck) != 0; }
+      get { return belegTyp == BelegTyp.Anfrage_Einkauf && (belegDruckeinstellungen & BelegDruckeinstellungen.EndgültigerDruck) != 0; }
       set
       {
         if (value)
@@ -663,7 +663,7 @@ namespace WaWi.Belege.Base
     public bool IstGaebBeleg
     {
       // Without a GAEB version, TypSchlüssel values 1 to 8 still mark a document as GAEB.
-      get { return GaebVersion != GAEBversion.NO_GAEB ? true : (int)TypSchlüssel >= 1 && (int)TypSchlüssel <= 8; }
+      get { return GaebVersion != WaWi.Belege.GAEB.GAEBInfo.GAEBversion.NO_GAEB ? true : (int)TypSchlüssel >= 1 && (int)TypSchlüssel <= 8; }
     }
 
     public bool IstGaebLock
@@ -671,7 +671,7 @@ namespace WaWi.Belege.Base
       get
       {
         // Manually created GAEB documents are not locked, only imported ones.
-        return GaebVersion != GAEBversion.NO_GAEB && GaebVersion != GAEBversion.GAEB_Manuell;
+        return GaebVersion != WaWi.Belege.GAEB.GAEBInfo.GAEBversion.NO_GAEB && GaebVersion != WaWi.Belege.GAEB.GAEBInfo.GAEBversion.GAEB_Manuell;
       }
     }
 

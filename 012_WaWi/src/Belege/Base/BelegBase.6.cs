@@ -126,7 +126,7 @@ namespace WaWi.Belege.Base {
                     bela.QuickSave(QuickSaveEnumBeleg.dateFaellig | QuickSaveEnumBeleg.Bestätigt);
 
                     if (edit) {
-                        _ = bela.LeaveEditmode(false);
+                        bela.LeaveEditmode(false);
                     }
                 }
                 // For contracts only a notice is shown. The header, addresses, DMS files, history

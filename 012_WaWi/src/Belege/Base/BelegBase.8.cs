@@ -20,6 +20,7 @@ using Daten;
 
 namespace WaWi.Belege.Base
 {
+    using Geschäftspartner = WaWi.Geschäftspartner.Geschäftspartner;
     /// <summary>
     /// Basisklasse für Anzeige Eingabe+Editieren+Anzeige von Einkaufbelegen
     /// </summary>

@@ -333,7 +333,7 @@ public abstract partial class BelegBase : BelegExt, IBeleg, IDatensatzExt, IDate
 			}
 			for (int l = 0; l < steuerschlüsselIDs.Length; l++)
 			{
-				stSchl[l] = ((steuerschlüsselIDs[l] == -1) ? null : Steuerschlüssel.LoadSpeicherobjekt(steuerschlüsselIDs[l]));
+				stSchl[l] = ((steuerschlüsselIDs[l] == -1) ? null : global::FiBuModul.Steuerschlüssel.Steuerschlüssel.LoadSpeicherobjekt(steuerschlüsselIDs[l]));
 			}
 			anschrift = new Anschrift(anschriftID, History);
 			// The payment terms object is only recreated when its ID changed, so an unchanged

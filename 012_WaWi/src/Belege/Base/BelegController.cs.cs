@@ -159,7 +159,7 @@ namespace WaWi.Belege.Base
             return Version != Convert.ToInt32(dbConn.getScalar(sql));
         }
 
-        public BelegBase Erzeuge_Beleg(BelegTyp Belegtyp, Token Token, TypSchlüssel Typschlüssel = default(TypSchlüssel))
+        public BelegBase Erzeuge_Beleg(BelegTyp Belegtyp, Token Token = null, TypSchlüssel Typschlüssel = default(TypSchlüssel))
         {
             BelegBase beleg = null;
             if (BelegTypen.IstEinkaufbeleg(Belegtyp))
@@ -253,7 +253,7 @@ namespace WaWi.Belege.Base
 
         public abstract bool Remove_Beleg(BelegBase beleg, bool Notify);
 
-        public bool Remove_Beleg(int BelegID, bool Notify)
+        public bool Remove_Beleg(int BelegID, bool Notify = true)
         {
             // An unknown ID gives false without calling the abstract overload.
             var beleg = this[BelegID];
@@ -312,7 +312,7 @@ namespace WaWi.Belege.Base
 
         public abstract void TransferAlleBelege(BelegController ZielBelegController, bool OhneGesperrteBelege, bool IgnoriereAlteBelege, bool InklHauptbelege, Token ReferenzToken);
 
-        public void TransferBeleg_Q2Z(BelegController ZielBelegController, BelegBase Beleg, bool IgnoriereAlteBelege, bool TransferiereAuchHauptbelege)
+        public void TransferBeleg_Q2Z(BelegController ZielBelegController, BelegBase Beleg, bool IgnoriereAlteBelege = false, bool TransferiereAuchHauptbelege = false)
         {
             ZielBelegController.TransferBeleg_Z2Q(this, Beleg, IgnoriereAlteBelege, TransferiereAuchHauptbelege);
         }
@@ -358,6 +358,7 @@ namespace WaWi.Belege.Base
         private static readonly object locker = new object();
 
         public static BelegBase BelegErzeugen(BelegTyp Belegtyp, Token Token) => CreateBelegControllerWeak().Erzeuge_Beleg(Belegtyp, Token);
+        public static BelegBase BelegKopfLaden(int BelegID) => BelegKopfLaden(BelegID, null);
         public static BelegBase BelegKopfLaden(int BelegID, BelegController Belegcontroller, bool PrüfungGaebModus = false)
         {
             // ID 0 means no document, and the result is null without a database query. When no

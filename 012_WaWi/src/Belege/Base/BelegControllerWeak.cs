@@ -629,7 +629,7 @@ namespace WaWi.Belege.Base
         /// </summary>
         /// <param name="AllowEditModeTransfer">Gibt an, ob Editiermodus-Belege auch von anderen Modulen 
         /// über die Belegliste datenrelevant genutzt werden kann (z.B. von einem Mahnvorgang - nein!).</param>
-        public static BelegController CreateBelegController (bool AllowEditModeTransfer)
+        public static BelegController CreateBelegController (bool AllowEditModeTransfer = false)
             {
             return new BelegControllerWeak (AllowEditModeTransfer, GenName ());
             }

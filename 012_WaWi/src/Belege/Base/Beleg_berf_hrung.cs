@@ -8,7 +8,7 @@ namespace WaWi.Belege.Base
     /// Ablauf einer Belegüberführung (Angebot → Auftrag → Lieferschein → Rechnung); der Zielbeleg übernimmt
     /// in <see cref="BelegBase.InitBelegÜberführung"/> Kopf und Positionen und merkt hier die Rückfragen des Ablaufs.
     /// </summary>
-    public class Belegüberführung
+    public partial class Belegüberführung
     {
         /// <summary>
         /// Vor der Überführung in eine Rechnung wird einmal gefragt, ob eine Proformarechnung entstehen soll;

@@ -1460,7 +1460,7 @@ namespace WaWi.Belege.Base
 				Info.Bestellt += tmplagerinfo.Bestellt;
 				Info.Reserviert += tmplagerinfo.Reserviert;
 				Mengenauffang += Lagerplanung.VerfügbarerLagerbestandAnDatum(Element.ArtikelID, Element.LagerPlatz,
-					Pos.FälligkeitsDatum.Datum, 0, false, Element.LagerplanungsObjekt?.Lagerplanungen);
+					Pos.FälligkeitsDatum.Datum, 0, false, Element.LagerplanungsObjekt?.Lagerplanungen, null);
 			}
 
 			double Lieferzeit;
@@ -1545,7 +1545,7 @@ namespace WaWi.Belege.Base
 				if (ArtObj.Menge <= 0 || !ArtObj.BasisArtikel.Bestandführung)
 					continue;
 
-				decimal Mengenauffang = Lagerplanung.VerfügbarerLagerbestandAnDatum(ArtObj.ArtikelID, ArtObj.LagerPlatz, Datum, 0, false, ArtObj.LagerplanungsObjekt?.Lagerplanungen);
+				decimal Mengenauffang = Lagerplanung.VerfügbarerLagerbestandAnDatum(ArtObj.ArtikelID, ArtObj.LagerPlatz, Datum, 0, false, ArtObj.LagerplanungsObjekt?.Lagerplanungen, null);
 
 				LagerInfo Info = Lagerverwaltung.GetLagerInfo(ArtObj.ArtikelID, ArtObj.LagerPlatz);
 
@@ -1579,7 +1579,7 @@ namespace WaWi.Belege.Base
 			int LagerplatzID = Pos.LagerplatzID;
 			LagerPlatz Lagerplatz = LagerplatzID == 0 ? null : LagerManager.GetLagerPlatz(LagerplatzID);
 			
-			decimal Mengenauffang = Lagerplanung.VerfügbarerLagerbestandAnDatum(Pos.ArtikelID, Lagerplatz, Datum, 0, false, Pos.Lagerplanungen);
+			decimal Mengenauffang = Lagerplanung.VerfügbarerLagerbestandAnDatum(Pos.ArtikelID, Lagerplatz, Datum, 0, false, Pos.Lagerplanungen, null);
 			// Nothing is listed for ArtikelID 0 or below.
 			if (Pos.ArtikelID <= 0)
 			{

@@ -293,7 +293,7 @@ namespace WaWi.Belege.Base {
                     foreach (var key in this.dictBestellungsPosition.Keys) {
                         p.Add(new Parameter(key.ColumnName, this.dictBestellungsPosition[key]));
                     }
-                    if (this.dbConn.UpdateValues(this.hauptBelegTable.TableName, $"{this.hauptBelegTable.BestellungArtikelPositionenID.ColumnName}={this.bestellungsPositionID}", p.ToArray()) > 0) {
+                    if (this.dbConn.UpdateValues(hauptBelegTable.TableName, $"{hauptBelegTable.BestellungArtikelPositionenID.ColumnName}={this.bestellungsPositionID}", p.ToArray()) > 0) {
                         this.BestellungsPosition.Beleg.SetModifiedExt();
                     }
                     this.dictBestellungsPosition.Clear();
@@ -418,7 +418,7 @@ namespace WaWi.Belege.Base {
         /// Collects all text parameters into one update. A failing text does not stop the others
         /// from being saved; only the last exception is rethrown after the update.
         /// </summary>
-        public virtual void SaveTexte(bool NurSprachVarianten, bool BelegVersionErhöhen) {
+        public virtual void SaveTexte(bool NurSprachVarianten, bool BelegVersionErhöhen = false) {
             Exception lastEx = null;
 
             var parameters = new ParameterArray();

@@ -470,7 +470,7 @@ namespace WaWi.Belege.Base
 						{
 							str = str + ", " + vorgängerPositionID.ToString();
 						}
-						lagerPlanungen = Lagerplanung.GetLagerplanungen2(str);
+						lagerPlanungen = Lagerplanung.GetLagerplanungen2(str, false);
 					}
 					else if (null == lagerPlanungen)
 					{

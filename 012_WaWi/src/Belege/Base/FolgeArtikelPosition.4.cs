@@ -1113,7 +1113,7 @@ namespace WaWi.Belege.Base
         {
             // Plain Delete updates the invoice numbers or return texts on delivered positions,
             // does not restore delivery types from the document and does not recurse.
-            Delete(updateRechnungsnummernBzwRetourentextAnGeliefertenArtikelpositionen: true, restoreLieferartenFromBeleg: false, recursive: false);
+            Delete(true, false, false);
         }
     }
 }

@@ -395,7 +395,7 @@ namespace WaWi.Belege.Base
 		/// <param name="KupferpreisNeuberechnen"></param>
 		public static void FolgeartikelPositionenZuStücklistenPositionEinfügen(
 			IArtikelPosition Pos,
-			bool NEU,
+			bool NEU = true,
 			bool KupferpreisNeuberechnen = true)
 		{
 			// Only new stock-list positions are accepted; anything else throws ArgumentException.

@@ -236,8 +236,8 @@ namespace WaWi.Belege.ImportExport
 			eChargenNrVerw = ChargenNrVerw.GetByID((int)DR[cols[ColName_eChargenNrVerw]]);
 			// Only the two text fields go through NullSafe_ToString, so only these two may be
 			// DBNull in the row.
-			aKurzText = StringHelper.NullSafe_ToString(DR[cols[ColName_aKurzText]]);
-			aLangText = StringHelper.NullSafe_ToString(DR[cols[ColName_aLangText]]);
+			aKurzText = DbConnection.NullsafeString(DR[cols[ColName_aKurzText]]);
+			aLangText = DbConnection.NullsafeString(DR[cols[ColName_aLangText]]);
 			// xTeilsumme is parsed from its text form rather than cast. That way a byte column,
 			// another numeric type or an empty value all load, and anything that does not parse as
 			// 0..255 becomes 0.

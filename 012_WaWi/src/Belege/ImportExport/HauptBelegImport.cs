@@ -13,6 +13,7 @@ namespace WaWi.Belege.ImportExport
     using WaWi.Belege.Base;
     using WaWi.Belege.Interfaces;
     using WaWi.Belege.Serials;
+    using WaWi.Belege.Einkauf;
     using WaWi.Belege.Verkauf;
     using WaWi.Belege.WaWiEinrichtung;
     using WaWi.Geschäftspartner;

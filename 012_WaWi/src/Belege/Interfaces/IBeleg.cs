@@ -403,7 +403,7 @@ namespace WaWi.Belege.Interfaces
         /// </summary>
         decimal BW_zu_GUI(decimal Wert, int AnzNKS, Währung Währung = null);
 
-        decimal GUI_zu_BW(decimal Wert, int AnzNKS, Währung Währung = null);
+        decimal GUI_zu_BW(decimal Wert, int AnzNKS = 2, Währung Währung = null);
 
         decimal GUI_zu_MW(decimal Wert, int AnzNKS, Währung Währung = null);
 

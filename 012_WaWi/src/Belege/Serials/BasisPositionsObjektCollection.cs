@@ -21,7 +21,7 @@ namespace WaWi.Belege.Serials
 				{
 					throw new ArgumentOutOfRangeException(WindowsControlLibrary.Globalization.Sprachtools.Translate("index"), WindowsControlLibrary.Globalization.Sprachtools.Translate("diese serial existiert nicht in der collection"));
 				}
-				return (IPositionsEinzelObjekt)((DataRecord)zdt.CurrentDataRow)[zdt.CurrentDataRow.ObjektIndex];
+				return (IPositionsEinzelObjekt)((ZephirDataRow)zdt.CurrentDataRow)[zdt.CurrentDataRow.ObjektIndex];
 			}
 		}
 		public ZephirDataTable SerialsTable => zdt;

@@ -7,6 +7,9 @@ namespace Daten.Benutzer
     {
         Verträge = 0,
         WiederkehrendeBuchung = 1,
+        // Namen derselben Arten, wie Vertrag und WiederkehrendeBuchung (ReWe) sie nennen
+        Vertrag = Verträge,
+        Buchung = WiederkehrendeBuchung,
     }
     
     

@@ -28,6 +28,9 @@ namespace WindowsControlLibrary.Belege
 		/// </summary>
 		public const Int32 Einkaufsrechnung = (Int32)BelegTyp.Eingangsrechnung;
 		public const Int32 Einkaufsgutschrift = (Int32)BelegTyp.GutschriftEK;
+		public const Int32 Storno_Lieferschein = (Int32)BelegTyp.StornoLieferschein;
+		public const Int32 Storno_SchlussausgangsrechnungFürEin = (Int32)BelegTyp.StornoSchlussausgangsrechnungFürEin;
+		public const BelegTyp dbBestandsRetoure = BelegTyp.BestandsRetoure;
 
 		#endregion public
 

@@ -461,6 +461,14 @@ namespace WindowsControlLibrary.Belege
         Werkstattauftrag = -2147483347,
         eVorauszahlung = 302,
         eq_einkaufEingang = 1073742127,
+        /// <summary>
+        /// Arten, die der Code nur als Konstante von BelegTypen nennt (dbBestandsRetoure, Storno_Lieferschein,
+        /// Storno_SchlussausgangsrechnungFürEin); welcher gespeicherte Wert gemeint war, zeigt kein Aufrufer,
+        /// daher eigene, eindeutige Werte ohne Kennbits: kein vorhandener Beleg trägt sie.
+        /// </summary>
+        BestandsRetoure = 303,
+        StornoLieferschein = 304,
+        StornoSchlussausgangsrechnungFürEin = 305,
         #endregion Weitere Arten
     }
     #endregion BelegTyp
@@ -487,7 +495,10 @@ namespace WindowsControlLibrary.Belege
         /// <summary>
         /// Anzeige Belegtkomfg. ohne detaillierte Artikel- und Stücklistenpositionen
         /// </summary>
-        OhnePositionen = 5
+        OhnePositionen = 5,
+
+        /// <summary>Kein Wert (eine Sammelposition ohne Unterposition liefert ihn; gespeichert wird er nicht)</summary>
+        Undefiniert = -1
     }
     #endregion ExportType
 

@@ -25,6 +25,11 @@ namespace WindowsControlLibrary.Benutzerverwaltung
 		Schreiben = Write,
 		Lesen_Erlaubt = Read,
 		Schreiben_Erlaubt = Write,
+		// Ändern eines Datensatzes (Belege speichern) ist das Schreibrecht
+		Update = Write,
+		Modify = Write,
+		Read_Write = Read | Write,
+		Insert_Update_Delete = Create | Write | Delete,
 		Erstellen_Erlaubt = Create,
 		Löschen_Erlaubt = Delete,
 		// Oberes Halbbyte: in der Gruppe entzogene Rechte; wirksam ist (Recht & ~(Entzug >> 4)), siehe User.Read_User_Gruppen

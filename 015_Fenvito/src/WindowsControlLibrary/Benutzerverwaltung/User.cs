@@ -1744,7 +1744,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
             return false;
         }
 
-        public void RollePermissionEx(Rolle Rolle, RolleAccess AC)
+        public void RollePermissionEx(Rolle Rolle, RolleAccess AC = RolleAccess.Read)
         {
             if (dictRollenRechteEff == null)
                 Read_User_Gruppen();

@@ -502,6 +502,7 @@ namespace WindowsControlLibrary.Mandanten
     }
 
     public string Datenbank => dbConn.Database;
+    public string Database => Datenbank;
 
     public string Email
     {

@@ -20,6 +20,9 @@ namespace WindowsControlLibrary.Misc
             return (new WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit(Drx.GetDecimal(Name), WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.LadeEinheitDurchID(Drx.GetInt32(Name + "WE"))));
         }
 
+        /// <summary>Ein DataReaderEx ist beides (DataRecordEx und IDataReaderEx): eindeutig über den Datensatz.</summary>
+        public static WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit GetWertEinheit(DataReaderEx Reader, String Name) => GetWertEinheit((DataRecordEx)Reader, Name);
+
         /// <summary>
         /// Same, by column ordinal; only the unit column is checked for null.
         /// </summary>

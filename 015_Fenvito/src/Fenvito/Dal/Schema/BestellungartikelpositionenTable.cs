@@ -19,6 +19,7 @@ namespace Fenvito.Dal.Schema
         public readonly TableColumn LagerplatzID;
         public readonly TableColumn LieferanschriftID;
         public readonly TableColumn LieferantenArtikelstammID;
+        public readonly TableColumn ProjektID;
         public readonly TableColumn StuecklisteID;
         public readonly TableColumn VertreterID1;
         public readonly TableColumn VertreterID2;
@@ -77,6 +78,7 @@ namespace Fenvito.Dal.Schema
             LagerplatzID = new TableColumn(this, "LagerplatzID");
             LieferanschriftID = new TableColumn(this, "LieferanschriftID");
             LieferantenArtikelstammID = new TableColumn(this, "LieferantenArtikelstammID");
+            ProjektID = new TableColumn(this, "ProjektID");
             StuecklisteID = new TableColumn(this, "StuecklisteID");
             VertreterID1 = new TableColumn(this, "VertreterID1");
             VertreterID2 = new TableColumn(this, "VertreterID2");

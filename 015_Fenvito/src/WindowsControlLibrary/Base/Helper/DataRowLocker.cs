@@ -594,6 +594,10 @@ namespace WindowsControlLibrary.Base.Helper
             {
                 return this._token;
             }
+            set
+            {
+                this._token = value;
+            }
         }
 
         public int DatensatzID
