@@ -22,7 +22,12 @@ namespace FormularModul
     {
         Fragen = 0,
         Immer = 1,
-        Nie = 2
+        Nie = 2,
+
+        // Namen, unter denen EMailFormular dieselbe Einstellung abfragt (jeder Empfänger / nachfragen / keiner)
+        Abfrage = Fragen,
+        Alle = Immer,
+        Keine = Nie
     }
 
 }
