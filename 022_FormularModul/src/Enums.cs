@@ -27,7 +27,14 @@ namespace FormularModul
         // Namen, unter denen EMailFormular dieselbe Einstellung abfragt (jeder Empfänger / nachfragen / keiner)
         Abfrage = Fragen,
         Alle = Immer,
-        Keine = Nie
+        Keine = Nie,
+
+        // Namen, die der Belegdruck nach dem Ausdruck abfragt (PDF speichern und eintragen / nur bestätigen / sofort
+        // eintragen); welchem gespeicherten Wert sie entsprechen, zeigt kein Aufrufer: eigene Werte, die keine Zeile
+        // von postbuecher trägt, so dass der Belegdruck bis dahin nichts ins Postbuch schreibt.
+        Pfad = -1,
+        OptionenWerden = -2,
+        Soforteintragen = -3
     }
 
 }
