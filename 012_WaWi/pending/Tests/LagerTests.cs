@@ -1,0 +1,77 @@
+using System.Data;
+using DatabaseLibrary;
+using WaWi.Artikel.Lagerverwaltung;
+using WaWi.Artikel.Lagerverwaltung.Lagerhistory;
+using WindowsControlLibrary.Benutzerverwaltung;
+using Xunit;
+
+namespace Tests.WaWi
+{
+    // Lagerjobs der Warenwirtschaft (Issue 9) hinter der Anmeldung; eigener Mandant (WaWiMandant) je Testklasse.
+    public class LagerTests : IClassFixture<WaWiMandant>
+    {
+        private readonly WaWiMandant m;
+
+        public LagerTests(WaWiMandant f)
+        {
+            m = f;
+            m.Sql("INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen) VALUES (1, 'Stk');\n" +
+                  "INSERT IGNORE INTO basisartikel (BasisArtikelID, VkEinheitID, eVkEinheitModus) VALUES (1, 1, 1);\n" +
+                  "INSERT IGNORE INTO varianten (VariantenID, BasisArtikelID, aArtikelNummer, aBez) VALUES (1, 1, 'V-1', 'Schraube');\n" +
+                  "INSERT IGNORE INTO lagerort (LagerortID, aBez) VALUES (1, 'Haupt');\n" +
+                  "INSERT IGNORE INTO lagerbereich (LagerBereichID, LagerOrtID, aBez) VALUES (1, 1, 'Halle');\n" +
+                  "INSERT IGNORE INTO lagerplatz (LagerplatzID, LagerbereichID, Nummer, aBez) VALUES (1, 1, '1', 'Regal A'), (2, 1, '2', 'Regal B');");
+        }
+
+        // Job 8: Einlagerung und Auslagerung schreiben die Lagerhistorie; die Bewegungsabfrage zeigt die Auslagerung
+        // negativ und den Saldo aus Vorbestand und Menge.
+        [Fact]
+        public void EinUndAuslagerungSchreibenDieLagerhistorie()
+        {
+            User u = m.Anmelden();
+            try
+            {
+                var bo = new Bewegungsobjekt("Inventur", "INV-7", 7, 0, Bewegungsbereich.Inventur);
+                Lagerbewegung.LagerBewegungBuchen(u.Datenbankverbindung, 10, 0, "Haupt/Halle/Regal A", 1, bo, "V-1", 1, "", "C1", "", "", "", true);
+                Lagerbewegung.LagerBewegungBuchen(u.Datenbankverbindung, 3, 10, "Haupt/Halle/Regal A", 1, bo, "V-1", 1, "", "C1", "", "", "", false);
+
+                string sql = new Lagerbewegung { LagerPlatzID = 1 }.ErstelleBewegungsAbfrage() + " ORDER BY bew.LagerbewegungID";
+                using (IDataReaderEx r = u.Datenbankverbindung.getResultReaderEx(sql))
+                {
+                    Assert.True(r.Read());
+                    Assert.Equal(10m, r.GetDecimal("fpMenge"));
+                    Assert.Equal(10m, r.GetDecimal("fpSaldo"));
+                    Assert.Equal(7, r.GetInt32("InventurID"));
+                    Assert.Equal("C1", r.GetString("aChargenNummer"));
+                    Assert.True(r.Read());
+                    Assert.Equal(-3m, r.GetDecimal("fpMenge"));
+                    Assert.Equal(7m, r.GetDecimal("fpSaldo"));
+                    Assert.False(r.Read());
+                }
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Job 8: Bestand einer Charge aus den Lagereinzelobjekten: ohne Fertigungsauftrags- und Nullmengen-Objekte,
+        // je Lagerplatz oder (Lagerplatz 0) über alle Plätze.
+        [Fact]
+        public void BestandEinerChargeZaehltNurFreieObjekte()
+        {
+            m.Sql("INSERT INTO lagereinzelobjekte (VariantenID, LagerplatzID, fpMenge, aChargennummer, FapID, xNullMengeFlag) VALUES " +
+                  "(1, 1, 5, 'B1', NULL, 0), (1, 2, 2, 'B1', NULL, 0), (1, 1, 4, 'B1', 9, 0), (1, 1, 3, 'B1', NULL, 1), (1, 1, 8, 'B2', NULL, 0);");
+            User u = m.Anmelden();
+            try
+            {
+                Assert.Equal(5m, Lagerverwaltung.Bestand(1, "B1", 1));
+                Assert.Equal(7m, Lagerverwaltung.Bestand(1, "B1", 0));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+    }
+}
