@@ -107,6 +107,7 @@ CREATE TABLE IF NOT EXISTS `lagereinzelobjekte` (
   `dateHerstellung` DATETIME,
   `dateVerfall` DATETIME,
   `dateMHD` DATETIME,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
   PRIMARY KEY (`LagerObjektID`),
   KEY (`VariantenID`, `LagerplatzID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

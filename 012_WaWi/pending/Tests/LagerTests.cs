@@ -1,7 +1,9 @@
+using System.Collections.Generic;
 using System.Data;
 using DatabaseLibrary;
 using WaWi.Artikel.Lagerverwaltung;
 using WaWi.Artikel.Lagerverwaltung.Lagerhistory;
+using WaWi.Artikel.Serials;
 using WindowsControlLibrary.Benutzerverwaltung;
 using Xunit;
 
@@ -67,6 +69,30 @@ namespace Tests.WaWi
             {
                 Assert.Equal(5m, Lagerverwaltung.Bestand(1, "B1", 1));
                 Assert.Equal(7m, Lagerverwaltung.Bestand(1, "B1", 0));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Job 11: die Seriennummernsuche im Lager findet die Lagereinzelobjekte, deren Seriennummer den Suchtext enthält,
+        // ohne leere Objekte.
+        [Fact]
+        public void SeriennummernsucheFindetLagerobjekte()
+        {
+            m.Sql("INSERT INTO lagereinzelobjekte (VariantenID, LagerplatzID, fpMenge, aSeriennummer) VALUES " +
+                  "(1, 1, 1, 'SN-100'), (1, 2, 1, 'SN-200'), (1, 1, 0, 'SN-300'), (1, 1, 1, 'XN-400');");
+            User u = m.Anmelden();
+            try
+            {
+                string sql = new SerialSuchGenerator("SN-", SerialSuchArt.Seriennummer, new List<SerialSuchOrt> { SerialSuchOrt.Lager },
+                    null, null, null, null).GetQuery() + " ORDER BY aSerial";
+                var gefunden = new List<string>();
+                using (IDataReaderEx r = u.Datenbankverbindung.getResultReaderEx(sql))
+                    while (r.Read())
+                        gefunden.Add(r.GetString("aSerial"));
+                Assert.Equal(new[] { "SN-100", "SN-200" }, gefunden.ToArray());
             }
             finally
             {
