@@ -513,7 +513,7 @@ namespace WaWi.Pakete
 
 			int Sprache = 0;
 			//Sprache aus Sendungsempfänger holen.
-			Sprache = WindowsControlLibrary.Globalization.Sprache.SpracheSuchen(GP != null ? GP.Anschrift.LandID : 0, 0);
+			Sprache = WindowsControlLibrary.Globalization.Sprache.SpracheSuchen(GP != null ? GP.Anschrift.LandID : 0, 0, "", null, true, false);
 
 			bool useHardcodedSprache = false;
 
