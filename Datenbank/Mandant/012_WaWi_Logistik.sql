@@ -49,3 +49,18 @@ CREATE TABLE IF NOT EXISTS `logistikeinrichtung` (
   `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
   `aLieferabrufArchivPfad` VARCHAR(255)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Sendungen des Versands (WaWi.Pakete.Sendung); ihre Pakete stehen in pakete (SendungID)
+CREATE TABLE IF NOT EXISTS `sendung` (
+  `SendungID` INT NOT NULL AUTO_INCREMENT,
+  `SendeNummer` INT,
+  `TransportDienstID` INT,
+  `BearbeiterID` INT,
+  `aBemerkung` TEXT,
+  `dateErstelltAm` DATETIME,
+  `dateUebergebenAm` DATETIME,
+  `bVersendet` TINYINT NOT NULL DEFAULT 0,
+  `bImportiert` TINYINT NOT NULL DEFAULT 0,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  PRIMARY KEY (`SendungID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

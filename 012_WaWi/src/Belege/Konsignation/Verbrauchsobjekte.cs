@@ -117,6 +117,16 @@ namespace WaWi.Belege.Konsignation
         }
 
         /// <summary>
+        ///     Verbrauchsobjekt einer Lagerbewegung ins Konsignationslager: noch nicht gemeldet und nicht löschbar (beim
+        ///     Zurücknehmen einer Verbrauchsmeldung wird nur ihr Meldungskennzeichen zurückgesetzt; gelöscht werden nur die
+        ///     Einträge, die die Meldung selbst angelegt hat).
+        /// </summary>
+        public Verbrauchsobjekte(LagerEinzelobjekt Leo, Bewegungsobjekt Bo)
+            : this(Leo, Bo, false, false)
+        {
+        }
+
+        /// <summary>
         ///     Verbrauchsobjekt für MEldung erstellen
         /// </summary>
         public Verbrauchsobjekte(LagerEinzelobjekt Leo, Bewegungsobjekt Bo, bool Verbrauchsmeldungerstellt, bool Lagerobjektvorhanden)
