@@ -170,7 +170,7 @@ CREATE TABLE IF NOT EXISTS `inventur` (
   `InventurID` INT NOT NULL AUTO_INCREMENT,
   `BearbeiterID` INT,
   `StandardLagerplatzID` INT,
-  `aNummer` VARCHAR(255),
+  `aNummer` INT,
   `aBezeichnung` VARCHAR(255),
   `aInfo` TEXT,
   `eArt` INT NOT NULL DEFAULT 0,

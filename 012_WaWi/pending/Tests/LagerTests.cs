@@ -1,7 +1,9 @@
 using System.Collections.Generic;
 using System.Data;
 using DatabaseLibrary;
+using WaWi.Artikel.Inventur;
 using WaWi.Artikel.Lagerverwaltung;
+using WaWi.Artikel.Lagerverwaltung.Konsistenzcheck;
 using WaWi.Artikel.Lagerverwaltung.Lagerhistory;
 using WaWi.Artikel.Serials;
 using WindowsControlLibrary.Benutzerverwaltung;
@@ -93,6 +95,55 @@ namespace Tests.WaWi
                     while (r.Read())
                         gefunden.Add(r.GetString("aSerial"));
                 Assert.Equal(new[] { "SN-100", "SN-200" }, gefunden.ToArray());
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Job 9: die LEO/LV-Prüfung findet einen Bestand, der beim Lagerplatz der Lagervariante steht, dessen
+        // Lagereinzelobjekt aber auf einem anderen Platz liegt, und die Korrektur legt das Objekt auf den Platz um.
+        [Fact]
+        public void KonsistenzpruefungFindetUndKorrigiertFalschenLagerplatz()
+        {
+            m.Sql("INSERT INTO varianten (VariantenID, BasisArtikelID, aArtikelNummer, aBez) VALUES (2, 1, 'V-2', 'Mutter');\n" +
+                  "INSERT INTO lagereinzelobjekte (VariantenID, LagerplatzID, fpMenge) VALUES (2, 1, 5);\n" +
+                  "INSERT INTO lagervariante (VariantenID, LagerplatzID, fpBestand) VALUES (2, 2, 5);");
+            User u = m.Anmelden();
+            try
+            {
+                Assert.Equal(0m, Lagerkonsistenz.LEO_LV_MengenChecker(2));
+                var abweichung = Lagerkonsistenz.LEO_LV_Checker(2, 0.0001m);
+                Assert.Equal(-5m, abweichung[1]);
+                Assert.Equal(5m, abweichung[2]);
+                Assert.Equal(0, Lagerkonsistenz.LEO_LV_Cleaner(2));
+                Assert.Empty(Lagerkonsistenz.LEO_LV_Checker(2, 0.0001m));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Job 10: eine gespeicherte Inventur lädt Art, Nummer und Einstellungen; ihre Lagerbewegungen buchen gegen sie
+        // (immer Bereich Inventur, Inventurnummer, InventurID).
+        [Fact]
+        public void InventurLaedtUndBuchtGegenSich()
+        {
+            m.Sql("INSERT INTO inventur (InventurID, aNummer, aBezeichnung, aInfo, eArt, eStatus, eWertbasis, bChargennummer, dateStart, dateAbschluss) " +
+                  "VALUES (5, 42, 'Jahresinventur', '', 3, 0, 0, 1, NOW(), NOW());");
+            User u = m.Anmelden();
+            try
+            {
+                var inv = new Inventur(u, 5);
+                Assert.Same(Art.Lagerbuchung, inv.Art);
+                Assert.Equal(42, inv.InventurNr);
+                Assert.True(inv.ChargennummerVerwaltung);
+                Bewegungsobjekt bo = inv.GetBewegungsObjekt(Bewegungsbereich.Produktion);
+                Assert.Equal("42", bo.ZielBelegNr);
+                Assert.Equal(5, bo.LBDatensatzID);
+                Assert.Same(Bewegungsbereich.Inventur, bo.Bewegungsbereich);
             }
             finally
             {
