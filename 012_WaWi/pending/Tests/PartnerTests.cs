@@ -11,7 +11,18 @@ namespace Tests.WaWi
     {
         private readonly WaWiMandant m;
 
-        public PartnerTests(WaWiMandant f) => m = f;
+        public PartnerTests(WaWiMandant f)
+        {
+            m = f;
+            // Die Einheitentabelle liest mehr Spalten von ppseinheit, als 012_WaWi.sql (kb) bisher anlegt; die Sendung lädt
+            // ihre Gewichtseinheit darüber.
+            m.Sql("ALTER TABLE ppseinheit ADD COLUMN IF NOT EXISTS KategorieID INT, ADD COLUMN IF NOT EXISTS fpFaktor DECIMAL(24,10)," +
+                  " ADD COLUMN IF NOT EXISTS bSystem TINYINT NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS bDefault TINYINT NOT NULL DEFAULT 0," +
+                  " ADD COLUMN IF NOT EXISTS bGesperrt TINYINT NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS BezeichnungID INT," +
+                  " ADD COLUMN IF NOT EXISTS BezeichnungMehrzahlID INT, ADD COLUMN IF NOT EXISTS EinheitZeichenID INT," +
+                  " ADD COLUMN IF NOT EXISTS aERechnungKolumbienCode VARCHAR(255), ADD COLUMN IF NOT EXISTS aERechnungUNN20N21Code VARCHAR(255);\n" +
+                  "INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez, KategorieID, fpFaktor) VALUES (19, 'kg', 'Kilogramm', 3, 1);");
+        }
 
         // Job 5: eine neue Sendung bekommt den Standard-Transportdienst der Logistikeinrichtung und eine Sendenummer,
         // wird gespeichert und über ihre ID mit Dienst und Bemerkung wieder geladen.
@@ -21,6 +32,7 @@ namespace Tests.WaWi
             User u = m.Anmelden();
             try
             {
+                WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.Neuladen();
                 var dienst = new Transportdienst { Bezeichnung = "Spedition Süd", MatchCode = "SSUED" };
                 dienst.Save();
                 dienst.LeaveEditmode();
@@ -50,6 +62,7 @@ namespace Tests.WaWi
             User u = m.Anmelden();
             try
             {
+                WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.Neuladen();
                 m.Sql("DELETE FROM logistikeinrichtung;");
                 Assert.Throws<ApplicationException>(() => new Sendung());
             }
