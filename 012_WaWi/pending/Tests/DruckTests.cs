@@ -9,6 +9,7 @@ using PdfSharp.Pdf.IO;
 using Tests.Datenbank;
 using Tests.Druck;
 using WaWi.Belege.Base;
+using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.Bzip2;
 using Xunit;
 
@@ -31,7 +32,7 @@ namespace Tests.WaWi
             var rpt = new byte[4096];
             new byte[] { 0xD0, 0xCF, 0x11, 0xE0, 0xA1, 0xB1, 0x1A, 0xE1 }.CopyTo(rpt, 0);
             db.Db.InsertValues("formulare", new Parameter("FormularID", id), new Parameter("aFilename", "Rechnung.rpt"),
-                new Parameter("blobDaten", BzipStream.Compress(rpt, 9)), new Parameter("Version", 0));
+                new Parameter("blobDaten", BzipStream.Compress(rpt, 9)), new Parameter("Timestamp", new DateTime(2026, 12, 13)), new Parameter("Version", 0));
             var ds = new DataSet("Beleg");
             DataTable stamm = ds.Tables.Add("DruckBelegStamm");
             stamm.Columns.Add("aBelegNummer");
@@ -54,6 +55,8 @@ namespace Tests.WaWi
             finally
             {
                 File.Delete(pfad);
+                foreach (var datei in Directory.GetFiles(User.AppDataPath + "\\Cache\\", id.ToString("X8") + "-*.czf"))
+                    File.Delete(datei);
             }
         }
     }
