@@ -32,6 +32,7 @@ using WindowsControlLibrary.Base.Helper;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Interfaces;
 using WindowsControlLibrary.Misc;
+using WindowsControlLibrary.PDFA;
 using IBeleg = WaWi.Belege.Interfaces.IBeleg;
 
 namespace FormularModul
