@@ -46,3 +46,13 @@ CREATE TABLE IF NOT EXISTS `steuerbefehle` (
 ALTER TABLE `mandant` ADD COLUMN IF NOT EXISTS `aSMTP_Server` VARCHAR(255);
 ALTER TABLE `mandant` ADD COLUMN IF NOT EXISTS `SMTP_Port` INT NOT NULL DEFAULT 0;
 ALTER TABLE `mandant` ADD COLUMN IF NOT EXISTS `SMTP_Auth` INT NOT NULL DEFAULT 0;
+
+-- Bevorzugtes Formular je Anwender, Parameter und Sprache (Tools.PrefFormID, Formularansicht2)
+CREATE TABLE IF NOT EXISTS `formular_pref` (
+  `FormPrefID` INT NOT NULL AUTO_INCREMENT,
+  `FormularID` INT,
+  `UserID` INT,
+  `aParamName` VARCHAR(255),
+  `SpracheID` INT,
+  PRIMARY KEY (`FormPrefID`)
+);

@@ -59,5 +59,23 @@ namespace Tests.WaWi
                     File.Delete(datei);
             }
         }
+
+        // Etikettendruck (ArtikelDruck): hat das Formular, das der Druck für die Maske wählt, Barcode-Einstellungen in seiner
+        // Filialdatei, zeichnet der Kernel die Barcodes selbst; ein gesperrtes Formular zählt nicht.
+        [Fact]
+        public void EtikettenformularMitBarcodeEinstellungenZeichnetDieBarcodesSelbst()
+        {
+            Anmeldung.Anmelden(db);
+            var modul = FormularModul.ModulNummer.Benutzerlisten;
+            var maske = FormularModul.Formularmasken.Maske.Benutzerlisten_Etiketten;
+            var untermaske = FormularModul.Formularmasken.SubMaske.Benutzerlisten_Etiketten2;
+            int id = FormularModul.Tools.EncodeID(modul, maske, untermaske, 1);
+            db.Db.InsertValues("formulare", new Parameter("FormularID", id), new Parameter("aFilename", "Etikett.rpt"), new Parameter("bGesperrt", true),
+                new Parameter("aFilialdateiXML", "<NewDataSet><Barcode><Typ>Code128</Typ></Barcode></NewDataSet>"), new Parameter("Version", 1));
+            Assert.False(FormularModul.BarcodeHelper.OnlyBarcodeDataSets(modul, maske, untermaske));
+
+            db.Db.UpdateValues("formulare", "FormularID = " + id, new Parameter("bGesperrt", false));
+            Assert.True(FormularModul.BarcodeHelper.OnlyBarcodeDataSets(modul, maske, untermaske));
+        }
     }
 }
