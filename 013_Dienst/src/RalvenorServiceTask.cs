@@ -340,7 +340,7 @@ namespace Dienst
 								}
 								else if (AddOrUpdateElseDelete)
 								{
-									lfdMeldung = new ZeitwirtschaftMeldung(ressourceTyp, personalID, SchichttagDatum, Meldungstyp);
+									lfdMeldung = new ZeitwirtschaftMeldung(ressourceTyp, personalID, SchichttagDatum, Meldungstyp, null);
 									lfdMeldung.Text = Text;
 									lfdMeldung.Save();
 								}

@@ -51,7 +51,7 @@ public class Material : AbstractDetaildatensatz, IMaterialInterface, DatabaseLib
 			// never yields a Material without a variant ID.
 			if (!reader.Read())
 			{
-				throw new DatabaseLibrary.Base.ZephirRecordNotFoundException(Sprachtools.Translate("Das Betriebsmittel wurde nicht gefunden!"));
+				throw new DatabaseLibrary.ZephirRecordNotFoundException(Sprachtools.Translate("Das Betriebsmittel wurde nicht gefunden!"));
 			}
 			this.variantenID = reader.GetInt32("VariantenID");
 		}

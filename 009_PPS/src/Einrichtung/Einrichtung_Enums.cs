@@ -27,7 +27,12 @@ namespace PPS.Einrichtung
         /// </summary>
         EKPManuell = 0,
         EKPEingestellt = 1,
-        EKPKalkuliert = 2
+        EKPKalkuliert = 2,
+
+        /// <summary>
+        /// Name the costing uses for EKPManuell (price entered by hand).
+        /// </summary>
+        EKPManuellEingestellt = EKPManuell
     }
 
     public enum PPSEinrichtungKalkSchema

@@ -162,7 +162,7 @@ namespace PPS.Einrichtung
 				// following Save can run against a row that does not exist.
 				this.rowVersionInfo = this.CreateRowVersionInfo();
 			}
-			catch (DatabaseLibrary.Base.ZephirRecordNotFoundException)
+			catch (DatabaseLibrary.ZephirRecordNotFoundException)
 			{
 				//Datensatz nicht vorhanden
 				this.rowVersionInfo = new WindowsControlLibrary.Base.Helper.DataRowLocker(this.user, "ppseinrichtung", "EinrichtungID", this.ID, 0);

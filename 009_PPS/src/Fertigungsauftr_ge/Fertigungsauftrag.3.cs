@@ -32,6 +32,8 @@ using WindowsControlLibrary.Interfaces;
 using WindowsControlLibrary.Misc;
 using WindowsControlLibrary.SpecialControls;
 using WindowsControlLibrary.SpecialControls.Dokumentenverwaltung;
+using VerweisManager = Daten.Pps.VerweisManager;
+using History = PPS.Planung.Technologien.Logging.History;
 
 namespace PPS.Fertigungsaufträge
 {

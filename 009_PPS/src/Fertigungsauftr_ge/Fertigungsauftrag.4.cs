@@ -32,6 +32,7 @@ using PPS.Planung.Technologien.PositionenUndCollections;
 using PPS.Planung.Technologien.PositionenUndCollections.MaterialZuordnung;
 using PPS.Ressourcen;
 using PPS.Einrichtung;
+using VerweisManager = Daten.Pps.VerweisManager;
 
 namespace PPS.Fertigungsaufträge
 {

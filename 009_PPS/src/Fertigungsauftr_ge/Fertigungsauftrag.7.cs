@@ -19,6 +19,7 @@ using PPS.Planung.Technologien.Logging;
 using PPS.Planung.Technologien.PositionenUndCollections.MaterialZuordnung;
 using WaWi.Artikel.Lagerverwaltung;
 using Fenvito.Dal.Schema;
+using History = PPS.Planung.Technologien.Logging.History;
 
 namespace PPS.Fertigungsaufträge
 {

@@ -41,6 +41,7 @@ namespace PPS.Fertigungsaufträge
 	using WindowsControlLibrary.SpecialControls.Einheiten;
 
 	using IFertigungsauftragPosition = PPS.Fertigungsaufträge.IFertigungsauftragPosition;
+using VerweisManager = Daten.VerweisManager;
 
 	#endregion
 

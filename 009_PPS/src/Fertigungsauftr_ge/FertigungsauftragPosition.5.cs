@@ -385,7 +385,7 @@ namespace PPS.Fertigungsaufträge
                         leo.Save();
                     }
                 }
-                catch (DatabaseLibrary.Base.ZephirRecordNotFoundException)
+                catch (DatabaseLibrary.ZephirRecordNotFoundException)
                 {
                     // es kann sehr gut sein, daß eine bereits erfasste fremdbezogene Bewegung bereits ein Lagerobjekt angelegt hat.
                     // Das nehmen wir dann eben statt des neuen

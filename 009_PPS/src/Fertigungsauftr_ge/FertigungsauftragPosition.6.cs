@@ -30,7 +30,7 @@ using WindowsControlLibrary.SpecialControls.Einheiten;
 using PPS.Einrichtung;
 using PPS.Fertigungsaufträge.Lagerverwaltung;
 using WaWi;
-using static WindowsControlLibrary.ZephirEinrichtung.ImportExport;
+using WindowsControlLibrary.ZephirEinrichtung.ImportExport;
 
 namespace PPS.Fertigungsaufträge
 {
@@ -368,7 +368,7 @@ namespace PPS.Fertigungsaufträge
         /// dennoch wird der PAram benötigt, da der Auftrag u.U. gesetzt wird</param>
         /// <param name="GelöschtTechMitglied">True, falls die Arbeitsgangposition auch aus der Technologie gelöscht werden soll.
         /// Unbeachtlich, wenn diese Position keine Arbeitsgangposition ist.</param>
-        public void Save(int FEAID, bool GelöschtTechMitglied)
+        public void Save(int FEAID, bool GelöschtTechMitglied = false)
         {
               // The public overload never archives resource positions. Only the recursive call for
               // the children of a work step does that.

@@ -10,7 +10,6 @@ using PPS.Planung.Technologien;
 using PPS.Planung.Technologien.PositionenUndCollections;
 using PPS.Planung.Technologien.PositionenUndCollections.MaterialZuordnung;
 using PPS.Produktionsartikel;
-using SystemTools.Wpf;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -66,7 +66,7 @@ namespace PPS.Fertigungsaufträge
 			{
 				gwIstmengen.Gutmenge += Ausschuss;
 				// Only the scrap entry passes AGID.
-				HistoryeintragAnlegen(Arbeitskraft, Maschine, BdeHistorieArt.Ausschuss, Ausschuss, SollGesamtmenge, IstMenge + gemeldeteMenge + mehrmenge - Ausschuss, AGID);
+				HistoryeintragAnlegen(Arbeitskraft, Maschine, BdeHistorieArt.Ausschuss, Ausschuss, SollGesamtmenge, IstMenge + gemeldeteMenge + mehrmenge - Ausschuss, AGID, 1, true);
 			}
 			if (Nacharbeit.Wert != 0)
 			{

@@ -388,7 +388,7 @@ namespace PPS.Fertigungsaufträge
         /// without a worker goes to TMP. Setup booked with no worker adds to no total but still
         /// writes a TS history entry.
         /// </summary>
-        private void ZeitErfassen(WertEinheit Dauer, Arbeitskraft Arbeitskraft, Maschine Maschine, bool Rüst, int PoolGröße, bool BDEEingabe)
+        private void ZeitErfassen(WertEinheit Dauer, Arbeitskraft Arbeitskraft, Maschine Maschine, bool Rüst, int PoolGröße, bool BDEEingabe = true)
         {
             if (Rüst && Arbeitskraft != null)
             {

@@ -25,6 +25,7 @@ using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.SpecialControls.Einheiten;
 using Kalkulation = PPS.Planung.Technologien.Kalkulation;
+using VerweisManager = Daten.VerweisManager;
 
 namespace PPS.Fertigungsaufträge
 {

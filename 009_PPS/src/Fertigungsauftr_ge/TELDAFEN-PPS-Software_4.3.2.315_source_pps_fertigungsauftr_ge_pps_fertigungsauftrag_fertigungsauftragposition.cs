@@ -347,7 +347,7 @@ namespace PPS.Fertigungsaufträge
         /// Without a scrap reason parameter the reason is always written as 0, and for quantity
         /// entries the current rework, scrap and surplus are copied as they are.
         /// </summary>
-        private BdeHistorie HistoryeintragAnlegen(Arbeitskraft Arbeitskraft, Maschine Maschine, BdeHistorieArt Status, WertEinheit Menge, WertEinheit WESollmenge, WertEinheit WEIstmenge, int PoolGröße, bool BDEEingabe)
+        private BdeHistorie HistoryeintragAnlegen(Arbeitskraft Arbeitskraft, Maschine Maschine, BdeHistorieArt Status, WertEinheit Menge, WertEinheit WESollmenge, WertEinheit WEIstmenge, int PoolGröße = 1, bool BDEEingabe = true)
         {
             int AKID = Arbeitskraft == null ? 0 : Arbeitskraft.ID;
             int MAID = Maschine == null ? 0 : Maschine.ID;

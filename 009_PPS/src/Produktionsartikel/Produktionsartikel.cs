@@ -35,7 +35,7 @@ public class Produktionsartikel
             }
             return artikel;
         }
-        catch (DatabaseLibrary.Base.ZephirDuplicateEntryException)
+        catch (DatabaseLibrary.ZephirDuplicateEntryException)
         {
             throw new System.ApplicationException(WindowsControlLibrary.Globalization.Sprachtools.Translate("Zu dieser Nummer existiert bereits ein Datensatz eines Produktionsartikels!\nBitte wählen Sie eine andere Nummer aus!"));
         }

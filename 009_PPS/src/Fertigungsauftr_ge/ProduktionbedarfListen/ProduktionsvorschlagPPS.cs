@@ -501,7 +501,7 @@ namespace PPS.Fertigungsaufträge.ProduktionbedarfListen
                     dbConn.DeleteRow("BedarfsListe", "BedarfsListeID=" + ID.ToString());
                     inDbAngelegt = false;
                 }
-                catch (DatabaseLibrary.Base.ZephirConstraintException)
+                catch (DatabaseLibrary.ZephirConstraintException)
                 {
                     // A constraint violation means other records still refer to this row. The row
                     // then stays, and inDbAngelegt stays true.

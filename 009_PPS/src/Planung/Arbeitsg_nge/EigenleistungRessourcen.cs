@@ -193,7 +193,7 @@ public class EigenleistungRessourcen
                 // inserts again.
                 isnew= false;
             }
-            catch (DatabaseLibrary.Base.ZephirDuplicateEntryException)
+            catch (DatabaseLibrary.ZephirDuplicateEntryException)
             {
                 dbConn.Rollback_OBSOLETE();
                 throw new ApplicationException(Sprachtools.Translate("Die Ressource konnte nicht hinzugefügt werden sie existiert bereits!"));

@@ -40,6 +40,7 @@ using PPS.Organisationseinheiten;
 using PPS.Einrichtung;
 using PPS.Konstanten;
 using PPS.Ressourcen;
+using History = PPS.Planung.Technologien.Logging.History;
 
 namespace PPS.Planung.Technologien
 {
@@ -2795,6 +2796,11 @@ namespace PPS.Planung.Technologien
 		{
 			return new DataRowLocker(User.Current, "technologie", "TECHNOLOGIEID", this.ID);
 		}
+
+		/// <summary>
+		/// ITechnologie: Editiermodus der Technologie (und ggf. ihres Basisartikels) anfordern, wie QueryEditmode.
+		/// </summary>
+		public bool AktiviereEditiermodus() => QueryEditmode();
 
 		/// <summary>
 		/// Bringt den Datensatz in den Editiermodus, sofern dieses noch nicht getan wurde,

@@ -493,10 +493,10 @@ namespace PPS.Ressourcen.Maschinen
 			var nummerSql = ( maschinenNummer ?? string.Empty ).Replace( "'", "''" );
 			using( var r = dbConn.getResultReaderEx( "SELECT MaschinenID from Maschine a left join Ressourcenheader h on h.RessourcenHeaderID = a.ressourcenheaderId where aNummer='" + nummerSql + "'" ) )
 			{
-				// Throws FenvitoRecordNotFoundException if no machine has this number. If several
+				// Throws ZephirRecordNotFoundException if no machine has this number. If several
 				// match, the first row read wins.
 				if( !r.Read() )
-					throw new FenvitoRecordNotFoundException( Sprachtools.Translate( "Die Maschine wurde nicht gefunden." ) );
+					throw new ZephirRecordNotFoundException( Sprachtools.Translate( "Die Maschine wurde nicht gefunden." ) );
 
 				ID = r.GetInt32( "MaschinenID" );
 			}
@@ -565,7 +565,7 @@ namespace PPS.Ressourcen.Maschinen
 			using( var r = dbConn.getResultReaderEx( sql.ToString() ) )
 			{
 				if( !r.Read() )
-					throw new FenvitoRecordNotFoundException( Sprachtools.Translate( "Die Maschine wurde nicht gefunden." ) );
+					throw new ZephirRecordNotFoundException( Sprachtools.Translate( "Die Maschine wurde nicht gefunden." ) );
 
 				zjBezeichnung.JSON = r.GetString( "aBezeichnung" );
 				zjMatchCode.JSON = r.GetString( "aMatchCode" );
@@ -827,7 +827,7 @@ namespace PPS.Ressourcen.Maschinen
 				IsNew = false;
 				Modified = false;
 			}
-			catch( FenvitoDuplicateEntryException )
+			catch( ZephirDuplicateEntryException )
 			{
 				dbConn.Rollback_OBSOLETE();
 				throw new ApplicationException( Sprachtools.Translate( "Die Maschinennummer ist bereits vergeben.\nBitte wählen Sie eine andere aus." ) );
@@ -878,15 +878,15 @@ namespace PPS.Ressourcen.Maschinen
 			{
 				// Usage checks run before any row is deleted. If a machine pool, a work step or
 				// order, or the BDE history still refers to the machine, deletion is refused with
-				// a FenvitoConstraintException.
+				// a ZephirConstraintException.
 				if( Convert.ToInt32(dbConn.gettext("SELECT COUNT(*) FROM poolZuo WHERE ressourcenHeaderID = " + RessourcenHeaderID ) ) > 0 )
-					throw new FenvitoConstraintException( Sprachtools.Translate("Die Maschine wird noch in einem Maschinenpool verwendet.") );
+					throw new ZephirConstraintException( Sprachtools.Translate("Die Maschine wird noch in einem Maschinenpool verwendet.") );
 
 				if( Convert.ToInt32( dbConn.gettext( "SELECT COUNT(*) FROM eigenleistungresszuo WHERE RessourcenHeaderID = " + RessourcenHeaderID ) ) > 0 )
-					throw new FenvitoConstraintException( Sprachtools.Translate( "Die Maschine wird noch in einem Arbeitsgang oder Fertigungsauftrag verwendet." ) );
+					throw new ZephirConstraintException( Sprachtools.Translate( "Die Maschine wird noch in einem Arbeitsgang oder Fertigungsauftrag verwendet." ) );
 				
 				if( Convert.ToInt32( dbConn.gettext( "SELECT COUNT(*) FROM arbeitsgangstatus WHERE MaschinenID = " + ID ) ) > 0 )
-					throw new FenvitoConstraintException( Sprachtools.Translate( "Die Maschine wird noch in der BDE-Historie verwendet." ) );
+					throw new ZephirConstraintException( Sprachtools.Translate( "Die Maschine wird noch in der BDE-Historie verwendet." ) );
 
 				// reihenfolge wichtig
 				using( var dbTrans = Transaction.Wrap( dbConn ) )
@@ -905,7 +905,7 @@ namespace PPS.Ressourcen.Maschinen
 						IsNew = false;
 						Modified = false;
 					}
-					catch( FenvitoConstraintException ex )
+					catch( ZephirConstraintException ex )
 					{
 						dbTrans.Rollback();
 						throw new ApplicationException( Sprachtools.Translate( "Die Maschine kann nicht gelöscht werden, da sie noch verwendet wird (z. B. in Arbeitsgängen, BDE-Historie etc.).", ex ) );

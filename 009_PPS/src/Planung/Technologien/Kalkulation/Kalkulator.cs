@@ -53,7 +53,7 @@ namespace PPS.Planung.Technologien.Kalkulation
 
         public bool KalkulierenOptional(IKalkMengenStaffel KMS, IKalkulation Kalkulation, bool InitEKPs, IKalkulationMatrix KM, StringBuilder Error_messages, bool NurKosten)
         {
-            return KalkulierenOptional((KalkMengenStaffel)KMS, (Datenklassen.Kalkulation)Kalkulation, InitEKPs, (PPSUtils.KalkulationMatrix)KM, Error_messages, NurKosten);
+            return KalkulierenOptional((KalkMengenStaffel)KMS, (Kalkulation)Kalkulation, InitEKPs, (PPSUtils.KalkulationMatrix)KM, Error_messages, NurKosten);
         }
 
         #endregion
@@ -444,7 +444,7 @@ namespace PPS.Planung.Technologien.Kalkulation
 		/// Each category is raised by its percent factor. Example: material 200 at factor 15 gives
 		/// 230.
 		/// </summary>
-		private static decimal FaktorenAufschlagen(KalkMengenStaffel KMS, Datenklassen.Kalkulation Kalkulation)
+		private static decimal FaktorenAufschlagen(KalkMengenStaffel KMS, Kalkulation Kalkulation)
 		{
 
             decimal Null = 0.0m;
@@ -874,7 +874,7 @@ namespace PPS.Planung.Technologien.Kalkulation
 		   return LieferantenListe;
 		}
 
-		private static decimal FremdleistungKostenGesamt(Datenklassen.Kalkulation Kalkulation)
+		private static decimal FremdleistungKostenGesamt(Kalkulation Kalkulation)
         {
             decimal Gesamt = 0.0m;
 			if (Kalkulation.FremdleistungsKosten)
@@ -908,7 +908,7 @@ namespace PPS.Planung.Technologien.Kalkulation
             return Kosten;
         }
 
-		private static uint GesamtDurchlaufzeit(Datenklassen.Kalkulation Kalkulation)
+		private static uint GesamtDurchlaufzeit(Kalkulation Kalkulation)
 		{
 			TechnologiePositionGraph Graph = new TechnologiePositionGraph();
 
@@ -1008,7 +1008,7 @@ namespace PPS.Planung.Technologien.Kalkulation
 		/// The operation counts from the matrix are written into the basics before prices are
 		/// determined, because material quantities depend on them.
 		/// </summary>
-		private static void InitEKPs(KalkMengenStaffel KMS, Datenklassen.Kalkulation Kalkulation, PPSUtils.KalkulationMatrix KM, PPSEinrichtungKalkSchema KalkulationsSchema, StringBuilder Error_messages)
+		private static void InitEKPs(KalkMengenStaffel KMS, Kalkulation Kalkulation, PPSUtils.KalkulationMatrix KM, PPSEinrichtungKalkSchema KalkulationsSchema, StringBuilder Error_messages)
         {
             KMS.MengeAb.ConvertTo(Kalkulation.Losgröße.AktEinheit);
             foreach (KalkAGGrundlagen KalkAGGrundl in Kalkulation.KalkulationsGrundlagen)
@@ -1268,7 +1268,7 @@ namespace PPS.Planung.Technologien.Kalkulation
 				bool FremdleistungGefunden = false;
 
 				RabattCollection Rabatte =
-					KalkAGGrundl.KalkFremdleistung.RabattID == 0 ? RabattCollection.EinkaufArtikelStaffelpreiseNachTechpos(KalkAGGrundl.KalkFremdleistung.TechPosID, KalkAGGrundl.MengeAGSoll, MengenBezug.Technologiemenge, false,KalkAGGrundl.KalkFremdleistung.LieferantenID)
+					KalkAGGrundl.KalkFremdleistung.RabattID == 0 ? RabattCollection.EinkaufArtikelStaffelpreiseNachTechpos(KalkAGGrundl.KalkFremdleistung.TechPosID, KalkAGGrundl.MengeAGSoll, MengenBezug.PPS, false,KalkAGGrundl.KalkFremdleistung.LieferantenID)
 							: RabattCollection.EinkaufArtikelAnhandVonRabattID(KalkAGGrundl.KalkFremdleistung.RabattID,KalkAGGrundl.KalkFremdleistung.TechPosID);
 
 				List<Rabatt> GültigeRabatte = new List<Rabatt>();
@@ -1480,7 +1480,7 @@ namespace PPS.Planung.Technologien.Kalkulation
 			#endregion
         }
         
-		private static decimal KalkAG(KalkAGGrundlagen KalkAGGrundl, KalkMengenStaffel KMS, WertEinheit Losgroesse, WertEinheit OberMenge, Datenklassen.Kalkulation Kalkulation, PPSUtils.KalkulationMatrix KM)
+		private static decimal KalkAG(KalkAGGrundlagen KalkAGGrundl, KalkMengenStaffel KMS, WertEinheit Losgroesse, WertEinheit OberMenge, Kalkulation Kalkulation, PPSUtils.KalkulationMatrix KM)
         {
             decimal KostenUAG = 0m;
 
@@ -1590,7 +1590,7 @@ namespace PPS.Planung.Technologien.Kalkulation
             return KostenUAG;
         }
 
-        private static decimal Kalkulieren(KalkMengenStaffel KMS, Datenklassen.Kalkulation Kalkulation, PPSUtils.KalkulationMatrix KM)
+        private static decimal Kalkulieren(KalkMengenStaffel KMS, Kalkulation Kalkulation, PPSUtils.KalkulationMatrix KM)
         {
             decimal Kosten = 0m;
 
@@ -1612,7 +1612,7 @@ namespace PPS.Planung.Technologien.Kalkulation
             return Kosten;
         }
         
-		public static bool KalkulierenOptional(KalkMengenStaffel KMS, Datenklassen.Kalkulation Kalkulation, bool InitEKPs, PPSUtils.KalkulationMatrix KM, StringBuilder Error_messages, bool NurKosten)
+		public static bool KalkulierenOptional(KalkMengenStaffel KMS, Kalkulation Kalkulation, bool InitEKPs, PPSUtils.KalkulationMatrix KM, StringBuilder Error_messages, bool NurKosten)
         {
             // The supplier cache is cleared once per call here; KalkulierenOptionalMitCache skips
             // this so a caller can run several tiers against the same cache.
@@ -1628,7 +1628,7 @@ namespace PPS.Planung.Technologien.Kalkulation
 		/// when the matrix cannot be computed. Error_messages may be null here; it is replaced by a
 		/// new builder only for the price step.
 		/// </summary>
-		public static bool KalkulierenOptionalMitCache(KalkMengenStaffel KMS, Datenklassen.Kalkulation Kalkulation, bool InitEKPs, PPSUtils.KalkulationMatrix KM, StringBuilder Error_messages, bool NurKosten)
+		public static bool KalkulierenOptionalMitCache(KalkMengenStaffel KMS, Kalkulation Kalkulation, bool InitEKPs, PPSUtils.KalkulationMatrix KM, StringBuilder Error_messages, bool NurKosten)
         {
             // The client currency is kept in a static field that FindLieferantenKandidaten
             // compares against, so it must be set before any price is determined. Because the
@@ -1721,7 +1721,7 @@ namespace PPS.Planung.Technologien.Kalkulation
             return true;
         }
 
-		private static decimal KostenBaugruppe(KalkBgGrundlagen KalkBGGrundl, decimal MengeAGSoll, KalkMengenStaffel KMS, WertEinheit Losgroesse, WertEinheit OberMenge, Datenklassen.Kalkulation Kalkulation, PPSUtils.KalkulationMatrix KM)
+		private static decimal KostenBaugruppe(KalkBgGrundlagen KalkBGGrundl, decimal MengeAGSoll, KalkMengenStaffel KMS, WertEinheit Losgroesse, WertEinheit OberMenge, Kalkulation Kalkulation, PPSUtils.KalkulationMatrix KM)
         {
             decimal Kosten = 0m;
 
@@ -1804,7 +1804,7 @@ namespace PPS.Planung.Technologien.Kalkulation
         }
 
         
-		private static decimal KostenFremdleistung(KalkFLGrundlagen KalkFLGrundl, decimal MengeAGSoll, Datenklassen.Kalkulation Kalkulation)
+		private static decimal KostenFremdleistung(KalkFLGrundlagen KalkFLGrundl, decimal MengeAGSoll, Kalkulation Kalkulation)
         {
 			try
 			{
@@ -1834,7 +1834,7 @@ namespace PPS.Planung.Technologien.Kalkulation
 			}
         }
 
-        private static decimal KostenMaterial(KalkMatGrundlagen KalkMatGrundl, decimal MengeAGSoll, WertEinheit Losgroesse, WertEinheit OberMenge, Datenklassen.Kalkulation Kalkulation)
+        private static decimal KostenMaterial(KalkMatGrundlagen KalkMatGrundl, decimal MengeAGSoll, WertEinheit Losgroesse, WertEinheit OberMenge, Kalkulation Kalkulation)
         {
 			try
 			{
@@ -1921,7 +1921,7 @@ namespace PPS.Planung.Technologien.Kalkulation
             #endregion
         }
 
-        private static decimal KostenRessourceBearbeiten(KalkAGGrundlagen KalkAGGrundl, KalkResGrundlagen KalkResGrundl, decimal MengeAGSoll, Datenklassen.Kalkulation Kalkulation)
+        private static decimal KostenRessourceBearbeiten(KalkAGGrundlagen KalkAGGrundl, KalkResGrundlagen KalkResGrundl, decimal MengeAGSoll, Kalkulation Kalkulation)
         {
 			try
 			{
@@ -1970,7 +1970,7 @@ namespace PPS.Planung.Technologien.Kalkulation
 			}
         }
 
-        private static decimal KostenRessourceRüsten(KalkAGGrundlagen KalkAGGrundl, KalkResGrundlagen KalkResGrundl, Datenklassen.Kalkulation Kalkulation)
+        private static decimal KostenRessourceRüsten(KalkAGGrundlagen KalkAGGrundl, KalkResGrundlagen KalkResGrundl, Kalkulation Kalkulation)
         {
 			try
 			{
@@ -2015,7 +2015,7 @@ namespace PPS.Planung.Technologien.Kalkulation
             
         }
 
-        private static decimal LohnKostenGesamt(Datenklassen.Kalkulation Kalkulation)
+        private static decimal LohnKostenGesamt(Kalkulation Kalkulation)
         {
             decimal Gesamt = 0.0m;
 			if (Kalkulation.LohnKosten)
@@ -2060,7 +2060,7 @@ namespace PPS.Planung.Technologien.Kalkulation
             return Kosten;
         }
         
-		private static decimal MaschinenKostenGesamt(Datenklassen.Kalkulation Kalkulation)
+		private static decimal MaschinenKostenGesamt(Kalkulation Kalkulation)
         {
 			decimal Gesamt = 0.0m;
 			if (Kalkulation.MaschinenKosten)
@@ -2100,7 +2100,7 @@ namespace PPS.Planung.Technologien.Kalkulation
             return TempKosten;
         }
 
-		private static decimal MaterialGesamtKosten(Datenklassen.Kalkulation Kalkulation)
+		private static decimal MaterialGesamtKosten(Kalkulation Kalkulation)
         {
             decimal Kosten = 0.0m;
 			if (Kalkulation.MaterialKosten)

@@ -95,7 +95,7 @@ namespace PPS.Planung.Technologien.PositionenUndCollections{
 		}
 
 		// Daten
-		public WindowsControlLibrary.Information.Misc.FremdleistungTechPos FLTechPos
+		public FremdleistungTechPos FLTechPos
 		{
 			// This returns null whenever outsourcing is not allowed for the position, even if an
 			// assignment is stored for it. The assignment ID is loaded once from the database and

@@ -10,6 +10,7 @@ using PPS.Planung.Arbeitsgänge;
 using PPS.Planung.Technologien.Logging;
 using PPS.Planung.Technologien.PositionenUndCollections.MaterialZuordnung;
 using WindowsControlLibrary.Globalization;
+using History = PPS.Planung.Technologien.Logging.History;
 
 namespace PPS.Planung.Technologien.PositionenUndCollections
 {

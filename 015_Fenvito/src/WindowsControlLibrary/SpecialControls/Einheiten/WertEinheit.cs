@@ -683,6 +683,11 @@ namespace WindowsControlLibrary.SpecialControls.Einheiten
 
 
         /// <summary>
+        /// Quotient zweier Werteinheiten derselben Kategorie als Kommazahl (ohne Runden).
+        /// </summary>
+        public static decimal Dividieren(WertEinheit W1, WertEinheit W2) => Dividieren(W1, W2, false, false);
+
+        /// <summary>
         /// Diese Funktion dividiert die eine Werteinheit durch die andere.
         /// Wird als Operator '/' verwendet, so entsteht immer ein Wert mit Kommazahl.
         /// Dieser Funktion gibt eine Ganzzahl zurück, die entsprechend aufgerundet oder abgerundet werden kann.

@@ -11,6 +11,7 @@ using WindowsControlLibrary.ZephirEinrichtung;
 using WaWi.Artikel.Artikelstamm;
 using Fenvito.Dal;
 using DatabaseLibrary.Base;
+using Schema = Fenvito.Dal.Schema;
 
 namespace PPS.Planung.Technologien.Kalkulation.Datenklassen
 {
@@ -82,7 +83,7 @@ namespace PPS.Planung.Technologien.Kalkulation.Datenklassen
         /// Returns the article variant of the outsourced service linked to the work step, or null
         /// when there is none.
         /// </summary>
-        public Artikelstamm.Variante FLartikelLaden()
+        public Variante FLartikelLaden()
         {
             string sql = "";
             sql += "SELECT a.fremdleistungArtikelID FROM arbeitsgang a JOIN techposition t ON a.arbeitsgangid=t.komponentid WHERE t.positionid=" + techPosID.ToString();

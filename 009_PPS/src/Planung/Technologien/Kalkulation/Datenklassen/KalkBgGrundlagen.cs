@@ -17,6 +17,7 @@ using WindowsControlLibrary.Mandanten;
 using WindowsControlLibrary.Misc;
 using WindowsControlLibrary.SpecialControls.Einheiten;
 using DatabaseLibrary.Dal;
+using WindowsControlLibrary.ZephirEinrichtung;
 
 namespace PPS.Planung.Technologien.Kalkulation.Datenklassen
 {

@@ -14,6 +14,7 @@ using DatabaseLibrary;
 using DatabaseLibrary.Base;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Globalization;
+using Schema = Fenvito.Dal.Schema;
 
 namespace PPS.Planung.Technologien.Kalkulation.Datenklassen
 {

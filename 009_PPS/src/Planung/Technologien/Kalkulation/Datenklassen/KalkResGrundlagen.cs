@@ -11,6 +11,7 @@ using WindowsControlLibrary.Mandanten;
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
 using WindowsControlLibrary.Globalization;
+using Schema = Fenvito.Dal.Schema;
 namespace PPS.Planung.Technologien.Kalkulation.Datenklassen
 {
     public class KalkResGrundlagen : Datensatz

@@ -422,7 +422,7 @@ namespace PPS.Planung.Terminierung.FlsTerminierung.Datenklassen
                 // Any failure rolls back the whole transaction, including already saved bookings,
                 // and is rethrown; duplicate key errors are also reported to the user.
                 Transaktion.Rollback();
-                if (e is DatabaseLibrary.Base.ZephirDuplicateEntryException)
+                if (e is DatabaseLibrary.ZephirDuplicateEntryException)
                     Daten.VerweisManager.SendException(e, "Duplicate FlsAuftrag", null, null, null, null, false, Daten.MessageOutput.Report | Daten.MessageOutput.MessageBox);
                 throw;
             }

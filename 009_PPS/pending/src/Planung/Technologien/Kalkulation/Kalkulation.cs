@@ -1,0 +1,388 @@
+using System;
+using System.Collections;
+using DatabaseLibrary;
+using DatabaseLibrary.Base;
+using Fenvito.Dal.Schema;
+using PPS.Einrichtung;
+using PPS.Planung.Technologien.Kalkulation.Datenklassen;
+using PPS.Planung.Technologien.PositionenUndCollections;
+using WindowsControlLibrary.Base.Helper;
+using WindowsControlLibrary.Benutzerverwaltung;
+using WindowsControlLibrary.Globalization;
+using WindowsControlLibrary.Interfaces;
+using WindowsControlLibrary.Misc;
+using WindowsControlLibrary.SpecialControls;
+using WindowsControlLibrary.SpecialControls.Einheiten;
+
+namespace PPS.Planung.Technologien.Kalkulation
+{
+	/// <summary>
+	/// Kalkulation einer Technologie (Tabelle kalkulation): Zuschlagsfaktoren, Losgröße, welche Kostenarten gerechnet
+	/// werden, die Mengenstaffeln (<see cref="KalkulationCollection"/>) und die Kalkulationsgrundlagen je Arbeitsgang
+	/// (<see cref="KalkAGGrundlagen"/>), aus denen der <see cref="Kalkulator"/> die Kosten rechnet.
+	/// Je Technologie ist höchstens eine Kalkulation aktuell (bAktuell).
+	/// </summary>
+	public class Kalkulation : LockableDatensatz, IKalkulation
+	{
+		// Bits von KostenOptionen: dieselben wie in den PPS-Einstellungen, aus denen eine neue Kalkulation sie übernimmt.
+		private const int MATERIALKOSTEN = 1;
+		private const int LOHNKOSTEN = 2;
+		private const int FREMDLEISTUNGSKOSTEN = 4;
+		private const int MASCHINENKOSTEN = 8;
+		private const int AUSSCHUSSNACHPRODMENGE = 512;
+
+		private static readonly KalkulationTable tabelle = new KalkulationTable(null);
+
+		private int technologieID;
+		private Technologie technologie;
+		private int bearbeiterID;
+		private int kostenOptionen;
+		private int langTextID;
+		private MehrsprachenText langText;
+		private KalkulationCollection kalkulationCollection;
+		private ArrayList kalkulationsGrundlagen;
+		private PPSEinrichtungKalkSchema kalkulationsSchema = PPSEinrichtungKalkSchema.Unbekannt;
+
+		public override TableDefinition TableDefinition { get; } = new TableDefinition(tabelle, Sprachtools.Translate("Kalkulation"));
+
+		/// <summary>
+		/// Lädt die Kalkulation mit der ID.
+		/// </summary>
+		public Kalkulation(int ID) : base(ID)
+		{
+		}
+
+		/// <summary>
+		/// Lädt die aktuelle Kalkulation der Technologie. Hat sie keine, gibt es eine ApplicationException.
+		/// </summary>
+		public Kalkulation(Technologie Technologie) : base(AktuelleKalkulationID(Technologie))
+		{
+			technologie = Technologie;
+		}
+
+		/// <summary>
+		/// Neue Kalkulation der Technologie mit den Vorgaben der PPS-Einstellungen; mit Speichern gleich als aktuelle gespeichert.
+		/// </summary>
+		public Kalkulation(Technologie Technologie, bool Speichern) : this(Technologie, User.Current)
+		{
+			if (!Speichern)
+				return;
+			Status = true;
+			Save();
+			SetAktuelleKalkulation(ID, technologieID);
+		}
+
+		/// <summary>
+		/// Neue, noch nicht gespeicherte Kalkulation der Technologie für den Bearbeiter.
+		/// </summary>
+		public Kalkulation(Technologie Technologie, User Bearbeiter) : base()
+		{
+			var einrichtung = PPSEinrichtung.GetEinrichtung();
+			technologie = Technologie;
+			technologieID = Technologie.IsNew ? 0 : Technologie.ID;
+			bearbeiterID = Bearbeiter?.ID ?? 0;
+			Bezeichnung = string.Empty;
+			Losgröße = Technologie.Losgröße;
+			AusschussNachProduktionsmenge = Technologie.AusschussNachProduktionsmenge;
+			MaterialKosten = einrichtung.MaterialKosten;
+			LohnKosten = einrichtung.LohnKosten;
+			MaschinenKosten = einrichtung.MaschinenKosten;
+			FremdleistungsKosten = einrichtung.FremdleistungsKosten;
+			kalkulationsSchema = einrichtung.GetPPSKalkulationsSchema();
+			DruckFlags = (int)einrichtung.KalkDruckOptionen.ID;
+		}
+
+		private static int AktuelleKalkulationID(Technologie Technologie)
+		{
+			object id = DbConnection.Current.getScalar("SELECT KalkulationsID FROM kalkulation WHERE TechnologieID = ? AND bAktuell = 1 ORDER BY dateLetzteKalk DESC, KalkulationsID DESC LIMIT 1",
+				new Parameter("TechnologieID", Technologie.ID));
+			if (id == null || id is DBNull)
+				throw new ApplicationException(Sprachtools.Translate("Für die Technologie {0} ist keine aktuelle Kalkulation vorhanden.", Technologie.Nummer));
+			return Convert.ToInt32(id);
+		}
+
+		#region Eigenschaften
+
+		public int TechnologieID => technologieID;
+
+		public Technologie AktuelleTechnologie
+		{
+			get
+			{
+				if (technologie == null && DatensatzToolkit.IsValidID(technologieID))
+					technologie = new Technologie(technologieID);
+				return technologie;
+			}
+		}
+
+		public int Nummer { get; set; }
+		public string Bezeichnung { get; set; }
+
+		/// <summary>
+		/// Aktuelle Kalkulation der Technologie (bAktuell).
+		/// </summary>
+		public bool Status { get; set; }
+
+		public decimal FaktorPersonal { get; set; }
+		public decimal FaktorMaterial { get; set; }
+		public decimal FaktorRessourcen { get; set; }
+		public decimal FaktorFremdleistung { get; set; }
+
+		public WertEinheit Losgröße { get; set; }
+
+		public ZephirDate ZuletztKalkAm { get; private set; }
+		public ZephirDate ZuletztInWaWi { get; private set; }
+
+		public User Bearbeiter => DatensatzToolkit.IsValidID(bearbeiterID) ? new User(bearbeiterID) : null;
+
+		/// <summary>
+		/// Druckoptionen (Bits von KalkPrintOptions).
+		/// </summary>
+		public int DruckFlags { get; set; }
+
+		public int Staffelnummer { get; set; }
+
+		public bool MitTechnologiePreisenKalkuliert { get; set; }
+
+		public bool MaterialKosten { get => Bit(MATERIALKOSTEN); set => SetBit(MATERIALKOSTEN, value); }
+		public bool LohnKosten { get => Bit(LOHNKOSTEN); set => SetBit(LOHNKOSTEN, value); }
+		public bool MaschinenKosten { get => Bit(MASCHINENKOSTEN); set => SetBit(MASCHINENKOSTEN, value); }
+		public bool FremdleistungsKosten { get => Bit(FREMDLEISTUNGSKOSTEN); set => SetBit(FREMDLEISTUNGSKOSTEN, value); }
+
+		/// <summary>
+		/// Ausschuss wird auf die Produktionsmenge statt auf die Bearbeitungsmenge gerechnet.
+		/// </summary>
+		public bool AusschussNachProduktionsmenge { get => Bit(AUSSCHUSSNACHPRODMENGE); set => SetBit(AUSSCHUSSNACHPRODMENGE, value); }
+
+		private bool Bit(int Maske) => (kostenOptionen & Maske) == Maske;
+		private void SetBit(int Maske, bool Wert) => kostenOptionen = Wert ? kostenOptionen | Maske : kostenOptionen & ~Maske;
+
+		public MehrsprachenText LangText
+		{
+			get
+			{
+				if (langText == null)
+					langText = DatensatzToolkit.IsValidID(langTextID) ? new MehrsprachenText(langTextID) : new MehrsprachenText();
+				return langText;
+			}
+			set { langText = value; }
+		}
+
+		/// <summary>
+		/// Mengenstaffeln der Kalkulation.
+		/// </summary>
+		public KalkulationCollection KalkulationCollection => kalkulationCollection ?? (kalkulationCollection = new KalkulationCollection(this));
+
+		public IKalkulationCollection IKalkulationCollection => KalkulationCollection;
+
+		/// <summary>
+		/// Kalkulationsgrundlagen der Arbeitsgänge (KalkAGGrundlagen), in Positionsreihenfolge.
+		/// </summary>
+		public ArrayList KalkulationsGrundlagen
+		{
+			get
+			{
+				if (kalkulationsGrundlagen == null)
+				{
+					kalkulationsGrundlagen = new ArrayList();
+					if (!IsNew)
+						foreach (int agID in DbConnection.Current.getSingleColumn_Int32(
+							"SELECT kalkAGGrundlagenID FROM kalkaggrundlagen WHERE kalkulationID = ? ORDER BY kalkAGGrundlagenID", new Parameter("kalkulationID", ID)))
+							kalkulationsGrundlagen.Add(new KalkAGGrundlagen(this, agID));
+				}
+				return kalkulationsGrundlagen;
+			}
+		}
+
+		/// <summary>
+		/// Kalkulationsschema für Einkaufspreise, mit dem die Kalkulation rechnet.
+		/// </summary>
+		public PPSEinrichtungKalkSchema GetPPSKalkulationsSchema()
+		{
+			return kalkulationsSchema == PPSEinrichtungKalkSchema.Unbekannt ? PPSEinrichtung.GetEinrichtung().GetPPSKalkulationsSchema() : kalkulationsSchema;
+		}
+
+		#endregion
+
+		#region Laden und Speichern
+
+		protected override Parameter[] GetSaveParameter()
+		{
+			return new Parameter[]
+			{
+				new Parameter("TechnologieID", DbConnection.NullsafeInt(technologieID)),
+				new Parameter("fpPersonalfaktor", FaktorPersonal),
+				new Parameter("fpMaterialfaktor", FaktorMaterial),
+				new Parameter("fpMaschinenfaktor", FaktorRessourcen),
+				new Parameter("fpFremdfaktor", FaktorFremdleistung),
+				new Parameter("BearbeiterID", DbConnection.NullsafeInt(bearbeiterID)),
+				new Parameter("dateLetzteKalk", ZuletztKalkAm),
+				new Parameter("Nummer", Nummer),
+				new Parameter("aBezeichnung", Bezeichnung ?? string.Empty),
+				new Parameter("bAktuell", Status),
+				new Parameter("dateZuletztInWawI", ZuletztInWaWi),
+				new WertParameter("losgroesse", Losgröße),
+				new EinheitParameter("losgroesseWE", Losgröße),
+				new Parameter("xDruckoption", DruckFlags),
+				new Parameter("KostenOptionen", kostenOptionen),
+				new Parameter("Staffelnummer", Staffelnummer),
+				new Parameter("LangTextID", DbConnection.NullsafeInt(langTextID)),
+				new Parameter("bMitTechnologiePreisenKalkulkuliert", MitTechnologiePreisenKalkuliert),
+			};
+		}
+
+		protected override void LoadFieldsRaw(IDataReaderEx RD)
+		{
+			technologieID = RD.GetNullsafeInt("TechnologieID", 0);
+			FaktorPersonal = RD.GetDecimal("fpPersonalfaktor");
+			FaktorMaterial = RD.GetDecimal("fpMaterialfaktor");
+			FaktorRessourcen = RD.GetDecimal("fpMaschinenfaktor");
+			FaktorFremdleistung = RD.GetDecimal("fpFremdfaktor");
+			bearbeiterID = RD.GetNullsafeInt("BearbeiterID", 0);
+			ZuletztKalkAm = RD.GetZephirDate("dateLetzteKalk");
+			Nummer = RD.GetNullsafeInt("Nummer", 0);
+			Bezeichnung = RD.GetString("aBezeichnung");
+			Status = RD.GetBoolean("bAktuell");
+			ZuletztInWaWi = RD.GetZephirDate("dateZuletztInWawI");
+			Losgröße = WE.GetWertEinheit(RD, "losgroesse");
+			DruckFlags = RD.GetNullsafeInt("xDruckoption", 0);
+			kostenOptionen = RD.GetNullsafeInt("KostenOptionen", 0);
+			Staffelnummer = RD.GetNullsafeInt("Staffelnummer", 0);
+			langTextID = RD.GetNullsafeInt("LangTextID", 0);
+			MitTechnologiePreisenKalkuliert = RD.GetBoolean("bMitTechnologiePreisenKalkulkuliert");
+		}
+
+		protected override void SavePrä(bool OnlyIfModified)
+		{
+			// Neue Kalkulationen bekommen die nächste Nummer ihrer Technologie; der Langtext wird vorher gespeichert.
+			if (IsNew && Nummer == 0)
+				Nummer = Convert.ToInt32(DbConnection.Current.getScalar("SELECT IFNULL(MAX(Nummer),0)+1 FROM kalkulation WHERE TechnologieID = ?",
+					new Parameter("TechnologieID", technologieID)));
+			if (langText != null && langText.Texte.Count > 0)
+			{
+				langText.Save();
+				langTextID = langText.ID;
+			}
+		}
+
+		protected override void SavePost(bool OnlyIfModified)
+		{
+			// Mengenstaffeln und Grundlagen hängen an der ID der Kalkulation.
+			if (kalkulationCollection != null)
+				foreach (KalkMengenStaffel staffel in kalkulationCollection)
+					staffel.Save();
+			if (kalkulationsGrundlagen != null)
+				foreach (KalkAGGrundlagen ag in kalkulationsGrundlagen)
+				{
+					ag.KalkulationID = ID;
+					ag.Save();
+				}
+		}
+
+		protected override void DeletePrä()
+		{
+			foreach (KalkAGGrundlagen ag in KalkulationsGrundlagen)
+				ag.Delete();
+			dbConn.nonquery("DELETE FROM kalkmengenstaffel WHERE KalkulationsID = ?", new Parameter("KalkulationsID", ID));
+		}
+
+		/// <summary>
+		/// Speichert den Zeitpunkt der letzten Kalkulation (jetzt) und den Bearbeiter.
+		/// </summary>
+		public void SaveDateLastKalk()
+		{
+			ZuletztKalkAm = new ZephirDate(DateTime.Now);
+			bearbeiterID = User.Current?.ID ?? bearbeiterID;
+			if (!IsNew)
+				dbConn.UpdateValues("kalkulation", "KalkulationsID = " + ID,
+					new Parameter("dateLetzteKalk", ZuletztKalkAm), new Parameter("BearbeiterID", DbConnection.NullsafeInt(bearbeiterID)));
+		}
+
+		/// <summary>
+		/// Speichert den Zeitpunkt, zu dem die Kosten in die Warenwirtschaft übernommen wurden (jetzt).
+		/// </summary>
+		public void SaveDateLastWaWiÜbernahme()
+		{
+			ZuletztInWaWi = new ZephirDate(DateTime.Now);
+			if (!IsNew)
+				dbConn.UpdateValues("kalkulation", "KalkulationsID = " + ID, new Parameter("dateZuletztInWawI", ZuletztInWaWi));
+		}
+
+		/// <summary>
+		/// Gleicht die Kalkulationsgrundlagen mit den Positionen der Technologie ab: Grundlagen von Positionen, die es
+		/// nicht mehr gibt, fallen weg; Positionen ohne Grundlage bekommen eine (Menge und Sperre aus der Position,
+		/// Nummer und Bezeichnung aus dem Arbeitsgang).
+		/// </summary>
+		public void CheckPositionZumKalkulieren()
+		{
+			var technologie = AktuelleTechnologie;
+			if (technologie == null)
+				return;
+			var positionen = new System.Collections.Generic.Dictionary<int, TechnologiePosition>();
+			foreach (TechnologiePosition tp in technologie.Positioncollection)
+				positionen[tp.PosID] = tp;
+
+			for (int i = KalkulationsGrundlagen.Count - 1; i >= 0; i--)
+			{
+				var ag = (KalkAGGrundlagen)KalkulationsGrundlagen[i];
+				if (!positionen.Remove(ag.TechnologiePositionID))
+				{
+					if (!ag.IsNew)
+						ag.Delete();
+					KalkulationsGrundlagen.RemoveAt(i);
+				}
+			}
+			foreach (TechnologiePosition tp in positionen.Values)
+			{
+				var ag = new KalkAGGrundlagen(this)
+				{
+					TechnologiePositionID = tp.PosID,
+					MengeVar = tp.MengeVar,
+					MengeFix = tp.MengeFix,
+					Kalkulationssperre = tp.Kalkulationssperre,
+					AGPositionsnummer = tp.PositionsString,
+				};
+				if (tp.Arbeitsgang != null)
+				{
+					ag.Nummer = tp.Arbeitsgang.Nummer;
+					ag.Bezeichnung = tp.Arbeitsgang.Bezeichnung;
+				}
+				KalkulationsGrundlagen.Add(ag);
+			}
+		}
+
+		#endregion
+
+		#region Statische Methoden
+
+		/// <summary>
+		/// Macht die Kalkulation zur einzigen aktuellen ihrer Technologie.
+		/// </summary>
+		public static void SetAktuelleKalkulation(int KalkulationsID, int TechnologieID)
+		{
+			var db = DbConnection.Current;
+			db.nonquery("UPDATE kalkulation SET bAktuell = 0 WHERE TechnologieID = ? AND KalkulationsID <> ?",
+				new Parameter("TechnologieID", TechnologieID), new Parameter("KalkulationsID", KalkulationsID));
+			db.nonquery("UPDATE kalkulation SET bAktuell = 1 WHERE KalkulationsID = ?", new Parameter("KalkulationsID", KalkulationsID));
+		}
+
+		/// <summary>
+		/// Setzt alle Kalkulationen der Technologie auf nicht aktuell.
+		/// </summary>
+		public static void SetKalksNotActual(Technologie Technologie)
+		{
+			DbConnection.Current.nonquery("UPDATE kalkulation SET bAktuell = 0 WHERE TechnologieID = ?", new Parameter("TechnologieID", Technologie.ID));
+		}
+
+		/// <summary>
+		/// Hängt die Kalkulationen einer Technologie an eine andere (beim Synchronisieren eines Auftrags mit einer neuen Technologie).
+		/// </summary>
+		public static void ChangeTechID(int AlteTechnologieID, int NeueTechnologieID)
+		{
+			DbConnection.Current.nonquery("UPDATE kalkulation SET TechnologieID = ? WHERE TechnologieID = ?",
+				new Parameter("NeueTechnologieID", NeueTechnologieID), new Parameter("AlteTechnologieID", AlteTechnologieID));
+		}
+
+		#endregion
+	}
+}
