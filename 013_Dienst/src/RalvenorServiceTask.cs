@@ -377,18 +377,18 @@ namespace Dienst
 								bool gesollteSchicht = tag.Soll.Schicht != null && tag.Ist.Anwesenheiten.Count > 0;
 								// Start deviation compares the planned start with the earliest
 								// attendance start of the day.
-								AddOrUpdateOrDeleteMeldung(gesollteSchicht && SollIstAbweichung(tag.Soll.Schichttag.Schichtzeit.Von, tag.Ist.Anwesenheiten.Min(m => m.Von), tag.Soll.Schicht.SchichtstartDiff, out Abweichung),
+								AddOrUpdateOrDeleteMeldung(gesollteSchicht && SollIstAbweichung(tag.Soll.Schichttag.Schichtzeit.Von, tag.Ist.Anwesenheiten.Min(m => m.VonMeldezeit), tag.Soll.Schicht.SchichtstartDiff, out Abweichung),
 									tag.Datum, Meldungstyp.Schichtstart, Abweichung < 0 ? Sprachtools.Translate("Schichtstart {0} h zu früh", Spanne.GetMinutenString(-Abweichung)) : Sprachtools.Translate("Schichtstart {0} h zu spät", Spanne.GetMinutenString(Abweichung)));
 
 								// Pausendauer
-								AddOrUpdateOrDeleteMeldung(gesollteSchicht && SollIstAbweichung(tag.Soll.Schichttag.GetDauer(Schichttag.Dauertyp.Pause), tag.Zeitkonto.UnterbrechungPrivat, tag.Soll.Schicht.PausendauerDiff, out Abweichung),
+								AddOrUpdateOrDeleteMeldung(gesollteSchicht && SollIstAbweichung(tag.Soll.Schichttag.GetDauer(Schichttag.Dauertyp.NurPausen), tag.Zeitkonto.UnterbrechungPrivat, tag.Soll.Schicht.PausendauerDiff, out Abweichung),
 									tag.Datum, Meldungstyp.Pausendauer, Abweichung < 0 ? Sprachtools.Translate("Pause {0} h zu kurz", Spanne.GetMinutenString(-Abweichung)) : Sprachtools.Translate("Pause {0} h zu lang", Spanne.GetMinutenString(Abweichung)));
 								// Schichtende
-								AddOrUpdateOrDeleteMeldung(gesollteSchicht && (tag.Ist.Anwesenheiten.Max(m => m.Bis) is int enddeIst && SollIstAbweichung(tag.Soll.Schichttag.Schichtzeit.Bis, enddeIst, tag.Soll.Schicht.SchichtendeDiff, out Abweichung)),
+								AddOrUpdateOrDeleteMeldung(gesollteSchicht && (tag.Ist.Anwesenheiten.Max(m => m.BisMeldezeit) is int enddeIst && SollIstAbweichung(tag.Soll.Schichttag.Schichtzeit.Bis, enddeIst, tag.Soll.Schicht.SchichtendeDiff, out Abweichung)),
 									tag.Datum, Meldungstyp.Schichtende, Abweichung < 0 ? Sprachtools.Translate("Schichtende {0} h zu früh", Spanne.GetMinutenString(-Abweichung)) : Sprachtools.Translate("Schichtende {0} h zu spät", Spanne.GetMinutenString(Abweichung)));
 
 								// Offene Anwesenheiten
-								AddOrUpdateOrDeleteMeldung(tag.Ist.Anwesenheiten.Where(w => w.Bis == null).Any(), tag.Datum, Meldungstyp.OffeneAnwesenheit, Sprachtools.Translate("Offene Anwesenheit im Schichttag"));
+								AddOrUpdateOrDeleteMeldung(tag.Ist.Anwesenheiten.Where(w => w.BisMeldezeit == null).Any(), tag.Datum, Meldungstyp.OffeneAnwesenheit, Sprachtools.Translate("Offene Anwesenheit im Schichttag"));
 								AddOrUpdateOrDeleteMeldung(tag.Ist.Anwesenheiten.SelectMany(s => s.Unterbrechungen).Where(w => w.Bis == null).Any(), tag.Datum, Meldungstyp.OffeneUnterbrechung, Sprachtools.Translate("Offene Unterbrechung im Schichttag"));
 							}
 						}

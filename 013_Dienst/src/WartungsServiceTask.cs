@@ -158,7 +158,7 @@ WHERE FlsPlantafelID IN
   (SELECT FlsPlantafelID FROM
   (SELECT FlsPlantafelID
    FROM flsplantafel
-   WHERE ePlantafelTyp = {FlsTerminierung.PlantafelTyp.PlanungVariante.ID}
+   WHERE ePlantafelTyp = {PPS.Planung.Terminierung.FlsTerminierung.PlantafelTyp.PlanungVariante.ID}
    ORDER BY GREATEST(dtErstellung, dtBearbeitung, IFNULL(dtEinchecken, 1111-12-31)) DESC
    LIMIT 999999999 OFFSET {PPSEinrichtung.GetEinrichtung().FlsLimitPlanungsvarianten}) x)");
         }

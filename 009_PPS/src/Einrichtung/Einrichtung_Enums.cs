@@ -10,7 +10,12 @@ namespace PPS.Einrichtung
         MANUELL = 0,
         GUTMENGE = 1,
         GESAMT_GUTMENGE = 2,
-        SOLLMENGE = 3
+        SOLLMENGE = 3,
+
+        /// <summary>
+        /// Nicht automatisch fertigstellen: the name some callers use for MANUELL.
+        /// </summary>
+        NICHT = MANUELL
     }
 
     /// <summary>

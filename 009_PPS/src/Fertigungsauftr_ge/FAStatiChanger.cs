@@ -394,13 +394,13 @@ namespace PPS.Fertigungsaufträge
         /// </summary>
         private static void ReservierungRücksetzen(Fertigungsauftrag auftrag, PPS.Planung.Technologien.Technologie technologie)
         {
-            foreach (var pos in technologie.Positioncollection)
+            foreach (PPS.Planung.Technologien.PositionenUndCollections.TechnologiePosition pos in technologie.Positioncollection)
             {
-                foreach (var mat in pos.MaterialCollection)
+                foreach (PPS.Planung.Technologien.PositionenUndCollections.MaterialZuordnung.MaterialPosition mat in pos.MaterialCollection)
                 {
                     WaWi.Artikel.Lagerverwaltung.Lagerplanung.Lagerplanung.DeleteMultipleDatasets(Fertigungsauftrag.GetLagerPlanung(auftrag, mat.Artikel));
                 }
-                foreach (var baugr in pos.BaugruppenCollection)
+                foreach (PPS.Planung.Technologien.PositionenUndCollections.MaterialZuordnung.BaugruppenPosition baugr in pos.BaugruppenCollection)
                 {
                     WaWi.Artikel.Lagerverwaltung.Lagerplanung.Lagerplanung.DeleteMultipleDatasets(Fertigungsauftrag.GetLagerPlanung(auftrag, baugr.Technologie.Variante));
                     ReservierungRücksetzen(auftrag, baugr.Technologie);

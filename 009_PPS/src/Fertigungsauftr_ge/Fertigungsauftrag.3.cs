@@ -34,6 +34,7 @@ using WindowsControlLibrary.SpecialControls;
 using WindowsControlLibrary.SpecialControls.Dokumentenverwaltung;
 using VerweisManager = Daten.Pps.VerweisManager;
 using History = PPS.Planung.Technologien.Logging.History;
+using Lagerplanung = WaWi.Artikel.Lagerverwaltung.Lagerplanung;
 
 namespace PPS.Fertigungsaufträge
 {

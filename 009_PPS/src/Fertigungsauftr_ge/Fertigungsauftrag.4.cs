@@ -63,7 +63,7 @@ namespace PPS.Fertigungsaufträge
             bool hasMaterial = false;
             // Returns on the first material position of any technology step, without checking its
             // quantity. Assemblies count only if they can be made in-house.
-            foreach (var techPosition in Technologie.Positioncollection) {
+            foreach (PPS.Planung.Technologien.PositionenUndCollections.TechnologiePosition techPosition in Technologie.Positioncollection) {
                 foreach(var objmat in techPosition.MaterialCollection) {
                     MaterialPosition mat = (MaterialPosition) objmat;
                     return true;

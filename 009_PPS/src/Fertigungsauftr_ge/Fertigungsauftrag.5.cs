@@ -477,7 +477,7 @@ namespace PPS.Fertigungsaufträge
                         // costing exists.
                         TechnologieGeändertWarnung = (vorkalkulation != null && (TechnologieGeändertWarnung || result.Value.Item2));
 
-                        result.Value.Item1.UpdateRecord();
+                        result.Value.Item1.UpdateDatensatz();
                         FertigungsauftragPosition fap = new FertigungsauftragPosition(this, tpos, FapParent);
                         fap.Save(ID, true);
 

@@ -103,7 +103,7 @@ namespace PPS.Fertigungsaufträge
                                     TechnologieGeändertWarnung = vorkalkulation != null && (TechnologieGeändertWarnung || techHt.Value.techGeändert);
                                     UpdateFertigungsauftragsPositionOnÄnderung(Fap, techHt.Value.technologiePosition, techHt.Value.matZuoLöschenHT);
                                     // aktualisieren der geänderten Attributwerte
-                                    techHt.Value.databaseRecord.UpdateRecord();
+                                    techHt.Value.databaseRecord.UpdateDatensatz();
 
                                     DbConnection.Current.Commit_OBSOLETE();
                                 }

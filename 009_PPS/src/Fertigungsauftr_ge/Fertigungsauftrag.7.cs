@@ -142,7 +142,7 @@ namespace PPS.Fertigungsaufträge
                         new Parameter(Tables.Fertigungsauftrag.aVersion.ColumnName, (object)version),
                         new Parameter(Tables.Fertigungsauftrag.aBez2.ColumnName, (object)bez2),
                         new Parameter(Tables.Fertigungsauftrag.aZeichnungsNummer.ColumnName, (object)zeichnungsNummer),
-                        new Parameter(Tables.Fertigungsauftrag.vorkalkulationID.ColumnName, (object)vorkalkulationID),
+                        new Parameter(Tables.Fertigungsauftrag.VorkalkulationID.ColumnName, (object)vorkalkulationID),
                         new Parameter(Tables.Fertigungsauftrag.LangtextID.ColumnName, (object)langText.ID),
                         new Parameter(Tables.Fertigungsauftrag.eAusschussStrategie.ColumnName, (object)AusschussStrategie),
                         new Parameter(Tables.Fertigungsauftrag.xDruckoption.ColumnName, (object)iDruckoption),
@@ -155,7 +155,7 @@ namespace PPS.Fertigungsaufträge
                         new Parameter(Tables.Fertigungsauftrag.fpAusschussWE.ColumnName, (object)mAusschuss.AktEinheit.ID),
                         new Parameter(Tables.Fertigungsauftrag.ParentFAPID.ColumnName, (ParentMatPosID > 0) ? (object)ParentMatPosID : DBNull.Value),
                         new Parameter(Tables.Fertigungsauftrag.ParentFAP.ColumnName, (ParentFapID > 0) ? (object)ParentFapID : DBNull.Value),
-                        new Parameter(Tables.Fertigungsauftrag.root.ColumnName, (ParentFaID > 0) ? (object)ParentFaID : DBNull.Value),
+                        new Parameter(Tables.Fertigungsauftrag.Root.ColumnName, (ParentFaID > 0) ? (object)ParentFaID : DBNull.Value),
                         new Parameter("OriginalTechnologieID", (OriginalTechnologieID != 0) ? OriginalTechnologieID : (object)null),
                     };
                     if (neu)

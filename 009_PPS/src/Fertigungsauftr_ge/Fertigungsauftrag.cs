@@ -258,7 +258,7 @@ namespace PPS.Fertigungsaufträge
                     {
                         // Loads the assignments of the topmost order in the parent chain, so all
                         // sub-orders of one tree share the same assignments.
-                        belegZuordnungCollectionRootauftrag = BelegZuordnung.Load(this.LoadAbsoluteRootID(this.ParentFaID));
+                        belegZuordnungCollectionRootauftrag = BelegZuordnung.Load(LoadAbsoluteRootID(this.ParentFaID));
                     }
                 }
                 return belegZuordnungCollectionRootauftrag;

@@ -20,6 +20,7 @@ namespace PPS.Fertigungsaufträge
 
 	using PPS.Einrichtung;
 	using PPS.Fertigungsaufträge.Disposition;
+	using PPS.Fertigungsaufträge.Enum;
 	using PPS.Fertigungsaufträge.Disposition.Programmgesteuert;
 	using PPS.Fertigungsaufträge.Lagerverwaltung;
 	using PPS.Planung.Arbeitsgänge;
@@ -41,7 +42,7 @@ namespace PPS.Fertigungsaufträge
 	using WindowsControlLibrary.SpecialControls.Einheiten;
 
 	using IFertigungsauftragPosition = PPS.Fertigungsaufträge.IFertigungsauftragPosition;
-using VerweisManager = Daten.VerweisManager;
+	using VerweisManager = Daten.VerweisManager;
 
 	#endregion
 

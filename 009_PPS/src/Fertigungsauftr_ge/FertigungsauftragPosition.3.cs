@@ -406,7 +406,7 @@ namespace PPS.Fertigungsaufträge
             // The main position's output goes into stock as product; any other position hands its
             // quantity back as a material return to the given place.
             if (ID == Auftrag.HauptPosition.ID)
-                this.ProduktEinlagern(Menge, "", "", "", "", true);
+                this.ProduktEinlagern(Menge, "", "", "", "", true, null);
             else
                 this.Materialrückgabe(Menge, GebindeID, LagerPlatz);
         }

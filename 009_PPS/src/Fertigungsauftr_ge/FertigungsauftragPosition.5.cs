@@ -172,7 +172,7 @@ namespace PPS.Fertigungsaufträge
             MengenObjekt foo = null;
             try
             {
-                Dictionary<int, MengenObjekt> mengen = this.LoadMengen("PositionID = " + this.ID.ToString());
+                Dictionary<int, MengenObjekt> mengen = LoadMengen("PositionID = " + this.ID.ToString());
                 if (mengen.TryGetValue(this.ID, out MengenObjekt mengenObjekt))
                 {
                     foo = mengenObjekt;

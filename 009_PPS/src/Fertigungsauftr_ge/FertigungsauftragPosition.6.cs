@@ -97,7 +97,7 @@ namespace PPS.Fertigungsaufträge
                     MHD = mhd
                 };
                 EE.Save();
-                History.SaveLogInfo(
+                PPS.Planung.Technologien.Logging.History.SaveLogInfo(
                    auftrag.VolleNummer + ":" + Sprachtools.Translate(" Eingelagerte Menge: {0} im Lager '{1}'", EE.Menge, EE.Lagerplatz.FullName), auftrag, HistoryTables.Fertigungsauftrag);
 
                 var artikel = WaWiArtikel.BasisArtikel;
@@ -190,7 +190,7 @@ namespace PPS.Fertigungsaufträge
                     Inventurwarnung = ErstesObjekt
                 };
                 WaWi.Artikel.Lagerverwaltung.Lagerverwaltung.Ein_lagern_AO(AO, new EinkaufDaten(AO.EKP, AO.EKFaktorID), BO,
-                                                              artikel.Lieferant, Option.none, mhd, ppseinrichtung.Lagerhaltungsstrategie, false);
+                                                              artikel.Lieferant, Option.None, mhd, ppseinrichtung.Lagerhaltungsstrategie, false);
 
                 //MHD des Produkts im Auftrag setzen
                 Auftrag.MHD = mhd;

@@ -443,7 +443,7 @@ namespace PPS.Fertigungsaufträge
                         }
                         else
                         {
-                            tmp = WaWi.Artikel.Lagerverwaltung.Lagerverwaltung.Bestand(WaWiArtikel);
+                            tmp = WaWi.Artikel.Lagerverwaltung.Lagerverwaltung.Bestand(WaWiArtikel, null);
                             if (!htLagerBestand.ContainsKey(WaWiArtikel.ID))
                             {
                                 htLagerBestand.Add(WaWiArtikel.ID, tmp);
@@ -452,7 +452,7 @@ namespace PPS.Fertigungsaufträge
                     }
                     else
                     {
-                        tmp = WaWi.Artikel.Lagerverwaltung.Lagerverwaltung.Bestand(WaWiArtikel);
+                        tmp = WaWi.Artikel.Lagerverwaltung.Lagerverwaltung.Bestand(WaWiArtikel, null);
                     }
                 }
                 // The stock is converted from the sales unit into the production unit of the

@@ -81,7 +81,7 @@ namespace PPS.Fertigungsaufträge
 				try
 				{
 					Variante.CacheDataFromDB = true;
-					AutoAuslagernBeiBDE(tmpZurückgemeldet, false, true);
+					AutoAuslagernBeiBDE(tmpZurückgemeldet, false, true, 0, null);
 				}
 				finally
 				{
@@ -257,9 +257,9 @@ namespace PPS.Fertigungsaufträge
 				ArtikelID = Leo.VariantenID,
 				Artikel = WaWi.Artikel.Artikelstamm.Variante.Load(Leo.VariantenID)
 			};
-			MaterialZuordnung.MaterialPosition MatPos = null;
+			PPS.Planung.Technologien.PositionenUndCollections.MaterialZuordnung.MaterialPosition MatPos = null;
 			// The last material entry whose variant matches this position's article is used.
-			foreach (MaterialZuordnung.MaterialPosition MP in this.TechPosition.MaterialCollection)
+			foreach (PPS.Planung.Technologien.PositionenUndCollections.MaterialZuordnung.MaterialPosition MP in this.TechPosition.MaterialCollection)
 			{
 				if (MP.VariantenID == this.wawiArtikel.VariantenID)
 				{

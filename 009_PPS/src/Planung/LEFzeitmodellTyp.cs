@@ -21,6 +21,11 @@ namespace PPS.Planung
         SAMSTAG,
         SONNTAG,
         FEIERTAG,
-        KEIN
+        KEIN,
+
+        /// <summary>
+        /// No time model type set (treated like a weekday by the machine net ratio); the name some callers use for KEIN.
+        /// </summary>
+        UNDEFINIERT = KEIN
     }
 }

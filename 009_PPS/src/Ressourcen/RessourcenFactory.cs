@@ -47,7 +47,7 @@ public abstract class RessourcenFactory
 	/// <returns></returns>
 	public static Ressource CreateRessource(int ressourcenHeadID)
 	{
-		using (UsingSpan("RessourceFactory.CreateRessource", () => "RessourcenHeaderID: " + ressourcenHeadID, null))
+		using (UsingSpan("RessourceFactory.CreateRessource", () => "RessourcenHeaderID: " + ressourcenHeadID))
 		{
 			// A cached resource is returned as the same instance, so changes made by one caller
 			// are seen by all others.

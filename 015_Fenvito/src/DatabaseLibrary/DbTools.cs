@@ -91,6 +91,9 @@ namespace DatabaseLibrary
         /// <summary>Datum in Anführungszeichen, z.B. '2024-03-01'.</summary>
         public static string DateToDBValue(DateTime Wert) => "'" + Wert.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture) + "'";
 
+        /// <summary>Datum (als object, auch ZephirDate oder null) mit Uhrzeit als SQL-Literal, wie <see cref="ValueToDBValue(object)"/>.</summary>
+        public static string DateToDBValue(object Wert) => ValueToDBValue(Wert);
+
         /// <summary>Datum und Zeit ohne Anführungszeichen, z.B. 2024-03-01 13:45:00.</summary>
         public static string DateTimeToDBValue(DateTime Wert) => Wert.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
 

@@ -116,7 +116,7 @@ namespace PPS.Fertigungsaufträge.Fremdleistung
 		/// <summary>
 		/// Gibt alle Fremdleistungsbewegungen zurück.
 		/// </summary>
-		public List<FolgeArtikelPosition> FLWarenBewegungen => BestellArtikelPosition == null ? null : WaWi.Belege.Allgemein.BelegSuche.FolgeBelegPositionenFinden(BestellArtikelPosition.ID, BelegTyp.Fremdleistungsbestellung, BelegTyp.Fremdleistungslieferung);
+		public List<FolgeArtikelPosition> FLWarenBewegungen => BestellArtikelPosition == null ? null : WaWi.Belege.Allgemein.BelegSuche.FolgeBelegPositionenFinden(BestellArtikelPosition.ID, new[] { BelegTyp.Fremdleistungsbestellung, BelegTyp.Fremdleistungslieferung });
 
 		/// <summary>
 		/// Setting the value always clears the cache first, so switching the mode never keeps stale

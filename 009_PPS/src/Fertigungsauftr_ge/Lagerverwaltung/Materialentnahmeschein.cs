@@ -1343,7 +1343,7 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
               if (flag)
               {
                 Einheit einheitById = EinheitenTabelle.GetEinheitByID(readerEx.GetInt32("ppseinheitid"));
-                WertEinheit wertEinheit = new WertEinheit(WE.GetWertEinheit((IDataReader) readerEx, "fpSollMenge") - WE.GetWertEinheit((IDataReader) readerEx, "fpIstMenge"));
+                WertEinheit wertEinheit = new WertEinheit(WE.GetWertEinheit((IDataReaderEx) readerEx, "fpSollMenge") - WE.GetWertEinheit((IDataReaderEx) readerEx, "fpIstMenge"));
                 if (wertEinheit.AktEinheit != einheitById)
                   wertEinheit.ConvertTo(einheitById);
                 d = readerEx.GetDecimal("fpfaktorvkzupps") == Decimal.Zero ? wertEinheit.Wert : wertEinheit.Wert / readerEx.GetDecimal("fpfaktorvkzupps");

@@ -1177,7 +1177,7 @@ namespace PPS.Fertigungsaufträge.ProduktionbedarfListen
                 // their full rest quantity. Any shortfall trims the latest ones. Reverse() here is
                 // the LINQ extension, so it iterates a copy. That is what lets Remove below change
                 // the list without breaking the loop.
-                foreach (ArtikelBestandsbedingung bedingung in vorschlag.ArtikelBestandsbedingungen.Reverse())
+                foreach (ArtikelBestandsbedingung bedingung in Enumerable.Reverse(vorschlag.ArtikelBestandsbedingungen))
                 {
                     // Once the quantity to produce is used up, every remaining condition gets
                     // zero. A condition larger than what is left is cut down to what is left. For

@@ -101,7 +101,7 @@ namespace PPS.Fertigungsaufträge.Steuerung
 
                 // This is only a notice and does not stop the release. An outsourced last step
                 // cannot be finished automatically unless the finishing strategy is automatic.
-                if (Fertigungsauftrag.LetztePosition.IstFremdfertigung && PPSEinrichtung.GetEinrichtung().PPSEinrichtungFertigstellenStrategie != FertigstellenStrategieEnum.Automatisch)
+                if (Fertigungsauftrag.LetztePosition.IstFremdfertigung && PPSEinrichtung.GetEinrichtung().PPSEinrichtungFertigstellenStrategie == AutoFertistellenStrategie.MANUELL)
                 {
                     VerweisManager.SendMessage(Sprachtools.Translate("Der Fertigungsauftrag {0} hat den letzten Arbeitsgang als Fremdleistung, somit kann er nicht automatisch abgeschlossen werden.\nBitte schließen Sie ihn nach dem Wareneingang manuell ab.", Fertigungsauftrag.VolleNummer), Sprachtools.S_Information);
                 }

@@ -13,6 +13,7 @@ using PPS.Ressourcen.Werkzeug;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Misc;
 using WindowsControlLibrary.SpecialControls.Einheiten;
+using WaWi.Geschäftspartner;
 
 namespace PPS.Planung.Arbeitsgänge
 {

@@ -107,7 +107,7 @@ namespace PPS.Planung.Technologien {
             MengeMerken = 0;
             if (Auftrag != null)
             {
-                ArrayList Plan = Fertigungsauftrag.GetLagerPlanung(Artikel, Lager, BStartDatum);
+                var Plan = Fertigungsauftrag.GetLagerPlanung(Artikel, Lager, BStartDatum);
                 foreach (Lagerplanung lpl in Plan)
                 {
                     // Records whether a plan entry for this exact material position has been

@@ -812,7 +812,7 @@ namespace PPS.Planung.Technologien
 								if (ersatzArtikel == null)
 									break;
 
-								DataRow matRow = matpos.DatenObjekt;
+								var matRow = matpos.DatenObjekt;
 
 								if (matpos.VariantenID != ersatzArtikel.FolgeArtikel.VariantenID)
 								{

@@ -66,7 +66,7 @@ namespace PPS.Planung.Terminierung
 								return false;
 							}
 
-							if (Lizenzen.GetLicenseCount(AlleLizenzen.PPS_KAPAZITAETSPLANUNG) == 0)
+							if (Lizenzen.GetLicenseCount(CallaTia.Basis.LizenzTyp.PPS_Disposition_Per_FA_Start_Und_Grobterminierung) == 0)
 							{
 								VerweisManager.SendMessage(Sprachtools.Translate("Keine Lizenz für die Kapazitätsplanung vorhanden."), Sprachtools.S_Warnung, MessageType.Warning);
 								return false;

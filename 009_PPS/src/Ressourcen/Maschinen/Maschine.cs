@@ -335,7 +335,7 @@ namespace PPS.Ressourcen.Maschinen
 			set { alleMeldungen = value; }
 		}
 		public override Wartung Wartung =>	wartung ?? ( wartungID == 0 ? null : wartung = new Wartung( wartungID ) );
-		public override List<Abwesenheit> Abwesenheiten => abwesenheiten ?? ( abwesenheiten = Abwesenheit.LoadAbwesenheiten( RessourceTyp.Maschine, RessourcenHeaderID ) );
+		public override List<Abwesenheit> Abwesenheiten => abwesenheiten ?? ( abwesenheiten = Abwesenheit.LoadAbwesenheiten( RessourceTyp.Maschine, RessourcenHeaderID, DateTime.MinValue, DateTime.MaxValue ) );
 		#endregion
 		#region PPS.Ressource override
 
@@ -608,7 +608,7 @@ namespace PPS.Ressourcen.Maschinen
 				sonstigeKostenStundeBearbeiten = r.GetDecimal( "fpSonstKostenStundeBearbeiten" );
 				sonstigeKostenJahr = r.GetDecimal( "fpSonstKostenJahr" );
 				instandhaltungKostenJahr = r.GetDecimal( "fpInstandhaltungKostenJahr" );
-				datumStillegung = DbConnection.DBStringToZephirDate( r["dateStillgelegt"] );
+				datumStillegung = r.GetZephirDate( "dateStillgelegt" );
 				maschineStillgelegt = r.GetBoolean( "bArchiv" );
 
 				var agId = r.GetNullsafeInt( "anlagenGutID" );

@@ -331,7 +331,7 @@ namespace PPS.Ressourcen.Mitarbeiter
             }
         }
 
-        public override List<Abwesenheit> Abwesenheiten => abwesenheiten ?? (abwesenheiten = Abwesenheit.LoadAbwesenheiten(RessourceTyp.Arbeitskraft, RessourcenHeaderID));
+        public override List<Abwesenheit> Abwesenheiten => abwesenheiten ?? (abwesenheiten = Abwesenheit.LoadAbwesenheiten(RessourceTyp.Arbeitskraft, RessourcenHeaderID, DateTime.MinValue, DateTime.MaxValue));
 
         /// <summary>
         /// The cost centre comes from the first source with a non-zero ID: employee, then temporary
@@ -1215,7 +1215,7 @@ namespace PPS.Ressourcen.Mitarbeiter
                     {
                         Mitarbeiter = mitarbeiter,
                         matchCode = mitarbeiter.Matchcode,
-                        Werkbereich = (mitarbeiter.Bereich != null && mitarbeiter.Bereich.Werkbereich != null) ? mitarbeiter.Bereich.Werkbereich : Werkbereich.GetWerkbereich(1),
+                        Werkbereich = (mitarbeiter.Bereich != null && mitarbeiter.Bereich.Werkbereich != null) ? (Werkbereich)mitarbeiter.Bereich.Werkbereich : Werkbereich.GetWerkbereich(1),
                         kategorieID = (int)KategorieTyp.Arbeitskräfte // Ohne Typ wird hier nichts gefunden
                     };
                     // The plant-area prompt is turned off during automatic creation, because the
@@ -1234,7 +1234,7 @@ namespace PPS.Ressourcen.Mitarbeiter
                         Leiharbeiter = leiharbeiter,
                         matchCode = leiharbeiter.Matchcode,
                         Werkbereich = (leiharbeiter.Bereich != null && leiharbeiter.Bereich.Werkbereich != null
-                        ? leiharbeiter.Bereich.Werkbereich : Werkbereich.GetWerkbereich(1)),
+                        ? (Werkbereich)leiharbeiter.Bereich.Werkbereich : Werkbereich.GetWerkbereich(1)),
                         kategorieID = (int)KategorieTyp.Arbeitskräfte // Ohne Typ wird hier nichts gefunden
                     };
                     ak.werkbereichspeichern = false;

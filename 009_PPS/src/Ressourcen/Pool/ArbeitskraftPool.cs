@@ -141,7 +141,7 @@ namespace PPS.Ressourcen.Pool
         /// </summary>
         private List<Ressource> FillPoolWithItsMembers() {
 
-            using (new UsingSpan("ArbeitskraftPool.FillPoolWithItsMembers")) {
+            using (UsingSpan("ArbeitskraftPool.FillPoolWithItsMembers")) {
                 var temp = new List<Ressource>();
 
                 // Bringt Alle zugwesiesnen Arbeitskraft

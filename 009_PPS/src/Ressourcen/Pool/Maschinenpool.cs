@@ -182,7 +182,7 @@ namespace PPS.Ressourcen.Pool
         /// </summary>
         private List<Ressource> FillPoolWithItsMembers() {
 
-            using (new UsingSpan("MaschinenPool.FillPoolWithItsMembers")) {
+            using (UsingSpan("MaschinenPool.FillPoolWithItsMembers")) {
                 var temp = new List<Ressource>();
 
                 string SQL = "";

@@ -8,6 +8,7 @@ using WindowsControlLibrary;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Mandanten;
 using WindowsControlLibrary.SpecialControls.Einheiten;
+using AnlagenBuchhaltung.AbuEinrichtung;
 
 namespace PPS.Ressourcen.Ressourcenstundensatzrechnung
 {

@@ -82,7 +82,7 @@ namespace PPS.Ressourcen.Werkzeug
 			IsNew     = true;
 			Modified  = true;
 			Werkbereich = Werkbereich.GetStandardwerkbereich();
-			kategorie = new Kategorie(KategorieTyp.Werkzeuge);
+			kategorie = new Kategorie((int)KategorieTyp.Werkzeuge);
 			Kostenobjekt = new Planung.Kostenobjekt();
 			VorlaufBereitstellung = new WertEinheit(0.0m, EinheitenTabelle.GetEinheitByID(14));
 			VorlaufBestellung = new WertEinheit(0.0m, EinheitenTabelle.GetEinheitByID(14));
@@ -166,7 +166,7 @@ namespace PPS.Ressourcen.Werkzeug
 			Modified = true;
 			Deleted = false;
 			Werkbereich = Werkbereich.GetStandardwerkbereich();
-			kategorie = new Kategorie(KategorieTyp.Werkzeuge);
+			kategorie = new Kategorie((int)KategorieTyp.Werkzeuge);
 			Kostenobjekt = new Planung.Kostenobjekt();
 			VorlaufBereitstellung = new WertEinheit(0.0m, EinheitenTabelle.GetEinheitByID(14));
 			VorlaufBestellung = new WertEinheit(0.0m, EinheitenTabelle.GetEinheitByID(14));

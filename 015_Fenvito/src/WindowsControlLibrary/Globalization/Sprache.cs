@@ -720,7 +720,7 @@ namespace WindowsControlLibrary.Globalization
 		/// the method returns the SprachID of the first hit. Otherwise it returns the
 		/// MandantenspracheID.
 		/// </summary>
-		public static int SpracheSuchen(int LandID, int SprachID, string SprachkürzelISO, ZephirEinrichtung.ZephirEinrichtung Einrichtung, bool Unterspracheausgeben, bool MeldungAusgeben)
+		public static int SpracheSuchen(int LandID, int SprachID, string SprachkürzelISO = "", ZephirEinrichtung.ZephirEinrichtung Einrichtung = null, bool Unterspracheausgeben = true, bool MeldungAusgeben = false)
 		{
 			int num = SprachID;
 			int num2 = 0;

@@ -41,5 +41,11 @@ namespace WindowsControlLibrary.Misc
 		/// </summary>
 		public static string GetRegexGroup(string Name, string Muster)
 			=> "(?<" + Name + ">" + Muster + ")";
+
+		/// <summary>
+		/// Kalenderwoche nach DIN/ISO (erste Woche mit vier Tagen, Wochenbeginn Montag), wie die KW-Terminierung sie zählt.
+		/// </summary>
+		public static int CalendarWeek(DateTime Datum)
+			=> System.Globalization.CultureInfo.InvariantCulture.Calendar.GetWeekOfYear(Datum, System.Globalization.CalendarWeekRule.FirstFourDayWeek, DayOfWeek.Monday);
 	}
 }

@@ -10,5 +10,10 @@ namespace WindowsControlLibrary.Misc
 	public static class WertEinheitExtensions
 	{
 		public static WertEinheit GetWertEinheit(this IDataReaderEx Reader, string Name) => WE.GetWertEinheit(Reader, Name);
+
+		/// <summary>
+		/// Werteinheit in der Einheit EinheitID (null gilt als 0), wie <see cref="WertEinheit.GetNullsafeWerteinheit(WertEinheit, int)"/>.
+		/// </summary>
+		public static WertEinheit GetNullsafeWerteinheit(this WertEinheit Wert, int EinheitID) => WertEinheit.GetNullsafeWerteinheit(Wert, EinheitID);
 	}
 }

@@ -187,7 +187,7 @@ namespace PPS.Fertigungsaufträge.Disposition.Programmgesteuert
 		private static FertigungsauftragPosition FindMatFap(int techPosMatZuordnungID, FertigungsauftragPosition agFap)
 		{
 			// Linear search over the work step's direct sub-positions; the first match wins.
-			FertigungsauftragPosition[] fapm=agFap.UnterPositionen;
+			var fapm=agFap.UnterPositionen;
 			foreach (FertigungsauftragPosition fap in fapm)
 			{
 				if (fap.TechPosMatZuordnungID == techPosMatZuordnungID)

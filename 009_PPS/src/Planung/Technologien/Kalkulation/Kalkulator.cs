@@ -1612,7 +1612,7 @@ namespace PPS.Planung.Technologien.Kalkulation
             return Kosten;
         }
         
-		public static bool KalkulierenOptional(KalkMengenStaffel KMS, Kalkulation Kalkulation, bool InitEKPs, PPSUtils.KalkulationMatrix KM, StringBuilder Error_messages, bool NurKosten)
+		public static bool KalkulierenOptional(KalkMengenStaffel KMS, Kalkulation Kalkulation, bool InitEKPs = false, PPSUtils.KalkulationMatrix KM = null, StringBuilder Error_messages = null, bool NurKosten = false)
         {
             // The supplier cache is cleared once per call here; KalkulierenOptionalMitCache skips
             // this so a caller can run several tiers against the same cache.

@@ -24,7 +24,7 @@ namespace PPS.Planung.Technologien.PositionenUndCollections{
 	/// <summary>
 	/// Summary description for TechnologiePosition.
 	/// </summary>
-	public class TechnologiePosition : IDatabaseRow, ITechnologiePosition, ICustomizedRecord {
+	public class TechnologiePosition : IDatenbankZeile, ITechnologiePosition, ICustomizedRecord {
 		private bool isnew = false;
 		private bool ismodified = false;
 		private Arbeitsgänge.Arbeitsgang aktArbeitsgang;

@@ -145,7 +145,7 @@ namespace PPS.Planung.Technologien.Zeitplanung
               // At most one collision message per focus assignment, so repeated merges do not
               // duplicate it.
               if (meldungFokus != null && Meldungen.Where(w => w.Typ == (int)MeldungTyp.Kollisionen && w.BetroffenesFokusElement == meldungFokus).Count() == 0)
-                Meldungen.Add(new Meldung(MeldungPriorität.Kritisch, MeldungTyp.Kollisionen, meldungFokus.RessourceReserviert, meldungFokus, Sprachtools.Translate("Mehrfachbelegung von {0}", meldungFokus.RessourceReserviert.WrappedElement?.GetBezeichnung(true) ?? string.Empty), false));
+                Meldungen.Add(new Meldung(MeldungPriorität.Kritisch, (int)MeldungTyp.Kollisionen, meldungFokus.RessourceReserviert, meldungFokus, Sprachtools.Translate("Mehrfachbelegung von {0}", meldungFokus.RessourceReserviert.WrappedElement?.GetBezeichnung(true) ?? string.Empty), false));
             }
           }
           catch (Exception ex)

@@ -29,6 +29,8 @@ namespace Fenvito.Dal.Schema
         public readonly TableColumn dateWunschStart;
         public readonly TableColumn dateWunschFertig;
         public readonly TableColumn dateFertiggestellt;
+        public readonly TableColumn dateMHD;
+        public readonly TableColumn dtLiefertermin;
         public readonly TableColumn bLohnschein;
         public readonly TableColumn bMaterialschein;
         public readonly TableColumn bKooperation;
@@ -99,6 +101,8 @@ namespace Fenvito.Dal.Schema
             dateWunschStart = new TableColumn(this, "dateWunschStart");
             dateWunschFertig = new TableColumn(this, "dateWunschFertig");
             dateFertiggestellt = new TableColumn(this, "dateFertiggestellt");
+            dateMHD = new TableColumn(this, "dateMHD");
+            dtLiefertermin = new TableColumn(this, "dtLiefertermin");
             bLohnschein = new TableColumn(this, "bLohnschein");
             bMaterialschein = new TableColumn(this, "bMaterialschein");
             bKooperation = new TableColumn(this, "bKooperation");

@@ -202,6 +202,31 @@ namespace PPS.Planung.Technologien.Kalkulation
 			return kalkulationsSchema == PPSEinrichtungKalkSchema.Unbekannt ? PPSEinrichtung.GetEinrichtung().GetPPSKalkulationsSchema() : kalkulationsSchema;
 		}
 
+		/// <summary>
+		/// Einkaufspreis je PPS-Einheit der Baugruppe (Materialzuordnung der Technologieposition) laut Kalkulation; 0, wenn sie nicht vorkommt.
+		/// </summary>
+		public decimal GetPreisBaugruppe(int TechPosMatZuordnungID)
+		{
+			foreach (KalkAGGrundlagen ag in KalkulationsGrundlagen)
+				foreach (KalkBgGrundlagen bg in ag.KalkBaugruppen)
+					if (bg.TechPosMatZuOrdnungID == TechPosMatZuordnungID)
+						return bg.EK;
+			return 0;
+		}
+
+		/// <summary>
+		/// Einkaufspreis je PPS-Einheit des Materials (Variante) an der Technologieposition laut Kalkulation; 0, wenn es nicht vorkommt.
+		/// </summary>
+		public decimal GetPreisMaterial(int TechPosID, int VariantenID)
+		{
+			foreach (KalkAGGrundlagen ag in KalkulationsGrundlagen)
+				if (ag.TechnologiePositionID == TechPosID)
+					foreach (KalkMatGrundlagen mat in ag.KalkMaterialien)
+						if (mat.VariantenID == VariantenID)
+							return mat.EK;
+			return 0;
+		}
+
 		#endregion
 
 		#region Laden und Speichern

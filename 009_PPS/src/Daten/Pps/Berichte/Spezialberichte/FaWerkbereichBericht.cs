@@ -199,7 +199,7 @@ VALUES {string.Join(", ", WerkbereichIds.Select(w => $"({ID},{w})"))}";
             }
             catch (Exception)
             {
-                VerweisManager.SendMessage(Sprachtools.Translate("Beim Speichern der Berichtfilter ist ein Fehler aufgetreten."), Sprachtools.S_Fehler, MessageType.Error);
+                Daten.VerweisManager.SendMessage(Sprachtools.Translate("Beim Speichern der Berichtfilter ist ein Fehler aufgetreten."), Sprachtools.S_Fehler, MessageType.Error);
             }
         }
 

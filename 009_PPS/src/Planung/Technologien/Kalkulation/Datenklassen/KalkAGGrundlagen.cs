@@ -103,7 +103,7 @@ namespace PPS.Planung.Technologien.Kalkulation.Datenklassen
             {
                 return null;
             }
-            return Artikelstamm.Variante.Load(FLartikelID);
+            return Variante.Load(FLartikelID);
 
         }
         public decimal FixeKosten

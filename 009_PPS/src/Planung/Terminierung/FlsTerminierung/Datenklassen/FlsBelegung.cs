@@ -133,7 +133,7 @@ namespace PPS.Planung.Terminierung.FlsTerminierung.Datenklassen
             string Text = null;
             // The order name is prefixed only when neither rows nor colours already show the
             // order.
-            if (Lang && Kontext.ZeilenDimension != PlantafelDimension.FlsFertigungsauftrag && Kontext.ColorDimension != PlantafelDimension.FlsFertigungsauftrag) Text += FlsAuftrag.Parent.GetBezeichnung(false) + " • ";
+            if (Lang && Kontext.ZeilenDimension != PlantafelDimension.FlsFertigungsauftrag && Kontext.FarbDimension != PlantafelDimension.FlsFertigungsauftrag) Text += FlsAuftrag.Parent.GetBezeichnung(false) + " • ";
             Text += GetBezeichnung(Kontext, Lang);
             return Text;
         }

@@ -213,10 +213,10 @@ namespace PPS.Planung.Terminierung.FlsTerminierung.Datenklassen
             // Order and article dimensions come from the order; unknown dimensions yield null.
             switch (PlantafelDimension.ID)
             {
-                case (int)PlantafelDimensionEnum.Auftrag:
-                case (int)PlantafelDimensionEnum.Artikel:
+                case (int)WindowsControlLibrary.BaseControls.PlantafelControl.PlantafelDimension.Enum.FlsFertigungsauftrag:
+                case (int)WindowsControlLibrary.BaseControls.PlantafelControl.PlantafelDimension.Enum.FlsTechnologie:
                     return Parent.Parent.GetDimensionElement(PlantafelDimension, Konfiguration);
-                case (int)PlantafelDimensionEnum.Arbeitsgang:
+                case (int)WindowsControlLibrary.BaseControls.PlantafelControl.PlantafelDimension.Enum.FlsArbeitsgang:
                     return FlsArbeitsgang.GetDimensionElement(PlantafelDimension, Konfiguration);
                 default:
                     return null;

@@ -244,9 +244,9 @@ namespace PPS.Planung.Terminierung.FlsTerminierung.Datenklassen
         {
             switch (PlantafelDimension.ID)
             {
-                case FlsPlantafelDimension.FlsFertigungsauftrag:
+                case (int)WindowsControlLibrary.BaseControls.PlantafelControl.PlantafelDimension.Enum.FlsFertigungsauftrag:
                     return base.GetDimensionElement(PlantafelDimension, Kontext);
-                case FlsPlantafelDimension.FlsTechnologie:
+                case (int)WindowsControlLibrary.BaseControls.PlantafelControl.PlantafelDimension.Enum.FlsTechnologie:
                     return FlsTechnologie.GetDimensionElement(PlantafelDimension, Kontext);
                 default:
                     return null;

@@ -216,7 +216,7 @@ namespace PPS.Planung.Terminierung.FlsTerminierung.Datenklassen
                 // the ID condition.
                 Where = Where == null ? null : " AND (" + Where + ')';
 
-                using (var DR = FlsLoader.Query($" WHERE pt.FlsPlantafelID = {ID}{Where}", Kurz: !Rekursiv))
+                using (var DR = FlsLoader.Query($" WHERE pt.FlsPlantafelID = {ID}{Where}", LimitToOne: !Rekursiv))
                 {
                     if (DR.Read())
                     {
@@ -426,7 +426,7 @@ namespace PPS.Planung.Terminierung.FlsTerminierung.Datenklassen
                                                                                  .Concat(FlsAgDimension.Elemente)
                                                                                  .Concat(FlsTechnologieDimension.Elemente))
                             {
-                                if (E.EinstellungenLoaded)
+                                if (E.EinstellungenGeladen)
                                 {
                                     E.Einstellungen.Save();
                                 }

@@ -265,7 +265,7 @@ namespace PPS.Planung.Terminierung.FlsTerminierung.Datenklassen {
                 return new List<FlsZuordnung> { this };
 
                 case RessourcenSyncModus.Arbeitsgang:
-                case RessourcenSyncModus.Arbeitsschritt:
+                case RessourcenSyncModus.Bearbeitungstyp:
 
                 // Arbeitsgang takes every other step of the same operation; Arbeitsschritt takes
                 // only steps with the same Arbeitsschritt. Steps that already reserve NewRessource
@@ -300,9 +300,9 @@ namespace PPS.Planung.Terminierung.FlsTerminierung.Datenklassen {
         bool IDatenElement.DatenElementIsAusgefiltert(PlantafelKontext Kontext) => ((IDatenElement)Parent).DatenElementIsAusgefiltert(Kontext);
         public IDimensionElement GetDimensionElement(PlantafelDimension PlantafelDimension, PlantafelKontext Kontext) {
             return PlantafelDimension switch {
-                PlantafelDimension d when d == PlantafelDimension.B => Parent.GetDimensionElement(d, Kontext),
-                PlantafelDimension d when d == PlantafelDimension.C => Parent.GetDimensionElement(d, Kontext),
-                PlantafelDimension d when d == PlantafelDimension.D => Parent.GetDimensionElement(d, Kontext),
+                PlantafelDimension d when d == PlantafelDimension.FlsFertigungsauftrag => Parent.GetDimensionElement(d, Kontext),
+                PlantafelDimension d when d == PlantafelDimension.FlsTechnologie => Parent.GetDimensionElement(d, Kontext),
+                PlantafelDimension d when d == PlantafelDimension.FlsArbeitsgang => Parent.GetDimensionElement(d, Kontext),
                 PlantafelDimension d when d == PlantafelDimension.FlsRessourceBeauftragt => RessourceBeauftragt?.GetDimensionElement(d, Kontext),
                 PlantafelDimension d when d == PlantafelDimension.FlsRessourceReserviert => RessourceReserviert?.GetDimensionElement(d, Kontext),
                 _ => null
