@@ -132,3 +132,60 @@ CREATE TABLE IF NOT EXISTS `arbeitskraft` (
   KEY `LeiharbeiterID` (`LeiharbeiterID`),
   KEY `RessourcenHeaderID` (`RessourcenHeaderID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Kalkulation (Vor-/Nachkalkulation einer Technologie) mit Mengenstaffeln; Spalten aus Fenvito.Dal.Schema.KalkulationTable,
+-- KalkmengenstaffelTable und den Klassen Kalkulation, KalkMengenStaffel, KalkulationsEinstellungen.
+CREATE TABLE IF NOT EXISTS `kalkulation` (
+  `KalkulationsID` INT NOT NULL AUTO_INCREMENT,
+  `TechnologieID` INT,
+  `fpPersonalfaktor` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpMaterialfaktor` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpMaschinenfaktor` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpFremdfaktor` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `BearbeiterID` INT,
+  `dateLetzteKalk` DATETIME,
+  `bDefault` TINYINT(1) NOT NULL DEFAULT 0,
+  `Nummer` INT NOT NULL DEFAULT 0,
+  `aBezeichnung` VARCHAR(255) NOT NULL DEFAULT '',
+  `VersionHash` VARCHAR(64),
+  `bAktuell` TINYINT(1) NOT NULL DEFAULT 0,
+  `dateZuletztInWawI` DATETIME,
+  `losgroesse` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `losgroesseWE` INT,
+  `xDruckoption` INT NOT NULL DEFAULT 0,
+  `KostenOptionen` INT NOT NULL DEFAULT 0,
+  `Staffelnummer` INT NOT NULL DEFAULT 0,
+  `LangTextID` INT,
+  `bMitTechnologiePreisenKalkulkuliert` TINYINT(1) NOT NULL DEFAULT 0,
+  PRIMARY KEY (`KalkulationsID`),
+  KEY `Technologie` (`TechnologieID`, `bAktuell`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `technologiekalkeinstellung` (
+  `TechnologieKalkEinstellungID` INT NOT NULL AUTO_INCREMENT,
+  `TechnologieID` INT NOT NULL,
+  PRIMARY KEY (`TechnologieKalkEinstellungID`),
+  UNIQUE KEY `Technologie` (`TechnologieID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `kalkmengenstaffel` (
+  `KalkMengenStaffelID` INT NOT NULL AUTO_INCREMENT,
+  `KalkulationsID` INT,
+  `TechnologieKalkEinstellungID` INT,
+  `MengeAb` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `MengeAbWE` INT,
+  `fpVK` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpSelbstkosten` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpKalkVKFaktor` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpGesamtkostenMaterial` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpGesamtkostenLohn` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpGesamtkostenMaschine` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpGesamtkostenFremdleistung` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpGesamtDurchlaufzeit` BIGINT NOT NULL DEFAULT 0,
+  `DurchlaufzeitNetto` BIGINT NOT NULL DEFAULT 0,
+  `DurchlaufzeitNurFL` BIGINT NOT NULL DEFAULT 0,
+  `fpFaktor` DECIMAL(18,6),
+  PRIMARY KEY (`KalkMengenStaffelID`),
+  KEY `Kalkulation` (`KalkulationsID`),
+  KEY `Einstellung` (`TechnologieKalkEinstellungID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

@@ -14,10 +14,6 @@ namespace WindowsControlLibrary.Misc
             if (IDR.IsDBNull(Name + "WE")) return (null);
             return (new WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit(IDR.GetDecimal(Name), WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.LadeEinheitDurchID(IDR.GetInt32(Name + "WE"))));
         }
-        /// <summary>
-        /// DataReaderEx is both a DataRecordEx and an IDataReaderEx; this overload keeps such calls unambiguous.
-        /// </summary>
-        public static WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit GetWertEinheit(DataReaderEx Rdx, String Name) => GetWertEinheit((IDataReaderEx)Rdx, Name);
         public static WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit GetWertEinheit(DataRecordEx Drx, String Name)
         {
             if (Drx.IsDBNull(Name + "WE")) return (null);

@@ -23,14 +23,32 @@ namespace Logik.Pps
 	/// <summary>
 	/// Verweise der PPS-Datenschicht ohne Oberfläche (Dienst, Tests): Kalkulationen werden angelegt und gerechnet,
 	/// Einsteuern läuft automatisch; Dialoge, die eine Eingabe verlangen, gelten als abgebrochen bzw. ändern nichts.
-	/// Die Terminierungsstrategien Grob-, KW- und Feinterminierung stehen im Baum nicht: hier gibt es nur "Keine".
+	/// Terminiert wird grob oder nach Kalenderwochen (GrobTerminierung, KalenderwochenTerminierung); die Feinterminierung braucht die Plantafel.
 	/// </summary>
 	public class VerweisManager : Daten.Pps.VerweisManager
 	{
-		public override FaTerminierung GetTerminierung(Fertigungsauftrag Fertigungsauftrag) => new KeineTerminierung(Fertigungsauftrag);
+		/// <summary>
+		/// Terminierung in der Art, in der der Auftrag gespeichert terminiert ist (grob, nach KW, sonst keine).
+		/// </summary>
+		public override FaTerminierung GetTerminierung(Fertigungsauftrag Fertigungsauftrag)
+		{
+			var db = DatabaseLibrary.DbConnection.Current;
+			if (PPS.Planung.Terminierung.Grobterminierung.GrobterminierungPosition.IsGrobTerminiert(Fertigungsauftrag, db))
+				return new GrobTerminierung(Fertigungsauftrag);
+			if (PPS.Planung.Terminierung.KwTerminierung.KwTerminierungPosition.IsKwTerminiert(Fertigungsauftrag, db))
+				return new KalenderwochenTerminierung(Fertigungsauftrag);
+			return new KeineTerminierung(Fertigungsauftrag);
+		}
 
+		/// <summary>
+		/// Neue Terminierung der Art; die Feinterminierung (Plantafel) gibt es nur mit ihrer Oberfläche.
+		/// </summary>
 		public override FaTerminierung GetTerminierung(Fertigungsauftrag Fertigungsauftrag, Terminierungsart Art)
 		{
+			if (Art == Terminierungsart.Grob)
+				return new GrobTerminierung(Fertigungsauftrag);
+			if (Art == Terminierungsart.Kw)
+				return new KalenderwochenTerminierung(Fertigungsauftrag);
 			if (Art == Terminierungsart.Keine)
 				return new KeineTerminierung(Fertigungsauftrag);
 			throw new ApplicationException(Sprachtools.Translate("Die Terminierungsart '{0}' steht hier nicht zur Verfügung.", Art.Bezeichnung));
