@@ -147,7 +147,7 @@ CREATE TABLE IF NOT EXISTS `kalkulation` (
   `bDefault` TINYINT(1) NOT NULL DEFAULT 0,
   `Nummer` INT NOT NULL DEFAULT 0,
   `aBezeichnung` VARCHAR(255) NOT NULL DEFAULT '',
-  `VersionHash` VARCHAR(64),
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
   `bAktuell` TINYINT(1) NOT NULL DEFAULT 0,
   `dateZuletztInWawI` DATETIME,
   `losgroesse` DECIMAL(18,6) NOT NULL DEFAULT 0,
