@@ -32,6 +32,7 @@ using PPS.Planung.Technologien.PositionenUndCollections;
 using PPS.Planung.Technologien.PositionenUndCollections.MaterialZuordnung;
 using PPS.Ressourcen;
 using PPS.Einrichtung;
+using VerweisManager = Daten.Pps.VerweisManager;
 
 namespace PPS.Fertigungsaufträge
 {
@@ -62,7 +63,7 @@ namespace PPS.Fertigungsaufträge
             bool hasMaterial = false;
             // Returns on the first material position of any technology step, without checking its
             // quantity. Assemblies count only if they can be made in-house.
-            foreach (var techPosition in Technologie.Positioncollection) {
+            foreach (PPS.Planung.Technologien.PositionenUndCollections.TechnologiePosition techPosition in Technologie.Positioncollection) {
                 foreach(var objmat in techPosition.MaterialCollection) {
                     MaterialPosition mat = (MaterialPosition) objmat;
                     return true;
