@@ -9,6 +9,15 @@ namespace WaWi.Artikel.Lagerverwaltung
     public enum LEOTyp
     {
         Bestand = 0,
-        EntnahmeFürFA = 1
+        EntnahmeFürFA = 1,
+
+        /// <summary>Objekte, die auf ihrem Lagerplatz liegen (keinem Fertigungsauftrag zugeordnet): Bestand.</summary>
+        Lagerplatzgebunden = Bestand,
+
+        /// <summary>Die auf einem Lagerplatz eingelagerten Objekte, aus denen die Materialentnahme vorschlägt: Bestand.</summary>
+        EinlagerungAufLagerplatz = Bestand,
+
+        /// <summary>Objekte, die einer Fertigungsauftragsposition zugeordnet sind (leo.FapID gesetzt).</summary>
+        Auftragsgebunden = EntnahmeFürFA
     }
 }

@@ -16,6 +16,10 @@ namespace WaWi.Artikel.Lagerverwaltung
         Hinzufügen = 3,
 
         /// <summary>Abgleich einer Buchung (Einkauf und Produktion übernehmen die vollen Objektdaten).</summary>
-        Abgleich = 4
+        Abgleich = 4,
+
+        /// <summary>Buchung der in der Produktion vorhandenen Menge (PPS); die Lagerverwaltung bucht sie wie eine
+        /// gewöhnliche Buchung (sie fragt nur Rückgängig, Hinzufügen und Abgleich ab).</summary>
+        Präsenzbuchung = 5
     }
 }

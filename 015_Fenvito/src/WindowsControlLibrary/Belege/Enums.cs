@@ -217,6 +217,8 @@ namespace WindowsControlLibrary.Belege
         Rücklieferung = Warenrücknahme,
         RücklieferungKunde = Warenrücknahme,
         Rücknahme = Warenrücknahme,
+        /// <summary>Lieferschein ins Kundenkonsignationslager: seine Zeilen mit Verkaufskonsignation planen dort bestellt (BasisArtikelPosition).</summary>
+        Verkaufskonsignation = LieferscheinKonsi,
         #endregion Namen derselben Belege
 
         #region Weitere Arten
