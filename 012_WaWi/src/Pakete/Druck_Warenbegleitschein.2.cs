@@ -170,7 +170,7 @@ namespace WaWi.Pakete
             // aus ListeSendungspositionen (Vorliegender Datensatz)
             foreach (Sendung3Position sendungsposition in ListeSendungsposition)
             {
-                List<Sendung3Position> ListeParentTree = sendungsposition.ParentTree(true);
+                List<Sendung3Position> ListeParentTree = sendungsposition.ParentTree(true, true);
 
                 // Suche nach bereits Bestehender Position. Relevant sind Lieferscheinpos (also die Level-1-Referenz d.h. LsNr + LsPosNr)
                 // und die Chargennummer. d.h. jede Kombination aus Lsnr, LsPosNr und Chargennummer wird einmalig in dieser Kombination( LsNr + LsPosNr + Charge gilt als eindeutig) abgebildet
