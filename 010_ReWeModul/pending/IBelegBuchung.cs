@@ -1,3 +1,4 @@
+using Daten;
 using Daten.Basis.Dms;
 using WaWi.Belege.Interfaces;
 using WindowsControlLibrary.Base.Helper;

@@ -2,6 +2,7 @@ using System;
 using DatabaseLibrary;
 using FiBuModul.Base;
 using FiBuModul.Buchungsperiode;
+using FiBuModul.FiBuEinrichtung;
 using FiBuModul.Kostenstelle;
 using FiBuModul.Sachkonto;
 using Torderel;
@@ -100,6 +101,8 @@ namespace Tests.ReWe
         public void KostenstelleAnlegenSpeichernUndLaden()
         {
             long kostenträger = Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM kostenstelle WHERE eTyp=?", new Parameter("t", KstKtrTyp.Kostenträger.ID)));
+            // ohne Kostenträger liefert MAX(Nummer) NULL: die letzte Nummer ist dann 0
+            Assert.Equal(kostenträger, Kostenstelle.LetzteNummer(KstKtrTyp.Kostenträger));
             var kst = new Kostenstelle(u, KstKtrTyp.Kostenstelle);
             kst.Bezeichnung = "Vertrieb";
             kst.Save();
@@ -206,6 +209,20 @@ namespace Tests.ReWe
             Assert.Equal(100m, Convert.ToDecimal(m.Prüfung.getScalar("SELECT fpUmsatzHabenVorPeriode FROM sachkonto WHERE SachKontoID=?", new Parameter("id", konto))));
             Assert.Equal(30m, Convert.ToDecimal(m.Prüfung.getScalar("SELECT fpUmsatzHabenAktPeriode FROM sachkonto WHERE SachKontoID=?", new Parameter("id", konto))));
             Assert.Equal(0m, Convert.ToDecimal(m.Prüfung.getScalar("SELECT fpUmsatzHabenFolgePeriode FROM sachkonto WHERE SachKontoID=?", new Parameter("id", konto))));
+        }
+
+        [Fact]
+        public void EndgueltigerJahresabschlussOhneBuchungen()
+        {
+            int jahr = m.Prüfung.InsertValues_ID("geschaeftsjahr", new Parameter("aBezeichnung", "2023"), new Parameter("dateBeginn", new DateTime(2023, 1, 1)),
+                new Parameter("dateEnde", new DateTime(2023, 12, 31)), new Parameter("eJahresabschluss", Jahresabschluss.Vorläufig.ID), new Parameter("eJahrTyp", JahrTyp.Vorjahr.ID));
+            Assert.Throws<DatabaseLibrary.Base.ZephirIllegalOperationException>(() => new GeschaeftsJahr(u, 1).JahresAbschluss());
+
+            Assert.True(new GeschaeftsJahr(u, jahr).JahresAbschluss());
+            var geladen = new GeschaeftsJahr(u, jahr);
+            Assert.Same(Jahresabschluss.Endgültig, geladen.Jahresabschluss);
+            // ohne Buchungen keine letzte Buchung
+            Assert.Equal(-1, geladen.LtzBuchungID);
         }
 
         [Fact]

@@ -1546,7 +1546,7 @@ namespace BelegVerbuchen
 								{
 									try
 									{
-										Zugferd = new ZugferdXMLExport(user, aktBeleg, we);
+										Zugferd = new ZugferdXMLExport(user, aktBeleg, we, true);
 									}
 									catch (Exception ex)
 									{
@@ -1634,7 +1634,7 @@ namespace BelegVerbuchen
 			if (Quellensteuerkontozuordnung != null)
 			{
 				Quellensteuerkontozuordnung.Clear();
-				Quellensteuerkontozuordnung = PositionsToolkit.QuellensteuerzuordnungLaden(Beleg);
+				Quellensteuerkontozuordnung = PositionsToolkit.QuellensteuerzuordnungLaden(Beleg, false);
 			}
 
 			foreach (IArtikelPosition wp in Beleg.ArtikelPositionen)

@@ -84,7 +84,7 @@ namespace ReWeModul
 					datumaktualisieren = aktWiederkehrendeBuchung.Datumaktualisieren;
 					// The number is left out of the copy because a new running number is drawn
 					// below.
-					Datenkopieren(AktBuchung, blnMitNummer: false, datumaktualisieren);
+					Datenkopieren(AktBuchung, false, datumaktualisieren);
 					lfdnr = new LaufnummerAlpha(NummerTyp.WiederkehrendeBuchungsNr, "wiederkehrendebuchung", "Nummer");
 					wiederkehrendeBuchungNummer = lfdnr.Nummer;
 					ZahlungsArt = aktWiederkehrendeBuchung.ZahlungsArt;
@@ -252,7 +252,7 @@ namespace ReWeModul
 						{
 							while (AnzTage != 0)
 							{
-								if (((dateTime.DayOfWeek != DayOfWeek.Saturday) && (dateTime.DayOfWeek != DayOfWeek.Sunday)) && !Daten.Mgmt.Kalender.FeiertagTools.IsGültigerFeiertag(dateTime))
+								if (((dateTime.DayOfWeek != DayOfWeek.Saturday) && (dateTime.DayOfWeek != DayOfWeek.Sunday)) && !Mgmt.Kalender.FeiertagTools.IsGültigerFeiertag(dateTime))
 									AnzTage--;
 								dateTime = dateTime.AddDays(-1);
 							}
@@ -514,7 +514,7 @@ namespace ReWeModul
 						//Sichtbarkeiten aktuell halten
 						sichtbarkeiten.Clear();
 						// Replaces the list with the visibilities loaded for this booking.
-						sichtbarkeiten = UserSichtbarkeiten.SichtbarkeitenLaden(BuchungID, Daten.Benutzer.Sichtbarkeitsart.Buchung);
+						sichtbarkeiten = UserSichtbarkeiten.SichtbarkeitenLaden(BuchungID, Daten.Benutzer.Sichtbarkeitsart.WiederkehrendeBuchung);
 					}
 				}
 
@@ -800,7 +800,7 @@ namespace ReWeModul
 							rowVersionInfo.QueryEditmode();
 
 							//Sichtbarkeit im 1:n Fall anlegen
-							UserSichtbarkeiten Sichtbarkeit = new UserSichtbarkeiten(bearbeiterID, BuchungID, Daten.Benutzer.Sichtbarkeitsart.Buchung);
+							UserSichtbarkeiten Sichtbarkeit = new UserSichtbarkeiten(bearbeiterID, BuchungID, Daten.Benutzer.Sichtbarkeitsart.WiederkehrendeBuchung);
 							sichtbarkeiten.Clear();
 							// A new booking is visible to its editor only, and earlier visibility
 							// entries are replaced.

@@ -335,7 +335,8 @@ namespace FiBuModul.FiBuEinrichtung
 		public static int MaxBuchungID(User User)
 		{
 			 object BuchungIDraw= User.Datenbankverbindung.getScalar("SELECT MAX(BuchungID) FROM buchung",null);
-			if (BuchungIDraw != null)
+			// MAX ohne Buchungen liefert NULL (DBNull): dann -1 wie ohne Ergebnis
+			if (BuchungIDraw != null && BuchungIDraw != DBNull.Value)
 				return Convert.ToInt32(BuchungIDraw);
 			else
 				return -1;

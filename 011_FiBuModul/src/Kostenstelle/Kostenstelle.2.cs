@@ -610,9 +610,8 @@ public class Kostenstelle : KontoBase2, IDatensatz
 	public static int LetzteNummer(KstKtrTyp Typ)
 	{
 		object ValObj = DbConnection.Current.getScalar(string.Format("SELECT MAX(Nummer) FROM kostenstelle WHERE eTyp={0}", Typ.ID));
-		// A null result gives 0, but a DBNull from MAX over an empty set is not caught by this
-		// check.
-		return ValObj == null ? 0 : Convert.ToInt32(ValObj);
+		// MAX over an empty set gives DBNull; like a null result it gives 0.
+		return ValObj == null || ValObj == DBNull.Value ? 0 : Convert.ToInt32(ValObj);
 	}
 
 	public static void MeldungUmsätzeAusgeben(string Text)

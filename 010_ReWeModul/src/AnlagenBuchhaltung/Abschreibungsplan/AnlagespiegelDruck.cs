@@ -173,7 +173,7 @@ namespace AnlagenBuchhaltung.Abschreibungsplan
 
 					// Pruefen ob verschrottet wurde
 					bool bVerschrottet = verschrottungBerücksichtigen && anlageGut.AbZuschreibungen.Any(abzu => 
-						abzu.AbZuschrArt == AbZuschreibungsArt.Verschrottung && !abzu.AbZuschrDate.Zwischen(von, bis));
+						abzu.AbZuschrArt == AbZuschreibungsArt.Verschrottung && !abzu.AbZuschrDate.Datum.Zwischen(von, bis));
 
 					// Anlagegut muss im Zeitraum angeschafft worden sein
 					if (anlageGut.DateKaufdatum >= von && anlageGut.DateKaufdatum <= bis && !bVerschrottet)

@@ -91,7 +91,7 @@ namespace ReWeModul.Kassenbuch
 				{
 					return null;
 				}
-				return new WindowsControlLibrary.Benutzerverwaltung.User(geoeffnetUserID, setLocalCurrent: false);
+				return new WindowsControlLibrary.Benutzerverwaltung.User(geoeffnetUserID, false);
 			}
 		}
 
@@ -162,7 +162,7 @@ namespace ReWeModul.Kassenbuch
 				{
 					return null;
 				}
-				return new WindowsControlLibrary.Benutzerverwaltung.User(abgeschlossenUserID, setLocalCurrent: false);
+				return new WindowsControlLibrary.Benutzerverwaltung.User(abgeschlossenUserID, false);
 			}
 		}
 
@@ -403,7 +403,7 @@ namespace ReWeModul.Kassenbuch
 			jahrID = aktBuchungsPeriode.JahrID;
 			// The running number is taken over the whole kassenbuch table. The filter 1=1 applies
 			// no restriction.
-			nummer = new LaufendeNummer(dbConn, setMaxtoCurrent: false, "kassenbuch", "Nummer", " 1=1", showDialog: false);
+			nummer = new LaufendeNummer(dbConn, false, "kassenbuch", "Nummer", " 1=1", false);
 			kassenbuchID = dbConn.InsertValues_ID("Kassenbuch", new Parameter("GeoeffnetUserID", user), new Parameter("dateEroeffnet", dateEroeffnet), new Parameter("bAbgeschlossen", abgeschlossen), new Parameter("JahrID", jahrID), new Parameter("Nummer", nummer));
 			rowVersionInfo = CreateDataRowLocker();
 		}
@@ -816,7 +816,7 @@ namespace ReWeModul.Kassenbuch
 
 		private void VorlageWaWiBelegLaden()
 		{
-			vorlageBeleg = BelegController.BelegLaden(vorlageBelegID, monitor: false);
+			vorlageBeleg = BelegController.BelegLaden(vorlageBelegID, false);
 		}
 
 		/// <summary>

@@ -205,9 +205,9 @@ namespace ReWeModul.Mahnwesen
         {
             get
             {
-                if (mahnStufenText.IsRichText())
+                if (RichTextConverter.IsRichText(mahnStufenText))
                 {
-                    return mahnStufenText.ConvertRtfToText();
+                    return RichTextConverter.ConvertRtfToText(mahnStufenText);
                 }
                 return mahnStufenText;
             }
@@ -292,7 +292,7 @@ namespace ReWeModul.Mahnwesen
             SprachID = 0;
             mahnStufenText = "";
             mahnText = "";
-            SprachID = Sprache.SpracheSuchen(Anschrift.LandID, Ansprechpartner != null ? Ansprechpartner.SprachID : 0, Ansprechpartner != null ? Ansprechpartner.Sprachkürzeliso : String.Empty, null);
+            SprachID = Sprache.SpracheSuchen(Anschrift.LandID, Ansprechpartner != null ? Ansprechpartner.SprachID : 0, Ansprechpartner != null ? Ansprechpartner.Sprachkürzeliso : String.Empty, null, true, false);
 
             bool VerwendeStandard = false;
 
@@ -356,8 +356,8 @@ namespace ReWeModul.Mahnwesen
                     {
                         aAnzahl = dr.GetInt32("Anzahl");
                         MaxMahnStufeOPs = dr.GetInt32("Stufe");
-                        zinsen = dr.GetDecimal("Zinsen").Round();
-                        restbetrag = dr.GetDecimal("Restbetrag").Round();
+                        zinsen = FMath.Round(dr.GetDecimal("Zinsen"));
+                        restbetrag = FMath.Round(dr.GetDecimal("Restbetrag"));
                         waehrungid = dr.GetInt32("WaehrungID");
                     }
                 }
@@ -396,7 +396,7 @@ namespace ReWeModul.Mahnwesen
                 if (WährungID != Mandant.Current.WährungID)
                 {
                     Währung währung = Währung.GetByID(WährungID);
-                    gebuehr = AnzahlOPs > 0 ? (aktMahnStufe.Gebühr * währung.FremdwährungsKurs).Round(2) : 0;
+                    gebuehr = AnzahlOPs > 0 ? FMath.Round(aktMahnStufe.Gebühr * währung.FremdwährungsKurs, 2) : 0;
                 }
                 else
                     gebuehr = AnzahlOPs > 0 ? aktMahnStufe.Gebühr : 0;
@@ -613,7 +613,7 @@ namespace ReWeModul.Mahnwesen
                     {
                         // Interest on the open balance using a 360-day year, e.g. 1000 at 9
                         // percent for 30 days gives 7.50.
-                        zinsen = ((dt.GetDecimal("fpRestbetragSoll") - dt.GetDecimal("fpRestbetragHaben")) * mahnStufe.Zinssatz / 100 / 360 * tageUeberfaellig).Round();
+                        zinsen = FMath.Round((dt.GetDecimal("fpRestbetragSoll") - dt.GetDecimal("fpRestbetragHaben")) * mahnStufe.Zinssatz / 100 / 360 * tageUeberfaellig);
                     }
 
                     OffenePosten op = new OffenePosten(User, dt.GetInt32("OPID"));

@@ -360,7 +360,7 @@ namespace ReWeModul.Sitzung
 				DbConnection dbConn = User.Datenbankverbindung;
 				idt = dbConn.BeginTransaction_OBSOLETE();
 
-				dbConn.nonquery("UPDATE buchung SET eStapelkennzeichen=" + ((int)Buchung.ostBuchungszeilenstatus.Fertig).ToString() + " WHERE SitzungID=" + AktSitzung.SitzungID);
+				dbConn.nonquery("UPDATE buchung SET eStapelkennzeichen=" + ((int)FiBuModul.Base.StapelKennzeichenTyp.Buchung).ToString() + " WHERE SitzungID=" + AktSitzung.SitzungID);
 				AktSitzung.Aktiv = false;
 				AktSitzung.EndeBearbeiterID = User.UserID;
 				AktSitzung.SitzungsDatumEnde = User.Datenbankverbindung.GetDateTime();
@@ -406,7 +406,7 @@ namespace ReWeModul.Sitzung
 				DbConnection dbConn = User.Datenbankverbindung;
 				idt = dbConn.BeginTransaction_OBSOLETE();
 
-				dbConn.nonquery("UPDATE buchung SET eStapelkennzeichen=" + ((int)Buchung.ostBuchungszeilenstatus.Erfasst).ToString() + " WHERE SitzungID=" + AktSitzung.SitzungID);
+				dbConn.nonquery("UPDATE buchung SET eStapelkennzeichen=" + ((int)FiBuModul.Base.StapelKennzeichenTyp.unverändert).ToString() + " WHERE SitzungID=" + AktSitzung.SitzungID);
 				AktSitzung.Aktiv = true;
 				AktSitzung.EndeBearbeiterID = 0;
 				AktSitzung.SitzungsDatumEnde = null;

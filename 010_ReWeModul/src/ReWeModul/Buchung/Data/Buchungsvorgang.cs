@@ -456,7 +456,7 @@ namespace ReWeModul.Buchung.Data
 		/// <summary>
 		/// Konstruktor bei OrtID, Betrag, Konto, OrtID mit zu berücksichtigender Kostenstelle und Kostentraeger
 		/// </summary>
-		public Buchungsvorgang(Standardbuchung AktBuchung, IKontoInterface Konto, IKontoInterface GegenKonto, decimal Betrag, KontoSeite KontoSeite, FiBuModul.Kostenstelle.Kostenstelle KST, FiBuModul.Kostenstelle.Kostenstelle KTR, FiBuModul.Steuerschlüssel.Steuerschlüssel StSchl, string Text, int OrtID)
+		public Buchungsvorgang(Standardbuchung AktBuchung, IKontoInterface Konto, IKontoInterface GegenKonto, decimal Betrag, KontoSeite KontoSeite, FiBuModul.Kostenstelle.Kostenstelle KST, FiBuModul.Kostenstelle.Kostenstelle KTR, FiBuModul.Steuerschlüssel.Steuerschlüssel StSchl, string Text, int OrtID = 0)
 			: this(AktBuchung, Konto, GegenKonto, Betrag, KontoSeite, KST, KTR, StSchl, Text, null, OrtID)
 		{
 
@@ -467,7 +467,7 @@ namespace ReWeModul.Buchung.Data
 		/// </summary>
 		public Buchungsvorgang(Standardbuchung AktBuchung, IKontoInterface Konto, IKontoInterface GegenKonto, decimal Betrag, KontoSeite KontoSeite,
 			FiBuModul.Kostenstelle.Kostenstelle KST, FiBuModul.Kostenstelle.Kostenstelle KTR, FiBuModul.Steuerschlüssel.Steuerschlüssel StSchl, string Text,
-			LaufendeNummer AktuelleNummer, int OrtID)
+			LaufendeNummer AktuelleNummer, int OrtID = 0)
 			: this(AktBuchung, Konto, GegenKonto, Betrag, KontoSeite, KST, KTR, StSchl, Text, AktuelleNummer, null, null, null, OrtID, decimal.Zero)
 		{
 
@@ -479,7 +479,7 @@ namespace ReWeModul.Buchung.Data
 		public Buchungsvorgang(Standardbuchung AktBuchung, IKontoInterface Konto, IKontoInterface GegenKonto, decimal Betrag, KontoSeite KontoSeite,
 			FiBuModul.Kostenstelle.Kostenstelle KST, FiBuModul.Kostenstelle.Kostenstelle KTR, FiBuModul.Steuerschlüssel.Steuerschlüssel StSchl, string Text,
 			LaufendeNummer AktuelleNummer, FiBuModul.Steuerschlüssel.Steuerschlüssel QuellensteuerGewinn, FiBuModul.Steuerschlüssel.Steuerschlüssel QuellensteuerMwSt,
-				FiBuModul.Steuerschlüssel.Steuerschlüssel QuellensteuerGwSt, int ORTID, decimal QStGwStSteuersatz)
+				FiBuModul.Steuerschlüssel.Steuerschlüssel QuellensteuerGwSt, int ORTID, decimal QStGwStSteuersatz = 0m)
 		{
 			try
 			{

@@ -229,7 +229,7 @@ namespace ReWeModul.Buchung.Data
 					if (Restbetrag != RestbetragDialogResult.AufNull && Restbetrag != RestbetragDialogResult.OPanlegen && isFremdwährung && AktStSchl.ID == FiBuParameter.NullSteuerschlüssel.ID)
 					{
 						posten.Zahlungskurs = Kurs;
-						posten.KursGuVBerechnen(saveValues: true, kontoSoll, kontoHaben, isFremdwährung, NachkommaStelle, AktStSchl);
+						posten.KursGuVBerechnen(true, kontoSoll, kontoHaben, isFremdwährung, NachkommaStelle, AktStSchl);
 						if (!KursdifferenzNichtVorhanden(posten, währungID))
 						{
 							IKontoInterface kurskonto;
@@ -294,7 +294,7 @@ namespace ReWeModul.Buchung.Data
 				// A running number per fiscal year (JahrID) is created here. SkontoVerbuchen and
 				// BuchungsvorgängeBuchen take it and hand back the updated instance, so the
 				// returned value must always be reassigned to keep the numbering consecutive.
-				LaufendeNummer lilaLaufendeNummer = new LaufendeNummer(dbConn, withJoin: false, "buchungsvorgang bv JOIN buchung b ON b.BuchungID=bv.BuchungID JOIN buchungsperiode bp ON bp.PeriodeID=b.PeriodeID", "bv.Nummer", "JahrID=" + AktPeriode.JahrID, unused: false);
+				LaufendeNummer lilaLaufendeNummer = new LaufendeNummer(dbConn, false, "buchungsvorgang bv JOIN buchung b ON b.BuchungID=bv.BuchungID JOIN buchungsperiode bp ON bp.PeriodeID=b.PeriodeID", "bv.Nummer", "JahrID=" + AktPeriode.JahrID, false);
 				if (Restbetrag == RestbetragDialogResult.AufNull || Restbetrag == RestbetragDialogResult.OPanlegen)
 				{
 					OffenePosten offenePosten = null;
@@ -499,7 +499,7 @@ namespace ReWeModul.Buchung.Data
 					}
 					// The carry-forward booking and both consistency checks run inside the
 					// transaction, so a failed check undoes every posting made above.
-					Vortragsbuchung.VortragsBuchungManuell(this, AktPeriode.Geschäftsjahr, fibuParameter, Umbuchung: false, Vorveranlagung: false);
+					Vortragsbuchung.VortragsBuchungManuell(this, AktPeriode.Geschäftsjahr, fibuParameter, false, false);
 					if (!KonsistenzPrüfungSumme())
 					{
 						throw new ZephirIllegalOperationException(KonsistenzWarnung_Summe);
@@ -513,7 +513,7 @@ namespace ReWeModul.Buchung.Data
 						List<IEcoDmsDokument> dokumente = EcodmsDokumenteLaden(OPBuchungID);
 						if (dokumente != null && dokumente.Count > 0)
 						{
-							ecoDmsClient.VerknüpfeDoks(false, dokumente, ID, DmsOrdnerEnum.Standardbuchung);
+							ecoDmsClient.VerknüpfeDoks(false, dokumente, ID, DmsOrdnerEnum.Standardbuchung, true);
 						}
 					}
 					Buchungsliste.Add(this);
@@ -545,7 +545,7 @@ namespace ReWeModul.Buchung.Data
 							Delete();
 						}
 						Standardbuchung lilaStandardbuchung = new Standardbuchung(user);
-						lilaStandardbuchung.BuchungDatum = dbConn.GetDateTime(utc: false).Date;
+						lilaStandardbuchung.BuchungDatum = dbConn.GetDateTime().Date;
 						lilaStandardbuchung.AktSitzung = AktSitzung;
 						lilaStandardbuchung.Währung = Währung;
 						lilaStandardbuchung.Kurs = Kurs;
@@ -684,7 +684,7 @@ namespace ReWeModul.Buchung.Data
 						{
 							Zahlung.Folgebuchung(posten.Geschäftspartner.Typ == GeschäftspartnerTyp.Lieferant, posten, aktPosition.Betrag, lilaStandardbuchung.Belegdatum, lilaStandardbuchung.Belegnummer1, lilaStandardbuchung.Belegnummer2, lilaStandardbuchung.BuchungText, lilaStandardbuchung.AktSitzung, Herkunft.Kein, lilaStandardbuchung, posten.AktBuchung.Fakturahinweis, LeistungsDatum);
 						}
-						Vortragsbuchung.VortragsBuchungManuell(lilaStandardbuchung, lilaStandardbuchung.AktPeriode.Geschäftsjahr, fibuParameter, Umbuchung: false, Vorveranlagung: false);
+						Vortragsbuchung.VortragsBuchungManuell(lilaStandardbuchung, lilaStandardbuchung.AktPeriode.Geschäftsjahr, fibuParameter, false, false);
 						if (!lilaStandardbuchung.KonsistenzPrüfungSumme())
 						{
 							throw new ZephirIllegalOperationException(KonsistenzWarnung_Summe);
@@ -698,7 +698,7 @@ namespace ReWeModul.Buchung.Data
 							List<IEcoDmsDokument> dokumente = EcodmsDokumenteLaden(lilaStandardbuchung.OPBuchungID);
 							if (dokumente != null && dokumente.Count > 0)
 							{
-								ecoDmsClient.VerknüpfeDoks(false, dokumente, lilaStandardbuchung.ID, DmsOrdnerEnum.Standardbuchung);
+								ecoDmsClient.VerknüpfeDoks(false, dokumente, lilaStandardbuchung.ID, DmsOrdnerEnum.Standardbuchung, true);
 							}
 						}
 						Buchungsliste.Add(lilaStandardbuchung);

@@ -362,7 +362,7 @@ namespace ReWeModul.Buchung.Data
 						// Each base amount is derived from the original this.Betrag as a gross
 						// value with the current tax rate. The taxes do not reduce each other's
 						// base.
-						Betrag = FiBuModul.Steuerschlüssel.Quellensteuerschlüssel.QuellenSteuerschlüsselRestriktion.BasisbetragAusgeben(QStSchlüsselGewinn, this.Betrag, WindowsControlLibrary.Belege.BruttoNetto.Brutto, 0, 0, AktStSchl.Steuersatz);
+						Betrag = FiBuModul.Steuerschlüssel.Quellensteuerschlüssel.QuellenSteuerschlüsselRestriktion.BasisbetragAusgeben(QStSchlüsselGewinn, this.Betrag, WindowsControlLibrary.Belege.BruttoNetto.Brutto, 0, 0, AktStSchl.Steuersatz, NachkommaStelle);
 						QStGewinnBetrag = FiBuModul.Steuerschlüssel.Quellensteuerschlüssel.QuellenSteuerschlüsselRestriktion.Steuerbetragausgeben(Betrag, QStSchlüsselGewinn);
 						this.Zahlbetrag = this.Zahlbetrag - QStGewinnBetrag;
 						Betrag = new decimal();
@@ -376,7 +376,7 @@ namespace ReWeModul.Buchung.Data
 					//Quellensteuer Mehrwertsteuer
 					if (QStSchlüsselMwSt != null)
 					{
-						Betrag = FiBuModul.Steuerschlüssel.Quellensteuerschlüssel.QuellenSteuerschlüsselRestriktion.BasisbetragAusgeben(QStSchlüsselMwSt, this.Betrag, WindowsControlLibrary.Belege.BruttoNetto.Brutto, 0, 0, AktStSchl.Steuersatz);
+						Betrag = FiBuModul.Steuerschlüssel.Quellensteuerschlüssel.QuellenSteuerschlüsselRestriktion.BasisbetragAusgeben(QStSchlüsselMwSt, this.Betrag, WindowsControlLibrary.Belege.BruttoNetto.Brutto, 0, 0, AktStSchl.Steuersatz, NachkommaStelle);
 						QStMwStBetrag = FiBuModul.Steuerschlüssel.Quellensteuerschlüssel.QuellenSteuerschlüsselRestriktion.Steuerbetragausgeben(Betrag, QStSchlüsselMwSt);
 						this.Zahlbetrag = this.Zahlbetrag - QStMwStBetrag;
 						Betrag = new decimal();
@@ -395,13 +395,13 @@ namespace ReWeModul.Buchung.Data
 						{
 							// Manual municipal tax: the base comes only from the amount and the
 							// current rate, and the tax comes from the rate entered by hand.
-							Betrag = FiBuModul.Steuerschlüssel.Quellensteuerschlüssel.QuellenSteuerschlüsselRestriktion.BasisbetragAusgebenManuell(this.Betrag, AktStSchl.Steuersatz);
+							Betrag = FiBuModul.Steuerschlüssel.Quellensteuerschlüssel.QuellenSteuerschlüsselRestriktion.BasisbetragAusgebenManuell(this.Betrag, AktStSchl.Steuersatz, NachkommaStelle);
 							QStGwStBetrag = FiBuModul.Steuerschlüssel.Quellensteuerschlüssel.QuellenSteuerschlüsselRestriktion.SteuerbetragausgebenManuell(Betrag, QStGwStSteuersatz);
 						}
 						//normale Berechnung
 						else
 						{
-							Betrag = FiBuModul.Steuerschlüssel.Quellensteuerschlüssel.QuellenSteuerschlüsselRestriktion.BasisbetragAusgeben(QStSchlüsselGwSt, this.Betrag, WindowsControlLibrary.Belege.BruttoNetto.Brutto, 0, 0, AktStSchl.Steuersatz);
+							Betrag = FiBuModul.Steuerschlüssel.Quellensteuerschlüssel.QuellenSteuerschlüsselRestriktion.BasisbetragAusgeben(QStSchlüsselGwSt, this.Betrag, WindowsControlLibrary.Belege.BruttoNetto.Brutto, 0, 0, AktStSchl.Steuersatz, NachkommaStelle);
 							QStGwStBetrag = FiBuModul.Steuerschlüssel.Quellensteuerschlüssel.QuellenSteuerschlüsselRestriktion.Steuerbetragausgeben(Betrag, QStSchlüsselGwSt);
 						}
 
@@ -507,11 +507,11 @@ namespace ReWeModul.Buchung.Data
 				// opening-balance booking is never stored.
 				if (!this.KonsistenzPrüfungSumme())
 				{
-					throw new DatabaseLibrary.Base.ZephirIllegalOperationException(this.KonsistenzWarnung_Summe);
+					throw new DatabaseLibrary.Base.ZephirIllegalOperationException(KonsistenzWarnung_Summe);
 				}
 				if (!this.KonsistenzPrüfungOPSumme())
 				{
-					throw new DatabaseLibrary.Base.ZephirIllegalOperationException(this.KonsistenzWarnung_OPSumme);
+					throw new DatabaseLibrary.Base.ZephirIllegalOperationException(KonsistenzWarnung_OPSumme);
 				}
 
 				dbConn.Commit_OBSOLETE();
@@ -557,12 +557,12 @@ namespace ReWeModul.Buchung.Data
 					new Parameter("KassenbelegID", DatabaseLibrary.DbConnection.NullsafeInt(KassenbelegID)));
 
 				// Each stored booking line gets the current booking text.
-				foreach (var buchvorgang in dbConn.getSingleColumn("SELECT BuchungvorgangID FROM buchungsvorgang WHERE BuchungID=" + this.ID))
+				foreach (string buchvorgang in dbConn.getSingleColumn("SELECT BuchungvorgangID FROM buchungsvorgang WHERE BuchungID=" + this.ID))
 				{
 					var fiBuModul = new Buchungsvorgang(this.user, int.Parse(buchvorgang), 0, 0);
 					fiBuModul.SpeichernKorrektur(BuchungText);
 				}
-				foreach (var opPosten in dbConn.getSingleColumn("SELECT opID FROM offene_posten WHERE BuchungID=" + this.ID))
+				foreach (string opPosten in dbConn.getSingleColumn("SELECT opID FROM offene_posten WHERE BuchungID=" + this.ID))
 				{
 					var fiBuModul = new OffenePosten(this.user, int.Parse(opPosten));
 					fiBuModul.SpeichernKorrektur();

@@ -309,7 +309,7 @@ namespace ReWeModul.Buchung.Data
                             // An item whose only assignment is this manual payment and which is
                             // still fully open is deleted outright, along with its assignment.
                             // Everything else is reopened by adding the paid amount back.
-                            if (op.OPStatus == OPStatus.offen && aktZahlung.Herkunft == FiBuModul.Base.Herkunft.Manuell && op.Anzahl_ZahlungsZuordnungen == 1 && (op.UmsatzHaben - op.UmsatzSoll) == op.Restbetrag)
+                            if (op.OPStatus == FiBuModul.Base.OPStatus.offen && aktZahlung.Herkunft == FiBuModul.Base.Herkunft.Manuell && op.Anzahl_ZahlungsZuordnungen == 1 && (op.UmsatzHaben - op.UmsatzSoll) == op.Restbetrag)
                             {
                                 opz.Delete();
                                 op.OPLöschen(this);
@@ -345,7 +345,7 @@ namespace ReWeModul.Buchung.Data
                             else
                             {
                                 op.QueryEditmode();
-                                op.OPStatus = OPStatus.offen;
+                                op.OPStatus = FiBuModul.Base.OPStatus.offen;
 
                                 if (this.aktZahlung.Herkunft == FiBuModul.Base.Herkunft.Manuell)
                                 {
