@@ -138,35 +138,25 @@ namespace Tests.Dms
             }
         }
 
-        // Der Mandantenordner trägt den Namen aus der zentralen Datenbank: eine Zeile für die Testdatenbank,
-        // ein eigenes Konto und der Mandanten-Server in den Einstellungen (HKCU), danach wie vorher.
+        // Der Mandantenordner trägt den Namen aus der zentralen Datenbank: eine Zeile für die Testdatenbank, gelesen mit dem
+        // Standardkonto (client, scripts/db-setup.sh) vom Mandanten-Server der Einstellungen (HKCU). Konto und Kennwort der
+        // Einstellungen bleiben unberührt und der Server bleibt stehen: parallele Testläufe teilen sich HKCU.
         private void MitMandantenServer(Action Aufruf)
         {
-            string konto = "dms_" + Guid.NewGuid().ToString("N").Substring(0, 10), pw = Guid.NewGuid().ToString("N");
             string wurzel = Path.GetDirectoryName(typeof(DmsTests).Assembly.Location);
             while (!Directory.Exists(Path.Combine(wurzel, "Datenbank", "Mandant"))) wurzel = Path.GetDirectoryName(wurzel);
             Tests.Fenvito.MandantFixture.Mysql("CREATE DATABASE IF NOT EXISTS mandanten; USE mandanten;\n" + File.ReadAllText(Path.Combine(wurzel, "Datenbank", "mandanten.sql")) +
-                $"\nINSERT INTO mandanten (aName, aDbName, aHostname_IP, Port, eInterface) VALUES ('{db.Name}', '{db.Name}', '127.0.0.1', 3306, 'MySql');" +
-                $"\nCREATE USER '{konto}'@'127.0.0.1' IDENTIFIED BY '{pw}'; GRANT SELECT ON mandanten.* TO '{konto}'@'127.0.0.1';");
-            var werte = new[] { DbConnectionRaw.RK_SERVER, DbConnectionRaw.RK_USER, "Password" };
-            object[] vorher;
+                $"\nINSERT INTO mandanten (aName, aDbName, aHostname_IP, Port, eInterface) VALUES ('{db.Name}', '{db.Name}', '127.0.0.1', 3306, 'MySql');");
             using (var rk = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(DbConnectionRaw.RK_BASE))
-            {
-                vorher = werte.Select(n => rk.GetValue(n)).ToArray();
-                rk.SetValue(werte[0], "127.0.0.1");
-                rk.SetValue(werte[1], konto);
-                rk.SetValue(werte[2], pw);
-            }
+                if (string.IsNullOrEmpty(rk.GetValue(DbConnectionRaw.RK_SERVER)?.ToString()))
+                    rk.SetValue(DbConnectionRaw.RK_SERVER, "127.0.0.1");
             try
             {
                 Aufruf();
             }
             finally
             {
-                using (var rk = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(DbConnectionRaw.RK_BASE))
-                    for (int i = 0; i < werte.Length; i++)
-                        if (vorher[i] == null) rk.DeleteValue(werte[i], false); else rk.SetValue(werte[i], vorher[i]);
-                Tests.Fenvito.MandantFixture.Mysql($"DELETE FROM mandanten.mandanten WHERE aDbName = '{db.Name}'; DROP USER IF EXISTS '{konto}'@'127.0.0.1';");
+                Tests.Fenvito.MandantFixture.Mysql($"DELETE FROM mandanten.mandanten WHERE aDbName = '{db.Name}';");
             }
         }
 
