@@ -18,6 +18,7 @@ using DatabaseLibrary;
 using DatabaseLibrary.Base;
 
 using Daten;
+using VerweisManager = Daten.VerweisManager;
 using Daten.Basis.Dms;
 using Daten.Basis.Dms.ecoDMS;
 using Daten.Basis.Dms.ecoDms.DTOs;
@@ -66,7 +67,7 @@ namespace FormularModul
 		public Dictionary<string, IEcoDmsDokument> AnhängeEmail = new Dictionary<string, IEcoDmsDokument>();
 
 		/// <summary> /// Legt die zukünftige Wirkung der Umschaltung zwischen den Speicheroptionen im MessageBox-Dialog fest. /// </summary>
-		private static EmailKontaktOption emailDialogKontaktOption = EmailKontaktOption.Abfrage;
+		private static EmailKontaktOption emailDialogKontaktOption = EmailKontaktOption.Fragen;
 		public IKontakt Kontakt;
 		public IKontaktObjekt Kontaktobj;
 
@@ -168,7 +169,7 @@ namespace FormularModul
 
 			if (DmsManager.EcoDmsClientAktiv)
 			{
-				controller = new DmsFormularController(DmsManager.Instanz.GetClient<EcoDmsClient>(), this, null);
+				controller = new DmsFormularController(DmsManager.Instanz.GetClient<EcoDmsClient>(), this);
 			}
 
 			toolStripBase.Items.Insert(0, tsSenden);
@@ -242,7 +243,7 @@ namespace FormularModul
 		/// </summary>
 		public static EmailKontaktOption EmailDialogKontaktOption
 		{
-			set { emailDialogKontaktOption = value is >= EmailKontaktOption.Abfrage and <= EmailKontaktOption.Ja ? value : EmailKontaktOption.Abfrage; }
+			set { emailDialogKontaktOption = value is >= EmailKontaktOption.Fragen and <= EmailKontaktOption.Immer ? value : EmailKontaktOption.Fragen; }
 		}
 
 		public Dictionary<string, IEcoDmsDokument> Anhänge
@@ -822,9 +823,9 @@ namespace FormularModul
 
 			MessageOption Ergebnis = MessageOption.Nein;
 
-			if (emailDialogKontaktOption == EmailKontaktOption.Ja)
+			if (emailDialogKontaktOption == EmailKontaktOption.Immer)
 				Ergebnis = MessageOption.Ja;
-			else if (emailDialogKontaktOption == EmailKontaktOption.Abfrage)
+			else if (emailDialogKontaktOption == EmailKontaktOption.Fragen)
 				Ergebnis = VerweisManager.SendeNachricht(
 					WindowsControlLibrary.Globalization.Sprachtools.Translate("Soll jeder Empfänger dieser E-Mail einen Eintrag in Kontakte erhalten?"),
 					WindowsControlLibrary.Globalization.Sprachtools.S_Achtung, MessageType.Warning, MessageOptions.YesNo);
@@ -939,11 +940,11 @@ namespace FormularModul
 
 			PostbuchKontaktOption emailSendDialog = (PostbuchKontaktOption)Convert.ToInt32(DbConn.getScalar($"SELECT {DbConn.Functions.SQL_Cache.ExpressionString} Soforteintrag FROM postbuecher WHERE PostBuchID=1"));
 
-			if (emailSendDialog == PostbuchKontaktOption.Alle)
+			if (emailSendDialog == PostbuchKontaktOption.Immer)
 			{
 				zuPostbuchBuchen = true;
 			}
-			else if (emailSendDialog == PostbuchKontaktOption.Abfrage)
+			else if (emailSendDialog == PostbuchKontaktOption.Fragen)
 			{
 				using ZephirCustomButtonDlg zc = new(false, WindowsControlLibrary.Globalization.Sprachtools.Translate("Soll jeder Empfänger dieser E-Mail einen Postbucheintrag erhalten?"),
 					 WindowsControlLibrary.Globalization.Sprachtools.S_Achtung, MessageBoxButtons.YesNo, WindowsControlLibrary.Globalization.Sprachtools.Translate("Anhang speichern"), true);
@@ -954,14 +955,14 @@ namespace FormularModul
 					anhangSpeichern = zc.IsCheckboxChecked;
 				}
 			}
-			else if (emailSendDialog == PostbuchKontaktOption.Keine)
+			else if (emailSendDialog == PostbuchKontaktOption.Nie)
 			{
 				zuPostbuchBuchen = false;
 			}
 
 			// Checks write rights for the mail register before any entry is written. Missing
 			// rights end up in the SecurityException handler of Senden.
-			User.RollePermissionEx(Rolle.Postbuch_User, RolleAccess.WriteEntry);
+			User.RollePermissionEx(Rolle.Postbuch_User, RolleAccess.Write);
 			#endregion
 
 			#region Wenn Postbucheintrag
@@ -1353,7 +1354,7 @@ namespace FormularModul
 		/// </summary>
 		private void LöscheAnhänge()
 		{
-			foreach (ListViewItem lvi in new ArrayList(lvDateien.SelectedItems))
+			foreach (ListViewItem lvi in new ArrayList(lvDateien.SelectedItems.ToList()))
 			{
 				if (pdf_Anhang.Count > 0)
 				{
@@ -1866,17 +1867,17 @@ namespace FormularModul
 						if (option == 0)
 						{
 							speichern = true;
-							emailDialogKontaktOption = EmailKontaktOption.Ja;
+							emailDialogKontaktOption = EmailKontaktOption.Immer;
 						}
 						else if (option == 1)
 						{
 							speichern = true;
-							emailDialogKontaktOption = EmailKontaktOption.Abfrage;
+							emailDialogKontaktOption = EmailKontaktOption.Fragen;
 						}
 						else if (option == 2)
 						{
 							speichern = false;
-							emailDialogKontaktOption = EmailKontaktOption.Nein;
+							emailDialogKontaktOption = EmailKontaktOption.Nie;
 						}
 					}
 
@@ -1976,7 +1977,7 @@ namespace FormularModul
 						{
 							if (Kontakt == null)
 							{
-								if (emailDialogKontaktOption != EmailKontaktOption.Nein)
+								if (emailDialogKontaktOption != EmailKontaktOption.Nie)
 									HinzufügeZuKontakteBasis();
 							}
 						}
@@ -2017,7 +2018,7 @@ namespace FormularModul
 			finally
 			{
 				ProgressDialogAsync_OBSOLETE.SuspendProgressbar();
-				emailDialogKontaktOption = EmailKontaktOption.Abfrage;
+				emailDialogKontaktOption = EmailKontaktOption.Fragen;
 
 				tsSenden.Enabled = true;
 				Cursor = Cursors.Default;
@@ -2088,7 +2089,7 @@ namespace FormularModul
 			#endregion PrüfeAnrede
 
 			string signatur = User.Profile.EmailSignatur;
-			ZephirRichTextBox rtbSignatur = new ZephirRichTextBox();
+			FenvitoRichTextBox rtbSignatur = new FenvitoRichTextBox();
 
 			// A plain-text signature is converted to RTF for display. The profile is then saved
 			// again.
@@ -2301,15 +2302,17 @@ namespace FormularModul
 				EcoDmsClient client = DmsManager.Instanz.GetClient<EcoDmsClient>();
 				EcoDmsDocumentStatus[] stati = client.GetDokumentStati();
 				EcoDmsDocumentType[] types = client.GetDokumentTypen();
-				ReadOnlyDictionary<int, EcoDmsDokumentStatus> statusCache = new ReadOnlyDictionary<int, EcoDmsDokumentStatus>(stati.ToDictionary(s => s.ID, (s) => s));
-				ReadOnlyDictionary<int, EcoDmsDokumentType> typeCache = new ReadOnlyDictionary<int, EcoDmsDokumentType>(types.ToDictionary(t => t.ID, (t) => t));
+				ReadOnlyDictionary<int, EcoDmsDocumentStatus> statusCache = new ReadOnlyDictionary<int, EcoDmsDocumentStatus>(stati.ToDictionary(s => s.ID, (s) => s));
+				ReadOnlyDictionary<int, EcoDmsDocumentType> typeCache = new ReadOnlyDictionary<int, EcoDmsDocumentType>(types.ToDictionary(t => t.ID, (t) => t));
 
 				IEnumerable<IEcoDmsDokument> selectedDocuments = null;
 				IEnumerable<EcoDmsDokument> neuAnzuzeigendeDokumente = nichtVorhandeneDokumente.Select(d => (EcoDmsDokument)d);
-				using (DmsDokumentAuswahlDialog msg = new DmsDokumentAuswahlDialog(DmsManager.Instanz.GetClient<EcoDmsClient>(), neuAnzuzeigendeDokumente))
+				// Der Dialog zeigt die englische Fassung der Dokumente; gewählt werden die Dokumente des Belegs mit derselben DmsID.
+				var anzeigeDokumente = neuAnzuzeigendeDokumente.Select(d => new EcoDmsDocument(d.DmsID, d.KlassifizierungsdokumentID) { Dateiname = d.Dateiname, DokumentInfo = d.DokumentInfo, KlassifizierungsDetails = d.KlassifizierungsDetails }).ToList();
+				using (DmsDokumentAuswahlDialog msg = new DmsDokumentAuswahlDialog(DmsManager.Instanz.GetClient<EcoDmsClient>(), statusCache, typeCache, anzeigeDokumente))
 				{
 					if (DialogResult.OK == msg.ShowDialog(this))
-						selectedDocuments = msg.AusgewählteDokumente;
+						selectedDocuments = neuAnzuzeigendeDokumente.Where(d => msg.AusgewählteDokumente.Any(a => a.DokID == d.DmsID)).ToList();
 				}
 
 				if (selectedDocuments == null || selectedDocuments.Count() == 0)
@@ -2358,11 +2361,11 @@ namespace FormularModul
 
 		private void buLoad_Click(object sender, EventArgs e)
 		{
-			using (Textmodul.TextModulFormular frmTM = new Textmodul.TextModulFormular(User, true))
+			using (Form frmTM = (Form)ObjectSupport.ObjectLoader(Dlls.Forms_Basis_Text, "Textmodul.TextModulFormular", User, true))
 			{
 				if (frmTM.ShowDialog(this) == DialogResult.OK)
 				{
-					string rtf = frmTM.SelectedRtf;
+					string rtf = ((ITextbausteinSuchDialog)frmTM).SelectedRtf;
 					int sSelIndex = rtbNachricht.SelectionStart;
 
 					rtbNachricht.Rtf = RichTextConverter.ConcatRtf(rtbNachricht.Rtf, rtf, null, sSelIndex);
@@ -2888,7 +2891,7 @@ namespace FormularModul
 						{
 							var doc = new DokDokument((EcoDmsDokument)dateiKvp.Value);
 							var l = new List<DokDokument>(1) { doc };
-							controller.ZeigeDokument(l, false);
+							controller.ZeigeDokument(doc);
 						}
 
 
@@ -3343,9 +3346,9 @@ namespace FormularModul
 		private System.Windows.Forms.Button butU;
 		private System.Windows.Forms.Button butS;
 		private System.Windows.Forms.Button butFarbe;
-		private WindowsControlLibrary.BaseControls.ZephirRichTextBox rtbNachricht;
+		private WindowsControlLibrary.BaseControls.FenvitoRichTextBox rtbNachricht;
 		private System.Windows.Forms.ToolStripButton tsSenden;
-		private Forms._BaseControls.Button.ZephirToolStripButton buDmsAnhang;
+		private Forms._BaseControls.Button.FenvitoToolStripButton buDmsAnhang;
 		private Forms._BaseControls.TextBox.ItemTextBox itbBcc;
 		private Forms._BaseControls.TextBox.ItemTextBox itbCc;
 		private Forms._BaseControls.TextBox.ItemTextBox itbEmpfänger;
@@ -3372,7 +3375,7 @@ namespace FormularModul
 			this.buNeu = new System.Windows.Forms.ToolStripButton();
 			this.buÖffnen = new System.Windows.Forms.ToolStripButton();
 			this.buLöschen = new System.Windows.Forms.ToolStripButton();
-			this.buDmsAnhang = new Forms._BaseControls.Button.ZephirToolStripButton();
+			this.buDmsAnhang = new Forms._BaseControls.Button.FenvitoToolStripButton();
 			this.lvDateien = new WindowsControlLibrary.SpecialControls.BaseEditableListView();
 			this.columnHeader1 = new System.Windows.Forms.ColumnHeader();
 			this.zephirPanel2 = new WindowsControlLibrary.BaseControls.ZephirPanel();
@@ -3391,7 +3394,7 @@ namespace FormularModul
 			this.butU = new System.Windows.Forms.Button();
 			this.butS = new System.Windows.Forms.Button();
 			this.butFarbe = new System.Windows.Forms.Button();
-			this.rtbNachricht = new WindowsControlLibrary.BaseControls.ZephirRichTextBox();
+			this.rtbNachricht = new WindowsControlLibrary.BaseControls.FenvitoRichTextBox();
 			this.tsSenden = new System.Windows.Forms.ToolStripButton();
 			this.buttonpanel.SuspendLayout();
 			this.zephirPanel1.SuspendLayout();

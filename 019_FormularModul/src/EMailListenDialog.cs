@@ -76,11 +76,11 @@ namespace FormularModul
                 Sprachtools.Translate("E-Mail")
             });
 
-            lvEmail.InitSpalte(chBezeichnung, ColumnType.String, info => info.Name.Trim());
-            lvEmail.InitSpalte(chFirma, ColumnType.String, info => info.FirmenBezeichnung);
-            lvEmail.InitSpalte(chEmail, ColumnType.String, info => info.AdressenString);
-            lvEmail.InitSpalte(chTyp, ColumnType.String, info => info.AnsprechpartnerTyp);
-            lvEmail.InitSpalte(chArchiv, ColumnType.String, info => info.Archiviert);
+            lvEmail.InitSpalte(chBezeichnung, ColumnType.String, (EmailListInfo info) => info.Name.Trim());
+            lvEmail.InitSpalte(chFirma, ColumnType.String, (EmailListInfo info) => info.FirmenBezeichnung);
+            lvEmail.InitSpalte(chEmail, ColumnType.String, (EmailListInfo info) => info.AdressenString);
+            lvEmail.InitSpalte(chTyp, ColumnType.String, (EmailListInfo info) => info.AnsprechpartnerTyp);
+            lvEmail.InitSpalte(chArchiv, ColumnType.String, (EmailListInfo info) => info.Archiviert);
             lvEmail.InitTag<EmailListInfo>(item => item.Datensatz.EmailAdressen);
 
             cbSuchTyp.SelectedIndex = 0;

@@ -3,6 +3,7 @@ using System.Data;
 using System.Drawing;
 using System.Windows.Forms;
 using Daten;
+using VerweisManager = Daten.VerweisManager;
 using Daten.Basis.Formulare;
 using DatabaseLibrary;
 using WindowsControlLibrary.Base;
@@ -65,7 +66,7 @@ namespace FormularModul
                     }
                     else
                     {
-                        s.Rtf = Bezeichnung.ConvertTextToRtf();
+                        s.Rtf = RichTextConverter.ConvertTextToRtf(Bezeichnung);
                     }
                 }
 
@@ -98,7 +99,7 @@ namespace FormularModul
                 {
                     // Only rich text boxes get the extra items; a text box that is not a
                     // ZephirRichTextBox keeps its own menu.
-                    if (tp.Controls[0] is ZephirRichTextBox)
+                    if (tp.Controls[0] is FenvitoRichTextBox)
                     {
                         AppendMenu(tp.Controls[0].ContextMenu);
                     }
@@ -126,7 +127,7 @@ namespace FormularModul
                 formular.BezeichnungSprachText.MehrsprachenTextModus = WindowsControlLibrary.SpecialControls.eMehrsprachenTextModus.ZweiSprachen;
                 formular.BezeichnungSprachText.RtfModus = false;
             }
-            formular.BezeichnungSprachText.Texte[index].Rtf = formular.BezeichnungSprachText.JSON_String_Text().ConvertToRtfIfNot();
+            formular.BezeichnungSprachText.Texte[index].Rtf = RichTextConverter.ConvertToRtfIfNot(formular.BezeichnungSprachText.JSON_String_Text());
         }
 
         private void MouseWasUpTabart1(object sender, MouseEventArgs e)
@@ -187,7 +188,7 @@ namespace FormularModul
                     // are cleared afterwards.
                     tabart1.sprachtextneuSyn = new SprachText(tabart1.mehrsprachenText, dlg.SprachID, dlg.Sprache);
                     tabart1.tabpageneuSyn = tabart1.NeuenSprachTabErzeugen(tabart1.sprachtextneuSyn.Sprache, "", tabart1.sprachtextneuSyn);
-                    if (tabart1.tabpageneuSyn.Controls[0] is ZephirRichTextBox)
+                    if (tabart1.tabpageneuSyn.Controls[0] is FenvitoRichTextBox)
                     {
                         AppendMenu(tabart1.tabpageneuSyn.Controls[0].ContextMenu);
                     }

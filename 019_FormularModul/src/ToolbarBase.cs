@@ -5,6 +5,7 @@ using CrystalDecisions.CrystalReports.ViewerObjectModel;
 using CrystalDecisions.Shared;
 using CrystalDecisions.Windows.Forms;
 using Daten;
+using VerweisManager = Daten.VerweisManager;
 using Daten.Basis.Dms;
 using DatabaseLibrary;
 using DatabaseLibrary.JSON;
@@ -32,6 +33,7 @@ using WindowsControlLibrary.Base.Helper;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Interfaces;
 using WindowsControlLibrary.Misc;
+using WindowsControlLibrary.PDFA;
 using IBeleg = WaWi.Belege.Interfaces.IBeleg;
 
 namespace FormularModul
@@ -724,7 +726,7 @@ namespace FormularModul
 
     public bool ExportToDisk(ExportFormatType FormatType, string FileName)
     {
-      return this.Kernel.ExportToDisk(this.RDH, FormatType, FileName);
+      return this.Kernel.ExportToDisk(this.RDH, (ExportFormatType2)Enum.ToObject(typeof(ExportFormatType2), FormatType), FileName);
     }
 
     public void ExportXLS()
@@ -996,7 +998,7 @@ namespace FormularModul
       {
         // CreateSubKey creates the key if it is missing. A missing value counts as "1", so
         // disposal runs by default, and any other value skips it.
-        using (RegistryKey subKey = Registry.CurrentUser.CreateSubKey("SOFTWARE\\Valnefen\\ZEPHIR"))
+        using (Microsoft.Win32.RegistryKey subKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("SOFTWARE\\Valnefen\\ZEPHIR"))
         {
           if (subKey.GetValue("RPT_Disposer", (object) "1").ToString() != "1")
             return true;
@@ -1397,16 +1399,16 @@ namespace FormularModul
         StringBuilder stringBuilder = new StringBuilder();
         while (!zephirDataTable1.EOF)
         {
-          switch (((DataRecord) zephirDataTable1).GetInt32(0))
+          switch (((DataRecordEx) zephirDataTable1).GetInt32(0))
           {
             case 10:
             case 20:
               // Only positions of types 10 and 20 with this bit set in the DSZ column are printed.
               // All others are skipped without output.
-              if ((((DataRecord) zephirDataTable1).GetInt32(4) & 262144) != 0)
+              if ((((DataRecordEx) zephirDataTable1).GetInt32(4) & 262144) != 0)
               {
                 stringBuilder.Length = 0;
-                stringBuilder.Append(((DataRecord) zephirDataTable1).GetString(1));
+                stringBuilder.Append(((DataRecordEx) zephirDataTable1).GetString(1));
                 // The name is cut or padded to exactly 56 characters, so the quantity always
                 // starts at column 57.
                 if (stringBuilder.Length >= 56)
@@ -1414,29 +1416,29 @@ namespace FormularModul
                 else
                   stringBuilder.Append(new string(' ', 56 - stringBuilder.Length));
                 // For example, 2.5 is printed as "   2.5", right-aligned in 6 characters.
-                stringBuilder.Append(((DataRecord) zephirDataTable1).GetDecimal(2).ToString("F1").PadLeft(6, ' '));
+                stringBuilder.Append(((DataRecordEx) zephirDataTable1).GetDecimal(2).ToString("F1").PadLeft(6, ' '));
                 stringBuilder.Append("  ");
                 // The unit column holds a JSON text, resolved for the user's ISO code.
-                stringBuilder.Append(new ZJson(isoCode, ((DataRecord) zephirDataTable1).GetString(3)).GetString());
+                stringBuilder.Append(new ZJson(isoCode, ((DataRecordEx) zephirDataTable1).GetString(3)).GetString());
                 sw.WriteLine(stringBuilder.ToString());
-                int serialChargenTyp = ((DataRecord) zephirDataTable1).GetInt32(6);
+                int serialChargenTyp = ((DataRecordEx) zephirDataTable1).GetInt32(6);
                 if (serialChargenTyp != 0)
                 {
-                  int posId = ((DataRecord) zephirDataTable1).GetInt32(5);
+                  int posId = ((DataRecordEx) zephirDataTable1).GetInt32(5);
                   if (zephirDataTable2.Locate("StklstPosID", posId.ToString()))
                   {
                     // With both mask groups set, every object gets its own line with charge and
                     // serial number. With only one set, all values are joined on a single line.
                     if ((serialChargenTyp & 3) != 0 && (serialChargenTyp & 48) != 0)
                     {
-                      while (!zephirDataTable2.EOF && ((DataRecord) zephirDataTable2).GetInt32(0) == posId)
+                      while (!zephirDataTable2.EOF && ((DataRecordEx) zephirDataTable2).GetInt32(0) == posId)
                       {
                         stringBuilder.Length = 0;
                         stringBuilder.Append("C/N: ");
-                        stringBuilder.Append(((DataRecord) zephirDataTable2).GetString(2));
+                        stringBuilder.Append(((DataRecordEx) zephirDataTable2).GetString(2));
                         stringBuilder.Append(" / ");
                         stringBuilder.Append("S/N: ");
-                        stringBuilder.Append(((DataRecord) zephirDataTable2).GetString(1));
+                        stringBuilder.Append(((DataRecordEx) zephirDataTable2).GetString(1));
                         sw.WriteLine(stringBuilder.ToString());
                         zephirDataTable2.Next();
                       }
@@ -1444,9 +1446,9 @@ namespace FormularModul
                     else if ((serialChargenTyp & 3) != 0)
                     {
                       stringBuilder.Length = 0;
-                      for (; !zephirDataTable2.EOF && ((DataRecord) zephirDataTable2).GetInt32(0) == posId; zephirDataTable2.Next())
+                      for (; !zephirDataTable2.EOF && ((DataRecordEx) zephirDataTable2).GetInt32(0) == posId; zephirDataTable2.Next())
                       {
-                        stringBuilder.Append(((DataRecord) zephirDataTable2).GetString(1));
+                        stringBuilder.Append(((DataRecordEx) zephirDataTable2).GetString(1));
                         stringBuilder.Append(',');
                       }
                       // Drops the trailing comma; for example, "A1,A2," becomes "A1,A2". An empty
@@ -1459,9 +1461,9 @@ namespace FormularModul
                     else if ((serialChargenTyp & 48) != 0)
                     {
                       stringBuilder.Length = 0;
-                      for (; !zephirDataTable2.EOF && ((DataRecord) zephirDataTable2).GetInt32(0) == posId; zephirDataTable2.Next())
+                      for (; !zephirDataTable2.EOF && ((DataRecordEx) zephirDataTable2).GetInt32(0) == posId; zephirDataTable2.Next())
                       {
-                        stringBuilder.Append(((DataRecord) zephirDataTable2).GetString(2));
+                        stringBuilder.Append(((DataRecordEx) zephirDataTable2).GetString(2));
                         stringBuilder.Append(',');
                       }
                       if (stringBuilder.Length > 0)
@@ -1474,7 +1476,7 @@ namespace FormularModul
               }
               break;
             case 30:
-              string str2 = ((DataRecord) zephirDataTable1).GetString(1);
+              string str2 = ((DataRecordEx) zephirDataTable1).GetString(1);
               if (str2.StartsWith("S/N:") || str2.StartsWith("Lizenznummer:") || str2.StartsWith("MAC-Adresse:"))
               {
                 // Text positions longer than the 71-column ruler are cut to its width. Only lines

@@ -2,6 +2,7 @@ using System;
 using System.Drawing.Printing;
 using System.Windows.Forms;
 using Daten;
+using VerweisManager = Daten.VerweisManager;
 using Daten.Basis.Formulare;
 using DatabaseLibrary;
 using WindowsControlLibrary.BaseControls;

@@ -13,6 +13,7 @@ using Daten.Basis.Dms;
 using DatabaseLibrary;
 using DatabaseLibrary.Misc;
 using Daten;
+using VerweisManager = Daten.VerweisManager;
 using Forms;
 using MapiSupport.SmtpMail;
 using Tools;
@@ -858,7 +859,7 @@ namespace FormularModul.CRXI_R2
         private void PreviewForm_FormClosed(object sender, FormClosedEventArgs e)
         {
             // Every cached document in the list is released, not just the one that is shown.
-            crToolbar1.ReportDisposer();
+            crToolbar1.ReportDisposer(false);
             FormZ2 F;
             for (int i = 0; i < cbFormulare.Items.Count; i++)
             {
@@ -1117,7 +1118,7 @@ namespace FormularModul.CRXI_R2
             this.crToolbar1.Size = new System.Drawing.Size(852, 638);
             this.crToolbar1.TabIndex = 1;
             this.crToolbar1.ChangeFocus += new ChangeFocus(this.crToolbar1_ChangeFocus);
-            this.crToolbar1.CR_TS_Click += new FormularModul.ToolStripItemClickedEventHandler(this.crToolbar1_CR_TB_Click);
+            this.crToolbar1.CR_TS_Click += new System.Windows.Forms.ToolStripItemClickedEventHandler(this.crToolbar1_CR_TB_Click);
             // 
             // Formularansicht2
             // 

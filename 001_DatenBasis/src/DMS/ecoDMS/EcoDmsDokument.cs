@@ -36,7 +36,7 @@ namespace Daten.Basis.Dms.ecoDMS
 		/// </summary>
 		public static string TempVerzeichnispfad { get; } = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "ZephirAnzeigeDMS");
 
-		public Daten.Basis.Dms.ecoDms.DTOs.EcoDmsDokumentInfo DokumentInfo { get; set; }
+		public Daten.Basis.Dms.ecoDms.DTOs.EcoDmsDocumentInfo DokumentInfo { get; set; }
         public WindowsControlLibrary.Belege.BelegTyp Belegtyp { get; set; }
         public DmsOrdnerEnum Ordner { get; set; }
 
@@ -200,7 +200,7 @@ namespace Daten.Basis.Dms.ecoDMS
             this.Belegtyp = Belegtyp;
 		}
 
-        public void AktualisiereKlassifizierung(EcoDmsDokumentInfo DokumentInfo)
+        public void AktualisiereKlassifizierung(EcoDmsDocumentInfo DokumentInfo)
         {
             // Reads this.DokumentInfo before replacing it, so an existing DokumentInfo is
             // required. An object with a different ID is ignored and leaves the current one in

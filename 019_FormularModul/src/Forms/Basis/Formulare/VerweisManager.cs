@@ -121,7 +121,7 @@ namespace Forms.Basis.Formulare
         {
             using (SyncProgressForm Form = new SyncProgressForm())
             {
-                Form.Modus    = Modus;
+                Form.Modus    = (SyncModus)Modus;
                 Form.Filename = Dateiname;
                 // The dialog result is converted into a message option and returned together with
                 // any sync error text from the form.

@@ -60,28 +60,28 @@ namespace Forms.Basis.Dms
             klassifizierungsDetailsHauptbelegnummer = klassifizierungattribute.SingleOrDefault(k => k.Name == "ZA-Hauptbeleg");
             dokumenttypen = Dokumenttypen;
 
-            lvDokumente.InitColumn(chID, ColumnType.Int, (EcoDmsDocument dok) => (int?)dok.DokumentInfo.ID);
-            lvDokumente.InitColumn(chDateiname, ColumnType.String, (EcoDmsDocument dok) => dok.Dateiname);
+            lvDokumente.InitSpalte(chID, ColumnType.Int, (EcoDmsDocument dok) => (int?)dok.DokumentInfo.ID);
+            lvDokumente.InitSpalte(chDateiname, ColumnType.String, (EcoDmsDocument dok) => dok.Dateiname);
 
 
             // Each document's classification values must contain the read key. A value that does
             // not parse shows an empty cell, and the "ZA-" prefix is cut from the type name.
-            lvDokumente.InitColumn(chDokumentart, ColumnType.String,
+            lvDokumente.InitSpalte(chDokumentart, ColumnType.String,
                 (EcoDmsDocument dok) => int.TryParse(((Dictionary<string, object>)dok.DokumentInfo.KlassifizierungsWerte)["docart"].ToString(), out var value) ? dokumenttypen[value].Name.Replace("ZA-", "") : "");
-            lvDokumente.InitColumn(chDokumentstatus, ColumnType.String,
+            lvDokumente.InitSpalte(chDokumentstatus, ColumnType.String,
                 (EcoDmsDocument dok) => int.TryParse(((Dictionary<string, object>)dok.DokumentInfo.KlassifizierungsWerte)["status"].ToString(), out var value) ? status[value].Name : "");
             // Dates that do not parse give null, which leaves the cell empty instead of failing.
-            lvDokumente.InitColumn(chArchivierungsdatum, ColumnType.Date, (EcoDmsDocument dok) => DateTime.TryParse(((Dictionary<string, object>)dok.DokumentInfo.KlassifizierungsWerte)["cdate"].ToString(), out var value) ? value : (DateTime?)null);
-            lvDokumente.InitColumn(chWiedervorlagedatum, ColumnType.Date, (EcoDmsDocument dok) => DateTime.TryParse(((Dictionary<string, object>)dok.DokumentInfo.KlassifizierungsWerte)["defdate"].ToString(), out var value) ? value : (DateTime?)null);
-            lvDokumente.InitColumn(chÄnderungsdatum, ColumnType.Date, (EcoDmsDocument dok) => DateTime.TryParse(((Dictionary<string, object>)dok.DokumentInfo.KlassifizierungsWerte)["ctimestamp"].ToString(), out var value) ? value : (DateTime?)null);
-            lvDokumente.InitColumn(chBemerkung, ColumnType.String, (EcoDmsDocument dok) => ((Dictionary<string, object>)dok.DokumentInfo.KlassifizierungsWerte)["bemerkung"].ToString());
-            lvDokumente.InitColumn(chGültigAb, ColumnType.Date, (EcoDmsDocument dok) => DateTime.TryParse(((Dictionary<string, object>)dok.DokumentInfo.KlassifizierungsWerte)[klassifizierungsDetailsGültigAb.ID].ToString(), out var value) ? value : (DateTime?)null);
-            lvDokumente.InitColumn(chGültigBis, ColumnType.Date, (EcoDmsDocument dok) => DateTime.TryParse(((Dictionary<string, object>)dok.DokumentInfo.KlassifizierungsWerte)[klassifizierungsDetailsGültigBis.ID].ToString(), out var value) ? value : (DateTime?)null);
+            lvDokumente.InitSpalte(chArchivierungsdatum, ColumnType.Date, (EcoDmsDocument dok) => DateTime.TryParse(((Dictionary<string, object>)dok.DokumentInfo.KlassifizierungsWerte)["cdate"].ToString(), out var value) ? value : (DateTime?)null);
+            lvDokumente.InitSpalte(chWiedervorlagedatum, ColumnType.Date, (EcoDmsDocument dok) => DateTime.TryParse(((Dictionary<string, object>)dok.DokumentInfo.KlassifizierungsWerte)["defdate"].ToString(), out var value) ? value : (DateTime?)null);
+            lvDokumente.InitSpalte(chÄnderungsdatum, ColumnType.Date, (EcoDmsDocument dok) => DateTime.TryParse(((Dictionary<string, object>)dok.DokumentInfo.KlassifizierungsWerte)["ctimestamp"].ToString(), out var value) ? value : (DateTime?)null);
+            lvDokumente.InitSpalte(chBemerkung, ColumnType.String, (EcoDmsDocument dok) => ((Dictionary<string, object>)dok.DokumentInfo.KlassifizierungsWerte)["bemerkung"].ToString());
+            lvDokumente.InitSpalte(chGültigAb, ColumnType.Date, (EcoDmsDocument dok) => DateTime.TryParse(((Dictionary<string, object>)dok.DokumentInfo.KlassifizierungsWerte)[klassifizierungsDetailsGültigAb.ID].ToString(), out var value) ? value : (DateTime?)null);
+            lvDokumente.InitSpalte(chGültigBis, ColumnType.Date, (EcoDmsDocument dok) => DateTime.TryParse(((Dictionary<string, object>)dok.DokumentInfo.KlassifizierungsWerte)[klassifizierungsDetailsGültigBis.ID].ToString(), out var value) ? value : (DateTime?)null);
 
             // Nur beim Belegaufruf macht es Sinn, die Hauptbelegnummer-Spalte anzuzeigen
             if (belegaufruf)
             {
-                lvDokumente.InitColumn(chHauptbelegNr, ColumnType.String, (EcoDmsDocument dok) => ((Dictionary<string, object>)dok.DokumentInfo.KlassifizierungsWerte)[klassifizierungsDetailsHauptbelegnummer.ID].ToString());
+                lvDokumente.InitSpalte(chHauptbelegNr, ColumnType.String, (EcoDmsDocument dok) => ((Dictionary<string, object>)dok.DokumentInfo.KlassifizierungsWerte)[klassifizierungsDetailsHauptbelegnummer.ID].ToString());
             }
             else
             {
@@ -137,7 +137,7 @@ namespace Forms.Basis.Dms
             {
                 // Errors are reported here rather than thrown, because the caller is an async void
                 // event handler where an escaping exception would not be caught.
-                VerweisManager.SendException(ex);
+                Daten.VerweisManager.SendException(ex);
             }
         }
 
@@ -152,7 +152,7 @@ namespace Forms.Basis.Dms
 
             handlingDoubleClick = true;
             Cursor = Cursors.WaitCursor;
-            await dokLoader.ShowDokument(lvDokumente.SelectedDatensatz as EcoDmsDocument);
+            await dokLoader.ShowDokument(lvDokumente.SelektierterDatensatz as EcoDmsDocument);
             Cursor = Cursors.Default;
             handlingDoubleClick = false;
         }
@@ -160,7 +160,7 @@ namespace Forms.Basis.Dms
         private async void lvDoks_SelectedIndexChanged(object sender, EventArgs e)
         {
             // Runs only when exactly one document is the current item.
-            if (lvDokumente.SelectedDatensatz is EcoDmsDocument dok)
+            if (lvDokumente.SelektierterDatensatz is EcoDmsDocument dok)
             {
                 await ÖffneVorschaubild(dok);
             }

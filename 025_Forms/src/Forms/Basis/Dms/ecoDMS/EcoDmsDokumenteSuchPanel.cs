@@ -58,21 +58,21 @@ namespace Forms.Basis.Dms.ecoDMS
             // below checks the same condition and forwards nothing.
             if( User.Current == null ) return;
 
-            this.lvDokumente.InitColumn<EcoDmsDocument, int?>(this.chDokumentId,
+            this.lvDokumente.InitSpalte<EcoDmsDocument, int?>(this.chDokumentId,
                                                               ColumnType.Int,
                                                               (dok) => dok.DokID);
-            this.lvDokumente.InitColumn<EcoDmsDocument, string>(this.chDokumentBezeichnung,
+            this.lvDokumente.InitSpalte<EcoDmsDocument, string>(this.chDokumentBezeichnung,
                                                                 ColumnType.String,
                                                                 (dok) => dok.Dateiname);
-            this.lvDokumente.InitColumn<EcoDmsDocument, string>(this.chDokumentArt,
+            this.lvDokumente.InitSpalte<EcoDmsDocument, string>(this.chDokumentArt,
                                                                 ColumnType.String,
                                                                 (dok) => dok.Dokumentart);
-            this.lvDokumente.InitColumn<EcoDmsDocument, string>(this.chDokumentStatus,
+            this.lvDokumente.InitSpalte<EcoDmsDocument, string>(this.chDokumentStatus,
                                                                 ColumnType.String,
                                                                 (dok) => dok.Dokumentstatus);
             // Each row's tag holds the DokID of its record.
             this.lvDokumente.InitTag<EcoDmsDocument>(item => item.Datensatz.DokID);
-            this.lvDokumente.InitAction<EcoDmsDocument>(item =>
+            this.lvDokumente.InitAktion<EcoDmsDocument>(item =>
                        {
                            // Order sets priority: deleted beats inconsistent, which beats invalid.
                            // A deleted, invalid document gets only red text, not a coloured
@@ -114,7 +114,7 @@ namespace Forms.Basis.Dms.ecoDMS
 
         #region Public Properties
 
-        public override BaseListView ActiveListView
+        public override BaseListView AktivesListView
         {
             get { return this.lvDokumente; }
         }
@@ -238,7 +238,7 @@ namespace Forms.Basis.Dms.ecoDMS
             catch( Exception ex )
             {
                 // Only logged; the user sees no message and the panel stays usable.
-                VerweisManager.SendException(ex, null, null, null, null, null, false, MessageOutput.Log);
+                Daten.VerweisManager.SendException(ex, null, null, null, null, null, false, MessageOutput.Log);
             }
         }
 
@@ -250,10 +250,10 @@ namespace Forms.Basis.Dms.ecoDMS
             // The array is indexed by designer column position. Columns not assigned below keep
             // default(ZephirColumnTypes).
             ZephirColumnTypes[] zephirColumnTyps = new ZephirColumnTypes[this.lvFolgeBelege.Columns.Count];
-            zephirColumnTyps[this.chBelegnummer.Index] = ZephirColumnTypes.String;
-            zephirColumnTyps[this.chBelegtyp.Index] = ZephirColumnTypes.Bool_Ja_Nein;
-            zephirColumnTyps[this.chDatum.Index] = ZephirColumnTypes.DateTime;
-            zephirColumnTyps[this.chVorgängerBelegID.Index] = ZephirColumnTypes.String;
+            zephirColumnTyps[this.chBelegnummer.Index] = ZephirColumnTypes.STRING;
+            zephirColumnTyps[this.chBelegtyp.Index] = ZephirColumnTypes.BOOLEAN;
+            zephirColumnTyps[this.chDatum.Index] = ZephirColumnTypes.DATETIME;
+            zephirColumnTyps[this.chVorgängerBelegID.Index] = ZephirColumnTypes.STRING;
             this.lvFolgeBelege.SetColumnTypes(zephirColumnTyps);
         }
 
