@@ -1,0 +1,79 @@
+using System;
+using DatabaseLibrary;
+using FiBuModul.Base;
+using FiBuModul.Buchungsperiode;
+using FiBuModul.Sachkonto;
+using ReWeModul.Buchung.Data;
+using WindowsControlLibrary.Belege;
+using WindowsControlLibrary.Benutzerverwaltung;
+using Xunit;
+using Steuerschlüssel = FiBuModul.Steuerschlüssel.Steuerschlüssel;
+
+namespace Tests.ReWe
+{
+    // Buchungskern von 010 (Issue 14, Job 5) hinter der Anmeldung: Standardbuchung mit Umsatzsteuer und ihr Storno
+    public class BuchungTests : IClassFixture<ReWeMandant>, IDisposable
+    {
+        private readonly ReWeMandant m;
+        private readonly User u;
+
+        public BuchungTests(ReWeMandant f)
+        {
+            m = f;
+            u = m.Anmelden();
+        }
+
+        public void Dispose() => u.LogoutEx(true);
+
+        private int Konto(string Nummer, string Bezeichnung, KontoFunktion Funktion, int StSchl = 0) =>
+            m.Prüfung.InsertValues_ID("sachkonto", new Parameter("Nummer", Nummer), new Parameter("SKRNummer", 3), new Parameter("Jahr", 2026),
+                new Parameter("aBezeichnung", Bezeichnung), new Parameter("eFunktion", Funktion.ID), new Parameter("StSchl", StSchl == 0 ? (object)DBNull.Value : StSchl));
+
+        // Saldo Soll - Haben eines Sachkontos über alle Buchungszeilen
+        private decimal Saldo(int SachKontoID) => Convert.ToDecimal(m.Prüfung.getScalar(
+            "SELECT IFNULL(SUM(fpUmsatzSoll - fpUmsatzHaben), 0) FROM buchungsvorgang WHERE KontoID=? AND eKontoArtKonto=?",
+            new Parameter("k", SachKontoID), new Parameter("a", KontoArt.Sachkonto.ID)));
+
+        [Fact]
+        public void BuchungMitUmsatzsteuerTeiltBruttoInErloesUndSteuerUndStornoGleichtAus()
+        {
+            int ust = Konto("1776", "Umsatzsteuer 19 %", KontoFunktion.KeineUmsatzbuchung);
+            int stschl = m.Prüfung.InsertValues_ID("steuerschluessel", new Parameter("Nummer", 3), new Parameter("aBezeichnung", "19 % USt"),
+                new Parameter("SKRNummer", 3), new Parameter("bAktiv", true), new Parameter("fpSteuersatz", 19m),
+                new Parameter("eSchluesselart", SchlüsselArt.Mehrwertsteuer.ID), new Parameter("MwStKonto", ust));
+            int bank = Konto("1200", "Bank", KontoFunktion.Geldkonto);
+            int erlöse = Konto("8400", "Erlöse 19 %", KontoFunktion.Mehrwertst, stschl);
+            var periode = Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM buchungsperiode WHERE eStatus=?", new Parameter("s", BPStatus.Aktuell.ID))) == 0
+                ? new BuchungPeriode(u, 2026, 1, 1) : new BuchungPeriode(u, BPStatus.Aktuell);
+            var sitzung = new ReWeModul.Sitzung.Sitzung(u, periode);
+            // die Sammelkonten der Einrichtung (die Buchung schreibt sie in jeden Satz); FiBuParameter ist eine Instanz je Prozess
+            var fp = FiBuModul.FiBuEinrichtung.FiBuParameter.GetFibuParameter(u);
+            fp.Forderungenkonto = new SachKonto(Konto("1400", "Forderungen", KontoFunktion.Sammelkonto));
+            fp.Verbindlichkeitenkonto = new SachKonto(Konto("1600", "Verbindlichkeiten", KontoFunktion.Sammelkonto));
+
+            var buchung = new Standardbuchung(u);
+            buchung.AktSitzung = sitzung;
+            buchung.Belegdatum = new DateTime(2026, 1, 15);
+            buchung.BuchungDatum = new DateTime(2026, 1, 15);
+            buchung.BuchungText = "Barverkauf";
+            buchung.Belegnummer1 = "R-1";
+            buchung.KontoSoll = new SachKonto(bank);
+            buchung.KontoHaben = new SachKonto(erlöse);
+            buchung.AktStSchl = new Steuerschlüssel(u, stschl);
+            buchung.Betrag = 119m;
+            Assert.True(buchung.StandardBuchungVerbuchen());
+
+            // brutto 119 an Erlöse netto 100 und Umsatzsteuer 19
+            Assert.Equal(119m, Saldo(bank));
+            Assert.Equal(-100m, Saldo(erlöse));
+            Assert.Equal(-19m, Saldo(ust));
+            Assert.Equal(19m, buchung.SteuerBetrag[0]);
+
+            var storno = new Standardbuchung(new Standardbuchung(u, buchung.ID), true);
+            Assert.True(storno.StandardBuchungVerbuchen());
+            Assert.Equal(0m, Saldo(bank));
+            Assert.Equal(0m, Saldo(erlöse));
+            Assert.Equal(0m, Saldo(ust));
+        }
+    }
+}
