@@ -514,7 +514,7 @@ namespace ReWeModul
 						//Sichtbarkeiten aktuell halten
 						sichtbarkeiten.Clear();
 						// Replaces the list with the visibilities loaded for this booking.
-						sichtbarkeiten = UserSichtbarkeiten.SichtbarkeitenLaden(BuchungID, Daten.Benutzer.Sichtbarkeitsart.WiederkehrendeBuchung);
+						sichtbarkeiten = UserSichtbarkeiten.SichtbarkeitenLaden(BuchungID, Daten.Benutzer.Sichtbarkeitsart.Buchung);
 					}
 				}
 
@@ -800,7 +800,7 @@ namespace ReWeModul
 							rowVersionInfo.QueryEditmode();
 
 							//Sichtbarkeit im 1:n Fall anlegen
-							UserSichtbarkeiten Sichtbarkeit = new UserSichtbarkeiten(bearbeiterID, BuchungID, Daten.Benutzer.Sichtbarkeitsart.WiederkehrendeBuchung);
+							UserSichtbarkeiten Sichtbarkeit = new UserSichtbarkeiten(bearbeiterID, BuchungID, Daten.Benutzer.Sichtbarkeitsart.Buchung);
 							sichtbarkeiten.Clear();
 							// A new booking is visible to its editor only, and earlier visibility
 							// entries are replaced.

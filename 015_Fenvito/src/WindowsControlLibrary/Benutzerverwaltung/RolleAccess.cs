@@ -9,6 +9,10 @@ namespace WindowsControlLibrary.Benutzerverwaltung
 	public enum RolleAccess : byte
 	{
 		None = 0,
+		// Namen, wie das Kassenbuch (010) sie nennt: kein Recht, Lesen und Schreiben, Schreiben auf der Admin-Rolle
+		NoAccess = None,
+		WriteRead = Read | Write,
+		AdmWrite = Write,
 		Read = 1,
 		Write = 2,
 		Create = 4,
