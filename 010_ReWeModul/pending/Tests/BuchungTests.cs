@@ -7,11 +7,12 @@ using ReWeModul.Buchung.Data;
 using WindowsControlLibrary.Belege;
 using WindowsControlLibrary.Benutzerverwaltung;
 using Xunit;
+using Zahlungsverkehr.SEPA;
 using Steuerschlüssel = FiBuModul.Steuerschlüssel.Steuerschlüssel;
 
 namespace Tests.ReWe
 {
-    // Buchungskern von 010 (Issue 14, Job 5) hinter der Anmeldung: Standardbuchung mit Umsatzsteuer und ihr Storno
+    // Buchungskern von 010 (Issue 14, Jobs 5 und 6) hinter der Anmeldung: Standardbuchung mit Umsatzsteuer und ihr Storno, SEPA-Überweisungsdatei einer Zahlung
     public class BuchungTests : IClassFixture<ReWeMandant>, IDisposable
     {
         private readonly ReWeMandant m;
@@ -74,6 +75,30 @@ namespace Tests.ReWe
             Assert.Equal(0m, Saldo(bank));
             Assert.Equal(0m, Saldo(erlöse));
             Assert.Equal(0m, Saldo(ust));
+        }
+
+        [Fact]
+        public void SepaUeberweisungFuehrtJedePositionUndDieSummeDerZahlung()
+        {
+            var zahlung = new Zahlung(u, ZahlungsArt.Überweisung) { IBAN = "DE02 1203 0000 0000 2020 51", SWIFT = "BYLADEM1001", GesamtBetrag = 150.5m };
+            var positionen = new System.Collections.Generic.List<Zahlungsposition>();
+            foreach (var (betrag, name) in new[] { (100m, "Lieferant A"), (50.5m, "Lieferant B") })
+            {
+                var zp = new Zahlungsposition(u, zahlung) { Betrag = betrag, Kontoinhaber = name, VZweck1 = "RE " + name };
+                zp.IBAN = "DE89370400440532013000";
+                positionen.Add(zp);
+            }
+
+            string xml = new SepaXML(zahlung, positionen, u, SepaXML.SEPAZahlungsart.Überweisung, SepaXML.Lastschriftart.KeineLastschrift).xml;
+
+            var doc = System.Xml.Linq.XDocument.Parse(xml);
+            Assert.Contains("pain.001.001.03", doc.Root.Name.NamespaceName);
+            System.Collections.Generic.IEnumerable<string> Werte(string Name) =>
+                System.Linq.Enumerable.Select(System.Linq.Enumerable.Where(doc.Descendants(), e => e.Name.LocalName == Name), e => e.Value);
+            Assert.Equal(new[] { "2", "2" }, Werte("NbOfTxs"));
+            Assert.Equal(new[] { "150.5", "150.5" }, Werte("CtrlSum"));
+            Assert.Equal(new[] { "100", "50.5" }, Werte("InstdAmt"));
+            Assert.Equal(new[] { "DE02120300000000202051", "DE89370400440532013000", "DE89370400440532013000" }, Werte("IBAN"));
         }
     }
 }
