@@ -58,22 +58,27 @@ for datei in sorted(glob.glob(os.path.join(root, '0*/src/**/*.cs'), recursive=Tr
     resx(ziel, eintraege)
     items.append((os.path.relpath(ziel, os.path.join(root, 'Programm')), f'{ns.group(1)}.{klasse}.resources'))
 
-# Forms.Properties.Resources
-namen = set()
-for datei in glob.glob(os.path.join(root, '0*/src/**/*.cs'), recursive=True):
-    namen |= set(re.findall(r'Forms\.Properties\.Resources\.(\w+)', open(datei, encoding='utf-8', errors='replace').read()))
-    if 'using Forms.Properties;' in open(datei, encoding='utf-8', errors='replace').read():
-        namen |= set(re.findall(r'(?<![\w.])Resources\.(\w+)', open(datei, encoding='utf-8', errors='replace').read()))
-namen.discard('ResourceManager'); namen.discard('Culture')
-ziel = os.path.join(root, '018_WindowsControlLibrary/src/Forms/Properties/Resources.resx')
-os.makedirs(os.path.dirname(ziel), exist_ok=True)
-eintraege = {n: 'Image' for n in namen}
-eintraege['ZephirIcon'] = 'Icon'
-resx(ziel, eintraege)
-items.append((os.path.relpath(ziel, os.path.join(root, 'Programm')), 'Forms.Properties.Resources.resources'))
+# <Namespace>.Properties.Resources (Forms, FormularModul): Bilder, die die Dateien über den Klassennamen lesen
+alle_namen = []
+# (eigener Dateiname je Namensraum: die Zwischendatei heißt nach dem Dateinamen, zwei Resources.resx kollidieren)
+for ns, datei_resx in (('Forms', '018_WindowsControlLibrary/src/Forms/Properties/Resources.resx'), ('FormularModul', '019_FormularModul/src/Properties/FormularModulResources.resx')):
+    namen = set()
+    for datei in glob.glob(os.path.join(root, '0*/src/**/*.cs'), recursive=True):
+        namen |= set(re.findall(r'(?<![\w])' + ns + r'\.Properties\.Resources\.(\w+)', open(datei, encoding='utf-8', errors='replace').read()))
+        if 'using ' + ns + '.Properties;' in open(datei, encoding='utf-8', errors='replace').read():
+            namen |= set(re.findall(r'(?<![\w.])Resources\.(\w+)', open(datei, encoding='utf-8', errors='replace').read()))
+    namen.discard('ResourceManager'); namen.discard('Culture')
+    ziel = os.path.join(root, datei_resx)
+    os.makedirs(os.path.dirname(ziel), exist_ok=True)
+    eintraege = {n: 'Image' for n in namen}
+    if ns == 'Forms':
+        eintraege['ZephirIcon'] = 'Icon'
+    resx(ziel, eintraege)
+    items.append((os.path.relpath(ziel, os.path.join(root, 'Programm')), ns + '.Properties.Resources.resources'))
+    alle_namen += sorted(namen)
 with open(os.path.join(root, 'Programm/Ressourcen.props'), 'w', encoding='utf-8') as f:
     f.write('<Project>\n  <!-- erzeugt von scripts/resx_platzhalter.py -->\n  <ItemGroup>\n')
     for pfad, name in items:
         f.write(f'    <EmbeddedResource Include="{pfad}" LogicalName="{name}" />\n')
     f.write('  </ItemGroup>\n</Project>\n')
-print(len(items), 'resx;', 'Forms.Properties.Resources:', sorted(namen))
+print(len(items), 'resx;', 'Properties.Resources:', alle_namen)
