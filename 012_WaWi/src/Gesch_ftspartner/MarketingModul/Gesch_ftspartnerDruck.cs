@@ -8,9 +8,12 @@ using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Text;
+using CrystalDecisions.CrystalReports.Engine;
+using CrystalDecisions.Shared;
 using DatabaseLibrary;
 using FiBuModul.Base;
 using FormularModul;
+using static FormularModul.Formularmasken;
 using MapiSupport.SmtpMail;
 using PersonalModul;
 using Daten.Wawi;
@@ -350,7 +353,7 @@ public class GeschäftspartnerDruck
             // A date left at DateTime.MinValue counts as unset and is passed as null, leaving that
             // end of the range open; the search covers purchase and sales and loads only the most
             // recent matching documents.
-            string query = BelegSuche.BelegeLaden("", null, gp, null, 0, (BelegeVon != DateTime.MinValue) ? new ZephirDate(BelegeVon) : null, (BelegeBis != DateTime.MinValue) ? new ZephirDate(BelegeBis) : null, WaWiBereich.EinkaufUndVerkauf, suchBelegZusammenfassung: true, nurIDsLaden: true, findeAktuellste: true, Suchart.AlleFelder, BelegTyp.Alle, null, LEFsuchmodus.Equals, XMLsuchmodus.ALLE, false, false);
+            string query = BelegSuche.BelegeLaden("", null, gp, null, 0, (BelegeVon != DateTime.MinValue) ? new ZephirDate(BelegeVon) : null, (BelegeBis != DateTime.MinValue) ? new ZephirDate(BelegeBis) : null, WaWiBereich.EinkaufUndVerkauf, true, true, true, Suchart.AlleFelder, BelegTyp.Alle, null, LEFsuchmodus.Equals, XMLsuchmodus.ALLE, false, false);
             using (IDataReaderEx reader = DbConnection.Current.getResultReaderEx(query))
             {
                 while (reader.Read())
@@ -496,7 +499,7 @@ public class GeschäftspartnerDruck
         dsTermine.Tables.Add(dtTermine);
         DataSet dsBelege = new DataSet("Belege");
         dsBelege.Tables.Add(dtBelege);
-        return new PreviewForm(User.Current, ModulNummer.WaWi_Marketing, Maske.Geschaeftspartner_Suche, SubMaske.Druck, 0, formParams, dsGeschäftspartner, null, null, null, -1, 0, allowSplitLineField: false, optimiert: true, new SubreportDataSource("AnsprechpartnerUnterbericht", dsAnsprechpartner), new SubreportDataSource("KontakteUnterbericht", dsKontakte), new SubreportDataSource("TermineUnterbericht", dsTermine), new SubreportDataSource("BelegeUnterbericht", dsBelege));
+        return new PreviewForm(User.Current, ModulNummer.WaWi_Marketing, Maske.Geschaeftspartner_Suche, SubMaske.Druck, 0, formParams, dsGeschäftspartner, null, null, null, -1, 0, false, true, new SubreportDataSource("AnsprechpartnerUnterbericht", dsAnsprechpartner), new SubreportDataSource("KontakteUnterbericht", dsKontakte), new SubreportDataSource("TermineUnterbericht", dsTermine), new SubreportDataSource("BelegeUnterbericht", dsBelege));
     }
 
     private void GeschäftspartnerFüllen(IList Geschäftspartner)
