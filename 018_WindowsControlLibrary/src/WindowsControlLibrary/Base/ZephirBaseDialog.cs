@@ -10,7 +10,7 @@ namespace WindowsControlLibrary.Base
 	/// Stellt den ToolTip kp, die im Designer gespeicherte Lage und Größe (FormLocation/FormSize) und den
 	/// Einstiegspunkt BenutzereinstellungenLaden bereit, der beim Laden des Dialogs aufgerufen wird.
 	/// </summary>
-	public class ZephirBaseDialog : Form
+	public partial class ZephirBaseDialog : Form
 	{
 		private IContainer components;
 
@@ -82,6 +82,11 @@ namespace WindowsControlLibrary.Base
 					Schützen(C, Geschützt);
 			}
 		}
+
+		/// <summary>
+		/// Handbuch, das die Hilfe zu diesem Dialog zeigt (wie MdiBaseForm.HandBuchTyp).
+		/// </summary>
+		public Helper.HandBuchTyp HandBuchTyp { get; set; } = Helper.HandBuchTyp.ZephirGlobal;
 
 		protected override void OnLoad(EventArgs e)
 		{

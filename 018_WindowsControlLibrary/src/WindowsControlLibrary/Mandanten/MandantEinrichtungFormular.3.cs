@@ -102,7 +102,7 @@ namespace WindowsControlLibrary.Mandanten
                     return;
                 }
 
-                using (var dlg = new Forms.Dokumentenverwaltung.Dms.DmsEinstellungstafel())
+                using (var dlg = new Forms.Basis.Dms.DmsEinstellungstafel())
                 {
                     if (DialogResult.OK == dlg.ShowDialog())
                     {

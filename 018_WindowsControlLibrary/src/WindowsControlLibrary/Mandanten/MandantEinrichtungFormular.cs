@@ -308,7 +308,7 @@ namespace WindowsControlLibrary.Mandanten
             this.buAktivierungDmsSchnittstelle.Enabled = false;
             // This compares the selected value as a nullable enum. When nothing is selected, or
             // the value is not a DmsSystem, the licence button stays disabled.
-            this.buecoDmsLizenz.Enabled = (cobDmsSystem.SelectedValue as Daten.Basis.Dms.DmsSystem? == Daten.Basis.Dms.DmsSystem.EcoDMS);
+            this.buecoDmsLizenz.Enabled = (cobDmsSystem.SelectedValue as Daten.Basis.Dms.DmsSystem == Daten.Basis.Dms.DmsSystem.EcoDMS);
 
             toolTip.SetToolTip(this.buSchätzen, Sprachtools.Translate("Ermittelt die benötigten Aufrufe und geschätze Übertragungszeit, um alle Dokumente aus der lokalen ZEPHIR-Dokumentenverwaltung zum DMS zu übertragen."));
             toolTip.SetToolTip(this.buMigration, Sprachtools.Translate("Überträgt Dateien und Ordner aus der lokalen ZEPHIR-Dokumentenverwaltung. Orderstruktur- und Hierarchie werden dabei beibehalten."));

@@ -10,7 +10,6 @@ using global::DatabaseLibrary.Base;
 using global::Daten;
 using global::WindowsControlLibrary.BaseControls;
 using global::WindowsControlLibrary.Globalization;
-using global::Daten.Wawi;
 using DatabaseLibrary;
 using Tools;
 

@@ -218,9 +218,9 @@ namespace WindowsControlLibrary.Änderungsverfolgung
 			ZephirColumnTypes[] array = new ZephirColumnTypes[lvHistory.Columns.Count];
 			array[chDate.Index] = ZephirColumnTypes.DATE;
 			array[chChange.Index] = ZephirColumnTypes.Nummer;
-			array[chPosition.Index] = ZephirColumnTypes.Int32;
-			array[chPositionAlt.Index] = ZephirColumnTypes.Int32;
-			array[chKundenpositionsnummer.Index] = ZephirColumnTypes.Int32;
+			array[chPosition.Index] = ZephirColumnTypes.INT;
+			array[chPositionAlt.Index] = ZephirColumnTypes.INT;
+			array[chKundenpositionsnummer.Index] = ZephirColumnTypes.INT;
 			array[chArtikelnummer.Index] = ZephirColumnTypes.STRING;
 			array[chArtikelbezeichnung.Index] = ZephirColumnTypes.Nummer;
 			lvHistory.SetColumnTypes(array);

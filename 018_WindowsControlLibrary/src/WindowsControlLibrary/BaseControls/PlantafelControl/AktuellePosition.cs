@@ -72,7 +72,7 @@ namespace WindowsControlLibrary.BaseControls.PlantafelControl {
 							ZeilenObjekt = aktuellerZeilenObjekt;
 							if (aktuellerZeilenObjekt is ZeilenDimensionObjekt Zeile) {
 								if (Plantafel.ScrollRectangle.Contains(MausOffset)) {    // nur innerhalb des nicht sichtbaren Teils des Scroll-Bereiches suchen
-									Plandatum Datum = Zeile.GetDatenObjekt(MausOffset, null) as Plandatum;
+									DatenObjekt Datum = Zeile.GetDatenObjekt(MausOffset, null);
 									if (Datum != null) {
 										DatenObjekt = Datum;
 										FokusElement = Datum.DatenElement;

@@ -39,10 +39,10 @@ namespace WindowsControlLibrary.BaseControls.PlantafelControl
                 .InitSpalte(chBeschreibung, ColumnType.String, (Meldung m) => m.Beschreibung);
 
             this.lvMeldungen
-                .InitSpalte(chDimensionElement, ColumnType.String, (Meldung m) => m.DimensionElement.GetBezeichnung(this.Konfiguration));
+                .InitSpalte(chDimensionElement, ColumnType.String, (Meldung m) => m.DimensionElement.GetBezeichnung(this.Konfiguration, false));
 
             this.lvMeldungen
-                .InitSpalte(chFokusElement, ColumnType.String, (Meldung m) => m.BetroffenesFokusElement.GetBezeichnung(this.Konfiguration));
+                .InitSpalte(chFokusElement, ColumnType.String, (Meldung m) => m.BetroffenesFokusElement.GetBezeichnung(this.Konfiguration, false));
 
             // Priority IDs act as indexes into imageListPriorität, so every priority ID must be a
             // valid image index.

@@ -103,7 +103,7 @@ namespace WindowsControlLibrary.BaseControls.PlantafelControl
             // The offset can change outside the UI thread, so the scrollbar update is marshalled.
             this.Plantafel.OffsetChanged += (sender, e) =>
             {
-                this.InvokeIfRequired_OBSOLETE(() =>
+                InvokeHelper.InvokeIfRequired_OBSOLETE(this, () =>
                 {
                     this.hScrollBar.Maximum = Plantafel.MaxOffsetX;
                     this.hScrollBar.Value = Plantafel.ScrollOffsetX;
