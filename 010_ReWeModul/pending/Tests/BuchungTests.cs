@@ -41,7 +41,7 @@ namespace Tests.ReWe
             int ust = Konto("1776", "Umsatzsteuer 19 %", KontoFunktion.KeineUmsatzbuchung);
             int stschl = m.Prüfung.InsertValues_ID("steuerschluessel", new Parameter("Nummer", 3), new Parameter("aBezeichnung", "19 % USt"),
                 new Parameter("SKRNummer", 3), new Parameter("bAktiv", true), new Parameter("fpSteuersatz", 19m),
-                new Parameter("eSchluesselart", SchlüsselArt.Mehrwertsteuer.ID), new Parameter("MwStKonto", ust));
+                new Parameter("eSchluesselart", SchlüsselArt.Mehrwertsteuer.ID), new Parameter("MwStKonto", ust), new Parameter("MwStNFKonto", ust));
             int bank = Konto("1200", "Bank", KontoFunktion.Geldkonto);
             int erlöse = Konto("8400", "Erlöse 19 %", KontoFunktion.Mehrwertst, stschl);
             var periode = Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM buchungsperiode WHERE eStatus=?", new Parameter("s", BPStatus.Aktuell.ID))) == 0
