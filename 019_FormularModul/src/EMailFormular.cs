@@ -940,11 +940,11 @@ namespace FormularModul
 
 			PostbuchKontaktOption emailSendDialog = (PostbuchKontaktOption)Convert.ToInt32(DbConn.getScalar($"SELECT {DbConn.Functions.SQL_Cache.ExpressionString} Soforteintrag FROM postbuecher WHERE PostBuchID=1"));
 
-			if (emailSendDialog == PostbuchKontaktOption.Immer)
+			if (emailSendDialog == PostbuchKontaktOption.Alle)
 			{
 				zuPostbuchBuchen = true;
 			}
-			else if (emailSendDialog == PostbuchKontaktOption.Fragen)
+			else if (emailSendDialog == PostbuchKontaktOption.Abfrage)
 			{
 				using ZephirCustomButtonDlg zc = new(false, WindowsControlLibrary.Globalization.Sprachtools.Translate("Soll jeder Empfänger dieser E-Mail einen Postbucheintrag erhalten?"),
 					 WindowsControlLibrary.Globalization.Sprachtools.S_Achtung, MessageBoxButtons.YesNo, WindowsControlLibrary.Globalization.Sprachtools.Translate("Anhang speichern"), true);
@@ -955,7 +955,7 @@ namespace FormularModul
 					anhangSpeichern = zc.IsCheckboxChecked;
 				}
 			}
-			else if (emailSendDialog == PostbuchKontaktOption.Nie)
+			else if (emailSendDialog == PostbuchKontaktOption.Keine)
 			{
 				zuPostbuchBuchen = false;
 			}

@@ -6,6 +6,9 @@ namespace WindowsControlLibrary.Interfaces
 	public enum DokumentTyp
 	{
 		EMail = 0,
-		Brief = 1
+		Brief = 1,
+		// Allgemeiner Kontakt ohne festen Dokumenttyp (EMailFormular: Empfänger aus Adressliste und Kontaktauswahl);
+		// nächster freier Wert, kein Leser im Baum speichert oder vergleicht ihn
+		Allgemein = 2
 	}
 }
