@@ -578,6 +578,8 @@ CREATE TABLE IF NOT EXISTS `buchung` (
   `fpBetragQStGewinn` DECIMAL(20,6) NOT NULL DEFAULT 0,
   `fpBetragQStMwSt` DECIMAL(20,6) NOT NULL DEFAULT 0,
   `fpBetragQStGwSt` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `Kostenstelle` VARCHAR(255) NOT NULL DEFAULT '',
+  `Kostentraeger` VARCHAR(255) NOT NULL DEFAULT '',
   `KostenstelleSollID` INT,
   `KostenstelleHabenID` INT,
   `KostentraegerSollID` INT,
@@ -653,6 +655,61 @@ CREATE TABLE IF NOT EXISTS `buchungsvorgang` (
   `bTorderelAusgelagert` TINYINT(1) NOT NULL DEFAULT 0,
   PRIMARY KEY (`BuchungVorgangID`),
   KEY `BuchungID` (`BuchungID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+-- DATEV-Steuerschlüssel (FiBuModul.Datevschlüssel); die Buchung liest ihren über TorderelSteuerschluessel
+CREATE TABLE IF NOT EXISTS `datevsteuerschluessel` (
+  `TorderelStSchlID` INT NOT NULL AUTO_INCREMENT,
+  `Nummer` INT NOT NULL DEFAULT 0,
+  `aBezeichnung` VARCHAR(255) NOT NULL DEFAULT '',
+  `fpSteuersatz` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `bBerichtigung` SMALLINT NOT NULL DEFAULT 0,
+  PRIMARY KEY (`TorderelStSchlID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+-- aufgeteilte Konten einer Buchung (Standardbuchung.AufgeteilteKontenSpeichern) und einer wiederkehrenden Buchung
+CREATE TABLE IF NOT EXISTS `buchungsplitkonto` (
+  `BuchungSplitkontoID` INT NOT NULL AUTO_INCREMENT,
+  `BuchungID` INT,
+  `ekontoseite` INT NOT NULL DEFAULT 0,
+  `KontoID` INT,
+  `eKontoArt` INT NOT NULL DEFAULT 0,
+  `KostenstelleID` INT,
+  `KostentraegerID` INT,
+  `SteuerschluesselID` INT,
+  `aBuchungText` VARCHAR(255) NOT NULL DEFAULT '',
+  `eBruttoNetto` INT NOT NULL DEFAULT 0,
+  `dateLeistungsDatum` DATETIME,
+  `fpBetrag` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpSteuersatz` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpSteuerBetrag` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpStSchlWert` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  PRIMARY KEY (`BuchungSplitkontoID`),
+  KEY `BuchungID` (`BuchungID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `wksplitkonto` (
+  `WKSplitkontoID` INT NOT NULL AUTO_INCREMENT,
+  `WKBuchungID` INT,
+  `ekontoseite` INT NOT NULL DEFAULT 0,
+  `KontoID` INT,
+  `eKontoArt` INT NOT NULL DEFAULT 0,
+  `KostenstelleID` INT,
+  `KostentraegerID` INT,
+  `SteuerschluesselID` INT,
+  `aBuchungText` VARCHAR(255) NOT NULL DEFAULT '',
+  `eBruttoNetto` INT NOT NULL DEFAULT 0,
+  `dateLeistungsDatum` DATETIME,
+  `fpBetrag` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpSteuersatz` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpSteuerBetrag` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpStSchlWert` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  PRIMARY KEY (`WKSplitkontoID`),
+  KEY `WKBuchungID` (`WKBuchungID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+-- vorgemerkte Buchungsnummern je Geschäftsjahr, solange eine Buchung läuft (Laufnummer.GetBuchungsnummer,
+-- MRL_Base.BuchungsNummernPoolZurücksetzen); eine schon vorgemerkte Nummer lässt sich nicht ein zweites Mal eintragen
+CREATE TABLE IF NOT EXISTS `buchungsnummern_pool` (
+  `Buchungsnummer` INT NOT NULL,
+  `Jahr` INT NOT NULL,
+  PRIMARY KEY (`Buchungsnummer`, `Jahr`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 -- DATEV-Bewegungsdaten der Zahlungsbedingungen bis zur Auslagerung (Torderel.TorderelZahlungsbedingungen)
 CREATE TABLE IF NOT EXISTS `datevzahlungsbedingungen` (

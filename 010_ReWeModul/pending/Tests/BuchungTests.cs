@@ -12,7 +12,7 @@ using Steuerschlüssel = FiBuModul.Steuerschlüssel.Steuerschlüssel;
 
 namespace Tests.ReWe
 {
-    // Buchungskern von 010 (Issue 14, Jobs 5 und 6) hinter der Anmeldung: Standardbuchung mit Umsatzsteuer und ihr Storno, SEPA-Überweisungsdatei einer Zahlung
+    // Buchungskern von 010 (Issue 14, Jobs 5 und 6) hinter der Anmeldung: Standardbuchung mit Umsatzsteuer und ihr Storno, gesperrte Periode, SEPA-Überweisungsdatei einer Zahlung
     public class BuchungTests : IClassFixture<ReWeMandant>, IDisposable
     {
         private readonly ReWeMandant m;
@@ -26,27 +26,32 @@ namespace Tests.ReWe
 
         public void Dispose() => u.LogoutEx(true);
 
-        private int Konto(string Nummer, string Bezeichnung, KontoFunktion Funktion, int StSchl = 0) =>
-            m.Prüfung.InsertValues_ID("sachkonto", new Parameter("Nummer", Nummer), new Parameter("SKRNummer", 3), new Parameter("Jahr", 2026),
-                new Parameter("aBezeichnung", Bezeichnung), new Parameter("eFunktion", Funktion.ID), new Parameter("StSchl", StSchl == 0 ? (object)DBNull.Value : StSchl));
+        // ein Sachkonto der Nummer (einmal je Mandant angelegt)
+        private int Konto(string Nummer, string Bezeichnung, KontoFunktion Funktion, int StSchl = 0)
+        {
+            object id = m.Prüfung.getScalar("SELECT SachKontoID FROM sachkonto WHERE Nummer=? AND SKRNummer=3", new Parameter("n", Nummer));
+            return id != null && !(id is DBNull) ? Convert.ToInt32(id) : m.Prüfung.InsertValues_ID("sachkonto", new Parameter("Nummer", Nummer), new Parameter("SKRNummer", 3),
+                new Parameter("Jahr", 2026), new Parameter("aBezeichnung", Bezeichnung), new Parameter("eFunktion", Funktion.ID), new Parameter("StSchl", StSchl == 0 ? (object)DBNull.Value : StSchl));
+        }
 
         // Saldo Soll - Haben eines Sachkontos über alle Buchungszeilen
         private decimal Saldo(int SachKontoID) => Convert.ToDecimal(m.Prüfung.getScalar(
             "SELECT IFNULL(SUM(fpUmsatzSoll - fpUmsatzHaben), 0) FROM buchungsvorgang WHERE KontoID=? AND eKontoArtKonto=?",
             new Parameter("k", SachKontoID), new Parameter("a", KontoArt.Sachkonto.ID)));
 
-        [Fact]
-        public void BuchungMitUmsatzsteuerTeiltBruttoInErloesUndSteuerUndStornoGleichtAus()
+        // Barverkauf 119 brutto: Bank an Erlöse 19 % in einer Sitzung der aktuellen Periode
+        private Standardbuchung Barverkauf(out int Bank, out int Erlöse, out int USt)
         {
-            int ust = Konto("1776", "Umsatzsteuer 19 %", KontoFunktion.KeineUmsatzbuchung);
-            int stschl = m.Prüfung.InsertValues_ID("steuerschluessel", new Parameter("Nummer", 3), new Parameter("aBezeichnung", "19 % USt"),
-                new Parameter("SKRNummer", 3), new Parameter("bAktiv", true), new Parameter("fpSteuersatz", 19m),
-                new Parameter("eSchluesselart", SchlüsselArt.Mehrwertsteuer.ID), new Parameter("MwStKonto", ust), new Parameter("MwStNFKonto", ust));
-            int bank = Konto("1200", "Bank", KontoFunktion.Geldkonto);
-            int erlöse = Konto("8400", "Erlöse 19 %", KontoFunktion.Mehrwertst, stschl);
-            var periode = Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM buchungsperiode WHERE eStatus=?", new Parameter("s", BPStatus.Aktuell.ID))) == 0
-                ? new BuchungPeriode(u, 2026, 1, 1) : new BuchungPeriode(u, BPStatus.Aktuell);
-            var sitzung = new ReWeModul.Sitzung.Sitzung(u, periode);
+            USt = Konto("1776", "Umsatzsteuer 19 %", KontoFunktion.KeineUmsatzbuchung);
+            object vorhanden = m.Prüfung.getScalar("SELECT SteuerschluesselID FROM steuerschluessel WHERE Nummer=3");
+            int stschl = vorhanden != null && !(vorhanden is DBNull) ? Convert.ToInt32(vorhanden) : m.Prüfung.InsertValues_ID("steuerschluessel",
+                new Parameter("Nummer", 3), new Parameter("aBezeichnung", "19 % USt"), new Parameter("SKRNummer", 3), new Parameter("bAktiv", true),
+                new Parameter("fpSteuersatz", 19m), new Parameter("eSchluesselart", SchlüsselArt.Mehrwertsteuer.ID), new Parameter("MwStKonto", USt), new Parameter("MwStNFKonto", USt));
+            Bank = Konto("1200", "Bank", KontoFunktion.Geldkonto);
+            Erlöse = Konto("8400", "Erlöse 19 %", KontoFunktion.Mehrwertst, stschl);
+            if (Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM buchungsperiode WHERE eStatus=?", new Parameter("s", BPStatus.Aktuell.ID))) == 0)
+                new BuchungPeriode(u, 2026, 1, 1);
+            var sitzung = new ReWeModul.Sitzung.Sitzung(u, new BuchungPeriode(u, BPStatus.Aktuell));
             // die Sammelkonten der Einrichtung (die Buchung schreibt sie in jeden Satz); FiBuParameter ist eine Instanz je Prozess
             var fp = FiBuModul.FiBuEinrichtung.FiBuParameter.GetFibuParameter(u);
             fp.Forderungenkonto = new SachKonto(Konto("1400", "Forderungen", KontoFunktion.Sammelkonto));
@@ -58,23 +63,52 @@ namespace Tests.ReWe
             buchung.BuchungDatum = new DateTime(2026, 1, 15);
             buchung.BuchungText = "Barverkauf";
             buchung.Belegnummer1 = "R-1";
-            buchung.KontoSoll = new SachKonto(bank);
-            buchung.KontoHaben = new SachKonto(erlöse);
+            buchung.KontoSoll = new SachKonto(Bank);
+            buchung.KontoHaben = new SachKonto(Erlöse);
             buchung.AktStSchl = new Steuerschlüssel(u, stschl);
             buchung.Betrag = 119m;
+            return buchung;
+        }
+
+        [Fact]
+        public void BuchungMitUmsatzsteuerTeiltBruttoInErloesUndSteuerUndStornoGleichtAus()
+        {
+            var buchung = Barverkauf(out int bank, out int erlöse, out int ust);
+            decimal bankVorher = Saldo(bank), erlöseVorher = Saldo(erlöse), ustVorher = Saldo(ust);
             Assert.True(buchung.StandardBuchungVerbuchen());
 
             // brutto 119 an Erlöse netto 100 und Umsatzsteuer 19
-            Assert.Equal(119m, Saldo(bank));
-            Assert.Equal(-100m, Saldo(erlöse));
-            Assert.Equal(-19m, Saldo(ust));
+            Assert.Equal(119m, Saldo(bank) - bankVorher);
+            Assert.Equal(-100m, Saldo(erlöse) - erlöseVorher);
+            Assert.Equal(-19m, Saldo(ust) - ustVorher);
             Assert.Equal(19m, buchung.SteuerBetrag[0]);
 
             var storno = new Standardbuchung(new Standardbuchung(u, buchung.ID), true);
             Assert.True(storno.StandardBuchungVerbuchen());
-            Assert.Equal(0m, Saldo(bank));
-            Assert.Equal(0m, Saldo(erlöse));
-            Assert.Equal(0m, Saldo(ust));
+            Assert.Equal(bankVorher, Saldo(bank));
+            Assert.Equal(erlöseVorher, Saldo(erlöse));
+            Assert.Equal(ustVorher, Saldo(ust));
+        }
+
+        [Fact]
+        public void GesperrtePeriodeWeistDieBuchungGanzAb()
+        {
+            var buchung = Barverkauf(out int bank, out _, out _);
+            long buchungen = Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM buchung"));
+            decimal bankVorher = Saldo(bank);
+            m.Prüfung.nonquery("UPDATE buchungsperiode SET bGesperrt=1 WHERE PeriodeID=?", new Parameter("id", buchung.AktPeriode.ID));
+            try
+            {
+                buchung.AktPeriode.Gesperrt = true;
+                Assert.Throws<ApplicationException>(() => buchung.StandardBuchungVerbuchen());
+                // die Transaktion nimmt Kopf und Zeilen zurück
+                Assert.Equal(buchungen, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM buchung")));
+                Assert.Equal(bankVorher, Saldo(bank));
+            }
+            finally
+            {
+                m.Prüfung.nonquery("UPDATE buchungsperiode SET bGesperrt=0 WHERE PeriodeID=?", new Parameter("id", buchung.AktPeriode.ID));
+            }
         }
 
         [Fact]

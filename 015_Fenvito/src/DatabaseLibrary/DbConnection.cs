@@ -270,7 +270,8 @@ namespace DatabaseLibrary
         #region Umwandlungen
         public static int NullsafeInt(object Wert) => Wert == null || Wert is DBNull ? 0 : Convert.ToInt32(Wert);
         public static string NullsafeString(object Wert) => Wert == null || Wert is DBNull ? "" : Convert.ToString(Wert);
-        public static int DBToInt(object Wert) => NullsafeInt(Wert);
+        /// <summary>NULL wird -1 (kein Verweis): die Aufrufer prüfen darauf, z.B. Standardbuchung.Load, BelegBase.Laden, ProduktionsvorschlagPPS.</summary>
+        public static int DBToInt(object Wert) => Wert == null || Wert is DBNull ? -1 : Convert.ToInt32(Wert);
 
         /// <summary>0 wird NULL (für Fremdschlüssel ohne Verweis).</summary>
         public static object IntToDB(int Wert) => Wert == 0 ? (object)DBNull.Value : Wert;

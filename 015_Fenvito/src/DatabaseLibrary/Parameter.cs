@@ -67,6 +67,8 @@ namespace DatabaseLibrary
                 if (v is IDatabaseRow row) v = row.ID;
                 if (v is WindowsControlLibrary.Base.EnumWrapper ew) v = ew.ID;
                 if (v is Enum) v = Convert.ToInt32(v);
+                // eine laufende Nummer (Sitzung, Buchung, Kassenbuch ...) wird mit ihrem Text gespeichert
+                if (v is WindowsControlLibrary.LaufendeNummern.LaufendeNummer ln) v = ln.Nummer;
                 return v;
             }
         }
