@@ -172,7 +172,7 @@ namespace PPS.Fertigungsaufträge
             MengenObjekt foo = null;
             try
             {
-                Dictionary<int, MengenObjekt> mengen = this.LoadMengen("PositionID = " + this.ID.ToString());
+                Dictionary<int, MengenObjekt> mengen = LoadMengen("PositionID = " + this.ID.ToString());
                 if (mengen.TryGetValue(this.ID, out MengenObjekt mengenObjekt))
                 {
                     foo = mengenObjekt;
@@ -385,7 +385,7 @@ namespace PPS.Fertigungsaufträge
                         leo.Save();
                     }
                 }
-                catch (DatabaseLibrary.Base.ZephirRecordNotFoundException)
+                catch (DatabaseLibrary.ZephirRecordNotFoundException)
                 {
                     // es kann sehr gut sein, daß eine bereits erfasste fremdbezogene Bewegung bereits ein Lagerobjekt angelegt hat.
                     // Das nehmen wir dann eben statt des neuen
