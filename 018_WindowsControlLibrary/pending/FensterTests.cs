@@ -2,6 +2,7 @@ using System.Windows.Forms;
 using Tests.Fenvito;
 using Tests.Steuerelemente;
 using WindowsControlLibrary.BankenControls;
+using WindowsControlLibrary.BaseControls.ListViewControl;
 using WindowsControlLibrary.SpecialControls;
 using Xunit;
 
@@ -48,6 +49,42 @@ namespace Tests.Fenster
                 Assert.Equal("Testbank", panel.BankListView.FindByTag(panel.BankListView.VirtuelleItems[0].DatensatzID.Value).SubItems[panel.chName.Index].Text);
                 panel.VorauswahlSetzen("bank", null);  // alle Felder: beide Banken
                 Assert.Equal(2, panel.BankListView.VirtuelleItems.Count);
+            }
+        }
+
+        // Spaltenziehen im Kopf endet in OnHeaderEndDrag; das Schließen des Fensters speichert die Ansicht
+        private class Liste : BaseListView
+        {
+            public void SpalteGezogen() => OnHeaderEndDrag();
+        }
+
+        private static Liste ListeÖffnen(Form träger)
+        {
+            var lv = new Liste { Name = "lvAnsicht", View = View.Details };
+            lv.Columns.Add("Nummer", 50);
+            lv.Columns.Add("Name", 60);
+            lv.Columns.Add("Ort", 70);
+            träger.Controls.Add(lv);
+            träger.Show();
+            return lv;
+        }
+
+        [Fact]
+        public void ListenansichtBehaeltSpaltenfolgeUndBreite()
+        {
+            m.Anmelden();
+            using (var träger = new Form())
+            {
+                var lv = ListeÖffnen(träger);
+                lv.Columns[2].DisplayIndex = 0;
+                lv.Columns[1].Width = 90;
+                lv.SpalteGezogen();
+            }
+            using (var träger = new Form())
+            {
+                var lv = ListeÖffnen(träger);
+                Assert.Equal(new[] { 2, 0, 1 }, lv.GetColumnOrder());
+                Assert.Equal(90, lv.Columns[1].Width);
             }
         }
     }

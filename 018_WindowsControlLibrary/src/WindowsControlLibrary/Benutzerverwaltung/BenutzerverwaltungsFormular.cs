@@ -217,7 +217,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
             ucSuchPanel.UserListView.ItemActivate += lvBenutzer_ItemActivate;
             ucSuchPanel.UserListView.SelectedIndexChanged += lvBenutzer_SelectedIndexChanged;
 
-            if (this.User.Rechte.HasPermission(RechteAccess.Permission285212927))
+            if (this.User.Rechte.HasPermission(RechteAccess.AllUser_Full))
             {
                 ucSuchPanel.cobSuchArt.Items.Add(Sprachtools.Translate("Gesperrte Benutzer"));
             }
@@ -605,7 +605,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
                 // Without this right the dates, the lock flag and all global rights are read-only.
                 // 'admin' and 'boss' can never be renamed, locked or have their global rights
                 // changed.
-                if (!this.User.Rechte.HasPermission(RechteAccess.Permission285212927))
+                if (!this.User.Rechte.HasPermission(RechteAccess.AllUser_Full))
                 {
                     this.dtpAngelegt.Protected = true;
                     this.dtpÄnderung.Protected = true;
@@ -1509,7 +1509,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
 
             // Global rights are rebuilt from the check boxes and replace the stored set in full.
             // 'boss' is skipped, and 'admin' always receives AllRechte in addition.
-            if (this.selUser.Username != "boss" && this.User.Rechte.HasPermission(RechteAccess.Permission285212927))
+            if (this.selUser.Username != "boss" && this.User.Rechte.HasPermission(RechteAccess.AllUser_Full))
             {
                 var ra = RechteAccess.NoPermission;
                 if (this.cbUsr1Read.Checked)

@@ -200,7 +200,7 @@ namespace WindowsControlLibrary.BaseControls.PlantafelControl
                     {
                         var message = GotoTime(Kontext.ZeitDatenstand.Value, out var _, true, true);
                         this.Refresh();
-                        if (message != null) message.SendeNachricht();
+                        if (message != null) Daten.VerweisManager.SendeNachricht(message);
                     }
                     catch (ApplicationException ex)
                     {
