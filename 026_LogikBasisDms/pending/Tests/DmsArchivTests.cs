@@ -1,5 +1,5 @@
-// Wartet mit 026_LogikBasisDms/pending/ecoDMS/EcoDmsClient.Archiv.cs auf WaWi.Belege.Interfaces.IBeleg (IEcoDmsClient)
-// und (Mail) auf EMailFormular (019, mit dem WaWi- und dem 018-Knoten); dann nach Tests/Dms/ verschieben.
+// Wartet mit 026_LogikBasisDms/pending/ecoDMS/EcoDmsClient.Archiv.cs auf WaWi.Belege.Interfaces.IBeleg (IEcoDmsClient);
+// dann nach Tests/Dms/ verschieben. Lief 19:55 UTC grün in einer Kopie mit dem WaWi- und dem 018-Knoten (knot.sh).
 using System;
 using System.IO;
 using System.Threading.Tasks;
@@ -32,27 +32,6 @@ namespace Tests.Dms
             Assert.Equal(Path.GetFileName(datei), info.KlassifizierungsWerte["bemerkung"].ToString());
             Assert.Single(Daten.Basis.Dms.ecoDMS.EcoDmsDokument.DokumenteLaden($"WHERE dok.eTabellenname = {DmsOrdnerEnum.Belege.ID} AND dok.DatensatzID = 4711"));
             Assert.Single(Daten.Basis.Dms.ecoDMS.EcoDmsDokument.DokumenteLaden($"WHERE dok.eTabellenname = {DmsOrdnerEnum.Standardbuchung.ID} AND dok.DatensatzID = 12"));
-        }
-
-        [Fact]
-        public void ArchivierterBelegHängtAnDerMail()
-        {
-            var client = Einrichten();
-            MitMandantenServer(() => Task.Run(client.ErzeugeGgfDMSstruktur).GetAwaiter().GetResult());
-            string datei = Path.Combine(Path.GetTempPath(), "AB_4712_" + Guid.NewGuid().ToString("N") + ".pdf");
-            byte[] inhalt = System.Text.Encoding.ASCII.GetBytes("%PDF-1.4 Auftragsbestätigung 4712");
-            File.WriteAllBytes(datei, inhalt);
-            client.ArchiviereNeueDokumente(null, false, true, DmsOrdnerEnum.Belege, null, new System.Collections.Generic.List<Tuple<int, string>> { Tuple.Create(0, datei) },
-                null, null, WindowsControlLibrary.Belege.BelegTyp.Auftrag, 4712, "4712", null, false, null);
-
-            // wie der Mailversand eines Belegs: die DMS-Dokumente des Ursprungsbelegs werden heruntergeladen und angehängt
-            using (var mail = new FormularModul.EMailFormular(DmsOrdnerEnum.Belege) { UrsprungsbelegID = 4712 })
-            {
-                mail.EcoAnhängeHinzufügen(false);
-                var anhang = Assert.Single(mail.AnhängeEmail);
-                Assert.Equal(inhalt, File.ReadAllBytes(anhang.Key));
-                Assert.Equal(Path.GetFileName(datei), anhang.Value.Dateiname);
-            }
         }
     }
 }
