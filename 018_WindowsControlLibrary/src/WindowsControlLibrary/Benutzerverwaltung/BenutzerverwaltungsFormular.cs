@@ -241,7 +241,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
 
             var desc = new[]
             {
-                new ColumnDescriptor("Flag", "int")
+                new DatabaseLibrary.ColumnDescriptor("Flag", "int")
             };
             // The extra int column "Flag" holds each group's pending membership state for the
             // selected user (see Speichern).

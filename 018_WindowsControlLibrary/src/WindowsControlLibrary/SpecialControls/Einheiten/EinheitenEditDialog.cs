@@ -515,7 +515,7 @@ namespace WindowsControlLibrary.SpecialControls.Einheiten {
 					aktEinheit.Delete();
 					ucEinheiten.EinheitenListView.DeleteItem(ucEinheiten.EinheitenListView.SelectedItems[0], true);
 				}
-				catch (FenvitoConstraintException ze) {
+				catch (ZephirConstraintException ze) {
 					// This turns a database constraint message into the name of the referencing
 					// object type. It takes the text between the first "/" and "`, CONSTRAINT "
 					// and capitalises its first letter: "x/orders`, CONSTRAINT" becomes "Orders".
