@@ -292,7 +292,7 @@ namespace ReWeModul.Mahnwesen
             SprachID = 0;
             mahnStufenText = "";
             mahnText = "";
-            SprachID = Sprache.SpracheSuchen(Anschrift.LandID, Ansprechpartner != null ? Ansprechpartner.SprachID : 0, Ansprechpartner != null ? Ansprechpartner.Sprachkürzeliso : String.Empty, null, true, false);
+            SprachID = Sprache.SpracheSuchen(Anschrift.LandID, Ansprechpartner != null ? Ansprechpartner.SprachID : 0, Ansprechpartner != null ? Ansprechpartner.Sprachkürzeliso : String.Empty, null);
 
             bool VerwendeStandard = false;
 
