@@ -260,7 +260,7 @@ public class FormularEinrichtung2 : ZephirBaseDialog
         this.btOK.Size = new System.Drawing.Size(80, 24);
         this.btOK.TabIndex = 0;
         this.btOK.Text = "OK";
-        this.toolTip.SetToolTip(this.btOK, "Übernimmt die Änderungen nur für diesen Druckvorgang");
+        this.kp.SetToolTip(this.btOK, "Übernimmt die Änderungen nur für diesen Druckvorgang");
         this.btOK.Click += new System.EventHandler(this.btOK_Click);
         // 
         // tabControl1
@@ -774,7 +774,7 @@ public class FormularEinrichtung2 : ZephirBaseDialog
         this.btCancel.Size = new System.Drawing.Size(80, 24);
         this.btCancel.TabIndex = 1;
         this.btCancel.Text = "Abbrechen";
-        this.toolTip.SetToolTip(this.btCancel, "Änderungen verwerfen");
+        this.kp.SetToolTip(this.btCancel, "Änderungen verwerfen");
         // 
         // btSave
         // 
@@ -784,7 +784,7 @@ public class FormularEinrichtung2 : ZephirBaseDialog
         this.btSave.Size = new System.Drawing.Size(80, 24);
         this.btSave.TabIndex = 16;
         this.btSave.Text = "Speichern";
-        this.toolTip.SetToolTip(this.btSave, "Speichert diese Einstellungen");
+        this.kp.SetToolTip(this.btSave, "Speichert diese Einstellungen");
         this.btSave.Click += new System.EventHandler(this.btSave_Click);
         // 
         // btDelete
@@ -795,7 +795,7 @@ public class FormularEinrichtung2 : ZephirBaseDialog
         this.btDelete.Size = new System.Drawing.Size(80, 24);
         this.btDelete.TabIndex = 17;
         this.btDelete.Text = "Löschen";
-        this.toolTip.SetToolTip(this.btDelete, "Löscht diese Einstellungen, so dass beim nächsten mal wieder die Voreinstellungen" +
+        this.kp.SetToolTip(this.btDelete, "Löscht diese Einstellungen, so dass beim nächsten mal wieder die Voreinstellungen" +
         " vorgeschlagen werden");
         this.btDelete.Click += new System.EventHandler(this.btDelete_Click);
         // 
