@@ -84,7 +84,7 @@ namespace ReWeModul
 					datumaktualisieren = aktWiederkehrendeBuchung.Datumaktualisieren;
 					// The number is left out of the copy because a new running number is drawn
 					// below.
-					Datenkopieren(AktBuchung, blnMitNummer: false, datumaktualisieren);
+					Datenkopieren(AktBuchung, false, datumaktualisieren);
 					lfdnr = new LaufnummerAlpha(NummerTyp.WiederkehrendeBuchungsNr, "wiederkehrendebuchung", "Nummer");
 					wiederkehrendeBuchungNummer = lfdnr.Nummer;
 					ZahlungsArt = aktWiederkehrendeBuchung.ZahlungsArt;
@@ -252,7 +252,7 @@ namespace ReWeModul
 						{
 							while (AnzTage != 0)
 							{
-								if (((dateTime.DayOfWeek != DayOfWeek.Saturday) && (dateTime.DayOfWeek != DayOfWeek.Sunday)) && !Daten.Mgmt.Kalender.FeiertagTools.IsGültigerFeiertag(dateTime))
+								if (((dateTime.DayOfWeek != DayOfWeek.Saturday) && (dateTime.DayOfWeek != DayOfWeek.Sunday)) && !Mgmt.Kalender.FeiertagTools.IsGültigerFeiertag(dateTime))
 									AnzTage--;
 								dateTime = dateTime.AddDays(-1);
 							}

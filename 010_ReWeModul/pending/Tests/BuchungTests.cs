@@ -1,0 +1,138 @@
+using System;
+using DatabaseLibrary;
+using FiBuModul.Base;
+using FiBuModul.Buchungsperiode;
+using FiBuModul.Sachkonto;
+using ReWeModul.Buchung.Data;
+using WindowsControlLibrary.Belege;
+using WindowsControlLibrary.Benutzerverwaltung;
+using Xunit;
+using Zahlungsverkehr.SEPA;
+using Steuerschlüssel = FiBuModul.Steuerschlüssel.Steuerschlüssel;
+
+namespace Tests.ReWe
+{
+    // Buchungskern von 010 (Issue 14, Jobs 5 und 6) hinter der Anmeldung: Standardbuchung mit Umsatzsteuer und ihr Storno, gesperrte Periode, SEPA-Überweisungsdatei einer Zahlung
+    public class BuchungTests : IClassFixture<ReWeMandant>, IDisposable
+    {
+        private readonly ReWeMandant m;
+        private readonly User u;
+
+        public BuchungTests(ReWeMandant f)
+        {
+            m = f;
+            u = m.Anmelden();
+        }
+
+        public void Dispose() => u.LogoutEx(true);
+
+        // ein Sachkonto der Nummer (einmal je Mandant angelegt)
+        private int Konto(string Nummer, string Bezeichnung, KontoFunktion Funktion, int StSchl = 0)
+        {
+            object id = m.Prüfung.getScalar("SELECT SachKontoID FROM sachkonto WHERE Nummer=? AND SKRNummer=3", new Parameter("n", Nummer));
+            return id != null && !(id is DBNull) ? Convert.ToInt32(id) : m.Prüfung.InsertValues_ID("sachkonto", new Parameter("Nummer", Nummer), new Parameter("SKRNummer", 3),
+                new Parameter("Jahr", 2026), new Parameter("aBezeichnung", Bezeichnung), new Parameter("eFunktion", Funktion.ID), new Parameter("StSchl", StSchl == 0 ? (object)DBNull.Value : StSchl));
+        }
+
+        // Saldo Soll - Haben eines Sachkontos über alle Buchungszeilen
+        private decimal Saldo(int SachKontoID) => Convert.ToDecimal(m.Prüfung.getScalar(
+            "SELECT IFNULL(SUM(fpUmsatzSoll - fpUmsatzHaben), 0) FROM buchungsvorgang WHERE KontoID=? AND eKontoArtKonto=?",
+            new Parameter("k", SachKontoID), new Parameter("a", KontoArt.Sachkonto.ID)));
+
+        // Barverkauf 119 brutto: Bank an Erlöse 19 % in einer Sitzung der aktuellen Periode
+        private Standardbuchung Barverkauf(out int Bank, out int Erlöse, out int USt)
+        {
+            USt = Konto("1776", "Umsatzsteuer 19 %", KontoFunktion.KeineUmsatzbuchung);
+            object vorhanden = m.Prüfung.getScalar("SELECT SteuerschluesselID FROM steuerschluessel WHERE Nummer=3");
+            int stschl = vorhanden != null && !(vorhanden is DBNull) ? Convert.ToInt32(vorhanden) : m.Prüfung.InsertValues_ID("steuerschluessel",
+                new Parameter("Nummer", 3), new Parameter("aBezeichnung", "19 % USt"), new Parameter("SKRNummer", 3), new Parameter("bAktiv", true),
+                new Parameter("fpSteuersatz", 19m), new Parameter("eSchluesselart", SchlüsselArt.Mehrwertsteuer.ID), new Parameter("MwStKonto", USt), new Parameter("MwStNFKonto", USt));
+            Bank = Konto("1200", "Bank", KontoFunktion.Geldkonto);
+            Erlöse = Konto("8400", "Erlöse 19 %", KontoFunktion.Mehrwertst, stschl);
+            if (Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM buchungsperiode WHERE eStatus=?", new Parameter("s", BPStatus.Aktuell.ID))) == 0)
+                new BuchungPeriode(u, 2026, 1, 1);
+            var sitzung = new ReWeModul.Sitzung.Sitzung(u, new BuchungPeriode(u, BPStatus.Aktuell));
+            // die Sammelkonten der Einrichtung (die Buchung schreibt sie in jeden Satz); FiBuParameter ist eine Instanz je Prozess
+            var fp = FiBuModul.FiBuEinrichtung.FiBuParameter.GetFibuParameter(u);
+            fp.Forderungenkonto = new SachKonto(Konto("1400", "Forderungen", KontoFunktion.Sammelkonto));
+            fp.Verbindlichkeitenkonto = new SachKonto(Konto("1600", "Verbindlichkeiten", KontoFunktion.Sammelkonto));
+
+            var buchung = new Standardbuchung(u);
+            buchung.AktSitzung = sitzung;
+            buchung.Belegdatum = new DateTime(2026, 1, 15);
+            buchung.BuchungDatum = new DateTime(2026, 1, 15);
+            buchung.BuchungText = "Barverkauf";
+            buchung.Belegnummer1 = "R-1";
+            buchung.KontoSoll = new SachKonto(Bank);
+            buchung.KontoHaben = new SachKonto(Erlöse);
+            buchung.AktStSchl = new Steuerschlüssel(u, stschl);
+            buchung.Betrag = 119m;
+            return buchung;
+        }
+
+        [Fact]
+        public void BuchungMitUmsatzsteuerTeiltBruttoInErloesUndSteuerUndStornoGleichtAus()
+        {
+            var buchung = Barverkauf(out int bank, out int erlöse, out int ust);
+            decimal bankVorher = Saldo(bank), erlöseVorher = Saldo(erlöse), ustVorher = Saldo(ust);
+            Assert.True(buchung.StandardBuchungVerbuchen());
+
+            // brutto 119 an Erlöse netto 100 und Umsatzsteuer 19
+            Assert.Equal(119m, Saldo(bank) - bankVorher);
+            Assert.Equal(-100m, Saldo(erlöse) - erlöseVorher);
+            Assert.Equal(-19m, Saldo(ust) - ustVorher);
+            Assert.Equal(19m, buchung.SteuerBetrag[0]);
+
+            var storno = new Standardbuchung(new Standardbuchung(u, buchung.ID), true);
+            Assert.True(storno.StandardBuchungVerbuchen());
+            Assert.Equal(bankVorher, Saldo(bank));
+            Assert.Equal(erlöseVorher, Saldo(erlöse));
+            Assert.Equal(ustVorher, Saldo(ust));
+        }
+
+        [Fact]
+        public void GesperrtePeriodeWeistDieBuchungGanzAb()
+        {
+            var buchung = Barverkauf(out int bank, out _, out _);
+            long buchungen = Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM buchung"));
+            decimal bankVorher = Saldo(bank);
+            m.Prüfung.nonquery("UPDATE buchungsperiode SET bGesperrt=1 WHERE PeriodeID=?", new Parameter("id", buchung.AktPeriode.ID));
+            try
+            {
+                buchung.AktPeriode.Gesperrt = true;
+                Assert.Throws<ApplicationException>(() => buchung.StandardBuchungVerbuchen());
+                // die Transaktion nimmt Kopf und Zeilen zurück
+                Assert.Equal(buchungen, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM buchung")));
+                Assert.Equal(bankVorher, Saldo(bank));
+            }
+            finally
+            {
+                m.Prüfung.nonquery("UPDATE buchungsperiode SET bGesperrt=0 WHERE PeriodeID=?", new Parameter("id", buchung.AktPeriode.ID));
+            }
+        }
+
+        [Fact]
+        public void SepaUeberweisungFuehrtJedePositionUndDieSummeDerZahlung()
+        {
+            var zahlung = new Zahlung(u, ZahlungsArt.Überweisung) { IBAN = "DE02 1203 0000 0000 2020 51", SWIFT = "BYLADEM1001", GesamtBetrag = 150.5m };
+            var positionen = new System.Collections.Generic.List<Zahlungsposition>();
+            foreach (var (betrag, name) in new[] { (100m, "Lieferant A"), (50.5m, "Lieferant B") })
+            {
+                var zp = new Zahlungsposition(u, zahlung) { Betrag = betrag, Kontoinhaber = name, VZweck1 = "RE " + name };
+                zp.IBAN = "DE89370400440532013000";
+                positionen.Add(zp);
+            }
+
+            string xml = new SepaXML(zahlung, positionen, u, SepaXML.SEPAZahlungsart.Überweisung, SepaXML.Lastschriftart.KeineLastschrift).xml;
+
+            var doc = System.Xml.Linq.XDocument.Parse(xml);
+            Assert.Contains("pain.001.001.03", doc.Root.Name.NamespaceName);
+            System.Collections.Generic.IEnumerable<string> Werte(string Name) =>
+                System.Linq.Enumerable.Select(System.Linq.Enumerable.Where(doc.Descendants(), e => e.Name.LocalName == Name), e => e.Value);
+            Assert.Equal(new[] { "2", "2" }, Werte("NbOfTxs"));
+            Assert.Equal(new[] { "150.5", "150.5" }, Werte("CtrlSum"));
+            Assert.Equal(new[] { "100", "50.5" }, Werte("InstdAmt"));
+            Assert.Equal(new[] { "DE02120300000000202051", "DE89370400440532013000", "DE89370400440532013000" }, Werte("IBAN"));
+        }
+    }
+}
