@@ -122,6 +122,11 @@ namespace WindowsControlLibrary.BaseControls {
     /// This runs once per process, on first use. The header font comes from whoever is User.Current
     /// at that moment and is not updated later.
     /// </summary>
+    // Mono initialises SchriftartVoreinstellungen (beforefieldinit) as soon as a method that names it is compiled, so
+    // inside the static constructor its failure (no database yet) would escape the catch below; read here it stays inside.
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+    private static Font ArtikeltexteSchrift() => SchriftartVoreinstellungen.ArtikelTexte.Font;
+
     static FenvitoRichTextBox() {
       try {
         Font font;
@@ -129,7 +134,7 @@ namespace WindowsControlLibrary.BaseControls {
           font = new Font("Microsoft Sans Serif", 8);
         }
         else {
-          font = SchriftartVoreinstellungen.ArtikelTexte.Font;
+          font = ArtikeltexteSchrift();
         }
 
         // \fs is in half points, so a 10 pt font gives \fs20. Convert.ToInt32 rounds halves to
