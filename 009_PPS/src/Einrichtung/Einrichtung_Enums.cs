@@ -10,7 +10,12 @@ namespace PPS.Einrichtung
         MANUELL = 0,
         GUTMENGE = 1,
         GESAMT_GUTMENGE = 2,
-        SOLLMENGE = 3
+        SOLLMENGE = 3,
+
+        /// <summary>
+        /// Nicht automatisch fertigstellen: the name some callers use for MANUELL.
+        /// </summary>
+        NICHT = MANUELL
     }
 
     /// <summary>
@@ -27,7 +32,12 @@ namespace PPS.Einrichtung
         /// </summary>
         EKPManuell = 0,
         EKPEingestellt = 1,
-        EKPKalkuliert = 2
+        EKPKalkuliert = 2,
+
+        /// <summary>
+        /// Name the costing uses for EKPManuell (price entered by hand).
+        /// </summary>
+        EKPManuellEingestellt = EKPManuell
     }
 
     public enum PPSEinrichtungKalkSchema

@@ -32,6 +32,9 @@ using WindowsControlLibrary.Interfaces;
 using WindowsControlLibrary.Misc;
 using WindowsControlLibrary.SpecialControls;
 using WindowsControlLibrary.SpecialControls.Dokumentenverwaltung;
+using VerweisManager = Daten.Pps.VerweisManager;
+using History = PPS.Planung.Technologien.Logging.History;
+using Lagerplanung = WaWi.Artikel.Lagerverwaltung.Lagerplanung;
 
 namespace PPS.Fertigungsaufträge
 {

@@ -30,7 +30,7 @@ using WindowsControlLibrary.SpecialControls.Einheiten;
 using PPS.Einrichtung;
 using PPS.Fertigungsaufträge.Lagerverwaltung;
 using WaWi;
-using static WindowsControlLibrary.ZephirEinrichtung.ImportExport;
+using WindowsControlLibrary.ZephirEinrichtung.ImportExport;
 
 namespace PPS.Fertigungsaufträge
 {
@@ -97,7 +97,7 @@ namespace PPS.Fertigungsaufträge
                     MHD = mhd
                 };
                 EE.Save();
-                History.SaveLogInfo(
+                PPS.Planung.Technologien.Logging.History.SaveLogInfo(
                    auftrag.VolleNummer + ":" + Sprachtools.Translate(" Eingelagerte Menge: {0} im Lager '{1}'", EE.Menge, EE.Lagerplatz.FullName), auftrag, HistoryTables.Fertigungsauftrag);
 
                 var artikel = WaWiArtikel.BasisArtikel;
@@ -190,7 +190,7 @@ namespace PPS.Fertigungsaufträge
                     Inventurwarnung = ErstesObjekt
                 };
                 WaWi.Artikel.Lagerverwaltung.Lagerverwaltung.Ein_lagern_AO(AO, new EinkaufDaten(AO.EKP, AO.EKFaktorID), BO,
-                                                              artikel.Lieferant, Option.none, mhd, ppseinrichtung.Lagerhaltungsstrategie, false);
+                                                              artikel.Lieferant, Option.None, mhd, ppseinrichtung.Lagerhaltungsstrategie, false);
 
                 //MHD des Produkts im Auftrag setzen
                 Auftrag.MHD = mhd;
@@ -368,7 +368,7 @@ namespace PPS.Fertigungsaufträge
         /// dennoch wird der PAram benötigt, da der Auftrag u.U. gesetzt wird</param>
         /// <param name="GelöschtTechMitglied">True, falls die Arbeitsgangposition auch aus der Technologie gelöscht werden soll.
         /// Unbeachtlich, wenn diese Position keine Arbeitsgangposition ist.</param>
-        public void Save(int FEAID, bool GelöschtTechMitglied)
+        public void Save(int FEAID, bool GelöschtTechMitglied = false)
         {
               // The public overload never archives resource positions. Only the recursive call for
               // the children of a work step does that.

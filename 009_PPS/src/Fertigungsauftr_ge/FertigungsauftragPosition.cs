@@ -10,7 +10,6 @@ using PPS.Planung.Technologien;
 using PPS.Planung.Technologien.PositionenUndCollections;
 using PPS.Planung.Technologien.PositionenUndCollections.MaterialZuordnung;
 using PPS.Produktionsartikel;
-using SystemTools.Wpf;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -444,7 +443,7 @@ namespace PPS.Fertigungsaufträge
                         }
                         else
                         {
-                            tmp = WaWi.Artikel.Lagerverwaltung.Lagerverwaltung.Bestand(WaWiArtikel);
+                            tmp = WaWi.Artikel.Lagerverwaltung.Lagerverwaltung.Bestand(WaWiArtikel, null);
                             if (!htLagerBestand.ContainsKey(WaWiArtikel.ID))
                             {
                                 htLagerBestand.Add(WaWiArtikel.ID, tmp);
@@ -453,7 +452,7 @@ namespace PPS.Fertigungsaufträge
                     }
                     else
                     {
-                        tmp = WaWi.Artikel.Lagerverwaltung.Lagerverwaltung.Bestand(WaWiArtikel);
+                        tmp = WaWi.Artikel.Lagerverwaltung.Lagerverwaltung.Bestand(WaWiArtikel, null);
                     }
                 }
                 // The stock is converted from the sales unit into the production unit of the
