@@ -335,6 +335,12 @@ namespace WaWi.Belege.Base
                             case QuickSaveEnumBeleg.MHD:
                                 pa.Add(new Parameter("dateMHD", mhd));
                                 break;
+                            case QuickSaveEnumBeleg.Zahlungsstatus:
+                                pa.AddRange(new Parameter("bBezahlt", bezahlt),
+                                            new Parameter("fpBezahlt", bereitsBezahlt),
+                                            new Parameter("dateLetzteZahlung", letzteZahlung),
+                                            new Parameter("bVerbucht", verbucht));
+                                break;
                         }
                         bitfield &= (uint.MaxValue ^ num);
                     }

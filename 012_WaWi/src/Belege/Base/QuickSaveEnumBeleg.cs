@@ -22,5 +22,6 @@ namespace WaWi.Belege.Base
         IstFix = 0x800,
         Wechselgeld = 0x1000,
         MHD = 0x2000,
+        Zahlungsstatus = 0x4000,
     }
 }

@@ -1,5 +1,3 @@
-// Wartet auf WaWi.Belege.Interfaces.IBeleg (Signatur von IEcoDmsClient, 012): dann nach 026_LogikBasisDms/src/ecoDMS/.
-// Mit einem Platzhalter für IBeleg gebaut und mit pending/Tests/DmsArchivTests.cs gegen den ecoDMS-Ersatz geprüft.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
