@@ -224,7 +224,7 @@ namespace DatabaseLibrary
         {
             var liste = new List<string>();
             using (var rd = getResultReaderEx(Sql, Parameter))
-                while (rd.Read()) liste.Add(rd.IsDBNull(0) ? "" : rd.GetString(0));
+                while (rd.Read()) liste.Add(rd.IsDBNull(0) ? "" : Convert.ToString(rd.GetValue(0)));
             return liste;
         }
 

@@ -116,6 +116,9 @@ namespace DatabaseLibrary
                         var werte = new object[spalten.Count];
                         for (int i = 0; i < rd.FieldCount; i++)
                             werte[i] = rd.IsDBNull(i) ? null : rd.GetValue(i);
+                        // Hilfsspalten vom Typ "int32" beginnen wie ein int mit 0 (die Aufrufer lesen sie ungesetzt als 0)
+                        for (int i = rd.FieldCount; i < werte.Length; i++)
+                            if (string.Equals(spalten[i].Typ, "int32", StringComparison.OrdinalIgnoreCase)) werte[i] = 0;
                         zeilen.Add(new ZephirDataRow(this, werte, false));
                     }
                 }
