@@ -84,7 +84,7 @@ namespace Dienst {
         ServiceTask serviceTask;
         if (ZephirService.ZephirServiceTyp==ZephirServiceTyp.FlsService) serviceTask=new FlsServiceTask();
         else if (ZephirService.ZephirServiceTyp==ZephirServiceTyp.RalvenorService) serviceTask=new RalvenorServiceTask();
-        else if (ZephirService.ZephirServiceTyp==ZephirServiceTyp.KardexService) serviceTask=new KardexServiceTask();
+        else if (ZephirService.ZephirServiceTyp==ZephirServiceTyp.KardexService) serviceTask=(ServiceTask)Activator.CreateInstance(Type.GetType("Dienst.KardexServiceTask", true));
         else if (ZephirService.ZephirServiceTyp==ZephirServiceTyp.WartungsService) serviceTask=new WartungsServiceTask();
         else if (ZephirService.ZephirServiceTyp==ZephirServiceTyp.AppService) serviceTask=new AppServiceTask();
         else throw new Exception("Für "+ZephirService.ZephirServiceTyp.Bezeichnung+" liegt kein IServiceTask vor.");

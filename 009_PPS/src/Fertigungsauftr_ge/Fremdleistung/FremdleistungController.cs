@@ -119,7 +119,7 @@ namespace PPS.Fertigungsaufträge.Fremdleistung
             // A fixed quantity is used as it is. Otherwise it is per run of the work step. For
             // example, 2 per run with 50 runs gives 100.
             BAP.Menge = OBJ.MengeFix ? OBJ.Menge : OBJ.Menge * MengeAGdurchführungen;
-            if (OBJ.Typ == BeistellartikelObjektTyp.Ausgangslager) BAP.Ausgangslager = OBJ.Ausgangslagerplatz;
+            if (OBJ.Typ == BeistellartikelObjektTyp.HalbzeugZurück) BAP.Ausgangslager = OBJ.Ausgangslagerplatz;
             BAP.EinheitUmrechnungsFaktor = 1;
             BAP.Steuerschlüssel = BAP.Beleg.SteuerschlüsselTest(SSl.ID);
             // Provided material is sent to the supplier and is not bought, so its price is 0 per
@@ -405,7 +405,7 @@ namespace PPS.Fertigungsaufträge.Fremdleistung
                     {
                         foreach (WaWi.Artikel.Artikelstamm.BeistellartikelObjekt O in FAP.TechPosition.Arbeitsgang.Beistellungen)
                         {
-                            WaWi.Belege.Base.BasisArtikelPosition BeistellPos = new BasisArtikelPosition(Beleg, O.Typ == BeistellartikelObjektTyp.Ausgangslager ? PositionsTyp.AusgangslagerAnforderung : PositionsTyp.Artikel, true);
+                            WaWi.Belege.Base.BasisArtikelPosition BeistellPos = new BasisArtikelPosition(Beleg, O.Typ == BeistellartikelObjektTyp.HalbzeugZurück ? PositionsTyp.AusgangslagerAnforderung : PositionsTyp.Artikel, true);
                             BeistellPos.Save();
                             BeistellPos = BeistellartikelObjekt2BasisArtikelPosition(BeistellPos, O, Beleg, SSlEK, ArtPos.Menge);
                             if (!WaWiEinrichtung.GetEinrichtung().LagerplanungErstNachBelegabschluss || Beleg.Abgeschlossen) BeistellPos.Lagerplanung_buchen(true, false);
@@ -670,7 +670,7 @@ namespace PPS.Fertigungsaufträge.Fremdleistung
                         {
                             foreach (WaWi.Artikel.Artikelstamm.BeistellartikelObjekt O in Beistellungen)
                             {
-                                WaWi.Belege.Base.BasisArtikelPosition BeistellPos = new BasisArtikelPosition(WABeleg, O.Typ == BeistellartikelObjektTyp.Ausgangslager ? PositionsTyp.AusgangslagerAnforderung : PositionsTyp.Artikel, true);
+                                WaWi.Belege.Base.BasisArtikelPosition BeistellPos = new BasisArtikelPosition(WABeleg, O.Typ == BeistellartikelObjektTyp.HalbzeugZurück ? PositionsTyp.AusgangslagerAnforderung : PositionsTyp.Artikel, true);
                                 BeistellPos.Save();
                                 // Here the provided material is scaled per tier by that tier's
                                 // quantity.
@@ -816,7 +816,7 @@ namespace PPS.Fertigungsaufträge.Fremdleistung
                         {
                             foreach (WaWi.Artikel.Artikelstamm.BeistellartikelObjekt O in Beistellungen)
                             {
-                                WaWi.Belege.Base.BasisArtikelPosition BeistellPos = new BasisArtikelPosition(WABeleg, O.Typ == BeistellartikelObjektTyp.Ausgangslager ? PositionsTyp.AusgangslagerAnforderung : PositionsTyp.Artikel, true);
+                                WaWi.Belege.Base.BasisArtikelPosition BeistellPos = new BasisArtikelPosition(WABeleg, O.Typ == BeistellartikelObjektTyp.HalbzeugZurück ? PositionsTyp.AusgangslagerAnforderung : PositionsTyp.Artikel, true);
                                 // Here the provided material is scaled by the tier quantity of the
                                 // supplier's kept tier, while the main position uses the planned
                                 // quantity. Unlike the other two loops, the position is not saved

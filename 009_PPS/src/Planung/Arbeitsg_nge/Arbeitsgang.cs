@@ -1743,7 +1743,7 @@ namespace PPS.Planung.Arbeitsgänge
             decimal wert = 0m;
             foreach (WaWi.Artikel.Artikelstamm.BeistellartikelObjekt currBst in this.Beistellungen)
             {
-                if (currBst.Typ == WaWi.Artikel.Artikelstamm.BeistellartikelObjektTyp.Artikel)
+                if (currBst.Typ == WaWi.Artikel.Artikelstamm.BeistellartikelObjektTyp.LBS)
                 {
                     if (currBst.ZuschlagEinheit == 0)
                     {
