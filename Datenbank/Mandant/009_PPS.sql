@@ -189,3 +189,108 @@ CREATE TABLE IF NOT EXISTS `kalkmengenstaffel` (
   KEY `Kalkulation` (`KalkulationsID`),
   KEY `Einstellung` (`TechnologieKalkEinstellungID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- PPS-Einrichtung (eine Zeile; PPSEinrichtung.ReLoad/Save, gesperrt über EinrichtungID)
+CREATE TABLE IF NOT EXISTS `ppseinrichtung` (
+  `EinrichtungID` INT NOT NULL DEFAULT 0,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  `FarbeRes` INT NOT NULL DEFAULT 0, `FarbeMat` INT NOT NULL DEFAULT 0, `FarbeBG` INT NOT NULL DEFAULT 0,
+  `FarbeTech` INT NOT NULL DEFAULT 0, `FarbeArb` INT NOT NULL DEFAULT 0, `FarbeEntMat` INT NOT NULL DEFAULT 0,
+  `bautoEinlagern` TINYINT(1) NOT NULL DEFAULT 0, `bautoEinlagernBDE` TINYINT(1) NOT NULL DEFAULT 0, `bAutoAuslagern` TINYINT(1) NOT NULL DEFAULT 0,
+  `greenHigh` TINYINT UNSIGNED NOT NULL DEFAULT 0, `greenMedium` TINYINT UNSIGNED NOT NULL DEFAULT 0, `redMedium` TINYINT UNSIGNED NOT NULL DEFAULT 0,
+  `bTermDel` TINYINT(1) NOT NULL DEFAULT 0, `bDispoDel` TINYINT(1) NOT NULL DEFAULT 0,
+  `ablaufAngebot` DECIMAL(18,6) NOT NULL DEFAULT 0, `ablaufAngebotWE` INT,
+  `ablaufWunschende` DECIMAL(18,6) NOT NULL DEFAULT 0, `ablaufWunschendeWE` INT,
+  `technologieStartStatus` INT NOT NULL DEFAULT 0, `produktionslistenAnzeigestart` INT NOT NULL DEFAULT 0,
+  `xDruckOption` INT NOT NULL DEFAULT 0, `xTechDruckOption` INT NOT NULL DEFAULT 0, `xFADruckOption` INT NOT NULL DEFAULT 0,
+  `fpMaterialZuschlag` DECIMAL(18,6) NOT NULL DEFAULT 0, `fpMaschineZuschlag` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpLohnZuschlag` DECIMAL(18,6) NOT NULL DEFAULT 0, `fpFremdleistungZuschlag` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `bArchivToArtikelstamm` TINYINT(1) NOT NULL DEFAULT 0, `Staffelnummer` INT NOT NULL DEFAULT 0,
+  `Optionen` INT NOT NULL DEFAULT 0, `Optionen2` INT NOT NULL DEFAULT 0, `MaxZeitEinheit` INT NOT NULL DEFAULT 0,
+  `eTerminierungSchema` SMALLINT NOT NULL DEFAULT 0, `eDispositionSchema` SMALLINT NOT NULL DEFAULT 0,
+  `eInventurSchema` SMALLINT NOT NULL DEFAULT 0, `eFaSchnellDruck` SMALLINT NOT NULL DEFAULT 0,
+  `bTeilbestellungen` TINYINT(1) NOT NULL DEFAULT 0, `bGrobterminierung` TINYINT(1) NOT NULL DEFAULT 0,
+  `eLagerhaltungsstrategie` INT NOT NULL DEFAULT 0, `bKwTerminierung` TINYINT(1) NOT NULL DEFAULT 0, `kwVorlauf` SMALLINT NOT NULL DEFAULT 0,
+  `bLeitstandAnzeigen` TINYINT(1) NOT NULL DEFAULT 0, `eFlsPlanungModus` INT NOT NULL DEFAULT 0, `aFlsPrioritaeten` TEXT,
+  `FlsPlanungAnzahlTage` INT NOT NULL DEFAULT 0, `FlsZustandAnzahlTage` INT NOT NULL DEFAULT 0,
+  `FlsLimitPlanungsvarianten` INT NOT NULL DEFAULT 0, `FlsServiceIntervallMinuten` INT NOT NULL DEFAULT 0,
+  `aFLnotiz` TEXT,
+  PRIMARY KEY (`EinrichtungID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `PPSEinrichtung` AS SELECT * FROM `ppseinrichtung`', 'DO 0');
+
+-- Plantafeln der Feinplanung (FlsPlantafel: Historie, Vorlage und Planungsvarianten)
+CREATE TABLE IF NOT EXISTS `flsplantafel` (
+  `FlsPlantafelID` INT NOT NULL AUTO_INCREMENT,
+  `ePlantafelTyp` INT NOT NULL DEFAULT 0,
+  `aNummer` VARCHAR(50),
+  `aBezeichnung` VARCHAR(255),
+  `aKommentar` TEXT,
+  `ErstellerUserID` INT,
+  `BearbeiterUserID` INT,
+  `dtErstellung` DATETIME,
+  `dtBearbeitung` DATETIME,
+  `dtEinchecken` DATETIME,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  PRIMARY KEY (`FlsPlantafelID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Fertigungsaufträge: die Spalten, die Wartung und Reservierungskorrektur lesen
+CREATE TABLE IF NOT EXISTS `fertigungsauftrag` (
+  `AuftragID` INT NOT NULL AUTO_INCREMENT,
+  `aAuftragnummer` VARCHAR(50),
+  `TechnologieID` INT,
+  `eStatus` INT NOT NULL DEFAULT 0,
+  `bArchiv` TINYINT(1) NOT NULL DEFAULT 0,
+  PRIMARY KEY (`AuftragID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Positionen der Fertigungsaufträge (die Spalten der Teile 012 und der Reservierungskorrektur)
+CREATE TABLE IF NOT EXISTS `fertigungsauftragsposition` (
+  `PositionID` INT NOT NULL AUTO_INCREMENT,
+  `AuftragID` INT,
+  `KomponentenID` INT,
+  `fapgeloeschtid` INT,
+  `eTyp` INT NOT NULL DEFAULT 0,
+  `fpSollmenge` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpSollmengeWE` INT,
+  `fpIstmenge` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpIstmengeWE` INT,
+  `bArchiv` TINYINT(1) NOT NULL DEFAULT 0,
+  PRIMARY KEY (`PositionID`),
+  KEY (`AuftragID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Entnahmevorschläge der Disposition (Entnahmevorschlag): Position, Reservierung, Lagerobjekt
+CREATE TABLE IF NOT EXISTS `entnahmevorschlag` (
+  `EntnahmeVorschlagID` INT NOT NULL AUTO_INCREMENT,
+  `FapID` INT,
+  `ReservID` INT,
+  `VarID` INT,
+  `LagerplatzID` INT,
+  `LagerEinzelobjektID` INT,
+  `GebindeID` INT,
+  `MatPosID` INT,
+  `MaterialentnahmescheinID` INT,
+  `fpMenge` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpMengeWE` INT,
+  `aChargennummer` VARCHAR(255),
+  `aSeriennummer` VARCHAR(255),
+  `dateMHD` DATETIME,
+  `dateHerstellung` DATETIME,
+  `bEntnahme` TINYINT(1) NOT NULL DEFAULT 0,
+  `bDurchgefuehrt` TINYINT(1) NOT NULL DEFAULT 0,
+  PRIMARY KEY (`EntnahmeVorschlagID`),
+  KEY (`FapID`), KEY (`ReservID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Benutzereinstellungen je Modul (User.GetValue/SetValue; PPSEinrichtung liest und schreibt zwei davon) suchen das
+-- Modul über programmmodul.aModul, das die Tabelle aus 015 nicht hat. Angelegt und ergänzt, so dass die Spalte in
+-- jeder Reihenfolge der Schemadateien entsteht (015 sortiert nach dieser Datei).
+CREATE TABLE IF NOT EXISTS `programmmodul` (
+  `ProgrammmodulID` INT NOT NULL AUTO_INCREMENT,
+  `aBezeichnung` VARCHAR(255),
+  `aModul` VARCHAR(255),
+  PRIMARY KEY (`ProgrammmodulID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+ALTER TABLE `programmmodul` ADD COLUMN IF NOT EXISTS `aModul` VARCHAR(255);

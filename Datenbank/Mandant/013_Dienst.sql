@@ -57,3 +57,33 @@ CREATE TABLE IF NOT EXISTS `messagelog` (
   PRIMARY KEY (`MessageLogID`),
   KEY (`dtLogzeit`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Wartungsmarken: einmalige Korrekturen des Wartungsdienstes (WartungsServiceTask.KorrigiereDB,
+-- Materialentnahmeschein.KorrigiereReservierungen) tragen hier ihre Version ein.
+CREATE TABLE IF NOT EXISTS `dbwartung` (
+  `WartungID` INT NOT NULL AUTO_INCREMENT,
+  `eTyp` INT NOT NULL DEFAULT 0,
+  `Zeitpunkt` DATETIME,
+  `aVersion` VARCHAR(50),
+  `aBemerkung` VARCHAR(255),
+  PRIMARY KEY (`WartungID`),
+  KEY (`aVersion`, `eTyp`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Spalten, die der Wartungsdienst in Tabellen anderer Teile liest: die Preistendenz der Varianten
+-- (ArtikeltendenzEKPaktualisieren) und die Zeilennummer des Leistungsprotokolls (CleanDatabaseLogs: pidx).
+ALTER TABLE `varianten` ADD COLUMN IF NOT EXISTS `fpTendenz` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  ADD COLUMN IF NOT EXISTS `dateTendenz` DATETIME, ADD COLUMN IF NOT EXISTS `fpEP` DECIMAL(18,6) NOT NULL DEFAULT 0;
+-- perflog gehört zu 015 (Datei sortiert danach): hier gleich angelegt, damit die Spalte in jeder Reihenfolge entsteht.
+CREATE TABLE IF NOT EXISTS `perflog` (
+  `PerflogID` INT NOT NULL AUTO_INCREMENT,
+  `UserID` INT,
+  `eGroup` VARCHAR(255),
+  `dateZeitstempel` DATETIME,
+  `Milliseconds` INT,
+  `aText` TEXT,
+  `aSpare1` VARCHAR(255),
+  `aSpare2` VARCHAR(255),
+  PRIMARY KEY (`PerflogID`)
+);
+ALTER TABLE `perflog` ADD COLUMN IF NOT EXISTS `pidx` INT AS (`PerflogID`) VIRTUAL;

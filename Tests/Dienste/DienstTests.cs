@@ -5,9 +5,12 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading;
+using Daten.Services;
 using DatabaseLibrary;
 using Dienst;
 using Newtonsoft.Json;
+using PPS.Einrichtung;
 using SyneLin;
 using Tools;
 using WindowsControlLibrary.Benutzerverwaltung;
@@ -25,6 +28,16 @@ namespace Tests.Dienste
             var anfrage = new HttpRequestMessage(HttpMethod.Get, url);
             anfrage.Headers.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes(benutzer + ":" + kennwort)));
             return http.SendAsync(anfrage).Result;
+        }
+
+        // Ein Mandant mit Standardwährung und Programmversion, wie ZephirEinrichtung.Load und PPSEinrichtung ihn lesen.
+        private static void MitWährung(MandantFixture m)
+        {
+            // Ein Server, der noch mit lower_case_table_names=0 läuft: DataRowLocker liest "ZephirEinrichtung" so, wie es der Code schreibt.
+            if (Convert.ToInt32(m.Prüfung.getScalar("SELECT @@lower_case_table_names")) == 0)
+                m.Prüfung.nonquery("CREATE VIEW ZephirEinrichtung AS SELECT * FROM zephireinrichtung");
+            m.Prüfung.nonquery("INSERT INTO waehrung (aKuerzel, fpKurs, bStandard, aWaehrung) VALUES ('EUR', 1, 1, 'Euro')");
+            m.Prüfung.nonquery("UPDATE mandant SET WaehrungID=LAST_INSERT_ID(), aZephirVersion='2.2.13'");
         }
 
         [Fact]
@@ -48,11 +61,7 @@ namespace Tests.Dienste
         public void AppDienst_Anmeldung_ueber_HTTP_gibt_Sitzungsschluessel_und_info_antwortet_damit()
         {
             using var m = new MandantFixture();
-            // Ein Server, der noch mit lower_case_table_names=0 läuft: DataRowLocker liest "ZephirEinrichtung" so, wie es der Code schreibt.
-            if (Convert.ToInt32(m.Prüfung.getScalar("SELECT @@lower_case_table_names")) == 0)
-                m.Prüfung.nonquery("CREATE VIEW ZephirEinrichtung AS SELECT * FROM zephireinrichtung");
-            m.Prüfung.nonquery("INSERT INTO waehrung (aKuerzel, fpKurs, bStandard, aWaehrung) VALUES ('EUR', 1, 1, 'Euro')");
-            m.Prüfung.nonquery("UPDATE mandant SET WaehrungID=LAST_INSERT_ID()");
+            MitWährung(m);
             m.Prüfung.nonquery("UPDATE user SET aUsernummer='1' WHERE aUserName='admin'");
             m.Anmelden();
             var frei = new TcpListener(IPAddress.Loopback, 0);
@@ -79,6 +88,55 @@ namespace Tests.Dienste
             var daten = JsonConvert.DeserializeObject<Dictionary<string, string>>(info.Content.ReadAsStringAsync().Result);
             Assert.Contains("admin", daten.Values);
             Assert.Contains("Testmandant", daten.Values);
+        }
+
+        // Issue 18, Jobs 1 und 2: die Schleife des Dienstes (ServiceHost.Start im Testmodus) führt die Wartung einmal aus.
+        // Die Dienstanmeldung endet hier an der Lizenz; der Test meldet an und gibt dem Host Profil und Aufgabe, wie Login
+        // sie für ein Wartungsprofil wählt. Alte Meldungen (außer Fehlern), abgelaufene Sitzungen und Planungsvarianten über
+        // dem Limit werden gelöscht, die einmaligen Korrekturen vermerkt, das Lebenszeichen gestempelt; Stop meldet ab.
+        [Fact]
+        public void Dienstschleife_fuehrt_die_Wartung_hinter_der_Anmeldung_aus()
+        {
+            try { User.Current?.LogoutEx(false); } catch { }
+            using var m = new MandantFixture();
+            var p = m.Prüfung;
+            MitWährung(m);
+            p.nonquery("INSERT INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez) VALUES (14, 'd', 'Tag')");
+            p.nonquery("INSERT INTO personaleinrichtung (EinrichtungID) VALUES (1)");
+            m.Anmelden();
+            WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.Neuladen();
+            ZephirEinrichtung.ResetCache();
+            p.nonquery("INSERT INTO zephirservice (eZephirAnwendung, aServiceName) VALUES (?, 'TestService')", new Parameter("t", ZephirServiceTyp.WartungsService.ID));
+            p.nonquery("INSERT INTO messagelog (eMessageType, aLogMessage, dtLogzeit) VALUES (1, 'alt', '2000-01-01'), (2, 'alter Fehler', '2000-01-01')");
+            p.nonquery("INSERT INTO appsessions (UserID, aSessionKey, dateExpiration) VALUES (1, 'abgelaufen', '2000-01-01'), (1, 'gueltig', '2999-01-01')");
+            p.nonquery("INSERT INTO flsplantafel (ePlantafelTyp, aNummer, dtErstellung, dtBearbeitung) VALUES (10, 'V1', '2020-01-01', '2020-01-01'), (10, 'V2', '2021-01-01', '2021-01-01'), (0, 'H', '2019-01-01', '2019-01-01')");
+            PPSEinrichtung.GetEinrichtung().FlsLimitPlanungsvarianten = 1;
+            var vm = Daten.VerweisManager.Instanz;
+            var ppsVm = Daten.Pps.VerweisManager.Instanz;
+            ServiceManager.TestModus = (ZephirServiceTyp.WartungsService, "127.0.0.1", m.Name, "admin", m.Passwort);
+            try
+            {
+                var host = new ServiceHost(true);
+                typeof(ServiceHost).GetProperty("ZephirService").SetValue(host, new ZephirService(ZephirServiceTyp.WartungsService, false) { ServiceName = "TestService" });
+                typeof(ServiceHost).GetProperty("ServiceTask").SetValue(host, new WartungsServiceTask());
+                host.Start();
+                for (int i = 0; i < 300 && Convert.ToInt64(p.getScalar("SELECT COUNT(*) FROM zephirservice WHERE dtAliveSuccess IS NOT NULL")) == 0; i++) Thread.Sleep(100);
+                host.Stop();
+
+                Assert.True(host.ServiceTask.LetzteAusführungErfolgreich);
+                Assert.Null(User.Current);
+                Assert.Equal("alter Fehler", p.getScalar("SELECT GROUP_CONCAT(aLogMessage) FROM messagelog WHERE dtLogzeit < '2001-01-01'"));
+                Assert.Equal("gueltig", p.getScalar("SELECT GROUP_CONCAT(aSessionKey) FROM appsessions"));
+                Assert.Equal("H,V2", p.getScalar("SELECT GROUP_CONCAT(aNummer ORDER BY aNummer) FROM flsplantafel"));
+                Assert.Equal("2.1.02,2.2.12", p.getScalar("SELECT GROUP_CONCAT(aVersion ORDER BY aVersion) FROM dbwartung"));
+                Assert.Equal(1L, Convert.ToInt64(p.getScalar("SELECT COUNT(*) FROM laufendenummern WHERE aBez='RüstscheinLB' AND eKategorie=0 AND Nummernindex=14")));
+            }
+            finally
+            {
+                ServiceManager.TestModus = null;
+                Daten.VerweisManager.Instanz = vm;
+                Daten.Pps.VerweisManager.Instanz = ppsVm;
+            }
         }
     }
 }
