@@ -234,14 +234,30 @@ CREATE TABLE IF NOT EXISTS `flsplantafel` (
   `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
   PRIMARY KEY (`FlsPlantafelID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+-- die eine Historie-Plantafel hat die feste ID -1 (FlsPlantafel.GetPlantafelID); FlsHistorie sperrt und lädt sie
+INSERT IGNORE INTO `flsplantafel` (`FlsPlantafelID`, `ePlantafelTyp`, `aNummer`, `aBezeichnung`, `dtErstellung`, `dtBearbeitung`)
+  VALUES (-1, 0, 'Historie', 'Historie', NOW(), NOW());
 
--- Fertigungsaufträge: die Spalten, die Wartung und Reservierungskorrektur lesen
+-- Fertigungsaufträge: die Spalten, die Wartung, Reservierungskorrektur und der Plantafel-Lader (FlsLoader) lesen
 CREATE TABLE IF NOT EXISTS `fertigungsauftrag` (
   `AuftragID` INT NOT NULL AUTO_INCREMENT,
   `aAuftragnummer` VARCHAR(50),
   `TechnologieID` INT,
   `eStatus` INT NOT NULL DEFAULT 0,
   `bArchiv` TINYINT(1) NOT NULL DEFAULT 0,
+  `bFertigungsauftragTyp` INT NOT NULL DEFAULT 0,
+  `eArt` INT NOT NULL DEFAULT 0,
+  `dateWunschFertig` DATETIME,
+  `dtLiefertermin` DATETIME,
+  `fpSollmenge` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpSollmengeWE` INT,
+  `fpZusatzmenge` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpZusatzmengeWE` INT,
+  `WerkbereichID` INT,
+  `aZeichnungsnummer` VARCHAR(255),
+  `root` INT,
+  `dateFaStart` DATETIME,
+  `dateFaEnde` DATETIME,
   PRIMARY KEY (`AuftragID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
@@ -257,6 +273,8 @@ CREATE TABLE IF NOT EXISTS `fertigungsauftragsposition` (
   `fpIstmenge` DECIMAL(18,6) NOT NULL DEFAULT 0,
   `fpIstmengeWE` INT,
   `bArchiv` TINYINT(1) NOT NULL DEFAULT 0,
+  `aPositionsnummer` VARCHAR(100),
+  `eStatus` INT NOT NULL DEFAULT 0,
   PRIMARY KEY (`PositionID`),
   KEY (`AuftragID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
@@ -294,3 +312,142 @@ CREATE TABLE IF NOT EXISTS `programmmodul` (
   PRIMARY KEY (`ProgrammmodulID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 ALTER TABLE `programmmodul` ADD COLUMN IF NOT EXISTS `aModul` VARCHAR(255);
+
+-- Maschinen (Maschine: Zeile je Maschine zu Kopf, Detail, Wartungsdaten und Schichtplan-Set; Bild in maschine_bild)
+CREATE TABLE IF NOT EXISTS `maschine` (
+  `MaschinenID` INT NOT NULL AUTO_INCREMENT,
+  `RessourcenHeaderID` INT,
+  `DetailID` INT,
+  `WartungID` INT,
+  `SchichtModellSetID` INT,
+  `UnterTypID` INT,
+  `KostenstelleID` INT,
+  `LangtextID` INT,
+  `aBemerkung` TEXT,
+  `aBemerkungHistory` TEXT,
+  `aSeriennummer` VARCHAR(255),
+  `fpLaufzeitTageProJahr` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpRuestenStundenProTag` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpBearbeitenStundenProTag` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpFlaechenBedarf` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpStromRuesten` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpStromBearbeiten` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpSonstKostenStundeRuesten` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpSonstKostenStundeBearbeiten` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpSonstKostenJahr` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpInstandhaltungKostenJahr` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `anlagenGutID` INT,
+  `bArchiv` TINYINT(1) NOT NULL DEFAULT 0,
+  `dateStillgelegt` DATETIME,
+  `NutzungsdauerKalkulatorisch` INT NOT NULL DEFAULT 0,
+  `NutzungsdauerBilanziell` INT NOT NULL DEFAULT 0,
+  `Anschaffungsjahr` INT NOT NULL DEFAULT 0,
+  `fpAnschaffungskosten` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpWiederbeschaffungskosten` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpSchrottwert` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpZinssatz` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  PRIMARY KEY (`MaschinenID`),
+  KEY (`RessourcenHeaderID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `maschine_bild` (
+  `MaschineID` INT NOT NULL,
+  `blobBild` LONGBLOB,
+  PRIMARY KEY (`MaschineID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Wartungsdaten einer Maschine (Wartung): Inspektion, Prüflauf und Wartung mit Terminen und Intervallen
+CREATE TABLE IF NOT EXISTS `wartungsdaten` (
+  `WartungID` INT NOT NULL AUTO_INCREMENT,
+  `datelastInspektion` DATETIME, `datelastInspektionBis` DATETIME, `dateNextInspektion` DATETIME,
+  `datelastPrueflauf` DATETIME, `datelastPrueflaufBis` DATETIME, `dateNextPrueflauf` DATETIME,
+  `datelastWartung` DATETIME, `datelastWartungBis` DATETIME, `dateNextWartung` DATETIME,
+  `fpInspektNachMenge` DECIMAL(18,6) NOT NULL DEFAULT 0, `fpInspektNachWochen` INT NOT NULL DEFAULT 0,
+  `fpPruefNachMenge` DECIMAL(18,6) NOT NULL DEFAULT 0, `fpPruefNachWochen` INT NOT NULL DEFAULT 0,
+  `fpWartNachMenge` DECIMAL(18,6) NOT NULL DEFAULT 0, `fpWartNachWochen` INT NOT NULL DEFAULT 0,
+  `aWartungText` TEXT,
+  `ABEANSTANDUNGINSPEKTION` TEXT,
+  `ABEANSTANDUNGPRUEFLAUF` TEXT,
+  PRIMARY KEY (`WartungID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Feinplanung: Aufträge einer Plantafel, ihre Belegungen je Arbeitsgang und die Zuordnungen der Ressourcen
+-- (die Spalten, die FlsLoader.Query liest)
+CREATE TABLE IF NOT EXISTS `flsauftrag` (
+  `FlsAuftragID` INT NOT NULL AUTO_INCREMENT,
+  `FlsPlantafelID` INT NOT NULL,
+  `FaID` INT,
+  `ePlanungModus` INT NOT NULL DEFAULT 0,
+  `eMaterialplanungstyp` INT NOT NULL DEFAULT 0,
+  `dtSynchronisation` DATETIME,
+  `FlsPrioritaetId1` INT,
+  `FlsPrioritaetId2` INT,
+  `dtWunschStart` DATETIME,
+  `dtWunschEnde` DATETIME,
+  `Optionen` INT NOT NULL DEFAULT 0,
+  PRIMARY KEY (`FlsAuftragID`),
+  KEY (`FlsPlantafelID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `flsbelegung` (
+  `FlsBelegungID` INT NOT NULL AUTO_INCREMENT,
+  `FlsAuftragID` INT NOT NULL,
+  `FapAgID` INT,
+  `TechPosID` INT,
+  `eArbeitsschritt` INT NOT NULL DEFAULT 0,
+  `eBelegungQuelle` INT NOT NULL DEFAULT 0,
+  `ePlanungtyp` INT NOT NULL DEFAULT 0,
+  `dtBruttoStart` DATETIME,
+  `dtBruttoEnde` DATETIME,
+  `fpNettoWert` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpNettoWertWE` INT,
+  `UnterauftragFaID` INT,
+  PRIMARY KEY (`FlsBelegungID`),
+  KEY (`FlsAuftragID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `flszuordnung` (
+  `FlsZuordnungID` INT NOT NULL AUTO_INCREMENT,
+  `FlsBelegungID` INT NOT NULL,
+  `FapRessourceID` INT,
+  `ePlanungtyp` INT NOT NULL DEFAULT 0,
+  `fpBelegungsgrad` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `ReserviertRessourcenheaderID` INT,
+  `BeauftragtRessourcenheaderID` INT,
+  PRIMARY KEY (`FlsZuordnungID`),
+  KEY (`FlsBelegungID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Technologien, ihre Positionen, Arbeitsgänge und Eigenleistungen: die Spalten, die FlsLoader.Query liest
+CREATE TABLE IF NOT EXISTS `technologie` (
+  `TechnologieID` INT NOT NULL AUTO_INCREMENT,
+  `aTechnologieNummer` VARCHAR(100),
+  `aBezeichnung` VARCHAR(255),
+  `WerkbereichID` INT,
+  PRIMARY KEY (`TechnologieID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `techposition` (
+  `PositionID` INT NOT NULL AUTO_INCREMENT,
+  `KomponentID` INT,
+  PRIMARY KEY (`PositionID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `arbeitsgang` (
+  `ArbeitsgangID` INT NOT NULL AUTO_INCREMENT,
+  `aArbeitsgangnummer` VARCHAR(100),
+  `aBezeichnung` VARCHAR(255),
+  `WerkbereichID` INT,
+  PRIMARY KEY (`ArbeitsgangID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `eigenleistung` (
+  `EigenleistungID` INT NOT NULL AUTO_INCREMENT,
+  `ArbeitsgangID` INT,
+  `fpTransportzeit` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpTransportzeitWE` INT,
+  `fpLiegezeit` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpLiegezeitWE` INT,
+  PRIMARY KEY (`EigenleistungID`),
+  KEY (`ArbeitsgangID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

@@ -9,6 +9,7 @@ using System.Threading;
 using Daten.Services;
 using DatabaseLibrary;
 using Dienst;
+using Mgmt.EinsatzPlanung;
 using Newtonsoft.Json;
 using PPS.Einrichtung;
 using SyneLin;
@@ -109,7 +110,7 @@ namespace Tests.Dienste
             p.nonquery("INSERT INTO zephirservice (eZephirAnwendung, aServiceName) VALUES (?, 'TestService')", new Parameter("t", ZephirServiceTyp.WartungsService.ID));
             p.nonquery("INSERT INTO messagelog (eMessageType, aLogMessage, dtLogzeit) VALUES (1, 'alt', '2000-01-01'), (2, 'alter Fehler', '2000-01-01')");
             p.nonquery("INSERT INTO appsessions (UserID, aSessionKey, dateExpiration) VALUES (1, 'abgelaufen', '2000-01-01'), (1, 'gueltig', '2999-01-01')");
-            p.nonquery("INSERT INTO flsplantafel (ePlantafelTyp, aNummer, dtErstellung, dtBearbeitung) VALUES (10, 'V1', '2020-01-01', '2020-01-01'), (10, 'V2', '2021-01-01', '2021-01-01'), (0, 'H', '2019-01-01', '2019-01-01')");
+            p.nonquery("INSERT INTO flsplantafel (ePlantafelTyp, aNummer, dtErstellung, dtBearbeitung) VALUES (10, 'V1', '2020-01-01', '2020-01-01'), (10, 'V2', '2021-01-01', '2021-01-01')");
             PPSEinrichtung.GetEinrichtung().FlsLimitPlanungsvarianten = 1;
             var vm = Daten.VerweisManager.Instanz;
             var ppsVm = Daten.Pps.VerweisManager.Instanz;
@@ -127,7 +128,7 @@ namespace Tests.Dienste
                 Assert.Null(User.Current);
                 Assert.Equal("alter Fehler", p.getScalar("SELECT GROUP_CONCAT(aLogMessage) FROM messagelog WHERE dtLogzeit < '2001-01-01'"));
                 Assert.Equal("gueltig", p.getScalar("SELECT GROUP_CONCAT(aSessionKey) FROM appsessions"));
-                Assert.Equal("H,V2", p.getScalar("SELECT GROUP_CONCAT(aNummer ORDER BY aNummer) FROM flsplantafel"));
+                Assert.Equal("Historie,V2", p.getScalar("SELECT GROUP_CONCAT(aNummer ORDER BY aNummer) FROM flsplantafel"));
                 Assert.Equal("2.1.02,2.2.12", p.getScalar("SELECT GROUP_CONCAT(aVersion ORDER BY aVersion) FROM dbwartung"));
                 Assert.Equal(1L, Convert.ToInt64(p.getScalar("SELECT COUNT(*) FROM laufendenummern WHERE aBez='RüstscheinLB' AND eKategorie=0 AND Nummernindex=14")));
             }
@@ -136,6 +137,49 @@ namespace Tests.Dienste
                 ServiceManager.TestModus = null;
                 Daten.VerweisManager.Instanz = vm;
                 Daten.Pps.VerweisManager.Instanz = ppsVm;
+            }
+        }
+
+        // Issue 18, Job 5: die Feinplanungsaufgabe des Dienstes (FlsServiceTask) lädt hinter der Anmeldung die Historie der
+        // Feinplanung neu: Werkbereiche, Zeitraum aus der PPS-Einrichtung (Tage zurück und voraus), Einsatzplanung der Maschinen.
+        [Fact]
+        public void Feinplanungsdienst_laedt_die_Historie_im_eingestellten_Zeitraum()
+        {
+            try { User.Current?.LogoutEx(false); } catch { }
+            using var m = new MandantFixture();
+            var p = m.Prüfung;
+            MitWährung(m);
+            p.nonquery("INSERT INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez) VALUES (14, 'd', 'Tag')");
+            p.nonquery("INSERT INTO werkbereich (WerkbereichID, aWerkBereichNummer, aMatchCode, dateErstelltAm, dateLetzteAenderung) VALUES (1, '1', 'Fertigung', NOW(), NOW())");
+            p.nonquery("INSERT INTO bereiche (aBez, WerkbereichID) VALUES ('Fertigung', 1)");
+            p.nonquery("INSERT INTO personaleinrichtung (EinrichtungID) VALUES (1)");
+            p.nonquery("INSERT INTO ressourcenheader (TypID, aNummer, aBezeichnung, WerkbereichID) VALUES (3, 'MS1', 'Drehbank', 1)");
+            int kopf = Convert.ToInt32(p.getScalar("SELECT MAX(RessourcenHeaderID) FROM ressourcenheader"));
+            p.nonquery("INSERT INTO maschine (RessourcenHeaderID) VALUES (?)", new Parameter("k", kopf));
+            User u = m.Anmelden();
+            try
+            {
+                WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.Neuladen();
+                ZephirEinrichtung.ResetCache();
+                var einrichtung = PPSEinrichtung.GetEinrichtung();
+                einrichtung.FlsServiceIntervallMinuten = 5;
+                einrichtung.FlsHistorieAnzahlTage = 10;
+                einrichtung.FlsPlanungAnzahlTage = 20;
+
+                using var aufgabe = new FlsServiceTask();
+                aufgabe.RunWennNötig();
+
+                Assert.True(aufgabe.LetzteAusführungErfolgreich);
+                var historie = aufgabe.Historie;
+                Assert.Equal(historie.IstZeitpunkt.Date.AddDays(-10), historie.StartDatum);
+                Assert.Equal(historie.IstZeitpunkt.Date.AddDays(20), historie.EndeDatum);
+                Assert.Equal(6, historie.AbschnittCount);
+                Assert.Equal("Fertigung", historie.Werkbereiche[1].MatchCode);
+                Assert.Equal("Drehbank", historie.EinsatzplanungListe.GetRessource(RessourceTyp.Maschine, kopf, false).RessourceBezeichnung);
+            }
+            finally
+            {
+                u.LogoutEx(true);
             }
         }
     }

@@ -5,6 +5,7 @@ using PPS.Fertigungsaufträge.Auschussgruende;
 using PPS.Organisationseinheiten;
 using PPS.Planung.Technologien.Kalkulation;
 using PPS.Planung.Technologien.Logging;
+using PPS.Ressourcen.Mitarbeiter;
 using WindowsControlLibrary.Benutzerverwaltung;
 using Xunit;
 
@@ -173,6 +174,52 @@ namespace Tests.Pps
                 Assert.Equal(1, k.KalkulationCollection.Count);
                 Assert.Equal(230m, k.KalkulationCollection[0].GesamtKostenMaterialMitZuschlag);
                 Assert.Same(k.KalkulationCollection[0], k.IKalkulationCollection["0"]);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+    }
+
+    // Issue 12, Job 9 (Ressourcen) hinter der Anmeldung, im eigenen Mandanten
+    public class PpsRessourcenTests : IClassFixture<Tests.Fenvito.MandantFixture>
+    {
+        private readonly Tests.Fenvito.MandantFixture m;
+
+        public PpsRessourcenTests(Tests.Fenvito.MandantFixture f) => m = f;
+
+        // Die Arbeitskraft zu einem Mitarbeiter (CreatePpsArbeitskraft, wie PersonalBase.SavePost sie anlegt) bekommt Nummer
+        // und Namen vom Personal und den Werkbereich 1; sie lädt über die Nummer, der Mitarbeiter gilt danach als Arbeitskraft.
+        // Eine Arbeitskraft ohne Personal wird abgewiesen.
+        [Fact]
+        public void ArbeitskraftEntstehtMitDemMitarbeiter()
+        {
+            User u = m.Anmelden();
+            try
+            {
+                m.Prüfung.nonquery("INSERT INTO werkbereich (WerkbereichID, aWerkBereichNummer, aMatchCode, dateErstelltAm, dateLetzteAenderung) VALUES (1, '1', 'Fertigung', NOW(), NOW())");
+                m.Prüfung.nonquery("INSERT INTO bereiche (aBez, aBemerkung, WerkbereichID, lft, rgt, root, typID, WaehrungID, fpEnergietarif, eNiederlassungstyp) VALUES ('Fertigung', '', 1, 1, 2, 1, 0, 0, 0, 0)");
+                // Wurzel der Arbeitskrafttypen (KategorieTyp.Arbeitskräfte), in die eine neue Arbeitskraft fällt
+                // die Shopware-Spalten, die Kategorie.Load liest (im Schema von 015 auf dem Zweig ctl schon ergänzt)
+                m.Prüfung.nonquery("ALTER TABLE kategorien ADD COLUMN IF NOT EXISTS SwGuid BINARY(16), ADD COLUMN IF NOT EXISTS SwTimestamp DATETIME(3), ADD COLUMN IF NOT EXISTS SwJson MEDIUMTEXT");
+                m.Prüfung.nonquery("INSERT INTO kategorien (KategorienID, aBez, lft, rgt, root) VALUES (1996, 'Arbeitskrafttypen', 1, 2, 1996)");
+                m.Prüfung.nonquery("INSERT INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez) VALUES (12, 'min', 'Minute'), (13, 'h', 'Stunde'), (14, 'd', 'Tag')");
+                WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.Neuladen();
+                int persID = Tests.Personal.PersonalFixture.NeuerMitarbeiter("Dreher", "Dora");
+                var ma = new PersonalModul.Mitarbeiter(persID);
+                Assert.False(ma.AktiveArbeitskraftPPS);
+
+                new Arbeitskraft().CreatePpsArbeitskraft(persID, PersonalModul.PersonalTable.Mitarbeiter);
+
+                var ak = new Arbeitskraft(ma.NummerKürzel + ma.Nummer);
+                Assert.Equal(persID, ak.Mitarbeiter.ID);
+                Assert.Equal(1, ak.WerkbereichID);
+                Assert.Equal("Dreher, Dora", m.Prüfung.getScalar("SELECT aBezeichnung FROM ressourcenheader WHERE RessourcenHeaderID = ?", new Parameter("id", ak.RessourcenHeaderID)));
+                Assert.True(new PersonalModul.Mitarbeiter(persID).AktiveArbeitskraftPPS);
+
+                Assert.Throws<ApplicationException>(() => new Arbeitskraft().Save());
+                Assert.Equal(1L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM arbeitskraft")));
             }
             finally
             {
