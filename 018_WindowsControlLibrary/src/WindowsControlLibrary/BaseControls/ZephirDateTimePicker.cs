@@ -142,6 +142,8 @@ namespace WindowsControlLibrary.BaseControls
 		}
 
 		public override string Text { get { return this.IsNull ? null : this.tbZeit.Text; } }
+		// Mono's X11 driver cannot create a window whose caption is null (Text of an empty picker).
+		protected override CreateParams CreateParams { get { CreateParams cp = base.CreateParams; cp.Caption = cp.Caption ?? string.Empty; return cp; } }
 		public HorizontalAlignment TextAlign { get { return this.tbZeit.TextAlign; } set { this.tbZeit.TextAlign = value; } }
 
 		private void AddToSelectedBlock(int Wert)
