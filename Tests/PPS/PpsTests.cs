@@ -3,6 +3,8 @@ using System.Linq;
 using DatabaseLibrary;
 using PPS.Fertigungsaufträge.Auschussgruende;
 using PPS.Organisationseinheiten;
+using PPS.Planung.Terminierung.FlsTerminierung;
+using PPS.Planung.Terminierung.FlsTerminierung.Datenklassen;
 using PPS.Planung.Technologien.Kalkulation;
 using PPS.Planung.Technologien.Logging;
 using PPS.Ressourcen.Mitarbeiter;
@@ -220,6 +222,53 @@ namespace Tests.Pps
 
                 Assert.Throws<ApplicationException>(() => new Arbeitskraft().Save());
                 Assert.Equal(1L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM arbeitskraft")));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+    }
+
+    // Issue 12, Job 8 (Feinplanung) hinter der Anmeldung, im eigenen Mandanten
+    public class PpsFeinplanungTests : IClassFixture<Tests.Fenvito.MandantFixture>
+    {
+        private readonly Tests.Fenvito.MandantFixture m;
+
+        public PpsFeinplanungTests(Tests.Fenvito.MandantFixture f) => m = f;
+
+        // Eine Planungsvariante der Plantafel entsteht neben der Historie, wird gespeichert (Ersteller, Bearbeiter) und
+        // wieder geladen; nur Varianten lassen sich löschen (von dem, der sie bearbeitet), die Historie nicht.
+        [Fact]
+        public void PlanungsvarianteAnlegenLadenLoeschen()
+        {
+            var p = m.Prüfung;
+            if (Convert.ToInt32(p.getScalar("SELECT @@lower_case_table_names")) == 0)
+                p.nonquery("CREATE VIEW ZephirEinrichtung AS SELECT * FROM zephireinrichtung");
+            p.nonquery("INSERT INTO waehrung (aKuerzel, fpKurs, bStandard, aWaehrung) VALUES ('EUR', 1, 1, 'Euro')");
+            p.nonquery("UPDATE mandant SET WaehrungID=LAST_INSERT_ID(), aZephirVersion='2.2.13'");
+            p.nonquery("INSERT INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez) VALUES (14, 'd', 'Tag')");
+            p.nonquery("INSERT INTO personaleinrichtung (EinrichtungID) VALUES (1)");
+            User u = m.Anmelden();
+            try
+            {
+                WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.Neuladen();
+                WindowsControlLibrary.ZephirEinrichtung.ZephirEinrichtung.ResetCache();
+                var historie = new FlsHistorie(true);
+                var variante = new FlsPlantafel(historie) { Nummer = "V-1", Bezeichnung = "Eilauftrag vorziehen" };
+                variante.Save();
+                Assert.True(variante.ID > 0);
+
+                var geladen = new FlsPlantafel(historie, variante.ID);
+                geladen.Load(false);
+                Assert.Equal("Eilauftrag vorziehen", geladen.Bezeichnung);
+                Assert.Equal(PlantafelTyp.PlanungVariante, geladen.PlantafelTyp);
+                Assert.Equal(u.ID, geladen.Bearbeiter.ID);
+
+                Assert.Throws<InvalidOperationException>(() => historie.FlsPlantafelHistorie.Delete());
+                variante.Delete();
+                Assert.Equal(0L, Convert.ToInt64(p.getScalar("SELECT COUNT(*) FROM flsplantafel WHERE ePlantafelTyp = 10")));
+                Assert.Equal(1L, Convert.ToInt64(p.getScalar("SELECT COUNT(*) FROM flsplantafel WHERE FlsPlantafelID = -1")));
             }
             finally
             {
