@@ -12,6 +12,7 @@ using Dienst;
 using Mgmt.EinsatzPlanung;
 using Newtonsoft.Json;
 using PPS.Einrichtung;
+using Stubs.Zeitserver;
 using SyneLin;
 using Tools;
 using WindowsControlLibrary.Benutzerverwaltung;
@@ -176,6 +177,45 @@ namespace Tests.Dienste
                 Assert.Equal(6, historie.AbschnittCount);
                 Assert.Equal("Fertigung", historie.Werkbereiche[1].MatchCode);
                 Assert.Equal("Drehbank", historie.EinsatzplanungListe.GetRessource(RessourceTyp.Maschine, kopf, false).RessourceBezeichnung);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Issue 18, Job 4: die Zeiterfassungsaufgabe des Dienstes (RalvenorServiceTask) holt hinter der Anmeldung die Buchungen
+        // je Person über den RalvenorClient vom Zeitserver (Ersatz auf einer lokalen Pipe) und macht aus Kommen und Gehen eine
+        // Anwesenheit; die laufende Nummer der letzten Buchung bleibt an ihr, ein zweiter Lauf legt nichts doppelt an.
+        [Fact]
+        public void Zeiterfassungsdienst_macht_aus_Kommen_und_Gehen_eine_Anwesenheit()
+        {
+            try { User.Current?.LogoutEx(false); } catch { }
+            string name = "Test" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            using var server = new ZeitserverErsatz(name).Start();
+            using var m = new MandantFixture();
+            var p = m.Prüfung;
+            MitWährung(m);
+            Guid person = Guid.NewGuid();
+            p.nonquery("INSERT INTO personaleinrichtung (EinrichtungID, RalvenorServer, RalvenorMandantGuid, RalvenorServiceIntervallMinuten) VALUES (1, '', ?, 5)", new Parameter("g", server.MandantGuid.ToString()));
+            p.nonquery("INSERT INTO anschrift (LandID) VALUES (1)");
+            p.nonquery("INSERT INTO personal (aName, aVName, Nummer, dateEintritt, bMitarbeiternochaktiv, AnschriftID, RalvenorUserGuid) VALUES ('Früh', 'Fritz', 1, '2020-01-01', 1, LAST_INSERT_ID(), ?)", new Parameter("g", person.ToString()));
+            int persID = Convert.ToInt32(p.getScalar("SELECT MAX(PersID) FROM personal"));
+            Daten.Basis.RALVENOR.RegistryKonfiguration.Instance.Pipename = name;
+            server.Stempeln(person, Daten.Basis.RALVENOR.GUID.Kommen, new DateTime(2024, 3, 4, 7, 58, 0));
+            server.Stempeln(person, Daten.Basis.RALVENOR.GUID.Gehen, new DateTime(2024, 3, 4, 16, 0, 0));
+            User u = m.Anmelden();
+            try
+            {
+                PersonalModul.PersonalEinrichtung.PersonalEinrichtung.ResetCache();
+                using var aufgabe = new RalvenorServiceTask();
+                var lauf = System.Threading.Tasks.Task.Run(() => aufgabe.RunWennNötig());
+                Assert.True(lauf.Wait(60000), "Zeitserver-Sitzung hängt");
+                Assert.True(aufgabe.LetzteAusführungErfolgreich);
+                Assert.Equal("2024-03-04 478-960", p.getScalar("SELECT GROUP_CONCAT(CONCAT(DATE(dateSchichttag), ' ', MinutenVon, '-', MinutenBis)) FROM zefanwesenheit WHERE PersonalID = ?", new Parameter("p", persID)));
+
+                Assert.True(aufgabe.ImportRalvenorDaten());
+                Assert.Equal(1L, Convert.ToInt64(p.getScalar("SELECT COUNT(*) FROM zefanwesenheit")));
             }
             finally
             {
