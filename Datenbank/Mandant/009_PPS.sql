@@ -451,3 +451,47 @@ CREATE TABLE IF NOT EXISTS `eigenleistung` (
   PRIMARY KEY (`EigenleistungID`),
   KEY (`ArbeitsgangID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- User.SetBoolValue/SetIntValue/SetLongValue schreiben Zahlen in usereinstellungen.Value, GetBoolValue liest sie mit
+-- Convert.ToBoolean zurück: das gelingt nur mit einer Zahlenspalte (Text "1" wirft). PPSEinrichtung schreibt beim
+-- Speichern zwei solche Werte und liest sie beim Laden. Tabelle wie in 015, Value als Zahl, in jeder Reihenfolge.
+CREATE TABLE IF NOT EXISTS `usereinstellungen` (
+  `SettingsKeyID` INT NOT NULL,
+  `ProgrammModulID` INT,
+  `Value` BIGINT,
+  `ProfileID` INT,
+  PRIMARY KEY (`SettingsKeyID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+ALTER TABLE `usereinstellungen` MODIFY COLUMN `Value` BIGINT;
+
+-- Laufende Zeiterfassung der BDE je Position, Arbeitskraft und Maschine (LfdZeiterfassung) und ihre Historie
+-- (LfdZeiterfassungHistorie: ein Eintrag je begonnenem Arbeitsschritt, dtEnde beim Beenden)
+CREATE TABLE IF NOT EXISTS `fertigungsauftragpositionzeiterfassung` (
+  `FAPZID` INT NOT NULL AUTO_INCREMENT,
+  `PositionID` INT NOT NULL,
+  `Mitarbeiter` INT,
+  `Maschine` INT,
+  `datetimeStartTA` DATETIME,
+  `datetimeStartTSLohn` DATETIME,
+  `datetimeStartTSMaschine` DATETIME,
+  `bTArunning` TINYINT(1) NOT NULL DEFAULT 0,
+  `bTSLohnrunning` TINYINT(1) NOT NULL DEFAULT 0,
+  `bTSMaschinerunning` TINYINT(1) NOT NULL DEFAULT 0,
+  `TASec` INT NOT NULL DEFAULT 0,
+  `TSLohnSec` INT NOT NULL DEFAULT 0,
+  `TSMaschSec` INT NOT NULL DEFAULT 0,
+  PRIMARY KEY (`FAPZID`),
+  KEY (`PositionID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `laufendezeiterfassung` (
+  `LaufendeZeiterfassungID` INT NOT NULL AUTO_INCREMENT,
+  `FapAgID` INT,
+  `MaschineID` INT,
+  `ArbeitskraftID` INT,
+  `eArbeitsschritt` TINYINT UNSIGNED NOT NULL DEFAULT 0,
+  `dtStart` DATETIME,
+  `dtEnde` DATETIME,
+  PRIMARY KEY (`LaufendeZeiterfassungID`),
+  KEY (`FapAgID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

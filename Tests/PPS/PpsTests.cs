@@ -1,6 +1,8 @@
 using System;
 using System.Linq;
 using DatabaseLibrary;
+using PPS.Einrichtung;
+using PPS.Fertigungsaufträge.BDE;
 using PPS.Fertigungsaufträge.Auschussgruende;
 using PPS.Organisationseinheiten;
 using PPS.Planung.Terminierung.FlsTerminierung;
@@ -112,6 +114,36 @@ namespace Tests.Pps
                 Assert.NotEqual(wb.Nummer, zweiter.Nummer);
                 zweiter.Nummer = wb.Nummer;
                 Assert.Throws<ApplicationException>(() => zweiter.Save());
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+        // Issue 12, Job 5: laufende Zeiterfassung der BDE: Rüsten für Position, Arbeitskraft und Maschine begonnen (ein zweiter
+        // Start behält die erste Startzeit), beim Beenden werden die Sekunden aufgezählt und der Historieneintrag geschlossen.
+        [Fact]
+        public void LaufendeZeiterfassungRuestenBeginnenUndBeenden()
+        {
+            User u = m.Anmelden();
+            try
+            {
+                m.Prüfung.nonquery("INSERT INTO fertigungsauftragpositionzeiterfassung (PositionID, Mitarbeiter, Maschine, datetimeStartTA, datetimeStartTSLohn, datetimeStartTSMaschine) VALUES (41, 7, 3, '0001-01-01', '0001-01-01', '0001-01-01')");
+                // eine Zeile, wie LfdZeiterfassung.Save sie ohne laufende Tätigkeit schreibt (Startzeiten DateTime.MinValue)
+                var z = new LfdZeiterfassung(LfdZeiterfassung.GetID(41, 7, 3));
+                z.StarteTsRüst();
+                DateTime start = z.StartTA;
+                z.StarteTsRüst();
+                Assert.Equal(start, z.StartTA);
+                Assert.True(new LfdZeiterfassung(z.ID).TARunning);
+                Assert.Equal(1L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM laufendezeiterfassung WHERE FapAgID = 41 AND dtEnde IS NULL")));
+
+                System.Threading.Thread.Sleep(1100);
+                z.StoppeTsRüst();
+                var geladen = new LfdZeiterfassung(z.ID);
+                Assert.False(geladen.TARunning);
+                Assert.True(geladen.TAnichtAbgeschlossen >= 1);
+                Assert.Equal(0L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM laufendezeiterfassung WHERE FapAgID = 41 AND dtEnde IS NULL")));
             }
             finally
             {
@@ -269,6 +301,55 @@ namespace Tests.Pps
                 variante.Delete();
                 Assert.Equal(0L, Convert.ToInt64(p.getScalar("SELECT COUNT(*) FROM flsplantafel WHERE ePlantafelTyp = 10")));
                 Assert.Equal(1L, Convert.ToInt64(p.getScalar("SELECT COUNT(*) FROM flsplantafel WHERE FlsPlantafelID = -1")));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+    }
+
+    // Issue 12, Job 12 (PPS-Einrichtung) hinter der Anmeldung, im eigenen Mandanten
+    public class PpsEinrichtungTests : IClassFixture<Tests.Fenvito.MandantFixture>
+    {
+        private readonly Tests.Fenvito.MandantFixture m;
+
+        public PpsEinrichtungTests(Tests.Fenvito.MandantFixture f) => m = f;
+
+        // Die Einrichtung wird beim ersten Zugriff mit ihren Vorgaben angelegt; das Kalkulationsschema liegt in den
+        // Optionsbits (ein neues Schema ersetzt das vorige), Schema und Zuschlag sind nach dem Speichern und Neuladen gleich.
+        [Fact]
+        public void KalkulationsschemaUndZuschlagGespeichertUndNeuGeladen()
+        {
+            var p = m.Prüfung;
+            if (Convert.ToInt32(p.getScalar("SELECT @@lower_case_table_names")) == 0)
+                p.nonquery("CREATE VIEW ZephirEinrichtung AS SELECT * FROM zephireinrichtung");
+            p.nonquery("INSERT INTO waehrung (aKuerzel, fpKurs, bStandard, aWaehrung) VALUES ('EUR', 1, 1, 'Euro')");
+            p.nonquery("UPDATE mandant SET WaehrungID=LAST_INSERT_ID(), aZephirVersion='2.2.13'");
+            p.nonquery("INSERT INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez) VALUES (14, 'd', 'Tag')");
+            User u = m.Anmelden();
+            try
+            {
+                WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.Neuladen();
+                WindowsControlLibrary.ZephirEinrichtung.ZephirEinrichtung.ResetCache();
+                PPSEinrichtung.ResetCache();
+                var einrichtung = PPSEinrichtung.GetEinrichtung();
+                Assert.Equal(1L, Convert.ToInt64(p.getScalar("SELECT COUNT(*) FROM ppseinrichtung")));
+                Assert.Equal(75, einrichtung.GreenHigh);
+
+                Assert.True(einrichtung.QueryEditmode());
+                einrichtung.SetPPSKalkulationsSchema(PPSEinrichtungKalkSchema.Hauptlieferant);
+                einrichtung.SetPPSKalkulationsSchema(PPSEinrichtungKalkSchema.EKPManuell);
+                einrichtung.MaterialZuschlag = 12.5m;
+                einrichtung.Save();
+                einrichtung.LeaveEditmode();
+
+                PPSEinrichtung.ResetCache();
+                var neu = PPSEinrichtung.GetEinrichtung();
+                Assert.NotSame(einrichtung, neu);
+                Assert.Equal(PPSEinrichtungKalkSchema.EKPManuell, neu.GetPPSKalkulationsSchema());
+                Assert.Equal(12.5m, neu.MaterialZuschlag);
+                Assert.Equal(448L, Convert.ToInt64(p.getScalar("SELECT Optionen & 16777664 FROM ppseinrichtung")));
             }
             finally
             {
