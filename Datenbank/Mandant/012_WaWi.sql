@@ -345,6 +345,18 @@ CREATE TABLE IF NOT EXISTS `kunden` (
   `eStatus` INT NOT NULL DEFAULT 0,
   `bArchiv` TINYINT(1) NOT NULL DEFAULT 0,
   `blobBild` LONGBLOB,
+  -- Personenkonto der Finanzbuchhaltung und was PersonKonto.Load/PersonKontoLaden dazu liest
+  `KontoID` INT,
+  `UST` VARCHAR(255),
+  `WaehrungID` INT,
+  `ZBedID` INT,
+  `eZahlungsart` INT NOT NULL DEFAULT 0,
+  `eSteuerregelung` INT NOT NULL DEFAULT 0,
+  `eSteuerzahlerTyp` INT NOT NULL DEFAULT 0,
+  `bQStGewinnBefreit` TINYINT(1) NOT NULL DEFAULT 0,
+  `bQStMwStBefreit` TINYINT(1) NOT NULL DEFAULT 0,
+  `bQStGwStBefreit` TINYINT(1) NOT NULL DEFAULT 0,
+  `BankverbindungenID` INT,
   PRIMARY KEY (`KundenID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 -- Die Partnersuche nennt die Tabellen "Kunden" und "Ansprechpartner"; nur ohne lower_case_table_names=1

@@ -112,6 +112,39 @@ namespace Tests.ReWe
         }
 
         [Fact]
+        public void FibuExportSchreibtDieBuchungDesZeitraumsAlsCsv()
+        {
+            var buchung = Barverkauf(out _, out _, out _);
+            buchung.Belegnummer1 = "R-EXP";
+            Assert.True(buchung.StandardBuchungVerbuchen());
+
+            var export = new ReWeModul.Buchung.Export.FibuExport(false, false, false, false, false, true, false, false,
+                new DatabaseLibrary.ZephirDate(new DateTime(2026, 1, 1)), new DatabaseLibrary.ZephirDate(new DateTime(2026, 1, 31)));
+            export.AuslesenInitialisierung(Daten.ProgressDialogNone.Instanz);
+            string csv = export.ExportCSV(Daten.ProgressDialogNone.Instanz, new System.Text.StringBuilder()).ToString();
+
+            string zeile = Assert.Single(csv.Split(new[] { "\r\n" }, StringSplitOptions.None), z => z.Contains("\"R-EXP\""));
+            Assert.Contains("\"1200\";\"" + KontoArt.Sachkonto + "\";\"8400\";\"" + 119m.ToString("n2") + "\";\"" + 19m.ToString("n2") + "\"", zeile);
+            Assert.Contains("*-STEUERSCHLÜSSEL-*", csv);
+        }
+
+        [Fact]
+        public void BuchungsnummerGibtNachHundertVorgemerktenNummernAuf()
+        {
+            // Jahr 99 hat keine Buchungen: die Vergabe beginnt bei 1; 1 bis 102 sind schon vorgemerkt
+            for (int nr = 0; nr <= 102; nr++)
+                m.Prüfung.InsertValues("buchungsnummern_pool", new Parameter("Buchungsnummer", nr), new Parameter("Jahr", 99));
+            try
+            {
+                Assert.Throws<ApplicationException>(() => WindowsControlLibrary.LaufendeNummern.Laufnummer.GetBuchungsnummer(99));
+            }
+            finally
+            {
+                m.Prüfung.nonquery("DELETE FROM buchungsnummern_pool WHERE Jahr=99");
+            }
+        }
+
+        [Fact]
         public void SepaUeberweisungFuehrtJedePositionUndDieSummeDerZahlung()
         {
             var zahlung = new Zahlung(u, ZahlungsArt.Überweisung) { IBAN = "DE02 1203 0000 0000 2020 51", SWIFT = "BYLADEM1001", GesamtBetrag = 150.5m };

@@ -61,6 +61,21 @@ namespace Tests.ReWe
         }
 
         [Fact]
+        public void PersonenkontoEinesKundenUeberSeineNummer()
+        {
+            int pk = m.Prüfung.InsertValues_ID("personenkonto", new Parameter("fpVortrag", 25m));
+            m.Prüfung.InsertValues("kunden", new Parameter("Nummer", 10001), new Parameter("eTyp", FiBuModul.Base.GeschäftspartnerTyp.Kunde.ID),
+                new Parameter("aFirm1", "Muster"), new Parameter("aFirm2", "GmbH"), new Parameter("KontoID", pk), new Parameter("eZahlungsart", ZahlungsArt.Überweisung.ID));
+
+            PersonKonto konto = PersonKonto.PersonKontoLaden(10001, KontoArt.Kunde);
+            Assert.Equal(pk, konto.ID);
+            Assert.Equal(10001, konto.KontoNr);
+            Assert.Equal("Muster GmbH", konto.Bezeichnung);
+            Assert.Same(KontoArt.Kunde, konto.KontoArt);
+            Assert.Same(ZahlungsArt.Überweisung, konto.ZahlungsArt);
+        }
+
+        [Fact]
         public void GesperrtePeriodeWeistBuchungAb()
         {
             var kst = new Kostenstelle(u, KstKtrTyp.Kostenstelle);

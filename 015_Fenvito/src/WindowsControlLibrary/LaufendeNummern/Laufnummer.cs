@@ -261,7 +261,7 @@ namespace WindowsControlLibrary.LaufendeNummern
 					// The loop probes at most 100 numbers above the fallback candidate. Only ret
 					// is advanced; i serves as a counter. Once all 100 probes fail, the exception
 					// below is raised.
-					for (int i = ret + 1; i <= ret + 100; i++)
+					for (int i = ret + 1, ende = ret + 100; i <= ende; i++)
 					{
 						ret++;
 						try
