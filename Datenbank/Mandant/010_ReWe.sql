@@ -732,3 +732,91 @@ CREATE TABLE IF NOT EXISTS `datevzahlungsbedingungen` (
 EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Kennzahlen` AS SELECT * FROM `kennzahlen`', 'DO 0');
 EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Datevstammdaten` AS SELECT * FROM `datevstammdaten`', 'DO 0');
 EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `ZahlVerkehrEinrichtung` AS SELECT * FROM `zahlverkehreinrichtung`', 'DO 0');
+-- Kassenbuch (ReWeModul.Kassenbuch): Kassenbücher je Sachkonto, ihre Kassenblätter je Buchungsperiode, die Kassenbelege
+-- eines Blatts und die Benutzer eines Kassenbuchs; Spalten aus Load/Save und den Konstruktoren der Klassen
+CREATE TABLE IF NOT EXISTS `kassenbuch` (
+  `KassenbuchID` INT NOT NULL AUTO_INCREMENT,
+  `Nummer` INT,
+  `aBezeichnung` VARCHAR(255),
+  `fpAnfangsbestand` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpEinnahme_Betrag` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpAusgabe_Betrag` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpEndbestand` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpMinbestand` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpMaxbestand` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `GeoeffnetUserID` INT,
+  `AbgeschlossenUserID` INT,
+  `bAbgeschlossen` TINYINT(1) NOT NULL DEFAULT 0,
+  `dateEroeffnet` DATETIME,
+  `dateAbgeschlossen` DATETIME,
+  `KontoID` INT,
+  `GegenkontoID` INT,
+  `eGegenkontoTyp` INT NOT NULL DEFAULT 0,
+  `eEinnahmeAusgabeTyp` INT NOT NULL DEFAULT 0,
+  `JahrID` INT,
+  `VorlageBelegID` INT,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  PRIMARY KEY (`KassenbuchID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `kassenblatt` (
+  `KassenblattID` INT NOT NULL AUTO_INCREMENT,
+  `Nummer` INT,
+  `KassenbuchID` INT,
+  `PeriodeID` INT,
+  `aBezeichnung` VARCHAR(255),
+  `aKommentar` TEXT,
+  `KontoID` INT,
+  `aKontoNr` VARCHAR(50),
+  `fpAnfangsbestand` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpEinnahme_Betrag` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpAusgabe_Betrag` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpEndbestand` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `GeoeffnetBearbeiterID` INT,
+  `VerbuchtBearbeiterID` INT,
+  `dateEroeffnet` DATETIME,
+  `dateVerbucht` DATETIME,
+  `bAbgeschlossen` TINYINT(1) NOT NULL DEFAULT 0,
+  `bVerbucht` TINYINT(1) NOT NULL DEFAULT 0,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  PRIMARY KEY (`KassenblattID`),
+  KEY `KassenbuchID` (`KassenbuchID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `kassenbeleg` (
+  `KassenbelegID` INT NOT NULL AUTO_INCREMENT,
+  `KassenblattID` INT,
+  `Nummer` INT,
+  `dateBelegDatum` DATETIME,
+  `dateLeistungsDatum` DATETIME,
+  `fpEinnahmen` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpAusgaben` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpBestand` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `aBuchungstext` VARCHAR(255),
+  `aBelegNr1` VARCHAR(255),
+  `aBelegNr2` VARCHAR(255),
+  `GegenkontoID` INT,
+  `aGegenkontoNr` VARCHAR(50),
+  `eGegenkontoTyp` INT NOT NULL DEFAULT 0,
+  `KostenstelleID` INT,
+  `KostentraegerID` INT,
+  `SteuerschluesselID` INT,
+  `fpSteuerSatz` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpSteuerBetrag` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `bTorderelAusgelagert` TINYINT(1) NOT NULL DEFAULT 0,
+  `TorderelSteuerschluessel` INT NOT NULL DEFAULT 0,
+  `BearbeiterID` INT,
+  `bVerbucht` TINYINT(1) NOT NULL DEFAULT 0,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  PRIMARY KEY (`KassenbelegID`),
+  KEY `KassenblattID` (`KassenblattID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `kassenbuchuser` (
+  `KassenbuchuserID` INT NOT NULL AUTO_INCREMENT,
+  `UserID` INT,
+  `KassenbuchID` INT,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  PRIMARY KEY (`KassenbuchuserID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+-- der Code schreibt die Kassentabellen in SQL-Text teils groß
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Kassenbeleg` AS SELECT * FROM `kassenbeleg`', 'DO 0');
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Kassenblatt` AS SELECT * FROM `kassenblatt`', 'DO 0');
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Kassenbuchuser` AS SELECT * FROM `kassenbuchuser`', 'DO 0');

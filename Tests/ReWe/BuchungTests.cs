@@ -145,6 +145,41 @@ namespace Tests.ReWe
         }
 
         [Fact]
+        public void KassenbuchFuehrtDenBestandUeberBlattUndBelegeUndSchliesstAb()
+        {
+            int kasse = Konto("1000", "Kasse", KontoFunktion.Geldkonto);
+            if (Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM buchungsperiode WHERE eStatus=?", new Parameter("s", BPStatus.Aktuell.ID))) == 0)
+                new BuchungPeriode(u, 2026, 1, 1);
+            var buch = new ReWeModul.Kassenbuch.Kassenbuch(u) { Bezeichnung = "Hauptkasse", Anfangsbestand = 100m, Sachkonto = new SachKonto(kasse) };
+            // (Save legt den WaWi-Vorlagebeleg des Buchs an; das Buch selbst steht schon mit seinem Konstruktor in der Tabelle)
+            Assert.Equal(100m, buch.Ausrechnen_Kassenbuch());
+
+            // das Blatt beginnt mit dem Endbestand des Buchs; jeder Beleg führt den laufenden Bestand weiter
+            var blatt = new ReWeModul.Kassenbuch.Kassenblatt(u, buch);
+            var einlage = new ReWeModul.Kassenbuch.Kassenbeleg(u, blatt) { BetragEinnahme = 50m, BuchungsText = "Einlage", Konto = new SachKonto(Konto("1360", "Geldtransit", KontoFunktion.KeineUmsatzbuchung)) };
+            einlage.Save();
+            einlage.Bestand_ausrechnen();
+            einlage.Save();
+            var porto = new ReWeModul.Kassenbuch.Kassenbeleg(u, blatt) { BetragAusgabe = 20m, BuchungsText = "Porto", Konto = new SachKonto(Konto("4910", "Porto", KontoFunktion.KeineUmsatzbuchung)) };
+            porto.Save();
+            porto.Bestand_ausrechnen();
+            Assert.Equal(150m, einlage.Bestand);
+            Assert.Equal(130m, porto.Bestand);
+            Assert.Equal(130m, blatt.Ausrechnen_Kassenblatt());
+            Assert.Equal(130m, buch.Ausrechnen_Kassenbuch());
+
+            blatt.QueryEditmode();
+            blatt.Abschließen();
+            blatt.LeaveEditmode();
+            ReWeModul.Kassenbuch.Kassenbuch.Abschließen(u, buch);
+            var geladen = new ReWeModul.Kassenbuch.Kassenbuch(u, buch.ID);
+            Assert.True(geladen.Abgeschlossen);
+            Assert.Equal(130m, geladen.Endbestand);
+            Assert.True(geladen.WiederÖffnen());
+            Assert.False(new ReWeModul.Kassenbuch.Kassenbuch(u, buch.ID).Abgeschlossen);
+        }
+
+        [Fact]
         public void SepaUeberweisungFuehrtJedePositionUndDieSummeDerZahlung()
         {
             var zahlung = new Zahlung(u, ZahlungsArt.Überweisung) { IBAN = "DE02 1203 0000 0000 2020 51", SWIFT = "BYLADEM1001", GesamtBetrag = 150.5m };
