@@ -820,3 +820,38 @@ CREATE TABLE IF NOT EXISTS `kassenbuchuser` (
 EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Kassenbeleg` AS SELECT * FROM `kassenbeleg`', 'DO 0');
 EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Kassenblatt` AS SELECT * FROM `kassenblatt`', 'DO 0');
 EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Kassenbuchuser` AS SELECT * FROM `kassenbuchuser`', 'DO 0');
+-- Anlagenbuchhaltung: Ab- und Zuschreibungen eines Anlageguts (AbZuschreibung) und seine Teile/AK-Veränderungen
+-- (AnlageTeil); der Code schreibt die Namen in SQL-Text gemischt
+CREATE TABLE IF NOT EXISTS `abzuschreibung` (
+  `AbZuschreibungID` INT NOT NULL AUTO_INCREMENT,
+  `AnlagegutID` INT,
+  `AbZuschrArtID` INT NOT NULL DEFAULT 0,
+  `aAbZuschrGrund` VARCHAR(255),
+  `dateAbZuschreibung` DATETIME,
+  `fpBetrag` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpProzentsatz` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  PRIMARY KEY (`AbZuschreibungID`),
+  KEY `AnlagegutID` (`AnlagegutID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `anlageteile` (
+  `AnlageTeileID` INT NOT NULL AUTO_INCREMENT,
+  `AnlagegutID` INT,
+  `ArtAkVeraenderungID` INT NOT NULL DEFAULT 0,
+  `aBezeichnung` VARCHAR(255),
+  `BelegNr` VARCHAR(255),
+  `LieferantID` INT,
+  `dateBaubeginn` DATETIME,
+  `dateBauende` DATETIME,
+  `dateKaufdatum` DATETIME,
+  `dateVerkaufdatum` DATETIME,
+  `fpEinkaufspreis` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpANK` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpPreisnachlass` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpVerkaufspreis` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  PRIMARY KEY (`AnlageTeileID`),
+  KEY `AnlagegutID` (`AnlagegutID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `AbZuschreibung` AS SELECT * FROM `abzuschreibung`', 'DO 0');
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `abZuschreibung` AS SELECT * FROM `abzuschreibung`', 'DO 0');
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `AnlageTeile` AS SELECT * FROM `anlageteile`', 'DO 0');
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `anlageTeile` AS SELECT * FROM `anlageteile`', 'DO 0');

@@ -61,6 +61,18 @@ namespace Tests.ReWe
         }
 
         [Fact]
+        public void LinearerAbschreibungsplanVerteiltDieAnschaffungskostenAufDieNutzungsjahre()
+        {
+            // ein Anlagegut vor dem Speichern (lineare AfA ist die Vorgabe): 12 000 über vier Jahre ab Januar 2026
+            var gut = new AnlagenBuchhaltung.AnlagenGüter.Anlagengut { Einkaufspreis = 12000m, Nutzungsdauer = 4, DateKaufdatum = new ZephirDate(new DateTime(2026, 1, 1)) };
+
+            var jahre = new AnlagenBuchhaltung.Abschreibungsplan.AbschreibungsplanListe(gut, AnlagenBuchhaltung.Abschreibungsplan.PeriodenTyp.Jährlich).AbschreibungsPerioden;
+            Assert.Equal(new[] { 2026, 2027, 2028, 2029 }, System.Linq.Enumerable.Select(jahre, p => p.Jahr));
+            Assert.All(jahre, p => Assert.Equal(3000m, p.Abschreibungsbetrag));
+            Assert.Equal(new[] { 9000m, 6000m, 3000m, 0m }, System.Linq.Enumerable.Select(jahre, p => p.Buchwert));
+        }
+
+        [Fact]
         public void PersonenkontoEinesKundenUeberSeineNummer()
         {
             int pk = m.Prüfung.InsertValues_ID("personenkonto", new Parameter("fpVortrag", 25m));
