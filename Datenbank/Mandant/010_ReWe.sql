@@ -855,3 +855,17 @@ EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `AbZu
 EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `abZuschreibung` AS SELECT * FROM `abzuschreibung`', 'DO 0');
 EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `AnlageTeile` AS SELECT * FROM `anlageteile`', 'DO 0');
 EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `anlageTeile` AS SELECT * FROM `anlageteile`', 'DO 0');
+-- Mahnstufen (FiBuModul.FiBuEinrichtung.MahnStufe) mit ihren mehrsprachigen Texten (textzuordnung)
+CREATE TABLE IF NOT EXISTS `mahnstufe` (
+  `MahnStufeID` INT NOT NULL,
+  `Nummer` INT NOT NULL DEFAULT 0,
+  `fpGebuehr` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpZinssatz` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `Kulanztage` INT NOT NULL DEFAULT 0,
+  `bMaxMahnStufe` TINYINT(1) NOT NULL DEFAULT 0,
+  `MahnstufentextID` INT,
+  `MahnTextID` INT,
+  PRIMARY KEY (`MahnStufeID`),
+  UNIQUE KEY `Nummer` (`Nummer`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Mahnstufe` AS SELECT * FROM `mahnstufe`', 'DO 0');

@@ -73,6 +73,28 @@ namespace Tests.ReWe
         }
 
         [Fact]
+        public void FehlendeMahnstufenEntstehenAusDerVorigenStufe()
+        {
+            // Stufe 0 mit ihren Texten wie nach der Einrichtung (auf der leeren Tabelle gibt MAX(Nummer) DBNull statt null zurück)
+            var mahntext = new WindowsControlLibrary.SpecialControls.MehrsprachenText(true);
+            mahntext.Save();
+            var stufentext = new WindowsControlLibrary.SpecialControls.MehrsprachenText(true);
+            stufentext.Save();
+            m.Prüfung.InsertValues("mahnstufe", new Parameter("MahnStufeID", 1), new Parameter("Nummer", 0), new Parameter("MahnTextID", mahntext.ID), new Parameter("MahnstufentextID", stufentext.ID));
+
+            var stufe1 = new MahnStufe(u, 1);
+            stufe1.Gebühr = 5m;
+            stufe1.Save();
+
+            // Stufe 3 legt die fehlenden Stufen 2 und 3 an, jede mit der Gebühr der Stufe davor
+            var stufe3 = new MahnStufe(u, 3);
+            Assert.Equal(5m, stufe3.Gebühr);
+            Assert.Equal(3, stufe3.MaxVorhandeneMahnSt);
+            Assert.Equal(5m, new MahnStufe(u, 2).Gebühr);
+            Assert.Equal(new[] { 0, 1, 2, 3 }, m.Prüfung.getSingleColumn_Int32("SELECT Nummer FROM mahnstufe ORDER BY Nummer"));
+        }
+
+        [Fact]
         public void PersonenkontoEinesKundenUeberSeineNummer()
         {
             int pk = m.Prüfung.InsertValues_ID("personenkonto", new Parameter("fpVortrag", 25m));
