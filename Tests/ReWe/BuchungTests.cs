@@ -180,6 +180,22 @@ namespace Tests.ReWe
         }
 
         [Fact]
+        public void DtazvKopfUndSchlussSatzEinerAuslandsueberweisung()
+        {
+            var zahlung = new Zahlung(u, ZahlungsArt.Auslandsüberweisung) { GesamtBetrag = 1234.56m, AnzahlDatensätze = 2,
+                DatumErstellt = new ZephirDate(new DateTime(2026, 3, 5)), DatumFällig = new ZephirDate(new DateTime(2026, 3, 9)) };
+
+            // Q-Satz: Länge, Satzart, Firmenname groß ohne Umlaute auf 35 Stellen
+            string q = new Zahlungsverkehr.DTAZV.DatensatzQ(zahlung, null).Satz.ToString();
+            Assert.Equal("0256Q" + "MUELLER GMBH".PadRight(35), q.Substring(0, 40));
+            // Z-Satz: Summe der Vorkommastellen und Anzahl der Sätze
+            string z = new Zahlungsverkehr.DTAZV.DatensatzZ(zahlung).Satz.ToString();
+            Assert.Equal("0256Z" + "000000000001234" + "000000000000002" + new string(' ', 221), z);
+            // nur Auslandsüberweisungen bekommen einen Q-Satz
+            Assert.Throws<ApplicationException>(() => new Zahlungsverkehr.DTAZV.DatensatzQ(new Zahlung(u, ZahlungsArt.Überweisung), null));
+        }
+
+        [Fact]
         public void SepaUeberweisungFuehrtJedePositionUndDieSummeDerZahlung()
         {
             var zahlung = new Zahlung(u, ZahlungsArt.Überweisung) { IBAN = "DE02 1203 0000 0000 2020 51", SWIFT = "BYLADEM1001", GesamtBetrag = 150.5m };

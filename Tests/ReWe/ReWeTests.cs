@@ -28,7 +28,7 @@ namespace Tests.ReWe
             int euro = Prüfung.InsertValues_ID("waehrung", new DatabaseLibrary.Parameter("aKuerzel", "EUR"), new DatabaseLibrary.Parameter("aBezeichnung", "Euro"),
                 new DatabaseLibrary.Parameter("fpKurs", 1m), new DatabaseLibrary.Parameter("bStandard", true), new DatabaseLibrary.Parameter("aWKZ", "EUR"),
                 new DatabaseLibrary.Parameter("dateRefDatum", new DateTime(2026, 1, 1)), new DatabaseLibrary.Parameter("dateAktDatum", new DateTime(2026, 1, 1)));
-            Prüfung.nonquery("UPDATE mandant SET WaehrungID=?", new DatabaseLibrary.Parameter("id", euro));
+            Prüfung.nonquery("UPDATE mandant SET WaehrungID=?, aFirm1='Müller GmbH'", new DatabaseLibrary.Parameter("id", euro));
             Prüfung.nonquery("INSERT INTO geschaeftsjahr (JahrID, aBezeichnung, dateBeginn, dateEnde, eJahrTyp) VALUES (1, '2026', '2026-01-01', '2026-12-31', 1)");
         }
     }
