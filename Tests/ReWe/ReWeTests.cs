@@ -296,6 +296,32 @@ namespace Tests.ReWe
         }
 
         [Fact]
+        public void ZahlungsbedingungUeberIhreXmlFormWiederfindenOderAnlegen()
+        {
+            var zb = new Zahlungsbedingung(u) { Bezeichnung = "14 Tage 2 %, 30 Tage netto", SkontoTage = 14, SkontoSatz = 2m, NettoTage = 30 };
+            zb.Save();
+            zb = new Zahlungsbedingung(u, zb.ID);
+
+            // wie der Belegexport (die Bedingung des geladenen Belegs): als Tabelle im DataSet, als XML geschrieben und wieder gelesen
+            var ds = new System.Data.DataSet("Beleg");
+            ZahlungsbedingungXML.AddZahlungsbedingung(ds, zb);
+            var text = new System.IO.StringWriter();
+            ds.WriteXml(text, System.Data.XmlWriteMode.WriteSchema);
+            var gelesen = new System.Data.DataSet();
+            gelesen.ReadXml(new System.IO.StringReader(text.ToString()), System.Data.XmlReadMode.ReadSchema);
+            var xml = new ZahlungsbedingungXML(gelesen.Tables[ZahlungsbedingungXML.TableName], 0);
+            Assert.Equal((14, 2m, 30), (xml.SkontoTage, xml.fpSkonto, xml.NettoTage));
+
+            // der Import findet die gleichnamige Bedingung; eine unbekannte legt er mit den Werten der XML-Form an
+            Assert.Equal(zb.ID, Zahlungsbedingung.LadenOderErstellen(xml).ID);
+            xml.aBezeichnung = "10 Tage 3 %";
+            xml.SkontoTage = 10;
+            var neu = Zahlungsbedingung.LadenOderErstellen(xml);
+            Assert.NotEqual(zb.ID, neu.ID);
+            Assert.Equal(10, new Zahlungsbedingung(u, neu.ID).SkontoTage);
+        }
+
+        [Fact]
         public void FaelligkeitNachZahlungsbedingungMitUndOhneFixeTermine()
         {
             DateTime F(DateTime Datum, int Tage, bool Fix, bool Folgemonat) =>
