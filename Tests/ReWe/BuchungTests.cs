@@ -196,6 +196,22 @@ namespace Tests.ReWe
         }
 
         [Fact]
+        public void GuVRechnungZeigtDieNettoerloeseInZeileEins()
+        {
+            var buchung = Barverkauf(out _, out int erlöse, out _);
+            // Zuordnung wie nach der Kontenrahmeneinrichtung: die Erlöse auf GuV-Zeile 1 (Umsatzerlöse), die übrigen Konten auf eine Bilanzposition
+            m.Prüfung.nonquery("INSERT IGNORE INTO guvpositionen (GuVPositionID, GuVPosition, aBezeichnung) VALUES (1, '1', 'Umsatzerlöse')");
+            m.Prüfung.nonquery("INSERT IGNORE INTO bilanzaufbau (BilanzpositionID, Nummer, aBezeichnung) VALUES (1, 'B.IV', 'Kassenbestand, Guthaben')");
+            m.Prüfung.nonquery("UPDATE sachkonto SET GuV=IF(SachKontoID=?, 1, NULL), Bilanz1=IF(SachKontoID=?, NULL, 1)", new Parameter("a", erlöse), new Parameter("b", erlöse));
+            var vorher = new AuswertungModul.GuV.GuVRechnung(u, buchung.AktPeriode, null, 0, 0);
+
+            Assert.True(buchung.StandardBuchungVerbuchen());
+            var guv = new AuswertungModul.GuV.GuVRechnung(u, buchung.AktPeriode, null, 0, 0);
+            Assert.Equal(100m, guv.Z1 - vorher.Z1);
+            Assert.Equal(100m, guv.J1 - vorher.J1);
+        }
+
+        [Fact]
         public void SepaUeberweisungFuehrtJedePositionUndDieSummeDerZahlung()
         {
             var zahlung = new Zahlung(u, ZahlungsArt.Überweisung) { IBAN = "DE02 1203 0000 0000 2020 51", SWIFT = "BYLADEM1001", GesamtBetrag = 150.5m };
