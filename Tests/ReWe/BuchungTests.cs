@@ -212,6 +212,28 @@ namespace Tests.ReWe
         }
 
         [Fact]
+        public void WiederkehrendeBuchungBuchtJePeriodeUndRuecktDenTerminVor()
+        {
+            var vorlage = Barverkauf(out int bank, out _, out _);
+            decimal bankVorher = Saldo(bank);
+            var wb = new WiederkehrendeBuchung(u, vorlage) { Bezeichnung = "Monatlicher Verkauf", PeriodenTyp = PeriodenTypWiederkehrendeBuchung.Monatlich,
+                PeriodenDauer = 1, StartDatum = new DateTime(2026, 1, 1), EndeDatum = new DateTime(2026, 2, 28) };
+            // gebucht wird am Ende jeder Periode: zuerst am 31.1.
+            wb.NächsterTermin = wb.NächstenTerminBerechnen(null);
+            wb.Save();
+            Assert.Equal(new DateTime(2026, 1, 31), wb.NächsterTermin.Datum);
+
+            wb.PeriodeAbschließen();
+            Assert.Equal(119m, Saldo(bank) - bankVorher);
+            Assert.Equal(new DateTime(2026, 1, 31), wb.LetzterTermin.Datum);
+            Assert.Equal(new DateTime(2026, 2, 28), wb.NächsterTermin.Datum);
+            // die nächste Periode muss erst freigegeben werden
+            Assert.True(wb.AktivierungAusstehend);
+            Assert.Throws<DatabaseLibrary.Base.ZephirIllegalOperationException>(() => wb.PeriodeAbschließen());
+            Assert.Equal(new DateTime(2026, 2, 28), new WiederkehrendeBuchung(u, wb.ID).NächsterTermin.Datum);
+        }
+
+        [Fact]
         public void SepaUeberweisungFuehrtJedePositionUndDieSummeDerZahlung()
         {
             var zahlung = new Zahlung(u, ZahlungsArt.Überweisung) { IBAN = "DE02 1203 0000 0000 2020 51", SWIFT = "BYLADEM1001", GesamtBetrag = 150.5m };
