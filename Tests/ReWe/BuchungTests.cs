@@ -91,6 +91,30 @@ namespace Tests.ReWe
         }
 
         [Fact]
+        public void AufgeteilteBuchungVerteiltDieErloeseAufZweiKonten()
+        {
+            var buchung = Barverkauf(out int bank, out int erlöse, out int ust);
+            int erlöse2 = Konto("8401", "Erlöse 19 % Handel", KontoFunktion.Mehrwertst, buchung.AktStSchl.ID);
+            // das Gegenkonto der Aufteilungszeilen: Sachkonto 0 des Kontenrahmens
+            Konto("0", "Aufteilung", KontoFunktion.KeineUmsatzbuchung);
+            decimal bankVorher = Saldo(bank), erlöseVorher = Saldo(erlöse), erlöse2Vorher = Saldo(erlöse2), ustVorher = Saldo(ust);
+            // die Haben-Zeile der Erlöse hälftig auf ein zweites Erlöskonto mit demselben Steuerschlüssel
+            buchung.SplitkontenAktualisieren();
+            Hilfskonto haben = buchung.Splitkonten.Find(h => h.KontoSeite == KontoSeite.Haben);
+            haben.SteuerdatenSetzen(buchung.AktStSchl, BruttoNetto.Brutto, 59.5m);
+            var zweite = new Hilfskonto { Konto = new SachKonto(erlöse2), KontoSeite = KontoSeite.Haben, BuchungText = "Barverkauf Handel" };
+            zweite.SteuerdatenSetzen(buchung.AktStSchl, BruttoNetto.Brutto, 59.5m);
+            buchung.Splitkonten.Add(zweite);
+            buchung.Aufteilen = true;
+
+            Assert.True(buchung.StandardBuchungVerbuchen());
+            Assert.Equal(119m, Saldo(bank) - bankVorher);
+            Assert.Equal(-50m, Saldo(erlöse) - erlöseVorher);
+            Assert.Equal(-50m, Saldo(erlöse2) - erlöse2Vorher);
+            Assert.Equal(-19m, Saldo(ust) - ustVorher);
+        }
+
+        [Fact]
         public void GesperrtePeriodeWeistDieBuchungGanzAb()
         {
             var buchung = Barverkauf(out int bank, out _, out _);
