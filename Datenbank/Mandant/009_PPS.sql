@@ -418,7 +418,7 @@ CREATE TABLE IF NOT EXISTS `flszuordnung` (
   KEY (`FlsBelegungID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
--- Technologien, ihre Positionen, Arbeitsgänge und Eigenleistungen: die Spalten, die FlsLoader.Query liest
+-- Technologien, ihre Positionen, Arbeitsgänge (alle Spalten von Arbeitsgang.Load/Save) und Eigenleistungen: die Spalten, die FlsLoader.Query liest
 CREATE TABLE IF NOT EXISTS `technologie` (
   `TechnologieID` INT NOT NULL AUTO_INCREMENT,
   `aTechnologieNummer` VARCHAR(100),
@@ -436,9 +436,36 @@ CREATE TABLE IF NOT EXISTS `techposition` (
 CREATE TABLE IF NOT EXISTS `arbeitsgang` (
   `ArbeitsgangID` INT NOT NULL AUTO_INCREMENT,
   `aArbeitsgangnummer` VARCHAR(100),
-  `aBezeichnung` VARCHAR(255),
+  `KopieNummer` INT NOT NULL DEFAULT 0,
+  `aBezeichnung` VARCHAR(255) NOT NULL DEFAULT '',
+  `aBeschreibung` TEXT,
   `WerkbereichID` INT,
-  PRIMARY KEY (`ArbeitsgangID`)
+  `UntertypID` INT,
+  `ArbeitsganggruppeID` INT,
+  `bStatus` TINYINT(1) NOT NULL DEFAULT 0,
+  `bTeilbar` TINYINT(1) NOT NULL DEFAULT 0,
+  `bEigenleistbar` TINYINT(1) NOT NULL DEFAULT 0,
+  `bFremd` TINYINT(1) NOT NULL DEFAULT 0,
+  `KategorieID` INT NOT NULL DEFAULT 0,
+  `AGHash` VARCHAR(255),
+  `xUeberfuehrungsflag` INT NOT NULL DEFAULT 0,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  `bRestriktiveBDE` TINYINT(1) NOT NULL DEFAULT 0,
+  `aReferenzdaten` TEXT,
+  `bWerteAusStamm` TINYINT(1) NOT NULL DEFAULT 0,
+  `eFixVariabel` SMALLINT NOT NULL DEFAULT 0,
+  `fpBearbeitungMenge` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpBearbeitungMengeWE` INT,
+  `LangtextID` INT,
+  `FremdleistungArtikelID` INT,
+  `fpFixeKosten` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `wert` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `bBerechnen` SMALLINT NOT NULL DEFAULT 0,
+  `fpDurchschnittDauer` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpDurchschnittDauerWE` INT,
+  `eFertigungskonzept` SMALLINT NOT NULL DEFAULT 0,
+  PRIMARY KEY (`ArbeitsgangID`),
+  KEY (`aArbeitsgangnummer`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 CREATE TABLE IF NOT EXISTS `eigenleistung` (
@@ -494,4 +521,86 @@ CREATE TABLE IF NOT EXISTS `laufendezeiterfassung` (
   `dtEnde` DATETIME,
   PRIMARY KEY (`LaufendeZeiterfassungID`),
   KEY (`FapAgID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Beistellungen eines Arbeitsgangs in Fremdleistung (BeistellartikelObjekt; Fenvito.Dal.Schema.FremdleistungsbeistellungenTable)
+CREATE TABLE IF NOT EXISTS `fremdleistungsbeistellungen` (
+  `positionID` INT NOT NULL AUTO_INCREMENT,
+  `arbeitsgangID` INT NOT NULL,
+  `variantenID` INT,
+  `artikelnummer2` VARCHAR(255),
+  `bezeichnung` VARCHAR(255),
+  `ziellagerplatzID` INT,
+  `ausgangslagerplatzID` INT,
+  `menge` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `einheit` VARCHAR(50),
+  `Bewertungsgrundlage` INT NOT NULL DEFAULT 0,
+  `zuschlag` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `zuschlageinheit` SMALLINT NOT NULL DEFAULT 0,
+  `etyp` SMALLINT NOT NULL DEFAULT 0,
+  `emengefix` SMALLINT NOT NULL DEFAULT 0,
+  PRIMARY KEY (`positionID`),
+  KEY (`arbeitsgangID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Zuordnungen einer Eigenleistung: Ressourcen (EigenleistungRessourcen), Betriebsmittel/Material (EigenleistungMaterial)
+-- und Baugruppen (EigenleistungBaugruppe)
+CREATE TABLE IF NOT EXISTS `eigenleistungresszuo` (
+  `EigenLeistZuOID` INT NOT NULL AUTO_INCREMENT,
+  `EigenleistungID` INT,
+  `RessourcenheaderID` INT,
+  `AnzahlRessourcen` INT NOT NULL DEFAULT 0,
+  `bBearbeiter` TINYINT(1) NOT NULL DEFAULT 0,
+  `bEinrichter` TINYINT(1) NOT NULL DEFAULT 0,
+  `eAttrib` INT NOT NULL DEFAULT 0,
+  `eVerwendungsart` INT NOT NULL DEFAULT 0,
+  `akurzText` VARCHAR(255),
+  `fpKostenFix` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpKostenTA` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpKostenTSLohn` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpKostenTSMasch` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  PRIMARY KEY (`EigenLeistZuOID`),
+  KEY (`EigenleistungID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `eigenleistungbmzuo` (
+  `BetriebsmittelZuOID` INT NOT NULL AUTO_INCREMENT,
+  `EigenleistungID` INT,
+  `VariantenID` INT,
+  `LieferantID` INT,
+  `lagerplatzid` INT,
+  `aArtikelbezeichnung` VARCHAR(255),
+  `aBemerkung` TEXT,
+  `bDirektArtikel` TINYINT(1) NOT NULL DEFAULT 0,
+  `bIsOptional` TINYINT(1) NOT NULL DEFAULT 0,
+  `bKundenbeistellung` TINYINT(1) NOT NULL DEFAULT 0,
+  `eBezug` INT NOT NULL DEFAULT 0,
+  `fpEKP` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpLieferzeit` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpLieferzeitWE` INT,
+  `fpMaterialfaktor` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpMengeFix` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpMengeFixWE` INT,
+  `fpMengeVar` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpMengeVarWE` INT,
+  PRIMARY KEY (`BetriebsmittelZuOID`),
+  KEY (`EigenleistungID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `eigenleistungbgzuo` (
+  `BaugruppenZuOID` INT NOT NULL AUTO_INCREMENT,
+  `eigenleistungID` INT,
+  `technologieID` INT,
+  `lagerplatzID` INT,
+  `aBemerkung` TEXT,
+  `bEigenfertigung` TINYINT(1) NOT NULL DEFAULT 0,
+  `bIsOptional` TINYINT(1) NOT NULL DEFAULT 0,
+  `bLagerentnahme` TINYINT(1) NOT NULL DEFAULT 0,
+  `eBezug` INT NOT NULL DEFAULT 0,
+  `fpMengeFix` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpMengeFixWE` INT,
+  `fpMengeVar` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpMengeVarWE` INT,
+  PRIMARY KEY (`BaugruppenZuOID`),
+  KEY (`eigenleistungID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

@@ -150,6 +150,37 @@ namespace Tests.Pps
                 u.LogoutEx(true);
             }
         }
+        // Issue 12, Job 1: ein Arbeitsgang wird mit laufender Nummer angelegt, benannt, gespeichert (als mögliche Eigenleistung
+        // nur mit Eigenleistungsdaten) und über die ID geladen; die Kopie bekommt eine eigene Zeile und übernimmt die Bezeichnung.
+        [Fact]
+        public void ArbeitsgangAnlegenSpeichernKopieren()
+        {
+            m.Prüfung.nonquery("INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez) VALUES (14, 'd', 'Tag'), (32, 'Stk', 'Stück')");
+            User u = m.Anmelden();
+            try
+            {
+                WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.Neuladen();
+                var ag = new PPS.Planung.Arbeitsgänge.Arbeitsgang();
+                ag.Bezeichnung = "Drehen";
+                // als Eigenleistung möglich, aber ohne Eigenleistungsdaten: abgewiesen
+                Assert.Throws<ApplicationException>(() => ag.Save());
+                ag.CanEigen = false;
+                ag.Save();
+
+                var geladen = new PPS.Planung.Arbeitsgänge.Arbeitsgang(ag.ID);
+                Assert.Equal("Drehen", geladen.Bezeichnung);
+                Assert.Equal(ag.Nummer, geladen.Nummer);
+
+                var kopie = geladen.Copy(false);
+                Assert.NotEqual(ag.ID, kopie.ID);
+                Assert.Equal("Drehen", kopie.Bezeichnung);
+                Assert.Equal(2L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM arbeitsgang")));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
     }
 
     // Issue 12, Job 2 (Kalkulation) hinter der Anmeldung.
