@@ -3,6 +3,7 @@ using System.Linq;
 using DatabaseLibrary;
 using PPS.Einrichtung;
 using PPS.Fertigungsaufträge.BDE;
+using PPS.Fertigungsaufträge.Disposition.Programmgesteuert;
 using PPS.Fertigungsaufträge.Auschussgruende;
 using PPS.Organisationseinheiten;
 using PPS.Planung.Terminierung.FlsTerminierung;
@@ -175,6 +176,37 @@ namespace Tests.Pps
                 Assert.NotEqual(ag.ID, kopie.ID);
                 Assert.Equal("Drehen", kopie.Bezeichnung);
                 Assert.Equal(2L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM arbeitsgang")));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+        // Issue 12, Job 6: ein Entnahmevorschlag der Disposition wird beim Anlegen sofort eingetragen; ohne Reservierung lässt er
+        // sich nicht speichern, mit ihr werden Menge und Reservierung geschrieben und wieder geladen; ein neuer, verworfener
+        // Vorschlag verschwindet wieder.
+        [Fact]
+        public void EntnahmevorschlagNurMitReservierungGespeichert()
+        {
+            m.Prüfung.nonquery("INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez) VALUES (14, 'd', 'Tag'), (32, 'Stk', 'Stück')");
+            User u = m.Anmelden();
+            try
+            {
+                WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.Neuladen();
+                var stück = WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.GetEinheitByID(32);
+                var vorschlag = new Entnahmevorschlag(5, 2, 41, new WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit(5m, stück), 9);
+                Assert.Throws<ApplicationException>(() => vorschlag.Save());
+
+                vorschlag.ReservID = 77;
+                vorschlag.Menge = new WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit(4m, stück);
+                vorschlag.Save();
+                var geladen = new Entnahmevorschlag(vorschlag.ID);
+                Assert.Equal(4m, geladen.Menge.Wert);
+                Assert.Equal(77, geladen.ReservID);
+
+                var verworfen = new Entnahmevorschlag(6, 2, 41, new WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit(1m, stück), 9);
+                verworfen.Discard();
+                Assert.Equal(1L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM entnahmevorschlag")));
             }
             finally
             {
