@@ -215,7 +215,8 @@ namespace DatabaseLibrary
 
         public int nonquery(string Sql, params Parameter[] Parameter) => Ausführen(Sql, Parameter, c => c.ExecuteNonQuery());
 
-        public object getScalar(string Sql, params Parameter[] Parameter) => Ausführen(Sql, Parameter, c => c.ExecuteScalar());
+        /// <summary>Erste Spalte der ersten Zeile; SQL-NULL wird <see langword="null"/> wie keine Zeile (die Aufrufer prüfen auf null).</summary>
+        public object getScalar(string Sql, params Parameter[] Parameter) => Ausführen(Sql, Parameter, c => c.ExecuteScalar() is var o && o is DBNull ? null : o);
 
         public DataReaderEx getResultReaderEx(string Sql, params Parameter[] Parameter) => Ausführen(Sql, Parameter, c => new DataReaderEx(c.ExecuteReader()));
 
