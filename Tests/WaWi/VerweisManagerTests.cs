@@ -1,0 +1,62 @@
+using Daten.Basis.Dms;
+using Logik.Basis.Dms;
+using Logik.Basis.Dms.ecoDMS;
+using Tests.Dms;
+using WindowsControlLibrary.Benutzerverwaltung;
+using Xunit;
+
+namespace Tests.WaWi
+{
+    // Die Oberfläche der WaWi-Verweise (Forms.Wawi.VerweisManager), wie das Programm sie beim Start setzt.
+    public class VerweisManagerTests : IClassFixture<WaWiMandant>, IClassFixture<DmsFixture>
+    {
+        private readonly WaWiMandant m;
+        private readonly DmsFixture dms;
+
+        public VerweisManagerTests(WaWiMandant m, DmsFixture dms)
+        {
+            this.m = m;
+            this.dms = dms;
+        }
+
+        // Das Verbuchen eines Belegs holt sich den ecoDMS-Client über die WaWi-Verweise: eingestellt ist es der
+        // Client des DmsManager (gegen den ecoDMS-Ersatz), ausgeschaltet keiner.
+        [Fact]
+        public void BelegbuchungErhältDenEingestelltenEcoDmsClient()
+        {
+            // die FiBu ist eingerichtet (die Buchung liest ihre Parameter), wie in Tests.ReWe.ReWeMandant
+            m.Sql("INSERT IGNORE INTO fibuparameter (FiBuParameterID, eSKR, eKontonummern, bEingerichtet, GeschaeftsJahrID) VALUES (1, 3, 4, 1, 1);\n" +
+                  "INSERT IGNORE INTO geschaeftsjahr (JahrID, aBezeichnung, dateBeginn, dateEnde, eJahrTyp) VALUES (1, '2026', '2026-01-01', '2026-12-31', 1);");
+            Daten.Wawi.VerweisManager.Instanz = new Forms.Wawi.VerweisManager();
+            User u = m.Anmelden();
+            DmsManager.Instanz.Init();
+            var k = DmsManager.Instanz.DmsKonfig;
+            try
+            {
+                k.DmsSystem = DmsSystem.EcoDMS;
+                k.Server = "127.0.0.1";
+                k.Port = dms.Server.Port;
+                k.Username = DmsFixture.Benutzer;
+                k.Passwort = DmsFixture.Passwort;
+                k.IstDMSAktiviert = true;
+                k.Speichern(true, true);
+                DmsManager.Instanz.Init();
+
+                var client = new BelegVerbuchen.BelegBuchung(u, null).DmsClient as EcoDmsClient;
+                Assert.NotNull(client);
+                Assert.Same(DmsManager.Instanz.GetClient<EcoDmsClient>(), client);
+                client.TesteVerbindung();
+
+                DmsManager.Instanz.DmsKonfig.IstDMSAktiviert = false;
+                DmsManager.Instanz.InitClient();
+                Assert.Null(new BelegVerbuchen.BelegBuchung(u, null).DmsClient);
+            }
+            finally
+            {
+                DmsManager.Instanz.DmsKonfig.IstDMSAktiviert = false;
+                DmsManager.Instanz.InitClient();
+                u.LogoutEx(true);
+            }
+        }
+    }
+}
