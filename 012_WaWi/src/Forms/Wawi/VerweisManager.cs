@@ -270,8 +270,8 @@ namespace Forms.Wawi
         }
 
         /// <summary>
-        /// Die Lieferantenartikel der Varianten; angehakte bleiben ohne Stammartikel (und mit ihren Rabatten) erhalten.
-        /// Ohne Lieferantenartikel wird nicht gefragt.
+        /// Die Lieferantenartikel der Varianten: Item1 die angehakten, die ohne Stammartikel erhalten bleiben, Item2 die übrigen,
+        /// die mit ihm gehen (ihre Fremdleistungsrabatte werden vorher gesichert). Ohne Lieferantenartikel wird nicht gefragt.
         /// </summary>
         public override (List<int>, List<int>)? ShowLieferantenartikelMitStammartikelLöschenDlg(WaWi.Artikel.Artikelstamm.VariantenCollection Varianten, bool Stammartikel)
         {
@@ -300,7 +300,7 @@ namespace Forms.Wawi
                     if (dlg.ShowDialog(MainWindowHelper.MainWindow) != DialogResult.OK)
                         return ((List<int>, List<int>)?)null;
                     var behalten = liste.CheckedIndices.Cast<int>().Select(i => artikel[i].ID).ToList();
-                    return (behalten, new List<int>(behalten));
+                    return (behalten, artikel.Select(a => a.ID).Except(behalten).ToList());
                 }
             });
         }
