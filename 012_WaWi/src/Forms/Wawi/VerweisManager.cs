@@ -132,7 +132,7 @@ namespace Forms.Wawi
                 tabelle.Columns.Add("Anteil", Sprachtools.Translate("Anteil %"));
                 tabelle.Columns[0].ReadOnly = tabelle.Columns[1].ReadOnly = true;
                 foreach (Anteil a in Anteil)
-                    tabelle.Rows.Add(a.vertreterID, a.VerknüpfungsTyp?.Bezeichnung, a.anteil);
+                    tabelle.Rows.Add(new Vertreter(User.Current, a.vertreterID).Name, a.VerknüpfungsTyp?.Bezeichnung, a.anteil);
 
                 var gesamt = new NumericUpDown { Maximum = 1000, DecimalPlaces = 2, Value = GesamtProzent };
                 var manuell = new CheckBox { Text = Sprachtools.Translate("Anteile manuell zuordnen"), AutoSize = true, Checked = AnteilZuordnung == AnteilZuordnung.ManuellZuordnen };
@@ -391,6 +391,8 @@ namespace Forms.Wawi
                 using (var dlg = Dialog(Sprachtools.Translate("Preisfindung") + " - " + Pos.Artikel?.Artikelnummer + " (" + Menge.ToString("n2") + ")", inhalt, new Size(640, 360)))
                 {
                     DialogResult dr = dlg.ShowDialog(MainWindowHelper.MainWindow);
+                    // der Aufrufer liest die Auswahl der Liste nach dem Schließen: sie geht nicht mit dem Dialog weg
+                    inhalt.Controls.Remove(liste);
                     Rabatt gewählt = liste.SelectedItems.Count > 0 ? (Rabatt)liste.SelectedItems[0].Tag : null;
                     Währung währung = gewählt != null && DatensatzToolkit.IsValidID(gewählt.WährungID) ? Währung.GetByID(gewählt.WährungID) : Belegwährung;
                     return (dr, liste, währung, gewählt?.Katalogartikel, preis.Value, rabatt.Value);
