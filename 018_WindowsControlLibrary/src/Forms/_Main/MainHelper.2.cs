@@ -72,6 +72,7 @@ namespace Forms._Main
             CurrentAnwendung.Version = typeof(MainHelper).Assembly.GetName().Version;
             Daten.Mgmt.Pim.VerweisManager.Instanz = new Forms.Mgmt.Pim.VerweisManager();
             Daten.Rewe.VerweisManager.Instanz = new Forms.Rewe.VerweisManager();
+            Daten.Wawi.VerweisManager.Instanz = new Forms.Wawi.VerweisManager();
             Daten.Rewe.Fibu.VerweisManager.Instanz = new Forms.Rewe.Fibu.VerweisManager();
             Daten.Rewe.Zahlungsverkehr.VerweisManager.Instanz = new Forms.Rewe.Zahlungsverkehr.VerweisManager();
         }
