@@ -33,6 +33,8 @@ namespace FormularModul.CRXI_R2
         PRINTER_PARAMS2 LoadPrinterParams(ReportDocumentHolder RDH, bool bQuick);
         bool LoadPrinterParams(ReportDocumentHolder RDH, bool bQuick, out PRINTER_PARAMS2 pp);
         bool QuickPrint(IProgressDialog ProgressManager, int FormID, string FormParam, ArrayList DocParams, bool DatenbankAnmeldung, bool KomplettesDataset, ReportDocumentErzeugtHandler ReportDocumentErzeugt, DataSet dataSet, SubreportDataSource[] subReportDataSources = null, string ReportName = "");
+        /// <summary>Schnelldruck mit den Druckereinstellungen der Sprache SprachID (ungültig, z. B. -1: die Grundsprache des Benutzers).</summary>
+        bool QuickPrint(IProgressDialog ProgressManager, int FormID, string FormParam, ArrayList DocParams, bool DatenbankAnmeldung, bool KomplettesDataset, ReportDocumentErzeugtHandler ReportDocumentErzeugt, DataSet dataSet, SubreportDataSource[] subReportDataSources, string ReportName, int SprachID);
         bool StdPrint(IProgressDialog ProgressManager, ReportDocumentHolder RDH, int MaxPage, int CurrPage, ArrayList DocParams, bool Fax = false);
 
         bool PrepareReport(ReportDocumentHolder RDH, bool DatenbankAnmeldung, bool KomplettesDataset, ReportDocumentErzeugtHandler ReportDocumentErzeugt, DataSet dataSet, SubreportDataSource[] subReportDataSources, ArrayList DocParams, string ReportName);
