@@ -36,6 +36,24 @@ namespace Logik.Basis.Dms.ecoDMS
             if (DateienMitOrdnerID == null || DateienMitOrdnerID.Count == 0)
                 return;
 
+            var (zephirOrdner, ecoOrdner, dokumentTyp) = ArchivZiel(Ordner, Belegtyp);
+
+            foreach (var datei in DateienMitOrdnerID)
+            {
+                ArchiviereDokument(datei, zephirOrdner, ecoOrdner, dokumentTyp, Ordner, DatensatzID, AktuellerBeleg, DatensatzNummer,
+                    Dokumente, ERechnung, SynchroStruktur, false, Ecodok);
+                Progress?.BeginIncrement(Path.GetFileName(datei.Item2));
+                if (Löschen)
+                    File.Delete(datei.Item2);
+            }
+        }
+
+        /// <summary>
+        /// Das Ziel der Archivierung im Bereich Ordner: sein lokaler und sein ecoDMS-Ordner (wie ErzeugeGgfDMSstruktur sie
+        /// angelegt hat) und die dem Bereich (und Belegtyp) zugeordnete Dokumentart, sonst die Standard-Dokumentart.
+        /// </summary>
+        public (EcoDmsOrdner Zephirordner, EcoDmsOrdnerAPI Ecoordner, EcoDmsDokumentType Dokumenttyp) ArchivZiel(DmsOrdnerEnum Ordner, BelegTyp Belegtyp)
+        {
             // der Bereichsordner, wie ErzeugeGgfDMSstruktur ihn angelegt hat
             EcoDmsOrdner zephirOrdner = Ordner.LadeDmsOrdnerDatenbank();
             if (zephirOrdner == null || string.IsNullOrEmpty(zephirOrdner.EcoOrdnerID))
@@ -53,15 +71,7 @@ namespace Logik.Basis.Dms.ecoDMS
             var typ = GetDokumentTypen().FirstOrDefault(t => t.Name == dokumentart?.Bezeichnung)
                 ?? throw new Exception(Sprachtools.Translate("Die Dokumentart '{0}' fehlt in ecoDMS.", dokumentart?.Bezeichnung));
             var dokumentTyp = new EcoDmsDokumentType { ID = typ.ID, Name = typ.Name, Ablauf = typ.Ablauf, DokArtIDZephir = dokumentart.ID };
-
-            foreach (var datei in DateienMitOrdnerID)
-            {
-                ArchiviereDokument(datei, zephirOrdner, ecoOrdner, dokumentTyp, Ordner, DatensatzID, AktuellerBeleg, DatensatzNummer,
-                    Dokumente, ERechnung, SynchroStruktur, false, Ecodok);
-                Progress?.BeginIncrement(Path.GetFileName(datei.Item2));
-                if (Löschen)
-                    File.Delete(datei.Item2);
-            }
+            return (zephirOrdner, ecoOrdner, dokumentTyp);
         }
 
         /// <summary>

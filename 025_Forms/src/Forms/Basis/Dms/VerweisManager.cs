@@ -1,5 +1,3 @@
-// Wartet auf DmsDokumentAuswahlDialog (025, ausgeschlossen: LoadingCircle und ZephirFastListView aus 018 fehlen):
-// dann nach 025_Forms/src/Forms/Basis/Dms/; der Start setzt eine Instanz in Daten.Basis.Dms.VerweisManager.Instanz.
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
