@@ -94,3 +94,52 @@ ALTER TABLE `ecodmsordner` ADD COLUMN IF NOT EXISTS `DatensatzID` INT, ADD COLUM
   ADD COLUMN IF NOT EXISTS `Position` INT NOT NULL DEFAULT 0;
 ALTER TABLE `ecodmsdokumente` ADD COLUMN IF NOT EXISTS `DatensatzID` INT, ADD COLUMN IF NOT EXISTS `bERechnung` TINYINT(1) NOT NULL DEFAULT 0,
   ADD COLUMN IF NOT EXISTS `UnterordnerID` INT, ADD COLUMN IF NOT EXISTS `aDatensatzNummer` VARCHAR(255), ADD COLUMN IF NOT EXISTS `FolgeDmsID` INT;
+
+-- Lokale Dokumentenverwaltung (DocPfad.DocTabellenZuordnung, Dokumente/DokControl): je Bereich eine Tabelle gleicher
+-- Form; die Migration zum DMS (EcoDmsMigrator) liest sie. dokumentenid: der Datensatz, aZielVerzeichnis: "<ID>/<Unterordner>".
+CREATE TABLE IF NOT EXISTS `kundendokumente` (
+  `ID` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  `dokumentenid` INT,
+  `aZielVerzeichnis` VARCHAR(1024),
+  `aPfad` VARCHAR(1024),
+  `aDateiName` VARCHAR(255),
+  `aVerzeichnis` VARCHAR(1024),
+  `aTyp` VARCHAR(50),
+  `DateErstellt` DATETIME,
+  `DateGeaendert` DATETIME,
+  `fpGroesse` DECIMAL(20,0),
+  `bMove` TINYINT(1) NOT NULL DEFAULT 0,
+  `aQuelle` VARCHAR(1024),
+  `aBeschreibung` TEXT,
+  `dateRunAt` DATETIME,
+  `dateRunTo` DATETIME,
+  `aPcName` VARCHAR(255),
+  `aUser` VARCHAR(50)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `aktionsdokumente` LIKE `kundendokumente`;
+CREATE TABLE IF NOT EXISTS `anlagengutdokumente` LIKE `kundendokumente`;
+CREATE TABLE IF NOT EXISTS `artikeldokumente` LIKE `kundendokumente`;
+CREATE TABLE IF NOT EXISTS `briefdokumente` LIKE `kundendokumente`;
+CREATE TABLE IF NOT EXISTS `fahrzeugdokumente` LIKE `kundendokumente`;
+CREATE TABLE IF NOT EXISTS `importdokumente` LIKE `kundendokumente`;
+CREATE TABLE IF NOT EXISTS `leiharbeiterdokumente` LIKE `kundendokumente`;
+CREATE TABLE IF NOT EXISTS `mandantendokumente` LIKE `kundendokumente`;
+CREATE TABLE IF NOT EXISTS `personaldokumente` LIKE `kundendokumente`;
+CREATE TABLE IF NOT EXISTS `postbuchdokumente` LIKE `kundendokumente`;
+CREATE TABLE IF NOT EXISTS `arbeitsgangdokumente` LIKE `kundendokumente`;
+CREATE TABLE IF NOT EXISTS `fertigungsdokumente` LIKE `kundendokumente`;
+CREATE TABLE IF NOT EXISTS `ppsressourcendokumente` LIKE `kundendokumente`;
+CREATE TABLE IF NOT EXISTS `projektdokumente` LIKE `kundendokumente`;
+CREATE TABLE IF NOT EXISTS `pruefauftragdokumente` LIKE `kundendokumente`;
+CREATE TABLE IF NOT EXISTS `pruefplandokumente` LIKE `kundendokumente`;
+CREATE TABLE IF NOT EXISTS `rechnungswesendokumente` LIKE `kundendokumente`;
+CREATE TABLE IF NOT EXISTS `technologiedokumente` LIKE `kundendokumente`;
+CREATE TABLE IF NOT EXISTS `vertraege_einkauf_dokumente` LIKE `kundendokumente`;
+CREATE TABLE IF NOT EXISTS `vertraege_verkauf_dokumente` LIKE `kundendokumente`;
+CREATE TABLE IF NOT EXISTS `belegdruckeinstellungendokumente` LIKE `kundendokumente`;
+
+-- Gelesen von der Mandanteneinrichtung (018 MandantEinrichtungFormular, Auswahl der Transportversicherung).
+CREATE TABLE IF NOT EXISTS `transportversicherung` (
+  `TransportversicherungID` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  `aTransportversicherung` TEXT
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
