@@ -56,3 +56,25 @@ CREATE TABLE IF NOT EXISTS `formular_pref` (
   `SpracheID` INT,
   PRIMARY KEY (`FormPrefID`)
 );
+
+-- Druckereinstellungen je Formular, Parameter und Benutzer (NULL: alle); bQuick: Schnelldruck (KernelBase.LoadPrinterParams*,
+-- FormularEinrichtung2, SchnelldruckEinrichtung). Ränder in Zehntelmillimetern, eDuplex 1..3 (Simplex, Vertikal, Horizontal).
+CREATE TABLE IF NOT EXISTS `druckerparam` (
+  `DruckerParamID` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  `FormularID` INT NOT NULL DEFAULT 0,
+  `UserID` INT,
+  `aParamName` VARCHAR(255),
+  `aDruckerName` VARCHAR(255),
+  `aPapierName` VARCHAR(255),
+  `aPapierQuelle` VARCHAR(255),
+  `bCustomFormat` TINYINT(1) NOT NULL DEFAULT 0,
+  `bQuerformat` TINYINT(1) NOT NULL DEFAULT 0,
+  `eDuplex` INT NOT NULL DEFAULT 1,
+  `Kopien` SMALLINT NOT NULL DEFAULT 1,
+  `bSortierung` TINYINT(1) NOT NULL DEFAULT 1,
+  `RandOben` INT NOT NULL DEFAULT 0,
+  `RandUnten` INT NOT NULL DEFAULT 0,
+  `RandLinks` INT NOT NULL DEFAULT 0,
+  `RandRechts` INT NOT NULL DEFAULT 0,
+  `bQuick` TINYINT(1) NOT NULL DEFAULT 0
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

@@ -1,5 +1,3 @@
-// Wartet mit 026_LogikBasisDms/pending/ecoDMS/EcoDmsClient.Archiv.cs auf WaWi.Belege.Interfaces.IBeleg (IEcoDmsClient);
-// dann nach Tests/Dms/ verschieben. Lief 19:55 UTC grün in einer Kopie mit dem WaWi- und dem 018-Knoten (knot.sh).
 using System;
 using System.IO;
 using System.Threading.Tasks;

@@ -1,5 +1,3 @@
-// Wartet auf den 018-Fensterknoten (SuchPanel, BaseListView, ZephirTextBox): dann nach 019_FormularModul/src/CRXI_PrintLib/,
-// SteuercodesSetup kommt damit von der Liste.
 using System;
 using System.Windows.Forms;
 using DatabaseLibrary;
