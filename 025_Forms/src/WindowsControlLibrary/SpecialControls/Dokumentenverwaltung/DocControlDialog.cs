@@ -27,7 +27,7 @@ namespace WindowsControlLibrary.SpecialControls.Dokumentenverwaltung
         /// </summary>
         private bool mandantenmodus;
         private IContainer components;
-        protected DocControl docControl1;
+        protected DokControl docControl1;
         private GroupBox gbDocControl;
 
         protected Forms.Basis.Dms.DocControlDms dmsControlDoc;
@@ -283,7 +283,7 @@ namespace WindowsControlLibrary.SpecialControls.Dokumentenverwaltung
         private void InitializeComponent()
         {
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(DocControlDialog));
-            this.docControl1 = new WindowsControlLibrary.SpecialControls.Dokumentenverwaltung.DocControl();
+            this.docControl1 = new WindowsControlLibrary.SpecialControls.Dokumentenverwaltung.DokControl();
             this.gbDocControl = new System.Windows.Forms.GroupBox();
             this.buttonpanel.SuspendLayout();
             this.gbDocControl.SuspendLayout();
