@@ -58,7 +58,7 @@ CREATE TABLE IF NOT EXISTS `formular_pref` (
 );
 
 -- Druckereinstellungen je Formular, Parameter und Benutzer (NULL: alle); bQuick: Schnelldruck (KernelBase.LoadPrinterParams*,
--- FormularEinrichtung2, SchnelldruckEinrichtung). Ränder in Zehntelmillimetern, eDuplex 1..3 (Simplex, Vertikal, Horizontal).
+-- FormularEinrichtung2, SchnelldruckEinrichtung). Ränder in Zehntelmillimetern.
 CREATE TABLE IF NOT EXISTS `druckerparam` (
   `DruckerParamID` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
   `FormularID` INT NOT NULL DEFAULT 0,

@@ -59,6 +59,29 @@ namespace Tests.Druck
             }
         }
 
+        // Druckereinstellung eines Formulars (FormularEinrichtung2, "Seite einrichten" der Vorschau) als Schnelldruck des
+        // Benutzers gespeichert: Ränder in Zehntelmillimetern (die Druckerwahl bietet die Drucker des Rechners)
+        [Fact]
+        public void SchnelldruckEinstellungEinesFormularsWirdGespeichert()
+        {
+            Anmeldung.Anmelden(db);
+            IKernel kernel = KernelBase.CreateKernel();
+            var rdh = Vorlage(kernel, 902);
+            // der Dialog liest Benutzereinstellungen (User.GetValue: programmmodul.aModul, im 015-Schema noch nicht)
+            db.Db.nonquery("ALTER TABLE programmmodul ADD COLUMN IF NOT EXISTS aModul VARCHAR(255)");
+            // wie ToolbarBase.SeiteEinrichten
+            rdh.PP = new PRINTER_PARAMS2();
+            kernel.InitPrinterSettings(rdh);
+            using (var dlg = new FormularEinrichtung2(rdh))
+            {
+                var felder = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+                ((System.Windows.Forms.CheckBox)typeof(FormularEinrichtung2).GetField("ckbQuick", felder).GetValue(dlg)).Checked = true;
+                ((WindowsControlLibrary.SpecialControls.DecimalTextBox)typeof(FormularEinrichtung2).GetField("dtbOben", felder).GetValue(dlg)).Value = 12.5m;
+                typeof(FormularEinrichtung2).GetMethod("btSave_Click", felder).Invoke(dlg, new object[] { null, EventArgs.Empty });
+            }
+            Assert.Equal(125, Convert.ToInt32(db.Db.getScalar("SELECT RandOben FROM druckerparam WHERE FormularID = 902 AND UserID = 1 AND bQuick = 1")));
+        }
+
         [Fact]
         public void ExportAlsPdfSchreibtDieDatei()
         {
