@@ -244,11 +244,14 @@ CREATE TABLE IF NOT EXISTS `bank` (
 CREATE TABLE IF NOT EXISTS `kategorien` (
   `KategorienID` INT NOT NULL AUTO_INCREMENT,
   `aBez` VARCHAR(255),
-  `lft` VARCHAR(255),
-  `rgt` VARCHAR(255),
-  `root` VARCHAR(255),
+  `lft` INT NOT NULL DEFAULT 0,
+  `rgt` INT NOT NULL DEFAULT 0,
+  `root` INT NOT NULL DEFAULT 0,
   `LieferantID` INT,
   `aFullSubPath` VARCHAR(255),
+  `SwGuid` BINARY(16),
+  `SwTimestamp` DATETIME(3),
+  `SwJson` MEDIUMTEXT,
   PRIMARY KEY (`KategorienID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 

@@ -3,7 +3,9 @@ using Tests.Fenvito;
 using Tests.Steuerelemente;
 using WindowsControlLibrary.BankenControls;
 using WindowsControlLibrary.BaseControls.ListViewControl;
+using WindowsControlLibrary.KategorienControls;
 using WindowsControlLibrary.SpecialControls;
+using WindowsControlLibrary.SpecialControls.Einheiten;
 using Xunit;
 
 namespace Tests.Fenster
@@ -86,6 +88,53 @@ namespace Tests.Fenster
                 Assert.Equal(new[] { 2, 0, 1 }, lv.GetColumnOrder());
                 Assert.Equal(90, lv.Columns[1].Width);
             }
+        }
+    
+        // Kategorienbaum: Gruppen über den Baum angelegt kommen in ihrer Reihenfolge wieder (verschachtelte Menge, lft über 9),
+        // der Mehrfachauswahl-Dialog ordnet die gewählte Gruppe dem Datensatz zu
+        [Fact]
+        public void KategorienbaumLegtGruppenAnUndOrdnetSieZu()
+        {
+            m.Anmelden();
+            MandantFixture.Mysql($"USE `{m.Name}`; INSERT INTO kategorien (KategorienID, aBez, lft, rgt, root) VALUES (2, 'Kundenkategorien', 1, 2, 2);" +
+                "CREATE TABLE kundenkategorienzuordnung (KundenID INT NOT NULL, KategorienID INT NOT NULL, PRIMARY KEY (KundenID, KategorienID));");
+            int erste;
+            using (var träger = new Form())
+            using (var baum = new KategorieControl())
+            {
+                träger.Controls.Add(baum);
+                träger.Show();
+                baum.Init(KategorieTyp.Kunden);
+                for (int i = 0; i < 5; i++)
+                    baum.InsertNode("Gruppe " + i, (int)KategorieTyp.Kunden);
+                baum.Init(KategorieTyp.Kunden);
+                Assert.Equal(new[] { "Gruppe 0", "Gruppe 1", "Gruppe 2", "Gruppe 3", "Gruppe 4" },
+                    System.Linq.Enumerable.Select(System.Linq.Enumerable.Cast<TreeNode>(baum.tvKategorien.Nodes), n => n.Text));
+                erste = (int)baum.tvKategorien.Nodes[0].Tag;
+            }
+            var liste = new KategorieListe(7, "kundenkategorienzuordnung", "KundenID", KategorieTyp.Kunden);
+            using (var dlg = new KategorieMultiSuchDialog(liste))
+                dlg.Hinzufügen();                     // der erste Knoten ist gewählt
+            Assert.Equal(erste.ToString(), MandantFixture.Mysql($"USE `{m.Name}`; SELECT KategorienID FROM kundenkategorienzuordnung WHERE KundenID=7;").Trim());
+        }
+
+        // Einheitenauswahl des Lagermodus: die Einheit aus dem Pickertext ist vorgewählt, samt Schreibweise; ausgeschlossene
+        // Kategorien fehlen in der Liste
+        [Fact]
+        public void EinheitenauswahlWaehltEinheitAusDemPickertext()
+        {
+            m.Anmelden();
+            MandantFixture.Mysql($"USE `{m.Name}`; INSERT INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez, aBezeichnungMZ, KategorieID, fpFaktor) VALUES " +
+                "(19, 'kg', 'Kilogramm', 'Kilogramm', 3, 1), (6, 'm', 'Meter', 'Meter', 1, 1), (37, 'Stk', 'Stück', 'Stücke', 6, 1);");
+            EinheitenTabelle.Neuladen();
+            using (var dlg = new EinheitAuswahlDlg("Stücke", null, null, false, null))
+            {
+                Assert.Equal(37, dlg.Einheit.ID);
+                Assert.Equal(WaWiEinheitModus.Bezeichnung_MZ, dlg.EinheitModus);
+                Assert.Equal("Stücke", dlg.EinheitString);
+            }
+            using (var dlg = new EinheitAuswahlDlg("kg", new System.Collections.Generic.List<EinheitKategorie> { EinheitKategorie.Gewicht }, null, true, null))
+                Assert.Null(dlg.Einheit);
         }
     }
 }

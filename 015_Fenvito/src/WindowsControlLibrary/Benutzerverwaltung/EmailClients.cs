@@ -10,6 +10,8 @@ namespace WindowsControlLibrary.Benutzerverwaltung
 		MicrosoftOutlook = 2,
 		MicrosoftExchange = 3,
 		TobitDavid = 4,
-		Extern = 5
+		Extern = 5,
+		// Simple MAPI meldet sich mit einem Profilnamen an (SMTP_Username, siehe ZephirMailMessage: MAPI.Logon)
+		EmailProfile = MAPI
 	}
 }

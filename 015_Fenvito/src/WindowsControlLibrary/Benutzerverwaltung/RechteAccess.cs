@@ -59,6 +59,9 @@ namespace WindowsControlLibrary.Benutzerverwaltung
 		Admin = AllUser_Full,
 		Viewer = CurrentUser_Read,
 		ReadAccess = CurrentMandant_Read,
-		WriteAccess = CurrentMandant_Write
+		WriteAccess = CurrentMandant_Write,
+		// Namen der Benutzerverwaltung: kein Recht bzw. alle Rechte
+		NoPermission = None,
+		AllRechte = Full
 	}
 }

@@ -36,6 +36,10 @@ namespace WindowsControlLibrary.Benutzerverwaltung
 		Insert_Update_Delete = Create | Write | Delete,
 		Erstellen_Erlaubt = Create,
 		Löschen_Erlaubt = Delete,
+		// Neu/Kopieren in der Benutzerverwaltung: Anlegen, Ändern (unter Datensatzsperre) und Löschen; ein eigenes Sperrbit gibt es nicht
+		Inser_Update_Delete_Lock = Insert_Update_Delete,
+		// Benutzer deaktivieren (sperren) ändert den Benutzer: das Schreibrecht (UserPicker bietet damit die Benutzerverwaltung an)
+		Deaktivieren = Write,
 		// Oberes Halbbyte: in der Gruppe entzogene Rechte; wirksam ist (Recht & ~(Entzug >> 4)), siehe User.Read_User_Gruppen
 		Lesen_Erlaubt_Gelehnt = 16,
 		Schreiben_Erlaubt_Gelehnt = 32,

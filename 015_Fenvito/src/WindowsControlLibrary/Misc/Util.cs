@@ -34,9 +34,9 @@ namespace WindowsControlLibrary.Misc
 			=> Datum.AddDays(-(((int)Datum.DayOfWeek - (int)Wochentag + 7) % 7));
 
 		/// <summary>Punkte komponentenweise addiert bzw. abgezogen (Verschiebungen auf der Plantafel).</summary>
-		public static System.Drawing.Point Add(System.Drawing.Point A, System.Drawing.Point B) => new System.Drawing.Point(A.X + B.X, A.Y + B.Y);
+		public static System.Drawing.Point Add(this System.Drawing.Point A, System.Drawing.Point B) => new System.Drawing.Point(A.X + B.X, A.Y + B.Y);
 
-		public static System.Drawing.Point Subtract(System.Drawing.Point A, System.Drawing.Point B) => new System.Drawing.Point(A.X - B.X, A.Y - B.Y);
+		public static System.Drawing.Point Subtract(this System.Drawing.Point A, System.Drawing.Point B) => new System.Drawing.Point(A.X - B.X, A.Y - B.Y);
 
 		public static bool IsWochenende(DayOfWeek Tag) => Tag == DayOfWeek.Saturday || Tag == DayOfWeek.Sunday;
 

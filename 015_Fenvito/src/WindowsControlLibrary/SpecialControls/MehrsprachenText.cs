@@ -81,6 +81,21 @@ namespace WindowsControlLibrary.SpecialControls
 			new SprachText(this, this.PreferedSpracheID);
 			}
 		/// <summary>
+		///     Neuer Text eines Benutzers mit einem leeren Eintrag in dessen Sprache (Benutzerspracheintrag der Einheiten-Sprachvarianten).
+		/// </summary>
+		/// <param name="User">Der Arbeitsplatzbenutzer</param>
+		/// <param name="Typ">Die Art des Textes</param>
+		public MehrsprachenText(User User, MehrsprachenTextType Typ)
+			{
+			if (CurrentAnwendung.DesignMode == true)
+				return;
+			user = User;
+			this.MandantenspracheModus = false;
+			Init();
+			this.Texte = new List<SprachText>();
+			new SprachText(this, this.PreferedSpracheID);
+			}
+		/// <summary>
 		/// Copyconstructor
 		/// </summary>
 		/// <param name="MehrsprachenText"></param>

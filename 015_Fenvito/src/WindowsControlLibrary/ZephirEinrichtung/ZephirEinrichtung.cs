@@ -221,6 +221,9 @@ namespace WindowsControlLibrary.ZephirEinrichtung
 
         public Boolean HtmlDeaktiviert{ get; set; }
 
+        /// <summary>Geschlossene Fenster versteckt aufheben und wiederverwenden (018 FormCache); je Benutzer, Vorgabe: aus</summary>
+        public Boolean FormCache { get; private set; }
+
         public Boolean IsNew
         {
             get {return false;}
@@ -562,6 +565,7 @@ namespace WindowsControlLibrary.ZephirEinrichtung
 
                 HC_Support.ForceGCProzent = RegistryHelper.GlobalRegistryHelper.GetValueOrSet<int>("HC_ForceGCProzent", null, GlobalGroup.Performance, 70);
                 HC_Support.WarningProzent = RegistryHelper.GlobalRegistryHelper.GetValueOrSet<int>("HC_WarningProzent", null, GlobalGroup.Performance, 90);
+                this.FormCache = RegistryHelper.GlobalRegistryHelper.GetValueOrSet<bool>("FormCache", User.Current.UserID, GlobalGroup.Performance, false);
 
                 this.appServicePrefix = RegistryHelper.GlobalRegistryHelper.GetValueOrSet<string>("AppDienstPrefix", null, GlobalGroup.Services, "");
 

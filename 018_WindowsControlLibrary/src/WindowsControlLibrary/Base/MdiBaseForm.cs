@@ -34,6 +34,12 @@ namespace WindowsControlLibrary.Base
 		private Benutzerverwaltung.DatensatzPermSet permSet;
 		protected ZDictionary<object, string> dictCtrlText = new ZDictionary<object, string>();
 
+		/// <summary>Vom <see cref="FormCache"/> gesetzt: das Fenster wird beim Schließen nur versteckt und wiederverwendet.</summary>
+		internal bool useFormCache;
+
+		/// <summary>Das DialogResult, das ein gecachtes Fenster beim (abgebrochenen) Schließen hatte.</summary>
+		internal DialogResult cachedDialogResult;
+
 		/// <summary>
 		/// Das zugehörige Handbuch
 		/// </summary>

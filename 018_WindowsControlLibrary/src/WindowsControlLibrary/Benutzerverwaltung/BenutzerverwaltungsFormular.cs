@@ -350,7 +350,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
             if (this.tsBearbeiten.Enabled && this.PermSet.Write)
             {
                 User.Current.RollePermissionEx(Rolle.System_Benutzer_Admin, RolleAccess.Read_Write);
-                if (!this.User.Rechte.HasPermission(RechteAccess.Permission2))
+                if (!this.User.Rechte.HasPermission(RechteAccess.CurrentUser_Write))
                 {
                     VerweisManager.SendeNachricht_OBSOLETE(Sprachtools.Translate("Sie haben nicht die erforderlichen Benutzerrechte!"),
                             Sprachtools.S_Fehler, MessageBoxButtons.OK, MessageBoxIcon.Hand);
@@ -555,7 +555,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
             {
                 // Edit mode is requested but granted only with the write right, so every later
                 // check uses the effective value.
-                Editable = this.User.Rechte.HasPermission(RechteAccess.Permission2);
+                Editable = this.User.Rechte.HasPermission(RechteAccess.CurrentUser_Write);
             }
 
             base.Editiermodus(Editable);
@@ -584,11 +584,11 @@ namespace WindowsControlLibrary.Benutzerverwaltung
                 }
                 else if (this.selUser.Username == this.User.Username)
                 {
-                    editPwdfieldsAllowed = !this.User.Rechte.HasPermission(RechteAccess.Permission16777216); // Eigen KW ändern
+                    editPwdfieldsAllowed = !this.User.Rechte.HasPermission(RechteAccess.CurrentUser_ChangePassword); // Eigen KW ändern
                 }
                 else
                 {
-                    editPwdfieldsAllowed = !this.User.Rechte.HasPermission(RechteAccess.Permission8); // Fremde KW ändern 
+                    editPwdfieldsAllowed = !this.User.Rechte.HasPermission(RechteAccess.AllUser_ChangePassword); // Fremde KW ändern 
                 }
 
                 this.tbPW.Protected = editPwdfieldsAllowed;
@@ -600,7 +600,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
                 this.tbSMTP_User.Protected = editPwdfieldsAllowed | boSMTP_AuthDefined;
                 this.tbSMTP_Password.Protected = editPwdfieldsAllowed | boSMTP_AuthDefined;
 
-                this.tbUser.Protected = !this.User.Rechte.HasPermission(RechteAccess.Permission4);
+                this.tbUser.Protected = !this.User.Rechte.HasPermission(RechteAccess.AllUser_Rename);
 
                 // Without this right the dates, the lock flag and all global rights are read-only.
                 // 'admin' and 'boss' can never be renamed, locked or have their global rights
@@ -624,11 +624,11 @@ namespace WindowsControlLibrary.Benutzerverwaltung
                 }
                 else
                 {
-                    if (!this.User.Rechte.HasPermission(RechteAccess.Permission1075773440))
+                    if (!this.User.Rechte.HasPermission(RechteAccess.Groups_Full))
                     {
                         ZephirDialogHelper.SetEditable(this.gbGrp, false);
                     }
-                    if (!this.User.Rechte.HasPermission(RechteAccess.Permission768))
+                    if (!this.User.Rechte.HasPermission(RechteAccess.CurrentMandant_Full))
                     {
                         ZephirDialogHelper.SetEditable(this.gbMnd1, false);
                     }
@@ -641,7 +641,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
                     // Benutzername des eigenen Benutzers kann nicht umbenannt werden.
                     this.tbUser.Protected = true;
                 }
-                else if (!this.User.Rechte.HasPermission(RechteAccess.Permission32))
+                else if (!this.User.Rechte.HasPermission(RechteAccess.AllUser_Write))
                 {
                     this.tbUsernummer.Protected = true;
                     ZephirDialogHelper.SetEditable(this.gbBenutzer, false);
@@ -719,7 +719,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
 
         protected override void Kopieren()
         {
-            if (!this.User.Rechte.HasPermission(RechteAccess.Permission64) || !this.PermSet.Create)
+            if (!this.User.Rechte.HasPermission(RechteAccess.AllUser_Create) || !this.PermSet.Create)
             {
                 return;
             }
@@ -786,7 +786,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
 
             // Deleting requires the delete right. A user holding all rights can only be deleted by
             // another user who also holds all rights.
-            if (!this.User.Rechte.HasPermission(RechteAccess.Permission128) ||
+            if (!this.User.Rechte.HasPermission(RechteAccess.AllUser_Delete) ||
                     (this.selUser.Rechte.HasPermission(RechteAccess.AllRechte)
                 &&
                 !this.User.Rechte.HasPermission(RechteAccess.AllRechte)))
@@ -1040,24 +1040,24 @@ namespace WindowsControlLibrary.Benutzerverwaltung
             dtpAngelegt.SelectedValue_OBSOLETE = selUser.AngelegtAm;
             dtpÄnderung.SelectedValue_OBSOLETE = selUser.GeändertAm;
             cbGesperrt.Checked = selUser.Gesperrt;
-            cbUsr1Read.Checked = selUser.Rechte.HasPermission(RechteAccess.Permission1);
-            cbUsr1Write.Checked = selUser.Rechte.HasPermission(RechteAccess.Permission2);
-            cbUsr1ChgPass.Checked = selUser.Rechte.HasPermission(RechteAccess.Permission16777216);
-            cbUsrRead.Checked = selUser.Rechte.HasPermission(RechteAccess.Permission16);
-            cbUsrWrite.Checked = selUser.Rechte.HasPermission(RechteAccess.Permission32);
-            cbUsrCreate.Checked = selUser.Rechte.HasPermission(RechteAccess.Permission64);
-            cbUsrDelete.Checked = selUser.Rechte.HasPermission(RechteAccess.Permission128);
-            cbUsrRename.Checked = selUser.Rechte.HasPermission(RechteAccess.Permission4);
-            cbUsrChgPass.Checked = selUser.Rechte.HasPermission(RechteAccess.Permission8);
-            cbUsrLock.Checked = selUser.Rechte.HasPermission(RechteAccess.Permission268435456);
-            cbGrpRead.Checked = selUser.Rechte.HasPermission(RechteAccess.Permission131072);
-            cbGrpWrite.Checked = selUser.Rechte.HasPermission(RechteAccess.Permission262144);
-            cbGrpCreate.Checked = selUser.Rechte.HasPermission(RechteAccess.Permission524288);
-            cbGrpDelete.Checked = selUser.Rechte.HasPermission(RechteAccess.Permission1048576);
-            cbGrpRename.Checked = selUser.Rechte.HasPermission(RechteAccess.Permission65536);
-            cbGrpLock.Checked = selUser.Rechte.HasPermission(RechteAccess.Permission1073741824);
-            cbMnd1Read.Checked = selUser.Rechte.HasPermission(RechteAccess.Permission256);
-            cbMnd1Write.Checked = selUser.Rechte.HasPermission(RechteAccess.Permission512);
+            cbUsr1Read.Checked = selUser.Rechte.HasPermission(RechteAccess.CurrentUser_Read);
+            cbUsr1Write.Checked = selUser.Rechte.HasPermission(RechteAccess.CurrentUser_Write);
+            cbUsr1ChgPass.Checked = selUser.Rechte.HasPermission(RechteAccess.CurrentUser_ChangePassword);
+            cbUsrRead.Checked = selUser.Rechte.HasPermission(RechteAccess.AllUser_Read);
+            cbUsrWrite.Checked = selUser.Rechte.HasPermission(RechteAccess.AllUser_Write);
+            cbUsrCreate.Checked = selUser.Rechte.HasPermission(RechteAccess.AllUser_Create);
+            cbUsrDelete.Checked = selUser.Rechte.HasPermission(RechteAccess.AllUser_Delete);
+            cbUsrRename.Checked = selUser.Rechte.HasPermission(RechteAccess.AllUser_Rename);
+            cbUsrChgPass.Checked = selUser.Rechte.HasPermission(RechteAccess.AllUser_ChangePassword);
+            cbUsrLock.Checked = selUser.Rechte.HasPermission(RechteAccess.AllUser_Lock);
+            cbGrpRead.Checked = selUser.Rechte.HasPermission(RechteAccess.Groups_Read);
+            cbGrpWrite.Checked = selUser.Rechte.HasPermission(RechteAccess.Groups_Write);
+            cbGrpCreate.Checked = selUser.Rechte.HasPermission(RechteAccess.Groups_Create);
+            cbGrpDelete.Checked = selUser.Rechte.HasPermission(RechteAccess.Groups_Delete);
+            cbGrpRename.Checked = selUser.Rechte.HasPermission(RechteAccess.Groups_Rename);
+            cbGrpLock.Checked = selUser.Rechte.HasPermission(RechteAccess.Groups_Lock);
+            cbMnd1Read.Checked = selUser.Rechte.HasPermission(RechteAccess.CurrentMandant_Read);
+            cbMnd1Write.Checked = selUser.Rechte.HasPermission(RechteAccess.CurrentMandant_Write);
 
             tbUsersprache.Text = this.selUser.Profile.Sprache.Bezeichnung;
 
@@ -1113,7 +1113,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
 
             // Refuses a new user while unsaved changes are pending, and also when the demo limit
             // is reached.
-            if (!this.User.Rechte.HasPermission(RechteAccess.Permission64) ||
+            if (!this.User.Rechte.HasPermission(RechteAccess.AllUser_Create) ||
                     !this.PermSet.Create ||
                     (this.IsEditiermodus && this.Datensatz.Modified) ||
                     CheckDemoConstraints())
@@ -1276,7 +1276,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
 
         protected override bool Speichern()
         {
-            if (!this.User.Rechte.HasPermission(RechteAccess.Permission2) ||
+            if (!this.User.Rechte.HasPermission(RechteAccess.CurrentUser_Write) ||
                     !this.PermSet.Write)
             {
                 return true;
@@ -1354,7 +1354,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
             if (!this.selUser.IsNew && this.selUser.Username != this.tbUser.Text)
             {
                 // Umbenennen des Users
-                if (this.User.Rechte.HasPermission(RechteAccess.Permission4))
+                if (this.User.Rechte.HasPermission(RechteAccess.AllUser_Rename))
                 {
                     if (!this.selUser.RenameUser(this.tbUser.Text, this.tbPW.Text))
                     {
@@ -1514,92 +1514,92 @@ namespace WindowsControlLibrary.Benutzerverwaltung
                 var ra = RechteAccess.NoPermission;
                 if (this.cbUsr1Read.Checked)
                 {
-                    ra = ra | RechteAccess.Permission1;
+                    ra = ra | RechteAccess.CurrentUser_Read;
                 }
 
                 if (this.cbUsr1Write.Checked)
                 {
-                    ra = ra | RechteAccess.Permission2;
+                    ra = ra | RechteAccess.CurrentUser_Write;
                 }
 
                 if (this.cbUsr1ChgPass.Checked)
                 {
-                    ra = ra | RechteAccess.Permission16777216;
+                    ra = ra | RechteAccess.CurrentUser_ChangePassword;
                 }
 
                 if (this.cbUsrRead.Checked)
                 {
-                    ra = ra | RechteAccess.Permission16;
+                    ra = ra | RechteAccess.AllUser_Read;
                 }
 
                 if (this.cbUsrWrite.Checked)
                 {
-                    ra = ra | RechteAccess.Permission32;
+                    ra = ra | RechteAccess.AllUser_Write;
                 }
 
                 if (this.cbUsrCreate.Checked)
                 {
-                    ra = ra | RechteAccess.Permission64;
+                    ra = ra | RechteAccess.AllUser_Create;
                 }
 
                 if (this.cbUsrDelete.Checked)
                 {
-                    ra = ra | RechteAccess.Permission128;
+                    ra = ra | RechteAccess.AllUser_Delete;
                 }
 
                 if (this.cbUsrRename.Checked)
                 {
-                    ra = ra | RechteAccess.Permission4;
+                    ra = ra | RechteAccess.AllUser_Rename;
                 }
 
                 if (this.cbUsrChgPass.Checked)
                 {
-                    ra = ra | RechteAccess.Permission8;
+                    ra = ra | RechteAccess.AllUser_ChangePassword;
                 }
 
                 if (this.cbUsrLock.Checked)
                 {
-                    ra = ra | RechteAccess.Permission268435456;
+                    ra = ra | RechteAccess.AllUser_Lock;
                 }
 
                 if (this.cbGrpRead.Checked)
                 {
-                    ra = ra | RechteAccess.Permission131072;
+                    ra = ra | RechteAccess.Groups_Read;
                 }
 
                 if (this.cbGrpWrite.Checked)
                 {
-                    ra = ra | RechteAccess.Permission262144;
+                    ra = ra | RechteAccess.Groups_Write;
                 }
 
                 if (this.cbGrpCreate.Checked)
                 {
-                    ra = ra | RechteAccess.Permission524288;
+                    ra = ra | RechteAccess.Groups_Create;
                 }
 
                 if (this.cbGrpDelete.Checked)
                 {
-                    ra = ra | RechteAccess.Permission1048576;
+                    ra = ra | RechteAccess.Groups_Delete;
                 }
 
                 if (this.cbGrpRename.Checked)
                 {
-                    ra = ra | RechteAccess.Permission65536;
+                    ra = ra | RechteAccess.Groups_Rename;
                 }
 
                 if (this.cbGrpLock.Checked)
                 {
-                    ra = ra | RechteAccess.Permission1073741824;
+                    ra = ra | RechteAccess.Groups_Lock;
                 }
 
                 if (this.cbMnd1Read.Checked)
                 {
-                    ra = ra | RechteAccess.Permission256;
+                    ra = ra | RechteAccess.CurrentMandant_Read;
                 }
 
                 if (this.cbMnd1Write.Checked)
                 {
-                    ra = ra | RechteAccess.Permission512;
+                    ra = ra | RechteAccess.CurrentMandant_Write;
                 }
 
                 if (this.selUser.Username == "admin")
@@ -1698,7 +1698,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
             switch (I)
             {
                 case 0:
-                    this.tsNeu.Enabled = rechte.HasPermission(RechteAccess.Permission64);
+                    this.tsNeu.Enabled = rechte.HasPermission(RechteAccess.AllUser_Create);
                     this.tsBearbeiten.Enabled = false;
                     this.tsKopieren.Enabled = false;
                     this.tsSpeichern.Enabled = false;
@@ -1708,34 +1708,34 @@ namespace WindowsControlLibrary.Benutzerverwaltung
                     this.IsEditiermodus = false;
                     break;
                 case 1:
-                    this.tsNeu.Enabled = rechte.HasPermission(RechteAccess.Permission64);
-                    this.tsBearbeiten.Enabled = rechte.HasPermission(RechteAccess.Permission2);
-                    this.tsKopieren.Enabled = rechte.HasPermission(RechteAccess.Permission64);
+                    this.tsNeu.Enabled = rechte.HasPermission(RechteAccess.AllUser_Create);
+                    this.tsBearbeiten.Enabled = rechte.HasPermission(RechteAccess.CurrentUser_Write);
+                    this.tsKopieren.Enabled = rechte.HasPermission(RechteAccess.AllUser_Create);
                     this.tsSpeichern.Enabled = false;
                     this.tsVerwerfen.Enabled = false;
-                    this.tsLöschen.Enabled = rechte.HasPermission(RechteAccess.Permission128);
-                    this.tsDrucken.Enabled = rechte.HasPermission(RechteAccess.Permission1);
+                    this.tsLöschen.Enabled = rechte.HasPermission(RechteAccess.AllUser_Delete);
+                    this.tsDrucken.Enabled = rechte.HasPermission(RechteAccess.CurrentUser_Read);
                     this.IsEditiermodus = false;
                     break;
                 case 2:
                     this.tsNeu.Enabled = false;
                     this.tsBearbeiten.Enabled = false;
                     this.tsKopieren.Enabled = false;
-                    this.tsSpeichern.Enabled = rechte.HasPermission(RechteAccess.Permission32);
-                    this.tsVerwerfen.Enabled = rechte.HasPermission(RechteAccess.Permission128);
-                    this.tsLöschen.Enabled = rechte.HasPermission(RechteAccess.Permission128);
+                    this.tsSpeichern.Enabled = rechte.HasPermission(RechteAccess.AllUser_Write);
+                    this.tsVerwerfen.Enabled = rechte.HasPermission(RechteAccess.AllUser_Delete);
+                    this.tsLöschen.Enabled = rechte.HasPermission(RechteAccess.AllUser_Delete);
                     this.tsDrucken.Enabled = false;
-                    this.IsEditiermodus = this.User.Rechte.HasPermission(RechteAccess.Permission64);
+                    this.IsEditiermodus = this.User.Rechte.HasPermission(RechteAccess.AllUser_Create);
                     break;
                 case 3:
-                    this.tsNeu.Enabled = rechte.HasPermission(RechteAccess.Permission64);
+                    this.tsNeu.Enabled = rechte.HasPermission(RechteAccess.AllUser_Create);
                     this.tsBearbeiten.Enabled = false;
-                    this.tsKopieren.Enabled = rechte.HasPermission(RechteAccess.Permission64);
+                    this.tsKopieren.Enabled = rechte.HasPermission(RechteAccess.AllUser_Create);
                     this.tsSpeichern.Enabled = false;
                     this.tsVerwerfen.Enabled = false;
-                    this.tsLöschen.Enabled = rechte.HasPermission(RechteAccess.Permission128);
-                    this.tsDrucken.Enabled = rechte.HasPermission(RechteAccess.Permission1);
-                    this.IsEditiermodus = rechte.HasPermission(RechteAccess.Permission2);
+                    this.tsLöschen.Enabled = rechte.HasPermission(RechteAccess.AllUser_Delete);
+                    this.tsDrucken.Enabled = rechte.HasPermission(RechteAccess.CurrentUser_Read);
+                    this.IsEditiermodus = rechte.HasPermission(RechteAccess.CurrentUser_Write);
                     break;
             }
             this.PrepareButtons();
@@ -1838,7 +1838,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
 
         protected override void Verwerfen()
         {
-            if (!this.User.Rechte.HasPermission(RechteAccess.Permission1) || !this.PermSet.Write)
+            if (!this.User.Rechte.HasPermission(RechteAccess.CurrentUser_Read) || !this.PermSet.Write)
             {
                 return;
             }

@@ -596,7 +596,7 @@ namespace WindowsControlLibrary.KategorienControls
                     return Sprachtools.Translate("Der Abstand zwischen Zeile {0} und {1} darf maximal 1 betragen.", i + 1, i);
 
                 this.kategorien.Add(Row);
-                LastTiefe = Tiefe;
+                LastTiefe = int.Parse(Row[1]);
             }
             return string.Empty;
         }

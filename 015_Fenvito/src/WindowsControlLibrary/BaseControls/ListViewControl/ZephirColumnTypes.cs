@@ -17,6 +17,11 @@ namespace WindowsControlLibrary.BaseControls.ListViewControl
         BOOLEAN = 9,
         MonatJahr = 10,
         SachkontoNummer = 11,
-        TypNummer = 12
+        TypNummer = 12,
+        // Dateigröße als Text ("1,5 MB", Dokumente.LadeGröße), sortiert nach Bytes
+        FileSize = 13,
+        // Namen der Dokumentenverwaltung (DokControl)
+        String = STRING,
+        Date = DATE
     }
 }

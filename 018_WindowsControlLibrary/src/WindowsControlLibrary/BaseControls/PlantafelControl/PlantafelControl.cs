@@ -1022,7 +1022,7 @@ namespace WindowsControlLibrary.BaseControls.PlantafelControl
             ClearDragDrop();
 
             this.AktuellePosition.Set(this.Plantafel, true, GetCurrentOffset(), e.Button == MouseButtons.Right);
-            Kontext.PlantafelFokus.Init(AktuellePosition.FokusElement, AktuellePosition.MausOffset, e.Button, AktuellePosition.DatenObjekt != null);
+            Kontext.PlantafelFokus.Init(AktuellePosition.FokusElement, AktuellePosition.MausOffset, e.Button, AktuellePosition.DatenObjekt != null, true, true);
             Refresh();
         }
 
