@@ -136,5 +136,31 @@ namespace Tests.Fenster
             using (var dlg = new EinheitAuswahlDlg("kg", new System.Collections.Generic.List<EinheitKategorie> { EinheitKategorie.Gewicht }, null, true, null))
                 Assert.Null(dlg.Einheit);
         }
+
+        // Fenster-Cache: mit der Einstellung des Benutzers wird ein geschlossenes Fenster aufgehoben (nicht verworfen) und beim
+        // nächsten Anfordern derselben Art wiedergegeben (das Verstecken im FormClosing übergeht Mono)
+        [Fact]
+        public void FensterCacheGibtGeschlossenesFensterWieder()
+        {
+            m.Prüfung.nonquery("INSERT INTO waehrung (aKuerzel, fpKurs, bStandard, aWaehrung) VALUES ('EUR', 1, 1, 'Euro')");
+            m.Prüfung.nonquery("UPDATE mandant SET WaehrungID=LAST_INSERT_ID()");
+            var u = m.Anmelden();
+            WindowsControlLibrary.RegistryHelper.GlobalRegistryHelper.SetValue("FormCache", u.UserID, DatabaseLibrary.GlobalGroup.Performance, true);
+            WindowsControlLibrary.ZephirEinrichtung.ZephirEinrichtung.ResetCache();
+            try
+            {
+                var erstes = WindowsControlLibrary.Base.FormCache.Request(() => new WindowsControlLibrary.Base.MdiBaseForm(CallaTia.Basis.LizenzTyp._Undefiniert, WindowsControlLibrary.Benutzerverwaltung.Rolle.System_Benutzer_Admin));
+                erstes.Show();
+                erstes.Close();
+                Assert.False(erstes.IsDisposed);
+                Assert.Same(erstes, WindowsControlLibrary.Base.FormCache.Request(() => new WindowsControlLibrary.Base.MdiBaseForm(CallaTia.Basis.LizenzTyp._Undefiniert, WindowsControlLibrary.Benutzerverwaltung.Rolle.System_Benutzer_Admin)));
+            }
+            finally
+            {
+                WindowsControlLibrary.RegistryHelper.GlobalRegistryHelper.SetValue("FormCache", u.UserID, DatabaseLibrary.GlobalGroup.Performance, false);
+                WindowsControlLibrary.ZephirEinrichtung.ZephirEinrichtung.ResetCache();
+                WindowsControlLibrary.Base.FormCache.Reset();
+            }
+        }
     }
 }

@@ -562,10 +562,10 @@ namespace WindowsControlLibrary.ZephirEinrichtung
             {
                 this.performanceLogExpiration = RegistryHelper.GlobalRegistryHelper.GetValueOrSet<System.DateTime>("PerformanceLogExpiration", User.Current.UserID, GlobalGroup.None, System.DateTime.Today.AddDays(14));
                 WindowsControlLibrary.ZephirEinrichtung.MeasureLog.LogIsEnabled = RegistryHelper.GlobalRegistryHelper.GetValueOrSet<bool>("MeasureLog", User.Current.UserID, GlobalGroup.Measure, false);
+                this.FormCache = RegistryHelper.GlobalRegistryHelper.GetValueOrSet<bool>("FormCache", User.Current.UserID, GlobalGroup.Performance, false);
 
                 HC_Support.ForceGCProzent = RegistryHelper.GlobalRegistryHelper.GetValueOrSet<int>("HC_ForceGCProzent", null, GlobalGroup.Performance, 70);
                 HC_Support.WarningProzent = RegistryHelper.GlobalRegistryHelper.GetValueOrSet<int>("HC_WarningProzent", null, GlobalGroup.Performance, 90);
-                this.FormCache = RegistryHelper.GlobalRegistryHelper.GetValueOrSet<bool>("FormCache", User.Current.UserID, GlobalGroup.Performance, false);
 
                 this.appServicePrefix = RegistryHelper.GlobalRegistryHelper.GetValueOrSet<string>("AppDienstPrefix", null, GlobalGroup.Services, "");
 
