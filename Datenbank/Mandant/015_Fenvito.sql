@@ -439,7 +439,26 @@ CREATE TABLE IF NOT EXISTS `userkonfig` (
 CREATE TABLE IF NOT EXISTS `programmmodul` (
   `ProgrammmodulID` INT NOT NULL AUTO_INCREMENT,
   `aBezeichnung` VARCHAR(255),
+  `aModul` VARCHAR(255),
   PRIMARY KEY (`ProgrammmodulID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Lage, Größe und Teilerstand eines Fensters je Profil, Programmmodul (Fensterklasse) und Modus (ZephirFormSplitter.ProfilWindow)
+CREATE TABLE IF NOT EXISTS `profilwindows` (
+  `ProfilID` INT NOT NULL,
+  `ProgrammModulID` INT NOT NULL,
+  `eModus` INT NOT NULL DEFAULT 0,
+  `eOptionen` INT NOT NULL DEFAULT 0,
+  `NormalX` INT NOT NULL DEFAULT 0,
+  `NormalY` INT NOT NULL DEFAULT 0,
+  `NormalWidth` INT NOT NULL DEFAULT 0,
+  `NormalHeight` INT NOT NULL DEFAULT 0,
+  `NormalDetailWidth` INT NOT NULL DEFAULT 0,
+  `eNormalSplitterStatus` TINYINT UNSIGNED NOT NULL DEFAULT 0,
+  `MaximizedDetailWidth` INT NOT NULL DEFAULT 0,
+  `eMaximizedSplitterStatus` TINYINT UNSIGNED NOT NULL DEFAULT 0,
+  `eProfilWindowStatus` TINYINT UNSIGNED NOT NULL DEFAULT 0,
+  PRIMARY KEY (`ProfilID`, `ProgrammModulID`, `eModus`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 CREATE TABLE IF NOT EXISTS `belegnummern_pool` (

@@ -162,5 +162,35 @@ namespace Tests.Fenster
                 WindowsControlLibrary.Base.FormCache.Reset();
             }
         }
+
+        // Fensterprofil: die gezogene Größe eines Fensters wird für das Profil des Benutzers gespeichert und beim nächsten
+        // Öffnen wiederhergestellt (Ziehen: OnResizeBegin bis OnResizeEnd)
+        private class Fenster : WindowsControlLibrary.Base.MdiBaseForm
+        {
+            public Fenster() : base(CallaTia.Basis.LizenzTyp._Undefiniert, WindowsControlLibrary.Benutzerverwaltung.Rolle.System_Benutzer_Admin) { }
+            public void GrößeZiehen(System.Drawing.Size Größe)
+            {
+                OnResizeBegin(System.EventArgs.Empty);
+                ClientSize = Größe;
+                OnResizeEnd(System.EventArgs.Empty);
+            }
+        }
+
+        [Fact]
+        public void FensterBehaeltGroesseImProfil()
+        {
+            m.Anmelden();
+            using (var f = new Fenster())
+            {
+                f.Show();
+                f.GrößeZiehen(new System.Drawing.Size(520, 330));
+                f.Close();
+            }
+            using (var f = new Fenster())
+            {
+                f.Show();
+                Assert.Equal(new System.Drawing.Size(520, 330), f.ClientSize);
+            }
+        }
     }
 }
