@@ -3,7 +3,9 @@ using Tests.Fenvito;
 using Tests.Steuerelemente;
 using WindowsControlLibrary.BankenControls;
 using WindowsControlLibrary.BaseControls.ListViewControl;
+using WindowsControlLibrary.KategorienControls;
 using WindowsControlLibrary.SpecialControls;
+using WindowsControlLibrary.SpecialControls.Einheiten;
 using Xunit;
 
 namespace Tests.Fenster
@@ -85,6 +87,109 @@ namespace Tests.Fenster
                 var lv = ListeÖffnen(träger);
                 Assert.Equal(new[] { 2, 0, 1 }, lv.GetColumnOrder());
                 Assert.Equal(90, lv.Columns[1].Width);
+            }
+        }
+    
+        // Kategorienbaum: Gruppen über den Baum angelegt kommen in ihrer Reihenfolge wieder (verschachtelte Menge, lft über 9),
+        // der Mehrfachauswahl-Dialog ordnet die gewählte Gruppe dem Datensatz zu
+        [Fact]
+        public void KategorienbaumLegtGruppenAnUndOrdnetSieZu()
+        {
+            m.Anmelden();
+            MandantFixture.Mysql($"USE `{m.Name}`; INSERT INTO kategorien (KategorienID, aBez, lft, rgt, root) VALUES (2, 'Kundenkategorien', 1, 2, 2);" +
+                "CREATE TABLE kundenkategorienzuordnung (KundenID INT NOT NULL, KategorienID INT NOT NULL, PRIMARY KEY (KundenID, KategorienID));");
+            int erste;
+            using (var träger = new Form())
+            using (var baum = new KategorieControl())
+            {
+                träger.Controls.Add(baum);
+                träger.Show();
+                baum.Init(KategorieTyp.Kunden);
+                for (int i = 0; i < 5; i++)
+                    baum.InsertNode("Gruppe " + i, (int)KategorieTyp.Kunden);
+                baum.Init(KategorieTyp.Kunden);
+                Assert.Equal(new[] { "Gruppe 0", "Gruppe 1", "Gruppe 2", "Gruppe 3", "Gruppe 4" },
+                    System.Linq.Enumerable.Select(System.Linq.Enumerable.Cast<TreeNode>(baum.tvKategorien.Nodes), n => n.Text));
+                erste = (int)baum.tvKategorien.Nodes[0].Tag;
+            }
+            var liste = new KategorieListe(7, "kundenkategorienzuordnung", "KundenID", KategorieTyp.Kunden);
+            using (var dlg = new KategorieMultiSuchDialog(liste))
+                dlg.Hinzufügen();                     // der erste Knoten ist gewählt
+            Assert.Equal(erste.ToString(), MandantFixture.Mysql($"USE `{m.Name}`; SELECT KategorienID FROM kundenkategorienzuordnung WHERE KundenID=7;").Trim());
+        }
+
+        // Einheitenauswahl des Lagermodus: die Einheit aus dem Pickertext ist vorgewählt, samt Schreibweise; ausgeschlossene
+        // Kategorien fehlen in der Liste
+        [Fact]
+        public void EinheitenauswahlWaehltEinheitAusDemPickertext()
+        {
+            m.Anmelden();
+            MandantFixture.Mysql($"USE `{m.Name}`; INSERT INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez, aBezeichnungMZ, KategorieID, fpFaktor) VALUES " +
+                "(19, 'kg', 'Kilogramm', 'Kilogramm', 3, 1), (6, 'm', 'Meter', 'Meter', 1, 1), (37, 'Stk', 'Stück', 'Stücke', 6, 1);");
+            EinheitenTabelle.Neuladen();
+            using (var dlg = new EinheitAuswahlDlg("Stücke", null, null, false, null))
+            {
+                Assert.Equal(37, dlg.Einheit.ID);
+                Assert.Equal(WaWiEinheitModus.Bezeichnung_MZ, dlg.EinheitModus);
+                Assert.Equal("Stücke", dlg.EinheitString);
+            }
+            using (var dlg = new EinheitAuswahlDlg("kg", new System.Collections.Generic.List<EinheitKategorie> { EinheitKategorie.Gewicht }, null, true, null))
+                Assert.Null(dlg.Einheit);
+        }
+
+        // Fenster-Cache: mit der Einstellung des Benutzers wird ein geschlossenes Fenster aufgehoben (nicht verworfen) und beim
+        // nächsten Anfordern derselben Art wiedergegeben (das Verstecken im FormClosing übergeht Mono)
+        [Fact]
+        public void FensterCacheGibtGeschlossenesFensterWieder()
+        {
+            m.Prüfung.nonquery("INSERT INTO waehrung (aKuerzel, fpKurs, bStandard, aWaehrung) VALUES ('EUR', 1, 1, 'Euro')");
+            m.Prüfung.nonquery("UPDATE mandant SET WaehrungID=LAST_INSERT_ID()");
+            var u = m.Anmelden();
+            WindowsControlLibrary.RegistryHelper.GlobalRegistryHelper.SetValue("FormCache", u.UserID, DatabaseLibrary.GlobalGroup.Performance, true);
+            WindowsControlLibrary.ZephirEinrichtung.ZephirEinrichtung.ResetCache();
+            try
+            {
+                var erstes = WindowsControlLibrary.Base.FormCache.Request(() => new WindowsControlLibrary.Base.MdiBaseForm(CallaTia.Basis.LizenzTyp._Undefiniert, WindowsControlLibrary.Benutzerverwaltung.Rolle.System_Benutzer_Admin));
+                erstes.Show();
+                erstes.Close();
+                Assert.False(erstes.IsDisposed);
+                Assert.Same(erstes, WindowsControlLibrary.Base.FormCache.Request(() => new WindowsControlLibrary.Base.MdiBaseForm(CallaTia.Basis.LizenzTyp._Undefiniert, WindowsControlLibrary.Benutzerverwaltung.Rolle.System_Benutzer_Admin)));
+            }
+            finally
+            {
+                WindowsControlLibrary.RegistryHelper.GlobalRegistryHelper.SetValue("FormCache", u.UserID, DatabaseLibrary.GlobalGroup.Performance, false);
+                WindowsControlLibrary.ZephirEinrichtung.ZephirEinrichtung.ResetCache();
+                WindowsControlLibrary.Base.FormCache.Reset();
+            }
+        }
+
+        // Fensterprofil: die gezogene Größe eines Fensters wird für das Profil des Benutzers gespeichert und beim nächsten
+        // Öffnen wiederhergestellt (Ziehen: OnResizeBegin bis OnResizeEnd)
+        private class Fenster : WindowsControlLibrary.Base.MdiBaseForm
+        {
+            public Fenster() : base(CallaTia.Basis.LizenzTyp._Undefiniert, WindowsControlLibrary.Benutzerverwaltung.Rolle.System_Benutzer_Admin) { }
+            public void GrößeZiehen(System.Drawing.Size Größe)
+            {
+                OnResizeBegin(System.EventArgs.Empty);
+                ClientSize = Größe;
+                OnResizeEnd(System.EventArgs.Empty);
+            }
+        }
+
+        [Fact]
+        public void FensterBehaeltGroesseImProfil()
+        {
+            m.Anmelden();
+            using (var f = new Fenster())
+            {
+                f.Show();
+                f.GrößeZiehen(new System.Drawing.Size(520, 330));
+                f.Close();
+            }
+            using (var f = new Fenster())
+            {
+                f.Show();
+                Assert.Equal(new System.Drawing.Size(520, 330), f.ClientSize);
             }
         }
     }

@@ -221,6 +221,9 @@ namespace WindowsControlLibrary.ZephirEinrichtung
 
         public Boolean HtmlDeaktiviert{ get; set; }
 
+        /// <summary>Geschlossene Fenster versteckt aufheben und wiederverwenden (018 FormCache); je Benutzer, Vorgabe: aus</summary>
+        public Boolean FormCache { get; private set; }
+
         public Boolean IsNew
         {
             get {return false;}
@@ -559,6 +562,7 @@ namespace WindowsControlLibrary.ZephirEinrichtung
             {
                 this.performanceLogExpiration = RegistryHelper.GlobalRegistryHelper.GetValueOrSet<System.DateTime>("PerformanceLogExpiration", User.Current.UserID, GlobalGroup.None, System.DateTime.Today.AddDays(14));
                 WindowsControlLibrary.ZephirEinrichtung.MeasureLog.LogIsEnabled = RegistryHelper.GlobalRegistryHelper.GetValueOrSet<bool>("MeasureLog", User.Current.UserID, GlobalGroup.Measure, false);
+                this.FormCache = RegistryHelper.GlobalRegistryHelper.GetValueOrSet<bool>("FormCache", User.Current.UserID, GlobalGroup.Performance, false);
 
                 HC_Support.ForceGCProzent = RegistryHelper.GlobalRegistryHelper.GetValueOrSet<int>("HC_ForceGCProzent", null, GlobalGroup.Performance, 70);
                 HC_Support.WarningProzent = RegistryHelper.GlobalRegistryHelper.GetValueOrSet<int>("HC_WarningProzent", null, GlobalGroup.Performance, 90);

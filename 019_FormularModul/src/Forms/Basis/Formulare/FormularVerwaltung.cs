@@ -1,6 +1,3 @@
-// Wartet auf FormularSuchPanel (019, ausgeschlossen: KategoriePicker aus 018 fehlt, Kette KategorieSuchDialog ->
-// KategorieControl -> KategorieTreeView -> KategorieMultiSuchDialog, ctl): dann nach 019_FormularModul/src/Forms/Basis/Formulare/,
-// FormularPicker kommt damit von der Liste.
 using System;
 using System.Windows.Forms;
 using CallaTia.Basis;
