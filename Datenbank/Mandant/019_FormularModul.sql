@@ -16,8 +16,8 @@ CREATE TABLE IF NOT EXISTS `formulare` (
   `Version` INT NOT NULL DEFAULT 0,
   `SpracheID` INT,
   `BereicheID` INT,
-  `GueltigAb` DATETIME,
-  `GueltigBis` DATETIME,
+  `GueltigAb` INT,
+  `GueltigBis` INT,
   PRIMARY KEY (`FormularID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 

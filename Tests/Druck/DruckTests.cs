@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using DatabaseLibrary;
 using FormularModul;
 using Tests.Datenbank;
@@ -36,11 +37,34 @@ namespace Tests.Druck
                 geladen.SpeichereDatensatz();
 
                 Assert.Equal(2, new Formular(4711).Version);
-                Assert.Equal(1L, Convert.ToInt64(db.Db.getScalar("SELECT COUNT(*) FROM formulare")));
+                Assert.Equal(1L, Convert.ToInt64(db.Db.getScalar("SELECT COUNT(*) FROM formulare WHERE FormularID = 4711")));
             }
             finally
             {
                 DbConnection.Current.ReplaceMainConnection(alt);
+            }
+        }
+
+        // Formularsuche (FormularSuchPanel, in der Formularauswahl): Treffer über den Titel in der Sprache des Benutzers,
+        // jedes Wort muss passen; die Zeile trägt die FormularID
+        [Fact]
+        public void FormularsucheFindetFormulareNachIhremTitel()
+        {
+            var user = Anmeldung.Anmelden(db);
+            // Formular-IDs: Modul 1 (System), Varianten 1 und 2
+            string Titel(string t) => new DatabaseLibrary.JSON.ZJson(t, user.IsoCode).JSON;
+            db.Db.InsertValues("formulare", new Parameter("FormularID", (1 << 24) + 1), new Parameter("aName", Titel("Rechnung Inland")),
+                new Parameter("Timestamp", new DateTime(2026, 12, 1)), new Parameter("Version", 1));
+            db.Db.InsertValues("formulare", new Parameter("FormularID", (1 << 24) + 2), new Parameter("aName", Titel("Rechnung Ausland")),
+                new Parameter("Timestamp", new DateTime(2026, 12, 1)), new Parameter("Version", 1));
+            using (var panel = new FormularSuchPanel())
+            {
+                panel.Init(user);
+                panel.Controls.Find("tbSuchText", true)[0].Text = "rechnung ausl";
+                panel.SucheBeginnen();
+                var treffer = Assert.Single(panel.AktivesListView.Items.Cast<System.Windows.Forms.ListViewItem>());
+                Assert.Equal("Rechnung Ausland", treffer.Text);
+                Assert.Equal((1 << 24) + 2, treffer.Tag);
             }
         }
     }
