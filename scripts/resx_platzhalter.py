@@ -29,7 +29,45 @@ KOPF = '''<?xml version="1.0" encoding="utf-8"?>
   <resheader name="reader"><value>System.Resources.ResXResourceReader, System.Windows.Forms, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b77a5c561934e089</value></resheader>
   <resheader name="writer"><value>System.Resources.ResXResourceWriter, System.Windows.Forms, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b77a5c561934e089</value></resheader>
 '''
+def bmp24(w, h):
+    # leeres (weißes) 24-Bit-BMP ohne Maske; ImageSize-Feld 0 (BI_RGB)
+    zeile = (w * 3 + 3) & ~3
+    pixel = b'\xff' * (zeile * h)
+    return b'BM' + struct.pack('<IHHI', 54 + len(pixel), 0, 0, 54) + \
+        struct.pack('<IiiHHIIiiII', 40, w, h, 1, 24, 0, 0, 0, 0, 0, 0) + pixel
+
+def bildliste(n, kante=16):
+    # Platzhalter einer ImageList: n leere Bilder im Bildlistenformat (Kopf "IL", Version 0x101, Anzahl, Wachstum,
+    # Breite, Höhe, Hintergrund, Flags ILC_COLOR24, Overlays), 4 Bilder je Zeile, lauflängenkodiert hinter "MSFt",
+    # als BinaryFormatter-Strom eines ImageListStreamer mit dem einen Feld "Data".
+    roh = b'IL' + struct.pack('<HHHHHHIH4h', 0x101, n, n, 4, kante, kante, 0xFFFFFFFF, 0x18, -1, -1, -1, -1) + \
+        bmp24(4 * kante, ((n + 3) // 4) * kante)
+    rle = bytearray(b'MSFt')
+    i = 0
+    while i < len(roh):
+        j = i
+        while j < len(roh) and j - i < 255 and roh[j] == roh[i]:
+            j += 1
+        rle += bytes([j - i, roh[i]])
+        i = j
+    def lps(t):
+        b = t.encode('utf-8'); n7 = len(b); pre = b''
+        while n7 >= 0x80:
+            pre += bytes([(n7 & 0x7f) | 0x80]); n7 >>= 7
+        return pre + bytes([n7]) + b
+    strom = b'\x00' + struct.pack('<iiii', 1, -1, 1, 0) + \
+        b'\x0c' + struct.pack('<i', 2) + lps('System.Windows.Forms, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b77a5c561934e089') + \
+        b'\x05' + struct.pack('<i', 1) + lps('System.Windows.Forms.ImageListStreamer') + struct.pack('<i', 1) + lps('Data') + \
+        b'\x07\x02' + struct.pack('<i', 2) + b'\x09' + struct.pack('<i', 3) + \
+        b'\x0f' + struct.pack('<ii', 3, len(rle)) + b'\x02' + bytes(rle) + b'\x0b'
+    return base64.b64encode(strom).decode()
+
 def eintrag(name, art):
+    if isinstance(art, int):
+        return f'''  <data name="{name}" mimetype="application/x-microsoft.net.object.binary.base64">
+    <value>{bildliste(art)}</value>
+  </data>
+'''
     typ, daten = ('System.Drawing.Icon, System.Drawing', ICO) if art == 'Icon' else ('System.Drawing.Bitmap, System.Drawing', PNG)
     return f'''  <data name="{name}" type="{typ}, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a" mimetype="application/x-microsoft.net.object.bytearray.base64">
     <value>{daten}</value>
@@ -54,6 +92,11 @@ for datei in sorted(glob.glob(os.path.join(root, '0*/src/**/*.cs'), recursive=Tr
     if not ns or not re.search(r'\b(class|struct)\s+' + klasse + r'\b', s):
         continue
     eintraege = {k: ('Icon' if t == 'Icon' else 'Image') for t, _, k in aufruf.findall(s) if t != 'ImageListStreamer'}
+    # ImageList: so viele leere Bilder, wie die Datei Namen vergibt (SetKeyName), mindestens eines
+    for t, _, k in aufruf.findall(s):
+        if t == 'ImageListStreamer':
+            liste = k.split('.')[0]
+            eintraege[k] = 1 + max([int(i) for i in re.findall(r'\b' + re.escape(liste) + r'\.Images\.SetKeyName\(\s*(\d+)', s)] or [0])
     ziel = os.path.join(os.path.dirname(datei), klasse + '.resx')
     resx(ziel, eintraege)
     items.append((os.path.relpath(ziel, os.path.join(root, 'Programm')), f'{ns.group(1)}.{klasse}.resources'))

@@ -73,6 +73,8 @@ namespace Forms._Main
             Daten.Mgmt.Pim.VerweisManager.Instanz = new Forms.Mgmt.Pim.VerweisManager();
             Daten.Rewe.VerweisManager.Instanz = new Forms.Rewe.VerweisManager();
             Daten.Wawi.VerweisManager.Instanz = new Forms.Wawi.VerweisManager();
+            Daten.Basis.Formulare.VerweisManager.Instanz = new Forms.Basis.Formulare.VerweisManager();
+            Daten.Basis.Dms.VerweisManager.Instanz = new Forms.Basis.Dms.VerweisManager();
             Daten.Rewe.Fibu.VerweisManager.Instanz = new Forms.Rewe.Fibu.VerweisManager();
             Daten.Rewe.Zahlungsverkehr.VerweisManager.Instanz = new Forms.Rewe.Zahlungsverkehr.VerweisManager();
         }
