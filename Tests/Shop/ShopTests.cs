@@ -185,6 +185,26 @@ namespace Tests.Shop
         }
 
         [Fact]
+        public void EinheitPreisUndSichtbarkeitSchreibenUndZurücklesen()
+        {
+            var einheit = ShopwareProdukteinheit.Neu("Karton", "Ktn");
+            var einheitGelesen = Shopware_6.Base.AdminApi_Loader.Load<ShopwareProdukteinheit>(einheit.Id);
+            Assert.Equal(("Karton", "Ktn"), (einheitGelesen.Bezeichnung, einheitGelesen.Kurzzeichen));
+
+            var produkt = Guid.Parse(fx.Server.Hinzufügen("product", new JObject { ["productNumber"] = "SW-1", ["name"] = "Schraube" }));
+            var preis = new ShopwareArtikelpreis { ArtikelId = produkt, RegelId = Basics.StandardPreisregel.Id, PreisAb = 10,
+                Preise = new[] { new ShopwareErweiterterArtikelpreis { WährungId = Basics.EuroId, Brutto = 1.19m, Netto = 1m } } };
+            Assert.True(preis.Speichern());
+            var gelesen = Shopware_6.Data.Plural.ShopwareProduktpreise.GetAllProductPricesById(produkt).Single();
+            Assert.Equal(10, gelesen.PreisAb);
+            Assert.Equal(1.19m, gelesen.Preise.Single().Brutto);
+
+            var sicht = new ShopwareProduktSichtbarkeit { ProduktID = produkt, VerkaufskanalID = Basics.SaleChannels.First().Id, Visibility = ShopwareProduktSichtbarkeit.Sichtbar };
+            Assert.True(sicht.Speichern());
+            Assert.Equal(ShopwareProduktSichtbarkeit.ShopwareSichtbarkeitsFlags.Visible, ShopwareProduktSichtbarkeit.Laden(sicht.Id).Sichtbarkeit);
+        }
+
+        [Fact]
         public void FalschesGeheimnisWirdAbgewiesen()
         {
             try

@@ -32,13 +32,14 @@ namespace Tests.Update
         {
             public MandantenEintrag NeuerMandant;
             public string ZephirPasswort;
+            public string KontoPasswort; // gibt der Anwender ein, wenn die Verbindung ohne Kennwort scheitert
 
             public TestVerweisManager() : base(ZephirPaket.Admin) { }
 
             protected override MessageOption SendeNachricht(ZephirMessage Nachricht, MessageOutput Ausgabe)
             {
                 Console.WriteLine(Nachricht.AnzeigeNachricht);
-                return MessageOption.Yes;
+                return Nachricht.Optionen == MessageOptions.OkCancel || Nachricht.Optionen == MessageOptions.CancelOk ? MessageOption.Ok : MessageOption.Yes;
             }
 
             public override bool ShowNeuerMandantDialog(string Titel, MandantenEintrag MeVorlage, out MandantenEintrag MeNeu,
@@ -71,7 +72,12 @@ namespace Tests.Update
                 MessageOptions NachrichtenOptionen, bool NichtNochmalStandard = false, bool GroßesFenster = false, Point? ButtonLocation = null) => throw new NotSupportedException();
             public override string ShowPasswortEingabeDialog(string Überschrift) => throw new NotSupportedException();
             public override bool ShowVerbindungsFehlerDialog(Exception Ex, string Bemerkung, ref string Server, ref uint Port, ref string User,
-                ref string Passwort, ref string Datenbank, bool ServerPortEditieren = false, bool DatenbankEditieren = false, bool UserPasswortEditieren = false) => throw Ex;
+                ref string Passwort, ref string Datenbank, bool ServerPortEditieren = false, bool DatenbankEditieren = false, bool UserPasswortEditieren = false)
+            {
+                if (Passwort == KontoPasswort) throw Ex;
+                Passwort = KontoPasswort;
+                return true;
+            }
         }
 
         public MandantTests()
@@ -88,6 +94,7 @@ namespace Tests.Update
             var einstellungen = (AdminEinstellungen)Activator.CreateInstance(typeof(AdminEinstellungen), true);
             einstellungen.DatenOrdner = ordner;
             liste = new MandantenListe(einstellungen, Eintrag("mandanten"), new MandantenEintrag[0]);
+            vm.KontoPasswort = passwort;
             Daten.VerweisManager.Instanz = vm;
         }
 
@@ -166,10 +173,30 @@ namespace Tests.Update
             Assert.Equal("2", Mysql("SELECT COUNT(*) FROM anschrift", db));
         }
 
+        [Fact]
+        public void RechteWiederherstellenUndMandantLoeschen()
+        {
+            string db = LegeMandantAn(lauf + "_weg", new Version(1, 0, 0));
+            var mandant = Eintrag(db);
+            string konto = CryptoClass.Crypt("admin@" + db);
+            Mysql($"REVOKE ALL PRIVILEGES ON `{db}`.* FROM '{konto}'@'%';");
+            var manager = new DatenbankManager(ProgressDialogNone.Instanz, liste);
+
+            Assert.True(manager.WiederherstelleRechte(mandant));
+            // das Konto hat seine Rechte auf den Mandanten zurück, das Kennwort blieb
+            Assert.Contains($"`{db}`.*", Mysql($"SHOW GRANTS FOR '{konto}'@'%'"));
+            try { User.Current?.LogoutEx(false); } catch { }
+            new User(new LogonData(DB_INTERFACE.MySql, "127.0.0.1", db, 3306, "admin", "Start1")).LogoutEx(true);
+
+            // Löschen fragt das Kennwort des Verwaltungskontos neu ab (Verbindungsdialog)
+            Assert.True(manager.LöscheMandant(mandant));
+            Assert.Equal("0", Mysql($"SELECT COUNT(*) FROM information_schema.SCHEMATA WHERE SCHEMA_NAME='{db}'"));
+        }
+
         public void Dispose()
         {
             Daten.VerweisManager.Instanz = vorher;
-            foreach (var db in new[] { lauf + "_neu", lauf + "_kopie" })
+            foreach (var db in new[] { lauf + "_neu", lauf + "_kopie", lauf + "_weg" })
                 Mysql($"DROP DATABASE IF EXISTS `{db}`; DELETE FROM mandanten.mandanten WHERE aDbName='{db}'; " +
                       $"DROP USER IF EXISTS '{CryptoClass.Crypt("admin@" + db)}'@'%';");
             Mysql($"DROP USER IF EXISTS '{lauf}'@'127.0.0.1';");
