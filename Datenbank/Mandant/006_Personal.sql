@@ -92,6 +92,12 @@ CREATE TABLE IF NOT EXISTS `schichtzuordnung` (
   PRIMARY KEY (`SchichtZuordnungID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
+-- ein Satz Schichtplanzuordnungen je Person (PersonalBase.SchichtplanSetID); nur die Nummer
+CREATE TABLE IF NOT EXISTS `schichtplanset` (
+  `SchichtplanSetID` INT NOT NULL AUTO_INCREMENT,
+  PRIMARY KEY (`SchichtplanSetID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
 CREATE TABLE IF NOT EXISTS `schichtplanzuordnung` (
   `SchichtplanZuordnungID` INT NOT NULL AUTO_INCREMENT,
   `SchichtplanSetID` INT,
@@ -818,4 +824,26 @@ CREATE TABLE IF NOT EXISTS `bankverbindung` (
   `bIBANverifiziertOP` TINYINT(1) NOT NULL DEFAULT 0,
   PRIMARY KEY (`BankverbindungID`),
   KEY `BankverbindungenID` (`BankverbindungenID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- alternative Lohnkosten je Person (PersonalModul.AlternativeLohnkosten; Vorlage sind die Zeilen von PersID 1)
+CREATE TABLE IF NOT EXISTS `alternativelohnkosten` (
+  `aLohnkostenID` INT NOT NULL AUTO_INCREMENT,
+  `fpLohnkosten` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpVKFaktor` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpVKPreis` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `eTyp` INT NOT NULL DEFAULT 0,
+  `PersID` INT,
+  `aBezeichnung` VARCHAR(255),
+  `ArbeitskraftID` INT,
+  PRIMARY KEY (`aLohnkostenID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Kategorien je Person (PersonalBase.KategorienListe; neue Personen erben die der Vorlage PersID 1)
+CREATE TABLE IF NOT EXISTS `personalkategorienzuordnung` (
+  `PersonalKategorienZuordnungID` INT NOT NULL AUTO_INCREMENT,
+  `KategorienID` INT NOT NULL,
+  `PersID` INT,
+  `LeihArbID` INT,
+  PRIMARY KEY (`PersonalKategorienZuordnungID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

@@ -5,7 +5,9 @@ using Daten.Mgmt.Kalender;
 using Daten.Mgmt.Personal.Gebäudemanagement;
 using Mgmt.EinsatzPlanung;
 using Mgmt.Kalender;
+using PersonalModul.Arbeitszeiterfassung;
 using PersonalModul.PersonalEinrichtung.Personalabschluss;
+using PersonalModul.PersonalEinrichtung.Urlaubsart;
 using WindowsControlLibrary.Belege;
 using Xunit;
 
@@ -167,6 +169,93 @@ namespace Tests.Personal
         }
 
         [Fact]
+        public void UrlaubUndKrankmeldungAlsAbwesenheitenMitHalbemUrlaubstag()
+        {
+            int persID = PersonalFixture.NeuerMitarbeiter("Urlauber", "Uwe");
+            // Mo 6.7.–Fr 10.7.2026, freitags halbtags, ohne Schichtplan
+            var urlaub = new Urlaub(persID) { VonDatum = new DateTime(2026, 7, 6), BisDatum = new DateTime(2026, 7, 10), HalbtagsBis = true, UnabhängigSchichtplan = true };
+            urlaub.Save();
+            // die Textfelder füllt das Erfassungsfenster mit Text, nie mit null
+            new Krankmeldung(persID) { VonDatum = new DateTime(2026, 7, 13), BisDatum = new DateTime(2026, 7, 14), ArztName = "Dr. Heil", ArztVorw = "", ArztTel = "", ArztVorwFax = "", ArztFax = "", Bemerkungen = "" }.Save();
+
+            var abwesenheiten = Abwesenheit.LoadAbwesenheiten(RessourceTyp.Mitarbeiter, persID, new DateTime(2026, 7, 1), new DateTime(2026, 7, 31));
+            Assert.Equal(new[] { AbwesenheitTyp.Urlaub, AbwesenheitTyp.Krankmeldung }, abwesenheiten.Select(a => a.AbwesenheitTyp).ToArray());
+            new Urlaub(urlaub.ID, true).GetBetroffeneTage(out decimal tage, out _, out _);
+            Assert.Equal(4.5m, tage);
+            Assert.Equal(SollStatus.Urlaub, EinsatzplanungTag.Get(RessourceTyp.Mitarbeiter, persID, new DateTime(2026, 7, 8)).Soll.Status);
+        }
+
+        // bejaht jede Frage (wie ein Anwender, der "Ja" klickt); alles andere wie beim Dienst
+        class JaVerweisManager : Logik.LogVerweisManager
+        {
+            public JaVerweisManager() : base(Tools.ZephirPaket.Avenue) { }
+            protected override Daten.MessageOption SendeNachricht(Daten.ZephirMessage Nachricht, Daten.MessageOutput Ausgabe) => Daten.MessageOption.Yes;
+        }
+
+        [Fact]
+        public void BewerberWirdEingestelltMitArbeitshistorie()
+        {
+            PersonalFixture.NeuerMitarbeiter("Vorlage", "Vera"); // legt die Vorlage PersID 1 an
+            DbConnection.Current.nonquery("UPDATE personal SET fpAnzUtage=28 WHERE PersID=1");
+            var bewerber = new PersonalModul.Mitarbeiter(true); // legt den Satz gleich an, Eintritt heute
+            var vorher = Daten.VerweisManager.Instanz;
+            Daten.VerweisManager.Instanz = new JaVerweisManager();
+            try
+            {
+                var geladen = new PersonalModul.Mitarbeiter(bewerber.ID);
+                Assert.True(geladen.Bewerber);
+                Assert.Equal(28m, geladen.JahresurlaubTage);
+                // eingestellt wird im offenen Satz (er ist seit dem Anlegen in Bearbeitung)
+                Assert.True(bewerber.BewerberEinstellen());
+                bewerber.LeaveEditmode();
+            }
+            finally
+            {
+                Daten.VerweisManager.Instanz = vorher;
+            }
+
+            var eingestellt = new PersonalModul.Mitarbeiter(bewerber.ID);
+            Assert.False(eingestellt.Bewerber);
+            var historie = Assert.Single(PersonalModul.Arbeitshistorie.Load(PersonalModul.PersonalTable.Mitarbeiter, bewerber.ID));
+            Assert.Equal(PersonalModul.PersonalArt.Bewerber, historie.PersonalArt);
+            Assert.Equal(DbConnection.Current.GetDate(), historie.EintrittsDatum);
+        }
+
+        [Fact]
+        public void NiederlassungUndEbeneAusDemBereichsbaum()
+        {
+            // Teilbaum neben dem des Mandanten: Werk Süd (Zweigniederlassung) mit der Abteilung Montage
+            DbConnection.Current.nonquery("INSERT INTO bereiche (BereicheID, aBez, aBemerkung, lft, rgt, root, typID, WaehrungID, fpEnergietarif, eNiederlassungstyp, aEmail, aWeb) VALUES " +
+                "(9100, 'Firma', '', 9000, 9005, 0, 0, 0, 0, 0, '', ''), (9101, 'Werk Süd', '', 9001, 9004, 0, 0, 0, 0, 1, '', ''), (9102, 'Montage', '', 9002, 9003, 0, 0, 0, 0, 0, '', '')");
+
+            var montage = new PersonalModul.Unternehmensstruktur.Bereich(9102);
+
+            Assert.Equal(2, montage.Level);
+            Assert.Equal(9101, montage.Niederlassung.ID);
+            Assert.False(montage.IstNiederlassung);
+        }
+
+        [Fact]
+        public void ProjektstundenDerPersonGebuchtUndGeladen()
+        {
+            DbConnection.Current.nonquery("INSERT IGNORE INTO marketingeinrichtung (MarketingeinrichtungID) VALUES (1)");
+            int persID = PersonalFixture.NeuerMitarbeiter("Stunden", "Stefan");
+            var benutzer = WindowsControlLibrary.Benutzerverwaltung.User.Current;
+            benutzer.Benutzertyp = WindowsControlLibrary.Benutzerverwaltung.Benutzertyp.Mitarbeiter;
+            benutzer.PersonID = persID;
+            var projekt = new ProjektModul.Projekt { Bezeichnung = "Dach" };
+            projekt.Save();
+            var ressource = new PersonalModul.Projektstunden.Projektressource(projekt.Hauptaufgabe, new PersonalModul.Mitarbeiter(persID)) { SollStunden = 10 };
+            ressource.Save();
+            new PersonalModul.Projektstunden.Projektstunde(ressource) { IstStunden = 2.5m, Datum = new DateTime(2026, 6, 1) }.Save();
+            new PersonalModul.Projektstunden.Projektstunde(ressource) { IstStunden = 4m, Datum = new DateTime(2026, 6, 2) }.Save();
+
+            var geladen = Assert.Single(PersonalModul.Projektstunden.Projektressource.Load(MitarbeiterID: persID));
+            Assert.Equal((10m, 6.5m), (geladen.SollStunden, geladen.IstStunden));
+            Assert.Throws<ArgumentException>(() => new PersonalModul.Projektstunden.Projektstunde(geladen).IstStunden = 0);
+        }
+
+        [Fact]
         public void TerminWirdAnZweitenBenutzerVersandt()
         {
             var db = DatabaseLibrary.DbConnection.Current;
@@ -206,6 +295,36 @@ namespace Tests.Personal
             Assert.Equal("Umbau Halle 2", geladen.Bezeichnung);
             Assert.True(geladen.Hauptaufgabe.IsProjektaufgabe);
             Assert.Equal(new[] { "Umbau Halle 2", "Statik prüfen" }, geladen.Hauptaufgabe.Node.AllRekursiv.Select(a => a.Aufgabe.Bezeichnung).ToArray());
+        }
+    }
+    // Jahresabschluss in einem eigenen Mandanten (verändert den Erstabschluss des Personals)
+    public class PersonalabschlussTests : IClassFixture<PersonalFixture>
+    {
+        public PersonalabschlussTests(PersonalFixture m) => m.Anmelden();
+
+        [Fact]
+        public void JahresabschlussErstNachDenMonatenUndMitResturlaubAlsVortrag()
+        {
+            int persID = PersonalFixture.NeuerMitarbeiter("Jahr", "Jana");
+            DbConnection.Current.nonquery("UPDATE personal SET fpAnzUtage=30 WHERE PersID=?", new Parameter("p", persID));
+            var art = new Urlaubsart { Bezeichnung = "Erholungsurlaub", Abgezogen = true };
+            art.Save();
+            new Urlaub(persID) { Urlaubsart = art, VonDatum = new DateTime(2026, 7, 6), BisDatum = new DateTime(2026, 7, 10), HalbtagsBis = true, UnabhängigSchichtplan = true }.Save();
+            Monatsabschluss.ErstabschlussFestlegen(new DateTime(2026, 1, 1));
+            var jahr = new Jahresabschluss(2026);
+            jahr.Save();
+
+            // solange Monate des Jahres offen sind, wird das Jahr nicht abgeschlossen
+            Assert.ThrowsAny<Exception>(() => jahr.PersonAbschließen(new PersonalModul.Mitarbeiter(persID)));
+            var dezember = new Monatsabschluss(2026, Monat.Dezember);
+            dezember.Save();
+            DbConnection.Current.nonquery("UPDATE personal SET PMonatsabschlussID=? WHERE PersID=?", new Parameter("m", dezember.ID), new Parameter("p", persID));
+            jahr.PersonAbschließen(new PersonalModul.Mitarbeiter(persID));
+
+            // 30 Tage Anspruch, 4,5 genommen: 25,5 gehen als Vortrag ins neue Jahr
+            var ma = new PersonalModul.Mitarbeiter(persID);
+            Assert.Equal(2026, ma.Abschlussjahr);
+            Assert.Equal(25.5m, ma.UrlaubVortragVorjahr);
         }
     }
 }
