@@ -847,3 +847,74 @@ CREATE TABLE IF NOT EXISTS `personalkategorienzuordnung` (
   `LeihArbID` INT,
   PRIMARY KEY (`PersonalKategorienZuordnungID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Ausstattung und ihre Ausleihen (PersonalModul.Ausstattung); die IDs vergibt der Code (NextAvailableID).
+-- Texte NOT NULL DEFAULT '': Ausstattung liest sie mit direkten Umwandlungen ((string)dr[...]).
+CREATE TABLE IF NOT EXISTS `ausstattung` (
+  `AusstattungID` INT NOT NULL,
+  `aInventarnummer` VARCHAR(255) NOT NULL DEFAULT '',
+  `aSeriennummer` VARCHAR(255) NOT NULL DEFAULT '',
+  `aBezeichnung` VARCHAR(255) NOT NULL DEFAULT '',
+  `aBeschreibung` TEXT NOT NULL,
+  `fpGesamtmenge` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `dateKauf` DATETIME,
+  `AusstattungTyp` INT NOT NULL DEFAULT 0,
+  PRIMARY KEY (`AusstattungID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `ausleihe` (
+  `AusleiheID` INT NOT NULL,
+  `AusstattungsID` INT,
+  `PersID` INT,
+  `LeihArbID` INT,
+  `LieferantenID` INT,
+  `KundenID` INT,
+  `BenutzerID` INT,
+  `AnspID` INT,
+  `aNachname` VARCHAR(255) NOT NULL DEFAULT '',
+  `aVorname` VARCHAR(255) NOT NULL DEFAULT '',
+  `aFirm` VARCHAR(255) NOT NULL DEFAULT '',
+  `aBemerkungen` TEXT,
+  `fpGesamtmenge` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpAusgebucht` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpVerlust` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpDefekt` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpRueckgabe` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpRestmenge` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `dateAusleihe` DATETIME,
+  `dateRueckgabe` DATETIME,
+  `dateRueckgabefrist` DATETIME,
+  PRIMARY KEY (`AusleiheID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Schlüssel einer Ausstattung (Schlüsselverwaltung.Schlüssel; Lagerobjekte der WaWi) und ihre Typen
+CREATE TABLE IF NOT EXISTS `schluessel` (
+  `SchluesselID` INT NOT NULL,
+  `AusstattungID` INT,
+  `AusleiheID` INT,
+  `Status` INT NOT NULL DEFAULT 0,
+  `aSeriennummer` VARCHAR(255) NOT NULL DEFAULT '',
+  `aCharge` VARCHAR(255) NOT NULL DEFAULT '',
+  `aBez` VARCHAR(255) NOT NULL DEFAULT '',
+  `aBemerkungen` TEXT,
+  `TypID` INT,
+  `BerechtigungsgruppenID` INT,
+  `VariantenID` INT,
+  `LagerplatzID` INT,
+  `QuelllagerplatzID` INT,
+  `LagerObjektID` INT,
+  `LagervarianteID` INT,
+  `LieferantID` INT,
+  `fpEKP` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `dateGekauft` DATETIME,
+  `bAktiv` TINYINT(1) NOT NULL DEFAULT 0,
+  `bDefekt` TINYINT(1) NOT NULL DEFAULT 0,
+  `bVerloren` TINYINT(1) NOT NULL DEFAULT 0,
+  PRIMARY KEY (`SchluesselID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `schluesseltypen` (
+  `SchluesseltypID` INT NOT NULL AUTO_INCREMENT,
+  `aBez` VARCHAR(255),
+  PRIMARY KEY (`SchluesseltypID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

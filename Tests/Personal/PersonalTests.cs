@@ -256,6 +256,29 @@ namespace Tests.Personal
         }
 
         [Fact]
+        public void AusstattungVerliehenUndNachDemAusbuchenAbgeschlossen()
+        {
+            int persID = PersonalFixture.NeuerMitarbeiter("Leiher", "Lars");
+            var benutzer = WindowsControlLibrary.Benutzerverwaltung.User.Current;
+            // die Felder füllt das Ausstattungsfenster
+            var bohrer = new PersonalModul.Ausstattung.Ausstattung(benutzer, PersonalModul.Ausstattung.Ausstattungstyp.Bestandteile)
+            { Bezeichnung = "Bohrmaschine", Inventarnummer = "INV-7", Kennzeichen = "SN-1", Beschreibung = "", Gesamtmenge = 3 };
+            new PersonalModul.Ausstattung.Ausleihe(bohrer) { PersID = persID, Vorname = "Lars", Nachname = "Leiher", Gesamtmenge = 2, Restmenge = 2, DatumAusleihe = (ZephirDate)new DateTime(2026, 5, 4) };
+            bohrer.Save();
+
+            var geladen = new PersonalModul.Ausstattung.Ausstattung(benutzer, bohrer.AusstattungsID);
+            var ausleihe = Assert.Single(geladen.Ausleihen.Cast<PersonalModul.Ausstattung.Ausleihe>());
+            Assert.Equal(("Bohrmaschine", 1, 2m, false), (geladen.Bezeichnung, ausleihe.PersNummer, ausleihe.Restmenge, ausleihe.Abgeschlossen));
+
+            // beide Stück ausgebucht: die Ausleihe ist abgeschlossen und wird nur noch auf Wunsch geladen
+            ausleihe.Restmenge = 0;
+            ausleihe.Ausgebucht = 2;
+            geladen.Save();
+            Assert.Empty(new PersonalModul.Ausstattung.Ausstattung(benutzer, bohrer.AusstattungsID).Ausleihen);
+            Assert.True(Assert.Single(new PersonalModul.Ausstattung.Ausstattung(benutzer, bohrer.AusstattungsID, false, true).Ausleihen.Cast<PersonalModul.Ausstattung.Ausleihe>()).Abgeschlossen);
+        }
+
+        [Fact]
         public void TerminWirdAnZweitenBenutzerVersandt()
         {
             var db = DatabaseLibrary.DbConnection.Current;

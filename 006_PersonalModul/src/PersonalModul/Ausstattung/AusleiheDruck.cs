@@ -67,7 +67,8 @@ namespace PersonalModul.Ausstattung
             formulardaten.Tables.Add(schlüsselTable);
             // The schema is written before the key rows are added. It is written every time the
             // form is printed.
-            formulardaten.WriteXmlSchema("d:\\ausleihe.xml");
+            if (FormularModul.Tools.bExportDataSets)
+                formulardaten.WriteXmlSchema(System.IO.Path.Combine(FormularModul.Tools.DSExportPath, "ausleihe.xml"));
 
             // Keys come from the equipment's key list, filtered by this loan's ID.
             foreach (var schlüssel in Ausleihe.Schlüssel)
