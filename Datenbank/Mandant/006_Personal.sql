@@ -918,3 +918,34 @@ CREATE TABLE IF NOT EXISTS `schluesseltypen` (
   `aBez` VARCHAR(255),
   PRIMARY KEY (`SchluesseltypID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Lohnarten (Daten.Mgmt.Personal.Lohnart): die Zeilen 1–8 lädt die Klasse beim ersten Zugriff als feste
+-- Lohnarten; Eingabeart (eTyp) nach Lohnart.ListVerfügbareEingabeArten (0 Tage, 1 Stunden), die Nummer
+-- für das Lohnprogramm trägt der Anwender ein
+CREATE TABLE IF NOT EXISTS `lohnarten` (
+  `LohnartID` INT NOT NULL AUTO_INCREMENT,
+  `aBezeichnungIntern` VARCHAR(64) NOT NULL DEFAULT '',
+  `Nummer` INT NOT NULL DEFAULT 0,
+  `aBezeichnung` TEXT,
+  `eTyp` INT NOT NULL DEFAULT 0,
+  `bAktiv` TINYINT(1) NOT NULL DEFAULT 1,
+  PRIMARY KEY (`LohnartID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+INSERT IGNORE INTO `lohnarten` (`LohnartID`, `aBezeichnungIntern`, `aBezeichnung`, `eTyp`) VALUES
+  (1, 'StundenIst', 'Stunden Ist', 1), (2, 'StundenIstMinijob', 'Stunden Ist Minijob', 1),
+  (3, 'BezahlterFeiertag', 'Bezahlter Feiertag', 0), (4, 'AlternativeLohnsätze', 'Alternative Lohnsätze', 1),
+  (5, 'Urlaubsentgeld', 'Urlaubsentgeld', 1), (6, 'EntgeltBeiKrankheit', 'Entgelt bei Krankheit', 1),
+  (7, 'Kurzarbeit', 'Kurzarbeit', 1), (8, 'Urlaubstage', 'Urlaubstage', 0);
+
+-- Projekttagebuch (ProjektModul.ProjektTagebuch.ProjektTagebucheintrag; beim Kopieren eines Projekts verschoben mitkopiert)
+CREATE TABLE IF NOT EXISTS `projekttagebucheintrag` (
+  `ProjektTagebuchEintragID` INT NOT NULL AUTO_INCREMENT,
+  `ProjektID` INT NOT NULL,
+  `aName` VARCHAR(255),
+  `aBeschreibung` TEXT,
+  `dateDatum` DATETIME NOT NULL,
+  `ProjektTagebuchEintragTypID` INT NOT NULL DEFAULT 0,
+  `UserID` INT NOT NULL DEFAULT 0,
+  PRIMARY KEY (`ProjektTagebuchEintragID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

@@ -82,6 +82,64 @@ namespace Tests.Personal
         }
 
         [Fact]
+        public void StandortMitGebaeudeUeberXmlInDenMandantenImportiert()
+        {
+            string kz = "X-" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            var standort = new Standort { Kennzeichen = kz, Bezeichnung = "Werk Ost" };
+            standort.Save();
+            var gebäude = new Gebäude(standort) { Kennzeichen = kz + "-G1", Bezeichnung = "Lager" };
+            gebäude.Save();
+            // die Datei schreibt der Export mit den XML-Klassen der Bereiche, als XML mit Schema
+            var ds = new System.Data.DataSet();
+            Daten.Mgmt.Personal.Gebäudemanagement.ImportExportXML.StandortXML.AddStandort(ds, standort);
+            Daten.Mgmt.Personal.Gebäudemanagement.ImportExportXML.GebäudeXML.AddGebäude(ds, gebäude);
+            var xml = new System.IO.StringWriter();
+            ds.WriteXml(xml, System.Data.XmlWriteMode.WriteSchema);
+            gebäude.Delete();
+            standort.Delete();
+
+            var datei = new System.Data.DataSet();
+            datei.ReadXml(new System.IO.StringReader(xml.ToString()));
+            var import = new global::WaWi.Artikel.Artikelstamm.ImportExportXML.GManagementImport(datei);
+            Assert.True(import.LadeXML());
+            import.Importieren(Daten.ProgressDialogNone.Instanz);
+
+            var neu = new Gebäudemanagement().Standorte.Single(s => s.Kennzeichen == kz);
+            Assert.Equal("Werk Ost", neu.Bezeichnung);
+            Assert.Equal(("Lager", kz + "-G1"), (neu.Gebäude.Single().Bezeichnung, neu.Gebäude.Single().Kennzeichen));
+        }
+
+        [Fact]
+        public void LohnartMitNummerFuerDasLohnprogrammGespeichert()
+        {
+            var urlaubstage = Daten.Mgmt.Personal.Lohnart.Urlaubstage;
+            urlaubstage.Nummer = 4711;
+            urlaubstage.Save();
+
+            Assert.Equal(4711, Convert.ToInt32(DbConnection.Current.getScalar("SELECT Nummer FROM lohnarten WHERE LohnartID=8")));
+            Assert.Equal(("Urlaubstage", Daten.Mgmt.Personal._Enumerationen.LohnartEingabeArt.Tage), (urlaubstage.BezIntern, urlaubstage.EingabeArt));
+        }
+
+        [Fact]
+        public void ProjektMitTagebuchUmEineWocheVerschobenKopiert()
+        {
+            DbConnection.Current.nonquery("INSERT IGNORE INTO marketingeinrichtung (MarketingeinrichtungID) VALUES (1)");
+            var benutzer = WindowsControlLibrary.Benutzerverwaltung.User.Current;
+            benutzer.Benutzertyp = WindowsControlLibrary.Benutzerverwaltung.Benutzertyp.Mitarbeiter;
+            benutzer.PersonID = PersonalFixture.NeuerMitarbeiter("Messe", "Mia");
+            var projekt = new ProjektModul.Projekt { Bezeichnung = "Messe 2026" };
+            projekt.Save();
+            // neue Einträge legt das Tagebuchfenster mit IsNew an
+            new ProjektModul.ProjektTagebuch.ProjektTagebucheintrag(projekt, DbConnection.Current) { IsNew = true, Name = "Auftakt", Beschreibung = "Standplan abgestimmt", DateEintrag = (ZephirDate)new DateTime(2026, 3, 2) }.Save();
+
+            var kopie = new ProjektModul.Projekt(projekt, new ProjektModul.Aufgaben.Aufgabe.KopieParameter(true, true, true, TimeSpan.FromDays(7)));
+
+            var eintrag = DbConnection.Current.getSingleRow_Raw("SELECT aName, dateDatum FROM projekttagebucheintrag WHERE ProjektID=?", new Parameter("p", kopie.ID));
+            Assert.Equal(("Auftakt", new DateTime(2026, 3, 9)), ((string)eintrag[0], Convert.ToDateTime(eintrag[1])));
+            Assert.NotEqual(projekt.Nummer, kopie.Nummer);
+        }
+
+        [Fact]
         public void AnwesenheitMitPrivaterUnterbrechungErgibtZeitkonto()
         {
             int persID = PersonalFixture.NeuerMitarbeiter("Muster", "Max");
