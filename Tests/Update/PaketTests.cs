@@ -17,11 +17,20 @@ namespace Tests.Update
     // (stubs/UpdateServer), lädt Index und Zip-Paket und entpackt sie in den Zielordner.
     public class PaketTests
     {
-        [Fact]
-        public void AdminPaketWirdGefundenGeladenUndEntpackt()
+        // der Update-Server-Ersatz auf einem freien Port, mit dem Ordner als Inhalt
+        static Process StarteServer(string Ordner, out int Port)
         {
             string wurzel = Path.GetDirectoryName(typeof(PaketTests).Assembly.Location);
             while (!Directory.Exists(Path.Combine(wurzel, "stubs", "UpdateServer"))) wurzel = Path.GetDirectoryName(wurzel);
+            var l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            Port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            return Process.Start(new ProcessStartInfo("python3", $"\"{Path.Combine(wurzel, "stubs", "UpdateServer", "update_server.py")}\" \"{Ordner}\" {Port}") { UseShellExecute = false });
+        }
+        [Fact]
+        public void AdminPaketWirdGefundenGeladenUndEntpackt()
+        {
             string server = Path.Combine(Path.GetTempPath(), "upd_" + Guid.NewGuid().ToString("N"));
             string ziel = server + "_ziel";
             string paketOrdner = Path.Combine(server, "Admin", "Admin 1.2.3.4");
@@ -32,11 +41,7 @@ namespace Tests.Update
             using (var w = new StreamWriter(zip.CreateEntry("lies.txt").Open()))
                 w.Write("Hallo");
 
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            int port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            var proz = Process.Start(new ProcessStartInfo("python3", $"\"{Path.Combine(wurzel, "stubs", "UpdateServer", "update_server.py")}\" \"{server}\" {port}") { UseShellExecute = false });
+            var proz = StarteServer(server, out int port);
             const string Schlüssel = @"SOFTWARE\Valnefen\DB_Update";
             object alt;
             using (var k = Registry.CurrentUser.CreateSubKey(Schlüssel)) alt = k.GetValue("UpdateServer");
@@ -61,6 +66,43 @@ namespace Tests.Update
                     if (alt == null) k.DeleteValue("UpdateServer", false); else k.SetValue("UpdateServer", alt);
                 Directory.Delete(server, true);
                 Directory.Delete(ziel, true);
+            }
+        }
+
+        [Fact]
+        public void NeuigkeitenInDerSpracheMitHoechsterVersionGeladen()
+        {
+            string server = Path.Combine(Path.GetTempPath(), "upd_" + Guid.NewGuid().ToString("N"));
+            string ordner = Path.Combine(server, ZephirPaket.Dokumentation.PaketKey, ZephirDokumentation.News.UpdFolder);
+            Directory.CreateDirectory(ordner);
+            foreach (var datei in new[] { "News-Avenue_GER_1.0.pdf", "News-Avenue_GER_2.0.pdf", "News-Avenue_FRE_3.0.pdf" })
+                File.WriteAllText(Path.Combine(ordner, datei), datei);
+            var proz = StarteServer(server, out int port);
+            const string Schlüssel = @"SOFTWARE\Valnefen\DB_Update";
+            object alt;
+            using (var k = Registry.CurrentUser.CreateSubKey(Schlüssel)) alt = k.GetValue("UpdateServer");
+            string geladen = null;
+            try
+            {
+                using (var k = Registry.CurrentUser.CreateSubKey(Schlüssel)) k.SetValue("UpdateServer", $"http://127.0.0.1:{port}/");
+                DokumentationManager dm = null;
+                for (int i = 0; dm == null || dm.AnfrageError != null && i < 50; i++) // bis der Server lauscht
+                {
+                    if (i > 0) System.Threading.Thread.Sleep(100);
+                    dm = new DokumentationManager(ProgressDialogNone.Instanz, ZephirDokumentation.News, false);
+                }
+
+                Assert.Equal(3, dm.Dokumente.Count);
+                geladen = dm.LadeAktuellesDokument().DownloadWennNötig(ProgressDialogNone.Instanz);
+                Assert.Equal("News-Avenue_GER_2.0.pdf", File.ReadAllText(geladen));
+            }
+            finally
+            {
+                proz.Kill();
+                using (var k = Registry.CurrentUser.CreateSubKey(Schlüssel))
+                    if (alt == null) k.DeleteValue("UpdateServer", false); else k.SetValue("UpdateServer", alt);
+                Directory.Delete(server, true);
+                if (geladen != null) File.Delete(geladen);
             }
         }
     }
