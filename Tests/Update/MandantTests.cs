@@ -32,7 +32,7 @@ namespace Tests.Update
         {
             public MandantenEintrag NeuerMandant;
             public string ZephirPasswort;
-            public string KontoPasswort; // gibt der Anwender ein, wenn die Verbindung ohne Kennwort scheitert
+            public string KontoBenutzer, KontoPasswort; // gibt der Anwender ein, wenn die Verbindung ohne sie scheitert
 
             public TestVerweisManager() : base(ZephirPaket.Admin) { }
 
@@ -74,7 +74,8 @@ namespace Tests.Update
             public override bool ShowVerbindungsFehlerDialog(Exception Ex, string Bemerkung, ref string Server, ref uint Port, ref string User,
                 ref string Passwort, ref string Datenbank, bool ServerPortEditieren = false, bool DatenbankEditieren = false, bool UserPasswortEditieren = false)
             {
-                if (Passwort == KontoPasswort) throw Ex;
+                if (User == KontoBenutzer && Passwort == KontoPasswort) throw Ex;
+                User = KontoBenutzer;
                 Passwort = KontoPasswort;
                 return true;
             }
@@ -94,6 +95,7 @@ namespace Tests.Update
             var einstellungen = (AdminEinstellungen)Activator.CreateInstance(typeof(AdminEinstellungen), true);
             einstellungen.DatenOrdner = ordner;
             liste = new MandantenListe(einstellungen, Eintrag("mandanten"), new MandantenEintrag[0]);
+            vm.KontoBenutzer = lauf;
             vm.KontoPasswort = passwort;
             Daten.VerweisManager.Instanz = vm;
         }
@@ -193,10 +195,30 @@ namespace Tests.Update
             Assert.Equal("0", Mysql($"SELECT COUNT(*) FROM information_schema.SCHEMATA WHERE SCHEMA_NAME='{db}'"));
         }
 
+        [Fact]
+        public void MandantInEinenNeuenMandantenExportiertUndImportiert()
+        {
+            string quelle = LegeMandantAn(lauf + "_quelle", new Version(1, 0, 0)), ziel = lauf + "_ziel";
+            Mysql("INSERT INTO waehrung (aKuerzel, aWaehrung, fpKurs) VALUES ('CHF', 'Franken', 0.95)", quelle);
+            Directory.CreateDirectory(liste.AdminEinstellungen.SicherungsOrdner);
+            string skript = Path.Combine(liste.AdminEinstellungen.SicherungsOrdner, quelle + ".export.sql");
+            var manager = new DatenbankManager(ProgressDialogNone.Instanz, liste);
+            // im Export-Dialog gewählt: der neue Mandant und das Kennwort seiner Anwender
+            vm.NeuerMandant = Eintrag(ziel);
+            vm.ZephirPasswort = "Neu1";
+
+            Assert.True(manager.ErstelleSkript(Eintrag(quelle), false, skript));
+            Assert.True(manager.StarteSkript(null, skript, false));
+
+            Assert.Equal("Franken", Mysql("SELECT aWaehrung FROM waehrung WHERE aKuerzel='CHF'", ziel));
+            try { User.Current?.LogoutEx(false); } catch { }
+            new User(new LogonData(DB_INTERFACE.MySql, "127.0.0.1", ziel, 3306, "admin", "Neu1")).LogoutEx(true);
+        }
+
         public void Dispose()
         {
             Daten.VerweisManager.Instanz = vorher;
-            foreach (var db in new[] { lauf + "_neu", lauf + "_kopie", lauf + "_weg" })
+            foreach (var db in new[] { lauf + "_neu", lauf + "_kopie", lauf + "_weg", lauf + "_quelle", lauf + "_ziel" })
                 Mysql($"DROP DATABASE IF EXISTS `{db}`; DELETE FROM mandanten.mandanten WHERE aDbName='{db}'; " +
                       $"DROP USER IF EXISTS '{CryptoClass.Crypt("admin@" + db)}'@'%';");
             Mysql($"DROP USER IF EXISTS '{lauf}'@'127.0.0.1';");
