@@ -140,6 +140,20 @@ namespace Tests.Personal
         }
 
         [Fact]
+        public void FremdpersonalMitDemKostensatzDerVorlageAngelegt()
+        {
+            PersonalFixture.NeuerMitarbeiter("Vorlage", "Volker");
+            DbConnection.Current.nonquery("INSERT IGNORE INTO leiharbeiter (LeihArbID, aName, Nummer, fpKostensatz) VALUES (1, 'Vorlage', 0, 38.5)");
+            var leih = new PersonalModul.Leiharbeiter.Leiharbeiter(); // legt den Satz aus der Vorlage LeihArbID 1 an
+            leih.LeaveEditmode();
+
+            var geladen = new PersonalModul.Leiharbeiter.Leiharbeiter(leih.ID);
+            Assert.Equal(38.5m, geladen.Kostensatz);
+            Assert.NotEqual(0, geladen.Nummer);
+            Assert.Equal(PersonalModul.PersonalTable.Leiharbeiter, geladen.PersonalTable);
+        }
+
+        [Fact]
         public void AnwesenheitMitPrivaterUnterbrechungErgibtZeitkonto()
         {
             int persID = PersonalFixture.NeuerMitarbeiter("Muster", "Max");
@@ -227,7 +241,7 @@ namespace Tests.Personal
         }
 
         [Fact]
-        public void UrlaubUndKrankmeldungAlsAbwesenheitenMitHalbemUrlaubstag()
+        public void UrlaubKrankmeldungUndFehlzeitAlsAbwesenheitenMitHalbemUrlaubstag()
         {
             int persID = PersonalFixture.NeuerMitarbeiter("Urlauber", "Uwe");
             // Mo 6.7.–Fr 10.7.2026, freitags halbtags, ohne Schichtplan
@@ -236,8 +250,10 @@ namespace Tests.Personal
             // die Textfelder füllt das Erfassungsfenster mit Text, nie mit null
             new Krankmeldung(persID) { VonDatum = new DateTime(2026, 7, 13), BisDatum = new DateTime(2026, 7, 14), ArztName = "Dr. Heil", ArztVorw = "", ArztTel = "", ArztVorwFax = "", ArztFax = "", Bemerkungen = "" }.Save();
 
+            new Fehlzeit(persID) { VonDatum = new DateTime(2026, 7, 20), BisDatum = new DateTime(2026, 7, 20), GanzerSchichttag = true, Uhrzeit = new Spanne(8 * 60, 16 * 60), Bemerkungen = "", Telefon = "" }.Save();
+
             var abwesenheiten = Abwesenheit.LoadAbwesenheiten(RessourceTyp.Mitarbeiter, persID, new DateTime(2026, 7, 1), new DateTime(2026, 7, 31));
-            Assert.Equal(new[] { AbwesenheitTyp.Urlaub, AbwesenheitTyp.Krankmeldung }, abwesenheiten.Select(a => a.AbwesenheitTyp).ToArray());
+            Assert.Equal(new[] { AbwesenheitTyp.Urlaub, AbwesenheitTyp.Krankmeldung, AbwesenheitTyp.Fehlzeit }, abwesenheiten.Select(a => a.AbwesenheitTyp).ToArray());
             new Urlaub(urlaub.ID, true).GetBetroffeneTage(out decimal tage, out _, out _);
             Assert.Equal(4.5m, tage);
             Assert.Equal(SollStatus.Urlaub, EinsatzplanungTag.Get(RessourceTyp.Mitarbeiter, persID, new DateTime(2026, 7, 8)).Soll.Status);
