@@ -74,8 +74,13 @@ namespace Tests.Shop
             var s = fx.Server;
             var lieferId = s.Hinzufügen("order-delivery", new JObject { ["stateId"] = s.ZustandId("order_delivery.state", "open") });
             var zahlungId = s.Hinzufügen("order-transaction", new JObject { ["stateId"] = s.ZustandId("order_transaction.state", "open") });
-            var id = s.Hinzufügen("order", new JObject
+            var id = ShopwareErsatz.NeueId();
+            var lieferAdresse = s.Hinzufügen("order-address", new JObject { ["orderId"] = id, ["firstName"] = "Anna", ["lastName"] = "Muster", ["street"] = "Lagerweg 5", ["zipcode"] = "85748", ["city"] = "Garching" });
+            s.Hinzufügen("order", new JObject
             {
+                ["id"] = id,
+                ["billingAddress"] = new JObject { ["id"] = ShopwareErsatz.NeueId(), ["firstName"] = "Anna", ["lastName"] = "Muster", ["street"] = "Hauptstr. 1", ["zipcode"] = "80331", ["city"] = "München" },
+                ["deliveries"] = new JArray(new JObject { ["id"] = lieferId, ["orderId"] = id, ["shippingOrderAddressId"] = lieferAdresse }),
                 ["orderNumber"] = "10001",
                 ["orderDateTime"] = "2024-05-02T10:00:00.000+00:00",
                 ["stateId"] = s.ZustandId("order.state", "open"),
@@ -92,6 +97,7 @@ namespace Tests.Shop
 
             Assert.Equal("10001", b.Bestellnummer);
             Assert.Equal(new[] { 10m, 20m }, b.Bestellpositionen.Select(p => (decimal)p.Menge));
+            Assert.Equal(("Hauptstr. 1", "Garching"), (b.StandardRechnungsAdresse.Strasse, b.StandardLieferadresse.Stadt));
             Assert.Equal("in_progress", b.SetOrderState(ShopwareStateMachineState.ShopwareOrderStateTransition.process).TechnicalName);
             Assert.Equal("paid", b.SetOrderTransactionState(ShopwareStateMachineState.ShopwareOrderTransactionTransition.paid).TechnicalName);
             Assert.Equal(s.ZustandId("order.state", "in_progress"), (string)s.Holen("order", id)["stateId"]);
