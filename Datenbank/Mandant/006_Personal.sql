@@ -949,3 +949,36 @@ CREATE TABLE IF NOT EXISTS `projekttagebucheintrag` (
   `UserID` INT NOT NULL DEFAULT 0,
   PRIMARY KEY (`ProjektTagebuchEintragID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Angehörige einer Person (PersonalModul.Angehöriger; Texte liest der Code mit direkten Umwandlungen)
+CREATE TABLE IF NOT EXISTS `angehoerige` (
+  `AngehoerID` INT NOT NULL,
+  `PersID` INT,
+  `AnschriftID` INT,
+  `aStatus` VARCHAR(255) NOT NULL DEFAULT '',
+  `aNachname` VARCHAR(255) NOT NULL DEFAULT '',
+  `aVorname` VARCHAR(255) NOT NULL DEFAULT '',
+  `aTelefon` VARCHAR(255) NOT NULL DEFAULT '',
+  `aEmail` VARCHAR(255) NOT NULL DEFAULT '',
+  `aAnmerkungen` TEXT NOT NULL DEFAULT '',
+  `dateGebDat` DATETIME,
+  PRIMARY KEY (`AngehoerID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Qualifikationen je Person (PersonalModul.Qualifikation; Texte mehrsprachig als JSON); PersID oder LeihArbID
+CREATE TABLE IF NOT EXISTS `qualifikation` (
+  `QualifikationID` INT NOT NULL,
+  `PersID` INT,
+  `LeihArbID` INT,
+  `aQualifikationsArt` TEXT,
+  `aQualifikationsTyp` TEXT,
+  `aBezeichnung` TEXT,
+  `aAbschluss` TEXT,
+  `aBewertung` TEXT,
+  `aBemerkung` TEXT,
+  `SpracheID` INT,
+  `dateVon` DATETIME,
+  `dateBis` DATETIME,
+  `aDauer` VARCHAR(255),
+  PRIMARY KEY (`QualifikationID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

@@ -154,6 +154,24 @@ namespace Tests.Personal
         }
 
         [Fact]
+        public void AngehoerigerUndQualifikationZumMitarbeiterGespeichert()
+        {
+            int persID = PersonalFixture.NeuerMitarbeiter("Familie", "Frank");
+            var ma = new PersonalModul.Mitarbeiter(persID);
+            // die Felder füllt das Personalfenster
+            new PersonalModul.Angehöriger(ma) { Status = "Ehefrau", Nachname = "Familie", Vorname = "Franziska", Telefon = "", Email = "", Anmerkungen = "", Geburtstag = (ZephirDate)new DateTime(1990, 4, 1) }.Save();
+            // eine neue Qualifikation steht sofort als Zeile in der Datenbank; bearbeitet wird die geladene
+            int qualiID = new PersonalModul.Qualifikation(ma).QualiID;
+            new PersonalModul.Qualifikation(ma, qualiID) { QualifikationsArt = "Ausbildung", QualifikationsTyp = "Beruf", Bezeichnung = "Elektroniker", Abschluss = "Gesellenbrief", Bewertung = "gut", Bemerkung = "", DateVon = (ZephirDate)new DateTime(2008, 9, 1), DateBis = (ZephirDate)new DateTime(2011, 8, 31) }.Save();
+
+            var geladen = new PersonalModul.Mitarbeiter(persID);
+            var angehöriger = (PersonalModul.Angehöriger)Assert.Single(new PersonalModul.AngehörigenListe(geladen).AngehörigeListe.Cast<object>());
+            Assert.Equal(("Ehefrau", "Franziska", new DateTime(1990, 4, 1)), (angehöriger.Status, angehöriger.Vorname, angehöriger.Geburtstag.Datum));
+            var qualifikation = Assert.Single(new PersonalModul.QualifikationsListe(geladen).Liste);
+            Assert.Equal(("Elektroniker", "Gesellenbrief"), (qualifikation.Bezeichnung, qualifikation.Abschluss));
+        }
+
+        [Fact]
         public void AnwesenheitMitPrivaterUnterbrechungErgibtZeitkonto()
         {
             int persID = PersonalFixture.NeuerMitarbeiter("Muster", "Max");
