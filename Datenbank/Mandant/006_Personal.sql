@@ -982,3 +982,11 @@ CREATE TABLE IF NOT EXISTS `qualifikation` (
   `aDauer` VARCHAR(255),
   PRIMARY KEY (`QualifikationID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Arbeitsplätze (PersonalModul.Arbeitsplatz; Schichtplanzuordnungen nennen ihren Arbeitsplatz)
+CREATE TABLE IF NOT EXISTS `arbeitsplaetze` (
+  `ArbeitsplatzID` INT NOT NULL AUTO_INCREMENT,
+  `aBezeichnung` VARCHAR(255),
+  `BereicheID` INT,
+  PRIMARY KEY (`ArbeitsplatzID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

@@ -65,6 +65,31 @@ namespace Tests.Personal
         }
 
         [Fact]
+        public void SchichtplanDerPersonGibtDenSolltagUndUeberschneidungWirdAbgelehnt()
+        {
+            var schicht = new Schicht { Bezeichnung = "Tag" };
+            foreach (var t in schicht.Schichttage)
+                t.Pause1 = new Spanne(12 * 60, 12 * 60 + 30);
+            schicht.Save();
+            // neuer Plan: eine Woche, montags die Schicht
+            var plan = new Schichtplan { Bezeichnung = "Montag" };
+            plan.SchichtZuordnungen.Single().SchichtID = schicht.ID;
+            plan.Save();
+            int persID = PersonalFixture.NeuerMitarbeiter("Schicht", "Sina");
+            int satz = SchichtplanZuordnung.CreateSchichtplanSet();
+            DbConnection.Current.nonquery("UPDATE personal SET SchichtModellSetID=? WHERE PersID=?", new Parameter("s", satz), new Parameter("p", persID));
+            var zuordnung = new SchichtplanZuordnung { SchichtplanID = plan.ID, SchichtplanSetID = satz, GültigVonDatum = new DateTime(2026, 1, 1) };
+            zuordnung.Save();
+
+            var montag = EinsatzplanungTag.Get(RessourceTyp.Mitarbeiter, persID, new DateTime(2026, 3, 2));
+            Assert.Equal((SollStatus.Schichttag, schicht.ID, 510), (montag.Soll.Status, montag.Soll.Schicht.ID, montag.Zeitkonto.Soll));
+            Assert.Equal(SollStatus.KeineSchicht, EinsatzplanungTag.Get(RessourceTyp.Mitarbeiter, persID, new DateTime(2026, 3, 3)).Soll.Status);
+            // ein zweiter Plan ab Juni überschneidet den offenen ersten (Prüfung des Zuordnungsdialogs)
+            var zweite = new SchichtplanZuordnung { SchichtplanID = plan.ID, SchichtplanSetID = satz, GültigVonDatum = new DateTime(2026, 6, 1) };
+            Assert.Throws<ApplicationException>(() => SchichtplanZuordnung.ValidierungZuordnung(zweite.GültigVonDatum, null, zweite, true));
+        }
+
+        [Fact]
         public void StandortMitGebaeudeWirdGeladenUndNichtGeloescht()
         {
             var standort = new Standort { Kennzeichen = "S-" + Guid.NewGuid().ToString("N").Substring(0, 6), Bezeichnung = "Werk Nord" };
