@@ -466,5 +466,28 @@ namespace Tests.Personal
             Assert.Equal(2026, ma.Abschlussjahr);
             Assert.Equal(25.5m, ma.UrlaubVortragVorjahr);
         }
+
+        [Fact]
+        public void BereinigungLoeschtZeitwirtschaftVorDemLetztenAbgeschlossenenJahr()
+        {
+            int persID = PersonalFixture.NeuerMitarbeiter("Alt", "Anton");
+            foreach (var tag in new[] { new DateTime(2020, 6, 1), new DateTime(2026, 6, 1) })
+            {
+                var anw = new Anwesenheit(RessourceTyp.Mitarbeiter, persID) { SchichttagDatum = tag };
+                anw.SetVon(8 * 60, Erfassungsquelle.App);
+                anw.SetBis(12 * 60, Erfassungsquelle.App);
+                anw.Save();
+            }
+            DbConnection.Current.nonquery("INSERT INTO pjahresabschluss (Jahr) VALUES (2024), (2025)");
+            PersonalModul.PersonalEinrichtung.PersonalEinrichtung.ResetCache();
+            var einrichtung = PersonalModul.PersonalEinrichtung.PersonalEinrichtung.GetPersonalEinrichtung();
+            einrichtung.BereinigungZeitwirtschaftJahre = 0;
+
+            Assert.True(einrichtung.BereinigeZeitwirtschaft());
+
+            // bis Ende des Jahres vor dem letzten Abschluss gelöscht, das laufende Jahr bleibt
+            Assert.Equal(0L, Convert.ToInt64(DbConnection.Current.getScalar("SELECT COUNT(*) FROM zefanwesenheit WHERE dateSchichttag='2020-06-01'")));
+            Assert.Equal(1L, Convert.ToInt64(DbConnection.Current.getScalar("SELECT COUNT(*) FROM zefanwesenheit WHERE dateSchichttag='2026-06-01'")));
+        }
     }
 }
