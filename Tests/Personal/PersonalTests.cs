@@ -219,6 +219,22 @@ namespace Tests.Personal
         }
 
         [Fact]
+        public void OffeneAnwesenheitAlsMeldungMitNummerUndNameGeladen()
+        {
+            int persID = PersonalFixture.NeuerMitarbeiter("Melder", "Marta");
+            var tag = new DateTime(2026, 3, 4);
+            var anw = new Anwesenheit(RessourceTyp.Mitarbeiter, persID) { SchichttagDatum = tag };
+            anw.SetVon(8 * 60, Erfassungsquelle.App);
+            anw.Save();
+            new ZeitwirtschaftMeldung(RessourceTyp.Mitarbeiter, persID, tag, Meldungstyp.OffeneAnwesenheit, null) { Text = "Gehen fehlt" }.Save();
+
+            var meldung = Assert.Single(ZeitwirtschaftMeldung.Load(false, RessourceTyp.Mitarbeiter, persID));
+            Assert.Equal(("Gehen fehlt", "P1", "Marta Melder", Meldungstyp.OffeneAnwesenheit), (meldung.Text, meldung.PersonalNummer, meldung.PersonalName, meldung.Meldungstyp));
+            // eine Meldung ohne eigene Anwesenheit gilt für jede Anwesenheit der Person an diesem Tag
+            Assert.True(meldung.FürAnwesenheit(anw));
+        }
+
+        [Fact]
         public void MonatsabschlussSchreibtMonatskontoUndVortrag()
         {
             int persID = PersonalFixture.NeuerMitarbeiter("Abschluss", "Anna");
