@@ -91,6 +91,30 @@ namespace Tests.ReWe
         }
 
         [Fact]
+        public void AufgeteilteBuchungVerteiltDieErloeseAufZweiKonten()
+        {
+            var buchung = Barverkauf(out int bank, out int erlöse, out int ust);
+            int erlöse2 = Konto("8401", "Erlöse 19 % Handel", KontoFunktion.Mehrwertst, buchung.AktStSchl.ID);
+            // das Gegenkonto der Aufteilungszeilen: Sachkonto 0 des Kontenrahmens
+            Konto("0", "Aufteilung", KontoFunktion.KeineUmsatzbuchung);
+            decimal bankVorher = Saldo(bank), erlöseVorher = Saldo(erlöse), erlöse2Vorher = Saldo(erlöse2), ustVorher = Saldo(ust);
+            // die Haben-Zeile der Erlöse hälftig auf ein zweites Erlöskonto mit demselben Steuerschlüssel
+            buchung.SplitkontenAktualisieren();
+            Hilfskonto haben = buchung.Splitkonten.Find(h => h.KontoSeite == KontoSeite.Haben);
+            haben.SteuerdatenSetzen(buchung.AktStSchl, BruttoNetto.Brutto, 59.5m);
+            var zweite = new Hilfskonto { Konto = new SachKonto(erlöse2), KontoSeite = KontoSeite.Haben, BuchungText = "Barverkauf Handel" };
+            zweite.SteuerdatenSetzen(buchung.AktStSchl, BruttoNetto.Brutto, 59.5m);
+            buchung.Splitkonten.Add(zweite);
+            buchung.Aufteilen = true;
+
+            Assert.True(buchung.StandardBuchungVerbuchen());
+            Assert.Equal(119m, Saldo(bank) - bankVorher);
+            Assert.Equal(-50m, Saldo(erlöse) - erlöseVorher);
+            Assert.Equal(-50m, Saldo(erlöse2) - erlöse2Vorher);
+            Assert.Equal(-19m, Saldo(ust) - ustVorher);
+        }
+
+        [Fact]
         public void GesperrtePeriodeWeistDieBuchungGanzAb()
         {
             var buchung = Barverkauf(out int bank, out _, out _);
@@ -109,6 +133,128 @@ namespace Tests.ReWe
             {
                 m.Prüfung.nonquery("UPDATE buchungsperiode SET bGesperrt=0 WHERE PeriodeID=?", new Parameter("id", buchung.AktPeriode.ID));
             }
+        }
+
+        [Fact]
+        public void FibuExportSchreibtDieBuchungDesZeitraumsAlsCsv()
+        {
+            var buchung = Barverkauf(out _, out _, out _);
+            buchung.Belegnummer1 = "R-EXP";
+            Assert.True(buchung.StandardBuchungVerbuchen());
+
+            var export = new ReWeModul.Buchung.Export.FibuExport(false, false, false, false, false, true, false, false,
+                new DatabaseLibrary.ZephirDate(new DateTime(2026, 1, 1)), new DatabaseLibrary.ZephirDate(new DateTime(2026, 1, 31)));
+            export.AuslesenInitialisierung(Daten.ProgressDialogNone.Instanz);
+            string csv = export.ExportCSV(Daten.ProgressDialogNone.Instanz, new System.Text.StringBuilder()).ToString();
+
+            string zeile = Assert.Single(csv.Split(new[] { "\r\n" }, StringSplitOptions.None), z => z.Contains("\"R-EXP\""));
+            Assert.Contains("\"1200\";\"" + KontoArt.Sachkonto + "\";\"8400\";\"" + 119m.ToString("n2") + "\";\"" + 19m.ToString("n2") + "\"", zeile);
+            Assert.Contains("*-STEUERSCHLÜSSEL-*", csv);
+        }
+
+        [Fact]
+        public void BuchungsnummerGibtNachHundertVorgemerktenNummernAuf()
+        {
+            // Jahr 99 hat keine Buchungen: die Vergabe beginnt bei 1; 1 bis 102 sind schon vorgemerkt
+            for (int nr = 0; nr <= 102; nr++)
+                m.Prüfung.InsertValues("buchungsnummern_pool", new Parameter("Buchungsnummer", nr), new Parameter("Jahr", 99));
+            try
+            {
+                Assert.Throws<ApplicationException>(() => WindowsControlLibrary.LaufendeNummern.Laufnummer.GetBuchungsnummer(99));
+            }
+            finally
+            {
+                m.Prüfung.nonquery("DELETE FROM buchungsnummern_pool WHERE Jahr=99");
+            }
+        }
+
+        [Fact]
+        public void KassenbuchFuehrtDenBestandUeberBlattUndBelegeUndSchliesstAb()
+        {
+            int kasse = Konto("1000", "Kasse", KontoFunktion.Geldkonto);
+            if (Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM buchungsperiode WHERE eStatus=?", new Parameter("s", BPStatus.Aktuell.ID))) == 0)
+                new BuchungPeriode(u, 2026, 1, 1);
+            var buch = new ReWeModul.Kassenbuch.Kassenbuch(u) { Bezeichnung = "Hauptkasse", Anfangsbestand = 100m, Sachkonto = new SachKonto(kasse) };
+            // (Save legt den WaWi-Vorlagebeleg des Buchs an; das Buch selbst steht schon mit seinem Konstruktor in der Tabelle)
+            Assert.Equal(100m, buch.Ausrechnen_Kassenbuch());
+
+            // das Blatt beginnt mit dem Endbestand des Buchs; jeder Beleg führt den laufenden Bestand weiter
+            var blatt = new ReWeModul.Kassenbuch.Kassenblatt(u, buch);
+            var einlage = new ReWeModul.Kassenbuch.Kassenbeleg(u, blatt) { BetragEinnahme = 50m, BuchungsText = "Einlage", Konto = new SachKonto(Konto("1360", "Geldtransit", KontoFunktion.KeineUmsatzbuchung)) };
+            einlage.Save();
+            einlage.Bestand_ausrechnen();
+            einlage.Save();
+            var porto = new ReWeModul.Kassenbuch.Kassenbeleg(u, blatt) { BetragAusgabe = 20m, BuchungsText = "Porto", Konto = new SachKonto(Konto("4910", "Porto", KontoFunktion.KeineUmsatzbuchung)) };
+            porto.Save();
+            porto.Bestand_ausrechnen();
+            Assert.Equal(150m, einlage.Bestand);
+            Assert.Equal(130m, porto.Bestand);
+            Assert.Equal(130m, blatt.Ausrechnen_Kassenblatt());
+            Assert.Equal(130m, buch.Ausrechnen_Kassenbuch());
+
+            blatt.QueryEditmode();
+            blatt.Abschließen();
+            blatt.LeaveEditmode();
+            ReWeModul.Kassenbuch.Kassenbuch.Abschließen(u, buch);
+            var geladen = new ReWeModul.Kassenbuch.Kassenbuch(u, buch.ID);
+            Assert.True(geladen.Abgeschlossen);
+            Assert.Equal(130m, geladen.Endbestand);
+            Assert.True(geladen.WiederÖffnen());
+            Assert.False(new ReWeModul.Kassenbuch.Kassenbuch(u, buch.ID).Abgeschlossen);
+        }
+
+        [Fact]
+        public void DtazvKopfUndSchlussSatzEinerAuslandsueberweisung()
+        {
+            var zahlung = new Zahlung(u, ZahlungsArt.Auslandsüberweisung) { GesamtBetrag = 1234.56m, AnzahlDatensätze = 2,
+                DatumErstellt = new ZephirDate(new DateTime(2026, 3, 5)), DatumFällig = new ZephirDate(new DateTime(2026, 3, 9)) };
+
+            // Q-Satz: Länge, Satzart, Firmenname groß ohne Umlaute auf 35 Stellen
+            string q = new Zahlungsverkehr.DTAZV.DatensatzQ(zahlung, null).Satz.ToString();
+            Assert.Equal("0256Q" + "MUELLER GMBH".PadRight(35), q.Substring(0, 40));
+            // Z-Satz: Summe der Vorkommastellen und Anzahl der Sätze
+            string z = new Zahlungsverkehr.DTAZV.DatensatzZ(zahlung).Satz.ToString();
+            Assert.Equal("0256Z" + "000000000001234" + "000000000000002" + new string(' ', 221), z);
+            // nur Auslandsüberweisungen bekommen einen Q-Satz
+            Assert.Throws<ApplicationException>(() => new Zahlungsverkehr.DTAZV.DatensatzQ(new Zahlung(u, ZahlungsArt.Überweisung), null));
+        }
+
+        [Fact]
+        public void GuVRechnungZeigtDieNettoerloeseInZeileEins()
+        {
+            var buchung = Barverkauf(out _, out int erlöse, out _);
+            // Zuordnung wie nach der Kontenrahmeneinrichtung: die Erlöse auf GuV-Zeile 1 (Umsatzerlöse), die übrigen Konten auf eine Bilanzposition
+            m.Prüfung.nonquery("INSERT IGNORE INTO guvpositionen (GuVPositionID, GuVPosition, aBezeichnung) VALUES (1, '1', 'Umsatzerlöse')");
+            m.Prüfung.nonquery("INSERT IGNORE INTO bilanzaufbau (BilanzpositionID, Nummer, aBezeichnung) VALUES (1, 'B.IV', 'Kassenbestand, Guthaben')");
+            m.Prüfung.nonquery("UPDATE sachkonto SET GuV=IF(SachKontoID=?, 1, NULL), Bilanz1=IF(SachKontoID=?, NULL, 1)", new Parameter("a", erlöse), new Parameter("b", erlöse));
+            var vorher = new AuswertungModul.GuV.GuVRechnung(u, buchung.AktPeriode, null, 0, 0);
+
+            Assert.True(buchung.StandardBuchungVerbuchen());
+            var guv = new AuswertungModul.GuV.GuVRechnung(u, buchung.AktPeriode, null, 0, 0);
+            Assert.Equal(100m, guv.Z1 - vorher.Z1);
+            Assert.Equal(100m, guv.J1 - vorher.J1);
+        }
+
+        [Fact]
+        public void WiederkehrendeBuchungBuchtJePeriodeUndRuecktDenTerminVor()
+        {
+            var vorlage = Barverkauf(out int bank, out _, out _);
+            decimal bankVorher = Saldo(bank);
+            var wb = new WiederkehrendeBuchung(u, vorlage) { Bezeichnung = "Monatlicher Verkauf", PeriodenTyp = PeriodenTypWiederkehrendeBuchung.Monatlich,
+                PeriodenDauer = 1, StartDatum = new DateTime(2026, 1, 1), EndeDatum = new DateTime(2026, 2, 28) };
+            // gebucht wird am Ende jeder Periode: zuerst am 31.1.
+            wb.NächsterTermin = wb.NächstenTerminBerechnen(null);
+            wb.Save();
+            Assert.Equal(new DateTime(2026, 1, 31), wb.NächsterTermin.Datum);
+
+            wb.PeriodeAbschließen();
+            Assert.Equal(119m, Saldo(bank) - bankVorher);
+            Assert.Equal(new DateTime(2026, 1, 31), wb.LetzterTermin.Datum);
+            Assert.Equal(new DateTime(2026, 2, 28), wb.NächsterTermin.Datum);
+            // die nächste Periode muss erst freigegeben werden
+            Assert.True(wb.AktivierungAusstehend);
+            Assert.Throws<DatabaseLibrary.Base.ZephirIllegalOperationException>(() => wb.PeriodeAbschließen());
+            Assert.Equal(new DateTime(2026, 2, 28), new WiederkehrendeBuchung(u, wb.ID).NächsterTermin.Datum);
         }
 
         [Fact]

@@ -28,7 +28,7 @@ namespace Tests.ReWe
             int euro = Prüfung.InsertValues_ID("waehrung", new DatabaseLibrary.Parameter("aKuerzel", "EUR"), new DatabaseLibrary.Parameter("aBezeichnung", "Euro"),
                 new DatabaseLibrary.Parameter("fpKurs", 1m), new DatabaseLibrary.Parameter("bStandard", true), new DatabaseLibrary.Parameter("aWKZ", "EUR"),
                 new DatabaseLibrary.Parameter("dateRefDatum", new DateTime(2026, 1, 1)), new DatabaseLibrary.Parameter("dateAktDatum", new DateTime(2026, 1, 1)));
-            Prüfung.nonquery("UPDATE mandant SET WaehrungID=?", new DatabaseLibrary.Parameter("id", euro));
+            Prüfung.nonquery("UPDATE mandant SET WaehrungID=?, aFirm1='Müller GmbH'", new DatabaseLibrary.Parameter("id", euro));
             Prüfung.nonquery("INSERT INTO geschaeftsjahr (JahrID, aBezeichnung, dateBeginn, dateEnde, eJahrTyp) VALUES (1, '2026', '2026-01-01', '2026-12-31', 1)");
         }
     }
@@ -58,6 +58,55 @@ namespace Tests.ReWe
             Assert.Equal(1200, konto.KontoNr);
             Assert.Equal("Bank", konto.Bezeichnung);
             Assert.Same(KontoArt.Sachkonto, konto.KontoArt);
+        }
+
+        [Fact]
+        public void LinearerAbschreibungsplanVerteiltDieAnschaffungskostenAufDieNutzungsjahre()
+        {
+            // ein Anlagegut vor dem Speichern (lineare AfA ist die Vorgabe): 12 000 über vier Jahre ab Januar 2026
+            var gut = new AnlagenBuchhaltung.AnlagenGüter.Anlagengut { Einkaufspreis = 12000m, Nutzungsdauer = 4, DateKaufdatum = new ZephirDate(new DateTime(2026, 1, 1)) };
+
+            var jahre = new AnlagenBuchhaltung.Abschreibungsplan.AbschreibungsplanListe(gut, AnlagenBuchhaltung.Abschreibungsplan.PeriodenTyp.Jährlich).AbschreibungsPerioden;
+            Assert.Equal(new[] { 2026, 2027, 2028, 2029 }, System.Linq.Enumerable.Select(jahre, p => p.Jahr));
+            Assert.All(jahre, p => Assert.Equal(3000m, p.Abschreibungsbetrag));
+            Assert.Equal(new[] { 9000m, 6000m, 3000m, 0m }, System.Linq.Enumerable.Select(jahre, p => p.Buchwert));
+        }
+
+        [Fact]
+        public void FehlendeMahnstufenEntstehenAusDerVorigenStufe()
+        {
+            // Stufe 0 mit ihren Texten wie nach der Einrichtung (auf der leeren Tabelle gibt MAX(Nummer) DBNull statt null zurück)
+            var mahntext = new WindowsControlLibrary.SpecialControls.MehrsprachenText(true);
+            mahntext.Save();
+            var stufentext = new WindowsControlLibrary.SpecialControls.MehrsprachenText(true);
+            stufentext.Save();
+            m.Prüfung.InsertValues("mahnstufe", new Parameter("MahnStufeID", 1), new Parameter("Nummer", 0), new Parameter("MahnTextID", mahntext.ID), new Parameter("MahnstufentextID", stufentext.ID));
+
+            var stufe1 = new MahnStufe(u, 1);
+            stufe1.Gebühr = 5m;
+            stufe1.Save();
+
+            // Stufe 3 legt die fehlenden Stufen 2 und 3 an, jede mit der Gebühr der Stufe davor
+            var stufe3 = new MahnStufe(u, 3);
+            Assert.Equal(5m, stufe3.Gebühr);
+            Assert.Equal(3, stufe3.MaxVorhandeneMahnSt);
+            Assert.Equal(5m, new MahnStufe(u, 2).Gebühr);
+            Assert.Equal(new[] { 0, 1, 2, 3 }, m.Prüfung.getSingleColumn_Int32("SELECT Nummer FROM mahnstufe ORDER BY Nummer"));
+        }
+
+        [Fact]
+        public void PersonenkontoEinesKundenUeberSeineNummer()
+        {
+            int pk = m.Prüfung.InsertValues_ID("personenkonto", new Parameter("fpVortrag", 25m));
+            m.Prüfung.InsertValues("kunden", new Parameter("Nummer", 10001), new Parameter("eTyp", FiBuModul.Base.GeschäftspartnerTyp.Kunde.ID),
+                new Parameter("aFirm1", "Muster"), new Parameter("aFirm2", "GmbH"), new Parameter("KontoID", pk), new Parameter("eZahlungsart", ZahlungsArt.Überweisung.ID));
+
+            PersonKonto konto = PersonKonto.PersonKontoLaden(10001, KontoArt.Kunde);
+            Assert.Equal(pk, konto.ID);
+            Assert.Equal(10001, konto.KontoNr);
+            Assert.Equal("Muster GmbH", konto.Bezeichnung);
+            Assert.Same(KontoArt.Kunde, konto.KontoArt);
+            Assert.Same(ZahlungsArt.Überweisung, konto.ZahlungsArt);
         }
 
         [Fact]
@@ -244,6 +293,32 @@ namespace Tests.ReWe
             {
                 System.IO.File.Delete(pfad.Replace(".csv", "_BilanzGuv.csv"));
             }
+        }
+
+        [Fact]
+        public void ZahlungsbedingungUeberIhreXmlFormWiederfindenOderAnlegen()
+        {
+            var zb = new Zahlungsbedingung(u) { Bezeichnung = "14 Tage 2 %, 30 Tage netto", SkontoTage = 14, SkontoSatz = 2m, NettoTage = 30 };
+            zb.Save();
+            zb = new Zahlungsbedingung(u, zb.ID);
+
+            // wie der Belegexport (die Bedingung des geladenen Belegs): als Tabelle im DataSet, als XML geschrieben und wieder gelesen
+            var ds = new System.Data.DataSet("Beleg");
+            ZahlungsbedingungXML.AddZahlungsbedingung(ds, zb);
+            var text = new System.IO.StringWriter();
+            ds.WriteXml(text, System.Data.XmlWriteMode.WriteSchema);
+            var gelesen = new System.Data.DataSet();
+            gelesen.ReadXml(new System.IO.StringReader(text.ToString()), System.Data.XmlReadMode.ReadSchema);
+            var xml = new ZahlungsbedingungXML(gelesen.Tables[ZahlungsbedingungXML.TableName], 0);
+            Assert.Equal((14, 2m, 30), (xml.SkontoTage, xml.fpSkonto, xml.NettoTage));
+
+            // der Import findet die gleichnamige Bedingung; eine unbekannte legt er mit den Werten der XML-Form an
+            Assert.Equal(zb.ID, Zahlungsbedingung.LadenOderErstellen(xml).ID);
+            xml.aBezeichnung = "10 Tage 3 %";
+            xml.SkontoTage = 10;
+            var neu = Zahlungsbedingung.LadenOderErstellen(xml);
+            Assert.NotEqual(zb.ID, neu.ID);
+            Assert.Equal(10, new Zahlungsbedingung(u, neu.ID).SkontoTage);
         }
 
         [Fact]
