@@ -412,6 +412,26 @@ namespace Tests.Personal
         }
 
         [Fact]
+        public void SchluesselVerliehenMindertDenBestandDerSchliessanlage()
+        {
+            int persID = PersonalFixture.NeuerMitarbeiter("Pförtner", "Paul");
+            var benutzer = WindowsControlLibrary.Benutzerverwaltung.User.Current;
+            var anlage = new PersonalModul.Ausstattung.Ausstattung(benutzer, PersonalModul.Ausstattung.Ausstattungstyp.Schlüssel)
+            { Bezeichnung = "Generalschlüssel", Inventarnummer = "GS", Kennzeichen = "", Beschreibung = "" };
+            var verliehen = new PersonalModul.Schlüsselverwaltung.Schlüssel(anlage) { Bezeichnung = "GS-1", Seriennummer = "1001" };
+            new PersonalModul.Schlüsselverwaltung.Schlüssel(anlage) { Bezeichnung = "GS-2", Seriennummer = "1002" };
+            var ausleihe = new PersonalModul.Ausstattung.Ausleihe(anlage) { PersID = persID, Vorname = "Paul", Nachname = "Pförtner", Gesamtmenge = 1, Restmenge = 1 };
+            verliehen.AusleiheID = ausleihe.ID;
+            verliehen.Status = PersonalModul.Schlüsselverwaltung.Schlüsselstatus.Ausgeliehen;
+            anlage.Save();
+
+            var geladen = new PersonalModul.Ausstattung.Ausstattung(benutzer, anlage.AusstattungsID);
+            Assert.Equal((2m, 1m), (geladen.Totalmenge, geladen.Lagermenge));
+            var geladeneAusleihe = Assert.Single(geladen.Ausleihen.Cast<PersonalModul.Ausstattung.Ausleihe>());
+            Assert.Equal("1001", Assert.Single(geladeneAusleihe.Schlüssel).Seriennummer);
+        }
+
+        [Fact]
         public void TerminWirdAnZweitenBenutzerVersandt()
         {
             var db = DatabaseLibrary.DbConnection.Current;
