@@ -990,3 +990,21 @@ CREATE TABLE IF NOT EXISTS `arbeitsplaetze` (
   `BereicheID` INT,
   PRIMARY KEY (`ArbeitsplatzID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Schritte eines Projektplans (ProjektModul.ProjektPlan.Projektplan: NeuerSchritt legt nur Plan und laufende Nummer an)
+CREATE TABLE IF NOT EXISTS `projektplan` (
+  `SchrittID` INT NOT NULL AUTO_INCREMENT,
+  `ProjektplanID` INT NOT NULL,
+  `Schrittnummer` VARCHAR(20),
+  `aBezeichnung` VARCHAR(255),
+  `bBearbeiterTyp` INT NOT NULL DEFAULT 0,
+  `BearbeiterID` INT,
+  `bZuarbeiterTyp` INT NOT NULL DEFAULT 0,
+  `ZuarbeiterID` INT,
+  `Start` DATETIME,
+  `Ende` DATETIME,
+  `aBemerkung` TEXT,
+  `Status` INT NOT NULL DEFAULT 0,
+  `aStatus` VARCHAR(255),
+  PRIMARY KEY (`SchrittID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

@@ -432,6 +432,20 @@ namespace Tests.Personal
         }
 
         [Fact]
+        public void ProjektplanSchritteFortlaufendJePlanNummeriert()
+        {
+            var benutzer = WindowsControlLibrary.Benutzerverwaltung.User.Current;
+            var erster = new ProjektModul.ProjektPlan.ProjektSchritt();
+            ProjektModul.ProjektPlan.Projektplan.NeuerSchritt(benutzer, 71, erster);
+            ProjektModul.ProjektPlan.Projektplan.NeuerSchritt(benutzer, 72, new ProjektModul.ProjektPlan.ProjektSchritt());
+            var zweiter = new ProjektModul.ProjektPlan.ProjektSchritt();
+            ProjektModul.ProjektPlan.Projektplan.NeuerSchritt(benutzer, 71, zweiter);
+
+            Assert.Equal(("1", "2"), (erster.Nummer, zweiter.Nummer));
+            Assert.Equal(new[] { erster.SchrittID, zweiter.SchrittID }, ProjektModul.ProjektPlan.Projektplan.Load(71).Select(p => p.SchrittID).ToArray());
+        }
+
+        [Fact]
         public void TerminWirdAnZweitenBenutzerVersandt()
         {
             var db = DatabaseLibrary.DbConnection.Current;
