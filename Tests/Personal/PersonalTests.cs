@@ -412,7 +412,7 @@ namespace Tests.Personal
         }
 
         [Fact]
-        public void SchluesselVerliehenMindertDenBestandDerSchliessanlage()
+        public void SchluesselVerliehenMindertDenBestandLeihscheinEndetAnDerLizenz()
         {
             int persID = PersonalFixture.NeuerMitarbeiter("Pförtner", "Paul");
             var benutzer = WindowsControlLibrary.Benutzerverwaltung.User.Current;
@@ -429,6 +429,18 @@ namespace Tests.Personal
             Assert.Equal((2m, 1m), (geladen.Totalmenge, geladen.Lagermenge));
             var geladeneAusleihe = Assert.Single(geladen.Ausleihen.Cast<PersonalModul.Ausstattung.Ausleihe>());
             Assert.Equal("1001", Assert.Single(geladeneAusleihe.Schlüssel).Seriennummer);
+
+            // der Leihschein geht in die Druckvorschau (Formularfenster aus 019); die verweigert ohne Lizenz
+            var vorher = Daten.Basis.Formulare.VerweisManager.Instanz;
+            Daten.Basis.Formulare.VerweisManager.Instanz = new Forms.Basis.Formulare.VerweisManager();
+            try
+            {
+                Assert.Throws<CallaTia.LicenseException>(() => new PersonalModul.Ausstattung.AusleiheDruck().Drucken(geladeneAusleihe));
+            }
+            finally
+            {
+                Daten.Basis.Formulare.VerweisManager.Instanz = vorher;
+            }
         }
 
         [Fact]
