@@ -497,6 +497,10 @@ namespace Tests.Personal
             Assert.Equal("Umbau Halle 2", geladen.Bezeichnung);
             Assert.True(geladen.Hauptaufgabe.IsProjektaufgabe);
             Assert.Equal(new[] { "Umbau Halle 2", "Statik prüfen" }, geladen.Hauptaufgabe.Node.AllRekursiv.Select(a => a.Aufgabe.Bezeichnung).ToArray());
+            // die Daten der Projektakte (Projektdruck) enthalten das Projekt
+            var akte = new ProjektModul.Drucken.ProjektDruck(new System.Collections.Generic.List<int> { projekt.ID }).CreateDataSet();
+            var zeile = akte.Tables["Projekt"].Rows.Cast<System.Data.DataRow>().Single();
+            Assert.Equal((projekt.Nummer, "Umbau Halle 2"), ((string)zeile["nummer"], (string)zeile["Bezeichnung"]));
         }
     }
     // Jahresabschluss in einem eigenen Mandanten (verändert den Erstabschluss des Personals)
