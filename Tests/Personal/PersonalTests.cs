@@ -5,7 +5,9 @@ using Daten.Mgmt.Kalender;
 using Daten.Mgmt.Personal.Gebäudemanagement;
 using Mgmt.EinsatzPlanung;
 using Mgmt.Kalender;
+using PersonalModul.Arbeitszeiterfassung;
 using PersonalModul.PersonalEinrichtung.Personalabschluss;
+using PersonalModul.PersonalEinrichtung.Urlaubsart;
 using WindowsControlLibrary.Belege;
 using Xunit;
 
@@ -63,6 +65,31 @@ namespace Tests.Personal
         }
 
         [Fact]
+        public void SchichtplanDerPersonGibtDenSolltagUndUeberschneidungWirdAbgelehnt()
+        {
+            var schicht = new Schicht { Bezeichnung = "Tag" };
+            foreach (var t in schicht.Schichttage)
+                t.Pause1 = new Spanne(12 * 60, 12 * 60 + 30);
+            schicht.Save();
+            // neuer Plan: eine Woche, montags die Schicht
+            var plan = new Schichtplan { Bezeichnung = "Montag" };
+            plan.SchichtZuordnungen.Single().SchichtID = schicht.ID;
+            plan.Save();
+            int persID = PersonalFixture.NeuerMitarbeiter("Schicht", "Sina");
+            int satz = SchichtplanZuordnung.CreateSchichtplanSet();
+            DbConnection.Current.nonquery("UPDATE personal SET SchichtModellSetID=? WHERE PersID=?", new Parameter("s", satz), new Parameter("p", persID));
+            var zuordnung = new SchichtplanZuordnung { SchichtplanID = plan.ID, SchichtplanSetID = satz, GültigVonDatum = new DateTime(2026, 1, 1) };
+            zuordnung.Save();
+
+            var montag = EinsatzplanungTag.Get(RessourceTyp.Mitarbeiter, persID, new DateTime(2026, 3, 2));
+            Assert.Equal((SollStatus.Schichttag, schicht.ID, 510), (montag.Soll.Status, montag.Soll.Schicht.ID, montag.Zeitkonto.Soll));
+            Assert.Equal(SollStatus.KeineSchicht, EinsatzplanungTag.Get(RessourceTyp.Mitarbeiter, persID, new DateTime(2026, 3, 3)).Soll.Status);
+            // ein zweiter Plan ab Juni überschneidet den offenen ersten (Prüfung des Zuordnungsdialogs)
+            var zweite = new SchichtplanZuordnung { SchichtplanID = plan.ID, SchichtplanSetID = satz, GültigVonDatum = new DateTime(2026, 6, 1) };
+            Assert.Throws<ApplicationException>(() => SchichtplanZuordnung.ValidierungZuordnung(zweite.GültigVonDatum, null, zweite, true));
+        }
+
+        [Fact]
         public void StandortMitGebaeudeWirdGeladenUndNichtGeloescht()
         {
             var standort = new Standort { Kennzeichen = "S-" + Guid.NewGuid().ToString("N").Substring(0, 6), Bezeichnung = "Werk Nord" };
@@ -77,6 +104,96 @@ namespace Tests.Personal
             // ein Standort mit Gebäude darf nicht gelöscht werden
             Assert.NotNull(verwaltung.CheckChildItems(geladen));
             Assert.Throws<ApplicationException>(() => geladen.Delete());
+        }
+
+        [Fact]
+        public void StandortMitGebaeudeUeberXmlInDenMandantenImportiert()
+        {
+            string kz = "X-" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            var standort = new Standort { Kennzeichen = kz, Bezeichnung = "Werk Ost" };
+            standort.Save();
+            var gebäude = new Gebäude(standort) { Kennzeichen = kz + "-G1", Bezeichnung = "Lager" };
+            gebäude.Save();
+            // die Datei schreibt der Export mit den XML-Klassen der Bereiche, als XML mit Schema
+            var ds = new System.Data.DataSet();
+            Daten.Mgmt.Personal.Gebäudemanagement.ImportExportXML.StandortXML.AddStandort(ds, standort);
+            Daten.Mgmt.Personal.Gebäudemanagement.ImportExportXML.GebäudeXML.AddGebäude(ds, gebäude);
+            var xml = new System.IO.StringWriter();
+            ds.WriteXml(xml, System.Data.XmlWriteMode.WriteSchema);
+            gebäude.Delete();
+            standort.Delete();
+
+            var datei = new System.Data.DataSet();
+            datei.ReadXml(new System.IO.StringReader(xml.ToString()));
+            var import = new global::WaWi.Artikel.Artikelstamm.ImportExportXML.GManagementImport(datei);
+            Assert.True(import.LadeXML());
+            import.Importieren(Daten.ProgressDialogNone.Instanz);
+
+            var neu = new Gebäudemanagement().Standorte.Single(s => s.Kennzeichen == kz);
+            Assert.Equal("Werk Ost", neu.Bezeichnung);
+            Assert.Equal(("Lager", kz + "-G1"), (neu.Gebäude.Single().Bezeichnung, neu.Gebäude.Single().Kennzeichen));
+        }
+
+        [Fact]
+        public void LohnartMitNummerFuerDasLohnprogrammGespeichert()
+        {
+            var urlaubstage = Daten.Mgmt.Personal.Lohnart.Urlaubstage;
+            urlaubstage.Nummer = 4711;
+            urlaubstage.Save();
+
+            Assert.Equal(4711, Convert.ToInt32(DbConnection.Current.getScalar("SELECT Nummer FROM lohnarten WHERE LohnartID=8")));
+            Assert.Equal(("Urlaubstage", Daten.Mgmt.Personal._Enumerationen.LohnartEingabeArt.Tage), (urlaubstage.BezIntern, urlaubstage.EingabeArt));
+        }
+
+        [Fact]
+        public void ProjektMitTagebuchUmEineWocheVerschobenKopiert()
+        {
+            DbConnection.Current.nonquery("INSERT IGNORE INTO marketingeinrichtung (MarketingeinrichtungID) VALUES (1)");
+            var benutzer = WindowsControlLibrary.Benutzerverwaltung.User.Current;
+            benutzer.Benutzertyp = WindowsControlLibrary.Benutzerverwaltung.Benutzertyp.Mitarbeiter;
+            benutzer.PersonID = PersonalFixture.NeuerMitarbeiter("Messe", "Mia");
+            var projekt = new ProjektModul.Projekt { Bezeichnung = "Messe 2026" };
+            projekt.Save();
+            // neue Einträge legt das Tagebuchfenster mit IsNew an
+            new ProjektModul.ProjektTagebuch.ProjektTagebucheintrag(projekt, DbConnection.Current) { IsNew = true, Name = "Auftakt", Beschreibung = "Standplan abgestimmt", DateEintrag = (ZephirDate)new DateTime(2026, 3, 2) }.Save();
+
+            var kopie = new ProjektModul.Projekt(projekt, new ProjektModul.Aufgaben.Aufgabe.KopieParameter(true, true, true, TimeSpan.FromDays(7)));
+
+            var eintrag = DbConnection.Current.getSingleRow_Raw("SELECT aName, dateDatum FROM projekttagebucheintrag WHERE ProjektID=?", new Parameter("p", kopie.ID));
+            Assert.Equal(("Auftakt", new DateTime(2026, 3, 9)), ((string)eintrag[0], Convert.ToDateTime(eintrag[1])));
+            Assert.NotEqual(projekt.Nummer, kopie.Nummer);
+        }
+
+        [Fact]
+        public void FremdpersonalMitDemKostensatzDerVorlageAngelegt()
+        {
+            PersonalFixture.NeuerMitarbeiter("Vorlage", "Volker");
+            DbConnection.Current.nonquery("INSERT IGNORE INTO leiharbeiter (LeihArbID, aName, Nummer, fpKostensatz) VALUES (1, 'Vorlage', 0, 38.5)");
+            var leih = new PersonalModul.Leiharbeiter.Leiharbeiter(); // legt den Satz aus der Vorlage LeihArbID 1 an
+            leih.LeaveEditmode();
+
+            var geladen = new PersonalModul.Leiharbeiter.Leiharbeiter(leih.ID);
+            Assert.Equal(38.5m, geladen.Kostensatz);
+            Assert.NotEqual(0, geladen.Nummer);
+            Assert.Equal(PersonalModul.PersonalTable.Leiharbeiter, geladen.PersonalTable);
+        }
+
+        [Fact]
+        public void AngehoerigerUndQualifikationZumMitarbeiterGespeichert()
+        {
+            int persID = PersonalFixture.NeuerMitarbeiter("Familie", "Frank");
+            var ma = new PersonalModul.Mitarbeiter(persID);
+            // die Felder füllt das Personalfenster
+            new PersonalModul.Angehöriger(ma) { Status = "Ehefrau", Nachname = "Familie", Vorname = "Franziska", Telefon = "", Email = "", Anmerkungen = "", Geburtstag = (ZephirDate)new DateTime(1990, 4, 1) }.Save();
+            // eine neue Qualifikation steht sofort als Zeile in der Datenbank; bearbeitet wird die geladene
+            int qualiID = new PersonalModul.Qualifikation(ma).QualiID;
+            new PersonalModul.Qualifikation(ma, qualiID) { QualifikationsArt = "Ausbildung", QualifikationsTyp = "Beruf", Bezeichnung = "Elektroniker", Abschluss = "Gesellenbrief", Bewertung = "gut", Bemerkung = "", DateVon = (ZephirDate)new DateTime(2008, 9, 1), DateBis = (ZephirDate)new DateTime(2011, 8, 31) }.Save();
+
+            var geladen = new PersonalModul.Mitarbeiter(persID);
+            var angehöriger = (PersonalModul.Angehöriger)Assert.Single(new PersonalModul.AngehörigenListe(geladen).AngehörigeListe.Cast<object>());
+            Assert.Equal(("Ehefrau", "Franziska", new DateTime(1990, 4, 1)), (angehöriger.Status, angehöriger.Vorname, angehöriger.Geburtstag.Datum));
+            var qualifikation = Assert.Single(new PersonalModul.QualifikationsListe(geladen).Liste);
+            Assert.Equal(("Elektroniker", "Gesellenbrief"), (qualifikation.Bezeichnung, qualifikation.Abschluss));
         }
 
         [Fact]
@@ -99,6 +216,22 @@ namespace Tests.Personal
             Assert.Equal(45, t.Zeitkonto.UnterbrechungPrivat);
             Assert.Equal(465, t.Zeitkonto.Ist);
             Assert.Equal(IstStatus.AnwesenheitBeendet, t.Ist.Status);
+        }
+
+        [Fact]
+        public void OffeneAnwesenheitAlsMeldungMitNummerUndNameGeladen()
+        {
+            int persID = PersonalFixture.NeuerMitarbeiter("Melder", "Marta");
+            var tag = new DateTime(2026, 3, 4);
+            var anw = new Anwesenheit(RessourceTyp.Mitarbeiter, persID) { SchichttagDatum = tag };
+            anw.SetVon(8 * 60, Erfassungsquelle.App);
+            anw.Save();
+            new ZeitwirtschaftMeldung(RessourceTyp.Mitarbeiter, persID, tag, Meldungstyp.OffeneAnwesenheit, null) { Text = "Gehen fehlt" }.Save();
+
+            var meldung = Assert.Single(ZeitwirtschaftMeldung.Load(false, RessourceTyp.Mitarbeiter, persID));
+            Assert.Equal(("Gehen fehlt", "P1", "Marta Melder", Meldungstyp.OffeneAnwesenheit), (meldung.Text, meldung.PersonalNummer, meldung.PersonalName, meldung.Meldungstyp));
+            // eine Meldung ohne eigene Anwesenheit gilt für jede Anwesenheit der Person an diesem Tag
+            Assert.True(meldung.FürAnwesenheit(anw));
         }
 
         [Fact]
@@ -167,6 +300,164 @@ namespace Tests.Personal
         }
 
         [Fact]
+        public void UrlaubKrankmeldungUndFehlzeitAlsAbwesenheitenMitHalbemUrlaubstag()
+        {
+            int persID = PersonalFixture.NeuerMitarbeiter("Urlauber", "Uwe");
+            // Mo 6.7.–Fr 10.7.2026, freitags halbtags, ohne Schichtplan
+            var urlaub = new Urlaub(persID) { VonDatum = new DateTime(2026, 7, 6), BisDatum = new DateTime(2026, 7, 10), HalbtagsBis = true, UnabhängigSchichtplan = true };
+            urlaub.Save();
+            // die Textfelder füllt das Erfassungsfenster mit Text, nie mit null
+            new Krankmeldung(persID) { VonDatum = new DateTime(2026, 7, 13), BisDatum = new DateTime(2026, 7, 14), ArztName = "Dr. Heil", ArztVorw = "", ArztTel = "", ArztVorwFax = "", ArztFax = "", Bemerkungen = "" }.Save();
+
+            new Fehlzeit(persID) { VonDatum = new DateTime(2026, 7, 20), BisDatum = new DateTime(2026, 7, 20), GanzerSchichttag = true, Uhrzeit = new Spanne(8 * 60, 16 * 60), Bemerkungen = "", Telefon = "" }.Save();
+
+            var abwesenheiten = Abwesenheit.LoadAbwesenheiten(RessourceTyp.Mitarbeiter, persID, new DateTime(2026, 7, 1), new DateTime(2026, 7, 31));
+            Assert.Equal(new[] { AbwesenheitTyp.Urlaub, AbwesenheitTyp.Krankmeldung, AbwesenheitTyp.Fehlzeit }, abwesenheiten.Select(a => a.AbwesenheitTyp).ToArray());
+            new Urlaub(urlaub.ID, true).GetBetroffeneTage(out decimal tage, out _, out _);
+            Assert.Equal(4.5m, tage);
+            Assert.Equal(SollStatus.Urlaub, EinsatzplanungTag.Get(RessourceTyp.Mitarbeiter, persID, new DateTime(2026, 7, 8)).Soll.Status);
+        }
+
+        // bejaht jede Frage (wie ein Anwender, der "Ja" klickt); alles andere wie beim Dienst
+        class JaVerweisManager : Logik.LogVerweisManager
+        {
+            public JaVerweisManager() : base(Tools.ZephirPaket.Avenue) { }
+            protected override Daten.MessageOption SendeNachricht(Daten.ZephirMessage Nachricht, Daten.MessageOutput Ausgabe) => Daten.MessageOption.Yes;
+        }
+
+        [Fact]
+        public void BewerberWirdEingestelltMitArbeitshistorie()
+        {
+            PersonalFixture.NeuerMitarbeiter("Vorlage", "Vera"); // legt die Vorlage PersID 1 an
+            DbConnection.Current.nonquery("UPDATE personal SET fpAnzUtage=28 WHERE PersID=1");
+            var bewerber = new PersonalModul.Mitarbeiter(true); // legt den Satz gleich an, Eintritt heute
+            var vorher = Daten.VerweisManager.Instanz;
+            Daten.VerweisManager.Instanz = new JaVerweisManager();
+            try
+            {
+                var geladen = new PersonalModul.Mitarbeiter(bewerber.ID);
+                Assert.True(geladen.Bewerber);
+                Assert.Equal(28m, geladen.JahresurlaubTage);
+                // eingestellt wird im offenen Satz (er ist seit dem Anlegen in Bearbeitung)
+                Assert.True(bewerber.BewerberEinstellen());
+                bewerber.LeaveEditmode();
+            }
+            finally
+            {
+                Daten.VerweisManager.Instanz = vorher;
+            }
+
+            var eingestellt = new PersonalModul.Mitarbeiter(bewerber.ID);
+            Assert.False(eingestellt.Bewerber);
+            var historie = Assert.Single(PersonalModul.Arbeitshistorie.Load(PersonalModul.PersonalTable.Mitarbeiter, bewerber.ID));
+            Assert.Equal(PersonalModul.PersonalArt.Bewerber, historie.PersonalArt);
+            Assert.Equal(DbConnection.Current.GetDate(), historie.EintrittsDatum);
+        }
+
+        [Fact]
+        public void NiederlassungUndEbeneAusDemBereichsbaum()
+        {
+            // Teilbaum neben dem des Mandanten: Werk Süd (Zweigniederlassung) mit der Abteilung Montage
+            DbConnection.Current.nonquery("INSERT INTO bereiche (BereicheID, aBez, aBemerkung, lft, rgt, root, typID, WaehrungID, fpEnergietarif, eNiederlassungstyp, aEmail, aWeb) VALUES " +
+                "(9100, 'Firma', '', 9000, 9005, 0, 0, 0, 0, 0, '', ''), (9101, 'Werk Süd', '', 9001, 9004, 0, 0, 0, 0, 1, '', ''), (9102, 'Montage', '', 9002, 9003, 0, 0, 0, 0, 0, '', '')");
+
+            var montage = new PersonalModul.Unternehmensstruktur.Bereich(9102);
+
+            Assert.Equal(2, montage.Level);
+            Assert.Equal(9101, montage.Niederlassung.ID);
+            Assert.False(montage.IstNiederlassung);
+        }
+
+        [Fact]
+        public void ProjektstundenDerPersonGebuchtUndGeladen()
+        {
+            DbConnection.Current.nonquery("INSERT IGNORE INTO marketingeinrichtung (MarketingeinrichtungID) VALUES (1)");
+            int persID = PersonalFixture.NeuerMitarbeiter("Stunden", "Stefan");
+            var benutzer = WindowsControlLibrary.Benutzerverwaltung.User.Current;
+            benutzer.Benutzertyp = WindowsControlLibrary.Benutzerverwaltung.Benutzertyp.Mitarbeiter;
+            benutzer.PersonID = persID;
+            var projekt = new ProjektModul.Projekt { Bezeichnung = "Dach" };
+            projekt.Save();
+            var ressource = new PersonalModul.Projektstunden.Projektressource(projekt.Hauptaufgabe, new PersonalModul.Mitarbeiter(persID)) { SollStunden = 10 };
+            ressource.Save();
+            new PersonalModul.Projektstunden.Projektstunde(ressource) { IstStunden = 2.5m, Datum = new DateTime(2026, 6, 1) }.Save();
+            new PersonalModul.Projektstunden.Projektstunde(ressource) { IstStunden = 4m, Datum = new DateTime(2026, 6, 2) }.Save();
+
+            var geladen = Assert.Single(PersonalModul.Projektstunden.Projektressource.Load(MitarbeiterID: persID));
+            Assert.Equal((10m, 6.5m), (geladen.SollStunden, geladen.IstStunden));
+            Assert.Throws<ArgumentException>(() => new PersonalModul.Projektstunden.Projektstunde(geladen).IstStunden = 0);
+        }
+
+        [Fact]
+        public void AusstattungVerliehenUndNachDemAusbuchenAbgeschlossen()
+        {
+            int persID = PersonalFixture.NeuerMitarbeiter("Leiher", "Lars");
+            var benutzer = WindowsControlLibrary.Benutzerverwaltung.User.Current;
+            // die Felder füllt das Ausstattungsfenster
+            var bohrer = new PersonalModul.Ausstattung.Ausstattung(benutzer, PersonalModul.Ausstattung.Ausstattungstyp.Bestandteile)
+            { Bezeichnung = "Bohrmaschine", Inventarnummer = "INV-7", Kennzeichen = "SN-1", Beschreibung = "", Gesamtmenge = 3 };
+            new PersonalModul.Ausstattung.Ausleihe(bohrer) { PersID = persID, Vorname = "Lars", Nachname = "Leiher", Gesamtmenge = 2, Restmenge = 2, DatumAusleihe = (ZephirDate)new DateTime(2026, 5, 4) };
+            bohrer.Save();
+
+            var geladen = new PersonalModul.Ausstattung.Ausstattung(benutzer, bohrer.AusstattungsID);
+            var ausleihe = Assert.Single(geladen.Ausleihen.Cast<PersonalModul.Ausstattung.Ausleihe>());
+            Assert.Equal(("Bohrmaschine", 1, 2m, false), (geladen.Bezeichnung, ausleihe.PersNummer, ausleihe.Restmenge, ausleihe.Abgeschlossen));
+
+            // beide Stück ausgebucht: die Ausleihe ist abgeschlossen und wird nur noch auf Wunsch geladen
+            ausleihe.Restmenge = 0;
+            ausleihe.Ausgebucht = 2;
+            geladen.Save();
+            Assert.Empty(new PersonalModul.Ausstattung.Ausstattung(benutzer, bohrer.AusstattungsID).Ausleihen);
+            Assert.True(Assert.Single(new PersonalModul.Ausstattung.Ausstattung(benutzer, bohrer.AusstattungsID, false, true).Ausleihen.Cast<PersonalModul.Ausstattung.Ausleihe>()).Abgeschlossen);
+        }
+
+        [Fact]
+        public void SchluesselVerliehenMindertDenBestandLeihscheinEndetAnDerLizenz()
+        {
+            int persID = PersonalFixture.NeuerMitarbeiter("Pförtner", "Paul");
+            var benutzer = WindowsControlLibrary.Benutzerverwaltung.User.Current;
+            var anlage = new PersonalModul.Ausstattung.Ausstattung(benutzer, PersonalModul.Ausstattung.Ausstattungstyp.Schlüssel)
+            { Bezeichnung = "Generalschlüssel", Inventarnummer = "GS", Kennzeichen = "", Beschreibung = "" };
+            var verliehen = new PersonalModul.Schlüsselverwaltung.Schlüssel(anlage) { Bezeichnung = "GS-1", Seriennummer = "1001" };
+            new PersonalModul.Schlüsselverwaltung.Schlüssel(anlage) { Bezeichnung = "GS-2", Seriennummer = "1002" };
+            var ausleihe = new PersonalModul.Ausstattung.Ausleihe(anlage) { PersID = persID, Vorname = "Paul", Nachname = "Pförtner", Gesamtmenge = 1, Restmenge = 1 };
+            verliehen.AusleiheID = ausleihe.ID;
+            verliehen.Status = PersonalModul.Schlüsselverwaltung.Schlüsselstatus.Ausgeliehen;
+            anlage.Save();
+
+            var geladen = new PersonalModul.Ausstattung.Ausstattung(benutzer, anlage.AusstattungsID);
+            Assert.Equal((2m, 1m), (geladen.Totalmenge, geladen.Lagermenge));
+            var geladeneAusleihe = Assert.Single(geladen.Ausleihen.Cast<PersonalModul.Ausstattung.Ausleihe>());
+            Assert.Equal("1001", Assert.Single(geladeneAusleihe.Schlüssel).Seriennummer);
+
+            // der Leihschein geht in die Druckvorschau (Formularfenster aus 019); die verweigert ohne Lizenz
+            var vorher = Daten.Basis.Formulare.VerweisManager.Instanz;
+            Daten.Basis.Formulare.VerweisManager.Instanz = new Forms.Basis.Formulare.VerweisManager();
+            try
+            {
+                Assert.Throws<CallaTia.LicenseException>(() => new PersonalModul.Ausstattung.AusleiheDruck().Drucken(geladeneAusleihe));
+            }
+            finally
+            {
+                Daten.Basis.Formulare.VerweisManager.Instanz = vorher;
+            }
+        }
+
+        [Fact]
+        public void ProjektplanSchritteFortlaufendJePlanNummeriert()
+        {
+            var benutzer = WindowsControlLibrary.Benutzerverwaltung.User.Current;
+            var erster = new ProjektModul.ProjektPlan.ProjektSchritt();
+            ProjektModul.ProjektPlan.Projektplan.NeuerSchritt(benutzer, 71, erster);
+            ProjektModul.ProjektPlan.Projektplan.NeuerSchritt(benutzer, 72, new ProjektModul.ProjektPlan.ProjektSchritt());
+            var zweiter = new ProjektModul.ProjektPlan.ProjektSchritt();
+            ProjektModul.ProjektPlan.Projektplan.NeuerSchritt(benutzer, 71, zweiter);
+
+            Assert.Equal(("1", "2"), (erster.Nummer, zweiter.Nummer));
+            Assert.Equal(new[] { erster.SchrittID, zweiter.SchrittID }, ProjektModul.ProjektPlan.Projektplan.Load(71).Select(p => p.SchrittID).ToArray());
+        }
+
+        [Fact]
         public void TerminWirdAnZweitenBenutzerVersandt()
         {
             var db = DatabaseLibrary.DbConnection.Current;
@@ -206,6 +497,63 @@ namespace Tests.Personal
             Assert.Equal("Umbau Halle 2", geladen.Bezeichnung);
             Assert.True(geladen.Hauptaufgabe.IsProjektaufgabe);
             Assert.Equal(new[] { "Umbau Halle 2", "Statik prüfen" }, geladen.Hauptaufgabe.Node.AllRekursiv.Select(a => a.Aufgabe.Bezeichnung).ToArray());
+            // die Daten der Projektakte (Projektdruck) enthalten das Projekt
+            var akte = new ProjektModul.Drucken.ProjektDruck(new System.Collections.Generic.List<int> { projekt.ID }).CreateDataSet();
+            var zeile = akte.Tables["Projekt"].Rows.Cast<System.Data.DataRow>().Single();
+            Assert.Equal((projekt.Nummer, "Umbau Halle 2"), ((string)zeile["nummer"], (string)zeile["Bezeichnung"]));
+        }
+    }
+    // Jahresabschluss in einem eigenen Mandanten (verändert den Erstabschluss des Personals)
+    public class PersonalabschlussTests : IClassFixture<PersonalFixture>
+    {
+        public PersonalabschlussTests(PersonalFixture m) => m.Anmelden();
+
+        [Fact]
+        public void JahresabschlussErstNachDenMonatenUndMitResturlaubAlsVortrag()
+        {
+            int persID = PersonalFixture.NeuerMitarbeiter("Jahr", "Jana");
+            DbConnection.Current.nonquery("UPDATE personal SET fpAnzUtage=30 WHERE PersID=?", new Parameter("p", persID));
+            var art = new Urlaubsart { Bezeichnung = "Erholungsurlaub", Abgezogen = true };
+            art.Save();
+            new Urlaub(persID) { Urlaubsart = art, VonDatum = new DateTime(2026, 7, 6), BisDatum = new DateTime(2026, 7, 10), HalbtagsBis = true, UnabhängigSchichtplan = true }.Save();
+            Monatsabschluss.ErstabschlussFestlegen(new DateTime(2026, 1, 1));
+            var jahr = new Jahresabschluss(2026);
+            jahr.Save();
+
+            // solange Monate des Jahres offen sind, wird das Jahr nicht abgeschlossen
+            Assert.ThrowsAny<Exception>(() => jahr.PersonAbschließen(new PersonalModul.Mitarbeiter(persID)));
+            var dezember = new Monatsabschluss(2026, Monat.Dezember);
+            dezember.Save();
+            DbConnection.Current.nonquery("UPDATE personal SET PMonatsabschlussID=? WHERE PersID=?", new Parameter("m", dezember.ID), new Parameter("p", persID));
+            jahr.PersonAbschließen(new PersonalModul.Mitarbeiter(persID));
+
+            // 30 Tage Anspruch, 4,5 genommen: 25,5 gehen als Vortrag ins neue Jahr
+            var ma = new PersonalModul.Mitarbeiter(persID);
+            Assert.Equal(2026, ma.Abschlussjahr);
+            Assert.Equal(25.5m, ma.UrlaubVortragVorjahr);
+        }
+
+        [Fact]
+        public void BereinigungLoeschtZeitwirtschaftVorDemLetztenAbgeschlossenenJahr()
+        {
+            int persID = PersonalFixture.NeuerMitarbeiter("Alt", "Anton");
+            foreach (var tag in new[] { new DateTime(2020, 6, 1), new DateTime(2026, 6, 1) })
+            {
+                var anw = new Anwesenheit(RessourceTyp.Mitarbeiter, persID) { SchichttagDatum = tag };
+                anw.SetVon(8 * 60, Erfassungsquelle.App);
+                anw.SetBis(12 * 60, Erfassungsquelle.App);
+                anw.Save();
+            }
+            DbConnection.Current.nonquery("INSERT INTO pjahresabschluss (Jahr) VALUES (2024), (2025)");
+            PersonalModul.PersonalEinrichtung.PersonalEinrichtung.ResetCache();
+            var einrichtung = PersonalModul.PersonalEinrichtung.PersonalEinrichtung.GetPersonalEinrichtung();
+            einrichtung.BereinigungZeitwirtschaftJahre = 0;
+
+            Assert.True(einrichtung.BereinigeZeitwirtschaft());
+
+            // bis Ende des Jahres vor dem letzten Abschluss gelöscht, das laufende Jahr bleibt
+            Assert.Equal(0L, Convert.ToInt64(DbConnection.Current.getScalar("SELECT COUNT(*) FROM zefanwesenheit WHERE dateSchichttag='2020-06-01'")));
+            Assert.Equal(1L, Convert.ToInt64(DbConnection.Current.getScalar("SELECT COUNT(*) FROM zefanwesenheit WHERE dateSchichttag='2026-06-01'")));
         }
     }
 }
