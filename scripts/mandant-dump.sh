@@ -12,4 +12,6 @@ mkdir -p "$(dirname "$ziel")"
   echo "-- DB-VERSION=$version"
   echo "-- SOURCE=\"127.0.0.1\";\"3306\";\"MYSQL\";\"empty\";\"empty\";\"\""
   for f in Datenbank/Mandant/*.sql; do cat "$f"; echo; done
+  # die Version des leeren Mandanten (Versionsprüfung beim Anmelden und bei DbUpdate)
+  echo "UPDATE mandant SET aZephirVersion='$version';"
 } > "$ziel"
