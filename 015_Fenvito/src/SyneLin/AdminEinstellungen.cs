@@ -104,8 +104,9 @@ namespace SyneLin
                 // the derived folders stay consistent.
                 this.AppOrdner = K.GetValue($@"AppDirectory", Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86), Admin.UniqueKey)).ToString().TrimEnd('\\');
                 // The default data folder sits at the root of the drive that holds the program
-                // files folder, beside the program rather than under it.
-                this.DatenOrdner = K.GetValue($@"DataDirectory", Path.Combine(Path.GetPathRoot(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86)), Admin.UniqueKey + " Data")).ToString().TrimEnd('\\');
+                // files folder, beside the program rather than under it (the full path, so that an
+                // empty program files folder, as under Mono, gives the root of the current drive).
+                this.DatenOrdner = K.GetValue($@"DataDirectory", Path.Combine(Path.GetPathRoot(Path.GetFullPath(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86) + Path.DirectorySeparatorChar)), Admin.UniqueKey + " Data")).ToString().TrimEnd('\\');
                 // The registry may hold the count as a string or a DWORD, so the value is parsed
                 // from its text form; anything unparsable becomes 5.
                 this.AnzahlLokalerPakete = int.TryParse(K.GetValue("Anzahl_Lokale_Pakete", 5).ToString(), out int x) ? x : 5;
