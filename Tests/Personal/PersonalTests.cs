@@ -326,6 +326,27 @@ namespace Tests.Personal
         }
 
         [Fact]
+        public void MonatsabschlussAusDerOberflächeSchließtDenGewähltenMitarbeiterAb()
+        {
+            // ShowMonatsabschlussDialog geht über den Personal-VerweisManager, den der Start setzt
+            int persID = PersonalFixture.NeuerMitarbeiter("Dialog", "Dora");
+            // (ein Monat, in dem kein Mitarbeiter der anderen Tests zwei Monate zurückliegt)
+            Monatsabschluss.ErstabschlussFestlegen(new DateTime(2026, 8, 1));
+            var vorher = (Daten.VerweisManager.Instanz, Daten.Mgmt.Personal.VerweisManager.Instanz);
+            Daten.VerweisManager.Instanz = new JaVerweisManager();
+            Daten.Mgmt.Personal.VerweisManager.Instanz = new Forms.Mgmt.Personal.VerweisManager();
+            try
+            {
+                Monatsabschluss.ShowMonatsabschlussDialog(new PersonalModul.Mitarbeiter(persID));
+            }
+            finally
+            {
+                (Daten.VerweisManager.Instanz, Daten.Mgmt.Personal.VerweisManager.Instanz) = vorher;
+            }
+            Assert.Equal(new DateTime(2026, 8, 1), new PersonalModul.Mitarbeiter(persID).Abschlussmonat);
+        }
+
+        [Fact]
         public void BewerberWirdEingestelltMitArbeitshistorie()
         {
             PersonalFixture.NeuerMitarbeiter("Vorlage", "Vera"); // legt die Vorlage PersID 1 an

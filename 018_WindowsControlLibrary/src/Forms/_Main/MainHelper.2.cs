@@ -71,6 +71,7 @@ namespace Forms._Main
         {
             CurrentAnwendung.Version = typeof(MainHelper).Assembly.GetName().Version;
             Daten.Mgmt.Pim.VerweisManager.Instanz = new Forms.Mgmt.Pim.VerweisManager();
+            Daten.Mgmt.Personal.VerweisManager.Instanz = new Forms.Mgmt.Personal.VerweisManager();
             Daten.Rewe.VerweisManager.Instanz = new Forms.Rewe.VerweisManager();
             Daten.Wawi.VerweisManager.Instanz = new Forms.Wawi.VerweisManager();
             Daten.Basis.Formulare.VerweisManager.Instanz = new Forms.Basis.Formulare.VerweisManager();
