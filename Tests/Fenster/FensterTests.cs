@@ -192,5 +192,41 @@ namespace Tests.Fenster
                 Assert.Equal(new System.Drawing.Size(520, 330), f.ClientSize);
             }
         }
+
+        // Dokumentenverwaltung: eine in die Dateiliste gezogene Datei wird in den Ordner des Datensatzes unter dem Serverpfad
+        // kopiert und mit Name und Ordner in der Dokumententabelle geführt (die Tabellen gehören den Teilen, deren Datensätze
+        // sie führen; hier eine im Aufbau, den Dokumente.Save schreibt; kleiner Dateiname: MONO_IOMAP)
+        [Fact]
+        public void DokumentWirdInDenOrdnerDesDatensatzesKopiert()
+        {
+            m.Anmelden();
+            MandantFixture.Mysql($"USE `{m.Name}`; CREATE TABLE kundendokumente (ID INT NOT NULL AUTO_INCREMENT PRIMARY KEY, DokumentenID INT," +
+                " aZielVerzeichnis VARCHAR(255), aPfad VARCHAR(255), aDateiName VARCHAR(255), aVerzeichnis VARCHAR(255), aTyp VARCHAR(20)," +
+                " DateErstellt DATETIME, DateGeaendert DATETIME, fpGroesse BIGINT NOT NULL DEFAULT 0, bMove TINYINT(1) NOT NULL DEFAULT 0," +
+                " aQuelle VARCHAR(255), aBeschreibung VARCHAR(255), dateRunAt DATETIME, dateRunTo DATETIME, aPcName VARCHAR(100), aUser INT);");
+            string basis = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "dok_" + System.Guid.NewGuid().ToString("N"));
+            System.IO.Directory.CreateDirectory(System.IO.Path.Combine(basis, "5"));
+            string quelle = System.IO.Path.Combine(basis, "angebot.txt");
+            System.IO.File.WriteAllText(quelle, "Angebot");
+            try
+            {
+                using (var träger = new Form())
+                using (var dok = new WindowsControlLibrary.SpecialControls.Dokumentenverwaltung.DokControl())
+                {
+                    träger.Controls.Add(dok);
+                    träger.Show();
+                    dok.Initialize("kundendokumente", basis);
+                    dok.Activate(5, "Kunde 5");
+                    var daten = new DataObject(DataFormats.FileDrop, new[] { quelle });
+                    dok.lvDateien_DragDrop(dok, new DragEventArgs(daten, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy));
+                }
+                Assert.True(System.IO.File.Exists(System.IO.Path.Combine(basis, "5", "angebot.txt")));
+                Assert.Equal("angebot.txt\t5", MandantFixture.Mysql($"USE `{m.Name}`; SELECT aDateiName, aZielVerzeichnis FROM kundendokumente WHERE DokumentenID=5;").Trim());
+            }
+            finally
+            {
+                System.IO.Directory.Delete(basis, true);
+            }
+        }
     }
 }

@@ -23,6 +23,7 @@ using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Misc;
 using Logik.Basis.Dms;
 using Def = WindowsControlLibrary.BaseControls.ListViewControl.ZephirColumnTypes;
+using VerweisManager = Daten.VerweisManager;
 
 namespace WindowsControlLibrary.SpecialControls.Dokumentenverwaltung
 {
@@ -1142,7 +1143,7 @@ namespace WindowsControlLibrary.SpecialControls.Dokumentenverwaltung
 				{
 					Dokumente = item2;
 					akt_dateiname = Path.Combine(akt_dir, Dokumente.Dateiname);
-					Dokumente.KillDatei(Dokumente.ID, akt_dateiname, DocDataTable, Datei: false);
+					Dokumente.KillDatei(Dokumente.ID, akt_dateiname, DocDataTable, Meldung: false);
 				}
 				GetValues();
 				DTV.SelectedNode = e.Knoten;
@@ -1237,7 +1238,7 @@ namespace WindowsControlLibrary.SpecialControls.Dokumentenverwaltung
 			int num = e.Pfad.IndexOf("\\");
 			akt_dir = ((num == -1) ? (ServerPfad + "\\" + RootDir) : (ServerPfad + "\\" + RootDir + e.Pfad.Remove(0, num)));
 			DirectoryInfo directoryInfo = new DirectoryInfo(akt_dir);
-			using (ZephirTextEingabeDialog zephirTextEingabeDialog = new ZephirTextEingabeDialog(Sprachtools.Translate("Geben Sie einen Verzeichnisnamen an."), "Eingabe"))
+			using (ZephirTextEingabeDialog zephirTextEingabeDialog = new ZephirTextEingabeDialog(Sprachtools.Translate("Geben Sie einen Verzeichnisnamen an."), "Eingabe", ""))
 			{
 				if (zephirTextEingabeDialog.ShowDialog() == DialogResult.OK)
 				{
@@ -1327,7 +1328,7 @@ namespace WindowsControlLibrary.SpecialControls.Dokumentenverwaltung
 			// A new folder is a sibling of the selected one, so it goes into the parent unless the
 			// root is selected.
 			DirectoryInfo directoryInfo2 = ((DTV.SelectedNode != DTV.Root) ? (directoryInfo.Parent ?? directoryInfo) : directoryInfo);
-			using (ZephirTextEingabeDialog zephirTextEingabeDialog = new ZephirTextEingabeDialog(Sprachtools.Translate("Geben Sie einen Verzeichnisnamen an."), "Eingabe"))
+			using (ZephirTextEingabeDialog zephirTextEingabeDialog = new ZephirTextEingabeDialog(Sprachtools.Translate("Geben Sie einen Verzeichnisnamen an."), "Eingabe", ""))
 			{
 				if (zephirTextEingabeDialog.ShowDialog() == DialogResult.OK)
 				{
@@ -1557,7 +1558,7 @@ namespace WindowsControlLibrary.SpecialControls.Dokumentenverwaltung
 								// otherwise leave the lock set until the real exit.
 								if (num == 0 && process.ProcessName != "AcroRd32" && process.ProcessName != "Acrobat")
 								{
-									Dokumente.SetzeUser(Dokumente.ID, TabellenName, Clear: false);
+									Dokumente.SetzeUser(Dokumente.ID, TabellenName, Tonull: false);
 								}
 							}
 						}
@@ -1607,7 +1608,7 @@ namespace WindowsControlLibrary.SpecialControls.Dokumentenverwaltung
 					{
 						// The lock holder no longer exists in the user table, so the stale lock is
 						// cleared and activation is retried once; the retry then sees ID 0.
-						Dokumente.SetzeUser(Dokumente.ID, TabellenName, Clear: true);
+						Dokumente.SetzeUser(Dokumente.ID, TabellenName, Tonull: true);
 						lvDateien_ItemActivate(sender, e);
 					}
 				}
@@ -1704,7 +1705,7 @@ namespace WindowsControlLibrary.SpecialControls.Dokumentenverwaltung
 						// still fails on the Dateiname access below.
 						string text = ((dokumente == null || dokumente.ZielVerzeichnis == null) ? "" : dokumente.ZielVerzeichnis);
 						akt_dateiname = Path.Combine(ServerPfad, text, dokumente.Dateiname);
-						Dokumente.KillDatei(Dokumente.ID, akt_dateiname, DocDataTable, Datei: true);
+						Dokumente.KillDatei(Dokumente.ID, akt_dateiname, DocDataTable, Meldung: true);
 					}
 					GetValues();
 				}

@@ -30,6 +30,10 @@ namespace WindowsControlLibrary.SpecialControls.Dokumentenverwaltung
     /// Name des Wurzelordners
     /// </summary>
     public string GesetzterWurzelName { get; set; }
+    /// <summary>
+    /// Der Wurzelknoten (der erste, den GetDirs anlegt); null im leeren Baum
+    /// </summary>
+    public TreeNode Root => Nodes.Count > 0 ? Nodes[0] : null;
     #endregion
 
     #region Ereignisse
