@@ -228,5 +228,22 @@ namespace Tests.Fenster
                 System.IO.Directory.Delete(basis, true);
             }
         }
+
+        // Spalte der Art Dateigröße sortiert nach Bytes, nicht nach dem Text
+        [Fact]
+        public void DateigroessenSpalteSortiertNachBytes()
+        {
+            m.Anmelden();
+            using (var träger = new Form())
+            {
+                var lv = ListeÖffnen(träger);
+                lv.SetColumnTypes(ZephirColumnTypes.STRING, ZephirColumnTypes.STRING, ZephirColumnTypes.FileSize);
+                foreach (var größe in new[] { 1.5.ToString("#.##") + " MB", "900 Byte", "12 KB" })
+                    lv.Items.Add(new ListViewItem(new[] { größe, "", größe }));
+                lv.SortBy(2, true);
+                Assert.Equal(new[] { "900 Byte", "12 KB", 1.5.ToString("#.##") + " MB" },
+                    System.Linq.Enumerable.Select(System.Linq.Enumerable.Cast<ListViewItem>(lv.Items), i => i.Text));
+            }
+        }
     }
 }

@@ -2771,6 +2771,7 @@ namespace WindowsControlLibrary.BaseControls.ListViewControl
                             ZephirColumnTypes.MonatJahr => new MonatJahrComparer(Column, sortInAscendingOrder),
                             ZephirColumnTypes.SachkontoNummer => new SachkontoNrComparer(Column, sortInAscendingOrder),
                             ZephirColumnTypes.TypNummer => new TypNummerComparer(Column, sortInAscendingOrder),
+                            ZephirColumnTypes.FileSize => new DateigrößenComparer(Column, sortInAscendingOrder),
                             _ => null
                         };
 
