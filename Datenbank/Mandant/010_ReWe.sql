@@ -732,3 +732,223 @@ CREATE TABLE IF NOT EXISTS `datevzahlungsbedingungen` (
 EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Kennzahlen` AS SELECT * FROM `kennzahlen`', 'DO 0');
 EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Datevstammdaten` AS SELECT * FROM `datevstammdaten`', 'DO 0');
 EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `ZahlVerkehrEinrichtung` AS SELECT * FROM `zahlverkehreinrichtung`', 'DO 0');
+-- Kassenbuch (ReWeModul.Kassenbuch): Kassenbücher je Sachkonto, ihre Kassenblätter je Buchungsperiode, die Kassenbelege
+-- eines Blatts und die Benutzer eines Kassenbuchs; Spalten aus Load/Save und den Konstruktoren der Klassen
+CREATE TABLE IF NOT EXISTS `kassenbuch` (
+  `KassenbuchID` INT NOT NULL AUTO_INCREMENT,
+  `Nummer` INT,
+  `aBezeichnung` VARCHAR(255),
+  `fpAnfangsbestand` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpEinnahme_Betrag` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpAusgabe_Betrag` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpEndbestand` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpMinbestand` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpMaxbestand` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `GeoeffnetUserID` INT,
+  `AbgeschlossenUserID` INT,
+  `bAbgeschlossen` TINYINT(1) NOT NULL DEFAULT 0,
+  `dateEroeffnet` DATETIME,
+  `dateAbgeschlossen` DATETIME,
+  `KontoID` INT,
+  `GegenkontoID` INT,
+  `eGegenkontoTyp` INT NOT NULL DEFAULT 0,
+  `eEinnahmeAusgabeTyp` INT NOT NULL DEFAULT 0,
+  `JahrID` INT,
+  `VorlageBelegID` INT,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  PRIMARY KEY (`KassenbuchID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `kassenblatt` (
+  `KassenblattID` INT NOT NULL AUTO_INCREMENT,
+  `Nummer` INT,
+  `KassenbuchID` INT,
+  `PeriodeID` INT,
+  `aBezeichnung` VARCHAR(255),
+  `aKommentar` TEXT,
+  `KontoID` INT,
+  `aKontoNr` VARCHAR(50),
+  `fpAnfangsbestand` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpEinnahme_Betrag` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpAusgabe_Betrag` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpEndbestand` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `GeoeffnetBearbeiterID` INT,
+  `VerbuchtBearbeiterID` INT,
+  `dateEroeffnet` DATETIME,
+  `dateVerbucht` DATETIME,
+  `bAbgeschlossen` TINYINT(1) NOT NULL DEFAULT 0,
+  `bVerbucht` TINYINT(1) NOT NULL DEFAULT 0,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  PRIMARY KEY (`KassenblattID`),
+  KEY `KassenbuchID` (`KassenbuchID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `kassenbeleg` (
+  `KassenbelegID` INT NOT NULL AUTO_INCREMENT,
+  `KassenblattID` INT,
+  `Nummer` INT,
+  `dateBelegDatum` DATETIME,
+  `dateLeistungsDatum` DATETIME,
+  `fpEinnahmen` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpAusgaben` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpBestand` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `aBuchungstext` VARCHAR(255),
+  `aBelegNr1` VARCHAR(255),
+  `aBelegNr2` VARCHAR(255),
+  `GegenkontoID` INT,
+  `aGegenkontoNr` VARCHAR(50),
+  `eGegenkontoTyp` INT NOT NULL DEFAULT 0,
+  `KostenstelleID` INT,
+  `KostentraegerID` INT,
+  `SteuerschluesselID` INT,
+  `fpSteuerSatz` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpSteuerBetrag` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `bTorderelAusgelagert` TINYINT(1) NOT NULL DEFAULT 0,
+  `TorderelSteuerschluessel` INT NOT NULL DEFAULT 0,
+  `BearbeiterID` INT,
+  `bVerbucht` TINYINT(1) NOT NULL DEFAULT 0,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  PRIMARY KEY (`KassenbelegID`),
+  KEY `KassenblattID` (`KassenblattID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `kassenbuchuser` (
+  `KassenbuchuserID` INT NOT NULL AUTO_INCREMENT,
+  `UserID` INT,
+  `KassenbuchID` INT,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  PRIMARY KEY (`KassenbuchuserID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+-- der Code schreibt die Kassentabellen in SQL-Text teils groß
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Kassenbeleg` AS SELECT * FROM `kassenbeleg`', 'DO 0');
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Kassenblatt` AS SELECT * FROM `kassenblatt`', 'DO 0');
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Kassenbuchuser` AS SELECT * FROM `kassenbuchuser`', 'DO 0');
+-- Anlagenbuchhaltung: Ab- und Zuschreibungen eines Anlageguts (AbZuschreibung) und seine Teile/AK-Veränderungen
+-- (AnlageTeil); der Code schreibt die Namen in SQL-Text gemischt
+CREATE TABLE IF NOT EXISTS `abzuschreibung` (
+  `AbZuschreibungID` INT NOT NULL AUTO_INCREMENT,
+  `AnlagegutID` INT,
+  `AbZuschrArtID` INT NOT NULL DEFAULT 0,
+  `aAbZuschrGrund` VARCHAR(255),
+  `dateAbZuschreibung` DATETIME,
+  `fpBetrag` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpProzentsatz` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  PRIMARY KEY (`AbZuschreibungID`),
+  KEY `AnlagegutID` (`AnlagegutID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `anlageteile` (
+  `AnlageTeileID` INT NOT NULL AUTO_INCREMENT,
+  `AnlagegutID` INT,
+  `ArtAkVeraenderungID` INT NOT NULL DEFAULT 0,
+  `aBezeichnung` VARCHAR(255),
+  `BelegNr` VARCHAR(255),
+  `LieferantID` INT,
+  `dateBaubeginn` DATETIME,
+  `dateBauende` DATETIME,
+  `dateKaufdatum` DATETIME,
+  `dateVerkaufdatum` DATETIME,
+  `fpEinkaufspreis` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpANK` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpPreisnachlass` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpVerkaufspreis` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  PRIMARY KEY (`AnlageTeileID`),
+  KEY `AnlagegutID` (`AnlagegutID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `AbZuschreibung` AS SELECT * FROM `abzuschreibung`', 'DO 0');
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `abZuschreibung` AS SELECT * FROM `abzuschreibung`', 'DO 0');
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `AnlageTeile` AS SELECT * FROM `anlageteile`', 'DO 0');
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `anlageTeile` AS SELECT * FROM `anlageteile`', 'DO 0');
+-- Mahnstufen (FiBuModul.FiBuEinrichtung.MahnStufe) mit ihren mehrsprachigen Texten (textzuordnung)
+CREATE TABLE IF NOT EXISTS `mahnstufe` (
+  `MahnStufeID` INT NOT NULL,
+  `Nummer` INT NOT NULL DEFAULT 0,
+  `fpGebuehr` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpZinssatz` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `Kulanztage` INT NOT NULL DEFAULT 0,
+  `bMaxMahnStufe` TINYINT(1) NOT NULL DEFAULT 0,
+  `MahnstufentextID` INT,
+  `MahnTextID` INT,
+  PRIMARY KEY (`MahnStufeID`),
+  UNIQUE KEY `Nummer` (`Nummer`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Mahnstufe` AS SELECT * FROM `mahnstufe`', 'DO 0');
+-- wiederkehrende Buchungen (ReWeModul.Buchung.Data.WiederkehrendeBuchung): die Vorlage einer Standardbuchung mit
+-- Periodentyp, Dauer und Terminen; Spalten aus Save und Load
+CREATE TABLE IF NOT EXISTS `wiederkehrendebuchung` (
+  `WiederkehrendeBuchungID` INT NOT NULL AUTO_INCREMENT,
+  `Nummer` VARCHAR(50),
+  `aBezeichnung` VARCHAR(255),
+  `PeriodeID` INT,
+  `SitzungID` INT,
+  `KontoSoll` INT NOT NULL DEFAULT 0,
+  `KontoSollID` INT,
+  `KontoHaben` INT NOT NULL DEFAULT 0,
+  `KontoHabenID` INT,
+  `SammelkontoEK` INT,
+  `SammelkontoVK` INT,
+  `fpBetrag` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `SteuerschluesselID1` INT,
+  `SteuerschluesselID2` INT,
+  `SteuerschluesselID3` INT,
+  `fpSteuersatz1` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpSteuersatz2` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpSteuersatz3` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpSteuerBetrag1` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpSteuerBetrag2` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpSteuerBetrag3` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpStSchlWert1` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpStSchlWert2` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpStSchlWert3` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `dateAktDatum` DATETIME,
+  `dateBelegdatum` DATETIME,
+  `dateLeistungsDatum` DATETIME,
+  `aBuchungText` VARCHAR(255),
+  `aFakturaNotizen` TEXT,
+  `eAnzahlungsArt` INT NOT NULL DEFAULT 0,
+  `eHerkunft` INT NOT NULL DEFAULT 0,
+  `aBelegnr1` VARCHAR(255),
+  `aUrsprungsBelegnr1` VARCHAR(255),
+  `aBelegnr2` VARCHAR(255),
+  `eKontoArtSoll` INT NOT NULL DEFAULT 0,
+  `eKontoArtHaben` INT NOT NULL DEFAULT 0,
+  `eStapelKennzeichen` INT NOT NULL DEFAULT 0,
+  `KostenstelleSollID` INT,
+  `KostenstelleHabenID` INT,
+  `KostentraegerSollID` INT,
+  `KostentraegerHabenID` INT,
+  `TorderelSteuerSchluessel` INT NOT NULL DEFAULT 0,
+  `fpSkonto` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `bTorderelAktiv` TINYINT(1) NOT NULL DEFAULT 0,
+  `bSollbesteuerung` TINYINT(1) NOT NULL DEFAULT 0,
+  `fpKurs` DECIMAL(18,6) NOT NULL DEFAULT 1,
+  `WaehrungID` INT NOT NULL DEFAULT 0,
+  `bAufgeteilt` TINYINT(1) NOT NULL DEFAULT 0,
+  `ZahlungsbedingungID` INT,
+  `dateFaelligMitSK1` DATETIME,
+  `dateFaelligMitSK2` DATETIME,
+  `dateFaelligOhneSK` DATETIME,
+  `eZahlungsart` INT NOT NULL DEFAULT 0,
+  `dateStart` DATETIME,
+  `dateEnde` DATETIME,
+  `AnzTageVorherErinnern` INT NOT NULL DEFAULT 0,
+  `PeriodenDauer` INT NOT NULL DEFAULT 0,
+  `ePeriodenTyp` INT NOT NULL DEFAULT 0,
+  `AktPeriode` INT NOT NULL DEFAULT 0,
+  `dateNaechsterTermin` DATETIME,
+  `dateLetzterTermin` DATETIME,
+  `dateNaechsteErinnerung` DATETIME,
+  `bBuchungenAmPeriodenanfangErstellen` TINYINT(1) NOT NULL DEFAULT 0,
+  `bDatumAktualisieren` TINYINT(1) NOT NULL DEFAULT 0,
+  `bAktiv` TINYINT(1) NOT NULL DEFAULT 0,
+  `bAktivierungAusstehend` TINYINT(1) NOT NULL DEFAULT 0,
+  `BearbeiterID` INT,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  PRIMARY KEY (`WiederkehrendeBuchungID`),
+  UNIQUE KEY `Nummer` (`Nummer`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `WiederkehrendeBuchung` AS SELECT * FROM `wiederkehrendebuchung`', 'DO 0');
+-- wer eine wiederkehrende Buchung (oder einen Vertrag) sieht (Daten.Benutzer.UserSichtbarkeiten)
+CREATE TABLE IF NOT EXISTS `usersichtbarkeiten` (
+  `usersichtbarkeitenID` INT NOT NULL AUTO_INCREMENT,
+  `UserID` INT,
+  `VertragID` INT,
+  `WiederkehrendeBuchungID` INT,
+  PRIMARY KEY (`usersichtbarkeitenID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
