@@ -3,7 +3,9 @@ using Tests.Fenvito;
 using Tests.Steuerelemente;
 using WindowsControlLibrary.BankenControls;
 using WindowsControlLibrary.BaseControls.ListViewControl;
+using WindowsControlLibrary.KategorienControls;
 using WindowsControlLibrary.SpecialControls;
+using WindowsControlLibrary.SpecialControls.Einheiten;
 using Xunit;
 
 namespace Tests.Fenster
@@ -85,6 +87,157 @@ namespace Tests.Fenster
                 var lv = ListeÖffnen(träger);
                 Assert.Equal(new[] { 2, 0, 1 }, lv.GetColumnOrder());
                 Assert.Equal(90, lv.Columns[1].Width);
+            }
+        }
+    
+        // Kategorienbaum: Gruppen über den Baum angelegt kommen in ihrer Reihenfolge wieder (verschachtelte Menge, lft über 9),
+        // der Mehrfachauswahl-Dialog ordnet die gewählte Gruppe dem Datensatz zu
+        [Fact]
+        public void KategorienbaumLegtGruppenAnUndOrdnetSieZu()
+        {
+            m.Anmelden();
+            MandantFixture.Mysql($"USE `{m.Name}`; INSERT INTO kategorien (KategorienID, aBez, lft, rgt, root) VALUES (2, 'Kundenkategorien', 1, 2, 2);" +
+                "CREATE TABLE kundenkategorienzuordnung (KundenID INT NOT NULL, KategorienID INT NOT NULL, PRIMARY KEY (KundenID, KategorienID));");
+            int erste;
+            using (var träger = new Form())
+            using (var baum = new KategorieControl())
+            {
+                träger.Controls.Add(baum);
+                träger.Show();
+                baum.Init(KategorieTyp.Kunden);
+                for (int i = 0; i < 5; i++)
+                    baum.InsertNode("Gruppe " + i, (int)KategorieTyp.Kunden);
+                baum.Init(KategorieTyp.Kunden);
+                Assert.Equal(new[] { "Gruppe 0", "Gruppe 1", "Gruppe 2", "Gruppe 3", "Gruppe 4" },
+                    System.Linq.Enumerable.Select(System.Linq.Enumerable.Cast<TreeNode>(baum.tvKategorien.Nodes), n => n.Text));
+                erste = (int)baum.tvKategorien.Nodes[0].Tag;
+            }
+            var liste = new KategorieListe(7, "kundenkategorienzuordnung", "KundenID", KategorieTyp.Kunden);
+            using (var dlg = new KategorieMultiSuchDialog(liste))
+                dlg.Hinzufügen();                     // der erste Knoten ist gewählt
+            Assert.Equal(erste.ToString(), MandantFixture.Mysql($"USE `{m.Name}`; SELECT KategorienID FROM kundenkategorienzuordnung WHERE KundenID=7;").Trim());
+        }
+
+        // Einheitenauswahl des Lagermodus: die Einheit aus dem Pickertext ist vorgewählt, samt Schreibweise; ausgeschlossene
+        // Kategorien fehlen in der Liste
+        [Fact]
+        public void EinheitenauswahlWaehltEinheitAusDemPickertext()
+        {
+            m.Anmelden();
+            MandantFixture.Mysql($"USE `{m.Name}`; INSERT INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez, aBezeichnungMZ, KategorieID, fpFaktor) VALUES " +
+                "(19, 'kg', 'Kilogramm', 'Kilogramm', 3, 1), (6, 'm', 'Meter', 'Meter', 1, 1), (37, 'Stk', 'Stück', 'Stücke', 6, 1);");
+            EinheitenTabelle.Neuladen();
+            using (var dlg = new EinheitAuswahlDlg("Stücke", null, null, false, null))
+            {
+                Assert.Equal(37, dlg.Einheit.ID);
+                Assert.Equal(WaWiEinheitModus.Bezeichnung_MZ, dlg.EinheitModus);
+                Assert.Equal("Stücke", dlg.EinheitString);
+            }
+            using (var dlg = new EinheitAuswahlDlg("kg", new System.Collections.Generic.List<EinheitKategorie> { EinheitKategorie.Gewicht }, null, true, null))
+                Assert.Null(dlg.Einheit);
+        }
+
+        // Fenster-Cache: mit der Einstellung des Benutzers wird ein geschlossenes Fenster aufgehoben (nicht verworfen) und beim
+        // nächsten Anfordern derselben Art wiedergegeben (das Verstecken im FormClosing übergeht Mono)
+        [Fact]
+        public void FensterCacheGibtGeschlossenesFensterWieder()
+        {
+            m.Prüfung.nonquery("INSERT INTO waehrung (aKuerzel, fpKurs, bStandard, aWaehrung) VALUES ('EUR', 1, 1, 'Euro')");
+            m.Prüfung.nonquery("UPDATE mandant SET WaehrungID=LAST_INSERT_ID()");
+            var u = m.Anmelden();
+            WindowsControlLibrary.RegistryHelper.GlobalRegistryHelper.SetValue("FormCache", u.UserID, DatabaseLibrary.GlobalGroup.Performance, true);
+            WindowsControlLibrary.ZephirEinrichtung.ZephirEinrichtung.ResetCache();
+            try
+            {
+                var erstes = WindowsControlLibrary.Base.FormCache.Request(() => new WindowsControlLibrary.Base.MdiBaseForm(CallaTia.Basis.LizenzTyp._Undefiniert, WindowsControlLibrary.Benutzerverwaltung.Rolle.System_Benutzer_Admin));
+                erstes.Show();
+                erstes.Close();
+                Assert.False(erstes.IsDisposed);
+                Assert.Same(erstes, WindowsControlLibrary.Base.FormCache.Request(() => new WindowsControlLibrary.Base.MdiBaseForm(CallaTia.Basis.LizenzTyp._Undefiniert, WindowsControlLibrary.Benutzerverwaltung.Rolle.System_Benutzer_Admin)));
+            }
+            finally
+            {
+                WindowsControlLibrary.RegistryHelper.GlobalRegistryHelper.SetValue("FormCache", u.UserID, DatabaseLibrary.GlobalGroup.Performance, false);
+                WindowsControlLibrary.ZephirEinrichtung.ZephirEinrichtung.ResetCache();
+                WindowsControlLibrary.Base.FormCache.Reset();
+            }
+        }
+
+        // Fensterprofil: die gezogene Größe eines Fensters wird für das Profil des Benutzers gespeichert und beim nächsten
+        // Öffnen wiederhergestellt (Ziehen: OnResizeBegin bis OnResizeEnd)
+        private class Fenster : WindowsControlLibrary.Base.MdiBaseForm
+        {
+            public Fenster() : base(CallaTia.Basis.LizenzTyp._Undefiniert, WindowsControlLibrary.Benutzerverwaltung.Rolle.System_Benutzer_Admin) { }
+            public void GrößeZiehen(System.Drawing.Size Größe)
+            {
+                OnResizeBegin(System.EventArgs.Empty);
+                ClientSize = Größe;
+                OnResizeEnd(System.EventArgs.Empty);
+            }
+        }
+
+        [Fact]
+        public void FensterBehaeltGroesseImProfil()
+        {
+            m.Anmelden();
+            using (var f = new Fenster())
+            {
+                f.Show();
+                f.GrößeZiehen(new System.Drawing.Size(520, 330));
+                f.Close();
+            }
+            using (var f = new Fenster())
+            {
+                f.Show();
+                Assert.Equal(new System.Drawing.Size(520, 330), f.ClientSize);
+            }
+        }
+
+        // Dokumentenverwaltung: eine in die Dateiliste gezogene Datei wird in den Ordner des Datensatzes unter dem Serverpfad
+        // kopiert und mit Name und Ordner in der Dokumententabelle geführt (kleiner Dateiname: MONO_IOMAP)
+        [Fact]
+        public void DokumentWirdInDenOrdnerDesDatensatzesKopiert()
+        {
+            m.Anmelden();
+            string basis = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "dok_" + System.Guid.NewGuid().ToString("N"));
+            System.IO.Directory.CreateDirectory(System.IO.Path.Combine(basis, "5"));
+            string quelle = System.IO.Path.Combine(basis, "angebot.txt");
+            System.IO.File.WriteAllText(quelle, "Angebot");
+            try
+            {
+                using (var träger = new Form())
+                using (var dok = new WindowsControlLibrary.SpecialControls.Dokumentenverwaltung.DokControl())
+                {
+                    träger.Controls.Add(dok);
+                    träger.Show();
+                    dok.Initialize("kundendokumente", basis);
+                    dok.Activate(5, "Kunde 5");
+                    var daten = new DataObject(DataFormats.FileDrop, new[] { quelle });
+                    dok.lvDateien_DragDrop(dok, new DragEventArgs(daten, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy));
+                }
+                Assert.True(System.IO.File.Exists(System.IO.Path.Combine(basis, "5", "angebot.txt")));
+                Assert.Equal("angebot.txt\t5", MandantFixture.Mysql($"USE `{m.Name}`; SELECT aDateiName, aZielVerzeichnis FROM kundendokumente WHERE DokumentenID=5;").Trim());
+            }
+            finally
+            {
+                System.IO.Directory.Delete(basis, true);
+            }
+        }
+
+        // Spalte der Art Dateigröße sortiert nach Bytes, nicht nach dem Text
+        [Fact]
+        public void DateigroessenSpalteSortiertNachBytes()
+        {
+            m.Anmelden();
+            using (var träger = new Form())
+            {
+                var lv = ListeÖffnen(träger);
+                lv.SetColumnTypes(ZephirColumnTypes.STRING, ZephirColumnTypes.STRING, ZephirColumnTypes.FileSize);
+                foreach (var größe in new[] { 1.5.ToString("#.##") + " MB", "900 Byte", "12 KB" })
+                    lv.Items.Add(new ListViewItem(new[] { größe, "", größe }));
+                lv.SortBy(2, true);
+                Assert.Equal(new[] { "900 Byte", "12 KB", 1.5.ToString("#.##") + " MB" },
+                    System.Linq.Enumerable.Select(System.Linq.Enumerable.Cast<ListViewItem>(lv.Items), i => i.Text));
             }
         }
     }

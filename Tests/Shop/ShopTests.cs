@@ -74,8 +74,13 @@ namespace Tests.Shop
             var s = fx.Server;
             var lieferId = s.Hinzufügen("order-delivery", new JObject { ["stateId"] = s.ZustandId("order_delivery.state", "open") });
             var zahlungId = s.Hinzufügen("order-transaction", new JObject { ["stateId"] = s.ZustandId("order_transaction.state", "open") });
-            var id = s.Hinzufügen("order", new JObject
+            var id = ShopwareErsatz.NeueId();
+            var lieferAdresse = s.Hinzufügen("order-address", new JObject { ["orderId"] = id, ["firstName"] = "Anna", ["lastName"] = "Muster", ["street"] = "Lagerweg 5", ["zipcode"] = "85748", ["city"] = "Garching" });
+            s.Hinzufügen("order", new JObject
             {
+                ["id"] = id,
+                ["billingAddress"] = new JObject { ["id"] = ShopwareErsatz.NeueId(), ["firstName"] = "Anna", ["lastName"] = "Muster", ["street"] = "Hauptstr. 1", ["zipcode"] = "80331", ["city"] = "München" },
+                ["deliveries"] = new JArray(new JObject { ["id"] = lieferId, ["orderId"] = id, ["shippingOrderAddressId"] = lieferAdresse }),
                 ["orderNumber"] = "10001",
                 ["orderDateTime"] = "2024-05-02T10:00:00.000+00:00",
                 ["stateId"] = s.ZustandId("order.state", "open"),
@@ -92,6 +97,7 @@ namespace Tests.Shop
 
             Assert.Equal("10001", b.Bestellnummer);
             Assert.Equal(new[] { 10m, 20m }, b.Bestellpositionen.Select(p => (decimal)p.Menge));
+            Assert.Equal(("Hauptstr. 1", "Garching"), (b.StandardRechnungsAdresse.Strasse, b.StandardLieferadresse.Stadt));
             Assert.Equal("in_progress", b.SetOrderState(ShopwareStateMachineState.ShopwareOrderStateTransition.process).TechnicalName);
             Assert.Equal("paid", b.SetOrderTransactionState(ShopwareStateMachineState.ShopwareOrderTransactionTransition.paid).TechnicalName);
             Assert.Equal(s.ZustandId("order.state", "in_progress"), (string)s.Holen("order", id)["stateId"]);
@@ -182,6 +188,26 @@ namespace Tests.Shop
             Assert.Equal("png", gelesen.Dateierweiterung);
             Assert.Equal(bild.Length, gelesen.Dateigröße);
             Assert.Equal(bild, s.Uploads[m.Id.ToString("N")]);
+        }
+
+        [Fact]
+        public void EinheitPreisUndSichtbarkeitSchreibenUndZurücklesen()
+        {
+            var einheit = ShopwareProdukteinheit.Neu("Karton", "Ktn");
+            var einheitGelesen = Shopware_6.Base.AdminApi_Loader.Load<ShopwareProdukteinheit>(einheit.Id);
+            Assert.Equal(("Karton", "Ktn"), (einheitGelesen.Bezeichnung, einheitGelesen.Kurzzeichen));
+
+            var produkt = Guid.Parse(fx.Server.Hinzufügen("product", new JObject { ["productNumber"] = "SW-1", ["name"] = "Schraube" }));
+            var preis = new ShopwareArtikelpreis { ArtikelId = produkt, RegelId = Basics.StandardPreisregel.Id, PreisAb = 10,
+                Preise = new[] { new ShopwareErweiterterArtikelpreis { WährungId = Basics.EuroId, Brutto = 1.19m, Netto = 1m } } };
+            Assert.True(preis.Speichern());
+            var gelesen = Shopware_6.Data.Plural.ShopwareProduktpreise.GetAllProductPricesById(produkt).Single();
+            Assert.Equal(10, gelesen.PreisAb);
+            Assert.Equal(1.19m, gelesen.Preise.Single().Brutto);
+
+            var sicht = new ShopwareProduktSichtbarkeit { ProduktID = produkt, VerkaufskanalID = Basics.SaleChannels.First().Id, Visibility = ShopwareProduktSichtbarkeit.Sichtbar };
+            Assert.True(sicht.Speichern());
+            Assert.Equal(ShopwareProduktSichtbarkeit.ShopwareSichtbarkeitsFlags.Visible, ShopwareProduktSichtbarkeit.Laden(sicht.Id).Sichtbarkeit);
         }
 
         [Fact]
