@@ -74,6 +74,7 @@ namespace Forms._Main
             Daten.Mgmt.Personal.VerweisManager.Instanz = new Forms.Mgmt.Personal.VerweisManager();
             Daten.Rewe.VerweisManager.Instanz = new Forms.Rewe.VerweisManager();
             Daten.Wawi.VerweisManager.Instanz = new Forms.Wawi.VerweisManager();
+            Daten.Pps.VerweisManager.Instanz = new Logik.Pps.VerweisManager();
             Daten.Basis.Formulare.VerweisManager.Instanz = new Forms.Basis.Formulare.VerweisManager();
             Daten.Basis.Dms.VerweisManager.Instanz = new Forms.Basis.Dms.VerweisManager();
             Daten.Rewe.Fibu.VerweisManager.Instanz = new Forms.Rewe.Fibu.VerweisManager();
