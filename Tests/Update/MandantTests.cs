@@ -215,10 +215,55 @@ namespace Tests.Update
             new User(new LogonData(DB_INTERFACE.MySql, "127.0.0.1", ziel, 3306, "admin", "Neu1")).LogoutEx(true);
         }
 
+        // Datenbank-Update entlang history.txt (DatenbankManager.DbUpdate): die Definitionsdatei der Zielversion wird aus einem
+        // Referenzmandanten mit einer neuen Spalte geschrieben (DatabaseDef.SpeicherStream), liegt mit history.txt im Paketordner,
+        // und das Update trägt die Spalte in den Mandanten der Vorversion; seine Zeilen bleiben.
+        [Fact]
+        public void DbUpdateBringtNeueSpalteDerDefinitionInDenMandanten()
+        {
+            Version alt = new Version(1, 0, 0), neu = new Version(1, 0, 1);
+            string referenz = LegeMandantAn(lauf + "_ref", neu), db = LegeMandantAn(lauf + "_upd", alt);
+            Mysql("ALTER TABLE waehrung ADD COLUMN aSymbol VARCHAR(5) NULL", referenz);
+            Mysql("INSERT INTO waehrung (aKuerzel, aWaehrung, fpKurs) VALUES ('DKK', 'Dänische Krone', 7.46)", db);
+            string arbeit = Environment.CurrentDirectory;
+            object datenOrdner;
+            using (var k = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Valnefen\DB_Update"))
+            {
+                datenOrdner = k.GetValue("DataDirectory");
+                k.SetValue("DataDirectory", ordner); // AdminEinstellungen.Laden: dort sucht DbUpdate die Pakete
+            }
+            try
+            {
+                Environment.CurrentDirectory = ordner; // SpeicherStream schreibt in den Arbeitsordner "Database"
+                var paar = new UpdateLibrary.DatenbankPaar(new DbConnection(new DbConnectionRaw(referenz, "127.0.0.1", 3306, lauf, passwort)),
+                    null, null, neu, false, false, true, false, false);
+                paar.NeueDB_LadeStream(ProgressDialogNone.Instanz, false, true);
+                string paket = Path.Combine(liste.AdminEinstellungen.DatenbankOrdner, ZephirPaket.Datenbank.LadePaketName(neu));
+                Directory.CreateDirectory(paket);
+                Directory.CreateDirectory(liste.AdminEinstellungen.SicherungsOrdner); // die Sicherung vor dem Update
+                File.Copy(UpdateLibrary.Toolz.LadeUpdateDatei(neu, "N", true), UpdateLibrary.Toolz.LadeUpdateDatei(neu, "N"));
+                File.WriteAllLines(Path.Combine(paket, "history.txt"), new[] { "1.0.0", "1.0.1", "1.0.2" });
+
+                var mandant = Eintrag(db);
+                Assert.True(mandant.VerifiziereDatenbank(out _));
+                Assert.Equal(alt, mandant.DatenbankVersion);
+                new DatenbankManager(ProgressDialogNone.Instanz, liste).DbUpdate(mandant, neu);
+
+                Assert.Equal("1", Mysql($"SELECT COUNT(*) FROM information_schema.COLUMNS WHERE TABLE_SCHEMA='{db}' AND TABLE_NAME='waehrung' AND COLUMN_NAME='aSymbol'"));
+                Assert.Equal("Dänische Krone", Mysql("SELECT aWaehrung FROM waehrung WHERE aKuerzel='DKK'", db));
+            }
+            finally
+            {
+                Environment.CurrentDirectory = arbeit;
+                using (var k = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Valnefen\DB_Update"))
+                    if (datenOrdner == null) k.DeleteValue("DataDirectory", false); else k.SetValue("DataDirectory", datenOrdner);
+            }
+        }
+
         public void Dispose()
         {
             Daten.VerweisManager.Instanz = vorher;
-            foreach (var db in new[] { lauf + "_neu", lauf + "_kopie", lauf + "_weg", lauf + "_quelle", lauf + "_ziel" })
+            foreach (var db in new[] { lauf + "_neu", lauf + "_kopie", lauf + "_weg", lauf + "_quelle", lauf + "_ziel", lauf + "_ref", lauf + "_upd" })
                 Mysql($"DROP DATABASE IF EXISTS `{db}`; DELETE FROM mandanten.mandanten WHERE aDbName='{db}'; " +
                       $"DROP USER IF EXISTS '{CryptoClass.Crypt("admin@" + db)}'@'%';");
             Mysql($"DROP USER IF EXISTS '{lauf}'@'127.0.0.1';");

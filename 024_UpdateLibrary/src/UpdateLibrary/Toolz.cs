@@ -85,7 +85,7 @@ namespace UpdateLibrary
 
                 Trace.WriteLine("Load1");
 
-                Assembly.LoadFile(Application.StartupPath + "\\libbz2.dll");
+                // bzip2 über SharpZipLib (BzipStream): keine libbz2.dll zu laden
                 Trace.WriteLine("Load2");
 
                 using (FileStream fs = new FileStream(Stream_pfad, FileMode.Open, FileAccess.Read, FileShare.None))
