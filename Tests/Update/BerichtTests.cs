@@ -47,6 +47,9 @@ namespace Tests.Update
             Directory.CreateDirectory(Path.GetDirectoryName(pfad));
             try
             {
+                // ein Fenstertest davor kann Application.Exit ausgelöst haben (Ausnahme ohne ThreadException-Handler): dessen noch
+                // anstehendes WM_QUIT beendete sonst den Speichern-Dialog sofort mit Abbrechen
+                Application.DoEvents();
                 var export = new XMLExport();
                 BestätigeDateiDialog(export, pfad);
                 Assert.Equal(1, export.ExportBericht(db, 7));

@@ -215,14 +215,15 @@ namespace Tests.Update
             new User(new LogonData(DB_INTERFACE.MySql, "127.0.0.1", ziel, 3306, "admin", "Neu1")).LogoutEx(true);
         }
 
-        // Datenbank-Update entlang history.txt (DatenbankManager.DbUpdate): die Definitionsdatei der Zielversion wird aus einem
-        // Referenzmandanten mit einer neuen Spalte geschrieben (DatabaseDef.SpeicherStream), liegt mit history.txt im Paketordner,
-        // und das Update trägt die Spalte in den Mandanten der Vorversion; seine Zeilen bleiben.
+        // Datenbank-Update entlang history.txt (DatenbankManager.DbUpdate): die Definitionsdateien der Zielversion schreibt der
+        // Paketbau (DatenbankPaar mit Update-Datenbank) aus einem Referenzmandanten mit einer neuen Spalte; sie liegen mit history.txt
+        // im Paketordner, und das Update trägt die Spalte in den Mandanten der Vorversion, führt das Skript des Pakets aus, seine Zeilen bleiben.
         [Fact]
         public void DbUpdateBringtNeueSpalteDerDefinitionInDenMandanten()
         {
             Version alt = new Version(1, 0, 0), neu = new Version(1, 0, 1);
-            string referenz = LegeMandantAn(lauf + "_ref", neu), db = LegeMandantAn(lauf + "_upd", alt);
+            string referenz = LegeMandantAn(lauf + "_ref", neu), db = LegeMandantAn(lauf + "_upd", alt), update = lauf + "_paket";
+            Mysql($"CREATE DATABASE `{update}`");
             Mysql("ALTER TABLE waehrung ADD COLUMN aSymbol VARCHAR(5) NULL", referenz);
             Mysql("INSERT INTO waehrung (aKuerzel, aWaehrung, fpKurs) VALUES ('DKK', 'Dänische Krone', 7.46)", db);
             string arbeit = Environment.CurrentDirectory;
@@ -234,14 +235,24 @@ namespace Tests.Update
             }
             try
             {
-                Environment.CurrentDirectory = ordner; // SpeicherStream schreibt in den Arbeitsordner "Database"
+                Environment.CurrentDirectory = ordner; // die Definitionsdateien entstehen im Arbeitsordner "Database"
+                // Update-Datenbank des Paketbaus: ein Skript nach dem Update (Position After_FinishUpdate) für die Zielversion
+                Mysql("CREATE TABLE updates (UpdateID INT NOT NULL AUTO_INCREMENT PRIMARY KEY, aVersion VARCHAR(20), aBearbeiter VARCHAR(40), dateAngelegt DATETIME); " +
+                      "CREATE TABLE scripts (ScriptID INT NOT NULL AUTO_INCREMENT PRIMARY KEY, UpdateID INT, Position INT, Statements TEXT); " +
+                      "CREATE TABLE tabellen_zuo (TabelleID INT NOT NULL AUTO_INCREMENT PRIMARY KEY, UpdateID INT, aName VARCHAR(64), aName_Neu VARCHAR(64)); " +
+                      "CREATE TABLE felder_zuo (FeldID INT NOT NULL AUTO_INCREMENT PRIMARY KEY, TabelleID INT, aName VARCHAR(64), aName_Neu VARCHAR(64)); " +
+                      "CREATE TABLE xbr (XBRID INT NOT NULL AUTO_INCREMENT PRIMARY KEY, UpdateID INT, XML TEXT); " +
+                      "INSERT INTO updates VALUES (1, '1.0.1', 'test', NOW()); " +
+                      $"INSERT INTO scripts (UpdateID, Position, Statements) VALUES (1, {(int)UpdateLibrary.DLLPosition.After_FinishUpdate}, \"UPDATE waehrung SET aSymbol='kr' WHERE aKuerzel='DKK';\");", update);
                 var paar = new UpdateLibrary.DatenbankPaar(new DbConnection(new DbConnectionRaw(referenz, "127.0.0.1", 3306, lauf, passwort)),
-                    null, null, neu, false, false, true, false, false);
-                paar.NeueDB_LadeStream(ProgressDialogNone.Instanz, false, true);
+                    null, new DbConnection(new DbConnectionRaw(update, "127.0.0.1", 3306, lauf, passwort)), neu, false, false, true, false, false);
+                paar.Skripts_n_Mapping_LadeStream(); // schreibt Zuordnungen (TFM) und Skripte (SCR)
+                paar.NeueDB_LadeStream(ProgressDialogNone.Instanz, false, true); // schreibt die Struktur der Referenz (N)
                 string paket = Path.Combine(liste.AdminEinstellungen.DatenbankOrdner, ZephirPaket.Datenbank.LadePaketName(neu));
                 Directory.CreateDirectory(paket);
                 Directory.CreateDirectory(liste.AdminEinstellungen.SicherungsOrdner); // die Sicherung vor dem Update
-                File.Copy(UpdateLibrary.Toolz.LadeUpdateDatei(neu, "N", true), UpdateLibrary.Toolz.LadeUpdateDatei(neu, "N"));
+                foreach (var typ in new[] { "N", "TFM", "SCR" })
+                    File.Copy(UpdateLibrary.Toolz.LadeUpdateDatei(neu, typ, true), UpdateLibrary.Toolz.LadeUpdateDatei(neu, typ));
                 File.WriteAllLines(Path.Combine(paket, "history.txt"), new[] { "1.0.0", "1.0.1", "1.0.2" });
 
                 var mandant = Eintrag(db);
@@ -250,7 +261,8 @@ namespace Tests.Update
                 new DatenbankManager(ProgressDialogNone.Instanz, liste).DbUpdate(mandant, neu);
 
                 Assert.Equal("1", Mysql($"SELECT COUNT(*) FROM information_schema.COLUMNS WHERE TABLE_SCHEMA='{db}' AND TABLE_NAME='waehrung' AND COLUMN_NAME='aSymbol'"));
-                Assert.Equal("Dänische Krone", Mysql("SELECT aWaehrung FROM waehrung WHERE aKuerzel='DKK'", db));
+                Assert.Equal("Dänische Krone\tkr", Mysql("SELECT aWaehrung, aSymbol FROM waehrung WHERE aKuerzel='DKK'", db));
+                Assert.Equal("1.0.1", Mysql("SELECT aZephirVersion FROM mandant", db));
             }
             finally
             {
@@ -263,7 +275,7 @@ namespace Tests.Update
         public void Dispose()
         {
             Daten.VerweisManager.Instanz = vorher;
-            foreach (var db in new[] { lauf + "_neu", lauf + "_kopie", lauf + "_weg", lauf + "_quelle", lauf + "_ziel", lauf + "_ref", lauf + "_upd" })
+            foreach (var db in new[] { lauf + "_neu", lauf + "_kopie", lauf + "_weg", lauf + "_quelle", lauf + "_ziel", lauf + "_ref", lauf + "_upd", lauf + "_paket" })
                 Mysql($"DROP DATABASE IF EXISTS `{db}`; DELETE FROM mandanten.mandanten WHERE aDbName='{db}'; " +
                       $"DROP USER IF EXISTS '{CryptoClass.Crypt("admin@" + db)}'@'%';");
             Mysql($"DROP USER IF EXISTS '{lauf}'@'127.0.0.1';");
