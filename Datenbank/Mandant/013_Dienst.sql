@@ -86,4 +86,6 @@ CREATE TABLE IF NOT EXISTS `perflog` (
   `aSpare2` VARCHAR(255),
   PRIMARY KEY (`PerflogID`)
 );
-ALTER TABLE `perflog` ADD COLUMN IF NOT EXISTS `pidx` INT AS (`PerflogID`) VIRTUAL;
+-- pidx liest nur die Wartung (Kürzen auf die letzten 500000 Einträge); eine berechnete Spalte kann
+-- der Strukturvergleich des Updates (024 FieldDef) nicht lesen, daher eine einfache Spalte.
+ALTER TABLE `perflog` ADD COLUMN IF NOT EXISTS `pidx` INT;
