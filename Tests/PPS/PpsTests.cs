@@ -307,7 +307,9 @@ namespace Tests.Pps
                 var ma = new PersonalModul.Mitarbeiter(persID);
                 Assert.False(ma.AktiveArbeitskraftPPS);
 
-                new Arbeitskraft().CreatePpsArbeitskraft(persID, PersonalModul.PersonalTable.Mitarbeiter);
+                // wie PersonalBase.SavePost: die Klasse über ObjectSupport nach dem Dll-Namen Daten.Pps
+                ((PersonalModul.IPersonalArbeitskraft)WindowsControlLibrary.Interfaces.ObjectSupport.ObjectLoader(WindowsControlLibrary.Interfaces.Dlls.Daten_Pps, "PPS.Ressourcen.Mitarbeiter.Arbeitskraft"))
+                    .CreatePpsArbeitskraft(persID, PersonalModul.PersonalTable.Mitarbeiter);
 
                 var ak = new Arbeitskraft(ma.NummerKürzel + ma.Nummer);
                 Assert.Equal(persID, ak.Mitarbeiter.ID);

@@ -60,6 +60,11 @@ namespace WindowsControlLibrary.Interfaces
 		/// </summary>
 		public static Type LoadClass( string DllName, string className )
 		{
+			// Alle Teile sind in einer Assembly übersetzt: die Klasse steht dort, wie auch immer ihre Dll hieß.
+			Type eigene = typeof( ObjectSupport ).Assembly.GetType( className );
+			if( eigene != null )
+				return eigene;
+
 			Assembly TempAssembly = null;
 			try
 			{
