@@ -210,6 +210,25 @@ namespace Tests.Shop
             Assert.Equal(ShopwareProduktSichtbarkeit.ShopwareSichtbarkeitsFlags.Visible, ShopwareProduktSichtbarkeit.Laden(sicht.Id).Sichtbarkeit);
         }
 
+        // Issue 17, Job 2: der Verbindungstest der Mandanteneinrichtung (MandantEinrichtungFormular.4,
+        // buShopwareVerbindungstest_Click) in seinen Schritten; das Fenster öffnet nur mit Lizenz (LizenzTyp.Mandant).
+        [Fact]
+        public void VerbindungstestDerMandanteneinrichtungLiefertDieServerversion()
+        {
+            try
+            {
+                string url = fx.Server.HostUri.EndsWith("/") ? fx.Server.HostUri : fx.Server.HostUri + "/";
+                Shopware_6.OAuth2.OAuth2Security.ClearCache(url, null);
+                new ShopwareService(url, ShopFixture.ClientId, ShopFixture.Secret);
+                (_, object antwort) = Shopware_6.Base.HttpHelper2<string>.AllObjects(@"_info/version", (Shopware_6.Base.ShopwareDeliveryRangeUrl)null);
+                Assert.Equal("6.5.8.0", ((JValue)((JObject)antwort).GetValue("version")).Value.ToString());
+            }
+            finally
+            {
+                fx.Anmelden();
+            }
+        }
+
         [Fact]
         public void FalschesGeheimnisWirdAbgewiesen()
         {
