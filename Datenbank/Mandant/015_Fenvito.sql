@@ -175,7 +175,7 @@ CREATE TABLE IF NOT EXISTS `anrede` (
 CREATE TABLE IF NOT EXISTS `land` (
   `LandID` INT NOT NULL AUTO_INCREMENT,
   `SprachID` INT,
-  `aLandname` VARCHAR(255),
+  `aLandname` VARCHAR(255) CHARACTER SET latin1 COLLATE latin1_german1_ci, -- Auswahllisten sortieren mit COLLATE latin1_german1_ci
   `aVorwahl` VARCHAR(255),
   `aKrzZeichen` VARCHAR(255),
   `WaehrungID` INT,
@@ -200,7 +200,7 @@ CREATE TABLE IF NOT EXISTS `land` (
 CREATE TABLE IF NOT EXISTS `bundesland` (
   `BundID` INT NOT NULL AUTO_INCREMENT,
   `LandID` INT,
-  `aBundname` VARCHAR(255),
+  `aBundname` VARCHAR(255) CHARACTER SET latin1 COLLATE latin1_german1_ci,
   `aIntrastatKuerzel` VARCHAR(255),
   `aBundnameENG` VARCHAR(255),
   `aBundnameSPA` VARCHAR(255),
@@ -349,7 +349,7 @@ CREATE TABLE IF NOT EXISTS `mandantensprache` (
 
 CREATE TABLE IF NOT EXISTS `waehrung` (
   `WaehrungID` INT NOT NULL AUTO_INCREMENT,
-  `aKuerzel` VARCHAR(10),
+  `aKuerzel` VARCHAR(10) CHARACTER SET latin1 COLLATE latin1_german1_ci,
   `aBezeichnung` VARCHAR(255),
   `fpKurs` DECIMAL(20,6),
   `bStandard` TINYINT(1) NOT NULL DEFAULT 0,

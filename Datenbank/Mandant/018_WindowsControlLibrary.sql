@@ -27,3 +27,31 @@ CREATE TABLE IF NOT EXISTS `listviewcolumnsort` (
   `ProfileID` INT NOT NULL,
   PRIMARY KEY (`ListViewID`, `SortColumnIdx`, `ProfileID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Kreditkarten (KreditkartenEintragFormular/-SuchPanel, Fenvito Kreditkarten): eine Menge je Geschäftspartner oder
+-- Mandant (kreditkarten), ihre Karten (kreditkarte) und die Kartenfirmen der Auswahlliste
+CREATE TABLE IF NOT EXISTS `kreditkartenfirma` (
+  `KredFirmID` INT NOT NULL AUTO_INCREMENT,
+  `aKredName` VARCHAR(255),
+  PRIMARY KEY (`KredFirmID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `kreditkarten` (
+  `KreditkartenID` INT NOT NULL AUTO_INCREMENT,
+  PRIMARY KEY (`KreditkartenID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `kreditkarte` (
+  `KredID` INT NOT NULL AUTO_INCREMENT,
+  `KreditkartenID` INT,
+  `KredfirmID` INT,
+  `aNummer` VARCHAR(255),
+  `CVV2` VARCHAR(10),
+  `aInhaberName` VARCHAR(255),
+  `aInhaberVName` VARCHAR(255),
+  `dateGueltigVon` DATETIME,
+  `dateGueltigBis` DATETIME,
+  `bStandard` TINYINT(1) NOT NULL DEFAULT 0,
+  PRIMARY KEY (`KredID`),
+  KEY `KreditkartenID` (`KreditkartenID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

@@ -240,5 +240,71 @@ namespace Tests.Fenster
                     System.Linq.Enumerable.Select(System.Linq.Enumerable.Cast<ListViewItem>(lv.Items), i => i.Text));
             }
         }
+
+        // Fensterfelder und geschützte Handler über Reflexion (so wie die Knöpfe der Werkzeugleiste sie rufen)
+        private static T Feld<T>(object f, string name) =>
+            (T)f.GetType().GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.FlattenHierarchy).GetValue(f);
+
+        private static object Aufruf(object f, string name) =>
+            f.GetType().GetMethod(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance).Invoke(f, null);
+
+        // Verwaltungsfenster hinter der Lizenzprüfung (Benutzer: "Professional", Finanzämter: "FibuBasis", Banken, Währungen,
+        // Änderungsübersicht: ohne Lizenztyp): der Lizenz-Stellvertreter verweigert jede Lizenz, die Fenster öffnen nicht
+        [Fact]
+        public void VerwaltungsfensterVerweigernOhneLizenz()
+        {
+            var u = m.Anmelden();
+            Assert.Throws<CallaTia.LicenseException>(() => new WindowsControlLibrary.Benutzerverwaltung.BenutzerverwaltungsFormular(u));
+            Assert.Throws<CallaTia.LicenseException>(() => new BankenFormular());
+            Assert.Throws<CallaTia.LicenseException>(() => new WindowsControlLibrary.FinanzamtControls.FinanzamtFormular());
+            Assert.Throws<CallaTia.LicenseException>(() => new WindowsControlLibrary.Währungen.WährungsFormular(u));
+            Assert.Throws<CallaTia.LicenseException>(() => new WindowsControlLibrary.Änderungsverfolgung.ÄnderungsübersichtFormular());
+        }
+
+        // Kreditkarte: über den Eintragsdialog erfasst (OK speichert beim Schließen) steht sie mit Firma in der Kartentabelle
+        [Fact]
+        public void KreditkarteWirdUeberDenEintragsdialogGespeichert()
+        {
+            m.Anmelden();
+            MandantFixture.Mysql($"USE `{m.Name}`; INSERT INTO kreditkartenfirma (KredFirmID, aKredName) VALUES (4, 'Testkarte');");
+            var karte = new WindowsControlLibrary.BankenControls.KreditkartenControls.Kreditkarte(new WindowsControlLibrary.BankenControls.KreditkartenControls.Kreditkarten(0));
+            using (var dlg = new WindowsControlLibrary.BankenControls.KreditkartenControls.KreditkartenEintragFormular(karte))
+            {
+                dlg.Show();
+                Feld<TextBox>(dlg, "tbNummer").Text = "4111111111111111";
+                Feld<TextBox>(dlg, "tbName").Text = "Muster";
+                Feld<WindowsControlLibrary.SpecialControls.EditableComboBox>(dlg, "cobName").SetzeSelectedValueDBKey(4);
+                dlg.DialogResult = DialogResult.OK;
+                dlg.Close();
+            }
+            Assert.Equal("4111111111111111\t4\tMuster\t1", MandantFixture.Mysql($"USE `{m.Name}`; SELECT aNummer, KredfirmID, aInhaberName, bStandard FROM kreditkarte;").Trim());
+        }
+
+        // Bankverbindung: im Eintragsdialog erfasst (OK übernimmt beim Schließen) und vom Bankverbindungsdialog gespeichert,
+        // steht sie mit BIC und (verschlüsselter) IBAN in der Tabelle
+        [Fact]
+        public void BankverbindungWirdUeberDenEintragsdialogGespeichert()
+        {
+            var u = m.Anmelden();
+            var liste = new WindowsControlLibrary.BankenControls.KontenControls.Bankverbindungen(u, 0, "Muster");
+            using (var such = new WindowsControlLibrary.BankenControls.KontenControls.BankverbSuchDialog(liste, null, false, false, false))
+            {
+                such.Show();
+                var konto = new WindowsControlLibrary.BankenControls.KontenControls.Bankverbindung(liste);
+                using (var dlg = new WindowsControlLibrary.BankenControls.KontenControls.BankverbindungEintragFormular(konto, false))
+                {
+                    dlg.Show();
+                    Feld<MaskedTextBox>(dlg, "tbIBAN").Text = "DE89370400440532013000";
+                    Feld<TextBox>(dlg, "tbSwift").Text = "COBADEFFXXX";
+                    dlg.DialogResult = DialogResult.OK;
+                    dlg.Close();
+                }
+                Assert.True((bool)Aufruf(such, "Speichern"));
+            }
+            string id = MandantFixture.Mysql($"USE `{m.Name}`; SELECT BankverbindungID FROM bankverbindung JOIN bankverbindungen USING (BankverbindungenID) " +
+                "WHERE aSWIFT='COBADEFFXXX' AND bIBANgeprueft=1 AND aKontoinhaber='Muster';").Trim();
+            Assert.Equal("DE89370400440532013000", new WindowsControlLibrary.BankenControls.KontenControls.Bankverbindung(int.Parse(id)).IBAN);
+        }
+
     }
 }

@@ -246,7 +246,11 @@ namespace DatabaseLibrary
 
         public ZephirDataRow AddDataRow()
         {
-            var zeile = new ZephirDataRow(this, new object[spalten.Count], true);
+            var werte = new object[spalten.Count];
+            // der noch nicht vergebene Schlüssel lautet 0 (Aufrufer lesen die ID neuer Zeilen, z. B. als Tag der Liste)
+            if (AutoInc && TryGetOrdinal(Keys[0]) is int k && k >= 0 && typen[k] != typeof(object))
+                werte[k] = Convert.ChangeType(0, typen[k], CultureInfo.InvariantCulture);
+            var zeile = new ZephirDataRow(this, werte, true);
             zeilen.Add(zeile);
             cursor = zeilen.Count - 1;
             return zeile;
