@@ -306,5 +306,22 @@ namespace Tests.Fenster
             Assert.Equal("DE89370400440532013000", new WindowsControlLibrary.BankenControls.KontenControls.Bankverbindung(int.Parse(id)).IBAN);
         }
 
+        // Änderungsverlauf: Anlage und Felder einer neuen Währung werden mit ihr gespeichert; der Verlaufsdialog des Datensatzes
+        // listet die Änderung aus der Tabelle
+        [Fact]
+        public void VerlaufsdialogListetDieAnlageEinerWaehrung()
+        {
+            var u = m.Anmelden();
+            var w = new WindowsControlLibrary.Währungen.Währung(u) { Bezeichnung = "Schweizer Franken", Kurzbez = "CHF" };
+            w.Save();
+            using (var dlg = new WindowsControlLibrary.Änderungsverfolgung.HistoryAnzeigeDialog(w.History))
+            {
+                dlg.Show();
+                var lv = Feld<ListView>(Feld<Control>(dlg, "ucHistory"), "lvHistory");
+                Assert.NotEqual(0, lv.Items.Count);
+                Assert.Equal(MandantFixture.Mysql($"USE `{m.Name}`; SELECT COUNT(*) FROM history WHERE eHistoryModul=4 AND DatensatzID={w.ID};").Trim(),
+                    lv.Items.Count.ToString());
+            }
+        }
     }
 }
