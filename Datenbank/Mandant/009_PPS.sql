@@ -189,3 +189,418 @@ CREATE TABLE IF NOT EXISTS `kalkmengenstaffel` (
   KEY `Kalkulation` (`KalkulationsID`),
   KEY `Einstellung` (`TechnologieKalkEinstellungID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- PPS-Einrichtung (eine Zeile; PPSEinrichtung.ReLoad/Save, gesperrt über EinrichtungID)
+CREATE TABLE IF NOT EXISTS `ppseinrichtung` (
+  `EinrichtungID` INT NOT NULL DEFAULT 0,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  `FarbeRes` INT NOT NULL DEFAULT 0, `FarbeMat` INT NOT NULL DEFAULT 0, `FarbeBG` INT NOT NULL DEFAULT 0,
+  `FarbeTech` INT NOT NULL DEFAULT 0, `FarbeArb` INT NOT NULL DEFAULT 0, `FarbeEntMat` INT NOT NULL DEFAULT 0,
+  `bautoEinlagern` TINYINT(1) NOT NULL DEFAULT 0, `bautoEinlagernBDE` TINYINT(1) NOT NULL DEFAULT 0, `bAutoAuslagern` TINYINT(1) NOT NULL DEFAULT 0,
+  `greenHigh` TINYINT UNSIGNED NOT NULL DEFAULT 0, `greenMedium` TINYINT UNSIGNED NOT NULL DEFAULT 0, `redMedium` TINYINT UNSIGNED NOT NULL DEFAULT 0,
+  `bTermDel` TINYINT(1) NOT NULL DEFAULT 0, `bDispoDel` TINYINT(1) NOT NULL DEFAULT 0,
+  `ablaufAngebot` DECIMAL(18,6) NOT NULL DEFAULT 0, `ablaufAngebotWE` INT,
+  `ablaufWunschende` DECIMAL(18,6) NOT NULL DEFAULT 0, `ablaufWunschendeWE` INT,
+  `technologieStartStatus` INT NOT NULL DEFAULT 0, `produktionslistenAnzeigestart` INT NOT NULL DEFAULT 0,
+  `xDruckOption` INT NOT NULL DEFAULT 0, `xTechDruckOption` INT NOT NULL DEFAULT 0, `xFADruckOption` INT NOT NULL DEFAULT 0,
+  `fpMaterialZuschlag` DECIMAL(18,6) NOT NULL DEFAULT 0, `fpMaschineZuschlag` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpLohnZuschlag` DECIMAL(18,6) NOT NULL DEFAULT 0, `fpFremdleistungZuschlag` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `bArchivToArtikelstamm` TINYINT(1) NOT NULL DEFAULT 0, `Staffelnummer` INT NOT NULL DEFAULT 0,
+  `Optionen` INT NOT NULL DEFAULT 0, `Optionen2` INT NOT NULL DEFAULT 0, `MaxZeitEinheit` INT NOT NULL DEFAULT 0,
+  `eTerminierungSchema` SMALLINT NOT NULL DEFAULT 0, `eDispositionSchema` SMALLINT NOT NULL DEFAULT 0,
+  `eInventurSchema` SMALLINT NOT NULL DEFAULT 0, `eFaSchnellDruck` SMALLINT NOT NULL DEFAULT 0,
+  `bTeilbestellungen` TINYINT(1) NOT NULL DEFAULT 0, `bGrobterminierung` TINYINT(1) NOT NULL DEFAULT 0,
+  `eLagerhaltungsstrategie` INT NOT NULL DEFAULT 0, `bKwTerminierung` TINYINT(1) NOT NULL DEFAULT 0, `kwVorlauf` SMALLINT NOT NULL DEFAULT 0,
+  `bLeitstandAnzeigen` TINYINT(1) NOT NULL DEFAULT 0, `eFlsPlanungModus` INT NOT NULL DEFAULT 0, `aFlsPrioritaeten` TEXT,
+  `FlsPlanungAnzahlTage` INT NOT NULL DEFAULT 0, `FlsZustandAnzahlTage` INT NOT NULL DEFAULT 0,
+  `FlsLimitPlanungsvarianten` INT NOT NULL DEFAULT 0, `FlsServiceIntervallMinuten` INT NOT NULL DEFAULT 0,
+  `aFLnotiz` TEXT,
+  PRIMARY KEY (`EinrichtungID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `PPSEinrichtung` AS SELECT * FROM `ppseinrichtung`', 'DO 0');
+
+-- Plantafeln der Feinplanung (FlsPlantafel: Historie, Vorlage und Planungsvarianten)
+CREATE TABLE IF NOT EXISTS `flsplantafel` (
+  `FlsPlantafelID` INT NOT NULL AUTO_INCREMENT,
+  `ePlantafelTyp` INT NOT NULL DEFAULT 0,
+  `aNummer` VARCHAR(50),
+  `aBezeichnung` VARCHAR(255),
+  `aKommentar` TEXT,
+  `ErstellerUserID` INT,
+  `BearbeiterUserID` INT,
+  `dtErstellung` DATETIME,
+  `dtBearbeitung` DATETIME,
+  `dtEinchecken` DATETIME,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  PRIMARY KEY (`FlsPlantafelID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+-- die eine Historie-Plantafel hat die feste ID -1 (FlsPlantafel.GetPlantafelID); FlsHistorie sperrt und lädt sie
+INSERT IGNORE INTO `flsplantafel` (`FlsPlantafelID`, `ePlantafelTyp`, `aNummer`, `aBezeichnung`, `dtErstellung`, `dtBearbeitung`)
+  VALUES (-1, 0, 'Historie', 'Historie', NOW(), NOW());
+
+-- Fertigungsaufträge: die Spalten, die Wartung, Reservierungskorrektur und der Plantafel-Lader (FlsLoader) lesen
+CREATE TABLE IF NOT EXISTS `fertigungsauftrag` (
+  `AuftragID` INT NOT NULL AUTO_INCREMENT,
+  `aAuftragnummer` VARCHAR(50),
+  `TechnologieID` INT,
+  `eStatus` INT NOT NULL DEFAULT 0,
+  `bArchiv` TINYINT(1) NOT NULL DEFAULT 0,
+  `bFertigungsauftragTyp` INT NOT NULL DEFAULT 0,
+  `eArt` INT NOT NULL DEFAULT 0,
+  `dateWunschFertig` DATETIME,
+  `dtLiefertermin` DATETIME,
+  `fpSollmenge` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpSollmengeWE` INT,
+  `fpZusatzmenge` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpZusatzmengeWE` INT,
+  `WerkbereichID` INT,
+  `aZeichnungsnummer` VARCHAR(255),
+  `root` INT,
+  `dateFaStart` DATETIME,
+  `dateFaEnde` DATETIME,
+  PRIMARY KEY (`AuftragID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Positionen der Fertigungsaufträge (die Spalten der Teile 012 und der Reservierungskorrektur)
+CREATE TABLE IF NOT EXISTS `fertigungsauftragsposition` (
+  `PositionID` INT NOT NULL AUTO_INCREMENT,
+  `AuftragID` INT,
+  `KomponentenID` INT,
+  `fapgeloeschtid` INT,
+  `eTyp` INT NOT NULL DEFAULT 0,
+  `fpSollmenge` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpSollmengeWE` INT,
+  `fpIstmenge` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpIstmengeWE` INT,
+  `bArchiv` TINYINT(1) NOT NULL DEFAULT 0,
+  `aPositionsnummer` VARCHAR(100),
+  `eStatus` INT NOT NULL DEFAULT 0,
+  PRIMARY KEY (`PositionID`),
+  KEY (`AuftragID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Entnahmevorschläge der Disposition (Entnahmevorschlag): Position, Reservierung, Lagerobjekt
+CREATE TABLE IF NOT EXISTS `entnahmevorschlag` (
+  `EntnahmeVorschlagID` INT NOT NULL AUTO_INCREMENT,
+  `FapID` INT,
+  `ReservID` INT,
+  `VarID` INT,
+  `LagerplatzID` INT,
+  `LagerEinzelobjektID` INT,
+  `GebindeID` INT,
+  `MatPosID` INT,
+  `MaterialentnahmescheinID` INT,
+  `fpMenge` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpMengeWE` INT,
+  `aChargennummer` VARCHAR(255),
+  `aSeriennummer` VARCHAR(255),
+  `dateMHD` DATETIME,
+  `dateHerstellung` DATETIME,
+  `bEntnahme` TINYINT(1) NOT NULL DEFAULT 0,
+  `bDurchgefuehrt` TINYINT(1) NOT NULL DEFAULT 0,
+  PRIMARY KEY (`EntnahmeVorschlagID`),
+  KEY (`FapID`), KEY (`ReservID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Benutzereinstellungen je Modul (User.GetValue/SetValue; PPSEinrichtung liest und schreibt zwei davon) suchen das
+-- Modul über programmmodul.aModul, das die Tabelle aus 015 nicht hat. Angelegt und ergänzt, so dass die Spalte in
+-- jeder Reihenfolge der Schemadateien entsteht (015 sortiert nach dieser Datei).
+CREATE TABLE IF NOT EXISTS `programmmodul` (
+  `ProgrammmodulID` INT NOT NULL AUTO_INCREMENT,
+  `aBezeichnung` VARCHAR(255),
+  `aModul` VARCHAR(255),
+  PRIMARY KEY (`ProgrammmodulID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+ALTER TABLE `programmmodul` ADD COLUMN IF NOT EXISTS `aModul` VARCHAR(255);
+
+-- Maschinen (Maschine: Zeile je Maschine zu Kopf, Detail, Wartungsdaten und Schichtplan-Set; Bild in maschine_bild)
+CREATE TABLE IF NOT EXISTS `maschine` (
+  `MaschinenID` INT NOT NULL AUTO_INCREMENT,
+  `RessourcenHeaderID` INT,
+  `DetailID` INT,
+  `WartungID` INT,
+  `SchichtModellSetID` INT,
+  `UnterTypID` INT,
+  `KostenstelleID` INT,
+  `LangtextID` INT,
+  `aBemerkung` TEXT,
+  `aBemerkungHistory` TEXT,
+  `aSeriennummer` VARCHAR(255),
+  `fpLaufzeitTageProJahr` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpRuestenStundenProTag` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpBearbeitenStundenProTag` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpFlaechenBedarf` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpStromRuesten` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpStromBearbeiten` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpSonstKostenStundeRuesten` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpSonstKostenStundeBearbeiten` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpSonstKostenJahr` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpInstandhaltungKostenJahr` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `anlagenGutID` INT,
+  `bArchiv` TINYINT(1) NOT NULL DEFAULT 0,
+  `dateStillgelegt` DATETIME,
+  `NutzungsdauerKalkulatorisch` INT NOT NULL DEFAULT 0,
+  `NutzungsdauerBilanziell` INT NOT NULL DEFAULT 0,
+  `Anschaffungsjahr` INT NOT NULL DEFAULT 0,
+  `fpAnschaffungskosten` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpWiederbeschaffungskosten` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpSchrottwert` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpZinssatz` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  PRIMARY KEY (`MaschinenID`),
+  KEY (`RessourcenHeaderID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `maschine_bild` (
+  `MaschineID` INT NOT NULL,
+  `blobBild` LONGBLOB,
+  PRIMARY KEY (`MaschineID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Wartungsdaten einer Maschine (Wartung): Inspektion, Prüflauf und Wartung mit Terminen und Intervallen
+CREATE TABLE IF NOT EXISTS `wartungsdaten` (
+  `WartungID` INT NOT NULL AUTO_INCREMENT,
+  `datelastInspektion` DATETIME, `datelastInspektionBis` DATETIME, `dateNextInspektion` DATETIME,
+  `datelastPrueflauf` DATETIME, `datelastPrueflaufBis` DATETIME, `dateNextPrueflauf` DATETIME,
+  `datelastWartung` DATETIME, `datelastWartungBis` DATETIME, `dateNextWartung` DATETIME,
+  `fpInspektNachMenge` DECIMAL(18,6) NOT NULL DEFAULT 0, `fpInspektNachWochen` INT NOT NULL DEFAULT 0,
+  `fpPruefNachMenge` DECIMAL(18,6) NOT NULL DEFAULT 0, `fpPruefNachWochen` INT NOT NULL DEFAULT 0,
+  `fpWartNachMenge` DECIMAL(18,6) NOT NULL DEFAULT 0, `fpWartNachWochen` INT NOT NULL DEFAULT 0,
+  `aWartungText` TEXT,
+  `ABEANSTANDUNGINSPEKTION` TEXT,
+  `ABEANSTANDUNGPRUEFLAUF` TEXT,
+  PRIMARY KEY (`WartungID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Feinplanung: Aufträge einer Plantafel, ihre Belegungen je Arbeitsgang und die Zuordnungen der Ressourcen
+-- (die Spalten, die FlsLoader.Query liest)
+CREATE TABLE IF NOT EXISTS `flsauftrag` (
+  `FlsAuftragID` INT NOT NULL AUTO_INCREMENT,
+  `FlsPlantafelID` INT NOT NULL,
+  `FaID` INT,
+  `ePlanungModus` INT NOT NULL DEFAULT 0,
+  `eMaterialplanungstyp` INT NOT NULL DEFAULT 0,
+  `dtSynchronisation` DATETIME,
+  `FlsPrioritaetId1` INT,
+  `FlsPrioritaetId2` INT,
+  `dtWunschStart` DATETIME,
+  `dtWunschEnde` DATETIME,
+  `Optionen` INT NOT NULL DEFAULT 0,
+  PRIMARY KEY (`FlsAuftragID`),
+  KEY (`FlsPlantafelID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `flsbelegung` (
+  `FlsBelegungID` INT NOT NULL AUTO_INCREMENT,
+  `FlsAuftragID` INT NOT NULL,
+  `FapAgID` INT,
+  `TechPosID` INT,
+  `eArbeitsschritt` INT NOT NULL DEFAULT 0,
+  `eBelegungQuelle` INT NOT NULL DEFAULT 0,
+  `ePlanungtyp` INT NOT NULL DEFAULT 0,
+  `dtBruttoStart` DATETIME,
+  `dtBruttoEnde` DATETIME,
+  `fpNettoWert` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpNettoWertWE` INT,
+  `UnterauftragFaID` INT,
+  PRIMARY KEY (`FlsBelegungID`),
+  KEY (`FlsAuftragID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `flszuordnung` (
+  `FlsZuordnungID` INT NOT NULL AUTO_INCREMENT,
+  `FlsBelegungID` INT NOT NULL,
+  `FapRessourceID` INT,
+  `ePlanungtyp` INT NOT NULL DEFAULT 0,
+  `fpBelegungsgrad` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `ReserviertRessourcenheaderID` INT,
+  `BeauftragtRessourcenheaderID` INT,
+  PRIMARY KEY (`FlsZuordnungID`),
+  KEY (`FlsBelegungID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Technologien, ihre Positionen, Arbeitsgänge (alle Spalten von Arbeitsgang.Load/Save) und Eigenleistungen: die Spalten, die FlsLoader.Query liest
+CREATE TABLE IF NOT EXISTS `technologie` (
+  `TechnologieID` INT NOT NULL AUTO_INCREMENT,
+  `aTechnologieNummer` VARCHAR(100),
+  `aBezeichnung` VARCHAR(255),
+  `WerkbereichID` INT,
+  PRIMARY KEY (`TechnologieID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `techposition` (
+  `PositionID` INT NOT NULL AUTO_INCREMENT,
+  `KomponentID` INT,
+  PRIMARY KEY (`PositionID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `arbeitsgang` (
+  `ArbeitsgangID` INT NOT NULL AUTO_INCREMENT,
+  `aArbeitsgangnummer` VARCHAR(100),
+  `KopieNummer` INT NOT NULL DEFAULT 0,
+  `aBezeichnung` VARCHAR(255) NOT NULL DEFAULT '',
+  `aBeschreibung` TEXT,
+  `WerkbereichID` INT,
+  `UntertypID` INT,
+  `ArbeitsganggruppeID` INT,
+  `bStatus` TINYINT(1) NOT NULL DEFAULT 0,
+  `bTeilbar` TINYINT(1) NOT NULL DEFAULT 0,
+  `bEigenleistbar` TINYINT(1) NOT NULL DEFAULT 0,
+  `bFremd` TINYINT(1) NOT NULL DEFAULT 0,
+  `KategorieID` INT NOT NULL DEFAULT 0,
+  `AGHash` VARCHAR(255),
+  `xUeberfuehrungsflag` INT NOT NULL DEFAULT 0,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  `bRestriktiveBDE` TINYINT(1) NOT NULL DEFAULT 0,
+  `aReferenzdaten` TEXT,
+  `bWerteAusStamm` TINYINT(1) NOT NULL DEFAULT 0,
+  `eFixVariabel` SMALLINT NOT NULL DEFAULT 0,
+  `fpBearbeitungMenge` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpBearbeitungMengeWE` INT,
+  `LangtextID` INT,
+  `FremdleistungArtikelID` INT,
+  `fpFixeKosten` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `wert` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `bBerechnen` SMALLINT NOT NULL DEFAULT 0,
+  `fpDurchschnittDauer` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpDurchschnittDauerWE` INT,
+  `eFertigungskonzept` SMALLINT NOT NULL DEFAULT 0,
+  PRIMARY KEY (`ArbeitsgangID`),
+  KEY (`aArbeitsgangnummer`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `eigenleistung` (
+  `EigenleistungID` INT NOT NULL AUTO_INCREMENT,
+  `ArbeitsgangID` INT,
+  `fpTransportzeit` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpTransportzeitWE` INT,
+  `fpLiegezeit` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpLiegezeitWE` INT,
+  PRIMARY KEY (`EigenleistungID`),
+  KEY (`ArbeitsgangID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- User.SetBoolValue/SetIntValue/SetLongValue schreiben Zahlen in usereinstellungen.Value, GetBoolValue liest sie mit
+-- Convert.ToBoolean zurück: das gelingt nur mit einer Zahlenspalte (Text "1" wirft). PPSEinrichtung schreibt beim
+-- Speichern zwei solche Werte und liest sie beim Laden. Tabelle wie in 015, Value als Zahl, in jeder Reihenfolge.
+CREATE TABLE IF NOT EXISTS `usereinstellungen` (
+  `SettingsKeyID` INT NOT NULL,
+  `ProgrammModulID` INT,
+  `Value` BIGINT,
+  `ProfileID` INT,
+  PRIMARY KEY (`SettingsKeyID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+ALTER TABLE `usereinstellungen` MODIFY COLUMN `Value` BIGINT;
+
+-- Laufende Zeiterfassung der BDE je Position, Arbeitskraft und Maschine (LfdZeiterfassung) und ihre Historie
+-- (LfdZeiterfassungHistorie: ein Eintrag je begonnenem Arbeitsschritt, dtEnde beim Beenden)
+CREATE TABLE IF NOT EXISTS `fertigungsauftragpositionzeiterfassung` (
+  `FAPZID` INT NOT NULL AUTO_INCREMENT,
+  `PositionID` INT NOT NULL,
+  `Mitarbeiter` INT,
+  `Maschine` INT,
+  `datetimeStartTA` DATETIME,
+  `datetimeStartTSLohn` DATETIME,
+  `datetimeStartTSMaschine` DATETIME,
+  `bTArunning` TINYINT(1) NOT NULL DEFAULT 0,
+  `bTSLohnrunning` TINYINT(1) NOT NULL DEFAULT 0,
+  `bTSMaschinerunning` TINYINT(1) NOT NULL DEFAULT 0,
+  `TASec` INT NOT NULL DEFAULT 0,
+  `TSLohnSec` INT NOT NULL DEFAULT 0,
+  `TSMaschSec` INT NOT NULL DEFAULT 0,
+  PRIMARY KEY (`FAPZID`),
+  KEY (`PositionID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `laufendezeiterfassung` (
+  `LaufendeZeiterfassungID` INT NOT NULL AUTO_INCREMENT,
+  `FapAgID` INT,
+  `MaschineID` INT,
+  `ArbeitskraftID` INT,
+  `eArbeitsschritt` TINYINT UNSIGNED NOT NULL DEFAULT 0,
+  `dtStart` DATETIME,
+  `dtEnde` DATETIME,
+  PRIMARY KEY (`LaufendeZeiterfassungID`),
+  KEY (`FapAgID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Beistellungen eines Arbeitsgangs in Fremdleistung (BeistellartikelObjekt; Fenvito.Dal.Schema.FremdleistungsbeistellungenTable)
+CREATE TABLE IF NOT EXISTS `fremdleistungsbeistellungen` (
+  `positionID` INT NOT NULL AUTO_INCREMENT,
+  `arbeitsgangID` INT NOT NULL,
+  `variantenID` INT,
+  `artikelnummer2` VARCHAR(255),
+  `bezeichnung` VARCHAR(255),
+  `ziellagerplatzID` INT,
+  `ausgangslagerplatzID` INT,
+  `menge` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `einheit` VARCHAR(50),
+  `Bewertungsgrundlage` INT NOT NULL DEFAULT 0,
+  `zuschlag` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `zuschlageinheit` SMALLINT NOT NULL DEFAULT 0,
+  `etyp` SMALLINT NOT NULL DEFAULT 0,
+  `emengefix` SMALLINT NOT NULL DEFAULT 0,
+  PRIMARY KEY (`positionID`),
+  KEY (`arbeitsgangID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Zuordnungen einer Eigenleistung: Ressourcen (EigenleistungRessourcen), Betriebsmittel/Material (EigenleistungMaterial)
+-- und Baugruppen (EigenleistungBaugruppe)
+CREATE TABLE IF NOT EXISTS `eigenleistungresszuo` (
+  `EigenLeistZuOID` INT NOT NULL AUTO_INCREMENT,
+  `EigenleistungID` INT,
+  `RessourcenheaderID` INT,
+  `AnzahlRessourcen` INT NOT NULL DEFAULT 0,
+  `bBearbeiter` TINYINT(1) NOT NULL DEFAULT 0,
+  `bEinrichter` TINYINT(1) NOT NULL DEFAULT 0,
+  `eAttrib` INT NOT NULL DEFAULT 0,
+  `eVerwendungsart` INT NOT NULL DEFAULT 0,
+  `akurzText` VARCHAR(255),
+  `fpKostenFix` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpKostenTA` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpKostenTSLohn` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpKostenTSMasch` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  PRIMARY KEY (`EigenLeistZuOID`),
+  KEY (`EigenleistungID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `eigenleistungbmzuo` (
+  `BetriebsmittelZuOID` INT NOT NULL AUTO_INCREMENT,
+  `EigenleistungID` INT,
+  `VariantenID` INT,
+  `LieferantID` INT,
+  `lagerplatzid` INT,
+  `aArtikelbezeichnung` VARCHAR(255),
+  `aBemerkung` TEXT,
+  `bDirektArtikel` TINYINT(1) NOT NULL DEFAULT 0,
+  `bIsOptional` TINYINT(1) NOT NULL DEFAULT 0,
+  `bKundenbeistellung` TINYINT(1) NOT NULL DEFAULT 0,
+  `eBezug` INT NOT NULL DEFAULT 0,
+  `fpEKP` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpLieferzeit` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpLieferzeitWE` INT,
+  `fpMaterialfaktor` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpMengeFix` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpMengeFixWE` INT,
+  `fpMengeVar` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpMengeVarWE` INT,
+  PRIMARY KEY (`BetriebsmittelZuOID`),
+  KEY (`EigenleistungID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `eigenleistungbgzuo` (
+  `BaugruppenZuOID` INT NOT NULL AUTO_INCREMENT,
+  `eigenleistungID` INT,
+  `technologieID` INT,
+  `lagerplatzID` INT,
+  `aBemerkung` TEXT,
+  `bEigenfertigung` TINYINT(1) NOT NULL DEFAULT 0,
+  `bIsOptional` TINYINT(1) NOT NULL DEFAULT 0,
+  `bLagerentnahme` TINYINT(1) NOT NULL DEFAULT 0,
+  `eBezug` INT NOT NULL DEFAULT 0,
+  `fpMengeFix` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpMengeFixWE` INT,
+  `fpMengeVar` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpMengeVarWE` INT,
+  PRIMARY KEY (`BaugruppenZuOID`),
+  KEY (`eigenleistungID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

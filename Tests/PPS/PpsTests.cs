@@ -1,9 +1,16 @@
 using System;
 using System.Linq;
 using DatabaseLibrary;
+using PPS.Einrichtung;
+using PPS.Fertigungsaufträge.BDE;
+using PPS.Fertigungsaufträge.Disposition.Programmgesteuert;
 using PPS.Fertigungsaufträge.Auschussgruende;
 using PPS.Organisationseinheiten;
+using PPS.Planung.Terminierung.FlsTerminierung;
+using PPS.Planung.Terminierung.FlsTerminierung.Datenklassen;
+using PPS.Planung.Technologien.Kalkulation;
 using PPS.Planung.Technologien.Logging;
+using PPS.Ressourcen.Mitarbeiter;
 using WindowsControlLibrary.Benutzerverwaltung;
 using Xunit;
 
@@ -108,6 +115,304 @@ namespace Tests.Pps
                 Assert.NotEqual(wb.Nummer, zweiter.Nummer);
                 zweiter.Nummer = wb.Nummer;
                 Assert.Throws<ApplicationException>(() => zweiter.Save());
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+        // Issue 12, Job 5: laufende Zeiterfassung der BDE: Rüsten für Position, Arbeitskraft und Maschine begonnen (ein zweiter
+        // Start behält die erste Startzeit), beim Beenden werden die Sekunden aufgezählt und der Historieneintrag geschlossen.
+        [Fact]
+        public void LaufendeZeiterfassungRuestenBeginnenUndBeenden()
+        {
+            User u = m.Anmelden();
+            try
+            {
+                m.Prüfung.nonquery("INSERT INTO fertigungsauftragpositionzeiterfassung (PositionID, Mitarbeiter, Maschine, datetimeStartTA, datetimeStartTSLohn, datetimeStartTSMaschine) VALUES (41, 7, 3, '0001-01-01', '0001-01-01', '0001-01-01')");
+                // eine Zeile, wie LfdZeiterfassung.Save sie ohne laufende Tätigkeit schreibt (Startzeiten DateTime.MinValue)
+                var z = new LfdZeiterfassung(LfdZeiterfassung.GetID(41, 7, 3));
+                z.StarteTsRüst();
+                DateTime start = z.StartTA;
+                z.StarteTsRüst();
+                Assert.Equal(start, z.StartTA);
+                Assert.True(new LfdZeiterfassung(z.ID).TARunning);
+                Assert.Equal(1L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM laufendezeiterfassung WHERE FapAgID = 41 AND dtEnde IS NULL")));
+
+                System.Threading.Thread.Sleep(1100);
+                z.StoppeTsRüst();
+                var geladen = new LfdZeiterfassung(z.ID);
+                Assert.False(geladen.TARunning);
+                Assert.True(geladen.TAnichtAbgeschlossen >= 1);
+                Assert.Equal(0L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM laufendezeiterfassung WHERE FapAgID = 41 AND dtEnde IS NULL")));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+        // Issue 12, Job 1: ein Arbeitsgang wird mit laufender Nummer angelegt, benannt, gespeichert (als mögliche Eigenleistung
+        // nur mit Eigenleistungsdaten) und über die ID geladen; die Kopie bekommt eine eigene Zeile und übernimmt die Bezeichnung.
+        [Fact]
+        public void ArbeitsgangAnlegenSpeichernKopieren()
+        {
+            m.Prüfung.nonquery("INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez) VALUES (14, 'd', 'Tag'), (32, 'Stk', 'Stück')");
+            User u = m.Anmelden();
+            try
+            {
+                WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.Neuladen();
+                var ag = new PPS.Planung.Arbeitsgänge.Arbeitsgang();
+                ag.Bezeichnung = "Drehen";
+                // als Eigenleistung möglich, aber ohne Eigenleistungsdaten: abgewiesen
+                Assert.Throws<ApplicationException>(() => ag.Save());
+                ag.CanEigen = false;
+                ag.Save();
+
+                var geladen = new PPS.Planung.Arbeitsgänge.Arbeitsgang(ag.ID);
+                Assert.Equal("Drehen", geladen.Bezeichnung);
+                Assert.Equal(ag.Nummer, geladen.Nummer);
+
+                var kopie = geladen.Copy(false);
+                Assert.NotEqual(ag.ID, kopie.ID);
+                Assert.Equal("Drehen", kopie.Bezeichnung);
+                Assert.Equal(2L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM arbeitsgang")));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+        // Issue 12, Job 6: ein Entnahmevorschlag der Disposition wird beim Anlegen sofort eingetragen; ohne Reservierung lässt er
+        // sich nicht speichern, mit ihr werden Menge und Reservierung geschrieben und wieder geladen; ein neuer, verworfener
+        // Vorschlag verschwindet wieder.
+        [Fact]
+        public void EntnahmevorschlagNurMitReservierungGespeichert()
+        {
+            m.Prüfung.nonquery("INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez) VALUES (14, 'd', 'Tag'), (32, 'Stk', 'Stück')");
+            User u = m.Anmelden();
+            try
+            {
+                WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.Neuladen();
+                var stück = WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.GetEinheitByID(32);
+                var vorschlag = new Entnahmevorschlag(5, 2, 41, new WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit(5m, stück), 9);
+                Assert.Throws<ApplicationException>(() => vorschlag.Save());
+
+                vorschlag.ReservID = 77;
+                vorschlag.Menge = new WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit(4m, stück);
+                vorschlag.Save();
+                var geladen = new Entnahmevorschlag(vorschlag.ID);
+                Assert.Equal(4m, geladen.Menge.Wert);
+                Assert.Equal(77, geladen.ReservID);
+
+                var verworfen = new Entnahmevorschlag(6, 2, 41, new WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit(1m, stück), 9);
+                verworfen.Discard();
+                Assert.Equal(1L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM entnahmevorschlag")));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+    }
+
+    // Issue 12, Job 2 (Kalkulation) hinter der Anmeldung.
+    public class PpsKalkulationTests : IClassFixture<Tests.Fenvito.MandantFixture>
+    {
+        private readonly Tests.Fenvito.MandantFixture m;
+
+        public PpsKalkulationTests(Tests.Fenvito.MandantFixture f) => m = f;
+
+        private int NeueKalkulation(int technologieID, int nummer, bool aktuell)
+        {
+            m.Prüfung.nonquery("INSERT INTO kalkulation (TechnologieID, Nummer, bAktuell, fpMaterialfaktor, KostenOptionen, losgroesse) VALUES (?, ?, ?, 15, 9, 0)",
+                new Parameter("TechnologieID", technologieID), new Parameter("Nummer", nummer), new Parameter("bAktuell", aktuell));
+            return Convert.ToInt32(m.Prüfung.getScalar("SELECT MAX(KalkulationsID) FROM kalkulation"));
+        }
+
+        // Je Technologie ist nur eine Kalkulation aktuell; eine andere Technologie bleibt unberührt.
+        [Fact]
+        public void NurEineAktuelleKalkulationJeTechnologie()
+        {
+            User u = m.Anmelden();
+            try
+            {
+                int alt = NeueKalkulation(9101, 1, true), neu = NeueKalkulation(9101, 2, false), fremd = NeueKalkulation(9102, 1, true);
+
+                Kalkulation.SetAktuelleKalkulation(neu, 9101);
+
+                Assert.False(new Kalkulation(alt).Status);
+                var k = new Kalkulation(neu);
+                Assert.True(k.Status);
+                Assert.Equal(9101, k.TechnologieID);
+                Assert.True(new Kalkulation(fremd).Status);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Kostenoptionen (Bits wie in den PPS-Einstellungen: 1 Material, 8 Maschinen) und Zuschlag werden gelesen;
+        // der Materialzuschlag wirkt als Prozentsatz auf die Materialkosten einer Mengenstaffel.
+        [Fact]
+        public void KostenoptionenUndMaterialzuschlag()
+        {
+            User u = m.Anmelden();
+            try
+            {
+                int id = NeueKalkulation(9103, 1, true);
+                m.Prüfung.nonquery("INSERT INTO kalkmengenstaffel (KalkulationsID, MengeAb, fpGesamtkostenMaterial) VALUES (?, 10, 200)", new Parameter("KalkulationsID", id));
+
+                var k = new Kalkulation(id);
+                Assert.True(k.MaterialKosten);
+                Assert.True(k.MaschinenKosten);
+                Assert.False(k.LohnKosten);
+                Assert.False(k.FremdleistungsKosten);
+                Assert.Equal(1, k.KalkulationCollection.Count);
+                Assert.Equal(230m, k.KalkulationCollection[0].GesamtKostenMaterialMitZuschlag);
+                Assert.Same(k.KalkulationCollection[0], k.IKalkulationCollection["0"]);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+    }
+
+    // Issue 12, Job 9 (Ressourcen) hinter der Anmeldung, im eigenen Mandanten
+    public class PpsRessourcenTests : IClassFixture<Tests.Fenvito.MandantFixture>
+    {
+        private readonly Tests.Fenvito.MandantFixture m;
+
+        public PpsRessourcenTests(Tests.Fenvito.MandantFixture f) => m = f;
+
+        // Die Arbeitskraft zu einem Mitarbeiter (CreatePpsArbeitskraft, wie PersonalBase.SavePost sie anlegt) bekommt Nummer
+        // und Namen vom Personal und den Werkbereich 1; sie lädt über die Nummer, der Mitarbeiter gilt danach als Arbeitskraft.
+        // Eine Arbeitskraft ohne Personal wird abgewiesen.
+        [Fact]
+        public void ArbeitskraftEntstehtMitDemMitarbeiter()
+        {
+            User u = m.Anmelden();
+            try
+            {
+                m.Prüfung.nonquery("INSERT INTO werkbereich (WerkbereichID, aWerkBereichNummer, aMatchCode, dateErstelltAm, dateLetzteAenderung) VALUES (1, '1', 'Fertigung', NOW(), NOW())");
+                m.Prüfung.nonquery("INSERT INTO bereiche (aBez, aBemerkung, WerkbereichID, lft, rgt, root, typID, WaehrungID, fpEnergietarif, eNiederlassungstyp) VALUES ('Fertigung', '', 1, 1, 2, 1, 0, 0, 0, 0)");
+                // Wurzel der Arbeitskrafttypen (KategorieTyp.Arbeitskräfte), in die eine neue Arbeitskraft fällt
+                // die Shopware-Spalten, die Kategorie.Load liest (im Schema von 015 auf dem Zweig ctl schon ergänzt)
+                m.Prüfung.nonquery("ALTER TABLE kategorien ADD COLUMN IF NOT EXISTS SwGuid BINARY(16), ADD COLUMN IF NOT EXISTS SwTimestamp DATETIME(3), ADD COLUMN IF NOT EXISTS SwJson MEDIUMTEXT");
+                m.Prüfung.nonquery("INSERT INTO kategorien (KategorienID, aBez, lft, rgt, root) VALUES (1996, 'Arbeitskrafttypen', 1, 2, 1996)");
+                m.Prüfung.nonquery("INSERT INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez) VALUES (12, 'min', 'Minute'), (13, 'h', 'Stunde'), (14, 'd', 'Tag')");
+                WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.Neuladen();
+                int persID = Tests.Personal.PersonalFixture.NeuerMitarbeiter("Dreher", "Dora");
+                var ma = new PersonalModul.Mitarbeiter(persID);
+                Assert.False(ma.AktiveArbeitskraftPPS);
+
+                new Arbeitskraft().CreatePpsArbeitskraft(persID, PersonalModul.PersonalTable.Mitarbeiter);
+
+                var ak = new Arbeitskraft(ma.NummerKürzel + ma.Nummer);
+                Assert.Equal(persID, ak.Mitarbeiter.ID);
+                Assert.Equal(1, ak.WerkbereichID);
+                Assert.Equal("Dreher, Dora", m.Prüfung.getScalar("SELECT aBezeichnung FROM ressourcenheader WHERE RessourcenHeaderID = ?", new Parameter("id", ak.RessourcenHeaderID)));
+                Assert.True(new PersonalModul.Mitarbeiter(persID).AktiveArbeitskraftPPS);
+
+                Assert.Throws<ApplicationException>(() => new Arbeitskraft().Save());
+                Assert.Equal(1L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM arbeitskraft")));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+    }
+
+    // Issue 12, Job 8 (Feinplanung) hinter der Anmeldung, im eigenen Mandanten
+    public class PpsFeinplanungTests : IClassFixture<Tests.Fenvito.MandantFixture>
+    {
+        private readonly Tests.Fenvito.MandantFixture m;
+
+        public PpsFeinplanungTests(Tests.Fenvito.MandantFixture f) => m = f;
+
+        // Eine Planungsvariante der Plantafel entsteht neben der Historie, wird gespeichert (Ersteller, Bearbeiter) und
+        // wieder geladen; nur Varianten lassen sich löschen (von dem, der sie bearbeitet), die Historie nicht.
+        [Fact]
+        public void PlanungsvarianteAnlegenLadenLoeschen()
+        {
+            var p = m.Prüfung;
+            if (Convert.ToInt32(p.getScalar("SELECT @@lower_case_table_names")) == 0)
+                p.nonquery("CREATE VIEW ZephirEinrichtung AS SELECT * FROM zephireinrichtung");
+            p.nonquery("INSERT INTO waehrung (aKuerzel, fpKurs, bStandard, aWaehrung) VALUES ('EUR', 1, 1, 'Euro')");
+            p.nonquery("UPDATE mandant SET WaehrungID=LAST_INSERT_ID(), aZephirVersion='2.2.13'");
+            p.nonquery("INSERT INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez) VALUES (14, 'd', 'Tag')");
+            p.nonquery("INSERT INTO personaleinrichtung (EinrichtungID) VALUES (1)");
+            User u = m.Anmelden();
+            try
+            {
+                WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.Neuladen();
+                WindowsControlLibrary.ZephirEinrichtung.ZephirEinrichtung.ResetCache();
+                var historie = new FlsHistorie(true);
+                var variante = new FlsPlantafel(historie) { Nummer = "V-1", Bezeichnung = "Eilauftrag vorziehen" };
+                variante.Save();
+                Assert.True(variante.ID > 0);
+
+                var geladen = new FlsPlantafel(historie, variante.ID);
+                geladen.Load(false);
+                Assert.Equal("Eilauftrag vorziehen", geladen.Bezeichnung);
+                Assert.Equal(PlantafelTyp.PlanungVariante, geladen.PlantafelTyp);
+                Assert.Equal(u.ID, geladen.Bearbeiter.ID);
+
+                Assert.Throws<InvalidOperationException>(() => historie.FlsPlantafelHistorie.Delete());
+                variante.Delete();
+                Assert.Equal(0L, Convert.ToInt64(p.getScalar("SELECT COUNT(*) FROM flsplantafel WHERE ePlantafelTyp = 10")));
+                Assert.Equal(1L, Convert.ToInt64(p.getScalar("SELECT COUNT(*) FROM flsplantafel WHERE FlsPlantafelID = -1")));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+    }
+
+    // Issue 12, Job 12 (PPS-Einrichtung) hinter der Anmeldung, im eigenen Mandanten
+    public class PpsEinrichtungTests : IClassFixture<Tests.Fenvito.MandantFixture>
+    {
+        private readonly Tests.Fenvito.MandantFixture m;
+
+        public PpsEinrichtungTests(Tests.Fenvito.MandantFixture f) => m = f;
+
+        // Die Einrichtung wird beim ersten Zugriff mit ihren Vorgaben angelegt; das Kalkulationsschema liegt in den
+        // Optionsbits (ein neues Schema ersetzt das vorige), Schema und Zuschlag sind nach dem Speichern und Neuladen gleich.
+        [Fact]
+        public void KalkulationsschemaUndZuschlagGespeichertUndNeuGeladen()
+        {
+            var p = m.Prüfung;
+            if (Convert.ToInt32(p.getScalar("SELECT @@lower_case_table_names")) == 0)
+                p.nonquery("CREATE VIEW ZephirEinrichtung AS SELECT * FROM zephireinrichtung");
+            p.nonquery("INSERT INTO waehrung (aKuerzel, fpKurs, bStandard, aWaehrung) VALUES ('EUR', 1, 1, 'Euro')");
+            p.nonquery("UPDATE mandant SET WaehrungID=LAST_INSERT_ID(), aZephirVersion='2.2.13'");
+            p.nonquery("INSERT INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez) VALUES (14, 'd', 'Tag')");
+            User u = m.Anmelden();
+            try
+            {
+                WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.Neuladen();
+                WindowsControlLibrary.ZephirEinrichtung.ZephirEinrichtung.ResetCache();
+                PPSEinrichtung.ResetCache();
+                var einrichtung = PPSEinrichtung.GetEinrichtung();
+                Assert.Equal(1L, Convert.ToInt64(p.getScalar("SELECT COUNT(*) FROM ppseinrichtung")));
+                Assert.Equal(75, einrichtung.GreenHigh);
+
+                Assert.True(einrichtung.QueryEditmode());
+                einrichtung.SetPPSKalkulationsSchema(PPSEinrichtungKalkSchema.Hauptlieferant);
+                einrichtung.SetPPSKalkulationsSchema(PPSEinrichtungKalkSchema.EKPManuell);
+                einrichtung.MaterialZuschlag = 12.5m;
+                einrichtung.Save();
+                einrichtung.LeaveEditmode();
+
+                PPSEinrichtung.ResetCache();
+                var neu = PPSEinrichtung.GetEinrichtung();
+                Assert.NotSame(einrichtung, neu);
+                Assert.Equal(PPSEinrichtungKalkSchema.EKPManuell, neu.GetPPSKalkulationsSchema());
+                Assert.Equal(12.5m, neu.MaterialZuschlag);
+                Assert.Equal(448L, Convert.ToInt64(p.getScalar("SELECT Optionen & 16777664 FROM ppseinrichtung")));
             }
             finally
             {
