@@ -143,6 +143,30 @@ namespace Tests.Steuerelemente
             Assert.Empty(fehlend);
         }
         [Fact]
+        public void LänderauswahlDerAnschriftLädtDieTabelleInDeutscherSortierung()
+        {
+            // ZephirComboBox.Laden sortiert mit COLLATE latin1_german1_ci (AnschriftControl: Länderliste);
+            // das geht nur, wenn das Schema die Spalte in latin1 hält. Ä steht dabei wie A.
+            var mandant = new Tests.Fenvito.MandantFixture();
+            try
+            {
+                Tests.Fenvito.MandantFixture.Mysql($"USE `{mandant.Name}`; DELETE FROM land; " +
+                    "INSERT INTO land (aLandname, aISO3166_A3) VALUES ('Belgien','BEL'),('Ägypten','EGY'),('Zypern','CYP'),('Albanien','ALB');");
+                mandant.Anmelden();
+                using (var cb = new ZephirComboBox())
+                {
+                    cb.Laden("aLandname", "LandID", "land", "", false, "aISO3166_A3");
+                    var namen = System.Linq.Enumerable.ToList(System.Linq.Enumerable.Select(System.Linq.Enumerable.Cast<object>(cb.Items), o => o.ToString()));
+                    Assert.Equal(new[] { "Ägypten", "Albanien", "Belgien", "Zypern" }, namen);
+                }
+            }
+            finally
+            {
+                try { WindowsControlLibrary.Benutzerverwaltung.User.Current?.LogoutEx(false); } catch { }
+                mandant.Dispose();
+            }
+        }
+        [Fact]
         public void DokumentenordnerLegtUnterordnerAufDerPlatteUndUnterDerWurzelAn()
         {
             string basis = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "dokordner_" + Guid.NewGuid().ToString("N"));
