@@ -406,7 +406,6 @@ CREATE TABLE IF NOT EXISTS `offene_posten` (
   `SachKontoID` INT,
   `aBelegNr1` VARCHAR(255) NOT NULL DEFAULT '',
   `aBelegNr2` VARCHAR(255) NOT NULL DEFAULT '',
-  `aEigeneNummer` VARCHAR(255) NOT NULL DEFAULT '',
   `dateErzeugt` DATE,
   `dateAusgleich` DATE,
   `dateFaelligMitSK1` DATE,
@@ -463,8 +462,8 @@ CREATE TABLE IF NOT EXISTS `zahlung` (
   `dateFaellig` DATE,
   `WaehrungID` INT NOT NULL DEFAULT 0,
   `fpKurs` DECIMAL(18,6) NOT NULL DEFAULT 1,
-  `aIBAN` VARCHAR(50) NOT NULL DEFAULT '',
-  `aSWIFT` VARCHAR(20) NOT NULL DEFAULT '',
+  `aIBAN` VARCHAR(50),
+  `aSWIFT` VARCHAR(20),
   `bAWVMeldung` TINYINT(1) NOT NULL DEFAULT 0,
   `Kontonummer` BIGINT NOT NULL DEFAULT 0,
   `BLZ` BIGINT NOT NULL DEFAULT 0,
@@ -473,24 +472,25 @@ CREATE TABLE IF NOT EXISTS `zahlung` (
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `zahlungsposition` (
   `ZahlungspositionID` INT NOT NULL AUTO_INCREMENT,
+  -- Texte ohne Vorgabe: eine Zahlung ohne Bankverbindung (Ausgleich eines Postens) schreibt IBAN und SWIFT als NULL
   `ZahlungID` INT,
   `fpBetrag` DECIMAL(18,4) NOT NULL DEFAULT 0,
   `fpOPBetrag` DECIMAL(18,4) NOT NULL DEFAULT 0,
   `fpSkonto` DECIMAL(18,4) NOT NULL DEFAULT 0,
-  `aVerwZweck1` VARCHAR(255) NOT NULL DEFAULT '',
-  `aVerwZweck2` VARCHAR(255) NOT NULL DEFAULT '',
-  `aVerwZweck3` VARCHAR(255) NOT NULL DEFAULT '',
-  `aVerwZweck4` VARCHAR(255) NOT NULL DEFAULT '',
+  `aVerwZweck1` VARCHAR(255),
+  `aVerwZweck2` VARCHAR(255),
+  `aVerwZweck3` VARCHAR(255),
+  `aVerwZweck4` VARCHAR(255),
   `Kontonummer` BIGINT NOT NULL DEFAULT 0,
   `BLZ` BIGINT NOT NULL DEFAULT 0,
-  `aKontoinhaber` VARCHAR(255) NOT NULL DEFAULT '',
-  `aFirmenname` VARCHAR(255) NOT NULL DEFAULT '',
-  `aFirmenname2` VARCHAR(255) NOT NULL DEFAULT '',
-  `aFirmenname3` VARCHAR(255) NOT NULL DEFAULT '',
-  `aKundenNummer` VARCHAR(50) NOT NULL DEFAULT '',
-  `aOrt` VARCHAR(255) NOT NULL DEFAULT '',
-  `aIBAN` VARCHAR(50) NOT NULL DEFAULT '',
-  `aSWIFT` VARCHAR(20) NOT NULL DEFAULT '',
+  `aKontoinhaber` VARCHAR(255),
+  `aFirmenname` VARCHAR(255),
+  `aFirmenname2` VARCHAR(255),
+  `aFirmenname3` VARCHAR(255),
+  `aKundenNummer` VARCHAR(50),
+  `aOrt` VARCHAR(255),
+  `aIBAN` VARCHAR(50),
+  `aSWIFT` VARCHAR(20),
   PRIMARY KEY (`ZahlungspositionID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `opzahlungzuordnung` (
@@ -869,6 +869,29 @@ CREATE TABLE IF NOT EXISTS `mahnstufe` (
   UNIQUE KEY `Nummer` (`Nummer`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Mahnstufe` AS SELECT * FROM `mahnstufe`', 'DO 0');
+-- Mahnvorschläge (ReWeModul.Mahnwesen.MahnVorschlag): eine Zeile je Kunde, die MVorschlagID ist die KundenID; Spalten aus Load, Save und dem Anlegen
+CREATE TABLE IF NOT EXISTS `mahnvorschlag` (
+  `MVorschlagID` INT NOT NULL,
+  `KundenID` INT,
+  `dateAktMahn` DATETIME,
+  `dateZahlungsziel` DATETIME,
+  `dateLtzBuch` DATETIME,
+  `AnspID` INT,
+  `AnschriftID` INT,
+  `Mahnstufe` INT NOT NULL DEFAULT 0,
+  `aFirma` VARCHAR(255),
+  `fpBetrag` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpZinsen` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpGebuehr` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `AnzahlOP` INT NOT NULL DEFAULT 0,
+  `bMahnstatus` TINYINT(1) NOT NULL DEFAULT 0,
+  `aText` TEXT,
+  `bSeitenumbruch` TINYINT(1) NOT NULL DEFAULT 0,
+  `VersionHash` BIGINT NOT NULL DEFAULT 0,
+  PRIMARY KEY (`MVorschlagID`),
+  KEY `KundenID` (`KundenID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `MahnVorschlag` AS SELECT * FROM `mahnvorschlag`', 'DO 0');
 -- wiederkehrende Buchungen (ReWeModul.Buchung.Data.WiederkehrendeBuchung): die Vorlage einer Standardbuchung mit
 -- Periodentyp, Dauer und Terminen; Spalten aus Save und Load
 CREATE TABLE IF NOT EXISTS `wiederkehrendebuchung` (

@@ -337,18 +337,20 @@ CREATE TABLE IF NOT EXISTS `titel` (
 CREATE TABLE IF NOT EXISTS `kunden` (
   `KundenID` INT NOT NULL AUTO_INCREMENT,
   `AnschriftID` INT,
-  `Nummer` INT,
-  `aFirm1` VARCHAR(255),
+  `Nummer` INT NOT NULL DEFAULT 0,
+  -- Geschäftspartner.Load liest die Firmenzeilen mit (string)dr[...]: NULL ginge nicht
+  `aFirm1` VARCHAR(255) NOT NULL DEFAULT '',
   `eTyp` INT NOT NULL DEFAULT 0,
-  `aFirm2` VARCHAR(255),
+  `aFirm2` VARCHAR(255) NOT NULL DEFAULT '',
   `aMatchCode` VARCHAR(255),
   `eStatus` INT NOT NULL DEFAULT 0,
   `bArchiv` TINYINT(1) NOT NULL DEFAULT 0,
   `blobBild` LONGBLOB,
   -- Personenkonto der Finanzbuchhaltung und was PersonKonto.Load/PersonKontoLaden dazu liest
   `KontoID` INT,
-  `UST` VARCHAR(255),
-  `WaehrungID` INT,
+  `UST` VARCHAR(255) NOT NULL DEFAULT '',
+  -- GetInt32 (NULL wirft); 0 ist ungültig, Load nimmt dann die Mandantenwährung
+  `WaehrungID` INT NOT NULL DEFAULT 0,
   `ZBedID` INT,
   `eZahlungsart` INT NOT NULL DEFAULT 0,
   `eSteuerregelung` INT NOT NULL DEFAULT 0,
@@ -357,6 +359,70 @@ CREATE TABLE IF NOT EXISTS `kunden` (
   `bQStMwStBefreit` TINYINT(1) NOT NULL DEFAULT 0,
   `bQStGwStBefreit` TINYINT(1) NOT NULL DEFAULT 0,
   `BankverbindungenID` INT,
+  -- was Geschäftspartner.Load liest und Save schreibt (Kunde und Lieferant lesen nichts weiter)
+  `VersionHash` BIGINT NOT NULL DEFAULT 0,
+  `aFirm3` VARCHAR(255) NOT NULL DEFAULT '',
+  `eLieferantenTyp` INT NOT NULL DEFAULT 0,
+  `StSchlID` INT,
+  `kundenzuschussID` INT,
+  `TorderelNr` INT NOT NULL DEFAULT 0,
+  `aWeb` VARCHAR(255),
+  `aTelefon` VARCHAR(255),
+  `aTelefonVorw` VARCHAR(255),
+  `aFax` VARCHAR(255),
+  `aFaxVorw` VARCHAR(255),
+  `aMobil` VARCHAR(255),
+  `aMobilVorw` VARCHAR(255),
+  `aEmail` VARCHAR(255),
+  `aAbc` VARCHAR(255),
+  `aNotizen` TEXT,
+  `aEigeneNummer` VARCHAR(255),
+  `TransportartID` INT,
+  `BetreuerID` INT,
+  `VerkaufsgebietID` INT,
+  `Preisliste` INT NOT NULL DEFAULT 0,
+  `LieferbedingungID` INT,
+  `TourID` INT,
+  `eUStIDArt` INT NOT NULL DEFAULT 0,
+  `eSteuerNrArt` INT NOT NULL DEFAULT 0,
+  `eRechnungsSchnelldruck` INT NOT NULL DEFAULT 0,
+  -- TagIDs in tage; -1 ist die ungesetzte Frist (Load kennt sie ohne Abfrage als "0")
+  `Lieferzeit` INT NOT NULL DEFAULT -1,
+  `Angebotsfrist` INT NOT NULL DEFAULT -1,
+  `Auftragsbestaetigungsfrist` INT NOT NULL DEFAULT -1,
+  `aVDADateiPrefix` VARCHAR(255),
+  `aVDATransferOrdner` VARCHAR(255),
+  `KreditkartenID` INT,
+  `aWirtschaftsID` VARCHAR(255),
+  `eMehrwertsteuerBerechnungsart` INT NOT NULL DEFAULT 0,
+  `aSteuerNr` VARCHAR(255) NOT NULL DEFAULT '',
+  `KstStID` INT,
+  `KstTraeID` INT,
+  `BoniID` INT,
+  `MahnStufeID` INT,
+  `LieferMahnSt` INT,
+  `dateLtzMahnung` DATETIME,
+  `Kulanztage1` INT NOT NULL DEFAULT 0,
+  `Kulanztage2` INT NOT NULL DEFAULT 0,
+  `Kulanztage3` INT NOT NULL DEFAULT 0,
+  `MahnRhythmus` INT NOT NULL DEFAULT 0,
+  `bAuftragssperre` TINYINT(1) NOT NULL DEFAULT 0,
+  `bLiefersperre` TINYINT(1) NOT NULL DEFAULT 0,
+  `bLiefersperreLimit` TINYINT(1) NOT NULL DEFAULT 0,
+  `bMahnsperre` TINYINT(1) NOT NULL DEFAULT 0,
+  `aFakturaNotizen` TEXT NOT NULL DEFAULT '',
+  `bNurKomplettLieferung` TINYINT(1) NOT NULL DEFAULT 0,
+  `bDirektLieferung` TINYINT(1) NOT NULL DEFAULT 0,
+  `aVersandinfo` TEXT,
+  `aVersicherung` TEXT,
+  `LieferungAnID` INT,
+  `ZahlungAnID` INT,
+  `RechnungGeschaeftspartnerID` INT,
+  -- Bitfeld (Bit 0 keine Preise speichern, Bit 1 Leistungsempfänger drucken), daher kein TINYINT(1)
+  `bKeinePreiseSpeichern` INT NOT NULL DEFAULT 0,
+  `bVDA4913Einstellung` TINYINT(1) NOT NULL DEFAULT 0,
+  `bVDAGemischt` TINYINT(1) NOT NULL DEFAULT 0,
+  `bRabattiertePreise` TINYINT(1) NOT NULL DEFAULT 0,
   PRIMARY KEY (`KundenID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 -- Die Partnersuche nennt die Tabellen "Kunden" und "Ansprechpartner"; nur ohne lower_case_table_names=1
@@ -412,6 +478,72 @@ CREATE TABLE IF NOT EXISTS `ansprechpartner` (
   PRIMARY KEY (`AnspID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Ansprechpartner` AS SELECT * FROM `ansprechpartner`', 'DO 0');
+
+-- Fristen der Geschäftspartner (Lieferzeit, Angebots- und Auftragsbestätigungsfrist) als Text und Tage; TagID ohne AUTO_INCREMENT (TageTable)
+CREATE TABLE IF NOT EXISTS `tage` (
+  `TagID` INT NOT NULL,
+  `Tag` INT NOT NULL DEFAULT 0,
+  `aTagValue` VARCHAR(255),
+  PRIMARY KEY (`TagID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- SEPA-Mandat eines Kunden (SepaMandate: Laden beim Laden des Kunden, Speichern/überschreiben/Löschen)
+CREATE TABLE IF NOT EXISTS `sepamandate` (
+  `MandatID` INT NOT NULL AUTO_INCREMENT,
+  `KundenID` INT,
+  `dateUnterschrift` DATETIME,
+  `aBemerkungen` VARCHAR(255),
+  PRIMARY KEY (`MandatID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Lieferantenkatalog (Lieferantenkatalog Load/Save, LieferantenartikelstammTable; Basisartikel.Delete(true) löscht darüber)
+CREATE TABLE IF NOT EXISTS `lieferantenartikelstamm` (
+  `LieferantenArtikelstammID` INT NOT NULL AUTO_INCREMENT,
+  `LieferantID` INT,
+  `VariantenID` INT,
+  `WarengruppenID` INT,
+  `dateGueltig` DATETIME,
+  `dateVon` DATETIME,
+  `bSpezifischerPreis` TINYINT(1) NOT NULL DEFAULT 0,
+  `fpLieferzeit` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  -- Einheit der Lieferzeit (GetInt32, eine EinheitID)
+  `fpLieferzeitWE` INT NOT NULL DEFAULT 0,
+  `aBezeichnung1` VARCHAR(255),
+  `aBezeichnung2` VARCHAR(255),
+  `aLiefMatchcode` VARCHAR(255),
+  `WaehrungID` INT,
+  `aBestellnummer` VARCHAR(255),
+  `aZeichnungsnummer` VARCHAR(255),
+  `aBarcode` VARCHAR(255),
+  `aHerstellernummer` VARCHAR(255),
+  `aHersteller` VARCHAR(255),
+  `fpPreis` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpEVP` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpGebinde` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpRabatt` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpGewicht` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpKupferpreis` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpKupferzahl` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `eKupfermerker` INT NOT NULL DEFAULT 0,
+  `GarantieEK` INT NOT NULL DEFAULT 0,
+  `aBemerkung` TEXT,
+  `aURL` VARCHAR(255),
+  `fpMinBestellmenge` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `DeziLohnminuten` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `VersionHash` BIGINT NOT NULL DEFAULT 0,
+  `RohstoffID` INT,
+  `EKFaktorID` INT,
+  `aVersion` VARCHAR(255),
+  `bVerkaufKonsignation` TINYINT(1) NOT NULL DEFAULT 0,
+  `bEinkaufKonsignation` TINYINT(1) NOT NULL DEFAULT 0,
+  `bArchiv` TINYINT(1) NOT NULL DEFAULT 0,
+  `dateGeaendert` DATETIME,
+  `dateLtzEinkauf` DATETIME,
+  `dateLtzVerkauf` DATETIME,
+  `eEkEinheitModus` INT NOT NULL DEFAULT 0,
+  PRIMARY KEY (`LieferantenArtikelstammID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `LieferantenArtikelstamm` AS SELECT * FROM `lieferantenartikelstamm`', 'DO 0');
 
 -- wawieinrichtung (WaWiEinrichtung.Load); 013_Dienst.sql creates the same table with bAutomaticImport only
 CREATE TABLE IF NOT EXISTS `wawieinrichtung` (

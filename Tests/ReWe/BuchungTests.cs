@@ -15,8 +15,8 @@ namespace Tests.ReWe
     // Buchungskern von 010 (Issue 14, Jobs 5 und 6) hinter der Anmeldung: Standardbuchung mit Umsatzsteuer und ihr Storno, gesperrte Periode, SEPA-Überweisungsdatei einer Zahlung
     public class BuchungTests : IClassFixture<ReWeMandant>, IDisposable
     {
-        private readonly ReWeMandant m;
-        private readonly User u;
+        internal readonly ReWeMandant m;
+        internal readonly User u;
 
         public BuchungTests(ReWeMandant f)
         {
@@ -68,6 +68,29 @@ namespace Tests.ReWe
             buchung.AktStSchl = new Steuerschlüssel(u, stschl);
             buchung.Betrag = 119m;
             return buchung;
+        }
+
+        // ein Kunde mit Personenkonto, Anschrift und der Zahlungsbedingung 30 Tage netto (die Zeile über SQL wie in den WaWi-Fixtures)
+        internal PersonKonto Kunde(int Nummer, string Firma)
+        {
+            var zb = new FiBuModul.Zahlungsbedingungen.Zahlungsbedingung(u) { Bezeichnung = "30 Tage netto", NettoTage = 30 };
+            zb.Save();
+            int anschrift = m.Prüfung.InsertValues_ID("anschrift", new Parameter("LandID", 1), new Parameter("aOrt", "Köln"));
+            int pk = m.Prüfung.InsertValues_ID("personenkonto", new Parameter("fpVortrag", 0m));
+            m.Prüfung.InsertValues("kunden", new Parameter("Nummer", Nummer), new Parameter("eTyp", GeschäftspartnerTyp.Kunde.ID), new Parameter("aFirm1", Firma),
+                new Parameter("KontoID", pk), new Parameter("AnschriftID", anschrift), new Parameter("eZahlungsart", ZahlungsArt.Überweisung.ID), new Parameter("ZBedID", zb.ID));
+            return PersonKonto.PersonKontoLaden(Nummer, KontoArt.Kunde);
+        }
+
+        // Ausgangsrechnung 119 brutto an den Kunden: Kunde an Erlöse 19 %; die Buchung legt den offenen Posten an
+        internal OffenePosten Rechnung(PersonKonto Kunde, string BelegNr)
+        {
+            var buchung = Barverkauf(out _, out _, out _);
+            buchung.KontoSoll = Kunde;
+            buchung.Belegnummer1 = BelegNr;
+            buchung.BuchungText = "Rechnung " + BelegNr;
+            Assert.True(buchung.StandardBuchungVerbuchen());
+            return buchung.OffenePostenLaden();
         }
 
         [Fact]
@@ -279,6 +302,89 @@ namespace Tests.ReWe
             Assert.Equal(new[] { "150.5", "150.5" }, Werte("CtrlSum"));
             Assert.Equal(new[] { "100", "50.5" }, Werte("InstdAmt"));
             Assert.Equal(new[] { "DE02120300000000202051", "DE89370400440532013000", "DE89370400440532013000" }, Werte("IBAN"));
+        }
+
+        // Job 6: der Zahlungseingang über 119 gleicht den offenen Posten der Rechnung aus (Bank an Kunde)
+        [Fact]
+        public void ZahlungseingangGleichtDenOffenenPostenDerRechnungAus()
+        {
+            // die Verweise, wie sie der Start setzt (MainHelper.SetzeAnwendung)
+            Daten.Wawi.VerweisManager.Instanz ??= new Forms.Wawi.VerweisManager();
+            Daten.Basis.Dms.VerweisManager.Instanz ??= new Forms.Basis.Dms.VerweisManager();
+            PersonKonto kunde = Kunde(10101, "Zahler GmbH");
+            OffenePosten op = Rechnung(kunde, "R-101");
+            Assert.Equal(-119m, op.Restbetrag);
+            Assert.Equal(OPStatus.offen, op.OPStatus);
+
+            var zahlung = Barverkauf(out int bank, out _, out _);
+            decimal bankVorher = Saldo(bank);
+            // das Konto mit dem Saldo nach der Rechnung, wie es die Zahlungserfassung lädt
+            zahlung.KontoHaben = PersonKonto.PersonKontoLaden(10101, KontoArt.Kunde);
+            // die Zahlung selbst ist steuerfrei
+            zahlung.AktStSchl = FiBuModul.FiBuEinrichtung.FiBuParameter.NullSteuerschlüssel;
+            zahlung.Belegnummer1 = "R-101";
+            zahlung.BuchungText = "Zahlung R-101";
+            zahlung.OPs.Add(op.ID);
+            Assert.True(zahlung.OPBuchung(RestbetragDialogResult.Aktuall, ZahlungsArt.Überweisung, 0m, true));
+
+            var ausgeglichen = new OffenePosten(u, op.ID);
+            Assert.Equal(0m, ausgeglichen.Restbetrag);
+            Assert.NotEqual(OPStatus.offen, ausgeglichen.OPStatus);
+            Assert.Equal(119m, Saldo(bank) - bankVorher);
+        }
+    }
+
+    // Mahnwesen (Issue 14, Job 9) mit eigenem Mandanten: MahnVorschlag.DatumLtzBuch liest das Datum der letzten Geldkontobuchung
+    // über DbConnection.gettext als Text der Anwenderkultur, den DBStringToDate (invariant) nicht lesen kann; in diesem Mandanten
+    // gibt es keine Geldkontobuchung. Die Buchungshilfen sind die von BuchungTests.
+    public class MahnwesenTests : IClassFixture<ReWeMandant>, IDisposable
+    {
+        private readonly BuchungTests b;
+        private readonly ReWeMandant m;
+        private readonly User u;
+
+        public MahnwesenTests(ReWeMandant f)
+        {
+            b = new BuchungTests(f);
+            m = b.m;
+            u = b.u;
+        }
+
+        public void Dispose() => b.Dispose();
+
+        // Job 9: ein seit der ersten Mahnung fälliger Posten wird zur nächsten Mahnung vorgeschlagen; der Mahnvorschlag des Kunden
+        // trägt Firma, Betrag, Gebühr der zweiten Stufe und das Zahlungsziel
+        [Fact]
+        public void MahnvorschlagFuerDenUeberfaelligenPostenEinesKunden()
+        {
+            PersonKonto kunde = b.Kunde(10102, "Säumig KG");
+            OffenePosten op = b.Rechnung(kunde, "R-102");
+            // die erste Mahnung ging vor 30 Tagen hinaus
+            m.Prüfung.nonquery("UPDATE offene_posten SET MahnStufe=1, dateLtzMahn=CURDATE() - INTERVAL 30 DAY WHERE OPID=?", new Parameter("id", op.ID));
+            // Mahnstufen 0 bis 2 wie nach der Einrichtung (Stufe 0 mit ihren Texten)
+            var mahntext = new WindowsControlLibrary.SpecialControls.MehrsprachenText(true);
+            mahntext.Save();
+            var stufentext = new WindowsControlLibrary.SpecialControls.MehrsprachenText(true);
+            stufentext.Save();
+            m.Prüfung.InsertValues("mahnstufe", new Parameter("MahnStufeID", 1), new Parameter("Nummer", 0), new Parameter("MahnTextID", mahntext.ID), new Parameter("MahnstufentextID", stufentext.ID));
+            var stufe2 = new FiBuModul.FiBuEinrichtung.MahnStufe(u, 2);
+            stufe2.Gebühr = 7.5m;
+            stufe2.Save();
+
+            ReWeModul.Mahnwesen.MahnVorschlag.UpdateOP(u, GeschäftspartnerTyp.Kunde);
+            Assert.True(new OffenePosten(u, op.ID).MahnVorschlag);
+
+            var firma = global::WaWi.Geschäftspartner.Geschäftspartner.CreateGeschäftspartner(kunde.KundenID);
+            string liste = "SELECT COUNT(*) AS Anzahl, MAX(MahnStufe) AS Stufe, SUM(fpZinsen) AS Zinsen, SUM(fpRestbetragSoll - fpRestbetragHaben) AS Restbetrag," +
+                " MAX(WaehrungID) AS WaehrungID FROM offene_posten WHERE bMahnVorschlag=1 AND KundenID=" + firma.ID;
+            var vorschlag = new ReWeModul.Mahnwesen.MahnVorschlag(u, firma, liste, 14);
+
+            Assert.Equal(1, vorschlag.AnzahlOPs);
+            Assert.Equal(119m, vorschlag.BetragOPs);
+            Assert.Equal(7.5m, vorschlag.Gebühr);
+            Assert.Equal(2, vorschlag.AktMahnStufe.MahnStufeNr);
+            Assert.Equal("Säumig KG", m.Prüfung.gettext("SELECT aFirma FROM mahnvorschlag WHERE KundenID=?", new Parameter("k", firma.ID)));
+            Assert.Equal(vorschlag.DatumAktMahn.Date.AddDays(14), vorschlag.DatumZahlungsziel.Date);
         }
     }
 }

@@ -232,7 +232,7 @@ namespace Tests.ReWe
                 new Parameter("dateBelegDatum", DateTime.Today.AddDays(-10)), new Parameter("dateFaelligMitSK1", Skontofrist),
                 new Parameter("dateFaelligMitSK2", Skontofrist), new Parameter("dateFaelligOhneSK", DateTime.Today.AddDays(20)),
                 new Parameter("fpSkontoBetrag1", 2.38m), new Parameter("fpUmsatzSoll", 119m), new Parameter("fpRestbetragSoll", 119m),
-                new Parameter("eZahlungsart", ZahlungsArt.Überweisung.ID));
+                new Parameter("eZahlungsart", ZahlungsArt.Überweisung.ID), new Parameter("eStatus", (int)OPStatus.offen));
 
         private T Spalte<T>(string Name, int OPID) =>
             (T)Convert.ChangeType(m.Prüfung.getScalar("SELECT " + Name + " FROM offene_posten WHERE OPID=?", new Parameter("id", OPID)), typeof(T));

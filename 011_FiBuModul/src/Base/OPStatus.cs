@@ -5,8 +5,10 @@ namespace FiBuModul.Base
     /// </summary>
     public enum OPStatus
     {
-        offen = 0,
-        ausgeglichen = 1,
+        // die gespeicherten Werte nach dem SQL der Aufrufer: offene Posten mit eStatus=1 (Kassenblatt, MahnwesenEinrichtung),
+        // die ausgeglichenen sind eStatus 0 (PersonKonto.OffenePosten und die Mahnläufe summieren eStatus<>0)
+        ausgeglichen = 0,
+        offen = 1,
         /// <summary>vollständig bezahlt, wie ausgeglichen</summary>
         Beglichen = ausgeglichen
     }
