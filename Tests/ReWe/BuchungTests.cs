@@ -332,6 +332,56 @@ namespace Tests.ReWe
             Assert.NotEqual(OPStatus.offen, ausgeglichen.OPStatus);
             Assert.Equal(119m, Saldo(bank) - bankVorher);
         }
+
+        // Job 7: eine abgeschlossene WaWi-Rechnung über 100 netto mit 19 % wird verbucht: Erlöse 100, Umsatzsteuer 19 und ein offener
+        // Posten über 119 beim Kunden; der Beleg gilt danach als verbucht. Läuft grün, sobald ZDictionary (015) fehlende Schlüssel
+        // als default liefert, wie BelegControllerWeak es erwartet (sonst wirft schon das Laden des Auftrags beim Sperren)
+        [Fact(Skip = "wartet auf ZDictionary-Indexer (015, ctl): fehlender Schlüssel -> default")]
+        public void WaWiRechnungVerbuchenLegtErloeseSteuerUndOffenenPostenAn()
+        {
+            Daten.Wawi.VerweisManager.Instanz ??= new Forms.Wawi.VerweisManager();
+            Daten.Basis.Dms.VerweisManager.Instanz ??= new Forms.Basis.Dms.VerweisManager();
+            // die Gewichtseinheit, die jeder Beleg beim Laden vorgibt (EinheitenTabelle.KILOGRAMM)
+            m.Prüfung.nonquery("INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez, KategorieID, fpFaktor) VALUES (19, 'kg', 'Kilogramm', 3, 1)");
+            WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.Neuladen();
+            var vorlage = Barverkauf(out _, out int erlöse, out int ust);
+            decimal erlöseVorher = Saldo(erlöse), ustVorher = Saldo(ust);
+            PersonKonto kunde = Kunde(10103, "Rechnung AG");
+            int stschl = vorlage.AktStSchl.ID;
+            // Erlös- und Skontokonto des Steuerschlüssels, wie sie die Einrichtung der Steuerschlüssel setzt
+            int skonto = Konto("8736", "Gewährte Skonti 19 %", KontoFunktion.Mehrwertst, stschl);
+            m.Prüfung.nonquery("UPDATE steuerschluessel SET Erloeskonto=?, SkontoKonto=? WHERE SteuerschluesselID=?", new Parameter("k", erlöse), new Parameter("s", skonto),
+                new Parameter("id", stschl));
+            int beleg = m.Prüfung.InsertValues_ID("einkaufbeleg", new Parameter("BelegTyp", (int)BelegTyp.Rechnung), new Parameter("BelegNummer", 4711), new Parameter("BearbeiterID", u.ID),
+                new Parameter("GeschaeftspartnerID", kunde.KundenID), new Parameter("Kundennummer", 10103), new Parameter("dateAusgang", new DateTime(2026, 1, 20)), new Parameter("bGebucht", true),
+                new Parameter("eBruttoNetto", BruttoNetto.Netto.ID), new Parameter("fpGesamtwert", 100m), new Parameter("fpSteuerBetrag", 19m), new Parameter("StSchlID1", stschl),
+                new Parameter("fpStSchlWert1", 100m), new Parameter("fpStSchlSteuerBetrag1", 19m), new Parameter("fpKurs", 1m),
+                new Parameter("waehrungID", m.Prüfung.getScalar("SELECT WaehrungID FROM mandant")), new Parameter("ZahlungsBedID", kunde.Zahlungsbedingung.ID));
+            // der Auftrag, aus dem die Rechnung hervorging (der Hauptbeleg ihrer Position)
+            int auftrag = m.Prüfung.InsertValues_ID("einkaufbeleg", new Parameter("BelegTyp", (int)BelegTyp.Auftrag), new Parameter("BelegNummer", 815), new Parameter("BearbeiterID", u.ID), new Parameter("eBruttoNetto", BruttoNetto.Netto.ID),
+                new Parameter("GeschaeftspartnerID", kunde.KundenID), new Parameter("Kundennummer", 10103), new Parameter("dateAusgang", new DateTime(2026, 1, 10)),
+                new Parameter("StSchlID1", stschl), new Parameter("fpStSchlWert1", 100m), new Parameter("fpStSchlSteuerBetrag1", 19m), new Parameter("fpKurs", 1m), new Parameter("waehrungID", m.Prüfung.getScalar("SELECT WaehrungID FROM mandant")), new Parameter("ZahlungsBedID", kunde.Zahlungsbedingung.ID));
+            int lieferanschrift = m.Prüfung.InsertValues_ID("bestellunglieferanschriften", new Parameter("BelegID", auftrag), new Parameter("KundenID", kunde.KundenID),
+                new Parameter("AnschriftID", m.Prüfung.getScalar("SELECT AnschriftID FROM kunden WHERE KundenID=?", new Parameter("k", kunde.KundenID))), new Parameter("aBez", "Rechnung AG"));
+            int ekf = m.Prüfung.InsertValues_ID("einkauffaktor", new Parameter("fpEKMenge", 1m), new Parameter("fpFaktorEkZuVk", 1m), new Parameter("EkEinheitID", 19));
+            int bap = m.Prüfung.InsertValues_ID("bestellungartikelpositionen", new Parameter("BestellungID", auftrag), new Parameter("fpMenge", 1m), new Parameter("EKFaktorID", ekf),
+                new Parameter("fpGesamtPreis", 100m), new Parameter("fpEinzelPreis", 100m), new Parameter("fpRohertrag", 100m), new Parameter("bSkonto", true),
+                new Parameter("SteuerschluesselID", stschl), new Parameter("KostenkontoID", erlöse), new Parameter("fpEinzelGewichtWE", 19),
+                new Parameter("LieferanschriftID", lieferanschrift));
+            m.Prüfung.InsertValues("einkaufartikelpositionen", new Parameter("BelegID", beleg), new Parameter("BestellungArtikelPositionenID", bap),
+                new Parameter("fpMenge", 1m), new Parameter("fpGesamtpreis", 100m), new Parameter("fpEinzelpreis", 100m), new Parameter("fpRohertrag", 100m), new Parameter("KostenkontoID", erlöse), new Parameter("SteuerschluesselID", stschl),
+                new Parameter("SammelkontoVK", FiBuModul.FiBuEinrichtung.FiBuParameter.GetFibuParameter(u).Forderungenkonto.ID));
+
+            var buchung = new BelegVerbuchen.BelegBuchung(u, null) { AktSitzung = vorlage.AktSitzung };
+            var rechnung = global::WaWi.Belege.Base.BelegController.BelegLaden(beleg);
+            Assert.True(rechnung.WarningMessage == "", rechnung.WarningMessage);
+            buchung.VerbuchenEinzelbeleg(rechnung, new WindowsControlLibrary.Base.Helper.Token());
+
+            Assert.Equal(-100m, Saldo(erlöse) - erlöseVorher);
+            Assert.Equal(-19m, Saldo(ust) - ustVorher);
+            Assert.Equal(-119m, buchung.AktOffenerPosten.Restbetrag);
+            Assert.True(Convert.ToBoolean(m.Prüfung.getScalar("SELECT bVerbucht FROM einkaufbeleg WHERE BelegID=?", new Parameter("id", beleg))));
+        }
     }
 
     // Mahnwesen (Issue 14, Job 9) mit eigenem Mandanten: MahnVorschlag.DatumLtzBuch liest das Datum der letzten Geldkontobuchung
