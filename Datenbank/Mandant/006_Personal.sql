@@ -92,6 +92,12 @@ CREATE TABLE IF NOT EXISTS `schichtzuordnung` (
   PRIMARY KEY (`SchichtZuordnungID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
+-- ein Satz Schichtplanzuordnungen je Person (PersonalBase.SchichtplanSetID); nur die Nummer
+CREATE TABLE IF NOT EXISTS `schichtplanset` (
+  `SchichtplanSetID` INT NOT NULL AUTO_INCREMENT,
+  PRIMARY KEY (`SchichtplanSetID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
 CREATE TABLE IF NOT EXISTS `schichtplanzuordnung` (
   `SchichtplanZuordnungID` INT NOT NULL AUTO_INCREMENT,
   `SchichtplanSetID` INT,
@@ -818,4 +824,187 @@ CREATE TABLE IF NOT EXISTS `bankverbindung` (
   `bIBANverifiziertOP` TINYINT(1) NOT NULL DEFAULT 0,
   PRIMARY KEY (`BankverbindungID`),
   KEY `BankverbindungenID` (`BankverbindungenID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- alternative Lohnkosten je Person (PersonalModul.AlternativeLohnkosten; Vorlage sind die Zeilen von PersID 1)
+CREATE TABLE IF NOT EXISTS `alternativelohnkosten` (
+  `aLohnkostenID` INT NOT NULL AUTO_INCREMENT,
+  `fpLohnkosten` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpVKFaktor` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpVKPreis` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `eTyp` INT NOT NULL DEFAULT 0,
+  `PersID` INT,
+  `aBezeichnung` VARCHAR(255),
+  `ArbeitskraftID` INT,
+  PRIMARY KEY (`aLohnkostenID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Kategorien je Person (PersonalBase.KategorienListe; neue Personen erben die der Vorlage PersID 1)
+CREATE TABLE IF NOT EXISTS `personalkategorienzuordnung` (
+  `PersonalKategorienZuordnungID` INT NOT NULL AUTO_INCREMENT,
+  `KategorienID` INT NOT NULL,
+  `PersID` INT,
+  `LeihArbID` INT,
+  PRIMARY KEY (`PersonalKategorienZuordnungID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Ausstattung und ihre Ausleihen (PersonalModul.Ausstattung); die IDs vergibt der Code (NextAvailableID).
+-- Texte NOT NULL DEFAULT '': Ausstattung liest sie mit direkten Umwandlungen ((string)dr[...]).
+CREATE TABLE IF NOT EXISTS `ausstattung` (
+  `AusstattungID` INT NOT NULL,
+  `aInventarnummer` VARCHAR(255) NOT NULL DEFAULT '',
+  `aSeriennummer` VARCHAR(255) NOT NULL DEFAULT '',
+  `aBezeichnung` VARCHAR(255) NOT NULL DEFAULT '',
+  `aBeschreibung` TEXT NOT NULL,
+  `fpGesamtmenge` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `dateKauf` DATETIME,
+  `AusstattungTyp` INT NOT NULL DEFAULT 0,
+  PRIMARY KEY (`AusstattungID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `ausleihe` (
+  `AusleiheID` INT NOT NULL,
+  `AusstattungsID` INT,
+  `PersID` INT,
+  `LeihArbID` INT,
+  `LieferantenID` INT,
+  `KundenID` INT,
+  `BenutzerID` INT,
+  `AnspID` INT,
+  `aNachname` VARCHAR(255) NOT NULL DEFAULT '',
+  `aVorname` VARCHAR(255) NOT NULL DEFAULT '',
+  `aFirm` VARCHAR(255) NOT NULL DEFAULT '',
+  `aBemerkungen` TEXT,
+  `fpGesamtmenge` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpAusgebucht` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpVerlust` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpDefekt` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpRueckgabe` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpRestmenge` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `dateAusleihe` DATETIME,
+  `dateRueckgabe` DATETIME,
+  `dateRueckgabefrist` DATETIME,
+  PRIMARY KEY (`AusleiheID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Schlüssel einer Ausstattung (Schlüsselverwaltung.Schlüssel; Lagerobjekte der WaWi) und ihre Typen
+CREATE TABLE IF NOT EXISTS `schluessel` (
+  `SchluesselID` INT NOT NULL,
+  `AusstattungID` INT,
+  `AusleiheID` INT,
+  `Status` INT NOT NULL DEFAULT 0,
+  `aSeriennummer` VARCHAR(255) NOT NULL DEFAULT '',
+  `aCharge` VARCHAR(255) NOT NULL DEFAULT '',
+  `aBez` VARCHAR(255) NOT NULL DEFAULT '',
+  `aBemerkungen` TEXT,
+  `TypID` INT,
+  `BerechtigungsgruppenID` INT,
+  `VariantenID` INT,
+  `LagerplatzID` INT,
+  `QuelllagerplatzID` INT,
+  `LagerObjektID` INT,
+  `LagervarianteID` INT,
+  `LieferantID` INT,
+  `fpEKP` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `dateGekauft` DATETIME,
+  `bAktiv` TINYINT(1) NOT NULL DEFAULT 0,
+  `bDefekt` TINYINT(1) NOT NULL DEFAULT 0,
+  `bVerloren` TINYINT(1) NOT NULL DEFAULT 0,
+  PRIMARY KEY (`SchluesselID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `schluesseltypen` (
+  `SchluesseltypID` INT NOT NULL AUTO_INCREMENT,
+  `aBez` VARCHAR(255),
+  PRIMARY KEY (`SchluesseltypID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Lohnarten (Daten.Mgmt.Personal.Lohnart): die Zeilen 1–8 lädt die Klasse beim ersten Zugriff als feste
+-- Lohnarten; Eingabeart (eTyp) nach Lohnart.ListVerfügbareEingabeArten (0 Tage, 1 Stunden), die Nummer
+-- für das Lohnprogramm trägt der Anwender ein
+CREATE TABLE IF NOT EXISTS `lohnarten` (
+  `LohnartID` INT NOT NULL AUTO_INCREMENT,
+  `aBezeichnungIntern` VARCHAR(64) NOT NULL DEFAULT '',
+  `Nummer` INT NOT NULL DEFAULT 0,
+  `aBezeichnung` TEXT,
+  `eTyp` INT NOT NULL DEFAULT 0,
+  `bAktiv` TINYINT(1) NOT NULL DEFAULT 1,
+  PRIMARY KEY (`LohnartID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+INSERT IGNORE INTO `lohnarten` (`LohnartID`, `aBezeichnungIntern`, `aBezeichnung`, `eTyp`) VALUES
+  (1, 'StundenIst', 'Stunden Ist', 1), (2, 'StundenIstMinijob', 'Stunden Ist Minijob', 1),
+  (3, 'BezahlterFeiertag', 'Bezahlter Feiertag', 0), (4, 'AlternativeLohnsätze', 'Alternative Lohnsätze', 1),
+  (5, 'Urlaubsentgeld', 'Urlaubsentgeld', 1), (6, 'EntgeltBeiKrankheit', 'Entgelt bei Krankheit', 1),
+  (7, 'Kurzarbeit', 'Kurzarbeit', 1), (8, 'Urlaubstage', 'Urlaubstage', 0);
+
+-- Projekttagebuch (ProjektModul.ProjektTagebuch.ProjektTagebucheintrag; beim Kopieren eines Projekts verschoben mitkopiert)
+CREATE TABLE IF NOT EXISTS `projekttagebucheintrag` (
+  `ProjektTagebuchEintragID` INT NOT NULL AUTO_INCREMENT,
+  `ProjektID` INT NOT NULL,
+  `aName` VARCHAR(255),
+  `aBeschreibung` TEXT,
+  `dateDatum` DATETIME NOT NULL,
+  `ProjektTagebuchEintragTypID` INT NOT NULL DEFAULT 0,
+  `UserID` INT NOT NULL DEFAULT 0,
+  PRIMARY KEY (`ProjektTagebuchEintragID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Angehörige einer Person (PersonalModul.Angehöriger; Texte liest der Code mit direkten Umwandlungen)
+CREATE TABLE IF NOT EXISTS `angehoerige` (
+  `AngehoerID` INT NOT NULL,
+  `PersID` INT,
+  `AnschriftID` INT,
+  `aStatus` VARCHAR(255) NOT NULL DEFAULT '',
+  `aNachname` VARCHAR(255) NOT NULL DEFAULT '',
+  `aVorname` VARCHAR(255) NOT NULL DEFAULT '',
+  `aTelefon` VARCHAR(255) NOT NULL DEFAULT '',
+  `aEmail` VARCHAR(255) NOT NULL DEFAULT '',
+  `aAnmerkungen` TEXT NOT NULL DEFAULT '',
+  `dateGebDat` DATETIME,
+  PRIMARY KEY (`AngehoerID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Qualifikationen je Person (PersonalModul.Qualifikation; Texte mehrsprachig als JSON); PersID oder LeihArbID
+CREATE TABLE IF NOT EXISTS `qualifikation` (
+  `QualifikationID` INT NOT NULL,
+  `PersID` INT,
+  `LeihArbID` INT,
+  `aQualifikationsArt` TEXT,
+  `aQualifikationsTyp` TEXT,
+  `aBezeichnung` TEXT,
+  `aAbschluss` TEXT,
+  `aBewertung` TEXT,
+  `aBemerkung` TEXT,
+  `SpracheID` INT,
+  `dateVon` DATETIME,
+  `dateBis` DATETIME,
+  `aDauer` VARCHAR(255),
+  PRIMARY KEY (`QualifikationID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Arbeitsplätze (PersonalModul.Arbeitsplatz; Schichtplanzuordnungen nennen ihren Arbeitsplatz)
+CREATE TABLE IF NOT EXISTS `arbeitsplaetze` (
+  `ArbeitsplatzID` INT NOT NULL AUTO_INCREMENT,
+  `aBezeichnung` VARCHAR(255),
+  `BereicheID` INT,
+  PRIMARY KEY (`ArbeitsplatzID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Schritte eines Projektplans (ProjektModul.ProjektPlan.Projektplan: NeuerSchritt legt nur Plan und laufende Nummer an)
+CREATE TABLE IF NOT EXISTS `projektplan` (
+  `SchrittID` INT NOT NULL AUTO_INCREMENT,
+  `ProjektplanID` INT NOT NULL,
+  `Schrittnummer` VARCHAR(20),
+  `aBezeichnung` VARCHAR(255),
+  `bBearbeiterTyp` INT NOT NULL DEFAULT 0,
+  `BearbeiterID` INT,
+  `bZuarbeiterTyp` INT NOT NULL DEFAULT 0,
+  `ZuarbeiterID` INT,
+  `Start` DATETIME,
+  `Ende` DATETIME,
+  `aBemerkung` TEXT,
+  `Status` INT NOT NULL DEFAULT 0,
+  `aStatus` VARCHAR(255),
+  PRIMARY KEY (`SchrittID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

@@ -192,5 +192,53 @@ namespace Tests.Fenster
                 Assert.Equal(new System.Drawing.Size(520, 330), f.ClientSize);
             }
         }
+
+        // Dokumentenverwaltung: eine in die Dateiliste gezogene Datei wird in den Ordner des Datensatzes unter dem Serverpfad
+        // kopiert und mit Name und Ordner in der Dokumententabelle geführt (kleiner Dateiname: MONO_IOMAP)
+        [Fact]
+        public void DokumentWirdInDenOrdnerDesDatensatzesKopiert()
+        {
+            m.Anmelden();
+            string basis = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "dok_" + System.Guid.NewGuid().ToString("N"));
+            System.IO.Directory.CreateDirectory(System.IO.Path.Combine(basis, "5"));
+            string quelle = System.IO.Path.Combine(basis, "angebot.txt");
+            System.IO.File.WriteAllText(quelle, "Angebot");
+            try
+            {
+                using (var träger = new Form())
+                using (var dok = new WindowsControlLibrary.SpecialControls.Dokumentenverwaltung.DokControl())
+                {
+                    träger.Controls.Add(dok);
+                    träger.Show();
+                    dok.Initialize("kundendokumente", basis);
+                    dok.Activate(5, "Kunde 5");
+                    var daten = new DataObject(DataFormats.FileDrop, new[] { quelle });
+                    dok.lvDateien_DragDrop(dok, new DragEventArgs(daten, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy));
+                }
+                Assert.True(System.IO.File.Exists(System.IO.Path.Combine(basis, "5", "angebot.txt")));
+                Assert.Equal("angebot.txt\t5", MandantFixture.Mysql($"USE `{m.Name}`; SELECT aDateiName, aZielVerzeichnis FROM kundendokumente WHERE DokumentenID=5;").Trim());
+            }
+            finally
+            {
+                System.IO.Directory.Delete(basis, true);
+            }
+        }
+
+        // Spalte der Art Dateigröße sortiert nach Bytes, nicht nach dem Text
+        [Fact]
+        public void DateigroessenSpalteSortiertNachBytes()
+        {
+            m.Anmelden();
+            using (var träger = new Form())
+            {
+                var lv = ListeÖffnen(träger);
+                lv.SetColumnTypes(ZephirColumnTypes.STRING, ZephirColumnTypes.STRING, ZephirColumnTypes.FileSize);
+                foreach (var größe in new[] { 1.5.ToString("#.##") + " MB", "900 Byte", "12 KB" })
+                    lv.Items.Add(new ListViewItem(new[] { größe, "", größe }));
+                lv.SortBy(2, true);
+                Assert.Equal(new[] { "900 Byte", "12 KB", 1.5.ToString("#.##") + " MB" },
+                    System.Linq.Enumerable.Select(System.Linq.Enumerable.Cast<ListViewItem>(lv.Items), i => i.Text));
+            }
+        }
     }
 }
