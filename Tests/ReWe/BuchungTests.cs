@@ -336,7 +336,7 @@ namespace Tests.ReWe
         // Job 7: eine abgeschlossene WaWi-Rechnung über 100 netto mit 19 % wird verbucht: Erlöse 100, Umsatzsteuer 19 und ein offener
         // Posten über 119 beim Kunden; der Beleg gilt danach als verbucht. Läuft grün, sobald ZDictionary (015) fehlende Schlüssel
         // als default liefert, wie BelegControllerWeak es erwartet (sonst wirft schon das Laden des Auftrags beim Sperren)
-        [Fact(Skip = "wartet auf ZDictionary-Indexer (015, ctl): fehlender Schlüssel -> default")]
+        [Fact]
         public void WaWiRechnungVerbuchenLegtErloeseSteuerUndOffenenPostenAn()
         {
             Daten.Wawi.VerweisManager.Instanz ??= new Forms.Wawi.VerweisManager();

@@ -15,6 +15,13 @@ namespace WindowsControlLibrary.Misc
 
         public ZDictionary(IDictionary<TKey, TValue> Quelle) : base(Quelle) { }
 
+        /// <summary>Wert zum Schlüssel; ein fehlender Schlüssel liefert den Vorgabewert (die Aufrufer prüfen auf null).</summary>
+        public new TValue this[TKey Schlüssel]
+        {
+            get => TryGetValue(Schlüssel, out TValue wert) ? wert : default;
+            set => base[Schlüssel] = value;
+        }
+
         /// <summary>Fügt den Wert hinzu oder ersetzt den vorhandenen.</summary>
         public void Add_Update(TKey Schlüssel, TValue Wert) => this[Schlüssel] = Wert;
 
