@@ -105,11 +105,13 @@ namespace DatabaseLibrary
         public DataReaderEx getResultReaderEx(string Sql, params Parameter[] Parameter) => Raw.getResultReaderEx(Sql, Parameter);
         public IDataReader getResultReader(string Sql, params Parameter[] Parameter) => Raw.getResultReaderEx(Sql, Parameter);
 
-        /// <summary>Erster Wert als Text; <see langword="null"/>, wenn es keine Zeile gibt oder der Wert NULL ist.</summary>
+        /// <summary>Erster Wert als Text; <see langword="null"/>, wenn es keine Zeile gibt oder der Wert NULL ist.
+        /// Ein Datum kommt als Text des Servers (yyyy-MM-dd HH:mm:ss), wie <see cref="DBStringToDate"/> ihn liest.</summary>
         public string gettext(string Sql, params Parameter[] Parameter)
         {
             object o = getScalar(Sql, Parameter);
-            return o == null || o is DBNull ? null : o is byte[] b ? System.Text.Encoding.UTF8.GetString(b) : Convert.ToString(o);
+            return o == null || o is DBNull ? null : o is byte[] b ? System.Text.Encoding.UTF8.GetString(b)
+                : o is DateTime d ? d.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture) : Convert.ToString(o);
         }
 
         public IList getSingleColumn(string Sql, params Parameter[] Parameter) => Raw.getSingleColumn(Sql, Parameter);
