@@ -572,18 +572,66 @@ CREATE TABLE IF NOT EXISTS `flszuordnung` (
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- Technologien, ihre Positionen, Arbeitsgänge (alle Spalten von Arbeitsgang.Load/Save) und Eigenleistungen: die Spalten, die FlsLoader.Query liest
+-- technologie: alle Spalten von Technologie.Load/Save/InitBase (eStatus, eAusschussStrategie ohne Vorgabe: gespeicherte
+-- Enum-Werte nicht geraten; InitBase legt die Zeile nur mit Nummer und Zeiten an, Save schreibt den Rest)
 CREATE TABLE IF NOT EXISTS `technologie` (
   `TechnologieID` INT NOT NULL AUTO_INCREMENT,
   `aTechnologieNummer` VARCHAR(100),
-  `aBezeichnung` VARCHAR(255),
+  `KopieNummer` INT NOT NULL DEFAULT 0,
+  `aAddon` VARCHAR(50) NOT NULL DEFAULT '',
+  `aSuchbegriff` VARCHAR(255) NOT NULL DEFAULT '',
+  `aBezeichnung` VARCHAR(255) NOT NULL DEFAULT '',
+  `aBeschreibung` TEXT,
+  `fpLosgroesse` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpLosgroesseWE` INT,
   `WerkbereichID` INT,
-  PRIMARY KEY (`TechnologieID`)
+  `bRestriktiveBDE` TINYINT(1) NOT NULL DEFAULT 0,
+  `Version` INT NOT NULL DEFAULT 0,
+  `dateGueltigAb` DATETIME,
+  `dateGueltigBis` DATETIME,
+  `eStatus` INT,
+  `bMengeTeilbar` TINYINT(1) NOT NULL DEFAULT 0,
+  `Bearbeiter` INT,
+  `KurztextID` INT,
+  `LangtextID` INT,
+  `xDruckOption` INT NOT NULL DEFAULT 0,
+  `dateAngelegtAm` DATETIME,
+  `dateVeraendertAm` DATETIME,
+  `bArchiv` TINYINT(1) NOT NULL DEFAULT 0,
+  `bGehoertZuFA` TINYINT(1) NOT NULL DEFAULT 0,
+  `xUeberfuehrungsFlag` INT NOT NULL DEFAULT 0,
+  `eAusschussStrategie` INT,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  PRIMARY KEY (`TechnologieID`),
+  KEY (`aTechnologieNummer`, `KopieNummer`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
+-- techposition: die Spalten, die TechnologiepositionCollection lädt und zurückschreibt (eOptional ohne Vorgabe)
 CREATE TABLE IF NOT EXISTS `techposition` (
   `PositionID` INT NOT NULL AUTO_INCREMENT,
+  `TechnologieID` INT,
+  `PosNummer` INT,
   `KomponentID` INT,
-  PRIMARY KEY (`PositionID`)
+  `fpMengeFix` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpMengeVar` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpBenoetigteMenge` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `Bemerkung` TEXT,
+  `bCanEigen` TINYINT(1) NOT NULL DEFAULT 0,
+  `bCanFremd` TINYINT(1) NOT NULL DEFAULT 0,
+  `bKalkSperre` TINYINT(1) NOT NULL DEFAULT 0,
+  `xUeberfuehrungsflag` INT NOT NULL DEFAULT 0,
+  `eOptional` INT,
+  PRIMARY KEY (`PositionID`),
+  KEY (`TechnologieID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `techpostext` (
+  `TextID` INT NOT NULL AUTO_INCREMENT,
+  `PositionID` INT,
+  `aLangtext` TEXT,
+  `aKurztext` TEXT,
+  PRIMARY KEY (`TextID`),
+  KEY (`PositionID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 CREATE TABLE IF NOT EXISTS `arbeitsgang` (
@@ -756,4 +804,144 @@ CREATE TABLE IF NOT EXISTS `eigenleistungbgzuo` (
   `fpMengeVarWE` INT,
   PRIMARY KEY (`BaugruppenZuOID`),
   KEY (`eigenleistungID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Material- und Baugruppenzuordnungen der Technologiepositionen: die Spalten, die TechinikbaumMaterialCollection und
+-- TechinikbaumBaugruppenCollection laden und zurückschreiben und MatZuordnungBaseDaten.Load liest (bKundenbeistellung
+-- liest es mit GetInt16: Zahl; eBezug und eOptionalSelected ohne Vorgabe: gespeicherte Enum-Werte nicht geraten)
+CREATE TABLE IF NOT EXISTS `techposmatzuordnung` (
+  `TechPosMatZuordnungID` INT NOT NULL AUTO_INCREMENT,
+  `OberTechnologieID` INT,
+  `TechnologieID` INT,
+  `VariantenID` INT,
+  `TechPosID` INT,
+  `posnum` INT,
+  `fpMengeVar` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpMengeVarWE` INT,
+  `fpMengeFix` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpMengeFixWE` INT,
+  `bEigenfertigung` TINYINT(1) NOT NULL DEFAULT 0,
+  `bLagerentnahme` TINYINT(1) NOT NULL DEFAULT 0,
+  `eOptionalSelected` INT,
+  `eBezug` INT,
+  `aBemerkung` TEXT,
+  `fpMaterialFaktor` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `bDirektArtikel` TINYINT(1) NOT NULL DEFAULT 0,
+  `aArtikelbezeichnung` VARCHAR(255),
+  `LieferantID` INT,
+  `fpLieferzeit` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpLieferzeitWE` INT,
+  `fpEKP` DECIMAL(18,6),
+  `fpEntnommen` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpEntnommenWE` INT NOT NULL DEFAULT 0,
+  `LagerplatzID` INT,
+  `bKundenbeistellung` SMALLINT NOT NULL DEFAULT 0,
+  PRIMARY KEY (`TechPosMatZuordnungID`),
+  KEY (`TechPosID`),
+  KEY (`TechnologieID`),
+  KEY (`VariantenID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Zeitbedingungen zwischen Technologiepositionen (BedingungCollection; eBedienungsTyp ohne Vorgabe)
+CREATE TABLE IF NOT EXISTS `techpositionbedienung` (
+  `TPBedienungID` INT NOT NULL AUTO_INCREMENT,
+  `AktPositionID` INT,
+  `PositionID` INT,
+  `BedienungWert` DECIMAL(18,6),
+  `BedienungWertWE` INT,
+  `UebergabeMenge` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `UebergabeMengeWE` INT,
+  `MaxTransport` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `MaxTransportWE` INT,
+  `eBedienungsTyp` INT,
+  PRIMARY KEY (`TPBedienungID`),
+  KEY (`AktPositionID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- BDE-Historie der Auftragspositionen (BdeHistorie: Spalten wie Fenvito.Dal.Schema.Arbeitsgangstatus; bBDEEingabe
+-- liest es mit GetInt16: Zahl; eStatus wird immer geschrieben, ohne Vorgabe)
+CREATE TABLE IF NOT EXISTS `arbeitsgangstatus` (
+  `ArbeitsgangstatusID` INT NOT NULL AUTO_INCREMENT,
+  `PositionID` INT,
+  `MaschinenID` INT,
+  `ArbeitskraftID` INT,
+  `eStatus` INT,
+  `dateEintrag` DATETIME,
+  `Positionen` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `PositionenWE` INT,
+  `Sollmenge` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `SollmengeWE` INT,
+  `Istmenge` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `IstmengeWE` INT,
+  `Ausschuss` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `AusschussWE` INT,
+  `Mehrarbeit` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `MehrarbeitWE` INT,
+  `Nacharbeit` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `NacharbeitWE` INT,
+  `PoolSize` INT NOT NULL DEFAULT 0,
+  `bBDEEingabe` SMALLINT NOT NULL DEFAULT 0,
+  `AusschussgrundID` INT,
+  PRIMARY KEY (`ArbeitsgangstatusID`),
+  KEY (`PositionID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Gebinde (Spalten wie Fenvito.Dal.Schema.Gebinde; gelesen von Variante und EntnahmeEinlagerungZuo)
+CREATE TABLE IF NOT EXISTS `gebinde` (
+  `GebindeID` INT NOT NULL AUTO_INCREMENT,
+  `VariantenID` INT,
+  `LagerPlatzID` INT,
+  `FapID` INT,
+  `GebindedefinitionID` INT,
+  `aGebindenummer` VARCHAR(100),
+  `aBezeichnung` VARCHAR(255),
+  `aBeschreibung` TEXT,
+  `bArchiv` TINYINT(1) NOT NULL DEFAULT 0,
+  `fpLaenge` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpLaengeWE` INT,
+  `fpBreite` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpBreiteWE` INT,
+  `fpHoehe` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpHoeheWE` INT,
+  `fpMenge` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpMengeWE` INT,
+  PRIMARY KEY (`GebindeID`),
+  KEY (`VariantenID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- archivierte Entnahmen/Einlagerungen (Entnahmevorschlag schreibt, EntnahmeEinlagerungZuoArchiviert liest;
+-- bDurchgefuehrt wird mit 0 und 3 verglichen: Zahl)
+CREATE TABLE IF NOT EXISTS `entnahmeeinlagerungzuoarchiv` (
+  `ZuoArchivID` INT NOT NULL AUTO_INCREMENT,
+  `PositionID` INT,
+  `MaterialentnahmescheinID` INT,
+  `bEntnahme` TINYINT(1) NOT NULL DEFAULT 0,
+  `bDurchgefuehrt` TINYINT NOT NULL DEFAULT 0,
+  `aSeriennummer` VARCHAR(255) NOT NULL DEFAULT '',
+  `aChargennummer` VARCHAR(255) NOT NULL DEFAULT '',
+  `aZeichnungsnummer` VARCHAR(255) NOT NULL DEFAULT '',
+  `aVersion` VARCHAR(255) NOT NULL DEFAULT '',
+  `fpMenge` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpMengeWE` INT,
+  `dateEintrag` DATETIME,
+  `dateHerstellung` DATETIME,
+  `dateMHD` DATETIME,
+  `EntnahmeVorschlagArchivID` INT,
+  `LagerplatzID` INT,
+  `aBearbeiter` VARCHAR(255) NOT NULL DEFAULT '',
+  `LagerEinzelobjektID` INT,
+  `GebindeID` INT,
+  PRIMARY KEY (`ZuoArchivID`),
+  KEY (`PositionID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Fremdleistungen der Auftragspositionen (Fremdleistung: Spalten wie Fenvito.Dal.Schema.Fremdleistung)
+CREATE TABLE IF NOT EXISTS `fremdleistung` (
+  `FLID` INT NOT NULL AUTO_INCREMENT,
+  `FAPID` INT,
+  `BestellBelegID` INT,
+  `BAPID` INT,
+  `EinkaufvorschlagID` INT,
+  PRIMARY KEY (`FLID`),
+  KEY (`FAPID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

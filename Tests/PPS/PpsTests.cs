@@ -215,6 +215,77 @@ namespace Tests.Pps
         }
     }
 
+    // Issue 12, Job 3 (Teil): die Technologie, aus der Fertigungsauftrag.CreateFertigungsauftrag einen Auftrag erstellt.
+    // Der Auftrag selbst braucht den Basisartikel der Technologie (TechnologieÜbernehmen); einen Artikel laden oder anlegen
+    // kann der Mandant der Tests noch nicht (qstartikelzuordnung fehlt im Schema, der Mustersatz Artikel 1 ebenso).
+    public class PpsFertigungsauftragTests : IClassFixture<Tests.Fenvito.MandantFixture>
+    {
+        private readonly Tests.Fenvito.MandantFixture m;
+
+        public PpsFertigungsauftragTests(Tests.Fenvito.MandantFixture f) => m = f;
+
+        // Eine Technologie wird angelegt und (schnell, ohne Basisartikel) gespeichert; ohne Positionen erstellt
+        // CreateFertigungsauftrag keinen Auftrag. Eine Position mit einem Arbeitsgang wird gespeichert und mit der
+        // Technologie neu geladen.
+        [Fact]
+        public void TechnologieMitPositionGeladen_OhnePositionKeinAuftrag()
+        {
+            var p = m.Prüfung;
+            if (Convert.ToInt32(p.getScalar("SELECT @@lower_case_table_names")) == 0)
+                p.nonquery("CREATE VIEW ZephirEinrichtung AS SELECT * FROM zephireinrichtung");
+            p.nonquery("INSERT INTO waehrung (aKuerzel, fpKurs, bStandard, aWaehrung) VALUES ('EUR', 1, 1, 'Euro')");
+            p.nonquery("UPDATE mandant SET WaehrungID=LAST_INSERT_ID(), aZephirVersion='2.2.13'");
+            p.nonquery("INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez) VALUES (11, 's', 'Sekunde'), (12, 'min', 'Minute'), (14, 'd', 'Tag'), (32, 'Stk', 'Stück')");
+            var vm = Daten.VerweisManager.Instanz;
+            var ppsVm = Daten.Pps.VerweisManager.Instanz;
+            User u = m.Anmelden();
+            try
+            {
+                // wie beim Start: allgemeiner (hier der protokollierende des Dienstes, ohne Fenster) und PPS-VerweisManager
+                Daten.VerweisManager.Instanz = new Logik.LogVerweisManager(Tools.ZephirPaket.Services, true);
+                Daten.Pps.VerweisManager.Instanz = new Logik.Pps.VerweisManager();
+                WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.Neuladen();
+                WindowsControlLibrary.ZephirEinrichtung.ZephirEinrichtung.ResetCache();
+                PPSEinrichtung.ResetCache();
+                var stück = WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.GetEinheitByID(32);
+                var ag = new PPS.Planung.Arbeitsgänge.Arbeitsgang();
+                ag.Bezeichnung = "Sägen";
+                ag.CanEigen = false;
+                ag.Save();
+
+                var tech = new PPS.Planung.Technologien.Technologie(false);
+                tech.Bezeichnung = "Welle";
+                tech.Bearbeiter = u;
+                tech.Losgröße = new WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit(1m, stück);
+                tech.Save(null, true);
+
+                var leer = new PPS.Planung.Technologien.Technologie(tech.ID);
+                Assert.Throws<ApplicationException>(() => new PPS.Fertigungsaufträge.Fertigungsauftrag().CreateFertigungsauftrag(leer, false, false, false));
+
+                var pos = new PPS.Planung.Technologien.PositionenUndCollections.TechnologiePosition(tech.Positioncollection, tech);
+                pos.PositionsNummer = 10;
+                pos.Arbeitsgang = ag;
+                pos.KomponentID = ag.ID;
+                tech.Positioncollection.UpdateSinglePosition(pos, true);
+
+                var geladen = new PPS.Planung.Technologien.Technologie(tech.ID);
+                Assert.Equal("Welle", geladen.Bezeichnung);
+                Assert.Equal(1m, geladen.Losgröße.Wert);
+                Assert.Equal(u.ID, geladen.Bearbeiter.ID);
+                Assert.Equal(1, geladen.Positioncollection.Count);
+                Assert.Equal(10, geladen.Positioncollection[0].PositionsNummer);
+                Assert.Equal(ag.ID, geladen.Positioncollection[0].KomponentID);
+                Assert.Equal(0L, Convert.ToInt64(p.getScalar("SELECT COUNT(*) FROM fertigungsauftrag")));
+            }
+            finally
+            {
+                Daten.VerweisManager.Instanz = vm;
+                Daten.Pps.VerweisManager.Instanz = ppsVm;
+                u.LogoutEx(true);
+            }
+        }
+    }
+
     // Issue 12, Job 2 (Kalkulation) hinter der Anmeldung.
     public class PpsKalkulationTests : IClassFixture<Tests.Fenvito.MandantFixture>
     {

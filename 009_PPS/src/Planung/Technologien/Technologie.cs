@@ -1218,7 +1218,7 @@ namespace PPS.Planung.Technologien
 			catch (Exception e)
 			{
 				DbConnection.Current.Rollback_OBSOLETE();
-				throw new ApplicationException(e.Message);
+				throw new ApplicationException(e.Message, e);
 			}
 		}
 
@@ -3635,7 +3635,7 @@ namespace PPS.Planung.Technologien
 			catch (Exception e)
 			{
 				cn.Rollback_OBSOLETE();
-				throw new ApplicationException(Sprachtools.Translate("Datensatz konnte nicht gespeichert werden ({0})", e.Message));
+				throw new ApplicationException(Sprachtools.Translate("Datensatz konnte nicht gespeichert werden ({0})", e.Message), e);
 			}
 		}
 
