@@ -118,6 +118,10 @@ namespace Tests.Steuerelemente
             var teile = new[] { "WindowsControlLibrary.", "Forms.", "SyneLin.", "ZephirFormSplitter." };
             var fehlend = new System.Collections.Generic.List<string>();
             int geöffnet = 0;
+            // Ausnahmen in Ereignissen der Fenster (ohne angemeldeten Benutzer, z. B. OnClosing) gehen an diesen Handler;
+            // ohne ihn beendet Mono die Nachrichtenschleife (Application.Exit), und ein späterer Dialog schlösse sofort.
+            System.Threading.ThreadExceptionEventHandler ereignisfehler = (s, e) => { };
+            Application.ThreadException += ereignisfehler;
             foreach (Type t in typeof(ZephirButton).Assembly.GetTypes())
             {
                 if (t.IsAbstract || t.ContainsGenericParameters || !typeof(Control).IsAssignableFrom(t) || t.GetConstructor(Type.EmptyTypes) == null
@@ -139,6 +143,7 @@ namespace Tests.Steuerelemente
                             fehlend.Add(t.FullName + ": " + e.Message);
                 }
             }
+            Application.ThreadException -= ereignisfehler;
             Assert.NotEqual(0, geöffnet);
             Assert.Empty(fehlend);
         }
