@@ -331,7 +331,7 @@ namespace WindowsControlLibrary.SpecialControls.Dokumentenverwaltung
             this.docControl1.RootName = null;
             this.docControl1.Size = new System.Drawing.Size(724, 295);
             this.docControl1.TabIndex = 0;
-            this.docControl1.TableName = null;
+            this.docControl1.TabellenName = null;
             // 
             // gbDocControl
             // 
