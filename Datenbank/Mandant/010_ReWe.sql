@@ -975,3 +975,94 @@ CREATE TABLE IF NOT EXISTS `usersichtbarkeiten` (
   `WiederkehrendeBuchungID` INT,
   PRIMARY KEY (`usersichtbarkeitenID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+-- Bonität eines Geschäftspartners (kunden.BoniID; FiBuModul.Base.Bonitaet, Kreditlimit für Geschäftspartner.KreditAusreichend)
+CREATE TABLE IF NOT EXISTS `bonitaet` (
+  `BoniID` INT NOT NULL AUTO_INCREMENT,
+  `fpKapital` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpKreditlimit` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpKreditAuskunft` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `aBoniInfo` TEXT,
+  `aBoniIndex` VARCHAR(255) NOT NULL DEFAULT '',
+  `aUmsatzJahr` VARCHAR(255) NOT NULL DEFAULT '',
+  `aHandelsRegNr` VARCHAR(255) NOT NULL DEFAULT '',
+  `dateAnfragedatum` DATETIME,
+  `MitarbID` INT,
+  `ZErfID` INT,
+  `LiefererfahrungID` INT,
+  PRIMARY KEY (`BoniID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+-- Auswahllisten der Bonität (Bezeichnungen als mehrsprachiger Text)
+CREATE TABLE IF NOT EXISTS `zahlungserfahrung` (
+  `ZahlungserfahrungID` INT NOT NULL AUTO_INCREMENT,
+  `aBez` TEXT,
+  PRIMARY KEY (`ZahlungserfahrungID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `liefererfahrung` (
+  `LiefererfahrungID` INT NOT NULL AUTO_INCREMENT,
+  `aBez` TEXT,
+  PRIMARY KEY (`LiefererfahrungID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `mitarbeiterzahl` (
+  `MitarbeiterzahlID` INT NOT NULL,
+  `aAnzahl` TEXT,
+  PRIMARY KEY (`MitarbeiterzahlID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+-- Anlagegüter (AnlagenBuchhaltung.AnlagenGüter.Anlagengut: Spalten aus Save/Load), ihr Bild und ihre Kategorien (AnlagenKategorie)
+CREATE TABLE IF NOT EXISTS `anlagegut` (
+  `AnlagegutID` INT NOT NULL AUTO_INCREMENT,
+  `KategorieID` INT,
+  `aInventarNr` VARCHAR(255) NOT NULL DEFAULT '',
+  `aBezeichnung` VARCHAR(255) NOT NULL DEFAULT '',
+  `aSeriennummer` VARCHAR(255) NOT NULL DEFAULT '',
+  `aRaum` VARCHAR(255) NOT NULL DEFAULT '',
+  `StandortID` INT,
+  `ArbeitsplatzID` INT,
+  `aNutzer` VARCHAR(255) NOT NULL DEFAULT '',
+  `NutzerID` INT,
+  `NutzerTypID` INT,
+  `aBemerkung` TEXT,
+  `fpEinkaufspreis` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpANK` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpPreisnachlass` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpAnschaffungskosten` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpVerkaufspreis` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `lieferantID` INT,
+  `dateKaufdatum` DATETIME,
+  `dateVerkaufsdatum` DATETIME,
+  `Nutzungsdauer` INT NOT NULL DEFAULT 0,
+  `dateBaubeginn` DATETIME,
+  `dateBauende` DATETIME,
+  `bErinnerungswert` TINYINT(1) NOT NULL DEFAULT 0,
+  `BelegNr` VARCHAR(255) NOT NULL DEFAULT '',
+  `dateAbschreibung` DATETIME,
+  `fpAfaSatz` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `AbschreibungsMethodeID` INT,
+  `fpRestwert` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpGesamtleistung` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpLeistungImJahr` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `bDirekteAbschr` TINYINT(1) NOT NULL DEFAULT 0,
+  `wechseljahrDegNachLin` INT NOT NULL DEFAULT 0,
+  `bKalkulatorisch` TINYINT(1) NOT NULL DEFAULT 0,
+  `fpWiederbeschaffungswert` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpSchrottwert` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `NutzungsdauerKalkulatorisch` INT NOT NULL DEFAULT 0,
+  `dateEndeAbschreibung` DATETIME,
+  `aNotizen` TEXT,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  PRIMARY KEY (`AnlagegutID`),
+  UNIQUE KEY `aInventarNr` (`aInventarNr`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Anlagegut` AS SELECT * FROM `anlagegut`', 'DO 0');
+CREATE TABLE IF NOT EXISTS `anlagegutbild` (
+  `AnlagegutID` INT NOT NULL,
+  `blobAnlagegutBild` LONGBLOB,
+  PRIMARY KEY (`AnlagegutID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `anlagenkategorien` (
+  `KategorieID` INT NOT NULL AUTO_INCREMENT,
+  `ParentID` INT,
+  `KategorieNr` INT,
+  `aKategorieName` VARCHAR(255),
+  `AnlageKontoID` INT,
+  PRIMARY KEY (`KategorieID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

@@ -56,6 +56,8 @@ namespace Tests.ReWe
             var fp = FiBuModul.FiBuEinrichtung.FiBuParameter.GetFibuParameter(u);
             fp.Forderungenkonto = new SachKonto(Konto("1400", "Forderungen", KontoFunktion.Sammelkonto));
             fp.Verbindlichkeitenkonto = new SachKonto(Konto("1600", "Verbindlichkeiten", KontoFunktion.Sammelkonto));
+            // zwei Nachkommastellen wie nach der Ersteinrichtung (die Skontosteuer wird darauf gerundet)
+            fp.NachkommaStelle = 2;
 
             var buchung = new Standardbuchung(u);
             buchung.AktSitzung = sitzung;
@@ -333,12 +335,67 @@ namespace Tests.ReWe
             Assert.Equal(119m, Saldo(bank) - bankVorher);
         }
 
+        // Job 5: der Kunde zieht 2 % Skonto ab und zahlt 116,62 statt 119: netto 2,00 gehen auf das Skontokonto des Steuerschlüssels,
+        // 0,38 mindern die Umsatzsteuer, der Posten ist ausgeglichen
+        [Fact]
+        public void ZahlungMitSkontoBuchtSkontoUndSteuerkorrektur()
+        {
+            Daten.Wawi.VerweisManager.Instanz ??= new Forms.Wawi.VerweisManager();
+            Daten.Basis.Dms.VerweisManager.Instanz ??= new Forms.Basis.Dms.VerweisManager();
+            PersonKonto kunde = Kunde(10104, "Skonto OHG");
+            OffenePosten op = Rechnung(kunde, "R-104");
+            var zahlung = Barverkauf(out int bank, out _, out int ust);
+            int skonto = Konto("8736", "Gewährte Skonti 19 %", KontoFunktion.Mehrwertst, zahlung.AktStSchl.ID);
+            m.Prüfung.nonquery("UPDATE steuerschluessel SET SkontoKonto=? WHERE SteuerschluesselID=?", new Parameter("s", skonto), new Parameter("id", zahlung.AktStSchl.ID));
+            // der Skontoabzug, wie ihn die Zahlungserfassung in den Posten schreibt
+            op.QueryEditmode();
+            op.SkontoAbzug = 2.38m;
+            op.Save();
+            op.LeaveEditmode();
+            decimal bankVorher = Saldo(bank), ustVorher = Saldo(ust), skontoVorher = Saldo(skonto);
+
+            zahlung.KontoHaben = PersonKonto.PersonKontoLaden(10104, KontoArt.Kunde);
+            zahlung.AktStSchl = FiBuModul.FiBuEinrichtung.FiBuParameter.NullSteuerschlüssel;
+            zahlung.Belegnummer1 = "R-104";
+            zahlung.BuchungText = "Zahlung R-104";
+            zahlung.Betrag = 116.62m;
+            zahlung.OPs.Add(op.ID);
+            Assert.True(zahlung.OPBuchung(RestbetragDialogResult.Aktuall, ZahlungsArt.Überweisung, 0m, true));
+
+            Assert.Equal(0m, new OffenePosten(u, op.ID).Restbetrag);
+            Assert.Equal(116.62m, Saldo(bank) - bankVorher);
+            Assert.Equal(2m, Saldo(skonto) - skontoVorher);
+            Assert.Equal(0.38m, Saldo(ust) - ustVorher);
+        }
+
+        // Job 4: die Bonität des Kunden gibt 1000 Kreditlimit; mit der offenen Rechnung über 119 reicht der Kredit für weitere 881, nicht für 882
+        [Fact]
+        public void KreditlimitDerBonitaetZaehltDieOffenenPostenMit()
+        {
+            Daten.Wawi.VerweisManager.Instanz ??= new Forms.Wawi.VerweisManager();
+            Daten.Basis.Dms.VerweisManager.Instanz ??= new Forms.Basis.Dms.VerweisManager();
+            PersonKonto kunde = Kunde(10105, "Kredit GmbH");
+            Rechnung(kunde, "R-105");
+            var bonität = new Bonitaet(0) { Kreditlimit = 1000m, BoniInfo = "Auskunft 2026" };
+            bonität.Save();
+            // die Bonität am Kunden, wie sie das Speichern des Geschäftspartners einträgt
+            m.Prüfung.nonquery("UPDATE kunden SET BoniID=? WHERE KundenID=?", new Parameter("b", bonität.BonitaetID), new Parameter("k", kunde.KundenID));
+
+            var firma = global::WaWi.Geschäftspartner.Geschäftspartner.CreateGeschäftspartner(kunde.KundenID);
+            Assert.Equal(1000m, firma.Bonitaet.Kreditlimit);
+            Assert.Equal("Auskunft 2026", firma.Bonitaet.BoniInfo);
+            Assert.True(firma.KreditAusreichend(881m));
+            Assert.False(firma.KreditAusreichend(882m));
+        }
+
         // Job 7: eine abgeschlossene WaWi-Rechnung über 100 netto mit 19 % wird verbucht: Erlöse 100, Umsatzsteuer 19 und ein offener
         // Posten über 119 beim Kunden; der Beleg gilt danach als verbucht. Läuft grün, sobald ZDictionary (015) fehlende Schlüssel
         // als default liefert, wie BelegControllerWeak es erwartet (sonst wirft schon das Laden des Auftrags beim Sperren)
         [Fact]
         public void WaWiRechnungVerbuchenLegtErloeseSteuerUndOffenenPostenAn()
         {
+            // ohne DMS (die DMS-Tests lassen die Schnittstelle im Prozess eingeschaltet; dann legte das Verbuchen die Rechnung ins Archiv)
+            Logik.Basis.Dms.DmsManager.Instanz.DmsKonfig.IstDMSAktiviert = false;
             Daten.Wawi.VerweisManager.Instanz ??= new Forms.Wawi.VerweisManager();
             Daten.Basis.Dms.VerweisManager.Instanz ??= new Forms.Basis.Dms.VerweisManager();
             // die Gewichtseinheit, die jeder Beleg beim Laden vorgibt (EinheitenTabelle.KILOGRAMM)

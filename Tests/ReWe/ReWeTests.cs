@@ -72,6 +72,31 @@ namespace Tests.ReWe
             Assert.Equal(new[] { 9000m, 6000m, 3000m, 0m }, System.Linq.Enumerable.Select(jahre, p => p.Buchwert));
         }
 
+        // Job 12: ein Anlagegut wird gespeichert und über seine Inventarnummer mit Kategorie, Anschaffungskosten und Ende der
+        // linearen Abschreibung wieder geladen; ein zweites mit derselben Nummer weist das Speichern ab
+        [Fact]
+        public void AnlagegutSpeichernUndUeberDieInventarnummerLaden()
+        {
+            int kategorie = m.Prüfung.InsertValues_ID("anlagenkategorien", new Parameter("KategorieNr", 7), new Parameter("aKategorieName", "Geschäftsausstattung"));
+            AnlagenBuchhaltung.AnlagenGüter.Anlagengut Gut() => new AnlagenBuchhaltung.AnlagenGüter.Anlagengut
+            {
+                Kategorie = new AnlagenBuchhaltung.Kategorien.AnlagenKategorie(u, kategorie), InventarNr = "7-0001", Bezeichnung = "Schreibtisch",
+                NutzerTyp = AnlagenBuchhaltung.AnlagenGüter.NutzerTyp.Personal, Einkaufspreis = 1300m, Anschaffungsnebenkosten = 50m, Preisnachlass = 150m,
+                Nutzungsdauer = 5, DateKaufdatum = new ZephirDate(new DateTime(2026, 7, 1))
+            };
+            var gut = Gut();
+            gut.Save();
+
+            var geladen = AnlagenBuchhaltung.AnlagenGüter.Anlagengut.Load("7-0001");
+            Assert.Equal(gut.ID, geladen.ID);
+            Assert.Equal("Schreibtisch", geladen.Bezeichnung);
+            Assert.Equal(kategorie, geladen.Kategorie.ID);
+            Assert.Equal(1200m, geladen.Anschaffungskosten);
+            Assert.Same(AnlagenBuchhaltung.AnlagenGüter.AbschreibungsMethode.linear, geladen.AbschreibungsMethode);
+            Assert.Equal(new DateTime(2031, 6, 1), geladen.EndeAbschreibung);
+            Assert.Throws<ZephirDuplicateEntryException>(() => Gut().Save());
+        }
+
         [Fact]
         public void FehlendeMahnstufenEntstehenAusDerVorigenStufe()
         {

@@ -8,7 +8,7 @@ namespace AnlagenBuchhaltung.Kategorien
     /// Kategorie des Anlagevermögens (Tabelle anlagenkategorien). Kategorien bilden einen Baum:
     /// eine Unterkategorie verweist über ParentID auf ihre Hauptkategorie; AnlageKontoID ist das Anlagenkonto.
     /// </summary>
-    public class AnlagenKategorie
+    public class AnlagenKategorie : IDatabaseRow
     {
         private readonly User user;
 
