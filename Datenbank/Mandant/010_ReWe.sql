@@ -1066,3 +1066,91 @@ CREATE TABLE IF NOT EXISTS `anlagenkategorien` (
   `AnlageKontoID` INT,
   PRIMARY KEY (`KategorieID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+-- Umsatzsteuer-Voranmeldung (PeriodenAbschluss.Umsatzsteuer.UStVoranmeldung): Meldungen, ihre gespeicherten Positionen, die
+-- Formularzeilen je Jahr/Kontenrahmen (Stammdaten, nicht mitgeliefert) und die Zuordnung der Sachkonten zu den Zeilen
+CREATE TABLE IF NOT EXISTS `ustva` (
+  `UStVAID` INT NOT NULL AUTO_INCREMENT,
+  `dateDatum` DATETIME,
+  `dateGesendet` DATETIME,
+  `datekleinunternehmerwechsel` DATETIME,
+  `Periode` INT NOT NULL DEFAULT 0,
+  `Jahr` INT NOT NULL DEFAULT 0,
+  `eSteuerart` INT NOT NULL DEFAULT 0,
+  `eTyp` INT NOT NULL DEFAULT 0,
+  `eSKR` INT NOT NULL DEFAULT 0,
+  `fpUStZahllast` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpAnrechnung` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpVorsteuervortrag` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `bBerichtigt` INT NOT NULL DEFAULT 0,
+  `bWiderrufEinzugerm` TINYINT(1) NOT NULL DEFAULT 0,
+  `bVerrechngErstattgsbetrag` TINYINT(1) NOT NULL DEFAULT 0,
+  `bGemeldet` TINYINT(1) NOT NULL DEFAULT 0,
+  `bBerichtigteGemeldet` TINYINT(1) NOT NULL DEFAULT 0,
+  `bBelegeEingereicht` TINYINT(1) NOT NULL DEFAULT 0,
+  PRIMARY KEY (`UStVAID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `ustvapositionen` (
+  `ID` INT NOT NULL AUTO_INCREMENT,
+  `UStVAID` INT,
+  `aBezeichnung` VARCHAR(255),
+  `fpBetrag` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `Kennzahl` INT,
+  `UStZeile` INT,
+  `UStSpalte` INT,
+  PRIMARY KEY (`ID`),
+  KEY `UStVAID` (`UStVAID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `ustpositionen` (
+  `UStID` INT NOT NULL AUTO_INCREMENT,
+  `Jahr` INT NOT NULL DEFAULT 0,
+  `eTyp` INT NOT NULL DEFAULT 0,
+  `eSKR` INT NOT NULL DEFAULT 0,
+  `UStZeile` INT NOT NULL DEFAULT 0,
+  `UStSpalte` INT NOT NULL DEFAULT 0,
+  `Kennzahl` INT,
+  `Options` INT NOT NULL DEFAULT 0,
+  `ElsterNummer` VARCHAR(255),
+  PRIMARY KEY (`UStID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `ustvakontozuordnung` (
+  `UStID` INT NOT NULL,
+  `SkID` INT NOT NULL,
+  KEY `SkID` (`SkID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+-- Umstellung der Steuersätze (WaWi.MehrwertsteuerUmstellung, je Kontenrahmen eine Zeile normal und eine ermäßigt; die
+-- Voranmeldung lädt sie); die Zeilen sind Stammdaten und werden nicht mitgeliefert
+CREATE TABLE IF NOT EXISTS `mwstumstellung` (
+  `MwStID` INT NOT NULL AUTO_INCREMENT,
+  `bErmaesigt` TINYINT(1) NOT NULL DEFAULT 0,
+  `eSKR` INT NOT NULL DEFAULT 0,
+  `dateUmstellung` DATETIME,
+  `fpSteuersatzAlt` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpSteuersatzNeu` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpSteuersatzAltBeleg` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpSteuersatzNeuBeleg` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `StSchlEinkaufNeu` INT NOT NULL DEFAULT 0,
+  `StSchlVerkaufNeu` INT NOT NULL DEFAULT 0,
+  `KontoNeuKosten` INT,
+  `KontoNeuErloes` INT,
+  `KontoNeuInnerErloese` INT,
+  `KontoNeuInnerErwerbe` INT,
+  `KontoNeuInnerErloeseMwSt` INT,
+  `KontoNeuInnerErloeseVSt` INT,
+  `KontoNeuInnerErwerbeMwSt` INT,
+  `KontoNeuInnerErwerbeVSt` INT,
+  `KontoNeuMwSt` INT,
+  `KontoNeuMwStNF` INT,
+  `KontoNeuSkontiKunden` INT,
+  `KontoNeuSkontiLieferanten` INT,
+  `KontoNeuVSt` INT,
+  PRIMARY KEY (`MwStID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+-- Finanzämter nach Bundesfinanzamtsnummer (ElsterEinrichtung.Finanzamt*; Stammdaten, nicht mitgeliefert)
+CREATE TABLE IF NOT EXISTS `finanzaemter` (
+  `BUFA_Nr` INT NOT NULL,
+  `Finanzamtsname` VARCHAR(255),
+  `Strasse` VARCHAR(255),
+  `PLZ` VARCHAR(20),
+  `Ort` VARCHAR(255),
+  PRIMARY KEY (`BUFA_Nr`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

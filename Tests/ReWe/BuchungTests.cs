@@ -388,6 +388,30 @@ namespace Tests.ReWe
             Assert.False(firma.KreditAusreichend(882m));
         }
 
+        // Job 10: die Umsatzsteuer-Voranmeldung des Monats führt die Nettoerlöse des einer Formularzeile zugeordneten Kontos unter deren Kennzahl
+        [Fact]
+        public void UStVoranmeldungFuehrtDieErloeseUnterIhrerKennzahl()
+        {
+            var buchung = Barverkauf(out _, out int erlöse, out _);
+            var fp = FiBuModul.FiBuEinrichtung.FiBuParameter.GetFibuParameter(u);
+            // eine Formularzeile (die Zeilen der Formulare sind Stammdaten, hier nur die eine des Tests), dem Erlöskonto zugeordnet
+            int zeile = m.Prüfung.InsertValues_ID("ustpositionen", new Parameter("Jahr", 2026), new Parameter("eTyp", 0), new Parameter("eSKR", fp.SKR.ID),
+                new Parameter("UStZeile", 12), new Parameter("UStSpalte", 1), new Parameter("Kennzahl", 81), new Parameter("Options", 0));
+            m.Prüfung.InsertValues("ustvakontozuordnung", new Parameter("UStID", zeile), new Parameter("SkID", erlöse));
+            m.Prüfung.nonquery("UPDATE sachkonto SET bUStVA=1 WHERE SachKontoID=?", new Parameter("k", erlöse));
+            // die Steuersatzumstellung des Kontenrahmens, die die Voranmeldung lädt (hier ohne Wechsel: 19 und 7 %)
+            foreach (var (ermäßigt, satz) in new[] { (false, 19m), (true, 7m) })
+                m.Prüfung.nonquery("INSERT INTO mwstumstellung (bErmaesigt, eSKR, fpSteuersatzAlt, fpSteuersatzNeu, fpSteuersatzAltBeleg, fpSteuersatzNeuBeleg) SELECT ?, ?, ?, ?, ?, ? FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM mwstumstellung WHERE bErmaesigt=?)",
+                    new Parameter("e", ermäßigt), new Parameter("s", fp.SKR.ID), new Parameter("a", satz), new Parameter("n", satz), new Parameter("ab", satz), new Parameter("nb", satz), new Parameter("e2", ermäßigt));
+
+            decimal Kz81() => System.Linq.Enumerable.Sum(System.Linq.Enumerable.Where(new PeriodenAbschluss.Umsatzsteuer.UStVoranmeldung(u, buchung.AktPeriode,
+                BerichtigungsArt.KeineBerichtigung, fp, PeriodenAbschluss.Umsatzsteuer.UStVoranmeldungSteuerart.Umsatzsteuer, null).UstVAListPos, p => p.Kennzahl == 81), p => p.Betrag);
+            decimal vorher = Kz81();
+
+            Assert.True(buchung.StandardBuchungVerbuchen());
+            Assert.Equal(100m, Kz81() - vorher);
+        }
+
         // Job 7: eine abgeschlossene WaWi-Rechnung über 100 netto mit 19 % wird verbucht: Erlöse 100, Umsatzsteuer 19 und ein offener
         // Posten über 119 beim Kunden; der Beleg gilt danach als verbucht. Läuft grün, sobald ZDictionary (015) fehlende Schlüssel
         // als default liefert, wie BelegControllerWeak es erwartet (sonst wirft schon das Laden des Auftrags beim Sperren)
