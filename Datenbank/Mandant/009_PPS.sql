@@ -945,3 +945,12 @@ CREATE TABLE IF NOT EXISTS `fremdleistung` (
   PRIMARY KEY (`FLID`),
   KEY (`FAPID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Quellensteuerschlüssel je Basisartikel (FiBuModul Steuerschlüssel.ArtikelzuordnungSpeichern/-Löschen,
+-- QuellensteuerschlüsselLadenArtikel; der Artikel liest sie beim Laden, auch für die Technologie aus einer Variante)
+CREATE TABLE IF NOT EXISTS `qstartikelzuordnung` (
+  `QStID` INT NOT NULL,
+  `BasisArtikelID` INT NOT NULL,
+  PRIMARY KEY (`QStID`, `BasisArtikelID`),
+  KEY (`BasisArtikelID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

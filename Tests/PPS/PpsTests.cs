@@ -217,7 +217,8 @@ namespace Tests.Pps
 
     // Issue 12, Job 3 (Teil): die Technologie, aus der Fertigungsauftrag.CreateFertigungsauftrag einen Auftrag erstellt.
     // Der Auftrag selbst braucht den Basisartikel der Technologie (TechnologieÜbernehmen); einen Artikel laden oder anlegen
-    // kann der Mandant der Tests noch nicht (qstartikelzuordnung fehlt im Schema, der Mustersatz Artikel 1 ebenso).
+    // kann der Mandant der Tests noch nicht: der Mustersatz Artikel 1 fehlt; Variante.Load lädt im Basisartikel die
+    // FiBuParameter, und ohne Zeile in fibuparameter läuft die erste FiBu-Einrichtung (Rücksetzen aller FiBu-Tabellen, SKR).
     public class PpsFertigungsauftragTests : IClassFixture<Tests.Fenvito.MandantFixture>
     {
         private readonly Tests.Fenvito.MandantFixture m;
