@@ -323,5 +323,26 @@ namespace Tests.Fenster
                     lv.Items.Count.ToString());
             }
         }
+
+        // Flächen- und Volumenberechnung der Einheiteneingabe: Seiten bzw. Kanten samt Verschnitt in Prozent; bei OK liefert der
+        // Dialog das Ergebnis (EinheitenControl übernimmt es als Wert)
+        [Fact]
+        public void DimensionsdialogeLiefernFlaecheUndVolumenMitVerschnitt()
+        {
+            m.Anmelden();
+            decimal Berechnet(Form dlg, params (string Feld, string Wert)[] Eingaben)
+            {
+                dlg.Show();
+                foreach (var (feld, wert) in Eingaben)
+                    dlg.Controls.Find(feld, true)[0].Text = wert;
+                dlg.DialogResult = DialogResult.OK;
+                dlg.Close();
+                return dlg is FlaechenDimensionenEingabeDialog f ? f.Fläche : ((VolumenDimensionenEingabeDialog)dlg).Volumen;
+            }
+            using (var dlg = new FlaechenDimensionenEingabeDialog())
+                Assert.Equal(13.2m, Berechnet(dlg, ("dtbRechteckA", "3"), ("dtbRechteckB", "4"), ("dtbVerschnitt", "10")));
+            using (var dlg = new VolumenDimensionenEingabeDialog())
+                Assert.Equal(8m, Berechnet(dlg, ("dtbQuaderA", "2")));   // nur eine Kante: Würfel
+        }
     }
 }

@@ -46,7 +46,7 @@ namespace WindowsControlLibrary.ZephirEinrichtung
                         // Summary row per entry, formatted as four-digit counts, for example
                         // M0012H0003D0000O0001F0000 for memory reads, disk reads, deletions,
                         // zero-exists accesses and timer clears.
-                        LogHelper.AddDatabaseLog(GlobalGroup.DataCache, step + ".1", tim, logEntry.Item1.Metadata,
+                        LogHelper.FügeHinzuDatenbankLog(GlobalGroup.DataCache, step + ".1", tim, logEntry.Item1.Metadata,
                         "M" + logEntry.Item2.Where(w => w.LogKey == LogKey.Read_OnlyMemory).Count().ToString("0000") +
                           "H" + logEntry.Item2.Where(w => w.LogKey == LogKey.Read_HD).Count().ToString("0000") +
                           "D" + logEntry.Item2.Where(w => w.LogKey == LogKey.MemoryBlockDeleted).Count().ToString("0000") +
@@ -60,7 +60,7 @@ namespace WindowsControlLibrary.ZephirEinrichtung
                             int cnt = cgroup.Where(w => w.LogKey == LogKey.MemoryBlockDeleted).Count();
                             if (cnt > 0)
                             {
-                                LogHelper.AddDatabaseLog(GlobalGroup.DataCache, step + ".2", tim, cgroup.First().StackPlace,
+                                LogHelper.FügeHinzuDatenbankLog(GlobalGroup.DataCache, step + ".2", tim, cgroup.First().StackPlace,
                                     "M" + cgroup.Where(w => w.LogKey == LogKey.Read_OnlyMemory).Count().ToString("0000") +
                                       "H" + cgroup.Where(w => w.LogKey == LogKey.Read_HD).Count().ToString("0000") +
                                       "D" + cnt.ToString("0000") +

@@ -48,6 +48,12 @@ namespace WindowsControlLibrary.Base
 		}
 
 		/// <summary>
+		/// Vom Designer der Flächen-/Volumendialoge gesetzt; andocken kann nur ZephirBaseDockDialog, hier bleibt es beim Wert.
+		/// </summary>
+		[Browsable(true)]
+		public bool EnableDocking { get; set; }
+
+		/// <summary>
 		/// Gibt an, ob der Dialog mit OK bestätigt werden darf (ZephirDialog: der OK-Button ist sichtbar,
 		/// aktiv und nicht geschützt).
 		/// </summary>

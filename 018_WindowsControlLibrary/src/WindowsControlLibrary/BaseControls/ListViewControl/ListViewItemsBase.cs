@@ -9,7 +9,7 @@ namespace WindowsControlLibrary.BaseControls.ListViewControl
 	/// Eintragsliste der Zephir-Listen: umhüllt die Items des ListView (oder die virtuellen Einträge einer
 	/// ZephirFastListView) und bietet zusätzlich das gesammelte Hinzufügen (AddOptimiert + ShowAddedListViewItems).
 	/// </summary>
-	public class ListViewItemsBase : IEnumerable<ListViewItem>
+	public class ListViewItemsBase : IEnumerable<ListViewItem>, ICollection
 	{
 		/// <summary>Die umhüllte Liste: ListViewItems oder IVirtualItems.</summary>
 		protected IList list;
@@ -130,6 +130,17 @@ namespace WindowsControlLibrary.BaseControls.ListViewControl
 			for (int i = 0; i < Count; i++)
 				yield return this[i];
 		}
+
+		// Als ICollection kopierbar (new ArrayList(SelectedItems) in EditableVirtualListView_OBSOLETE).
+		void ICollection.CopyTo(System.Array Ziel, int Index)
+		{
+			foreach (ListViewItem item in this)
+				Ziel.SetValue(item, Index++);
+		}
+
+		bool ICollection.IsSynchronized => false;
+
+		object ICollection.SyncRoot => list.SyncRoot;
 
 		IEnumerator IEnumerable.GetEnumerator()
 		{
