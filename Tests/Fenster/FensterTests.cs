@@ -344,5 +344,32 @@ namespace Tests.Fenster
             using (var dlg = new VolumenDimensionenEingabeDialog())
                 Assert.Equal(8m, Berechnet(dlg, ("dtbQuaderA", "2")));   // nur eine Kante: Würfel
         }
+
+        // Suchpanel der Einheiten: ein Eintrag passt, wenn ein Zeichen (mit Groß-/Kleinschreibung) oder eine Bezeichnung
+        // (ohne) mit dem Suchtext beginnt; die Liste folgt jeder Eingabe
+        [Fact]
+        public void EinheitensucheFindetNachZeichenOderBezeichnungsanfang()
+        {
+            m.Anmelden();
+            MandantFixture.Mysql($"USE `{m.Name}`; INSERT INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez, aBezeichnungMZ, KategorieID, fpFaktor) VALUES " +
+                "(41, 'cm', 'Zentimeter', 'Zentimeter', 1, 0.01), (42, 'mm', 'Millimeter', 'Millimeter', 1, 0.001);");
+            EinheitenTabelle.Neuladen();
+            using (var träger = new Form())
+            using (var panel = new EinheitenSuchPanel())
+            {
+                träger.Controls.Add(panel);
+                träger.Show();
+                string[] Treffer(string Suche)
+                {
+                    panel.Controls.Find("tbSuche", true)[0].Text = Suche;
+                    return System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Cast<ListViewItem>(panel.lvEinheiten.Items),
+                        i => ((Einheit)i.Tag).Einheitenzeichen));
+                }
+                Assert.Contains("mm", Treffer("m"));
+                Assert.DoesNotContain("cm", Treffer("m"));
+                Assert.Equal(new[] { "cm" }, Treffer("zenti"));
+                Assert.DoesNotContain("cm", Treffer("CM"));
+            }
+        }
     }
 }
