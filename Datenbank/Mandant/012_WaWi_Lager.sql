@@ -20,6 +20,8 @@ CREATE TABLE IF NOT EXISTS `lagerort` (
   `bLagersperre` TINYINT(1) NOT NULL DEFAULT 0,
   `eTyp` INT NOT NULL DEFAULT 0,
   `AngelegtAm` DATETIME,
+  `Durchlaufzeit` INT NOT NULL DEFAULT 0,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
   PRIMARY KEY (`LagerortID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
@@ -38,12 +40,14 @@ CREATE TABLE IF NOT EXISTS `lagerbereich` (
   `fpHoehe` DECIMAL(20,6), `HoeheWE` INT,
   `fpLaenge` DECIMAL(20,6), `LaengeWE` INT,
   `tragkraft` DECIMAL(20,6),
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
   PRIMARY KEY (`LagerBereichID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 CREATE TABLE IF NOT EXISTS `lagerplatz` (
   `LagerplatzID` INT NOT NULL AUTO_INCREMENT,
   `LagerbereichID` INT,
+  `LagerortID` INT,
   `VariantenID` INT,
   `Nummer` VARCHAR(255),
   `aBez` VARCHAR(255),
@@ -55,6 +59,7 @@ CREATE TABLE IF NOT EXISTS `lagerplatz` (
   `fpHoehe` DECIMAL(20,6), `fpHoeheWE` INT,
   `fpLaenge` DECIMAL(20,6), `fpLaengeWE` INT,
   `fpTragkraft` DECIMAL(20,6), `fpTragkraftWE` INT,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
   PRIMARY KEY (`LagerplatzID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 

@@ -89,3 +89,33 @@ CREATE TABLE IF NOT EXISTS `perflog` (
 -- pidx liest nur die Wartung (Kürzen auf die letzten 500000 Einträge); eine berechnete Spalte kann
 -- der Strukturvergleich des Updates (024 FieldDef) nicht lesen, daher eine einfache Spalte.
 ALTER TABLE `perflog` ADD COLUMN IF NOT EXISTS `pidx` INT;
+
+-- Kardex-Abgleich (012 ImportExport/Kardex): die Einrichtung (MsSQLEinrichtung, Zeile 2) und das Protokoll der Läufe.
+CREATE TABLE IF NOT EXISTS `postgresqlverbindung` (
+  `PostgresqlverbindungID` BIGINT UNSIGNED NOT NULL AUTO_INCREMENT,
+  `aServerIP` CHAR(30),
+  `aDatenbank` CHAR(30),
+  `aUser` CHAR(30),
+  `aPasswort` CHAR(30),
+  `Port` BIGINT UNSIGNED,
+  `aNetzwerkpfad` CHAR(150),
+  `VersionHash` BIGINT NOT NULL DEFAULT 0,
+  `ZeitZephirImport` TIME,
+  `ZeitZephirExport` TIME,
+  `bZephirImportAutomatisch` CHAR(1),
+  `bZephirExportAutomatisch` CHAR(1),
+  `LagerplatzID` INT,
+  PRIMARY KEY (`PostgresqlverbindungID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `mydatabestandsabgleichlog` (
+  `LoggingID` INT NOT NULL AUTO_INCREMENT,
+  `ZeitpunktStart` DATETIME,
+  `ZeitpunktEnde` DATETIME,
+  `UserID` INT,
+  `etyp` INT,
+  `AnzahlDatensaetze` INT,
+  `eStatus` INT,
+  `AMeldung` TEXT,
+  PRIMARY KEY (`LoggingID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

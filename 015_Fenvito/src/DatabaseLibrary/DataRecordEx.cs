@@ -73,8 +73,8 @@ namespace DatabaseLibrary
         public float GetFloat(int i) => Convert.ToSingle(Wert(i), CultureInfo.InvariantCulture);
         public double GetDouble(int i) => Convert.ToDouble(Wert(i), CultureInfo.InvariantCulture);
         public decimal GetDecimal(int i) => Convert.ToDecimal(Wert(i), CultureInfo.InvariantCulture);
-        /// <summary>Datum der Spalte; ein in eine Zeile geschriebenes <see cref="ZephirDate"/> (ZDT["dateX"] = Datum) gilt als sein Datum.</summary>
-        public DateTime GetDateTime(int i) { object v = Wert(i); return v is ZephirDate zd ? zd.Datum : Convert.ToDateTime(v, CultureInfo.InvariantCulture); }
+        /// <summary>Datum der Spalte; ein in eine Zeile geschriebenes <see cref="ZephirDate"/> (ZDT["dateX"] = Datum) gilt als sein Datum, eine TIME-Spalte als Uhrzeit am Tag 1.</summary>
+        public DateTime GetDateTime(int i) { object v = Wert(i); return v is ZephirDate zd ? zd.Datum : v is TimeSpan t ? DateTime.MinValue + t : Convert.ToDateTime(v, CultureInfo.InvariantCulture); }
         /// <summary>Text der Spalte; bei NULL <see langword="null"/> (neue Zeilen einer <see cref="ZephirDataTable"/> sind leer, und ihre Aufrufer vergleichen den Text).</summary>
         public string GetString(int i)
         {

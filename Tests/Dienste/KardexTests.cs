@@ -1,0 +1,104 @@
+using System;
+using System.IO;
+using DatabaseLibrary;
+using Dienst;
+using Tests.Fenvito;
+using WaWi.ImportExport.Kardex;
+using WindowsControlLibrary.Benutzerverwaltung;
+using Xunit;
+
+namespace Tests.Dienste
+{
+    // Kardex-Anbindung: Einrichtung (Issue 11, Job 12) und Abgleichsdienst (Issue 18, Job 5), hinter der Anmeldung.
+    // Die Kardex-Datenbank ist der Stand-in aus stubs/Kardex: eine eigene Datenbank auf dem MariaDB-Server.
+    public class KardexTests : IClassFixture<MandantFixture>
+    {
+        private readonly MandantFixture m;
+
+        public KardexTests(MandantFixture f)
+        {
+            m = f;
+            if (m.Prüfung.getScalar("SELECT LagerortID FROM lagerort") != null) return;
+            m.Prüfung.nonquery("INSERT INTO anschrift (LandID) VALUES (1)");
+            m.Prüfung.nonquery("INSERT INTO lagerort (LagerortID, aBez, AnschriftID) VALUES (1, 'Haupt', LAST_INSERT_ID())");
+            m.Prüfung.nonquery("INSERT INTO lagerbereich (LagerBereichID, LagerOrtID, aBez, fpHoehe, fpLaenge, fpBreite, tragkraft) VALUES (1, 1, 'Kardex', 0, 0, 0, 0)");
+            m.Prüfung.nonquery("INSERT INTO lagerplatz (LagerplatzID, LagerbereichID, LagerortID, Nummer, aBez, Kapazitaet) VALUES (1, 1, 1, '1', 'Lift 1', 0)");
+        }
+
+        // Die Einrichtung legt ihre Zeile beim ersten Laden an; gespeicherte Werte kommen beim nächsten Laden zurück.
+        [Fact]
+        public void Einrichtung_wird_gespeichert_und_geladen()
+        {
+            User u = m.Anmelden();
+            try
+            {
+                var einrichtung = new MsSQLEinrichtung(u);
+                Assert.False(einrichtung.Vollständig);
+                einrichtung.QueryEditmode();
+                einrichtung.ServerIP = "127.0.0.1";
+                einrichtung.Datenbank = "kardex";
+                einrichtung.Benutzer = "lift";
+                einrichtung.Passwort = "geheim";
+                einrichtung.LagerplatzID = 1;
+                einrichtung.AbgleichZeit = TimeSpan.FromMinutes(15);
+                einrichtung.AutomatischerAbgleich = true;
+                einrichtung.Save();
+
+                var geladen = new MsSQLEinrichtung(u);
+                Assert.Equal("127.0.0.1|kardex|lift|geheim|00:15:00|True|False",
+                    string.Join("|", geladen.ServerIP, geladen.Datenbank, geladen.Benutzer, geladen.Passwort, geladen.AbgleichZeit, geladen.AutomatischerAbgleich, geladen.WindowsAnmeldung));
+                Assert.Equal("Lift 1", geladen.Lagerplatz.Bezeichnung);
+                Assert.True(geladen.Vollständig);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Ein Lauf des Dienstes: der Bestand aus Kardex wird auf dem Kardex-Platz eingebucht (K-1: 0 -> 7) bzw. ausgebucht
+        // (K-2 meldet Kardex nicht mehr: 4 -> 0); ein unbekannter Artikel wird gemeldet; der Lauf steht im Protokoll.
+        [Fact]
+        public void Abgleichsdienst_bucht_den_Kardex_Bestand_auf_dem_Kardex_Platz()
+        {
+            string kardex = "kardex_" + Guid.NewGuid().ToString("N").Substring(0, 10);
+            string wurzel = Path.GetDirectoryName(typeof(KardexTests).Assembly.Location);
+            while (!Directory.Exists(Path.Combine(wurzel, "stubs", "Kardex"))) wurzel = Path.GetDirectoryName(wurzel);
+            MandantFixture.Mysql($"CREATE DATABASE `{kardex}`; USE `{kardex}`;\n{File.ReadAllText(Path.Combine(wurzel, "stubs", "Kardex", "Kardex.sql"))}\n" +
+                $"INSERT INTO Artikelbestand VALUES ('K-1', 7), ('X-9', 1);\n" +
+                $"CREATE USER '{kardex}'@'127.0.0.1' IDENTIFIED BY 'lift'; GRANT SELECT ON `{kardex}`.* TO '{kardex}'@'127.0.0.1';");
+            var p = m.Prüfung;
+            p.nonquery("INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen) VALUES (1, 'Stk')");
+            p.nonquery("INSERT INTO basisartikel (BasisArtikelID, VkEinheitID, eVkEinheitModus, bBestandfuehrung) VALUES (11, 1, 1, 1), (12, 1, 1, 1)");
+            p.nonquery("INSERT INTO varianten (VariantenID, BasisArtikelID, aArtikelNummer, aBez) VALUES (11, 11, 'K-1', 'Welle'), (12, 12, 'K-2', 'Lager')");
+            p.nonquery("INSERT INTO lagereinzelobjekte (VariantenID, LagerplatzID, fpMenge) VALUES (12, 1, 4)");
+            p.nonquery("INSERT INTO lagervariante (VariantenID, LagerplatzID, fpBestand) VALUES (12, 1, 4)");
+            var vm = Daten.VerweisManager.Instanz;
+            User u = m.Anmelden();
+            try
+            {
+                Daten.VerweisManager.Instanz = new Logik.LogVerweisManager(Tools.ZephirPaket.Services, true);
+                var einrichtung = new MsSQLEinrichtung(u);
+                einrichtung.QueryEditmode();
+                einrichtung.ServerIP = "127.0.0.1"; einrichtung.Datenbank = kardex; einrichtung.Benutzer = kardex; einrichtung.Passwort = "lift";
+                einrichtung.LagerplatzID = 1; einrichtung.AbgleichZeit = TimeSpan.FromMinutes(5);
+                einrichtung.Save();
+
+                using var aufgabe = new KardexServiceTask();
+                aufgabe.RunWennNötig();
+
+                Assert.True(aufgabe.LetzteAusführungErfolgreich);
+                Assert.Equal("11:7.0000,12:0.0000", p.getScalar("SELECT GROUP_CONCAT(VariantenID, ':', fpBestand ORDER BY VariantenID) FROM lagervariante WHERE LagerplatzID=1"));
+                Assert.Equal(2L, Convert.ToInt64(p.getScalar("SELECT COUNT(*) FROM lagerbewegung WHERE aBelegTyp='Kardex'")));
+                Assert.Equal("2|1", p.getScalar("SELECT CONCAT(AnzahlDatensaetze, '|', eStatus) FROM mydatabestandsabgleichlog WHERE ZeitpunktEnde IS NOT NULL"));
+                Assert.Contains("X-9", (string)p.getScalar("SELECT AMeldung FROM mydatabestandsabgleichlog"));
+            }
+            finally
+            {
+                Daten.VerweisManager.Instanz = vm;
+                u.LogoutEx(true);
+                MandantFixture.Mysql($"DROP DATABASE IF EXISTS `{kardex}`; DROP USER IF EXISTS '{kardex}'@'127.0.0.1';");
+            }
+        }
+    }
+}
