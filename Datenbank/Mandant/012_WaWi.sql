@@ -52,6 +52,10 @@ CREATE TABLE IF NOT EXISTS `basisartikel` (
   `bNegativbestandZulassen` TINYINT(1) NOT NULL DEFAULT 0,
   `bVerfuegtbestandueberschreitenZulassen` TINYINT(1) NOT NULL DEFAULT 0,
   `bBestandfuehrung` TINYINT(1) NOT NULL DEFAULT 0,
+  `bMHD` TINYINT(1) NOT NULL DEFAULT 0,
+  `bKondition` TINYINT(1) NOT NULL DEFAULT 0,
+  `bDruckUnterdruecken` TINYINT(1) NOT NULL DEFAULT 0,
+  `bKeinePreiseSpeichernVK` TINYINT(1) NOT NULL DEFAULT 0,
   `bMLFuehrung` TINYINT(1) NOT NULL DEFAULT 0,
   `bLagerplatzfuehrung` TINYINT(1) NOT NULL DEFAULT 0,
   `eBruttoNetto` INT NOT NULL DEFAULT 0,
@@ -95,6 +99,18 @@ CREATE TABLE IF NOT EXISTS `basisartikel` (
   `bROHS` TINYINT(1) NOT NULL DEFAULT 0,
   `aBez` VARCHAR(255),
   PRIMARY KEY (`BasisArtikelID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `basisartikel_bilder` (
+  `BasisArtikelBildID` INT NOT NULL AUTO_INCREMENT,
+  `BasisArtikelID` INT,
+  `aName` VARCHAR(100),
+  `aTyp` VARCHAR(20),
+  `bStandard` INT,
+  `RahmenID` INT,
+  `Position` INT DEFAULT 0,
+  `BLOBBILD` LONGBLOB,
+  PRIMARY KEY (`BasisArtikelBildID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- Einkaufsfaktoren (EinkaufsFaktor: Einkaufsmenge und -einheit, Faktor Einkauf zu Verkauf); Artikel und Positionen zeigen mit EKFaktorID darauf
@@ -141,6 +157,31 @@ CREATE TABLE IF NOT EXISTS `varianten` (
   `fpPL5` DECIMAL(20,6) NOT NULL DEFAULT 0,
   `fpPL6` DECIMAL(20,6) NOT NULL DEFAULT 0,
   `eDispositionsTyp` INT NOT NULL DEFAULT 0,
+  `fpBestellt` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpVerfuegt` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpProduziert` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpReserviert` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpRetoureEK` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpRetoureVK` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpInventurWert` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpTendenz` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpZuschlag` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpOffsetBestell` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpOffsetBestellWE` INT,
+  `PruefplanID` INT NOT NULL DEFAULT 0,
+  `ArtikelbezeichnungID` INT,
+  `Artikelbezeichnung2ID` INT,
+  `DefaultLagerplatzID` INT,
+  `WerkzeugID` INT,
+  `aABC` VARCHAR(10),
+  `eABCTyp` VARCHAR(10),
+  `aHerstellernummer` VARCHAR(255),
+  `dateGueltigVon` DATETIME,
+  `dateGueltigBis` DATETIME,
+  `dateInventurAbschluss` DATETIME,
+  `dateLetzterEKP` DATETIME,
+  `dateSchema` DATETIME,
+  `dateTendenz` DATETIME,
   `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
   PRIMARY KEY (`VariantenID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
@@ -816,4 +857,25 @@ CREATE TABLE IF NOT EXISTS `belegdruckeinstellungen` (
   `BelegBezTextID` INT NOT NULL DEFAULT 0,
   `fpMenge` DECIMAL(20,6) NOT NULL DEFAULT 0,
   PRIMARY KEY (`DruckAnsichtsOptionenID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Optionen der Basisartikel (ArtikelOption2.AlleArtikelOptionen, beim Laden eines Artikels)
+CREATE TABLE IF NOT EXISTS `globaleoptionen` (
+  `OptionenID` INT NOT NULL AUTO_INCREMENT,
+  `aNummer` VARCHAR(255),
+  `aBemerkung` TEXT,
+  `WarengruppeID` INT,
+  `HerstellerID` INT,
+  `FolgeOptionenID` INT,
+  `Stellen` INT NOT NULL DEFAULT 0,
+  PRIMARY KEY (`OptionenID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `artikeloption` (
+  `ArtikelOptionID` INT NOT NULL AUTO_INCREMENT,
+  `BasisartikelID` INT NOT NULL,
+  `OptionenID` INT NOT NULL,
+  `Position` INT NOT NULL DEFAULT 0,
+  `aBezeichnung` VARCHAR(255),
+  PRIMARY KEY (`ArtikelOptionID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

@@ -36,10 +36,10 @@ CREATE TABLE IF NOT EXISTS `lagerbereich` (
   `bBereichSperre` TINYINT(1) NOT NULL DEFAULT 0,
   `bDefault` TINYINT(1) NOT NULL DEFAULT 0,
   `eTyp` INT NOT NULL DEFAULT 0,
-  `fpBreite` DECIMAL(20,6), `BreiteWE` INT,
-  `fpHoehe` DECIMAL(20,6), `HoeheWE` INT,
-  `fpLaenge` DECIMAL(20,6), `LaengeWE` INT,
-  `tragkraft` DECIMAL(20,6),
+  `fpBreite` DECIMAL(20,6) NOT NULL DEFAULT 0, `BreiteWE` INT,
+  `fpHoehe` DECIMAL(20,6) NOT NULL DEFAULT 0, `HoeheWE` INT,
+  `fpLaenge` DECIMAL(20,6) NOT NULL DEFAULT 0, `LaengeWE` INT,
+  `tragkraft` DECIMAL(20,6) NOT NULL DEFAULT 0,
   `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
   PRIMARY KEY (`LagerBereichID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
@@ -54,7 +54,7 @@ CREATE TABLE IF NOT EXISTS `lagerplatz` (
   `bArchiv` TINYINT(1) NOT NULL DEFAULT 0,
   `bDefault` TINYINT(1) NOT NULL DEFAULT 0,
   `bLagerplatzSperre` TINYINT(1) NOT NULL DEFAULT 0,
-  `Kapazitaet` DECIMAL(20,6),
+  `Kapazitaet` DECIMAL(20,6) NOT NULL DEFAULT 0,
   `fpBreite` DECIMAL(20,6), `fpBreiteWE` INT,
   `fpHoehe` DECIMAL(20,6), `fpHoeheWE` INT,
   `fpLaenge` DECIMAL(20,6), `fpLaengeWE` INT,
@@ -190,4 +190,11 @@ CREATE TABLE IF NOT EXISTS `inventur` (
   `dateStart` DATETIME,
   `dateAbschluss` DATETIME,
   PRIMARY KEY (`InventurID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Zuordnung der Gebinde zu den Lagereinzelobjekten (die Suche der Lagereinzelobjekte verbindet sie immer)
+CREATE TABLE IF NOT EXISTS `gebindelagereinzelobjektzuordnungen` (
+  `GebindeID` INT NOT NULL,
+  `LagerEinzelObjektID` INT NOT NULL,
+  PRIMARY KEY (`GebindeID`, `LagerEinzelObjektID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

@@ -21,8 +21,14 @@ namespace Tests.Dienste
             if (m.Prüfung.getScalar("SELECT LagerortID FROM lagerort") != null) return;
             m.Prüfung.nonquery("INSERT INTO anschrift (LandID) VALUES (1)");
             m.Prüfung.nonquery("INSERT INTO lagerort (LagerortID, aBez, AnschriftID) VALUES (1, 'Haupt', LAST_INSERT_ID())");
-            m.Prüfung.nonquery("INSERT INTO lagerbereich (LagerBereichID, LagerOrtID, aBez, fpHoehe, fpLaenge, fpBreite, tragkraft) VALUES (1, 1, 'Kardex', 0, 0, 0, 0)");
-            m.Prüfung.nonquery("INSERT INTO lagerplatz (LagerplatzID, LagerbereichID, LagerortID, Nummer, aBez, Kapazitaet) VALUES (1, 1, 1, '1', 'Lift 1', 0)");
+            m.Prüfung.nonquery("INSERT INTO lagerbereich (LagerBereichID, LagerOrtID, aBez) VALUES (1, 1, 'Kardex')");
+            m.Prüfung.nonquery("INSERT INTO lagerplatz (LagerplatzID, LagerbereichID, LagerortID, Nummer, aBez) VALUES (1, 1, 1, '1', 'Lift 1')");
+            // die Standardplätze der Sonderlager (Wareneingang, Beistellung, Konsignation, …), wie sie ein Mandant hat
+            foreach (int typ in new[] { 1, 2, 3, 4, 6, 7, 8, 10, 11 })
+            {
+                m.Prüfung.nonquery("INSERT INTO lagerbereich (LagerBereichID, LagerOrtID, eTyp) VALUES (?, 1, ?)", new Parameter("b", 10 + typ), new Parameter("t", typ));
+                m.Prüfung.nonquery("INSERT INTO lagerplatz (LagerplatzID, LagerbereichID, LagerortID, Nummer, bDefault) VALUES (?, ?, 1, ?, 1)", new Parameter("p", 10 + typ), new Parameter("b", 10 + typ), new Parameter("n", 10 + typ));
+            }
         }
 
         // Die Einrichtung legt ihre Zeile beim ersten Laden an; gespeicherte Werte kommen beim nächsten Laden zurück.
@@ -69,15 +75,23 @@ namespace Tests.Dienste
                 $"CREATE USER '{kardex}'@'127.0.0.1' IDENTIFIED BY 'lift'; GRANT SELECT ON `{kardex}`.* TO '{kardex}'@'127.0.0.1';");
             var p = m.Prüfung;
             p.nonquery("INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen) VALUES (1, 'Stk')");
-            p.nonquery("INSERT INTO basisartikel (BasisArtikelID, VkEinheitID, eVkEinheitModus, bBestandfuehrung) VALUES (11, 1, 1, 1), (12, 1, 1, 1)");
+            p.nonquery("INSERT IGNORE INTO wawieinrichtung (WaWiEinrichtungID) VALUES (1)");
+            p.nonquery("INSERT INTO waehrung (aKuerzel, fpKurs, bStandard, aWaehrung) VALUES ('EUR', 1, 1, 'Euro')");
+            p.nonquery("UPDATE mandant SET WaehrungID=LAST_INSERT_ID()");
+            // die FiBu ist eingerichtet (der Basisartikel liest ihre Parameter), wie in Tests.ReWe.ReWeMandant
+            p.nonquery("INSERT IGNORE INTO fibuparameter (FiBuParameterID, eSKR, eKontonummern, bEingerichtet, GeschaeftsJahrID) VALUES (1, 3, 4, 1, 1)");
+            p.nonquery("INSERT IGNORE INTO geschaeftsjahr (JahrID, aBezeichnung, dateBeginn, dateEnde, eJahrTyp) VALUES (1, '2026', '2026-01-01', '2026-12-31', 1)");
+            p.nonquery("INSERT INTO einkauffaktor (EKFaktorID, fpEKMenge, EkEinheitID) VALUES (1, 1, 1)");
+            p.nonquery("INSERT INTO basisartikel (BasisArtikelID, VkEinheitID, eVkEinheitModus, bBestandfuehrung, EKFaktorID, deziLohnminuten, garantieEK, garantieVK, aFakturahinweis, fpFaktorVKzuPPS) VALUES (11, 1, 1, 1, 1, 0, 0, 0, '', 1), (12, 1, 1, 1, 1, 0, 0, 0, '', 1)");
             p.nonquery("INSERT INTO varianten (VariantenID, BasisArtikelID, aArtikelNummer, aBez) VALUES (11, 11, 'K-1', 'Welle'), (12, 12, 'K-2', 'Lager')");
-            p.nonquery("INSERT INTO lagereinzelobjekte (VariantenID, LagerplatzID, fpMenge) VALUES (12, 1, 4)");
+            p.nonquery("INSERT INTO lagereinzelobjekte (VariantenID, LagerplatzID, fpMenge, EKFaktorID) VALUES (12, 1, 4, 1)");
             p.nonquery("INSERT INTO lagervariante (VariantenID, LagerplatzID, fpBestand) VALUES (12, 1, 4)");
             var vm = Daten.VerweisManager.Instanz;
             User u = m.Anmelden();
             try
             {
                 Daten.VerweisManager.Instanz = new Logik.LogVerweisManager(Tools.ZephirPaket.Services, true);
+                WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.Neuladen();
                 var einrichtung = new MsSQLEinrichtung(u);
                 einrichtung.QueryEditmode();
                 einrichtung.ServerIP = "127.0.0.1"; einrichtung.Datenbank = kardex; einrichtung.Benutzer = kardex; einrichtung.Passwort = "lift";
