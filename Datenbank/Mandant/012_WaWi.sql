@@ -527,6 +527,8 @@ CREATE TABLE IF NOT EXISTS `fertigungsauftragsposition` (
 CREATE TABLE IF NOT EXISTS `entnahmeeinlagerungzuo` (
   `EntnahmeEinlagerungZuoID` INT NOT NULL AUTO_INCREMENT,
   `PositionID` INT,
+  `AuftragID` INT,
+  `LagerEinzelobjektID` INT,
   `fpMenge` DECIMAL(20,6) NOT NULL DEFAULT 0,
   `dateEintrag` DATETIME,
   PRIMARY KEY (`EntnahmeEinlagerungZuoID`)

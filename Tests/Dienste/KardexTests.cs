@@ -102,7 +102,7 @@ namespace Tests.Dienste
                 aufgabe.RunWennNötig();
 
                 Assert.True(aufgabe.LetzteAusführungErfolgreich);
-                Assert.Equal("11:7.0000,12:0.0000", p.getScalar("SELECT GROUP_CONCAT(VariantenID, ':', fpBestand ORDER BY VariantenID) FROM lagervariante WHERE LagerplatzID=1"));
+                Assert.Equal("11:7.000000,12:0.000000", p.getScalar("SELECT GROUP_CONCAT(VariantenID, ':', fpBestand ORDER BY VariantenID) FROM lagervariante WHERE LagerplatzID=1"));
                 Assert.Equal(2L, Convert.ToInt64(p.getScalar("SELECT COUNT(*) FROM lagerbewegung WHERE aBelegTyp='Kardex'")));
                 Assert.Equal("2|1", p.getScalar("SELECT CONCAT(AnzahlDatensaetze, '|', eStatus) FROM mydatabestandsabgleichlog WHERE ZeitpunktEnde IS NOT NULL"));
                 Assert.Contains("X-9", (string)p.getScalar("SELECT AMeldung FROM mydatabestandsabgleichlog"));

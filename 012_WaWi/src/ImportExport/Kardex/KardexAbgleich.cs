@@ -108,7 +108,7 @@ namespace WaWi.ImportExport.Kardex
 			catch (Exception ex)
 			{
 				status = STATUS_ABGEBROCHEN;
-				meldungenAbgleich.AppendLine(Sprachtools.Translate("Fehler beim Kardex-Abgleich: {0}", ex.ToString()));
+				meldungenAbgleich.AppendLine(Sprachtools.Translate("Fehler beim Kardex-Abgleich: {0}", ex.Message));
 			}
 
 			dbConn.nonquery("UPDATE mydatabestandsabgleichlog SET ZeitpunktEnde=?, AnzahlDatensaetze=?, eStatus=?, AMeldung=? WHERE LoggingID=?",
