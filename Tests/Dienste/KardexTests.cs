@@ -21,13 +21,13 @@ namespace Tests.Dienste
             if (m.Prüfung.getScalar("SELECT LagerortID FROM lagerort") != null) return;
             m.Prüfung.nonquery("INSERT INTO anschrift (LandID) VALUES (1)");
             m.Prüfung.nonquery("INSERT INTO lagerort (LagerortID, aBez, AnschriftID) VALUES (1, 'Haupt', LAST_INSERT_ID())");
-            m.Prüfung.nonquery("INSERT INTO lagerbereich (LagerBereichID, LagerOrtID, aBez) VALUES (1, 1, 'Kardex')");
-            m.Prüfung.nonquery("INSERT INTO lagerplatz (LagerplatzID, LagerbereichID, LagerortID, Nummer, aBez) VALUES (1, 1, 1, '1', 'Lift 1')");
+            m.Prüfung.nonquery("INSERT INTO lagerbereich (LagerBereichID, LagerOrtID, aBez) VALUES (801, 1, 'Kardex')");
+            m.Prüfung.nonquery("INSERT INTO lagerplatz (LagerplatzID, LagerbereichID, LagerortID, Nummer, aBez) VALUES (801, 801, 1, '1', 'Lift 1')");
             // die Standardplätze der Sonderlager (Wareneingang, Beistellung, Konsignation, …), wie sie ein Mandant hat
             foreach (int typ in new[] { 1, 2, 3, 4, 6, 7, 8, 10, 11 })
             {
-                m.Prüfung.nonquery("INSERT INTO lagerbereich (LagerBereichID, LagerOrtID, eTyp) VALUES (?, 1, ?)", new Parameter("b", 10 + typ), new Parameter("t", typ));
-                m.Prüfung.nonquery("INSERT INTO lagerplatz (LagerplatzID, LagerbereichID, LagerortID, Nummer, bDefault) VALUES (?, ?, 1, ?, 1)", new Parameter("p", 10 + typ), new Parameter("b", 10 + typ), new Parameter("n", 10 + typ));
+                m.Prüfung.nonquery("INSERT INTO lagerbereich (LagerBereichID, LagerOrtID, eTyp) VALUES (?, 1, ?)", new Parameter("b", 810 + typ), new Parameter("t", typ));
+                m.Prüfung.nonquery("INSERT INTO lagerplatz (LagerplatzID, LagerbereichID, LagerortID, Nummer, bDefault) VALUES (?, ?, 1, ?, 1)", new Parameter("p", 810 + typ), new Parameter("b", 810 + typ), new Parameter("n", 10 + typ));
             }
         }
 
@@ -45,7 +45,7 @@ namespace Tests.Dienste
                 einrichtung.Datenbank = "kardex";
                 einrichtung.Benutzer = "lift";
                 einrichtung.Passwort = "geheim";
-                einrichtung.LagerplatzID = 1;
+                einrichtung.LagerplatzID = 801;
                 einrichtung.AbgleichZeit = TimeSpan.FromMinutes(15);
                 einrichtung.AutomatischerAbgleich = true;
                 einrichtung.Save();
@@ -63,7 +63,8 @@ namespace Tests.Dienste
         }
 
         // Ein Lauf des Dienstes: der Bestand aus Kardex wird auf dem Kardex-Platz eingebucht (K-1: 0 -> 7) bzw. ausgebucht
-        // (K-2 meldet Kardex nicht mehr: 4 -> 0); ein unbekannter Artikel wird gemeldet; der Lauf steht im Protokoll.
+        // (K-2 meldet Kardex nicht mehr: 4 -> 0); ein unbekannter Artikel wird gemeldet; der Lauf steht im Protokoll, und
+        // der erste Lauf nach dem Start vermerkt einen dort noch offenen, unterbrochenen Lauf als abgebrochen.
         [Fact]
         public void Abgleichsdienst_bucht_den_Kardex_Bestand_auf_dem_Kardex_Platz()
         {
@@ -81,11 +82,11 @@ namespace Tests.Dienste
             // die FiBu ist eingerichtet (der Basisartikel liest ihre Parameter), wie in Tests.ReWe.ReWeMandant
             p.nonquery("INSERT IGNORE INTO fibuparameter (FiBuParameterID, eSKR, eKontonummern, bEingerichtet, GeschaeftsJahrID) VALUES (1, 3, 4, 1, 1)");
             p.nonquery("INSERT IGNORE INTO geschaeftsjahr (JahrID, aBezeichnung, dateBeginn, dateEnde, eJahrTyp) VALUES (1, '2026', '2026-01-01', '2026-12-31', 1)");
-            p.nonquery("INSERT INTO einkauffaktor (EKFaktorID, fpEKMenge, EkEinheitID) VALUES (1, 1, 1)");
-            p.nonquery("INSERT INTO basisartikel (BasisArtikelID, VkEinheitID, eVkEinheitModus, bBestandfuehrung, EKFaktorID, deziLohnminuten, garantieEK, garantieVK, aFakturahinweis, fpFaktorVKzuPPS) VALUES (11, 1, 1, 1, 1, 0, 0, 0, '', 1), (12, 1, 1, 1, 1, 0, 0, 0, '', 1)");
-            p.nonquery("INSERT INTO varianten (VariantenID, BasisArtikelID, aArtikelNummer, aBez) VALUES (11, 11, 'K-1', 'Welle'), (12, 12, 'K-2', 'Lager')");
-            p.nonquery("INSERT INTO lagereinzelobjekte (VariantenID, LagerplatzID, fpMenge, EKFaktorID) VALUES (12, 1, 4, 1)");
-            p.nonquery("INSERT INTO lagervariante (VariantenID, LagerplatzID, fpBestand) VALUES (12, 1, 4)");
+            p.nonquery("INSERT INTO einkauffaktor (EKFaktorID, fpEKMenge, EkEinheitID) VALUES (801, 1, 1)");
+            p.nonquery("INSERT INTO basisartikel (BasisArtikelID, VkEinheitID, eVkEinheitModus, bBestandfuehrung, EKFaktorID, deziLohnminuten, garantieEK, garantieVK, aFakturahinweis, fpFaktorVKzuPPS) VALUES (811, 1, 1, 1, 801, 0, 0, 0, '', 1), (812, 1, 1, 1, 801, 0, 0, 0, '', 1)");
+            p.nonquery("INSERT INTO varianten (VariantenID, BasisArtikelID, aArtikelNummer, aBez) VALUES (811, 811, 'K-1', 'Welle'), (812, 812, 'K-2', 'Lager')");
+            p.nonquery("INSERT INTO lagereinzelobjekte (VariantenID, LagerplatzID, fpMenge, EKFaktorID) VALUES (812, 801, 4, 801)");
+            p.nonquery("INSERT INTO lagervariante (VariantenID, LagerplatzID, fpBestand) VALUES (812, 801, 4)");
             var vm = Daten.VerweisManager.Instanz;
             User u = m.Anmelden();
             try
@@ -95,17 +96,20 @@ namespace Tests.Dienste
                 var einrichtung = new MsSQLEinrichtung(u);
                 einrichtung.QueryEditmode();
                 einrichtung.ServerIP = "127.0.0.1"; einrichtung.Datenbank = kardex; einrichtung.Benutzer = kardex; einrichtung.Passwort = "lift";
-                einrichtung.LagerplatzID = 1; einrichtung.AbgleichZeit = TimeSpan.FromMinutes(5);
+                einrichtung.LagerplatzID = 801; einrichtung.AbgleichZeit = TimeSpan.FromMinutes(5);
                 einrichtung.Save();
+                p.nonquery("INSERT INTO mydatabestandsabgleichlog (ZeitpunktStart, UserID, eStatus) VALUES (NOW(), ?, 0)", new Parameter("u", u.ID));
 
                 using var aufgabe = new KardexServiceTask();
                 aufgabe.RunWennNötig();
 
                 Assert.True(aufgabe.LetzteAusführungErfolgreich);
-                Assert.Equal("11:7.000000,12:0.000000", p.getScalar("SELECT GROUP_CONCAT(VariantenID, ':', fpBestand ORDER BY VariantenID) FROM lagervariante WHERE LagerplatzID=1"));
+                Assert.Equal("811:7.000000,812:0.000000", p.getScalar("SELECT GROUP_CONCAT(VariantenID, ':', fpBestand ORDER BY VariantenID) FROM lagervariante WHERE LagerplatzID=801"));
                 Assert.Equal(2L, Convert.ToInt64(p.getScalar("SELECT COUNT(*) FROM lagerbewegung WHERE aBelegTyp='Kardex'")));
-                Assert.Equal("2|1", p.getScalar("SELECT CONCAT(AnzahlDatensaetze, '|', eStatus) FROM mydatabestandsabgleichlog WHERE ZeitpunktEnde IS NOT NULL"));
-                Assert.Contains("X-9", (string)p.getScalar("SELECT AMeldung FROM mydatabestandsabgleichlog"));
+                Assert.Equal("2,1", p.getScalar("SELECT GROUP_CONCAT(eStatus ORDER BY LoggingID) FROM mydatabestandsabgleichlog WHERE ZeitpunktEnde IS NOT NULL"));
+                string lauf = (string)p.getScalar("SELECT CONCAT(AnzahlDatensaetze, '|', AMeldung) FROM mydatabestandsabgleichlog ORDER BY LoggingID DESC LIMIT 1");
+                Assert.StartsWith("2|", lauf);
+                Assert.Contains("'X-9'", lauf);
             }
             finally
             {

@@ -76,7 +76,7 @@ namespace WaWi.ImportExport.Kardex
 
 				Bewegungsobjekt bewegung = new Bewegungsobjekt(Lagerverwaltung.ZielbelegtypKardex, loggingID.ToString(), loggingID, 0, Bewegungsbereich.Import);
 				Lagerhaltungsstrategien lhs = WaWiEinrichtung.GetEinrichtung().Lagerhaltungsstrategie;
-				IProgressIncrement schritt = Fortschritt.UseIncrement(kardexBestand.Count, Sprachtools.Translate("Artikel"), Sprachtools.Translate("Bestandsabgleich Kardex"));
+				using IProgressIncrement schritt = Fortschritt.UseIncrement(kardexBestand.Count, Sprachtools.Translate("Artikel"), Sprachtools.Translate("Bestandsabgleich Kardex"));
 				foreach (KeyValuePair<string, decimal> artikel in kardexBestand)
 				{
 					if (Fortschritt.HasAborted)
@@ -133,7 +133,7 @@ namespace WaWi.ImportExport.Kardex
 			}
 
 			Dictionary<string, decimal> bestand = new Dictionary<string, decimal>();
-			Fortschritt.UseIndefinit(Sprachtools.Translate("Bestand aus Kardex lesen"));
+			using (Fortschritt.UseIndefinit(Sprachtools.Translate("Bestand aus Kardex lesen")))
 			using (SqlConnection kardex = new SqlConnection(verbindung.ConnectionString))
 			{
 				kardex.Open();
