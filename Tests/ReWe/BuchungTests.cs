@@ -412,6 +412,40 @@ namespace Tests.ReWe
             Assert.Equal(100m, Kz81() - vorher);
         }
 
+        // Job 10: die zusammenfassende Meldung des Quartals führt die steuerfreie Lieferung an einen Kunden in Österreich unter
+        // seiner USt-IdNr.; ihre ELSTER-Datei wird über ERiC (Stand-in) mit Transferkopf gebaut, geprüft und geschrieben
+        [Fact]
+        public void ZusammenfassendeMeldungUndIhreElsterDatei()
+        {
+            var buchung = Barverkauf(out _, out _, out _);
+            var fp = FiBuModul.FiBuEinrichtung.FiBuParameter.GetFibuParameter(u);
+            int igL = Konto("8125", "Steuerfreie innergemeinschaftliche Lieferungen", KontoFunktion.KeineUmsatzbuchung);
+            int zeile = m.Prüfung.InsertValues_ID("ustpositionen", new Parameter("Jahr", 2026), new Parameter("eTyp", 0), new Parameter("eSKR", fp.SKR.ID),
+                new Parameter("UStZeile", 20), new Parameter("UStSpalte", 1), new Parameter("Kennzahl", 41), new Parameter("Options", 0));
+            m.Prüfung.InsertValues("ustvakontozuordnung", new Parameter("UStID", zeile), new Parameter("SkID", igL));
+            m.Prüfung.nonquery("UPDATE sachkonto SET bUStVA=1 WHERE SachKontoID=?", new Parameter("k", igL));
+            PersonKonto kunde = Kunde(10104, "Wiener Handel GmbH");
+            m.Prüfung.nonquery("UPDATE kunden SET UST='ATU12345678' WHERE KundenID=?", new Parameter("k", kunde.KundenID));
+            buchung.KontoSoll = PersonKonto.PersonKontoLaden(10104, KontoArt.Kunde);
+            buchung.KontoHaben = new SachKonto(igL);
+            buchung.AktStSchl = new Steuerschlüssel(u, Convert.ToInt32(m.Prüfung.getScalar("SELECT SteuerschluesselID FROM steuerschluessel WHERE Nummer=0")));
+            buchung.Betrag = 100m;
+            Assert.True(buchung.StandardBuchungVerbuchen());
+
+            var zm = new PeriodenAbschluss.Umsatzsteuer.ZMeldung(1, 2026, false, false, false, fp.SKR);
+            System.Data.DataRow z = zm.DataTablePositionen.Rows[0];
+            Assert.Equal(new object[] { 1, "AT", "U12345678", "100", "" }, new[] { z["Nummer"], z["Länderkennzeichen"], z["UStIdNr"], z["Betrag"], z["DreiecksgeschäftKZ"] });
+            Assert.Equal(1, zm.Elsterquartal);
+
+            var elster = new PeriodenAbschluss.Elster.ElsterXML(u, zm, "", true, false);
+            Assert.True(elster.rc == 0, elster.fehlertext);
+            string datei = System.IO.File.ReadAllText(elster.pathkomplett);
+            Assert.Contains("<DatenArt>ZMDO</DatenArt><Vorgang>send-NoSig</Vorgang><Testmerker>700000004</Testmerker>", datei);
+            Assert.Contains("<knre>ATU12345678</knre>", datei);
+            Assert.Contains("<betrag>100</betrag>", datei);
+            System.IO.File.Delete(elster.pathkomplett);
+        }
+
         // Job 7: eine abgeschlossene WaWi-Rechnung über 100 netto mit 19 % wird verbucht: Erlöse 100, Umsatzsteuer 19 und ein offener
         // Posten über 119 beim Kunden; der Beleg gilt danach als verbucht. Läuft grün, sobald ZDictionary (015) fehlende Schlüssel
         // als default liefert, wie BelegControllerWeak es erwartet (sonst wirft schon das Laden des Auftrags beim Sperren)
