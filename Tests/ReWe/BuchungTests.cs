@@ -412,6 +412,34 @@ namespace Tests.ReWe
             Assert.Equal(100m, Kz81() - vorher);
         }
 
+        // Jobs 3/5: Quellensteuer gibt es nur mit einem kolumbianischen Kontenrahmen und der Lizenz SBK_PTK; ohne Lizenz (der
+        // Dongle-Stand-in verweigert sie) ist sie auch mit PUC 98 nicht möglich. Hinter der Prüfung, wie die Buchungsmaske nach ihr:
+        // ein Gewinn-Quellensteuerschlüssel 2,5 % vom Netto hält bei der Rechnung über 119 brutto 2,50 auf seinem Konto zurück
+        [Fact]
+        public void QuellensteuerNurMitLizenzUndDahinterVomNettoEinbehalten()
+        {
+            var fp = FiBuModul.FiBuEinrichtung.FiBuParameter.GetFibuParameter(u);
+            var skr = fp.SKR;
+            fp.SKR = FiBuModul.FiBuEinrichtung.SachKontoRahmen.KolumbienPuc98;
+            try { Assert.False(fp.Quellensteuermöglich); }
+            finally { fp.SKR = skr; }
+
+            var buchung = Barverkauf(out _, out _, out _);
+            buchung.KontoSoll = Kunde(10105, "Bogotá S.A.");
+            int qstKonto = Konto("1357", "Einbehaltene Quellensteuer", KontoFunktion.KeineUmsatzbuchung);
+            int qst = m.Prüfung.InsertValues_ID("steuerschluessel", new Parameter("Nummer", 90), new Parameter("aBezeichnung", "QSt Gewinn 2,5 %"), new Parameter("SKRNummer", 3),
+                new Parameter("bAktiv", true), new Parameter("fpSteuersatz", 2.5m), new Parameter("eSchluesselart", SchlüsselArt.QuellensteuerGewinn.ID),
+                new Parameter("eBerechnungsbasis", FiBuModul.Steuerschlüssel.Berechnungsbasis.Nettobetrag.ID), new Parameter("fpMaxBetrag", 1000000m), new Parameter("SteuerVerkaufskonto", qstKonto));
+            buchung.Quellensteuerbuchen = true;
+            buchung.QStSchlüsselGewinn = new Steuerschlüssel(u, qst);
+            buchung.QuellenSteuernErmitteln(false, false);
+            Assert.Equal(2.5m, buchung.QStGewinnBetrag);
+            Assert.Equal(116.5m, buchung.Zahlbetrag);
+
+            Assert.True(buchung.StandardBuchungVerbuchen());
+            Assert.Equal(2.5m, Saldo(qstKonto));
+        }
+
         // Job 10: die zusammenfassende Meldung des Quartals führt die steuerfreie Lieferung an einen Kunden in Österreich unter
         // seiner USt-IdNr.; ihre ELSTER-Datei wird über ERiC (Stand-in) mit Transferkopf gebaut, geprüft und geschrieben
         [Fact]
