@@ -1154,3 +1154,52 @@ CREATE TABLE IF NOT EXISTS `finanzaemter` (
   `Ort` VARCHAR(255),
   PRIMARY KEY (`BUFA_Nr`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Quellensteuermeldung (PeriodenAbschluss.Quellensteuer.QStMeldung, nur kolumbianische Kontenrahmen): Kopf, gespeicherte
+-- Beträge je Formularzeile/-spalte, die Formularzeilen je Jahr, Kontenrahmen und Ort (Stammdaten, hier leer) und ihre Sachkonten
+CREATE TABLE IF NOT EXISTS `qstmeldung` (
+  `QStMeldungID` INT NOT NULL AUTO_INCREMENT,
+  `dateDatum` DATETIME,
+  `dateGesendet` DATETIME,
+  `Periode` INT NOT NULL DEFAULT 0,
+  `Jahr` INT NOT NULL DEFAULT 0,
+  `OrtID` INT,
+  `eTyp` INT NOT NULL DEFAULT 0,
+  `eSKR` INT NOT NULL DEFAULT 0,
+  `fpQStZahllast` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `bBerichtigt` TINYINT NOT NULL DEFAULT 0,
+  `bBerichtigteGemeldet` TINYINT(1) NOT NULL DEFAULT 0,
+  `bZusatzbeitrag` TINYINT(1) NOT NULL DEFAULT 0,
+  `eSanktion` INT NOT NULL DEFAULT 0,
+  `bGemeldet` TINYINT(1) NOT NULL DEFAULT 0,
+  PRIMARY KEY (`QStMeldungID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `qstmeldungpositionen` (
+  `ID` INT NOT NULL AUTO_INCREMENT,
+  `QStMeldungID` INT NOT NULL DEFAULT 0,
+  `aBezeichnung` VARCHAR(255),
+  `fpBetrag` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `Kennzahl` INT NOT NULL DEFAULT 0,
+  `QStZeile` INT NOT NULL DEFAULT 0,
+  `QStSpalte` INT NOT NULL DEFAULT 0,
+  PRIMARY KEY (`ID`),
+  KEY `QStMeldungID` (`QStMeldungID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `qstpositionen` (
+  `QStID` INT NOT NULL AUTO_INCREMENT,
+  `Jahr` INT NOT NULL DEFAULT 0,
+  `eSKR` INT NOT NULL DEFAULT 0,
+  `OrtID` INT,
+  `QStZeile` INT NOT NULL DEFAULT 0,
+  `QStSpalte` INT NOT NULL DEFAULT 0,
+  `Kennzahl` INT NOT NULL DEFAULT 0,
+  `Options` INT NOT NULL DEFAULT 0,
+  `aBezeichnung` VARCHAR(255),
+  `aDetailliert` TEXT,
+  PRIMARY KEY (`QStID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `qstgwstkontozuordnung` (
+  `QStID` INT NOT NULL,
+  `SkID` INT NOT NULL,
+  PRIMARY KEY (`QStID`, `SkID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

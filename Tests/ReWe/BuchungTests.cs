@@ -440,6 +440,44 @@ namespace Tests.ReWe
             Assert.Equal(2.5m, Saldo(qstKonto));
         }
 
+        // Job 10: die monatliche Quellensteuermeldung (PUC 98) führt die Habenbuchung des zugeordneten Kontos in ihrer Formularzeile;
+        // Zeile 8 trägt 15 % Zuschlag zur Zahllast bei; gespeichert und wieder geladen bleibt beides
+        [Fact]
+        public void QuellensteuermeldungDesMonatsSpeichernUndLaden()
+        {
+            var fp = FiBuModul.FiBuEinrichtung.FiBuParameter.GetFibuParameter(u);
+            var skr = fp.SKR;
+            fp.SKR = FiBuModul.FiBuEinrichtung.SachKontoRahmen.KolumbienPuc98;
+            try
+            {
+                int ort = m.Prüfung.InsertValues_ID("ort", new Parameter("aOrt", "Bogotá"), new Parameter("LandID", 0), new Parameter("aPLZ", ""), new Parameter("aVorwahl", ""));
+                int konto = m.Prüfung.InsertValues_ID("sachkonto", new Parameter("Nummer", "2365"), new Parameter("SKRNummer", 98), new Parameter("Jahr", 2026),
+                    new Parameter("aBezeichnung", "Retención en la fuente"));
+                int zeile = m.Prüfung.InsertValues_ID("qstpositionen", new Parameter("Jahr", 2026), new Parameter("eSKR", 98), new Parameter("OrtID", ort),
+                    new Parameter("QStZeile", 8), new Parameter("QStSpalte", 1), new Parameter("Kennzahl", 11));
+                m.Prüfung.InsertValues("qstgwstkontozuordnung", new Parameter("QStID", zeile), new Parameter("SkID", konto));
+                int periode = m.Prüfung.InsertValues_ID("buchungsperiode", new Parameter("JahrID", 1), new Parameter("Nummer", 3), new Parameter("Jahr", 2026),
+                    new Parameter("Monat", 3), new Parameter("Quartal", 1));
+                // eine gebuchte Zeile des Monats: 200 im Haben des Quellensteuerkontos am Ort
+                int buchung = m.Prüfung.InsertValues_ID("buchung", new Parameter("PeriodeID", periode));
+                m.Prüfung.InsertValues("buchungsvorgang", new Parameter("BuchungID", buchung), new Parameter("Konto", 2365), new Parameter("KontoID", konto),
+                    new Parameter("eKontoArtKonto", KontoArt.Sachkonto.ID), new Parameter("fpUmsatzHaben", 200m), new Parameter("OrtID", ort));
+
+                var meldung = new PeriodenAbschluss.Quellensteuer.QStMeldung(u, new BuchungPeriode(u, periode), WindowsControlLibrary.Belege.BerichtigungsArtQStGwSt.Erklärung,
+                    FiBuModul.FiBuEinrichtung.SachKontoRahmen.KolumbienPuc98, new Stammdaten.Orte.Ort(ort));
+                Assert.Equal(200m, Assert.Single(meldung.QstListPos).Betrag);
+                Assert.Equal(230m, meldung.QStZahllast);
+                meldung.Save();
+
+                var geladen = new PeriodenAbschluss.Quellensteuer.QStMeldung(u, meldung.ID);
+                Assert.Equal(3, geladen.Periode);
+                Assert.Equal("Bogotá", geladen.Ortsbezeichnung);
+                Assert.Equal(200m, Assert.Single(geladen.QstListPos).Betrag);
+                Assert.Equal(230m, geladen.QStZahllast);
+            }
+            finally { fp.SKR = skr; }
+        }
+
         // Job 10: die zusammenfassende Meldung des Quartals führt die steuerfreie Lieferung an einen Kunden in Österreich unter
         // seiner USt-IdNr.; ihre ELSTER-Datei wird über ERiC (Stand-in) mit Transferkopf gebaut, geprüft und geschrieben
         [Fact]

@@ -20,9 +20,6 @@ namespace Tests.ReWe
         {
             // FiBu-Parameter wie nach der Einrichtung: SKR 3, Sachkonten vierstellig; eine aktuelle Periode 01/2026
             Prüfung.nonquery("INSERT INTO fibuparameter (FiBuParameterID, eSKR, eKontonummern, bEingerichtet, GeschaeftsJahrID) VALUES (1, 3, 4, 1, 1)");
-            // die Steuerschlüssel lesen den Ort über ort.OrtID, die dem Schema von 015 noch fehlt
-            if (Convert.ToInt64(Prüfung.getScalar("SELECT COUNT(*) FROM information_schema.columns WHERE table_schema=DATABASE() AND table_name='ort' AND column_name='OrtID'")) == 0)
-                Prüfung.nonquery("ALTER TABLE ort ADD COLUMN OrtID INT NOT NULL AUTO_INCREMENT PRIMARY KEY FIRST");
             Prüfung.nonquery("INSERT INTO steuerschluessel (Nummer, aBezeichnung, SKRNummer, bAktiv) VALUES (0, 'ohne Steuer', 3, 1)");
             // Mandantenwährung Euro, wie sie die Einrichtung des Mandanten festlegt
             int euro = Prüfung.InsertValues_ID("waehrung", new DatabaseLibrary.Parameter("aKuerzel", "EUR"), new DatabaseLibrary.Parameter("aBezeichnung", "Euro"),

@@ -674,6 +674,8 @@ namespace PeriodenAbschluss.Quellensteuer
             // Rows arrive ordered by line and column, so positions are added to the list in form
             // order.
             dt.First();
+            // the payable total is built from the positions alone (a loaded return read it from its row before)
+            qStZahllast = 0;
             //einzelne positionen zusammenführen
             while (!dt.EOF)
             {
@@ -696,8 +698,6 @@ namespace PeriodenAbschluss.Quellensteuer
                     //zahllast bilden
                     if (zeile >= 8)
                     {
-                        // Adds to the current value of the field and does not reset it first, so
-                        // anything already in qStZahllast is carried into the total.
                         qStZahllast += Wert;
                     }
                     if (zeile == 8)

@@ -7,6 +7,7 @@ namespace Fenvito.Dal.Schema
     /// </summary>
     public sealed class OrtTable : Table
     {
+        public readonly TableColumn OrtID;
         public readonly TableColumn BundID;
         public readonly TableColumn LandID;
         public readonly TableColumn aOrt;
@@ -16,6 +17,8 @@ namespace Fenvito.Dal.Schema
 
         public OrtTable(string alias) : base("ort", alias)
         {
+            OrtID = new TableColumn(this, "OrtID");
+            PrimaryKey = OrtID;
             BundID = new TableColumn(this, "BundID");
             LandID = new TableColumn(this, "LandID");
             aOrt = new TableColumn(this, "aOrt");
