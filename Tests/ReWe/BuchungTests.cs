@@ -161,7 +161,7 @@ namespace Tests.ReWe
         }
 
         [Fact]
-        public void FibuExportSchreibtDieBuchungDesZeitraumsAlsCsv()
+        public void FibuExportSchreibtDieBuchungDesZeitraumsAlsCsvUndExcel()
         {
             var buchung = Barverkauf(out _, out _, out _);
             buchung.Belegnummer1 = "R-EXP";
@@ -175,6 +175,16 @@ namespace Tests.ReWe
             string zeile = Assert.Single(csv.Split(new[] { "\r\n" }, StringSplitOptions.None), z => z.Contains("\"R-EXP\""));
             Assert.Contains("\"1200\";\"" + KontoArt.Sachkonto + "\";\"8400\";\"" + 119m.ToString("n2") + "\";\"" + 19m.ToString("n2") + "\"", zeile);
             Assert.Contains("*-STEUERSCHLÜSSEL-*", csv);
+
+            // dieselbe Buchung als Excel-Arbeitsmappe (SpreadsheetML, ohne Office); der Weg über Excel selbst (COM und ACE)
+            // meldet, wie zugesagt, eine ApplicationException, da es Excel hier nicht gibt
+            export.ExportXLS(Daten.ProgressDialogNone.Instanz);
+            Assert.Equal(119m, Assert.Single(export.DsFiBuDaten.Tables["Buchung"].Select("Belegnummer_1='R-EXP'"))["Betrag"]);
+            string datei = System.IO.Path.GetTempFileName();
+            ReWeModul.Buchung.Export.ExcelExportXml.DatenexportExcelXML(export.DsFiBuDaten, datei);
+            Assert.Contains("<Data ss:Type=\"String\">R-EXP</Data>", System.IO.File.ReadAllText(datei));
+            Assert.Throws<ApplicationException>(() => ReWeModul.Buchung.Export.ExcelExportXml.ArbeitsblattFüllen(export.DsFiBuDaten.Tables["Buchung"], datei));
+            System.IO.File.Delete(datei);
         }
 
         [Fact]
