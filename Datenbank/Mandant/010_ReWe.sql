@@ -327,6 +327,8 @@ CREATE TABLE IF NOT EXISTS `bilanzaufbau` (
   `BilanzpositionID` INT NOT NULL AUTO_INCREMENT,
   `Nummer` VARCHAR(20),
   `aBezeichnung` VARCHAR(255),
+  `SKRNummer` INT NOT NULL DEFAULT 0,
+  `GruppeID0` INT NOT NULL DEFAULT 0,
   PRIMARY KEY (`BilanzpositionID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `bwaaufbau` (

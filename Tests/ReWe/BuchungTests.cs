@@ -270,6 +270,38 @@ namespace Tests.ReWe
             Assert.Equal(100m, guv.J1 - vorher.J1);
         }
 
+        // Job 11: die kolumbianische GuV (PUC 97) des Jahres und einer Periode führt die Erlöse eines Kontos unter seiner Position,
+        // Gruppe 41 und Klasse 4 und im Ergebnis des Geschäftsjahres
+        [Fact]
+        public void KolumbianischeGuVFuehrtErloeseUnterGruppeKlasseUndErgebnis()
+        {
+            var fp = FiBuModul.FiBuEinrichtung.FiBuParameter.GetFibuParameter(u);
+            var skr = fp.SKR;
+            fp.SKR = FiBuModul.FiBuEinrichtung.SachKontoRahmen.KolumbienPuc97;
+            try
+            {
+                int Position(string Nummer, string Bezeichnung) => m.Prüfung.InsertValues_ID("bilanzaufbau", new Parameter("Nummer", Nummer),
+                    new Parameter("aBezeichnung", Bezeichnung), new Parameter("SKRNummer", 97), new Parameter("GruppeID0", 4));
+                Position("4", "Ingresos");
+                Position("41", "Operacionales");
+                int handel = Position("4135", "Comercio al por mayor y al por menor");
+                int konto = m.Prüfung.InsertValues_ID("sachkonto", new Parameter("Nummer", "413505"), new Parameter("SKRNummer", 97), new Parameter("Jahr", 2026),
+                    new Parameter("aBezeichnung", "Ventas"), new Parameter("Bilanz1", handel));
+                int periode = m.Prüfung.InsertValues_ID("buchungsperiode", new Parameter("JahrID", 1), new Parameter("Nummer", 4), new Parameter("Jahr", 2026),
+                    new Parameter("Monat", 4), new Parameter("Quartal", 2));
+                int buchung = m.Prüfung.InsertValues_ID("buchung", new Parameter("PeriodeID", periode));
+                m.Prüfung.InsertValues("buchungsvorgang", new Parameter("BuchungID", buchung), new Parameter("KontoID", konto),
+                    new Parameter("eKontoArtKonto", KontoArt.Sachkonto.ID), new Parameter("fpUmsatzHaben", 500m));
+
+                var guv = new AuswertungModul.GuV_Kolumbien(2026, new BuchungPeriode(u, periode), null, 0, 0, true, false);
+                var zeilen = System.Linq.Enumerable.ToList(System.Linq.Enumerable.Cast<System.Data.DataRow>(guv.DS.Tables["Auswertung"].Rows));
+                Assert.Equal(new object[] { 4, 41, 4135, 0 }, zeilen.ConvertAll(z => z["Nummer"]));
+                Assert.All(zeilen, z => Assert.Equal(new object[] { 500m, 500m }, new[] { z["AktJahr"], z["VorJahr"] }));
+                Assert.Equal("Utilidad o pérdida del ejercicio", zeilen[3]["Bezeichnung"]);
+            }
+            finally { fp.SKR = skr; }
+        }
+
         [Fact]
         public void WiederkehrendeBuchungBuchtJePeriodeUndRuecktDenTerminVor()
         {
