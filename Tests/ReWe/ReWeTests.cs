@@ -94,6 +94,29 @@ namespace Tests.ReWe
             Assert.Throws<ZephirDuplicateEntryException>(() => Gut().Save());
         }
 
+        // Job 12: der Zugangsbericht des Jahres rechnet die Abschreibung jedes Anlageguts und geht dann in die Druckvorschau
+        // (Formularfenster, wie das Programm es einsetzt); die verweigert ohne Lizenz
+        [Fact]
+        public void ZugangsberichtRechnetUndDieVorschauVerweigertOhneLizenz()
+        {
+            int kategorie = m.Prüfung.InsertValues_ID("anlagenkategorien", new Parameter("KategorieNr", 8), new Parameter("aKategorieName", "Fuhrpark"));
+            new AnlagenBuchhaltung.AnlagenGüter.Anlagengut
+            {
+                Kategorie = new AnlagenBuchhaltung.Kategorien.AnlagenKategorie(u, kategorie), InventarNr = "8-0001", Bezeichnung = "Lieferwagen",
+                NutzerTyp = AnlagenBuchhaltung.AnlagenGüter.NutzerTyp.Personal, Einkaufspreis = 24000m, Nutzungsdauer = 6, DateKaufdatum = new ZephirDate(new DateTime(2026, 7, 1))
+            }.Save();
+            var vorher = Daten.Basis.Formulare.VerweisManager.Instanz;
+            Daten.Basis.Formulare.VerweisManager.Instanz = new Forms.Basis.Formulare.VerweisManager();
+            try
+            {
+                Assert.Throws<CallaTia.LicenseException>(() => AnlagenBuchhaltung.Berichte.ZugängeDruck.Zugänge(new DateTime(2026, 1, 1), new DateTime(2026, 12, 31), null, true));
+            }
+            finally
+            {
+                Daten.Basis.Formulare.VerweisManager.Instanz = vorher;
+            }
+        }
+
         [Fact]
         public void FehlendeMahnstufenEntstehenAusDerVorigenStufe()
         {
