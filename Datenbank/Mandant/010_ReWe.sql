@@ -1205,3 +1205,15 @@ CREATE TABLE IF NOT EXISTS `qstgwstkontozuordnung` (
   `SkID` INT NOT NULL,
   PRIMARY KEY (`QStID`, `SkID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+-- Quellensteuerkategorien je Ort (FiBuModul.Steuerschlüssel.Quellensteuerschlüssel.QuellenSteuerschlüsselKategorie)
+CREATE TABLE IF NOT EXISTS `quellenkategorien` (
+  `QuellenkategorieID` INT NOT NULL AUTO_INCREMENT,
+  `ePeriodenintervallQSt` INT NOT NULL DEFAULT 0,
+  `bDienstleistung` TINYINT(1) NOT NULL DEFAULT 0,
+  `Nummer` VARCHAR(255),
+  `fpSteuersatz` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `QStID` INT,
+  `aBezeichnung` VARCHAR(255) NOT NULL DEFAULT '',
+  `OrtID` INT,
+  PRIMARY KEY (`QuellenkategorieID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

@@ -94,6 +94,27 @@ namespace Tests.ReWe
             Assert.Throws<ZephirDuplicateEntryException>(() => Gut().Save());
         }
 
+        // Job 3: Quellensteuerkategorien eines Ortes teilen sich das Meldeintervall: die zweite Kategorie setzt es für beide;
+        // dieselbe Kategorie am selben Ort gilt als Duplikat
+        [Fact]
+        public void QuellensteuerkategorienEinesOrtesTeilenDasIntervall()
+        {
+            int ort = m.Prüfung.InsertValues_ID("ort", new Parameter("aOrt", "Medellín"), new Parameter("LandID", 0), new Parameter("aPLZ", ""), new Parameter("aVorwahl", ""));
+            FiBuModul.Steuerschlüssel.Quellensteuerschlüssel.QuellenSteuerschlüsselKategorie Kategorie(string Nummer, Abrechnungsintervall Intervall) =>
+                new FiBuModul.Steuerschlüssel.Quellensteuerschlüssel.QuellenSteuerschlüsselKategorie
+                { OrtID = ort, Ortsbezeichnung = "Medellín", Nummer = Nummer, Bezeichnung = "Industria " + Nummer, Steuersatz = 0.7m, QStintervall = Intervall };
+            var erste = Kategorie("101", Abrechnungsintervall.Monatliche);
+            erste.Speichern();
+            Kategorie("102", Abrechnungsintervall.Vierteljährliche).Speichern();
+
+            var geladen = new FiBuModul.Steuerschlüssel.Quellensteuerschlüssel.QuellenSteuerschlüsselKategorie(erste.ID);
+            Assert.Equal(("Industria 101", "Medellín", 0.7m), (geladen.Bezeichnung, geladen.Ortsbezeichnung, geladen.Steuersatz));
+            Assert.Same(Abrechnungsintervall.Vierteljährliche, geladen.QStintervall);
+            Assert.Same(Abrechnungsintervall.Vierteljährliche, FiBuModul.Steuerschlüssel.Quellensteuerschlüssel.QuellenSteuerschlüsselKategorie.IntervallLaden(ort));
+            Assert.True(erste.ExistiertDuplikat(false, "Medellín", "Industria 101", "101"));
+            Assert.False(erste.ExistiertDuplikat(true, "Medellín", "Industria 101", "101"));
+        }
+
         // Job 12: der Zugangsbericht des Jahres rechnet die Abschreibung jedes Anlageguts und geht dann in die Druckvorschau
         // (Formularfenster, wie das Programm es einsetzt); die verweigert ohne Lizenz
         [Fact]
