@@ -270,6 +270,43 @@ namespace Tests.ReWe
             Assert.Equal(100m, guv.J1 - vorher.J1);
         }
 
+        // Job 5: eine Buchung in den letzten Monat des Vorjahres wird bei automatischem Saldenvortrag ins laufende Jahr vorgetragen:
+        // das Konto mit Saldoübernahme erhält dort 100 gegen das Saldenvortragskonto der Sachkonten
+        [Fact]
+        public void BuchungImVorjahrWirdInsLaufendeJahrVorgetragen()
+        {
+            Barverkauf(out int bank, out _, out _);
+            int kasse = Konto("1000", "Kasse", KontoFunktion.Geldkonto);
+            m.Prüfung.nonquery("UPDATE sachkonto SET bSaldouebernahme=1 WHERE SachKontoID=?", new Parameter("b", bank));
+            int vortrag = Konto("9000", "Saldenvorträge Sachkonten", KontoFunktion.KeineUmsatzbuchung);
+            int vorjahr = m.Prüfung.InsertValues_ID("geschaeftsjahr", new Parameter("aBezeichnung", "2025"), new Parameter("dateBeginn", new DateTime(2025, 1, 1)),
+                new Parameter("dateEnde", new DateTime(2025, 12, 31)), new Parameter("eJahrTyp", JahrTyp.Vorjahr.ID));
+            int dezember = m.Prüfung.InsertValues_ID("buchungsperiode", new Parameter("JahrID", vorjahr), new Parameter("Nummer", 12), new Parameter("Jahr", 2025),
+                new Parameter("Monat", 12), new Parameter("Quartal", 4), new Parameter("eStatus", BPStatus.LtzMonVorjahr.ID));
+            var fp = FiBuModul.FiBuEinrichtung.FiBuParameter.GetFibuParameter(u);
+            var vortragskonto = fp.SaldenvortragSKkonto;
+            fp.SaldenvortragSKkonto = new SachKonto(vortrag);
+            fp.AutomatikSaldenVortragVorjahre = true;
+            decimal Jahr2026(int Konto) => Convert.ToDecimal(m.Prüfung.getScalar("SELECT IFNULL(SUM(bv.fpUmsatzSoll - bv.fpUmsatzHaben), 0) FROM buchungsvorgang bv " +
+                "JOIN buchung b ON b.BuchungID=bv.BuchungID JOIN buchungsperiode bp ON bp.PeriodeID=b.PeriodeID WHERE bp.Jahr=2026 AND bv.KontoID=? AND bv.eKontoArtKonto=0", new Parameter("k", Konto)));
+            decimal bankVorher = Jahr2026(bank), vortragVorher = Jahr2026(vortrag);
+            try
+            {
+                var buchung = new Standardbuchung(u) { AktSitzung = new ReWeModul.Sitzung.Sitzung(u, new BuchungPeriode(u, dezember)), Belegdatum = new DateTime(2025, 12, 30),
+                    BuchungDatum = new DateTime(2025, 12, 30), BuchungText = "Einzahlung", Belegnummer1 = "E-2025", KontoSoll = new SachKonto(bank), KontoHaben = new SachKonto(kasse),
+                    AktStSchl = new Steuerschlüssel(u, Convert.ToInt32(m.Prüfung.getScalar("SELECT SteuerschluesselID FROM steuerschluessel WHERE Nummer=0"))), Betrag = 100m };
+                Assert.True(buchung.StandardBuchungVerbuchen());
+
+                Assert.Equal(100m, Jahr2026(bank) - bankVorher);
+                Assert.Equal(-100m, Jahr2026(vortrag) - vortragVorher);
+            }
+            finally
+            {
+                fp.AutomatikSaldenVortragVorjahre = false;
+                fp.SaldenvortragSKkonto = vortragskonto;
+            }
+        }
+
         // Job 11: die kolumbianische GuV (PUC 97) des Jahres und einer Periode führt die Erlöse eines Kontos unter seiner Position,
         // Gruppe 41 und Klasse 4 und im Ergebnis des Geschäftsjahres
         [Fact]
