@@ -161,7 +161,7 @@ namespace Tests.ReWe
         }
 
         [Fact]
-        public void FibuExportSchreibtDieBuchungDesZeitraumsAlsCsv()
+        public void FibuExportSchreibtDieBuchungDesZeitraumsAlsCsvUndExcel()
         {
             var buchung = Barverkauf(out _, out _, out _);
             buchung.Belegnummer1 = "R-EXP";
@@ -175,6 +175,16 @@ namespace Tests.ReWe
             string zeile = Assert.Single(csv.Split(new[] { "\r\n" }, StringSplitOptions.None), z => z.Contains("\"R-EXP\""));
             Assert.Contains("\"1200\";\"" + KontoArt.Sachkonto + "\";\"8400\";\"" + 119m.ToString("n2") + "\";\"" + 19m.ToString("n2") + "\"", zeile);
             Assert.Contains("*-STEUERSCHLÜSSEL-*", csv);
+
+            // dieselbe Buchung als Excel-Arbeitsmappe (SpreadsheetML, ohne Office); der Weg über Excel selbst (COM und ACE)
+            // meldet, wie zugesagt, eine ApplicationException, da es Excel hier nicht gibt
+            export.ExportXLS(Daten.ProgressDialogNone.Instanz);
+            Assert.Equal(119m, Assert.Single(export.DsFiBuDaten.Tables["Buchung"].Select("Belegnummer_1='R-EXP'"))["Betrag"]);
+            string datei = System.IO.Path.GetTempFileName();
+            ReWeModul.Buchung.Export.ExcelExportXml.DatenexportExcelXML(export.DsFiBuDaten, datei);
+            Assert.Contains("<Data ss:Type=\"String\">R-EXP</Data>", System.IO.File.ReadAllText(datei));
+            Assert.Throws<ApplicationException>(() => ReWeModul.Buchung.Export.ExcelExportXml.ArbeitsblattFüllen(export.DsFiBuDaten.Tables["Buchung"], datei));
+            System.IO.File.Delete(datei);
         }
 
         [Fact]
@@ -258,6 +268,75 @@ namespace Tests.ReWe
             var guv = new AuswertungModul.GuV.GuVRechnung(u, buchung.AktPeriode, null, 0, 0);
             Assert.Equal(100m, guv.Z1 - vorher.Z1);
             Assert.Equal(100m, guv.J1 - vorher.J1);
+        }
+
+        // Job 5: eine Buchung in den letzten Monat des Vorjahres wird bei automatischem Saldenvortrag ins laufende Jahr vorgetragen:
+        // das Konto mit Saldoübernahme erhält dort 100 gegen das Saldenvortragskonto der Sachkonten
+        [Fact]
+        public void BuchungImVorjahrWirdInsLaufendeJahrVorgetragen()
+        {
+            Barverkauf(out int bank, out _, out _);
+            int kasse = Konto("1000", "Kasse", KontoFunktion.Geldkonto);
+            m.Prüfung.nonquery("UPDATE sachkonto SET bSaldouebernahme=1 WHERE SachKontoID=?", new Parameter("b", bank));
+            int vortrag = Konto("9000", "Saldenvorträge Sachkonten", KontoFunktion.KeineUmsatzbuchung);
+            int vorjahr = m.Prüfung.InsertValues_ID("geschaeftsjahr", new Parameter("aBezeichnung", "2025"), new Parameter("dateBeginn", new DateTime(2025, 1, 1)),
+                new Parameter("dateEnde", new DateTime(2025, 12, 31)), new Parameter("eJahrTyp", JahrTyp.Vorjahr.ID));
+            int dezember = m.Prüfung.InsertValues_ID("buchungsperiode", new Parameter("JahrID", vorjahr), new Parameter("Nummer", 12), new Parameter("Jahr", 2025),
+                new Parameter("Monat", 12), new Parameter("Quartal", 4), new Parameter("eStatus", BPStatus.LtzMonVorjahr.ID));
+            var fp = FiBuModul.FiBuEinrichtung.FiBuParameter.GetFibuParameter(u);
+            var vortragskonto = fp.SaldenvortragSKkonto;
+            fp.SaldenvortragSKkonto = new SachKonto(vortrag);
+            fp.AutomatikSaldenVortragVorjahre = true;
+            decimal Jahr2026(int Konto) => Convert.ToDecimal(m.Prüfung.getScalar("SELECT IFNULL(SUM(bv.fpUmsatzSoll - bv.fpUmsatzHaben), 0) FROM buchungsvorgang bv " +
+                "JOIN buchung b ON b.BuchungID=bv.BuchungID JOIN buchungsperiode bp ON bp.PeriodeID=b.PeriodeID WHERE bp.Jahr=2026 AND bv.KontoID=? AND bv.eKontoArtKonto=0", new Parameter("k", Konto)));
+            decimal bankVorher = Jahr2026(bank), vortragVorher = Jahr2026(vortrag);
+            try
+            {
+                var buchung = new Standardbuchung(u) { AktSitzung = new ReWeModul.Sitzung.Sitzung(u, new BuchungPeriode(u, dezember)), Belegdatum = new DateTime(2025, 12, 30),
+                    BuchungDatum = new DateTime(2025, 12, 30), BuchungText = "Einzahlung", Belegnummer1 = "E-2025", KontoSoll = new SachKonto(bank), KontoHaben = new SachKonto(kasse),
+                    AktStSchl = new Steuerschlüssel(u, Convert.ToInt32(m.Prüfung.getScalar("SELECT SteuerschluesselID FROM steuerschluessel WHERE Nummer=0"))), Betrag = 100m };
+                Assert.True(buchung.StandardBuchungVerbuchen());
+
+                Assert.Equal(100m, Jahr2026(bank) - bankVorher);
+                Assert.Equal(-100m, Jahr2026(vortrag) - vortragVorher);
+            }
+            finally
+            {
+                fp.AutomatikSaldenVortragVorjahre = false;
+                fp.SaldenvortragSKkonto = vortragskonto;
+            }
+        }
+
+        // Job 11: die kolumbianische GuV (PUC 97) des Jahres und einer Periode führt die Erlöse eines Kontos unter seiner Position,
+        // Gruppe 41 und Klasse 4 und im Ergebnis des Geschäftsjahres
+        [Fact]
+        public void KolumbianischeGuVFuehrtErloeseUnterGruppeKlasseUndErgebnis()
+        {
+            var fp = FiBuModul.FiBuEinrichtung.FiBuParameter.GetFibuParameter(u);
+            var skr = fp.SKR;
+            fp.SKR = FiBuModul.FiBuEinrichtung.SachKontoRahmen.KolumbienPuc97;
+            try
+            {
+                int Position(string Nummer, string Bezeichnung) => m.Prüfung.InsertValues_ID("bilanzaufbau", new Parameter("Nummer", Nummer),
+                    new Parameter("aBezeichnung", Bezeichnung), new Parameter("SKRNummer", 97), new Parameter("GruppeID0", 4));
+                Position("4", "Ingresos");
+                Position("41", "Operacionales");
+                int handel = Position("4135", "Comercio al por mayor y al por menor");
+                int konto = m.Prüfung.InsertValues_ID("sachkonto", new Parameter("Nummer", "413505"), new Parameter("SKRNummer", 97), new Parameter("Jahr", 2026),
+                    new Parameter("aBezeichnung", "Ventas"), new Parameter("Bilanz1", handel));
+                int periode = m.Prüfung.InsertValues_ID("buchungsperiode", new Parameter("JahrID", 1), new Parameter("Nummer", 4), new Parameter("Jahr", 2026),
+                    new Parameter("Monat", 4), new Parameter("Quartal", 2));
+                int buchung = m.Prüfung.InsertValues_ID("buchung", new Parameter("PeriodeID", periode));
+                m.Prüfung.InsertValues("buchungsvorgang", new Parameter("BuchungID", buchung), new Parameter("KontoID", konto),
+                    new Parameter("eKontoArtKonto", KontoArt.Sachkonto.ID), new Parameter("fpUmsatzHaben", 500m));
+
+                var guv = new AuswertungModul.GuV_Kolumbien(2026, new BuchungPeriode(u, periode), null, 0, 0, true, false);
+                var zeilen = System.Linq.Enumerable.ToList(System.Linq.Enumerable.Cast<System.Data.DataRow>(guv.DS.Tables["Auswertung"].Rows));
+                Assert.Equal(new object[] { 4, 41, 4135, 0 }, zeilen.ConvertAll(z => z["Nummer"]));
+                Assert.All(zeilen, z => Assert.Equal(new object[] { 500m, 500m }, new[] { z["AktJahr"], z["VorJahr"] }));
+                Assert.Equal("Utilidad o pérdida del ejercicio", zeilen[3]["Bezeichnung"]);
+            }
+            finally { fp.SKR = skr; }
         }
 
         [Fact]
@@ -410,6 +489,106 @@ namespace Tests.ReWe
 
             Assert.True(buchung.StandardBuchungVerbuchen());
             Assert.Equal(100m, Kz81() - vorher);
+        }
+
+        // Jobs 3/5: Quellensteuer gibt es nur mit einem kolumbianischen Kontenrahmen und der Lizenz SBK_PTK; ohne Lizenz (der
+        // Dongle-Stand-in verweigert sie) ist sie auch mit PUC 98 nicht möglich. Hinter der Prüfung, wie die Buchungsmaske nach ihr:
+        // ein Gewinn-Quellensteuerschlüssel 2,5 % vom Netto hält bei der Rechnung über 119 brutto 2,50 auf seinem Konto zurück
+        [Fact]
+        public void QuellensteuerNurMitLizenzUndDahinterVomNettoEinbehalten()
+        {
+            var fp = FiBuModul.FiBuEinrichtung.FiBuParameter.GetFibuParameter(u);
+            var skr = fp.SKR;
+            fp.SKR = FiBuModul.FiBuEinrichtung.SachKontoRahmen.KolumbienPuc98;
+            try { Assert.False(fp.Quellensteuermöglich); }
+            finally { fp.SKR = skr; }
+
+            var buchung = Barverkauf(out _, out _, out _);
+            buchung.KontoSoll = Kunde(10105, "Bogotá S.A.");
+            int qstKonto = Konto("1357", "Einbehaltene Quellensteuer", KontoFunktion.KeineUmsatzbuchung);
+            int qst = m.Prüfung.InsertValues_ID("steuerschluessel", new Parameter("Nummer", 90), new Parameter("aBezeichnung", "QSt Gewinn 2,5 %"), new Parameter("SKRNummer", 3),
+                new Parameter("bAktiv", true), new Parameter("fpSteuersatz", 2.5m), new Parameter("eSchluesselart", SchlüsselArt.QuellensteuerGewinn.ID),
+                new Parameter("eBerechnungsbasis", FiBuModul.Steuerschlüssel.Berechnungsbasis.Nettobetrag.ID), new Parameter("fpMaxBetrag", 1000000m), new Parameter("SteuerVerkaufskonto", qstKonto));
+            buchung.Quellensteuerbuchen = true;
+            buchung.QStSchlüsselGewinn = new Steuerschlüssel(u, qst);
+            buchung.QuellenSteuernErmitteln(false, false);
+            Assert.Equal(2.5m, buchung.QStGewinnBetrag);
+            Assert.Equal(116.5m, buchung.Zahlbetrag);
+
+            Assert.True(buchung.StandardBuchungVerbuchen());
+            Assert.Equal(2.5m, Saldo(qstKonto));
+        }
+
+        // Job 10: die monatliche Quellensteuermeldung (PUC 98) führt die Habenbuchung des zugeordneten Kontos in ihrer Formularzeile;
+        // Zeile 8 trägt 15 % Zuschlag zur Zahllast bei; gespeichert und wieder geladen bleibt beides
+        [Fact]
+        public void QuellensteuermeldungDesMonatsSpeichernUndLaden()
+        {
+            var fp = FiBuModul.FiBuEinrichtung.FiBuParameter.GetFibuParameter(u);
+            var skr = fp.SKR;
+            fp.SKR = FiBuModul.FiBuEinrichtung.SachKontoRahmen.KolumbienPuc98;
+            try
+            {
+                int ort = m.Prüfung.InsertValues_ID("ort", new Parameter("aOrt", "Bogotá"), new Parameter("LandID", 0), new Parameter("aPLZ", ""), new Parameter("aVorwahl", ""));
+                int konto = m.Prüfung.InsertValues_ID("sachkonto", new Parameter("Nummer", "2365"), new Parameter("SKRNummer", 98), new Parameter("Jahr", 2026),
+                    new Parameter("aBezeichnung", "Retención en la fuente"));
+                int zeile = m.Prüfung.InsertValues_ID("qstpositionen", new Parameter("Jahr", 2026), new Parameter("eSKR", 98), new Parameter("OrtID", ort),
+                    new Parameter("QStZeile", 8), new Parameter("QStSpalte", 1), new Parameter("Kennzahl", 11));
+                m.Prüfung.InsertValues("qstgwstkontozuordnung", new Parameter("QStID", zeile), new Parameter("SkID", konto));
+                int periode = m.Prüfung.InsertValues_ID("buchungsperiode", new Parameter("JahrID", 1), new Parameter("Nummer", 3), new Parameter("Jahr", 2026),
+                    new Parameter("Monat", 3), new Parameter("Quartal", 1));
+                // eine gebuchte Zeile des Monats: 200 im Haben des Quellensteuerkontos am Ort
+                int buchung = m.Prüfung.InsertValues_ID("buchung", new Parameter("PeriodeID", periode));
+                m.Prüfung.InsertValues("buchungsvorgang", new Parameter("BuchungID", buchung), new Parameter("Konto", 2365), new Parameter("KontoID", konto),
+                    new Parameter("eKontoArtKonto", KontoArt.Sachkonto.ID), new Parameter("fpUmsatzHaben", 200m), new Parameter("OrtID", ort));
+
+                var meldung = new PeriodenAbschluss.Quellensteuer.QStMeldung(u, new BuchungPeriode(u, periode), WindowsControlLibrary.Belege.BerichtigungsArtQStGwSt.Erklärung,
+                    FiBuModul.FiBuEinrichtung.SachKontoRahmen.KolumbienPuc98, new Stammdaten.Orte.Ort(ort));
+                Assert.Equal(200m, Assert.Single(meldung.QstListPos).Betrag);
+                Assert.Equal(230m, meldung.QStZahllast);
+                meldung.Save();
+
+                var geladen = new PeriodenAbschluss.Quellensteuer.QStMeldung(u, meldung.ID);
+                Assert.Equal(3, geladen.Periode);
+                Assert.Equal("Bogotá", geladen.Ortsbezeichnung);
+                Assert.Equal(200m, Assert.Single(geladen.QstListPos).Betrag);
+                Assert.Equal(230m, geladen.QStZahllast);
+            }
+            finally { fp.SKR = skr; }
+        }
+
+        // Job 10: die zusammenfassende Meldung des Quartals führt die steuerfreie Lieferung an einen Kunden in Österreich unter
+        // seiner USt-IdNr.; ihre ELSTER-Datei wird über ERiC (Stand-in) mit Transferkopf gebaut, geprüft und geschrieben
+        [Fact]
+        public void ZusammenfassendeMeldungUndIhreElsterDatei()
+        {
+            var buchung = Barverkauf(out _, out _, out _);
+            var fp = FiBuModul.FiBuEinrichtung.FiBuParameter.GetFibuParameter(u);
+            int igL = Konto("8125", "Steuerfreie innergemeinschaftliche Lieferungen", KontoFunktion.KeineUmsatzbuchung);
+            int zeile = m.Prüfung.InsertValues_ID("ustpositionen", new Parameter("Jahr", 2026), new Parameter("eTyp", 0), new Parameter("eSKR", fp.SKR.ID),
+                new Parameter("UStZeile", 20), new Parameter("UStSpalte", 1), new Parameter("Kennzahl", 41), new Parameter("Options", 0));
+            m.Prüfung.InsertValues("ustvakontozuordnung", new Parameter("UStID", zeile), new Parameter("SkID", igL));
+            m.Prüfung.nonquery("UPDATE sachkonto SET bUStVA=1 WHERE SachKontoID=?", new Parameter("k", igL));
+            PersonKonto kunde = Kunde(10104, "Wiener Handel GmbH");
+            m.Prüfung.nonquery("UPDATE kunden SET UST='ATU12345678' WHERE KundenID=?", new Parameter("k", kunde.KundenID));
+            buchung.KontoSoll = PersonKonto.PersonKontoLaden(10104, KontoArt.Kunde);
+            buchung.KontoHaben = new SachKonto(igL);
+            buchung.AktStSchl = new Steuerschlüssel(u, Convert.ToInt32(m.Prüfung.getScalar("SELECT SteuerschluesselID FROM steuerschluessel WHERE Nummer=0")));
+            buchung.Betrag = 100m;
+            Assert.True(buchung.StandardBuchungVerbuchen());
+
+            var zm = new PeriodenAbschluss.Umsatzsteuer.ZMeldung(1, 2026, false, false, false, fp.SKR);
+            System.Data.DataRow z = zm.DataTablePositionen.Rows[0];
+            Assert.Equal(new object[] { 1, "AT", "U12345678", "100", "" }, new[] { z["Nummer"], z["Länderkennzeichen"], z["UStIdNr"], z["Betrag"], z["DreiecksgeschäftKZ"] });
+            Assert.Equal(1, zm.Elsterquartal);
+
+            var elster = new PeriodenAbschluss.Elster.ElsterXML(u, zm, "", true, false);
+            Assert.True(elster.rc == 0, elster.fehlertext);
+            string datei = System.IO.File.ReadAllText(elster.pathkomplett);
+            Assert.Contains("<DatenArt>ZMDO</DatenArt><Vorgang>send-NoSig</Vorgang><Testmerker>700000004</Testmerker>", datei);
+            Assert.Contains("<knre>ATU12345678</knre>", datei);
+            Assert.Contains("<betrag>100</betrag>", datei);
+            System.IO.File.Delete(elster.pathkomplett);
         }
 
         // Job 7: eine abgeschlossene WaWi-Rechnung über 100 netto mit 19 % wird verbucht: Erlöse 100, Umsatzsteuer 19 und ein offener

@@ -20,9 +20,6 @@ namespace Tests.ReWe
         {
             // FiBu-Parameter wie nach der Einrichtung: SKR 3, Sachkonten vierstellig; eine aktuelle Periode 01/2026
             Prüfung.nonquery("INSERT INTO fibuparameter (FiBuParameterID, eSKR, eKontonummern, bEingerichtet, GeschaeftsJahrID) VALUES (1, 3, 4, 1, 1)");
-            // die Steuerschlüssel lesen den Ort über ort.OrtID, die dem Schema von 015 noch fehlt
-            if (Convert.ToInt64(Prüfung.getScalar("SELECT COUNT(*) FROM information_schema.columns WHERE table_schema=DATABASE() AND table_name='ort' AND column_name='OrtID'")) == 0)
-                Prüfung.nonquery("ALTER TABLE ort ADD COLUMN OrtID INT NOT NULL AUTO_INCREMENT PRIMARY KEY FIRST");
             Prüfung.nonquery("INSERT INTO steuerschluessel (Nummer, aBezeichnung, SKRNummer, bAktiv) VALUES (0, 'ohne Steuer', 3, 1)");
             // Mandantenwährung Euro, wie sie die Einrichtung des Mandanten festlegt
             int euro = Prüfung.InsertValues_ID("waehrung", new DatabaseLibrary.Parameter("aKuerzel", "EUR"), new DatabaseLibrary.Parameter("aBezeichnung", "Euro"),
@@ -95,6 +92,50 @@ namespace Tests.ReWe
             Assert.Same(AnlagenBuchhaltung.AnlagenGüter.AbschreibungsMethode.linear, geladen.AbschreibungsMethode);
             Assert.Equal(new DateTime(2031, 6, 1), geladen.EndeAbschreibung);
             Assert.Throws<ZephirDuplicateEntryException>(() => Gut().Save());
+        }
+
+        // Job 3: Quellensteuerkategorien eines Ortes teilen sich das Meldeintervall: die zweite Kategorie setzt es für beide;
+        // dieselbe Kategorie am selben Ort gilt als Duplikat
+        [Fact]
+        public void QuellensteuerkategorienEinesOrtesTeilenDasIntervall()
+        {
+            int ort = m.Prüfung.InsertValues_ID("ort", new Parameter("aOrt", "Medellín"), new Parameter("LandID", 0), new Parameter("aPLZ", ""), new Parameter("aVorwahl", ""));
+            FiBuModul.Steuerschlüssel.Quellensteuerschlüssel.QuellenSteuerschlüsselKategorie Kategorie(string Nummer, Abrechnungsintervall Intervall) =>
+                new FiBuModul.Steuerschlüssel.Quellensteuerschlüssel.QuellenSteuerschlüsselKategorie
+                { OrtID = ort, Ortsbezeichnung = "Medellín", Nummer = Nummer, Bezeichnung = "Industria " + Nummer, Steuersatz = 0.7m, QStintervall = Intervall };
+            var erste = Kategorie("101", Abrechnungsintervall.Monatliche);
+            erste.Speichern();
+            Kategorie("102", Abrechnungsintervall.Vierteljährliche).Speichern();
+
+            var geladen = new FiBuModul.Steuerschlüssel.Quellensteuerschlüssel.QuellenSteuerschlüsselKategorie(erste.ID);
+            Assert.Equal(("Industria 101", "Medellín", 0.7m), (geladen.Bezeichnung, geladen.Ortsbezeichnung, geladen.Steuersatz));
+            Assert.Same(Abrechnungsintervall.Vierteljährliche, geladen.QStintervall);
+            Assert.Same(Abrechnungsintervall.Vierteljährliche, FiBuModul.Steuerschlüssel.Quellensteuerschlüssel.QuellenSteuerschlüsselKategorie.IntervallLaden(ort));
+            Assert.True(erste.ExistiertDuplikat(false, "Medellín", "Industria 101", "101"));
+            Assert.False(erste.ExistiertDuplikat(true, "Medellín", "Industria 101", "101"));
+        }
+
+        // Job 12: der Zugangsbericht des Jahres rechnet die Abschreibung jedes Anlageguts und geht dann in die Druckvorschau
+        // (Formularfenster, wie das Programm es einsetzt); die verweigert ohne Lizenz
+        [Fact]
+        public void ZugangsberichtRechnetUndDieVorschauVerweigertOhneLizenz()
+        {
+            int kategorie = m.Prüfung.InsertValues_ID("anlagenkategorien", new Parameter("KategorieNr", 8), new Parameter("aKategorieName", "Fuhrpark"));
+            new AnlagenBuchhaltung.AnlagenGüter.Anlagengut
+            {
+                Kategorie = new AnlagenBuchhaltung.Kategorien.AnlagenKategorie(u, kategorie), InventarNr = "8-0001", Bezeichnung = "Lieferwagen",
+                NutzerTyp = AnlagenBuchhaltung.AnlagenGüter.NutzerTyp.Personal, Einkaufspreis = 24000m, Nutzungsdauer = 6, DateKaufdatum = new ZephirDate(new DateTime(2026, 7, 1))
+            }.Save();
+            var vorher = Daten.Basis.Formulare.VerweisManager.Instanz;
+            Daten.Basis.Formulare.VerweisManager.Instanz = new Forms.Basis.Formulare.VerweisManager();
+            try
+            {
+                Assert.Throws<CallaTia.LicenseException>(() => AnlagenBuchhaltung.Berichte.ZugängeDruck.Zugänge(new DateTime(2026, 1, 1), new DateTime(2026, 12, 31), null, true));
+            }
+            finally
+            {
+                Daten.Basis.Formulare.VerweisManager.Instanz = vorher;
+            }
         }
 
         [Fact]
