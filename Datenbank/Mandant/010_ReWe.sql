@@ -1217,3 +1217,14 @@ CREATE TABLE IF NOT EXISTS `quellenkategorien` (
   `OrtID` INT,
   PRIMARY KEY (`QuellenkategorieID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+-- Quellensteuer-Restriktionen je Schlüsselart und Steuerregelung von Kunde und Lieferant
+-- (FiBuModul.Steuerschlüssel.Quellensteuerschlüssel.QuellenSteuerschlüsselRestriktion)
+CREATE TABLE IF NOT EXISTS `steuerrestriktionen` (
+  `SteuerrestriktionenID` INT NOT NULL AUTO_INCREMENT,
+  `eSchluesselart` INT NOT NULL DEFAULT 0,
+  `eSteuerregelungKunde` INT NOT NULL DEFAULT 0,
+  `eSteuerregelungLieferant` INT NOT NULL DEFAULT 0,
+  `QStSchlID` INT,
+  `bQStBefreitLieferant` TINYINT(1) NOT NULL DEFAULT 0,
+  PRIMARY KEY (`SteuerrestriktionenID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

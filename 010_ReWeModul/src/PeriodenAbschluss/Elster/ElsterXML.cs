@@ -221,6 +221,9 @@ namespace PeriodenAbschluss.Elster
                     break;
             }
 
+            if (!Directory.Exists(verzeichnis))
+                Directory.CreateDirectory(verzeichnis);
+
             ErstelleXMLDatei(nutzdaten);
         }
 
