@@ -17,6 +17,27 @@ namespace Aladdin.HASP
         NoApiDylib = 400,
     }
 
+    /// <summary>The memory files of the key (the subset CallaTia.Lizenz reads).</summary>
+    public enum HaspFiles
+    {
+        ReadWrite = 0xfff4,
+        ReadOnly = 0xfffd,
+    }
+
+    /// <summary>A memory file of the key, read through a session.</summary>
+    public sealed class HaspFile
+    {
+        internal HaspFile(HaspFiles FileId) { this.FileId = FileId; }
+
+        public HaspFiles FileId { get; }
+
+        /// <summary>The position in the file where the next read begins.</summary>
+        public int FilePos { get; set; }
+
+        /// <summary>Stand-in: no session, nothing is read.</summary>
+        public HaspStatus Read(byte[] Buffer, int Offset, int Length) => HaspStatus.InvalidHandle;
+    }
+
     /// <summary>A feature (licensable part) of the key, by number.</summary>
     public sealed class HaspFeature
     {
@@ -48,6 +69,12 @@ namespace Aladdin.HASP
             Info = null;
             return HaspStatus.InvalidHandle;
         }
+
+        /// <summary>A memory file of the key; reading it needs a session (the stand-in never has one).</summary>
+        public HaspFile GetFile(HaspFiles FileId) => new HaspFile(FileId);
+
+        /// <summary>Stand-in: the key encrypts nothing.</summary>
+        public HaspStatus Encrypt(byte[] Data) => HaspStatus.InvalidHandle;
 
         /// <summary>Stand-in: the key decrypts nothing.</summary>
         public HaspStatus Decrypt(byte[] Data) => HaspStatus.InvalidHandle;

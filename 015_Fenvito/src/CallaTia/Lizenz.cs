@@ -1,3 +1,5 @@
+using System;
+using System.Text;
 using Aladdin.HASP;
 using CallaTia.Basis;
 
@@ -18,6 +20,40 @@ namespace CallaTia
         }
 
         public LizenzTyp Typ { get; }
+
+        // Der Festwertspeicher des Dongles: Zähler der Programmierungen (2 Byte), Bauart (4 Zeichen),
+        // ab Byte 16 der Lizenznehmer (64 Zeichen, mit NUL aufgefüllt).
+        private const int AdresseZähler = 0, AdresseBauart = 2, LängeBauart = 4, AdresseInhaber = 16, LängeInhaber = 64;
+
+        /// <summary>Die Bauart des Dongles aus seinem Speicher ("PRO": Dongle eines Produktions-PCs); leer, wenn er nicht lesbar ist.</summary>
+        public string KeyType => Encoding.ASCII.GetString(Lies(AdresseBauart, LängeBauart)).TrimEnd('\0');
+
+        /// <summary>Der Lizenznehmer aus dem Speicher des Dongles (mit NUL aufgefüllt); leer, wenn er nicht lesbar ist.</summary>
+        public string Owner
+        {
+            get
+            {
+                byte[] b = Lies(AdresseInhaber, LängeInhaber);
+                return Array.TrueForAll(b, x => x == 0) ? string.Empty : Encoding.UTF8.GetString(b);
+            }
+        }
+
+        /// <summary>
+        /// Der Zähler der Programmierungen des Dongles: eine Lizenzdatei muss einen höheren Zähler tragen
+        /// (0, wenn der Speicher nicht lesbar ist; die Programmierung prüft der Dongle dann selbst).
+        /// </summary>
+        public ushort MasterCounter => BitConverter.ToUInt16(Lies(AdresseZähler, 2), 0);
+
+        /// <summary>Liest Bytes aus dem Festwertspeicher des Dongles; ohne Sitzung bleiben sie 0.</summary>
+        private byte[] Lies(int Adresse, int Länge)
+        {
+            byte[] b = new byte[Länge];
+            HaspFile datei = Sitzung.GetFile(HaspFiles.ReadOnly);
+            datei.FilePos = Adresse;
+            if (Lizenzen.Merke(datei.Read(b, 0, Länge)) != LizenzStatus.OK)
+                Array.Clear(b, 0, Länge);
+            return b;
+        }
 
         /// <summary>Der Rechner, an dem der Dongle steckt.</summary>
         public string KeyServer { get; }

@@ -1,6 +1,8 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Security;
@@ -49,6 +51,7 @@ namespace CallaTia
         private static Dictionary<uint, int> lizenzDaten;
         private static DateTime endDatum = DateTime.MinValue;
         private static string globalLastError = string.Empty;
+        private static string lastError = string.Empty;
         private static bool? demoDongle;
         private static IUser user;
         private static string userCultureName;
@@ -117,6 +120,17 @@ namespace CallaTia
 
         /// <summary>Der letzte Fehler der Lizenzdaten, als Code für Meldungen.</summary>
         public static string Get_GlobalLastError() => globalLastError;
+
+        /// <summary>Der Fehler der letzten Anfrage der Lizenzprogrammierung ("ZP-&lt;n&gt;-&lt;Code&gt;"), leer ohne Fehler.</summary>
+        public static string Get_LastError() => lastError;
+
+        /// <summary>Merkt das Ergebnis einer Anfrage der Lizenzprogrammierung; true bei einem Fehler.</summary>
+        private static bool Fehler(HaspStatus Status)
+        {
+            LizenzStatus s = Merke(Status);
+            lastError = s == LizenzStatus.OK ? string.Empty : $"ZP-{(int)s}-{LicenseStatusHelper.GetStatusCode(s)}";
+            return s != LizenzStatus.OK;
+        }
 
         /// <summary>Das Ende der Testzeit bzw. der Lizenz (DateTime.MinValue ohne Ablaufdatum).</summary>
         public static DateTime Get_EndDate() => endDatum;
@@ -413,6 +427,64 @@ namespace CallaTia
             if (Lizenz != null && Merke(Lizenz.Sitzung.GetSessionInfo(SitzungsFormat, ref info)) == LizenzStatus.OK)
                 LizenzNr = (string)XDocument.Parse(info).Descendants("hasp").FirstOrDefault()?.Attribute("id");
             return LizenzNr;
+        }
+
+        #endregion
+
+        #region Lizenzprogrammierung
+
+        private const string UpdateFormat = "<haspformat format=\"updateinfo\"/>";
+
+        /// <summary>
+        /// Die Lizenzanforderung (C2V) des Dongles, die an den Lieferanten geht: über die Sitzung der Lizenz,
+        /// ohne Lizenz vom Dongle am Lizenzserver. Ohne Dongle null; den Grund nennt <see cref="Get_LastError"/>.
+        /// </summary>
+        public static string Get_C2V(Lizenz Lizenz)
+        {
+            string c2v = null;
+            HaspStatus status = Lizenz != null ? Lizenz.Sitzung.GetSessionInfo(UpdateFormat, ref c2v)
+                : Hasp.GetInfo(Bereich ?? "<haspscope/>", UpdateFormat, VendorCode, ref c2v);
+            return Fehler(status) ? null : c2v;
+        }
+
+        /// <summary>
+        /// Programmiert eine Lizenzdatei (*.lizenz.xml, die Antwort des Lieferanten auf die Anforderung) in
+        /// den Dongle; der Dongle prüft sie selbst. Danach werden die Lizenzdaten neu gelesen. Ohne Erfolg
+        /// false; den Grund nennt <see cref="Get_LastError"/>.
+        /// </summary>
+        public static bool ProgramLicenseFile(Lizenz Lizenz, string Datei)
+        {
+            string quittung = null;
+            if (Fehler(Hasp.Update(File.ReadAllText(Datei), ref quittung)))
+                return false;
+
+            lock (sperre)
+                lizenzDaten = null;
+            demoDongle = null;
+            if (Lizenz != null)
+                Get_LizenzNr(Lizenz);
+            return true;
+        }
+
+        /// <summary>
+        /// Schreibt die vom Dongle gemeldeten Lizenzen (Feature-Wert → Anzahl) in die Datenbank
+        /// (mandanten.seckeytable_v4), vom Dongle verschlüsselt. Ohne Dongle eine Ausnahme mit dem Grund.
+        /// </summary>
+        public static void UpdateLicenseDB(SortedList Lizenzliste)
+        {
+            var xml = new XElement("lizenzen");
+            foreach (DictionaryEntry e in Lizenzliste)
+                xml.Add(new XElement("feature", new XAttribute("id", e.Key), new XAttribute("anzahl", e.Value)));
+            byte[] daten = Encoding.UTF8.GetBytes(xml.ToString(SaveOptions.DisableFormatting));
+
+            Hasp sitzung = new Hasp(HaspFeature.FromFeature(0));
+            bool fehler = Fehler(sitzung.Login(VendorCode, Bereich)) || Fehler(sitzung.Encrypt(daten));
+            sitzung.Logout();
+            if (fehler)
+                throw new ApplicationException(lastError);
+
+            dbcMandanten.nonquery("DELETE FROM mandanten.seckeytable_v4");
+            new DbConnection(dbcMandanten).InsertValues_ID("mandanten.seckeytable_v4", new Parameter("blobKey", daten));
         }
 
         #endregion

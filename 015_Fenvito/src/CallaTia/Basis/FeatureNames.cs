@@ -10,7 +10,7 @@ namespace CallaTia.Basis
         /// <summary>Der Name des Lizenztyps ("Finanzbuchhaltung WWI"); mit Nummer in Klammern dahinter.</summary>
         public static string GetFriendlyName(LizenzTyp Typ, bool MitNummer = false)
         {
-            string name = Enum.IsDefined(typeof(LizenzTyp), Typ) ? Typ.ToString().Replace('_', ' ') : "Feature";
+            string name = Enum.IsDefined(typeof(LizenzTyp), Typ) ? Typ.ToString().Replace('_', ' ').Trim() : "Feature";
             return MitNummer ? $"{name} ({(uint)Typ})" : name;
         }
 

@@ -88,7 +88,8 @@ namespace Forms._Main
 		}
 
 		/// <summary>
-		/// Öffnet ein Fenster: mit dem Konstruktor, der den Benutzer nimmt, sonst ohne Argumente; MDI-Fenster im
+		/// Öffnet ein Fenster: mit dem Konstruktor, der den Benutzer nimmt, sonst dem, der die Lizenz der Anmeldung nimmt,
+		/// sonst ohne Argumente; MDI-Fenster im
 		/// Hauptfenster, andere als Dialog. Fehlt die Lizenz, meldet das die LicenseException selbst.
 		/// </summary>
 		private void Öffne(Type Typ)
@@ -101,8 +102,10 @@ namespace Forms._Main
 					var p = c.GetParameters();
 					return p.Length > 0 && p[0].ParameterType == typeof(User) && p.Skip(1).All(x => x.IsOptional);
 				});
+				ConstructorInfo mitLizenz = Typ.GetConstructor(new[] { typeof(Lizenz) });
 				form = mitUser != null
 					? (Form)mitUser.Invoke(new object[] { user }.Concat(mitUser.GetParameters().Skip(1).Select(p => p.DefaultValue)).ToArray())
+					: mitLizenz != null ? (Form)mitLizenz.Invoke(new object[] { MainHelper.Hauptlizenz })
 					: (Form)Activator.CreateInstance(Typ);
 			}
 			catch (TargetInvocationException ex) when (ex.InnerException is LicenseException)

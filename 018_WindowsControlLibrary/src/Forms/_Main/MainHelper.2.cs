@@ -20,6 +20,9 @@ namespace Forms._Main
     {
         private static MainLizenz mainLizenz;
 
+        /// <summary>Die Lizenz der Anmeldung (null, solange keine geöffnet ist).</summary>
+        internal static Lizenz Hauptlizenz => mainLizenz?.BasisLizenz;
+
         private bool PostMainRelease()
         {
             SetzeAnwendung();
