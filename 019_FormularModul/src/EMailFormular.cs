@@ -114,7 +114,7 @@ namespace FormularModul
 
 		#region Public Constructors
 
-		public EMailFormular(DmsOrdnerEnum DmsOrdner, bool AutoAnrede = false, bool Anhängeprüfen = false) : base(LizenzTyp.KeineVoraussetzungen, Rolle.Null)
+		public EMailFormular(DmsOrdnerEnum DmsOrdner, bool AutoAnrede = false, bool Anhängeprüfen = false) : base(LizenzTyp.Keine, Rolle.Null)
 		{
 			InitializeComponent();
 

@@ -76,6 +76,5 @@ namespace CallaTia.Basis
         // andere Schreibweisen
         _Undefiniert = Undefined,
         _Alle = All,
-        KeineVoraussetzungen = Keine,
     }
 }

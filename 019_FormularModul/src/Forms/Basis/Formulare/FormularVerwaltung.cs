@@ -17,7 +17,7 @@ namespace Forms.Basis.Formulare
         private FormularSuchPanel formularSuchPanel;
 
         public FormularVerwaltung(User User, bool SuchDialogModus, int FormularFilter, bool VariantenLaden)
-            : base(User, LizenzTyp.KeineVoraussetzungen, Rolle.Null)
+            : base(User, LizenzTyp.Keine, Rolle.Null)
         {
             InitializeComponent();
             if (WindowsControlLibrary.Benutzerverwaltung.User.Current == null)
