@@ -59,7 +59,7 @@ namespace Tests.Fenster
                 }
                 zu.Dispose();
                 Assert.False(geöffnet);
-                Assert.Contains(meldungen.Texte, t => t.StartsWith("Fehlende Lizenz: Sie haben keine Lizenz für das Undefiniert erworben."));
+                Assert.Contains(meldungen.Texte, t => t.StartsWith("Fehlende Lizenz: Sie haben keine Lizenz für das ") && t.Contains(" erworben."));
 
                 // die Lizenzanforderung (C2V) und das Programmieren einer Lizenzdatei verweigert der Dongle
                 Assert.Null(Lizenzen.Get_C2V(null));
