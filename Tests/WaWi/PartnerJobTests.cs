@@ -1,4 +1,9 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using System.Xml;
+using DatabaseLibrary;
 using System.Linq;
 using WaWi.Berichtsgenerator;
 using WindowsControlLibrary.Benutzerverwaltung;
@@ -42,6 +47,55 @@ namespace Tests.WaWi
             finally
             {
                 u.LogoutEx(true);
+            }
+        }
+
+        // der GoBD-Export (GDPdUExporter ist intern: sein Formular fehlt im Baum), wie das Formular ihn aufruft
+        static string GoBDExport(string pfad, string query) =>
+            (string)typeof(GDPdUTyp).Assembly.GetType("WaWi.Berichtsgenerator.GDPdUExporter").GetMethod("GDPdUExport")
+                .Invoke(Activator.CreateInstance(typeof(GDPdUTyp).Assembly.GetType("WaWi.Berichtsgenerator.GDPdUExporter")),
+                    new object[] { Daten.ProgressDialogNone.Instanz, pfad, query, "id", 0, new GDPdUTyp(GDPdUTyp.BUCHUNGEN), "1.0",
+                        "Muster GmbH", "Hauptstr. 1, Berlin", "Prüfung 2026", false, new ZephirDate(new DateTime(2026, 1, 1)), new ZephirDate(new DateTime(2026, 12, 31)) });
+
+        // Job 9: der GoBD-Export der Buchungen schreibt Buchungen.csv (Kopfzeile und eine Zeile je Buchungsvorgang) und die
+        // index.xml, die diese Datei nennt; ohne Buchungen im Auswahl-Query entsteht keine Datei ("  ").
+        [Fact]
+        public void GoBDExportSchreibtIndexXmlMitIhrerCsvDatei()
+        {
+            // die FiBu ist eingerichtet (die Kontoarten lesen ihre Parameter), wie in Tests.WaWi.VerweisManagerTests
+            m.Sql("INSERT IGNORE INTO fibuparameter (FiBuParameterID, eSKR, eKontonummern, bEingerichtet, GeschaeftsJahrID) VALUES (1, 3, 4, 1, 1);\n" +
+                  "INSERT IGNORE INTO geschaeftsjahr (JahrID, aBezeichnung, dateBeginn, dateEnde, eJahrTyp) VALUES (1, '2026', '2026-01-01', '2026-12-31', 1);\n" +
+                  "INSERT INTO buchungsperiode (PeriodeID, aBezeichnung, Jahr, Monat, Quartal, JahrID) VALUES (1, 'März 2026', 2026, 3, 1, 1);\n" +
+                  "INSERT IGNORE INTO waehrung (WaehrungID, aKuerzel, aWaehrung) VALUES (1, 'EUR', 'EUR');\n" +
+                  "UPDATE mandant SET WaehrungID=1;\n" +
+                  "INSERT INTO steuerschluessel (SteuerschluesselID, Nummer, aBezeichnung, fpSteuersatz) VALUES (1, 3, 'USt 19 %', 19);\n" +
+                  "INSERT INTO sachkonto (SachKontoID, Nummer, aBezeichnung) VALUES (1, '1200', 'Bank'), (2, '8400', 'Erlöse 19 %');\n" +
+                  "INSERT INTO buchung (BuchungID, Nummer, PeriodeID, WaehrungID, dateBelegdatum, dateAktDatum) VALUES (1, 77, 1, 1, '2026-03-05', '2026-03-06');\n" +
+                  "INSERT INTO buchungsvorgang (BuchungVorgangID, BuchungID, Konto, KontoID, GegenKonto, GegenKontoID, fpUmsatzSoll, fpUmsatzHaben, SteuerschluesselID, aBelegNr1, aBuchungsText) " +
+                  "VALUES (1, 1, 1200, 1, 8400, 2, 119, 0, 1, 'RE-4711', 'Verkauf Schrauben');");
+            string pfad = Path.Combine(Path.GetTempPath(), "gobd_" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
+            Directory.CreateDirectory(pfad);
+            User u = m.Anmelden();
+            try
+            {
+                Assert.Equal("  ", GoBDExport(pfad, "SELECT BuchungVorgangID AS id FROM buchungsvorgang WHERE FALSE"));
+                Assert.False(File.Exists(pfad + "index.xml"));
+
+                Assert.Equal("", GoBDExport(pfad, "SELECT BuchungVorgangID AS id FROM buchungsvorgang"));
+                var index = new XmlDocument { XmlResolver = null };
+                index.Load(pfad + "index.xml");
+                Assert.Equal(new[] { "Buchungen.csv" }, index.SelectNodes("//Table/URL").Cast<XmlNode>().Select(n => n.InnerText).ToArray());
+                Assert.True(File.Exists(pfad + "GoBD-01-08-2002.dtd"));
+                string[] csv = File.ReadAllLines(pfad + "Buchungen.csv", Encoding.Default);
+                Assert.Equal(2, csv.Length);
+                Assert.Contains("Verkauf Schrauben", csv[1]);
+                Assert.Contains("RE-4711", csv[1]);
+                Assert.Contains("119,00", csv[1]);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+                Directory.Delete(pfad, true);
             }
         }
     }
