@@ -6,6 +6,7 @@ using System.Xml;
 using DatabaseLibrary;
 using System.Linq;
 using WaWi.Berichtsgenerator;
+using WaWi.Geschäftspartner.Kundenbewertung;
 using WindowsControlLibrary.Benutzerverwaltung;
 using Xunit;
 
@@ -96,6 +97,41 @@ namespace Tests.WaWi
             {
                 u.LogoutEx(true);
                 Directory.Delete(pfad, true);
+            }
+        }
+
+        // Job 3: die Lieferantenbewertung über Bestellungen zählt je Bestellposition ihre Folgepositionen nach Werktreue
+        // (ohne Retoure 100 Punkte, mit 0) und ordnet den Durchschnitt einem Intervall zu. Folgebelege zählen nur als
+        // Auftrag, Projekt oder Rechnung: die Position mit Wareneingang als Folgebeleg fällt heraus.
+        [Fact]
+        public void LieferantenbewertungZaehltWerktreueNachFolgebelegen()
+        {
+            m.Sql("INSERT INTO kunden (KundenID, Nummer, aFirm1, eTyp) VALUES (701, 70001, 'Schrauben AG', 2);\n" +
+                  "INSERT INTO einkaufbeleg (BelegID, BelegTyp, BelegNummer, GeschaeftspartnerID, Kundennummer, aLieferantenBez, dateAusgang) VALUES " +
+                  "(71, -1073741822, 5001, 701, 70001, 'Schrauben AG', '2026-03-01'), (72, 536870917, 9001, 701, 70001, '', '2026-03-10'), " +
+                  $"(73, {(int)ProjektbelegTyp.Projekt}, 9002, 701, 70001, '', '2026-03-11'), (74, 1073741827, 9003, 701, 70001, '', '2026-03-12');\n" +
+                  "INSERT INTO bestellungartikelpositionen (BestellungArtikelPositionenID, BestellungID, aArtikelNummer, ePositionsTyp, fpMenge) VALUES " +
+                  "(711, 71, 'A-1', 10, 10), (712, 71, 'A-2', 10, 5), (713, 71, 'A-3', 10, 4);\n" +
+                  "INSERT INTO einkaufartikelpositionen (EinkaufArtikelPositionenID, BelegID, BestellungArtikelPositionenID, fpMenge, fpRetouremenge) VALUES " +
+                  "(1, 72, 711, 10, 0), (2, 73, 712, 5, 2), (3, 74, 713, 4, 0);\n" +
+                  "INSERT INTO datehistory (dateZeit, datefaellig, PositionsID) VALUES ('2026-03-01', '2026-03-09', 711), ('2026-03-01', '2026-03-09', 712), ('2026-03-01', '2026-03-09', 713);\n" +
+                  "INSERT INTO kundenbewertungmerkmal (kundenbewertungmerkmalID, aBez, eTyp) VALUES (1, 'Werktreue', 0);\n" +
+                  "INSERT INTO kundenbewertungauspraegung (kundenbewertungauspraegungID, kundenbewertungmerkmalID, aBez, punktzahl) VALUES (1, 1, 'werktreu', 100), (2, 1, 'Retoure', 0);\n" +
+                  "INSERT INTO kundenbewertung (kundenbewertungID, aBez, von, bis, bsichtbar) VALUES (1, 'A', 60, 100, 1), (2, 'B', 0, 59.99, 1);");
+            User u = m.Anmelden();
+            try
+            {
+                var bewertung = new Kundenbewertung();
+                bewertung.AnalyseDurchführen();
+                var ergebnis = Assert.Single(bewertung.Ergebnisliste);
+                Assert.Equal(701, ergebnis.KundenID);
+                Assert.Equal(new[] { 1m, 1m }, ergebnis.Merkmalliste[0].Ausprägungen.Select(a => (decimal)a.AnalyseAnzahl).ToArray());
+                Assert.Equal(50m, ergebnis.AnalyseGesamtPunktzahl);
+                Assert.Equal("B", ergebnis.AnalyseIntervall.Bezeichnung);
+            }
+            finally
+            {
+                u.LogoutEx(true);
             }
         }
     }
