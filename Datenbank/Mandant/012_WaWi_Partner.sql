@@ -34,6 +34,20 @@ CREATE TABLE IF NOT EXISTS `verkaufsgebiete` (
   UNIQUE KEY (`Nummer`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
+-- Kategorien der Geschäftspartner und Ansprechpartner (KategorieListe: Zuordnungstabelle mit KategorienID);
+-- Spalten aus Fenvito.Dal.Schema (Kunden-, AnsprechpartnerkategorienzuordnungTable).
+CREATE TABLE IF NOT EXISTS `kundenkategorienzuordnung` (
+  `KundenID` INT NOT NULL,
+  `KategorienID` INT NOT NULL,
+  PRIMARY KEY (`KundenID`, `KategorienID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `ansprechpartnerkategorienzuordnung` (
+  `AnspID` INT NOT NULL,
+  `KategorienID` INT NOT NULL,
+  PRIMARY KEY (`AnspID`, `KategorienID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
 -- Kundenbewertung (Lieferantenbewertung über Bestellungen): Bewertungsintervalle, Merkmale und ihre Ausprägungen.
 -- Spalten aus dem SQL in Daten/Wawi/Geschäftspartner/Kundenbewertung; die Merkmale und Ausprägungen (IDs 1 bis 10 sind
 -- im Code festen Zählungen zugeordnet) sind Stammdaten, die der Code nicht zeigt: leer ausgeliefert.
@@ -83,4 +97,5 @@ CREATE TABLE IF NOT EXISTS `fremdleistungpreisanfrage` (
 -- Der Code schreibt die Tabellen auch als "Provisionsgruppen"/"ProvisionsgruppenEintrag"/"Verkaufsgebiete"; nur ohne lower_case_table_names=1
 EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Provisionsgruppen` AS SELECT * FROM `provisionsgruppen`', 'DO 0');
 EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `ProvisionsgruppenEintrag` AS SELECT * FROM `provisionsgruppeneintrag`', 'DO 0');
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `KundenKategorienzuordnung` AS SELECT * FROM `kundenkategorienzuordnung`', 'DO 0');
 EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Verkaufsgebiete` AS SELECT * FROM `verkaufsgebiete`', 'DO 0');

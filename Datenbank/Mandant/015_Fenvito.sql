@@ -169,6 +169,7 @@ CREATE TABLE IF NOT EXISTS `anrede` (
   `AnredeID` INT NOT NULL AUTO_INCREMENT,
   `aAnrede` VARCHAR(255),
   `aBriefanrede` VARCHAR(255),
+  `aTextAnrede` VARCHAR(255), -- Ansprechpartner.Reload
   PRIMARY KEY (`AnredeID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 

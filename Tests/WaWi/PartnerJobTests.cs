@@ -6,6 +6,8 @@ using System.Xml;
 using DatabaseLibrary;
 using System.Linq;
 using WaWi.Berichtsgenerator;
+using WaWi.Geschäftspartner;
+using WaWi.Geschäftspartner.Ansprechpartner;
 using WaWi.Geschäftspartner.Kundenbewertung;
 using WindowsControlLibrary.Benutzerverwaltung;
 using Xunit;
@@ -128,6 +130,48 @@ namespace Tests.WaWi
                 Assert.Equal(new[] { 1m, 1m }, ergebnis.Merkmalliste[0].Ausprägungen.Select(a => (decimal)a.AnalyseAnzahl).ToArray());
                 Assert.Equal(50m, ergebnis.AnalyseGesamtPunktzahl);
                 Assert.Equal("B", ergebnis.AnalyseIntervall.Bezeichnung);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Job 1: ein neuer Kunde (nach der Vorlage KundenID 1) mit Ansprechpartner, Kreditlimit und SEPA-Mandat wird
+        // gespeichert und vollständig wieder geladen; das Kreditlimit trägt einen Auftrag bis zu seiner Höhe.
+        [Fact]
+        public void KundeMitAnsprechpartnerKreditlimitUndSepaMandat()
+        {
+            m.Sql("INSERT IGNORE INTO fibuparameter (FiBuParameterID, eSKR, eKontonummern, bEingerichtet, GeschaeftsJahrID) VALUES (1, 3, 4, 1, 1);\n" +
+                  "INSERT IGNORE INTO geschaeftsjahr (JahrID, aBezeichnung, dateBeginn, dateEnde, eJahrTyp) VALUES (1, '2026', '2026-01-01', '2026-12-31', 1);\n" +
+                  "INSERT IGNORE INTO waehrung (WaehrungID, aKuerzel, aWaehrung) VALUES (1, 'EUR', 'EUR');\n" +
+                  "UPDATE mandant SET WaehrungID=1;\n" +
+                  // Vorlage: der Standardkunde 1 mit seinem Standardansprechpartner (Anrede und Titel sind Stammdaten)
+                  "INSERT INTO kunden (KundenID, Nummer, eTyp) VALUES (1, 0, 1);\n" +
+                  "INSERT INTO anrede (AnredeID, aAnrede, aBriefanrede, aTextAnrede) VALUES (1, 'Frau', 'Sehr geehrte Frau', 'Frau');\n" +
+                  "INSERT INTO titel (TitelID, aTitel) VALUES (1, '');\n" +
+                  "INSERT INTO ansprechpartner (AnspID, KundenID, Nummer, AnredeID, TitelID) VALUES (1, 1, 1, 1, 1);");
+            User u = m.Anmelden();
+            try
+            {
+                var kunde = new Kunde { FirmBez1 = "Neukunde GmbH" };
+                kunde.QueryEditmode();
+                kunde.Bonitaet.Kreditlimit = 5000;
+                var ap = new Ansprechpartner(kunde) { Vorname = "Erika", Nachname = "Neumann", AnredeID = 1, TitelID = 1 };
+                ap.Save();
+                kunde.Sepamandat = new SepaMandate(kunde, u) { DatumUnterschrift = new ZephirDate(new DateTime(2026, 2, 1)), Bemerkungen = "Basislastschrift", datenbankoperation = SepaMandate.Datenbankoperation.Einfügen };
+                kunde.Save();
+                kunde.LeaveEditmode();
+
+                var geladen = new Kunde(kunde.ID);
+                Assert.Equal("Neukunde GmbH", geladen.FirmBez1);
+                Assert.NotEqual(0, geladen.Nummer);
+                Assert.Equal(5000m, geladen.Bonitaet.Kreditlimit);
+                Assert.Equal("Neumann", Assert.Single(geladen.Ansprechpartner.Cast<Ansprechpartner>()).Nachname);
+                Assert.Equal("Basislastschrift", geladen.Sepamandat.Bemerkungen);
+                Assert.Equal(new DateTime(2026, 2, 1), geladen.Sepamandat.DatumUnterschrift.Datum);
+                Assert.True(geladen.KreditAusreichend(5000));
+                Assert.False(geladen.KreditAusreichend(5000.01m));
             }
             finally
             {

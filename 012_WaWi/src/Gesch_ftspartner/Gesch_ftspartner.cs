@@ -2010,7 +2010,7 @@ namespace WaWi.Geschäftspartner
             {
                 // The bank check passes when there are no bank rows at all. If any rows exist, at
                 // least one must be marked Standard.
-                bool standardVorhanden = Bankverbindungen?.DataTable?.Tabelle is null || ((List<object[]>)Bankverbindungen.DataTable.Tabelle).Count == 0;
+                bool standardVorhanden = Bankverbindungen?.DataTable?.Tabelle is null || Bankverbindungen.DataTable.Tabelle.Count == 0;
                 foreach (Bankverbindung dr in Bankverbindungen)
                 {
                     if (dr.Standard)
