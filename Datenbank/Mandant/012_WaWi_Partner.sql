@@ -1,5 +1,5 @@
 -- Mandantendatenbank, Teil 012_WaWi (Geschäftspartner): Provisionsgruppen und ihre Staffeleinträge, Verkaufsgebiete,
--- Kundenbewertung.
+-- Kundenbewertung, Vertreter und ihre Provisionen.
 -- Spaltennamen aus Fenvito.Dal.Schema (ProvisionsgruppenTable, ProvisionsgruppeneintragTable) und dem SQL im Code.
 
 CREATE TABLE IF NOT EXISTS `provisionsgruppen` (
@@ -32,6 +32,111 @@ CREATE TABLE IF NOT EXISTS `verkaufsgebiete` (
   `blobBild` LONGBLOB,
   PRIMARY KEY (`verkaufsgebietID`),
   UNIQUE KEY (`Nummer`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Vertreter und ihre Provisionen (ProvisionsgruppenModul): Konditionen, zugeordnete Belege, berechnete Provisionen,
+-- Berechnungsperioden. Spalten aus dem SQL und den Lese-/Speichermethoden im Code; was GetDecimal/GetInt32 liest, ist
+-- NOT NULL.
+CREATE TABLE IF NOT EXISTS `vertreter` (
+  `VertreterID` INT NOT NULL AUTO_INCREMENT,
+  `Nummer` VARCHAR(20),
+  `aName` VARCHAR(255) NOT NULL DEFAULT '',
+  `eVertreterTyp` INT NOT NULL DEFAULT 0,
+  `eMargenbasis` INT NOT NULL DEFAULT 0,
+  `fremdID` INT,
+  `afremdnummer` VARCHAR(255),
+  `anschriftID` INT,
+  `aNotiz` TEXT,
+  `kostenstelleID` INT,
+  `kostentraegerID` INT,
+  `Direkt_ProvGrID` INT,
+  `fpMindestUmsatz` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `bAktiv` TINYINT(1) NOT NULL DEFAULT 0,
+  `dateEintritt` DATETIME,
+  `dateAustritt` DATETIME,
+  `dateBerechnenBis` DATETIME,
+  `fpGesamtprovision` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpGebuchteprovision` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpProvisionAufMarge` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpProvisionAufRohgewinn` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpProvisionAufUmsatz` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpMargeDirekt` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpGesamtumsatz_Direkt` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpRohgewinn_Direkt` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  PRIMARY KEY (`VertreterID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `vertreterkonditionen` (
+  `VertreterkonditionID` INT NOT NULL AUTO_INCREMENT,
+  `VertreterID` INT,
+  `eArt` INT NOT NULL DEFAULT 0,
+  `ObjektVonID` INT,
+  `ObjektBisID` INT,
+  `aObjektVon` VARCHAR(255),
+  `aObjektBis` VARCHAR(255),
+  `eVerknuepfung` INT NOT NULL DEFAULT 0,
+  `ProvisionsgruppenID` INT,
+  `fpGesamtumsatz` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpRohgewinn` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpMarge` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `BetreuerID1` INT,
+  `BetreuerID2` INT,
+  `UserID1` INT,
+  `UserID2` INT,
+  PRIMARY KEY (`VertreterkonditionID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `vertreterbelege` (
+  `BelegeID` INT NOT NULL AUTO_INCREMENT,
+  `VertreterID` INT NOT NULL DEFAULT 0,
+  `VertreterKonditionID` INT,
+  `Belegnummer` INT NOT NULL DEFAULT 0,
+  `kundennummer` INT NOT NULL DEFAULT 0,
+  `kundenname` VARCHAR(255),
+  `Positionsnummer` INT NOT NULL DEFAULT 0,
+  `ePositionTyp` INT NOT NULL DEFAULT 0,
+  `eHerkunft` INT NOT NULL DEFAULT 0,
+  `fpUmsatz` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpRohgewinn` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpMarge` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `dateBuchung` DATETIME,
+  `datezahlung` DATETIME,
+  `bAbgeschlossen` TINYINT(1) NOT NULL DEFAULT 0,
+  `bVerbucht` TINYINT(1) NOT NULL DEFAULT 0,
+  `aObjekt` VARCHAR(255),
+  `Anteil` INT NOT NULL DEFAULT 0,
+  `FremdID` INT,
+  `UrsprBelegID` INT,
+  PRIMARY KEY (`BelegeID`),
+  KEY (`VertreterID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `vertreterprovision` (
+  `VertreterprovisionID` INT NOT NULL AUTO_INCREMENT,
+  `VertreterID` INT,
+  `aProGruppe` VARCHAR(255),
+  `aProvisionArt` VARCHAR(255),
+  `bAbgeschlossen` TINYINT(1) NOT NULL DEFAULT 0,
+  `bVerbucht` TINYINT(1) NOT NULL DEFAULT 0,
+  `eProvisionBasis` INT NOT NULL DEFAULT 0,
+  `ProvisionberechnungperiodeID` INT,
+  `fpProvision` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpBerechnungsbetrag` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpProvProz` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpBetragvon` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpBetragbis` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `dateBuchung` DATETIME,
+  PRIMARY KEY (`VertreterprovisionID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `vertreterprovisionberechnungperiode` (
+  `ProvisionberechnungperiodeID` INT NOT NULL AUTO_INCREMENT,
+  `aBezeichnung` VARCHAR(255),
+  `monatAnfang` INT NOT NULL DEFAULT 0,
+  `monatEnde` INT NOT NULL DEFAULT 0,
+  `jahrAnfang` INT NOT NULL DEFAULT 0,
+  `jahrEnde` INT NOT NULL DEFAULT 0,
+  PRIMARY KEY (`ProvisionberechnungperiodeID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- Kategorien der Geschäftspartner und Ansprechpartner (KategorieListe: Zuordnungstabelle mit KategorienID);
@@ -98,4 +203,6 @@ CREATE TABLE IF NOT EXISTS `fremdleistungpreisanfrage` (
 EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Provisionsgruppen` AS SELECT * FROM `provisionsgruppen`', 'DO 0');
 EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `ProvisionsgruppenEintrag` AS SELECT * FROM `provisionsgruppeneintrag`', 'DO 0');
 EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `KundenKategorienzuordnung` AS SELECT * FROM `kundenkategorienzuordnung`', 'DO 0');
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Vertreter` AS SELECT * FROM `vertreter`', 'DO 0');
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Vertreterprovisionberechnungperiode` AS SELECT * FROM `vertreterprovisionberechnungperiode`', 'DO 0');
 EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Verkaufsgebiete` AS SELECT * FROM `verkaufsgebiete`', 'DO 0');

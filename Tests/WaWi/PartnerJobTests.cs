@@ -5,10 +5,12 @@ using System.Text;
 using System.Xml;
 using DatabaseLibrary;
 using System.Linq;
+using System.Reflection;
 using WaWi.Berichtsgenerator;
 using WaWi.Geschäftspartner;
 using WaWi.Geschäftspartner.Ansprechpartner;
 using WaWi.Geschäftspartner.Kundenbewertung;
+using WaWi.Geschäftspartner.ProvisionsgruppenModul;
 using WindowsControlLibrary.Benutzerverwaltung;
 using Xunit;
 
@@ -175,6 +177,45 @@ namespace Tests.WaWi
             }
             finally
             {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Job 2: die Provisionsberechnung eines Vertreters für die aktuelle Periode: 5 % Umsatzprovision auf die offenen
+        // Belege seiner Kondition (nach Anteil: 1000 + 50 % von 500) und auf seine Direktzuweisungen (200); verbuchte
+        // Belege zählen nicht. Ergebnis je Basis und gesamt am Vertreter.
+        [Fact]
+        public void ProvisionEinesVertretersFuerDiePeriode()
+        {
+            m.Sql("INSERT INTO provisionsgruppen (ProvisionsgruppenID, Nummer, aBezeichnung) VALUES (801, 801, 'Umsatz 5 %');\n" +
+                  "INSERT INTO provisionsgruppeneintrag (ProvisionsgruppenID, eProvisionBasis, fpProvisionSatz) VALUES (801, 0, 5);\n" +
+                  "INSERT INTO vertreterprovisionberechnungperiode (ProvisionberechnungperiodeID, aBezeichnung, monatAnfang, monatEnde, jahrAnfang, jahrEnde) VALUES (1, 'März 2026', 3, 3, 2026, 2026);\n" +
+                  "INSERT INTO wawieinrichtung (WaWiEinrichtungID, AktPeriodeID) VALUES (1, 1) ON DUPLICATE KEY UPDATE AktPeriodeID=1;");
+            var einrichtung = typeof(global::WaWi.Belege.WaWiEinrichtung.WaWiEinrichtung).GetField("einrichtung", BindingFlags.NonPublic | BindingFlags.Static);
+            einrichtung.SetValue(null, null); // die Einrichtung eines anderen Mandanten nicht weiterverwenden
+            User u = m.Anmelden();
+            try
+            {
+                var vertreter = new Vertreter(u) { Name = "Hans Vertreter", Direkt_ProvGrID = 801 };
+                vertreter.Save();
+                var kondition = new VertreterKonditionen(vertreter) { KonditionenTyp = KonditionenTyp.Kunde, VerknüpfungsTyp = KonditionenVerknüpfungsTyp.Und, ProvisionsgruppenID = 801 };
+                kondition.Save();
+                m.Sql("INSERT INTO vertreterbelege (VertreterID, VertreterKonditionID, eHerkunft, Belegnummer, fpUmsatz, Anteil, bVerbucht) VALUES " +
+                      $"({vertreter.ID}, {kondition.ID}, 1, 1, 1000, 100, 0), ({vertreter.ID}, {kondition.ID}, 1, 2, 500, 50, 0), ({vertreter.ID}, {kondition.ID}, 1, 3, 9000, 100, 1), " +
+                      $"({vertreter.ID}, NULL, 0, 4, 200, 100, 0);");
+
+                new Provisionsberechnung(vertreter, u);
+
+                var geladen = new Vertreter(u, vertreter.ID);
+                Assert.Equal(72.50m, geladen.ProvisionAufUmsatz);
+                Assert.Equal(72.50m, geladen.Gesamtprovision);
+                var provisionen = geladen.Vertreterprovisionen.Cast<VertreterProvision>().Where(p => p.Provision != 0).OrderBy(p => p.Provision).ToArray();
+                Assert.Equal(new[] { 10m, 62.50m }, provisionen.Select(p => p.Provision).ToArray());
+                Assert.Equal(new[] { 200m, 1250m }, provisionen.Select(p => p.Umsroh).ToArray());
+            }
+            finally
+            {
+                einrichtung.SetValue(null, null);
                 u.LogoutEx(true);
             }
         }

@@ -70,6 +70,7 @@ namespace WaWi.Geschäftspartner.ProvisionsgruppenModul
             // in the table. Discard removes it again because isnew is true.
             try
             {
+                user = User;
                 dbConn = User.Datenbankverbindung;
                 dbConn.BeginTransaction_OBSOLETE();
 
