@@ -1,5 +1,5 @@
 -- Mandantendatenbank, Teil 012_WaWi (Geschäftspartner): Provisionsgruppen und ihre Staffeleinträge, Verkaufsgebiete,
--- Kundenbewertung, Vertreter und ihre Provisionen.
+-- Kundenbewertung, Vertreter und ihre Provisionen, Marketing-Kontakte.
 -- Spaltennamen aus Fenvito.Dal.Schema (ProvisionsgruppenTable, ProvisionsgruppeneintragTable) und dem SQL im Code.
 
 CREATE TABLE IF NOT EXISTS `provisionsgruppen` (
@@ -137,6 +137,63 @@ CREATE TABLE IF NOT EXISTS `vertreterprovisionberechnungperiode` (
   `jahrAnfang` INT NOT NULL DEFAULT 0,
   `jahrEnde` INT NOT NULL DEFAULT 0,
   PRIMARY KEY (`ProvisionberechnungperiodeID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Marketing: Kontakte mit Geschäftspartnern (MarketingModul.Kontakt), ihre Kontaktarten (aKontaktart als ZJson-Text;
+-- Stammdaten, leer ausgeliefert) und die Einträge des Postbuchs, auf die ein Kontakt verweist (Spalten aus
+-- Fenvito.Dal.Schema.PosteintraegeTable, Typen nach den Namensvorsilben). Uhrzeit und Dauer schreibt der Code als Text "hh:mm".
+CREATE TABLE IF NOT EXISTS `kontaktart` (
+  `KontaktartID` INT NOT NULL AUTO_INCREMENT,
+  `aKontaktart` TEXT,
+  PRIMARY KEY (`KontaktartID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `kontakte` (
+  `KontaktID` INT NOT NULL AUTO_INCREMENT,
+  `KontaktartID` INT NOT NULL DEFAULT 1,
+  `BearbeiterID` INT,
+  `TeilnehmerID` INT,
+  `eTeilnehmerTyp` INT NOT NULL DEFAULT 0,
+  `AnsprechID` INT,
+  `ProjektID` INT,
+  `aBeleg` VARCHAR(255),
+  `aBetreff` VARCHAR(255),
+  `aBemerkungen` TEXT,
+  `dateDatum` DATETIME,
+  `DateUhrzeit` TIME,
+  `timeDauer` TIME,
+  `aFirma` VARCHAR(255),
+  `aAnsprechpartner` VARCHAR(255),
+  `aAnhang` TEXT,
+  `bGesendet` TINYINT(1) NOT NULL DEFAULT 0,
+  `bArchiv` TINYINT(1) NOT NULL DEFAULT 0,
+  PRIMARY KEY (`KontaktID`),
+  KEY (`TeilnehmerID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `posteintraege` (
+  `PosteintragID` BIGINT UNSIGNED NOT NULL AUTO_INCREMENT,
+  `PostbuchID` BIGINT UNSIGNED,
+  `bBestaetigt` TINYINT(1) NOT NULL DEFAULT 0,
+  `ePosttyp` INT NOT NULL DEFAULT 0,
+  `dateDatum` DATE,
+  `aAnsprechpartner` VARCHAR(100),
+  `eAdresstyp` INT NOT NULL DEFAULT 0,
+  `aFirma` VARCHAR(110),
+  `AnschriftID` INT,
+  `PostdokumenttypID` BIGINT UNSIGNED,
+  `aIhrZeichen` VARCHAR(40),
+  `aUnserZeichen` VARCHAR(40),
+  `aBetreff` VARCHAR(80),
+  `aInhalt` TEXT,
+  `bArchiv` TINYINT(1) NOT NULL DEFAULT 0,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  `Soforteintrag` TINYINT(1) NOT NULL DEFAULT 0,
+  `bSichtbar` TINYINT(1) NOT NULL DEFAULT 0,
+  `aEmail` VARCHAR(255),
+  `KontaktID` INT,
+  PRIMARY KEY (`PosteintragID`),
+  KEY (`KontaktID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- Kategorien der Geschäftspartner und Ansprechpartner (KategorieListe: Zuordnungstabelle mit KategorienID);

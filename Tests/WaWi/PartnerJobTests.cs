@@ -10,8 +10,10 @@ using WaWi.Berichtsgenerator;
 using WaWi.Geschäftspartner;
 using WaWi.Geschäftspartner.Ansprechpartner;
 using WaWi.Geschäftspartner.Kundenbewertung;
+using WaWi.Geschäftspartner.MarketingModul;
 using WaWi.Geschäftspartner.ProvisionsgruppenModul;
 using WindowsControlLibrary.Benutzerverwaltung;
+using WindowsControlLibrary.Interfaces;
 using Xunit;
 
 namespace Tests.WaWi
@@ -21,7 +23,16 @@ namespace Tests.WaWi
     {
         private readonly WaWiMandant m;
 
-        public PartnerJobTests(WaWiMandant f) => m = f;
+        public PartnerJobTests(WaWiMandant f)
+        {
+            m = f;
+            // die FiBu ist eingerichtet (Kontoarten und Geschäftspartner lesen ihre Parameter, wie in Tests.WaWi.VerweisManagerTests),
+            // der Mandant rechnet in Euro
+            m.Sql("INSERT IGNORE INTO fibuparameter (FiBuParameterID, eSKR, eKontonummern, bEingerichtet, GeschaeftsJahrID) VALUES (1, 3, 4, 1, 1);\n" +
+                  "INSERT IGNORE INTO geschaeftsjahr (JahrID, aBezeichnung, dateBeginn, dateEnde, eJahrTyp) VALUES (1, '2026', '2026-01-01', '2026-12-31', 1);\n" +
+                  "INSERT IGNORE INTO waehrung (WaehrungID, aKuerzel, aWaehrung) VALUES (1, 'EUR', 'EUR');\n" +
+                  "UPDATE mandant SET WaehrungID=1;");
+        }
 
         // Job 8: ein Benutzerbericht "Kunden mit Ansprechpartnern" (innere Verknüpfung über ansprechpartner.KundenID,
         // Bedingung Name wie "Mu*") liefert nur die passenden Zeilen; Kunden ohne Ansprechpartner fallen heraus.
@@ -67,12 +78,7 @@ namespace Tests.WaWi
         [Fact]
         public void GoBDExportSchreibtIndexXmlMitIhrerCsvDatei()
         {
-            // die FiBu ist eingerichtet (die Kontoarten lesen ihre Parameter), wie in Tests.WaWi.VerweisManagerTests
-            m.Sql("INSERT IGNORE INTO fibuparameter (FiBuParameterID, eSKR, eKontonummern, bEingerichtet, GeschaeftsJahrID) VALUES (1, 3, 4, 1, 1);\n" +
-                  "INSERT IGNORE INTO geschaeftsjahr (JahrID, aBezeichnung, dateBeginn, dateEnde, eJahrTyp) VALUES (1, '2026', '2026-01-01', '2026-12-31', 1);\n" +
-                  "INSERT INTO buchungsperiode (PeriodeID, aBezeichnung, Jahr, Monat, Quartal, JahrID) VALUES (1, 'März 2026', 2026, 3, 1, 1);\n" +
-                  "INSERT IGNORE INTO waehrung (WaehrungID, aKuerzel, aWaehrung) VALUES (1, 'EUR', 'EUR');\n" +
-                  "UPDATE mandant SET WaehrungID=1;\n" +
+            m.Sql("INSERT INTO buchungsperiode (PeriodeID, aBezeichnung, Jahr, Monat, Quartal, JahrID) VALUES (1, 'März 2026', 2026, 3, 1, 1);\n" +
                   "INSERT INTO steuerschluessel (SteuerschluesselID, Nummer, aBezeichnung, fpSteuersatz) VALUES (1, 3, 'USt 19 %', 19);\n" +
                   "INSERT INTO sachkonto (SachKontoID, Nummer, aBezeichnung) VALUES (1, '1200', 'Bank'), (2, '8400', 'Erlöse 19 %');\n" +
                   "INSERT INTO buchung (BuchungID, Nummer, PeriodeID, WaehrungID, dateBelegdatum, dateAktDatum) VALUES (1, 77, 1, 1, '2026-03-05', '2026-03-06');\n" +
@@ -144,12 +150,8 @@ namespace Tests.WaWi
         [Fact]
         public void KundeMitAnsprechpartnerKreditlimitUndSepaMandat()
         {
-            m.Sql("INSERT IGNORE INTO fibuparameter (FiBuParameterID, eSKR, eKontonummern, bEingerichtet, GeschaeftsJahrID) VALUES (1, 3, 4, 1, 1);\n" +
-                  "INSERT IGNORE INTO geschaeftsjahr (JahrID, aBezeichnung, dateBeginn, dateEnde, eJahrTyp) VALUES (1, '2026', '2026-01-01', '2026-12-31', 1);\n" +
-                  "INSERT IGNORE INTO waehrung (WaehrungID, aKuerzel, aWaehrung) VALUES (1, 'EUR', 'EUR');\n" +
-                  "UPDATE mandant SET WaehrungID=1;\n" +
-                  // Vorlage: der Standardkunde 1 mit seinem Standardansprechpartner (Anrede und Titel sind Stammdaten)
-                  "INSERT INTO kunden (KundenID, Nummer, eTyp) VALUES (1, 0, 1);\n" +
+            // Vorlage: der Standardkunde 1 mit seinem Standardansprechpartner (Anrede und Titel sind Stammdaten)
+            m.Sql("INSERT INTO kunden (KundenID, Nummer, eTyp) VALUES (1, 0, 1);\n" +
                   "INSERT INTO anrede (AnredeID, aAnrede, aBriefanrede, aTextAnrede) VALUES (1, 'Frau', 'Sehr geehrte Frau', 'Frau');\n" +
                   "INSERT INTO titel (TitelID, aTitel) VALUES (1, '');\n" +
                   "INSERT INTO ansprechpartner (AnspID, KundenID, Nummer, AnredeID, TitelID) VALUES (1, 1, 1, 1, 1);");
@@ -216,6 +218,41 @@ namespace Tests.WaWi
             finally
             {
                 einrichtung.SetValue(null, null);
+                u.LogoutEx(true);
+            }
+        }
+
+        // Job 4: ein Marketing-Kontakt (Telefonat) mit einem Kunden wird gespeichert und unter den Kontakten des Kunden im
+        // Zeitraum mit Art, Betreff, Uhrzeit und Dauer wieder geladen; eine unbekannte Kontaktart speichert er nicht.
+        [Fact]
+        public void KontaktMitKundeGespeichertUndImZeitraumGefunden()
+        {
+            m.Sql("INSERT INTO kunden (KundenID, Nummer, aFirm1, eTyp) VALUES (901, 90001, 'Kontakt GmbH', 1);\n" +
+                  "INSERT INTO kontaktart (KontaktartID, aKontaktart) VALUES (1, 'Besuch'), (2, 'Telefonat');");
+            User u = m.Anmelden();
+            try
+            {
+                var kontakt = new Kontakt(u)
+                {
+                    TeilnehmerTyp = TeilnehmerTyp.KundeInteressent, TeilnehmerID = 901, Firma = "Kontakt GmbH", Kontaktart = "Telefonat",
+                    Betreff = "Angebot besprochen", Date = new ZephirDate(new DateTime(2026, 5, 4)), Uhrzeit = "14:30", Dauer = "00:20"
+                };
+                kontakt.Save();
+
+                var fremd = new Kontakt(u) { Kontaktart = "Brieftaube", Betreff = "x" };
+                Assert.Throws<ZephirRecordNotFoundException>(() => fremd.Save());
+
+                var gefunden = Kontakt.GeschäftspartnerKontakte(Geschäftspartner.GeschäftspartnerLaden(901), new ZephirDate(new DateTime(2026, 5, 1)), new ZephirDate(new DateTime(2026, 5, 31)));
+                var k = Assert.Single(gefunden);
+                Assert.Equal(kontakt.ID, k.ID);
+                Assert.Equal("Telefonat", k.Kontaktart);
+                Assert.Equal("Angebot besprochen", k.Betreff);
+                Assert.Equal("00:20", k.Dauer);
+                Assert.Equal(new TimeSpan(14, 30, 0), DateTime.Parse(k.Uhrzeit).TimeOfDay);
+                Assert.Empty(Kontakt.GeschäftspartnerKontakte(Geschäftspartner.GeschäftspartnerLaden(901), new ZephirDate(new DateTime(2026, 6, 1)), null));
+            }
+            finally
+            {
                 u.LogoutEx(true);
             }
         }

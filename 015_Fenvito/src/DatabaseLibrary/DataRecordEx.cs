@@ -74,7 +74,7 @@ namespace DatabaseLibrary
         public double GetDouble(int i) => Convert.ToDouble(Wert(i), CultureInfo.InvariantCulture);
         public decimal GetDecimal(int i) => Convert.ToDecimal(Wert(i), CultureInfo.InvariantCulture);
         /// <summary>Datum der Spalte; ein in eine Zeile geschriebenes <see cref="ZephirDate"/> (ZDT["dateX"] = Datum) gilt als sein Datum.</summary>
-        public DateTime GetDateTime(int i) { object v = Wert(i); return v is ZephirDate zd ? zd.Datum : Convert.ToDateTime(v, CultureInfo.InvariantCulture); }
+        public DateTime GetDateTime(int i) { object v = Wert(i); return v is ZephirDate zd ? zd.Datum : v is TimeSpan ts ? DateTime.MinValue + ts /* TIME-Spalte: nur die Uhrzeit */ : Convert.ToDateTime(v, CultureInfo.InvariantCulture); }
         /// <summary>Text der Spalte; bei NULL <see langword="null"/> (neue Zeilen einer <see cref="ZephirDataTable"/> sind leer, und ihre Aufrufer vergleichen den Text).</summary>
         public string GetString(int i)
         {
