@@ -1,5 +1,5 @@
 -- Mandantendatenbank, Teil 012_WaWi (Geschäftspartner): Provisionsgruppen und ihre Staffeleinträge, Verkaufsgebiete,
--- Kundenbewertung, Vertreter und ihre Provisionen, Marketing-Kontakte.
+-- Kundenbewertung, Vertreter und ihre Provisionen, Marketing-Kontakte, Auswertungsperioden der Rechnungsbücher.
 -- Spaltennamen aus Fenvito.Dal.Schema (ProvisionsgruppenTable, ProvisionsgruppeneintragTable) und dem SQL im Code.
 
 CREATE TABLE IF NOT EXISTS `provisionsgruppen` (
@@ -256,10 +256,24 @@ CREATE TABLE IF NOT EXISTS `fremdleistungpreisanfrage` (
   PRIMARY KEY (`FremdleistungPreisanfrageID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
+-- Rechnungsbücher: Auswertungsperioden, in denen die Rechnungen verbucht werden (WaWiAuswertungsPeriode).
+CREATE TABLE IF NOT EXISTS `wawiauswertungsperiode` (
+  `WaWiAuswertungsPeriodeID` INT NOT NULL AUTO_INCREMENT,
+  `aBezeichnung` VARCHAR(255),
+  `monatAnfang` INT NOT NULL DEFAULT 0,
+  `monatEnde` INT NOT NULL DEFAULT 0,
+  `jahrAnfang` INT NOT NULL DEFAULT 0,
+  `jahrEnde` INT NOT NULL DEFAULT 0,
+  `bAbgeschlossen` TINYINT(1) NOT NULL DEFAULT 0,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  PRIMARY KEY (`WaWiAuswertungsPeriodeID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
 -- Der Code schreibt die Tabellen auch als "Provisionsgruppen"/"ProvisionsgruppenEintrag"/"Verkaufsgebiete"; nur ohne lower_case_table_names=1
 EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Provisionsgruppen` AS SELECT * FROM `provisionsgruppen`', 'DO 0');
 EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `ProvisionsgruppenEintrag` AS SELECT * FROM `provisionsgruppeneintrag`', 'DO 0');
 EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `KundenKategorienzuordnung` AS SELECT * FROM `kundenkategorienzuordnung`', 'DO 0');
 EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Vertreter` AS SELECT * FROM `vertreter`', 'DO 0');
 EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Vertreterprovisionberechnungperiode` AS SELECT * FROM `vertreterprovisionberechnungperiode`', 'DO 0');
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `WaWiAuswertungsPeriode` AS SELECT * FROM `wawiauswertungsperiode`', 'DO 0');
 EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Verkaufsgebiete` AS SELECT * FROM `verkaufsgebiete`', 'DO 0');

@@ -12,6 +12,7 @@ using WaWi.Geschäftspartner.Ansprechpartner;
 using WaWi.Geschäftspartner.Kundenbewertung;
 using WaWi.Geschäftspartner.MarketingModul;
 using WaWi.Geschäftspartner.ProvisionsgruppenModul;
+using WaWi.Rechnungsbücher;
 using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.Interfaces;
 using Xunit;
@@ -250,6 +251,37 @@ namespace Tests.WaWi
                 Assert.Equal("00:20", k.Dauer);
                 Assert.Equal(new TimeSpan(14, 30, 0), DateTime.Parse(k.Uhrzeit).TimeOfDay);
                 Assert.Empty(Kontakt.GeschäftspartnerKontakte(Geschäftspartner.GeschäftspartnerLaden(901), new ZephirDate(new DateTime(2026, 6, 1)), null));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Job 11, Regeln der Verbuchung der Rechnungsbücher: in einer gespeicherten Auswertungsperiode (März bis April)
+        // sind nur die noch nicht gebuchten Ausgangsrechnungen dieses Zeitraums zu buchen; ohne solche Belege oder mit einer
+        // falschen Periode bricht das Verbuchen ab.
+        [Fact]
+        public void RechnungsbuchZuVerbuchenNurUngebuchteRechnungenDerPeriode()
+        {
+            m.Sql("INSERT INTO kunden (KundenID, Nummer, aFirm1, eTyp) VALUES (1101, 110001, 'Buch KG', 1);\n" +
+                  "INSERT INTO einkaufbeleg (BelegID, BelegTyp, BelegNummer, GeschaeftspartnerID, dateAusgang, bGebucht) VALUES " +
+                  "(1111, 536870917, 1, 1101, '2026-03-10', 0), (1112, 536870917, 2, 1101, '2026-04-30 18:00', 1), (1113, 536870917, 3, 1101, '2026-05-01', 0), " +
+                  "(1114, -2147483646, 4, 1101, '2026-03-11', 0);");
+            User u = m.Anmelden();
+            try
+            {
+                var periode = new WaWiAuswertungsPeriode(u) { MonatAnfang = 3, JahrAnfang = 2026, MonatEnde = 4, JahrEnde = 2026 };
+                periode.Save();
+                var verbuchung = new WaWiVerbuchung(u, new WaWiAuswertungsPeriode(u, periode.ID), null);
+                Assert.False(verbuchung.AlleVerbucht(VerbuchungsTyp.REAusgang));
+                string sql = WaWiVerbuchung.VerbuchungsBelegeSuchen(VerbuchungsTyp.REAusgang, new ZephirDate(new DateTime(2026, 3, 1)), new ZephirDate(new DateTime(2026, 4, 30)), true);
+                Assert.Equal(new[] { "1111" }, u.Datenbankverbindung.getSingleColumn("SELECT belegID FROM (" + sql + ") x").Cast<object>().Select(o => o.ToString()).ToArray());
+
+                Assert.True(verbuchung.AlleVerbucht(VerbuchungsTyp.REEingang));
+                Assert.Throws<ApplicationException>(() => verbuchung.AlleVerbuchen(VerbuchungsTyp.REEingang));
+                var falsch = new WaWiVerbuchung(u, new WaWiAuswertungsPeriode(u) { MonatAnfang = 5, JahrAnfang = 2026, MonatEnde = 4, JahrEnde = 2026 }, null);
+                Assert.Contains("Periode", Assert.Throws<ApplicationException>(() => falsch.AlleVerbuchen(VerbuchungsTyp.REAusgang)).Message);
             }
             finally
             {
