@@ -6,12 +6,14 @@ using System.Xml;
 using DatabaseLibrary;
 using System.Linq;
 using System.Reflection;
+using FiBuModul.FiBuEinrichtung;
 using WaWi.Berichtsgenerator;
 using WaWi.Geschäftspartner;
 using WaWi.Geschäftspartner.Ansprechpartner;
 using WaWi.Geschäftspartner.Kundenbewertung;
 using WaWi.Geschäftspartner.MarketingModul;
 using WaWi.Geschäftspartner.ProvisionsgruppenModul;
+using WaWi.MehrwertsteuerUmstellung;
 using WaWi.Rechnungsbücher;
 using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.Interfaces;
@@ -282,6 +284,47 @@ namespace Tests.WaWi
                 Assert.Throws<ApplicationException>(() => verbuchung.AlleVerbuchen(VerbuchungsTyp.REEingang));
                 var falsch = new WaWiVerbuchung(u, new WaWiAuswertungsPeriode(u) { MonatAnfang = 5, JahrAnfang = 2026, MonatEnde = 4, JahrEnde = 2026 }, null);
                 Assert.Contains("Periode", Assert.Throws<ApplicationException>(() => falsch.AlleVerbuchen(VerbuchungsTyp.REAusgang)).Message);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Job 10: die Mehrwertsteuerumstellung (16 % -> 19 %, SKR der FiBu) stellt Artikel und Kunden mit den alten
+        // Steuerschlüsseln auf die neuen um und setzt die Erlös- und Kostenkonten der Artikel auf die neuen Konten; ein fehlendes
+        // altes Konto hält sie vorher an, ohne Schlüssel nimmt sie keinen alten an.
+        [Fact]
+        public void MehrwertsteuerumstellungStelltArtikelUndKundenUm()
+        {
+            m.Sql("INSERT INTO mwstumstellung (bErmaesigt, eSKR, fpSteuersatzAlt, fpSteuersatzNeu, StSchlEinkaufNeu, StSchlVerkaufNeu, KontoNeuKosten, KontoNeuErloes) VALUES (0, 3, 16, 19, 9, 3, 3400, 8400);\n" +
+                  "INSERT INTO steuerschluessel (SteuerschluesselID, Nummer, SKRNummer, aBezeichnung, fpSteuersatz) VALUES (1201, 5, 3, 'USt 16 %', 16), (1202, 3, 3, 'USt 19 %', 19), (1203, 7, 3, 'VSt 16 %', 16), (1204, 9, 3, 'VSt 19 %', 19);\n" +
+                  "INSERT INTO sachkonto (SachKontoID, Nummer, SKRNummer, aBezeichnung) VALUES (1211, '8300', 3, 'Erlöse 16 %'), (1212, '8400', 3, 'Erlöse 19 %'), (1213, '3300', 3, 'Wareneingang 16 %'), (1214, '3400', 3, 'Wareneingang 19 %');\n" +
+                  "INSERT INTO basisartikel (BasisArtikelID, StSchlVkID, StSchlEkID, erloeskontoID, kostenkontoID) VALUES (1221, 1201, 1203, 1211, 1213), (1222, 1202, 1204, 1212, 1214);\n" +
+                  "INSERT INTO kunden (KundenID, Nummer, eTyp, StSchlID) VALUES (1231, 123001, 1, 1201), (1232, 123002, 2, 1203);\n" +
+                  // die Stücklistentabellen fehlen dem ausgelieferten Schema noch (Teil Stückliste); hier nur, damit die Umstellung sie schreiben kann
+                  "CREATE TABLE IF NOT EXISTS stuecklisten (StuecklistenID INT PRIMARY KEY, StSchl_VK INT);\n" +
+                  "CREATE TABLE IF NOT EXISTS stklst_positionen (StklstPositionenID INT PRIMARY KEY, StSchl_VK INT);\n" +
+                  // der Steuerschlüssel liest seinen Ort über ort.OrtID (im Zweig rewe im Schema; bis dahin wie dort der ReWe-Mandant)
+                  "ALTER TABLE ort ADD COLUMN IF NOT EXISTS OrtID INT;");
+            User u = m.Anmelden();
+            try
+            {
+                var umstellung = new Mehrwertsteuerumstellung(false, FiBuParameter.GetFibuParameter(u));
+                Assert.Equal(19m, umstellung.NeuerSteuersatz);
+                Assert.Throws<InvalidOperationException>(() => umstellung.StSchlVerkaufAltNr = 0);
+                umstellung.StSchlVerkaufAltNr = 5;
+                umstellung.StSchlEinkaufAltNr = 7;
+                umstellung.ErlöseAlt = 8301;
+                umstellung.KostenAlt = 3300;
+                Assert.Throws<ApplicationException>(() => umstellung.DatenÜbernehmen());
+                umstellung.ErlöseAlt = 8300;
+                umstellung.DatenÜbernehmen();
+                umstellung.ÜbernehmenInArtikelstammUndKunden(true, false);
+
+                var artikel = u.Datenbankverbindung.getSingleRow_Raw("SELECT StSchlVkID, StSchlEkID, erloeskontoID, kostenkontoID FROM basisartikel WHERE BasisArtikelID=1221");
+                Assert.Equal(new[] { 1202, 1204, 1212, 1214 }, artikel.Cast<object>().Select(Convert.ToInt32).ToArray());
+                Assert.Equal(new[] { "1202", "1204" }, u.Datenbankverbindung.getSingleColumn("SELECT StSchlID FROM kunden WHERE KundenID IN (1231, 1232) ORDER BY KundenID").Cast<object>().Select(o => o.ToString()).ToArray());
             }
             finally
             {
