@@ -268,21 +268,21 @@ namespace Tests.WaWi
         {
             m.Sql("INSERT INTO kunden (KundenID, Nummer, aFirm1, eTyp) VALUES (1101, 110001, 'Buch KG', 1);\n" +
                   "INSERT INTO einkaufbeleg (BelegID, BelegTyp, BelegNummer, GeschaeftspartnerID, dateAusgang, bGebucht) VALUES " +
-                  "(1111, 536870917, 1, 1101, '2026-03-10', 0), (1112, 536870917, 2, 1101, '2026-04-30 18:00', 1), (1113, 536870917, 3, 1101, '2026-05-01', 0), " +
-                  "(1114, -2147483646, 4, 1101, '2026-03-11', 0);");
+                  "(1111, 536870917, 1, 1101, '2025-03-10', 0), (1112, 536870917, 2, 1101, '2025-04-30 18:00', 1), (1113, 536870917, 3, 1101, '2025-05-01', 0), " +
+                  "(1114, -2147483646, 4, 1101, '2025-03-11', 0);");
             User u = m.Anmelden();
             try
             {
-                var periode = new WaWiAuswertungsPeriode(u) { MonatAnfang = 3, JahrAnfang = 2026, MonatEnde = 4, JahrEnde = 2026 };
+                var periode = new WaWiAuswertungsPeriode(u) { MonatAnfang = 3, JahrAnfang = 2025, MonatEnde = 4, JahrEnde = 2025 };
                 periode.Save();
                 var verbuchung = new WaWiVerbuchung(u, new WaWiAuswertungsPeriode(u, periode.ID), null);
                 Assert.False(verbuchung.AlleVerbucht(VerbuchungsTyp.REAusgang));
-                string sql = WaWiVerbuchung.VerbuchungsBelegeSuchen(VerbuchungsTyp.REAusgang, new ZephirDate(new DateTime(2026, 3, 1)), new ZephirDate(new DateTime(2026, 4, 30)), true);
+                string sql = WaWiVerbuchung.VerbuchungsBelegeSuchen(VerbuchungsTyp.REAusgang, new ZephirDate(new DateTime(2025, 3, 1)), new ZephirDate(new DateTime(2025, 4, 30)), true);
                 Assert.Equal(new[] { "1111" }, u.Datenbankverbindung.getSingleColumn("SELECT belegID FROM (" + sql + ") x").Cast<object>().Select(o => o.ToString()).ToArray());
 
                 Assert.True(verbuchung.AlleVerbucht(VerbuchungsTyp.REEingang));
                 Assert.Throws<ApplicationException>(() => verbuchung.AlleVerbuchen(VerbuchungsTyp.REEingang));
-                var falsch = new WaWiVerbuchung(u, new WaWiAuswertungsPeriode(u) { MonatAnfang = 5, JahrAnfang = 2026, MonatEnde = 4, JahrEnde = 2026 }, null);
+                var falsch = new WaWiVerbuchung(u, new WaWiAuswertungsPeriode(u) { MonatAnfang = 5, JahrAnfang = 2025, MonatEnde = 4, JahrEnde = 2025 }, null);
                 Assert.Contains("Periode", Assert.Throws<ApplicationException>(() => falsch.AlleVerbuchen(VerbuchungsTyp.REAusgang)).Message);
             }
             finally
