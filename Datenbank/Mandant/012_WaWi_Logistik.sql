@@ -64,3 +64,46 @@ CREATE TABLE IF NOT EXISTS `sendung` (
   `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
   PRIMARY KEY (`SendungID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Intrastat-Meldungen mit ihren Positionen und den Geschäftsarten (Logistik.Intrastat); Spalten aus Fenvito.Dal.Schema
+-- (Intrastatmeldungen-, IntrastatgeschaftsartTable) und dem SQL der Positionen. Die Geschäftsarten sind Stammdaten der
+-- Statistik, die der Code nicht zeigt: leer ausgeliefert.
+CREATE TABLE IF NOT EXISTS `intrastatmeldungen` (
+  `IntraMeldungsID` INT NOT NULL AUTO_INCREMENT,
+  `Datum` DATETIME,
+  `aBemerkungen` VARCHAR(255),
+  `bAbgeschlossen` TINYINT(1) NOT NULL DEFAULT 0,
+  `dateMeldungVon` DATETIME,
+  `dateMeldungBis` DATETIME,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  PRIMARY KEY (`IntraMeldungsID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `intrastatmeldungspositionen` (
+  `MeldungsPositionenID` INT NOT NULL AUTO_INCREMENT,
+  `IntraMeldungsID` INT,
+  `aWarenNummer` VARCHAR(255),
+  `aWarenBezeichnung` VARCHAR(255),
+  `VersendungsBestimmungsLandID` INT,
+  `BestimmungsUrsprungsRegionID` INT,
+  `UrsprungsLandID` INT,
+  `GeschaeftsArtID` INT,
+  `Eigenmasse` INT NOT NULL DEFAULT 0,
+  `Menge` INT NOT NULL DEFAULT 0,
+  `RechnungsBetrag` INT NOT NULL DEFAULT 0,
+  `StatistischerWarenwert` INT NOT NULL DEFAULT 0,
+  `BelegTyp` INT NOT NULL DEFAULT 0,
+  `VariantenID` INT,
+  `EinkaufArtikelPositionenID` INT NOT NULL DEFAULT 0,
+  `InventurLagerBuchungID` INT NOT NULL DEFAULT 0,
+  `fpGewichtWE` INT,
+  PRIMARY KEY (`MeldungsPositionenID`),
+  KEY (`IntraMeldungsID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `intrastatgeschaftsart` (
+  `IntraGeschArtID` INT NOT NULL AUTO_INCREMENT,
+  `GeschArtNr` INT NOT NULL DEFAULT 0,
+  `aGeschArtBeschreibung` VARCHAR(255),
+  PRIMARY KEY (`IntraGeschArtID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

@@ -7,6 +7,7 @@ using DatabaseLibrary;
 using System.Linq;
 using System.Reflection;
 using FiBuModul.FiBuEinrichtung;
+using Logistik.Intrastat;
 using WaWi.Berichtsgenerator;
 using WaWi.Geschäftspartner;
 using WaWi.Geschäftspartner.Ansprechpartner;
@@ -329,6 +330,45 @@ namespace Tests.WaWi
             finally
             {
                 u.LogoutEx(true);
+            }
+        }
+
+        // Job 6: die Intrastat-Meldung für März mit ihren gespeicherten Positionen wird als INSTAT/XML-Datei (iso-8859-1)
+        // geschrieben: Wareneingänge unter flowCode A, Rechnungen und Lieferscheine unter D, die Kennung aus der Steuernummer
+        // des Mandanten.
+        [Fact]
+        public void IntrastatMeldungAlsInstatXmlDatei()
+        {
+            m.Sql("UPDATE mandant SET aSteuerNr='123/456/78901';\n" +
+                  "INSERT INTO land (LandID, aLandname, aIntrastatKrzZeichen) VALUES (1301, 'Frankreich', 'FR');\n" +
+                  "INSERT INTO intrastatgeschaftsart (IntraGeschArtID, GeschArtNr, aGeschArtBeschreibung) VALUES (1, 11, 'Kauf');");
+            string datei = Path.GetTempFileName();
+            User u = m.Anmelden();
+            try
+            {
+                var meldung = new Intrastat("Meldung März", new ZephirDate(new DateTime(2026, 3, 1)), new ZephirDate(new DateTime(2026, 3, 31))) { Bemerkungen = "Meldung März" };
+                meldung.Save();
+                meldung.LeaveEditmode();
+                m.Sql("INSERT INTO intrastatmeldungspositionen (IntraMeldungsID, aWarenNummer, aWarenBezeichnung, VersendungsBestimmungsLandID, UrsprungsLandID, GeschaeftsArtID, Eigenmasse, Menge, RechnungsBetrag, BelegTyp) VALUES " +
+                      $"({meldung.ID}, '73181595', 'Schrauben', 1301, 1301, 1, 12, 500, 250, 1073741827), ({meldung.ID}, '73181691', 'Muttern', 1301, 1, 1, 3, 200, 80, 536870917);");
+
+                var geladen = new Intrastat(meldung.ID) { MeldungPositionsListe = new List<IntraMeldPos>(), EnthältEingänge = true, EnthältVersendungen = true };
+                Assert.Equal(2, geladen.GetSavedPositions(false).Count);
+                File.WriteAllText(datei, new IntraXML(geladen, "XGTEST0001", true).xml, Encoding.GetEncoding("iso-8859-1"));
+
+                var doc = new XmlDocument();
+                doc.Load(datei);
+                Assert.Equal("73181595", doc.SelectSingleNode("//Declaration[flowCode='A']/Item/CN8/CN8Code").InnerText);
+                Assert.Equal("73181691", doc.SelectSingleNode("//Declaration[flowCode='D']/Item/CN8/CN8Code").InnerText);
+                Assert.Equal("FR", doc.SelectSingleNode("//Declaration[flowCode='A']/Item/countryOfOriginCode").InnerText);
+                Assert.Equal("12345678901000", doc.SelectSingleNode("//Declaration/PSIId").InnerText);
+                Assert.Equal("2026-03", doc.SelectSingleNode("//Declaration/referencePeriod").InnerText);
+                Assert.Equal("Meldung März", doc.SelectSingleNode("//Party[@partyRole='sender']/interchangeAgreementId").InnerText);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+                File.Delete(datei);
             }
         }
     }
