@@ -371,5 +371,34 @@ namespace Tests.WaWi
                 File.Delete(datei);
             }
         }
+
+        // Job 13 (006 Gebäudemanagement): der Export (GManagementExport, Datei "_cs") schreibt Mandant, Anschrift und die
+        // gewählten Bereiche als XML mit Schema; der Import liest aus dieser Datei Standort und Gebäude wieder ein.
+        [Fact]
+        public void GebaeudemanagementExportDateiWirdVomImportGelesen()
+        {
+            string datei = Path.GetTempFileName();
+            User u = m.Anmelden();
+            try
+            {
+                var standort = new Daten.Mgmt.Personal.Gebäudemanagement.Standort { Kennzeichen = "EX-1", Bezeichnung = "Werk Süd" };
+                standort.Save();
+                var gebäude = new Daten.Mgmt.Personal.Gebäudemanagement.Gebäude(standort) { Kennzeichen = "EX-1-G1", Bezeichnung = "Halle 2" };
+                gebäude.Save();
+                new global::WaWi.Artikel.Artikelstamm.ImportExportXML.GManagementExport(new List<object> { standort, gebäude }, false).SpeichereXML(datei);
+
+                var ds = new System.Data.DataSet();
+                ds.ReadXml(datei);
+                var import = new global::WaWi.Artikel.Artikelstamm.ImportExportXML.GManagementImport(ds);
+                Assert.True(import.LadeXML());
+                Assert.Equal(new[] { "EX-1" }, import.StandortList.Select(x => x.Kennzeichen).ToArray());
+                Assert.Equal(new[] { "Halle 2" }, import.GebäudeList.Select(x => x.Bezeichnung).ToArray());
+            }
+            finally
+            {
+                u.LogoutEx(true);
+                File.Delete(datei);
+            }
+        }
     }
 }
