@@ -9,6 +9,7 @@ using System.Reflection;
 using FiBuModul.FiBuEinrichtung;
 using Logistik.Intrastat;
 using WaWi.Berichtsgenerator;
+using WaWi.DatensatzKopieren;
 using WaWi.Geschäftspartner;
 using WaWi.Geschäftspartner.Ansprechpartner;
 using WaWi.Geschäftspartner.Kundenbewertung;
@@ -149,16 +150,20 @@ namespace Tests.WaWi
             }
         }
 
+        // Vorlage neuer Kunden und Ansprechpartner: der Standardkunde 1 mit seinem Standardansprechpartner (Anrede und Titel
+        // sind Stammdaten)
+        void Vorlage() =>
+            m.Sql("INSERT IGNORE INTO kunden (KundenID, Nummer, eTyp) VALUES (1, 0, 1);\n" +
+                  "INSERT IGNORE INTO anrede (AnredeID, aAnrede, aBriefanrede, aTextAnrede) VALUES (1, 'Frau', 'Sehr geehrte Frau', 'Frau');\n" +
+                  "INSERT IGNORE INTO titel (TitelID, aTitel) VALUES (1, '');\n" +
+                  "INSERT IGNORE INTO ansprechpartner (AnspID, KundenID, Nummer, AnredeID, TitelID) VALUES (1, 1, 1, 1, 1);");
+
         // Job 1: ein neuer Kunde (nach der Vorlage KundenID 1) mit Ansprechpartner, Kreditlimit und SEPA-Mandat wird
         // gespeichert und vollständig wieder geladen; das Kreditlimit trägt einen Auftrag bis zu seiner Höhe.
         [Fact]
         public void KundeMitAnsprechpartnerKreditlimitUndSepaMandat()
         {
-            // Vorlage: der Standardkunde 1 mit seinem Standardansprechpartner (Anrede und Titel sind Stammdaten)
-            m.Sql("INSERT INTO kunden (KundenID, Nummer, eTyp) VALUES (1, 0, 1);\n" +
-                  "INSERT INTO anrede (AnredeID, aAnrede, aBriefanrede, aTextAnrede) VALUES (1, 'Frau', 'Sehr geehrte Frau', 'Frau');\n" +
-                  "INSERT INTO titel (TitelID, aTitel) VALUES (1, '');\n" +
-                  "INSERT INTO ansprechpartner (AnspID, KundenID, Nummer, AnredeID, TitelID) VALUES (1, 1, 1, 1, 1);");
+            Vorlage();
             User u = m.Anmelden();
             try
             {
@@ -398,6 +403,58 @@ namespace Tests.WaWi
             {
                 u.LogoutEx(true);
                 File.Delete(datei);
+            }
+        }
+
+        // Job 13: der Datensatzkopierer legt einen Ansprechpartner bei einem anderen Kunden neu an, mit Namen, Kontaktdaten
+        // und (gleicher Partnertyp) den Belegzuordnungen des Originals; das Original bleibt.
+        [Fact]
+        public void DatensatzkopiererKopiertAnsprechpartnerZuAnderemKunden()
+        {
+            Vorlage();
+            m.Sql("INSERT INTO kunden (KundenID, Nummer, aFirm1, eTyp) VALUES (1401, 140001, 'Alt GmbH', 1), (1402, 140002, 'Neu AG', 1);\n" +
+                  "INSERT INTO ansprechpartner (AnspID, KundenID, Nummer, AnredeID, TitelID, aVName, aName, aEmail, aFirmBez1, bRechnung) VALUES (1411, 1401, 1, 1, 1, 'Karl', 'Kopie', 'karl@alt.example', 'Alt GmbH', 1);");
+            User u = m.Anmelden();
+            try
+            {
+                var neu = DatensatzKopierer.Ansprechpartner2Ansprechpartner(new Ansprechpartner(u, 1411), Geschäftspartner.GeschäftspartnerLaden(1402));
+
+                var geladen = Assert.Single(Geschäftspartner.GeschäftspartnerLaden(1402).Ansprechpartner.Cast<Ansprechpartner>());
+                Assert.Equal(neu.ID, geladen.ID);
+                Assert.Equal(("Karl", "Kopie", "karl@alt.example"), (geladen.Vorname, geladen.Nachname, geladen.EMail));
+                Assert.True(geladen.Rechnung);
+                Assert.Equal("Kopie", Assert.Single(Geschäftspartner.GeschäftspartnerLaden(1401).Ansprechpartner.Cast<Ansprechpartner>()).Nachname);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Job 13 (Postbuch): mit der Zusammenfassung eines Postbucheintrags wird der daran hängende Kontakt eines Kunden zum
+        // manuellen Kontakt mit Firma und Ansprechpartner als Text; Posteintrag und Kontakt finden einander.
+        [Fact]
+        public void PostbucheintragMachtSeinenKontaktManuell()
+        {
+            m.Sql("INSERT INTO kontakte (KontaktID, TeilnehmerID, eTeilnehmerTyp, AnsprechID, aFirma) VALUES (1501, 1502, 1, 1503, 'Alt');\n" +
+                  "INSERT INTO posteintraege (PosteintragID, KontaktID, aBetreff) VALUES (1511, 1501, 'Angebot');");
+            User u = m.Anmelden();
+            try
+            {
+                // die Zusammenfassung legt nur Code derselben Assembly an (interner Konstruktor; ihr Formular fehlt im Baum)
+                var info = (global::WaWi.Postbuch.PostbucheintragInfo)Activator.CreateInstance(typeof(global::WaWi.Postbuch.PostbucheintragInfo), BindingFlags.NonPublic | BindingFlags.Instance, null,
+                    new object[] { 1511, "Angebot", new DateTime(2026, 6, 1), PostAdresstyp.GetValues()[0], "Brief GmbH", "Frau Post", 1501 }, null);
+                Assert.Equal(1501, Kontakt.FuncKontaktID(1511));
+                Assert.Equal(1511, Kontakt.FuncPosteintragID(1501));
+                Kontakt.AufManuellSetzenNachPosteintrag(info);
+
+                var k = u.Datenbankverbindung.getSingleRow_Raw("SELECT eTeilnehmerTyp, TeilnehmerID, AnsprechID, aFirma, aAnsprechpartner FROM kontakte WHERE KontaktID=1501");
+                Assert.Equal(new object[] { TeilnehmerTyp.Manuell.ID, null, null, "Brief GmbH", "Frau Post" },
+                    k.Cast<object>().Select(o => o is DBNull ? null : o is string ? o : (object)Convert.ToInt32(o)).ToArray());
+            }
+            finally
+            {
+                u.LogoutEx(true);
             }
         }
     }
