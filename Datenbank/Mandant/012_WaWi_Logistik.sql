@@ -107,3 +107,25 @@ CREATE TABLE IF NOT EXISTS `intrastatgeschaftsart` (
   `aGeschArtBeschreibung` VARCHAR(255),
   PRIMARY KEY (`IntraGeschArtID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Packpläne (VDA) mit ihren Ebenen (Pakete.Packplan, PackplanPosition): elabel1 hält Pack- und Labelkennung als Ziffern,
+-- elabel2 die Bits Packhilfsmittel (0x40), automatisches Label (0x20) und die Labelart.
+CREATE TABLE IF NOT EXISTS `vdapackplan` (
+  `vdapackplanid` INT NOT NULL AUTO_INCREMENT,
+  `nummer` INT NOT NULL DEFAULT 0,
+  `abez` VARCHAR(255),
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  PRIMARY KEY (`vdapackplanid`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `vdapackplanposition` (
+  `vdapackplanpositionid` INT NOT NULL AUTO_INCREMENT,
+  `vdapackplanid` INT NOT NULL,
+  `variantenid` INT NOT NULL DEFAULT 0,
+  `fpmenge` DECIMAL(20,6) NOT NULL DEFAULT 1,
+  `elabel1` SMALLINT NOT NULL DEFAULT 0,
+  `elabel2` SMALLINT NOT NULL DEFAULT 0,
+  `position` INT NOT NULL DEFAULT 0,
+  PRIMARY KEY (`vdapackplanpositionid`),
+  KEY (`vdapackplanid`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

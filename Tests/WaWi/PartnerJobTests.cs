@@ -8,7 +8,9 @@ using System.Linq;
 using System.Reflection;
 using FiBuModul.FiBuEinrichtung;
 using Logistik.Intrastat;
+using WaWi.Belege.Interfaces;
 using WaWi.Berichtsgenerator;
+using WaWi.Pakete;
 using WaWi.DatensatzKopieren;
 using WaWi.Geschäftspartner;
 using WaWi.Geschäftspartner.Ansprechpartner;
@@ -451,6 +453,40 @@ namespace Tests.WaWi
                 var k = u.Datenbankverbindung.getSingleRow_Raw("SELECT eTeilnehmerTyp, TeilnehmerID, AnsprechID, aFirma, aAnsprechpartner FROM kontakte WHERE KontaktID=1501");
                 Assert.Equal(new object[] { TeilnehmerTyp.Manuell.ID, null, null, "Brief GmbH", "Frau Post" },
                     k.Cast<object>().Select(o => o is DBNull ? null : o is string ? o : (object)Convert.ToInt32(o)).ToArray());
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Job 5 (Packpläne): ein Packplan "Gitterbox" mit zwei Verpackungsebenen und je einem Packhilfsmittel wird gespeichert
+        // und über seine Nummer geladen; das automatische Label ist groß (M) für die äußere, klein (S) für die innerste Ebene und
+        // ihr Packhilfsmittel, Packkennung und feste Labelart des anderen Hilfsmittels bleiben, Menge 0 wird 1.
+        [Fact]
+        public void PackplanMitEbenenUndPackhilfsmittelnGespeichertUndGeladen()
+        {
+            User u = m.Anmelden();
+            try
+            {
+                var plan = new Packplan();
+                plan.QueryEditmode();
+                plan.Bezeichnung = "Gitterbox";
+                plan.Positionen.Add(new PackplanPosition(plan) { Menge = 4 });
+                plan.Positionen.Add(new PackplanPosition(plan) { IstPackhilfsmittel = true, AutoLabel = false, EnumLabel = EnumLabelkennung.None, VDApackkennung = VDApackkennung.MK });
+                plan.Positionen.Add(new PackplanPosition(plan) { Menge = 0 });
+                plan.Positionen.Add(new PackplanPosition(plan) { IstPackhilfsmittel = true });
+                plan.UpdatePositionen();
+                plan.Save();
+                plan.LeaveEditmode();
+
+                var geladen = Packplan.LoadByNummer(plan.Nummer);
+                Assert.Equal("Gitterbox", geladen.Bezeichnung);
+                Assert.Equal(2, geladen.Tiefe);
+                Assert.Equal(new[] { EnumLabelkennung.M, EnumLabelkennung.None, EnumLabelkennung.S, EnumLabelkennung.S }, geladen.Positionen.Select(p => p.GetEnumLabelkennung()).ToArray());
+                Assert.Equal(new[] { VDAlabelkennung.groß, VDAlabelkennung.klein }, geladen.PackHierarchie.Select(p => p.GetKennung()).ToArray());
+                Assert.Equal(VDApackkennung.MK, geladen.Positionen[1].VDApackkennung);
+                Assert.Equal(new[] { 4m, 1m, 1m, 1m }, geladen.Positionen.Select(p => p.Menge).ToArray());
             }
             finally
             {
