@@ -129,3 +129,27 @@ CREATE TABLE IF NOT EXISTS `vdapackplanposition` (
   PRIMARY KEY (`vdapackplanpositionid`),
   KEY (`vdapackplanid`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Protokoll des VDA-4905-Imports (Lieferabrufe): je geänderter oder neuer Abrufposition alte und neue Menge mit Einheit
+-- (Spalten aus VDA4905ImportHistorie.DBinsert).
+CREATE TABLE IF NOT EXISTS `vda4905importhistorie` (
+  `ImportHistorieID` INT NOT NULL AUTO_INCREMENT,
+  `KundenID` INT,
+  `VariantenID` INT,
+  `BestellungartikelPositionenID` INT,
+  `aSachnummer` VARCHAR(255),
+  `aBestNr` VARCHAR(255),
+  `fpMengeAlt` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpMengeAltWE` INT,
+  `fpMengeNeu` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpMengeNeuWE` INT,
+  `dateLiefer` DATETIME,
+  `dateImport` DATETIME,
+  `dateDFUe` DATE,
+  `DFUeNr` INT NOT NULL DEFAULT 0,
+  `eTyp` SMALLINT NOT NULL DEFAULT 0,
+  `aWerk` VARCHAR(255),
+  `aAblst` VARCHAR(255),
+  PRIMARY KEY (`ImportHistorieID`),
+  KEY (`KundenID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

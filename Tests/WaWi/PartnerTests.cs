@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using Logistik.Transportdienste;
 using WaWi.Pakete;
 using WindowsControlLibrary.Benutzerverwaltung;
+using WindowsControlLibrary.SpecialControls.Einheiten;
 using Xunit;
 
 namespace Tests.WaWi
@@ -65,6 +67,38 @@ namespace Tests.WaWi
                 WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.Neuladen();
                 m.Sql("DELETE FROM logistikeinrichtung;");
                 Assert.Throws<ApplicationException>(() => new Sendung());
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Issue 11, Job 6 (VDA 4905): das Importprotokoll der Lieferabrufe speichert neue und geänderte Abrufpositionen mit
+        // Menge und Einheit; gefiltert nach Kunde und Änderung kommt nur die geänderte zurück, mit der Mengendifferenz.
+        [Fact]
+        public void Vda4905ImportprotokollNachKundeUndAenderung()
+        {
+            User u = m.Anmelden();
+            try
+            {
+                WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.Neuladen();
+                var kg = WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.LadeEinheitDurchID(19);
+                WertEinheit Kg(decimal w) => new WertEinheit(w, kg);
+                VDA4905ImportHistorie.Save(new List<VDA4905ImportHistorie>
+                {
+                    new VDA4905ImportHistorie(1601, 0, 0, "4711-A", "B-77", Kg(100), Kg(120), new DateTime(2026, 7, 1), new DateTime(2026, 6, 2, 8, 0, 0), new DateTime(2026, 6, 1), 12, true, "W1", "A3"),
+                    new VDA4905ImportHistorie(1601, 0, 0, "4712-B", "B-77", Kg(0), Kg(50), new DateTime(2026, 7, 8), new DateTime(2026, 6, 2, 8, 0, 0), new DateTime(2026, 6, 1), 12, false, "W1", "A3"),
+                    new VDA4905ImportHistorie(1602, 0, 0, "4711-A", "C-1", Kg(10), Kg(5), new DateTime(2026, 7, 1), new DateTime(2026, 6, 2, 8, 0, 0), new DateTime(2026, 6, 1), 13, true, "W2", "A1")
+                });
+
+                var änderung = Assert.Single(VDA4905ImportHistorie.Load(1601, 0, 0, null, null, DateTime.MinValue, DateTime.MinValue, DateTime.MinValue, DateTime.MinValue,
+                    DateTime.MinValue, DateTime.MinValue, 0, 0, VDA4905ImportHistorie.ÄNDERUNG, null, null));
+                Assert.Equal(("4711-A", "B-77", 12, "A3"), (änderung.Sachnummer, änderung.Auftragsnummer, änderung.DFÜnummer, änderung.VDAabladestelle));
+                Assert.Equal(20m, änderung.MengeDifferenz.Wert);
+                Assert.Equal(new DateTime(2026, 7, 1), änderung.LieferDatum);
+                Assert.Equal(2, VDA4905ImportHistorie.Load(1601, 0, 0, null, null, DateTime.MinValue, DateTime.MinValue, DateTime.MinValue, DateTime.MinValue,
+                    DateTime.MinValue, DateTime.MinValue, 0, 0, VDA4905ImportHistorie.ALLE, null, null).Count);
             }
             finally
             {
