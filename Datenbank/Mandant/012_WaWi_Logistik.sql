@@ -153,3 +153,28 @@ CREATE TABLE IF NOT EXISTS `vda4905importhistorie` (
   PRIMARY KEY (`ImportHistorieID`),
   KEY (`KundenID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Pakete einer Sendung (Pakete.Pakete): Gewicht als Text mit Einheit ("12,500 kg"), Packer und Transportart.
+CREATE TABLE IF NOT EXISTS `pakete` (
+  `PaketID` INT NOT NULL AUTO_INCREMENT,
+  `Nummer` INT NOT NULL DEFAULT 0,
+  `SendungID` INT NOT NULL DEFAULT 0,
+  `BelegID` INT,
+  `PersID` INT,
+  `AnschriftID` INT,
+  `PackerID` INT NOT NULL DEFAULT 0,
+  `BearbeiterID` INT NOT NULL DEFAULT 0,
+  `TransportartID` INT NOT NULL DEFAULT 0,
+  `aGewicht` VARCHAR(50) NOT NULL DEFAULT '',
+  `aPaketNummer` VARCHAR(255) NOT NULL DEFAULT '',
+  `aStatus` VARCHAR(255),
+  `aBemerkung` TEXT,
+  `aTelefon` VARCHAR(255),
+  `aName` VARCHAR(255),
+  `aEmpfaenger` VARCHAR(255),
+  `bVersendet` TINYINT(1) NOT NULL DEFAULT 0,
+  `ODBCID` INT,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  PRIMARY KEY (`PaketID`),
+  KEY (`SendungID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

@@ -105,5 +105,40 @@ namespace Tests.WaWi
                 u.LogoutEx(true);
             }
         }
+
+        // Job 5 (Pakete): ein Paket einer Sendung bekommt Standard-Transportart und -Packer der Logistikeinrichtung und eine
+        // Nummer; mit Gewicht und Bemerkung gespeichert, wird es so wieder geladen.
+        [Fact]
+        public void PaketEinerSendungMitGewichtGespeichertUndGeladen()
+        {
+            m.Sql("INSERT IGNORE INTO personal (PersID, aName, aVName, Nummer) VALUES (701, 'Packer', 'Paul', 701);");
+            User u = m.Anmelden();
+            try
+            {
+                EinheitenTabelle.Neuladen();
+                var dienst = new Transportdienst { Bezeichnung = "Paketdienst West", MatchCode = "PWEST" };
+                dienst.Transportarten[0].Bezeichnung = "Paket";
+                dienst.Save();
+                dienst.LeaveEditmode();
+                m.Sql($"DELETE FROM logistikeinrichtung;\nINSERT INTO logistikeinrichtung (TransportDienstID, TransportArtID, PackerID) VALUES ({dienst.ID}, {dienst.Transportarten[0].ID}, 701);");
+                var sendung = new Sendung();
+                sendung.Save();
+                sendung.LeaveEditmode();
+
+                var paket = new Pakete(sendung.ID) { Gewicht = new WertEinheit(12.5m, EinheitenTabelle.LadeEinheitDurchID(19)), Bemerkung = "zerbrechlich" };
+                Assert.Equal(701, paket.Packer.ID);
+                paket.Save();
+                paket.LeaveEditmode();
+
+                var geladen = Pakete.Load(paket.ID);
+                Assert.Equal((paket.Nummer, "zerbrechlich", dienst.Transportarten[0].ID), (geladen.Nummer, geladen.Bemerkung, geladen.TransportArt.ID));
+                Assert.Equal(12.5m, geladen.Gewicht.Wert);
+                Assert.Equal(19, geladen.Gewicht.AktEinheit.ID);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
     }
 }
