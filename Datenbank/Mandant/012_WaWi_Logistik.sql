@@ -178,3 +178,37 @@ CREATE TABLE IF NOT EXISTS `pakete` (
   PRIMARY KEY (`PaketID`),
   KEY (`SendungID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Verladungen (Pakete.Verladung) und die aus ihnen erzeugten VDA-4913-Übertragungen (Pakete.VDA4913, Inhalt als Text).
+CREATE TABLE IF NOT EXISTS `verladung` (
+  `verladungid` INT NOT NULL AUTO_INCREMENT,
+  `kundeid` INT,
+  `abeschreibung` TEXT,
+  `nummer` BIGINT NOT NULL DEFAULT 0,
+  `aempfnr` VARCHAR(50),
+  `asendnr` VARCHAR(50),
+  `afrachtfnr` VARCHAR(50),
+  `bgeliefert` SMALLINT NOT NULL DEFAULT 0,
+  `dtuebertragung` DATETIME,
+  `uebertragungsnummer` INT NOT NULL DEFAULT 0,
+  `eschluessel` SMALLINT NOT NULL DEFAULT 0,
+  `transportdienstid` INT,
+  `jahr` INT NOT NULL DEFAULT 0,
+  `sendungsnummer` INT NOT NULL DEFAULT 0,
+  `barchiv` SMALLINT NOT NULL DEFAULT 0,
+  `bgedruckt` SMALLINT NOT NULL DEFAULT 0,
+  `dtgeaendert` DATETIME,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  PRIMARY KEY (`verladungid`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `vda4913datensatz` (
+  `vda4913datensatzid` INT NOT NULL AUTO_INCREMENT,
+  `kundeid` INT,
+  `verladungid` INT,
+  `akundenbez` VARCHAR(255),
+  `uenum` INT NOT NULL DEFAULT 0,
+  `dtuebertragung` DATETIME,
+  `adaten` MEDIUMTEXT,
+  PRIMARY KEY (`vda4913datensatzid`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

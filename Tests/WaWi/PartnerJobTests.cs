@@ -493,5 +493,46 @@ namespace Tests.WaWi
                 u.LogoutEx(true);
             }
         }
+
+        // Job 6 (VDA 4913): die Übertragungsdatei einer Verladung (noch ohne Sendungen) besteht aus Vorsatz 711 mit Empfänger-,
+        // Sender- und Frachtführernummer, alter und neuer Übertragungsnummer und Datum und Nachsatz 719 mit den Satzzählern, je
+        // 128 Zeichen, in EBCDIC (IBM273) geschrieben; die Übertragung wird mit ihrem Inhalt gespeichert.
+        [Fact]
+        public void Vda4913DateiEinerVerladungMitVorUndNachsatz()
+        {
+            // der Nummernkreis der Verladungen ist Stammdatum des Mandanten (nicht ausgeliefert)
+            m.Sql("INSERT IGNORE INTO wawieinrichtung (WaWiEinrichtungID) VALUES (1);\nINSERT INTO laufendenummern (aBez, aWert) VALUES ('Verladung', '1');");
+            var einrichtung = typeof(global::WaWi.Belege.WaWiEinrichtung.WaWiEinrichtung).GetField("einrichtung", BindingFlags.NonPublic | BindingFlags.Static);
+            einrichtung.SetValue(null, null);
+            string datei = Path.GetTempFileName();
+            User u = m.Anmelden();
+            try
+            {
+                var verladung = new Verladung((Kunde)null);
+                verladung.QueryEditmode();
+                verladung.Empfängernummer = "12345";
+                verladung.Sendernummer = "987654321";
+                verladung.FrachtführerNr = "55";
+                verladung.Save();
+
+                var vda = new VDA4913(new DateTime(2026, 6, 15), verladung, 41, 42);
+                vda.ErzeugeStream(false);
+                vda.Save();
+                File.WriteAllBytes(datei, vda.Stream.ToArray());
+
+                string text = Encoding.GetEncoding(20273).GetString(File.ReadAllBytes(datei));
+                Assert.Equal(256, text.Length);
+                Assert.Equal("71103" + "12345    " + "987654321" + "00041" + "00042" + "260615", text.Substring(0, 39));
+                Assert.Equal("55       ", text.Substring(48, 9));
+                Assert.StartsWith("719020000001" + "0000000" + "0000000", text.Substring(128));
+                Assert.Equal(vda.Content, u.Datenbankverbindung.gettext("SELECT adaten FROM vda4913datensatz WHERE uenum=42"));
+            }
+            finally
+            {
+                einrichtung.SetValue(null, null);
+                u.LogoutEx(true);
+                File.Delete(datei);
+            }
+        }
     }
 }
