@@ -119,7 +119,8 @@ namespace Tests.WaWi
 
         // Job 3: die Lieferantenbewertung über Bestellungen zählt je Bestellposition ihre Folgepositionen nach Werktreue
         // (ohne Retoure 100 Punkte, mit 0) und ordnet den Durchschnitt einem Intervall zu. Folgebelege zählen nur als
-        // Auftrag, Projekt oder Rechnung: die Position mit Wareneingang als Folgebeleg fällt heraus.
+        // Auftrag, Projekt oder Rechnung: die Position mit Wareneingang als Folgebeleg fällt heraus. Das Intervall wird die ABC-Klasse
+        // des Lieferanten.
         [Fact]
         public void LieferantenbewertungZaehltWerktreueNachFolgebelegen()
         {
@@ -145,6 +146,8 @@ namespace Tests.WaWi
                 Assert.Equal(new[] { 1m, 1m }, ergebnis.Merkmalliste[0].Ausprägungen.Select(a => (decimal)a.AnalyseAnzahl).ToArray());
                 Assert.Equal(50m, ergebnis.AnalyseGesamtPunktzahl);
                 Assert.Equal("B", ergebnis.AnalyseIntervall.Bezeichnung);
+                bewertung.ÜbernehmenKunden();
+                Assert.Equal("B", u.Datenbankverbindung.gettext("SELECT aABC FROM kunden WHERE KundenID=701"));
             }
             finally
             {
