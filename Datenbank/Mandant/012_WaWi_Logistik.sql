@@ -64,3 +64,151 @@ CREATE TABLE IF NOT EXISTS `sendung` (
   `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
   PRIMARY KEY (`SendungID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Intrastat-Meldungen mit ihren Positionen und den Geschäftsarten (Logistik.Intrastat); Spalten aus Fenvito.Dal.Schema
+-- (Intrastatmeldungen-, IntrastatgeschaftsartTable) und dem SQL der Positionen. Die Geschäftsarten sind Stammdaten der
+-- Statistik, die der Code nicht zeigt: leer ausgeliefert.
+CREATE TABLE IF NOT EXISTS `intrastatmeldungen` (
+  `IntraMeldungsID` INT NOT NULL AUTO_INCREMENT,
+  `Datum` DATETIME,
+  `aBemerkungen` VARCHAR(255),
+  `bAbgeschlossen` TINYINT(1) NOT NULL DEFAULT 0,
+  `dateMeldungVon` DATETIME,
+  `dateMeldungBis` DATETIME,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  PRIMARY KEY (`IntraMeldungsID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `intrastatmeldungspositionen` (
+  `MeldungsPositionenID` INT NOT NULL AUTO_INCREMENT,
+  `IntraMeldungsID` INT,
+  `aWarenNummer` VARCHAR(255),
+  `aWarenBezeichnung` VARCHAR(255),
+  `VersendungsBestimmungsLandID` INT,
+  `BestimmungsUrsprungsRegionID` INT,
+  `UrsprungsLandID` INT,
+  `GeschaeftsArtID` INT,
+  `Eigenmasse` INT NOT NULL DEFAULT 0,
+  `Menge` INT NOT NULL DEFAULT 0,
+  `RechnungsBetrag` INT NOT NULL DEFAULT 0,
+  `StatistischerWarenwert` INT NOT NULL DEFAULT 0,
+  `BelegTyp` INT NOT NULL DEFAULT 0,
+  `VariantenID` INT,
+  `EinkaufArtikelPositionenID` INT NOT NULL DEFAULT 0,
+  `InventurLagerBuchungID` INT NOT NULL DEFAULT 0,
+  `fpGewichtWE` INT,
+  PRIMARY KEY (`MeldungsPositionenID`),
+  KEY (`IntraMeldungsID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `intrastatgeschaftsart` (
+  `IntraGeschArtID` INT NOT NULL AUTO_INCREMENT,
+  `GeschArtNr` INT NOT NULL DEFAULT 0,
+  `aGeschArtBeschreibung` VARCHAR(255),
+  PRIMARY KEY (`IntraGeschArtID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Packpläne (VDA) mit ihren Ebenen (Pakete.Packplan, PackplanPosition): elabel1 hält Pack- und Labelkennung als Ziffern,
+-- elabel2 die Bits Packhilfsmittel (0x40), automatisches Label (0x20) und die Labelart.
+CREATE TABLE IF NOT EXISTS `vdapackplan` (
+  `vdapackplanid` INT NOT NULL AUTO_INCREMENT,
+  `nummer` INT NOT NULL DEFAULT 0,
+  `abez` VARCHAR(255),
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  PRIMARY KEY (`vdapackplanid`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `vdapackplanposition` (
+  `vdapackplanpositionid` INT NOT NULL AUTO_INCREMENT,
+  `vdapackplanid` INT NOT NULL,
+  `variantenid` INT NOT NULL DEFAULT 0,
+  `fpmenge` DECIMAL(20,6) NOT NULL DEFAULT 1,
+  `elabel1` SMALLINT NOT NULL DEFAULT 0,
+  `elabel2` SMALLINT NOT NULL DEFAULT 0,
+  `position` INT NOT NULL DEFAULT 0,
+  PRIMARY KEY (`vdapackplanpositionid`),
+  KEY (`vdapackplanid`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Protokoll des VDA-4905-Imports (Lieferabrufe): je geänderter oder neuer Abrufposition alte und neue Menge mit Einheit
+-- (Spalten aus VDA4905ImportHistorie.DBinsert).
+CREATE TABLE IF NOT EXISTS `vda4905importhistorie` (
+  `ImportHistorieID` INT NOT NULL AUTO_INCREMENT,
+  `KundenID` INT,
+  `VariantenID` INT,
+  `BestellungartikelPositionenID` INT,
+  `aSachnummer` VARCHAR(255),
+  `aBestNr` VARCHAR(255),
+  `fpMengeAlt` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpMengeAltWE` INT,
+  `fpMengeNeu` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpMengeNeuWE` INT,
+  `dateLiefer` DATETIME,
+  `dateImport` DATETIME,
+  `dateDFUe` DATE,
+  `DFUeNr` INT NOT NULL DEFAULT 0,
+  `eTyp` SMALLINT NOT NULL DEFAULT 0,
+  `aWerk` VARCHAR(255),
+  `aAblst` VARCHAR(255),
+  PRIMARY KEY (`ImportHistorieID`),
+  KEY (`KundenID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Pakete einer Sendung (Pakete.Pakete): Gewicht als Text mit Einheit ("12,500 kg"), Packer und Transportart.
+CREATE TABLE IF NOT EXISTS `pakete` (
+  `PaketID` INT NOT NULL AUTO_INCREMENT,
+  `Nummer` INT NOT NULL DEFAULT 0,
+  `SendungID` INT NOT NULL DEFAULT 0,
+  `BelegID` INT,
+  `PersID` INT,
+  `AnschriftID` INT,
+  `PackerID` INT NOT NULL DEFAULT 0,
+  `BearbeiterID` INT NOT NULL DEFAULT 0,
+  `TransportartID` INT NOT NULL DEFAULT 0,
+  `aGewicht` VARCHAR(50) NOT NULL DEFAULT '',
+  `aPaketNummer` VARCHAR(255) NOT NULL DEFAULT '',
+  `aStatus` VARCHAR(255),
+  `aBemerkung` TEXT,
+  `aTelefon` VARCHAR(255),
+  `aName` VARCHAR(255),
+  `aEmpfaenger` VARCHAR(255),
+  `bVersendet` TINYINT(1) NOT NULL DEFAULT 0,
+  `ODBCID` INT,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  PRIMARY KEY (`PaketID`),
+  KEY (`SendungID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Verladungen (Pakete.Verladung) und die aus ihnen erzeugten VDA-4913-Übertragungen (Pakete.VDA4913, Inhalt als Text).
+CREATE TABLE IF NOT EXISTS `verladung` (
+  `verladungid` INT NOT NULL AUTO_INCREMENT,
+  `kundeid` INT,
+  `abeschreibung` TEXT,
+  `nummer` BIGINT NOT NULL DEFAULT 0,
+  `aempfnr` VARCHAR(50),
+  `asendnr` VARCHAR(50),
+  `afrachtfnr` VARCHAR(50),
+  `bgeliefert` SMALLINT NOT NULL DEFAULT 0,
+  `dtuebertragung` DATETIME,
+  `uebertragungsnummer` INT NOT NULL DEFAULT 0,
+  `eschluessel` SMALLINT NOT NULL DEFAULT 0,
+  `transportdienstid` INT,
+  `jahr` INT NOT NULL DEFAULT 0,
+  `sendungsnummer` INT NOT NULL DEFAULT 0,
+  `barchiv` SMALLINT NOT NULL DEFAULT 0,
+  `bgedruckt` SMALLINT NOT NULL DEFAULT 0,
+  `dtgeaendert` DATETIME,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  PRIMARY KEY (`verladungid`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `vda4913datensatz` (
+  `vda4913datensatzid` INT NOT NULL AUTO_INCREMENT,
+  `kundeid` INT,
+  `verladungid` INT,
+  `akundenbez` VARCHAR(255),
+  `uenum` INT NOT NULL DEFAULT 0,
+  `dtuebertragung` DATETIME,
+  `adaten` MEDIUMTEXT,
+  PRIMARY KEY (`vda4913datensatzid`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

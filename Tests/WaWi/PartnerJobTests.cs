@@ -1,0 +1,541 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using System.Xml;
+using DatabaseLibrary;
+using System.Linq;
+using System.Reflection;
+using FiBuModul.FiBuEinrichtung;
+using Logistik.Intrastat;
+using WaWi.Belege.Interfaces;
+using WaWi.Berichtsgenerator;
+using WaWi.Pakete;
+using WaWi.DatensatzKopieren;
+using WaWi.Geschäftspartner;
+using WaWi.Geschäftspartner.Ansprechpartner;
+using WaWi.Geschäftspartner.Kundenbewertung;
+using WaWi.Geschäftspartner.MarketingModul;
+using WaWi.Geschäftspartner.ProvisionsgruppenModul;
+using WaWi.MehrwertsteuerUmstellung;
+using WaWi.Rechnungsbücher;
+using WindowsControlLibrary.Benutzerverwaltung;
+using WindowsControlLibrary.Interfaces;
+using Xunit;
+
+namespace Tests.WaWi
+{
+    // Issue 11: Berichtsgenerator, GDPdU-Export und die übrigen Jobs der Partner/Logistik hinter der Anmeldung.
+    public class PartnerJobTests : IClassFixture<WaWiMandant>
+    {
+        private readonly WaWiMandant m;
+
+        public PartnerJobTests(WaWiMandant f)
+        {
+            m = f;
+            // die FiBu ist eingerichtet (Kontoarten und Geschäftspartner lesen ihre Parameter, wie in Tests.WaWi.VerweisManagerTests),
+            // der Mandant rechnet in Euro
+            m.Sql("INSERT IGNORE INTO fibuparameter (FiBuParameterID, eSKR, eKontonummern, bEingerichtet, GeschaeftsJahrID) VALUES (1, 3, 4, 1, 1);\n" +
+                  "INSERT IGNORE INTO geschaeftsjahr (JahrID, aBezeichnung, dateBeginn, dateEnde, eJahrTyp) VALUES (1, '2026', '2026-01-01', '2026-12-31', 1);\n" +
+                  "INSERT IGNORE INTO waehrung (WaehrungID, aKuerzel, aWaehrung) VALUES (1, 'EUR', 'EUR');\n" +
+                  "UPDATE mandant SET WaehrungID=1;");
+        }
+
+        // Job 8: ein Benutzerbericht "Kunden mit Ansprechpartnern" (innere Verknüpfung über ansprechpartner.KundenID,
+        // Bedingung Name wie "Mu*") liefert nur die passenden Zeilen; Kunden ohne Ansprechpartner fallen heraus.
+        [Fact]
+        public void BenutzerberichtMitVerknuepfungLiefertDieErwartetenZeilen()
+        {
+            m.Sql("INSERT INTO kunden (KundenID, Nummer, aFirm1, eTyp) VALUES (601, 30001, 'Muster GmbH', 1), (602, 30002, 'Ohne AP KG', 1), (603, 30003, 'Mueller OHG', 1);\n" +
+                  "INSERT INTO ansprechpartner (KundenID, Nummer, aVName, aName) VALUES (601, 1, 'Erika', 'Muster'), (601, 2, 'Hans', 'Huber'), (603, 1, 'Max', 'Mustermann');\n" +
+                  "INSERT INTO tabelle (TabelleID, aTabellenName, aBezeichnung, aAlias) VALUES (1, 'kunden', 'Kunden', 'k'), (2, 'ansprechpartner', 'Ansprechpartner', 'ap');\n" +
+                  "INSERT INTO datenbankfelder (DatenbankfeldID, TabelleID, eTyp, aFeld, aBezeichnung) VALUES (1, 1, 1, 'aFirm1', 'Firma'), (2, 2, 1, 'aName', 'Name'), (3, 2, 5, 'KundenID', 'Kunde');\n" +
+                  "INSERT INTO benutzerreport (BenutzerReportID, aBezeichnung, ModulID, eZugriffsflag) VALUES (1, 'Kunden mit Ansprechpartnern', 3, 1);\n" +
+                  "INSERT INTO tablejoin (TableJoinID, BenutzerReportID, TabelleID, aAlias, eJoinType, JoinTableID, JoinColumnID) VALUES (1, 1, 1, 'k', 0, NULL, NULL), (2, 1, 2, 'ap', 1, 1, 3);\n" +
+                  "INSERT INTO filtercondition (BenutzerReportID, TableID, FieldID, eConditionType, aWert1, aAnzeigeWert1, aWert2, aAnzeigeWert2) VALUES (1, 2, 2, 4, 'Mu*', 'Mu*', '', '');");
+            User u = m.Anmelden();
+            try
+            {
+                var bericht = new BenutzerReport(1);
+                // die Felder, wie die Feldauswahl sie anbietet (datenbankfelder der Tabelle, an den Join gebunden)
+                BoundBenutzerlistenFeld Feld(string alias, string name) =>
+                    BenutzerlistenFeld.ListBoundFields(bericht.TableJoins[alias]).Cast<BoundBenutzerlistenFeld>().Single(f => f.FriendlyName == name);
+                var felder = new List<BoundBenutzerlistenFeld> { Feld("k", "Firma"), Feld("ap", "Name") };
+                string sql = new Querygenerator(bericht, felder, new List<string>(), 2, System.Windows.Forms.SortOrder.Ascending).QueryString;
+                var zeilen = new List<string>();
+                using (var rd = u.Datenbankverbindung.getResultReaderEx(sql))
+                    while (rd.Read()) zeilen.Add(rd.GetString("k_Firma") + "|" + rd.GetString("ap_Name"));
+                Assert.Equal(new[] { "Muster GmbH|Muster", "Mueller OHG|Mustermann" }, zeilen);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // der GoBD-Export (GDPdUExporter ist intern: sein Formular fehlt im Baum), wie das Formular ihn aufruft
+        static string GoBDExport(string pfad, string query) =>
+            (string)typeof(GDPdUTyp).Assembly.GetType("WaWi.Berichtsgenerator.GDPdUExporter").GetMethod("GDPdUExport")
+                .Invoke(Activator.CreateInstance(typeof(GDPdUTyp).Assembly.GetType("WaWi.Berichtsgenerator.GDPdUExporter")),
+                    new object[] { Daten.ProgressDialogNone.Instanz, pfad, query, "id", 0, new GDPdUTyp(GDPdUTyp.BUCHUNGEN), "1.0",
+                        "Muster GmbH", "Hauptstr. 1, Berlin", "Prüfung 2026", false, new ZephirDate(new DateTime(2026, 1, 1)), new ZephirDate(new DateTime(2026, 12, 31)) });
+
+        // Job 9: der GoBD-Export der Buchungen schreibt Buchungen.csv (Kopfzeile und eine Zeile je Buchungsvorgang) und die
+        // index.xml, die diese Datei nennt; ohne Buchungen im Auswahl-Query entsteht keine Datei ("  ").
+        [Fact]
+        public void GoBDExportSchreibtIndexXmlMitIhrerCsvDatei()
+        {
+            m.Sql("INSERT INTO buchungsperiode (PeriodeID, aBezeichnung, Jahr, Monat, Quartal, JahrID) VALUES (1, 'März 2026', 2026, 3, 1, 1);\n" +
+                  "INSERT INTO steuerschluessel (SteuerschluesselID, Nummer, aBezeichnung, fpSteuersatz) VALUES (1, 3, 'USt 19 %', 19);\n" +
+                  "INSERT INTO sachkonto (SachKontoID, Nummer, aBezeichnung) VALUES (1, '1200', 'Bank'), (2, '8400', 'Erlöse 19 %');\n" +
+                  "INSERT INTO buchung (BuchungID, Nummer, PeriodeID, WaehrungID, dateBelegdatum, dateAktDatum) VALUES (1, 77, 1, 1, '2026-03-05', '2026-03-06');\n" +
+                  "INSERT INTO buchungsvorgang (BuchungVorgangID, BuchungID, Konto, KontoID, GegenKonto, GegenKontoID, fpUmsatzSoll, fpUmsatzHaben, SteuerschluesselID, aBelegNr1, aBuchungsText) " +
+                  "VALUES (1, 1, 1200, 1, 8400, 2, 119, 0, 1, 'RE-4711', 'Verkauf Schrauben');");
+            string pfad = Path.Combine(Path.GetTempPath(), "gobd_" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
+            Directory.CreateDirectory(pfad);
+            User u = m.Anmelden();
+            try
+            {
+                Assert.Equal("  ", GoBDExport(pfad, "SELECT BuchungVorgangID AS id FROM buchungsvorgang WHERE FALSE"));
+                Assert.False(File.Exists(pfad + "index.xml"));
+
+                Assert.Equal("", GoBDExport(pfad, "SELECT BuchungVorgangID AS id FROM buchungsvorgang"));
+                var index = new XmlDocument { XmlResolver = null };
+                index.Load(pfad + "index.xml");
+                Assert.Equal(new[] { "Buchungen.csv" }, index.SelectNodes("//Table/URL").Cast<XmlNode>().Select(n => n.InnerText).ToArray());
+                Assert.True(File.Exists(pfad + "GoBD-01-08-2002.dtd"));
+                string[] csv = File.ReadAllLines(pfad + "Buchungen.csv", Encoding.Default);
+                Assert.Equal(2, csv.Length);
+                Assert.Contains("Verkauf Schrauben", csv[1]);
+                Assert.Contains("RE-4711", csv[1]);
+                Assert.Contains("119,00", csv[1]);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+                Directory.Delete(pfad, true);
+            }
+        }
+
+        // Job 3: die Lieferantenbewertung über Bestellungen zählt je Bestellposition ihre Folgepositionen nach Werktreue
+        // (ohne Retoure 100 Punkte, mit 0) und ordnet den Durchschnitt einem Intervall zu. Folgebelege zählen nur als
+        // Auftrag, Projekt oder Rechnung: die Position mit Wareneingang als Folgebeleg fällt heraus. Das Intervall wird die ABC-Klasse
+        // des Lieferanten.
+        [Fact]
+        public void LieferantenbewertungZaehltWerktreueNachFolgebelegen()
+        {
+            m.Sql("INSERT INTO kunden (KundenID, Nummer, aFirm1, eTyp) VALUES (701, 70001, 'Schrauben AG', 2);\n" +
+                  "INSERT INTO einkaufbeleg (BelegID, BelegTyp, BelegNummer, GeschaeftspartnerID, Kundennummer, aLieferantenBez, dateAusgang) VALUES " +
+                  "(71, -1073741822, 5001, 701, 70001, 'Schrauben AG', '2026-03-01'), (72, 536870917, 9001, 701, 70001, '', '2026-03-10'), " +
+                  $"(73, {(int)ProjektbelegTyp.Projekt}, 9002, 701, 70001, '', '2026-03-11'), (74, 1073741827, 9003, 701, 70001, '', '2026-03-12');\n" +
+                  "INSERT INTO bestellungartikelpositionen (BestellungArtikelPositionenID, BestellungID, aArtikelNummer, ePositionsTyp, fpMenge) VALUES " +
+                  "(711, 71, 'A-1', 10, 10), (712, 71, 'A-2', 10, 5), (713, 71, 'A-3', 10, 4);\n" +
+                  "INSERT INTO einkaufartikelpositionen (EinkaufArtikelPositionenID, BelegID, BestellungArtikelPositionenID, fpMenge, fpRetouremenge) VALUES " +
+                  "(1, 72, 711, 10, 0), (2, 73, 712, 5, 2), (3, 74, 713, 4, 0);\n" +
+                  "INSERT INTO datehistory (dateZeit, datefaellig, PositionsID) VALUES ('2026-03-01', '2026-03-09', 711), ('2026-03-01', '2026-03-09', 712), ('2026-03-01', '2026-03-09', 713);\n" +
+                  "INSERT INTO kundenbewertungmerkmal (kundenbewertungmerkmalID, aBez, eTyp) VALUES (1, 'Werktreue', 0);\n" +
+                  "INSERT INTO kundenbewertungauspraegung (kundenbewertungauspraegungID, kundenbewertungmerkmalID, aBez, punktzahl) VALUES (1, 1, 'werktreu', 100), (2, 1, 'Retoure', 0);\n" +
+                  "INSERT INTO kundenbewertung (kundenbewertungID, aBez, von, bis, bsichtbar) VALUES (1, 'A', 60, 100, 1), (2, 'B', 0, 59.99, 1);");
+            User u = m.Anmelden();
+            try
+            {
+                var bewertung = new Kundenbewertung();
+                bewertung.AnalyseDurchführen();
+                var ergebnis = Assert.Single(bewertung.Ergebnisliste);
+                Assert.Equal(701, ergebnis.KundenID);
+                Assert.Equal(new[] { 1m, 1m }, ergebnis.Merkmalliste[0].Ausprägungen.Select(a => (decimal)a.AnalyseAnzahl).ToArray());
+                Assert.Equal(50m, ergebnis.AnalyseGesamtPunktzahl);
+                Assert.Equal("B", ergebnis.AnalyseIntervall.Bezeichnung);
+                bewertung.ÜbernehmenKunden();
+                Assert.Equal("B", u.Datenbankverbindung.gettext("SELECT aABC FROM kunden WHERE KundenID=701"));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Vorlage neuer Kunden und Ansprechpartner: der Standardkunde 1 mit seinem Standardansprechpartner (Anrede und Titel
+        // sind Stammdaten)
+        void Vorlage() =>
+            m.Sql("INSERT IGNORE INTO kunden (KundenID, Nummer, eTyp) VALUES (1, 0, 1);\n" +
+                  "INSERT IGNORE INTO anrede (AnredeID, aAnrede, aBriefanrede, aTextAnrede) VALUES (1, 'Frau', 'Sehr geehrte Frau', 'Frau');\n" +
+                  "INSERT IGNORE INTO titel (TitelID, aTitel) VALUES (1, '');\n" +
+                  "INSERT IGNORE INTO ansprechpartner (AnspID, KundenID, Nummer, AnredeID, TitelID) VALUES (1, 1, 1, 1, 1);");
+
+        // Job 1: ein neuer Kunde (nach der Vorlage KundenID 1) mit Ansprechpartner, Kreditlimit und SEPA-Mandat wird
+        // gespeichert und vollständig wieder geladen; das Kreditlimit trägt einen Auftrag bis zu seiner Höhe.
+        [Fact]
+        public void KundeMitAnsprechpartnerKreditlimitUndSepaMandat()
+        {
+            Vorlage();
+            User u = m.Anmelden();
+            try
+            {
+                var kunde = new Kunde { FirmBez1 = "Neukunde GmbH" };
+                kunde.QueryEditmode();
+                kunde.Bonitaet.Kreditlimit = 5000;
+                var ap = new Ansprechpartner(kunde) { Vorname = "Erika", Nachname = "Neumann", AnredeID = 1, TitelID = 1 };
+                ap.Save();
+                kunde.Sepamandat = new SepaMandate(kunde, u) { DatumUnterschrift = new ZephirDate(new DateTime(2026, 2, 1)), Bemerkungen = "Basislastschrift", datenbankoperation = SepaMandate.Datenbankoperation.Einfügen };
+                kunde.Save();
+                kunde.LeaveEditmode();
+
+                var geladen = new Kunde(kunde.ID);
+                Assert.Equal("Neukunde GmbH", geladen.FirmBez1);
+                Assert.NotEqual(0, geladen.Nummer);
+                Assert.Equal(5000m, geladen.Bonitaet.Kreditlimit);
+                Assert.Equal("Neumann", Assert.Single(geladen.Ansprechpartner.Cast<Ansprechpartner>()).Nachname);
+                Assert.Equal("Basislastschrift", geladen.Sepamandat.Bemerkungen);
+                Assert.Equal(new DateTime(2026, 2, 1), geladen.Sepamandat.DatumUnterschrift.Datum);
+                Assert.True(geladen.KreditAusreichend(5000));
+                Assert.False(geladen.KreditAusreichend(5000.01m));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Job 2: die Provisionsberechnung eines Vertreters für die aktuelle Periode: 5 % Umsatzprovision auf die offenen
+        // Belege seiner Kondition (nach Anteil: 1000 + 50 % von 500) und auf seine Direktzuweisungen (200); verbuchte
+        // Belege zählen nicht. Ergebnis je Basis und gesamt am Vertreter.
+        [Fact]
+        public void ProvisionEinesVertretersFuerDiePeriode()
+        {
+            m.Sql("INSERT INTO provisionsgruppen (ProvisionsgruppenID, Nummer, aBezeichnung) VALUES (801, 801, 'Umsatz 5 %');\n" +
+                  "INSERT INTO provisionsgruppeneintrag (ProvisionsgruppenID, eProvisionBasis, fpProvisionSatz) VALUES (801, 0, 5);\n" +
+                  "INSERT INTO vertreterprovisionberechnungperiode (ProvisionberechnungperiodeID, aBezeichnung, monatAnfang, monatEnde, jahrAnfang, jahrEnde) VALUES (1, 'März 2026', 3, 3, 2026, 2026);\n" +
+                  "INSERT INTO wawieinrichtung (WaWiEinrichtungID, AktPeriodeID) VALUES (1, 1) ON DUPLICATE KEY UPDATE AktPeriodeID=1;");
+            var einrichtung = typeof(global::WaWi.Belege.WaWiEinrichtung.WaWiEinrichtung).GetField("einrichtung", BindingFlags.NonPublic | BindingFlags.Static);
+            einrichtung.SetValue(null, null); // die Einrichtung eines anderen Mandanten nicht weiterverwenden
+            User u = m.Anmelden();
+            try
+            {
+                var vertreter = new Vertreter(u) { Name = "Hans Vertreter", Direkt_ProvGrID = 801 };
+                vertreter.Save();
+                var kondition = new VertreterKonditionen(vertreter) { KonditionenTyp = KonditionenTyp.Kunde, VerknüpfungsTyp = KonditionenVerknüpfungsTyp.Und, ProvisionsgruppenID = 801 };
+                kondition.Save();
+                m.Sql("INSERT INTO vertreterbelege (VertreterID, VertreterKonditionID, eHerkunft, Belegnummer, fpUmsatz, Anteil, bVerbucht) VALUES " +
+                      $"({vertreter.ID}, {kondition.ID}, 1, 1, 1000, 100, 0), ({vertreter.ID}, {kondition.ID}, 1, 2, 500, 50, 0), ({vertreter.ID}, {kondition.ID}, 1, 3, 9000, 100, 1), " +
+                      $"({vertreter.ID}, NULL, 0, 4, 200, 100, 0);");
+
+                new Provisionsberechnung(vertreter, u);
+
+                var geladen = new Vertreter(u, vertreter.ID);
+                Assert.Equal(72.50m, geladen.ProvisionAufUmsatz);
+                Assert.Equal(72.50m, geladen.Gesamtprovision);
+                var provisionen = geladen.Vertreterprovisionen.Cast<VertreterProvision>().Where(p => p.Provision != 0).OrderBy(p => p.Provision).ToArray();
+                Assert.Equal(new[] { 10m, 62.50m }, provisionen.Select(p => p.Provision).ToArray());
+                Assert.Equal(new[] { 200m, 1250m }, provisionen.Select(p => p.Umsroh).ToArray());
+            }
+            finally
+            {
+                einrichtung.SetValue(null, null);
+                u.LogoutEx(true);
+            }
+        }
+
+        // Job 4: ein Marketing-Kontakt (Telefonat) mit einem Kunden wird gespeichert und unter den Kontakten des Kunden im
+        // Zeitraum mit Art, Betreff, Uhrzeit und Dauer wieder geladen; eine unbekannte Kontaktart speichert er nicht.
+        [Fact]
+        public void KontaktMitKundeGespeichertUndImZeitraumGefunden()
+        {
+            m.Sql("INSERT INTO kunden (KundenID, Nummer, aFirm1, eTyp) VALUES (901, 90001, 'Kontakt GmbH', 1);\n" +
+                  "INSERT INTO kontaktart (KontaktartID, aKontaktart) VALUES (1, 'Besuch'), (2, 'Telefonat');");
+            User u = m.Anmelden();
+            try
+            {
+                var kontakt = new Kontakt(u)
+                {
+                    TeilnehmerTyp = TeilnehmerTyp.KundeInteressent, TeilnehmerID = 901, Firma = "Kontakt GmbH", Kontaktart = "Telefonat",
+                    Betreff = "Angebot besprochen", Date = new ZephirDate(new DateTime(2026, 5, 4)), Uhrzeit = "14:30", Dauer = "00:20"
+                };
+                kontakt.Save();
+
+                var fremd = new Kontakt(u) { Kontaktart = "Brieftaube", Betreff = "x" };
+                Assert.Throws<ZephirRecordNotFoundException>(() => fremd.Save());
+
+                var gefunden = Kontakt.GeschäftspartnerKontakte(Geschäftspartner.GeschäftspartnerLaden(901), new ZephirDate(new DateTime(2026, 5, 1)), new ZephirDate(new DateTime(2026, 5, 31)));
+                var k = Assert.Single(gefunden);
+                Assert.Equal(kontakt.ID, k.ID);
+                Assert.Equal("Telefonat", k.Kontaktart);
+                Assert.Equal("Angebot besprochen", k.Betreff);
+                Assert.Equal("00:20", k.Dauer);
+                Assert.Equal(new TimeSpan(14, 30, 0), DateTime.Parse(k.Uhrzeit).TimeOfDay);
+                Assert.Empty(Kontakt.GeschäftspartnerKontakte(Geschäftspartner.GeschäftspartnerLaden(901), new ZephirDate(new DateTime(2026, 6, 1)), null));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Job 11, Regeln der Verbuchung der Rechnungsbücher: in einer gespeicherten Auswertungsperiode (März bis April)
+        // sind nur die noch nicht gebuchten Ausgangsrechnungen dieses Zeitraums zu buchen; ohne solche Belege oder mit einer
+        // falschen Periode bricht das Verbuchen ab.
+        [Fact]
+        public void RechnungsbuchZuVerbuchenNurUngebuchteRechnungenDerPeriode()
+        {
+            m.Sql("INSERT INTO kunden (KundenID, Nummer, aFirm1, eTyp) VALUES (1101, 110001, 'Buch KG', 1);\n" +
+                  "INSERT INTO einkaufbeleg (BelegID, BelegTyp, BelegNummer, GeschaeftspartnerID, dateAusgang, bGebucht) VALUES " +
+                  "(1111, 536870917, 1, 1101, '2025-03-10', 0), (1112, 536870917, 2, 1101, '2025-04-30 18:00', 1), (1113, 536870917, 3, 1101, '2025-05-01', 0), " +
+                  "(1114, -2147483646, 4, 1101, '2025-03-11', 0);");
+            User u = m.Anmelden();
+            try
+            {
+                var periode = new WaWiAuswertungsPeriode(u) { MonatAnfang = 3, JahrAnfang = 2025, MonatEnde = 4, JahrEnde = 2025 };
+                periode.Save();
+                var verbuchung = new WaWiVerbuchung(u, new WaWiAuswertungsPeriode(u, periode.ID), null);
+                Assert.False(verbuchung.AlleVerbucht(VerbuchungsTyp.REAusgang));
+                string sql = WaWiVerbuchung.VerbuchungsBelegeSuchen(VerbuchungsTyp.REAusgang, new ZephirDate(new DateTime(2025, 3, 1)), new ZephirDate(new DateTime(2025, 4, 30)), true);
+                Assert.Equal(new[] { "1111" }, u.Datenbankverbindung.getSingleColumn("SELECT belegID FROM (" + sql + ") x").Cast<object>().Select(o => o.ToString()).ToArray());
+
+                Assert.True(verbuchung.AlleVerbucht(VerbuchungsTyp.REEingang));
+                Assert.Throws<ApplicationException>(() => verbuchung.AlleVerbuchen(VerbuchungsTyp.REEingang));
+                var falsch = new WaWiVerbuchung(u, new WaWiAuswertungsPeriode(u) { MonatAnfang = 5, JahrAnfang = 2025, MonatEnde = 4, JahrEnde = 2025 }, null);
+                Assert.Contains("Periode", Assert.Throws<ApplicationException>(() => falsch.AlleVerbuchen(VerbuchungsTyp.REAusgang)).Message);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Job 10: die Mehrwertsteuerumstellung (16 % -> 19 %, SKR der FiBu) stellt Artikel und Kunden mit den alten
+        // Steuerschlüsseln auf die neuen um und setzt die Erlös- und Kostenkonten der Artikel auf die neuen Konten; ein fehlendes
+        // altes Konto hält sie vorher an, ohne Schlüssel nimmt sie keinen alten an.
+        [Fact]
+        public void MehrwertsteuerumstellungStelltArtikelUndKundenUm()
+        {
+            m.Sql("INSERT INTO mwstumstellung (bErmaesigt, eSKR, fpSteuersatzAlt, fpSteuersatzNeu, StSchlEinkaufNeu, StSchlVerkaufNeu, KontoNeuKosten, KontoNeuErloes) VALUES (0, 3, 16, 19, 9, 3, 3400, 8400);\n" +
+                  "INSERT INTO steuerschluessel (SteuerschluesselID, Nummer, SKRNummer, aBezeichnung, fpSteuersatz) VALUES (1201, 5, 3, 'USt 16 %', 16), (1202, 3, 3, 'USt 19 %', 19), (1203, 7, 3, 'VSt 16 %', 16), (1204, 9, 3, 'VSt 19 %', 19);\n" +
+                  "INSERT INTO sachkonto (SachKontoID, Nummer, SKRNummer, aBezeichnung) VALUES (1211, '8300', 3, 'Erlöse 16 %'), (1212, '8400', 3, 'Erlöse 19 %'), (1213, '3300', 3, 'Wareneingang 16 %'), (1214, '3400', 3, 'Wareneingang 19 %');\n" +
+                  "INSERT INTO basisartikel (BasisArtikelID, StSchlVkID, StSchlEkID, erloeskontoID, kostenkontoID) VALUES (1221, 1201, 1203, 1211, 1213), (1222, 1202, 1204, 1212, 1214);\n" +
+                  "INSERT INTO kunden (KundenID, Nummer, eTyp, StSchlID) VALUES (1231, 123001, 1, 1201), (1232, 123002, 2, 1203);\n" +
+                  // die Stücklistentabellen fehlen dem ausgelieferten Schema noch (Teil Stückliste); hier nur, damit die Umstellung sie schreiben kann
+                  "CREATE TABLE IF NOT EXISTS stuecklisten (StuecklistenID INT PRIMARY KEY, StSchl_VK INT);\n" +
+                  "CREATE TABLE IF NOT EXISTS stklst_positionen (StklstPositionenID INT PRIMARY KEY, StSchl_VK INT);\n" +
+                  // der Steuerschlüssel liest seinen Ort über ort.OrtID (im Zweig rewe im Schema; bis dahin wie dort der ReWe-Mandant)
+                  "ALTER TABLE ort ADD COLUMN IF NOT EXISTS OrtID INT;");
+            User u = m.Anmelden();
+            try
+            {
+                var umstellung = new Mehrwertsteuerumstellung(false, FiBuParameter.GetFibuParameter(u));
+                Assert.Equal(19m, umstellung.NeuerSteuersatz);
+                Assert.Throws<InvalidOperationException>(() => umstellung.StSchlVerkaufAltNr = 0);
+                umstellung.StSchlVerkaufAltNr = 5;
+                umstellung.StSchlEinkaufAltNr = 7;
+                umstellung.ErlöseAlt = 8301;
+                umstellung.KostenAlt = 3300;
+                Assert.Throws<ApplicationException>(() => umstellung.DatenÜbernehmen());
+                umstellung.ErlöseAlt = 8300;
+                umstellung.DatenÜbernehmen();
+                umstellung.ÜbernehmenInArtikelstammUndKunden(true, false);
+
+                var artikel = u.Datenbankverbindung.getSingleRow_Raw("SELECT StSchlVkID, StSchlEkID, erloeskontoID, kostenkontoID FROM basisartikel WHERE BasisArtikelID=1221");
+                Assert.Equal(new[] { 1202, 1204, 1212, 1214 }, artikel.Cast<object>().Select(Convert.ToInt32).ToArray());
+                Assert.Equal(new[] { "1202", "1204" }, u.Datenbankverbindung.getSingleColumn("SELECT StSchlID FROM kunden WHERE KundenID IN (1231, 1232) ORDER BY KundenID").Cast<object>().Select(o => o.ToString()).ToArray());
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Job 6: die Intrastat-Meldung für März mit ihren gespeicherten Positionen wird als INSTAT/XML-Datei (iso-8859-1)
+        // geschrieben: Wareneingänge unter flowCode A, Rechnungen und Lieferscheine unter D, die Kennung aus der Steuernummer
+        // des Mandanten.
+        [Fact]
+        public void IntrastatMeldungAlsInstatXmlDatei()
+        {
+            m.Sql("UPDATE mandant SET aSteuerNr='123/456/78901';\n" +
+                  "INSERT INTO land (LandID, aLandname, aIntrastatKrzZeichen) VALUES (1301, 'Frankreich', 'FR');\n" +
+                  "INSERT INTO intrastatgeschaftsart (IntraGeschArtID, GeschArtNr, aGeschArtBeschreibung) VALUES (1, 11, 'Kauf');");
+            string datei = Path.GetTempFileName();
+            User u = m.Anmelden();
+            try
+            {
+                var meldung = new Intrastat("Meldung März", new ZephirDate(new DateTime(2026, 3, 1)), new ZephirDate(new DateTime(2026, 3, 31))) { Bemerkungen = "Meldung März" };
+                meldung.Save();
+                meldung.LeaveEditmode();
+                m.Sql("INSERT INTO intrastatmeldungspositionen (IntraMeldungsID, aWarenNummer, aWarenBezeichnung, VersendungsBestimmungsLandID, UrsprungsLandID, GeschaeftsArtID, Eigenmasse, Menge, RechnungsBetrag, BelegTyp) VALUES " +
+                      $"({meldung.ID}, '73181595', 'Schrauben', 1301, 1301, 1, 12, 500, 250, 1073741827), ({meldung.ID}, '73181691', 'Muttern', 1301, 1, 1, 3, 200, 80, 536870917);");
+
+                var geladen = new Intrastat(meldung.ID) { MeldungPositionsListe = new List<IntraMeldPos>(), EnthältEingänge = true, EnthältVersendungen = true };
+                Assert.Equal(2, geladen.GetSavedPositions(false).Count);
+                File.WriteAllText(datei, new IntraXML(geladen, "XGTEST0001", true).xml, Encoding.GetEncoding("iso-8859-1"));
+
+                var doc = new XmlDocument();
+                doc.Load(datei);
+                Assert.Equal("73181595", doc.SelectSingleNode("//Declaration[flowCode='A']/Item/CN8/CN8Code").InnerText);
+                Assert.Equal("73181691", doc.SelectSingleNode("//Declaration[flowCode='D']/Item/CN8/CN8Code").InnerText);
+                Assert.Equal("FR", doc.SelectSingleNode("//Declaration[flowCode='A']/Item/countryOfOriginCode").InnerText);
+                Assert.Equal("12345678901000", doc.SelectSingleNode("//Declaration/PSIId").InnerText);
+                Assert.Equal("2026-03", doc.SelectSingleNode("//Declaration/referencePeriod").InnerText);
+                Assert.Equal("Meldung März", doc.SelectSingleNode("//Party[@partyRole='sender']/interchangeAgreementId").InnerText);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+                File.Delete(datei);
+            }
+        }
+
+        // Job 13 (006 Gebäudemanagement): der Export (GManagementExport, Datei "_cs") schreibt Mandant, Anschrift und die
+        // gewählten Bereiche als XML mit Schema; der Import liest aus dieser Datei Standort und Gebäude wieder ein.
+        [Fact]
+        public void GebaeudemanagementExportDateiWirdVomImportGelesen()
+        {
+            string datei = Path.GetTempFileName();
+            User u = m.Anmelden();
+            try
+            {
+                var standort = new Daten.Mgmt.Personal.Gebäudemanagement.Standort { Kennzeichen = "EX-1", Bezeichnung = "Werk Süd" };
+                standort.Save();
+                var gebäude = new Daten.Mgmt.Personal.Gebäudemanagement.Gebäude(standort) { Kennzeichen = "EX-1-G1", Bezeichnung = "Halle 2" };
+                gebäude.Save();
+                new global::WaWi.Artikel.Artikelstamm.ImportExportXML.GManagementExport(new List<object> { standort, gebäude }, false).SpeichereXML(datei);
+
+                var ds = new System.Data.DataSet();
+                ds.ReadXml(datei);
+                var import = new global::WaWi.Artikel.Artikelstamm.ImportExportXML.GManagementImport(ds);
+                Assert.True(import.LadeXML());
+                Assert.Equal(new[] { "EX-1" }, import.StandortList.Select(x => x.Kennzeichen).ToArray());
+                Assert.Equal(new[] { "Halle 2" }, import.GebäudeList.Select(x => x.Bezeichnung).ToArray());
+            }
+            finally
+            {
+                u.LogoutEx(true);
+                File.Delete(datei);
+            }
+        }
+
+        // Job 13: der Datensatzkopierer legt einen Ansprechpartner bei einem anderen Kunden neu an, mit Namen, Kontaktdaten
+        // und (gleicher Partnertyp) den Belegzuordnungen des Originals; das Original bleibt.
+        [Fact]
+        public void DatensatzkopiererKopiertAnsprechpartnerZuAnderemKunden()
+        {
+            Vorlage();
+            m.Sql("INSERT INTO kunden (KundenID, Nummer, aFirm1, eTyp) VALUES (1401, 140001, 'Alt GmbH', 1), (1402, 140002, 'Neu AG', 1);\n" +
+                  "INSERT INTO ansprechpartner (AnspID, KundenID, Nummer, AnredeID, TitelID, aVName, aName, aEmail, aFirmBez1, bRechnung) VALUES (1411, 1401, 1, 1, 1, 'Karl', 'Kopie', 'karl@alt.example', 'Alt GmbH', 1);");
+            User u = m.Anmelden();
+            try
+            {
+                var neu = DatensatzKopierer.Ansprechpartner2Ansprechpartner(new Ansprechpartner(u, 1411), Geschäftspartner.GeschäftspartnerLaden(1402));
+
+                var geladen = Assert.Single(Geschäftspartner.GeschäftspartnerLaden(1402).Ansprechpartner.Cast<Ansprechpartner>());
+                Assert.Equal(neu.ID, geladen.ID);
+                Assert.Equal(("Karl", "Kopie", "karl@alt.example"), (geladen.Vorname, geladen.Nachname, geladen.EMail));
+                Assert.True(geladen.Rechnung);
+                Assert.Equal("Kopie", Assert.Single(Geschäftspartner.GeschäftspartnerLaden(1401).Ansprechpartner.Cast<Ansprechpartner>()).Nachname);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Job 13 (Postbuch): mit der Zusammenfassung eines Postbucheintrags wird der daran hängende Kontakt eines Kunden zum
+        // manuellen Kontakt mit Firma und Ansprechpartner als Text; Posteintrag und Kontakt finden einander.
+        [Fact]
+        public void PostbucheintragMachtSeinenKontaktManuell()
+        {
+            m.Sql("INSERT INTO kontakte (KontaktID, TeilnehmerID, eTeilnehmerTyp, AnsprechID, aFirma) VALUES (1501, 1502, 1, 1503, 'Alt');\n" +
+                  "INSERT INTO posteintraege (PosteintragID, KontaktID, aBetreff) VALUES (1511, 1501, 'Angebot');");
+            User u = m.Anmelden();
+            try
+            {
+                // die Zusammenfassung legt nur Code derselben Assembly an (interner Konstruktor; ihr Formular fehlt im Baum)
+                var info = (global::WaWi.Postbuch.PostbucheintragInfo)Activator.CreateInstance(typeof(global::WaWi.Postbuch.PostbucheintragInfo), BindingFlags.NonPublic | BindingFlags.Instance, null,
+                    new object[] { 1511, "Angebot", new DateTime(2026, 6, 1), PostAdresstyp.GetValues()[0], "Brief GmbH", "Frau Post", 1501 }, null);
+                Assert.Equal(1501, Kontakt.FuncKontaktID(1511));
+                Assert.Equal(1511, Kontakt.FuncPosteintragID(1501));
+                Kontakt.AufManuellSetzenNachPosteintrag(info);
+
+                var k = u.Datenbankverbindung.getSingleRow_Raw("SELECT eTeilnehmerTyp, TeilnehmerID, AnsprechID, aFirma, aAnsprechpartner FROM kontakte WHERE KontaktID=1501");
+                Assert.Equal(new object[] { TeilnehmerTyp.Manuell.ID, null, null, "Brief GmbH", "Frau Post" },
+                    k.Cast<object>().Select(o => o is DBNull ? null : o is string ? o : (object)Convert.ToInt32(o)).ToArray());
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Job 5 (Packpläne): ein Packplan "Gitterbox" mit zwei Verpackungsebenen und je einem Packhilfsmittel wird gespeichert
+        // und über seine Nummer geladen; das automatische Label ist groß (M) für die äußere, klein (S) für die innerste Ebene und
+        // ihr Packhilfsmittel, Packkennung und feste Labelart des anderen Hilfsmittels bleiben, Menge 0 wird 1.
+        [Fact]
+        public void PackplanMitEbenenUndPackhilfsmittelnGespeichertUndGeladen()
+        {
+            User u = m.Anmelden();
+            try
+            {
+                var plan = new Packplan();
+                plan.QueryEditmode();
+                plan.Bezeichnung = "Gitterbox";
+                plan.Positionen.Add(new PackplanPosition(plan) { Menge = 4 });
+                plan.Positionen.Add(new PackplanPosition(plan) { IstPackhilfsmittel = true, AutoLabel = false, EnumLabel = EnumLabelkennung.None, VDApackkennung = VDApackkennung.MK });
+                plan.Positionen.Add(new PackplanPosition(plan) { Menge = 0 });
+                plan.Positionen.Add(new PackplanPosition(plan) { IstPackhilfsmittel = true });
+                plan.UpdatePositionen();
+                plan.Save();
+                plan.LeaveEditmode();
+
+                var geladen = Packplan.LoadByNummer(plan.Nummer);
+                Assert.Equal("Gitterbox", geladen.Bezeichnung);
+                Assert.Equal(2, geladen.Tiefe);
+                Assert.Equal(new[] { EnumLabelkennung.M, EnumLabelkennung.None, EnumLabelkennung.S, EnumLabelkennung.S }, geladen.Positionen.Select(p => p.GetEnumLabelkennung()).ToArray());
+                Assert.Equal(new[] { VDAlabelkennung.groß, VDAlabelkennung.klein }, geladen.PackHierarchie.Select(p => p.GetKennung()).ToArray());
+                Assert.Equal(VDApackkennung.MK, geladen.Positionen[1].VDApackkennung);
+                Assert.Equal(new[] { 4m, 1m, 1m, 1m }, geladen.Positionen.Select(p => p.Menge).ToArray());
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Job 6 (VDA 4913): die Übertragungsdatei einer Verladung (noch ohne Sendungen) besteht aus Vorsatz 711 mit Empfänger-,
+        // Sender- und Frachtführernummer, alter und neuer Übertragungsnummer und Datum und Nachsatz 719 mit den Satzzählern, je
+        // 128 Zeichen, in EBCDIC (IBM273) geschrieben; die Übertragung wird mit ihrem Inhalt gespeichert.
+        [Fact]
+        public void Vda4913DateiEinerVerladungMitVorUndNachsatz()
+        {
+            // der Nummernkreis der Verladungen ist Stammdatum des Mandanten (nicht ausgeliefert)
+            m.Sql("INSERT IGNORE INTO wawieinrichtung (WaWiEinrichtungID) VALUES (1);\nINSERT INTO laufendenummern (aBez, aWert) VALUES ('Verladung', '1');");
+            var einrichtung = typeof(global::WaWi.Belege.WaWiEinrichtung.WaWiEinrichtung).GetField("einrichtung", BindingFlags.NonPublic | BindingFlags.Static);
+            einrichtung.SetValue(null, null);
+            string datei = Path.GetTempFileName();
+            User u = m.Anmelden();
+            try
+            {
+                var verladung = new Verladung((Kunde)null);
+                verladung.QueryEditmode();
+                verladung.Empfängernummer = "12345";
+                verladung.Sendernummer = "987654321";
+                verladung.FrachtführerNr = "55";
+                verladung.Save();
+
+                var vda = new VDA4913(new DateTime(2026, 6, 15), verladung, 41, 42);
+                vda.ErzeugeStream(false);
+                vda.Save();
+                File.WriteAllBytes(datei, vda.Stream.ToArray());
+
+                string text = Encoding.GetEncoding(20273).GetString(File.ReadAllBytes(datei));
+                Assert.Equal(256, text.Length);
+                Assert.Equal("71103" + "12345    " + "987654321" + "00041" + "00042" + "260615", text.Substring(0, 39));
+                Assert.Equal("55       ", text.Substring(48, 9));
+                Assert.StartsWith("719020000001" + "0000000" + "0000000", text.Substring(128));
+                Assert.Equal(vda.Content, u.Datenbankverbindung.gettext("SELECT adaten FROM vda4913datensatz WHERE uenum=42"));
+            }
+            finally
+            {
+                einrichtung.SetValue(null, null);
+                u.LogoutEx(true);
+                File.Delete(datei);
+            }
+        }
+    }
+}
