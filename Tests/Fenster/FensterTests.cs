@@ -96,8 +96,7 @@ namespace Tests.Fenster
         public void KategorienbaumLegtGruppenAnUndOrdnetSieZu()
         {
             m.Anmelden();
-            MandantFixture.Mysql($"USE `{m.Name}`; INSERT INTO kategorien (KategorienID, aBez, lft, rgt, root) VALUES (2, 'Kundenkategorien', 1, 2, 2);" +
-                "CREATE TABLE kundenkategorienzuordnung (KundenID INT NOT NULL, KategorienID INT NOT NULL, PRIMARY KEY (KundenID, KategorienID));");
+            MandantFixture.Mysql($"USE `{m.Name}`; INSERT INTO kategorien (KategorienID, aBez, lft, rgt, root) VALUES (2, 'Kundenkategorien', 1, 2, 2);");
             int erste;
             using (var träger = new Form())
             using (var baum = new KategorieControl())
