@@ -817,3 +817,85 @@ CREATE TABLE IF NOT EXISTS `belegdruckeinstellungen` (
   `fpMenge` DECIMAL(20,6) NOT NULL DEFAULT 0,
   PRIMARY KEY (`DruckAnsichtsOptionenID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Die eine Zeile der WaWi-Einrichtung (WaWiEinrichtung lädt ID 1 und wirft ohne sie; jeder Beleg liest sie);
+-- Gewichtseinheit kg (EinheitenTabelle.KILOGRAMM, die Vorgabe von WaWiEinrichtung.gewichtseinheitID)
+INSERT IGNORE INTO `wawieinrichtung` (`WaWiEinrichtungID`, `GewichtsEinheitID`) VALUES (1, 19);
+
+-- Lagereinrichtung (LagerEinrichtung.Load/Save; jeder neue Beleg liest daraus sein Standardlager); die eine Zeile ID 1
+CREATE TABLE IF NOT EXISTS `lagereinrichtung` (
+  `LagerEinrichtungID` INT NOT NULL,
+  `InventurLoeschen` INT NOT NULL DEFAULT 0,
+  `bInvLoeschFlag` TINYINT(1) NOT NULL DEFAULT 0,
+  `bLagerplatzPruefung` TINYINT(1) NOT NULL DEFAULT 0,
+  `StandardlagerID` INT,
+  `bMLFuehren` TINYINT(1) NOT NULL DEFAULT 0,
+  `DefaultStuecklistenPreislistenID` INT NOT NULL DEFAULT 0,
+  `ZweitWaehrungID` INT NOT NULL DEFAULT 0,
+  `fpObergrenzeA` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpUntergrenzeC` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `eDispositionsTypA` INT NOT NULL DEFAULT 0,
+  `eDispositionsTypB` INT NOT NULL DEFAULT 0,
+  `eDispositionsTypC` INT NOT NULL DEFAULT 0,
+  `ArtikelUmsatzAbcUntergrenzeA` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `ArtikelUmsatzAbcUntergrenzeB` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `ArtikelUmsatzAbcAuswertungsArt` INT NOT NULL DEFAULT 0,
+  `ArtikelUmsatzAbcBerechnungsArt` INT NOT NULL DEFAULT 0,
+  `fpGemeinkostenZuschlag` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpGewinnUndRisikoZuschlag` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `KalkulationsschemaVerkauf` INT,
+  `KalkulationsschemaProduktion` INT,
+  `fpLohnkostensatz` DECIMAL(20,6),
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  PRIMARY KEY (`LagerEinrichtungID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+INSERT IGNORE INTO `lagereinrichtung` (`LagerEinrichtungID`) VALUES (1);
+
+-- Preislisten (LagerEinrichtung.Load liest ihre Namen, aBez als ZJson je Sprache)
+CREATE TABLE IF NOT EXISTS `preisliste` (
+  `PreislisteID` INT NOT NULL AUTO_INCREMENT,
+  `aBez` TEXT,
+  PRIMARY KEY (`PreislisteID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Einzelobjekte (Serien-, Chargen-, Zeichnungsnummern) der Hauptbelegpositionen (PositionsEinzelObjekt, Spalten aus
+-- BestellungartikelobjektTable) und der Folgebelegpositionen (FolgePositionsObjekt); das Speichern jeder Position liest sie
+CREATE TABLE IF NOT EXISTS `bestellungartikelobjekt` (
+  `BestellungArtikelObjektID` INT NOT NULL AUTO_INCREMENT,
+  `BestellungArtikelPositionenID` INT,
+  `VariantenID` INT,
+  `LieferantID` INT,
+  `HerstellerID` INT,
+  `aSerial` VARCHAR(255),
+  `aCharge` VARCHAR(255),
+  `aZeichnungsnummer` VARCHAR(255),
+  `aVersion` VARCHAR(255),
+  `aBezeichnung` VARCHAR(255),
+  `aBemerkungen` TEXT,
+  `dateHerstellung` DATETIME,
+  `dateVerfall` DATETIME,
+  `dateEinkauf` DATETIME,
+  `fpEKP` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpMenge` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `LagerplatzID` INT,
+  `EKFaktorID` INT,
+  `EtikettenProCharge` INT NOT NULL DEFAULT 0,
+  `bRetoureObjekt` TINYINT(1) NOT NULL DEFAULT 0,
+  PRIMARY KEY (`BestellungArtikelObjektID`),
+  KEY (`BestellungArtikelPositionenID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `einkaufartikelobjekt` (
+  `EinkaufArtikelObjektID` INT NOT NULL AUTO_INCREMENT,
+  `EinkaufArtikelPositionenID` INT,
+  `BestellungArtikelObjektID` INT,
+  `VorgaengerArtikelObjektID` INT,
+  `LagerplatzID` INT,
+  `fpMenge` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `dateMHD` DATETIME,
+  PRIMARY KEY (`EinkaufArtikelObjektID`),
+  KEY (`EinkaufArtikelPositionenID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- verknüpfte Hauptbelegposition, die BasisArtikelPosition.Save schreibt und .3 lädt
+ALTER TABLE `bestellungartikelpositionen` ADD COLUMN IF NOT EXISTS `VerknuepfteBestellungArtikelPositionID` INT;

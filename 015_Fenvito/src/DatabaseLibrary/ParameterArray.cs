@@ -21,7 +21,12 @@ namespace DatabaseLibrary
 
         public int Count => liste.Count;
 
-        public void Add(Parameter Parameter) => liste.Add(Parameter);
+        /// <summary>null fügt nichts an: die Save...(true)-Methoden der Positionen liefern null für einen Text ohne Wert,
+        /// und ihre Aufrufer schreiben nur, wenn Count danach größer 0 ist.</summary>
+        public void Add(Parameter Parameter)
+        {
+            if (Parameter != null) liste.Add(Parameter);
+        }
 
         public void AddIf(bool Bedingung, Parameter Parameter)
         {

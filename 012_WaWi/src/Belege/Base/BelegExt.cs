@@ -30,7 +30,7 @@ namespace WaWi.Belege.Base
         protected decimal kurs;
         protected int währungID;
         protected Währung währung;
-        protected BelegDruckeinstellungen belegDruckeinstellungen;
+        protected BelegDruckeinstellungen belegDruckeinstellungen = BelegDruckeinstellungen.KeineAnsicht;
         protected Preisbasis preisbasisÜberführung;
 
         protected Ansprechpartner tempAnsprechpartner;

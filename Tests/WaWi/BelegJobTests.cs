@@ -1,0 +1,109 @@
+using System;
+using DatabaseLibrary;
+using FiBuModul.Steuerschlüssel;
+using Tests.ReWe;
+using WaWi.Belege.Base;
+using WaWi.Belege.Verkauf;
+using WindowsControlLibrary.Belege;
+using WindowsControlLibrary.Benutzerverwaltung;
+using Xunit;
+
+namespace Tests.WaWi
+{
+    // Issue 10, Jobs der Belege hinter der Anmeldung; der Mandant ist der eingerichtete von ReWeMandant (FiBu-Parameter, Euro).
+    public class BelegJobTests : IClassFixture<ReWeMandant>, IDisposable
+    {
+        private readonly ReWeMandant m;
+        private readonly User u;
+        private readonly int kunde, stschl;
+
+        public BelegJobTests(ReWeMandant f)
+        {
+            m = f;
+            Daten.Wawi.VerweisManager.Instanz ??= new Forms.Wawi.VerweisManager();
+            m.Prüfung.nonquery("INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez, KategorieID, fpFaktor) VALUES (19, 'kg', 'Kilogramm', 3, 1), (32, 'Stk', 'Stück', 1, 1)");
+            // die Standardzahlungsbedingung (ID 1, Zahlungsbedingung.GetStandardZBedingung), die jeder neue Beleg ohne Vorgabe erhält
+            m.Prüfung.nonquery("INSERT IGNORE INTO zahlungsbedingungen (ZBEDID, aMatchcode, NettoTage) VALUES (1, 'sofort netto', 0)");
+            // die Nummernkreise der Belegtypen (Stammdaten des Mandanten; der Name ist der des Belegtyps, BelegBase.GetNummernBez)
+            foreach (BelegTyp typ in new[] { BelegTyp.Angebot, BelegTyp.Auftrag, BelegTyp.Lieferschein, BelegTyp.Rechnung, BelegTyp.Gutschrift, BelegTyp.Bestellung })
+                m.Prüfung.nonquery("INSERT IGNORE INTO laufendenummern (aBez, aWert) VALUES (?, '1')", new Parameter("aBez", typ.ToString()));
+            // das Standardlager der Lagereinrichtung, das jeder neue Beleg vorgibt
+            // Spalten, die LagerManager.GetLagerPlatz und Lager.Load lesen und 012_WaWi_Lager.sql (Artikel) noch nicht anlegt
+            m.Prüfung.nonquery("ALTER TABLE lagerplatz ADD COLUMN IF NOT EXISTS LagerOrtID INT");
+            m.Prüfung.nonquery("ALTER TABLE lagerort ADD COLUMN IF NOT EXISTS Durchlaufzeit INT NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS VersionHash BIGINT UNSIGNED NOT NULL DEFAULT 0");
+            m.Prüfung.nonquery("INSERT IGNORE INTO lagerort (LagerortID, aBez, eTyp, AnschriftID) VALUES (1, 'Haupt', 1, 1)");
+            m.Prüfung.nonquery("INSERT IGNORE INTO lagerbereich (LagerBereichID, LagerOrtID, aBez, bDefault, fpHoehe, fpLaenge, fpBreite, tragkraft) VALUES (1, 1, 'Halle', 1, 0, 0, 0, 0)");
+            m.Prüfung.nonquery("INSERT IGNORE INTO lagerplatz (LagerplatzID, LagerbereichID, LagerOrtID, Nummer, aBez, bDefault, Kapazitaet) VALUES (1, 1, 1, '1', 'Regal A', 1, 0)");
+            m.Prüfung.nonquery("UPDATE lagereinrichtung SET StandardlagerID=1");
+            u = m.Anmelden();
+            Logik.Basis.Dms.DmsManager.Instanz.DmsKonfig.IstDMSAktiviert = false;
+            WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.Neuladen();
+            // die Sammelkonten der FiBu-Einrichtung, die jede Belegposition führt (FiBuParameter ist eine Instanz je Prozess)
+            var fp = FiBuModul.FiBuEinrichtung.FiBuParameter.GetFibuParameter(u);
+            fp.Forderungenkonto = new FiBuModul.Sachkonto.SachKonto(Konto("1400", FiBuModul.Base.KontoFunktion.Sammelkonto));
+            fp.Verbindlichkeitenkonto = new FiBuModul.Sachkonto.SachKonto(Konto("1600", FiBuModul.Base.KontoFunktion.Sammelkonto));
+            object id = m.Prüfung.getScalar("SELECT SteuerschluesselID FROM steuerschluessel WHERE Nummer=3");
+            stschl = id != null && !(id is DBNull) ? Convert.ToInt32(id) : m.Prüfung.InsertValues_ID("steuerschluessel", new Parameter("Nummer", 3), new Parameter("aBezeichnung", "19 % USt"),
+                new Parameter("SKRNummer", 3), new Parameter("bAktiv", true), new Parameter("fpSteuersatz", 19m), new Parameter("eSchluesselart", SchlüsselArt.Mehrwertsteuer.ID));
+            id = m.Prüfung.getScalar("SELECT KundenID FROM kunden WHERE Nummer=10001");
+            kunde = id != null && !(id is DBNull) ? Convert.ToInt32(id) : m.Prüfung.InsertValues_ID("kunden", new Parameter("Nummer", 10001), new Parameter("eTyp", 1),
+                new Parameter("aFirm1", "Beleg GmbH"), new Parameter("aTelefon", ""), new Parameter("aTelefonVorw", ""),
+                new Parameter("BoniID", m.Prüfung.InsertValues_ID("bonitaet", new Parameter("fpKreditlimit", 100000m), new Parameter("dateAnfragedatum", DateTime.Today))), new Parameter("AnschriftID", m.Prüfung.InsertValues_ID("anschrift", new Parameter("LandID", 1), new Parameter("aOrt", "Köln"))));
+        }
+
+        // ein Sachkonto der Nummer (einmal je Mandant)
+        private int Konto(string Nummer, FiBuModul.Base.KontoFunktion Funktion)
+        {
+            object id = m.Prüfung.getScalar("SELECT SachKontoID FROM sachkonto WHERE Nummer=? AND SKRNummer=3", new Parameter("n", Nummer));
+            return id != null && !(id is DBNull) ? Convert.ToInt32(id) : m.Prüfung.InsertValues_ID("sachkonto", new Parameter("Nummer", Nummer), new Parameter("SKRNummer", 3),
+                new Parameter("Jahr", 2026), new Parameter("aBezeichnung", Nummer), new Parameter("eFunktion", Funktion.ID));
+        }
+
+        public void Dispose() => u.LogoutEx(true);
+
+        // ein gespeichertes Angebot an den Kunden: ein Direktartikel (Nummer "*", ohne Artikelstamm), 3 Stück zu 10,00 mit 10 % Rabatt, 19 % Steuer
+        private VerkaufsBeleg Angebot()
+        {
+            var beleg = new VerkaufsBeleg(BelegTyp.Angebot);
+            beleg.Geschäftspartner = global::WaWi.Geschäftspartner.Geschäftspartner.GeschäftspartnerLaden(kunde);
+            var pos = new BasisArtikelPosition(beleg, PositionsTyp.Artikel);
+            pos.ArtikelNummer = "*";
+            pos.Bezeichnung1 = "Schraube";
+            pos.Menge = 3m;
+            pos.EinzelPreis = 10m;
+            pos.Rabatt = 10m;
+            pos.Steuerschlüssel = beleg.SteuerschlüsselTest(stschl);
+            pos.Save();
+            beleg.Save();
+            return beleg;
+        }
+
+        // Job 1: ein Angebot wird über Auftrag und Lieferschein in eine Rechnung überführt; jede Stufe trägt Menge, Netto 27,00,
+        // Steuer 5,13 und Brutto 32,13 weiter, und der geladene Rechnungsbeleg hat dieselben Summen.
+        [Fact]
+        public void AngebotUeberAuftragUndLieferscheinZurRechnung()
+        {
+            IBelegTest(Angebot());
+        }
+
+        private void IBelegTest(VerkaufsBeleg angebot)
+        {
+            Assert.Equal(27m, angebot.Gesamtwert);
+            Assert.Equal(5.13m, angebot.SteuerBetrag);
+            var ü = new Belegüberführung();
+            BelegBase beleg = angebot;
+            foreach (BelegTyp typ in new[] { BelegTyp.Auftrag, BelegTyp.Lieferschein, BelegTyp.Rechnung })
+            {
+                beleg.LeaveEditmode();
+                beleg = ü.Komplettüberführung(null, beleg, typ, false, null, null);
+                Assert.Equal(typ, beleg.BelegTyp);
+                Assert.Equal(27m, beleg.Gesamtwert);
+                Assert.Equal(5.13m, beleg.SteuerBetrag);
+                Assert.Equal(32.13m, beleg.BruttoGesamtWert);
+            }
+            beleg.LeaveEditmode();
+            var geladen = BelegController.BelegLaden(beleg.ID);
+            Assert.Equal(32.13m, geladen.BruttoGesamtWert);
+        }
+    }
+}
