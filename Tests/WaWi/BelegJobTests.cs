@@ -61,8 +61,8 @@ namespace Tests.WaWi
 
         public void Dispose() => u.LogoutEx(true);
 
-        // ein gespeichertes Angebot an den Kunden: ein Direktartikel (Nummer "*", ohne Artikelstamm), 3 Stück zu 10,00 mit 10 % Rabatt, 19 % Steuer
-        private VerkaufsBeleg Angebot()
+        // ein gespeichertes Angebot an den Kunden: ein Direktartikel (Nummer "*", ohne Artikelstamm), 3 Stück zum Preis mit Rabatt (%), 19 % Steuer
+        private VerkaufsBeleg Angebot(decimal Preis = 10m, decimal Rabatt = 10m)
         {
             var beleg = new VerkaufsBeleg(BelegTyp.Angebot);
             beleg.Geschäftspartner = global::WaWi.Geschäftspartner.Geschäftspartner.GeschäftspartnerLaden(kunde);
@@ -70,8 +70,8 @@ namespace Tests.WaWi
             pos.ArtikelNummer = "*";
             pos.Bezeichnung1 = "Schraube";
             pos.Menge = 3m;
-            pos.EinzelPreis = 10m;
-            pos.Rabatt = 10m;
+            pos.EinzelPreis = Preis;
+            pos.Rabatt = Rabatt;
             pos.Steuerschlüssel = beleg.SteuerschlüsselTest(stschl);
             pos.Save();
             beleg.Save();
@@ -83,11 +83,7 @@ namespace Tests.WaWi
         [Fact]
         public void AngebotUeberAuftragUndLieferscheinZurRechnung()
         {
-            IBelegTest(Angebot());
-        }
-
-        private void IBelegTest(VerkaufsBeleg angebot)
-        {
+            VerkaufsBeleg angebot = Angebot();
             Assert.Equal(27m, angebot.Gesamtwert);
             Assert.Equal(5.13m, angebot.SteuerBetrag);
             var ü = new Belegüberführung();
@@ -104,6 +100,26 @@ namespace Tests.WaWi
             beleg.LeaveEditmode();
             var geladen = BelegController.BelegLaden(beleg.ID);
             Assert.Equal(32.13m, geladen.BruttoGesamtWert);
+        }
+
+        // Regeln des Belegs: der rabattierte Einzelpreis wird auf die Preis-Nachkommastellen gerundet, dann mit der Menge
+        // multipliziert (3,33 mit 12,5 % Rabatt = 2,91; x 3 = 8,73), die Steuer auf zwei Stellen (1,6587 -> 1,66);
+        // Werte in Fremdwährung mit dem Kurs des Belegs umgerechnet; einen Beleg, den ein anderer bearbeitet, bekommt keiner zugleich.
+        [Fact]
+        public void RundungWaehrungUndGesperrterBeleg()
+        {
+            VerkaufsBeleg beleg = Angebot(3.33m, 12.5m);
+            Assert.Equal(8.73m, beleg.Gesamtwert);
+            Assert.Equal(1.66m, beleg.SteuerBetrag);
+            Assert.Equal(10.39m, beleg.BruttoGesamtWert);
+            beleg.Kurs = 1.25m;
+            Assert.Equal(12.5m, beleg.Wert_MW2BW(10m, 2));
+            Assert.Equal(8m, beleg.Wert_BW2MW(10m, 2));
+
+            BelegBase zweiter = BelegController.BelegLaden(beleg.ID, BelegController.CreateBelegControllerWeak(), true);
+            var ex = Assert.Throws<ApplicationException>(() => zweiter.QueryEditmode(false, new WindowsControlLibrary.Base.Helper.Token()));
+            Assert.IsType<WindowsControlLibrary.Base.EditmodeFailedException>(ex.InnerException);
+            beleg.LeaveEditmode();
         }
     }
 }
