@@ -899,3 +899,47 @@ CREATE TABLE IF NOT EXISTS `einkaufartikelobjekt` (
 
 -- verknüpfte Hauptbelegposition, die BasisArtikelPosition.Save schreibt und .3 lädt
 ALTER TABLE `bestellungartikelpositionen` ADD COLUMN IF NOT EXISTS `VerknuepfteBestellungArtikelPositionID` INT;
+
+-- Verträge (Vertrag.Load/Save; die Belegsuche verbindet sie über HauptbelegID und einkaufbeleg.VertragID)
+CREATE TABLE IF NOT EXISTS `vertraege` (
+  `VertragID` INT NOT NULL AUTO_INCREMENT,
+  `aNummer` VARCHAR(255),
+  `aBezeichnung` VARCHAR(255),
+  `aInfoText` TEXT,
+  `aZusatzText` TEXT,
+  `aBemerkungen` TEXT,
+  `VorlageBelegID` INT NOT NULL DEFAULT 0,
+  `HauptBelegID` INT,
+  `ZielbelegTyp` INT NOT NULL DEFAULT 0,
+  `eWaWiBereich` INT NOT NULL DEFAULT 0,
+  `dateStart` DATETIME,
+  `dateEnde` DATETIME,
+  `dateKuendbarAb` DATETIME,
+  `AnzTageVorherErinnern` INT NOT NULL DEFAULT 0,
+  `PeriodenDauer` INT NOT NULL DEFAULT 0,
+  `ePeriodenTyp` INT NOT NULL DEFAULT 0,
+  `AktPeriode` INT NOT NULL DEFAULT 0,
+  `BearbeiterID` INT NOT NULL DEFAULT 0,
+  `bNurOffenePostenErstellen` TINYINT(1) NOT NULL DEFAULT 0,
+  `bBelegeAmPeriodenanfangErstellen` TINYINT(1) NOT NULL DEFAULT 0,
+  `bAktivierungAusstehend` TINYINT(1) NOT NULL DEFAULT 0,
+  `bAktiv` TINYINT(1) NOT NULL DEFAULT 0,
+  `dateNaechsterTermin` DATETIME,
+  `dateLetzterTermin` DATETIME,
+  `dateNaechsteErinnerung` DATETIME,
+  `SpracheID` INT NOT NULL DEFAULT 0,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  PRIMARY KEY (`VertragID`),
+  KEY (`HauptBelegID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Ablehnungsgründe von Angeboten (einkaufbeleg.AngebotAblehnungsgrundID; die Belegsuche zeigt aBez)
+CREATE TABLE IF NOT EXISTS `angebotablehnungsgrund` (
+  `AngebotAblehnungsgrundID` INT NOT NULL AUTO_INCREMENT,
+  `aBez` VARCHAR(255),
+  PRIMARY KEY (`AngebotAblehnungsgrundID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Lieferfertig-Kennzeichen des Belegs (Lagerverwaltung setzt bLieferfertig; die Belegsuche liest beide)
+ALTER TABLE `einkaufbeleg` ADD COLUMN IF NOT EXISTS `bLieferfertig` TINYINT(1) NOT NULL DEFAULT 0,
+  ADD COLUMN IF NOT EXISTS `bLieferfertigIndirekt` TINYINT(1) NOT NULL DEFAULT 0;

@@ -2,6 +2,8 @@ using System;
 using DatabaseLibrary;
 using FiBuModul.Steuerschlüssel;
 using Tests.ReWe;
+using System.Linq;
+using WaWi.Belege.Allgemein;
 using WaWi.Belege.Base;
 using WaWi.Belege.Verkauf;
 using WindowsControlLibrary.Belege;
@@ -35,6 +37,8 @@ namespace Tests.WaWi
             m.Prüfung.nonquery("INSERT IGNORE INTO lagerbereich (LagerBereichID, LagerOrtID, aBez, bDefault, fpHoehe, fpLaenge, fpBreite, tragkraft) VALUES (1, 1, 'Halle', 1, 0, 0, 0, 0)");
             m.Prüfung.nonquery("INSERT IGNORE INTO lagerplatz (LagerplatzID, LagerbereichID, LagerOrtID, Nummer, aBez, bDefault, Kapazitaet) VALUES (1, 1, 1, '1', 'Regal A', 1, 0)");
             m.Prüfung.nonquery("UPDATE lagereinrichtung SET StandardlagerID=1");
+            // die Vertreter, die die Belegsuche dazuliest (012_WaWi_Partner.sql des Partner-Zweigs legt sie an)
+            m.Prüfung.nonquery("CREATE TABLE IF NOT EXISTS vertreter (VertreterID INT NOT NULL AUTO_INCREMENT PRIMARY KEY, aName VARCHAR(255) NOT NULL DEFAULT '')");
             u = m.Anmelden();
             Logik.Basis.Dms.DmsManager.Instanz.DmsKonfig.IstDMSAktiviert = false;
             WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.Neuladen();
@@ -120,6 +124,27 @@ namespace Tests.WaWi
             var ex = Assert.Throws<ApplicationException>(() => zweiter.QueryEditmode(false, new WindowsControlLibrary.Base.Helper.Token()));
             Assert.IsType<WindowsControlLibrary.Base.EditmodeFailedException>(ex.InnerException);
             beleg.LeaveEditmode();
+        }
+    
+        // Job 4: ein Angebot bekommt eine zweite Lieferanschrift, die es geladen wieder hat; die Belegsuche nach seiner
+        // Nummer findet es, und seine Historie führt die Erstellung und die hinzugefügte Artikelposition.
+        [Fact]
+        public void LieferanschriftSucheUndHistorieEinesBelegs()
+        {
+            VerkaufsBeleg beleg = Angebot();
+            new Lieferanschrift(beleg) { Bezeichnung = "Lager Süd" }.Save();
+            beleg.LeaveEditmode();
+            BelegBase geladen = BelegController.BelegLaden(beleg.ID, BelegController.CreateBelegControllerWeak(), true);
+            Assert.Contains(geladen.Lieferanschriften, l => l.Bezeichnung == "Lager Süd");
+
+            string sql = BelegSuche.BelegeLaden(beleg.BelegNummer.ToString(), null, null, null, 0, null, null, FiBuModul.Base.WaWiBereich.Verkauf, false, false, false,
+                Suchart.Nummer, BelegTyp.Angebot, null, LEFsuchmodus.Egal, XMLsuchmodus.ALLE, false);
+            var gefunden = u.Datenbankverbindung.getSingleColumn("SELECT BelegID FROM (" + sql + ") x").Cast<object>().Select(Convert.ToInt32).ToList();
+            Assert.Equal(new[] { beleg.ID }, gefunden);
+
+            var historie = geladen.History.LoadHistoryEntries();
+            Assert.Contains(historie, h => h.Änderungsstatus == WindowsControlLibrary.Änderungsverfolgung.Änderungsstatus.DatensatzErstellt);
+            Assert.Contains(historie, h => h.Feld == "Artikelposition");
         }
     }
 }
