@@ -5,6 +5,7 @@ using Tests.ReWe;
 using System.Linq;
 using WaWi.Belege.Allgemein;
 using WaWi.Belege.Base;
+using WaWi.Belege.Interfaces;
 using WaWi.Belege.Verkauf;
 using WindowsControlLibrary.Belege;
 using WindowsControlLibrary.Benutzerverwaltung;
@@ -27,7 +28,7 @@ namespace Tests.WaWi
             // die Standardzahlungsbedingung (ID 1, Zahlungsbedingung.GetStandardZBedingung), die jeder neue Beleg ohne Vorgabe erhält
             m.Prüfung.nonquery("INSERT IGNORE INTO zahlungsbedingungen (ZBEDID, aMatchcode, NettoTage) VALUES (1, 'sofort netto', 0)");
             // die Nummernkreise der Belegtypen (Stammdaten des Mandanten; der Name ist der des Belegtyps, BelegBase.GetNummernBez)
-            foreach (BelegTyp typ in new[] { BelegTyp.Angebot, BelegTyp.Auftrag, BelegTyp.Lieferschein, BelegTyp.Rechnung, BelegTyp.Gutschrift, BelegTyp.Bestellung })
+            foreach (BelegTyp typ in new[] { BelegTyp.Angebot, BelegTyp.Auftrag, BelegTyp.Lieferschein, BelegTyp.Rechnung, BelegTyp.Gutschrift, BelegTyp.Bestellung, BelegTyp.Auftrag | BelegTyp.RK })
                 m.Prüfung.nonquery("INSERT IGNORE INTO laufendenummern (aBez, aWert) VALUES (?, '1')", new Parameter("aBez", typ.ToString()));
             // das Standardlager der Lagereinrichtung, das jeder neue Beleg vorgibt
             // Spalten, die LagerManager.GetLagerPlatz und Lager.Load lesen und 012_WaWi_Lager.sql (Artikel) noch nicht anlegt
@@ -69,6 +70,13 @@ namespace Tests.WaWi
         private VerkaufsBeleg Angebot(decimal Preis = 10m, decimal Rabatt = 10m)
         {
             var beleg = new VerkaufsBeleg(BelegTyp.Angebot);
+            Position(beleg, Preis, Rabatt);
+            return beleg;
+        }
+
+        // der Kunde und eine Direktartikelposition über 3 Stück mit 19 % Steuer; der Beleg wird gespeichert
+        private void Position(BelegBase beleg, decimal Preis = 10m, decimal Rabatt = 10m)
+        {
             beleg.Geschäftspartner = global::WaWi.Geschäftspartner.Geschäftspartner.GeschäftspartnerLaden(kunde);
             var pos = new BasisArtikelPosition(beleg, PositionsTyp.Artikel);
             pos.ArtikelNummer = "*";
@@ -79,7 +87,6 @@ namespace Tests.WaWi
             pos.Steuerschlüssel = beleg.SteuerschlüsselTest(stschl);
             pos.Save();
             beleg.Save();
-            return beleg;
         }
 
         // Job 1: ein Angebot wird über Auftrag und Lieferschein in eine Rechnung überführt; jede Stufe trägt Menge, Netto 27,00,
@@ -145,6 +152,35 @@ namespace Tests.WaWi
             var historie = geladen.History.LoadHistoryEntries();
             Assert.Contains(historie, h => h.Änderungsstatus == WindowsControlLibrary.Änderungsverfolgung.Änderungsstatus.DatensatzErstellt);
             Assert.Contains(historie, h => h.Feld == "Artikelposition");
+        }
+    
+        // Job 7: ein monatlicher Verkaufsvertrag; sein Vorlagebeleg bekommt eine Position. Die Aktivierung der nächsten Periode
+        // überführt die Position als Periode 1 in den (leer angelegten) Hauptauftrag des Vertrags.
+        [Fact]
+        public void VertragErzeugtSeinenNaechstenAuftrag()
+        {
+            var token = new WindowsControlLibrary.Base.Helper.Token();
+            var vertrag = new global::WaWi.Belege.Verträge.Vertrag(FiBuModul.Base.WaWiBereich.Verkauf, BelegController.CreateBelegControllerWeak(), token)
+            {
+                Bezeichnung = "Wartung",
+                PeriodenTyp = global::WaWi.Belege.Verträge.PeriodenTyp.Monatlich,
+                PeriodenDauer = 1,
+            };
+            vertrag.Save();
+            BelegBase vorlage = vertrag.VorlageBeleg;
+            vorlage.QueryEditmode(false, token);
+            Position(vorlage);
+            vorlage.LeaveEditmode();
+            vertrag.HauptbelegErstellen();
+
+            vertrag.NächstePeriodeAktivieren();
+            BelegBase auftrag = vertrag.HauptBeleg;
+            Assert.Equal(BelegTyp.Auftrag, auftrag.BelegTyp);
+            Assert.Equal(vertrag.ID, auftrag.VertragID);
+            IArtikelPosition pos = Assert.Single(auftrag.ArtikelPositionen.Items);
+            Assert.Equal(1, pos.VertragsPeriode);
+            Assert.Equal(27m, auftrag.Gesamtwert);
+            vertrag.LeaveEditmode();
         }
     }
 }

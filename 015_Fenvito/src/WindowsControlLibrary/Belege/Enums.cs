@@ -255,7 +255,8 @@ namespace WindowsControlLibrary.Belege
         LieferscheinKonsi = 93,
         Montageauftrag = -2147483554,
         Produktion = 95,
-        RK = 96,
+        /// <summary>Kennbit des Vertragsvorlagebelegs (Vertrag): Auftrag | RK = VorlageBelegVK (Rahmenauftrag), Bestellung | RK = VorlageBelegEK (Rahmenbestellung).</summary>
+        RK = 8,
         Retourenauftrag = -2147483551,
         VerkaufAnforderung = -2147483550,
         Warenausgang = 99,
