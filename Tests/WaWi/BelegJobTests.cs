@@ -182,5 +182,37 @@ namespace Tests.WaWi
             Assert.Equal(27m, auftrag.Gesamtwert);
             vertrag.LeaveEditmode();
         }
+    
+        // Job 11: zwei Lieferscheine (je aus einem Auftrag des Kunden) werden in einer Sammelrechnung abgerechnet: sie trägt
+        // beide Positionen mit ihrer offenen Menge, netto 54,00 und 10,26 Steuer.
+        [Fact]
+        public void SammelrechnungAusZweiLieferscheinen()
+        {
+            var ü = new Belegüberführung();
+            var lieferscheine = new int[2];
+            for (int i = 0; i < 2; i++)
+            {
+                var auftrag = new VerkaufsBeleg(BelegTyp.Auftrag);
+                Position(auftrag);
+                auftrag.LeaveEditmode();
+                BelegBase ls = ü.Komplettüberführung(null, auftrag, BelegTyp.Lieferschein, false, null, null);
+                ls.LeaveEditmode();
+                lieferscheine[i] = ls.ID;
+            }
+            // Sammelrechnung ist intern (ihr Fenster war in Forms.Wawi)
+            Type typ = typeof(BelegBase).Assembly.GetType("WaWi.Belege.Belegautomation.Sammelrechnung");
+            object sr = Activator.CreateInstance(typ, global::WaWi.Geschäftspartner.Geschäftspartner.GeschäftspartnerLaden(kunde), null);
+            foreach (int ls in lieferscheine)
+                typ.GetMethod("Überführung").Invoke(sr, new object[] { ls });
+            Assert.False((bool)typ.GetProperty("ÜberführungFehlerhaft").GetValue(sr), (string)typ.GetField("Fehlermeldung").GetValue(sr));
+            typ.GetMethod("Speichern").Invoke(sr, null);
+            var rechnung = (IBeleg)typ.GetProperty("Ausgangsrechnung").GetValue(sr);
+            typ.GetMethod("LeaveEditmode").Invoke(sr, null);
+
+            BelegBase geladen = BelegController.BelegLaden(rechnung.ID, BelegController.CreateBelegControllerWeak(), true);
+            Assert.Equal(2, geladen.ArtikelPositionen.Count);
+            Assert.Equal(54m, geladen.Gesamtwert);
+            Assert.Equal(10.26m, geladen.SteuerBetrag);
+        }
     }
 }
