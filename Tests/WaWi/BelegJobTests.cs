@@ -214,5 +214,31 @@ namespace Tests.WaWi
             Assert.Equal(54m, geladen.Gesamtwert);
             Assert.Equal(10.26m, geladen.SteuerBetrag);
         }
+    
+        // Job 11, Belegkorrektur: von zwei offenen Eingangsbelegen wird nur der abgeschlossen (Vorgang und Ware), dessen
+        // Positionen alle voll berechnet sind.
+        [Fact]
+        public void BelegkorrekturSchliesstVollBerechneteEingangsbelege()
+        {
+            int typ = (int)BelegTyp.eq_einkaufEingang;
+            int voll = m.Prüfung.InsertValues_ID("einkaufbeleg", new Parameter("BelegTyp", typ), new Parameter("BelegNummer", 9001));
+            int teil = m.Prüfung.InsertValues_ID("einkaufbeleg", new Parameter("BelegTyp", typ), new Parameter("BelegNummer", 9002));
+            m.Prüfung.nonquery($"INSERT INTO einkaufartikelpositionen (BelegID, fpMenge, fpInRechnung) VALUES ({voll}, 5, 5), ({voll}, 2, 2), ({teil}, 5, 5), ({teil}, 3, 1)");
+            var vm = Daten.VerweisManager.Instanz;
+            // die Rückfrage "Möchten sie diesen korrigieren?" bestätigt der VerweisManager ohne Fenster (wie im Dienst)
+            Daten.VerweisManager.Instanz = new Logik.LogVerweisManager(Tools.ZephirPaket.Services, true);
+            try
+            {
+                Assert.Equal(3, global::WaWi.Belege.BelegKorrektur.CreateTempTable_Belege(false));
+                global::WaWi.Belege.BelegKorrektur.Auswertung();
+                global::WaWi.Belege.BelegKorrektur.DropTempTable_Belege();
+            }
+            finally
+            {
+                Daten.VerweisManager.Instanz = vm;
+            }
+            Assert.Equal("1 1", m.Prüfung.gettext($"SELECT CONCAT(bVorgangabgeschlossen, ' ', bWareErhalten) FROM einkaufbeleg WHERE BelegID={voll}"));
+            Assert.Equal("0 0", m.Prüfung.gettext($"SELECT CONCAT(bVorgangabgeschlossen, ' ', bWareErhalten) FROM einkaufbeleg WHERE BelegID={teil}"));
+        }
     }
 }
