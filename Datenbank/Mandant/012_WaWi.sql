@@ -943,3 +943,9 @@ CREATE TABLE IF NOT EXISTS `angebotablehnungsgrund` (
 -- Lieferfertig-Kennzeichen des Belegs (Lagerverwaltung setzt bLieferfertig; die Belegsuche liest beide)
 ALTER TABLE `einkaufbeleg` ADD COLUMN IF NOT EXISTS `bLieferfertig` TINYINT(1) NOT NULL DEFAULT 0,
   ADD COLUMN IF NOT EXISTS `bLieferfertigIndirekt` TINYINT(1) NOT NULL DEFAULT 0;
+
+-- WaWiEinrichtung.Save schreibt für nicht gesetzte Kostenstellen, Perioden, Zahlungsbedingungen und das E-Rechnungsformular
+-- NULL; Load liest diese Spalten null-sicher
+ALTER TABLE `wawieinrichtung` MODIFY `defaultKSTIDEK` INT NULL, MODIFY `defaultKSTIDVK` INT NULL, MODIFY `defaultKTRIDEK` INT NULL,
+  MODIFY `defaultKTRIDVK` INT NULL, MODIFY `AktPeriodeID` INT NULL, MODIFY `WaWiAuswertungsPeriodeID` INT NULL,
+  MODIFY `EKZahlungsbedingungID` INT NULL, MODIFY `VKZahlungsbedingungID` INT NULL, MODIFY `ERechnungFormularID` INT NULL;

@@ -7,6 +7,7 @@ using WaWi.Belege.Allgemein;
 using WaWi.Belege.Base;
 using WaWi.Belege.Interfaces;
 using WaWi.Belege.Verkauf;
+using WaWi.Belege.WaWiEinrichtung;
 using WindowsControlLibrary.Belege;
 using WindowsControlLibrary.Benutzerverwaltung;
 using Xunit;
@@ -41,6 +42,8 @@ namespace Tests.WaWi
             // die Vertreter, die die Belegsuche dazuliest (012_WaWi_Partner.sql des Partner-Zweigs legt sie an)
             m.Prüfung.nonquery("CREATE TABLE IF NOT EXISTS vertreter (VertreterID INT NOT NULL AUTO_INCREMENT PRIMARY KEY, aName VARCHAR(255) NOT NULL DEFAULT '')");
             u = m.Anmelden();
+            // WaWiEinrichtung hält sich je Prozess (mit dem Anwender, der sie zuerst lud); dieser Mandant lädt sie neu
+            typeof(WaWiEinrichtung).GetField("einrichtung", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
             Logik.Basis.Dms.DmsManager.Instanz.DmsKonfig.IstDMSAktiviert = false;
             WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.Neuladen();
             // die Sammelkonten der FiBu-Einrichtung, die jede Belegposition führt (FiBuParameter ist eine Instanz je Prozess)
@@ -239,6 +242,36 @@ namespace Tests.WaWi
             }
             Assert.Equal("1 1", m.Prüfung.gettext($"SELECT CONCAT(bVorgangabgeschlossen, ' ', bWareErhalten) FROM einkaufbeleg WHERE BelegID={voll}"));
             Assert.Equal("0 0", m.Prüfung.gettext($"SELECT CONCAT(bVorgangabgeschlossen, ' ', bWareErhalten) FROM einkaufbeleg WHERE BelegID={teil}"));
+        }
+    
+        // Job 12: die WaWi-Einrichtung speichert ihre Vorgaben in ihre Zeile (Positionsnummern-Schrittweite, Zahlungsbedingung
+        // für Verkaufsbelege), und ein neuer Verkaufsbeleg übernimmt die Zahlungsbedingung.
+        [Fact]
+        public void WaWiEinrichtungGibtNeuenBelegenIhreVorgaben()
+        {
+            var zb = new FiBuModul.Zahlungsbedingungen.Zahlungsbedingung(u) { Bezeichnung = "14 Tage netto", NettoTage = 14 };
+            zb.Save();
+            WaWiEinrichtung w = WaWiEinrichtung.GetEinrichtung();
+            w.QueryEditmode();
+            w.PositionsnummernSchrittweite = 5;
+            w.VKZahlungsbedingung = zb;
+            w.Save();
+            w.LeaveEditmode();
+            try
+            {
+                Assert.Equal($"5 {zb.ID}", m.Prüfung.gettext("SELECT CONCAT(PositionsnummernSchrittweite, ' ', VKZahlungsbedingungID) FROM wawieinrichtung WHERE WaWiEinrichtungID=1"));
+                var beleg = new VerkaufsBeleg(BelegTyp.Angebot);
+                Assert.Equal(zb.ID, beleg.Zahlungsbedingung.ID);
+                beleg.LeaveEditmode();
+            }
+            finally
+            {
+                w.QueryEditmode();
+                w.PositionsnummernSchrittweite = 0;
+                w.VKZahlungsbedingung = null;
+                w.Save();
+                w.LeaveEditmode();
+            }
         }
     }
 }
