@@ -41,6 +41,7 @@ namespace Tests.WaWi
             m.Prüfung.nonquery("UPDATE lagereinrichtung SET StandardlagerID=1");
             // die Vertreter, die die Belegsuche dazuliest (012_WaWi_Partner.sql des Partner-Zweigs legt sie an)
             m.Prüfung.nonquery("CREATE TABLE IF NOT EXISTS vertreter (VertreterID INT NOT NULL AUTO_INCREMENT PRIMARY KEY, aName VARCHAR(255) NOT NULL DEFAULT '')");
+            LeereTexte("mandant");
             u = m.Anmelden();
             // WaWiEinrichtung hält sich je Prozess (mit dem Anwender, der sie zuerst lud); dieser Mandant lädt sie neu
             typeof(WaWiEinrichtung).GetField("einrichtung", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
@@ -53,6 +54,8 @@ namespace Tests.WaWi
             object id = m.Prüfung.getScalar("SELECT SteuerschluesselID FROM steuerschluessel WHERE Nummer=3");
             stschl = id != null && !(id is DBNull) ? Convert.ToInt32(id) : m.Prüfung.InsertValues_ID("steuerschluessel", new Parameter("Nummer", 3), new Parameter("aBezeichnung", "19 % USt"),
                 new Parameter("SKRNummer", 3), new Parameter("bAktiv", true), new Parameter("fpSteuersatz", 19m), new Parameter("eSchluesselart", SchlüsselArt.Mehrwertsteuer.ID));
+            // die Vorgabe-Steuerschlüssel der FiBu-Einrichtung für Verkauf und Einkauf
+            fp.SteuerschlüsselVerkauf = fp.SteuerschlüsselEinkauf = new Steuerschlüssel(u, stschl);
             id = m.Prüfung.getScalar("SELECT KundenID FROM kunden WHERE Nummer=10001");
             kunde = id != null && !(id is DBNull) ? Convert.ToInt32(id) : m.Prüfung.InsertValues_ID("kunden", new Parameter("Nummer", 10001), new Parameter("eTyp", 1),
                 new Parameter("aFirm1", "Beleg GmbH"), new Parameter("aTelefon", ""), new Parameter("aTelefonVorw", ""),
@@ -65,6 +68,13 @@ namespace Tests.WaWi
             object id = m.Prüfung.getScalar("SELECT SachKontoID FROM sachkonto WHERE Nummer=? AND SKRNummer=3", new Parameter("n", Nummer));
             return id != null && !(id is DBNull) ? Convert.ToInt32(id) : m.Prüfung.InsertValues_ID("sachkonto", new Parameter("Nummer", Nummer), new Parameter("SKRNummer", 3),
                 new Parameter("Jahr", 2026), new Parameter("aBezeichnung", Nummer), new Parameter("eFunktion", Funktion.ID));
+        }
+
+        // Texte einer Tabelle, wie ihre Maske sie speichert: leer statt NULL (der XML-Import liest Mandant und Anschriften als Text)
+        private void LeereTexte(string Tabelle)
+        {
+            foreach (object spalte in m.Prüfung.getSingleColumn("SELECT COLUMN_NAME FROM information_schema.columns WHERE table_schema=DATABASE() AND table_name=? AND DATA_TYPE IN ('varchar', 'text')", new Parameter("t", Tabelle)))
+                m.Prüfung.nonquery($"UPDATE {Tabelle} SET `{spalte}`='' WHERE `{spalte}` IS NULL");
         }
 
         public void Dispose() => u.LogoutEx(true);
@@ -271,6 +281,48 @@ namespace Tests.WaWi
                 w.VKZahlungsbedingung = null;
                 w.Save();
                 w.LeaveEditmode();
+            }
+        }
+    
+        // Job 5: ein Auftrag wird als XML exportiert und im Mandanten des Kunden (hier derselbe, mit dem exportierenden Mandanten
+        // als Lieferant) als Bestellung beim Lieferanten importiert, mit Position, Menge, Preis und Rabatt.
+        [Fact]
+        public void AuftragAlsXmlExportiertUndAlsBestellungImportiert()
+        {
+            // KundenID über 2 (die Suche nach dem Partner lässt 1 und 2 aus)
+            const int lieferant = 70001;
+            m.Prüfung.InsertValues("kunden", new Parameter("KundenID", lieferant), new Parameter("Nummer", 70001), new Parameter("eTyp", 2), new Parameter("aFirm1", "Müller GmbH"), new Parameter("aFirm2", ""),
+                new Parameter("aTelefon", ""), new Parameter("aTelefonVorw", ""), new Parameter("AnschriftID", m.Prüfung.InsertValues_ID("anschrift", new Parameter("LandID", 1), new Parameter("aOrt", "Bonn"))),
+                new Parameter("BoniID", m.Prüfung.InsertValues_ID("bonitaet", new Parameter("fpKreditlimit", 100000m), new Parameter("dateAnfragedatum", DateTime.Today))));
+            LeereTexte("anschrift");
+            var auftrag = new VerkaufsBeleg(BelegTyp.Auftrag);
+            Position(auftrag);
+            auftrag.LeaveEditmode();
+            string datei = System.IO.Path.GetTempFileName();
+            try
+            {
+                new global::WaWi.Belege.ImportExport.HauptBelegExport(auftrag).SpeichereXML(datei);
+                var ds = new System.Data.DataSet();
+                ds.ReadXml(datei);
+                var import = new global::WaWi.Belege.ImportExport.HauptBelegImport(ds, true);
+                import.LadeXML();
+                Assert.Equal(BelegTyp.Bestellung, import.ZielBelegTyp);
+                import.Geschäftspartner = import.FindeGeschäftspartner();
+                Assert.Equal(lieferant, import.Geschäftspartner.ID);
+                Assert.Null(import.FindeBeleg(import.Geschäftspartner));
+                string meldung = import.Importieren();
+                IBeleg bestellung = import.ZielBeleg;
+                Assert.True(bestellung.ID > 0, meldung);
+
+                BelegBase geladen = BelegController.BelegLaden(bestellung.ID, BelegController.CreateBelegControllerWeak(), true);
+                Assert.Equal(BelegTyp.Bestellung, geladen.BelegTyp);
+                IArtikelPosition pos = Assert.Single(geladen.ArtikelPositionen.Items);
+                Assert.Equal(3m, pos.Menge);
+                Assert.Equal(27m, geladen.Gesamtwert);
+            }
+            finally
+            {
+                System.IO.File.Delete(datei);
             }
         }
     }

@@ -226,8 +226,8 @@ namespace WaWi.Belege.ImportExport
 			dateLieferfrist = Convert.ToDateTime((string)DR[cols[ColName_dateLieferfrist]]);
 			// dateFaellig2 has a date written only for InterneArtikelverwaltung, Reservierung,
 			// Lieferschein and Wareneingang documents. For every other document type the writer
-			// stores null, which the direct string cast here does not accept.
-			dateFaellig2 = Convert.ToDateTime((string)DR[cols[ColName_dateFaellig2]]);
+			// stores null, read here as no date (DateTime.MinValue).
+			dateFaellig2 = Convert.ToDateTime(DR[cols[ColName_dateFaellig2]] as string);
 
 			fpEKP = (decimal)DR[cols[ColName_fpEKP]];
 

@@ -222,8 +222,7 @@ namespace WindowsControlLibrary.Mandanten
 			DR[col_aSteuerNr] = Mandant.SteuerNr;
 			DR[col_aHandelsregister] = Mandant.Handelsregister;
 			DR[col_WaehrungID] = Mandant.WährungID;
-			// aEORI is not filled here, so the row keeps DBNull in that column and reading it back
-			// in the constructor throws on the string cast.
+			DR[col_aEORI] = Mandant.EORI;
 			DR[col_SKRNummer] = SKRNummer;
 			DR[col_aZephirVersion] = Mandant.ZephirVersion;
 			// The stamp is the database server time, not the local clock.
