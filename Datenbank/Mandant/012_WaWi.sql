@@ -949,3 +949,36 @@ ALTER TABLE `einkaufbeleg` ADD COLUMN IF NOT EXISTS `bLieferfertig` TINYINT(1) N
 ALTER TABLE `wawieinrichtung` MODIFY `defaultKSTIDEK` INT NULL, MODIFY `defaultKSTIDVK` INT NULL, MODIFY `defaultKTRIDEK` INT NULL,
   MODIFY `defaultKTRIDVK` INT NULL, MODIFY `AktPeriodeID` INT NULL, MODIFY `WaWiAuswertungsPeriodeID` INT NULL,
   MODIFY `EKZahlungsbedingungID` INT NULL, MODIFY `VKZahlungsbedingungID` INT NULL, MODIFY `ERechnungFormularID` INT NULL;
+
+-- Bedarfsliste: dauerhafte Einkaufsvorschläge (Einkaufsvorschlag.Load/Save, Bestellvorschläge)
+CREATE TABLE IF NOT EXISTS `bedarfsliste` (
+  `BedarfsListeID` INT NOT NULL,
+  `VariantenID` INT,
+  `LieferantenArtikelstammID` INT,
+  `LieferantID` INT,
+  `KundenID` INT,
+  `LagerplatzID` INT,
+  `FremdleistungFapID` INT,
+  `aArtikelnummer` VARCHAR(255),
+  `aBemerkungen` TEXT,
+  `aEinheit` VARCHAR(255),
+  `bKonditionsartikel` TINYINT(1) NOT NULL DEFAULT 0,
+  `bPreisanfrageErstellt` TINYINT(1) NOT NULL DEFAULT 0,
+  `dateLieferfrist` DATETIME,
+  `fpMenge` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpEKP` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpEKRabatt` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpRabatt` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpEinzelPreisRabattiert` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  PRIMARY KEY (`BedarfsListeID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Kopplung von Auftrags- und Bestellpositionen (EkVkKoppler; Status = EkVkKoppler.Zuo_Status; ON DUPLICATE KEY je Paar)
+CREATE TABLE IF NOT EXISTS `bedarfsliste_zuo` (
+  `AU_BAP` INT NOT NULL,
+  `BE_BAP` INT NOT NULL,
+  `AU_BID` INT,
+  `BE_BID` INT,
+  `Status` INT NOT NULL DEFAULT 0,
+  PRIMARY KEY (`AU_BAP`, `BE_BAP`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

@@ -325,5 +325,19 @@ namespace Tests.WaWi
                 System.IO.File.Delete(datei);
             }
         }
+    
+        // Job 10: ein offener Auftrag mit einem Direktartikel erscheint in den Bestellvorschlägen (nur nach Aufträgen, mit
+        // Direktartikeln) mit seiner offenen Menge.
+        [Fact(Skip = "wartet auf die Artikelspalten (varianten.fpOffsetBestell u. a., Zweig artikel), die LagerplanungenLaden liest")]
+        public void BestellvorschlagFuerDirektartikelEinesAuftrags()
+        {
+            var auftrag = new VerkaufsBeleg(BelegTyp.Auftrag);
+            Position(auftrag);
+            auftrag.LeaveEditmode();
+            var liste = new global::WaWi.Belege.Bedarfsliste.Bestellvorschläge().BestellvorschlägeLaden(global::WaWi.Belege.Bedarfsliste.ArtikelBedarfsAlgorithmus.NurNachAufträgen,
+                false, false, false, true, true, false, false, false, false, false, null, 0, 0, false, 0, "", false);
+            var vorschlag = Assert.Single(liste, v => v.Bez1 == "Schraube");
+            Assert.Equal(3m, vorschlag.MengeAU);
+        }
     }
 }

@@ -21,6 +21,7 @@ using WindowsControlLibrary.SpecialControls.Einheiten;
 using CallaTia;
 using CallaTia.Basis;
 using LagerplanungsTyp = WaWi.Artikel.Lagerverwaltung.Lagerplanung.LagerplanungsTyp;
+using Status = WaWi.Belege.Bedarfsliste.EkVkKoppler.Zuo_Status;
 
 namespace WaWi.Belege.Bedarfsliste
 {

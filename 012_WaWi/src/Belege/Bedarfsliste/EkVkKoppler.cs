@@ -55,6 +55,11 @@ namespace WaWi.Belege.Bedarfsliste
             Dummy = 0x10,
             Teil_LS = 0x20,
             LS_komplett = 0x30,
+            /// <summary>
+            /// Ungültige Kopplung (die Bestellvorschläge lassen sie aus); ein eigenes Bit neben den gespeicherten Werten
+            /// 0x00–0x03 und 0x10–0x30.
+            /// </summary>
+            Ungültig = 0x80,
         }
 
         /// <summary>
