@@ -982,3 +982,27 @@ CREATE TABLE IF NOT EXISTS `bedarfsliste_zuo` (
   `Status` INT NOT NULL DEFAULT 0,
   PRIMARY KEY (`AU_BAP`, `BE_BAP`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Druckzeilen eines Belegdrucks je Sitzung (Belegdruck.TempDruckBelegErstellen kopiert nur die Spalten, die die Tabelle hat;
+-- Belegdruck.7 liest die Liefertexte zurück) und der Belegkopf (DataSetAusBelegstammErweitern); gelöscht nach dem Druck
+CREATE TABLE IF NOT EXISTS `druckbeleg` (
+  `DruckBelegID` INT NOT NULL AUTO_INCREMENT,
+  `DruckBelegSessionID` INT NOT NULL,
+  `UserID` INT,
+  `aQuellzeile` TEXT,
+  `aLieferanschrift` TEXT,
+  `aLieferbedingung` TEXT,
+  `aTransportdienst` TEXT,
+  `aTransportart` TEXT,
+  `aVersandinfo` TEXT,
+  `aPaketnummer` TEXT,
+  `BelegNr2` TEXT,
+  PRIMARY KEY (`DruckBelegID`),
+  KEY (`DruckBelegSessionID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `druckbelegstamm` (
+  `DruckBelegSessionID` INT NOT NULL AUTO_INCREMENT,
+  `UserID` INT,
+  PRIMARY KEY (`DruckBelegSessionID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

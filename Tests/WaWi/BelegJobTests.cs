@@ -60,6 +60,7 @@ namespace Tests.WaWi
             kunde = id != null && !(id is DBNull) ? Convert.ToInt32(id) : m.Prüfung.InsertValues_ID("kunden", new Parameter("Nummer", 10001), new Parameter("eTyp", 1),
                 new Parameter("aFirm1", "Beleg GmbH"), new Parameter("aTelefon", ""), new Parameter("aTelefonVorw", ""),
                 new Parameter("BoniID", m.Prüfung.InsertValues_ID("bonitaet", new Parameter("fpKreditlimit", 100000m), new Parameter("dateAnfragedatum", DateTime.Today))), new Parameter("AnschriftID", m.Prüfung.InsertValues_ID("anschrift", new Parameter("LandID", 1), new Parameter("aOrt", "Köln"))));
+            LeereTexte("kunden");
         }
 
         // ein Sachkonto der Nummer (einmal je Mandant)
@@ -338,6 +339,39 @@ namespace Tests.WaWi
                 false, false, false, true, true, false, false, false, false, false, null, 0, 0, false, 0, "", false);
             var vorschlag = Assert.Single(liste, v => v.Bez1 == "Schraube");
             Assert.Equal(3m, vorschlag.MengeAU);
+        }
+    
+        // Job 2: ein Angebot wird ohne Vorschau als PDF gedruckt (Belegdruck.Belegdrucken mit dem Belegformular aus "formulare",
+        // Crystal-Ersatz): die PDF-Datei liegt unter dem Namen aus Kunden- und Belegnummer im Temp-Verzeichnis (der Ersatz zeigt
+        // ohne echte Formularvorlage keine Felder, daher nur die Datei).
+        [Fact]
+        public void AngebotAlsPdfGedruckt()
+        {
+            int formular = new Random().Next(100000, 1000000);
+            var rpt = new byte[4096];
+            new byte[] { 0xD0, 0xCF, 0x11, 0xE0, 0xA1, 0xB1, 0x1A, 0xE1 }.CopyTo(rpt, 0);
+            m.Prüfung.InsertValues("formulare", new Parameter("FormularID", formular), new Parameter("aFilename", "Angebot.rpt"),
+                new Parameter("blobDaten", WindowsControlLibrary.Bzip2.BzipStream.Compress(rpt, 9)), new Parameter("Timestamp", new DateTime(2026, 12, 13)), new Parameter("Version", 0));
+            VerkaufsBeleg angebot = Angebot();
+            angebot.FormularID = formular;
+            // der Druck baut den Mailkopf mit der Absenderadresse des Anwenders
+            u.EMail = "verkauf@example.org";
+            string pdf = System.IO.Path.Combine(Daten.Basis.Dms.ecoDMS.EcoDmsDokument.TempVerzeichnispfad, global::WaWi.Belege.Zugferd.ZugferdXMLExport.DateinamenAusgeben(angebot));
+            var vm = Daten.VerweisManager.Instanz;
+            // Fehler meldet der Druck über den VerweisManager; ohne Fenster schreibt er sie auf die Konsole
+            Daten.VerweisManager.Instanz = new Logik.LogVerweisManager(Tools.ZephirPaket.Services, true);
+            try
+            {
+                Belegdruck.Belegdrucken(null, angebot, null);
+                string text = System.IO.File.ReadAllText(pdf, System.Text.Encoding.GetEncoding(1252));
+                Assert.StartsWith("%PDF", text);
+            }
+            finally
+            {
+                Daten.VerweisManager.Instanz = vm;
+                angebot.LeaveEditmode();
+                System.IO.File.Delete(pdf);
+            }
         }
     }
 }
