@@ -373,5 +373,34 @@ namespace Tests.WaWi
                 System.IO.File.Delete(pdf);
             }
         }
+    
+        // Job 11, Bestellobligo: eine Bestellung über 10 Stück zu 5,00 (10 % Rabatt), davon 6 geliefert (Wareneingang) und 2
+        // berechnet, ergibt zwei Obligozeilen: bestellt 4 x 4,50 = 18,00 und geliefert, nicht berechnet 4 x 4,50 = 18,00, fällig
+        // nach den Standard-Zahlungsbedingungen ab dem Liefertermin (30 Tage netto, 10 Tage 2 % Skonto).
+        [Fact]
+        public void BestellobligoTrenntBestelltenUndGeliefertenRest()
+        {
+            int bestellung = m.Prüfung.InsertValues_ID("einkaufbeleg", new Parameter("BelegTyp", (int)BelegTyp.Bestellung), new Parameter("BelegNummer", 8001),
+                new Parameter("GeschaeftspartnerID", kunde), new Parameter("eBruttoNetto", 1), new Parameter("fpGesamtwert", 45m), new Parameter("fpKurs", 1m));
+            int we = m.Prüfung.InsertValues_ID("einkaufbeleg", new Parameter("BelegTyp", (int)BelegTyp.Wareneingang), new Parameter("BelegNummer", 8101), new Parameter("dateErstellung", new DateTime(2026, 3, 2)));
+            int bap = m.Prüfung.InsertValues_ID("bestellungartikelpositionen", new Parameter("BestellungID", bestellung), new Parameter("fpMenge", 10m), new Parameter("fpAbgerufeneMenge", 6m),
+                new Parameter("fpInRechnung", 2m), new Parameter("fpEinzelPreis", 5m), new Parameter("fpRabatt", 10m));
+            m.Prüfung.InsertValues("einkaufartikelpositionen", new Parameter("BelegID", we), new Parameter("BestellungArtikelPositionenID", bap), new Parameter("fpMenge", 6m));
+            var zahlungsbedingungen = new System.Collections.ArrayList { new System.Collections.ArrayList { 0, 30, 10, 0, 2m } };
+            using (IDataReaderEx rd = u.Datenbankverbindung.getResultReaderEx("SELECT b.*, k.aFirm1, k.Nummer, 19.0 AS fpSteuersatz, NULL AS ZahlungsBedID FROM einkaufbeleg b " +
+                "JOIN kunden k ON k.KundenID=b.GeschaeftspartnerID WHERE b.BelegID=?", new Parameter("id", bestellung)))
+            {
+                Assert.True(rd.Read());
+                var beleg = new global::WaWi.Bestellobligoliste.BestellobligoBeleg { EwLT = new ZephirDate(new DateTime(2026, 3, 1)) };
+                var zeilen = global::WaWi.Bestellobligoliste.Bestellobligo.FillBeleg(beleg, rd, zahlungsbedingungen);
+                Assert.Equal(new[] { "bestellt", "geliefert" }, zeilen.Select(z => z.BelegTyp).ToArray());
+                Assert.Equal(new[] { 18m, 18m }, zeilen.Select(z => z.Netto).ToArray());
+                Assert.Equal(21.42m, zeilen[1].Brutto);
+                Assert.Equal("8101", zeilen[1].WEBelegNummer);
+                Assert.Equal(new DateTime(2026, 3, 31), zeilen[1].ZZo.Datum);
+                Assert.Equal(new DateTime(2026, 3, 11), zeilen[1].ZZm.Datum);
+                Assert.Equal(0.98m, zeilen[1].Skontosatz);
+            }
+        }
     }
 }
