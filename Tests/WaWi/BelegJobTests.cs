@@ -327,13 +327,19 @@ namespace Tests.WaWi
             }
         }
     
-        // Job 10: ein offener Auftrag mit einem Direktartikel erscheint in den Bestellvorschlägen (nur nach Aufträgen, mit
+        // Job 10: ein offener Auftrag mit einem Direktartikel auf der Einkaufsbedarfsliste erscheint in den Bestellvorschlägen (nur nach Aufträgen, mit
         // Direktartikeln) mit seiner offenen Menge.
-        [Fact(Skip = "wartet auf die Artikelspalten (varianten.fpOffsetBestell u. a., Zweig artikel), die LagerplanungenLaden liest")]
+        [Fact(Skip = "wartet auf die Artikelspalten des Zweigs artikel (varianten.fpOffsetBestell u. a.); mit ihnen läuft die Abfrage, "
+            + "findet aber nichts: sie filtert auf BelegTyp.AuftragsbestätigungInArbeit/OffeneBestellung, deren nachgebaute Werte kein Beleg trägt, "
+            + "und auf Direktpositionen der Typen Zusatzposition/Artikelnummerposition")]
         public void BestellvorschlagFuerDirektartikelEinesAuftrags()
         {
             var auftrag = new VerkaufsBeleg(BelegTyp.Auftrag);
             Position(auftrag);
+            // die Position steht auf der Einkaufsbedarfsliste
+            var pos = (BasisArtikelPosition)auftrag.ArtikelPositionen[0];
+            pos.Einkaufbedarfsliste = true;
+            pos.Save();
             auftrag.LeaveEditmode();
             var liste = new global::WaWi.Belege.Bedarfsliste.Bestellvorschläge().BestellvorschlägeLaden(global::WaWi.Belege.Bedarfsliste.ArtikelBedarfsAlgorithmus.NurNachAufträgen,
                 false, false, false, true, true, false, false, false, false, false, null, 0, 0, false, 0, "", false);
