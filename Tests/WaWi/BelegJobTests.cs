@@ -1,8 +1,8 @@
 using System;
+using System.Linq;
 using DatabaseLibrary;
 using FiBuModul.Steuerschlüssel;
 using Tests.ReWe;
-using System.Linq;
 using WaWi.Belege.Allgemein;
 using WaWi.Belege.Base;
 using WaWi.Belege.Interfaces;
@@ -31,8 +31,8 @@ namespace Tests.WaWi
             // die Nummernkreise der Belegtypen (Stammdaten des Mandanten; der Name ist der des Belegtyps, BelegBase.GetNummernBez)
             foreach (BelegTyp typ in new[] { BelegTyp.Angebot, BelegTyp.Auftrag, BelegTyp.Lieferschein, BelegTyp.Rechnung, BelegTyp.Gutschrift, BelegTyp.Bestellung, BelegTyp.Auftrag | BelegTyp.RK })
                 m.Prüfung.nonquery("INSERT IGNORE INTO laufendenummern (aBez, aWert) VALUES (?, '1')", new Parameter("aBez", typ.ToString()));
-            // das Standardlager der Lagereinrichtung, das jeder neue Beleg vorgibt
-            // Spalten, die LagerManager.GetLagerPlatz und Lager.Load lesen und 012_WaWi_Lager.sql (Artikel) noch nicht anlegt
+            // das Standardlager der Lagereinrichtung, das jeder neue Beleg vorgibt; dazu Spalten, die LagerManager.GetLagerPlatz
+            // und Lager.Load lesen und 012_WaWi_Lager.sql (Zweig artikel) noch nicht anlegt
             m.Prüfung.nonquery("ALTER TABLE lagerplatz ADD COLUMN IF NOT EXISTS LagerOrtID INT");
             m.Prüfung.nonquery("ALTER TABLE lagerort ADD COLUMN IF NOT EXISTS Durchlaufzeit INT NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS VersionHash BIGINT UNSIGNED NOT NULL DEFAULT 0");
             m.Prüfung.nonquery("INSERT IGNORE INTO lagerort (LagerortID, aBez, eTyp, AnschriftID) VALUES (1, 'Haupt', 1, 1)");
@@ -58,8 +58,7 @@ namespace Tests.WaWi
             fp.SteuerschlüsselVerkauf = fp.SteuerschlüsselEinkauf = new Steuerschlüssel(u, stschl);
             id = m.Prüfung.getScalar("SELECT KundenID FROM kunden WHERE Nummer=10001");
             kunde = id != null && !(id is DBNull) ? Convert.ToInt32(id) : m.Prüfung.InsertValues_ID("kunden", new Parameter("Nummer", 10001), new Parameter("eTyp", 1),
-                new Parameter("aFirm1", "Beleg GmbH"), new Parameter("aTelefon", ""), new Parameter("aTelefonVorw", ""),
-                new Parameter("BoniID", m.Prüfung.InsertValues_ID("bonitaet", new Parameter("fpKreditlimit", 100000m), new Parameter("dateAnfragedatum", DateTime.Today))), new Parameter("AnschriftID", m.Prüfung.InsertValues_ID("anschrift", new Parameter("LandID", 1), new Parameter("aOrt", "Köln"))));
+                new Parameter("aFirm1", "Beleg GmbH"), new Parameter("BoniID", m.Prüfung.InsertValues_ID("bonitaet", new Parameter("fpKreditlimit", 100000m), new Parameter("dateAnfragedatum", DateTime.Today))), new Parameter("AnschriftID", m.Prüfung.InsertValues_ID("anschrift", new Parameter("LandID", 1), new Parameter("aOrt", "Köln"))));
             LeereTexte("kunden");
         }
 
@@ -71,7 +70,7 @@ namespace Tests.WaWi
                 new Parameter("Jahr", 2026), new Parameter("aBezeichnung", Nummer), new Parameter("eFunktion", Funktion.ID));
         }
 
-        // Texte einer Tabelle, wie ihre Maske sie speichert: leer statt NULL (der XML-Import liest Mandant und Anschriften als Text)
+        // Texte einer Tabelle, wie ihre Maske sie speichert: leer statt NULL (Belegkopf, Druck und XML-Import lesen sie als Text)
         private void LeereTexte(string Tabelle)
         {
             foreach (object spalte in m.Prüfung.getSingleColumn("SELECT COLUMN_NAME FROM information_schema.columns WHERE table_schema=DATABASE() AND table_name=? AND DATA_TYPE IN ('varchar', 'text')", new Parameter("t", Tabelle)))
@@ -284,7 +283,7 @@ namespace Tests.WaWi
                 w.LeaveEditmode();
             }
         }
-    
+
         // Job 5: ein Auftrag wird als XML exportiert und im Mandanten des Kunden (hier derselbe, mit dem exportierenden Mandanten
         // als Lieferant) als Bestellung beim Lieferanten importiert, mit Position, Menge, Preis und Rabatt.
         [Fact]
@@ -293,8 +292,9 @@ namespace Tests.WaWi
             // KundenID über 2 (die Suche nach dem Partner lässt 1 und 2 aus)
             const int lieferant = 70001;
             m.Prüfung.InsertValues("kunden", new Parameter("KundenID", lieferant), new Parameter("Nummer", 70001), new Parameter("eTyp", 2), new Parameter("aFirm1", "Müller GmbH"), new Parameter("aFirm2", ""),
-                new Parameter("aTelefon", ""), new Parameter("aTelefonVorw", ""), new Parameter("AnschriftID", m.Prüfung.InsertValues_ID("anschrift", new Parameter("LandID", 1), new Parameter("aOrt", "Bonn"))),
+                new Parameter("AnschriftID", m.Prüfung.InsertValues_ID("anschrift", new Parameter("LandID", 1), new Parameter("aOrt", "Bonn"))),
                 new Parameter("BoniID", m.Prüfung.InsertValues_ID("bonitaet", new Parameter("fpKreditlimit", 100000m), new Parameter("dateAnfragedatum", DateTime.Today))));
+            LeereTexte("kunden");
             LeereTexte("anschrift");
             var auftrag = new VerkaufsBeleg(BelegTyp.Auftrag);
             Position(auftrag);
