@@ -884,3 +884,192 @@ CREATE TABLE IF NOT EXISTS `artikeloption` (
   `aBezeichnung` VARCHAR(255),
   PRIMARY KEY (`ArtikelOptionID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Die eine Zeile der WaWi-Einrichtung (WaWiEinrichtung lädt ID 1 und wirft ohne sie; jeder Beleg liest sie);
+-- Gewichtseinheit kg (EinheitenTabelle.KILOGRAMM, die Vorgabe von WaWiEinrichtung.gewichtseinheitID)
+INSERT IGNORE INTO `wawieinrichtung` (`WaWiEinrichtungID`, `GewichtsEinheitID`) VALUES (1, 19);
+
+-- Lagereinrichtung (LagerEinrichtung.Load/Save; jeder neue Beleg liest daraus sein Standardlager); die eine Zeile ID 1
+CREATE TABLE IF NOT EXISTS `lagereinrichtung` (
+  `LagerEinrichtungID` INT NOT NULL,
+  `InventurLoeschen` INT NOT NULL DEFAULT 0,
+  `bInvLoeschFlag` TINYINT(1) NOT NULL DEFAULT 0,
+  `bLagerplatzPruefung` TINYINT(1) NOT NULL DEFAULT 0,
+  `StandardlagerID` INT,
+  `bMLFuehren` TINYINT(1) NOT NULL DEFAULT 0,
+  `DefaultStuecklistenPreislistenID` INT NOT NULL DEFAULT 0,
+  `ZweitWaehrungID` INT NOT NULL DEFAULT 0,
+  `fpObergrenzeA` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpUntergrenzeC` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `eDispositionsTypA` INT NOT NULL DEFAULT 0,
+  `eDispositionsTypB` INT NOT NULL DEFAULT 0,
+  `eDispositionsTypC` INT NOT NULL DEFAULT 0,
+  `ArtikelUmsatzAbcUntergrenzeA` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `ArtikelUmsatzAbcUntergrenzeB` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `ArtikelUmsatzAbcAuswertungsArt` INT NOT NULL DEFAULT 0,
+  `ArtikelUmsatzAbcBerechnungsArt` INT NOT NULL DEFAULT 0,
+  `fpGemeinkostenZuschlag` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpGewinnUndRisikoZuschlag` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `KalkulationsschemaVerkauf` INT,
+  `KalkulationsschemaProduktion` INT,
+  `fpLohnkostensatz` DECIMAL(20,6),
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  PRIMARY KEY (`LagerEinrichtungID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+INSERT IGNORE INTO `lagereinrichtung` (`LagerEinrichtungID`) VALUES (1);
+
+-- Preislisten (LagerEinrichtung.Load liest ihre Namen, aBez als ZJson je Sprache)
+CREATE TABLE IF NOT EXISTS `preisliste` (
+  `PreislisteID` INT NOT NULL AUTO_INCREMENT,
+  `aBez` TEXT,
+  PRIMARY KEY (`PreislisteID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Einzelobjekte (Serien-, Chargen-, Zeichnungsnummern) der Hauptbelegpositionen (PositionsEinzelObjekt, Spalten aus
+-- BestellungartikelobjektTable) und der Folgebelegpositionen (FolgePositionsObjekt); das Speichern jeder Position liest sie
+CREATE TABLE IF NOT EXISTS `bestellungartikelobjekt` (
+  `BestellungArtikelObjektID` INT NOT NULL AUTO_INCREMENT,
+  `BestellungArtikelPositionenID` INT,
+  `VariantenID` INT,
+  `LieferantID` INT,
+  `HerstellerID` INT,
+  `aSerial` VARCHAR(255),
+  `aCharge` VARCHAR(255),
+  `aZeichnungsnummer` VARCHAR(255),
+  `aVersion` VARCHAR(255),
+  `aBezeichnung` VARCHAR(255),
+  `aBemerkungen` TEXT,
+  `dateHerstellung` DATETIME,
+  `dateVerfall` DATETIME,
+  `dateEinkauf` DATETIME,
+  `fpEKP` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpMenge` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `LagerplatzID` INT,
+  `EKFaktorID` INT,
+  `EtikettenProCharge` INT NOT NULL DEFAULT 0,
+  `bRetoureObjekt` TINYINT(1) NOT NULL DEFAULT 0,
+  PRIMARY KEY (`BestellungArtikelObjektID`),
+  KEY (`BestellungArtikelPositionenID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `einkaufartikelobjekt` (
+  `EinkaufArtikelObjektID` INT NOT NULL AUTO_INCREMENT,
+  `EinkaufArtikelPositionenID` INT,
+  `BestellungArtikelObjektID` INT,
+  `VorgaengerArtikelObjektID` INT,
+  `LagerplatzID` INT,
+  `fpMenge` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `dateMHD` DATETIME,
+  PRIMARY KEY (`EinkaufArtikelObjektID`),
+  KEY (`EinkaufArtikelPositionenID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- verknüpfte Hauptbelegposition, die BasisArtikelPosition.Save schreibt und .3 lädt
+ALTER TABLE `bestellungartikelpositionen` ADD COLUMN IF NOT EXISTS `VerknuepfteBestellungArtikelPositionID` INT;
+
+-- Verträge (Vertrag.Load/Save; die Belegsuche verbindet sie über HauptbelegID und einkaufbeleg.VertragID)
+CREATE TABLE IF NOT EXISTS `vertraege` (
+  `VertragID` INT NOT NULL AUTO_INCREMENT,
+  `aNummer` VARCHAR(255),
+  `aBezeichnung` VARCHAR(255),
+  `aInfoText` TEXT,
+  `aZusatzText` TEXT,
+  `aBemerkungen` TEXT,
+  `VorlageBelegID` INT NOT NULL DEFAULT 0,
+  `HauptBelegID` INT,
+  `ZielbelegTyp` INT NOT NULL DEFAULT 0,
+  `eWaWiBereich` INT NOT NULL DEFAULT 0,
+  `dateStart` DATETIME,
+  `dateEnde` DATETIME,
+  `dateKuendbarAb` DATETIME,
+  `AnzTageVorherErinnern` INT NOT NULL DEFAULT 0,
+  `PeriodenDauer` INT NOT NULL DEFAULT 0,
+  `ePeriodenTyp` INT NOT NULL DEFAULT 0,
+  `AktPeriode` INT NOT NULL DEFAULT 0,
+  `BearbeiterID` INT NOT NULL DEFAULT 0,
+  `bNurOffenePostenErstellen` TINYINT(1) NOT NULL DEFAULT 0,
+  `bBelegeAmPeriodenanfangErstellen` TINYINT(1) NOT NULL DEFAULT 0,
+  `bAktivierungAusstehend` TINYINT(1) NOT NULL DEFAULT 0,
+  `bAktiv` TINYINT(1) NOT NULL DEFAULT 0,
+  `dateNaechsterTermin` DATETIME,
+  `dateLetzterTermin` DATETIME,
+  `dateNaechsteErinnerung` DATETIME,
+  `SpracheID` INT NOT NULL DEFAULT 0,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  PRIMARY KEY (`VertragID`),
+  KEY (`HauptBelegID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Ablehnungsgründe von Angeboten (einkaufbeleg.AngebotAblehnungsgrundID; die Belegsuche zeigt aBez)
+CREATE TABLE IF NOT EXISTS `angebotablehnungsgrund` (
+  `AngebotAblehnungsgrundID` INT NOT NULL AUTO_INCREMENT,
+  `aBez` VARCHAR(255),
+  PRIMARY KEY (`AngebotAblehnungsgrundID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Lieferfertig-Kennzeichen des Belegs (Lagerverwaltung setzt bLieferfertig; die Belegsuche liest beide)
+ALTER TABLE `einkaufbeleg` ADD COLUMN IF NOT EXISTS `bLieferfertig` TINYINT(1) NOT NULL DEFAULT 0,
+  ADD COLUMN IF NOT EXISTS `bLieferfertigIndirekt` TINYINT(1) NOT NULL DEFAULT 0;
+
+-- WaWiEinrichtung.Save schreibt für nicht gesetzte Kostenstellen, Perioden, Zahlungsbedingungen und das E-Rechnungsformular
+-- NULL; Load liest diese Spalten null-sicher
+ALTER TABLE `wawieinrichtung` MODIFY `defaultKSTIDEK` INT NULL, MODIFY `defaultKSTIDVK` INT NULL, MODIFY `defaultKTRIDEK` INT NULL,
+  MODIFY `defaultKTRIDVK` INT NULL, MODIFY `AktPeriodeID` INT NULL, MODIFY `WaWiAuswertungsPeriodeID` INT NULL,
+  MODIFY `EKZahlungsbedingungID` INT NULL, MODIFY `VKZahlungsbedingungID` INT NULL, MODIFY `ERechnungFormularID` INT NULL;
+
+-- Bedarfsliste: dauerhafte Einkaufsvorschläge (Einkaufsvorschlag.Load/Save, Bestellvorschläge)
+CREATE TABLE IF NOT EXISTS `bedarfsliste` (
+  `BedarfsListeID` INT NOT NULL,
+  `VariantenID` INT,
+  `LieferantenArtikelstammID` INT,
+  `LieferantID` INT,
+  `KundenID` INT,
+  `LagerplatzID` INT,
+  `FremdleistungFapID` INT,
+  `aArtikelnummer` VARCHAR(255),
+  `aBemerkungen` TEXT,
+  `aEinheit` VARCHAR(255),
+  `bKonditionsartikel` TINYINT(1) NOT NULL DEFAULT 0,
+  `bPreisanfrageErstellt` TINYINT(1) NOT NULL DEFAULT 0,
+  `dateLieferfrist` DATETIME,
+  `fpMenge` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpEKP` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpEKRabatt` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpRabatt` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpEinzelPreisRabattiert` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  PRIMARY KEY (`BedarfsListeID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Kopplung von Auftrags- und Bestellpositionen (EkVkKoppler; Status = EkVkKoppler.Zuo_Status; ON DUPLICATE KEY je Paar)
+CREATE TABLE IF NOT EXISTS `bedarfsliste_zuo` (
+  `AU_BAP` INT NOT NULL,
+  `BE_BAP` INT NOT NULL,
+  `AU_BID` INT,
+  `BE_BID` INT,
+  `Status` INT NOT NULL DEFAULT 0,
+  PRIMARY KEY (`AU_BAP`, `BE_BAP`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Druckzeilen eines Belegdrucks je Sitzung (Belegdruck.TempDruckBelegErstellen kopiert nur die Spalten, die die Tabelle hat;
+-- Belegdruck.7 liest die Liefertexte zurück) und der Belegkopf (DataSetAusBelegstammErweitern); gelöscht nach dem Druck
+CREATE TABLE IF NOT EXISTS `druckbeleg` (
+  `DruckBelegID` INT NOT NULL AUTO_INCREMENT,
+  `DruckBelegSessionID` INT NOT NULL,
+  `UserID` INT,
+  `aQuellzeile` TEXT,
+  `aLieferanschrift` TEXT,
+  `aLieferbedingung` TEXT,
+  `aTransportdienst` TEXT,
+  `aTransportart` TEXT,
+  `aVersandinfo` TEXT,
+  `aPaketnummer` TEXT,
+  `BelegNr2` TEXT,
+  PRIMARY KEY (`DruckBelegID`),
+  KEY (`DruckBelegSessionID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `druckbelegstamm` (
+  `DruckBelegSessionID` INT NOT NULL AUTO_INCREMENT,
+  `UserID` INT,
+  PRIMARY KEY (`DruckBelegSessionID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
