@@ -954,3 +954,161 @@ CREATE TABLE IF NOT EXISTS `qstartikelzuordnung` (
   PRIMARY KEY (`QStID`, `BasisArtikelID`),
   KEY (`BasisArtikelID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Optionen der Artikel, die ein neuer Basisartikel (Produktionsartikel einer Technologie) beim Laden seiner
+-- Varianten liest (ArtikelOption2.AlleArtikelOptionen, GlobaleOption.Load/Save)
+CREATE TABLE IF NOT EXISTS `globaleoptionen` (
+  `OptionenID` INT NOT NULL AUTO_INCREMENT,
+  `aBez` VARCHAR(255),
+  `aBemerkung` TEXT,
+  `WarengruppeID` INT,
+  `HerstellerID` INT,
+  `FolgeOptionenID` INT,
+  `aNummer` VARCHAR(255),
+  `Stellen` INT NOT NULL DEFAULT 0,
+  `Position` INT NOT NULL DEFAULT 0,
+  PRIMARY KEY (`OptionenID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `artikeloption` (
+  `ArtikelOptionID` INT NOT NULL AUTO_INCREMENT,
+  `BasisArtikelID` INT NOT NULL,
+  `OptionenID` INT NOT NULL,
+  `Position` INT NOT NULL DEFAULT 0,
+  `aBezeichnung` VARCHAR(255),
+  PRIMARY KEY (`ArtikelOptionID`),
+  KEY (`BasisArtikelID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `artikeloptionswerte` (
+  `ArtikelOptionsWerteID` INT NOT NULL AUTO_INCREMENT,
+  `ArtikelOptionID` INT NOT NULL,
+  `WerteID` INT,
+  `fpPL1` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpPL2` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpPL3` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpPL4` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpPL5` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpPL6` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `AufschlagInProzent` TINYINT(1) NOT NULL DEFAULT 0,
+  PRIMARY KEY (`ArtikelOptionsWerteID`),
+  KEY (`ArtikelOptionID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `variantenoptionswerte` (
+  `VariantenOptionsWerteID` INT NOT NULL AUTO_INCREMENT,
+  `VariantenID` INT NOT NULL,
+  `ArtikelOptionsWerteID` INT NOT NULL,
+  PRIMARY KEY (`VariantenOptionsWerteID`),
+  KEY (`VariantenID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Folgeverarbeitung der Artikel (FolgeverarbeitungsObjekt.GetFolgeverarbeitungsObjekte: Rohstoffzuschläge,
+-- Folge- und Alternativartikel, VDA-Packplanzuordnung), die die Kopie einer Variante liest
+CREATE TABLE IF NOT EXISTS `rohstoffaufpreis` (
+  `RohstoffaufpreisID` INT NOT NULL AUTO_INCREMENT,
+  `VariantenID` INT NOT NULL,
+  `RohstoffPreisID` INT,
+  `fpGewichtsmerker` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpGewichtsanteil` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpAnteilBasis` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  PRIMARY KEY (`RohstoffaufpreisID`),
+  KEY (`VariantenID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `folgeartikel` (
+  `FolgeArtikel` INT NOT NULL AUTO_INCREMENT,
+  `ArtikelID` INT NOT NULL,
+  `FolgeArtikelID` INT,
+  `eTyp` INT NOT NULL DEFAULT 0,
+  `eWaWiBereich` INT NOT NULL DEFAULT 0,
+  `eVorschlagen` INT NOT NULL DEFAULT 0,
+  `fpMenge` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpEinzelpreis` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpSchwelle` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpSchwelleBis` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `bListenpreis` TINYINT(1) NOT NULL DEFAULT 0,
+  `bSkontierbar` TINYINT(1) NOT NULL DEFAULT 0,
+  `bMengeFixiert` TINYINT(1) NOT NULL DEFAULT 0,
+  PRIMARY KEY (`FolgeArtikel`),
+  KEY (`ArtikelID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `vdapackplanzuordnung` (
+  `VariantenID` INT NOT NULL,
+  `VdaPackplanID` INT NOT NULL,
+  `fpMenge` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  PRIMARY KEY (`VariantenID`, `VdaPackplanID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Bilder der Basisartikel (BasisartikelImage; Spalten wie in Tests/Kern/FenvitoTests)
+CREATE TABLE IF NOT EXISTS `basisartikel_bilder` (
+  `BasisArtikelBildID` INT NOT NULL AUTO_INCREMENT,
+  `BasisArtikelID` INT,
+  `aName` VARCHAR(100),
+  `aTyp` VARCHAR(20),
+  `bStandard` INT,
+  `RahmenID` INT NULL,
+  `Position` INT DEFAULT 0,
+  `BLOBBILD` LONGBLOB,
+  PRIMARY KEY (`BasisArtikelBildID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Kategorien je Basisartikel (Basisartikel.KategorienListe; ein neuer Artikel erbt die des Mustersatzes Artikel 1)
+CREATE TABLE IF NOT EXISTS `artikelkategorienzuordnung` (
+  `ArtikelKategorienZuordnungID` INT NOT NULL AUTO_INCREMENT,
+  `KategorienID` INT NOT NULL,
+  `BasisArtikelID` INT,
+  PRIMARY KEY (`ArtikelKategorienZuordnungID`),
+  KEY (`BasisArtikelID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Verantwortungsbereiche einer Technologie (VerantwortungsBereich Load/Save, VerantwortungsBereichCollection)
+CREATE TABLE IF NOT EXISTS `verantwortungsbereich` (
+  `VerantwortBereichID` INT NOT NULL AUTO_INCREMENT,
+  `TechnologieID` INT,
+  `BereicheID` INT,
+  `BearbeiterID` INT,
+  `eArt` INT NOT NULL DEFAULT 0,
+  `aTaetigkeit` VARCHAR(255),
+  `eStatus` INT NOT NULL DEFAULT 0,
+  PRIMARY KEY (`VerantwortBereichID`),
+  KEY (`TechnologieID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Lagereinrichtung (WaWi LagerEinrichtung, ein Satz mit ID 1, den GetEinrichtung lädt; auch der Einzelpreis
+-- einer Variante liest sie beim Speichern, so die Variante des Basisartikels einer Technologie)
+CREATE TABLE IF NOT EXISTS `lagereinrichtung` (
+  `LagerEinrichtungID` INT NOT NULL AUTO_INCREMENT,
+  `InventurLoeschen` INT NOT NULL DEFAULT 0,
+  `bInvLoeschFlag` TINYINT(1) NOT NULL DEFAULT 0,
+  `bLagerplatzPruefung` TINYINT(1) NOT NULL DEFAULT 0,
+  `StandardlagerID` INT,
+  `bMLFuehren` TINYINT(1) NOT NULL DEFAULT 0,
+  `DefaultStuecklistenPreislistenID` INT NOT NULL DEFAULT 0,
+  `ZweitWaehrungID` INT NOT NULL DEFAULT 0,
+  `fpObergrenzeA` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpUntergrenzeC` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `eDispositionsTypA` INT NOT NULL DEFAULT 0,
+  `eDispositionsTypB` INT NOT NULL DEFAULT 0,
+  `eDispositionsTypC` INT NOT NULL DEFAULT 0,
+  `ArtikelUmsatzAbcUntergrenzeA` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `ArtikelUmsatzAbcUntergrenzeB` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `ArtikelUmsatzAbcAuswertungsArt` INT NOT NULL DEFAULT 0,
+  `ArtikelUmsatzAbcBerechnungsArt` INT NOT NULL DEFAULT 0,
+  `fpGemeinkostenZuschlag` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpGewinnUndRisikoZuschlag` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpLohnkostensatz` DECIMAL(20,6),
+  `KalkulationsschemaVerkauf` INT,
+  `KalkulationsschemaProduktion` INT,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  PRIMARY KEY (`LagerEinrichtungID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+INSERT IGNORE INTO `lagereinrichtung` (`LagerEinrichtungID`) VALUES (1);
+
+-- Namen der Preislisten (LagerEinrichtung.Load/Save; Zeilen ab PreislisteID 0)
+CREATE TABLE IF NOT EXISTS `preisliste` (
+  `PreislisteID` INT NOT NULL,
+  `aBez` TEXT,
+  PRIMARY KEY (`PreislisteID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

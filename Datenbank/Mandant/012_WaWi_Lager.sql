@@ -6,6 +6,9 @@ CREATE TABLE IF NOT EXISTS `lagerort` (
   `LagerortID` INT NOT NULL AUTO_INCREMENT,
   `AnschriftID` INT,
   `PersIDSachbearbeiter` INT,
+  `Durchlaufzeit` INT NOT NULL DEFAULT 0,
+  `Lagerwert` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
   `aBez` VARCHAR(255),
   `aNummer` VARCHAR(255),
   `aNotizen` TEXT,
@@ -44,6 +47,7 @@ CREATE TABLE IF NOT EXISTS `lagerbereich` (
 CREATE TABLE IF NOT EXISTS `lagerplatz` (
   `LagerplatzID` INT NOT NULL AUTO_INCREMENT,
   `LagerbereichID` INT,
+  `LagerOrtID` INT,
   `VariantenID` INT,
   `Nummer` VARCHAR(255),
   `aBez` VARCHAR(255),

@@ -287,6 +287,104 @@ namespace Tests.Pps
         }
     }
 
+    // Issue 12, Jobs 3 und 4: Fertigungsaufträge aus einer Technologie mit Basisartikel (Mustersatz Artikel 1, FiBu eingerichtet)
+    public class PpsAuftragTests : IClassFixture<Tests.Fenvito.MandantFixture>
+    {
+        private readonly Tests.Fenvito.MandantFixture m;
+
+        public PpsAuftragTests(Tests.Fenvito.MandantFixture f)
+        {
+            m = f;
+            var p = m.Prüfung;
+            if (Convert.ToInt64(p.getScalar("SELECT COUNT(*) FROM fibuparameter")) > 0)
+                return;
+            if (Convert.ToInt32(p.getScalar("SELECT @@lower_case_table_names")) == 0)
+                p.nonquery("CREATE VIEW ZephirEinrichtung AS SELECT * FROM zephireinrichtung");
+            // FiBu eingerichtet wie in Tests.ReWe.ReWeMandant (der Artikel liest Parameter und Steuerschlüssel)
+            if (Convert.ToInt64(p.getScalar("SELECT COUNT(*) FROM information_schema.columns WHERE table_schema=DATABASE() AND table_name='ort' AND column_name='OrtID'")) == 0)
+                p.nonquery("ALTER TABLE ort ADD COLUMN OrtID INT NOT NULL AUTO_INCREMENT PRIMARY KEY FIRST");
+            int stSchl = p.InsertValues_ID("steuerschluessel", new Parameter("Nummer", 0), new Parameter("aBezeichnung", "ohne Steuer"), new Parameter("SKRNummer", 3), new Parameter("bAktiv", true));
+            Func<string, int> konto = nr => p.InsertValues_ID("sachkonto", new Parameter("Nummer", nr), new Parameter("SKRNummer", 3), new Parameter("Jahr", 2026), new Parameter("aBezeichnung", nr));
+            p.nonquery("INSERT INTO fibuparameter (FiBuParameterID, eSKR, eKontonummern, bEingerichtet, GeschaeftsJahrID, StSchlEinkaufID, StSchlVerkaufID, KontoVerbindlichkeiten, KontoForderungen, KontoKosten, KontoErloese) VALUES (1, 3, 4, 1, 1, ?, ?, ?, ?, ?, ?)",
+                new Parameter("ek", stSchl), new Parameter("vk", stSchl), new Parameter("v", konto("1600")), new Parameter("f", konto("1400")), new Parameter("k", konto("3400")), new Parameter("e", konto("8400")));
+            p.nonquery("INSERT INTO geschaeftsjahr (JahrID, aBezeichnung, dateBeginn, dateEnde, eJahrTyp) VALUES (1, '2026', '2026-01-01', '2026-12-31', 1)");
+            p.nonquery("INSERT INTO waehrung (aKuerzel, fpKurs, bStandard, aWaehrung) VALUES ('EUR', 1, 1, 'Euro')");
+            p.nonquery("UPDATE mandant SET WaehrungID=LAST_INSERT_ID(), aZephirVersion='2.2.13'");
+            p.nonquery("INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez) VALUES (11, 's', 'Sekunde'), (12, 'min', 'Minute'), (14, 'd', 'Tag'), (32, 'Stk', 'Stück')");
+            // das Standardlager der Lagereinrichtung
+            p.nonquery("INSERT INTO lagerort (LagerortID, aBez, eTyp, AnschriftID) VALUES (1, 'Haupt', 1, ?)", new Parameter("a", p.InsertValues_ID("anschrift", new Parameter("LandID", 1), new Parameter("aOrt", "Köln"))));
+            p.nonquery("INSERT INTO lagerbereich (LagerBereichID, LagerOrtID, aBez, bDefault, fpBreite, fpHoehe, fpLaenge, tragkraft) VALUES (1, 1, 'Halle', 1, 0, 0, 0, 0)");
+            p.nonquery("INSERT INTO lagerplatz (LagerplatzID, LagerbereichID, LagerOrtID, Nummer, aBez, bDefault, Kapazitaet) VALUES (1, 1, 1, '1', 'Regal A', 1, 0)");
+            p.nonquery("UPDATE lagereinrichtung SET StandardlagerID = 1");
+            // der Mustersatz Artikel 1 (mit seiner Standardvariante), den new Basisartikel(User) kopiert
+            p.nonquery("INSERT INTO einkauffaktor (EKFaktorID, fpEKMenge, EkEinheitID) VALUES (1, 1, 32)");
+            p.nonquery("INSERT INTO basisartikel (BasisArtikelID, VkEinheitID, PPSEinheitID, eVkEinheitModus, EKFaktorID, deziLohnminuten, GarantieEK, GarantieVK, aFakturahinweis) VALUES (1, 32, 32, 1, 1, 0, 0, 0, '')");
+            p.nonquery("INSERT INTO varianten (VariantenID, BasisArtikelID, aArtikelNummer, aBez) VALUES (1, 1, '', 'Vorgabe')");
+        }
+
+        private User Anmelden()
+        {
+            User u = m.Anmelden();
+            Daten.VerweisManager.Instanz = new Logik.LogVerweisManager(Tools.ZephirPaket.Services, true);
+            Daten.Pps.VerweisManager.Instanz = new Logik.Pps.VerweisManager();
+            WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.Neuladen();
+            WindowsControlLibrary.ZephirEinrichtung.ZephirEinrichtung.ResetCache();
+            PPSEinrichtung.ResetCache();
+            return u;
+        }
+
+        // eine Technologie mit Basisartikel und einem Arbeitsgang (Position 10)
+        private static PPS.Planung.Technologien.Technologie NeueTechnologie(User u, string bezeichnung)
+        {
+            var stück = WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.GetEinheitByID(32);
+            var ag = new PPS.Planung.Arbeitsgänge.Arbeitsgang { Bezeichnung = "Sägen", CanEigen = false };
+            ag.Save();
+            var tech = new PPS.Planung.Technologien.Technologie(true);
+            tech.Bezeichnung = bezeichnung;
+            tech.Suchbegriff = bezeichnung.ToUpper();
+            tech.Bearbeiter = u;
+            tech.Losgröße = new WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit(1m, stück);
+            tech.Save(null, false);
+            var pos = new PPS.Planung.Technologien.PositionenUndCollections.TechnologiePosition(tech.Positioncollection, tech);
+            pos.PositionsNummer = 10;
+            pos.Arbeitsgang = ag;
+            pos.KomponentID = ag.ID;
+            tech.Positioncollection.UpdateSinglePosition(pos, true);
+            tech.LeaveEditmode();
+            return new PPS.Planung.Technologien.Technologie(tech.ID);
+        }
+
+        // Job 3: ein Auftrag über 5 Stück wird aus der Technologie erstellt (Kopie der Technologie, Hauptposition mit
+        // der Menge, darunter der Arbeitsgang), gespeichert und neu geladen.
+        [Fact]
+        public void AuftragAusTechnologieErstellt()
+        {
+            User u = Anmelden();
+            try
+            {
+                global::WaWi.Artikel.Lagerverwaltung.LagerManager.GetLagerPlatz(1);//DEBUG
+                var x = global::WaWi.Artikel.Lagerverwaltung.LagerEinrichtung.GetEinrichtung().Standardlager.ID;//DEBUG
+                var tech = NeueTechnologie(u, "Welle");
+                var stück = WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.GetEinheitByID(32);
+                var fa = new PPS.Fertigungsaufträge.Fertigungsauftrag();
+                fa.Sollmenge = new WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit(5m, stück);
+                fa.CreateFertigungsauftrag(tech, false, false, false);
+                fa.Save();
+
+                var geladen = new PPS.Fertigungsaufträge.Fertigungsauftrag(fa.ID);
+                Assert.Equal(tech.ID, geladen.OriginalTechnologieID);
+                Assert.NotEqual(tech.ID, geladen.Technologie.ID);
+                Assert.Equal(5m, geladen.HauptPosition.SollGesamtmenge.Wert);
+                Assert.Equal("Welle", geladen.HauptPosition.Bezeichnung);
+                Assert.Single(geladen.HauptPosition.UnterPositionen);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+    }
+
     // Issue 12, Job 2 (Kalkulation) hinter der Anmeldung.
     public class PpsKalkulationTests : IClassFixture<Tests.Fenvito.MandantFixture>
     {
