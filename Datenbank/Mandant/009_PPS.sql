@@ -676,6 +676,20 @@ CREATE TABLE IF NOT EXISTS `eigenleistung` (
   `fpTransportzeitWE` INT,
   `fpLiegezeit` DECIMAL(18,6) NOT NULL DEFAULT 0,
   `fpLiegezeitWE` INT,
+  `fpRuestzeit` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpRuestzeitWE` INT,
+  `fpDurchlaufzeit` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpDurchlaufzeitWE` INT,
+  `fpDurchlaufzeitMasch` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpDurchlaufzeitMaschWE` INT,
+  `faktorLohnTS` INT NOT NULL DEFAULT 0,
+  `bTsMaschNetto` SMALLINT NOT NULL DEFAULT 0,
+  `fpAusschuss` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpAusschussFaktor` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `tsmaschNettoRatioWerktag` INT NOT NULL DEFAULT 0,
+  `tsmaschNettoRatioSamstag` INT NOT NULL DEFAULT 0,
+  `tsmaschNettoRatioSonntag` INT NOT NULL DEFAULT 0,
+  `tsmaschNettoRatioFeiertag` INT NOT NULL DEFAULT 0,
   PRIMARY KEY (`EigenleistungID`),
   KEY (`ArbeitsgangID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
@@ -911,6 +925,34 @@ CREATE TABLE IF NOT EXISTS `gebinde` (
 
 -- archivierte Entnahmen/Einlagerungen (Entnahmevorschlag schreibt, EntnahmeEinlagerungZuoArchiviert liest;
 -- bDurchgefuehrt wird mit 0 und 3 verglichen: Zahl)
+-- Nummernzuordnung der Entnahmen und Einlagerungen je Auftragsposition (EntnahmeEinlagerungZuo Load/Save; die
+-- Verbrauchsdisposition in 012 liest PositionID und fpMenge); vor 012_WaWi.sql angelegt, das nur diese Spalten kennt
+CREATE TABLE IF NOT EXISTS `entnahmeeinlagerungzuo` (
+  `ZuoID` INT NOT NULL AUTO_INCREMENT,
+  `AuftragID` INT,
+  `PositionID` INT,
+  `MaterialentnahmescheinID` INT,
+  `bEntnahme` TINYINT(1) NOT NULL DEFAULT 0,
+  `bDurchgefuehrt` TINYINT NOT NULL DEFAULT 0,
+  `aSeriennummer` VARCHAR(255) NOT NULL DEFAULT '',
+  `aChargennummer` VARCHAR(255) NOT NULL DEFAULT '',
+  `aZeichnungsnummer` VARCHAR(255) NOT NULL DEFAULT '',
+  `aVersion` VARCHAR(255) NOT NULL DEFAULT '',
+  `fpMenge` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpMengeWE` INT,
+  `dateEintrag` DATETIME,
+  `dateHerstellung` DATETIME,
+  `dateMHD` DATETIME,
+  `entnahmeVorschlagID` INT,
+  `LagerplatzID` INT NOT NULL DEFAULT 0,
+  `aBearbeiter` VARCHAR(255) NOT NULL DEFAULT '',
+  `LagerEinzelobjektID` INT,
+  `GebindeID` INT,
+  PRIMARY KEY (`ZuoID`),
+  KEY (`PositionID`),
+  KEY (`AuftragID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
 CREATE TABLE IF NOT EXISTS `entnahmeeinlagerungzuoarchiv` (
   `ZuoArchivID` INT NOT NULL AUTO_INCREMENT,
   `PositionID` INT,
@@ -1111,4 +1153,29 @@ CREATE TABLE IF NOT EXISTS `preisliste` (
   `PreislisteID` INT NOT NULL,
   `aBez` TEXT,
   PRIMARY KEY (`PreislisteID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Fremdleistung einer Technologieposition (FremdleistungTechPos, Fenvito.Dal.Schema.Fremdleistungtechposzuo)
+CREATE TABLE IF NOT EXISTS `fremdleistungtechposzuo` (
+  `zuordnungID` INT NOT NULL AUTO_INCREMENT,
+  `techPosID` INT NOT NULL DEFAULT 0,
+  `aArtikelNummer` VARCHAR(255),
+  `aArtikelBezeichnung` VARCHAR(255),
+  `aArtikelBezeichnung2` VARCHAR(255),
+  `aArtikelBemerkung` TEXT,
+  `beistellwert` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `bTechnologieRabatte` TINYINT(1) NOT NULL DEFAULT 0,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  PRIMARY KEY (`zuordnungID`),
+  KEY (`techPosID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Preisanfragen (WaWi-Belegpositionen) zu einer fremd gefertigten Technologieposition (FremdleistungPreisanfrage)
+CREATE TABLE IF NOT EXISTS `fremdleistungpreisanfrage` (
+  `fremdleistungpreisanfrageid` INT NOT NULL AUTO_INCREMENT,
+  `bapid` INT NOT NULL,
+  `techposid` INT NOT NULL,
+  PRIMARY KEY (`fremdleistungpreisanfrageid`),
+  KEY (`techposid`),
+  KEY (`bapid`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

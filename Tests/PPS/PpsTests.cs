@@ -310,7 +310,7 @@ namespace Tests.Pps
             p.nonquery("INSERT INTO geschaeftsjahr (JahrID, aBezeichnung, dateBeginn, dateEnde, eJahrTyp) VALUES (1, '2026', '2026-01-01', '2026-12-31', 1)");
             p.nonquery("INSERT INTO waehrung (aKuerzel, fpKurs, bStandard, aWaehrung) VALUES ('EUR', 1, 1, 'Euro')");
             p.nonquery("UPDATE mandant SET WaehrungID=LAST_INSERT_ID(), aZephirVersion='2.2.13'");
-            p.nonquery("INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez) VALUES (11, 's', 'Sekunde'), (12, 'min', 'Minute'), (14, 'd', 'Tag'), (32, 'Stk', 'Stück')");
+            p.nonquery("INSERT INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez, KategorieID, fpFaktor) VALUES (11, 's', 'Sekunde', 2, 1), (12, 'min', 'Minute', 2, 60), (14, 'd', 'Tag', 2, 86400), (32, 'Stk', 'Stück', 6, 1)");
             // das Standardlager der Lagereinrichtung
             p.nonquery("INSERT INTO lagerort (LagerortID, aBez, eTyp, AnschriftID) VALUES (1, 'Haupt', 1, ?)", new Parameter("a", p.InsertValues_ID("anschrift", new Parameter("LandID", 1), new Parameter("aOrt", "Köln"))));
             p.nonquery("INSERT INTO lagerbereich (LagerBereichID, LagerOrtID, aBez, bDefault, fpBreite, fpHoehe, fpLaenge, tragkraft) VALUES (1, 1, 'Halle', 1, 0, 0, 0, 0)");
@@ -362,12 +362,13 @@ namespace Tests.Pps
             User u = Anmelden();
             try
             {
-                global::WaWi.Artikel.Lagerverwaltung.LagerManager.GetLagerPlatz(1);//DEBUG
-                var x = global::WaWi.Artikel.Lagerverwaltung.LagerEinrichtung.GetEinrichtung().Standardlager.ID;//DEBUG
                 var tech = NeueTechnologie(u, "Welle");
                 var stück = WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.GetEinheitByID(32);
                 var fa = new PPS.Fertigungsaufträge.Fertigungsauftrag();
                 fa.Sollmenge = new WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit(5m, stück);
+                fa.Zusatzmenge = new WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit(0m, stück);
+                fa.Bearbeiter = u;
+                fa.FertigungsauftragTyp = WindowsControlLibrary.Interfaces.FertigungsauftragTyp.Auftrag;
                 fa.CreateFertigungsauftrag(tech, false, false, false);
                 fa.Save();
 

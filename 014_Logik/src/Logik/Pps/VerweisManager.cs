@@ -142,12 +142,13 @@ namespace Logik.Pps
 		{
 			public OhneAuswahl(Technologie Technologie) => this.Technologie = Technologie;
 
-			public Technologie Technologie { get; }
+			public Technologie Technologie { get; private set; }
 			public bool MustShow => false;
 			public bool MustShowMessages() => false;
 			public void ShowMessages() { }
 			public DialogResult ShowDialog() => DialogResult.OK;
-			public void CreateTechnologieForFertigungsauftragFromKalkulationTreeView() { }
+			// ohne Auswahl im Kalkulationsbaum: der Auftrag bekommt eine Auftragskopie der ganzen Technologie
+			public void CreateTechnologieForFertigungsauftragFromKalkulationTreeView() => Technologie = Technologie.CopyForAuftrag(Technologie.Variante);
 			public void Dispose() { }
 		}
 	}
