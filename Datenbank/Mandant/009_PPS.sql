@@ -1179,3 +1179,215 @@ CREATE TABLE IF NOT EXISTS `fremdleistungpreisanfrage` (
   KEY (`techposid`),
   KEY (`bapid`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Werkzeuge (Werkzeug: Anlage mit Kopf, Detail und Wartung, Save, Stilllegen; Fertigungsauftrag.RessourcenInaktiv
+-- liest stillgelegte Werkzeuge der Auftragspositionen)
+CREATE TABLE IF NOT EXISTS `werkzeug` (
+  `WerkzeugID` INT NOT NULL AUTO_INCREMENT,
+  `RessourcenHeaderID` INT,
+  `DetailID` INT,
+  `WartungID` INT,
+  `UnterTypID` INT,
+  `KostenstelleID` INT,
+  `KostentraegerID` INT,
+  `LagerplatzID` INT,
+  `AnlagegutID` INT,
+  `aBemerkung` TEXT,
+  `aBemerkungHistory` TEXT,
+  `aSeriennummer` VARCHAR(255),
+  `FachZahl` INT NOT NULL DEFAULT 0,
+  `eStatus` INT NOT NULL DEFAULT 0,
+  `eVerwendungsart` INT NOT NULL DEFAULT 0,
+  `bStillgelegt` TINYINT(1) NOT NULL DEFAULT 0,
+  `dateStillgelegt` DATETIME,
+  `fpLaufzeitTageProJahr` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpRuestenStundenProTag` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpBearbeitenStundenProTag` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpFlaechenBedarf` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpStromRuesten` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpStromBearbeiten` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpSonstKostenStundeRuesten` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpSonstKostenStundeBearbeiten` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpSonstKostenJahr` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpInstandhaltungKostenJahr` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `NutzungsdauerKalkulatorisch` INT NOT NULL DEFAULT 0,
+  `NutzungsdauerBilanziell` INT NOT NULL DEFAULT 0,
+  `Anschaffungsjahr` INT NOT NULL DEFAULT 0,
+  `fpAnschaffungskosten` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpWiederbeschaffungskosten` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpSchrottwert` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpZinssatz` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  PRIMARY KEY (`WerkzeugID`),
+  KEY (`RessourcenHeaderID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Grundlagen einer Kalkulation je Arbeitsgang, Baugruppe, Fremdleistung, Material und Ressource sowie Einkaufspreise
+-- (Kalk*Grundlagen, KalkEKP): Spalten aus Fenvito.Dal.Schema und dem, was die Klassen lesen und schreiben
+CREATE TABLE IF NOT EXISTS `kalkaggrundlagen` (
+  `KalkAGGrundlagenID` INT NOT NULL AUTO_INCREMENT,
+  `aBezeichnung` VARCHAR(255),
+  `aNummer` VARCHAR(255),
+  `Ta` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `TaWE` INT,
+  `TsLohn` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `TsLohnWE` INT,
+  `TsMasch` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `TsMaschWE` INT,
+  `MengeVar` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `MengeFix` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `KalkulationID` INT,
+  `KalkBgGrundlagenID` INT,
+  `fpFixeKosten` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpEKP` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `Wartezeit` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `WartezeitWE` INT,
+  `Transportzeit` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `TransportzeitWE` INT,
+  `Ausschuss` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `AusschussWE` INT,
+  `AusschussQuote` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `TechPosID` INT,
+  `Kalkulationssperre` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `MengeAGSoll` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `aPositionsnummer` VARCHAR(255),
+  `fremdleistungArtikelID` INT,
+  `kalkResGrundlagenID` INT,
+  `kalkMatGrundlagenID` INT,
+  `kalkFLGrundlagenID` INT,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  PRIMARY KEY (`KalkAGGrundlagenID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `kalkbggrundlagen` (
+  `KalkBgGrundlagenID` INT NOT NULL AUTO_INCREMENT,
+  `aBezeichnung` VARCHAR(255),
+  `aNummer` VARCHAR(255),
+  `MengeVar` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `MengeVarWE` INT,
+  `MengeFix` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `MengeFixWE` INT,
+  `KalkAGGrundlagenID` INT,
+  `eBezugsart` INT NOT NULL DEFAULT 0,
+  `VariantenID` INT,
+  `losgroesse` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `losgroesseWE` INT,
+  `eBezug` INT NOT NULL DEFAULT 0,
+  `LieferantID` INT,
+  `TechPosMatZuordnungID` INT,
+  `aZeichnungsnummer` VARCHAR(255),
+  `RabattID` INT,
+  `KatalogartikelID` INT,
+  `PPSEinheitID` INT,
+  `KatalogartikelMenge` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `KatalogartikelEinheit` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `bFaktorVkZuEk` TINYINT(1) NOT NULL DEFAULT 0,
+  `fpfaktorekzuvk` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  PRIMARY KEY (`KalkBgGrundlagenID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `kalkflgrundlagen` (
+  `KalkFLGrundlagenID` INT NOT NULL AUTO_INCREMENT,
+  `aArtikelnummer` VARCHAR(255),
+  `aArtikelbezeichnung` VARCHAR(255),
+  `KalkAGGrundlagenID` INT,
+  `TechPosID` INT,
+  `LieferantenID` INT,
+  `RabattID` INT,
+  `beistellwert` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpFaktorZuPPSeinheit` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `arbeitsgangid` INT,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  PRIMARY KEY (`KalkFLGrundlagenID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `kalkmatgrundlagen` (
+  `KalkMatGrundlagenID` INT NOT NULL AUTO_INCREMENT,
+  `aBezeichnung` VARCHAR(255),
+  `aNummer` VARCHAR(255),
+  `MengeVar` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `MengeVarWE` INT,
+  `MengeFix` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `MengeFixWE` INT,
+  `KalkAGGrundlagenID` INT,
+  `VariantenID` INT,
+  `eBezug` INT NOT NULL DEFAULT 0,
+  `fpEKP` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpMaterialFaktor` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `LieferantID` INT,
+  `TechPosID` INT,
+  `RabattID` INT,
+  `KatalogartikelID` INT,
+  `PPSEinheitID` INT,
+  `KatalogartikelMenge` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `KatalogartikelEinheit` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `MatPositionID` INT,
+  `bFaktorVkZuEk` TINYINT(1) NOT NULL DEFAULT 0,
+  `fpfaktorekzuvk` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  PRIMARY KEY (`KalkMatGrundlagenID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `kalkresgrundlagen` (
+  `KalkResGrundlagenID` INT NOT NULL AUTO_INCREMENT,
+  `aBezeichnung` VARCHAR(255),
+  `aNummer` VARCHAR(255),
+  `eTyp` INT NOT NULL DEFAULT 0,
+  `bRuesten` TINYINT(1) NOT NULL DEFAULT 0,
+  `bBearbeitung` TINYINT(1) NOT NULL DEFAULT 0,
+  `fpKostenTaMin` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpKostenTsMin` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpKostenFix` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `KalkAGGrundlagenID` INT,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  PRIMARY KEY (`KalkResGrundlagenID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `kalkekp` (
+  `kalkEKPID` INT NOT NULL AUTO_INCREMENT,
+  `kalkMengenStaffelID` INT,
+  `kalkBGGundlagenID` INT,
+  `kalkFLGrundlagenID` INT,
+  `kalkMatGrundlagenID` INT,
+  `fpEK` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `aLieferant` VARCHAR(255),
+  `Lieferzeit` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `LieferzeitWE` INT,
+  `KatalogartikelID` INT,
+  `fpEKwaehr` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `waehrungid` INT,
+  `fpkurs` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpMinBestellwert` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `rabattID` INT,
+  `kundenid` INT,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  PRIMARY KEY (`kalkEKPID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+
+-- Grob- und Kalenderwochenterminierung je Auftragsposition (GrobterminierungPosition, KwTerminierungPosition;
+-- der PPS-VerweisManager fragt beide, um die Terminierungsart eines Auftrags zu finden)
+CREATE TABLE IF NOT EXISTS `grobterminierungposition` (
+  `gtPositionID` INT NOT NULL AUTO_INCREMENT,
+  `auftragID` INT,
+  `fapid` INT,
+  `ArbeitsgangID` INT,
+  `DateStart` DATETIME,
+  `DateEnde` DATETIME,
+  `fpDauer` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpDauerWE` INT,
+  PRIMARY KEY (`gtPositionID`),
+  KEY (`auftragID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `kwterminierungposition` (
+  `kwPositionID` INT NOT NULL AUTO_INCREMENT,
+  `auftragID` INT,
+  `fapid` INT,
+  `kw` INT NOT NULL DEFAULT 0,
+  `DateStart` DATETIME,
+  `DateEnde` DATETIME,
+  `bManuell` TINYINT(1) NOT NULL DEFAULT 0,
+  PRIMARY KEY (`kwPositionID`),
+  KEY (`auftragID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

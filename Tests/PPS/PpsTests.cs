@@ -308,7 +308,7 @@ namespace Tests.Pps
             p.nonquery("INSERT INTO fibuparameter (FiBuParameterID, eSKR, eKontonummern, bEingerichtet, GeschaeftsJahrID, StSchlEinkaufID, StSchlVerkaufID, KontoVerbindlichkeiten, KontoForderungen, KontoKosten, KontoErloese) VALUES (1, 3, 4, 1, 1, ?, ?, ?, ?, ?, ?)",
                 new Parameter("ek", stSchl), new Parameter("vk", stSchl), new Parameter("v", konto("1600")), new Parameter("f", konto("1400")), new Parameter("k", konto("3400")), new Parameter("e", konto("8400")));
             p.nonquery("INSERT INTO geschaeftsjahr (JahrID, aBezeichnung, dateBeginn, dateEnde, eJahrTyp) VALUES (1, '2026', '2026-01-01', '2026-12-31', 1)");
-            p.nonquery("INSERT INTO waehrung (aKuerzel, fpKurs, bStandard, aWaehrung) VALUES ('EUR', 1, 1, 'Euro')");
+            p.nonquery("INSERT INTO waehrung (aKuerzel, fpKurs, bStandard, aWaehrung, aWKZ, dateRefDatum, dateAktDatum) VALUES ('EUR', 1, 1, 'Euro', 'EUR', '2026-01-01', '2026-01-01')");
             p.nonquery("UPDATE mandant SET WaehrungID=LAST_INSERT_ID(), aZephirVersion='2.2.13'");
             p.nonquery("INSERT INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez, KategorieID, fpFaktor) VALUES (11, 's', 'Sekunde', 2, 1), (12, 'min', 'Minute', 2, 60), (14, 'd', 'Tag', 2, 86400), (32, 'Stk', 'Stück', 6, 1)");
             // das Standardlager der Lagereinrichtung
@@ -318,7 +318,7 @@ namespace Tests.Pps
             p.nonquery("UPDATE lagereinrichtung SET StandardlagerID = 1");
             // der Mustersatz Artikel 1 (mit seiner Standardvariante), den new Basisartikel(User) kopiert
             p.nonquery("INSERT INTO einkauffaktor (EKFaktorID, fpEKMenge, EkEinheitID) VALUES (1, 1, 32)");
-            p.nonquery("INSERT INTO basisartikel (BasisArtikelID, VkEinheitID, PPSEinheitID, eVkEinheitModus, EKFaktorID, deziLohnminuten, GarantieEK, GarantieVK, aFakturahinweis) VALUES (1, 32, 32, 1, 1, 0, 0, 0, '')");
+            p.nonquery("INSERT INTO basisartikel (BasisArtikelID, VkEinheitID, PPSEinheitID, eVkEinheitModus, EKFaktorID, deziLohnminuten, GarantieEK, GarantieVK, aFakturahinweis, fpFaktorVKzuPPS) VALUES (1, 32, 32, 1, 1, 0, 0, 0, '', 1)");
             p.nonquery("INSERT INTO varianten (VariantenID, BasisArtikelID, aArtikelNummer, aBez) VALUES (1, 1, '', 'Vorgabe')");
         }
 
@@ -354,8 +354,22 @@ namespace Tests.Pps
             return new PPS.Planung.Technologien.Technologie(tech.ID);
         }
 
-        // Job 3: ein Auftrag über 5 Stück wird aus der Technologie erstellt (Kopie der Technologie, Hauptposition mit
-        // der Menge, darunter der Arbeitsgang), gespeichert und neu geladen.
+        // ein Auftrag über 5 Stück aus der Technologie, wie das Auftragsfenster ihn anlegt (Menge, Bearbeiter, Typ)
+        private static PPS.Fertigungsaufträge.Fertigungsauftrag NeuerAuftrag(User u, PPS.Planung.Technologien.Technologie tech)
+        {
+            var stück = WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.GetEinheitByID(32);
+            var fa = new PPS.Fertigungsaufträge.Fertigungsauftrag();
+            fa.Sollmenge = new WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit(5m, stück);
+            fa.Zusatzmenge = new WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit(0m, stück);
+            fa.Bearbeiter = u;
+            fa.FertigungsauftragTyp = WindowsControlLibrary.Interfaces.FertigungsauftragTyp.Auftrag;
+            fa.CreateFertigungsauftrag(tech, false, false, false);
+            fa.Save();
+            return fa;
+        }
+
+        // Job 3: ein Auftrag über 5 Stück wird aus der Technologie erstellt: er bekommt eine Auftragskopie der Technologie,
+        // die Hauptposition trägt Menge und Bezeichnung, darunter der Arbeitsgang; gespeichert und neu geladen.
         [Fact]
         public void AuftragAusTechnologieErstellt()
         {
@@ -363,21 +377,52 @@ namespace Tests.Pps
             try
             {
                 var tech = NeueTechnologie(u, "Welle");
-                var stück = WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.GetEinheitByID(32);
-                var fa = new PPS.Fertigungsaufträge.Fertigungsauftrag();
-                fa.Sollmenge = new WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit(5m, stück);
-                fa.Zusatzmenge = new WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit(0m, stück);
-                fa.Bearbeiter = u;
-                fa.FertigungsauftragTyp = WindowsControlLibrary.Interfaces.FertigungsauftragTyp.Auftrag;
-                fa.CreateFertigungsauftrag(tech, false, false, false);
-                fa.Save();
+                var fa = NeuerAuftrag(u, tech);
 
                 var geladen = new PPS.Fertigungsaufträge.Fertigungsauftrag(fa.ID);
                 Assert.Equal(tech.ID, geladen.OriginalTechnologieID);
                 Assert.NotEqual(tech.ID, geladen.Technologie.ID);
+                Assert.True(geladen.Technologie.KopieNummer > 0);
                 Assert.Equal(5m, geladen.HauptPosition.SollGesamtmenge.Wert);
                 Assert.Equal("Welle", geladen.HauptPosition.Bezeichnung);
                 Assert.Single(geladen.HauptPosition.UnterPositionen);
+                Assert.Equal(WindowsControlLibrary.Interfaces.FertigungsauftragStatus.Erstellt, geladen.Status);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // der Einsteuerdialog, in dem der Anwender Terminierung und Disposition überspringt (beide brauchen die Lizenz der
+        // Kapazitätsplanung, die hier fehlt)
+        private sealed class OhneTerminierung : Logik.Pps.VerweisManager
+        {
+            public override Daten.MessageResult<(PPS.Fertigungsaufträge.Steuerung.EinsteuernVoreinstellung Terminierung, PPS.Fertigungsaufträge.Steuerung.EinsteuernVoreinstellung Disposition, bool UnterAufträge)> ShowEinsteuernDialog(PPS.Fertigungsaufträge.Fertigungsauftrag Auftrag)
+                => new Daten.MessageResult<(PPS.Fertigungsaufträge.Steuerung.EinsteuernVoreinstellung, PPS.Fertigungsaufträge.Steuerung.EinsteuernVoreinstellung, bool)>(
+                    Daten.MessageOption.OK, (PPS.Fertigungsaufträge.Steuerung.EinsteuernVoreinstellung.Überspringen, PPS.Fertigungsaufträge.Steuerung.EinsteuernVoreinstellung.Überspringen, false));
+        }
+
+        // Job 4: ein erstellter Auftrag lässt sich nicht abschließen (Statuswechsel außer der Reihe abgewiesen); eingesteuert
+        // (ohne Oberfläche: Vorkalkulation, Terminierung, Disposition automatisch) ist er eingesteuert, ausgesteuert wieder
+        // ausgesteuert, und das zweite Aussteuern wird abgewiesen.
+        [Fact]
+        public void AuftragEinsteuernAussteuernStatusNurInDerReihe()
+        {
+            User u = Anmelden();
+            try
+            {
+                var fa = NeuerAuftrag(u, NeueTechnologie(u, "Bolzen"));
+                Assert.Throws<ApplicationException>(() => PPS.Fertigungsaufträge.FAStatiChanger.Eingesteuert2Abgeschlossen(fa));
+
+                Daten.Pps.VerweisManager.Instanz = new OhneTerminierung();
+                Assert.Equal("", fa.SteuerungManager.EinsteuernPreCheck());
+                Assert.True(fa.SteuerungManager.Einsteuern());
+                Assert.Equal(WindowsControlLibrary.Interfaces.FertigungsauftragStatus.Eingesteuert, new PPS.Fertigungsaufträge.Fertigungsauftrag(fa.ID).Status);
+
+                Assert.True(fa.SteuerungManager.Aussteuern(true));
+                Assert.Equal(WindowsControlLibrary.Interfaces.FertigungsauftragStatus.Ausgesteuert, new PPS.Fertigungsaufträge.Fertigungsauftrag(fa.ID).Status);
+                Assert.Throws<ApplicationException>(() => fa.SteuerungManager.Aussteuern(true));
             }
             finally
             {

@@ -371,6 +371,15 @@ namespace PPS.Planung.Technologien.Kalkulation
 				{
 					ag.Nummer = tp.Arbeitsgang.Nummer;
 					ag.Bezeichnung = tp.Arbeitsgang.Bezeichnung;
+					// Zeiten und Ausschuss aus der Eigenleistung des Arbeitsgangs (Rüsten, Bearbeiten Lohn/Maschine, Liegen, Transport)
+					var eigen = tp.Arbeitsgang.Eigenleistung;
+					ag.TA = eigen.Zeitobjekt.TS;
+					ag.TSLohn = eigen.Zeitobjekt.TWP;
+					ag.TSMaschine = eigen.Zeitobjekt.TMP;
+					ag.Wartezeit = eigen.Zeitobjekt.TQ;
+					ag.Transportzeit = eigen.Zeitobjekt.TT;
+					ag.Ausschuss = eigen.AusschussObjekt.AusschussFix;
+					ag.AusschussQuote = eigen.AusschussObjekt.AusschussQuote;
 				}
 				KalkulationsGrundlagen.Add(ag);
 			}

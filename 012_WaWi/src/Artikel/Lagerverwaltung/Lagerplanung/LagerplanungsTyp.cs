@@ -11,8 +11,11 @@ namespace WaWi.Artikel.Lagerverwaltung.Lagerplanung
     /// Planning types as an EnumWrapper. IDs are stored values, so they must not be renumbered; 5
     /// is unused.
     /// </summary>
-    public class LagerplanungsTyp : EnumWrapper
+    public class LagerplanungsTyp : EnumWrapper, System.IFormattable
     {
+        // Lagerplanung.Update_Lagervariante_Basisartikel setzt die Art mit AppendFormat in SQL ein: dort gilt die ID
+        string System.IFormattable.ToString(string format, System.IFormatProvider formatProvider) => ID.ToString(formatProvider);
+
         public static readonly LagerplanungsTyp None = new LagerplanungsTyp(0, Sprachtools.Translate("Keine"));
         public static readonly LagerplanungsTyp Bestellt = new LagerplanungsTyp(1, Sprachtools.Translate("Bestellt"));
         public static readonly LagerplanungsTyp Verfügt = new LagerplanungsTyp(2, Sprachtools.Translate("Verfügt"));
