@@ -643,6 +643,7 @@ namespace WindowsControlLibrary.Belege
         Positionsrabatt = 900,
         Positionsaufschlag = 910,
         PositionsInformation = 920,
+        Artikelgruppenstückliste = 930,
         #endregion Weitere Arten
     }
     #endregion PositionsTyp
