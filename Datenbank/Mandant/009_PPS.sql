@@ -1391,3 +1391,11 @@ CREATE TABLE IF NOT EXISTS `kwterminierungposition` (
   PRIMARY KEY (`kwPositionID`),
   KEY (`auftragID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Produktionsartikel in der Produktionsliste (Variante: bPPSArtikelInProduktionsliste; Produktionsvorschläge
+-- lesen sie zu jedem Artikel)
+CREATE TABLE IF NOT EXISTS `produktionsartikelzuordnung` (
+  `VariantenID` INT NOT NULL,
+  `bPPSArtikelInProduktionsliste` SMALLINT NOT NULL DEFAULT 0,
+  PRIMARY KEY (`VariantenID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

@@ -394,6 +394,45 @@ namespace Tests.Pps
             }
         }
 
+        // Job 7: eine Auftragsbestätigung über 5 Stück des Produktionsartikels, von denen 2 abgerufen sind, ergibt einen
+        // Produktionsvorschlag für den Artikel mit einer Bedingung über 3 Stück aus diesem Beleg; ein Angebot zählt nicht.
+        [Fact]
+        public void ProduktionsvorschlagAusAuftragsbestaetigung()
+        {
+            User u = Anmelden();
+            try
+            {
+                var tech = NeueTechnologie(u, "Achse");
+                int artikel = tech.Variante.ID;
+                var p = m.Prüfung;
+                p.nonquery("UPDATE varianten SET aAddon = '' WHERE VariantenID = ?", new Parameter("id", artikel));
+                p.nonquery("INSERT INTO einkaufbeleg (BelegID, BelegTyp, BelegNummer, dateAusgang) VALUES (501, ?, 4711, NOW()), (502, ?, 4712, NOW())",
+                    new Parameter("ab", (int)WindowsControlLibrary.Belege.BelegTyp.Auftragsbestaetigung_PPS), new Parameter("an", (int)WindowsControlLibrary.Belege.BelegTyp.Angebot));
+                p.nonquery("INSERT INTO bestellungartikelpositionen (BestellungArtikelPositionenID, BestellungID, ArtikelID, fpMenge, fpAbgerufeneMenge, ePositionsTyp, dateLieferfrist) VALUES (601, 501, ?, 5, 2, 10, NOW()), (602, 502, ?, 9, 0, 10, NOW())",
+                    new Parameter("a1", artikel), new Parameter("a2", artikel));
+
+                // die Verfügung, die die Auftragsbestätigung im Lager einplant (Lagerplanung "Verfügt" am Standardlager)
+                p.nonquery("INSERT INTO lagervariante (VariantenID, LagerplatzID) VALUES (?, 1)", new Parameter("id", artikel));
+                new global::WaWi.Artikel.Lagerverwaltung.Lagerplanung.Lagerplanung(global::WaWi.Artikel.Lagerverwaltung.Lagerplanung.LagerplanungsTyp.Verfügt)
+                {
+                    Artikel = tech.Variante, LagerPlatz = global::WaWi.Artikel.Lagerverwaltung.LagerManager.GetLagerPlatz(1), Menge = 3m, WaWiBelegID = 501, WaWiBelegPosID = 601, DatumBenötigt = DateTime.Today,
+                }.Save();
+
+                var vorschläge = new PPS.Fertigungsaufträge.ProduktionbedarfListen.VerfügtArtikelFinder().VerfügteMengenFindenFürPPS(
+                    PPS.Fertigungsaufträge.ProduktionbedarfListen.PPSArtikelBedarfsAlgorithmus.NurNachAufträgen, null, null, null, null, null, null, null, 0, false, null);
+
+                var vorschlag = Assert.Single(vorschläge);
+                var bedingung = Assert.Single(vorschlag.ArtikelBestandsbedingungen);
+                Assert.Equal(501, bedingung.BelegID);
+                Assert.Equal(artikel, bedingung.ArtikelID);
+                Assert.Equal(3m, bedingung.ProduktionMenge.Wert);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
         // der Einsteuerdialog, in dem der Anwender Terminierung und Disposition überspringt (beide brauchen die Lizenz der
         // Kapazitätsplanung, die hier fehlt)
         private sealed class OhneTerminierung : Logik.Pps.VerweisManager
