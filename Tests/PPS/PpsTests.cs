@@ -369,7 +369,7 @@ namespace Tests.Pps
         }
 
         // Job 3: ein Auftrag über 5 Stück wird aus der Technologie erstellt: er bekommt eine Auftragskopie der Technologie,
-        // die Hauptposition trägt Menge und Bezeichnung, darunter der Arbeitsgang; gespeichert und neu geladen.
+        // die Hauptposition trägt Menge und Bezeichnung, darunter der Arbeitsgang; gespeichert, neu geladen und gelöscht.
         [Fact]
         public void AuftragAusTechnologieErstellt()
         {
@@ -387,6 +387,13 @@ namespace Tests.Pps
                 Assert.Equal("Welle", geladen.HauptPosition.Bezeichnung);
                 Assert.Single(geladen.HauptPosition.UnterPositionen);
                 Assert.Equal(WindowsControlLibrary.Interfaces.FertigungsauftragStatus.Erstellt, geladen.Status);
+
+                // gelöscht: der Auftrag mit seiner Technologiekopie, die Stammtechnologie bleibt
+                int kopie = geladen.Technologie.ID;
+                geladen.Delete();
+                Assert.Equal(0L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM fertigungsauftrag WHERE AuftragID = ?", new Parameter("id", fa.ID))));
+                Assert.Equal(0L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM technologie WHERE TechnologieID = ?", new Parameter("id", kopie))));
+                Assert.Equal("Welle", new PPS.Planung.Technologien.Technologie(tech.ID).Bezeichnung);
             }
             finally
             {
@@ -444,7 +451,7 @@ namespace Tests.Pps
 
         // Job 4: ein erstellter Auftrag lässt sich nicht abschließen (Statuswechsel außer der Reihe abgewiesen); eingesteuert
         // (ohne Oberfläche: Vorkalkulation, Terminierung, Disposition automatisch) ist er eingesteuert, ausgesteuert wieder
-        // ausgesteuert, und das zweite Aussteuern wird abgewiesen.
+        // ausgesteuert, und das zweite Aussteuern wird abgewiesen; eingesteuert lässt er sich nicht löschen.
         [Fact]
         public void AuftragEinsteuernAussteuernStatusNurInDerReihe()
         {
@@ -458,6 +465,7 @@ namespace Tests.Pps
                 Assert.Equal("", fa.SteuerungManager.EinsteuernPreCheck());
                 Assert.True(fa.SteuerungManager.Einsteuern());
                 Assert.Equal(WindowsControlLibrary.Interfaces.FertigungsauftragStatus.Eingesteuert, new PPS.Fertigungsaufträge.Fertigungsauftrag(fa.ID).Status);
+                Assert.ThrowsAny<Exception>(() => fa.Delete());
 
                 Assert.True(fa.SteuerungManager.Aussteuern(true));
                 Assert.Equal(WindowsControlLibrary.Interfaces.FertigungsauftragStatus.Ausgesteuert, new PPS.Fertigungsaufträge.Fertigungsauftrag(fa.ID).Status);
