@@ -215,10 +215,8 @@ namespace Tests.Pps
         }
     }
 
-    // Issue 12, Job 3 (Teil): die Technologie, aus der Fertigungsauftrag.CreateFertigungsauftrag einen Auftrag erstellt.
-    // Der Auftrag selbst braucht den Basisartikel der Technologie (TechnologieÜbernehmen); einen Artikel laden oder anlegen
-    // kann der Mandant der Tests noch nicht: der Mustersatz Artikel 1 fehlt; Variante.Load lädt im Basisartikel die
-    // FiBuParameter, und ohne Zeile in fibuparameter läuft die erste FiBu-Einrichtung (Rücksetzen aller FiBu-Tabellen, SKR).
+    // Issue 12, Job 3 (Teil): die Technologie, aus der Fertigungsauftrag.CreateFertigungsauftrag einen Auftrag erstellt
+    // (Aufträge mit Basisartikel: PpsAuftragTests).
     public class PpsFertigungsauftragTests : IClassFixture<Tests.Fenvito.MandantFixture>
     {
         private readonly Tests.Fenvito.MandantFixture m;
@@ -337,7 +335,16 @@ namespace Tests.Pps
         private static PPS.Planung.Technologien.Technologie NeueTechnologie(User u, string bezeichnung)
         {
             var stück = WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.GetEinheitByID(32);
-            var ag = new PPS.Planung.Arbeitsgänge.Arbeitsgang { Bezeichnung = "Sägen", CanEigen = false };
+            var ag = new PPS.Planung.Arbeitsgänge.Arbeitsgang { Bezeichnung = "Sägen" };
+            // Eigenleistung: 30 min Rüsten, 2 min je Stück (Lohn), ohne Maschinen-, Liege- und Transportzeit
+            var minute = WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.GetEinheitByID(12);
+            var zeiten = ag.Eigenleistung.Zeitobjekt;
+            zeiten.TS = new WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit(30m, minute);
+            zeiten.TWP = new WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit(2m, minute);
+            zeiten.TMP = new WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit(0m, minute);
+            zeiten.TQ = new WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit(0m, minute);
+            zeiten.TT = new WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit(0m, minute);
+            ag.Eigenleistung.Modified = true;
             ag.Save();
             var tech = new PPS.Planung.Technologien.Technologie(true);
             tech.Bezeichnung = bezeichnung;
@@ -436,6 +443,32 @@ namespace Tests.Pps
             }
             finally
             {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Job 11: der Kalkulationsdruck rechnet die Mengenstaffel einer gerechneten Kalkulation in die Staffeltabelle des
+        // Berichts; die Vorschau selbst (Formularfenster aus 019) verweigert ohne Lizenz, der Technologiedruck gibt dann nichts.
+        [Fact]
+        public void KalkulationsdruckDatenUndVorschauNurMitLizenz()
+        {
+            User u = Anmelden();
+            var vorher = Daten.Basis.Formulare.VerweisManager.Instanz;
+            try
+            {
+                var tech = NeueTechnologie(u, "Flansch");
+                var stück = WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.GetEinheitByID(32);
+                var kalk = Daten.Pps.VerweisManager.Instanz.CreateKalkulation(null, new WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit(10m, stück), tech, false, null);
+                var ds = PPS.Planung.Technologien.TechnologieDruck.CreateDataSet(tech, kalk, new System.Collections.ArrayList { kalk.KalkulationCollection[0] });
+                var staffel = Assert.Single(ds.KalkulationsStaffel.Rows.Cast<System.Data.DataRow>());
+                Assert.Equal(10m, staffel["MengeWert"]);
+
+                Daten.Basis.Formulare.VerweisManager.Instanz = new Forms.Basis.Formulare.VerweisManager();
+                Assert.Null(PPS.Planung.Technologien.TechnologieDruck.TechDrucken(tech));
+            }
+            finally
+            {
+                Daten.Basis.Formulare.VerweisManager.Instanz = vorher;
                 u.LogoutEx(true);
             }
         }
