@@ -308,16 +308,19 @@ namespace Tests.Pps
             p.nonquery("INSERT INTO geschaeftsjahr (JahrID, aBezeichnung, dateBeginn, dateEnde, eJahrTyp) VALUES (1, '2026', '2026-01-01', '2026-12-31', 1)");
             p.nonquery("INSERT INTO waehrung (aKuerzel, fpKurs, bStandard, aWaehrung, aWKZ, dateRefDatum, dateAktDatum) VALUES ('EUR', 1, 1, 'Euro', 'EUR', '2026-01-01', '2026-01-01')");
             p.nonquery("UPDATE mandant SET WaehrungID=LAST_INSERT_ID(), aZephirVersion='2.2.13'");
-            p.nonquery("INSERT INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez, KategorieID, fpFaktor) VALUES (11, 's', 'Sekunde', 2, 1), (12, 'min', 'Minute', 2, 60), (14, 'd', 'Tag', 2, 86400), (32, 'Stk', 'Stück', 6, 1)");
+            p.nonquery("INSERT INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez, KategorieID, fpFaktor) VALUES (11, 's', 'Sekunde', 2, 1), (12, 'min', 'Minute', 2, 60), (14, 'd', 'Tag', 2, 86400), (32, 'Stk', 'Stück', 6, 1) " +
+                "ON DUPLICATE KEY UPDATE KategorieID = VALUES(KategorieID), fpFaktor = VALUES(fpFaktor)");
             // das Standardlager der Lagereinrichtung
             p.nonquery("INSERT INTO lagerort (LagerortID, aBez, eTyp, AnschriftID) VALUES (1, 'Haupt', 1, ?)", new Parameter("a", p.InsertValues_ID("anschrift", new Parameter("LandID", 1), new Parameter("aOrt", "Köln"))));
             p.nonquery("INSERT INTO lagerbereich (LagerBereichID, LagerOrtID, aBez, bDefault, fpBreite, fpHoehe, fpLaenge, tragkraft) VALUES (1, 1, 'Halle', 1, 0, 0, 0, 0)");
             p.nonquery("INSERT INTO lagerplatz (LagerplatzID, LagerbereichID, LagerOrtID, Nummer, aBez, bDefault, Kapazitaet) VALUES (1, 1, 1, '1', 'Regal A', 1, 0)");
             p.nonquery("UPDATE lagereinrichtung SET StandardlagerID = 1");
-            // der Mustersatz Artikel 1 (mit seiner Standardvariante), den new Basisartikel(User) kopiert
-            p.nonquery("INSERT INTO einkauffaktor (EKFaktorID, fpEKMenge, EkEinheitID) VALUES (1, 1, 32)");
-            p.nonquery("INSERT INTO basisartikel (BasisArtikelID, VkEinheitID, PPSEinheitID, eVkEinheitModus, EKFaktorID, deziLohnminuten, GarantieEK, GarantieVK, aFakturahinweis, fpFaktorVKzuPPS) VALUES (1, 32, 32, 1, 1, 0, 0, 0, '', 1)");
-            p.nonquery("INSERT INTO varianten (VariantenID, BasisArtikelID, aArtikelNummer, aBez) VALUES (1, 1, '', 'Vorgabe')");
+            // der Mustersatz Artikel 1 (mit seiner Standardvariante), den new Basisartikel(User) kopiert (wo das Schema ihn
+            // noch nicht mitbringt), mit Faktor 1 von Lager- zu PPS-Einheit
+            p.nonquery("INSERT IGNORE INTO einkauffaktor (EKFaktorID, fpEKMenge, EkEinheitID) VALUES (1, 1, 32)");
+            p.nonquery("INSERT IGNORE INTO basisartikel (BasisArtikelID, VkEinheitID, PPSEinheitID, eVkEinheitModus, EKFaktorID, deziLohnminuten, GarantieEK, GarantieVK, aFakturahinweis) VALUES (1, 32, 32, 1, 1, 0, 0, 0, '')");
+            p.nonquery("UPDATE basisartikel SET fpFaktorVKzuPPS = 1 WHERE BasisArtikelID = 1");
+            p.nonquery("INSERT IGNORE INTO varianten (VariantenID, BasisArtikelID, aArtikelNummer, aBez) VALUES (1, 1, '', 'Vorgabe')");
         }
 
         private User Anmelden()
@@ -469,6 +472,25 @@ namespace Tests.Pps
             finally
             {
                 Daten.Basis.Formulare.VerweisManager.Instanz = vorher;
+                u.LogoutEx(true);
+            }
+        }
+
+        // Job 10 (Regel): eine Preisanfrage für die Fremdleistung einer Technologieposition ohne Preisstaffel eines Lieferanten
+        // wird abgewiesen; es entsteht weder ein WaWi-Beleg noch eine Zuordnung der Preisanfrage.
+        [Fact]
+        public void FremdleistungPreisanfrageOhneLieferantenstaffelAbgewiesen()
+        {
+            User u = Anmelden();
+            try
+            {
+                var pos = NeueTechnologie(u, "Hülse").Positioncollection[0];
+                Assert.Throws<ApplicationException>(() => PPS.Fertigungsaufträge.Fremdleistung.FremdleistungController.PreisAnfrageAuslösen(pos, "", "Verzinken", "", "", "", null, false, false));
+                Assert.Equal(0L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM fremdleistungpreisanfrage")));
+                Assert.Equal(0L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM einkaufbeleg WHERE BelegTyp = ?", new Parameter("t", (int)WindowsControlLibrary.Belege.BelegTyp.Bestell))));
+            }
+            finally
+            {
                 u.LogoutEx(true);
             }
         }
