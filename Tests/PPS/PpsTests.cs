@@ -495,6 +495,32 @@ namespace Tests.Pps
             }
         }
 
+        // Job 11 (Spezialbericht): offene Fertigungsaufträge nach Werkbereich zeigen den Auftrag mit Nummer, Bezeichnung
+        // und Sollmenge; ein gelöschter Auftrag fehlt.
+        [Fact]
+        public void WerkbereichBerichtZeigtOffeneAuftraege()
+        {
+            User u = Anmelden();
+            try
+            {
+                var fa = NeuerAuftrag(u, NeueTechnologie(u, "Nabe"));
+                var bericht = new Daten.Pps.Berichte.Spezialberichte.FaWerkbereichBericht(0, 100, null, null,
+                    new System.Collections.Generic.List<Daten.Pps.Berichte.Spezialberichte.LightweightKunde>(),
+                    new System.Collections.Generic.List<Daten.Pps.Berichte.Spezialberichte.LightweightArtikel>(), new System.Collections.Generic.List<int>());
+                var zeile = Assert.Single(bericht.LoadFAs().Where(d => d.AuftragID == fa.ID));
+                Assert.Equal(fa.AuftragNummer, zeile.FaNummer);
+                Assert.Equal("Nabe", zeile.Artikelbezeichnung);
+                Assert.Equal(5m, zeile.Sollmenge.Wert);
+
+                fa.Delete();
+                Assert.DoesNotContain(bericht.LoadFAs(), d => d.AuftragID == fa.ID);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
         // der Einsteuerdialog, in dem der Anwender Terminierung und Disposition überspringt (beide brauchen die Lizenz der
         // Kapazitätsplanung, die hier fehlt)
         private sealed class OhneTerminierung : Logik.Pps.VerweisManager
