@@ -359,6 +359,9 @@ namespace Tests.Pps
             pos.PositionsNummer = 10;
             pos.Arbeitsgang = ag;
             pos.KomponentID = ag.ID;
+            // je Stück ein Durchlauf des Arbeitsgangs
+            pos.BenötigteMenge = new WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit(1m, stück);
+            pos.MengeVar = 1m;
             tech.Positioncollection.UpdateSinglePosition(pos, true);
             tech.LeaveEditmode();
             return new PPS.Planung.Technologien.Technologie(tech.ID);
@@ -379,7 +382,8 @@ namespace Tests.Pps
         }
 
         // Job 3: ein Auftrag über 5 Stück wird aus der Technologie erstellt: er bekommt eine Auftragskopie der Technologie,
-        // die Hauptposition trägt Menge und Bezeichnung, darunter der Arbeitsgang; gespeichert, neu geladen und gelöscht.
+        // die Hauptposition trägt Menge und Bezeichnung, darunter der Arbeitsgang; gespeichert, neu geladen, eine neue Menge
+        // auf die Positionen verrechnet, gelöscht.
         [Fact]
         public void AuftragAusTechnologieErstellt()
         {
@@ -397,6 +401,14 @@ namespace Tests.Pps
                 Assert.Equal("Welle", geladen.HauptPosition.Bezeichnung);
                 Assert.Single(geladen.HauptPosition.UnterPositionen);
                 Assert.Equal(WindowsControlLibrary.Interfaces.FertigungsauftragStatus.Erstellt, geladen.Status);
+
+                // Mengenverrechnung: 8 statt 5 Stück gehen rückwärts auf den (letzten) Arbeitsgang über
+                var ag = geladen.HauptPosition.UnterPositionen[0];
+                Assert.Equal(5m, ag.SollGesamtmenge.Wert);
+                geladen.MengenVerrechnen(PPS.Fertigungsaufträge.Fertigungsauftrag.NUR_POSITIONEN_SPEICHERN,
+                    new WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit(8m, geladen.Sollmenge.AktEinheit), null, false);
+                Assert.Equal(8m, ag.SollGesamtmenge.Wert);
+                Assert.Equal(8m, ag.SollAgDurchläufe);
 
                 // gelöscht: der Auftrag mit seiner Technologiekopie, die Stammtechnologie bleibt
                 int kopie = geladen.Technologie.ID;
