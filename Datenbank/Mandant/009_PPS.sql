@@ -676,6 +676,20 @@ CREATE TABLE IF NOT EXISTS `eigenleistung` (
   `fpTransportzeitWE` INT,
   `fpLiegezeit` DECIMAL(18,6) NOT NULL DEFAULT 0,
   `fpLiegezeitWE` INT,
+  `fpRuestzeit` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpRuestzeitWE` INT,
+  `fpDurchlaufzeit` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpDurchlaufzeitWE` INT,
+  `fpDurchlaufzeitMasch` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpDurchlaufzeitMaschWE` INT,
+  `faktorLohnTS` INT NOT NULL DEFAULT 0,
+  `bTsMaschNetto` SMALLINT NOT NULL DEFAULT 0,
+  `fpAusschuss` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpAusschussFaktor` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `tsmaschNettoRatioWerktag` INT NOT NULL DEFAULT 0,
+  `tsmaschNettoRatioSamstag` INT NOT NULL DEFAULT 0,
+  `tsmaschNettoRatioSonntag` INT NOT NULL DEFAULT 0,
+  `tsmaschNettoRatioFeiertag` INT NOT NULL DEFAULT 0,
   PRIMARY KEY (`EigenleistungID`),
   KEY (`ArbeitsgangID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
@@ -911,6 +925,34 @@ CREATE TABLE IF NOT EXISTS `gebinde` (
 
 -- archivierte Entnahmen/Einlagerungen (Entnahmevorschlag schreibt, EntnahmeEinlagerungZuoArchiviert liest;
 -- bDurchgefuehrt wird mit 0 und 3 verglichen: Zahl)
+-- Nummernzuordnung der Entnahmen und Einlagerungen je Auftragsposition (EntnahmeEinlagerungZuo Load/Save; die
+-- Verbrauchsdisposition in 012 liest PositionID und fpMenge); vor 012_WaWi.sql angelegt, das nur diese Spalten kennt
+CREATE TABLE IF NOT EXISTS `entnahmeeinlagerungzuo` (
+  `ZuoID` INT NOT NULL AUTO_INCREMENT,
+  `AuftragID` INT,
+  `PositionID` INT,
+  `MaterialentnahmescheinID` INT,
+  `bEntnahme` TINYINT(1) NOT NULL DEFAULT 0,
+  `bDurchgefuehrt` TINYINT NOT NULL DEFAULT 0,
+  `aSeriennummer` VARCHAR(255) NOT NULL DEFAULT '',
+  `aChargennummer` VARCHAR(255) NOT NULL DEFAULT '',
+  `aZeichnungsnummer` VARCHAR(255) NOT NULL DEFAULT '',
+  `aVersion` VARCHAR(255) NOT NULL DEFAULT '',
+  `fpMenge` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpMengeWE` INT,
+  `dateEintrag` DATETIME,
+  `dateHerstellung` DATETIME,
+  `dateMHD` DATETIME,
+  `entnahmeVorschlagID` INT,
+  `LagerplatzID` INT NOT NULL DEFAULT 0,
+  `aBearbeiter` VARCHAR(255) NOT NULL DEFAULT '',
+  `LagerEinzelobjektID` INT,
+  `GebindeID` INT,
+  PRIMARY KEY (`ZuoID`),
+  KEY (`PositionID`),
+  KEY (`AuftragID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
 CREATE TABLE IF NOT EXISTS `entnahmeeinlagerungzuoarchiv` (
   `ZuoArchivID` INT NOT NULL AUTO_INCREMENT,
   `PositionID` INT,
@@ -953,4 +995,449 @@ CREATE TABLE IF NOT EXISTS `qstartikelzuordnung` (
   `BasisArtikelID` INT NOT NULL,
   PRIMARY KEY (`QStID`, `BasisArtikelID`),
   KEY (`BasisArtikelID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Optionen der Artikel, die ein neuer Basisartikel (Produktionsartikel einer Technologie) beim Laden seiner
+-- Varianten liest (ArtikelOption2.AlleArtikelOptionen, GlobaleOption.Load/Save)
+CREATE TABLE IF NOT EXISTS `globaleoptionen` (
+  `OptionenID` INT NOT NULL AUTO_INCREMENT,
+  `aBez` VARCHAR(255),
+  `aBemerkung` TEXT,
+  `WarengruppeID` INT,
+  `HerstellerID` INT,
+  `FolgeOptionenID` INT,
+  `aNummer` VARCHAR(255),
+  `Stellen` INT NOT NULL DEFAULT 0,
+  `Position` INT NOT NULL DEFAULT 0,
+  PRIMARY KEY (`OptionenID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `artikeloption` (
+  `ArtikelOptionID` INT NOT NULL AUTO_INCREMENT,
+  `BasisArtikelID` INT NOT NULL,
+  `OptionenID` INT NOT NULL,
+  `Position` INT NOT NULL DEFAULT 0,
+  `aBezeichnung` VARCHAR(255),
+  PRIMARY KEY (`ArtikelOptionID`),
+  KEY (`BasisArtikelID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `artikeloptionswerte` (
+  `ArtikelOptionsWerteID` INT NOT NULL AUTO_INCREMENT,
+  `ArtikelOptionID` INT NOT NULL,
+  `WerteID` INT,
+  `fpPL1` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpPL2` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpPL3` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpPL4` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpPL5` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpPL6` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `AufschlagInProzent` TINYINT(1) NOT NULL DEFAULT 0,
+  PRIMARY KEY (`ArtikelOptionsWerteID`),
+  KEY (`ArtikelOptionID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `variantenoptionswerte` (
+  `VariantenOptionsWerteID` INT NOT NULL AUTO_INCREMENT,
+  `VariantenID` INT NOT NULL,
+  `ArtikelOptionsWerteID` INT NOT NULL,
+  PRIMARY KEY (`VariantenOptionsWerteID`),
+  KEY (`VariantenID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Folgeverarbeitung der Artikel (FolgeverarbeitungsObjekt.GetFolgeverarbeitungsObjekte: Rohstoffzuschläge,
+-- Folge- und Alternativartikel, VDA-Packplanzuordnung), die die Kopie einer Variante liest
+CREATE TABLE IF NOT EXISTS `rohstoffaufpreis` (
+  `RohstoffaufpreisID` INT NOT NULL AUTO_INCREMENT,
+  `VariantenID` INT NOT NULL,
+  `RohstoffPreisID` INT,
+  `fpGewichtsmerker` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpGewichtsanteil` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpAnteilBasis` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  PRIMARY KEY (`RohstoffaufpreisID`),
+  KEY (`VariantenID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `folgeartikel` (
+  `FolgeArtikel` INT NOT NULL AUTO_INCREMENT,
+  `ArtikelID` INT NOT NULL,
+  `FolgeArtikelID` INT,
+  `eTyp` INT NOT NULL DEFAULT 0,
+  `eWaWiBereich` INT NOT NULL DEFAULT 0,
+  `eVorschlagen` INT NOT NULL DEFAULT 0,
+  `fpMenge` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpEinzelpreis` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpSchwelle` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpSchwelleBis` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `bListenpreis` TINYINT(1) NOT NULL DEFAULT 0,
+  `bSkontierbar` TINYINT(1) NOT NULL DEFAULT 0,
+  `bMengeFixiert` TINYINT(1) NOT NULL DEFAULT 0,
+  PRIMARY KEY (`FolgeArtikel`),
+  KEY (`ArtikelID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `vdapackplanzuordnung` (
+  `VariantenID` INT NOT NULL,
+  `VdaPackplanID` INT NOT NULL,
+  `fpMenge` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  PRIMARY KEY (`VariantenID`, `VdaPackplanID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Bilder der Basisartikel (BasisartikelImage; Spalten wie in Tests/Kern/FenvitoTests)
+CREATE TABLE IF NOT EXISTS `basisartikel_bilder` (
+  `BasisArtikelBildID` INT NOT NULL AUTO_INCREMENT,
+  `BasisArtikelID` INT,
+  `aName` VARCHAR(100),
+  `aTyp` VARCHAR(20),
+  `bStandard` INT,
+  `RahmenID` INT NULL,
+  `Position` INT DEFAULT 0,
+  `BLOBBILD` LONGBLOB,
+  PRIMARY KEY (`BasisArtikelBildID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Kategorien je Basisartikel (Basisartikel.KategorienListe; ein neuer Artikel erbt die des Mustersatzes Artikel 1)
+CREATE TABLE IF NOT EXISTS `artikelkategorienzuordnung` (
+  `ArtikelKategorienZuordnungID` INT NOT NULL AUTO_INCREMENT,
+  `KategorienID` INT NOT NULL,
+  `BasisArtikelID` INT,
+  PRIMARY KEY (`ArtikelKategorienZuordnungID`),
+  KEY (`BasisArtikelID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Verantwortungsbereiche einer Technologie (VerantwortungsBereich Load/Save, VerantwortungsBereichCollection)
+CREATE TABLE IF NOT EXISTS `verantwortungsbereich` (
+  `VerantwortBereichID` INT NOT NULL AUTO_INCREMENT,
+  `TechnologieID` INT,
+  `BereicheID` INT,
+  `BearbeiterID` INT,
+  `eArt` INT NOT NULL DEFAULT 0,
+  `aTaetigkeit` VARCHAR(255),
+  `eStatus` INT NOT NULL DEFAULT 0,
+  PRIMARY KEY (`VerantwortBereichID`),
+  KEY (`TechnologieID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Lagereinrichtung (WaWi LagerEinrichtung, ein Satz mit ID 1, den GetEinrichtung lädt; auch der Einzelpreis
+-- einer Variante liest sie beim Speichern, so die Variante des Basisartikels einer Technologie)
+CREATE TABLE IF NOT EXISTS `lagereinrichtung` (
+  `LagerEinrichtungID` INT NOT NULL AUTO_INCREMENT,
+  `InventurLoeschen` INT NOT NULL DEFAULT 0,
+  `bInvLoeschFlag` TINYINT(1) NOT NULL DEFAULT 0,
+  `bLagerplatzPruefung` TINYINT(1) NOT NULL DEFAULT 0,
+  `StandardlagerID` INT,
+  `bMLFuehren` TINYINT(1) NOT NULL DEFAULT 0,
+  `DefaultStuecklistenPreislistenID` INT NOT NULL DEFAULT 0,
+  `ZweitWaehrungID` INT NOT NULL DEFAULT 0,
+  `fpObergrenzeA` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpUntergrenzeC` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `eDispositionsTypA` INT NOT NULL DEFAULT 0,
+  `eDispositionsTypB` INT NOT NULL DEFAULT 0,
+  `eDispositionsTypC` INT NOT NULL DEFAULT 0,
+  `ArtikelUmsatzAbcUntergrenzeA` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `ArtikelUmsatzAbcUntergrenzeB` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `ArtikelUmsatzAbcAuswertungsArt` INT NOT NULL DEFAULT 0,
+  `ArtikelUmsatzAbcBerechnungsArt` INT NOT NULL DEFAULT 0,
+  `fpGemeinkostenZuschlag` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpGewinnUndRisikoZuschlag` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpLohnkostensatz` DECIMAL(20,6),
+  `KalkulationsschemaVerkauf` INT,
+  `KalkulationsschemaProduktion` INT,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  PRIMARY KEY (`LagerEinrichtungID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+INSERT IGNORE INTO `lagereinrichtung` (`LagerEinrichtungID`) VALUES (1);
+
+-- Namen der Preislisten (LagerEinrichtung.Load/Save; Zeilen ab PreislisteID 0)
+CREATE TABLE IF NOT EXISTS `preisliste` (
+  `PreislisteID` INT NOT NULL,
+  `aBez` TEXT,
+  PRIMARY KEY (`PreislisteID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Fremdleistung einer Technologieposition (FremdleistungTechPos, Fenvito.Dal.Schema.Fremdleistungtechposzuo)
+CREATE TABLE IF NOT EXISTS `fremdleistungtechposzuo` (
+  `zuordnungID` INT NOT NULL AUTO_INCREMENT,
+  `techPosID` INT NOT NULL DEFAULT 0,
+  `aArtikelNummer` VARCHAR(255),
+  `aArtikelBezeichnung` VARCHAR(255),
+  `aArtikelBezeichnung2` VARCHAR(255),
+  `aArtikelBemerkung` TEXT,
+  `beistellwert` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `bTechnologieRabatte` TINYINT(1) NOT NULL DEFAULT 0,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  PRIMARY KEY (`zuordnungID`),
+  KEY (`techPosID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Preisanfragen (WaWi-Belegpositionen) zu einer fremd gefertigten Technologieposition (FremdleistungPreisanfrage)
+CREATE TABLE IF NOT EXISTS `fremdleistungpreisanfrage` (
+  `fremdleistungpreisanfrageid` INT NOT NULL AUTO_INCREMENT,
+  `bapid` INT NOT NULL,
+  `techposid` INT NOT NULL,
+  PRIMARY KEY (`fremdleistungpreisanfrageid`),
+  KEY (`techposid`),
+  KEY (`bapid`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Werkzeuge (Werkzeug: Anlage mit Kopf, Detail und Wartung, Save, Stilllegen; Fertigungsauftrag.RessourcenInaktiv
+-- liest stillgelegte Werkzeuge der Auftragspositionen)
+CREATE TABLE IF NOT EXISTS `werkzeug` (
+  `WerkzeugID` INT NOT NULL AUTO_INCREMENT,
+  `RessourcenHeaderID` INT,
+  `DetailID` INT,
+  `WartungID` INT,
+  `UnterTypID` INT,
+  `KostenstelleID` INT,
+  `KostentraegerID` INT,
+  `LagerplatzID` INT,
+  `AnlagegutID` INT,
+  `aBemerkung` TEXT,
+  `aBemerkungHistory` TEXT,
+  `aSeriennummer` VARCHAR(255),
+  `FachZahl` INT NOT NULL DEFAULT 0,
+  `eStatus` INT NOT NULL DEFAULT 0,
+  `eVerwendungsart` INT NOT NULL DEFAULT 0,
+  `bStillgelegt` TINYINT(1) NOT NULL DEFAULT 0,
+  `dateStillgelegt` DATETIME,
+  `fpLaufzeitTageProJahr` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpRuestenStundenProTag` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpBearbeitenStundenProTag` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpFlaechenBedarf` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpStromRuesten` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpStromBearbeiten` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpSonstKostenStundeRuesten` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpSonstKostenStundeBearbeiten` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpSonstKostenJahr` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpInstandhaltungKostenJahr` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `NutzungsdauerKalkulatorisch` INT NOT NULL DEFAULT 0,
+  `NutzungsdauerBilanziell` INT NOT NULL DEFAULT 0,
+  `Anschaffungsjahr` INT NOT NULL DEFAULT 0,
+  `fpAnschaffungskosten` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpWiederbeschaffungskosten` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpSchrottwert` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpZinssatz` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  PRIMARY KEY (`WerkzeugID`),
+  KEY (`RessourcenHeaderID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Grundlagen einer Kalkulation je Arbeitsgang, Baugruppe, Fremdleistung, Material und Ressource sowie Einkaufspreise
+-- (Kalk*Grundlagen, KalkEKP): Spalten aus Fenvito.Dal.Schema und dem, was die Klassen lesen und schreiben
+CREATE TABLE IF NOT EXISTS `kalkaggrundlagen` (
+  `KalkAGGrundlagenID` INT NOT NULL AUTO_INCREMENT,
+  `aBezeichnung` VARCHAR(255),
+  `aNummer` VARCHAR(255),
+  `Ta` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `TaWE` INT,
+  `TsLohn` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `TsLohnWE` INT,
+  `TsMasch` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `TsMaschWE` INT,
+  `MengeVar` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `MengeFix` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `KalkulationID` INT,
+  `KalkBgGrundlagenID` INT,
+  `fpFixeKosten` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpEKP` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `Wartezeit` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `WartezeitWE` INT,
+  `Transportzeit` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `TransportzeitWE` INT,
+  `Ausschuss` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `AusschussWE` INT,
+  `AusschussQuote` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `TechPosID` INT,
+  `Kalkulationssperre` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `MengeAGSoll` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `aPositionsnummer` VARCHAR(255),
+  `fremdleistungArtikelID` INT,
+  `kalkResGrundlagenID` INT,
+  `kalkMatGrundlagenID` INT,
+  `kalkFLGrundlagenID` INT,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  PRIMARY KEY (`KalkAGGrundlagenID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `kalkbggrundlagen` (
+  `KalkBgGrundlagenID` INT NOT NULL AUTO_INCREMENT,
+  `aBezeichnung` VARCHAR(255),
+  `aNummer` VARCHAR(255),
+  `MengeVar` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `MengeVarWE` INT,
+  `MengeFix` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `MengeFixWE` INT,
+  `KalkAGGrundlagenID` INT,
+  `eBezugsart` INT NOT NULL DEFAULT 0,
+  `VariantenID` INT,
+  `losgroesse` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `losgroesseWE` INT,
+  `eBezug` INT NOT NULL DEFAULT 0,
+  `LieferantID` INT,
+  `TechPosMatZuordnungID` INT,
+  `aZeichnungsnummer` VARCHAR(255),
+  `RabattID` INT,
+  `KatalogartikelID` INT,
+  `PPSEinheitID` INT,
+  `KatalogartikelMenge` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `KatalogartikelEinheit` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `bFaktorVkZuEk` TINYINT(1) NOT NULL DEFAULT 0,
+  `fpfaktorekzuvk` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  PRIMARY KEY (`KalkBgGrundlagenID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `kalkflgrundlagen` (
+  `KalkFLGrundlagenID` INT NOT NULL AUTO_INCREMENT,
+  `aArtikelnummer` VARCHAR(255),
+  `aArtikelbezeichnung` VARCHAR(255),
+  `KalkAGGrundlagenID` INT,
+  `TechPosID` INT,
+  `LieferantenID` INT,
+  `RabattID` INT,
+  `beistellwert` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpFaktorZuPPSeinheit` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `arbeitsgangid` INT,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  PRIMARY KEY (`KalkFLGrundlagenID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `kalkmatgrundlagen` (
+  `KalkMatGrundlagenID` INT NOT NULL AUTO_INCREMENT,
+  `aBezeichnung` VARCHAR(255),
+  `aNummer` VARCHAR(255),
+  `MengeVar` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `MengeVarWE` INT,
+  `MengeFix` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `MengeFixWE` INT,
+  `KalkAGGrundlagenID` INT,
+  `VariantenID` INT,
+  `eBezug` INT NOT NULL DEFAULT 0,
+  `fpEKP` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpMaterialFaktor` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `LieferantID` INT,
+  `TechPosID` INT,
+  `RabattID` INT,
+  `KatalogartikelID` INT,
+  `PPSEinheitID` INT,
+  `KatalogartikelMenge` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `KatalogartikelEinheit` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `MatPositionID` INT,
+  `bFaktorVkZuEk` TINYINT(1) NOT NULL DEFAULT 0,
+  `fpfaktorekzuvk` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  PRIMARY KEY (`KalkMatGrundlagenID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `kalkresgrundlagen` (
+  `KalkResGrundlagenID` INT NOT NULL AUTO_INCREMENT,
+  `aBezeichnung` VARCHAR(255),
+  `aNummer` VARCHAR(255),
+  `eTyp` INT NOT NULL DEFAULT 0,
+  `bRuesten` TINYINT(1) NOT NULL DEFAULT 0,
+  `bBearbeitung` TINYINT(1) NOT NULL DEFAULT 0,
+  `fpKostenTaMin` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpKostenTsMin` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpKostenFix` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `KalkAGGrundlagenID` INT,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  PRIMARY KEY (`KalkResGrundlagenID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `kalkekp` (
+  `kalkEKPID` INT NOT NULL AUTO_INCREMENT,
+  `kalkMengenStaffelID` INT,
+  `kalkBGGundlagenID` INT,
+  `kalkFLGrundlagenID` INT,
+  `kalkMatGrundlagenID` INT,
+  `fpEK` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `aLieferant` VARCHAR(255),
+  `Lieferzeit` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `LieferzeitWE` INT,
+  `KatalogartikelID` INT,
+  `fpEKwaehr` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `waehrungid` INT,
+  `fpkurs` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpMinBestellwert` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `rabattID` INT,
+  `kundenid` INT,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  PRIMARY KEY (`kalkEKPID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+
+-- Grob- und Kalenderwochenterminierung je Auftragsposition (GrobterminierungPosition, KwTerminierungPosition;
+-- der PPS-VerweisManager fragt beide, um die Terminierungsart eines Auftrags zu finden)
+CREATE TABLE IF NOT EXISTS `grobterminierungposition` (
+  `gtPositionID` INT NOT NULL AUTO_INCREMENT,
+  `auftragID` INT,
+  `fapid` INT,
+  `ArbeitsgangID` INT,
+  `DateStart` DATETIME,
+  `DateEnde` DATETIME,
+  `fpDauer` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpDauerWE` INT,
+  PRIMARY KEY (`gtPositionID`),
+  KEY (`auftragID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `kwterminierungposition` (
+  `kwPositionID` INT NOT NULL AUTO_INCREMENT,
+  `auftragID` INT,
+  `fapid` INT,
+  `kw` INT NOT NULL DEFAULT 0,
+  `DateStart` DATETIME,
+  `DateEnde` DATETIME,
+  `bManuell` TINYINT(1) NOT NULL DEFAULT 0,
+  PRIMARY KEY (`kwPositionID`),
+  KEY (`auftragID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Produktionsartikel in der Produktionsliste (Variante: bPPSArtikelInProduktionsliste; Produktionsvorschläge
+-- lesen sie zu jedem Artikel)
+CREATE TABLE IF NOT EXISTS `produktionsartikelzuordnung` (
+  `VariantenID` INT NOT NULL,
+  `bPPSArtikelInProduktionsliste` SMALLINT NOT NULL DEFAULT 0,
+  PRIMARY KEY (`VariantenID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Staffelpreise (Rabatt/RabattCollection; Fremdleistungs-Preisanfragen lesen die Staffeln einer Technologieposition):
+-- dieselbe Tabelle wie 012_WaWi_Artikel.sql des Zweigs artikel, beim Zusammenführen eine der beiden Kopien streichen
+-- Rabatte, Staffel- und Sonderpreise (Rabatt, RabattCollection; Spalten nach Fenvito.Dal.Schema.RabatteTable und Rabatt.Save)
+CREATE TABLE IF NOT EXISTS `rabatte` (
+  `RabattID` INT NOT NULL AUTO_INCREMENT,
+  `TechPosID` INT,
+  `VariantenID` INT,
+  `ArtikelKategorieID` INT,
+  `KundenID` INT,
+  `KundenKategorieID` INT,
+  `LieferantID` INT,
+  `LieferantenartikelID` INT,
+  `HerstellerID` INT,
+  `ProjektID` INT,
+  `MatEigenleistungID` INT,
+  `WaehrungID` INT,
+  `KalkulationsschemaID` INT NOT NULL DEFAULT 0,
+  `fpAbMenge` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpPL1` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpPL2` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpPL3` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpPL4` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpPL5` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpPL6` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpMinBestellwert` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `dateVon` DATETIME,
+  `dateBis` DATETIME,
+  `BelegNr` BIGINT,
+  `BelegTyp` INT,
+  `eWaWiBereich` INT NOT NULL DEFAULT 0,
+  `eRabattTyp` INT NOT NULL DEFAULT 0,
+  `aKundenArtikelnummer` VARCHAR(255),
+  `aArtikelBez` VARCHAR(255),
+  `aBemerkung` VARCHAR(255),
+  `aAngebotnummer` VARCHAR(255),
+  `Lieferzeit` DECIMAL(20,6),
+  `LieferzeitWE` INT,
+  `bKalkulationsSperre` TINYINT(1) NOT NULL DEFAULT 0,
+  `bTechnologiespezifisch` TINYINT(1) NOT NULL DEFAULT 0,
+  PRIMARY KEY (`RabattID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

@@ -215,10 +215,8 @@ namespace Tests.Pps
         }
     }
 
-    // Issue 12, Job 3 (Teil): die Technologie, aus der Fertigungsauftrag.CreateFertigungsauftrag einen Auftrag erstellt.
-    // Der Auftrag selbst braucht den Basisartikel der Technologie (TechnologieÜbernehmen); einen Artikel laden oder anlegen
-    // kann der Mandant der Tests noch nicht: der Mustersatz Artikel 1 fehlt; Variante.Load lädt im Basisartikel die
-    // FiBuParameter, und ohne Zeile in fibuparameter läuft die erste FiBu-Einrichtung (Rücksetzen aller FiBu-Tabellen, SKR).
+    // Issue 12, Job 3 (Teil): die Technologie, aus der Fertigungsauftrag.CreateFertigungsauftrag einen Auftrag erstellt
+    // (Aufträge mit Basisartikel: PpsAuftragTests).
     public class PpsFertigungsauftragTests : IClassFixture<Tests.Fenvito.MandantFixture>
     {
         private readonly Tests.Fenvito.MandantFixture m;
@@ -282,6 +280,292 @@ namespace Tests.Pps
             {
                 Daten.VerweisManager.Instanz = vm;
                 Daten.Pps.VerweisManager.Instanz = ppsVm;
+                u.LogoutEx(true);
+            }
+        }
+    }
+
+    // Issue 12, Jobs 3 und 4: Fertigungsaufträge aus einer Technologie mit Basisartikel (Mustersatz Artikel 1, FiBu eingerichtet)
+    public class PpsAuftragTests : IClassFixture<Tests.Fenvito.MandantFixture>
+    {
+        private readonly Tests.Fenvito.MandantFixture m;
+
+        public PpsAuftragTests(Tests.Fenvito.MandantFixture f)
+        {
+            m = f;
+            var p = m.Prüfung;
+            if (Convert.ToInt64(p.getScalar("SELECT COUNT(*) FROM fibuparameter")) > 0)
+                return;
+            if (Convert.ToInt32(p.getScalar("SELECT @@lower_case_table_names")) == 0)
+                p.nonquery("CREATE VIEW ZephirEinrichtung AS SELECT * FROM zephireinrichtung");
+            // FiBu eingerichtet wie in Tests.ReWe.ReWeMandant (der Artikel liest Parameter und Steuerschlüssel)
+            if (Convert.ToInt64(p.getScalar("SELECT COUNT(*) FROM information_schema.columns WHERE table_schema=DATABASE() AND table_name='ort' AND column_name='OrtID'")) == 0)
+                p.nonquery("ALTER TABLE ort ADD COLUMN OrtID INT NOT NULL AUTO_INCREMENT PRIMARY KEY FIRST");
+            int stSchl = p.InsertValues_ID("steuerschluessel", new Parameter("Nummer", 0), new Parameter("aBezeichnung", "ohne Steuer"), new Parameter("SKRNummer", 3), new Parameter("bAktiv", true));
+            Func<string, int> konto = nr => p.InsertValues_ID("sachkonto", new Parameter("Nummer", nr), new Parameter("SKRNummer", 3), new Parameter("Jahr", 2026), new Parameter("aBezeichnung", nr));
+            p.nonquery("INSERT INTO fibuparameter (FiBuParameterID, eSKR, eKontonummern, bEingerichtet, GeschaeftsJahrID, StSchlEinkaufID, StSchlVerkaufID, KontoVerbindlichkeiten, KontoForderungen, KontoKosten, KontoErloese) VALUES (1, 3, 4, 1, 1, ?, ?, ?, ?, ?, ?)",
+                new Parameter("ek", stSchl), new Parameter("vk", stSchl), new Parameter("v", konto("1600")), new Parameter("f", konto("1400")), new Parameter("k", konto("3400")), new Parameter("e", konto("8400")));
+            p.nonquery("INSERT INTO geschaeftsjahr (JahrID, aBezeichnung, dateBeginn, dateEnde, eJahrTyp) VALUES (1, '2026', '2026-01-01', '2026-12-31', 1)");
+            p.nonquery("INSERT INTO waehrung (aKuerzel, fpKurs, bStandard, aWaehrung, aWKZ, dateRefDatum, dateAktDatum) VALUES ('EUR', 1, 1, 'Euro', 'EUR', '2026-01-01', '2026-01-01')");
+            p.nonquery("UPDATE mandant SET WaehrungID=LAST_INSERT_ID(), aZephirVersion='2.2.13'");
+            p.nonquery("INSERT INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez, KategorieID, fpFaktor) VALUES (11, 's', 'Sekunde', 2, 1), (12, 'min', 'Minute', 2, 60), (14, 'd', 'Tag', 2, 86400), (32, 'Stk', 'Stück', 6, 1) " +
+                "ON DUPLICATE KEY UPDATE KategorieID = VALUES(KategorieID), fpFaktor = VALUES(fpFaktor)");
+            // das Standardlager der Lagereinrichtung
+            p.nonquery("INSERT INTO lagerort (LagerortID, aBez, eTyp, AnschriftID) VALUES (1, 'Haupt', 1, ?)", new Parameter("a", p.InsertValues_ID("anschrift", new Parameter("LandID", 1), new Parameter("aOrt", "Köln"))));
+            p.nonquery("INSERT INTO lagerbereich (LagerBereichID, LagerOrtID, aBez, bDefault, fpBreite, fpHoehe, fpLaenge, tragkraft) VALUES (1, 1, 'Halle', 1, 0, 0, 0, 0)");
+            p.nonquery("INSERT INTO lagerplatz (LagerplatzID, LagerbereichID, LagerOrtID, Nummer, aBez, bDefault, Kapazitaet) VALUES (1, 1, 1, '1', 'Regal A', 1, 0)");
+            p.nonquery("UPDATE lagereinrichtung SET StandardlagerID = 1");
+            // der Mustersatz Artikel 1 (mit seiner Standardvariante), den new Basisartikel(User) kopiert (wo das Schema ihn
+            // noch nicht mitbringt), mit Faktor 1 von Lager- zu PPS-Einheit
+            p.nonquery("INSERT IGNORE INTO einkauffaktor (EKFaktorID, fpEKMenge, EkEinheitID) VALUES (1, 1, 32)");
+            p.nonquery("INSERT IGNORE INTO basisartikel (BasisArtikelID, VkEinheitID, PPSEinheitID, eVkEinheitModus, EKFaktorID, deziLohnminuten, GarantieEK, GarantieVK, aFakturahinweis) VALUES (1, 32, 32, 1, 1, 0, 0, 0, '')");
+            p.nonquery("UPDATE basisartikel SET fpFaktorVKzuPPS = 1 WHERE BasisArtikelID = 1");
+            p.nonquery("INSERT IGNORE INTO varianten (VariantenID, BasisArtikelID, aArtikelNummer, aBez) VALUES (1, 1, '', 'Vorgabe')");
+        }
+
+        private User Anmelden()
+        {
+            User u = m.Anmelden();
+            Daten.VerweisManager.Instanz = new Logik.LogVerweisManager(Tools.ZephirPaket.Services, true);
+            Daten.Pps.VerweisManager.Instanz = new Logik.Pps.VerweisManager();
+            WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.Neuladen();
+            WindowsControlLibrary.ZephirEinrichtung.ZephirEinrichtung.ResetCache();
+            PPSEinrichtung.ResetCache();
+            return u;
+        }
+
+        // eine Technologie mit Basisartikel und einem Arbeitsgang (Position 10)
+        private static PPS.Planung.Technologien.Technologie NeueTechnologie(User u, string bezeichnung)
+        {
+            var stück = WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.GetEinheitByID(32);
+            var ag = new PPS.Planung.Arbeitsgänge.Arbeitsgang { Bezeichnung = "Sägen" };
+            // Eigenleistung: 30 min Rüsten, 2 min je Stück (Lohn), ohne Maschinen-, Liege- und Transportzeit
+            var minute = WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.GetEinheitByID(12);
+            var zeiten = ag.Eigenleistung.Zeitobjekt;
+            zeiten.TS = new WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit(30m, minute);
+            zeiten.TWP = new WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit(2m, minute);
+            zeiten.TMP = new WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit(0m, minute);
+            zeiten.TQ = new WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit(0m, minute);
+            zeiten.TT = new WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit(0m, minute);
+            ag.Eigenleistung.Modified = true;
+            ag.Save();
+            var tech = new PPS.Planung.Technologien.Technologie(true);
+            tech.Bezeichnung = bezeichnung;
+            tech.Suchbegriff = bezeichnung.ToUpper();
+            tech.Bearbeiter = u;
+            tech.Losgröße = new WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit(1m, stück);
+            tech.Save(null, false);
+            var pos = new PPS.Planung.Technologien.PositionenUndCollections.TechnologiePosition(tech.Positioncollection, tech);
+            pos.PositionsNummer = 10;
+            pos.Arbeitsgang = ag;
+            pos.KomponentID = ag.ID;
+            // je Stück ein Durchlauf des Arbeitsgangs
+            pos.BenötigteMenge = new WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit(1m, stück);
+            pos.MengeVar = 1m;
+            tech.Positioncollection.UpdateSinglePosition(pos, true);
+            tech.LeaveEditmode();
+            return new PPS.Planung.Technologien.Technologie(tech.ID);
+        }
+
+        // ein Auftrag über 5 Stück aus der Technologie, wie das Auftragsfenster ihn anlegt (Menge, Bearbeiter, Typ)
+        private static PPS.Fertigungsaufträge.Fertigungsauftrag NeuerAuftrag(User u, PPS.Planung.Technologien.Technologie tech)
+        {
+            var stück = WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.GetEinheitByID(32);
+            var fa = new PPS.Fertigungsaufträge.Fertigungsauftrag();
+            fa.Sollmenge = new WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit(5m, stück);
+            fa.Zusatzmenge = new WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit(0m, stück);
+            fa.Bearbeiter = u;
+            fa.FertigungsauftragTyp = WindowsControlLibrary.Interfaces.FertigungsauftragTyp.Auftrag;
+            fa.CreateFertigungsauftrag(tech, false, false, false);
+            fa.Save();
+            return fa;
+        }
+
+        // Job 3: ein Auftrag über 5 Stück wird aus der Technologie erstellt: er bekommt eine Auftragskopie der Technologie,
+        // die Hauptposition trägt Menge und Bezeichnung, darunter der Arbeitsgang; gespeichert, neu geladen, eine neue Menge
+        // auf die Positionen verrechnet, gelöscht.
+        [Fact]
+        public void AuftragAusTechnologieErstellt()
+        {
+            User u = Anmelden();
+            try
+            {
+                var tech = NeueTechnologie(u, "Welle");
+                var fa = NeuerAuftrag(u, tech);
+
+                var geladen = new PPS.Fertigungsaufträge.Fertigungsauftrag(fa.ID);
+                Assert.Equal(tech.ID, geladen.OriginalTechnologieID);
+                Assert.NotEqual(tech.ID, geladen.Technologie.ID);
+                Assert.True(geladen.Technologie.KopieNummer > 0);
+                Assert.Equal(5m, geladen.HauptPosition.SollGesamtmenge.Wert);
+                Assert.Equal("Welle", geladen.HauptPosition.Bezeichnung);
+                Assert.Single(geladen.HauptPosition.UnterPositionen);
+                Assert.Equal(WindowsControlLibrary.Interfaces.FertigungsauftragStatus.Erstellt, geladen.Status);
+
+                // Mengenverrechnung: 8 statt 5 Stück gehen rückwärts auf den (letzten) Arbeitsgang über
+                var ag = geladen.HauptPosition.UnterPositionen[0];
+                Assert.Equal(5m, ag.SollGesamtmenge.Wert);
+                geladen.MengenVerrechnen(PPS.Fertigungsaufträge.Fertigungsauftrag.NUR_POSITIONEN_SPEICHERN,
+                    new WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit(8m, geladen.Sollmenge.AktEinheit), null, false);
+                Assert.Equal(8m, ag.SollGesamtmenge.Wert);
+                Assert.Equal(8m, ag.SollAgDurchläufe);
+
+                // gelöscht: der Auftrag mit seiner Technologiekopie, die Stammtechnologie bleibt
+                int kopie = geladen.Technologie.ID;
+                geladen.Delete();
+                Assert.Equal(0L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM fertigungsauftrag WHERE AuftragID = ?", new Parameter("id", fa.ID))));
+                Assert.Equal(0L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM technologie WHERE TechnologieID = ?", new Parameter("id", kopie))));
+                Assert.Equal("Welle", new PPS.Planung.Technologien.Technologie(tech.ID).Bezeichnung);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Job 7: eine Auftragsbestätigung über 5 Stück des Produktionsartikels, von denen 2 abgerufen sind, ergibt einen
+        // Produktionsvorschlag für den Artikel mit einer Bedingung über 3 Stück aus diesem Beleg; ein Angebot zählt nicht.
+        [Fact]
+        public void ProduktionsvorschlagAusAuftragsbestaetigung()
+        {
+            User u = Anmelden();
+            try
+            {
+                var tech = NeueTechnologie(u, "Achse");
+                int artikel = tech.Variante.ID;
+                var p = m.Prüfung;
+                p.nonquery("UPDATE varianten SET aAddon = '' WHERE VariantenID = ?", new Parameter("id", artikel));
+                p.nonquery("INSERT INTO einkaufbeleg (BelegID, BelegTyp, BelegNummer, dateAusgang) VALUES (501, ?, 4711, NOW()), (502, ?, 4712, NOW())",
+                    new Parameter("ab", (int)WindowsControlLibrary.Belege.BelegTyp.Auftragsbestaetigung_PPS), new Parameter("an", (int)WindowsControlLibrary.Belege.BelegTyp.Angebot));
+                p.nonquery("INSERT INTO bestellungartikelpositionen (BestellungArtikelPositionenID, BestellungID, ArtikelID, fpMenge, fpAbgerufeneMenge, ePositionsTyp, dateLieferfrist) VALUES (601, 501, ?, 5, 2, 10, NOW()), (602, 502, ?, 9, 0, 10, NOW())",
+                    new Parameter("a1", artikel), new Parameter("a2", artikel));
+
+                // die Verfügung, die die Auftragsbestätigung im Lager einplant (Lagerplanung "Verfügt" am Standardlager)
+                p.nonquery("INSERT INTO lagervariante (VariantenID, LagerplatzID) VALUES (?, 1)", new Parameter("id", artikel));
+                new global::WaWi.Artikel.Lagerverwaltung.Lagerplanung.Lagerplanung(global::WaWi.Artikel.Lagerverwaltung.Lagerplanung.LagerplanungsTyp.Verfügt)
+                {
+                    Artikel = tech.Variante, LagerPlatz = global::WaWi.Artikel.Lagerverwaltung.LagerManager.GetLagerPlatz(1), Menge = 3m, WaWiBelegID = 501, WaWiBelegPosID = 601, DatumBenötigt = DateTime.Today,
+                }.Save();
+
+                var vorschläge = new PPS.Fertigungsaufträge.ProduktionbedarfListen.VerfügtArtikelFinder().VerfügteMengenFindenFürPPS(
+                    PPS.Fertigungsaufträge.ProduktionbedarfListen.PPSArtikelBedarfsAlgorithmus.NurNachAufträgen, null, null, null, null, null, null, null, 0, false, null);
+
+                var vorschlag = Assert.Single(vorschläge);
+                var bedingung = Assert.Single(vorschlag.ArtikelBestandsbedingungen);
+                Assert.Equal(501, bedingung.BelegID);
+                Assert.Equal(artikel, bedingung.ArtikelID);
+                Assert.Equal(3m, bedingung.ProduktionMenge.Wert);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Job 11: der Kalkulationsdruck rechnet die Mengenstaffel einer gerechneten Kalkulation in die Staffeltabelle des
+        // Berichts; die Vorschau selbst (Formularfenster aus 019) verweigert ohne Lizenz, der Technologiedruck gibt dann nichts.
+        [Fact]
+        public void KalkulationsdruckDatenUndVorschauNurMitLizenz()
+        {
+            User u = Anmelden();
+            var vorher = Daten.Basis.Formulare.VerweisManager.Instanz;
+            try
+            {
+                var tech = NeueTechnologie(u, "Flansch");
+                var stück = WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.GetEinheitByID(32);
+                var kalk = Daten.Pps.VerweisManager.Instanz.CreateKalkulation(null, new WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit(10m, stück), tech, false, null);
+                var ds = PPS.Planung.Technologien.TechnologieDruck.CreateDataSet(tech, kalk, new System.Collections.ArrayList { kalk.KalkulationCollection[0] });
+                var staffel = Assert.Single(ds.KalkulationsStaffel.Rows.Cast<System.Data.DataRow>());
+                Assert.Equal(10m, staffel["MengeWert"]);
+
+                Daten.Basis.Formulare.VerweisManager.Instanz = new Forms.Basis.Formulare.VerweisManager();
+                Assert.Null(PPS.Planung.Technologien.TechnologieDruck.TechDrucken(tech));
+            }
+            finally
+            {
+                Daten.Basis.Formulare.VerweisManager.Instanz = vorher;
+                u.LogoutEx(true);
+            }
+        }
+
+        // Job 10 (Regel): eine Preisanfrage für die Fremdleistung einer Technologieposition ohne Preisstaffel eines Lieferanten
+        // wird abgewiesen; es entsteht weder ein WaWi-Beleg noch eine Zuordnung der Preisanfrage.
+        [Fact]
+        public void FremdleistungPreisanfrageOhneLieferantenstaffelAbgewiesen()
+        {
+            User u = Anmelden();
+            try
+            {
+                var pos = NeueTechnologie(u, "Hülse").Positioncollection[0];
+                Assert.Throws<ApplicationException>(() => PPS.Fertigungsaufträge.Fremdleistung.FremdleistungController.PreisAnfrageAuslösen(pos, "", "Verzinken", "", "", "", null, false, false));
+                Assert.Equal(0L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM fremdleistungpreisanfrage")));
+                Assert.Equal(0L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM einkaufbeleg WHERE BelegTyp = ?", new Parameter("t", (int)WindowsControlLibrary.Belege.BelegTyp.Bestell))));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Job 11 (Spezialbericht): offene Fertigungsaufträge nach Werkbereich zeigen den Auftrag mit Nummer, Bezeichnung
+        // und Sollmenge; ein gelöschter Auftrag fehlt.
+        [Fact]
+        public void WerkbereichBerichtZeigtOffeneAuftraege()
+        {
+            User u = Anmelden();
+            try
+            {
+                var fa = NeuerAuftrag(u, NeueTechnologie(u, "Nabe"));
+                var bericht = new Daten.Pps.Berichte.Spezialberichte.FaWerkbereichBericht(0, 100, null, null,
+                    new System.Collections.Generic.List<Daten.Pps.Berichte.Spezialberichte.LightweightKunde>(),
+                    new System.Collections.Generic.List<Daten.Pps.Berichte.Spezialberichte.LightweightArtikel>(), new System.Collections.Generic.List<int>());
+                var zeile = Assert.Single(bericht.LoadFAs().Where(d => d.AuftragID == fa.ID));
+                Assert.Equal(fa.AuftragNummer, zeile.FaNummer);
+                Assert.Equal("Nabe", zeile.Artikelbezeichnung);
+                Assert.Equal(5m, zeile.Sollmenge.Wert);
+
+                fa.Delete();
+                Assert.DoesNotContain(bericht.LoadFAs(), d => d.AuftragID == fa.ID);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // der Einsteuerdialog, in dem der Anwender Terminierung und Disposition überspringt (beide brauchen die Lizenz der
+        // Kapazitätsplanung, die hier fehlt)
+        private sealed class OhneTerminierung : Logik.Pps.VerweisManager
+        {
+            public override Daten.MessageResult<(PPS.Fertigungsaufträge.Steuerung.EinsteuernVoreinstellung Terminierung, PPS.Fertigungsaufträge.Steuerung.EinsteuernVoreinstellung Disposition, bool UnterAufträge)> ShowEinsteuernDialog(PPS.Fertigungsaufträge.Fertigungsauftrag Auftrag)
+                => new Daten.MessageResult<(PPS.Fertigungsaufträge.Steuerung.EinsteuernVoreinstellung, PPS.Fertigungsaufträge.Steuerung.EinsteuernVoreinstellung, bool)>(
+                    Daten.MessageOption.OK, (PPS.Fertigungsaufträge.Steuerung.EinsteuernVoreinstellung.Überspringen, PPS.Fertigungsaufträge.Steuerung.EinsteuernVoreinstellung.Überspringen, false));
+        }
+
+        // Job 4: ein erstellter Auftrag lässt sich nicht abschließen (Statuswechsel außer der Reihe abgewiesen); eingesteuert
+        // (ohne Oberfläche: Vorkalkulation, Terminierung, Disposition automatisch) ist er eingesteuert, ausgesteuert wieder
+        // ausgesteuert, und das zweite Aussteuern wird abgewiesen; eingesteuert lässt er sich nicht löschen.
+        [Fact]
+        public void AuftragEinsteuernAussteuernStatusNurInDerReihe()
+        {
+            User u = Anmelden();
+            try
+            {
+                var fa = NeuerAuftrag(u, NeueTechnologie(u, "Bolzen"));
+                Assert.Throws<ApplicationException>(() => PPS.Fertigungsaufträge.FAStatiChanger.Eingesteuert2Abgeschlossen(fa));
+
+                Daten.Pps.VerweisManager.Instanz = new OhneTerminierung();
+                Assert.Equal("", fa.SteuerungManager.EinsteuernPreCheck());
+                Assert.True(fa.SteuerungManager.Einsteuern());
+                Assert.Equal(WindowsControlLibrary.Interfaces.FertigungsauftragStatus.Eingesteuert, new PPS.Fertigungsaufträge.Fertigungsauftrag(fa.ID).Status);
+                Assert.ThrowsAny<Exception>(() => fa.Delete());
+
+                Assert.True(fa.SteuerungManager.Aussteuern(true));
+                Assert.Equal(WindowsControlLibrary.Interfaces.FertigungsauftragStatus.Ausgesteuert, new PPS.Fertigungsaufträge.Fertigungsauftrag(fa.ID).Status);
+                Assert.Throws<ApplicationException>(() => fa.SteuerungManager.Aussteuern(true));
+            }
+            finally
+            {
                 u.LogoutEx(true);
             }
         }
