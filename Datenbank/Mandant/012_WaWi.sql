@@ -97,10 +97,6 @@ CREATE TABLE IF NOT EXISTS `basisartikel` (
   `VkEinheitID` INT,
   `eVkEinheitModus` INT NOT NULL DEFAULT 0,
   `bROHS` TINYINT(1) NOT NULL DEFAULT 0,
-  `bMHD` TINYINT(1) NOT NULL DEFAULT 0,
-  `bKondition` TINYINT(1) NOT NULL DEFAULT 0,
-  `bDruckUnterdruecken` TINYINT(1) NOT NULL DEFAULT 0,
-  `bKeinePreiseSpeichernVK` TINYINT(1) NOT NULL DEFAULT 0,
   `aBez` VARCHAR(255),
   PRIMARY KEY (`BasisArtikelID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

@@ -23,8 +23,6 @@ CREATE TABLE IF NOT EXISTS `lagerort` (
   `bLagersperre` TINYINT(1) NOT NULL DEFAULT 0,
   `eTyp` INT NOT NULL DEFAULT 0,
   `AngelegtAm` DATETIME,
-  `Durchlaufzeit` INT NOT NULL DEFAULT 0,
-  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
   PRIMARY KEY (`LagerortID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
@@ -51,7 +49,6 @@ CREATE TABLE IF NOT EXISTS `lagerplatz` (
   `LagerplatzID` INT NOT NULL AUTO_INCREMENT,
   `LagerbereichID` INT,
   `LagerortID` INT,
-  `LagerOrtID` INT,
   `VariantenID` INT,
   `Nummer` VARCHAR(255),
   `aBez` VARCHAR(255),
