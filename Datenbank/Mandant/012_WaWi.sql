@@ -63,9 +63,9 @@ CREATE TABLE IF NOT EXISTS `basisartikel` (
   `bPositionsrabatt` TINYINT(1) NOT NULL DEFAULT 0,
   `bSkonto` TINYINT(1) NOT NULL DEFAULT 0,
   `bBoni` TINYINT(1) NOT NULL DEFAULT 0,
-  `aFakturahinweis` VARCHAR(255),
-  `GarantieEK` INT,
-  `GarantieVK` INT,
+  `aFakturahinweis` VARCHAR(255) NOT NULL DEFAULT '',
+  `GarantieEK` INT NOT NULL DEFAULT 0,
+  `GarantieVK` INT NOT NULL DEFAULT 0,
   `IntraLandID` INT,
   `IntraRegionID` INT,
   `aWarenNr` VARCHAR(255),
@@ -75,7 +75,7 @@ CREATE TABLE IF NOT EXISTS `basisartikel` (
   `aLetztesKalkulationsschemaHerstellkosten` VARCHAR(255),
   `aLetztesKalkulationsschemaEinkaufsstaffeln` VARCHAR(255),
   `bKalksperre` TINYINT(1) NOT NULL DEFAULT 0,
-  `deziLohnminuten` INT,
+  `deziLohnminuten` INT NOT NULL DEFAULT 0,
   `EKFaktorID` INT,
   `bWebshop` TINYINT(1) NOT NULL DEFAULT 0,
   `aInfofeld` VARCHAR(255),
@@ -94,6 +94,11 @@ CREATE TABLE IF NOT EXISTS `basisartikel` (
   `eVkEinheitModus` INT NOT NULL DEFAULT 0,
   `bROHS` TINYINT(1) NOT NULL DEFAULT 0,
   `aBez` VARCHAR(255),
+  -- Flags, die Basisartikel.Load/Save lesen und schreiben
+  `bDruckUnterdruecken` TINYINT(1) NOT NULL DEFAULT 0,
+  `bKeinePreiseSpeichernVK` TINYINT(1) NOT NULL DEFAULT 0,
+  `bKondition` TINYINT(1) NOT NULL DEFAULT 0,
+  `bMHD` TINYINT(1) NOT NULL DEFAULT 0,
   PRIMARY KEY (`BasisArtikelID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
@@ -124,14 +129,14 @@ CREATE TABLE IF NOT EXISTS `varianten` (
   `fpAktionspreis` DECIMAL(20,6) NOT NULL DEFAULT 0,
   `fpBestand` DECIMAL(20,6) NOT NULL DEFAULT 0,
   `fpBreite` DECIMAL(20,6) NOT NULL DEFAULT 0,
-  `fpBreiteWE` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpBreiteWE` INT,
   `fpEKPManuell` DECIMAL(20,6) NOT NULL DEFAULT 0,
   `fpGewicht` DECIMAL(20,6) NOT NULL DEFAULT 0,
-  `fpGewichtWE` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpGewichtWE` INT,
   `fpHoehe` DECIMAL(20,6) NOT NULL DEFAULT 0,
-  `fpHoeheWE` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpHoeheWE` INT,
   `fpLaenge` DECIMAL(20,6) NOT NULL DEFAULT 0,
-  `fpLaengeWE` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpLaengeWE` INT,
   `fpLetzterEKP` DECIMAL(20,6) NOT NULL DEFAULT 0,
   `fpLetzterEKPHauptlief` DECIMAL(20,6) NOT NULL DEFAULT 0,
   `fpPL1` DECIMAL(20,6) NOT NULL DEFAULT 0,
@@ -142,6 +147,34 @@ CREATE TABLE IF NOT EXISTS `varianten` (
   `fpPL6` DECIMAL(20,6) NOT NULL DEFAULT 0,
   `eDispositionsTyp` INT NOT NULL DEFAULT 0,
   `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  -- Spalten, die Variante.Load/Save lesen und schreiben
+  `aHerstellernummer` VARCHAR(255),
+  `aBasisartikelArtikelnummer` VARCHAR(255),
+  `ArtikelbezeichnungID` INT,
+  `Artikelbezeichnung2ID` INT,
+  `DefaultLagerplatzID` INT,
+  `WerkzeugID` INT,
+  `PruefplanID` INT,
+  `fpZuschlag` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpInventurWert` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpTendenz` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpEP` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpVerfuegt` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpBestellt` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpProduziert` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpReserviert` DECIMAL(20,6),
+  `fpRetoureEK` DECIMAL(20,6),
+  `fpRetoureVK` DECIMAL(20,6),
+  `fpOffsetBestell` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpOffsetBestellWE` INT,
+  `dateLetzterEKP` DATETIME,
+  `dateTendenz` DATETIME,
+  `dateSchema` DATETIME,
+  `dateInventurAbschluss` DATETIME,
+  `dateGueltigVon` DATETIME,
+  `dateGueltigBis` DATETIME,
+  `aABC` VARCHAR(255),
+  `eABCTyp` VARCHAR(255),
   PRIMARY KEY (`VariantenID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
@@ -817,3 +850,11 @@ CREATE TABLE IF NOT EXISTS `belegdruckeinstellungen` (
   `fpMenge` DECIMAL(20,6) NOT NULL DEFAULT 0,
   PRIMARY KEY (`DruckAnsichtsOptionenID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Artikel-Voreinstellungen: Basisartikel 1 mit seiner Standardvariante ist die Vorlage jedes neuen Artikels
+-- (new Basisartikel(User) lädt Satz 1, Basisartikel.Delete verweigert ihn, die Artikelsuche zeigt ihn als
+-- "Artikel Voreinstellungen"); Einheit Stück (EinheitenTabelle.STÜCK = 32) für Verkauf, Einkauf und PPS.
+INSERT IGNORE INTO `ppseinheit` (`EinheitID`, `aEinheitenzeichen`, `aBez`) VALUES (32, 'Stk', 'Stück');
+INSERT IGNORE INTO `einkauffaktor` (`EKFaktorID`, `fpEKMenge`, `fpFaktorEkZuVk`, `EkEinheitID`) VALUES (1, 1, 1, 32);
+INSERT IGNORE INTO `basisartikel` (`BasisArtikelID`, `EKFaktorID`, `VkEinheitID`, `PPSEinheitID`, `eVkEinheitModus`) VALUES (1, 1, 32, 32, 1);
+INSERT IGNORE INTO `varianten` (`VariantenID`, `BasisArtikelID`, `aAddon`) VALUES (1, 1, '');

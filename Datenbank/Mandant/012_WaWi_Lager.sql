@@ -4,7 +4,8 @@
 
 CREATE TABLE IF NOT EXISTS `lagerort` (
   `LagerortID` INT NOT NULL AUTO_INCREMENT,
-  `AnschriftID` INT,
+  `AnschriftID` INT NOT NULL DEFAULT 0,
+  `Durchlaufzeit` INT NOT NULL DEFAULT 0,
   `PersIDSachbearbeiter` INT,
   `aBez` VARCHAR(255),
   `aNummer` VARCHAR(255),
@@ -20,6 +21,7 @@ CREATE TABLE IF NOT EXISTS `lagerort` (
   `bLagersperre` TINYINT(1) NOT NULL DEFAULT 0,
   `eTyp` INT NOT NULL DEFAULT 0,
   `AngelegtAm` DATETIME,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
   PRIMARY KEY (`LagerortID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
@@ -34,27 +36,31 @@ CREATE TABLE IF NOT EXISTS `lagerbereich` (
   `bBereichSperre` TINYINT(1) NOT NULL DEFAULT 0,
   `bDefault` TINYINT(1) NOT NULL DEFAULT 0,
   `eTyp` INT NOT NULL DEFAULT 0,
-  `fpBreite` DECIMAL(20,6), `BreiteWE` INT,
-  `fpHoehe` DECIMAL(20,6), `HoeheWE` INT,
-  `fpLaenge` DECIMAL(20,6), `LaengeWE` INT,
-  `tragkraft` DECIMAL(20,6),
+  `fpBreite` DECIMAL(20,6) NOT NULL DEFAULT 0, `BreiteWE` INT,
+  `fpHoehe` DECIMAL(20,6) NOT NULL DEFAULT 0, `HoeheWE` INT,
+  `fpLaenge` DECIMAL(20,6) NOT NULL DEFAULT 0, `LaengeWE` INT,
+  `tragkraft` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
   PRIMARY KEY (`LagerBereichID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 CREATE TABLE IF NOT EXISTS `lagerplatz` (
   `LagerplatzID` INT NOT NULL AUTO_INCREMENT,
   `LagerbereichID` INT,
+  -- Lagerort des Platzes (LagerManager.GetStandardLagerDefaultPlatz_DB, Lager: lp.LagerortID)
+  `LagerortID` INT,
   `VariantenID` INT,
   `Nummer` VARCHAR(255),
   `aBez` VARCHAR(255),
   `bArchiv` TINYINT(1) NOT NULL DEFAULT 0,
   `bDefault` TINYINT(1) NOT NULL DEFAULT 0,
   `bLagerplatzSperre` TINYINT(1) NOT NULL DEFAULT 0,
-  `Kapazitaet` DECIMAL(20,6),
+  `Kapazitaet` DECIMAL(20,6) NOT NULL DEFAULT 0,
   `fpBreite` DECIMAL(20,6), `fpBreiteWE` INT,
   `fpHoehe` DECIMAL(20,6), `fpHoeheWE` INT,
   `fpLaenge` DECIMAL(20,6), `fpLaengeWE` INT,
   `fpTragkraft` DECIMAL(20,6), `fpTragkraftWE` INT,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
   PRIMARY KEY (`LagerplatzID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 

@@ -35,8 +35,8 @@ namespace Tests.WaWi
         public void VerbrauchsDispositionSummiertWareneingaengeImZeitraum()
         {
             m.Sql("INSERT INTO ppseinheit (EinheitID, aEinheitenzeichen) VALUES (1, 'Stk');\n" +
-                  "INSERT INTO basisartikel (BasisArtikelID, VkEinheitID, eVkEinheitModus) VALUES (1, 1, 1);\n" +
-                  "INSERT INTO varianten (VariantenID, BasisArtikelID, aArtikelNummer, aBez, eDispositionsTyp) VALUES (1, 1, 'V-1', 'Schraube', 2), (2, 1, 'V-2', 'Mutter', 1);\n" +
+                  "REPLACE INTO basisartikel (BasisArtikelID, VkEinheitID, eVkEinheitModus) VALUES (1, 1, 1);\n" +
+                  "REPLACE INTO varianten (VariantenID, BasisArtikelID, aArtikelNummer, aBez, eDispositionsTyp) VALUES (1, 1, 'V-1', 'Schraube', 2), (2, 1, 'V-2', 'Mutter', 1);\n" +
                   "INSERT INTO einkaufbeleg (BelegID, BelegTyp, dateAusgang) VALUES (1, 536870917, NOW() - INTERVAL 10 DAY), (2, 536870917, NOW() - INTERVAL 200 DAY);\n" +
                   "INSERT INTO bestellungartikelpositionen (BestellungArtikelPositionenID, ArtikelID, fpMenge, eAlternativPosition) VALUES (1, 1, 5, 0), (2, 1, 100, 1), (3, 1, 7, 0), (4, 2, 9, 0);\n" +
                   "INSERT INTO einkaufartikelpositionen (BelegID, BestellungArtikelPositionenID) VALUES (1, 1), (1, 2), (2, 3), (1, 4);");

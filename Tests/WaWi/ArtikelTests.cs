@@ -1,0 +1,92 @@
+using System;
+using System.Linq;
+using DatabaseLibrary;
+using WaWi.Artikel.Artikelstamm;
+using WaWi.Artikel.GlobaleOptionen;
+using WaWi.Artikel.Optionen;
+using WindowsControlLibrary.Benutzerverwaltung;
+using Xunit;
+
+namespace Tests.WaWi
+{
+    // Artikeljobs der Warenwirtschaft (Issue 9) hinter der Anmeldung; eigener Mandant je Testklasse.
+    public class ArtikelTests : IClassFixture<WaWiMandant>
+    {
+        private readonly WaWiMandant m;
+
+        public ArtikelTests(WaWiMandant f)
+        {
+            m = f;
+            // die FiBu ist eingerichtet (der Basisartikel liest ihre Parameter), wie in Tests.ReWe.ReWeMandant
+            m.Sql("INSERT IGNORE INTO steuerschluessel (SteuerschluesselID, Nummer, aBezeichnung, SKRNummer, bAktiv) VALUES (1, 0, 'ohne Steuer', 3, 1);\n" +
+                  "INSERT IGNORE INTO sachkonto (SachkontoID, Nummer, SKRNummer, Jahr, aBezeichnung) VALUES (1, '1600', 3, 2026, 'Verbindlichkeiten'), (2, '1400', 3, 2026, 'Forderungen'), (3, '3400', 3, 2026, 'Wareneingang'), (4, '8400', 3, 2026, 'Erlöse');\n" +
+                  "INSERT IGNORE INTO fibuparameter (FiBuParameterID, eSKR, eKontonummern, bEingerichtet, GeschaeftsJahrID, StSchlEinkaufID, StSchlVerkaufID, KontoVerbindlichkeiten, KontoForderungen, KontoKosten, KontoErloese) " +
+                  "VALUES (1, 3, 4, 1, 1, 1, 1, 1, 2, 3, 4);\n" +
+                  "INSERT IGNORE INTO geschaeftsjahr (JahrID, aBezeichnung, dateBeginn, dateEnde, eJahrTyp) VALUES (1, '2026', '2026-01-01', '2026-12-31', 1);\n" +
+                  // das Standardlager (Lagerort Typ 1, Standardbereich und -platz)
+                  "INSERT IGNORE INTO lagerort (LagerortID, aBez, eTyp) VALUES (1, 'Hauptlager', 1);\n" +
+                  "INSERT IGNORE INTO lagerbereich (LagerBereichID, LagerOrtID, aBez, bDefault, eTyp) VALUES (1, 1, 'Halle', 1, 0);\n" +
+                  "INSERT IGNORE INTO lagerplatz (LagerplatzID, LagerbereichID, LagerortID, Nummer, aBez, bDefault) VALUES (1, 1, 1, '1', 'Regal', 1);");
+        }
+
+        // Job 1: ein neuer Artikel entsteht aus den Artikel-Voreinstellungen (Satz 1) und erhält über die Option "Farbe"
+        // zwei Varianten (Nummer des Artikels mit dem Kürzel des Optionswerts); er wird gespeichert, geladen, gesperrt,
+        // kopiert und gelöscht.
+        [Fact]
+        public void ArtikelMitVariantenAnlegenSperrenKopierenLoeschen()
+        {
+            User u = m.Anmelden();
+            try
+            {
+                var farbe = new GlobaleOption(u) { Bezeichnung = "Farbe" };
+                farbe.Save();
+                var rot = new GlobalerWert(u, farbe) { Bezeichnung = "rot", AddOn = "RT" };
+                rot.Save();
+                var blau = new GlobalerWert(u, farbe) { Bezeichnung = "blau", AddOn = "BL" };
+                blau.Save();
+
+                var ba = new Basisartikel(u);
+                Assert.NotEqual(1, ba.ID);
+                ba.DefaultVariante.Bezeichnung = "Schraube";
+                ba.Matchcode = "SCHR";
+                var option = new ArtikelOption2(u, farbe.ID, ba.ID);
+                ba.OptionenLaden();
+                new ArtikelOptionsWert2(u, option, rot);
+                new ArtikelOptionsWert2(u, option, blau);
+                new Variante(ba, false).SetOption(0, (ArtikelOptionsWert2)option.OptionsWerte[0]);
+                new Variante(ba, false).SetOption(0, (ArtikelOptionsWert2)option.OptionsWerte[1]);
+                ba.Save();
+                ba.LeaveEditmode();
+                string nr = ba.DefaultVariante.Artikelnummer;
+                Assert.False(string.IsNullOrEmpty(nr));
+                var nummern = m.Prüfung.getSingleColumn("SELECT aArtikelNummer FROM varianten WHERE BasisArtikelID=? ORDER BY VariantenID", new Parameter("id", ba.ID));
+                Assert.Equal(new[] { nr, nr + "-RT", nr + "-BL" }, nummern.Cast<object>().Select(o => o.ToString()).ToArray());
+
+                var geladen = new Basisartikel(u, ba.ID);
+                Assert.Equal("Schraube", geladen.DefaultVariante.Bezeichnung);
+                Assert.Equal("SCHR", geladen.Matchcode);
+                Assert.Equal(farbe.ID, geladen.Optionen.Values[0].GlobaleOptionID);
+                geladen.QueryEditmode();
+                geladen.ArtikelSperreVK = true;
+                geladen.Save();
+                geladen.LeaveEditmode();
+                Assert.True(new Basisartikel(u, ba.ID).ArtikelSperreVK);
+
+                var kopie = new Basisartikel(geladen, false, false);
+                kopie.Save();
+                kopie.LeaveEditmode();
+                var kopieGeladen = new Basisartikel(u, kopie.ID);
+                Assert.Equal("Schraube", kopieGeladen.DefaultVariante.Bezeichnung);
+                Assert.NotEqual(nr, kopieGeladen.DefaultVariante.Artikelnummer);
+                Assert.Single(kopieGeladen.Optionen);
+                Basisartikel.Delete(kopie.ID);
+                Assert.Equal(0L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM basisartikel WHERE BasisArtikelID=?", new Parameter("id", kopie.ID))));
+                Assert.Throws<ApplicationException>(() => Basisartikel.Delete(1));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+    }
+}
