@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using DatabaseLibrary;
 using WaWi.Artikel.Artikelstamm;
+using WaWi.Artikel.Artikelstamm.Artikelsuche;
 using WaWi.Artikel.GlobaleOptionen;
 using WaWi.Artikel.Optionen;
 using WindowsControlLibrary.Benutzerverwaltung;
@@ -82,6 +83,33 @@ namespace Tests.WaWi
                 Basisartikel.Delete(kopie.ID);
                 Assert.Equal(0L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM basisartikel WHERE BasisArtikelID=?", new Parameter("id", kopie.ID))));
                 Assert.Throws<ApplicationException>(() => Basisartikel.Delete(1));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Job 2: die Artikelsuche findet nach Bezeichnung je Basisartikel die Standardvariante (ohne Varianten-Lizenz
+        // nur deren Felder), ohne archivierte Artikel; Artikel 1 erscheint als "Artikel Voreinstellungen".
+        [Fact]
+        public void ArtikelsucheFindetStandardvarianteOhneArchiv()
+        {
+            m.Sql("INSERT INTO basisartikel (BasisArtikelID, EKFaktorID, VkEinheitID, bArchiv) VALUES (20, 1, 32, 0), (21, 1, 32, 1), (22, 1, 32, 0);\n" +
+                  "INSERT INTO varianten (VariantenID, BasisArtikelID, aAddon, aArtikelNummer, aBez) VALUES " +
+                  "(20, 20, '', 'M-20', 'Mutter M6'), (23, 20, 'VA', 'M-20-VA', 'Mutter M6'), (21, 21, '', 'M-21', 'Mutter M8'), (22, 22, '', 'S-22', 'Scheibe');");
+            User u = m.Anmelden();
+            try
+            {
+                var suche = new ArtikelSuche(ResultColumns.BasisArtikelID, ResultColumns.Artikelnummer, ResultColumns.Bezeichnung1)
+                { Suchtext = "Mutter*", ArtikelSuchfelder = ArtikelSuchfelder.Bezeichnung };
+                var treffer = u.Datenbankverbindung.getSingleColumn("SELECT CONCAT(aArtikelnummer, ':', aBez) FROM (" + suche.GetQueryString(false, false, false) + ") x");
+                Assert.Equal(new[] { "M-20:Mutter M6" }, treffer.Cast<object>().Select(o => o.ToString()).ToArray());
+
+                suche.Suchtext = "*";
+                var alle = u.Datenbankverbindung.getSingleColumn("SELECT aBez FROM (" + suche.GetQueryString(false, false, false) + ") x ORDER BY BasisArtikelID");
+                Assert.Equal("Artikel Voreinstellungen", alle[0].ToString());
+                Assert.Equal(3, alle.Count);
             }
             finally
             {
