@@ -24,6 +24,10 @@ namespace Tests.WaWi
                   "INSERT IGNORE INTO fibuparameter (FiBuParameterID, eSKR, eKontonummern, bEingerichtet, GeschaeftsJahrID, StSchlEinkaufID, StSchlVerkaufID, KontoVerbindlichkeiten, KontoForderungen, KontoKosten, KontoErloese) " +
                   "VALUES (1, 3, 4, 1, 1, 1, 1, 1, 2, 3, 4);\n" +
                   "INSERT IGNORE INTO geschaeftsjahr (JahrID, aBezeichnung, dateBeginn, dateEnde, eJahrTyp) VALUES (1, '2026', '2026-01-01', '2026-12-31', 1);\n" +
+                  "INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez) VALUES (14, 'd', 'Tag');\n" +
+                  // Mandantenwährung Euro, wie sie die Einrichtung des Mandanten festlegt
+                  "INSERT IGNORE INTO waehrung (WaehrungID, aKuerzel, aBezeichnung, fpKurs, bStandard, aWKZ) VALUES (1, 'EUR', 'Euro', 1, 1, 'EUR');\n" +
+                  "UPDATE mandant SET WaehrungID=1;\n" +
                   // das Standardlager (Lagerort Typ 1, Standardbereich und -platz)
                   "INSERT IGNORE INTO lagerort (LagerortID, aBez, eTyp) VALUES (1, 'Hauptlager', 1);\n" +
                   "INSERT IGNORE INTO lagerbereich (LagerBereichID, LagerOrtID, aBez, bDefault, eTyp) VALUES (1, 1, 'Halle', 1, 0);\n" +
@@ -110,6 +114,30 @@ namespace Tests.WaWi
                 var alle = u.Datenbankverbindung.getSingleColumn("SELECT aBez FROM (" + suche.GetQueryString(false, false, false) + ") x ORDER BY BasisArtikelID");
                 Assert.Equal("Artikel Voreinstellungen", alle[0].ToString());
                 Assert.Equal(3, alle.Count);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Job 5, Regel Staffelpreis: der Einkaufspreis für eine Menge ist der günstigste gültige Festpreis der Staffeln,
+        // deren Ab-Menge erreicht ist; abgelaufene Staffeln zählen nicht, unter Menge 1 gilt keine Staffel ab 1 (EKP).
+        [Fact]
+        public void EinkaufspreisWaehltDieErreichteStaffel()
+        {
+            m.Sql("INSERT INTO basisartikel (BasisArtikelID, EKFaktorID, VkEinheitID) VALUES (30, 1, 32);\n" +
+                  "INSERT INTO varianten (VariantenID, BasisArtikelID, aAddon, aArtikelNummer, fpEKPManuell) VALUES (30, 30, '', 'ST-30', 12);\n" +
+                  "INSERT INTO rabatte (VariantenID, eWaWiBereich, eRabattTyp, fpAbMenge, fpPL1, dateBis) VALUES " +
+                  "(30, 1, 4, 1, 10, NULL), (30, 1, 4, 10, 8, NULL), (30, 1, 4, 100, 6, NULL), (30, 1, 4, 20, 5, '2020-01-01');");
+            User u = m.Anmelden();
+            try
+            {
+                Variante v = Variante.Load(30);
+                Assert.Equal(10m, v.GetEinkaufspreisFürMenge(5).Wert);
+                Assert.Equal(8m, v.GetEinkaufspreisFürMenge(50).Wert);
+                Assert.Equal(6m, v.GetEinkaufspreisFürMenge(100).Wert);
+                Assert.Equal(v.EKP, v.GetEinkaufspreisFürMenge(0.5m).Wert);
             }
             finally
             {
