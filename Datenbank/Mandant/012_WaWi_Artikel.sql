@@ -244,3 +244,17 @@ CREATE TABLE IF NOT EXISTS `fremdleistungtechposzuo` (
   `bTechnologieRabatte` TINYINT(1) NOT NULL DEFAULT 0,
   PRIMARY KEY (`ZuordnungID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Kalkulationsschemata (Kalkulationsschema: Kalkulationsart und ein Wert je Preisliste)
+CREATE TABLE IF NOT EXISTS `kalkulationsschema` (
+  `KalkulationsschemaID` INT NOT NULL AUTO_INCREMENT,
+  `aBezeichnung` VARCHAR(255),
+  `KalkulationsArtID` INT NOT NULL DEFAULT 0,
+  `fpPL1Wert` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpPL2Wert` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpPL3Wert` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpPL4Wert` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpPL5Wert` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpPL6Wert` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  PRIMARY KEY (`KalkulationsschemaID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

@@ -4,6 +4,7 @@ using DatabaseLibrary;
 using WaWi.Artikel.Artikelstamm;
 using WaWi.Artikel.Artikelstamm.Artikelsuche;
 using WaWi.Artikel.GlobaleOptionen;
+using WaWi.Artikel.Kalkulation;
 using WaWi.Artikel.Optionen;
 using WindowsControlLibrary.Benutzerverwaltung;
 using Xunit;
@@ -26,7 +27,7 @@ namespace Tests.WaWi
                   "INSERT IGNORE INTO geschaeftsjahr (JahrID, aBezeichnung, dateBeginn, dateEnde, eJahrTyp) VALUES (1, '2026', '2026-01-01', '2026-12-31', 1);\n" +
                   "INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez) VALUES (14, 'd', 'Tag');\n" +
                   // Mandantenwährung Euro, wie sie die Einrichtung des Mandanten festlegt
-                  "INSERT IGNORE INTO waehrung (WaehrungID, aKuerzel, aBezeichnung, fpKurs, bStandard, aWKZ) VALUES (1, 'EUR', 'Euro', 1, 1, 'EUR');\n" +
+                  "INSERT IGNORE INTO waehrung (WaehrungID, aKuerzel, aBezeichnung, fpKurs, bStandard, aWKZ, dateRefDatum, dateAktDatum) VALUES (1, 'EUR', 'Euro', 1, 1, 'EUR', '2026-01-01', '2026-01-01');\n" +
                   "UPDATE mandant SET WaehrungID=1;\n" +
                   // das Standardlager (Lagerort Typ 1, Standardbereich und -platz)
                   "INSERT IGNORE INTO lagerort (LagerortID, aBez, eTyp) VALUES (1, 'Hauptlager', 1);\n" +
@@ -138,6 +139,38 @@ namespace Tests.WaWi
                 Assert.Equal(8m, v.GetEinkaufspreisFürMenge(50).Wert);
                 Assert.Equal(6m, v.GetEinkaufspreisFürMenge(100).Wert);
                 Assert.Equal(v.EKP, v.GetEinkaufspreisFürMenge(0.5m).Wert);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Job 5 und Regel Einheitenumrechnung: ein gespeichertes Kalkulationsschema (Aufschlag auf den Selbstkostenpreis
+        // je Preisliste) rechnet den Einkaufspreis einer Einkaufseinheit von 10 Stück erst auf ein Stück um.
+        [Fact]
+        public void KalkulationsschemaRechnetAufschlagAufDieLagereinheit()
+        {
+            m.Sql("INSERT INTO einkauffaktor (EKFaktorID, fpEKMenge, fpFaktorEkZuVk, bFaktorVkZuEk, EkEinheitID) VALUES (40, 1, 10, 0, 32), (41, 1, 4, 1, 32);\n" +
+                  "INSERT INTO basisartikel (BasisArtikelID, EKFaktorID, VkEinheitID) VALUES (40, 40, 32), (41, 41, 32);\n" +
+                  "INSERT INTO varianten (VariantenID, BasisArtikelID, aAddon, aArtikelNummer) VALUES (40, 40, '', 'K-40'), (41, 41, '', 'K-41');");
+            User u = m.Anmelden();
+            try
+            {
+                var schemen = new KalkulationsschemenCollection();
+                var neu = new Kalkulationsschema(schemen) { Bezeichnung = "Handel", KalkulationsArt = KalkulationsArt.AufschlagAufEP };
+                neu.Werte[0] = 50;
+                neu.Werte[1] = 20;
+                schemen.Save();
+
+                Kalkulationsschema schema = new KalkulationsschemenCollection().GetByName("Handel");
+                Assert.Same(KalkulationsArt.AufschlagAufEP, schema.KalkulationsArt);
+                Basisartikel ba = Variante.Load(40).BasisArtikel;
+                Assert.Equal(30m, ba.EkEinheitZuVkEinheit(3));
+                decimal[] vk = schema.KalkulationsArt.Anwenden(ba, new[] { schema.Werte[0], schema.Werte[1] }, 10m, new decimal[6], SelbstkostenpreisQuelle.Einkaufspreis);
+                Assert.Equal(new[] { 1.5m, 1.2m }, vk);
+                // umgekehrter Bezug: 4 Lagereinheiten ergeben eine Einkaufseinheit
+                Assert.Equal(0.75m, Variante.Load(41).BasisArtikel.EkEinheitZuVkEinheit(3));
             }
             finally
             {
