@@ -858,3 +858,5 @@ INSERT IGNORE INTO `ppseinheit` (`EinheitID`, `aEinheitenzeichen`, `aBez`) VALUE
 INSERT IGNORE INTO `einkauffaktor` (`EKFaktorID`, `fpEKMenge`, `fpFaktorEkZuVk`, `EkEinheitID`) VALUES (1, 1, 1, 32);
 INSERT IGNORE INTO `basisartikel` (`BasisArtikelID`, `EKFaktorID`, `VkEinheitID`, `PPSEinheitID`, `eVkEinheitModus`) VALUES (1, 1, 32, 32, 1);
 INSERT IGNORE INTO `varianten` (`VariantenID`, `BasisArtikelID`, `aAddon`) VALUES (1, 1, '');
+-- Einstellungssatz der WaWi (WaWiEinrichtung.ID ist immer 1; Load bricht ohne ihn ab)
+INSERT IGNORE INTO `wawieinrichtung` (`WaWiEinrichtungID`) VALUES (1);

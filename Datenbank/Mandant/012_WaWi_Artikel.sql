@@ -258,3 +258,106 @@ CREATE TABLE IF NOT EXISTS `kalkulationsschema` (
   `fpPL6Wert` DECIMAL(20,6) NOT NULL DEFAULT 0,
   PRIMARY KEY (`KalkulationsschemaID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Stücklisten: Kopf, Positionen und Einzelobjekte der Positionen (Stückliste, StücklistenPosition, SingleObject;
+-- Spalten nach Fenvito.Dal.Schema und den Spaltenindizes der Stückliste). Stückliste.Load liest auch die alte
+-- Einheitentabelle "einheit" (ohne weitere Verwendung).
+CREATE TABLE IF NOT EXISTS `stuecklisten` (
+  `StuecklistenID` INT NOT NULL AUTO_INCREMENT,
+  `aNummer` VARCHAR(255),
+  `aBezeichnung` VARCHAR(255),
+  `aBemerkung` TEXT,
+  `aSeriennummer` VARCHAR(255),
+  `aKundenartikelnummer` VARCHAR(255),
+  `dateDatum` DATETIME,
+  `bNeu` TINYINT(1) NOT NULL DEFAULT 0,
+  `KostentraegerID` INT,
+  `KostenstelleID` INT,
+  `ProjektID` INT,
+  `StSchl_VK` INT,
+  `PreislisteID` INT NOT NULL DEFAULT 0,
+  `fpEKpreis` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpNetto` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpLohnkostensatz` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `deziLohnminutenSumme` INT NOT NULL DEFAULT 0,
+  `fpGesamtlohnkosten` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `BaseStklstID` INT NOT NULL DEFAULT 0,
+  `ImportOptionen` INT NOT NULL DEFAULT 0,
+  `ImportObjekte` INT NOT NULL DEFAULT 0,
+  `TexteID` INT NOT NULL DEFAULT 0,
+  `GruppeID` INT,
+  `ChargenAddon` INT NOT NULL DEFAULT 0,
+  `SerialAddon` INT NOT NULL DEFAULT 0,
+  `ZeichnungAddon` INT NOT NULL DEFAULT 0,
+  `eChargenVorgabe` INT NOT NULL DEFAULT 0,
+  `eSerialVorgabe` INT NOT NULL DEFAULT 0,
+  `eZeichnungVorgabe` INT NOT NULL DEFAULT 0,
+  `aZeichnungsNummer` VARCHAR(255),
+  `aZeichnungsVersion` VARCHAR(255),
+  `dateZeichnungsDatum` DATETIME,
+  `VersionsNummer` INT NOT NULL DEFAULT 0,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  PRIMARY KEY (`StuecklistenID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `stklst_positionen` (
+  `Stklst_PosID` INT NOT NULL AUTO_INCREMENT,
+  `StuecklistenID` INT,
+  `Position` INT NOT NULL DEFAULT 0,
+  `ArtikelID` INT,
+  `aArtikelnummer` VARCHAR(255),
+  `Art` TINYINT NOT NULL DEFAULT 0,
+  `aBezeichnung` VARCHAR(255),
+  `aBeschreibung` TEXT,
+  `aBeschreibung2` TEXT,
+  `fpMenge` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpEPMenge` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpEK` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpEinzelpreis` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpEinzelpreisRabattiert` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpRabatt` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpGesamtpreis` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `deziLohnminuten` INT NOT NULL DEFAULT 0,
+  `tRichText` TEXT,
+  `KostentraegerID` INT,
+  `KostenstelleID` INT,
+  `StSchl_VK` INT,
+  `LagerplatzID` INT,
+  `SerialChargenType` INT NOT NULL DEFAULT 0,
+  `DSZ` INT NOT NULL DEFAULT 0,
+  `aZeichnungsNummer` VARCHAR(255),
+  `aZeichnungsVersion` VARCHAR(255),
+  `dateZeichnungsDatum` DATETIME,
+  `EKFaktorID` INT,
+  `EinheitID` INT,
+  `eEinheitModus` INT NOT NULL DEFAULT 0,
+  PRIMARY KEY (`Stklst_PosID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `stklst_posobj` (
+  `ObjID` INT NOT NULL AUTO_INCREMENT,
+  `StklstPosID` INT,
+  `StuecklistenID` INT,
+  `aSerial` VARCHAR(255),
+  `aCharge` VARCHAR(255),
+  `aZeichnungsnummer` VARCHAR(255),
+  `aVersion` VARCHAR(255),
+  `aBezeichnung` VARCHAR(255),
+  `fpMenge` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpEKP` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `LagerplatzID` INT,
+  `HerstellerID` INT,
+  `LieferantID` INT,
+  `EKFaktorID` INT,
+  `EtikettenProCharge` INT NOT NULL DEFAULT 0,
+  `dateEinkauf` DATETIME,
+  `dateHerstellung` DATETIME,
+  `dateVerfall` DATETIME,
+  PRIMARY KEY (`ObjID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `einheit` (
+  `EinheitID` INT NOT NULL AUTO_INCREMENT,
+  `aBez` VARCHAR(255),
+  PRIMARY KEY (`EinheitID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

@@ -6,6 +6,8 @@ using WaWi.Artikel.Artikelstamm.Artikelsuche;
 using WaWi.Artikel.GlobaleOptionen;
 using WaWi.Artikel.Kalkulation;
 using WaWi.Artikel.Optionen;
+using WaWi.Stückliste;
+using WindowsControlLibrary.Belege;
 using WindowsControlLibrary.Benutzerverwaltung;
 using Xunit;
 
@@ -25,7 +27,7 @@ namespace Tests.WaWi
                   "INSERT IGNORE INTO fibuparameter (FiBuParameterID, eSKR, eKontonummern, bEingerichtet, GeschaeftsJahrID, StSchlEinkaufID, StSchlVerkaufID, KontoVerbindlichkeiten, KontoForderungen, KontoKosten, KontoErloese) " +
                   "VALUES (1, 3, 4, 1, 1, 1, 1, 1, 2, 3, 4);\n" +
                   "INSERT IGNORE INTO geschaeftsjahr (JahrID, aBezeichnung, dateBeginn, dateEnde, eJahrTyp) VALUES (1, '2026', '2026-01-01', '2026-12-31', 1);\n" +
-                  "INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez) VALUES (14, 'd', 'Tag');\n" +
+                  "INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez, bSystem) VALUES (14, 'd', 'Tag', 0), (90, '', '', 1);\n" +
                   // Mandantenwährung Euro, wie sie die Einrichtung des Mandanten festlegt
                   "INSERT IGNORE INTO waehrung (WaehrungID, aKuerzel, aBezeichnung, fpKurs, bStandard, aWKZ, dateRefDatum, dateAktDatum) VALUES (1, 'EUR', 'Euro', 1, 1, 'EUR', '2026-01-01', '2026-01-01');\n" +
                   "UPDATE mandant SET WaehrungID=1;\n" +
@@ -114,7 +116,8 @@ namespace Tests.WaWi
                 suche.Suchtext = "*";
                 var alle = u.Datenbankverbindung.getSingleColumn("SELECT aBez FROM (" + suche.GetQueryString(false, false, false) + ") x ORDER BY BasisArtikelID");
                 Assert.Equal("Artikel Voreinstellungen", alle[0].ToString());
-                Assert.Equal(3, alle.Count);
+                Assert.Contains("Scheibe", alle.Cast<object>().Select(o => o.ToString()));
+                Assert.DoesNotContain("Mutter M8", alle.Cast<object>().Select(o => o.ToString()));
             }
             finally
             {
@@ -176,6 +179,51 @@ namespace Tests.WaWi
             {
                 u.LogoutEx(true);
             }
+        }
+
+        // Job 12: zwei Stücklisten werden gespeichert und geladen; die Auflösung in Stammartikel multipliziert die Mengen
+        // einer enthaltenen Stückliste mit ihrer Positionsmenge und nennt den Positionspfad.
+        [Fact]
+        public void StuecklisteGespeichertGeladenUndAufgeloest()
+        {
+            m.Sql("INSERT INTO basisartikel (BasisArtikelID, EKFaktorID, VkEinheitID, PPSEinheitID) VALUES (50, 1, 32, 32), (51, 1, 32, 32);\n" +
+                  "INSERT INTO varianten (VariantenID, BasisArtikelID, aAddon, aArtikelNummer, aBez) VALUES (50, 50, '', 'SR-50', 'Schraube'), (51, 51, '', 'MU-51', 'Mutter');\n" +
+                  "INSERT INTO laufendenummern (aBez, aWert) VALUES ('aNummer', 'SL0100');");
+            User u = m.Anmelden();
+            try
+            {
+                var halter = new Stückliste(u.Datenbankverbindung) { SL_Bezeichnung = "Halter" };
+                Position(halter, PositionsTyp.Direktartikel, 1, 50, 3);
+                halter.Save();
+                halter.LeaveEditmode();
+
+                var gestell = new Stückliste(u.Datenbankverbindung) { SL_Bezeichnung = "Gestell" };
+                Assert.Equal(new[] { "SL0101", "SL0102" }, new[] { halter.SL_Nummer, gestell.SL_Nummer });
+                Position(gestell, PositionsTyp.Stückliste, 1, halter.SL_ID, 2);
+                Position(gestell, PositionsTyp.Direktartikel, 2, 51, 1);
+                gestell.Save();
+                gestell.LeaveEditmode();
+
+                var geladen = new Stückliste(u.Datenbankverbindung, gestell.SL_ID);
+                Assert.Equal("Gestell", geladen.SL_Bezeichnung);
+                Assert.Equal(2, geladen.DataTable.RowCount);
+                var liste = geladen.ZuStammartikelliste(1, 0, false, true);
+                Assert.Equal(new[] { "1 / 1:50:6", "2:51:1" }, liste.Select(a => a.Position + ":" + a.Artikel.ID + ":" + (a.MengeVarVKE + 0m).ToString("0")).ToArray());
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // eine Stücklistenposition, wie das Stücklistenfenster sie anlegt (Preise 0, je 1 Einheit)
+        private static void Position(Stückliste liste, PositionsTyp art, int position, int artikelID, decimal menge)
+        {
+            var pos = new StücklistenPosition(liste) { Art = art, Position = position, ArtikelID = artikelID };
+            foreach (string spalte in new[] { "fpEinzelpreis", "fpEinzelpreisRabattiert", "fpGesamtpreis", "fpEK" })
+                liste.DataTable[spalte] = 0m;
+            liste.DataTable["fpEPMenge"] = 1m;
+            pos.Menge = menge;
         }
     }
 }
