@@ -32,9 +32,9 @@ CREATE TABLE IF NOT EXISTS `basisartikel` (
   `kostentraegerID` INT,
   `kurzBeschrID` INT,
   `langbeschrID` INT,
-  `aMatchCode` VARCHAR(255),
-  `aZeichnungsnummer` VARCHAR(255),
-  `aVersion` VARCHAR(255),
+  `aMatchCode` VARCHAR(255) NOT NULL DEFAULT '',
+  `aZeichnungsnummer` VARCHAR(255) NOT NULL DEFAULT '',
+  `aVersion` VARCHAR(255) NOT NULL DEFAULT '',
   `dateVersionVon` DATETIME,
   `fpVKMenge` DECIMAL(20,6) NOT NULL DEFAULT 0,
   `fpFaktorVKzuPPS` DECIMAL(20,6) NOT NULL DEFAULT 0,
@@ -68,17 +68,17 @@ CREATE TABLE IF NOT EXISTS `basisartikel` (
   `GarantieVK` INT NOT NULL DEFAULT 0,
   `IntraLandID` INT,
   `IntraRegionID` INT,
-  `aWarenNr` VARCHAR(255),
+  `aWarenNr` VARCHAR(255) NOT NULL DEFAULT '',
   `eArtikelTyp` INT NOT NULL DEFAULT 0,
-  `aBauform` VARCHAR(255),
-  `aLetztesKalkulationsschema` VARCHAR(255),
-  `aLetztesKalkulationsschemaHerstellkosten` VARCHAR(255),
-  `aLetztesKalkulationsschemaEinkaufsstaffeln` VARCHAR(255),
+  `aBauform` VARCHAR(255) NOT NULL DEFAULT '',
+  `aLetztesKalkulationsschema` VARCHAR(255) NOT NULL DEFAULT '',
+  `aLetztesKalkulationsschemaHerstellkosten` VARCHAR(255) NOT NULL DEFAULT '',
+  `aLetztesKalkulationsschemaEinkaufsstaffeln` VARCHAR(255) NOT NULL DEFAULT '',
   `bKalksperre` TINYINT(1) NOT NULL DEFAULT 0,
   `deziLohnminuten` INT NOT NULL DEFAULT 0,
   `EKFaktorID` INT,
   `bWebshop` TINYINT(1) NOT NULL DEFAULT 0,
-  `aInfofeld` VARCHAR(255),
+  `aInfofeld` VARCHAR(255) NOT NULL DEFAULT '',
   `bLebenslauf` TINYINT(1) NOT NULL DEFAULT 0,
   `bFaktorPPSzuVK` TINYINT(1) NOT NULL DEFAULT 0,
   `bVerkaufKonsignation` TINYINT(1) NOT NULL DEFAULT 0,
@@ -857,6 +857,6 @@ CREATE TABLE IF NOT EXISTS `belegdruckeinstellungen` (
 INSERT IGNORE INTO `ppseinheit` (`EinheitID`, `aEinheitenzeichen`, `aBez`) VALUES (32, 'Stk', 'Stück');
 INSERT IGNORE INTO `einkauffaktor` (`EKFaktorID`, `fpEKMenge`, `fpFaktorEkZuVk`, `EkEinheitID`) VALUES (1, 1, 1, 32);
 INSERT IGNORE INTO `basisartikel` (`BasisArtikelID`, `EKFaktorID`, `VkEinheitID`, `PPSEinheitID`, `eVkEinheitModus`) VALUES (1, 1, 32, 32, 1);
-INSERT IGNORE INTO `varianten` (`VariantenID`, `BasisArtikelID`, `aAddon`) VALUES (1, 1, '');
+INSERT IGNORE INTO `varianten` (`VariantenID`, `BasisArtikelID`, `aAddon`, `aArtikelNummer2`, `aBeschr`, `aBarcode`) VALUES (1, 1, '', '', '', '');
 -- Einstellungssatz der WaWi (WaWiEinrichtung.ID ist immer 1; Load bricht ohne ihn ab)
 INSERT IGNORE INTO `wawieinrichtung` (`WaWiEinrichtungID`) VALUES (1);

@@ -1,8 +1,12 @@
 using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
 using System.Linq;
 using DatabaseLibrary;
 using WaWi.Artikel.Artikelstamm;
 using WaWi.Artikel.Artikelstamm.Artikelsuche;
+using WaWi.Artikel.Artikelstamm.ImportExportXML;
 using WaWi.Artikel.GlobaleOptionen;
 using WaWi.Artikel.Kalkulation;
 using WaWi.Artikel.Optionen;
@@ -213,6 +217,40 @@ namespace Tests.WaWi
             finally
             {
                 u.LogoutEx(true);
+            }
+        }
+
+        // Job 3: ein Artikel wird als DataSet-XML mit Schema exportiert und daraus (seine Nummer ist inzwischen vergeben
+        // an keinen Artikel mehr) als neuer Artikel mit Bezeichnung, Matchcode und VK-Preis wieder angelegt.
+        [Fact]
+        public void ArtikelXmlExportUndImport()
+        {
+            m.Sql("INSERT INTO basisartikel (BasisArtikelID, EKFaktorID, VkEinheitID, PPSEinheitID, aMatchCode) VALUES (60, 1, 32, 32, 'WINK');\n" +
+                  "INSERT INTO varianten (VariantenID, BasisArtikelID, aAddon, aArtikelNummer, aArtikelNummer2, aBez, aBeschr, aBarcode, fpPL1) VALUES (60, 60, '', 'EX-60', '', 'Winkel', '', '', 12.5);");
+            string datei = Path.GetTempFileName();
+            User u = m.Anmelden();
+            try
+            {
+                var liste = new SortedList<int, Basisartikel> { { 60, Variante.Load(60).BasisArtikel } };
+                new ArtikelExport(liste, false, false, false, false, false, true, false, false).SpeichereXML(datei);
+                m.Sql("UPDATE varianten SET aArtikelNummer='EX-60-alt' WHERE VariantenID=60;");
+
+                var ds = new DataSet();
+                ds.ReadXml(datei);
+                var import = new ArtikelImport(ds);
+                Assert.True(import.LadeXML());
+                import.Importieren(Daten.ProgressDialogNone.Instanz, 0, (int)ArtikelPreiseImportOptionen.NeuVKP);
+
+                var neu = m.Prüfung.getSingleRow("SELECT v.aBez, v.fpPL1 + 0, b.aMatchCode, b.BasisArtikelID FROM varianten v JOIN basisartikel b ON b.BasisArtikelID=v.BasisArtikelID WHERE v.aArtikelNummer='EX-60'");
+                Assert.Equal("Winkel", neu[0].ToString());
+                Assert.Equal(12.5m, Convert.ToDecimal(neu[1]));
+                Assert.Equal("WINK", neu[2].ToString());
+                Assert.NotEqual(60, Convert.ToInt32(neu[3]));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+                File.Delete(datei);
             }
         }
 
