@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Text;
 using DatabaseLibrary;
 using WaWi.Artikel.Artikelstamm;
 using WaWi.Artikel.Artikelstamm.Artikelsuche;
@@ -220,19 +221,20 @@ namespace Tests.WaWi
             }
         }
 
-        // Job 3: ein Artikel wird als DataSet-XML mit Schema exportiert und daraus (seine Nummer ist inzwischen vergeben
-        // an keinen Artikel mehr) als neuer Artikel mit Bezeichnung, Matchcode und VK-Preis wieder angelegt.
+        // Job 3: ein Artikel wird als DataSet-XML mit Schema und Bild (Base64) exportiert und daraus (seine Nummer trägt
+        // inzwischen kein Artikel mehr) als neuer Artikel mit Bezeichnung, Matchcode, VK-Preis und Bild wieder angelegt.
         [Fact]
         public void ArtikelXmlExportUndImport()
         {
             m.Sql("INSERT INTO basisartikel (BasisArtikelID, EKFaktorID, VkEinheitID, PPSEinheitID, aMatchCode) VALUES (60, 1, 32, 32, 'WINK');\n" +
-                  "INSERT INTO varianten (VariantenID, BasisArtikelID, aAddon, aArtikelNummer, aArtikelNummer2, aBez, aBeschr, aBarcode, fpPL1) VALUES (60, 60, '', 'EX-60', '', 'Winkel', '', '', 12.5);");
+                  "INSERT INTO varianten (VariantenID, BasisArtikelID, aAddon, aArtikelNummer, aArtikelNummer2, aBez, aBeschr, aBarcode, fpPL1) VALUES (60, 60, '', 'EX-60', '', 'Winkel', '', '', 12.5);\n" +
+                  "INSERT INTO basisartikel_bilder (BasisArtikelID, aName, bStandard, BLOBBILD) VALUES (60, 'winkel.png', 1, 'PNG-Bilddaten');");
             string datei = Path.GetTempFileName();
             User u = m.Anmelden();
             try
             {
                 var liste = new SortedList<int, Basisartikel> { { 60, Variante.Load(60).BasisArtikel } };
-                new ArtikelExport(liste, false, false, false, false, false, true, false, false).SpeichereXML(datei);
+                new ArtikelExport(liste, false, false, false, true, false, true, false, false).SpeichereXML(datei);
                 m.Sql("UPDATE varianten SET aArtikelNummer='EX-60-alt' WHERE VariantenID=60;");
 
                 var ds = new DataSet();
@@ -246,6 +248,7 @@ namespace Tests.WaWi
                 Assert.Equal(12.5m, Convert.ToDecimal(neu[1]));
                 Assert.Equal("WINK", neu[2].ToString());
                 Assert.NotEqual(60, Convert.ToInt32(neu[3]));
+                Assert.Equal("PNG-Bilddaten", Encoding.ASCII.GetString((byte[])m.Prüfung.getScalar("SELECT BLOBBILD FROM basisartikel_bilder WHERE BasisArtikelID=?", new Parameter("id", neu[3]))));
             }
             finally
             {
