@@ -7,11 +7,14 @@ using System.Text;
 using DatabaseLibrary;
 using WaWi.Artikel.Artikelstamm;
 using WaWi.Artikel.Artikelstamm.Artikelsuche;
+using WaWi.Artikel.Artikelstamm.Folgeverarbeitung;
 using WaWi.Artikel.Artikelstamm.ImportExportXML;
 using WaWi.Artikel.GlobaleOptionen;
 using WaWi.Artikel.Kalkulation;
 using WaWi.Artikel.Optionen;
 using WaWi.Stückliste;
+using FiBuModul.Base;
+using Stammdaten.Rohstoffpreise;
 using WindowsControlLibrary.Belege;
 using WindowsControlLibrary.Benutzerverwaltung;
 using Xunit;
@@ -254,6 +257,40 @@ namespace Tests.WaWi
             {
                 u.LogoutEx(true);
                 File.Delete(datei);
+            }
+        }
+
+        // Job 4: Folge-, Alternativartikel und Kupferzuschlag eines Artikels werden gespeichert und als
+        // Folgeverarbeitung geladen: erst die Zuschläge, dann Folgeartikel (mit deren eigenen Zuschlägen), dann
+        // Alternativen; KBS und LBS stehen als Bits im Vorschlagsfeld.
+        [Fact]
+        public void FolgeverarbeitungGespeichertUndGeladen()
+        {
+            m.Sql("INSERT INTO basisartikel (BasisArtikelID, EKFaktorID, VkEinheitID, PPSEinheitID) VALUES (70, 1, 32, 32), (71, 1, 32, 32), (72, 1, 32, 32);\n" +
+                  "INSERT INTO varianten (VariantenID, BasisArtikelID, aAddon, aArtikelNummer, aBez) VALUES (70, 70, '', 'KA-70', 'Kabel'), (71, 71, '', 'TR-71', 'Trommel'), (72, 72, '', 'KA-72', 'Kabel blau');\n" +
+                  "INSERT INTO rohstoffpreise (RohstoffpreisID, aBezeichnung, fpWert, fpProKilogramm) VALUES (1, 'Kupfer', 850, 100);");
+            User u = m.Anmelden();
+            try
+            {
+                Variante kabel = Variante.Load(70);
+                new RohstoffZuschlag(kabel) { Rohstoffpreis = Rohstoffpreis.GetByID(1), Gewichtsanteil = 5, Gewichtsmerker = 100 }.Save();
+                new RohstoffZuschlag(Variante.Load(71)) { Rohstoffpreis = Rohstoffpreis.GetByID(1), Gewichtsanteil = 1, Gewichtsmerker = 1 }.Save();
+                new Alternativartikel(kabel) { FolgeArtikel = Variante.Load(72), Menge = 1, GültigkeitsBereich = WaWiBereich.Verkauf }.Save();
+                new Folgeartikel(kabel) { FolgeArtikel = Variante.Load(71), Menge = 1, GültigkeitsBereich = WaWiBereich.Verkauf, MengeFixiert = true, KBS = true, LBS = true,
+                    FolgeartikelAnwendung = FolgeartikelAnwendung.ImmerVorschlagen }.Save();
+                Assert.Equal(13, Convert.ToInt32(m.Prüfung.getScalar("SELECT eVorschlagen FROM folgeartikel WHERE ArtikelID=70 AND eTyp=?", new Parameter("t", FolgeverarbeitungsTyp.FolgeArtikel.ID))));
+
+                var objekte = FolgeverarbeitungsObjekt.GetFolgeverarbeitungsObjekte(Variante.Load(70));
+                Assert.Equal(new[] { "RohstoffZuschlag:70", "Folgeartikel:71", "RohstoffZuschlag:71", "Alternativartikel:72" },
+                    objekte.Select(o => o.GetType().Name + ":" + (o is RohstoffZuschlag z ? z.ElterArtikel.ID : o is Folgeartikel f ? f.FolgeArtikel.ID : ((Alternativartikel)o).FolgeArtikel.ID)).ToArray());
+                var folge = (Folgeartikel)objekte[1];
+                Assert.True(folge.KBS && folge.LBS && folge.MengeFixiert);
+                Assert.Equal(FolgeartikelAnwendung.ImmerVorschlagen, folge.FolgeartikelAnwendung);
+                Assert.Equal(0.05m, ((RohstoffZuschlag)objekte[0]).GetEinzelgewicht());
+            }
+            finally
+            {
+                u.LogoutEx(true);
             }
         }
 
