@@ -361,3 +361,38 @@ CREATE TABLE IF NOT EXISTS `einheit` (
   `aBez` VARCHAR(255),
   PRIMARY KEY (`EinheitID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Benutzerdefinierte Satzbeschreibungen für Lieferanten-Preisdateien (BenutzerdefinierteDaten): Dateiformat,
+-- Sätze (Feldfolge mit &Kürzeln), Satztypen und Verweise
+CREATE TABLE IF NOT EXISTS `benutzerdefiniertenorm_dateiname` (
+  `DateinameID` INT NOT NULL AUTO_INCREMENT,
+  `aDateiname` VARCHAR(255),
+  `aTrennzeichen` CHAR(1) NOT NULL DEFAULT ';',
+  `bPreisformat` TINYINT(1) NOT NULL DEFAULT 0,
+  `bRabattformat` TINYINT(1) NOT NULL DEFAULT 0,
+  `bSatztypen` TINYINT(1) NOT NULL DEFAULT 0,
+  PRIMARY KEY (`DateinameID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `benutzerdefiniertenorm_saetze` (
+  `SatzID` INT NOT NULL AUTO_INCREMENT,
+  `DateinameID` INT,
+  `aSatz` TEXT,
+  `bVorkommen` TINYINT(1) NOT NULL DEFAULT 0,
+  PRIMARY KEY (`SatzID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `benutzerdefiniertenorm_satztypen` (
+  `SatztypID` INT NOT NULL AUTO_INCREMENT,
+  `DateinameID` INT,
+  `aSatztyp` VARCHAR(255),
+  `aInformation` VARCHAR(255),
+  PRIMARY KEY (`SatztypID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `benutzerdefiniertenorm_verweise` (
+  `VerweisID` INT NOT NULL AUTO_INCREMENT,
+  `DateinameID` INT,
+  `aVerweisAuf` VARCHAR(255),
+  PRIMARY KEY (`VerweisID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

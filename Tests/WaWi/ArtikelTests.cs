@@ -11,6 +11,7 @@ using WaWi.Artikel.Artikelstamm.Folgeverarbeitung;
 using WaWi.Artikel.Artikelstamm.ImportExportXML;
 using WaWi.Artikel.GlobaleOptionen;
 using WaWi.Artikel.Kalkulation;
+using WaWi.Artikel.Lieferantenkatalog;
 using WaWi.Artikel.Optionen;
 using WaWi.Stückliste;
 using FiBuModul.Base;
@@ -291,6 +292,47 @@ namespace Tests.WaWi
             finally
             {
                 u.LogoutEx(true);
+            }
+        }
+
+        // Job 6: eine benutzerdefinierte Satzbeschreibung (Ursprungssatz "$$A" mit Artikelnummer, Kurztext und Einheit,
+        // Preissatz "$P" mit Artikelnummer und Bruttopreis in Cent) wird gespeichert, geladen und liest eine Preisdatei:
+        // je Artikel ein Datensatz aus beiden Sätzen; Zeilen eines unbekannten Satztyps werden gemeldet.
+        [Fact]
+        public void BenutzerdefinierteSatzbeschreibungLiestPreisdatei()
+        {
+            string datei = Path.GetTempFileName();
+            File.WriteAllLines(datei, new[] { "A;4711;Schraube M6;Stk", "P;4711;1999", "A;4712;Mutter M6;Stk", "P;4712;250", "X;9999" }, Encoding.GetEncoding(850));
+            User u = m.Anmelden();
+            try
+            {
+                var daten = new BenutzerdefinierteDaten(u);
+                daten.Lade_Datei(daten.Insert_Datei("Lieferant Meier", ';', false, false, true));
+                daten.Insert_Satz("$$A;&A;&K1;&E", false);
+                daten.Insert_Satz("$P;&A;&B", false);
+
+                var geladen = new BenutzerdefinierteDaten(u);
+                Dateiname format = geladen.Dateinamen.Cast<Dateiname>().Single(d => d.Name == "Lieferant Meier");
+                geladen.Lade_Datei(format.ID);
+                var sätze = geladen.Sätze.Cast<DatenSatz>().ToList();
+
+                var norm = new BenutzerdefinierteNorm { Trennzeichen = format.Trennzeichen, SatztypenVerwenden = format.Satztypen };
+                norm.getKürzelList();
+                norm.setAllListen(sätze.Select(z => z.Vorkommen).ToArray(), sätze.Select(z => z.Satzdefinition).ToArray(), format.Preisformat, format.Rabattformat);
+                Assert.True(norm.FileName(datei));
+
+                Assert.Equal(2u, norm.AnzahlArtikel);
+                Assert.True(norm.SetCurrentIndex(0));
+                Assert.Equal(new object[] { "4711", "Schraube M6", "Stk", 19.99m, 19.99m },
+                    new object[] { norm.Daten.Artikelnummer, norm.Daten.Kurztext1, norm.Daten.Einheit, norm.Daten.Preis_Brutto, norm.Daten.Preis_Netto });
+                Assert.True(norm.SetCurrentIndex(1));
+                Assert.Equal(2.5m, norm.Daten.Preis_Brutto);
+                Assert.Single(norm.Error);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+                File.Delete(datei);
             }
         }
 
