@@ -396,3 +396,18 @@ CREATE TABLE IF NOT EXISTS `benutzerdefiniertenorm_verweise` (
   `aVerweisAuf` VARCHAR(255),
   PRIMARY KEY (`VerweisID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Kundenkatalog: Artikelnummern und Bezeichnungen eines Kunden für einen Artikel (Kundenkatalog, ArtikelSuche "kka")
+CREATE TABLE IF NOT EXISTS `kundenartikelstamm` (
+  `KundenartikelStammID` INT NOT NULL AUTO_INCREMENT,
+  `VariantenID` INT NOT NULL,
+  `KundenID` INT NOT NULL,
+  `aNummer` VARCHAR(255) NOT NULL DEFAULT '',
+  `aBez1` VARCHAR(255),
+  `aBez2` VARCHAR(255),
+  `bVorschlagen` TINYINT(1) NOT NULL DEFAULT 1,
+  `bVerkaufKonsignation` TINYINT(1) NOT NULL DEFAULT 0,
+  `bEinkaufKonsignation` TINYINT(1) NOT NULL DEFAULT 0,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  PRIMARY KEY (`KundenartikelStammID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

@@ -11,6 +11,7 @@ using WaWi.Artikel.Artikelstamm.Folgeverarbeitung;
 using WaWi.Artikel.Artikelstamm.ImportExportXML;
 using WaWi.Artikel.GlobaleOptionen;
 using WaWi.Artikel.Kalkulation;
+using WaWi.Artikel.Kundenkatalog;
 using WaWi.Artikel.Lieferantenkatalog;
 using WaWi.Artikel.Optionen;
 using WaWi.Stückliste;
@@ -333,6 +334,32 @@ namespace Tests.WaWi
             {
                 u.LogoutEx(true);
                 File.Delete(datei);
+            }
+        }
+
+        // Job 6 (Kundenkatalog): die Artikelnummer eines Kunden für einen Artikel wird gespeichert, nach Nummer geladen und
+        // von der Artikelsuche im Feld Kundenartikel-Nr. gefunden.
+        [Fact]
+        public void KundenkatalogNummerGespeichertUndGesucht()
+        {
+            m.Sql("INSERT INTO kunden (KundenID, Nummer, aFirm1) VALUES (80, 10080, 'Kunde Huber');\n" +
+                  "INSERT INTO basisartikel (BasisArtikelID, EKFaktorID, VkEinheitID) VALUES (80, 1, 32);\n" +
+                  "INSERT INTO varianten (VariantenID, BasisArtikelID, aAddon, aArtikelNummer, aBez) VALUES (80, 80, '', 'BO-80', 'Bolzen');");
+            User u = m.Anmelden();
+            try
+            {
+                new Kundenkatalog { KundenID = 80, VariantenID = 80, Nummer = "HU-BOLZ-1", Bezeichnung1 = "Bolzen (Huber)" }.Save();
+
+                Kundenkatalog geladen = Kundenkatalog.LoadKundenkatalogartikel(null, null, "HU-BOLZ-1", true).Single();
+                Assert.Equal(new object[] { 80, 80, "Bolzen (Huber)" }, new object[] { geladen.KundenID, geladen.VariantenID, geladen.Bezeichnung1 });
+
+                var suche = new ArtikelSuche(ResultColumns.BasisArtikelID, ResultColumns.Artikelnummer) { Suchtext = "HU-BOLZ*", ArtikelSuchfelder = ArtikelSuchfelder.KundenartikelNr };
+                var treffer = u.Datenbankverbindung.getSingleColumn("SELECT aArtikelnummer FROM (" + suche.GetQueryString(false, false, false) + ") x");
+                Assert.Equal(new[] { "BO-80" }, treffer.Cast<object>().Select(o => o.ToString()).ToArray());
+            }
+            finally
+            {
+                u.LogoutEx(true);
             }
         }
 
