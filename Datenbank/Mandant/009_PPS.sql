@@ -893,6 +893,8 @@ CREATE TABLE IF NOT EXISTS `gebinde` (
   `LagerPlatzID` INT,
   `FapID` INT,
   `GebindedefinitionID` INT,
+  -- Lagereinzelobjekt des Gebindes (WaWi Gebinde.Save/Laden)
+  `LagerEinzelObjektID` INT,
   `aGebindenummer` VARCHAR(100),
   `aBezeichnung` VARCHAR(255),
   `aBeschreibung` TEXT,

@@ -411,3 +411,31 @@ CREATE TABLE IF NOT EXISTS `kundenartikelstamm` (
   `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
   PRIMARY KEY (`KundenartikelStammID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Gebindedefinitionen (Gebindedefinition: Gebindeträger als Folgeartikel, Kapazität, Maße) und Bilder der Gebinde
+CREATE TABLE IF NOT EXISTS `gebindedefinition` (
+  `GebindedefinitionID` INT NOT NULL,
+  `FolgeArtikel` INT,
+  `VariantenID` INT,
+  `aBezeichnung` VARCHAR(255) NOT NULL DEFAULT '',
+  `fpMengeEK` DECIMAL(20,6) NOT NULL DEFAULT 1,
+  `fpMengeVK` DECIMAL(20,6) NOT NULL DEFAULT 1,
+  `GebindeTraegerEinheitID` INT,
+  `eGebindeTraegerEinheitModus` INT NOT NULL DEFAULT 0,
+  `fpKapazitaet` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `bUebermenge` TINYINT(1) NOT NULL DEFAULT 0,
+  `fpLaenge` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpLaengeWE` INT,
+  `fpBreite` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpBreiteWE` INT,
+  `fpHoehe` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpHoeheWE` INT,
+  PRIMARY KEY (`GebindedefinitionID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `gebinde_bilder` (
+  `GebindebildID` INT NOT NULL AUTO_INCREMENT,
+  `GebindeID` INT,
+  `blobBild` LONGBLOB,
+  PRIMARY KEY (`GebindebildID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

@@ -9,6 +9,7 @@ using WaWi.Artikel.Artikelstamm;
 using WaWi.Artikel.Artikelstamm.Artikelsuche;
 using WaWi.Artikel.Artikelstamm.Folgeverarbeitung;
 using WaWi.Artikel.Artikelstamm.ImportExportXML;
+using WaWi.Artikel.Gebindeverwaltung;
 using WaWi.Artikel.GlobaleOptionen;
 using WaWi.Artikel.Kalkulation;
 using WaWi.Artikel.Kundenkatalog;
@@ -356,6 +357,39 @@ namespace Tests.WaWi
                 var suche = new ArtikelSuche(ResultColumns.BasisArtikelID, ResultColumns.Artikelnummer) { Suchtext = "HU-BOLZ*", ArtikelSuchfelder = ArtikelSuchfelder.KundenartikelNr };
                 var treffer = u.Datenbankverbindung.getSingleColumn("SELECT aArtikelnummer FROM (" + suche.GetQueryString(false, false, false) + ") x");
                 Assert.Equal(new[] { "BO-80" }, treffer.Cast<object>().Select(o => o.ToString()).ToArray());
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Job 7: eine Gebindedefinition (Palette mit Kapazität) wird gespeichert und geladen; neue Gebinde eines Artikels
+        // sind fortlaufend nach seiner Artikelnummer nummeriert und werden mit ihrer Definition gespeichert und geladen.
+        [Fact]
+        public void GebindeMitDefinitionNummeriertGespeichertGeladen()
+        {
+            m.Sql("INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez, KategorieID) VALUES (4, 'cm', 'Zentimeter', 1);\n" +
+                  "INSERT INTO basisartikel (BasisArtikelID, EKFaktorID, VkEinheitID, PPSEinheitID) VALUES (90, 1, 32, 32);\n" +
+                  "INSERT INTO varianten (VariantenID, BasisArtikelID, aAddon, aArtikelNummer, aBez) VALUES (90, 90, '', 'GR-90', 'Granulat');");
+            User u = m.Anmelden();
+            try
+            {
+                var palette = new Gebindedefinition { VariantenID = 90, Bezeichnung = "Palette", Kapazität = 40 };
+                palette.Speichern(u.Datenbankverbindung);
+                var definition = Gebindedefinition.GetGebindedefinition(palette.ID, u.Datenbankverbindung);
+                Assert.Equal(new object[] { "Palette", 40m, 90 }, new object[] { definition.Bezeichnung, definition.Kapazität, definition.VariantenID });
+
+                Variante granulat = Variante.Load(90);
+                var erstes = new Gebinde(granulat) { Bezeichnung = "Sack 1" };
+                Assert.Equal("GR-90-1", erstes.Gebindenummer);
+                erstes.Save();
+                var zweites = new Gebinde(granulat) { Bezeichnung = "Sack 2", Gebindedefinition = definition };
+                Assert.Equal("GR-90-2", zweites.Gebindenummer);
+                zweites.Save();
+
+                Gebinde geladen = Gebinde.LadenMitGebindeID(zweites.ID);
+                Assert.Equal(new object[] { "GR-90-2", "Sack 2", 90, 40m }, new object[] { geladen.Gebindenummer, geladen.Bezeichnung, geladen.Artikel.ID, geladen.Gebindedefinition.Kapazität });
             }
             finally
             {
