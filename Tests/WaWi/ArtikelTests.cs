@@ -369,6 +369,34 @@ namespace Tests.WaWi
             }
         }
 
+        // Job 6 (Lieferantenkatalog): ein Katalogartikel eines Lieferanten mit Einkaufspreis wird für einen Stammartikel
+        // gespeichert und über den Stammartikel wieder geladen; ein archivierter zählt beim Filter nach aktiven nicht.
+        [Fact]
+        public void KatalogartikelFuerStammartikelGespeichertUndGeladen()
+        {
+            m.Sql("INSERT INTO kunden (KundenID, Nummer, aFirm1, eTyp) VALUES (85, 70085, 'Lieferant Meier', 2);\n" +
+                  "INSERT INTO basisartikel (BasisArtikelID, EKFaktorID, VkEinheitID, PPSEinheitID) VALUES (84, 1, 32, 32);\n" +
+                  "INSERT INTO varianten (VariantenID, BasisArtikelID, aAddon, aArtikelNummer, aBez) VALUES (84, 84, '', 'SC-84', 'Schelle');");
+            User u = m.Anmelden();
+            try
+            {
+                var katalog = new Lieferantenkatalog { Lieferant = new Lieferant(85), Artikel = Variante.Load(84), Bestellnummer = "M-4711", Bezeichnung1 = "Schelle 20 mm", Einkaufspreis = 0.35m };
+                katalog.Save();
+                katalog.LeaveEditmode();
+                var archiviert = new Lieferantenkatalog { Lieferant = new Lieferant(85), Artikel = Variante.Load(84), Bestellnummer = "M-4710", Bezeichnung1 = "Schelle alt", Archiviert = true };
+                archiviert.Save();
+                archiviert.LeaveEditmode();
+
+                Lieferantenkatalog geladen = Lieferantenkatalog.KatalogartikelFürArtikelLaden(84, System.Windows.Forms.CheckState.Unchecked).Single();
+                Assert.Equal(new object[] { "M-4711", "Schelle 20 mm", 0.35m, 85 }, new object[] { geladen.Bestellnummer, geladen.Bezeichnung1, geladen.Einkaufspreis, geladen.LieferantenID });
+                Assert.Equal(2, Lieferantenkatalog.KatalogartikelFürArtikelLaden(84).Length);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
         // Job 6 (Kundenkatalog): die Artikelnummer eines Kunden für einen Artikel wird gespeichert, nach Nummer geladen und
         // von der Artikelsuche im Feld Kundenartikel-Nr. gefunden.
         [Fact]
