@@ -439,3 +439,32 @@ CREATE TABLE IF NOT EXISTS `gebinde_bilder` (
   `blobBild` LONGBLOB,
   PRIMARY KEY (`GebindebildID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Staffeldefinitionen: benannte Mengenstaffeln mit je sechs VK-Preisen (Staffeldefinition, StaffeldefinitionenEintrag)
+CREATE TABLE IF NOT EXISTS `staffeldefinition` (
+  `StaffeldefinitionID` INT NOT NULL AUTO_INCREMENT,
+  `aNummer` VARCHAR(255),
+  `aBezeichnung` VARCHAR(255),
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  PRIMARY KEY (`StaffeldefinitionID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `staffeldefinitioneneintrag` (
+  `StaffeldefinitionenEintragID` INT NOT NULL AUTO_INCREMENT,
+  `StaffeldefinitionID` INT,
+  `fpAbMenge` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpVK1` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpVK2` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpVK3` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpVK4` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpVK5` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpVK6` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  PRIMARY KEY (`StaffeldefinitionenEintragID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `staffeldefinitionkategorienzuordnung` (
+  `StaffeldefinitionKategorienZuordnungID` INT NOT NULL AUTO_INCREMENT,
+  `KategorienID` INT NOT NULL,
+  `StaffeldefinitionID` INT,
+  PRIMARY KEY (`StaffeldefinitionKategorienZuordnungID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

@@ -16,6 +16,7 @@ using WaWi.Artikel.Kundenkatalog;
 using WaWi.Artikel.Lieferantenkatalog;
 using WaWi.Artikel.Optionen;
 using WaWi.Artikel.Rabatte;
+using WaWi.Artikel.Staffeldefinitionen;
 using WaWi.Geschäftspartner;
 using WaWi.Stückliste;
 using FiBuModul.Base;
@@ -184,6 +185,37 @@ namespace Tests.WaWi
                 Variante lang = Variante.Load(83);
                 Assert.Equal(8m, RabattCollection.VerkaufArtikelKundenpreise(lang, 10m).Rabatte.Single().Wert);
                 Assert.Empty(RabattCollection.VerkaufArtikelKundenpreise(lang, 5m).Rabatte);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Job 5 (Staffeldefinitionen): eine neue Staffeldefinition erhält eine laufende Nummer und wird mit zwei Staffeln
+        // gespeichert und nach ihrer Nummer geladen.
+        [Fact]
+        public void StaffeldefinitionMitStaffelnGespeichertUndGeladen()
+        {
+            User u = m.Anmelden();
+            try
+            {
+                var definition = new Staffeldefinition { Bezeichnung = "Mengenstaffel" };
+                Assert.False(string.IsNullOrEmpty(definition.Nummer));
+                Assert.Empty(definition.Cast<StaffeldefinitionenEintrag>());
+                foreach (var (menge, preis) in new[] { (10m, 9m), (100m, 7.5m) })
+                {
+                    var staffel = new StaffeldefinitionenEintrag(definition) { Menge = menge };
+                    for (int i = 0; i < staffel.Preislisten.Length; i++)
+                        staffel.Preislisten[i] = preis;
+                }
+                definition.Save();
+                definition.LeaveEditmode();
+
+                Staffeldefinition geladen = Staffeldefinition.LadenFromMatchcode(u, definition.Nummer);
+                Assert.Equal("Mengenstaffel", geladen.Bezeichnung);
+                Assert.Equal(new[] { "10:9", "100:7.5" }, geladen.Cast<StaffeldefinitionenEintrag>().OrderBy(e => e.Menge)
+                    .Select(e => (e.Menge + 0m).ToString("0.##", System.Globalization.CultureInfo.InvariantCulture) + ":" + e.Preislisten[0].ToString("0.##", System.Globalization.CultureInfo.InvariantCulture)).ToArray());
             }
             finally
             {
