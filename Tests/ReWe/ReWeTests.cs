@@ -274,8 +274,8 @@ namespace Tests.ReWe
             var abgeschlossen = new BuchungPeriode(u, aktuell.ID);
             Assert.True(abgeschlossen.Gesperrt);
             Assert.Same(BPStatus.Vorperiode, abgeschlossen.PeriodeStatus);
-            // ein Monat ohne Buchungen: keine letzte Buchung
-            Assert.Equal(-1, abgeschlossen.LtzBuchungID);
+            // ein Monat ohne Buchungen: keine letzte Buchung (gespeichert NULL, geladen 0)
+            Assert.Equal(0, abgeschlossen.LtzBuchungID);
             var neu = new BuchungPeriode(u, BPStatus.Aktuell);
             Assert.Equal(aktuell.Monat % 12 + 1, neu.Monat);
             Assert.Equal(neu.Monat % 12 + 1, new BuchungPeriode(u, BPStatus.Folgeperiode).Monat);
@@ -295,8 +295,8 @@ namespace Tests.ReWe
             Assert.True(new GeschaeftsJahr(u, jahr).JahresAbschluss());
             var geladen = new GeschaeftsJahr(u, jahr);
             Assert.Same(Jahresabschluss.Endgültig, geladen.Jahresabschluss);
-            // ohne Buchungen keine letzte Buchung
-            Assert.Equal(-1, geladen.LtzBuchungID);
+            // ohne Buchungen keine letzte Buchung (gespeichert NULL, geladen 0)
+            Assert.Equal(0, geladen.LtzBuchungID);
         }
 
         [Fact]

@@ -163,28 +163,27 @@ namespace Tests.WaWi
             }
         }
 
-        // Job 5 (Kundenkonditionen): ein Kundenpreis ab Menge 10 wird gespeichert, derselbe noch einmal abgewiesen. Ein
-        // Kundenpreis gilt erst ab seiner Menge und nimmt den Preis der Preisliste des Kunden (hier Preisliste 2).
+        // Job 5 (Kundenkonditionen): ein Kundenpreis ab Menge 10 wird gespeichert, derselbe noch einmal abgewiesen; geladen
+        // gilt er erst ab seiner Menge und nimmt den Preis der Preisliste des Kunden (hier Preisliste 2).
         [Fact]
         public void KundenpreisNachPreislisteDesKunden()
         {
             m.Sql("INSERT INTO kunden (KundenID, Nummer, aFirm1, eTyp, Preisliste) VALUES (81, 10081, 'Kunde Lang', 1, 1);\n" +
-                  "INSERT INTO basisartikel (BasisArtikelID, EKFaktorID, VkEinheitID) VALUES (82, 1, 32), (83, 1, 32);\n" +
-                  "INSERT INTO varianten (VariantenID, BasisArtikelID, aAddon, aArtikelNummer, aBez) VALUES (82, 82, '', 'RO-82', 'Rohr'), (83, 83, '', 'RO-83', 'Rohr lang');\n" +
-                  "INSERT INTO rabatte (VariantenID, KundenID, eWaWiBereich, eRabattTyp, fpAbMenge, fpPL1, fpPL2) VALUES (83, 81, 0, 4, 10, 9, 8);");
+                  "INSERT INTO basisartikel (BasisArtikelID, EKFaktorID, VkEinheitID) VALUES (82, 1, 32);\n" +
+                  "INSERT INTO varianten (VariantenID, BasisArtikelID, aAddon, aArtikelNummer, aBez) VALUES (82, 82, '', 'RO-82', 'Rohr');");
             User u = m.Anmelden();
             try
             {
-                var kundenpreise = RabattCollection.VerkaufArtikelKundenpreise(Variante.Load(82), new Kunde(81));
+                Variante rohr = Variante.Load(82);
+                var kundenpreise = RabattCollection.VerkaufArtikelKundenpreise(rohr, new Kunde(81));
                 var preis = new Rabatt(kundenpreise) { RabattTyp = RabattTyp.FestpreisAbMenge, Menge = 10 };
                 preis.Preisliste[0] = 9;
+                preis.Preisliste[1] = 8;
                 preis.Save();
-                Assert.Equal("82:81:10.000000:9.000000", m.Prüfung.getScalar("SELECT CONCAT(VariantenID, ':', KundenID, ':', fpAbMenge, ':', fpPL1) FROM rabatte WHERE VariantenID=82").ToString());
                 Assert.Throws<DatabaseLibrary.Base.ZephirIllegalOperationException>(() => new Rabatt(kundenpreise) { RabattTyp = RabattTyp.FestpreisAbMenge, Menge = 10 }.Save());
 
-                Variante lang = Variante.Load(83);
-                Assert.Equal(8m, RabattCollection.VerkaufArtikelKundenpreise(lang, 10m).Rabatte.Single().Wert);
-                Assert.Empty(RabattCollection.VerkaufArtikelKundenpreise(lang, 5m).Rabatte);
+                Assert.Equal(8m, RabattCollection.VerkaufArtikelKundenpreise(rohr, 10m).Rabatte.Single().Wert);
+                Assert.Empty(RabattCollection.VerkaufArtikelKundenpreise(rohr, 5m).Rabatte);
             }
             finally
             {
