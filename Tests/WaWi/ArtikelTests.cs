@@ -17,6 +17,7 @@ using WaWi.Artikel.Lieferantenkatalog;
 using WaWi.Artikel.Optionen;
 using WaWi.Artikel.Rabatte;
 using WaWi.Artikel.Staffeldefinitionen;
+using WaWi.Berichtsgenerator;
 using WaWi.Geschäftspartner;
 using WaWi.Stückliste;
 using FiBuModul.Base;
@@ -43,8 +44,10 @@ namespace Tests.WaWi
                   "INSERT IGNORE INTO geschaeftsjahr (JahrID, aBezeichnung, dateBeginn, dateEnde, eJahrTyp) VALUES (1, '2026', '2026-01-01', '2026-12-31', 1);\n" +
                   "INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez, bSystem) VALUES (14, 'd', 'Tag', 0), (90, '', '', 1);\n" +
                   // Mandantenwährung Euro, wie sie die Einrichtung des Mandanten festlegt
-                  "INSERT IGNORE INTO waehrung (WaehrungID, aKuerzel, aBezeichnung, fpKurs, bStandard, aWKZ, dateRefDatum, dateAktDatum) VALUES (1, 'EUR', 'Euro', 1, 1, 'EUR', '2026-01-01', '2026-01-01');\n" +
+                  "INSERT IGNORE INTO waehrung (WaehrungID, aKuerzel, aBezeichnung, aWaehrung, fpKurs, bStandard, aWKZ, dateRefDatum, dateAktDatum) VALUES (1, 'EUR', 'Euro', 'Euro', 1, 1, 'EUR', '2026-01-01', '2026-01-01');\n" +
                   "UPDATE mandant SET WaehrungID=1;\n" +
+                  // Artikel, die der Code anlegt, bekommen IDs oberhalb der festen IDs der Testdaten
+                  "ALTER TABLE basisartikel AUTO_INCREMENT=100000; ALTER TABLE varianten AUTO_INCREMENT=100000; ALTER TABLE einkauffaktor AUTO_INCREMENT=100000;\n" +
                   // das Standardlager (Lagerort Typ 1, Standardbereich und -platz)
                   "INSERT IGNORE INTO lagerort (LagerortID, aBez, eTyp) VALUES (1, 'Hauptlager', 1);\n" +
                   "INSERT IGNORE INTO lagerbereich (LagerBereichID, LagerOrtID, aBez, bDefault, eTyp) VALUES (1, 1, 'Halle', 1, 0);\n" +
@@ -156,6 +159,32 @@ namespace Tests.WaWi
                 Assert.Equal(8m, v.GetEinkaufspreisFürMenge(50).Wert);
                 Assert.Equal(6m, v.GetEinkaufspreisFürMenge(100).Wert);
                 Assert.Equal(v.EKP, v.GetEinkaufspreisFürMenge(0.5m).Wert);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Job 5 (Mehrfachkalkulation): über einen Benutzerbericht auf Varianten und Basisartikel rechnet die Vorschau den
+        // Einkaufspreis je Artikel nach dessen EKP-Schema (hier manuell bzw. letzter EKP) um 10 % auf.
+        [Fact]
+        public void MehrfachkalkulationSchlaegtDenEinkaufspreisAuf()
+        {
+            m.Sql("INSERT INTO basisartikel (BasisArtikelID, EKFaktorID, VkEinheitID, eEKPSchema) VALUES (95, 1, 32, 3), (96, 1, 32, 0);\n" +
+                  "INSERT INTO varianten (VariantenID, BasisArtikelID, aAddon, aArtikelNummer, aBez, fpEKPManuell, fpLetzterEKP) VALUES (95, 95, '', 'MK-95', 'Draht', 20, 99), (96, 96, '', 'MK-96', 'Blech', 99, 5);\n" +
+                  "INSERT INTO tabelle (TabelleID, aTabellenName) VALUES (51, 'varianten'), (52, 'basisartikel');\n" +
+                  "INSERT INTO datenbankfelder (DatenbankfeldID, TabelleID, eTyp, aFeld, aBezeichnung) VALUES (511, 51, 0, 'BasisArtikelID', 'Basisartikel'), (521, 52, 1012, 'eEKPSchema', 'EKP-Schema');\n" +
+                  "INSERT INTO benutzerreport (BenutzerReportID, aBezeichnung, ModulID) VALUES (9, 'Kalkulation', 10);\n" +
+                  "INSERT INTO tablejoin (TableJoinID, BenutzerReportID, TabelleID, aAlias, eJoinType, JoinTableID, JoinColumnID) VALUES (91, 9, 51, 'var', 0, NULL, NULL), (92, 9, 52, 'ba', 1, 91, 511);");
+            User u = m.Anmelden();
+            try
+            {
+                // die Kalkulationsarten lesen beim ersten Zugriff die Mandantenwährung: erst nach der Anmeldung berühren
+                Mehrfachkalkulation Aufschlag() => new Mehrfachkalkulation(new BenutzerReport(9)) { EkpKalkulationsArt = EkpKalkulationsArt.ProzentAufschlagen, EkpKalkulationsWert = 10 };
+                var vorschau = Aufschlag().GetVorschauListeVK(new BenutzerReport(9)).Where(e => e.ArtikelID == 95 || e.ArtikelID == 96).OrderBy(e => e.ArtikelID);
+                Assert.Equal(new[] { "95:20:22", "96:5:5.5" }, vorschau.Select(e => e.ArtikelID + ":" + (e.OldEkp + 0m).ToString("0.##", System.Globalization.CultureInfo.InvariantCulture)
+                    + ":" + (e.NewEkp + 0m).ToString("0.##", System.Globalization.CultureInfo.InvariantCulture)).ToArray());
             }
             finally
             {
