@@ -32,9 +32,9 @@ CREATE TABLE IF NOT EXISTS `basisartikel` (
   `kostentraegerID` INT,
   `kurzBeschrID` INT,
   `langbeschrID` INT,
-  `aMatchCode` VARCHAR(255),
-  `aZeichnungsnummer` VARCHAR(255),
-  `aVersion` VARCHAR(255),
+  `aMatchCode` VARCHAR(255) NOT NULL DEFAULT '',
+  `aZeichnungsnummer` VARCHAR(255) NOT NULL DEFAULT '',
+  `aVersion` VARCHAR(255) NOT NULL DEFAULT '',
   `dateVersionVon` DATETIME,
   `fpVKMenge` DECIMAL(20,6) NOT NULL DEFAULT 0,
   `fpFaktorVKzuPPS` DECIMAL(20,6) NOT NULL DEFAULT 1,
@@ -67,22 +67,22 @@ CREATE TABLE IF NOT EXISTS `basisartikel` (
   `bPositionsrabatt` TINYINT(1) NOT NULL DEFAULT 0,
   `bSkonto` TINYINT(1) NOT NULL DEFAULT 0,
   `bBoni` TINYINT(1) NOT NULL DEFAULT 0,
-  `aFakturahinweis` VARCHAR(255),
-  `GarantieEK` INT,
-  `GarantieVK` INT,
+  `aFakturahinweis` VARCHAR(255) NOT NULL DEFAULT '',
+  `GarantieEK` INT NOT NULL DEFAULT 0,
+  `GarantieVK` INT NOT NULL DEFAULT 0,
   `IntraLandID` INT,
   `IntraRegionID` INT,
-  `aWarenNr` VARCHAR(255),
+  `aWarenNr` VARCHAR(255) NOT NULL DEFAULT '',
   `eArtikelTyp` INT NOT NULL DEFAULT 0,
-  `aBauform` VARCHAR(255),
-  `aLetztesKalkulationsschema` VARCHAR(255),
-  `aLetztesKalkulationsschemaHerstellkosten` VARCHAR(255),
-  `aLetztesKalkulationsschemaEinkaufsstaffeln` VARCHAR(255),
+  `aBauform` VARCHAR(255) NOT NULL DEFAULT '',
+  `aLetztesKalkulationsschema` VARCHAR(255) NOT NULL DEFAULT '',
+  `aLetztesKalkulationsschemaHerstellkosten` VARCHAR(255) NOT NULL DEFAULT '',
+  `aLetztesKalkulationsschemaEinkaufsstaffeln` VARCHAR(255) NOT NULL DEFAULT '',
   `bKalksperre` TINYINT(1) NOT NULL DEFAULT 0,
-  `deziLohnminuten` INT,
+  `deziLohnminuten` INT NOT NULL DEFAULT 0,
   `EKFaktorID` INT,
   `bWebshop` TINYINT(1) NOT NULL DEFAULT 0,
-  `aInfofeld` VARCHAR(255),
+  `aInfofeld` VARCHAR(255) NOT NULL DEFAULT '',
   `bLebenslauf` TINYINT(1) NOT NULL DEFAULT 0,
   `bFaktorPPSzuVK` TINYINT(1) NOT NULL DEFAULT 0,
   `bVerkaufKonsignation` TINYINT(1) NOT NULL DEFAULT 0,
@@ -98,6 +98,7 @@ CREATE TABLE IF NOT EXISTS `basisartikel` (
   `eVkEinheitModus` INT NOT NULL DEFAULT 0,
   `bROHS` TINYINT(1) NOT NULL DEFAULT 0,
   `aBez` VARCHAR(255),
+  -- Flags, die Basisartikel.Load/Save lesen und schreiben
   PRIMARY KEY (`BasisArtikelID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
@@ -184,6 +185,8 @@ CREATE TABLE IF NOT EXISTS `varianten` (
   `fpTendenz` DECIMAL(20,6) NOT NULL DEFAULT 0,
   `dateTendenz` DATETIME,
   `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  -- Spalten, die Variante.Load/Save lesen und schreiben
+  `fpEP` DECIMAL(20,6) NOT NULL DEFAULT 0,
   PRIMARY KEY (`VariantenID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
@@ -1074,3 +1077,12 @@ CREATE TABLE IF NOT EXISTS `druckbelegstamm` (
   `UserID` INT,
   PRIMARY KEY (`DruckBelegSessionID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+-- Artikel-Voreinstellungen: Basisartikel 1 mit seiner Standardvariante ist die Vorlage jedes neuen Artikels
+-- (new Basisartikel(User) lädt Satz 1, Basisartikel.Delete verweigert ihn, die Artikelsuche zeigt ihn als
+-- "Artikel Voreinstellungen"); Einheit Stück (EinheitenTabelle.STÜCK = 32) für Verkauf, Einkauf und PPS.
+INSERT IGNORE INTO `ppseinheit` (`EinheitID`, `aEinheitenzeichen`, `aBez`) VALUES (32, 'Stk', 'Stück');
+INSERT IGNORE INTO `einkauffaktor` (`EKFaktorID`, `fpEKMenge`, `fpFaktorEkZuVk`, `EkEinheitID`) VALUES (1, 1, 1, 32);
+INSERT IGNORE INTO `basisartikel` (`BasisArtikelID`, `EKFaktorID`, `VkEinheitID`, `PPSEinheitID`, `eVkEinheitModus`) VALUES (1, 1, 32, 32, 1);
+INSERT IGNORE INTO `varianten` (`VariantenID`, `BasisArtikelID`, `aAddon`, `aArtikelNummer2`, `aBeschr`, `aBarcode`) VALUES (1, 1, '', '', '', '');
+-- Einstellungssatz der WaWi (WaWiEinrichtung.ID ist immer 1; Load bricht ohne ihn ab)
+INSERT IGNORE INTO `wawieinrichtung` (`WaWiEinrichtungID`) VALUES (1);

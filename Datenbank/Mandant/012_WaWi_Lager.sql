@@ -4,9 +4,9 @@
 
 CREATE TABLE IF NOT EXISTS `lagerort` (
   `LagerortID` INT NOT NULL AUTO_INCREMENT,
-  `AnschriftID` INT,
-  `PersIDSachbearbeiter` INT,
+  `AnschriftID` INT NOT NULL DEFAULT 0,
   `Durchlaufzeit` INT NOT NULL DEFAULT 0,
+  `PersIDSachbearbeiter` INT,
   `Lagerwert` DECIMAL(20,6) NOT NULL DEFAULT 0,
   `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
   `aBez` VARCHAR(255),
@@ -48,6 +48,7 @@ CREATE TABLE IF NOT EXISTS `lagerbereich` (
 CREATE TABLE IF NOT EXISTS `lagerplatz` (
   `LagerplatzID` INT NOT NULL AUTO_INCREMENT,
   `LagerbereichID` INT,
+  -- Lagerort des Platzes (LagerManager.GetStandardLagerDefaultPlatz_DB, Lager: lp.LagerortID)
   `LagerortID` INT,
   `VariantenID` INT,
   `Nummer` VARCHAR(255),
