@@ -29,22 +29,26 @@ CREATE TABLE IF NOT EXISTS `fertigungsauftragfortschrittberichte` (
   PRIMARY KEY (`BerichtID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
+-- die Filterlisten gehen mit dem Kopfsatz (FaWerkbereichBericht.DeleteReport löscht nur ihn)
 CREATE TABLE IF NOT EXISTS `fertigungsauftragfortschrittberichtkunden` (
   `BerichtID` INT NOT NULL,
   `KundenID` INT NOT NULL,
-  PRIMARY KEY (`BerichtID`, `KundenID`)
+  PRIMARY KEY (`BerichtID`, `KundenID`),
+  FOREIGN KEY (`BerichtID`) REFERENCES `fertigungsauftragfortschrittberichte` (`BerichtID`) ON DELETE CASCADE
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 CREATE TABLE IF NOT EXISTS `fertigungsauftragfortschrittberichtartikel` (
   `BerichtID` INT NOT NULL,
   `ArtikelID` INT NOT NULL,
-  PRIMARY KEY (`BerichtID`, `ArtikelID`)
+  PRIMARY KEY (`BerichtID`, `ArtikelID`),
+  FOREIGN KEY (`BerichtID`) REFERENCES `fertigungsauftragfortschrittberichte` (`BerichtID`) ON DELETE CASCADE
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 CREATE TABLE IF NOT EXISTS `fertigungsauftragfortschrittberichtwerkbereiche` (
   `BerichtID` INT NOT NULL,
   `WerkbereichID` INT NOT NULL,
-  PRIMARY KEY (`BerichtID`, `WerkbereichID`)
+  PRIMARY KEY (`BerichtID`, `WerkbereichID`),
+  FOREIGN KEY (`BerichtID`) REFERENCES `fertigungsauftragfortschrittberichte` (`BerichtID`) ON DELETE CASCADE
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- Ausschussgründe (Ausschussgrund.Save/Laden); der Code ist eindeutig (Doppelter Code -> ZephirDuplicateEntryException)

@@ -1,12 +1,16 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using DatabaseLibrary;
+using Daten.Pps.Berichte.Spezialberichte;
 using PPS.Planung.Arbeitsgänge;
 using PPS.Planung.Technologien;
 using PPS.Planung.Technologien.Druckoptionen;
+using PPS.Planung.Technologien.Kalkulation;
 using PPS.Planung.Technologien.PositionenUndCollections;
 using PPS.Ressourcen.RessLaufkarten;
 using WindowsControlLibrary.Interfaces;
@@ -59,10 +63,11 @@ namespace Tests.Pps
                     p.nonquery("CREATE VIEW ZephirEinrichtung AS SELECT * FROM zephireinrichtung");
                 p.nonquery("INSERT INTO waehrung (aKuerzel, fpKurs, bStandard, aWaehrung) VALUES ('EUR', 1, 1, 'Euro')");
                 p.nonquery("UPDATE mandant SET WaehrungID=LAST_INSERT_ID(), aZephirVersion='2.2.13'");
-                p.nonquery("INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez) VALUES (11, 's', 'Sekunde'), (12, 'min', 'Minute'), (14, 'd', 'Tag'), (32, 'Stk', 'Stück')");
+                p.nonquery("INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez, KategorieID, fpFaktor) VALUES (11, 's', 'Sekunde', 2, 1), (12, 'min', 'Minute', 2, 60), (14, 'd', 'Tag', 2, 86400), (32, 'Stk', 'Stück', 6, 1)");
                 p.nonquery("INSERT IGNORE INTO fibuparameter (FiBuParameterID, eSKR, eKontonummern, bEingerichtet, GeschaeftsJahrID) VALUES (1, 3, 4, 1, 1)");
                 p.nonquery("INSERT IGNORE INTO geschaeftsjahr (JahrID, aBezeichnung, dateBeginn, dateEnde, eJahrTyp) VALUES (1, '2026', '2026-01-01', '2026-12-31', 1)");
                 p.nonquery("INSERT IGNORE INTO wawieinrichtung (WaWiEinrichtungID) VALUES (1)");
+                p.nonquery("INSERT IGNORE INTO lagereinrichtung (LagerEinrichtungID) VALUES (1)");
                 p.nonquery("INSERT INTO einkauffaktor (EKFaktorID, fpEKMenge, EkEinheitID) VALUES (801, 1, 32)");
             }
             User u = m.Anmelden();
@@ -115,6 +120,103 @@ namespace Tests.Pps
                 var zeilen = ds.TechnologiePosition.Rows.Cast<TechnologieDataSet.TechnologiePositionRow>().ToList();
                 Assert.Equal(new[] { "10 Sägen", "20 Drehen" }, zeilen.Select(z => z.PositionsNummer + " " + z.Bezeichnung));
                 Assert.All(zeilen, z => Assert.Equal(FapTyp.Arbeitsgang.Bezeichnung, z.Typ));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Fertigungsauftrag (Typ 1) zur Technologie als Zeilen, wie Fertigungsauftrag.Save sie schreibt: Hauptposition mit Ist- und
+        // Mehrmenge, je Arbeitsgang eine Unterposition (Soll, Ist), dazu Positionen anderer Typen. Einen Auftrag über
+        // Fertigungsauftrag.CreateFertigungsauftrag anzulegen, bricht im Mandanten der Tests noch ab (Job 3).
+        private int NeuerAuftrag(int techID, int nummer, int status, decimal ist, decimal mehr, params (int typ, int komponente, decimal soll, decimal ist)[] positionen)
+        {
+            var p = m.Prüfung;
+            int fa = p.InsertValues_ID("fertigungsauftrag", new Parameter("aAuftragnummer", nummer.ToString()), new Parameter("TechnologieID", techID),
+                new Parameter("eStatus", status), new Parameter("bFertigungsauftragTyp", 1), new Parameter("eArt", 1), new Parameter("fpSollmenge", 200m),
+                new Parameter("fpSollmengeWE", 32), new Parameter("fpZusatzmengeWE", 32), new Parameter("dateEingesteuert", new DateTime(2026, 3, 2)));
+            int haupt = p.InsertValues_ID("fertigungsauftragsposition", new Parameter("AuftragID", fa), new Parameter("KomponentenID", techID),
+                new Parameter("eTyp", FapTyp.Technologie.ID), new Parameter("fpSollmenge", 200m), new Parameter("fpIstmenge", ist), new Parameter("fpMehrarbeit", mehr),
+                new Parameter("fpSollmengeWE", 32), new Parameter("fpIstmengeWE", 32), new Parameter("fpMehrarbeitWE", 32));
+            foreach (var (typ, komponente, soll, istPos) in positionen)
+                p.InsertValues("fertigungsauftragsposition", new Parameter("AuftragID", fa), new Parameter("OberPositionID", haupt), new Parameter("eTyp", typ),
+                    new Parameter("KomponentenID", komponente), new Parameter("aPositionsnummer", "10"), new Parameter("fpSollmenge", soll), new Parameter("fpIstmenge", istPos));
+            return fa;
+        }
+
+        // Technologie des Auftrags (eine Kopie, Kopienummer 1) mit Arbeitsgängen in den Werkbereichen 1 und 2
+        private (int tech, int ag1, int ag2) AuftragsTechnologie(User u)
+        {
+            var tech = NeueTechnologie(u);
+            m.Prüfung.nonquery("UPDATE technologie SET kopienummer = 1, aTechnologienummer = 'W-1' WHERE TechnologieID = ?", new Parameter("id", tech.ID));
+            int ag1 = tech.Positioncollection[0].KomponentID, ag2 = tech.Positioncollection[1].KomponentID;
+            m.Prüfung.nonquery("UPDATE arbeitsgang SET WerkbereichID = 1 WHERE ArbeitsgangID = ?", new Parameter("id", ag1));
+            m.Prüfung.nonquery("UPDATE arbeitsgang SET WerkbereichID = 2 WHERE ArbeitsgangID = ?", new Parameter("id", ag2));
+            return (tech.ID, ag1, ag2);
+        }
+
+        // Spezialbericht offene Fertigungsaufträge nach Werkbereich: die Filter werden mit dem Kopfsatz gespeichert und mit ihm
+        // geladen, gelöscht verschwinden beide. Der offene Auftrag steht mit Fertigstellung (Ist + Mehr) / Soll und dem
+        // Fortschritt je Werkbereich im Bericht, der abgeschlossene nicht; gefiltert wird nach dem Fortschritt der gewählten Bereiche.
+        [Fact]
+        public void FaWerkbereichBericht()
+        {
+            User u = Anmelden();
+            try
+            {
+                var (tech, ag1, ag2) = AuftragsTechnologie(u);
+                int offen = NeuerAuftrag(tech, 5001, 1, 40m, 10m, (1, ag1, 200m, 200m), (1, ag2, 200m, 60m));
+                int fertig = NeuerAuftrag(tech, 5002, FertigungsauftragStatus.Abgeschlossen.ID, 200m, 0m);
+
+                var bericht = new Daten.Pps.Berichte.Spezialberichte.FaWerkbereichBericht(10, 90, new DateTime(2026, 1, 1), null,
+                    new List<LightweightKunde>(), new List<LightweightArtikel>(), new List<int> { 1, 2 });
+                bericht.Save();
+                var geladen = new Daten.Pps.Berichte.Spezialberichte.FaWerkbereichBericht(bericht.ID);
+                Assert.Equal((10, 90, new DateTime(2026, 1, 1)), (geladen.FortschrittVon, geladen.FortschrittBis, geladen.LieferterminVon.Value));
+                Assert.Equal(new[] { 1, 2 }, geladen.WerkbereichIds);
+                geladen.Delete();
+                Assert.Equal(0L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM fertigungsauftragfortschrittberichtwerkbereiche")));
+                Assert.Throws<ApplicationException>(() => new Daten.Pps.Berichte.Spezialberichte.FaWerkbereichBericht(bericht.ID));
+
+                var liste = bericht.LoadFAs();
+                Assert.DoesNotContain(liste, z => z.AuftragID == fertig);
+                var zeile = Assert.Single(liste, z => z.AuftragID == offen);
+                Assert.Equal((5001, 0.25m), (zeile.FaNummer, zeile.FertigZu));
+                Assert.Equal(100m, zeile.WerkbereichsFortschritte[1]);
+                Assert.Equal(30m, zeile.WerkbereichsFortschritte[2]);
+                Assert.Single(Daten.Pps.Berichte.Spezialberichte.FaWerkbereichBericht.FilterNachFortschritt(new[] { zeile }, 10, 90, geladen.WerkbereichIds));
+                Assert.Empty(Daten.Pps.Berichte.Spezialberichte.FaWerkbereichBericht.FilterNachFortschritt(new[] { zeile }, 10, 90, new List<int> { 1 }));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Spezialbericht offene Fertigungsaufträge nach Maschinenpool: nur Aufträge mit Maschinenpool-Position, mit ihren Pools
+        // und dem Bestand des Artikels im Lagerbereich 'Kardex' des 'Artikellager's.
+        [Fact]
+        public void FaMaschinenpoolBericht()
+        {
+            User u = Anmelden();
+            try
+            {
+                var (tech, ag1, _) = AuftragsTechnologie(u);
+                int mitPool = NeuerAuftrag(tech, 5101, 1, 100m, 0m, (1, ag1, 200m, 100m), (FapTyp.Maschinenpool.ID, 7, 200m, 0m));
+                int ohnePool = NeuerAuftrag(tech, 5102, 1, 0m, 0m, (1, ag1, 200m, 0m));
+                var p = m.Prüfung;
+                int ort = p.InsertValues_ID("lagerort", new Parameter("aBez", "Artikellager"));
+                int bereich = p.InsertValues_ID("lagerbereich", new Parameter("LagerOrtID", ort), new Parameter("aBez", "Kardex"));
+                int platz = p.InsertValues_ID("lagerplatz", new Parameter("LagerbereichID", bereich), new Parameter("LagerortID", ort));
+                p.nonquery("INSERT INTO lagervariante (VariantenID, LagerplatzID, fpBestand) SELECT VariantenID, ?, 7 FROM varianten WHERE aArtikelNummer = 'W-1' LIMIT 1",
+                    new Parameter("platz", platz));
+
+                var liste = new Daten.Pps.Berichte.Spezialberichte.FaMaschinenpoolBericht().LoadFAs();
+                Assert.DoesNotContain(liste, z => z.FaID == ohnePool);
+                var zeile = Assert.Single(liste, z => z.FaID == mitPool);
+                Assert.Equal(new[] { 7 }, zeile.MaschinenpoolIDs);
+                Assert.Equal(("W-1", 7m, 0.5m), (zeile.Artikelnr, zeile.Bestand, zeile.FertigZu));
             }
             finally
             {
