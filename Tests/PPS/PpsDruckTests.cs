@@ -11,6 +11,7 @@ using PPS.Planung.Arbeitsgänge;
 using PPS.Planung.Technologien;
 using PPS.Planung.Technologien.Druckoptionen;
 using PPS.Planung.Technologien.Kalkulation;
+using PPS.Planung.Technologien.Kalkulation.Datenklassen;
 using PPS.Planung.Technologien.PositionenUndCollections;
 using PPS.Ressourcen.RessLaufkarten;
 using WindowsControlLibrary.Interfaces;
@@ -61,7 +62,7 @@ namespace Tests.Pps
             {
                 if (Convert.ToInt32(p.getScalar("SELECT @@lower_case_table_names")) == 0)
                     p.nonquery("CREATE VIEW ZephirEinrichtung AS SELECT * FROM zephireinrichtung");
-                p.nonquery("INSERT INTO waehrung (aKuerzel, fpKurs, bStandard, aWaehrung) VALUES ('EUR', 1, 1, 'Euro')");
+                p.nonquery("INSERT INTO waehrung (aKuerzel, aBezeichnung, fpKurs, bStandard, aWaehrung, aWKZ, dateRefDatum, dateAktDatum) VALUES ('EUR', 'Euro', 1, 1, 'Euro', 'EUR', '2026-01-01', '2026-01-01')");
                 p.nonquery("UPDATE mandant SET WaehrungID=LAST_INSERT_ID(), aZephirVersion='2.2.13'");
                 p.nonquery("INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez, KategorieID, fpFaktor) VALUES (11, 's', 'Sekunde', 2, 1), (12, 'min', 'Minute', 2, 60), (14, 'd', 'Tag', 2, 86400), (32, 'Stk', 'Stück', 6, 1)");
                 p.nonquery("INSERT IGNORE INTO fibuparameter (FiBuParameterID, eSKR, eKontonummern, bEingerichtet, GeschaeftsJahrID) VALUES (1, 3, 4, 1, 1)");
@@ -120,6 +121,38 @@ namespace Tests.Pps
                 var zeilen = ds.TechnologiePosition.Rows.Cast<TechnologieDataSet.TechnologiePositionRow>().ToList();
                 Assert.Equal(new[] { "10 Sägen", "20 Drehen" }, zeilen.Select(z => z.PositionsNummer + " " + z.Bezeichnung));
                 Assert.All(zeilen, z => Assert.Equal(FapTyp.Arbeitsgang.Bezeichnung, z.Typ));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Druck der Kalkulation: die Vorschau verweigert ohne Lizenz; der Druck führt die für die Kalkulation gesperrten
+        // Arbeitsgänge auf (eine Zeile je Arbeitsgang, ihre Zahl steht an jeder Staffel). Die Staffeln selbst rechnet die
+        // Kalkulation (Job 2) noch nicht: ihre Arbeitsgangsgrundlagen haben keinen Ausschuss, solche Staffeln lässt der Druck aus.
+        [Fact]
+        public void KalkulationDruck()
+        {
+            User u = Anmelden();
+            try
+            {
+                var tech = NeueTechnologie(u);
+                // wie Logik.Pps.VerweisManager.CreateKalkulation: Grundlagen aus den Positionen, dazu eine Staffel
+                var kalk = new Kalkulation(tech, u) { DruckFlags = (int)KalkPrintOptions.TechnologiePosition };
+                kalk.CheckPositionZumKalkulieren();
+                ((KalkAGGrundlagen)kalk.KalkulationsGrundlagen[1]).Kalkulationssperre = true;
+                var staffel = kalk.KalkulationCollection.Add();
+                staffel.MengeAb = new WertEinheit(10m, tech.Losgröße.AktEinheit);
+                var staffeln = new ArrayList { staffel };
+                object vorschau = null;
+                string meldung = MitVorschau(() => vorschau = PPS.Planung.Technologien.TechnologieDruck.KalkulationDrucken(staffeln, kalk));
+
+                Assert.Null(vorschau);
+                Assert.Contains("CallaTia.LicenseException", meldung);
+                var ds = PPS.Planung.Technologien.TechnologieDruck.CreateDataSet(tech, kalk, staffeln);
+                var gesperrt = Assert.Single(ds.NichtKalkPositionen.Rows.Cast<KalkulationDataSet.NichtKalkPositionenRow>());
+                Assert.Equal("Drehen", gesperrt.Bezeichnung);
             }
             finally
             {
