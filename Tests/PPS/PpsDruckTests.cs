@@ -257,6 +257,34 @@ namespace Tests.Pps
             }
         }
 
+        // Laufkarten der Arbeitskräfte von-bis: nach dem Buchstaben verglichen, dann nach der Zahl dahinter (A5..A10 umfasst A10,
+        // nicht A50 und nicht B7); der Barcode ist "07:<ID>".
+        [Fact]
+        public void LaufkartenDerArbeitskraefte()
+        {
+            User u = Anmelden();
+            try
+            {
+                foreach (var nr in new[] { "A5", "A10", "A50", "B7" })
+                {
+                    int kopf = m.Prüfung.InsertValues_ID("ressourcenheader", new Parameter("TypID", 4), new Parameter("aNummer", nr),
+                        new Parameter("aBezeichnung", new DatabaseLibrary.JSON.ZJson("Kraft " + nr, u.IsoCode).JSON));
+                    m.Prüfung.InsertValues("arbeitskraft", new Parameter("RessourcenHeaderID", kopf));
+                }
+                var laufkarten = new RessourcenLoad();
+                MitVorschau(() => laufkarten.InitRessTypArbeitskraft("A5", "A10"));
+
+                var ds = (DataSet)typeof(RessourcenLoad).GetField("ds", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(laufkarten);
+                var zeilen = ds.Tables["dtRessÜbersicht"].Rows.Cast<DataRow>().ToList();
+                Assert.Equal(new[] { "A5", "A10" }, zeilen.Select(z => (string)z["RessNummer"]));
+                Assert.Equal("07:" + zeilen[0]["RessID"], zeilen[0]["RessBarcode"]);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
         // Laufkarten der Maschinen von-bis (Nummern als Text verglichen): je Maschine eine Zeile mit dem Barcode "10:<ID>" und
         // der Bezeichnung in der Sprache des Anwenders; die Vorschau verweigert ohne Lizenz, gemeldet wird das als Hinweis.
         [Fact]
