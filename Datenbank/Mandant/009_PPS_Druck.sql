@@ -1,34 +1,36 @@
 -- Tabellen der Drucke und Spezialberichte der Produktionsplanung (Part 009)
 
 -- Lagereinrichtung (ein Satz, ID 1): StammEinrichtung (laufende Nummern, vom Werkbereichsbericht gelesen) sperrt und lädt
--- ihn; die Spalten sind die, die LagerEinrichtung.Load liest
+-- ihn (Spalten, die LagerEinrichtung liest und schreibt)
 CREATE TABLE IF NOT EXISTS `lagereinrichtung` (
   `LagerEinrichtungID` INT NOT NULL AUTO_INCREMENT,
-  `StandardlagerID` INT,
   `InventurLoeschen` INT NOT NULL DEFAULT 0,
   `bInvLoeschFlag` TINYINT(1) NOT NULL DEFAULT 0,
   `bLagerplatzPruefung` TINYINT(1) NOT NULL DEFAULT 0,
+  `StandardlagerID` INT,
   `bMLFuehren` TINYINT(1) NOT NULL DEFAULT 0,
   `DefaultStuecklistenPreislistenID` INT NOT NULL DEFAULT 0,
   `ZweitWaehrungID` INT NOT NULL DEFAULT 0,
-  `fpObergrenzeA` DECIMAL(18,6) NOT NULL DEFAULT 0,
-  `fpUntergrenzeC` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpObergrenzeA` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpUntergrenzeC` DECIMAL(20,6) NOT NULL DEFAULT 0,
   `eDispositionsTypA` INT NOT NULL DEFAULT 0,
   `eDispositionsTypB` INT NOT NULL DEFAULT 0,
   `eDispositionsTypC` INT NOT NULL DEFAULT 0,
-  `ArtikelUmsatzAbcUntergrenzeA` DECIMAL(18,6) NOT NULL DEFAULT 0,
-  `ArtikelUmsatzAbcUntergrenzeB` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `ArtikelUmsatzAbcUntergrenzeA` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `ArtikelUmsatzAbcUntergrenzeB` DECIMAL(20,6) NOT NULL DEFAULT 0,
   `ArtikelUmsatzAbcAuswertungsArt` INT NOT NULL DEFAULT 0,
   `ArtikelUmsatzAbcBerechnungsArt` INT NOT NULL DEFAULT 0,
-  `fpGemeinkostenZuschlag` DECIMAL(18,6) NOT NULL DEFAULT 0,
-  `fpGewinnUndRisikoZuschlag` DECIMAL(18,6) NOT NULL DEFAULT 0,
-  `fpLohnkostensatz` DECIMAL(18,6),
-  `VersionHash` BIGINT NOT NULL DEFAULT 0,
+  `fpGemeinkostenZuschlag` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpGewinnUndRisikoZuschlag` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpLohnkostensatz` DECIMAL(20,6),
+  `KalkulationsschemaVerkauf` INT,
+  `KalkulationsschemaProduktion` INT,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
   PRIMARY KEY (`LagerEinrichtungID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- Kalkulationsgrundlagen (Arbeitsgänge, Ressourcen, Material, Baugruppen, Fremdleistung) und Einkaufspreise je Mengenstaffel,
--- die Kalkulation und Kalkulationsdruck lesen; Spalten aus Fenvito.Dal.Schema
+-- die Kalkulation und Kalkulationsdruck lesen
 CREATE TABLE IF NOT EXISTS `kalkaggrundlagen` (
   `KalkAGGrundlagenID` INT NOT NULL AUTO_INCREMENT,
   `aBezeichnung` VARCHAR(255),
@@ -53,9 +55,14 @@ CREATE TABLE IF NOT EXISTS `kalkaggrundlagen` (
   `AusschussWE` INT,
   `AusschussQuote` DECIMAL(18,6) NOT NULL DEFAULT 0,
   `TechPosID` INT,
-  `Kalkulationssperre` TINYINT(1) NOT NULL DEFAULT 0,
+  `Kalkulationssperre` DECIMAL(18,6) NOT NULL DEFAULT 0,
   `MengeAGSoll` DECIMAL(18,6) NOT NULL DEFAULT 0,
   `aPositionsnummer` VARCHAR(255),
+  `fremdleistungArtikelID` INT,
+  `kalkResGrundlagenID` INT,
+  `kalkMatGrundlagenID` INT,
+  `kalkFLGrundlagenID` INT,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
   PRIMARY KEY (`KalkAGGrundlagenID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `kalkresgrundlagen` (
@@ -69,6 +76,7 @@ CREATE TABLE IF NOT EXISTS `kalkresgrundlagen` (
   `fpKostenTsMin` DECIMAL(18,6) NOT NULL DEFAULT 0,
   `fpKostenFix` DECIMAL(18,6) NOT NULL DEFAULT 0,
   `KalkAGGrundlagenID` INT,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
   PRIMARY KEY (`KalkResGrundlagenID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `kalkmatgrundlagen` (
@@ -90,8 +98,11 @@ CREATE TABLE IF NOT EXISTS `kalkmatgrundlagen` (
   `KatalogartikelID` INT,
   `PPSEinheitID` INT,
   `KatalogartikelMenge` DECIMAL(18,6) NOT NULL DEFAULT 0,
-  `KatalogartikelEinheit` VARCHAR(255),
+  `KatalogartikelEinheit` DECIMAL(18,6) NOT NULL DEFAULT 0,
   `MatPositionID` INT,
+  `bFaktorVkZuEk` TINYINT(1) NOT NULL DEFAULT 0,
+  `fpfaktorekzuvk` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
   PRIMARY KEY (`KalkMatGrundlagenID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `kalkbggrundlagen` (
@@ -115,7 +126,10 @@ CREATE TABLE IF NOT EXISTS `kalkbggrundlagen` (
   `KatalogartikelID` INT,
   `PPSEinheitID` INT,
   `KatalogartikelMenge` DECIMAL(18,6) NOT NULL DEFAULT 0,
-  `KatalogartikelEinheit` VARCHAR(255),
+  `KatalogartikelEinheit` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `bFaktorVkZuEk` TINYINT(1) NOT NULL DEFAULT 0,
+  `fpfaktorekzuvk` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
   PRIMARY KEY (`KalkBgGrundlagenID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `kalkflgrundlagen` (
@@ -128,6 +142,8 @@ CREATE TABLE IF NOT EXISTS `kalkflgrundlagen` (
   `RabattID` INT,
   `beistellwert` DECIMAL(18,6) NOT NULL DEFAULT 0,
   `fpFaktorZuPPSeinheit` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `arbeitsgangid` INT,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
   PRIMARY KEY (`KalkFLGrundlagenID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `kalkekp` (
@@ -145,5 +161,8 @@ CREATE TABLE IF NOT EXISTS `kalkekp` (
   `waehrungid` INT,
   `fpkurs` DECIMAL(18,6) NOT NULL DEFAULT 0,
   `fpMinBestellwert` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `rabattID` INT,
+  `kundenid` INT,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
   PRIMARY KEY (`kalkEKPID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
