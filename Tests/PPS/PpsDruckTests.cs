@@ -99,7 +99,7 @@ namespace Tests.Pps
             return new Technologie(tech.ID);
         }
 
-        // Druck der Technologie: Kopf mit Zeichnungsnummer des Artikels, je Position eine Zeile 10, 20 mit dem Arbeitsgang;
+        // Druck der Technologie: der Kopf liest die Zeichnungsnummer des Artikels, je Position eine Zeile 10, 20 mit dem Arbeitsgang;
         // die Vorschau verweigert ohne Lizenz, gemeldet als Fehler, und gibt keine Vorschau zurück.
         [Fact]
         public void TechnologieDruck()
