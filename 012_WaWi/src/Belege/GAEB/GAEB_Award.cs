@@ -373,6 +373,7 @@ namespace WaWi.Belege.GAEB {
 
         public decimal Qty = 0;
         public decimal TimeQu = 0;
+        public decimal UP = 0;
 
         public string ID = "";
         public string QU = "";
@@ -408,6 +409,13 @@ namespace WaWi.Belege.GAEB {
                                 // a comma is taken as a thousands separator: "1,250.5" becomes
                                 // 1250.5. On a parse failure Qty stays 0.
                                 Item.Qty = decimal.Parse(RD.ReadString().Replace(",", "").Trim(), System.Globalization.CultureInfo.InvariantCulture);
+                                weiter = RD.IsEmptyElement == false;
+                            } catch {
+                            }
+                        }
+                        else if (RD.Name == "UP") {
+                            try {
+                                Item.UP = decimal.Parse(RD.ReadString().Replace(",", "").Trim(), System.Globalization.CultureInfo.InvariantCulture);
                                 weiter = RD.IsEmptyElement == false;
                             } catch {
                             }

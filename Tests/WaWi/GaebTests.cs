@@ -1,0 +1,150 @@
+using System;
+using System.IO;
+using System.Linq;
+using DatabaseLibrary;
+using FiBuModul.Steuerschlüssel;
+using Tests.ReWe;
+using WaWi.Belege.Base;
+using WaWi.Belege.GAEB;
+using WaWi.Belege.Interfaces;
+using WaWi.Belege.Verkauf;
+using WaWi.Belege.WaWiEinrichtung;
+using WindowsControlLibrary.Belege;
+using WindowsControlLibrary.Benutzerverwaltung;
+using Xunit;
+
+namespace Tests.WaWi
+{
+    // Issue 10, Job 6: GAEB-Ausschreibung (GAEB DA XML) in ein Angebot, hinter der Anmeldung; der Mandant ist der eingerichtete von ReWeMandant.
+    public class GaebTests : IClassFixture<ReWeMandant>, IDisposable
+    {
+        private readonly ReWeMandant m;
+        private readonly User u;
+        private readonly int kunde;
+        private readonly string ordner = Path.Combine(Path.GetTempPath(), "gaeb-" + Guid.NewGuid().ToString("N"));
+
+        // ein Leistungsverzeichnis nach GAEB DA XML 3.3: Bereich 01 mit zwei Teilleistungen (die zweite eine Bedarfsposition);
+        // im Angebot (.x84) dieselben OZ mit Einheitspreisen
+        private const string X83 = @"<?xml version=""1.0"" encoding=""utf-8""?>
+<GAEB xmlns=""http://www.gaeb.de/GAEB_DA_XML/DA83/3.3"">
+  <GAEBInfo><Version>3.3</Version><ProgName>Test</ProgName></GAEBInfo>
+  <PrjInfo><NamePrj>Halle</NamePrj><Cur>EUR</Cur></PrjInfo>
+  <Award><DP>83</DP><BoQ ID=""B1""><BoQBody>
+    <BoQCtgy ID=""C1"" RNoPart=""01""><LblTx><p><span>Rohbau</span></p></LblTx><BoQBody><Itemlist>
+      <Item ID=""I1"" RNoPart=""0010""><Qty>12.5</Qty><QU>kg</QU><Description><CompleteText>
+        <DetailTxt><Text><p><span>Stahl liefern</span></p><p><span>und einbauen</span></p></Text></DetailTxt>
+        <OutlineText><OutlTxt><TextOutlTxt><p><span>Bewehrung</span></p></TextOutlTxt></OutlTxt></OutlineText>
+      </CompleteText></Description></Item>
+      <Item ID=""I2"" RNoPart=""0020""><Provis>WithoutTotal</Provis><Qty>3</Qty><QU>Stk</QU><Description><CompleteText>
+        <OutlineText><OutlTxt><TextOutlTxt><p><span>Anker</span></p></TextOutlTxt></OutlTxt></OutlineText>
+      </CompleteText></Description></Item>
+    </Itemlist></BoQBody></BoQCtgy>
+  </BoQBody></BoQ></Award>
+</GAEB>";
+
+        private const string X84 = @"<?xml version=""1.0"" encoding=""utf-8""?>
+<GAEB xmlns=""http://www.gaeb.de/GAEB_DA_XML/DA84/3.3"">
+  <Award><DP>84</DP><BoQ ID=""B1""><BoQBody>
+    <BoQCtgy ID=""C1"" RNoPart=""01""><BoQBody><Itemlist>
+      <Item ID=""I1"" RNoPart=""0010""><Qty>12.5</Qty><UP>2.40</UP></Item>
+      <Item ID=""I2"" RNoPart=""0020""><Qty>3</Qty><UP>7.00</UP></Item>
+    </Itemlist></BoQBody></BoQCtgy>
+  </BoQBody></BoQ></Award>
+</GAEB>";
+
+        public GaebTests(ReWeMandant f)
+        {
+            m = f;
+            Directory.CreateDirectory(ordner);
+            Daten.Wawi.VerweisManager.Instanz ??= new Forms.Wawi.VerweisManager();
+            m.Prüfung.nonquery("INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez, KategorieID, fpFaktor) VALUES (19, 'kg', 'Kilogramm', 3, 1), (32, 'Stk', 'Stück', 1, 1)");
+            m.Prüfung.nonquery("INSERT IGNORE INTO zahlungsbedingungen (ZBEDID, aMatchcode, NettoTage) VALUES (1, 'sofort netto', 0)");
+            m.Prüfung.nonquery("INSERT IGNORE INTO laufendenummern (aBez, aWert) VALUES (?, '1')", new Parameter("aBez", BelegTyp.Angebot.ToString()));
+            // das Standardlager der Lagereinrichtung, das jeder neue Beleg vorgibt (wie in BelegJobTests)
+            m.Prüfung.nonquery("ALTER TABLE lagerplatz ADD COLUMN IF NOT EXISTS LagerOrtID INT");
+            m.Prüfung.nonquery("ALTER TABLE lagerort ADD COLUMN IF NOT EXISTS Durchlaufzeit INT NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS VersionHash BIGINT UNSIGNED NOT NULL DEFAULT 0");
+            m.Prüfung.nonquery("INSERT IGNORE INTO lagerort (LagerortID, aBez, eTyp, AnschriftID) VALUES (1, 'Haupt', 1, 1)");
+            m.Prüfung.nonquery("INSERT IGNORE INTO lagerbereich (LagerBereichID, LagerOrtID, aBez, bDefault, fpHoehe, fpLaenge, fpBreite, tragkraft) VALUES (1, 1, 'Halle', 1, 0, 0, 0, 0)");
+            m.Prüfung.nonquery("INSERT IGNORE INTO lagerplatz (LagerplatzID, LagerbereichID, LagerOrtID, Nummer, aBez, bDefault, Kapazitaet) VALUES (1, 1, 1, '1', 'Regal A', 1, 0)");
+            m.Prüfung.nonquery("UPDATE lagereinrichtung SET StandardlagerID=1");
+            m.Prüfung.nonquery("CREATE TABLE IF NOT EXISTS vertreter (VertreterID INT NOT NULL AUTO_INCREMENT PRIMARY KEY, aName VARCHAR(255) NOT NULL DEFAULT '')");
+            u = m.Anmelden();
+            typeof(WaWiEinrichtung).GetField("einrichtung", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            Logik.Basis.Dms.DmsManager.Instanz.DmsKonfig.IstDMSAktiviert = false;
+            WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.Neuladen();
+            var fp = FiBuModul.FiBuEinrichtung.FiBuParameter.GetFibuParameter(u);
+            object id = m.Prüfung.getScalar("SELECT SteuerschluesselID FROM steuerschluessel WHERE Nummer=3");
+            int stschl = id != null && !(id is DBNull) ? Convert.ToInt32(id) : m.Prüfung.InsertValues_ID("steuerschluessel", new Parameter("Nummer", 3), new Parameter("aBezeichnung", "19 % USt"),
+                new Parameter("SKRNummer", 3), new Parameter("bAktiv", true), new Parameter("fpSteuersatz", 19m), new Parameter("eSchluesselart", SchlüsselArt.Mehrwertsteuer.ID));
+            fp.SteuerschlüsselVerkauf = fp.SteuerschlüsselEinkauf = new Steuerschlüssel(u, stschl);
+            id = m.Prüfung.getScalar("SELECT KundenID FROM kunden WHERE Nummer=10001");
+            kunde = id != null && !(id is DBNull) ? Convert.ToInt32(id) : m.Prüfung.InsertValues_ID("kunden", new Parameter("Nummer", 10001), new Parameter("eTyp", 1),
+                new Parameter("aFirm1", "Bau GmbH"), new Parameter("aTelefon", ""), new Parameter("aTelefonVorw", ""),
+                new Parameter("AnschriftID", m.Prüfung.InsertValues_ID("anschrift", new Parameter("LandID", 1), new Parameter("aOrt", "Köln"))));
+        }
+
+        public void Dispose()
+        {
+            u.LogoutEx(true);
+            Directory.Delete(ordner, true);
+        }
+
+        private string Datei(string Name, string Inhalt)
+        {
+            string pfad = Path.Combine(ordner, Name);
+            File.WriteAllText(pfad, Inhalt);
+            return pfad;
+        }
+
+        private VerkaufsBeleg Angebot()
+        {
+            var beleg = new VerkaufsBeleg(BelegTyp.Angebot);
+            beleg.Geschäftspartner = global::WaWi.Geschäftspartner.Geschäftspartner.GeschäftspartnerLaden(kunde);
+            return beleg;
+        }
+
+        // Job 6: das Leistungsverzeichnis wird ein Angebot: der Bereich eine Textposition mit seiner OZ, jede Teilleistung ein
+        // Direktartikel mit OZ, Kurz- und Langtext, Menge und Einheit; die Preise der .x84 kommen über die OZ dazu
+        // (12,5 x 2,40 + 3 x 7,00 = 51,00).
+        [Fact]
+        public void LeistungsverzeichnisWirdAngebotMitPreisen()
+        {
+            VerkaufsBeleg beleg = Angebot();
+            Assert.Equal(3, GAEBImportBeleg.FülleBeleg(beleg, Datei("LV.x83", X83), Datei("LV.x84", X84)));
+            // die Bedarfsposition gilt nur beim Import (beim Preisabgleich), gespeichert wird sie nicht
+            Assert.Equal(new[] { false, true }, beleg.ArtikelPositionen.Items.Select(p => p.IsBedarfsposition));
+            beleg.Save();
+
+            BelegBase geladen = BelegController.BelegLaden(beleg.ID, BelegController.CreateBelegControllerWeak(), true);
+            ITextPosition bereich = Assert.Single(geladen.Positionen.ToCloneArray().OfType<ITextPosition>());
+            Assert.Equal("01", bereich.BelegPositionsNummerAlternativ);
+            Assert.Equal("Rohbau", bereich.Bezeichnung);
+            var artikel = geladen.ArtikelPositionen.Items.OrderBy(p => p.BelegPositionsNummerAlternativ).Cast<BasisArtikelPosition>().ToArray();
+            Assert.Equal(new[] { "01.0010", "01.0020" }, artikel.Select(p => p.BelegPositionsNummerAlternativ));
+            Assert.Equal(new[] { "Bewehrung", "Anker" }, artikel.Select(p => p.Bezeichnung1));
+            Assert.Equal("Stahl liefern\r\nund einbauen\r\n", artikel[0].LangText);
+            Assert.Equal(new[] { 12.5m, 3m }, artikel.Select(p => p.Menge));
+            Assert.Equal(new[] { "kg", "Stk" }, artikel.Select(p => p.WaWiEinheit.Einheitenzeichen));
+            Assert.Equal(new[] { 2.4m, 7m }, artikel.Select(p => p.EinzelPreis));
+        }
+
+        // Eine Datei keines unterstützten GAEB-Formats (unbekannte Endung, unbekannter Namespace) wird abgewiesen: keine Position.
+        [Fact]
+        public void UnbekanntesFormatWirdAbgewiesen()
+        {
+            var vm = Daten.VerweisManager.Instanz;
+            Daten.VerweisManager.Instanz = new Logik.LogVerweisManager(Tools.ZephirPaket.Services, true);
+            try
+            {
+                VerkaufsBeleg beleg = Angebot();
+                Assert.Equal(0, GAEBImportBeleg.FülleBeleg(beleg, Datei("LV.txt", X83), null));
+                Assert.Equal(0, GAEBImportBeleg.FülleBeleg(beleg, Datei("LV2.x83", X83.Replace("DA83/3.3", "DA83/9.9")), null));
+                Assert.Equal(0, beleg.Positionen.Count);
+            }
+            finally
+            {
+                Daten.VerweisManager.Instanz = vm;
+            }
+        }
+    }
+}
