@@ -72,7 +72,10 @@ namespace Tests.WaWi
             typeof(WaWiEinrichtung).GetField("einrichtung", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
             Logik.Basis.Dms.DmsManager.Instanz.DmsKonfig.IstDMSAktiviert = false;
             WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.Neuladen();
+            // die Sammelkonten der FiBu-Einrichtung, die jede Belegposition führt
             var fp = FiBuModul.FiBuEinrichtung.FiBuParameter.GetFibuParameter(u);
+            fp.Forderungenkonto = new FiBuModul.Sachkonto.SachKonto(Konto("1400"));
+            fp.Verbindlichkeitenkonto = new FiBuModul.Sachkonto.SachKonto(Konto("1600"));
             object id = m.Prüfung.getScalar("SELECT SteuerschluesselID FROM steuerschluessel WHERE Nummer=3");
             int stschl = id != null && !(id is DBNull) ? Convert.ToInt32(id) : m.Prüfung.InsertValues_ID("steuerschluessel", new Parameter("Nummer", 3), new Parameter("aBezeichnung", "19 % USt"),
                 new Parameter("SKRNummer", 3), new Parameter("bAktiv", true), new Parameter("fpSteuersatz", 19m), new Parameter("eSchluesselart", SchlüsselArt.Mehrwertsteuer.ID));
@@ -83,12 +86,20 @@ namespace Tests.WaWi
                 new Parameter("AnschriftID", m.Prüfung.InsertValues_ID("anschrift", new Parameter("LandID", 1), new Parameter("aOrt", "Köln"))));
         }
 
+        private int Konto(string Nummer)
+        {
+            object id = m.Prüfung.getScalar("SELECT SachKontoID FROM sachkonto WHERE Nummer=? AND SKRNummer=3", new Parameter("n", Nummer));
+            return id != null && !(id is DBNull) ? Convert.ToInt32(id) : m.Prüfung.InsertValues_ID("sachkonto", new Parameter("Nummer", Nummer), new Parameter("SKRNummer", 3),
+                new Parameter("Jahr", 2026), new Parameter("aBezeichnung", Nummer), new Parameter("eFunktion", FiBuModul.Base.KontoFunktion.Sammelkonto.ID));
+        }
+
         public void Dispose()
         {
             u.LogoutEx(true);
             Directory.Delete(ordner, true);
         }
 
+        // ImportBeleg liest den Dateinamen in Kleinbuchstaben
         private string Datei(string Name, string Inhalt)
         {
             string pfad = Path.Combine(ordner, Name);
@@ -110,7 +121,7 @@ namespace Tests.WaWi
         public void LeistungsverzeichnisWirdAngebotMitPreisen()
         {
             VerkaufsBeleg beleg = Angebot();
-            Assert.Equal(3, GAEBImportBeleg.FülleBeleg(beleg, Datei("LV.x83", X83), Datei("LV.x84", X84)));
+            Assert.Equal(3, GAEBImportBeleg.FülleBeleg(beleg, Datei("lv.x83", X83), Datei("lv.x84", X84)));
             // die Bedarfsposition gilt nur beim Import (beim Preisabgleich), gespeichert wird sie nicht
             Assert.Equal(new[] { false, true }, beleg.ArtikelPositionen.Items.Select(p => p.IsBedarfsposition));
             beleg.Save();
@@ -137,8 +148,8 @@ namespace Tests.WaWi
             try
             {
                 VerkaufsBeleg beleg = Angebot();
-                Assert.Equal(0, GAEBImportBeleg.FülleBeleg(beleg, Datei("LV.txt", X83), null));
-                Assert.Equal(0, GAEBImportBeleg.FülleBeleg(beleg, Datei("LV2.x83", X83.Replace("DA83/3.3", "DA83/9.9")), null));
+                Assert.Equal(0, GAEBImportBeleg.FülleBeleg(beleg, Datei("lv.txt", X83), null));
+                Assert.Equal(0, GAEBImportBeleg.FülleBeleg(beleg, Datei("lv2.x83", X83.Replace("DA83/3.3", "DA83/9.9")), null));
                 Assert.Equal(0, beleg.Positionen.Count);
             }
             finally
