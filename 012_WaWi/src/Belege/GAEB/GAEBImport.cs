@@ -26,6 +26,12 @@ namespace WaWi.Belege.GAEB
 
 			switch (Erweiterung)
 			{
+				case ".d83":
+                    ziel = new GAEB90Data(Beleg);
+					break;
+				case ".p83":
+					ziel = new GAEB2000Data(Beleg);
+					break;
 				// The .x83 extension covers several schema versions; the root's default namespace
 				// selects the matching model, and an unknown namespace yields null like an unknown
 				// extension.
@@ -212,6 +218,12 @@ namespace WaWi.Belege.GAEB
 
             switch (FI.Extension.ToLower())
             {
+                case ".d84":
+                    ziel = new GAEB90Data(null);
+                    break;
+                case ".p84":
+                    ziel = new GAEB2000Data(null);
+                    break;
                 case ".x84":
                     ziel = new GAEBXMLData(null);
                     break;
