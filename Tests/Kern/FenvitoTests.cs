@@ -39,6 +39,17 @@ namespace Tests.Fenvito
                   $"GRANT ALL PRIVILEGES ON *.* TO '{kontoName}'@'%' WITH GRANT OPTION;\n" +
                   $"CREATE USER '{Name}'@'127.0.0.1' IDENTIFIED BY '{prüfPasswort}'; GRANT ALL ON `{Name}`.* TO '{Name}'@'127.0.0.1';");
             Prüfung = new DbConnection(new DbConnectionRaw(Name, "127.0.0.1", 3306, Name, prüfPasswort));
+            // FiBu-Parameter, WaWi-Einrichtung und Einheiten hält das Programm einmal je Prozess (ein Mandant je Prozess):
+            // der neue Mandant lädt seine eigenen
+            var statisch = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static;
+            var einheiten = typeof(WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle);
+            var wawiEinheit = typeof(WindowsControlLibrary.SpecialControls.Einheiten.WaWiEinheit);
+            foreach (var (typ, feld) in new[] { (typeof(global::FiBuModul.FiBuEinrichtung.FiBuParameter), "staticParameter"),
+                (typeof(global::WaWi.Belege.WaWiEinrichtung.WaWiEinrichtung), "einrichtung"), (einheiten, "aktEinheitenliste"),
+                (einheiten, "leereEinheit"), (einheiten, "stückEinheit"), (wawiEinheit, "leereWE"), (wawiEinheit, "stückWE"),
+                (wawiEinheit, "stdWE"), (typeof(global::WaWi.Artikel.Artikelstamm.EinkaufsFaktor), "emptyEKF"),
+                (typeof(global::WaWi.Artikel.Artikelstamm.EinkaufsFaktor), "stdEKF") })
+                typ.GetField(feld, statisch).SetValue(null, null);
         }
 
         public User Anmelden()
