@@ -264,6 +264,13 @@ namespace Tests.WaWi
                 Assert.Equal("00:20", k.Dauer);
                 Assert.Equal(new TimeSpan(14, 30, 0), DateTime.Parse(k.Uhrzeit).TimeOfDay);
                 Assert.Empty(Kontakt.GeschäftspartnerKontakte(Geschäftspartner.GeschäftspartnerLaden(901), new ZephirDate(new DateTime(2026, 6, 1)), null));
+
+                // Löschen: der Kontakt ist fort, sein Brief bleibt, vom Kontakt gelöst
+                m.Sql("INSERT INTO briefdokumente (ID, KontaktID, bKontakte) VALUES (9011, " + kontakt.ID + ", 1);");
+                kontakt.Delete();
+                Assert.True(kontakt.Deleted);
+                Assert.Empty(Kontakt.GeschäftspartnerKontakte(Geschäftspartner.GeschäftspartnerLaden(901), new ZephirDate(new DateTime(2026, 5, 1)), null));
+                Assert.Equal("0/0", Convert.ToString(m.Prüfung.getScalar("SELECT CONCAT(KontaktID, '/', bKontakte) FROM briefdokumente WHERE ID=9011")));
             }
             finally
             {
