@@ -212,3 +212,112 @@ CREATE TABLE IF NOT EXISTS `vda4913datensatz` (
   `adaten` MEDIUMTEXT,
   PRIMARY KEY (`vda4913datensatzid`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Sendungen einer Verladung, ihre Lieferscheine, Positionen und Nummern (Fenvito.Dal.Schema.Sendung3*Table, Pakete/Sendung3*.cs)
+CREATE TABLE IF NOT EXISTS `sendung3` (
+  `sendung3id` INT NOT NULL AUTO_INCREMENT,
+  `verladungid` INT NOT NULL DEFAULT 0,
+  `slbnummerpostfix` INT NOT NULL DEFAULT 0,
+  `abeschreibung` TEXT,
+  `afrachtfnr` VARCHAR(255),
+  `dtuebergabe` DATETIME,
+  `efrankschl` SMALLINT NOT NULL DEFAULT 0,
+  `bdfueschl` SMALLINT NOT NULL DEFAULT 0,
+  `etranspmschl` SMALLINT NOT NULL DEFAULT 0,
+  `dteintreffsoll` DATETIME,
+  `dtgeaendert` DATETIME,
+  `position` INT NOT NULL DEFAULT 0,
+  `atransportmittel` VARCHAR(255),
+  `barchiv` TINYINT(1) NOT NULL DEFAULT 0,
+  `kundeid` INT,
+  `VersenderadresseID` INT,
+  PRIMARY KEY (`sendung3id`), KEY (`verladungid`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `sendung3ls` (
+  `sendung3lsid` INT NOT NULL AUTO_INCREMENT,
+  `sendung3id` INT NOT NULL DEFAULT 0,
+  `alsnummer` VARCHAR(255) NOT NULL DEFAULT '',
+  `avdacode` VARCHAR(255) NOT NULL DEFAULT '',
+  `alagerkunde` VARCHAR(255) NOT NULL DEFAULT '',
+  `azeichenkunde` VARCHAR(255) NOT NULL DEFAULT '',
+  `aLandname` VARCHAR(255) NOT NULL DEFAULT '',
+  `aPostfach` VARCHAR(255) NOT NULL DEFAULT '',
+  `aStrasse` VARCHAR(255) NOT NULL DEFAULT '',
+  `aPLZ` VARCHAR(50) NOT NULL DEFAULT '',
+  `aOrt` VARCHAR(255) NOT NULL DEFAULT '',
+  `versandart` INT NOT NULL DEFAULT 0,
+  `azusatz` VARCHAR(255) NOT NULL DEFAULT '',
+  `egedruckt` SMALLINT NOT NULL DEFAULT 0,
+  PRIMARY KEY (`sendung3lsid`), KEY (`sendung3id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `sendung3position` (
+  `sendung3positionid` INT NOT NULL AUTO_INCREMENT,
+  `sendung3id` INT NOT NULL DEFAULT 0,
+  `parentid` INT,
+  `variantenid` INT,
+  `sendung3lsid` INT,
+  `einkaufartikelpositionenid` INT,
+  `fpmenge` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpmengeinsendung` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `vdaschl` INT NOT NULL DEFAULT 0,
+  `etyp` SMALLINT NOT NULL DEFAULT 0,
+  `position` INT NOT NULL DEFAULT 0,
+  `avolleposition` VARCHAR(255) NOT NULL DEFAULT '',
+  `aartikelnummer` VARCHAR(255) NOT NULL DEFAULT '',
+  `aartikelnummer2` VARCHAR(255) NOT NULL DEFAULT '',
+  `abez1` VARCHAR(255) NOT NULL DEFAULT '',
+  `abez2` VARCHAR(255) NOT NULL DEFAULT '',
+  `asachnummerbackup` VARCHAR(255) NOT NULL DEFAULT '',
+  `aaenderung` VARCHAR(255) NOT NULL DEFAULT '',
+  `psnVon` INT NOT NULL DEFAULT 0,
+  `psnBis` INT NOT NULL DEFAULT 0,
+  `barchiv` TINYINT(1) NOT NULL DEFAULT 0,
+  `lagerplatzid` INT,
+  `elabelkennung` SMALLINT NOT NULL DEFAULT 0,
+  `fpmasse` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `datehaltbar` DATETIME,
+  `akommentar` TEXT,
+  `aBestellnummer` VARCHAR(255) NOT NULL DEFAULT '',
+  PRIMARY KEY (`sendung3positionid`), KEY (`sendung3id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `sendung3position2nummer` (
+  `sendung3positionid` INT NOT NULL DEFAULT 0,
+  `azeichnungsnummer` VARCHAR(255) NOT NULL DEFAULT '',
+  `achargennummer` VARCHAR(255) NOT NULL DEFAULT '',
+  `aseriennummer` VARCHAR(255) NOT NULL DEFAULT '',
+  `fpmenge` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `aversionsnummer` VARCHAR(255) NOT NULL DEFAULT '',
+  `dateMHD` DATETIME,
+  KEY (`sendung3positionid`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Packmittelentnahmen und -rückgaben einer Verladung (Pakete/PackmittelLagerverwaltung.cs)
+CREATE TABLE IF NOT EXISTS `packmittellagerentnahme` (
+  `PackmittellagerentnahmeID` INT NOT NULL AUTO_INCREMENT,
+  `Sendung3PositionID` INT NOT NULL DEFAULT 0,
+  `VerladungID` INT,
+  `aZeichnungsnummer` VARCHAR(255),
+  `fpEKPGesamt` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  PRIMARY KEY (`PackmittellagerentnahmeID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- VDA-Kundengruppen: jeder Kunde (kundeid) mit dem Kunden, der die Gruppe führt (masterid) (Pakete/VDAhelper.cs)
+CREATE TABLE IF NOT EXISTS `vdamasterkunde` (
+  `kundeid` INT NOT NULL,
+  `masterid` INT NOT NULL,
+  PRIMARY KEY (`kundeid`), KEY (`masterid`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Sachnummern der Kunden zu den Artikeln (VDA 4905/4913; Variante.cs, Sendung3Position.cs)
+CREATE TABLE IF NOT EXISTS `vda4905artikelzuordnung` (
+  `variantenID` INT NOT NULL,
+  `kundenID` INT NOT NULL,
+  `letzterAbruf` INT NOT NULL DEFAULT 0,
+  `dateLetzterAbruf` DATETIME,
+  `aSachnummerKunde` VARCHAR(255) NOT NULL DEFAULT '',
+  PRIMARY KEY (`variantenID`, `kundenID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `VDA4905artikelzuordnung` AS SELECT * FROM `vda4905artikelzuordnung`', 'DO 0');

@@ -504,14 +504,20 @@ namespace Tests.WaWi
             }
         }
 
-        // Job 6 (VDA 4913): die Übertragungsdatei einer Verladung (noch ohne Sendungen) besteht aus Vorsatz 711 mit Empfänger-,
-        // Sender- und Frachtführernummer, alter und neuer Übertragungsnummer und Datum und Nachsatz 719 mit den Satzzählern, je
+        // Job 6 (VDA 4913): die Übertragungsdatei einer Verladung mit einer Sendung besteht aus Vorsatz 711 mit Empfänger-,
+        // Sender- und Frachtführernummer, alter und neuer Übertragungsnummer und Datum, den Sätzen 712-716 der Sendung und
+        // Nachsatz 719 mit den Satzzählern, je
         // 128 Zeichen, in EBCDIC (IBM273) geschrieben; die Übertragung wird mit ihrem Inhalt gespeichert.
         [Fact]
         public void Vda4913DateiEinerVerladungMitVorUndNachsatz()
         {
             // der Nummernkreis der Verladungen ist Stammdatum des Mandanten (nicht ausgeliefert)
-            m.Sql("INSERT IGNORE INTO wawieinrichtung (WaWiEinrichtungID) VALUES (1);\nINSERT INTO laufendenummern (aBez, aWert) VALUES ('Verladung', '1');");
+            m.Sql("INSERT IGNORE INTO wawieinrichtung (WaWiEinrichtungID) VALUES (1);\nINSERT INTO laufendenummern (aBez, aWert) VALUES ('Verladung', '1');\n" +
+                  "INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez) VALUES (32, 'Stk', 'Stück');\nINSERT IGNORE INTO einkauffaktor (EKFaktorID, EkEinheitID) VALUES (1, 32);\n" +
+                  "INSERT IGNORE INTO basisartikel (BasisArtikelID, VkEinheitID, eVkEinheitModus, EKFaktorID, GarantieEK, GarantieVK, deziLohnminuten, aMatchCode, aZeichnungsnummer, aVersion, " +
+                  "aFakturahinweis, aWarenNr, aBauform, aLetztesKalkulationsschema, aLetztesKalkulationsschemaHerstellkosten, aLetztesKalkulationsschemaEinkaufsstaffeln, aInfofeld) " +
+                  "VALUES (1, 32, 1, 1, 0, 0, 0, '', '', '', '', '', '', '', '', '', '');\n" +
+                  "INSERT IGNORE INTO varianten (VariantenID, BasisArtikelID, aArtikelNummer, aBez) VALUES (1, 1, 'V-1', 'Schraube');");
             var einrichtung = typeof(global::WaWi.Belege.WaWiEinrichtung.WaWiEinrichtung).GetField("einrichtung", BindingFlags.NonPublic | BindingFlags.Static);
             einrichtung.SetValue(null, null);
             string datei = Path.GetTempFileName();
@@ -524,6 +530,16 @@ namespace Tests.WaWi
                 verladung.Sendernummer = "987654321";
                 verladung.FrachtführerNr = "55";
                 verladung.Save();
+                // eine Sendung mit einem Artikel auf Lieferschein 4711 und einem Hinweis
+                Sendung3 sendung = verladung.ErzeugeSendung();
+                var ls = new Sendung3Lieferschein { SendungID = sendung.ID, LieferscheinNr = "LS-4711" };
+                ls.Save();
+                Sendung3Position pos = sendung.ErzeugePosition(Sendung3PositionTyp.Artikel);
+                pos.Artikel = global::WaWi.Artikel.Artikelstamm.Variante.Load(1);
+                pos.MengeInSendungPosition = 7m;
+                pos.Lieferschein = ls;
+                pos.Kommentar = "Vorsicht Glas";
+                verladung.Save();
 
                 var vda = new VDA4913(new DateTime(2026, 6, 15), verladung, 41, 42);
                 vda.ErzeugeStream(false);
@@ -531,10 +547,14 @@ namespace Tests.WaWi
                 File.WriteAllBytes(datei, vda.Stream.ToArray());
 
                 string text = Encoding.GetEncoding(20273).GetString(File.ReadAllBytes(datei));
-                Assert.Equal(256, text.Length);
+                Assert.Equal(new[] { "711", "712", "713", "714", "716", "719" }, Enumerable.Range(0, text.Length / 128).Select(i => text.Substring(i * 128, 3)).ToArray());
                 Assert.Equal("71103" + "12345    " + "987654321" + "00041" + "00042" + "260615", text.Substring(0, 39));
                 Assert.Equal("55       ", text.Substring(48, 9));
-                Assert.StartsWith("719020000001" + "0000000" + "0000000", text.Substring(128));
+                // Sendung 1, Lieferschein 4711, Artikel V-1 zu 7 Stück, sein Hinweis; im Nachsatz je ein 712, 713, 714 und 716
+                Assert.StartsWith("71303" + "00004711", text.Substring(2 * 128));
+                Assert.Equal("V-1                   " + "004000000000700" + "0ST", text.Substring(3 * 128 + 27, 40));
+                Assert.StartsWith("71602" + "Vorsicht Glas ", text.Substring(4 * 128));
+                Assert.StartsWith("719020000001" + "0000001" + "0000001" + "0000001" + "0000000" + "0000001", text.Substring(5 * 128));
                 Assert.Equal(vda.Content, u.Datenbankverbindung.gettext("SELECT adaten FROM vda4913datensatz WHERE uenum=42"));
             }
             finally
