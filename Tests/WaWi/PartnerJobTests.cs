@@ -504,6 +504,55 @@ namespace Tests.WaWi
             }
         }
 
+        // der Nummernkreis der Verladungen ist Stammdatum des Mandanten (nicht ausgeliefert); ein Artikel in Stück, Platz 1 im Normallager und je einer der Systemlager (Typ 1-8)
+        private void VerladungsStammdaten()
+        {
+            m.Sql("INSERT IGNORE INTO wawieinrichtung (WaWiEinrichtungID) VALUES (1);\nINSERT IGNORE INTO laufendenummern (aBez, aWert) VALUES ('Verladung', '1');\n" +
+                  "INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez) VALUES (32, 'Stk', 'Stück');\nINSERT IGNORE INTO einkauffaktor (EKFaktorID, EkEinheitID) VALUES (1, 32);\n" +
+                  "INSERT IGNORE INTO basisartikel (BasisArtikelID, bBestandfuehrung, bLagerplatzfuehrung, VkEinheitID, eVkEinheitModus, EKFaktorID, GarantieEK, GarantieVK, deziLohnminuten, aMatchCode, aZeichnungsnummer, aVersion, " +
+                  "aFakturahinweis, aWarenNr, aBauform, aLetztesKalkulationsschema, aLetztesKalkulationsschemaHerstellkosten, aLetztesKalkulationsschemaEinkaufsstaffeln, aInfofeld) " +
+                  "VALUES (1, 1, 1, 32, 1, 1, 0, 0, 0, '', '', '', '', '', '', '', '', '', '');\n" +
+                  "INSERT IGNORE INTO varianten (VariantenID, BasisArtikelID, aArtikelNummer, aBez) VALUES (1, 1, 'V-1', 'Schraube');\n" +
+                  "INSERT IGNORE INTO lagerort (LagerortID, AnschriftID, aBez, aNummer, aNotizen, aTel, aVorw, aFax, aMobil, aMobilVorw, aEmail) VALUES (1, 0, 'Haupt', '1', '', '', '', '', '', '', '');\n" +
+                  "INSERT IGNORE INTO lagerbereich (LagerBereichID, LagerOrtID, aBez, aNummer, aBemerkung, tragkraft, eTyp) SELECT 10 + seq, 1, 'System', 10 + seq, '', 0, seq FROM seq_0_to_8;\n" +
+                  "INSERT IGNORE INTO lagerplatz (LagerplatzID, LagerOrtID, LagerbereichID, Nummer, aBez, Kapazitaet, bDefault) SELECT IF(seq = 0, 1, 10 + seq), 1, 10 + seq, 10 + seq, 'Platz', 0, 1 FROM seq_0_to_8;");
+        }
+
+        // Job 5 (Packmittellager): 10 Kartons einer Verpackungsposition werden ins Lager zurückgenommen; die Bewegung hängt an
+        // der Position (netto -10 entnommen), der Bestand des Platzes steigt; eine negative Entnahmemenge wird abgewiesen.
+        [Fact]
+        public void PackmittelEinerSendungZurueckgenommen()
+        {
+            VerladungsStammdaten();
+            User u = m.Anmelden();
+            try
+            {
+                var verladung = new Verladung((Kunde)null);
+                verladung.QueryEditmode();
+                verladung.Save();
+                Sendung3Position pack = verladung.ErzeugeSendung().ErzeugePosition(Sendung3PositionTyp.Verpackung);
+                var karton = global::WaWi.Artikel.Artikelstamm.Variante.Load(1);
+                pack.Artikel = karton;
+                verladung.Save();
+                var platz = global::WaWi.Artikel.Lagerverwaltung.LagerManager.GetLagerPlatz(1);
+                var fifo = global::WaWi.Artikel.Lagerverwaltung.Lagerhaltungsstrategien.FIFO;
+
+                PackmittelLagerverwaltung.ErzeugeLagerrückgabe(pack, null, 10m, 2.5m, true, karton, platz, fifo);
+
+                Assert.Equal(-10m, PackmittelLagerverwaltung.GetEntnommeneMenge(pack));
+                var bewegung = Assert.Single(PackmittelLagerverwaltung.GetLagerBewegungen(pack));
+                Assert.True(bewegung.Einlagerung);
+                Assert.Equal(10m, bewegung.Menge);
+                Assert.Equal(1, bewegung.Lagerplatz.ID);
+                Assert.Equal(10m, Convert.ToDecimal(u.Datenbankverbindung.getScalar("SELECT fpBestand FROM lagervariante WHERE VariantenID=1 AND LagerplatzID=1")));
+                Assert.Throws<ApplicationException>(() => PackmittelLagerverwaltung.ErzeugeLagerentnahme(pack, null, -1m, karton, platz, fifo));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
         // Job 6 (VDA 4913): die Übertragungsdatei einer Verladung mit einer Sendung besteht aus Vorsatz 711 mit Empfänger-,
         // Sender- und Frachtführernummer, alter und neuer Übertragungsnummer und Datum, den Sätzen 712-716 der Sendung und
         // Nachsatz 719 mit den Satzzählern, je
@@ -511,13 +560,7 @@ namespace Tests.WaWi
         [Fact]
         public void Vda4913DateiEinerVerladungMitVorUndNachsatz()
         {
-            // der Nummernkreis der Verladungen ist Stammdatum des Mandanten (nicht ausgeliefert)
-            m.Sql("INSERT IGNORE INTO wawieinrichtung (WaWiEinrichtungID) VALUES (1);\nINSERT INTO laufendenummern (aBez, aWert) VALUES ('Verladung', '1');\n" +
-                  "INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez) VALUES (32, 'Stk', 'Stück');\nINSERT IGNORE INTO einkauffaktor (EKFaktorID, EkEinheitID) VALUES (1, 32);\n" +
-                  "INSERT IGNORE INTO basisartikel (BasisArtikelID, VkEinheitID, eVkEinheitModus, EKFaktorID, GarantieEK, GarantieVK, deziLohnminuten, aMatchCode, aZeichnungsnummer, aVersion, " +
-                  "aFakturahinweis, aWarenNr, aBauform, aLetztesKalkulationsschema, aLetztesKalkulationsschemaHerstellkosten, aLetztesKalkulationsschemaEinkaufsstaffeln, aInfofeld) " +
-                  "VALUES (1, 32, 1, 1, 0, 0, 0, '', '', '', '', '', '', '', '', '', '');\n" +
-                  "INSERT IGNORE INTO varianten (VariantenID, BasisArtikelID, aArtikelNummer, aBez) VALUES (1, 1, 'V-1', 'Schraube');");
+            VerladungsStammdaten();
             var einrichtung = typeof(global::WaWi.Belege.WaWiEinrichtung.WaWiEinrichtung).GetField("einrichtung", BindingFlags.NonPublic | BindingFlags.Static);
             einrichtung.SetValue(null, null);
             string datei = Path.GetTempFileName();
