@@ -504,18 +504,18 @@ namespace Tests.WaWi
             }
         }
 
-        // der Nummernkreis der Verladungen ist Stammdatum des Mandanten (nicht ausgeliefert); ein Artikel in Stück, Platz 1 im Normallager und je einer der Systemlager (Typ 1-8)
+        // der Nummernkreis der Verladungen ist Stammdatum des Mandanten (nicht ausgeliefert); ein Artikel und ein Karton in Stück, Platz 1 im Normallager und je einer der Systemlager (Typ 1-8)
         private void VerladungsStammdaten()
         {
             m.Sql("INSERT IGNORE INTO wawieinrichtung (WaWiEinrichtungID) VALUES (1);\nINSERT IGNORE INTO laufendenummern (aBez, aWert) VALUES ('Verladung', '1');\n" +
                   "INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez) VALUES (32, 'Stk', 'Stück');\nINSERT IGNORE INTO einkauffaktor (EKFaktorID, EkEinheitID) VALUES (1, 32);\n" +
                   "INSERT IGNORE INTO basisartikel (BasisArtikelID, bBestandfuehrung, bLagerplatzfuehrung, VkEinheitID, eVkEinheitModus, EKFaktorID, GarantieEK, GarantieVK, deziLohnminuten, aMatchCode, aZeichnungsnummer, aVersion, " +
                   "aFakturahinweis, aWarenNr, aBauform, aLetztesKalkulationsschema, aLetztesKalkulationsschemaHerstellkosten, aLetztesKalkulationsschemaEinkaufsstaffeln, aInfofeld) " +
-                  "VALUES (1, 1, 1, 32, 1, 1, 0, 0, 0, '', '', '', '', '', '', '', '', '', '');\n" +
-                  "INSERT IGNORE INTO varianten (VariantenID, BasisArtikelID, aArtikelNummer, aBez) VALUES (1, 1, 'V-1', 'Schraube');\n" +
+                  "VALUES (1, 1, 1, 32, 1, 1, 0, 0, 0, '', '', '', '', '', '', '', '', '', ''), (2, 1, 1, 32, 1, 1, 0, 0, 0, '', '', '', '', '', '', '', '', '', '');\n" +
+                  "INSERT IGNORE INTO varianten (VariantenID, BasisArtikelID, aArtikelNummer, aBez) VALUES (1, 1, 'V-1', 'Schraube'), (2, 2, 'K-2', 'Karton');\n" +
                   "INSERT IGNORE INTO lagerort (LagerortID, AnschriftID, aBez, aNummer, aNotizen, aTel, aVorw, aFax, aMobil, aMobilVorw, aEmail) VALUES (1, 0, 'Haupt', '1', '', '', '', '', '', '', '');\n" +
-                  "INSERT IGNORE INTO lagerbereich (LagerBereichID, LagerOrtID, aBez, aNummer, aBemerkung, tragkraft, eTyp) SELECT 10 + seq, 1, 'System', 10 + seq, '', 0, seq FROM seq_0_to_8;\n" +
-                  "INSERT IGNORE INTO lagerplatz (LagerplatzID, LagerOrtID, LagerbereichID, Nummer, aBez, Kapazitaet, bDefault) SELECT IF(seq = 0, 1, 10 + seq), 1, 10 + seq, 10 + seq, 'Platz', 0, 1 FROM seq_0_to_8;");
+                  "INSERT IGNORE INTO lagerbereich (LagerBereichID, LagerOrtID, aBez, aNummer, aBemerkung, tragkraft, eTyp) SELECT IF(seq = 0, 1, 10 + seq), 1, IF(seq = 0, 'Halle', 'System'), 10 + seq, '', 0, seq FROM seq_0_to_8;\n" +
+                  "INSERT IGNORE INTO lagerplatz (LagerplatzID, LagerOrtID, LagerbereichID, Nummer, aBez, Kapazitaet, bDefault) SELECT IF(seq = 0, 1, 10 + seq), 1, IF(seq = 0, 1, 10 + seq), IF(seq = 0, 1, 10 + seq), IF(seq = 0, 'Regal A', 'Platz'), 0, seq > 0 FROM seq_0_to_8;");
         }
 
         // Job 5 (Packmittellager): 10 Kartons einer Verpackungsposition werden ins Lager zurückgenommen; die Bewegung hängt an
@@ -561,6 +561,7 @@ namespace Tests.WaWi
         public void Vda4913DateiEinerVerladungMitVorUndNachsatz()
         {
             VerladungsStammdaten();
+            m.Sql("INSERT INTO kunden (KundenID, Nummer, aFirm1, eTyp) VALUES (1301, 130001, 'Werk GmbH', 1);");
             var einrichtung = typeof(global::WaWi.Belege.WaWiEinrichtung.WaWiEinrichtung).GetField("einrichtung", BindingFlags.NonPublic | BindingFlags.Static);
             einrichtung.SetValue(null, null);
             string datei = Path.GetTempFileName();
@@ -573,15 +574,19 @@ namespace Tests.WaWi
                 verladung.Sendernummer = "987654321";
                 verladung.FrachtführerNr = "55";
                 verladung.Save();
-                // eine Sendung mit einem Artikel auf Lieferschein 4711 und einem Hinweis
+                // eine Sendung an den Kunden mit einem Karton, darin ein Artikel auf Lieferschein 4711 mit einem Hinweis
                 Sendung3 sendung = verladung.ErzeugeSendung();
+                sendung.SendungKunde = (Kunde)Geschäftspartner.GeschäftspartnerLaden(1301);
                 var ls = new Sendung3Lieferschein { SendungID = sendung.ID, LieferscheinNr = "LS-4711" };
                 ls.Save();
-                Sendung3Position pos = sendung.ErzeugePosition(Sendung3PositionTyp.Artikel);
+                Sendung3Position karton = sendung.ErzeugePosition(Sendung3PositionTyp.Verpackung);
+                karton.Artikel = global::WaWi.Artikel.Artikelstamm.Variante.Load(2);
+                Sendung3Position pos = karton.ErzeugePosition(Sendung3PositionTyp.Artikel);
                 pos.Artikel = global::WaWi.Artikel.Artikelstamm.Variante.Load(1);
                 pos.MengeInSendungPosition = 7m;
                 pos.Lieferschein = ls;
                 pos.Kommentar = "Vorsicht Glas";
+                verladung.AktualisiereSendungenModified();
                 verladung.Save();
 
                 var vda = new VDA4913(new DateTime(2026, 6, 15), verladung, 41, 42);
@@ -590,14 +595,15 @@ namespace Tests.WaWi
                 File.WriteAllBytes(datei, vda.Stream.ToArray());
 
                 string text = Encoding.GetEncoding(20273).GetString(File.ReadAllBytes(datei));
-                Assert.Equal(new[] { "711", "712", "713", "714", "716", "719" }, Enumerable.Range(0, text.Length / 128).Select(i => text.Substring(i * 128, 3)).ToArray());
+                Assert.Equal(new[] { "711", "712", "713", "714", "716", "715", "719" }, Enumerable.Range(0, text.Length / 128).Select(i => text.Substring(i * 128, 3)).ToArray());
                 Assert.Equal("71103" + "12345    " + "987654321" + "00041" + "00042" + "260615", text.Substring(0, 39));
                 Assert.Equal("55       ", text.Substring(48, 9));
-                // Sendung 1, Lieferschein 4711, Artikel V-1 zu 7 Stück, sein Hinweis; im Nachsatz je ein 712, 713, 714 und 716
+                // Sendung 1, Lieferschein 4711, Artikel V-1 zu 7 Stück, sein Hinweis, ein Karton K-2; im Nachsatz je ein 712 bis 716
                 Assert.StartsWith("71303" + "00004711", text.Substring(2 * 128));
                 Assert.Equal("V-1                   " + "004000000000700" + "0ST", text.Substring(3 * 128 + 27, 40));
                 Assert.StartsWith("71602" + "Vorsicht Glas ", text.Substring(4 * 128));
-                Assert.StartsWith("719020000001" + "0000001" + "0000001" + "0000001" + "0000000" + "0000001", text.Substring(5 * 128));
+                Assert.Equal("K-2                   " + "0000000000001", text.Substring(5 * 128 + 27, 35));
+                Assert.StartsWith("719020000001" + "0000001" + "0000001" + "0000001" + "0000001" + "0000001", text.Substring(6 * 128));
                 Assert.Equal(vda.Content, u.Datenbankverbindung.gettext("SELECT adaten FROM vda4913datensatz WHERE uenum=42"));
             }
             finally
