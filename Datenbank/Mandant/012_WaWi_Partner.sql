@@ -278,5 +278,5 @@ EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Vert
 EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `WaWiAuswertungsPeriode` AS SELECT * FROM `wawiauswertungsperiode`', 'DO 0');
 EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Verkaufsgebiete` AS SELECT * FROM `verkaufsgebiete`', 'DO 0');
 
--- Kontakt.Delete löst die Briefe vom Kontakt (KontaktID=0, bKontakte=0)
-ALTER TABLE `briefdokumente` ADD COLUMN IF NOT EXISTS `KontaktID` INT NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS `bKontakte` TINYINT(1) NOT NULL DEFAULT 0;
+-- Kontakt.Delete löst die Briefe vom Kontakt (KontaktID leer, bKontakte=0)
+ALTER TABLE `briefdokumente` ADD COLUMN IF NOT EXISTS `KontaktID` INT, ADD COLUMN IF NOT EXISTS `bKontakte` TINYINT(1) NOT NULL DEFAULT 0;

@@ -270,7 +270,7 @@ namespace Tests.WaWi
                 kontakt.Delete();
                 Assert.True(kontakt.Deleted);
                 Assert.Empty(Kontakt.GeschäftspartnerKontakte(Geschäftspartner.GeschäftspartnerLaden(901), new ZephirDate(new DateTime(2026, 5, 1)), null));
-                Assert.Equal("0/0", Convert.ToString(m.Prüfung.getScalar("SELECT CONCAT(KontaktID, '/', bKontakte) FROM briefdokumente WHERE ID=9011")));
+                Assert.Equal("0/0", Convert.ToString(m.Prüfung.getScalar("SELECT CONCAT(IFNULL(KontaktID, 0), '/', bKontakte) FROM briefdokumente WHERE ID=9011")));
             }
             finally
             {
