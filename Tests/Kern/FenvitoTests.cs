@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using CallaTia.Basis;
 using DatabaseLibrary;
@@ -30,7 +31,7 @@ namespace Tests.Fenvito
             string wurzel = Path.GetDirectoryName(typeof(MandantFixture).Assembly.Location);
             while (!Directory.Exists(Path.Combine(wurzel, "Datenbank", "Mandant"))) wurzel = Path.GetDirectoryName(wurzel);
             string schema = "";
-            foreach (var f in Directory.GetFiles(Path.Combine(wurzel, "Datenbank", "Mandant"), "*.sql"))
+            foreach (var f in Directory.GetFiles(Path.Combine(wurzel, "Datenbank", "Mandant"), "*.sql").OrderBy(f => f, StringComparer.Ordinal))
                 schema += File.ReadAllText(f) + "\n";
             User.GetCryptedUser(Name, "admin", Passwort, out _, out string kontoName, out string kontoPasswort);
             Mysql($"CREATE DATABASE `{Name}` CHARACTER SET utf8mb4; USE `{Name}`;\n{schema}\n" +
@@ -48,7 +49,7 @@ namespace Tests.Fenvito
                 (typeof(global::WaWi.Belege.WaWiEinrichtung.WaWiEinrichtung), "einrichtung"), (einheiten, "aktEinheitenliste"),
                 (einheiten, "leereEinheit"), (einheiten, "stückEinheit"), (wawiEinheit, "leereWE"), (wawiEinheit, "stückWE"),
                 (wawiEinheit, "stdWE"), (typeof(global::WaWi.Artikel.Artikelstamm.EinkaufsFaktor), "emptyEKF"),
-                (typeof(global::WaWi.Artikel.Artikelstamm.EinkaufsFaktor), "stdEKF") })
+                (typeof(global::WaWi.Artikel.Artikelstamm.EinkaufsFaktor), "stdEKF"), (typeof(WindowsControlLibrary.Währungen.Währung), "ht_cache") })
                 typ.GetField(feld, statisch).SetValue(null, null);
         }
 
