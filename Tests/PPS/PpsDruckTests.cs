@@ -144,6 +144,9 @@ namespace Tests.Pps
                 ((KalkAGGrundlagen)kalk.KalkulationsGrundlagen[1]).Kalkulationssperre = true;
                 var staffel = kalk.KalkulationCollection.Add();
                 staffel.MengeAb = new WertEinheit(10m, tech.Losgröße.AktEinheit);
+                // die Nettodurchlaufzeiten setzt der Kalkulator nur mit eingeschalteter Durchlaufzeit; gespeichert wird die Staffel immer
+                staffel.GesamtDurchlaufzeitNetto = 0;
+                staffel.DurchlaufzeitAnteilFL = 0;
                 var staffeln = new ArrayList { staffel };
                 object vorschau = null;
                 string meldung = MitVorschau(() => vorschau = PPS.Planung.Technologien.TechnologieDruck.KalkulationDrucken(staffeln, kalk));
