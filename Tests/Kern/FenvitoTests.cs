@@ -49,8 +49,17 @@ namespace Tests.Fenvito
                 (typeof(global::WaWi.Belege.WaWiEinrichtung.WaWiEinrichtung), "einrichtung"), (einheiten, "aktEinheitenliste"),
                 (einheiten, "leereEinheit"), (einheiten, "stückEinheit"), (wawiEinheit, "leereWE"), (wawiEinheit, "stückWE"),
                 (wawiEinheit, "stdWE"), (typeof(global::WaWi.Artikel.Artikelstamm.EinkaufsFaktor), "emptyEKF"),
-                (typeof(global::WaWi.Artikel.Artikelstamm.EinkaufsFaktor), "stdEKF"), (typeof(WindowsControlLibrary.Währungen.Währung), "ht_cache") })
+                (typeof(global::WaWi.Artikel.Artikelstamm.EinkaufsFaktor), "stdEKF"), (typeof(WindowsControlLibrary.Währungen.Währung), "ht_cache"),
+                (typeof(global::WaWi.Berichtsgenerator.BenutzerlistenTabelle), "tabellen"), (typeof(global::WaWi.Artikel.Artikelstamm.Variante), "dictCacheArtikel"),
+                (typeof(global::WaWi.Artikel.Lagerverwaltung.LagerEinzelobjekt), "dict_cacheGetLager"), (typeof(global::WaWi.Artikel.Lagerverwaltung.LagerEinzelobjekt), "dict_cacheGetLagerNummer"),
+                (typeof(global::WaWi.Artikel.Lagerverwaltung.LagerEinzelobjekt), "dict_cacheGetGPBezeichnung") })
                 typ.GetField(feld, statisch).SetValue(null, null);
+            foreach (var (typ, feld) in new[] { (typeof(global::WaWi.Artikel.Artikelstamm.EinkaufsFaktor), "dictID"), (typeof(global::WaWi.Artikel.Artikelstamm.EinkaufsFaktor), "dictHash"),
+                (typeof(global::WaWi.Artikel.Lagerverwaltung.LagerManager), "defaultLagerplatz"),
+                (typeof(global::WaWi.Artikel.Lagerverwaltung.LagerManager), "dictLagerplätze"), (typeof(global::WaWi.Artikel.Lagerverwaltung.LagerManager), "dictLagerbereiche"),
+                (typeof(global::WaWi.Artikel.Lagerverwaltung.LagerManager), "dictLagerName"), (typeof(global::WaWi.Artikel.Lagerverwaltung.LagerManager), "dictLagerBereichName"),
+                (typeof(global::WaWi.Artikel.Lagerverwaltung.LagerManager), "dictLagerPlatzName") })
+                ((System.Collections.IDictionary)typ.GetField(feld, statisch).GetValue(null)).Clear();
         }
 
         public User Anmelden()

@@ -91,7 +91,12 @@ namespace Tests.Pps
                 new Parameter("TechnologieID", tech.ID));
             foreach (var (nr, bez) in new[] { (10, "Sägen"), (20, "Drehen") })
             {
-                var ag = new Arbeitsgang { Bezeichnung = bez, CanEigen = false };
+                var ag = new Arbeitsgang { Bezeichnung = bez };
+                // die Zeiten schreibt das Arbeitsgangfenster immer mit (hier alle 0 min)
+                var minute = EinheitenTabelle.GetEinheitByID(12);
+                var zeiten = ag.Eigenleistung.Zeitobjekt;
+                zeiten.TS = zeiten.TWP = zeiten.TMP = zeiten.TQ = zeiten.TT = new WertEinheit(0m, minute);
+                ag.Eigenleistung.Modified = true;
                 ag.Save();
                 var pos = new TechnologiePosition(tech.Positioncollection, tech) { PositionsNummer = nr, Arbeitsgang = ag, KomponentID = ag.ID };
                 tech.Positioncollection.UpdateSinglePosition(pos, true);
