@@ -509,10 +509,10 @@ namespace Tests.WaWi
         {
             m.Sql("INSERT IGNORE INTO wawieinrichtung (WaWiEinrichtungID) VALUES (1);\nINSERT IGNORE INTO laufendenummern (aBez, aWert) VALUES ('Verladung', '1');\n" +
                   "INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez) VALUES (32, 'Stk', 'Stück');\nINSERT IGNORE INTO einkauffaktor (EKFaktorID, EkEinheitID) VALUES (1, 32);\n" +
-                  "INSERT IGNORE INTO basisartikel (BasisArtikelID, bBestandfuehrung, bLagerplatzfuehrung, VkEinheitID, eVkEinheitModus, EKFaktorID, GarantieEK, GarantieVK, deziLohnminuten, aMatchCode, aZeichnungsnummer, aVersion, " +
+                  "REPLACE INTO basisartikel (BasisArtikelID, bBestandfuehrung, bLagerplatzfuehrung, VkEinheitID, eVkEinheitModus, EKFaktorID, GarantieEK, GarantieVK, deziLohnminuten, aMatchCode, aZeichnungsnummer, aVersion, " +
                   "aFakturahinweis, aWarenNr, aBauform, aLetztesKalkulationsschema, aLetztesKalkulationsschemaHerstellkosten, aLetztesKalkulationsschemaEinkaufsstaffeln, aInfofeld) " +
                   "VALUES (1, 1, 1, 32, 1, 1, 0, 0, 0, '', '', '', '', '', '', '', '', '', ''), (2, 1, 1, 32, 1, 1, 0, 0, 0, '', '', '', '', '', '', '', '', '', '');\n" +
-                  "INSERT IGNORE INTO varianten (VariantenID, BasisArtikelID, aArtikelNummer, aBez) VALUES (1, 1, 'V-1', 'Schraube'), (2, 2, 'K-2', 'Karton');\n" +
+                  "REPLACE INTO varianten (VariantenID, BasisArtikelID, aArtikelNummer, aBez) VALUES (1, 1, 'V-1', 'Schraube'), (2, 2, 'K-2', 'Karton');\n" +
                   "INSERT IGNORE INTO lagerort (LagerortID, AnschriftID, aBez, aNummer, aNotizen, aTel, aVorw, aFax, aMobil, aMobilVorw, aEmail) VALUES (1, 0, 'Haupt', '1', '', '', '', '', '', '', '');\n" +
                   "INSERT IGNORE INTO lagerbereich (LagerBereichID, LagerOrtID, aBez, aNummer, aBemerkung, tragkraft, eTyp) SELECT IF(seq = 0, 1, 10 + seq), 1, IF(seq = 0, 'Halle', 'System'), 10 + seq, '', 0, seq FROM seq_0_to_8;\n" +
                   "INSERT IGNORE INTO lagerplatz (LagerplatzID, LagerOrtID, LagerbereichID, Nummer, aBez, Kapazitaet, bDefault) SELECT IF(seq = 0, 1, 10 + seq), 1, IF(seq = 0, 1, 10 + seq), IF(seq = 0, 1, 10 + seq), IF(seq = 0, 'Regal A', 'Platz'), 0, seq > 0 FROM seq_0_to_8;");
