@@ -55,3 +55,41 @@ CREATE TABLE IF NOT EXISTS `kreditkarte` (
   PRIMARY KEY (`KredID`),
   KEY `KreditkartenID` (`KreditkartenID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Dokumentenpfade je Bereich (DocPfad, DokPfadFormular): eine Zeile mit den Stammordnern der Dateiablage
+CREATE TABLE IF NOT EXISTS `dokumentenpfade` (
+  `ID` INT NOT NULL AUTO_INCREMENT,
+  `Allgemein` VARCHAR(255), `Kunden` VARCHAR(255), `Lieferanten` VARCHAR(255), `Artikel` VARCHAR(255),
+  `Mandanten` VARCHAR(255), `Personal` VARCHAR(255), `Leiharbeiter` VARCHAR(255), `Projekte` VARCHAR(255),
+  `Planung` VARCHAR(255), `Postbuch` VARCHAR(255), `Briefe` VARCHAR(255), `Aktionen` VARCHAR(255),
+  `PPS_Ressourcen` VARCHAR(255), `PPS_AG` VARCHAR(255), `PPS_Fertigung` VARCHAR(255), `Import` VARCHAR(255),
+  `Vertraege_Einkauf` VARCHAR(255), `Vertraege_Verkauf` VARCHAR(255), `Anlagengut` VARCHAR(255),
+  `Pruefauftraege` VARCHAR(255), `Pruefplaene` VARCHAR(255), `Rechnungswesen` VARCHAR(255),
+  `belegeinrichtung` VARCHAR(255), `Technologie` VARCHAR(255),
+  PRIMARY KEY (`ID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Baumstrukturen als verschachtelte Mengen (Struktur, StrukturTreeView); je StrukturTyp eine Wurzel, deren
+-- StrukturTypID die Nummer des Typs ist (root der Knoten)
+CREATE TABLE IF NOT EXISTS `strukturtyp` (
+  `StrukturTypID` INT NOT NULL AUTO_INCREMENT,
+  `aBezeichnung` TEXT,
+  `lft` INT NOT NULL,
+  `rgt` INT NOT NULL,
+  `root` INT NOT NULL,
+  PRIMARY KEY (`StrukturTypID`),
+  KEY `root` (`root`, `lft`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4 AUTO_INCREMENT=2000;
+
+INSERT IGNORE INTO `strukturtyp` (`StrukturTypID`, `aBezeichnung`, `lft`, `rgt`, `root`) VALUES
+  (1988, 'Fahrzeugnutzungsstruktur', 1, 2, 1988), (1989, 'Arbeitsgangstruktur', 1, 2, 1989), (1990, 'Materialstruktur', 1, 2, 1990),
+  (1991, 'Schichtstruktur', 1, 2, 1991), (1994, 'Stücklistenstruktur', 1, 2, 1994);
+
+-- Bezeichnung der Bundesländer eines Landes (Einzahl/Mehrzahl; Anschriftseingabe, Länder).
+-- Spalten aus Fenvito.Dal.Schema.BundeslandbezeichnungTable
+CREATE TABLE IF NOT EXISTS `bundeslandbezeichnung` (
+  `BundeslandBezeichnungID` INT NOT NULL AUTO_INCREMENT,
+  `aBezeichnungEinzahl` VARCHAR(255),
+  `aBezeichnungMehrzahl` VARCHAR(255),
+  PRIMARY KEY (`BundeslandBezeichnungID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

@@ -1,0 +1,211 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Daten;
+using Tests.Fenvito;
+using Tests.Steuerelemente;
+using Xunit;
+
+namespace Tests.Fenster
+{
+    // Fenster des Fenster-Rahmens (018) hinter der Anmeldung, je eines mit seiner Arbeit auf MariaDB
+    public class FensterJobTests : IClassFixture<XvfbAnzeige>, IClassFixture<MandantFixture>
+    {
+        private readonly MandantFixture m;
+
+        public FensterJobTests(XvfbAnzeige x, MandantFixture f) => m = f;
+
+        private static T Feld<T>(object f, string name) =>
+            (T)f.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(f);
+
+        private static void Aufruf(object f, string name) =>
+            f.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(f, new object[] { null, EventArgs.Empty });
+
+        private string Sql(string sql) => MandantFixture.Mysql($"USE `{m.Name}`; {sql}").Trim();
+
+        // Antwortet auf modale Dialoge wie ein Anwender: jeder Takt gibt das oberste offene Fenster an die Antwort, die es
+        // (nachgestellt, damit der Takt zurückkehrt) bedient und true liefert, wenn sie fertig ist
+        private static Timer Anwender(Func<Form, bool> Antwort)
+        {
+            var t = new Timer { Interval = 200 };
+            t.Tick += (s, e) =>
+            {
+                var f = Application.OpenForms.Cast<Form>().LastOrDefault(o => o.Visible);
+                if (f != null && f.IsHandleCreated)
+                    f.BeginInvoke((Action)(() => { if (Antwort(f)) t.Stop(); }));
+            };
+            t.Start();
+            return t;
+        }
+
+        // Anschriftseingabe: Straße, Ort, PLZ und Land aus den Feldern des Steuerelements kommen in den Datensatz und mit ihm in
+        // die Anschriftentabelle
+        [Fact]
+        public void AnschriftfeldSchreibtDieEingabeInDieAnschrift()
+        {
+            Sql("INSERT INTO land (LandID, aLandname, aISO3166_A3) VALUES (77, 'Testland', 'TST');");
+            m.Anmelden();
+            using (var träger = new Form())
+            using (var feld = new WindowsControlLibrary.AnschriftControls.AnschriftControl())
+            {
+                träger.Controls.Add(feld);
+                träger.Show();
+                var anschrift = new WindowsControlLibrary.AnschriftControls.Anschrift(false);
+                feld.Anschrift = anschrift;
+                feld.tbStraße.Text = "Hauptstraße 5";
+                feld.tbOrt.Text = "Köln";
+                feld.tbPLZ.Text = "50667";
+                feld.cobLand.SelectedID = 77;
+                Assert.True(feld.ValidateAndAcceptChanges());
+                anschrift.Save();
+                Assert.Equal("Hauptstraße 5\tKöln\t50667\t77", Sql($"SELECT aStrasse, aOrt, aPLZ, LandID FROM anschrift WHERE AnschriftID={anschrift.ID};"));
+            }
+        }
+
+        // Dokumentenpfade (Fenster mit Lizenzprüfung, ohne Lizenztyp): ohne Lizenz öffnet das Fenster nicht; der Stammordner und
+        // ein Bereichsordner, wie das Fenster sie mit OK übergibt (DocPfad), stehen in der Pfadtabelle
+        [Fact]
+        public void DokumentenpfadeWerdenGespeichert()
+        {
+            var u = m.Anmelden();
+            Assert.Throws<CallaTia.LicenseException>(() => new WindowsControlLibrary.SpecialControls.Dokumentenverwaltung.DokPfadFormular(u));
+            var dp = new WindowsControlLibrary.SpecialControls.Dokumentenverwaltung.DocPfad(u);
+            typeof(WindowsControlLibrary.SpecialControls.Dokumentenverwaltung.DocPfad).GetProperty("Allgemein").SetValue(dp, "/srv/dok/");   // SetzePfad des Fensters
+            typeof(WindowsControlLibrary.SpecialControls.Dokumentenverwaltung.DocPfad).GetProperty("Kunde").SetValue(dp, "/srv/dok/Kunden/");
+            dp.Save();
+            Assert.Equal("/srv/dok/\t/srv/dok/Kunden/", Sql("SELECT Allgemein, Kunden FROM dokumentenpfade;"));
+        }
+
+        // Strukturbaum: ein neuer Stamm über das Kontextmenü entsteht als Kind der Wurzel des Typs (verschachtelte Menge) und
+        // steht nach dem Neuladen im Baum
+        [Fact]
+        public void StrukturbaumLegtNeuenStammUnterDerWurzelAn()
+        {
+            var u = m.Anmelden();
+            using (var träger = new Form())
+            using (var baum = new WindowsControlLibrary.Strukturen.StrukturTreeView { User = u })
+            {
+                träger.Controls.Add(baum);
+                träger.Show();
+                var typ = WindowsControlLibrary.Strukturen.StrukturTyp.Material;
+                baum.Init(typ);
+                baum.ContextMenu.MenuItems[0].PerformClick();          // "Neuer Stamm"
+                baum.Init(typ);
+                TreeNode knoten = Assert.Single(baum.Nodes.Cast<TreeNode>());
+                Assert.Equal("1990\t2\t3\t1990\t1\t4", Sql($"SELECT s.root, s.lft, s.rgt, w.StrukturTypID, w.lft, w.rgt FROM strukturtyp s JOIN strukturtyp w " +
+                    $"ON w.StrukturTypID=s.root WHERE s.StrukturTypID={(int)knoten.Tag};"));
+            }
+        }
+
+        // Benachrichtigung: eine Meldung in der Schlange des Hauptfensters erscheint als Popup mit Überschrift und Text
+        [Fact]
+        public void MeldungErscheintAlsBenachrichtigung()
+        {
+            m.Anmelden();
+            var schlange = new WindowsControlLibrary.Notifications.MeldungPopupSchlange();
+            using (var haupt = new Form())
+            {
+                haupt.Show();
+                Forms.MainWindowHelper.MainWindow = haupt;
+                Forms.MainWindowHelper.NotificationPopupQueue = schlange;
+                try
+                {
+                    schlange.StarteSchlange(WindowsControlLibrary.Notifications.MeldungsPosition.BottomRight);
+                    var form = new WindowsControlLibrary.Notifications.MessagePopupForm(new ZephirMessage("Lieferung eingetroffen", "Wareneingang"));
+                    schlange.FügeHinuzMeldung(new WindowsControlLibrary.Notifications.MeldungPopup(form, 8000));
+                    for (int i = 0; i < 50 && !form.Visible; i++) { Application.DoEvents(); System.Threading.Thread.Sleep(100); }
+                    Assert.True(form.Visible);
+                    Assert.Equal("Wareneingang", Feld<Label>(form, "laTitle").Text);
+                    Assert.Equal("Lieferung eingetroffen", Feld<Label>(form, "laText").Text);
+                }
+                finally
+                {
+                    schlange.StoppeSchlange();
+                    Forms.MainWindowHelper.NotificationPopupQueue = null;
+                    Forms.MainWindowHelper.MainWindow = null;
+                }
+            }
+        }
+
+        // Meldungen des VerweisManagers der Fenster: die Rückfrage als MessageBox liefert die Wahl des Anwenders, die
+        // Protokollausgabe zeigt den Text im Protokollfenster
+        [Fact]
+        public void VerweisManagerFragtUndZeigtDasProtokoll()
+        {
+            m.Anmelden();
+            var vorher = VerweisManager.Instanz;
+            VerweisManager.Instanz = new Forms.VerweisManager(Tools.ZephirPaket.Avenue);
+            string protokoll = null;
+            try
+            {
+                using (Anwender(f => { f.DialogResult = DialogResult.Yes; return true; }))
+                    Assert.Equal(DialogResult.Yes, VerweisManager.SendeNachricht_OBSOLETE("Wirklich löschen?", "Frage", MessageBoxButtons.YesNo));
+                using (Anwender(f =>
+                {
+                    if (!(f is WindowsControlLibrary.Misc.ProtokollDialog)) return false;
+                    protokoll = Feld<TextBox>(f, "textbox").Text;
+                    f.Close();
+                    return true;
+                }))
+                    VerweisManager.SendeNachricht("Zeile 1\nZeile 2", "Import", Output: MessageOutput.Protokoll);
+                Assert.Equal("Zeile 1" + Environment.NewLine + "Zeile 2", protokoll);
+            }
+            finally
+            {
+                VerweisManager.Instanz = vorher;
+            }
+        }
+
+        // Fehlerbericht: eine Ausnahme öffnet den Fehlerdialog; "Senden" mit Beschreibung schickt den Bericht als Mail über den
+        // SMTP-Server des Mandanten (SMTP-Ersatz)
+        [Fact]
+        public void FehlerberichtGehtAlsMailAnDenSupport()
+        {
+            var u = m.Anmelden();
+            var vorher = VerweisManager.Instanz;
+            var client = WindowsControlLibrary.Benutzerverwaltung.User.ExternerEMailClient;
+            VerweisManager.Instanz = new Forms.VerweisManager(Tools.ZephirPaket.Avenue);
+            using (var senke = new SmtpErsatz.SmtpSenke())
+                try
+                {
+                    WindowsControlLibrary.Mandanten.Mandant.Current.SMTP_Server = "127.0.0.1";
+                    WindowsControlLibrary.Mandanten.Mandant.Current.SMTP_Port = senke.Port;
+                    WindowsControlLibrary.Benutzerverwaltung.User.ExternerEMailClient = WindowsControlLibrary.Benutzerverwaltung.EmailClients.SMTP;
+                    bool gesendet = false;
+                    using (Anwender(f =>
+                    {
+                        if (f is WindowsControlLibrary.BugReporterDialoge.BugDialog && !gesendet) { gesendet = true; Aufruf(f, "buSenden_Click"); }
+                        else if (f is WindowsControlLibrary.BugReporterDialoge.SendBugDialog)
+                        {
+                            Feld<TextBox>(f, "tbZusatzInfo").Text = "Beim Speichern des Kunden";
+                            Feld<Button>(f, "buOK").PerformClick();
+                            return true;
+                        }
+                        return false;
+                    }))
+                        VerweisManager.SendeAusnahme(new InvalidOperationException("Datensatz gesperrt"));
+                    var mail = Assert.Single(senke.Mails);
+                    Assert.Contains("Datensatz gesperrt", mail.Kopf("Subject"));
+                    string rumpf = mail.Text.Substring(mail.Text.IndexOf("base64") + 6);   // Text des Berichts (base64)
+                    rumpf = rumpf.Substring(0, rumpf.IndexOf("--"));
+                    Assert.Contains("Beim Speichern des Kunden", System.Text.Encoding.UTF8.GetString(
+                        Convert.FromBase64String(string.Concat(rumpf.Split((char[])null, StringSplitOptions.RemoveEmptyEntries)))));
+                }
+                finally
+                {
+                    VerweisManager.Instanz = vorher;
+                    WindowsControlLibrary.Benutzerverwaltung.User.ExternerEMailClient = client;
+                }
+        }
+
+        // Mandanteneinrichtung (Lizenztyp Mandant): ohne Lizenz öffnet das Fenster nicht
+        [Fact]
+        public void MandanteneinrichtungVerweigertOhneLizenz()
+        {
+            var u = m.Anmelden();
+            Assert.Throws<CallaTia.LicenseException>(() => new WindowsControlLibrary.Mandanten.MandantEinrichtungFormular(u, true));
+        }
+    }
+}
