@@ -200,6 +200,59 @@ namespace Tests.Fenster
                 }
         }
 
+        // Neuigkeiten (wie nach einem Update): das Fenster des VerweisManagers lädt die News-PDFs vom Update-Server-Ersatz und
+        // zeigt je Version einen Knopf, die laufende Hauptversion hervorgehoben; OK bestätigt
+        [Fact]
+        public void NeuigkeitenfensterZeigtJeVersionEinPdf()
+        {
+            m.Anmelden();
+            string server = Path.Combine(Path.GetTempPath(), "news_" + Guid.NewGuid().ToString("N"));
+            string ordner = Path.Combine(server, Tools.ZephirPaket.Dokumentation.PaketKey, Tools.ZephirDokumentation.News.UpdFolder);
+            Directory.CreateDirectory(ordner);
+            foreach (var datei in new[] { "News-Avenue_GER_1.0.pdf", "News-Avenue_GER_2.0.pdf", "News-Avenue_FRE_2.0.pdf" })
+                File.WriteAllText(Path.Combine(ordner, datei), datei);
+            string wurzel = Path.GetDirectoryName(typeof(FensterJobTests).Assembly.Location);
+            while (!Directory.Exists(Path.Combine(wurzel, "stubs", "UpdateServer"))) wurzel = Path.GetDirectoryName(wurzel);
+            var l = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((System.Net.IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            var proz = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("python3",
+                $"\"{Path.Combine(wurzel, "stubs", "UpdateServer", "update_server.py")}\" \"{server}\" {port}") { UseShellExecute = false });
+            const string Schlüssel = @"SOFTWARE\Valnefen\DB_Update";
+            object alt;
+            using (var k = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(Schlüssel)) alt = k.GetValue("UpdateServer");
+            var vorher = VerweisManager.Instanz;
+            try
+            {
+                using (var k = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(Schlüssel)) k.SetValue("UpdateServer", $"http://127.0.0.1:{port}/");
+                for (int i = 0; i < 50; i++)   // bis der Server lauscht
+                    try { using (new System.Net.Sockets.TcpClient("127.0.0.1", port)) break; }
+                    catch (System.Net.Sockets.SocketException) { System.Threading.Thread.Sleep(100); }
+                VerweisManager.Instanz = new Forms.VerweisManager(Tools.ZephirPaket.Avenue);
+                Button[] knöpfe = null;
+                using (Anwender(f =>
+                {
+                    if (!(f is Mainproject.NewsDialog)) return false;
+                    knöpfe = Feld<FlowLayoutPanel>(f, "flpAddButtons").Controls.Cast<Button>().ToArray();
+                    f.DialogResult = DialogResult.OK;
+                    return true;
+                }))
+                    Assert.True(Logik.VerweisManager.Instanz.ShowNewsDialog(new Version(2, 0), true, false));
+                Assert.Equal(new[] { "1.0.0", "2.0.0" }, knöpfe.Select(b => b.Text));
+                Assert.NotEqual(knöpfe[0].BackColor, knöpfe[1].BackColor);
+                Assert.Contains("_GER_", ((SyneLin.DokumentationManager.Dokument)knöpfe[1].Tag).UpdElement.ElementName);
+            }
+            finally
+            {
+                VerweisManager.Instanz = vorher;
+                proz.Kill();
+                using (var k = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(Schlüssel))
+                    if (alt == null) k.DeleteValue("UpdateServer", false); else k.SetValue("UpdateServer", alt);
+                Directory.Delete(server, true);
+            }
+        }
+
         // Mandanteneinrichtung (Lizenztyp Mandant): ohne Lizenz öffnet das Fenster nicht
         [Fact]
         public void MandanteneinrichtungVerweigertOhneLizenz()
