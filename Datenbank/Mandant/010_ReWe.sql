@@ -1148,13 +1148,25 @@ CREATE TABLE IF NOT EXISTS `mwstumstellung` (
   PRIMARY KEY (`MwStID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 -- Finanzämter nach Bundesfinanzamtsnummer (ElsterEinrichtung.Finanzamt*; Stammdaten, nicht mitgeliefert)
+-- (Finanzämter-Fenster 018 und Finanzamt 015: alle Spalten aus Fenvito.Dal.Schema.FinanzaemterTable, Schlüssel FinanzamtID)
 CREATE TABLE IF NOT EXISTS `finanzaemter` (
-  `BUFA_Nr` INT NOT NULL,
+  `FinanzamtID` INT NOT NULL AUTO_INCREMENT,
+  `BUFA_Nr` INT,
   `Finanzamtsname` VARCHAR(255),
   `Strasse` VARCHAR(255),
   `PLZ` VARCHAR(20),
   `Ort` VARCHAR(255),
-  PRIMARY KEY (`BUFA_Nr`)
+  `Ergaenzung_FAName` VARCHAR(255), `Telefon` VARCHAR(255), `FAX` VARCHAR(255), `PLZ_Grosskunden` VARCHAR(255),
+  `PLZ_Postfach` VARCHAR(255), `Postfach_Nr` VARCHAR(255), `BLZ_1` VARCHAR(255), `Kontonummer_1` VARCHAR(255),
+  `Bankbezeichnung_1` VARCHAR(255), `IBAN_1` VARCHAR(255), `BIC_1` VARCHAR(255),
+  `Kontoinhaber_1_BUFA_Nr` VARCHAR(255), `BLZ_oertlich` VARCHAR(255), `Kontonummer_oertlich` VARCHAR(255),
+  `Bankbezeichnung_oertlich` VARCHAR(255), `IBAN_oertlich` VARCHAR(255), `BIC_oertlich` VARCHAR(255),
+  `Kontoinhaber_oertlich_BUFA_Nr` VARCHAR(255), `Oeffnungszeiten` VARCHAR(255), `EMAIL_Adresse` VARCHAR(255),
+  `EMAIL_Adresse_neuerDS` VARCHAR(255), `URL` VARCHAR(255), `URL_neuerDS` VARCHAR(255),
+  `Bemerkung` VARCHAR(255), `Hauptstelle_BUFA_Nr` VARCHAR(255), `Hauptstelle_Aussenstellen` VARCHAR(255),
+  `LandID` INT, `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0, `bSystem` TINYINT(1) NOT NULL DEFAULT 0,
+  PRIMARY KEY (`FinanzamtID`),
+  KEY `BUFA_Nr` (`BUFA_Nr`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- Quellensteuermeldung (PeriodenAbschluss.Quellensteuer.QStMeldung, nur kolumbianische Kontenrahmen): Kopf, gespeicherte

@@ -253,6 +253,29 @@ namespace Tests.Fenster
             }
         }
 
+        // Finanzämter (Fenster mit Lizenz FibuBasis, verweigert ohne Lizenz): ein Finanzamt, wie das Fenster es anlegt und
+        // speichert (Finanzamt), steht im Land des Mandanten und wird vom Suchpanel des Fensters über den Namen gefunden
+        [Fact]
+        public void FinanzamtWirdGespeichertUndImSuchpanelGefunden()
+        {
+            m.Anmelden();
+            Assert.Throws<CallaTia.LicenseException>(() => new WindowsControlLibrary.FinanzamtControls.FinanzamtFormular());
+            var fa = new WindowsControlLibrary.FinanzamtControls.Finanzamt { Bufa_nr = "5214", Bezeichnung = "Köln-Altstadt", Ort = "Köln" };
+            fa.Save();
+            fa.LeaveEditmode();
+            using (var träger = new Form())
+            using (var panel = new WindowsControlLibrary.FinanzamtControls.FinanzamtSuchPanel())
+            {
+                träger.Controls.Add(panel);
+                träger.Show();
+                Feld<TextBox>(panel, "tbSuchbegriff").Text = "Altstadt";
+                panel.SucheBeginnen();
+                var treffer = Assert.Single(panel.FinanzamtListview.VirtuelleItems);
+                Assert.Equal(fa.ID, treffer.DatensatzID);
+            }
+            Assert.Equal("5214\tKöln-Altstadt\tKöln", Sql($"SELECT BUFA_Nr, Finanzamtsname, Ort FROM finanzaemter WHERE FinanzamtID={fa.ID};"));
+        }
+
         // Mandanteneinrichtung (Lizenztyp Mandant): ohne Lizenz öffnet das Fenster nicht
         [Fact]
         public void MandanteneinrichtungVerweigertOhneLizenz()
