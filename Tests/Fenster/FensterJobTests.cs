@@ -276,6 +276,35 @@ namespace Tests.Fenster
             Assert.Equal("5214\tKöln-Altstadt\tKöln", Sql($"SELECT BUFA_Nr, Finanzamtsname, Ort FROM finanzaemter WHERE FinanzamtID={fa.ID};"));
         }
 
+        // Benutzer- und Gruppenauswahl der Benutzerverwaltung: der Auswahldialog findet den Benutzer über den Namensanfang und
+        // liefert ihn beim Markieren; das Gruppen-Suchpanel findet die Gruppe über ihre Beschreibung
+        [Fact]
+        public void BenutzerUndGruppeWerdenUeberDieAuswahlGefunden()
+        {
+            var u = m.Anmelden();
+            Sql($"UPDATE user SET aName='Musterfrau', aVName='Erika', aUsernummer='U7' WHERE UserID={u.ID}; " +
+                "INSERT INTO benutzergruppen (aName, aBeschreibung) VALUES ('Vertrieb', 'Innendienst Nord'), ('Lager', 'Versand');");
+            using (var dlg = new WindowsControlLibrary.Benutzerverwaltung.BenutzerauswahlDialog(null))
+            {
+                dlg.Show();
+                Feld<TextBox>(dlg, "tbSuche").Text = "Muster";
+                Aufruf(dlg, "buAktualisieren_Click");
+                var lv = Feld<ListView>(dlg, "lvBenutzer");
+                Assert.Equal("Erika", Assert.Single(lv.Items.Cast<ListViewItem>()).SubItems[Feld<ColumnHeader>(dlg, "chVorname").Index].Text);
+                lv.Items[0].Selected = true;
+                Assert.Equal(u.ID, dlg.AusgewählterUser.ID);
+            }
+            using (var träger = new Form())
+            using (var panel = new WindowsControlLibrary.Benutzerverwaltung.GruppenSuchPanel { User = u })   // wie InitForm des Fensters
+            {
+                träger.Controls.Add(panel);
+                träger.Show();
+                panel.tbSuche.Text = "Innen";
+                panel.SucheBeginnen();
+                Assert.Equal("Vertrieb", Assert.Single(panel.lvGruppen.Items.Cast<ListViewItem>()).SubItems[panel.chName.Index].Text);
+            }
+        }
+
         // Mandanteneinrichtung (Lizenztyp Mandant): ohne Lizenz öffnet das Fenster nicht
         [Fact]
         public void MandanteneinrichtungVerweigertOhneLizenz()
