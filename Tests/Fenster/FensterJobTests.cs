@@ -305,6 +305,23 @@ namespace Tests.Fenster
             }
         }
 
+        // Bereinigen des Änderungsverlaufs (aus der Änderungsübersicht): OK löscht die Einträge des Moduls vor dem vorgeschlagenen
+        // Datum (ein Jahr zurück); jüngere und die anderer Module bleiben
+        [Fact]
+        public void VerlaufBereinigenLoeschtAlteEintraegeDesModuls()
+        {
+            m.Anmelden();
+            Sql("DELETE FROM history; INSERT INTO history (dateZeit, aFeld, eHistoryModul, DatensatzID) VALUES " +
+                "(NOW() - INTERVAL 3 YEAR, 'alt', 4, 1), (NOW(), 'neu', 4, 1), (NOW() - INTERVAL 3 YEAR, 'anderes Modul', 1, 1);");
+            using (var dlg = new WindowsControlLibrary.Änderungsverfolgung.HistoryBereinigenDialog(WindowsControlLibrary.Änderungsverfolgung.HistoryModul.Währung))
+            {
+                dlg.Show();
+                dlg.DialogResult = DialogResult.OK;
+                dlg.Close();
+            }
+            Assert.Equal("anderes Modul\nneu", Sql("SELECT aFeld FROM history ORDER BY aFeld;"));
+        }
+
         // Mandanteneinrichtung (Lizenztyp Mandant): ohne Lizenz öffnet das Fenster nicht
         [Fact]
         public void MandanteneinrichtungVerweigertOhneLizenz()
