@@ -93,3 +93,12 @@ CREATE TABLE IF NOT EXISTS `bundeslandbezeichnung` (
   `aBezeichnungMehrzahl` VARCHAR(255),
   PRIMARY KEY (`BundeslandBezeichnungID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Zusätzliche Kürzel einer Einheit (EinheitenZusatzKürzel, Einheiten-Dialoge; Zeichen als Sprach-JSON)
+CREATE TABLE IF NOT EXISTS `ppseinheitzusatzeichen` (
+  `ID` INT NOT NULL AUTO_INCREMENT,
+  `aEinheitenzeichen` TEXT,
+  `EinheitID` INT,
+  PRIMARY KEY (`ID`),
+  KEY `EinheitID` (`EinheitID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

@@ -322,6 +322,26 @@ namespace Tests.Fenster
             Assert.Equal("anderes Modul\nneu", Sql("SELECT aFeld FROM history ORDER BY aFeld;"));
         }
 
+        // Zusatzkürzel einer Einheit: der Dialog speichert ein freies Kürzel zur Einheit; ein Kürzel, das schon Zeichen einer
+        // Einheit ist, weist er ab
+        [Fact]
+        public void ZusatzkuerzelWirdZurEinheitGespeichert()
+        {
+            m.Anmelden();
+            Sql("INSERT INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez, aBezeichnungMZ, KategorieID, fpFaktor) VALUES (51, 'Stk', 'Stück', 'Stücke', 6, 1);");
+            WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.Neuladen();
+            var einheit = WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.LadeEinheitDurchID(51);
+            foreach (var kürzel in new[] { "St.", "stk" })
+                using (var dlg = new Forms.Einheiten.EinheitenZusatzKürzelDlg(null, einheit))
+                {
+                    dlg.Show();
+                    dlg.ztbEinheitenzeichen.Text = kürzel;
+                    Aufruf(dlg, "buOK_Click");
+                }
+            Assert.Equal("51", Sql("SELECT EinheitID FROM ppseinheitzusatzeichen WHERE aEinheitenzeichen LIKE '%St.%';"));
+            Assert.Equal("1", Sql("SELECT COUNT(*) FROM ppseinheitzusatzeichen;"));
+        }
+
         // Mandanteneinrichtung (Lizenztyp Mandant): ohne Lizenz öffnet das Fenster nicht
         [Fact]
         public void MandanteneinrichtungVerweigertOhneLizenz()
