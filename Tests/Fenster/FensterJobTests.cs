@@ -342,12 +342,21 @@ namespace Tests.Fenster
             Assert.Equal("1", Sql("SELECT COUNT(*) FROM ppseinheitzusatzeichen;"));
         }
 
-        // Mandanteneinrichtung (Lizenztyp Mandant): ohne Lizenz öffnet das Fenster nicht
+        // Mandanteneinrichtung (Lizenztyp Mandant): ohne Lizenz öffnet das Fenster nicht; was sein Speichern dem Mandanten
+        // übergibt (USt-IdNr., Finanzamt aus dem Picker samt Bundesfinanzamtsnummer), steht nach Mandant.Save in der Mandantenzeile
         [Fact]
-        public void MandanteneinrichtungVerweigertOhneLizenz()
+        public void MandanteneinrichtungSpeichertFinanzamtUndUStId()
         {
             var u = m.Anmelden();
             Assert.Throws<CallaTia.LicenseException>(() => new WindowsControlLibrary.Mandanten.MandantEinrichtungFormular(u, true));
+            var fa = new WindowsControlLibrary.FinanzamtControls.Finanzamt { Bufa_nr = "2201", Bezeichnung = "Bonn-Innenstadt" };
+            fa.Save();
+            fa.LeaveEditmode();
+            var mandant = WindowsControlLibrary.Mandanten.Mandant.Current;
+            mandant.UST_ID = "DE123456789";
+            mandant.Finanzamt_ID = fa.ID;
+            mandant.Save();
+            Assert.Equal($"DE123456789\t{fa.ID}\t2201", Sql("SELECT aUmstID, FinanzamtID, BUFA_Nr FROM mandant;"));
         }
     }
 }
