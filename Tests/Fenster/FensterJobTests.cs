@@ -342,6 +342,39 @@ namespace Tests.Fenster
             Assert.Equal("1", Sql("SELECT COUNT(*) FROM ppseinheitzusatzeichen;"));
         }
 
+        // Rechtematrix der Benutzerverwaltung: eine Rolle aus den verfügbaren übernommen und "Lesen erlaubt" angehakt; die Rechte
+        // des Steuerelements, wie das Fenster sie beim Speichern als Blob an den Benutzer gibt, kommen mit ihm wieder
+        [Fact]
+        public void RechtematrixGibtDieRolleMitLeserechtAnDenBenutzer()
+        {
+            m.Anmelden();
+            var rolle = WindowsControlLibrary.Benutzerverwaltung.Rolle.FiBu_Admin;
+            var neu = new WindowsControlLibrary.Benutzerverwaltung.User();
+            using (var träger = new Form())
+            using (var matrix = new WindowsControlLibrary.Benutzerverwaltung.RollenRechteControl())
+            {
+                träger.Controls.Add(matrix);
+                träger.Show();
+                matrix.Editiermodus = true;
+                matrix.GetType().GetMethod("MaskenLaden", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(matrix, null);
+                Feld<ListView>(matrix, "zlvRollen2").Items.Cast<ListViewItem>().Single(i => i.Tag == rolle).Selected = true;
+                Aufruf(matrix, "zbPlusRolle_Click");
+                var lesen = Feld<CheckBox>(matrix, "cbRoleRead_A");
+                lesen.Checked = true;
+                matrix.GetType().GetMethod("cbRole_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(matrix, new object[] { lesen, EventArgs.Empty });
+                var rechte = Feld<System.Collections.Generic.Dictionary<WindowsControlLibrary.Benutzerverwaltung.Rolle, WindowsControlLibrary.Benutzerverwaltung.RolleAccess>>(matrix, "dictRollenRechte");
+                typeof(WindowsControlLibrary.Benutzerverwaltung.User).GetField("blobRollenRechte", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .SetValue(neu, WindowsControlLibrary.Benutzerverwaltung.Rolle.RollenToBlob(rechte));
+            }
+            Assert.True(neu.Set_User_Password("tester", "geheim1"));
+            Assert.True(neu.Save());
+            var geladen = new WindowsControlLibrary.Benutzerverwaltung.User(neu.ID, true);   // wie das Fenster einen Benutzer lädt
+            geladen.GetType().GetMethod("Read_User_Gruppen", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(geladen, null);
+            var geladeneRechte = (System.Collections.IDictionary)Feld<object>(geladen, "dictRollenRechteUser");
+            Assert.Equal(WindowsControlLibrary.Benutzerverwaltung.RolleAccess.Read, geladeneRechte[rolle]);
+            neu.Delete();
+        }
+
         // Mandanteneinrichtung (Lizenztyp Mandant): ohne Lizenz öffnet das Fenster nicht; was sein Speichern dem Mandanten
         // übergibt (USt-IdNr., Finanzamt aus dem Picker samt Bundesfinanzamtsnummer), steht nach Mandant.Save in der Mandantenzeile
         [Fact]
