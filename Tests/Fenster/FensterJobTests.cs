@@ -200,16 +200,13 @@ namespace Tests.Fenster
                 }
         }
 
-        // Neuigkeiten (wie nach einem Update): das Fenster des VerweisManagers lädt die News-PDFs vom Update-Server-Ersatz und
-        // zeigt je Version einen Knopf, die laufende Hauptversion hervorgehoben; OK bestätigt
-        [Fact]
-        public void NeuigkeitenfensterZeigtJeVersionEinPdf()
+        // Update-Server-Ersatz (stubs/UpdateServer) mit den Dateien im Ordner der Dokumentation, in der Registry eingetragen
+        private static void MitUpdateServer(Tools.ZephirDokumentation Art, string[] Dateien, Action Aktion)
         {
-            m.Anmelden();
-            string server = Path.Combine(Path.GetTempPath(), "news_" + Guid.NewGuid().ToString("N"));
-            string ordner = Path.Combine(server, Tools.ZephirPaket.Dokumentation.PaketKey, Tools.ZephirDokumentation.News.UpdFolder);
+            string server = Path.Combine(Path.GetTempPath(), "doku_" + Guid.NewGuid().ToString("N"));
+            string ordner = Path.Combine(server, Tools.ZephirPaket.Dokumentation.PaketKey, Art.UpdFolder);
             Directory.CreateDirectory(ordner);
-            foreach (var datei in new[] { "News-Avenue_GER_1.0.pdf", "News-Avenue_GER_2.0.pdf", "News-Avenue_FRE_2.0.pdf" })
+            foreach (var datei in Dateien)
                 File.WriteAllText(Path.Combine(ordner, datei), datei);
             string wurzel = Path.GetDirectoryName(typeof(FensterJobTests).Assembly.Location);
             while (!Directory.Exists(Path.Combine(wurzel, "stubs", "UpdateServer"))) wurzel = Path.GetDirectoryName(wurzel);
@@ -230,6 +227,26 @@ namespace Tests.Fenster
                     try { using (new System.Net.Sockets.TcpClient("127.0.0.1", port)) break; }
                     catch (System.Net.Sockets.SocketException) { System.Threading.Thread.Sleep(100); }
                 VerweisManager.Instanz = new Forms.VerweisManager(Tools.ZephirPaket.Avenue);
+                Aktion();
+            }
+            finally
+            {
+                VerweisManager.Instanz = vorher;
+                proz.Kill();
+                using (var k = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(Schlüssel))
+                    if (alt == null) k.DeleteValue("UpdateServer", false); else k.SetValue("UpdateServer", alt);
+                Directory.Delete(server, true);
+            }
+        }
+
+        // Neuigkeiten (wie nach einem Update): das Fenster des VerweisManagers lädt die News-PDFs vom Update-Server-Ersatz und
+        // zeigt je Version einen Knopf, die laufende Hauptversion hervorgehoben; OK bestätigt
+        [Fact]
+        public void NeuigkeitenfensterZeigtJeVersionEinPdf()
+        {
+            m.Anmelden();
+            MitUpdateServer(Tools.ZephirDokumentation.News, new[] { "News-Avenue_GER_1.0.pdf", "News-Avenue_GER_2.0.pdf", "News-Avenue_FRE_2.0.pdf" }, () =>
+            {
                 Button[] knöpfe = null;
                 using (Anwender(f =>
                 {
@@ -242,15 +259,32 @@ namespace Tests.Fenster
                 Assert.Equal(new[] { "1.0.0", "2.0.0" }, knöpfe.Select(b => b.Text));
                 Assert.NotEqual(knöpfe[0].BackColor, knöpfe[1].BackColor);
                 Assert.Contains("_GER_", ((SyneLin.DokumentationManager.Dokument)knöpfe[1].Tag).UpdElement.ElementName);
-            }
-            finally
+            });
+        }
+
+        // Hilfe (F1): das Handbuch wird vom Update-Server-Ersatz geladen und im Hilfefenster an der Sprungmarke des Fensters
+        // angezeigt (gekürzt auf 40 Zeichen)
+        [Fact]
+        public void HilfeZeigtDasGeladeneHandbuchAnDerSprungmarke()
+        {
+            m.Anmelden();
+            MitUpdateServer(Tools.ZephirDokumentation.Avenue, new[] { "Handbuch-Avenue_GER_1.0.pdf", "Handbuch-Avenue_GER_2.0.pdf" }, () =>
             {
-                VerweisManager.Instanz = vorher;
-                proz.Kill();
-                using (var k = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(Schlüssel))
-                    if (alt == null) k.DeleteValue("UpdateServer", false); else k.SetValue("UpdateServer", alt);
-                Directory.Delete(server, true);
-            }
+                string marke = "KundenformularSuche".PadRight(45, 'x');
+                WindowsControlLibrary.Base.Helper.HilfeToolkit.OpenAvenueHandbuch(false, marke);
+                var hilfe = Application.OpenForms.OfType<WindowsControlLibrary.Base.Helper.HilfeFormular>().Single();
+                try
+                {
+                    Assert.True(hilfe.Visible);
+                    Assert.Equal("Handbuch-Avenue_GER_2.0.pdf", File.ReadAllText(hilfe.DokumentPfad));
+                    Assert.Equal(marke.Substring(0, 40), hilfe.Sprungmarke);
+                }
+                finally
+                {
+                    hilfe.Close();
+                    File.Delete(hilfe.DokumentPfad);
+                }
+            });
         }
 
         // Finanzämter (Fenster mit Lizenz FibuBasis, verweigert ohne Lizenz): ein Finanzamt, wie das Fenster es anlegt und
