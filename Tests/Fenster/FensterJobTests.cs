@@ -158,6 +158,36 @@ namespace Tests.Fenster
             }
         }
 
+        // Dialog "Neuer Mandant" des VerweisManagers (Mandantenwahl): aus der Vorlage wird eine Kopie vorgeschlagen; mit OK und
+        // Kennwort kommt der neue Verbindungseintrag zurück
+        [Fact]
+        public void NeuerMandantDialogLiefertDenEintragAusDerVorlage()
+        {
+            m.Anmelden();
+            var vorher = VerweisManager.Instanz;
+            VerweisManager.Instanz = new Forms.VerweisManager(Tools.ZephirPaket.Avenue);
+            try
+            {
+                var vorlage = new SyneLin.MandantenEintrag("127.0.0.1", 3306, DatabaseLibrary.DB_INTERFACE.MySql, "firma", "Firma", null, null, false, "");
+                SyneLin.MandantenEintrag neu;
+                string kennwort;
+                using (Anwender(f =>
+                {
+                    if (!(f is SyneLin.NeuerMandantDialog d)) return false;
+                    d.tbZephirPassword.Text = "geheim";
+                    Feld<Button>(d, "buOK").PerformClick();
+                    return true;
+                }))
+                    Assert.True(Daten.VerweisManager.Instanz.ShowNeuerMandantDialog("Neuer Mandant", vorlage, out neu, out kennwort, false));
+                Assert.Equal("geheim", kennwort);
+                Assert.Equal(("firma_kopie", "Firma (Kopie)", "127.0.0.1", 3306u), (neu.Datenbank, neu.Bezeichnung, neu.Host, neu.Port));
+            }
+            finally
+            {
+                VerweisManager.Instanz = vorher;
+            }
+        }
+
         // Fehlerbericht: eine Ausnahme öffnet den Fehlerdialog; "Senden" mit Beschreibung schickt den Bericht als Mail über den
         // SMTP-Server des Mandanten (SMTP-Ersatz)
         [Fact]
