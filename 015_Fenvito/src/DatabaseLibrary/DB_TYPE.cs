@@ -12,7 +12,9 @@ namespace DatabaseLibrary
         MARIADB = MySql,
         PostgreSql = 2,
         POSTGRESQL = PostgreSql,
-        SQLServerDotNet = 3,
-        MS_SQL = SQLServerDotNet
+        // der MySQL-Server über den .NET-Treiber: die virtuelle Liste (FenvitoVirtualListView_OBSOLETE) blättert unter diesem
+        // Namen mit LIMIT und FOUND_ROWS()
+        SQLServerDotNet = MySql,
+        MS_SQL = 3
     }
 }
