@@ -301,6 +301,8 @@ namespace Tests.Fenster
             MitUpdateServer(Tools.ZephirDokumentation.Avenue, new[] { "Handbuch-Avenue_GER_1.0.pdf", "Handbuch-Avenue_GER_2.0.pdf" }, () =>
             {
                 string marke = "KundenformularSuche".PadRight(45, 'x');
+                // das Handbuch merkt sich der Prozess eine Stunde lang; ein früherer Test kann es geladen haben
+                typeof(WindowsControlLibrary.Base.Helper.HilfeToolkit).GetField("dokumentPath", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
                 WindowsControlLibrary.Base.Helper.HilfeToolkit.OpenAvenueHandbuch(false, marke);
                 var hilfe = Application.OpenForms.OfType<WindowsControlLibrary.Base.Helper.HilfeFormular>().Single();
                 try
