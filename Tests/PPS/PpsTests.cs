@@ -569,6 +569,34 @@ namespace Tests.Pps
                 u.LogoutEx(true);
             }
         }
+
+        // Job 3: ein eingesteuerter Auftrag wird (ohne Fertigstellen-Dialog: Abgleich auf die Sollmenge) abgeschlossen und
+        // bekommt sein Fertigstellungsdatum; archiviert werden die vor einem Datum fertiggestellten Aufträge.
+        [Fact]
+        public void AuftragAbschliessenUndArchivieren()
+        {
+            User u = Anmelden();
+            try
+            {
+                var fa = NeuerAuftrag(u, NeueTechnologie(u, "Stift"));
+                Daten.Pps.VerweisManager.Instanz = new OhneTerminierung();
+                Assert.True(fa.SteuerungManager.Einsteuern());
+
+                Assert.True(fa.Abschliessen(false));
+                Assert.Equal(WindowsControlLibrary.Interfaces.FertigungsauftragStatus.Abgeschlossen, new PPS.Fertigungsaufträge.Fertigungsauftrag(fa.ID).Status);
+                Func<string, object> wert = spalte => m.Prüfung.getScalar("SELECT " + spalte + " FROM fertigungsauftrag WHERE AuftragID = ?", new Parameter("id", fa.ID));
+                Assert.IsType<DateTime>(wert("dateFertiggestellt"));
+
+                PPS.Fertigungsaufträge.Fertigungsauftrag.AufträgeArchivieren(new ZephirDate(DateTime.Now.AddDays(-1)), DbConnection.Current);
+                Assert.Equal(0L, Convert.ToInt64(wert("bArchiv")));
+                PPS.Fertigungsaufträge.Fertigungsauftrag.AufträgeArchivieren(new ZephirDate(DateTime.Now.AddDays(1)), DbConnection.Current);
+                Assert.Equal(1L, Convert.ToInt64(wert("bArchiv")));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
     }
 
     // Issue 12, Job 2 (Kalkulation) hinter der Anmeldung.

@@ -114,8 +114,12 @@ namespace Logik.Pps
 		public override MessageResult<(EinsteuernVoreinstellung Terminierung, EinsteuernVoreinstellung Disposition, bool UnterAufträge)> ShowEinsteuernDialog(Fertigungsauftrag Auftrag)
 			=> new MessageResult<(EinsteuernVoreinstellung, EinsteuernVoreinstellung, bool)>(MessageOption.OK, (EinsteuernVoreinstellung.Automatisch, EinsteuernVoreinstellung.Automatisch, true));
 
+		/// <summary>
+		/// Fertigstellen ohne Rückfrage: Unteraufträge mit, Abgleich auf die Sollmenge mit den gemeldeten Istmengen,
+		/// nicht automatisch einlagern, nicht archivieren.
+		/// </summary>
 		public override MessageResult<(bool UnterAufträgeAbschließen, bool FertigstellenOhneIstUndSollmengenAbgleich, bool SollIstAChgl, WertEinheit AbgleichMenge, bool AutomatischEinlagern, bool Archivieren, Hashtable IstMengenÜbersicht)> ShowFertigstellenDialog(bool Automatisch, Fertigungsauftrag Auftrag)
-			=> new MessageResult<(bool, bool, bool, WertEinheit, bool, bool, Hashtable)>(MessageOption.Cancel, default);
+			=> new MessageResult<(bool, bool, bool, WertEinheit, bool, bool, Hashtable)>(MessageOption.OK, (true, false, false, Auftrag.Sollmenge, false, false, new Hashtable()));
 
 		public override void ShowEinlagerungsDialog(Fertigungsauftrag Auftrag, WertEinheit Menge)
 		{
