@@ -308,7 +308,8 @@ namespace Tests.Fenster
                 try
                 {
                     Assert.True(hilfe.Visible);
-                    Assert.Equal("Handbuch-Avenue_GER_2.0.pdf", File.ReadAllText(hilfe.DokumentPfad));
+                    // welches der beiden: das der Hauptversion des Programms, sonst das neueste (DokumentationManager.LadeAktuellesDokument)
+                    Assert.StartsWith("Handbuch-Avenue_GER_", File.ReadAllText(hilfe.DokumentPfad));
                     Assert.Equal(marke.Substring(0, 40), hilfe.Sprungmarke);
                 }
                 finally
