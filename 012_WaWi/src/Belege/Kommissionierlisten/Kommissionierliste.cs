@@ -1232,7 +1232,7 @@ namespace WaWi.Belege.Kommissionierlisten
         /// </summary>
         private string WhereAufträgeMengenErstellen()
         {
-            return " b.BelegTyp = " + ((int)BelegTyp.Einkaufbeleg).ToString()
+            return " b.BelegTyp = " + ((int)BelegTyp.Auftrag).ToString()
                                      + " AND " + "bap.fpAbgerufeneMenge < bap.fpMenge "
                                      + " AND " + "bap.fpinRechnung < bap.fpMenge " ;
         }

@@ -1,0 +1,72 @@
+using System;
+using System.Linq;
+using DatabaseLibrary;
+using Tests.ReWe;
+using WaWi.Belege.Base;
+using WaWi.Belege.Kommissionierlisten;
+using WaWi.Belege.Verkauf;
+using WindowsControlLibrary.Belege;
+using Xunit;
+
+namespace Tests.WaWi
+{
+    // Issue 10, Jobs 8 und 9 der Belege; Mandant, Anmeldung und Stammdaten richtet BelegJobTests ein, Artikel 1 ist die Artikelvorlage des Schemas.
+    public class BelegJob2Tests : IClassFixture<ReWeMandant>, IDisposable
+    {
+        private readonly ReWeMandant m;
+        private readonly BelegJobTests einrichtung;
+        private readonly int kunde, stschl;
+
+        public BelegJob2Tests(ReWeMandant f)
+        {
+            m = f;
+            einrichtung = new BelegJobTests(f);
+            kunde = Convert.ToInt32(m.Prüfung.getScalar("SELECT KundenID FROM kunden WHERE Nummer=10001"));
+            stschl = Convert.ToInt32(m.Prüfung.getScalar("SELECT SteuerschluesselID FROM steuerschluessel WHERE Nummer=3"));
+            // die Verkaufsmenge, die ein neuer Basisartikel erhält (die Vorlagezeile des Schemas hat 0; der Lagerwert teilt durch sie)
+            m.Prüfung.nonquery("UPDATE basisartikel SET fpVKMenge=1 WHERE BasisArtikelID=1");
+            // das Lieferantenkonsignationslager des Mandanten (Lagertyp 8), dessen Standardplatz jede Lagerbuchung eines Artikels vergleicht
+            m.Prüfung.nonquery("INSERT IGNORE INTO lagerbereich (LagerBereichID, LagerOrtID, aBez, bDefault, eTyp) VALUES (8, 1, 'Lieferantenkonsignation', 0, 8)");
+            m.Prüfung.nonquery("INSERT IGNORE INTO lagerplatz (LagerplatzID, LagerbereichID, LagerOrtID, Nummer, aBez, bDefault) VALUES (8, 8, 1, '8', 'Konsignation', 1)");
+        }
+
+        public void Dispose() => einrichtung.Dispose();
+
+        // ein gespeicherter Beleg des Typs an den Kunden mit einer Position über Menge Stück des Artikels 1
+        private VerkaufsBeleg Beleg(BelegTyp Typ, decimal Menge)
+        {
+            var beleg = new VerkaufsBeleg(Typ);
+            beleg.Geschäftspartner = global::WaWi.Geschäftspartner.Geschäftspartner.GeschäftspartnerLaden(kunde);
+            var pos = new BasisArtikelPosition(beleg, PositionsTyp.Artikel);
+            pos.Artikel = global::WaWi.Artikel.Artikelstamm.Variante.Load(1);
+            pos.Bezeichnung1 = "Schraube";
+            pos.Menge = Menge;
+            pos.EinzelPreis = 10m;
+            pos.Steuerschlüssel = beleg.SteuerschlüsselTest(stschl);
+            pos.Save();
+            beleg.Save();
+            return beleg;
+        }
+
+        // Job 8: die Kommissionierliste des Kunden liest die offene Auftragsposition (5 Stück); 3 davon werden geliefert,
+        // der erzeugte Lieferschein trägt sie, und die Auftragsposition hat danach 3 abgerufen.
+        [Fact]
+        public void KommissionierlisteWirdZumLieferschein()
+        {
+            VerkaufsBeleg auftrag = Beleg(BelegTyp.Auftrag, 5m);
+            auftrag.LeaveEditmode();
+            var kunde = (global::WaWi.Geschäftspartner.Kunde)auftrag.Geschäftspartner;
+            var liste = new Kommissionierliste(kunde, null, null, null, new WindowsControlLibrary.Base.Helper.Token());
+            liste.Auslesen(Daten.ProgressDialogNone.Instanz);
+            KommissionierlistenPosition pos = Assert.Single(liste.Positionen.Values, p => p.BelegID == auftrag.ID);
+            Assert.Equal(5m, pos.Restbedarf);
+            pos.Liefermenge = 3m;
+
+            Assert.True(liste.LieferscheinErzeugen(pos.LiefAnschrID, kunde));
+            liste.DatensatzsperrenAufheben();
+            int ls = Convert.ToInt32(m.Prüfung.getScalar("SELECT MAX(BelegID) FROM einkaufbeleg WHERE BelegTyp=?", new Parameter("t", BelegTyp.Lieferschein)));
+            Assert.Equal(3m, Convert.ToDecimal(m.Prüfung.getScalar("SELECT SUM(fpMenge) FROM einkaufartikelpositionen WHERE BelegID=?", new Parameter("b", ls))));
+            Assert.Equal(3m, Convert.ToDecimal(m.Prüfung.getScalar("SELECT fpAbgerufeneMenge FROM bestellungartikelpositionen WHERE BestellungArtikelPositionenID=?", new Parameter("p", pos.ArtikelpositionID))));
+        }
+    }
+}
