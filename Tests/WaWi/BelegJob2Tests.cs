@@ -25,15 +25,18 @@ namespace Tests.WaWi
             stschl = Convert.ToInt32(m.Prüfung.getScalar("SELECT SteuerschluesselID FROM steuerschluessel WHERE Nummer=3"));
             // die Verkaufsmenge, die ein neuer Basisartikel erhält (die Vorlagezeile des Schemas hat 0; der Lagerwert teilt durch sie)
             m.Prüfung.nonquery("UPDATE basisartikel SET fpVKMenge=1 WHERE BasisArtikelID=1");
-            // das Lieferantenkonsignationslager des Mandanten (Lagertyp 8), dessen Standardplatz jede Lagerbuchung eines Artikels vergleicht
-            m.Prüfung.nonquery("INSERT IGNORE INTO lagerbereich (LagerBereichID, LagerOrtID, aBez, bDefault, eTyp) VALUES (8, 1, 'Lieferantenkonsignation', 0, 8)");
-            m.Prüfung.nonquery("INSERT IGNORE INTO lagerplatz (LagerplatzID, LagerbereichID, LagerOrtID, Nummer, aBez, bDefault) VALUES (8, 8, 1, '8', 'Konsignation', 1)");
+            // ein Einzelgewicht in kg, wie es die Artikelmaske führt (ohne Einheit ist das Gewicht null; der Abruf summiert es)
+            m.Prüfung.nonquery("UPDATE varianten SET fpGewicht=0.5, fpGewichtWE=19 WHERE VariantenID=1");
+            // Lieferantenkonsignations- und Warenausgangslager des Mandanten (Lagertyp 8 und 3), deren Standardplätze die Lagerbuchung
+            // eines Artikels vergleicht und über die Konsignationsware den Kunden erreicht
+            m.Prüfung.nonquery("INSERT IGNORE INTO lagerbereich (LagerBereichID, LagerOrtID, aBez, bDefault, eTyp) VALUES (8, 1, 'Lieferantenkonsignation', 0, 8), (3, 1, 'Warenausgang', 0, 3)");
+            m.Prüfung.nonquery("INSERT IGNORE INTO lagerplatz (LagerplatzID, LagerbereichID, LagerOrtID, Nummer, aBez, bDefault) VALUES (8, 8, 1, '8', 'Konsignation', 1), (3, 3, 1, '3', 'Warenausgang', 1)");
         }
 
         public void Dispose() => einrichtung.Dispose();
 
-        // ein gespeicherter Beleg des Typs an den Kunden mit einer Position über Menge Stück des Artikels 1
-        private VerkaufsBeleg Beleg(BelegTyp Typ, decimal Menge)
+        // ein gespeicherter Beleg des Typs an den Kunden mit einer Position über Menge Stück des Artikels 1 (wahlweise in Verkaufskonsignation)
+        private VerkaufsBeleg Beleg(BelegTyp Typ, decimal Menge, bool Konsignation = false)
         {
             var beleg = new VerkaufsBeleg(Typ);
             beleg.Geschäftspartner = global::WaWi.Geschäftspartner.Geschäftspartner.GeschäftspartnerLaden(kunde);
@@ -43,6 +46,7 @@ namespace Tests.WaWi
             pos.Menge = Menge;
             pos.EinzelPreis = 10m;
             pos.Steuerschlüssel = beleg.SteuerschlüsselTest(stschl);
+            pos.VerkaufKonsignation = Konsignation;
             pos.Save();
             beleg.Save();
             return beleg;
@@ -67,6 +71,33 @@ namespace Tests.WaWi
             int ls = Convert.ToInt32(m.Prüfung.getScalar("SELECT MAX(BelegID) FROM einkaufbeleg WHERE BelegTyp=?", new Parameter("t", BelegTyp.Lieferschein)));
             Assert.Equal(3m, Convert.ToDecimal(m.Prüfung.getScalar("SELECT SUM(fpMenge) FROM einkaufartikelpositionen WHERE BelegID=?", new Parameter("b", ls))));
             Assert.Equal(3m, Convert.ToDecimal(m.Prüfung.getScalar("SELECT fpAbgerufeneMenge FROM bestellungartikelpositionen WHERE BestellungArtikelPositionenID=?", new Parameter("p", pos.ArtikelpositionID))));
+        }
+
+        // Job 9: ein Auftrag in Verkaufskonsignation (5 Stück) wird zum Lieferschein; die Konsignationsliste des Kunden führt
+        // dessen Position mit 5 offen, der Kunde meldet 2 verbraucht, und der Abruf erzeugt einen Auftrag über 2 Stück,
+        // die als abgerufen an der Lieferscheinposition stehen.
+        [Fact]
+        public void KonsignationslisteRuftVerbrauchAlsAuftragAb()
+        {
+            VerkaufsBeleg auftrag = Beleg(BelegTyp.Auftrag, 5m, true);
+            auftrag.LeaveEditmode();
+            BelegBase ls = new Belegüberführung().Komplettüberführung(null, auftrag, BelegTyp.Lieferschein, false, null, null);
+            ls.LeaveEditmode();
+            var kunde = (global::WaWi.Geschäftspartner.Kunde)auftrag.Geschäftspartner;
+            var liste = new global::WaWi.Belege.Konsignation.Konsignationsliste(kunde, null, null, null);
+            liste.Initialisiere();
+            var daten = new global::WaWi.Belege.Konsignation.ThreadSteuerelementDaten();
+            liste.AuslesenVerkauf(new WindowsControlLibrary.Base.Helper.ZephirBackgroundWorker_OBSOLETE(), new System.ComponentModel.DoWorkEventArgs(daten));
+            Assert.Empty(daten.meldungen);
+            var pos = Assert.Single(liste.Positionen.Values, p => p.BelegID == ls.ID);
+            Assert.Equal(5m, pos.Restbedarf);
+            pos.Abrufmenge = 2m;
+
+            Assert.True(liste.AbrufErzeugen(kunde.ID, kunde));
+            liste.DatensatzsperrenAufheben();
+            int abruf = Convert.ToInt32(m.Prüfung.getScalar("SELECT MAX(BelegID) FROM einkaufbeleg WHERE BelegTyp=?", new Parameter("t", BelegTyp.Auftrag)));
+            Assert.Equal(2m, Convert.ToDecimal(m.Prüfung.getScalar("SELECT SUM(fpMenge) FROM einkaufartikelpositionen WHERE BelegID=?", new Parameter("b", abruf))));
+            Assert.Equal(2m, Convert.ToDecimal(m.Prüfung.getScalar("SELECT fpAbgerufeneMenge FROM einkaufartikelpositionen WHERE EinkaufArtikelPositionenID=?", new Parameter("p", pos.ArtikelpositionID))));
         }
     }
 }
