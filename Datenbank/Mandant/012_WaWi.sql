@@ -102,18 +102,6 @@ CREATE TABLE IF NOT EXISTS `basisartikel` (
   PRIMARY KEY (`BasisArtikelID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
-CREATE TABLE IF NOT EXISTS `basisartikel_bilder` (
-  `BasisArtikelBildID` INT NOT NULL AUTO_INCREMENT,
-  `BasisArtikelID` INT,
-  `aName` VARCHAR(100),
-  `aTyp` VARCHAR(20),
-  `bStandard` INT,
-  `RahmenID` INT,
-  `Position` INT DEFAULT 0,
-  `BLOBBILD` LONGBLOB,
-  PRIMARY KEY (`BasisArtikelBildID`)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-
 -- Einkaufsfaktoren (EinkaufsFaktor: Einkaufsmenge und -einheit, Faktor Einkauf zu Verkauf); Artikel und Positionen zeigen mit EKFaktorID darauf
 CREATE TABLE IF NOT EXISTS `einkauffaktor` (
   `EKFaktorID` INT NOT NULL AUTO_INCREMENT,
@@ -520,14 +508,6 @@ CREATE TABLE IF NOT EXISTS `bestellunglieferanschriften` (
   PRIMARY KEY (`BestellungLieferanschriftenID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
-CREATE TABLE IF NOT EXISTS `fertigungsauftragsposition` (
-  `PositionID` INT NOT NULL AUTO_INCREMENT,
-  `KomponentenID` INT,
-  `fapgeloeschtid` INT,
-  `eTyp` INT NOT NULL DEFAULT 0,
-  PRIMARY KEY (`PositionID`)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-
 CREATE TABLE IF NOT EXISTS `entnahmeeinlagerungzuo` (
   `EntnahmeEinlagerungZuoID` INT NOT NULL AUTO_INCREMENT,
   `PositionID` INT,
@@ -868,66 +848,11 @@ CREATE TABLE IF NOT EXISTS `belegdruckeinstellungen` (
   PRIMARY KEY (`DruckAnsichtsOptionenID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
--- Optionen der Basisartikel (ArtikelOption2.AlleArtikelOptionen, beim Laden eines Artikels)
-CREATE TABLE IF NOT EXISTS `globaleoptionen` (
-  `OptionenID` INT NOT NULL AUTO_INCREMENT,
-  `aNummer` VARCHAR(255),
-  `aBemerkung` TEXT,
-  `WarengruppeID` INT,
-  `HerstellerID` INT,
-  `FolgeOptionenID` INT,
-  `Stellen` INT NOT NULL DEFAULT 0,
-  PRIMARY KEY (`OptionenID`)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-
-CREATE TABLE IF NOT EXISTS `artikeloption` (
-  `ArtikelOptionID` INT NOT NULL AUTO_INCREMENT,
-  `BasisartikelID` INT NOT NULL,
-  `OptionenID` INT NOT NULL,
-  `Position` INT NOT NULL DEFAULT 0,
-  `aBezeichnung` VARCHAR(255),
-  PRIMARY KEY (`ArtikelOptionID`)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-
 -- Die eine Zeile der WaWi-Einrichtung (WaWiEinrichtung lädt ID 1 und wirft ohne sie; jeder Beleg liest sie);
 -- Gewichtseinheit kg (EinheitenTabelle.KILOGRAMM, die Vorgabe von WaWiEinrichtung.gewichtseinheitID)
 INSERT IGNORE INTO `wawieinrichtung` (`WaWiEinrichtungID`, `GewichtsEinheitID`) VALUES (1, 19);
 
--- Lagereinrichtung (LagerEinrichtung.Load/Save; jeder neue Beleg liest daraus sein Standardlager); die eine Zeile ID 1
-CREATE TABLE IF NOT EXISTS `lagereinrichtung` (
-  `LagerEinrichtungID` INT NOT NULL,
-  `InventurLoeschen` INT NOT NULL DEFAULT 0,
-  `bInvLoeschFlag` TINYINT(1) NOT NULL DEFAULT 0,
-  `bLagerplatzPruefung` TINYINT(1) NOT NULL DEFAULT 0,
-  `StandardlagerID` INT,
-  `bMLFuehren` TINYINT(1) NOT NULL DEFAULT 0,
-  `DefaultStuecklistenPreislistenID` INT NOT NULL DEFAULT 0,
-  `ZweitWaehrungID` INT NOT NULL DEFAULT 0,
-  `fpObergrenzeA` DECIMAL(20,6) NOT NULL DEFAULT 0,
-  `fpUntergrenzeC` DECIMAL(20,6) NOT NULL DEFAULT 0,
-  `eDispositionsTypA` INT NOT NULL DEFAULT 0,
-  `eDispositionsTypB` INT NOT NULL DEFAULT 0,
-  `eDispositionsTypC` INT NOT NULL DEFAULT 0,
-  `ArtikelUmsatzAbcUntergrenzeA` DECIMAL(20,6) NOT NULL DEFAULT 0,
-  `ArtikelUmsatzAbcUntergrenzeB` DECIMAL(20,6) NOT NULL DEFAULT 0,
-  `ArtikelUmsatzAbcAuswertungsArt` INT NOT NULL DEFAULT 0,
-  `ArtikelUmsatzAbcBerechnungsArt` INT NOT NULL DEFAULT 0,
-  `fpGemeinkostenZuschlag` DECIMAL(20,6) NOT NULL DEFAULT 0,
-  `fpGewinnUndRisikoZuschlag` DECIMAL(20,6) NOT NULL DEFAULT 0,
-  `KalkulationsschemaVerkauf` INT,
-  `KalkulationsschemaProduktion` INT,
-  `fpLohnkostensatz` DECIMAL(20,6),
-  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
-  PRIMARY KEY (`LagerEinrichtungID`)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 INSERT IGNORE INTO `lagereinrichtung` (`LagerEinrichtungID`) VALUES (1);
-
--- Preislisten (LagerEinrichtung.Load liest ihre Namen, aBez als ZJson je Sprache)
-CREATE TABLE IF NOT EXISTS `preisliste` (
-  `PreislisteID` INT NOT NULL AUTO_INCREMENT,
-  `aBez` TEXT,
-  PRIMARY KEY (`PreislisteID`)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- Einzelobjekte (Serien-, Chargen-, Zeichnungsnummern) der Hauptbelegpositionen (PositionsEinzelObjekt, Spalten aus
 -- BestellungartikelobjektTable) und der Folgebelegpositionen (FolgePositionsObjekt); das Speichern jeder Position liest sie
@@ -1082,7 +1007,7 @@ CREATE TABLE IF NOT EXISTS `druckbelegstamm` (
 -- "Artikel Voreinstellungen"); Einheit Stück (EinheitenTabelle.STÜCK = 32) für Verkauf, Einkauf und PPS.
 INSERT IGNORE INTO `ppseinheit` (`EinheitID`, `aEinheitenzeichen`, `aBez`, `KategorieID`) VALUES (32, 'Stk', 'Stück', 6);
 INSERT IGNORE INTO `einkauffaktor` (`EKFaktorID`, `fpEKMenge`, `fpFaktorEkZuVk`, `EkEinheitID`) VALUES (1, 1, 1, 32);
-INSERT IGNORE INTO `basisartikel` (`BasisArtikelID`, `EKFaktorID`, `VkEinheitID`, `PPSEinheitID`, `eVkEinheitModus`) VALUES (1, 1, 32, 32, 1);
+INSERT IGNORE INTO `basisartikel` (`BasisArtikelID`, `EKFaktorID`, `VkEinheitID`, `PPSEinheitID`, `eVkEinheitModus`, `fpVKMenge`) VALUES (1, 1, 32, 32, 1, 1);
 INSERT IGNORE INTO `varianten` (`VariantenID`, `BasisArtikelID`, `aAddon`, `aArtikelNummer2`, `aBeschr`, `aBarcode`) VALUES (1, 1, '', '', '', '');
 -- Einstellungssatz der WaWi (WaWiEinrichtung.ID ist immer 1; Load bricht ohne ihn ab)
 INSERT IGNORE INTO `wawieinrichtung` (`WaWiEinrichtungID`) VALUES (1);

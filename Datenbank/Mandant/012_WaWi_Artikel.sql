@@ -2,20 +2,6 @@
 -- Gebinde und Folgeverarbeitung. Spalten aus dem SQL der Artikelklassen, Typen nach den Namensvorsilben
 -- (a… Text, b… Flag, fp… Dezimal, date… Datum/Zeit, e… Enum, …ID Zahl) und den Lesern.
 
--- Globale Optionen und ihre Werte (GlobaleOption, GlobalerWert)
-CREATE TABLE IF NOT EXISTS `globaleoptionen` (
-  `OptionenID` INT NOT NULL AUTO_INCREMENT,
-  `aBez` VARCHAR(255),
-  `aBemerkung` VARCHAR(255),
-  `aNummer` VARCHAR(255),
-  `WarengruppeID` INT,
-  `HerstellerID` INT,
-  `FolgeOptionenID` INT,
-  `Position` INT NOT NULL DEFAULT 0,
-  `Stellen` INT NOT NULL DEFAULT 0,
-  PRIMARY KEY (`OptionenID`)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-
 CREATE TABLE IF NOT EXISTS `globalewerte` (
   `WerteID` INT NOT NULL AUTO_INCREMENT,
   `OptionenID` INT,
@@ -41,30 +27,6 @@ CREATE TABLE IF NOT EXISTS `optionswerticon` (
   PRIMARY KEY (`OptionsWertIconID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
--- Optionen eines Basisartikels, ihre Werte und die Werte je Variante (ArtikelOption2, ArtikelOptionsWert2, VariantenOptionsWert2)
-CREATE TABLE IF NOT EXISTS `artikeloption` (
-  `ArtikelOptionID` INT NOT NULL AUTO_INCREMENT,
-  `BasisArtikelID` INT,
-  `OptionenID` INT,
-  `Position` INT NOT NULL DEFAULT 0,
-  `aBezeichnung` VARCHAR(255),
-  PRIMARY KEY (`ArtikelOptionID`)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-
-CREATE TABLE IF NOT EXISTS `artikeloptionswerte` (
-  `ArtikelOptionsWerteID` INT NOT NULL AUTO_INCREMENT,
-  `ArtikelOptionID` INT,
-  `WerteID` INT,
-  `fpPL1` DECIMAL(20,6) NOT NULL DEFAULT 0,
-  `fpPL2` DECIMAL(20,6) NOT NULL DEFAULT 0,
-  `fpPL3` DECIMAL(20,6) NOT NULL DEFAULT 0,
-  `fpPL4` DECIMAL(20,6) NOT NULL DEFAULT 0,
-  `fpPL5` DECIMAL(20,6) NOT NULL DEFAULT 0,
-  `fpPL6` DECIMAL(20,6) NOT NULL DEFAULT 0,
-  `AufschlagInProzent` TINYINT(1) NOT NULL DEFAULT 0,
-  PRIMARY KEY (`ArtikelOptionsWerteID`)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-
 -- PPS-Objekte je Optionswert (VariantenFertigungZuordnung)
 CREATE TABLE IF NOT EXISTS `variantenppszuordnung` (
   `VariantenPPSZuordnungID` INT NOT NULL AUTO_INCREMENT,
@@ -74,48 +36,12 @@ CREATE TABLE IF NOT EXISTS `variantenppszuordnung` (
   PRIMARY KEY (`VariantenPPSZuordnungID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
-CREATE TABLE IF NOT EXISTS `variantenoptionswerte` (
-  `VariantenOptionsWerteID` INT NOT NULL AUTO_INCREMENT,
-  `VariantenID` INT,
-  `ArtikelOptionsWerteID` INT,
-  PRIMARY KEY (`VariantenOptionsWerteID`)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-
--- Folgeverarbeitung: Folge-, Alternativ- und Gebindeträgerartikel, ihre Zuordnung zu Belegpositionen,
--- Rohstoffaufpreise und Packplanzuordnungen (Folgeverarbeitung/*)
-CREATE TABLE IF NOT EXISTS `folgeartikel` (
-  `FolgeArtikel` INT NOT NULL AUTO_INCREMENT,
-  `ArtikelID` INT,
-  `FolgeArtikelID` INT,
-  `eTyp` INT NOT NULL DEFAULT 0,
-  `eWaWiBereich` INT NOT NULL DEFAULT 0,
-  `eVorschlagen` INT NOT NULL DEFAULT 0,
-  `fpMenge` DECIMAL(20,6) NOT NULL DEFAULT 0,
-  `fpEinzelpreis` DECIMAL(20,6) NOT NULL DEFAULT 0,
-  `fpSchwelle` DECIMAL(20,6) NOT NULL DEFAULT 0,
-  `fpSchwelleBis` DECIMAL(20,6) NOT NULL DEFAULT 0,
-  `bListenpreis` TINYINT(1) NOT NULL DEFAULT 0,
-  `bSkontierbar` TINYINT(1) NOT NULL DEFAULT 0,
-  `bMengeFixiert` TINYINT(1) NOT NULL DEFAULT 0,
-  PRIMARY KEY (`FolgeArtikel`)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-
 CREATE TABLE IF NOT EXISTS `folgeartikelbelegzuordnung` (
   `BestellPosID` INT NOT NULL,
   `FolgeartikelPosID` INT NOT NULL,
   `FolgeartikelID` INT,
   `eParam` INT NOT NULL DEFAULT 0,
   PRIMARY KEY (`BestellPosID`, `FolgeartikelPosID`)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-
-CREATE TABLE IF NOT EXISTS `rohstoffaufpreis` (
-  `RohstoffAufpreisID` INT NOT NULL AUTO_INCREMENT,
-  `VariantenID` INT,
-  `RohstoffPreisID` INT,
-  `fpGewichtsmerker` DECIMAL(20,6) NOT NULL DEFAULT 0,
-  `fpGewichtsanteil` DECIMAL(20,6) NOT NULL DEFAULT 0,
-  `fpAnteilBasis` DECIMAL(20,6) NOT NULL DEFAULT 0,
-  PRIMARY KEY (`RohstoffAufpreisID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 CREATE TABLE IF NOT EXISTS `rohstoffpreise` (
@@ -128,69 +54,7 @@ CREATE TABLE IF NOT EXISTS `rohstoffpreise` (
   PRIMARY KEY (`RohstoffpreisID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
-CREATE TABLE IF NOT EXISTS `vdapackplanzuordnung` (
-  `VariantenID` INT NOT NULL,
-  `VdaPackplanID` INT NOT NULL,
-  `fpMenge` DECIMAL(20,6) NOT NULL DEFAULT 0,
-  PRIMARY KEY (`VariantenID`, `VdaPackplanID`)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-
--- Bilder der Basisartikel (BasisartikelImage über ZephirImage; bStandard Bit 1 = Standardbild)
-CREATE TABLE IF NOT EXISTS `basisartikel_bilder` (
-  `BasisArtikelBildID` INT NOT NULL AUTO_INCREMENT,
-  `BasisArtikelID` INT,
-  `aName` VARCHAR(255),
-  `aTyp` VARCHAR(255),
-  `bStandard` INT NOT NULL DEFAULT 0,
-  `RahmenID` INT,
-  `Position` INT NOT NULL DEFAULT 0,
-  `BLOBBILD` LONGBLOB,
-  PRIMARY KEY (`BasisArtikelBildID`)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-
--- Kategorien der Basisartikel (KategorieListe über "ArtikelKategorienzuordnung", "BasisArtikelID")
-CREATE TABLE IF NOT EXISTS `artikelkategorienzuordnung` (
-  `ArtikelKategorienZuordnungID` INT NOT NULL AUTO_INCREMENT,
-  `KategorienID` INT NOT NULL,
-  `BasisArtikelID` INT,
-  PRIMARY KEY (`ArtikelKategorienZuordnungID`)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-
--- Lagereinrichtung: ein Satz mit der ID 1 (LagerEinrichtung.Load: "Der Satz muss immer bestehen"), und die Namen
--- der sechs Preislisten (aBez als mehrsprachiger JSON-Text; die Varianten führen fpPL1…fpPL6)
-CREATE TABLE IF NOT EXISTS `lagereinrichtung` (
-  `LagerEinrichtungID` INT NOT NULL AUTO_INCREMENT,
-  `InventurLoeschen` INT NOT NULL DEFAULT 0,
-  `bInvLoeschFlag` TINYINT(1) NOT NULL DEFAULT 0,
-  `bLagerplatzPruefung` TINYINT(1) NOT NULL DEFAULT 0,
-  `StandardlagerID` INT,
-  `bMLFuehren` TINYINT(1) NOT NULL DEFAULT 0,
-  `DefaultStuecklistenPreislistenID` INT NOT NULL DEFAULT 0,
-  `ZweitWaehrungID` INT NOT NULL DEFAULT 0,
-  `fpObergrenzeA` DECIMAL(20,6) NOT NULL DEFAULT 0,
-  `fpUntergrenzeC` DECIMAL(20,6) NOT NULL DEFAULT 0,
-  `eDispositionsTypA` INT NOT NULL DEFAULT 0,
-  `eDispositionsTypB` INT NOT NULL DEFAULT 0,
-  `eDispositionsTypC` INT NOT NULL DEFAULT 0,
-  `ArtikelUmsatzAbcUntergrenzeA` DECIMAL(20,6) NOT NULL DEFAULT 0,
-  `ArtikelUmsatzAbcUntergrenzeB` DECIMAL(20,6) NOT NULL DEFAULT 0,
-  `ArtikelUmsatzAbcAuswertungsArt` INT NOT NULL DEFAULT 0,
-  `ArtikelUmsatzAbcBerechnungsArt` INT NOT NULL DEFAULT 0,
-  `fpGemeinkostenZuschlag` DECIMAL(20,6) NOT NULL DEFAULT 0,
-  `fpGewinnUndRisikoZuschlag` DECIMAL(20,6) NOT NULL DEFAULT 0,
-  `KalkulationsschemaVerkauf` INT,
-  `KalkulationsschemaProduktion` INT,
-  `fpLohnkostensatz` DECIMAL(20,6),
-  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
-  PRIMARY KEY (`LagerEinrichtungID`)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 INSERT IGNORE INTO `lagereinrichtung` (`LagerEinrichtungID`) VALUES (1);
-
-CREATE TABLE IF NOT EXISTS `preisliste` (
-  `PreislisteID` INT NOT NULL AUTO_INCREMENT,
-  `aBez` TEXT,
-  PRIMARY KEY (`PreislisteID`)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- Rabatte, Staffel- und Sonderpreise (Rabatt, RabattCollection; Spalten nach Fenvito.Dal.Schema.RabatteTable und Rabatt.Save)
 CREATE TABLE IF NOT EXISTS `rabatte` (
@@ -230,19 +94,6 @@ CREATE TABLE IF NOT EXISTS `rabatte` (
   `bKalkulationsSperre` TINYINT(1) NOT NULL DEFAULT 0,
   `bTechnologiespezifisch` TINYINT(1) NOT NULL DEFAULT 0,
   PRIMARY KEY (`RabattID`)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-
--- Fremdleistungsartikel der Technologiepositionen (ArtikelSuche, Basisartikel.Delete)
-CREATE TABLE IF NOT EXISTS `fremdleistungtechposzuo` (
-  `ZuordnungID` INT NOT NULL AUTO_INCREMENT,
-  `TechPosID` INT,
-  `aArtikelNummer` VARCHAR(255),
-  `aArtikelBezeichnung` VARCHAR(255),
-  `aArtikelBezeichnung2` VARCHAR(255),
-  `aArtikelBemerkung` VARCHAR(255),
-  `Beistellwert` DECIMAL(20,6) NOT NULL DEFAULT 0,
-  `bTechnologieRabatte` TINYINT(1) NOT NULL DEFAULT 0,
-  PRIMARY KEY (`ZuordnungID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- Kalkulationsschemata (Kalkulationsschema: Kalkulationsart und ein Wert je Preisliste)

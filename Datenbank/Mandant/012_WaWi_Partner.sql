@@ -248,14 +248,6 @@ CREATE TABLE IF NOT EXISTS `datehistory` (
   KEY (`PositionsID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
--- Preisanfragen zu Fremdleistungen (009 FremdleistungPreisanfrage); die Kundenbewertung verknüpft sie über BapID.
-CREATE TABLE IF NOT EXISTS `fremdleistungpreisanfrage` (
-  `FremdleistungPreisanfrageID` INT NOT NULL AUTO_INCREMENT,
-  `BapID` INT,
-  `TechPosID` INT,
-  PRIMARY KEY (`FremdleistungPreisanfrageID`)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-
 -- Rechnungsbücher: Auswertungsperioden, in denen die Rechnungen verbucht werden (WaWiAuswertungsPeriode).
 CREATE TABLE IF NOT EXISTS `wawiauswertungsperiode` (
   `WaWiAuswertungsPeriodeID` INT NOT NULL AUTO_INCREMENT,

@@ -37,12 +37,6 @@ CREATE TABLE IF NOT EXISTS `zephireinrichtung` (
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 INSERT IGNORE INTO `zephireinrichtung` (`ZephirEinrichtungID`) VALUES (1);
 
-CREATE TABLE IF NOT EXISTS `wawieinrichtung` (
-  `WaWiEinrichtungID` INT NOT NULL,
-  `bAutomaticImport` TINYINT(1) NOT NULL DEFAULT 0,
-  PRIMARY KEY (`WaWiEinrichtungID`)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-
 CREATE TABLE IF NOT EXISTS `messagelog` (
   `MessageLogID` INT NOT NULL AUTO_INCREMENT,
   `eZephirAnwendung` INT,

@@ -104,14 +104,6 @@ CREATE TABLE IF NOT EXISTS `settingskey` (
   PRIMARY KEY (`SettingsKeyID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
-CREATE TABLE IF NOT EXISTS `usereinstellungen` (
-  `SettingsKeyID` INT NOT NULL,
-  `ProgrammModulID` INT,
-  `Value` VARCHAR(255),
-  `ProfileID` INT,
-  PRIMARY KEY (`SettingsKeyID`)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-
 CREATE TABLE IF NOT EXISTS `sequencers` (
   `ID` INT NOT NULL AUTO_INCREMENT,
   `Name` VARCHAR(255),
@@ -439,13 +431,6 @@ CREATE TABLE IF NOT EXISTS `userkonfig` (
   PRIMARY KEY (`UserKonfigID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
-CREATE TABLE IF NOT EXISTS `programmmodul` (
-  `ProgrammmodulID` INT NOT NULL AUTO_INCREMENT,
-  `aBezeichnung` VARCHAR(255),
-  `aModul` VARCHAR(255),
-  PRIMARY KEY (`ProgrammmodulID`)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-
 -- Lage, Größe und Teilerstand eines Fensters je Profil, Programmmodul (Fensterklasse) und Modus (ZephirFormSplitter.ProfilWindow)
 CREATE TABLE IF NOT EXISTS `profilwindows` (
   `ProfilID` INT NOT NULL,
@@ -474,18 +459,6 @@ CREATE TABLE IF NOT EXISTS `belegnummern_pool` (
   `DateAusgang` DATETIME,
   PRIMARY KEY (`ID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-
-CREATE TABLE IF NOT EXISTS `perflog` (
-  `PerflogID` INT NOT NULL AUTO_INCREMENT,
-  `UserID` INT,
-  `eGroup` VARCHAR(255),
-  `dateZeitstempel` DATETIME,
-  `Milliseconds` INT,
-  `aText` TEXT,
-  `aSpare1` VARCHAR(255),
-  `aSpare2` VARCHAR(255),
-  PRIMARY KEY (`PerflogID`)
-);
 
 CREATE TABLE IF NOT EXISTS `farbtabelle` (
   `FarbID` INT NOT NULL AUTO_INCREMENT,
