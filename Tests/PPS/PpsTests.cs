@@ -308,7 +308,7 @@ namespace Tests.Pps
             p.nonquery("INSERT INTO geschaeftsjahr (JahrID, aBezeichnung, dateBeginn, dateEnde, eJahrTyp) VALUES (1, '2026', '2026-01-01', '2026-12-31', 1)");
             p.nonquery("INSERT INTO waehrung (aKuerzel, fpKurs, bStandard, aWaehrung, aWKZ, dateRefDatum, dateAktDatum) VALUES ('EUR', 1, 1, 'Euro', 'EUR', '2026-01-01', '2026-01-01')");
             p.nonquery("UPDATE mandant SET WaehrungID=LAST_INSERT_ID(), aZephirVersion='2.2.13'");
-            p.nonquery("INSERT INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez, KategorieID, fpFaktor) VALUES (11, 's', 'Sekunde', 2, 1), (12, 'min', 'Minute', 2, 60), (14, 'd', 'Tag', 2, 86400), (32, 'Stk', 'Stück', 6, 1) " +
+            p.nonquery("INSERT INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez, KategorieID, fpFaktor) VALUES (11, 's', 'Sekunde', 2, 1), (12, 'min', 'Minute', 2, 60), (14, 'd', 'Tag', 2, 86400), (19, 'kg', 'Kilogramm', 3, 1), (32, 'Stk', 'Stück', 6, 1) " +
                 "ON DUPLICATE KEY UPDATE KategorieID = VALUES(KategorieID), fpFaktor = VALUES(fpFaktor)");
             // das Standardlager der Lagereinrichtung
             p.nonquery("INSERT INTO lagerort (LagerortID, aBez, eTyp, AnschriftID) VALUES (1, 'Haupt', 1, ?)", new Parameter("a", p.InsertValues_ID("anschrift", new Parameter("LandID", 1), new Parameter("aOrt", "Köln"))));
@@ -497,9 +497,36 @@ namespace Tests.Pps
             try
             {
                 var pos = NeueTechnologie(u, "Hülse").Positioncollection[0];
+                long belege = Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM einkaufbeleg WHERE BelegTyp = ?", new Parameter("t", (int)WindowsControlLibrary.Belege.BelegTyp.Bestell)));
                 Assert.Throws<ApplicationException>(() => PPS.Fertigungsaufträge.Fremdleistung.FremdleistungController.PreisAnfrageAuslösen(pos, "", "Verzinken", "", "", "", null, false, false));
-                Assert.Equal(0L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM fremdleistungpreisanfrage")));
-                Assert.Equal(0L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM einkaufbeleg WHERE BelegTyp = ?", new Parameter("t", (int)WindowsControlLibrary.Belege.BelegTyp.Bestell))));
+                Assert.Equal(0L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM fremdleistungpreisanfrage WHERE techposid = ?", new Parameter("p", pos.ID))));
+                Assert.Equal(belege, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM einkaufbeleg WHERE BelegTyp = ?", new Parameter("t", (int)WindowsControlLibrary.Belege.BelegTyp.Bestell))));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Job 10: eine Technologieposition mit der Preisstaffel (Festpreis ab 10 Stück) eines Lieferanten löst eine Preisanfrage
+        // aus: ein Bestellbeleg an den Lieferanten mit einer Position über die Staffelmenge, der die Preisanfrage zugeordnet ist.
+        [Fact]
+        public void FremdleistungPreisanfrageErzeugtWaWiBeleg()
+        {
+            User u = Anmelden();
+            try
+            {
+                var pos = NeueTechnologie(u, "Flansch").Positioncollection[0];
+                // Standardzahlungsbedingung und Nummernkreis des Bestellbelegs (wie Tests.WaWi.BelegJobTests)
+                m.Prüfung.nonquery("INSERT IGNORE INTO zahlungsbedingungen (ZBEDID, aMatchcode, NettoTage) VALUES (1, 'sofort netto', 0)");
+                m.Prüfung.nonquery("INSERT IGNORE INTO laufendenummern (aBez, aWert) VALUES (?, '1')", new Parameter("aBez", WindowsControlLibrary.Belege.BelegTyp.Bestell.ToString()));
+                m.Prüfung.nonquery("INSERT INTO kunden (KundenID, Nummer, aFirm1, eTyp) VALUES (9101, 79101, 'Galvanik Schulz', 2)");
+                m.Prüfung.nonquery("INSERT INTO rabatte (TechPosID, LieferantID, eWaWiBereich, eRabattTyp, fpAbMenge, fpPL1) VALUES (?, 9101, 1, 4, 10, 8)", new Parameter("p", pos.ID));
+                PPS.Fertigungsaufträge.Fremdleistung.FremdleistungController.PreisAnfrageAuslösen(pos, "", "Verzinken", "", "", "", null, false, false);
+
+                var bapID = Convert.ToInt32(m.Prüfung.getScalar("SELECT bapid FROM fremdleistungpreisanfrage WHERE techposid = ?", new Parameter("p", pos.ID)));
+                Assert.Equal("9101:Verzinken:10", Convert.ToString(m.Prüfung.getScalar("SELECT CONCAT(b.GeschaeftspartnerID, ':', p.aBez1, ':', ROUND(p.fpMenge)) FROM bestellungartikelpositionen p " +
+                    "JOIN einkaufbeleg b ON b.BelegID = p.BestellungID WHERE p.BestellungArtikelPositionenID = ? AND b.BelegTyp = ?", new Parameter("b", bapID), new Parameter("t", (int)WindowsControlLibrary.Belege.BelegTyp.Bestell))));
             }
             finally
             {
