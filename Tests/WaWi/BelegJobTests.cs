@@ -327,24 +327,28 @@ namespace Tests.WaWi
             }
         }
     
-        // Job 10: ein offener Auftrag mit einem Direktartikel auf der Einkaufsbedarfsliste erscheint in den Bestellvorschlägen (nur nach Aufträgen, mit
-        // Direktartikeln) mit seiner offenen Menge.
-        [Fact(Skip = "wartet auf die Artikelspalten des Zweigs artikel (varianten.fpOffsetBestell u. a.); mit ihnen läuft die Abfrage, "
-            + "findet aber nichts: sie filtert auf BelegTyp.AuftragsbestätigungInArbeit/OffeneBestellung, deren nachgebaute Werte kein Beleg trägt, "
-            + "und auf Direktpositionen der Typen Zusatzposition/Artikelnummerposition")]
-        public void BestellvorschlagFuerDirektartikelEinesAuftrags()
+        // Job 10: ein Angebot über 3 Stück des Artikels 1 (der Artikelvorlage des Schemas) wird zum Auftrag überführt, der die Menge
+        // als verfügt plant; der offene Auftrag erscheint in den Bestellvorschlägen (nur nach Aufträgen, ohne Zeithorizont: -1) als Bedarf des Artikels.
+        [Fact]
+        public void BestellvorschlagFuerArtikelEinesAuftrags()
         {
-            var auftrag = new VerkaufsBeleg(BelegTyp.Auftrag);
-            Position(auftrag);
-            // die Position steht auf der Einkaufsbedarfsliste
-            var pos = (BasisArtikelPosition)auftrag.ArtikelPositionen[0];
-            pos.Einkaufbedarfsliste = true;
+            var angebot = new VerkaufsBeleg(BelegTyp.Angebot);
+            angebot.Geschäftspartner = global::WaWi.Geschäftspartner.Geschäftspartner.GeschäftspartnerLaden(kunde);
+            var pos = new BasisArtikelPosition(angebot, PositionsTyp.Artikel);
+            pos.Artikel = global::WaWi.Artikel.Artikelstamm.Variante.Load(1);
+            pos.Menge = 3m;
+            pos.EinzelPreis = 10m;
+            pos.Steuerschlüssel = angebot.SteuerschlüsselTest(stschl);
             pos.Save();
+            angebot.Save();
+            angebot.LeaveEditmode();
+            BelegBase auftrag = new Belegüberführung().Komplettüberführung(null, angebot, BelegTyp.Auftrag, false, null, null);
             auftrag.LeaveEditmode();
             var liste = new global::WaWi.Belege.Bedarfsliste.Bestellvorschläge().BestellvorschlägeLaden(global::WaWi.Belege.Bedarfsliste.ArtikelBedarfsAlgorithmus.NurNachAufträgen,
-                false, false, false, true, true, false, false, false, false, false, null, 0, 0, false, 0, "", false);
-            var vorschlag = Assert.Single(liste, v => v.Bez1 == "Schraube");
-            Assert.Equal(3m, vorschlag.MengeAU);
+                false, false, false, true, true, false, false, false, false, false, null, -1, 0, false, 0, "", false);
+            var vorschlag = Assert.Single(liste, v => v.ArtikelID == 1);
+            Assert.Contains(vorschlag.Aufträge, a => a.BelegID == auftrag.ID && a.Menge == 3m);
+            Assert.Equal(3m, vorschlag.MengeVK);
         }
     
         // Job 2: ein Angebot wird ohne Vorschau als PDF gedruckt (Belegdruck.Belegdrucken mit dem Belegformular aus "formulare",

@@ -116,7 +116,8 @@ namespace WindowsControlLibrary.Belege
         Kundenangebot = Angebot,
         AB_KundenAuftrag = Auftrag,
         AUVerkauf = Auftrag,
-        Aufragsbestätigung = Auftrag,
+        /// <summary>Der Abrufauftrag, den die Bedarfsliste nur mit ihrer Option "mit Abrufaufträgen" zählt.</summary>
+        Aufragsbestätigung = AbrufAuftrag,
         Auftrag_Verkauf = Auftrag,
         AuftragsBestätigung = Auftrag,
         Auftragsbestätigung = Auftrag,
@@ -261,7 +262,8 @@ namespace WindowsControlLibrary.Belege
         VerkaufAnforderung = -2147483550,
         Warenausgang = 99,
         AuftragMinusMinusRückgabeFolge = -1073741724,
-        AuftragsbestätigungInArbeit = -2147483547,
+        /// <summary>Die Bestellung, deren Auftragsbestätigung aussteht; die Bedarfsliste führt sie unter den Bestellungen, gespeichert wird sie als Bestellung.</summary>
+        AuftragsbestätigungInArbeit = Bestellung,
         Beistellungsrückgabe = 1073741926,
         Belegtyp_Ruecklieferschein = 103,
         Bestellanforderung = -1073741720,
@@ -422,7 +424,8 @@ namespace WindowsControlLibrary.Belege
         Lohnschein = 259,
         Nachnahmerechnung = 536871172,
         NichtsPassend = 261,
-        OffeneBestellung = -1073741562,
+        /// <summary>Der offene Auftrag des Kunden (Bedarfsliste); gespeichert wird er als Auftrag.</summary>
+        OffeneBestellung = Auftrag,
         Probeauftrag = -2147483385,
         ProdEKRetoure = 1073742088,
         ProdVKRetoure = 265,
