@@ -56,46 +56,6 @@ CREATE TABLE IF NOT EXISTS `rohstoffpreise` (
 
 INSERT IGNORE INTO `lagereinrichtung` (`LagerEinrichtungID`) VALUES (1);
 
--- Rabatte, Staffel- und Sonderpreise (Rabatt, RabattCollection; Spalten nach Fenvito.Dal.Schema.RabatteTable und Rabatt.Save)
-CREATE TABLE IF NOT EXISTS `rabatte` (
-  `RabattID` INT NOT NULL AUTO_INCREMENT,
-  `TechPosID` INT,
-  `VariantenID` INT,
-  `ArtikelKategorieID` INT,
-  `KundenID` INT,
-  `KundenKategorieID` INT,
-  `LieferantID` INT,
-  `LieferantenartikelID` INT,
-  `HerstellerID` INT,
-  `ProjektID` INT,
-  `MatEigenleistungID` INT,
-  `WaehrungID` INT,
-  `KalkulationsschemaID` INT NOT NULL DEFAULT 0,
-  `fpAbMenge` DECIMAL(20,6) NOT NULL DEFAULT 0,
-  `fpPL1` DECIMAL(20,6) NOT NULL DEFAULT 0,
-  `fpPL2` DECIMAL(20,6) NOT NULL DEFAULT 0,
-  `fpPL3` DECIMAL(20,6) NOT NULL DEFAULT 0,
-  `fpPL4` DECIMAL(20,6) NOT NULL DEFAULT 0,
-  `fpPL5` DECIMAL(20,6) NOT NULL DEFAULT 0,
-  `fpPL6` DECIMAL(20,6) NOT NULL DEFAULT 0,
-  `fpMinBestellwert` DECIMAL(20,6) NOT NULL DEFAULT 0,
-  `dateVon` DATETIME,
-  `dateBis` DATETIME,
-  `BelegNr` BIGINT,
-  `BelegTyp` INT,
-  `eWaWiBereich` INT NOT NULL DEFAULT 0,
-  `eRabattTyp` INT NOT NULL DEFAULT 0,
-  `aKundenArtikelnummer` VARCHAR(255),
-  `aArtikelBez` VARCHAR(255),
-  `aBemerkung` VARCHAR(255),
-  `aAngebotnummer` VARCHAR(255),
-  `Lieferzeit` DECIMAL(20,6),
-  `LieferzeitWE` INT,
-  `bKalkulationsSperre` TINYINT(1) NOT NULL DEFAULT 0,
-  `bTechnologiespezifisch` TINYINT(1) NOT NULL DEFAULT 0,
-  PRIMARY KEY (`RabattID`)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-
 -- Kalkulationsschemata (Kalkulationsschema: Kalkulationsart und ein Wert je Preisliste)
 CREATE TABLE IF NOT EXISTS `kalkulationsschema` (
   `KalkulationsschemaID` INT NOT NULL AUTO_INCREMENT,
