@@ -310,6 +310,8 @@ namespace Tests.Pps
             p.nonquery("UPDATE mandant SET WaehrungID=LAST_INSERT_ID(), aZephirVersion='2.2.13'");
             p.nonquery("INSERT INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez, KategorieID, fpFaktor) VALUES (11, 's', 'Sekunde', 2, 1), (12, 'min', 'Minute', 2, 60), (14, 'd', 'Tag', 2, 86400), (19, 'kg', 'Kilogramm', 3, 1), (32, 'Stk', 'Stück', 6, 1) " +
                 "ON DUPLICATE KEY UPDATE KategorieID = VALUES(KategorieID), fpFaktor = VALUES(fpFaktor)");
+            // Stück ist die Standardeinheit der Mengen (Entnahmemenge einer neuen Baugruppenposition)
+            p.nonquery("UPDATE ppseinheit SET bDefault = 1 WHERE EinheitID = 32");
             // das Standardlager der Lagereinrichtung
             p.nonquery("INSERT INTO lagerort (LagerortID, aBez, eTyp, AnschriftID) VALUES (1, 'Haupt', 1, ?)", new Parameter("a", p.InsertValues_ID("anschrift", new Parameter("LandID", 1), new Parameter("aOrt", "Köln"))));
             p.nonquery("INSERT INTO lagerbereich (LagerBereichID, LagerOrtID, aBez, bDefault, fpBreite, fpHoehe, fpLaenge, tragkraft) VALUES (1, 1, 'Halle', 1, 0, 0, 0, 0)");
@@ -416,6 +418,39 @@ namespace Tests.Pps
                 Assert.Equal(0L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM fertigungsauftrag WHERE AuftragID = ?", new Parameter("id", fa.ID))));
                 Assert.Equal(0L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM technologie WHERE TechnologieID = ?", new Parameter("id", kopie))));
                 Assert.Equal("Welle", new PPS.Planung.Technologien.Technologie(tech.ID).Bezeichnung);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Job 3: eine Technologie, deren Arbeitsgang die Baugruppe "Zapfen" (eigene Technologie, je Stück 2) verbaut, ergibt
+        // einen Auftrag mit Unterauftrag über 10 Zapfen; 8 statt 5 Stück im Hauptauftrag geben 16 im Unterauftrag.
+        [Fact]
+        public void AuftragMitBaugruppeErzeugtUnterauftragMitMenge()
+        {
+            User u = Anmelden();
+            try
+            {
+                var stück = WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.GetEinheitByID(32);
+                var zapfen = NeueTechnologie(u, "Zapfen");
+                var tech = NeueTechnologie(u, "Rolle");
+                tech.QueryEditmode();
+                var pos = (PPS.Planung.Technologien.PositionenUndCollections.TechnologiePosition)tech.Positioncollection[0];
+                new PPS.Planung.Technologien.PositionenUndCollections.MaterialZuordnung.BaugruppenPosition(pos, zapfen.ID)
+                    { MengeVar = new WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit(2m, stück) };
+                pos.BaugruppenCollection.Update(pos.PosID, false);
+                tech.LeaveEditmode();
+
+                var fa = NeuerAuftrag(u, new PPS.Planung.Technologien.Technologie(tech.ID));
+                var ua = Assert.Single(fa.UnterAufträge);
+                Assert.Equal(zapfen.ID, ua.OriginalTechnologieID);
+                Assert.Equal(10m, ua.Sollmenge.Wert);
+
+                fa.MengenVerrechnen(PPS.Fertigungsaufträge.Fertigungsauftrag.POSITIONEN_UND_UA_SPEICHERN,
+                    new WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit(8m, stück), null, false);
+                Assert.Equal(16m, new PPS.Fertigungsaufträge.Fertigungsauftrag(ua.ID).Sollmenge.Wert);
             }
             finally
             {
