@@ -15,7 +15,7 @@ using Xunit;
 namespace Tests.WaWi
 {
     // Issue 10, Jobs der Belege hinter der Anmeldung; der Mandant ist der eingerichtete von ReWeMandant (FiBu-Parameter, Euro).
-    public class BelegJobTests : IClassFixture<ReWeMandant>, IDisposable
+    public partial class BelegJobTests : IClassFixture<ReWeMandant>, IDisposable
     {
         private readonly ReWeMandant m;
         private readonly User u;
