@@ -1005,7 +1005,7 @@ CREATE TABLE IF NOT EXISTS `druckbelegstamm` (
 -- Artikel-Voreinstellungen: Basisartikel 1 mit seiner Standardvariante ist die Vorlage jedes neuen Artikels
 -- (new Basisartikel(User) lädt Satz 1, Basisartikel.Delete verweigert ihn, die Artikelsuche zeigt ihn als
 -- "Artikel Voreinstellungen"); Einheit Stück (EinheitenTabelle.STÜCK = 32) für Verkauf, Einkauf und PPS.
-INSERT IGNORE INTO `ppseinheit` (`EinheitID`, `aEinheitenzeichen`, `aBez`, `KategorieID`) VALUES (32, 'Stk', 'Stück', 6);
+INSERT IGNORE INTO `ppseinheit` (`EinheitID`, `aEinheitenzeichen`, `aBez`, `KategorieID`, `bDefault`) VALUES (32, 'Stk', 'Stück', 6, 1);
 INSERT IGNORE INTO `einkauffaktor` (`EKFaktorID`, `fpEKMenge`, `fpFaktorEkZuVk`, `EkEinheitID`) VALUES (1, 1, 1, 32);
 INSERT IGNORE INTO `basisartikel` (`BasisArtikelID`, `EKFaktorID`, `VkEinheitID`, `PPSEinheitID`, `eVkEinheitModus`, `fpVKMenge`) VALUES (1, 1, 32, 32, 1, 1);
 INSERT IGNORE INTO `varianten` (`VariantenID`, `BasisArtikelID`, `aAddon`, `aArtikelNummer2`, `aBeschr`, `aBarcode`) VALUES (1, 1, '', '', '', '');
