@@ -932,7 +932,7 @@ CREATE TABLE IF NOT EXISTS `gebinde` (
 -- archivierte Entnahmen/Einlagerungen (Entnahmevorschlag schreibt, EntnahmeEinlagerungZuoArchiviert liest;
 -- bDurchgefuehrt wird mit 0 und 3 verglichen: Zahl)
 -- Nummernzuordnung der Entnahmen und Einlagerungen je Auftragsposition (EntnahmeEinlagerungZuo Load/Save; die
--- Verbrauchsdisposition in 012 liest PositionID und fpMenge); vor 012_WaWi.sql angelegt, das nur diese Spalten kennt
+-- Verbrauchsdisposition in 012 liest PositionID und fpMenge)
 CREATE TABLE IF NOT EXISTS `entnahmeeinlagerungzuo` (
   `ZuoID` INT NOT NULL AUTO_INCREMENT,
   `AuftragID` INT,

@@ -508,16 +508,6 @@ CREATE TABLE IF NOT EXISTS `bestellunglieferanschriften` (
   PRIMARY KEY (`BestellungLieferanschriftenID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
-CREATE TABLE IF NOT EXISTS `entnahmeeinlagerungzuo` (
-  `EntnahmeEinlagerungZuoID` INT NOT NULL AUTO_INCREMENT,
-  `PositionID` INT,
-  `AuftragID` INT,
-  `LagerEinzelobjektID` INT,
-  `fpMenge` DECIMAL(20,6) NOT NULL DEFAULT 0,
-  `dateEintrag` DATETIME,
-  PRIMARY KEY (`EntnahmeEinlagerungZuoID`)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-
 CREATE TABLE IF NOT EXISTS `titel` (
   `TitelID` INT NOT NULL AUTO_INCREMENT,
   `aTitel` VARCHAR(255),

@@ -251,8 +251,6 @@ namespace Tests.Fenvito
         [Fact]
         public void ArtikelbildErsetztDasStandardbildUndLegtEinNeuesAlsStandardAn()
         {
-            m.Prüfung.nonquery("CREATE TABLE IF NOT EXISTS basisartikel_bilder (BasisArtikelBildID INT AUTO_INCREMENT PRIMARY KEY," +
-                " BasisArtikelID INT, aName VARCHAR(100), aTyp VARCHAR(20), bStandard INT, RahmenID INT NULL, Position INT DEFAULT 0, BLOBBILD LONGBLOB)");
             int alt = m.Prüfung.InsertValues_ID("basisartikel_bilder", new Parameter("BasisArtikelID", 7), new Parameter("bStandard", 1),
                 new Parameter("Position", 2), new Parameter("BLOBBILD", new byte[] { 1 }));
             User admin = m.Anmelden();

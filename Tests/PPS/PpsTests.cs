@@ -16,6 +16,18 @@ using Xunit;
 
 namespace Tests.Pps
 {
+    internal static class PpsMandant
+    {
+        // was jeder PPS-Mandant der Tests braucht: die Ansicht ZephirEinrichtung (bei Groß-/Kleinschreibung), Euro, Version
+        public static void Grunddaten(DbConnection p)
+        {
+            if (Convert.ToInt32(p.getScalar("SELECT @@lower_case_table_names")) == 0)
+                p.nonquery("CREATE VIEW ZephirEinrichtung AS SELECT * FROM zephireinrichtung");
+            p.nonquery("INSERT INTO waehrung (aKuerzel, fpKurs, bStandard, aWaehrung) VALUES ('EUR', 1, 1, 'Euro')");
+            p.nonquery("UPDATE mandant SET WaehrungID=LAST_INSERT_ID(), aZephirVersion='2.2.13'");
+        }
+    }
+
     // Jobs der Produktionsplanung hinter der Anmeldung, im Mandanten von Tests.Fenvito.MandantFixture
     public class PpsTests : IClassFixture<Tests.Fenvito.MandantFixture>
     {
@@ -230,10 +242,7 @@ namespace Tests.Pps
         public void TechnologieMitPositionGeladen_OhnePositionKeinAuftrag()
         {
             var p = m.Prüfung;
-            if (Convert.ToInt32(p.getScalar("SELECT @@lower_case_table_names")) == 0)
-                p.nonquery("CREATE VIEW ZephirEinrichtung AS SELECT * FROM zephireinrichtung");
-            p.nonquery("INSERT INTO waehrung (aKuerzel, fpKurs, bStandard, aWaehrung) VALUES ('EUR', 1, 1, 'Euro')");
-            p.nonquery("UPDATE mandant SET WaehrungID=LAST_INSERT_ID(), aZephirVersion='2.2.13'");
+            PpsMandant.Grunddaten(p);
             p.nonquery("INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez) VALUES (11, 's', 'Sekunde'), (12, 'min', 'Minute'), (14, 'd', 'Tag'), (32, 'Stk', 'Stück')");
             var vm = Daten.VerweisManager.Instanz;
             var ppsVm = Daten.Pps.VerweisManager.Instanz;
@@ -299,8 +308,6 @@ namespace Tests.Pps
             if (Convert.ToInt32(p.getScalar("SELECT @@lower_case_table_names")) == 0)
                 p.nonquery("CREATE VIEW ZephirEinrichtung AS SELECT * FROM zephireinrichtung");
             // FiBu eingerichtet wie in Tests.ReWe.ReWeMandant (der Artikel liest Parameter und Steuerschlüssel)
-            if (Convert.ToInt64(p.getScalar("SELECT COUNT(*) FROM information_schema.columns WHERE table_schema=DATABASE() AND table_name='ort' AND column_name='OrtID'")) == 0)
-                p.nonquery("ALTER TABLE ort ADD COLUMN OrtID INT NOT NULL AUTO_INCREMENT PRIMARY KEY FIRST");
             int stSchl = p.InsertValues_ID("steuerschluessel", new Parameter("Nummer", 0), new Parameter("aBezeichnung", "ohne Steuer"), new Parameter("SKRNummer", 3), new Parameter("bAktiv", true));
             Func<string, int> konto = nr => p.InsertValues_ID("sachkonto", new Parameter("Nummer", nr), new Parameter("SKRNummer", 3), new Parameter("Jahr", 2026), new Parameter("aBezeichnung", nr));
             p.nonquery("INSERT INTO fibuparameter (FiBuParameterID, eSKR, eKontonummern, bEingerichtet, GeschaeftsJahrID, StSchlEinkaufID, StSchlVerkaufID, KontoVerbindlichkeiten, KontoForderungen, KontoKosten, KontoErloese) VALUES (1, 3, 4, 1, 1, ?, ?, ?, ?, ?, ?)",
@@ -786,10 +793,7 @@ namespace Tests.Pps
         public void PlanungsvarianteAnlegenLadenLoeschen()
         {
             var p = m.Prüfung;
-            if (Convert.ToInt32(p.getScalar("SELECT @@lower_case_table_names")) == 0)
-                p.nonquery("CREATE VIEW ZephirEinrichtung AS SELECT * FROM zephireinrichtung");
-            p.nonquery("INSERT INTO waehrung (aKuerzel, fpKurs, bStandard, aWaehrung) VALUES ('EUR', 1, 1, 'Euro')");
-            p.nonquery("UPDATE mandant SET WaehrungID=LAST_INSERT_ID(), aZephirVersion='2.2.13'");
+            PpsMandant.Grunddaten(p);
             p.nonquery("INSERT INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez) VALUES (14, 'd', 'Tag')");
             p.nonquery("INSERT INTO personaleinrichtung (EinrichtungID) VALUES (1)");
             User u = m.Anmelden();
@@ -833,10 +837,7 @@ namespace Tests.Pps
         public void KalkulationsschemaUndZuschlagGespeichertUndNeuGeladen()
         {
             var p = m.Prüfung;
-            if (Convert.ToInt32(p.getScalar("SELECT @@lower_case_table_names")) == 0)
-                p.nonquery("CREATE VIEW ZephirEinrichtung AS SELECT * FROM zephireinrichtung");
-            p.nonquery("INSERT INTO waehrung (aKuerzel, fpKurs, bStandard, aWaehrung) VALUES ('EUR', 1, 1, 'Euro')");
-            p.nonquery("UPDATE mandant SET WaehrungID=LAST_INSERT_ID(), aZephirVersion='2.2.13'");
+            PpsMandant.Grunddaten(p);
             p.nonquery("INSERT INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez) VALUES (14, 'd', 'Tag')");
             User u = m.Anmelden();
             try

@@ -31,16 +31,11 @@ namespace Tests.WaWi
             // die Nummernkreise der Belegtypen (Stammdaten des Mandanten; der Name ist der des Belegtyps, BelegBase.GetNummernBez)
             foreach (BelegTyp typ in new[] { BelegTyp.Angebot, BelegTyp.Auftrag, BelegTyp.Lieferschein, BelegTyp.Rechnung, BelegTyp.Gutschrift, BelegTyp.Bestellung, BelegTyp.Auftrag | BelegTyp.RK })
                 m.Prüfung.nonquery("INSERT IGNORE INTO laufendenummern (aBez, aWert) VALUES (?, '1')", new Parameter("aBez", typ.ToString()));
-            // das Standardlager der Lagereinrichtung, das jeder neue Beleg vorgibt; dazu Spalten, die LagerManager.GetLagerPlatz
-            // und Lager.Load lesen und 012_WaWi_Lager.sql (Zweig artikel) noch nicht anlegt
-            m.Prüfung.nonquery("ALTER TABLE lagerplatz ADD COLUMN IF NOT EXISTS LagerOrtID INT");
-            m.Prüfung.nonquery("ALTER TABLE lagerort ADD COLUMN IF NOT EXISTS Durchlaufzeit INT NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS VersionHash BIGINT UNSIGNED NOT NULL DEFAULT 0");
+            // das Standardlager der Lagereinrichtung, das jeder neue Beleg vorgibt
             m.Prüfung.nonquery("INSERT IGNORE INTO lagerort (LagerortID, aBez, eTyp, AnschriftID) VALUES (1, 'Haupt', 1, 1)");
             m.Prüfung.nonquery("INSERT IGNORE INTO lagerbereich (LagerBereichID, LagerOrtID, aBez, bDefault, fpHoehe, fpLaenge, fpBreite, tragkraft) VALUES (1, 1, 'Halle', 1, 0, 0, 0, 0)");
             m.Prüfung.nonquery("INSERT IGNORE INTO lagerplatz (LagerplatzID, LagerbereichID, LagerOrtID, Nummer, aBez, bDefault, Kapazitaet) VALUES (1, 1, 1, '1', 'Regal A', 1, 0)");
             m.Prüfung.nonquery("UPDATE lagereinrichtung SET StandardlagerID=1");
-            // die Vertreter, die die Belegsuche dazuliest (012_WaWi_Partner.sql des Partner-Zweigs legt sie an)
-            m.Prüfung.nonquery("CREATE TABLE IF NOT EXISTS vertreter (VertreterID INT NOT NULL AUTO_INCREMENT PRIMARY KEY, aName VARCHAR(255) NOT NULL DEFAULT '')");
             LeereTexte("mandant");
             u = m.Anmelden();
             // WaWiEinrichtung hält sich je Prozess (mit dem Anwender, der sie zuerst lud); dieser Mandant lädt sie neu

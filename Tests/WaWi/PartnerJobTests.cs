@@ -319,12 +319,7 @@ namespace Tests.WaWi
                   "INSERT INTO steuerschluessel (SteuerschluesselID, Nummer, SKRNummer, aBezeichnung, fpSteuersatz) VALUES (1201, 5, 3, 'USt 16 %', 16), (1202, 3, 3, 'USt 19 %', 19), (1203, 7, 3, 'VSt 16 %', 16), (1204, 9, 3, 'VSt 19 %', 19);\n" +
                   "INSERT INTO sachkonto (SachKontoID, Nummer, SKRNummer, aBezeichnung) VALUES (1211, '8300', 3, 'Erlöse 16 %'), (1212, '8400', 3, 'Erlöse 19 %'), (1213, '3300', 3, 'Wareneingang 16 %'), (1214, '3400', 3, 'Wareneingang 19 %');\n" +
                   "INSERT INTO basisartikel (BasisArtikelID, StSchlVkID, StSchlEkID, erloeskontoID, kostenkontoID) VALUES (1221, 1201, 1203, 1211, 1213), (1222, 1202, 1204, 1212, 1214);\n" +
-                  "INSERT INTO kunden (KundenID, Nummer, eTyp, StSchlID) VALUES (1231, 123001, 1, 1201), (1232, 123002, 2, 1203);\n" +
-                  // die Stücklistentabellen fehlen dem ausgelieferten Schema noch (Teil Stückliste); hier nur, damit die Umstellung sie schreiben kann
-                  "CREATE TABLE IF NOT EXISTS stuecklisten (StuecklistenID INT PRIMARY KEY, StSchl_VK INT);\n" +
-                  "CREATE TABLE IF NOT EXISTS stklst_positionen (StklstPositionenID INT PRIMARY KEY, StSchl_VK INT);\n" +
-                  // der Steuerschlüssel liest seinen Ort über ort.OrtID (im Zweig rewe im Schema; bis dahin wie dort der ReWe-Mandant)
-                  "ALTER TABLE ort ADD COLUMN IF NOT EXISTS OrtID INT;");
+                  "INSERT INTO kunden (KundenID, Nummer, eTyp, StSchlID) VALUES (1231, 123001, 1, 1201), (1232, 123002, 2, 1203);");
             User u = m.Anmelden();
             try
             {

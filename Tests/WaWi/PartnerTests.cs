@@ -16,14 +16,7 @@ namespace Tests.WaWi
         public PartnerTests(WaWiMandant f)
         {
             m = f;
-            // Die Einheitentabelle liest mehr Spalten von ppseinheit, als 012_WaWi.sql (kb) bisher anlegt; die Sendung lädt
-            // ihre Gewichtseinheit darüber.
-            m.Sql("ALTER TABLE ppseinheit ADD COLUMN IF NOT EXISTS KategorieID INT, ADD COLUMN IF NOT EXISTS fpFaktor DECIMAL(24,10)," +
-                  " ADD COLUMN IF NOT EXISTS bSystem TINYINT NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS bDefault TINYINT NOT NULL DEFAULT 0," +
-                  " ADD COLUMN IF NOT EXISTS bGesperrt TINYINT NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS BezeichnungID INT," +
-                  " ADD COLUMN IF NOT EXISTS BezeichnungMehrzahlID INT, ADD COLUMN IF NOT EXISTS EinheitZeichenID INT," +
-                  " ADD COLUMN IF NOT EXISTS aERechnungKolumbienCode VARCHAR(255), ADD COLUMN IF NOT EXISTS aERechnungUNN20N21Code VARCHAR(255);\n" +
-                  "INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez, KategorieID, fpFaktor) VALUES (19, 'kg', 'Kilogramm', 3, 1);");
+            m.Sql("INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez, KategorieID, fpFaktor) VALUES (19, 'kg', 'Kilogramm', 3, 1);");
         }
 
         // Job 5: eine neue Sendung bekommt den Standard-Transportdienst der Logistikeinrichtung und eine Sendenummer,
