@@ -449,8 +449,8 @@ namespace FormularModul
 			IList Kürzel = User.Current.Datenbankverbindung.getSingleRow_Raw(
 				$"SELECT ISO639_2B, csvDefaultCultureNames FROM sprache WHERE glSprachID={SprachID}");
 
-			string s = Kürzel[0].ToString();
-			string csv = Kürzel[1].ToString();
+			string s = Convert.ToString(Kürzel[0]);
+			string csv = Convert.ToString(Kürzel[1]);
 			// Reuses the query from its first "FROM" on as a count, so every language check counts
 			// within the same location and version filter.
 			string SQL_Var_1_2_3 =

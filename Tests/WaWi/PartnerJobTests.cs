@@ -457,7 +457,7 @@ namespace Tests.WaWi
 
                 var k = u.Datenbankverbindung.getSingleRow_Raw("SELECT eTeilnehmerTyp, TeilnehmerID, AnsprechID, aFirma, aAnsprechpartner FROM kontakte WHERE KontaktID=1501");
                 Assert.Equal(new object[] { TeilnehmerTyp.Manuell.ID, null, null, "Brief GmbH", "Frau Post" },
-                    k.Cast<object>().Select(o => o is DBNull ? null : o is string ? o : (object)Convert.ToInt32(o)).ToArray());
+                    k.Cast<object>().Select(o => o == null ? null : o is string ? o : (object)Convert.ToInt32(o)).ToArray());
             }
             finally
             {

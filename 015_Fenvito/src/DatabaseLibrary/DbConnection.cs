@@ -106,11 +106,11 @@ namespace DatabaseLibrary
         public IDataReader getResultReader(string Sql, params Parameter[] Parameter) => Raw.getResultReaderEx(Sql, Parameter);
 
         /// <summary>Erster Wert als Text; <see langword="null"/>, wenn es keine Zeile gibt oder der Wert NULL ist.
-        /// Ein Datum kommt als Text des Servers (yyyy-MM-dd HH:mm:ss), wie <see cref="DBStringToDate"/> ihn liest.</summary>
+        /// Ein Flag (TINYINT(1)) kommt als "1" oder "0", wie die Aufrufer es vergleichen. Ein Datum kommt als Text des Servers (yyyy-MM-dd HH:mm:ss), wie <see cref="DBStringToDate"/> ihn liest.</summary>
         public string gettext(string Sql, params Parameter[] Parameter)
         {
             object o = getScalar(Sql, Parameter);
-            return o == null || o is DBNull ? null : o is byte[] b ? System.Text.Encoding.UTF8.GetString(b)
+            return o == null || o is DBNull ? null : o is byte[] b ? System.Text.Encoding.UTF8.GetString(b) : o is bool f ? (f ? "1" : "0")
                 : o is DateTime d ? d.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture) : Convert.ToString(o);
         }
 

@@ -238,14 +238,15 @@ namespace DatabaseLibrary
             return liste;
         }
 
-        /// <summary>Alle Spalten der ersten Zeile mit den Werten, wie sie der Server liefert; <see langword="null"/>, wenn es keine Zeile gibt (die Aufrufer prüfen darauf).</summary>
+        /// <summary>Alle Spalten der ersten Zeile mit den Werten, wie sie der Server liefert, SQL-NULL als <see langword="null"/>;
+        /// <see langword="null"/>, wenn es keine Zeile gibt (die Aufrufer prüfen auf beides).</summary>
         public IList getSingleRow_Raw(string Sql, params Parameter[] Parameter)
         {
             using (var rd = getResultReaderEx(Sql, Parameter))
             {
                 if (!rd.Read()) return null;
                 var liste = new List<object>();
-                for (int i = 0; i < rd.FieldCount; i++) liste.Add(rd.GetValue(i));
+                for (int i = 0; i < rd.FieldCount; i++) liste.Add(rd.IsDBNull(i) ? null : rd.GetValue(i));
                 return liste;
             }
         }

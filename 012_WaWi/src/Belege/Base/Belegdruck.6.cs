@@ -239,8 +239,8 @@ namespace WaWi.Belege.Base
 				{
 					// The first column (aVorw) goes into Durchwahl and the second (aTel) into
 					// Vorwahl; GetTelefonnummer receives them in this order.
-					Durchwahl = Reader[0].ToString();
-					Vorwahl = Reader[1].ToString();
+					Durchwahl = Convert.ToString(Reader[0]);
+					Vorwahl = Convert.ToString(Reader[1]);
 				}
 			}
 			else if (Bearbeiter.Benutzertyp == Benutzertyp.Leiharbeiter)
@@ -248,8 +248,8 @@ namespace WaWi.Belege.Base
 				var Reader = dbConn.getSingleRow_Raw("SELECT aVorw,aTel FROM leiharbeiter WHERE LeihArbID=" + Bearbeiter.PersonID, new Parameter[0]);
 				if (Reader != null && Reader.Count > 0)
 				{
-					Durchwahl = Reader[0].ToString();
-					Vorwahl = Reader[1].ToString();
+					Durchwahl = Convert.ToString(Reader[0]);
+					Vorwahl = Convert.ToString(Reader[1]);
 				}
 			}
 			else
@@ -282,8 +282,8 @@ namespace WaWi.Belege.Base
 				var Reader = dbConn.getSingleRow_Raw("SELECT aFaxVorw,aFax FROM personal WHERE PersID=" + Bearbeiter.PersonID, new Parameter[0]);
 				if (Reader != null && Reader.Count > 0)
 				{
-					Durchwahl = Reader[0].ToString();
-					Vorwahl = Reader[1].ToString();
+					Durchwahl = Convert.ToString(Reader[0]);
+					Vorwahl = Convert.ToString(Reader[1]);
 				}
 			}
 			else if (Bearbeiter.Benutzertyp == Benutzertyp.Leiharbeiter)
@@ -291,8 +291,8 @@ namespace WaWi.Belege.Base
 				var Reader = dbConn.getSingleRow_Raw("SELECT aFaxVorw,aFax FROM leiharbeiter WHERE LeihArbID=" + Bearbeiter.PersonID, new Parameter[0]);
 				if (Reader != null && Reader.Count > 0)
 				{
-					Durchwahl = Reader[0].ToString();
-					Vorwahl = Reader[1].ToString();
+					Durchwahl = Convert.ToString(Reader[0]);
+					Vorwahl = Convert.ToString(Reader[1]);
 				}
 			}
 			else
@@ -485,8 +485,8 @@ namespace WaWi.Belege.Base
 				var Reader = dbConn.getSingleRow_Raw("SELECT aVorw,aTel FROM personal WHERE PersID=" + Betreuer.ID, new Parameter[0]);
 				if (Reader != null && Reader.Count > 0)
 				{
-					Durchwahl = Reader[0].ToString();
-					Vorwahl = Reader[1].ToString();
+					Durchwahl = Convert.ToString(Reader[0]);
+					Vorwahl = Convert.ToString(Reader[1]);
 				}
 			}
 			else if (Betreuer.RessourceTyp == Mgmt.EinsatzPlanung.RessourceTyp.Leiharbeiter)
@@ -494,8 +494,8 @@ namespace WaWi.Belege.Base
 				var Reader = dbConn.getSingleRow_Raw("SELECT aVorw,aTel FROM leiharbeiter WHERE LeihArbID=" + Betreuer.ID, new Parameter[0]);
 				if (Reader != null && Reader.Count > 0)
 				{
-					Durchwahl = Reader[0].ToString();
-					Vorwahl = Reader[1].ToString();
+					Durchwahl = Convert.ToString(Reader[0]);
+					Vorwahl = Convert.ToString(Reader[1]);
 				}
 			}
 			else

@@ -346,8 +346,8 @@ namespace Stammdaten.Anreden
             // The name is stored as JSON with one text per language, read for the user's ISO code.
             jsonBezeichnung = new ZJson(user.IsoCode, singleRow_Raw[0].ToString());
             Geschlecht = Geschlechter.GetByID(Convert.ToInt32(singleRow_Raw[1]));
-            Briefanrede = singleRow_Raw[2].ToString();
-            Textanrede = singleRow_Raw[3].ToString();
+            Briefanrede = Convert.ToString(singleRow_Raw[2]);
+            Textanrede = Convert.ToString(singleRow_Raw[3]);
             rowVersionInfo = CreateRowVersionInfo();
         }
 

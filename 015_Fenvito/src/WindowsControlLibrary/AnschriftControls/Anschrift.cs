@@ -194,9 +194,9 @@ namespace WindowsControlLibrary.AnschriftControls
                     // stays in place.
                     if (landdaten == null || landdaten.Count == 0) throw new Exception(Sprachtools.Translate("Das Land [{0}] konnte nicht gefunden werden!", value));
 
-                    landname = landdaten[0].ToString();
-                    LändercodeIntrastat = landdaten[1].ToString();
-                    Ländercode = landdaten[2].ToString();
+                    landname = Convert.ToString(landdaten[0]);
+                    LändercodeIntrastat = Convert.ToString(landdaten[1]);
+                    Ländercode = Convert.ToString(landdaten[2]);
                     if (landdaten[3] != null)
                         LändercodeDPD = landdaten[3].ToString();
                     else
@@ -289,8 +289,8 @@ namespace WindowsControlLibrary.AnschriftControls
 
                 this.landname = value;
                 this.landID = Convert.ToInt32(landdaten[0]);
-                this.LändercodeIntrastat = landdaten[1].ToString();
-                this.Ländercode = landdaten[2].ToString();
+                this.LändercodeIntrastat = Convert.ToString(landdaten[1]);
+                this.Ländercode = Convert.ToString(landdaten[2]);
                 if (landdaten[3] != null)
                     LändercodeDPD = landdaten[3].ToString();
                 else
@@ -445,8 +445,8 @@ namespace WindowsControlLibrary.AnschriftControls
                     throw new System.Exception(Sprachtools.Translate("Das Land [{0}] konnte nicht gefunden werden!", landname));
 
                 this.landID = Convert.ToInt32(landdaten[0]);
-                this.LändercodeIntrastat = landdaten[1].ToString();
-                this.Ländercode = landdaten[2].ToString();
+                this.LändercodeIntrastat = Convert.ToString(landdaten[1]);
+                this.Ländercode = Convert.ToString(landdaten[2]);
             }
 
             ParameterArray pa = new ParameterArray();

@@ -384,16 +384,16 @@ namespace WindowsControlLibrary.BankenControls
             {
                 throw new ApplicationException(Sprachtools.Translate("Die Bank wurde nicht gefunden."));
             }
-            this.name = singleRow_Raw[0].ToString();
-            this.blz = singleRow_Raw[1].ToString();
-            this.mail = singleRow_Raw[2].ToString();
-            this.notiz = singleRow_Raw[3].ToString();
-            this.fax = singleRow_Raw[4].ToString();
-            this.homepage = singleRow_Raw[5].ToString();
-            this.vorwahl = singleRow_Raw[6].ToString();
-            this.telefon = singleRow_Raw[7].ToString();
-            this.swift = singleRow_Raw[8].ToString();
-            this.ansprechpartner = singleRow_Raw[9].ToString();
+            this.name = Convert.ToString(singleRow_Raw[0]);
+            this.blz = Convert.ToString(singleRow_Raw[1]);
+            this.mail = Convert.ToString(singleRow_Raw[2]);
+            this.notiz = Convert.ToString(singleRow_Raw[3]);
+            this.fax = Convert.ToString(singleRow_Raw[4]);
+            this.homepage = Convert.ToString(singleRow_Raw[5]);
+            this.vorwahl = Convert.ToString(singleRow_Raw[6]);
+            this.telefon = Convert.ToString(singleRow_Raw[7]);
+            this.swift = Convert.ToString(singleRow_Raw[8]);
+            this.ansprechpartner = Convert.ToString(singleRow_Raw[9]);
             // A null BBID is read as 0. BBID is only read and is never written back by
             // SpeichereDatensatz.
             this.bbID = ((singleRow_Raw[10] == null) ? 0 : Convert.ToInt32(singleRow_Raw[10]));

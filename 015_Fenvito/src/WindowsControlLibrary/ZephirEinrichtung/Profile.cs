@@ -1535,7 +1535,7 @@ namespace WindowsControlLibrary.ZephirEinrichtung
 
 		/// <summary>
 		/// Picks the user's default profile, else any profile of the user, else the first protected
-		/// profile; only when none exist is a new profile created and saved. For user 0 the loaded
+		/// profile; only when none exist is a new profile created and saved as the user's default. For user 0 the loaded
 		/// row is turned into an unsaved template with empty name and description.
 		/// </summary>
 		public static Profile Laden(int ProfileUserID, User ProfileUser = null)
@@ -1549,6 +1549,7 @@ namespace WindowsControlLibrary.ZephirEinrichtung
 			{
 				result = new Profile();
 				result.UserID = ProfileUserID;
+				result.Standard = true;
 				result.Save();
 			}
 			else

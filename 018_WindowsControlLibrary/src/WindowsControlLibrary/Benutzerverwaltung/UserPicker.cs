@@ -114,7 +114,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
                         if (NameFehlt != null) list[0] = dbConn.getScalar("SELECT " + dbConn.Functions.SQL_Cache.ExpressionString + " TRIM(CONCAT(" + NameFehlt);
 
                         tbBezeichnung.Text = (list[0] == null) ? "" : list[0].ToString();
-                        tbCode.Text = list[3].ToString();
+                        tbCode.Text = Convert.ToString(list[3]);
 
                         OnAuswahlGeändert();
                         return;

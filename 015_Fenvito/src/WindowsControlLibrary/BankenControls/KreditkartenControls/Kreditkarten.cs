@@ -34,7 +34,7 @@ namespace WindowsControlLibrary.BankenControls.KreditkartenControls
             kreditkarten = Kreditkarten;
             dataRow = kreditkarten.DataTable.AddDataRow();
             dataRow["kreditkartenID"] = kreditkarten.KreditkartenID;
-            if (kreditkarten.DataTable.RowCount == 1) Standard = true;
+            Standard = kreditkarten.DataTable.RowCount == 1;
             GültigVon = dbConn.GetDateTime(false);
             GültigBis = dbConn.GetDateTime(false);
             InhaberVName = ""; InhaberName = "";
