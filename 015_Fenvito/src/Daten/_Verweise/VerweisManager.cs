@@ -42,19 +42,33 @@ namespace Daten
         public MessageOption SendNachricht(ZephirMessage Nachricht, MessageOutput Ausgabe = MessageOutput.MessageBox)
             => SendeNachricht(Nachricht, Ausgabe);
 
+        /// <summary>Wie tief <see cref="Sende"/> im aktuellen Thread verschachtelt ist.</summary>
+        [ThreadStatic]
+        static int sendeTiefe;
+
         /// <summary>
         /// Gibt die Nachricht über die aktuelle <see cref="Instanz"/> aus; ohne Instanz (vor dem
-        /// Start) nur in den Trace.
+        /// Start) nur in den Trace. Eine Nachricht, die beim Ausgeben einer Nachricht entsteht
+        /// (z. B. der Fehler eines Protokolls), geht noch an die Instanz, eine weitere aus ihr heraus
+        /// nur in den Trace: sonst ruft sich eine scheiternde Ausgabe endlos selbst auf.
         /// </summary>
         static MessageOption Sende(ZephirMessage Nachricht, MessageOutput Ausgabe)
         {
             var instanz = Instanz;
-            if (instanz == null)
+            if (instanz == null || sendeTiefe > 1)
             {
                 Trace.WriteLine(Nachricht.ToString(false));
                 return MessageOption.None;
             }
-            return instanz.SendeNachricht(Nachricht, Ausgabe);
+            sendeTiefe++;
+            try
+            {
+                return instanz.SendeNachricht(Nachricht, Ausgabe);
+            }
+            finally
+            {
+                sendeTiefe--;
+            }
         }
 
         /// <summary>
