@@ -94,5 +94,19 @@ namespace Tests.Dienste
             }
             finally { tcp.Stop(); }
         }
+
+        private sealed class Leitung : TAPI3Lib.ITAddress
+        {
+            public TAPI3Lib.ITBasicCallControl CreateCall(string pDestAddress, int lAddressType, int lMediaTypes) => null;
+        }
+
+        [Fact]
+        public void TAPI_ohne_Telefonieanlage_zaehlt_keine_Leitung_und_lehnt_die_Anmeldung_ab()
+        {
+            Assert.Empty(WindowsControlLibrary.TAPI.ZephirTapi.AvailableAddresses);
+            var anmelden = typeof(WindowsControlLibrary.TAPI.ZephirTapi).GetMethod("RegisterLines", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+            var ex = Assert.Throws<System.Reflection.TargetInvocationException>(() => anmelden.Invoke(null, new object[] { new TAPI3Lib.ITAddress[] { new Leitung() } }));
+            Assert.Equal("Stand-in: kein TAPI-Dienst vorhanden.", ex.InnerException.Message);
+        }
 }
 }

@@ -29,6 +29,7 @@ namespace TAPI3Lib
     /// <summary>Der TAPI-Dienst ohne Leitungen: die Aufzählung ist leer, Anmeldungen für Anrufe werden abgelehnt.</summary>
     public class TAPIClass
     {
+        public void Initialize() { }
         public void Shutdown() { }
         public IEnumAddress EnumerateAddresses() => new KeineAdressen();
         public int RegisterCallNotifications(ITAddress pAddress, bool fMonitor, bool fOwner, int lMediaTypes, int lCallbackInstance)

@@ -24,9 +24,9 @@ using WindowsControlLibrary.Misc;
 namespace WindowsControlLibrary.TAPI
 {
     /// <summary>
-    /// Static holder for the TAPI state of the process. Nothing in this file assigns tapiClass or
-    /// RegisteredAddress, so the line, call and registration helpers fail or return early until
-    /// those are set elsewhere.
+    /// Static holder for the TAPI state of the process. The TAPI object is created and initialised
+    /// with the class; nothing in this file assigns RegisteredAddress, so calls return early until
+    /// it is set.
     /// </summary>
     public static class ZephirTapi
     {
@@ -40,6 +40,8 @@ namespace WindowsControlLibrary.TAPI
         static ZephirTapi()
         {
             user=User.Current;
+            tapiClass = new TAPIClass();
+            tapiClass.Initialize();
             callNotification = new CallNotification();
             registerNummern = new List<int>();
             // Unregisters notifications and shuts down TAPI when the AppDomain unloads, so
