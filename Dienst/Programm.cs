@@ -24,6 +24,8 @@ namespace DienstStart
                 return 2;
             }
             ServiceManager.TestModus = (typ, einstellung["Server"], einstellung["Datenbank"], einstellung["Benutzer"], einstellung["Passwort"]);
+            // die Programmversion, die der Mandant haben muss (ServiceManager.Login)
+            CurrentAnwendung.Version = typeof(ServiceHost).Assembly.GetName().Version;
 
             var ende = new ManualResetEvent(false);
             Console.CancelKeyPress += (o, e) => { e.Cancel = true; ende.Set(); };

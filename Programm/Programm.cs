@@ -3,8 +3,9 @@ using System.Reflection;
 using Forms._Main;
 using Tools;
 
-// Die Programmversion; der Mandant muss sie in mandant.aZephirVersion haben (Versionsprüfung beim Anmelden).
-[assembly: AssemblyVersion("1.0.0.0")]
+// Die Programmversion; der Mandant muss sie in mandant.aZephirVersion haben (Versionsprüfung beim Anmelden),
+// und sie erreicht die Mindestversion der Diensttypen (ZephirServiceTyp.SupportedMinVersion, bis 4.4.1).
+[assembly: AssemblyVersion("4.4.1.0")]
 
 namespace Programm
 {

@@ -1,10 +1,11 @@
 #!/bin/bash
 # Setzt aus dem mitgelieferten Mandanten-Schema (Datenbank/Mandant/*.sql) die Datei
 # empty_<version>.dump.sql zusammen, die DatenbankManager.ErstelleMandanten ausfuehrt.
-# Aufruf: scripts/mandant-dump.sh ZIELDATEI VERSION   (ZIELDATEI z.B. <DatenbankOrdner>/<Paket>/empty_1-0-0.dump.sql)
+# Aufruf: scripts/mandant-dump.sh ZIELDATEI [VERSION]   (ZIELDATEI z.B. <DatenbankOrdner>/<Paket>/empty_4-4-1.dump.sql;
+# ohne VERSION die des Programms aus Programm/Programm.cs)
 set -e
 cd "$(dirname "$0")/.."
-ziel="$1"; version="$2"
+ziel="$1"; version="${2:-$(sed -n 's/.*AssemblyVersion("\([0-9]*\.[0-9]*\.[0-9]*\)\..*/\1/p' Programm/Programm.cs)}"
 mkdir -p "$(dirname "$ziel")"
 {
   echo "-- TYPE=DUMP"
