@@ -123,6 +123,9 @@ public class BelegkettenPos
             BelegController belegController = beleg.Belegcontroller;
             transaction = dbConn.BeginTransaction_OBSOLETE();
             bool istStorno = BelegTypen.IstStornobeleg(beleg.BelegTyp);
+            // Main documents locked here stay locked until the follow-up documents below are done:
+            // their temporary edit mode needs the main document in edit mode.
+            List<BelegBase> gesperrteHauptbelege = new List<BelegBase>();
 
             // For a cancellation, main documents are updated only when the predecessor is a
             // BasisArtikelPosition.
@@ -165,7 +168,7 @@ public class BelegkettenPos
 
                     if (editmodusGesetzt)
                     {
-                        hauptBeleg.LeaveEditmode();
+                        gesperrteHauptbelege.Add(hauptBeleg);
                     }
                 }
             }
@@ -196,6 +199,11 @@ public class BelegkettenPos
                     dbConn.nonquery("UPDATE einkaufartikelpositionen  SET fpInRechnung=" + DbTools.ValueToDBValue(folgePosition.InRechnung) + string.Format(" WHERE fpMenge<>0 AND EinkaufArtikelPositionenID={0}", positionID));
                     folgeBeleg.KomplettPrüfung();
                 }
+            }
+
+            foreach (BelegBase hauptBeleg in gesperrteHauptbelege)
+            {
+                hauptBeleg.LeaveEditmode();
             }
 
             transaction.Commit();

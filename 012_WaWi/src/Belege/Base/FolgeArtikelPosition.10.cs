@@ -118,8 +118,8 @@ namespace WaWi.Belege.Base
                 BestellungsPosition.QuickSave(SavEnumList.ToArray(), beleg.RowLockerToken);
             }
 
-            // Down-payment invoices never take part in the invoiced-rest chain. Only credit notes,
-            // cancellations, GAEB credit notes and return orders set the flag below.
+            // Down-payment invoices never take part in the invoiced-rest chain. Invoices (not pro
+            // forma), credit notes, cancellations, GAEB credit notes and return orders set the flag below.
             if ( !Abschlagsrechnung )
             {
                 // ***
@@ -139,6 +139,9 @@ namespace WaWi.Belege.Base
                 //
                 //  3. Retouren
                 else if (AuftragZurückErstellterRetour)
+                    ÄnderungenAnVGPosTrotzAbschlagsrechnung = true;
+                //  4. Rechnungen (ohne Proforma)
+                else if (BelegTypen.IstRechnungsbeleg(ErstellterBelegTyp) && !BelegTypen.IstProformarechnung(ErstellterBelegTyp))
                     ÄnderungenAnVGPosTrotzAbschlagsrechnung = true;
 
                 if (ÄnderungenAnVGPosTrotzAbschlagsrechnung)
