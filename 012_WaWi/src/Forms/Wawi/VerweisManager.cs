@@ -34,9 +34,9 @@ namespace Forms.Wawi
 {
     /// <summary>
     /// Die Oberfläche zu den Verweisen der Warenwirtschaft; das Programm setzt sie beim Start als Instanz.
-    /// Die eigenen Fenster der Warenwirtschaft (Suchpanel, Belegformulare, Postbuch, UBL-Export) enthält der Baum nicht;
-    /// ihre Abfragen laufen über die allgemeinen Dialoge, was ein fehlendes Fenster oder eine fehlende Klasse
-    /// voraussetzt, meldet NotSupportedException.
+    /// Die eigenen Fenster der Warenwirtschaft (Suchpanel, Belegformulare, Dokumentensteuerelement, UBL-Export) enthält
+    /// der Baum nicht; ihre Abfragen laufen über die allgemeinen Dialoge, und was nur ein fehlendes Fenster zeigen könnte,
+    /// bleibt aus, ohne die Arbeit des Aufrufers rückgängig zu machen.
     /// </summary>
     public class VerweisManager : Daten.Wawi.VerweisManager
     {
@@ -63,9 +63,12 @@ namespace Forms.Wawi
                         client.LadeundLöscheDokumente(ZuDmsOrdner(bereich.Key), id);
         }
 
+        /// <summary>
+        /// Ein Dokumentensteuerelement (DokControl der Warenwirtschaft) enthält der Baum nicht: null.
+        /// </summary>
         public override IDokControlDms ErstelleDokControlDms()
         {
-            throw new NotSupportedException(Sprachtools.Translate("Ein Dokumentensteuerelement, das IDokControlDms umsetzt (DokControl der Warenwirtschaft), ist nicht vorhanden."));
+            return null;
         }
 
         /// <summary>
@@ -76,9 +79,12 @@ namespace Forms.Wawi
             return DmsManager.Instanz.GetClient<EcoDmsClient>();
         }
 
+        /// <summary>
+        /// Den UBL-2.1-XML-Export der Rechnungen enthält der Baum nicht: kein QR-Code (null), der Beleg wird ohne ihn gedruckt.
+        /// </summary>
         public override QRKodierung GetQrVonUBLXMLExport(BelegBase Beleg, WaWi.Belege.WaWiEinrichtung.WaWiEinrichtung WE)
         {
-            throw new NotSupportedException(Sprachtools.Translate("Der UBL-2.1-XML-Export der Rechnungen (mit dem QR-Code) ist nicht vorhanden."));
+            return null;
         }
 
         public override void InsPostbuchEintragen(IBeleg Beleg, KeyValuePair<string, IEcoDmsDokument> BelegPDFPfad)
@@ -86,9 +92,15 @@ namespace Forms.Wawi
             throw new NotSupportedException(Sprachtools.Translate("Der Postbucheintrag (WaWi.Postbuch.Postbucheintrag) ist nicht vorhanden."));
         }
 
+        /// <summary>
+        /// Das Bearbeitungsformular der Einkaufsbelege enthält der Baum nicht: der gespeicherte Beleg wird gemeldet und
+        /// sein Bearbeitungsmodus beendet, wie beim Schließen des Formulars.
+        /// </summary>
         public override void OpenEinkaufsBelegEditFormular(BelegBase Beleg, Form Parent)
         {
-            throw new NotSupportedException(Sprachtools.Translate("Das Bearbeitungsformular der Einkaufsbelege ist nicht vorhanden."));
+            Daten.VerweisManager.SendMessage(Sprachtools.Translate("{0} {1} wurde gespeichert.", BelegTypenEnum.GetByID(Beleg.BelegTyp).Bezeichnung, Beleg.BelegNummer),
+                BelegTypenEnum.GetByID(Beleg.BelegTyp).Bezeichnung, output: MessageOutput.SofortVersenden);
+            Beleg.LeaveEditmode();
         }
 
         /// <summary>
@@ -363,9 +375,20 @@ namespace Forms.Wawi
             return true;
         }
 
+        /// <summary>
+        /// Die Lagerobjekte der Position mit der Menge, die in den Zielbeleg übernommen wird (ÜberführungsMenge);
+        /// false bei Abbruch.
+        /// </summary>
         public override bool ShowObjektÜberführungsDialog(IArtikelPosition Pos, IBeleg ZielBeleg)
         {
-            throw new NotSupportedException(Sprachtools.Translate("Der Dialog zur Überführung der Lagerobjekte einer Position ist nicht vorhanden."));
+            var objekte = Pos.EinzelObjekte.ToList();
+            decimal[] mengen = MengenBearbeiten("Lagerobjekte überführen", ZielBeleg?.VolleNummer, Pos.Menge.ToString("n2"), Pos.ArtikelNummer + " " + Pos.Bezeichnung1,
+                objekte.Select(o => (string.Join(" ", new[] { o.Serial, o.Charge, o.Bezeichnung }.Where(s => !string.IsNullOrEmpty(s))), o.ÜberführungsMenge)).ToList(), null);
+            if (mengen == null)
+                return false;
+            for (int i = 0; i < objekte.Count; i++)
+                objekte[i].ÜberführungsMenge = mengen[i];
+            return true;
         }
 
         /// <summary>
