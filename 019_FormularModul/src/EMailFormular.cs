@@ -998,9 +998,9 @@ namespace FormularModul
 							}
 
 							pbe = (IPostbuchEintrag)ObjectSupport.ObjectLoader(WindowsControlLibrary.Interfaces.Dlls.Forms_Wawi, "WaWi.Postbuch.Postbucheintrag");
-							kOobjekt.PostbuchID = pbe.ID;
 							if (pbe == null)
 								throw new ApplicationException(WindowsControlLibrary.Globalization.Sprachtools.Translate("Die E-Mail kann nicht in das Postbuch übernommen werden."));
+							kOobjekt.PostbuchID = pbe.ID;
 
 							pbe.Bestätigt = true;
 

@@ -1001,3 +1001,20 @@ INSERT IGNORE INTO `basisartikel` (`BasisArtikelID`, `EKFaktorID`, `VkEinheitID`
 INSERT IGNORE INTO `varianten` (`VariantenID`, `BasisArtikelID`, `aAddon`, `aArtikelNummer2`, `aBeschr`, `aBarcode`) VALUES (1, 1, '', '', '', '');
 -- Einstellungssatz der WaWi (WaWiEinrichtung.ID ist immer 1; Load bricht ohne ihn ab)
 INSERT IGNORE INTO `wawieinrichtung` (`WaWiEinrichtungID`) VALUES (1);
+
+-- wawifehler: Postbücher (Fenvito.Dal.Schema.PostbuecherTable). Register 1 ist das Postbuch, in das die E-Mail
+-- (EMailFormular) und der Belegdruck eintragen; beide lesen seine Einstellung Soforteintrag als Zahl
+-- (PostbuchKontaktOption: 0 fragen, 1 immer, 2 nie). Ausgeliefert mit 1 ('Y' der enum('Y','N') des Schemas als Zahl):
+-- jede gesendete E-Mail wird eingetragen. Die Einträge (posteintraege) und ihre Dateien (postbuchdokumente) legen
+-- 012_WaWi_Partner.sql und 001_DatenBasis.sql an.
+CREATE TABLE IF NOT EXISTS `postbuecher` (
+  `PostbuchID` INT NOT NULL AUTO_INCREMENT,
+  `BereichID` INT,
+  `Nummer` INT NOT NULL DEFAULT 0,
+  `aBezeichnung` VARCHAR(40),
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  `Soforteintrag` INT NOT NULL DEFAULT 0,
+  PRIMARY KEY (`PostbuchID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+INSERT IGNORE INTO `postbuecher` (`PostbuchID`, `Nummer`, `aBezeichnung`, `Soforteintrag`) VALUES (1, 1, 'Postbuch', 1);

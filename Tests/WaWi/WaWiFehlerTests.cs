@@ -1,63 +1,80 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
-using DatabaseLibrary;
-using WaWi.Belege.Base;
-using WaWi.Belege.Bedarfsliste;
-using WaWi.Belege.Verkauf;
-using WindowsControlLibrary.Belege;
+using System.IO;
+using MapiSupport.SmtpMail;
+using SmtpErsatz;
+using WindowsControlLibrary.Benutzerverwaltung;
+using WindowsControlLibrary.Interfaces;
+using WindowsControlLibrary.Mandanten;
+using WindowsControlLibrary.SpecialControls.Dokumentenverwaltung;
 using Xunit;
 
 namespace Tests.WaWi
 {
-    // Issue 28: Fehler der Warenwirtschaft, mit dem Mandanten und der Anmeldung der BelegJobTests
-    public partial class BelegJobTests
+    // Issue 28: Fehler der Warenwirtschaft hinter der Anmeldung
+    public class WaWiFehlerTests : IClassFixture<WaWiMandant>
     {
-        // 28.1: die Rechnung aus einem Lieferschein trägt die berechnete Menge in die Kette (Lieferschein- und
-        // Auftragsposition); derselbe Lieferschein ergibt danach keine zweite Rechnung.
-        [Fact]
-        public void LieferscheinWirdNurEinmalBerechnet()
-        {
-            var auftrag = new VerkaufsBeleg(BelegTyp.Auftrag);
-            Position(auftrag);
-            auftrag.LeaveEditmode();
-            var ü = new Belegüberführung();
-            BelegBase ls = ü.Komplettüberführung(null, auftrag, BelegTyp.Lieferschein, false, null, null);
-            ls.LeaveEditmode();
-            BelegBase rechnung = ü.Komplettüberführung(null, BelegController.BelegLaden(ls.ID), BelegTyp.Rechnung, false, null, null);
-            rechnung.LeaveEditmode();
-            Assert.Equal(3m, Convert.ToDecimal(m.Prüfung.getScalar("SELECT fpInRechnung FROM einkaufartikelpositionen WHERE BelegID=?", new Parameter("id", ls.ID))));
-            Assert.Equal(3m, Convert.ToDecimal(m.Prüfung.getScalar("SELECT fpInRechnung FROM bestellungartikelpositionen WHERE BestellungID=?", new Parameter("id", auftrag.ID))));
-            Assert.Null(new Belegüberführung().Komplettüberführung(null, BelegController.BelegLaden(ls.ID, BelegController.CreateBelegControllerWeak(), true), BelegTyp.Rechnung, false, null, null));
-        }
+        private readonly WaWiMandant m;
 
-        // 28.2: die Bestellung aus einem Bestellvorschlag wird gespeichert und bleibt, wenn danach ihr Bearbeitungsformular
-        // (im Baum nicht vorhanden) geöffnet werden soll; sie ist danach nicht mehr gesperrt.
+        public WaWiFehlerTests(WaWiMandant f) => m = f;
+
+        // 28.3: eine E-Mail mit Anhang geht an den SMTP-Ersatz; danach trägt sie das Postbuch ein, wie das E-Mail-Formular es
+        // nach dem Senden tut (das Formular selbst verweigert sich ohne Lizenz): Register 1 trägt jede E-Mail ein, der
+        // Eintrag (WaWi.Postbuch.Postbucheintrag, nach Namen geladen) steht als Postausgang in posteintraege, sein Anhang in
+        // der Dateiablage des Postbuchs (Ordner des Eintrags, postbuchdokumente).
         [Fact]
-        public void BestellungAusBestellvorschlagBleibt()
+        public void GesendeteMailMitAnhangStehtImPostbuch()
         {
-            int lieferant = m.Prüfung.InsertValues_ID("kunden", new Parameter("Nummer", 70028), new Parameter("eTyp", 2), new Parameter("aFirm1", "Vorschlag GmbH"),
-                new Parameter("AnschriftID", m.Prüfung.InsertValues_ID("anschrift", new Parameter("LandID", 1), new Parameter("aOrt", "Bonn"))),
-                new Parameter("BoniID", m.Prüfung.InsertValues_ID("bonitaet", new Parameter("fpKreditlimit", 100000m), new Parameter("dateAnfragedatum", DateTime.Today))));
-            LeereTexte("kunden");
-            LeereTexte("anschrift");
-            var vorschlag = new Einkaufsvorschlag(false) { Artikelnummer = "S-28", Bez1 = "Schraube", MengeVK = 5m, LieferantID = lieferant };
-            var vm = Daten.VerweisManager.Instanz;
-            Daten.VerweisManager.Instanz = new Logik.LogVerweisManager(Tools.ZephirPaket.Services, true);
-            try
+            string ablage = Path.Combine(Path.GetTempPath(), "postbuch-" + Guid.NewGuid().ToString("N"));
+            string anhang = Path.Combine(Path.GetTempPath(), "Angebot-" + Guid.NewGuid().ToString("N") + ".pdf");
+            File.WriteAllText(anhang, "%PDF-1.4 Angebot");
+            User u = m.Anmelden();
+            var pfade = new DocPfad(u);
+            string postbuch = pfade.Postbuch;
+            using (var senke = new SmtpSenke())
             {
-                EinkaufslisteBelegFactory.BelegErzeugen(null, new Dictionary<int, List<Einkaufsvorschlag>> { { lieferant, new List<Einkaufsvorschlag> { vorschlag } } }, BelegTyp.Bestellung, false);
+                try
+                {
+                    // die Dateiablage des Postbuchs, wie sie das Fenster der Dokumentenpfade setzt
+                    typeof(DocPfad).GetProperty("Postbuch").SetValue(pfade, ablage + "/");
+                    Mandant.Current.SMTP_Server = "127.0.0.1";
+                    Mandant.Current.SMTP_Port = senke.Port;
+                    User.ExternerEMailClient = EmailClients.SMTP;
+                    var mail = new ZephirMailMessage { Absender = new EMailAdresse("verkauf@example.org"), Betreff = "Postbuch 28", Nachricht = "<p>Anbei das Angebot.</p>" };
+                    mail.Empfänger.Add(new EMailAdresse("einkauf@kunde.example"));
+                    mail.SetEinzelnenAnhang(new Dictionary<string, IEcoDmsDokument> { { anhang, null } });
+                    Assert.True(mail.SendMessage(true));
+                    Assert.Single(senke.Mails);
+
+                    Assert.Equal(FormularModul.PostbuchKontaktOption.Alle, (FormularModul.PostbuchKontaktOption)Convert.ToInt32(
+                        u.Datenbankverbindung.getScalar("SELECT Soforteintrag FROM postbuecher WHERE PostBuchID=1")));
+                    var pbe = (IPostbuchEintrag)ObjectSupport.ObjectLoader(Dlls.Forms_Wawi, "WaWi.Postbuch.Postbucheintrag");
+                    pbe.Bestätigt = true;
+                    pbe.Adresstyp = PostAdresstyp.Sonstige;
+                    pbe.Firma = pbe.Email = "einkauf@kunde.example";
+                    pbe.Betreff = mail.Betreff;
+                    pbe.Posttyp = Posttyp.Postausgang;
+                    pbe.Sichtbar = true;
+                    foreach (KeyValuePair<string, IEcoDmsDokument> datei in mail.AnhängeDateinamen)
+                        pbe.HinzufügenZumEmpfänger(datei, false);
+                    pbe.AktiviereEditiermodus();
+                    pbe.SpeichereDatensatz();
+                    pbe.VerlasseEditiermodus();
+
+                    Assert.Equal("1 1 1", u.Datenbankverbindung.gettext($"SELECT CONCAT(PostbuchID, ' ', ePosttyp, ' ', bSichtbar) FROM posteintraege WHERE PosteintragID={pbe.ID} AND aBetreff='Postbuch 28'"));
+                    string datei1 = Path.GetFileName(anhang).ToLower();
+                    Assert.Equal(datei1, u.Datenbankverbindung.gettext($"SELECT aDateiName FROM postbuchdokumente WHERE DokumentenID={pbe.ID}"));
+                    Assert.Equal("%PDF-1.4 Angebot", File.ReadAllText(Path.Combine(ablage, pbe.ID.ToString(), datei1)));
+                }
+                finally
+                {
+                    typeof(DocPfad).GetProperty("Postbuch").SetValue(pfade, postbuch);
+                    u.LogoutEx(true);
+                    File.Delete(anhang);
+                    if (Directory.Exists(ablage))
+                        Directory.Delete(ablage, true);
+                }
             }
-            finally
-            {
-                Daten.VerweisManager.Instanz = vm;
-            }
-            object id = m.Prüfung.getScalar("SELECT BelegID FROM einkaufbeleg WHERE GeschaeftspartnerID=? AND BelegTyp=?", new Parameter("gp", lieferant), new Parameter("t", (int)BelegTyp.Bestellung));
-            Assert.NotNull(id);
-            BelegBase bestellung = BelegController.BelegLaden(Convert.ToInt32(id), BelegController.CreateBelegControllerWeak(), true);
-            Assert.Equal(5m, Assert.Single(bestellung.ArtikelPositionen.Items).Menge);
-            bestellung.QueryEditmode(false, new WindowsControlLibrary.Base.Helper.Token());
-            bestellung.LeaveEditmode();
         }
     }
 }

@@ -87,9 +87,26 @@ namespace Forms.Wawi
             return null;
         }
 
+        /// <summary>
+        /// Trägt den gedruckten Beleg mit seinem PDF als Postausgang an seinen Geschäftspartner ins Postbuch ein.
+        /// </summary>
         public override void InsPostbuchEintragen(IBeleg Beleg, KeyValuePair<string, IEcoDmsDokument> BelegPDFPfad)
         {
-            throw new NotSupportedException(Sprachtools.Translate("Der Postbucheintrag (WaWi.Postbuch.Postbucheintrag) ist nicht vorhanden."));
+            var eintrag = new WaWi.Postbuch.Postbucheintrag
+            {
+                Posttyp = Posttyp.Postausgang,
+                Bestätigt = true,
+                Adresstyp = Beleg.Geschäftspartner is WaWi.Geschäftspartner.Lieferant ? PostAdresstyp.LieferantHersteller : PostAdresstyp.KundeInteressent,
+                Firma = Beleg.Geschäftspartner?.ID.ToString() ?? "",
+                Email = Beleg.Geschäftspartner?.Email ?? "",
+                Betreff = BelegTypenEnum.GetByID(Beleg.BelegTyp).Bezeichnung + " " + Beleg.BelegNummer,
+                Anschrift = Beleg.Anschrift?.Clone(true),
+            };
+            if (!string.IsNullOrEmpty(BelegPDFPfad.Key))
+                eintrag.HinzufügenZumEmpfänger(BelegPDFPfad, false);
+            eintrag.AktiviereEditiermodus();
+            eintrag.SpeichereDatensatz();
+            eintrag.VerlasseEditiermodus();
         }
 
         /// <summary>

@@ -1,0 +1,63 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using DatabaseLibrary;
+using WaWi.Belege.Base;
+using WaWi.Belege.Bedarfsliste;
+using WaWi.Belege.Verkauf;
+using WindowsControlLibrary.Belege;
+using Xunit;
+
+namespace Tests.WaWi
+{
+    // Issue 28: Fehler der Belege, mit dem Mandanten und der Anmeldung der BelegJobTests
+    public partial class BelegJobTests
+    {
+        // 28.1: die Rechnung aus einem Lieferschein trägt die berechnete Menge in die Kette (Lieferschein- und
+        // Auftragsposition); derselbe Lieferschein ergibt danach keine zweite Rechnung.
+        [Fact]
+        public void LieferscheinWirdNurEinmalBerechnet()
+        {
+            var auftrag = new VerkaufsBeleg(BelegTyp.Auftrag);
+            Position(auftrag);
+            auftrag.LeaveEditmode();
+            var ü = new Belegüberführung();
+            BelegBase ls = ü.Komplettüberführung(null, auftrag, BelegTyp.Lieferschein, false, null, null);
+            ls.LeaveEditmode();
+            BelegBase rechnung = ü.Komplettüberführung(null, BelegController.BelegLaden(ls.ID), BelegTyp.Rechnung, false, null, null);
+            rechnung.LeaveEditmode();
+            Assert.Equal(3m, Convert.ToDecimal(m.Prüfung.getScalar("SELECT fpInRechnung FROM einkaufartikelpositionen WHERE BelegID=?", new Parameter("id", ls.ID))));
+            Assert.Equal(3m, Convert.ToDecimal(m.Prüfung.getScalar("SELECT fpInRechnung FROM bestellungartikelpositionen WHERE BestellungID=?", new Parameter("id", auftrag.ID))));
+            Assert.Null(new Belegüberführung().Komplettüberführung(null, BelegController.BelegLaden(ls.ID, BelegController.CreateBelegControllerWeak(), true), BelegTyp.Rechnung, false, null, null));
+        }
+
+        // 28.2: die Bestellung aus einem Bestellvorschlag wird gespeichert und bleibt, wenn danach ihr Bearbeitungsformular
+        // (im Baum nicht vorhanden) geöffnet werden soll; sie ist danach nicht mehr gesperrt.
+        [Fact]
+        public void BestellungAusBestellvorschlagBleibt()
+        {
+            int lieferant = m.Prüfung.InsertValues_ID("kunden", new Parameter("Nummer", 70028), new Parameter("eTyp", 2), new Parameter("aFirm1", "Vorschlag GmbH"),
+                new Parameter("AnschriftID", m.Prüfung.InsertValues_ID("anschrift", new Parameter("LandID", 1), new Parameter("aOrt", "Bonn"))),
+                new Parameter("BoniID", m.Prüfung.InsertValues_ID("bonitaet", new Parameter("fpKreditlimit", 100000m), new Parameter("dateAnfragedatum", DateTime.Today))));
+            LeereTexte("kunden");
+            LeereTexte("anschrift");
+            var vorschlag = new Einkaufsvorschlag(false) { Artikelnummer = "S-28", Bez1 = "Schraube", MengeVK = 5m, LieferantID = lieferant };
+            var vm = Daten.VerweisManager.Instanz;
+            Daten.VerweisManager.Instanz = new Logik.LogVerweisManager(Tools.ZephirPaket.Services, true);
+            try
+            {
+                EinkaufslisteBelegFactory.BelegErzeugen(null, new Dictionary<int, List<Einkaufsvorschlag>> { { lieferant, new List<Einkaufsvorschlag> { vorschlag } } }, BelegTyp.Bestellung, false);
+            }
+            finally
+            {
+                Daten.VerweisManager.Instanz = vm;
+            }
+            object id = m.Prüfung.getScalar("SELECT BelegID FROM einkaufbeleg WHERE GeschaeftspartnerID=? AND BelegTyp=?", new Parameter("gp", lieferant), new Parameter("t", (int)BelegTyp.Bestellung));
+            Assert.NotNull(id);
+            BelegBase bestellung = BelegController.BelegLaden(Convert.ToInt32(id), BelegController.CreateBelegControllerWeak(), true);
+            Assert.Equal(5m, Assert.Single(bestellung.ArtikelPositionen.Items).Menge);
+            bestellung.QueryEditmode(false, new WindowsControlLibrary.Base.Helper.Token());
+            bestellung.LeaveEditmode();
+        }
+    }
+}
