@@ -25,8 +25,6 @@ namespace Tests.WaWi
             stschl = Convert.ToInt32(m.Prüfung.getScalar("SELECT SteuerschluesselID FROM steuerschluessel WHERE Nummer=3"));
             // die Verkaufsmenge, die ein neuer Basisartikel erhält (die Vorlagezeile des Schemas hat 0; der Lagerwert teilt durch sie)
             m.Prüfung.nonquery("UPDATE basisartikel SET fpVKMenge=1 WHERE BasisArtikelID=1");
-            // ein Einzelgewicht in kg, wie es die Artikelmaske führt (ohne Einheit ist das Gewicht null; der Abruf summiert es)
-            m.Prüfung.nonquery("UPDATE varianten SET fpGewicht=0.5, fpGewichtWE=19 WHERE VariantenID=1");
             // Lieferantenkonsignations- und Warenausgangslager des Mandanten (Lagertyp 8 und 3), deren Standardplätze die Lagerbuchung
             // eines Artikels vergleicht und über die Konsignationsware den Kunden erreicht
             m.Prüfung.nonquery("INSERT IGNORE INTO lagerbereich (LagerBereichID, LagerOrtID, aBez, bDefault, eTyp) VALUES (8, 1, 'Lieferantenkonsignation', 0, 8), (3, 1, 'Warenausgang', 0, 3)");
@@ -75,7 +73,7 @@ namespace Tests.WaWi
 
         // Job 9: ein Auftrag in Verkaufskonsignation (5 Stück) wird zum Lieferschein; die Konsignationsliste des Kunden führt
         // dessen Position mit 5 offen, der Kunde meldet 2 verbraucht, und der Abruf erzeugt einen Auftrag über 2 Stück,
-        // die als abgerufen an der Lieferscheinposition stehen.
+        // die als abgerufen an der Lieferscheinposition stehen (28.4: Artikel 1 hat kein Gewicht).
         [Fact]
         public void KonsignationslisteRuftVerbrauchAlsAuftragAb()
         {

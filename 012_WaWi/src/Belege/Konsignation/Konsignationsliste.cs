@@ -1198,7 +1198,7 @@ namespace WaWi.Belege.Konsignation
                             // each transferred position, so the last calculation covers all of
                             // them.
                             WertEinheit gewicht =
-                                Belege.Base.BelegBase.BerechneGesamtGewicht(neuerBeleg, lfsPosition.Artikel.GewichtEinzel.AktEinheit);
+                                Belege.Base.BelegBase.BerechneGesamtGewicht(neuerBeleg, lfsPosition.Artikel.GewichtEinzel?.AktEinheit);
 
                             // The weight unit is the system standard unit if one exists, otherwise
                             // the unit from the merchandise setup. An ID of 0 means no unit is
