@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using MapiSupport.SmtpMail;
 using SmtpErsatz;
+using WaWi.Geschäftspartner.ProvisionsgruppenModul;
 using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.Interfaces;
 using WindowsControlLibrary.Mandanten;
@@ -74,6 +75,28 @@ namespace Tests.WaWi
                     if (Directory.Exists(ablage))
                         Directory.Delete(ablage, true);
                 }
+            }
+        }
+
+        // 28.5: eine Provisionsgruppe mit der Nummer einer anderen wird abgewiesen; was die Anmeldung danach speichert
+        // (eine weitere Gruppe), steht in der Datenbank (die Transaktion des abgewiesenen Speicherns ist zurückgesetzt).
+        [Fact]
+        public void ProvisionsgruppeMitVergebenerNummerLaesstSpaetereSpeicherungen()
+        {
+            User u = m.Anmelden();
+            try
+            {
+                var erste = new Provisionsgruppen(u) { Bezeichnung = "Gruppe A" };
+                erste.Save();
+                var zweite = new Provisionsgruppen(u) { Bezeichnung = "Gruppe B", Nummer = erste.Nummer };
+                Assert.Throws<ApplicationException>(() => zweite.Save());
+                var dritte = new Provisionsgruppen(u) { Bezeichnung = "Gruppe C" };
+                dritte.Save();
+                Assert.Equal("Gruppe C", m.Prüfung.gettext($"SELECT aBezeichnung FROM provisionsgruppen WHERE ProvisionsgruppenID={dritte.ID}"));
+            }
+            finally
+            {
+                u.LogoutEx(true);
             }
         }
     }

@@ -300,6 +300,7 @@ namespace WaWi.Geschäftspartner.ProvisionsgruppenModul
 			}
 			catch (ZephirDuplicateEntryException)
 			{
+				dbConn.Rollback_OBSOLETE();
 				throw new ApplicationException(Sprachtools.Translate("Provisionsgruppennummer schon vergeben!"));
 			}
 			catch (Exception e)
