@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using MapiSupport.SmtpMail;
 using SmtpErsatz;
+using WaWi.Artikel.Lieferantenkatalog;
 using WaWi.Geschäftspartner.ProvisionsgruppenModul;
 using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.Interfaces;
@@ -97,6 +98,30 @@ namespace Tests.WaWi
             finally
             {
                 u.LogoutEx(true);
+            }
+        }
+
+        // 28.6: eine Preisdatei nach benutzerdefinierter Satzbeschreibung (Ursprungssatz mit Artikelnummer, Bruttopreis in Cent
+        // und Rabatt in ganzen Prozent, Rabattformat): 19,99 mit 10 % Rabatt ergibt netto 17,991.
+        [Fact]
+        public void PreisdateiMitRabattInProzent()
+        {
+            string datei = Path.GetTempFileName();
+            File.WriteAllLines(datei, new[] { "A;4728;1999;10" });
+            User u = m.Anmelden();
+            try
+            {
+                var norm = new BenutzerdefinierteNorm { Trennzeichen = ';', SatztypenVerwenden = true };
+                norm.getKürzelList();
+                norm.setAllListen(new[] { false }, new[] { "$$A;&A;&B;&R" }, false, true);
+                Assert.True(norm.FileName(datei));
+                Assert.True(norm.SetCurrentIndex(0));
+                Assert.Equal(17.991m, norm.Daten.Preis_Netto);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+                File.Delete(datei);
             }
         }
     }

@@ -49,8 +49,8 @@ namespace WaWi.Artikel.Lieferantenkatalog
         /// </summary>
         private byte GetPreisfaktor => Preisformat ? (byte)1 : (byte)100;
         /// <summary>
-        /// Divisor for discount fields, used twice: when a discount is read, and again when the net
-        /// price is worked out.
+        /// Divisor for discount fields when a discount is read: without the fractional format, discounts are taken
+        /// as whole hundredths of a percent, so 1000 becomes 10 %.
         /// </summary>
         private byte GetRabattfaktor => Rabattformat ? (byte)1 : (byte)100;
 
@@ -197,7 +197,7 @@ namespace WaWi.Artikel.Lieferantenkatalog
                     if (neu.rabattfaktor == 0)
                         neu.preis_netto = neu.preis_brutto;
                     else
-                        neu.preis_netto = neu.preis_brutto - neu.preis_brutto * neu.rabattfaktor / GetRabattfaktor;
+                        neu.preis_netto = neu.preis_brutto - neu.preis_brutto * neu.rabattfaktor / 100;
 
                     Add(neu); //import ins objekt
                     anzahlArtikel++;
