@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using MapiSupport.SmtpMail;
 using SmtpErsatz;
+using DatabaseLibrary;
+using WaWi.Artikel.Auswertung.AbcAnalyse;
 using WaWi.Artikel.Lieferantenkatalog;
 using WaWi.Geschäftspartner.ProvisionsgruppenModul;
 using WindowsControlLibrary.Benutzerverwaltung;
@@ -122,6 +125,40 @@ namespace Tests.WaWi
             {
                 u.LogoutEx(true);
                 File.Delete(datei);
+            }
+        }
+
+        // 28.7: die Artikel-ABC-Analyse (einfacher Umsatzvergleich, A ab 100, B ab 10) über März 2026 zählt nur die
+        // Märzrechnung des Artikels (50, also B), nicht die vom April (500).
+        [Fact]
+        public void ArtikelAbcAnalyseUeberEinenZeitraum()
+        {
+            m.Sql("INSERT INTO varianten (VariantenID, BasisArtikelID, aArtikelNummer, aBez) VALUES (2807, 1, 'ABC-28', 'Zeitraumartikel');\n" +
+                  "INSERT INTO einkaufbeleg (BelegID, BelegTyp, dateAusgang) VALUES (2807, 536870917, '2026-03-15'), (2808, 536870917, '2026-04-15');\n" +
+                  "INSERT INTO bestellungartikelpositionen (BestellungArtikelPositionenID, ArtikelID, fpMenge) VALUES (2807, 2807, 1), (2808, 2807, 1);\n" +
+                  "INSERT INTO einkaufartikelpositionen (BelegID, BestellungArtikelPositionenID, fpMenge, fpGesamtpreis, fpRohertrag) VALUES (2807, 2807, 1, 50, 5), (2808, 2808, 1, 500, 50);");
+            User u = m.Anmelden();
+            try
+            {
+                var analyse = new ArtikelABCAnalyse
+                {
+                    WaWiBereich = FiBuModul.Base.WaWiBereich.Verkauf,
+                    BerechnungsArt = BerechnungsArt.EinfacherUmsatzvergleich,
+                    AuswertungsArt = AuswertungsArt.Umsatz,
+                    UntergrenzeA = 100m,
+                    UntergrenzeB = 10m,
+                    DatumVon = new ZephirDate(new DateTime(2026, 3, 1)),
+                    DatumBis = new ZephirDate(new DateTime(2026, 3, 31)),
+                };
+                analyse.DeleteTempTable();
+                analyse.AnalyseDurchführen();
+                // die erste Spalte der Abfrage je Klasse ist die Artikelnummer
+                Assert.Contains("ABC-28", u.Datenbankverbindung.getSingleColumn(analyse.GetQuery('B')).Cast<object>());
+                Assert.DoesNotContain("ABC-28", u.Datenbankverbindung.getSingleColumn(analyse.GetQuery('A')).Cast<object>());
+            }
+            finally
+            {
+                u.LogoutEx(true);
             }
         }
     }

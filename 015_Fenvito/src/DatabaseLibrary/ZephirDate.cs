@@ -34,7 +34,12 @@ namespace DatabaseLibrary
 
         public string ToShortDateString() => Datum.ToShortDateString();
         public string ToString(string Format) => Datum.ToString(Format);
-        public override string ToString() => Datum.ToShortDateString();
+        /// <summary>
+        /// Das Datum in der Form der Datenbank (Jahr-Monat-Tag ohne führende Nullen, z.B. "2026-3-1"): die Aufrufer setzen
+        /// es so in SQL-Texte (dateAusgang&gt;='…') und Parameter und prüfen das leere Datum auf "1-1-1"; zur Anzeige dient
+        /// <see cref="ToShortDateString"/>.
+        /// </summary>
+        public override string ToString() => Datum.Year + "-" + Datum.Month + "-" + Datum.Day;
 
         /// <summary>Datum als Wert für eine SQL-Anweisung, z.B. '2024-03-01'.</summary>
         public string ToDBValue() => "'" + Datum.ToString("yyyy-MM-dd") + "'";
