@@ -539,10 +539,10 @@ namespace Tests.Pps
             try
             {
                 var pos = NeueTechnologie(u, "Hülse").Positioncollection[0];
-                long belege = Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM einkaufbeleg WHERE BelegTyp = ?", new Parameter("t", (int)WindowsControlLibrary.Belege.BelegTyp.Bestell)));
+                long belege = Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM einkaufbeleg WHERE BelegTyp = ?", new Parameter("t", (int)WindowsControlLibrary.Belege.BelegTyp.Bestellung)));
                 Assert.Throws<ApplicationException>(() => PPS.Fertigungsaufträge.Fremdleistung.FremdleistungController.PreisAnfrageAuslösen(pos, "", "Verzinken", "", "", "", null, false, false));
                 Assert.Equal(0L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM fremdleistungpreisanfrage WHERE techposid = ?", new Parameter("p", pos.ID))));
-                Assert.Equal(belege, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM einkaufbeleg WHERE BelegTyp = ?", new Parameter("t", (int)WindowsControlLibrary.Belege.BelegTyp.Bestell))));
+                Assert.Equal(belege, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM einkaufbeleg WHERE BelegTyp = ?", new Parameter("t", (int)WindowsControlLibrary.Belege.BelegTyp.Bestellung))));
             }
             finally
             {
@@ -561,14 +561,14 @@ namespace Tests.Pps
                 var pos = NeueTechnologie(u, "Flansch").Positioncollection[0];
                 // Standardzahlungsbedingung und Nummernkreis des Bestellbelegs (wie Tests.WaWi.BelegJobTests)
                 m.Prüfung.nonquery("INSERT IGNORE INTO zahlungsbedingungen (ZBEDID, aMatchcode, NettoTage) VALUES (1, 'sofort netto', 0)");
-                m.Prüfung.nonquery("INSERT IGNORE INTO laufendenummern (aBez, aWert) VALUES (?, '1')", new Parameter("aBez", WindowsControlLibrary.Belege.BelegTyp.Bestell.ToString()));
+                m.Prüfung.nonquery("INSERT IGNORE INTO laufendenummern (aBez, aWert) VALUES (?, '1')", new Parameter("aBez", WindowsControlLibrary.Belege.BelegTyp.Bestellung.ToString()));
                 m.Prüfung.nonquery("INSERT INTO kunden (KundenID, Nummer, aFirm1, eTyp) VALUES (9101, 79101, 'Galvanik Schulz', 2)");
                 m.Prüfung.nonquery("INSERT INTO rabatte (TechPosID, LieferantID, eWaWiBereich, eRabattTyp, fpAbMenge, fpPL1) VALUES (?, 9101, 1, 4, 10, 8)", new Parameter("p", pos.ID));
                 PPS.Fertigungsaufträge.Fremdleistung.FremdleistungController.PreisAnfrageAuslösen(pos, "", "Verzinken", "", "", "", null, false, false);
 
                 var bapID = Convert.ToInt32(m.Prüfung.getScalar("SELECT bapid FROM fremdleistungpreisanfrage WHERE techposid = ?", new Parameter("p", pos.ID)));
                 Assert.Equal("9101:Verzinken:10", Convert.ToString(m.Prüfung.getScalar("SELECT CONCAT(b.GeschaeftspartnerID, ':', p.aBez1, ':', ROUND(p.fpMenge)) FROM bestellungartikelpositionen p " +
-                    "JOIN einkaufbeleg b ON b.BelegID = p.BestellungID WHERE p.BestellungArtikelPositionenID = ? AND b.BelegTyp = ?", new Parameter("b", bapID), new Parameter("t", (int)WindowsControlLibrary.Belege.BelegTyp.Bestell))));
+                    "JOIN einkaufbeleg b ON b.BelegID = p.BestellungID WHERE p.BestellungArtikelPositionenID = ? AND b.BelegTyp = ?", new Parameter("b", bapID), new Parameter("t", (int)WindowsControlLibrary.Belege.BelegTyp.Bestellung))));
             }
             finally
             {

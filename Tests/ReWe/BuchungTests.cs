@@ -612,7 +612,7 @@ namespace Tests.ReWe
             int skonto = Konto("8736", "Gewährte Skonti 19 %", KontoFunktion.Mehrwertst, stschl);
             m.Prüfung.nonquery("UPDATE steuerschluessel SET Erloeskonto=?, SkontoKonto=? WHERE SteuerschluesselID=?", new Parameter("k", erlöse), new Parameter("s", skonto),
                 new Parameter("id", stschl));
-            int beleg = m.Prüfung.InsertValues_ID("einkaufbeleg", new Parameter("BelegTyp", (int)BelegTyp.Rechnung), new Parameter("BelegNummer", 4711), new Parameter("BearbeiterID", u.ID),
+            int beleg = m.Prüfung.InsertValues_ID("einkaufbeleg", new Parameter("BelegTyp", (int)BelegTyp.Ausgangsrechnung), new Parameter("BelegNummer", 4711), new Parameter("BearbeiterID", u.ID),
                 new Parameter("GeschaeftspartnerID", kunde.KundenID), new Parameter("Kundennummer", 10103), new Parameter("dateAusgang", new DateTime(2026, 1, 20)), new Parameter("bGebucht", true),
                 new Parameter("eBruttoNetto", BruttoNetto.Netto.ID), new Parameter("fpGesamtwert", 100m), new Parameter("fpSteuerBetrag", 19m), new Parameter("StSchlID1", stschl),
                 new Parameter("fpStSchlWert1", 100m), new Parameter("fpStSchlSteuerBetrag1", 19m), new Parameter("fpKurs", 1m),

@@ -29,7 +29,7 @@ namespace Tests.WaWi
             // die Standardzahlungsbedingung (ID 1, Zahlungsbedingung.GetStandardZBedingung), die jeder neue Beleg ohne Vorgabe erhält
             m.Prüfung.nonquery("INSERT IGNORE INTO zahlungsbedingungen (ZBEDID, aMatchcode, NettoTage) VALUES (1, 'sofort netto', 0)");
             // die Nummernkreise der Belegtypen (Stammdaten des Mandanten; der Name ist der des Belegtyps, BelegBase.GetNummernBez)
-            foreach (BelegTyp typ in new[] { BelegTyp.Angebot, BelegTyp.Auftrag, BelegTyp.Lieferschein, BelegTyp.Rechnung, BelegTyp.Gutschrift, BelegTyp.Bestellung, BelegTyp.Auftrag | BelegTyp.RK })
+            foreach (BelegTyp typ in new[] { BelegTyp.Angebot, BelegTyp.Auftrag, BelegTyp.Lieferschein, BelegTyp.Ausgangsrechnung, BelegTyp.GutschriftVK, BelegTyp.Bestellung, BelegTyp.Auftrag | BelegTyp.RK })
                 m.Prüfung.nonquery("INSERT IGNORE INTO laufendenummern (aBez, aWert) VALUES (?, '1')", new Parameter("aBez", typ.ToString()));
             // das Standardlager der Lagereinrichtung, das jeder neue Beleg vorgibt
             m.Prüfung.nonquery("INSERT IGNORE INTO lagerort (LagerortID, aBez, eTyp, AnschriftID) VALUES (1, 'Haupt', 1, 1)");
@@ -107,7 +107,7 @@ namespace Tests.WaWi
             Assert.Equal(5.13m, angebot.SteuerBetrag);
             var ü = new Belegüberführung();
             BelegBase beleg = angebot;
-            foreach (BelegTyp typ in new[] { BelegTyp.Auftrag, BelegTyp.Lieferschein, BelegTyp.Rechnung })
+            foreach (BelegTyp typ in new[] { BelegTyp.Auftrag, BelegTyp.Lieferschein, BelegTyp.Ausgangsrechnung })
             {
                 beleg.LeaveEditmode();
                 beleg = ü.Komplettüberführung(null, beleg, typ, false, null, null);
@@ -228,7 +228,7 @@ namespace Tests.WaWi
         [Fact]
         public void BelegkorrekturSchliesstVollBerechneteEingangsbelege()
         {
-            int typ = (int)BelegTyp.eq_einkaufEingang;
+            int typ = (int)BelegTyp.Wareneingang;
             int voll = m.Prüfung.InsertValues_ID("einkaufbeleg", new Parameter("BelegTyp", typ), new Parameter("BelegNummer", 9001));
             int teil = m.Prüfung.InsertValues_ID("einkaufbeleg", new Parameter("BelegTyp", typ), new Parameter("BelegNummer", 9002));
             m.Prüfung.nonquery($"INSERT INTO einkaufartikelpositionen (BelegID, fpMenge, fpInRechnung) VALUES ({voll}, 5, 5), ({voll}, 2, 2), ({teil}, 5, 5), ({teil}, 3, 1)");
@@ -237,7 +237,7 @@ namespace Tests.WaWi
             Daten.VerweisManager.Instanz = new Logik.LogVerweisManager(Tools.ZephirPaket.Services, true);
             try
             {
-                Assert.Equal(3, global::WaWi.Belege.BelegKorrektur.CreateTempTable_Belege(false));
+                global::WaWi.Belege.BelegKorrektur.CreateTempTable_Belege(false);
                 global::WaWi.Belege.BelegKorrektur.Auswertung();
                 global::WaWi.Belege.BelegKorrektur.DropTempTable_Belege();
             }

@@ -57,7 +57,7 @@ namespace Tests.WaWi
                 new Parameter("dateAusgang", datum), new Parameter("eBruttoNetto", BruttoNetto.Netto.ID), new Parameter("fpGesamtwert", 100m), new Parameter("fpSteuerBetrag", 19m),
                 new Parameter("StSchlID1", stschl), new Parameter("fpStSchlWert1", 100m), new Parameter("fpStSchlSteuerBetrag1", 19m), new Parameter("fpKurs", 1m),
                 new Parameter("waehrungID", währung), new Parameter("ZahlungsBedID", kunde.Zahlungsbedingung.ID));
-            int beleg = kopf(BelegTyp.Rechnung, 4712, new DateTime(2026, 1, 20)), auftrag = kopf(BelegTyp.Auftrag, 816, new DateTime(2026, 1, 10));
+            int beleg = kopf(BelegTyp.Ausgangsrechnung, 4712, new DateTime(2026, 1, 20)), auftrag = kopf(BelegTyp.Auftrag, 816, new DateTime(2026, 1, 10));
             int lieferanschrift = m.Prüfung.InsertValues_ID("bestellunglieferanschriften", new Parameter("BelegID", auftrag), new Parameter("KundenID", kunde.KundenID),
                 new Parameter("AnschriftID", m.Prüfung.getScalar("SELECT AnschriftID FROM kunden WHERE KundenID=?", new Parameter("k", kunde.KundenID))), new Parameter("aBez", "Rechnungsbuch AG"));
             int ekf = m.Prüfung.InsertValues_ID("einkauffaktor", new Parameter("fpEKMenge", 1m), new Parameter("fpFaktorEkZuVk", 1m), new Parameter("EkEinheitID", 19));

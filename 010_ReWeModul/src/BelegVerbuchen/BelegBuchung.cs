@@ -182,7 +182,7 @@ namespace BelegVerbuchen
 					// The first two postings go to the person and collective account on the side
 					// for the document type. KontoSeiteSetzen then switches to the opposite side
 					// for the net, tax and correction lines.
-					kontoSeite = (aktBeleg.BelegTyp == BelegTyp.EinkaufRechnung || aktBeleg.BelegTyp == BelegTyp.EinkaufProformarechnung || aktBeleg.BelegTyp == BelegTyp.VerkaufGutschrift) ? KontoSeite.Haben : KontoSeite.Soll;
+					kontoSeite = (aktBeleg.BelegTyp == BelegTyp.Eingangsrechnung || aktBeleg.BelegTyp == BelegTyp.ProformarechnungEK || aktBeleg.BelegTyp == BelegTyp.GutschriftVK) ? KontoSeite.Haben : KontoSeite.Soll;
 					kontoSeite = KontoSeiteSetzenStornobuchung();
 
 					// The withholding share is taken off the gross on the person and collective
@@ -382,7 +382,7 @@ namespace BelegVerbuchen
 					foreach (Zuordnung z in BuchungListe)
 					{
 						string bt = aktBuchung.BuchungText + " " + z.ArtikelListe.Count + Sprachtools.Translate(" Pos.");
-						kontoSeite = (aktBeleg.BelegTyp == BelegTyp.EinkaufRechnung || aktBeleg.BelegTyp == BelegTyp.EinkaufProformarechnung || aktBeleg.BelegTyp == BelegTyp.VerkaufGutschrift) ? KontoSeite.Haben : KontoSeite.Soll;
+						kontoSeite = (aktBeleg.BelegTyp == BelegTyp.Eingangsrechnung || aktBeleg.BelegTyp == BelegTyp.ProformarechnungEK || aktBeleg.BelegTyp == BelegTyp.GutschriftVK) ? KontoSeite.Haben : KontoSeite.Soll;
 						kontoSeite = KontoSeiteSetzenStornobuchung();
 						BuchungsvorgängeErstellen(Personkonto, z.FiBuKonto, aktBuchung, null, null, z.Steuerschlüssel, z.GesamtBruttoWert - z.GesamtQStWert, bt, 0);
 						BuchungsvorgängeErstellen(sammelkonto, z.FiBuKonto, aktBuchung, null, null, z.Steuerschlüssel, z.GesamtBruttoWert - z.GesamtQStWert, bt, 0);
@@ -666,12 +666,12 @@ namespace BelegVerbuchen
 					}
 					Personkonto = new PersonKonto(aktBeleg.Geschäftspartner.KontoID);
 
-					if (aktBeleg.BelegTyp == BelegTyp.EinkaufRechnung)
+					if (aktBeleg.BelegTyp == BelegTyp.Eingangsrechnung)
 					{
 						aktBuchung.KontoSoll = BuchungKonto;
 						aktBuchung.KontoHaben = Personkonto;
 					}
-					else if (aktBeleg.BelegTyp == BelegTyp.EinkaufGutschrift)
+					else if (aktBeleg.BelegTyp == BelegTyp.GutschriftEK)
 					{
 						aktBuchung.KontoSoll = Personkonto;
 						aktBuchung.KontoHaben = BuchungKonto;
@@ -699,12 +699,12 @@ namespace BelegVerbuchen
 						}
 					}
 					Personkonto = new PersonKonto(aktBeleg.Geschäftspartner.KontoID);
-					if (aktBeleg.BelegTyp == BelegTyp.VerkaufRechnung || aktBeleg.BelegTyp == BelegTyp.VerkaufProformarechnung)
+					if (aktBeleg.BelegTyp == BelegTyp.Ausgangsrechnung || aktBeleg.BelegTyp == BelegTyp.ProformarechnungVK)
 					{
 						aktBuchung.KontoSoll = Personkonto;
 						aktBuchung.KontoHaben = BuchungKonto;
 					}
-					else if (aktBeleg.BelegTyp == BelegTyp.VerkaufGutschrift)
+					else if (aktBeleg.BelegTyp == BelegTyp.GutschriftVK)
 					{
 						aktBuchung.KontoHaben = Personkonto;
 						aktBuchung.KontoSoll = BuchungKonto;
@@ -818,7 +818,7 @@ namespace BelegVerbuchen
 			if (steuerbetrag != 0)
 			{
 				// Credit notes post the follow-up tax with a negative sign.
-				if (aktBeleg.BelegTyp == BelegTyp.EinkaufGutschrift || aktBeleg.BelegTyp == BelegTyp.VerkaufGutschrift)
+				if (aktBeleg.BelegTyp == BelegTyp.GutschriftEK || aktBeleg.BelegTyp == BelegTyp.GutschriftVK)
 				{
 					steuerbetrag *= -1;
 				}
@@ -1115,7 +1115,7 @@ namespace BelegVerbuchen
 				ki = BelegTypen.IstEinkaufbeleg(aktBeleg.BelegTyp) ? aktParameter.Kostenkonto : aktParameter.Erlöskonto;
 				st = BelegTypen.IstEinkaufbeleg(aktBeleg.BelegTyp) ? aktParameter.SteuerschlüsselEinkauf : aktParameter.SteuerschlüsselVerkauf;
 			}
-			kontoSeite = (aktBeleg.BelegTyp == BelegTyp.EinkaufRechnung || aktBeleg.BelegTyp == BelegTyp.EinkaufProformarechnung || aktBeleg.BelegTyp == BelegTyp.VerkaufGutschrift) ? KontoSeite.Haben : KontoSeite.Soll;
+			kontoSeite = (aktBeleg.BelegTyp == BelegTyp.Eingangsrechnung || aktBeleg.BelegTyp == BelegTyp.ProformarechnungEK || aktBeleg.BelegTyp == BelegTyp.GutschriftVK) ? KontoSeite.Haben : KontoSeite.Soll;
 			kontoSeite = KontoSeiteSetzenStornobuchung();
 			BuchungsvorgängeErstellen(Personkonto, ki, aktBuchung, null, null, st, Wert, aktBuchung.BuchungText + Sprachtools.Translate(" [Korr.]"), 0);
 			BuchungsvorgängeErstellen(sammelkonto, ki, aktBuchung, null, null, st, Wert, aktBuchung.BuchungText + Sprachtools.Translate(" [Korr.]"), 0);
@@ -1126,7 +1126,7 @@ namespace BelegVerbuchen
 		{
 			// Net, tax and correction lines use this side, which is the opposite of the person
 			// account side chosen at the start of each posting block.
-			kontoSeite = (aktBeleg.BelegTyp == BelegTyp.EinkaufRechnung || aktBeleg.BelegTyp == BelegTyp.EinkaufProformarechnung || aktBeleg.BelegTyp == BelegTyp.VerkaufGutschrift) ? KontoSeite.Soll : KontoSeite.Haben;
+			kontoSeite = (aktBeleg.BelegTyp == BelegTyp.Eingangsrechnung || aktBeleg.BelegTyp == BelegTyp.ProformarechnungEK || aktBeleg.BelegTyp == BelegTyp.GutschriftVK) ? KontoSeite.Soll : KontoSeite.Haben;
 			kontoSeite = KontoSeiteSetzenStornobuchung();
 		}
 
@@ -1151,7 +1151,7 @@ namespace BelegVerbuchen
 			{
 				IKontoInterface kI = KontoFactory.CreateKonto(user, aktBeleg.Geschäftspartner.Nummer, KontoArt.Lieferant);
 				aktOffenerPosten = new OffenePosten(user, aktBuchung, kI, skontosteuerschlüssel);
-				if (aktBeleg.BelegTyp == BelegTyp.EinkaufRechnung)
+				if (aktBeleg.BelegTyp == BelegTyp.Eingangsrechnung)
 				{
 					aktOffenerPosten.OffenerPostenTyp = OPTyp.Rechnung;
 					if (!Stornomodus)
@@ -1166,7 +1166,7 @@ namespace BelegVerbuchen
 						aktOffenerPosten.UmsatzSoll = aktBeleg.NettoGesamtWert + aktBeleg.SteuerBetrag - qStgesamtbetrag;
 					}
 				}
-				else if (aktBeleg.BelegTyp == BelegTyp.EinkaufGutschrift)
+				else if (aktBeleg.BelegTyp == BelegTyp.GutschriftEK)
 				{
 					aktOffenerPosten.OffenerPostenTyp = OPTyp.Gutschrift;
 					if (!Stornomodus)
@@ -1178,7 +1178,7 @@ namespace BelegVerbuchen
 						aktOffenerPosten.UmsatzHaben = aktBeleg.NettoGesamtWert + aktBeleg.SteuerBetrag - qStgesamtbetrag;
 					}
 				}
-				else if (aktBeleg.BelegTyp == BelegTyp.EinkaufProformarechnung)
+				else if (aktBeleg.BelegTyp == BelegTyp.ProformarechnungEK)
 				{
 					aktOffenerPosten.OffenerPostenTyp = OPTyp.ProformaRechnung;
 					if (!Stornomodus)
@@ -1199,7 +1199,7 @@ namespace BelegVerbuchen
 			{
 				IKontoInterface kI = KontoFactory.CreateKonto(user, aktBeleg.Geschäftspartner.Nummer, KontoArt.Kunde);
 				aktOffenerPosten = new OffenePosten(user, aktBuchung, kI, skontosteuerschlüssel);
-				if (aktBeleg.BelegTyp == BelegTyp.VerkaufRechnung)
+				if (aktBeleg.BelegTyp == BelegTyp.Ausgangsrechnung)
 				{
 					aktOffenerPosten.OffenerPostenTyp = OPTyp.Rechnung;
 					if (!Stornomodus)
@@ -1211,7 +1211,7 @@ namespace BelegVerbuchen
 						aktOffenerPosten.UmsatzHaben = aktBeleg.NettoGesamtWert + aktBeleg.SteuerBetrag - qStgesamtbetrag;
 					}
 				}
-				else if (aktBeleg.BelegTyp == BelegTyp.VerkaufGutschrift)
+				else if (aktBeleg.BelegTyp == BelegTyp.GutschriftVK)
 				{
 					aktOffenerPosten.OffenerPostenTyp = OPTyp.Gutschrift;
 					if (!Stornomodus)
@@ -1223,7 +1223,7 @@ namespace BelegVerbuchen
 						aktOffenerPosten.UmsatzSoll = aktBeleg.NettoGesamtWert + aktBeleg.SteuerBetrag - qStgesamtbetrag;
 					}
 				}
-				else if (aktBeleg.BelegTyp == BelegTyp.VerkaufProformarechnung)
+				else if (aktBeleg.BelegTyp == BelegTyp.ProformarechnungVK)
 				{
 					aktOffenerPosten.OffenerPostenTyp = OPTyp.ProformaRechnung;
 					if (!Stornomodus)
@@ -1257,7 +1257,7 @@ namespace BelegVerbuchen
 		{
 			// Withholding lines use the person account side for the document type, inverted in
 			// reversal mode.
-			KontoSeite gewinnSeite = (aktBeleg.BelegTyp == BelegTyp.EinkaufRechnung || aktBeleg.BelegTyp == BelegTyp.EinkaufProformarechnung || aktBeleg.BelegTyp == BelegTyp.VerkaufGutschrift) ? KontoSeite.Haben : KontoSeite.Soll;
+			KontoSeite gewinnSeite = (aktBeleg.BelegTyp == BelegTyp.Eingangsrechnung || aktBeleg.BelegTyp == BelegTyp.ProformarechnungEK || aktBeleg.BelegTyp == BelegTyp.GutschriftVK) ? KontoSeite.Haben : KontoSeite.Soll;
 			gewinnSeite = KontoSeiteSetzenStornobuchung(gewinnSeite);
 
 			foreach (Quellsteuerzuordnung qstz in quellensteuerkontozuordnung.Values)
@@ -1358,7 +1358,7 @@ namespace BelegVerbuchen
 						{
 							throw new ApplicationException(Sprachtools.Translate("Der Beleg {0} ist bereits gebucht", aktBeleg.BelegTyp.ToString() + " " + aktBeleg.BelegNummer.ToString()));
 						}
-						if (aktBeleg.BelegTyp == BelegTyp.EinkaufProformarechnung || aktBeleg.BelegTyp == BelegTyp.VerkaufProformarechnung)
+						if (aktBeleg.BelegTyp == BelegTyp.ProformarechnungEK || aktBeleg.BelegTyp == BelegTyp.ProformarechnungVK)
 						{
 							throw new ApplicationException(Sprachtools.Translate("Die Proformarechnung {0} kann nicht gebucht werden", aktBeleg.BelegTyp.ToString() + " " + aktBeleg.BelegNummer.ToString()));
 						}
@@ -1613,12 +1613,12 @@ namespace BelegVerbuchen
 		{
 			IList RetListe = new ArrayList();
 			RetListe = DbConnection.Current.getSingleColumn("SELECT BelegID FROM EinkaufBeleg WHERE bVerbucht=0 AND bGebucht=1 AND (BelegTyp=" +
-				((int)BelegTyp.VerkaufRechnung).ToString() + " OR BelegTyp=" +
-				((int)BelegTyp.EinkaufRechnung).ToString() + " OR BelegTyp=" +
-				((int)BelegTyp.VerkaufGutschrift).ToString() + " OR BelegTyp=" +
-				((int)BelegTyp.EinkaufGutschrift).ToString() + " OR BelegTyp=" +
-				((int)BelegTyp.EinkaufProformarechnung).ToString() + " OR BelegTyp=" +
-				((int)BelegTyp.VerkaufProformarechnung).ToString() + ")");
+				((int)BelegTyp.Ausgangsrechnung).ToString() + " OR BelegTyp=" +
+				((int)BelegTyp.Eingangsrechnung).ToString() + " OR BelegTyp=" +
+				((int)BelegTyp.GutschriftVK).ToString() + " OR BelegTyp=" +
+				((int)BelegTyp.GutschriftEK).ToString() + " OR BelegTyp=" +
+				((int)BelegTyp.ProformarechnungEK).ToString() + " OR BelegTyp=" +
+				((int)BelegTyp.ProformarechnungVK).ToString() + ")");
 			return RetListe;
 		}
 

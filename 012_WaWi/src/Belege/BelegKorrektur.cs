@@ -107,7 +107,7 @@ namespace WaWi.Belege
    WHERE BelegTyp={0}{1} AND bVorgangabgeschlossen=0
     AND (VersionHash & 0x7F00000000FFFFFF)=0
  ) ebid ON eap.BelegID=ebid.BelegID
- GROUP BY eap.BelegID,OhneRestmenge", (int)WindowsControlLibrary.Belege.BelegTyp.eq_einkaufEingang, Abgeschlossen ? " AND bGebucht=1" : ""));
+ GROUP BY eap.BelegID,OhneRestmenge", (int)WindowsControlLibrary.Belege.BelegTyp.Wareneingang, Abgeschlossen ? " AND bGebucht=1" : ""));
             // This counts rows, not receipts. A receipt with mixed positions is counted twice.
             return Convert.ToInt32(db.getScalar("SELECT COUNT(*) FROM tmp_belege"));
         }

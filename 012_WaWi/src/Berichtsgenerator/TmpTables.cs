@@ -109,7 +109,7 @@ FROM (SELECT GeschaeftspartnerID AS KundenID,BelegID AS BID1,NULL AS BID2,dateEr
  UNION
   SELECT GeschaeftspartnerID AS KundenID,NULL AS BID1,BelegID AS BID2,dateErstellung,0 AS CntAN,COUNT(*) AS CntAU,0 AS GesamtwertAN,SUM(fpGesamtwert) AS GesamtwertAU
   FROM einkaufbeleg
-  WHERE " + Where + @" AND BelegTyp=" + (int)BelegTyp.Auftragsbestätigung + @"
+  WHERE " + Where + @" AND BelegTyp=" + (int)BelegTyp.Auftrag + @"
   GROUP BY GeschaeftspartnerID, BelegTyp) a
 GROUP BY KundenID ORDER BY 1");
                 return true;
@@ -188,12 +188,12 @@ GROUP BY KundenID ORDER BY 1");
 SELECT KundenID,IFNULL(BID1,BID2) AS BelegID,dateErstellung,SUM(CntRE) AS AnzRE,SUM(CntGU) AS AnzGU,SUM(GesamtwertRE) AS fpGesamtwertRE,SUM(GesamtwertGU) AS fpGesamtwertGU,SUM(GesamtwertRE)-SUM(GesamtwertGU) AS fpGesamtUmsatz
 FROM (SELECT GeschaeftspartnerID AS KundenID,BelegID AS BID1,NULL AS BID2,dateErstellung,COUNT(*) AS CntRE,0 AS CntGU,SUM(fpGesamtwert) AS GesamtwertRE,0 AS GesamtwertGU
   FROM einkaufbeleg
-  WHERE " + Where + @" AND BelegTyp=" + (int)BelegTyp.Rechnung + @"
+  WHERE " + Where + @" AND BelegTyp=" + (int)BelegTyp.Ausgangsrechnung + @"
   GROUP BY GeschaeftspartnerID, BelegTyp
  UNION
   SELECT GeschaeftspartnerID AS KundenID,NULL AS BID1,BelegID AS BID2,dateErstellung,0 AS CntRE,COUNT(*) AS CntGU,0 AS GesamtwertRE,SUM(fpGesamtwert) AS GesamtwertGU
   FROM einkaufbeleg
-  WHERE " + Where + @" AND BelegTyp=" + (int)BelegTyp.Gutschrift + @"
+  WHERE " + Where + @" AND BelegTyp=" + (int)BelegTyp.GutschriftVK + @"
   GROUP BY GeschaeftspartnerID, BelegTyp) a
 GROUP BY KundenID ORDER BY 1");
                 return true;

@@ -1707,7 +1707,7 @@ namespace WaWi.Geschäftspartner
                             res.AuftragWert = wert;
                             break;
 
-                        case BelegTyp.Rechnung:
+                        case BelegTyp.Ausgangsrechnung:
                             res.RechnungDate = dat;
                             res.RechnungWert = wert;
                             break;
@@ -1953,11 +1953,11 @@ namespace WaWi.Geschäftspartner
             RestLimits = new List<RestLimit>();
 
             //Ausgangsrechnungen
-            res = dbConn.getScalar("SELECT SUM(fpGesamtwert+fpSteuerBetrag-IFNULL(fpBezahlt,0)) FROM einkaufbeleg WHERE BelegTyp=" + ((int)BelegTyp.Rechnung).ToString() + " AND bVerbucht=0 AND bBezahlt=0 AND GeschaeftspartnerID=" + ID.ToString());
+            res = dbConn.getScalar("SELECT SUM(fpGesamtwert+fpSteuerBetrag-IFNULL(fpBezahlt,0)) FROM einkaufbeleg WHERE BelegTyp=" + ((int)BelegTyp.Ausgangsrechnung).ToString() + " AND bVerbucht=0 AND bBezahlt=0 AND GeschaeftspartnerID=" + ID.ToString());
             var = Convert.ToDecimal(res);
 
             //Eigene Gutschriften (Diese reduzieren Debitoren - Kredit)
-            res = dbConn.getScalar("SELECT SUM(fpGesamtwert+fpSteuerBetrag-IFNULL(fpBezahlt,0)) FROM einkaufbeleg WHERE BelegTyp=" + ((int)BelegTyp.Gutschrift).ToString() + " AND bVerbucht=0 AND bBezahlt=0 AND GeschaeftspartnerID=" + ID.ToString());
+            res = dbConn.getScalar("SELECT SUM(fpGesamtwert+fpSteuerBetrag-IFNULL(fpBezahlt,0)) FROM einkaufbeleg WHERE BelegTyp=" + ((int)BelegTyp.GutschriftVK).ToString() + " AND bVerbucht=0 AND bBezahlt=0 AND GeschaeftspartnerID=" + ID.ToString());
             var -= Convert.ToDecimal(res);
 
             //echt nicht schön, aber in die Bonitätstabelle läßt sich der String nicht einbinden
@@ -1966,7 +1966,7 @@ namespace WaWi.Geschäftspartner
             var += Convert.ToDecimal(res);
 
             //Proformarechnungen
-            res = dbConn.getScalar(" SELECT SUM(fpProformarechnungsbetrag-IFNULL(fpBezahlt,0)) FROM einkaufbeleg WHERE GeschaeftspartnerID=" + ID.ToString() + " AND BelegTyp=" + ((int)BelegTyp.Proformarechnung).ToString() + " GROUP BY GeschaeftspartnerID");
+            res = dbConn.getScalar(" SELECT SUM(fpProformarechnungsbetrag-IFNULL(fpBezahlt,0)) FROM einkaufbeleg WHERE GeschaeftspartnerID=" + ID.ToString() + " AND BelegTyp=" + ((int)BelegTyp.ProformarechnungVK).ToString() + " GROUP BY GeschaeftspartnerID");
             var += Convert.ToDecimal(res);
             return var;
         }

@@ -396,9 +396,9 @@ namespace WaWi.Pakete
 
         public List<Sendung3Position2Nummer> Nummern => sczNummern;
 
-        public BelegTyp FolgebelegTyp => zuordnungen.Count > 0 ? zuordnungen.Values[0].FolgebelegTyp : BelegTyp.Unbekannt;
+        public BelegTyp FolgebelegTyp => zuordnungen.Count > 0 ? zuordnungen.Values[0].FolgebelegTyp : BelegTyp.Unknown;
 
-        public BelegTyp HauptbelegTyp => zuordnungen.Count > 0 ? zuordnungen.Values[0].HauptbelegTyp : BelegTyp.Unbekannt;
+        public BelegTyp HauptbelegTyp => zuordnungen.Count > 0 ? zuordnungen.Values[0].HauptbelegTyp : BelegTyp.Unknown;
 
         public DateTime MHD
         {

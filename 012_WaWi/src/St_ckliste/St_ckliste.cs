@@ -1083,7 +1083,7 @@ namespace WaWi.Stückliste
 
 			foreach (StücklistenPosition stsp in Liste)
 			{
-				if (stsp.Art == PositionsTyp.KundenBeistellung)
+				if (stsp.Art == PositionsTyp.Kundenbeistellung)
 				    lstsp.Add(stsp);
 				else if (stsp.Art == PositionsTyp.Stückliste)
 				{
@@ -1109,7 +1109,7 @@ namespace WaWi.Stückliste
 
 			foreach (StücklistenPosition stsp in Liste)
 			{
-				if (stsp.Art == PositionsTyp.LieferantenBeistellung)
+				if (stsp.Art == PositionsTyp.Lieferantenbeistellung)
 				    lstsp.Add(stsp);
 				else if (stsp.Art == PositionsTyp.Stückliste)
 				{
@@ -1942,7 +1942,7 @@ namespace WaWi.Stückliste
 				}	
 				else
 				{
-					if(stsp.Art==PositionsTyp.Direktartikel || stsp.Art==PositionsTyp.Dienstleistung || stsp.Art==PositionsTyp.KundenBeistellung || (LieferantenBeistellungenEinbeziehen && stsp.Art==PositionsTyp.LieferantenBeistellung))
+					if(stsp.Art==PositionsTyp.Direktartikel || stsp.Art==PositionsTyp.Dienstleistung || stsp.Art==PositionsTyp.Kundenbeistellung || (LieferantenBeistellungenEinbeziehen && stsp.Art==PositionsTyp.Lieferantenbeistellung))
 					{
 						try
 						{
@@ -1950,8 +1950,8 @@ namespace WaWi.Stückliste
 								Variante.Load(stsp.ArtikelID),stsp.Beschreibung2,
 								stsp.Menge*MengeVar, 
 								stsp.Menge*MengeFix,
-								stsp.Art == PositionsTyp.KundenBeistellung,
-								stsp.Art == PositionsTyp.LieferantenBeistellung, 
+								stsp.Art == PositionsTyp.Kundenbeistellung,
+								stsp.Art == PositionsTyp.Lieferantenbeistellung, 
 								stsp.Einheit
 							    ));
 						}
@@ -1961,8 +1961,8 @@ namespace WaWi.Stückliste
 								stsp.Bezeichnung, stsp.Beschreibung,  stsp.Beschreibung2,
 								stsp.Menge * MengeVar,
 								stsp.Menge * MengeFix, 
-								stsp.Art == PositionsTyp.KundenBeistellung, 
-								stsp.Art == PositionsTyp.LieferantenBeistellung,
+								stsp.Art == PositionsTyp.Kundenbeistellung, 
+								stsp.Art == PositionsTyp.Lieferantenbeistellung,
 								stsp.Einheit)
 							    );
                         }								
@@ -2357,10 +2357,10 @@ namespace WaWi.Stückliste
 				case PositionsTyp.Text: 
 					s = Sprachtools.Translate("Text");
 					break;
-				case PositionsTyp.KundenBeistellung: 
+				case PositionsTyp.Kundenbeistellung: 
 					s = Sprachtools.Translate("Kundenbeistellung");
 					break;
-				case PositionsTyp.LieferantenBeistellung:
+				case PositionsTyp.Lieferantenbeistellung:
 					s = Sprachtools.Translate("Lieferantenbeistellung");
 					break;
 				default: s = Sprachtools.Translate("Unbekannt");

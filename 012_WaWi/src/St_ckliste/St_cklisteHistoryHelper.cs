@@ -12,7 +12,7 @@ namespace WaWi.Stückliste {
                     case PositionsTyp.Artikel:
                         return string.Format("{0} [{1}]", Pos.ArtikelID == -1 ? "*" : Pos.Artikelnummer,
                             Pos.Bezeichnung);
-                    case PositionsTyp.Stueckliste:
+                    case PositionsTyp.Stückliste:
                         return string.Format("{0} [{1}]", Pos.Stückliste.SL_Nummer, Pos.Stückliste.SL_Bezeichnung);
                     default:
                         return ""; // Dummy for TextPos
@@ -27,11 +27,11 @@ namespace WaWi.Stückliste {
                     Stklst.History.LogPositionGeändert("Artikelposition", pos.Position.ToString(), false);
                     return;
                 }
-                if (pos.Art == PositionsTyp.Textposition) {
+                if (pos.Art == PositionsTyp.Text) {
                     Stklst.History.LogPositionGeändert("Textposition", "", false);
                     return;
                 }
-                if (pos.Art == PositionsTyp.Stueckliste) {
+                if (pos.Art == PositionsTyp.Stückliste) {
                     Stklst.History.LogPositionGeändert("Stückliste", pos.Stückliste.SL_Nummer, false);
                     return;
                 }
@@ -46,11 +46,11 @@ namespace WaWi.Stückliste {
                     Stklst.History.LogPositionGelöscht("Artikelposition", pos.Position.ToString(), false);
                     return;
                 }
-                if (pos.Art == PositionsTyp.Textposition) {
+                if (pos.Art == PositionsTyp.Text) {
                     Stklst.History.LogPositionGelöscht("Textposition", "", false);
                     return;
                 }
-                if (pos.Art == PositionsTyp.Stueckliste) {
+                if (pos.Art == PositionsTyp.Stückliste) {
                     Stklst.History.LogPositionGelöscht("Stückliste", pos.Stückliste.SL_Nummer, false);
                     return;
                 }
@@ -65,11 +65,11 @@ namespace WaWi.Stückliste {
                     Stklst.History.LogPositionHinzugefügt("Artikelposition", pos.Position.ToString(), false);
                     return;
                 }
-                if (pos.Art == PositionsTyp.Textposition) {
+                if (pos.Art == PositionsTyp.Text) {
                     Stklst.History.LogPositionHinzugefügt("Textposition", "", false);
                     return;
                 }
-                if (pos.Art == PositionsTyp.Stueckliste) {
+                if (pos.Art == PositionsTyp.Stückliste) {
                     Stklst.History.LogPositionHinzugefügt("Stückliste", pos.Stückliste.SL_Nummer, false);
                     return;
                 }

@@ -331,7 +331,7 @@ namespace Daten.Basis.Dms.ecoDMS
 
         /// <summary>
         /// Where is appended to the SELECT as it is, so it must be a complete clause starting with
-        /// WHERE or ORDER BY, or be empty. Each row is built with BelegTyp.None, regardless of
+        /// WHERE or ORDER BY, or be empty. Each row is built with BelegTyp.Unknown, regardless of
         /// stored data.
         /// </summary>
         public static List<IEcoDmsDokument> DokumenteLaden(string Where)

@@ -182,7 +182,7 @@ namespace PPS.Fertigungsaufträge.Fremdleistung
                 // transaction.
                 if (Beleg == null) AufrufAusPPS = true;
                 //1
-                PositionsTyp typ = (Artikel is WaWi.Artikel.Lieferantenkatalog.Lieferantenkatalog) ? PositionsTyp.LieferantenArtikel : PositionsTyp.Artikel;
+                PositionsTyp typ = (Artikel is WaWi.Artikel.Lieferantenkatalog.Lieferantenkatalog) ? PositionsTyp.Lieferantenartikel : PositionsTyp.Artikel;
                 //2
                 if (AufrufAusPPS) DbConnection.Current.BeginTransaction_OBSOLETE();
                 //3
@@ -236,7 +236,7 @@ namespace PPS.Fertigungsaufträge.Fremdleistung
                 //11
                 {
                     int SprachID; bool Übernommen;
-                    if (typ == PositionsTyp.LieferantenArtikel)
+                    if (typ == PositionsTyp.Lieferantenartikel)
                     {
                         ArtPos.Lieferantenartikel = (Artikel as WaWi.Artikel.Lieferantenkatalog.Lieferantenkatalog);
                         ArtPos.ArtikelNummer = ArtPos.Lieferantenartikel.Bestellnummer;
@@ -317,7 +317,7 @@ namespace PPS.Fertigungsaufträge.Fremdleistung
                     }
                     if (AufrufAusPPS)
                     {
-                        var Wae = (Rabatt.WährungID == 0 || typ == PositionsTyp.LieferantenArtikel) ? (Währung)WindowsControlLibrary.Mandanten.Mandant.Current.Währung : Währung.GetByIDnullSafe(Rabatt.WährungID);
+                        var Wae = (Rabatt.WährungID == 0 || typ == PositionsTyp.Lieferantenartikel) ? (Währung)WindowsControlLibrary.Mandanten.Mandant.Current.Währung : Währung.GetByIDnullSafe(Rabatt.WährungID);
                         //umrechnungsdeckung von variante oder lieferantenartikel
                         decimal Umrechnung = 1;
                         // The tier value is stated in the unit of the catalogue item or item it
@@ -597,7 +597,7 @@ namespace PPS.Fertigungsaufträge.Fremdleistung
                     Array.Sort(Rabatte, new RabattLieferantComparer()); // !!! Superwichtig!!!!
 
                     //anlegen
-                    WaWi.Belege.Base.BelegBase WABeleg = WaWi.Belege.Base.Belege.BelegErzeugen(BelegTyp.Bestell);
+                    WaWi.Belege.Base.BelegBase WABeleg = WaWi.Belege.Base.Belege.BelegErzeugen(BelegTyp.Bestellung);
                     WABeleg.Geschäftspartner = (Geschäftspartner)Rabatte[0].Lieferant;
                     if (WABeleg.Geschäftspartner == null) throw new ApplicationException(Sprachtools.Translate("Es wurde kein Lieferant gefunden."));
                     WABeleg.Ansprechpartner = Belege.AnspVorauswahl(WABeleg.BelegTyp, WABeleg.Geschäftspartner, false);
@@ -692,7 +692,7 @@ namespace PPS.Fertigungsaufträge.Fremdleistung
                             //Nächster Lieferant, neuer preisanfragenbeleg
                             if (i + 1 != Rabatte.Length && ((Geschäftspartner)R.Lieferant).ID != ((Geschäftspartner)Rabatte[i + 1].Lieferant).ID)
                             {
-                                WABeleg = Belege.BelegErzeugen(BelegTyp.Bestell);
+                                WABeleg = Belege.BelegErzeugen(BelegTyp.Bestellung);
                                 WABeleg.Geschäftspartner = (Geschäftspartner)Rabatte[i + 1].Lieferant;
                                 WABeleg.Ansprechpartner = Belege.AnspVorauswahl(WABeleg.BelegTyp, WABeleg.Geschäftspartner, false);
                                 Zaehler++;
@@ -756,7 +756,7 @@ namespace PPS.Fertigungsaufträge.Fremdleistung
                     }
                     foreach (Rabatt r in neueLieferanten)
                     {
-                        WaWi.Belege.Base.BelegBase WABeleg = WaWi.Belege.Base.Belege.BelegErzeugen(BelegTyp.Bestell);
+                        WaWi.Belege.Base.BelegBase WABeleg = WaWi.Belege.Base.Belege.BelegErzeugen(BelegTyp.Bestellung);
                         WABeleg.Geschäftspartner = (Geschäftspartner)r.Lieferant;
                         WABeleg.Ansprechpartner = Belege.AnspVorauswahl(WABeleg.BelegTyp, WABeleg.Geschäftspartner, false);
                         BasisArtikelPosition ArtPos = new BasisArtikelPosition(WABeleg, PositionsTyp.Artikel, true);

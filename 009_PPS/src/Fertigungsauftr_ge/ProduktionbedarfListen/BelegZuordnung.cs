@@ -115,7 +115,7 @@ namespace PPS.Fertigungsaufträge.ProduktionbedarfListen
                     }
 
                     if (_belegTyp == null)
-                        _belegTyp = _beleg?.BelegTyp ?? BelegTyp.undefiniert;
+                        _belegTyp = _beleg?.BelegTyp ?? BelegTyp.Unknown;
                 }
                 return (BelegTyp)_belegTyp;
             }

@@ -297,7 +297,7 @@ namespace PPS.Fertigungsaufträge.ProduktionbedarfListen
                         string q = " SELECT lp.VariantenID, SUM(lp.fpMenge) AS menge, b.BelegTyp FROM lagerplanung lp " +
                             " JOIN einkaufbeleg b ON lp.WaWiBelegID = b.BelegID " +
                             " WHERE lp.VariantenID IN(" + ids + ") AND (b.BelegTyp = " + (int)BelegTyp.Auftrags_Abrufbestellung_PPS +
-                            " OR b.BelegTyp = " + (int)BelegTyp.Abrufbestellung + ") GROUP BY lp.VariantenID, b.BelegTyp";
+                            " OR b.BelegTyp = " + (int)BelegTyp.AbrufBestellung + ") GROUP BY lp.VariantenID, b.BelegTyp";
                         using (IDataReaderEx reader = DbConnection.Current.getResultReaderEx(q))
                         {
                             while (reader.Read())
@@ -308,7 +308,7 @@ namespace PPS.Fertigungsaufträge.ProduktionbedarfListen
                                     {
                                         info.Verfügt -= reader.GetDecimal("menge");
                                     }
-                                    if (!MitAbrufBestellungen && reader.GetInt32("BelegTyp") == (int)BelegTyp.Abrufbestellung)
+                                    if (!MitAbrufBestellungen && reader.GetInt32("BelegTyp") == (int)BelegTyp.AbrufBestellung)
                                     {
                                         info.Bestellt -= reader.GetDecimal("menge");
                                     }

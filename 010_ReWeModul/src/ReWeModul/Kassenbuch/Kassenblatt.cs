@@ -463,12 +463,12 @@ namespace ReWeModul.Kassenbuch {
             BelegBase upBeleg;
             // An invoice (Rechnung) is booked as it is. Any other document type is first converted
             // fully: a return order becomes a Retoure, everything else becomes a Rechnung.
-            if (Beleg.BelegTyp == BelegTyp.Rechnung) {
+            if (Beleg.BelegTyp == BelegTyp.Ausgangsrechnung) {
                 upBeleg = Beleg as BelegBase;
             } else {
                 Belegüberführung belegüberführung = new Belegüberführung();
                 Storno = BelegTypen.IstRücknahmeauftrag(Beleg.BelegTyp);
-                upBeleg = belegüberführung.Komplettüberführung(null, Beleg, Storno ? BelegTyp.Retoure : BelegTyp.Rechnung, true,
+                upBeleg = belegüberführung.Komplettüberführung(null, Beleg, Storno ? BelegTyp.Retoure : BelegTyp.Ausgangsrechnung, true,
                                                                Belegcontroller, Token, -1);
             }
             if (upBeleg != null) {
@@ -506,7 +506,7 @@ namespace ReWeModul.Kassenbuch {
             // The booking text names the customer and payment only for a normal sale that leads to
             // an invoice. Returns and receipts get "Retourebon" or "Kassenbon" followed by the
             // document number.
-            string blgStorID = !Storno && NextBelegTyp == BelegTyp.Rechnung
+            string blgStorID = !Storno && NextBelegTyp == BelegTyp.Ausgangsrechnung
                 ? Sprachtools.Translate("Zahlung {0}/RNr.{1}/ZB {2} ({3})", Sprachtools.TranslateDom(Domain.fibu, "K") + upBeleg.Geschäftspartner.Nummer, Beleg.BelegNummer, Zahlbetrag.ToString("n2"), Zahlungsart.Bezeichnung)
                 : (Storno ? Sprachtools.Translate("Retourebon") : Sprachtools.Translate("Kassenbon")) + " " + upBeleg.BelegNummer + " (" + Zahlungsart.Bezeichnung + ")";
 
@@ -560,7 +560,7 @@ namespace ReWeModul.Kassenbuch {
 
             // OPs suchen, wenn schon gebucht und collection füllen!
             if (Beleg.Verbucht) {
-                int OPTyp = Beleg.BelegTyp == BelegTyp.Rechnung ? (int)FiBuModul.Base.OPTyp.Rechnung : (int)FiBuModul.Base.OPTyp.Gutschrift;
+                int OPTyp = Beleg.BelegTyp == BelegTyp.Ausgangsrechnung ? (int)FiBuModul.Base.OPTyp.Rechnung : (int)FiBuModul.Base.OPTyp.Gutschrift;
                 string sql = "SELECT OPID FROM offene_posten WHERE eStatus=" + 1 + " AND eOPTyp=" + OPTyp + " AND aBelegNr1=" + Beleg.BelegNummer + " LIMIT 1";
                 object o = dbConn.getScalar(sql);
                 // Without an open item the payment cannot be matched. The document's edit mode is
@@ -678,12 +678,12 @@ namespace ReWeModul.Kassenbuch {
             Boolean storno = false;
             BelegBase upBeleg;
             var blgTyp = Beleg.BelegTyp;
-            if (blgTyp == BelegTyp.Rechnung) {
+            if (blgTyp == BelegTyp.Ausgangsrechnung) {
                 upBeleg = Beleg;
             } else {
                 Belegüberführung belegüberführung = new Belegüberführung();
                 storno = BelegTypen.IstRücknahmeauftrag(blgTyp);
-                upBeleg = belegüberführung.Komplettüberführung(null, Beleg, storno ? BelegTyp.Retoure : BelegTyp.Rechnung, true, Belegcontroller, Token, -1);
+                upBeleg = belegüberführung.Komplettüberführung(null, Beleg, storno ? BelegTyp.Retoure : BelegTyp.Ausgangsrechnung, true, Belegcontroller, Token, -1);
             }
             if (upBeleg == null) {
                 throw new Exception(Sprachtools.Translate("Beleg konnte nicht überführt werden."), new Exception()) { Data = { { "AktionID", 1 }, { "Aktion", "AU in RE überführen" } } };
@@ -713,7 +713,7 @@ namespace ReWeModul.Kassenbuch {
             } else {
                 kasenbeleg.BetragAusgabe = Math.Abs(Zahlbetrag);
             }
-            kasenbeleg.BuchungsText = !storno && NextBelegTyp == BelegTyp.Rechnung
+            kasenbeleg.BuchungsText = !storno && NextBelegTyp == BelegTyp.Ausgangsrechnung
                 ? Sprachtools.Translate("Zahlung {0}/RNr.{1}/ZB {2} ({3})",
                                        Sprachtools.TranslateDom(Domain.fibu, "K") + upBeleg.Geschäftspartner.Nummer, Beleg.BelegNummer, Zahlbetrag.ToString("n2"), 
                                        ZahlungsArt.Bar.Bezeichnung)
@@ -789,7 +789,7 @@ namespace ReWeModul.Kassenbuch {
 
             // OPs suchen, wenn schon gebucht und collection füllen!
             if (Beleg.Verbucht) {
-                int OPTyp = Beleg.BelegTyp == BelegTyp.Rechnung ? (int)FiBuModul.Base.OPTyp.Rechnung : (int)FiBuModul.Base.OPTyp.Gutschrift;
+                int OPTyp = Beleg.BelegTyp == BelegTyp.Ausgangsrechnung ? (int)FiBuModul.Base.OPTyp.Rechnung : (int)FiBuModul.Base.OPTyp.Gutschrift;
                 string sql = "SELECT OPID FROM offene_posten WHERE eStatus=" + 1 + " AND eOPTyp=" + OPTyp + " AND aBelegNr1=" + Beleg.BelegNummer + " LIMIT 1";
                 object o = dbConn.getScalar(sql);
                 if (o == null) {

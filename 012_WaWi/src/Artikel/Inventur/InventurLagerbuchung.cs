@@ -511,7 +511,7 @@ namespace WaWi.Artikel.Inventur
             // The amount moved is this.umlagerungsmenge, from the source place to the target
             // place, using the configured storage strategy. The actually booked amount is returned
             // in AusgebuchteMenge but not used further.
-            Artikel.Lagerverwaltung.Lagerverwaltung.Aus_Um_lagern(Var, Platz, Zielplatz, LEO, null, PositionsTyp.Undefiniert, BewObj, this.umlagerungsmenge, null, Artikel.Lagerverwaltung.Option.Normal, out AusgebuchteMenge, Artikel.Lagerverwaltung.LEOTyp.Bestand, false, false, LEO == null ? null : LEO.MHD, wawieinrichtung.Lagerhaltungsstrategie, false, true);
+            Artikel.Lagerverwaltung.Lagerverwaltung.Aus_Um_lagern(Var, Platz, Zielplatz, LEO, null, PositionsTyp.Unbekannt, BewObj, this.umlagerungsmenge, null, Artikel.Lagerverwaltung.Option.Normal, out AusgebuchteMenge, Artikel.Lagerverwaltung.LEOTyp.Bestand, false, false, LEO == null ? null : LEO.MHD, wawieinrichtung.Lagerhaltungsstrategie, false, true);
 
         }
         #endregion

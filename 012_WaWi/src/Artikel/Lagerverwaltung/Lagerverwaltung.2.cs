@@ -579,10 +579,10 @@ namespace WaWi.Artikel.Lagerverwaltung {
                                     // the supplier consignment store, and only for these document
                                     // flows.
                                     if (lp_kommissionierlager.ID == leo_tmp.LagerplatzID) {
-                                        if (Bewegungsobjekt.ZielBelegTypOriginal == BelegTyp.Lieferung && Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Kommissionierung
-                                            || Bewegungsobjekt.ZielBelegTypOriginal == BelegTyp.Lieferung && Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Tourenplan
+                                        if (Bewegungsobjekt.ZielBelegTypOriginal == BelegTyp.Lieferschein && Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Kommissionierung
+                                            || Bewegungsobjekt.ZielBelegTypOriginal == BelegTyp.Lieferschein && Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Tourenplan
                                             || Bewegungsobjekt.ZielBelegTypOriginal == BelegTyp.Tourenplan && BelegTypen.IstRücknahmeauftrag(Bewegungsobjekt.UrsprungsbelegTyp)
-                                            || Bewegungsobjekt.ZielBelegTypOriginal == BelegTyp.Lieferung && Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Rücklieferung)
+                                            || Bewegungsobjekt.ZielBelegTypOriginal == BelegTyp.Lieferschein && Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Warenrücknahme)
                                             new Verbrauchsobjekte(leo_tmp, Bewegungsobjekt);
                                     }
 
@@ -590,7 +590,7 @@ namespace WaWi.Artikel.Lagerverwaltung {
                                     // the consumption record is moved between the sales and order
                                     // positions before the lot is deleted.
                                     if (Bewegungsobjekt.ArtPos != null && Bewegungsobjekt.ArtPos.BestellungsPosition.ZielLager != null && Bewegungsobjekt.ArtPos.BestellungsPosition.ZielLager.ID == lp_kommissionierlager.ID) {
-                                        if (Bewegungsobjekt.ZielBelegTypOriginal == BelegTyp.Lieferung && Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Bestellung) {
+                                        if (Bewegungsobjekt.ZielBelegTypOriginal == BelegTyp.Lieferschein && Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Bestellung) {
                                             Verbrauchsobjekte v = new Verbrauchsobjekte(LagerObjekt);
                                             v.VerkaufsBelegID = Bewegungsobjekt.ArtPos.VorgängerPosition.BelegID;
                                             v.VerkaufpositionID = Bewegungsobjekt.ArtPos.VorgängerPosition.ID;
@@ -642,7 +642,7 @@ namespace WaWi.Artikel.Lagerverwaltung {
                                 }
 
                                 // folgende Anpassungen ist nur für Kommisionierlager
-                                if (Bewegungsobjekt.ZielBelegTypOriginal == BelegTyp.EinkaufLieferung && Bewegungsobjekt.ArtPos.EinkaufKonsignation) {
+                                if (Bewegungsobjekt.ZielBelegTypOriginal == BelegTyp.Wareneingang && Bewegungsobjekt.ArtPos.EinkaufKonsignation) {
                                     if (Option == Option.Rückgängig) {
                                         leo_tmp.EinkaufsBelegID = 0;
                                         leo_tmp.EinkaufpositionID = 0;
@@ -659,7 +659,7 @@ namespace WaWi.Artikel.Lagerverwaltung {
                                 }
                                 // Purchase returns clear the order links, and undo restores them
                                 // from the preceding position.
-                                if (Bewegungsobjekt.ZielBelegTypOriginal == BelegTyp.EinkaufRücklieferung) {
+                                if (Bewegungsobjekt.ZielBelegTypOriginal == BelegTyp.Warenrückgabe) {
                                     if (Option != Option.Rückgängig) {
                                         leo_tmp.EinkaufsBelegID = 0;
                                         leo_tmp.EinkaufpositionID = 0;
@@ -674,16 +674,16 @@ namespace WaWi.Artikel.Lagerverwaltung {
                                 // be made in both places.
                                 if (lp_kommissionierlager.ID == Bestand.LagerPlatz.ID && Bewegungsobjekt.ZielBelegTypOriginal == BelegTyp.Bestellung
                                     && (Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Kommissionierung || Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Tourenplan
-                                        || Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Rücklieferung)) {
+                                        || Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Warenrücknahme)) {
                                     new Verbrauchsobjekte(leo_tmp, Bewegungsobjekt);
-                                } else if (Option == Option.Rückgängig && Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Tourenplan && Bewegungsobjekt.ZielBelegTypOriginal == BelegTyp.Rücklieferung
+                                } else if (Option == Option.Rückgängig && Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Tourenplan && Bewegungsobjekt.ZielBelegTypOriginal == BelegTyp.Warenrücknahme
                                            && Bewegungsobjekt.ArtPos.EinlagerungErzeugen && Bewegungsobjekt.ArtPos.BestellungsPosition.ZielLager != null && Bewegungsobjekt.ArtPos.BestellungsPosition.ZielLager.ID == lp_kommissionierlager.ID) {
                                     new Verbrauchsobjekte(leo_tmp, Bewegungsobjekt);
                                 } else if (lp_kommissionierlager.ID == leo_tmp.LagerplatzID && Bewegungsobjekt.ZielBelegTypOriginal == BelegTyp.Bestellung
                                            && (Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Kommissionierung || Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Tourenplan
-                                               || Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Rücklieferung)) { //hier wird über die Charge reserviert,da dann der Prüfi einen Bestätiguns-Code gibt, muss man hier auftrennen
+                                               || Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Warenrücknahme)) { //hier wird über die Charge reserviert,da dann der Prüfi einen Bestätiguns-Code gibt, muss man hier auftrennen
                                     new Verbrauchsobjekte(LagerObjekt) { VerkaufsBelegID = Bewegungsobjekt.LBDatensatzID, VerkaufpositionID = Bewegungsobjekt.ArtPos.ID }.löschenVerkauf();
-                                } else if (lp_kommissionierlager.ID == leo_tmp.LagerplatzID && Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Tourenplan && Bewegungsobjekt.ZielBelegTypOriginal == BelegTyp.Rücklieferung) {
+                                } else if (lp_kommissionierlager.ID == leo_tmp.LagerplatzID && Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Tourenplan && Bewegungsobjekt.ZielBelegTypOriginal == BelegTyp.Warenrücknahme) {
                                     Verbrauchsobjekte v = new Verbrauchsobjekte(LagerObjekt);
                                     if (Bewegungsobjekt.ArtPos.EinkaufKonsignation && Bewegungsobjekt.ArtPos.VerkaufKonsignation) {
                                         if (Bewegungsobjekt.ArtPos.VorgängerPosition.VorgängerPosition.VorgängerPosition.Beleg.BelegTyp == BelegTyp.Rüstschein) {
@@ -723,12 +723,12 @@ namespace WaWi.Artikel.Lagerverwaltung {
                                         v.aktualisieren(bestellungsbelegid, bestellungpositionid);
                                     }
                                 } else if (lp_kommissionierlager.ID == Bestand.LagerPlatz.ID
-                                           && (Bewegungsobjekt.ZielBelegTypOriginal == BelegTyp.Lieferung && (Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Kommissionierung || Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Tourenplan
-                                                                                                            || Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Rücklieferung) || Bewegungsobjekt.ZielBelegTypOriginal == BelegTyp.Tourenplan && BelegTypen.IstRücknahmeauftrag(Bewegungsobjekt.UrsprungsbelegTyp))) {
+                                           && (Bewegungsobjekt.ZielBelegTypOriginal == BelegTyp.Lieferschein && (Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Kommissionierung || Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Tourenplan
+                                                                                                            || Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Warenrücknahme) || Bewegungsobjekt.ZielBelegTypOriginal == BelegTyp.Tourenplan && BelegTypen.IstRücknahmeauftrag(Bewegungsobjekt.UrsprungsbelegTyp))) {
                                     new Verbrauchsobjekte(leo_tmp, Bewegungsobjekt);
                                 } else if (lp_konsignationslager.ID == Bestand.LagerPlatz.ID
-                                           && (Bewegungsobjekt.ZielBelegTypOriginal == BelegTyp.Lieferung && (Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Kommissionierung || Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Tourenplan
-                                                                                                            || Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Rücklieferung)
+                                           && (Bewegungsobjekt.ZielBelegTypOriginal == BelegTyp.Lieferschein && (Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Kommissionierung || Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Tourenplan
+                                                                                                            || Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Warenrücknahme)
                                                || Bewegungsobjekt.ZielBelegTypOriginal == BelegTyp.Tourenplan && BelegTypen.IstRücknahmeauftrag(Bewegungsobjekt.UrsprungsbelegTyp) && !Bewegungsobjekt.ArtPos.EinlagerungErzeugen)) {
                                     Verbrauchsobjekte v = new Verbrauchsobjekte(LagerObjekt);
                                     if (Bewegungsobjekt.ZielBelegTypOriginal == BelegTyp.Tourenplan && BelegTypen.IstRücknahmeauftrag(Bewegungsobjekt.UrsprungsbelegTyp)) {
@@ -797,10 +797,10 @@ namespace WaWi.Artikel.Lagerverwaltung {
                                 LagerPlatz lp_kommissionierlager = LagerManager.Get_LagerDefaultPlatz(LagerTyp.Lieferantenkonsignationslager);
                                 if (lp_kommissionierlager.ID == leo_tmp.LagerplatzID) {
 
-                                    if (Bewegungsobjekt.ZielBelegTypOriginal == BelegTyp.Lieferung && Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Kommissionierung
-                                        || Bewegungsobjekt.ZielBelegTypOriginal == BelegTyp.Lieferung && Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Tourenplan
+                                    if (Bewegungsobjekt.ZielBelegTypOriginal == BelegTyp.Lieferschein && Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Kommissionierung
+                                        || Bewegungsobjekt.ZielBelegTypOriginal == BelegTyp.Lieferschein && Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Tourenplan
                                         || (Bewegungsobjekt.ZielBelegTypOriginal == BelegTyp.Tourenplan && BelegTypen.IstRücknahmeauftrag(Bewegungsobjekt.UrsprungsbelegTyp))
-                                        || Bewegungsobjekt.ZielBelegTypOriginal == BelegTyp.Lieferung && Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Rücklieferung) {
+                                        || Bewegungsobjekt.ZielBelegTypOriginal == BelegTyp.Lieferschein && Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Warenrücknahme) {
                                         // The lot's quantity is set to the part taken only while
                                         // the consumption record is created. It is then put back
                                         // so the stored lot is not changed.
@@ -810,7 +810,7 @@ namespace WaWi.Artikel.Lagerverwaltung {
                                         leo_tmp.Menge = cmenge;
                                     }
                                 }
-                                if (Bewegungsobjekt.ZielBelegTypOriginal == BelegTyp.Lieferung
+                                if (Bewegungsobjekt.ZielBelegTypOriginal == BelegTyp.Lieferschein
                                     && Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Bestellung
                                     && Bewegungsobjekt.ArtPos.BestellungsPosition.ZielLager != null
                                     && Bewegungsobjekt.ArtPos.BestellungsPosition.ZielLager.ID == lp_kommissionierlager.ID) {
@@ -896,7 +896,7 @@ namespace WaWi.Artikel.Lagerverwaltung {
                                     }
                                 }
 
-                                if (Bewegungsobjekt.ZielBelegTypOriginal == BelegTyp.EinkaufLieferung && Bewegungsobjekt.ArtPos.EinkaufKonsignation) {
+                                if (Bewegungsobjekt.ZielBelegTypOriginal == BelegTyp.Wareneingang && Bewegungsobjekt.ArtPos.EinkaufKonsignation) {
                                     if (Option == Option.Rückgängig) {
                                         leo_tmp.EinkaufpositionID = 0;
                                         leo_tmp.EinkaufsBelegID = 0;
@@ -912,7 +912,7 @@ namespace WaWi.Artikel.Lagerverwaltung {
                                     leo_tmp.EinkaufpositionID = Bewegungsobjekt.ArtPos.VorgängerPosition.VorgängerPosition.ID; // BestellungspositionsID
                                 }
 
-                                if (Bewegungsobjekt.ZielBelegTypOriginal == BelegTyp.EinkaufRücklieferung) {
+                                if (Bewegungsobjekt.ZielBelegTypOriginal == BelegTyp.Warenrückgabe) {
                                     if (Option != Option.Rückgängig) {
                                         leo_tmp.EinkaufpositionID = 0;
                                         leo_tmp.EinkaufsBelegID = 0;
@@ -924,16 +924,16 @@ namespace WaWi.Artikel.Lagerverwaltung {
 
                                 if (lp_kommissionierlager.ID == Bestand.LagerPlatz.ID && Bewegungsobjekt.ZielBelegTypOriginal == BelegTyp.Bestellung
                                     && (Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Kommissionierung || Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Tourenplan
-                                        || Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Rücklieferung)) {
+                                        || Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Warenrücknahme)) {
                                     new Verbrauchsobjekte(leo_tmp, Bewegungsobjekt);
-                                } else if (Option == Option.Rückgängig && Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Tourenplan && Bewegungsobjekt.ZielBelegTypOriginal == BelegTyp.Rücklieferung
+                                } else if (Option == Option.Rückgängig && Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Tourenplan && Bewegungsobjekt.ZielBelegTypOriginal == BelegTyp.Warenrücknahme
                                            && Bewegungsobjekt.ArtPos.EinlagerungErzeugen && Bewegungsobjekt.ArtPos.BestellungsPosition.ZielLager != null && Bewegungsobjekt.ArtPos.BestellungsPosition.ZielLager.ID == lp_kommissionierlager.ID) {
                                     new Verbrauchsobjekte(leo_tmp, Bewegungsobjekt);
                                 } else if (lp_kommissionierlager.ID == leo_tmp.LagerplatzID && Bewegungsobjekt.ZielBelegTypOriginal == BelegTyp.Bestellung
                                            && (Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Kommissionierung || Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Tourenplan
-                                               || Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Rücklieferung)) {
+                                               || Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Warenrücknahme)) {
                                     new Verbrauchsobjekte(LagerObjekt) { VerkaufsBelegID = Bewegungsobjekt.LBDatensatzID, VerkaufpositionID = Bewegungsobjekt.ArtPos.ID }.löschenVerkauf();
-                                } else if (lp_kommissionierlager.ID == leo_tmp.LagerplatzID && Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Tourenplan && Bewegungsobjekt.ZielBelegTypOriginal == BelegTyp.Rücklieferung) {
+                                } else if (lp_kommissionierlager.ID == leo_tmp.LagerplatzID && Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Tourenplan && Bewegungsobjekt.ZielBelegTypOriginal == BelegTyp.Warenrücknahme) {
                                     Verbrauchsobjekte v = new Verbrauchsobjekte(LagerObjekt);
                                     if (Bewegungsobjekt.ArtPos.EinkaufKonsignation && Bewegungsobjekt.ArtPos.VerkaufKonsignation) {
                                         v.VerkaufsBelegID = Bewegungsobjekt.ArtPos.VorgängerPosition.VorgängerPosition.VorgängerBelegID;
@@ -960,12 +960,12 @@ namespace WaWi.Artikel.Lagerverwaltung {
                                         v.aktualisieren(bestellungsbelegid, bestellungpositionid);
                                     }
                                 } else if (lp_kommissionierlager.ID == Bestand.LagerPlatz.ID
-                                           && (Bewegungsobjekt.ZielBelegTypOriginal == BelegTyp.Lieferung && (Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Kommissionierung || Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Tourenplan
-                                                                                                            || Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Rücklieferung) || Bewegungsobjekt.ZielBelegTypOriginal == BelegTyp.Tourenplan && BelegTypen.IstRücknahmeauftrag(Bewegungsobjekt.UrsprungsbelegTyp))) {
+                                           && (Bewegungsobjekt.ZielBelegTypOriginal == BelegTyp.Lieferschein && (Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Kommissionierung || Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Tourenplan
+                                                                                                            || Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Warenrücknahme) || Bewegungsobjekt.ZielBelegTypOriginal == BelegTyp.Tourenplan && BelegTypen.IstRücknahmeauftrag(Bewegungsobjekt.UrsprungsbelegTyp))) {
                                     new Verbrauchsobjekte(leo_tmp, Bewegungsobjekt);
                                 } else if (lp_konsignationslager.ID == Bestand.LagerPlatz.ID
-                                           && (Bewegungsobjekt.ZielBelegTypOriginal == BelegTyp.Lieferung && (Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Kommissionierung || Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Tourenplan
-                                                                                                            || Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Rücklieferung) || Bewegungsobjekt.ZielBelegTypOriginal == BelegTyp.Tourenplan && BelegTypen.IstRücknahmeauftrag(Bewegungsobjekt.UrsprungsbelegTyp) && !Bewegungsobjekt.ArtPos.EinlagerungErzeugen)) {
+                                           && (Bewegungsobjekt.ZielBelegTypOriginal == BelegTyp.Lieferschein && (Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Kommissionierung || Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Tourenplan
+                                                                                                            || Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Warenrücknahme) || Bewegungsobjekt.ZielBelegTypOriginal == BelegTyp.Tourenplan && BelegTypen.IstRücknahmeauftrag(Bewegungsobjekt.UrsprungsbelegTyp) && !Bewegungsobjekt.ArtPos.EinlagerungErzeugen)) {
                                     Verbrauchsobjekte v = new Verbrauchsobjekte(LagerObjekt);
 
                                     if (Bewegungsobjekt.ZielBelegTypOriginal == BelegTyp.Tourenplan && BelegTypen.IstRücknahmeauftrag(Bewegungsobjekt.UrsprungsbelegTyp)) {

@@ -326,7 +326,7 @@ namespace WaWi.Artikel.Lagerverwaltung
 						                                           ((Bewegungsobjekt.ZielBelegTypOriginal == BelegTyp.Retourenlieferschein &&
 						                                             (Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Sperrauftrag ||
 						                                              Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.RetourenAuftrag ||
-						                                              Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Rechnung)) ||
+						                                              Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Ausgangsrechnung)) ||
 						                                            (Bewegungsobjekt.ZielBelegTypOriginal == BelegTyp.RetourenAuftrag &&
 						                                             BelegTypen.IstRücknahmeauftrag(Bewegungsobjekt.UrsprungsbelegTyp)))) ||
 						                                          zielkonsKommtAusWareneingang;

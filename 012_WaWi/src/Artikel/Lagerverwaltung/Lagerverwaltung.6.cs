@@ -130,7 +130,7 @@ namespace WaWi.Artikel.Lagerverwaltung
                 BelegTyp key = (BelegTyp)Enum.Parse(typeof(BelegTyp), Belegtyp, false);
                 // An undetermined type, or the default location of the supplier-provided store,
                 // yields no partner.
-                if (key == BelegTyp.Unbestimmt || LP == Lager.GetLieferantenbeistellLager().DefaultLagerPlatz)
+                if (key == BelegTyp.Unknown || LP == Lager.GetLieferantenbeistellLager().DefaultLagerPlatz)
                     return null;
                 flag = BelegTypen.IstEinkaufbeleg(key);
             }
@@ -313,7 +313,7 @@ namespace WaWi.Artikel.Lagerverwaltung
                 + "JOIN lagerort lo ON lo.lagerortid = lb.lagerortID "
                 + "JOIN einkaufbeleg ebangebot ON bapAngebot.BestellungID = ebangebot.BelegID AND ebangebot.Belegtyp = " + ((int)BelegTyp.Angebot).ToString() + " "
                 + "LEFT JOIN bestellungartikelpositionen bapFolge ON  bapFolge.VorgaengerArtikelPositionenID = bapAngebot.BestellungArtikelPositionenID "
-                + "LEFT JOIN einkaufbeleg ebfolge ON bapFolge.BestellungID = ebfolge.BelegID AND (ebfolge.Belegtyp = " + ((int)BelegTyp.Auftrag).ToString() + (MitAbrufaufträgen ? " OR ebfolge.Belegtyp = " + ((int)BelegTyp.Abrufauftrag).ToString() : "") + ") "
+                + "LEFT JOIN einkaufbeleg ebfolge ON bapFolge.BestellungID = ebfolge.BelegID AND (ebfolge.Belegtyp = " + ((int)BelegTyp.Auftrag).ToString() + (MitAbrufaufträgen ? " OR ebfolge.Belegtyp = " + ((int)BelegTyp.AbrufAuftrag).ToString() : "") + ") "
                 + "WHERE bapAngebot.ArtikelID "
                 + "IN(" + VariantenIDstring + ") AND "
                 + "lb.bBereichsperre = 0 AND lo.bLagerSperre = 0 AND "

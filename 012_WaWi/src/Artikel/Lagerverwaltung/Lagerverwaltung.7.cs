@@ -718,7 +718,7 @@ namespace WaWi.Artikel.Lagerverwaltung
 					EinLagerplatz = Bewegungsobjekt.ArtPos.BestellungsPosition.ZielLager != null && AO.LagerPlatz == LagerManager.GetChaotischesLagerDefaultPlatz() ? Bewegungsobjekt.ArtPos.BestellungsPosition.ZielLager : AO.LagerPlatz;
 				}
 			}
-			return Aus_Um_lagern(AO.Artikel, AusLagerplatz, EinLagerplatz, AO.LagerObjekt, EinkaufDaten, AO.LagerplanungsObjekt == null ? PositionsTyp.Standardposition : AO.LagerplanungsObjekt.Positionstyp, Bewegungsobjekt, AO.Menge, Geschäftspartner, Option, out AO.KummulierterEKPentnahme, LeoTyp, false, false, MHD, LHS, Kardex);
+			return Aus_Um_lagern(AO.Artikel, AusLagerplatz, EinLagerplatz, AO.LagerObjekt, EinkaufDaten, AO.LagerplanungsObjekt == null ? PositionsTyp.Artikel : AO.LagerplanungsObjekt.Positionstyp, Bewegungsobjekt, AO.Menge, Geschäftspartner, Option, out AO.KummulierterEKPentnahme, LeoTyp, false, false, MHD, LHS, Kardex);
 		}
 		#endregion
 

@@ -59,7 +59,7 @@ namespace WaWi.Artikel.Lagerverwaltung
             // Only when a purchase order is being turned into a goods receipt: if the location
             // chosen so far is the default place of the standard store, the item's source location
             // is used instead. Note the non-short-circuit &, so both type checks always run.
-            if (Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.BestellungEinkauf & Bewegungsobjekt.ZielBelegTypOriginal == BelegTyp.WareneingangEinkauf)
+            if (Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Bestellung & Bewegungsobjekt.ZielBelegTypOriginal == BelegTyp.Wareneingang)
             {
                 if (lp.ID == LagerManager.GetStandardLagerDefaultPlatz().ID)
                 {

@@ -1452,9 +1452,9 @@ namespace WaWi.Artikel.Rabatte
 
 			// Only customer quotes, orders and invoices set the source document and the end date.
 			if (
-				belegTyp == BelegTyp.Kundenangebot ||
-				belegTyp == BelegTyp.Kundenauftrag ||
-				belegTyp == BelegTyp.Rechnung)
+				belegTyp == BelegTyp.Angebot ||
+				belegTyp == BelegTyp.Auftrag ||
+				belegTyp == BelegTyp.Ausgangsrechnung)
 			{
 				this.PreisQuelle = Position.Beleg.BelegNummer;
 				this.QuellBelegTyp = Position.Beleg.BelegTyp;

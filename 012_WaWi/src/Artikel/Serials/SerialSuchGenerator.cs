@@ -545,7 +545,7 @@ namespace WaWi.Artikel.Serials
         /// </summary>
         string SucheInVerkaufsbelegen()
         {
-            return SucheInBelegen(BelegTyp.Auftragsbestätigung);
+            return SucheInBelegen(BelegTyp.Auftrag);
         }
 
 

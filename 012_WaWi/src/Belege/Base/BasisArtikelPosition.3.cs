@@ -711,7 +711,7 @@ namespace WaWi.Belege.Base
             {
                 // Only purchase article positions have a supplier article; every other type
                 // returns null.
-                if (positionsTyp != PositionsTyp.Einkaufsartikelposition)
+                if (positionsTyp != PositionsTyp.Lieferantenartikel)
                     return null;
 
                 if (lieferantenartikel == null)
@@ -762,7 +762,7 @@ namespace WaWi.Belege.Base
             }
             set
             {
-                if (value != null && positionsTyp != PositionsTyp.Einkaufsartikelposition)
+                if (value != null && positionsTyp != PositionsTyp.Lieferantenartikel)
                 {
                     throw new InvalidOperationException(
                         "In dieser Position dürfen keine Lieferantenartikelpositionen gespeichert werden, da der Positionstyp nicht übereinstimmt.".Translate());
@@ -772,7 +772,7 @@ namespace WaWi.Belege.Base
                 katalogartikelID = DatensatzToolkit.GetNullSafeID(value);
                 // The quantity per price is reset to 1 first, so clearing the supplier article
                 // leaves a value of 1.
-                if (positionsTyp == PositionsTyp.Einkaufsartikelposition)
+                if (positionsTyp == PositionsTyp.Lieferantenartikel)
                 {
                     MengeProPreis = 1;
                 }

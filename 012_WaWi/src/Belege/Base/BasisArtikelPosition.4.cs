@@ -788,10 +788,10 @@ namespace WaWi.Belege.Base
                 if ((positionsTyp == WindowsControlLibrary.Belege.PositionsTyp.Leistung &&
                      belegTyp == WindowsControlLibrary.Belege.BelegTyp.Lieferschein) ||
                     (positionsTyp == WindowsControlLibrary.Belege.PositionsTyp.Leistung && BeistellungOhneHilfslagerVerkauf &&
-                     (belegTyp == WindowsControlLibrary.Belege.BelegTyp.Rücklieferung && !EinlagerungErzeugen ||
+                     (belegTyp == WindowsControlLibrary.Belege.BelegTyp.Warenrücknahme && !EinlagerungErzeugen ||
                       belegTyp == WindowsControlLibrary.Belege.BelegTyp.Rücklieferungsgutschrift)) ||
-                    (positionsTyp == WindowsControlLibrary.Belege.PositionsTyp.ProjektNachkalkulation && (belegTyp == WindowsControlLibrary.Belege.BelegTyp.Kundenauftrag ||
-                    (belegTyp == WindowsControlLibrary.Belege.BelegTyp.Auftragsbestätigung &&
+                    (positionsTyp == WindowsControlLibrary.Belege.PositionsTyp.ProjektNachkalkulation && (belegTyp == WindowsControlLibrary.Belege.BelegTyp.Auftrag ||
+                    (belegTyp == WindowsControlLibrary.Belege.BelegTyp.Auftrag &&
                      !einlagerungErzeugen))))
                 {
                     return menge;

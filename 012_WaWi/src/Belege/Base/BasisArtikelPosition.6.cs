@@ -85,7 +85,7 @@ namespace WaWi.Belege.Base
         {
           case BelegTyp.Angebot:
           case BelegTyp.Anfrage:
-          case BelegTyp.Rahmenbestellung:
+          case BelegTyp.VorlageBelegEK:
             flag = true;
             break;
           default:
@@ -227,7 +227,7 @@ namespace WaWi.Belege.Base
       if (vorgängerPosition == null)
         return;
       BelegTyp belegTyp = vorgängerPosition.Beleg.BelegTyp;
-      if (belegTyp == BelegTyp.Rahmenauftrag && this.Beleg.BelegTyp == BelegTyp.Auftrag || belegTyp == BelegTyp.Rahmenbestellung && this.Beleg.BelegTyp == BelegTyp.Bestellung)
+      if (belegTyp == BelegTyp.VorlageBelegVK && this.Beleg.BelegTyp == BelegTyp.Auftrag || belegTyp == BelegTyp.VorlageBelegEK && this.Beleg.BelegTyp == BelegTyp.Bestellung)
       {
         // The call-off quantity is worked out without this line; in Normal mode this line is added
         // back, so reversing leaves it out.

@@ -58,7 +58,7 @@ namespace WaWi.Belege.Base
 				// For invoice-like document types, and for partial-invoice and invoice-amount
 				// positions, the full quantity counts as invoiced. This is set before the
 				// parameters are built, so the new value is saved.
-				if (beleg != null && (beleg.BelegTyp == BelegTyp.Kundenrechnung || beleg.BelegTyp == BelegTyp.Abgangsrechnung || beleg.BelegTyp == BelegTyp.Ausgangsgutschrift || beleg.BelegTyp == BelegTyp.Nachnahmerechnung || beleg.BelegTyp == BelegTyp.ProformaRechnung || beleg.BelegTyp == BelegTyp.Sonstige || positionsTyp == PositionsTyp.Abschlagrechnungsposition || positionsTyp == PositionsTyp.Rechnungsbetrag))
+				if (beleg != null && (beleg.BelegTyp == BelegTyp.Ausgangsrechnung || beleg.BelegTyp == BelegTyp.Abgangsrechnung || beleg.BelegTyp == BelegTyp.GutschriftVK || beleg.BelegTyp == BelegTyp.Nachnahmerechnung || beleg.BelegTyp == BelegTyp.ProformarechnungVK || beleg.BelegTyp == BelegTyp.Sonstige || positionsTyp == PositionsTyp.Abschlagrechnungsposition || positionsTyp == PositionsTyp.Rechnungsbetrag))
 					inRechnung = menge;
 				if (beleg != null && BelegTypen.IstRechnungsbeleg(beleg.BelegTyp))
 					retoureMenge = menge;
@@ -115,7 +115,7 @@ namespace WaWi.Belege.Base
 				// The second due date means different things by document type: the second due date
 				// on orders, the confirmed date on inquiries and quotes. Other types store null.
 				ZephirDate fd2 = null;
-				if (beleg != null && (beleg.BelegTyp == BelegTyp.Kundenauftrag || beleg.BelegTyp == BelegTyp.Lieferauftrag || beleg.BelegTyp == BelegTyp.Serviceauftrag))
+				if (beleg != null && (beleg.BelegTyp == BelegTyp.Auftrag || beleg.BelegTyp == BelegTyp.Lieferauftrag || beleg.BelegTyp == BelegTyp.Serviceauftrag))
 					fd2 = FälligkeitsDatum2;
 				else
 					if (beleg != null && (beleg.BelegTyp == BelegTyp.Anfrage || beleg.BelegTyp == BelegTyp.Angebot))
@@ -341,7 +341,7 @@ namespace WaWi.Belege.Base
 		public void SaveDatumsWerte()
 		{
 			ZephirDate fd2 = null;
-			if (beleg.BelegTyp == BelegTyp.Kundenauftrag || beleg.BelegTyp == BelegTyp.Serviceauftrag)
+			if (beleg.BelegTyp == BelegTyp.Auftrag || beleg.BelegTyp == BelegTyp.Serviceauftrag)
 				fd2 = FälligkeitsDatum2;
 			else
 				if (beleg.BelegTyp == BelegTyp.Anfrage || beleg.BelegTyp == BelegTyp.Angebot)
@@ -594,7 +594,7 @@ namespace WaWi.Belege.Base
 			if (!(GebindeträgerPosition is BasisArtikelPosition))
 				return;
 			var GebindeträgerPos = (BasisArtikelPosition)GebindeträgerPosition;
-			if (GebindeträgerPos.Positionstyp != PositionsTyp.Gebindeträgerposition || GebindeträgerPos.FolgeverarbeitungsTyp != FolgeverarbeitungsTyp.Gebindeträger)
+			if (GebindeträgerPos.Positionstyp != PositionsTyp.Gebindeträger || GebindeträgerPos.FolgeverarbeitungsTyp != FolgeverarbeitungsTyp.Gebindeträger)
 				return;
 			VerknuepfteBasisArtikelPosition = GebindeträgerPos;
 			SetzeGebindeObjektVerteilungVorschlag(this, GebindeträgerPosition, gebdef);

@@ -284,7 +284,7 @@ namespace WaWi.Belege.Base
 						{
 							// When negative stock is allowed and counted as deliverable, the
 							// needed quantity itself is treated as available.
-							akZugriffsMenge = (ArtikelPosition.PositionsTyp == PositionsTyp.Stücklisteartikel ? B0B.Menge : ArtikelPosition.Menge);
+							akZugriffsMenge = (ArtikelPosition.PositionsTyp == PositionsTyp.Stückliste ? B0B.Menge : ArtikelPosition.Menge);
 						}
 						else
 						{
@@ -337,7 +337,7 @@ namespace WaWi.Belege.Base
 
 					if (WarnungenAnzeigen)
 					{
-						if (!(ArtikelPosition.PositionsTyp == PositionsTyp.Stücklisteartikel && akZugriffsMenge < 0))
+						if (!(ArtikelPosition.PositionsTyp == PositionsTyp.Stückliste && akZugriffsMenge < 0))
 						{
 							if (akZugriffsMenge < (ArtikelPosition.Menge - ArtikelPosition.AbgerufeneMenge))
 							{
@@ -354,7 +354,7 @@ namespace WaWi.Belege.Base
 						}
 					}
 					// Die Stücklistenartikel könnten nicht nochmal aufgelistet enthalten sein (würde dann außerdem die Menge dieses Artikels zählen)
-					if (ArtikelPosition.PositionsTyp == PositionsTyp.Stücklisteartikel)
+					if (ArtikelPosition.PositionsTyp == PositionsTyp.Stückliste)
 					{						
 						// Components with zero or negative quantity do not limit the deliverable
 						// amount.

@@ -34,7 +34,7 @@ namespace WaWi.Belege.Base
                 return;
             // Only an article position may be distributed, and only into a container position; the
             // reverse or two container positions do nothing.
-            if ((artikelposition.PositionsTyp == PositionsTyp.Gebinde) || (gebindeposition.PositionsTyp != PositionsTyp.Gebinde))
+            if ((artikelposition.PositionsTyp == PositionsTyp.Gebindeträger) || (gebindeposition.PositionsTyp != PositionsTyp.Gebindeträger))
             {
                 return;
             }

@@ -318,7 +318,7 @@ namespace WaWi.Belege.Base
             decimal menge = Menge - AbgerufeneMenge;
             if (menge == 0)
                 {
-                if (this.menge == 0 || beleg.BelegTyp == BelegTyp.Gutschrift || beleg.BelegTyp == BelegTyp.Gutschrift_OhneLieferung)
+                if (this.menge == 0 || beleg.BelegTyp == BelegTyp.GutschriftVK || beleg.BelegTyp == BelegTyp.Gutschrift_OhneLieferung)
                     LagerplanungLöschen2();
                 return;
                 }

@@ -450,7 +450,7 @@ namespace WaWi.Belege.Base
                     {
                         if (BelegTyp == BelegTyp.Angebot || BelegTyp == BelegTyp.Anfrage)
                         {
-                            if (pos.FälligkeitsDatum2 != null && pos.PositionsTyp != PositionsTyp.Textposition && pos.PositionsTyp != PositionsTyp.Positionsfrei)
+                            if (pos.FälligkeitsDatum2 != null && pos.PositionsTyp != PositionsTyp.Text && pos.PositionsTyp != PositionsTyp.Positionsfrei)
                             {
                                 FälligkeitsDatumBestätigt = pos.FälligkeitsDatum2;
                                 break;
@@ -459,7 +459,7 @@ namespace WaWi.Belege.Base
                             continue;
                         }
 
-                        if (pos.PositionsTyp == PositionsTyp.Positionsfrei || pos.PositionsTyp == PositionsTyp.Textposition) continue;
+                        if (pos.PositionsTyp == PositionsTyp.Positionsfrei || pos.PositionsTyp == PositionsTyp.Text) continue;
                         // Without Override, positions already fully called off are skipped, so the
                         // earliest dates come only from open positions. For example, Menge 10 with
                         // 10 called off does not count.
@@ -533,7 +533,7 @@ namespace WaWi.Belege.Base
                 ZephirDate gr_lf = null;
                 foreach (var pos in ArtikelPositionen)
                 {
-                    if (((gr_lf == null & pos.FälligkeitsDatumBestätigt != null) | gr_lf > pos.FälligkeitsDatumBestätigt) && (pos.PositionsTyp != PositionsTyp.Positionsfrei | pos.PositionsTyp == PositionsTyp.Textposition))
+                    if (((gr_lf == null & pos.FälligkeitsDatumBestätigt != null) | gr_lf > pos.FälligkeitsDatumBestätigt) && (pos.PositionsTyp != PositionsTyp.Positionsfrei | pos.PositionsTyp == PositionsTyp.Text))
                         gr_lf = pos.FälligkeitsDatumBestätigt;
                 }
 

@@ -47,7 +47,7 @@ namespace WaWi.Belege.Base
 
             // The parameters are positional and must match the "?" order in the query: document
             // ID, position ID, then the two document types.
-            using (var dr = dbConn.getResultReaderEx(strQuery, new Parameter("BelegID", ID), new Parameter("ArtikelID", PosID), new Parameter("BelegTyp", BelegTyp.Proformarechnung), new Parameter("BelegTyp", BelegTyp.Rechnung)))
+            using (var dr = dbConn.getResultReaderEx(strQuery, new Parameter("BelegID", ID), new Parameter("ArtikelID", PosID), new Parameter("BelegTyp", BelegTyp.ProformarechnungVK), new Parameter("BelegTyp", BelegTyp.Ausgangsrechnung)))
             {
                 if (dr.Read())
                 {
@@ -278,7 +278,7 @@ namespace WaWi.Belege.Base
                             case QuickSaveEnumBeleg.Ausgedruckt:
                                 // On an order confirmation printed as a confirmation, the first
                                 // print also marks it confirmed with the current server time.
-                                if (belegTyp == BelegTyp.Auftragsbestätigung && DruckAsAUBestätigung)
+                                if (belegTyp == BelegTyp.Auftrag && DruckAsAUBestätigung)
                                 {
                                     if (ausgedruckt)
                                     {
@@ -443,7 +443,7 @@ namespace WaWi.Belege.Base
             var returnlist = dbConn.getSingleColumn_Int32($"SELECT COUNT(DISTINCT eb.belegid) FROM bestellungartikelpositionen bap" +
                 $" JOIN einkaufartikelpositionen eap ON eap.BestellungArtikelPositionenID=bap.BestellungArtikelPositionenID AND bap.BestellungID={ID}" +
                 $" JOIN einkaufbeleg eb ON eb.BelegID=eap.BelegID" +
-                $" WHERE eb.belegtyp IN({536870917},{1610612741},{(int)BelegTyp.Proformarechnung},{(int)BelegTyp.Rechnung},{(int)BelegTyp.Teilrechnung},{(int)BelegTyp.Schlussrechnung})");
+                $" WHERE eb.belegtyp IN({536870917},{1610612741},{(int)BelegTyp.ProformarechnungVK},{(int)BelegTyp.Ausgangsrechnung},{(int)BelegTyp.Teilrechnung},{(int)BelegTyp.Schlussrechnung})");
             return returnlist?.Count > 0 ? Convert.ToInt32(returnlist[0]) : 0;
         }
 
@@ -700,7 +700,7 @@ namespace WaWi.Belege.Base
             {
                 Ausgedruckt = Gedruckt;
                 ParameterArray pa = new ParameterArray();
-                if (belegTyp == BelegTyp.Auftragsbestätigung && DruckAsAUBestätigung)
+                if (belegTyp == BelegTyp.Auftrag && DruckAsAUBestätigung)
                 {
                     if (ausgedruckt)
                     {
@@ -724,7 +724,7 @@ namespace WaWi.Belege.Base
                 }
                 catch (Exception ex)
                 {
-                    string s = belegTyp == BelegTyp.Auftragsbestätigung && DruckAsAUBestätigung ? Sprachtools.Translate("'Ausgedruckt' und 'Bestätigt'") : Sprachtools.Translate("'Ausgedruckt'");
+                    string s = belegTyp == BelegTyp.Auftrag && DruckAsAUBestätigung ? Sprachtools.Translate("'Ausgedruckt' und 'Bestätigt'") : Sprachtools.Translate("'Ausgedruckt'");
                     string t = Sprachtools.Translate("Der Status für {0} konnte nicht gesetzt werden, da der Beleg bereits durch einen anderen Nutzer bearbeitet wird bzw. gesperrt wurde.", s);
                     Daten.VerweisManager.SendMessage(t + "\n\n(" + Sprachtools.S_Ereignis + ":\n" + ex.Message + ")", Sprachtools.S_Achtung, MessageType.Warning);
                 }

@@ -35,7 +35,7 @@ namespace WaWi.Belege.Base
 
 		internal void Setze_nur_Geschäftspartner(Geschäftspartner GP, Ansprechpartner LSAnsprechpartner, string LSAnsprechpartnerName)
 		{
-			if (belegTyp != BelegTyp.Einkaufsangebot && belegTyp != BelegTyp.Bestellung)
+			if (belegTyp != BelegTyp.Preisanfrage && belegTyp != BelegTyp.Bestellung)
 				return;
 			if (!DatensatzToolkit.Vergleich(this.firma, GP))
 				this.History.OnUpdateValue(Sprachtools.Translate("Geschäftspartner"), this.firma, GP);

@@ -122,7 +122,7 @@ namespace WaWi.Belege.Base
             // documents through their own purchase positions. Either way the query reaches every
             // proforma invoice sharing an order position, and GROUP BY returns each invoice once.
             string command = BelegTypen.IstHauptbeleg(Beleg.BelegTyp) ? "SELECT pr.fpBezahlt,pr.BelegID AS ID,pr.bBezahlt,pr.bBezahlt,pr.BelegNummer,pr.BelegTyp,pr.dateAusgang,pr.fpProformarechnungsbetrag FROM bestellungartikelpositionen rpos,einkaufartikelpositionen prpos,einkaufbeleg pr WHERE rpos.BestellungID=? AND rpos.BestellungArtikelPositionenID=prpos.BestellungArtikelPositionenID AND (pr.BelegTyp=? OR pr.BelegTyp=?) AND prpos.BelegID=pr.BelegID GROUP by pr.BelegID" : "SELECT pr.fpBezahlt,pr.BelegID AS ID,pr.bBezahlt,pr.BelegNummer,pr.BelegTyp,pr.dateAusgang,pr.fpProformarechnungsbetrag  FROM einkaufartikelpositionen rpos,einkaufartikelpositionen prpos,einkaufbeleg pr WHERE rpos.BelegID=? AND rpos.BestellungArtikelPositionenID=prpos.BestellungArtikelPositionenID AND (pr.BelegTyp=? OR pr.BelegTyp=?) AND prpos.BelegID=pr.BelegID GROUP by pr.BelegID";
-            using (IDataReaderEx resultReaderEx = DbConnection.Current.getResultReaderEx(command, new Parameter("BelegID", (object)Beleg.ID), new Parameter("BelegTyp", (object)BelegTyp.Proformarechnung), new Parameter("BelegTyp", (object)BelegTyp.ProformarechnungAusgangsrechnung)))
+            using (IDataReaderEx resultReaderEx = DbConnection.Current.getResultReaderEx(command, new Parameter("BelegID", (object)Beleg.ID), new Parameter("BelegTyp", (object)BelegTyp.ProformarechnungVK), new Parameter("BelegTyp", (object)BelegTyp.ProformarechnungAusgangsrechnung)))
             {
                 if (resultReaderEx.Read())
                 {
@@ -231,7 +231,7 @@ namespace WaWi.Belege.Base
         {
             // Only Rechnung and Eingangsrechnung carrying the Abschlagsforderung key count here,
             // plus every proforma invoice type.
-            return ((Beleg.BelegTyp == BelegTyp.Rechnung || Beleg.BelegTyp == BelegTyp.Eingangsrechnung) && Beleg.TypSchlüssel == TypSchlüssel.Abschlagsforderung || BelegTypen.IstProformarechnung(Beleg.BelegTyp));
+            return ((Beleg.BelegTyp == BelegTyp.Ausgangsrechnung || Beleg.BelegTyp == BelegTyp.Eingangsrechnung) && Beleg.TypSchlüssel == TypSchlüssel.Abschlagsforderung || BelegTypen.IstProformarechnung(Beleg.BelegTyp));
         }
 
         /// <summary>
@@ -313,7 +313,7 @@ namespace WaWi.Belege.Base
                         string format = " (bap.LagerbelegeErzeugen&" + 2.ToString() + " {0} 0)";
                         // For an Auftragsbestätigung, return positions are left out of the goods
                         // check only, not out of the delivery check.
-                        string str5 = belegTyp == BelegTyp.Auftragsbestätigung ? " eap.bRetourePos<>1 AND " : "";
+                        string str5 = belegTyp == BelegTyp.Auftrag ? " eap.bRetourePos<>1 AND " : "";
                         string str6 = teilabfrageKomplettprüfung(belegTyp, false, format, str1, str2);
                         string command = string.Format(query + str5 + str6, (object)oneOf);
                         if (Convert.ToInt32(current.getScalar(command)) != 0)
@@ -333,7 +333,7 @@ namespace WaWi.Belege.Base
                                 flag4 = false;
                         }
                     }
-                    bool flag5 = Beleg.BelegTyp == BelegTyp.Auftragsbestätigung | Beleg.BelegTyp == BelegTyp.Lieferschein | Beleg.BelegTyp == BelegTyp.Rücksendung | Beleg.BelegTyp == BelegTyp.Lieferscheinstorno | Beleg.BelegTyp == BelegTyp.Gutschrift;
+                    bool flag5 = Beleg.BelegTyp == BelegTyp.Auftrag | Beleg.BelegTyp == BelegTyp.Lieferschein | Beleg.BelegTyp == BelegTyp.Warenrückgabe | Beleg.BelegTyp == BelegTyp.Lieferscheinstorno | Beleg.BelegTyp == BelegTyp.GutschriftVK;
                     // For these types, an open invoice quantity is checked again on the linked
                     // order positions while ignoring their return positions. The result then
                     // replaces flag4 and the position count.
@@ -369,7 +369,7 @@ namespace WaWi.Belege.Base
                 // positions are only return positions, counts as closed. Everything else is
                 // decided by Belege.VorgangIsAbgeschlossen from the goods, invoice and delivery
                 // flags.
-                flag3 = num1 != 0 || num2 != 0 ? (belegTyp != BelegTyp.Retoure ? (!(flag1 && belegTyp == BelegTyp.Auftragsbestätigung && (num4 == 0 && num3 > 0)) ? Belege.VorgangIsAbgeschlossen(belegTyp, flag1, flag4, flag2) : true) : true) : false;
+                flag3 = num1 != 0 || num2 != 0 ? (belegTyp != BelegTyp.Retoure ? (!(flag1 && belegTyp == BelegTyp.Auftrag && (num4 == 0 && num3 > 0)) ? Belege.VorgangIsAbgeschlossen(belegTyp, flag1, flag4, flag2) : true) : true) : false;
             }
             // Nothing is written when all three stored flags already match the computed values.
             // Saving takes place only on an actual change.
@@ -425,7 +425,7 @@ namespace WaWi.Belege.Base
             }
             // For these cases the quantity already placed on order-acceptance documents for this
             // position is subtracted. The result can be negative.
-            if (QuellBelegTyp == BelegTyp.Ausgangsrechnung || QuellBelegTyp == BelegTyp.Eingangsgutschrift || BelegTypen.IstProformarechnung(ZielBelegTyp))
+            if (QuellBelegTyp == BelegTyp.Ausgangsrechnung || QuellBelegTyp == BelegTyp.GutschriftEK || BelegTypen.IstProformarechnung(ZielBelegTyp))
             {
                 BelegTyp belegTyp = !BelegTypen.IstEinkaufbeleg(ZielBelegTyp) ? BelegTyp.Bestellannahme : BelegTyp.EingangBestellannahme;
                 string str1 = "SELECT SUM(fpMenge) \r\nFROM einkaufartikelpositionen eap \r\nLEFT JOIN einkaufbeleg eb ON eb.BelegID = eap.BelegID \r\n" + string.Format("WHERE BestellungArtikelPositionenID = {0} AND eb.BelegTyp = {1}", (object)Pos.ID, (object)(int)belegTyp);
@@ -438,11 +438,11 @@ namespace WaWi.Belege.Base
             bool flag;
             if (BelegTypen.IstVerkaufbeleg(QuellBelegTyp))
             {
-                flag = Pos.Beleg.BelegTyp == BelegTyp.Auftragsbestätigung;
+                flag = Pos.Beleg.BelegTyp == BelegTyp.Auftrag;
             }
             else
             {
-                flag = Pos.EinkaufKonsignation && QuellBelegTyp == BelegTyp.Gutschrift || !Pos.EinkaufKonsignation && (QuellBelegTyp == BelegTyp.Lieferscheinstorno || QuellBelegTyp == BelegTyp.Lieferschein && !Pos.Beleg.EinlagerungErzeugen);
+                flag = Pos.EinkaufKonsignation && QuellBelegTyp == BelegTyp.GutschriftVK || !Pos.EinkaufKonsignation && (QuellBelegTyp == BelegTyp.Lieferscheinstorno || QuellBelegTyp == BelegTyp.Lieferschein && !Pos.Beleg.EinlagerungErzeugen);
             }
             if (flag)
             {
@@ -452,9 +452,9 @@ namespace WaWi.Belege.Base
                 Decimal num7 = Math.Min(num3, val1);
                 return num7;
             }
-            if (QuellBelegTyp == BelegTyp.Rechnung || QuellBelegTyp == BelegTyp.Eingangsrechnung)
+            if (QuellBelegTyp == BelegTyp.Ausgangsrechnung || QuellBelegTyp == BelegTyp.Eingangsrechnung)
             {
-                if (QbTypSchlüssel == TypSchlüssel.Abschlagsforderung && (ZielBelegTyp == BelegTyp.Rechnung || QuellBelegTyp == BelegTyp.Eingangsrechnung) && ZbTypSchlüssel == TypSchlüssel.Abschlagsforderung)
+                if (QbTypSchlüssel == TypSchlüssel.Abschlagsforderung && (ZielBelegTyp == BelegTyp.Ausgangsrechnung || QuellBelegTyp == BelegTyp.Eingangsrechnung) && ZbTypSchlüssel == TypSchlüssel.Abschlagsforderung)
                     return Pos.Menge - Pos.InRechnung;
             }
             return 0M;
@@ -485,7 +485,7 @@ namespace WaWi.Belege.Base
             // general maximum.
             if (BelegTypen.IstRetoureauftrag(ZielBeleg))
                 num = Pos.Menge - Pos.RetoureMenge;
-            else if (BelegTyp.Rücksendung == ZielBeleg)
+            else if (BelegTyp.Warenrückgabe == ZielBeleg)
                 num = Pos.Menge - Pos.RetoureMenge;
             bool hautpbelegübergabe = BelegTypen.IstHauptbeleg(Pos.Beleg.BelegTyp);
             // Each step of the transfer chain may only lower the quantity, and it never goes below
@@ -503,7 +503,7 @@ namespace WaWi.Belege.Base
             // Picking lists and order confirmations are limited by delivery availability only when
             // the position neither creates a storage posting for goods nor needs a picking slip.
             // All other types use the general transfer maximum.
-            if ((Typ == BelegTyp.Kommissionierliste | Typ == BelegTyp.Auftragsbestätigung) && (Pos.EinlagerungErzeugen && Pos.PositionsTyp == PositionsTyp.Ware) || Typ != BelegTyp.Kommissionierliste && (Typ != BelegTyp.Auftragsbestätigung || Pos.RüstscheinErzeugen))
+            if ((Typ == BelegTyp.Kommissionierliste | Typ == BelegTyp.Auftrag) && (Pos.EinlagerungErzeugen && Pos.PositionsTyp == PositionsTyp.Ware) || Typ != BelegTyp.Kommissionierliste && (Typ != BelegTyp.Auftrag || Pos.RüstscheinErzeugen))
                 return PositionsToolkit.MaxÜberführungsMenge(Pos, Typ, ZB_TypSchlüssel, Hautpbelegübergabe);
             if (ZB_TypSchlüssel == TypSchlüssel.Abschlagsforderung)
                 return Pos.Menge - Pos.Abschlagsmenge;

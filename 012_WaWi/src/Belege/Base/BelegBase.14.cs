@@ -28,20 +28,20 @@ public abstract partial class BelegBase : BelegExt, IBeleg, IDatensatzExt, IDate
     /// </summary>
     private static readonly BelegTyp[][] überführungsArten = new BelegTyp[][]
     {
-        new BelegTyp[] { BelegTyp.Einkaufbestellung, BelegTyp.Wareneingang, BelegTyp.Einlagerungsschein, BelegTyp.Einkaufsrechnung },
-        new BelegTyp[] { BelegTyp.EinkaufsrechnungRetourenlieferschein, BelegTyp.Retourenrüstschein, BelegTyp.Lieferantenretoure, BelegTyp.Lieferantengutschrift },
-        new BelegTyp[] { BelegTyp.Einkaufbestellung, BelegTyp.Wareneingang, BelegTyp.Einlagerungsschein, BelegTyp.Retourenrüstschein, BelegTyp.Lieferantenretoure, BelegTyp.Lieferantengutschrift },
-        new BelegTyp[] { BelegTyp.Einkaufbestellung, BelegTyp.Beistellrüstschein, BelegTyp.Beistelllieferschein },
-        new BelegTyp[] { BelegTyp.Einkaufbestellung, BelegTyp.Einkaufsanzahlungsrechnung },
-        new BelegTyp[] { BelegTyp.Rahmenbestellung, BelegTyp.Einkaufsanzahlungsrechnung },
-        new BelegTyp[] { BelegTyp.Verkaufauftrag, BelegTyp.Rüstschein, BelegTyp.Lieferschein, BelegTyp.Rechnung },
-        new BelegTyp[] { BelegTyp.Verkaufauftrag, BelegTyp.Produktionsauftrag, BelegTyp.Produktion, BelegTyp.Rüstschein, BelegTyp.Lieferschein, BelegTyp.Rechnung },
+        new BelegTyp[] { BelegTyp.Bestellung, BelegTyp.Wareneingang, BelegTyp.Einlagerung, BelegTyp.Eingangsrechnung },
+        new BelegTyp[] { BelegTyp.EinkaufsrechnungRetourenlieferschein, BelegTyp.Retourenrüstschein, BelegTyp.Lieferantenretoure, BelegTyp.GutschriftEK },
+        new BelegTyp[] { BelegTyp.Bestellung, BelegTyp.Wareneingang, BelegTyp.Einlagerung, BelegTyp.Retourenrüstschein, BelegTyp.Lieferantenretoure, BelegTyp.GutschriftEK },
+        new BelegTyp[] { BelegTyp.Bestellung, BelegTyp.Beistellrüstschein, BelegTyp.Beistelllieferschein },
+        new BelegTyp[] { BelegTyp.Bestellung, BelegTyp.Einkaufsanzahlungsrechnung },
+        new BelegTyp[] { BelegTyp.VorlageBelegEK, BelegTyp.Einkaufsanzahlungsrechnung },
+        new BelegTyp[] { BelegTyp.Auftrag, BelegTyp.Rüstschein, BelegTyp.Lieferschein, BelegTyp.Ausgangsrechnung },
+        new BelegTyp[] { BelegTyp.Auftrag, BelegTyp.Produktionsauftrag, BelegTyp.Produktion, BelegTyp.Rüstschein, BelegTyp.Lieferschein, BelegTyp.Ausgangsrechnung },
         new BelegTyp[] { BelegTyp.Retourenauftrag, BelegTyp.Rüstschein, BelegTyp.Lieferschein },
-        new BelegTyp[] { BelegTyp.Lieferschein, BelegTyp.VerkaufsrechnungRetourenlieferschein, BelegTyp.Retourenauftrag, BelegTyp.RetourenEinlagerungsschein, BelegTyp.Gutschrift },
+        new BelegTyp[] { BelegTyp.Lieferschein, BelegTyp.VerkaufsrechnungRetourenlieferschein, BelegTyp.Retourenauftrag, BelegTyp.RetourenEinlagerungsschein, BelegTyp.GutschriftVK },
         new BelegTyp[] { BelegTyp.Retourenauftrag, BelegTyp.RetourenEinlagerungsschein, BelegTyp.Rüstschein, BelegTyp.Lieferschein },
-        new BelegTyp[] { BelegTyp.Verkaufauftrag, BelegTyp.Anzahlungsrechnung },
-        new BelegTyp[] { BelegTyp.Rahmenauftrag, BelegTyp.Anzahlungsrechnung },
-        new BelegTyp[] { BelegTyp.Rechnung, BelegTyp.Rechnung }
+        new BelegTyp[] { BelegTyp.Auftrag, BelegTyp.Anzahlungsrechnung },
+        new BelegTyp[] { BelegTyp.VorlageBelegVK, BelegTyp.Anzahlungsrechnung },
+        new BelegTyp[] { BelegTyp.Ausgangsrechnung, BelegTyp.Ausgangsrechnung }
     };
 
     /// <summary>
@@ -56,7 +56,7 @@ public abstract partial class BelegBase : BelegExt, IBeleg, IDatensatzExt, IDate
         {
             text = "bap.ePositionsTyp<>" + 80.ToString() + " AND " + abfrageAbrufMengeUngleich + " AND " + abfrageLagerbeleg;
         }
-        else if (BelegTyp == BelegTyp.Einlagerungsschein && Einlagerung)
+        else if (BelegTyp == BelegTyp.Einlagerung && Einlagerung)
         {
             text = "bap.ePositionsTyp<>" + 80.ToString() + " AND " + abfrageAbrufMengeUngleich + " AND " + abfrageLagerbeleg;
         }
@@ -145,7 +145,7 @@ public abstract partial class BelegBase : BelegExt, IBeleg, IDatensatzExt, IDate
                             break;
                         }
                 }
-                if (!flag && (belegTyp2 == BelegTyp.Einlagerungsschein || belegTyp2 == BelegTyp.RetourenEinlagerungsschein || belegTyp2 == BelegTyp.Produktion))
+                if (!flag && (belegTyp2 == BelegTyp.Einlagerung || belegTyp2 == BelegTyp.RetourenEinlagerungsschein || belegTyp2 == BelegTyp.Produktion))
                 {
                     continue;
                 }

@@ -641,7 +641,7 @@ namespace WaWi.Belege.Base
                     // Delivery-address synchronisation applies only to delivery notes, customer
                     // orders, picking lists and return orders. Other document types just copy
                     // names and address below.
-                    if (belegTyp == BelegTyp.LS || belegTyp == BelegTyp.Kundenauftrag || belegTyp == BelegTyp.Kommissionierliste || BelegTypen.IstRetoureauftrag(belegTyp))
+                    if (belegTyp == BelegTyp.Lieferschein || belegTyp == BelegTyp.Auftrag || belegTyp == BelegTyp.Kommissionierliste || BelegTypen.IstRetoureauftrag(belegTyp))
                     {
                         bool anspGefunden = false;
                         bool dialogAnzeigen = false;

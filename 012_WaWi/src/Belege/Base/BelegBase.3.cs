@@ -507,7 +507,7 @@ namespace WaWi.Belege.Base
     {
       // This counts as an order confirmation print only for purchase requests whose print settings
       // carry EndgültigerDruck. The setter only toggles that bit and ignores the document type.
-      get { return belegTyp == BelegTyp.Anfrage_Einkauf && (belegDruckeinstellungen & BelegDruckeinstellungen.EndgültigerDruck) != 0; }
+      get { return belegTyp == BelegTyp.Preisanfrage && (belegDruckeinstellungen & BelegDruckeinstellungen.EndgültigerDruck) != 0; }
       set
       {
         if (value)

@@ -237,8 +237,8 @@ namespace WaWi.Belege.Base {
 					case WindowsControlLibrary.Belege.BelegTyp.AA_Gutschrift:
 					case WindowsControlLibrary.Belege.BelegTyp.AR_Rechnung:
 					case WindowsControlLibrary.Belege.BelegTyp.AR_Proformarechnung:
-					case WindowsControlLibrary.Belege.BelegTyp.Gutschrift:
-					case WindowsControlLibrary.Belege.BelegTyp.Rechnung:
+					case WindowsControlLibrary.Belege.BelegTyp.GutschriftVK:
+					case WindowsControlLibrary.Belege.BelegTyp.Ausgangsrechnung:
 					case WindowsControlLibrary.Belege.BelegTyp.Zahlungseingang:
 						return (Sprachtools.Translate("Fällig", new object[0]));
 					case WindowsControlLibrary.Belege.BelegTyp.Lieferschein:
@@ -724,13 +724,13 @@ namespace WaWi.Belege.Base {
 							|| ((Belegtyp == WindowsControlLibrary.Belege.BelegTyp.Kalkulation) && (AP.Auftrag == true))
 							|| ((Belegtyp == WindowsControlLibrary.Belege.BelegTyp.Auftrag) && (AP.Auftrag == true))
 							|| ((Belegtyp == WindowsControlLibrary.Belege.BelegTyp.Zahlungseingang) && (AP.Rechnung == true))
-							|| ((Belegtyp == WindowsControlLibrary.Belege.BelegTyp.Rechnung) && (AP.Rechnung == true))
-							|| ((Belegtyp == WindowsControlLibrary.Belege.BelegTyp.Gutschrift) && (AP.Gutschrift == true))
+							|| ((Belegtyp == WindowsControlLibrary.Belege.BelegTyp.Ausgangsrechnung) && (AP.Rechnung == true))
+							|| ((Belegtyp == WindowsControlLibrary.Belege.BelegTyp.GutschriftVK) && (AP.Gutschrift == true))
 							|| ((Belegtyp == WindowsControlLibrary.Belege.BelegTyp.Stundung) && (AP.Beistellung == true))
 							|| ((Belegtyp == WindowsControlLibrary.Belege.BelegTyp.Ratenzins) && (AP.Rueckgabe == true))
 							|| ((WindowsControlLibrary.Belege.BelegTypen.IstRückgabeauftrag(Belegtyp)) && (AP.Rueckgabe == true))
 							|| ((Belegtyp == WindowsControlLibrary.Belege.BelegTyp.Lieferschein) && (AP.Lieferschein == true))
-							|| ((Belegtyp == WindowsControlLibrary.Belege.BelegTyp.Beistellung) && (AP.Beistellung == true))
+							|| ((Belegtyp == WindowsControlLibrary.Belege.BelegTyp.Beistelllieferschein) && (AP.Beistellung == true))
 							|| ((Belegtyp == WindowsControlLibrary.Belege.BelegTyp.AF_Versand) && (AP.Angebot == true))
 							|| ((Belegtyp == WindowsControlLibrary.Belege.BelegTyp.AF_Teilrechnung) && (AP.Auftrag == true))
 							|| ((Belegtyp == WindowsControlLibrary.Belege.BelegTyp.AF_Eigenrechnung) && (AP.Auftrag == true))

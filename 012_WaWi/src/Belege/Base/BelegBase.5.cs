@@ -146,7 +146,7 @@ namespace WaWi.Belege.Base
                 // wieso gerade EK-Rechnung?
                 // Lief nach der Änderung des Notifys im Zuge der Lagerbewegungsauflösung etwas schief:
                 //  Jetzt als temp-Fix: nur Einkaufsrechnung ohne Quellbeleg
-                if (sourceBT == BelegTyp.EinkaufRechnung && String.IsNullOrEmpty(Zielposition.QuellBelegIdOhneQuellbeleg))
+                if (sourceBT == BelegTyp.Eingangsrechnung && String.IsNullOrEmpty(Zielposition.QuellBelegIdOhneQuellbeleg))
                     try
                     {
                         // With exceptions enabled, a failed lookup lands in the catch. There it is
@@ -155,7 +155,7 @@ namespace WaWi.Belege.Base
                         object oEKR = dbConn.getScalar(
                             "SELECT eb.BelegID FROM einkaufbeleg eb JOIN rabatte rab ON eb.BelegNummer=rab.BelegNr" +
                                 String.Format(" WHERE eb.BelegID={0} AND eb.BelegTyp={1} AND rab.BelegTyp=eb.BelegTyp",
-                                QuellbelegID, (int)BelegTyp.EinkaufRechnung));
+                                QuellbelegID, (int)BelegTyp.Eingangsrechnung));
                         if (oEKR != null)
                             Zielposition.QuellBelegIdOhneQuellbeleg = oEKR.ToString();
                     }
@@ -228,19 +228,19 @@ namespace WaWi.Belege.Base
                 #region Bedarfsliste - Verknüpfungen tauschen
                 // innerhalb eines Bereichs wird hier ein Tausch der Verknüpfungen vorgenommen
                 // Vorgängerposition druch neue (Zielposition) ausgetauscht
-                if (((IPosition)QuellPos).Beleg.BelegTyp == BelegTyp.AngebotVerkauf &&
-                    belegTyp == BelegTyp.AUVerkauf)
+                if (((IPosition)QuellPos).Beleg.BelegTyp == BelegTyp.Angebot &&
+                    belegTyp == BelegTyp.Auftrag)
                     EkVkKoppler.Verknüpfungs_Tauscher(QuellPos.ID, Zielposition.ID, QuellPos.BelegID, Zielposition.BelegID, true);
-                else if (((IPosition)QuellPos).Beleg.BelegTyp == BelegTyp.EinkaufRechnung && belegTyp == BelegTyp.EinkaufLieferschein)
+                else if (((IPosition)QuellPos).Beleg.BelegTyp == BelegTyp.Eingangsrechnung && belegTyp == BelegTyp.Wareneingang)
                     EkVkKoppler.Verknüpfungs_Tauscher(QuellPos.ID, Zielposition.ID, QuellPos.BelegID, Zielposition.BelegID, false);
                 else
                 {
                     #region Ins Einkaufssegment arbeiten AU/BE--> LF/ER (Kommissionierung/Einkauf)
 
-                    if (belegTyp == BelegTyp.EinkaufLieferschein || belegTyp == BelegTyp.EinkaufRechnung)
+                    if (belegTyp == BelegTyp.Wareneingang || belegTyp == BelegTyp.Eingangsrechnung)
                     {
-                        if (((IPosition)QuellPos).Beleg.BelegTyp == BelegTyp.AUVerkauf
-                            || ((IPosition)QuellPos).Beleg.BelegTyp == BelegTyp.AngebotVerkauf)
+                        if (((IPosition)QuellPos).Beleg.BelegTyp == BelegTyp.Auftrag
+                            || ((IPosition)QuellPos).Beleg.BelegTyp == BelegTyp.Angebot)
                             EkVkKoppler.AU_BE_Verknüpfer(
                                 QuellPos.ID,
                                 Zielposition.ID,
@@ -252,11 +252,11 @@ namespace WaWi.Belege.Base
 
                     #region Ins Einkaufssegment arbeiten LF/ER --> BE/AU
 
-                    else if (belegTyp == BelegTyp.AUVerkauf ||
-                             belegTyp == BelegTyp.AngebotVerkauf)
+                    else if (belegTyp == BelegTyp.Auftrag ||
+                             belegTyp == BelegTyp.Angebot)
                     {
-                        if (((IPosition)QuellPos).Beleg.BelegTyp == BelegTyp.EinkaufLieferschein
-                            || ((IPosition)QuellPos).Beleg.BelegTyp == BelegTyp.EinkaufRechnung)
+                        if (((IPosition)QuellPos).Beleg.BelegTyp == BelegTyp.Wareneingang
+                            || ((IPosition)QuellPos).Beleg.BelegTyp == BelegTyp.Eingangsrechnung)
 
                             EkVkKoppler.AU_BE_Verknüpfer(
                                 Zielposition.ID,

@@ -81,7 +81,7 @@ namespace WaWi.Belege.Base {
                 // confirmation flag are reset after the positions are deleted.
                 foreach (var pos in ArtikelPositionen) {
                     if (pos.VorgängerPosition != null && pos.VorgängerPosition.Beleg is BelegBase) {
-                        if (pos.VorgängerPosition.Beleg.BelegTyp == BelegTyp.Auftragsbestätigung || pos.VorgängerPosition.Beleg.BelegTyp == BelegTyp.Bestellung) {
+                        if (pos.VorgängerPosition.Beleg.BelegTyp == BelegTyp.Auftrag || pos.VorgängerPosition.Beleg.BelegTyp == BelegTyp.Bestellung) {
                             if (!dict.ContainsKey(pos.VorgängerPosition.BelegID))
                                 dict.Add(pos.VorgängerPosition.BelegID, pos.VorgängerPosition.Beleg as BelegBase);
                         }
@@ -178,7 +178,7 @@ namespace WaWi.Belege.Base {
                     if (poolAnzahl != null && poolAnzahl[0] < 1 && belegAnzahl != null && belegAnzahl[0] < 1) {
                         // Only these four types return their number to the pool. For every other
                         // type the number stays consumed after the delete.
-                        if (belegTyp == BelegTyp.EingangRechnung || belegTyp == BelegTyp.EingangRechnungStorno || belegTyp == BelegTyp.VerkaufGutschriftReparaturKaufmann || belegTyp == BelegTyp.VerkaufRechnungKstorno) {
+                        if (belegTyp == BelegTyp.Eingangsrechnung || belegTyp == BelegTyp.EingangRechnungStorno || belegTyp == BelegTyp.VerkaufGutschriftReparaturKaufmann || belegTyp == BelegTyp.VerkaufRechnungKstorno) {
                             dbConn.InsertValues("belegnummern_pool", new Parameter[] {
                                 new Parameter("Belegnummer", belegnummer),
                                 new Parameter("Belegtyp", (int)belegTyp),
@@ -333,7 +333,7 @@ namespace WaWi.Belege.Base {
         }
 
         public void FälligkeitsDatumBerechnen() {
-            if (belegTyp == BelegTyp.Auftragsbestätigung) {
+            if (belegTyp == BelegTyp.Auftrag) {
                 // The firm's own period takes precedence over the setup value. A firm value of 0
                 // means none is set. The technical due date goes into FälligkeitsDatum2;
                 // FälligkeitsDatum stays unchanged.
@@ -412,7 +412,7 @@ namespace WaWi.Belege.Base {
                     else {
                         // Stock transfer, inventory and call-off documents keep their due date
                         // unchanged. Without a firm, the due date equals the document date.
-                        if (belegTyp != BelegTyp.LagerumbuchungsBeleg && belegTyp != BelegTyp.InventurBeleg && belegTyp != BelegTyp.BestellungAbruf) {
+                        if (belegTyp != BelegTyp.LagerumbuchungsBeleg && belegTyp != BelegTyp.InventurBeleg && belegTyp != BelegTyp.AbrufBestellung) {
                             if (firma != null)
                                 FälligkeitsDatum = BelegDatum.AddDays(firma.LieferfristTage == 0 ? Wawieinrichtung.Lieferfrist : firma.LieferfristTage);
                             else
@@ -481,7 +481,7 @@ namespace WaWi.Belege.Base {
 
             var reader = dbConn.getResultReaderEx($"SELECT Distinct eb.BelegID, eb.BelegTyp, eb.BelegNummer FROM bestellungartikelpositionen bap JOIN einkaufartikelpositionen eap" +
                                                   " ON eap.BestellungArtikelPositionenID = bap.BestellungArtikelPositionenID" +
-                                                  $" AND bap.bestellungid = {ID} JOIN einkaufbeleg eb ON eb.belegid = eap.belegid WHERE eb.BelegTyp IN ({BelegTyp.BestellungAbruf.GetHashCode()},{BelegTyp.LieferscheinErhalt.GetHashCode()},{BelegTyp.EingangRechnung.GetHashCode()},{BelegTyp.EingangAbrechnung.GetHashCode()})");
+                                                  $" AND bap.bestellungid = {ID} JOIN einkaufbeleg eb ON eb.belegid = eap.belegid WHERE eb.BelegTyp IN ({BelegTyp.AbrufBestellung.GetHashCode()},{BelegTyp.LieferscheinErhalt.GetHashCode()},{BelegTyp.Eingangsrechnung.GetHashCode()},{BelegTyp.EingangAbrechnung.GetHashCode()})");
             // The reader is disposed in finally, even if reading a row fails.
             try {
                 while (reader.Read()) {

@@ -73,7 +73,7 @@ namespace WaWi.Belege.Base
                 if (IstSchlussrechnung)
                 {
                     if (BelegTypen.IstVerkaufbeleg(BelegTyp))
-                        vorgängertypen.Add(BelegTyp.Rechnung);
+                        vorgängertypen.Add(BelegTyp.Ausgangsrechnung);
                     else
                         vorgängertypen.Add(BelegTyp.Auftragsrechnung);
                 }
@@ -225,7 +225,7 @@ namespace WaWi.Belege.Base
                     {
                         // The billing contact is looked up for the invoice type of the same side
                         // (supplier or customer invoice), not for the target's own type.
-                        this.RechnungAnsp = AP_für_Belegtyp_ermitteln(BelegTypen.IstEinkaufbeleg(this.BelegTyp) ? BelegTyp.Lieferantenrechnung : BelegTyp.Kundenrechnung, this.RechnungGeschäftspartner);
+                        this.RechnungAnsp = AP_für_Belegtyp_ermitteln(BelegTypen.IstEinkaufbeleg(this.BelegTyp) ? BelegTyp.Eingangsrechnung : BelegTyp.Ausgangsrechnung, this.RechnungGeschäftspartner);
                     }
                     else
                     {
@@ -262,7 +262,7 @@ namespace WaWi.Belege.Base
             else
             {
                 // Änderung 02.02.04 - Keine Haupbelege und Zielbeleg darf auch nicht in die Restnenge ziehen und Geschäftspartner muss gleich sein
-                if ((belegTyp != BelegTyp.EinkaufLieferschein) &&
+                if ((belegTyp != BelegTyp.Wareneingang) &&
                 !BelegTypen.IstHauptbeleg(this.belegTyp) && (neuerGeschäftspartnerArtikelPosition != null) &&
                 ((neuerGeschäftspartner != null) && !DatabaseLibrary.Base.DatensatzToolkit.Vergleich(neuerGeschäftspartnerArtikelPosition, neuerGeschäftspartner)))
                 {
@@ -321,7 +321,7 @@ namespace WaWi.Belege.Base
             // and cut lists) is already invoiced, called off or on consignment.
             if (BelegTypen.IstProformarechnung(this.belegTyp))
                 foreach (IArtikelPosition ap in QuellBeleg.ArtikelPositionen)
-                    if ((ap.PositionsTyp != PositionsTyp.Artikelstückliste) && (ap.PositionsTyp != PositionsTyp.ArtikelListeSchnitt))
+                    if ((ap.PositionsTyp != PositionsTyp.Stückliste) && (ap.PositionsTyp != PositionsTyp.ArtikelListeSchnitt))
                         if ((ap.InRechnung != 0) || (ap.AbgerufeneMenge != 0) || ap.VerkaufKonsignation || ap.EinkaufKonsignation)
                             throw new ZephirIllegalOperationException(Sprachtools.Translate("Proformarechnungen können nur aus Belegen ohne Folgepositionen erstellt werden."));
 
@@ -344,7 +344,7 @@ namespace WaWi.Belege.Base
                 }
             }
 
-            if (belegTyp == BelegTyp.VerkaufLieferschein || belegTyp == BelegTyp.VerkaufRüstschein || belegTyp == BelegTyp.EinkaufRüstschein)
+            if (belegTyp == BelegTyp.Lieferschein || belegTyp == BelegTyp.Rüstschein || belegTyp == BelegTyp.EinkaufRüstschein)
             {
                 if (BelegTypen.IstVerkaufbeleg(belegTyp))
                 {
@@ -366,7 +366,7 @@ namespace WaWi.Belege.Base
                     Überführung.Proformarechnungsabfrage = false;
                 }
             }
-            else if (belegTyp == BelegTyp.VerkaufProforma || belegTyp == BelegTyp.EinkaufProforma)
+            else if (belegTyp == BelegTyp.ProformarechnungVK || belegTyp == BelegTyp.ProformarechnungEK)
             {
                 if (ArtikelPositionen != null && ArtikelPositionen.Count > 0)
                 {
@@ -470,8 +470,8 @@ namespace WaWi.Belege.Base
             else
                 switch (QuellBeleg.BelegTyp)
                 {
-                    case BelegTyp.AuftragsBestätigung:
-                    case BelegTyp.EinkaufBestellung:
+                    case BelegTyp.Auftrag:
+                    case BelegTyp.Bestellung:
                         // Nichts machen
                         break;
 
@@ -611,7 +611,7 @@ namespace WaWi.Belege.Base
             if (IstSchlussrechnung)
             {
                 if (BelegTypen.IstVerkaufbeleg(BelegTyp))
-                    vorgängertypen.Add(BelegTyp.Rechnung);
+                    vorgängertypen.Add(BelegTyp.Ausgangsrechnung);
                 else
                     vorgängertypen.Add(BelegTyp.Auftragsrechnung);
             }
@@ -643,7 +643,7 @@ namespace WaWi.Belege.Base
         public bool IstStandardRechnung()
         {
             // Only supplier or customer invoices with type key 0 count.
-            return TypSchlüssel == 0 && (BelegTyp == BelegTyp.Lieferantenrechnung || BelegTyp == BelegTyp.Kundenrechnung);
+            return TypSchlüssel == 0 && (BelegTyp == BelegTyp.Eingangsrechnung || BelegTyp == BelegTyp.Ausgangsrechnung);
         }
 
         /// <summary>

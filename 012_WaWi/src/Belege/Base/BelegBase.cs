@@ -346,7 +346,7 @@ public abstract partial class BelegBase : BelegExt, IBeleg, ILockableDatensatz2,
     /// Dummy-Konstruktor für Cloning()
     /// </summary>
     /// <param name="BelegTyp"></param>
-    protected BelegBase(BelegTyp BelegTyp) : this(BelegTyp, null, null, TypSchlüssel.OHNE)
+    protected BelegBase(BelegTyp BelegTyp) : this(BelegTyp, null, null, TypSchlüssel.Standard)
     {
     }
 
@@ -380,7 +380,7 @@ public abstract partial class BelegBase : BelegExt, IBeleg, ILockableDatensatz2,
     /// </summary>
     /// <param name="BelegTyp"></param>
     /// <param name="Belegcontoller"></param>
-    protected BelegBase(BelegTyp BelegTyp, BelegController Belegcontoller) : this(BelegTyp, Belegcontoller, null, TypSchlüssel.OHNE)
+    protected BelegBase(BelegTyp BelegTyp, BelegController Belegcontoller) : this(BelegTyp, Belegcontoller, null, TypSchlüssel.Standard)
     {
     }
 
@@ -463,7 +463,7 @@ public abstract partial class BelegBase : BelegExt, IBeleg, ILockableDatensatz2,
 
             // A till receipt created from the form named "KassenBelegEditFormular" uses the print
             // settings of the employee sale type instead of its own type.
-            var setting = w.GetBelegtypDruckparameter(this.belegTyp == BelegTyp.KASSENBELEG_Verkauf && Belegcontoller.Name == "KassenBelegEditFormular" ? BelegTyp.KASSENBELEG_Employee_Verkauf : this.belegTyp, false);
+            var setting = w.GetBelegtypDruckparameter(this.belegTyp == BelegTyp.Kassenbon && Belegcontoller.Name == "KassenBelegEditFormular" ? BelegTyp.KASSENBELEG_Employee_Verkauf : this.belegTyp, false);
 
             DefaultArtikelDruckAnsicht = setting.ArtikelDruckAnsicht;
             DefaultArtikelDruckAnsichtVorbeleg = setting.ArtikelDruckAnsichtVorbeleg;
@@ -473,7 +473,7 @@ public abstract partial class BelegBase : BelegExt, IBeleg, ILockableDatensatz2,
             // and always use manual position numbers, on top of the configured print settings.
             if (IsAbschlagsrechnung(this) && !BelegTypen.IstProformarechnung(BelegTyp))
             {
-                TypSchlüssel = TypSchlüssel.ABSCHLAGSRECHNUNG;
+                TypSchlüssel = TypSchlüssel.Abschlagsrechnung;
                 belegDruckeinstellungen |= BelegDruckeinstellungen.ManuellePositionsnummern;
             }
 

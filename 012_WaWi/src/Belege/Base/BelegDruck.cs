@@ -53,7 +53,7 @@ namespace WaWi.Belege.Base
 		{
 			get
 			{
-				return (Zugferd != null && ElekRechnung && this.beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.INVOICE);
+				return (Zugferd != null && ElekRechnung && this.beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Ausgangsrechnung);
 			}
 		}
 

@@ -289,7 +289,7 @@ namespace WaWi.Belege.Base
                 // Tender invoice layout without cumulation. It merges the follow-up positions of
                 // all partial invoices into one position per order position, writes one history
                 // row per delivery in ldt, and rebuilds the order of the list.
-                if (druckBeleg.BelegTyp == BelegTyp.Rechnung || druckBeleg.BelegTyp == BelegTyp.Datevrechnung)
+                if (druckBeleg.BelegTyp == BelegTyp.Ausgangsrechnung || druckBeleg.BelegTyp == BelegTyp.Datevrechnung)
                     if (WindowsControlLibrary.Belege.BelegTypen.IstGAEB_Rechnung(druckBeleg.TypSchlüssel) && druckBeleg.PositionenKumuliert.Count <= 0)
                     {
                         foreach (IPosition pos in positionen)
@@ -338,7 +338,7 @@ namespace WaWi.Belege.Base
                                         bool druckeLieferterminQuellzeile = (pos.ArtikelDruckAnsicht & ArtikelDruckAnsicht.QuellzeileLT) != 0;
 
                                         if (!BelegTypen.IstStornobeleg(qpos.Beleg.BelegTyp))
-                                            ldr[dcLGAEBQuellzeile] = "Laut {0} Nummer {1} vom {2}".Translate(FindeOptionaleBelegbezeichnung(qpos.Beleg.BelegTyp, true), qpos.Beleg.BelegNummer, (beleg.BelegTyp == BelegTyp.Rechnung && druckeLieferterminQuellzeile ? qpos.Beleg.FälligkeitsDatum : qpos.Beleg.BelegDatum).Datum.ToShortDateString());
+                                            ldr[dcLGAEBQuellzeile] = "Laut {0} Nummer {1} vom {2}".Translate(FindeOptionaleBelegbezeichnung(qpos.Beleg.BelegTyp, true), qpos.Beleg.BelegNummer, (beleg.BelegTyp == BelegTyp.Ausgangsrechnung && druckeLieferterminQuellzeile ? qpos.Beleg.FälligkeitsDatum : qpos.Beleg.BelegDatum).Datum.ToShortDateString());
                                     }
                                     else
                                     {
@@ -386,7 +386,7 @@ namespace WaWi.Belege.Base
                                             bool druckeLieferterminQuellzeile = (fPos.ArtikelDruckAnsicht & ArtikelDruckAnsicht.QuellzeileLT) != 0;
 
                                             if (!BelegTypen.IstStornobeleg(qpos.Beleg.BelegTyp))
-                                                bpr[dcLGAEBQuellzeile] = "Laut {0} Nummer {1} vom {2}".Translate(FindeOptionaleBelegbezeichnung(BelegTypen.IstRechnungsbeleg(qpos.Beleg.BelegTyp) ? BelegTyp.Auftrag : qpos.Beleg.BelegTyp, true), qpos.Beleg.BelegNummer, (beleg.BelegTyp == BelegTyp.Rechnung && druckeLieferterminQuellzeile ? qpos.Beleg.FälligkeitsDatum : qpos.Beleg.BelegDatum).Datum.ToShortDateString());
+                                                bpr[dcLGAEBQuellzeile] = "Laut {0} Nummer {1} vom {2}".Translate(FindeOptionaleBelegbezeichnung(BelegTypen.IstRechnungsbeleg(qpos.Beleg.BelegTyp) ? BelegTyp.Auftrag : qpos.Beleg.BelegTyp, true), qpos.Beleg.BelegNummer, (beleg.BelegTyp == BelegTyp.Ausgangsrechnung && druckeLieferterminQuellzeile ? qpos.Beleg.FälligkeitsDatum : qpos.Beleg.BelegDatum).Datum.ToShortDateString());
                                         }
                                         else
                                         {
@@ -807,7 +807,7 @@ namespace WaWi.Belege.Base
                                 {
                                     qpos = ap.VorgängerPosition;
                                 }
-                                else if (beleg.BelegTyp == BelegTyp.Rechnung)
+                                else if (beleg.BelegTyp == BelegTyp.Ausgangsrechnung)
                                 {
                                     p = ap.VorgängerPosition;
                                     if (p.VorgängerPosition.Beleg.BelegTyp == BelegTyp.Rüstschein)
@@ -1360,7 +1360,7 @@ namespace WaWi.Belege.Base
                                                 row[dcBereitsgeliefert] = "Warenrest laut Rüstschein: {0} {1}".Translate((ap.Menge - ap.AbgerufeneMenge).Menge(), ap.WaWiEinheit.Bezeichnung_ML(empfängerSpracheIsoCode));
                                         }
                                         break;
-                                    case BelegTyp.Einlagerungsschein:
+                                    case BelegTyp.Einlagerung:
                                         if (drAnsicht.IsFlagSet(ArtikelDruckAnsicht.Teillieferung))
                                             row[dcBereitsgeliefert] = "Warenrest laut Rüstschein: {0} {1}".Translate((ap.Menge - ap.AbgerufeneMenge).Menge(), ap.WaWiEinheit.Bezeichnung_ML(empfängerSpracheIsoCode));
                                         break;
@@ -1450,7 +1450,7 @@ namespace WaWi.Belege.Base
                                 var ohneBestätigung = apos.FälligkeitsDatumBestätigt == null && apos.FälligkeitsDatum != null
                                                       && (AbweichendeLieferfrist || istAuftragOderBestellung);
                                 var lieferterminNachtragen = ohneBestätigung
-                                                             && (AbweichenderBestTermin || beleg.ArtikelPositionen.Where(x => ((ILagerplanung)x).Positionstyp == PositionsTyp.Standardartikel && x.FälligkeitsDatumBestätigt != null).Count() == 0)
+                                                             && (AbweichenderBestTermin || beleg.ArtikelPositionen.Where(x => ((ILagerplanung)x).Positionstyp == PositionsTyp.Artikel && x.FälligkeitsDatumBestätigt != null).Count() == 0)
                                                              && (istAngebotOderAnfrage || istAuftragOderBestellung);
 
                                 if (lieferterminNachtragen && string.IsNullOrEmpty(row[dcFälligkeitsdatum].ToString()) && string.IsNullOrEmpty(row[dcFälligkeitsdatum2].ToString()) && ((int)drAnsicht & (int)ArtikelDruckAnsicht.Fälligkeitsdatum) != 0 && ((int)drAnsicht & (int)ArtikelDruckAnsicht.Fälligkeitsdatum2) != 0)
@@ -1599,7 +1599,7 @@ namespace WaWi.Belege.Base
 
                             if (ap.PositionsTyp == PositionsTyp.Beistellung || ap.PositionsTyp == PositionsTyp.Rücksendung)
                             {
-                                if (druckBeleg.BelegTyp != BelegTyp.Einlagerungsschein && druckBeleg.BelegTyp != BelegTyp.Beistellrückschein && druckBeleg.BelegTyp != BelegTyp.Beistellschein && druckBeleg.BelegTyp != BelegTyp.Beistellanforderung)
+                                if (druckBeleg.BelegTyp != BelegTyp.Einlagerung && druckBeleg.BelegTyp != BelegTyp.Beistellrückschein && druckBeleg.BelegTyp != BelegTyp.Beistellschein && druckBeleg.BelegTyp != BelegTyp.Beistellanforderung)
                                     row[dcBez1] = "BEISTELLUNG: ".Translate() + row[dcBez1]?.ToString();
 
                                 row[dcEinzelpreis] = DBNull.Value;
@@ -1806,7 +1806,7 @@ namespace WaWi.Belege.Base
                             else
                             {
                                 bool druckeLieferterminQuellzeile = (drAnsicht & ArtikelDruckAnsicht.QuellzeileLT) != 0;
-                                row[dcQuellzeile] = "Laut {0} Nummer {1} vom {2}".Translate(FindeOptionaleBelegbezeichnung(belegInfo.BelegTyp, true), belegInfo.Belegnummer, (druckBeleg.BelegTyp == BelegTyp.Rechnung && druckeLieferterminQuellzeile ? belegInfo.Faelligkeitsdatum : belegInfo.Belegdatum).Datum.ToShortDateString());
+                                row[dcQuellzeile] = "Laut {0} Nummer {1} vom {2}".Translate(FindeOptionaleBelegbezeichnung(belegInfo.BelegTyp, true), belegInfo.Belegnummer, (druckBeleg.BelegTyp == BelegTyp.Ausgangsrechnung && druckeLieferterminQuellzeile ? belegInfo.Faelligkeitsdatum : belegInfo.Belegdatum).Datum.ToShortDateString());
                             }
                             if (((int)drAnsicht & (int)ArtikelDruckAnsicht.DruckUnterdrücken) == 0 || (apos != null && apos.GesamtPreis != 0))
                             {
@@ -1881,7 +1881,7 @@ namespace WaWi.Belege.Base
                             {
                                 proformarechnung = new DruckBelegInfo();
                                 string query = "SELECT b.BelegNummer, b.dateAusgang, b.fpProformarechnungsbetrag,  if(w.aWKZ = '', w.aKuerzel,w.aWKZ)AS Waehrung FROM einkaufbeleg b JOIN waehrung w ON w.WaehrungID = b.WaehrungID JOIN einkaufartikelpositionen p ON p.BelegID=b.BelegID JOIN bestellungartikelpositionen bap ON bap.BestellungArtikelPositionenID=p.BestellungArtikelPositionenID"
-                                    + $" WHERE b.BelegTyp IN ({(int)BelegTyp.Proformarechnung}, {(int)BelegTyp.Proformagutschrift}) AND bap.BestellungID IN({proformaBelegID})";
+                                    + $" WHERE b.BelegTyp IN ({(int)BelegTyp.ProformarechnungVK}, {(int)BelegTyp.Proformagutschrift}) AND bap.BestellungID IN({proformaBelegID})";
 
                                 using (var pfreader = cn.getResultReaderEx(query))
                                 {
@@ -1890,7 +1890,7 @@ namespace WaWi.Belege.Base
                                         proformarechnung.Belegnummer = pfreader.GetInt32("BelegNummer");
                                         proformarechnung.Proformabetrag = pfreader.GetDecimal("fpProformarechnungsbetrag");
                                         proformarechnung.Belegdatum = pfreader.GetZephirDate("dateAusgang");
-                                        proformarechnung.BelegTyp = (BelegTyp)(druckBeleg.BelegTyp.IstEinkaufbeleg() ? BelegTyp.Proformagutschrift : BelegTyp.Proformarechnung);
+                                        proformarechnung.BelegTyp = (BelegTyp)(druckBeleg.BelegTyp.IstEinkaufbeleg() ? BelegTyp.Proformagutschrift : BelegTyp.ProformarechnungVK);
                                         proformarechnung.WährungKurzbezeichnung = pfreader.GetString("Waehrung");
                                     }
                                 }
@@ -1908,7 +1908,7 @@ namespace WaWi.Belege.Base
                             // The prepayment note is skipped when no prepayment document was found
                             // (type Undefiniert) and when the order is the same as the previous
                             // one.
-                            if (proformarechnung.BelegTyp != BelegTyp.Undefiniert && proformaBelegID != lastRef && proformaBelegID != druckBeleg.ID)
+                            if (proformarechnung.BelegTyp != BelegTyp.Unknown && proformaBelegID != lastRef && proformaBelegID != druckBeleg.ID)
                             {
                                 row[dcProformabezug] = "entsprechend {0} Nummer {1} vom {2} bereits {3}{4} angezahlt"
                                     .Translate(GetBelegBezeichnung(false, empfängerSprache.BezeichnungDeutsch, proformarechnung.BelegTyp, false),

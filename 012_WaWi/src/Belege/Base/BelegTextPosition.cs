@@ -71,7 +71,7 @@ namespace WaWi.Belege.Base
         {
             get
             {
-                return PositionsTyp.TextPosition;
+                return PositionsTyp.Text;
             }
             set
             {

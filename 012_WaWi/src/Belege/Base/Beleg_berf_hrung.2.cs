@@ -129,7 +129,7 @@ namespace WaWi.Belege.Base
                 + " JOIN einkaufbeleg eb ON eb.BelegID=bap.BestellungID"
                 + " WHERE eb.BelegTyp=@typ AND eb.GeschaeftspartnerID=@lieferant AND bap.ArtikelID=@artikel AND bap.ePositionsTyp=@postyp"
                 + " AND bap.fpMenge-bap.fpAbgerufeneMenge>=@menge ORDER BY eb.BelegID LIMIT 1",
-                new Parameter("@typ", (int)BelegTyp.Rahmenbestellung), new Parameter("@lieferant", LieferantID),
+                new Parameter("@typ", (int)BelegTyp.VorlageBelegEK), new Parameter("@lieferant", LieferantID),
                 new Parameter("@artikel", ArtikelID), new Parameter("@postyp", (int)PositionsTyp), new Parameter("@menge", Menge));
             if (posID == null || posID is System.DBNull)
                 return false;

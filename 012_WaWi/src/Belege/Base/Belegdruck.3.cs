@@ -94,7 +94,7 @@ namespace WaWi.Belege.Base
                         break;
                     }
 
-                    if (_BelegTyp == BelegTyp.Rechnung && beleg.HauptBelege.BelegIDs.Count > 0
+                    if (_BelegTyp == BelegTyp.Ausgangsrechnung && beleg.HauptBelege.BelegIDs.Count > 0
                         && (beleg.BelegDruckeinstellungen & BelegDruckeinstellungen.LeistungsempfängerDrucken) != 0)
                     {
                         // Only for invoices built from at least one main document, and only when
@@ -743,7 +743,7 @@ namespace WaWi.Belege.Base
                     bool direktDruck = true;
                     // A quick print of an invoice goes straight to the printer only when the
                     // partner's setting is "print". Mail and fax are handled below.
-                    if (Schnelldruck && _BelegTyp == BelegTyp.Rechnung
+                    if (Schnelldruck && _BelegTyp == BelegTyp.Ausgangsrechnung
                         && beleg.Geschäftspartner.Rechnungsschnelldruckart != RechnungsSchnelldruck.Drucken)
                     {
                         direktDruck = false;

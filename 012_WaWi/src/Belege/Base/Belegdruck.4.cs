@@ -161,7 +161,7 @@ public partial class Belegdruck
         // Only for an order confirmation printed as such, and only if the translated word already
         // occurs in the title. The whole title is then replaced by the bare translated word in
         // both the subject and betreffBasis.
-        if (beleg.DruckAsAUBestätigung && beleg.BelegTyp == BelegTyp.AuftragsBestätigung && belegBez.Contains(Sprachtools.Translate("Auftragsbestätigung")))
+        if (beleg.DruckAsAUBestätigung && beleg.BelegTyp == BelegTyp.Auftrag && belegBez.Contains(Sprachtools.Translate("Auftragsbestätigung")))
         {
             emailBetreff = emailBetreff.Replace(belegBez, Sprachtools.Translate("Auftragsbestätigung"));
             betreffBasis = betreffBasis.Replace(belegBez, Sprachtools.Translate("Auftragsbestätigung"));

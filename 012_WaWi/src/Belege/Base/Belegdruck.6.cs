@@ -363,7 +363,7 @@ namespace WaWi.Belege.Base
 						case BelegTyp.Angebot:
 							Result = "Offer";
 							break;
-						case BelegTyp.Rechnung:
+						case BelegTyp.Ausgangsrechnung:
 							Result = "Invoice";
 							break;
 						case BelegTyp.Bestellung:
@@ -375,7 +375,7 @@ namespace WaWi.Belege.Base
 						case BelegTyp.Lieferschein:
 							Result = "Packing List";
 							break;
-						case BelegTyp.RFQ:
+						case BelegTyp.Preisanfrage:
 							Result = "Quote Request";
 							break;
 						case BelegTyp.Lieferantenretoure:
@@ -383,22 +383,22 @@ namespace WaWi.Belege.Base
 							Result = "Return Sales Order";
 							break;
 						case BelegTyp.Retoure:
-						case BelegTyp.Rücklieferung:
+						case BelegTyp.Warenrücknahme:
 							Result = "Return Order";
 							break;
 						case BelegTyp.Warenausgabe:
 							Result = "Goods Redemption";
 							break;
-						case BelegTyp.EingangRechnung:
+						case BelegTyp.Eingangsrechnung:
 							Result = "Incoming Invoice";
 							break;
 						case BelegTyp.EingangStorno:
 							Result = "Incoming Credit";
 							break;
-						case BelegTyp.EingangProformarechnung:
+						case BelegTyp.ProformarechnungEK:
 							Result = "Incoming Proforma Invoice";
 							break;
-						case BelegTyp.Proformarechnung:
+						case BelegTyp.ProformarechnungVK:
 							Result = "Proforma Invoice";
 							break;
 						case BelegTyp.Wareneingang:
@@ -424,11 +424,11 @@ namespace WaWi.Belege.Base
 
 					else if (FürEmailHeader)
 					{
-						if (Belegtyp == BelegTyp.EingangRechnung)
+						if (Belegtyp == BelegTyp.Eingangsrechnung)
 						{
 							Result = Sprachtools.Translate("Eingangsrechnung");
 						}
-						else if (Belegtyp == BelegTyp.Rechnung)
+						else if (Belegtyp == BelegTyp.Ausgangsrechnung)
 						{
 							Result = Sprachtools.Translate("Ausgangsrechnung");
 						}

@@ -39,8 +39,8 @@ namespace WaWi.Belege.Base
                     // line followed by an article, is still checked below.
                     if ((alleArtPos[i].PositionsTyp == WindowsControlLibrary.Belege.PositionsTyp.Serviceartikel &
                         alleArtPos[i + 1].PositionsTyp == WindowsControlLibrary.Belege.PositionsTyp.Serviceartikel) ||
-                        (alleArtPos[i].PositionsTyp == WindowsControlLibrary.Belege.PositionsTyp.Textzeile &
-                        alleArtPos[i + 1].PositionsTyp == WindowsControlLibrary.Belege.PositionsTyp.Textzeile))
+                        (alleArtPos[i].PositionsTyp == WindowsControlLibrary.Belege.PositionsTyp.Text &
+                        alleArtPos[i + 1].PositionsTyp == WindowsControlLibrary.Belege.PositionsTyp.Text))
                         continue;
 
                     // Remembers the latest confirmed date of a real article position. This is only
@@ -50,7 +50,7 @@ namespace WaWi.Belege.Base
                     {
                         var typ = alleArtPos[i].PositionsTyp;
                         if (typ != WindowsControlLibrary.Belege.PositionsTyp.Serviceartikel
-                        && typ != WindowsControlLibrary.Belege.PositionsTyp.Textzeile
+                        && typ != WindowsControlLibrary.Belege.PositionsTyp.Text
                         && Beleg.DefaultArtikelDruckAnsicht.IsFlagSet(WindowsControlLibrary.Belege.ArtikelDruckAnsicht.Fälligkeitsdatum2))
                             bestätigt = alleArtPos[i].FälligkeitsDatumBestätigt;
                     }
@@ -61,8 +61,8 @@ namespace WaWi.Belege.Base
                     {
                         var typ = alleArtPos[i].PositionsTyp;
                         if (typ != WindowsControlLibrary.Belege.PositionsTyp.Serviceartikel
-                            && typ != WindowsControlLibrary.Belege.PositionsTyp.Textzeile
-                            && Beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Auftrag_Verkauf | Beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Auftrag_Einkauf
+                            && typ != WindowsControlLibrary.Belege.PositionsTyp.Text
+                            && Beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Auftrag | Beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Bestellung
                             && Beleg.DefaultArtikelDruckAnsicht.IsFlagSet(WindowsControlLibrary.Belege.ArtikelDruckAnsicht.Fälligkeitsdatum))
                             fälligkeit = alleArtPos[i].FälligkeitsDatum;
                     }
@@ -74,9 +74,9 @@ namespace WaWi.Belege.Base
                     {
                         var typ = alleArtPos[i].PositionsTyp;
                         if (typ != WindowsControlLibrary.Belege.PositionsTyp.Serviceartikel
-                            && typ != WindowsControlLibrary.Belege.PositionsTyp.Textzeile
+                            && typ != WindowsControlLibrary.Belege.PositionsTyp.Text
                             && (typ = alleArtPos[i + 1].PositionsTyp) != WindowsControlLibrary.Belege.PositionsTyp.Serviceartikel
-                            && typ != WindowsControlLibrary.Belege.PositionsTyp.Textzeile)
+                            && typ != WindowsControlLibrary.Belege.PositionsTyp.Text)
                         {
                             fälligkeiten_gleich = false;
                         }
@@ -94,11 +94,11 @@ namespace WaWi.Belege.Base
                     // An order prints one common date only while the next position's due date
                     // equals the remembered one. Service and text lines on the right side of the
                     // pair are ignored.
-                    if (fälligkeit != null && alleArtPos[i + 1].FälligkeitsDatum != fälligkeit && (Beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Auftrag_Verkauf | Beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Auftrag_Einkauf))
+                    if (fälligkeit != null && alleArtPos[i + 1].FälligkeitsDatum != fälligkeit && (Beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Auftrag | Beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Bestellung))
                     {
                         var typ = alleArtPos[i + 1].PositionsTyp;
                         if (typ != WindowsControlLibrary.Belege.PositionsTyp.Serviceartikel
-                            && typ != WindowsControlLibrary.Belege.PositionsTyp.Textzeile)
+                            && typ != WindowsControlLibrary.Belege.PositionsTyp.Text)
                         {
                             termineAbweichend = true;
                         }
@@ -108,11 +108,11 @@ namespace WaWi.Belege.Base
                     // dates. It only runs when the document itself has a confirmed date and the
                     // print view shows it, and it is skipped once a due-date deviation was already
                     // found.
-                    if (!termineAbweichend && bestätigt != null && alleArtPos[i + 1].FälligkeitsDatumBestätigt != bestätigt && Beleg.FälligkeitsDatumBestätigt != null && (Beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Bestellung_Verkauf | Beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Bestellung_Einkauf) && Beleg.DefaultArtikelDruckAnsicht.IsFlagSet(WindowsControlLibrary.Belege.ArtikelDruckAnsicht.Fälligkeitsdatum2))
+                    if (!termineAbweichend && bestätigt != null && alleArtPos[i + 1].FälligkeitsDatumBestätigt != bestätigt && Beleg.FälligkeitsDatumBestätigt != null && (Beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Bestellung_Verkauf | Beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Bestellung) && Beleg.DefaultArtikelDruckAnsicht.IsFlagSet(WindowsControlLibrary.Belege.ArtikelDruckAnsicht.Fälligkeitsdatum2))
                     {
                         var typ = alleArtPos[i + 1].PositionsTyp;
                         if (typ != WindowsControlLibrary.Belege.PositionsTyp.Serviceartikel
-                             && typ != WindowsControlLibrary.Belege.PositionsTyp.Textzeile)
+                             && typ != WindowsControlLibrary.Belege.PositionsTyp.Text)
                             termineAbweichend = true;
                     }
 
@@ -162,7 +162,7 @@ namespace WaWi.Belege.Base
             // Delivery notes print the delivery address instead of the partner address. Sales
             // delivery notes use the first of any number of delivery addresses; purchase delivery
             // notes only do so when there is exactly one.
-            if (beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Lieferschein_Verkauf && beleg.Lieferanschriften.Count != 0 || beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Lieferschein_Einkauf && beleg.Lieferanschriften.Count == 1)
+            if (beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Lieferschein && beleg.Lieferanschriften.Count != 0 || beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Wareneingang && beleg.Lieferanschriften.Count == 1)
             {
                 // Only the first delivery address feeds the header, even if more are present.
                 var LA = beleg.Lieferanschriften[0];
@@ -247,7 +247,7 @@ namespace WaWi.Belege.Base
                     // Without a billing partner, the partner's contact for the invoice type of the
                     // same side is used: purchase invoice for purchase documents, sales invoice
                     // for sales documents.
-                    AP = beleg.AP_für_Belegtyp_ermitteln(WindowsControlLibrary.Belege.BelegTypen.IstEinkaufbeleg(beleg.BelegTyp) ? WindowsControlLibrary.Belege.BelegTyp.Rechnung_Einkauf : WindowsControlLibrary.Belege.BelegTyp.Rechnung_Verkauf, beleg.Geschäftspartner);
+                    AP = beleg.AP_für_Belegtyp_ermitteln(WindowsControlLibrary.Belege.BelegTypen.IstEinkaufbeleg(beleg.BelegTyp) ? WindowsControlLibrary.Belege.BelegTyp.Eingangsrechnung : WindowsControlLibrary.Belege.BelegTyp.Ausgangsrechnung, beleg.Geschäftspartner);
                     if (AP != null)
                     {
                         Anschrift_RE = AP.Anschrift;
@@ -282,7 +282,7 @@ namespace WaWi.Belege.Base
             // invoices, and for purchase credit notes when it is flagged for credit notes.
             if (string.IsNullOrEmpty(RechnungEmail) && ap is not null)
             {
-                if (beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Rechnung_Verkauf && ap.Rechnung || beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Gutschrift_Einkauf && ap.Gutschrift)
+                if (beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Ausgangsrechnung && ap.Rechnung || beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.GutschriftEK && ap.Gutschrift)
                     RechnungEmail = ap.EMail;
             }
 
@@ -347,7 +347,7 @@ namespace WaWi.Belege.Base
             parameterList.Add(new FormularModul.FormParam("Auftragsadresse", Auftragsadresse));
             // Sales delivery notes with a delivery address show that address's contact; all other
             // documents show the document contact.
-            parameterList.Add(new FormularModul.FormParam("Ansprechpartner", beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Lieferschein_Verkauf && beleg.Lieferanschriften.Count > 0 ? beleg.Lieferanschriften[0].AnsprechpartnerName : beleg.LieferantenAnsp));
+            parameterList.Add(new FormularModul.FormParam("Ansprechpartner", beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Lieferschein && beleg.Lieferanschriften.Count > 0 ? beleg.Lieferanschriften[0].AnsprechpartnerName : beleg.LieferantenAnsp));
             // On purchase documents the number the partner gave us is printed; on sales documents
             // the partner's own number is printed. Lieferantennummer below uses the opposite
             // choice.
@@ -416,7 +416,7 @@ namespace WaWi.Belege.Base
             // label is the order-type wording of the same purchase or sales side.
             if (!string.IsNullOrEmpty(referenznummer) && (druckeinst & WindowsControlLibrary.Belege.BelegDruckeinstellungen.BelegNr2) != 0)
             {
-                parameterList.Add(new FormularModul.FormParam("ReferenzBelegbez", WindowsControlLibrary.Belege.BelegDruckeinstellungen.Belegnummer2.BelegSpezifischeBezeichnung(WindowsControlLibrary.Belege.BelegTypen.IstEinkaufbeleg(Beleg.BelegTyp) ? WindowsControlLibrary.Belege.BelegTyp.Bestellung_Einkauf : WindowsControlLibrary.Belege.BelegTyp.Bestellung_Verkauf)));
+                parameterList.Add(new FormularModul.FormParam("ReferenzBelegbez", WindowsControlLibrary.Belege.BelegDruckeinstellungen.Belegnummer2.BelegSpezifischeBezeichnung(WindowsControlLibrary.Belege.BelegTypen.IstEinkaufbeleg(Beleg.BelegTyp) ? WindowsControlLibrary.Belege.BelegTyp.Bestellung : WindowsControlLibrary.Belege.BelegTyp.Bestellung_Verkauf)));
                 parameterList.Add(new FormularModul.FormParam("Referenznummer", referenznummer));
                 parameterList.Add(new FormularModul.FormParam("Abrufnummer", firstBelegNr2 ?? ""));
             }
@@ -426,17 +426,17 @@ namespace WaWi.Belege.Base
             bool bv_hatiban = bv is not null && !string.IsNullOrEmpty(bv.IBAN);
             // Transfer text appears on purchase invoices and sales credit notes, where the company
             // pays the partner.
-            if (beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Rechnung_Einkauf || beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Gutschrift_Verkauf)
+            if (beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Eingangsrechnung || beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.GutschriftVK)
             {
                 var prf = false;
                 // For purchase invoices a found proforma invoice suppresses the transfer text.
-                if (beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Rechnung_Einkauf)
+                if (beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Eingangsrechnung)
                     prf = beleg.ProformarechnungFinden(out _, out _, out _);
                 if (bv_hatiban)
                 {
                     // A sales credit note prints the text when no payment method or a bank
                     // transfer is set. The SWIFT part is appended only when present.
-                    if ((prf == false) || (beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Gutschrift_Verkauf && (beleg.Zahlungsart == FiBuModul.Base.ZahlungsArt.Kein || beleg.Zahlungsart == FiBuModul.Base.ZahlungsArt.Überweisung)))
+                    if ((prf == false) || (beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.GutschriftVK && (beleg.Zahlungsart == FiBuModul.Base.ZahlungsArt.Kein || beleg.Zahlungsart == FiBuModul.Base.ZahlungsArt.Überweisung)))
                         Bankverb = string.Format(WindowsControlLibrary.Globalization.Sprachtools.Translate("Betrag überweisen an Konto mit IBAN") + " {0}{1}", bv.IBAN, string.IsNullOrEmpty(bv.SWIFT) == false ? WindowsControlLibrary.Globalization.Sprachtools.Translate(" und\nB.I.C. ") + bv.SWIFT : "");
                 }
             }
@@ -444,7 +444,7 @@ namespace WaWi.Belege.Base
             // Sales invoices with direct debit replace any transfer text with the collection
             // notice. That notice needs the company's creditor ID, and it adds a mandate reference
             // built from the partner account number and the document number.
-            if (beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Rechnung_Verkauf && bv_hatiban && (gp.ZahlungsArt == FiBuModul.Base.ZahlungsArt.Lastschrift) && string.IsNullOrEmpty(currMandant.GläubigerID) == false)
+            if (beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Ausgangsrechnung && bv_hatiban && (gp.ZahlungsArt == FiBuModul.Base.ZahlungsArt.Lastschrift) && string.IsNullOrEmpty(currMandant.GläubigerID) == false)
             {
                 Bankverb = bv is null || string.IsNullOrEmpty(bv.IBAN) ? "" : string.Format(WindowsControlLibrary.Globalization.Sprachtools.Translate("Der Betrag wird eingezogen von Konto mit IBAN") + " {0}{1} " + WindowsControlLibrary.Globalization.Sprachtools.Translate("mit GläubigerId ") + currMandant.GläubigerID + WindowsControlLibrary.Globalization.Sprachtools.Translate(" und Mandatsreferenz KNr.") + gp.KontoNr + " RNr." + beleg.BelegNummer + ".", bv.IBAN, string.IsNullOrEmpty(bv.SWIFT) == false ? WindowsControlLibrary.Globalization.Sprachtools.Translate(" und\nB.I.C. ") + bv.SWIFT : "");
             }
@@ -978,7 +978,7 @@ namespace WaWi.Belege.Base
                     var firstservicepos = Beleg.ArtikelPositionen.Where(pos => pos.PositionsTyp == WindowsControlLibrary.Belege.PositionsTyp.Serviceartikel).First();
                     strLieferfrist = GetDatumsString(firstservicepos.FälligkeitsDatum.Datum, liefertermineInKW);
                 }
-                else if (Beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Auftrag_Verkauf | Beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Auftrag_Einkauf && !AbweichendeLieferfrist && Beleg.DefaultArtikelDruckAnsicht.IsFlagSet(WindowsControlLibrary.Belege.ArtikelDruckAnsicht.Fälligkeitsdatum))
+                else if (Beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Auftrag | Beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Bestellung && !AbweichendeLieferfrist && Beleg.DefaultArtikelDruckAnsicht.IsFlagSet(WindowsControlLibrary.Belege.ArtikelDruckAnsicht.Fälligkeitsdatum))
                 {
                     // Orders print the first position's due date as the header date. Calendar
                     // weeks are used only when the setting is on and no single common date is
@@ -992,7 +992,7 @@ namespace WaWi.Belege.Base
                     // Order confirmations only print the document due date here when the
                     // confirmed-date view is off. The confirmed date replaces it further down
                     // otherwise.
-                    if (((Beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Bestellung_Verkauf | Beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Bestellung_Einkauf) & !AbweichendeLieferfrist) & artpos_lieferdatum)
+                    if (((Beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Bestellung_Verkauf | Beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Bestellung) & !AbweichendeLieferfrist) & artpos_lieferdatum)
                     {
                         if (!Beleg.DefaultArtikelDruckAnsicht.IsFlagSet(WindowsControlLibrary.Belege.ArtikelDruckAnsicht.Fälligkeitsdatum2))
                         {
@@ -1000,7 +1000,7 @@ namespace WaWi.Belege.Base
                             strLieferfrist = GetDatumsString(Beleg.FälligkeitsDatum.Datum, liefertermineInKW);
                         }
                     }
-                    else if (((!(Beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Bestellung_Verkauf) | !(Beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Bestellung_Einkauf)) & !AbweichendeLieferfrist) & artpos_lieferdatum)
+                    else if (((!(Beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Bestellung_Verkauf) | !(Beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Bestellung)) & !AbweichendeLieferfrist) & artpos_lieferdatum)
                     {
                         strLieferfristLabel = LieferfristLabel(Beleg.BelegTyp);
                         strLieferfrist = GetDatumsString(Beleg.FälligkeitsDatum.Datum, liefertermineInKW);
@@ -1019,7 +1019,7 @@ namespace WaWi.Belege.Base
             // A confirmed delivery date overrides any delivery date set above, along with its
             // label.
             if ((Beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Bestellung_Verkauf
-                || Beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Bestellung_Einkauf)
+                || Beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Bestellung)
                 && Beleg.FälligkeitsDatumBestätigt != null
                 && Beleg.DefaultArtikelDruckAnsicht.IsFlagSet(WindowsControlLibrary.Belege.ArtikelDruckAnsicht.Fälligkeitsdatum2)
                 && !AbweichenderBestTermin)
@@ -1041,7 +1041,7 @@ namespace WaWi.Belege.Base
             string ablaufDatum = "";
             // Only offers get an expiry date, and only when one is set and the print view shows
             // it.
-            if (Beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Angebot_Verkauf || Beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Angebot_Einkauf)
+            if (Beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Angebot || Beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Preisanfrage)
             {
                 if (Beleg.FälligkeitsDatum2 != null && Beleg.DefaultArtikelDruckAnsicht.IsFlagSet(WindowsControlLibrary.Belege.ArtikelDruckAnsicht.Fälligkeitsdatum2))
                 {
@@ -1079,9 +1079,9 @@ namespace WaWi.Belege.Base
             var strLieferfrist2 = "";
             // Only the first position is examined, because both paths end the loop. Its
             // Fälligkeitsdatum2 is used when shown; otherwise label and date are cleared.
-            if (!AbweichenderBestTermin && Beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Auftrag_Verkauf | Beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Auftrag_Einkauf)
+            if (!AbweichenderBestTermin && Beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Auftrag | Beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Bestellung)
             {
-                strLieferfristlabel2 = Beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Auftrag_Verkauf ? WindowsControlLibrary.Globalization.Sprachtools.Translate("Voraussichtlicher Liefertermin: ") : WindowsControlLibrary.Globalization.Sprachtools.Translate("Gewünschter Liefertermin: ");
+                strLieferfristlabel2 = Beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Auftrag ? WindowsControlLibrary.Globalization.Sprachtools.Translate("Voraussichtlicher Liefertermin: ") : WindowsControlLibrary.Globalization.Sprachtools.Translate("Gewünschter Liefertermin: ");
                 foreach (var pos in Beleg.ArtikelPositionen)
                 {
                     if (druckans.IsFlagSet(WindowsControlLibrary.Belege.ArtikelDruckAnsicht.Fälligkeitsdatum2) && pos.FälligkeitsDatum2 != null)

@@ -80,7 +80,7 @@ namespace WaWi.Belege.Base
 				IBeleg beleg = pos.BestellungsPosition.Beleg;
 				// Only purchase order confirmations count, and the set removes duplicate numbers
 				// across positions.
-				if (beleg.BelegTyp == BelegTyp.AB_Einkauf)
+				if (beleg.BelegTyp == BelegTyp.Bestellung)
 				{
 					aufanr.Add(beleg.BelegNummer);
 				}
@@ -93,7 +93,7 @@ namespace WaWi.Belege.Base
 			ISet<long> belegNrs = new HashSet<long>();
 			// An invoice returns an empty set, since it would otherwise look up invoices linked to
 			// itself.
-			if (Beleg.BelegTyp == BelegTyp.Rechnung) return belegNrs;
+			if (Beleg.BelegTyp == BelegTyp.Ausgangsrechnung) return belegNrs;
 
 			foreach (IArtikelPosition APos in Beleg.ArtikelPositionen)
 			{
@@ -126,7 +126,7 @@ namespace WaWi.Belege.Base
 									 "AND p.BestellungartikelpositionenID=" + HBID.ToString() + " " +
 									 "WHERE b.BelegTyp IN(" + ((int)BelegTyp.Vertrag).ToString() + "," +
 									 ((int)BelegTyp.Angebot).ToString() + "," +
-									 ((int)BelegTyp.Angebot_Einkauf).ToString() + ")");
+									 ((int)BelegTyp.Preisanfrage).ToString() + ")");
 			}
 			if (SR == null) return null;
 			string R = SR.ToString().Trim();
@@ -185,7 +185,7 @@ namespace WaWi.Belege.Base
 		/// </summary>
 		private string GetKAAngebotNummer(IArtikelPosition apos)
 		{
-			if (apos.PositionsTyp != PositionsTyp.Einkauf_Artikel || apos.Lieferantenartikel == null)
+			if (apos.PositionsTyp != PositionsTyp.Lieferantenartikel || apos.Lieferantenartikel == null)
 			{
 				return null;
 			}
@@ -277,7 +277,7 @@ namespace WaWi.Belege.Base
 									"JOIN einkaufbeleg eb ON eap.BelegID=eb.BelegID " +
 									$"WHERE eap.BestellungartikelPositionenID={APosID} " +
 									$"AND eap.VorgaengerPositionID={eapID} " +
-									$"AND eb.BelegTyp={(int)BelegTyp.Rechnung_Einkauf}");
+									$"AND eb.BelegTyp={(int)BelegTyp.Eingangsrechnung}");
 
 			if (res is not null and not DBNull)
 			{
@@ -387,8 +387,8 @@ namespace WaWi.Belege.Base
 				// label below is reached only for positions.
 				switch (BelegTyp)
 				{
-					case BelegTyp.Rechnung:
-					case BelegTyp.Rechnung_Einkauf:
+					case BelegTyp.Ausgangsrechnung:
+					case BelegTyp.Eingangsrechnung:
 					case BelegTyp.Versand_oder_AV_AF:
 					case BelegTyp.Abschlagsrechnung:
 					case BelegTyp.Schlussrechnung:
@@ -400,16 +400,16 @@ namespace WaWi.Belege.Base
 			{
 				case BelegTyp.Angebot:
 					return Sprachtools.Translate("Angebot gültig bis: ");
-				case BelegTyp.AB_Einkauf:
+				case BelegTyp.Bestellung:
 					return Sprachtools.Translate("Voraussichtlicher Liefertermin: ");
-				case BelegTyp.Rechnung:
-				case BelegTyp.Rechnung_Einkauf:
+				case BelegTyp.Ausgangsrechnung:
+				case BelegTyp.Eingangsrechnung:
 				case BelegTyp.Versand_oder_AV_AF:
 				case BelegTyp.Abschlagsrechnung:
 				case BelegTyp.Schlussrechnung:
 				case BelegTyp.KorrekturRechnung:
 					return Sprachtools.Translate("Leistungsdatum: ");
-				case BelegTyp.Anfrage_Einkauf:
+				case BelegTyp.Preisanfrage:
 					return Sprachtools.Translate("Gewünschter Liefertermin: ");
 				case BelegTyp.Vertrag:
 					return Sprachtools.Translate("Preise gültig bis: ");
@@ -498,7 +498,7 @@ namespace WaWi.Belege.Base
 					if ((beleg.ArtikelPositionen[i].FälligkeitsDatum != beleg.ArtikelPositionen[i + 1].FälligkeitsDatum &&
 						(beleg.BelegTyp == BelegTyp.Angebot || beleg.BelegTyp == BelegTyp.Vertrag)) ||
 						(beleg.ArtikelPositionen[i].FälligkeitsDatumBestätigt != beleg.ArtikelPositionen[i + 1].FälligkeitsDatumBestätigt &&
-						beleg.FälligkeitsDatumBestätigt != null && (beleg.BelegTyp == BelegTyp.AB_Einkauf || beleg.BelegTyp == BelegTyp.Anfrage_Einkauf) &&
+						beleg.FälligkeitsDatumBestätigt != null && (beleg.BelegTyp == BelegTyp.Bestellung || beleg.BelegTyp == BelegTyp.Preisanfrage) &&
 						beleg.DefaultArtikelDruckAnsicht.IsFlagSet(ArtikelDruckAnsicht.Fälligkeitsdatum2)))
 					{
 						return false;

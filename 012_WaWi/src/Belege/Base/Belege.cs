@@ -102,26 +102,26 @@ namespace WaWi.Belege.Base
 				// Delivery notes accept either the VersandInfo or the Lieferschein flag. Proforma
 				// types use the Rechnung flag.
 				if ((Typ == BelegTyp.Preisanfrage && Ansp.Angebot)
-					|| ((Typ == BelegTyp.Bestellung || Typ == BelegTyp.Abrufbestellung) && Ansp.Auftrag)
-					|| (Typ == BelegTyp.Rahmenbestellung && Ansp.Auftrag)
-					|| (Typ == BelegTyp.ProformaEingangsrechnung && Ansp.Rechnung)
+					|| ((Typ == BelegTyp.Bestellung || Typ == BelegTyp.AbrufBestellung) && Ansp.Auftrag)
+					|| (Typ == BelegTyp.VorlageBelegEK && Ansp.Auftrag)
+					|| (Typ == BelegTyp.ProformarechnungEK && Ansp.Rechnung)
 					|| (Typ == BelegTyp.Eingangsrechnung && Ansp.Rechnung)
-					|| (Typ == BelegTyp.Lieferantengutschrift && Ansp.Gutschrift)
-					|| (Typ == BelegTyp.Rückgabe && Ansp.Rueckgabe)
+					|| (Typ == BelegTyp.GutschriftEK && Ansp.Gutschrift)
+					|| (Typ == BelegTyp.Warenrückgabe && Ansp.Rueckgabe)
 					|| (BelegTypen.IstRückgabeauftrag(Typ) && Ansp.Rueckgabe)
 					|| (Typ == BelegTyp.Wareneingang && Ansp.Lieferschein)
-					|| (Typ == BelegTyp.Beistellung && Ansp.Beistellung)
+					|| (Typ == BelegTyp.Beistelllieferschein && Ansp.Beistellung)
 					|| (Typ == BelegTyp.Angebot && Ansp.Angebot)
-					|| ((Typ == BelegTyp.Auftrag || Typ == BelegTyp.Abrufauftrag) && Ansp.Auftrag)
-					|| (Typ == BelegTyp.Rahmenauftrag && Ansp.Auftrag)
+					|| ((Typ == BelegTyp.Auftrag || Typ == BelegTyp.AbrufAuftrag) && Ansp.Auftrag)
+					|| (Typ == BelegTyp.VorlageBelegVK && Ansp.Auftrag)
 					|| (Typ == BelegTyp.Lieferschein && Ansp.VersandInfo)
 					|| (Typ == BelegTyp.Lieferschein && Ansp.Lieferschein)
-					|| (Typ == BelegTyp.Rechnung && Ansp.Rechnung)
-					|| (Typ == BelegTyp.ProformaRechnung && Ansp.Rechnung)
-					|| (Typ == BelegTyp.Rücknahme && Ansp.Rueckgabe)
+					|| (Typ == BelegTyp.Ausgangsrechnung && Ansp.Rechnung)
+					|| (Typ == BelegTyp.ProformarechnungVK && Ansp.Rechnung)
+					|| (Typ == BelegTyp.Warenrücknahme && Ansp.Rueckgabe)
 					|| (BelegTypen.IstRücknahmeauftrag(Typ) && Ansp.Rueckgabe)
-					|| (Typ == BelegTyp.Gutschrift && Ansp.Gutschrift)
-					|| (Typ == BelegTyp.Kundenbeistellung && Ansp.Beistellung))
+					|| (Typ == BelegTyp.GutschriftVK && Ansp.Gutschrift)
+					|| (Typ == BelegTyp.Beistelleingang && Ansp.Beistellung))
 				{
 					if (!Ansp.Archiviert)
 					{
@@ -405,7 +405,7 @@ namespace WaWi.Belege.Base
 								// warehouse records that warehouse as the origin.
 								if (Pos.VorgängerPosition != null
 								 && Pos.VorgängerPosition.ZielLager == LagerManager.Get_LagerDefaultPlatz(LagerTyp.Lieferantenkonsignationslager)
-								 && Pos.Beleg.BelegTyp == BelegTyp.Rücknahme)
+								 && Pos.Beleg.BelegTyp == BelegTyp.Warenrücknahme)
 								{
 									Item.UrsprungsLagerPlatz = Pos.VorgängerPosition.ZielLager;
 								}
@@ -474,8 +474,8 @@ namespace WaWi.Belege.Base
 					if (Pos.PositionsTyp == PositionsTyp.ProduktionsabgangEKWert && Pos.Beleg.BelegTyp != BelegTyp.Beistellungsrückgabe)
 					{
 						if (Pos.VorgängerPosition == null
-						 || Pos.Beleg.BelegTyp == BelegTyp.Bestellung && Pos.VorgängerPosition.Beleg.BelegTyp == BelegTyp.Rahmenbestellung
-						 || Pos.Beleg.BelegTyp == BelegTyp.Rahmenbestellung && Pos.VorgängerPosition.Beleg.BelegTyp == BelegTyp.Preisanfrage
+						 || Pos.Beleg.BelegTyp == BelegTyp.Bestellung && Pos.VorgängerPosition.Beleg.BelegTyp == BelegTyp.VorlageBelegEK
+						 || Pos.Beleg.BelegTyp == BelegTyp.VorlageBelegEK && Pos.VorgängerPosition.Beleg.BelegTyp == BelegTyp.Preisanfrage
 						 || Pos.Beleg.BelegTyp == BelegTyp.Bestellung && Pos.VorgängerPosition.Beleg.BelegTyp == BelegTyp.Preisanfrage)
 						{
 							Item.LagerPlatz = Pos.Ausgangslager;
@@ -546,8 +546,8 @@ namespace WaWi.Belege.Base
 				// customer supply documents that create a storage document, BOM components are
 				// booked to the position's ZielLager.
 				bool lager = BelegTypen.IstRüstbeleg(Typ) || BelegTypen.IstEinlagerungsbeleg(Typ)
-				 || Typ == BelegTyp.Beistellung || ((Typ == BelegTyp.Wareneingang || Typ == BelegTyp.Rücknahme
-					 || Typ == BelegTyp.Kundenbeistellung) && Pos.EinlagerungErzeugen);
+				 || Typ == BelegTyp.Beistelllieferschein || ((Typ == BelegTyp.Wareneingang || Typ == BelegTyp.Warenrücknahme
+					 || Typ == BelegTyp.Beistelleingang) && Pos.EinlagerungErzeugen);
 				if (Pos.PositionsCache && Pos.listPositionsCache.Count > 0)
 				{
 					foreach (ArtikelObjekt aob in Pos.listPositionsCache)
@@ -945,7 +945,7 @@ namespace WaWi.Belege.Base
 			}
 			else if (BelegTyp != BelegTyp.Beistellungsrückgabe)
 			{
-				if (BelegTyp == BelegTyp.Rahmenbestellung || BelegTyp == BelegTyp.Rahmenauftrag)
+				if (BelegTyp == BelegTyp.VorlageBelegEK || BelegTyp == BelegTyp.VorlageBelegVK)
 				{
 					// Framework contracts become due only strictly after DateFällig. They get
 					// neither reminder nor deliverability flags.
@@ -1024,7 +1024,7 @@ namespace WaWi.Belege.Base
 			{
 				return (Typ == BelegTyp.Rüstschein || Typ == BelegTyp.Lieferschein || Typ == BelegTyp.Einlagerung)
 				 || (Typ == BelegTyp.Wareneingang && !EinlagerungErzeugen)
-				 || (RüstscheinErzeugen && (Typ == BelegTyp.Auftrag || Typ == BelegTyp.Rücknahmeauftrag))
+				 || (RüstscheinErzeugen && (Typ == BelegTyp.Auftrag || Typ == BelegTyp.RücknahmeauftragHB))
 				 ? ChargenBehandlung.EingabeErzwingen
 				 : ChargenBehandlung.Ja;
 			}
@@ -1192,7 +1192,7 @@ namespace WaWi.Belege.Base
 			{
 				return (Typ == BelegTyp.Rüstschein || Typ == BelegTyp.Lieferschein || Typ == BelegTyp.Einlagerung)
 				 || (Typ == BelegTyp.Wareneingang && !EinlagerungErzeugen)
-				 || (RüstscheinErzeugen && (Typ == BelegTyp.Auftrag || Typ == BelegTyp.Rücknahmeauftrag))
+				 || (RüstscheinErzeugen && (Typ == BelegTyp.Auftrag || Typ == BelegTyp.RücknahmeauftragHB))
 				 ? SerialBehandlung.EingabeErzwingen
 				 : SerialBehandlung.Ja;
 			}
@@ -1248,7 +1248,7 @@ namespace WaWi.Belege.Base
 			{
 				return (Typ == BelegTyp.Rüstschein || Typ == BelegTyp.Lieferschein || Typ == BelegTyp.Einlagerung)
 				 || (Typ == BelegTyp.Wareneingang && !EinlagerungErzeugen)
-				 || (RüstscheinErzeugen && (Typ == BelegTyp.Auftrag || Typ == BelegTyp.Rücknahmeauftrag))
+				 || (RüstscheinErzeugen && (Typ == BelegTyp.Auftrag || Typ == BelegTyp.RücknahmeauftragHB))
 				 ? ZeichnungsnummerBehandlung.EingabeErzwingen
 				 : ZeichnungsnummerBehandlung.Ja;
 			}
@@ -1979,8 +1979,8 @@ namespace WaWi.Belege.Base
 
 			string Sql1 = "SELECT COUNT(b.bBezahlt) \n" + " FROM einkaufbeleg b \n" + " JOIN einkaufartikelpositionen p ON p.BelegID=b.BelegID \n"
 			 + " JOIN bestellungartikelpositionen bap ON bap.BestellungArtikelPositionenID=p.BestellungArtikelPositionenID \n"
-			 + string.Format(" WHERE b.BelegTyp IN({0}, {1}) AND b.bBezahlt=0 AND bap.BestellungID IN({2})", (int) BelegTyp.ProformaRechnung,
-				 (int) BelegTyp.ProformaEingangsrechnung, ListeHauptbelegIDs);
+			 + string.Format(" WHERE b.BelegTyp IN({0}, {1}) AND b.bBezahlt=0 AND bap.BestellungID IN({2})", (int) BelegTyp.ProformarechnungVK,
+				 (int) BelegTyp.ProformarechnungEK, ListeHauptbelegIDs);
 			object Dr = DbConnection.Current.getScalar(Sql1);
 
 			BelegTyp[] UTab = BelegBase.Überführungskette(QuellBeleg, ZielBelegtyp);
@@ -2389,7 +2389,7 @@ namespace WaWi.Belege.Base
 				}
 				else if (DatensatzToolkit.IsValidID(Pos.VorgängerPositionID))
 				{
-					if ((Pos.VorgängerPosition.Beleg.BelegTyp == BelegTyp.Rückgaberüstschein || Pos.VorgängerPosition.Beleg.BelegTyp == BelegTyp.Einlagerung)
+					if ((Pos.VorgängerPosition.Beleg.BelegTyp == BelegTyp.RüstscheinWR || Pos.VorgängerPosition.Beleg.BelegTyp == BelegTyp.Einlagerung)
 					 && Pos.VorgängerPosition.VorgängerPositionID > 0)
 					{
 						PosIDListeHB += Pos.VorgängerPosition.VorgängerPositionID + ",";
@@ -2610,73 +2610,73 @@ namespace WaWi.Belege.Base
 				case BelegTyp.Anfrage:
 					return new[] { BelegTyp.Angebot, BelegTyp.Auftrag, BelegTyp.Bestellung, BelegTyp.Preisanfrage, BelegTyp.Anfrage };
 				case BelegTyp.Auftrag:
-					return new[] { BelegTyp.Angebot, BelegTyp.Rahmenauftrag, BelegTyp.Auftrag, BelegTyp.Bestellung, BelegTyp.Preisanfrage, BelegTyp.Anfrage };
-				case BelegTyp.Rücknahmeauftrag:
-					return new[] { BelegTyp.Rücknahmeauftrag };
-				case BelegTyp.Rahmenauftrag:
-					return new[] { BelegTyp.Rahmenauftrag, BelegTyp.Rahmenbestellung, BelegTyp.Angebot, BelegTyp.Auftrag, BelegTyp.Bestellung, BelegTyp.Preisanfrage };
+					return new[] { BelegTyp.Angebot, BelegTyp.VorlageBelegVK, BelegTyp.Auftrag, BelegTyp.Bestellung, BelegTyp.Preisanfrage, BelegTyp.Anfrage };
+				case BelegTyp.RücknahmeauftragHB:
+					return new[] { BelegTyp.RücknahmeauftragHB };
+				case BelegTyp.VorlageBelegVK:
+					return new[] { BelegTyp.VorlageBelegVK, BelegTyp.VorlageBelegEK, BelegTyp.Angebot, BelegTyp.Auftrag, BelegTyp.Bestellung, BelegTyp.Preisanfrage };
 				case BelegTyp.Preisanfrage:
 					return new[] { BelegTyp.Bestellung, BelegTyp.Preisanfrage, BelegTyp.Angebot, BelegTyp.Auftrag };
 				case BelegTyp.Bestellung:
-					return new[] { BelegTyp.Bestellung, BelegTyp.Preisanfrage, BelegTyp.Auftrag, BelegTyp.Bestellanforderung, BelegTyp.Rahmenbestellung };
-				case BelegTyp.Rückgabeauftrag:
-					return new[] { BelegTyp.Rückgabeauftrag };
+					return new[] { BelegTyp.Bestellung, BelegTyp.Preisanfrage, BelegTyp.Auftrag, BelegTyp.Bestellanforderung, BelegTyp.VorlageBelegEK };
+				case BelegTyp.RückgabeauftragHB:
+					return new[] { BelegTyp.RückgabeauftragHB };
 				case BelegTyp.Bestellanforderung:
 					return new[] { BelegTyp.Bestellung, BelegTyp.Preisanfrage, BelegTyp.Auftrag, BelegTyp.Angebot, BelegTyp.Bestellanforderung };
-				case BelegTyp.Rahmenbestellung:
-					return new[] { BelegTyp.Rahmenauftrag, BelegTyp.Rahmenbestellung, BelegTyp.Bestellung, BelegTyp.Preisanfrage, BelegTyp.Angebot, BelegTyp.Auftrag };
-				case BelegTyp.ProformaEingangsrechnung:
+				case BelegTyp.VorlageBelegEK:
+					return new[] { BelegTyp.VorlageBelegVK, BelegTyp.VorlageBelegEK, BelegTyp.Bestellung, BelegTyp.Preisanfrage, BelegTyp.Angebot, BelegTyp.Auftrag };
+				case BelegTyp.ProformarechnungEK:
 					return new[] { BelegTyp.Bestellung };
 				case BelegTyp.Wareneingang:
-					return new[] { BelegTyp.Bestellung, BelegTyp.Rückgabe, BelegTyp.Beistellung };
+					return new[] { BelegTyp.Bestellung, BelegTyp.Warenrückgabe, BelegTyp.Beistelllieferschein };
 				case BelegTyp.Eingangsrechnung:
-					return new[] { BelegTyp.Wareneingang, BelegTyp.Einlagerung, BelegTyp.Bestellung, BelegTyp.Beistellung, BelegTyp.Wareneingangskontrolle, BelegTyp.Eingangsrechnung };
+					return new[] { BelegTyp.Wareneingang, BelegTyp.Einlagerung, BelegTyp.Bestellung, BelegTyp.Beistelllieferschein, BelegTyp.Wareneingangskontrolle, BelegTyp.Eingangsrechnung };
 				case BelegTyp.Einlagerung:
 					return new[] { BelegTyp.Wareneingang };
-				case BelegTyp.Rückgaberüstschein:
-					return new[] { BelegTyp.Rückgabeauftrag, BelegTyp.Lieferantenreklamation };
+				case BelegTyp.RüstscheinWR:
+					return new[] { BelegTyp.RückgabeauftragHB, BelegTyp.Lieferantenreklamation };
 				case BelegTyp.Beistellauftrag:
 					return new[] { BelegTyp.Bestellung };
 				case BelegTyp.Lieferantenreklamation:
 					return new[] { BelegTyp.Wareneingang, BelegTyp.Einlagerung, BelegTyp.Wareneingangskontrolle };
-				case BelegTyp.Rückgabe:
-					return new[] { BelegTyp.Rückgabeauftrag, BelegTyp.Lieferantenreklamation, BelegTyp.Rückgaberüstschein };
-				case BelegTyp.Lieferantengutschrift:
-					return new[] { BelegTyp.Rückgabeauftrag, BelegTyp.Rückgabe, BelegTyp.Wareneingang, BelegTyp.Einlagerung };
-				case BelegTyp.Beistellung:
+				case BelegTyp.Warenrückgabe:
+					return new[] { BelegTyp.RückgabeauftragHB, BelegTyp.Lieferantenreklamation, BelegTyp.RüstscheinWR };
+				case BelegTyp.GutschriftEK:
+					return new[] { BelegTyp.RückgabeauftragHB, BelegTyp.Warenrückgabe, BelegTyp.Wareneingang, BelegTyp.Einlagerung };
+				case BelegTyp.Beistelllieferschein:
 					return new[] { BelegTyp.Bestellung, BelegTyp.Beistellauftrag };
 				case BelegTyp.Beistellungsrückgabe:
-					return new[] { BelegTyp.Beistellung };
+					return new[] { BelegTyp.Beistelllieferschein };
 				case BelegTyp.Wareneingangskontrolle:
 					return new[] { BelegTyp.Einlagerung, BelegTyp.Wareneingang };
-				case BelegTyp.Abrufbestellung:
-					return new[] { BelegTyp.Rahmenbestellung, BelegTyp.Bestellung };
-				case BelegTyp.ProformaRechnung:
-					return new[] { BelegTyp.Auftrag, BelegTyp.Rahmenauftrag };
+				case BelegTyp.AbrufBestellung:
+					return new[] { BelegTyp.VorlageBelegEK, BelegTyp.Bestellung };
+				case BelegTyp.ProformarechnungVK:
+					return new[] { BelegTyp.Auftrag, BelegTyp.VorlageBelegVK };
 				case BelegTyp.VersandInfo:
 					return new[] { BelegTyp.Lieferschein };
 				case BelegTyp.Lieferschein:
-					return new[] { BelegTyp.Auftrag, BelegTyp.Rüstschein, BelegTyp.Rücknahme, BelegTyp.Reparaturauftrag, BelegTyp.Kundenbeistellung, BelegTyp.Beistellungsfertigung };
-				case BelegTyp.Rechnung:
-					return new[] { BelegTyp.Lieferschein, BelegTyp.Rüstschein, BelegTyp.Auftrag, BelegTyp.Kundenbeistellung, BelegTyp.VersandInfo, BelegTyp.Rechnung };
+					return new[] { BelegTyp.Auftrag, BelegTyp.Rüstschein, BelegTyp.Warenrücknahme, BelegTyp.Reparaturauftrag, BelegTyp.Beistelleingang, BelegTyp.Beistellungsfertigung };
+				case BelegTyp.Ausgangsrechnung:
+					return new[] { BelegTyp.Lieferschein, BelegTyp.Rüstschein, BelegTyp.Auftrag, BelegTyp.Beistelleingang, BelegTyp.VersandInfo, BelegTyp.Ausgangsrechnung };
 				case BelegTyp.Rüstschein:
-					return new[] { BelegTyp.Auftrag, BelegTyp.Rücknahme, BelegTyp.Reparaturauftrag, BelegTyp.Kundenbeistellung, BelegTyp.Beistellungsfertigung };
+					return new[] { BelegTyp.Auftrag, BelegTyp.Warenrücknahme, BelegTyp.Reparaturauftrag, BelegTyp.Beistelleingang, BelegTyp.Beistellungsfertigung };
 				case BelegTyp.Reklamation:
 					return new[] { BelegTyp.Lieferschein, BelegTyp.VersandInfo };
-				case BelegTyp.Rücknahme:
-					return new[] { BelegTyp.Rücknahmeauftrag, BelegTyp.Reklamation };
-				case BelegTyp.Kundenbeistellung:
+				case BelegTyp.Warenrücknahme:
+					return new[] { BelegTyp.RücknahmeauftragHB, BelegTyp.Reklamation };
+				case BelegTyp.Beistelleingang:
 					return new[] { BelegTyp.Auftrag };
 				case BelegTyp.Reparaturauftrag:
-					return new[] { BelegTyp.Rücknahme, BelegTyp.Rücknahmeauftrag, BelegTyp.Reklamation };
+					return new[] { BelegTyp.Warenrücknahme, BelegTyp.RücknahmeauftragHB, BelegTyp.Reklamation };
 				case BelegTyp.Beistellungsfertigung:
-					return new[] { BelegTyp.Kundenbeistellung };
-				case BelegTyp.Gutschrift:
-					return new[] { BelegTyp.Rücknahmeauftrag, BelegTyp.Rücknahme, BelegTyp.Reparaturauftrag };
-				case BelegTyp.Abrufauftrag:
-					return new[] { BelegTyp.Rahmenauftrag, BelegTyp.Auftrag };
+					return new[] { BelegTyp.Beistelleingang };
+				case BelegTyp.GutschriftVK:
+					return new[] { BelegTyp.RücknahmeauftragHB, BelegTyp.Warenrücknahme, BelegTyp.Reparaturauftrag };
+				case BelegTyp.AbrufAuftrag:
+					return new[] { BelegTyp.VorlageBelegVK, BelegTyp.Auftrag };
 				case BelegTyp.Beistellungsabrechnung:
-					return new[] { BelegTyp.Kundenbeistellung, BelegTyp.Beistellungsfertigung };
+					return new[] { BelegTyp.Beistelleingang, BelegTyp.Beistellungsfertigung };
 				default:
 					throw new Exception(Sprachtools.Translate("unbekannter Belegtyp"));
 			}
@@ -2696,15 +2696,15 @@ namespace WaWi.Belege.Base
 			 || (BelegTyp == BelegTyp.Wareneingang && WareKomplett && WareKomplettMitEinl
 				 && WaWiEinrichtung.WaWiEinrichtung.GetEinrichtung().EinlagerungErzeugen)
 			 || (BelegTyp == BelegTyp.Einlagerung && WareKomplett && RechnungKomplett)
-			 || BelegTyp == BelegTyp.Lieferantengutschrift || BelegTyp == BelegTyp.Gutschrift)
+			 || BelegTyp == BelegTyp.GutschriftEK || BelegTyp == BelegTyp.GutschriftVK)
 			{
 				return true;
 			}
 
 			// Lager- und Retourebelege sind mit vollständiger Ware abgeschlossen
 			if (WareKomplett && WareKomplettMitEinl
-			 && (BelegTyp == BelegTyp.Rüstschein || BelegTyp == BelegTyp.Kundenbeistellung || BelegTyp == BelegTyp.Beistellung
-				 || BelegTyp == BelegTyp.Rückgaberüstschein || BelegTyp == BelegTyp.Rücknahme || BelegTyp == BelegTyp.Rückgabe
+			 && (BelegTyp == BelegTyp.Rüstschein || BelegTyp == BelegTyp.Beistelleingang || BelegTyp == BelegTyp.Beistelllieferschein
+				 || BelegTyp == BelegTyp.RüstscheinWR || BelegTyp == BelegTyp.Warenrücknahme || BelegTyp == BelegTyp.Warenrückgabe
 				 || BelegTypen.IstRetourebeleg(BelegTyp)))
 			{
 				return true;

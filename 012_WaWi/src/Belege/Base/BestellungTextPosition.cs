@@ -173,7 +173,7 @@ namespace WaWi.Belege.Base
         /// </summary>
         public PositionsTyp PositionsTyp
         {
-            get { return PositionsTyp.Freitext; }
+            get { return PositionsTyp.Text; }
             set { throw new InvalidOperationException(); }
         }
 

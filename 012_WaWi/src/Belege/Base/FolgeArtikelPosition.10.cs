@@ -128,9 +128,9 @@ namespace WaWi.Belege.Base
 
                 // erkenne:
                 //  1. Storno- oder Gutschriftbeleg
-                if ( ( ErstellterBelegTyp == BelegTyp.EinkaufGutschrift ) |
+                if ( ( ErstellterBelegTyp == BelegTyp.GutschriftEK ) |
                     Storno ||
-                    ErstellterBelegTyp == BelegTyp.VerkaufGutschrift)
+                    ErstellterBelegTyp == BelegTyp.GutschriftVK)
                     ÄnderungenAnVGPosTrotzAbschlagsrechnung = true;
 
                 //  2. GAEB-Gutschriften
@@ -256,8 +256,8 @@ namespace WaWi.Belege.Base
             //
             if (PosWirdErstellt && !ZugFERDInBSRE && !ZurückErstellterBelegTyp
                 && !ÜberlieferungMöglich(ErstellterBelegTyp, vgBelegTyp) && !IgnoreTransferMenge
-                && ErstellterBelegTyp != BelegTyp.EinkaufBestellung
-                && ErstellterBelegTyp != BelegTyp.VerkaufRechnung
+                && ErstellterBelegTyp != BelegTyp.Bestellung
+                && ErstellterBelegTyp != BelegTyp.Ausgangsrechnung
                 && !Abschlagsrechnung && !Folgebeleg2ABR2SRE && !ABR2SRE
                 && MengeZugroß(VgPosition.AbgerufeneMenge + ReMenge, VgPosition.Menge))
             {
@@ -275,7 +275,7 @@ namespace WaWi.Belege.Base
             // a return document.
             if (ErstellterBelegTyp == BelegTyp.VerkaufAbbuchung ||
                 ErstellterBelegTyp == BelegTyp.VerkaufRetoureEingang ||
-                vgBelegTyp == BelegTyp.VerkaufLieferschein ||
+                vgBelegTyp == BelegTyp.Lieferschein ||
                 vgBelegTyp == BelegTyp.VerkaufAbbuchung ||
                 vgBelegTyp == BelegTyp.VerkaufRetoureLieferschein ||
                 vgBelegTyp == BelegTyp.VerkaufLieferschein11 ||
@@ -283,7 +283,7 @@ namespace WaWi.Belege.Base
                 BelegTyp.VerkaufRetoureAuftrag == ErstellterBelegTyp && vgBelegTyp == BelegTyp.VerkaufAnforderung
                 )
                 Loop++;
-            else if (BelegTypen.IstRückgabeauftrag(ErstellterBelegTyp) && vgBelegTyp == BelegTyp.EinkaufBestellung ||
+            else if (BelegTypen.IstRückgabeauftrag(ErstellterBelegTyp) && vgBelegTyp == BelegTyp.Bestellung ||
                     BelegTypen.IstRücknahmeauftrag(ErstellterBelegTyp) && vgBelegTyp == BelegTyp.VerkaufAnforderung
                     )
             {
@@ -301,7 +301,7 @@ namespace WaWi.Belege.Base
                         break;
                     }
                     else if (AnforderungsPos.Beleg.BelegTyp == BelegTyp.VerkaufAnforderung ||
-                                    AnforderungsPos.Beleg.BelegTyp == BelegTyp.EinkaufBestellung)
+                                    AnforderungsPos.Beleg.BelegTyp == BelegTyp.Bestellung)
                     {
                         Loop++;
                         break;
@@ -727,7 +727,7 @@ FROM einkaufartikelpositionen ep
                                     var SaveEnum3 = QuickSaveEnumPos.fpAbschlagsMenge;
                                     VerkaufUnbestellung.Add(SaveEnum3);
 
-                                    var IstSchlussrechnungsTyp = Beleg.TypSchlüssel == TypSchlüssel.SchlussRechnung ||
+                                    var IstSchlussrechnungsTyp = Beleg.TypSchlüssel == TypSchlüssel.Schlussrechnung ||
                                         Beleg.TypSchlüssel == TypSchlüssel.StornierteSchlussRechnung;
                                     // Deleting from a final invoice leaves the preceding line's
                                     // values unchanged.
@@ -756,7 +756,7 @@ FROM einkaufartikelpositionen ep
             // that should have given quantity back, this state raises an error below.
             var VGIstNochNichtVollAbgerufen = VorgängerPosition.AbgerufeneMenge == VorgängerPosition.Menge;
 
-            if (!PosWirdErstellt && Beleg.TypSchlüssel != TypSchlüssel.AbschlagsRechnung
+            if (!PosWirdErstellt && Beleg.TypSchlüssel != TypSchlüssel.Abschlagsrechnung
                 && VorgängerPosition != null
                 )
             {
@@ -790,8 +790,8 @@ FROM einkaufartikelpositionen ep
         {
             get
             {
-                return this.Beleg.TypSchlüssel == TypSchlüssel.AbschlagsRechnung &&
-                    VorgängerPosition.Beleg.TypSchlüssel == TypSchlüssel.AbschlagsRechnung;
+                return this.Beleg.TypSchlüssel == TypSchlüssel.Abschlagsrechnung &&
+                    VorgängerPosition.Beleg.TypSchlüssel == TypSchlüssel.Abschlagsrechnung;
             }
         }
 
@@ -804,7 +804,7 @@ FROM einkaufartikelpositionen ep
                 // The cast assumes that the preceding document is a BelegBase. If it is not, the
                 // cast throws.
                 return this.Beleg.IstSchlussrechnung &&
-                    ((BelegBase)VorgängerPosition.Beleg).TypSchlüssel == TypSchlüssel.AbschlagsRechnung;
+                    ((BelegBase)VorgängerPosition.Beleg).TypSchlüssel == TypSchlüssel.Abschlagsrechnung;
             }
         }
 
@@ -814,9 +814,9 @@ FROM einkaufartikelpositionen ep
         {
             get
             {
-                return this.Beleg.TypSchlüssel == TypSchlüssel.AbschlagsRechnung &&
+                return this.Beleg.TypSchlüssel == TypSchlüssel.Abschlagsrechnung &&
                     (VorgängerPosition.Beleg.BelegTyp == BelegTyp.VerkaufLieferschein11 ||
-                        VorgängerPosition.Beleg.BelegTyp == BelegTyp.VerkaufLieferschein);
+                        VorgängerPosition.Beleg.BelegTyp == BelegTyp.Lieferschein);
             }
         }
 
@@ -828,7 +828,7 @@ FROM einkaufartikelpositionen ep
             {
                 var h = false;
 
-                h = this.Beleg.TypSchlüssel == TypSchlüssel.AbschlagsRechnung;
+                h = this.Beleg.TypSchlüssel == TypSchlüssel.Abschlagsrechnung;
                 // For sales documents, only requests count as sources. For purchase documents,
                 // consignment lines must come from a consignment document, and other lines must
                 // come from a delivery note or from an order without stock-in.
@@ -837,8 +837,8 @@ FROM einkaufartikelpositionen ep
                         h = ( (IArtikelPosition)VorgängerPosition ).Beleg.BelegTyp == BelegTyp.VerkaufAnforderung;
                     else
                         h = VorgängerPosition.EinkaufKonsignation && ( (IArtikelPosition)VorgängerPosition ).Beleg.BelegTyp == BelegTyp.EinkaufKonsignation
-                            || ( (!VorgängerPosition.EinkaufKonsignation) && ( ( (IArtikelPosition)VorgängerPosition ).Beleg.BelegTyp == BelegTyp.EinkaufLieferschein
-                            ||  ( (IArtikelPosition)VorgängerPosition ).Beleg.BelegTyp == BelegTyp.EinkaufBestellung
+                            || ( (!VorgängerPosition.EinkaufKonsignation) && ( ( (IArtikelPosition)VorgängerPosition ).Beleg.BelegTyp == BelegTyp.Wareneingang
+                            ||  ( (IArtikelPosition)VorgängerPosition ).Beleg.BelegTyp == BelegTyp.Bestellung
                             && (!Beleg.EinlagerungErzeugen) ) );
                 return h;
             }

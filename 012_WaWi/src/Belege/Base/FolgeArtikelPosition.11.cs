@@ -35,7 +35,7 @@ namespace WaWi.Belege.Base {
                 if (BelegTypen.IstVerkaufbeleg(this.Beleg.BelegTyp)) {
                     ok = Pos.VorgängerPosition.Beleg.BelegTyp == BelegTyp.Lieferschein;
                 } else {
-                    ok = (Pos.VorgängerPosition.EinkaufKonsignation && Pos.VorgängerPosition.Beleg.BelegTyp == BelegTyp.Eingangslieferschein) || (!Pos.VorgängerPosition.EinkaufKonsignation && (Pos.VorgängerPosition.Beleg.BelegTyp == BelegTyp.Eingangslieferung || (Pos.VorgängerPosition.Beleg.BelegTyp == BelegTyp.Wareneingang && !this.Beleg.EinlagerungErzeugen)));
+                    ok = (Pos.VorgängerPosition.EinkaufKonsignation && Pos.VorgängerPosition.Beleg.BelegTyp == BelegTyp.Wareneingang) || (!Pos.VorgängerPosition.EinkaufKonsignation && (Pos.VorgängerPosition.Beleg.BelegTyp == BelegTyp.Wareneingang || (Pos.VorgängerPosition.Beleg.BelegTyp == BelegTyp.Wareneingang && !this.Beleg.EinlagerungErzeugen)));
                 }
             }
             return ok;
@@ -534,9 +534,9 @@ namespace WaWi.Belege.Base {
         /// for GAEB documents, for consignment positions, or for a negative quantity.
         /// </summary>
         public bool ÜberlieferungMöglich(BelegTyp ZielBelegtyp, BelegTyp QuellBelegtyp) {
-            return ((ZielBelegtyp == BelegTyp.Lieferschein && QuellBelegtyp != BelegTyp.Lieferung ||
-                ZielBelegtyp == BelegTyp.Lieferung || ZielBelegtyp == BelegTyp.Wareneingang ||
-                (ZielBelegtyp == BelegTyp.Eingangslieferung && QuellBelegtyp != BelegTyp.Wareneingang)) &&
+            return ((ZielBelegtyp == BelegTyp.Lieferschein && QuellBelegtyp != BelegTyp.Lieferschein ||
+                ZielBelegtyp == BelegTyp.Lieferschein || ZielBelegtyp == BelegTyp.Wareneingang ||
+                (ZielBelegtyp == BelegTyp.Wareneingang && QuellBelegtyp != BelegTyp.Wareneingang)) &&
                 !this.beleg.IstGaebBeleg && !this.VerkaufKonsignation && !this.EinkaufKonsignation && Menge >= 0);
         }
         public virtual bool Vorgangabgeschlossen() {

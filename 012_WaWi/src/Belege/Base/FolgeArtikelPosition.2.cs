@@ -182,7 +182,7 @@ namespace WaWi.Belege.Base
             // A position counts as a return when the source is already a return, or when the
             // target is a return delivery note or a credit note. Once it is true, it stays true.
             retourenpositionsGattung = retourenpositionsGattung ? true : PositionsBelegTyp == BelegTyp.Belegtyp_Ruecklieferschein;
-            retourenpositionsGattung = retourenpositionsGattung ? true: PositionsBelegTyp == BelegTyp.Belegtyp_Gutschrift;
+            retourenpositionsGattung = retourenpositionsGattung ? true: PositionsBelegTyp == BelegTyp.GutschriftVK;
 
             this.istRetourePos = retourenpositionsGattung;
             this.Vertreter1 = QuellPos.Vertreter1;
@@ -191,14 +191,14 @@ namespace WaWi.Belege.Base
             // Return delivery notes and credit notes start with the default delivery period. Other
             // types take the source's second due date, or its first due date when the second one
             // is null.
-            FälligkeitsDatum = (PositionsBelegTyp == BelegTyp.Belegtyp_Ruecklieferschein || PositionsBelegTyp == BelegTyp.Belegtyp_Gutschrift) ?
+            FälligkeitsDatum = (PositionsBelegTyp == BelegTyp.Belegtyp_Ruecklieferschein || PositionsBelegTyp == BelegTyp.GutschriftVK) ?
                 LieferfristVoreinstellung():QuellPos.FälligkeitsDatum2 ?? QuellPos.FälligkeitsDatum;
 
             // A stock-managed source position has to be booked to stock before any follow-up
             // document except a pro forma invoice can be created from it. Delivery notes get their
             // own message about serial numbers and stock.
             if (WindowsControlLibrary.Belege.BelegTypen.IstProformarechnung(PositionsBelegTyp) == false && QuellPos.Bestandsführung && QuellPos.Lagerbebucht == false)
-                throw new ZephirIllegalOperationException(QuellBelegTyp == BelegTyp.Belegtyp_Lieferschein ? WindowsControlLibrary.Globalization.Sprachtools.Translate("Die Lagerbuchung des Lieferscheins wurde noch nicht durchgeführt. Stellen Sie sicher, dass Sie im Lieferschein alle Seriennummern eingegeben haben und genügend Bestand vorhanden ist.") : WindowsControlLibrary.Globalization.Sprachtools.Translate("Sie müssen erst die Lagerbebuchung für diesen Beleg durchführen, bevor Sie Folgebelege erstellen können."));
+                throw new ZephirIllegalOperationException(QuellBelegTyp == BelegTyp.Lieferschein ? WindowsControlLibrary.Globalization.Sprachtools.Translate("Die Lagerbuchung des Lieferscheins wurde noch nicht durchgeführt. Stellen Sie sicher, dass Sie im Lieferschein alle Seriennummern eingegeben haben und genügend Bestand vorhanden ist.") : WindowsControlLibrary.Globalization.Sprachtools.Translate("Sie müssen erst die Lagerbebuchung für diesen Beleg durchführen, bevor Sie Folgebelege erstellen können."));
 
             Belege.SerialTest(QuellPos);
             SetzeVorgängerPosition(QuellPos as FolgeArtikelPosition);
@@ -268,7 +268,7 @@ namespace WaWi.Belege.Base
 				
             // A delivery note may only hold items going to one delivery address. The first
             // position already present is the reference, and an empty note accepts any address.
-            if (PositionsBelegTyp == BelegTyp.Belegtyp_Lieferschein) // Liefermenge 
+            if (PositionsBelegTyp == BelegTyp.Lieferschein) // Liefermenge 
             {
                 if (Beleg.ArtikelPositionen.Count != 0)
                 {
@@ -363,8 +363,8 @@ namespace WaWi.Belege.Base
 			IArtikelPosition vater = VorgängerPosition;
             IArtikelPosition großvater = (vater == null ? null : vater.VorgängerPosition);
             IArtikelPosition urgroßvater = (großvater == null ? null : großvater.VorgängerPosition);
-            BelegTyp VaterBelegTyp = (großvater == null ? BelegTyp.Belegtyp_Nichts : großvater.Beleg.BelegTyp);
-            BelegTyp GroßvaterBelegTyp = (urgroßvater == null ? BelegTyp.Belegtyp_Nichts : urgroßvater.Beleg.BelegTyp);
+            BelegTyp VaterBelegTyp = (großvater == null ? BelegTyp.Unknown : großvater.Beleg.BelegTyp);
+            BelegTyp GroßvaterBelegTyp = (urgroßvater == null ? BelegTyp.Unknown : urgroßvater.Beleg.BelegTyp);
 
 
             // A negative quantity is a cancellation. The target storage is chosen from the target
@@ -374,11 +374,11 @@ namespace WaWi.Belege.Base
                 #region Stornogeschichten
 
                 if (EinlagerungErstellen && (PositionsBelegTyp == BelegTyp.Belegtyp_Bestellannahme ||
-                                             PositionsBelegTyp == BelegTyp.Belegtyp_Rücknahmeauftrag))
+                                             PositionsBelegTyp == BelegTyp.RücknahmeauftragHB))
                 {
                     zielLager = LagerManager.GetWarenausgangsLagerDefaultPlatz();
                 }
-                else if (PositionsBelegTyp == BelegTyp.Belegtyp_Bestellung)
+                else if (PositionsBelegTyp == BelegTyp.Bestellung)
                 {
                     zielLager = QuellPos.BestellungsPosition.Ausgangslager;
                 }
@@ -404,12 +404,12 @@ namespace WaWi.Belege.Base
                 {
                     zielLager = null;
                 }
-                else if (PositionsBelegTyp == BelegTyp.Belegtyp_Auftragsbestaetigung ||
+                else if (PositionsBelegTyp == BelegTyp.Auftrag ||
                          PositionsBelegTyp == BelegTyp.Belegtyp_Produktionslieferschein)
                 {
                     zielLager = LagerManager.GetWareneingangsLagerDefaultPlatz();
                 }
-                else if (PositionsBelegTyp == BelegTyp.Belegtyp_Lieferschein)
+                else if (PositionsBelegTyp == BelegTyp.Lieferschein)
                 {
 
                     zielLager = VerkaufKonsignation ? LagerManager.Get_LagerDefaultPlatz(LagerTyp.Kundenkonsignationslager) : BestellungsPosition.ZielLager;
@@ -429,8 +429,8 @@ namespace WaWi.Belege.Base
                 // note, is treated as an AS delivery. A production-order ancestor decides whether
                 // the source or the order position supplies the target storage.
                 if (
-                    (QuellBelegTyp == BelegTyp.Belegtyp_Auftragsbestaetigung &&
-                    PositionsBelegTyp == BelegTyp.Belegtyp_Lieferschein)
+                    (QuellBelegTyp == BelegTyp.Auftrag &&
+                    PositionsBelegTyp == BelegTyp.Lieferschein)
                     ||
                     PositionsBelegTyp == BelegTyp.Belegtyp_Aftermarketlieferschein
                     )//AS-Lieferung
@@ -447,7 +447,7 @@ namespace WaWi.Belege.Base
                     {
                         zielLager = BestellungsPosition.ZielLager;
                     }
-                    else if (PositionsBelegTyp == BelegTyp.Belegtyp_Lieferschein && VerkaufKonsignation)
+                    else if (PositionsBelegTyp == BelegTyp.Lieferschein && VerkaufKonsignation)
                     {
                         zielLager = LagerManager.Get_LagerDefaultPlatz(LagerTyp.Kundenkonsignationslager);
                     }
@@ -458,7 +458,7 @@ namespace WaWi.Belege.Base
                 }
                 else if (PositionsBelegTyp == BelegTyp.Belegtyp_Retourenauftrag ||
                          PositionsBelegTyp == BelegTyp.Belegtyp_Bestellannahme ||
-                         PositionsBelegTyp == BelegTyp.Belegtyp_Rücknahmeauftrag)
+                         PositionsBelegTyp == BelegTyp.RücknahmeauftragHB)
                 {
                     if (EinlagerungErstellen)
                     {
@@ -478,7 +478,7 @@ namespace WaWi.Belege.Base
                     }
                 }
                 else if ((PositionsBelegTyp == BelegTyp.Belegtyp_Arbeitsauftrag) ||
-                    (PositionsBelegTyp == BelegTyp.Belegtyp_Gutschrift))
+                    (PositionsBelegTyp == BelegTyp.GutschriftVK))
                 {
                     // Items that are not supplied by the customer, or are supplied without the
                     // auxiliary storage, go to the repair storage when one is set up and otherwise
@@ -512,13 +512,13 @@ namespace WaWi.Belege.Base
                 {
                     zielLager = BeistellungOhneHilfslagerVerkauf ? BestellungsPosition.ZielLager : LagerManager.GetKBSLagerDefaultPlatz();
                 }
-                else if (PositionsBelegTyp == BelegTyp.Belegtyp_Angebot)
+                else if (PositionsBelegTyp == BelegTyp.Angebot)
                 {
                     // An offer takes the target storage from the source's predecessor, so the
                     // source must have one.
                     zielLager = QuellPos.VorgängerPosition.ZielLager;
                 }
-                else if (PositionsBelegTyp == BelegTyp.Belegtyp_Auftragsbestaetigung ||
+                else if (PositionsBelegTyp == BelegTyp.Auftrag ||
                          PositionsBelegTyp == BelegTyp.Belegtyp_Packliste ||
                          PositionsBelegTyp == BelegTyp.Belegtyp_Produktionslieferschein)
                 {
@@ -530,7 +530,7 @@ namespace WaWi.Belege.Base
                 }
                 else if (PositionsBelegTyp == BelegTyp.Belegtyp_Reparaturrechnung || 
                          PositionsBelegTyp == BelegTyp.Belegtyp_Ruecklieferschein ||
-                         PositionsBelegTyp == BelegTyp.Belegtyp_Bestellung)
+                         PositionsBelegTyp == BelegTyp.Bestellung)
                 {
                     if (
                         WawiEinrichtung.ChaotischeLagerführung
@@ -545,7 +545,7 @@ namespace WaWi.Belege.Base
                             QuellPos.ZielLager :
                             QuellPos.BestellungsPosition.ZielLager;
                 }
-                else if (PositionsBelegTyp == BelegTyp.Belegtyp_Lieferschein && VerkaufKonsignation)
+                else if (PositionsBelegTyp == BelegTyp.Lieferschein && VerkaufKonsignation)
                 {
                     zielLager = LagerManager.Get_LagerDefaultPlatz(LagerTyp.Kundenkonsignationslager);
                 }
@@ -678,8 +678,8 @@ namespace WaWi.Belege.Base
                 // Kreditlimit prüfen
                 switch (PositionsBelegTyp)
                 {
-                    case BelegTyp.Belegtyp_Rücknahmeauftrag:
-                    case BelegTyp.Belegtyp_Bestellung:
+                    case BelegTyp.RücknahmeauftragHB:
+                    case BelegTyp.Bestellung:
                         break;
                     default:
                         Belege.KreditlimitTest(this.beleg, this.beleg.Geschäftspartner, this.GesamtPreisBrutto, -1);

@@ -1224,7 +1224,7 @@ namespace WaWi.Belege.Base
 				// a Lagerbewegung line on a Bestellung or on an Anfrage without put-away. Example:
 				// menge 10 with abgerufeneMenge 4 returns 10 here, not 4.
 				if ((BestellungsPosition.PositionsTyp == PositionsTyp.Beistellung && belegtyp == BelegTyp.Auftrag)
-					|| (BestellungsPosition.PositionsTyp == PositionsTyp.Beistellung && BeistellungOhneHilfslagerVerkauf && ((belegtyp == BelegTyp.Retoure && !EinlagerungErzeugen) || belegtyp == BelegTyp.Rücknahmeauftrag))
+					|| (BestellungsPosition.PositionsTyp == PositionsTyp.Beistellung && BeistellungOhneHilfslagerVerkauf && ((belegtyp == BelegTyp.Retoure && !EinlagerungErzeugen) || belegtyp == BelegTyp.RücknahmeauftragHB))
 					|| (BestellungsPosition.PositionsTyp == PositionsTyp.Lagerbewegung && (belegtyp == BelegTyp.Bestellung || (belegtyp == BelegTyp.Anfrage && !einlagerung_Erzeugen))))
 				{
 					return menge;

@@ -1024,7 +1024,7 @@ namespace WaWi.Belege.Base
             DatabaseLibrary.ZephirDataTable zDtabfl = null;
             // Earlier partial and progress invoices are loaded only for invoices and invoice
             // cancellations whose type is a GAEB invoice without progress billing.
-            if ((beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Rechnung) || (beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.RechnungStorno))
+            if ((beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Ausgangsrechnung) || (beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.RechnungStorno))
             {
                 if (WindowsControlLibrary.Belege.BelegTypen.IstGAEB_RechnungOhneABR(typSchlüssel))
                 {

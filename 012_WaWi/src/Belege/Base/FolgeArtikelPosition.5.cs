@@ -223,7 +223,7 @@ namespace WaWi.Belege.Base
 				}
 
 				#region GS-1673 Warnung
-				if (beleg.BelegTyp == BelegTyp.Gutschrift)
+				if (beleg.BelegTyp == BelegTyp.GutschriftVK)
 				{
 					// For a credit note, the invoiced quantity known on the order line is compared
 					// with the sum of quantities on documents of type 7 that refer to it. If the
@@ -607,7 +607,7 @@ namespace WaWi.Belege.Base
 
 		public virtual void Lagerplanung_Rückgängig_2T_rdy(ArtikelObjekt AO, LagerplanungsTyp Typ)
 		{
-			if ((beleg.BelegTyp == BelegTyp.Abrufauftrag) ||
+			if ((beleg.BelegTyp == BelegTyp.AbrufAuftrag) ||
 				(beleg.BelegTyp == BelegTyp.Retoureauftrag) ||
 				(beleg.BelegTyp == BelegTyp.ARwareneingang) ||
 				(beleg.BelegTyp == BelegTyp.WareneingangAufRechnung))

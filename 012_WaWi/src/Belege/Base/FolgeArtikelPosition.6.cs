@@ -135,23 +135,23 @@ namespace WaWi.Belege.Base
                                             // block below, which restores the sign, and the outer
                                             // catch rolls back everything already booked for
                                             // earlier article objects.
-                                            if (AktuellbelegTyp == BelegTyp.Eingangslieferschein && UrsprungbelegTyp == BelegTyp.Eingangsgutschrift ||
+                                            if (AktuellbelegTyp == BelegTyp.Wareneingang && UrsprungbelegTyp == BelegTyp.GutschriftEK ||
                                                AktuellbelegTyp == BelegTyp.Eingangsproposition ||
-                                               AktuellbelegTyp == BelegTyp.Eingangsproformarechnung ||
+                                               AktuellbelegTyp == BelegTyp.ProformarechnungEK ||
                                                AktuellbelegTyp == BelegTyp.Rüstschein ||
-                                               AktuellbelegTyp == BelegTyp.Eingangsgutschrift ||
+                                               AktuellbelegTyp == BelegTyp.GutschriftEK ||
                                                AktuellbelegTyp == BelegTyp.Eingangsrückrechnung ||
                                                AktuellbelegTyp == BelegTyp.Probeauftrag ||
-                                               AktuellbelegTyp == BelegTyp.Proformarechnung ||
-                                               AktuellbelegTyp == BelegTyp.Gutschrift ||
-                                               (AktuellbelegTyp == BelegTyp.Lieferschein || AktuellbelegTyp == BelegTyp.Rechnung) &&
-                                               (UrsprungbelegTyp == BelegTyp.Gutschrift || UrsprungbelegTyp == BelegTyp.Kommissionierschein) ||
+                                               AktuellbelegTyp == BelegTyp.ProformarechnungVK ||
+                                               AktuellbelegTyp == BelegTyp.GutschriftVK ||
+                                               (AktuellbelegTyp == BelegTyp.Lieferschein || AktuellbelegTyp == BelegTyp.Ausgangsrechnung) &&
+                                               (UrsprungbelegTyp == BelegTyp.GutschriftVK || UrsprungbelegTyp == BelegTyp.Rüstschein) ||
                                                AktuellbelegTyp == BelegTyp.Rückrechnung)
                                             {
                                                 throw new ApplicationException(Sprachtools.Translate("Negative Positionsmengen sind für diesen Belegtyp nicht zulässig."));
                                             }
 
-                                            if (AktuellbelegTyp == BelegTyp.Eingangslieferschein)
+                                            if (AktuellbelegTyp == BelegTyp.Wareneingang)
                                             {
                                                 if (UrsprungbelegTyp != BelegTyp.Umlagerung)
                                                 {
@@ -228,7 +228,7 @@ namespace WaWi.Belege.Base
 
                                                 Lagerverwaltung.Um_lagern_AO(lag, null, objlh, gp, Option.Normal, MHD, this.WawiEinrichtung.Lagerhaltungsstrategie, kardexAbgleich);
                                             }
-                                            else if (AktuellbelegTyp == BelegTyp.Rechnung)
+                                            else if (AktuellbelegTyp == BelegTyp.Ausgangsrechnung)
                                             {
                                                 // After a delivery note the goods are already in the
                                                 // goods-issue store, so a negative invoice moves
@@ -260,7 +260,7 @@ namespace WaWi.Belege.Base
                                     }
                                     else
                                     {
-                                        if (AktuellbelegTyp == BelegTyp.Eingangslieferschein)
+                                        if (AktuellbelegTyp == BelegTyp.Wareneingang)
                                         {
                                             if (UrsprungbelegTyp == BelegTyp.Umlagerung)
                                             {
@@ -280,7 +280,7 @@ namespace WaWi.Belege.Base
                                                 if (konsignation)
                                                 {
                                                     if (UrsprungbelegTyp == BelegTyp.Bestellung ||
-                                                        UrsprungbelegTyp == BelegTyp.Eingangsgutschrift)
+                                                        UrsprungbelegTyp == BelegTyp.GutschriftEK)
                                                     {
                                                         // Consignment receipts from an order or an inbound
                                                         // credit note go into the supplier consignment
@@ -303,7 +303,7 @@ namespace WaWi.Belege.Base
                                                 Lagerverwaltung.Ein_lagern_AO(lag, dtEK, objlh, gp, Option.Normal, MHD, this.WawiEinrichtung.Lagerhaltungsstrategie, kardexAbgleich);
                                             }
                                         }
-                                        else if (AktuellbelegTyp == BelegTyp.Gutschrift)
+                                        else if (AktuellbelegTyp == BelegTyp.GutschriftVK)
                                         {
                                             if (this.PositionsTyp == PositionsTyp.Lieferung && einlagerung_Erzeugen == true)
                                             {
@@ -371,14 +371,14 @@ namespace WaWi.Belege.Base
                                             var dtk = new EinkaufDaten(0.00M, 0);
                                             Lagerverwaltung.Ein_lagern_AO(lag, dtk, objlh, gp, Option.Normal, MHD, this.WawiEinrichtung.Lagerhaltungsstrategie, kardexAbgleich);
                                         }
-                                        else if (AktuellbelegTyp == BelegTyp.Rechnung ||
-                                            AktuellbelegTyp == BelegTyp.Eingangsgutschrift ||
+                                        else if (AktuellbelegTyp == BelegTyp.Ausgangsrechnung ||
+                                            AktuellbelegTyp == BelegTyp.GutschriftEK ||
                                             AktuellbelegTyp == BelegTyp.Dauerrechnung ||
                                             AktuellbelegTyp == BelegTyp.Reparaturbestellung)
                                         {
                                             if (this.PositionsTyp == PositionsTyp.Lieferung)
                                             {
-                                                if (AktuellbelegTyp == BelegTyp.Eingangsgutschrift && RüstscheinErzeugenEx)
+                                                if (AktuellbelegTyp == BelegTyp.GutschriftEK && RüstscheinErzeugenEx)
                                                 {
                                                     lag.LagerPlatz = LagerManager.GetWareneingangsLagerDefaultPlatz();
                                                 }
@@ -391,17 +391,17 @@ namespace WaWi.Belege.Base
                                             // Sales documents that follow an order, credit note or
                                             // picking slip book in two stages. Stages tells the
                                             // history object to record both steps.
-                                            if (UrsprungbelegTyp == BelegTyp.Kundenauftrag ||
-                                                UrsprungbelegTyp == BelegTyp.Gutschrift ||
-                                                UrsprungbelegTyp == BelegTyp.Kommissionierschein)
+                                            if (UrsprungbelegTyp == BelegTyp.Auftrag ||
+                                                UrsprungbelegTyp == BelegTyp.GutschriftVK ||
+                                                UrsprungbelegTyp == BelegTyp.Rüstschein)
                                                 objlh.Stages = 2;
 
                                             if (konsignation)
                                             {
-                                                if (AktuellbelegTyp == BelegTyp.Rechnung)
+                                                if (AktuellbelegTyp == BelegTyp.Ausgangsrechnung)
                                                 {
-                                                    if (UrsprungbelegTyp == BelegTyp.Kundenauftrag ||
-                                                        UrsprungbelegTyp == BelegTyp.Kommissionierschein)
+                                                    if (UrsprungbelegTyp == BelegTyp.Auftrag ||
+                                                        UrsprungbelegTyp == BelegTyp.Rüstschein)
                                                     {
                                                         if (EinkaufKonsignation)
                                                         {
@@ -431,7 +431,7 @@ namespace WaWi.Belege.Base
 
                                                         Lagerverwaltung.Um_lagern_AO(lag, null, objlh, gp, Option.Normal, MHD, this.WawiEinrichtung.Lagerhaltungsstrategie, kardexAbgleich);
                                                     }
-                                                    else if (UrsprungbelegTyp == BelegTyp.Gutschrift)
+                                                    else if (UrsprungbelegTyp == BelegTyp.GutschriftVK)
                                                     {
                                                         if (EinkaufKonsignation)
                                                         {
@@ -453,7 +453,7 @@ namespace WaWi.Belege.Base
                                                         Lagerverwaltung.Um_lagern_AO(lag, null, objlh, gp, Option.Normal, MHD, this.WawiEinrichtung.Lagerhaltungsstrategie, kardexAbgleich);
                                                     }
                                                 }
-                                                else if (AktuellbelegTyp == BelegTyp.Eingangsgutschrift &&
+                                                else if (AktuellbelegTyp == BelegTyp.GutschriftEK &&
                                                          BelegTypen.IstRückgabeauftrag(UrsprungbelegTyp))
                                                 {
                                                     // For an inbound credit note on a return order: when
@@ -472,7 +472,7 @@ namespace WaWi.Belege.Base
 
                                                     Lagerverwaltung.Aus_lagern_AO(lag, null, objlh, gp, Option.Normal, MHD, this.WawiEinrichtung.Lagerhaltungsstrategie, kardexAbgleich);
                                                 }
-                                                else if (AktuellbelegTyp == BelegTyp.Eingangsgutschrift &&
+                                                else if (AktuellbelegTyp == BelegTyp.GutschriftEK &&
                                                          UrsprungbelegTyp == BelegTyp.Rüstschein)
                                                 {
                                                     lag.UrsprungsLagerPlatz = LagerManager.GetWarenausgangsLagerDefaultPlatz();
@@ -481,7 +481,7 @@ namespace WaWi.Belege.Base
                                             }
                                             else
                                             {
-                                                if (AktuellbelegTyp == BelegTyp.Eingangsgutschrift &&
+                                                if (AktuellbelegTyp == BelegTyp.GutschriftEK &&
                                                     BelegTypen.IstRückgabeauftrag(UrsprungbelegTyp))
                                                 {
                                                     if (EinlagerungErzeugen)
@@ -497,7 +497,7 @@ namespace WaWi.Belege.Base
                                                                                       ? zielLager
                                                                                       : lag.UrsprungsLagerPlatz;
                                                         }
-                                                        else if (UrsprungbelegTyp == BelegTyp.Eingangsproformarechnung)
+                                                        else if (UrsprungbelegTyp == BelegTyp.ProformarechnungEK)
                                                         {
                                                             // Tells the stock routine to take the source bin
                                                             // given here rather than determining one itself.
@@ -513,14 +513,14 @@ namespace WaWi.Belege.Base
                                                         lag.UrsprungsLagerPlatz = VorgängerPosition.ZielLager;
                                                     }
                                                 }
-                                                else if (AktuellbelegTyp == BelegTyp.Eingangsgutschrift &&
+                                                else if (AktuellbelegTyp == BelegTyp.GutschriftEK &&
                                                          UrsprungbelegTyp == BelegTyp.Rüstschein &&
                                                          WawiEinrichtung.ChaotischeLagerführung &&
                                                          BestellungsPosition.ZielLager == LagerManager.GetChaotischesLagerDefaultPlatz())
                                                 {
                                                     lag.UrsprungsLagerPlatz = LagerManager.GetWarenausgangsLagerDefaultPlatz();
                                                 }
-                                                else if (AktuellbelegTyp == BelegTyp.Eingangsgutschrift &&
+                                                else if (AktuellbelegTyp == BelegTyp.GutschriftEK &&
                                                          UrsprungbelegTyp == BelegTyp.Rüstschein)
                                                 {
                                                     lag.UrsprungsLagerPlatz = VorgängerPosition.ZielLager;
@@ -536,7 +536,7 @@ namespace WaWi.Belege.Base
                                                 lag.LagerPlatz = LagerManager.GetWarenausgangsLagerDefaultPlatz();
                                             }
 
-                                            if (UrsprungbelegTyp == BelegTyp.Kundenauftrag)
+                                            if (UrsprungbelegTyp == BelegTyp.Auftrag)
                                                 objlh.Stages = 2;
 
                                             // For sales consignment, goods leave either the
@@ -545,7 +545,7 @@ namespace WaWi.Belege.Base
                                             // goods-issue store. After a credit note with a
                                             // put-away document, they leave the goods-receipt bin
                                             // instead.
-                                            if ((UrsprungbelegTyp == BelegTyp.Gutschrift || UrsprungbelegTyp == BelegTyp.Kundenauftrag)
+                                            if ((UrsprungbelegTyp == BelegTyp.GutschriftVK || UrsprungbelegTyp == BelegTyp.Auftrag)
                                                 && lag.VerkaufKonsignation)
                                             {
                                                 if (EinkaufKonsignation)
@@ -554,7 +554,7 @@ namespace WaWi.Belege.Base
                                                 }
                                                 else
                                                 {
-                                                    if (EinlagerungErzeugen && UrsprungbelegTyp == BelegTyp.Gutschrift)
+                                                    if (EinlagerungErzeugen && UrsprungbelegTyp == BelegTyp.GutschriftVK)
                                                         lag.UrsprungsLagerPlatz = LagerManager.GetWareneingangsLagerDefaultPlatz();
                                                     else
                                                         lag.UrsprungsLagerPlatz = lag.UrsprungsLagerPlatz ??
@@ -565,7 +565,7 @@ namespace WaWi.Belege.Base
 
                                                 lag.LagerPlatz = LagerManager.Get_LagerDefaultPlatz(LagerTyp.Warenausgangslager);
                                             }
-                                            else if (UrsprungbelegTyp == BelegTyp.Kommissionierschein
+                                            else if (UrsprungbelegTyp == BelegTyp.Rüstschein
                                                 && lag.VerkaufKonsignation)
                                             {
                                                 if (EinkaufKonsignation)
@@ -582,7 +582,7 @@ namespace WaWi.Belege.Base
 
                                                 lag.LagerPlatz = LagerManager.Get_LagerDefaultPlatz(LagerTyp.Warenausgangslager);
                                             }
-                                            else if (UrsprungbelegTyp == BelegTyp.Gutschrift
+                                            else if (UrsprungbelegTyp == BelegTyp.GutschriftVK
                                                 && lag.VerkaufKonsignation
                                                 && EinlagerungErzeugen)
                                             {
@@ -593,7 +593,7 @@ namespace WaWi.Belege.Base
                                             Lagerverwaltung.Um_lagern_AO(lag, null, objlh, gp, Option.Normal, MHD, this.WawiEinrichtung.Lagerhaltungsstrategie, kardexAbgleich);
                                         }
                                         else if (AktuellbelegTyp == BelegTyp.Eingangsrechnung ||
-                                                 AktuellbelegTyp == BelegTyp.Kommissionierschein ||
+                                                 AktuellbelegTyp == BelegTyp.Rüstschein ||
                                                  AktuellbelegTyp == BelegTyp.Reparaturauftrag ||
                                                  AktuellbelegTyp == BelegTyp.Umlagerung ||
                                                  AktuellbelegTyp == BelegTyp.Entnahmeschein ||
@@ -602,7 +602,7 @@ namespace WaWi.Belege.Base
                                             if (PositionsTyp == PositionsTyp.Lieferung)
                                             {
                                                 if (AktuellbelegTyp == BelegTyp.Eingangsrechnung ||
-                                                    AktuellbelegTyp == BelegTyp.Kommissionierschein)
+                                                    AktuellbelegTyp == BelegTyp.Rüstschein)
                                                 {
                                                     lag.UrsprungsLagerPlatz = LagerManager.GetWareneingangsLagerDefaultPlatz();
                                                 }
@@ -616,7 +616,7 @@ namespace WaWi.Belege.Base
                                             // goods-receipt bin to the supplier consignment store,
                                             // or to the article's default store (else the document
                                             // default) when there is no purchase consignment.
-                                            if (konsignation && AktuellbelegTyp == BelegTyp.Kommissionierschein)
+                                            if (konsignation && AktuellbelegTyp == BelegTyp.Rüstschein)
                                             {
                                                 lag.UrsprungsLagerPlatz = LagerManager.GetWareneingangsLagerDefaultPlatz();
 
@@ -645,7 +645,7 @@ namespace WaWi.Belege.Base
                                                         switch (urprungbelegTyp)
                                                         {
                                                             case BelegTyp.Eingangsrechnung:
-                                                            case BelegTyp.Eingangsverbrauchsmeldung:
+                                                            case BelegTyp.VerbrauchsmeldungLKL:
                                                                 lag.UrsprungsLagerPlatz = LagerManager.Get_LagerDefaultPlatz(
                                                                     LagerTyp.Lieferantenkonsignationslager);
                                                                 break;
@@ -665,7 +665,7 @@ namespace WaWi.Belege.Base
                                                         }
                                                         else lag.UrsprungsLagerPlatz = lag.UrsprungsLagerPlatz ?? beleg.DefaultLagerplatz;
                                                     }
-                                                    else if (UrsprungbelegTyp == BelegTyp.Eingangsproformarechnung)
+                                                    else if (UrsprungbelegTyp == BelegTyp.ProformarechnungEK)
                                                     {
                                                         lag.UrsprungsLagerPlatz = LagerManager.GetWareneingangsLagerDefaultPlatz();
                                                     }
@@ -680,7 +680,7 @@ namespace WaWi.Belege.Base
                                             }
                                             else if (konsignation &&
                                                      AktuellbelegTyp == BelegTyp.Eingangsrechnung &&
-                                                     UrsprungbelegTyp == BelegTyp.Eingangslieferschein &&
+                                                     UrsprungbelegTyp == BelegTyp.Wareneingang &&
                                                      EinlagerungErzeugen)
                                             {
                                                 lag.UrsprungsLagerPlatz = LagerManager.GetWareneingangsLagerDefaultPlatz();
@@ -703,7 +703,7 @@ namespace WaWi.Belege.Base
                                         }
                                         else if (konsignation &&
                                                  AktuellbelegTyp == BelegTyp.Verbrauchsmeldung &&
-                                                 UrsprungbelegTyp == BelegTyp.Rechnung)
+                                                 UrsprungbelegTyp == BelegTyp.Ausgangsrechnung)
                                         {
                                             // A consumption report on a consignment invoice
                                             // removes the consumed quantity from the customer
@@ -712,7 +712,7 @@ namespace WaWi.Belege.Base
                                             Lagerverwaltung.Aus_lagern_AO(lag, null, objlh, gp, Option.Normal, MHD, this.WawiEinrichtung.Lagerhaltungsstrategie, kardexAbgleich);
                                         }
                                         else if (konsignation &&
-                                                 AktuellbelegTyp == BelegTyp.Eingangsverbrauchsmeldung &&
+                                                 AktuellbelegTyp == BelegTyp.VerbrauchsmeldungLKL &&
                                                  vkstrnr == 0)
                                         {
                                             // Consumption reports are built only once per
@@ -764,7 +764,7 @@ namespace WaWi.Belege.Base
                             var nLpTyp = _bestellposition.PositionReservieren == true
                                                            ? LagerplanungsTyp.Reserviert
                                                            : LagerplanungsTyp.Verfügt;
-                            if (AktuellbelegTyp == BelegTyp.Eingangslieferschein)
+                            if (AktuellbelegTyp == BelegTyp.Wareneingang)
                             {
                                 // Only an inbound delivery note that follows a main document
                                 // releases ordered quantities. Negative receipts release allocated
@@ -806,21 +806,21 @@ namespace WaWi.Belege.Base
                             }
                             else if (AktuellbelegTyp == BelegTyp.Lieferschein ||
                                      ((!BelegTypen.IstRüstbeleg(UrsprungbelegTyp))
-                                     && (AktuellbelegTyp == BelegTyp.Rechnung)))
+                                     && (AktuellbelegTyp == BelegTyp.Ausgangsrechnung)))
                             {
                                 foreach (ArtikelObjekt lag in lagerobjekte)
                                 {
                                     // On invoices, planning objects of bill-of-materials positions
                                     // are skipped. Their components are released elsewhere.
                                     if (lag.LagerplanungsObjekt == null ||
-                                        AktuellbelegTyp != BelegTyp.Rechnung ||
+                                        AktuellbelegTyp != BelegTyp.Ausgangsrechnung ||
                                         lag.LagerplanungsObjekt.Positionstyp != PositionsTyp.Stückliste)
                                     {
                                         // Sales consignment on a delivery note: the reservation at
                                         // the source store is released, then an ordered entry is
                                         // created at the customer consignment store. The ordered
                                         // entry records the stock now held by the customer.
-                                        if (AktuellbelegTyp == BelegTyp.Lieferschein && UrsprungbelegTyp == BelegTyp.Kundenauftrag && lag.VerkaufKonsignation)
+                                        if (AktuellbelegTyp == BelegTyp.Lieferschein && UrsprungbelegTyp == BelegTyp.Auftrag && lag.VerkaufKonsignation)
                                         {
                                             if (EinkaufKonsignation)
                                             {
@@ -840,8 +840,8 @@ namespace WaWi.Belege.Base
                                             this.Lagerplanung_Erstellen_2T_rdy(lag, LagerplanungsTyp.Bestellt, false);
                                         }
                                         else if (konsignation &&
-                                            AktuellbelegTyp == BelegTyp.Rechnung &&
-                                                 UrsprungbelegTyp == BelegTyp.Kundenauftrag)
+                                            AktuellbelegTyp == BelegTyp.Ausgangsrechnung &&
+                                                 UrsprungbelegTyp == BelegTyp.Auftrag)
                                         {
                                             if (EinkaufKonsignation)
                                             {
@@ -863,8 +863,8 @@ namespace WaWi.Belege.Base
                                             this.Lagerplanung_Erstellen_2T_rdy(lag, nLpTyp, false);
                                         }
                                         else if (konsignation &&
-                                                 AktuellbelegTyp == BelegTyp.Rechnung &&
-                                                 UrsprungbelegTyp == BelegTyp.Gutschrift)
+                                                 AktuellbelegTyp == BelegTyp.Ausgangsrechnung &&
+                                                 UrsprungbelegTyp == BelegTyp.GutschriftVK)
                                         {
                                             lag.UrsprungsLagerPlatz = LagerManager.Get_LagerDefaultPlatz(LagerTyp.Kundenkonsignationslager);
                                             this.Lagerplanung_Erstellen_2T_rdy(lag, nLpTyp, false);
@@ -884,8 +884,8 @@ namespace WaWi.Belege.Base
 
                                             if (AktuellbelegTyp == BelegTyp.Lieferschein)
                                             {
-                                                if (UrsprungbelegTyp == BelegTyp.Gutschrift ||
-                                                    UrsprungbelegTyp == BelegTyp.Kommissionierschein)
+                                                if (UrsprungbelegTyp == BelegTyp.GutschriftVK ||
+                                                    UrsprungbelegTyp == BelegTyp.Rüstschein)
                                                 {
                                                     if (lag.VerkaufKonsignation)
                                                     {
@@ -900,8 +900,8 @@ namespace WaWi.Belege.Base
                                                 }
                                             }
 
-                                            if (AktuellbelegTyp == BelegTyp.Rechnung &&
-                                                     UrsprungbelegTyp == BelegTyp.Kommissionierschein &&
+                                            if (AktuellbelegTyp == BelegTyp.Ausgangsrechnung &&
+                                                     UrsprungbelegTyp == BelegTyp.Rüstschein &&
                                                      lag.VerkaufKonsignation)
                                             {
                                                 lag.UrsprungsLagerPlatz = LagerManager.Get_LagerDefaultPlatz(LagerTyp.Kundenkonsignationslager);
@@ -922,7 +922,7 @@ namespace WaWi.Belege.Base
                                             }
 
                                             else if (AktuellbelegTyp == BelegTyp.Lieferschein &&
-                                                     UrsprungbelegTyp == BelegTyp.Gutschrift &&
+                                                     UrsprungbelegTyp == BelegTyp.GutschriftVK &&
                                                      lag.VerkaufKonsignation)
                                             {
 
@@ -931,9 +931,9 @@ namespace WaWi.Belege.Base
 
                                             }
                                             else if ((AktuellbelegTyp == BelegTyp.Lieferschein &&
-                                                      UrsprungbelegTyp == BelegTyp.Kundenauftrag) ||
-                                                     (AktuellbelegTyp == BelegTyp.Rechnung &&
-                                                     UrsprungbelegTyp == BelegTyp.Kundenauftrag))
+                                                      UrsprungbelegTyp == BelegTyp.Auftrag) ||
+                                                     (AktuellbelegTyp == BelegTyp.Ausgangsrechnung &&
+                                                     UrsprungbelegTyp == BelegTyp.Auftrag))
                                             {
                                                 // Negative quantities were planned as ordered when
                                                 // the order was created (see the Kundenauftrag
@@ -948,7 +948,7 @@ namespace WaWi.Belege.Base
                                     }
                                 }
                             }
-                            else if (konsignation && AktuellbelegTyp == BelegTyp.Rechnung && UrsprungbelegTyp == BelegTyp.Lieferschein)
+                            else if (konsignation && AktuellbelegTyp == BelegTyp.Ausgangsrechnung && UrsprungbelegTyp == BelegTyp.Lieferschein)
                             {
                                 foreach (ArtikelObjekt lag in lagerobjekte)
                                 {
@@ -962,7 +962,7 @@ namespace WaWi.Belege.Base
                                 }
                             }
                             else if (AktuellbelegTyp == BelegTyp.Rüstschein ||
-                                     ((!BelegTypen.IstRüstbeleg(UrsprungbelegTyp)) && AktuellbelegTyp == BelegTyp.Eingangsgutschrift))
+                                     ((!BelegTypen.IstRüstbeleg(UrsprungbelegTyp)) && AktuellbelegTyp == BelegTyp.GutschriftEK))
                             {
                                 foreach (ArtikelObjekt lag in lagerobjekte)
                                 {
@@ -973,7 +973,7 @@ namespace WaWi.Belege.Base
                                     if (!konsignation &&
                                         BelegTypen.IstRückgabeauftrag(UrsprungbelegTyp))
                                     {
-                                        if (AktuellbelegTyp == BelegTyp.Eingangsgutschrift ||
+                                        if (AktuellbelegTyp == BelegTyp.GutschriftEK ||
                                             AktuellbelegTyp == BelegTyp.Rüstschein)
                                         {
                                             if (EinlagerungErzeugen)
@@ -995,7 +995,7 @@ namespace WaWi.Belege.Base
                                     if (konsignation &&
                                         BelegTypen.IstRückgabeauftrag(UrsprungbelegTyp))
                                     {
-                                        if (AktuellbelegTyp == BelegTyp.Eingangsgutschrift ||
+                                        if (AktuellbelegTyp == BelegTyp.GutschriftEK ||
                                             AktuellbelegTyp == BelegTyp.Rüstschein)
                                         {
                                             lag.UrsprungsLagerPlatz =
@@ -1005,7 +1005,7 @@ namespace WaWi.Belege.Base
                                     }
                                 }
                             }
-                            else if (AktuellbelegTyp == BelegTyp.Gutschrift)
+                            else if (AktuellbelegTyp == BelegTyp.GutschriftVK)
                             {
                                 foreach (ArtikelObjekt lag in lagerobjekte)
                                 {
@@ -1043,8 +1043,8 @@ namespace WaWi.Belege.Base
                                     }
                                 }
                             }
-                            else if (AktuellbelegTyp == BelegTyp.Kommissionierschein &&
-                                     (BelegTypen.IstRücknahmeauftrag(UrsprungbelegTyp) || UrsprungbelegTyp == BelegTyp.Gutschrift) &&
+                            else if (AktuellbelegTyp == BelegTyp.Rüstschein &&
+                                     (BelegTypen.IstRücknahmeauftrag(UrsprungbelegTyp) || UrsprungbelegTyp == BelegTyp.GutschriftVK) &&
                                      RüstscheinErzeugen == false)
                             {
                                 foreach (ArtikelObjekt lag in lagerobjekte)
@@ -1070,7 +1070,7 @@ namespace WaWi.Belege.Base
                                 }
 
                             }
-                            else if (AktuellbelegTyp == BelegTyp.Kundenauftrag)
+                            else if (AktuellbelegTyp == BelegTyp.Auftrag)
                             {
                                 foreach (ArtikelObjekt lag in lagerobjekte)
                                 {
@@ -1123,7 +1123,7 @@ namespace WaWi.Belege.Base
                                     // Other origins are skipped by continue.
                                     if (!konsignation)
                                     {
-                                        if (UrsprungbelegTyp == BelegTyp.Eingangslieferschein)
+                                        if (UrsprungbelegTyp == BelegTyp.Wareneingang)
                                         {
                                             lag.LagerPlatz = EinlagerungErzeugen ? LagerManager.GetWareneingangsLagerDefaultPlatz() : zielLager ?? beleg.DefaultLagerplatz;
                                         }
@@ -1138,15 +1138,15 @@ namespace WaWi.Belege.Base
 
                                         this.Lagerplanung_Erstellen_2T_rdy(lag, LagerplanungsTyp.Rückgabe, false);
                                     }
-                                    else if (UrsprungbelegTyp == BelegTyp.Eingangsverbrauchsmeldung ||
+                                    else if (UrsprungbelegTyp == BelegTyp.VerbrauchsmeldungLKL ||
                                              UrsprungbelegTyp == BelegTyp.Eingangsrechnung ||
-                                             UrsprungbelegTyp == BelegTyp.Eingangslieferschein)
+                                             UrsprungbelegTyp == BelegTyp.Wareneingang)
                                     {
                                         // Consignment returns are planned at the supplier
                                         // consignment store when the goods came through an inbound
                                         // invoice or an inbound consumption report. Otherwise they
                                         // are planned at the goods-receipt bin.
-                                        lag.LagerPlatz = (UrsprungbelegTyp == BelegTyp.Eingangsrechnung || UrsprungbelegTyp == BelegTyp.Eingangsverbrauchsmeldung)
+                                        lag.LagerPlatz = (UrsprungbelegTyp == BelegTyp.Eingangsrechnung || UrsprungbelegTyp == BelegTyp.VerbrauchsmeldungLKL)
                                             ? LagerManager.Get_LagerDefaultPlatz(LagerTyp.Lieferantenkonsignationslager)
                                             : LagerManager.GetWareneingangsLagerDefaultPlatz();
 
@@ -1163,7 +1163,7 @@ namespace WaWi.Belege.Base
                                 }
 
                             }
-                            else if (AktuellbelegTyp == BelegTyp.Einlagerungsschein)
+                            else if (AktuellbelegTyp == BelegTyp.Einlagerung)
                             {
                                 foreach (ArtikelObjekt lag in lagerobjekte)
                                 {
@@ -1172,7 +1172,7 @@ namespace WaWi.Belege.Base
                                         switch (urprungbelegTyp)
                                         {
                                             case BelegTyp.Eingangsrechnung:
-                                            case BelegTyp.Eingangsverbrauchsmeldung:
+                                            case BelegTyp.VerbrauchsmeldungLKL:
                                                 lag.UrsprungsLagerPlatz = LagerManager.Get_LagerDefaultPlatz(
                                                     LagerTyp.Lieferantenkonsignationslager);
                                                 break;
@@ -1199,7 +1199,7 @@ namespace WaWi.Belege.Base
                             }
                             else if (konsignation &&
                                      AktuellbelegTyp == BelegTyp.Verbrauchsmeldung &&
-                                     UrsprungbelegTyp == BelegTyp.Rechnung)
+                                     UrsprungbelegTyp == BelegTyp.Ausgangsrechnung)
                             {
                                 foreach (ArtikelObjekt lag in lagerobjekte)
                                 {
@@ -1210,7 +1210,7 @@ namespace WaWi.Belege.Base
                             }
                             else if (konsignation &&
                                      AktuellbelegTyp == BelegTyp.Eingangsrechnung &&
-                                     UrsprungbelegTyp == BelegTyp.Eingangslieferschein)
+                                     UrsprungbelegTyp == BelegTyp.Wareneingang)
                             {
                                 foreach (ArtikelObjekt lag in lagerobjekte)
                                 {
@@ -1225,7 +1225,7 @@ namespace WaWi.Belege.Base
                                 // store are released only for sales consignment objects, and only
                                 // when the origin is a picking slip, or a credit note with neither
                                 // a put-away document nor a picking slip.
-                                if (UrsprungbelegTyp == BelegTyp.Kommissionierschein || (UrsprungbelegTyp == BelegTyp.Gutschrift && EinlagerungErzeugen == false && RüstscheinErzeugen == false))
+                                if (UrsprungbelegTyp == BelegTyp.Rüstschein || (UrsprungbelegTyp == BelegTyp.GutschriftVK && EinlagerungErzeugen == false && RüstscheinErzeugen == false))
                                 {
                                     foreach (ArtikelObjekt lag in lagerobjekte)
                                     {

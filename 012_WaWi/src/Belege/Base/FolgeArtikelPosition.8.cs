@@ -63,8 +63,8 @@ namespace WaWi.Belege.Base
                     BelegTyp VorgängerBelegTyp = VorgängerPosition.Beleg.BelegTyp;
                     // Types further back in the chain default to Keiner when the chain is shorter,
                     // so comparisons against them simply fail.
-                    BelegTyp UrsprungsbelegTyp = VorVorgängerPosition?.Beleg.BelegTyp ?? BelegTyp.Keiner;
-                    BelegTyp ErsterBelegTyp = VorVorgängerPosition?.VorgängerPosition?.Beleg.BelegTyp ?? BelegTyp.Keiner;
+                    BelegTyp UrsprungsbelegTyp = VorVorgängerPosition?.Beleg.BelegTyp ?? BelegTyp.Unknown;
+                    BelegTyp ErsterBelegTyp = VorVorgängerPosition?.VorgängerPosition?.Beleg.BelegTyp ?? BelegTyp.Unknown;
                     int verbrauchtemsldg = 0;
                     bool LagerGebucht = false;
                     if (ArtikelIDListe.Count > 0)
@@ -133,7 +133,7 @@ namespace WaWi.Belege.Base
                                                 Lagerverwaltung.Aus_lagern_AO(ArtikelObjekt, null, Bewegung, Partner, Option.Rückgängig, MHD, WawiEinrichtung.Lagerhaltungsstrategie, Kardex);
                                             }
                                         }
-                                        else if (AktuellerBelegTyp == BelegTyp.Einlagerungsschein || AktuellerBelegTyp == BelegTyp.Entnahmeschein)
+                                        else if (AktuellerBelegTyp == BelegTyp.Einlagerung || AktuellerBelegTyp == BelegTyp.Entnahmeschein)
                                         {
                                             if (PositionsTyp == PositionsTyp.Strecke)
                                             {
@@ -200,7 +200,7 @@ namespace WaWi.Belege.Base
                                         {
                                             ArtikelObjekt.LagerPlatz = LagerManager.GetWareneingangsLagerDefaultPlatz();
                                         }
-                                        if (konsignationBeleg && (VorgängerBelegTyp == BelegTyp.Bestellung || VorgängerBelegTyp == BelegTyp.Rücksendung))
+                                        if (konsignationBeleg && (VorgängerBelegTyp == BelegTyp.Bestellung || VorgängerBelegTyp == BelegTyp.Warenrückgabe))
                                         {
                                             // Consignment receipts came in on the goods-in place
                                             // when a put-away follows, or otherwise directly on
@@ -249,11 +249,11 @@ namespace WaWi.Belege.Base
                                         }
                                     }
                                 }
-                                else if (AktuellerBelegTyp == BelegTyp.Lieferschein || AktuellerBelegTyp == BelegTyp.Rücksendung || AktuellerBelegTyp == BelegTyp.Warenausgang || AktuellerBelegTyp == BelegTyp.EinkaufWarenausgang)
+                                else if (AktuellerBelegTyp == BelegTyp.Lieferschein || AktuellerBelegTyp == BelegTyp.Warenrückgabe || AktuellerBelegTyp == BelegTyp.Warenausgang || AktuellerBelegTyp == BelegTyp.EinkaufWarenausgang)
                                 {
                                     // Drop-shipment lines that went through a picking slip sit on
                                     // the goods-out place.
-                                    if (PositionsTyp == PositionsTyp.Strecke && (VorgängerBelegTyp == BelegTyp.Rüstschein || VorgängerBelegTyp == BelegTyp.Rücksendungsrüstschein))
+                                    if (PositionsTyp == PositionsTyp.Strecke && (VorgängerBelegTyp == BelegTyp.Rüstschein || VorgängerBelegTyp == BelegTyp.RüstscheinWR))
                                     {
                                         ArtikelObjekt.UrsprungsLagerPlatz = LagerManager.GetWarenausgangsLagerDefaultPlatz();
                                     }
@@ -298,16 +298,16 @@ namespace WaWi.Belege.Base
                                         // normal inbound booking, not with the reversal option.
                                         Lagerverwaltung.Ein_lagern_AO(ArtikelObjekt, null, Bewegung, Partner, Option.Normal, MHD, WawiEinrichtung.Lagerhaltungsstrategie, Kardex);
                                     }
-                                    else if (konsignationBeleg && AktuellerBelegTyp == BelegTyp.Rücksendung && BelegTypen.IstRückgabeauftrag(VorgängerBelegTyp))
+                                    else if (konsignationBeleg && AktuellerBelegTyp == BelegTyp.Warenrückgabe && BelegTypen.IstRückgabeauftrag(VorgängerBelegTyp))
                                     {
                                         ArtikelObjekt.UrsprungsLagerPlatz = LagerManager.Get_LagerDefaultPlatz(LagerTyp.Lieferantenkonsignationslager);
                                         Lagerverwaltung.Aus_lagern_AO(ArtikelObjekt, null, Bewegung, Partner, Option.Rückgängig, MHD, WawiEinrichtung.Lagerhaltungsstrategie, Kardex);
                                     }
-                                    else if (!konsignationBeleg && AktuellerBelegTyp == BelegTyp.Rücksendung && BelegTypen.IstRückgabeauftrag(VorgängerBelegTyp))
+                                    else if (!konsignationBeleg && AktuellerBelegTyp == BelegTyp.Warenrückgabe && BelegTypen.IstRückgabeauftrag(VorgängerBelegTyp))
                                     {
                                         if (EinlagerungErzeugen)
                                         {
-                                            if (UrsprungsbelegTyp == BelegTyp.Einlagerungsschein || ErsterBelegTyp == BelegTyp.Einlagerungsschein)
+                                            if (UrsprungsbelegTyp == BelegTyp.Einlagerung || ErsterBelegTyp == BelegTyp.Einlagerung)
                                             {
                                                 // With chaotic storage and the chaotic default as
                                                 // target, the stock is taken from this line's target
@@ -329,12 +329,12 @@ namespace WaWi.Belege.Base
                                         }
                                         Lagerverwaltung.Aus_lagern_AO(ArtikelObjekt, null, Bewegung, Partner, Option.Rückgängig, MHD, WawiEinrichtung.Lagerhaltungsstrategie, Kardex);
                                     }
-                                    else if (AktuellerBelegTyp == BelegTyp.Rücksendung && VorgängerBelegTyp == BelegTyp.Rücksendungsrüstschein && WawiEinrichtung.ChaotischeLagerführung && BestellungsPosition.ZielLager == LagerManager.GetChaotischesLagerDefaultPlatz())
+                                    else if (AktuellerBelegTyp == BelegTyp.Warenrückgabe && VorgängerBelegTyp == BelegTyp.RüstscheinWR && WawiEinrichtung.ChaotischeLagerführung && BestellungsPosition.ZielLager == LagerManager.GetChaotischesLagerDefaultPlatz())
                                     {
                                         ArtikelObjekt.UrsprungsLagerPlatz = LagerManager.GetWarenausgangsLagerDefaultPlatz();
                                         Lagerverwaltung.Aus_lagern_AO(ArtikelObjekt, null, Bewegung, Partner, Option.Rückgängig, MHD, WawiEinrichtung.Lagerhaltungsstrategie, Kardex);
                                     }
-                                    else if (AktuellerBelegTyp == BelegTyp.Rücksendung && VorgängerBelegTyp == BelegTyp.Rücksendungsrüstschein)
+                                    else if (AktuellerBelegTyp == BelegTyp.Warenrückgabe && VorgängerBelegTyp == BelegTyp.RüstscheinWR)
                                     {
                                         // The stock goes back onto the target place recorded on
                                         // the return picking slip.
@@ -379,17 +379,17 @@ namespace WaWi.Belege.Base
                                         Lagerverwaltung.Ein_lagern_AO(ArtikelObjekt, null, Bewegung, Partner, Option.Rückgängig, MHD, WawiEinrichtung.Lagerhaltungsstrategie, Kardex);
                                     }
                                 }
-                                else if (AktuellerBelegTyp == BelegTyp.Einlagerungsschein || AktuellerBelegTyp == BelegTyp.Rücknahmeeinlagerung || AktuellerBelegTyp == BelegTyp.Entnahmeschein || AktuellerBelegTyp == BelegTyp.Umlagerung || AktuellerBelegTyp == BelegTyp.Umlagerungsschein || AktuellerBelegTyp == BelegTyp.Rücksendungsrüstschein || AktuellerBelegTyp == BelegTyp.Rüstschein)
+                                else if (AktuellerBelegTyp == BelegTyp.Einlagerung || AktuellerBelegTyp == BelegTyp.Rücknahmeeinlagerung || AktuellerBelegTyp == BelegTyp.Entnahmeschein || AktuellerBelegTyp == BelegTyp.Umlagerung || AktuellerBelegTyp == BelegTyp.Umlagerungsschein || AktuellerBelegTyp == BelegTyp.RüstscheinWR || AktuellerBelegTyp == BelegTyp.Rüstschein)
                                 {
                                     // Drop-shipment lines have no real stock place, so goods-out
                                     // or goods-in default places stand in on the moving side.
                                     if (PositionsTyp == PositionsTyp.Strecke)
                                     {
-                                        if (AktuellerBelegTyp == BelegTyp.Rüstschein || AktuellerBelegTyp == BelegTyp.Rücksendungsrüstschein)
+                                        if (AktuellerBelegTyp == BelegTyp.Rüstschein || AktuellerBelegTyp == BelegTyp.RüstscheinWR)
                                         {
                                             ArtikelObjekt.LagerPlatz = LagerManager.GetWarenausgangsLagerDefaultPlatz();
                                         }
-                                        else if (AktuellerBelegTyp == BelegTyp.Einlagerungsschein || AktuellerBelegTyp == BelegTyp.Rücknahmeeinlagerung)
+                                        else if (AktuellerBelegTyp == BelegTyp.Einlagerung || AktuellerBelegTyp == BelegTyp.Rücknahmeeinlagerung)
                                         {
                                             ArtikelObjekt.UrsprungsLagerPlatz = LagerManager.GetWareneingangsLagerDefaultPlatz();
                                         }
@@ -427,7 +427,7 @@ namespace WaWi.Belege.Base
                                         ArtikelObjekt.UrsprungsLagerPlatz = EinkaufKonsignation ? LagerManager.Get_LagerDefaultPlatz(LagerTyp.Lieferantenkonsignationslager) : ArtikelObjekt.UrsprungsLagerPlatz ?? beleg.DefaultLagerplatz;
                                         ArtikelObjekt.LagerPlatz = LagerManager.Get_LagerDefaultPlatz(LagerTyp.Warenausgangslager);
                                     }
-                                    else if (AktuellerBelegTyp == BelegTyp.Rücksendungsrüstschein && BelegTypen.IstRückgabeauftrag(VorgängerBelegTyp))
+                                    else if (AktuellerBelegTyp == BelegTyp.RüstscheinWR && BelegTypen.IstRückgabeauftrag(VorgängerBelegTyp))
                                     {
                                         ArtikelObjekt.LagerPlatz = LagerManager.GetWarenausgangsLagerDefaultPlatz();
                                         if (EinlagerungErzeugen)
@@ -437,9 +437,9 @@ namespace WaWi.Belege.Base
                                                 // Returns that came from put-away or supplier
                                                 // consumption take stock from the supplier
                                                 // consignment place. Others take it from goods-in.
-                                                ArtikelObjekt.UrsprungsLagerPlatz = UrsprungsbelegTyp == BelegTyp.Einlagerungsschein || UrsprungsbelegTyp == BelegTyp.Lieferantenverbrauchsmeldung ? LagerManager.Get_LagerDefaultPlatz(LagerTyp.Lieferantenkonsignationslager) : LagerManager.GetWareneingangsLagerDefaultPlatz();
+                                                ArtikelObjekt.UrsprungsLagerPlatz = UrsprungsbelegTyp == BelegTyp.Einlagerung || UrsprungsbelegTyp == BelegTyp.VerbrauchsmeldungLKL ? LagerManager.Get_LagerDefaultPlatz(LagerTyp.Lieferantenkonsignationslager) : LagerManager.GetWareneingangsLagerDefaultPlatz();
                                             }
-                                            else if (UrsprungsbelegTyp == BelegTyp.Einlagerungsschein)
+                                            else if (UrsprungsbelegTyp == BelegTyp.Einlagerung)
                                             {
                                                 ArtikelObjekt.UrsprungsLagerPlatz = WawiEinrichtung.ChaotischeLagerführung && BestellungsPosition.ZielLager == LagerManager.GetChaotischesLagerDefaultPlatz() ? zielLager : ArtikelObjekt.UrsprungsLagerPlatz ?? beleg.DefaultLagerplatz;
                                             }
@@ -457,12 +457,12 @@ namespace WaWi.Belege.Base
                                             ArtikelObjekt.UrsprungsLagerPlatz = beleg.DefaultLagerplatz;
                                         }
                                     }
-                                    else if (konsignationBeleg && AktuellerBelegTyp == BelegTyp.Einlagerungsschein && VorgängerBelegTyp == BelegTyp.Wareneingang)
+                                    else if (konsignationBeleg && AktuellerBelegTyp == BelegTyp.Einlagerung && VorgängerBelegTyp == BelegTyp.Wareneingang)
                                     {
                                         ArtikelObjekt.UrsprungsLagerPlatz = LagerManager.GetWareneingangsLagerDefaultPlatz();
                                         ArtikelObjekt.LagerPlatz = LagerManager.Get_LagerDefaultPlatz(LagerTyp.Lieferantenkonsignationslager);
                                     }
-                                    else if (AktuellerBelegTyp == BelegTyp.Einlagerungsschein && VorgängerBelegTyp == BelegTyp.Wareneingang && WawiEinrichtung.ChaotischeLagerführung && BestellungsPosition.ZielLager == LagerManager.GetChaotischesLagerDefaultPlatz())
+                                    else if (AktuellerBelegTyp == BelegTyp.Einlagerung && VorgängerBelegTyp == BelegTyp.Wareneingang && WawiEinrichtung.ChaotischeLagerführung && BestellungsPosition.ZielLager == LagerManager.GetChaotischesLagerDefaultPlatz())
                                     {
                                         ArtikelObjekt.UrsprungsLagerPlatz = LagerManager.GetWareneingangsLagerDefaultPlatz();
                                         ArtikelObjekt.LagerPlatz = zielLager;
@@ -477,7 +477,7 @@ namespace WaWi.Belege.Base
                                     ArtikelObjekt.UrsprungsLagerPlatz = LagerManager.Get_LagerDefaultPlatz(LagerTyp.Kundenkonsignationslager);
                                     Lagerverwaltung.Aus_lagern_AO(ArtikelObjekt, null, Bewegung, Partner, Option.Rückgängig, MHD, WawiEinrichtung.Lagerhaltungsstrategie, Kardex);
                                 }
-                                else if (konsignationBeleg && AktuellerBelegTyp == BelegTyp.Lieferantenverbrauchsmeldung && (VorgängerBelegTyp == BelegTyp.Wareneingang || VorgängerBelegTyp == BelegTyp.Einlagerungsschein))
+                                else if (konsignationBeleg && AktuellerBelegTyp == BelegTyp.VerbrauchsmeldungLKL && (VorgängerBelegTyp == BelegTyp.Wareneingang || VorgängerBelegTyp == BelegTyp.Einlagerung))
                                 {
                                     // The consumption report is reversed once per position, not
                                     // once per article object. The counter is local, so the guard
@@ -744,17 +744,17 @@ namespace WaWi.Belege.Base
                                         Lagerplanung_Erstellen_2T_rdy(ArtikelObjekt, LagerplanungsTyp.Verfügt, true);
                                     }
                                 }
-                                else if (AktuellerBelegTyp == BelegTyp.Rücksendungsrüstschein || !BelegTypen.IstRüstbeleg(VorgängerBelegTyp) && AktuellerBelegTyp == BelegTyp.Rücksendung)
+                                else if (AktuellerBelegTyp == BelegTyp.RüstscheinWR || !BelegTypen.IstRüstbeleg(VorgängerBelegTyp) && AktuellerBelegTyp == BelegTyp.Warenrückgabe)
                                 {
                                     foreach (ArtikelObjekt ArtikelObjekt in ArtikelIDListe)
                                     {
-                                        bool RücksendungsBeleg = AktuellerBelegTyp == BelegTyp.Rücksendung || AktuellerBelegTyp == BelegTyp.Rücksendungsrüstschein;
+                                        bool RücksendungsBeleg = AktuellerBelegTyp == BelegTyp.Warenrückgabe || AktuellerBelegTyp == BelegTyp.RüstscheinWR;
                                         if (!konsignationBeleg && BelegTypen.IstRückgabeauftrag(VorgängerBelegTyp) && RücksendungsBeleg)
                                         {
                                             // After a supplier complaint with a put-away not
                                             // traced to a put-away slip, the return is planned on
                                             // the goods-in place.
-                                            if (EinlagerungErzeugen && UrsprungsbelegTyp != BelegTyp.Einlagerungsschein && ErsterBelegTyp != BelegTyp.Einlagerungsschein && VorgängerBelegTyp == BelegTyp.Lieferantenreklamation)
+                                            if (EinlagerungErzeugen && UrsprungsbelegTyp != BelegTyp.Einlagerung && ErsterBelegTyp != BelegTyp.Einlagerung && VorgängerBelegTyp == BelegTyp.Lieferantenreklamation)
                                             {
                                                 ArtikelObjekt.LagerPlatz = LagerManager.GetWareneingangsLagerDefaultPlatz();
                                             }
@@ -813,12 +813,12 @@ namespace WaWi.Belege.Base
                                         {
                                             if (konsignationBeleg)
                                             {
-                                                if (VorgängerBelegTyp == BelegTyp.Lieferantenverbrauchsmeldung || VorgängerBelegTyp == BelegTyp.Einlagerungsschein || VorgängerBelegTyp == BelegTyp.Wareneingang)
+                                                if (VorgängerBelegTyp == BelegTyp.VerbrauchsmeldungLKL || VorgängerBelegTyp == BelegTyp.Einlagerung || VorgängerBelegTyp == BelegTyp.Wareneingang)
                                                 {
                                                     // Put-away and supplier consumption predecessors
                                                     // planned on the supplier consignment place, and
                                                     // goods receipts planned on goods-in.
-                                                    ArtikelObjekt.LagerPlatz = VorgängerBelegTyp == BelegTyp.Einlagerungsschein || VorgängerBelegTyp == BelegTyp.Lieferantenverbrauchsmeldung ? LagerManager.Get_LagerDefaultPlatz(LagerTyp.Lieferantenkonsignationslager) : LagerManager.GetWareneingangsLagerDefaultPlatz();
+                                                    ArtikelObjekt.LagerPlatz = VorgängerBelegTyp == BelegTyp.Einlagerung || VorgängerBelegTyp == BelegTyp.VerbrauchsmeldungLKL ? LagerManager.Get_LagerDefaultPlatz(LagerTyp.Lieferantenkonsignationslager) : LagerManager.GetWareneingangsLagerDefaultPlatz();
                                                     Lagerplanung_Rückgängig_2T_rdy(ArtikelObjekt, LagerplanungsTyp.Rückgabe);
                                                 }
                                             }
@@ -827,7 +827,7 @@ namespace WaWi.Belege.Base
                                                 ArtikelObjekt.UrsprungsLagerPlatz = EinlagerungErzeugen ? LagerManager.GetWareneingangsLagerDefaultPlatz() : ArtikelObjekt.UrsprungsLagerPlatz ?? (ArtikelObjekt.Artikel == null || ArtikelObjekt.Artikel.BasisArtikel.DefaultLager == null ? beleg.DefaultLagerplatz : ArtikelObjekt.Artikel.BasisArtikel.DefaultLager);
                                                 Lagerplanung_Rückgängig_2T_rdy(ArtikelObjekt, LagerplanungsTyp.Rückgabe);
                                             }
-                                            else if (VorgängerBelegTyp == BelegTyp.Einlagerungsschein)
+                                            else if (VorgängerBelegTyp == BelegTyp.Einlagerung)
                                             {
                                                 ArtikelObjekt.LagerPlatz = ArtikelObjekt.UrsprungsLagerPlatz ?? (ArtikelObjekt.Artikel == null || ArtikelObjekt.Artikel.BasisArtikel.DefaultLager == null ? beleg.DefaultLagerplatz : ArtikelObjekt.Artikel.BasisArtikel.DefaultLager);
                                                 Lagerplanung_Rückgängig_2T_rdy(ArtikelObjekt, LagerplanungsTyp.Rückgabe);
@@ -835,7 +835,7 @@ namespace WaWi.Belege.Base
                                         }
                                     }
                                 }
-                                else if (AktuellerBelegTyp == BelegTyp.Auftragsbestätigung)
+                                else if (AktuellerBelegTyp == BelegTyp.Auftrag)
                                 {
                                     foreach (ArtikelObjekt ArtikelObjekt in ArtikelIDListe)
                                     {
@@ -861,7 +861,7 @@ namespace WaWi.Belege.Base
                                     {
                                         if (konsignationBeleg)
                                         {
-                                            ArtikelObjekt.UrsprungsLagerPlatz = UrsprungsbelegTyp == BelegTyp.Einlagerungsschein || UrsprungsbelegTyp == BelegTyp.Lieferantenverbrauchsmeldung ? LagerManager.Get_LagerDefaultPlatz(LagerTyp.Lieferantenkonsignationslager) : LagerManager.GetWareneingangsLagerDefaultPlatz();
+                                            ArtikelObjekt.UrsprungsLagerPlatz = UrsprungsbelegTyp == BelegTyp.Einlagerung || UrsprungsbelegTyp == BelegTyp.VerbrauchsmeldungLKL ? LagerManager.Get_LagerDefaultPlatz(LagerTyp.Lieferantenkonsignationslager) : LagerManager.GetWareneingangsLagerDefaultPlatz();
                                         }
 
                                         LagerplanungsTyp LagerPlanungstypTemp;
@@ -896,7 +896,7 @@ namespace WaWi.Belege.Base
                                     }
                                 }
                             }
-                            else if (AktuellerBelegTyp == BelegTyp.Gutschrift)
+                            else if (AktuellerBelegTyp == BelegTyp.GutschriftVK)
                             {
                                 // Credit notes restore ordered consignment planning only after a
                                 // return put-away, or after returns with no put-away or picking

@@ -21,7 +21,7 @@ namespace WaWi.Belege.Base
         /// </summary>
         public Lieferanschrift Lieferanschriftladen()
         {
-            if (beleg.BelegTyp == BelegTyp.VerkaufLieferschein)
+            if (beleg.BelegTyp == BelegTyp.Lieferschein)
             {
                 int fixeLieferanschriftID;
                 // Zero means no fixed delivery address is set on the document.
@@ -61,7 +61,7 @@ namespace WaWi.Belege.Base
             basisArtikelPosition.BelegAbhängigeWerteLaden(BestellungsPosition.Beleg);
             // A delivery note only takes the order address when it has no address yet; other
             // document types add it whenever it is not already listed.
-            if (basisArtikelPosition.Lieferanschrift != null && !Beleg.Lieferanschriften.Contains(basisArtikelPosition.Lieferanschrift) && (Beleg.BelegTyp != BelegTyp.VerkaufLieferschein || Beleg.Lieferanschriften.Count == 0))
+            if (basisArtikelPosition.Lieferanschrift != null && !Beleg.Lieferanschriften.Contains(basisArtikelPosition.Lieferanschrift) && (Beleg.BelegTyp != BelegTyp.Lieferschein || Beleg.Lieferanschriften.Count == 0))
             {
                 Beleg.Lieferanschriften.Add(basisArtikelPosition.Lieferanschrift);
             }

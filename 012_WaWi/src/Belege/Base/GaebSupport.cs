@@ -735,8 +735,8 @@ namespace WaWi.Belege.Base
             // purchase credit note; istAmbEinkaufbeleg keeps only the value from the last
             // document. The type key marks the result as a progress invoice.
             auftrag.BelegTyp = istAmbEinkaufbeleg
-                ? BelegTyp.Einkaufsgutschrift
-                : BelegTyp.Einkaufsrechnung;
+                ? BelegTyp.GutschriftEK
+                : BelegTyp.Eingangsrechnung;
             auftrag.TypSchlüssel = TypSchlüssel.Abschlagsrechnung; // als A(bschlag für den GAEB exakt)FO speichern
             ReturnListe.Add(auftrag);
 

@@ -250,7 +250,7 @@ namespace WaWi.Belege.Base
 								// Orders and purchase orders, and zero-quantity positions, do not
 								// carry remaining quantities back.
 								if ((BtQB != BelegTyp.Auftrag)
-									&& (BtQB != BelegTyp.Einkaufsauftrag)
+									&& (BtQB != BelegTyp.Bestellung)
 									&& (FolgeverarbeitungsPosition.Menge != 0))
 								{
 									ParameterArray PA = new ParameterArray();
@@ -964,7 +964,7 @@ namespace WaWi.Belege.Base
 				{
 					Variante var = null;
 
-					if (sp.Art == PositionsTyp.Artikelposition)
+					if (sp.Art == PositionsTyp.Artikel)
 					{
 						var = Variante.Load(sp.ArtikelID);
 					}
@@ -1045,7 +1045,7 @@ namespace WaWi.Belege.Base
 				}
 				else
 				//  R/GS: von Stornoabrechnung rückwärts nach oben
-				if ((ZB_TypSchlüssel >= TypSchlüssel.Abschlagrechnung) && (ZB_TypSchlüssel <= TypSchlüssel.Stornoabrechnung))
+				if ((ZB_TypSchlüssel >= TypSchlüssel.Abschlagsrechnung) && (ZB_TypSchlüssel <= TypSchlüssel.Stornoabrechnung))
 				{
 					FolgeArtikelPosition FolP = Pos as FolgeArtikelPosition;
 					if (FolP != null)
@@ -1073,8 +1073,8 @@ namespace WaWi.Belege.Base
 				return FMath.Clamp(Pos.Menge - Pos.InRechnung, 0, Pos.Menge - Pos.AbgerufeneMenge);
 			}
 			else
-			if ((ZielBelegTyp == BelegTyp.Vorauszahlung) && (Pos.Beleg.BelegTyp == BelegTyp.Auftragsbestätigung) ||
-				(ZielBelegTyp == BelegTyp.eVorauszahlung) && (Pos.Beleg.BelegTyp == BelegTyp.eAuftragsbestätigung))
+			if ((ZielBelegTyp == BelegTyp.Vorauszahlung) && (Pos.Beleg.BelegTyp == BelegTyp.Auftrag) ||
+				(ZielBelegTyp == BelegTyp.eVorauszahlung) && (Pos.Beleg.BelegTyp == BelegTyp.Auftrag))
 			{
 				return Pos.Menge - Pos.AbgerufeneMenge;
 			}
@@ -1101,7 +1101,7 @@ namespace WaWi.Belege.Base
 					sel += "FROM einkaufartikelpositionen eap  \n";
 					sel += "JOIN einkaufbeleg eb ON eb.BelegID = eap.BelegID  \n";
 					sel += "WHERE VorgaengerPositionID = " + Pos.ID.ToString();
-					sel += " AND BelegTyp = " + ((BelegTypen.IstEinkaufbeleg(Pos.Beleg.BelegTyp)) ? (int)BelegTyp.Lieferantengutschrift : (int)BelegTyp.Kundengutschrift);
+					sel += " AND BelegTyp = " + ((BelegTypen.IstEinkaufbeleg(Pos.Beleg.BelegTyp)) ? (int)BelegTyp.GutschriftEK : (int)BelegTyp.GutschriftVK);
 					System.Collections.IList sum = DatabaseLibrary.DbConnection.Current.getSingleColumn(sel);
 					if (sum != null && sum.Count > 0)
 					{
@@ -1203,13 +1203,13 @@ namespace WaWi.Belege.Base
 			PositionsTyp pt;
 			//  Kaution?
 			if (BelegTypen.IstVerkaufbeleg(Beleg.BelegTyp) && (FA.KBS))
-				pt = PositionsTyp.KBS;
+				pt = PositionsTyp.Kundenbeistellung;
 			else
 			//  Bestellung: "Kaution für Beistellung"?
 			if (BelegTypen.IstEinkaufbeleg(Beleg.BelegTyp) && (FA.LBS))
-				pt = PositionsTyp.LBS;
+				pt = PositionsTyp.Lieferantenbeistellung;
 			else
-				pt = PositionsTyp.Artikelposition;
+				pt = PositionsTyp.Artikel;
 
 			IArtikelPosition Pos = new BasisArtikelPosition(Beleg, pt, true);
 
@@ -1229,7 +1229,7 @@ namespace WaWi.Belege.Base
 			}
 
 			//  LBS: FibuKonto = null
-			if ((pt == PositionsTyp.KBS) || (pt == PositionsTyp.LBS))
+			if ((pt == PositionsTyp.Kundenbeistellung) || (pt == PositionsTyp.Lieferantenbeistellung))
 			{
 				// Deposit lines carry no price, discount, account or tax key, and are booked into
 				// the customer or supplier provision store.
@@ -1244,7 +1244,7 @@ namespace WaWi.Belege.Base
 					? LagerEinrichtung.GetEinrichtung().Standardlager : Pos.Artikel.BasisArtikel.DefaultLager;
 
 				//  Hilfslager
-				if (pt == PositionsTyp.LBS)
+				if (pt == PositionsTyp.Lieferantenbeistellung)
 					Pos.ZielLager = Lager.GetLieferantenbeistellLager().DefaultLagerPlatz;
 				else
 				{
@@ -1523,7 +1523,7 @@ namespace WaWi.Belege.Base
 		{
 			IBeleg Beleg = OrigPos.Beleg;
 			PositionsTyp pt;
-			pt = PositionsTyp.GebindeträgerPosition;
+			pt = PositionsTyp.Gebindeträger;
 
 			IArtikelPosition Pos = new BasisArtikelPosition(Beleg, pt, true);
 			Belege.ArtikeldatenInPosÜbernehmen(Pos, GbT.GebindeträgerArtikel, true, OrigPos, true);
@@ -1677,7 +1677,7 @@ namespace WaWi.Belege.Base
 			decimal BasisBetrag = 0;
 			foreach (IArtikelPosition Pos in Beleg.ArtikelPositionen)
 			{
-				if ((Pos.PositionsTyp != PositionsTyp.LBS) && (Pos.PositionsTyp != PositionsTyp.KBS))
+				if ((Pos.PositionsTyp != PositionsTyp.Lieferantenbeistellung) && (Pos.PositionsTyp != PositionsTyp.Kundenbeistellung))
 				{
 					if (Pos.QStSchlüsselGewinn != null)
 					{
@@ -1992,7 +1992,7 @@ namespace WaWi.Belege.Base
 		{
 			if (Pos.bEkVkEinheitenUnterschiedlich && !Pos.bVerkaufseinheitAusgewählt && (Menge != 0))
 			{
-				decimal EkZuLagerFaktor = (Pos.PositionsTyp == PositionsTyp.KBS) ? Pos.EinheitUmrechnungsFaktorZurBerechnung : Pos.FaktorEkZuLagerZurBerechnung;
+				decimal EkZuLagerFaktor = (Pos.PositionsTyp == PositionsTyp.Kundenbeistellung) ? Pos.EinheitUmrechnungsFaktorZurBerechnung : Pos.FaktorEkZuLagerZurBerechnung;
 				// The factor is rounded to the quantity decimal places; a result of 0 falls back
 				// to the unrounded factor so the division below cannot fail.
 				decimal RundenNach = FMath.Round(EkZuLagerFaktor, ZephirEinrichtung.GetEinrichtung().MengenangabenNKS);
@@ -2170,10 +2170,10 @@ namespace WaWi.Belege.Base
 							{
 								Rabatt RbNRab = (Rabatt)lv.SelectedItems[0].Tag;
 
-								if (RbNRab.QuellBelegTyp == BelegTyp.Einkaufsauftrag)
+								if (RbNRab.QuellBelegTyp == BelegTyp.Bestellung)
 								{
 									string QuellBelegID = DatabaseLibrary.DbConnection.Current.gettext(
-										"SELECT BelegID FROM einkaufbeleg WHERE Belegnummer=@Belegnummer AND BelegTyp=" + (int)BelegTyp.Einkaufsauftrag,
+										"SELECT BelegID FROM einkaufbeleg WHERE Belegnummer=@Belegnummer AND BelegTyp=" + (int)BelegTyp.Bestellung,
 										new DatabaseLibrary.Parameter("@Belegnummer", RbNRab.PreisQuelle));
 									if (!string.IsNullOrEmpty(QuellBelegID))
 										Pos.QuellBelegIdOhneQuellbeleg = QuellBelegID;

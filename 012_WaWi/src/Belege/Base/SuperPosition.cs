@@ -158,7 +158,7 @@ namespace WaWi.Belege.Base
 
         public override PositionsTyp PositionsTyp
         {
-            get { return First?.PositionsTyp ?? PositionsTyp.Superposition; }
+            get { return First?.PositionsTyp ?? PositionsTyp.MetaPosition; }
             set
             {
                 throw new NotImplementedException();
@@ -337,7 +337,7 @@ namespace WaWi.Belege.Base
         {
             get
             {
-                return First?.Positionstyp ?? PositionsTyp.Superposition;
+                return First?.Positionstyp ?? PositionsTyp.MetaPosition;
             }
         }
 
@@ -2493,7 +2493,7 @@ namespace WaWi.Belege.Base
             if (!isGutschrift)
             {
                 int BelegTyp1 = Konsignation ? (int)BelegTyp.EinkaufKonsignation : (int)BelegTyp.Einkauf;
-                int BelegTyp2 = Konsignation ? (int)BelegTyp.Eingang : (int)BelegTyp.Lieferung;
+                int BelegTyp2 = Konsignation ? (int)BelegTyp.Wareneingang : (int)BelegTyp.Lieferschein;
                 strStatement += " IF(eb1.Belegtyp IS NOT NULL AND eb1.BelegTyp=" + (isEinkaufBeleg ? BelegTyp1 : BelegTyp2)
                     + ",eb1.dateAusgang, IF(eb2.Belegtyp IS NOT NULL AND eb2.BelegTyp="
                     + (isEinkaufBeleg ? BelegTyp1 : BelegTyp2) + ",eb2.dateAusgang,"
@@ -2510,9 +2510,9 @@ namespace WaWi.Belege.Base
                 int BelegEK = isEinkaufBeleg ? (int)BelegTyp.Bestellung : (int)BelegTyp.Verkauf;
                 int BelegTyp1 = isEinkaufBeleg
                     ? (Konsignation ? (int)BelegTyp.EinkaufKonsignation : (int)BelegTyp.Einkauf)
-                    : (Konsignation ? (int)BelegTyp.Eingang : (int)BelegTyp.Lieferung);
+                    : (Konsignation ? (int)BelegTyp.Wareneingang : (int)BelegTyp.Lieferschein);
 
-                strStatement += " IF(ebr.Belegtyp=" + (isEinkaufBeleg ? (int)BelegTyp.Gutschrift : (int)BelegTyp.GutschriftVerkauf)
+                strStatement += " IF(ebr.Belegtyp=" + (isEinkaufBeleg ? (int)BelegTyp.GutschriftVK : (int)BelegTyp.GutschriftVK)
                     + ",IF(eb1.Belegtyp IS NOT NULL AND eb1.BelegTyp=" + BelegEK
                     + ",eb1.dateAusgang,IF(eb2.Belegtyp IS NOT NULL AND eb2.BelegTyp=" + BelegEK
                     + ",eb2.dateAusgang,NULL)),IF(eb1.Belegtyp IS NOT NULL AND eb1.BelegTyp=" + BelegTyp1

@@ -212,14 +212,14 @@ namespace WaWi.Belege.Bedarfsliste
                                      " JOIN einkaufbeleg beleg ON lp.WaWiBelegID=beleg.BelegID " +
                                      " WHERE lp.VariantenID = " + ekv.ArtikelID.ToString() +
                                      " AND lo.bBedarfsliste = 1 AND (beleg.BelegTyp = " + ((int)BelegTyp.Bestellung).ToString() +
-                                     " OR beleg.BelegTyp = " + ((int)BelegTyp.Aufragsbestätigung).ToString() + ") GROUP BY beleg.BelegTyp";
+                                     " OR beleg.BelegTyp = " + ((int)BelegTyp.AbrufAuftrag).ToString() + ") GROUP BY beleg.BelegTyp";
                         using (IDataReaderEx rec = DbConnection.Current.getResultReaderEx(sql))
                         {
                             while (rec.Read())
                             {
                                 // Example: with call-off orders excluded and 5 units planned on
                                 // order confirmations at this place, Verfügt drops by 5.
-                                if (!mitAbrufAufträgen && rec.GetInt32("BelegTyp") == (int)BelegTyp.Aufragsbestätigung) //auftrag
+                                if (!mitAbrufAufträgen && rec.GetInt32("BelegTyp") == (int)BelegTyp.AbrufAuftrag) //auftrag
                                     ekv.Verfügt -= rec.GetInt32("Menge");
                                 if (!mitAbrufBestellungen && rec.GetInt32("BelegTyp") == (int)BelegTyp.Bestellung) //bestellungen
                                     ekv.Bestellt -= rec.GetInt32("Menge");
@@ -285,12 +285,12 @@ namespace WaWi.Belege.Bedarfsliste
             ZDictionary<HashKeyGenerator, Einkaufsvorschlag> Aktualliste = new ZDictionary<HashKeyGenerator, Einkaufsvorschlag>();
             // Both filters are left open here and closed further down, so more document types can
             // be added with OR.
-            string belegtypen = string.Format("(b.BelegTyp={0} OR b.BelegTyp={1}", (int)BelegTyp.OffeneBestellung, (int)BelegTyp.AuftragsbestätigungInArbeit);
+            string belegtypen = string.Format("(b.BelegTyp={0} OR b.BelegTyp={1}", (int)BelegTyp.Auftrag, (int)BelegTyp.Bestellung);
             // The second filter only applies to additional positions. It never includes call-off
             // orders.
-            string belegtypen2 = string.Format("(b.BelegTyp={0}", (int)BelegTyp.AuftragsbestätigungInArbeit);
+            string belegtypen2 = string.Format("(b.BelegTyp={0}", (int)BelegTyp.Bestellung);
             if (mitAbrufAufträgen)
-                belegtypen += string.Format(" OR b.BelegTyp={0}", (int)BelegTyp.Aufragsbestätigung);
+                belegtypen += string.Format(" OR b.BelegTyp={0}", (int)BelegTyp.AbrufAuftrag);
             if (mitAbrufBestellungen)
             {
                 belegtypen += string.Format(" OR b.BelegTyp={0}", (int)BelegTyp.Bestellung);
@@ -555,7 +555,7 @@ namespace WaWi.Belege.Bedarfsliste
                 artikelBestandsbedingung.BelegPosID = Bedarfsliste.GetNullsafeInt("BapID", 0);
                 // Order confirmations still in progress are listed as purchase orders. All other
                 // documents are listed as orders.
-                if (AuftragOder == (BelegTyp)BelegTyp.AuftragsbestätigungInArbeit)
+                if (AuftragOder == (BelegTyp)BelegTyp.Bestellung)
                     einkaufsvorschlag.Bestellungen.Add(artikelBestandsbedingung);
                 else
                     einkaufsvorschlag.Aufträge.Add(artikelBestandsbedingung);
@@ -982,7 +982,7 @@ namespace WaWi.Belege.Bedarfsliste
                     // but they are not listed as sources, and they do not trigger the catalogue
                     // lookup.
                     if ((mitAbrufAufträgen && mitAbrufBestellungen) || rec.IsDBNull("BelegTyp") ||
-                        ((mitAbrufAufträgen || rec.GetInt32("BelegTyp") != (int)BelegTyp.Aufragsbestätigung) &&
+                        ((mitAbrufAufträgen || rec.GetInt32("BelegTyp") != (int)BelegTyp.AbrufAuftrag) &&
                          (mitAbrufBestellungen || rec.GetInt32("BelegTyp") != (int)BelegTyp.Bestellung)))
                     {
                         if (Ltyp == LagerplanungsTyp.Bestellt)

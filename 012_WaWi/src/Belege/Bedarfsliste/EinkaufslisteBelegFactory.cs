@@ -451,7 +451,7 @@ namespace WaWi.Belege.Bedarfsliste
 						if (beleg == null)
 						{
 
-							beleg = bc.Erzeuge_Beleg(BelegTyp, new Token(), TypSchlüssel.keine);
+							beleg = bc.Erzeuge_Beleg(BelegTyp, new Token(), TypSchlüssel.Standard);
 						}
 						string Sammeltext = "";
 						try

@@ -26,8 +26,8 @@ namespace WaWi.Belege.Belegautomation
 		/// </summary>
 		private Sammelrechnung(BelegController Belegcontroller)
 		{
-			ausgangsrechnung = (Belegcontroller == null)?BelegController.BelegErzeugen(WindowsControlLibrary.Belege.BelegTyp.Rechnung_VK, null):
-                Belegcontroller.Erzeuge_Beleg(WindowsControlLibrary.Belege.BelegTyp.Rechnung_VK,
+			ausgangsrechnung = (Belegcontroller == null)?BelegController.BelegErzeugen(WindowsControlLibrary.Belege.BelegTyp.Ausgangsrechnung, null):
+                Belegcontroller.Erzeuge_Beleg(WindowsControlLibrary.Belege.BelegTyp.Ausgangsrechnung,
 				null,WindowsControlLibrary.Belege.TypSchlüssel.Standard);			
 		}
 		public Sammelrechnung(WaWi.Geschäftspartner.Geschäftspartner Kunde, BelegController Contoller) : this (Contoller)

@@ -1104,7 +1104,7 @@ namespace WaWi.Belege.Kommissionierlisten
                     IArtikelPosition bap = ((IArtikelPosition)position);
                     if (bap.VorgängerPosition != null)
                     {
-                        string posauftragbezahlt = dbConn.gettext("select bBezahlt from einkaufbeleg b,EinkaufArtikelPositionen p,BestellungArtikelPositionen bap where p.BelegID=b.BelegID and b.BelegTyp=? and bap.BestellungArtikelPositionenID=p.BestellungArtikelPositionenID and bap.BestellungID=?", new Parameter("BelegTyp", BelegTyp.Proformarechnung), new Parameter("BelegID", bap.VorgängerPosition.BelegID));
+                        string posauftragbezahlt = dbConn.gettext("select bBezahlt from einkaufbeleg b,EinkaufArtikelPositionen p,BestellungArtikelPositionen bap where p.BelegID=b.BelegID and b.BelegTyp=? and bap.BestellungArtikelPositionenID=p.BestellungArtikelPositionenID and bap.BestellungID=?", new Parameter("BelegTyp", BelegTyp.ProformarechnungVK), new Parameter("BelegID", bap.VorgängerPosition.BelegID));
                         if (posauftragbezahlt != null)
                         {
                             if (int.Parse(posauftragbezahlt) == 0)
@@ -1119,7 +1119,7 @@ namespace WaWi.Belege.Kommissionierlisten
                 }
             }
             //Haupbeleg prüfen
-            string auftragbezahlt = dbConn.gettext("select bBezahlt from einkaufbeleg b,EinkaufArtikelPositionen p,BestellungArtikelPositionen bap where p.BelegID=b.BelegID and b.BelegTyp=? and bap.BestellungArtikelPositionenID=p.BestellungArtikelPositionenID and bap.BestellungID=?", new Parameter("BelegTyp", BelegTyp.Proformarechnung), new Parameter("BelegID", Beleg.ID));
+            string auftragbezahlt = dbConn.gettext("select bBezahlt from einkaufbeleg b,EinkaufArtikelPositionen p,BestellungArtikelPositionen bap where p.BelegID=b.BelegID and b.BelegTyp=? and bap.BestellungArtikelPositionenID=p.BestellungArtikelPositionenID and bap.BestellungID=?", new Parameter("BelegTyp", BelegTyp.ProformarechnungVK), new Parameter("BelegID", Beleg.ID));
             if (auftragbezahlt != null)
             {
                 if (int.Parse(auftragbezahlt) == 0)

@@ -397,7 +397,7 @@ namespace WaWi.Belege.Kommissionierlisten
         throw new ZephirIllegalOperationException(Sprachtools.Translate("Es wurde keine Belegposition zur Überprüfung übergeben."));
       Message = "";
       decimal soll = this.Liefermenge;
-      decimal ist = BelegBase.MaxÜberführungsMenge(BelegTyp.Lieferschein, BelegTyp.Rechnung, TypSchlüssel.Rechnung, Pos, false);
+      decimal ist = BelegBase.MaxÜberführungsMenge(BelegTyp.Lieferschein, BelegTyp.Ausgangsrechnung, TypSchlüssel.Rechnung, Pos, false);
 
       if (ist < soll ||
         (Pos.GetMaxLieferMenge(LieferbarkeitsTyp.Direkt, false, false) < soll

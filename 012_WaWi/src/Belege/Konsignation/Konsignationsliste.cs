@@ -927,7 +927,7 @@ namespace WaWi.Belege.Konsignation
             // Only purchase orders and orders qualify. They must have an open, not fully returned
             // remainder and the purchase consignment flag, and they must be stored on the default
             // place of the supplier consignment storage.
-            return " (b.BelegTyp = " + ((Int32)BelegTyp.Einkaufsauftrag)
+            return " (b.BelegTyp = " + ((Int32)BelegTyp.Bestellung)
                 + " OR b.BelegTyp = " + ((Int32)BelegTyp.Bestellung) + " )"
 				+ " AND eap.fpRetouremenge < eap.fpMenge "
 				+ " AND bap.bEinkaufKonsignation = 1 "

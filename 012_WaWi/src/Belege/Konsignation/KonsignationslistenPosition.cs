@@ -437,7 +437,7 @@ namespace WaWi.Belege.Konsignation
             // Einkauf document types are measured against transfer into Einkaufauftrag, all others
             // against Lieferschein.
             decimal maxAbruf =
-	            BelegBase.MaxÜberführungsMenge(this.belegTyp, BelegTypen.IstEinkaufbeleg(this.belegTyp) ? BelegTyp.Einkaufauftrag : BelegTyp.Lieferschein, TypSchlüssel.AbNormal, Pos, false );
+	            BelegBase.MaxÜberführungsMenge(this.belegTyp, BelegTypen.IstEinkaufbeleg(this.belegTyp) ? BelegTyp.Bestellung : BelegTyp.Lieferschein, TypSchlüssel.AbNormal, Pos, false );
 	        // Without an article there is no stock rule to apply, so the check passes.
 	        if ( maxAbruf < sollmenge && Pos.Artikel != null )
 			{

@@ -475,12 +475,12 @@ namespace WaWi.Belege.Konsignation
 
         private void verkaufsdatenbestimmen()
         {
-            if ((bo.ZielBelegTypOriginal == BelegTyp.Rechnung &&
-                (bo.UrsprungsbelegTyp == BelegTyp.Verkaufsauftrag ||
+            if ((bo.ZielBelegTypOriginal == BelegTyp.Ausgangsrechnung &&
+                (bo.UrsprungsbelegTyp == BelegTyp.Auftrag ||
                     bo.UrsprungsbelegTyp == BelegTyp.Montageauftrag ||
                     bo.UrsprungsbelegTyp == BelegTyp.Lieferschein)) ||
                  (bo.ZielBelegTypOriginal == BelegTyp.Lieferschein &&
-                 (bo.UrsprungsbelegTyp == BelegTyp.Verkaufsauftrag ||
+                 (bo.UrsprungsbelegTyp == BelegTyp.Auftrag ||
                     bo.UrsprungsbelegTyp == BelegTyp.Montageauftrag ||
                     bo.UrsprungsbelegTyp == BelegTyp.Lieferschein)))
             {
@@ -492,7 +492,7 @@ namespace WaWi.Belege.Konsignation
             {
                 if (bo.ArtPos.EinkaufKonsignation == true && bo.ArtPos.VerkaufKonsignation == true)
                 {
-                    if (bo.ArtPos.VorgängerPosition.VorgängerPosition.VorgängerPosition.Beleg.BelegTyp == BelegTyp.RücklieferungKunde)
+                    if (bo.ArtPos.VorgängerPosition.VorgängerPosition.VorgängerPosition.Beleg.BelegTyp == BelegTyp.Warenrücknahme)
                     {
                         if (bo.ArtPos.EinlagerungErzeugen == true && bo.ArtPos.RüstscheinErzeugen == true)
                         {
@@ -531,7 +531,7 @@ namespace WaWi.Belege.Konsignation
             {
                 if (bo.ArtPos.RüstscheinErzeugen == true)
                 {
-                    if (bo.ArtPos.VorgängerPosition.VorgängerPosition.Beleg.BelegTyp == BelegTyp.RücklieferungKunde)
+                    if (bo.ArtPos.VorgängerPosition.VorgängerPosition.Beleg.BelegTyp == BelegTyp.Warenrücknahme)
                     {
                         verkaufsBelegID =
                             bo.ArtPos.VorgängerPosition.VorgängerPosition.VorgängerPosition.VorgängerBelegID;
@@ -546,7 +546,7 @@ namespace WaWi.Belege.Konsignation
                 }
                 else
                 {
-                    if (bo.ArtPos.VorgängerPosition.VorgängerPosition.Beleg.BelegTyp == BelegTyp.RücklieferungKunde)
+                    if (bo.ArtPos.VorgängerPosition.VorgängerPosition.Beleg.BelegTyp == BelegTyp.Warenrücknahme)
                     {
                         verkaufsBelegID = bo.ArtPos.VorgängerPosition.VorgängerPosition.VorgängerPosition.BelegID;
                         verkaufpositionID = bo.ArtPos.VorgängerPosition.VorgängerPosition.VorgängerPosition.ID;

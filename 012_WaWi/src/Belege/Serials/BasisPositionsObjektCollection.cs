@@ -51,7 +51,7 @@ namespace WaWi.Belege.Serials
 			{
 				new ColumnDescriptor("Objekt", "int")
 			};
-			if (((Interfaces.IPosition)pos).PositionsTyp == PositionsTyp.Gebinde)
+			if (((Interfaces.IPosition)pos).PositionsTyp == PositionsTyp.Gebindeträger)
 			{
 				zdt = new ZephirDataTable(DbConnection.Current, "bestellunggebindeobjekt", "SELECT * FROM bestellunggebindeobjekt WHERE BestellungGebindePositionenID=" + pos.ID.ToString(), columns, new string[1]
 				{

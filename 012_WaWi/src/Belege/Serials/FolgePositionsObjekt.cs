@@ -159,7 +159,7 @@ namespace WaWi.Belege.Serials
         {
             get
             {
-                bool isGebinde = pos != null && pos.PositionsTyp == PositionsTyp.Gebinde;
+                bool isGebinde = pos != null && pos.PositionsTyp == PositionsTyp.Gebindeträger;
                 string mengen = PositionsEinzelObjekt.Mengenabfrage(isGebinde, false, isGebinde ? EinkaufGebindeObjektID : EinkaufArtikelObjektID, true);
                 object obj = DbConnection.Current.getScalar(mengen);
                 if (obj != null)
@@ -175,7 +175,7 @@ namespace WaWi.Belege.Serials
         {
             get
             {
-                bool isPositionsTypGebinde = pos != null && pos.PositionsTyp == PositionsTyp.Gebinde;
+                bool isPositionsTypGebinde = pos != null && pos.PositionsTyp == PositionsTyp.Gebindeträger;
                 string mengen = PositionsEinzelObjekt.Mengenabfrage(isPositionsTypGebinde, true, isPositionsTypGebinde ? EinkaufGebindeObjektID : EinkaufArtikelObjektID, true);
                 object obj = DbConnection.Current.getScalar(mengen);
                 if (obj != null)
@@ -218,7 +218,7 @@ namespace WaWi.Belege.Serials
                 {
                     foreach (FolgePositionsObjekt einzelObjekt in pos.VorgängerPosition.EinzelObjekte)
                     {
-                        if (einzelObjekt.Position.PositionsTyp == PositionsTyp.Gebinde)
+                        if (einzelObjekt.Position.PositionsTyp == PositionsTyp.Gebindeträger)
                         {
                             if (einzelObjekt.EinkaufGebindeObjektID == VorgängerID)
                                 return einzelObjekt;
@@ -458,13 +458,13 @@ namespace WaWi.Belege.Serials
         {
             get
             {
-                if (pos != null && pos.PositionsTyp == PositionsTyp.Gebinde)
+                if (pos != null && pos.PositionsTyp == PositionsTyp.Gebindeträger)
                     return zdr.GetNullsafeInt("VorgaengerGebindeObjektID", 0);
                 return zdr.GetNullsafeInt("VorgaengerArtikelObjektID", 0);
             }
             set
             {
-                if (pos != null && pos.PositionsTyp == PositionsTyp.Gebinde)
+                if (pos != null && pos.PositionsTyp == PositionsTyp.Gebindeträger)
                     zdr["VorgaengerGebindeObjektID"] = value;
                 else
                     zdr["VorgaengerArtikelObjektID"] = value;
@@ -532,7 +532,7 @@ namespace WaWi.Belege.Serials
             zdr[zdr.ObjektIndex] = (object) this;
             foreach (PositionsEinzelObjekt einzelObjekt in pos.BestellungsPosition.EinzelObjekte)
             {
-                if (pos.PositionsTyp == PositionsTyp.Gebinde)
+                if (pos.PositionsTyp == PositionsTyp.Gebindeträger)
                 {
                     if (einzelObjekt.BestellungGebindeObjektID == BestellungGebindeObjektID)
                     {
@@ -561,7 +561,7 @@ namespace WaWi.Belege.Serials
             // The position's collection must be a FolgePositionsObjektCollection, because the new
             // row is appended to its table.
             zdr = (pos.EinzelObjekte as FolgePositionsObjektCollection).SerialsTable.AddDataRow();
-            if (pos != null && pos.PositionsTyp == PositionsTyp.Gebinde)
+            if (pos != null && pos.PositionsTyp == PositionsTyp.Gebindeträger)
             {
                 zdr["BestellungGebindeObjektID"] = objekt.BestellungGebindeObjektID;
                 zdr["EinkaufGebindePositionenID"] = pos.ID;
@@ -576,7 +576,7 @@ namespace WaWi.Belege.Serials
             // For invoices the source object is updated and saved at once. A consignment invoice
             // predecessor passes on the net purchase price. Except for return positions, the
             // purchase date is set to the database's current date.
-            if (pos.Beleg.BelegTyp == BelegTyp.Rechnung)
+            if (pos.Beleg.BelegTyp == BelegTyp.Ausgangsrechnung)
             {
                 if (pos.VorgängerPosition.Beleg.BelegTyp == BelegTyp.Konsignationsrechnung)
                     objekt.EKP = pos.EinzelNettoEKP;
@@ -632,7 +632,7 @@ namespace WaWi.Belege.Serials
             FolgePositionsObjekt folgePositionsObjekt = objekt as FolgePositionsObjekt;
             if (folgePositionsObjekt == null)
                 return;
-            if (folgePositionsObjekt.Position.PositionsTyp == PositionsTyp.Gebinde)
+            if (folgePositionsObjekt.Position.PositionsTyp == PositionsTyp.Gebindeträger)
                 VorgängerID = folgePositionsObjekt.EinkaufGebindeObjektID;
             else
                 VorgängerID = folgePositionsObjekt.EinkaufArtikelObjektID;
@@ -660,7 +660,7 @@ namespace WaWi.Belege.Serials
         public List<IPositionsEinzelObjekt> LadeArtikelObjekteAusGebindeObjekt(IArtikelPosition artikelposition)
         {
             List<IPositionsEinzelObjekt> list = new List<IPositionsEinzelObjekt>();
-            if (Position.PositionsTyp != PositionsTyp.Gebinde)
+            if (Position.PositionsTyp != PositionsTyp.Gebindeträger)
                 return list;
             FolgePositionsObjekt folgePositionsObjekt = this;
             string objektIds = "SELECT EinkaufArtikelObjektID AS ID FROM GebindeEinkaufArtikelObjektZuordnung " + "WHERE EinkaufGebindeObjektID = " + folgePositionsObjekt.EinkaufGebindeObjektID.ToString();

@@ -93,7 +93,7 @@ namespace WaWi.Belege.Serials
 			};
 			// Bundle lines keep their entries in the bundle table, all other lines in the article
 			// table.
-			if (pos.PositionsTyp == PositionsTyp.Gebinde)
+			if (pos.PositionsTyp == PositionsTyp.Gebindeträger)
 			{
 				zdt = new ZephirDataTable(DbConnection.Current, "einkaufgebindeobjekt", "SELECT * FROM einkaufgebindeobjekt WHERE EinkaufGebindePositionenID=" + pos.ID.ToString(), columns, new string[1]
 				{

@@ -82,7 +82,7 @@ namespace WaWi.Belege.Serials
             überführungsMenge = Menge;
         }
 
-        private bool IstGebinde => pos != null && pos.PositionsTyp == PositionsTyp.Gebinde;
+        private bool IstGebinde => pos != null && pos.PositionsTyp == PositionsTyp.Gebindeträger;
 
         public IArtikelPosition Position => pos;
 
@@ -316,7 +316,7 @@ namespace WaWi.Belege.Serials
         /// </summary>
         public static decimal MaxÜberführungsmenge(IPositionsEinzelObjekt Objekt, BelegTyp ZielTyp)
         {
-            bool gebinde = Objekt.Position != null && Objekt.Position.PositionsTyp == PositionsTyp.Gebinde;
+            bool gebinde = Objekt.Position != null && Objekt.Position.PositionsTyp == PositionsTyp.Gebindeträger;
             bool nurRechnung = BelegTypen.IstRechnungsbeleg(ZielTyp);
             FolgePositionsObjekt folgeobjekt = Objekt as FolgePositionsObjekt;
             int id = folgeobjekt != null

@@ -1025,7 +1025,7 @@ namespace WaWi.Belege.Verträge
 			aktPeriodeOfs = 0;
 			// Exactly one of the two is required: a target document type, or creating only open
 			// items.
-			if ((nurOffenePosten && zielBelegTyp != BelegTyp.Undefiniert) || (!nurOffenePosten && zielBelegTyp == BelegTyp.Undefiniert))
+			if ((nurOffenePosten && zielBelegTyp != BelegTyp.Unknown) || (!nurOffenePosten && zielBelegTyp == BelegTyp.Unknown))
 				throw new ZephirIllegalOperationException(Sprachtools.Translate("Wenn kein Belegtyp gewählt ist, dann muss NurOffenePosten gewählt sein und umgekehrt.", new object[0]));
 			try
 			{

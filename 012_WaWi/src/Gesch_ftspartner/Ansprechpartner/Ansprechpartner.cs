@@ -564,7 +564,7 @@ namespace WaWi.Geschäftspartner.Ansprechpartner
             // This counts customer orders of this partner that have no invoice received and whose
             // RechnungAnsprechID differs from this contact person.
             var result = dbConn.getSingleColumn_Int32(String.Format("SELECT COUNT(*) FROM einkaufbeleg WHERE BelegTyp={0}",
-                (int)BelegTyp.AB_KundenAuftrag) +
+                (int)BelegTyp.Auftrag) +
                 String.Format(" AND bRechnungerhalten=0 AND RechnungAnsprechID<>{0} AND GeschaeftspartnerID={1}",
                 this.ID, this.Firma.ID));
 
@@ -874,7 +874,7 @@ namespace WaWi.Geschäftspartner.Ansprechpartner
                 case BelegTyp.Angebot:
                     return Angebot;
 
-                case BelegTyp.AB_KundenAuftrag:
+                case BelegTyp.Auftrag:
                     return Auftrag;
 
                 case BelegTyp.AB_Fertigungsauftrag:
@@ -898,13 +898,13 @@ namespace WaWi.Geschäftspartner.Ansprechpartner
                 case BelegTyp.Warenrücknahme:
                     return Rueckgabe;
 
-                case BelegTyp.Beistellung:
+                case BelegTyp.Beistelllieferschein:
                     return Beistellung;
 
-                case BelegTyp.Gutschrift:
+                case BelegTyp.GutschriftVK:
                     return Gutschrift;
 
-                case BelegTyp.Undefined:
+                case BelegTyp.Unknown:
                     return Rueckgabe;
             }
             return false;

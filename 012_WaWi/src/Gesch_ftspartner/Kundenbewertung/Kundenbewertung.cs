@@ -377,7 +377,7 @@ namespace WaWi.Geschäftspartner.Kundenbewertung
             sqlstring = sqlstring
                 + "\n((bfolge.BelegTyp=" + (int)WindowsControlLibrary.Belege.BelegTyp.Auftrag
                 + ") OR bfolge.BelegTyp=" + (int)ProjektbelegTyp.Projekt
-                + " \n  OR bfolge.BelegTyp=" + (int)WindowsControlLibrary.Belege.BelegTyp.Rechnung
+                + " \n  OR bfolge.BelegTyp=" + (int)WindowsControlLibrary.Belege.BelegTyp.Ausgangsrechnung
                 + " OR bfolge.BelegTyp IS NULL) \n"
                 + "ORDER BY b.BelegID ASC, bap.BestellungArtikelPositionenID ASC";
 

@@ -353,7 +353,7 @@ public class GeschäftspartnerDruck
             // A date left at DateTime.MinValue counts as unset and is passed as null, leaving that
             // end of the range open; the search covers purchase and sales and loads only the most
             // recent matching documents.
-            string query = BelegSuche.BelegeLaden("", null, gp, null, 0, (BelegeVon != DateTime.MinValue) ? new ZephirDate(BelegeVon) : null, (BelegeBis != DateTime.MinValue) ? new ZephirDate(BelegeBis) : null, WaWiBereich.EinkaufUndVerkauf, true, true, true, Suchart.AlleFelder, BelegTyp.Alle, null, LEFsuchmodus.Equals, XMLsuchmodus.ALLE, false, false);
+            string query = BelegSuche.BelegeLaden("", null, gp, null, 0, (BelegeVon != DateTime.MinValue) ? new ZephirDate(BelegeVon) : null, (BelegeBis != DateTime.MinValue) ? new ZephirDate(BelegeBis) : null, WaWiBereich.EinkaufUndVerkauf, true, true, true, Suchart.AlleFelder, BelegTyp.Unknown, null, LEFsuchmodus.Equals, XMLsuchmodus.ALLE, false, false);
             using (IDataReaderEx reader = DbConnection.Current.getResultReaderEx(query))
             {
                 while (reader.Read())

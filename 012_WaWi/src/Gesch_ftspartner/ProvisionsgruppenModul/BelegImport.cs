@@ -211,7 +211,7 @@ namespace WaWi.Geschäftspartner.ProvisionsgruppenModul
                     }
                     #endregion
                     #region Stueckliste
-                    else if (ZDTPositionen.GetInt32("ePositionstyp") == (int)PositionsTyp.Stueckliste)
+                    else if (ZDTPositionen.GetInt32("ePositionstyp") == (int)PositionsTyp.Stückliste)
                     {
                         v_Kunden_Cursor_Kundenbereich = phm.Test_Stückliste_in_welche_Stückliste(ZDTPositionen.GetNullsafeInt("ArtikelID", 0));
                         if (v_Kunden_Cursor_Kundenbereich.RowCount > 0)
@@ -347,7 +347,7 @@ namespace WaWi.Geschäftspartner.ProvisionsgruppenModul
                         Art = PositionsTyp.Artikel;
                         ZDTArtikelPos["ePositionsTyp"] = (int)Art;
                     }
-                    else if (Art != PositionsTyp.Artikel && Art != PositionsTyp.Stueckliste)
+                    else if (Art != PositionsTyp.Artikel && Art != PositionsTyp.Stückliste)
                     {
                         continue;
                     }
@@ -427,7 +427,7 @@ namespace WaWi.Geschäftspartner.ProvisionsgruppenModul
                                 vBeleg.FremdID = ZDTArtikelPos.GetNullsafeInt("ArtikelID", 0);
                                 break;
 
-                            case PositionsTyp.Stueckliste:
+                            case PositionsTyp.Stückliste:
                                 vBeleg.PositionTyp = PositionTyp.Stückliste;
                                 vBeleg.Objekt = ZDTArtikelPos.GetString("aArtikelnummer");
                                 vBeleg.FremdID = ZDTArtikelPos.GetNullsafeInt("ArtikelID", 0);

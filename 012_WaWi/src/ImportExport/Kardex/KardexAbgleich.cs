@@ -94,7 +94,7 @@ namespace WaWi.ImportExport.Kardex
 					}
 					decimal differenz = artikel.Value - Lagerverwaltung.Bestand(variante, lagerplatz);
 					if (differenz > 0)
-						Lagerverwaltung.Ein_lagern(variante, lagerplatz, null, PositionsTyp.Undefiniert, null, bewegung, differenz, null,
+						Lagerverwaltung.Ein_lagern(variante, lagerplatz, null, PositionsTyp.Unbekannt, null, bewegung, differenz, null,
 							Option.Normal, LEOTyp.Bestand, false, false, null, lhs);
 					else if (differenz < 0)
 						Lagerverwaltung.Auslagern_Inv2(variante, lagerplatz, lhs, -differenz, bewegung);

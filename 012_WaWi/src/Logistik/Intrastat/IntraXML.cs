@@ -345,7 +345,7 @@ namespace Logistik.Intrastat
 				foreach (IntraMeldPos MeldPosition in aktIntrastat.MeldungPositionsListe)
 				{
 					if (MeldPosition.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Lieferschein ||
-						MeldPosition.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Rechnung)
+						MeldPosition.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Ausgangsrechnung)
 					{
 						pos++;
 						PositionsGruppe += EscapesequenzErstellen(at+3) + "<Item>";

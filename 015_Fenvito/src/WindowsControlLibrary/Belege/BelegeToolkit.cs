@@ -21,7 +21,7 @@ namespace WindowsControlLibrary.Belege
                 case BelegTyp.Auftrag: return Globalization.Sprachtools.TranslateDom(Globalization.Domain.Belege, "AU");
                 case BelegTyp.RücknahmeauftragHB: return Globalization.Sprachtools.TranslateDom(Globalization.Domain.Belege, "RnA");
                 case BelegTyp.VorlageBelegVK: return Globalization.Sprachtools.TranslateDom(Globalization.Domain.Belege, "VO");
-                case BelegTyp.AbrufVorlageBelegVK: return Globalization.Sprachtools.TranslateDom(Globalization.Domain.Belege, "AA");
+                case BelegTyp.AbrufAuftrag: return Globalization.Sprachtools.TranslateDom(Globalization.Domain.Belege, "AA");
                 case BelegTyp.AbrufBestellung: return Globalization.Sprachtools.TranslateDom(Globalization.Domain.Belege, "AB");
                 case BelegTyp.Preisanfrage: return Globalization.Sprachtools.TranslateDom(Globalization.Domain.Belege, "PA");
                 case BelegTyp.Bestellung: return Globalization.Sprachtools.TranslateDom(Globalization.Domain.Belege, "BE");
@@ -78,7 +78,7 @@ namespace WindowsControlLibrary.Belege
                 // This differs from the translated key "VO" so that sales and purchase templates
                 // can be told apart. Keep the other vk/ek pairs in step with it.
                 case BelegTyp.VorlageBelegVK: return "VOvk";
-                case BelegTyp.AbrufVorlageBelegVK: return "AA";
+                case BelegTyp.AbrufAuftrag: return "AA";
                 case BelegTyp.AbrufBestellung: return "AB";
                 case BelegTyp.Preisanfrage: return "PA";
                 case BelegTyp.Bestellung: return "BE";

@@ -17,16 +17,6 @@ namespace WindowsControlLibrary.Belege
 		Kassenbon_Rechnung = 11,
 		Kassenbon_nur_Rechnung = 12,
 
-		#region Namen derselben Schlüssel
-		/// <summary>Andere Namen, unter denen der WaWi-Code einen der obigen Werte verwendet (gleicher Wert, kein eigener Schlüssel).</summary>
-		ABSCHLAGSRECHNUNG = Abschlagsrechnung,
-		Abschlagrechnung = Abschlagsrechnung,
-		AbschlagsRechnung = Abschlagsrechnung,
-		SchlussRechnung = Schlussrechnung,
-		OHNE = Standard,
-		keine = Standard,
-		#endregion Namen derselben Schlüssel
-
 		#region Weitere Arten
 		/// <summary>Arten, die der WaWi-Code verwendet und die oben fehlen; jeder Wert ist eindeutig.</summary>
 		KMPK_LVM = 13,

@@ -307,21 +307,21 @@ namespace WaWi.Artikel.Auswertung.AbcAnalyse
 			WindowsControlLibrary.Belege.BelegTyp belegTyp2;
 			if (wawiBereich == WaWiBereich.Verkauf)
 			{
-				belegTyp = WindowsControlLibrary.Belege.BelegTyp.Rechnung;
-				belegTyp2 = WindowsControlLibrary.Belege.BelegTyp.Gutschrift;
+				belegTyp = WindowsControlLibrary.Belege.BelegTyp.Ausgangsrechnung;
+				belegTyp2 = WindowsControlLibrary.Belege.BelegTyp.GutschriftVK;
 			}
 			else
 			{
-				belegTyp = WindowsControlLibrary.Belege.BelegTyp.Lieferantenrechnung;
-				belegTyp2 = WindowsControlLibrary.Belege.BelegTyp.Lieferantengutschrift;
+				belegTyp = WindowsControlLibrary.Belege.BelegTyp.Eingangsrechnung;
+				belegTyp2 = WindowsControlLibrary.Belege.BelegTyp.GutschriftEK;
 			}
 			// Both the invoice type and the credit-note type of the chosen area are included. The
 			// date range is attached as further AND conditions.
 			string text = "(eb.belegtyp=" + ((int)belegTyp).ToString() + " OR eb.belegtyp=" + ((int)belegTyp2).ToString() + ") " + ZwischenTest("eb.dateausgang", DatumVon, DatumBis, Datum: true) + " ";
 			// A nonzero final-invoice total replaces the normal position total. Only the
-			// BelegTyp.Gutschrift type is sign-flipped here.
-			string text2 = " SUM(IF(eb.belegtyp=" + ((int)WindowsControlLibrary.Belege.BelegTyp.Gutschrift).ToString() + ", -IF(eap.fpGesamtpreisSchlussrechnung <> 0, eap.fpGesamtpreisSchlussrechnung, eap.fpGesamtpreis), IF(eap.fpGesamtpreisSchlussrechnung <> 0, eap.fpGesamtpreisSchlussrechnung, eap.fpGesamtpreis))) ";
-			string text3 = " SUM(IF(eb.belegtyp=" + ((int)WindowsControlLibrary.Belege.BelegTyp.Gutschrift).ToString() + ", -eap.fpRohertrag,eap.fpRohertrag)) ";
+			// BelegTyp.GutschriftVK type is sign-flipped here.
+			string text2 = " SUM(IF(eb.belegtyp=" + ((int)WindowsControlLibrary.Belege.BelegTyp.GutschriftVK).ToString() + ", -IF(eap.fpGesamtpreisSchlussrechnung <> 0, eap.fpGesamtpreisSchlussrechnung, eap.fpGesamtpreis), IF(eap.fpGesamtpreisSchlussrechnung <> 0, eap.fpGesamtpreisSchlussrechnung, eap.fpGesamtpreis))) ";
+			string text3 = " SUM(IF(eb.belegtyp=" + ((int)WindowsControlLibrary.Belege.BelegTyp.GutschriftVK).ToString() + ", -eap.fpRohertrag,eap.fpRohertrag)) ";
 			string text4 = "SELECT  v.aArtikelNummer AS nummer, v.aBez, COUNT(v.VariantenID) AS anzahlPos, " + text2 + " AS umsatz, " + text3 + " AS rohgewinn, v.aABC AS oldAbc,v.VariantenID AS ArtikelID FROM einkaufbeleg eb JOIN einkaufartikelpositionen eap ON eap.BelegID=eb.belegID JOIN bestellungartikelpositionen bap ON eap.BestellungArtikelPositionenID=bap.BestellungArtikelPositionenID";
 			text4 += " JOIN Varianten v ON v.variantenID=bap.ArtikelID ";
 			if (StücklistenAuflösen)
@@ -363,13 +363,13 @@ namespace WaWi.Artikel.Auswertung.AbcAnalyse
 			WindowsControlLibrary.Belege.BelegTyp belegTyp2;
 			if (wawiBereich == WaWiBereich.Verkauf)
 			{
-				belegTyp = WindowsControlLibrary.Belege.BelegTyp.Rechnung;
-				belegTyp2 = WindowsControlLibrary.Belege.BelegTyp.Gutschrift;
+				belegTyp = WindowsControlLibrary.Belege.BelegTyp.Ausgangsrechnung;
+				belegTyp2 = WindowsControlLibrary.Belege.BelegTyp.GutschriftVK;
 			}
 			else
 			{
-				belegTyp = WindowsControlLibrary.Belege.BelegTyp.Lieferantenrechnung;
-				belegTyp2 = WindowsControlLibrary.Belege.BelegTyp.Lieferantengutschrift;
+				belegTyp = WindowsControlLibrary.Belege.BelegTyp.Eingangsrechnung;
+				belegTyp2 = WindowsControlLibrary.Belege.BelegTyp.GutschriftEK;
 			}
 			// The invoices and the credit notes are filtered by separate aliases. Their sums are
 			// subtracted in one SELECT below.
@@ -434,13 +434,13 @@ namespace WaWi.Artikel.Auswertung.AbcAnalyse
 			WindowsControlLibrary.Belege.BelegTyp belegTyp2;
 			if (wawiBereich == WaWiBereich.Verkauf)
 			{
-				belegTyp = WindowsControlLibrary.Belege.BelegTyp.Rechnung;
-				belegTyp2 = WindowsControlLibrary.Belege.BelegTyp.Gutschrift;
+				belegTyp = WindowsControlLibrary.Belege.BelegTyp.Ausgangsrechnung;
+				belegTyp2 = WindowsControlLibrary.Belege.BelegTyp.GutschriftVK;
 			}
 			else
 			{
-				belegTyp = WindowsControlLibrary.Belege.BelegTyp.Lieferantenrechnung;
-				belegTyp2 = WindowsControlLibrary.Belege.BelegTyp.Lieferantengutschrift;
+				belegTyp = WindowsControlLibrary.Belege.BelegTyp.Eingangsrechnung;
+				belegTyp2 = WindowsControlLibrary.Belege.BelegTyp.GutschriftEK;
 			}
 			string text = "b1.belegtyp=" + ((int)belegTyp).ToString() + " " + ZwischenTest("b1.dateausgang", DatumVon, DatumBis, Datum: true);
 			string text2 = "b2.belegtyp=" + ((int)belegTyp2).ToString() + " " + ZwischenTest("b2.dateausgang", DatumVon, DatumBis, Datum: true);

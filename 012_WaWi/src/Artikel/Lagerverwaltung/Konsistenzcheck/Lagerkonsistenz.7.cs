@@ -139,10 +139,10 @@ namespace WaWi.Artikel.Lagerverwaltung.Konsistenzcheck
 				                " LEFT JOIN lieferantenartikelstamm la ON la.LieferantenArtikelstammID=bap.LieferantenArtikelstammID\n" +
 				                " LEFT JOIN tmp_einkauffaktor ek ON bap.EKFaktorID=ek.EKFaktorID\n" +
 				                " WHERE bap.ePositionsTyp IN("+PosTypen+") AND bap.bVerkaufKonsignation = 1 AND bap.bEinkaufKonsignation = 0 AND" +
-				                " (( eb.BelegTyp ="+BelegType.Verkaufskonsignation.ToString("d")+" AND bap.LagerbelegeErzeugen IN (0,2) AND eb.bWareErhalten=0)" +
+				                " (( eb.BelegTyp ="+BelegType.LieferscheinKonsi.ToString("d")+" AND bap.LagerbelegeErzeugen IN (0,2) AND eb.bWareErhalten=0)" +
 				                " OR (ebf.BelegTyp ="+BelegType.Auftrag.ToString("d")+" AND ebf.bWareErhalten=0)" +
 				                " OR ( ebf.BelegTyp ="+BelegType.Lieferschein.ToString("d")+" AND bap.LagerbelegeErzeugen = 0 AND ebf.bWareErhalten=0)" +
-				                " OR ( ebf.BelegTyp ="+BelegType.Rechnung.ToString("d")+" AND bap.LagerbelegeErzeugen = 2 AND ebf.bWareErhalten=0))"+sqlNurAbgeschlosseneBelege+" AND\n" +
+				                " OR ( ebf.BelegTyp ="+BelegType.Ausgangsrechnung.ToString("d")+" AND bap.LagerbelegeErzeugen = 2 AND ebf.bWareErhalten=0))"+sqlNurAbgeschlosseneBelege+" AND\n" +
 				                " bap.BestellungArtikelPositionenID BETWEEN "+i.ToString()+" AND "+(i+GROUPstep-1).ToString()+"\n" +
 				                (ArtikelAnalyse
 				                  ? " AND v.VariantenID = " + artikelID.ToString()

@@ -74,7 +74,7 @@ namespace WaWi.Artikel.Lagerverwaltung.Lagerplanung
             {
                 // Purchase documents other than the listed ones give None. On the sales side a
                 // reservation flag wins over every document type.
-                if (Belegtyp == BelegTyp.EKGutschrift || Belegtyp == BelegTyp.ProdEKRetoure)
+                if (Belegtyp == BelegTyp.GutschriftEK || Belegtyp == BelegTyp.ProdEKRetoure)
                     p = Rückgabe;
                 else if (Belegtyp == BelegTyp.EKLieferbestätigung || Belegtyp == BelegTyp.FabrikationsauftragEK)
                     p = Positionstyp == PositionsTyp.Beistellung ? LagerplanungsTyp.Verfügt : LagerplanungsTyp.Bestellt;
@@ -83,9 +83,9 @@ namespace WaWi.Artikel.Lagerverwaltung.Lagerplanung
             {
                 if (Reserviert)
                     p = LagerplanungsTyp.Reserviert;
-                else if (Belegtyp == BelegTyp.VKGutschrift || Belegtyp == BelegTyp.ProdVKRetoure)
+                else if (Belegtyp == BelegTyp.GutschriftVK || Belegtyp == BelegTyp.ProdVKRetoure)
                     p = LagerplanungsTyp.Rücknahme;
-                else if (Belegtyp == BelegTyp.VKAuftragsBestätigung || Belegtyp == BelegTyp.FabrikationsauftragVK)
+                else if (Belegtyp == BelegTyp.Auftrag || Belegtyp == BelegTyp.FabrikationsauftragVK)
                     p = Positionstyp == PositionsTyp.Stückliste ? LagerplanungsTyp.Bestellt : LagerplanungsTyp.Verfügt;
             }
 

@@ -124,7 +124,7 @@ namespace Daten.Wawi.Artikel.Artikelstamm
                 "JOIN einkaufbeleg beleg ON lp.WaWiBelegID = beleg.BelegID " +
                 "WHERE lp.VariantenID = " + ArtikelID +
                 " AND (beleg.BelegTyp = " + ((int)WindowsControlLibrary.Belege.BelegTyp.Auftrags_Abrufbestellung_PPS) +
-                " OR beleg.BelegTyp = " + ((int)WindowsControlLibrary.Belege.BelegTyp.Abrufbestellung) + ") GROUP BY beleg.BelegTyp";
+                " OR beleg.BelegTyp = " + ((int)WindowsControlLibrary.Belege.BelegTyp.AbrufBestellung) + ") GROUP BY beleg.BelegTyp";
 
             using (IDataReaderEx abrufeDataReader = DbConnection.Current.getResultReaderEx(SqlAbrufe, null))
             {
@@ -136,7 +136,7 @@ namespace Daten.Wawi.Artikel.Artikelstamm
                         // decimal; when no row exists the value stays 0.
                         VerfügtAbruf = abrufeDataReader.GetInt32("menge");
                     }
-                    else if (abrufeDataReader.GetInt32("BelegTyp") == (int)WindowsControlLibrary.Belege.BelegTyp.Abrufbestellung)
+                    else if (abrufeDataReader.GetInt32("BelegTyp") == (int)WindowsControlLibrary.Belege.BelegTyp.AbrufBestellung)
                     {
                         BestelltAbruf = abrufeDataReader.GetInt32("menge");
                     }
