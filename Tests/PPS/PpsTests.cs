@@ -559,9 +559,8 @@ namespace Tests.Pps
             try
             {
                 var pos = NeueTechnologie(u, "Flansch").Positioncollection[0];
-                // Standardzahlungsbedingung und Nummernkreis des Bestellbelegs (wie Tests.WaWi.BelegJobTests)
+                // Standardzahlungsbedingung (wie Tests.WaWi.BelegJobTests)
                 m.Prüfung.nonquery("INSERT IGNORE INTO zahlungsbedingungen (ZBEDID, aMatchcode, NettoTage) VALUES (1, 'sofort netto', 0)");
-                m.Prüfung.nonquery("INSERT IGNORE INTO laufendenummern (aBez, aWert) VALUES (?, '1')", new Parameter("aBez", WindowsControlLibrary.Belege.BelegTyp.Bestellung.ToString()));
                 m.Prüfung.nonquery("INSERT INTO kunden (KundenID, Nummer, aFirm1, eTyp) VALUES (9101, 79101, 'Galvanik Schulz', 2)");
                 m.Prüfung.nonquery("INSERT INTO rabatte (TechPosID, LieferantID, eWaWiBereich, eRabattTyp, fpAbMenge, fpPL1) VALUES (?, 9101, 1, 4, 10, 8)", new Parameter("p", pos.ID));
                 PPS.Fertigungsaufträge.Fremdleistung.FremdleistungController.PreisAnfrageAuslösen(pos, "", "Verzinken", "", "", "", null, false, false);

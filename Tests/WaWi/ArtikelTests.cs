@@ -289,8 +289,7 @@ namespace Tests.WaWi
         public void StuecklisteGespeichertGeladenUndAufgeloest()
         {
             m.Sql("INSERT INTO basisartikel (BasisArtikelID, EKFaktorID, VkEinheitID, PPSEinheitID) VALUES (50, 1, 32, 32), (51, 1, 32, 32);\n" +
-                  "INSERT INTO varianten (VariantenID, BasisArtikelID, aAddon, aArtikelNummer, aBez) VALUES (50, 50, '', 'SR-50', 'Schraube'), (51, 51, '', 'MU-51', 'Mutter');\n" +
-                  "INSERT INTO laufendenummern (aBez, aWert) VALUES ('aNummer', 'SL0100');");
+                  "INSERT INTO varianten (VariantenID, BasisArtikelID, aAddon, aArtikelNummer, aBez) VALUES (50, 50, '', 'SR-50', 'Schraube'), (51, 51, '', 'MU-51', 'Mutter');");
             User u = m.Anmelden();
             try
             {
@@ -300,7 +299,7 @@ namespace Tests.WaWi
                 halter.LeaveEditmode();
 
                 var gestell = new Stückliste(u.Datenbankverbindung) { SL_Bezeichnung = "Gestell" };
-                Assert.Equal(new[] { "SL0101", "SL0102" }, new[] { halter.SL_Nummer, gestell.SL_Nummer });
+                Assert.Equal((long.Parse(halter.SL_Nummer) + 1).ToString(), gestell.SL_Nummer);
                 Position(gestell, PositionsTyp.Stückliste, 1, halter.SL_ID, 2);
                 Position(gestell, PositionsTyp.Direktartikel, 2, 51, 1);
                 gestell.Save();

@@ -28,9 +28,6 @@ namespace Tests.WaWi
             m.Prüfung.nonquery("INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez, KategorieID, fpFaktor) VALUES (19, 'kg', 'Kilogramm', 3, 1), (32, 'Stk', 'Stück', 1, 1)");
             // die Standardzahlungsbedingung (ID 1, Zahlungsbedingung.GetStandardZBedingung), die jeder neue Beleg ohne Vorgabe erhält
             m.Prüfung.nonquery("INSERT IGNORE INTO zahlungsbedingungen (ZBEDID, aMatchcode, NettoTage) VALUES (1, 'sofort netto', 0)");
-            // die Nummernkreise der Belegtypen (Stammdaten des Mandanten; der Name ist der des Belegtyps, BelegBase.GetNummernBez)
-            foreach (BelegTyp typ in new[] { BelegTyp.Angebot, BelegTyp.Auftrag, BelegTyp.Lieferschein, BelegTyp.Ausgangsrechnung, BelegTyp.GutschriftVK, BelegTyp.Bestellung, BelegTyp.Auftrag | BelegTyp.RK })
-                m.Prüfung.nonquery("INSERT IGNORE INTO laufendenummern (aBez, aWert) VALUES (?, '1')", new Parameter("aBez", typ.ToString()));
             // das Standardlager der Lagereinrichtung, das jeder neue Beleg vorgibt
             m.Prüfung.nonquery("INSERT IGNORE INTO lagerort (LagerortID, aBez, eTyp, AnschriftID) VALUES (1, 'Haupt', 1, 1)");
             m.Prüfung.nonquery("INSERT IGNORE INTO lagerbereich (LagerBereichID, LagerOrtID, aBez, bDefault, fpHoehe, fpLaenge, fpBreite, tragkraft) VALUES (1, 1, 'Halle', 1, 0, 0, 0, 0)");

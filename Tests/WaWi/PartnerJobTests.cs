@@ -499,10 +499,10 @@ namespace Tests.WaWi
             }
         }
 
-        // der Nummernkreis der Verladungen ist Stammdatum des Mandanten (nicht ausgeliefert); ein Artikel und ein Karton in Stück, Platz 1 im Normallager und je einer der Systemlager (Typ 1-8)
+        // ein Artikel und ein Karton in Stück, Platz 1 im Normallager und je einer der Systemlager (Typ 1-8)
         private void VerladungsStammdaten()
         {
-            m.Sql("INSERT IGNORE INTO wawieinrichtung (WaWiEinrichtungID) VALUES (1);\nINSERT IGNORE INTO laufendenummern (aBez, aWert) VALUES ('Verladung', '1');\n" +
+            m.Sql("INSERT IGNORE INTO wawieinrichtung (WaWiEinrichtungID) VALUES (1);\n" +
                   "INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez) VALUES (32, 'Stk', 'Stück');\nINSERT IGNORE INTO einkauffaktor (EKFaktorID, EkEinheitID) VALUES (1, 32);\n" +
                   "REPLACE INTO basisartikel (BasisArtikelID, bBestandfuehrung, bLagerplatzfuehrung, VkEinheitID, eVkEinheitModus, EKFaktorID, GarantieEK, GarantieVK, deziLohnminuten, aMatchCode, aZeichnungsnummer, aVersion, " +
                   "aFakturahinweis, aWarenNr, aBauform, aLetztesKalkulationsschema, aLetztesKalkulationsschemaHerstellkosten, aLetztesKalkulationsschemaEinkaufsstaffeln, aInfofeld) " +

@@ -1,0 +1,33 @@
+using System;
+using System.Linq;
+using WaWi.Belege.Verkauf;
+using WindowsControlLibrary.Belege;
+using Xunit;
+
+namespace Tests.WaWi
+{
+    // Issue 27: mit dem Mandanten und der Anmeldung der BelegJobTests (Nummernkreise aus Datenbank/)
+    public partial class BelegJobTests
+    {
+        // Ein neues Angebot, ein Auftrag und eine Rechnung ziehen ihre Nummer je aus dem Nummernkreis unter dem Namen ihres
+        // Belegtyps (BelegBase.GetNummernBez); das Speichern zählt nur diesen Kreis weiter, die beiden anderen bleiben stehen.
+        [Fact]
+        public void AngebotAuftragUndRechnungZiehenAusIhremNummernkreis()
+        {
+            var typen = new[] { BelegTyp.Angebot, BelegTyp.Auftrag, BelegTyp.Ausgangsrechnung };
+            foreach (BelegTyp typ in typen)
+            {
+                long[] vorher = typen.Select(Kreis).ToArray();
+                var beleg = new VerkaufsBeleg(typ);
+                Position(beleg);
+                beleg.LeaveEditmode();
+                Assert.Equal(vorher[Array.IndexOf(typen, typ)], beleg.BelegNummer);
+                Assert.Equal(typen.Select(t => t == typ ? beleg.BelegNummer + 1 : vorher[Array.IndexOf(typen, t)]), typen.Select(Kreis));
+            }
+        }
+
+        // der Wert des Nummernkreises eines Belegtyps (die nächste zu vergebende Nummer)
+        private long Kreis(BelegTyp Typ) =>
+            Convert.ToInt64(m.Prüfung.gettext("SELECT aWert FROM laufendenummern WHERE aBez=?", new DatabaseLibrary.Parameter("aBez", Typ.ToString())));
+    }
+}
