@@ -24,11 +24,11 @@ namespace Tests.WaWi
             var ü = new Belegüberführung();
             BelegBase ls = ü.Komplettüberführung(null, auftrag, BelegTyp.Lieferschein, false, null, null);
             ls.LeaveEditmode();
-            BelegBase rechnung = ü.Komplettüberführung(null, BelegController.BelegLaden(ls.ID), BelegTyp.Rechnung, false, null, null);
+            BelegBase rechnung = ü.Komplettüberführung(null, BelegController.BelegLaden(ls.ID), BelegTyp.Ausgangsrechnung, false, null, null);
             rechnung.LeaveEditmode();
             Assert.Equal(3m, Convert.ToDecimal(m.Prüfung.getScalar("SELECT fpInRechnung FROM einkaufartikelpositionen WHERE BelegID=?", new Parameter("id", ls.ID))));
             Assert.Equal(3m, Convert.ToDecimal(m.Prüfung.getScalar("SELECT fpInRechnung FROM bestellungartikelpositionen WHERE BestellungID=?", new Parameter("id", auftrag.ID))));
-            Assert.Null(new Belegüberführung().Komplettüberführung(null, BelegController.BelegLaden(ls.ID, BelegController.CreateBelegControllerWeak(), true), BelegTyp.Rechnung, false, null, null));
+            Assert.Null(new Belegüberführung().Komplettüberführung(null, BelegController.BelegLaden(ls.ID, BelegController.CreateBelegControllerWeak(), true), BelegTyp.Ausgangsrechnung, false, null, null));
         }
 
         // 28.2: die Bestellung aus einem Bestellvorschlag wird gespeichert und bleibt, wenn danach ihr Bearbeitungsformular
