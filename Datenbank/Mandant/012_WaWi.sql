@@ -118,10 +118,10 @@ CREATE TABLE IF NOT EXISTS `varianten` (
   `TechnologieID` INT,
   `aAddon` VARCHAR(255),
   `aArtikelNummer` VARCHAR(255),
-  `aArtikelNummer2` VARCHAR(255),
+  `aArtikelNummer2` VARCHAR(255) NOT NULL DEFAULT '',
   `aBarcode` VARCHAR(255),
-  `aBeschr` VARCHAR(255),
-  `aBez` VARCHAR(255),
+  `aBeschr` VARCHAR(255) NOT NULL DEFAULT '',
+  `aBez` VARCHAR(255) NOT NULL DEFAULT '',
   `bGebinde` TINYINT(1) NOT NULL DEFAULT 0,
   `bLoeschsperre` TINYINT(1) NOT NULL DEFAULT 0,
   `dateAPGueltigBis` DATETIME,
@@ -148,7 +148,9 @@ CREATE TABLE IF NOT EXISTS `varianten` (
   `eDispositionsTyp` INT NOT NULL DEFAULT 0,
   `ArtikelbezeichnungID` INT,
   `Artikelbezeichnung2ID` INT,
-  `aHerstellernummer` VARCHAR(255),
+  -- Variante.Insert legt die Zeile ohne Texte an; Load liest sie als Text, und die Belegposition übernimmt sie in
+  -- ihre Spalten (aArtikelNummer2, aBez1, aBez2, aLieferantennummer: NOT NULL)
+  `aHerstellernummer` VARCHAR(255) NOT NULL DEFAULT '',
   `aBasisartikelArtikelnummer` VARCHAR(255),
   `DefaultLagerplatzID` INT,
   `WerkzeugID` INT,
@@ -175,7 +177,10 @@ CREATE TABLE IF NOT EXISTS `varianten` (
   `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
   -- Spalten, die Variante.Load/Save lesen und schreiben
   `fpEP` DECIMAL(20,6) NOT NULL DEFAULT 0,
-  PRIMARY KEY (`VariantenID`)
+  PRIMARY KEY (`VariantenID`),
+  -- Basisartikel.Delete löscht nur den Kopf: die Varianten gehen mit ihm (Lagereinzelobjekte mit Bestand verhindern
+  -- das, siehe 012_WaWi_Lager.sql)
+  FOREIGN KEY (`BasisArtikelID`) REFERENCES `basisartikel` (`BasisArtikelID`) ON DELETE CASCADE
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 CREATE TABLE IF NOT EXISTS `einkaufbeleg` (
@@ -396,6 +401,8 @@ CREATE TABLE IF NOT EXISTS `bestellungartikelpositionen` (
   `xArtikelDruckAnsicht` INT NOT NULL DEFAULT 0,
   `xStuecklistenImportObjekte` INT NOT NULL DEFAULT 0,
   `xStuecklistenImportType` INT NOT NULL DEFAULT 0,
+  -- lieferbare Menge einer offenen Bestellposition (Lagerverwaltung.UpdateBelegeLieferbarkeit: Bestand bzw. ganze Sätze)
+  `Lieferfertig` DECIMAL(20,6) NOT NULL DEFAULT 0,
   `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
   PRIMARY KEY (`BestellungArtikelPositionenID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
@@ -451,6 +458,8 @@ CREATE TABLE IF NOT EXISTS `einkaufartikelpositionen` (
   `dateFaellig1` DATETIME,
   `dateFaellig2` DATETIME,
   `VerknuepfteEinkaufArtikelPositionID` INT,
+  -- schon in einer Intrastat-Meldung (Intrastat liest nur 0 und setzt 1 beim Abschließen der Meldung)
+  `bIntraGemeldet` TINYINT(1) NOT NULL DEFAULT 0,
   `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
   PRIMARY KEY (`EinkaufArtikelPositionenID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
@@ -999,5 +1008,20 @@ INSERT IGNORE INTO `ppseinheit` (`EinheitID`, `aEinheitenzeichen`, `aBez`, `Kate
 INSERT IGNORE INTO `einkauffaktor` (`EKFaktorID`, `fpEKMenge`, `fpFaktorEkZuVk`, `EkEinheitID`) VALUES (1, 1, 1, 32);
 INSERT IGNORE INTO `basisartikel` (`BasisArtikelID`, `EKFaktorID`, `VkEinheitID`, `PPSEinheitID`, `eVkEinheitModus`, `fpVKMenge`) VALUES (1, 1, 32, 32, 1, 1);
 INSERT IGNORE INTO `varianten` (`VariantenID`, `BasisArtikelID`, `aAddon`, `aArtikelNummer2`, `aBeschr`, `aBarcode`) VALUES (1, 1, '', '', '', '');
+-- Vorlagen neuer Geschäftspartner: der Standardkunde 1 und der Standardlieferant 2 (Geschäftspartner lädt sie als Vorlage
+-- jedes neuen Kunden bzw. Lieferanten, die Partnersuche lässt sie aus) mit je ihrem Standardansprechpartner (Vorlage jedes
+-- neuen Ansprechpartners des Partnertyps; Ansprechpartner.Reload braucht Anrede und Titel: Anrede 1 aus 015_Fenvito.sql,
+-- Titel 1 ist der leere Titel)
+INSERT IGNORE INTO `kunden` (`KundenID`, `Nummer`, `eTyp`) VALUES (1, 0, 1), (2, 0, 2);
+INSERT IGNORE INTO `ansprechpartner` (`AnspID`, `KundenID`, `Nummer`, `AnredeID`, `TitelID`) VALUES (1, 1, 1, 1, 1), (2, 2, 1, 1, 1);
+INSERT IGNORE INTO `titel` (`TitelID`, `aTitel`) VALUES (1, '');
 -- Einstellungssatz der WaWi (WaWiEinrichtung.ID ist immer 1; Load bricht ohne ihn ab)
 INSERT IGNORE INTO `wawieinrichtung` (`WaWiEinrichtungID`) VALUES (1);
+
+-- Mehrwertsteuerumstellung (mwstumstellung aus 010_ReWe.sql): je Kontenrahmen der FiBu (eSKR 3, 4) eine Zeile für den
+-- vollen und eine für den ermäßigten Satz, die Mehrwertsteuerumstellung lädt (ohne sie wirft Laden) und nur ändert; die
+-- neuen Steuerschlüssel als Nummer, die neuen Konten als Kontonummer (die übrigen Konten trägt die Maske ein)
+INSERT IGNORE INTO `mwstumstellung` (`MwStID`, `bErmaesigt`, `eSKR`, `fpSteuersatzAlt`, `fpSteuersatzNeu`, `StSchlVerkaufNeu`, `StSchlEinkaufNeu`,
+  `KontoNeuErloes`, `KontoNeuKosten`, `KontoNeuMwSt`, `KontoNeuVSt`) VALUES
+  (1, 0, 3, 16, 19, 3, 9, 8400, 3400, 1776, 1576), (2, 1, 3, 5, 7, 2, 8, 8300, 3300, 1771, 1571),
+  (3, 0, 4, 16, 19, 3, 9, 4400, 5400, 3806, 1406), (4, 1, 4, 5, 7, 2, 8, 4300, 5300, 3801, 1401);

@@ -54,6 +54,10 @@ CREATE TABLE IF NOT EXISTS `rohstoffpreise` (
   PRIMARY KEY (`RohstoffpreisID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
+-- je Artikel ein Zuschlag je Rohstoff (rohstoffaufpreis aus 009_PPS.sql): RohstoffZuschlag.Save meldet den zweiten erst am
+-- doppelten Schlüssel ("Es existiert bereits ein Rohstoffzuschlag ...")
+ALTER TABLE `rohstoffaufpreis` ADD UNIQUE KEY IF NOT EXISTS `VariantenRohstoff` (`VariantenID`, `RohstoffPreisID`);
+
 INSERT IGNORE INTO `lagereinrichtung` (`LagerEinrichtungID`) VALUES (1);
 
 -- Kalkulationsschemata (Kalkulationsschema: Kalkulationsart und ein Wert je Preisliste)
@@ -243,6 +247,10 @@ CREATE TABLE IF NOT EXISTS `gebindedefinition` (
   `fpHoeheWE` INT,
   PRIMARY KEY (`GebindedefinitionID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- ein Gebinde (gebinde aus 009_PPS.sql) verweist auf seine Definition: Gebindedefinition.Löschen verweigert eine
+-- zugeordnete erst am Fehler dieses Schlüssels
+ALTER TABLE `gebinde` ADD FOREIGN KEY IF NOT EXISTS `GebindeDefinition` (`GebindedefinitionID`) REFERENCES `gebindedefinition` (`GebindedefinitionID`);
 
 CREATE TABLE IF NOT EXISTS `gebinde_bilder` (
   `GebindebildID` INT NOT NULL AUTO_INCREMENT,

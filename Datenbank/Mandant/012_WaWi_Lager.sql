@@ -65,6 +65,11 @@ CREATE TABLE IF NOT EXISTS `lagerplatz` (
   PRIMARY KEY (`LagerplatzID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
+-- Lagervarianten und Lagereinzelobjekte verweisen auf ihre Variante (varianten aus 012_WaWi.sql; die Prüfung der
+-- Schlüssel ruht, solange diese Tabellen angelegt werden, damit die Reihenfolge der Dateien nicht zählt): die
+-- Lagervarianten gehen mit der Variante, Lagereinzelobjekte verhindern ihr Löschen (Basisartikel.Delete löscht sie nur
+-- ohne Bestand und erwartet sonst den Fehler des Schlüssels: "Der Artikel kann nicht gelöscht werden ...")
+SET FOREIGN_KEY_CHECKS=0;
 CREATE TABLE IF NOT EXISTS `lagervariante` (
   `LagerVarianteID` INT NOT NULL AUTO_INCREMENT,
   `VariantenID` INT,
@@ -85,7 +90,8 @@ CREATE TABLE IF NOT EXISTS `lagervariante` (
   `fpNormbestand` DECIMAL(20,6) NOT NULL DEFAULT 0,
   `fpFaktorVKzuPPS` DECIMAL(20,6) NOT NULL DEFAULT 1,
   PRIMARY KEY (`LagerVarianteID`),
-  KEY (`VariantenID`, `LagerplatzID`)
+  KEY (`VariantenID`, `LagerplatzID`),
+  FOREIGN KEY (`VariantenID`) REFERENCES `varianten` (`VariantenID`) ON DELETE CASCADE
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 CREATE TABLE IF NOT EXISTS `lagereinzelobjekte` (
@@ -116,8 +122,10 @@ CREATE TABLE IF NOT EXISTS `lagereinzelobjekte` (
   `dateMHD` DATETIME,
   `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
   PRIMARY KEY (`LagerObjektID`),
-  KEY (`VariantenID`, `LagerplatzID`)
+  KEY (`VariantenID`, `LagerplatzID`),
+  FOREIGN KEY (`VariantenID`) REFERENCES `varianten` (`VariantenID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+SET FOREIGN_KEY_CHECKS=1;
 
 CREATE TABLE IF NOT EXISTS `lagerbewegung` (
   `LagerbewegungID` INT NOT NULL AUTO_INCREMENT,
@@ -194,9 +202,116 @@ CREATE TABLE IF NOT EXISTS `inventur` (
   PRIMARY KEY (`InventurID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
+-- Artikelvarianten einer Inventur (InventurVariante: Soll/Ist je Lagerplatz bzw. Lagereinzelobjekt, mit den Texten von
+-- Artikel und Lager zum Zeitpunkt der Aufnahme); die Zählliste wird erst nach der Aufnahme zugeordnet, VariantenID
+-- nullt Basisartikel.Delete
+CREATE TABLE IF NOT EXISTS `inventurvariante` (
+  `InventurVarianteID` INT NOT NULL AUTO_INCREMENT,
+  `InventurID` INT NOT NULL DEFAULT 0,
+  `ZaehllisteID` INT,
+  `VariantenID` INT,
+  `GeschaeftspartnerID` INT,
+  `aGeschaefstpartnerBezeichnung` VARCHAR(255),
+  `fpSollWert` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpSollMenge` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpIstMenge` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpIstWert` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `aVariantenBezeichnung` VARCHAR(255),
+  `aVariantenBezeichnung2` VARCHAR(255),
+  `aVariantenNummer` VARCHAR(255),
+  `aHerstellernummer` VARCHAR(255),
+  `LagerOrtID` INT NOT NULL DEFAULT 0,
+  `aLagerortBezeichnung` VARCHAR(255),
+  `aLagerortNummer` VARCHAR(255),
+  `LagerBereichID` INT NOT NULL DEFAULT 0,
+  `aLagerbereich` VARCHAR(255),
+  `aLagerbereichNummer` VARCHAR(255),
+  `LagerplatzID` INT NOT NULL DEFAULT 0,
+  `LagerplatzNummer` INT NOT NULL DEFAULT 0,
+  `aLagerplatzBezeichnung` VARCHAR(255),
+  `aSeriennummer` VARCHAR(255),
+  `aChargennummer` VARCHAR(255),
+  `aZeichnungsnummer` VARCHAR(255),
+  `aZeichnungsnummerStamm` VARCHAR(255),
+  `aKommentar` TEXT,
+  `LagerObjektID` INT,
+  PRIMARY KEY (`InventurVarianteID`),
+  KEY (`InventurID`),
+  KEY (`VariantenID`),
+  KEY (`ZaehllisteID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Zähllisten einer Inventur (Zählliste; Auswahlart = Aufzählungsart << 4 | Auswahlart, Einschränkung auf Artikel oder
+-- Lager bleibt NULL)
+CREATE TABLE IF NOT EXISTS `zaehlliste` (
+  `ZaehllisteID` INT NOT NULL AUTO_INCREMENT,
+  `InventurID` INT NOT NULL DEFAULT 0,
+  `aNummer` VARCHAR(255),
+  `ZaehlerID` INT NOT NULL DEFAULT 0,
+  `Auswahlart` INT NOT NULL DEFAULT 0,
+  `ArtikelID` INT,
+  `LagerID` INT,
+  `LagerbereichID` INT,
+  `LagerplatzID` INT,
+  `Positionen` INT NOT NULL DEFAULT 0,
+  `dateDatum` DATETIME,
+  PRIMARY KEY (`ZaehllisteID`),
+  KEY (`InventurID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Umlagerungen einer Inventur (InventurLagerbuchung; die Umlagerungsliste fasst sie zusammen, Intrastat meldet die
+-- grenzüberschreitenden und setzt bIntraGemeldet)
+CREATE TABLE IF NOT EXISTS `inventurlagerbuchung` (
+  `InventurLagerbuchungID` INT NOT NULL AUTO_INCREMENT,
+  `InventurID` INT NOT NULL DEFAULT 0,
+  `VariantenID` INT NOT NULL DEFAULT 0,
+  `AusgangsLagerOrtID` INT NOT NULL DEFAULT 0,
+  `AusgangsLOBereichID` INT NOT NULL DEFAULT 0,
+  `AusgangsLOPlatzID` INT NOT NULL DEFAULT 0,
+  `ZielLagerOrtID` INT NOT NULL DEFAULT 0,
+  `ZielLOBereichID` INT NOT NULL DEFAULT 0,
+  `ZielLOPlatzID` INT NOT NULL DEFAULT 0,
+  `aVariantenBezeichnung` VARCHAR(255),
+  `aVariantenBezeichnung2` VARCHAR(255),
+  `aVariantenNummer` VARCHAR(255),
+  `aHerstellernummer` VARCHAR(255),
+  `aKommentar` TEXT,
+  `aAusgangsLagerBezeichnung` VARCHAR(255),
+  `aZielLagerBezeichnung` VARCHAR(255),
+  `aSeriennummer` VARCHAR(255),
+  `aChargennummer` VARCHAR(255),
+  `aZeichnungsnummer` VARCHAR(255),
+  `aZeichnungsnummerStamm` VARCHAR(255),
+  `fpMengeAusgangslager` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpMengeZiellager` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpUmlagerungsmenge` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `dateAusgang` DATETIME,
+  `dateEingang` DATETIME,
+  `LeoID` INT,
+  `bGebucht` TINYINT(1) NOT NULL DEFAULT 0,
+  `bIntraGemeldet` TINYINT(1) NOT NULL DEFAULT 0,
+  PRIMARY KEY (`InventurLagerbuchungID`),
+  KEY (`InventurID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
 -- Zuordnung der Gebinde zu den Lagereinzelobjekten (die Suche der Lagereinzelobjekte verbindet sie immer)
 CREATE TABLE IF NOT EXISTS `gebindelagereinzelobjektzuordnungen` (
   `GebindeID` INT NOT NULL,
   `LagerEinzelObjektID` INT NOT NULL,
   PRIMARY KEY (`GebindeID`, `LagerEinzelObjektID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Das Standardlager (Lagerort Typ 1 mit Standardbereich und -platz: LagerManager.GetStandardLagerDefaultPlatz_DB, die
+-- Vorgabe der Lagereinrichtung) und darin die Systembereiche mit ihrem Standardplatz, die LagerManager.Get_LagerDefaultPlatz
+-- je Lagertyp sucht (eTyp: 1 Wareneingang, 2 Inventur, 3 Warenausgang, 4 Reparatur, 6 Kundenbeistellung,
+-- 7 Lieferantenbeistellung, 8 Lieferantenkonsignation). Kundenkonsignation (5) und Manuelle Lagerwahl (9) legt der Code
+-- beim ersten Gebrauch selbst an (Bereich 200 bzw. 99).
+INSERT IGNORE INTO `lagerort` (`LagerortID`, `AnschriftID`, `aBez`, `aNummer`, `aNotizen`, `aTel`, `aVorw`, `aFax`, `aMobil`, `aMobilVorw`, `aEmail`, `eTyp`)
+  VALUES (1, 0, 'Hauptlager', '1', '', '', '', '', '', '', '', 1);
+INSERT IGNORE INTO `lagerbereich` (`LagerBereichID`, `LagerOrtID`, `aBez`, `aNummer`, `aBemerkung`, `bDefault`, `eTyp`) VALUES
+  (1, 1, 'Lager', '1', '', 1, 0), (2, 1, 'Wareneingangslager', '2', '', 0, 1), (3, 1, 'Inventurlager', '3', '', 0, 2),
+  (4, 1, 'Warenausgangslager', '4', '', 0, 3), (5, 1, 'Reparaturlager', '5', '', 0, 4), (6, 1, 'Kundenbeistelllager', '6', '', 0, 6),
+  (7, 1, 'Lieferantenbeistelllager', '7', '', 0, 7), (8, 1, 'Lieferantenkonsignationslager', '8', '', 0, 8);
+INSERT IGNORE INTO `lagerplatz` (`LagerplatzID`, `LagerbereichID`, `LagerortID`, `Nummer`, `aBez`, `bDefault`)
+  SELECT `LagerBereichID`, `LagerBereichID`, 1, `aNummer`, `aBez`, 1 FROM `lagerbereich` WHERE `LagerBereichID` BETWEEN 1 AND 8;
+UPDATE `lagereinrichtung` SET `StandardlagerID` = 1 WHERE `LagerEinrichtungID` = 1 AND `StandardlagerID` IS NULL;

@@ -28,6 +28,104 @@ CREATE TABLE IF NOT EXISTS `transportarten` (
   PRIMARY KEY (`glTransportartenID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
+-- Fuhrpark: Fahrzeuge (Logistik.Fuhrpark.Fahrzeug, FahrzeugTable; KategorieID ist ein Strukturtyp, Vorgabe 12), ihre
+-- Erinnerungen (Erinnerung: eArt 0 Datum, 1 km-Stand, 2 beides, 3 eines von beiden) und das Fahrtenbuch (Fahrtenbuch,
+-- FahrtenbuchTable; Abfahrts- und Zielanschrift stehen in anschrift)
+CREATE TABLE IF NOT EXISTS `fahrzeug` (
+  `FahrzeugID` INT NOT NULL AUTO_INCREMENT,
+  `FahrzeugNr` VARCHAR(255),
+  `aMarke` VARCHAR(255),
+  `aTyp` VARCHAR(255),
+  `aKennzeichen` VARCHAR(255),
+  `aHalterName` VARCHAR(255),
+  `HalterAnschriftID` INT,
+  `aVersicherungsnehmer` VARCHAR(255),
+  `aKFZBriefnummer` VARCHAR(255),
+  `aFahrgestellnummer` VARCHAR(255),
+  `aMotornummer` VARCHAR(255),
+  `aReifengroesse` VARCHAR(255),
+  `bArchiv` TINYINT(1) NOT NULL DEFAULT 0,
+  `eKraftstoff` INT NOT NULL DEFAULT 0,
+  `StdNutzung` INT NOT NULL DEFAULT 0,
+  `fpAnfangsKm` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpAnschaffungspreis` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpListenpreis` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `HubraumCcm` INT NOT NULL DEFAULT 0,
+  `LeistungPs` INT NOT NULL DEFAULT 0,
+  `blobBild` LONGBLOB,
+  `aDocText` TEXT,
+  `fpUST` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpUSTVorabzug` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `bIsLeasing` TINYINT(1) NOT NULL DEFAULT 0,
+  `dateBeginnAfA` DATETIME,
+  `DauerAfA` INT NOT NULL DEFAULT 0,
+  `KundenID` INT,
+  `VersichererID` INT,
+  `AnlagegutID` INT,
+  `PersID` INT,
+  `LeihArbID` INT,
+  `KategorieID` INT,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  PRIMARY KEY (`FahrzeugID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `fahrzeugerinnerung` (
+  `FahrzeugErinnerungID` INT NOT NULL AUTO_INCREMENT,
+  `FahrzeugID` INT NOT NULL DEFAULT 0,
+  `aErinnerung` TEXT,
+  `dateErinnerungsdatum` DATETIME,
+  `fpKmStand` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `eAnzeigen` TINYINT(1) NOT NULL DEFAULT 0,
+  `eArt` INT NOT NULL DEFAULT 0,
+  PRIMARY KEY (`FahrzeugErinnerungID`),
+  KEY (`FahrzeugID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `fahrtenbuch` (
+  `FahrtenbuchID` INT NOT NULL AUTO_INCREMENT,
+  `FahrzeugID` INT NOT NULL DEFAULT 0,
+  `NutzungsID` INT NOT NULL DEFAULT 0,
+  `aNutzung` VARCHAR(255),
+  `KategorieID` INT,
+  `DatetimeAbfahrt` DATETIME,
+  `DatetimeAnkunft` DATETIME,
+  `fpKmStandAnfang` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpKmStandEnde` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpEntfernung` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `aVonOrt` VARCHAR(255),
+  `aNachOrt` VARCHAR(255),
+  `AnschriftVonID` INT NOT NULL DEFAULT 0,
+  `AnschriftNachID` INT NOT NULL DEFAULT 0,
+  `FahrzeugRouteID` INT,
+  `aFahrerName` VARCHAR(255),
+  `aFahrerVorname` VARCHAR(255),
+  `aBemerkungen` TEXT,
+  `PersID` INT,
+  `LeihArbID` INT,
+  `ReiseID` INT NOT NULL DEFAULT 0,
+  `bStorniert` TINYINT(1) NOT NULL DEFAULT 0,
+  `bVerbucht` TINYINT(1) NOT NULL DEFAULT 0,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  PRIMARY KEY (`FahrtenbuchID`),
+  KEY (`FahrzeugID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- die Fahrten einer Reise des Fahrtenbuchs (Logistik.Reisen.ReiseFahrt; Reihenfolge in Sequence)
+CREATE TABLE IF NOT EXISTS `fahrtenbuchreisezuordnung` (
+  `FahrtenbuchReiseZuordnungID` INT NOT NULL AUTO_INCREMENT,
+  `ReiseID` INT NOT NULL DEFAULT 0,
+  `Sequence` INT NOT NULL DEFAULT 0,
+  `NutzungsID` INT NOT NULL DEFAULT 0,
+  `AnschriftVonID` INT NOT NULL DEFAULT 0,
+  `AnschriftNachID` INT NOT NULL DEFAULT 0,
+  `datetimeFahrtzeit` DATETIME,
+  `fpEntfernung` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `FahrzeugRouteID` INT,
+  `aBemerkungen` TEXT,
+  PRIMARY KEY (`FahrtenbuchReiseZuordnungID`),
+  KEY (`ReiseID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
 -- Reisen des Fahrtenbuchs (Logistik.Reisen.Reise, FahrtenbuchreiseTable); ihre Fahrten stehen in fahrtenbuchreisezuordnung (ReiseID)
 CREATE TABLE IF NOT EXISTS `fahrtenbuchreise` (
   `ReiseID` INT NOT NULL AUTO_INCREMENT,
@@ -49,6 +147,8 @@ CREATE TABLE IF NOT EXISTS `logistikeinrichtung` (
   `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
   `aLieferabrufArchivPfad` VARCHAR(255)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+-- ihre eine Zeile (LogistikEinrichtung liest die erste; ohne Vorgaben, bis sie eingetragen werden)
+INSERT INTO `logistikeinrichtung` (`VersionHash`) SELECT 0 FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM `logistikeinrichtung`);
 
 -- Sendungen des Versands (WaWi.Pakete.Sendung); ihre Pakete stehen in pakete (SendungID)
 CREATE TABLE IF NOT EXISTS `sendung` (

@@ -139,14 +139,20 @@ CREATE TABLE IF NOT EXISTS `vertreterprovisionberechnungperiode` (
   PRIMARY KEY (`ProvisionberechnungperiodeID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
--- Marketing: Kontakte mit Geschäftspartnern (MarketingModul.Kontakt), ihre Kontaktarten (aKontaktart als ZJson-Text;
--- Stammdaten, leer ausgeliefert) und die Einträge des Postbuchs, auf die ein Kontakt verweist (Spalten aus
+-- Marketing: Kontakte mit Geschäftspartnern (MarketingModul.Kontakt), ihre Kontaktarten (aKontaktart als ZJson-Text) und die Einträge des Postbuchs, auf die ein Kontakt verweist (Spalten aus
 -- Fenvito.Dal.Schema.PosteintraegeTable, Typen nach den Namensvorsilben). Uhrzeit und Dauer schreibt der Code als Text "hh:mm".
 CREATE TABLE IF NOT EXISTS `kontaktart` (
   `KontaktartID` INT NOT NULL AUTO_INCREMENT,
   `aKontaktart` TEXT,
   PRIMARY KEY (`KontaktartID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+-- Kontaktart 1 erhält jeder neue Kontakt (und ein Brief ohne eigene Art), "E-Mail" jeder Kontakt aus dem Mailversand
+-- (EMailFormular); Telefonat und Besuch zum Erfassen
+INSERT IGNORE INTO `kontaktart` (`KontaktartID`, `aKontaktart`) VALUES (1, 'Brief'), (2, 'E-Mail'), (3, 'Telefonat'), (4, 'Besuch');
+
+-- Einstellungssatz Marketing/Projekte (marketingeinrichtung aus 006_Personal.sql: MarketingEinrichtung lädt Satz 1, der
+-- Mailversand liest BelegeInKontakteArchivieren aus ihm)
+INSERT IGNORE INTO `marketingeinrichtung` (`MarketingeinrichtungID`, `TicketAdresse`) VALUES (1, '');
 
 CREATE TABLE IF NOT EXISTS `kontakte` (
   `KontaktID` INT NOT NULL AUTO_INCREMENT,
@@ -211,8 +217,7 @@ CREATE TABLE IF NOT EXISTS `ansprechpartnerkategorienzuordnung` (
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- Kundenbewertung (Lieferantenbewertung über Bestellungen): Bewertungsintervalle, Merkmale und ihre Ausprägungen.
--- Spalten aus dem SQL in Daten/Wawi/Geschäftspartner/Kundenbewertung; die Merkmale und Ausprägungen (IDs 1 bis 10 sind
--- im Code festen Zählungen zugeordnet) sind Stammdaten, die der Code nicht zeigt: leer ausgeliefert.
+-- Spalten aus dem SQL in Daten/Wawi/Geschäftspartner/Kundenbewertung.
 CREATE TABLE IF NOT EXISTS `kundenbewertung` (
   `kundenbewertungID` INT NOT NULL AUTO_INCREMENT,
   `aBez` VARCHAR(255),
@@ -237,6 +242,19 @@ CREATE TABLE IF NOT EXISTS `kundenbewertungauspraegung` (
   `punktzahl` DECIMAL(20,6),
   PRIMARY KEY (`kundenbewertungauspraegungID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Die Maske ändert Intervalle, Merkmale und Ausprägungen nur (Save schreibt UPDATE je ID). Die Merkmale (eTyp: Merkmalart
+-- 0 Werktreue, 1 Termintreue, 2 Mengentreue) und die Ausprägungen 1 bis 10, denen Kundenbewertungsdatensatz je eine
+-- Zählung zuordnet (1-3 Werktreue, 4-6 Termintreue, 7-10 Mengentreue); das Ergebnis eines Lieferanten ist die Summe der
+-- mittleren Punktzahl je Merkmal (0 bis 300), das Intervall seine ABC-Klasse.
+INSERT IGNORE INTO `kundenbewertungmerkmal` (`kundenbewertungmerkmalID`, `aBez`, `eTyp`) VALUES
+  (1, 'Werktreue', 0), (2, 'Termintreue', 1), (3, 'Mengentreue', 2);
+INSERT IGNORE INTO `kundenbewertungauspraegung` (`kundenbewertungauspraegungID`, `kundenbewertungmerkmalID`, `aBez`, `punktzahl`) VALUES
+  (1, 1, 'werktreu', 100), (2, 1, 'mit Retoure', 0), (3, 1, 'mit Gutschrift', 0),
+  (4, 2, 'pünktlich', 100), (5, 2, 'bis 5 Arbeitstage Abweichung', 50), (6, 2, 'mehr als 5 Arbeitstage verspätet', 0),
+  (7, 3, 'Menge vollständig', 100), (8, 3, 'Überlieferung', 50), (9, 3, 'Unterlieferung', 50), (10, 3, 'Fehlmenge, mehr als 5 Arbeitstage verspätet', 0);
+INSERT IGNORE INTO `kundenbewertung` (`kundenbewertungID`, `aBez`, `von`, `bis`, `bsichtbar`, `eTyp`) VALUES
+  (1, 'A', 250, 300, 1, 0), (2, 'B', 150, 249.99, 1, 0), (3, 'C', 0, 149.99, 1, 0);
 
 -- Verlauf der Fälligkeiten einer Bestellposition (BasisArtikelPosition, HistoryControl); die Kundenbewertung liest den ersten.
 CREATE TABLE IF NOT EXISTS `datehistory` (

@@ -164,6 +164,10 @@ CREATE TABLE IF NOT EXISTS `anrede` (
   `aTextAnrede` VARCHAR(255), -- Ansprechpartner.Reload
   PRIMARY KEY (`AnredeID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+-- wawischema: Anreden; die Standardansprechpartner der Partnervorlagen (012_WaWi.sql) tragen Anrede 1, und
+-- Ansprechpartner.Reload liest einen Ansprechpartner nur mit seiner Anrede
+INSERT IGNORE INTO `anrede` (`AnredeID`, `aAnrede`, `aBriefanrede`, `aTextAnrede`) VALUES
+  (1, 'Firma', 'Sehr geehrte Damen und Herren', 'Firma'), (2, 'Frau', 'Sehr geehrte Frau', 'Frau'), (3, 'Herr', 'Sehr geehrter Herr', 'Herrn');
 
 CREATE TABLE IF NOT EXISTS `land` (
   `LandID` INT NOT NULL AUTO_INCREMENT,

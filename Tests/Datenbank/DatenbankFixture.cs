@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using DatabaseLibrary;
 
 namespace Tests.Datenbank
@@ -17,7 +18,7 @@ namespace Tests.Datenbank
             string wurzel = Path.GetDirectoryName(typeof(DatenbankFixture).Assembly.Location);
             while (!Directory.Exists(Path.Combine(wurzel, "Datenbank", "Mandant"))) wurzel = Path.GetDirectoryName(wurzel);
             string schema = "";
-            foreach (var f in Directory.GetFiles(Path.Combine(wurzel, "Datenbank", "Mandant"), "*.sql"))
+            foreach (var f in Directory.GetFiles(Path.Combine(wurzel, "Datenbank", "Mandant"), "*.sql").OrderBy(f => f, StringComparer.Ordinal))
                 schema += File.ReadAllText(f) + "\n";
             Tests.Fenvito.MandantFixture.Mysql($"CREATE DATABASE `{Name}` CHARACTER SET utf8mb4; USE `{Name}`;\n{schema}\n" +
                   $"CREATE USER '{Name}'@'127.0.0.1' IDENTIFIED BY '{passwort}'; GRANT ALL ON `{Name}`.* TO '{Name}'@'127.0.0.1';");

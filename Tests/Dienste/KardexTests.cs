@@ -18,17 +18,9 @@ namespace Tests.Dienste
         public KardexTests(MandantFixture f)
         {
             m = f;
-            if (m.Prüfung.getScalar("SELECT LagerortID FROM lagerort") != null) return;
-            m.Prüfung.nonquery("INSERT INTO anschrift (LandID) VALUES (1)");
-            m.Prüfung.nonquery("INSERT INTO lagerort (LagerortID, aBez, AnschriftID) VALUES (1, 'Haupt', LAST_INSERT_ID())");
-            m.Prüfung.nonquery("INSERT INTO lagerbereich (LagerBereichID, LagerOrtID, aBez) VALUES (801, 1, 'Kardex')");
-            m.Prüfung.nonquery("INSERT INTO lagerplatz (LagerplatzID, LagerbereichID, LagerortID, Nummer, aBez) VALUES (801, 801, 1, '1', 'Lift 1')");
-            // die Standardplätze der Sonderlager (Wareneingang, Beistellung, Konsignation, …), wie sie ein Mandant hat
-            foreach (int typ in new[] { 1, 2, 3, 4, 6, 7, 8, 10, 11 })
-            {
-                m.Prüfung.nonquery("INSERT INTO lagerbereich (LagerBereichID, LagerOrtID, eTyp) VALUES (?, 1, ?)", new Parameter("b", 810 + typ), new Parameter("t", typ));
-                m.Prüfung.nonquery("INSERT INTO lagerplatz (LagerplatzID, LagerbereichID, LagerortID, Nummer, bDefault) VALUES (?, ?, 1, ?, 1)", new Parameter("p", 810 + typ), new Parameter("b", 810 + typ), new Parameter("n", 10 + typ));
-            }
+            // der Lift als Bereich und Platz im ausgelieferten Hauptlager (die Standardplätze der Sonderlager bringt das Schema mit)
+            m.Prüfung.nonquery("INSERT IGNORE INTO lagerbereich (LagerBereichID, LagerOrtID, aBez) VALUES (801, 1, 'Kardex')");
+            m.Prüfung.nonquery("INSERT IGNORE INTO lagerplatz (LagerplatzID, LagerbereichID, LagerortID, Nummer, aBez) VALUES (801, 801, 1, '1', 'Lift 1')");
         }
 
         // Die Einrichtung legt ihre Zeile beim ersten Laden an; gespeicherte Werte kommen beim nächsten Laden zurück.

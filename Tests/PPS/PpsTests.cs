@@ -319,11 +319,6 @@ namespace Tests.Pps
                 "ON DUPLICATE KEY UPDATE KategorieID = VALUES(KategorieID), fpFaktor = VALUES(fpFaktor)");
             // Stück ist die Standardeinheit der Mengen (Entnahmemenge einer neuen Baugruppenposition)
             p.nonquery("UPDATE ppseinheit SET bDefault = 1 WHERE EinheitID = 32");
-            // das Standardlager der Lagereinrichtung
-            p.nonquery("INSERT INTO lagerort (LagerortID, aBez, eTyp, AnschriftID) VALUES (1, 'Haupt', 1, ?)", new Parameter("a", p.InsertValues_ID("anschrift", new Parameter("LandID", 1), new Parameter("aOrt", "Köln"))));
-            p.nonquery("INSERT INTO lagerbereich (LagerBereichID, LagerOrtID, aBez, bDefault, fpBreite, fpHoehe, fpLaenge, tragkraft) VALUES (1, 1, 'Halle', 1, 0, 0, 0, 0)");
-            p.nonquery("INSERT INTO lagerplatz (LagerplatzID, LagerbereichID, LagerOrtID, Nummer, aBez, bDefault, Kapazitaet) VALUES (1, 1, 1, '1', 'Regal A', 1, 0)");
-            p.nonquery("UPDATE lagereinrichtung SET StandardlagerID = 1");
             // der Mustersatz Artikel 1 (mit seiner Standardvariante), den new Basisartikel(User) kopiert (wo das Schema ihn
             // noch nicht mitbringt), mit Faktor 1 von Lager- zu PPS-Einheit
             p.nonquery("INSERT IGNORE INTO einkauffaktor (EKFaktorID, fpEKMenge, EkEinheitID) VALUES (1, 1, 32)");

@@ -47,11 +47,7 @@ namespace Tests.WaWi
                   "INSERT IGNORE INTO waehrung (WaehrungID, aKuerzel, aBezeichnung, aWaehrung, fpKurs, bStandard, aWKZ, dateRefDatum, dateAktDatum) VALUES (1, 'EUR', 'Euro', 'Euro', 1, 1, 'EUR', '2026-01-01', '2026-01-01');\n" +
                   "UPDATE mandant SET WaehrungID=1;\n" +
                   // Artikel, die der Code anlegt, bekommen IDs oberhalb der festen IDs der Testdaten
-                  "ALTER TABLE basisartikel AUTO_INCREMENT=100000; ALTER TABLE varianten AUTO_INCREMENT=100000; ALTER TABLE einkauffaktor AUTO_INCREMENT=100000;\n" +
-                  // das Standardlager (Lagerort Typ 1, Standardbereich und -platz)
-                  "INSERT IGNORE INTO lagerort (LagerortID, aBez, eTyp) VALUES (1, 'Hauptlager', 1);\n" +
-                  "INSERT IGNORE INTO lagerbereich (LagerBereichID, LagerOrtID, aBez, bDefault, eTyp) VALUES (1, 1, 'Halle', 1, 0);\n" +
-                  "INSERT IGNORE INTO lagerplatz (LagerplatzID, LagerbereichID, LagerortID, Nummer, aBez, bDefault) VALUES (1, 1, 1, '1', 'Regal', 1);");
+                  "ALTER TABLE basisartikel AUTO_INCREMENT=100000; ALTER TABLE varianten AUTO_INCREMENT=100000; ALTER TABLE einkauffaktor AUTO_INCREMENT=100000;");
         }
 
         // Job 1: ein neuer Artikel entsteht aus den Artikel-Voreinstellungen (Satz 1) und erhält über die Option "Farbe"
@@ -106,7 +102,27 @@ namespace Tests.WaWi
                 Assert.Single(kopieGeladen.Optionen);
                 Basisartikel.Delete(kopie.ID);
                 Assert.Equal(0L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM basisartikel WHERE BasisArtikelID=?", new Parameter("id", kopie.ID))));
+                Assert.Equal(0L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM varianten WHERE BasisArtikelID=?", new Parameter("id", kopie.ID))));
                 Assert.Throws<ApplicationException>(() => Basisartikel.Delete(1));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Job 1: ein Artikel mit Bestand (5 Stück auf dem Standardplatz) lässt sich nicht löschen; Artikel und Bestand bleiben.
+        [Fact]
+        public void ArtikelMitBestandWirdNichtGeloescht()
+        {
+            m.Sql("INSERT INTO basisartikel (BasisArtikelID, EKFaktorID, VkEinheitID) VALUES (35, 1, 32);\n" +
+                  "INSERT INTO varianten (VariantenID, BasisArtikelID, aAddon, aArtikelNummer) VALUES (35, 35, '', 'LB-35');\n" +
+                  "INSERT INTO lagereinzelobjekte (VariantenID, LagerplatzID, fpMenge) VALUES (35, 1, 5);");
+            User u = m.Anmelden();
+            try
+            {
+                Assert.Throws<ApplicationException>(() => Basisartikel.Delete(35));
+                Assert.Equal("1 1 5.000000", m.Prüfung.gettext("SELECT CONCAT((SELECT COUNT(*) FROM basisartikel WHERE BasisArtikelID=35), ' ', COUNT(*), ' ', SUM(l.fpMenge)) FROM varianten v JOIN lagereinzelobjekte l USING (VariantenID) WHERE v.VariantenID=35"));
             }
             finally
             {
@@ -354,8 +370,8 @@ namespace Tests.WaWi
             }
         }
 
-        // Job 4: Folge-, Alternativartikel und Kupferzuschlag eines Artikels werden gespeichert und als
-        // Folgeverarbeitung geladen: erst die Zuschläge, dann Folgeartikel (mit deren eigenen Zuschlägen), dann
+        // Job 4: Folge-, Alternativartikel und Kupferzuschlag eines Artikels werden gespeichert (ein zweiter Zuschlag desselben
+        // Rohstoffs wird abgewiesen) und als Folgeverarbeitung geladen: erst die Zuschläge, dann Folgeartikel (mit deren eigenen Zuschlägen), dann
         // Alternativen; KBS und LBS stehen als Bits im Vorschlagsfeld.
         [Fact]
         public void FolgeverarbeitungGespeichertUndGeladen()
@@ -369,6 +385,7 @@ namespace Tests.WaWi
                 Variante kabel = Variante.Load(70);
                 new RohstoffZuschlag(kabel) { Rohstoffpreis = Rohstoffpreis.GetByID(1), Gewichtsanteil = 5, Gewichtsmerker = 100 }.Save();
                 new RohstoffZuschlag(Variante.Load(71)) { Rohstoffpreis = Rohstoffpreis.GetByID(1), Gewichtsanteil = 1, Gewichtsmerker = 1 }.Save();
+                Assert.Throws<ApplicationException>(() => new RohstoffZuschlag(kabel) { Rohstoffpreis = Rohstoffpreis.GetByID(1), Gewichtsanteil = 2, Gewichtsmerker = 100 }.Save());
                 new Alternativartikel(kabel) { FolgeArtikel = Variante.Load(72), Menge = 1, GültigkeitsBereich = WaWiBereich.Verkauf }.Save();
                 new Folgeartikel(kabel) { FolgeArtikel = Variante.Load(71), Menge = 1, GültigkeitsBereich = WaWiBereich.Verkauf, MengeFixiert = true, KBS = true, LBS = true,
                     FolgeartikelAnwendung = FolgeartikelAnwendung.ImmerVorschlagen }.Save();
@@ -484,7 +501,8 @@ namespace Tests.WaWi
         }
 
         // Job 7: eine Gebindedefinition (Palette mit Kapazität) wird gespeichert und geladen; neue Gebinde eines Artikels
-        // sind fortlaufend nach seiner Artikelnummer nummeriert und werden mit ihrer Definition gespeichert und geladen.
+        // sind fortlaufend nach seiner Artikelnummer nummeriert und werden mit ihrer Definition und Menge (12,5) gespeichert
+        // und geladen; die zugeordnete Definition lässt sich nicht löschen.
         [Fact]
         public void GebindeMitDefinitionNummeriertGespeichertGeladen()
         {
@@ -503,12 +521,13 @@ namespace Tests.WaWi
                 var erstes = new Gebinde(granulat) { Bezeichnung = "Sack 1" };
                 Assert.Equal("GR-90-1", erstes.Gebindenummer);
                 erstes.Save();
-                var zweites = new Gebinde(granulat) { Bezeichnung = "Sack 2", Gebindedefinition = definition };
+                var zweites = new Gebinde(granulat) { Bezeichnung = "Sack 2", Gebindedefinition = definition, Menge = 12.5m };
                 Assert.Equal("GR-90-2", zweites.Gebindenummer);
                 zweites.Save();
 
                 Gebinde geladen = Gebinde.LadenMitGebindeID(zweites.ID);
-                Assert.Equal(new object[] { "GR-90-2", "Sack 2", 90, 40m }, new object[] { geladen.Gebindenummer, geladen.Bezeichnung, geladen.Artikel.ID, geladen.Gebindedefinition.Kapazität });
+                Assert.Equal(new object[] { "GR-90-2", "Sack 2", 90, 40m, 12.5m }, new object[] { geladen.Gebindenummer, geladen.Bezeichnung, geladen.Artikel.ID, geladen.Gebindedefinition.Kapazität, geladen.Menge });
+                Assert.Throws<ApplicationException>(() => definition.Löschen(u.Datenbankverbindung));
             }
             finally
             {

@@ -23,14 +23,8 @@ namespace Tests.WaWi
             einrichtung = new BelegJobTests(f);
             kunde = Convert.ToInt32(m.Prüfung.getScalar("SELECT KundenID FROM kunden WHERE Nummer=10001"));
             stschl = Convert.ToInt32(m.Prüfung.getScalar("SELECT SteuerschluesselID FROM steuerschluessel WHERE Nummer=3"));
-            // die Verkaufsmenge, die ein neuer Basisartikel erhält (die Vorlagezeile des Schemas hat 0; der Lagerwert teilt durch sie)
-            m.Prüfung.nonquery("UPDATE basisartikel SET fpVKMenge=1 WHERE BasisArtikelID=1");
             // ein Einzelgewicht in kg, wie es die Artikelmaske führt (ohne Einheit ist das Gewicht null; der Abruf summiert es)
             m.Prüfung.nonquery("UPDATE varianten SET fpGewicht=0.5, fpGewichtWE=19 WHERE VariantenID=1");
-            // Lieferantenkonsignations- und Warenausgangslager des Mandanten (Lagertyp 8 und 3), deren Standardplätze die Lagerbuchung
-            // eines Artikels vergleicht und über die Konsignationsware den Kunden erreicht
-            m.Prüfung.nonquery("INSERT IGNORE INTO lagerbereich (LagerBereichID, LagerOrtID, aBez, bDefault, eTyp) VALUES (8, 1, 'Lieferantenkonsignation', 0, 8), (3, 1, 'Warenausgang', 0, 3)");
-            m.Prüfung.nonquery("INSERT IGNORE INTO lagerplatz (LagerplatzID, LagerbereichID, LagerOrtID, Nummer, aBez, bDefault) VALUES (8, 8, 1, '8', 'Konsignation', 1), (3, 3, 1, '3', 'Warenausgang', 1)");
         }
 
         public void Dispose() => einrichtung.Dispose();
@@ -50,6 +44,39 @@ namespace Tests.WaWi
             pos.Save();
             beleg.Save();
             return beleg;
+        }
+
+        // Ein neuer Lagerartikel (ohne Herstellernummer) mit 10 Stück auf dem Standardplatz des ausgelieferten Lagers: ein
+        // Auftrag in Verkaufskonsignation über 3 Stück übernimmt ihn als Position, und sein Lieferschein bucht sie von diesem
+        // Platz auf den Standardplatz des Warenausgangs (Lagertyp 3) um.
+        [Fact]
+        public void LieferscheinEinesLagerartikelsBuchtVomStandardplatz()
+        {
+            var ba = new global::WaWi.Artikel.Artikelstamm.Basisartikel(WindowsControlLibrary.Benutzerverwaltung.User.Current) { Bestandführung = true, LagerplatzFührung = true };
+            ba.DefaultVariante.Bezeichnung = "Winkel";
+            ba.Save();
+            ba.LeaveEditmode();
+            int v = ba.DefaultVariante.ID;
+            m.Prüfung.nonquery("INSERT INTO lagereinzelobjekte (VariantenID, LagerplatzID, fpMenge) VALUES (?, 1, 10)", new Parameter("v", v));
+            m.Prüfung.nonquery("INSERT INTO lagervariante (VariantenID, LagerplatzID, fpBestand) VALUES (?, 1, 10)", new Parameter("v", v));
+            m.Prüfung.nonquery("UPDATE varianten SET fpBestand=10 WHERE VariantenID=?", new Parameter("v", v));
+
+            var auftrag = new VerkaufsBeleg(BelegTyp.Auftrag);
+            auftrag.Geschäftspartner = global::WaWi.Geschäftspartner.Geschäftspartner.GeschäftspartnerLaden(kunde);
+            var pos = new BasisArtikelPosition(auftrag, PositionsTyp.Artikel);
+            pos.Artikel = global::WaWi.Artikel.Artikelstamm.Variante.Load(v);
+            pos.Menge = 3m;
+            pos.EinzelPreis = 10m;
+            pos.Steuerschlüssel = auftrag.SteuerschlüsselTest(stschl);
+            pos.VerkaufKonsignation = true;
+            pos.Save();
+            // die Lagerplanung der Position, wie sie der Abschluss eines Hauptbelegs bucht (BelegBase.Abgeschlossen)
+            pos.Lagerplanung_buchen(true);
+            auftrag.Save();
+            auftrag.LeaveEditmode();
+            new Belegüberführung().Komplettüberführung(null, auftrag, BelegTyp.Lieferschein, false, null, null).LeaveEditmode();
+            Assert.Equal(new[] { "1:7.000000", "4:3.000000" }, m.Prüfung.getSingleColumn("SELECT CONCAT(LagerplatzID, ':', SUM(fpMenge)) FROM lagereinzelobjekte WHERE VariantenID=? GROUP BY LagerplatzID ORDER BY LagerplatzID",
+                new Parameter("v", v)).Cast<object>().Select(o => o.ToString()).ToArray());
         }
 
         // Job 8: die Kommissionierliste des Kunden liest die offene Auftragsposition (5 Stück); 3 davon werden geliefert,

@@ -60,11 +60,6 @@ namespace Tests.WaWi
             m.Prüfung.nonquery("INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez, KategorieID, fpFaktor) VALUES (19, 'kg', 'Kilogramm', 3, 1), (32, 'Stk', 'Stück', 1, 1)");
             m.Prüfung.nonquery("INSERT IGNORE INTO zahlungsbedingungen (ZBEDID, aMatchcode, NettoTage) VALUES (1, 'sofort netto', 0)");
             m.Prüfung.nonquery("INSERT IGNORE INTO laufendenummern (aBez, aWert) VALUES (?, '1')", new Parameter("aBez", BelegTyp.Angebot.ToString()));
-            // das Standardlager der Lagereinrichtung, das jeder neue Beleg vorgibt (wie in BelegJobTests)
-            m.Prüfung.nonquery("INSERT IGNORE INTO lagerort (LagerortID, aBez, eTyp, AnschriftID) VALUES (1, 'Haupt', 1, 1)");
-            m.Prüfung.nonquery("INSERT IGNORE INTO lagerbereich (LagerBereichID, LagerOrtID, aBez, bDefault, fpHoehe, fpLaenge, fpBreite, tragkraft) VALUES (1, 1, 'Halle', 1, 0, 0, 0, 0)");
-            m.Prüfung.nonquery("INSERT IGNORE INTO lagerplatz (LagerplatzID, LagerbereichID, LagerOrtID, Nummer, aBez, bDefault, Kapazitaet) VALUES (1, 1, 1, '1', 'Regal A', 1, 0)");
-            m.Prüfung.nonquery("UPDATE lagereinrichtung SET StandardlagerID=1");
             u = m.Anmelden();
             typeof(WaWiEinrichtung).GetField("einrichtung", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
             Logik.Basis.Dms.DmsManager.Instanz.DmsKonfig.IstDMSAktiviert = false;

@@ -19,12 +19,7 @@ namespace Tests.WaWi
         public LagerTests(WaWiMandant f)
         {
             m = f;
-            m.Sql("INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen) VALUES (1, 'Stk');\n" +
-                  "INSERT IGNORE INTO basisartikel (BasisArtikelID, VkEinheitID, eVkEinheitModus) VALUES (1, 1, 1);\n" +
-                  "INSERT IGNORE INTO varianten (VariantenID, BasisArtikelID, aArtikelNummer, aBez) VALUES (1, 1, 'V-1', 'Schraube');\n" +
-                  "INSERT IGNORE INTO lagerort (LagerortID, aBez) VALUES (1, 'Haupt');\n" +
-                  "INSERT IGNORE INTO lagerbereich (LagerBereichID, LagerOrtID, aBez) VALUES (1, 1, 'Halle');\n" +
-                  "INSERT IGNORE INTO lagerplatz (LagerplatzID, LagerbereichID, Nummer, aBez) VALUES (1, 1, '1', 'Regal A'), (2, 1, '2', 'Regal B');");
+            m.Sql("INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen) VALUES (1, 'Stk');");
         }
 
         // Job 8: Einlagerung und Auslagerung schreiben die Lagerhistorie; die Bewegungsabfrage zeigt die Auslagerung
@@ -119,6 +114,26 @@ namespace Tests.WaWi
                 Assert.Equal(5m, abweichung[2]);
                 Assert.Equal(0, Lagerkonsistenz.LEO_LV_Cleaner(2));
                 Assert.Empty(Lagerkonsistenz.LEO_LV_Checker(2, 0.0001m));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Job 8 (Lieferbarkeit): die Lieferbarkeit aller offenen Bestellungen; eine Position eines Artikels mit 4 Stück Bestand
+        // ist mit dieser Menge lieferbar, ihr Beleg lieferfertig.
+        [Fact]
+        public void LieferbarkeitOffenerBestellungenAusDemBestand()
+        {
+            m.Sql("INSERT INTO varianten (VariantenID, BasisArtikelID, aArtikelNummer, aBez, fpBestand) VALUES (3, 1, 'V-3', 'Scheibe', 4);\n" +
+                  $"INSERT INTO einkaufbeleg (BelegID, BelegTyp) VALUES (31, {(int)WindowsControlLibrary.Belege.BelegTyp.Bestellung});\n" +
+                  "INSERT INTO bestellungartikelpositionen (BestellungArtikelPositionenID, BestellungID, ArtikelID, fpMenge) VALUES (311, 31, 3, 10);");
+            User u = m.Anmelden();
+            try
+            {
+                Lagerverwaltung.UpdateBelegeLieferbarkeit((global::WaWi.Belege.Interfaces.IBeleg)null);
+                Assert.Equal("4.000000 1", u.Datenbankverbindung.gettext("SELECT CONCAT(p.Lieferfertig, ' ', b.bLieferfertig) FROM bestellungartikelpositionen p JOIN einkaufbeleg b ON b.BelegID=p.BestellungID WHERE p.BestellungArtikelPositionenID=311"));
             }
             finally
             {

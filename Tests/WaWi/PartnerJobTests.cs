@@ -117,8 +117,9 @@ namespace Tests.WaWi
             }
         }
 
-        // Job 3: die Lieferantenbewertung über Bestellungen zählt je Bestellposition ihre Folgepositionen nach Werktreue
-        // (ohne Retoure 100 Punkte, mit 0) und ordnet den Durchschnitt einem Intervall zu. Folgebelege zählen nur als
+        // Job 3: die Lieferantenbewertung über Bestellungen (ausgelieferte Merkmale und Intervalle) zählt je Bestellposition ihre
+        // Folgepositionen nach Werktreue (ohne Retoure 100 Punkte, mit 0) und Mengentreue (vollständig 100) und ordnet die Summe
+        // der Durchschnitte einem Intervall zu; ohne Fälligkeit zählt die Termintreue nichts. Folgebelege zählen nur als
         // Auftrag, Projekt oder Rechnung: die Position mit Wareneingang als Folgebeleg fällt heraus. Das Intervall wird die ABC-Klasse
         // des Lieferanten.
         [Fact]
@@ -132,10 +133,7 @@ namespace Tests.WaWi
                   "(711, 71, 'A-1', 10, 10), (712, 71, 'A-2', 10, 5), (713, 71, 'A-3', 10, 4);\n" +
                   "INSERT INTO einkaufartikelpositionen (EinkaufArtikelPositionenID, BelegID, BestellungArtikelPositionenID, fpMenge, fpRetouremenge) VALUES " +
                   "(1, 72, 711, 10, 0), (2, 73, 712, 5, 2), (3, 74, 713, 4, 0);\n" +
-                  "INSERT INTO datehistory (dateZeit, datefaellig, PositionsID) VALUES ('2026-03-01', '2026-03-09', 711), ('2026-03-01', '2026-03-09', 712), ('2026-03-01', '2026-03-09', 713);\n" +
-                  "INSERT INTO kundenbewertungmerkmal (kundenbewertungmerkmalID, aBez, eTyp) VALUES (1, 'Werktreue', 0);\n" +
-                  "INSERT INTO kundenbewertungauspraegung (kundenbewertungauspraegungID, kundenbewertungmerkmalID, aBez, punktzahl) VALUES (1, 1, 'werktreu', 100), (2, 1, 'Retoure', 0);\n" +
-                  "INSERT INTO kundenbewertung (kundenbewertungID, aBez, von, bis, bsichtbar) VALUES (1, 'A', 60, 100, 1), (2, 'B', 0, 59.99, 1);");
+                  "INSERT INTO datehistory (dateZeit, datefaellig, PositionsID) VALUES ('2026-03-01', '2026-03-09', 711), ('2026-03-01', '2026-03-09', 712), ('2026-03-01', '2026-03-09', 713);");
             User u = m.Anmelden();
             try
             {
@@ -143,8 +141,9 @@ namespace Tests.WaWi
                 bewertung.AnalyseDurchführen();
                 var ergebnis = Assert.Single(bewertung.Ergebnisliste);
                 Assert.Equal(701, ergebnis.KundenID);
-                Assert.Equal(new[] { 1m, 1m }, ergebnis.Merkmalliste[0].Ausprägungen.Select(a => (decimal)a.AnalyseAnzahl).ToArray());
-                Assert.Equal(50m, ergebnis.AnalyseGesamtPunktzahl);
+                Assert.Equal(new[] { 1m, 1m, 0m }, ergebnis.Merkmalliste[0].Ausprägungen.Select(a => (decimal)a.AnalyseAnzahl).ToArray());
+                Assert.Equal(new[] { 2m, 0m, 0m, 0m }, ergebnis.Merkmalliste[2].Ausprägungen.Select(a => (decimal)a.AnalyseAnzahl).ToArray());
+                Assert.Equal(150m, ergebnis.AnalyseGesamtPunktzahl);
                 Assert.Equal("B", ergebnis.AnalyseIntervall.Bezeichnung);
                 bewertung.ÜbernehmenKunden();
                 Assert.Equal("B", u.Datenbankverbindung.gettext("SELECT aABC FROM kunden WHERE KundenID=701"));
@@ -155,27 +154,18 @@ namespace Tests.WaWi
             }
         }
 
-        // Vorlage neuer Kunden und Ansprechpartner: der Standardkunde 1 mit seinem Standardansprechpartner (Anrede und Titel
-        // sind Stammdaten)
-        void Vorlage() =>
-            m.Sql("INSERT IGNORE INTO kunden (KundenID, Nummer, eTyp) VALUES (1, 0, 1);\n" +
-                  "INSERT IGNORE INTO anrede (AnredeID, aAnrede, aBriefanrede, aTextAnrede) VALUES (1, 'Frau', 'Sehr geehrte Frau', 'Frau');\n" +
-                  "INSERT IGNORE INTO titel (TitelID, aTitel) VALUES (1, '');\n" +
-                  "INSERT IGNORE INTO ansprechpartner (AnspID, KundenID, Nummer, AnredeID, TitelID) VALUES (1, 1, 1, 1, 1);");
-
         // Job 1: ein neuer Kunde (nach der Vorlage KundenID 1) mit Ansprechpartner, Kreditlimit und SEPA-Mandat wird
         // gespeichert und vollständig wieder geladen; das Kreditlimit trägt einen Auftrag bis zu seiner Höhe.
         [Fact]
         public void KundeMitAnsprechpartnerKreditlimitUndSepaMandat()
         {
-            Vorlage();
             User u = m.Anmelden();
             try
             {
                 var kunde = new Kunde { FirmBez1 = "Neukunde GmbH" };
                 kunde.QueryEditmode();
                 kunde.Bonitaet.Kreditlimit = 5000;
-                var ap = new Ansprechpartner(kunde) { Vorname = "Erika", Nachname = "Neumann", AnredeID = 1, TitelID = 1 };
+                var ap = new Ansprechpartner(kunde) { Vorname = "Erika", Nachname = "Neumann", AnredeID = 2, TitelID = 1 };
                 ap.Save();
                 kunde.Sepamandat = new SepaMandate(kunde, u) { DatumUnterschrift = new ZephirDate(new DateTime(2026, 2, 1)), Bemerkungen = "Basislastschrift", datenbankoperation = SepaMandate.Datenbankoperation.Einfügen };
                 kunde.Save();
@@ -206,7 +196,7 @@ namespace Tests.WaWi
             m.Sql("INSERT INTO provisionsgruppen (ProvisionsgruppenID, Nummer, aBezeichnung) VALUES (801, 801, 'Umsatz 5 %');\n" +
                   "INSERT INTO provisionsgruppeneintrag (ProvisionsgruppenID, eProvisionBasis, fpProvisionSatz) VALUES (801, 0, 5);\n" +
                   "INSERT INTO vertreterprovisionberechnungperiode (ProvisionberechnungperiodeID, aBezeichnung, monatAnfang, monatEnde, jahrAnfang, jahrEnde) VALUES (1, 'März 2026', 3, 3, 2026, 2026);\n" +
-                  "INSERT INTO wawieinrichtung (WaWiEinrichtungID, AktPeriodeID) VALUES (1, 1) ON DUPLICATE KEY UPDATE AktPeriodeID=1;");
+                  "UPDATE wawieinrichtung SET AktPeriodeID=1 WHERE WaWiEinrichtungID=1;");
             var einrichtung = typeof(global::WaWi.Belege.WaWiEinrichtung.WaWiEinrichtung).GetField("einrichtung", BindingFlags.NonPublic | BindingFlags.Static);
             einrichtung.SetValue(null, null); // die Einrichtung eines anderen Mandanten nicht weiterverwenden
             User u = m.Anmelden();
@@ -241,8 +231,7 @@ namespace Tests.WaWi
         [Fact]
         public void KontaktMitKundeGespeichertUndImZeitraumGefunden()
         {
-            m.Sql("INSERT INTO kunden (KundenID, Nummer, aFirm1, eTyp) VALUES (901, 90001, 'Kontakt GmbH', 1);\n" +
-                  "INSERT INTO kontaktart (KontaktartID, aKontaktart) VALUES (1, 'Besuch'), (2, 'Telefonat');");
+            m.Sql("INSERT INTO kunden (KundenID, Nummer, aFirm1, eTyp) VALUES (901, 90001, 'Kontakt GmbH', 1);");
             User u = m.Anmelden();
             try
             {
@@ -315,8 +304,7 @@ namespace Tests.WaWi
         [Fact]
         public void MehrwertsteuerumstellungStelltArtikelUndKundenUm()
         {
-            m.Sql("INSERT INTO mwstumstellung (bErmaesigt, eSKR, fpSteuersatzAlt, fpSteuersatzNeu, StSchlEinkaufNeu, StSchlVerkaufNeu, KontoNeuKosten, KontoNeuErloes) VALUES (0, 3, 16, 19, 9, 3, 3400, 8400);\n" +
-                  "INSERT INTO steuerschluessel (SteuerschluesselID, Nummer, SKRNummer, aBezeichnung, fpSteuersatz) VALUES (1201, 5, 3, 'USt 16 %', 16), (1202, 3, 3, 'USt 19 %', 19), (1203, 7, 3, 'VSt 16 %', 16), (1204, 9, 3, 'VSt 19 %', 19);\n" +
+            m.Sql("INSERT INTO steuerschluessel (SteuerschluesselID, Nummer, SKRNummer, aBezeichnung, fpSteuersatz) VALUES (1201, 5, 3, 'USt 16 %', 16), (1202, 3, 3, 'USt 19 %', 19), (1203, 7, 3, 'VSt 16 %', 16), (1204, 9, 3, 'VSt 19 %', 19);\n" +
                   "INSERT INTO sachkonto (SachKontoID, Nummer, SKRNummer, aBezeichnung) VALUES (1211, '8300', 3, 'Erlöse 16 %'), (1212, '8400', 3, 'Erlöse 19 %'), (1213, '3300', 3, 'Wareneingang 16 %'), (1214, '3400', 3, 'Wareneingang 19 %');\n" +
                   "INSERT INTO basisartikel (BasisArtikelID, StSchlVkID, StSchlEkID, erloeskontoID, kostenkontoID) VALUES (1221, 1201, 1203, 1211, 1213), (1222, 1202, 1204, 1212, 1214);\n" +
                   "INSERT INTO kunden (KundenID, Nummer, eTyp, StSchlID) VALUES (1231, 123001, 1, 1201), (1232, 123002, 2, 1203);");
@@ -347,7 +335,7 @@ namespace Tests.WaWi
 
         // Job 6: die Intrastat-Meldung für März mit ihren gespeicherten Positionen wird als INSTAT/XML-Datei (iso-8859-1)
         // geschrieben: Wareneingänge unter flowCode A, Rechnungen und Lieferscheine unter D, die Kennung aus der Steuernummer
-        // des Mandanten.
+        // des Mandanten; abgeschlossen markiert sie ihre Wareneingangspositionen als gemeldet.
         [Fact]
         public void IntrastatMeldungAlsInstatXmlDatei()
         {
@@ -361,8 +349,9 @@ namespace Tests.WaWi
                 var meldung = new Intrastat("Meldung März", new ZephirDate(new DateTime(2026, 3, 1)), new ZephirDate(new DateTime(2026, 3, 31))) { Bemerkungen = "Meldung März" };
                 meldung.Save();
                 meldung.LeaveEditmode();
-                m.Sql("INSERT INTO intrastatmeldungspositionen (IntraMeldungsID, aWarenNummer, aWarenBezeichnung, VersendungsBestimmungsLandID, UrsprungsLandID, GeschaeftsArtID, Eigenmasse, Menge, RechnungsBetrag, BelegTyp) VALUES " +
-                      $"({meldung.ID}, '73181595', 'Schrauben', 1301, 1301, 1, 12, 500, 250, 1073741827), ({meldung.ID}, '73181691', 'Muttern', 1301, 1, 1, 3, 200, 80, 536870917);");
+                m.Sql("INSERT INTO einkaufartikelpositionen (EinkaufArtikelPositionenID, BelegID, fpMenge) VALUES (1311, 0, 500);\n" +
+                      "INSERT INTO intrastatmeldungspositionen (IntraMeldungsID, aWarenNummer, aWarenBezeichnung, VersendungsBestimmungsLandID, UrsprungsLandID, GeschaeftsArtID, Eigenmasse, Menge, RechnungsBetrag, BelegTyp, EinkaufArtikelPositionenID) VALUES " +
+                      $"({meldung.ID}, '73181595', 'Schrauben', 1301, 1301, 1, 12, 500, 250, 1073741827, 1311), ({meldung.ID}, '73181691', 'Muttern', 1301, 1, 1, 3, 200, 80, 536870917, 0);");
 
                 var geladen = new Intrastat(meldung.ID) { MeldungPositionsListe = new List<IntraMeldPos>(), EnthältEingänge = true, EnthältVersendungen = true };
                 Assert.Equal(2, geladen.GetSavedPositions(false).Count);
@@ -376,6 +365,13 @@ namespace Tests.WaWi
                 Assert.Equal("12345678901000", doc.SelectSingleNode("//Declaration/PSIId").InnerText);
                 Assert.Equal("2026-03", doc.SelectSingleNode("//Declaration/referencePeriod").InnerText);
                 Assert.Equal("Meldung März", doc.SelectSingleNode("//Party[@partyRole='sender']/interchangeAgreementId").InnerText);
+
+                // abgeschlossen ist die gemeldete Wareneingangsposition als gemeldet markiert
+                meldung.QueryEditmode();
+                meldung.Abgeschlossen = true;
+                meldung.Save();
+                meldung.LeaveEditmode();
+                Assert.Equal(1, Convert.ToInt32(m.Prüfung.getScalar("SELECT bIntraGemeldet FROM einkaufartikelpositionen WHERE EinkaufArtikelPositionenID=1311")));
             }
             finally
             {
@@ -418,9 +414,8 @@ namespace Tests.WaWi
         [Fact]
         public void DatensatzkopiererKopiertAnsprechpartnerZuAnderemKunden()
         {
-            Vorlage();
             m.Sql("INSERT INTO kunden (KundenID, Nummer, aFirm1, eTyp) VALUES (1401, 140001, 'Alt GmbH', 1), (1402, 140002, 'Neu AG', 1);\n" +
-                  "INSERT INTO ansprechpartner (AnspID, KundenID, Nummer, AnredeID, TitelID, aVName, aName, aEmail, aFirmBez1, bRechnung) VALUES (1411, 1401, 1, 1, 1, 'Karl', 'Kopie', 'karl@alt.example', 'Alt GmbH', 1);");
+                  "INSERT INTO ansprechpartner (AnspID, KundenID, Nummer, AnredeID, TitelID, aVName, aName, aEmail, aFirmBez1, bRechnung) VALUES (1411, 1401, 1, 3, 1, 'Karl', 'Kopie', 'karl@alt.example', 'Alt GmbH', 1);");
             User u = m.Anmelden();
             try
             {
@@ -499,18 +494,15 @@ namespace Tests.WaWi
             }
         }
 
-        // der Nummernkreis der Verladungen ist Stammdatum des Mandanten (nicht ausgeliefert); ein Artikel und ein Karton in Stück, Platz 1 im Normallager und je einer der Systemlager (Typ 1-8)
+        // der Nummernkreis der Verladungen ist Stammdatum des Mandanten (nicht ausgeliefert); ein Artikel und ein Karton in Stück
         private void VerladungsStammdaten()
         {
-            m.Sql("INSERT IGNORE INTO wawieinrichtung (WaWiEinrichtungID) VALUES (1);\nINSERT IGNORE INTO laufendenummern (aBez, aWert) VALUES ('Verladung', '1');\n" +
-                  "INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez) VALUES (32, 'Stk', 'Stück');\nINSERT IGNORE INTO einkauffaktor (EKFaktorID, EkEinheitID) VALUES (1, 32);\n" +
-                  "REPLACE INTO basisartikel (BasisArtikelID, bBestandfuehrung, bLagerplatzfuehrung, VkEinheitID, eVkEinheitModus, EKFaktorID, GarantieEK, GarantieVK, deziLohnminuten, aMatchCode, aZeichnungsnummer, aVersion, " +
+            m.Sql("INSERT IGNORE INTO laufendenummern (aBez, aWert) VALUES ('Verladung', '1');\n" +
+                  "INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez) VALUES (32, 'Stk', 'Stück');\n" +
+                  "INSERT IGNORE INTO basisartikel (BasisArtikelID, bBestandfuehrung, bLagerplatzfuehrung, VkEinheitID, eVkEinheitModus, EKFaktorID, GarantieEK, GarantieVK, deziLohnminuten, aMatchCode, aZeichnungsnummer, aVersion, " +
                   "aFakturahinweis, aWarenNr, aBauform, aLetztesKalkulationsschema, aLetztesKalkulationsschemaHerstellkosten, aLetztesKalkulationsschemaEinkaufsstaffeln, aInfofeld) " +
-                  "VALUES (1, 1, 1, 32, 1, 1, 0, 0, 0, '', '', '', '', '', '', '', '', '', ''), (2, 1, 1, 32, 1, 1, 0, 0, 0, '', '', '', '', '', '', '', '', '', '');\n" +
-                  "REPLACE INTO varianten (VariantenID, BasisArtikelID, aArtikelNummer, aBez) VALUES (1, 1, 'V-1', 'Schraube'), (2, 2, 'K-2', 'Karton');\n" +
-                  "INSERT IGNORE INTO lagerort (LagerortID, AnschriftID, aBez, aNummer, aNotizen, aTel, aVorw, aFax, aMobil, aMobilVorw, aEmail) VALUES (1, 0, 'Haupt', '1', '', '', '', '', '', '', '');\n" +
-                  "INSERT IGNORE INTO lagerbereich (LagerBereichID, LagerOrtID, aBez, aNummer, aBemerkung, tragkraft, eTyp) SELECT IF(seq = 0, 1, 10 + seq), 1, IF(seq = 0, 'Halle', 'System'), 10 + seq, '', 0, seq FROM seq_0_to_8;\n" +
-                  "INSERT IGNORE INTO lagerplatz (LagerplatzID, LagerOrtID, LagerbereichID, Nummer, aBez, Kapazitaet, bDefault) SELECT IF(seq = 0, 1, 10 + seq), 1, IF(seq = 0, 1, 10 + seq), IF(seq = 0, 1, 10 + seq), IF(seq = 0, 'Regal A', 'Platz'), 0, seq > 0 FROM seq_0_to_8;");
+                  "VALUES (1601, 1, 1, 32, 1, 1, 0, 0, 0, '', '', '', '', '', '', '', '', '', ''), (1602, 1, 1, 32, 1, 1, 0, 0, 0, '', '', '', '', '', '', '', '', '', '');\n" +
+                  "INSERT IGNORE INTO varianten (VariantenID, BasisArtikelID, aArtikelNummer, aBez) VALUES (1601, 1601, 'V-1', 'Schraube'), (1602, 1602, 'K-2', 'Karton');");
         }
 
         // Job 5 (Packmittellager): 10 Kartons einer Verpackungsposition werden ins Lager zurückgenommen; die Bewegung hängt an
@@ -526,7 +518,7 @@ namespace Tests.WaWi
                 verladung.QueryEditmode();
                 verladung.Save();
                 Sendung3Position pack = verladung.ErzeugeSendung().ErzeugePosition(Sendung3PositionTyp.Verpackung);
-                var karton = global::WaWi.Artikel.Artikelstamm.Variante.Load(1);
+                var karton = global::WaWi.Artikel.Artikelstamm.Variante.Load(1602);
                 pack.Artikel = karton;
                 verladung.Save();
                 var platz = global::WaWi.Artikel.Lagerverwaltung.LagerManager.GetLagerPlatz(1);
@@ -539,7 +531,7 @@ namespace Tests.WaWi
                 Assert.True(bewegung.Einlagerung);
                 Assert.Equal(10m, bewegung.Menge);
                 Assert.Equal(1, bewegung.Lagerplatz.ID);
-                Assert.Equal(10m, Convert.ToDecimal(u.Datenbankverbindung.getScalar("SELECT fpBestand FROM lagervariante WHERE VariantenID=1 AND LagerplatzID=1")));
+                Assert.Equal(10m, Convert.ToDecimal(u.Datenbankverbindung.getScalar("SELECT fpBestand FROM lagervariante WHERE VariantenID=1602 AND LagerplatzID=1")));
                 Assert.Throws<ApplicationException>(() => PackmittelLagerverwaltung.ErzeugeLagerentnahme(pack, null, -1m, karton, platz, fifo));
             }
             finally
@@ -575,9 +567,9 @@ namespace Tests.WaWi
                 var ls = new Sendung3Lieferschein { SendungID = sendung.ID, LieferscheinNr = "LS-4711" };
                 ls.Save();
                 Sendung3Position karton = sendung.ErzeugePosition(Sendung3PositionTyp.Verpackung);
-                karton.Artikel = global::WaWi.Artikel.Artikelstamm.Variante.Load(2);
+                karton.Artikel = global::WaWi.Artikel.Artikelstamm.Variante.Load(1602);
                 Sendung3Position pos = karton.ErzeugePosition(Sendung3PositionTyp.Artikel);
-                pos.Artikel = global::WaWi.Artikel.Artikelstamm.Variante.Load(1);
+                pos.Artikel = global::WaWi.Artikel.Artikelstamm.Variante.Load(1601);
                 pos.MengeInSendungPosition = 7m;
                 pos.Lieferschein = ls;
                 pos.Kommentar = "Vorsicht Glas";

@@ -31,7 +31,7 @@ namespace Tests.WaWi
                 var dienst = new Transportdienst { Bezeichnung = "Spedition Süd", MatchCode = "SSUED" };
                 dienst.Save();
                 dienst.LeaveEditmode();
-                m.Sql($"DELETE FROM logistikeinrichtung;\nINSERT INTO logistikeinrichtung (TransportDienstID) VALUES ({dienst.ID});");
+                m.Sql($"UPDATE logistikeinrichtung SET TransportDienstID={dienst.ID};");
 
                 var sendung = new Sendung { Bemerkung = "zwei Paletten" };
                 Assert.Equal(dienst.ID, sendung.TransportDienst.ID);
@@ -58,7 +58,7 @@ namespace Tests.WaWi
             try
             {
                 WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.Neuladen();
-                m.Sql("DELETE FROM logistikeinrichtung;");
+                m.Sql("UPDATE logistikeinrichtung SET TransportDienstID=NULL;");
                 Assert.Throws<ApplicationException>(() => new Sendung());
             }
             finally
@@ -113,7 +113,7 @@ namespace Tests.WaWi
                 dienst.Transportarten[0].Bezeichnung = "Paket";
                 dienst.Save();
                 dienst.LeaveEditmode();
-                m.Sql($"DELETE FROM logistikeinrichtung;\nINSERT INTO logistikeinrichtung (TransportDienstID, TransportArtID, PackerID) VALUES ({dienst.ID}, {dienst.Transportarten[0].ID}, 701);");
+                m.Sql($"UPDATE logistikeinrichtung SET TransportDienstID={dienst.ID}, TransportArtID={dienst.Transportarten[0].ID}, PackerID=701;");
                 var sendung = new Sendung();
                 sendung.Save();
                 sendung.LeaveEditmode();

@@ -35,17 +35,17 @@ namespace Tests.WaWi
         public void VerbrauchsDispositionSummiertWareneingaengeImZeitraum()
         {
             m.Sql("INSERT INTO ppseinheit (EinheitID, aEinheitenzeichen) VALUES (1, 'Stk');\n" +
-                  "REPLACE INTO basisartikel (BasisArtikelID, VkEinheitID, eVkEinheitModus) VALUES (1, 1, 1);\n" +
-                  "REPLACE INTO varianten (VariantenID, BasisArtikelID, aArtikelNummer, aBez, eDispositionsTyp) VALUES (1, 1, 'V-1', 'Schraube', 2), (2, 1, 'V-2', 'Mutter', 1);\n" +
+                  "INSERT INTO basisartikel (BasisArtikelID, VkEinheitID, eVkEinheitModus) VALUES (51, 1, 1);\n" +
+                  "INSERT INTO varianten (VariantenID, BasisArtikelID, aArtikelNummer, aBez, eDispositionsTyp) VALUES (51, 51, 'V-1', 'Schraube', 2), (52, 51, 'V-2', 'Mutter', 1);\n" +
                   "INSERT INTO einkaufbeleg (BelegID, BelegTyp, dateAusgang) VALUES (1, 536870917, NOW() - INTERVAL 10 DAY), (2, 536870917, NOW() - INTERVAL 200 DAY);\n" +
-                  "INSERT INTO bestellungartikelpositionen (BestellungArtikelPositionenID, ArtikelID, fpMenge, eAlternativPosition) VALUES (1, 1, 5, 0), (2, 1, 100, 1), (3, 1, 7, 0), (4, 2, 9, 0);\n" +
+                  "INSERT INTO bestellungartikelpositionen (BestellungArtikelPositionenID, ArtikelID, fpMenge, eAlternativPosition) VALUES (1, 51, 5, 0), (2, 51, 100, 1), (3, 51, 7, 0), (4, 52, 9, 0);\n" +
                   "INSERT INTO einkaufartikelpositionen (BelegID, BestellungArtikelPositionenID) VALUES (1, 1), (1, 2), (2, 3), (1, 4);");
             User u = m.Anmelden();
             try
             {
                 string sql = new VerbrauchDispo(PrognoseVerfahrenAuswahl.GleitMittelwert, 3, 0, 0).GetQueryString();
                 var zeilen = u.Datenbankverbindung.getSingleColumn("SELECT CONCAT(VariantenID, ':', MengePeriode + 0) FROM (" + sql + ") x");
-                Assert.Equal(new[] { "1:5.000000" }, zeilen.Cast<object>().Select(z => z.ToString()).ToArray());
+                Assert.Equal(new[] { "51:5.000000" }, zeilen.Cast<object>().Select(z => z.ToString()).ToArray());
             }
             finally
             {
@@ -57,8 +57,8 @@ namespace Tests.WaWi
         [Fact]
         public void CsvExportDerAnsprechpartner()
         {
-            m.Sql("INSERT INTO kunden (KundenID, Nummer) VALUES (1, 10001), (2, 0);\n" +
-                  "INSERT INTO ansprechpartner (KundenID, Nummer, aVName, aName, bPost) VALUES (1, 1, 'Erika', 'Muster', 1), (2, 1, 'Platz', 'Halter', 0);");
+            m.Sql("INSERT INTO kunden (KundenID, Nummer) VALUES (51, 10001);\n" +
+                  "INSERT INTO ansprechpartner (KundenID, Nummer, aVName, aName, bPost) VALUES (51, 1, 'Erika', 'Muster', 1);");
             string vorlagen = Path.GetTempFileName(), datei = Path.GetTempFileName();
             User u = m.Anmelden();
             try

@@ -63,6 +63,8 @@ namespace SmtpErsatz
             }
             catch (SocketException) { }
             catch (ObjectDisposedException) { }
+            // Dispose während einer Sitzung: das nächste AcceptTcpClient findet den Listener gestoppt
+            catch (InvalidOperationException) { }
         }
 
         private void Sitzung(NetworkStream stream)

@@ -300,7 +300,7 @@ namespace WaWi.Artikel.Gebindeverwaltung
                     new EinheitParameter("fpHoeheWE", this.Höhe),
                     new DatabaseLibrary.Parameter("fpMenge", this.Menge),
                     new DatabaseLibrary.Parameter("FapID", this.FertigungsauftragpositionID == -1 ? lagerPlatzID : this.FertigungsauftragpositionID),
-                    new DatabaseLibrary.Parameter("GebindedefinitionID", this.gebindedefinitionID)
+                    new DatabaseLibrary.Parameter("GebindedefinitionID", DatabaseLibrary.DbConnection.NullsafeInt(this.gebindedefinitionID))
                 };
 
                 Datenbankverbindung.BeginTransaction_OBSOLETE();
@@ -352,8 +352,7 @@ namespace WaWi.Artikel.Gebindeverwaltung
                 neuesGebinde.Länge = WE.GetWertEinheit(res, "fpLaenge");
                 neuesGebinde.Breite = WE.GetWertEinheit(res, "fpBreite");
                 neuesGebinde.Höhe = WE.GetWertEinheit(res, "fpHoehe");
-                // The quantity is read as Int32, so fractional amounts are not kept when loading.
-                neuesGebinde.Menge = res.GetInt32("fpMenge");
+                neuesGebinde.Menge = res.GetDecimal("fpMenge");
                 // Missing dimensions default to 0 cm, matching a newly created unit.
                 if (neuesGebinde.Länge == null)
                 {
@@ -410,7 +409,7 @@ namespace WaWi.Artikel.Gebindeverwaltung
                     neuesGebinde.Länge = WE.GetWertEinheit(res, "fpLaenge");
                     neuesGebinde.Breite = WE.GetWertEinheit(res, "fpBreite");
                     neuesGebinde.Höhe = WE.GetWertEinheit(res, "fpHoehe");
-                    neuesGebinde.Menge = res.GetInt32("fpMenge");
+                    neuesGebinde.Menge = res.GetDecimal("fpMenge");
                     if (neuesGebinde.Länge == null)
                     {
                         neuesGebinde.Länge = new WertEinheit(0, EinheitenTabelle.GetEinheitByMatchCode("cm"));
