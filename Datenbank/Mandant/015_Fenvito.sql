@@ -172,13 +172,13 @@ CREATE TABLE IF NOT EXISTS `land` (
   `aVorwahl` VARCHAR(255),
   `aKrzZeichen` VARCHAR(255),
   `WaehrungID` INT,
-  `LandArtID` INT,
-  `LandRegionID` INT,
+  `LandArtID` INT NOT NULL DEFAULT 0, -- Land.LoadFieldsRaw liest sie mit GetInt32 (NULL wirft); LandArt: 0 Inland, 1 EU, 2 EFTA, 3 Drittland
+  `LandRegionID` INT NOT NULL DEFAULT 0,
   `BundeslandBezeichnungID` INT,
   `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
   `blobFlagge` LONGBLOB,
   `aIntrastatKrzZeichen` VARCHAR(255),
-  `Druckflags` VARCHAR(255),
+  `Druckflags` TINYINT NOT NULL DEFAULT 0, -- Land.DruckFlags (sbyte, GetSByte): Bit 1 benutzerdefiniert
   `aLandnameENG` VARCHAR(255),
   `aLandnameSPA` VARCHAR(255),
   `aLandnameFRE` VARCHAR(255),
@@ -249,6 +249,17 @@ CREATE TABLE IF NOT EXISTS `kategorien` (
   `SwJson` MEDIUMTEXT,
   PRIMARY KEY (`KategorienID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+-- Je KategorieTyp die Wurzel des Baums (verschachtelte Menge): KategorienID und root sind die Nummer des Typs
+-- (Kategorie.IsRoot, KategorieTreeView legt neue Gruppen unter der Wurzel des Typs an)
+INSERT IGNORE INTO `kategorien` (`KategorienID`, `aBez`, `lft`, `rgt`, `root`) VALUES
+  (1, 'Artikelkategorien', 1, 2, 1), (2, 'Kundenkategorien', 1, 2, 2), (3, 'Lieferantenkategorien', 1, 2, 3),
+  (4, 'Herstellerkategorien', 1, 2, 4), (5, 'Interessentenkategorien', 1, 2, 5), (6, 'Eventkategorien', 1, 2, 6),
+  (7, 'Formularkategorien', 1, 2, 7), (8, 'Tourkategorien', 1, 2, 8), (9, 'Personalkategorien', 1, 2, 9),
+  (10, 'Stücklistenkategorien', 1, 2, 10), (1987, 'Artikeleingabemaskendesigner', 1, 2, 1987),
+  (1988, 'Fahrzeugnutzungskategorien', 1, 2, 1988), (1989, 'Arbeitsgangkategorien', 1, 2, 1989),
+  (1991, 'Schichtkategorien', 1, 2, 1991), (1992, 'Maschinenpooltypen', 1, 2, 1992), (1993, 'Arbeitskraftpooltypen', 1, 2, 1993),
+  (1995, 'Arbeitskraftgruppentypen', 1, 2, 1995), (1996, 'Arbeitskrafttypen', 1, 2, 1996), (1997, 'Maschinentypen', 1, 2, 1997),
+  (1998, 'Werkzeugtypen', 1, 2, 1998), (2000, 'Aufgabenkategorien', 1, 2, 2000);
 
 CREATE TABLE IF NOT EXISTS `textmodul` (
   `GLTEXTMODULID` INT NOT NULL AUTO_INCREMENT,
@@ -256,45 +267,47 @@ CREATE TABLE IF NOT EXISTS `textmodul` (
   `ACODE` VARCHAR(255),
   `ABEZEICHNUNG` VARCHAR(255),
   `TexteID` INT,
+  `AuthorID` INT, -- TextBaustein: der Anwender, der den Baustein anlegte
   `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
   PRIMARY KEY (`GLTEXTMODULID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
+-- Texte des Mandanten mit '' vorbelegt: Mandant liest sie mit GetString und arbeitet mit ihnen als Text (USt-IdNr., MandantXML)
 CREATE TABLE IF NOT EXISTS `mandant` (
   `MandID` INT NOT NULL AUTO_INCREMENT,
-  `aFirm1` VARCHAR(255),
-  `aFirm2` VARCHAR(255),
-  `aFirmenkurzbez` VARCHAR(255),
+  `aFirm1` VARCHAR(255) DEFAULT '',
+  `aFirm2` VARCHAR(255) DEFAULT '',
+  `aFirmenkurzbez` VARCHAR(255) DEFAULT '',
   `bFirmenKurzbezAnzeigen` TINYINT(1) NOT NULL DEFAULT 0,
   `AnschriftID` INT,
   `BankVerbindungenID` INT,
   `KredID` INT,
-  `aVorwahl` VARCHAR(50),
-  `aTelefon` VARCHAR(100),
-  `aFax` VARCHAR(100),
-  `aEMail` VARCHAR(255),
-  `aWeb` VARCHAR(255),
-  `aNotizen` TEXT,
-  `aVorstand1` VARCHAR(255),
-  `aVorstand2` VARCHAR(255),
-  `aSteuerNr` VARCHAR(100),
+  `aVorwahl` VARCHAR(50) DEFAULT '',
+  `aTelefon` VARCHAR(100) DEFAULT '',
+  `aFax` VARCHAR(100) DEFAULT '',
+  `aEMail` VARCHAR(255) DEFAULT '',
+  `aWeb` VARCHAR(255) DEFAULT '',
+  `aNotizen` TEXT DEFAULT '',
+  `aVorstand1` VARCHAR(255) DEFAULT '',
+  `aVorstand2` VARCHAR(255) DEFAULT '',
+  `aSteuerNr` VARCHAR(100) DEFAULT '',
   `eSteuerNrArt` INT NOT NULL DEFAULT 0,
-  `aUmstID` VARCHAR(100),
+  `aUmstID` VARCHAR(100) DEFAULT '',
   `eUStIDArt` INT NOT NULL DEFAULT 0,
-  `aWirtschaftsID` VARCHAR(100),
+  `aWirtschaftsID` VARCHAR(100) DEFAULT '',
   `Wirtschaftstaetigkeit` INT,
-  `aEORI` VARCHAR(100),
-  `aGlaeubigerID` VARCHAR(100),
-  `aHandelsregister` VARCHAR(255),
-  `aTransportversicherung` VARCHAR(255),
+  `aEORI` VARCHAR(100) DEFAULT '',
+  `aGlaeubigerID` VARCHAR(100) DEFAULT '',
+  `aHandelsregister` VARCHAR(255) DEFAULT '',
+  `aTransportversicherung` VARCHAR(255) DEFAULT '',
   `eSteuerregelung` INT NOT NULL DEFAULT 0,
   `eSteuerzahlerTyp` INT NOT NULL DEFAULT 0,
   `bQStGewinnBefreit` TINYINT(1) NOT NULL DEFAULT 0,
   `bQStGwStBefreit` TINYINT(1) NOT NULL DEFAULT 0,
   `bQStMwStBefreit` TINYINT(1) NOT NULL DEFAULT 0,
-  `aStrasse` VARCHAR(255),
-  `aPLZ` VARCHAR(20),
-  `aOrt` VARCHAR(255),
+  `aStrasse` VARCHAR(255) DEFAULT '',
+  `aPLZ` VARCHAR(20) DEFAULT '',
+  `aOrt` VARCHAR(255) DEFAULT '',
   `LandID` INT,
   `SprachID` INT,
   `WaehrungID` INT,
@@ -302,7 +315,7 @@ CREATE TABLE IF NOT EXISTS `mandant` (
   `BUFA_Nr` INT NOT NULL DEFAULT -1,
   `KonfiguratorID` INT,
   `Einrichtungsstatus` INT NOT NULL DEFAULT 0,
-  `aSMTP_Server` VARCHAR(255),
+  `aSMTP_Server` VARCHAR(255) DEFAULT '',
   `SMTP_Port` INT NOT NULL DEFAULT 0,
   `SMTP_Auth` INT NOT NULL DEFAULT 0,
   `aClientIDBasket` BLOB,
@@ -423,12 +436,20 @@ CREATE TABLE IF NOT EXISTS `dbverbindungen` (
 -- SQL der Warenwirtschaft (ImportSperreHandler) nennt sie "dbVerbindungen"; nur ohne lower_case_table_names=1
 EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `dbVerbindungen` AS SELECT * FROM `dbverbindungen`', 'DO 0');
 
+-- Einstellungen je Anwender (Konfiguration: eine Zeile je UserID; fehlt sie, legt Konfiguration sie mit Vorgaben an und schreibt sie beim Speichern)
 CREATE TABLE IF NOT EXISTS `userkonfig` (
-  `UserKonfigID` INT NOT NULL AUTO_INCREMENT,
-  `UserID` INT,
-  `aSchluessel` VARCHAR(255),
-  `aWert` TEXT,
-  PRIMARY KEY (`UserKonfigID`)
+  `UserID` INT NOT NULL,
+  `DllLoader` TEXT,
+  `aFaxdrucker` VARCHAR(255) NOT NULL DEFAULT '',
+  `LetzteDokumentBewegung` INT NOT NULL DEFAULT 0,
+  `LetztesFbFahrzeug` INT NOT NULL DEFAULT -1,
+  `eNeuBelegTypVK` INT NOT NULL DEFAULT 0,
+  `eNeuBelegTypEK` INT NOT NULL DEFAULT 0,
+  `eNeuPositionsTyp` INT NOT NULL DEFAULT 0,
+  `bImmerletztenBelegTypVK` TINYINT(1) NOT NULL DEFAULT 0,
+  `bImmerletztenBelegTypEK` TINYINT(1) NOT NULL DEFAULT 0,
+  `bImmerletztenPositionsTyp` TINYINT(1) NOT NULL DEFAULT 1,
+  PRIMARY KEY (`UserID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- Lage, Größe und Teilerstand eines Fensters je Profil, Programmmodul (Fensterklasse) und Modus (ZephirFormSplitter.ProfilWindow)
@@ -474,15 +495,16 @@ CREATE TABLE IF NOT EXISTS `tablechanged` (
   PRIMARY KEY (`TableName`)
 );
 
+-- Textfelder mit '' vorbelegt: Anschrift, AnschriftXML und die Drucke lesen sie als Text und vergleichen mit ""
 CREATE TABLE IF NOT EXISTS `anschrift` (
   `AnschriftID` INT NOT NULL AUTO_INCREMENT,
   `BundeslandID` INT,
   `LandID` INT,
-  `aBundesland` VARCHAR(255),
-  `aOrt` VARCHAR(255),
-  `aPLZ` VARCHAR(255),
-  `aPostfach` VARCHAR(255),
-  `aStrasse` VARCHAR(255),
+  `aBundesland` VARCHAR(255) DEFAULT '',
+  `aOrt` VARCHAR(255) DEFAULT '',
+  `aPLZ` VARCHAR(255) DEFAULT '',
+  `aPostfach` VARCHAR(255) DEFAULT '',
+  `aStrasse` VARCHAR(255) DEFAULT '',
   `SwGuid` BINARY(16),
   `SwTimestamp` DATETIME(3),
   `SwJson` MEDIUMTEXT,
@@ -491,14 +513,21 @@ CREATE TABLE IF NOT EXISTS `anschrift` (
 -- SQL der Warenwirtschaft (Partnersuche) nennt sie "Anschrift"; nur ohne lower_case_table_names=1
 EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Anschrift` AS SELECT * FROM `anschrift`', 'DO 0');
 
--- Grunddaten eines leeren Mandanten: die eine Mandantenzeile mit ihrer Anschrift (Land Deutschland) und der Mandantensprache Deutsch, der Anwender admin
+-- Grunddaten eines leeren Mandanten: die eine Mandantenzeile mit ihrer Anschrift (Land Deutschland) und der Mandantensprache Deutsch, der Anwender admin.
+-- Die LandIDs sind die Länderschlüssel, die der Code nennt: 4 Deutschland (Anschrift.Save, Intrastat, AnschriftControl),
+-- 17 Belgien (AnschriftControl.Landgewechselt), 18 Luxemburg und 38 Österreich (Ortsauswahl ohne Auslandslizenz);
+-- Vorwahl ohne "+" und "00" (ZephirTapi setzt "00" davor), Währung 1 (Euro).
 INSERT IGNORE INTO `sprache` (`glSprachID`, `aSprache`, `ISO639_2B`) VALUES (1, 'Deutsch', 'ger');
 INSERT IGNORE INTO `mandantensprache` (`MandantenspracheID`, `SprachID`, `aCultureName`, `ISO639_2B`) VALUES (1, 1, 'de-DE', 'ger');
-INSERT IGNORE INTO `land` (`LandID`, `SprachID`, `aLandname`, `aVorwahl`, `aKrzZeichen`, `aIntrastatKrzZeichen`, `aISO3166_A3`) VALUES (1, 1, 'Deutschland', '+49', 'D', 'DE', 'DEU');
-INSERT IGNORE INTO `anschrift` (`AnschriftID`, `LandID`) VALUES (1, 1);
-INSERT IGNORE INTO `mandant` (`MandID`, `aFirm1`, `SprachID`, `AnschriftID`) VALUES (1, 'Mandant', 1, 1);
+INSERT IGNORE INTO `land` (`LandID`, `SprachID`, `aLandname`, `aLandnameENG`, `aLandnameSPA`, `aLandnameFRE`, `aVorwahl`, `aKrzZeichen`, `aIntrastatKrzZeichen`, `aISO3166_A3`, `WaehrungID`, `LandArtID`, `LandRegionID`, `Druckflags`) VALUES
+  (4, 1, 'Deutschland', 'Germany', 'Alemania', 'Allemagne', '49', 'D', 'DE', 'DEU', 1, 0, 0, 0),
+  (17, 1, 'Belgien', 'Belgium', 'Bélgica', 'Belgique', '32', 'B', 'BE', 'BEL', 1, 1, 0, 0),
+  (18, 1, 'Luxemburg', 'Luxembourg', 'Luxemburgo', 'Luxembourg', '352', 'L', 'LU', 'LUX', 1, 1, 0, 0),
+  (38, 1, 'Österreich', 'Austria', 'Austria', 'Autriche', '43', 'A', 'AT', 'AUT', 1, 1, 0, 0);
+INSERT IGNORE INTO `anschrift` (`AnschriftID`, `LandID`) VALUES (1, 4);
+INSERT IGNORE INTO `mandant` (`MandID`, `aFirm1`, `SprachID`, `AnschriftID`, `LandID`) VALUES (1, 'Mandant', 1, 1, 4);
 -- der erste Anwender 'admin' (sein Datenbankkonto legt das Anlegen des Mandanten an, DatenbankManager.FügeRechteHinzu)
-INSERT IGNORE INTO `anschrift` (`AnschriftID`, `LandID`) VALUES (2, 1);
+INSERT IGNORE INTO `anschrift` (`AnschriftID`, `LandID`) VALUES (2, 4);
 INSERT IGNORE INTO `user` (`UserID`, `aUserName`, `eTyp`, `AnschriftID`) VALUES (1, 'admin', 1, 2);
 
 -- Mehrsprachige Texte (MehrsprachenText, z.B. der Transportarten: Texte je Sprache unter einer TexteID aus textzuordnung)

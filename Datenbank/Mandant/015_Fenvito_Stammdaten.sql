@@ -37,3 +37,32 @@ CREATE TABLE IF NOT EXISTS sprachstringfile (
   FileID INT NOT NULL,
   PRIMARY KEY (StringKeyID, FileID)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- stamm: Einheiten (Tabelle ppseinheit aus 012_WaWi.sql). Einheit.Save schreibt ohne Sprachvarianten NULL in die
+-- Verweise auf die Texte; das Laden der Einheit liest sie NULL-sicher als 0.
+ALTER TABLE `ppseinheit` MODIFY COLUMN `BezeichnungID` INT NULL, MODIFY COLUMN `BezeichnungMehrzahlID` INT NULL,
+  MODIFY COLUMN `EinheitZeichenID` INT NULL;
+-- Die Einheiten, die der Code über ihre ID (EinheitenTabelle-Konstanten) oder als Standard ihrer Kategorie
+-- (EinheitenTabelle.GetStandardEinheit) verlangt: Tag (14, Rabatt, Lieferzeiten; Standard der Zeit), Kilogramm (19,
+-- Standard des Gewichts), Meter (6, Standard der Länge, Lagerplatzmaße) und die leere Systemeinheit (90,
+-- EinheitenTabelle.LeereEinheit, EinkaufsFaktor.Leer_EinkaufsFaktor; eine Menge ohne Einheit). Faktoren zur SI-Grundeinheit der Kategorie.
+INSERT IGNORE INTO `ppseinheit` (`EinheitID`, `aEinheitenzeichen`, `aBez`, `aBezeichnungMZ`, `KategorieID`, `fpFaktor`, `bDefault`, `bSystem`) VALUES
+  (6, 'm', 'Meter', 'Meter', 1, 1, 1, 0),
+  (14, 'd', 'Tag', 'Tage', 2, 86400, 1, 0),
+  (19, 'kg', 'Kilogramm', 'Kilogramm', 3, 1, 1, 0),
+  (90, '', '', '', 6, 1, 0, 1);
+
+-- stamm: Kontaktdaten der Geschäftspartner (Tabelle kunden aus 012_WaWi.sql) mit '' vorbelegt: Geschäftspartner liest sie
+-- mit GetString, die Adressdrucke formatieren sie (Format.Telefonnummer) und DatensatzKopierer kopiert sie in die
+-- Textspalten (NOT NULL) des Ansprechpartners.
+ALTER TABLE `kunden` MODIFY COLUMN `aWeb` VARCHAR(255) DEFAULT '', MODIFY COLUMN `aTelefon` VARCHAR(255) DEFAULT '',
+  MODIFY COLUMN `aTelefonVorw` VARCHAR(255) DEFAULT '', MODIFY COLUMN `aFax` VARCHAR(255) DEFAULT '',
+  MODIFY COLUMN `aFaxVorw` VARCHAR(255) DEFAULT '', MODIFY COLUMN `aMobil` VARCHAR(255) DEFAULT '',
+  MODIFY COLUMN `aMobilVorw` VARCHAR(255) DEFAULT '', MODIFY COLUMN `aEmail` VARCHAR(255) DEFAULT '';
+
+-- stamm: die Mandantenwährung Euro (ID 1; die mitgelieferten Länder zeigen auf sie), die ZephirEinrichtung und die Belege über
+-- mandant.WaehrungID lesen (Mandant.WährungID: GetInt32, NULL wirft). Zeile und Verweis liefert auch rewe: beim Zusammenführen
+-- die eine Fassung behalten.
+INSERT IGNORE INTO `waehrung` (`WaehrungID`, `aKuerzel`, `aBezeichnung`, `fpKurs`, `bStandard`, `aWaehrung`, `Nachkommastellen`, `aWKZ`, `dateRefDatum`, `dateAktDatum`)
+  VALUES (1, 'EUR', 'Euro', 1, 1, 'Euro', 2, 'EUR', '2026-01-01', '2026-01-01');
+UPDATE `mandant` SET `WaehrungID` = 1 WHERE `MandID` = 1 AND `WaehrungID` IS NULL;

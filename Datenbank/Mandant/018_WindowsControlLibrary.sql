@@ -28,6 +28,16 @@ CREATE TABLE IF NOT EXISTS `listviewcolumnsort` (
   PRIMARY KEY (`ListViewID`, `SortColumnIdx`, `ProfileID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
+-- Reihenfolge der Registerkarten eines Fensters je Profil (MdiToolbarForm/FenvitoTabControl; Profile kopiert sie).
+-- Spalten aus Fenvito.Dal.Schema.TabcontrolorderTable
+CREATE TABLE IF NOT EXISTS `tabcontrolorder` (
+  `aTabControlGuid` VARCHAR(255) NOT NULL,
+  `Tabindex` INT NOT NULL,
+  `aTabPage` VARCHAR(255),
+  `ProfileID` INT NOT NULL,
+  PRIMARY KEY (`aTabControlGuid`, `Tabindex`, `ProfileID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
 -- Kreditkarten (KreditkartenEintragFormular/-SuchPanel, Fenvito Kreditkarten): eine Menge je Geschäftspartner oder
 -- Mandant (kreditkarten), ihre Karten (kreditkarte) und die Kartenfirmen der Auswahlliste
 CREATE TABLE IF NOT EXISTS `kreditkartenfirma` (
@@ -35,6 +45,8 @@ CREATE TABLE IF NOT EXISTS `kreditkartenfirma` (
   `aKredName` VARCHAR(255),
   PRIMARY KEY (`KredFirmID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+INSERT IGNORE INTO `kreditkartenfirma` (`KredFirmID`, `aKredName`) VALUES
+  (1, 'American Express'), (2, 'Diners Club'), (3, 'Mastercard'), (4, 'Visa');
 
 CREATE TABLE IF NOT EXISTS `kreditkarten` (
   `KreditkartenID` INT NOT NULL AUTO_INCREMENT,

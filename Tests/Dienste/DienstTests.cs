@@ -103,7 +103,6 @@ namespace Tests.Dienste
             using var m = new MandantFixture();
             var p = m.Prüfung;
             MitWährung(m);
-            p.nonquery("INSERT INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez) VALUES (14, 'd', 'Tag')");
             p.nonquery("INSERT INTO personaleinrichtung (EinrichtungID) VALUES (1)");
             m.Anmelden();
             WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.Neuladen();
@@ -150,7 +149,6 @@ namespace Tests.Dienste
             using var m = new MandantFixture();
             var p = m.Prüfung;
             MitWährung(m);
-            p.nonquery("INSERT INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez) VALUES (14, 'd', 'Tag')");
             p.nonquery("INSERT INTO werkbereich (WerkbereichID, aWerkBereichNummer, aMatchCode, dateErstelltAm, dateLetzteAenderung) VALUES (1, '1', 'Fertigung', NOW(), NOW())");
             p.nonquery("INSERT INTO bereiche (aBez, WerkbereichID) VALUES ('Fertigung', 1)");
             p.nonquery("INSERT INTO personaleinrichtung (EinrichtungID) VALUES (1)");
@@ -198,7 +196,7 @@ namespace Tests.Dienste
             MitWährung(m);
             Guid person = Guid.NewGuid();
             p.nonquery("INSERT INTO personaleinrichtung (EinrichtungID, RalvenorServer, RalvenorMandantGuid, RalvenorServiceIntervallMinuten) VALUES (1, '', ?, 5)", new Parameter("g", server.MandantGuid.ToString()));
-            p.nonquery("INSERT INTO anschrift (LandID) VALUES (1)");
+            p.nonquery("INSERT INTO anschrift (LandID) VALUES (4)");
             p.nonquery("INSERT INTO personal (aName, aVName, Nummer, dateEintritt, bMitarbeiternochaktiv, AnschriftID, RalvenorUserGuid) VALUES ('Früh', 'Fritz', 1, '2020-01-01', 1, LAST_INSERT_ID(), ?)", new Parameter("g", person.ToString()));
             int persID = Convert.ToInt32(p.getScalar("SELECT MAX(PersID) FROM personal"));
             Daten.Basis.RALVENOR.RegistryKonfiguration.Instance.Pipename = name;

@@ -19,7 +19,7 @@ namespace Tests.Dienste
         {
             m = f;
             if (m.Prüfung.getScalar("SELECT LagerortID FROM lagerort") != null) return;
-            m.Prüfung.nonquery("INSERT INTO anschrift (LandID) VALUES (1)");
+            m.Prüfung.nonquery("INSERT INTO anschrift (LandID) VALUES (4)");
             m.Prüfung.nonquery("INSERT INTO lagerort (LagerortID, aBez, AnschriftID) VALUES (1, 'Haupt', LAST_INSERT_ID())");
             m.Prüfung.nonquery("INSERT INTO lagerbereich (LagerBereichID, LagerOrtID, aBez) VALUES (801, 1, 'Kardex')");
             m.Prüfung.nonquery("INSERT INTO lagerplatz (LagerplatzID, LagerbereichID, LagerortID, Nummer, aBez) VALUES (801, 801, 1, '1', 'Lift 1')");

@@ -67,8 +67,6 @@ namespace Tests.Druck
             Anmeldung.Anmelden(db);
             IKernel kernel = KernelBase.CreateKernel();
             var rdh = Vorlage(kernel, 902);
-            // der Dialog liest Benutzereinstellungen (User.GetValue: programmmodul.aModul, im 015-Schema noch nicht)
-            db.Db.nonquery("ALTER TABLE programmmodul ADD COLUMN IF NOT EXISTS aModul VARCHAR(255)");
             // wie ToolbarBase.SeiteEinrichten
             rdh.PP = new PRINTER_PARAMS2();
             kernel.InitPrinterSettings(rdh);

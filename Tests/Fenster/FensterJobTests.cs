@@ -395,9 +395,8 @@ namespace Tests.Fenster
         public void ZusatzkuerzelWirdZurEinheitGespeichert()
         {
             m.Anmelden();
-            Sql("INSERT INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez, aBezeichnungMZ, KategorieID, fpFaktor) VALUES (51, 'Stk', 'Stück', 'Stücke', 6, 1);");
             WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.Neuladen();
-            var einheit = WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.LadeEinheitDurchID(51);
+            var einheit = WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.StückEinheit;
             foreach (var kürzel in new[] { "St.", "stk" })
                 using (var dlg = new Forms.Einheiten.EinheitenZusatzKürzelDlg(null, einheit))
                 {
@@ -405,7 +404,7 @@ namespace Tests.Fenster
                     dlg.ztbEinheitenzeichen.Text = kürzel;
                     Aufruf(dlg, "buOK_Click");
                 }
-            Assert.Equal("51", Sql("SELECT EinheitID FROM ppseinheitzusatzeichen WHERE aEinheitenzeichen LIKE '%St.%';"));
+            Assert.Equal("32", Sql("SELECT EinheitID FROM ppseinheitzusatzeichen WHERE aEinheitenzeichen LIKE '%St.%';"));
             Assert.Equal("1", Sql("SELECT COUNT(*) FROM ppseinheitzusatzeichen;"));
         }
 

@@ -96,7 +96,6 @@ namespace Tests.Fenster
         public void KategorienbaumLegtGruppenAnUndOrdnetSieZu()
         {
             m.Anmelden();
-            MandantFixture.Mysql($"USE `{m.Name}`; INSERT INTO kategorien (KategorienID, aBez, lft, rgt, root) VALUES (2, 'Kundenkategorien', 1, 2, 2);");
             int erste;
             using (var träger = new Form())
             using (var baum = new KategorieControl())
@@ -124,7 +123,7 @@ namespace Tests.Fenster
         {
             m.Anmelden();
             MandantFixture.Mysql($"USE `{m.Name}`; INSERT INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez, aBezeichnungMZ, KategorieID, fpFaktor) VALUES " +
-                "(19, 'kg', 'Kilogramm', 'Kilogramm', 3, 1), (6, 'm', 'Meter', 'Meter', 1, 1), (37, 'Stk', 'Stück', 'Stücke', 6, 1);");
+                "(37, 'Stk', 'Stück', 'Stücke', 6, 1);");
             EinheitenTabelle.Neuladen();
             using (var dlg = new EinheitAuswahlDlg("Stücke", null, null, false, null))
             {
@@ -141,8 +140,6 @@ namespace Tests.Fenster
         [Fact]
         public void FensterCacheGibtGeschlossenesFensterWieder()
         {
-            m.Prüfung.nonquery("INSERT INTO waehrung (aKuerzel, fpKurs, bStandard, aWaehrung) VALUES ('EUR', 1, 1, 'Euro')");
-            m.Prüfung.nonquery("UPDATE mandant SET WaehrungID=LAST_INSERT_ID()");
             var u = m.Anmelden();
             WindowsControlLibrary.RegistryHelper.GlobalRegistryHelper.SetValue("FormCache", u.UserID, DatabaseLibrary.GlobalGroup.Performance, true);
             WindowsControlLibrary.ZephirEinrichtung.ZephirEinrichtung.ResetCache();
@@ -265,7 +262,6 @@ namespace Tests.Fenster
         public void KreditkarteWirdUeberDenEintragsdialogGespeichert()
         {
             m.Anmelden();
-            MandantFixture.Mysql($"USE `{m.Name}`; INSERT INTO kreditkartenfirma (KredFirmID, aKredName) VALUES (4, 'Testkarte');");
             var karte = new WindowsControlLibrary.BankenControls.KreditkartenControls.Kreditkarte(new WindowsControlLibrary.BankenControls.KreditkartenControls.Kreditkarten(0));
             using (var dlg = new WindowsControlLibrary.BankenControls.KreditkartenControls.KreditkartenEintragFormular(karte))
             {

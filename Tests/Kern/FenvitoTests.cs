@@ -17,8 +17,8 @@ using Xunit;
 
 namespace Tests.Fenvito
 {
-    // Eigener Mandant je Testlauf (Datenbank/Mandant/*.sql) mit dem Datenbankkonto des Anwenders "admin",
-    // wie User es anmeldet (CryptoClass-Name und -Kennwort); danach Datenbank und Konten gelöscht.
+    // Eigener Mandant je Testlauf (Datenbank/Mandant/*.sql und Datenbank/Erster_Benutzer.sql) mit dem Datenbankkonto des
+    // Anwenders "admin", wie User es anmeldet (CryptoClass-Name und -Kennwort); danach Datenbank und Konten gelöscht.
     public class MandantFixture : IDisposable
     {
         public readonly string Name = "test_fen_" + Guid.NewGuid().ToString("N").Substring(0, 10);
@@ -33,6 +33,7 @@ namespace Tests.Fenvito
             string schema = "";
             foreach (var f in Directory.GetFiles(Path.Combine(wurzel, "Datenbank", "Mandant"), "*.sql").OrderBy(f => f, StringComparer.Ordinal))
                 schema += File.ReadAllText(f) + "\n";
+            schema += File.ReadAllText(Path.Combine(wurzel, "Datenbank", "Erster_Benutzer.sql")) + "\n";
             User.GetCryptedUser(Name, "admin", Passwort, out _, out string kontoName, out string kontoPasswort);
             Mysql($"CREATE DATABASE `{Name}` CHARACTER SET utf8mb4; USE `{Name}`;\n{schema}\n" +
                   $"UPDATE mandant SET aFirm1='Testmandant';\n" +
@@ -241,6 +242,118 @@ namespace Tests.Fenvito
                 Assert.Equal("TX", m.Prüfung.gettext("SELECT aKrzZeichen FROM land WHERE LandID=?", new Parameter("id", neu.ID)));
                 geladen.Delete();
                 Assert.Null(m.Prüfung.gettext("SELECT aKrzZeichen FROM land WHERE LandID=?", new Parameter("id", neu.ID)));
+            }
+            finally
+            {
+                admin.LogoutEx(true);
+            }
+        }
+
+        // Profil kopieren (Benutzerverwaltung): die Kopie bekommt die Einstellungen des Profils, darunter die gespeicherte
+        // Reihenfolge der Registerkarten eines Fensters
+        [Fact]
+        public void ProfilKopieUebernimmtDieReihenfolgeDerRegisterkarten()
+        {
+            User admin = m.Anmelden();
+            try
+            {
+                var profil = admin.Profile;
+                m.Prüfung.InsertValues("tabcontrolorder", new Parameter("aTabControlGuid", "Forms.KundenFormular"), new Parameter("Tabindex", 0),
+                    new Parameter("aTabPage", "tpAnschrift"), new Parameter("ProfileID", profil.ID));
+                var kopie = profil.Kopiere();
+                Assert.NotEqual(profil.ID, kopie.ID);
+                Assert.Equal("tpAnschrift", m.Prüfung.gettext("SELECT aTabPage FROM tabcontrolorder WHERE aTabControlGuid='Forms.KundenFormular' AND ProfileID=?",
+                    new Parameter("p", kopie.ID)));
+            }
+            finally
+            {
+                admin.LogoutEx(true);
+            }
+        }
+
+        // Textbaustein anlegen: mit Bezeichnung, Code und dem anlegenden Anwender als Autor gespeichert und wieder geladen
+        [Fact]
+        public void TextbausteinWirdMitSeinemAutorGespeichert()
+        {
+            User admin = m.Anmelden();
+            try
+            {
+                var neu = new Textmodul.TextBaustein(admin) { Bezeichnung = "Zahlungshinweis", Code = "ZH" };
+                neu.Save();
+                var geladen = new Textmodul.TextBaustein(admin, neu.ID);
+                Assert.Equal("Zahlungshinweis", geladen.Bezeichnung);
+                Assert.Equal(admin.ID, geladen.AuthorID);
+            }
+            finally
+            {
+                admin.LogoutEx(true);
+            }
+        }
+
+        // Einstellungen des Anwenders (System: Faxdrucker): gespeichert stehen sie in seiner Zeile und gelten bei der nächsten Anmeldung
+        [Fact]
+        public void FaxdruckerDesAnwendersGiltBeiDerNaechstenAnmeldung()
+        {
+            User admin = m.Anmelden();
+            try
+            {
+                Assert.Equal("", admin.Konfig.Faxdrucker);
+                admin.Konfig.Faxdrucker = "Fax 1";
+                Assert.True(admin.Konfig.Save());
+            }
+            finally
+            {
+                admin.LogoutEx(true);
+            }
+            admin = m.Anmelden();
+            try
+            {
+                Assert.Equal("Fax 1", admin.Konfig.Faxdrucker);
+                Assert.Equal("Fax 1", m.Prüfung.gettext("SELECT aFaxdrucker FROM userkonfig WHERE UserID=?", new Parameter("u", admin.ID)));
+            }
+            finally
+            {
+                admin.LogoutEx(true);
+            }
+        }
+
+        // Telefonie: ein eingehender Anruf (+49 ...) wird dem Ansprechpartner zugeordnet, dessen Nummer mit Ortsvorwahl beim
+        // Geschäftspartner in Deutschland steht; eine gewählte Nummer mit Ortsvorwahl bekommt die Landesvorwahl des Mandanten
+        [Fact]
+        public void AnruferWirdUeberDieLandesvorwahlGefunden()
+        {
+            int kunde = m.Prüfung.InsertValues_ID("kunden", new Parameter("Nummer", 10007), new Parameter("eTyp", 1), new Parameter("aFirm1", "Tapi GmbH"),
+                new Parameter("AnschriftID", m.Prüfung.InsertValues_ID("anschrift", new Parameter("LandID", 4), new Parameter("aOrt", "Köln"))));
+            int ansp = m.Prüfung.InsertValues_ID("ansprechpartner", new Parameter("KundenID", kunde), new Parameter("Nummer", 1), new Parameter("aVName", "Erika"),
+                new Parameter("aName", "Muster"), new Parameter("aVorw", "0221"), new Parameter("aTelefon", "12345"));
+            User admin = m.Anmelden();
+            try
+            {
+                Assert.Equal("004922112345", WindowsControlLibrary.TAPI.ZephirTapi.ConvertNumberToInternational("0221 / 12345"));
+                var anrufer = WindowsControlLibrary.TAPI.ZephirTapi.GetAnruferFromDatensatz(WindowsControlLibrary.TAPI.ZephirTapi.ConvertNumberToInternational("+49 221 12345"));
+                Assert.Equal(ansp, Assert.Single(anrufer).AnsprechpartnerID);
+            }
+            finally
+            {
+                admin.LogoutEx(true);
+            }
+        }
+
+        // Einheit anlegen (Einheitenfenster, ohne Sprachvarianten): gespeichert und nach dem Neuladen der Einheiten gefunden
+        [Fact]
+        public void NeueEinheitOhneSprachvariantenWirdGespeichert()
+        {
+            User admin = m.Anmelden();
+            try
+            {
+                var einheiten = WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.LadeEinheiten();
+                var neu = new WindowsControlLibrary.SpecialControls.Einheiten.Einheit(einheiten)
+                {
+                    Kategorie = WindowsControlLibrary.SpecialControls.Einheiten.EinheitKategorie.Verpackung, Faktor = 1, Bezeichnung = "Palette", Einheitenzeichen = "Pal"
+                };
+                neu.Save();
+                WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.Neuladen();
+                Assert.Equal("Palette", WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.LadeEinheitDurchID(neu.ID).Bezeichnung);
             }
             finally
             {

@@ -58,7 +58,7 @@ namespace Tests.Pps
         private User Anmelden()
         {
             var p = m.Prüfung;
-            if (Convert.ToInt32(p.getScalar("SELECT COUNT(*) FROM waehrung")) == 0)
+            if (Convert.ToInt32(p.getScalar("SELECT COUNT(*) FROM einkauffaktor WHERE EKFaktorID = 801")) == 0)
             {
                 if (Convert.ToInt32(p.getScalar("SELECT @@lower_case_table_names")) == 0)
                     p.nonquery("CREATE VIEW ZephirEinrichtung AS SELECT * FROM zephireinrichtung");

@@ -320,7 +320,7 @@ namespace Tests.Pps
             // Stück ist die Standardeinheit der Mengen (Entnahmemenge einer neuen Baugruppenposition)
             p.nonquery("UPDATE ppseinheit SET bDefault = 1 WHERE EinheitID = 32");
             // das Standardlager der Lagereinrichtung
-            p.nonquery("INSERT INTO lagerort (LagerortID, aBez, eTyp, AnschriftID) VALUES (1, 'Haupt', 1, ?)", new Parameter("a", p.InsertValues_ID("anschrift", new Parameter("LandID", 1), new Parameter("aOrt", "Köln"))));
+            p.nonquery("INSERT INTO lagerort (LagerortID, aBez, eTyp, AnschriftID) VALUES (1, 'Haupt', 1, ?)", new Parameter("a", p.InsertValues_ID("anschrift", new Parameter("LandID", 4), new Parameter("aOrt", "Köln"))));
             p.nonquery("INSERT INTO lagerbereich (LagerBereichID, LagerOrtID, aBez, bDefault, fpBreite, fpHoehe, fpLaenge, tragkraft) VALUES (1, 1, 'Halle', 1, 0, 0, 0, 0)");
             p.nonquery("INSERT INTO lagerplatz (LagerplatzID, LagerbereichID, LagerOrtID, Nummer, aBez, bDefault, Kapazitaet) VALUES (1, 1, 1, '1', 'Regal A', 1, 0)");
             p.nonquery("UPDATE lagereinrichtung SET StandardlagerID = 1");
@@ -753,8 +753,7 @@ namespace Tests.Pps
                 // Wurzel der Arbeitskrafttypen (KategorieTyp.Arbeitskräfte), in die eine neue Arbeitskraft fällt
                 // die Shopware-Spalten, die Kategorie.Load liest (im Schema von 015 auf dem Zweig ctl schon ergänzt)
                 m.Prüfung.nonquery("ALTER TABLE kategorien ADD COLUMN IF NOT EXISTS SwGuid BINARY(16), ADD COLUMN IF NOT EXISTS SwTimestamp DATETIME(3), ADD COLUMN IF NOT EXISTS SwJson MEDIUMTEXT");
-                m.Prüfung.nonquery("INSERT INTO kategorien (KategorienID, aBez, lft, rgt, root) VALUES (1996, 'Arbeitskrafttypen', 1, 2, 1996)");
-                m.Prüfung.nonquery("INSERT INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez) VALUES (12, 'min', 'Minute'), (13, 'h', 'Stunde'), (14, 'd', 'Tag')");
+                m.Prüfung.nonquery("INSERT INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez) VALUES (12, 'min', 'Minute'), (13, 'h', 'Stunde')");
                 WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.Neuladen();
                 int persID = Tests.Personal.PersonalFixture.NeuerMitarbeiter("Dreher", "Dora");
                 var ma = new PersonalModul.Mitarbeiter(persID);
@@ -794,7 +793,6 @@ namespace Tests.Pps
         {
             var p = m.Prüfung;
             PpsMandant.Grunddaten(p);
-            p.nonquery("INSERT INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez) VALUES (14, 'd', 'Tag')");
             p.nonquery("INSERT INTO personaleinrichtung (EinrichtungID) VALUES (1)");
             User u = m.Anmelden();
             try
@@ -838,7 +836,6 @@ namespace Tests.Pps
         {
             var p = m.Prüfung;
             PpsMandant.Grunddaten(p);
-            p.nonquery("INSERT INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez) VALUES (14, 'd', 'Tag')");
             User u = m.Anmelden();
             try
             {

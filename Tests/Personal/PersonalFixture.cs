@@ -17,7 +17,7 @@ namespace Tests.Personal
             var db = DbConnection.Current;
             db.nonquery("INSERT IGNORE INTO personal (PersID, aName, Nummer) VALUES (1, 'System', 0)");
             db.nonquery("INSERT IGNORE INTO personaleinrichtung (EinrichtungID) VALUES (1)");
-            db.nonquery("INSERT INTO anschrift (LandID) VALUES (1)");
+            db.nonquery("INSERT INTO anschrift (LandID) VALUES (4)");
             db.nonquery("INSERT INTO personal (aName, aVName, Nummer, dateEintritt, bMitarbeiternochaktiv, AnschriftID) VALUES (?, ?, 1, '2020-01-01', 1, LAST_INSERT_ID())", new Parameter("n", Name), new Parameter("v", Vorname));
             return db.getScalar("SELECT LAST_INSERT_ID()").ToNullsafeInt();
         }

@@ -77,7 +77,7 @@ namespace Tests.ReWe
         {
             var zb = new FiBuModul.Zahlungsbedingungen.Zahlungsbedingung(u) { Bezeichnung = "30 Tage netto", NettoTage = 30 };
             zb.Save();
-            int anschrift = m.Prüfung.InsertValues_ID("anschrift", new Parameter("LandID", 1), new Parameter("aOrt", "Köln"));
+            int anschrift = m.Prüfung.InsertValues_ID("anschrift", new Parameter("LandID", 4), new Parameter("aOrt", "Köln"));
             int pk = m.Prüfung.InsertValues_ID("personenkonto", new Parameter("fpVortrag", 0m));
             m.Prüfung.InsertValues("kunden", new Parameter("Nummer", Nummer), new Parameter("eTyp", GeschäftspartnerTyp.Kunde.ID), new Parameter("aFirm1", Firma),
                 new Parameter("KontoID", pk), new Parameter("AnschriftID", anschrift), new Parameter("eZahlungsart", ZahlungsArt.Überweisung.ID), new Parameter("ZBedID", zb.ID));

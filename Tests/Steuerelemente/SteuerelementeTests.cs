@@ -216,7 +216,7 @@ namespace Tests.Steuerelemente
         [Fact]
         public void BietetDieMandantenspracheNurAufWunschAnUndLiefertDieGewaehlte()
         {
-            Tests.Fenvito.MandantFixture.Mysql($"USE `{mandant.Name}`; INSERT INTO sprache (glSprachID, aSprache) VALUES (2, 'Englisch'); UPDATE mandant SET SprachID = 1;");
+            Tests.Fenvito.MandantFixture.Mysql($"USE `{mandant.Name}`; INSERT INTO sprache (glSprachID, aSprache) VALUES (2, 'Englisch');");
             mandant.Anmelden();
             using (var mit = new WindowsControlLibrary.Globalization.Sprachauswahl(DatabaseLibrary.DbConnection.Current, true))
                 Assert.Equal(new[] { "Deutsch", "Englisch" }, Sprachen(mit));

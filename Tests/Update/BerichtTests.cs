@@ -38,11 +38,14 @@ namespace Tests.Update
             m.Anmelden();
             var db = DbConnection.Current;
             int formID = FormularModul.Tools.EncodeID(ModulNummer.AuswertungsModul, Formularmasken.Maske.m1, Formularmasken.SubMaske.s0, 5);
-            db.nonquery("INSERT INTO tabelle (TabelleID, aTabellenName) VALUES (1, 'artikel'), (2, 'anschrift')");
-            db.nonquery("INSERT INTO datenbankfelder (DatenbankfeldID, TabelleID, aFeld, aBezeichnung) VALUES (11, 2, 'AnschriftID', 'Anschrift'), (12, 1, 'aBezeichnung', 'Bezeichnung')");
+            // Tabellen und Felder aus dem Katalog des Berichtsgenerators (024_Berichtsgenerator.sql)
+            int Id(string sql) => Convert.ToInt32(db.getScalar(sql));
+            int artikel = Id("SELECT TabelleID FROM tabelle WHERE aTabellenName='varianten'"), anschrift = Id("SELECT TabelleID FROM tabelle WHERE aTabellenName='anschrift'");
+            int anschriftID = Id($"SELECT DatenbankfeldID FROM datenbankfelder WHERE TabelleID={anschrift} AND aFeld='AnschriftID'");
+            int bezeichnung = Id($"SELECT DatenbankfeldID FROM datenbankfelder WHERE TabelleID={artikel} AND aFeld='aBez'");
             db.nonquery("INSERT INTO benutzerreport (BenutzerReportID, aBezeichnung, aBemerkungen, FormularID, ModulID) VALUES (7, 'Artikel/Lieferant', 'nur Schrauben', ?, 10)", new Parameter("f", formID));
-            db.nonquery("INSERT INTO tablejoin (TableJoinID, BenutzerReportID, TabelleID, aAlias, eJoinType, JoinTableID, JoinColumnID) VALUES (1, 7, 1, 'a', 0, NULL, NULL), (2, 7, 2, 'l', 1, 1, 11)");
-            db.nonquery("INSERT INTO filtercondition (BenutzerReportID, TableID, FieldID, eConditionType, aWert1, aAnzeigeWert1, aWert2, aAnzeigeWert2) VALUES (7, 1, 12, 3, 'Schraube%', 'Schraube', '', '')");
+            db.nonquery($"INSERT INTO tablejoin (TableJoinID, BenutzerReportID, TabelleID, aAlias, eJoinType, JoinTableID, JoinColumnID) VALUES (1, 7, {artikel}, 'a', 0, NULL, NULL), (2, 7, {anschrift}, 'l', 1, 1, {anschriftID})");
+            db.nonquery($"INSERT INTO filtercondition (BenutzerReportID, TableID, FieldID, eConditionType, aWert1, aAnzeigeWert1, aWert2, aAnzeigeWert2) VALUES (7, 1, {bezeichnung}, 3, 'Schraube%', 'Schraube', '', '')");
             string pfad = Path.Combine(Path.GetTempPath(), "upd_" + Guid.NewGuid().ToString("N"), "Artikel");
             Directory.CreateDirectory(Path.GetDirectoryName(pfad));
             try
@@ -66,8 +69,8 @@ namespace Tests.Update
                 // der zweite Join zeigt auf den neuen ersten Join und auf das Feld AnschriftID
                 int ersterJoin = Convert.ToInt32(db.getScalar("SELECT TableJoinID FROM tablejoin WHERE BenutzerReportID=? AND aAlias='a'", new Parameter("r", id)));
                 var zweiter = db.getSingleRow_Raw("SELECT TabelleID, JoinTableID, JoinColumnID FROM tablejoin WHERE BenutzerReportID=? AND aAlias='l'", new Parameter("r", id));
-                Assert.Equal(new[] { 2, ersterJoin, 11 }, new[] { Convert.ToInt32(zweiter[0]), Convert.ToInt32(zweiter[1]), Convert.ToInt32(zweiter[2]) });
-                Assert.Equal("Schraube%", db.gettext("SELECT aWert1 FROM filtercondition WHERE BenutzerReportID=? AND TableID=? AND FieldID=12", new Parameter("r", id), new Parameter("t", ersterJoin)));
+                Assert.Equal(new[] { anschrift, ersterJoin, anschriftID }, new[] { Convert.ToInt32(zweiter[0]), Convert.ToInt32(zweiter[1]), Convert.ToInt32(zweiter[2]) });
+                Assert.Equal("Schraube%", db.gettext("SELECT aWert1 FROM filtercondition WHERE BenutzerReportID=? AND TableID=? AND FieldID=?", new Parameter("r", id), new Parameter("t", ersterJoin), new Parameter("f", bezeichnung)));
             }
             finally
             {

@@ -173,10 +173,11 @@ namespace Tests.WaWi
         {
             m.Sql("INSERT INTO basisartikel (BasisArtikelID, EKFaktorID, VkEinheitID, eEKPSchema) VALUES (95, 1, 32, 3), (96, 1, 32, 0);\n" +
                   "INSERT INTO varianten (VariantenID, BasisArtikelID, aAddon, aArtikelNummer, aBez, fpEKPManuell, fpLetzterEKP) VALUES (95, 95, '', 'MK-95', 'Draht', 20, 99), (96, 96, '', 'MK-96', 'Blech', 99, 5);\n" +
-                  "INSERT INTO tabelle (TabelleID, aTabellenName) VALUES (51, 'varianten'), (52, 'basisartikel');\n" +
-                  "INSERT INTO datenbankfelder (DatenbankfeldID, TabelleID, eTyp, aFeld, aBezeichnung) VALUES (511, 51, 0, 'BasisArtikelID', 'Basisartikel'), (521, 52, 1012, 'eEKPSchema', 'EKP-Schema');\n" +
+                  // Tabellen und Felder aus dem Katalog des Berichtsgenerators (024_Berichtsgenerator.sql)
+                  "SET @var = (SELECT TabelleID FROM tabelle WHERE aTabellenName='varianten'), @ba = (SELECT TabelleID FROM tabelle WHERE aTabellenName='basisartikel');\n" +
+                  "SET @basisartikel = (SELECT DatenbankfeldID FROM datenbankfelder WHERE TabelleID=@var AND aFeld='BasisArtikelID');\n" +
                   "INSERT INTO benutzerreport (BenutzerReportID, aBezeichnung, ModulID) VALUES (9, 'Kalkulation', 10);\n" +
-                  "INSERT INTO tablejoin (TableJoinID, BenutzerReportID, TabelleID, aAlias, eJoinType, JoinTableID, JoinColumnID) VALUES (91, 9, 51, 'var', 0, NULL, NULL), (92, 9, 52, 'ba', 1, 91, 511);");
+                  "INSERT INTO tablejoin (TableJoinID, BenutzerReportID, TabelleID, aAlias, eJoinType, JoinTableID, JoinColumnID) VALUES (91, 9, @var, 'var', 0, NULL, NULL), (92, 9, @ba, 'ba', 1, 91, @basisartikel);");
             User u = m.Anmelden();
             try
             {

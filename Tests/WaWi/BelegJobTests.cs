@@ -53,7 +53,7 @@ namespace Tests.WaWi
             fp.SteuerschlüsselVerkauf = fp.SteuerschlüsselEinkauf = new Steuerschlüssel(u, stschl);
             id = m.Prüfung.getScalar("SELECT KundenID FROM kunden WHERE Nummer=10001");
             kunde = id != null && !(id is DBNull) ? Convert.ToInt32(id) : m.Prüfung.InsertValues_ID("kunden", new Parameter("Nummer", 10001), new Parameter("eTyp", 1),
-                new Parameter("aFirm1", "Beleg GmbH"), new Parameter("BoniID", m.Prüfung.InsertValues_ID("bonitaet", new Parameter("fpKreditlimit", 100000m), new Parameter("dateAnfragedatum", DateTime.Today))), new Parameter("AnschriftID", m.Prüfung.InsertValues_ID("anschrift", new Parameter("LandID", 1), new Parameter("aOrt", "Köln"))));
+                new Parameter("aFirm1", "Beleg GmbH"), new Parameter("BoniID", m.Prüfung.InsertValues_ID("bonitaet", new Parameter("fpKreditlimit", 100000m), new Parameter("dateAnfragedatum", DateTime.Today))), new Parameter("AnschriftID", m.Prüfung.InsertValues_ID("anschrift", new Parameter("LandID", 4), new Parameter("aOrt", "Köln"))));
             LeereTexte("kunden");
         }
 
@@ -287,7 +287,7 @@ namespace Tests.WaWi
             // KundenID über 2 (die Suche nach dem Partner lässt 1 und 2 aus)
             const int lieferant = 70001;
             m.Prüfung.InsertValues("kunden", new Parameter("KundenID", lieferant), new Parameter("Nummer", 70001), new Parameter("eTyp", 2), new Parameter("aFirm1", "Müller GmbH"), new Parameter("aFirm2", ""),
-                new Parameter("AnschriftID", m.Prüfung.InsertValues_ID("anschrift", new Parameter("LandID", 1), new Parameter("aOrt", "Bonn"))),
+                new Parameter("AnschriftID", m.Prüfung.InsertValues_ID("anschrift", new Parameter("LandID", 4), new Parameter("aOrt", "Bonn"))),
                 new Parameter("BoniID", m.Prüfung.InsertValues_ID("bonitaet", new Parameter("fpKreditlimit", 100000m), new Parameter("dateAnfragedatum", DateTime.Today))));
             LeereTexte("kunden");
             LeereTexte("anschrift");

@@ -80,7 +80,7 @@ namespace Tests.WaWi
             id = m.Prüfung.getScalar("SELECT KundenID FROM kunden WHERE Nummer=10001");
             kunde = id != null && !(id is DBNull) ? Convert.ToInt32(id) : m.Prüfung.InsertValues_ID("kunden", new Parameter("Nummer", 10001), new Parameter("eTyp", 1),
                 new Parameter("aFirm1", "Bau GmbH"), new Parameter("aTelefon", ""), new Parameter("aTelefonVorw", ""),
-                new Parameter("AnschriftID", m.Prüfung.InsertValues_ID("anschrift", new Parameter("LandID", 1), new Parameter("aOrt", "Köln"))));
+                new Parameter("AnschriftID", m.Prüfung.InsertValues_ID("anschrift", new Parameter("LandID", 4), new Parameter("aOrt", "Köln"))));
         }
 
         private int Konto(string Nummer)
