@@ -747,8 +747,7 @@ namespace Tests.Pps
                 // Wurzel der Arbeitskrafttypen (KategorieTyp.Arbeitskräfte), in die eine neue Arbeitskraft fällt
                 // die Shopware-Spalten, die Kategorie.Load liest (im Schema von 015 auf dem Zweig ctl schon ergänzt)
                 m.Prüfung.nonquery("ALTER TABLE kategorien ADD COLUMN IF NOT EXISTS SwGuid BINARY(16), ADD COLUMN IF NOT EXISTS SwTimestamp DATETIME(3), ADD COLUMN IF NOT EXISTS SwJson MEDIUMTEXT");
-                m.Prüfung.nonquery("INSERT INTO kategorien (KategorienID, aBez, lft, rgt, root) VALUES (1996, 'Arbeitskrafttypen', 1, 2, 1996)");
-                m.Prüfung.nonquery("INSERT INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez) VALUES (12, 'min', 'Minute'), (13, 'h', 'Stunde'), (14, 'd', 'Tag')");
+                m.Prüfung.nonquery("INSERT INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez) VALUES (12, 'min', 'Minute'), (13, 'h', 'Stunde')");
                 WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.Neuladen();
                 int persID = Tests.Personal.PersonalFixture.NeuerMitarbeiter("Dreher", "Dora");
                 var ma = new PersonalModul.Mitarbeiter(persID);
@@ -788,7 +787,6 @@ namespace Tests.Pps
         {
             var p = m.Prüfung;
             PpsMandant.Grunddaten(p);
-            p.nonquery("INSERT INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez) VALUES (14, 'd', 'Tag')");
             p.nonquery("INSERT INTO personaleinrichtung (EinrichtungID) VALUES (1)");
             User u = m.Anmelden();
             try
@@ -832,7 +830,6 @@ namespace Tests.Pps
         {
             var p = m.Prüfung;
             PpsMandant.Grunddaten(p);
-            p.nonquery("INSERT INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez) VALUES (14, 'd', 'Tag')");
             User u = m.Anmelden();
             try
             {
