@@ -234,35 +234,37 @@ CREATE TABLE IF NOT EXISTS `kstkontozuordnung` (
   PRIMARY KEY (`KostenstelleKontoID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
+-- die Konten, TORDEREL und NummerOriginal ohne Vorgabe: ein neuer Schlüssel (InsertNew) und Save schreiben NULL für
+-- "kein Konto"/"kein Originalschlüssel", gelesen wird NULL als 0 bzw. als leere Nummer
 CREATE TABLE IF NOT EXISTS `steuerschluessel` (
   `SteuerschluesselID` INT NOT NULL AUTO_INCREMENT,
   `Nummer` INT NOT NULL DEFAULT 0,
   `aBezeichnung` VARCHAR(255),
-  `ErloesKonto` INT NOT NULL DEFAULT 0,
-  `KostenKonto` INT NOT NULL DEFAULT 0,
-  `MwStKonto` INT NOT NULL DEFAULT 0,
-  `VstKonto` INT NOT NULL DEFAULT 0,
-  `MwStNFKonto` INT NOT NULL DEFAULT 0,
-  `SkontoKonto` INT NOT NULL DEFAULT 0,
+  `ErloesKonto` INT,
+  `KostenKonto` INT,
+  `MwStKonto` INT,
+  `VstKonto` INT,
+  `MwStNFKonto` INT,
+  `SkontoKonto` INT,
   `eKontenrahmenart` INT NOT NULL DEFAULT 0,
   `eSchluesselart` INT NOT NULL DEFAULT 0,
-  `TORDEREL` INT NOT NULL DEFAULT 0,
+  `TORDEREL` INT,
   `fpSteuersatz` DECIMAL(18,4) NOT NULL DEFAULT 0,
   `bAktiv` TINYINT(1) NOT NULL DEFAULT 0,
-  `NummerOriginal` INT NOT NULL DEFAULT 0,
+  `NummerOriginal` INT,
   `KostenstelleID` INT,
   `KostentraegerID` INT,
   `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
   `SKRNummer` INT NOT NULL DEFAULT 0,
-  `SteuerVerkaufskonto` INT NOT NULL DEFAULT 0,
-  `SteuerEinkaufskonto` INT NOT NULL DEFAULT 0,
+  `SteuerVerkaufskonto` INT,
+  `SteuerEinkaufskonto` INT,
   `eBerechnungsbasis` INT NOT NULL DEFAULT 0,
   `fpMaxBetrag` DECIMAL(18,4) NOT NULL DEFAULT 0,
   `fpMinBetrag` DECIMAL(18,4) NOT NULL DEFAULT 0,
   `fpMinBetragsFaktor` DECIMAL(18,4) NOT NULL DEFAULT 0,
   `aBeschreibung` TEXT,
   `OrtID` INT,
-  `Befreiungskonto` INT NOT NULL DEFAULT 0,
+  `Befreiungskonto` INT,
   `QStID` INT,
   `fpSteuersatz2` DECIMAL(18,4) NOT NULL DEFAULT 0,
   PRIMARY KEY (`SteuerschluesselID`)
@@ -474,18 +476,19 @@ CREATE TABLE IF NOT EXISTS `zahlung` (
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 CREATE TABLE IF NOT EXISTS `zahlungsposition` (
   `ZahlungspositionID` INT NOT NULL AUTO_INCREMENT,
-  -- Texte ohne Vorgabe: eine Zahlung ohne Bankverbindung (Ausgleich eines Postens) schreibt IBAN und SWIFT als NULL
+  -- Texte ohne Vorgabe: eine Zahlung ohne Bankverbindung (Ausgleich eines Postens) schreibt IBAN und SWIFT als NULL;
+  -- Verwendungszweck und Kontoinhaber liest Zahlungsposition(User, int) als Text
   `ZahlungID` INT,
   `fpBetrag` DECIMAL(18,4) NOT NULL DEFAULT 0,
   `fpOPBetrag` DECIMAL(18,4) NOT NULL DEFAULT 0,
   `fpSkonto` DECIMAL(18,4) NOT NULL DEFAULT 0,
-  `aVerwZweck1` VARCHAR(255),
-  `aVerwZweck2` VARCHAR(255),
-  `aVerwZweck3` VARCHAR(255),
-  `aVerwZweck4` VARCHAR(255),
+  `aVerwZweck1` VARCHAR(255) NOT NULL DEFAULT '',
+  `aVerwZweck2` VARCHAR(255) NOT NULL DEFAULT '',
+  `aVerwZweck3` VARCHAR(255) NOT NULL DEFAULT '',
+  `aVerwZweck4` VARCHAR(255) NOT NULL DEFAULT '',
   `Kontonummer` BIGINT NOT NULL DEFAULT 0,
   `BLZ` BIGINT NOT NULL DEFAULT 0,
-  `aKontoinhaber` VARCHAR(255),
+  `aKontoinhaber` VARCHAR(255) NOT NULL DEFAULT '',
   `aFirmenname` VARCHAR(255),
   `aFirmenname2` VARCHAR(255),
   `aFirmenname3` VARCHAR(255),
@@ -732,6 +735,50 @@ CREATE TABLE IF NOT EXISTS `datevzahlungsbedingungen` (
 -- Kennzahlen, TorderelEinrichtung und ZahlParameter lesen diese Tabellen unter gemischt geschriebenen Namen:
 -- Sichten nur ohne lower_case_table_names=1 (scripts/db-start.sh)
 EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Kennzahlen` AS SELECT * FROM `kennzahlen`', 'DO 0');
+-- DATEV-Bewegungsdaten (Torderel.TorderelBewegungsdaten: Spalten aus Save/Load; die Datumsspalten dateDatum, dateFaellig,
+-- dateLeistungsDatum und dateSteuerPeriodeDatum hält die Klasse als Zahl JJJJMMTT, 0 für kein Datum)
+CREATE TABLE IF NOT EXISTS `datevbewegungsdaten` (
+  `TorderelBewegungsdatenID` INT NOT NULL AUTO_INCREMENT,
+  `aUmsatzKennzeichen` VARCHAR(1) NOT NULL DEFAULT '',
+  `fpUmsatz` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `Buchungsschluessel` INT NOT NULL DEFAULT 0,
+  `Gegenkonto` BIGINT NOT NULL DEFAULT 0,
+  `GegenkontoID` INT,
+  `aBelegfeld1` VARCHAR(255) NOT NULL DEFAULT '',
+  `aBelegfeld2` VARCHAR(255) NOT NULL DEFAULT '',
+  `aBeleglink` VARCHAR(255),
+  `dateDatum` INT NOT NULL DEFAULT 0,
+  `dateFaellig` INT NOT NULL DEFAULT 0,
+  `dateLeistungsDatum` INT NOT NULL DEFAULT 0,
+  `dateSteuerPeriodeDatum` INT NOT NULL DEFAULT 0,
+  `PeriodeID` INT,
+  `Konto` BIGINT NOT NULL DEFAULT 0,
+  `KontoID` INT,
+  `KOST1` VARCHAR(255) NOT NULL DEFAULT '',
+  `KOST2` VARCHAR(255) NOT NULL DEFAULT '',
+  `fpKOSTMenge` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `fpSkonto` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `aBuchungstext` VARCHAR(255) NOT NULL DEFAULT '',
+  `aUStIdentifikationsNr` VARCHAR(50) NOT NULL DEFAULT '',
+  `fpEUSteuersatz` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `aWaehrungsKZUmsatz` VARCHAR(10) NOT NULL DEFAULT '',
+  `fpBasiswaehrungsbetrag` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `aWaehrungsKZBasiswaehrung` VARCHAR(10) NOT NULL DEFAULT '',
+  `fpWaehrungskurs` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `eDatenTyp` INT NOT NULL DEFAULT 0,
+  `bAusgelagert` TINYINT(1) NOT NULL DEFAULT 0,
+  `SollHabenKennzeichen` VARCHAR(1) NOT NULL DEFAULT '',
+  `BelegID` INT NOT NULL DEFAULT 0,
+  `BuchungID` INT NOT NULL DEFAULT 0,
+  `BuchungVorgangID` INT NOT NULL DEFAULT 0,
+  `eStapelKennzeichen` INT NOT NULL DEFAULT 0,
+  `eSplitbuchung` INT NOT NULL DEFAULT 0,
+  `bFestschreibekennzeichen` TINYINT(1) NOT NULL DEFAULT 0,
+  `dateExport` DATETIME,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  PRIMARY KEY (`TorderelBewegungsdatenID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Datevbewegungsdaten` AS SELECT * FROM `datevbewegungsdaten`', 'DO 0');
 EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Datevstammdaten` AS SELECT * FROM `datevstammdaten`', 'DO 0');
 EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `ZahlVerkehrEinrichtung` AS SELECT * FROM `zahlverkehreinrichtung`', 'DO 0');
 -- Kassenbuch (ReWeModul.Kassenbuch): Kassenbücher je Sachkonto, ihre Kassenblätter je Buchungsperiode, die Kassenbelege
@@ -1069,7 +1116,7 @@ CREATE TABLE IF NOT EXISTS `anlagenkategorien` (
   PRIMARY KEY (`KategorieID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 -- Umsatzsteuer-Voranmeldung (PeriodenAbschluss.Umsatzsteuer.UStVoranmeldung): Meldungen, ihre gespeicherten Positionen, die
--- Formularzeilen je Jahr/Kontenrahmen (Stammdaten, nicht mitgeliefert) und die Zuordnung der Sachkonten zu den Zeilen
+-- Formularzeilen je Jahr/Kontenrahmen (am Ende dieser Datei die des laufenden Formulars) und die Zuordnung der Sachkonten zu den Zeilen
 CREATE TABLE IF NOT EXISTS `ustva` (
   `UStVAID` INT NOT NULL AUTO_INCREMENT,
   `dateDatum` DATETIME,
@@ -1240,3 +1287,163 @@ CREATE TABLE IF NOT EXISTS `steuerrestriktionen` (
   `bQStBefreitLieferant` TINYINT(1) NOT NULL DEFAULT 0,
   PRIMARY KEY (`SteuerrestriktionenID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+-- gedruckte Mahnungen und die gemahnten offenen Posten je Mahnung mit Stufe und Mahndatum vor der Mahnung
+-- (ReWeModul.Mahnwesen.Mahnung/OPMahnung; die OPMahnungID vergibt OPMahnung selbst)
+CREATE TABLE IF NOT EXISTS `gedrucktemahn` (
+  `MahnungID` INT NOT NULL AUTO_INCREMENT,
+  `KundenID` INT,
+  `MahnungNr` INT,
+  `aFirma` VARCHAR(255),
+  `AnspID` INT,
+  `AnschriftID` INT,
+  `MahnStufe` INT NOT NULL DEFAULT 0,
+  `AnzahlOP` INT NOT NULL DEFAULT 0,
+  `dateMahnung` DATETIME,
+  `dateZahlungsziel` DATETIME,
+  `dateLtzBuch` DATETIME,
+  `fpBetragM` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpGebuehrM` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpZinsenM` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `bArchiv` TINYINT(1) NOT NULL DEFAULT 0,
+  `aText` TEXT,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  `bSeitenumbruch` TINYINT(1) NOT NULL DEFAULT 0,
+  PRIMARY KEY (`MahnungID`),
+  KEY `KundenID` (`KundenID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS `opmahnungzuordnung` (
+  `OPMahnungID` INT NOT NULL,
+  `MahnungID` INT,
+  `OPID` INT,
+  `eOPTyp` INT NOT NULL DEFAULT 0,
+  `eZahlungsart` INT NOT NULL DEFAULT 0,
+  `dateFaelligohneSK` DATETIME,
+  `aBuchBelegNr` VARCHAR(255) NOT NULL DEFAULT '',
+  `dateBelegdatum` DATETIME,
+  `dateLtzMahnOP` DATETIME,
+  `MahnStufeOP` INT NOT NULL DEFAULT 0,
+  `fpZinsenOP` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpBetragOP` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  PRIMARY KEY (`OPMahnungID`),
+  KEY `MahnungID` (`MahnungID`),
+  KEY `OPID` (`OPID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `OPMahnungZuordnung` AS SELECT * FROM `opmahnungzuordnung`', 'DO 0');
+-- Kontenauswertung der GuV je Sachkonto (AuswertungModul.GuV.GuVRechnung.GuV_Rechnung füllt sie für einen Zeitraum neu)
+CREATE TABLE IF NOT EXISTS `kontenauswertung` (
+  `PositionID` INT,
+  `Nummer` VARCHAR(20),
+  `SachkontoID` INT,
+  `aBezeichnung` VARCHAR(255),
+  `fpwert1` DECIMAL(20,6),
+  `fpwert2` DECIMAL(20,6)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Grundzeilen der eingerichteten Finanzbuchhaltung, wie sie die erste Einrichtung (FiBuParameter.ErsteFiBuEinrichtung)
+-- schreibt: das erste Geschäftsjahr ab dem 1. Januar des laufenden Jahres, Kontenrahmen SKR 03 mit vierstelligen
+-- Sachkonten, zwei Nachkommastellen, Sollbesteuerung; die Einrichtungszeile 1 mit dem Verkaufsschlüssel 19 und dem
+-- Einkaufsschlüssel 519 (je 19 %) und der Nullschlüssel 0, den FiBuParameter.NullSteuerschlüssel und FBToolkit laden.
+INSERT IGNORE INTO `geschaeftsjahr` (`JahrID`, `aBezeichnung`, `dateBeginn`, `dateEnde`, `bRumpfJahr`, `eJahresabschluss`, `eJahrTyp`)
+  VALUES (1, YEAR(CURDATE()), MAKEDATE(YEAR(CURDATE()), 1), MAKEDATE(YEAR(CURDATE()) + 1, 1) - INTERVAL 1 DAY, 0, 0, 1);
+INSERT IGNORE INTO `steuerschluessel` (`SteuerschluesselID`, `Nummer`, `aBezeichnung`, `eSchluesselart`, `fpSteuersatz`, `bAktiv`, `SKRNummer`) VALUES
+  (1, 0, 'Nullschlüssel', 0, 0, 1, 3),
+  (2, 19, 'Umsatzsteuer 19 %', 1, 19, 1, 3),
+  (3, 519, 'Vorsteuer 19 %', 2, 19, 1, 3);
+INSERT IGNORE INTO `fibuparameter` (`FiBuParameterID`, `eSKR`, `eKontonummern`, `Nachkomma`, `bSollbesteuerung`, `bBelegeEinzeln`,
+  `ZinsenMahnStufe`, `StSchlVerkaufID`, `StSchlEinkaufID`, `GeschaeftsJahrID`, `bEingerichtet`)
+  VALUES (1, 3, 4, 2, 1, 0, 1, 2, 3, 1, 1);
+
+-- GuV nach dem Gesamtkostenverfahren: GuVRechnung liest die Zeilen über die GuVPositionID (Sachkonto.GuV) 1 bis 27;
+-- 22 (Zeile 14) und 25 (Zeile 17) sind Summen, die sie selbst bildet. GruppeID1/GruppeID2/GruppeID3 ordnen die Unterzeilen
+-- und die "davon"-Zeilen ihrer Zeile zu (GuVPosition.WertErmitteln).
+INSERT IGNORE INTO `guvpositionen` (`GuVPositionID`, `GuVPosition`, `aGuVZeile`, `aBezeichnung`, `GruppeID1`, `GruppeID2`, `GruppeID3`) VALUES
+  (1, '1', '1', 'Umsatzerlöse', 1, 0, 0),
+  (2, '2', '2', 'Erhöhung oder Verminderung des Bestands an fertigen und unfertigen Erzeugnissen', 2, 0, 0),
+  (3, '3', '3', 'andere aktivierte Eigenleistungen', 3, 0, 0),
+  (4, '4', '4', 'sonstige betriebliche Erträge', 4, 0, 0),
+  (5, '5a', '5a', 'Aufwendungen für Roh-, Hilfs- und Betriebsstoffe und für bezogene Waren', 5, 1, 0),
+  (6, '5b', '5b', 'Aufwendungen für bezogene Leistungen', 5, 2, 0),
+  (7, '6a', '6a', 'Löhne und Gehälter', 6, 1, 0),
+  (8, '6b', '6b', 'soziale Abgaben und Aufwendungen für Altersversorgung und für Unterstützung', 6, 2, 0),
+  (9, '6b', '6b davon', 'davon für Altersversorgung', 6, 2, 1),
+  (10, '7a', '7a', 'Abschreibungen auf immaterielle Vermögensgegenstände des Anlagevermögens und Sachanlagen', 7, 1, 0),
+  (11, '7b', '7b', 'Abschreibungen auf Vermögensgegenstände des Umlaufvermögens, soweit diese die üblichen Abschreibungen überschreiten', 7, 2, 0),
+  (12, '8', '8', 'sonstige betriebliche Aufwendungen', 8, 0, 0),
+  (13, '9', '9', 'Erträge aus Beteiligungen', 9, 0, 0),
+  (14, '9', '9 davon', 'davon aus verbundenen Unternehmen', 9, 1, 0),
+  (15, '10', '10', 'Erträge aus anderen Wertpapieren und Ausleihungen des Finanzanlagevermögens', 10, 0, 0),
+  (16, '10', '10 davon', 'davon aus verbundenen Unternehmen', 10, 1, 0),
+  (17, '11', '11', 'sonstige Zinsen und ähnliche Erträge', 11, 0, 0),
+  (18, '11', '11 davon', 'davon aus verbundenen Unternehmen', 11, 1, 0),
+  (19, '12', '12', 'Abschreibungen auf Finanzanlagen und auf Wertpapiere des Umlaufvermögens', 12, 0, 0),
+  (20, '13', '13', 'Zinsen und ähnliche Aufwendungen', 13, 0, 0),
+  (21, '13', '13 davon', 'davon an verbundene Unternehmen', 13, 1, 0),
+  (22, '14', '14', 'Ergebnis der gewöhnlichen Geschäftstätigkeit', 14, 0, 0),
+  (23, '15', '15', 'außerordentliche Erträge', 15, 0, 0),
+  (24, '16', '16', 'außerordentliche Aufwendungen', 16, 0, 0),
+  (25, '17', '17', 'außerordentliches Ergebnis', 17, 0, 0),
+  (26, '18', '18', 'Steuern vom Einkommen und vom Ertrag', 18, 0, 0),
+  (27, '19', '19', 'sonstige Steuern', 19, 0, 0);
+
+-- Bilanzgliederung nach § 266 HGB für die deutschen Kontenrahmen (Sachkonto.Bilanz1 bis Bilanz4; GruppeID0 1 Aktiva,
+-- 2 Passiva); die kolumbianischen Kontenrahmen (SKRNummer 97/98) haben ihre eigene Gliederung nach Kontonummern
+INSERT IGNORE INTO `bilanzaufbau` (`BilanzpositionID`, `Nummer`, `aBezeichnung`, `GruppeID0`) VALUES
+  (1, 'A.I', 'Immaterielle Vermögensgegenstände', 1),
+  (2, 'A.II', 'Sachanlagen', 1),
+  (3, 'A.III', 'Finanzanlagen', 1),
+  (4, 'B.I', 'Vorräte', 1),
+  (5, 'B.II', 'Forderungen und sonstige Vermögensgegenstände', 1),
+  (6, 'B.III', 'Wertpapiere', 1),
+  (7, 'B.IV', 'Kassenbestand, Guthaben bei Kreditinstituten und Schecks', 1),
+  (8, 'C', 'Rechnungsabgrenzungsposten', 1),
+  (9, 'D', 'Aktive latente Steuern', 1),
+  (10, 'E', 'Aktiver Unterschiedsbetrag aus der Vermögensverrechnung', 1),
+  (11, 'A.I', 'Gezeichnetes Kapital', 2),
+  (12, 'A.II', 'Kapitalrücklage', 2),
+  (13, 'A.III', 'Gewinnrücklagen', 2),
+  (14, 'A.IV', 'Gewinnvortrag/Verlustvortrag', 2),
+  (15, 'A.V', 'Jahresüberschuss/Jahresfehlbetrag', 2),
+  (16, 'B', 'Rückstellungen', 2),
+  (17, 'C', 'Verbindlichkeiten', 2),
+  (18, 'D', 'Rechnungsabgrenzungsposten', 2),
+  (19, 'E', 'Passive latente Steuern', 2);
+
+-- Zeilen der Umsatzsteuer-Voranmeldung (eTyp 0) ab dem Formularjahr 2025 für SKR 03 und SKR 04: die Zeilen und Kennzahlen,
+-- die UStVoranmeldung (Steuersatzzeilen 13/14/15 und 25/26/27) und ZMeldung (41, 42, 21) nennen; Spalte 1 Bemessungsgrundlage,
+-- Spalte 2 Steuer. Options -1 kehrt das Vorzeichen um (Erwerbe und Vorsteuer stehen im Soll), -2 ist die Summe der
+-- Umsatzsteuer, -3 zieht die Vorsteuer davon ab (die letzte Summenzeile, Kennzahl 83, ist die Zahllast).
+-- Welche Sachkonten in eine Zeile gehen, trägt der Anwender in ustvakontozuordnung ein.
+INSERT IGNORE INTO `ustpositionen` (`UStID`, `Jahr`, `eTyp`, `eSKR`, `UStZeile`, `UStSpalte`, `Kennzahl`, `Options`) VALUES
+  (1, 2025, 0, 3, 13, 1, 81, 0),
+  (2, 2025, 0, 3, 13, 2, 0, 0),
+  (3, 2025, 0, 3, 14, 1, 86, 0),
+  (4, 2025, 0, 3, 14, 2, 0, 0),
+  (5, 2025, 0, 3, 15, 1, 35, 0),
+  (6, 2025, 0, 3, 15, 2, 36, 0),
+  (7, 2025, 0, 3, 18, 1, 41, 0),
+  (8, 2025, 0, 3, 25, 1, 89, -1),
+  (9, 2025, 0, 3, 25, 2, 0, 0),
+  (10, 2025, 0, 3, 26, 1, 93, -1),
+  (11, 2025, 0, 3, 26, 2, 0, 0),
+  (12, 2025, 0, 3, 27, 1, 95, -1),
+  (13, 2025, 0, 3, 27, 2, 98, 0),
+  (14, 2025, 0, 3, 29, 1, 42, 0),
+  (15, 2025, 0, 3, 31, 1, 21, 0),
+  (16, 2025, 0, 3, 36, 2, 0, -2),
+  (17, 2025, 0, 3, 37, 2, 66, -1),
+  (18, 2025, 0, 3, 38, 2, 61, -1),
+  (19, 2025, 0, 3, 48, 2, 83, -3);
+INSERT IGNORE INTO `ustpositionen` (`UStID`, `Jahr`, `eTyp`, `eSKR`, `UStZeile`, `UStSpalte`, `Kennzahl`, `Options`)
+  SELECT `UStID` + 100, `Jahr`, `eTyp`, 4, `UStZeile`, `UStSpalte`, `Kennzahl`, `Options` FROM `ustpositionen` WHERE `eSKR` = 3 AND `UStID` <= 19;
+
+-- Kennzahlen der Auswertung (AuswertungModul.Kennzahlen lädt und bearbeitet sie über die KZID, legt aber keine an)
+INSERT IGNORE INTO `kennzahlen` (`KZID`, `KZNr`, `aBezeichnung`, `aDetailliert`, `aText`) VALUES
+  (1, 1, 'Liquidität 1', 'Liquidität 1. Grades', 'Liquide Mittel / kurzfristige Verbindlichkeiten x 100'),
+  (2, 2, 'Liquidität 2', 'Liquidität 2. Grades', '(Liquide Mittel + kurzfristige Forderungen) / kurzfristige Verbindlichkeiten x 100'),
+  (3, 3, 'Liquidität 3', 'Liquidität 3. Grades', 'Umlaufvermögen / kurzfristige Verbindlichkeiten x 100'),
+  (4, 4, 'Anlagendeckung', 'Anlagendeckung', '(Eigenkapital + langfristiges Fremdkapital) / Anlagevermögen x 100'),
+  (5, 5, 'Verschuldungsgrad', 'Verschuldungsgrad', 'Fremdkapital / Eigenkapital x 100'),
+  (6, 6, 'EK-Rentabilität', 'Eigenkapitalrentabilität', 'Gewinn / Eigenkapital x 100'),
+  (7, 7, 'GK-Rentabilität', 'Gesamtkapitalrentabilität', '(Gewinn + Fremdkapitalzinsen) / Gesamtkapital x 100'),
+  (8, 8, 'Umsatzrentabilität', 'Umsatzrentabilität', 'Gewinn / Umsatzerlöse x 100'),
+  (9, 9, 'Kapitalumschlag', 'Kapitalumschlagshäufigkeit', 'Umsatzerlöse / Gesamtkapital');

@@ -37,3 +37,10 @@ CREATE TABLE IF NOT EXISTS sprachstringfile (
   FileID INT NOT NULL,
   PRIMARY KEY (StringKeyID, FileID)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- rewe: die Mandantenwährung Euro (Standardwährung, Kurs 1 zur Mandantenwährung, Referenz- und Aktualisierungsdatum, die
+-- Währung(User, 0) liest) und ihre Zuordnung zum Mandanten (mandant.WaehrungID; die Zeile des Mandanten steht in 015_Fenvito.sql)
+INSERT IGNORE INTO `waehrung` (`WaehrungID`, `aKuerzel`, `aBezeichnung`, `fpKurs`, `bStandard`, `aWaehrung`, `Nachkommastellen`, `aWKZ`, `dateRefDatum`, `dateAktDatum`)
+  VALUES (1, 'EUR', 'Euro', 1, 1, 'Euro', 2, 'EUR', '1999-01-01', '1999-01-01');
+UPDATE `mandant` SET `WaehrungID` = 1 WHERE `WaehrungID` IS NULL;
+

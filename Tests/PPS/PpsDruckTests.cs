@@ -54,19 +54,16 @@ namespace Tests.Pps
             return text.ToString();
         }
 
-        // Mandant wie beim Start eingerichtet: Währung, Einheiten, FiBu-Parameter (Variante.Load liest sie im Basisartikel)
+        // Mandant wie beim Start eingerichtet: Einheiten (Währung und FiBu-Parameter, die Variante.Load im Basisartikel liest, liefert Datenbank/ mit)
         private User Anmelden()
         {
             var p = m.Prüfung;
-            if (Convert.ToInt32(p.getScalar("SELECT COUNT(*) FROM waehrung")) == 0)
+            if (Convert.ToInt32(p.getScalar("SELECT COUNT(*) FROM einkauffaktor WHERE EKFaktorID=801")) == 0)
             {
                 if (Convert.ToInt32(p.getScalar("SELECT @@lower_case_table_names")) == 0)
                     p.nonquery("CREATE VIEW ZephirEinrichtung AS SELECT * FROM zephireinrichtung");
-                p.nonquery("INSERT INTO waehrung (aKuerzel, aBezeichnung, fpKurs, bStandard, aWaehrung, aWKZ, dateRefDatum, dateAktDatum) VALUES ('EUR', 'Euro', 1, 1, 'Euro', 'EUR', '2026-01-01', '2026-01-01')");
-                p.nonquery("UPDATE mandant SET WaehrungID=LAST_INSERT_ID(), aZephirVersion='2.2.13'");
+                p.nonquery("UPDATE mandant SET aZephirVersion='2.2.13'");
                 p.nonquery("INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez, KategorieID, fpFaktor) VALUES (11, 's', 'Sekunde', 2, 1), (12, 'min', 'Minute', 2, 60), (14, 'd', 'Tag', 2, 86400), (32, 'Stk', 'Stück', 6, 1)");
-                p.nonquery("INSERT IGNORE INTO fibuparameter (FiBuParameterID, eSKR, eKontonummern, bEingerichtet, GeschaeftsJahrID) VALUES (1, 3, 4, 1, 1)");
-                p.nonquery("INSERT IGNORE INTO geschaeftsjahr (JahrID, aBezeichnung, dateBeginn, dateEnde, eJahrTyp) VALUES (1, '2026', '2026-01-01', '2026-12-31', 1)");
                 p.nonquery("INSERT IGNORE INTO wawieinrichtung (WaWiEinrichtungID) VALUES (1)");
                 p.nonquery("INSERT IGNORE INTO lagereinrichtung (LagerEinrichtungID) VALUES (1)");
                 p.nonquery("INSERT INTO einkauffaktor (EKFaktorID, fpEKMenge, EkEinheitID) VALUES (801, 1, 32)");

@@ -303,18 +303,15 @@ namespace Tests.Pps
         {
             m = f;
             var p = m.Prüfung;
-            if (Convert.ToInt64(p.getScalar("SELECT COUNT(*) FROM fibuparameter")) > 0)
+            if (Convert.ToInt64(p.getScalar("SELECT COUNT(*) FROM sachkonto")) > 0)
                 return;
             if (Convert.ToInt32(p.getScalar("SELECT @@lower_case_table_names")) == 0)
                 p.nonquery("CREATE VIEW ZephirEinrichtung AS SELECT * FROM zephireinrichtung");
-            // FiBu eingerichtet wie in Tests.ReWe.ReWeMandant (der Artikel liest Parameter und Steuerschlüssel)
-            int stSchl = p.InsertValues_ID("steuerschluessel", new Parameter("Nummer", 0), new Parameter("aBezeichnung", "ohne Steuer"), new Parameter("SKRNummer", 3), new Parameter("bAktiv", true));
+            // die Sammel-, Kosten- und Erlöskonten der FiBu-Einrichtung (der Artikel liest sie) sind die Sachkonten des Tests
             Func<string, int> konto = nr => p.InsertValues_ID("sachkonto", new Parameter("Nummer", nr), new Parameter("SKRNummer", 3), new Parameter("Jahr", 2026), new Parameter("aBezeichnung", nr));
-            p.nonquery("INSERT INTO fibuparameter (FiBuParameterID, eSKR, eKontonummern, bEingerichtet, GeschaeftsJahrID, StSchlEinkaufID, StSchlVerkaufID, KontoVerbindlichkeiten, KontoForderungen, KontoKosten, KontoErloese) VALUES (1, 3, 4, 1, 1, ?, ?, ?, ?, ?, ?)",
-                new Parameter("ek", stSchl), new Parameter("vk", stSchl), new Parameter("v", konto("1600")), new Parameter("f", konto("1400")), new Parameter("k", konto("3400")), new Parameter("e", konto("8400")));
-            p.nonquery("INSERT INTO geschaeftsjahr (JahrID, aBezeichnung, dateBeginn, dateEnde, eJahrTyp) VALUES (1, '2026', '2026-01-01', '2026-12-31', 1)");
-            p.nonquery("INSERT INTO waehrung (aKuerzel, fpKurs, bStandard, aWaehrung, aWKZ, dateRefDatum, dateAktDatum) VALUES ('EUR', 1, 1, 'Euro', 'EUR', '2026-01-01', '2026-01-01')");
-            p.nonquery("UPDATE mandant SET WaehrungID=LAST_INSERT_ID(), aZephirVersion='2.2.13'");
+            p.nonquery("UPDATE fibuparameter SET KontoVerbindlichkeiten=?, KontoForderungen=?, KontoKosten=?, KontoErloese=?",
+                new Parameter("v", konto("1600")), new Parameter("f", konto("1400")), new Parameter("k", konto("3400")), new Parameter("e", konto("8400")));
+            p.nonquery("UPDATE mandant SET aZephirVersion='2.2.13'");
             p.nonquery("INSERT INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez, KategorieID, fpFaktor) VALUES (11, 's', 'Sekunde', 2, 1), (12, 'min', 'Minute', 2, 60), (14, 'd', 'Tag', 2, 86400), (19, 'kg', 'Kilogramm', 3, 1), (32, 'Stk', 'Stück', 6, 1) " +
                 "ON DUPLICATE KEY UPDATE KategorieID = VALUES(KategorieID), fpFaktor = VALUES(fpFaktor)");
             // Stück ist die Standardeinheit der Mengen (Entnahmemenge einer neuen Baugruppenposition)

@@ -244,9 +244,13 @@ namespace Tests.ReWe
             var zahlung = new Zahlung(u, ZahlungsArt.Auslandsüberweisung) { GesamtBetrag = 1234.56m, AnzahlDatensätze = 2,
                 DatumErstellt = new ZephirDate(new DateTime(2026, 3, 5)), DatumFällig = new ZephirDate(new DateTime(2026, 3, 9)) };
 
-            // Q-Satz: Länge, Satzart, Firmenname groß ohne Umlaute auf 35 Stellen
+            zahlung.BLZ = 12030000;
+            zahlung.Kontonummer = 20205;
+
+            // Q-Satz von 256 Zeichen: Länge, Satzart, BLZ und Kontonummer des Auftraggebers, Firmenname groß auf 35 Stellen
             string q = new Zahlungsverkehr.DTAZV.DatensatzQ(zahlung, null).Satz.ToString();
-            Assert.Equal("0256Q" + "MUELLER GMBH".PadRight(35), q.Substring(0, 40));
+            Assert.Equal(256, q.Length);
+            Assert.Equal("0256Q" + "12030000" + "0000020205" + WindowsControlLibrary.Mandanten.Mandant.Current.Firma1.ToUpper().PadRight(35), q.Substring(0, 58));
             // Z-Satz: Summe der Vorkommastellen und Anzahl der Sätze
             string z = new Zahlungsverkehr.DTAZV.DatensatzZ(zahlung).Satz.ToString();
             Assert.Equal("0256Z" + "000000000001234" + "000000000000002" + new string(' ', 221), z);
@@ -259,8 +263,6 @@ namespace Tests.ReWe
         {
             var buchung = Barverkauf(out _, out int erlöse, out _);
             // Zuordnung wie nach der Kontenrahmeneinrichtung: die Erlöse auf GuV-Zeile 1 (Umsatzerlöse), die übrigen Konten auf eine Bilanzposition
-            m.Prüfung.nonquery("INSERT IGNORE INTO guvpositionen (GuVPositionID, GuVPosition, aBezeichnung) VALUES (1, '1', 'Umsatzerlöse')");
-            m.Prüfung.nonquery("INSERT IGNORE INTO bilanzaufbau (BilanzpositionID, Nummer, aBezeichnung) VALUES (1, 'B.IV', 'Kassenbestand, Guthaben')");
             m.Prüfung.nonquery("UPDATE sachkonto SET GuV=IF(SachKontoID=?, 1, NULL), Bilanz1=IF(SachKontoID=?, NULL, 1)", new Parameter("a", erlöse), new Parameter("b", erlöse));
             var vorher = new AuswertungModul.GuV.GuVRechnung(u, buchung.AktPeriode, null, 0, 0);
 
@@ -268,6 +270,9 @@ namespace Tests.ReWe
             var guv = new AuswertungModul.GuV.GuVRechnung(u, buchung.AktPeriode, null, 0, 0);
             Assert.Equal(100m, guv.Z1 - vorher.Z1);
             Assert.Equal(100m, guv.J1 - vorher.J1);
+            // die Kontenauswertung der Periode führt das Erlöskonto unter GuV-Zeile 1 mit demselben Wert
+            AuswertungModul.GuV.GuVRechnung.GuV_Rechnung(buchung.AktPeriode.ID, buchung.AktPeriode.ID, AuswertungsBereich.Alle);
+            Assert.Equal(guv.Z1, Convert.ToDecimal(m.Prüfung.getScalar("SELECT fpwert1 FROM kontenauswertung WHERE PositionID=1 AND SachkontoID=?", new Parameter("k", erlöse))));
         }
 
         // Job 5: eine Buchung in den letzten Monat des Vorjahres wird bei automatischem Saldenvortrag ins laufende Jahr vorgetragen:
@@ -412,6 +417,10 @@ namespace Tests.ReWe
             Assert.Equal(0m, ausgeglichen.Restbetrag);
             Assert.NotEqual(OPStatus.offen, ausgeglichen.OPStatus);
             Assert.Equal(119m, Saldo(bank) - bankVorher);
+            // die Zahlung des Postens mit ihrer Position (ohne Verwendungszweck und Kontoinhaber) lässt sich wieder laden
+            int zahlungID = Convert.ToInt32(m.Prüfung.getScalar("SELECT zp.ZahlungID FROM opzahlungzuordnung o JOIN zahlungsposition zp" +
+                " ON zp.ZahlungspositionID=o.ZahlungspositionID WHERE o.OPID=?", new Parameter("op", op.ID)));
+            Assert.Equal(119m, Assert.Single(new Zahlung(u, zahlungID).Zahlungsposition).Betrag);
         }
 
         // Job 5: der Kunde zieht 2 % Skonto ab und zahlt 116,62 statt 119: netto 2,00 gehen auf das Skontokonto des Steuerschlüssels,
@@ -473,10 +482,8 @@ namespace Tests.ReWe
         {
             var buchung = Barverkauf(out _, out int erlöse, out _);
             var fp = FiBuModul.FiBuEinrichtung.FiBuParameter.GetFibuParameter(u);
-            // eine Formularzeile (die Zeilen der Formulare sind Stammdaten, hier nur die eine des Tests), dem Erlöskonto zugeordnet
-            int zeile = m.Prüfung.InsertValues_ID("ustpositionen", new Parameter("Jahr", 2026), new Parameter("eTyp", 0), new Parameter("eSKR", fp.SKR.ID),
-                new Parameter("UStZeile", 12), new Parameter("UStSpalte", 1), new Parameter("Kennzahl", 81), new Parameter("Options", 0));
-            m.Prüfung.InsertValues("ustvakontozuordnung", new Parameter("UStID", zeile), new Parameter("SkID", erlöse));
+            // die Formularzeile der Kennzahl 81 (Umsätze zu 19 %), dem Erlöskonto zugeordnet
+            m.Prüfung.InsertValues("ustvakontozuordnung", new Parameter("UStID", Formularzeile(fp, 81)), new Parameter("SkID", erlöse));
             m.Prüfung.nonquery("UPDATE sachkonto SET bUStVA=1 WHERE SachKontoID=?", new Parameter("k", erlöse));
             // die Steuersatzumstellung des Kontenrahmens, die die Voranmeldung lädt (hier ohne Wechsel: 19 und 7 %)
             foreach (var (ermäßigt, satz) in new[] { (false, 19m), (true, 7m) })
@@ -490,6 +497,10 @@ namespace Tests.ReWe
             Assert.True(buchung.StandardBuchungVerbuchen());
             Assert.Equal(100m, Kz81() - vorher);
         }
+
+        // die Zeile der Voranmeldung (Spalte 1) mit der Kennzahl im Kontenrahmen der Einrichtung
+        private int Formularzeile(FiBuModul.FiBuEinrichtung.FiBuParameter fp, int Kennzahl) => Convert.ToInt32(m.Prüfung.getScalar(
+            "SELECT UStID FROM ustpositionen WHERE eTyp=0 AND UStSpalte=1 AND Kennzahl=? AND eSKR=?", new Parameter("k", Kennzahl), new Parameter("s", fp.SKR.ID)));
 
         // Jobs 3/5: Quellensteuer gibt es nur mit einem kolumbianischen Kontenrahmen und der Lizenz SBK_PTK; ohne Lizenz (der
         // Dongle-Stand-in verweigert sie) ist sie auch mit PUC 98 nicht möglich. Hinter der Prüfung, wie die Buchungsmaske nach ihr:
@@ -565,9 +576,7 @@ namespace Tests.ReWe
             var buchung = Barverkauf(out _, out _, out _);
             var fp = FiBuModul.FiBuEinrichtung.FiBuParameter.GetFibuParameter(u);
             int igL = Konto("8125", "Steuerfreie innergemeinschaftliche Lieferungen", KontoFunktion.KeineUmsatzbuchung);
-            int zeile = m.Prüfung.InsertValues_ID("ustpositionen", new Parameter("Jahr", 2026), new Parameter("eTyp", 0), new Parameter("eSKR", fp.SKR.ID),
-                new Parameter("UStZeile", 20), new Parameter("UStSpalte", 1), new Parameter("Kennzahl", 41), new Parameter("Options", 0));
-            m.Prüfung.InsertValues("ustvakontozuordnung", new Parameter("UStID", zeile), new Parameter("SkID", igL));
+            m.Prüfung.InsertValues("ustvakontozuordnung", new Parameter("UStID", Formularzeile(fp, 41)), new Parameter("SkID", igL));
             m.Prüfung.nonquery("UPDATE sachkonto SET bUStVA=1 WHERE SachKontoID=?", new Parameter("k", igL));
             PersonKonto kunde = Kunde(10104, "Wiener Handel GmbH");
             m.Prüfung.nonquery("UPDATE kunden SET UST='ATU12345678' WHERE KundenID=?", new Parameter("k", kunde.KundenID));
@@ -671,12 +680,7 @@ namespace Tests.ReWe
             OffenePosten op = b.Rechnung(kunde, "R-102");
             // die erste Mahnung ging vor 30 Tagen hinaus
             m.Prüfung.nonquery("UPDATE offene_posten SET MahnStufe=1, dateLtzMahn=CURDATE() - INTERVAL 30 DAY WHERE OPID=?", new Parameter("id", op.ID));
-            // Mahnstufen 0 bis 2 wie nach der Einrichtung (Stufe 0 mit ihren Texten)
-            var mahntext = new WindowsControlLibrary.SpecialControls.MehrsprachenText(true);
-            mahntext.Save();
-            var stufentext = new WindowsControlLibrary.SpecialControls.MehrsprachenText(true);
-            stufentext.Save();
-            m.Prüfung.InsertValues("mahnstufe", new Parameter("MahnStufeID", 1), new Parameter("Nummer", 0), new Parameter("MahnTextID", mahntext.ID), new Parameter("MahnstufentextID", stufentext.ID));
+            // die zweite Mahnstufe kostet 7,50 (Stufe 2 legt die Stufen 0 und 1 vor ihr mit an)
             var stufe2 = new FiBuModul.FiBuEinrichtung.MahnStufe(u, 2);
             stufe2.Gebühr = 7.5m;
             stufe2.Save();
@@ -695,6 +699,31 @@ namespace Tests.ReWe
             Assert.Equal(2, vorschlag.AktMahnStufe.MahnStufeNr);
             Assert.Equal("Säumig KG", m.Prüfung.gettext("SELECT aFirma FROM mahnvorschlag WHERE KundenID=?", new Parameter("k", firma.ID)));
             Assert.Equal(vorschlag.DatumAktMahn.Date.AddDays(14), vorschlag.DatumZahlungsziel.Date);
+        }
+
+        // Issue 29.4: jede Mahnung hebt den gemahnten Posten auf ihre Stufe: nach der Zahlungserinnerung (Stufe 0) führen zwei
+        // Mahnläufe (Vorschlag und Mahnung, dazwischen vergehen 30 Tage) den Posten auf Stufe 1 und dann auf Stufe 2
+        [Fact]
+        public void ZweiMahnlaeufeHebenDenPostenAufStufeEinsUndZwei()
+        {
+            PersonKonto kunde = b.Kunde(10106, "Mahnlauf GmbH");
+            OffenePosten op = b.Rechnung(kunde, "R-106");
+            var firma = global::WaWi.Geschäftspartner.Geschäftspartner.CreateGeschäftspartner(kunde.KundenID);
+            string liste = "SELECT COUNT(*) AS Anzahl, MAX(MahnStufe) AS Stufe, SUM(fpZinsen) AS Zinsen, SUM(fpRestbetragSoll - fpRestbetragHaben) AS Restbetrag," +
+                " MAX(WaehrungID) AS WaehrungID FROM offene_posten WHERE bMahnVorschlag=1 AND KundenID=" + firma.ID;
+            int Mahnlauf()
+            {
+                m.Prüfung.nonquery("UPDATE offene_posten SET dateLtzMahn=CURDATE() - INTERVAL 30 DAY WHERE OPID=?", new Parameter("id", op.ID));
+                ReWeModul.Mahnwesen.MahnVorschlag.DeleteAll(u.Datenbankverbindung);
+                ReWeModul.Mahnwesen.MahnVorschlag.UpdateOP(u, GeschäftspartnerTyp.Kunde);
+                var vorschlag = new ReWeModul.Mahnwesen.MahnVorschlag(u, firma, liste, 14);
+                new ReWeModul.Mahnwesen.Mahnung(u, vorschlag, new System.Collections.Generic.List<int> { op.ID });
+                return new OffenePosten(u, op.ID).MahnStufe;
+            }
+
+            Assert.Equal(0, op.MahnStufe);
+            Assert.Equal(1, Mahnlauf());
+            Assert.Equal(2, Mahnlauf());
         }
     }
 }

@@ -13,21 +13,10 @@ using Xunit;
 
 namespace Tests.ReWe
 {
-    // Der Mandant von Tests.Fenvito.MandantFixture mit den FiBu-Stammdaten nach der Einrichtung.
+    // Der Mandant von Tests.Fenvito.MandantFixture; die FiBu-Einrichtung (Parameter, Steuerschlüssel, Geschäftsjahr) und die
+    // Mandantenwährung Euro liefert Datenbank/ mit.
     public sealed class ReWeMandant : Tests.Fenvito.MandantFixture
     {
-        public ReWeMandant()
-        {
-            // FiBu-Parameter wie nach der Einrichtung: SKR 3, Sachkonten vierstellig; eine aktuelle Periode 01/2026
-            Prüfung.nonquery("INSERT INTO fibuparameter (FiBuParameterID, eSKR, eKontonummern, bEingerichtet, GeschaeftsJahrID) VALUES (1, 3, 4, 1, 1)");
-            Prüfung.nonquery("INSERT INTO steuerschluessel (Nummer, aBezeichnung, SKRNummer, bAktiv) VALUES (0, 'ohne Steuer', 3, 1)");
-            // Mandantenwährung Euro, wie sie die Einrichtung des Mandanten festlegt
-            int euro = Prüfung.InsertValues_ID("waehrung", new DatabaseLibrary.Parameter("aKuerzel", "EUR"), new DatabaseLibrary.Parameter("aBezeichnung", "Euro"),
-                new DatabaseLibrary.Parameter("fpKurs", 1m), new DatabaseLibrary.Parameter("bStandard", true), new DatabaseLibrary.Parameter("aWKZ", "EUR"),
-                new DatabaseLibrary.Parameter("dateRefDatum", new DateTime(2026, 1, 1)), new DatabaseLibrary.Parameter("dateAktDatum", new DateTime(2026, 1, 1)));
-            Prüfung.nonquery("UPDATE mandant SET WaehrungID=?, aFirm1='Müller GmbH'", new DatabaseLibrary.Parameter("id", euro));
-            Prüfung.nonquery("INSERT INTO geschaeftsjahr (JahrID, aBezeichnung, dateBeginn, dateEnde, eJahrTyp) VALUES (1, '2026', '2026-01-01', '2026-12-31', 1)");
-        }
     }
 
     // Finanzbuchhaltung (010/011) hinter der Anmeldung: Konten, Kostenstellen, Buchungsperioden mit Monatsabschluss, DATEV-Stammdaten, Kennzahlen, Zahlungsvorschlag
@@ -141,13 +130,7 @@ namespace Tests.ReWe
         [Fact]
         public void FehlendeMahnstufenEntstehenAusDerVorigenStufe()
         {
-            // Stufe 0 mit ihren Texten wie nach der Einrichtung (auf der leeren Tabelle gibt MAX(Nummer) DBNull statt null zurück)
-            var mahntext = new WindowsControlLibrary.SpecialControls.MehrsprachenText(true);
-            mahntext.Save();
-            var stufentext = new WindowsControlLibrary.SpecialControls.MehrsprachenText(true);
-            stufentext.Save();
-            m.Prüfung.InsertValues("mahnstufe", new Parameter("MahnStufeID", 1), new Parameter("Nummer", 0), new Parameter("MahnTextID", mahntext.ID), new Parameter("MahnstufentextID", stufentext.ID));
-
+            // Stufe 1 legt auf der leeren Tabelle zuerst Stufe 0 mit leeren Texten an
             var stufe1 = new MahnStufe(u, 1);
             stufe1.Gebühr = 5m;
             stufe1.Save();
@@ -249,12 +232,39 @@ namespace Tests.ReWe
             Assert.Equal("Kunde Muster", geladen.Wert);
         }
 
+        // Issue 29.6: ein DATEV-Bewegungssatz wird in dieselbe Tabelle gespeichert, aus der er geladen und gesperrt wird
+        [Fact]
+        public void DatevBewegungsdatenSpeichernUndLaden()
+        {
+            var bewegung = new TorderelBewegungsdaten { Konto = 1200, Gegenkonto = 8400, Umsatz = 119m, Belegfeld1 = "RE1", WährungsKZUmsatz = "EUR",
+                Datum = new ZephirDate(new DateTime(2026, 3, 5)) };
+            bewegung.Save();
+
+            var geladen = new TorderelBewegungsdaten(bewegung.ID);
+            Assert.Equal((1200L, 8400L, 119m, "RE1", "EUR"), (geladen.Konto, geladen.Gegenkonto, geladen.Umsatz, geladen.Belegfeld1, geladen.WährungsKZUmsatz));
+            Assert.Equal(new DateTime(2026, 3, 5), geladen.Datum.Datum);
+            geladen.QueryEditmode();
+            Assert.True(geladen.Editiermodus);
+            geladen.LeaveEditmode();
+        }
+
+        // ein neuer Steuerschlüssel (ohne Konten und Originalschlüssel) wird gespeichert und wieder geladen
+        [Fact]
+        public void NeuerSteuerschluesselSpeichernUndLaden()
+        {
+            var neu = new FiBuModul.Steuerschlüssel.Steuerschlüssel(u) { Bezeichnung = "Umsatzsteuer 7 %", Steuersatz = 7m, Schlüsselart = WindowsControlLibrary.Belege.SchlüsselArt.Mehrwertsteuer };
+            neu.Save();
+
+            var geladen = new FiBuModul.Steuerschlüssel.Steuerschlüssel(u, neu.ID);
+            Assert.Equal(("Umsatzsteuer 7 %", 7m, -1), (geladen.Bezeichnung, geladen.Steuersatz, geladen.StSchlNrOriginal));
+            Assert.Equal(neu.StSchlNr, geladen.StSchlNr);
+        }
+
         [Fact]
         public void KennzahlTexteUndBilderJeSpracheSpeichernUndLaden()
         {
-            m.Prüfung.nonquery("INSERT INTO kennzahlen (KZID, KZNr, aBezeichnung, aDetailliert, aText) VALUES (7, 7, 'EKQ', 'Eigenkapitalquote', 'Anteil')");
             var kz = new AuswertungModul.Kennzahlen.Kennzahlen(u, 7);
-            Assert.Equal("Eigenkapitalquote", kz.KZBezeichnung);
+            Assert.Equal("Gesamtkapitalrentabilität", kz.KZBezeichnung);
             Assert.Null(kz.ImageDataDeutsch);
             kz.TextEnglisch = "Equity ratio";
             kz.ImageDataDeutsch = new byte[] { 1, 2, 3 };

@@ -36,16 +36,10 @@ namespace Tests.WaWi
         public ArtikelTests(WaWiMandant f)
         {
             m = f;
-            // die FiBu ist eingerichtet (der Basisartikel liest ihre Parameter), wie in Tests.ReWe.ReWeMandant
-            m.Sql("INSERT IGNORE INTO steuerschluessel (SteuerschluesselID, Nummer, aBezeichnung, SKRNummer, bAktiv) VALUES (1, 0, 'ohne Steuer', 3, 1);\n" +
-                  "INSERT IGNORE INTO sachkonto (SachkontoID, Nummer, SKRNummer, Jahr, aBezeichnung) VALUES (1, '1600', 3, 2026, 'Verbindlichkeiten'), (2, '1400', 3, 2026, 'Forderungen'), (3, '3400', 3, 2026, 'Wareneingang'), (4, '8400', 3, 2026, 'Erlöse');\n" +
-                  "INSERT IGNORE INTO fibuparameter (FiBuParameterID, eSKR, eKontonummern, bEingerichtet, GeschaeftsJahrID, StSchlEinkaufID, StSchlVerkaufID, KontoVerbindlichkeiten, KontoForderungen, KontoKosten, KontoErloese) " +
-                  "VALUES (1, 3, 4, 1, 1, 1, 1, 1, 2, 3, 4);\n" +
-                  "INSERT IGNORE INTO geschaeftsjahr (JahrID, aBezeichnung, dateBeginn, dateEnde, eJahrTyp) VALUES (1, '2026', '2026-01-01', '2026-12-31', 1);\n" +
+            // die Sammel-, Kosten- und Erlöskonten der FiBu-Einrichtung (der Basisartikel liest sie) sind die Sachkonten des Tests
+            m.Sql("INSERT IGNORE INTO sachkonto (SachkontoID, Nummer, SKRNummer, Jahr, aBezeichnung) VALUES (1, '1600', 3, 2026, 'Verbindlichkeiten'), (2, '1400', 3, 2026, 'Forderungen'), (3, '3400', 3, 2026, 'Wareneingang'), (4, '8400', 3, 2026, 'Erlöse');\n" +
+                  "UPDATE fibuparameter SET KontoVerbindlichkeiten=1, KontoForderungen=2, KontoKosten=3, KontoErloese=4;\n" +
                   "INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez, bSystem) VALUES (14, 'd', 'Tag', 0), (90, '', '', 1);\n" +
-                  // Mandantenwährung Euro, wie sie die Einrichtung des Mandanten festlegt
-                  "INSERT IGNORE INTO waehrung (WaehrungID, aKuerzel, aBezeichnung, aWaehrung, fpKurs, bStandard, aWKZ, dateRefDatum, dateAktDatum) VALUES (1, 'EUR', 'Euro', 'Euro', 1, 1, 'EUR', '2026-01-01', '2026-01-01');\n" +
-                  "UPDATE mandant SET WaehrungID=1;\n" +
                   // Artikel, die der Code anlegt, bekommen IDs oberhalb der festen IDs der Testdaten
                   "ALTER TABLE basisartikel AUTO_INCREMENT=100000; ALTER TABLE varianten AUTO_INCREMENT=100000; ALTER TABLE einkauffaktor AUTO_INCREMENT=100000;\n" +
                   // das Standardlager (Lagerort Typ 1, Standardbereich und -platz)
@@ -273,7 +267,8 @@ namespace Tests.WaWi
                 Basisartikel ba = Variante.Load(40).BasisArtikel;
                 Assert.Equal(30m, ba.EkEinheitZuVkEinheit(3));
                 decimal[] vk = schema.KalkulationsArt.Anwenden(ba, new[] { schema.Werte[0], schema.Werte[1] }, 10m, new decimal[6], SelbstkostenpreisQuelle.Einkaufspreis);
-                Assert.Equal(new[] { 1.5m, 1.2m }, vk);
+                // 50 und 20 % Aufschlag auf 1 je Lagereinheit, mit den 19 % der Steuerschlüssel der FiBu-Einrichtung
+                Assert.Equal(new[] { 1.79m, 1.43m }, vk);
                 // umgekehrter Bezug: 4 Lagereinheiten ergeben eine Einkaufseinheit
                 Assert.Equal(0.75m, Variante.Load(41).BasisArtikel.EkEinheitZuVkEinheit(3));
             }

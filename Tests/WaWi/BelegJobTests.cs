@@ -284,9 +284,9 @@ namespace Tests.WaWi
         [Fact]
         public void AuftragAlsXmlExportiertUndAlsBestellungImportiert()
         {
-            // KundenID über 2 (die Suche nach dem Partner lässt 1 und 2 aus)
+            // KundenID über 2 (die Suche nach dem Partner lässt 1 und 2 aus); der Lieferant trägt den Namen des Mandanten, der den Auftrag exportiert
             const int lieferant = 70001;
-            m.Prüfung.InsertValues("kunden", new Parameter("KundenID", lieferant), new Parameter("Nummer", 70001), new Parameter("eTyp", 2), new Parameter("aFirm1", "Müller GmbH"), new Parameter("aFirm2", ""),
+            m.Prüfung.InsertValues("kunden", new Parameter("KundenID", lieferant), new Parameter("Nummer", 70001), new Parameter("eTyp", 2), new Parameter("aFirm1", WindowsControlLibrary.Mandanten.Mandant.Current.Firma1), new Parameter("aFirm2", ""),
                 new Parameter("AnschriftID", m.Prüfung.InsertValues_ID("anschrift", new Parameter("LandID", 1), new Parameter("aOrt", "Bonn"))),
                 new Parameter("BoniID", m.Prüfung.InsertValues_ID("bonitaet", new Parameter("fpKreditlimit", 100000m), new Parameter("dateAnfragedatum", DateTime.Today))));
             LeereTexte("kunden");

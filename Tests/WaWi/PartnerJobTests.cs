@@ -33,12 +33,6 @@ namespace Tests.WaWi
         public PartnerJobTests(WaWiMandant f)
         {
             m = f;
-            // die FiBu ist eingerichtet (Kontoarten und Geschäftspartner lesen ihre Parameter, wie in Tests.WaWi.VerweisManagerTests),
-            // der Mandant rechnet in Euro
-            m.Sql("INSERT IGNORE INTO fibuparameter (FiBuParameterID, eSKR, eKontonummern, bEingerichtet, GeschaeftsJahrID) VALUES (1, 3, 4, 1, 1);\n" +
-                  "INSERT IGNORE INTO geschaeftsjahr (JahrID, aBezeichnung, dateBeginn, dateEnde, eJahrTyp) VALUES (1, '2026', '2026-01-01', '2026-12-31', 1);\n" +
-                  "INSERT IGNORE INTO waehrung (WaehrungID, aKuerzel, aWaehrung) VALUES (1, 'EUR', 'EUR');\n" +
-                  "UPDATE mandant SET WaehrungID=1;");
         }
 
         // Job 8: ein Benutzerbericht "Kunden mit Ansprechpartnern" (innere Verknüpfung über ansprechpartner.KundenID,
@@ -86,11 +80,11 @@ namespace Tests.WaWi
         public void GoBDExportSchreibtIndexXmlMitIhrerCsvDatei()
         {
             m.Sql("INSERT INTO buchungsperiode (PeriodeID, aBezeichnung, Jahr, Monat, Quartal, JahrID) VALUES (1, 'März 2026', 2026, 3, 1, 1);\n" +
-                  "INSERT INTO steuerschluessel (SteuerschluesselID, Nummer, aBezeichnung, fpSteuersatz) VALUES (1, 3, 'USt 19 %', 19);\n" +
+                  "INSERT INTO steuerschluessel (SteuerschluesselID, Nummer, aBezeichnung, fpSteuersatz) VALUES (10, 3, 'USt 19 %', 19);\n" +
                   "INSERT INTO sachkonto (SachKontoID, Nummer, aBezeichnung) VALUES (1, '1200', 'Bank'), (2, '8400', 'Erlöse 19 %');\n" +
                   "INSERT INTO buchung (BuchungID, Nummer, PeriodeID, WaehrungID, dateBelegdatum, dateAktDatum) VALUES (1, 77, 1, 1, '2026-03-05', '2026-03-06');\n" +
                   "INSERT INTO buchungsvorgang (BuchungVorgangID, BuchungID, Konto, KontoID, GegenKonto, GegenKontoID, fpUmsatzSoll, fpUmsatzHaben, SteuerschluesselID, aBelegNr1, aBuchungsText) " +
-                  "VALUES (1, 1, 1200, 1, 8400, 2, 119, 0, 1, 'RE-4711', 'Verkauf Schrauben');");
+                  "VALUES (1, 1, 1200, 1, 8400, 2, 119, 0, 10, 'RE-4711', 'Verkauf Schrauben');");
             string pfad = Path.Combine(Path.GetTempPath(), "gobd_" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
             Directory.CreateDirectory(pfad);
             User u = m.Anmelden();

@@ -24,9 +24,6 @@ namespace Tests.WaWi
         [Fact]
         public void BelegbuchungErhältDenEingestelltenEcoDmsClient()
         {
-            // die FiBu ist eingerichtet (die Buchung liest ihre Parameter), wie in Tests.ReWe.ReWeMandant
-            m.Sql("INSERT IGNORE INTO fibuparameter (FiBuParameterID, eSKR, eKontonummern, bEingerichtet, GeschaeftsJahrID) VALUES (1, 3, 4, 1, 1);\n" +
-                  "INSERT IGNORE INTO geschaeftsjahr (JahrID, aBezeichnung, dateBeginn, dateEnde, eJahrTyp) VALUES (1, '2026', '2026-01-01', '2026-12-31', 1);");
             Daten.Wawi.VerweisManager.Instanz = new Forms.Wawi.VerweisManager();
             User u = m.Anmelden();
             DmsManager.Instanz.Init();

@@ -84,7 +84,7 @@ namespace FiBuModul.Steuerschlüssel {
             get { return schlüsselart; }
             set { schlüsselart = value; }
         }
-        Berechnungsbasis berechnungsbasis;
+        Berechnungsbasis berechnungsbasis = Berechnungsbasis.Nettobetrag;
         public Berechnungsbasis Berechnungsbasis {
             get { return berechnungsbasis; }
             set { berechnungsbasis = value; }

@@ -125,7 +125,7 @@ namespace ReWeModul.Mahnwesen
 						// The assignment row captures the item's stage and last-reminder date
 						// before they are changed, which lets Delete restore them later.
 						new OPMahnung(user, this, op);
-						op.MahnStufe = op.MahnStufe;
+						op.MahnStufe = MahnVorschlag.AktMahnStufe.MahnStufeNr;
 						op.DatumLtzMahn = new ZephirDate(dbConn.GetDate());
 						// Keeps the item off the suggestion list until Delete or a later run flags
 						// it again.

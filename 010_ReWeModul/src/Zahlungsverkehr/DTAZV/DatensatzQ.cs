@@ -46,6 +46,8 @@ namespace Zahlungsverkehr.DTAZV
 			// LeaveEditmode use it, so it must exist before either is called. Both Load paths
 			// create it.
 			Q_Datensatz.Append(SATZ_ART);					// konstante Satzart
+			DatensatzHelper.NummernFormatieren(Q_Datensatz, AktZahlung.BLZ.ToString(), 8, false);			// BLZ des Auftraggebers
+			DatensatzHelper.NummernFormatieren(Q_Datensatz, AktZahlung.Kontonummer.ToString(), 10, false);	// Kontonummer des Auftraggebers
 
 			DatensatzHelper.StringFormatieren(Q_Datensatz, AktZahlung.Firmenname, 35);			// Firmenname 1
 			DatensatzHelper.StringFormatieren(Q_Datensatz, AktZahlung.Firmenname2, 35);			// Firmenname 2

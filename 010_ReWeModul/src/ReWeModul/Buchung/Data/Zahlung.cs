@@ -135,6 +135,10 @@ namespace ReWeModul.Buchung.Data
 		/// <summary>BIC des eigenen Kontos.</summary>
 		public string SWIFT { get; set; } = "";
 
+		/// <summary>Bankleitzahl und Kontonummer des eigenen Kontos (Auftraggeber im DTAZV-Q-Satz).</summary>
+		public long BLZ { get; set; }
+		public long Kontonummer { get; set; }
+
 		/// <summary>Ob für die Zahlung eine AWV-Meldung abzugeben ist.</summary>
 		public bool AWVMeldung { get; set; }
 
@@ -185,6 +189,8 @@ namespace ReWeModul.Buchung.Data
 				Kurs = dr.GetNullsafeDecimal("fpKurs", 1m);
 				IBAN = dr.GetNullsafeString("aIBAN");
 				SWIFT = dr.GetNullsafeString("aSWIFT");
+				BLZ = dr.GetInt64("BLZ");
+				Kontonummer = dr.GetInt64("Kontonummer");
 				AWVMeldung = dr.GetNullsafeBoolean("bAWVMeldung");
 			}
 			währung = null;
@@ -225,6 +231,8 @@ namespace ReWeModul.Buchung.Data
 				new Parameter("fpKurs", Kurs),
 				new Parameter("aIBAN", IBAN),
 				new Parameter("aSWIFT", SWIFT),
+				new Parameter("BLZ", BLZ),
+				new Parameter("Kontonummer", Kontonummer),
 				new Parameter("bAWVMeldung", AWVMeldung));
 			isNew = false;
 			modified = false;

@@ -67,7 +67,7 @@ namespace ReWeModul.Buchung.Data
         private string iban;
 
         /** Kontoinhaber beim Zahlungsverkehr */
-        public string Kontoinhaber;
+        public string Kontoinhaber = "";
 
         /* optional:Kundennummer, falls keine IBAN aus der Zahlung hervorgeht*/
         public string KundenNummer;
@@ -91,11 +91,11 @@ namespace ReWeModul.Buchung.Data
         private string swift;
 
         /** Verwendungszweck der Zahlung */
-        public string VZweck1;
+        public string VZweck1 = "";
 
-        public string VZweck2;
-        public string VZweck3;
-        public string VZweck4;
+        public string VZweck2 = "";
+        public string VZweck3 = "";
+        public string VZweck4 = "";
 
         /**
 		 * KOnstruktor zur Neuanlage
