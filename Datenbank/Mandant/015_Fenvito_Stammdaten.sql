@@ -60,9 +60,9 @@ ALTER TABLE `kunden` MODIFY COLUMN `aWeb` VARCHAR(255) DEFAULT '', MODIFY COLUMN
   MODIFY COLUMN `aFaxVorw` VARCHAR(255) DEFAULT '', MODIFY COLUMN `aMobil` VARCHAR(255) DEFAULT '',
   MODIFY COLUMN `aMobilVorw` VARCHAR(255) DEFAULT '', MODIFY COLUMN `aEmail` VARCHAR(255) DEFAULT '';
 
--- stamm: die Mandantenwährung Euro (ID 1; die mitgelieferten Länder zeigen auf sie), die ZephirEinrichtung und die Belege über
--- mandant.WaehrungID lesen (Mandant.WährungID: GetInt32, NULL wirft). Zeile und Verweis liefert auch rewe: beim Zusammenführen
--- die eine Fassung behalten.
+-- rewe: die Mandantenwährung Euro (Standardwährung, Kurs 1 zur Mandantenwährung, Referenz- und Aktualisierungsdatum, die
+-- Währung(User, 0) liest) und ihre Zuordnung zum Mandanten (mandant.WaehrungID; die Zeile des Mandanten steht in 015_Fenvito.sql)
 INSERT IGNORE INTO `waehrung` (`WaehrungID`, `aKuerzel`, `aBezeichnung`, `fpKurs`, `bStandard`, `aWaehrung`, `Nachkommastellen`, `aWKZ`, `dateRefDatum`, `dateAktDatum`)
-  VALUES (1, 'EUR', 'Euro', 1, 1, 'Euro', 2, 'EUR', '2026-01-01', '2026-01-01');
-UPDATE `mandant` SET `WaehrungID` = 1 WHERE `MandID` = 1 AND `WaehrungID` IS NULL;
+  VALUES (1, 'EUR', 'Euro', 1, 1, 'Euro', 2, 'EUR', '1999-01-01', '1999-01-01');
+UPDATE `mandant` SET `WaehrungID` = 1 WHERE `WaehrungID` IS NULL;
+
