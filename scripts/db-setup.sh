@@ -4,6 +4,7 @@
 # Die Mandantendatenbank entsteht aus Datenbank/Mandant/*.sql (in Namensfolge), die zentrale aus Datenbank/mandanten.sql.
 set -e
 cd "$(dirname "$0")/.."
+export LC_ALL=C  # Datenbank/Mandant/*.sql in Namensfolge (Byte-Ordnung), wie die Test-Fixtures sie lesen
 DB="${1:-mand1}"
 NAME="${2:-$DB}"
 MYSQL="mysql --protocol=socket -uroot"

@@ -5,6 +5,7 @@
 # ohne VERSION die des Programms aus Programm/Programm.cs)
 set -e
 cd "$(dirname "$0")/.."
+export LC_ALL=C  # Datenbank/Mandant/*.sql in Namensfolge (Byte-Ordnung), wie die Test-Fixtures sie lesen
 ziel="$1"; version="${2:-$(sed -n 's/.*AssemblyVersion("\([0-9]*\.[0-9]*\.[0-9]*\)\..*/\1/p' Programm/Programm.cs)}"
 mkdir -p "$(dirname "$ziel")"
 {

@@ -327,6 +327,8 @@ namespace Tests.Fenvito
             int ansp = m.Prüfung.InsertValues_ID("ansprechpartner", new Parameter("KundenID", kunde), new Parameter("Nummer", 1), new Parameter("aVName", "Erika"),
                 new Parameter("aName", "Muster"), new Parameter("aVorw", "0221"), new Parameter("aTelefon", "12345"));
             User admin = m.Anmelden();
+            // ZephirTapi hält den Anwender, der es zuerst ansprach (einer je Prozess, wie im Programm); hier der dieses Mandanten
+            typeof(WindowsControlLibrary.TAPI.ZephirTapi).GetField("user", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, admin);
             try
             {
                 Assert.Equal("004922112345", WindowsControlLibrary.TAPI.ZephirTapi.ConvertNumberToInternational("0221 / 12345"));

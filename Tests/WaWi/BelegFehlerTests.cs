@@ -37,7 +37,7 @@ namespace Tests.WaWi
         public void BestellungAusBestellvorschlagBleibt()
         {
             int lieferant = m.Prüfung.InsertValues_ID("kunden", new Parameter("Nummer", 70028), new Parameter("eTyp", 2), new Parameter("aFirm1", "Vorschlag GmbH"),
-                new Parameter("AnschriftID", m.Prüfung.InsertValues_ID("anschrift", new Parameter("LandID", 1), new Parameter("aOrt", "Bonn"))),
+                new Parameter("AnschriftID", m.Prüfung.InsertValues_ID("anschrift", new Parameter("LandID", 4), new Parameter("aOrt", "Bonn"))),
                 new Parameter("BoniID", m.Prüfung.InsertValues_ID("bonitaet", new Parameter("fpKreditlimit", 100000m), new Parameter("dateAnfragedatum", DateTime.Today))));
             LeereTexte("kunden");
             LeereTexte("anschrift");
