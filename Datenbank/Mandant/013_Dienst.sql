@@ -36,6 +36,8 @@ CREATE TABLE IF NOT EXISTS `zephireinrichtung` (
   PRIMARY KEY (`ZephirEinrichtungID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 INSERT IGNORE INTO `zephireinrichtung` (`ZephirEinrichtungID`) VALUES (1);
+-- pps: das SQL im Code nennt die Tabelle auch ZephirEinrichtung; nur ohne lower_case_table_names=1 (scripts/db-start.sh)
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `ZephirEinrichtung` AS SELECT * FROM `zephireinrichtung`', 'DO 0');
 
 CREATE TABLE IF NOT EXISTS `messagelog` (
   `MessageLogID` INT NOT NULL AUTO_INCREMENT,

@@ -24,11 +24,11 @@ namespace Tests.Pps
     // Issue 12, Job 11: Drucke der Produktionsplanung (Technologie, Kalkulation, Laufkarten) und Spezialberichte, hinter der
     // Anmeldung. Die Druckvorschau (Formularfenster aus 019) verweigert ohne Lizenz; geprüft werden die Verweigerung und die
     // Daten, die der Druck zeigen würde.
-    public class PpsDruckTests : IClassFixture<Tests.Fenvito.MandantFixture>
+    public class PpsDruckTests : IClassFixture<PpsFixture>
     {
-        private readonly Tests.Fenvito.MandantFixture m;
+        private readonly PpsFixture m;
 
-        public PpsDruckTests(Tests.Fenvito.MandantFixture f) => m = f;
+        public PpsDruckTests(PpsFixture f) => m = f;
 
         // Ruft einen Druck mit dem Formularfenster und einem VerweisManager auf, dessen Meldungen auf die Konsole gehen;
         // gibt die Meldungen zurück.
@@ -149,9 +149,6 @@ namespace Tests.Pps
                 ((KalkAGGrundlagen)kalk.KalkulationsGrundlagen[1]).Kalkulationssperre = true;
                 var staffel = kalk.KalkulationCollection.Add();
                 staffel.MengeAb = new WertEinheit(10m, tech.Losgröße.AktEinheit);
-                // die Nettodurchlaufzeiten setzt der Kalkulator nur mit eingeschalteter Durchlaufzeit; gespeichert wird die Staffel immer
-                staffel.GesamtDurchlaufzeitNetto = 0;
-                staffel.DurchlaufzeitAnteilFL = 0;
                 var staffeln = new ArrayList { staffel };
                 object vorschau = null;
                 string meldung = MitVorschau(() => vorschau = PPS.Planung.Technologien.TechnologieDruck.KalkulationDrucken(staffeln, kalk));

@@ -12,28 +12,31 @@ using PPS.Planung.Technologien.Kalkulation;
 using PPS.Planung.Technologien.Logging;
 using PPS.Ressourcen.Mitarbeiter;
 using WindowsControlLibrary.Benutzerverwaltung;
+using WindowsControlLibrary.SpecialControls.Einheiten;
 using Xunit;
 
 namespace Tests.Pps
 {
-    internal static class PpsMandant
+    // Der Mandant von Tests.Fenvito.MandantFixture mit Datenbank/Erster_Benutzer.sql (die Programmversion der Mandantenzeile,
+    // die die PPS-Einrichtung liest). stamm: bis MandantFixture die Datei selbst ausführt
+    public class PpsFixture : Tests.Fenvito.MandantFixture
     {
-        // was jeder PPS-Mandant der Tests braucht: die Ansicht ZephirEinrichtung (bei Groß-/Kleinschreibung), Euro, Version
-        public static void Grunddaten(DbConnection p)
+        public PpsFixture() => ErsterBenutzer(this);
+
+        public static void ErsterBenutzer(Tests.Fenvito.MandantFixture m)
         {
-            if (Convert.ToInt32(p.getScalar("SELECT @@lower_case_table_names")) == 0)
-                p.nonquery("CREATE VIEW ZephirEinrichtung AS SELECT * FROM zephireinrichtung");
-            p.nonquery("INSERT INTO waehrung (aKuerzel, fpKurs, bStandard, aWaehrung) VALUES ('EUR', 1, 1, 'Euro')");
-            p.nonquery("UPDATE mandant SET WaehrungID=LAST_INSERT_ID(), aZephirVersion='2.2.13'");
+            string wurzel = System.IO.Path.GetDirectoryName(typeof(PpsFixture).Assembly.Location);
+            while (!System.IO.File.Exists(System.IO.Path.Combine(wurzel, "Datenbank", "Erster_Benutzer.sql"))) wurzel = System.IO.Path.GetDirectoryName(wurzel);
+            Mysql($"USE `{m.Name}`;\n" + System.IO.File.ReadAllText(System.IO.Path.Combine(wurzel, "Datenbank", "Erster_Benutzer.sql")));
         }
     }
 
-    // Jobs der Produktionsplanung hinter der Anmeldung, im Mandanten von Tests.Fenvito.MandantFixture
-    public class PpsTests : IClassFixture<Tests.Fenvito.MandantFixture>
+    // Jobs der Produktionsplanung hinter der Anmeldung, im Mandanten von PpsFixture
+    public class PpsTests : IClassFixture<PpsFixture>
     {
-        private readonly Tests.Fenvito.MandantFixture m;
+        private readonly PpsFixture m;
 
-        public PpsTests(Tests.Fenvito.MandantFixture f) => m = f;
+        public PpsTests(PpsFixture f) => m = f;
 
         // Issue 12, Job 12: Änderungsprotokoll: ein Eintrag wird mit dem angemeldeten Anwender geschrieben und zum Datensatz gelesen.
         [Fact]
@@ -229,11 +232,11 @@ namespace Tests.Pps
 
     // Issue 12, Job 3 (Teil): die Technologie, aus der Fertigungsauftrag.CreateFertigungsauftrag einen Auftrag erstellt
     // (Aufträge mit Basisartikel: PpsAuftragTests).
-    public class PpsFertigungsauftragTests : IClassFixture<Tests.Fenvito.MandantFixture>
+    public class PpsFertigungsauftragTests : IClassFixture<PpsFixture>
     {
-        private readonly Tests.Fenvito.MandantFixture m;
+        private readonly PpsFixture m;
 
-        public PpsFertigungsauftragTests(Tests.Fenvito.MandantFixture f) => m = f;
+        public PpsFertigungsauftragTests(PpsFixture f) => m = f;
 
         // Eine Technologie wird angelegt und (schnell, ohne Basisartikel) gespeichert; ohne Positionen erstellt
         // CreateFertigungsauftrag keinen Auftrag. Eine Position mit einem Arbeitsgang wird gespeichert und mit der
@@ -242,7 +245,6 @@ namespace Tests.Pps
         public void TechnologieMitPositionGeladen_OhnePositionKeinAuftrag()
         {
             var p = m.Prüfung;
-            PpsMandant.Grunddaten(p);
             p.nonquery("INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez) VALUES (11, 's', 'Sekunde'), (12, 'min', 'Minute'), (14, 'd', 'Tag'), (32, 'Stk', 'Stück')");
             var vm = Daten.VerweisManager.Instanz;
             var ppsVm = Daten.Pps.VerweisManager.Instanz;
@@ -295,11 +297,11 @@ namespace Tests.Pps
     }
 
     // Issue 12, Jobs 3 und 4: Fertigungsaufträge aus einer Technologie mit Basisartikel (Mustersatz Artikel 1, FiBu eingerichtet)
-    public class PpsAuftragTests : IClassFixture<Tests.Fenvito.MandantFixture>
+    public class PpsAuftragTests : IClassFixture<PpsFixture>
     {
-        private readonly Tests.Fenvito.MandantFixture m;
+        private readonly PpsFixture m;
 
-        public PpsAuftragTests(Tests.Fenvito.MandantFixture f)
+        public PpsAuftragTests(PpsFixture f)
         {
             m = f;
             var p = m.Prüfung;
@@ -418,6 +420,8 @@ namespace Tests.Pps
                     new WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit(8m, geladen.Sollmenge.AktEinheit), null, false);
                 Assert.Equal(8m, ag.SollGesamtmenge.Wert);
                 Assert.Equal(8m, ag.SollAgDurchläufe);
+                // Issue 29.2: auch die Hauptposition des Auftrags trägt die neue Menge, gespeichert
+                Assert.Equal(8m, new PPS.Fertigungsaufträge.Fertigungsauftrag(fa.ID).HauptPosition.SollGesamtmenge.Wert);
 
                 // gelöscht: der Auftrag mit seiner Technologiekopie, die Stammtechnologie bleibt
                 int kopie = geladen.Technologie.ID;
@@ -458,6 +462,31 @@ namespace Tests.Pps
                 fa.MengenVerrechnen(PPS.Fertigungsaufträge.Fertigungsauftrag.POSITIONEN_UND_UA_SPEICHERN,
                     new WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit(8m, stück), null, false);
                 Assert.Equal(16m, new PPS.Fertigungsaufträge.Fertigungsauftrag(ua.ID).Sollmenge.Wert);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Issue 29.3: die Disposition eines Auftrags, aus dem schon Material entnommen wurde, wird gelöscht: die Entnahme geht
+        // mit einer Gegenbuchung (durchgeführt 3) zum Zeitpunkt des Löschens zurück.
+        [Fact]
+        public void DispositionNachEntnahmeGeloescht()
+        {
+            User u = Anmelden();
+            try
+            {
+                var fa = NeuerAuftrag(u, NeueTechnologie(u, "Kolben"));
+                // die Entnahme von 3 Stück für den Arbeitsgang, wie der Materialentnahmeschein sie bucht
+                m.Prüfung.InsertValues("entnahmeeinlagerungzuo", new Parameter("PositionID", fa.HauptPosition.UnterPositionen[0].ID), new Parameter("AuftragID", fa.ID),
+                    new Parameter("LagerplatzID", 1), new Parameter("fpMenge", 3m), new Parameter("fpMengeWE", 32), new Parameter("bDurchgefuehrt", 1),
+                    new Parameter("bEntnahme", 1), new Parameter("dateEintrag", new DateTime(2026, 3, 2)));
+
+                Assert.True(fa.DispositionManager.DispositionLöschen(false, false));
+                var gegenbuchung = m.Prüfung.getSingleRow_Raw("SELECT fpMenge, dateEintrag FROM entnahmeeinlagerungzuo WHERE bDurchgefuehrt = 3 AND AuftragID = ?", new Parameter("id", fa.ID));
+                Assert.Equal(-3m, Convert.ToDecimal(gegenbuchung[0]));
+                Assert.Equal(DateTime.Today, Convert.ToDateTime(gegenbuchung[1]).Date);
             }
             finally
             {
@@ -669,11 +698,11 @@ namespace Tests.Pps
     }
 
     // Issue 12, Job 2 (Kalkulation) hinter der Anmeldung.
-    public class PpsKalkulationTests : IClassFixture<Tests.Fenvito.MandantFixture>
+    public class PpsKalkulationTests : IClassFixture<PpsFixture>
     {
-        private readonly Tests.Fenvito.MandantFixture m;
+        private readonly PpsFixture m;
 
-        public PpsKalkulationTests(Tests.Fenvito.MandantFixture f) => m = f;
+        public PpsKalkulationTests(PpsFixture f) => m = f;
 
         private int NeueKalkulation(int technologieID, int nummer, bool aktuell)
         {
@@ -730,14 +759,71 @@ namespace Tests.Pps
                 u.LogoutEx(true);
             }
         }
+        // Issue 29.1: eine Technologie mit zwei Arbeitsgängen an einer Maschine (Rüsten 1,20, Bearbeiten 1,50 je Minute), wie
+        // das Auftragsfenster sie kalkuliert (CreateKalkulation, eine weitere Staffel mit dem Kalkulator): Rüsten 10 + 10 min,
+        // Bearbeiten 1 + 2 min je Stück geben ab 10 Stück 24 + 45 = 69,00, ab 25 Stück 24 + 112,50 = 136,50 Maschinenkosten.
+        [Fact]
+        public void KalkulationEinerTechnologieMitMaschine()
+        {
+            // namen/stamm: die Zeiteinheiten, die Maschine, Arbeitsgang und Kalkulator nach ID nennen
+            m.Prüfung.nonquery("INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez, KategorieID, fpFaktor) VALUES (11, 's', 'Sekunde', 2, 1), (12, 'min', 'Minute', 2, 60), (13, 'h', 'Stunde', 2, 3600), (14, 'd', 'Tag', 2, 86400), (23, 'm²', 'Quadratmeter', 4, 1)");
+            User u = m.Anmelden();
+            var vm = Daten.VerweisManager.Instanz;
+            var ppsVm = Daten.Pps.VerweisManager.Instanz;
+            try
+            {
+                Daten.VerweisManager.Instanz = new Logik.LogVerweisManager(Tools.ZephirPaket.Services, true);
+                Daten.Pps.VerweisManager.Instanz = new Logik.Pps.VerweisManager();
+                EinheitenTabelle.Neuladen();
+                WindowsControlLibrary.ZephirEinrichtung.ZephirEinrichtung.ResetCache();
+                PPSEinrichtung.ResetCache();
+                var stück = EinheitenTabelle.GetEinheitByID(32);
+                var minute = EinheitenTabelle.GetEinheitByID(12);
+                var maschine = new PPS.Ressourcen.Maschinen.Maschine();
+                maschine.Save();
+                maschine.LeaveEditmode();
+                var tech = new PPS.Planung.Technologien.Technologie(false) { Bezeichnung = "Welle", Bearbeiter = u, Losgröße = new WertEinheit(1m, stück) };
+                tech.Save(null, true);
+                foreach (var (nr, rüsten, jeStück) in new[] { (10, 10m, 1m), (20, 10m, 2m) })
+                {
+                    var ag = new PPS.Planung.Arbeitsgänge.Arbeitsgang { Bezeichnung = "AG " + nr };
+                    var zeiten = ag.Eigenleistung.Zeitobjekt;
+                    zeiten.TS = new WertEinheit(rüsten, minute);
+                    zeiten.TMP = new WertEinheit(jeStück, minute);
+                    zeiten.TWP = zeiten.TQ = zeiten.TT = new WertEinheit(0m, minute);
+                    ag.Eigenleistung.Modified = true;
+                    ag.Save();
+                    new PPS.Planung.Arbeitsgänge.EigenleistungRessourcen(ag, ag.Eigenleistung.EigenleistungID)
+                    { Ressource = maschine, Einrichter = true, Bearbeiter = true, KostenTAmin = 1.20m, KostenTSminMasch = 1.50m }.Save();
+                    var pos = new PPS.Planung.Technologien.PositionenUndCollections.TechnologiePosition(tech.Positioncollection, tech)
+                    { PositionsNummer = nr, Arbeitsgang = ag, KomponentID = ag.ID, BenötigteMenge = new WertEinheit(1m, stück), MengeVar = 1m };
+                    tech.Positioncollection.UpdateSinglePosition(pos, true);
+                }
+                tech = new PPS.Planung.Technologien.Technologie(tech.ID);
+
+                var kalk = Daten.Pps.VerweisManager.Instanz.CreateKalkulation(null, new WertEinheit(10m, stück), tech, false, null);
+                var zehn = kalk.KalkulationCollection[0];
+                Assert.Equal((69m, 69m, 0m, 0m), (zehn.Selbstkosten, zehn.GesamtKostenMaschine, zehn.GesamtKostenLohn, zehn.GesamtKostenMaterial));
+                var fünfundzwanzig = kalk.KalkulationCollection.Add();
+                fünfundzwanzig.MengeAb = new WertEinheit(25m, stück);
+                Assert.True(Kalkulator.KalkulierenOptional(fünfundzwanzig, kalk, true));
+                Assert.Equal((136.5m, 136.5m), (fünfundzwanzig.Selbstkosten, fünfundzwanzig.GesamtKostenMaschine));
+            }
+            finally
+            {
+                Daten.VerweisManager.Instanz = vm;
+                Daten.Pps.VerweisManager.Instanz = ppsVm;
+                u.LogoutEx(true);
+            }
+        }
     }
 
     // Issue 12, Job 9 (Ressourcen) hinter der Anmeldung, im eigenen Mandanten
-    public class PpsRessourcenTests : IClassFixture<Tests.Fenvito.MandantFixture>
+    public class PpsRessourcenTests : IClassFixture<PpsFixture>
     {
-        private readonly Tests.Fenvito.MandantFixture m;
+        private readonly PpsFixture m;
 
-        public PpsRessourcenTests(Tests.Fenvito.MandantFixture f) => m = f;
+        public PpsRessourcenTests(PpsFixture f) => m = f;
 
         // Die Arbeitskraft zu einem Mitarbeiter (CreatePpsArbeitskraft, wie PersonalBase.SavePost sie anlegt) bekommt Nummer
         // und Namen vom Personal und den Werkbereich 1; sie lädt über die Nummer, der Mitarbeiter gilt danach als Arbeitskraft.
@@ -781,11 +867,11 @@ namespace Tests.Pps
     }
 
     // Issue 12, Job 8 (Feinplanung) hinter der Anmeldung, im eigenen Mandanten
-    public class PpsFeinplanungTests : IClassFixture<Tests.Fenvito.MandantFixture>
+    public class PpsFeinplanungTests : IClassFixture<PpsFixture>
     {
-        private readonly Tests.Fenvito.MandantFixture m;
+        private readonly PpsFixture m;
 
-        public PpsFeinplanungTests(Tests.Fenvito.MandantFixture f) => m = f;
+        public PpsFeinplanungTests(PpsFixture f) => m = f;
 
         // Eine Planungsvariante der Plantafel entsteht neben der Historie, wird gespeichert (Ersteller, Bearbeiter) und
         // wieder geladen; nur Varianten lassen sich löschen (von dem, der sie bearbeitet), die Historie nicht.
@@ -793,7 +879,6 @@ namespace Tests.Pps
         public void PlanungsvarianteAnlegenLadenLoeschen()
         {
             var p = m.Prüfung;
-            PpsMandant.Grunddaten(p);
             p.nonquery("INSERT INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez) VALUES (14, 'd', 'Tag')");
             p.nonquery("INSERT INTO personaleinrichtung (EinrichtungID) VALUES (1)");
             User u = m.Anmelden();
@@ -825,11 +910,11 @@ namespace Tests.Pps
     }
 
     // Issue 12, Job 12 (PPS-Einrichtung) hinter der Anmeldung, im eigenen Mandanten
-    public class PpsEinrichtungTests : IClassFixture<Tests.Fenvito.MandantFixture>
+    public class PpsEinrichtungTests : IClassFixture<PpsFixture>
     {
-        private readonly Tests.Fenvito.MandantFixture m;
+        private readonly PpsFixture m;
 
-        public PpsEinrichtungTests(Tests.Fenvito.MandantFixture f) => m = f;
+        public PpsEinrichtungTests(PpsFixture f) => m = f;
 
         // Die Einrichtung wird beim ersten Zugriff mit ihren Vorgaben angelegt; das Kalkulationsschema liegt in den
         // Optionsbits (ein neues Schema ersetzt das vorige), Schema und Zuschlag sind nach dem Speichern und Neuladen gleich.
@@ -837,7 +922,6 @@ namespace Tests.Pps
         public void KalkulationsschemaUndZuschlagGespeichertUndNeuGeladen()
         {
             var p = m.Prüfung;
-            PpsMandant.Grunddaten(p);
             p.nonquery("INSERT INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez) VALUES (14, 'd', 'Tag')");
             User u = m.Anmelden();
             try

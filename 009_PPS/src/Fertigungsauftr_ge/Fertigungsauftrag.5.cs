@@ -25,7 +25,8 @@ namespace PPS.Fertigungsaufträge
         #region Methoden
 
         /// <summary>
-        /// Recalculates target quantities backwards through the matrix. For every sub-assembly
+        /// Sets the main position to the new total quantity and recalculates target quantities
+        /// backwards through the matrix. For every sub-assembly
         /// position that is not the main position, it then deletes, updates or creates the
         /// sub-order. SaveArt decides what is saved along the way.
         /// </summary>
@@ -67,6 +68,13 @@ namespace PPS.Fertigungsaufträge
                 else
                 {
                     Zusatzmenge = WeZusatzMenge;
+                }
+
+                // The main position carries the whole quantity of this order, as when the order is
+                // created from its technology.
+                if (HauptPosition != null)
+                {
+                    HauptPosition.SollGesamtmenge = MengeGesamt;
                 }
 
                 var matrixCalculator = new FertigungsauftragsMatrix(this);

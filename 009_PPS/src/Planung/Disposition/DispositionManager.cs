@@ -609,7 +609,7 @@ namespace PPS.Planung.Disposition
                         new Parameter("AuftragID", dt2.GetInt32("AuftragID")), new Parameter("LagerplatzID", dt2.GetInt32("LagerplatzID")),
                         new Parameter("fpMenge", dt2.GetDecimal("fpMenge")), new Parameter("fpMengeWE", dt2.GetInt32("fpMengeWE")),
                         new Parameter("aBearbeiter", User.Current.VollName), new Parameter("bDurchgefuehrt", 3), new Parameter("bEntnahme", 1),
-                        new Parameter("dateEintrag", dbc.Functions.DateAndTime.ExpressionString));
+                        new Parameter("dateEintrag", dbc.GetDateTime(false)));
                     dt2.Next();
                 }
 

@@ -69,8 +69,13 @@ namespace Logik.Pps
 			kalkulation.CheckPositionZumKalkulieren();
 			var staffel = kalkulation.KalkulationCollection.Add();
 			staffel.MengeAb = Menge;
+			// der Kalkulator rechnet die gespeicherten Grundlagen mit den Zeilen darunter
+			kalkulation.Save();
 			if (!Kalkulator.KalkulierenOptional(staffel, kalkulation, true, null, Meldungen ?? new StringBuilder(), false))
+			{
+				kalkulation.Delete();
 				return null;
+			}
 			kalkulation.SaveDateLastKalk();
 			kalkulation.Save();
 			return kalkulation;

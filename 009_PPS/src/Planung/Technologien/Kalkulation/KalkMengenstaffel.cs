@@ -256,9 +256,8 @@ namespace PPS.Planung.Technologien.Kalkulation
             }
         }
         /// <summary>
-        /// Adds a new row to the collection's table and zeroes the totals so that reads don't hit
-        /// null columns. Net lead time and the subcontracting share are not set here. The tier
-        /// stays new until Save inserts it.
+        /// Adds a new row to the collection's table and zeroes the totals and lead times so that reads
+        /// don't hit null columns. The tier stays new until Save inserts it.
         /// </summary>
         private void Init(KalkulationCollection kalkCollection)
         {
@@ -273,6 +272,8 @@ namespace PPS.Planung.Technologien.Kalkulation
             GesamtKostenMaschine = 0;
             GesamtKostenMaterial = 0;
             GesamtDurchlaufzeit = 0;
+            GesamtDurchlaufzeitNetto = 0;
+            DurchlaufzeitAnteilFL = 0;
             this.Faktor = 0;
             this.isnew = true;
         }

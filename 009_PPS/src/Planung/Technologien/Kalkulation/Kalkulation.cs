@@ -5,7 +5,9 @@ using DatabaseLibrary.Base;
 using Fenvito.Dal.Schema;
 using PPS.Einrichtung;
 using PPS.Planung.Technologien.Kalkulation.Datenklassen;
+using PPS.Planung.Arbeitsgänge;
 using PPS.Planung.Technologien.PositionenUndCollections;
+using PPS.Planung.Technologien.PositionenUndCollections.MaterialZuordnung;
 using WindowsControlLibrary.Base.Helper;
 using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.Globalization;
@@ -42,6 +44,8 @@ namespace PPS.Planung.Technologien.Kalkulation
 		private KalkulationCollection kalkulationCollection;
 		private ArrayList kalkulationsGrundlagen;
 		private PPSEinrichtungKalkSchema kalkulationsSchema = PPSEinrichtungKalkSchema.Unbekannt;
+		// neue Grundlagen mit ihrer Position: die Zeilen unter ihnen entstehen, sobald sie gespeichert sind (SavePost)
+		private readonly System.Collections.Generic.Dictionary<KalkAGGrundlagen, TechnologiePosition> neueGrundlagen = new System.Collections.Generic.Dictionary<KalkAGGrundlagen, TechnologiePosition>();
 
 		public override TableDefinition TableDefinition { get; } = new TableDefinition(tabelle, Sprachtools.Translate("Kalkulation"));
 
@@ -301,14 +305,39 @@ namespace PPS.Planung.Technologien.Kalkulation
 				{
 					ag.KalkulationID = ID;
 					ag.Save();
+					if (neueGrundlagen.TryGetValue(ag, out var tp))
+					{
+						neueGrundlagen.Remove(ag);
+						UnterGrundlagenAnlegen(ag, tp);
+					}
 				}
 		}
 
 		protected override void DeletePrä()
 		{
 			foreach (KalkAGGrundlagen ag in KalkulationsGrundlagen)
-				ag.Delete();
+				GrundlageLöschen(ag);
+			dbConn.nonquery("DELETE FROM kalkekp WHERE kalkMengenStaffelID IN (SELECT KalkMengenStaffelID FROM kalkmengenstaffel WHERE KalkulationsID = ?)", new Parameter("KalkulationsID", ID));
 			dbConn.nonquery("DELETE FROM kalkmengenstaffel WHERE KalkulationsID = ?", new Parameter("KalkulationsID", ID));
+		}
+
+		/// <summary>
+		/// Löscht die Grundlage eines Arbeitsgangs mit den Zeilen darunter (die Arbeitsgänge einer Baugruppe mit ihren).
+		/// </summary>
+		private static void GrundlageLöschen(KalkAGGrundlagen ag)
+		{
+			foreach (KalkResGrundlagen res in ag.KalkRessourcen)
+				res.Delete();
+			foreach (KalkMatGrundlagen mat in ag.KalkMaterialien)
+				mat.Delete();
+			foreach (KalkBgGrundlagen bg in ag.KalkBaugruppen)
+			{
+				foreach (KalkAGGrundlagen bgAg in bg.KalkArbeitsgänge)
+					GrundlageLöschen(bgAg);
+				bg.Delete();
+			}
+			ag.KalkFremdleistung?.Delete();
+			ag.Delete();
 		}
 
 		/// <summary>
@@ -336,7 +365,8 @@ namespace PPS.Planung.Technologien.Kalkulation
 		/// <summary>
 		/// Gleicht die Kalkulationsgrundlagen mit den Positionen der Technologie ab: Grundlagen von Positionen, die es
 		/// nicht mehr gibt, fallen weg; Positionen ohne Grundlage bekommen eine (Menge und Sperre aus der Position,
-		/// Nummer und Bezeichnung aus dem Arbeitsgang).
+		/// Nummer und Bezeichnung aus dem Arbeitsgang). Die Zeilen unter einer neuen Grundlage (Ressourcen, Material,
+		/// Baugruppen, Fremdleistung) entstehen, wenn die Kalkulation sie speichert.
 		/// </summary>
 		public void CheckPositionZumKalkulieren()
 		{
@@ -353,36 +383,126 @@ namespace PPS.Planung.Technologien.Kalkulation
 				if (!positionen.Remove(ag.TechnologiePositionID))
 				{
 					if (!ag.IsNew)
-						ag.Delete();
+						GrundlageLöschen(ag);
 					KalkulationsGrundlagen.RemoveAt(i);
 				}
 			}
 			foreach (TechnologiePosition tp in positionen.Values)
 			{
-				var ag = new KalkAGGrundlagen(this)
-				{
-					TechnologiePositionID = tp.PosID,
-					MengeVar = tp.MengeVar,
-					MengeFix = tp.MengeFix,
-					Kalkulationssperre = tp.Kalkulationssperre,
-					AGPositionsnummer = tp.PositionsString,
-				};
-				if (tp.Arbeitsgang != null)
-				{
-					ag.Nummer = tp.Arbeitsgang.Nummer;
-					ag.Bezeichnung = tp.Arbeitsgang.Bezeichnung;
-					// Zeiten und Ausschuss aus der Eigenleistung des Arbeitsgangs (Rüsten, Bearbeiten Lohn/Maschine, Liegen, Transport)
-					var eigen = tp.Arbeitsgang.Eigenleistung;
-					ag.TA = eigen.Zeitobjekt.TS;
-					ag.TSLohn = eigen.Zeitobjekt.TWP;
-					ag.TSMaschine = eigen.Zeitobjekt.TMP;
-					ag.Wartezeit = eigen.Zeitobjekt.TQ;
-					ag.Transportzeit = eigen.Zeitobjekt.TT;
-					ag.Ausschuss = eigen.AusschussObjekt.AusschussFix;
-					ag.AusschussQuote = eigen.AusschussObjekt.AusschussQuote;
-				}
+				var ag = GrundlageAusPosition(new KalkAGGrundlagen(this), tp);
+				neueGrundlagen[ag] = tp;
 				KalkulationsGrundlagen.Add(ag);
 			}
+		}
+
+		/// <summary>
+		/// Füllt die Grundlage eines Arbeitsgangs aus der Position: Menge und Sperre aus der Position, Nummer, Bezeichnung,
+		/// fixe Kosten je Durchlauf, Zeiten und Ausschuss aus dem Arbeitsgang.
+		/// </summary>
+		private static KalkAGGrundlagen GrundlageAusPosition(KalkAGGrundlagen ag, TechnologiePosition tp)
+		{
+			ag.TechnologiePositionID = tp.PosID;
+			ag.MengeVar = tp.MengeVar;
+			ag.MengeFix = tp.MengeFix;
+			ag.Kalkulationssperre = tp.Kalkulationssperre;
+			ag.AGPositionsnummer = tp.PositionsString;
+			if (tp.Arbeitsgang != null)
+			{
+				ag.Nummer = tp.Arbeitsgang.Nummer;
+				ag.Bezeichnung = tp.Arbeitsgang.Bezeichnung;
+				ag.FixeKosten = tp.Arbeitsgang.FixeKosten;
+				// Zeiten und Ausschuss aus der Eigenleistung des Arbeitsgangs (Rüsten, Bearbeiten Lohn/Maschine, Liegen, Transport)
+				var eigen = tp.Arbeitsgang.Eigenleistung;
+				ag.TA = eigen.Zeitobjekt.TS;
+				ag.TSLohn = eigen.Zeitobjekt.TWP;
+				ag.TSMaschine = eigen.Zeitobjekt.TMP;
+				ag.Wartezeit = eigen.Zeitobjekt.TQ;
+				ag.Transportzeit = eigen.Zeitobjekt.TT;
+				ag.Ausschuss = eigen.AusschussObjekt.AusschussFix;
+				ag.AusschussQuote = eigen.AusschussObjekt.AusschussQuote;
+			}
+			return ag;
+		}
+
+		/// <summary>
+		/// Legt unter der gespeicherten Grundlage eines Arbeitsgangs die Zeilen an, die der Kalkulator rechnet: je Ressource
+		/// des Arbeitsgangs ihre Sätze aus der Zuordnung (Rüsten, Bearbeiten Lohn bzw. Maschine, fix), je Material und je
+		/// Baugruppe der Position eine Zeile (eine eigengefertigte Baugruppe mit den Grundlagen der Positionen ihrer
+		/// Technologie) und für eine fremdgefertigte Position statt der Ressourcen die Fremdleistung.
+		/// </summary>
+		private static void UnterGrundlagenAnlegen(KalkAGGrundlagen ag, TechnologiePosition tp)
+		{
+			var fremd = tp.FLTechPos;
+			if (fremd == null && tp.Arbeitsgang != null)
+				foreach (EigenleistungRessourcen elr in tp.Arbeitsgang.Eigenleistung.Ressourcen)
+				{
+					var res = elr.Ressource;
+					if (res == null)
+						continue;
+					new KalkResGrundlagen(ag)
+					{
+						KalkAGGrundlagenID = ag.ID,
+						Nummer = res.Nummer ?? "",
+						Bezeichnung = res.Bezeichnung ?? "",
+						RessourcenTyp = res.FapTyp,
+						IsRüster = elr.Einrichter,
+						IsBearbeiter = elr.Bearbeiter,
+						KostenTA = elr.KostenTAmin,
+						KostenTS = PPSEinrichtung.IsLohnTS(res) ? elr.KostenTSminLohn : elr.KostenTSminMasch,
+						KostenFix = elr.KostenFix,
+						AnzahlRessourcen = elr.AnzahlRessourcen,
+					}.Save();
+				}
+			foreach (MaterialPosition mat in tp.MaterialCollection)
+				new KalkMatGrundlagen(ag)
+				{
+					KalkAGGrundlagenID = ag.ID,
+					TechPosID = tp.PosID,
+					MatPositionID = mat.MatZuOrdnungID,
+					VariantenID = mat.VariantenID,
+					Nummer = mat.Nummer ?? "",
+					Bezeichnung = mat.PrintBezeichnung ?? "",
+					MengeVar = mat.MengeVar,
+					MengeFix = mat.MengeFix,
+					MaterialBezug = mat.MaterialBaugruppenBezug,
+					MaterialFaktor = mat.MaterialFaktor,
+					EK = mat.EKP,
+					LieferantID = mat.LieferantID,
+				}.Save();
+			foreach (BaugruppenPosition bgPos in tp.BaugruppenCollection)
+			{
+				var bg = new KalkBgGrundlagen(ag)
+				{
+					KalkAGGrundlagenID = ag.ID,
+					TechPosMatZuOrdnungID = bgPos.MatZuOrdnungID,
+					VariantenID = bgPos.VariantenID,
+					Nummer = bgPos.Nummer ?? "",
+					Bezeichnung = bgPos.Bezeichnung ?? "",
+					MengeVar = bgPos.MengeVar,
+					MengeFix = bgPos.MengeFix,
+					BaugruppenBezug = bgPos.MaterialBaugruppenBezug,
+					Losgroesse = bgPos.Technologie.Losgröße,
+					Baugruppenbezugsart = bgPos.CanEigenleistung ? BaugruppenBezugsArt.Eigenfertigung : BaugruppenBezugsArt.Lagerentnahme,
+				};
+				bg.Save();
+				if (bg.Baugruppenbezugsart == BaugruppenBezugsArt.Eigenfertigung)
+					foreach (TechnologiePosition bgTp in bgPos.Technologie.Positioncollection)
+					{
+						var bgAg = GrundlageAusPosition(new KalkAGGrundlagen(bg), bgTp);
+						bgAg.KalkulationBgGrundlagenID = bg.ID;
+						bgAg.Save();
+						UnterGrundlagenAnlegen(bgAg, bgTp);
+					}
+			}
+			if (fremd != null)
+				new KalkFLGrundlagen(ag)
+				{
+					KalkAGGrundlagenID = ag.ID,
+					TechPosID = tp.PosID,
+					ArtikelNummer = fremd.ArtikelNummer ?? "",
+					ArtikelBezeichnung = fremd.ArtikelBezeichnung ?? "",
+					WertBeistellungen = fremd.Beistellwert,
+				}.Save();
 		}
 
 		#endregion
