@@ -310,6 +310,8 @@ CREATE TABLE IF NOT EXISTS `personaleinrichtung` (
   `VersionHash` BIGINT NOT NULL DEFAULT 0,
   PRIMARY KEY (`EinrichtungID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+-- die Einrichtung der Zeitwirtschaft (PersonalEinrichtung lädt den Satz 1; die Einsatzplanung und die Historie der Plantafel lesen ihn)
+INSERT IGNORE INTO `personaleinrichtung` (`EinrichtungID`) VALUES (1);
 
 CREATE TABLE IF NOT EXISTS `arbeitshistorie` (
   `HistorieID` INT NOT NULL AUTO_INCREMENT,
@@ -695,6 +697,10 @@ CREATE TABLE IF NOT EXISTS `leiharbeiter` (
   `VersionHash` BIGINT NOT NULL DEFAULT 0,
   PRIMARY KEY (`LeihArbID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+-- die Vorlagen: ein neuer Mitarbeiter übernimmt seine Vorgaben aus PersID 1, neues Fremdpersonal aus LeihArbID 1
+-- (Mitarbeiter(bool), Leiharbeiter()); Einsatzplanung, Abschlüsse und Zeiterfassung lassen beide aus
+INSERT IGNORE INTO `personal` (`PersID`, `aName`, `aVName`, `Nummer`) VALUES (1, 'Vorlage', '', 0);
+INSERT IGNORE INTO `leiharbeiter` (`LeihArbID`, `aName`, `aVName`, `Nummer`) VALUES (1, 'Vorlage', '', 0);
 
 -- Projekte (008): die Hauptaufgabe trägt Nummer und Bezeichnung
 CREATE TABLE IF NOT EXISTS `projekte` (
@@ -729,6 +735,8 @@ CREATE TABLE IF NOT EXISTS `marketingeinrichtung` (
   `VersionHash` BIGINT NOT NULL DEFAULT 0,
   PRIMARY KEY (`MarketingeinrichtungID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+-- der Einstellungssatz (MarketingEinrichtung lädt den Satz 1; Projekte und Aufgaben lesen ihn)
+INSERT IGNORE INTO `marketingeinrichtung` (`MarketingeinrichtungID`) VALUES (1);
 
 -- Nachschlagetabellen des Personalstamms (ID und Bezeichnung)
 CREATE TABLE IF NOT EXISTS `austrittsgrund` (

@@ -78,6 +78,10 @@ CREATE TABLE IF NOT EXISTS `werkbereich` (
   PRIMARY KEY (`WerkbereichID`),
   UNIQUE KEY `aWerkBereichNummer` (`aWerkBereichNummer`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+-- der Standardwerkbereich (Werkbereich.GetStandardwerkbereich, neue Maschinen; eine neue Arbeitskraft ohne Werkbereich ihres
+-- Bereichs bekommt Werkbereich 1); seine Bezeichnung trägt sein Bereich (015_Fenvito.sql, bereiche entsteht erst dort)
+INSERT IGNORE INTO `werkbereich` (`WerkbereichID`, `aWerkBereichNummer`, `aMatchCode`, `bStandardwerkbereich`, `dateErstelltAm`, `dateLetzteAenderung`)
+  VALUES (1, '1', 'Fertigung', 1, '2026-01-01', '2026-01-01');
 
 -- Kopf aller Ressourcen (Arbeitskraft, Maschine, Werkzeug, Pool): TypID ist der FapTyp, RessourcenID die ID in der
 -- Tabelle des Typs, eStatus der RessourcenStatus (3 = inaktiv); Arbeitskraft.Load, Maschine.Save, PersonalBase.CheckPpsArbeitskraft
@@ -95,7 +99,33 @@ CREATE TABLE IF NOT EXISTS `ressourcenheader` (
   `VersionHash` BIGINT NOT NULL DEFAULT 0,
   PRIMARY KEY (`RessourcenHeaderID`),
   KEY `Typ` (`TypID`, `RessourcenID`),
-  KEY `aNummer` (`aNummer`)
+  KEY `aNummer` (`aNummer`),
+  -- jeder Typ zählt seine Nummern selbst (LaufnummerAlpha mit TypID); eine vergebene Nummer weisen Maschine/Pool.Save
+  -- erst am Fehler der Datenbank ab ("Die Maschinennummer ist bereits vergeben.")
+  UNIQUE KEY `TypNummer` (`TypID`, `aNummer`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Maschinen- und Arbeitskraftpools (PoolBase: Kopf in ressourcenheader, RessourcenID = PoolID) und ihre Mitglieder
+-- (poolZuo: Maschinenpool.FillPoolWithItsMembers, PoolBase.AnzahlMember); Spalten aus Fenvito.Dal.Schema.Poolressourcen/Poolzuo
+CREATE TABLE IF NOT EXISTS `poolressourcen` (
+  `PoolID` INT NOT NULL AUTO_INCREMENT,
+  `RessourcenHeaderID` INT,
+  `eFakturierung` INT NOT NULL DEFAULT 0,
+  `eVerwendung` INT NOT NULL DEFAULT 0,
+  `eTyp` INT NOT NULL DEFAULT 0,
+  `aBemerkung` TEXT,
+  `eBerechnung` INT NOT NULL DEFAULT 0,
+  `ePlanung` INT NOT NULL DEFAULT 1,
+  `eResUntertyp` INT,
+  PRIMARY KEY (`PoolID`),
+  KEY (`RessourcenHeaderID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `poolzuo` (
+  `RessourcenHeaderID` INT NOT NULL,
+  `PoolID` INT NOT NULL,
+  PRIMARY KEY (`RessourcenHeaderID`, `PoolID`),
+  KEY (`PoolID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- Kostendaten einer Ressource (Arbeitskraft/Maschine/Werkzeug.Save)
@@ -382,7 +412,10 @@ CREATE TABLE IF NOT EXISTS `fertigungsauftragsposition` (
   `fpSeriennrMenge` DECIMAL(18,6) NOT NULL DEFAULT 0,
   `fpSeriennrMengeWE` INT,
   PRIMARY KEY (`PositionID`),
-  KEY (`AuftragID`)
+  KEY (`AuftragID`),
+  -- die Positionen unter einer gelöschten Position gehen mit ihr (FertigungsauftragPosition.DeleteFromDB löscht nur die
+  -- Zeile der Position selbst, Fertigungsauftrag.Delete nur die Hauptposition)
+  FOREIGN KEY (`OberPositionID`) REFERENCES `fertigungsauftragsposition` (`PositionID`) ON DELETE CASCADE
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- Daten gelöschter Auftragspositionen (GelöschteFAPDaten: Save/GetGelöschteFAPDatenFürAuftrag)
@@ -433,6 +466,18 @@ CREATE TABLE IF NOT EXISTS `fapgeloescht` (
   `aKurztext` TEXT,
   `lagerplatzid` INT,
   PRIMARY KEY (`PositionID`),
+  KEY (`AuftragID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Materialentnahmescheine eines Auftrags (Materialentnahmeschein: Nummer fortlaufend als Text, Sperre über VersionHash)
+CREATE TABLE IF NOT EXISTS `materialentnahmeschein` (
+  `MaterialentnahmescheinID` INT NOT NULL AUTO_INCREMENT,
+  `AuftragID` INT,
+  `aMaterialentnahmescheinnummer` VARCHAR(50),
+  `dateAngelegt` DATETIME,
+  `Bearbeiter` INT,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  PRIMARY KEY (`MaterialentnahmescheinID`),
   KEY (`AuftragID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 

@@ -69,6 +69,9 @@ CREATE TABLE IF NOT EXISTS `bereiche` (
   `aWeb` VARCHAR(255),
   PRIMARY KEY (`BereicheID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+-- pps: der Bereich des Standardwerkbereichs 1 (009_PPS.sql): Werkbereich lädt sich mit seinem Bereich
+INSERT INTO `bereiche` (`aBez`, `aBemerkung`, `WerkbereichID`, `lft`, `rgt`, `root`, `typID`, `WaehrungID`, `fpEnergietarif`, `eNiederlassungstyp`)
+  SELECT 'Fertigung', '', 1, 1, 2, 1, 0, 0, 0, 0 FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM `bereiche` WHERE `WerkbereichID` = 1);
 
 CREATE TABLE IF NOT EXISTS `benutzergruppen` (
   `GruppenID` INT NOT NULL AUTO_INCREMENT,
@@ -249,6 +252,9 @@ CREATE TABLE IF NOT EXISTS `kategorien` (
   `SwJson` MEDIUMTEXT,
   PRIMARY KEY (`KategorienID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+-- pps: die Wurzel der Arbeitskrafttypen (KategorieTyp.Arbeitskräfte): eine neue Arbeitskraft fällt in sie; die Wurzeln
+-- der Kategorietypen gehören zu stamm
+INSERT IGNORE INTO `kategorien` (`KategorienID`, `aBez`, `lft`, `rgt`, `root`) VALUES (1996, 'Arbeitskrafttypen', 1, 2, 1996);
 
 CREATE TABLE IF NOT EXISTS `textmodul` (
   `GLTEXTMODULID` INT NOT NULL AUTO_INCREMENT,

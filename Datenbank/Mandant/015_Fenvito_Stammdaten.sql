@@ -37,9 +37,3 @@ CREATE TABLE IF NOT EXISTS sprachstringfile (
   FileID INT NOT NULL,
   PRIMARY KEY (StringKeyID, FileID)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-
--- pps: die Standardwährung als Währung des Mandanten (ZephirEinrichtung.Load liest mandant.WaehrungID; der Kalkulator
--- rechnet in ihr); gehört zu den Zeilen von rewe, hier bis zu deren Zusammenführung
-INSERT IGNORE INTO `waehrung` (`WaehrungID`, `aKuerzel`, `aBezeichnung`, `fpKurs`, `bStandard`, `aWaehrung`, `aWKZ`, `dateRefDatum`, `dateAktDatum`)
-  VALUES (1, 'EUR', 'Euro', 1, 1, 'Euro', 'EUR', '2026-01-01', '2026-01-01');
-UPDATE `mandant` SET `WaehrungID` = 1 WHERE `MandID` = 1 AND `WaehrungID` IS NULL;

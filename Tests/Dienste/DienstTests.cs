@@ -37,7 +37,7 @@ namespace Tests.Dienste
         {
             // Ein Server, der noch mit lower_case_table_names=0 läuft: DataRowLocker liest "ZephirEinrichtung" so, wie es der Code schreibt.
             if (Convert.ToInt32(m.Prüfung.getScalar("SELECT @@lower_case_table_names")) == 0)
-                m.Prüfung.nonquery("CREATE VIEW ZephirEinrichtung AS SELECT * FROM zephireinrichtung");
+                m.Prüfung.nonquery("CREATE OR REPLACE VIEW ZephirEinrichtung AS SELECT * FROM zephireinrichtung");
             m.Prüfung.nonquery("INSERT INTO waehrung (aKuerzel, fpKurs, bStandard, aWaehrung) VALUES ('EUR', 1, 1, 'Euro')");
             m.Prüfung.nonquery("UPDATE mandant SET WaehrungID=LAST_INSERT_ID(), aZephirVersion='2.2.13'");
         }
@@ -104,7 +104,6 @@ namespace Tests.Dienste
             var p = m.Prüfung;
             MitWährung(m);
             p.nonquery("INSERT INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez) VALUES (14, 'd', 'Tag')");
-            p.nonquery("INSERT INTO personaleinrichtung (EinrichtungID) VALUES (1)");
             m.Anmelden();
             WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.Neuladen();
             ZephirEinrichtung.ResetCache();
@@ -151,9 +150,6 @@ namespace Tests.Dienste
             var p = m.Prüfung;
             MitWährung(m);
             p.nonquery("INSERT INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez) VALUES (14, 'd', 'Tag')");
-            p.nonquery("INSERT INTO werkbereich (WerkbereichID, aWerkBereichNummer, aMatchCode, dateErstelltAm, dateLetzteAenderung) VALUES (1, '1', 'Fertigung', NOW(), NOW())");
-            p.nonquery("INSERT INTO bereiche (aBez, WerkbereichID) VALUES ('Fertigung', 1)");
-            p.nonquery("INSERT INTO personaleinrichtung (EinrichtungID) VALUES (1)");
             p.nonquery("INSERT INTO ressourcenheader (TypID, aNummer, aBezeichnung, WerkbereichID) VALUES (3, 'MS1', 'Drehbank', 1)");
             int kopf = Convert.ToInt32(p.getScalar("SELECT MAX(RessourcenHeaderID) FROM ressourcenheader"));
             p.nonquery("INSERT INTO maschine (RessourcenHeaderID) VALUES (?)", new Parameter("k", kopf));
@@ -197,7 +193,7 @@ namespace Tests.Dienste
             var p = m.Prüfung;
             MitWährung(m);
             Guid person = Guid.NewGuid();
-            p.nonquery("INSERT INTO personaleinrichtung (EinrichtungID, RalvenorServer, RalvenorMandantGuid, RalvenorServiceIntervallMinuten) VALUES (1, '', ?, 5)", new Parameter("g", server.MandantGuid.ToString()));
+            p.nonquery("UPDATE personaleinrichtung SET RalvenorServer = '', RalvenorMandantGuid = ?, RalvenorServiceIntervallMinuten = 5 WHERE EinrichtungID = 1", new Parameter("g", server.MandantGuid.ToString()));
             p.nonquery("INSERT INTO anschrift (LandID) VALUES (1)");
             p.nonquery("INSERT INTO personal (aName, aVName, Nummer, dateEintritt, bMitarbeiternochaktiv, AnschriftID, RalvenorUserGuid) VALUES ('Früh', 'Fritz', 1, '2020-01-01', 1, LAST_INSERT_ID(), ?)", new Parameter("g", person.ToString()));
             int persID = Convert.ToInt32(p.getScalar("SELECT MAX(PersID) FROM personal"));

@@ -187,7 +187,7 @@ namespace Tests.Dienste
             using var server = new ZeitserverErsatz(name).Start();
             using var f = new DatenbankFixture();
             f.Db.nonquery("CREATE TABLE IF NOT EXISTS personaleinrichtung (EinrichtungID INT PRIMARY KEY, RalvenorServer VARCHAR(255), RalvenorMandantGuid VARCHAR(36))");
-            f.Db.nonquery("INSERT INTO personaleinrichtung (EinrichtungID, RalvenorServer, RalvenorMandantGuid) VALUES (1, '', @g)", new Parameter("g", server.MandantGuid.ToString()));
+            f.Db.nonquery("UPDATE personaleinrichtung SET RalvenorServer = '', RalvenorMandantGuid = @g WHERE EinrichtungID = 1", new Parameter("g", server.MandantGuid.ToString()));
             var alt = DbConnection.Current.ReplaceMainConnection(f.Db.Datenbankverbindung);
             RegistryKonfiguration.Instance.Pipename = name;
             Guid person = Guid.NewGuid();

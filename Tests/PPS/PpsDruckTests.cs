@@ -54,23 +54,8 @@ namespace Tests.Pps
             return text.ToString();
         }
 
-        // Mandant wie beim Start eingerichtet: Währung, Einheiten, FiBu-Parameter (Variante.Load liest sie im Basisartikel)
         private User Anmelden()
         {
-            var p = m.Prüfung;
-            if (Convert.ToInt32(p.getScalar("SELECT COUNT(*) FROM waehrung")) == 0)
-            {
-                if (Convert.ToInt32(p.getScalar("SELECT @@lower_case_table_names")) == 0)
-                    p.nonquery("CREATE VIEW ZephirEinrichtung AS SELECT * FROM zephireinrichtung");
-                p.nonquery("INSERT INTO waehrung (aKuerzel, aBezeichnung, fpKurs, bStandard, aWaehrung, aWKZ, dateRefDatum, dateAktDatum) VALUES ('EUR', 'Euro', 1, 1, 'Euro', 'EUR', '2026-01-01', '2026-01-01')");
-                p.nonquery("UPDATE mandant SET WaehrungID=LAST_INSERT_ID(), aZephirVersion='2.2.13'");
-                p.nonquery("INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez, KategorieID, fpFaktor) VALUES (11, 's', 'Sekunde', 2, 1), (12, 'min', 'Minute', 2, 60), (14, 'd', 'Tag', 2, 86400), (32, 'Stk', 'Stück', 6, 1)");
-                p.nonquery("INSERT IGNORE INTO fibuparameter (FiBuParameterID, eSKR, eKontonummern, bEingerichtet, GeschaeftsJahrID) VALUES (1, 3, 4, 1, 1)");
-                p.nonquery("INSERT IGNORE INTO geschaeftsjahr (JahrID, aBezeichnung, dateBeginn, dateEnde, eJahrTyp) VALUES (1, '2026', '2026-01-01', '2026-12-31', 1)");
-                p.nonquery("INSERT IGNORE INTO wawieinrichtung (WaWiEinrichtungID) VALUES (1)");
-                p.nonquery("INSERT IGNORE INTO lagereinrichtung (LagerEinrichtungID) VALUES (1)");
-                p.nonquery("INSERT INTO einkauffaktor (EKFaktorID, fpEKMenge, EkEinheitID) VALUES (801, 1, 32)");
-            }
             User u = m.Anmelden();
             WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.Neuladen();
             WindowsControlLibrary.ZephirEinrichtung.ZephirEinrichtung.ResetCache();
@@ -85,7 +70,7 @@ namespace Tests.Pps
             var tech = new Technologie(false) { Bezeichnung = "Welle", Bearbeiter = u, Losgröße = new WertEinheit(1m, stück) };
             tech.Save(null, true);
             int ba = m.Prüfung.InsertValues_ID("basisartikel", new Parameter("VkEinheitID", 32), new Parameter("eVkEinheitModus", 1),
-                new Parameter("EKFaktorID", 801), new Parameter("deziLohnminuten", 0), new Parameter("garantieEK", 0), new Parameter("garantieVK", 0),
+                new Parameter("EKFaktorID", 1), new Parameter("deziLohnminuten", 0), new Parameter("garantieEK", 0), new Parameter("garantieVK", 0),
                 new Parameter("aFakturahinweis", ""), new Parameter("aZeichnungsnummer", "Z-100"));
             m.Prüfung.InsertValues("varianten", new Parameter("BasisArtikelID", ba), new Parameter("aArtikelNummer", "W-1"), new Parameter("aBez", "Welle"),
                 new Parameter("TechnologieID", tech.ID));

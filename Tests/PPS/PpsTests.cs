@@ -18,10 +18,29 @@ using Xunit;
 namespace Tests.Pps
 {
     // Der Mandant von Tests.Fenvito.MandantFixture mit Datenbank/Erster_Benutzer.sql (die Programmversion der Mandantenzeile,
-    // die die PPS-Einrichtung liest). stamm: bis MandantFixture die Datei selbst ausführt
+    // die die PPS-Einrichtung liest; stamm: bis MandantFixture die Datei selbst ausführt) und den Grundzeilen anderer Teile
     public class PpsFixture : Tests.Fenvito.MandantFixture
     {
-        public PpsFixture() => ErsterBenutzer(this);
+        public PpsFixture()
+        {
+            ErsterBenutzer(this);
+            // namen/stamm: die Einheiten, die der Code nach ID nennt (s, min, h, Tag, kg, m²), bis ihr Besitzer sie ausliefert
+            Mysql($"USE `{Name}`; INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez, KategorieID, fpFaktor) VALUES (11, 's', 'Sekunde', 2, 1), (12, 'min', 'Minute', 2, 60), " +
+                "(13, 'h', 'Stunde', 2, 3600), (14, 'd', 'Tag', 2, 86400), (19, 'kg', 'Kilogramm', 3, 1), (23, 'm²', 'Quadratmeter', 4, 1);");
+            // rewe: die Währung des Mandanten, die FiBu-Einrichtung, die ein Artikel liest (SKR03, Geschäftsjahr, Steuerschlüssel 0,
+            // Sammelkonten), und die Standardzahlungsbedingung; wawischema: das Standardlager mit Bereich und Platz; bis ihre
+            // Besitzer sie ausliefern
+            Mysql($"USE `{Name}`; INSERT INTO waehrung (WaehrungID, aKuerzel, aBezeichnung, fpKurs, bStandard, aWaehrung, aWKZ, dateRefDatum, dateAktDatum) " +
+                "VALUES (1, 'EUR', 'Euro', 1, 1, 'Euro', 'EUR', '2026-01-01', '2026-01-01'); UPDATE mandant SET WaehrungID = 1;\n" +
+                "INSERT INTO steuerschluessel (SteuerschluesselID, Nummer, aBezeichnung, SKRNummer, bAktiv) VALUES (1, 0, 'ohne Steuer', 3, 1);\n" +
+                "INSERT INTO sachkonto (SachKontoID, Nummer, SKRNummer, Jahr, aBezeichnung) VALUES (1, '1600', 3, 2026, '1600'), (2, '1400', 3, 2026, '1400'), (3, '3400', 3, 2026, '3400'), (4, '8400', 3, 2026, '8400');\n" +
+                "INSERT INTO geschaeftsjahr (JahrID, aBezeichnung, dateBeginn, dateEnde, eJahrTyp) VALUES (1, '2026', '2026-01-01', '2026-12-31', 1);\n" +
+                "INSERT INTO fibuparameter (FiBuParameterID, eSKR, eKontonummern, bEingerichtet, GeschaeftsJahrID, StSchlEinkaufID, StSchlVerkaufID, KontoVerbindlichkeiten, KontoForderungen, KontoKosten, KontoErloese) " +
+                "VALUES (1, 3, 4, 1, 1, 1, 1, 1, 2, 3, 4);\n" +
+                "INSERT INTO zahlungsbedingungen (ZBEDID, aMatchcode, NettoTage) VALUES (1, 'sofort netto', 0);\n" +
+                "INSERT INTO lagerort (LagerortID, aBez, eTyp, AnschriftID) VALUES (1, 'Haupt', 1, 1); INSERT INTO lagerbereich (LagerBereichID, LagerOrtID, aBez, bDefault) VALUES (1, 1, 'Halle', 1);\n" +
+                "INSERT INTO lagerplatz (LagerplatzID, LagerbereichID, LagerOrtID, Nummer, aBez, bDefault) VALUES (1, 1, 1, '1', 'Regal A', 1); UPDATE lagereinrichtung SET StandardlagerID = 1;");
+        }
 
         public static void ErsterBenutzer(Tests.Fenvito.MandantFixture m)
         {
@@ -171,7 +190,6 @@ namespace Tests.Pps
         [Fact]
         public void ArbeitsgangAnlegenSpeichernKopieren()
         {
-            m.Prüfung.nonquery("INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez) VALUES (14, 'd', 'Tag'), (32, 'Stk', 'Stück')");
             User u = m.Anmelden();
             try
             {
@@ -203,7 +221,6 @@ namespace Tests.Pps
         [Fact]
         public void EntnahmevorschlagNurMitReservierungGespeichert()
         {
-            m.Prüfung.nonquery("INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez) VALUES (14, 'd', 'Tag'), (32, 'Stk', 'Stück')");
             User u = m.Anmelden();
             try
             {
@@ -245,7 +262,6 @@ namespace Tests.Pps
         public void TechnologieMitPositionGeladen_OhnePositionKeinAuftrag()
         {
             var p = m.Prüfung;
-            p.nonquery("INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez) VALUES (11, 's', 'Sekunde'), (12, 'min', 'Minute'), (14, 'd', 'Tag'), (32, 'Stk', 'Stück')");
             var vm = Daten.VerweisManager.Instanz;
             var ppsVm = Daten.Pps.VerweisManager.Instanz;
             User u = m.Anmelden();
@@ -296,43 +312,12 @@ namespace Tests.Pps
         }
     }
 
-    // Issue 12, Jobs 3 und 4: Fertigungsaufträge aus einer Technologie mit Basisartikel (Mustersatz Artikel 1, FiBu eingerichtet)
+    // Issue 12, Jobs 3 und 4: Fertigungsaufträge aus einer Technologie mit Basisartikel
     public class PpsAuftragTests : IClassFixture<PpsFixture>
     {
         private readonly PpsFixture m;
 
-        public PpsAuftragTests(PpsFixture f)
-        {
-            m = f;
-            var p = m.Prüfung;
-            if (Convert.ToInt64(p.getScalar("SELECT COUNT(*) FROM fibuparameter")) > 0)
-                return;
-            if (Convert.ToInt32(p.getScalar("SELECT @@lower_case_table_names")) == 0)
-                p.nonquery("CREATE VIEW ZephirEinrichtung AS SELECT * FROM zephireinrichtung");
-            // FiBu eingerichtet wie in Tests.ReWe.ReWeMandant (der Artikel liest Parameter und Steuerschlüssel)
-            int stSchl = p.InsertValues_ID("steuerschluessel", new Parameter("Nummer", 0), new Parameter("aBezeichnung", "ohne Steuer"), new Parameter("SKRNummer", 3), new Parameter("bAktiv", true));
-            Func<string, int> konto = nr => p.InsertValues_ID("sachkonto", new Parameter("Nummer", nr), new Parameter("SKRNummer", 3), new Parameter("Jahr", 2026), new Parameter("aBezeichnung", nr));
-            p.nonquery("INSERT INTO fibuparameter (FiBuParameterID, eSKR, eKontonummern, bEingerichtet, GeschaeftsJahrID, StSchlEinkaufID, StSchlVerkaufID, KontoVerbindlichkeiten, KontoForderungen, KontoKosten, KontoErloese) VALUES (1, 3, 4, 1, 1, ?, ?, ?, ?, ?, ?)",
-                new Parameter("ek", stSchl), new Parameter("vk", stSchl), new Parameter("v", konto("1600")), new Parameter("f", konto("1400")), new Parameter("k", konto("3400")), new Parameter("e", konto("8400")));
-            p.nonquery("INSERT INTO geschaeftsjahr (JahrID, aBezeichnung, dateBeginn, dateEnde, eJahrTyp) VALUES (1, '2026', '2026-01-01', '2026-12-31', 1)");
-            p.nonquery("INSERT INTO waehrung (aKuerzel, fpKurs, bStandard, aWaehrung, aWKZ, dateRefDatum, dateAktDatum) VALUES ('EUR', 1, 1, 'Euro', 'EUR', '2026-01-01', '2026-01-01')");
-            p.nonquery("UPDATE mandant SET WaehrungID=LAST_INSERT_ID(), aZephirVersion='2.2.13'");
-            p.nonquery("INSERT INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez, KategorieID, fpFaktor) VALUES (11, 's', 'Sekunde', 2, 1), (12, 'min', 'Minute', 2, 60), (14, 'd', 'Tag', 2, 86400), (19, 'kg', 'Kilogramm', 3, 1), (32, 'Stk', 'Stück', 6, 1) " +
-                "ON DUPLICATE KEY UPDATE KategorieID = VALUES(KategorieID), fpFaktor = VALUES(fpFaktor)");
-            // Stück ist die Standardeinheit der Mengen (Entnahmemenge einer neuen Baugruppenposition)
-            p.nonquery("UPDATE ppseinheit SET bDefault = 1 WHERE EinheitID = 32");
-            // das Standardlager der Lagereinrichtung
-            p.nonquery("INSERT INTO lagerort (LagerortID, aBez, eTyp, AnschriftID) VALUES (1, 'Haupt', 1, ?)", new Parameter("a", p.InsertValues_ID("anschrift", new Parameter("LandID", 1), new Parameter("aOrt", "Köln"))));
-            p.nonquery("INSERT INTO lagerbereich (LagerBereichID, LagerOrtID, aBez, bDefault, fpBreite, fpHoehe, fpLaenge, tragkraft) VALUES (1, 1, 'Halle', 1, 0, 0, 0, 0)");
-            p.nonquery("INSERT INTO lagerplatz (LagerplatzID, LagerbereichID, LagerOrtID, Nummer, aBez, bDefault, Kapazitaet) VALUES (1, 1, 1, '1', 'Regal A', 1, 0)");
-            p.nonquery("UPDATE lagereinrichtung SET StandardlagerID = 1");
-            // der Mustersatz Artikel 1 (mit seiner Standardvariante), den new Basisartikel(User) kopiert (wo das Schema ihn
-            // noch nicht mitbringt), mit Faktor 1 von Lager- zu PPS-Einheit
-            p.nonquery("INSERT IGNORE INTO einkauffaktor (EKFaktorID, fpEKMenge, EkEinheitID) VALUES (1, 1, 32)");
-            p.nonquery("INSERT IGNORE INTO basisartikel (BasisArtikelID, VkEinheitID, PPSEinheitID, eVkEinheitModus, EKFaktorID, deziLohnminuten, GarantieEK, GarantieVK, aFakturahinweis) VALUES (1, 32, 32, 1, 1, 0, 0, 0, '')");
-            p.nonquery("UPDATE basisartikel SET fpFaktorVKzuPPS = 1 WHERE BasisArtikelID = 1");
-            p.nonquery("INSERT IGNORE INTO varianten (VariantenID, BasisArtikelID, aArtikelNummer, aBez) VALUES (1, 1, '', 'Vorgabe')");
-        }
+        public PpsAuftragTests(PpsFixture f) => m = f;
 
         private User Anmelden()
         {
@@ -423,10 +408,11 @@ namespace Tests.Pps
                 // Issue 29.2: auch die Hauptposition des Auftrags trägt die neue Menge, gespeichert
                 Assert.Equal(8m, new PPS.Fertigungsaufträge.Fertigungsauftrag(fa.ID).HauptPosition.SollGesamtmenge.Wert);
 
-                // gelöscht: der Auftrag mit seiner Technologiekopie, die Stammtechnologie bleibt
+                // gelöscht: der Auftrag mit seinen Positionen und seiner Technologiekopie, die Stammtechnologie bleibt
                 int kopie = geladen.Technologie.ID;
                 geladen.Delete();
                 Assert.Equal(0L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM fertigungsauftrag WHERE AuftragID = ?", new Parameter("id", fa.ID))));
+                Assert.Equal(0L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM fertigungsauftragsposition WHERE AuftragID = ?", new Parameter("id", fa.ID))));
                 Assert.Equal(0L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM technologie WHERE TechnologieID = ?", new Parameter("id", kopie))));
                 Assert.Equal("Welle", new PPS.Planung.Technologien.Technologie(tech.ID).Bezeichnung);
             }
@@ -487,6 +473,28 @@ namespace Tests.Pps
                 var gegenbuchung = m.Prüfung.getSingleRow_Raw("SELECT fpMenge, dateEintrag FROM entnahmeeinlagerungzuo WHERE bDurchgefuehrt = 3 AND AuftragID = ?", new Parameter("id", fa.ID));
                 Assert.Equal(-3m, Convert.ToDecimal(gegenbuchung[0]));
                 Assert.Equal(DateTime.Today, Convert.ToDateTime(gegenbuchung[1]).Date);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Issue 26: der Materialentnahmeschein eines Auftrags entsteht beim ersten Abruf mit der nächsten Nummer und wird danach
+        // mit seinem Auftrag wiedergefunden.
+        [Fact]
+        public void MaterialentnahmescheinZumAuftrag()
+        {
+            User u = Anmelden();
+            try
+            {
+                var erster = PPS.Fertigungsaufträge.Lagerverwaltung.Materialentnahmeschein.GenerateMaterialEntnahmescheinFürAuftragID(NeuerAuftrag(u, NeueTechnologie(u, "Ring")).ID);
+                var fa = NeuerAuftrag(u, NeueTechnologie(u, "Scheibe"));
+                var schein = PPS.Fertigungsaufträge.Lagerverwaltung.Materialentnahmeschein.GenerateMaterialEntnahmescheinFürAuftragID(fa.ID);
+                Assert.Equal(Convert.ToInt32(erster.Materialentnahmescheinnummer) + 1, Convert.ToInt32(schein.Materialentnahmescheinnummer));
+
+                var wieder = PPS.Fertigungsaufträge.Lagerverwaltung.Materialentnahmeschein.GenerateMaterialEntnahmescheinFürAuftragID(fa.ID);
+                Assert.Equal((schein.ID, fa.ID), (wieder.ID, wieder.Fertigungsauftrag.ID));
             }
             finally
             {
@@ -588,8 +596,7 @@ namespace Tests.Pps
             try
             {
                 var pos = NeueTechnologie(u, "Flansch").Positioncollection[0];
-                // Standardzahlungsbedingung und Nummernkreis des Bestellbelegs (wie Tests.WaWi.BelegJobTests)
-                m.Prüfung.nonquery("INSERT IGNORE INTO zahlungsbedingungen (ZBEDID, aMatchcode, NettoTage) VALUES (1, 'sofort netto', 0)");
+                // namen: der Nummernkreis des Bestellbelegs, bis namen ihn ausliefert
                 m.Prüfung.nonquery("INSERT IGNORE INTO laufendenummern (aBez, aWert) VALUES (?, '1')", new Parameter("aBez", WindowsControlLibrary.Belege.BelegTyp.Bestell.ToString()));
                 m.Prüfung.nonquery("INSERT INTO kunden (KundenID, Nummer, aFirm1, eTyp) VALUES (9101, 79101, 'Galvanik Schulz', 2)");
                 m.Prüfung.nonquery("INSERT INTO rabatte (TechPosID, LieferantID, eWaWiBereich, eRabattTyp, fpAbMenge, fpPL1) VALUES (?, 9101, 1, 4, 10, 8)", new Parameter("p", pos.ID));
@@ -765,8 +772,6 @@ namespace Tests.Pps
         [Fact]
         public void KalkulationEinerTechnologieMitMaschine()
         {
-            // namen/stamm: die Zeiteinheiten, die Maschine, Arbeitsgang und Kalkulator nach ID nennen
-            m.Prüfung.nonquery("INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez, KategorieID, fpFaktor) VALUES (11, 's', 'Sekunde', 2, 1), (12, 'min', 'Minute', 2, 60), (13, 'h', 'Stunde', 2, 3600), (14, 'd', 'Tag', 2, 86400), (23, 'm²', 'Quadratmeter', 4, 1)");
             User u = m.Anmelden();
             var vm = Daten.VerweisManager.Instanz;
             var ppsVm = Daten.Pps.VerweisManager.Instanz;
@@ -834,13 +839,6 @@ namespace Tests.Pps
             User u = m.Anmelden();
             try
             {
-                m.Prüfung.nonquery("INSERT INTO werkbereich (WerkbereichID, aWerkBereichNummer, aMatchCode, dateErstelltAm, dateLetzteAenderung) VALUES (1, '1', 'Fertigung', NOW(), NOW())");
-                m.Prüfung.nonquery("INSERT INTO bereiche (aBez, aBemerkung, WerkbereichID, lft, rgt, root, typID, WaehrungID, fpEnergietarif, eNiederlassungstyp) VALUES ('Fertigung', '', 1, 1, 2, 1, 0, 0, 0, 0)");
-                // Wurzel der Arbeitskrafttypen (KategorieTyp.Arbeitskräfte), in die eine neue Arbeitskraft fällt
-                // die Shopware-Spalten, die Kategorie.Load liest (im Schema von 015 auf dem Zweig ctl schon ergänzt)
-                m.Prüfung.nonquery("ALTER TABLE kategorien ADD COLUMN IF NOT EXISTS SwGuid BINARY(16), ADD COLUMN IF NOT EXISTS SwTimestamp DATETIME(3), ADD COLUMN IF NOT EXISTS SwJson MEDIUMTEXT");
-                m.Prüfung.nonquery("INSERT INTO kategorien (KategorienID, aBez, lft, rgt, root) VALUES (1996, 'Arbeitskrafttypen', 1, 2, 1996)");
-                m.Prüfung.nonquery("INSERT INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez) VALUES (12, 'min', 'Minute'), (13, 'h', 'Stunde'), (14, 'd', 'Tag')");
                 WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.Neuladen();
                 int persID = Tests.Personal.PersonalFixture.NeuerMitarbeiter("Dreher", "Dora");
                 var ma = new PersonalModul.Mitarbeiter(persID);
@@ -864,6 +862,36 @@ namespace Tests.Pps
                 u.LogoutEx(true);
             }
         }
+
+        // Issue 26: ein Maschinenpool wird mit laufender Nummer angelegt und bekommt eine Maschine als Mitglied; über seine Nummer
+        // geladen hat er sie. Eine zweite Maschine mit der Nummer der ersten wird abgewiesen.
+        [Fact]
+        public void MaschinenpoolMitMaschineUndEindeutigeMaschinennummer()
+        {
+            User u = m.Anmelden();
+            try
+            {
+                WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.Neuladen();
+                var drehbank = new PPS.Ressourcen.Maschinen.Maschine();
+                drehbank.Save();
+                drehbank.LeaveEditmode();
+                var pool = new PPS.Ressourcen.Pool.Maschinenpool();
+                pool.PoolMemberHinzufügen(drehbank);
+                pool.Save();
+                pool.LeaveEditmode();
+
+                var geladen = new PPS.Ressourcen.Pool.Maschinenpool(pool.Nummer);
+                Assert.Equal(drehbank.ID, Assert.Single(geladen.MemberList).ID);
+
+                var fräse = new PPS.Ressourcen.Maschinen.Maschine { MaschinenNummer = drehbank.Nummer };
+                Assert.Throws<ApplicationException>(() => fräse.Save());
+                Assert.Equal(1L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM ressourcenheader WHERE TypID = 3 AND aNummer = ?", new Parameter("n", drehbank.Nummer))));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
     }
 
     // Issue 12, Job 8 (Feinplanung) hinter der Anmeldung, im eigenen Mandanten
@@ -879,8 +907,6 @@ namespace Tests.Pps
         public void PlanungsvarianteAnlegenLadenLoeschen()
         {
             var p = m.Prüfung;
-            p.nonquery("INSERT INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez) VALUES (14, 'd', 'Tag')");
-            p.nonquery("INSERT INTO personaleinrichtung (EinrichtungID) VALUES (1)");
             User u = m.Anmelden();
             try
             {
@@ -922,7 +948,6 @@ namespace Tests.Pps
         public void KalkulationsschemaUndZuschlagGespeichertUndNeuGeladen()
         {
             var p = m.Prüfung;
-            p.nonquery("INSERT INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez) VALUES (14, 'd', 'Tag')");
             User u = m.Anmelden();
             try
             {

@@ -148,7 +148,6 @@ namespace Tests.Personal
         [Fact]
         public void ProjektMitTagebuchUmEineWocheVerschobenKopiert()
         {
-            DbConnection.Current.nonquery("INSERT IGNORE INTO marketingeinrichtung (MarketingeinrichtungID) VALUES (1)");
             var benutzer = WindowsControlLibrary.Benutzerverwaltung.User.Current;
             benutzer.Benutzertyp = WindowsControlLibrary.Benutzerverwaltung.Benutzertyp.Mitarbeiter;
             benutzer.PersonID = PersonalFixture.NeuerMitarbeiter("Messe", "Mia");
@@ -167,8 +166,8 @@ namespace Tests.Personal
         [Fact]
         public void FremdpersonalMitDemKostensatzDerVorlageAngelegt()
         {
-            PersonalFixture.NeuerMitarbeiter("Vorlage", "Volker");
-            DbConnection.Current.nonquery("INSERT IGNORE INTO leiharbeiter (LeihArbID, aName, Nummer, fpKostensatz) VALUES (1, 'Vorlage', 0, 38.5)");
+            // der Kostensatz in der Vorlage des Fremdpersonals
+            DbConnection.Current.nonquery("UPDATE leiharbeiter SET fpKostensatz = 38.5 WHERE LeihArbID = 1");
             var leih = new PersonalModul.Leiharbeiter.Leiharbeiter(); // legt den Satz aus der Vorlage LeihArbID 1 an
             leih.LeaveEditmode();
 
@@ -349,7 +348,7 @@ namespace Tests.Personal
         [Fact]
         public void BewerberWirdEingestelltMitArbeitshistorie()
         {
-            PersonalFixture.NeuerMitarbeiter("Vorlage", "Vera"); // legt die Vorlage PersID 1 an
+            // der Urlaubsanspruch in der Vorlage PersID 1
             DbConnection.Current.nonquery("UPDATE personal SET fpAnzUtage=28 WHERE PersID=1");
             var bewerber = new PersonalModul.Mitarbeiter(true); // legt den Satz gleich an, Eintritt heute
             var vorher = Daten.VerweisManager.Instanz;
@@ -392,7 +391,6 @@ namespace Tests.Personal
         [Fact]
         public void ProjektstundenDerPersonGebuchtUndGeladen()
         {
-            DbConnection.Current.nonquery("INSERT IGNORE INTO marketingeinrichtung (MarketingeinrichtungID) VALUES (1)");
             int persID = PersonalFixture.NeuerMitarbeiter("Stunden", "Stefan");
             var benutzer = WindowsControlLibrary.Benutzerverwaltung.User.Current;
             benutzer.Benutzertyp = WindowsControlLibrary.Benutzerverwaltung.Benutzertyp.Mitarbeiter;
@@ -502,7 +500,6 @@ namespace Tests.Personal
         [Fact]
         public void ProjektMitAufgabenWirdGespeichertUndGeladen()
         {
-            DbConnection.Current.nonquery("INSERT IGNORE INTO marketingeinrichtung (MarketingeinrichtungID) VALUES (1)");
             // Verantwortlicher neuer Aufgaben ist der Mitarbeiter des angemeldeten Benutzers
             int persID = PersonalFixture.NeuerMitarbeiter("Planer", "Paula");
             var benutzer = WindowsControlLibrary.Benutzerverwaltung.User.Current;

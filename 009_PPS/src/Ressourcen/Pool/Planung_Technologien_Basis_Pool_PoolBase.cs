@@ -302,6 +302,9 @@ namespace PPS.Ressourcen.Pool
 			IsNew = true;
 			Modified = true;
 			poolTyp = pt;
+			// a new pool calculates with its cheapest resource and plans it first, as its row starts
+			berechnungsmethode = PoolKostenBerechnung.Niedrigster;
+			planungMethode = Planungsmethode.Billigst;
 			try
 			{
 				// Header row, pool row and the back reference must be written together; any
