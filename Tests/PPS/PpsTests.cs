@@ -24,9 +24,10 @@ namespace Tests.Pps
         public PpsFixture()
         {
             ErsterBenutzer(this);
-            // namen/stamm: die Einheiten, die der Code nach ID nennt (s, min, h, Tag, kg, m²), bis ihr Besitzer sie ausliefert
-            Mysql($"USE `{Name}`; INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez, KategorieID, fpFaktor) VALUES (11, 's', 'Sekunde', 2, 1), (12, 'min', 'Minute', 2, 60), " +
-                "(13, 'h', 'Stunde', 2, 3600), (14, 'd', 'Tag', 2, 86400), (19, 'kg', 'Kilogramm', 3, 1), (23, 'm²', 'Quadratmeter', 4, 1);");
+            // namen/stamm: die Einheiten, die der Code nach ID nennt (s, min, h, Tag, kg, m²), der Tag als Standardeinheit der Zeit
+            // (Lieferzeit einer neuen Materialposition), bis ihr Besitzer sie ausliefert
+            Mysql($"USE `{Name}`; INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez, KategorieID, fpFaktor, bDefault) VALUES (11, 's', 'Sekunde', 2, 1, 0), (12, 'min', 'Minute', 2, 60, 0), " +
+                "(13, 'h', 'Stunde', 2, 3600, 0), (14, 'd', 'Tag', 2, 86400, 1), (19, 'kg', 'Kilogramm', 3, 1, 0), (23, 'm²', 'Quadratmeter', 4, 1, 0);");
             // rewe: die Währung des Mandanten, die FiBu-Einrichtung, die ein Artikel liest (SKR03, Geschäftsjahr, Steuerschlüssel 0,
             // Sammelkonten), und die Standardzahlungsbedingung; wawischema: das Standardlager mit Bereich und Platz; bis ihre
             // Besitzer sie ausliefern
@@ -563,6 +564,40 @@ namespace Tests.Pps
             finally
             {
                 Daten.Basis.Formulare.VerweisManager.Instanz = vorher;
+                u.LogoutEx(true);
+            }
+        }
+
+        // Issue 29.1: die Kalkulation rechnet das Material der Positionen: 3 Zapfen je Stück (manueller EKP 2,50) geben nach dem
+        // Lagerdurchschnitt (Vorgabe; der Zapfen hat keinen Bestand) 0, mit dem Schema "EKP manuell" ab 10 Stück 75,00.
+        [Fact]
+        public void KalkulationRechnetDasMaterial()
+        {
+            User u = Anmelden();
+            try
+            {
+                var stück = WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.GetEinheitByID(32);
+                var zapfen = NeueTechnologie(u, "Zapfen").Variante;
+                var tech = NeueTechnologie(u, "Achse");
+                tech.QueryEditmode();
+                var pos = (PPS.Planung.Technologien.PositionenUndCollections.TechnologiePosition)tech.Positioncollection[0];
+                new PPS.Planung.Technologien.PositionenUndCollections.MaterialZuordnung.MaterialPosition(pos, zapfen.ID)
+                    { MengeVar = new WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit(3m, stück), EKP = 2.5m };
+                pos.MaterialCollection.Update(pos.PosID);
+                tech.LeaveEditmode();
+
+                var kalk = Daten.Pps.VerweisManager.Instanz.CreateKalkulation(null, new WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit(10m, stück), new PPS.Planung.Technologien.Technologie(tech.ID), false, null);
+                Assert.Equal(0m, kalk.KalkulationCollection[0].GesamtKostenMaterial);
+                var einrichtung = PPSEinrichtung.GetEinrichtung();
+                einrichtung.QueryEditmode();
+                einrichtung.SetPPSKalkulationsSchema(PPSEinrichtungKalkSchema.EKPManuell);
+                einrichtung.Save();
+                einrichtung.LeaveEditmode();
+                kalk = Daten.Pps.VerweisManager.Instanz.CreateKalkulation(null, new WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit(10m, stück), new PPS.Planung.Technologien.Technologie(tech.ID), false, null);
+                Assert.Equal((75m, 75m), (kalk.KalkulationCollection[0].GesamtKostenMaterial, kalk.KalkulationCollection[0].Selbstkosten));
+            }
+            finally
+            {
                 u.LogoutEx(true);
             }
         }

@@ -1182,9 +1182,9 @@ namespace WaWi.Artikel.Artikelstamm
 				qry.Where(leo.VariantenID == ID);
 				IList sr = DbConnection.Current.getSingleRow_Raw(qry.QueryString);
 				DurchschnittEKP_Cached_Set = CacheEKP;
-				// The SQL division returns NULL when no stock objects exist; an empty row maps to
-				// 0 so EKP can fall back to the last purchase price.
-				return DurchschnittEKP_Cached = (sr == null || sr.Count == 0) ? 0 : Convert.ToDecimal(sr[0]);
+				// The SQL division returns NULL when no stock objects exist; that and an empty row map
+				// to 0 so EKP can fall back to the last purchase price.
+				return DurchschnittEKP_Cached = (sr == null || sr.Count == 0 || sr[0] is DBNull) ? 0 : Convert.ToDecimal(sr[0]);
 			}
 		}
 
