@@ -119,8 +119,8 @@ namespace Tests.Pps
         }
 
         // Druck der Kalkulation: die Vorschau verweigert ohne Lizenz; der Druck führt die für die Kalkulation gesperrten
-        // Arbeitsgänge auf (eine Zeile je Arbeitsgang, ihre Zahl steht an jeder Staffel). Die Staffeln selbst rechnet die
-        // Kalkulation (Job 2) noch nicht: ihre Arbeitsgangsgrundlagen haben keinen Ausschuss, solche Staffeln lässt der Druck aus.
+        // Arbeitsgänge auf (eine Zeile je Arbeitsgang, ihre Zahl steht an jeder Staffel). Die Staffel hier ist nicht gerechnet
+        // (die Kalkulation prüft PpsKalkulationTests).
         [Fact]
         public void KalkulationDruck()
         {
