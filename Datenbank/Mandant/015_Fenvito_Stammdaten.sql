@@ -42,14 +42,27 @@ CREATE TABLE IF NOT EXISTS sprachstringfile (
 -- Verweise auf die Texte; das Laden der Einheit liest sie NULL-sicher als 0.
 ALTER TABLE `ppseinheit` MODIFY COLUMN `BezeichnungID` INT NULL, MODIFY COLUMN `BezeichnungMehrzahlID` INT NULL,
   MODIFY COLUMN `EinheitZeichenID` INT NULL;
--- Die Einheiten, die der Code über ihre ID (EinheitenTabelle-Konstanten) oder als Standard ihrer Kategorie
--- (EinheitenTabelle.GetStandardEinheit) verlangt: Tag (14, Rabatt, Lieferzeiten; Standard der Zeit), Kilogramm (19,
--- Standard des Gewichts), Meter (6, Standard der Länge, Lagerplatzmaße) und die leere Systemeinheit (90,
--- EinheitenTabelle.LeereEinheit, EinkaufsFaktor.Leer_EinkaufsFaktor; eine Menge ohne Einheit). Faktoren zur SI-Grundeinheit der Kategorie.
+-- Die Einheiten, die der Code über ihre ID verlangt (EinheitenTabelle-Konstanten 1-33; "müssen den Schlüsseln in ppseinheit
+-- entsprechen"), mit dem Standard je Kategorie (EinheitenTabelle.GetStandardEinheit: Meter, Tag – Lieferzeiten –, Kilogramm,
+-- Quadratmeter, Liter; Stück liefert 012_WaWi.sql) und die leere Systemeinheit (90, EinheitenTabelle.LeereEinheit,
+-- EinkaufsFaktor.Leer_EinkaufsFaktor; eine Menge ohne Einheit). Faktoren zur Grundeinheit der Kategorie (m, s, kg, m², l, Stück).
+ALTER TABLE `ppseinheit` MODIFY COLUMN `fpFaktor` DECIMAL(30,12) NOT NULL DEFAULT 1;
 INSERT IGNORE INTO `ppseinheit` (`EinheitID`, `aEinheitenzeichen`, `aBez`, `aBezeichnungMZ`, `KategorieID`, `fpFaktor`, `bDefault`, `bSystem`) VALUES
-  (6, 'm', 'Meter', 'Meter', 1, 1, 1, 0),
-  (14, 'd', 'Tag', 'Tage', 2, 86400, 1, 0),
-  (19, 'kg', 'Kilogramm', 'Kilogramm', 3, 1, 1, 0),
+  (1, 'nm', 'Nanometer', 'Nanometer', 1, 0.000000001, 0, 0), (2, 'µm', 'Mikrometer', 'Mikrometer', 1, 0.000001, 0, 0),
+  (3, 'mm', 'Millimeter', 'Millimeter', 1, 0.001, 0, 0), (4, 'cm', 'Zentimeter', 'Zentimeter', 1, 0.01, 0, 0),
+  (5, 'dm', 'Dezimeter', 'Dezimeter', 1, 0.1, 0, 0), (6, 'm', 'Meter', 'Meter', 1, 1, 1, 0), (7, 'km', 'Kilometer', 'Kilometer', 1, 1000, 0, 0),
+  (8, 'ns', 'Nanosekunde', 'Nanosekunden', 2, 0.000000001, 0, 0), (9, 'µs', 'Mikrosekunde', 'Mikrosekunden', 2, 0.000001, 0, 0),
+  (10, 'ms', 'Millisekunde', 'Millisekunden', 2, 0.001, 0, 0), (11, 's', 'Sekunde', 'Sekunden', 2, 1, 0, 0),
+  (12, 'min', 'Minute', 'Minuten', 2, 60, 0, 0), (13, 'h', 'Stunde', 'Stunden', 2, 3600, 0, 0), (14, 'd', 'Tag', 'Tage', 2, 86400, 1, 0),
+  (15, 'a', 'Jahr', 'Jahre', 2, 31536000, 0, 0),
+  (16, 'µg', 'Mikrogramm', 'Mikrogramm', 3, 0.000000001, 0, 0), (17, 'mg', 'Milligramm', 'Milligramm', 3, 0.000001, 0, 0),
+  (18, 'g', 'Gramm', 'Gramm', 3, 0.001, 0, 0), (19, 'kg', 'Kilogramm', 'Kilogramm', 3, 1, 1, 0), (20, 't', 'Tonne', 'Tonnen', 3, 1000, 0, 0),
+  (21, 'mm²', 'Quadratmillimeter', 'Quadratmillimeter', 4, 0.000001, 0, 0), (22, 'cm²', 'Quadratzentimeter', 'Quadratzentimeter', 4, 0.0001, 0, 0),
+  (23, 'm²', 'Quadratmeter', 'Quadratmeter', 4, 1, 1, 0), (24, 'ha', 'Hektar', 'Hektar', 4, 10000, 0, 0),
+  (25, 'km²', 'Quadratkilometer', 'Quadratkilometer', 4, 1000000, 0, 0),
+  (26, 'nl', 'Nanoliter', 'Nanoliter', 5, 0.000000001, 0, 0), (27, 'µl', 'Mikroliter', 'Mikroliter', 5, 0.000001, 0, 0),
+  (28, 'ml', 'Milliliter', 'Milliliter', 5, 0.001, 0, 0), (29, 'l', 'Liter', 'Liter', 5, 1, 1, 0), (30, 'hl', 'Hektoliter', 'Hektoliter', 5, 100, 0, 0),
+  (31, 'Ml', 'Megaliter', 'Megaliter', 5, 1000000, 0, 0), (33, 'Dtz', 'Dutzend', 'Dutzend', 6, 12, 0, 0),
   (90, '', '', '', 6, 1, 0, 1);
 
 -- stamm: Kontaktdaten der Geschäftspartner (Tabelle kunden aus 012_WaWi.sql) mit '' vorbelegt: Geschäftspartner liest sie

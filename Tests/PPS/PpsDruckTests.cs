@@ -24,11 +24,11 @@ namespace Tests.Pps
     // Issue 12, Job 11: Drucke der Produktionsplanung (Technologie, Kalkulation, Laufkarten) und Spezialberichte, hinter der
     // Anmeldung. Die Druckvorschau (Formularfenster aus 019) verweigert ohne Lizenz; geprüft werden die Verweigerung und die
     // Daten, die der Druck zeigen würde.
-    public class PpsDruckTests : IClassFixture<Tests.Fenvito.MandantFixture>
+    public class PpsDruckTests : IClassFixture<PpsFixture>
     {
-        private readonly Tests.Fenvito.MandantFixture m;
+        private readonly PpsFixture m;
 
-        public PpsDruckTests(Tests.Fenvito.MandantFixture f) => m = f;
+        public PpsDruckTests(PpsFixture f) => m = f;
 
         // Ruft einen Druck mit dem Formularfenster und einem VerweisManager auf, dessen Meldungen auf die Konsole gehen;
         // gibt die Meldungen zurück.
@@ -54,20 +54,8 @@ namespace Tests.Pps
             return text.ToString();
         }
 
-        // Mandant wie beim Start eingerichtet: Einheiten (Währung und FiBu-Parameter, die Variante.Load im Basisartikel liest, liefert Datenbank/ mit)
         private User Anmelden()
         {
-            var p = m.Prüfung;
-            if (Convert.ToInt32(p.getScalar("SELECT COUNT(*) FROM einkauffaktor WHERE EKFaktorID = 801")) == 0)
-            {
-                if (Convert.ToInt32(p.getScalar("SELECT @@lower_case_table_names")) == 0)
-                    p.nonquery("CREATE VIEW ZephirEinrichtung AS SELECT * FROM zephireinrichtung");
-                p.nonquery("UPDATE mandant SET aZephirVersion='2.2.13'");
-                p.nonquery("INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez, KategorieID, fpFaktor) VALUES (11, 's', 'Sekunde', 2, 1), (12, 'min', 'Minute', 2, 60), (14, 'd', 'Tag', 2, 86400), (32, 'Stk', 'Stück', 6, 1)");
-                p.nonquery("INSERT IGNORE INTO wawieinrichtung (WaWiEinrichtungID) VALUES (1)");
-                p.nonquery("INSERT IGNORE INTO lagereinrichtung (LagerEinrichtungID) VALUES (1)");
-                p.nonquery("INSERT INTO einkauffaktor (EKFaktorID, fpEKMenge, EkEinheitID) VALUES (801, 1, 32)");
-            }
             User u = m.Anmelden();
             WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.Neuladen();
             WindowsControlLibrary.ZephirEinrichtung.ZephirEinrichtung.ResetCache();
@@ -82,7 +70,7 @@ namespace Tests.Pps
             var tech = new Technologie(false) { Bezeichnung = "Welle", Bearbeiter = u, Losgröße = new WertEinheit(1m, stück) };
             tech.Save(null, true);
             int ba = m.Prüfung.InsertValues_ID("basisartikel", new Parameter("VkEinheitID", 32), new Parameter("eVkEinheitModus", 1),
-                new Parameter("EKFaktorID", 801), new Parameter("deziLohnminuten", 0), new Parameter("garantieEK", 0), new Parameter("garantieVK", 0),
+                new Parameter("EKFaktorID", 1), new Parameter("deziLohnminuten", 0), new Parameter("garantieEK", 0), new Parameter("garantieVK", 0),
                 new Parameter("aFakturahinweis", ""), new Parameter("aZeichnungsnummer", "Z-100"));
             m.Prüfung.InsertValues("varianten", new Parameter("BasisArtikelID", ba), new Parameter("aArtikelNummer", "W-1"), new Parameter("aBez", "Welle"),
                 new Parameter("TechnologieID", tech.ID));
@@ -131,8 +119,8 @@ namespace Tests.Pps
         }
 
         // Druck der Kalkulation: die Vorschau verweigert ohne Lizenz; der Druck führt die für die Kalkulation gesperrten
-        // Arbeitsgänge auf (eine Zeile je Arbeitsgang, ihre Zahl steht an jeder Staffel). Die Staffeln selbst rechnet die
-        // Kalkulation (Job 2) noch nicht: ihre Arbeitsgangsgrundlagen haben keinen Ausschuss, solche Staffeln lässt der Druck aus.
+        // Arbeitsgänge auf (eine Zeile je Arbeitsgang, ihre Zahl steht an jeder Staffel). Die Staffel hier ist nicht gerechnet
+        // (die Kalkulation prüft PpsKalkulationTests).
         [Fact]
         public void KalkulationDruck()
         {
@@ -146,9 +134,6 @@ namespace Tests.Pps
                 ((KalkAGGrundlagen)kalk.KalkulationsGrundlagen[1]).Kalkulationssperre = true;
                 var staffel = kalk.KalkulationCollection.Add();
                 staffel.MengeAb = new WertEinheit(10m, tech.Losgröße.AktEinheit);
-                // die Nettodurchlaufzeiten setzt der Kalkulator nur mit eingeschalteter Durchlaufzeit; gespeichert wird die Staffel immer
-                staffel.GesamtDurchlaufzeitNetto = 0;
-                staffel.DurchlaufzeitAnteilFL = 0;
                 var staffeln = new ArrayList { staffel };
                 object vorschau = null;
                 string meldung = MitVorschau(() => vorschau = PPS.Planung.Technologien.TechnologieDruck.KalkulationDrucken(staffeln, kalk));

@@ -12,28 +12,51 @@ using PPS.Planung.Technologien.Kalkulation;
 using PPS.Planung.Technologien.Logging;
 using PPS.Ressourcen.Mitarbeiter;
 using WindowsControlLibrary.Benutzerverwaltung;
+using WindowsControlLibrary.SpecialControls.Einheiten;
 using Xunit;
 
 namespace Tests.Pps
 {
-    internal static class PpsMandant
+    // Der Mandant von Tests.Fenvito.MandantFixture mit Datenbank/Erster_Benutzer.sql (die Programmversion der Mandantenzeile,
+    // die die PPS-Einrichtung liest; stamm: bis MandantFixture die Datei selbst ausführt) und den Grundzeilen anderer Teile
+    public class PpsFixture : Tests.Fenvito.MandantFixture
     {
-        // was jeder PPS-Mandant der Tests braucht: die Ansicht ZephirEinrichtung (bei Groß-/Kleinschreibung), Euro, Version
-        public static void Grunddaten(DbConnection p)
+        public PpsFixture()
         {
-            if (Convert.ToInt32(p.getScalar("SELECT @@lower_case_table_names")) == 0)
-                p.nonquery("CREATE VIEW ZephirEinrichtung AS SELECT * FROM zephireinrichtung");
-            p.nonquery("INSERT INTO waehrung (aKuerzel, fpKurs, bStandard, aWaehrung) VALUES ('EUR', 1, 1, 'Euro')");
-            p.nonquery("UPDATE mandant SET WaehrungID=LAST_INSERT_ID(), aZephirVersion='2.2.13'");
+            ErsterBenutzer(this);
+            // namen/stamm: die Einheiten, die der Code nach ID nennt (s, min, h, Tag, kg, m²), der Tag als Standardeinheit der Zeit
+            // (Lieferzeit einer neuen Materialposition), bis ihr Besitzer sie ausliefert
+            Mysql($"USE `{Name}`; INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez, KategorieID, fpFaktor, bDefault) VALUES (11, 's', 'Sekunde', 2, 1, 0), (12, 'min', 'Minute', 2, 60, 0), " +
+                "(13, 'h', 'Stunde', 2, 3600, 0), (14, 'd', 'Tag', 2, 86400, 1), (19, 'kg', 'Kilogramm', 3, 1, 0), (23, 'm²', 'Quadratmeter', 4, 1, 0);");
+            // rewe: die Währung des Mandanten, die FiBu-Einrichtung, die ein Artikel liest (SKR03, Geschäftsjahr, Steuerschlüssel 0,
+            // Sammelkonten), und die Standardzahlungsbedingung; wawischema: das Standardlager mit Bereich und Platz; bis ihre
+            // Besitzer sie ausliefern
+            Mysql($"USE `{Name}`; INSERT INTO waehrung (WaehrungID, aKuerzel, aBezeichnung, fpKurs, bStandard, aWaehrung, aWKZ, dateRefDatum, dateAktDatum) " +
+                "VALUES (1, 'EUR', 'Euro', 1, 1, 'Euro', 'EUR', '2026-01-01', '2026-01-01'); UPDATE mandant SET WaehrungID = 1;\n" +
+                "INSERT INTO steuerschluessel (SteuerschluesselID, Nummer, aBezeichnung, SKRNummer, bAktiv) VALUES (1, 0, 'ohne Steuer', 3, 1);\n" +
+                "INSERT INTO sachkonto (SachKontoID, Nummer, SKRNummer, Jahr, aBezeichnung) VALUES (1, '1600', 3, 2026, '1600'), (2, '1400', 3, 2026, '1400'), (3, '3400', 3, 2026, '3400'), (4, '8400', 3, 2026, '8400');\n" +
+                "INSERT INTO geschaeftsjahr (JahrID, aBezeichnung, dateBeginn, dateEnde, eJahrTyp) VALUES (1, '2026', '2026-01-01', '2026-12-31', 1);\n" +
+                "INSERT INTO fibuparameter (FiBuParameterID, eSKR, eKontonummern, bEingerichtet, GeschaeftsJahrID, StSchlEinkaufID, StSchlVerkaufID, KontoVerbindlichkeiten, KontoForderungen, KontoKosten, KontoErloese) " +
+                "VALUES (1, 3, 4, 1, 1, 1, 1, 1, 2, 3, 4);\n" +
+                "INSERT INTO zahlungsbedingungen (ZBEDID, aMatchcode, NettoTage) VALUES (1, 'sofort netto', 0);\n" +
+                "INSERT INTO lagerort (LagerortID, aBez, eTyp, AnschriftID) VALUES (1, 'Haupt', 1, 1); INSERT INTO lagerbereich (LagerBereichID, LagerOrtID, aBez, bDefault) VALUES (1, 1, 'Halle', 1);\n" +
+                "INSERT INTO lagerplatz (LagerplatzID, LagerbereichID, LagerOrtID, Nummer, aBez, bDefault) VALUES (1, 1, 1, '1', 'Regal A', 1); UPDATE lagereinrichtung SET StandardlagerID = 1;");
+        }
+
+        public static void ErsterBenutzer(Tests.Fenvito.MandantFixture m)
+        {
+            string wurzel = System.IO.Path.GetDirectoryName(typeof(PpsFixture).Assembly.Location);
+            while (!System.IO.File.Exists(System.IO.Path.Combine(wurzel, "Datenbank", "Erster_Benutzer.sql"))) wurzel = System.IO.Path.GetDirectoryName(wurzel);
+            Mysql($"USE `{m.Name}`;\n" + System.IO.File.ReadAllText(System.IO.Path.Combine(wurzel, "Datenbank", "Erster_Benutzer.sql")));
         }
     }
 
-    // Jobs der Produktionsplanung hinter der Anmeldung, im Mandanten von Tests.Fenvito.MandantFixture
-    public class PpsTests : IClassFixture<Tests.Fenvito.MandantFixture>
+    // Jobs der Produktionsplanung hinter der Anmeldung, im Mandanten von PpsFixture
+    public class PpsTests : IClassFixture<PpsFixture>
     {
-        private readonly Tests.Fenvito.MandantFixture m;
+        private readonly PpsFixture m;
 
-        public PpsTests(Tests.Fenvito.MandantFixture f) => m = f;
+        public PpsTests(PpsFixture f) => m = f;
 
         // Issue 12, Job 12: Änderungsprotokoll: ein Eintrag wird mit dem angemeldeten Anwender geschrieben und zum Datensatz gelesen.
         [Fact]
@@ -168,7 +191,6 @@ namespace Tests.Pps
         [Fact]
         public void ArbeitsgangAnlegenSpeichernKopieren()
         {
-            m.Prüfung.nonquery("INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez) VALUES (14, 'd', 'Tag'), (32, 'Stk', 'Stück')");
             User u = m.Anmelden();
             try
             {
@@ -200,7 +222,6 @@ namespace Tests.Pps
         [Fact]
         public void EntnahmevorschlagNurMitReservierungGespeichert()
         {
-            m.Prüfung.nonquery("INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez) VALUES (14, 'd', 'Tag'), (32, 'Stk', 'Stück')");
             User u = m.Anmelden();
             try
             {
@@ -229,11 +250,11 @@ namespace Tests.Pps
 
     // Issue 12, Job 3 (Teil): die Technologie, aus der Fertigungsauftrag.CreateFertigungsauftrag einen Auftrag erstellt
     // (Aufträge mit Basisartikel: PpsAuftragTests).
-    public class PpsFertigungsauftragTests : IClassFixture<Tests.Fenvito.MandantFixture>
+    public class PpsFertigungsauftragTests : IClassFixture<PpsFixture>
     {
-        private readonly Tests.Fenvito.MandantFixture m;
+        private readonly PpsFixture m;
 
-        public PpsFertigungsauftragTests(Tests.Fenvito.MandantFixture f) => m = f;
+        public PpsFertigungsauftragTests(PpsFixture f) => m = f;
 
         // Eine Technologie wird angelegt und (schnell, ohne Basisartikel) gespeichert; ohne Positionen erstellt
         // CreateFertigungsauftrag keinen Auftrag. Eine Position mit einem Arbeitsgang wird gespeichert und mit der
@@ -242,8 +263,6 @@ namespace Tests.Pps
         public void TechnologieMitPositionGeladen_OhnePositionKeinAuftrag()
         {
             var p = m.Prüfung;
-            PpsMandant.Grunddaten(p);
-            p.nonquery("INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez) VALUES (11, 's', 'Sekunde'), (12, 'min', 'Minute'), (14, 'd', 'Tag'), (32, 'Stk', 'Stück')");
             var vm = Daten.VerweisManager.Instanz;
             var ppsVm = Daten.Pps.VerweisManager.Instanz;
             User u = m.Anmelden();
@@ -294,35 +313,12 @@ namespace Tests.Pps
         }
     }
 
-    // Issue 12, Jobs 3 und 4: Fertigungsaufträge aus einer Technologie mit Basisartikel (Mustersatz Artikel 1, FiBu eingerichtet)
-    public class PpsAuftragTests : IClassFixture<Tests.Fenvito.MandantFixture>
+    // Issue 12, Jobs 3 und 4: Fertigungsaufträge aus einer Technologie mit Basisartikel
+    public class PpsAuftragTests : IClassFixture<PpsFixture>
     {
-        private readonly Tests.Fenvito.MandantFixture m;
+        private readonly PpsFixture m;
 
-        public PpsAuftragTests(Tests.Fenvito.MandantFixture f)
-        {
-            m = f;
-            var p = m.Prüfung;
-            if (Convert.ToInt64(p.getScalar("SELECT COUNT(*) FROM sachkonto")) > 0)
-                return;
-            if (Convert.ToInt32(p.getScalar("SELECT @@lower_case_table_names")) == 0)
-                p.nonquery("CREATE VIEW ZephirEinrichtung AS SELECT * FROM zephireinrichtung");
-            // die Sammel-, Kosten- und Erlöskonten der FiBu-Einrichtung (der Artikel liest sie) sind die Sachkonten des Tests
-            Func<string, int> konto = nr => p.InsertValues_ID("sachkonto", new Parameter("Nummer", nr), new Parameter("SKRNummer", 3), new Parameter("Jahr", 2026), new Parameter("aBezeichnung", nr));
-            p.nonquery("UPDATE fibuparameter SET KontoVerbindlichkeiten=?, KontoForderungen=?, KontoKosten=?, KontoErloese=?",
-                new Parameter("v", konto("1600")), new Parameter("f", konto("1400")), new Parameter("k", konto("3400")), new Parameter("e", konto("8400")));
-            p.nonquery("UPDATE mandant SET aZephirVersion='2.2.13'");
-            p.nonquery("INSERT INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez, KategorieID, fpFaktor) VALUES (11, 's', 'Sekunde', 2, 1), (12, 'min', 'Minute', 2, 60), (14, 'd', 'Tag', 2, 86400), (19, 'kg', 'Kilogramm', 3, 1), (32, 'Stk', 'Stück', 6, 1) " +
-                "ON DUPLICATE KEY UPDATE KategorieID = VALUES(KategorieID), fpFaktor = VALUES(fpFaktor)");
-            // Stück ist die Standardeinheit der Mengen (Entnahmemenge einer neuen Baugruppenposition)
-            p.nonquery("UPDATE ppseinheit SET bDefault = 1 WHERE EinheitID = 32");
-            // der Mustersatz Artikel 1 (mit seiner Standardvariante), den new Basisartikel(User) kopiert (wo das Schema ihn
-            // noch nicht mitbringt), mit Faktor 1 von Lager- zu PPS-Einheit
-            p.nonquery("INSERT IGNORE INTO einkauffaktor (EKFaktorID, fpEKMenge, EkEinheitID) VALUES (1, 1, 32)");
-            p.nonquery("INSERT IGNORE INTO basisartikel (BasisArtikelID, VkEinheitID, PPSEinheitID, eVkEinheitModus, EKFaktorID, deziLohnminuten, GarantieEK, GarantieVK, aFakturahinweis) VALUES (1, 32, 32, 1, 1, 0, 0, 0, '')");
-            p.nonquery("UPDATE basisartikel SET fpFaktorVKzuPPS = 1 WHERE BasisArtikelID = 1");
-            p.nonquery("INSERT IGNORE INTO varianten (VariantenID, BasisArtikelID, aArtikelNummer, aBez) VALUES (1, 1, '', 'Vorgabe')");
-        }
+        public PpsAuftragTests(PpsFixture f) => m = f;
 
         private User Anmelden()
         {
@@ -410,11 +406,14 @@ namespace Tests.Pps
                     new WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit(8m, geladen.Sollmenge.AktEinheit), null, false);
                 Assert.Equal(8m, ag.SollGesamtmenge.Wert);
                 Assert.Equal(8m, ag.SollAgDurchläufe);
+                // Issue 29.2: auch die Hauptposition des Auftrags trägt die neue Menge, gespeichert
+                Assert.Equal(8m, new PPS.Fertigungsaufträge.Fertigungsauftrag(fa.ID).HauptPosition.SollGesamtmenge.Wert);
 
-                // gelöscht: der Auftrag mit seiner Technologiekopie, die Stammtechnologie bleibt
+                // gelöscht: der Auftrag mit seinen Positionen und seiner Technologiekopie, die Stammtechnologie bleibt
                 int kopie = geladen.Technologie.ID;
                 geladen.Delete();
                 Assert.Equal(0L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM fertigungsauftrag WHERE AuftragID = ?", new Parameter("id", fa.ID))));
+                Assert.Equal(0L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM fertigungsauftragsposition WHERE AuftragID = ?", new Parameter("id", fa.ID))));
                 Assert.Equal(0L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM technologie WHERE TechnologieID = ?", new Parameter("id", kopie))));
                 Assert.Equal("Welle", new PPS.Planung.Technologien.Technologie(tech.ID).Bezeichnung);
             }
@@ -450,6 +449,53 @@ namespace Tests.Pps
                 fa.MengenVerrechnen(PPS.Fertigungsaufträge.Fertigungsauftrag.POSITIONEN_UND_UA_SPEICHERN,
                     new WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit(8m, stück), null, false);
                 Assert.Equal(16m, new PPS.Fertigungsaufträge.Fertigungsauftrag(ua.ID).Sollmenge.Wert);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Issue 29.3: die Disposition eines Auftrags, aus dem schon Material entnommen wurde, wird gelöscht: die Entnahme geht
+        // mit einer Gegenbuchung (durchgeführt 3) zum Zeitpunkt des Löschens zurück.
+        [Fact]
+        public void DispositionNachEntnahmeGeloescht()
+        {
+            User u = Anmelden();
+            try
+            {
+                var fa = NeuerAuftrag(u, NeueTechnologie(u, "Kolben"));
+                // die Entnahme von 3 Stück für den Arbeitsgang, wie der Materialentnahmeschein sie bucht
+                m.Prüfung.InsertValues("entnahmeeinlagerungzuo", new Parameter("PositionID", fa.HauptPosition.UnterPositionen[0].ID), new Parameter("AuftragID", fa.ID),
+                    new Parameter("LagerplatzID", 1), new Parameter("fpMenge", 3m), new Parameter("fpMengeWE", 32), new Parameter("bDurchgefuehrt", 1),
+                    new Parameter("bEntnahme", 1), new Parameter("dateEintrag", new DateTime(2026, 3, 2)));
+
+                Assert.True(fa.DispositionManager.DispositionLöschen(false, false));
+                var gegenbuchung = m.Prüfung.getSingleRow_Raw("SELECT fpMenge, dateEintrag FROM entnahmeeinlagerungzuo WHERE bDurchgefuehrt = 3 AND AuftragID = ?", new Parameter("id", fa.ID));
+                Assert.Equal(-3m, Convert.ToDecimal(gegenbuchung[0]));
+                Assert.Equal(DateTime.Today, Convert.ToDateTime(gegenbuchung[1]).Date);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Issue 26: der Materialentnahmeschein eines Auftrags entsteht beim ersten Abruf mit der nächsten Nummer und wird danach
+        // mit seinem Auftrag wiedergefunden.
+        [Fact]
+        public void MaterialentnahmescheinZumAuftrag()
+        {
+            User u = Anmelden();
+            try
+            {
+                var erster = PPS.Fertigungsaufträge.Lagerverwaltung.Materialentnahmeschein.GenerateMaterialEntnahmescheinFürAuftragID(NeuerAuftrag(u, NeueTechnologie(u, "Ring")).ID);
+                var fa = NeuerAuftrag(u, NeueTechnologie(u, "Scheibe"));
+                var schein = PPS.Fertigungsaufträge.Lagerverwaltung.Materialentnahmeschein.GenerateMaterialEntnahmescheinFürAuftragID(fa.ID);
+                Assert.Equal(Convert.ToInt32(erster.Materialentnahmescheinnummer) + 1, Convert.ToInt32(schein.Materialentnahmescheinnummer));
+
+                var wieder = PPS.Fertigungsaufträge.Lagerverwaltung.Materialentnahmeschein.GenerateMaterialEntnahmescheinFürAuftragID(fa.ID);
+                Assert.Equal((schein.ID, fa.ID), (wieder.ID, wieder.Fertigungsauftrag.ID));
             }
             finally
             {
@@ -522,6 +568,40 @@ namespace Tests.Pps
             }
         }
 
+        // Issue 29.1: die Kalkulation rechnet das Material der Positionen: 3 Zapfen je Stück (manueller EKP 2,50) geben nach dem
+        // Lagerdurchschnitt (Vorgabe; der Zapfen hat keinen Bestand) 0, mit dem Schema "EKP manuell" ab 10 Stück 75,00.
+        [Fact]
+        public void KalkulationRechnetDasMaterial()
+        {
+            User u = Anmelden();
+            try
+            {
+                var stück = WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.GetEinheitByID(32);
+                var zapfen = NeueTechnologie(u, "Zapfen").Variante;
+                var tech = NeueTechnologie(u, "Achse");
+                tech.QueryEditmode();
+                var pos = (PPS.Planung.Technologien.PositionenUndCollections.TechnologiePosition)tech.Positioncollection[0];
+                new PPS.Planung.Technologien.PositionenUndCollections.MaterialZuordnung.MaterialPosition(pos, zapfen.ID)
+                    { MengeVar = new WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit(3m, stück), EKP = 2.5m };
+                pos.MaterialCollection.Update(pos.PosID);
+                tech.LeaveEditmode();
+
+                var kalk = Daten.Pps.VerweisManager.Instanz.CreateKalkulation(null, new WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit(10m, stück), new PPS.Planung.Technologien.Technologie(tech.ID), false, null);
+                Assert.Equal(0m, kalk.KalkulationCollection[0].GesamtKostenMaterial);
+                var einrichtung = PPSEinrichtung.GetEinrichtung();
+                einrichtung.QueryEditmode();
+                einrichtung.SetPPSKalkulationsSchema(PPSEinrichtungKalkSchema.EKPManuell);
+                einrichtung.Save();
+                einrichtung.LeaveEditmode();
+                kalk = Daten.Pps.VerweisManager.Instanz.CreateKalkulation(null, new WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit(10m, stück), new PPS.Planung.Technologien.Technologie(tech.ID), false, null);
+                Assert.Equal((75m, 75m), (kalk.KalkulationCollection[0].GesamtKostenMaterial, kalk.KalkulationCollection[0].Selbstkosten));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
         // Job 10 (Regel): eine Preisanfrage für die Fremdleistung einer Technologieposition ohne Preisstaffel eines Lieferanten
         // wird abgewiesen; es entsteht weder ein WaWi-Beleg noch eine Zuordnung der Preisanfrage.
         [Fact]
@@ -551,8 +631,6 @@ namespace Tests.Pps
             try
             {
                 var pos = NeueTechnologie(u, "Flansch").Positioncollection[0];
-                // Standardzahlungsbedingung (wie Tests.WaWi.BelegJobTests)
-                m.Prüfung.nonquery("INSERT IGNORE INTO zahlungsbedingungen (ZBEDID, aMatchcode, NettoTage) VALUES (1, 'sofort netto', 0)");
                 m.Prüfung.nonquery("INSERT INTO kunden (KundenID, Nummer, aFirm1, eTyp) VALUES (9101, 79101, 'Galvanik Schulz', 2)");
                 m.Prüfung.nonquery("INSERT INTO rabatte (TechPosID, LieferantID, eWaWiBereich, eRabattTyp, fpAbMenge, fpPL1) VALUES (?, 9101, 1, 4, 10, 8)", new Parameter("p", pos.ID));
                 PPS.Fertigungsaufträge.Fremdleistung.FremdleistungController.PreisAnfrageAuslösen(pos, "", "Verzinken", "", "", "", null, false, false);
@@ -660,11 +738,11 @@ namespace Tests.Pps
     }
 
     // Issue 12, Job 2 (Kalkulation) hinter der Anmeldung.
-    public class PpsKalkulationTests : IClassFixture<Tests.Fenvito.MandantFixture>
+    public class PpsKalkulationTests : IClassFixture<PpsFixture>
     {
-        private readonly Tests.Fenvito.MandantFixture m;
+        private readonly PpsFixture m;
 
-        public PpsKalkulationTests(Tests.Fenvito.MandantFixture f) => m = f;
+        public PpsKalkulationTests(PpsFixture f) => m = f;
 
         private int NeueKalkulation(int technologieID, int nummer, bool aktuell)
         {
@@ -721,14 +799,69 @@ namespace Tests.Pps
                 u.LogoutEx(true);
             }
         }
+        // Issue 29.1: eine Technologie mit zwei Arbeitsgängen an einer Maschine (Rüsten 1,20, Bearbeiten 1,50 je Minute), wie
+        // das Auftragsfenster sie kalkuliert (CreateKalkulation, eine weitere Staffel mit dem Kalkulator): Rüsten 10 + 10 min,
+        // Bearbeiten 1 + 2 min je Stück geben ab 10 Stück 24 + 45 = 69,00, ab 25 Stück 24 + 112,50 = 136,50 Maschinenkosten.
+        [Fact]
+        public void KalkulationEinerTechnologieMitMaschine()
+        {
+            User u = m.Anmelden();
+            var vm = Daten.VerweisManager.Instanz;
+            var ppsVm = Daten.Pps.VerweisManager.Instanz;
+            try
+            {
+                Daten.VerweisManager.Instanz = new Logik.LogVerweisManager(Tools.ZephirPaket.Services, true);
+                Daten.Pps.VerweisManager.Instanz = new Logik.Pps.VerweisManager();
+                EinheitenTabelle.Neuladen();
+                WindowsControlLibrary.ZephirEinrichtung.ZephirEinrichtung.ResetCache();
+                PPSEinrichtung.ResetCache();
+                var stück = EinheitenTabelle.GetEinheitByID(32);
+                var minute = EinheitenTabelle.GetEinheitByID(12);
+                var maschine = new PPS.Ressourcen.Maschinen.Maschine();
+                maschine.Save();
+                maschine.LeaveEditmode();
+                var tech = new PPS.Planung.Technologien.Technologie(false) { Bezeichnung = "Welle", Bearbeiter = u, Losgröße = new WertEinheit(1m, stück) };
+                tech.Save(null, true);
+                foreach (var (nr, rüsten, jeStück) in new[] { (10, 10m, 1m), (20, 10m, 2m) })
+                {
+                    var ag = new PPS.Planung.Arbeitsgänge.Arbeitsgang { Bezeichnung = "AG " + nr };
+                    var zeiten = ag.Eigenleistung.Zeitobjekt;
+                    zeiten.TS = new WertEinheit(rüsten, minute);
+                    zeiten.TMP = new WertEinheit(jeStück, minute);
+                    zeiten.TWP = zeiten.TQ = zeiten.TT = new WertEinheit(0m, minute);
+                    ag.Eigenleistung.Modified = true;
+                    ag.Save();
+                    new PPS.Planung.Arbeitsgänge.EigenleistungRessourcen(ag, ag.Eigenleistung.EigenleistungID)
+                    { Ressource = maschine, Einrichter = true, Bearbeiter = true, KostenTAmin = 1.20m, KostenTSminMasch = 1.50m }.Save();
+                    var pos = new PPS.Planung.Technologien.PositionenUndCollections.TechnologiePosition(tech.Positioncollection, tech)
+                    { PositionsNummer = nr, Arbeitsgang = ag, KomponentID = ag.ID, BenötigteMenge = new WertEinheit(1m, stück), MengeVar = 1m };
+                    tech.Positioncollection.UpdateSinglePosition(pos, true);
+                }
+                tech = new PPS.Planung.Technologien.Technologie(tech.ID);
+
+                var kalk = Daten.Pps.VerweisManager.Instanz.CreateKalkulation(null, new WertEinheit(10m, stück), tech, false, null);
+                var zehn = kalk.KalkulationCollection[0];
+                Assert.Equal((69m, 69m, 0m, 0m), (zehn.Selbstkosten, zehn.GesamtKostenMaschine, zehn.GesamtKostenLohn, zehn.GesamtKostenMaterial));
+                var fünfundzwanzig = kalk.KalkulationCollection.Add();
+                fünfundzwanzig.MengeAb = new WertEinheit(25m, stück);
+                Assert.True(Kalkulator.KalkulierenOptional(fünfundzwanzig, kalk, true));
+                Assert.Equal((136.5m, 136.5m), (fünfundzwanzig.Selbstkosten, fünfundzwanzig.GesamtKostenMaschine));
+            }
+            finally
+            {
+                Daten.VerweisManager.Instanz = vm;
+                Daten.Pps.VerweisManager.Instanz = ppsVm;
+                u.LogoutEx(true);
+            }
+        }
     }
 
     // Issue 12, Job 9 (Ressourcen) hinter der Anmeldung, im eigenen Mandanten
-    public class PpsRessourcenTests : IClassFixture<Tests.Fenvito.MandantFixture>
+    public class PpsRessourcenTests : IClassFixture<PpsFixture>
     {
-        private readonly Tests.Fenvito.MandantFixture m;
+        private readonly PpsFixture m;
 
-        public PpsRessourcenTests(Tests.Fenvito.MandantFixture f) => m = f;
+        public PpsRessourcenTests(PpsFixture f) => m = f;
 
         // Die Arbeitskraft zu einem Mitarbeiter (CreatePpsArbeitskraft, wie PersonalBase.SavePost sie anlegt) bekommt Nummer
         // und Namen vom Personal und den Werkbereich 1; sie lädt über die Nummer, der Mitarbeiter gilt danach als Arbeitskraft.
@@ -739,12 +872,6 @@ namespace Tests.Pps
             User u = m.Anmelden();
             try
             {
-                m.Prüfung.nonquery("INSERT INTO werkbereich (WerkbereichID, aWerkBereichNummer, aMatchCode, dateErstelltAm, dateLetzteAenderung) VALUES (1, '1', 'Fertigung', NOW(), NOW())");
-                m.Prüfung.nonquery("INSERT INTO bereiche (aBez, aBemerkung, WerkbereichID, lft, rgt, root, typID, WaehrungID, fpEnergietarif, eNiederlassungstyp) VALUES ('Fertigung', '', 1, 1, 2, 1, 0, 0, 0, 0)");
-                // Wurzel der Arbeitskrafttypen (KategorieTyp.Arbeitskräfte), in die eine neue Arbeitskraft fällt
-                // die Shopware-Spalten, die Kategorie.Load liest (im Schema von 015 auf dem Zweig ctl schon ergänzt)
-                m.Prüfung.nonquery("ALTER TABLE kategorien ADD COLUMN IF NOT EXISTS SwGuid BINARY(16), ADD COLUMN IF NOT EXISTS SwTimestamp DATETIME(3), ADD COLUMN IF NOT EXISTS SwJson MEDIUMTEXT");
-                m.Prüfung.nonquery("INSERT INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez) VALUES (12, 'min', 'Minute'), (13, 'h', 'Stunde')");
                 WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.Neuladen();
                 int persID = Tests.Personal.PersonalFixture.NeuerMitarbeiter("Dreher", "Dora");
                 var ma = new PersonalModul.Mitarbeiter(persID);
@@ -768,14 +895,44 @@ namespace Tests.Pps
                 u.LogoutEx(true);
             }
         }
+
+        // Issue 26: ein Maschinenpool wird mit laufender Nummer angelegt und bekommt eine Maschine als Mitglied; über seine Nummer
+        // geladen hat er sie. Eine zweite Maschine mit der Nummer der ersten wird abgewiesen.
+        [Fact]
+        public void MaschinenpoolMitMaschineUndEindeutigeMaschinennummer()
+        {
+            User u = m.Anmelden();
+            try
+            {
+                WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.Neuladen();
+                var drehbank = new PPS.Ressourcen.Maschinen.Maschine();
+                drehbank.Save();
+                drehbank.LeaveEditmode();
+                var pool = new PPS.Ressourcen.Pool.Maschinenpool();
+                pool.PoolMemberHinzufügen(drehbank);
+                pool.Save();
+                pool.LeaveEditmode();
+
+                var geladen = new PPS.Ressourcen.Pool.Maschinenpool(pool.Nummer);
+                Assert.Equal(drehbank.ID, Assert.Single(geladen.MemberList).ID);
+
+                var fräse = new PPS.Ressourcen.Maschinen.Maschine { MaschinenNummer = drehbank.Nummer };
+                Assert.Throws<ApplicationException>(() => fräse.Save());
+                Assert.Equal(1L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM ressourcenheader WHERE TypID = 3 AND aNummer = ?", new Parameter("n", drehbank.Nummer))));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
     }
 
     // Issue 12, Job 8 (Feinplanung) hinter der Anmeldung, im eigenen Mandanten
-    public class PpsFeinplanungTests : IClassFixture<Tests.Fenvito.MandantFixture>
+    public class PpsFeinplanungTests : IClassFixture<PpsFixture>
     {
-        private readonly Tests.Fenvito.MandantFixture m;
+        private readonly PpsFixture m;
 
-        public PpsFeinplanungTests(Tests.Fenvito.MandantFixture f) => m = f;
+        public PpsFeinplanungTests(PpsFixture f) => m = f;
 
         // Eine Planungsvariante der Plantafel entsteht neben der Historie, wird gespeichert (Ersteller, Bearbeiter) und
         // wieder geladen; nur Varianten lassen sich löschen (von dem, der sie bearbeitet), die Historie nicht.
@@ -783,8 +940,6 @@ namespace Tests.Pps
         public void PlanungsvarianteAnlegenLadenLoeschen()
         {
             var p = m.Prüfung;
-            PpsMandant.Grunddaten(p);
-            p.nonquery("INSERT INTO personaleinrichtung (EinrichtungID) VALUES (1)");
             User u = m.Anmelden();
             try
             {
@@ -814,11 +969,11 @@ namespace Tests.Pps
     }
 
     // Issue 12, Job 12 (PPS-Einrichtung) hinter der Anmeldung, im eigenen Mandanten
-    public class PpsEinrichtungTests : IClassFixture<Tests.Fenvito.MandantFixture>
+    public class PpsEinrichtungTests : IClassFixture<PpsFixture>
     {
-        private readonly Tests.Fenvito.MandantFixture m;
+        private readonly PpsFixture m;
 
-        public PpsEinrichtungTests(Tests.Fenvito.MandantFixture f) => m = f;
+        public PpsEinrichtungTests(PpsFixture f) => m = f;
 
         // Die Einrichtung wird beim ersten Zugriff mit ihren Vorgaben angelegt; das Kalkulationsschema liegt in den
         // Optionsbits (ein neues Schema ersetzt das vorige), Schema und Zuschlag sind nach dem Speichern und Neuladen gleich.
@@ -826,7 +981,6 @@ namespace Tests.Pps
         public void KalkulationsschemaUndZuschlagGespeichertUndNeuGeladen()
         {
             var p = m.Prüfung;
-            PpsMandant.Grunddaten(p);
             User u = m.Anmelden();
             try
             {
