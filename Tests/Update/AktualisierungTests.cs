@@ -72,7 +72,7 @@ namespace Tests.Update
                 var referenz = NeueDatenbank(refDb,
                     "CREATE TABLE mandant (MandantID INT NOT NULL PRIMARY KEY, aZephirVersion VARCHAR(20)) ENGINE=InnoDB",
                     "INSERT INTO mandant VALUES (1, '1.0.1')",
-                    "CREATE TABLE artikel (ArtikelID INT NOT NULL AUTO_INCREMENT PRIMARY KEY, aName VARCHAR(40), fpPreis DECIMAL(12,2)) ENGINE=InnoDB");
+                    "CREATE TABLE artikel (ArtikelID INT NOT NULL AUTO_INCREMENT PRIMARY KEY, aName VARCHAR(40), fpPreis DECIMAL(12,2), aWaehrung VARCHAR(5) DEFAULT '£') ENGINE=InnoDB");
                 var mandant = NeueDatenbank(mandDb,
                     "CREATE TABLE mandant (MandantID INT NOT NULL PRIMARY KEY, aZephirVersion VARCHAR(20)) ENGINE=InnoDB",
                     "INSERT INTO mandant VALUES (1, '1.0.0')",
@@ -85,6 +85,11 @@ namespace Tests.Update
 
                 Assert.Equal("1", mandant.gettext("SELECT COUNT(*) FROM information_schema.COLUMNS WHERE TABLE_SCHEMA='" + mandDb + "' AND TABLE_NAME='artikel' AND COLUMN_NAME='fpPreis'"));
                 Assert.Equal("Schraube", mandant.gettext("SELECT aName FROM artikel"));
+                // Text des Skripts (Vorgabe '£') und spätere Texte der Verbindung kommen an, wie sie geschrieben sind
+                mandant.nonquery("INSERT INTO artikel (aName) VALUES ('Mutter ä')");
+                var neu = new DbConnection(new DbConnectionRaw(mandDb, "127.0.0.1", 3306, Lauf, Passwort));
+                Assert.Equal("£", neu.gettext("SELECT aWaehrung FROM artikel WHERE ArtikelID=1"));
+                Assert.Equal("Mutter ä", neu.gettext("SELECT aName FROM artikel WHERE ArtikelID=2"));
             }
             finally
             {

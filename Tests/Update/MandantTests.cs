@@ -162,7 +162,7 @@ namespace Tests.Update
         {
             string db = LegeMandantAn(lauf + "_kopie", new Version(1, 0, 0));
             var mandant = Eintrag(db);
-            Mysql("INSERT INTO waehrung (aKuerzel, aWaehrung, fpKurs) VALUES ('NOK', 'Krone', 11.5)", db);
+            Mysql("INSERT INTO waehrung (aKuerzel, aWaehrung, fpKurs) VALUES ('NOK', 'Norwegische Krone £', 11.5)", db);
             Directory.CreateDirectory(liste.AdminEinstellungen.SicherungsOrdner);
             string sicherung = Path.Combine(liste.AdminEinstellungen.SicherungsOrdner, db + "@127.0.0.1(3306).backup.sql");
 
@@ -171,7 +171,7 @@ namespace Tests.Update
             Mysql("DELETE FROM waehrung; DROP TABLE anschrift;", db);
             Assert.True(manager.StarteSkript(mandant, sicherung, false));
 
-            Assert.Equal("Krone", Mysql("SELECT aWaehrung FROM waehrung WHERE aKuerzel='NOK'", db));
+            Assert.Equal("Norwegische Krone £", Mysql("SELECT aWaehrung FROM waehrung WHERE aKuerzel='NOK'", db)); // Text wie geschrieben
             Assert.Equal("2", Mysql("SELECT COUNT(*) FROM anschrift", db));
         }
 

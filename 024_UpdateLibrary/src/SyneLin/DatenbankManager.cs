@@ -279,14 +279,14 @@ namespace SyneLin
 
         /// <summary>
         /// Writes a script file through Aktion and returns its path. Without Dateipfad a new temp
-        /// file is used. The file is always overwritten and written in the system ANSI encoding
-        /// (Encoding.Default).
+        /// file is used. The file is always overwritten and written in code page 1252, the
+        /// character set its "SET NAMES latin1" lines and the latin1 dumps name.
         /// </summary>
         private string ErstelleDatei(Action<StreamWriter> Aktion, string Dateipfad = null)
         {
             Dateipfad = Dateipfad ?? Path.GetTempFileName();
 
-            using (StreamWriter sw = new StreamWriter(Dateipfad, false, Encoding.Default, 1024))
+            using (StreamWriter sw = new StreamWriter(Dateipfad, false, UpdHelper.win1252Encoding, 1024))
             {
                 Aktion.Invoke(sw);
             }
@@ -796,6 +796,7 @@ namespace SyneLin
                     Arguments = args,
                     UseShellExecute = false,
                     RedirectStandardOutput = true,
+                    StandardOutputEncoding = UpdHelper.win1252Encoding, // der Dump ist latin1
                     RedirectStandardError = true,
                     CreateNoWindow = true
                 };

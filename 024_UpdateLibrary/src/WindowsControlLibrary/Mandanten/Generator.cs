@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.IO;
+using System.Text.RegularExpressions;
 using System.Data;
 using System.Data.OleDb;
 using System.Windows.Forms;
@@ -38,6 +39,7 @@ namespace WindowsControlLibrary.Mandanten
         public int max_zeilen = 61000;
 
         private DbConnection dbConn;
+        private static readonly Regex SetNames = new Regex(@"^(/\*!\d+ )?SET NAMES ", RegexOptions.IgnoreCase);
 
         private StringBuilder sb = new StringBuilder(100);
         private StringBuilder sbJSON = new StringBuilder(1000);
@@ -860,12 +862,15 @@ namespace WindowsControlLibrary.Mandanten
 
                                         // Statements starting with SELECT run as a reader and
                                         // their results are ignored. Everything else goes through
-                                        // nonquery.
+                                        // nonquery. The file is already read in its code page and the
+                                        // driver encodes every statement in its own character set, so
+                                        // a SET NAMES of the script is left out: the server would read
+                                        // the text in the wrong set, for the rest of the connection.
                                         if (erg.Length > 5 && erg.Substring(0, 6).ToUpper() == "SELECT")
                                         {    
                                             this.dbConn.getResultReader(erg);
                                         }
-                                        else
+                                        else if (!SetNames.IsMatch(erg))
                                         {
                                             this.res = this.dbConn.nonquery(erg);
                                         }
