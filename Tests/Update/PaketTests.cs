@@ -105,5 +105,43 @@ namespace Tests.Update
                 if (geladen != null) File.Delete(geladen);
             }
         }
+
+        // Die ecoDMS-Handbücher des Neuigkeiten-Dialogs kommen vom eingestellten Update-Server
+        [Fact]
+        public void EcoDmsHandbuecherVomUpdateServer()
+        {
+            string server = Path.Combine(Path.GetTempPath(), "upd_" + Guid.NewGuid().ToString("N"));
+            string ordner = Path.Combine(server, ZephirPaket.Dokumentation.PaketKey, ZephirDokumentation.ecoDMS.UpdFolder);
+            Directory.CreateDirectory(ordner);
+            File.WriteAllText(Path.Combine(ordner, "2401_ecodms_Handbuch.pdf"), "Handbuch");
+            var proz = StarteServer(server, out int port);
+            const string Schlüssel = @"SOFTWARE\Valnefen\DB_Update";
+            object alt;
+            using (var k = Registry.CurrentUser.CreateSubKey(Schlüssel)) alt = k.GetValue("UpdateServer");
+            string ziel = Path.GetTempFileName();
+            try
+            {
+                using (var k = Registry.CurrentUser.CreateSubKey(Schlüssel)) k.SetValue("UpdateServer", $"http://127.0.0.1:{port}/");
+                var handbücher = DokumentationManager.LadeecoDMSHandbücher(ProgressDialogNone.Instanz, out string fehler, false);
+                for (int i = 0; fehler != null && i < 50; i++) // bis der Server lauscht
+                {
+                    System.Threading.Thread.Sleep(100);
+                    handbücher = DokumentationManager.LadeecoDMSHandbücher(ProgressDialogNone.Instanz, out fehler, false);
+                }
+
+                var handbuch = Assert.Single(handbücher);
+                Assert.Equal("2401_ecodms_Handbuch.pdf", handbuch.UpdElement.ElementName);
+                handbuch.Download(ProgressDialogNone.Instanz, ziel);
+                Assert.Equal("Handbuch", File.ReadAllText(ziel));
+            }
+            finally
+            {
+                proz.Kill();
+                using (var k = Registry.CurrentUser.CreateSubKey(Schlüssel))
+                    if (alt == null) k.DeleteValue("UpdateServer", false); else k.SetValue("UpdateServer", alt);
+                Directory.Delete(server, true);
+                File.Delete(ziel);
+            }
+        }
     }
 }

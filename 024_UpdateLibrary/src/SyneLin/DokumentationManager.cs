@@ -233,7 +233,7 @@ namespace SyneLin
 					ProgressDialog,
 					ZephirDokumentation.ecoDMS,
 					IstAdminConsole,
-					"https://downloadarchive.ecodms.de/ecoDMS/",
+					"https://upd.example/" + ZephirPaket.Dokumentation.PaketKey + "/" + ZephirDokumentation.ecoDMS.UpdFolder + "/",
 					"_ecodms_",
 					externeMusterzuOrndnern);
 
