@@ -5,9 +5,11 @@ using System.Windows.Forms;
 using CallaTia;
 using Daten;
 using Tools;
+using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.Globalization;
 using WindowsControlLibrary.Notifications;
+using WindowsControlLibrary.RegistryHelper;
 
 namespace Forms._Main
 {
@@ -91,6 +93,7 @@ namespace Forms._Main
 		/// Öffnet ein Fenster: mit dem Konstruktor, der den Benutzer nimmt, sonst dem, der die Lizenz der Anmeldung nimmt,
 		/// sonst ohne Argumente; MDI-Fenster im
 		/// Hauptfenster, andere als Dialog. Fehlt die Lizenz, meldet das die LicenseException selbst.
+		/// Der Einstellungsexport (RegistryHelperDialog) hat keine Oberfläche: sein Eintrag schreibt die Datei.
 		/// </summary>
 		private void Öffne(Type Typ)
 		{
@@ -118,10 +121,14 @@ namespace Forms._Main
 				return;
 			}
 
-			// MDI-Fenster kommen über MdiHelper.AddChild ins Hauptfenster, sobald MdiBaseForm im Build ist;
-			// bis dahin ist keines im Menü, alle Fenster dort sind Dialoge.
-			using (form)
-				form.ShowDialog(this);
+			if (form is RegistryHelperDialog export)
+				using (export)
+					export.Regkopieren();
+			else if (form is MdiBaseForm mdi)
+				MdiHelper.AddChild(mdi);
+			else
+				using (form)
+					form.ShowDialog(this);
 		}
 
 		protected override void OnFormClosed(FormClosedEventArgs e)
