@@ -50,6 +50,11 @@ CREATE TABLE IF NOT EXISTS `ecodmsdokumentarten` (
   PRIMARY KEY (`dokArtID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
+-- Die Standard-Dokumentart (EcoDmsDokumentArten.StandarddokumentArt): ErzeugeGgfDMSstruktur ordnet sie jedem Ordner ohne
+-- eigene Dokumentart zu, die Archivierung nimmt sie ohne Zuordnung. Die lokalen Arten folgen den Namen der Arten im
+-- ecoDMS-Archiv (fehlende werden angelegt, überzählige gelöscht); diese trägt den Namen der allgemeinen Art "Dokument".
+INSERT IGNORE INTO `ecodmsdokumentarten` (`dokArtID`, `aBezeichnung`, `bStandard`) VALUES (1, 'Dokument', 1);
+
 CREATE TABLE IF NOT EXISTS `ecodmsdokartenzuordnung` (
   `dokZuoID` INT NOT NULL AUTO_INCREMENT,
   `dokArtID` INT,
@@ -63,7 +68,7 @@ CREATE TABLE IF NOT EXISTS `ecodmsdokumente` (
   `DmsID` INT NOT NULL,
   `clDocID` INT NOT NULL DEFAULT 0,
   `eTabellenname` INT,
-  `ObjectID` INT,
+  `DatensatzID` INT,
   `aDateiname` VARCHAR(255),
   `DateigroesseBytes` BIGINT,
   `aDateityp` VARCHAR(50),
@@ -92,7 +97,7 @@ CREATE TABLE IF NOT EXISTS `ecodmsdokumente` (
 -- Ordner eines Datensatzes mit DatensatzID, Unterordner, Datensatznummer und Folgedokument; Ordner mit Oberordner und Position.
 ALTER TABLE `ecodmsordner` ADD COLUMN IF NOT EXISTS `DatensatzID` INT, ADD COLUMN IF NOT EXISTS `OberordnerID` INT,
   ADD COLUMN IF NOT EXISTS `Position` INT NOT NULL DEFAULT 0;
-ALTER TABLE `ecodmsdokumente` ADD COLUMN IF NOT EXISTS `DatensatzID` INT, ADD COLUMN IF NOT EXISTS `bERechnung` TINYINT(1) NOT NULL DEFAULT 0,
+ALTER TABLE `ecodmsdokumente` ADD COLUMN IF NOT EXISTS `bERechnung` TINYINT(1) NOT NULL DEFAULT 0,
   ADD COLUMN IF NOT EXISTS `UnterordnerID` INT, ADD COLUMN IF NOT EXISTS `aDatensatzNummer` VARCHAR(255), ADD COLUMN IF NOT EXISTS `FolgeDmsID` INT;
 
 -- Lokale Dokumentenverwaltung (DocPfad.DocTabellenZuordnung, Dokumente/DokControl): je Bereich eine Tabelle gleicher

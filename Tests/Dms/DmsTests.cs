@@ -61,7 +61,6 @@ namespace Tests.Dms
             {
                 db.Db.InsertValues("ecodmsStati", new Parameter("dokStatusID", 1), new Parameter("aBezeichnung", "Zu bearbeiten"), new Parameter("bStandard", true));
                 db.Db.InsertValues("ecodmsStati", new Parameter("dokStatusID", 2), new Parameter("aBezeichnung", "Erledigt"), new Parameter("bStandard", false));
-                db.Db.InsertValues("ecodmsdokumentarten", new Parameter("aBezeichnung", "Dokument"), new Parameter("bStandard", true));
                 db.Db.InsertValues("ecodmsdokumentarten", new Parameter("aBezeichnung", "Rechnung"), new Parameter("bStandard", false));
             }
             var k = DmsManager.Instanz.DmsKonfig;
@@ -167,9 +166,11 @@ namespace Tests.Dms
             MitMandantenServer(() => Task.Run(client.ErzeugeGgfDMSstruktur).GetAwaiter().GetResult());
             int ordner = fx.Server.Ordner.Count;
             int lokal = Convert.ToInt32(db.Db.getScalar("SELECT COUNT(*) FROM ecodmsordner WHERE ecoordnerID IS NOT NULL"));
-            // Hauptordner, Mandantenordner und ein Unterordner je lokalem Ordner
+            // Hauptordner, Mandantenordner und ein Unterordner je lokalem Ordner; die Ordner bekommen die mitgelieferte
+            // Standard-Dokumentart
             Assert.True(lokal > 0);
             Assert.Equal(lokal + 2, ordner);
+            Assert.True(Convert.ToInt32(db.Db.getScalar("SELECT COUNT(*) FROM ecodmsdokartenzuordnung zuo JOIN ecodmsdokumentarten art ON art.dokArtID = zuo.dokArtID WHERE art.bStandard = 1")) > 0);
             Assert.Single(fx.Server.Ordner, o => (string)o["foldername"] == db.Name);
             Assert.False(string.IsNullOrEmpty(DmsManager.Instanz.DmsKonfig.DmsMandantOrdnerKey));
 
@@ -205,10 +206,13 @@ namespace Tests.Dms
             }
         }
 
+        // Ein vorhandenes Dokument wird im Auswahldialog gewählt, der es mit den Feldern seiner Klassifizierung zeigt, und mit
+        // einem Kunden verknüpft: der Kunde bekommt eine eigene Klassifizierung desselben Dokuments und den lokalen Verweis darauf.
         [Fact]
         public void VorhandenesDokumentMitEinemKundenVerknüpfen()
         {
             var client = Einrichten();
+            Daten.Basis.Dms.VerweisManager.Instanz ??= new Forms.Basis.Dms.VerweisManager();
             string datei = Path.Combine(Path.GetTempPath(), "Vertrag_" + Guid.NewGuid().ToString("N") + ".pdf");
             File.WriteAllBytes(datei, System.Text.Encoding.ASCII.GetBytes("%PDF-1.4 Vertrag"));
             try
@@ -216,15 +220,53 @@ namespace Tests.Dms
                 int id = client.UploadDokumentAsync(datei).GetAwaiter().GetResult().ID;
                 int klassifizierung = client.GetDokumentInfo(id, 0).ClassifyDocID;
 
-                var neu = Task.Run(() => client.VerknüpfeDoks(false,
-                    new System.Collections.Generic.List<Daten.Basis.Dms.ecoDMS.EcoDmsDocument> { new Daten.Basis.Dms.ecoDMS.EcoDmsDocument(id, klassifizierung) },
-                    4711, DmsOrdner.Kunde)).GetAwaiter().GetResult();
+                // der Anwender liest im Dialog die Zeile des Dokuments und wählt es mit OK; verknüpft wird wie im Programm auf
+                // dem Fenster-Thread (die Antworten des Servers kommen über dessen Nachrichtenschleife)
+                string[] zeile = null;
+                var anwender = new System.Windows.Forms.Timer { Interval = 100 };
+                anwender.Tick += (s, e) =>
+                {
+                    var dialog = System.Windows.Forms.Application.OpenForms.OfType<Forms.Basis.Dms.DmsDokumentAuswahlDialog>().FirstOrDefault(d => d.Visible);
+                    if (dialog == null)
+                        return;
+                    anwender.Stop();
+                    var liste = (System.Windows.Forms.ListView)typeof(Forms.Basis.Dms.DmsDokumentAuswahlDialog)
+                        .GetField("lvDokumente", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(dialog);
+                    zeile = liste.Items[0].SubItems.Cast<System.Windows.Forms.ListViewItem.ListViewSubItem>().Select(z => z.Text).ToArray();
+                    liste.SelectedIndices.Add(0);
+                    dialog.DialogResult = System.Windows.Forms.DialogResult.OK;
+                };
+                var vorher = System.Threading.SynchronizationContext.Current;
+                System.Threading.SynchronizationContext.SetSynchronizationContext(new System.Windows.Forms.WindowsFormsSynchronizationContext());
+                System.Collections.Generic.List<DokDokument> neu;
+                try
+                {
+                    anwender.Start();
+                    var verknüpfen = client.VerknüpfeDoks(true,
+                        new System.Collections.Generic.List<Daten.Basis.Dms.ecoDMS.EcoDmsDocument> { new Daten.Basis.Dms.ecoDMS.EcoDmsDocument(id, klassifizierung) },
+                        4712, DmsOrdner.Kunde);
+                    for (int i = 0; i < 3000 && !verknüpfen.IsCompleted; i++)
+                    {
+                        System.Windows.Forms.Application.DoEvents();
+                        System.Threading.Thread.Sleep(10);
+                    }
+                    neu = verknüpfen.GetAwaiter().GetResult();
+                }
+                finally
+                {
+                    anwender.Dispose();
+                    System.Threading.SynchronizationContext.SetSynchronizationContext(vorher);
+                }
+                // Art, Status, Änderungsdatum, Bemerkung; Wiedervorlage und Gültigkeit sind nicht gesetzt
+                Assert.Equal(new[] { "Dokument", "Zu bearbeiten" }, zeile.Skip(2).Take(2));
+                Assert.Equal("", zeile[5]);
+                Assert.NotEqual("", zeile[6]);
+                Assert.Equal(Path.GetFileName(datei), zeile[7]);
 
-                // der Kunde bekommt eine eigene Klassifizierung desselben Dokuments und den lokalen Verweis darauf
                 var dok = Assert.Single(neu);
                 Assert.NotEqual(klassifizierung, dok.KlassifizierungsdokumentID);
                 Assert.Equal(id, client.GetDokumentInfo(id, dok.KlassifizierungsdokumentID).ID);
-                var lokal = Assert.Single(Daten.Basis.Dms.ecoDMS.EcoDmsDocument.DokumenteLaden($"WHERE dok.ObjectID = 4711 AND dok.eTabellenname = {DmsOrdner.Kunde.ID}"));
+                var lokal = Assert.Single(Daten.Basis.Dms.ecoDMS.EcoDmsDocument.DokumenteLaden($"WHERE dok.DatensatzID = 4712 AND dok.eTabellenname = {DmsOrdner.Kunde.ID}"));
                 Assert.Equal(dok.KlassifizierungsdokumentID, lokal.KlassifizierungsdokumentID);
             }
             finally

@@ -2,6 +2,8 @@
 // Port als Einstellung, HTTP-Basic-Anmeldung bei jedem Aufruf. Er hält Ordner, Dokumentarten, Stati,
 // Dokumente mit ihren Versionen, Klassifizierungen und Verknüpfungen im Speicher und antwortet unter
 // http://127.0.0.1:{port}/api/ genau mit den JSON-Feldern, die die DTOs des Clients (001 DMS/ecoDMS/DTOs) kennen.
+// Jede Klassifizierung führt alle Klassifizierungsfelder (leer, wenn nicht gesetzt) und den Änderungszeitpunkt
+// ctimestamp; dazu die eigenen Felder (dyn_*) eines für das Programm eingerichteten Archivs (ZA-GültigAb, ...).
 // Start: new EcoDmsErsatz(port, benutzer, passwort).Start() oder das Konsolenprogramm daneben (Programm.cs).
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -58,6 +60,22 @@ namespace Stubs.EcoDms
 			Typen.Add(new JObject { ["id"] = 2, ["name"] = "Rechnung", ["frist"] = Frist(10, "P") });
 			Stati.Add(new JObject { ["id"] = 1, ["name"] = "Zu bearbeiten" });
 			Stati.Add(new JObject { ["id"] = 2, ["name"] = "Erledigt" });
+		}
+
+		// die Klassifizierungsfelder (classifyAttributes/detailInformation)
+		private static readonly (string Id, string Name, string Typ)[] Felder =
+		{
+			("docart", "Dokumentart", "eco_ComboBox"), ("status", "Status", "eco_ComboBox"), ("bemerkung", "Bemerkung", "eco_TextField"),
+			("cdate", "Datum", "eco_DateField"), ("defdate", "Wiedervorlage am", "eco_DateField"),
+			("dyn_0", "ZA-GültigAb", "eco_DateField"), ("dyn_1", "ZA-GültigBis", "eco_DateField"), ("dyn_2", "ZA-Hauptbeleg", "eco_TextField"),
+		};
+
+		// nicht gesetzte Felder leer, der Änderungszeitpunkt neu
+		private static void Geändert(Klassifizierung k)
+		{
+			foreach (var f in Felder)
+				if (k.Attribute[f.Id] == null) k.Attribute[f.Id] = "";
+			k.Attribute["ctimestamp"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
 		}
 
 		private static JObject Frist(int jahre, string typ) => new JObject { ["jahre"] = jahre, ["monate"] = 0, ["tage"] = 0, ["type"] = typ };
@@ -142,13 +160,7 @@ namespace Stubs.EcoDms
 				case "status": Json(a, new JArray(Stati)); return;
 				case "folders": Json(a, new JArray(Ordner)); return;
 				case "classifyAttributes":
-					Json(a, new JObject
-					{
-						["docart"] = Feld("docart", "Dokumentart", "eco_ComboBox"),
-						["status"] = Feld("status", "Status", "eco_ComboBox"),
-						["bemerkung"] = Feld("bemerkung", "Bemerkung", "eco_TextField"),
-						["cdate"] = Feld("cdate", "Datum", "eco_DateField"),
-					});
+					Json(a, new JObject(Felder.Select(f => new JProperty(f.Id, Feld(f.Id, f.Name, f.Typ)))));
 					return;
 				case "documentInfo":
 					{
@@ -216,6 +228,7 @@ namespace Stubs.EcoDms
 						k.Attribute["revision"] = "1.0";
 						k.Attribute["cdate"] = DateTime.Today.ToString("yyyy-MM-dd");
 						k.Attribute["bemerkung"] = name;
+						Geändert(k);
 						Klassifizierungen[k.ClDocId] = k;
 						Uploads++;
 						Text(a, d.DocId.ToString());
@@ -238,6 +251,7 @@ namespace Stubs.EcoDms
 							foreach (var p in attr.Properties()) k.Attribute[p.Name] = p.Value is JValue v ? new JValue(v.Value?.ToString()) : p.Value;
 						k.Attribute["docid"] = docId.ToString();
 						if (k.Attribute["revision"] == null) k.Attribute["revision"] = "1.0";
+						Geändert(k);
 						Text(a, t[0] == "createNewClassify" ? k.ClDocId.ToString() : "true");
 						return;
 					}

@@ -847,8 +847,8 @@ namespace Logik.Basis.Dms.ecoDMS
 
         public void LadeundLöscheDokumente(DmsOrdner Ordner, int DokID)
         {
-            // The folder ID and the object ID go directly into the SQL filter text.
-            var ekomad = Daten.Basis.Dms.ecoDMS.EcoDmsDocument.DokumenteLaden($"WHERE eTabellenname = {Ordner.ID} AND ObjectID = {DokID}");
+            // The folder ID and the record ID go directly into the SQL filter text.
+            var ekomad = Daten.Basis.Dms.ecoDMS.EcoDmsDocument.DokumenteLaden($"WHERE eTabellenname = {Ordner.ID} AND DatensatzID = {DokID}");
             List<DokDokument> zuLöschen = new List<DokDokument>();
             foreach (var item in ekomad)
             {
