@@ -31,6 +31,7 @@ namespace Tests.WaWi
             File.WriteAllBytes(datei, System.Text.Encoding.ASCII.GetBytes("%PDF-1.4 Anfrage"));
             using (var server = new EcoDmsErsatz(port, "ecodms", "geheim").Start())
             {
+                DmsManager.Instanz.Init(); // die Einstellungen des angemeldeten Profils
                 var k = DmsManager.Instanz.DmsKonfig;
                 k.DmsSystem = DmsSystem.EcoDMS;
                 k.Server = "127.0.0.1";
