@@ -5,5 +5,5 @@
 INSERT INTO mandant (aFirm1) SELECT 'Mandant' FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM mandant);
 UPDATE mandant SET aZephirVersion = '4.4.1' WHERE aZephirVersion IS NULL OR aZephirVersion = '';
 INSERT INTO anschrift (aOrt) SELECT '' FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM user WHERE aUserName = 'admin');
-INSERT INTO user (aUserName, logins, eTyp, AnschriftID)
-  SELECT 'admin', 0, 1, LAST_INSERT_ID() FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM user WHERE aUserName = 'admin');
+INSERT INTO user (aUserName, aUsernummer, logins, eTyp, AnschriftID)
+  SELECT 'admin', '1', 0, 1, LAST_INSERT_ID() FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM user WHERE aUserName = 'admin');

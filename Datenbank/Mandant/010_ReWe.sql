@@ -1352,6 +1352,9 @@ INSERT IGNORE INTO `steuerschluessel` (`SteuerschluesselID`, `Nummer`, `aBezeich
 INSERT IGNORE INTO `fibuparameter` (`FiBuParameterID`, `eSKR`, `eKontonummern`, `Nachkomma`, `bSollbesteuerung`, `bBelegeEinzeln`,
   `ZinsenMahnStufe`, `StSchlVerkaufID`, `StSchlEinkaufID`, `GeschaeftsJahrID`, `bEingerichtet`)
   VALUES (1, 3, 4, 2, 1, 0, 1, 2, 3, 1, 1);
+-- die Standardzahlungsbedingung (Zahlungsbedingung.GetStandardZBedingung lädt die ID 1, die jeder neue Beleg ohne Vorgabe
+-- erhält; Zahlungsbedingung.Delete lässt sie nicht löschen)
+INSERT IGNORE INTO `zahlungsbedingungen` (`ZBedID`, `aMatchcode`, `aBezeichnung`, `NettoTage`) VALUES (1, 'sofort netto', 'sofort netto', 0);
 
 -- GuV nach dem Gesamtkostenverfahren: GuVRechnung liest die Zeilen über die GuVPositionID (Sachkonto.GuV) 1 bis 27;
 -- 22 (Zeile 14) und 25 (Zeile 17) sind Summen, die sie selbst bildet. GruppeID1/GruppeID2/GruppeID3 ordnen die Unterzeilen

@@ -166,8 +166,7 @@ CREATE TABLE IF NOT EXISTS `sendung` (
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- Intrastat-Meldungen mit ihren Positionen und den Geschäftsarten (Logistik.Intrastat); Spalten aus Fenvito.Dal.Schema
--- (Intrastatmeldungen-, IntrastatgeschaftsartTable) und dem SQL der Positionen. Die Geschäftsarten sind Stammdaten der
--- Statistik, die der Code nicht zeigt: leer ausgeliefert.
+-- (Intrastatmeldungen-, IntrastatgeschaftsartTable) und dem SQL der Positionen.
 CREATE TABLE IF NOT EXISTS `intrastatmeldungen` (
   `IntraMeldungsID` INT NOT NULL AUTO_INCREMENT,
   `Datum` DATETIME,
@@ -207,6 +206,25 @@ CREATE TABLE IF NOT EXISTS `intrastatgeschaftsart` (
   `aGeschArtBeschreibung` VARCHAR(255),
   PRIMARY KEY (`IntraGeschArtID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+-- die Arten des Geschäfts der Intrastat-Meldung (zweistellig: IntraXML meldet die erste Ziffer als natureOfTransactionACode,
+-- die zweite als B-Code; IntraMeldPos.Save sucht die ID zur Nummer). Die Umlagerungen zwischen eigenen Lagern meldet
+-- Intrastat.GetMeldungsPositionen immer unter der ID 2: Warenbewegungen von oder nach einem Lager (31).
+INSERT IGNORE INTO `intrastatgeschaftsart` (`IntraGeschArtID`, `GeschArtNr`, `aGeschArtBeschreibung`) VALUES
+  (1, 11, 'Endgültiger Kauf/Verkauf, ausgenommen direkter Handel mit/durch private(n) Verbraucher(n)'),
+  (2, 31, 'Warenbewegungen von oder nach einem Lager (ausgenommen Konsignations- und Abruflager)'),
+  (3, 12, 'Direkter Handel mit/durch private(n) Verbraucher(n), einschließlich Fernverkauf'),
+  (4, 21, 'Rücksendung von Waren'), (5, 22, 'Ersatz für zurückgesandte Waren'),
+  (6, 23, 'Ersatz (z. B. wegen Garantie) für nicht zurückgesandte Waren'),
+  (7, 32, 'Lieferung zur Ansicht oder auf Probe, einschließlich Konsignations- und Abruflager'),
+  (8, 33, 'Finanzierungsleasing'), (9, 34, 'Geschäfte mit Eigentumsübergang ohne finanzielle Gegenleistung'),
+  (10, 41, 'Lohnveredelung: Waren, deren Rückkehr in den ursprünglichen Versendungsmitgliedstaat vorgesehen ist'),
+  (11, 42, 'Lohnveredelung: Waren, deren Rückkehr in den ursprünglichen Versendungsmitgliedstaat nicht vorgesehen ist'),
+  (12, 51, 'Nach Lohnveredelung: Waren, die in den ursprünglichen Versendungsmitgliedstaat zurückkehren'),
+  (13, 52, 'Nach Lohnveredelung: Waren, die nicht in den ursprünglichen Versendungsmitgliedstaat zurückkehren'),
+  (14, 71, 'Überführung in den zollrechtlich freien Verkehr mit anschließender Versendung in einen anderen Mitgliedstaat'),
+  (15, 72, 'Verbringung in einen anderen Mitgliedstaat zur Überführung in das Ausfuhrverfahren'),
+  (16, 80, 'Lieferung von Baumaterial und technischer Ausrüstung im Rahmen eines Bau- oder Ingenieurbauvertrags'),
+  (17, 91, 'Miete, Leihe und Operating-Leasing über mehr als 24 Monate'), (18, 99, 'Sonstige Geschäfte');
 
 -- Packpläne (VDA) mit ihren Ebenen (Pakete.Packplan, PackplanPosition): elabel1 hält Pack- und Labelkennung als Ziffern,
 -- elabel2 die Bits Packhilfsmittel (0x40), automatisches Label (0x20) und die Labelart.

@@ -32,16 +32,6 @@ namespace Tests.Dienste
             return http.SendAsync(anfrage).Result;
         }
 
-        // Ein Mandant mit Standardwährung und Programmversion, wie ZephirEinrichtung.Load und PPSEinrichtung ihn lesen.
-        private static void MitWährung(MandantFixture m)
-        {
-            // Ein Server, der noch mit lower_case_table_names=0 läuft: DataRowLocker liest "ZephirEinrichtung" so, wie es der Code schreibt.
-            if (Convert.ToInt32(m.Prüfung.getScalar("SELECT @@lower_case_table_names")) == 0)
-                m.Prüfung.nonquery("CREATE OR REPLACE VIEW ZephirEinrichtung AS SELECT * FROM zephireinrichtung");
-            m.Prüfung.nonquery("INSERT INTO waehrung (aKuerzel, fpKurs, bStandard, aWaehrung) VALUES ('EUR', 1, 1, 'Euro')");
-            m.Prüfung.nonquery("UPDATE mandant SET WaehrungID=LAST_INSERT_ID(), aZephirVersion='2.2.13'");
-        }
-
         [Fact]
         public void Dienstanmeldung_im_Testmodus_endet_an_der_Lizenz_ohne_angemeldeten_Benutzer()
         {
@@ -63,8 +53,6 @@ namespace Tests.Dienste
         public void AppDienst_Anmeldung_ueber_HTTP_gibt_Sitzungsschluessel_und_info_antwortet_damit()
         {
             using var m = new MandantFixture();
-            MitWährung(m);
-            m.Prüfung.nonquery("UPDATE user SET aUsernummer='1' WHERE aUserName='admin'");
             m.Anmelden();
             var frei = new TcpListener(IPAddress.Loopback, 0);
             frei.Start();
@@ -102,7 +90,6 @@ namespace Tests.Dienste
             try { User.Current?.LogoutEx(false); } catch { }
             using var m = new MandantFixture();
             var p = m.Prüfung;
-            MitWährung(m);
             m.Anmelden();
             WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.Neuladen();
             ZephirEinrichtung.ResetCache();
@@ -147,7 +134,6 @@ namespace Tests.Dienste
             try { User.Current?.LogoutEx(false); } catch { }
             using var m = new MandantFixture();
             var p = m.Prüfung;
-            MitWährung(m);
             p.nonquery("INSERT INTO ressourcenheader (TypID, aNummer, aBezeichnung, WerkbereichID) VALUES (3, 'MS1', 'Drehbank', 1)");
             int kopf = Convert.ToInt32(p.getScalar("SELECT MAX(RessourcenHeaderID) FROM ressourcenheader"));
             p.nonquery("INSERT INTO maschine (RessourcenHeaderID) VALUES (?)", new Parameter("k", kopf));
@@ -189,7 +175,6 @@ namespace Tests.Dienste
             using var server = new ZeitserverErsatz(name).Start();
             using var m = new MandantFixture();
             var p = m.Prüfung;
-            MitWährung(m);
             Guid person = Guid.NewGuid();
             p.nonquery("UPDATE personaleinrichtung SET RalvenorServer = '', RalvenorMandantGuid = ?, RalvenorServiceIntervallMinuten = 5 WHERE EinrichtungID = 1", new Parameter("g", server.MandantGuid.ToString()));
             p.nonquery("INSERT INTO anschrift (LandID) VALUES (4)");

@@ -186,7 +186,6 @@ namespace Tests.Dienste
             string name = "Test" + Guid.NewGuid().ToString("N").Substring(0, 8);
             using var server = new ZeitserverErsatz(name).Start();
             using var f = new DatenbankFixture();
-            f.Db.nonquery("CREATE TABLE IF NOT EXISTS personaleinrichtung (EinrichtungID INT PRIMARY KEY, RalvenorServer VARCHAR(255), RalvenorMandantGuid VARCHAR(36))");
             f.Db.nonquery("UPDATE personaleinrichtung SET RalvenorServer = '', RalvenorMandantGuid = @g WHERE EinrichtungID = 1", new Parameter("g", server.MandantGuid.ToString()));
             var alt = DbConnection.Current.ReplaceMainConnection(f.Db.Datenbankverbindung);
             RegistryKonfiguration.Instance.Pipename = name;

@@ -67,17 +67,9 @@ namespace Tests.Dienste
                 $"INSERT INTO Artikelbestand VALUES ('K-1', 7), ('X-9', 1);\n" +
                 $"CREATE USER '{kardex}'@'127.0.0.1' IDENTIFIED BY 'lift'; GRANT SELECT ON `{kardex}`.* TO '{kardex}'@'127.0.0.1';");
             var p = m.Prüfung;
-            p.nonquery("INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen) VALUES (1, 'Stk')");
-            p.nonquery("INSERT IGNORE INTO wawieinrichtung (WaWiEinrichtungID) VALUES (1)");
-            p.nonquery("INSERT INTO waehrung (aKuerzel, fpKurs, bStandard, aWaehrung) VALUES ('EUR', 1, 1, 'Euro')");
-            p.nonquery("UPDATE mandant SET WaehrungID=LAST_INSERT_ID()");
-            // die FiBu ist eingerichtet (der Basisartikel liest ihre Parameter), wie in Tests.ReWe.ReWeMandant
-            p.nonquery("INSERT IGNORE INTO fibuparameter (FiBuParameterID, eSKR, eKontonummern, bEingerichtet, GeschaeftsJahrID) VALUES (1, 3, 4, 1, 1)");
-            p.nonquery("INSERT IGNORE INTO geschaeftsjahr (JahrID, aBezeichnung, dateBeginn, dateEnde, eJahrTyp) VALUES (1, '2026', '2026-01-01', '2026-12-31', 1)");
-            p.nonquery("INSERT INTO einkauffaktor (EKFaktorID, fpEKMenge, EkEinheitID) VALUES (801, 1, 1)");
-            p.nonquery("INSERT INTO basisartikel (BasisArtikelID, VkEinheitID, eVkEinheitModus, bBestandfuehrung, EKFaktorID, deziLohnminuten, garantieEK, garantieVK, aFakturahinweis, fpFaktorVKzuPPS) VALUES (811, 1, 1, 1, 801, 0, 0, 0, '', 1), (812, 1, 1, 1, 801, 0, 0, 0, '', 1)");
+            p.nonquery("INSERT INTO basisartikel (BasisArtikelID, VkEinheitID, eVkEinheitModus, bBestandfuehrung, EKFaktorID) VALUES (811, 32, 1, 1, 1), (812, 32, 1, 1, 1)");
             p.nonquery("INSERT INTO varianten (VariantenID, BasisArtikelID, aArtikelNummer, aBez) VALUES (811, 811, 'K-1', 'Welle'), (812, 812, 'K-2', 'Lager')");
-            p.nonquery("INSERT INTO lagereinzelobjekte (VariantenID, LagerplatzID, fpMenge, EKFaktorID) VALUES (812, 801, 4, 801)");
+            p.nonquery("INSERT INTO lagereinzelobjekte (VariantenID, LagerplatzID, fpMenge, EKFaktorID) VALUES (812, 801, 4, 1)");
             p.nonquery("INSERT INTO lagervariante (VariantenID, LagerplatzID, fpBestand) VALUES (812, 801, 4)");
             var vm = Daten.VerweisManager.Instanz;
             User u = m.Anmelden();

@@ -122,14 +122,12 @@ namespace Tests.Fenster
         public void EinheitenauswahlWaehltEinheitAusDemPickertext()
         {
             m.Anmelden();
-            MandantFixture.Mysql($"USE `{m.Name}`; INSERT INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez, aBezeichnungMZ, KategorieID, fpFaktor) VALUES " +
-                "(37, 'Stk', 'Stück', 'Stücke', 6, 1);");
             EinheitenTabelle.Neuladen();
-            using (var dlg = new EinheitAuswahlDlg("Stücke", null, null, false, null))
+            using (var dlg = new EinheitAuswahlDlg("Minuten", null, null, false, null))
             {
-                Assert.Equal(37, dlg.Einheit.ID);
+                Assert.Equal(12, dlg.Einheit.ID);
                 Assert.Equal(WaWiEinheitModus.Bezeichnung_MZ, dlg.EinheitModus);
-                Assert.Equal("Stücke", dlg.EinheitString);
+                Assert.Equal("Minuten", dlg.EinheitString);
             }
             using (var dlg = new EinheitAuswahlDlg("kg", new System.Collections.Generic.List<EinheitKategorie> { EinheitKategorie.Gewicht }, null, true, null))
                 Assert.Null(dlg.Einheit);
@@ -346,8 +344,6 @@ namespace Tests.Fenster
         public void EinheitensucheFindetNachZeichenOderBezeichnungsanfang()
         {
             m.Anmelden();
-            MandantFixture.Mysql($"USE `{m.Name}`; INSERT INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez, aBezeichnungMZ, KategorieID, fpFaktor) VALUES " +
-                "(41, 'cm', 'Zentimeter', 'Zentimeter', 1, 0.01), (42, 'mm', 'Millimeter', 'Millimeter', 1, 0.001);");
             EinheitenTabelle.Neuladen();
             using (var träger = new Form())
             using (var panel = new EinheitenSuchPanel())

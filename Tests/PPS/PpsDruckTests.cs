@@ -70,8 +70,7 @@ namespace Tests.Pps
             var tech = new Technologie(false) { Bezeichnung = "Welle", Bearbeiter = u, Losgröße = new WertEinheit(1m, stück) };
             tech.Save(null, true);
             int ba = m.Prüfung.InsertValues_ID("basisartikel", new Parameter("VkEinheitID", 32), new Parameter("eVkEinheitModus", 1),
-                new Parameter("EKFaktorID", 1), new Parameter("deziLohnminuten", 0), new Parameter("garantieEK", 0), new Parameter("garantieVK", 0),
-                new Parameter("aFakturahinweis", ""), new Parameter("aZeichnungsnummer", "Z-100"));
+                new Parameter("EKFaktorID", 1), new Parameter("aZeichnungsnummer", "Z-100"));
             m.Prüfung.InsertValues("varianten", new Parameter("BasisArtikelID", ba), new Parameter("aArtikelNummer", "W-1"), new Parameter("aBez", "Welle"),
                 new Parameter("TechnologieID", tech.ID));
             foreach (var (nr, bez) in new[] { (10, "Sägen"), (20, "Drehen") })

@@ -17,37 +17,14 @@ using Xunit;
 
 namespace Tests.Pps
 {
-    // Der Mandant von Tests.Fenvito.MandantFixture mit Datenbank/Erster_Benutzer.sql (die Programmversion der Mandantenzeile,
-    // die die PPS-Einrichtung liest; stamm: bis MandantFixture die Datei selbst ausführt) und den Grundzeilen anderer Teile
+    // Der Mandant von Tests.Fenvito.MandantFixture; die Sammel-, Kosten- und Erlöskonten der FiBu-Einrichtung (ein Artikel
+    // liest sie) sind die Sachkonten des Tests
     public class PpsFixture : Tests.Fenvito.MandantFixture
     {
         public PpsFixture()
         {
-            ErsterBenutzer(this);
-            // namen/stamm: die Einheiten, die der Code nach ID nennt (s, min, h, Tag, kg, m²), der Tag als Standardeinheit der Zeit
-            // (Lieferzeit einer neuen Materialposition), bis ihr Besitzer sie ausliefert
-            Mysql($"USE `{Name}`; INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez, KategorieID, fpFaktor, bDefault) VALUES (11, 's', 'Sekunde', 2, 1, 0), (12, 'min', 'Minute', 2, 60, 0), " +
-                "(13, 'h', 'Stunde', 2, 3600, 0), (14, 'd', 'Tag', 2, 86400, 1), (19, 'kg', 'Kilogramm', 3, 1, 0), (23, 'm²', 'Quadratmeter', 4, 1, 0);");
-            // rewe: die Währung des Mandanten, die FiBu-Einrichtung, die ein Artikel liest (SKR03, Geschäftsjahr, Steuerschlüssel 0,
-            // Sammelkonten), und die Standardzahlungsbedingung; wawischema: das Standardlager mit Bereich und Platz; bis ihre
-            // Besitzer sie ausliefern
-            Mysql($"USE `{Name}`; INSERT INTO waehrung (WaehrungID, aKuerzel, aBezeichnung, fpKurs, bStandard, aWaehrung, aWKZ, dateRefDatum, dateAktDatum) " +
-                "VALUES (1, 'EUR', 'Euro', 1, 1, 'Euro', 'EUR', '2026-01-01', '2026-01-01'); UPDATE mandant SET WaehrungID = 1;\n" +
-                "INSERT INTO steuerschluessel (SteuerschluesselID, Nummer, aBezeichnung, SKRNummer, bAktiv) VALUES (1, 0, 'ohne Steuer', 3, 1);\n" +
-                "INSERT INTO sachkonto (SachKontoID, Nummer, SKRNummer, Jahr, aBezeichnung) VALUES (1, '1600', 3, 2026, '1600'), (2, '1400', 3, 2026, '1400'), (3, '3400', 3, 2026, '3400'), (4, '8400', 3, 2026, '8400');\n" +
-                "INSERT INTO geschaeftsjahr (JahrID, aBezeichnung, dateBeginn, dateEnde, eJahrTyp) VALUES (1, '2026', '2026-01-01', '2026-12-31', 1);\n" +
-                "INSERT INTO fibuparameter (FiBuParameterID, eSKR, eKontonummern, bEingerichtet, GeschaeftsJahrID, StSchlEinkaufID, StSchlVerkaufID, KontoVerbindlichkeiten, KontoForderungen, KontoKosten, KontoErloese) " +
-                "VALUES (1, 3, 4, 1, 1, 1, 1, 1, 2, 3, 4);\n" +
-                "INSERT INTO zahlungsbedingungen (ZBEDID, aMatchcode, NettoTage) VALUES (1, 'sofort netto', 0);\n" +
-                "INSERT INTO lagerort (LagerortID, aBez, eTyp, AnschriftID) VALUES (1, 'Haupt', 1, 1); INSERT INTO lagerbereich (LagerBereichID, LagerOrtID, aBez, bDefault) VALUES (1, 1, 'Halle', 1);\n" +
-                "INSERT INTO lagerplatz (LagerplatzID, LagerbereichID, LagerOrtID, Nummer, aBez, bDefault) VALUES (1, 1, 1, '1', 'Regal A', 1); UPDATE lagereinrichtung SET StandardlagerID = 1;");
-        }
-
-        public static void ErsterBenutzer(Tests.Fenvito.MandantFixture m)
-        {
-            string wurzel = System.IO.Path.GetDirectoryName(typeof(PpsFixture).Assembly.Location);
-            while (!System.IO.File.Exists(System.IO.Path.Combine(wurzel, "Datenbank", "Erster_Benutzer.sql"))) wurzel = System.IO.Path.GetDirectoryName(wurzel);
-            Mysql($"USE `{m.Name}`;\n" + System.IO.File.ReadAllText(System.IO.Path.Combine(wurzel, "Datenbank", "Erster_Benutzer.sql")));
+            Mysql($"USE `{Name}`; INSERT INTO sachkonto (SachKontoID, Nummer, SKRNummer, Jahr, aBezeichnung) VALUES (1, '1600', 3, 2026, '1600'), (2, '1400', 3, 2026, '1400'), (3, '3400', 3, 2026, '3400'), (4, '8400', 3, 2026, '8400');\n" +
+                "UPDATE fibuparameter SET KontoVerbindlichkeiten=1, KontoForderungen=2, KontoKosten=3, KontoErloese=4;");
         }
     }
 
@@ -514,7 +491,6 @@ namespace Tests.Pps
                 var tech = NeueTechnologie(u, "Achse");
                 int artikel = tech.Variante.ID;
                 var p = m.Prüfung;
-                p.nonquery("UPDATE varianten SET aAddon = '' WHERE VariantenID = ?", new Parameter("id", artikel));
                 p.nonquery("INSERT INTO einkaufbeleg (BelegID, BelegTyp, BelegNummer, dateAusgang) VALUES (501, ?, 4711, NOW()), (502, ?, 4712, NOW())",
                     new Parameter("ab", (int)WindowsControlLibrary.Belege.BelegTyp.Auftragsbestaetigung_PPS), new Parameter("an", (int)WindowsControlLibrary.Belege.BelegTyp.Angebot));
                 p.nonquery("INSERT INTO bestellungartikelpositionen (BestellungArtikelPositionenID, BestellungID, ArtikelID, fpMenge, fpAbgerufeneMenge, ePositionsTyp, dateLieferfrist) VALUES (601, 501, ?, 5, 2, 10, NOW()), (602, 502, ?, 9, 0, 10, NOW())",

@@ -2,15 +2,13 @@ using DatabaseLibrary;
 
 namespace Tests.Personal
 {
-    // Der Mandant von Tests.Fenvito.MandantFixture mit Datenbank/Erster_Benutzer.sql (wie Tests.Pps.PpsFixture), seine Anschrift
-    // im Bundesland 9 (Feiertage der Schichtplanung)
+    // Der Mandant von Tests.Fenvito.MandantFixture, seine Anschrift im Bundesland 9 (Feiertage der Schichtplanung)
     public sealed class PersonalFixture : Tests.Fenvito.MandantFixture
     {
         public const int MandantBundesland = 9;
 
         public PersonalFixture()
         {
-            Tests.Pps.PpsFixture.ErsterBenutzer(this);
             Mysql($"USE `{Name}`; UPDATE anschrift SET BundeslandID={MandantBundesland} WHERE AnschriftID IN (SELECT AnschriftID FROM mandant);");
         }
 

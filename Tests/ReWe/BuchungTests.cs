@@ -43,10 +43,9 @@ namespace Tests.ReWe
         private Standardbuchung Barverkauf(out int Bank, out int Erlöse, out int USt)
         {
             USt = Konto("1776", "Umsatzsteuer 19 %", KontoFunktion.KeineUmsatzbuchung);
-            object vorhanden = m.Prüfung.getScalar("SELECT SteuerschluesselID FROM steuerschluessel WHERE Nummer=3");
-            int stschl = vorhanden != null && !(vorhanden is DBNull) ? Convert.ToInt32(vorhanden) : m.Prüfung.InsertValues_ID("steuerschluessel",
-                new Parameter("Nummer", 3), new Parameter("aBezeichnung", "19 % USt"), new Parameter("SKRNummer", 3), new Parameter("bAktiv", true),
-                new Parameter("fpSteuersatz", 19m), new Parameter("eSchluesselart", SchlüsselArt.Mehrwertsteuer.ID), new Parameter("MwStKonto", USt), new Parameter("MwStNFKonto", USt));
+            // der Verkaufsschlüssel der FiBu-Einrichtung (19 %) bucht die Steuer auf das Umsatzsteuerkonto des Tests
+            int stschl = Convert.ToInt32(m.Prüfung.getScalar("SELECT StSchlVerkaufID FROM fibuparameter"));
+            m.Prüfung.nonquery("UPDATE steuerschluessel SET MwStKonto=?, MwStNFKonto=? WHERE SteuerschluesselID=?", new Parameter("k", USt), new Parameter("n", USt), new Parameter("id", stschl));
             Bank = Konto("1200", "Bank", KontoFunktion.Geldkonto);
             Erlöse = Konto("8400", "Erlöse 19 %", KontoFunktion.Mehrwertst, stschl);
             if (Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM buchungsperiode WHERE eStatus=?", new Parameter("s", BPStatus.Aktuell.ID))) == 0)
@@ -485,10 +484,6 @@ namespace Tests.ReWe
             // die Formularzeile der Kennzahl 81 (Umsätze zu 19 %), dem Erlöskonto zugeordnet
             m.Prüfung.InsertValues("ustvakontozuordnung", new Parameter("UStID", Formularzeile(fp, 81)), new Parameter("SkID", erlöse));
             m.Prüfung.nonquery("UPDATE sachkonto SET bUStVA=1 WHERE SachKontoID=?", new Parameter("k", erlöse));
-            // die Steuersatzumstellung des Kontenrahmens, die die Voranmeldung lädt (hier ohne Wechsel: 19 und 7 %)
-            foreach (var (ermäßigt, satz) in new[] { (false, 19m), (true, 7m) })
-                m.Prüfung.nonquery("INSERT INTO mwstumstellung (bErmaesigt, eSKR, fpSteuersatzAlt, fpSteuersatzNeu, fpSteuersatzAltBeleg, fpSteuersatzNeuBeleg) SELECT ?, ?, ?, ?, ?, ? FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM mwstumstellung WHERE bErmaesigt=?)",
-                    new Parameter("e", ermäßigt), new Parameter("s", fp.SKR.ID), new Parameter("a", satz), new Parameter("n", satz), new Parameter("ab", satz), new Parameter("nb", satz), new Parameter("e2", ermäßigt));
 
             decimal Kz81() => System.Linq.Enumerable.Sum(System.Linq.Enumerable.Where(new PeriodenAbschluss.Umsatzsteuer.UStVoranmeldung(u, buchung.AktPeriode,
                 BerichtigungsArt.KeineBerichtigung, fp, PeriodenAbschluss.Umsatzsteuer.UStVoranmeldungSteuerart.Umsatzsteuer, null).UstVAListPos, p => p.Kennzahl == 81), p => p.Betrag);
@@ -610,8 +605,6 @@ namespace Tests.ReWe
             Logik.Basis.Dms.DmsManager.Instanz.DmsKonfig.IstDMSAktiviert = false;
             Daten.Wawi.VerweisManager.Instanz ??= new Forms.Wawi.VerweisManager();
             Daten.Basis.Dms.VerweisManager.Instanz ??= new Forms.Basis.Dms.VerweisManager();
-            // die Gewichtseinheit, die jeder Beleg beim Laden vorgibt (EinheitenTabelle.KILOGRAMM)
-            m.Prüfung.nonquery("INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez, KategorieID, fpFaktor) VALUES (19, 'kg', 'Kilogramm', 3, 1)");
             WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.Neuladen();
             var vorlage = Barverkauf(out _, out int erlöse, out int ust);
             decimal erlöseVorher = Saldo(erlöse), ustVorher = Saldo(ust);

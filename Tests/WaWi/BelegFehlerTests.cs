@@ -39,8 +39,6 @@ namespace Tests.WaWi
             int lieferant = m.Prüfung.InsertValues_ID("kunden", new Parameter("Nummer", 70028), new Parameter("eTyp", 2), new Parameter("aFirm1", "Vorschlag GmbH"),
                 new Parameter("AnschriftID", m.Prüfung.InsertValues_ID("anschrift", new Parameter("LandID", 4), new Parameter("aOrt", "Bonn"))),
                 new Parameter("BoniID", m.Prüfung.InsertValues_ID("bonitaet", new Parameter("fpKreditlimit", 100000m), new Parameter("dateAnfragedatum", DateTime.Today))));
-            LeereTexte("kunden");
-            LeereTexte("anschrift");
             var vorschlag = new Einkaufsvorschlag(false) { Artikelnummer = "S-28", Bez1 = "Schraube", MengeVK = 5m, LieferantID = lieferant };
             var vm = Daten.VerweisManager.Instanz;
             Daten.VerweisManager.Instanz = new Logik.LogVerweisManager(Tools.ZephirPaket.Services, true);

@@ -22,7 +22,7 @@ namespace Tests.WaWi
             m = f;
             einrichtung = new BelegJobTests(f);
             kunde = Convert.ToInt32(m.Prüfung.getScalar("SELECT KundenID FROM kunden WHERE Nummer=10001"));
-            stschl = Convert.ToInt32(m.Prüfung.getScalar("SELECT SteuerschluesselID FROM steuerschluessel WHERE Nummer=3"));
+            stschl = Convert.ToInt32(m.Prüfung.getScalar("SELECT StSchlVerkaufID FROM fibuparameter"));
         }
 
         public void Dispose() => einrichtung.Dispose();

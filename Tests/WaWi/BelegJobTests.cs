@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using DatabaseLibrary;
-using FiBuModul.Steuerschlüssel;
 using Tests.ReWe;
 using WaWi.Belege.Allgemein;
 using WaWi.Belege.Base;
@@ -25,10 +24,6 @@ namespace Tests.WaWi
         {
             m = f;
             Daten.Wawi.VerweisManager.Instanz ??= new Forms.Wawi.VerweisManager();
-            m.Prüfung.nonquery("INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez, KategorieID, fpFaktor) VALUES (19, 'kg', 'Kilogramm', 3, 1), (32, 'Stk', 'Stück', 1, 1)");
-            // die Standardzahlungsbedingung (ID 1, Zahlungsbedingung.GetStandardZBedingung), die jeder neue Beleg ohne Vorgabe erhält
-            m.Prüfung.nonquery("INSERT IGNORE INTO zahlungsbedingungen (ZBEDID, aMatchcode, NettoTage) VALUES (1, 'sofort netto', 0)");
-            LeereTexte("mandant");
             u = m.Anmelden();
             // WaWiEinrichtung hält sich je Prozess (mit dem Anwender, der sie zuerst lud); dieser Mandant lädt sie neu
             typeof(WaWiEinrichtung).GetField("einrichtung", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
@@ -38,15 +33,11 @@ namespace Tests.WaWi
             var fp = FiBuModul.FiBuEinrichtung.FiBuParameter.GetFibuParameter(u);
             fp.Forderungenkonto = new FiBuModul.Sachkonto.SachKonto(Konto("1400", FiBuModul.Base.KontoFunktion.Sammelkonto));
             fp.Verbindlichkeitenkonto = new FiBuModul.Sachkonto.SachKonto(Konto("1600", FiBuModul.Base.KontoFunktion.Sammelkonto));
-            object id = m.Prüfung.getScalar("SELECT SteuerschluesselID FROM steuerschluessel WHERE Nummer=3");
-            stschl = id != null && !(id is DBNull) ? Convert.ToInt32(id) : m.Prüfung.InsertValues_ID("steuerschluessel", new Parameter("Nummer", 3), new Parameter("aBezeichnung", "19 % USt"),
-                new Parameter("SKRNummer", 3), new Parameter("bAktiv", true), new Parameter("fpSteuersatz", 19m), new Parameter("eSchluesselart", SchlüsselArt.Mehrwertsteuer.ID));
-            // die Vorgabe-Steuerschlüssel der FiBu-Einrichtung für Verkauf und Einkauf
-            fp.SteuerschlüsselVerkauf = fp.SteuerschlüsselEinkauf = new Steuerschlüssel(u, stschl);
-            id = m.Prüfung.getScalar("SELECT KundenID FROM kunden WHERE Nummer=10001");
+            // der Vorgabe-Steuerschlüssel der FiBu-Einrichtung für den Verkauf (19 %)
+            stschl = fp.SteuerschlüsselVerkauf.ID;
+            object id = m.Prüfung.getScalar("SELECT KundenID FROM kunden WHERE Nummer=10001");
             kunde = id != null && !(id is DBNull) ? Convert.ToInt32(id) : m.Prüfung.InsertValues_ID("kunden", new Parameter("Nummer", 10001), new Parameter("eTyp", 1),
                 new Parameter("aFirm1", "Beleg GmbH"), new Parameter("BoniID", m.Prüfung.InsertValues_ID("bonitaet", new Parameter("fpKreditlimit", 100000m), new Parameter("dateAnfragedatum", DateTime.Today))), new Parameter("AnschriftID", m.Prüfung.InsertValues_ID("anschrift", new Parameter("LandID", 4), new Parameter("aOrt", "Köln"))));
-            LeereTexte("kunden");
         }
 
         // ein Sachkonto der Nummer (einmal je Mandant)
@@ -55,13 +46,6 @@ namespace Tests.WaWi
             object id = m.Prüfung.getScalar("SELECT SachKontoID FROM sachkonto WHERE Nummer=? AND SKRNummer=3", new Parameter("n", Nummer));
             return id != null && !(id is DBNull) ? Convert.ToInt32(id) : m.Prüfung.InsertValues_ID("sachkonto", new Parameter("Nummer", Nummer), new Parameter("SKRNummer", 3),
                 new Parameter("Jahr", 2026), new Parameter("aBezeichnung", Nummer), new Parameter("eFunktion", Funktion.ID));
-        }
-
-        // Texte einer Tabelle, wie ihre Maske sie speichert: leer statt NULL (Belegkopf, Druck und XML-Import lesen sie als Text)
-        private void LeereTexte(string Tabelle)
-        {
-            foreach (object spalte in m.Prüfung.getSingleColumn("SELECT COLUMN_NAME FROM information_schema.columns WHERE table_schema=DATABASE() AND table_name=? AND DATA_TYPE IN ('varchar', 'text')", new Parameter("t", Tabelle)))
-                m.Prüfung.nonquery($"UPDATE {Tabelle} SET `{spalte}`='' WHERE `{spalte}` IS NULL");
         }
 
         public void Dispose() => u.LogoutEx(true);
@@ -281,8 +265,6 @@ namespace Tests.WaWi
             m.Prüfung.InsertValues("kunden", new Parameter("KundenID", lieferant), new Parameter("Nummer", 70001), new Parameter("eTyp", 2), new Parameter("aFirm1", WindowsControlLibrary.Mandanten.Mandant.Current.Firma1), new Parameter("aFirm2", ""),
                 new Parameter("AnschriftID", m.Prüfung.InsertValues_ID("anschrift", new Parameter("LandID", 4), new Parameter("aOrt", "Bonn"))),
                 new Parameter("BoniID", m.Prüfung.InsertValues_ID("bonitaet", new Parameter("fpKreditlimit", 100000m), new Parameter("dateAnfragedatum", DateTime.Today))));
-            LeereTexte("kunden");
-            LeereTexte("anschrift");
             var auftrag = new VerkaufsBeleg(BelegTyp.Auftrag);
             Position(auftrag);
             auftrag.LeaveEditmode();

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using DatabaseLibrary;
-using FiBuModul.Steuerschlüssel;
 using Tests.ReWe;
 using WaWi.Belege.Base;
 using WaWi.Belege.GAEB;
@@ -57,8 +56,6 @@ namespace Tests.WaWi
             m = f;
             Directory.CreateDirectory(ordner);
             Daten.Wawi.VerweisManager.Instanz ??= new Forms.Wawi.VerweisManager();
-            m.Prüfung.nonquery("INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez, KategorieID, fpFaktor) VALUES (19, 'kg', 'Kilogramm', 3, 1), (32, 'Stk', 'Stück', 1, 1)");
-            m.Prüfung.nonquery("INSERT IGNORE INTO zahlungsbedingungen (ZBEDID, aMatchcode, NettoTage) VALUES (1, 'sofort netto', 0)");
             u = m.Anmelden();
             typeof(WaWiEinrichtung).GetField("einrichtung", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
             Logik.Basis.Dms.DmsManager.Instanz.DmsKonfig.IstDMSAktiviert = false;
@@ -67,13 +64,9 @@ namespace Tests.WaWi
             var fp = FiBuModul.FiBuEinrichtung.FiBuParameter.GetFibuParameter(u);
             fp.Forderungenkonto = new FiBuModul.Sachkonto.SachKonto(Konto("1400"));
             fp.Verbindlichkeitenkonto = new FiBuModul.Sachkonto.SachKonto(Konto("1600"));
-            object id = m.Prüfung.getScalar("SELECT SteuerschluesselID FROM steuerschluessel WHERE Nummer=3");
-            int stschl = id != null && !(id is DBNull) ? Convert.ToInt32(id) : m.Prüfung.InsertValues_ID("steuerschluessel", new Parameter("Nummer", 3), new Parameter("aBezeichnung", "19 % USt"),
-                new Parameter("SKRNummer", 3), new Parameter("bAktiv", true), new Parameter("fpSteuersatz", 19m), new Parameter("eSchluesselart", SchlüsselArt.Mehrwertsteuer.ID));
-            fp.SteuerschlüsselVerkauf = fp.SteuerschlüsselEinkauf = new Steuerschlüssel(u, stschl);
-            id = m.Prüfung.getScalar("SELECT KundenID FROM kunden WHERE Nummer=10001");
+            object id = m.Prüfung.getScalar("SELECT KundenID FROM kunden WHERE Nummer=10001");
             kunde = id != null && !(id is DBNull) ? Convert.ToInt32(id) : m.Prüfung.InsertValues_ID("kunden", new Parameter("Nummer", 10001), new Parameter("eTyp", 1),
-                new Parameter("aFirm1", "Bau GmbH"), new Parameter("aTelefon", ""), new Parameter("aTelefonVorw", ""),
+                new Parameter("aFirm1", "Bau GmbH"),
                 new Parameter("AnschriftID", m.Prüfung.InsertValues_ID("anschrift", new Parameter("LandID", 4), new Parameter("aOrt", "Köln"))));
         }
 

@@ -16,11 +16,7 @@ namespace Tests.WaWi
     {
         private readonly WaWiMandant m;
 
-        public LagerTests(WaWiMandant f)
-        {
-            m = f;
-            m.Sql("INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen) VALUES (1, 'Stk');");
-        }
+        public LagerTests(WaWiMandant f) => m = f;
 
         // Job 8: Einlagerung und Auslagerung schreiben die Lagerhistorie; die Bewegungsabfrage zeigt die Auslagerung
         // negativ und den Saldo aus Vorbestand und Menge.

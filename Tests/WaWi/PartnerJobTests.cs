@@ -81,11 +81,10 @@ namespace Tests.WaWi
         public void GoBDExportSchreibtIndexXmlMitIhrerCsvDatei()
         {
             m.Sql("INSERT INTO buchungsperiode (PeriodeID, aBezeichnung, Jahr, Monat, Quartal, JahrID) VALUES (1, 'März 2026', 2026, 3, 1, 1);\n" +
-                  "INSERT INTO steuerschluessel (SteuerschluesselID, Nummer, aBezeichnung, fpSteuersatz) VALUES (10, 3, 'USt 19 %', 19);\n" +
                   "INSERT INTO sachkonto (SachKontoID, Nummer, aBezeichnung) VALUES (1, '1200', 'Bank'), (2, '8400', 'Erlöse 19 %');\n" +
                   "INSERT INTO buchung (BuchungID, Nummer, PeriodeID, WaehrungID, dateBelegdatum, dateAktDatum) VALUES (1, 77, 1, 1, '2026-03-05', '2026-03-06');\n" +
                   "INSERT INTO buchungsvorgang (BuchungVorgangID, BuchungID, Konto, KontoID, GegenKonto, GegenKontoID, fpUmsatzSoll, fpUmsatzHaben, SteuerschluesselID, aBelegNr1, aBuchungsText) " +
-                  "VALUES (1, 1, 1200, 1, 8400, 2, 119, 0, 10, 'RE-4711', 'Verkauf Schrauben');");
+                  "VALUES (1, 1, 1200, 1, 8400, 2, 119, 0, 2, 'RE-4711', 'Verkauf Schrauben');");
             string pfad = Path.Combine(Path.GetTempPath(), "gobd_" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
             Directory.CreateDirectory(pfad);
             User u = m.Anmelden();
@@ -334,9 +333,7 @@ namespace Tests.WaWi
         [Fact]
         public void IntrastatMeldungAlsInstatXmlDatei()
         {
-            m.Sql("UPDATE mandant SET aSteuerNr='123/456/78901';\n" +
-                  "INSERT INTO land (LandID, aLandname, aIntrastatKrzZeichen) VALUES (1301, 'Frankreich', 'FR');\n" +
-                  "INSERT INTO intrastatgeschaftsart (IntraGeschArtID, GeschArtNr, aGeschArtBeschreibung) VALUES (1, 11, 'Kauf');");
+            m.Sql("UPDATE mandant SET aSteuerNr='123/456/78901';");
             string datei = Path.GetTempFileName();
             User u = m.Anmelden();
             try
@@ -346,7 +343,7 @@ namespace Tests.WaWi
                 meldung.LeaveEditmode();
                 m.Sql("INSERT INTO einkaufartikelpositionen (EinkaufArtikelPositionenID, BelegID, fpMenge) VALUES (1311, 0, 500);\n" +
                       "INSERT INTO intrastatmeldungspositionen (IntraMeldungsID, aWarenNummer, aWarenBezeichnung, VersendungsBestimmungsLandID, UrsprungsLandID, GeschaeftsArtID, Eigenmasse, Menge, RechnungsBetrag, BelegTyp, EinkaufArtikelPositionenID) VALUES " +
-                      $"({meldung.ID}, '73181595', 'Schrauben', 1301, 1301, 1, 12, 500, 250, 1073741827, 1311), ({meldung.ID}, '73181691', 'Muttern', 1301, 1, 1, 3, 200, 80, 536870917, 0);");
+                      $"({meldung.ID}, '73181595', 'Schrauben', 17, 17, 1, 12, 500, 250, 1073741827, 1311), ({meldung.ID}, '73181691', 'Muttern', 17, 1, 1, 3, 200, 80, 536870917, 0);");
 
                 var geladen = new Intrastat(meldung.ID) { MeldungPositionsListe = new List<IntraMeldPos>(), EnthältEingänge = true, EnthältVersendungen = true };
                 Assert.Equal(2, geladen.GetSavedPositions(false).Count);
@@ -356,7 +353,7 @@ namespace Tests.WaWi
                 doc.Load(datei);
                 Assert.Equal("73181595", doc.SelectSingleNode("//Declaration[flowCode='A']/Item/CN8/CN8Code").InnerText);
                 Assert.Equal("73181691", doc.SelectSingleNode("//Declaration[flowCode='D']/Item/CN8/CN8Code").InnerText);
-                Assert.Equal("FR", doc.SelectSingleNode("//Declaration[flowCode='A']/Item/countryOfOriginCode").InnerText);
+                Assert.Equal("BE", doc.SelectSingleNode("//Declaration[flowCode='A']/Item/countryOfOriginCode").InnerText);
                 Assert.Equal("12345678901000", doc.SelectSingleNode("//Declaration/PSIId").InnerText);
                 Assert.Equal("2026-03", doc.SelectSingleNode("//Declaration/referencePeriod").InnerText);
                 Assert.Equal("Meldung März", doc.SelectSingleNode("//Party[@partyRole='sender']/interchangeAgreementId").InnerText);
@@ -492,10 +489,7 @@ namespace Tests.WaWi
         // ein Artikel und ein Karton in Stück
         private void VerladungsStammdaten()
         {
-            m.Sql("INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez) VALUES (32, 'Stk', 'Stück');\n" +
-                  "INSERT IGNORE INTO basisartikel (BasisArtikelID, bBestandfuehrung, bLagerplatzfuehrung, VkEinheitID, eVkEinheitModus, EKFaktorID, GarantieEK, GarantieVK, deziLohnminuten, aMatchCode, aZeichnungsnummer, aVersion, " +
-                  "aFakturahinweis, aWarenNr, aBauform, aLetztesKalkulationsschema, aLetztesKalkulationsschemaHerstellkosten, aLetztesKalkulationsschemaEinkaufsstaffeln, aInfofeld) " +
-                  "VALUES (1601, 1, 1, 32, 1, 1, 0, 0, 0, '', '', '', '', '', '', '', '', '', ''), (1602, 1, 1, 32, 1, 1, 0, 0, 0, '', '', '', '', '', '', '', '', '', '');\n" +
+            m.Sql("INSERT IGNORE INTO basisartikel (BasisArtikelID, bBestandfuehrung, bLagerplatzfuehrung, VkEinheitID, eVkEinheitModus, EKFaktorID) VALUES (1601, 1, 1, 32, 1, 1), (1602, 1, 1, 32, 1, 1);\n" +
                   "INSERT IGNORE INTO varianten (VariantenID, BasisArtikelID, aArtikelNummer, aBez) VALUES (1601, 1601, 'V-1', 'Schraube'), (1602, 1602, 'K-2', 'Karton');");
         }
 

@@ -13,11 +13,7 @@ namespace Tests.WaWi
     {
         private readonly WaWiMandant m;
 
-        public PartnerTests(WaWiMandant f)
-        {
-            m = f;
-            m.Sql("INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez, KategorieID, fpFaktor) VALUES (19, 'kg', 'Kilogramm', 3, 1);");
-        }
+        public PartnerTests(WaWiMandant f) => m = f;
 
         // Job 5: eine neue Sendung bekommt den Standard-Transportdienst der Logistikeinrichtung und eine Sendenummer,
         // wird gespeichert und über ihre ID mit Dienst und Bemerkung wieder geladen.

@@ -39,7 +39,6 @@ namespace Tests.WaWi
             Logik.Basis.Dms.DmsManager.Instanz.DmsKonfig.IstDMSAktiviert = false;
             Daten.Wawi.VerweisManager.Instanz ??= new Forms.Wawi.VerweisManager();
             Daten.Basis.Dms.VerweisManager.Instanz ??= new Forms.Basis.Dms.VerweisManager();
-            m.Prüfung.nonquery("INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez, KategorieID, fpFaktor) VALUES (19, 'kg', 'Kilogramm', 3, 1)");
             WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.Neuladen();
             object[] a = { 0, 0, 0 };
             var vorlage = (Standardbuchung)Hilfe("Barverkauf", a);
