@@ -165,12 +165,14 @@ CREATE TABLE IF NOT EXISTS `anrede` (
   `aAnrede` VARCHAR(255),
   `aBriefanrede` VARCHAR(255),
   `aTextAnrede` VARCHAR(255), -- Ansprechpartner.Reload
+  `eGeschlecht` INT NOT NULL DEFAULT 4, -- fahrt1: Anrede.Laden/Save (Vorgabe Mehrzahl, wie die Klasse)
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0, -- fahrt1: Datensatzsperre der Anrede
   PRIMARY KEY (`AnredeID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 -- wawischema: Anreden; die Standardansprechpartner der Partnervorlagen (012_WaWi.sql) tragen Anrede 1, und
 -- Ansprechpartner.Reload liest einen Ansprechpartner nur mit seiner Anrede
-INSERT IGNORE INTO `anrede` (`AnredeID`, `aAnrede`, `aBriefanrede`, `aTextAnrede`) VALUES
-  (1, 'Firma', 'Sehr geehrte Damen und Herren', 'Firma'), (2, 'Frau', 'Sehr geehrte Frau', 'Frau'), (3, 'Herr', 'Sehr geehrter Herr', 'Herrn');
+INSERT IGNORE INTO `anrede` (`AnredeID`, `aAnrede`, `aBriefanrede`, `aTextAnrede`, `eGeschlecht`) VALUES
+  (1, 'Firma', 'Sehr geehrte Damen und Herren', 'Firma', 4), (2, 'Frau', 'Sehr geehrte Frau', 'Frau', 1), (3, 'Herr', 'Sehr geehrter Herr', 'Herrn', 0);
 
 CREATE TABLE IF NOT EXISTS `land` (
   `LandID` INT NOT NULL AUTO_INCREMENT,
@@ -564,4 +566,19 @@ CREATE TABLE IF NOT EXISTS `schriftartvoreinstellungen` (
   `SchriftFarbe` INT NOT NULL DEFAULT 0,
   `aFontFamily` VARCHAR(255),
   `UserID` INT
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- fahrt1: Synapsen (Customizing): Erweiterungen je Modul/Formular/Methode, die PluginLader lädt (Telefonie)
+CREATE TABLE IF NOT EXISTS `synapse` (
+  `SynapseID` INT NOT NULL AUTO_INCREMENT,
+  `aModul` VARCHAR(255),
+  `aFormular` VARCHAR(255),
+  `aMethode` VARCHAR(255),
+  `aPfad` VARCHAR(255),
+  `aKlasse` VARCHAR(255),
+  `aBeschreibung` VARCHAR(255),
+  `aNecessaryInterface` VARCHAR(255),
+  `bEnabled` TINYINT(1) NOT NULL DEFAULT 0,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
+  PRIMARY KEY (`SynapseID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

@@ -124,7 +124,8 @@ namespace DatabaseLibrary.JSON
             return 0;
         }
 
-        public override string ToString() => JSON;
+        /// <summary>Der Text in der Sprache des Objekts (wie GetString); gespeichert wird JSON.</summary>
+        public override string ToString() => GetString();
 
         /// <summary>Ist der Text ein mehrsprachiges JSON-Objekt?</summary>
         public static bool IsJSON(string Text) => IsJSON(Text, out _);
