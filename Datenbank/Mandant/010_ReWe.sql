@@ -1349,9 +1349,35 @@ INSERT IGNORE INTO `steuerschluessel` (`SteuerschluesselID`, `Nummer`, `aBezeich
   (1, 0, 'Nullschlüssel', 0, 0, 1, 3),
   (2, 19, 'Umsatzsteuer 19 %', 1, 19, 1, 3),
   (3, 519, 'Vorsteuer 19 %', 2, 19, 1, 3);
+-- fahrt1: die Sachkonten des SKR 03, die die erste Einrichtung als Standardkonten lädt (FiBuParameter.UmstellungSKR sucht
+-- sie über ihre Nummer und legt keine an): Kassen, Posten-, Sammel-, Steuer-, Kursdifferenz-, Wareneingangs-, Erlös-,
+-- Skonto- und Saldenvortragskonten; die Automatikkonten mit dem Steuerschlüssel 19 bzw. 519. Ohne Verbindlichkeitenkonto
+-- speichert Basisartikel.Save keinen Artikel (SammelkontoEK).
+INSERT IGNORE INTO `sachkonto` (`SachKontoID`, `Nummer`, `Jahr`, `SKRNummer`, `aBezeichnung`, `eFunktion`, `StSchl`) VALUES
+  (1000, '1000', YEAR(CURDATE()), 3, 'Kasse', 3, NULL),
+  (1001, '1001', YEAR(CURDATE()), 3, 'Nebenkasse', 3, NULL),
+  (1250, '1250', YEAR(CURDATE()), 3, 'Postenkonto', 0, NULL),
+  (1400, '1400', YEAR(CURDATE()), 3, 'Forderungen aus Lieferungen und Leistungen', 4, NULL),
+  (1576, '1576', YEAR(CURDATE()), 3, 'Abziehbare Vorsteuer 19 %', 0, NULL),
+  (1600, '1600', YEAR(CURDATE()), 3, 'Verbindlichkeiten aus Lieferungen und Leistungen', 4, NULL),
+  (1776, '1776', YEAR(CURDATE()), 3, 'Umsatzsteuer 19 %', 0, NULL),
+  (2150, '2150', YEAR(CURDATE()), 3, 'Aufwendungen aus Kursdifferenzen', 0, NULL),
+  (2660, '2660', YEAR(CURDATE()), 3, 'Erträge aus Kursdifferenzen', 0, NULL),
+  (3400, '3400', YEAR(CURDATE()), 3, 'Wareneingang 19 % Vorsteuer', 2, 3),
+  (3735, '3735', YEAR(CURDATE()), 3, 'Erhaltene Skonti 19 % Vorsteuer', 2, 3),
+  (8400, '8400', YEAR(CURDATE()), 3, 'Erlöse 19 % USt', 1, 2),
+  (8735, '8735', YEAR(CURDATE()), 3, 'Gewährte Skonti 19 % USt', 1, 2),
+  (9000, '9000', YEAR(CURDATE()), 3, 'Saldenvorträge Sachkonten', 0, NULL),
+  (9008, '9008', YEAR(CURDATE()), 3, 'Saldenvorträge Debitoren', 0, NULL),
+  (9009, '9009', YEAR(CURDATE()), 3, 'Saldenvorträge Kreditoren', 0, NULL);
+-- fahrt1: die Einrichtungszeile mit diesen Standardkonten, wie UmstellungSKR(SKR03, erste Einrichtung) sie setzt
 INSERT IGNORE INTO `fibuparameter` (`FiBuParameterID`, `eSKR`, `eKontonummern`, `Nachkomma`, `bSollbesteuerung`, `bBelegeEinzeln`,
-  `ZinsenMahnStufe`, `StSchlVerkaufID`, `StSchlEinkaufID`, `GeschaeftsJahrID`, `bEingerichtet`)
-  VALUES (1, 3, 4, 2, 1, 0, 1, 2, 3, 1, 1);
+  `ZinsenMahnStufe`, `StSchlVerkaufID`, `StSchlEinkaufID`, `GeschaeftsJahrID`, `bEingerichtet`,
+  `KontoHauptkasse`, `KontoKasse`, `KontoPosten`, `KontoForderungen`, `KontoVorsteuer`, `KontoVerbindlichkeiten`, `KontoMwSt`,
+  `KontoAufwendungenKursdiff`, `KontoErtraegeKursdiff`, `KontoKosten`, `KontoLiSkonti`, `KontoErloese`, `KontoKuSkonti`,
+  `KontoSaldenvortragSK`, `KontoSaldenvortragKu`, `KontoSaldenvortragLi`)
+  VALUES (1, 3, 4, 2, 1, 0, 1, 2, 3, 1, 1,
+  1000, 1001, 1250, 1400, 1576, 1600, 1776, 2150, 2660, 3400, 3735, 8400, 8735, 9000, 9008, 9009);
 
 -- GuV nach dem Gesamtkostenverfahren: GuVRechnung liest die Zeilen über die GuVPositionID (Sachkonto.GuV) 1 bis 27;
 -- 22 (Zeile 14) und 25 (Zeile 17) sind Summen, die sie selbst bildet. GruppeID1/GruppeID2/GruppeID3 ordnen die Unterzeilen
@@ -1447,3 +1473,7 @@ INSERT IGNORE INTO `kennzahlen` (`KZID`, `KZNr`, `aBezeichnung`, `aDetailliert`,
   (7, 7, 'GK-Rentabilität', 'Gesamtkapitalrentabilität', '(Gewinn + Fremdkapitalzinsen) / Gesamtkapital x 100'),
   (8, 8, 'Umsatzrentabilität', 'Umsatzrentabilität', 'Gewinn / Umsatzerlöse x 100'),
   (9, 9, 'Kapitalumschlag', 'Kapitalumschlagshäufigkeit', 'Umsatzerlöse / Gesamtkapital');
+
+-- fahrt1: die Standardzahlungsbedingung (Zahlungsbedingung.GetStandardZBedingung lädt die ID 1, die jeder neue Beleg ohne
+-- Vorgabe erhält); dieselbe Zeile liefert sweep aus, die beiden sind eine
+INSERT IGNORE INTO `zahlungsbedingungen` (`ZBedID`, `aMatchcode`, `aBezeichnung`, `NettoTage`) VALUES (1, 'sofort netto', 'sofort netto', 0);

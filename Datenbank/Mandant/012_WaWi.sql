@@ -556,13 +556,15 @@ CREATE TABLE IF NOT EXISTS `kunden` (
   `StSchlID` INT,
   `kundenzuschussID` INT,
   `TorderelNr` INT NOT NULL DEFAULT 0,
-  `aWeb` VARCHAR(255),
-  `aTelefon` VARCHAR(255),
-  `aTelefonVorw` VARCHAR(255),
-  `aFax` VARCHAR(255),
-  `aFaxVorw` VARCHAR(255),
-  `aMobil` VARCHAR(255),
-  `aMobilVorw` VARCHAR(255),
+  -- fahrt1: Web, Telefon, Fax und Mobil liest Geschäftspartner.Load mit GetString, ein neuer Partner übernimmt sie aus seiner
+  -- Vorlage und jeder Beleg formatiert die Telefonnummer des Partners (Lieferanschrift.SetGeschäftspartner)
+  `aWeb` VARCHAR(255) DEFAULT '',
+  `aTelefon` VARCHAR(255) DEFAULT '',
+  `aTelefonVorw` VARCHAR(255) DEFAULT '',
+  `aFax` VARCHAR(255) DEFAULT '',
+  `aFaxVorw` VARCHAR(255) DEFAULT '',
+  `aMobil` VARCHAR(255) DEFAULT '',
+  `aMobilVorw` VARCHAR(255) DEFAULT '',
   `aEmail` VARCHAR(255),
   `aAbc` VARCHAR(255),
   `aNotizen` TEXT,
@@ -678,6 +680,12 @@ CREATE TABLE IF NOT EXISTS `tage` (
   `aTagValue` VARCHAR(255),
   PRIMARY KEY (`TagID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+-- fahrt1: die Fristtexte, die Geschäftspartner.Save über ihren Text sucht (sie legt keinen an) und Load über die TagID
+-- zurückliest: Tage 0 bis 999, Wochen 0W bis 156W, Monate 0M bis 36M, wie IntCharToDays sie annimmt (Tag = ihre Tage);
+-- ein neuer Partner trägt "0"
+INSERT IGNORE INTO `tage` (`TagID`, `Tag`, `aTagValue`) SELECT `seq`, `seq`, `seq` FROM `seq_0_to_999`;
+INSERT IGNORE INTO `tage` (`TagID`, `Tag`, `aTagValue`) SELECT 1000 + `seq`, 7 * `seq`, CONCAT(`seq`, 'W') FROM `seq_0_to_156`;
+INSERT IGNORE INTO `tage` (`TagID`, `Tag`, `aTagValue`) SELECT 2000 + `seq`, FLOOR(30.5 * `seq`), CONCAT(`seq`, 'M') FROM `seq_0_to_36`;
 
 -- SEPA-Mandat eines Kunden (SepaMandate: Laden beim Laden des Kunden, Speichern/überschreiben/Löschen)
 CREATE TABLE IF NOT EXISTS `sepamandate` (
@@ -1037,8 +1045,10 @@ INSERT IGNORE INTO `postbuecher` (`PostbuchID`, `Nummer`, `aBezeichnung`, `Sofor
 
 -- Mehrwertsteuerumstellung (mwstumstellung aus 010_ReWe.sql): je Kontenrahmen der FiBu (eSKR 3, 4) eine Zeile für den
 -- vollen und eine für den ermäßigten Satz, die Mehrwertsteuerumstellung lädt (ohne sie wirft Laden) und nur ändert; die
--- neuen Steuerschlüssel als Nummer, die neuen Konten als Kontonummer (die übrigen Konten trägt die Maske ein)
+-- neuen Steuerschlüssel als Nummer, die neuen Konten als Kontonummer (die übrigen Konten trägt die Maske ein);
+-- fahrt1: die neuen Schlüssel des vollen Satzes sind die 19-%-Schlüssel der FiBu-Einrichtung (Nummer 19 und 519, wie
+-- FiBuParameter sie sucht und 010_ReWe.sql sie ausliefert)
 INSERT IGNORE INTO `mwstumstellung` (`MwStID`, `bErmaesigt`, `eSKR`, `fpSteuersatzAlt`, `fpSteuersatzNeu`, `StSchlVerkaufNeu`, `StSchlEinkaufNeu`,
   `KontoNeuErloes`, `KontoNeuKosten`, `KontoNeuMwSt`, `KontoNeuVSt`) VALUES
-  (1, 0, 3, 16, 19, 3, 9, 8400, 3400, 1776, 1576), (2, 1, 3, 5, 7, 2, 8, 8300, 3300, 1771, 1571),
-  (3, 0, 4, 16, 19, 3, 9, 4400, 5400, 3806, 1406), (4, 1, 4, 5, 7, 2, 8, 4300, 5300, 3801, 1401);
+  (1, 0, 3, 16, 19, 19, 519, 8400, 3400, 1776, 1576), (2, 1, 3, 5, 7, 2, 8, 8300, 3300, 1771, 1571),
+  (3, 0, 4, 16, 19, 19, 519, 4400, 5400, 3806, 1406), (4, 1, 4, 5, 7, 2, 8, 4300, 5300, 3801, 1401);

@@ -36,10 +36,7 @@ namespace Tests.WaWi
         public ArtikelTests(WaWiMandant f)
         {
             m = f;
-            // die Sammel-, Kosten- und Erlöskonten der FiBu-Einrichtung (der Basisartikel liest sie) sind die Sachkonten des Tests
-            m.Sql("INSERT IGNORE INTO sachkonto (SachkontoID, Nummer, SKRNummer, Jahr, aBezeichnung) VALUES (1, '1600', 3, 2026, 'Verbindlichkeiten'), (2, '1400', 3, 2026, 'Forderungen'), (3, '3400', 3, 2026, 'Wareneingang'), (4, '8400', 3, 2026, 'Erlöse');\n" +
-                  "UPDATE fibuparameter SET KontoVerbindlichkeiten=1, KontoForderungen=2, KontoKosten=3, KontoErloese=4;\n" +
-                  "INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez, bSystem) VALUES (14, 'd', 'Tag', 0), (90, '', '', 1);\n" +
+            m.Sql("INSERT IGNORE INTO ppseinheit (EinheitID, aEinheitenzeichen, aBez, bSystem) VALUES (14, 'd', 'Tag', 0), (90, '', '', 1);\n" +
                   // Artikel, die der Code anlegt, bekommen IDs oberhalb der festen IDs der Testdaten
                   "ALTER TABLE basisartikel AUTO_INCREMENT=100000; ALTER TABLE varianten AUTO_INCREMENT=100000; ALTER TABLE einkauffaktor AUTO_INCREMENT=100000;");
         }

@@ -299,9 +299,10 @@ namespace Tests.WaWi
         [Fact]
         public void MehrwertsteuerumstellungStelltArtikelUndKundenUm()
         {
-            m.Sql("INSERT INTO steuerschluessel (SteuerschluesselID, Nummer, SKRNummer, aBezeichnung, fpSteuersatz) VALUES (1201, 5, 3, 'USt 16 %', 16), (1202, 3, 3, 'USt 19 %', 19), (1203, 7, 3, 'VSt 16 %', 16), (1204, 9, 3, 'VSt 19 %', 19);\n" +
-                  "INSERT INTO sachkonto (SachKontoID, Nummer, SKRNummer, aBezeichnung) VALUES (1211, '8300', 3, 'Erlöse 16 %'), (1212, '8400', 3, 'Erlöse 19 %'), (1213, '3300', 3, 'Wareneingang 16 %'), (1214, '3400', 3, 'Wareneingang 19 %');\n" +
-                  "INSERT INTO basisartikel (BasisArtikelID, StSchlVkID, StSchlEkID, erloeskontoID, kostenkontoID) VALUES (1221, 1201, 1203, 1211, 1213), (1222, 1202, 1204, 1212, 1214);\n" +
+            // die neuen Schlüssel und Konten (19 %) sind die ausgelieferten: Steuerschlüssel 19 und 519 (IDs 2, 3), Konten 8400 und 3400
+            m.Sql("INSERT INTO steuerschluessel (SteuerschluesselID, Nummer, SKRNummer, aBezeichnung, fpSteuersatz) VALUES (1201, 5, 3, 'USt 16 %', 16), (1203, 7, 3, 'VSt 16 %', 16);\n" +
+                  "INSERT INTO sachkonto (SachKontoID, Nummer, SKRNummer, aBezeichnung) VALUES (1211, '8300', 3, 'Erlöse 16 %'), (1213, '3300', 3, 'Wareneingang 16 %');\n" +
+                  "INSERT INTO basisartikel (BasisArtikelID, StSchlVkID, StSchlEkID, erloeskontoID, kostenkontoID) VALUES (1221, 1201, 1203, 1211, 1213), (1222, 2, 3, 8400, 3400);\n" +
                   "INSERT INTO kunden (KundenID, Nummer, eTyp, StSchlID) VALUES (1231, 123001, 1, 1201), (1232, 123002, 2, 1203);");
             User u = m.Anmelden();
             try
@@ -319,8 +320,8 @@ namespace Tests.WaWi
                 umstellung.ÜbernehmenInArtikelstammUndKunden(true, false);
 
                 var artikel = u.Datenbankverbindung.getSingleRow_Raw("SELECT StSchlVkID, StSchlEkID, erloeskontoID, kostenkontoID FROM basisartikel WHERE BasisArtikelID=1221");
-                Assert.Equal(new[] { 1202, 1204, 1212, 1214 }, artikel.Cast<object>().Select(Convert.ToInt32).ToArray());
-                Assert.Equal(new[] { "1202", "1204" }, u.Datenbankverbindung.getSingleColumn("SELECT StSchlID FROM kunden WHERE KundenID IN (1231, 1232) ORDER BY KundenID").Cast<object>().Select(o => o.ToString()).ToArray());
+                Assert.Equal(new[] { 2, 3, 8400, 3400 }, artikel.Cast<object>().Select(Convert.ToInt32).ToArray());
+                Assert.Equal(new[] { "2", "3" }, u.Datenbankverbindung.getSingleColumn("SELECT StSchlID FROM kunden WHERE KundenID IN (1231, 1232) ORDER BY KundenID").Cast<object>().Select(o => o.ToString()).ToArray());
             }
             finally
             {

@@ -725,9 +725,9 @@ namespace Logistik.Fuhrpark
 					// if it is not what the insert gets, documents end up under the wrong ID.
 					text = singleRow[10].ToString();
 				}
-				// Nothing moves when the IDs already match or no folder exists for the temporary
-				// ID.
-				if (text != tempid && Directory.Exists(docPfad.Allgemein + "\\" + tempid))
+				// Nothing moves when the IDs already match, there is no temporary ID or no folder
+				// exists for it.
+				if (text != tempid && !string.IsNullOrEmpty(tempid) && Directory.Exists(docPfad.Allgemein + "\\" + tempid))
 				{
 					Directory.Move(docPfad.Allgemein + "\\" + tempid, docPfad.Allgemein + "\\" + text);
 					DbConnection.Current.nonquery("UPDATE fahrzeugdokumente SET DokumentenID = @neueID WHERE DokumentenID = @alteID", new Parameter("@neueID", text), new Parameter("@alteID", tempid));
