@@ -157,12 +157,13 @@ namespace Tests.Update
             }
         }
 
+        // Sicherung und Wiederherstellung eines Mandanten: die Zeilen kommen mit ihren Texten (auch außerhalb von ASCII) zurück
         [Fact]
         public void SicherungWiederherstellen()
         {
             string db = LegeMandantAn(lauf + "_kopie", new Version(1, 0, 0));
             var mandant = Eintrag(db);
-            Mysql("INSERT INTO waehrung (aKuerzel, aWaehrung, fpKurs) VALUES ('NOK', 'Krone', 11.5)", db);
+            Mysql("INSERT INTO waehrung (aKuerzel, aWaehrung, fpKurs) VALUES ('NOK', 'Norwegische Krone (kr, øre)', 11.5)", db);
             Directory.CreateDirectory(liste.AdminEinstellungen.SicherungsOrdner);
             string sicherung = Path.Combine(liste.AdminEinstellungen.SicherungsOrdner, db + "@127.0.0.1(3306).backup.sql");
 
@@ -171,7 +172,7 @@ namespace Tests.Update
             Mysql("DELETE FROM waehrung; DROP TABLE anschrift;", db);
             Assert.True(manager.StarteSkript(mandant, sicherung, false));
 
-            Assert.Equal("Krone", Mysql("SELECT aWaehrung FROM waehrung WHERE aKuerzel='NOK'", db));
+            Assert.Equal("Norwegische Krone (kr, øre)", Mysql("SELECT aWaehrung FROM waehrung WHERE aKuerzel='NOK'", db));
             Assert.Equal("2", Mysql("SELECT COUNT(*) FROM anschrift", db));
         }
 

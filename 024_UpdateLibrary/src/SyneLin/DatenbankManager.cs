@@ -279,14 +279,14 @@ namespace SyneLin
 
         /// <summary>
         /// Writes a script file through Aktion and returns its path. Without Dateipfad a new temp
-        /// file is used. The file is always overwritten and written in the system ANSI encoding
-        /// (Encoding.Default).
+        /// file is used. The file is always overwritten and written in Latin-1, the character set
+        /// of the dump parts (mysqldump --default-character-set=latin1), byte for byte.
         /// </summary>
         private string ErstelleDatei(Action<StreamWriter> Aktion, string Dateipfad = null)
         {
             Dateipfad = Dateipfad ?? Path.GetTempFileName();
 
-            using (StreamWriter sw = new StreamWriter(Dateipfad, false, Encoding.Default, 1024))
+            using (StreamWriter sw = new StreamWriter(Dateipfad, false, Encoding.GetEncoding("iso-8859-1"), 1024))
             {
                 Aktion.Invoke(sw);
             }
@@ -796,6 +796,7 @@ namespace SyneLin
                     Arguments = args,
                     UseShellExecute = false,
                     RedirectStandardOutput = true,
+                    StandardOutputEncoding = SW.Encoding,
                     RedirectStandardError = true,
                     CreateNoWindow = true
                 };
