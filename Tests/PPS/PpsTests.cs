@@ -21,13 +21,6 @@ namespace Tests.Pps
     // liest sie) sind die Sachkonten des Tests
     public class PpsFixture : Tests.Fenvito.MandantFixture
     {
-        public PpsFixture()
-        {
-            Mysql($"USE `{Name}`; INSERT INTO sachkonto (SachKontoID, Nummer, SKRNummer, Jahr, aBezeichnung) VALUES (1, '1600', 3, 2026, '1600'), (2, '1400', 3, 2026, '1400'), (3, '3400', 3, 2026, '3400'), (4, '8400', 3, 2026, '8400');\n" +
-                "UPDATE fibuparameter SET KontoVerbindlichkeiten=1, KontoForderungen=2, KontoKosten=3, KontoErloese=4;");
-        }
-    }
-
     // Jobs der Produktionsplanung hinter der Anmeldung, im Mandanten von PpsFixture
     public class PpsTests : IClassFixture<PpsFixture>
     {

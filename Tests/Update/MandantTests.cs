@@ -157,6 +157,7 @@ namespace Tests.Update
             }
         }
 
+        // Sicherung und Wiederherstellung eines Mandanten: die Zeilen kommen mit ihren Texten (auch außerhalb von ASCII) zurück
         [Fact]
         public void SicherungWiederherstellen()
         {
