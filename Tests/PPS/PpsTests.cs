@@ -17,10 +17,11 @@ using Xunit;
 
 namespace Tests.Pps
 {
-    // Der Mandant von Tests.Fenvito.MandantFixture; die Sammel-, Kosten- und Erlöskonten der FiBu-Einrichtung (ein Artikel
-    // liest sie) sind die Sachkonten des Tests
+    // Der Mandant von Tests.Fenvito.MandantFixture, allein aus Datenbank/ (eigener Mandant der PPS-Klassen)
     public class PpsFixture : Tests.Fenvito.MandantFixture
     {
+    }
+
     // Jobs der Produktionsplanung hinter der Anmeldung, im Mandanten von PpsFixture
     public class PpsTests : IClassFixture<PpsFixture>
     {
