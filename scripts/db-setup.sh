@@ -7,7 +7,7 @@ cd "$(dirname "$0")/.."
 export LC_ALL=C  # Datenbank/Mandant/*.sql in Namensfolge (Byte-Ordnung), wie die Test-Fixtures sie lesen
 DB="${1:-mand1}"
 NAME="${2:-$DB}"
-MYSQL="mysql --protocol=socket -uroot"
+MYSQL="mysql --protocol=socket -uroot --default-character-set=utf8mb4"  # nicht latin1 aus LC_ALL=C
 bash scripts/db-start.sh
 $MYSQL -e "CREATE DATABASE IF NOT EXISTS \`mandanten\` CHARACTER SET utf8mb4"
 $MYSQL mandanten < Datenbank/mandanten.sql

@@ -1450,3 +1450,77 @@ INSERT IGNORE INTO `kennzahlen` (`KZID`, `KZNr`, `aBezeichnung`, `aDetailliert`,
   (7, 7, 'GK-Rentabilität', 'Gesamtkapitalrentabilität', '(Gewinn + Fremdkapitalzinsen) / Gesamtkapital x 100'),
   (8, 8, 'Umsatzrentabilität', 'Umsatzrentabilität', 'Gewinn / Umsatzerlöse x 100'),
   (9, 9, 'Kapitalumschlag', 'Kapitalumschlagshäufigkeit', 'Umsatzerlöse / Gesamtkapital');
+
+-- fahrt2: die Sachkonten des SKR 03, die die erste Einrichtung (FiBuParameter.UmstellungSKR) als Vorgabekonten der
+-- Einrichtungszeile und der Steuerschlüssel 19 und 519 sucht (ohne sie bleiben die Sammelkonten leer: Basisartikel.Save
+-- liest SammelkontoEK/VK und kein Artikel lässt sich speichern), und die Verweise darauf, wie die Einrichtung sie setzt.
+-- GuV und Bilanz1: die Position der GuV bzw. der Bilanz (guvpositionen, bilanzaufbau), ohne die GuVRechnung jedes bebuchte
+-- Konto unter 9000 abweist (SachKonto.AuswertungKonsistenzprüfung). Die IDs 1 bis 4 sind die der Test-Sachkonten
+-- (Verbindlichkeiten, Forderungen, Wareneingang, Erlöse).
+INSERT IGNORE INTO `sachkonto` (`SachKontoID`, `Nummer`, `Jahr`, `SKRNummer`, `aBezeichnung`, `eFunktion`, `StSchl`, `GuV`, `Bilanz1`) VALUES
+  (1, '1600', YEAR(CURDATE()), 3, 'Verbindlichkeiten aus Lieferungen und Leistungen', 4, NULL, NULL, 17),
+  (2, '1400', YEAR(CURDATE()), 3, 'Forderungen aus Lieferungen und Leistungen', 4, NULL, NULL, 5),
+  (3, '3400', YEAR(CURDATE()), 3, 'Wareneingang 19 % Vorsteuer', 2, 3, 5, NULL),
+  (4, '8400', YEAR(CURDATE()), 3, 'Erlöse 19 % USt', 1, 2, 1, NULL),
+  (5, '1000', YEAR(CURDATE()), 3, 'Kasse', 3, NULL, NULL, 7),
+  (6, '1576', YEAR(CURDATE()), 3, 'Abziehbare Vorsteuer 19 %', 0, NULL, NULL, 5),
+  (7, '1766', YEAR(CURDATE()), 3, 'Umsatzsteuer nicht fällig 19 %', 0, NULL, NULL, 17),
+  (8, '1776', YEAR(CURDATE()), 3, 'Umsatzsteuer 19 %', 0, NULL, NULL, 17),
+  (9, '2150', YEAR(CURDATE()), 3, 'Aufwendungen aus Kursdifferenzen', 0, NULL, 12, NULL),
+  (10, '2660', YEAR(CURDATE()), 3, 'Erträge aus Kursdifferenzen', 0, NULL, 4, NULL),
+  (11, '3735', YEAR(CURDATE()), 3, 'Erhaltene Skonti 19 % Vorsteuer', 2, 3, 5, NULL),
+  (12, '8735', YEAR(CURDATE()), 3, 'Gewährte Skonti 19 % USt', 1, 2, 1, NULL),
+  (13, '9000', YEAR(CURDATE()), 3, 'Saldenvorträge Sachkonten', 0, NULL, NULL, NULL),
+  (14, '9008', YEAR(CURDATE()), 3, 'Saldenvorträge Debitoren', 0, NULL, NULL, NULL),
+  (15, '9009', YEAR(CURDATE()), 3, 'Saldenvorträge Kreditoren', 0, NULL, NULL, NULL);
+UPDATE `fibuparameter` f SET
+  `KontoVerbindlichkeiten` = (SELECT `SachKontoID` FROM `sachkonto` WHERE `Nummer` = '1600' AND `SKRNummer` = 3),
+  `KontoForderungen` = (SELECT `SachKontoID` FROM `sachkonto` WHERE `Nummer` = '1400' AND `SKRNummer` = 3),
+  `KontoKosten` = (SELECT `SachKontoID` FROM `sachkonto` WHERE `Nummer` = '3400' AND `SKRNummer` = 3),
+  `KontoErloese` = (SELECT `SachKontoID` FROM `sachkonto` WHERE `Nummer` = '8400' AND `SKRNummer` = 3),
+  `KontoHauptkasse` = (SELECT `SachKontoID` FROM `sachkonto` WHERE `Nummer` = '1000' AND `SKRNummer` = 3),
+  `KontoVorsteuer` = (SELECT `SachKontoID` FROM `sachkonto` WHERE `Nummer` = '1576' AND `SKRNummer` = 3),
+  `KontoMwSt` = (SELECT `SachKontoID` FROM `sachkonto` WHERE `Nummer` = '1776' AND `SKRNummer` = 3),
+  `KontoAufwendungenKursdiff` = (SELECT `SachKontoID` FROM `sachkonto` WHERE `Nummer` = '2150' AND `SKRNummer` = 3),
+  `KontoErtraegeKursdiff` = (SELECT `SachKontoID` FROM `sachkonto` WHERE `Nummer` = '2660' AND `SKRNummer` = 3),
+  `KontoLiSkonti` = (SELECT `SachKontoID` FROM `sachkonto` WHERE `Nummer` = '3735' AND `SKRNummer` = 3),
+  `KontoKuSkonti` = (SELECT `SachKontoID` FROM `sachkonto` WHERE `Nummer` = '8735' AND `SKRNummer` = 3),
+  `KontoSaldenvortragSK` = (SELECT `SachKontoID` FROM `sachkonto` WHERE `Nummer` = '9000' AND `SKRNummer` = 3),
+  `KontoSaldenvortragKu` = (SELECT `SachKontoID` FROM `sachkonto` WHERE `Nummer` = '9008' AND `SKRNummer` = 3),
+  `KontoSaldenvortragLi` = (SELECT `SachKontoID` FROM `sachkonto` WHERE `Nummer` = '9009' AND `SKRNummer` = 3)
+  WHERE f.`FiBuParameterID` = 1 AND f.`KontoVerbindlichkeiten` = 0 AND f.`KontoForderungen` = 0;
+UPDATE `steuerschluessel` SET `ErloesKonto` = (SELECT `SachKontoID` FROM `sachkonto` WHERE `Nummer` = '8400' AND `SKRNummer` = 3),
+  `MwStKonto` = (SELECT `SachKontoID` FROM `sachkonto` WHERE `Nummer` = '1776' AND `SKRNummer` = 3),
+  `SkontoKonto` = (SELECT `SachKontoID` FROM `sachkonto` WHERE `Nummer` = '8735' AND `SKRNummer` = 3),
+  `MwStNFKonto` = (SELECT `SachKontoID` FROM `sachkonto` WHERE `Nummer` = '1766' AND `SKRNummer` = 3)
+  WHERE `Nummer` = 19 AND `SKRNummer` = 3 AND `MwStKonto` IS NULL;
+UPDATE `steuerschluessel` SET `KostenKonto` = (SELECT `SachKontoID` FROM `sachkonto` WHERE `Nummer` = '3400' AND `SKRNummer` = 3),
+  `VstKonto` = (SELECT `SachKontoID` FROM `sachkonto` WHERE `Nummer` = '1576' AND `SKRNummer` = 3),
+  `SkontoKonto` = (SELECT `SachKontoID` FROM `sachkonto` WHERE `Nummer` = '3735' AND `SKRNummer` = 3)
+  WHERE `Nummer` = 519 AND `SKRNummer` = 3 AND `VstKonto` IS NULL;
+-- fahrt2: die Standardzahlungsbedingung (Zahlungsbedingung.GetStandardZBedingung lädt die ID 1; ohne sie verweigert jeder
+-- neue Beleg ohne Vorgabe, z. B. die Preisanfrage der Fremdleistung: "Die Zahlungsbedingung konnte nicht gefunden werden")
+INSERT IGNORE INTO `zahlungsbedingungen` (`ZBedID`, `aMatchcode`, `aBezeichnung`, `NettoTage`) VALUES (1, 'sofort netto', 'sofort netto', 0);
+-- fahrt2: die Zeilen der Umsatzsteuer-Voranmeldung der ausgelieferten Konten (SKR 03): Erlöse 19 % und gewährte Skonti
+-- unter Kennzahl 81, die Vorsteuer 19 % unter Kennzahl 66 (ohne sie bleibt die Voranmeldung leer: UStVoranmeldung liest
+-- nur Konten mit bUStVA und einer Zeile in ustvakontozuordnung)
+UPDATE `sachkonto` SET `bUStVA` = 1 WHERE `SKRNummer` = 3 AND `Nummer` IN ('8400', '8735', '1576');
+INSERT INTO `ustvakontozuordnung` (`UStID`, `SkID`)
+  SELECT u.`UStID`, s.`SachKontoID` FROM `ustpositionen` u JOIN `sachkonto` s ON s.`SKRNummer` = 3
+    AND ((u.`Kennzahl` = 81 AND s.`Nummer` IN ('8400', '8735')) OR (u.`Kennzahl` = 66 AND s.`Nummer` = '1576'))
+  WHERE u.`eSKR` = 3 AND u.`eTyp` = 0
+    AND NOT EXISTS (SELECT 1 FROM `ustvakontozuordnung` z WHERE z.`SkID` = s.`SachKontoID`);
+-- fahrt2: Hauptkategorien des Anlagevermögens (Gliederung nach § 266 HGB). Anlagengut.Save verlangt eine Kategorie,
+-- AnlagenKategorie lädt sie nur, und keine Klasse legt eine an; KategorieNr ist der Anfang der Inventarnummern.
+INSERT IGNORE INTO `anlagenkategorien` (`KategorieID`, `ParentID`, `KategorieNr`, `aKategorieName`) VALUES
+  (1, NULL, 1, 'Immaterielle Vermögensgegenstände'),
+  (2, NULL, 2, 'Grundstücke und Bauten'),
+  (3, NULL, 3, 'Technische Anlagen und Maschinen'),
+  (4, NULL, 4, 'Andere Anlagen, Betriebs- und Geschäftsausstattung'),
+  (5, NULL, 5, 'Finanzanlagen');
+-- fahrt2: die erste Buchungsperiode, die die erste Einrichtung anlegt (FiBuParameter.ErsteBuchungsperiodeSetzen: Januar
+-- des ersten Geschäftsjahres als aktuelle Periode, Februar als Folgeperiode, BuchungPeriode.ErstePeriode/SetFolgePeriode);
+-- ohne sie findet keine Buchung, kein Kassenbuch und keine Sitzung ihre Periode ("Die Buchungsperiode wurde nicht gefunden!")
+INSERT INTO `buchungsperiode` (`PeriodeID`, `aBezeichnung`, `Nummer`, `Monat`, `Jahr`, `eStatus`, `bGesperrt`, `Quartal`, `JahrID`)
+  SELECT 1, CONCAT('01/', YEAR(CURDATE())), 1, 1, YEAR(CURDATE()), 1, 0, 1, 1 FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM `buchungsperiode`)
+  UNION ALL SELECT 2, CONCAT('02/', YEAR(CURDATE())), 2, 2, YEAR(CURDATE()), 2, 0, 1, 1 FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM `buchungsperiode`);

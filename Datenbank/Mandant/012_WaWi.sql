@@ -1044,3 +1044,14 @@ INSERT IGNORE INTO `mwstumstellung` (`MwStID`, `bErmaesigt`, `eSKR`, `fpSteuersa
   `KontoNeuErloes`, `KontoNeuKosten`, `KontoNeuMwSt`, `KontoNeuVSt`) VALUES
   (1, 0, 3, 16, 19, 3, 9, 8400, 3400, 1776, 1576), (2, 1, 3, 5, 7, 2, 8, 8300, 3300, 1771, 1571),
   (3, 0, 4, 16, 19, 3, 9, 4400, 5400, 3806, 1406), (4, 1, 4, 5, 7, 2, 8, 4300, 5300, 3801, 1401);
+
+-- fahrt2: die Fristen der Geschäftspartner (Lieferzeit, Angebots- und Auftragsbestätigungsfrist). Geschäftspartner.Save
+-- sucht die TagID des eingegebenen Textes in tage und legt keine Zeile an (ohne sie speichert er 0, und der geladene
+-- Partner hat keinen Text: Geschäftspartner.IntCharToDays wirft bei jedem neuen Beleg an ihn); Tag sind die Tage, wie
+-- IntCharToDays sie rechnet: Zahlen 0 bis 999 als Tage, mit T Tage bis 999, mit W Wochen bis 156, mit M Monate bis 36 (je ab 0).
+INSERT IGNORE INTO `tage` (`TagID`, `Tag`, `aTagValue`)
+  WITH RECURSIVE n (i) AS (SELECT 0 UNION ALL SELECT i + 1 FROM n WHERE i < 999)
+  SELECT 1000 + i, i, CAST(i AS CHAR) FROM n
+  UNION ALL SELECT 2000 + i, i, CONCAT(i, 'T') FROM n
+  UNION ALL SELECT 3000 + i, 7 * i, CONCAT(i, 'W') FROM n WHERE i <= 156
+  UNION ALL SELECT 4000 + i, FLOOR(30.5 * i), CONCAT(i, 'M') FROM n WHERE i <= 36;

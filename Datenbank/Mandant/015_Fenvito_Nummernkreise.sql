@@ -3,8 +3,8 @@
 -- Belege: ein Kreis je Belegtyp unter dem Namen, den BelegBase.GetNummernBez gibt (belegTyp.ToString());
 -- Laufnummer.GetLaufendeNummer liest …HB/…FB ohne die Endung (Rückgabe-, Rücknahmeauftrag) und legt Stornoauftrag,
 -- Stornobestellung, AbrufKKL, VerbrauchsmeldungLKL, VerschrottungEK/VK selbst an. Die Kreise, die LaufnummerAlpha,
--- FreieLaufendeNummer und LaufendeNummer(DbConnection, Name, …) brauchen (Artikel-, Kunden-, Personalnummern …),
--- legt der Code beim ersten Gebrauch selbst an.
+-- FreieLaufendeNummer und LaufendeNummer(DbConnection, Name, …) brauchen (Artikel-, Personalnummern …), legt der Code
+-- beim ersten Gebrauch selbst an (mit 1); nur Kunden und Lieferanten stehen unten.
 
 -- Einkauf
 INSERT IGNORE INTO `laufendenummern` (`aBez`, `aBeschreibung`, `aWert`) VALUES
@@ -57,3 +57,11 @@ INSERT IGNORE INTO `laufendenummern` (`aBez`, `aBeschreibung`, `aWert`) VALUES (
 INSERT IGNORE INTO `laufendenummern` (`aBez`, `aBeschreibung`, `aWert`) VALUES ('aNummer', 'aNummer', '0');
 -- Chargennummern (ObjektnummernGenerator; ohne Wert der Form JJJJMMTTNNNN beginnt er mit dem Tagesdatum und 1)
 INSERT IGNORE INTO `laufendenummern` (`aBez`, `aBeschreibung`, `aWert`) VALUES ('aChargenNr', 'aChargenNr', '1');
+
+-- fahrt2: Kunden- und Lieferantennummern (Geschäftspartner: FreieLaufendeNummer "Kunde"/"Lieferant" je eTyp). Die Nummer
+-- ist das Personenkonto der FiBu (PersonKonto.PersonKontoLaden sucht es über die Nummer, ohne den Typ zu trennen), die
+-- Einrichtung führt Personenkonten 5-stellig (Kontonummern.S4P5): Debitoren ab 10000, Kreditoren ab 70000. Legte der Code
+-- die Kreise selbst an, begännen beide mit 1, und Kunde 1 und Lieferant 1 buchten auf dasselbe Personenkonto.
+INSERT IGNORE INTO `laufendenummern` (`aBez`, `aBeschreibung`, `aWert`) VALUES
+  ('Kunde', 'Kunde', '10000'),
+  ('Lieferant', 'Lieferant', '70000');
