@@ -1498,9 +1498,6 @@ UPDATE `steuerschluessel` SET `KostenKonto` = (SELECT `SachKontoID` FROM `sachko
   `VstKonto` = (SELECT `SachKontoID` FROM `sachkonto` WHERE `Nummer` = '1576' AND `SKRNummer` = 3),
   `SkontoKonto` = (SELECT `SachKontoID` FROM `sachkonto` WHERE `Nummer` = '3735' AND `SKRNummer` = 3)
   WHERE `Nummer` = 519 AND `SKRNummer` = 3 AND `VstKonto` IS NULL;
--- fahrt2: die Standardzahlungsbedingung (Zahlungsbedingung.GetStandardZBedingung lädt die ID 1; ohne sie verweigert jeder
--- neue Beleg ohne Vorgabe, z. B. die Preisanfrage der Fremdleistung: "Die Zahlungsbedingung konnte nicht gefunden werden")
-INSERT IGNORE INTO `zahlungsbedingungen` (`ZBedID`, `aMatchcode`, `aBezeichnung`, `NettoTage`) VALUES (1, 'sofort netto', 'sofort netto', 0);
 -- fahrt2: die Zeilen der Umsatzsteuer-Voranmeldung der ausgelieferten Konten (SKR 03): Erlöse 19 % und gewährte Skonti
 -- unter Kennzahl 81, die Vorsteuer 19 % unter Kennzahl 66 (ohne sie bleibt die Voranmeldung leer: UStVoranmeldung liest
 -- nur Konten mit bUStVA und einer Zeile in ustvakontozuordnung)

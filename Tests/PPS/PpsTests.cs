@@ -17,15 +17,10 @@ using Xunit;
 
 namespace Tests.Pps
 {
-    // Der Mandant von Tests.Fenvito.MandantFixture; die Sammel-, Kosten- und Erlöskonten der FiBu-Einrichtung (ein Artikel
-    // liest sie) sind die Sachkonten des Tests
+    // Der Mandant von Tests.Fenvito.MandantFixture (die Sammel-, Kosten- und Erlöskonten der FiBu-Einrichtung, die ein Artikel
+    // liest, liefert Datenbank/ mit)
     public class PpsFixture : Tests.Fenvito.MandantFixture
     {
-        public PpsFixture()
-        {
-            Mysql($"USE `{Name}`; INSERT INTO sachkonto (SachKontoID, Nummer, SKRNummer, Jahr, aBezeichnung) VALUES (1, '1600', 3, 2026, '1600'), (2, '1400', 3, 2026, '1400'), (3, '3400', 3, 2026, '3400'), (4, '8400', 3, 2026, '8400');\n" +
-                "UPDATE fibuparameter SET KontoVerbindlichkeiten=1, KontoForderungen=2, KontoKosten=3, KontoErloese=4;");
-        }
     }
 
     // Jobs der Produktionsplanung hinter der Anmeldung, im Mandanten von PpsFixture

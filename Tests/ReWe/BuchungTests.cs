@@ -480,10 +480,8 @@ namespace Tests.ReWe
         public void UStVoranmeldungFuehrtDieErloeseUnterIhrerKennzahl()
         {
             var buchung = Barverkauf(out _, out int erlöse, out _);
+            // das Erlöskonto 8400 steht mit Datenbank/ unter der Formularzeile der Kennzahl 81 (Umsätze zu 19 %)
             var fp = FiBuModul.FiBuEinrichtung.FiBuParameter.GetFibuParameter(u);
-            // die Formularzeile der Kennzahl 81 (Umsätze zu 19 %), dem Erlöskonto zugeordnet
-            m.Prüfung.InsertValues("ustvakontozuordnung", new Parameter("UStID", Formularzeile(fp, 81)), new Parameter("SkID", erlöse));
-            m.Prüfung.nonquery("UPDATE sachkonto SET bUStVA=1 WHERE SachKontoID=?", new Parameter("k", erlöse));
 
             decimal Kz81() => System.Linq.Enumerable.Sum(System.Linq.Enumerable.Where(new PeriodenAbschluss.Umsatzsteuer.UStVoranmeldung(u, buchung.AktPeriode,
                 BerichtigungsArt.KeineBerichtigung, fp, PeriodenAbschluss.Umsatzsteuer.UStVoranmeldungSteuerart.Umsatzsteuer, null).UstVAListPos, p => p.Kennzahl == 81), p => p.Betrag);

@@ -36,11 +36,8 @@ namespace Tests.WaWi
         public ArtikelTests(WaWiMandant f)
         {
             m = f;
-            // die Sammel-, Kosten- und Erlöskonten der FiBu-Einrichtung (der Basisartikel liest sie) sind die Sachkonten des Tests
-            m.Sql("INSERT IGNORE INTO sachkonto (SachkontoID, Nummer, SKRNummer, Jahr, aBezeichnung) VALUES (1, '1600', 3, 2026, 'Verbindlichkeiten'), (2, '1400', 3, 2026, 'Forderungen'), (3, '3400', 3, 2026, 'Wareneingang'), (4, '8400', 3, 2026, 'Erlöse');\n" +
-                  "UPDATE fibuparameter SET KontoVerbindlichkeiten=1, KontoForderungen=2, KontoKosten=3, KontoErloese=4;\n" +
-                  // Artikel, die der Code anlegt, bekommen IDs oberhalb der festen IDs der Testdaten
-                  "ALTER TABLE basisartikel AUTO_INCREMENT=100000; ALTER TABLE varianten AUTO_INCREMENT=100000; ALTER TABLE einkauffaktor AUTO_INCREMENT=100000;");
+            // Artikel, die der Code anlegt, bekommen IDs oberhalb der festen IDs der Testdaten
+            m.Sql("ALTER TABLE basisartikel AUTO_INCREMENT=100000; ALTER TABLE varianten AUTO_INCREMENT=100000; ALTER TABLE einkauffaktor AUTO_INCREMENT=100000;");
         }
 
         // Job 1: ein neuer Artikel entsteht aus den Artikel-Voreinstellungen (Satz 1) und erhält über die Option "Farbe"

@@ -80,11 +80,11 @@ namespace Tests.WaWi
         [Fact]
         public void GoBDExportSchreibtIndexXmlMitIhrerCsvDatei()
         {
-            m.Sql("INSERT INTO buchungsperiode (PeriodeID, aBezeichnung, Jahr, Monat, Quartal, JahrID) VALUES (1, 'März 2026', 2026, 3, 1, 1);\n" +
-                  "INSERT INTO sachkonto (SachKontoID, Nummer, aBezeichnung) VALUES (1, '1200', 'Bank'), (2, '8400', 'Erlöse 19 %');\n" +
-                  "INSERT INTO buchung (BuchungID, Nummer, PeriodeID, WaehrungID, dateBelegdatum, dateAktDatum) VALUES (1, 77, 1, 1, '2026-03-05', '2026-03-06');\n" +
+            m.Sql("INSERT INTO buchungsperiode (PeriodeID, aBezeichnung, Jahr, Monat, Quartal, JahrID) VALUES (101, 'März 2026', 2026, 3, 1, 1);\n" +
+                  "INSERT INTO sachkonto (SachKontoID, Nummer, aBezeichnung) VALUES (101, '1200', 'Bank'), (102, '8400', 'Erlöse 19 %');\n" +
+                  "INSERT INTO buchung (BuchungID, Nummer, PeriodeID, WaehrungID, dateBelegdatum, dateAktDatum) VALUES (1, 77, 101, 1, '2026-03-05', '2026-03-06');\n" +
                   "INSERT INTO buchungsvorgang (BuchungVorgangID, BuchungID, Konto, KontoID, GegenKonto, GegenKontoID, fpUmsatzSoll, fpUmsatzHaben, SteuerschluesselID, aBelegNr1, aBuchungsText) " +
-                  "VALUES (1, 1, 1200, 1, 8400, 2, 119, 0, 2, 'RE-4711', 'Verkauf Schrauben');");
+                  "VALUES (1, 1, 1200, 101, 8400, 102, 119, 0, 2, 'RE-4711', 'Verkauf Schrauben');");
             string pfad = Path.Combine(Path.GetTempPath(), "gobd_" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
             Directory.CreateDirectory(pfad);
             User u = m.Anmelden();
@@ -299,8 +299,9 @@ namespace Tests.WaWi
         public void MehrwertsteuerumstellungStelltArtikelUndKundenUm()
         {
             m.Sql("INSERT INTO steuerschluessel (SteuerschluesselID, Nummer, SKRNummer, aBezeichnung, fpSteuersatz) VALUES (1201, 5, 3, 'USt 16 %', 16), (1202, 3, 3, 'USt 19 %', 19), (1203, 7, 3, 'VSt 16 %', 16), (1204, 9, 3, 'VSt 19 %', 19);\n" +
-                  "INSERT INTO sachkonto (SachKontoID, Nummer, SKRNummer, aBezeichnung) VALUES (1211, '8300', 3, 'Erlöse 16 %'), (1212, '8400', 3, 'Erlöse 19 %'), (1213, '3300', 3, 'Wareneingang 16 %'), (1214, '3400', 3, 'Wareneingang 19 %');\n" +
-                  "INSERT INTO basisartikel (BasisArtikelID, StSchlVkID, StSchlEkID, erloeskontoID, kostenkontoID) VALUES (1221, 1201, 1203, 1211, 1213), (1222, 1202, 1204, 1212, 1214);\n" +
+                  "INSERT INTO sachkonto (SachKontoID, Nummer, SKRNummer, aBezeichnung) VALUES (1211, '8300', 3, 'Erlöse 16 %'), (1213, '3300', 3, 'Wareneingang 16 %');\n" +
+                  // die neuen Konten sind die ausgelieferten 8400 (ID 4) und 3400 (ID 3)
+                  "INSERT INTO basisartikel (BasisArtikelID, StSchlVkID, StSchlEkID, erloeskontoID, kostenkontoID) VALUES (1221, 1201, 1203, 1211, 1213), (1222, 1202, 1204, 4, 3);\n" +
                   "INSERT INTO kunden (KundenID, Nummer, eTyp, StSchlID) VALUES (1231, 123001, 1, 1201), (1232, 123002, 2, 1203);");
             User u = m.Anmelden();
             try
@@ -318,7 +319,7 @@ namespace Tests.WaWi
                 umstellung.ÜbernehmenInArtikelstammUndKunden(true, false);
 
                 var artikel = u.Datenbankverbindung.getSingleRow_Raw("SELECT StSchlVkID, StSchlEkID, erloeskontoID, kostenkontoID FROM basisartikel WHERE BasisArtikelID=1221");
-                Assert.Equal(new[] { 1202, 1204, 1212, 1214 }, artikel.Cast<object>().Select(Convert.ToInt32).ToArray());
+                Assert.Equal(new[] { 1202, 1204, 4, 3 }, artikel.Cast<object>().Select(Convert.ToInt32).ToArray());
                 Assert.Equal(new[] { "1202", "1204" }, u.Datenbankverbindung.getSingleColumn("SELECT StSchlID FROM kunden WHERE KundenID IN (1231, 1232) ORDER BY KundenID").Cast<object>().Select(o => o.ToString()).ToArray());
             }
             finally
