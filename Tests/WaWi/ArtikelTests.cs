@@ -36,9 +36,8 @@ namespace Tests.WaWi
         public ArtikelTests(WaWiMandant f)
         {
             m = f;
-            m.Sql(
-                  // Artikel, die der Code anlegt, bekommen IDs oberhalb der festen IDs der Testdaten
-                  "ALTER TABLE basisartikel AUTO_INCREMENT=100000; ALTER TABLE varianten AUTO_INCREMENT=100000; ALTER TABLE einkauffaktor AUTO_INCREMENT=100000;");
+            // Artikel, die der Code anlegt, bekommen IDs oberhalb der festen IDs der Testdaten
+            m.Sql("ALTER TABLE basisartikel AUTO_INCREMENT=100000; ALTER TABLE varianten AUTO_INCREMENT=100000; ALTER TABLE einkauffaktor AUTO_INCREMENT=100000;");
         }
 
         // Job 1: ein neuer Artikel entsteht aus den Artikel-Voreinstellungen (Satz 1) und erhält über die Option "Farbe"

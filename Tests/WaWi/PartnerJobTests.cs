@@ -80,11 +80,11 @@ namespace Tests.WaWi
         [Fact]
         public void GoBDExportSchreibtIndexXmlMitIhrerCsvDatei()
         {
-            m.Sql("INSERT INTO buchungsperiode (PeriodeID, aBezeichnung, Jahr, Monat, Quartal, JahrID) VALUES (1, 'März 2026', 2026, 3, 1, 1);\n" +
-                  "INSERT INTO sachkonto (SachKontoID, Nummer, aBezeichnung) VALUES (1, '1200', 'Bank'), (2, '8400', 'Erlöse 19 %');\n" +
-                  "INSERT INTO buchung (BuchungID, Nummer, PeriodeID, WaehrungID, dateBelegdatum, dateAktDatum) VALUES (1, 77, 1, 1, '2026-03-05', '2026-03-06');\n" +
+            m.Sql("INSERT INTO buchungsperiode (PeriodeID, aBezeichnung, Jahr, Monat, Quartal, JahrID) VALUES (101, 'März 2026', 2026, 3, 1, 1);\n" +
+                  "INSERT INTO sachkonto (SachKontoID, Nummer, aBezeichnung) VALUES (101, '1200', 'Bank'), (102, '8400', 'Erlöse 19 %');\n" +
+                  "INSERT INTO buchung (BuchungID, Nummer, PeriodeID, WaehrungID, dateBelegdatum, dateAktDatum) VALUES (1, 77, 101, 1, '2026-03-05', '2026-03-06');\n" +
                   "INSERT INTO buchungsvorgang (BuchungVorgangID, BuchungID, Konto, KontoID, GegenKonto, GegenKontoID, fpUmsatzSoll, fpUmsatzHaben, SteuerschluesselID, aBelegNr1, aBuchungsText) " +
-                  "VALUES (1, 1, 1200, 1, 8400, 2, 119, 0, 2, 'RE-4711', 'Verkauf Schrauben');");
+                  "VALUES (1, 1, 1200, 101, 8400, 102, 119, 0, 2, 'RE-4711', 'Verkauf Schrauben');");
             string pfad = Path.Combine(Path.GetTempPath(), "gobd_" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
             Directory.CreateDirectory(pfad);
             User u = m.Anmelden();
