@@ -77,6 +77,44 @@ namespace Tests.WaWi
                 new Parameter("v", v)).Cast<object>().Select(o => o.ToString()).ToArray());
         }
 
+        // Issue 26: ein Lagerartikel mit 5 Stück auf dem Standardplatz wird beauftragt (3, ohne Konsignation); der Lieferschein
+        // aus dem Auftrag bucht die 3 Stück vom Standardplatz auf den Standardplatz des Warenausgangs (Lagertyp 3) um, die
+        // Rechnung zum Lieferschein bucht sie dort aus; die Lagerbewegungen zeigen beide Schritte.
+        [Fact]
+        public void LieferscheinBuchtLagerartikelInDenWarenausgang()
+        {
+            var ba = new global::WaWi.Artikel.Artikelstamm.Basisartikel(WindowsControlLibrary.Benutzerverwaltung.User.Current) { Bestandführung = true, LagerplatzFührung = true };
+            ba.DefaultVariante.Bezeichnung = "Mutter";
+            ba.Save();
+            ba.LeaveEditmode();
+            int v = ba.DefaultVariante.ID;
+            m.Prüfung.nonquery("INSERT INTO lagereinzelobjekte (VariantenID, LagerplatzID, fpMenge) VALUES (?, 1, 5)", new Parameter("v", v));
+            m.Prüfung.nonquery("INSERT INTO lagervariante (VariantenID, LagerplatzID, fpBestand) VALUES (?, 1, 5)", new Parameter("v", v));
+            m.Prüfung.nonquery("UPDATE varianten SET fpBestand=5 WHERE VariantenID=?", new Parameter("v", v));
+
+            var auftrag = new VerkaufsBeleg(BelegTyp.Auftrag);
+            auftrag.Geschäftspartner = global::WaWi.Geschäftspartner.Geschäftspartner.GeschäftspartnerLaden(kunde);
+            var pos = new BasisArtikelPosition(auftrag, PositionsTyp.Artikel);
+            pos.Artikel = global::WaWi.Artikel.Artikelstamm.Variante.Load(v);
+            pos.Menge = 3m;
+            pos.EinzelPreis = 10m;
+            pos.Steuerschlüssel = auftrag.SteuerschlüsselTest(stschl);
+            pos.Save();
+            // die Lagerplanung einer von Hand erfassten Position bucht das Belegfenster (oder der Abschluss, BelegBase.Abgeschlossen)
+            pos.Lagerplanung_buchen(true);
+            auftrag.Save();
+            auftrag.LeaveEditmode();
+            BelegBase ls = new Belegüberführung().Komplettüberführung(null, auftrag, BelegTyp.Lieferschein, false, null, null);
+            ls.LeaveEditmode();
+            Assert.Equal(new[] { "1:2.000000", "4:3.000000" }, Spalte("SELECT CONCAT(LagerplatzID, ':', SUM(fpMenge)) FROM lagereinzelobjekte WHERE VariantenID=? GROUP BY LagerplatzID ORDER BY LagerplatzID", v));
+            new Belegüberführung().Komplettüberführung(null, ls, BelegTyp.Ausgangsrechnung, false, null, null).LeaveEditmode();
+            Assert.Equal(new[] { "1:0:3.000000:Lieferschein", "4:1:3.000000:Lieferschein", "4:0:3.000000:Ausgangsrechnung" },
+                Spalte("SELECT CONCAT_WS(':', LagerplatzID, bBewegungTyp, fpMenge, aBelegTyp) FROM lagerbewegung WHERE VariantenID=? ORDER BY LagerbewegungID", v));
+        }
+
+        private string[] Spalte(string Sql, int VariantenID) =>
+            m.Prüfung.getSingleColumn(Sql, new Parameter("v", VariantenID)).Cast<object>().Select(o => o.ToString()).ToArray();
+
         // Job 8: die Kommissionierliste des Kunden liest die offene Auftragsposition (5 Stück); 3 davon werden geliefert,
         // der erzeugte Lieferschein trägt sie, und die Auftragsposition hat danach 3 abgerufen.
         [Fact]

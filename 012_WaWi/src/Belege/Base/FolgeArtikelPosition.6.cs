@@ -171,7 +171,7 @@ namespace WaWi.Belege.Base
                                                     // they are issued from stock.
                                                     if (_bestellposition.EinlagerungErzeugen == true)
                                                     {
-                                                        if (this.PositionsTyp == PositionsTyp.Lieferung)
+                                                        if (this.PositionsTyp == PositionsTyp.Artikel)
                                                         {
                                                             lag.LagerPlatz = LagerManager.GetWarenausgangsLagerDefaultPlatz();
                                                         }
@@ -189,7 +189,7 @@ namespace WaWi.Belege.Base
 
                                                 if (_bestellposition.EinlagerungErzeugen == true)
                                                 {
-                                                    if (this.PositionsTyp == PositionsTyp.Lieferung)
+                                                    if (this.PositionsTyp == PositionsTyp.Artikel)
                                                     {
                                                         lag.LagerPlatz = LagerManager.GetWarenausgangsLagerDefaultPlatz();
                                                     }
@@ -201,7 +201,7 @@ namespace WaWi.Belege.Base
                                             }
                                             else if (AktuellbelegTyp == BelegTyp.Eingangsrechnung || AktuellbelegTyp == BelegTyp.Reparaturauftrag)
                                             {
-                                                if (this.PositionsTyp == PositionsTyp.Lieferung)
+                                                if (this.PositionsTyp == PositionsTyp.Artikel)
                                                 {
                                                     lag.UrsprungsLagerPlatz = LagerManager.GetWarenausgangsLagerDefaultPlatz();
                                                 }
@@ -210,7 +210,7 @@ namespace WaWi.Belege.Base
                                             }
                                             else if (AktuellbelegTyp == BelegTyp.Lieferschein)
                                             {
-                                                if (this.PositionsTyp == PositionsTyp.Lieferung)
+                                                if (this.PositionsTyp == PositionsTyp.Artikel)
                                                 {
                                                     lag.LagerPlatz = LagerManager.GetWareneingangsLagerDefaultPlatz();
                                                 }
@@ -221,7 +221,7 @@ namespace WaWi.Belege.Base
                                             }
                                             else if (AktuellbelegTyp == BelegTyp.Entnahmeschein || AktuellbelegTyp == BelegTyp.Umlagerung)
                                             {
-                                                if (this.PositionsTyp == PositionsTyp.Lieferung)
+                                                if (this.PositionsTyp == PositionsTyp.Artikel)
                                                 {
                                                     lag.LagerPlatz = LagerManager.GetWarenausgangsLagerDefaultPlatz();
                                                 }
@@ -236,7 +236,7 @@ namespace WaWi.Belege.Base
                                                 // them.
                                                 if (UrsprungbelegTyp == BelegTyp.Lieferschein)
                                                 {
-                                                    if (this.PositionsTyp == PositionsTyp.Lieferung)
+                                                    if (this.PositionsTyp == PositionsTyp.Artikel)
                                                     {
                                                         lag.UrsprungsLagerPlatz = LagerManager.GetWareneingangsLagerDefaultPlatz();
                                                     }
@@ -271,7 +271,7 @@ namespace WaWi.Belege.Base
                                                 if (lag.LagerObjekt != null)
                                                     lag.LagerObjekt.EinkaufsDatum = (ZephirDate)dbConn.GetDate();
 
-                                                if (this.PositionsTyp == PositionsTyp.Lieferung &&
+                                                if (this.PositionsTyp == PositionsTyp.Artikel &&
                                                     einlagerung_Erzeugen == true)
                                                 {
                                                     lag.LagerPlatz = LagerManager.GetWareneingangsLagerDefaultPlatz();
@@ -305,7 +305,7 @@ namespace WaWi.Belege.Base
                                         }
                                         else if (AktuellbelegTyp == BelegTyp.GutschriftVK)
                                         {
-                                            if (this.PositionsTyp == PositionsTyp.Lieferung && einlagerung_Erzeugen == true)
+                                            if (this.PositionsTyp == PositionsTyp.Artikel && einlagerung_Erzeugen == true)
                                             {
                                                 lag.LagerPlatz = LagerManager.GetWareneingangsLagerDefaultPlatz();
                                             }
@@ -376,7 +376,7 @@ namespace WaWi.Belege.Base
                                             AktuellbelegTyp == BelegTyp.Dauerrechnung ||
                                             AktuellbelegTyp == BelegTyp.Reparaturbestellung)
                                         {
-                                            if (this.PositionsTyp == PositionsTyp.Lieferung)
+                                            if (this.PositionsTyp == PositionsTyp.Artikel)
                                             {
                                                 if (AktuellbelegTyp == BelegTyp.GutschriftEK && RüstscheinErzeugenEx)
                                                 {
@@ -531,7 +531,7 @@ namespace WaWi.Belege.Base
                                         }
                                         else if (AktuellbelegTyp == BelegTyp.Lieferschein)
                                         {
-                                            if (this.PositionsTyp == PositionsTyp.Lieferung)
+                                            if (this.PositionsTyp == PositionsTyp.Artikel)
                                             {
                                                 lag.LagerPlatz = LagerManager.GetWarenausgangsLagerDefaultPlatz();
                                             }
@@ -599,7 +599,7 @@ namespace WaWi.Belege.Base
                                                  AktuellbelegTyp == BelegTyp.Entnahmeschein ||
                                                  AktuellbelegTyp == BelegTyp.Rüstschein)
                                         {
-                                            if (PositionsTyp == PositionsTyp.Lieferung)
+                                            if (PositionsTyp == PositionsTyp.Artikel)
                                             {
                                                 if (AktuellbelegTyp == BelegTyp.Eingangsrechnung ||
                                                     AktuellbelegTyp == BelegTyp.Rüstschein)

@@ -413,7 +413,6 @@ namespace WindowsControlLibrary.Belege
         #region Weitere Arten
         /// <summary>Arten, die der WaWi-Code verwendet und die oben fehlen; jeder Wert ist eindeutig.</summary>
         Beistellung = 100,
-        Lieferung = 110,
         Serviceartikel = 120,
         // Arten der Stücklistenpositionen: die Stückliste liest ihre Art als SByte (stklst_positionen.Art), also unter 128
         Direktartikel = 1,
