@@ -1490,12 +1490,14 @@ UPDATE `steuerschluessel` SET `KostenKonto` = (SELECT `SachKontoID` FROM `sachko
   `SkontoKonto` = (SELECT `SachKontoID` FROM `sachkonto` WHERE `Nummer` = '3735' AND `SKRNummer` = 3)
   WHERE `Nummer` = 519 AND `SKRNummer` = 3 AND `VstKonto` IS NULL;
 -- fahrt2: die Zeilen der Umsatzsteuer-Voranmeldung der ausgelieferten Konten (SKR 03): Erlöse 19 % und gewährte Skonti
--- unter Kennzahl 81, die Vorsteuer 19 % unter Kennzahl 66 (ohne sie bleibt die Voranmeldung leer: UStVoranmeldung liest
--- nur Konten mit bUStVA und einer Zeile in ustvakontozuordnung)
-UPDATE `sachkonto` SET `bUStVA` = 1 WHERE `SKRNummer` = 3 AND `Nummer` IN ('8400', '8735', '1576');
+-- unter Kennzahl 81, ihre Umsatzsteuer 1776 in der Steuerspalte derselben Zeile (13, Spalte 2; ohne sie bleibt die
+-- Summe der Umsatzsteuer und damit die Zahllast der Kennzahl 83 bei 0), die Vorsteuer 19 % unter Kennzahl 66 (ohne sie
+-- bleibt die Voranmeldung leer: UStVoranmeldung liest nur Konten mit bUStVA und einer Zeile in ustvakontozuordnung)
+UPDATE `sachkonto` SET `bUStVA` = 1 WHERE `SKRNummer` = 3 AND `Nummer` IN ('8400', '8735', '1576', '1776');
 INSERT INTO `ustvakontozuordnung` (`UStID`, `SkID`)
   SELECT u.`UStID`, s.`SachKontoID` FROM `ustpositionen` u JOIN `sachkonto` s ON s.`SKRNummer` = 3
-    AND ((u.`Kennzahl` = 81 AND s.`Nummer` IN ('8400', '8735')) OR (u.`Kennzahl` = 66 AND s.`Nummer` = '1576'))
+    AND ((u.`Kennzahl` = 81 AND s.`Nummer` IN ('8400', '8735')) OR (u.`Kennzahl` = 66 AND s.`Nummer` = '1576')
+      OR (u.`UStZeile` = 13 AND u.`UStSpalte` = 2 AND s.`Nummer` = '1776'))
   WHERE u.`eSKR` = 3 AND u.`eTyp` = 0
     AND NOT EXISTS (SELECT 1 FROM `ustvakontozuordnung` z WHERE z.`SkID` = s.`SachKontoID`);
 -- fahrt2: Hauptkategorien des Anlagevermögens (Gliederung nach § 266 HGB). Anlagengut.Save verlangt eine Kategorie,

@@ -491,6 +491,20 @@ namespace Tests.ReWe
             Assert.Equal(100m, Kz81() - vorher);
         }
 
+        // Job 10: die Umsatzsteuer der Erlöse 19 % (1776) geht in die Steuerspalte ihrer Zeile und damit in die Zahllast (Kennzahl 83)
+        [Fact]
+        public void UStVoranmeldungFuehrtDieUmsatzsteuerInDerZahllast()
+        {
+            var buchung = Barverkauf(out _, out _, out _);
+            var fp = FiBuModul.FiBuEinrichtung.FiBuParameter.GetFibuParameter(u);
+            decimal Zahllast() => new PeriodenAbschluss.Umsatzsteuer.UStVoranmeldung(u, buchung.AktPeriode, BerichtigungsArt.KeineBerichtigung, fp,
+                PeriodenAbschluss.Umsatzsteuer.UStVoranmeldungSteuerart.Umsatzsteuer, null).UStZahllast;
+            decimal vorher = Zahllast();
+
+            Assert.True(buchung.StandardBuchungVerbuchen());
+            Assert.Equal(19m, Zahllast() - vorher);
+        }
+
         // die Zeile der Voranmeldung (Spalte 1) mit der Kennzahl im Kontenrahmen der Einrichtung
         private int Formularzeile(FiBuModul.FiBuEinrichtung.FiBuParameter fp, int Kennzahl) => Convert.ToInt32(m.Prüfung.getScalar(
             "SELECT UStID FROM ustpositionen WHERE eTyp=0 AND UStSpalte=1 AND Kennzahl=? AND eSKR=?", new Parameter("k", Kennzahl), new Parameter("s", fp.SKR.ID)));
