@@ -106,14 +106,16 @@ namespace Tests.Update
             }
         }
 
-        // Die ecoDMS-Handbücher des Neuigkeiten-Dialogs kommen vom eingestellten Update-Server
+        // Die ecoDMS-Handbücher des Neuigkeiten-Dialogs kommen vom eingestellten Update-Server, auch eine Ebene tief
+        // aus den Unterordnern, die LadeecoDMSHandbücher nennt (hier "handbuecher-DE")
         [Fact]
         public void EcoDmsHandbuecherVomUpdateServer()
         {
             string server = Path.Combine(Path.GetTempPath(), "upd_" + Guid.NewGuid().ToString("N"));
             string ordner = Path.Combine(server, ZephirPaket.Dokumentation.PaketKey, ZephirDokumentation.ecoDMS.UpdFolder);
-            Directory.CreateDirectory(ordner);
+            Directory.CreateDirectory(Path.Combine(ordner, "handbuecher-DE"));
             File.WriteAllText(Path.Combine(ordner, "2401_ecodms_Handbuch.pdf"), "Handbuch");
+            File.WriteAllText(Path.Combine(ordner, "handbuecher-DE", "2402_ecodms_Handbuch.pdf"), "Handbuch DE");
             var proz = StarteServer(server, out int port);
             const string Schlüssel = @"SOFTWARE\Valnefen\DB_Update";
             object alt;
@@ -129,10 +131,9 @@ namespace Tests.Update
                     handbücher = DokumentationManager.LadeecoDMSHandbücher(ProgressDialogNone.Instanz, out fehler, false);
                 }
 
-                var handbuch = Assert.Single(handbücher);
-                Assert.Equal("2401_ecodms_Handbuch.pdf", handbuch.UpdElement.ElementName);
-                handbuch.Download(ProgressDialogNone.Instanz, ziel);
-                Assert.Equal("Handbuch", File.ReadAllText(ziel));
+                Assert.Equal(new[] { "2401_ecodms_Handbuch.pdf", "2402_ecodms_Handbuch.pdf" }, handbücher.Select(h => h.UpdElement.ElementName));
+                handbücher[1].Download(ProgressDialogNone.Instanz, ziel);
+                Assert.Equal("Handbuch DE", File.ReadAllText(ziel));
             }
             finally
             {

@@ -105,8 +105,8 @@ namespace SyneLin
 
 		/// <summary>
 		/// Wie SucheOrdner für eine fremde Seite: Links, deren Name auf Muster passt, werden
-		/// Elemente; Links, die auf eines der UrlErgänzen-Muster passen, werden eine Ebene tief
-		/// mit durchsucht.
+		/// Elemente; Links, die auf eines der UrlErgänzen-Muster passen (geprüft am Link, wie er in
+		/// der Liste steht: href="name/", mit Anführungszeichen), werden eine Ebene tief mit durchsucht.
 		/// </summary>
 		public static List<UpdElement> SucheExternenOrdner(string Url, string Muster, bool IstAdminConsole, List<Regex> UrlErgänzen)
 		{
@@ -120,7 +120,7 @@ namespace SyneLin
 					var name = WebUtility.UrlDecode(m.Groups["href"].Value).TrimEnd('/');
 					if (regex.IsMatch(name))
 						ergebnis.Add(new UpdElement(seiten[i], name, DateTime.Now, Muster));
-					else if (i == 0 && UrlErgänzen != null && UrlErgänzen.Any(r => r.IsMatch(name)))
+					else if (i == 0 && UrlErgänzen != null && UrlErgänzen.Any(r => r.IsMatch(m.Value)))
 						seiten.Add(seiten[0] + "/" + name);
 				}
 			}
