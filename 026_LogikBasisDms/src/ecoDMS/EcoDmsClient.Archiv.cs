@@ -131,7 +131,10 @@ namespace Logik.Basis.Dms.ecoDMS
         public List<DokDokument> VerknüpfeDoks(bool AnzeigeDialog, List<WindowsControlLibrary.Interfaces.IEcoDmsDokument> Dokumente, int ObjektID,
             DmsOrdnerEnum Ordner, bool OrdnerÜbernahme, int HistorieID = 0)
         {
-            var doks = Dokumente.Select(d => d as EcoDmsDocument ?? new EcoDmsDocument(d.DmsID, d.KlassifizierungsdokumentID)).ToList();
+            // die deutsche Fassung (EcoDmsDokument) mit ihren Feldern: aus ihnen entsteht die Zeile des verknüpften Datensatzes
+            var doks = Dokumente.Select(d => d as EcoDmsDocument ?? new EcoDmsDocument(d.DmsID, d.KlassifizierungsdokumentID, null, d.DatensatzID, d.Dateiname, d.Dateigröße,
+                d.DateiTyp, d.Änderungsdatum, d.DatumArchiv, d.ComputerName, d.GültigAbDatum, d.GültigBisDatum, d.WiedervorlageDatum, d.Beschreibung, d.DokartID, d.BelegDatum,
+                d.Original, d.DokstatusID, d.Belegnummer, d.Firma, d.Kundennummer, d.Ansprechpartnername, d.Rechnungsnummer, d.Revision, d.Hauptbelegnummer, d.Dokumentart, d.Dokumentstatus)).ToList();
             return Warte(() => VerknüpfeDoks(AnzeigeDialog, doks, ObjektID, (DmsOrdner)EnumWrapper.GetByID(typeof(DmsOrdner), Ordner.ID)));
         }
     }
