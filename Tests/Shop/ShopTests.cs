@@ -39,11 +39,13 @@ namespace Tests.Shop
     public class ShopTests : IClassFixture<ShopFixture>, IClassFixture<DatenbankFixture>
     {
         private readonly ShopFixture fx;
+        private readonly DatenbankFixture dbf;
         private readonly DbConnection db;
 
         public ShopTests(ShopFixture fx, DatenbankFixture dbf)
         {
             this.fx = fx;
+            this.dbf = dbf;
             db = dbf.Db;
         }
 
@@ -117,8 +119,8 @@ namespace Tests.Shop
             daten.Order_State.State = ShopwareStateMachineState.ShopwareOrderState2.DictTnSms[zustand.TechnicalName];
             daten.Order_State.TimestampUtc = new DateTime(2024, 5, 2, 10, 0, 0, DateTimeKind.Utc);
             var beleg = new Beleg { ShopwareId = b.Id, ShopwareTsUTC = daten.Order_State.TimestampUtc, ShopwareJson = daten.Serialize() };
-            // SwGuid als ANSI-Text (16 Bytes, latin1), so wie FromBinaryAnsiString es zurückliest
-            db.nonquery("CREATE TABLE IF NOT EXISTS sw_beleg (ID INT AUTO_INCREMENT PRIMARY KEY, SwGuid VARCHAR(16) CHARACTER SET latin1, SwTimestamp VARCHAR(30), SwJson TEXT)");
+            // SwGuid binär (16 Bytes), wie in den Tabellen des Mandanten
+            db.nonquery("CREATE TABLE IF NOT EXISTS sw_beleg (ID INT AUTO_INCREMENT PRIMARY KEY, SwGuid BINARY(16), SwTimestamp VARCHAR(30), SwJson TEXT)");
             var pa = new ParameterArray();
             ShopwareHelper.AppendFields4Shopware(beleg, ref pa, true);
             int nr = db.InsertValues_ID("sw_beleg", pa.ToArray());
@@ -133,6 +135,38 @@ namespace Tests.Shop
             Assert.Equal(b.Id, gelesen.ShopwareId);
             Assert.False(ShopwareHelper.HatZeitabweichung(gelesen, beleg.ShopwareTsUTC.Value));
             Assert.Equal(ShopwareStateMachineState.ShopwareOrderStateMachine.In_Progress, Shopware6Data.Deserialize(gelesen.ShopwareJson).Order_State.State);
+        }
+
+        // Issue 34.7: die Shop-ID eines Landes (SwGuid) kommt mit allen Bytes zurück, auch denen ab 0x80
+        [Fact]
+        public void LandWirdUeberSeineShopIdGefundenUndLiestSieZurueck()
+        {
+            Tests.Druck.Anmeldung.Anmelden(dbf);
+            var id = Guid.Parse("2566f42f-83f6-4a9e-b0ff-8091e2b3c4d5");
+            var land = new Stammdaten.Länder.Land(4);
+            land.QueryEditmode();
+            land.ShopwareId = id;
+            land.Save();
+            land.LeaveEditmode();
+
+            Assert.Equal(id, Stammdaten.Länder.Land.LandLaden(id).ShopwareId);
+        }
+
+        // Issue 34.8: _action/sync (HttpHelper.Action_Sync) legt an, ändert und löscht im Shop
+        [Fact]
+        public void SyncLegtAnAendertUndLoescht()
+        {
+            var s = fx.Server;
+            string weg = s.Hinzufügen("product-manufacturer", new JObject { ["name"] = "Alt" }), bleibt = s.Hinzufügen("product-manufacturer", new JObject { ["name"] = "Schraubenwerk" });
+            var neu = ShopwareErsatz.NeueId();
+            var inhalt = new JArray(
+                new JObject { ["entity"] = "product_manufacturer", ["action"] = "upsert", ["payload"] = new JArray(new JObject { ["id"] = neu, ["name"] = "Mutternfabrik" }, new JObject { ["id"] = bleibt, ["name"] = "Schraubenwerk AG" }) },
+                new JObject { ["entity"] = "product_manufacturer", ["action"] = "delete", ["payload"] = new JArray(new JObject { ["id"] = weg }) });
+
+            Assert.NotEqual(Shopware_6.Base.HttpHelper.ResultCode.Error, Shopware_6.Base.HttpHelper.Action_Sync(inhalt.ToString(), out _, out _));
+            Assert.Equal("Mutternfabrik", Shopware_6.Base.AdminApi_Loader.Load<ShopwareHersteller>(Guid.Parse(neu)).Name);
+            Assert.Equal("Schraubenwerk AG", Shopware_6.Base.AdminApi_Loader.Load<ShopwareHersteller>(Guid.Parse(bleibt)).Name);
+            Assert.Null(s.Holen("product-manufacturer", weg));
         }
 
         [Fact]

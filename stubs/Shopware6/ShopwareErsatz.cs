@@ -281,6 +281,15 @@ namespace Stubs.Shopware6
 			// _action/sync: [{"entity":…,"action":"upsert","payload":[…]}] oder {"schlüssel":{…}}
 			if (teile.Length == 2 && teile[1] == "sync")
 			{
+				var anfrage = JToken.Parse(Encoding.UTF8.GetString(roh));
+				foreach (JObject op in anfrage is JArray a ? a.Children<JObject>() : ((JObject)anfrage).PropertyValues().Cast<JObject>())
+				{
+					var entität = ((string)op["entity"]).Replace('_', '-');
+					foreach (JObject satz in op["payload"])
+						if ((string)op["action"] == "delete") Tabelle(entität).Remove((string)satz["id"]);
+						else if (satz["id"] != null && Tabelle(entität).TryGetValue((string)satz["id"], out var alt)) alt.Merge(satz, new JsonMergeSettings { MergeArrayHandling = MergeArrayHandling.Replace });
+						else Hinzufügen(entität, satz);
+				}
 				Antworten(ctx, 200, new JObject { ["success"] = true });
 				return;
 			}

@@ -75,12 +75,13 @@ namespace DatabaseLibrary
         public decimal GetDecimal(int i) => Convert.ToDecimal(Wert(i), CultureInfo.InvariantCulture);
         /// <summary>Datum der Spalte; ein in eine Zeile geschriebenes <see cref="ZephirDate"/> (ZDT["dateX"] = Datum) gilt als sein Datum, eine TIME-Spalte als Uhrzeit am Tag 1.</summary>
         public DateTime GetDateTime(int i) { object v = Wert(i); return v is ZephirDate zd ? zd.Datum : v is TimeSpan t ? DateTime.MinValue + t : Convert.ToDateTime(v, CultureInfo.InvariantCulture); }
-        /// <summary>Text der Spalte; bei NULL <see langword="null"/> (neue Zeilen einer <see cref="ZephirDataTable"/> sind leer, und ihre Aufrufer vergleichen den Text).</summary>
+        /// <summary>Text der Spalte; bei NULL <see langword="null"/> (neue Zeilen einer <see cref="ZephirDataTable"/> sind leer, und ihre Aufrufer vergleichen den Text).
+        /// Eine binäre Spalte (z.B. SwGuid) gibt ein Zeichen je gespeichertem Byte (Latin-1).</summary>
         public string GetString(int i)
         {
             object v = Feld(i);
             if (v == null || v is DBNull) return null;
-            return v is byte[] b ? System.Text.Encoding.UTF8.GetString(b) : Convert.ToString(v, CultureInfo.InvariantCulture);
+            return v is byte[] b ? System.Text.Encoding.GetEncoding(28591).GetString(b) : Convert.ToString(v, CultureInfo.InvariantCulture);
         }
         public IDataReader GetData(int i) => throw new NotSupportedException();
 

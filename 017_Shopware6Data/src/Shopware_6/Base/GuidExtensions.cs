@@ -12,13 +12,13 @@ namespace Shopware_6.Base
 
 		/// <summary>
 		/// GUID aus einer binär gespeicherten Spalte (z.B. SwGuid, geschrieben mit <see cref="GuidHelper.ToByteArray(Guid)"/>),
-		/// die als ANSI-Text (ein Zeichen je Byte, Codepage 1252) gelesen wurde. Leer oder null gibt null.
+		/// die als Text gelesen wurde, ein Zeichen je Byte (Latin-1, wie DataRecordEx.GetString sie liest). Leer oder null gibt null.
 		/// </summary>
 		public static Guid? FromBinaryAnsiString(this string Value)
 		{
 			if (string.IsNullOrEmpty(Value))
 				return null;
-			return GuidHelper.FromByteArray(Encoding.GetEncoding(1252).GetBytes(Value));
+			return GuidHelper.FromByteArray(Encoding.GetEncoding(28591).GetBytes(Value));
 		}
 	}
 }
