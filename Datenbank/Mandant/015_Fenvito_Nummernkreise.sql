@@ -51,6 +51,35 @@ INSERT IGNORE INTO `laufendenummern` (`aBez`, `aBeschreibung`, `aWert`) VALUES
   ('Verbrauchsmeldung', 'Verbrauchsmeldung', '1'),
   ('Fremdleistung', 'Fremdleistung', '1');
 
+-- Issue 33.4: die übrigen Belegtypen, in die eine Überführung einen Beleg anlegt (Komplettüberführung: Erzeuge_Beleg vor
+-- der Prüfung des Quellbelegs): die Typen, die Belege.VorgängerBelegTypen als Zielbeleg kennt, die der Überführungsketten
+-- (BelegBase.überführungsArten) und die Stornierung einer Rechnung (RechnungStorno). Ohne Kreis brach der Konstruktor mit
+-- ArgumentNullException ab.
+INSERT IGNORE INTO `laufendenummern` (`aBez`, `aBeschreibung`, `aWert`) VALUES
+  ('Anfrage', 'Anfrage', '1'),
+  ('Bestellanforderung', 'Bestellanforderung', '1'),
+  ('Beistellauftrag', 'Beistellauftrag', '1'),
+  ('Lieferantenreklamation', 'Lieferantenreklamation', '1'),
+  ('Beistellungsrückgabe', 'Beistellungsrückgabe', '1'),
+  ('Wareneingangskontrolle', 'Wareneingangskontrolle', '1'),
+  ('VersandInfo', 'VersandInfo', '1'),
+  ('Reklamation', 'Reklamation', '1'),
+  ('Reparaturauftrag', 'Reparaturauftrag', '1'),
+  ('Beistellungsfertigung', 'Beistellungsfertigung', '1'),
+  ('Beistellungsabrechnung', 'Beistellungsabrechnung', '1'),
+  ('EinkaufsrechnungRetourenlieferschein', 'EinkaufsrechnungRetourenlieferschein', '1'),
+  ('Retourenrüstschein', 'Retourenrüstschein', '1'),
+  ('Lieferantenretoure', 'Lieferantenretoure', '1'),
+  ('Beistellrüstschein', 'Beistellrüstschein', '1'),
+  ('Einkaufsanzahlungsrechnung', 'Einkaufsanzahlungsrechnung', '1'),
+  ('Produktionsauftrag', 'Produktionsauftrag', '1'),
+  ('Produktion', 'Produktion', '1'),
+  ('Retourenauftrag', 'Retourenauftrag', '1'),
+  ('VerkaufsrechnungRetourenlieferschein', 'VerkaufsrechnungRetourenlieferschein', '1'),
+  ('RetourenEinlagerungsschein', 'RetourenEinlagerungsschein', '1'),
+  ('Anzahlungsrechnung', 'Anzahlungsrechnung', '1'),
+  ('RechnungStorno', 'RechnungStorno', '1');
+
 -- Verladungen (Verladung.Save: Laufnummer.GetLaufendeNummer("Verladung", …))
 INSERT IGNORE INTO `laufendenummern` (`aBez`, `aBeschreibung`, `aWert`) VALUES ('Verladung', 'Verladung', '1');
 -- Stücklisten (Stückliste(DbConnection): aWert ist die zuletzt vergebene Nummer, die nächste ist aWert + 1)

@@ -57,5 +57,34 @@ namespace Tests.WaWi
             bestellung.QueryEditmode(false, new WindowsControlLibrary.Base.Helper.Token());
             bestellung.LeaveEditmode();
         }
+
+        // 33.2: eine Überführung, die nichts überführt (der Auftrag ist schon berechnet) oder abgewiesen wird (eine Rechnung
+        // in eine Gutschrift), lässt keinen leeren Zielbeleg zurück und verbraucht keine Nummer.
+        [Fact]
+        public void UeberfuehrungOhneErgebnisLaesstKeinenBelegZurueck()
+        {
+            var auftrag = new VerkaufsBeleg(BelegTyp.Auftrag);
+            Position(auftrag);
+            auftrag.LeaveEditmode();
+            BelegBase rechnung = new Belegüberführung().Komplettüberführung(null, auftrag, BelegTyp.Ausgangsrechnung, false, null, null);
+            rechnung.LeaveEditmode();
+            long[] vorher = { Kreis(BelegTyp.Ausgangsrechnung), Kreis(BelegTyp.GutschriftVK) };
+            Assert.Null(new Belegüberführung().Komplettüberführung(null, BelegController.BelegLaden(auftrag.ID, BelegController.CreateBelegControllerWeak(), true), BelegTyp.Ausgangsrechnung, false, null, null));
+            Assert.Throws<DatabaseLibrary.Base.ZephirIllegalOperationException>(() => new Belegüberführung().Komplettüberführung(null, BelegController.BelegLaden(rechnung.ID, BelegController.CreateBelegControllerWeak(), true), BelegTyp.GutschriftVK, false, null, null));
+            Assert.Equal(vorher, new[] { Kreis(BelegTyp.Ausgangsrechnung), Kreis(BelegTyp.GutschriftVK) });
+            Assert.Equal("0", m.Prüfung.getScalar("SELECT COUNT(*) FROM einkaufbeleg WHERE BelegID>?", new Parameter("id", rechnung.ID)).ToString());
+        }
+
+        // 33.3: ein Angebot ohne Artikelpositionen, gelöscht außerhalb des Bearbeitungsmodus, ist fort, und das Löschen meldet
+        // danach keinen Fehler (es prüfte sich selbst als seinen eigenen Hauptbeleg und lud sich dazu neu).
+        [Fact]
+        public void AngebotLoeschenMeldetDanachKeinenFehler()
+        {
+            var angebot = new VerkaufsBeleg(BelegTyp.Angebot) { Geschäftspartner = global::WaWi.Geschäftspartner.Geschäftspartner.GeschäftspartnerLaden(kunde) };
+            angebot.Save();
+            angebot.LeaveEditmode();
+            angebot.Delete(false, false);
+            Assert.Equal("0", m.Prüfung.getScalar("SELECT COUNT(*) FROM einkaufbeleg WHERE BelegID=?", new Parameter("id", angebot.ID)).ToString());
+        }
     }
 }

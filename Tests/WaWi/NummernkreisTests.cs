@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using WaWi.Belege.Base;
 using WaWi.Belege.Verkauf;
 using WindowsControlLibrary.Belege;
 using Xunit;
@@ -24,6 +25,18 @@ namespace Tests.WaWi
                 Assert.Equal(vorher[Array.IndexOf(typen, typ)], beleg.BelegNummer);
                 Assert.Equal(typen.Select(t => t == typ ? beleg.BelegNummer + 1 : vorher[Array.IndexOf(typen, t)]), typen.Select(Kreis));
             }
+        }
+
+        // 33.4: jeder Belegtyp, in den die Überführung einen Beleg anlegt (die Zieltypen, die Belege.VorgängerBelegTypen kennt,
+        // die der Überführungsketten und die Stornierung einer Rechnung), zieht seine Nummer aus einem ausgelieferten Kreis.
+        [Fact]
+        public void JederZieltypDerUeberfuehrungHatSeinenNummernkreis()
+        {
+            var ketten = (BelegTyp[][])typeof(BelegBase).GetField("überführungsArten", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+            var typen = Enum.GetValues(typeof(BelegTyp)).Cast<BelegTyp>().Where(t => { try { return Belege.VorgängerBelegTypen(t) != null; } catch (Exception) { return false; } })
+                .Concat(ketten.SelectMany(k => k)).Append(BelegTyp.RechnungStorno).Distinct();
+            foreach (BelegTyp typ in typen)
+                BelegController.BelegErzeugen(typ, null).Delete();
         }
 
         // der Wert des Nummernkreises eines Belegtyps (die nächste zu vergebende Nummer)

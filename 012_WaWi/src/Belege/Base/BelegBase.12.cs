@@ -512,8 +512,9 @@ namespace WaWi.Belege.Base
 			foreach (int B in VorgängerBelegeIDs)
 				KomplettPrüfung(belegController.Lade_Beleg(B, false));
 
+			// Ein Hauptbeleg führt sich selbst unter seinen Hauptbelegen; der eben gelöschte wird nicht mehr geprüft.
 			foreach (int B in HauptBelege.BelegIDs)
-				if (!VorgängerBelegeIDs.Contains(B))
+				if (!VorgängerBelegeIDs.Contains(B) && B != belegID)
 					KomplettPrüfung(belegController.Lade_Beleg(B, false));
 		}
 

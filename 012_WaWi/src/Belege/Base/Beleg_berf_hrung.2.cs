@@ -47,7 +47,19 @@ namespace WaWi.Belege.Base
                 throw new ZephirIllegalOperationException(Sprachtools.Translate("Überführung von nicht abgeschlossenen Belegen ist nicht zulässig."));
 
             BelegBase ziel = (Belegcontroller ?? BelegController.CreateBelegControllerWeak()).Erzeuge_Beleg(ZielBelegTyp, Token);
-            if (!ÜberführungStarten(Parent, QuellBeleg, ÜberführungsTyp.Komplettüberführung, ziel, false, Belegcontroller, Token, VertragsPeriode))
+            // Der Zielbeleg ist mit seiner Nummer schon gespeichert; überführt die Überführung nichts oder wird sie
+            // abgewiesen, wird er wieder gelöscht (wie Vertrag.PeriodeAbschließen die erzeugten Belege löscht).
+            bool überführt = false;
+            try
+            {
+                überführt = ÜberführungStarten(Parent, QuellBeleg, ÜberführungsTyp.Komplettüberführung, ziel, false, Belegcontroller, Token, VertragsPeriode);
+            }
+            finally
+            {
+                if (!überführt)
+                    ziel.Delete();
+            }
+            if (!überführt)
                 return null;
             ziel.Save();
             erzeugteBelege.Add(ziel);
