@@ -90,9 +90,9 @@ CREATE TABLE IF NOT EXISTS `benutzergruppenref` (
 
 CREATE TABLE IF NOT EXISTS `user_gruppen` (
   `UserID` INT NOT NULL,
-  `GruppenID` INT,
+  `GruppenID` INT NOT NULL,
   `blobRef` LONGBLOB,
-  PRIMARY KEY (`UserID`)
+  PRIMARY KEY (`UserID`, `GruppenID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 CREATE TABLE IF NOT EXISTS `menuliste` (
@@ -384,7 +384,7 @@ CREATE TABLE IF NOT EXISTS `profiles` (
   `aName` VARCHAR(255),
   `aBezeichnung` TEXT,
   `aBeschreibung` TEXT,
-  `bDefault` TINYINT(1) NOT NULL DEFAULT 0,
+  `bDefault` TINYINT(1),
   `bProtected` TINYINT(1) NOT NULL DEFAULT 0,
   `MandSprachID` INT,
   `HintergrundFarbe` INT NOT NULL DEFAULT 0,

@@ -114,3 +114,7 @@ CREATE TABLE IF NOT EXISTS `ppseinheitzusatzeichen` (
   PRIMARY KEY (`ID`),
   KEY `EinheitID` (`EinheitID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Menüliste 1: das Menü des Hauptfensters (Forms._Main.Hauptfenster) in der Kurzform von MenuVerwaltung.BuildMenuList;
+-- auf sie beziehen sich die Menürechte (user.MenuBitArray), die MenuVerwaltung.Save mit MenuVersID 1 schreibt
+INSERT IGNORE INTO `menuliste` (`MenuVersID`, `Liste`) VALUES (1, 'Datei>\nBeenden<\nStammdaten>\nBanken\nFinanzämter\nWährungen\nKategorien<\nDokumente>\nDokumentenverwaltung\nDokumentpfade<\nFormulare>\nSchnelldruck-Einrichtung\nSteuercodes<\nVerwaltung>\nBenutzerverwaltung\nMandant\nLizenzen\nEinstellungen exportieren<\n?>\necoDMS-Farbcodes<\nFenster>\nÜberlappend\nNebeneinander<');

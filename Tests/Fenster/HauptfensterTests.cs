@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using Forms._Main;
 using Tests.Fenvito;
 using Tests.Steuerelemente;
+using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.RegistryHelper;
 using Xunit;
 
@@ -108,6 +109,65 @@ namespace Tests.Fenster
             {
                 Daten.VerweisManager.Instanz = vorher;
                 File.Delete(datei);
+                MainHelper.Abmelden();
+            }
+        }
+
+        // Menürechte der Benutzerverwaltung: ein neuer Benutzer ohne Menürechte sieht keinen Eintrag (User.Save: "alle ausblenden");
+        // der Reiter Menüs baut die Liste aus dem Menü des Hauptfensters, Stammdaten\Banken angehakt, Speichern schreibt den
+        // Benutzer und seine Menürechte (auf die mitgelieferte Menüliste 1): danach sieht er nur diesen Eintrag
+        [Fact]
+        public void MenuerechteDerBenutzerverwaltungGeltenBeiDerAnmeldung()
+        {
+            // das Hauptfenster des angemeldeten Benutzers, wie nach der Anmeldung geöffnet und wieder geschlossen
+            void Hauptfenster(System.Action<Hauptfenster> Prüfung)
+            {
+                using (Hauptfenster fenster = MainHelper.ÖffneHauptfenster())
+                {
+                    fenster.Show();
+                    try { Prüfung(fenster); }
+                    finally { fenster.Close(); }
+                }
+            }
+            void Tester() => new User(new DatabaseLibrary.LogonData(DatabaseLibrary.DB_INTERFACE.MySql, "127.0.0.1", m.Name, 3306, "tester", "geheim1"));
+
+            m.Anmelden();
+            var neu = new User();
+            typeof(User).GetField("blobRollenRechte", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(neu, Rolle.RollenToBlob(new Dictionary<Rolle, RolleAccess>()));
+            Assert.True(neu.Set_User_Password("tester", "geheim1"));
+            Assert.True(neu.Save());
+            try
+            {
+                MainHelper.Abmelden();
+                Tester();
+                Hauptfenster(f => Assert.False(Eintrag(f.Menu, "Stammdaten").Visible));
+                MainHelper.Abmelden();
+
+                m.Anmelden();
+                Hauptfenster(f =>
+                {
+                    var selUser = new User(neu.ID, true);                        // UserLaden
+                    var menüs = new MenuVerwaltung(selUser);
+                    Assert.Null(menüs.MenüListe);                                // Reiter Menüs
+                    menüs.InitMenuList(f.Menu.MenuItems, false);
+                    var ba = (System.Collections.BitArray)typeof(MenuVerwaltung).GetField("ba", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(menüs);
+                    ba[menüs.MenüListe.IndexOf("Stammdaten")] = true;           // Haken (treeView1_AfterCheck: Tag des Knotens = Index)
+                    ba[menüs.MenüListe.IndexOf("Stammdaten\\Banken")] = true;
+                    Assert.True(selUser.Save());                                 // Speichern
+                    menüs.Save(selUser);
+                });
+                MainHelper.Abmelden();
+
+                Tester();
+                Hauptfenster(f =>
+                {
+                    Assert.True(Eintrag(Eintrag(f.Menu, "Stammdaten"), "Banken").Visible);
+                    Assert.False(Eintrag(Eintrag(f.Menu, "Stammdaten"), "Währungen").Visible);
+                    Assert.False(Eintrag(f.Menu, "Verwaltung").Visible);
+                });
+            }
+            finally
+            {
                 MainHelper.Abmelden();
             }
         }

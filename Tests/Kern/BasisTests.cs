@@ -6,6 +6,7 @@ using DatabaseLibrary;
 using WindowsControlLibrary.BankenControls;
 using WindowsControlLibrary.BankenControls.KreditkartenControls;
 using WindowsControlLibrary.Benutzerverwaltung;
+using WindowsControlLibrary.ZephirEinrichtung;
 using Xunit;
 
 namespace Tests.Fenvito
@@ -130,6 +131,79 @@ namespace Tests.Fenvito
             {
                 Assert.Throws<InvalidOperationException>(() => admin.Profile.Delete());
                 Assert.Equal(1L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM profiles WHERE UserID=?", new Parameter("id", admin.ID))));
+            }
+            finally
+            {
+                admin.LogoutEx(true);
+            }
+        }
+
+        // Neuer Benutzer, wie die Benutzerverwaltung ihn speichert: sein Profil, dann dessen Kopie als sein Standardprofil
+        // ("Standardprofil prüfen"; das alte verliert den Standard als bDefault=NULL); das Standardprofil bleibt beim Löschen stehen
+        [Fact]
+        public void NeuerBenutzerBekommtSeinStandardprofil()
+        {
+            User admin = m.Anmelden();
+            try
+            {
+                var neu = new User();
+                Rollenrechte(neu, new Dictionary<Rolle, RolleAccess>());
+                Assert.True(neu.Set_User_Password("tester2", "geheim2"));
+                Assert.True(neu.Save());
+                var alt = neu.Profile;
+                if (alt.QueryEditmode())
+                    alt.Save();
+                alt.LeaveEditmode();
+                var p = neu.Profile.Kopiere();
+                p.QueryEditmode();
+                p.Bezeichnung = neu.Username;
+                p.Standard = true;
+                p.UserID = neu.ID;
+                p.Save();
+                p.LeaveEditmode();
+                Assert.Equal(p.ID, Profile.Laden(neu.ID).ID);
+                Assert.False(new Profile(alt.ID).Standard);
+                Assert.Throws<InvalidOperationException>(() => p.Delete());
+            }
+            finally
+            {
+                admin.LogoutEx(true);
+            }
+        }
+
+        // Ein Benutzer in zwei Gruppen (Reiter Gruppen der Benutzerverwaltung: eine Zeile je Gruppe in user_gruppen) hat die
+        // Rollenrechte beider Gruppen
+        [Fact]
+        public void BenutzerInZweiGruppenHatDieRechteBeider()
+        {
+            User admin = m.Anmelden();
+            try
+            {
+                foreach (var (name, rolle) in new[] { ("Vertrieb", Rolle.WaWi_Einkauf), ("Buchhaltung", Rolle.FiBu_Admin) })
+                {
+                    var gruppe = new Gruppe();
+                    gruppe.QueryEditmode();
+                    gruppe.Add(name, "", Rolle.RollenToBlob(new Dictionary<Rolle, RolleAccess> { [rolle] = RolleAccess.Read }));
+                    gruppe.Save();
+                    gruppe.LeaveEditmode();
+                }
+                var neu = new User();
+                Rollenrechte(neu, new Dictionary<Rolle, RolleAccess>());
+                Assert.True(neu.Set_User_Password("tester3", "geheim3"));
+                Assert.True(neu.Save());
+                // wie GruppenLaden und Speichern des Fensters
+                var mitglied = new ZephirDataTable(DbConnection.Current, "user_gruppen", $"SELECT * FROM user_gruppen WHERE UserID={neu.ID}", null, new[] { "UserID", "GruppenID" });
+                foreach (string name in new[] { "Vertrieb", "Buchhaltung" })
+                {
+                    mitglied.AddRow();
+                    mitglied[0] = neu.ID;
+                    mitglied[1] = Convert.ToInt32(m.Prüfung.getScalar("SELECT GruppenID FROM benutzergruppen WHERE aName=?", new Parameter("n", name)));
+                }
+                mitglied.Update();
+                var geladen = new User(neu.ID, true);                       // wie UserLaden des Fensters
+                typeof(User).GetMethod("Read_User_Gruppen", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(geladen, null);   // wie MaskenLaden
+                Assert.True(geladen.RollePermission(Rolle.WaWi_Einkauf, RolleAccess.Read));
+                Assert.True(geladen.RollePermission(Rolle.FiBu_Admin, RolleAccess.Read));
             }
             finally
             {

@@ -90,7 +90,7 @@ namespace Tests.Fenvito
             Prüfung.Close();
             // alle Konten dieses Mandanten: CryptoClass-Namen aus "<Anwender>@<Mandant>"
             string konten = "";
-            foreach (string u in new[] { "admin", "tester", "tester2" })
+            foreach (string u in new[] { "admin", "tester", "tester2", "tester3" })
                 konten += $"DROP USER IF EXISTS '{CryptoClass.Crypt(u + "@" + Name)}'@'%';\n";
             Mysql($"DROP DATABASE IF EXISTS `{Name}`; DROP USER IF EXISTS '{Name}'@'127.0.0.1';\n" + konten);
         }

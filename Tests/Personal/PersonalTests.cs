@@ -262,6 +262,24 @@ namespace Tests.Personal
             Assert.ThrowsAny<Exception>(() => abschluss.PersonAbschließen(new PersonalModul.Mitarbeiter(persID)));
         }
 
+        // Restansprüche verfallen lassen (Jahresabschluss): der nicht genommene Vorjahresurlaub verfällt, das Jahr ist als
+        // verfallen markiert
+        [Fact]
+        public void RestansprücheDesJahresabschlussesVerfallen()
+        {
+            int persID = PersonalFixture.NeuerMitarbeiter("Resturlaub", "Rita");
+            var ma = new PersonalModul.Mitarbeiter(persID);
+            ma.QueryEditmode();
+            ma.UrlaubVortragVorjahr = 10;
+            ma.Save();
+            ma.LeaveEditmode();
+            var abschluss = new Jahresabschluss(2025);
+            abschluss.Save();
+            abschluss.RestansprücheVerfallenLassen(new[] { new PersonalModul.Mitarbeiter(persID) });
+            Assert.Equal(10m, new PersonalModul.Mitarbeiter(persID).UrlaubVortragVerfallen);
+            Assert.Equal(1, DbConnection.Current.getScalar("SELECT bVerfallen FROM pjahresabschluss WHERE Jahr=2025").ToNullsafeInt());
+        }
+
         [Fact]
         public void InaktiveArbeitskraftDesPpsWirdMitDemMitarbeiterWiederVerfuegbar()
         {

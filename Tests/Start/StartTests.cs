@@ -14,7 +14,7 @@ using Xunit;
 namespace Tests.Start
 {
     // Eigener Mandant je Testlauf: Schema (Datenbank/Mandant/*.sql), erster Anwender (Datenbank/Erster_Benutzer.sql)
-    // mit seinem Datenbankkonto, dazu gespeicherte Menürechte (Datei\Beenden und Fenster aus); danach gelöscht.
+    // mit seinem Datenbankkonto, dazu gespeicherte Menürechte auf einer eigenen, kürzeren Menüliste 1 (Datei\Beenden und Fenster aus); danach gelöscht.
     public sealed class StartMandant : IDisposable
     {
         public readonly string Name = "test_start_" + Guid.NewGuid().ToString("N").Substring(0, 10);
@@ -45,7 +45,7 @@ namespace Tests.Start
             try
             {
                 Tests.Fenvito.MandantFixture.Mysql($"CREATE DATABASE `{Name}` CHARACTER SET utf8mb4; USE `{Name}`;\n{sql}\n" +
-                      "INSERT INTO menuliste (MenuVersID, Liste) VALUES (1, 'Datei>\\nBeenden<\\nFenster');\n" +
+                      "REPLACE INTO menuliste (MenuVersID, Liste) VALUES (1, 'Datei>\\nBeenden<\\nFenster');\n" +
                       "UPDATE user SET MenuVersID = 1, MenuBitArray = 0x01 WHERE aUserName = 'admin';\n" +
                       $"CREATE USER '{konto}'@'%' IDENTIFIED BY '{kontoPasswort}';\n" +
                       $"GRANT ALL PRIVILEGES ON *.* TO '{konto}'@'%' WITH GRANT OPTION;");

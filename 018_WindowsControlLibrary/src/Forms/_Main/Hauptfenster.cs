@@ -51,7 +51,7 @@ namespace Forms._Main
 
 			Menu = BaueMenü();
 			if (User.MenuVerwaltung.MenüListe == null)
-				User.MenuVerwaltung.InitMenuList(Menu.MenuItems, true);
+				User.MenuVerwaltung.InitMenuList(Menu.MenuItems, User.DefaultAdminUser);   // ohne Menürechte sieht nur admin/boss alles (User.Save: alle ausblenden)
 			User.MenuVerwaltung.PrepareMenu(Menu.MenuItems, true);
 
 			MainWindowHelper.mainFensterlistePanel.Dock = DockStyle.Left;

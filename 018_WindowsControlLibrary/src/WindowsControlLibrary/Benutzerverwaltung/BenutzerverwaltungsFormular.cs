@@ -1477,6 +1477,9 @@ namespace WindowsControlLibrary.Benutzerverwaltung
                     {
                         p.LeaveEditmode();
                     }
+                    // Menürechte des Reiters Menüs, wenn er aufgebaut wurde (sonst gibt es keine Bits)
+                    if (this.bMenüsInit)
+                        this.menuVerwaltung.Save(this.selUser);
                 }
 
                 // Ist der Datensatz nach dem Speichern noch modifiziert, ist das Speichern fehlgeschlagen

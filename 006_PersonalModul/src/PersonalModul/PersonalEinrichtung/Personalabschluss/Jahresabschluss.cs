@@ -165,10 +165,12 @@ namespace PersonalModul.PersonalEinrichtung.Personalabschluss
 				foreach (Mitarbeiter ma in Personen)
 				{
 					var uk = new PersonalModul.Arbeitszeiterfassung.Urlaubskonto(ma);
+					ma.QueryEditmode();
 					// Only carried-over days not used this year expire; the result is never
 					// negative. Example: 10 carried over and 4 taken means 6 expire.
 					ma.UrlaubVortragVerfallen = Math.Max(0, ma.UrlaubVortragVorjahr - uk.BeanspruchteTage.Item1);
 					ma.Save();
+					ma.LeaveEditmode();
 				}
 
 				// The year is marked as expired only after every person has been saved; on an
