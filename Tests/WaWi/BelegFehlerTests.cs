@@ -57,5 +57,70 @@ namespace Tests.WaWi
             bestellung.QueryEditmode(false, new WindowsControlLibrary.Base.Helper.Token());
             bestellung.LeaveEditmode();
         }
+
+        // Issue 33.1: ein Lagerartikel wird bestellt (100 Stück); der Wareneingang bucht sie auf den Standardplatz des Lagers
+        // und steht als offener Wareneingang in der Belegkorrektur; die Eingangsrechnung zum Wareneingang bucht ohne
+        // Lagerbewegung, die 100 Stück bleiben auf Platz 1, und der berechnete Wareneingang ist abgeschlossen.
+        [Fact]
+        public void BestellungUeberWareneingangZurEingangsrechnung()
+        {
+            var lieferant = new global::WaWi.Geschäftspartner.Lieferant { FirmBez1 = "Eingang GmbH" };
+            lieferant.QueryEditmode();
+            lieferant.Save();
+            lieferant.LeaveEditmode();
+            var ba = new global::WaWi.Artikel.Artikelstamm.Basisartikel(u) { Bestandführung = true, LagerplatzFührung = true };
+            ba.DefaultVariante.Bezeichnung = "Dübel";
+            ba.Save();
+            ba.LeaveEditmode();
+            int v = ba.DefaultVariante.ID;
+
+            var bestellung = new global::WaWi.Belege.Einkauf.EinkaufsBeleg(BelegTyp.Bestellung);
+            bestellung.Geschäftspartner = global::WaWi.Geschäftspartner.Geschäftspartner.GeschäftspartnerLaden(lieferant.ID);
+            var pos = new BasisArtikelPosition(bestellung, PositionsTyp.Artikel);
+            pos.Artikel = global::WaWi.Artikel.Artikelstamm.Variante.Load(v);
+            pos.Menge = 100m;
+            pos.EinzelPreis = 2m;
+            pos.Steuerschlüssel = bestellung.SteuerschlüsselTest(FiBuModul.FiBuEinrichtung.FiBuParameter.GetFibuParameter(u).SteuerschlüsselEinkauf.ID);
+            pos.Save();
+            pos.Lagerplanung_buchen(true);
+            bestellung.Save();
+            bestellung.LeaveEditmode();
+            var ü = new Belegüberführung();
+            BelegBase we = ü.Komplettüberführung(null, bestellung, BelegTyp.Wareneingang, false, null, null);
+            we.LeaveEditmode();
+            global::WaWi.Belege.BelegKorrektur.CreateTempTable_Belege(false);
+            Assert.Equal(0L, Convert.ToInt64(DbConnection.Current.getScalar("SELECT OhneRestmenge FROM tmp_belege WHERE BelegID=?", new Parameter("id", we.ID))));
+            ü.Komplettüberführung(null, BelegController.BelegLaden(we.ID), BelegTyp.Eingangsrechnung, false, null, null).LeaveEditmode();
+            Assert.Equal(new[] { "1:100.000000" }, m.Prüfung.getSingleColumn("SELECT CONCAT(LagerplatzID, ':', SUM(fpMenge)) FROM lagereinzelobjekte WHERE VariantenID=? GROUP BY LagerplatzID HAVING SUM(fpMenge)<>0",
+                new Parameter("v", v)).Cast<object>().Select(o => o.ToString()).ToArray());
+            Assert.Equal(1, Convert.ToInt32(m.Prüfung.getScalar("SELECT bVorgangabgeschlossen FROM einkaufbeleg WHERE BelegID=?", new Parameter("id", we.ID))));
+        }
+
+        // Issue 33.5: ein Rücknahmeauftrag des Kunden über 2 Stück eines Lagerartikels zu 15,00 wird in eine Gutschrift
+        // überführt (die Summe der schon gutgeschriebenen Mengen ist dabei leer); sie hat 30,00 und bucht die 2 Stück ein.
+        [Fact]
+        public void RuecknahmeauftragZurGutschrift()
+        {
+            var ba = new global::WaWi.Artikel.Artikelstamm.Basisartikel(u) { Bestandführung = true, LagerplatzFührung = true };
+            ba.DefaultVariante.Bezeichnung = "Haken";
+            ba.Save();
+            ba.LeaveEditmode();
+            var rücknahme = new VerkaufsBeleg(BelegTyp.RücknahmeauftragHB);
+            rücknahme.Geschäftspartner = global::WaWi.Geschäftspartner.Geschäftspartner.GeschäftspartnerLaden(kunde);
+            var pos = new BasisArtikelPosition(rücknahme, PositionsTyp.Artikel);
+            pos.Artikel = global::WaWi.Artikel.Artikelstamm.Variante.Load(ba.DefaultVariante.ID);
+            pos.Menge = 2m;
+            pos.EinzelPreis = 15m;
+            pos.Steuerschlüssel = rücknahme.SteuerschlüsselTest(stschl);
+            pos.Save();
+            pos.Lagerplanung_buchen(true);
+            rücknahme.Save();
+            rücknahme.LeaveEditmode();
+            BelegBase gutschrift = new Belegüberführung().Komplettüberführung(null, rücknahme, BelegTyp.GutschriftVK, false, null, null);
+            gutschrift.LeaveEditmode();
+            Assert.Equal(30m, gutschrift.Gesamtwert);
+            Assert.Equal(new[] { "1:2.000000" }, m.Prüfung.getSingleColumn("SELECT CONCAT(LagerplatzID, ':', SUM(fpMenge)) FROM lagereinzelobjekte WHERE VariantenID=? GROUP BY LagerplatzID",
+                new Parameter("v", ba.DefaultVariante.ID)).Cast<object>().Select(o => o.ToString()).ToArray());
+        }
     }
 }

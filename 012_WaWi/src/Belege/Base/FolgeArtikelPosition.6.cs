@@ -592,7 +592,10 @@ namespace WaWi.Belege.Base
 
                                             Lagerverwaltung.Um_lagern_AO(lag, null, objlh, gp, Option.Normal, MHD, this.WawiEinrichtung.Lagerhaltungsstrategie, kardexAbgleich);
                                         }
-                                        else if (AktuellbelegTyp == BelegTyp.Eingangsrechnung ||
+                                        // The put-away moves goods out of the goods-receipt bin (its undo,
+                                        // LagerUpdatenRückgängig, names the same document); an incoming
+                                        // invoice after a goods receipt books no stock.
+                                        else if (AktuellbelegTyp == BelegTyp.Einlagerung ||
                                                  AktuellbelegTyp == BelegTyp.Rüstschein ||
                                                  AktuellbelegTyp == BelegTyp.Reparaturauftrag ||
                                                  AktuellbelegTyp == BelegTyp.Umlagerung ||
@@ -601,7 +604,7 @@ namespace WaWi.Belege.Base
                                         {
                                             if (PositionsTyp == PositionsTyp.Artikel)
                                             {
-                                                if (AktuellbelegTyp == BelegTyp.Eingangsrechnung ||
+                                                if (AktuellbelegTyp == BelegTyp.Einlagerung ||
                                                     AktuellbelegTyp == BelegTyp.Rüstschein)
                                                 {
                                                     lag.UrsprungsLagerPlatz = LagerManager.GetWareneingangsLagerDefaultPlatz();
@@ -679,7 +682,7 @@ namespace WaWi.Belege.Base
                                                 lag.LagerPlatz = LagerManager.GetWarenausgangsLagerDefaultPlatz();
                                             }
                                             else if (konsignation &&
-                                                     AktuellbelegTyp == BelegTyp.Eingangsrechnung &&
+                                                     AktuellbelegTyp == BelegTyp.Einlagerung &&
                                                      UrsprungbelegTyp == BelegTyp.Wareneingang &&
                                                      EinlagerungErzeugen)
                                             {
@@ -687,14 +690,14 @@ namespace WaWi.Belege.Base
                                                 lag.LagerPlatz = LagerManager.Get_LagerDefaultPlatz(LagerTyp.Lieferantenkonsignationslager);
                                             }
 
-                                            // With chaotic storage, an inbound invoice whose order
+                                            // With chaotic storage, a put-away document whose order
                                             // targeted the chaotic default bin books into this
                                             // position's target bin. This overrides any target bin
                                             // set above.
                                             if (WawiEinrichtung.ChaotischeLagerführung &&
                                                 BestellungsPosition.ZielLager ==
                                                 LagerManager.GetChaotischesLagerDefaultPlatz() &&
-                                                AktuellbelegTyp == BelegTyp.Eingangsrechnung)
+                                                AktuellbelegTyp == BelegTyp.Einlagerung)
                                             {
                                                 lag.LagerPlatz = zielLager;
                                             }
