@@ -220,12 +220,13 @@ namespace DatabaseLibrary
 
         public DataReaderEx getResultReaderEx(string Sql, params Parameter[] Parameter) => Ausführen(Sql, Parameter, c => new DataReaderEx(c.ExecuteReader()));
 
-        /// <summary>Erste Spalte aller Zeilen als Text (NULL wird "").</summary>
+        /// <summary>Erste Spalte aller Zeilen als Text; SQL-NULL wird <see langword="null"/> (die Aufrufer prüfen auf null,
+        /// Convert.To* einer leeren Summe gibt 0).</summary>
         public IList getSingleColumn(string Sql, params Parameter[] Parameter)
         {
             var liste = new List<string>();
             using (var rd = getResultReaderEx(Sql, Parameter))
-                while (rd.Read()) liste.Add(rd.IsDBNull(0) ? "" : Convert.ToString(rd.GetValue(0)));
+                while (rd.Read()) liste.Add(rd.IsDBNull(0) ? null : Convert.ToString(rd.GetValue(0)));
             return liste;
         }
 
