@@ -305,9 +305,10 @@ CREATE TABLE IF NOT EXISTS `gebindelagereinzelobjektzuordnungen` (
 -- Vorgabe der Lagereinrichtung) und darin die Systembereiche mit ihrem Standardplatz, die LagerManager.Get_LagerDefaultPlatz
 -- je Lagertyp sucht (eTyp: 1 Wareneingang, 2 Inventur, 3 Warenausgang, 4 Reparatur, 6 Kundenbeistellung,
 -- 7 Lieferantenbeistellung, 8 Lieferantenkonsignation). Kundenkonsignation (5) und Manuelle Lagerwahl (9) legt der Code
--- beim ersten Gebrauch selbst an (Bereich 200 bzw. 99).
-INSERT IGNORE INTO `lagerort` (`LagerortID`, `AnschriftID`, `aBez`, `aNummer`, `aNotizen`, `aTel`, `aVorw`, `aFax`, `aMobil`, `aMobilVorw`, `aEmail`, `eTyp`)
-  VALUES (1, 0, 'Hauptlager', '1', '', '', '', '', '', '', '', 1);
+-- beim ersten Gebrauch selbst an (Bereich 200 bzw. 99). Wie ein im Programm angelegtes Lager (Lager.Bedarfsliste) zählt
+-- es für die Bestellvorschläge (bBedarfsliste).
+INSERT IGNORE INTO `lagerort` (`LagerortID`, `AnschriftID`, `aBez`, `aNummer`, `aNotizen`, `aTel`, `aVorw`, `aFax`, `aMobil`, `aMobilVorw`, `aEmail`, `eTyp`, `bBedarfsliste`)
+  VALUES (1, 0, 'Hauptlager', '1', '', '', '', '', '', '', '', 1, 1);
 INSERT IGNORE INTO `lagerbereich` (`LagerBereichID`, `LagerOrtID`, `aBez`, `aNummer`, `aBemerkung`, `bDefault`, `eTyp`) VALUES
   (1, 1, 'Lager', '1', '', 1, 0), (2, 1, 'Wareneingangslager', '2', '', 0, 1), (3, 1, 'Inventurlager', '3', '', 0, 2),
   (4, 1, 'Warenausgangslager', '4', '', 0, 3), (5, 1, 'Reparaturlager', '5', '', 0, 4), (6, 1, 'Kundenbeistelllager', '6', '', 0, 6),

@@ -161,5 +161,29 @@ namespace Tests.WaWi
                 u.LogoutEx(true);
             }
         }
+
+        // Issue 33.6: ein neuer Lagerartikel mit 9 Stück auf dem Standardplatz des ausgelieferten Lagers und Mindestbestand 10
+        // erscheint in den Bestellvorschlägen nach Mindestbestand.
+        [Fact]
+        public void BestellvorschlagUnterMindestbestandImStandardlager()
+        {
+            User u = m.Anmelden();
+            try
+            {
+                var ba = new global::WaWi.Artikel.Artikelstamm.Basisartikel(u) { Bestandführung = true, LagerplatzFührung = true };
+                ba.DefaultVariante.Bezeichnung = "Dübel";
+                ba.Save();
+                ba.LeaveEditmode();
+                int v = ba.DefaultVariante.ID;
+                m.Prüfung.nonquery("INSERT INTO lagervariante (VariantenID, LagerplatzID, fpBestand, fpMinbestand) VALUES (?, 1, 9, 10)", new Parameter("v", v));
+                var liste = new global::WaWi.Belege.Bedarfsliste.Bestellvorschläge().BestellvorschlägeLaden(global::WaWi.Belege.Bedarfsliste.ArtikelBedarfsAlgorithmus.MinBestand,
+                    false, false, false, true, true, false, false, false, false, false, null, -1, v, false, 0, "", false);
+                Assert.Single(liste, x => x.ArtikelID == v);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
     }
 }
