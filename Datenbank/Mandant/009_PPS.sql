@@ -1063,6 +1063,9 @@ CREATE TABLE IF NOT EXISTS `globaleoptionen` (
   PRIMARY KEY (`OptionenID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
+-- Basisartikel.Delete löscht nur den Kopf: die Optionseinträge gehen mit ihm wie die Varianten (der Schlüssel ruht, solange
+-- die Tabelle angelegt wird, da basisartikel erst in 012_WaWi.sql entsteht)
+SET FOREIGN_KEY_CHECKS=0;
 CREATE TABLE IF NOT EXISTS `artikeloption` (
   `ArtikelOptionID` INT NOT NULL AUTO_INCREMENT,
   `BasisArtikelID` INT NOT NULL,
@@ -1070,8 +1073,10 @@ CREATE TABLE IF NOT EXISTS `artikeloption` (
   `Position` INT NOT NULL DEFAULT 0,
   `aBezeichnung` VARCHAR(255),
   PRIMARY KEY (`ArtikelOptionID`),
-  KEY (`BasisArtikelID`)
+  KEY (`BasisArtikelID`),
+  FOREIGN KEY (`BasisArtikelID`) REFERENCES `basisartikel` (`BasisArtikelID`) ON DELETE CASCADE
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+SET FOREIGN_KEY_CHECKS=1;
 
 CREATE TABLE IF NOT EXISTS `artikeloptionswerte` (
   `ArtikelOptionsWerteID` INT NOT NULL AUTO_INCREMENT,

@@ -93,6 +93,8 @@ namespace Tests.WaWi
                 Basisartikel.Delete(kopie.ID);
                 Assert.Equal(0L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM basisartikel WHERE BasisArtikelID=?", new Parameter("id", kopie.ID))));
                 Assert.Equal(0L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM varianten WHERE BasisArtikelID=?", new Parameter("id", kopie.ID))));
+                // Issue 33.7: die Optionseinträge der Kopie gehen mit ihr
+                Assert.Equal(0L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM artikeloption WHERE BasisArtikelID=?", new Parameter("id", kopie.ID))));
                 Assert.Throws<ApplicationException>(() => Basisartikel.Delete(1));
             }
             finally
