@@ -539,7 +539,7 @@ CREATE TABLE IF NOT EXISTS `kunden` (
   -- Personenkonto der Finanzbuchhaltung und was PersonKonto.Load/PersonKontoLaden dazu liest
   `KontoID` INT,
   `UST` VARCHAR(255) NOT NULL DEFAULT '',
-  -- GetInt32 (NULL wirft); 0 ist ungültig, Load nimmt dann die Mandantenwährung
+  -- GetInt32; 0 ist ungültig, Load nimmt dann die Mandantenwährung
   `WaehrungID` INT NOT NULL DEFAULT 0,
   `ZBedID` INT,
   `eZahlungsart` INT NOT NULL DEFAULT 0,

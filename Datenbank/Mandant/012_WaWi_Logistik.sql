@@ -194,7 +194,7 @@ CREATE TABLE IF NOT EXISTS `intrastatmeldungspositionen` (
   `BelegTyp` INT NOT NULL DEFAULT 0,
   `VariantenID` INT,
   `EinkaufArtikelPositionenID` INT NOT NULL DEFAULT 0,
-  `InventurLagerBuchungID` INT NOT NULL DEFAULT 0,
+  `InventurLagerBuchungID` INT,
   `fpGewichtWE` INT,
   PRIMARY KEY (`MeldungsPositionenID`),
   KEY (`IntraMeldungsID`)

@@ -181,7 +181,7 @@ CREATE TABLE IF NOT EXISTS `land` (
   `aVorwahl` VARCHAR(255),
   `aKrzZeichen` VARCHAR(255),
   `WaehrungID` INT,
-  `LandArtID` INT NOT NULL DEFAULT 0, -- Land.LoadFieldsRaw liest sie mit GetInt32 (NULL wirft); LandArt: 0 Inland, 1 EU, 2 EFTA, 3 Drittland
+  `LandArtID` INT NOT NULL DEFAULT 0, -- Land.LoadFieldsRaw liest sie mit GetInt32; LandArt: 0 Inland, 1 EU, 2 EFTA, 3 Drittland
   `LandRegionID` INT NOT NULL DEFAULT 0,
   `BundeslandBezeichnungID` INT,
   `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,

@@ -40,7 +40,7 @@ namespace Tests.Datenbank
                 Assert.Equal(-1, rd.GetNullsafeInt("n", -1));
                 Assert.Null(rd.GetZephirDate("n"));
                 Assert.Equal(7, rd.GetNullableInt("s"));
-                Assert.Throws<InvalidCastException>(() => rd.GetInt32("n"));
+                Assert.Equal(0, rd.GetInt32("n"));
             }
         }
 

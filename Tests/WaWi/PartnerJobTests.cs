@@ -373,6 +373,39 @@ namespace Tests.WaWi
             }
         }
 
+        // Issue 33.8: die Meldung für Mai übernimmt den Wareneingang aus Belgien (eine Belegzeile, ohne Inventurbuchung) beim
+        // Aktualisieren, speichert ihn als Position und markiert ihn abgeschlossen als gemeldet; die nächste Meldung findet ihn nicht mehr.
+        [Fact]
+        public void IntrastatSpeichertPositionenAusBelegen()
+        {
+            m.Sql("INSERT INTO anschrift (AnschriftID, LandID) VALUES (3380, 17);\n" +
+                  $"INSERT INTO einkaufbeleg (BelegID, BelegTyp, dateAusgang, AnschriftID) VALUES (3380, {(int)WindowsControlLibrary.Belege.BelegTyp.Wareneingang}, '2026-05-12', 3380);\n" +
+                  "INSERT INTO einkaufartikelpositionen (EinkaufArtikelPositionenID, BelegID, fpMenge, fpEinzelpreis) VALUES (3380, 3380, 40, 2);");
+            User u = m.Anmelden();
+            try
+            {
+                var von = new ZephirDate(new DateTime(2026, 5, 1));
+                var bis = new ZephirDate(new DateTime(2026, 5, 31));
+                var meldung = new Intrastat("Meldung Mai", von, bis);
+                meldung.Aktualisieren();
+                Assert.Equal(3380, Assert.Single(meldung.MeldungPositionsListe).Positionsschlüssel);
+                meldung.GetSavedPositions(true);
+                meldung.Abgeschlossen = true;
+                meldung.Save();
+                meldung.LeaveEditmode();
+                Assert.Equal("40 1", m.Prüfung.gettext($"SELECT CONCAT(i.Menge, ' ', e.bIntraGemeldet) FROM intrastatmeldungspositionen i JOIN einkaufartikelpositionen e USING (EinkaufArtikelPositionenID) WHERE i.IntraMeldungsID={meldung.ID}"));
+
+                var nächste = new Intrastat("Meldung Mai 2", von, bis);
+                nächste.Aktualisieren();
+                Assert.Empty(nächste.MeldungPositionsListe);
+                nächste.LeaveEditmode();
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
         // Job 13 (006 Gebäudemanagement): der Export (GManagementExport, Datei "_cs") schreibt Mandant, Anschrift und die
         // gewählten Bereiche als XML mit Schema; der Import liest aus dieser Datei Standort und Gebäude wieder ein.
         [Fact]

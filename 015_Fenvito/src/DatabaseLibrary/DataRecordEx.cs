@@ -8,7 +8,7 @@ namespace DatabaseLibrary
     /// <summary>
     /// Gemeinsame Getter von <see cref="DataReaderEx"/>, <see cref="ZephirDataRow"/> und <see cref="ZephirDataTable"/> (dort für die aktuelle Zeile).
     /// Ein NULL-Wert wird als <see langword="null"/> gehalten; die typisierten Getter werfen dann eine
-    /// <see cref="InvalidCastException"/> (GetString liefert <see langword="null"/>), GetNullsafe* liefern den Vorgabewert, GetNullable* <see langword="null"/>.
+    /// <see cref="InvalidCastException"/> (GetString liefert <see langword="null"/>, GetInt32 0), GetNullsafe* liefern den Vorgabewert, GetNullable* <see langword="null"/>.
     /// </summary>
     public abstract class DataRecordEx : IDataRecordEx
     {
@@ -66,7 +66,8 @@ namespace DatabaseLibrary
         public char GetChar(int i) { object v = Wert(i); return v is string s ? s[0] : Convert.ToChar(v); }
         public Guid GetGuid(int i) { object v = Wert(i); return v is Guid g ? g : v is byte[] b ? new Guid(b) : new Guid(Convert.ToString(v)); }
         public short GetInt16(int i) => Convert.ToInt16(Wert(i), CultureInfo.InvariantCulture);
-        public int GetInt32(int i) => Convert.ToInt32(Wert(i), CultureInfo.InvariantCulture);
+        /// <summary>Ganzzahl der Spalte; bei NULL 0 (so lesen die Aufrufer eine fehlende Verknüpfung, etwa ein Jahr aus einem LEFT JOIN).</summary>
+        public int GetInt32(int i) => IsDBNull(i) ? 0 : Convert.ToInt32(Feld(i), CultureInfo.InvariantCulture);
         public uint GetUInt32(int i) => Convert.ToUInt32(Wert(i), CultureInfo.InvariantCulture);
         public ulong GetUInt64(int i) => Convert.ToUInt64(Wert(i), CultureInfo.InvariantCulture);
         public long GetInt64(int i) => Convert.ToInt64(Wert(i), CultureInfo.InvariantCulture);
