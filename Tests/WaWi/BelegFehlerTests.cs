@@ -151,5 +151,61 @@ namespace Tests.WaWi
             Assert.Equal(new[] { "1:2.000000" }, m.Prüfung.getSingleColumn("SELECT CONCAT(LagerplatzID, ':', SUM(fpMenge)) FROM lagereinzelobjekte WHERE VariantenID=? GROUP BY LagerplatzID",
                 new Parameter("v", ba.DefaultVariante.ID)).Cast<object>().Select(o => o.ToString()).ToArray());
         }
+
+        // Issue 33 (Rückgängig): mit Einlagerung bucht der Wareneingang 10 Stück eines Lagerartikels auf den Standardplatz des
+        // Wareneingangs (2), die Einlagerung sie auf Platz 1; das Löschen der Einlagerung bringt sie auf Platz 2 zurück, das
+        // Löschen des Wareneingangs nimmt sie dort heraus (LagerUpdatenRückgängig prüft die Artikelpositionen wie LagerUpdaten).
+        [Fact]
+        public void EinlagerungUndWareneingangLoeschenBuchenZurueck()
+        {
+            var einrichtung = global::WaWi.Belege.WaWiEinrichtung.WaWiEinrichtung.GetEinrichtung();
+            bool vorher = einrichtung.EinlagerungErzeugen;
+            einrichtung.EinlagerungErzeugen = true;
+            try
+            {
+                var lieferant = new global::WaWi.Geschäftspartner.Lieferant { FirmBez1 = "Einlagerung GmbH" };
+                lieferant.QueryEditmode();
+                lieferant.Save();
+                lieferant.LeaveEditmode();
+                var ba = new global::WaWi.Artikel.Artikelstamm.Basisartikel(u) { Bestandführung = true, LagerplatzFührung = true };
+                ba.DefaultVariante.Bezeichnung = "Nagel";
+                ba.Save();
+                ba.LeaveEditmode();
+                int v = ba.DefaultVariante.ID;
+                var bestellung = new global::WaWi.Belege.Einkauf.EinkaufsBeleg(BelegTyp.Bestellung);
+                bestellung.Geschäftspartner = global::WaWi.Geschäftspartner.Geschäftspartner.GeschäftspartnerLaden(lieferant.ID);
+                var pos = new BasisArtikelPosition(bestellung, PositionsTyp.Artikel);
+                pos.Artikel = global::WaWi.Artikel.Artikelstamm.Variante.Load(v);
+                pos.Menge = 10m;
+                pos.EinzelPreis = 2m;
+                pos.Steuerschlüssel = bestellung.SteuerschlüsselTest(FiBuModul.FiBuEinrichtung.FiBuParameter.GetFibuParameter(u).SteuerschlüsselEinkauf.ID);
+                pos.Save();
+                pos.Lagerplanung_buchen(true);
+                bestellung.Save();
+                bestellung.LeaveEditmode();
+                var ü = new Belegüberführung();
+                BelegBase we = ü.Komplettüberführung(null, bestellung, BelegTyp.Wareneingang, false, null, null);
+                we.LeaveEditmode();
+                BelegBase einlagerung = ü.Komplettüberführung(null, BelegController.BelegLaden(we.ID), BelegTyp.Einlagerung, false, null, null);
+                einlagerung.LeaveEditmode();
+                Assert.Equal(new[] { "1:10.000000" }, Lagerbestand(v));
+                foreach (int id in new[] { einlagerung.ID, we.ID })
+                {
+                    BelegBase beleg = BelegController.BelegLaden(id, BelegController.CreateBelegControllerWeak(), true);
+                    beleg.QueryEditmode(false);
+                    beleg.Delete();
+                    Assert.Equal(id == we.ID ? new string[0] : new[] { "2:10.000000" }, Lagerbestand(v));
+                }
+            }
+            finally
+            {
+                einrichtung.EinlagerungErzeugen = vorher;
+            }
+        }
+
+        // der Bestand der Variante je Lagerplatz ("Platz:Menge"), ohne leere Plätze
+        private string[] Lagerbestand(int VariantenID) =>
+            m.Prüfung.getSingleColumn("SELECT CONCAT(LagerplatzID, ':', SUM(fpMenge)) FROM lagereinzelobjekte WHERE VariantenID=? GROUP BY LagerplatzID HAVING SUM(fpMenge)<>0 ORDER BY LagerplatzID",
+                new Parameter("v", VariantenID)).Cast<object>().Select(o => o.ToString()).ToArray();
     }
 }

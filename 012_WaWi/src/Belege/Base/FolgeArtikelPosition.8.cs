@@ -108,7 +108,7 @@ namespace WaWi.Belege.Base
                                         {
                                             if (VorgängerBelegTyp != BelegTyp.Umlagerung)
                                             {
-                                                if (PositionsTyp == PositionsTyp.Strecke)
+                                                if (PositionsTyp == PositionsTyp.Artikel)
                                                 {
                                                     ArtikelObjekt.LagerPlatz = LagerManager.GetWarenausgangsLagerDefaultPlatz();
                                                 }
@@ -135,7 +135,7 @@ namespace WaWi.Belege.Base
                                         }
                                         else if (AktuellerBelegTyp == BelegTyp.Einlagerung || AktuellerBelegTyp == BelegTyp.Entnahmeschein)
                                         {
-                                            if (PositionsTyp == PositionsTyp.Strecke)
+                                            if (PositionsTyp == PositionsTyp.Artikel)
                                             {
                                                 ArtikelObjekt.UrsprungsLagerPlatz = LagerManager.GetWarenausgangsLagerDefaultPlatz();
                                             }
@@ -143,7 +143,7 @@ namespace WaWi.Belege.Base
                                         }
                                         else if (AktuellerBelegTyp == BelegTyp.Rüstschein)
                                         {
-                                            if (PositionsTyp == PositionsTyp.Strecke)
+                                            if (PositionsTyp == PositionsTyp.Artikel)
                                             {
                                                 ArtikelObjekt.LagerPlatz = LagerManager.GetWareneingangsLagerDefaultPlatz();
                                             }
@@ -157,7 +157,7 @@ namespace WaWi.Belege.Base
                                         {
                                             if (VorgängerBelegTyp == BelegTyp.Rüstschein)
                                             {
-                                                if (PositionsTyp == PositionsTyp.Strecke)
+                                                if (PositionsTyp == PositionsTyp.Artikel)
                                                 {
                                                     ArtikelObjekt.UrsprungsLagerPlatz = LagerManager.GetWareneingangsLagerDefaultPlatz();
                                                 }
@@ -193,10 +193,10 @@ namespace WaWi.Belege.Base
                                     }
                                     else
                                     {
-                                        // Drop-shipment goods were received on the goods-in place
+                                        // Article lines were received on the goods-in place
                                         // only when the order created a put-away. Reversing must
                                         // take them from there.
-                                        if (PositionsTyp == PositionsTyp.Strecke && Bestellung.EinlagerungErzeugen)
+                                        if (PositionsTyp == PositionsTyp.Artikel && Bestellung.EinlagerungErzeugen)
                                         {
                                             ArtikelObjekt.LagerPlatz = LagerManager.GetWareneingangsLagerDefaultPlatz();
                                         }
@@ -251,9 +251,9 @@ namespace WaWi.Belege.Base
                                 }
                                 else if (AktuellerBelegTyp == BelegTyp.Lieferschein || AktuellerBelegTyp == BelegTyp.Warenrückgabe || AktuellerBelegTyp == BelegTyp.Warenausgang || AktuellerBelegTyp == BelegTyp.EinkaufWarenausgang)
                                 {
-                                    // Drop-shipment lines that went through a picking slip sit on
+                                    // Article lines that went through a picking slip sit on
                                     // the goods-out place.
-                                    if (PositionsTyp == PositionsTyp.Strecke && (VorgängerBelegTyp == BelegTyp.Rüstschein || VorgängerBelegTyp == BelegTyp.RüstscheinWR))
+                                    if (PositionsTyp == PositionsTyp.Artikel && (VorgängerBelegTyp == BelegTyp.Rüstschein || VorgängerBelegTyp == BelegTyp.RüstscheinWR))
                                     {
                                         ArtikelObjekt.UrsprungsLagerPlatz = LagerManager.GetWarenausgangsLagerDefaultPlatz();
                                     }
@@ -348,7 +348,7 @@ namespace WaWi.Belege.Base
                                 }
                                 else if (AktuellerBelegTyp == BelegTyp.Retouren || AktuellerBelegTyp == BelegTyp.Fertigmeldung)
                                 {
-                                    if (PositionsTyp == PositionsTyp.Strecke && AktuellerBelegTyp == BelegTyp.Retouren && Bestellung.EinlagerungErzeugen)
+                                    if (PositionsTyp == PositionsTyp.Artikel && AktuellerBelegTyp == BelegTyp.Retouren && Bestellung.EinlagerungErzeugen)
                                     {
                                         ArtikelObjekt.LagerPlatz = LagerManager.GetWareneingangsLagerDefaultPlatz();
                                     }
@@ -381,9 +381,9 @@ namespace WaWi.Belege.Base
                                 }
                                 else if (AktuellerBelegTyp == BelegTyp.Einlagerung || AktuellerBelegTyp == BelegTyp.Rücknahmeeinlagerung || AktuellerBelegTyp == BelegTyp.Entnahmeschein || AktuellerBelegTyp == BelegTyp.Umlagerung || AktuellerBelegTyp == BelegTyp.Umlagerungsschein || AktuellerBelegTyp == BelegTyp.RüstscheinWR || AktuellerBelegTyp == BelegTyp.Rüstschein)
                                 {
-                                    // Drop-shipment lines have no real stock place, so goods-out
-                                    // or goods-in default places stand in on the moving side.
-                                    if (PositionsTyp == PositionsTyp.Strecke)
+                                    // Article lines pass through the goods-out or goods-in
+                                    // default places on the moving side.
+                                    if (PositionsTyp == PositionsTyp.Artikel)
                                     {
                                         if (AktuellerBelegTyp == BelegTyp.Rüstschein || AktuellerBelegTyp == BelegTyp.RüstscheinWR)
                                         {

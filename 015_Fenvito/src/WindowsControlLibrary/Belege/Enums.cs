@@ -417,7 +417,6 @@ namespace WindowsControlLibrary.Belege
         // Arten der Stücklistenpositionen: die Stückliste liest ihre Art als SByte (stklst_positionen.Art), also unter 128
         Direktartikel = 1,
         Fremdleistung = 140,
-        Strecke = 150,
         Dienstleistung = 2,
         Katalogartikel = 3,
         Katalogartikelposition = 180,
