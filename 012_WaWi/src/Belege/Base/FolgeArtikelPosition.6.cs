@@ -145,7 +145,7 @@ namespace WaWi.Belege.Base
                                                AktuellbelegTyp == BelegTyp.ProformarechnungVK ||
                                                AktuellbelegTyp == BelegTyp.GutschriftVK ||
                                                (AktuellbelegTyp == BelegTyp.Lieferschein || AktuellbelegTyp == BelegTyp.Ausgangsrechnung) &&
-                                               (UrsprungbelegTyp == BelegTyp.GutschriftVK || UrsprungbelegTyp == BelegTyp.Rüstschein) ||
+                                               (UrsprungbelegTyp == BelegTyp.GutschriftVK || UrsprungbelegTyp == BelegTyp.Rücknahmeeinlagerung) ||
                                                AktuellbelegTyp == BelegTyp.Rückrechnung)
                                             {
                                                 throw new ApplicationException(Sprachtools.Translate("Negative Positionsmengen sind für diesen Belegtyp nicht zulässig."));
@@ -389,11 +389,11 @@ namespace WaWi.Belege.Base
                                             }
 
                                             // Sales documents that follow an order, credit note or
-                                            // picking slip book in two stages. Stages tells the
+                                            // take-back put-away book in two stages. Stages tells the
                                             // history object to record both steps.
                                             if (UrsprungbelegTyp == BelegTyp.Auftrag ||
                                                 UrsprungbelegTyp == BelegTyp.GutschriftVK ||
-                                                UrsprungbelegTyp == BelegTyp.Rüstschein)
+                                                UrsprungbelegTyp == BelegTyp.Rücknahmeeinlagerung)
                                                 objlh.Stages = 2;
 
                                             if (konsignation)
@@ -401,7 +401,7 @@ namespace WaWi.Belege.Base
                                                 if (AktuellbelegTyp == BelegTyp.Ausgangsrechnung)
                                                 {
                                                     if (UrsprungbelegTyp == BelegTyp.Auftrag ||
-                                                        UrsprungbelegTyp == BelegTyp.Rüstschein)
+                                                        UrsprungbelegTyp == BelegTyp.Rücknahmeeinlagerung)
                                                     {
                                                         if (EinkaufKonsignation)
                                                         {
@@ -565,7 +565,7 @@ namespace WaWi.Belege.Base
 
                                                 lag.LagerPlatz = LagerManager.Get_LagerDefaultPlatz(LagerTyp.Warenausgangslager);
                                             }
-                                            else if (UrsprungbelegTyp == BelegTyp.Rüstschein
+                                            else if (UrsprungbelegTyp == BelegTyp.Rücknahmeeinlagerung
                                                 && lag.VerkaufKonsignation)
                                             {
                                                 if (EinkaufKonsignation)
@@ -596,7 +596,7 @@ namespace WaWi.Belege.Base
                                         // LagerUpdatenRückgängig, names the same document); an incoming
                                         // invoice after a goods receipt books no stock.
                                         else if (AktuellbelegTyp == BelegTyp.Einlagerung ||
-                                                 AktuellbelegTyp == BelegTyp.Rüstschein ||
+                                                 AktuellbelegTyp == BelegTyp.Rücknahmeeinlagerung ||
                                                  AktuellbelegTyp == BelegTyp.Reparaturauftrag ||
                                                  AktuellbelegTyp == BelegTyp.Umlagerung ||
                                                  AktuellbelegTyp == BelegTyp.Entnahmeschein ||
@@ -605,7 +605,7 @@ namespace WaWi.Belege.Base
                                             if (PositionsTyp == PositionsTyp.Artikel)
                                             {
                                                 if (AktuellbelegTyp == BelegTyp.Einlagerung ||
-                                                    AktuellbelegTyp == BelegTyp.Rüstschein)
+                                                    AktuellbelegTyp == BelegTyp.Rücknahmeeinlagerung)
                                                 {
                                                     lag.UrsprungsLagerPlatz = LagerManager.GetWareneingangsLagerDefaultPlatz();
                                                 }
@@ -615,11 +615,11 @@ namespace WaWi.Belege.Base
                                                 }
                                             }
 
-                                            // On a consignment picking slip, goods move from the
+                                            // On a consignment take-back put-away, goods move from the
                                             // goods-receipt bin to the supplier consignment store,
                                             // or to the article's default store (else the document
                                             // default) when there is no purchase consignment.
-                                            if (konsignation && AktuellbelegTyp == BelegTyp.Rüstschein)
+                                            if (konsignation && AktuellbelegTyp == BelegTyp.Rücknahmeeinlagerung)
                                             {
                                                 lag.UrsprungsLagerPlatz = LagerManager.GetWareneingangsLagerDefaultPlatz();
 
@@ -888,7 +888,7 @@ namespace WaWi.Belege.Base
                                             if (AktuellbelegTyp == BelegTyp.Lieferschein)
                                             {
                                                 if (UrsprungbelegTyp == BelegTyp.GutschriftVK ||
-                                                    UrsprungbelegTyp == BelegTyp.Rüstschein)
+                                                    UrsprungbelegTyp == BelegTyp.Rücknahmeeinlagerung)
                                                 {
                                                     if (lag.VerkaufKonsignation)
                                                     {
@@ -904,7 +904,7 @@ namespace WaWi.Belege.Base
                                             }
 
                                             if (AktuellbelegTyp == BelegTyp.Ausgangsrechnung &&
-                                                     UrsprungbelegTyp == BelegTyp.Rüstschein &&
+                                                     UrsprungbelegTyp == BelegTyp.Rücknahmeeinlagerung &&
                                                      lag.VerkaufKonsignation)
                                             {
                                                 lag.UrsprungsLagerPlatz = LagerManager.Get_LagerDefaultPlatz(LagerTyp.Kundenkonsignationslager);
@@ -1046,7 +1046,7 @@ namespace WaWi.Belege.Base
                                     }
                                 }
                             }
-                            else if (AktuellbelegTyp == BelegTyp.Rüstschein &&
+                            else if (AktuellbelegTyp == BelegTyp.Rücknahmeeinlagerung &&
                                      (BelegTypen.IstRücknahmeauftrag(UrsprungbelegTyp) || UrsprungbelegTyp == BelegTyp.GutschriftVK) &&
                                      RüstscheinErzeugen == false)
                             {
@@ -1226,9 +1226,9 @@ namespace WaWi.Belege.Base
                             {
                                 // On a return invoice, ordered entries at the customer consignment
                                 // store are released only for sales consignment objects, and only
-                                // when the origin is a picking slip, or a credit note with neither
+                                // when the origin is a take-back put-away, or a credit note with neither
                                 // a put-away document nor a picking slip.
-                                if (UrsprungbelegTyp == BelegTyp.Rüstschein || (UrsprungbelegTyp == BelegTyp.GutschriftVK && EinlagerungErzeugen == false && RüstscheinErzeugen == false))
+                                if (UrsprungbelegTyp == BelegTyp.Rücknahmeeinlagerung || (UrsprungbelegTyp == BelegTyp.GutschriftVK && EinlagerungErzeugen == false && RüstscheinErzeugen == false))
                                 {
                                     foreach (ArtikelObjekt lag in lagerobjekte)
                                     {
