@@ -237,6 +237,36 @@ namespace Tests.WaWi
             Assert.Equal(new[] { "1:5.000000" }, Lagerbestand(v));
         }
 
+        // Issue 33 (Spiegel): die Gutschrift zu einem Rücknahmeauftrag bucht 2 Stück auf Platz 1 ein; ihr Löschen bucht sie wieder
+        // aus (LagerUpdatenRückgängig nannte die Gutschrift an den Spiegelstellen von LagerUpdaten 'Retouren', einen Wert ohne Beleg).
+        [Fact]
+        public void GutschriftLoeschenBuchtAus()
+        {
+            var ba = new global::WaWi.Artikel.Artikelstamm.Basisartikel(u) { Bestandführung = true, LagerplatzFührung = true };
+            ba.DefaultVariante.Bezeichnung = "Öse";
+            ba.Save();
+            ba.LeaveEditmode();
+            int v = ba.DefaultVariante.ID;
+            var rücknahme = new VerkaufsBeleg(BelegTyp.RücknahmeauftragHB);
+            rücknahme.Geschäftspartner = global::WaWi.Geschäftspartner.Geschäftspartner.GeschäftspartnerLaden(kunde);
+            var pos = new BasisArtikelPosition(rücknahme, PositionsTyp.Artikel);
+            pos.Artikel = global::WaWi.Artikel.Artikelstamm.Variante.Load(v);
+            pos.Menge = 2m;
+            pos.EinzelPreis = 15m;
+            pos.Steuerschlüssel = rücknahme.SteuerschlüsselTest(stschl);
+            pos.Save();
+            pos.Lagerplanung_buchen(true);
+            rücknahme.Save();
+            rücknahme.LeaveEditmode();
+            BelegBase gutschrift = new Belegüberführung().Komplettüberführung(null, rücknahme, BelegTyp.GutschriftVK, false, null, null);
+            gutschrift.LeaveEditmode();
+            Assert.Equal(new[] { "1:2.000000" }, Lagerbestand(v));
+            gutschrift = BelegController.BelegLaden(gutschrift.ID, BelegController.CreateBelegControllerWeak(), true);
+            gutschrift.QueryEditmode(false);
+            gutschrift.Delete();
+            Assert.Equal(new string[0], Lagerbestand(v));
+        }
+
         // der Bestand der Variante je Lagerplatz ("Platz:Menge"), ohne leere Plätze
         private string[] Lagerbestand(int VariantenID) =>
             m.Prüfung.getSingleColumn("SELECT CONCAT(LagerplatzID, ':', SUM(fpMenge)) FROM lagereinzelobjekte WHERE VariantenID=? GROUP BY LagerplatzID HAVING SUM(fpMenge)<>0 ORDER BY LagerplatzID",

@@ -279,7 +279,7 @@ namespace WaWi.Belege.Base
                                         ArtikelObjekt.LagerPlatz = LagerManager.Get_LagerDefaultPlatz(LagerTyp.Kundenkonsignationslager);
                                         Lagerverwaltung.Um_lagern_AO(ArtikelObjekt, null, Bewegung, Partner, Option.Rückgängig, MHD, WawiEinrichtung.Lagerhaltungsstrategie, Kardex);
                                     }
-                                    else if (konsignationBeleg && AktuellerBelegTyp == BelegTyp.Lieferschein && VorgängerBelegTyp == BelegTyp.Retouren)
+                                    else if (konsignationBeleg && AktuellerBelegTyp == BelegTyp.Lieferschein && VorgängerBelegTyp == BelegTyp.GutschriftVK)
                                     {
                                         if (EinkaufKonsignation)
                                         {
@@ -346,16 +346,16 @@ namespace WaWi.Belege.Base
                                         Lagerverwaltung.Aus_lagern_AO(ArtikelObjekt, null, Bewegung, Partner, Option.Rückgängig, MHD, WawiEinrichtung.Lagerhaltungsstrategie, Kardex);
                                     }
                                 }
-                                else if (AktuellerBelegTyp == BelegTyp.Retouren || AktuellerBelegTyp == BelegTyp.Fertigmeldung)
+                                else if (AktuellerBelegTyp == BelegTyp.GutschriftVK || AktuellerBelegTyp == BelegTyp.Fertigmeldung)
                                 {
-                                    if (PositionsTyp == PositionsTyp.Artikel && AktuellerBelegTyp == BelegTyp.Retouren && Bestellung.EinlagerungErzeugen)
+                                    if (PositionsTyp == PositionsTyp.Artikel && AktuellerBelegTyp == BelegTyp.GutschriftVK && Bestellung.EinlagerungErzeugen)
                                     {
                                         ArtikelObjekt.LagerPlatz = LagerManager.GetWareneingangsLagerDefaultPlatz();
                                     }
                                     // Consignment returns are transferred back to the customer
                                     // consignment place, except those that came from a consumption
                                     // report.
-                                    if (konsignationBeleg && AktuellerBelegTyp == BelegTyp.Retouren && UrsprungsbelegTyp != BelegTyp.Verbrauchsmeldung)
+                                    if (konsignationBeleg && AktuellerBelegTyp == BelegTyp.GutschriftVK && UrsprungsbelegTyp != BelegTyp.Verbrauchsmeldung)
                                     {
                                         if (EinkaufKonsignation)
                                         {
@@ -398,7 +398,7 @@ namespace WaWi.Belege.Base
                                     // Sales consignment picking moves stock from the supplier
                                     // consignment place or the normal place to goods-out, and its
                                     // reversal goes the opposite way.
-                                    if (AktuellerBelegTyp == BelegTyp.Rüstschein && (VorgängerBelegTyp == BelegTyp.Auftrag || VorgängerBelegTyp == BelegTyp.Retouren) && ArtikelObjekt.VerkaufKonsignation)
+                                    if (AktuellerBelegTyp == BelegTyp.Rüstschein && (VorgängerBelegTyp == BelegTyp.Auftrag || VorgängerBelegTyp == BelegTyp.GutschriftVK) && ArtikelObjekt.VerkaufKonsignation)
                                     {
                                         if (EinkaufKonsignation)
                                         {
@@ -406,11 +406,11 @@ namespace WaWi.Belege.Base
                                         }
                                         else
                                         {
-                                            ArtikelObjekt.UrsprungsLagerPlatz = EinlagerungErzeugen && VorgängerBelegTyp == BelegTyp.Retouren ? LagerManager.GetWareneingangsLagerDefaultPlatz() : ArtikelObjekt.UrsprungsLagerPlatz ?? (ArtikelObjekt.Artikel?.BasisArtikel.DefaultLager == null ? beleg.DefaultLagerplatz : ArtikelObjekt.Artikel.BasisArtikel.DefaultLager);
+                                            ArtikelObjekt.UrsprungsLagerPlatz = EinlagerungErzeugen && VorgängerBelegTyp == BelegTyp.GutschriftVK ? LagerManager.GetWareneingangsLagerDefaultPlatz() : ArtikelObjekt.UrsprungsLagerPlatz ?? (ArtikelObjekt.Artikel?.BasisArtikel.DefaultLager == null ? beleg.DefaultLagerplatz : ArtikelObjekt.Artikel.BasisArtikel.DefaultLager);
                                         }
                                         ArtikelObjekt.LagerPlatz = LagerManager.Get_LagerDefaultPlatz(LagerTyp.Warenausgangslager);
                                     }
-                                    else if (konsignationBeleg && AktuellerBelegTyp == BelegTyp.Rücknahmeeinlagerung && VorgängerBelegTyp == BelegTyp.Retouren)
+                                    else if (konsignationBeleg && AktuellerBelegTyp == BelegTyp.Rücknahmeeinlagerung && VorgängerBelegTyp == BelegTyp.GutschriftVK)
                                     {
                                         ArtikelObjekt.UrsprungsLagerPlatz = LagerManager.GetWareneingangsLagerDefaultPlatz();
                                         if (EinkaufKonsignation)
@@ -535,12 +535,12 @@ namespace WaWi.Belege.Base
 
                             // Planning is restored only when stock was really booked, or when this
                             // is a cancellation document, or a return order following a delivery
-                            // or consumption report. Returns from a Retouren predecessor are
+                            // or consumption report. Lines following a credit note are
                             // excluded unless consignment applies. Return-to-supplier orders
-                            // always qualify. Credit notes take the separate branch below.
-                            if ((LagerGebucht || BelegTypen.IstStornobeleg(beleg.BelegTyp) || BelegTypen.IstRücknahmeauftrag(beleg.BelegTyp) && (VorgängerBelegTyp == BelegTyp.Lieferschein || VorgängerBelegTyp == BelegTyp.Verbrauchsmeldung)) && (VorgängerBelegTyp != BelegTyp.Retouren || konsignationBeleg) || BelegTypen.IstRückgabeauftrag(beleg.BelegTyp))
+                            // always qualify. Credit notes not taken here take the branch below.
+                            if ((LagerGebucht || BelegTypen.IstStornobeleg(beleg.BelegTyp) || BelegTypen.IstRücknahmeauftrag(beleg.BelegTyp) && (VorgängerBelegTyp == BelegTyp.Lieferschein || VorgängerBelegTyp == BelegTyp.Verbrauchsmeldung)) && (VorgängerBelegTyp != BelegTyp.GutschriftVK || konsignationBeleg) || BelegTypen.IstRückgabeauftrag(beleg.BelegTyp))
                             {
-                                if (AktuellerBelegTyp == BelegTyp.Retouren)
+                                if (AktuellerBelegTyp == BelegTyp.GutschriftVK)
                                 {
                                     foreach (ArtikelObjekt ArtikelObjekt in ArtikelIDListe)
                                     {
@@ -615,7 +615,7 @@ namespace WaWi.Belege.Base
                                         Lagerplanung_Erstellen_2T_rdy(ArtikelObjekt, LagerplanungsTyp.Bestellt, true);
                                     }
                                 }
-                                else if (konsignationBeleg && AktuellerBelegTyp == BelegTyp.Lieferschein && VorgängerBelegTyp == BelegTyp.Retouren)
+                                else if (konsignationBeleg && AktuellerBelegTyp == BelegTyp.Lieferschein && VorgängerBelegTyp == BelegTyp.GutschriftVK)
                                 {
                                     foreach (ArtikelObjekt ArtikelObjekt in ArtikelIDListe)
                                     {
@@ -632,7 +632,7 @@ namespace WaWi.Belege.Base
                                         }
                                     }
                                 }
-                                else if (konsignationBeleg && AktuellerBelegTyp == BelegTyp.Rüstschein && VorgängerBelegTyp == BelegTyp.Retouren)
+                                else if (konsignationBeleg && AktuellerBelegTyp == BelegTyp.Rüstschein && VorgängerBelegTyp == BelegTyp.GutschriftVK)
                                 {
                                     foreach (ArtikelObjekt ArtikelObjekt in ArtikelIDListe)
                                     {
@@ -880,7 +880,7 @@ namespace WaWi.Belege.Base
                                         Lagerplanung_Erstellen_2T_rdy(ArtikelObjekt, LagerPlanungstypTemp, true);
                                     }
                                 }
-                                else if (AktuellerBelegTyp == BelegTyp.Rücknahmeeinlagerung && (BelegTypen.IstRücknahmeauftrag(VorgängerBelegTyp) || VorgängerBelegTyp == BelegTyp.Retouren) && !RüstscheinErzeugen)
+                                else if (AktuellerBelegTyp == BelegTyp.Rücknahmeeinlagerung && (BelegTypen.IstRücknahmeauftrag(VorgängerBelegTyp) || VorgängerBelegTyp == BelegTyp.GutschriftVK) && !RüstscheinErzeugen)
                                 {
                                     foreach (ArtikelObjekt ArtikelObjekt in ArtikelIDListe)
                                     {
@@ -899,9 +899,9 @@ namespace WaWi.Belege.Base
                             else if (AktuellerBelegTyp == BelegTyp.GutschriftVK)
                             {
                                 // Credit notes restore ordered consignment planning only after a
-                                // return put-away, or after returns with no put-away or picking
-                                // slip.
-                                if (VorgängerBelegTyp == BelegTyp.Rücknahmeeinlagerung || VorgängerBelegTyp == BelegTyp.Retouren && !EinlagerungErzeugen && !RüstscheinErzeugen)
+                                // return put-away, or after a credit note with no put-away or
+                                // picking slip.
+                                if (VorgängerBelegTyp == BelegTyp.Rücknahmeeinlagerung || VorgängerBelegTyp == BelegTyp.GutschriftVK && !EinlagerungErzeugen && !RüstscheinErzeugen)
                                 {
                                     foreach (ArtikelObjekt ArtikelObjekt in ArtikelIDListe)
                                     {
