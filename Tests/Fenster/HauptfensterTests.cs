@@ -113,9 +113,10 @@ namespace Tests.Fenster
             }
         }
 
-        // Menürechte der Benutzerverwaltung: ein neuer Benutzer ohne Menürechte sieht keinen Eintrag (User.Save: "alle ausblenden");
-        // der Reiter Menüs baut die Liste aus dem Menü des Hauptfensters, Stammdaten\Banken angehakt, Speichern schreibt den
-        // Benutzer und seine Menürechte (auf die mitgelieferte Menüliste 1): danach sieht er nur diesen Eintrag
+        // Menürechte der Benutzerverwaltung: ein neuer Benutzer (kein admin/boss) ohne gespeicherte Menürechte sieht jeden Eintrag
+        // (was er öffnen darf, prüfen die Rollen beim Öffnen); der Reiter Menüs baut die Liste aus dem Menü des Hauptfensters,
+        // Stammdaten\Banken angehakt, Speichern schreibt den Benutzer und seine Menürechte (auf die mitgelieferte Menüliste 1):
+        // danach sieht er nur diesen Eintrag
         [Fact]
         public void MenuerechteDerBenutzerverwaltungGeltenBeiDerAnmeldung()
         {
@@ -140,7 +141,11 @@ namespace Tests.Fenster
             {
                 MainHelper.Abmelden();
                 Tester();
-                Hauptfenster(f => Assert.False(Eintrag(f.Menu, "Stammdaten").Visible));
+                Hauptfenster(f =>
+                {
+                    Assert.True(Eintrag(Eintrag(f.Menu, "Stammdaten"), "Währungen").Visible);
+                    Assert.True(Eintrag(Eintrag(f.Menu, "Verwaltung"), "Benutzerverwaltung").Visible);
+                });
                 MainHelper.Abmelden();
 
                 m.Anmelden();

@@ -51,7 +51,7 @@ namespace Forms._Main
 
 			Menu = BaueMenü();
 			if (User.MenuVerwaltung.MenüListe == null)
-				User.MenuVerwaltung.InitMenuList(Menu.MenuItems, User.DefaultAdminUser);   // ohne Menürechte sieht nur admin/boss alles (User.Save: alle ausblenden)
+				User.MenuVerwaltung.InitMenuList(Menu.MenuItems, true);   // ohne gespeicherte Menürechte alle Einträge (was geöffnet werden darf, prüfen die Rollen beim Öffnen)
 			User.MenuVerwaltung.PrepareMenu(Menu.MenuItems, true);
 
 			MainWindowHelper.mainFensterlistePanel.Dock = DockStyle.Left;
