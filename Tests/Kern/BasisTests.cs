@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Threading.Tasks;
+using CallaTia.Basis;
 using DatabaseLibrary;
 using WindowsControlLibrary.BankenControls;
 using WindowsControlLibrary.BankenControls.KreditkartenControls;
@@ -80,6 +81,18 @@ namespace Tests.Fenvito
             User wieder = Anmelden("tester", "geheim1");
             Assert.Same(wieder, User.Current);
             wieder.LogoutEx(true);
+        }
+
+        // falsches Kennwort bei der Anmeldung (wie MainHelper.Anmelden nach dem AnmeldeDialog, der Start zeigt ex.Message):
+        // die Meldung nennt den Anwender, nicht sein Datenbankkonto (CryptoClass-Name), wie User.Conv_Confidential_Msg sie baut
+        [Fact]
+        public void FalschesKennwortMeldetNichtDasDatenbankkonto()
+        {
+            try { User.Current?.LogoutEx(false); } catch { } // ein Anwender, den ein früherer Test angemeldet ließ
+            Exception ex = Assert.ThrowsAny<Exception>(() => Anmelden("admin", "falsch"));
+            Assert.Null(User.Current);
+            Assert.DoesNotContain(CryptoClass.Crypt("admin@" + m.Name), ex.Message, StringComparison.OrdinalIgnoreCase);
+            Assert.Contains("'admin'@", ex.Message);
         }
 
         [Fact]

@@ -236,7 +236,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
                 Trace.WriteLine("Fehler bei Anmeldung: " + ex.Message + " Helplink:" + ex.HelpLink + " Typ:" + ex.GetType()?.ToString() + " InnerException:" + ex.InnerException?.Message);
                 Exception exNEW = new Exception(Conv_Confidential_Msg(ex.Message));
                 exNEW.HelpLink = ex.HelpLink;
-                throw;
+                throw exNEW;
             }
 
             if (Datenbankverbindung.DbType == DB_TYPE.MySql)
