@@ -336,6 +336,9 @@ namespace Tests.WaWi
             // der Druck baut den Mailkopf mit der Absenderadresse des Anwenders
             u.EMail = "verkauf@example.org";
             string pdf = System.IO.Path.Combine(Daten.Basis.Dms.ecoDMS.EcoDmsDokument.TempVerzeichnispfad, global::WaWi.Belege.Zugferd.ZugferdXMLExport.DateinamenAusgeben(angebot));
+            // ohne das Temp-Verzeichnis, das sonst nur die DMS-Einrichtung anlegt: der Druck legt es selbst an
+            if (System.IO.Directory.Exists(Daten.Basis.Dms.ecoDMS.EcoDmsDokument.TempVerzeichnispfad))
+                System.IO.Directory.Delete(Daten.Basis.Dms.ecoDMS.EcoDmsDokument.TempVerzeichnispfad, true);
             var vm = Daten.VerweisManager.Instanz;
             // Fehler meldet der Druck über den VerweisManager; ohne Fenster schreibt er sie auf die Konsole
             Daten.VerweisManager.Instanz = new Logik.LogVerweisManager(Tools.ZephirPaket.Services, true);

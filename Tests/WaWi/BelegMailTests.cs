@@ -31,6 +31,9 @@ namespace Tests.WaWi
             angebot.FormularID = formular;
             u.EMail = "verkauf@example.org";
             string pdf = Path.Combine(Daten.Basis.Dms.ecoDMS.EcoDmsDokument.TempVerzeichnispfad, global::WaWi.Belege.Zugferd.ZugferdXMLExport.DateinamenAusgeben(angebot));
+            // ohne das Temp-Verzeichnis, das sonst nur die DMS-Einrichtung anlegt: der Druck legt es selbst an
+            if (Directory.Exists(Daten.Basis.Dms.ecoDMS.EcoDmsDokument.TempVerzeichnispfad))
+                Directory.Delete(Daten.Basis.Dms.ecoDMS.EcoDmsDokument.TempVerzeichnispfad, true);
             var vm = Daten.VerweisManager.Instanz;
             var formulare = Daten.Basis.Formulare.VerweisManager.Instanz;
             var alt = Console.Out;

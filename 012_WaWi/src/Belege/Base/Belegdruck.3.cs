@@ -678,6 +678,9 @@ namespace WaWi.Belege.Base
                         printFileName = System.IO.Path.Combine(
                             Daten.Basis.Dms.ecoDMS.EcoDmsDokument.TempVerzeichnispfad,
                             WaWi.Belege.Zugferd.ZugferdXMLExport.DateinamenAusgeben(beleg));
+                        // The temp folder is made when missing (only the DMS set-up makes it otherwise).
+                        if (!System.IO.Directory.Exists(Daten.Basis.Dms.ecoDMS.EcoDmsDokument.TempVerzeichnispfad))
+                            System.IO.Directory.CreateDirectory(Daten.Basis.Dms.ecoDMS.EcoDmsDokument.TempVerzeichnispfad);
                     }
 
                     int formularId = 0;
