@@ -622,5 +622,45 @@ namespace Tests.WaWi
                 File.Delete(datei);
             }
         }
+
+        // Issue 38.4: die Art des Geschäfts, an einer Position der Meldung gesetzt (11), steht nach Speichern und Laden wieder
+        // dort und in der INSTAT/XML-Datei (A-Code 1, B-Code 1); die Bemerkung, mit der die Meldung angelegt wird, übersteht
+        // ihr erstes Speichern.
+        [Fact]
+        public void IntrastatBehaeltGeschaeftsartUndBemerkung()
+        {
+            m.Sql("UPDATE mandant SET aSteuerNr='123/456/78901';\n" +
+                  "INSERT INTO anschrift (AnschriftID, LandID) VALUES (3840, 17);\n" +
+                  $"INSERT INTO einkaufbeleg (BelegID, BelegTyp, dateAusgang, AnschriftID) VALUES (3840, {(int)WindowsControlLibrary.Belege.BelegTyp.Wareneingang}, '2025-11-12', 3840);\n" +
+                  "INSERT INTO einkaufartikelpositionen (EinkaufArtikelPositionenID, BelegID, fpMenge, fpEinzelpreis) VALUES (3840, 3840, 25, 2);");
+            string datei = Path.GetTempFileName();
+            User u = m.Anmelden();
+            try
+            {
+                var meldung = new Intrastat("Meldung November", new ZephirDate(new DateTime(2025, 11, 1)), new ZephirDate(new DateTime(2025, 11, 30)));
+                meldung.Save();
+                meldung.Aktualisieren();
+                Assert.Single(meldung.MeldungPositionsListe).GeschaeftsArt = 11;
+                meldung.GetSavedPositions(true);
+                meldung.Save();
+                meldung.LeaveEditmode();
+
+                var geladen = new Intrastat(meldung.ID) { MeldungPositionsListe = new List<IntraMeldPos>(), EnthältEingänge = true, EnthältVersendungen = true };
+                Assert.Equal("Meldung November", geladen.Bemerkungen);
+                Assert.Equal(11, Assert.Single(geladen.GetSavedPositions(false)).GeschaeftsArt);
+                File.WriteAllText(datei, new IntraXML(geladen, "XGTEST0038", true).xml, Encoding.GetEncoding("iso-8859-1"));
+
+                var doc = new XmlDocument();
+                doc.Load(datei);
+                Assert.Equal("1", doc.SelectSingleNode("//Declaration[flowCode='A']/Item/NatureOfTransaction/natureOfTransactionACode").InnerText);
+                Assert.Equal("1", doc.SelectSingleNode("//Declaration[flowCode='A']/Item/NatureOfTransaction/natureOfTransactionBCode").InnerText);
+                Assert.Equal("Meldung November", doc.SelectSingleNode("//Party[@partyRole='sender']/interchangeAgreementId").InnerText);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+                File.Delete(datei);
+            }
+        }
     }
 }

@@ -58,13 +58,12 @@ namespace Logistik.Intrastat
         }
 
         /// <summary>
-        /// Reads the number from GeschaeftsArtNr but writes GeschaeftsArtID, so a value set here is
-        /// not read back by the getter.
+        /// The two-digit number of the transaction type (GeschaeftsArtNr); Save looks up its ID.
         /// </summary>
         public int GeschaeftsArt
         {
             get { return zdr.GetNullsafeInt("GeschaeftsArtNr", 0); }
-            set { zdr["GeschaeftsArtID"] = value; }
+            set { zdr["GeschaeftsArtNr"] = value; }
         }
 
         public int IntraMeldungsID

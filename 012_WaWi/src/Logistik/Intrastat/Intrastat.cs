@@ -76,6 +76,7 @@ namespace Logistik.Intrastat
       {
         von = Von;
         bis = Bis;
+        bemerkungen = Bem;
         // The report date is read from the database connection, not from the local clock.
         intraDatum = dbConn.GetDateTime(false);
         dbConn.BeginTransaction_OBSOLETE();
