@@ -621,6 +621,12 @@ CREATE TABLE IF NOT EXISTS `kunden` (
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 -- Die Partnersuche nennt die Tabellen "Kunden" und "Ansprechpartner"; nur ohne lower_case_table_names=1
 EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Kunden` AS SELECT * FROM `kunden`', 'DO 0');
+-- Belege verweisen auf ihren Geschäftspartner (Kunde oder Lieferant, beide in kunden; ohne Partner schreibt BelegBase NULL):
+-- Geschäftspartner.Delete erwartet den Fehler dieses Schlüssels ("... konnte nicht gelöscht werden, da er noch verwendet
+-- wird"); die Prüfung ruht beim Anlegen, damit ältere Mandanten mit Belegen gelöschter Partner das Skript durchlaufen
+SET FOREIGN_KEY_CHECKS=0;
+ALTER TABLE `einkaufbeleg` ADD CONSTRAINT `einkaufbeleg_Geschaeftspartner` FOREIGN KEY IF NOT EXISTS (`GeschaeftspartnerID`) REFERENCES `kunden` (`KundenID`);
+SET FOREIGN_KEY_CHECKS=1;
 
 CREATE TABLE IF NOT EXISTS `ansprechpartner` (
   `AnspID` INT NOT NULL AUTO_INCREMENT,

@@ -622,5 +622,44 @@ namespace Tests.WaWi
                 File.Delete(datei);
             }
         }
+
+        // 38.5: Geschäftspartner.Delete erwartet den Fehler des Schlüssels einkaufbeleg.GeschaeftspartnerID -> kunden: den Kunden
+        // eines Auftrags verweigert es ("... da er noch verwendet wird"), der Kunde bleibt mit seinem Auftrag; ein Kunde, den kein
+        // Beleg nennt, wird gelöscht.
+        [Fact]
+        public void KundeEinesAuftragsWirdNichtGeloescht()
+        {
+            Daten.Wawi.VerweisManager.Instanz ??= new Forms.Wawi.VerweisManager();
+            var einrichtung = typeof(global::WaWi.Belege.WaWiEinrichtung.WaWiEinrichtung).GetField("einrichtung", BindingFlags.NonPublic | BindingFlags.Static);
+            einrichtung.SetValue(null, null); // die Einrichtung eines anderen Mandanten nicht weiterverwenden
+            User u = m.Anmelden();
+            try
+            {
+                Kunde Neu(string Name)
+                {
+                    var k = new Kunde { FirmBez1 = Name };
+                    k.QueryEditmode();
+                    k.Save();
+                    k.LeaveEditmode();
+                    return k;
+                }
+                Kunde mitAuftrag = Neu("Auftrag GmbH"), ohneBeleg = Neu("Ohne Beleg KG");
+                var auftrag = global::WaWi.Belege.Base.BelegController.BelegErzeugen(WindowsControlLibrary.Belege.BelegTyp.Auftrag, null);
+                auftrag.Geschäftspartner = mitAuftrag;
+                auftrag.Save();
+                auftrag.LeaveEditmode();
+
+                var fehler = Assert.Throws<ApplicationException>(() => mitAuftrag.Delete());
+                Assert.Equal("Der Kunde konnte nicht gelöscht werden, da er noch verwendet wird.", fehler.Message);
+                Assert.Equal("Auftrag GmbH", u.Datenbankverbindung.gettext("SELECT k.aFirm1 FROM einkaufbeleg b JOIN kunden k ON k.KundenID=b.GeschaeftspartnerID WHERE b.BelegID=" + auftrag.ID));
+                ohneBeleg.Delete();
+                Assert.Null(u.Datenbankverbindung.getScalar("SELECT KundenID FROM kunden WHERE KundenID=" + ohneBeleg.ID));
+            }
+            finally
+            {
+                einrichtung.SetValue(null, null);
+                u.LogoutEx(true);
+            }
+        }
     }
 }
