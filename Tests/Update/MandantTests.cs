@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Threading;
 using System.Windows.Forms;
 using System.IO;
+using System.Linq;
 using CallaTia.Basis;
 using DatabaseLibrary;
 using Daten;
@@ -214,6 +215,66 @@ namespace Tests.Update
             Assert.Equal("Franken", Mysql("SELECT aWaehrung FROM waehrung WHERE aKuerzel='CHF'", ziel));
             try { User.Current?.LogoutEx(false); } catch { }
             new User(new LogonData(DB_INTERFACE.MySql, "127.0.0.1", ziel, 3306, "admin", "Neu1")).LogoutEx(true);
+        }
+
+        // wie TestVerweisManager, doch mit dem Dialog "Neuer Mandant" des Programms (Forms.VerweisManager)
+        class DialogVerweisManager : TestVerweisManager
+        {
+            readonly global::Forms.VerweisManager programm = new global::Forms.VerweisManager(ZephirPaket.Admin);
+
+            public override bool ShowNeuerMandantDialog(string Titel, MandantenEintrag MeVorlage, out MandantenEintrag MeNeu,
+                out string ZephirPasswort, bool ErlaubeDefinitionZumImport, bool NurLesen = false) =>
+                programm.ShowNeuerMandantDialog(Titel, MeVorlage, out MeNeu, out ZephirPasswort, ErlaubeDefinitionZumImport, NurLesen);
+        }
+
+        // Issue 37.2: Kopie über den Dialog "Neuer Mandant": der Anwender nimmt "erst beim Import definieren" heraus, gibt die neue
+        // Datenbank und das Kennwort ein, wählt die eine angebotene Schnittstelle und bestätigt; der Import legt den Mandanten an,
+        // und die Anmeldung mit seinem Eintrag aus der Mandantenliste (wie MainHelper.Anmelden) gelingt
+        [Fact]
+        public void MandantUeberDenDialogKopierenUndAnmelden()
+        {
+            string quelle = LegeMandantAn(lauf + "_quelle", new Version(1, 0, 0)), ziel = lauf + "_ziel";
+            Mysql("INSERT INTO waehrung (aKuerzel, aWaehrung, fpKurs) VALUES ('SEK', 'Schwedische Krone', 11.2)", quelle);
+            Directory.CreateDirectory(liste.AdminEinstellungen.SicherungsOrdner);
+            string skript = Path.Combine(liste.AdminEinstellungen.SicherungsOrdner, quelle + ".export.sql");
+            var manager = new DatenbankManager(ProgressDialogNone.Instanz, liste);
+            Daten.VerweisManager.Instanz = new DialogVerweisManager { KontoBenutzer = lauf, KontoPasswort = passwort };
+            int schnittstellen = -1;
+            var anwender = new System.Windows.Forms.Timer { Interval = 200 };
+            anwender.Tick += (s, e) =>
+            {
+                if (!(Application.OpenForms.Cast<Form>().LastOrDefault(o => o.Visible) is NeuerMandantDialog d) || !d.IsHandleCreated) return;
+                anwender.Stop();
+                d.BeginInvoke((Action)(() =>
+                {
+                    d.cbDefineOnImport.Checked = false;
+                    d.tbDatenbank.Text = ziel;
+                    schnittstellen = d.cobInterfaces.Items.Count;
+                    d.cobInterfaces.SelectedIndex = 0;
+                    d.tbZephirPassword.Text = "Neu1";
+                    ((Button)typeof(WindowsControlLibrary.Base.ZephirDialog).GetField("buOK", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(d)).PerformClick();
+                }));
+            };
+            anwender.Start();
+            using (anwender)
+                Assert.True(manager.ErstelleSkript(Eintrag(quelle), false, skript));
+            Assert.Equal(1, schnittstellen);
+            Assert.True(manager.StarteSkript(null, skript, false));
+
+            Assert.Equal("Schwedische Krone", Mysql("SELECT aWaehrung FROM waehrung WHERE aKuerzel='SEK'", ziel));
+            // die Mandantenliste der Anmeldung (MainHelper.LadeMandanten)
+            var dt = WindowsControlLibrary.Mandanten.MandantenServerHelper.Erstelle(new DbConnectionRaw("mandanten", "127.0.0.1", 3306, lauf, passwort), "bSperre = 0", true, 0, true);
+            var eintrag = Enumerable.Range(0, dt.RowCount).Select(i => { dt.MoveTo(i); var me = new MandantenEintrag(); me.Laden(dt); return me; }).Single(me => me.Datenbank == ziel);
+            try { User.Current?.LogoutEx(false); } catch { }
+            var admin = new User(new LogonData(eintrag.Schnittstelle, eintrag.Host, eintrag.Datenbank, eintrag.Port, "admin", "Neu1"));
+            try
+            {
+                Assert.Equal(ziel, DbConnection.Current.Database);
+            }
+            finally
+            {
+                admin.LogoutEx(true);
+            }
         }
 
         // Datenbank-Update entlang history.txt (DatenbankManager.DbUpdate): die Definitionsdateien der Zielversion schreibt der

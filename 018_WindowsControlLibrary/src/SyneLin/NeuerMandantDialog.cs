@@ -49,8 +49,9 @@ namespace SyneLin
 				return;
 			}
 
-			// The list is filtered to SERVER_NEXT, so it holds exactly that one value.
-			this.cobInterfaces.InitItems(Enum.GetValues(typeof(DB_INTERFACE)).Cast<DB_INTERFACE>().Where(w => w == DB_INTERFACE.SERVER_NEXT).Select(s => new KeyValuePair<object, string>(s, s.ToString())).ToList(), false);
+			// The list is filtered to SERVER_NEXT, the MySQL/MariaDB interface; GetValues gives that value once per alias
+			// name (MySql, MySQL, MYSQL, MYSQLI, MariaDB, SERVER_NEXT), so Distinct leaves exactly that one value.
+			this.cobInterfaces.InitItems(Enum.GetValues(typeof(DB_INTERFACE)).Cast<DB_INTERFACE>().Where(w => w == DB_INTERFACE.SERVER_NEXT).Distinct().Select(s => new KeyValuePair<object, string>(s, s.ToString())).ToList(), false);
 
 			if (ReadOnly)
 			{
