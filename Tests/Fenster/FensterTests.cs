@@ -362,5 +362,44 @@ namespace Tests.Fenster
                 Assert.DoesNotContain("cm", Treffer("CM"));
             }
         }
+
+        // Issue 37.3: die Anmeldung beim Start (ZephirDialog, modal) lehnt OK ohne Benutzernamen in ihrer Schließen-Prüfung ab;
+        // unter Mono bleibt sie dann mit der Eingabe offen, das nächste OK mit Benutzernamen liefert OK, Abbrechen liefert Cancel
+        [Fact]
+        public void AbgelehntesOkLaesstDenDialogOffen()
+        {
+            var mandant = new SyneLin.MandantenEintrag("127.0.0.1", 3306, DatabaseLibrary.DB_INTERFACE.MySql, m.Name, m.Name, null, null, false, "");
+            T Feld<T>(Forms._Main.AnmeldeDialog d, string Name) => (T)typeof(Forms._Main.AnmeldeDialog)
+                .GetField(Name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(d);
+            // der Anwender bedient den modalen Dialog im Takt eines Timers (Takt 1, 2, ...)
+            DialogResult Anmeldung(System.Action<Forms._Main.AnmeldeDialog, int> Anwender)
+            {
+                using (var d = new Forms._Main.AnmeldeDialog(new[] { mandant }))
+                using (var t = new Timer { Interval = 200 })
+                {
+                    int takt = 0;
+                    t.Tick += (s, e) => { if (d.Visible) Anwender(d, ++takt); };
+                    t.Start();
+                    return d.ShowDialog();
+                }
+            }
+            bool offen = false;
+            Assert.Equal(DialogResult.OK, Anmeldung((d, takt) =>
+            {
+                if (takt == 1)
+                {
+                    Feld<TextBox>(d, "tbPasswort").Text = "geheim";
+                    Feld<Button>(d, "buOK").PerformClick();          // ohne Benutzernamen: abgelehnt
+                }
+                else if (takt == 2)
+                {
+                    offen = d.Visible && Feld<TextBox>(d, "tbPasswort").Text == "geheim";
+                    Feld<TextBox>(d, "tbBenutzer").Text = "admin";
+                    Feld<Button>(d, "buOK").PerformClick();
+                }
+            }));
+            Assert.True(offen);
+            Assert.Equal(DialogResult.Cancel, Anmeldung((d, takt) => Feld<Button>(d, "buAbbrechen").PerformClick()));
+        }
     }
 }

@@ -81,7 +81,10 @@ namespace WindowsControlLibrary.Base
 		#region Click events
 		private void buOK_Click(object sender, EventArgs e)
 		{
-			if (this.buOK.Visible)
+			// A modal dialog is already closed by the button's DialogResult, which runs the closing
+			// check; a Close() on top would end ShowDialog under Mono as Cancel even when that check
+			// refused the OK, instead of keeping the dialog open.
+			if (this.buOK.Visible && !(this.Modal && this.buOK.DialogResult != DialogResult.None))
 				this.Close();
 		}
 
