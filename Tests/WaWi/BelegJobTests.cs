@@ -381,5 +381,110 @@ namespace Tests.WaWi
                 Assert.Equal(0.98m, zeilen[1].Skontosatz);
             }
         }
+
+        // ein neuer Lagerartikel mit Menge Stück auf Platz 1
+        private int Lagerartikel(string Bezeichnung, decimal Menge)
+        {
+            var ba = new global::WaWi.Artikel.Artikelstamm.Basisartikel(u) { Bestandführung = true, LagerplatzFührung = true };
+            ba.DefaultVariante.Bezeichnung = Bezeichnung;
+            ba.Save();
+            ba.LeaveEditmode();
+            int v = ba.DefaultVariante.ID;
+            m.Prüfung.nonquery("INSERT INTO lagereinzelobjekte (VariantenID, LagerplatzID, fpMenge) VALUES (?, 1, ?)", new Parameter("v", v), new Parameter("m", Menge));
+            m.Prüfung.nonquery("INSERT INTO lagervariante (VariantenID, LagerplatzID, fpBestand) VALUES (?, 1, ?)", new Parameter("v", v), new Parameter("m", Menge));
+            m.Prüfung.nonquery("UPDATE varianten SET fpBestand=? WHERE VariantenID=?", new Parameter("m", Menge), new Parameter("v", v));
+            return v;
+        }
+
+        // ein Auftrag des Kunden über Menge Stück der Variante, mit seiner Lagerplanung
+        private BelegBase Lagerauftrag(int VariantenID, decimal Menge)
+        {
+            var auftrag = new VerkaufsBeleg(BelegTyp.Auftrag);
+            auftrag.Geschäftspartner = global::WaWi.Geschäftspartner.Geschäftspartner.GeschäftspartnerLaden(kunde);
+            var pos = new BasisArtikelPosition(auftrag, PositionsTyp.Artikel);
+            pos.Artikel = global::WaWi.Artikel.Artikelstamm.Variante.Load(VariantenID);
+            pos.Menge = Menge;
+            pos.EinzelPreis = 10m;
+            pos.Steuerschlüssel = auftrag.SteuerschlüsselTest(stschl);
+            pos.Save();
+            pos.Lagerplanung_buchen(true);
+            auftrag.Save();
+            auftrag.LeaveEditmode();
+            return auftrag;
+        }
+
+        // der Beleg (gespeichert und verlassen) wird in den Typ überführt
+        private BelegBase Folgebeleg(BelegBase Beleg, BelegTyp Typ)
+        {
+            BelegBase folge = new Belegüberführung().Komplettüberführung(null, BelegController.BelegLaden(Beleg.ID, BelegController.CreateBelegControllerWeak(), true), Typ, false, null, null);
+            folge.LeaveEditmode();
+            return folge;
+        }
+
+        // der Beleg wird geladen und gelöscht
+        private void Loeschen(BelegBase Beleg)
+        {
+            BelegBase beleg = BelegController.BelegLaden(Beleg.ID, BelegController.CreateBelegControllerWeak(), true);
+            beleg.QueryEditmode(false);
+            beleg.Delete();
+        }
+
+        // die geplanten Mengen der Variante: "verfügt reserviert bestellt"
+        private string Planung(int VariantenID) =>
+            m.Prüfung.gettext("SELECT CONCAT_WS(' ', CAST(fpVerfuegt AS SIGNED), CAST(IFNULL(fpReserviert, 0) AS SIGNED), CAST(fpBestellt AS SIGNED)) FROM varianten WHERE VariantenID=?", new Parameter("v", VariantenID));
+
+        // Issue 38.2: Auftrag (3 von 5 Stück auf Platz 1, verfügt) -> Lieferschein (Platz 1 -> Warenausgang 4, gibt die Verfügung frei)
+        // -> Rechnung (bucht aus Platz 4 aus); das Löschen der Rechnung und des Lieferscheins stellt jeden Stand davor wieder her
+        // (LagerUpdatenRückgängig buchte den Lieferschein als Auslagerung zurück: 3 Stück mehr auf Platz 1, Platz 4 blieb belegt).
+        [Fact]
+        public void AuftragUeberLieferscheinZurRechnungUndZurueck()
+        {
+            int v = Lagerartikel("Bolzen", 5m);
+            BelegBase auftrag = Lagerauftrag(v, 3m);
+            Assert.Equal(new[] { "1:5.000000" }, Lagerbestand(v));
+            Assert.Equal("3 0 0", Planung(v));
+            BelegBase ls = Folgebeleg(auftrag, BelegTyp.Lieferschein);
+            Assert.Equal(new[] { "1:2.000000", "4:3.000000" }, Lagerbestand(v));
+            Assert.Equal("0 0 0", Planung(v));
+            BelegBase rechnung = Folgebeleg(ls, BelegTyp.Ausgangsrechnung);
+            Assert.Equal(new[] { "1:2.000000" }, Lagerbestand(v));
+            Assert.Equal("0 0 0", Planung(v));
+            Loeschen(rechnung);
+            Assert.Equal(new[] { "1:2.000000", "4:3.000000" }, Lagerbestand(v));
+            Assert.Equal("0 0 0", Planung(v));
+            Loeschen(ls);
+            Assert.Equal(new[] { "1:5.000000" }, Lagerbestand(v));
+            Assert.Equal("3 0 0", Planung(v));
+        }
+
+        // Issue 38.2: Auftrag (3 von 3 Stück auf Platz 1) -> Rüstschein (Platz 1 -> Warenausgang 4, gibt die Verfügung frei) ->
+        // Lieferschein (bucht nichts mehr um) -> Rechnung (bucht aus Platz 4 aus); das Löschen der Belege von hinten stellt
+        // jeden Stand davor wieder her (der Lieferschein buchte ein zweites Mal um: LagerbestandWirdNegativException; die
+        // Verfügung blieb stehen, das Löschen des Rüstscheins plante sie ein zweites Mal).
+        [Fact]
+        public void AuftragUeberRuestscheinUndLieferscheinZurRechnungUndZurueck()
+        {
+            int v = Lagerartikel("Splint", 3m);
+            BelegBase auftrag = Lagerauftrag(v, 3m);
+            Assert.Equal("3 0 0", Planung(v));
+            BelegBase rüstschein = Folgebeleg(auftrag, BelegTyp.Rüstschein);
+            Assert.Equal(new[] { "4:3.000000" }, Lagerbestand(v));
+            Assert.Equal("0 0 0", Planung(v));
+            BelegBase ls = Folgebeleg(rüstschein, BelegTyp.Lieferschein);
+            Assert.Equal(new[] { "4:3.000000" }, Lagerbestand(v));
+            Assert.Equal("0 0 0", Planung(v));
+            BelegBase rechnung = Folgebeleg(ls, BelegTyp.Ausgangsrechnung);
+            Assert.Equal(new string[0], Lagerbestand(v));
+            Assert.Equal("0 0 0", Planung(v));
+            Loeschen(rechnung);
+            Assert.Equal(new[] { "4:3.000000" }, Lagerbestand(v));
+            Assert.Equal("0 0 0", Planung(v));
+            Loeschen(ls);
+            Assert.Equal(new[] { "4:3.000000" }, Lagerbestand(v));
+            Assert.Equal("0 0 0", Planung(v));
+            Loeschen(rüstschein);
+            Assert.Equal(new[] { "1:3.000000" }, Lagerbestand(v));
+            Assert.Equal("3 0 0", Planung(v));
+        }
     }
 }

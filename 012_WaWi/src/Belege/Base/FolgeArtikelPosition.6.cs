@@ -590,7 +590,9 @@ namespace WaWi.Belege.Base
                                                 lag.LagerPlatz = LagerManager.Get_LagerDefaultPlatz(LagerTyp.Warenausgangslager);
                                             }
 
-                                            Lagerverwaltung.Um_lagern_AO(lag, null, objlh, gp, Option.Normal, MHD, this.WawiEinrichtung.Lagerhaltungsstrategie, kardexAbgleich);
+                                            // After a picking slip the goods are on the goods-out bin already.
+                                            if (UrsprungbelegTyp != BelegTyp.Rüstschein)
+                                                Lagerverwaltung.Um_lagern_AO(lag, null, objlh, gp, Option.Normal, MHD, this.WawiEinrichtung.Lagerhaltungsstrategie, kardexAbgleich);
                                         }
                                         // The put-away moves goods out of the goods-receipt bin (its undo,
                                         // LagerUpdatenRückgängig, names the same document); an incoming
@@ -969,6 +971,12 @@ namespace WaWi.Belege.Base
                             {
                                 foreach (ArtikelObjekt lag in lagerobjekte)
                                 {
+                                    // A picking slip after an order releases the order's planning,
+                                    // as a delivery note after an order does (the delivery note
+                                    // after the picking slip releases nothing).
+                                    if (AktuellbelegTyp == BelegTyp.Rüstschein && UrsprungbelegTyp == BelegTyp.Auftrag)
+                                        this.Lagerplanung_Rückgängig_2T_rdy(lag, lag.Menge >= 0.0M ? nLpTyp : LagerplanungsTyp.Bestellt);
+
                                     // Non-consignment returns release the return planning at the
                                     // bin where the goods were received. After an inbound invoice
                                     // this is the existing or default bin, otherwise the

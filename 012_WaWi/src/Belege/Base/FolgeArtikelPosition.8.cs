@@ -249,11 +249,11 @@ namespace WaWi.Belege.Base
                                         }
                                     }
                                 }
-                                else if (AktuellerBelegTyp == BelegTyp.Lieferschein || AktuellerBelegTyp == BelegTyp.Warenrückgabe || AktuellerBelegTyp == BelegTyp.Warenausgang || AktuellerBelegTyp == BelegTyp.EinkaufWarenausgang)
+                                else if (AktuellerBelegTyp == BelegTyp.Lieferschein || AktuellerBelegTyp == BelegTyp.Warenrückgabe || AktuellerBelegTyp == BelegTyp.Warenausgang || AktuellerBelegTyp == BelegTyp.EinkaufWarenausgang || AktuellerBelegTyp == BelegTyp.Ausgangsrechnung && !konsignationBeleg)
                                 {
-                                    // Article lines that went through a picking slip sit on
-                                    // the goods-out place.
-                                    if (PositionsTyp == PositionsTyp.Artikel && (VorgängerBelegTyp == BelegTyp.Rüstschein || VorgängerBelegTyp == BelegTyp.RüstscheinWR))
+                                    // Article lines that went through a picking slip or a
+                                    // delivery note sit on the goods-out place.
+                                    if (PositionsTyp == PositionsTyp.Artikel && (VorgängerBelegTyp == BelegTyp.Rüstschein || VorgängerBelegTyp == BelegTyp.RüstscheinWR || VorgängerBelegTyp == BelegTyp.Lieferschein))
                                     {
                                         ArtikelObjekt.UrsprungsLagerPlatz = LagerManager.GetWarenausgangsLagerDefaultPlatz();
                                     }
@@ -340,6 +340,19 @@ namespace WaWi.Belege.Base
                                         // the return picking slip.
                                         ArtikelObjekt.LagerPlatz = VorgängerPosition.ZielLager;
                                         Lagerverwaltung.Ein_lagern_AO(ArtikelObjekt, null, Bewegung, Partner, Option.Normal, MHD, WawiEinrichtung.Lagerhaltungsstrategie, Kardex);
+                                    }
+                                    else if (AktuellerBelegTyp == BelegTyp.Lieferschein)
+                                    {
+                                        // The delivery note moved the goods to the goods-out place;
+                                        // after a picking slip they were there already.
+                                        if (VorgängerBelegTyp != BelegTyp.Rüstschein)
+                                        {
+                                            if (PositionsTyp == PositionsTyp.Artikel)
+                                            {
+                                                ArtikelObjekt.LagerPlatz = LagerManager.GetWarenausgangsLagerDefaultPlatz();
+                                            }
+                                            Lagerverwaltung.Um_lagern_AO(ArtikelObjekt, null, Bewegung, Partner, Option.Rückgängig, MHD, WawiEinrichtung.Lagerhaltungsstrategie, Kardex);
+                                        }
                                     }
                                     else
                                     {
@@ -640,7 +653,7 @@ namespace WaWi.Belege.Base
                                         Lagerplanung_Rückgängig_2T_rdy(ArtikelObjekt, LagerplanungsTyp.Bestellt);
                                     }
                                 }
-                                else if (AktuellerBelegTyp == BelegTyp.Rüstschein || !BelegTypen.IstRüstbeleg(VorgängerBelegTyp) && AktuellerBelegTyp == BelegTyp.Lieferschein)
+                                else if (AktuellerBelegTyp == BelegTyp.Rüstschein || !BelegTypen.IstRüstbeleg(VorgängerBelegTyp) && (AktuellerBelegTyp == BelegTyp.Lieferschein || AktuellerBelegTyp == BelegTyp.Ausgangsrechnung))
                                 {
                                     foreach (ArtikelObjekt ArtikelObjekt in ArtikelIDListe)
                                     {
@@ -706,7 +719,7 @@ namespace WaWi.Belege.Base
                                         }
                                         else if (VorgängerBelegTyp == BelegTyp.Auftrag)
                                         {
-                                            if (AktuellerBelegTyp == BelegTyp.Rüstschein || AktuellerBelegTyp == BelegTyp.Lieferschein)
+                                            if (AktuellerBelegTyp == BelegTyp.Rüstschein || AktuellerBelegTyp == BelegTyp.Lieferschein || AktuellerBelegTyp == BelegTyp.Ausgangsrechnung)
                                             {
                                                 // Negative quantities restore ordered planning
                                                 // instead of the normal planning type.
