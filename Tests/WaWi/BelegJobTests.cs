@@ -486,5 +486,44 @@ namespace Tests.WaWi
             Assert.Equal(new[] { "1:3.000000" }, Lagerbestand(v));
             Assert.Equal("3 0 0", Planung(v));
         }
+
+        // Issue 38.3: ein Lagerartikel mit 5 Stück auf Platz 1 und Mindestbestand 20 wird mit 15 vorgeschlagen; eine Bestellung
+        // über 8 Stück plant sie als bestellt und senkt den Vorschlag auf 7, ihr Wareneingang bucht die 8 ein und gibt die
+        // Planung frei (die Bestellung plante nichts: GetPlanungstyp plante Bestellt für einen Belegtyp, den kein Beleg trägt).
+        [Fact]
+        public void BestellungSenktDenBestellvorschlagBisZumWareneingang()
+        {
+            var lieferant = new global::WaWi.Geschäftspartner.Lieferant { FirmBez1 = "Vorschlag GmbH" };
+            lieferant.QueryEditmode();
+            lieferant.Save();
+            lieferant.LeaveEditmode();
+            int v = Lagerartikel("Lasche", 5m);
+            m.Prüfung.nonquery("UPDATE lagervariante SET fpMinbestand=20 WHERE VariantenID=?", new Parameter("v", v));
+            Assert.Equal(15m, Vorschlag(v));
+            var bestellung = new global::WaWi.Belege.Einkauf.EinkaufsBeleg(BelegTyp.Bestellung);
+            bestellung.Geschäftspartner = global::WaWi.Geschäftspartner.Geschäftspartner.GeschäftspartnerLaden(lieferant.ID);
+            var pos = new BasisArtikelPosition(bestellung, PositionsTyp.Artikel);
+            pos.Artikel = global::WaWi.Artikel.Artikelstamm.Variante.Load(v);
+            pos.Menge = 8m;
+            pos.EinzelPreis = 2m;
+            pos.Save();
+            pos.Lagerplanung_buchen(true);
+            bestellung.Save();
+            bestellung.LeaveEditmode();
+            Assert.Equal("0 0 8", Planung(v));
+            Assert.Equal(7m, Vorschlag(v));
+            Folgebeleg(bestellung, BelegTyp.Wareneingang);
+            Assert.Equal(new[] { "1:13.000000" }, Lagerbestand(v));
+            Assert.Equal("0 0 0", Planung(v));
+            Assert.Equal(7m, Vorschlag(v));
+        }
+
+        // die vorgeschlagene Menge der Variante nach Mindestbestand (mit Bestellungen)
+        private static decimal Vorschlag(int VariantenID)
+        {
+            var liste = new global::WaWi.Belege.Bedarfsliste.Bestellvorschläge().BestellvorschlägeLaden(global::WaWi.Belege.Bedarfsliste.ArtikelBedarfsAlgorithmus.MinBestand,
+                false, true, false, true, true, false, false, false, false, false, null, -1, VariantenID, false, 0, "", false);
+            return Assert.Single(liste, x => x.ArtikelID == VariantenID).MengeVK;
+        }
     }
 }

@@ -255,7 +255,6 @@ namespace WindowsControlLibrary.Belege
         Bewegungsanzeige = 212,
         Datevrechnung = 536871125,
         Dauerrechnung = 536871126,
-        EKLieferbestätigung = 1073742039,
         EingangAbnahmeschein = 1073742040,
         EingangAbrechnung = 1610612953,
         EingangAnfrage = -1073741606,

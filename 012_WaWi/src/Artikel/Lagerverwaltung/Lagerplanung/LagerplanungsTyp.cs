@@ -76,7 +76,7 @@ namespace WaWi.Artikel.Lagerverwaltung.Lagerplanung
                 // reservation flag wins over every document type.
                 if (Belegtyp == BelegTyp.GutschriftEK || Belegtyp == BelegTyp.ProdEKRetoure)
                     p = Rückgabe;
-                else if (Belegtyp == BelegTyp.EKLieferbestätigung || Belegtyp == BelegTyp.FabrikationsauftragEK)
+                else if (Belegtyp == BelegTyp.Bestellung || Belegtyp == BelegTyp.FabrikationsauftragEK)
                     p = Positionstyp == PositionsTyp.Beistellung ? LagerplanungsTyp.Verfügt : LagerplanungsTyp.Bestellt;
             }
             else
