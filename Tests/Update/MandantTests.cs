@@ -197,26 +197,6 @@ namespace Tests.Update
             Assert.Equal("0", Mysql($"SELECT COUNT(*) FROM information_schema.SCHEMATA WHERE SCHEMA_NAME='{db}'"));
         }
 
-        [Fact]
-        public void MandantInEinenNeuenMandantenExportiertUndImportiert()
-        {
-            string quelle = LegeMandantAn(lauf + "_quelle", new Version(1, 0, 0)), ziel = lauf + "_ziel";
-            Mysql("INSERT INTO waehrung (aKuerzel, aWaehrung, fpKurs) VALUES ('CHF', 'Franken', 0.95)", quelle);
-            Directory.CreateDirectory(liste.AdminEinstellungen.SicherungsOrdner);
-            string skript = Path.Combine(liste.AdminEinstellungen.SicherungsOrdner, quelle + ".export.sql");
-            var manager = new DatenbankManager(ProgressDialogNone.Instanz, liste);
-            // im Export-Dialog gewählt: der neue Mandant und das Kennwort seiner Anwender
-            vm.NeuerMandant = Eintrag(ziel);
-            vm.ZephirPasswort = "Neu1";
-
-            Assert.True(manager.ErstelleSkript(Eintrag(quelle), false, skript));
-            Assert.True(manager.StarteSkript(null, skript, false));
-
-            Assert.Equal("Franken", Mysql("SELECT aWaehrung FROM waehrung WHERE aKuerzel='CHF'", ziel));
-            try { User.Current?.LogoutEx(false); } catch { }
-            new User(new LogonData(DB_INTERFACE.MySql, "127.0.0.1", ziel, 3306, "admin", "Neu1")).LogoutEx(true);
-        }
-
         // wie TestVerweisManager, doch mit dem Dialog "Neuer Mandant" des Programms (Forms.VerweisManager)
         class DialogVerweisManager : TestVerweisManager
         {

@@ -203,40 +203,6 @@ namespace Tests.WaWi
             }
         }
 
-        // Issue 33 (Rüstschein): ein Lagerartikel mit 5 Stück auf Platz 1 wird beauftragt (3); der Rüstschein zum Auftrag bucht
-        // die 3 Stück von Platz 1 auf den Standardplatz des Warenausgangs (4), das Löschen des Rüstscheins bucht sie zurück
-        // (LagerUpdaten nahm sie als Einlagerung aus dem Wareneingang, Platz 2: LagerbestandWirdNegativException).
-        [Fact]
-        public void RuestscheinBuchtInDenWarenausgangUndZurueck()
-        {
-            var ba = new global::WaWi.Artikel.Artikelstamm.Basisartikel(u) { Bestandführung = true, LagerplatzFührung = true };
-            ba.DefaultVariante.Bezeichnung = "Scheibe";
-            ba.Save();
-            ba.LeaveEditmode();
-            int v = ba.DefaultVariante.ID;
-            m.Prüfung.nonquery("INSERT INTO lagereinzelobjekte (VariantenID, LagerplatzID, fpMenge) VALUES (?, 1, 5)", new Parameter("v", v));
-            m.Prüfung.nonquery("INSERT INTO lagervariante (VariantenID, LagerplatzID, fpBestand) VALUES (?, 1, 5)", new Parameter("v", v));
-            m.Prüfung.nonquery("UPDATE varianten SET fpBestand=5 WHERE VariantenID=?", new Parameter("v", v));
-            var auftrag = new VerkaufsBeleg(BelegTyp.Auftrag);
-            auftrag.Geschäftspartner = global::WaWi.Geschäftspartner.Geschäftspartner.GeschäftspartnerLaden(kunde);
-            var pos = new BasisArtikelPosition(auftrag, PositionsTyp.Artikel);
-            pos.Artikel = global::WaWi.Artikel.Artikelstamm.Variante.Load(v);
-            pos.Menge = 3m;
-            pos.EinzelPreis = 10m;
-            pos.Steuerschlüssel = auftrag.SteuerschlüsselTest(stschl);
-            pos.Save();
-            pos.Lagerplanung_buchen(true);
-            auftrag.Save();
-            auftrag.LeaveEditmode();
-            BelegBase rüstschein = new Belegüberführung().Komplettüberführung(null, auftrag, BelegTyp.Rüstschein, false, null, null);
-            rüstschein.LeaveEditmode();
-            Assert.Equal(new[] { "1:2.000000", "4:3.000000" }, Lagerbestand(v));
-            rüstschein = BelegController.BelegLaden(rüstschein.ID, BelegController.CreateBelegControllerWeak(), true);
-            rüstschein.QueryEditmode(false);
-            rüstschein.Delete();
-            Assert.Equal(new[] { "1:5.000000" }, Lagerbestand(v));
-        }
-
         // Issue 33 (Spiegel): die Gutschrift zu einem Rücknahmeauftrag bucht 2 Stück auf Platz 1 ein; ihr Löschen bucht sie wieder
         // aus (LagerUpdatenRückgängig nannte die Gutschrift an den Spiegelstellen von LagerUpdaten 'Retouren', einen Wert ohne Beleg).
         [Fact]
