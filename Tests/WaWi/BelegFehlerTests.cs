@@ -93,27 +93,12 @@ namespace Tests.WaWi
         [Fact]
         public void BestellungUeberWareneingangZurEingangsrechnung()
         {
-            var lieferant = new global::WaWi.Geschäftspartner.Lieferant { FirmBez1 = "Eingang GmbH" };
-            lieferant.QueryEditmode();
-            lieferant.Save();
-            lieferant.LeaveEditmode();
             var ba = new global::WaWi.Artikel.Artikelstamm.Basisartikel(u) { Bestandführung = true, LagerplatzFührung = true };
             ba.DefaultVariante.Bezeichnung = "Dübel";
             ba.Save();
             ba.LeaveEditmode();
             int v = ba.DefaultVariante.ID;
-
-            var bestellung = new global::WaWi.Belege.Einkauf.EinkaufsBeleg(BelegTyp.Bestellung);
-            bestellung.Geschäftspartner = global::WaWi.Geschäftspartner.Geschäftspartner.GeschäftspartnerLaden(lieferant.ID);
-            var pos = new BasisArtikelPosition(bestellung, PositionsTyp.Artikel);
-            pos.Artikel = global::WaWi.Artikel.Artikelstamm.Variante.Load(v);
-            pos.Menge = 100m;
-            pos.EinzelPreis = 2m;
-            pos.Steuerschlüssel = bestellung.SteuerschlüsselTest(FiBuModul.FiBuEinrichtung.FiBuParameter.GetFibuParameter(u).SteuerschlüsselEinkauf.ID);
-            pos.Save();
-            pos.Lagerplanung_buchen(true);
-            bestellung.Save();
-            bestellung.LeaveEditmode();
+            BelegBase bestellung = Lagerbestellung("Eingang GmbH", v, 100m);
             var ü = new Belegüberführung();
             BelegBase we = ü.Komplettüberführung(null, bestellung, BelegTyp.Wareneingang, false, null, null);
             we.LeaveEditmode();
@@ -163,26 +148,12 @@ namespace Tests.WaWi
             einrichtung.EinlagerungErzeugen = true;
             try
             {
-                var lieferant = new global::WaWi.Geschäftspartner.Lieferant { FirmBez1 = "Einlagerung GmbH" };
-                lieferant.QueryEditmode();
-                lieferant.Save();
-                lieferant.LeaveEditmode();
                 var ba = new global::WaWi.Artikel.Artikelstamm.Basisartikel(u) { Bestandführung = true, LagerplatzFührung = true };
                 ba.DefaultVariante.Bezeichnung = "Nagel";
                 ba.Save();
                 ba.LeaveEditmode();
                 int v = ba.DefaultVariante.ID;
-                var bestellung = new global::WaWi.Belege.Einkauf.EinkaufsBeleg(BelegTyp.Bestellung);
-                bestellung.Geschäftspartner = global::WaWi.Geschäftspartner.Geschäftspartner.GeschäftspartnerLaden(lieferant.ID);
-                var pos = new BasisArtikelPosition(bestellung, PositionsTyp.Artikel);
-                pos.Artikel = global::WaWi.Artikel.Artikelstamm.Variante.Load(v);
-                pos.Menge = 10m;
-                pos.EinzelPreis = 2m;
-                pos.Steuerschlüssel = bestellung.SteuerschlüsselTest(FiBuModul.FiBuEinrichtung.FiBuParameter.GetFibuParameter(u).SteuerschlüsselEinkauf.ID);
-                pos.Save();
-                pos.Lagerplanung_buchen(true);
-                bestellung.Save();
-                bestellung.LeaveEditmode();
+                BelegBase bestellung = Lagerbestellung("Einlagerung GmbH", v, 10m);
                 var ü = new Belegüberführung();
                 BelegBase we = ü.Komplettüberführung(null, bestellung, BelegTyp.Wareneingang, false, null, null);
                 we.LeaveEditmode();

@@ -399,6 +399,27 @@ namespace Tests.WaWi
             return v;
         }
 
+        // eine Bestellung beim neuen Lieferanten über Menge Stück der Variante, mit ihrer Lagerplanung
+        private BelegBase Lagerbestellung(string Lieferant, int VariantenID, decimal Menge)
+        {
+            var lieferant = new global::WaWi.Geschäftspartner.Lieferant { FirmBez1 = Lieferant };
+            lieferant.QueryEditmode();
+            lieferant.Save();
+            lieferant.LeaveEditmode();
+            var bestellung = new global::WaWi.Belege.Einkauf.EinkaufsBeleg(BelegTyp.Bestellung);
+            bestellung.Geschäftspartner = global::WaWi.Geschäftspartner.Geschäftspartner.GeschäftspartnerLaden(lieferant.ID);
+            var pos = new BasisArtikelPosition(bestellung, PositionsTyp.Artikel);
+            pos.Artikel = global::WaWi.Artikel.Artikelstamm.Variante.Load(VariantenID);
+            pos.Menge = Menge;
+            pos.EinzelPreis = 2m;
+            pos.Steuerschlüssel = bestellung.SteuerschlüsselTest(FiBuModul.FiBuEinrichtung.FiBuParameter.GetFibuParameter(u).SteuerschlüsselEinkauf.ID);
+            pos.Save();
+            pos.Lagerplanung_buchen(true);
+            bestellung.Save();
+            bestellung.LeaveEditmode();
+            return bestellung;
+        }
+
         // ein Auftrag des Kunden über Menge Stück der Variante, mit seiner Lagerplanung
         private BelegBase Lagerauftrag(int VariantenID, decimal Menge)
         {
@@ -496,23 +517,10 @@ namespace Tests.WaWi
         [Fact]
         public void BestellungSenktDenBestellvorschlagBisZumWareneingang()
         {
-            var lieferant = new global::WaWi.Geschäftspartner.Lieferant { FirmBez1 = "Vorschlag GmbH" };
-            lieferant.QueryEditmode();
-            lieferant.Save();
-            lieferant.LeaveEditmode();
             int v = Lagerartikel("Lasche", 5m);
             m.Prüfung.nonquery("UPDATE lagervariante SET fpMinbestand=20 WHERE VariantenID=?", new Parameter("v", v));
             Assert.Equal(15m, Vorschlag(v));
-            var bestellung = new global::WaWi.Belege.Einkauf.EinkaufsBeleg(BelegTyp.Bestellung);
-            bestellung.Geschäftspartner = global::WaWi.Geschäftspartner.Geschäftspartner.GeschäftspartnerLaden(lieferant.ID);
-            var pos = new BasisArtikelPosition(bestellung, PositionsTyp.Artikel);
-            pos.Artikel = global::WaWi.Artikel.Artikelstamm.Variante.Load(v);
-            pos.Menge = 8m;
-            pos.EinzelPreis = 2m;
-            pos.Save();
-            pos.Lagerplanung_buchen(true);
-            bestellung.Save();
-            bestellung.LeaveEditmode();
+            BelegBase bestellung = Lagerbestellung("Vorschlag GmbH", v, 8m);
             Assert.Equal("0 0 8", Planung(v));
             Assert.Equal(7m, Vorschlag(v));
             Folgebeleg(bestellung, BelegTyp.Wareneingang);
