@@ -406,6 +406,12 @@ CREATE TABLE IF NOT EXISTS `bestellungartikelpositionen` (
   `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
   PRIMARY KEY (`BestellungArtikelPositionenID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+-- Positionen gehören zu ihrem Beleg (BelegBase.Delete löscht sie vor dem Kopf): Geschäftspartner.Delete löscht die Angebote
+-- und Proformarechnungen eines Partners mit ihren Positionen; die Positionen jedes anderen Belegs verweigern es über diesen
+-- Schlüssel. Die Prüfung ruht beim Anlegen, damit ältere Mandanten mit Positionen gelöschter Belege das Skript durchlaufen
+SET FOREIGN_KEY_CHECKS=0;
+ALTER TABLE `bestellungartikelpositionen` ADD CONSTRAINT `bestellungartikelpositionen_Beleg` FOREIGN KEY IF NOT EXISTS (`BestellungID`) REFERENCES `einkaufbeleg` (`BelegID`);
+SET FOREIGN_KEY_CHECKS=1;
 
 CREATE TABLE IF NOT EXISTS `einkaufartikelpositionen` (
   `EinkaufArtikelPositionenID` INT NOT NULL AUTO_INCREMENT,

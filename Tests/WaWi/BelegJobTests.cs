@@ -58,10 +58,10 @@ namespace Tests.WaWi
             return beleg;
         }
 
-        // der Kunde und eine Direktartikelposition über 3 Stück mit 19 % Steuer; der Beleg wird gespeichert
-        private void Position(BelegBase beleg, decimal Preis = 10m, decimal Rabatt = 10m)
+        // der Kunde (oder der angegebene) und eine Direktartikelposition über 3 Stück mit 19 % Steuer; der Beleg wird gespeichert
+        private void Position(BelegBase beleg, decimal Preis = 10m, decimal Rabatt = 10m, int Kunde = 0)
         {
-            beleg.Geschäftspartner = global::WaWi.Geschäftspartner.Geschäftspartner.GeschäftspartnerLaden(kunde);
+            beleg.Geschäftspartner = global::WaWi.Geschäftspartner.Geschäftspartner.GeschäftspartnerLaden(Kunde == 0 ? kunde : Kunde);
             var pos = new BasisArtikelPosition(beleg, PositionsTyp.Artikel);
             pos.ArtikelNummer = "*";
             pos.Bezeichnung1 = "Schraube";
@@ -535,6 +535,51 @@ namespace Tests.WaWi
             var liste = new global::WaWi.Belege.Bedarfsliste.Bestellvorschläge().BestellvorschlägeLaden(global::WaWi.Belege.Bedarfsliste.ArtikelBedarfsAlgorithmus.MinBestand,
                 false, true, false, true, true, false, false, false, false, false, null, -1, VariantenID, false, 0, "", false);
             return Assert.Single(liste, x => x.ArtikelID == VariantenID).MengeVK;
+        }
+
+        // Issue 41.1: der Partnerdruck zeigt Datum und Netto des neueren von zwei Angeboten und des Auftrags eines Kunden (die
+        // letzten Werte lasen Belegtypen, die kein Beleg trägt, und fanden nur die Rechnung).
+        [Fact]
+        public void PartnerdruckZeigtLetztesAngebotUndLetztenAuftrag()
+        {
+            int k = Neukunde("Druck KG");
+            Position(new VerkaufsBeleg(BelegTyp.Angebot) { BelegDatum = new ZephirDate(new DateTime(2026, 11, 2)) }, 20m, 0m, k);
+            Position(new VerkaufsBeleg(BelegTyp.Angebot), 10m, 10m, k);
+            Position(new VerkaufsBeleg(BelegTyp.Auftrag), 5m, 0m, k);
+            var druck = new global::WaWi.Geschäftspartner.MarketingModul.GeschäftspartnerDruck { NurAusgewähltenGeschäftspartnerAnzeigen = true };
+            druck.AktuellerGeschäftspartner = global::WaWi.Geschäftspartner.Geschäftspartner.GeschäftspartnerLaden(k);
+            System.Data.DataRow zeile = Assert.Single(druck.DataSetErzeugen(null).Tables[0].Rows.Cast<System.Data.DataRow>());
+            DateTime heute = u.Datenbankverbindung.GetDateTime().Date;
+            Assert.Equal($"{heute:d} 27 {heute:d} 15", $"{zeile["LetztesAngebot"]:d} {zeile["LetzteAngebotSumme"]:0.##} {zeile["LetzterAuftrag"]:d} {zeile["LetzterAuftragSumme"]:0.##}");
+        }
+
+        // Issue 41.2: Geschäftspartner.Delete löscht die Angebote eines Partners ohne Auftrag mit ihren Positionen; die Positionen
+        // jedes anderen Belegs (hier einer Bestellung beim Lieferanten) verweigern es, Beleg und Position bleiben.
+        [Fact]
+        public void LieferantMitBestellungBleibtKundeMitAngebotGehtMitIhm()
+        {
+            BelegBase bestellung = Lagerbestellung("Korken AG", Lagerartikel("Korken", 0m), 2000m);
+            var lieferant = global::WaWi.Geschäftspartner.Geschäftspartner.GeschäftspartnerLaden(bestellung.Geschäftspartner.ID);
+            var fehler = Assert.Throws<ApplicationException>(() => lieferant.Delete());
+            Assert.Equal("Der Lieferant konnte nicht gelöscht werden, da er noch verwendet wird.", fehler.Message);
+            Assert.Equal("1", m.Prüfung.gettext("SELECT COUNT(*) FROM einkaufbeleg b JOIN bestellungartikelpositionen p ON p.BestellungID=b.BelegID WHERE b.BelegID=" + bestellung.ID));
+            int k = Neukunde("Angebot KG");
+            var angebot = new VerkaufsBeleg(BelegTyp.Angebot);
+            Position(angebot, 10m, 0m, k);
+            angebot.LeaveEditmode();
+            global::WaWi.Geschäftspartner.Geschäftspartner.GeschäftspartnerLaden(k).Delete();
+            Assert.Equal("0 0 0", m.Prüfung.gettext("SELECT CONCAT((SELECT COUNT(*) FROM kunden WHERE KundenID=" + k + "), ' ', (SELECT COUNT(*) FROM einkaufbeleg WHERE BelegID=" + angebot.ID +
+                "), ' ', (SELECT COUNT(*) FROM bestellungartikelpositionen WHERE BestellungID=" + angebot.ID + "))"));
+        }
+
+        // ein neuer Kunde, wie die Partnerverwaltung ihn anlegt
+        private static int Neukunde(string Name)
+        {
+            var k = new global::WaWi.Geschäftspartner.Kunde { FirmBez1 = Name };
+            k.QueryEditmode();
+            k.Save();
+            k.LeaveEditmode();
+            return k.ID;
         }
     }
 }

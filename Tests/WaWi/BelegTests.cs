@@ -20,7 +20,7 @@ namespace Tests.WaWi
         public void FolgebelegeEinesAuftragsUeberSeinePositionen()
         {
             m.Sql($"INSERT INTO einkaufbeleg (BelegID, BelegTyp) VALUES (101, {(int)BelegTyp.Auftrag}), (102, {(int)BelegTyp.Lieferschein}), " +
-                  $"(103, {(int)BelegTyp.Ausgangsrechnung}), (104, 0), (105, {(int)BelegTyp.Lieferschein});\n" +
+                  $"(103, {(int)BelegTyp.Ausgangsrechnung}), (104, 0), (105, {(int)BelegTyp.Lieferschein}), (999, {(int)BelegTyp.Auftrag});\n" +
                   "INSERT INTO bestellungartikelpositionen (BestellungArtikelPositionenID, BestellungID, fpMenge) VALUES (201, 101, 5), (202, 101, 3), (203, 999, 1);\n" +
                   "INSERT INTO einkaufartikelpositionen (BelegID, BestellungArtikelPositionenID) VALUES (102, 201), (103, 201), (103, 202), (104, 202), (105, 203);");
             User u = m.Anmelden();

@@ -135,7 +135,7 @@ namespace Tests.WaWi
         {
             m.Sql("INSERT INTO varianten (VariantenID, BasisArtikelID, aArtikelNummer, aBez) VALUES (2807, 1, 'ABC-28', 'Zeitraumartikel');\n" +
                   "INSERT INTO einkaufbeleg (BelegID, BelegTyp, dateAusgang) VALUES (2807, 536870917, '2026-03-15'), (2808, 536870917, '2026-04-15');\n" +
-                  "INSERT INTO bestellungartikelpositionen (BestellungArtikelPositionenID, ArtikelID, fpMenge) VALUES (2807, 2807, 1), (2808, 2807, 1);\n" +
+                  "INSERT INTO bestellungartikelpositionen (BestellungArtikelPositionenID, BestellungID, ArtikelID, fpMenge) VALUES (2807, 2807, 2807, 1), (2808, 2808, 2807, 1);\n" +
                   "INSERT INTO einkaufartikelpositionen (BelegID, BestellungArtikelPositionenID, fpMenge, fpGesamtpreis, fpRohertrag) VALUES (2807, 2807, 1, 50, 5), (2808, 2808, 1, 500, 50);");
             User u = m.Anmelden();
             try

@@ -37,7 +37,7 @@ namespace Tests.WaWi
             m.Sql("INSERT INTO basisartikel (BasisArtikelID, VkEinheitID, eVkEinheitModus) VALUES (51, 32, 1);\n" +
                   "INSERT INTO varianten (VariantenID, BasisArtikelID, aArtikelNummer, aBez, eDispositionsTyp) VALUES (51, 51, 'V-1', 'Schraube', 2), (52, 51, 'V-2', 'Mutter', 1);\n" +
                   "INSERT INTO einkaufbeleg (BelegID, BelegTyp, dateAusgang) VALUES (1, 536870917, NOW() - INTERVAL 10 DAY), (2, 536870917, NOW() - INTERVAL 200 DAY);\n" +
-                  "INSERT INTO bestellungartikelpositionen (BestellungArtikelPositionenID, ArtikelID, fpMenge, eAlternativPosition) VALUES (1, 51, 5, 0), (2, 51, 100, 1), (3, 51, 7, 0), (4, 52, 9, 0);\n" +
+                  "INSERT INTO bestellungartikelpositionen (BestellungArtikelPositionenID, BestellungID, ArtikelID, fpMenge, eAlternativPosition) VALUES (1, 1, 51, 5, 0), (2, 1, 51, 100, 1), (3, 2, 51, 7, 0), (4, 1, 52, 9, 0);\n" +
                   "INSERT INTO einkaufartikelpositionen (BelegID, BestellungArtikelPositionenID) VALUES (1, 1), (1, 2), (2, 3), (1, 4);");
             User u = m.Anmelden();
             try

@@ -1453,13 +1453,13 @@ namespace WaWi.Geschäftspartner
 
         /// <summary>
         /// Positions are deleted before the documents they belong to. Only the positions of offer
-        /// and proforma documents are removed, but the last statement removes every einkaufbeleg
-        /// row of this partner.
+        /// and proforma documents are removed; the last statement deletes every einkaufbeleg row of
+        /// this partner, which the positions of any other document refuse through their key.
         /// </summary>
         private void AngeboteLöschen()
         {
 
-            foreach (IList gesper in dbConn.getmore("Select BelegID FROM Einkaufbeleg WHERE GeschaeftspartnerID=" + ID.ToString() + " AND (BelegTyp = " + ((int)BelegTyp.InvertedAngebot).ToString() + " OR BelegTyp =" + ((int)BelegTyp.InvertedProformaRechnung).ToString() + ")"))
+            foreach (IList gesper in dbConn.getmore("Select BelegID FROM Einkaufbeleg WHERE GeschaeftspartnerID=" + ID.ToString() + " AND (BelegTyp = " + ((int)BelegTyp.Angebot).ToString() + " OR BelegTyp =" + ((int)BelegTyp.ProformarechnungVK).ToString() + ")"))
             {
                 dbConn.nonquery("delete FROM BestellungartikelPositionen WHERE BestellungID =" + ((int)gesper[0]).ToString());
             }
@@ -1697,12 +1697,12 @@ namespace WaWi.Geschäftspartner
 
                     switch (typ)
                     {
-                        case BelegTyp.InvertedAngebot:
+                        case BelegTyp.Angebot:
                             res.AngebotDate = dat;
                             res.AngebotWert = wert;
                             break;
 
-                        case BelegTyp.InvertedAuftrag:
+                        case BelegTyp.Auftrag:
                             res.AuftragDate = dat;
                             res.AuftragWert = wert;
                             break;
