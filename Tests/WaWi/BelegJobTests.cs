@@ -573,7 +573,7 @@ namespace Tests.WaWi
         }
 
         // ein neuer Kunde, wie die Partnerverwaltung ihn anlegt
-        private static int Neukunde(string Name)
+        internal static int Neukunde(string Name)
         {
             var k = new global::WaWi.Geschäftspartner.Kunde { FirmBez1 = Name };
             k.QueryEditmode();

@@ -675,25 +675,17 @@ namespace Tests.WaWi
             User u = m.Anmelden();
             try
             {
-                Kunde Neu(string Name)
-                {
-                    var k = new Kunde { FirmBez1 = Name };
-                    k.QueryEditmode();
-                    k.Save();
-                    k.LeaveEditmode();
-                    return k;
-                }
-                Kunde mitAuftrag = Neu("Auftrag GmbH"), ohneBeleg = Neu("Ohne Beleg KG");
+                int mitAuftrag = BelegJobTests.Neukunde("Auftrag GmbH"), ohneBeleg = BelegJobTests.Neukunde("Ohne Beleg KG");
                 var auftrag = global::WaWi.Belege.Base.BelegController.BelegErzeugen(WindowsControlLibrary.Belege.BelegTyp.Auftrag, null);
-                auftrag.Geschäftspartner = mitAuftrag;
+                auftrag.Geschäftspartner = Geschäftspartner.GeschäftspartnerLaden(mitAuftrag);
                 auftrag.Save();
                 auftrag.LeaveEditmode();
 
-                var fehler = Assert.Throws<ApplicationException>(() => mitAuftrag.Delete());
+                var fehler = Assert.Throws<ApplicationException>(() => Geschäftspartner.GeschäftspartnerLaden(mitAuftrag).Delete());
                 Assert.Equal("Der Kunde konnte nicht gelöscht werden, da er noch verwendet wird.", fehler.Message);
                 Assert.Equal("Auftrag GmbH", u.Datenbankverbindung.gettext("SELECT k.aFirm1 FROM einkaufbeleg b JOIN kunden k ON k.KundenID=b.GeschaeftspartnerID WHERE b.BelegID=" + auftrag.ID));
-                ohneBeleg.Delete();
-                Assert.Null(u.Datenbankverbindung.getScalar("SELECT KundenID FROM kunden WHERE KundenID=" + ohneBeleg.ID));
+                Geschäftspartner.GeschäftspartnerLaden(ohneBeleg).Delete();
+                Assert.Null(u.Datenbankverbindung.getScalar("SELECT KundenID FROM kunden WHERE KundenID=" + ohneBeleg));
             }
             finally
             {
