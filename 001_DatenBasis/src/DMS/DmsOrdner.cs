@@ -101,8 +101,8 @@ namespace Daten.Basis.Dms
             else if (Ordner == Pruefauftraege) { Ergebnis = DocPfad.IndexPruefauftraege; }
             else if (Ordner == Pruefplaene) { Ergebnis = DocPfad.IndexPruefplaene; }
             else if (Ordner == Rechnungswesen) { Ergebnis = DocPfad.IndexRechnungswesen; }
-            else if (Ordner == Technologien) { Ergebnis = DocPfad.IndexArtikel; }
-            else if (Ordner == Verträge) { Ergebnis = DocPfad.IndexArtikel; }
+            else if (Ordner == Technologien) { Ergebnis = DocPfad.IndexTechnologie; }
+            else if (Ordner == Verträge) { Ergebnis = DocPfad.IndexVerträgeEinkauf; }
             else if (Ordner == Belegeinrichtung) { Ergebnis = DocPfad.IndexBelegeinrichtung; }
 
             return Ergebnis;
