@@ -143,7 +143,7 @@ namespace Daten.Basis.Dms
 
         /// <summary>
         /// An insert writes only name and folder ID; an update writes only key and archive folder
-        /// ID. isNew is not reset after an insert, so a second Save inserts again.
+        /// ID. isNew is reset after a committed insert, so a second Save updates the row.
         /// </summary>
         public void Save()
         {
@@ -163,6 +163,7 @@ namespace Daten.Basis.Dms
                         new Parameter("ecoordnerID", this.ecoOrdnerID));
                 }
                 this.dbConn.Commit_OBSOLETE();
+                isNew = false;
 
             }
             catch (Exception ex)
