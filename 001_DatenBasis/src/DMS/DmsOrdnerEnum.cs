@@ -193,13 +193,12 @@ namespace Daten.Basis.Dms
 			}
 			else if (Ordner == Technologien)
 			{
-				// Technologien and Verträge both return IndexArtikel here, not the index they were
-				// constructed with.
-				val = DocPfad.IndexArtikel;
+				// Technologien and Verträge return the index they were constructed with.
+				val = DocPfad.IndexTechnologie;
 			}
 			else if (Ordner == Verträge)
 			{
-				val = DocPfad.IndexArtikel;
+				val = DocPfad.IndexVerträgeEinkauf;
 			}
 			else if(Ordner == Belegeinrichtung)
 			{
