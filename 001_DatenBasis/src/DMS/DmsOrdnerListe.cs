@@ -51,15 +51,15 @@ namespace Daten.Basis.Dms
         }
 
         /// <summary>
-        /// Saves first, so a failed insert throws before the row reaches the cache. It adds to the
-        /// field directly, so if the cache was never loaded, the list stays non-empty and the other
-        /// stored rows are never read.
+        /// Saves first, so a failed insert throws before the row reaches the cache. The cache is
+        /// loaded before the save, so the other stored rows are read and the new row is not doubled.
         /// </summary>
         public static void DmsordnerlisteAnlegen(string Bezeichnung, int ID)
         {
             DmsOrdnerDatenbank dmsdatenbank = new DmsOrdnerDatenbank(Bezeichnung, ID);
+            List<DmsOrdnerDatenbank> liste = Dmsordnerliste;
             dmsdatenbank.Save();
-            dmsordnerliste.Add(dmsdatenbank);
+            liste.Add(dmsdatenbank);
         }
 
 
