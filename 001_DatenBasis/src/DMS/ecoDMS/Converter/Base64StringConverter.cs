@@ -16,6 +16,8 @@ namespace Daten.Basis.Dms.ecoDMS.Converter
     /// </summary>
     public override object ReadJson(JsonReader Reader, Type ObjektTyp, object ExistierenderWert, JsonSerializer Serializer)
     {
+      if (Reader.Value == null)
+        return null;
       return Reader.Value.ToString().VonBase64();
     }
 

@@ -12,7 +12,7 @@ namespace Daten.Basis.Dms.ecoDms.Converter
 		public override bool CanConvert(Type ObjektTyp) => ObjektTyp == typeof(string);
 
 		/// <inheritdoc />
-		public override object ReadJson(JsonReader Reader, Type ObjektTyp, object ExistierenderWert, JsonSerializer Serializer) => Reader.Value.ToString();
+		public override object ReadJson(JsonReader Reader, Type ObjektTyp, object ExistierenderWert, JsonSerializer Serializer) => Reader.Value?.ToString();
 
 		/// <inheritdoc />
 		public override void WriteJson(JsonWriter Writer, object Value, JsonSerializer Serializer) => Writer.WriteValue(Value.ToString());
