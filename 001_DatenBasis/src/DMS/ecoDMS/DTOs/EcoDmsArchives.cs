@@ -6,7 +6,7 @@ namespace Daten.Basis.Dms.ecoDms.DTOs
 	/// <summary>
 	/// JSON object whose keys and values are both read as strings.
 	/// </summary>
-	[JsonObject]
+	[JsonDictionary]
 	public class EcoDmsArchives : Dictionary<string, string>
 	{
 	}
