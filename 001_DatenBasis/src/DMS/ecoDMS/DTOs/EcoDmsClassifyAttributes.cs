@@ -6,7 +6,7 @@ namespace Daten.Basis.Dms.ecoDms.DTOs
 	/// <summary>
 	/// Attribute names mapped to string values, serialised as a flat JSON object.
 	/// </summary>
-	[JsonObject]
+	[JsonDictionary]
 	public class EcoDmsClassifyAttributes : Dictionary<string, string>
 	{
 	}
