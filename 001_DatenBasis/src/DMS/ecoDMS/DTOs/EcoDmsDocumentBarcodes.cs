@@ -10,9 +10,9 @@ namespace Daten.Basis.Dms.ecoDms.DTOs
     public class EcoDmsDocumentBarcodes
     {
         /// <summary>
-        /// Both properties use the JSON name "barcodeCount".
+        /// The list uses the JSON name "barcodes", the count "barcodeCount".
         /// </summary>
-        [JsonProperty("barcodeCount")]
+        [JsonProperty("barcodes")]
         public List<Daten.Basis.Dms.ecoDMS.DTOs.EcoDmsBarcode> Barcodes { get; set; }
         [JsonProperty("barcodeCount")]
         public int Count { get; set; }
