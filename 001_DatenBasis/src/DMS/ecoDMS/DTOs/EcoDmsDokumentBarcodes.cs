@@ -8,9 +8,9 @@ namespace Daten.Basis.Dms.ecoDms.DTOs
 	public class EcoDmsDokumentBarcodes
 	{
 		/// <summary>
-		/// Both properties are mapped to the same JSON name "barcodeCount".
+		/// The count is mapped to the JSON name "barcodeCount".
 		/// </summary>
-		[JsonProperty("barcodeCount")]
+		[JsonProperty("barcodes")]
 		public List<EcoDmsBarcode> Barcodes { get; set; }
 
 		[JsonProperty("barcodeCount")]
