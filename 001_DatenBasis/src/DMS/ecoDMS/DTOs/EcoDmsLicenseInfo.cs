@@ -7,6 +7,6 @@ namespace Daten.Basis.Dms.ecoDms.DTOs
 	/// <summary>
 	/// Deserialized as a plain list of strings.
 	/// </summary>
-	[JsonObject]
+	[JsonArray]
 	public class EcoDmsLicenseInfo : List<string> { }
 }

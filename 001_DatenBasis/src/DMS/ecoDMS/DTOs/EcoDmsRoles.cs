@@ -7,6 +7,6 @@ namespace Daten.Basis.Dms.ecoDms.DTOs
 	/// <summary>
 	/// Deserialized as a plain list of role names.
 	/// </summary>
-	[JsonObject]
+	[JsonArray]
 	public class EcoDmsRoles : List<string> { }
 }
