@@ -111,8 +111,8 @@ namespace Daten.Basis.Dms.ecoDMS
 			try
 			{
 				dbConn.BeginTransaction_OBSOLETE();
-				// New rows store every column. Existing rows only update dokArtID, so changes to
-				// the folder or receipt kind are not persisted.
+				// New rows store every column. Existing rows update every column as well, so changes
+				// to the folder or receipt kind are persisted.
 				if (isNew)
 				{
 					// Dokumentart must be set before saving, or this throws.
@@ -127,7 +127,12 @@ namespace Daten.Basis.Dms.ecoDMS
 				}
 				else
 				{
-					dbConn.UpdateValues("ecodmsdokartenzuordnung", "dokZuoID = " + ID, new Parameter("dokArtID", dokumentart.ID));
+					dbConn.UpdateValues("ecodmsdokartenzuordnung", "dokZuoID = " + ID,
+					new Parameter("dokArtID", dokumentart.ID),
+					new Parameter("dokPfadID", dokPfadID),
+					new Parameter("BelegTyp", DbConnection.NullsafeInt(belegtyp == 0 ? 0 : (int)belegtyp)),
+					new Parameter("aBelegTypBez", DbConnection.NullsafeString(belegtypbez))
+					);
 				}
 
 				modified = false;
