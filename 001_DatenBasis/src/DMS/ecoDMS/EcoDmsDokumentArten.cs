@@ -54,12 +54,12 @@ namespace Daten.Basis.Dms.ecoDMS
 			try
 			{
 				WindowsControlLibrary.Benutzerverwaltung.User.Current.Datenbankverbindung.BeginTransaction_OBSOLETE();
+				List<EcoDmsDokumentArt> arten = DokumentArten;
 				EcoDmsDokumentArt neureArt = new EcoDmsDokumentArt();
 				neureArt.Bezeichnung = Bezeichnung;
 				neureArt.Save();
-				// Adds to the backing field directly. If the cache was still empty, the next
-				// DokumentArten read replaces the list with a full reload.
-				dokumentArten.Add(neureArt);
+				// Fills the cache before saving, then adds the new type to the loaded list.
+				arten.Add(neureArt);
 				WindowsControlLibrary.Benutzerverwaltung.User.Current.Datenbankverbindung.Commit_OBSOLETE();
 			}
 			catch (Exception ex)
