@@ -23,10 +23,9 @@ namespace Daten.Basis.DMS.ecoDMS
         /// <returns>Menge von Klassifizierungsnamen</returns>
         public static IEnumerable<string> LadeAlleDmsCustomKlassifizierungsNamen()
         {
-            // Reflection reads every public field, including the list field klassifizierungsliste,
-            // so its value (null until first use, which throws on ToString) or the list's type
-            // name ends up in the set too; the HashSet removes duplicates.
-            return typeof(CustomKlassifizierungen).GetFields().Select(p => p.GetValue(null).ToString()).ToHashSet();
+            // Reflection reads only the constant fields, so the list field klassifizierungsliste
+            // is not part of the set; the HashSet removes duplicates.
+            return typeof(CustomKlassifizierungen).GetFields().Where(p => p.IsLiteral).Select(p => p.GetValue(null).ToString()).ToHashSet();
         }
 
         /// <summary>
