@@ -100,9 +100,12 @@ namespace Daten.Basis.Dms.ecoDMS
 					User.Current.Datenbankverbindung.nonquery(string.Format("UPDATE ecodmsdokumente SET dokStatusID = {0}", ecoDmsStatus.ID), new Parameter[0]);
 				}
 				// Added only to the static list. The cached default status fields are not
-				// refreshed. If the list was empty and not yet loaded, the next read treats it as
-				// loaded and the database is not queried.
-				EcoDmsStati.dokumentStati.Add(ecoDmsStatus);
+				// refreshed. If the list was empty and not yet loaded, it stays empty so the next
+				// read loads it from the database.
+				if (EcoDmsStati.dokumentStati.Count > 0)
+				{
+					EcoDmsStati.dokumentStati.Add(ecoDmsStatus);
+				}
 			}
 			catch (Exception exception)
 			{
