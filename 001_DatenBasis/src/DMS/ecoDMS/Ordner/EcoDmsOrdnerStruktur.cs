@@ -253,7 +253,7 @@ namespace Daten.Basis.Dms.ecoDMS.Ordner
         // For a selected subfolder, the last path segment is cut off to get the parent directory,
         // e.g. C:\a\b gives C:\a.
         string[] strAusgewählt = strOberverzeichnis.Split('\\');
-        strOberverzeichnis = strOberverzeichnis.Replace("\\" + strAusgewählt[strAusgewählt.Length - 1], "");
+        if (strAusgewählt.Length > 1) strOberverzeichnis = strOberverzeichnis.Substring(0, strOberverzeichnis.LastIndexOf('\\'));
       }
 
       // All subdirectories at any depth, sorted so each parent path precedes its children.
@@ -305,7 +305,7 @@ namespace Daten.Basis.Dms.ecoDMS.Ordner
 
         string[] SplitArray = strTeilpfad.Split('\\');
         EcoDmsOrdner.Bezeichnung = SplitArray[SplitArray.Length - 1];
-        EcoDmsOrdner.Oberordnerpfad = Verzeichnis.Replace("\\" + SplitArray[SplitArray.Length - 1], "");
+        EcoDmsOrdner.Oberordnerpfad = Verzeichnis.LastIndexOf('\\') >= 0 ? Verzeichnis.Substring(0, Verzeichnis.LastIndexOf('\\')) : Verzeichnis;
         EcoDmsOrdner.Ordnerpfad = strOrdnerpfad;
         EcoDmsOrdner.DMSOrdner = DmsOrdner;
         EcoDmsOrdner.DatensatzID = DatensatzID;
@@ -545,11 +545,12 @@ namespace Daten.Basis.Dms.ecoDMS.Ordner
 
     public static void DmsHauptordnerlisteAnlegen(string Bezeichnung, int ID)
     {
+      var Hauptordner = HauptordnerListe;
       var EcoOrdner = new EcoDmsOrdner(Bezeichnung, ID);
       // The "*" key marks a main folder; loading with a record ID filters these out.
       EcoOrdner.Schlüssel = "*"; // wird benötigt, damit kein Unterordner
       EcoOrdner.Save();
-      dmsHauptordnerliste.Add(EcoOrdner.ID, EcoOrdner);
+      Hauptordner.Add(EcoOrdner.ID, EcoOrdner);
     }
 
     //statische Methoden
