@@ -57,6 +57,10 @@ namespace System.Threading {
 					var wait = WaitHandles.ToArray();
 					var ret = WaitHandle.WaitAny(wait, toShare);
 					if (ret >= 0 && ret < WaitHandles.Count) {
+						if (Urgent != null && wait[ret] == Urgent) {
+							UrgentFlag = true;
+							return false;
+						}
 						WaitHandles.Remove(wait[ret]);
 						if (WaitHandles.Count == 0 || (WaitHandles.Count == 1 && WaitHandles[0] == Urgent))
 							return true;

@@ -139,11 +139,15 @@ public static class WaitHandle_STA
         }
 
         waitHandles = waitHandles0.ToArray();
-        // WaitAny may return the urgent handle's index too; it is then removed and the loop
-        // continues without setting urgentFlag.
+        // WaitAny may return the urgent handle's index too; it then aborts with false and urgentFlag set.
         int index = WaitHandle.WaitAny(waitHandles, tlmzt);
         if (index >= 0 && index < waitHandles0.Count)
         {
+          if (urgent != null && waitHandles[index] == urgent)
+          {
+            urgentFlag = true;
+            return false;
+          }
           waitHandles0.Remove(waitHandles[index]);
 
           // Success once only the urgent handle, or nothing, remains.
