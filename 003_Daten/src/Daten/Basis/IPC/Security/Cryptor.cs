@@ -173,7 +173,7 @@ namespace Daten.Basis.IPC.Security
                 throw new ArgumentNullException();
             }
 
-            if (CounterPart.IsCoupled)
+            if (CounterPart.IsCoupled && CounterPart.CoupledGuid != Guid)
             {
                 throw new Exception($"Die Kopplung nur für ungekoppelte Objekte erlaubt.");
             }
