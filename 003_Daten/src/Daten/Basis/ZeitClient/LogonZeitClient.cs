@@ -394,8 +394,8 @@ namespace Daten.Basis.ZeitClient
                     // Encryption is switched on for the binary stream only after coupling
                     // succeeded.
                     if (bob.IsCoupled) { binStream.CryptoR = bob; }
-                    status = ok ? OK : Error;
-                    currentState |= State.SharedKey;
+                    status = !bob.IsCoupled ? status : ok ? OK : Error;
+                    if (bob.IsCoupled) { currentState |= State.SharedKey; }
                 }
                 else
                 {
