@@ -294,9 +294,9 @@ namespace Daten.Basis.ZeitClient
         public bool Do_CancelTokenScan(out string Error)
         {
             // On failure the error text is looked up from the numeric status ID in responses[1]. A
-            // non-numeric or missing field throws out of this method.
+            // non-numeric or missing field gives the InvStatus text.
             bool Ok = _logonNpZeitClient.Send_Cmd_Stat_OkErr(new Daten.Basis.IPC.Instruction(Daten.Basis.IPC.IpcTimeAttendanceCmd.CancelACP_Scan), out string[] responses, _logging);
-            Error = Ok ? null : Daten.Basis.IPC.KVP.GetByID(Convert.ToInt32(responses[1])).Value;
+            Error = Ok ? null : (responses != null && responses.Length > 1 && int.TryParse(responses[1], out int statusId) ? Daten.Basis.IPC.KVP.GetByID(statusId).Value : Daten.Basis.IPC.NamedPipe_KVP.Status.InvStatus.Value);
             return Ok;
         }
 
@@ -589,13 +589,12 @@ namespace Daten.Basis.ZeitClient
                 Result = evalResp.Result;
                 if ((Result == Daten.Basis.IPC.NamedPipe_KVP.Status.OK) && (answer == ReadyHeader))
                 {
-                    // The ACK switches the exchange to SendData. Its return value is overwritten
-                    // and not checked, and the method reports true once SendRecords returns.
+                    // The ACK switches the exchange to SendData. The method reports true only when
+                    // the ACK and SendRecords both succeed.
                     Ok = _logonNpZeitClient.Send_ACK(instruction.Next(Daten.Basis.IPC.IpcStatus.SendData), null, false);
                     // Records go out in blocks of at most MaxRecordsPerDataBlock. Exceptions
                     // inside SendRecords are swallowed and give false.
-                    Daten.Basis.RALVENOR.TxRx_Helper<Protocol_LST1>.SendRecords(instruction, _logonNpZeitClient, ListLST1, Protocol_LST1.MaxRecordsPerDataBlock);
-                    return true;
+                    return Daten.Basis.RALVENOR.TxRx_Helper<Protocol_LST1>.SendRecords(instruction, _logonNpZeitClient, ListLST1, Protocol_LST1.MaxRecordsPerDataBlock) && Ok;
                 }
             }
             catch { }
