@@ -144,7 +144,7 @@ namespace Daten.Basis.RALVENOR
         EncodeWriteString (bw, SecurityElementCode);
 
         if (SecurityElementBlob == null || SecurityElementBlob.Length == 0)
-          bw.Write (0);
+          bw.Write ((ushort)0);
         else
           {
           // Length is cast to ushort, so a blob longer than 65535 bytes gets a wrapped length
