@@ -193,6 +193,10 @@ namespace Mgmt.Kalender
         PausendauerDiff = PausendauerDiff,
         SchichtstartDiff = SchichtstartDiff,
         SchichtendeDiff = SchichtendeDiff,
+        Pause1AutoMelden = Pause1AutoMelden,
+        Pause2AutoMelden = Pause2AutoMelden,
+        Pause1UnterbrechungsartID = Pause1UnterbrechungsartID,
+        Pause2UnterbrechungsartID = Pause2UnterbrechungsartID,
       };
 
       copy.Schichttage = Schichttage.Where(w => w.IsGültig(GültigDatum)).Select(s => s.CreateCopy(copy, DateTime.MinValue.Date, DateTime.MaxValue.Date)).ToList();
