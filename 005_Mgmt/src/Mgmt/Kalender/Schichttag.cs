@@ -146,7 +146,7 @@ public class Schichttag : Datensatz
 				this.Pause1.Bis += 1440;
 			}
 			if (this.Pause1.Bis < this.Pause1.Von)
-				this.Schichtzeit.Bis += 1440;  //Pause reicht über Mitternacht, Schicht also ja dann wahrscheinlich auch ;)
+				this.Pause1.Bis += 1440;  //Pause reicht über Mitternacht
 		}
 
 		this.Pause2 = new Spanne(TimeSpan.ParseExact(Pause2Von, "h\\:m", System.Globalization.CultureInfo.InvariantCulture), TimeSpan.ParseExact(Pause2Bis, "h\\:m", System.Globalization.CultureInfo.InvariantCulture));
@@ -158,7 +158,7 @@ public class Schichttag : Datensatz
 				this.Pause2.Bis += 1440;
 			}
 			if (this.Pause2.Bis < this.Pause2.Von)
-				this.Schichtzeit.Bis += 1440;  //Pause reicht über Mitternacht, Schicht also ja dann wahrscheinlich auch ;)
+				this.Pause2.Bis += 1440;  //Pause reicht über Mitternacht
 		}
 	}
 
