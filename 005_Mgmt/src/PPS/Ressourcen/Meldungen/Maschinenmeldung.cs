@@ -33,13 +33,13 @@ namespace PPS.Ressourcen.Meldungen
         }
 
         /// <summary>
-        /// The current user is set after the base constructor, so LoadFieldsRaw must still
-        /// overwrite it from the stored PersID when loading.
+        /// The current user is set only when not loading, so the stored PersID read by
+        /// LoadFieldsRaw is kept when loading.
         /// </summary>
         public Maschinenmeldung(int ID, bool Load)
           : base(ID, Load)
         {
-            this.BearbeiterID = this.user.ID;
+            if (!Load) this.BearbeiterID = this.user.ID;
         }
 
         #region Maschinenmeldung - Felder
