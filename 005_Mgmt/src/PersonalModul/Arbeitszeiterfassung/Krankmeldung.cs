@@ -158,15 +158,14 @@ namespace PersonalModul.Arbeitszeiterfassung
             Krankmeldungsart = Krankmeldungsart.Cache.Get(rd.GetInt32("KrankmeldungsartID"));
             VonDatum = rd.GetDateTime("dateVon");
             BisDatum = rd.GetDateTime("dateBis");
-            // These are direct casts, not null-safe reads, so a database NULL in these columns
-            // makes loading fail.
-            ArztName = (string)rd["aArztName"];
-            ArztVorw = (string)rd["aArztVorw"];
-            ArztTel = (string)rd["aArztTel"];
-            ArztVorwFax = (string)rd["aArztVorwFax"];
-            ArztFax = (string)rd["aArztFax"];
+            // These are null-safe reads, so a database NULL in these columns loads as null.
+            ArztName = rd["aArztName"] as string;
+            ArztVorw = rd["aArztVorw"] as string;
+            ArztTel = rd["aArztTel"] as string;
+            ArztVorwFax = rd["aArztVorwFax"] as string;
+            ArztFax = rd["aArztFax"] as string;
             ArztAnschrift = new Anschrift(rd.GetInt32("ArztAnschriftID"), null);
-            Bemerkungen = (string)rd["aBemerkungen"];
+            Bemerkungen = rd["aBemerkungen"] as string;
             Erstellungsdatum = rd.GetDateTime("dateErstellt");
             // The column exists only in LoadAsArbeitskraft results. Otherwise the employee is the
             // resource.
