@@ -86,7 +86,7 @@ namespace Daten.Mgmt.Personal.Gebäudemanagement
 
                 this.gebäudeID = dbConn.NextAvailableID("gebaeude", "GebaeudeID");
 
-                this.BerechtigungsID = CreateWithoutRights ? new Schließberechtigung(this).ID : 0;
+                this.BerechtigungsID = CreateWithoutRights ? 0 : new Schließberechtigung(this).ID;
 
                 dbConn.InsertValues("gebaeude",
                                         new Parameter("GebaeudeID", gebäudeID),
