@@ -122,7 +122,8 @@ namespace Daten.Mgmt.Personal.Gebäudemanagement
                     Gebäudebereich = new Gebäudebereich(DbTools.ToNullsafeInt
                         (dbConn.getScalar("SELECT GebaeudebereichID FROM raeume where RaumID=" + this.raumID), 0),
                         false);
-                    Gebäudebereich.Räume.Add(this);
+                    if (!Gebäudebereich.Räume.Contains(this))
+                        Gebäudebereich.Räume.Add(this);
                 }
             }
         }
