@@ -70,9 +70,9 @@ namespace Daten.Mgmt.Personal.Gebäudemanagement
             this.schließungID = kopie.ID;
             this.kennzeichen = kopie.kennzeichen;
             this.bezeichnung = kopie.bezeichnung;
-            // The copy shares the same list instance as the source, so adding or removing
-            // permissions on one changes the other. The admin flag is not copied and stays false.
-            this.schließberechtigungen = kopie.schließberechtigungen ?? null;
+            // The copy gets its own list instance holding the same permissions as the source.
+            // The admin flag is not copied and stays false.
+            this.schließberechtigungen = kopie.schließberechtigungen != null ? new List<Schließberechtigung>(kopie.schließberechtigungen) : null;
         }
 
         /// <summary>
@@ -104,11 +104,12 @@ namespace Daten.Mgmt.Personal.Gebäudemanagement
 
             set
             {
+                bool warAdmin = this.hatAdminBerechtigungen;
                 this.hatAdminBerechtigungen = value;
 
                 // Switching admin rights off drops the list loaded for "all permissions", so only
                 // explicit assignments remain. Switching them on keeps the list as it is.
-                if (!value)
+                if (!value && warAdmin)
                     this.schließberechtigungen.Clear();
             }
         }
