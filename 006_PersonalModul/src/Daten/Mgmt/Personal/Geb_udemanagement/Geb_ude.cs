@@ -366,7 +366,7 @@ namespace Daten.Mgmt.Personal.Gebäudemanagement
             straße = kopie.straße;
 
             //Berechtigung kopieren
-            if (kopie.Schließberechtigung != null)
+            if (kopie.Schließberechtigung != null && this.Schließberechtigung != null)
             {
                 this.Schließberechtigung.Copy(kopie.Schließberechtigung);
             }

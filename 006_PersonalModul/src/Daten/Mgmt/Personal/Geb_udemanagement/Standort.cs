@@ -444,7 +444,7 @@ namespace Daten.Mgmt.Personal.Gebäudemanagement
                 isNew = true;
 
                 standortID = dbConn.NextAvailableID("standorte", "StandortID");
-                BerechtigungsID = !CreateWithoutRights ? 0 : new Schließberechtigung(this).ID;
+                BerechtigungsID = CreateWithoutRights ? 0 : new Schließberechtigung(this).ID;
 
                 dbConn.InsertValues("standorte",
                     new Parameter("StandortID", standortID),
@@ -678,7 +678,7 @@ namespace Daten.Mgmt.Personal.Gebäudemanagement
 
             ort = kopie.ort;
 
-            if (kopie.Schließberechtigung != null)
+            if (kopie.Schließberechtigung != null && Schließberechtigung != null)
                 Schließberechtigung.Copy(kopie.Schließberechtigung);
         }
 
