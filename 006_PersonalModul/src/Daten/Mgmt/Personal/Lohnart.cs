@@ -91,6 +91,9 @@ namespace Daten.Mgmt.Personal
         public LohnartEingabeArt EingabeArt { get; set; }
         public bool Aktiv { get; set; }
 
+        private string? _bezeichnungRaw;
+        private string? _bezeichnungGeladen;
+
         #endregion
 
         #region Konstruktoren
@@ -120,7 +123,7 @@ namespace Daten.Mgmt.Personal
         {
             return new[]{
                 new Parameter("Nummer", Nummer),
-                new Parameter("aBezeichnung", Bezeichnung),
+                new Parameter("aBezeichnung", _bezeichnungRaw != null && Bezeichnung == _bezeichnungGeladen ? _bezeichnungRaw : Bezeichnung),
                 new Parameter("eTyp", EingabeArt),
                 new Parameter("bAktiv", Aktiv)
             };
@@ -136,7 +139,9 @@ namespace Daten.Mgmt.Personal
             Nummer = rd.GetInt32("nummer");
             // The stored name is JSON holding several languages; the text for the current user's
             // language is picked out.
-            Bezeichnung = new ZJson(user.IsoCode, rd.GetString("aBezeichnung")).GetString();
+            _bezeichnungRaw = rd.GetString("aBezeichnung");
+            Bezeichnung = new ZJson(user.IsoCode, _bezeichnungRaw).GetString();
+            _bezeichnungGeladen = Bezeichnung;
             EingabeArt = EnumWrapper.GetByID<LohnartEingabeArt>(rd.GetInt32("eTyp"));
             Aktiv = rd.GetBoolean("bAktiv");
         }
