@@ -119,7 +119,15 @@ namespace Mgmt.Kalender
                 SchichtstartDiff = this.SchichtstartDiff,
                 SchichtendeDiff = this.SchichtendeDiff,
                 Modell = this.Modell,
-                SchichtPuffer = this.SchichtPuffer
+                SchichtPuffer = this.SchichtPuffer,
+                ModellZeitVon = this.ModellZeitVon,
+                ModellZeitBis = this.ModellZeitBis,
+                Pause1UnterbrechungsartID = this.Pause1UnterbrechungsartID,
+                Pause2UnterbrechungsartID = this.Pause2UnterbrechungsartID,
+                ÜberstundenErlaubt = this.ÜberstundenErlaubt,
+                Schichtverspätungsregel = this.Schichtverspätungsregel,
+                Pause1AutoMelden = this.Pause1AutoMelden,
+                Pause2AutoMelden = this.Pause2AutoMelden
             };
             // Only rows valid on the given date are copied, and each copy gets an unlimited
             // validity.
