@@ -124,14 +124,14 @@ namespace PersonalModul
                 {
                     if (!rd.Read())
                         throw new ApplicationException(Sprachtools.Translate("Keine Datensätze gefunden!\nBitte informieren Sie Ihren Systemadministrator."));
-                    Status = (string)rd["aStatus"];
-                    Nachname = (string)rd["aNachname"];
-                    Vorname = (string)rd["aVorname"];
+                    Status = rd["aStatus"] as string;
+                    Nachname = rd["aNachname"] as string;
+                    Vorname = rd["aVorname"] as string;
                     AnschriftID = DbConnection.DBToInt(rd["AnschriftID"]);
-                    Telefon = (string)rd["aTelefon"];
-                    Email = (string)rd["aEmail"];
+                    Telefon = rd["aTelefon"] as string;
+                    Email = rd["aEmail"] as string;
                     Geburtstag = rd.GetZephirDate("dateGebDat");
-                    Anmerkungen = (string)rd["aAnmerkungen"];
+                    Anmerkungen = rd["aAnmerkungen"] as string;
                 }
                 anschrift = new Anschrift(AnschriftID);
                 // A loaded record is still flagged new and modified until Save clears both flags.
