@@ -140,9 +140,11 @@ namespace PersonalModul.Ausstattung
             this.dateRückgabefrist = Kopie.dateRückgabefrist;
             this.bemerkungen = Kopie.Bemerkungen;
             this.firmbez = Kopie.Firmbez;
-            // The copy gets its own new ID and row but has no Ausstattung reference, so Delete and
-            // Schlüssel on it need ausstattung to be set first.
+            // The copy gets its own new ID and row and keeps the Ausstattung of the original.
+            this.ausstattung = Kopie.ausstattung;
+            this.AusstattungsID = ausstattung.AusstattungsID;
             this.InsertNew();
+            this.dbConn.nonquery("UPDATE ausleihe SET AusstattungsID=? WHERE AusleiheID=?", new DatabaseLibrary.Parameter("AusstattungsID", AusstattungsID), new DatabaseLibrary.Parameter("AusleiheID", ID));
             this.History.Enabled = true;
             this.History.LogDatensatzKopiert(Kopie);
         }
@@ -478,7 +480,8 @@ namespace PersonalModul.Ausstattung
             {
                 if (dateAusleihe != value)
                     UpdateHistory("Ausleihedatum", dateAusleihe, value);
-                // The date setters neither call SetModified nor mark the row changed.
+                // The date setters mark Modified like the other setters.
+                SetModified();
                 dateAusleihe = value;
             }
         }
@@ -489,6 +492,7 @@ namespace PersonalModul.Ausstattung
             {
                 if (dateRueckgabe != value)
                     UpdateHistory("Rückgabedatum", dateRueckgabe, value);
+                SetModified();
                 dateRueckgabe = value;
             }
         }
@@ -501,6 +505,7 @@ namespace PersonalModul.Ausstattung
             {
                 if (dateRückgabefrist != value)
                     UpdateHistory("Rückgabefrist", dateRückgabefrist, value);
+                SetModified();
                 dateRückgabefrist = value;
             }
         }
