@@ -125,12 +125,11 @@ namespace PersonalModul.Ausstattung
                         throw new System.ApplicationException(Sprachtools.Translate("Keine Datensätze gefunden!\nBitte informieren Sie Ihren Systemadministrator."));
                     }
 
-                    // The direct string casts fail on DBNull. Such a failure lands in the catch
-                    // below and is reported only as a load error for this ID.
-                    this.Inventarnummer = (string)dr["aInventarnummer"];
-                    this.Kennzeichen = (string)dr["aSeriennummer"];
-                    this.Bezeichnung = (string)dr["aBezeichnung"];
-                    this.Beschreibung = (string)dr["aBeschreibung"];
+                    // Text columns that hold DBNull are read as null.
+                    this.Inventarnummer = dr["aInventarnummer"] as string;
+                    this.Kennzeichen = dr["aSeriennummer"] as string;
+                    this.Bezeichnung = dr["aBezeichnung"] as string;
+                    this.Beschreibung = dr["aBeschreibung"] as string;
                     this.Gesamtmenge = (decimal)(dr["fpGesamtmenge"]);
                     this.dateKauf = dr.GetZephirDate("dateKauf");
                     this.typ = (Ausstattungstyp)(dr["AusstattungTyp"]);
@@ -375,8 +374,9 @@ namespace PersonalModul.Ausstattung
             // item itself.
             foreach (string S in Result)
             {
-                if (ausstattungsID == Int32.Parse(S))
-                    retVal = true;
+                if (ausstattungsID != Int32.Parse(S))
+                    return false;
+                retVal = true;
             }
 
             return retVal;
