@@ -99,6 +99,7 @@ namespace PersonalModul.Leiharbeiter
 
         public decimal Kostensatz { get; set; }
         public decimal KostensatzVal { get; set; }
+        private int KostenProIDVal;
         public int LieferantID { get; set; }
         public int LieferantPersNr { get; set; }
 
@@ -165,8 +166,8 @@ namespace PersonalModul.Leiharbeiter
         public override DatensatzHistory History => base.History ?? (base.History = new DatensatzHistory(HistoryModul.Leiharbeiter, this));
         /// <summary>
         /// Converts the rate between hour and minute units before saving. If Kostensatz changed
-        /// since load, it is stored as entered. If it did not change, it is rescaled to the
-        /// selected unit, e.g. 30 per hour with Minute selected becomes 0.5.
+        /// since load, it is stored as entered. If it did not change and the unit differs from the
+        /// loaded one, it is rescaled to the selected unit, e.g. 30 per hour with Minute selected becomes 0.5.
         /// </summary>
         protected override Parameter[] GetSaveParameter()
         {
@@ -188,16 +189,18 @@ namespace PersonalModul.Leiharbeiter
             {
                 KSatzEinheitID = 0;
                 // KostenPro.ID == 1 stores with KSatzEinheitID 0 and divides by 60, e.g. 60
-                // becomes 1. This changes Kostensatz in memory, so a second save without reloading
-                // divides again.
-                Kostensatz /= 60;
+                // becomes 1, but only when the loaded unit was a different one. This changes
+                // Kostensatz in memory.
+                if (KostenProIDVal != KostenPro.ID)
+                    Kostensatz /= 60;
             }
             else if (KostenPro.ID == 60 && Kostensatz == KostensatzVal)
             {
                 KSatzEinheitID = 1;
                 // Multiplies by KostenPro.ID, which is 60 in this branch, e.g. 0.5 becomes 30.
                 // Like the division above, this changes Kostensatz in place.
-                Kostensatz *= KostenPro.ID;
+                if (KostenProIDVal != KostenPro.ID)
+                    Kostensatz *= KostenPro.ID;
             }
             return base.GetSaveParameter().Concat(new Parameter[] {
                 new Parameter("KSatzEinheitID", KSatzEinheitID),
@@ -214,6 +217,7 @@ namespace PersonalModul.Leiharbeiter
             // Maps the stored unit ID to KostenPro: a null lookup gives Minute, any known ID gives
             // Stunde.
             KostenPro = Kostensatzeinheit.GetByID(rd.GetInt32("KSatzEinheitID")) == null ? Kostensatzeinheit.Minute : Kostensatzeinheit.Stunde;
+            KostenProIDVal = KostenPro.ID;
             Kostensatz = rd.GetDecimal("fpKostensatz");
             // Keeps the loaded rate so GetSaveParameter can tell whether Kostensatz was edited.
             KostensatzVal = rd.GetDecimal("fpKostensatz");
