@@ -349,6 +349,7 @@ namespace PersonalModul
             var GehaltsGruppeID = RD.GetString("GehaltsGruppeID");
             var LohnGruppeID = RD.GetString("LohnGruppeID");
             KrankenkasseID = RD.GetNullsafeInt("KrankenkasseID", 0);
+            FamilienstandID = RD.GetNullsafeInt("FamID", 0);
             bankverbindungenID = RD.GetNullsafeInt("BankverbindungenID", 0);
             FaktorVKalk = RD.GetDecimal("faktor_vk_kalk");
             StundenLohn = RD.GetDecimal("stundenlohn");
