@@ -683,7 +683,7 @@ namespace PersonalModul
 		protected override void DeletePost()
 		{
 			// The address is deleted only after the record itself is gone.
-			this.Anschrift.Delete();
+			this.Anschrift?.Delete();
 		}
 
 		/// <summary>
@@ -693,7 +693,7 @@ namespace PersonalModul
 		protected override void SavePrä(bool OnlyIfModified)
 		{
 			// The address is saved before the person record.
-			this.Anschrift.Save();
+			this.Anschrift?.Save();
 		}
 
 		/// <summary>
@@ -741,8 +741,8 @@ namespace PersonalModul
 			return new Parameter[] {
 				new Parameter("AnschriftID", this.AnschriftID),
 				new Parameter("SchichtModellSetID", this.SchichtplanSetID),
-				new Parameter("KostenstelleID", aktKostenstelle),
-				new Parameter("KostentraegerID", aktKostenträger),
+				new Parameter("KostenstelleID", AktKostenstelle),
+				new Parameter("KostentraegerID", AktKostenträger),
 				new Parameter("SteuerID", DbConnection.NullsafeString(this.SteuerID)),
 				new Parameter("sozialvers_nr",this.SozialversNr??""),
 				new Parameter("dateEintritt", this.EintrittsDatum),
