@@ -241,15 +241,15 @@ namespace PersonalModul.PersonalEinrichtung
 
                     currentDB.nonquery("delete from zefAnwesenheit WHERE  dateschichttag < " + DatabaseLibrary.DbTools.ValueToDBValue(Von, System.Data.Odbc.OdbcType.Date) + where);
                     // Only staff of type Mitarbeiter get the person filter on sickness, leave and
-                    // absence. For a temporary worker the else branch runs and these three tables
-                    // are cleared before Von for all staff.
+                    // absence. These three tables are cleared before Von for all staff only when
+                    // AllePersonal is true.
                     if (!AllePersonal && Personal.RessourceTyp == Mgmt.EinsatzPlanung.RessourceTyp.Mitarbeiter)
                     {
                         currentDB.nonquery("delete from krankmeldungen WHERE  dateBis < " + DatabaseLibrary.DbTools.ValueToDBValue(Von, System.Data.Odbc.OdbcType.Date) + where);
                         currentDB.nonquery("delete from urlaub WHERE  dateBis < " + DatabaseLibrary.DbTools.ValueToDBValue(Von, System.Data.Odbc.OdbcType.Date) + where);
                         currentDB.nonquery("delete from fehlzeit WHERE  dateBis < " + DatabaseLibrary.DbTools.ValueToDBValue(Von, System.Data.Odbc.OdbcType.Date) + where);
                     }
-                    else
+                    else if (AllePersonal)
                     {
                         currentDB.nonquery("delete from krankmeldungen WHERE  dateBis < " + DatabaseLibrary.DbTools.ValueToDBValue(Von, System.Data.Odbc.OdbcType.Date));
                         currentDB.nonquery("delete from urlaub WHERE  dateBis < " + DatabaseLibrary.DbTools.ValueToDBValue(Von, System.Data.Odbc.OdbcType.Date));
