@@ -166,10 +166,10 @@ namespace PersonalModul.PersonalEinrichtung.Personalabschluss
         public static int GetVortragVormonate(Mgmt.EinsatzPlanung.RessourceTyp RessourceTyp, int PersonalID, DateTime Monat)
         {
             return Convert.ToInt32(DbConnection.Current.
-                                              getScalar(" SELECT SUM(Monatssaldo) + (fpStundenvortrag * 60) FROM pmonatskonto" +
-                                                        string.Format(" JOIN {0}", RessourceTyp == Mgmt.EinsatzPlanung.RessourceTyp.Mitarbeiter ? "personal ON personal.PersID" : "leiharbeiter ON leiharbeiter.LeiharbID") + "=" + PersonalID +
+                                              getScalar(" SELECT COALESCE((SELECT SUM(Monatssaldo) FROM pmonatskonto" +
                                                         string.Format(" WHERE pmonatskonto.{0}", RessourceTyp == Mgmt.EinsatzPlanung.RessourceTyp.Mitarbeiter ? "PersID" : "LeiharbID") + "=" + PersonalID  +
-                                                        " AND (Jahr < " + Monat.Year + " OR (Jahr = " + Monat.Year + " AND eMonat < " + Monat.Month + "))"));
+                                                        " AND (Jahr < " + Monat.Year + " OR (Jahr = " + Monat.Year + " AND eMonat < " + Monat.Month + "))), 0) + (fpStundenvortrag * 60)" +
+                                                        string.Format(" FROM {0}", RessourceTyp == Mgmt.EinsatzPlanung.RessourceTyp.Mitarbeiter ? "personal WHERE personal.PersID" : "leiharbeiter WHERE leiharbeiter.LeiharbID") + "=" + PersonalID));
 
         }
 
