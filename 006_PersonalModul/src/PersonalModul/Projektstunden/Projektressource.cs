@@ -212,7 +212,7 @@ namespace PersonalModul.Projektstunden
                 // Example: 40 planned, 15 booked gives 25 remaining; this resource keeps 15 and
                 // the split-off one gets 25. With hours over plan, 0 is split off and this one
                 // stays unchanged.
-                SollStunden = SollStunden - verbleibendeStunden;
+                SollStunden = Math.Min(SollStunden, IstStunden);
             }
             else
             {
