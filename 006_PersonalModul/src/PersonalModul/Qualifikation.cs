@@ -130,12 +130,19 @@ namespace PersonalModul
                     else
                     {
                         // Across months of one year: the rest of the start month plus the days of
-                        // the end month, with only the full months in between counted. Example: 20
+                        // the end month, with only the full months in between counted unless the
+                        // end day reaches the start day. Example: 20
                         // Jan to 5 Mar gives 31-20+5 = 16 days and 3-2 = 1 month.
                         tage = DateTime.DaysInMonth(DateVon.Datum.Year, DateVon.Datum.Month) - DateVon.Datum.Day;
                         int mfolge = DateVon.Datum.Month + 1;
                         monate = DateBis.Datum.Month - mfolge;
-                        tage = tage + DateBis.Datum.Day;
+                        if (DateBis.Datum.Day >= DateVon.Datum.Day)
+                        {
+                            monate = monate + 1;
+                            tage = DateBis.Datum.Day - DateVon.Datum.Day;
+                        }
+                        else
+                            tage = tage + DateBis.Datum.Day;
                     }
                 }
                 else
