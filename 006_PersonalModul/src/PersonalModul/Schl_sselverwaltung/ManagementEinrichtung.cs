@@ -74,7 +74,7 @@ namespace PersonalModul.Schlüsselverwaltung
         private ManagementEinrichtung()
         {
             // Without a logged-in user, the instance stays empty: no connection, no lock and no
-            // data. GetEinrichtung still caches it, so later calls get the same empty object.
+            // data. GetEinrichtung does not keep such an instance, so a later call builds a new one.
             this.user = User.Current;
             if (User.Current == null) return;
             dbConn = this.user.Datenbankverbindung;
@@ -309,7 +309,7 @@ namespace PersonalModul.Schlüsselverwaltung
         {
             // A lazy singleton with no locking, so two threads could each build an instance. It is
             // created with whatever user is current on first access.
-            if (einrichtung == null)
+            if (einrichtung == null || einrichtung.user == null)
                 einrichtung = new ManagementEinrichtung();
             return einrichtung;
         }
