@@ -779,8 +779,8 @@ namespace PersonalModul.Schlüsselverwaltung
             // The placeholder serial is the current local time with spaces, dots and colons
             // stripped, so its digits follow the culture's date format; for example "24.12.2023
             // 14:05:09" becomes 2412202314059 with the leading zero of the minute kept. It is
-            // written unquoted, so the database receives it as a number.
-            sql += string.Format("VALUES({0},{1},{2},{3},NULL)", ID, ausstattungsID, (int)Status, System.DateTime.Now.ToString().Replace(" ", "").Replace(".", "").Replace(":", ""));
+            // written as a quoted string, so the database receives it as text.
+            sql += string.Format("VALUES({0},{1},{2},'{3}',NULL)", ID, ausstattungsID, (int)Status, SqlEscape(System.DateTime.Now.ToString().Replace(" ", "").Replace(".", "").Replace(":", "")));
             dbConn.nonquery(sql);
             History.LogDatensatzErstellt();
         }
@@ -822,6 +822,12 @@ namespace PersonalModul.Schlüsselverwaltung
             ausstattung.Schlüssel.Add(this);
             schlüsselID = kopie.schlüsselID;
             ausstattungsID = kopie.ausstattungsID;
+            variantenID = kopie.variantenID;
+            lagervarianteID = kopie.lagervarianteID;
+            lagerobjektID = kopie.lagerobjektID;
+            ausleiheID = kopie.ausleiheID;
+            quellLagerplatzID = kopie.quellLagerplatzID;
+            lagerplatzID = kopie.lagerplatzID;
             Bezeichnung = kopie.Bezeichnung;
             Seriennummer = kopie.Seriennummer;
             Charge = kopie.Charge;
@@ -858,9 +864,8 @@ namespace PersonalModul.Schlüsselverwaltung
                     if (!reader.Read())
                         throw new ZephirRecordNotFoundException(Sprachtools.Translate("Keine Datensätze gefunden!"));
 
-                    // GetInt16 reads AusstattungID as a 16-bit value, so IDs above 32767 cannot be
-                    // read this way.
-                    ausstattungsID = reader.GetInt16("AusstattungID");
+                    // AusstattungID is read as a full integer value; a missing value gives 0.
+                    ausstattungsID = reader.GetNullsafeInt("AusstattungID", 0);
                     Seriennummer = reader.GetString("aSeriennummer");
                     Charge = reader.GetString("aCharge");
                     Bezeichnung = reader.GetString("aBez");
