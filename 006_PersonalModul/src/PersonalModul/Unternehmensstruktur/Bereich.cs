@@ -437,7 +437,8 @@ namespace PersonalModul.Unternehmensstruktur
                 });
                 // The address is saved in the same transaction, so a failure rolls back the unit
                 // row as well.
-                Anschrift.Save();
+                if (Anschrift != null)
+                    Anschrift.Save();
                 dbConn.Commit_OBSOLETE();
                 isModified = false;
                 isNew = false;
@@ -499,8 +500,8 @@ namespace PersonalModul.Unternehmensstruktur
         {
             if (bereichID == 0)
                 VerweisManager.SendMessage(Sprachtools.Translate("Standardbereich"));
-            dbConn.UpdateValues("bereiche", "BereicheID=" + bereichID, new Parameter("aBez", newlabel));
             Bezeichnung = newlabel;
+            dbConn.UpdateValues("bereiche", "BereicheID=" + bereichID, new Parameter("aBez", jsonBezeichnung.JSON));
             isModified = true;
         }
 
@@ -790,7 +791,7 @@ namespace PersonalModul.Unternehmensstruktur
                 temp.AddChild(old.Bezeichnung, old.typID, old.WährungID, old.EnergieTarif, old.EigeneAnschrift, old.Niederlassungstyp, old.Anschrift, !(old.Niederlassung.ID == ziel.Niederlassung.ID), old.Email, old.Web);
                 // Links-Rechts-Werte werden vom AddChild-Knoten übernommen.
                 old.left = temp.left; old.right = temp.right;
-                if (old.Niederlassung.ID != ziel.Niederlassung.ID) old.AnschriftID = temp.AnschriftID;
+                if (old.Niederlassung.ID != ziel.Niederlassung.ID) { old.AnschriftID = temp.AnschriftID; temp.EigeneAnschrift = false; }
                 old.Save();
 
                 //Der davor erzeugte Knoten wird entfernt
@@ -806,7 +807,7 @@ namespace PersonalModul.Unternehmensstruktur
                     // Links-Rechts-Werte werden vom AddChild-Knoten übernommen.
                     old.left = temp.left;
                     old.right = temp.right;
-                    if (old.Niederlassung.ID != ziel.Niederlassung.ID) old.AnschriftID = temp.AnschriftID;
+                    if (old.Niederlassung.ID != ziel.Niederlassung.ID) { old.AnschriftID = temp.AnschriftID; temp.EigeneAnschrift = false; }
                     old.Save();
                     temp.Delete();
                 }
