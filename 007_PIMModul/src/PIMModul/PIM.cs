@@ -35,12 +35,12 @@ namespace PIMModul
             //Termineinträge laden
             TerminEinträge list = new TerminEinträge(UserID, DatumVon);
             // Matches appointments that start inside the range, or that start on or before
-            // DatumVon and end on or after DatumBis. The second condition catches appointments
-            // spanning the whole range.
+            // DatumVon and end on or after DatumVon. The second condition catches appointments
+            // that begin before the range and reach into it.
             string query = "SELECT terminID from termine where bDeleted=0"
                   + String.Format(" and userID={0}", UserID)
                   + " and (dateDatum >= '" + DbConnection.DateTimeToDBString(DatumVon.Date) + "' and datedatum <='" + DbConnection.DateTimeToDBString(DatumBis.Date) + "'"
-                  + "OR dateDatum <= '" + DbConnection.DateTimeToDBString(DatumVon.Date) + "' and dateDatumBis >= '" + DbConnection.DateTimeToDBString(DatumBis.Date) + "')";
+                  + "OR dateDatum <= '" + DbConnection.DateTimeToDBString(DatumVon.Date) + "' and dateDatumBis >= '" + DbConnection.DateTimeToDBString(DatumVon.Date) + "')";
             if (NurNichtErledigteTermine)
             {
                 query += " AND bErledigt=0";
