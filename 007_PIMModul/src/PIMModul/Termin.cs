@@ -306,8 +306,9 @@ namespace PIMModul
 						dbConn.nonquery("UPDATE fahrzeugerinnerung SET eAnzeigen = 0 WHERE FahrzeugErinnerungID =" + FahrzeugerinnerungID);
 					}
 				}
-				// Linked follow-ups are detached by clearing OriginTerminID, so none of them
-				// points at a removed origin.
+				// When this is an origin, its follow-ups are detached by clearing OriginTerminID,
+				// so none of them points at a removed origin.
+				if (OriginTerminID == 0)
 				foreach (Termin item in VerknüpfteTermine)
 				{
 					item.OriginTerminID = 0;
