@@ -165,10 +165,11 @@ namespace PIMModul
                     foreach (Termin test in terminEinträge.Termine)
                     {
                         // Boundaries are inclusive, so an appointment starting exactly when
-                        // another ends still counts as overlapping. The same-ID exclusion applies
-                        // only to the end-time test.
-                        if ((t.TerminBeginn >= test.TerminBeginn && t.TerminBeginn <= test.TerminEnde) ||
-                            (t.TerminEnde >= test.TerminBeginn && t.TerminEnde <= test.TerminEnde && test.ID != t.ID))
+                        // another ends still counts as overlapping. The appointment itself is
+                        // excluded from the check.
+                        if (test.ID != t.ID && ((t.TerminBeginn >= test.TerminBeginn && t.TerminBeginn <= test.TerminEnde) ||
+                            (t.TerminEnde >= test.TerminBeginn && t.TerminEnde <= test.TerminEnde) ||
+                            (t.TerminBeginn <= test.TerminBeginn && t.TerminEnde >= test.TerminEnde)))
                             throw new ApplicationException(Sprachtools.Translate(
                                 "Dieser Termin überschneidet sich mit Termin:\n\nDatum : {0}"
                                 + "\nUhrzeit: {1} Uhr bis {2} Uhr\n\nDieser Termin kann nicht an Benutzer '{3}' gesendet werden.",
