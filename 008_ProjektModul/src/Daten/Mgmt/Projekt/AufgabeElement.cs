@@ -235,9 +235,9 @@ namespace Daten.Mgmt.Projekt
 			if (Bis != null) s += " AND a.dateStart <=" + DbTools.ValueToDBValue(Bis);
 
 			// The IN list comes from the status cache. If no status is marked as closed, the list
-			// is empty.
+			// holds only -1.
 			if (!MitGeschlossenenAufgaben)
-				s += " AND a.AufgabenStatusID NOT IN(" + String.Join(",", Aufgabenstatus.Cache.LoadAll().Where(w => w.AufgabeGeschlossen).Select(st => st.ID)) + ")";
+				s += " AND a.AufgabenStatusID NOT IN(" + String.Join(",", Aufgabenstatus.Cache.LoadAll().Where(w => w.AufgabeGeschlossen).Select(st => st.ID.ToString()).Concat(new[] { "-1" })) + ")";
 
 			if (Status != null)
 				s += " AND a.AufgabenStatusID = " + Status.ID;
