@@ -76,6 +76,11 @@ namespace Daten.Mgmt.Projekt
         public void Save()
         {
             // Elements built from raw IDs have no project resource, so nothing is saved for them.
+            // Changed target hours are copied to the project resource and mark it modified.
+            if (Projektressource != null && Projektressource.SollStunden != SollStunden) {
+                Projektressource.SollStunden = SollStunden;
+                Projektressource.SetModified();
+            }
             Projektressource?.Save(true);
         }
 
