@@ -149,14 +149,20 @@ namespace ProjektModul.Drucken
             }
             else
             {
-                // projekte is a field and is not reset. Each further call of CreateDataSet appends
-                // the projects again.
-                projekte.Add(AktProjekt);
+                // projekte is a field. It is replaced on each call of CreateDataSet so that only
+                // the selected project is printed.
+                projekte = new List<Projekt> { AktProjekt };
             }
 
             // Every table is created even when its section is switched off. The report and the
             // copy below then always find all six tables, possibly empty. The project list must
             // already be filled at this point.
+            dsProjekt.Tables.Clear();
+            dsKontakt.Tables.Clear();
+            dsTermin.Tables.Clear();
+            dsBeleg.Tables.Clear();
+            dsZeit.Tables.Clear();
+            dsGesamtZeit.Tables.Clear();
             InitDsProjekt();
             InitDsKontakt();
             InitDsTermin();
