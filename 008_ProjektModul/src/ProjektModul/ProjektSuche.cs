@@ -34,7 +34,7 @@ namespace ProjektModul
 		}
 
 		/// <summary>
-		/// Returns only the SQL text. An unknown SuchArt adds no search condition after the
+		/// Returns only the SQL text. An unknown SuchArt adds no search condition; 0=0 follows the
 		/// trailing AND.
 		/// </summary>
 		public static string Suchen(string Search, string SuchArt, bool Aktive, bool Offene, bool Abgeschlossene, Mitarbeiter Bearbeiter, ZephirDate Von, ZephirDate Bis)
@@ -66,6 +66,10 @@ namespace ProjektModul
 				sql = sql + SucheToolkit.GetSuchString(new string[] {"pr.dateAbschluss"}, Search);
 			else if(SuchArt == Volltext)
 				sql = sql + SucheToolkit.GetSuchString(new string[] {"pr.aBeschreibung"}, Search);
+			else if(SuchArt == ProjektSuche.Bearbeiter)
+				sql = sql + SucheToolkit.GetSuchString(new string[] {"p.aVName","p.aName"}, Search);
+			else
+				sql = sql + " 0=0 ";
 
 			if (Bearbeiter != null)
 				sql = sql + " AND p.PersID = " + Bearbeiter.ID;
