@@ -803,9 +803,8 @@ namespace PPS.Einrichtung
 		{
 			get
 			{
-				// The setter is inverted (false sets the bit) but the getter is not. Setting a
-				// value therefore reads back as its negation.
-				return (this.optionen & ARTIKELTYP) == ARTIKELTYP;
+				// Inverted bit: a set ARTIKELTYP means false.
+				return (this.optionen & ARTIKELTYP) != ARTIKELTYP;
 			}
 			set
 			{
@@ -1659,7 +1658,7 @@ namespace PPS.Einrichtung
 					p.Add(new DatabaseLibrary.Parameter("aFLnotiz", this.flNotiz));
 				this.dbConn.InsertValues("PPSEinrichtung", p.ToArray());
 
-				user.SetBoolValue("", "UBGtechSpeichernWarnung", BearbBaugrupp);
+				user.SetBoolValue("PPS.Planung.Technologien.TechnologieEditForm", "UBGtechSpeichernWarnung", BearbBaugrupp);
 				user.SetBoolValue("PPS.Fertigungsaufträge.ProduktionbedarfListen", "bPositionsnameStattArtikelname", IsPositionsnameStattArtikelname);
 				// The row version is bumped inside the transaction, so other instances detect the
 				// change through VersionChanged.
