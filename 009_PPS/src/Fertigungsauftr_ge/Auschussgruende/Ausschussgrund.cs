@@ -54,7 +54,7 @@ namespace PPS.Fertigungsaufträge.Auschussgruende
         string aBezAG = "";
         string code = "";
         /// <summary>
-        /// The load constructor does not read aText. Save therefore writes this value unless
+        /// The load constructor reads aText. For a new record Save writes this value unless
         /// ATextAG was set beforehand.
         /// </summary>
         string aTextAG = "first time";
@@ -206,6 +206,7 @@ namespace PPS.Fertigungsaufträge.Auschussgruende
                 {
                     Code = reader.GetNullsafeString("aCode");
                     Bezeichnung = reader.GetNullsafeString("aBez");
+                    ATextAG = reader.GetNullsafeString("aText");
 
                     sprachenAGID = reader.GetNullsafeInt("TexteID", 0);
                     sprachenAGTextID = reader.GetNullsafeInt("spAGTexteID", 0);
@@ -253,10 +254,9 @@ namespace PPS.Fertigungsaufträge.Auschussgruende
                 }
                 if (SprachenAGText != null)
                 {
+                    SprachenAGText.Save();
                     parameters.Add(new Parameter("spAGTexteID", DbConnection.NullsafeInt(sprachenAGText.ID)));
 
-
-                    SprachenAGText.Save();
                 }
                 if (isnew)
                 {
