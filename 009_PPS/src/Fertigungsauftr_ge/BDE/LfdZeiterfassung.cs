@@ -394,9 +394,9 @@ namespace PPS.Fertigungsaufträge.BDE
 		{
 			using (var reader = DbConnection.Current.getResultReaderEx("SELECT FAPZID FROM fertigungsauftragpositionzeiterfassung WHERE PositionID=" + fap.ID.ToString()))
 			{
-				// Only the first recording of the position is ended, although several employees
+				// Every recording of the position is ended, since several employees
 				// can record on the same position.
-				if (reader.Read())
+				while (reader.Read())
 				{
 					LfdZeiterfassung ze = new LfdZeiterfassung { id = reader.GetInt32("FAPZID") };
 					ze.Load();
@@ -603,15 +603,15 @@ namespace PPS.Fertigungsaufträge.BDE
 			if (deleted)
 				throw new ApplicationException(Sprachtools.Translate("Objekt wurde gelöscht."));
 
+			// Only one recording per position, employee and machine may exist; a second insert
+			// for the same combination is refused.
+			if (isnew && GetID(fapID, mitarbeiter, maschine) != 0)
+				throw new InvalidOperationException(Sprachtools.Translate("Zu einer Fertigungsauftragsposition darf nicht mehr als eine Zeitmessung gleichzeitig erfolgen."));
+
 			dbConn.BeginTransaction_OBSOLETE();
 
 			if (isnew)
 			{
-				// Only one recording per position, employee and machine may exist; a second insert
-				// for the same combination is refused.
-				if (GetID(fapID, mitarbeiter, maschine) != 0)
-					throw new InvalidOperationException(Sprachtools.Translate("Zu einer Fertigungsauftragsposition darf nicht mehr als eine Zeitmessung gleichzeitig erfolgen."));
-
 				id = dbConn.InsertValues_ID(tab.TableName,
 												new Parameter(tab.PositionID.ColumnName, fapID),
 												new Parameter(tab.Mitarbeiter.ColumnName, mitarbeiter),
