@@ -336,7 +336,8 @@ namespace PPS.Fertigungsaufträge
 					strRet[0] = tbResult[0].ToString();
 					int sprachID = Mandant.Current.SprachID;
 					var tbTexteTab = this.dbConn.getSingleRow("SELECT aText FROM sprachtext WHERE TexteID=" + Convert.ToInt32(tbResult[1]).ToString() + " AND SprachID=" + sprachID.ToString());
-					strRet[1] = RichTextConverter.ConvertToTextIfNot(tbTexteTab[0].ToString());
+					if (tbTexteTab != null && tbTexteTab[0] != null)
+						strRet[1] = RichTextConverter.ConvertToTextIfNot(tbTexteTab[0].ToString());
 				}
 
 				return strRet;

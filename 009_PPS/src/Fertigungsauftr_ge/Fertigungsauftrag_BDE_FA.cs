@@ -544,7 +544,8 @@ namespace PPS.Fertigungsaufträge
                     int SprachID = Mandant.Current.SprachID;
                     //AGSprachVarbez
                     il = dbConn.getSingleRow("SELECT aText FROM sprachtext WHERE TexteID=" + Convert.ToInt32(il[1]).ToString() + " AND SprachID=" + SprachID.ToString());
-                    s[1] = RichTextConverter.ConvertToTextIfNot(il[0].ToString());
+                    if (il != null && il[0] != null)
+                        s[1] = RichTextConverter.ConvertToTextIfNot(il[0].ToString());
                 }
 
                 return s;
