@@ -595,8 +595,8 @@ namespace PPS.Fertigungsaufträge.Disposition.Programmgesteuert
             {
                 //bereits archivierte Vorschläge übernehmen
                 using (IDataReaderEx myReader = dbConn.getResultReaderEx(
-                    "SELECT t.aArtikelbezeichnung,e.* FROM techposmatzuordnung t " +
-                    "JOIN entnahmevorschlag e ON e.MatPosID=t.TechposmatzuordnungID AND e.FapID=" + FapID))
+                    "SELECT COALESCE(t.aArtikelbezeichnung,'') AS aArtikelbezeichnung,e.* FROM entnahmevorschlag e " +
+                    "LEFT JOIN techposmatzuordnung t ON e.MatPosID=t.TechposmatzuordnungID WHERE e.FapID=" + FapID))
                 {
                     while (myReader.Read())
                     {
@@ -652,8 +652,8 @@ namespace PPS.Fertigungsaufträge.Disposition.Programmgesteuert
                 }
 
 
-                // Deletion is keyed on FapID alone, so proposals left out by the join above are
-                // deleted too, as soon as at least one proposal was archived.
+                // Deletion is keyed on FapID alone; every proposal of the item was archived above,
+                // so the live rows are deleted as soon as at least one proposal was archived.
                 if (vorschlagsArchivUsed)
                     dbConn.DeleteMultipleRows("entnahmevorschlag", "FapID=" + FapID);
                 if (zuoArchivUsed)
