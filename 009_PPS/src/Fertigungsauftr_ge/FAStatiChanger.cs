@@ -361,7 +361,7 @@ namespace PPS.Fertigungsaufträge
         /// </summary>
         public static void artikelInProduktionRücksetzen(Fertigungsauftrag fa)
         {
-            if (fa.HauptPosition.WaWiArtikel != null)
+            if (fa.HauptPosition != null && fa.HauptPosition.WaWiArtikel != null)
             {
                 DatabaseLibrary.DataReaderEx reader = DatabaseLibrary.DbConnection.Current.getResultReaderEx(
                     "SELECT LagerplanungID FROM lagerplanung "
