@@ -623,7 +623,7 @@ namespace PPS.Fertigungsaufträge
 					{
 						if (!Belz.IsDummy)
 						{
-							dbConn.InsertValues_ID("FeAuftragBelegzuordnung", new Parameter("FeAuftragID", ID), new Parameter("WawiBelegID", Belz.BelegID), new Parameter("VariantenID", Belz.VarianteID), new Parameter("KundenID", Belz.KundenID), new Parameter("BestellungArtikelPositionenID", Belz.BestellungArtikelPositionenID), new WertParameter("fpMenge", Belz.Menge), new EinheitParameter("fpMengeWE", Belz.Menge), new WertParameter("fpMengeZusatz", Belz.ZusatzMenge), new EinheitParameter("fpMengeZusatzWE", Belz.ZusatzMenge));
+							Belz.ID = dbConn.InsertValues_ID("FeAuftragBelegzuordnung", new Parameter("FeAuftragID", ID), new Parameter("WawiBelegID", Belz.BelegID), new Parameter("VariantenID", Belz.VarianteID), new Parameter("KundenID", Belz.KundenID), new Parameter("BestellungArtikelPositionenID", Belz.BestellungArtikelPositionenID), new WertParameter("fpMenge", Belz.Menge), new EinheitParameter("fpMengeWE", Belz.Menge), new WertParameter("fpMengeZusatz", Belz.ZusatzMenge), new EinheitParameter("fpMengeZusatzWE", Belz.ZusatzMenge));
 							Belz.IsNew = false;
 
 							if (Daten.Basis.Dms.VerweisManager.Instanz.EcoDMSEingestellt)
@@ -675,9 +675,8 @@ namespace PPS.Fertigungsaufträge
 		public void CopyDoks(Fertigungsauftrag FA)
 		{
 			dbConn.BeginTransaction_OBSOLETE();
-			// The query reads the document rows of FA's technology, but the copied files below use
-			// this order's OriginalTechnologieID. Both refer to the same technology only when FA
-			// is this order.
+			// The query reads the document rows of FA's technology, and the copied files below
+			// come from the folder of that same technology.
 			IDataReaderEx reader = dbConn.getResultReaderEx("select * from technologiedokumente where dokumentenid = " + FA.OriginalTechnologieID);
 			while (reader.Read())
 			{
@@ -698,9 +697,9 @@ namespace PPS.Fertigungsaufträge
 				feDokPath += "\\";
 			}
 			String[] files = new String[0];
-			if (Directory.Exists(artikelPath + OriginalTechnologieID))
+			if (Directory.Exists(artikelPath + FA.OriginalTechnologieID))
 			{
-				files = Directory.GetFiles(artikelPath + OriginalTechnologieID);
+				files = Directory.GetFiles(artikelPath + FA.OriginalTechnologieID);
 				if (!Directory.Exists(feDokPath + ID))
 				{
 					Directory.CreateDirectory(feDokPath + ID);
