@@ -505,7 +505,7 @@ namespace PPS.Fertigungsaufträge
         private void DeleteUnteraufträge(Fertigungsauftrag Unterauftrag)
         {
             // Depth first: deeper sub-orders are processed before their parent. A started
-            // sub-order is kept, and its parent is cut from the tree instead.
+            // sub-order is kept, and it is cut from the tree instead.
             foreach (Fertigungsauftrag ua in Unterauftrag.UnterAufträge)
             {
                 DeleteUnteraufträge(ua);
@@ -513,7 +513,7 @@ namespace PPS.Fertigungsaufträge
                 if ((int)ua.Status == (int)FertigungsauftragStatus.Eingesteuert)
                 {
                     message.Append("Unterauftrag \"" + ua.VolleNummer + "\" konnte wegen Status \"" + ua.Status.ToString() + "\" nicht gelöscht werden.\r\n");
-                    Unterauftrag.CutFromRoot();
+                    ua.CutFromRoot();
                 }
                 else
                 {
@@ -539,6 +539,7 @@ namespace PPS.Fertigungsaufträge
                 if ((int)ua.Status == (int)FertigungsauftragStatus.Eingesteuert)
                 {
                     message.Append("Unterauftrag \"" + ua.VolleNummer + "\" konnte wegen Status \"" + ua.Status.ToString() + "\" nicht gelöscht werden.\r\n");
+                    ua.CutFromRoot();
                 }
                 else
                 {
