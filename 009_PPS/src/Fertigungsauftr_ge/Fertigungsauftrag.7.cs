@@ -81,7 +81,8 @@ namespace PPS.Fertigungsaufträge
                     if (IsNew)
                     {
                         AngelegtAm = new ZephirDate(dbConn.GetDateTime());
-                        HauptPosition.Lagerplatz = hlagerplatz;
+                        if (TechKopie)
+                            HauptPosition.Lagerplatz = hlagerplatz;
                     }
                     if (langText == null)
                     {
@@ -476,9 +477,11 @@ namespace PPS.Fertigungsaufträge
                 VerweisManager.Instanz.ResumeProgressbar_OBSOLETE(null);
                 return false;
             }
+            bool imEditmode = false;
             try
             {
                 Ua.QueryEditmode();
+                imEditmode = true;
                 // The progress bar is paused while a message or dialog is shown and resumed
                 // afterwards, so they do not overlap.
                 VerweisManager.Instanz.SuspendProgressbar_OBSOLETE();
@@ -519,7 +522,7 @@ namespace PPS.Fertigungsaufträge
                 // Sub-orders are created only after the sub-order itself has been saved.
                 Ua.CreateUnteraufträge(true, true);
             }
-            catch (ApplicationException)
+            catch (ApplicationException) when (!imEditmode)
             {
                 VerweisManager.Instanz.SuspendProgressbar_OBSOLETE();
                 VerweisManager.SendMessage_OBSOLETE(Sprachtools.Translate("Auftrag {0} wird bereits bearbeitet und kann deshalb nicht synchronisert werden.", Ua.VolleNummer), Sprachtools.Translate("Synchronisation"), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
