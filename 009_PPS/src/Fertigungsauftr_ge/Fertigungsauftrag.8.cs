@@ -326,7 +326,7 @@ namespace PPS.Fertigungsaufträge
           {
             int TechID;
             // existiert der Unterauftrag schon?
-            if (this.UnterAuftragID(ID, BGPos.MatZuOrdnungID, TempID, out TechID) != 0)
+            if (this.UnterAuftragID(ID, BGPos.MatZuOrdnungID, TempID, out TechID) == 0)
             {
               try
               {
