@@ -369,8 +369,8 @@ namespace PPS.Fertigungsaufträge
 
                 if (this.werkbereich == null)
                 {
-                    // Built once from the ID and then kept; the setter replaces the object but
-                    // leaves werkbereichID as it is.
+                    // Built once from the ID and then kept; the setter replaces the object and
+                    // sets werkbereichID to match.
                     this.werkbereich = new PPS.Organisationseinheiten.Werkbereich(this.werkbereichID);
                 }
 
@@ -379,6 +379,7 @@ namespace PPS.Fertigungsaufträge
             set
             {
                 this.werkbereich = value;
+                this.werkbereichID = value == null ? 0 : value.ID;
             }
         }
 
@@ -591,7 +592,7 @@ namespace PPS.Fertigungsaufträge
                                 // Counted once per operation that has at least one worker, group
                                 // or pool; the break keeps several workers from adding the same
                                 // time twice.
-                                if (zeitobjekt.TMP != null && fapAG.TechPosition.MengeVar != 0)
+                                if (zeitobjekt.TWP != null && fapAG.TechPosition.MengeVar != 0)
                                     weAKZeit.Wert += (fapAG.SollAgDurchläufe / fapAG.TechPosition.MengeVar) * zeitobjekt.TWP.Convert(sekunde).Wert;
 
                                 break; // Filter
@@ -627,7 +628,10 @@ namespace PPS.Fertigungsaufträge
             {
                 WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit zeit = new WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit(sekunde);
 
-                // Unlike AKZeit and MaschZeit, this getter does not check HauptPosition for null.
+                // Like AKZeit and MaschZeit, this getter returns zero seconds without a main position.
+                if (HauptPosition == null)
+                    return zeit;
+
                 foreach (FertigungsauftragPosition fapAG in HauptPosition.UnterPositionen)
                 {
                     if (fapAG.Typ == FapTyp.Arbeitsgang && fapAG.IstEigenfertigung)
