@@ -272,10 +272,10 @@ namespace PPS.Fertigungsaufträge
 							var LagerEinzelobjekt = LEObjekte[_LEO];
 							var EntnahmeEinzelobjekte = new ArrayList { LagerEinzelobjekt };
 							var LEOMenge = new WertEinheit(Basisartikel.VkEinheitZuPpsEinheit(LagerEinzelobjekt.Menge), Basisartikel.PPSEinheit);
-							if (LEOMenge.Wert <= 0)
+							if (LEOMenge.Wert <= 0 && _LEO != LEObjekte.Count - 1)
 							{
-								// Empty or negative lots are skipped. If the last lot is skipped,
-								// the remainder is never assigned.
+								// Empty or negative lots are skipped, except the last lot, which
+								// always takes the remainder.
 								continue;
 							}
 
