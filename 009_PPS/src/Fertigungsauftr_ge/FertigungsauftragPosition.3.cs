@@ -132,9 +132,9 @@ namespace PPS.Fertigungsaufträge
                 {
                     var mas = new Maschine(res.Ressource.ID);
                     if (res.Bearbeiter) ZeitErfassen(NullsafeWerteinheitZeit(ag.Eigenleistung.Zeitobjekt.TMP) * SollAgDurchläufe * sollMengenFaktor, null, mas, false);
-                    // Unlike the worker and pool branches, machine setup time here is also scaled
-                    // by the quantity factor.
-                    if (res.Einrichter) ZeitErfassen(NullsafeWerteinheitZeit(ag.Eigenleistung.Zeitobjekt.TS) * sollMengenFaktor, null, mas, true);
+                    // As in the worker and pool branches, machine setup time is booked once,
+                    // unscaled.
+                    if (res.Einrichter) ZeitErfassen(NullsafeWerteinheitZeit(ag.Eigenleistung.Zeitobjekt.TS), null, mas, true);
                 }
                 else if (res.Ressource.FapTyp == FapTyp.Maschinenpool)
                 {
