@@ -248,7 +248,7 @@ namespace PPS.Fertigungsaufträge
                 var tmp = new decimal();
                 if (this.IstFremdfertigung == true)
                 {
-                    if (fremdleistungen.Count > 0)
+                    if (Fremdleistungen.Count > 0)
                     {
                         foreach (PPS.Fertigungsaufträge.Fremdleistung.Fremdleistung fl in this.Fremdleistungen)
                         {
@@ -457,7 +457,7 @@ namespace PPS.Fertigungsaufträge
                 }
                 // The stock is converted from the sales unit into the production unit of the
                 // article.
-                return new WertEinheit(WaWiArtikel.BasisArtikel.VkEinheitZuPpsEinheit(tmp), WaWiArtikel.BasisArtikel.PPSEinheit);
+                return WaWiArtikel == null ? null : new WertEinheit(WaWiArtikel.BasisArtikel.VkEinheitZuPpsEinheit(tmp), WaWiArtikel.BasisArtikel.PPSEinheit);
             }
         }
 
