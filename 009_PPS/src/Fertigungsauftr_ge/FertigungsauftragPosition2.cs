@@ -403,11 +403,11 @@ namespace PPS.Fertigungsaufträge
                   }
                }
             }
-            // For material and non-main technology positions, the comparison is reversed: the
-            // position is open when the actual quantity exceeds the target.
+            // For material and non-main technology positions, the position is open when its
+            // target exceeds its actual quantity.
             if (Typ == FapTyp.Material || (Typ == FapTyp.Technologie && !IstHauptPosition))
             {
-               return SollGesamtmenge < fpIstMenge;
+               return SollGesamtmenge > fpIstMenge;
             }
             return false;
          }
