@@ -196,10 +196,9 @@ namespace PPS.Fertigungsaufträge
 								}
 								catch (Exception)
 								{
-									// A failed query rolls back the connection's open transaction
-									// and reports that no care is needed.
-									dbConn.Rollback_OBSOLETE();
-									return false;
+									// A failed query is passed on to the caller, which owns the
+									// open transaction.
+									throw;
 								}
 						
 						}
