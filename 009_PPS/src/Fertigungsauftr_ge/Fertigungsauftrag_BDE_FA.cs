@@ -45,6 +45,7 @@ namespace PPS.Fertigungsaufträge
             // One connection is used for the whole close so that sub-order closing, balancing,
             // stock entry and the status change commit or roll back together.
             DbConnection DBConn = DbConnection.Current;
+            bool mTransaktionGestartet = false;
 
             try
             {
@@ -55,21 +56,6 @@ namespace PPS.Fertigungsaufträge
                 // main position receives them.
                 if (vHauptPos == null || vLetztePos == null)
                     throw new Exception(Sprachtools.Translate("Erste oder letzte Fertigungsauftragposition sind fehlerhaft."));
-
-                //Alle Unteraufträge AUTOMATISCH vorher abschliessen!
-                //(obwohl diese nur andächlich sind und zur Laufzeit neu berechnet werden könnten)
-                if (UnterAufträge.Count > 0)
-                {
-                    foreach (Fertigungsauftrag FA in UnterAufträge)
-                    {
-                        // Only released (Eingesteuert) sub-orders are closed; sub-orders in any
-                        // other status are left as they are.
-                        if (FA.Status == FertigungsauftragStatus.Eingesteuert)
-                        {
-                            FA.Abschliessen(true);
-                        }
-                    }
-                }
 
                 //falls keine Vorkalk vorhanden war (durch falsches Einsteuern o.ä.)
                 if (Vorkalkulation == null)
@@ -92,6 +78,23 @@ namespace PPS.Fertigungsaufträge
                 // unless SelbstAbschließen is set.
                 QueryEditmode();
                 DBConn.BeginTransaction_OBSOLETE();
+                mTransaktionGestartet = true;
+
+                //Alle Unteraufträge AUTOMATISCH vorher abschliessen!
+                //(obwohl diese nur andächlich sind und zur Laufzeit neu berechnet werden könnten)
+                if (UnterAufträge.Count > 0)
+                {
+                    foreach (Fertigungsauftrag FA in UnterAufträge)
+                    {
+                        // Only released (Eingesteuert) sub-orders are closed; sub-orders in any
+                        // other status are left as they are.
+                        if (FA.Status == FertigungsauftragStatus.Eingesteuert)
+                        {
+                            FA.Abschliessen(true);
+                        }
+                    }
+                }
+
                 ArrayList AusgleichsMenge = new ArrayList();
                 try
                 {
@@ -270,7 +273,7 @@ namespace PPS.Fertigungsaufträge
                         else
                             vHauptPos.Einlagern(mEinlagerMenge, vHauptPos.Lagerplatz);
                     }
-                    catch { }
+                    catch { throw; }
                     vHauptPos.SetModified();
                 }
                 #endregion
@@ -295,7 +298,8 @@ namespace PPS.Fertigungsaufträge
             {
                 // Any exception undoes everything written since BeginTransaction, including closed
                 // sub-orders, and returns false.
-                DBConn.Rollback_OBSOLETE();
+                if (mTransaktionGestartet)
+                    DBConn.Rollback_OBSOLETE();
                 VerweisManager.SendException(Ex);
                 return false;
             }
