@@ -407,7 +407,7 @@ namespace PPS.Fertigungsaufträge.Fremdleistung
                         {
                             WaWi.Belege.Base.BasisArtikelPosition BeistellPos = new BasisArtikelPosition(Beleg, O.Typ == BeistellartikelObjektTyp.HalbzeugZurück ? PositionsTyp.AusgangslagerAnforderung : PositionsTyp.Artikel, true);
                             BeistellPos.Save();
-                            BeistellPos = BeistellartikelObjekt2BasisArtikelPosition(BeistellPos, O, Beleg, SSlEK, ArtPos.Menge);
+                            BeistellPos = BeistellartikelObjekt2BasisArtikelPosition(BeistellPos, O, Beleg, SSlEK, MengePPS);
                             if (!WaWiEinrichtung.GetEinrichtung().LagerplanungErstNachBelegabschluss || Beleg.Abgeschlossen) BeistellPos.Lagerplanung_buchen(true, false);
                             Belege.SerialTest(BeistellPos);
                             Beleg.SetModified();
@@ -434,10 +434,9 @@ namespace PPS.Fertigungsaufträge.Fremdleistung
 
                 }
             }
-            catch (ApplicationException e)
+            catch (Exception e)
             {
-                // Only ApplicationException rolls back here. Other exceptions still reach the
-                // finally block, but the transaction is left open.
+                // Any exception rolls back here, before the finally block runs.
                 if (AufrufAusPPS) DbConnection.Current.Rollback_OBSOLETE();
                 throw e;
             }
@@ -885,9 +884,10 @@ namespace PPS.Fertigungsaufträge.Fremdleistung
                 DbConnection.Current.Commit_OBSOLETE();
                 return true;
             }
-            catch (ApplicationException e)
+            catch (Exception e)
             {
                 DbConnection.Current.Rollback_OBSOLETE();
+                try { Pos.Beleg.LeaveEditmode(); } catch { }
                 throw e;
             }
         }
