@@ -180,9 +180,8 @@ namespace PPS.Fertigungsaufträge
                 gfap.res_IstEinrichter = reader.GetInt16("ReseIstEinrichter") == 1;
                 gfap.res_IstBearbeiter = reader.GetInt16("ReseIstBearbeiter") == 1;
                 gfap.attrib = reader.GetInt16("eAttrib");
-                // The price is read as Int32 although Save writes a decimal, so any fractional
-                // part held in the column is not expected back here.
-                gfap.mat_EKPproPPSEinheit = reader.GetInt32("MatEKPproPPSEinheit");
+                // The price is read as decimal, matching what Save writes.
+                gfap.mat_EKPproPPSEinheit = reader.GetDecimal("MatEKPproPPSEinheit");
                 // The column packs two flags: bit value 1 marks a subassembly, 2 marks "show
                 // anyway", and 3 sets both. Save builds the same encoding, so the two must stay in
                 // step.
@@ -190,12 +189,11 @@ namespace PPS.Fertigungsaufträge
                 gfap.mat_TrotzdemAnzeigen = reader.GetInt16("MateIstBaugruppe") == 2 || reader.GetInt16("MateIstBaugruppe") == 3;
                 gfap.ag_IstEL = reader.GetInt16("ageIstEL") == 1;
 
-                // The cost fields and the scrap rate are likewise read as Int32 and widened to
-                // decimal.
-                gfap.kostenFix = reader.GetInt32("fpKostenFix");
-                gfap.kostenVarBearb = reader.GetInt32("fpKostenVarBearb");
-                gfap.kostenVarRüst = reader.GetInt32("fpKostenVarRuest");
-                gfap.ausschuss = reader.GetInt32("fpAusschuss");
+                // The cost fields and the scrap rate are likewise read as decimal.
+                gfap.kostenFix = reader.GetDecimal("fpKostenFix");
+                gfap.kostenVarBearb = reader.GetDecimal("fpKostenVarBearb");
+                gfap.kostenVarRüst = reader.GetDecimal("fpKostenVarRuest");
+                gfap.ausschuss = reader.GetDecimal("fpAusschuss");
                 gfap.kurzText = reader.GetNullsafeString("aKurzText");
 
                 gfap.lagerplatzid = reader.GetNullsafeInt("lagerplatzid", 0);
@@ -312,6 +310,7 @@ namespace PPS.Fertigungsaufträge
             {
                 this.technologieID = zuLöschendeFAP.StammtechnologieID;
                 mat_IstBaugruppe = true;
+                this.mat_EKPproPPSEinheit = 0M;
                 var kal = zuLöschendeFAP.Auftrag.Vorkalkulation;
                 if (kal != null)
                 {
@@ -338,6 +337,7 @@ namespace PPS.Fertigungsaufträge
                 }
                 else
                 {
+                    this.mat_EKPproPPSEinheit = 0M;
                     var kal = zuLöschendeFAP.Auftrag.Vorkalkulation;
                     if (kal != null)
                     {
