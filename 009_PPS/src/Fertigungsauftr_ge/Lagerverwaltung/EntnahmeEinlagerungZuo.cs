@@ -122,7 +122,8 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
 
             neu = true;
             auftragID = AuftragID;
-            this.Auftragsposition = Fap;
+            if (Fap != null)
+                this.Auftragsposition = Fap;
             lagerPlatzID = LagerPlatzID;
             this.Menge = Menge;
             materialentnahmescheinID = 0;
@@ -609,6 +610,7 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
                 new WertEinheit(variante.BasisArtikel.VkEinheitZuPpsEinheit(Menge), variante.BasisArtikel.PPSEinheit))
             {
                 LagerEinzelobjektID = LeoID,
+                positionID = this.positionID,
                 Bearbeiter = Bearbeiter,
                 Bemerkungen = Bemerkungen,
                 Bezeichnung = Bezeichnung,
