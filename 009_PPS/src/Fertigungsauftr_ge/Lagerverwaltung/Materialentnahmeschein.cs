@@ -1203,12 +1203,12 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
             {
               FertigungsauftragPosition fertigungsauftragPosition = FindFap(Fertigungsauftrag.HauptPosition.UnterPositionen, entnahmeEinlagerungZuo.PositionID);
               if (fertigungsauftragPosition == null)
-                return;
+                break;
               entnahmeEinlagerungZuo.Auftragsposition = fertigungsauftragPosition;
             }
             MatZuordnungBase matBgPos = entnahmevorschlag.GetMatBgPos(entnahmeEinlagerungZuo.Auftragsposition.TechPosition);
             if (matBgPos == null)
-              return;
+              break;
             if (matBgPos.VariantenID > 1 && entnahmeEinlagerungZuo.Auftragsposition.WaWiArtikel.BasisArtikel.Bestandführung)
             {
               Variante waWiArtikel = entnahmeEinlagerungZuo.Auftragsposition.WaWiArtikel;
