@@ -209,7 +209,7 @@ namespace PPS.Fertigungsaufträge.ProduktionbedarfListen
                         if (pos.ArtikelID == VarianteID)
                         {
                             ZuKundenBezBeiLieferAdresse = pos.Lieferanschrift.Bezeichnung;
-                            KundenStrasse += pos.Lieferanschrift.Anschrift.Straße ;
+                            KundenStrasse = pos.Lieferanschrift.Anschrift.Straße ;
                             KundenOrt = pos.Lieferanschrift.Anschrift.Ort;
                             KundenPLZ = pos.Lieferanschrift.Anschrift.Plz;
                         }
@@ -297,7 +297,7 @@ WHERE fabz.FEAUftragID = " + FaID;
                             if (belegTyp == BelegTyp.Bestellung)
                                 liefertermin = dr.IsDBNull("bap_dateFaellig2") ? (DateTime?)null : dr.GetDateTime("bap_dateFaellig2");
                             else
-                                liefertermin = !dr.IsDBNull("eap_dateFaellig1") ? dr.GetDateTime("eap_dateFaellig1") : !dr.IsDBNull("bap_dateFaellig2") ? dr.GetDateTime("bap_dateFaellig2") : dr.GetDateTime("bap_dateLieferfrist");
+                                liefertermin = !dr.IsDBNull("eap_dateFaellig1") ? dr.GetDateTime("eap_dateFaellig1") : !dr.IsDBNull("bap_dateFaellig2") ? dr.GetDateTime("bap_dateFaellig2") : dr.IsDBNull("bap_dateLieferfrist") ? (DateTime?)null : dr.GetDateTime("bap_dateLieferfrist");
 
                             int bestellungAPPosID = dr.GetInt32("bestellungArtikelPositionenID");
                             WertEinheit menge = WE.GetWertEinheit(dr, "fpMenge");
@@ -331,9 +331,9 @@ WHERE fabz.FEAUftragID = " + FaID;
                 }
                 catch
                 {
-                    // Any failure while reading gives an empty list, not the rows read so far.
-                    // Callers cannot tell an error from an order without links.
-                    return new List<BelegZuordnung>();
+                    // Any failure while reading is passed on to the caller, so an error is not
+                    // mistaken for an order without links.
+                    throw;
                 }
 
                 return ret;
