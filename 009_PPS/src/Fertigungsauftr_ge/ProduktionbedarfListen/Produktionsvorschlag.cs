@@ -511,7 +511,7 @@ namespace PPS.Fertigungsaufträge.ProduktionbedarfListen
 
                         // When the setup asks for it, the technology name is replaced by the
                         // demand's document position text. A missing text becomes an empty string.
-                        if (AllowPositionsnameStattArtikelname && PPSEinrichtung.GetEinrichtung().IsPositionsnameStattArtikelname)
+                        if (AllowPositionsnameStattArtikelname && this.ArtikelBestandsbedingung != null && PPSEinrichtung.GetEinrichtung().IsPositionsnameStattArtikelname)
                         {
                             fakdial.Technologie.Bezeichnung = this.ArtikelBestandsbedingung.BelegPosBezeichnung ?? "";
                         }
