@@ -560,10 +560,6 @@ namespace PPS.Fertigungsaufträge.ProduktionbedarfListen
                     if (isnew)
                     {
                         Insert();
-                        // isnew is reset before the commit. If the update then fails and is rolled
-                        // back, a later Save will not insert again but update the ID that was
-                        // rolled back.
-                        isnew = false;
                     }
                     dbConn.UpdateValues("BedarfsListe", "BedarfsListeID=" + ID.ToString(),
                         new Parameter("VariantenID", Artikel),
@@ -574,11 +570,13 @@ namespace PPS.Fertigungsaufträge.ProduktionbedarfListen
                         new Parameter("fpRabatt", Rabatt),
                         new Parameter("LieferantID", Lieferant),
                         new Parameter("dateLieferfrist", Lieferfrist),
-                        new Parameter("LagerbereichID", Lager),
+                        new Parameter("LagerplatzID", Lager),
                         new Parameter("bPreisanfrageErstellt", PreisanfrageErstellt),
                         new Parameter("aBez1", Bez1),
                         new Parameter("aBez2", Bez2));
                     user.Datenbankverbindung.Commit_OBSOLETE();
+                    // isnew is reset only after the commit, so a rolled-back first save inserts again.
+                    isnew = false;
                     inDbAngelegt = true;
                 }
                 catch (Exception)
