@@ -349,6 +349,11 @@ namespace PPS.Organisationseinheiten
 				throw new ApplicationException(
 					WindowsControlLibrary.Globalization.Sprachtools.Translate("Der Werkbereich ist bereits vergeben!\nBitte wählen Sie eine andere Nummer aus!"));
 			}
+			catch (Exception)
+			{
+				dbConn.Rollback_OBSOLETE();
+				throw;
+			}
 		}
 
 		/// <summary>
@@ -359,8 +364,8 @@ namespace PPS.Organisationseinheiten
 			try
 			{
 				dbConn.BeginTransaction_OBSOLETE();
-				// The ID is replaced by the one the insert returns.
-				this.werkbereichID = dbConn.InsertValues_ID("werkbereich",
+				// The row reserved by the constructor is filled in, so the ID and number stay.
+				dbConn.UpdateValues("werkbereich", "WerkBereichID=" + werkbereichID.ToString(),
 					new Parameter("aBeschreibung", this.beschreibungRTF),
 					new Parameter("aWerkBereichNummer", this.nummer),
 					new Parameter("aMatchCode", this.matchCode),
