@@ -742,10 +742,10 @@ namespace PPS.PPSUtils
 					                                                 fap.SollGesamtmenge.AktEinheit.ToString()), null, (MessageType)null, (MessageOptions) null, null, (MessageOutput)MessageOutput.Forms);
 				else if(gutMenge2 >= fap.SollGesamtmenge)
 				{
-					// This writes 0 into the fixed-scrap object of the operation itself, not into
-					// a copy, so later reads of that operation see 0.
+					// Only the local reference is dropped; the operation's own fixed-scrap object
+					// keeps its value.
 					if(ausschuss_fix != null)
-						ausschuss_fix.Wert = 0;
+						ausschuss_fix = null;
 					ausschuss_quote2 = 0;
 				}
 			}
@@ -819,15 +819,15 @@ namespace PPS.PPSUtils
 
 			WertEinheit aBearbeitsMenge = tPos.Arbeitsgang.Bearbeitungsmenge;
 			decimal ausschuss_quote2 = 0M;
-			// Without scrap, or at the last node, the percentage stays 0 and fixed scrap is reset
-			// to 0 below.
+			// Without scrap, or at the last node, the percentage stays 0 and fixed scrap is left
+			// out below.
 			if(bAusschuss && node_index != Leaf)
 				ausschuss_quote2 = Math.Max(Math.Min(new decimal(999999) / new decimal(10000), tPos.Arbeitsgang.Eigenleistung.AusschussObjekt.AusschussQuote), 0.0M);
 			WertEinheit ausschuss_fix = tPos.Arbeitsgang.Eigenleistung.AusschussObjekt.AusschussFix;
 			if(!bAusschuss || node_index == Leaf)
 			{
 				if(ausschuss_fix != null)
-					ausschuss_fix.Wert = 0;
+					ausschuss_fix = null;
 			}
 
 			WertEinheit produktionsMenge = technologie_durchläufe * aBearbeitsMenge;
@@ -1283,7 +1283,7 @@ namespace PPS.PPSUtils
 						(uint)tPos.Arbeitsgang.Eigenleistung.Zeitobjekt.TWP.Convert(EinheitenTabelle.GetEinheitByID(11)).Wert : 0;
 				
 				if(tPos.Arbeitsgang.Eigenleistung.Zeitobjekt.TMP != null)
-					ruestZeitIst = fapNode.FAPHatArbeitskraft() ? 
+					ruestZeitIst = fapNode.FAPHatMachinen() ? 
 						(uint)tPos.Arbeitsgang.Eigenleistung.Zeitobjekt.TMP.Convert(EinheitenTabelle.GetEinheitByID(11)).Wert : 0;
 				
 				if(tPos.Arbeitsgang.Eigenleistung.Zeitobjekt.TQ != null)
@@ -1352,7 +1352,7 @@ namespace PPS.PPSUtils
 					// Runs of this node that must finish before the successor starts, rounded
 					// down. Example: 10 runs at 50 % gives 5; a result of 0 still counts one run
 					// below.
-					decimal tqDurchlaufIst = Math.Floor(fapUpdateNode.SollAgDurchläufe*the_way/100.0M);
+					decimal tqDurchlaufIst = Math.Floor(fapNode.SollAgDurchläufe*the_way/100.0M);
 					if(tqDurchlaufIst > 0)
 					{
 						offset = tsZeitIst + ((uint)tqDurchlaufIst) * lagerZeitIst + tqZeitIst + ttZeitIst;
@@ -1365,9 +1365,8 @@ namespace PPS.PPSUtils
               
 				uint fapUpdateNodeStart = start + offset;
 
-				// Subtracting unsigned values here fails if offset is larger than durchlaufzeit,
-				// under unchecked arithmetic.
-				uint childDurchlaufzeit = this.BerechneDurchlaufzeit(nodesToUpdate[i], fapUpdateNodeStart, durchlaufzeit - offset);
+				// The remaining interval is taken as 0 if offset is larger than durchlaufzeit.
+				uint childDurchlaufzeit = this.BerechneDurchlaufzeit(nodesToUpdate[i], fapUpdateNodeStart, (durchlaufzeit > offset) ? durchlaufzeit - offset : 0);
 				// The longest path through all successors sets the total time, counted from this
 				// node's start.
 				if(childDurchlaufzeit + offset > currentDurchlaufZeit)
