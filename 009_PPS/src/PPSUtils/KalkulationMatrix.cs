@@ -589,7 +589,7 @@ namespace PPS.PPSUtils
 				else if (prod_menge_with_agquote >= node.SollMenge)
 				{
 					if (agausschuss != null)
-						agausschuss.Wert = 0;
+						agausschuss = null;
 					agquote = 0;
 				}
 			}
@@ -739,6 +739,7 @@ namespace PPS.PPSUtils
 		{
             decimal ta = 0;
 			KalkNode node = this[node_index];
+			if (node == null) return 0;
 			var pos = node.TechPos;
 			// Positions with Kalkulationssperre and external steps add no time, but their
 			// successors are still visited.
@@ -761,6 +762,7 @@ namespace PPS.PPSUtils
 		protected ulong BerechneDurchlaufzeit(int node_index, ulong start, ulong prev_durchlaufzeit, bool nurFremdleistung)
 		{
 			KalkNode node = this[node_index];
+			if (node == null) return 0;
 			TechnologiePosition techPos = node.TechPos;
 
             decimal durchlaufzeit_in_sekunden = 0;
