@@ -324,6 +324,7 @@ namespace PPS.Planung.Arbeitsgänge
             set
             {
                 this.kategorie = value;
+                modified = true;
                 // Choosing the root category Arbeitsgänge itself counts as no subcategory, so ID 0
                 // is stored and an empty history value is recorded.
                 if (this.kategorie != null && this.kategorie.ID != (int) KategorieTyp.Arbeitsgänge)
@@ -789,10 +790,10 @@ namespace PPS.Planung.Arbeitsgänge
                     new Parameter("aArbeitsgangnummer", agnummer));
                 dbconn.Commit_OBSOLETE();
 
-                // QueryEditmode calls Load, and Load throws while isNew is true. So on a
-                // successful lock a new record fails here and rolls back; the order of these steps
+                // The lock is requested on the row locker directly, because QueryEditmode calls
+                // Load, and Load throws while isNew is true; the order of these steps
                 // matters.
-                rowLocker = CreateDataRowLocker(); QueryEditmode();
+                rowLocker = CreateDataRowLocker(); rowLocker.QueryEditmode();
 
             }
             catch (Exception exc)
@@ -1054,10 +1055,9 @@ namespace PPS.Planung.Arbeitsgänge
                                         ex.ExceptionText =
                                             Sprachtools.Translate("Dem Arbeitsgang wurde ein Einrichter(Rüster) zugewiesen aber keine Rüstzeit hinterlegt.\nRessource: ")
                                                 + elr.Ressource.Bezeichnung;
-                                        // Flags is combined with &=, not |=. The constructor's
-                                        // starting value of Flags is not shown here, so this line
-                                        // cannot show which bits are set.
-                                        ex.Flags &= KEINETA;
+                                        // Flags is combined with |=, so bits that are already
+                                        // set are kept.
+                                        ex.Flags |= KEINETA;
                                         ex.Abbruchbedingung = ArbeitsgangNotValidException.AGExceptionMöglichkeit.Abbruch;
                                         return ex;
                                     }
@@ -1074,7 +1074,7 @@ namespace PPS.Planung.Arbeitsgänge
                                         ex.ExceptionText =
                                             Sprachtools.Translate("Dem Arbeitsgang wurde eine bearbeitende Ressource zugewiesen aber keine Bearbeitungszeit(Lohnleistung) hinterlegt.\nRessource: ")
                                                 + elr.Ressource.Bezeichnung;
-                                        ex.Flags &= KEINETS;
+                                        ex.Flags |= KEINETS;
                                         ex.Abbruchbedingung = ArbeitsgangNotValidException.AGExceptionMöglichkeit.Abbruch;
                                         return ex;
                                     }
@@ -1106,21 +1106,21 @@ namespace PPS.Planung.Arbeitsgänge
                     if (ressCountMasMasPool > 0 && this.Eigenleistung.Zeitobjekt.TMP == null)
                     {
                         ex.ExceptionText += Sprachtools.Translate("Es wurden Maschinen als Ressourcen hinterlegt, welchen keine Bearbeitungszeiten zugewiesen wurde.\n");
-                        ex.Flags &= KEINETSMASCHINE;
+                        ex.Flags |= KEINETSMASCHINE;
                         ex.Abbruchbedingung |= ArbeitsgangNotValidException.AGExceptionMöglichkeit.Hinweis;
                         exceptionNeeded = true;
                     }
                     if (maschanschlussbedarfe > 0 && this.Eigenleistung.Zeitobjekt.TWP == null)
                     {
                         ex.ExceptionText += Sprachtools.Translate("Es wurden bearbeitende Ressourcen (Arbeitskräfte etc.) hinterlegt, welchen keine Bearbeitungszeiten zugewiesen wurde.\n");
-                        ex.Flags &= KEINETSARBEITSKRAFT;
+                        ex.Flags |= KEINETSARBEITSKRAFT;
                         ex.Abbruchbedingung |= ArbeitsgangNotValidException.AGExceptionMöglichkeit.Hinweis;
                         exceptionNeeded = true;
                     }
                     if (einrichterAnz > 0 && this.Eigenleistung.Zeitobjekt.TS == null)
                     {
                         ex.ExceptionText += Sprachtools.Translate("Es wurden bearbeitende Einrichter hinterlegt, welchen keine Rüstzeiten zugewiesen wurde.\n");
-                        ex.Flags &= KEINETAARBEITSKRAFT;
+                        ex.Flags |= KEINETAARBEITSKRAFT;
                         ex.Abbruchbedingung |= ArbeitsgangNotValidException.AGExceptionMöglichkeit.Hinweis;
                         exceptionNeeded = true;
                     }
@@ -1132,7 +1132,7 @@ namespace PPS.Planung.Arbeitsgänge
                         {
                             ex.ExceptionText += Sprachtools.Translate("Dem Arbeitsgang wurden Zeiten hinterlegt aber keine Ressourcen.\n");
                             ex.Abbruchbedingung |= ArbeitsgangNotValidException.AGExceptionMöglichkeit.Hinweis;
-                            ex.Flags &= KEINERESSOURCEN;
+                            ex.Flags |= KEINERESSOURCEN;
                             exceptionNeeded = true;
                         }
                     }
@@ -1147,7 +1147,7 @@ namespace PPS.Planung.Arbeitsgänge
                         {
                             ex.ExceptionText += Sprachtools.Translate("Dem Arbeitsgang wurden Ressourcen hinterlegt aber keine Zeiten.\n");
                             ex.Abbruchbedingung |= ArbeitsgangNotValidException.AGExceptionMöglichkeit.Abbruch;
-                            ex.Flags &= KEINEZEITEN;
+                            ex.Flags |= KEINEZEITEN;
                             exceptionNeeded = true;
                         }
                     }
