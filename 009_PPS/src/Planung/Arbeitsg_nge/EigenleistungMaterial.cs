@@ -597,8 +597,8 @@ namespace PPS.Planung.Arbeitsgänge
 				//Gesamtmenge für Grenzwertüberschreitungsbestimmung: fix + variabel
 				decimal gesamtmenge = mfix_schwell + mvar_schwell;
 
-				// With && binding tighter than ||, a follow-up article is accepted whenever either
-				// threshold is 0, whatever the other one says. Example: lower 10 and upper 50,
+				// A threshold of 0 disables only its own bound; the other bound is still checked.
+				// Example: lower 10 and upper 50,
 				// with fixed 5 and variable 8 in sales units, gives a total of 13, so the article
 				// is added.
 				foreach (FolgeverarbeitungsObjekt o in v.FolgeverarbeitungsObjekte)
@@ -611,8 +611,8 @@ namespace PPS.Planung.Arbeitsgänge
 							f.GültigkeitsBereich != FiBu.Base.WaWiBereich.EinkaufUndVerkauf)
 							continue;
 						//Wenn die Menge in den Grenzwerten liegt, liefere einen Folgeartikel zurück
-						if (f.UnterSchwellenwert == 0 || f.OberSchwellenwert == 0 || gesamtmenge >= f.UnterSchwellenwert &&
-							gesamtmenge <= f.OberSchwellenwert)
+						if ((f.UnterSchwellenwert == 0 || gesamtmenge >= f.UnterSchwellenwert) &&
+							(f.OberSchwellenwert == 0 || gesamtmenge <= f.OberSchwellenwert))
 							foa.Add(f);
 					}
 				}
