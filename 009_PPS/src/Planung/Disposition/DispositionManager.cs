@@ -602,7 +602,7 @@ namespace PPS.Planung.Disposition
 
                 ZephirDataTable dt2 =
                     new ZephirDataTable(dbc,
-                        "SELECT PositionID,AuftragID,LagerplatzID,ROUND(-SUM(fpMenge),4) AS fpMenge,fpMengeWE FROM entnahmeeinlagerungzuo WHERE bDurchgefuehrt IN (1,3) AND bEntnahme=1 GROUP BY PositionID,LagerplatzID HAVING fpMenge<>0");
+                        "SELECT PositionID,AuftragID,LagerplatzID,ROUND(-SUM(fpMenge),4) AS fpMenge,fpMengeWE FROM entnahmeeinlagerungzuo WHERE AuftragID = " + Fertigungsauftrag.ID.ToString() + " AND bDurchgefuehrt IN (1,3) AND bEntnahme=1 GROUP BY PositionID,LagerplatzID HAVING fpMenge<>0");
                 while (!dt2.EOF)
                 {
                     dbc.InsertValues("entnahmeeinlagerungzuo", new Parameter("PositionID", dt2.GetInt32("PositionID")),
