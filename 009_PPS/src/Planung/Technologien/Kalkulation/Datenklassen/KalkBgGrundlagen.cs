@@ -424,9 +424,17 @@ namespace PPS.Planung.Technologien.Kalkulation.Datenklassen
                 }
                 catch (ApplicationException)
                 {
-                    // On an application error the edit mode is left even when it was opened by the
-                    // caller, and the error is not passed on.
-                    kalkulation.LeaveEditmode();
+                    // On an application error the edit mode is left only when it was opened here.
+                    // An error of the save is passed on; when the calculation cannot be put into
+                    // edit mode, the values stay in memory only.
+                    if (editModus)
+                    {
+                        kalkulation.LeaveEditmode();
+                    }
+                    if (editModus || kalkulation.Editiermodus)
+                    {
+                        throw;
+                    }
                 }
 	        }
 	    }

@@ -451,10 +451,17 @@ MengenAngabenNKS_PPS.ToString())
                 }
                 catch (ApplicationException)
                 {
-                    // After an ApplicationException, edit mode is left whether or not this method
-                    // entered it. The exception is not rethrown, so the values set above stay only
-                    // in memory.
-                    kalkulation.LeaveEditmode();
+                    // After an ApplicationException, edit mode is left only when this method
+                    // entered it. An error of the save is passed on; when the calculation cannot
+                    // be put into edit mode, the values set above stay only in memory.
+                    if (restoreMode)
+                    {
+                        kalkulation.LeaveEditmode();
+                    }
+                    if (restoreMode || kalkulation.Editiermodus)
+                    {
+                        throw;
+                    }
                 }
             }
         }
