@@ -183,9 +183,8 @@ namespace PPS.Planung.Technologien.Kalkulation.Datenklassen
 			LieferantenID = rd.GetNullsafeInt("lieferantenID");
 			rabattID = rd.GetInt32("RabattID");
 			wertBeistellungen = rd.GetDecimal("beistellwert");
-			// The factor is read as a whole number, so any fractional part in the stored value is
-			// not kept.
-			faktorZuPPSeinheit = rd.GetNullsafeInt("fpFaktorZuPPSeinheit");
+			// The factor is read as a decimal, so any fractional part in the stored value is kept.
+			faktorZuPPSeinheit = rd.GetNullsafeDecimal("fpFaktorZuPPSeinheit");
 		}
 
 		public string ToString(decimal mengeAGSoll)
