@@ -147,7 +147,7 @@ namespace PPS.Planung.Technologien.Kalkulation
                 // Passing null drops the set-up time, so this is the time for one piece. It is
                 // added to the predecessor's remaining time, so a successor never finishes before
                 // its predecessor, e.g. 300 remaining plus 20 per piece gives 320.
-                uint bearbZeit = CalcDuration(1, null, ZO.TMP, ZO.TWP, ZO.TQ, ZO.TT);
+                uint bearbZeit = ZO == null ? 0 : CalcDuration(1, null, ZO.TMP, ZO.TWP, ZO.TQ, ZO.TT);
                 Duration = Prev_duration_in_seconds + bearbZeit;
             }
 
@@ -182,10 +182,10 @@ namespace PPS.Planung.Technologien.Kalkulation
                 uint Current_time_offset = Start_in_seconds + NextOperationOffset;
 
                 // The last argument is the time this node still runs after the successor starts.
-                // Unsigned subtraction wraps if the offset exceeds Duration, which can happen
+                // The remaining time is taken as 0 if the offset exceeds Duration, which can happen
                 // because the offset includes the set-up time while Duration may be the adjusted
                 // value.
-                uint Nextduration = CalcDurationInSeconds((Node)this.AdjazenzArray[nextNode.index], Current_time_offset, nextNode.bedwert != 0 ? Duration - NextOperationOffset : 0);
+                uint Nextduration = CalcDurationInSeconds((Node)this.AdjazenzArray[nextNode.index], Current_time_offset, nextNode.bedwert != 0 && Duration > NextOperationOffset ? Duration - NextOperationOffset : 0);
 
                 // Total span is the successor's span plus its start offset, and the longest branch
                 // wins.
