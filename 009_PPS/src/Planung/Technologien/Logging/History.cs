@@ -299,7 +299,17 @@ namespace PPS.Planung.Technologien.Logging
                             // The text filter is applied here in memory as a regular expression,
                             // not in SQL. Rows that fail it still count towards the 500 limit, so
                             // a page can show fewer rows.
-                            if (System.Text.RegularExpressions.Regex.IsMatch(ho.Bezeichnung, Änderung))
+                            bool treffer;
+                            try
+                            {
+                                treffer = System.Text.RegularExpressions.Regex.IsMatch(ho.Bezeichnung, Änderung);
+                            }
+                            catch (ArgumentException)
+                            {
+                                // Kein gültiger regulärer Ausdruck: als einfacher Text suchen
+                                treffer = ho.Bezeichnung.Contains(Änderung);
+                            }
+                            if (treffer)
                             {
                                 HistoryObjectList.Add(ho);
                             }
