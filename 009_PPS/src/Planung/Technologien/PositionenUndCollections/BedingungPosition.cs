@@ -43,6 +43,7 @@ namespace PPS.Planung.Technologien.PositionenUndCollections
 			zdr[zdr.ObjektIndex] = this;
 			ID = row.GetInt32("TPBedienungID");
 			PositionID = row.GetInt32("PositionID");
+			AktPositionID = row.GetNullsafeInt("AktPositionID", 0);
 			// GetByID returns null for an unknown type ID, and WriteData would then fail on
 			// BedingungsTyp.ID.
 			BedingungsTyp = BedingungsTyp.GetByID(row.GetInt32("eBedienungsTyp"));
