@@ -104,6 +104,7 @@ namespace PPS.Planung.Technologien.PositionenUndCollections
             // ZephirDataTable mit ausgängen DatenBank tabelle techpositionbedienung wird erstellt und mit eine SQL-Abfrage ergänzt.
             this.table = new ZephirDataTable(DbConnection.Current, "techpositionbedienung", sql, new ColumnDescriptor[] { cd }, new string[] { "TPBedienungID" });
             Table.SetHilfsfelder(new string[] { "PosNummer", "Bezeichnung" });
+            this.table.AutoInc = true;
         }
 
         /// <summary>
