@@ -194,9 +194,9 @@ namespace PPS.Planung.Technologien.PositionenUndCollections.MaterialZuordnung
 						zuLöschendeTechnologien = new System.Collections.Hashtable();
 					}
 
-					// The ContainsKey guard applies only when value is not null; with null, an ID
-					// already present makes Hashtable.Add throw.
-					if(value == null || (value.ID != aktTechnologie.ID && !zuLöschendeTechnologien.ContainsKey(aktTechnologie.ID)))
+					// The ContainsKey guard applies both to a new route and to null, so an ID
+					// already present is not added again.
+					if((value == null || value.ID != aktTechnologie.ID) && !zuLöschendeTechnologien.ContainsKey(aktTechnologie.ID))
 					{
 						zuLöschendeTechnologien.Add(aktTechnologie.ID, aktTechnologie.ID);
 					}
@@ -666,7 +666,7 @@ namespace PPS.Planung.Technologien.PositionenUndCollections.MaterialZuordnung
                     CanEigen = CanEigenleistung,
                     CanLager = CanEinkauf,
                     MaterialFaktor = zdr.IsDBNull("fpMaterialFaktor") ? 0 : Convert.ToDecimal(zdr["fpMaterialFaktor"]),
-                    IsOptional = OptionalSelected == OptionalSelected.OptionalAndNonSelected,
+                    IsOptional = OptionalSelected == OptionalSelected.OptionalAndNonSelected || OptionalSelected == OptionalSelected.OptionalAndSelected,
                     MaterialBaugruppenBezug = this.MaterialBaugruppenBezug,
                     Bemerkung = this.Bemerkung
                 };
