@@ -194,8 +194,8 @@ namespace PPS.Planung.Technologien.PositionenUndCollections.MaterialZuordnung
             {
                 if (IsKundenbeistellung)
                     return Lager.GetKundenbeistellLager();
-                // Unlike LagerplatzIDVerifizieren, Artikel is not checked for null here.
-                if (Artikel.DefaultLager != null)
+                // As in LagerplatzIDVerifizieren, a missing Artikel falls back to the standard store.
+                if (Artikel != null && Artikel.DefaultLager != null)
                     return Artikel.DefaultLager.LagerBereich;
                 else
                     return LagerEinrichtung.GetEinrichtung().Standardlager.LagerBereich;
@@ -213,7 +213,7 @@ namespace PPS.Planung.Technologien.PositionenUndCollections.MaterialZuordnung
             {
                 if (IsKundenbeistellung)
                     return Lager.GetKundenbeistellLager().DefaultLagerPlatz;
-                if (Artikel.DefaultLager != null)
+                if (Artikel != null && Artikel.DefaultLager != null)
                     return Artikel.DefaultLager;
                 else
                     return LagerEinrichtung.GetEinrichtung().Standardlager;
@@ -460,6 +460,8 @@ namespace PPS.Planung.Technologien.PositionenUndCollections.MaterialZuordnung
         public static MatZuordnungBaseDaten Load(int id)
         {
             IDataReaderEx rdr = DbConnection.Current.getResultReaderEx("SELECT * FROM techposmatzuordnung WHERE techposmatzuordnungid = " + id, new Parameter[] { });
+            using (rdr as IDisposable)
+            {
             if (rdr.Read() == false)
                 return null;
 
@@ -486,6 +488,7 @@ namespace PPS.Planung.Technologien.PositionenUndCollections.MaterialZuordnung
             res.LagerplatzID = rdr.GetNullsafeInt("LagerPlatzID", 0);
 
             return res;
+            }
         }
     }
 }
