@@ -187,8 +187,8 @@ namespace PPS.Planung.Technologien.PositionenUndCollections
 		{
 			try
 			{
-				DbConnection.Current.BeginTransaction_OBSOLETE();
 				if (techPos.Row == null) return;
+				DbConnection.Current.BeginTransaction_OBSOLETE();
 
 				int x = 0;
 
