@@ -359,12 +359,11 @@ namespace PPS.Planung.Technologien.Verantwortungsbereich
         /// </summary>
         public void Save()
         {
-            // A record marked for deletion is deleted first and then sets isDeleted, so the check
-            // below throws; saving a marked record therefore always ends in an exception after the
-            // row is gone.
+            // A record marked for deletion is deleted and nothing else is written for it.
             if (this.notedDelete)
             {
                 this.Delete();
+                return;
             }
             if (this.isDeleted)
             {
@@ -455,12 +454,11 @@ namespace PPS.Planung.Technologien.Verantwortungsbereich
                 // Verantwortungsbereich aus der Datenbank löschen.
                 this.dbConn.nonquery("delete from " + this.dbtable + " where verantwortBereichId =" + this.id.ToString());
 
-                // Set inside the transaction; because only ApplicationException is caught, other
-                // failures leave the transaction open.
+                // Set inside the transaction; any failure rolls the transaction back.
                 this.isDeleted = true;
                 this.dbConn.Commit_OBSOLETE();
             }
-            catch (ApplicationException appEx)
+            catch (Exception appEx)
             {
                 this.dbConn.Rollback_OBSOLETE();
                 throw new ApplicationException(Sprachtools.Translate("Die Zuordnung konnte nicht gelöscht werden!{0}", appEx.Message));

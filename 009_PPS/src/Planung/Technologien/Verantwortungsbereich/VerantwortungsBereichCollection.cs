@@ -101,8 +101,7 @@ namespace PPS.Planung.Technologien.Verantwortungsbereich
             {
                 if (vb.NotedDelete)
                 {
-                    // Deletes run before any saves, so a marked item never reaches Save, which
-                    // would throw after deleting.
+                    // Deletes run before any saves, so a marked item never reaches Save.
                     vb.Delete();
                     dellist.Add(vb);
                 }
