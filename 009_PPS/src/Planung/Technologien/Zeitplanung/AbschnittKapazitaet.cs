@@ -111,6 +111,7 @@ namespace PPS.Planung.Technologien.Zeitplanung
           // The front period absorbs the back one, for example 8–12 and 10–11 become 8–12, so the
           // end may not simply be taken from the back period.
           vorne.Bis = vorne.Bis.Max(hinten.Bis);
+          vorne.Belegungsgrad += hinten.Belegungsgrad;
           sorted.RemoveAt(i);
           // Step back so the widened front period is compared with the next one, which allows
           // chains of three or more periods to merge into one.
