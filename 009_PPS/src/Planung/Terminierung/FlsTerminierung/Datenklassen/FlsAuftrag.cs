@@ -379,6 +379,8 @@ namespace PPS.Planung.Terminierung.FlsTerminierung.Datenklassen
         {
             using var TM = Measure.UsingSpan("FlsAuftrag.Save", () => "FlsAuftragID: " + this.ID.ToString() + ", Rekursiv: " + Rekursiv.ToString());
             using var Transaktion = Transaction.Wrap(dbConn);
+            var AltID = ID;
+            var AltModified = Modified;
             try
             {
                 // A new record that was deleted before ever being saved needs no database
@@ -420,8 +422,11 @@ namespace PPS.Planung.Terminierung.FlsTerminierung.Datenklassen
             catch (Exception e)
             {
                 // Any failure rolls back the whole transaction, including already saved bookings,
-                // and is rethrown; duplicate key errors are also reported to the user.
+                // and is rethrown; duplicate key errors are also reported to the user. ID and
+                // Modified are restored, so a new order counts as new again.
                 Transaktion.Rollback();
+                ID = AltID;
+                Modified = AltModified;
                 if (e is DatabaseLibrary.ZephirDuplicateEntryException)
                     Daten.VerweisManager.SendException(e, "Duplicate FlsAuftrag", null, null, null, null, false, Daten.MessageOutput.Report | Daten.MessageOutput.MessageBox);
                 throw;

@@ -240,7 +240,7 @@ namespace PPS.Planung.Terminierung.FlsTerminierung.Datenklassen
             PlanungTyp = SetDefaultPlanungTyp ? FlsAuftrag.Parent.Parent.Parent.IsHistorie ? PlanungTyp.Fix : PlanungTyp.Dynamisch : Vorlage.PlanungTyp;
             BruttoStart = Vorlage.BruttoStart;
             BruttoEnde = Vorlage.BruttoEnde;
-            NettoMinuten = Vorlage.NettoMinuten;
+            NettoWert = Vorlage.NettoWert;
             UnterauftragFaID = Vorlage.UnterauftragFaID;
             Parent.AgID = Vorlage.Parent.AgID;
             Parent.FapPositionsnummer = Vorlage.Parent.FapPositionsnummer;
@@ -285,6 +285,8 @@ namespace PPS.Planung.Terminierung.FlsTerminierung.Datenklassen
         public void Save(bool Rekursiv)
         {
             using var Trans = DatabaseLibrary.Transaction.Wrap(dbConn);
+            var AltID = ID;
+            var AltModified = Modified;
             try
             {
                 if (IsNew)
@@ -319,7 +321,18 @@ namespace PPS.Planung.Terminierung.FlsTerminierung.Datenklassen
                 // collection while iterating.
                 if (Rekursiv) foreach (var Zuor in FlsZuordnungList.ToList()) Zuor.Save();
             }
-            catch { Trans.Rollback(); throw; }
+            catch
+            {
+                Trans.Rollback();
+                if (ID != AltID)
+                {
+                    Parent.RemoveBelegung(this, false);
+                    ID = AltID;
+                    Parent.AddBelegung(this);
+                }
+                Modified = AltModified;
+                throw;
+            }
         }
         public void Delete() { SetDeleted(); Save(true); }
         public void SetModified()
