@@ -185,9 +185,9 @@ namespace PPS.Planung.Terminierung.FlsTerminierung.Datenklassen
             // earliest of the history start and the sub-order bookings, so done work keeps its
             // original dates. Min over no matching bookings yields null.
             AgStart = (IsHistorie || !AgBegonnen) ? FlsBelegungList.Where(w => w.Deleted == false && w.IsOffen != true).Min(m => m.BruttoStart) : Util.Min(Historie?.AgStart, FlsBelegungList.Where(w => w.Deleted == false && w.Arbeitsschritt == Arbeitsschritt.Unterauftrag).Min(m => m.BruttoStart));
-            // Begun operations take the smaller of the history end and the latest sub-order end,
-            // so new sub-order bookings never push the end later than the history end.
-            AgEnde = (IsHistorie || !AgBegonnen) ? FlsBelegungList.Where(w => w.Deleted == false && w.IsOffen != true).Max(m => m.BruttoEnde) : Util.Min(Historie?.AgEnde, FlsBelegungList.Where(w => w.Deleted == false && w.Arbeitsschritt == Arbeitsschritt.Unterauftrag).Max(m => m.BruttoEnde));
+            // Begun operations take the larger of the history end and the latest sub-order end,
+            // so new sub-order bookings can push the end later than the history end.
+            AgEnde = (IsHistorie || !AgBegonnen) ? FlsBelegungList.Where(w => w.Deleted == false && w.IsOffen != true).Max(m => m.BruttoEnde) : Util.Max(Historie?.AgEnde, FlsBelegungList.Where(w => w.Deleted == false && w.Arbeitsschritt == Arbeitsschritt.Unterauftrag).Max(m => m.BruttoEnde));
 
             // Run start skips setup bookings; here IsOffen must be exactly false, so bookings with
             // IsOffen null are left out, unlike the start and end above.
