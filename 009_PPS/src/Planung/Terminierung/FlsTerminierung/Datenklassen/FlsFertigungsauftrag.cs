@@ -319,18 +319,18 @@ namespace PPS.Planung.Terminierung.FlsTerminierung.Datenklassen
                 // The raw value is a priority number. The formatter turns it into the label from
                 // the priority list, and 0 means no priority.
                 Formatter = o => o is int ? Parent.Parent.Parent.FlsPrioritätList[(int)o].Bezeichnung : null;
-                // FlsAuftrag is dereferenced directly here, unlike the planning-mode column.
-                return FlsAuftrag.PrioritätLevel1?.Priorität ?? 0;
+                // Without an FlsAuftrag the value is 0.
+                return FlsAuftrag?.PrioritätLevel1?.Priorität ?? 0;
             }
             if (ElementBeschreibung == DimensionBeschreibung.PrioritätsLevel2)
             {
                 Formatter = o => ((DateTime?)o)?.ToString("dd.MM.yyyy");
-                return FlsAuftrag.PrioritätLevel2;
+                return FlsAuftrag?.PrioritätLevel2;
             }
             if (ElementBeschreibung == DimensionBeschreibung.PrioritätsLevel3)
             {
                 Formatter = o => o is int ? Parent.Parent.Parent.FlsPrioritätList[(int)o].Bezeichnung : null;
-                return FlsAuftrag.PrioritätLevel3?.Priorität ?? 0;
+                return FlsAuftrag?.PrioritätLevel3?.Priorität ?? 0;
             }
             if (ElementBeschreibung == DimensionBeschreibung.ArtikelNr)
                 return FlsTechnologie?.GetBeschreibung(Kontext, DimensionBeschreibung.Nr, out Formatter);
