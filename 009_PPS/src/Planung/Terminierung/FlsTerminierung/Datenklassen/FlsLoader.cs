@@ -69,7 +69,7 @@ LEFT JOIN eigenleistung el ON el.arbeitsgangid = ag.arbeitsgangid
                 (string.IsNullOrWhiteSpace(Bedingungen) ? null : "(" + Bedingungen + ") AND ")
                 + "(" +
                     "(" + (AlleOffenenZuordnungen ? "zo.FlsZuordnungID IS NOT NULL AND (bl.dtBruttoStart IS NULL OR bl.dtBruttoEnde IS NULL OR zo.ReserviertRessourcenheaderID IS NULL) " : "0 = 1") + ")" +
-                    "OR(bl.dtBruttoStart IS NOT NULL AND bl.dtBruttoEnde IS NOT NULL AND (bl.dtBruttoStart BETWEEN '" + DbTools.DateTimeToDBValue(Start) + "' AND '" + DbTools.DateTimeToDBValue(Ende) + "' OR bl.dtBruttoEnde BETWEEN '" + DbTools.DateTimeToDBValue(Start) + "' AND '" + DbTools.DateTimeToDBValue(Ende) + "'))" +
+                    "OR(bl.dtBruttoStart IS NOT NULL AND bl.dtBruttoEnde IS NOT NULL AND (bl.dtBruttoStart <= '" + DbTools.DateTimeToDBValue(Ende) + "' AND bl.dtBruttoEnde >= '" + DbTools.DateTimeToDBValue(Start) + "'))" +
                 ")");
 
         /// <summary>
