@@ -377,6 +377,8 @@ namespace PPS.Planung.Terminierung.FlsTerminierung.Datenklassen
             {
                 // Header, orders, settings and the queued SQL run in one transaction; any failure
                 // rolls all of it back and rethrows.
+                int bisherigeID = ID;
+                var bisherigerLocker = rowVersionInfo;
                 using (Transaction t = Transaction.Wrap(dbConn))
                 {
                     try
@@ -464,6 +466,8 @@ namespace PPS.Planung.Terminierung.FlsTerminierung.Datenklassen
                     catch (Exception)
                     {
                         t.Rollback();
+                        ID = bisherigeID;
+                        rowVersionInfo = bisherigerLocker;
                         throw;
                     }
                 }
