@@ -152,9 +152,10 @@ namespace PPS.Planung.Terminierung.FlsTerminierung.Datenklassen {
                 // inserted ID.
                 if (IsNew) {
                     if (Deleted) Parent.flsZuordnungList.Remove(ID); else {
-                        Parent.flsZuordnungList.Remove(ID);
-                        ID = Convert.ToInt64(dbConn.InsertValues_ID64("flszuordnung",
+                        long newID = Convert.ToInt64(dbConn.InsertValues_ID64("flszuordnung",
                             GetSaveParameter()));
+                        Parent.flsZuordnungList.Remove(ID);
+                        ID = newID;
                         Parent.flsZuordnungList.Add(ID, this);
                     }
                 }
