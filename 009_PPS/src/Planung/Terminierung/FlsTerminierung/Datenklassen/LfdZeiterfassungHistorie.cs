@@ -98,7 +98,7 @@ public class LfdZeiterfassungHistorie : IDatabaseRow
         {
             // The database time is read once per load, so every running entry in this result gets
             // the same provisional EndeZeit.
-            DateTime dateTime = DbConnection.Current.GetDateTime();
+            DateTime dateTime = DbConnection.Current.GetDateTime().ToUniversalTime();
             while (((IDataReader)dataReaderEx).Read())
             {
                 LfdZeiterfassungHistorie lfdZeiterfassungHistorie = new LfdZeiterfassungHistorie();
