@@ -125,8 +125,10 @@ namespace PPS.Planung.Terminierung.Grobterminierung
                         if(fap == auftrPos[0])
                         {
                             // The first step starts one hour from now, or right now if that hour
-                            // would pass its end, and its duration is recomputed in days.
-                            pos.DateStart = dbConn.GetDateTime().AddHours(1) > pos.DateEnde ? dbConn.GetDateTime() : dbConn.GetDateTime().AddHours(1);
+                            // would pass its end, or keeps its computed start if now is already
+                            // past its end; its duration is recomputed in days.
+                            var jetzt = dbConn.GetDateTime();
+                            pos.DateStart = jetzt.AddHours(1) > pos.DateEnde ? (jetzt > pos.DateEnde ? pos.DateStart : jetzt) : jetzt.AddHours(1);
                             pos.Dauer.Wert = (decimal)(pos.DateEnde - pos.DateStart).TotalDays;
                         }
                         dateEnde = pos.DateStart;
