@@ -52,8 +52,8 @@ namespace PPS.Planung.Terminierung.KwTerminierung
                     // ISO-style weeks: weeks start Monday and week 1 holds the first four-day
                     // week.
                     pos.KW = Calendar.GetWeekOfYear(ende, CalendarWeekRule.FirstFourDayWeek, DayOfWeek.Monday);
-                    pos.DateStart = GetDateFromWeekNumber(pos.KW, 0, ende.Year);
-                    pos.DateEnde = GetDateFromWeekNumber(pos.KW, 4, ende.Year);
+                    pos.DateStart = GetDateFromWeekNumber(pos.KW, 0, GetKwJahr(ende, pos.KW));
+                    pos.DateEnde = GetDateFromWeekNumber(pos.KW, 4, GetKwJahr(ende, pos.KW));
                     TerminiertePositionen.Add(pos);
                 }
             }
@@ -69,7 +69,7 @@ namespace PPS.Planung.Terminierung.KwTerminierung
 
             // The end anchors on the Friday of its week.
             var wocEnde = Calendar.GetWeekOfYear(dateEnde, CalendarWeekRule.FirstFourDayWeek, DayOfWeek.Monday);
-            var date = GetDateFromWeekNumber(wocEnde, 4, dateEnde.Year);
+            var date = GetDateFromWeekNumber(wocEnde, 4, GetKwJahr(dateEnde, wocEnde));
 
             var erstePos = true;
             foreach(var pos in positionen.AsEnumerable().Reverse())
@@ -88,8 +88,8 @@ namespace PPS.Planung.Terminierung.KwTerminierung
                     //neue KW
                     pos.KW = Calendar.GetWeekOfYear(date, CalendarWeekRule.FirstFourDayWeek, DayOfWeek.Monday);
                     //neue daten: anhand der KW neue aktuelle date angucken
-                    pos.DateStart = GetDateFromWeekNumber(pos.KW, 0, date.Year);
-                    pos.DateEnde = GetDateFromWeekNumber(pos.KW, 4, date.Year);
+                    pos.DateStart = GetDateFromWeekNumber(pos.KW, 0, GetKwJahr(date, pos.KW));
+                    pos.DateEnde = GetDateFromWeekNumber(pos.KW, 4, GetKwJahr(date, pos.KW));
                 }
                 erstePos = false;
                 pos.SetModified();
@@ -123,6 +123,12 @@ namespace PPS.Planung.Terminierung.KwTerminierung
             var customDay = firstWeekDay.AddDays(fwoc * 7).AddDays(-3 + dayOfWeek);
 
             return customDay;
+        }
+
+        // Early January dates in a high week number belong to the previous year's last week.
+        private static int GetKwJahr(DateTime date, int kw)
+        {
+            return date.Month == 1 && kw > 50 ? date.Year - 1 : date.Year;
         }
         #endregion
     }
