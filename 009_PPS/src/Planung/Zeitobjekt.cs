@@ -133,9 +133,13 @@ namespace PPS.Planung
                 this.wartezeit = new WertEinheit(zo.wartezeit);
             if (zo.transportzeit != null)
                 this.transportzeit = new WertEinheit(zo.transportzeit);
-            // The four netto ratios and FaktorLohnTS are not copied, so the copy gets the defaults
-            // (0.6667, 0.3333, 0, 0 and 0).
+            // The four netto ratios and FaktorLohnTS are copied together with the netto flag.
             this.tsMaschNettoEnabled = zo.tsMaschNettoEnabled;
+            this.tsMaschNettoRatioWerktag = zo.tsMaschNettoRatioWerktag;
+            this.tsMaschNettoRatioSamstag = zo.tsMaschNettoRatioSamstag;
+            this.tsMaschNettoRatioSonntag = zo.tsMaschNettoRatioSonntag;
+            this.tsMaschNettoRatioFeiertag = zo.tsMaschNettoRatioFeiertag;
+            this.faktorLohnTS = zo.faktorLohnTS;
         }
 
 
