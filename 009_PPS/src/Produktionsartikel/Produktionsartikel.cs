@@ -110,9 +110,9 @@ public class Produktionsartikel
     {
         WaWi.Artikel.Artikelstamm.Fertigungskosten kosten = null;
         PPS.Planung.Technologien.Technologie technologie = new PPS.Planung.Technologien.Technologie(artikel.DefaultVariante.TechnologieID);
-        // The requested quantity is read in the routing's current lot-size unit. This requires a
-        // lot size on the routing.
-        WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit kalkMenge = new WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit(menge, technologie.Losgröße.AktEinheit);
+        // The requested quantity is read in the routing's current lot-size unit. Without a lot
+        // size there is no quantity and no costing is created.
+        WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit kalkMenge = technologie.Losgröße != null ? new WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit(menge, technologie.Losgröße.AktEinheit) : null;
         PPS.Planung.Technologien.Kalkulation.Kalkulation kalkulation = null;
         System.Text.StringBuilder meldungen = new System.Text.StringBuilder();
         if (technologie.Status != PPS.Enumerations.TechnologieStatus.Zertifiziert)
@@ -122,6 +122,10 @@ public class Produktionsartikel
         if (technologie.Positioncollection.Count == 0)
         {
             meldungen.Append(WindowsControlLibrary.Globalization.Sprachtools.Translate("Technologie hat keine Arbeitsgänge.\r\n"));
+        }
+        else if (kalkMenge == null)
+        {
+            meldungen.Append(WindowsControlLibrary.Globalization.Sprachtools.Translate("Technologie hat keine Losgröße.\r\n"));
         }
         else
         {
