@@ -445,7 +445,8 @@ namespace PPS.Ressourcen.Maschinen
 					new Parameter( "dateAngelegtAm", AngelegtAm ),
 					new Parameter( "RessourcenID",  ID ),
 					new Parameter("aNummer", nummer),
-					new Parameter("TypID", FapTyp.ID)
+					new Parameter("TypID", FapTyp.ID),
+					new Parameter("WerkbereichID", Werkbereich != null ? Werkbereich.ID : DbTools.NullSafeID(0))
 					);
 
 				// The machine row is created empty and gets its links to maintenance data, detail,
@@ -702,7 +703,7 @@ namespace PPS.Ressourcen.Maschinen
 			zielMaschine.FlächenBedarfQm = new WertEinheit( flächenBedarfQm );
 			// Reading ImageData loads this machine's image if needed, so the copy gets its own
 			// byte array and not a shared one.
-			zielMaschine.imageData = ImageData != null ? (byte[])imageData.Clone() : null;
+			zielMaschine.ImageData = ImageData != null ? (byte[])imageData.Clone() : null;
 			zielMaschine.instandhaltungKostenJahr = instandhaltungKostenJahr;
 			zielMaschine.Kostenobjekt = Kostenobjekt.Copy( Kostenobjekt );
 			zielMaschine.laufzeitTageProJahr = new WertEinheit( laufzeitTageProJahr );
@@ -930,7 +931,9 @@ namespace PPS.Ressourcen.Maschinen
 		/// </summary>
 		public void MaschineStillegen()
 		{
+			var datum = DatumStillegung;
 			QueryEditmode();
+			DatumStillegung = datum;
 
 			try
 			{
