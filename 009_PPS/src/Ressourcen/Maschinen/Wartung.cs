@@ -128,6 +128,7 @@ namespace PPS.Ressourcen.Maschinen
                 this.dbConn.Commit_OBSOLETE();
 
             }catch(System.Exception ex) {
+                this.dbConn.Rollback_OBSOLETE();
                 throw new ApplicationException(ex.Message);
             }
         }
