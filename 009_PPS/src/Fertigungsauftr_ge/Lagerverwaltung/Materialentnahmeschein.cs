@@ -1016,7 +1016,8 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
             }
           }
         }
-        rowLocker = CreateDataRowLocker();
+        if (rowLocker == null)
+          rowLocker = CreateDataRowLocker();
       }
       catch (Exception ex)
       {

@@ -1472,9 +1472,10 @@ namespace PPS.Planung.Arbeitsgänge
                     // can tell whether the row was changed by someone else since this load.
                     versionHash = (ulong)dr.GetInt64("agversionhash");
                 }
-                // The lock object is recreated on every load, so any lock state held before this
-                // call is no longer referenced.
-                rowLocker = CreateRowVersionInfo(versionHash);
+                // The lock object is created on the first load only, so a reload after
+                // QueryEditmode keeps the locker that holds the lock.
+                if (rowLocker == null)
+                    rowLocker = CreateRowVersionInfo(versionHash);
                 if (kostenobjekt != null)
                 {
                     // The cost object is marked so the next Kostenobjekt access recomputes costs

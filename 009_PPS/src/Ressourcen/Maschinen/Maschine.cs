@@ -631,7 +631,9 @@ namespace PPS.Ressourcen.Maschinen
 				// row changed since it was loaded.
 				versionHash = (ulong)r.GetInt64( "vh" );
 			}
-			rowLocker = CreateRowVersionInfo( versionHash );
+			// A reload after QueryEditmode keeps the locker that holds the lock.
+			if( rowLocker == null )
+				rowLocker = CreateRowVersionInfo( versionHash );
 		}
 
 		/// <summary>

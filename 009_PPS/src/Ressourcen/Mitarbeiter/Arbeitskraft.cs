@@ -785,8 +785,10 @@ namespace PPS.Ressourcen.Mitarbeiter
             }
 
             // The locker gets the version hash that was read, so a later Modify or edit request
-            // can detect that someone else changed the header row in the meantime.
-            rowLocker = CreateRowVersionInfo(verVal);
+            // can detect that someone else changed the header row in the meantime. A reload after
+            // QueryEditmode keeps the locker that holds the lock.
+            if (rowLocker == null)
+                rowLocker = CreateRowVersionInfo(verVal);
         }
 
         /// <summary>

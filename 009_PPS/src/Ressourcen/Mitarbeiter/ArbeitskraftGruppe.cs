@@ -158,9 +158,10 @@ namespace PPS.Ressourcen.Mitarbeiter {
 
             }
 
-            // Loading replaces the row locker, so a reload after QueryEditmode uses a fresh locker
-            // on the same header row.
-            rowLocker = CreateRowVersionInfo();
+            // Loading creates the row locker only when none exists, so a reload after QueryEditmode
+            // keeps the locker that holds the lock on the header row.
+            if (rowLocker == null)
+                rowLocker = CreateRowVersionInfo();
 		}
 
         /// <summary>
@@ -258,6 +259,7 @@ namespace PPS.Ressourcen.Mitarbeiter {
 			}
             catch (ZephirIllegalOperationException e)
             {
+                dbConn.Rollback_OBSOLETE();
                 throw new ApplicationException(e.Message);
             }
 		}
@@ -464,10 +466,10 @@ namespace PPS.Ressourcen.Mitarbeiter {
 		}
 		public override PPS.Planung.Kostenobjekt GetNeueKostenAusStamm()
 		{
-			// The flag makes KostenBerechnung refresh each member's costs from master data; it
-			// only has an effect when the getter actually recalculates, that is when k is null or
-			// Modified is true.
+			// The flag makes KostenBerechnung refresh each member's costs from master data; k is
+			// cleared so that the getter recalculates.
 			neueKostenLesen = true;
+			k = null;
             PPS.Planung.Kostenobjekt newCosts = Kostenobjekt;
 			neueKostenLesen = false;
 			return newCosts;

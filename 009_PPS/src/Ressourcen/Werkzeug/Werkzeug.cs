@@ -975,8 +975,10 @@ namespace PPS.Ressourcen.Werkzeug
 
 				History.Enabled = true;
 			}
-			// The locker is recreated on every load, also when QueryEditmode calls Load again.
-			rowLocker = CreateRowVersionInfo();
+			// The locker is created on the first load only; a reload after QueryEditmode keeps the
+			// locker that holds the lock.
+			if (rowLocker == null)
+				rowLocker = CreateRowVersionInfo();
 		}
 
 		private void LoadBild()
