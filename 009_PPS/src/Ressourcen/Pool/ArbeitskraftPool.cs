@@ -88,10 +88,9 @@ namespace PPS.Ressourcen.Pool
         public override List<Ressource> MemberList { 
             get
             {
-                // The cached member list is reused only while the pool is unmodified; once
-                // Modified is true every access reloads from the database, which discards unsaved
-                // removals from the Kick methods.
-                if (this.zugewieseneArbeitskräfte != null && this.Modified == false) {
+                // The member list is loaded once and then reused, so in-memory removals from the
+                // Kick methods are kept.
+                if (this.zugewieseneArbeitskräfte != null) {
                     return this.zugewieseneArbeitskräfte;
                 }
                 return this.zugewieseneArbeitskräfte = FillPoolWithItsMembers();

@@ -222,9 +222,9 @@ namespace PPS.Ressourcen.Pool
         public override List<Ressource> MemberList {
             get
             {
-                // Cached list is used only while Modified is false; otherwise it is rebuilt from
-                // the database on every access.
-                if (this.zugewieseneMaschinen != null && this.Modified == false) {
+                // The member list is loaded once and then reused, so in-memory removals from the
+                // Kick methods are kept.
+                if (this.zugewieseneMaschinen != null) {
                     return zugewieseneMaschinen;
                 }
                 return this.zugewieseneMaschinen = FillPoolWithItsMembers();
