@@ -583,8 +583,10 @@ namespace PPS.Ressourcen.Pool
 
 		private void SetRessourcen ()
 		{
-			// kiRess and güRess are never cleared, so a member removed from the pool can stay as
-			// most expensive or cheapest until a better one replaces it.
+			// kiRess and güRess are cleared first, so only current members of the pool can be
+			// reported as most expensive or cheapest.
+			kiRess = null;
+			güRess = null;
 			foreach (Ressource res in MemberList)
 			{
 				if (kiRess == null)
