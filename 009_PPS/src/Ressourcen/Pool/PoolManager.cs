@@ -24,6 +24,10 @@ namespace PPS.Ressourcen.Pool
 					pt = (PoolTyp)int.Parse (DbConnection.Current.gettext ("select pr.eTyp from PoolRessourcen pr join RessourcenHeader rh where pr.PoolID=" + id.ToString () + " and rh.RessourcenHeaderID = pr.RessourcenHeaderID"));
 				} catch (InvalidCastException) {
 					return null;
+				} catch (FormatException) {
+					return null;
+				} catch (ArgumentNullException) {
+					return null;
 				}
 				if (pt == PoolTyp.Arbeitskraftpool) {
 					return CreateLohnpool (id);
@@ -43,6 +47,10 @@ namespace PPS.Ressourcen.Pool
 				// with the same number is not found.
 				poolId = int.Parse (DbConnection.Current.gettext (@"select pr.PoolId from PoolRessourcen pr join RessourcenHeader rh where rh.aNummer=@nummer and (rh.TypID =" + ((int)FapTyp.Maschinenpool).ToString () + " or rh.TypID = " + ((int)FapTyp.Arbeitskraftpool).ToString () + ") and rh.RessourcenHeaderID = pr.RessourcenHeaderID", new Parameter ("nummer", nummer)));
 			} catch (InvalidCastException) {
+				return null;
+			} catch (FormatException) {
+				return null;
+			} catch (ArgumentNullException) {
 				return null;
 			}
 			// If no ID was read, poolId stays 0 and CreatePool returns null.
