@@ -930,8 +930,8 @@ namespace PPS.Ressourcen.Werkzeug
 				DateStillgelegt = HatDateStillgelegt && !rdr.IsDBNull("dateStillgelegt") ? rdr.GetDateTime("dateStillgelegt") : DateTime.MinValue;
 				try
 				{
-					// A missing work area is tolerated and leaves Werkbereich null, although Save
-					// then reads Werkbereich.ID.
+					// A missing work area is tolerated and leaves Werkbereich null; Save then
+					// stores no work area.
 					Werkbereich = Werkbereich.GetWerkbereich(rdr.GetNullsafeInt("werkbereichID", 0));
 				}
 				catch (ZephirRecordNotFoundException)
@@ -1104,7 +1104,7 @@ namespace PPS.Ressourcen.Werkzeug
 
 				dbConn.UpdateValues("RessourcenDetailDatensatz", "RessourcenDetailID = " + DetailDatensatzID.ToString(), new Parameter("dateGueltigVon", GültigVon), new Parameter("dateGueltigBis", GültigBis), new Parameter("eStatus", ressourcenStatus), new Parameter("KostenstelleID", kst), new Parameter("KostentraegerID", ktr), new Parameter("fpKostenFix", Kostenobjekt.KostenFix), new Parameter("fpRuestkosten", Kostenobjekt.KostenTS), new Parameter("fpStueckkosten", Kostenobjekt.KostenTMP));
 				dbConn.UpdateValues("RessourcenHeader", "RessourcenHeaderID = " + RessourcenHeaderID.ToString(), new Parameter("RessourcenID", ID), new Parameter("aBezeichnung", bezeichnung), new Parameter("amatchCode", matchCode), new Parameter("aNummer", Nummer), new Parameter("eStatus", ressourcenStatus),
-					 new Parameter("TypID", FapTyp), new Parameter("WerkbereichID", Werkbereich.ID));
+					 new Parameter("TypID", FapTyp), new Parameter("WerkbereichID", Werkbereich?.ID));
 				// Maintenance data is saved only when it was loaded through Wartung.
 				wartung?.Save();
 				rowLocker.Modify();
