@@ -209,8 +209,10 @@ namespace AnlagenBuchhaltung.AbZuschreibungen
                 }
             }
 
-            // The locker is created even when dbConn is null and nothing was loaded.
-            this.rowVersionInfo = CreateRowVersionInfo();
+            // The locker is created once, even when dbConn is null and nothing was loaded; a
+            // reload after QueryEditmode keeps the locker that holds the lock.
+            if (this.rowVersionInfo == null)
+                this.rowVersionInfo = CreateRowVersionInfo();
             }
 
         /// <summary>

@@ -118,7 +118,8 @@ namespace AnlagenBuchhaltung.AbuEinrichtung
 				this.BetragGwG = reader.GetDecimal("fpBetragGwg");
                 this.KalkulatorischerZinssatz = reader.GetDecimal("fpKalkulatorischerZinssatz");
             }
-            this.rowVersionInfo = CreateRowVersionInfo();
+            if (this.rowVersionInfo == null)
+                this.rowVersionInfo = CreateRowVersionInfo();
 		}
         public bool QueryEditmode()
         {

@@ -319,7 +319,8 @@ namespace AnlagenBuchhaltung.AbuEinrichtung
 					this.stufenanzahl = this.GetStufenAnzahl();
 					
 				}
-				this.rowVersionInfo = CreateRowVersionInfo();
+				if (this.rowVersionInfo == null)
+					this.rowVersionInfo = CreateRowVersionInfo();
 			}
 			catch (Exception )
 			{

@@ -302,8 +302,10 @@ namespace AnlagenBuchhaltung.AnlageTeile
 				belegNr = dataReaderEx.GetString("BelegNr");
 				AkVeränderung = AkVeränderung.GetByID(dataReaderEx.GetInt32("artAkVeraenderungID"));
 			}
-			// Lock info is recreated on every load, bound to this part's ID.
-			rowVersionInfo = CreateRowVersionInfo();
+			// Lock info is created on the first load, bound to this part's ID; a reload after
+			// QueryEditmode keeps the locker that holds the lock.
+			if (rowVersionInfo == null)
+				rowVersionInfo = CreateRowVersionInfo();
 		}
 
 		public int ID => anlageTeileID;
