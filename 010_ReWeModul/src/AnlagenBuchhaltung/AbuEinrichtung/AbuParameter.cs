@@ -179,12 +179,12 @@ namespace AnlagenBuchhaltung.AbuEinrichtung
             return GetAbuParameter(User, false);
         }
         /// <summary>
-        /// Only the first call creates the instance. After that, User and ErsteEinrichtung are
-        /// ignored until staticParameter is replaced.
+        /// Only the first call or a call with ErsteEinrichtung creates the instance. Otherwise User
+        /// is ignored until staticParameter is replaced.
         /// </summary>
         public static AbuParameter GetAbuParameter(User User, bool ErsteEinrichtung)
         {
-            if(staticParameter == null)
+            if(staticParameter == null || ErsteEinrichtung)
                 staticParameter = new AbuParameter(User, ErsteEinrichtung);
             return staticParameter;
         }
