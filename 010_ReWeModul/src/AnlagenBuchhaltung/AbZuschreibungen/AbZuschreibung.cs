@@ -225,7 +225,7 @@ namespace AnlagenBuchhaltung.AbZuschreibungen
             {
                 if (IsNew)
                     return false;
-                if (this.rowVersionInfo.QueryEditmode())
+                if (this.RowVersionInfo.QueryEditmode())
                 {
                     this.Load(ID);
                     return true;

@@ -371,7 +371,7 @@ namespace AnlagenBuchhaltung.AbuEinrichtung
 				{
 					return false;
 				}
-				if(this.rowVersionInfo.QueryEditmode())
+				if(this.RowVersionInfo.QueryEditmode())
 				{
 					this.Load();
 					return true;
