@@ -95,12 +95,12 @@ namespace AnlagenBuchhaltung.AbZuschreibungen
         }
 
         /// <summary>
-        /// Throws if no locker exists yet. This property does not create one, unlike
+        /// Reports false if no locker exists yet. This property does not create one, unlike
         /// RowVersionInfo.
         /// </summary>
         public bool Editiermodus
         {
-            get { return this.rowVersionInfo.Editiermodus; }
+            get { return this.rowVersionInfo != null && this.rowVersionInfo.Editiermodus; }
         }
 
         public bool IsNew

@@ -42,7 +42,7 @@ namespace AnlagenBuchhaltung.AbuEinrichtung
 
 		public bool Editiermodus
 		{
-            get { return this.rowVersionInfo.Editiermodus; }
+            get { return this.rowVersionInfo != null && this.rowVersionInfo.Editiermodus; }
 		}
 
 		public bool Erinnerungswert { get; set; }

@@ -126,13 +126,13 @@ namespace AnlagenBuchhaltung.AbuEinrichtung
 			}
 		}
 		/// <summary>
-		/// Reads the field, not RowVersionInfo, so it throws if no locker was created yet.
+		/// Reads the field, not RowVersionInfo, so it reports false if no locker was created yet.
 		/// </summary>
 		public bool Editiermodus
 		{
 			get
 			{
-				return this.rowVersionInfo.Editiermodus;
+				return this.rowVersionInfo != null && this.rowVersionInfo.Editiermodus;
 			}
 		}
 		public bool IsNew

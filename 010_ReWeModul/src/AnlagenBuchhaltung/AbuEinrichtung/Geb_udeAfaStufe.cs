@@ -78,7 +78,7 @@ namespace AnlagenBuchhaltung.AbuEinrichtung
         }
         public bool Editiermodus
         {
-            get { return this.rowVersionInfo.Editiermodus; }
+            get { return this.rowVersionInfo != null && this.rowVersionInfo.Editiermodus; }
         }
         public bool IsNew
         {
@@ -172,7 +172,8 @@ namespace AnlagenBuchhaltung.AbuEinrichtung
                     this.dauer = reader.GetInt32("dauer");
                     this.gebäudeAfaStufeNr = reader.GetInt32("GebaeudeAfaStufeNr");
                 }
-                this.rowVersionInfo = CreateRowVersionInfo();
+                if (this.rowVersionInfo == null)
+                    this.rowVersionInfo = CreateRowVersionInfo();
             }
             catch (Exception)
             {
