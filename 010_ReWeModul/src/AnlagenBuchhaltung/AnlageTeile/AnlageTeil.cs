@@ -449,7 +449,7 @@ namespace AnlagenBuchhaltung.AnlageTeile
 				{
 					return false;
 				}
-				if (rowVersionInfo.QueryEditmode())
+				if (RowVersionInfo.QueryEditmode())
 				{
 					Load(ID);
 					return true;
@@ -462,7 +462,7 @@ namespace AnlagenBuchhaltung.AnlageTeile
 			}
 		}
 
-		public bool Editiermodus => rowVersionInfo.Editiermodus;
+		public bool Editiermodus => rowVersionInfo?.Editiermodus ?? false;
 
 		public void LeaveEditmode()
 		{
