@@ -880,7 +880,7 @@ namespace AnlagenBuchhaltung.AnlagenGüter {
         /// Liste sortieren nach Datum
         /// </summary>
         public void SortByDate() {
-            int i;
+            long i;
             int j = 0;
             DateTime Date;
 
@@ -890,11 +890,10 @@ namespace AnlagenBuchhaltung.AnlagenGüter {
             foreach (AbZuschreibung sel in abZuschreibung) {
                 j++;
                 Date = sel.dateAbZuschr.Datum;
-                // The key packs year, day of year, AbZuschrArt and a running counter into one int;
+                // The key packs year, day of year, AbZuschrArt and a running counter into one long;
                 // for 15 March 2010, Art 2, third entry it is 2010*10000000 + 74*10000 + 2*1000 +
-                // 3 = 20100742003. That exceeds int range, so the arithmetic wraps unchecked and
-                // the ordering of keys is not a plain date order.
-                i = Date.Year * 10000000 + Date.DayOfYear * fortlfd + (int)sel.AbZuschrArt * 1000 + j;
+                // 3 = 20100742003. The key is computed in long arithmetic, so it follows date order.
+                i = Date.Year * 10000000L + Date.DayOfYear * fortlfd + (int)sel.AbZuschrArt * 1000 + j;
                 // SortedList.Add throws on a duplicate key; the counter j keeps keys apart within
                 // one call.
                 tmp.Add(i, sel);
@@ -931,7 +930,7 @@ namespace AnlagenBuchhaltung.AnlagenGüter {
 
                         case 5:
                             //Verkauf
-                            returnValue = returnValue - (ak.Einkaufspreis - ak.Anschaffungsnebenkosten + ak.Preisnachlass);
+                            returnValue = returnValue - (ak.Einkaufspreis + ak.Anschaffungsnebenkosten - ak.Preisnachlass);
                             break;
                     }
                 }
