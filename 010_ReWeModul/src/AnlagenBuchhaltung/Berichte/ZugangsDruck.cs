@@ -97,7 +97,7 @@ namespace AnlagenBuchhaltung.Berichte
 						{
 							if (current.Jahr == bis.Year)
 							{
-								if (current.Monat <= bis.Month)
+								if (current.Monat <= bis.Month && (current.Jahr != von.Year || current.Monat >= von.Month))
 								{
 									num6 += current.Abschreibungsbetrag + current.AußerplanmäßgigeAbschreibungen + current.Sonderabschreibungen;
 								}
