@@ -201,17 +201,18 @@ namespace AuswertungModul
                 }
                 else
                 {
-                    // With no settings row, a row is inserted into WaWiEinrichtung, the enums
-                    // default to ID 0 and Save runs an update on AuswertungEinrichtung ID 1, which
-                    // matches no row if that row is missing.
-                    id = dbConn.InsertValues_ID("WaWiEinrichtung");
+                    // With no settings row, a row is inserted into AuswertungEinrichtung, the enums
+                    // default to ID 0 and Save writes the values with an update on
+                    // AuswertungEinrichtung ID 1.
+                    id = dbConn.InsertValues_ID("AuswertungEinrichtung");
                     AuswertungsArt = AuswertungsArt.GetByID(0);
                     AuswertungsBereich = AuswertungsBereich.GetByID(0);
                     Save();
                 }
             }
-            // Re-created on every load, so each QueryEditmode replaces the locker it just used.
-            rowVersionInfo = CreateRowVersionInfo();
+            // Created on the first load only, so the locker used by QueryEditmode is kept.
+            if (rowVersionInfo == null)
+                rowVersionInfo = CreateRowVersionInfo();
         }
 
         public bool QueryEditmode()
@@ -236,10 +237,11 @@ namespace AuswertungModul
         }
 
         /// <summary>
-        /// Only clears the flag; the fields keep their edited values until the next Load.
+        /// Reloads the stored values and clears the flag.
         /// </summary>
         public void Discard()
         {
+            Load();
             modified = false;
         }
 

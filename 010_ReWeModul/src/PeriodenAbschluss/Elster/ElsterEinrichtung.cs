@@ -130,8 +130,8 @@ namespace PeriodenAbschluss.Elster
     public bool Modified { get { return modified; } }
 
     /// <summary>
-    /// Reloads every field from row 1 and builds a new row locker, so it must run before
-    /// Editiermodus or LeaveEditmode are used.
+    /// Reloads every field from row 1; the first load builds the row locker, so it must run
+    /// before Editiermodus or LeaveEditmode are used.
     /// </summary>
     private void Load() 
     {
@@ -171,7 +171,8 @@ namespace PeriodenAbschluss.Elster
           ZertifikatsPin = PublicCryptoClass.DecryptString(bytePin, null, PublicCryptoClass.CryptMode.TripleDES);
         
       }
-      rowVersionInfo = CreateRowVersionInfo();
+      if(rowVersionInfo == null)
+        rowVersionInfo = CreateRowVersionInfo();
     }
 
 

@@ -810,7 +810,8 @@ namespace ReWeModul.Buchung.Data
 				this.währungID = result.GetInt32("waehrungID");
 			}
 
-			this.rowVersionInfo = this.CreateRowVersionInfo();
+			if (this.rowVersionInfo == null)
+				this.rowVersionInfo = this.CreateRowVersionInfo();
 		}
 
 		/// <summary>
