@@ -91,7 +91,7 @@ namespace AuswertungModul.GuV
                         " left join sachkonto s on s.SachkontoID = bv.KontoID " +
                         "AND bv.eKontoArtKonto=" + KontoArt.Sachkonto.ID +
                         " where s.SKRNummer = " + FiBuParameter.GetFibuParameter().SKR.ID +
-                        " and (bp.Jahr=" + Jahr.DateBeginn.Year + " and bp.Monat>=" + Jahr.DateBeginn.Month + " or bp.Jahr=" + Jahr.DateEnde.Year + " and bp.Monat<=" + Jahr.DateEnde.Month + ") and s.guv = ";
+                        " and b.eHerkunft <>" + 4 + " and (bp.Jahr=" + Jahr.DateBeginn.Year + " and bp.Monat>=" + Jahr.DateBeginn.Month + " or bp.Jahr=" + Jahr.DateEnde.Year + " and bp.Monat<=" + Jahr.DateEnde.Month + ") and s.guv = ";
 
                     Query = "select s.nummer, s.SachkontoID,s.abezeichnung, sum(bv.fpUmsatzHaben - bv.fpUmsatzSoll),s.guv " +
                         " from Buchungsvorgang bv " +
@@ -100,7 +100,7 @@ namespace AuswertungModul.GuV
                         " left join sachkonto s on s.SachkontoID = bv.KontoID " +
                         "AND bv.eKontoArtKonto=" + KontoArt.Sachkonto.ID +
                         " where s.SKRNummer = " + FiBuParameter.GetFibuParameter().SKR.ID +
-                        " and (bp.Jahr=" + Jahr.DateBeginn.Year + " and bp.Monat>=" + Jahr.DateBeginn.Month + " or bp.Jahr=" + Jahr.DateEnde.Year + " and bp.Monat<=" + Jahr.DateEnde.Month + ")" +
+                        " and b.eHerkunft <>" + 4 + " and (bp.Jahr=" + Jahr.DateBeginn.Year + " and bp.Monat>=" + Jahr.DateBeginn.Month + " or bp.Jahr=" + Jahr.DateEnde.Year + " and bp.Monat<=" + Jahr.DateEnde.Month + ")" +
                         " group by s.nummer";
 
                 }
