@@ -146,6 +146,7 @@ namespace AuswertungModul
             ZephirDataTable pZDT = null;
             pDB.nonquery(string.Format(query1, "t1"), new Parameter[0]);
             pDB.nonquery(string.Format(query1, "t2"), new Parameter[0]);
+            bool jahrVariante = Aktjahr >= 0;
 
             if (Aktjahr >= 0)
             {
@@ -166,9 +167,8 @@ namespace AuswertungModul
             {
                 if (einfacheAuswertung)
                 {
-                    // In the range variant Aktjahr is overwritten here. That makes the later
-                    // Aktjahr >= 0 test true, so t2 is built by the periode/year branch and not by
-                    // the range branch.
+                    // In the range variant Aktjahr is overwritten here. The later test reads the
+                    // variant captured before this, so t2 is still built by the range branch.
                     Aktjahr = fibuParam.DateEndeJahr.Year;
                     query2 = "CREATE TEMPORARY TABLE t1 "
                         + "SELECT SUM(bv.fpUmsatzhaben-bv.fpUmsatzsoll) AS fpSaldo,ba.Nummer "
@@ -216,7 +216,7 @@ namespace AuswertungModul
 
             pDB.nonquery(query2, new Parameter[0]);
 
-            if (Aktjahr >= 0)
+            if (jahrVariante)
             {
                 if (periode != null)
                 {
@@ -387,7 +387,7 @@ namespace AuswertungModul
 
                                     if (skr98eingestellt)
                                     {
-                                        if (gString == "42" || gString == "48" || gString == "51" || gString == "52" || gString == "54" || gString == "58" || gString == "59" || gString == "71" || gString == "74" || gString == "75" || gString == "76" || gString == "79")
+                                        if (gString == "42" || gString == "43" || gString == "48" || gString == "51" || gString == "52" || gString == "53" || gString == "54" || gString == "58" || gString == "59" || gString == "71" || gString == "74" || gString == "75" || gString == "76" || gString == "79")
                                         {
                                             // Under SKR98, group 48 adds into the separate -4 row
                                             // and not into class 4. This keeps 48 apart from sales
