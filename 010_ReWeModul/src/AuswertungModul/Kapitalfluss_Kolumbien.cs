@@ -183,7 +183,7 @@ namespace AuswertungModul
                                                              new List<int> {1,1,21,2105,2195,14},
                                                              new List<int> {0,-1,21,2105,2195,14},
                                                              new List<int> {14} ,        
-                                                             new List<int> {1,1,13,3105,3105,15},                                                                                                                            
+                                                             new List<int> {1,1,31,3105,3105,15},                                                                                                                            
                                                              new List<int> {15} ,  
                                                              new List<int> {1,-1,2360,0,0,16},                                                                                                                            
                                                              new List<int> {16} ,        
@@ -652,14 +652,14 @@ namespace AuswertungModul
                                               // example, accounts 1221 = 100 and 1238 = 50 add 150
                                               // to group 12.
                                               if (Summe == "12" || Summe == "14" || Summe == "15" || Summe == "24" || Summe == "25")
-                                                dictSK[SummeNummer].Datensatz[dcWert] = Convert.ToDecimal(dictSK[SummeNummer].Datensatz[dcWert]) + wertVorJahr;
+                                                dictSK[SummeNummer * -1].Datensatz[dcWert] = Convert.ToDecimal(dictSK[SummeNummer * -1].Datensatz[dcWert]) + wertVorJahr;
                                         }
                                         else
                                         {
                                                // SKR98 direct, previous year: only groups 12 and 48
                                                // are summed.
                                                if (Summe == "12" || Summe == "48")
-                                               dictSK[SummeNummer].Datensatz[dcWert] = Convert.ToDecimal(dictSK[SummeNummer].Datensatz[dcWert]) + wertVorJahr;
+                                               dictSK[SummeNummer * -1].Datensatz[dcWert] = Convert.ToDecimal(dictSK[SummeNummer * -1].Datensatz[dcWert]) + wertVorJahr;
 
                                         }
                                     }
@@ -670,12 +670,12 @@ namespace AuswertungModul
                                             // SKR97, previous year: both methods sum the same
                                             // groups, 12, 15, 18, 19, 21, 22, 23, 24, 25 and 28.
                                             if (Summe == "22" || Summe == "23" || Summe == "24" || Summe == "25" || Summe == "28" || Summe == "12" || Summe == "15" || Summe == "18" || Summe == "19" || Summe == "21")
-                                                dictSK[SummeNummer].Datensatz[dcWert] = Convert.ToDecimal(dictSK[SummeNummer].Datensatz[dcWert]) + wertVorJahr;
+                                                dictSK[SummeNummer * -1].Datensatz[dcWert] = Convert.ToDecimal(dictSK[SummeNummer * -1].Datensatz[dcWert]) + wertVorJahr;
                                         }
                                         else
                                         {
                                             if(Summe=="22" || Summe=="23" || Summe=="24" || Summe=="25" ||Summe=="28"|| Summe =="12" || Summe== "15" || Summe == "18" || Summe == "19" || Summe == "21")
-                                                dictSK[SummeNummer].Datensatz[dcWert] = Convert.ToDecimal(dictSK[SummeNummer].Datensatz[dcWert]) + wertVorJahr;
+                                                dictSK[SummeNummer * -1].Datensatz[dcWert] = Convert.ToDecimal(dictSK[SummeNummer * -1].Datensatz[dcWert]) + wertVorJahr;
                                         }
                                     } 
 
