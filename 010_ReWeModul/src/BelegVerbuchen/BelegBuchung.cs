@@ -234,11 +234,13 @@ namespace BelegVerbuchen
 				{
 					st = aktBeleg.Steuerschlüssel[i];
 					if (st != null)
+					{
+						steuerdifferenz[i] -= colNetto[st.ID];
 						if (aktBeleg.SteuerschlüsselSteuerBetrag[i] != 0)
 						{
 							colAusgleich[st.ID] -= aktBeleg.SteuerschlüsselSteuerBetrag[i];
-							steuerdifferenz[i] -= colNetto[st.ID];
 						}
+					}
 				}
 
 				gesamtbetrag -= qStgesamtbetrag;
@@ -254,7 +256,7 @@ namespace BelegVerbuchen
 						// A positive difference means too much tax was posted, so the balancing
 						// line goes on the opposite side. The previous side is restored afterwards
 						// so that later postings are not affected.
-						kontoSeite = (kontoSeite == KontoSeite.Haben && colAusgleich[stid] > 0 || kontoSeite == KontoSeite.Soll && colAusgleich[stid] < 0) ? KontoSeite.Soll : KontoSeite.Haben;
+						kontoSeite = (KontoSeiteSetzenStornobuchung(vorseite) == KontoSeite.Haben && colAusgleich[stid] > 0 || KontoSeiteSetzenStornobuchung(vorseite) == KontoSeite.Soll && colAusgleich[stid] < 0) ? KontoSeite.Soll : KontoSeite.Haben;
 						kontoSeite = KontoSeiteSetzenStornobuchung();
 
 						for (i = 0; i < aktBeleg.Steuerschlüssel.Length; i++)
@@ -1368,6 +1370,10 @@ namespace BelegVerbuchen
 							throw new ApplicationException(Sprachtools.Translate("Die Rechnung muss unabgeschlossen neu geöffnet werden."));
 						}
 
+						qStgesamtbetrag = 0;
+						qStGewinnBetrag = 0;
+						qStMwStBetrag = 0;
+						qStGwStBetrag = 0;
 						quellensteuerkontozuordnung = new Dictionary<string, Quellsteuerzuordnung>();
 						BuchungListe = ArtikelzuBuchungListe(aktBeleg, ref quellensteuerkontozuordnung, ref qStgesamtbetrag, ref qStGewinnBetrag, ref qStMwStBetrag, ref qStGwStBetrag, ref splittungnachOrt, null);
 						sammelkonto = null;
