@@ -143,6 +143,8 @@ namespace AnlagenBuchhaltung.AbuEinrichtung
         }
 		public void Discard()
 		{
+			if (staticParameter == this)
+				staticParameter = null;
 		}
 		/// <summary>
 		/// Updates by ID only and never inserts, so a row must already exist, either from Load or

@@ -198,6 +198,8 @@ namespace PeriodenAbschluss.Elster
     public void Discard() 
     {
       modified = false;
+      if (einrichtung == this)
+        einrichtung = null;
     }
     #endregion
     #region ### Speicherfunktionen ###
