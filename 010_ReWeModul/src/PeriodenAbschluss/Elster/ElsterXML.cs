@@ -1647,13 +1647,13 @@ namespace PeriodenAbschluss.Elster
             nutzdatenzmdo = nutzdatenzmdo + "<quart>" + ZMeldung.Elsterquartal + "</quart>" + EscapesequenzErstellen(at + 5);
             nutzdatenzmdo = nutzdatenzmdo + "<jahr>" + ZMeldung.jahr + "</jahr>" + EscapesequenzErstellen(at + 4) + "</mzr>" + EscapesequenzErstellen(at + 4);
 
-            // {0,1} is a String.Format placeholder with a minimum width of 1, filled with the line
-            // number. The goods query passes two arguments, but only the first is used.
-            var cmd = "SELECT k.UST,SUM(fpUmsatzHaben-fpUmsatzSoll) AS Betrag " + ZMeldung.CreateQuery() + " AND ustpos.UStZeile={0,1}\n GROUP BY k.kontoid";
+            // {0} is a String.Format placeholder filled with the line number list. The goods query
+            // passes both of its lines as a comma-separated list.
+            var cmd = "SELECT k.UST,SUM(fpUmsatzHaben-fpUmsatzSoll) AS Betrag " + ZMeldung.CreateQuery() + " AND ustpos.UStZeile IN ({0})\n GROUP BY k.kontoid";
 
             var Werte = new Dictionary<string, decimal>();
 
-            using (var dr = dbConn.getResultReaderEx(String.Format(cmd, ZMeldung.UStZeile_Warenlieferung, ZMeldung.UStZeile_Warenlieferung2)))
+            using (var dr = dbConn.getResultReaderEx(String.Format(cmd, ZMeldung.UStZeile_Warenlieferung + "," + ZMeldung.UStZeile_Warenlieferung2)))
             {
                 while (dr.Read())
                 {
