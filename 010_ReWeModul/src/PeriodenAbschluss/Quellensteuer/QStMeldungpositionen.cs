@@ -97,9 +97,11 @@ namespace PeriodenAbschluss.Quellensteuer
 
         public void Save()
         {
-            // Every call inserts a new row and overwrites QStPosID with the generated ID; isNew
-            // and modified are never reset here, so a second Save adds a duplicate row. options
+            // A new item is inserted once and QStPosID takes the generated ID; isNew and modified
+            // are then reset, so a later Save adds no further row. options
             // and QstPositionID are not written.
+            if (!isNew)
+                return;
             QStPosID = dbConn.InsertValues_ID("qstmeldungpositionen", new Parameter[]
                                     {
                                         new Parameter("QStMeldungID", QStID),
@@ -109,6 +111,8 @@ namespace PeriodenAbschluss.Quellensteuer
                     new Parameter("QStZeile", QStZeile),
                     new Parameter("QStSpalte", QStSpalte)
                                     });
+            isNew = false;
+            modified = false;
         }
 
         public void SetModified()
