@@ -260,9 +260,9 @@ namespace PeriodenAbschluss.Umsatzsteuer
                         ++num1;
                         ++num2;
                         dictionary.Add(str2, d);
-                        // The number wraps to 1 on reaching anzahl: with 35 it runs 1..34 and then
-                        // 1 again, so 35 itself is never issued.
-                        if (num1 == this.anzahl)
+                        // The number wraps to 1 after passing anzahl: with 35 it runs 1..35 and then
+                        // 1 again.
+                        if (num1 > this.anzahl)
                             num1 = 1;
                         DataRow row = this.dtpositionen.NewRow();
                         row["Nummer"] = (object)num1;
@@ -313,7 +313,7 @@ namespace PeriodenAbschluss.Umsatzsteuer
                     {
                         ++num2;
                         ++num1;
-                        if (num1 == this.anzahl)
+                        if (num1 > this.anzahl)
                             num1 = 1;
                         DataRow row = this.dtpositionen.NewRow();
                         row["Nummer"] = (object)num1;
@@ -359,7 +359,7 @@ namespace PeriodenAbschluss.Umsatzsteuer
                     {
                         ++num2;
                         ++num1;
-                        if (num1 == this.anzahl)
+                        if (num1 > this.anzahl)
                             num1 = 1;
                         DataRow row = this.dtpositionen.NewRow();
                         row["Nummer"] = (object)num1;
