@@ -584,11 +584,8 @@ namespace ReWeModul.Buchung.Data
 		public void KorrekturKontenErstellen(Standardbuchung AktBuchung)
 		{
 			// Reverses what the constructor posted, choosing the same branch by origin. Ordinary
-			// entries are skipped here when either account is set up as a balance carry-forward
-			// account, so nothing is reversed for them.
-			if (AktBuchung.Herkunft != Herkunft.Uebernommen_Aus_Kassenbuch
-				&& Konto.IstSaldenVortragskontoEinrichtung == false
-				&& GegenKonto.IstSaldenVortragskontoEinrichtung == false)
+			// entries have their turnover reversed whatever the account setup.
+			if (AktBuchung.Herkunft != Herkunft.Uebernommen_Aus_Kassenbuch)
 			{
 				// A line carries only one side, so a nonzero debit means a debit posting. When
 				// both sides are zero, a zero credit is reversed.
@@ -645,12 +642,13 @@ namespace ReWeModul.Buchung.Data
 		{
 			// Finds the highest line ID in the same fiscal year that belongs to a later entry. The
 			// renumbering below stops there, so line numbers from the next year are not shifted. A
-			// null result means no later entry exists in this year, and every later line is then
-			// shifted.
+			// null result means no later entry exists in this year, and no line is then shifted.
 			string sMax = DbConnection.Current.gettext("SELECT MAX(BuchungvorgangID) FROM buchungsvorgang bv JOIN buchung b ON b.BuchungID=bv.BuchungID JOIN buchungsperiode bp ON bp.PeriodeID=b.PeriodeID WHERE bv.BuchungID>" + AktBuchung.ID + " AND JahrID=" + AktBuchung.AktPeriode.JahrID + " GROUP BY JahrID");
 			// Every line after this one has its number lowered by the count of deleted lines. For
 			// example, deleting 3 lines changes number 10 into 7 and keeps the numbering without
 			// gaps.
+			if (sMax == null)
+				return;
 			string sql = "UPDATE buchungsvorgang SET Nummer=Nummer-" + Count + " WHERE BuchungvorgangID>" + this.ID;
 			if (sMax != null)
 				sql += " AND BuchungvorgangID<=" + sMax;
