@@ -859,8 +859,8 @@ namespace FiBuModul.Buchungsperiode
                     neuePeriode.Save();
 
                     //für die Periode des abgelaufenen Monats muss auch Jahresabschluss erfolgen
-                    dbConn.UpdateValues("Buchungsperiode", " Jahr BETWEEN " + FibuParameter.DateBeginnJahr.Year + " AND " + FibuParameter.DateEndeJahr.Year
-                                                    + " AND Monat BETWEEN " + FibuParameter.DateBeginnJahr.Month + " AND " + FibuParameter.DateEndeJahr.Month,
+                    dbConn.UpdateValues("Buchungsperiode", " (Jahr * 100 + Monat) BETWEEN " + (FibuParameter.DateBeginnJahr.Year * 100 + FibuParameter.DateBeginnJahr.Month)
+                                                    + " AND " + (FibuParameter.DateEndeJahr.Year * 100 + FibuParameter.DateEndeJahr.Month),
                                                 new Parameter("eStatus", BPStatus.Kein.ID),
                                                  new Parameter("bGesperrt", true),
                                                   new Parameter("eJahresabschluss", Jahresabschluss.Vorläufig));
@@ -937,10 +937,10 @@ namespace FiBuModul.Buchungsperiode
         /// </summary>
         public static void JahresAbschluss(DbConnection DBConn, GeschaeftsJahr Jahr)
         {
-            // Final closing locks every month of the fiscal year. The same separate year and month
-            // ranges are used as in the preliminary closing.
-            DBConn.UpdateValues("buchungsperiode", " Jahr BETWEEN " + Jahr.DateBeginn.Year + " AND " + Jahr.DateEnde.Year
-                                                    + " AND Monat BETWEEN " + Jahr.DateBeginn.Month + " AND " + Jahr.DateEnde.Month,
+            // Final closing locks every month of the fiscal year, the same year and month range
+            // as in the preliminary closing.
+            DBConn.UpdateValues("buchungsperiode", " (Jahr * 100 + Monat) BETWEEN " + (Jahr.DateBeginn.Year * 100 + Jahr.DateBeginn.Month)
+                                                    + " AND " + (Jahr.DateEnde.Year * 100 + Jahr.DateEnde.Month),
                                                       new Parameter("eJahresabschluss", Jahresabschluss.Endgültig),
                                                       new Parameter("bGesperrt", true));
         }

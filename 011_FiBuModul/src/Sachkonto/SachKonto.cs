@@ -1954,12 +1954,11 @@ namespace FiBuModul.Sachkonto
                 dbConn.BeginTransaction_OBSOLETE();
                 FiBuParameter FiPa = FiBuParameter.GetFibuParameter(User);
                 // Restricts the sums to non-Vortrag postings whose period month and year fall
-                // inside the fiscal year range from the parameters. Month and year are checked
-                // separately, so a year that spans two calendar years matches months of both.
+                // inside the fiscal year range from the parameters, also for a year that spans two
+                // calendar years.
                 string wheresql = " AND sk.SKRNummer=" + FiPa.SKR.ID.ToString()
                 + " AND bu.eHerkunft<>" + ((int)FiBuModul.Base.Herkunft.Vortrag).ToString()
-                + " AND bp.Monat BETWEEN " + FiPa.DateBeginnJahr.Month.ToString() + " AND " + FiPa.DateEndeJahr.Month.ToString()
-                + " AND bp.Jahr BETWEEN " + FiPa.DateBeginnJahr.Year.ToString() + " AND " + FiPa.DateEndeJahr.Year.ToString()
+                + " AND (bp.Jahr * 100 + bp.Monat) BETWEEN " + (FiPa.DateBeginnJahr.Year * 100 + FiPa.DateBeginnJahr.Month).ToString() + " AND " + (FiPa.DateEndeJahr.Year * 100 + FiPa.DateEndeJahr.Month).ToString()
                 + " GROUP BY bv.Konto"
                 ;
                 string kak = KontoArt.Sachkonto.ID.ToString();

@@ -456,8 +456,7 @@ namespace ReWeModul.Buchung.Data
                                                        + "LEFT JOIN geschaeftsjahr gj ON gj.JahrID = bp.JahrID\n"
                                                        + " WHERE sk.SachKontoID=" + sk.ID.ToString() + "\n"
                                                        + " AND sk.SKRNummer=" + FiBuParameter.GetFibuParameter(usr).SKR.ID.ToString() + "\n"
-                                                       + (JahresReset ? " AND bp.Monat BETWEEN " + FiBuParameter.GetFibuParameter(usr).DateBeginnJahr.Month.ToString() + " AND " + FiBuParameter.GetFibuParameter(usr).DateEndeJahr.Month.ToString() + "\n"
-                                                       + " AND bp.Jahr BETWEEN " + FiBuParameter.GetFibuParameter(usr).DateBeginnJahr.Year.ToString() + " AND " + FiBuParameter.GetFibuParameter(usr).DateEndeJahr.Year.ToString() + "\n" : "")
+                                                       + (JahresReset ? " AND (bp.Jahr * 100 + bp.Monat) BETWEEN " + (FiBuParameter.GetFibuParameter(usr).DateBeginnJahr.Year * 100 + FiBuParameter.GetFibuParameter(usr).DateBeginnJahr.Month).ToString() + " AND " + (FiBuParameter.GetFibuParameter(usr).DateEndeJahr.Year * 100 + FiBuParameter.GetFibuParameter(usr).DateEndeJahr.Month).ToString() + "\n" : "")
                                                        + " AND gj.eJahrTyp IS NOT NULL GROUP BY bv.Konto, bp.PeriodeID, bu.eHerkunft";
                             using (IDataReaderEx VortragReader = dbconn.getResultReaderEx(sqlU))
                             {
@@ -743,7 +742,7 @@ namespace ReWeModul.Buchung.Data
                             // Personal accounts are always checked only for the current fiscal
                             // year's periods, whatever was answered; their carry-forwards are
                             // excluded and not validated.
-                            string sqlU = "SELECT SUM(bv.fpUmsatzSoll) AS Soll,SUM(bv.fpUmsatzHaben) AS Haben, bp.eStatus FROM personenkonto pk LEFT JOIN buchungsvorgang bv ON pk.PersonenKontoID=bv.KontoID AND bv.eKontoArtKonto=" + pk.KontoArt.ID.ToString() + " LEFT JOIN buchung bu ON bv.BuchungID=bu.BuchungID LEFT JOIN buchungsperiode bp ON bp.PeriodeID=bu.PeriodeID WHERE pk.PersonenKontoID=" + pk.ID.ToString() + " AND bu.eHerkunft<>4 AND bp.Monat BETWEEN " + FiBuParameter.GetFibuParameter(usr).DateBeginnJahr.Month.ToString() + " AND " + FiBuParameter.GetFibuParameter(usr).DateEndeJahr.Month.ToString() + " AND bp.Jahr BETWEEN " + FiBuParameter.GetFibuParameter(usr).DateBeginnJahr.Year.ToString() + " AND " + FiBuParameter.GetFibuParameter(usr).DateEndeJahr.Year.ToString() + " GROUP BY bv.Konto, bp.PeriodeID";
+                            string sqlU = "SELECT SUM(bv.fpUmsatzSoll) AS Soll,SUM(bv.fpUmsatzHaben) AS Haben, bp.eStatus FROM personenkonto pk LEFT JOIN buchungsvorgang bv ON pk.PersonenKontoID=bv.KontoID AND bv.eKontoArtKonto=" + pk.KontoArt.ID.ToString() + " LEFT JOIN buchung bu ON bv.BuchungID=bu.BuchungID LEFT JOIN buchungsperiode bp ON bp.PeriodeID=bu.PeriodeID WHERE pk.PersonenKontoID=" + pk.ID.ToString() + " AND bu.eHerkunft<>4 AND (bp.Jahr * 100 + bp.Monat) BETWEEN " + (FiBuParameter.GetFibuParameter(usr).DateBeginnJahr.Year * 100 + FiBuParameter.GetFibuParameter(usr).DateBeginnJahr.Month).ToString() + " AND " + (FiBuParameter.GetFibuParameter(usr).DateEndeJahr.Year * 100 + FiBuParameter.GetFibuParameter(usr).DateEndeJahr.Month).ToString() + " GROUP BY bv.Konto, bp.PeriodeID";
                             using (IDataReaderEx VortragReader = dbconn.getResultReaderEx(sqlU))
                             {
                                 while (VortragReader.Read())
