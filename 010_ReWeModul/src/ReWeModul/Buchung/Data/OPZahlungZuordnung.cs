@@ -71,6 +71,7 @@ namespace ReWeModul.Buchung.Data
 
             ZahlungsBetrag = OP.ZahlungsBetrag;
             SkontoAbzug = OP.SkontoAbzug;
+            this.opID = OP.ID;
 
             this.opZahlungID = dbConn.InsertValues_ID("OPZahlungZuordnung",
                 new Parameter("ZahlungspositionID", AktZahlungsposition.ID),
