@@ -453,9 +453,10 @@ namespace ReWeModul.Buchung.Data
         private void NummernAktualisieren()
         {
             // This finds the highest BuchungID of the same fiscal year after this booking. If
-            // there is none, the result is null and the upper bound is dropped.
+            // there is none, the result is null and nothing is renumbered.
             string _olderThen = dbConn.gettext("SELECT MAX(BuchungID) FROM buchung b LEFT JOIN buchungsperiode bp USING(PeriodeID) WHERE BuchungID>" + ID.ToString() + " AND JahrID=" + AktPeriode.JahrID.ToString() + " GROUP BY JahrID");
             // Every later booking within that range is renumbered down by one to close the gap.
+            if (!string.IsNullOrEmpty(_olderThen))
             dbConn.nonquery("UPDATE buchung SET Nummer=Nummer-1 WHERE BuchungID>" + ID.ToString() + (_olderThen == null ? "" : " AND BuchungID<=" + _olderThen));
         }
 
