@@ -364,9 +364,9 @@ namespace ReWeModul.Buchung.Data
 							try
 							{
 								// Edit mode is requested, and later left, only when it was not
-								// already active on the caller's document; a document the caller
+								// already active on the chosen document; a document the caller
 								// is already editing stays in edit mode.
-								if (Beleg == null || !Beleg.Editiermodus)
+								if (!urBeleg.Editiermodus)
 								{
 									urBeleg.QueryEditmode();
 									editiermodusGesetzt = true;
