@@ -194,9 +194,9 @@ namespace ReWeModul.Buchung.Data
 						if (skontoKonto == null)
 						{
 							// If the item's tax key has no discount account, the configured
-							// customer or supplier discount account is used, chosen by the credit
-							// side.
-							skontoKonto = ((KontoHaben.KontoArt == KontoArt.Kunde) ? fibuParameter.KuSkontikonto : fibuParameter.LiSkontikonto);
+							// customer discount account is used for a customer on either side,
+							// otherwise the supplier discount account.
+							skontoKonto = ((KontoHaben.KontoArt == KontoArt.Kunde || KontoSoll.KontoArt == KontoArt.Kunde) ? fibuParameter.KuSkontikonto : fibuParameter.LiSkontikonto);
 						}
 						if (!sachkonten.ContainsKey(skontoKonto.ID))
 						{

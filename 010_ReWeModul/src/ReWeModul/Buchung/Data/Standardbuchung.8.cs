@@ -64,9 +64,9 @@ namespace ReWeModul.Buchung.Data
                 if (skontoKonto == null)
                 {
                     // When the tax key names no discount account, the default comes from the FiBu
-                    // parameters. A customer on the credit side takes the customer discount
+                    // parameters. A customer on either side takes the customer discount
                     // account, and every other case takes the supplier discount account.
-                    skontoKonto = habenKontoArt == KontoArt.Kunde ? fibuParameter.KuSkontikonto : fibuParameter.LiSkontikonto;
+                    skontoKonto = (habenKontoArt == KontoArt.Kunde || sollKontoArt == KontoArt.Kunde) ? fibuParameter.KuSkontikonto : fibuParameter.LiSkontikonto;
                 }
                 // The sign of Restbetrag decides the direction. A positive rest with a customer or
                 // supplier on the debit side, or a negative rest with one on the credit side,
