@@ -40,9 +40,9 @@ namespace ReWeModul.Buchung.Data
                 var VorGeschäftsjahrID = GeschäftsjahrID - 1;
                 if (DatensatzToolkit.IsValidID(VorGeschäftsjahrID))
                 {
-                    // Anything still pending on the connection is committed first, so that a later
-                    // rollback does not undo unrelated work.
-                    User.Current.Datenbankverbindung.Commit_OBSOLETE();
+                    // The creation runs in its own transaction, nested in any transaction the caller
+                    // holds, so that a rollback also undoes the caller's pending work.
+                    User.Current.Datenbankverbindung.BeginTransaction_OBSOLETE();
                     // The carry-forwards are posted into the lowest-numbered period of the target
                     // year. If the year has no period, nothing is posted.
                     string sql = @"SELECT PeriodeID
@@ -57,6 +57,7 @@ FROM buchungsperiode
                         GeschaeftsJahr AktjahrBuchung = new GeschaeftsJahr(User.Current, GeschäftsjahrID);
                         VortragsBuchungJahresabschluss(User.Current, AktPeriode, FibuParam, false, ref Meldungkomplett, GeschfjahrID, AktjahrBuchung, ref Personenkonten);
                     }
+                    User.Current.Datenbankverbindung.Commit_OBSOLETE();
                 }
                 return Meldungkomplett;
             }
