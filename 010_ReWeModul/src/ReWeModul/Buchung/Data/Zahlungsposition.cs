@@ -144,16 +144,15 @@ namespace ReWeModul.Buchung.Data
             Betrag = r.GetDecimal("fpBetrag");
             OPBetrag = r.GetDecimal("fpOPBetrag");
             SkontoBetrag = r.GetDecimal("fpSkonto");
-            // These columns are cast straight to string, so they are expected to hold non-NULL
-            // text.
-            KundenNummer = (string)r["aKundenNummer"];
-            KundenOrt = (string)r["aOrt"];
+            // These columns are read as string; a NULL column yields null.
+            KundenNummer = r["aKundenNummer"] as string;
+            KundenOrt = r["aOrt"] as string;
 
-            VZweck1 = (string)r["aVerwZweck1"];
-            VZweck2 = (string)r["aVerwZweck2"];
-            VZweck3 = (string)r["aVerwZweck3"];
-            VZweck4 = (string)r["aVerwZweck4"];
-            Kontoinhaber = (string)r["aKontoinhaber"];
+            VZweck1 = r["aVerwZweck1"] as string;
+            VZweck2 = r["aVerwZweck2"] as string;
+            VZweck3 = r["aVerwZweck3"] as string;
+            VZweck4 = r["aVerwZweck4"] as string;
+            Kontoinhaber = r["aKontoinhaber"] as string;
             // The reader is closed explicitly. The using declaration still disposes it if an
             // exception is thrown above.
             r.Close();
