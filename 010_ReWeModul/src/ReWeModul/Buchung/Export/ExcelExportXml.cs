@@ -37,12 +37,12 @@ namespace ReWeModul.Buchung.Export
                 insert.Append(DT.TableName);
                 insert.Append("$] (");
 
-                // Column names go into the SQL unquoted, and values are bound as positional "?"
-                // parameters. For three columns this gives "INSERT INTO [T$] (A,B,C) VALUES
+                // Column names go into the SQL in square brackets, and values are bound as positional "?"
+                // parameters. For three columns this gives "INSERT INTO [T$] ([A],[B],[C]) VALUES
                 // (?,?,?)".
                 for (int i = 0; i < columncount; i++)
                 {
-                    insert.Append(DT.Columns[i].ColumnName);
+                    insert.Append("[").Append(DT.Columns[i].ColumnName).Append("]");
                     valueString.Append("?");
 
                     if (i < columncount - 1)
