@@ -260,6 +260,7 @@ namespace ReWeModul.Buchung.Export
         {
             foreach (Buchung aFibuE in Liste)
             {
+                if (!ListeBuchungen.Contains(aFibuE)) { continue; }
                 // Picks the sub-lines of this booking; while looping, each match is also removed
                 // from ListeBuchungsvorgänge below, which is safe because FindAll returns a
                 // separate list.
@@ -351,6 +352,14 @@ namespace ReWeModul.Buchung.Export
                 {
                     swap.istSammelzahlung = true;
                 }
+                // A booking that the payment join returns in a further row is kept once; only its
+                // collective payment flag is taken over.
+                Buchung vorhanden = listeBuchungen.Find(ergebnis => ergebnis.id == swap.id);
+                if (vorhanden != null)
+                {
+                    vorhanden.istSammelzahlung = vorhanden.istSammelzahlung || swap.istSammelzahlung;
+                    return;
+                }
                 // The booking is added to the list before the document flag is set. This works
                 // because swap is a reference and the flag still reaches the object in the list.
                 listeBuchungen.Add(swap);
@@ -367,8 +376,8 @@ namespace ReWeModul.Buchung.Export
         }
 
         /// <summary>
-        /// Loads the sub-lines of each booking with a separate query. A payment join can make the
-        /// same booking appear twice in ListeBuchungen, and then its sub-lines are loaded twice.
+        /// Loads the sub-lines of each booking with a separate query. Each booking appears only
+        /// once in ListeBuchungen, even when the payment join returns it in several rows.
         /// </summary>
         private void BuchungsvorgangAuslesen(IProgressDialog ProgressManager)
         {
