@@ -475,21 +475,27 @@ namespace ReWeModul.Kassenbuch
 				{
 					// Reads the predecessor's value as stored, so each pass builds on the row
 					// written in the pass before it.
-					bestand = Convert.ToDecimal(dbConn.getScalar("SELECT fpBestand FROM kassenbeleg WHERE KassenblattID=" + kassenblattID.ToString()+" AND Nummer="+(i - 1).ToString()));
-					using (IDataReaderEx dr = dbConn.getResultReaderEx("SELECT fpEinnahmen,fpAusgaben FROM kassenbeleg WHERE KassenblattID=" + kassenblattID.ToString() + " AND Nummer=" + i.ToString()))
+					Decimal zeilenBestand = Convert.ToDecimal(dbConn.getScalar("SELECT fpBestand FROM kassenbeleg WHERE KassenblattID=" + kassenblattID.ToString()+" AND Nummer="+(i - 1).ToString()));
+					Decimal zeilenEinnahme = einnahme;
+					Decimal zeilenAusgabe = ausgabe;
+					if (i != Nummer)
 					{
-						if (dr.Read() == false)
-							throw new ApplicationException(Sprachtools.Translate("Kein Kassenblatt gefunden!"));
-						// This overwrites the object's own einnahme and ausgabe with the values of
-						// the row being processed. After the loop they hold the last row's
-						// amounts.
-						einnahme = dr.GetDecimal("fpEinnahmen");
-						ausgabe = dr.GetDecimal("fpAusgaben");
+						using (IDataReaderEx dr = dbConn.getResultReaderEx("SELECT fpEinnahmen,fpAusgaben FROM kassenbeleg WHERE KassenblattID=" + kassenblattID.ToString() + " AND Nummer=" + i.ToString()))
+						{
+							if (dr.Read() == false)
+								throw new ApplicationException(Sprachtools.Translate("Kein Kassenblatt gefunden!"));
+							// The amounts of the row being processed are read into local values;
+							// the object's own einnahme and ausgabe are used for its own row.
+							zeilenEinnahme = dr.GetDecimal("fpEinnahmen");
+							zeilenAusgabe = dr.GetDecimal("fpAusgaben");
+						}
 					}
 					// Example: predecessor 120, einnahme 0, ausgabe 30 gives 90, which becomes the
 					// predecessor for the next number.
-					bestand = bestand + einnahme - ausgabe;
-					dbConn.UpdateValues("kassenbeleg", "KassenblattID=" + kassenblattID.ToString() + " AND Nummer=" + i.ToString(), new Parameter("fpBestand", bestand));
+					zeilenBestand = zeilenBestand + zeilenEinnahme - zeilenAusgabe;
+					if (i == Nummer)
+						bestand = zeilenBestand;
+					dbConn.UpdateValues("kassenbeleg", "KassenblattID=" + kassenblattID.ToString() + " AND Nummer=" + i.ToString(), new Parameter("fpBestand", zeilenBestand));
 				}
 			}
 			else
@@ -947,7 +953,7 @@ namespace ReWeModul.Kassenbuch
 				{
 					if (((SachKonto)Gegenkonto).Funktion == KontoFunktion.Mehrwertst || ((SachKonto)Gegenkonto).Funktion == KontoFunktion.Vorst)
 					{
-						tmpSteuerschlüssel = Konto.Steuerschlüssel.ID;
+						tmpSteuerschlüssel = Gegenkonto.Steuerschlüssel.ID;
 						tmpSteuerschlüsselArt = (((SachKonto)Gegenkonto).Funktion == KontoFunktion.Mehrwertst) ? SchlüsselArt.Mehrwertsteuer : SchlüsselArt.Vorsteuer;
 						return;
 					}
