@@ -677,6 +677,9 @@ namespace ReWeModul.Kassenbuch {
 
             Boolean storno = false;
             BelegBase upBeleg;
+            DateTime datum;
+            Kassenbeleg kasenbeleg;
+            try {
             var blgTyp = Beleg.BelegTyp;
             if (blgTyp == BelegTyp.Ausgangsrechnung) {
                 upBeleg = Beleg;
@@ -694,8 +697,8 @@ namespace ReWeModul.Kassenbuch {
             upBeleg.Wechselgeld = storno ? 0 : Wechselgeld;
             upBeleg.Zahlungsart = ZahlungsArt.Bar;
             upBeleg.Save();
-            DateTime datum = dbConn.GetDateTime();
-            Kassenbeleg kasenbeleg = new Kassenbeleg(Beleg.Bearbeiter, this) {
+            datum = dbConn.GetDateTime();
+            kasenbeleg = new Kassenbeleg(Beleg.Bearbeiter, this) {
                 BelegNr1 = upBeleg.BelegNummer.ToString(),
                 BelegNr2 = upBeleg.BelegNummer2,
                 DateBelegDatum = datum,
@@ -738,8 +741,10 @@ namespace ReWeModul.Kassenbuch {
             this.Save(true);
             this.Ausrechnen_Kassenblatt();// Feld wird in tabelle kassenblatt aktualisiert
             this.Kassenbuch.Ausrechnen_Kassenbuch();
+            } finally {
             if (isQueried) {
                 this.LeaveEditmode();
+            }
             }
 
 
@@ -1142,7 +1147,7 @@ namespace ReWeModul.Kassenbuch {
                     Kassenbuch.WiederÖffnen();
                 }
                 if (!rowVersionInfo.Editiermodus) {
-                    QueryEditmode();
+                    if (rowVersionInfo.QueryEditmode()) { Load(); }
                 }
                 verbucht = false;
                 dateVerbucht = null;
