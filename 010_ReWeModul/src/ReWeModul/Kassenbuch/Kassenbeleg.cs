@@ -964,11 +964,11 @@ namespace ReWeModul.Kassenbuch
 		}
 
 		/// <summary>
-		/// Lists sheets with bVerbucht=1 that the given user has open.
+		/// Lists sheets not yet posted (bVerbucht=0) that the given user has open.
 		/// </summary>
 		public static IList AlleOffenenKassenblätterIDs(User User)
 		{
-			return User.Datenbankverbindung.getSingleColumn_Raw("SELECT KassenblattID FROM kassenblatt WHERE bVerbucht=1 AND GeoeffnetBearbeiterID=" + User.UserID.ToString() );
+			return User.Datenbankverbindung.getSingleColumn_Raw("SELECT KassenblattID FROM kassenblatt WHERE bVerbucht=0 AND GeoeffnetBearbeiterID=" + User.UserID.ToString() );
 		}
 		#endregion Methoden
 	}

@@ -627,13 +627,13 @@ namespace ReWeModul.Kassenbuch
 			{
 				return false;
 			}
-			if (Rechte2String(Rolle.Fibu_Kassenbuch_Admin, user) != "" || user.RollePermission(Rolle.Fibu_Kassenbuch_Admin, RolleAccess.NoAccess) || Rechte2String(Rolle.Fibu_Kassenbuch, user) != "" || user.RollePermission(Rolle.Fibu_Kassenbuch, RolleAccess.NoAccess))
+			if (Rechte2String(Rolle.Fibu_Kassenbuch_Admin, User) != "" || User.RollePermission(Rolle.Fibu_Kassenbuch_Admin, RolleAccess.NoAccess) || Rechte2String(Rolle.Fibu_Kassenbuch, User) != "" || User.RollePermission(Rolle.Fibu_Kassenbuch, RolleAccess.NoAccess))
 			{
 				return true;
 			}
 			foreach (Kassenbuchuser kBUser in GetKBUser())
 			{
-				if (kBUser.KBUser.ID == user.ID)
+				if (kBUser.KBUser.ID == User.ID)
 				{
 					return true;
 				}
@@ -828,9 +828,9 @@ namespace ReWeModul.Kassenbuch
 		{
 			try
 			{
-				if (!rowVersionInfo.Editiermodus)
+				if (!rowVersionInfo.Editiermodus && rowVersionInfo.QueryEditmode())
 				{
-					QueryEditmode();
+					Load();
 				}
 				abgeschlossen = false;
 				dateAbgeschlossen = null;
@@ -873,7 +873,7 @@ namespace ReWeModul.Kassenbuch
 
 		public static List<int> AlleOffenenKassenbuchenIDs(WindowsControlLibrary.Benutzerverwaltung.User User)
 		{
-			return User.Datenbankverbindung.getSingleColumn_Int32("SELECT KassenbuchID FROM kassenbuch WHERE bAbgeschlossen=1 AND GeoeffnetUserID = " + User.UserID);
+			return User.Datenbankverbindung.getSingleColumn_Int32("SELECT KassenbuchID FROM kassenbuch WHERE bAbgeschlossen=0 AND GeoeffnetUserID = " + User.UserID);
 		}
 
 		public static void Entsperren(WindowsControlLibrary.Benutzerverwaltung.User User, Kassenbuch AktKassenbuch)
