@@ -88,7 +88,7 @@ namespace ReWeModul.Kassenbuch
         {
             get
             {
-                return rowVersionInfo.Editiermodus;
+                return rowVersionInfo != null && rowVersionInfo.Editiermodus;
             }
         }
         [Browsable(false)]
@@ -218,8 +218,8 @@ namespace ReWeModul.Kassenbuch
                         new Parameter("KassenbuchID", this.kassenbuch.ID)	
                     };
 
-                // The check runs for updates as well. Saving an existing entry without changing
-                // user or cash book finds its own row and is refused as a duplicate.
+                // The check runs for updates as well. The entry's own row is not counted, so
+                // saving an existing entry without changing user or cash book is allowed.
                 if (UserExists())
                 {
                     throw new ApplicationException(Sprachtools.Translate("Dieser User existiert schon als Nutzer des Kassenbuchs {0}.", kassenbuch.Bezeichnung));
@@ -265,11 +265,11 @@ namespace ReWeModul.Kassenbuch
         }
 
         /// <summary>
-        /// Counts rows with this user and cash book pair; any count above 0 counts as a duplicate.
+        /// Counts other rows with this user and cash book pair; any count above 0 counts as a duplicate.
         /// </summary>
         private Boolean UserExists()
         {
-            Int32 c = Int32.Parse(dbConn.gettext(@"SELECT COUNT(DISTINCT UserID) FROM Kassenbuchuser  WHERE userID = " + kbUser.ID + " AND KassenbuchID = " + kassenbuch.ID));
+            Int32 c = Int32.Parse(dbConn.gettext(@"SELECT COUNT(DISTINCT UserID) FROM Kassenbuchuser  WHERE userID = " + kbUser.ID + " AND KassenbuchID = " + kassenbuch.ID + " AND KassenbuchuserID <> " + id));
             if (c == 0)
                 return false;
             else return true;
