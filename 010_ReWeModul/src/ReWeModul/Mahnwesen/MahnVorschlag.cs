@@ -377,10 +377,9 @@ namespace ReWeModul.Mahnwesen
                 String listMVS = new OffenePostenTable().bMahnVorschlag.ColumnName;
                 int mvspos = List.IndexOf(listMVS, StringComparison.OrdinalIgnoreCase);
                 int mvsMahnstep = 1;
-                if (mvspos > -1 && List.Substring(mvspos, listMVS.Length + 4).Replace(" ", "").StartsWith(listMVS + "=0", StringComparison.OrdinalIgnoreCase))
+                if (mvspos > -1 && List.Substring(mvspos, Math.Min(listMVS.Length + 4, List.Length - mvspos)).Replace(" ", "").StartsWith(listMVS + "=0", StringComparison.OrdinalIgnoreCase))
                 {
                     mvsMahnstep = 0;
-                    MaxMahnStufeOPs = 0; // Wenn alle OPs keine MVS sind
                 }
                 mahnstatus = AnzahlOPs > 0;
                 if (Aktualisierung && mahnstatus != Mahnstatus)
@@ -414,11 +413,18 @@ namespace ReWeModul.Mahnwesen
 
                 bool VeralteteMahnstufe = (Aktualisierung && (aktMahnStufe.MahnStufeNr == 0 ? aktMahnStufe.MahnStufeNr + 1 : aktMahnStufe.MahnStufeNr) != this.MahnStufe);
                 this.MahnTextSetzen(aktMahnStufe, Aktualisierung, VeralteteMahnstufe, this.Ansprechpartner);
-                // Saving needs the edit lock; QueryEditmode reloads the row when it takes the
-                // lock.
+                // Saving needs the edit lock; the lock is taken without reloading the row, so the
+                // refreshed values are kept.
                 if (update)
                 {
-                    QueryEditmode();
+                    try
+                    {
+                        rowVersionInfo.QueryEditmode();
+                    }
+                    catch (EditmodeFailedException fe)
+                    {
+                        throw new ApplicationException(Sprachtools.Translate("Der Vorschlag kann nicht bearbeitet werden, da er bereits von {0} bearbeitet wird.", fe.User.VollName));
+                    }
                     Save();
                     LeaveEditmode();
                 }
@@ -541,6 +547,7 @@ namespace ReWeModul.Mahnwesen
                     if (dt.GetZephirDate("dateNeuFaellig") != null && dt.GetZephirDate("dateNeuFaellig") >= jetzt && dt.GetBoolean("bStunden"))
                     {
                         mahnen = false;
+                        stunden = true;
                     }
                     else
                     {
@@ -634,7 +641,7 @@ namespace ReWeModul.Mahnwesen
                 }
                 User.Datenbankverbindung.Commit_OBSOLETE();
             }
-            catch (ApplicationException e)
+            catch (Exception e)
             {
                 User.Datenbankverbindung.Rollback_OBSOLETE();
                 throw e;
