@@ -356,6 +356,14 @@ namespace Torderel
 		{
 			try
 			{
+				// A new record has no stored row to lock, so it can be edited directly; a saved
+				// record gets its row locker on first use.
+				if (rowVersionInfo == null)
+				{
+					if (isNew)
+						return true;
+					rowVersionInfo = CreateDataRowLocker();
+				}
 				// The record is reloaded after the lock is taken, so edits start from the current
 				// database state rather than from values read earlier.
 				if (rowVersionInfo.QueryEditmode())
