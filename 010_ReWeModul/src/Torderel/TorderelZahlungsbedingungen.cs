@@ -127,12 +127,12 @@ namespace Torderel
 		}
 
 		/// <summary>
-		/// A new record is deleted by ID, so this relies on it having been saved; modified is
+		/// A new record is deleted by ID only when it has a row locker; modified is
 		/// cleared either way.
 		/// </summary>
 		public void Discard()
 		{
-			if (this.isNew)
+			if (this.isNew && this.rowVersionInfo != null)
 			{
 				this.Delete();
 			}
