@@ -271,7 +271,7 @@ namespace Zahlungsverkehr.DTAZV
                 DatensatzHelper.LeerNullString(tmpDatensatz, 1);
 
             //Reserve
-            DatensatzHelper.LeerString(tmpDatensatz, 51);
+            DatensatzHelper.LeerString(tmpDatensatz, 52);
 
             //Nummer der Datensätze im Zahlungsauftrag
             DatensatzHelper.NummernFormatieren(tmpDatensatz, aktPosition.AuslandsZV.AnzahlMeldedatensätze.ToString(), 2, false);
