@@ -261,7 +261,8 @@ namespace ReWeModul.Mahnwesen
                 this.mahnText = dr.GetString("aText");
                 this.Seitenumbruch = dr.GetBoolean("bSeitenumbruch");
             }
-            rowVersionInfo = CreateRowVersionInfo();
+            if (rowVersionInfo == null)
+                rowVersionInfo = CreateRowVersionInfo();
         }
 
         private int MahnAnsp(Geschäftspartner Firma)

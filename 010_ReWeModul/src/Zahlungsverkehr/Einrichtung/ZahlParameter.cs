@@ -296,6 +296,7 @@ namespace Zahlungsverkehr.Einrichtung
 					VZwBetrag					= dr.GetBoolean("bVZwBetrag");
 					VZwSkonto					= dr.GetBoolean("bVZwSkonto");
 					währungID					= dr.GetInt32("waehrungID");
+					währung						= null;
 					AWVMeldegrenze				= dr.GetDecimal("fpAWVMeldegrenze");
 					AWVMeldung					= dr.GetBoolean("bAWVMeldung");
 					Firmennummer				= dr.GetInt32("Firmennummer");
@@ -329,7 +330,8 @@ namespace Zahlungsverkehr.Einrichtung
 				}
 			}
 
-			rowVersionInfo	= CreateRowVersionInfo();
+			if (rowVersionInfo == null)
+				rowVersionInfo	= CreateRowVersionInfo();
 			// Every load makes this instance the global current parameter set.
 			aktParameter	= this;
 		}
