@@ -106,6 +106,18 @@ namespace Tests.Dienste
     
 
         [Fact]
+        public void Zwei_vollstaendige_Cryptor_koppeln_und_tauschen_Nachrichten()
+        {
+            var alice = new Daten.Basis.IPC.Security.CryptorExt("Alice");
+            var bob = new Daten.Basis.IPC.Security.CryptorExt("Bob");
+            alice.Couple(bob);
+            Assert.True(bob.IsCoupled);
+            byte[] text = Encoding.UTF8.GetBytes("Kommen 07:58 am Terminal Halle 2, Ausweis 4711");
+            Assert.Equal(text, bob.ReceiveDataIV(alice.SendDataIV(text)));
+            Assert.Equal(text, alice.ReceiveDataIV(bob.SendDataIV(text)));
+        }
+
+        [Fact]
         public void Kommen_am_Terminal_kommt_ueber_den_ZeitClient_an()
         {
             using var server = new ZeitserverErsatz("Test" + Guid.NewGuid().ToString("N").Substring(0, 8)).Start();

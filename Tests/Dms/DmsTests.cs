@@ -206,6 +206,76 @@ namespace Tests.Dms
             }
         }
 
+        // Ein neuer lokaler Ordnersatz wird gespeichert, bekommt seinen ecoDMS-Ordner und wird noch einmal gespeichert:
+        // es bleibt eine Zeile, und sie trägt den Ordner und den Schlüssel.
+        [Fact]
+        public void NeuerOrdnersatzBekommtSeinenEcoDmsOrdner()
+        {
+            Tests.Druck.Anmeldung.Anmelden(db);
+            var satz = new DmsOrdnerDatenbank(DmsOrdner.Notizbuch.DmsOrdnerName, DmsOrdner.Notizbuch.ID);
+            satz.Save();
+            int id = satz.ID;
+            try
+            {
+                satz.EcoOrdnerID = "F-Notizbuch";
+                satz.Schlüssel = db.Name + "_Notizbuch";
+                satz.Save();
+                Assert.Equal(1L, Convert.ToInt64(db.Db.getScalar("SELECT COUNT(*) FROM ecodmsordner WHERE ID >= ?", new Parameter("id", id))));
+                Assert.Equal("F-Notizbuch", db.Db.getScalar("SELECT ecoordnerID FROM ecodmsordner WHERE ID = ?", new Parameter("id", id)));
+            }
+            finally
+            {
+                db.Db.nonquery("DELETE FROM ecodmsordner WHERE ID >= ?", new Parameter("id", id));
+            }
+        }
+
+        // Ein Ordnersatz wird angelegt, bevor die Ordnerliste im Programm je gelesen wurde: die Liste führt danach auch
+        // den schon gespeicherten Satz und den neuen einmal.
+        [Fact]
+        public void AngelegterOrdnersatzLässtDieGespeichertenInDerListe()
+        {
+            Tests.Druck.Anmeldung.Anmelden(db);
+            int vorhanden = db.Db.InsertValues_ID("ecodmsordner", new Parameter("aBezeichnung", DmsOrdner.Artikel.DmsOrdnerName), new Parameter("ezephirordnerID", DmsOrdner.Artikel.ID));
+            DmsOrdnerListe.dmsordnerliste.Clear();
+            try
+            {
+                DmsOrdnerListe.DmsordnerlisteAnlegen(DmsOrdner.Kunde.DmsOrdnerName, DmsOrdner.Kunde.ID);
+                var liste = DmsOrdnerListe.Dmsordnerliste;
+                Assert.Contains(liste, o => o.ID == vorhanden && o.ZephirordnerID == DmsOrdner.Artikel.ID);
+                Assert.Single(liste, o => o.ID > vorhanden && o.ZephirordnerID == DmsOrdner.Kunde.ID);
+                Assert.True(DmsOrdnerListe.FehltZuordnung);
+            }
+            finally
+            {
+                db.Db.nonquery("DELETE FROM ecodmsordner WHERE ID >= ?", new Parameter("id", vorhanden));
+                DmsOrdnerListe.dmsordnerliste.Clear();
+            }
+        }
+
+        // Die Belegart einer gespeicherten Zuordnung im Belegordner wird geändert und gespeichert: die Zeile trägt danach die
+        // neue Belegart und ihre Bezeichnung.
+        [Fact]
+        public void GeänderteBelegartEinerZuordnungWirdGespeichert()
+        {
+            Tests.Druck.Anmeldung.Anmelden(db);
+            int id = db.Db.InsertValues_ID("ecodmsdokartenzuordnung", new Parameter("dokArtID", 1), new Parameter("dokPfadID", DmsOrdnerEnum.Belege.ID),
+                new Parameter("BelegTyp", (int)WindowsControlLibrary.Belege.BelegTyp.Bestellung), new Parameter("aBelegTypBez", "Bestellung"));
+            try
+            {
+                var zuordnung = Daten.Basis.Dms.ecoDMS.EcoDMSDokumentArtZuordnungen.DokumentArtenZuordnungenLaden().Single(z => z.ID == id);
+                zuordnung.Belegtyp = WindowsControlLibrary.Belege.BelegTyp.Eingangsrechnung;
+                zuordnung.Belegtypbez = "Eingangsrechnung";
+                zuordnung.SetModified();
+                zuordnung.Save();
+                Assert.Equal((int)WindowsControlLibrary.Belege.BelegTyp.Eingangsrechnung, Convert.ToInt32(db.Db.getScalar("SELECT BelegTyp FROM ecodmsdokartenzuordnung WHERE dokZuoID = ?", new Parameter("id", id))));
+                Assert.Equal("Eingangsrechnung", db.Db.getScalar("SELECT aBelegTypBez FROM ecodmsdokartenzuordnung WHERE dokZuoID = ?", new Parameter("id", id)));
+            }
+            finally
+            {
+                db.Db.nonquery("DELETE FROM ecodmsdokartenzuordnung WHERE dokZuoID = ?", new Parameter("id", id));
+            }
+        }
+
         // Ein vorhandenes Dokument wird im Auswahldialog gewählt, der es mit den Feldern seiner Klassifizierung zeigt, und mit
         // einem Kunden verknüpft: der Kunde bekommt eine eigene Klassifizierung desselben Dokuments und den lokalen Verweis darauf.
         [Fact]

@@ -29,6 +29,125 @@ namespace Tests.Pps
 
         public PpsTests(PpsFixture f) => m = f;
 
+        // Issue 44: KW-Terminierung über den Jahreswechsel: das Ende Freitag, 1.1.2027, liegt in der KW 53 von 2026;
+        // der Schritt bekommt Montag, 28.12.2026, bis Freitag, 1.1.2027, nicht Tage ein Jahr später.
+        [Fact]
+        public void KwTerminierungUeberDenJahreswechsel()
+        {
+            User u = m.Anmelden();
+            try
+            {
+                int fapID = m.Prüfung.InsertValues_ID("fertigungsauftragsposition", new Parameter("TechPosID", 0));
+                int kwID = m.Prüfung.InsertValues_ID("kwterminierungposition", new Parameter("auftragID", 0), new Parameter("fapid", fapID),
+                    new Parameter("DateStart", new DateTime(2026, 1, 5)), new Parameter("DateEnde", new DateTime(2026, 1, 9)));
+
+                var helper = new PPS.Planung.Terminierung.KwTerminierung.KwTerminierungHelper(null);
+                helper.Terminieren(new System.Collections.Generic.List<PPS.Planung.Terminierung.KwTerminierung.KwTerminierungPosition>
+                    { new PPS.Planung.Terminierung.KwTerminierung.KwTerminierungPosition(kwID) }, new DateTime(2027, 1, 1));
+
+                var pos = Assert.Single(helper.TerminiertePositionen);
+                Assert.Equal(53, pos.KW);
+                Assert.Equal(new DateTime(2026, 12, 28), pos.DateStart);
+                Assert.Equal(new DateTime(2027, 1, 1), pos.DateEnde);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Issue 44: die Plantafel lädt auch einen Auftrag, dessen Belegung vor dem Zeitraum beginnt und nach ihm endet;
+        // einer, der vorher endet, bleibt draußen.
+        [Fact]
+        public void PlantafelLaedtAuftragDerDenZeitraumUeberspannt()
+        {
+            User u = m.Anmelden();
+            try
+            {
+                int tafel = m.Prüfung.InsertValues_ID("flsplantafel", new Parameter("aBezeichnung", "Woche 11"));
+                int lang = m.Prüfung.InsertValues_ID("flsauftrag", new Parameter("FlsPlantafelID", tafel), new Parameter("FaID", m.Prüfung.InsertValues_ID("fertigungsauftrag", new Parameter("aAuftragNummer", "501"))));
+                int früher = m.Prüfung.InsertValues_ID("flsauftrag", new Parameter("FlsPlantafelID", tafel), new Parameter("FaID", m.Prüfung.InsertValues_ID("fertigungsauftrag", new Parameter("aAuftragNummer", "502"))));
+                m.Prüfung.InsertValues_ID("flsbelegung", new Parameter("FlsAuftragID", lang), new Parameter("dtBruttoStart", new DateTime(2026, 3, 2, 6, 0, 0)), new Parameter("dtBruttoEnde", new DateTime(2026, 3, 20, 18, 0, 0)));
+                m.Prüfung.InsertValues_ID("flsbelegung", new Parameter("FlsAuftragID", früher), new Parameter("dtBruttoStart", new DateTime(2026, 3, 2, 6, 0, 0)), new Parameter("dtBruttoEnde", new DateTime(2026, 3, 6, 18, 0, 0)));
+
+                Assert.Equal(new[] { lang }, FlsLoader.GetFlsAuftragIDs(tafel, new DateTime(2026, 3, 9), new DateTime(2026, 3, 13, 23, 59, 59), false));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Issue 44: hat ein anderer die Maschine inzwischen gespeichert, lädt QueryEditmode sie neu und behält dabei die
+        // Sperre; die eigene Änderung lässt sich speichern und die Sperre wieder freigeben.
+        [Fact]
+        public void NachFremderAenderungBleibtDieSperreBeimNeuladen()
+        {
+            User u = m.Anmelden();
+            try
+            {
+                WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.Neuladen();
+                const string fremdeVersion = "UPDATE ressourcenheader SET VersionHash = VersionHash + (1 << 24) WHERE RessourcenHeaderID = ?";
+                const string inBearbeitung = "SELECT VersionHash & 0x7F00000000FFFFFF FROM ressourcenheader WHERE RessourcenHeaderID = ?";
+
+                var maschine = new PPS.Ressourcen.Maschinen.Maschine();
+                maschine.Save();
+                maschine.LeaveEditmode();
+                var maschineGeladen = new PPS.Ressourcen.Maschinen.Maschine(maschine.ID);
+                m.Prüfung.nonquery(fremdeVersion, new Parameter("id", maschine.RessourcenHeaderID));
+                Assert.True(maschineGeladen.QueryEditmode());
+                Assert.True(maschineGeladen.Editiermodus);
+                maschineGeladen.Save();
+                maschineGeladen.LeaveEditmode();
+                Assert.Equal(0L, Convert.ToInt64(m.Prüfung.getScalar(inBearbeitung, new Parameter("id", maschine.RessourcenHeaderID))));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Issue 44: eine Kalkulation wird mit dem Umrechnungsfaktor ihrer Fremdleistung neu geladen, auch wenn er
+        // Nachkommastellen hat (2,5), nicht auf eine ganze Zahl abgeschnitten.
+        [Fact]
+        public void KalkulationBehaeltDenFaktorIhrerFremdleistung()
+        {
+            User u = m.Anmelden();
+            try
+            {
+                EinheitenTabelle.Neuladen();
+                int kalk = m.Prüfung.InsertValues_ID("kalkulation", new Parameter("TechnologieID", 9201), new Parameter("Nummer", 1),
+                    new Parameter("fpMaterialfaktor", 15), new Parameter("KostenOptionen", 9), new Parameter("losgroesse", 0));
+                int ag = m.Prüfung.InsertValues_ID("kalkaggrundlagen", new Parameter("KalkulationID", kalk), new Parameter("TechPosID", 0),
+                    new Parameter("aBezeichnung", "Verzinken"), new Parameter("aNummer", "10"), new Parameter("aPositionsnummer", "10"));
+                m.Prüfung.InsertValues_ID("kalkflgrundlagen", new Parameter("KalkAGGrundlagenID", ag), new Parameter("RabattID", 0),
+                    new Parameter("fpFaktorZuPPSeinheit", 2.5m));
+
+                var agGrundlagen = (PPS.Planung.Technologien.Kalkulation.Datenklassen.KalkAGGrundlagen)Assert.Single(new Kalkulation(kalk).KalkulationsGrundlagen);
+                Assert.Equal(2.5m, agGrundlagen.KalkFremdleistung.FaktorZuPPSeinheit);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Issue 44: ein Pool, den es unter der ID oder der Nummer nicht gibt, ergibt null.
+        [Fact]
+        public void UnbekannterPoolErgibtNull()
+        {
+            User u = m.Anmelden();
+            try
+            {
+                Assert.Null(PPS.Ressourcen.Pool.PoolManager.CreatePool(987654));
+                Assert.Null(PPS.Ressourcen.Pool.PoolManager.CreatePool("PL-UNBEKANNT"));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
         // Issue 12, Job 12: Änderungsprotokoll: ein Eintrag wird mit dem angemeldeten Anwender geschrieben und zum Datensatz gelesen.
         [Fact]
         public void AenderungsprotokollSchreibenUndLesen()
@@ -699,6 +818,125 @@ namespace Tests.Pps
                 Assert.Equal(0L, Convert.ToInt64(wert("bArchiv")));
                 PPS.Fertigungsaufträge.Fertigungsauftrag.AufträgeArchivieren(new ZephirDate(DateTime.Now.AddDays(1)), DbConnection.Current);
                 Assert.Equal(1L, Convert.ToInt64(wert("bArchiv")));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Issue 44: ein geladener Ausschussgrund wird geändert und gespeichert: sein Text (aText) bleibt, und der beim Laden
+        // neu angelegte Sprachtext wird vor seiner ID gespeichert, so dass die Zeile auf ihn zeigt.
+        [Fact]
+        public void AusschussgrundGeladenUndGespeichertBehaeltText()
+        {
+            User u = Anmelden();
+            try
+            {
+                int id = m.Prüfung.InsertValues_ID("ausschussgrund", new Parameter("aCode", "KRATZ"), new Parameter("aBez", "Kratzer"), new Parameter("aText", "Oberfläche verkratzt"));
+                var grund = new PPS.Fertigungsaufträge.Auschussgruende.Ausschussgrund(u, id);
+                grund.Bezeichnung = "Kratzer an der Oberfläche";
+                grund.Save();
+
+                var zeile = m.Prüfung.getSingleRow_Raw("SELECT aBez, aText, spAGTexteID FROM ausschussgrund WHERE AusschussgrundID = ?", new Parameter("id", id));
+                Assert.Equal("Kratzer an der Oberfläche", zeile[0]);
+                Assert.Equal("Oberfläche verkratzt", zeile[1]);
+                Assert.True(Convert.ToInt32(zeile[2] ?? 0) > 0);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Issue 44: Code und Text eines Ausschussgrunds für die BDE-Historie: ohne Text in der Mandantensprache bleibt der
+        // Platzhalter, mit Text kommt dessen Inhalt.
+        [Fact]
+        public void AusschussgrundDatenFuerBdeHistorie()
+        {
+            User u = Anmelden();
+            try
+            {
+                int id = m.Prüfung.InsertValues_ID("ausschussgrund", new Parameter("aCode", "GRAT"), new Parameter("aBez", "Grat"), new Parameter("TexteID", 990001));
+                var stück = WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.GetEinheitByID(32);
+                var historie = new PPS.Fertigungsaufträge.BdeHistorie(0, 0, 0, PPS.Fertigungsaufträge.Enum.BdeHistorieArt.Mengenerfassung, new WertEinheit(1m, stück), 1, false);
+                Assert.Equal(new[] { "GRAT", "AGSprachVarBez" }, historie.AuschussgrundDatenLaden(id));
+
+                m.Prüfung.InsertValues("sprachtext", new Parameter("TexteID", 990001), new Parameter("SprachID", WindowsControlLibrary.Mandanten.Mandant.Current.SprachID), new Parameter("aText", "Grat an der Kante"));
+                Assert.Equal(new[] { "GRAT", "Grat an der Kante" }, historie.AuschussgrundDatenLaden(id));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Issue 44: zwei Mitarbeiter rüsten zugleich an derselben Auftragsposition; die Zeiterfassungen der Position werden
+        // beendet: keine läuft mehr.
+        [Fact]
+        public void ZeiterfassungenDerPositionAlleBeendet()
+        {
+            User u = Anmelden();
+            try
+            {
+                var fap = NeuerAuftrag(u, NeueTechnologie(u, "Hülse")).HauptPosition.UnterPositionen[0];
+                foreach (int mitarbeiter in new[] { 7, 8 })
+                {
+                    m.Prüfung.nonquery("INSERT INTO fertigungsauftragpositionzeiterfassung (PositionID, Mitarbeiter, datetimeStartTA, datetimeStartTSLohn, datetimeStartTSMaschine) VALUES (?, ?, '0001-01-01', '0001-01-01', '0001-01-01')",
+                        new Parameter("p", fap.ID), new Parameter("m", mitarbeiter));
+                    new PPS.Fertigungsaufträge.BDE.LfdZeiterfassung(PPS.Fertigungsaufträge.BDE.LfdZeiterfassung.GetID(fap.ID, mitarbeiter, 0)).StarteTsRüst();
+                }
+
+                Assert.Equal(2L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM fertigungsauftragpositionzeiterfassung WHERE PositionID = ? AND bTArunning = 1", new Parameter("p", fap.ID))));
+                PPS.Fertigungsaufträge.BDE.LfdZeiterfassung.ZeiterfassungenBeenden(fap);
+                Assert.Equal(0L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM fertigungsauftragpositionzeiterfassung WHERE PositionID = ? AND bTArunning = 1", new Parameter("p", fap.ID))));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Issue 44: die Disposition eines Auftrags wird gelöscht: nur seine eigenen Entnahmen bekommen eine Gegenbuchung, die
+        // Entnahme eines anderen Auftrags bleibt, wie sie ist.
+        [Fact]
+        public void DispositionLoeschenBuchtNurDenEigenenAuftragZurueck()
+        {
+            User u = Anmelden();
+            try
+            {
+                var anderer = NeuerAuftrag(u, NeueTechnologie(u, "Nabe"));
+                m.Prüfung.InsertValues("entnahmeeinlagerungzuo", new Parameter("PositionID", anderer.HauptPosition.UnterPositionen[0].ID), new Parameter("AuftragID", anderer.ID),
+                    new Parameter("LagerplatzID", 1), new Parameter("fpMenge", 4m), new Parameter("fpMengeWE", 32), new Parameter("bDurchgefuehrt", 1),
+                    new Parameter("bEntnahme", 1), new Parameter("dateEintrag", new DateTime(2026, 3, 2)));
+                var fa = NeuerAuftrag(u, NeueTechnologie(u, "Deckel"));
+
+                Assert.True(fa.DispositionManager.DispositionLöschen(false, false));
+                Assert.Equal(4m, Convert.ToDecimal(m.Prüfung.getScalar("SELECT SUM(fpMenge) FROM entnahmeeinlagerungzuo WHERE AuftragID = ?", new Parameter("id", anderer.ID))));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Issue 44: ein neuer Werkbereich, mit SaveInsert gespeichert, füllt die beim Anlegen reservierte Zeile: ID und Nummer
+        // bleiben, eine zweite Zeile entsteht nicht.
+        [Fact]
+        public void WerkbereichSaveInsertFuelltReservierteZeile()
+        {
+            User u = Anmelden();
+            try
+            {
+                var wb = new PPS.Organisationseinheiten.Werkbereich();
+                int id = wb.ID;
+                wb.MatchCode = "LACK";
+                wb.SaveInsert();
+
+                Assert.Equal(id, wb.ID);
+                var zeilen = m.Prüfung.getmore("SELECT WerkbereichID, aMatchCode FROM werkbereich WHERE aWerkBereichNummer = ?", new Parameter("n", wb.Nummer));
+                Assert.Single(zeilen);
+                Assert.Equal((id, "LACK"), (Convert.ToInt32(zeilen[0][0]), Convert.ToString(zeilen[0][1])));
             }
             finally
             {

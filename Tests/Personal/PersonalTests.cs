@@ -90,6 +90,18 @@ namespace Tests.Personal
         }
 
         [Fact]
+        public void NachtschichtMitPauseUeberMitternacht()
+        {
+            var tag = new Schicht { Bezeichnung = "Nacht" }.Schichttage.First();
+            // die Zeiten gibt das Schichtfenster als Text ein: 22:00–6:00, Pausen 23:45–0:15 und 3:00–3:30
+            tag.SetFromStrings("22:00", "6:00", "23:45", "0:15", "3:00", "3:30");
+
+            Assert.Equal((1320, 1800), (tag.Schichtzeit.Von, tag.Schichtzeit.Bis));
+            Assert.Equal((1425, 1455), (tag.Pause1.Von, tag.Pause1.Bis));
+            Assert.Equal(480 - 30 - 30, tag.GetDauer());
+        }
+
+        [Fact]
         public void StandortMitGebaeudeWirdGeladenUndNichtGeloescht()
         {
             var standort = new Standort { Kennzeichen = "S-" + Guid.NewGuid().ToString("N").Substring(0, 6), Bezeichnung = "Werk Nord" };
@@ -178,6 +190,29 @@ namespace Tests.Personal
         }
 
         [Fact]
+        public void KostensatzDesFremdpersonalsBleibtBeimSpeichernOhneAenderung()
+        {
+            var leih = new PersonalModul.Leiharbeiter.Leiharbeiter();
+            leih.LeaveEditmode();
+            var db = DbConnection.Current;
+            // 30 je Stunde (KSatzEinheitID 1); zweimal gespeichert, ohne den Satz zu ändern
+            db.nonquery("UPDATE leiharbeiter SET fpKostensatz=30, KSatzEinheitID=1 WHERE LeihArbID=?", new Parameter("id", leih.ID));
+            var stunde = new PersonalModul.Leiharbeiter.Leiharbeiter(leih.ID);
+            stunde.QueryEditmode();
+            stunde.Save();
+            stunde.Save();
+            stunde.LeaveEditmode();
+            Assert.Equal(30m, Convert.ToDecimal(db.getScalar("SELECT fpKostensatz FROM leiharbeiter WHERE LeihArbID=?", new Parameter("id", leih.ID))));
+            // 0,5 je Minute (KSatzEinheitID 0)
+            db.nonquery("UPDATE leiharbeiter SET fpKostensatz=0.5, KSatzEinheitID=0 WHERE LeihArbID=?", new Parameter("id", leih.ID));
+            var minute = new PersonalModul.Leiharbeiter.Leiharbeiter(leih.ID);
+            minute.QueryEditmode();
+            minute.Save();
+            minute.LeaveEditmode();
+            Assert.Equal(0.5m, new PersonalModul.Leiharbeiter.Leiharbeiter(leih.ID).Kostensatz);
+        }
+
+        [Fact]
         public void AngehoerigerUndQualifikationZumMitarbeiterGespeichert()
         {
             int persID = PersonalFixture.NeuerMitarbeiter("Familie", "Frank");
@@ -193,6 +228,27 @@ namespace Tests.Personal
             Assert.Equal(("Ehefrau", "Franziska", new DateTime(1990, 4, 1)), (angehöriger.Status, angehöriger.Vorname, angehöriger.Geburtstag.Datum));
             var qualifikation = Assert.Single(new PersonalModul.QualifikationsListe(geladen).Liste);
             Assert.Equal(("Elektroniker", "Gesellenbrief"), (qualifikation.Bezeichnung, qualifikation.Abschluss));
+        }
+
+        [Fact]
+        public void GespeicherterMitarbeiterBehaeltFamilienstandUndKostenstelle()
+        {
+            int persID = PersonalFixture.NeuerMitarbeiter("Stamm", "Stella");
+            var db = DbConnection.Current;
+            db.nonquery("INSERT INTO familienstand (aFamilienstand) VALUES ('verheiratet')");
+            int famID = db.getScalar("SELECT LAST_INSERT_ID()").ToNullsafeInt();
+            db.nonquery("INSERT INTO kostenstelle (Nummer, aName, aBeschreibung, bAktiv) VALUES (4100, 'Montage', '', 1)");
+            int kstID = db.getScalar("SELECT LAST_INSERT_ID()").ToNullsafeInt();
+            db.nonquery("UPDATE personal SET FamID=?, KostenstelleID=? WHERE PersID=?", new Parameter("f", famID), new Parameter("k", kstID), new Parameter("p", persID));
+
+            // geladen und gespeichert, ohne Familienstand oder Kostenstelle anzufassen
+            var ma = new PersonalModul.Mitarbeiter(persID);
+            ma.QueryEditmode();
+            ma.Save();
+            ma.LeaveEditmode();
+
+            var zeile = db.getSingleRow_Raw("SELECT FamID, KostenstelleID FROM personal WHERE PersID=?", new Parameter("p", persID));
+            Assert.Equal((famID, kstID), (Convert.ToInt32(zeile[0]), Convert.ToInt32(zeile[1])));
         }
 
         [Fact]
@@ -260,6 +316,16 @@ namespace Tests.Personal
             Assert.Equal(new DateTime(2026, 4, 1), Monatsabschluss.GetLfdMonat());
             // derselbe Monat ein zweites Mal wird abgelehnt
             Assert.ThrowsAny<Exception>(() => abschluss.PersonAbschließen(new PersonalModul.Mitarbeiter(persID)));
+        }
+
+        [Fact]
+        public void VortragOhneMonatskontenIstDerStundenvortrag()
+        {
+            // erster Monat: noch kein Monatskonto, 1,5 Stunden Vortrag aus der Übernahme
+            int persID = PersonalFixture.NeuerMitarbeiter("Vortrag", "Vera");
+            DbConnection.Current.nonquery("UPDATE personal SET fpStundenvortrag=1.5 WHERE PersID=?", new Parameter("p", persID));
+
+            Assert.Equal(90, Monatskonto.GetVortragVormonate(RessourceTyp.Mitarbeiter, persID, new DateTime(2026, 3, 1)));
         }
 
         // Restansprüche verfallen lassen (Jahresabschluss): der nicht genommene Vorjahresurlaub verfällt, das Jahr ist als
@@ -333,6 +399,17 @@ namespace Tests.Personal
             new Urlaub(urlaub.ID, true).GetBetroffeneTage(out decimal tage, out _, out _);
             Assert.Equal(4.5m, tage);
             Assert.Equal(SollStatus.Urlaub, EinsatzplanungTag.Get(RessourceTyp.Mitarbeiter, persID, new DateTime(2026, 7, 8)).Soll.Status);
+        }
+
+        [Fact]
+        public void KrankmeldungOhneArztangabenWirdGeladen()
+        {
+            int persID = PersonalFixture.NeuerMitarbeiter("Kranz", "Karl");
+            // Arzt und Bemerkungen bleiben leer (NULL in der Datenbank)
+            new Krankmeldung(persID) { VonDatum = new DateTime(2026, 8, 3), BisDatum = new DateTime(2026, 8, 4) }.Save();
+
+            var krank = (Krankmeldung)Assert.Single(Abwesenheit.LoadAbwesenheiten(RessourceTyp.Mitarbeiter, persID, new DateTime(2026, 8, 1), new DateTime(2026, 8, 31)));
+            Assert.Equal((new DateTime(2026, 8, 3), null), (krank.VonDatum, krank.ArztName));
         }
 
         // bejaht jede Frage (wie ein Anwender, der "Ja" klickt); alles andere wie beim Dienst
@@ -590,6 +667,20 @@ namespace Tests.Personal
             // bis Ende des Jahres vor dem letzten Abschluss gelöscht, das laufende Jahr bleibt
             Assert.Equal(0L, Convert.ToInt64(DbConnection.Current.getScalar("SELECT COUNT(*) FROM zefanwesenheit WHERE dateSchichttag='2020-06-01'")));
             Assert.Equal(1L, Convert.ToInt64(DbConnection.Current.getScalar("SELECT COUNT(*) FROM zefanwesenheit WHERE dateSchichttag='2026-06-01'")));
+        }
+
+        [Fact]
+        public void TeilweiseBereinigungDesFremdpersonalsLaesstDenUrlaubDerMitarbeiter()
+        {
+            int persID = PersonalFixture.NeuerMitarbeiter("Bleibt", "Berta");
+            new Urlaub(persID) { VonDatum = new DateTime(2025, 3, 2), BisDatum = new DateTime(2025, 3, 6), UnabhängigSchichtplan = true }.Save();
+            var leih = new PersonalModul.Leiharbeiter.Leiharbeiter();
+            leih.LeaveEditmode();
+
+            // Bereinigung vor 2026 nur für das gewählte Fremdpersonal
+            Assert.True(PersonalModul.PersonalEinrichtung.PersonalEinrichtung.ResetZeitwirtschaftTeilweise(new DateTime(2026, 1, 1), leih, false));
+
+            Assert.Equal(1L, Convert.ToInt64(DbConnection.Current.getScalar("SELECT COUNT(*) FROM urlaub WHERE PersonalID=?", new Parameter("p", persID))));
         }
     }
 }

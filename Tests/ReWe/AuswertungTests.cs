@@ -214,5 +214,30 @@ namespace Tests.ReWe
                 fp.QStschlüsselMwSt = vorgabe;
             }
         }
+
+        // Job 11: die direkte Kapitalflussrechnung (PUC 97) führt die Lieferanten der Vorperiode unter ihrer Gruppe 22 des Vorjahres
+        // und das eingezahlte Kapital der Periode unter Gruppe 31 bei der Kapitalisierung
+        [Fact]
+        public void KolumbianischeKapitalflussrechnungFuehrtVorjahrUndKapitalUnterIhrenGruppen()
+        {
+            var fp = FiBuParameter.GetFibuParameter(u);
+            var skr = fp.SKR;
+            fp.SKR = SachKontoRahmen.KolumbienPuc97;
+            try
+            {
+                int vorher = Periode(8), jetzt = Periode(9);
+                Buchen(vorher, Kasse(), 300m, 0m);
+                Buchen(vorher, Konto("220505", "Proveedores nacionales", 2, "2|Pasivos", "22|Proveedores", "2205|Nacionales"), 0m, 300m);
+                Buchen(jetzt, Kasse(), 400m, 0m);
+                Buchen(jetzt, Konto("310505", "Capital autorizado", 3, "3|Patrimonio", "31|Capital social", "3105|Capital suscrito y pagado"), 0m, 400m);
+
+                var fluss = new AuswertungModul.Kapitalfluss_Kolumbien("2026", "2025", jetzt, jetzt, vorher, vorher, AuswertungsBereich.Alle, true, false, true);
+                var konten = fluss.DS.Tables["Auswertung"].Rows.Cast<DataRow>().Where(z => (int)z["Typ"] == 2).ToList();
+                Assert.Equal(new object[] { 1105, 22, 2205, 31, 3105, 11, 1105 }, konten.Select(z => z["Nummer"]));
+                Assert.Equal(new object[] { -300m, -300m, -300m, 400m, 400m, -400m, -400m }, konten.Select(z => z["Wert"]));
+                Assert.Equal(new[] { "Saldo 2025", "Saldo 2025", "Saldo 2025", "Saldo 2026", "Saldo 2026", "Saldo 2026", "Saldo 2026" }, konten.Select(z => z["Jahr"]));
+            }
+            finally { fp.SKR = skr; }
+        }
     }
 }

@@ -26,6 +26,155 @@ namespace Tests.ReWe
 
         public void Dispose() => u.LogoutEx(true);
 
+        // Issue 44: der Kunde steht im Soll (Erstattung einer Gutschrift unter Abzug von 2 % Skonto), und der Steuerschlüssel nennt
+        // kein Skontokonto: das Skonto geht auf das Kundenskontokonto der Einrichtung, nicht auf das der Lieferanten
+        [Fact]
+        public void SkontoEinerErstattungAnDenKundenGehtAufDasKundenskontokonto()
+        {
+            Daten.Wawi.VerweisManager.Instanz ??= new Forms.Wawi.VerweisManager();
+            Daten.Basis.Dms.VerweisManager.Instanz ??= new Forms.Basis.Dms.VerweisManager();
+            PersonKonto kunde = Kunde(10108, "Gutschrift GmbH");
+            var gutschrift = Barverkauf(out int bank, out int erlöse, out _);
+            gutschrift.KontoSoll = new SachKonto(erlöse);
+            gutschrift.KontoHaben = kunde;
+            gutschrift.Belegnummer1 = "G-108";
+            gutschrift.BuchungText = "Gutschrift G-108";
+            Assert.True(gutschrift.StandardBuchungVerbuchen());
+            OffenePosten op = gutschrift.OffenePostenLaden();
+            op.QueryEditmode();
+            op.SkontoAbzug = 2.38m;
+            op.Save();
+            op.LeaveEditmode();
+
+            var fp = FiBuModul.FiBuEinrichtung.FiBuParameter.GetFibuParameter(u);
+            IKontoInterface kuSkonto = fp.KuSkontikonto, liSkonto = fp.LiSkontikonto;
+            int kunden = Konto("8730", "Gewährte Skonti", KontoFunktion.Mehrwertst, gutschrift.AktStSchl.ID);
+            int lieferanten = Konto("3730", "Erhaltene Skonti", KontoFunktion.Vorst, gutschrift.AktStSchl.ID);
+            object skontoKonto = m.Prüfung.getScalar("SELECT SkontoKonto FROM steuerschluessel WHERE SteuerschluesselID=?", new Parameter("id", gutschrift.AktStSchl.ID));
+            m.Prüfung.nonquery("UPDATE steuerschluessel SET SkontoKonto=NULL WHERE SteuerschluesselID=?", new Parameter("id", gutschrift.AktStSchl.ID));
+            fp.KuSkontikonto = new SachKonto(kunden);
+            fp.LiSkontikonto = new SachKonto(lieferanten);
+            try
+            {
+                decimal kundenVorher = Saldo(kunden), lieferantenVorher = Saldo(lieferanten);
+                var erstattung = Barverkauf(out _, out _, out _);
+                erstattung.KontoSoll = PersonKonto.PersonKontoLaden(10108, KontoArt.Kunde);
+                erstattung.KontoHaben = new SachKonto(bank);
+                erstattung.AktStSchl = FiBuModul.FiBuEinrichtung.FiBuParameter.NullSteuerschlüssel;
+                erstattung.Belegnummer1 = "G-108";
+                erstattung.BuchungText = "Erstattung G-108";
+                erstattung.Betrag = 116.62m;
+                erstattung.OPs.Add(op.ID);
+                Assert.True(erstattung.OPBuchung(RestbetragDialogResult.Aktuall, ZahlungsArt.Überweisung, 0m, true));
+
+                Assert.Equal(0m, new OffenePosten(u, op.ID).Restbetrag);
+                Assert.Equal(-2m, Saldo(kunden) - kundenVorher);
+                Assert.Equal(0m, Saldo(lieferanten) - lieferantenVorher);
+            }
+            finally
+            {
+                fp.KuSkontikonto = kuSkonto;
+                fp.LiSkontikonto = liSkonto;
+                m.Prüfung.nonquery("UPDATE steuerschluessel SET SkontoKonto=? WHERE SteuerschluesselID=?", new Parameter("s", skontoKonto), new Parameter("id", gutschrift.AktStSchl.ID));
+            }
+        }
+
+        // Issue 44: wird die letzte Buchung eines Geschäftsjahres gelöscht, behält die später gespeicherte Buchung eines anderen
+        // Jahres ihre Nummer (die Neunummerierung bleibt im Jahr der gelöschten Buchung)
+        [Fact]
+        public void LoeschenDerLetztenBuchungDesJahresLaesstDieNummerEinesAnderenJahresStehen()
+        {
+            var buchung = Barverkauf(out _, out _, out _);
+            var fp = FiBuModul.FiBuEinrichtung.FiBuParameter.GetFibuParameter(u);
+            bool neuNummerierung = fp.NeuNummerierung;
+            fp.NeuNummerierung = true;
+            int periode = 0, später = 0;
+            try
+            {
+                Assert.True(buchung.StandardBuchungVerbuchen());
+                periode = m.Prüfung.InsertValues_ID("buchungsperiode", new Parameter("JahrID", buchung.AktPeriode.JahrID + 1), new Parameter("Nummer", 1),
+                    new Parameter("Jahr", 2027), new Parameter("Monat", 1), new Parameter("Quartal", 1));
+                später = m.Prüfung.InsertValues_ID("buchung", new Parameter("PeriodeID", periode), new Parameter("Nummer", 5));
+
+                new Standardbuchung(u, buchung.ID).Delete();
+
+                Assert.Equal(0L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM buchung WHERE BuchungID=?", new Parameter("b", buchung.ID))));
+                Assert.Equal(5, Convert.ToInt32(m.Prüfung.getScalar("SELECT Nummer FROM buchung WHERE BuchungID=?", new Parameter("b", später))));
+            }
+            finally
+            {
+                fp.NeuNummerierung = neuNummerierung;
+                m.Prüfung.nonquery("DELETE FROM buchung WHERE BuchungID=?", new Parameter("b", später));
+                m.Prüfung.nonquery("DELETE FROM buchungsperiode WHERE PeriodeID=?", new Parameter("p", periode));
+            }
+        }
+
+        // Issue 44: eine Buchung, die zwei Zahlungen trägt, steht im Export einmal; als Sammelzahlung mit Beleg zerlegt sie die
+        // Aufbereitung einmal in ihre Buchungszeilen, auch wenn beide Aufbereitungen gewählt sind
+        [Fact]
+        public void FibuExportFuehrtEineBuchungMitZweiZahlungenEinmal()
+        {
+            var buchung = Barverkauf(out _, out _, out _);
+            buchung.Belegnummer1 = "R-EXP2";
+            Assert.True(buchung.StandardBuchungVerbuchen());
+            m.Prüfung.InsertValues("zahlung", new Parameter("BuchungID", buchung.ID), new Parameter("LfdNummer", "1"));
+            m.Prüfung.InsertValues("zahlung", new Parameter("BuchungID", buchung.ID), new Parameter("LfdNummer", "2"), new Parameter("eHerkunft", 5));
+            System.Collections.Generic.List<string> Zeilen(bool SammelUndBeleg)
+            {
+                var export = new ReWeModul.Buchung.Export.FibuExport(SammelUndBeleg, false, SammelUndBeleg, false, false, false, false, false,
+                    new DatabaseLibrary.ZephirDate(new DateTime(2026, 1, 1)), new DatabaseLibrary.ZephirDate(new DateTime(2026, 1, 31)));
+                export.AuslesenInitialisierung(Daten.ProgressDialogNone.Instanz);
+                string csv = export.ExportCSV(Daten.ProgressDialogNone.Instanz, new System.Text.StringBuilder()).ToString();
+                return new System.Collections.Generic.List<string>(System.Linq.Enumerable.Where(csv.Split(new[] { "\r\n" }, StringSplitOptions.None),
+                    z => z.StartsWith("\"" + buchung.ID + "\";")));
+            }
+
+            Assert.Single(Zeilen(false));
+
+            // mit Beleg: die Buchung ist auch eine Belegbuchung; jede ihrer Zeilen steht einmal, die Buchung selbst nicht mehr
+            m.Prüfung.nonquery("UPDATE buchung SET UrBelegID=? WHERE BuchungID=?", new Parameter("b", 999999), new Parameter("id", buchung.ID));
+            long vorgänge = Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM buchungsvorgang WHERE BuchungID=?", new Parameter("b", buchung.ID)));
+            var zeilen = Zeilen(true);
+            Assert.Equal(vorgänge, zeilen.Count);
+            Assert.All(zeilen, z => Assert.StartsWith("\"" + buchung.ID + "\";\"" + buchung.Nummer + "-", z));
+        }
+
+        // Issue 44: der Betrag eines Kassenbelegs mitten im Blatt wird geändert: sein Bestand rechnet mit dem neuen Betrag, die
+        // folgenden Belege werden weitergeführt, und der Beleg behält beim Speichern seinen Betrag
+        [Fact]
+        public void KassenbelegMittenImBlattRechnetMitSeinemGeaendertenBetrag()
+        {
+            int kasse = Konto("1010", "Nebenkasse", KontoFunktion.Geldkonto);
+            if (Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM buchungsperiode WHERE eStatus=?", new Parameter("s", BPStatus.Aktuell.ID))) == 0)
+                new BuchungPeriode(u, 2026, 1, 1);
+            var buch = new ReWeModul.Kassenbuch.Kassenbuch(u) { Bezeichnung = "Nebenkasse", Anfangsbestand = 100m, Sachkonto = new SachKonto(kasse) };
+            Assert.Equal(100m, buch.Ausrechnen_Kassenbuch());
+            var blatt = new ReWeModul.Kassenbuch.Kassenblatt(u, buch);
+            int porto = Konto("4910", "Porto", KontoFunktion.KeineUmsatzbuchung);
+            ReWeModul.Kassenbuch.Kassenbeleg Beleg(decimal Einnahme, decimal Ausgabe)
+            {
+                var beleg = new ReWeModul.Kassenbuch.Kassenbeleg(u, blatt) { BetragEinnahme = Einnahme, BetragAusgabe = Ausgabe, BuchungsText = "Beleg", Konto = new SachKonto(porto) };
+                beleg.Save();
+                beleg.Bestand_ausrechnen();
+                beleg.Save();
+                return beleg;
+            }
+            Beleg(50m, 0m);
+            var zweiter = Beleg(0m, 20m);
+            var dritter = Beleg(0m, 10m);
+            Assert.Equal(120m, dritter.Bestand);
+
+            // der zweite Beleg gibt 30 statt 20 aus: 150 - 30 = 120, danach 120 - 10 = 110
+            zweiter.BetragAusgabe = 30m;
+            zweiter.Bestand_ausrechnen();
+            zweiter.Save();
+            Assert.Equal(120m, zweiter.Bestand);
+            var geladen = new ReWeModul.Kassenbuch.Kassenbeleg(u, zweiter.ID);
+            Assert.Equal(30m, geladen.BetragAusgabe);
+            Assert.Equal(120m, geladen.Bestand);
+            Assert.Equal(110m, new ReWeModul.Kassenbuch.Kassenbeleg(u, dritter.ID).Bestand);
+        }
+
         // ein Sachkonto der Nummer (einmal je Mandant angelegt)
         private int Konto(string Nummer, string Bezeichnung, KontoFunktion Funktion, int StSchl = 0)
         {
@@ -656,6 +805,58 @@ namespace Tests.ReWe
             Assert.Equal(-119m, buchung.AktOffenerPosten.Restbetrag);
             Assert.True(Convert.ToBoolean(m.Prüfung.getScalar("SELECT bVerbucht FROM einkaufbeleg WHERE BelegID=?", new Parameter("id", beleg))));
         }
+
+        // Job 6: die GuV des Geschäftsjahres zählt wie die einer Periode die Saldenvorträge (Herkunft 4) nicht mit
+        [Fact]
+        public void GuVDesGeschaeftsjahresOhneSaldenvortraege()
+        {
+            var buchung = Barverkauf(out _, out int erlöse, out _);
+            m.Prüfung.nonquery("UPDATE sachkonto SET GuV=IF(SachKontoID=?, 1, NULL), Bilanz1=IF(SachKontoID=?, NULL, 1)", new Parameter("a", erlöse), new Parameter("b", erlöse));
+            FiBuModul.FiBuEinrichtung.GeschaeftsJahr jahr = buchung.AktPeriode.Geschäftsjahr;
+            var vorher = new AuswertungModul.GuV.GuVRechnung(u, null, jahr, 0, 0);
+
+            Assert.True(buchung.StandardBuchungVerbuchen());
+            // ein Saldenvortrag auf das Erlöskonto in derselben Periode (danach wieder entfernt: die übrigen Tests rechnen die Periode)
+            int vortrag = m.Prüfung.InsertValues_ID("buchung", new Parameter("PeriodeID", buchung.AktPeriode.ID), new Parameter("eHerkunft", (int)Herkunft.Vortrag));
+            try
+            {
+                m.Prüfung.InsertValues("buchungsvorgang", new Parameter("BuchungID", vortrag), new Parameter("KontoID", erlöse), new Parameter("eKontoArtKonto", KontoArt.Sachkonto.ID),
+                    new Parameter("fpUmsatzHaben", 500m));
+                Assert.Equal(100m, new AuswertungModul.GuV.GuVRechnung(u, null, jahr, 0, 0).Z1 - vorher.Z1);
+            }
+            finally
+            {
+                m.Prüfung.nonquery("DELETE FROM buchungsvorgang WHERE BuchungID=?", new Parameter("b", vortrag));
+                m.Prüfung.nonquery("DELETE FROM buchung WHERE BuchungID=?", new Parameter("b", vortrag));
+            }
+        }
+
+        // Job 5: eine Buchung gegen das Saldenvortragskonto der Sachkonten wird gelöscht: der Jahresumsatz des bebuchten Kontos geht
+        // zurück, und die laufende Nummer einer später gespeicherten Zeile des Folgejahres bleibt stehen
+        [Fact]
+        public void GeloeschteBuchungGegenDasSaldenvortragskontoNimmtIhrenUmsatzZurueck()
+        {
+            var buchung = Barverkauf(out int bank, out _, out _);
+            int vortrag = Konto("9000", "Saldenvorträge Sachkonten", KontoFunktion.KeineUmsatzbuchung);
+            decimal Umsatz() => Convert.ToDecimal(m.Prüfung.getScalar("SELECT fpUmsatzSollJahr FROM sachkonto WHERE SachKontoID=?", new Parameter("k", bank)));
+            decimal vorher = Umsatz();
+            buchung.KontoHaben = new SachKonto(vortrag);
+            buchung.AktStSchl = new Steuerschlüssel(u, Convert.ToInt32(m.Prüfung.getScalar("SELECT SteuerschluesselID FROM steuerschluessel WHERE Nummer=0")));
+            buchung.Betrag = 100m;
+            Assert.True(buchung.StandardBuchungVerbuchen());
+            Assert.Equal(vorher + 100m, Umsatz());
+
+            int folgejahr = m.Prüfung.InsertValues_ID("geschaeftsjahr", new Parameter("aBezeichnung", "2027"), new Parameter("dateBeginn", new DateTime(2027, 1, 1)),
+                new Parameter("dateEnde", new DateTime(2027, 12, 31)), new Parameter("eJahrTyp", JahrTyp.Kein.ID));
+            int januar = m.Prüfung.InsertValues_ID("buchungsperiode", new Parameter("JahrID", folgejahr), new Parameter("Nummer", 1), new Parameter("Jahr", 2027),
+                new Parameter("Monat", 1), new Parameter("Quartal", 1), new Parameter("eStatus", BPStatus.Kein.ID));
+            int zeile = m.Prüfung.InsertValues_ID("buchungsvorgang", new Parameter("BuchungID", m.Prüfung.InsertValues_ID("buchung", new Parameter("PeriodeID", januar))),
+                new Parameter("Nummer", 7), new Parameter("KontoID", vortrag), new Parameter("eKontoArtKonto", KontoArt.Sachkonto.ID), new Parameter("fpUmsatzSoll", 50m));
+
+            new Standardbuchung(u, buchung.ID).Delete();
+            Assert.Equal(vorher, Umsatz());
+            Assert.Equal(7, Convert.ToInt32(m.Prüfung.getScalar("SELECT Nummer FROM buchungsvorgang WHERE BuchungVorgangID=?", new Parameter("id", zeile))));
+        }
     }
 
     // Mahnwesen (Issue 14, Job 9) mit eigenem Mandanten: MahnVorschlag.DatumLtzBuch liest das Datum der letzten Geldkontobuchung
@@ -675,6 +876,22 @@ namespace Tests.ReWe
         }
 
         public void Dispose() => b.Dispose();
+
+        // Issue 44: ein gestundeter Posten, dessen neues Fälligkeitsdatum noch aussteht, bleibt nach dem Mahnlauf gestundet
+        // und wird nicht gemahnt
+        [Fact]
+        public void GestundeterPostenBleibtNachDemMahnlaufGestundet()
+        {
+            PersonKonto kunde = b.Kunde(10107, "Stundung KG");
+            OffenePosten op = b.Rechnung(kunde, "R-107");
+            m.Prüfung.nonquery("UPDATE offene_posten SET bStunden=1, dateNeuFaellig=CURDATE() + INTERVAL 30 DAY WHERE OPID=?", new Parameter("id", op.ID));
+
+            ReWeModul.Mahnwesen.MahnVorschlag.UpdateOP(u, GeschäftspartnerTyp.Kunde);
+
+            var geladen = new OffenePosten(u, op.ID);
+            Assert.True(geladen.Stunden);
+            Assert.False(geladen.Mahnen);
+        }
 
         // Job 9: ein seit der ersten Mahnung fälliger Posten wird zur nächsten Mahnung vorgeschlagen; der Mahnvorschlag des Kunden
         // trägt Firma, Betrag, Gebühr der zweiten Stufe und das Zahlungsziel

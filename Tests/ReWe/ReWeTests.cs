@@ -469,5 +469,19 @@ namespace Tests.ReWe
                 return new BuchungPeriode(u, 2026, 1, 1);
             return new BuchungPeriode(u, BPStatus.Aktuell);
         }
+
+        // Job 12: die Zusatzkosten eines Anlageguts rechnen jede Veränderung mit Einkaufspreis + Nebenkosten - Nachlass; ein
+        // Zugang und ein Teilabgang desselben Teils heben sich auf
+        [Fact]
+        public void ZugangUndTeilabgangDesselbenTeilsHebenSichInDenZusatzkostenAuf()
+        {
+            var gut = new AnlagenBuchhaltung.AnlagenGüter.Anlagengut { Einkaufspreis = 12000m, Nutzungsdauer = 4, DateKaufdatum = new ZephirDate(new DateTime(2026, 1, 1)) };
+            AnlagenBuchhaltung.AnlageTeile.AnlageTeil Teil(AnlagenBuchhaltung.AnlageTeile.AkVeränderung Art) => new AnlagenBuchhaltung.AnlageTeile.AnlageTeil(gut)
+                { AkVeränderung = Art, Einkaufspreis = 1000m, Anschaffungsnebenkosten = 100m, Preisnachlass = 50m };
+            gut.Veränderungen = new System.Collections.ArrayList { Teil(AnlagenBuchhaltung.AnlageTeile.AkVeränderung.Zugang) };
+            Assert.Equal(1050m, gut.ZusatzkostenBerechnen());
+            gut.Veränderungen.Add(Teil(AnlagenBuchhaltung.AnlageTeile.AkVeränderung.Teilabgang));
+            Assert.Equal(0m, gut.ZusatzkostenBerechnen());
+        }
     }
 }
