@@ -31,10 +31,10 @@ namespace Zahlungsverkehr.SEPA
         public string xml;
         private List<Zahlungsposition> zahlungspositionen = new List<Zahlungsposition>();
         /// <summary>
-        /// Allowed character set for names and references. The group can repeat, so the 140 limit
-        /// does not bound the whole string; lengths are cut separately by the callers.
+        /// Allowed character set for names and references. The length of the whole string is not
+        /// bounded here; lengths are cut separately by the callers.
         /// </summary>
-        private Regex pattern = new Regex("^([a-zA-Z0-9ÄÖÜäöüß':?,(+ -.)/]{0,140})+$");
+        private Regex pattern = new Regex("^[a-zA-Z0-9ÄÖÜäöüß':?,(+ -.)/]*$");
         private string MethodeÜberweisung = "TRF";
         private string MethodeLastschrift = "DD";
         private string Sequenztyp = "";
@@ -123,6 +123,14 @@ namespace Zahlungsverkehr.SEPA
                 emptystring += "\t";
             }
             return emptystring;
+        }
+
+        private string EscapedKürzen(string Zeichenkette, int Länge)
+        {
+            Zeichenkette = Zeichenkette.Substring(0, Länge);
+            int ampersand = Zeichenkette.LastIndexOf('&');
+            if (ampersand >= 0 && Zeichenkette.IndexOf(';', ampersand) < 0) Zeichenkette = Zeichenkette.Substring(0, ampersand);
+            return Zeichenkette;
         }
 
         private string GroupHeaderErstellen()
@@ -243,19 +251,20 @@ namespace Zahlungsverkehr.SEPA
                 string vzweck = ZeichenXMLSEPAFormartieren(aktzahlungsposition.VZweck1 + " " + aktzahlungsposition.VZweck2 + " " + aktzahlungsposition.VZweck3 + " " + aktzahlungsposition.VZweck4);
                 string cdtrnm = ZeichenXMLSEPAFormartieren(aktzahlungsposition.Kontoinhaber);
                 if (cdtrnm.Length > 70) cdtrnm = cdtrnm.Substring(0, 70);
-                // 140 is the cap for unstructured remittance text. The cut happens after escaping,
-                // so it can split an entity.
-                if (vzweck.Length > 140) vzweck = vzweck.Substring(0, 140);
+                // 140 is the cap for unstructured remittance text. The cut happens after escaping
+                // and stops before an entity that would be split.
+                if (vzweck.Length > 140) vzweck = EscapedKürzen(vzweck, 140);
                 // A length of exactly 3 means all four parts were empty. The user is asked for a
-                // reference, labelled with the name and amount. The entered text is used as it is,
-                // without cleaning or escaping.
+                // reference, labelled with the name and amount. The entered text is cleaned,
+                // escaped and cut like the reference fields.
                 if (vzweck.Length == 3)
                 {
                     try
                     {
                         // Betrag is printed in the current culture here, since this text is only
                         // shown to the user.
-                        vzweck = Daten.Rewe.Zahlungsverkehr.VerweisManager.Instanz.ShowZeichenkettenDialog(cdtrnm + WindowsControlLibrary.Globalization.Sprachtools.Translate(" mit dem Betrag ") + aktzahlungsposition.Betrag.ToString());
+                        vzweck = ZeichenXMLSEPAFormartieren(Daten.Rewe.Zahlungsverkehr.VerweisManager.Instanz.ShowZeichenkettenDialog(cdtrnm + WindowsControlLibrary.Globalization.Sprachtools.Translate(" mit dem Betrag ") + aktzahlungsposition.Betrag.ToString()));
+                        if (vzweck.Length > 140) vzweck = EscapedKürzen(vzweck, 140);
                     }
                     catch (Exception ex)
                     {
@@ -412,14 +421,15 @@ namespace Zahlungsverkehr.SEPA
                 string dbtrnm = ZeichenXMLSEPAFormartieren(aktzahlungsposition.Kontoinhaber);
                 if (dbtrnm.Length > 70) dbtrnm = dbtrnm.Substring(0, 70);
                 string vzweck = ZeichenXMLSEPAFormartieren(aktzahlungsposition.VZweck1 + " " + aktzahlungsposition.VZweck2 + " " + aktzahlungsposition.VZweck3 + " " + aktzahlungsposition.VZweck4);
-                if (vzweck.Length > 140) vzweck = vzweck.Substring(0, 140);
+                if (vzweck.Length > 140) vzweck = EscapedKürzen(vzweck, 140);
                 // Same empty-reference prompt as for transfers: 3 characters means four empty
                 // fields joined by spaces.
                 if (vzweck.Length == 3)
                 {
                     try
                     {
-                        vzweck = Daten.Rewe.Zahlungsverkehr.VerweisManager.Instanz.ShowZeichenkettenDialog(dbtrnm + WindowsControlLibrary.Globalization.Sprachtools.Translate(" mit dem Betrag ") + aktzahlungsposition.Betrag.ToString());
+                        vzweck = ZeichenXMLSEPAFormartieren(Daten.Rewe.Zahlungsverkehr.VerweisManager.Instanz.ShowZeichenkettenDialog(dbtrnm + WindowsControlLibrary.Globalization.Sprachtools.Translate(" mit dem Betrag ") + aktzahlungsposition.Betrag.ToString()));
+                        if (vzweck.Length > 140) vzweck = EscapedKürzen(vzweck, 140);
                     }
                     catch (Exception ex)
                     {
