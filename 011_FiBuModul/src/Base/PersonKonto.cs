@@ -1200,7 +1200,7 @@ namespace FiBuModul.Base
 				// the lock.
 				throw new ApplicationException(Sprachtools.Translate(
 					"Das Personenkonto Nr.{0} kann nicht bearbeitet werden, da es bereits von {1} bearbeitet wird.",
-					kontoNr, ex.User.VollName));
+					kontoNr, ex.User.VollName), ex);
 			} // try
 		} // QueryEditmodeOrg
 
@@ -1466,9 +1466,11 @@ namespace FiBuModul.Base
 						BuchPeriode.Monat, BuchPeriode.Jahr, Betrag, KontoSeite.Bezeichnung));
 			} // if
 
+			bool editiermodusAktiv = false;
 			try
 			{
 				TryQueryEditmode();
+				editiermodusAktiv = true;
 
 				// The branches are tested in order and the first match wins. PeriodeStatus is
 				// tested before Jahresabschluss, and Jahresabschluss before JahrTyp. A period that
@@ -1593,9 +1595,12 @@ namespace FiBuModul.Base
 			} // try
 			finally
 			{
-				// Runs in finally, so the totals are saved and the lock released even when a step
-				// above throws.
-				Save_and_LeaveEditmode();
+				// Runs in finally, so once the lock is held the totals are saved and the lock
+				// released even when a step above throws.
+				if (editiermodusAktiv)
+				{
+					Save_and_LeaveEditmode();
+				} // if
 			} // finally
 		} // UmsatzBuchen
 
@@ -1614,9 +1619,11 @@ namespace FiBuModul.Base
 						BuchPeriode.Monat, BuchPeriode.Jahr, Betrag, KontoSeite.Bezeichnung));
 			} // if
 
+			bool editiermodusAktiv = false;
 			try
 			{
 				TryQueryEditmode();
+				editiermodusAktiv = true;
 
 				// Each step is the exact opposite of the matching branch in UmsatzBuchen. Both
 				// methods must be changed together, or a reversal will not cancel its booking.
@@ -1733,8 +1740,11 @@ namespace FiBuModul.Base
 			} // try
 			finally
 			{
-				// Saves and releases the lock even when a step above throws.
-				Save_and_LeaveEditmode();
+				// Once the lock is held, saves and releases it even when a step above throws.
+				if (editiermodusAktiv)
+				{
+					Save_and_LeaveEditmode();
+				} // if
 			} // finally
 		} // UmsatzLöschen
 
