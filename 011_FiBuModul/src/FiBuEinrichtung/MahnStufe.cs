@@ -67,6 +67,7 @@ namespace FiBuModul.FiBuEinrichtung
                 if (dReader.Read())
                 {
                     kulanztage = dReader.GetInt32("Kulanztage");
+                    maxMahnStufe = dReader.GetBoolean("bMaxMahnStufe");
                     mahnStufeID = dReader.GetInt32("MahnStufeID");
                     mahnStufenTextID = dReader.GetNullsafeInt("MahnstufentextID", 0);
                     mahnTextID = dReader.GetNullsafeInt("MahnTextID", 0);
@@ -108,9 +109,9 @@ namespace FiBuModul.FiBuEinrichtung
                             this.MahnText = new WindowsControlLibrary.SpecialControls.MehrsprachenText(prev.MahnText);
                             this.MahnstufenText = new WindowsControlLibrary.SpecialControls.MehrsprachenText(prev.MahnstufenText);
 
-                            // Levels up to the configured interest level get the configured rate,
-                            // higher ones 0.
-                            this.Zinssatz = fibuParameter.ZinsenMahnStufe >= nummer ? fibuParameter.Zinssatz : 0m;
+                            // Levels from the configured interest level upward get the configured
+                            // rate, lower ones 0.
+                            this.Zinssatz = nummer >= fibuParameter.ZinsenMahnStufe ? fibuParameter.Zinssatz : 0m;
                         }
                         else
                         {
@@ -131,6 +132,7 @@ namespace FiBuModul.FiBuEinrichtung
                             new Parameter("Nummer", nummer),
                             new Parameter("fpGebuehr", gebühr),
                             new Parameter("fpZinssatz", zinssatz),
+                            new Parameter("Kulanztage", kulanztage),
                             new Parameter("bMaxMahnStufe", maxMahnStufe),
                             new Parameter("MahnstufentextID", DbConnection.NullsafeInt(mahnstufenText.ID)),
                             new Parameter("MahnTextID", DbConnection.NullsafeInt(mahnText.ID)));
@@ -249,11 +251,11 @@ namespace FiBuModul.FiBuEinrichtung
             get
             {
                 // MAX over an empty table yields a database null rather than a .NET null; the
-                // check below catches only the latter.
+                // check below catches both.
                 string sql = "SELECT MAX(Nummer) FROM mahnstufe";
                 object res = dbConn.getScalar(sql);
 
-                if (res != null)
+                if (res != null && res != DBNull.Value)
                     return Convert.ToInt32(res);
 
                 return -1;
