@@ -234,6 +234,7 @@ namespace FiBuModul.Kostenstelle.Kostenbereiche
 			}
 			catch(ZephirDuplicateEntryException)
 			{
+				dbConn.Rollback_OBSOLETE();
 				throw new ApplicationException(Sprachtools.Translate("Die Nummer ist schon vergeben!"));
 			}
 			catch(Exception e)
