@@ -104,12 +104,12 @@ namespace FiBuModul.Sachkonto
         /// <summary>GuVPosition laden.</summary>
         public GuVPosition(WindowsControlLibrary.Benutzerverwaltung.User User, int ID)
         {
-            // Also marks the object as new and modified, so calling Discard on a loaded position
-            // deletes its row.
+            // Marks the object as neither new nor modified, so calling Discard on a loaded position
+            // keeps its row.
             user = User;
             dbConn = user.Datenbankverbindung;
-            isNew = true;
-            modified = true;
+            isNew = false;
+            modified = false;
             GuVPositionID = ID;
             // The ID is put into the SQL text directly. Being an int, it can only add digits.
             using (var r = dbConn.getResultReaderEx(
