@@ -153,13 +153,16 @@ namespace FiBuModul.Sachkonto
         {
             try
             {
-                // A plain text match, so number 1 also matches descriptions containing 10 or 21.
+                // A plain text match in SQL; rows where the number is only part of a longer number
+                // such as 10 or 21 are skipped below.
                 using (IDataReaderEx subreader = dbConn.getResultReaderEx("SELECT id, Bezeichnung, Jahr, Aktualisierungsdatum FROM skraktualisierung s WHERE s.Jahr="+Jahr.ToString()+ " AND Bezeichnung LIKE \"%" + Nummer.ToString() + "%\""))
                 {
                     while (subreader.Read())
                     {
+                        string bez = ((IDataRecordEx)subreader).GetString("Bezeichnung");
+                        if (!EnthältNummer(bez, Nummer.ToString())) continue;
                         this.ID = ((IDataRecordEx)subreader).GetInt32("id");
-                        this.Bezeichnung = ((IDataRecordEx)subreader).GetString("Bezeichnung");
+                        this.Bezeichnung = bez;
                     }
                 }
             }
@@ -167,6 +170,21 @@ namespace FiBuModul.Sachkonto
             {
                 throw new ApplicationException(ex.Message);
             }
+        }
+
+        private static bool EnthältNummer(string text, string nummer)
+        {
+            if (text == null) return false;
+            int pos = text.IndexOf(nummer, StringComparison.Ordinal);
+            while (pos >= 0)
+            {
+                int ende = pos + nummer.Length;
+                bool vorher = pos > 0 && char.IsDigit(text[pos - 1]);
+                bool nachher = ende < text.Length && char.IsDigit(text[ende]);
+                if (!vorher && !nachher) return true;
+                pos = text.IndexOf(nummer, pos + 1, StringComparison.Ordinal);
+            }
+            return false;
         }
 
         /// <summary>
