@@ -536,7 +536,7 @@ namespace FiBuModul.Steuerschlüssel.Quellensteuerschlüssel
 					}
 				}
 
-				if( !string.IsNullOrEmpty( sOrtsname ) )
+				if( !string.IsNullOrEmpty( sOrtsname ) && BasisArtikel != null )
 				{
 					//Die Suche im BasisArtikel starten
 					string sqlGwSt = "SELECT DISTINCT qaz.QStID " +
