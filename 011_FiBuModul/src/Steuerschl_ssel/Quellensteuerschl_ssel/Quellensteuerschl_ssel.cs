@@ -187,7 +187,7 @@ namespace FiBuModul.Steuerschlüssel.Quellensteuerschlüssel
                     QStID = reader.GetNullsafeInt("QStID", 0);
                     OrtID = reader.GetNullsafeInt("OrtID", 0);
                     Bezeichnung = reader.GetString("aBezeichnung");
-                    Ortsbezeichnung = reader.GetString("aOrt");
+                    Ortsbezeichnung = reader.GetNullsafeString("aOrt");
                     Nummer = reader.GetNullsafeString("Nummer");
                     Steuersatz = reader.GetNullsafeDecimal("fpSteuersatz");
                     // QStNummer comes from the linked tax key row and falls back to 0 when no key
