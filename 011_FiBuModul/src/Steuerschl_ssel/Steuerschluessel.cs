@@ -687,7 +687,7 @@ namespace FiBuModul.Steuerschlüssel {
                 "WHERE t1.Nummer>=" + (Typ == SchlüsselArt.Mehrwertsteuer.ID ? MwStMin : VStMin).ToString() +
                 " AND t1.eSchluesselart=" + Typ.ToString() +
                 " AND t2.Nummer IS NULL " +
-                " AND SKRNummer=" + SKRNummer +
+                " AND t1.SKRNummer=" + SKRNummer +
                 " ORDER BY t1.nummer DESC LIMIT 1");
             return (result == null ? 0 : Convert.ToInt32(result)) - 1;
         }
@@ -982,7 +982,7 @@ namespace FiBuModul.Steuerschlüssel {
                 vstKontoID = AktSteuerschlüssel.vstKontoID,
                 verkaufsKontoID = AktSteuerschlüssel.verkaufsKontoID,
                 einkaufsKontoID = AktSteuerschlüssel.einkaufsKontoID,
-                befreiungsKonto = AktSteuerschlüssel.befreiungsKonto,
+                befreiungsKontoID = AktSteuerschlüssel.befreiungsKontoID,
                 kostenstelleID = AktSteuerschlüssel.kostenstelleID,
                 kostenträgerID = AktSteuerschlüssel.kostenträgerID,
 
