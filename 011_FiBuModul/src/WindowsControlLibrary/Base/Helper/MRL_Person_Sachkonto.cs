@@ -126,11 +126,15 @@ namespace WindowsControlLibrary.Base.Helper
 		}
 
 		/// <summary>
-		/// Rows enter temp edit mode whatever the base call returns.
+		/// Rows enter temp edit mode only when the base call succeeds.
 		/// </summary>
 		public override bool QueryEditMode()
 		{
 			bool result = base.QueryEditMode();
+			if (!result)
+			{
+				return result;
+			}
 			if (pkRowDs != null)
 			{
 				foreach (ILockableDatensatz3 value in pkRowDs.Values)
