@@ -1033,6 +1033,7 @@ namespace FiBuModul.Zahlungsbedingungen
                 // Compares the whole stored label, which may be RTF, with the plain text from the
                 // transfer form.
                 ret.Load("aBezeichnung = " + DbTools.ValueToDBValue(XML.aBezeichnung));
+                ret.rowVersionInfo = ret.CreateDataRowLocker();
             }
             catch (ApplicationException e)
             {
@@ -1061,6 +1062,7 @@ namespace FiBuModul.Zahlungsbedingungen
             try
             {
                 ret.Load("aBezeichnung=" + DbTools.ValueToDBValue(Bezeichnung));
+                ret.rowVersionInfo = ret.CreateDataRowLocker();
             }
             catch (ApplicationException e)
             {
@@ -1151,6 +1153,7 @@ namespace FiBuModul.Zahlungsbedingungen
                     // A second lookup by the label built here reuses a term that was created
                     // earlier from the same values.
                     ret.Load("aBezeichnung=" + DbTools.ValueToDBValue(bez));
+                    ret.rowVersionInfo = ret.CreateDataRowLocker();
                 }
                 catch (ApplicationException e2)
                 {
