@@ -139,9 +139,9 @@ namespace WaWi.Artikel.Artikelstamm
                 VKmenge = 1;
             if (EKmenge == 0)
                 EKmenge = 1;
-            // The given second-currency amount is multiplied by the same DollarKurs that the other
-            // methods use to derive USD from VK, so this is not the inverse of that conversion.
-            r.VK = FMath.Round(Usd * r.DollarKurs, WindowsControlLibrary.ZephirEinrichtung.ZephirEinrichtung.GetEinrichtung().EinzelpreiseNKS_VK);
+            // The given second-currency amount is divided by the same DollarKurs that the other
+            // methods use to derive USD from VK, so this is the inverse of that conversion.
+            r.VK = FMath.Round(Usd / r.DollarKurs, WindowsControlLibrary.ZephirEinrichtung.ZephirEinrichtung.GetEinrichtung().EinzelpreiseNKS_VK);
             r.Rohertrag = (r.VK / VKmenge - EK / EKmenge) * VKmenge;
             r.Marge = FMath.Marge(EK / EKmenge, r.VK / VKmenge);
             if (EK == 0)
