@@ -116,7 +116,7 @@ namespace WaWi.Artikel.Artikelstamm.Folgeverarbeitung
 				new Parameter("eWaWiBereich",this.gültigkeitsBereich) , 
 				new Parameter("eVorschlagen",this.alternativartikelAnwendung) , 
                 new Parameter("fpMenge",this.menge),
-                new Parameter("FolgeArtikelID",this.folgeArtikel),
+                new Parameter("FolgeArtikelID",this.FolgeArtikel),
 				new Parameter("ArtikelID",this.parentArtikel),
 				new Parameter("fpSchwelle",decimal.Zero),
 				new Parameter("fpSchwelleBis",decimal.Zero)
@@ -284,8 +284,8 @@ namespace WaWi.Artikel.Artikelstamm.Folgeverarbeitung
                                 liste.Add(new RohstoffZuschlag(fold.FolgeArtikel, RD1));
                             }
                         }
-                        // Recurses without tracking visited products, so a cycle among follow-up
-                        // products would not terminate.
+                        // Recurses while tracking the products on the current path, so a cycle
+                        // among follow-up products ends.
                         GetNestedFolgeartikel(fold.FolgeArtikel.ID, liste, fold.FolgeArtikel);
                     }
                 }
@@ -317,12 +317,18 @@ namespace WaWi.Artikel.Artikelstamm.Folgeverarbeitung
         }
 
         /// <summary>
-        /// Every non-alternative row is treated as a follow-up product, which includes any other
-        /// eTyp stored in this table.
+        /// Only rows with eTyp FolgeArtikel are treated as follow-up products; other eTyp values
+        /// stored in this table are skipped.
         /// </summary>
         private static void GetNestedFolgeartikel(int folgeArtikelID, System.Collections.Generic.List<FolgeverarbeitungsObjekt> liste, Variante artikel)
         {
-            string sql = "SELECT * FROM folgeartikel WHERE ArtikelID=" + folgeArtikelID + " ORDER BY eTyp";
+            GetNestedFolgeartikel(folgeArtikelID, liste, artikel, new System.Collections.Generic.List<int>());
+        }
+
+        private static void GetNestedFolgeartikel(int folgeArtikelID, System.Collections.Generic.List<FolgeverarbeitungsObjekt> liste, Variante artikel, System.Collections.Generic.List<int> pfad)
+        {
+            pfad.Add(folgeArtikelID);
+            string sql = "SELECT * FROM folgeartikel WHERE ArtikelID=" + folgeArtikelID + " AND eTyp=" + FolgeverarbeitungsTyp.FolgeArtikel.ID + " ORDER BY eTyp";
             using (IDataReaderEx RD = DbConnection.Current.getResultReaderEx(sql))
             {
                 while (RD.Read())
@@ -341,10 +347,12 @@ namespace WaWi.Artikel.Artikelstamm.Folgeverarbeitung
                                 liste.Add(new RohstoffZuschlag(fa.FolgeArtikel, RD1));
                             }
                         }
-                        GetNestedFolgeartikel(fa.FolgeArtikel.ID, liste, fa.FolgeArtikel);
+                        if (!pfad.Contains(fa.FolgeArtikel.ID))
+                            GetNestedFolgeartikel(fa.FolgeArtikel.ID, liste, fa.FolgeArtikel, pfad);
                     }
                 }
             }
+            pfad.RemoveAt(pfad.Count - 1);
         }
 
         public static System.Collections.Generic.List<int> GetParentArtikelsIDs(int artikelID)
