@@ -71,9 +71,9 @@ public class Folgeartikel: FolgeverarbeitungsObjekt
 		catch { ;}
 		this.kbs = (bits & 4) == 4;
 		this.lbs = (bits & 8) == 8;
-		// Thresholds are read as whole numbers and stored without sign, so a stored -5 loads as 5.
-		this.oberSchwellenwert = Math.Abs( RD.GetInt32("fpSchwelleBis") );
-		this.unterschwellenwert = Math.Abs( RD.GetInt32("fpSchwelle") );
+		// Thresholds are read as decimals and stored without sign, so a stored -5 loads as 5.
+		this.oberSchwellenwert = Math.Abs( RD.GetDecimal("fpSchwelleBis") );
+		this.unterschwellenwert = Math.Abs( RD.GetDecimal("fpSchwelle") );
 		this.menge = RD.GetDecimal("fpMenge");
 		this.einzelpreis = RD.GetDecimal("fpEinzelpreis");
 		this.folgeArtikelID = RD.GetInt32("FolgeArtikelID");
