@@ -730,8 +730,8 @@ namespace WaWi.Artikel.Artikelstamm.ImportExportXML
                     DbConnection.Current.getResultReaderEx(
                     "SELECT MAX(fpBestellt) AS wert, 1 AS typ FROM lagervariante "
                     + "WHERE variantenid=" + var.ID.ToString()
-                    + " AND (fpbestand!=0 OR fpbestellt!=0 OR fpVerfuegt!=0 OR fpReserviert!=0) "
-                    + "UNION SELECT MIN(fpMengeVar), 2 FROM techposmatzuordnung WHERE variantenid=" + var.ID.ToString()
+                    + " AND (fpbestand!=0 OR fpbestellt!=0 OR fpVerfuegt!=0 OR fpReserviert!=0) HAVING COUNT(*)>0 "
+                    + "UNION SELECT MIN(fpMengeVar), 2 FROM techposmatzuordnung WHERE variantenid=" + var.ID.ToString() + " HAVING COUNT(*)>0"
                     )
                     )
                 {
