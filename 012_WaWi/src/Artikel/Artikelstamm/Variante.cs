@@ -86,6 +86,8 @@ namespace WaWi.Artikel.Artikelstamm
 		protected decimal DurchschnittEKP_Cached;
 		protected bool GetLetzterEKP_Cached_Set;
 		protected decimal GetLetzterEKP_Cached;
+		protected bool GetLetzterEKPHauptlief_Cached_Set;
+		protected decimal GetLetzterEKPHauptlief_Cached;
 		/// <summary>
 		/// True wenn VKOptionen nicht gesetzt sind.
 		/// </summary>
@@ -322,14 +324,14 @@ namespace WaWi.Artikel.Artikelstamm
 
 				Gebindeverwaltung = Variante.Gebindeverwaltung;
 
-				if (ArtikelbezeichnungID.IsValidID())
+				if (Variante.ArtikelbezeichnungID.IsValidID())
 				{
-					ArtikelbezeichnungID = MehrsprachenText.Duplicate(dbConn, ArtikelbezeichnungID);
+					ArtikelbezeichnungID = MehrsprachenText.Duplicate(dbConn, Variante.ArtikelbezeichnungID);
 					ArtikelbezeichnungSprachvarianten = new MehrsprachenText(ArtikelbezeichnungID);
 				}
-				if (Artikelbezeichnung2ID.IsValidID())
+				if (Variante.Artikelbezeichnung2ID.IsValidID())
 				{
-					Artikelbezeichnung2ID = MehrsprachenText.Duplicate(dbConn, Artikelbezeichnung2ID);
+					Artikelbezeichnung2ID = MehrsprachenText.Duplicate(dbConn, Variante.Artikelbezeichnung2ID);
 					Artikelbezeichnung2Sprachvarianten = new MehrsprachenText(Artikelbezeichnung2ID);
 				}
 				EKPmanuell = Variante.EKPmanuell;
@@ -364,11 +366,24 @@ namespace WaWi.Artikel.Artikelstamm
 				for (int i = 0; i < Variante.OptionsWerte.Count; i++)
 				{
 					VariantenOptionsWert2 vorlageVOW = Variante.OptionsWerte[i];
+					if (vorlageVOW == null)
+					{
+						variantenOptionsWerte.Add(i, null);
+						continue;
+					}
 
 					// Each option value is mapped by its addon to the matching value of the target
 					// base article; null is used when no match exists.
-					vorlageVOW.ArtikelOptionsWert = GetNewOptionWert(vorlageVOW.ArtikelOptionsWert.AddOn, basisartikel);
-					variantenOptionsWerte.Add(i, new VariantenOptionsWert2(this, vorlageVOW));
+					var vorlageAOW = vorlageVOW.ArtikelOptionsWert;
+					try
+					{
+						vorlageVOW.ArtikelOptionsWert = GetNewOptionWert(vorlageAOW.AddOn, basisartikel);
+						variantenOptionsWerte.Add(i, new VariantenOptionsWert2(this, vorlageVOW));
+					}
+					finally
+					{
+						vorlageVOW.ArtikelOptionsWert = vorlageAOW;
+					}
 				}
 
 				if (AuchRabatteKopieren)
@@ -933,6 +948,7 @@ namespace WaWi.Artikel.Artikelstamm
 					DurchschnittEKP_Cached_Set = false;
 					DurchschnittAllerEKP_Cached_Set = false;
 					GetLetzterEKP_Cached_Set = false;
+					GetLetzterEKPHauptlief_Cached_Set = false;
 				}
 				cacheEKP = value;
 			}
@@ -1656,7 +1672,7 @@ namespace WaWi.Artikel.Artikelstamm
 		/// <returns></returns>
 		public bool AddOnVorhanden(string Addon)
 		{
-			return OptionsWerte.Einige(vow => vow.Value.ArtikelOptionsWert.AddOn == Addon);
+			return OptionsWerte.Einige(vow => vow.Value != null && vow.Value.ArtikelOptionsWert.AddOn == Addon);
 		}
 
 		public void ChargennummernLöschen()
@@ -1685,7 +1701,6 @@ namespace WaWi.Artikel.Artikelstamm
 				// variant delete fail on a constraint, which is reported as "still in use".
 				dbConn.nonquery(string.Format("DELETE FROM lagereinzelobjekte WHERE xNullMengeFlag=1 AND VariantenID={0}", ID));
 				dbConn.nonquery(string.Format("DELETE FROM varianten WHERE VariantenID={0}", VariantenID));
-				basisartikel.Varianten.Remove(this);
 
 				if (BasisArtikel.ArtikelTyp == ArtikelTyp.Produktionsartikel)
 				{
@@ -1718,11 +1733,17 @@ namespace WaWi.Artikel.Artikelstamm
 				}
 
 				dbConn.Commit_OBSOLETE();
+				basisartikel.Varianten.Remove(this);
 			}
 			catch (ZephirConstraintException)
 			{
 				dbConn.Rollback_OBSOLETE();
 				throw new ApplicationException(Sprachtools.Translate("Der Artikel '{0}' konnte nicht gelöscht werden da er noch verwendet wird.", Artikelnummer + "-" + Bezeichnung));
+			}
+			catch (Exception)
+			{
+				dbConn.Rollback_OBSOLETE();
+				throw;
 			}
 		}
 
@@ -1881,9 +1902,8 @@ namespace WaWi.Artikel.Artikelstamm
 		#region NurHauptLieferant
 		private decimal GetLetzterEKP(bool NurHauptlieferant)
 		{
-			// One cache slot serves both LetzterEKP and LetzterEKPHauptlief. With caching on,
-			// whichever is read first answers for both until CacheEKP is switched off.
-			if (CacheEKP && GetLetzterEKP_Cached_Set) return GetLetzterEKP_Cached;
+			// LetzterEKP and LetzterEKPHauptlief each have their own cache slot while caching is on.
+			if (CacheEKP && (NurHauptlieferant ? GetLetzterEKPHauptlief_Cached_Set : GetLetzterEKP_Cached_Set)) return NurHauptlieferant ? GetLetzterEKPHauptlief_Cached : GetLetzterEKP_Cached;
 
 			if (NurHauptlieferant)
 			{
@@ -1892,7 +1912,7 @@ namespace WaWi.Artikel.Artikelstamm
 
 				// Marked as set before any price is found, so the fallback of 0 at the end is
 				// cached as well when no catalogue entry matches.
-				GetLetzterEKP_Cached_Set = CacheEKP;
+				GetLetzterEKPHauptlief_Cached_Set = CacheEKP;
 				if (NurHauptlieferant && katalog.Length > 0)
 				{
 					foreach (Lieferantenkatalog lk in katalog)
@@ -1912,7 +1932,7 @@ namespace WaWi.Artikel.Artikelstamm
 								// and unit, rounded to the configured unit-price decimals.
 								// Example: list price 12 per 10 pieces with factors 1 and EKMenge
 								// 1 gives 1.20.
-								return GetLetzterEKP_Cached = FMath.Round(lk.Listenpreis * BasisArtikel.EKMenge * BasisArtikel.FaktorEkZuLagerZurBerechnung
+								return GetLetzterEKPHauptlief_Cached = FMath.Round(lk.Listenpreis * BasisArtikel.EKMenge * BasisArtikel.FaktorEkZuLagerZurBerechnung
 									   / (lk.MengeProPreis * WaWi.Artikel.Lieferantenkatalog.Lieferantenkatalog.GetFaktorEkZuLager(lk.ID)), einrichtung.EinzelpreiseNKS);
 							}
 							else
@@ -1933,7 +1953,7 @@ namespace WaWi.Artikel.Artikelstamm
 													LetztesHauptlieferantdatum = lk.PreisVom;
 												}
 
-												return GetLetzterEKP_Cached = FMath.Round(rc.Rabatte[i].Wert * BasisArtikel.EKMenge * BasisArtikel.FaktorEkZuLagerZurBerechnung
+												return GetLetzterEKPHauptlief_Cached = FMath.Round(rc.Rabatte[i].Wert * BasisArtikel.EKMenge * BasisArtikel.FaktorEkZuLagerZurBerechnung
 													   / (rc.Rabatte[0].MengeProPreis * WaWi.Artikel.Lieferantenkatalog.Lieferantenkatalog.GetFaktorEkZuLager(lk.ID)), einrichtung.EinzelpreiseNKS);
 											}
 										}
@@ -1971,7 +1991,7 @@ namespace WaWi.Artikel.Artikelstamm
 				}
 			}
 
-			return GetLetzterEKP_Cached = 0;
+			return NurHauptlieferant ? (GetLetzterEKPHauptlief_Cached = 0) : (GetLetzterEKP_Cached = 0);
 		}
 		#endregion
 
@@ -2132,9 +2152,8 @@ namespace WaWi.Artikel.Artikelstamm
 				dbConn.DeleteMultipleRows("lagervariante", "VariantenID=" + variantenID);
 				dbConn.nonquery(string.Format("UPDATE lagerplanung SET LagerplatzID=NULL WHERE VariantenID={0}", variantenID));
 				LagerVarianten.Clear();
-				// The filter is on the base article, so stock is reset to 0 for all its variants,
-				// not only this one.
-				dbConn.UpdateValues("varianten", "BasisartikelID=" + basisartikel.ID, new Parameter(Fenvito.Dal.Schema.Tables.Varianten.fpBestand, 0));
+				// Stock is reset to 0 for this variant only.
+				dbConn.UpdateValues("varianten", "VariantenID=" + variantenID, new Parameter(Fenvito.Dal.Schema.Tables.Varianten.fpBestand, 0));
 				// Sums movements per storage place, with outgoing movements (type 0) negative, so
 				// a correcting counter-movement can zero each remaining balance.
 				DatabaseLibrary.ZephirDataTable dt = new DatabaseLibrary.ZephirDataTable(dbConn, @"SELECT SUM(fpMenge*(IF(bBewegungTyp=0,-1,1))) AS fpMenge,LagerPlatzID
