@@ -183,10 +183,9 @@ namespace WaWi.Artikel.Auswertung.DispositionsAbcAnalyse
                 }
                 else
                 {
-                    // This classification uses the plain SUM without the sign flip, so abcWert can
-                    // differ from the Gesamtsumme column and its HAVING filter when subtracting
-                    // documents are present.
-                    query = query + "IF(SUM(eap.fpGesamtPreis)>=" + DbConnection.DecimalToDBDecimal(kzahlA) + ",\"A\",IF(SUM(eap.fpGesamtPreis)>" 
+                    // This classification uses the same signed sum as the Gesamtsumme column and its
+                    // HAVING filter.
+                    query = query + "IF(SUM(IF(b.belegtyp=" + 0x60000005 + ",eap.fpGesamtPreis,-eap.fpGesamtPreis))>=" + DbConnection.DecimalToDBDecimal(kzahlA) + ",\"A\",IF(SUM(IF(b.belegtyp=" + 0x60000005 + ",eap.fpGesamtPreis,-eap.fpGesamtPreis))>" 
                         + DbConnection.DecimalToDBDecimal(kzahlC) + ",\"B\",\"C\")) AS abcWert,";
                 }
                 query = query + "var.VariantenID ";
