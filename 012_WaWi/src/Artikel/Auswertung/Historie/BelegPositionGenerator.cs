@@ -430,7 +430,7 @@ namespace WaWi.Artikel.Auswertung.Historie
             Tabellen = Tabellen + " LEFT JOIN technologie tx1 ON tx1.technologieid = tepos.technologieid  LEFT JOIN varianten flvar ON flvar.aArtikelNummer = tx1.aTechnologieNummer ";
           else
             Tabellen = Tabellen + " JOIN varianten flvar ON flvar.TechnologieID = fert.OriginalTechnologieID ";
-          string str3 = !(FLArtikel != null && FLArtikel.ID > 1) ? "" : "(bap.ArtikelID=" + FLArtikel.ID.ToString() + ")" + (this.stücklistenAuflösen ? "OR (spos.ArtikelID = " + FLArtikel.ID.ToString() + ")" : "");
+          string str3 = !(FLArtikel != null && FLArtikel.ID > 1) ? "" : "((bap.ArtikelID=" + FLArtikel.ID.ToString() + ")" + (this.stücklistenAuflösen ? "OR (spos.ArtikelID = " + FLArtikel.ID.ToString() + ")" : "") + ")";
           string str4 = !(str1 != "0") ? "" : " " + (str3 == "" ? "" : "AND") + " (flvar.variantenID IN (" + str1 + "))";
           Bedingungen = Bedingungen + " AND (" + str3 + str4 + ")";
         }
@@ -529,14 +529,14 @@ namespace WaWi.Artikel.Auswertung.Historie
           str2 = this.ArtikelAnfrageBauen(false, this.projekt, belegTyp, this.wawiBereich, this.von, this.bis, this.vonFällig, this.bisFällig, this.geschäftspartnerGruppe, this.geschäftspartner, this.artikelGruppe, this.artikelList, this.lieferartikelList, this.flArtikel, this.offeneBelege, this.nachFremdleistungSuchen, this.fertigungsauftragID, this.faStatus, this.auchTechnnologien, Summenbildung, NurRechnungsbelege);
         }
         // UNION without ALL removes identical rows. In summary mode each part yields one row, so
-        // equal subtotals collapse into one.
-        str1 = !string.IsNullOrEmpty(str2) ? str3 + " UNION " + str2 : str3;
+        // UNION ALL is used there to keep equal subtotals.
+        str1 = !string.IsNullOrEmpty(str2) ? str3 + (Summenbildung ? " UNION ALL " : " UNION ") + str2 : str3;
         // For all types with external-service search, price-request documents are added as a
         // separate part.
         if ((int)this.belegTyp == 0 && this.nachFremdleistungSuchen && this.artikel != null)
         {
           string str4 = this.ArtikelAnfrageBauen(WindowsControlLibrary.Belege.BelegTypen.IstHauptbeleg((WindowsControlLibrary.Belege.BelegTyp)(-1073741823)), this.projekt, (WindowsControlLibrary.Belege.BelegTyp)(-1073741823), this.wawiBereich, this.von, this.bis, this.vonFällig, this.bisFällig, this.geschäftspartnerGruppe, this.geschäftspartner, this.artikelGruppe, this.artikelList, this.lieferartikelList, this.flArtikel, this.offeneBelege, this.nachFremdleistungSuchen, this.fertigungsauftragID, this.faStatus, this.auchTechnnologien, Summenbildung, NurRechnungsbelege);
-          str1 = str1 + " UNION " + str4;
+          str1 = str1 + (Summenbildung ? " UNION ALL " : " UNION ") + str4;
         }
         if (Summenbildung)
           str1 = "SELECT SUM(Menge) AS Menge,SUM(Wert) AS Wert,SUM(Rohertrag) AS Rohertrag FROM(" + str1 + ") AS abfrage";
@@ -561,7 +561,7 @@ namespace WaWi.Artikel.Auswertung.Historie
         string str3 = this.StücklistenAnfrageBauen((int)this.belegTyp == 0 || WindowsControlLibrary.Belege.BelegTypen.IstHauptbeleg(this.belegTyp), this.projekt, this.belegTyp, this.wawiBereich, this.von, this.bis, this.geschäftspartnerGruppe, this.geschäftspartner, this.artikelGruppe, this.sl, this.offeneBelege, Summenbildung, NurRechnungsbelege);
         if ((int)this.belegTyp == 0)
           str2 = this.StücklistenAnfrageBauen(false, this.projekt, this.belegTyp, this.wawiBereich, this.von, this.bis, this.geschäftspartnerGruppe, this.geschäftspartner, this.artikelGruppe, this.sl, this.offeneBelege, Summenbildung, NurRechnungsbelege);
-        str1 = !string.IsNullOrEmpty(str2) ? str3 + " UNION " + str2 : str3;
+        str1 = !string.IsNullOrEmpty(str2) ? str3 + (Summenbildung ? " UNION ALL " : " UNION ") + str2 : str3;
         if (Summenbildung && !string.IsNullOrEmpty(str2))
           str1 = "SELECT SUM(Menge) AS Menge, SUM(Wert) AS Wert, SUM(Rohertrag) AS Rohertrag FROM(" + str1 + ") AS abfrage";
       }
