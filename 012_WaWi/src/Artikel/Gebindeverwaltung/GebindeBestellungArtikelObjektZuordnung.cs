@@ -210,7 +210,7 @@ WHERE BestellungGebindeObjektID = ?;";
             // The objects are built after the reader is closed.
             foreach (int zuordnungsid in zuordnungIdListe)
             {
-                GebindeBestellungArtikelObjektZuordnung gbaoz = new GebindeBestellungArtikelObjektZuordnung(zuordnungsid, DBConn);
+                GebindeBestellungArtikelObjektZuordnung gbaoz = Load(zuordnungsid, DBConn);
                 ergebnisliste.Add(gbaoz);
             }
 
@@ -233,7 +233,7 @@ WHERE BestellungArtikelObjektID = ?;";
                 while (dr.Read())
                 {
                     int zuordnungsid = dr.GetInt32("GebindeBestellungArtikelObjektZuordnungID");
-                    return new GebindeBestellungArtikelObjektZuordnung(zuordnungsid, DBConn);
+                    return Load(zuordnungsid, DBConn);
                 }
 
                 return null;
