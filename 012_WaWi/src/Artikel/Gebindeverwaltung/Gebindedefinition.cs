@@ -255,6 +255,8 @@ WHERE GebindedefinitionID = ?;";
                         var modus = (WaWiEinheitModus)reader.GetInt32("eGebindeTraegerEinheitModus");
                         GebindeTrägerEinheitID = new WaWiEinheit(einheit, modus);
                     }
+                    MengeEK = reader.GetDecimal("fpMengeEK");
+                    MengeVK = reader.GetDecimal("fpMengeVK");
                     Kapazität = reader.GetDecimal("fpKapazitaet");
                     HasÜbermenge = reader.GetBoolean("bUebermenge");
                     Länge = WE.GetWertEinheit(reader, "fpLaenge");
@@ -305,6 +307,8 @@ WHERE GebindedefinitionID = ?;";
 							new Parameter("FolgeArtikel", DbConnection.NullsafeInt(this.GebindeträgerID)),
 							new Parameter("VariantenID", DbConnection.NullsafeInt(VariantenID)),
 							new Parameter("aBezeichnung", Bezeichnung),
+                            new Parameter("fpMengeEK", MengeEK),
+                            new Parameter("fpMengeVK", MengeVK),
                             new Parameter("GebindeTraegerEinheitID", GebindeTrägerEinheitID.ID),
                             new Parameter("eGebindeTraegerEinheitModus", GebindeTrägerEinheitID.Modus),
 							new Parameter("fpKapazitaet", Kapazität),
