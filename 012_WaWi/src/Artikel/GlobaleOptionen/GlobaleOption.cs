@@ -342,6 +342,8 @@ namespace WaWi.Artikel.GlobaleOptionen
 				this.bemerkung = readEx.GetString("aBemerkung");
 				// A NULL column is read as 0 by GetNullsafeInt.
 				this.warengruppeID = readEx.GetNullsafeInt("WarengruppeID");
+				if (this.warengruppeID == 0)
+					this.warengruppeID = (int)(EnumWrapper)KategorieTyp.Artikel;
 				this.herstellerID = readEx.GetNullsafeInt("HerstellerID");
 				this.folgeOptionID = readEx.GetNullsafeInt("FolgeOptionenID");
 
@@ -379,6 +381,7 @@ namespace WaWi.Artikel.GlobaleOptionen
 				new Parameter("FolgeOptionenID", this.folgeOptionID), new Parameter("aNummer", this.Nummer),
 				new Parameter("Position", this.Position), new Parameter("Stellen", this.Stellen));
 
+			this.isnew = false;
 			this.dirty = false;
 		}
 
