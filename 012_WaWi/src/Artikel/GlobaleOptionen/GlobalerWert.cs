@@ -95,6 +95,7 @@ namespace WaWi.Artikel.GlobaleOptionen
         protected bool isProzent;// bestimmt ob der Wert in Prozent angegeben ist.
         protected bool modified; // bestimmt ob das Objekt modifiziert wurde.
         private byte[] bild;
+        private bool bildGesetzt; // bestimmt ob das Bild über ImageData gesetzt wurde.
 
         protected decimal[] PL;
 
@@ -238,6 +239,7 @@ namespace WaWi.Artikel.GlobaleOptionen
             set
             {
                 this.bild = value;
+                this.bildGesetzt = true;
                 this.SetModified();
             }
 
@@ -432,6 +434,14 @@ namespace WaWi.Artikel.GlobaleOptionen
 			// removes the value from its option.
 			if(this.isnew)
 				this.Delete();
+			else
+			{
+				this.Load();
+				this.folgeOption = null;
+				this.bild = null;
+				this.image = null;
+				this.bildGesetzt = false;
+			}
 
 			this.modified = false;
 		}
@@ -446,15 +456,17 @@ namespace WaWi.Artikel.GlobaleOptionen
                 new Parameter("optionenid", this.globaleOption.ID),
                 new Parameter("aWert", this.bezeichnung),
                 new Parameter("aBeschreibung", this.beschreibung),
-                new Parameter("FolgeOptionenID", this.FolgeOption),
+                new Parameter("FolgeOptionenID", this.folgeOptionID == 0 ? null : (object)this.folgeOptionID),
                 new Parameter("aKuerzel", this.addOn), new Parameter("aNummer", this.lNummer.Nummer),
                 new Parameter("fpPL1", this.PL[0]), new Parameter("fpPL2", this.PL[1]), new Parameter("fpPL3", this.PL[2]),
                 new Parameter("fpPL4", this.PL[3]), new Parameter("fpPL5", this.PL[4]), new Parameter("fpPL6", this.PL[5]),
                 new Parameter("AufschlagInProzent", IsProzent));
 
             // Bild speichern
-            this.SaveBild(this.bild);
+            if (this.bildGesetzt)
+                this.SaveBild(this.bild);
 
+            this.isnew = false;
             this.modified = false;
         }
 
