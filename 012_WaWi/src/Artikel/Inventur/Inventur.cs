@@ -312,9 +312,9 @@ namespace WaWi.Artikel.Inventur
 					start = reader.GetDateTime("dateStart");
 					abschluss = reader.GetDateTime("dateAbschluss");
 					// eArt is read as int and eStatus and eWertbasis by name or number through
-					// Enum.Parse; Fehlmengenbasis and bSollvorgabe's partner eFehlmengenwert are
-					// not loaded here.
+					// Enum.Parse; eFehlmengenwert is read as int and kept as it was when null.
 					Art = WaWi.Artikel.Inventur.Art.GetByID(reader.GetInt32("eArt"));
+					Fehlmengenbasis = (Fehlmengenbasis)reader.GetNullsafeInt("eFehlmengenwert", (int)Fehlmengenbasis);
 					Status = (StatusTyp)Enum.Parse(typeof(StatusTyp), reader.GetString("eStatus"));
 					Wertbasis = (Wertbasis)Enum.Parse(typeof(Wertbasis), reader["eWertbasis"].ToString());
 					SeriennummerVerwaltung = reader.GetBoolean("bSeriennummer");
