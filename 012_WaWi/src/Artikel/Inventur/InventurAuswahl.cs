@@ -462,6 +462,7 @@ namespace WaWi.Artikel.Inventur
         public void Selektion(LogischeVerknüfpung Verknüpfung)
         {
             whereString = null;
+            query = null;
             // With zero-stock counting over all stores, lagervariante is joined with LEFT so that
             // items without any storage row still come back, with a null LagervarianteID; those go
             // to ArtikelOhneLagerplatz.
@@ -568,8 +569,8 @@ namespace WaWi.Artikel.Inventur
 
             whereString = query;
 
-            // query keeps its value from the last call when AuswahlArt adds no condition of its
-            // own, for example AlleArtikel. The previous selection's filter then carries over.
+            // query stays null when AuswahlArt adds no condition of its own, for example
+            // AlleArtikel. Only the general conditions below then apply.
             if (whereString != null)
             {
                 whereString = " AND" + whereString;
@@ -742,6 +743,13 @@ namespace WaWi.Artikel.Inventur
                     {
                         foreach (IList newID in artikelIDListe)
                         {
+                            if (newID[1] == null)
+                            {
+                                if (!this.ArtikelOhneLagerplatznot.Contains(((int)newID[0])))
+                                {
+                                    this.ArtikelOhneLagerplatznot.Add(((int)newID[0]));
+                                }
+                            }
                             // Contains on a list of row lists compares references, so equal rows
                             // from separate queries are not treated as duplicates.
                             if (!ArtikelIDlistnot.Contains(newID))
@@ -754,9 +762,10 @@ namespace WaWi.Artikel.Inventur
                     {
                         foreach (IList newID in artikelIDListe)
                         {
-                            if (!ArtikelIDlistmindestwert.ContainsValue(newID))
+                            int LagervariantenID;
+                            if (newID[1] != null && int.TryParse(newID[1].ToString(), out LagervariantenID) && !ArtikelIDlistmindestwert.ContainsKey(LagervariantenID))
                             {
-                                ArtikelIDlistmindestwert.Add(int.Parse(newID[1].ToString()), newID);
+                                ArtikelIDlistmindestwert.Add(LagervariantenID, newID);
                             }
                         }
                     } break;
@@ -820,7 +829,7 @@ namespace WaWi.Artikel.Inventur
             foreach (IList ID in ArtikelIDlistnot)
             {
                 int LagervariantenID;
-                if (int.TryParse(ID[1].ToString(), out LagervariantenID))
+                if (ID[1] != null && int.TryParse(ID[1].ToString(), out LagervariantenID))
                 {
                     if (ArtikelIDList.ContainsKey(LagervariantenID))
                     {
@@ -829,8 +838,8 @@ namespace WaWi.Artikel.Inventur
                 }
             }
 
-            // ArtikelOhneLagerplatznot is never filled in this class, so this loop only has an
-            // effect if the list is filled elsewhere.
+            // ArtikelOhneLagerplatznot holds the items without a storage place gathered under
+            // Nicht; they are removed from ArtikelOhneLagerplatz.
             foreach (int ID in this.ArtikelOhneLagerplatznot)
             {
                 if (this.ArtikelOhneLagerplatz.Contains(ID))
