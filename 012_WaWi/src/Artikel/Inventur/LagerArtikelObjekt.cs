@@ -100,13 +100,17 @@ namespace WaWi.Artikel.Inventur
         }
 
         /// <summary>
-        /// The getter always reads the ID from Hersteller and returns 0 when it is null. A value
-        /// passed to the setter is stored but never returned here.
+        /// An ID set explicitly wins when it is valid. Otherwise the ID falls back to the Hersteller
+        /// object, and to 0 when that is null.
         /// </summary>
         public int HerstellerID
         {
             get
             {
+                if (herstellerID.IsValidID())
+                {
+                    return herstellerID;
+                }
                 return Hersteller != null ? Hersteller.ID : 0;
             }                        
             set
