@@ -69,9 +69,9 @@ namespace WaWi.Artikel.Inventur
             dbConn = user.Datenbankverbindung;
 
             IList ids = dbConn.getSingleColumn_Raw("SELECT InventurLagerbuchungID FROM inventurlagerbuchung WHERE InventurID=" + InventurID);
-            foreach (IList idLine in ids)
+            foreach (object idValue in ids)
             {
-                InventurLagerbuchung il = new InventurLagerbuchung(user, int.Parse(idLine[0].ToString()));
+                InventurLagerbuchung il = new InventurLagerbuchung(user, int.Parse(idValue.ToString()));
                 inventurVarianteList.Add(il);
             }
         }
