@@ -184,6 +184,17 @@ namespace WaWi.Artikel.Inventur {
                             if (!gleich4) {
                                 artikelpositionen.Add(new UmlagerungsListeTag(IvLagerb));
                             }
+                        } else {
+                            bool gleich4 = false;
+                            foreach (var artikelpos in artikelpositionen) {
+                                if (artikelpos.SelbeLagerVariante(IvLagerb)) {
+                                    artikelpos.AddIvLb(IvLagerb);
+                                    gleich4 = true;
+                                }
+                            }
+                            if (!gleich4) {
+                                artikelpositionen.Add(new UmlagerungsListeTag(IvLagerb));
+                            }
                         }
                         break;
                     case AufzählungsArt.SerieChargeZeichnung:
@@ -229,6 +240,18 @@ namespace WaWi.Artikel.Inventur {
                             bool gleich4 = false;
                             foreach (var artikelpos in artikelpositionen) {
                                 if (artikelpos.SelbeZeichnung(IvLagerb)) {
+                                    artikelpos.AddIvLb(IvLagerb);
+                                    gleich4 = true;
+                                }
+                            }
+                            if (!gleich4) {
+                                artikelpositionen.Add(new UmlagerungsListeTag(IvLagerb));
+                            }
+                        }
+                        else {
+                            bool gleich4 = false;
+                            foreach (var artikelpos in artikelpositionen) {
+                                if (artikelpos.SelbeLagerVariante(IvLagerb)) {
                                     artikelpos.AddIvLb(IvLagerb);
                                     gleich4 = true;
                                 }
