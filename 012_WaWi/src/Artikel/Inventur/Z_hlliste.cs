@@ -745,7 +745,7 @@ namespace WaWi.Artikel.Inventur
 				zTag.IVs.ForEach(iv => iv.geändert = false);
 				decimal istBestand = (zTag.Menge - istMenge);//estableen mengenunterschied
 				// Items are visited in leoIds order, not in their list order.
-				InventurVariante[] leos = zTag.IVs.Where(iv => leoIds.Contains(iv.LEOID) && !iv.geändert).ToArray();//so als ein lagerobjekt kommt in eine position soll und ist sind somit immer vorgegeben
+				InventurVariante[] leos = zTag.IVs.Where(iv => leoIds.Contains(iv.LEOID) && !iv.geändert).OrderBy(iv => Array.IndexOf(leoIds, iv.LEOID)).ToArray();//so als ein lagerobjekt kommt in eine position soll und ist sind somit immer vorgegeben
 				for (int i = 0; i < leos.Length; i++)//alle leo-iv slote
 				{
 					InventurVariante IV = leos[i];
