@@ -165,8 +165,12 @@ namespace WaWi.Artikel.Inventur
 			}
 			set
 			{
-				// This only changes the field and is not pushed to the variants, so the getter
-				// above does not reflect it.
+				// The first variant takes whatever is not already counted on the other variants,
+				// so the getter above returns the assigned total.
+				decimal rest = 0;
+				for (int i = 1; i < this.listIV.Count; i++)
+					rest += this.listIV[i].IstMenge;
+				this.listIV[0].IstMenge = value - rest;
 				this.istmenge = value;
 			}
 		}
