@@ -218,8 +218,8 @@ namespace WaWi.Artikel.Kalkulation
                         erg.ArtikelBezeichnung = rd.GetString(ArtikelBezeichnung.Alias);
                         // Catalog items carry no pricing scheme name, so the column stays empty.
                         erg.Kalkulationsschema = "";
-                        // Here ArtikelID is the catalog item's ID, yet GetVkpErgebnisse loads a
-                        // Variante with it.
+                        // Here ArtikelID is the catalog item's ID; GetVkpErgebnisse is given the
+                        // variant's ID for the time of its call.
                         erg.ArtikelID = rd.GetInt32(ArtikelID.Alias);
                         erg.OldEkp = rd.GetDecimal(OldEkp.Alias);
                         // Percent modes scale the old price, amount modes add or subtract the
@@ -245,7 +245,9 @@ namespace WaWi.Artikel.Kalkulation
                         // Round to cents before the sales price derivation so preview and saved
                         // value agree.
                         erg.NewEkp = FMath.Round(erg.NewEkp, 2);
+                        erg.ArtikelID = rd.GetInt32(pk_variante.Alias);
                         GetVkpErgebnisse(erg);
+                        erg.ArtikelID = rd.GetInt32(ArtikelID.Alias);
                         ergebnisse.Add(erg);
                     }
                 }
@@ -518,6 +520,12 @@ namespace WaWi.Artikel.Kalkulation
                     foreach (Ergebnis erg in Artikelergebnisse)
                     {
                         Variante var = Variante.Load(erg.ArtikelID);
+                        if (var.BasisArtikel.EkpSchema == EkpSchema.ImmerDurchschnitt ||
+                            var.BasisArtikel.EkpSchema == EkpSchema.ImmerDurchschnittAllerEKP ||
+                            var.BasisArtikel.EkpSchema == EkpSchema.ImmerHerstellungskosten)
+                        {
+                            continue;
+                        }
                         var.BasisArtikel.QueryEditmode();
                         // The article is switched to a manual EKP so the new price in EKPmanuell
                         // is the one used from now on.
