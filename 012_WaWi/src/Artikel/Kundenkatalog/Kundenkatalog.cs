@@ -145,10 +145,14 @@ namespace WaWi.Artikel.Kundenkatalog
         /// </summary>
         public bool EinkaufKonsignation
         {
-            // Unlike the other setters, the two consignment flags do not call SetModified.
-            // Changing only these leaves Modified unchanged for saved records.
+            // Like the other setters, the two consignment flags call SetModified on a change.
             get => einkaufkonsignation;
-            set => einkaufkonsignation = value;
+            set
+            {
+                if (einkaufkonsignation != value)
+                    SetModified();
+                einkaufkonsignation = value;
+            }
         }
 
         /// <summary>
@@ -184,7 +188,12 @@ namespace WaWi.Artikel.Kundenkatalog
         public bool VerkaufKonsignation
         {
             get => verkaufkonsignation;
-            set => verkaufkonsignation = value;
+            set
+            {
+                if (verkaufkonsignation != value)
+                    SetModified();
+                verkaufkonsignation = value;
+            }
         }
 
         /// <summary>
