@@ -35,7 +35,7 @@ bap.AusgangslagerplatzID,IF(bap.StuecklisteID IS NULL,0,-1) AS RefLagerplanungID
  LEFT JOIN basisartikel ba ON v.BasisartikelID=ba.BasisartikelID
  WHERE bap.ePositionsTyp IN({0}) AND eb.bWareErhalten=0 AND eb.BelegTyp IN({1})" + this.sqlNurAbgeschlosseneBelege + @" AND
  bap.BestellungArtikelPositionenID BETWEEN {2} AND {3}
-{4} HAVING ABS(fpVerfuegt_Soll)>=1E-4 AND (VariantenID IS NOT NULL OR StklstPosID IS NOT NULL)",PosTypen,BelegTypen,pos_i,pos_i+this.stepBestellungArtikelPositionenID-1, this.ArtikelAnalyse ? " AND v.VariantenID = " + this.artikelID.ToString() : " " ));
+{4} HAVING ABS(fpVerfuegt_Soll)>=1E-4 AND (VariantenID IS NOT NULL OR StklstPosID IS NOT NULL)",PosTypen,BelegTypen,pos_i,pos_i+this.stepBestellungArtikelPositionenID-1, this.ArtikelAnalyse ? " AND (v.VariantenID = " + this.artikelID.ToString() + " OR bap.StuecklisteID IS NOT NULL)" : " " ));
                 pos_i += this.stepBestellungArtikelPositionenID;
                 PerformStep();
             }
@@ -63,7 +63,7 @@ sp1.LagerplatzID,IF(sp1.Art=20,-3,-2) AS RefLagerplanungID,tv.eTag
  LEFT JOIN varianten v ON (v.VariantenID=sp1.ArtikelID AND sp1.Art=80)
  LEFT JOIN basisartikel ba ON v.BasisartikelID=ba.BasisartikelID
  WHERE tv.RefLagerplanungID=-1
-{1} HAVING (StklstPosID IS NOT NULL OR VariantenID IS NOT NULL)",PosTypen, this.ArtikelAnalyse ? " AND v.VariantenID = " + this.artikelID.ToString() : " " ));
+{1} HAVING (StklstPosID IS NOT NULL OR VariantenID IS NOT NULL)",PosTypen, this.ArtikelAnalyse ? " AND (v.VariantenID = " + this.artikelID.ToString() + " OR sp1.Art=20)" : " " ));
             this.dbConn.nonquery("INSERT INTO tmp_verfuegt SELECT * FROM tmp_verfuegt2");
             this.dbConn.nonquery("TRUNCATE tmp_verfuegt2");
             
@@ -127,7 +127,7 @@ ebk.BelegID AS FolgeBelegID,eap.EinkaufArtikelPositionenID AS FolgePositionsID
  LEFT JOIN basisartikel ba ON v.BasisartikelID=ba.BasisartikelID
  WHERE bap.ePositionsTyp IN({0})  AND bap.bVerkaufKonsignation = 1 AND bap.bEinkaufKonsignation = 0  AND ebk.BelegTyp ="+((int)WindowsControlLibrary.Belege.BelegTyp.Auftrag).ToString() + this.sqlNurAbgeschlosseneBelege+ @" AND
  bap.BestellungArtikelPositionenID BETWEEN {1} AND {2}
-{3} HAVING ABS(fpVerfuegt_Soll)>=1E-4 AND (VariantenID IS NOT NULL OR StklstPosID IS NOT NULL)",PosTypen,pos_i,pos_i+this.stepBestellungArtikelPositionenID-1, this.ArtikelAnalyse ? " AND v.VariantenID = " + this.artikelID.ToString() : " " ));
+{3} HAVING ABS(fpVerfuegt_Soll)>=1E-4 AND (VariantenID IS NOT NULL OR StklstPosID IS NOT NULL)",PosTypen,pos_i,pos_i+this.stepBestellungArtikelPositionenID-1, this.ArtikelAnalyse ? " AND (v.VariantenID = " + this.artikelID.ToString() + " OR bap.StuecklisteID IS NOT NULL)" : " " ));
                 pos_i += this.stepBestellungArtikelPositionenID;
                 PerformStep();
             }
@@ -152,7 +152,7 @@ sp1.LagerplatzID,IF(sp1.Art=20,-3,-2) AS RefLagerplanungID,tv.eTag
  LEFT JOIN varianten v ON (v.VariantenID=sp1.ArtikelID AND sp1.Art=80)
  LEFT JOIN basisartikel ba ON v.BasisartikelID=ba.BasisartikelID
  WHERE tv.RefLagerplanungID=-1
-{1} HAVING (StklstPosID IS NOT NULL OR VariantenID IS NOT NULL)",PosTypen, this.ArtikelAnalyse ? " AND v.VariantenID = " + this.artikelID.ToString() : " " ));
+{1} HAVING (StklstPosID IS NOT NULL OR VariantenID IS NOT NULL)",PosTypen, this.ArtikelAnalyse ? " AND (v.VariantenID = " + this.artikelID.ToString() + " OR sp1.Art=20)" : " " ));
             this.dbConn.nonquery("INSERT INTO tmp_verfuegt SELECT * FROM tmp_verfuegt2");
             this.dbConn.nonquery("TRUNCATE tmp_verfuegt2");
             // This is the second level. Only rows marked -3 are expanded, so nesting deeper than
@@ -200,7 +200,7 @@ sp2.LagerplatzID,-4 AS RefLagerplanungID,tv.eTag
             
             this.dbConn.nonquery("TRUNCATE tmp_zuo_lp");
             // All stock planning entries from the table and from the temporary table are joined
-            // into one set. WaWiBelegPosID is then written as 0, so the unique key folds them down
+            // into one set. WaWiBelegPosID is then written as 0, and the grouping folds them down
             // to one row for each variant, location, list position and planning type.
             this.dbConn.nonquery(@"INSERT INTO tmp_zuo_lp (VariantenID,LagerPlatzID,WaWiBelegPosID,StklstPosID,ePlanungstyp)
 SELECT VariantenID,LagerPlatzID,0 AS WaWiBelegPosID,StklstPosID,ePlanungstyp
@@ -211,7 +211,7 @@ UNION
 SELECT VariantenID,LagerPlatzID,BestellungArtikelPositionenID AS WaWiBelegPosID,NULL AS StklstPosID,ePlanungstyp
  FROM tmp_lagerplanung
  ) a
- GROUP BY VariantenID,LagerPlatzID,WaWiBelegPosID,ePlanungstyp");
+ GROUP BY VariantenID,LagerPlatzID,StklstPosID,ePlanungstyp");
         }
         
         private void Make_ZuoTab_LV()
