@@ -233,7 +233,7 @@ namespace WaWi.Artikel.Lagerverwaltung.Konsistenzcheck
         {
             string sqlTxt =
                 "SELECT leo.VariantenID AS leoVariante,v.AArtikelNummer,v.abez,SUM(leo.fpMenge) AS LEOMenge,lv.fpBestand" +
-                " FROM lagereinzelobjekte leo, lagervariante lv" +
+                " FROM lagereinzelobjekte leo, (SELECT VariantenID,SUM(fpBestand) AS fpBestand FROM lagervariante GROUP BY VariantenID) lv" +
                 " JOIN varianten v ON lv.VariantenID = v.VariantenID" +
                 " WHERE leo.variantenID = lv.variantenID AND leo.fapid IS NULL" +
                 " GROUP BY leo.VariantenID" +
@@ -489,6 +489,8 @@ namespace WaWi.Artikel.Lagerverwaltung.Konsistenzcheck
             // From here on, lot rows are rewritten. Everything up to the commit or rollback at the
             // end belongs to this transaction.
             var tr = DBConn.BeginTransaction_OBSOLETE(); // Manipulation-Time !!!!
+            try
+            {
 
             ztab1.First();
             while (!ztab1.EOF)
@@ -625,6 +627,13 @@ namespace WaWi.Artikel.Lagerverwaltung.Konsistenzcheck
                     ztab3.Next();
                 }
                 if (next) ztab1.Next();
+            }
+
+            }
+            catch
+            {
+                tr.Rollback();
+                throw;
             }
 
             // Any lot row or stock row left unplaced means the redistribution is incomplete. The
