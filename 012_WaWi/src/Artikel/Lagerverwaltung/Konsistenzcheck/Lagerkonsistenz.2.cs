@@ -216,6 +216,7 @@ namespace WaWi.Artikel.Lagerverwaltung.Konsistenzcheck {
                                 
                                 dbConn.InsertSelect("tmp_verfuegt2", "tmp_verfuegt", "PIdx=" + tmpVerfuegtArtLP.GetString("PIdx"), parr.ToArray());
                                 dbConn.InsertSelect("tmp_verfuegt", "tmp_verfuegt2", null, parr.ToArray());
+                                tmpVerfuegtArtLP[Bxz] = tmpVerfuegtArtLP.GetDecimal(Bxz) - xyz;
                             }
                             dtLPhinweis.RemoveRow();
                         }
