@@ -159,7 +159,7 @@ namespace WaWi.Artikel.Lagerverwaltung.Konsistenzcheck
             "GROUP BY VariantenID,LagerPlatzID\n"+
             "ORDER BY VariantenID,LagerPlatzID";
 
-            // Every grouped row is added, including rows where target and actual agree. Other
+            // Only grouped rows where target and actual differ are added. Other
             // fields of these entries keep the defaults of a new object.
             using(DataReaderEx rdr2 = dbConn.getResultReaderEx(sql2))
             {
@@ -178,6 +178,7 @@ namespace WaWi.Artikel.Lagerverwaltung.Konsistenzcheck
                     bva.LagerplatzID = rdr2.GetNullsafeInt("LagerplatzID",0);
                     bva.Key = "RT (Retoure)";
 
+                    if (bva.RetoureEKIst != bva.RetoureEKSoll || bva.RetoureVKIst != bva.RetoureVKSoll)
                         bvaL.Add(bva);
                     
                 }
