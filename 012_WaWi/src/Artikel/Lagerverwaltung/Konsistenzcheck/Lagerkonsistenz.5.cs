@@ -171,9 +171,9 @@ namespace WaWi.Artikel.Lagerverwaltung.Konsistenzcheck
 
             #endregion
 
-            // Exceptions from here up to the deletes are swallowed. A failure in one of these
-            // steps skips the remaining inserts and both deletes, yet the storage-variant
-            // correction below still runs and the method still returns true.
+            // Exceptions from here up to the deletes are caught. A failure in one of these
+            // steps skips the remaining inserts and both deletes, and the method then returns
+            // false without running the storage-variant correction below.
             try
             {
                 #region fehlende Posten bei Verfügbar
@@ -446,6 +446,7 @@ namespace WaWi.Artikel.Lagerverwaltung.Konsistenzcheck
             }
             catch (Exception)
             {
+                return false;
             }
 
             #region lagervariante ergänzen oder korregieren - sowie Inventarkz nachpflegen
@@ -498,7 +499,7 @@ namespace WaWi.Artikel.Lagerverwaltung.Konsistenzcheck
 
             #endregion
 
-            // Nothing in this method returns false. The value is always true.
+            // Reached only when the planning steps above succeeded. The value is then true.
             return true;
         }
 
