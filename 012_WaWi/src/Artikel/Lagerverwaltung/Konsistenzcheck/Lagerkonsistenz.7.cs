@@ -31,10 +31,10 @@ namespace WaWi.Artikel.Lagerverwaltung.Konsistenzcheck
 				                " LEFT JOIN varianten v ON (v.VariantenID=bap.ArtikelID AND bap.ePositionsTyp=70)\n" +
 				                " LEFT JOIN basisartikel ba ON v.BasisartikelID=ba.BasisartikelID\n" +
 				                " LEFT JOIN lieferantenartikelstamm la ON la.LieferantenArtikelstammID=bap.LieferantenArtikelstammID\n" +
-				                " LEFT JOIN tmp_einkauffaktor ek ON ba.EKFaktorID=ek.EKFaktorID\n" +
+				                " LEFT JOIN tmp_einkauffaktor ek ON bap.EKFaktorID=ek.EKFaktorID\n" +
 				                " WHERE bap.ePositionsTyp IN("+PosTypen+") AND eb.bWareErhalten=0 AND eb.BelegTyp IN("+BelegTypen+")"+sqlNurAbgeschlosseneBelege+" AND\n" +
 				                " bap.BestellungArtikelPositionenID BETWEEN "+i.ToString()+" AND "+(i+GROUPstep-1).ToString()+"\n" + 
-				                (ArtikelAnalyse ? " AND v.VariantenID = " + artikelID.ToString()
+				                (ArtikelAnalyse ? " AND (v.VariantenID = " + artikelID.ToString() + " OR bap.StuecklisteID IS NOT NULL)"
 				                 : " ") + 
 				                " HAVING ABS(fpBestellt_Soll)>=1E-4 AND (VariantenID IS NOT NULL OR StklstPosID IS NOT NULL)");
 				
@@ -65,7 +65,7 @@ namespace WaWi.Artikel.Lagerverwaltung.Konsistenzcheck
 			                " LEFT JOIN basisartikel ba ON v.BasisartikelID=ba.BasisartikelID\n" +
 			                " WHERE tv.RefLagerplanungID=-1\n" +
 			                (ArtikelAnalyse
-			                 ? " AND v.VariantenID = " + artikelID.ToString()
+			                 ? " AND (v.VariantenID = " + artikelID.ToString() + " OR sp1.Art=20)"
 			                 : " ") +
 			                " HAVING (StklstPosID IS NOT NULL OR VariantenID IS NOT NULL)");
 
@@ -145,7 +145,7 @@ namespace WaWi.Artikel.Lagerverwaltung.Konsistenzcheck
 				                " OR ( ebf.BelegTyp ="+BelegType.Ausgangsrechnung.ToString("d")+" AND bap.LagerbelegeErzeugen = 2 AND ebf.bWareErhalten=0))"+sqlNurAbgeschlosseneBelege+" AND\n" +
 				                " bap.BestellungArtikelPositionenID BETWEEN "+i.ToString()+" AND "+(i+GROUPstep-1).ToString()+"\n" +
 				                (ArtikelAnalyse
-				                  ? " AND v.VariantenID = " + artikelID.ToString()
+				                  ? " AND (v.VariantenID = " + artikelID.ToString() + " OR bap.StuecklisteID IS NOT NULL)"
 				                 : " ") +
 				                " HAVING ABS(fpBestellt_Soll)>=1E-4 AND (VariantenID IS NOT NULL OR StklstPosID IS NOT NULL) ");
 				
@@ -177,7 +177,7 @@ namespace WaWi.Artikel.Lagerverwaltung.Konsistenzcheck
 			                " LEFT JOIN basisartikel ba ON v.BasisartikelID=ba.BasisartikelID\n" +
 			                " WHERE tv.RefLagerplanungID=-1\n" +
 			                (ArtikelAnalyse
-			                 ? " AND v.VariantenID = " + artikelID.ToString()
+			                 ? " AND (v.VariantenID = " + artikelID.ToString() + " OR sp1.Art=20)"
 			                 : " ") + 
 			                " HAVING (StklstPosID IS NOT NULL OR VariantenID IS NOT NULL)");
 
