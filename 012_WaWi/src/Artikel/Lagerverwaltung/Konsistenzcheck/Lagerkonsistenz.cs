@@ -405,6 +405,8 @@ namespace WaWi.Artikel.Lagerverwaltung.Konsistenzcheck
 								// Nun die in die Ursprungstabelle reinschreiben
 								dbConn.InsertSelect("tmp_bestellt","tmp_bestellt2",
 									null, values.ToArray());
+
+								zdt[Bxz]= zdt.GetDecimal(Bxz) - x_Wert2;
 							}
 
 							zdt2.RemoveRow();
