@@ -142,6 +142,7 @@ namespace WaWi.Artikel.Lagerverwaltung
                     new DatabaseLibrary.Parameter("aBez", bezeichnung),
                     new DatabaseLibrary.Parameter("AngelegtAm", AngelegtAm.Datum));
                 dbConn.Commit_OBSOLETE();
+                eTyp = Zusatzlager_LagerortTyp;
                 isnew = true;
                 modified = true;
             }
