@@ -115,8 +115,7 @@ namespace WaWi.Artikel.Lagerverwaltung
         public DataTable EtikettenInDataTable(LagerPlatz LagerPlatz, ref List<string> PictureFiles, LabelSize Labelsize)
         {
             DataRow row = dtLager.NewRow();
-            // A null storage place falls back to ID 1 here, but the Lager and LagerBereich reads
-            // further down still dereference LagerPlatz.
+            // A null storage place falls back to ID 1 here and prints blank location fields below.
             string text = (LagerPlatz?.ID ?? 1).ToString();
             // IDs shorter than six digits are zero-padded, e.g. 42 becomes "000042". Longer IDs
             // are kept as they are and never truncated.
@@ -136,11 +135,11 @@ namespace WaWi.Artikel.Lagerverwaltung
             row[dcBarcode_C128] = Misc.Encode4RTF(Code128.Encode(text));
             // The "99:" prefix gives a second barcode variant that carries the same padded ID.
             row[dcBarcode_C128_PPS] = Misc.Encode4RTF(Code128.Encode("99:" + text));
-            row[dcLagerOrtNr] = LagerPlatz.Lager.Nummer;
-            row[dcLagerOrt] = LagerPlatz.Lager.Bezeichnung;
-            LagerBereich lagerBereich = LagerPlatz.LagerBereich;
+            row[dcLagerOrtNr] = (object)LagerPlatz?.Lager.Nummer ?? "";
+            row[dcLagerOrt] = (object)LagerPlatz?.Lager.Bezeichnung ?? "";
+            LagerBereich lagerBereich = LagerPlatz?.LagerBereich;
             // Default areas print blank number and name fields rather than the default's values.
-            if (lagerBereich.IsDefault)
+            if (lagerBereich == null || lagerBereich.IsDefault)
             {
                 row[dcLagerBereichNr] = "";
                 row[dcLagerBereich] = "";
@@ -153,7 +152,7 @@ namespace WaWi.Artikel.Lagerverwaltung
                 // shows a blank area name.
                 row[dcLagerBereich] = (string.IsNullOrEmpty(text3) ? lagerBereich.Nummer : text3);
             }
-            if (LagerPlatz.IsDefault)
+            if (LagerPlatz == null || LagerPlatz.IsDefault)
             {
                 // LagerPlatzNr is an int column, so a default place gets 0 instead of an empty
                 // string.
