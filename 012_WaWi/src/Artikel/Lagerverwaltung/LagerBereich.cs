@@ -245,13 +245,24 @@ namespace WaWi.Artikel.Lagerverwaltung
                 if (IstHilfslager(this))
                     throw new ZephirIllegalOperationException(Sprachtools.Translate("Die Hilfslagerbereiche/-orte dürfen nicht gelöscht werden."));
 
+                dbConn.BeginTransaction_OBSOLETE();
+                try
+                {
                 // Index 0 is taken each pass, so the loop ends only if each LagerPlatz.Delete
                 // removes that bin from Lagerplätze.
                 while (Lagerplätze.Count > 0)
                     Lagerplätze[0].Delete();
 
-                lager.LagerBereiche.Remove(this);
                 dbConn.nonquery("DELETE FROM lagerbereich WHERE LagerBereichID=" + lagerBereichID);
+                dbConn.Commit_OBSOLETE();
+                }
+                catch (Exception)
+                {
+                    dbConn.Rollback_OBSOLETE();
+                    lagerPlätze = null;
+                    throw;
+                }
+                lager.LagerBereiche.Remove(this);
             }
             catch (ZephirConstraintException ex)
             {
@@ -328,10 +339,10 @@ namespace WaWi.Artikel.Lagerverwaltung
                     OrtID = dr.GetInt32("LagerOrtID");
                     // A NULL manager is read as 0.
                     BereichsleiterID = dr.GetNullsafeInt("BereichsleiterID", 0);
-                    Höhe = new WertEinheit(dr.GetInt32("fphoehe"), EinheitenTabelle.GetEinheitByID(dr.GetNullsafeInt("hoeheWE", 0)));
-                    Länge = new WertEinheit(dr.GetInt32("fplaenge"), EinheitenTabelle.GetEinheitByID(dr.GetNullsafeInt("laengeWE", 0)));
-                    Breite = new WertEinheit(dr.GetInt32("fpbreite"), EinheitenTabelle.GetEinheitByID(dr.GetNullsafeInt("breiteWE", 0)));
-                    Tragkraft = dr.GetInt32("tragkraft");
+                    Höhe = new WertEinheit(dr.GetDecimal("fphoehe"), EinheitenTabelle.GetEinheitByID(dr.GetNullsafeInt("hoeheWE", 0)));
+                    Länge = new WertEinheit(dr.GetDecimal("fplaenge"), EinheitenTabelle.GetEinheitByID(dr.GetNullsafeInt("laengeWE", 0)));
+                    Breite = new WertEinheit(dr.GetDecimal("fpbreite"), EinheitenTabelle.GetEinheitByID(dr.GetNullsafeInt("breiteWE", 0)));
+                    Tragkraft = dr.GetDecimal("tragkraft");
                     isDefault = dr.GetBoolean("bDefault");
                     lagerTyp = LagerTyp.GetByID(dr.GetInt32("eTyp"));
                     BereichSperre = dr.GetBoolean("bBereichSperre");
