@@ -62,6 +62,8 @@ namespace WaWi.Artikel.Lagerverwaltung
 
         DatabaseLibrary.JSON.ZJson[] zjsonPreislisten;
 
+        int[] preislistenIDs;
+
         /// <summary>
         /// Private so that the only instance comes from GetEinrichtung. With no current user, the
         /// object stays unloaded and has no connection or lock.
@@ -361,11 +363,14 @@ namespace WaWi.Artikel.Lagerverwaltung
             // user's language is shown for editing, and the ZJson objects are kept so Save can
             // write back just that language.
             IsoCode preislisteCode = User.Current.IsoCode;
-            IList pl = dbConn.getSingleColumn_Raw("SELECT aBez FROM preisliste");
+            IList pl = dbConn.getSingleColumn_Raw("SELECT aBez FROM preisliste ORDER BY PreislisteID");
+            IList plIDs = dbConn.getSingleColumn_Raw("SELECT PreislisteID FROM preisliste ORDER BY PreislisteID");
             Preislisten = new string[pl.Count];
             zjsonPreislisten = new DatabaseLibrary.JSON.ZJson[pl.Count];
+            preislistenIDs = new int[pl.Count];
             for (int i = 0; i < Preislisten.Length; i++)
             {
+                preislistenIDs[i] = Convert.ToInt32(plIDs[i]);
                 zjsonPreislisten[i] = new DatabaseLibrary.JSON.ZJson(preislisteCode, pl[i].ToString());
                 Preislisten[i] = zjsonPreislisten[i].GetString();
             }
@@ -448,7 +453,7 @@ namespace WaWi.Artikel.Lagerverwaltung
                                         new Parameter("fpGewinnUndRisikoZuschlag", gewinnUndRisikoZuschlag),
                                         new Parameter("KalkulationsschemaVerkauf", (verkaufsschema == null ? null : (object)verkaufsschema.ID)),
                                         new Parameter("KalkulationsschemaProduktion", (produktionsschema == null ? null : (object)produktionsschema.ID)),
-                                        new Parameter("fpLohnkostensatz", null)
+                                        new Parameter("fpLohnkostensatz", lohnkostensatz)
                                         );
                 }
                 else
@@ -472,17 +477,16 @@ namespace WaWi.Artikel.Lagerverwaltung
                                         new Parameter("ArtikelUmsatzAbcBerechnungsArt", ArtikelUmsatzAbcBerechnungsArt),
                                         new Parameter("fpGemeinkostenZuschlag", gemeinkostenZuschlag),
                                         new Parameter("fpGewinnUndRisikoZuschlag", gewinnUndRisikoZuschlag),
-                                        new Parameter("fpLohnkostensatz", null)
+                                        new Parameter("fpLohnkostensatz", lohnkostensatz)
                                         );
                 }
-                // Each row is addressed by its array index as PreislisteID, so the order of the
-                // earlier query result must match IDs 0, 1, 2 and so on; Save writes to these IDs
-                // as indexes.
+                // Each row is addressed by the PreislisteID that Load read for the same array
+                // index, with both queries ordered by PreislisteID.
                 for (int i = 0; i < Preislisten.Length; i++)
                 {
                     zjsonPreislisten[i].SetString(Preislisten[i]);
                     dbConn.UpdateValues("preisliste",
-                                        "PreislisteID=" + i,
+                                        "PreislisteID=" + preislistenIDs[i],
                                         new Parameter("aBez", zjsonPreislisten[i].JSON)
                                         );
                 }
