@@ -214,7 +214,10 @@ namespace WaWi.Artikel.Lagerverwaltung
                 else if (GP.Typ == GeschäftspartnerTyp.Kunde &&
                          LagerPlatz != null &&
                          LagerPlatz.LagerBereich.LagerTyp == LagerTyp.Kundenkonsignationslager)
+                {
                     verkaufskonsignationskunde = GP as Kunde;
+                    verkaufskonsignationskundeID = DatensatzToolkit.GetNullSafeID(verkaufskonsignationskunde);
+                }
             }
             try
             {
@@ -1076,7 +1079,7 @@ namespace WaWi.Artikel.Lagerverwaltung
                     Towerausgelagert = DR.GetBoolean("bTowerAusgelagert");
                     HerstellerID = DR.GetNullsafeInt("herstellerID", 0);
                     FertigungsauftragpositionID = DR.GetNullsafeInt("FapID", 0);
-                    nullMengeSperrFlag = DR.GetBoolean("xNullMengeFlag");
+                    nullMengeSperrFlag = !DR.GetBoolean("xNullMengeFlag");
                     EinkaufpositionID = DR.GetNullsafeInt("EinkaufArtikelPositionenID", 0);
                     EinkaufsBelegID = DR.GetNullsafeInt("EinkaufsBelegID", 0);
                     ekfaktorID = DR.GetNullsafeInt("EKFaktorID", 0);
@@ -1324,18 +1327,17 @@ namespace WaWi.Artikel.Lagerverwaltung
             return LoadMultipleDataSets(leoSelectGebindeLeftJoin + "leo.VariantenID=" + Artikelid +
                                         SQLTypBedingung(Typ) +
                                         (LP != null ? " AND leo.lagerplatzID=" + LP.ID : "") +
-                                        " AND g.GebindeID IS NULL ");
+                                        " AND gLeoZuo.GebindeID IS NULL ");
         }
 
         public static LEOList GetLagereinzelobjekteOptionalAufGebinde(int Artikelid, LagerPlatz LP, LEOTyp Typ,
             int gebindeID)
         {
-            // The JOIN clause is appended after the WHERE conditions. Callers receive the SQL
+            // The container link comes from the join in the base query. Callers receive the SQL
             // exactly as it is built here.
             return LoadMultipleDataSets(leoSelect + "leo.VariantenID=" + Artikelid +
                                         SQLTypBedingung(Typ) +
                                         (LP != null ? " AND leo.lagerplatzID=" + LP.ID : "") +
-                                        " LEFT JOIN gebindelagereinzelobjektzuordnungen gLeoZuo ON leo.LagerObjektID = gLeoZuo.LagerEinzelObjektID " +
                                         ((gebindeID > 0) ? " AND gLeoZuo.GebindeID =" + gebindeID : " AND gLeoZuo.GebindeID IS NULL"));
         }
 
@@ -1604,7 +1606,9 @@ namespace WaWi.Artikel.Lagerverwaltung
                         List<int> sameOblist = DB.getSingleColumn_Int32(
                             "SELECT LagerobjektID FROM lagereinzelobjekte WHERE FapID IS NULL AND " +
                             "fpMenge<=0 AND VariantenID=" + DT.GetString("VariantenID") +
-                            " AND LagerplatzID=" + DT.GetString("LagerplatzID") + " ORDER BY 1 DESC");
+                            " AND LagerplatzID=" + DT.GetString("LagerplatzID") +
+                            " AND TRIM(aSeriennummer)='' AND TRIM(aChargennummer)='' AND " +
+                            "TRIM(aZeichnungsnummer)='' AND TRIM(aVersion)='' ORDER BY 1 DESC");
 
                         // With fewer than two negative or zero objects there is nothing to merge.
                         // The pair is still noted for the offsetting step further down.
@@ -1914,12 +1918,13 @@ namespace WaWi.Artikel.Lagerverwaltung
             {
                 const string baseQ = "SELECT leo.* FROM lagereinzelobjekte leo ";
 
-                // Objects are grouped only by batch number. All objects without a production-order
-                // link and with lock flag 0 are deleted for every batch whose quantities add up to
-                // 0, whatever the article or place.
+                // Objects with a batch number are grouped by article, storage place and batch number.
+                // All objects without a production-order link and with lock flag 0 are deleted for
+                // every such group whose quantities add up to 0.
                 const string alleSeriennummerSumme0 = baseQ +
                                                       "WHERE leo.fpMenge<>0 AND fapID IS NULL AND xNullMengeFlag=0 " +
-                                                      "GROUP BY leo.aChargennummer HAVING " +
+                                                      "AND TRIM(leo.aChargennummer)<>'' " +
+                                                      "GROUP BY leo.VariantenID, leo.LagerplatzID, leo.aChargennummer HAVING " +
                                                       "SUM(leo.fpMenge) = 0 ORDER BY leo.aChargennummer ASC";
 
                 try
@@ -1938,6 +1943,8 @@ namespace WaWi.Artikel.Lagerverwaltung
                             DB.nonquery("DELETE FROM lagereinzelobjekte WHERE aChargennummer='" +
                                         DbTools.Escape(sMitNix ?? "") +
                                         "'" +
+                                        " AND VariantenID=" + dt.GetInt32("VariantenID") +
+                                        " AND LagerplatzID=" + dt.GetInt32("LagerplatzID") +
                                         " AND fapID IS NULL" +
                                         " AND xNullMengeFlag=0"
                                 );
