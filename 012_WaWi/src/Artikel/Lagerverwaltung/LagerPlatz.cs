@@ -269,7 +269,7 @@ namespace WaWi.Artikel.Lagerverwaltung
 		}
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			return id.GetHashCode();
 		}
 
 		private void Insert()
