@@ -522,6 +522,8 @@ namespace WaWi.Artikel.Lagerverwaltung
                 decimal faktorVKzuPPS = 0;
                 while (aufträge.Read())
                 {
+                    if (!aufträge.IsDBNull("FEAuftragID") && auftrag2eingelagert.ContainsKey(aufträge.GetInt32("FEAuftragID")))
+                        continue;
                     // The factor is taken from the first row only; all rows come from the same
                     // base article.
                     if (faktorVKzuPPS == 0) faktorVKzuPPS = aufträge.GetDecimal("fpFaktorVKzuPPS");
