@@ -115,7 +115,7 @@ namespace WaWi.Artikel.Lagerverwaltung.Lagerhistory
                 else
                 {
                     if (DateBis != null)
-                        where += " AND dateBewegDatum <= " + DbTools.DateToDBValue(DateBis.Datum);
+                        where += " AND dateBewegDatum < " + DbTools.DateToDBValue(DateBis.Datum.Date.AddDays(1));
                     if (DateVon != null)
                         where += " AND dateBewegDatum  >= " + DbTools.DateToDBValue(DateVon.Datum);
 
@@ -124,7 +124,7 @@ namespace WaWi.Artikel.Lagerverwaltung.Lagerhistory
                     if (BelegDatumVon != null)
                         where += " AND DateAusgang >= " + DbTools.DateToDBValue(BelegDatumVon.Datum);
                     if (BelegDatumBis != null)
-                        where += " AND DateAusgang <= " + DbTools.DateToDBValue(BelegDatumBis.Datum);
+                        where += " AND DateAusgang < " + DbTools.DateToDBValue(BelegDatumBis.Datum.Date.AddDays(1));
                 }
 
                 if (LagerOrtID != 0)
