@@ -575,7 +575,7 @@ namespace WaWi.Artikel.Lagerverwaltung.Lagerplanung
 		/// <summary>
 		/// Sums single-object quantities for an article. A null place means all places. Without
 		/// Gesperrte, blocked areas and warehouses are left out. SUM over no rows is DBNull, which
-		/// is not null, so Convert handles it.
+		/// gives zero.
 		/// </summary>
 		public static decimal Bestand( int ArtikelID, LagerPlatz LagerPlatz, bool Gesperrte, int[] LieferantIDs,
 			LEOTyp Typ )
@@ -609,7 +609,7 @@ namespace WaWi.Artikel.Lagerverwaltung.Lagerplanung
 
 			object scalarResultObj = DbConnection.Current.getScalar( query.Append( (object)whereClause ).ToString() );
 
-			if( scalarResultObj != null )
+			if( scalarResultObj != null && scalarResultObj != DBNull.Value )
 				return Convert.ToDecimal( scalarResultObj );
 			return 0;
 		}
@@ -678,6 +678,8 @@ namespace WaWi.Artikel.Lagerverwaltung.Lagerplanung
 			{
 				Bestellt = false;
 				Produziert = false;
+				if( !( Verfügt || Reserviert ) )
+					return 0;
 			}
 
 			string platzWhere = "";
@@ -775,7 +777,7 @@ namespace WaWi.Artikel.Lagerverwaltung.Lagerplanung
 
 			// Only the last block present may leave a trailing comma (t1 to t3 end with one, t4
 			// does not), so it is trimmed here to keep the FROM list valid.
-			query = query.TrimEnd( ',' );
+			query = query.TrimEnd( ',', ' ' );
 			decimal summe = 0;
 			// SUM over no rows gives NULL, so the null-safe reads treat a missing kind as 0.
 			// Ordered and produced quantities add to the result; committed and reserved quantities
