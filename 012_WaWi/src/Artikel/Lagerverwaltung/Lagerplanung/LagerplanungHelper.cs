@@ -234,8 +234,8 @@ namespace WaWi.Artikel.Lagerverwaltung.Lagerplanung
             }
 
             #endregion
-            // If the save fails, an entry that already has an ID is reloaded from the database,
-            // which drops the in-memory changes.
+            // If the save fails, an entry that already has an ID is reloaded from the database and
+            // replaced in the list, which drops the in-memory changes, and the error is passed on.
             try
             {
                 lp.Save();
@@ -243,7 +243,13 @@ namespace WaWi.Artikel.Lagerverwaltung.Lagerplanung
             catch
             {
                 if (lp.ID != 0)
+                {
+                    int idx = Lagerplanungen.IndexOf(lp);
                     lp = new Lagerplanung(lp.ID, true);
+                    if (idx >= 0)
+                        Lagerplanungen[idx] = lp;
+                    throw;
+                }
             }
 
             // An entry still without an ID was never stored, so it is taken out of the list again.
