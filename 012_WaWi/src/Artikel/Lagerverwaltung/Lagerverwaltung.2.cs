@@ -124,14 +124,13 @@ namespace WaWi.Artikel.Lagerverwaltung {
             if (Menge < 0) {
                 // A negative quantity with a target is turned positive here. When the source is a
                 // goods receipt store, the target is dropped and the call becomes a pure removal.
-                // When the target is a goods receipt store, only the sign changes. The target is
-                // never null at this point, because a negative quantity without a target already
-                // returned above.
+                // When the target is a goods receipt store, only the sign changes. The target can
+                // be null here when the Kardex handling above dropped it.
                 bool ok = true;
                 if (ok && LagerPlatzQ.LagerBereich.LagerTyp == LagerTyp.Wareneingangslager) {
                     Menge = decimal.Negate(Menge);
                     LagerPlatzZ = null;
-                } else if (ok && LagerPlatzZ.LagerBereich.LagerTyp == LagerTyp.Wareneingangslager) {
+                } else if (ok && LagerPlatzZ != null && LagerPlatzZ.LagerBereich.LagerTyp == LagerTyp.Wareneingangslager) {
                     Menge = decimal.Negate(Menge);
                 }
             }
@@ -499,7 +498,8 @@ namespace WaWi.Artikel.Lagerverwaltung {
 
                         // Purchase value taken out, per lot, rounded to 4 decimals. Example: menge
                         // 10, EKP 25, EKMenge 100 gives 2.5.
-                        KummulierterEKPentnahme += FMath.Round(menge * leo_tmp.EKP / leo_tmp.Einkaufsfaktor.EKMenge, 4);
+                        decimal ekp_anteil = FMath.Round(menge * leo_tmp.EKP / leo_tmp.Einkaufsfaktor.EKMenge, 4);
+                        KummulierterEKPentnahme += ekp_anteil;
 
 
                         // On a move, a lot already at the target that is compatible (same object
@@ -562,9 +562,9 @@ namespace WaWi.Artikel.Lagerverwaltung {
                                 ObjektGenerator(Bewegungsobjekt, leo_tmp, leo_tmp.Menge, false);
                             }
 
-                            // A lot taken whole adds its own quantity times price to the total, on
-                            // top of the amount added above.
-                            KummulierterEKPentnahme += FMath.Round(leo_tmp.Menge * leo_tmp.EKP / leo_tmp.Einkaufsfaktor.EKMenge, 4);
+                            // A lot taken whole adds its own quantity times price to the total, in
+                            // place of the amount added above.
+                            KummulierterEKPentnahme += FMath.Round(leo_tmp.Menge * leo_tmp.EKP / leo_tmp.Einkaufsfaktor.EKMenge, 4) - ekp_anteil;
 
                             // On a pure removal, a lot taken whole is deleted. With lez, the
                             // quantity is first set to 0 and recorded instead. Lots that belong to
