@@ -107,6 +107,7 @@ namespace WaWi.Artikel.Lagerverwaltung
                     const int nr = 20;
                     bool flag = false;
                     int js = 0;
+                    int übersprungen = 0;
                     decimal x = Menge;
                     // Lots on the default supplier consignment place are treated as consumed
                     // goods: they get consumption records, and emptied ones are flagged rather
@@ -122,7 +123,7 @@ namespace WaWi.Artikel.Lagerverwaltung
                             int startIndex = sb2.ToString().LastIndexOf("LIMIT");
                             int length = sb2.Length;
                             sb2 = sb2.Remove(startIndex, length - startIndex);
-                            sb2 = sb2.AppendFormat("LIMIT {0},{1}", js, nr);
+                            sb2 = sb2.AppendFormat("LIMIT {0},{1}", übersprungen, nr);
                         }
                         js += 20;
 
@@ -137,6 +138,7 @@ namespace WaWi.Artikel.Lagerverwaltung
                             
                             // Lots with zero quantity are skipped and do not reduce the remaining
                             // demand.
+                            if (loe.Menge == 0) übersprungen++;
                             if (loe.Menge != 0)
                             {
                                 // This lot covers the whole remainder x, so it is reduced, the
@@ -471,9 +473,8 @@ namespace WaWi.Artikel.Lagerverwaltung
             }
             else
             {
-                // Stock is summed only while each non-zero lot has the same place and variant as
-                // the one before it. The last non-zero lot determines the place used for the
-                // booking.
+                // Stock is summed only for non-zero lots with the same place and variant as the
+                // first non-zero lot. That place is used for the booking.
                 foreach (LagerEinzelobjekt loe in LEOtab)
                 {
                     if (loe.Menge != 0)
@@ -481,9 +482,9 @@ namespace WaWi.Artikel.Lagerverwaltung
                         if (temp2 == null || (temp2.LagerplatzID == loe.LagerplatzID && temp2.VariantenID == loe.VariantenID))
                         {
                             Gesamtbestand += loe.Menge;
+                            TempLagPlatz = LagerManager.GetLagerPlatz(loe.LagerplatzID);
+                            temp2 = loe;
                         }
-                        TempLagPlatz = LagerManager.GetLagerPlatz(loe.LagerplatzID);
-                        temp2 = loe;
                     }
                 }
 
