@@ -220,7 +220,7 @@ namespace WaWi.Artikel.Lagerverwaltung
 					if(objektListe.Count > 0)
 					{
 						//in der Mehrplatzserialsmang prüfen wir anders.
-						if(basisArtikel.SerienNrVerw != SerienNrVerw.Keine ||
+						if(basisArtikel.SerienNrVerw == SerienNrVerw.Keine ||
 						   (Bewegungsobjekt.Einkauf && basisArtikel.SerienNrVerw == SerienNrVerw.Verkauf && objektListe[0].Serial == "")
 						   || (Bewegungsobjekt.Bewegungsbereich == Bewegungsbereich.Inventur &&
 						       basisArtikel.SerienNrVerw == SerienNrVerw.LagerPlusVerkauf) || objektListe[0].Menge == mengeNegativ)
