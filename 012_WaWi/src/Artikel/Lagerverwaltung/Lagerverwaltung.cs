@@ -61,7 +61,7 @@ namespace WaWi.Artikel.Lagerverwaltung
             // is used instead. Note the non-short-circuit &, so both type checks always run.
             if (Bewegungsobjekt.UrsprungsbelegTyp == BelegTyp.Bestellung & Bewegungsobjekt.ZielBelegTypOriginal == BelegTyp.Wareneingang)
             {
-                if (lp.ID == LagerManager.GetStandardLagerDefaultPlatz().ID)
+                if (lp != null && lp.ID == LagerManager.GetStandardLagerDefaultPlatz().ID)
                 {
                     lp = AO.UrsprungsLagerPlatz;
                 }
