@@ -961,6 +961,7 @@ namespace WaWi.Artikel.Lieferantenkatalog
 				lieferantenkatalog.Kupferzahl = Kupferzahl;
 				lieferantenkatalog.Matchcode = Matchcode;
 				lieferantenkatalog.MengeProPreis = MengeProPreis;
+				lieferantenkatalog.MinBestellmenge = MinBestellmenge;
 				lieferantenkatalog.Rabattgruppe = Rabattgruppe;
 				lieferantenkatalog.WarengruppenID = WarengruppenID;
 				lieferantenkatalog.Währung = währung;
@@ -1125,12 +1126,12 @@ namespace WaWi.Artikel.Lieferantenkatalog
 				kupferaufschlag = iDataReaderEx.GetDecimal("fpKupferpreis");
 				kupfermerker = Kupfermerker.GetByID(iDataReaderEx.GetInt32("eKupfermerker"));
 				// Outside the multi-unit mode, the EK factor passed in by the caller is discarded.
-				// Both branches then load the factor stored in the row.
+				// Otherwise a passed factor replaces the one stored in the row.
 				if (!pelsaviaEinheitenModus)
 				{
 					NeueEKFaktorID = null;
 				}
-				SetEkFaktorID(iDataReaderEx.GetNullsafeInt("EKFaktorID", 0));
+				SetEkFaktorID(NeueEKFaktorID ?? iDataReaderEx.GetNullsafeInt("EKFaktorID", 0));
 				// Setting WaWiEinheit goes through the property, so a History entry is written
 				// while loading. The factor's own unit is passed, so the factor is not replaced.
 				WaWiEinheit = new WaWiEinheit(ekf.EkEinheit, (WaWiEinheitModus)iDataReaderEx.GetInt32("eEkEinheitModus"));
@@ -1295,16 +1296,15 @@ namespace WaWi.Artikel.Lieferantenkatalog
 				{
 					dbConn.UpdateValues("lieferantenartikelstamm", "LieferantenArtikelstammID=" + lieferantenkatalogID, column_values);
 				}
-				// Only a variantenID of exactly 0 counts as no article here. After a load that
-				// value is -1, so these rebate deletions and the NULL written below happen only
-				// when 0 was set directly.
-				if (variantenID == 0)
+				// Any variantenID that is not a valid ID counts as no article here, including the
+				// -1 kept after a load.
+				if (!DatensatzToolkit.IsValidID(variantenID))
 				{
 					DbConnection.Current.nonquery("DELETE FROM rabatte WHERE LieferantenartikelID=" + ID + " AND (eRabattTyp=" + RabattTyp.FestpreisAbMenge.ID + " OR eRabattTyp=" + RabattTyp.FestpreisBisMenge.ID + ")");
 				}
 				// Keeps the rebates of this item in line with its currency and variant. A missing
 				// currency or one with ID 0 is written as NULL.
-				DbConnection.Current.nonquery("UPDATE rabatte SET WaehrungID=" + ((währung == null || währung.ID == 0) ? "NULL" : währung.ID.ToString()) + ",VariantenID=" + ((variantenID == 0) ? "NULL" : variantenID.ToString()) + " WHERE LieferantenartikelID=" + ID);
+				DbConnection.Current.nonquery("UPDATE rabatte SET WaehrungID=" + ((währung == null || währung.ID == 0) ? "NULL" : währung.ID.ToString()) + ",VariantenID=" + ((!DatensatzToolkit.IsValidID(variantenID)) ? "NULL" : variantenID.ToString()) + " WHERE LieferantenartikelID=" + ID);
 				image.SetID(ID);
 				image.Save();
 				// Updates the row's version hash, so other lockers see that the row changed.
@@ -1630,11 +1630,13 @@ namespace WaWi.Artikel.Lieferantenkatalog
 			WertEinheit wertEinheit = new WertEinheit(decimal.Zero, EinheitenTabelle.GetEinheitByID(14));
 			WertEinheit wertEinheit2 = null;
 			int num = 0;
-			IDataReaderEx iDataReaderEx = DbConnection.Current.getResultReaderEx("SELECT fpLieferzeit, fpLieferzeitWE,VariantenID FROM lieferantenartikelstamm WHERE LieferantenartikelstammID=" + KatalogartikelID);
-			if (iDataReaderEx.Read())
+			using (IDataReaderEx iDataReaderEx = DbConnection.Current.getResultReaderEx("SELECT fpLieferzeit, fpLieferzeitWE,VariantenID FROM lieferantenartikelstamm WHERE LieferantenartikelstammID=" + KatalogartikelID))
 			{
-				wertEinheit2 = WE.GetWertEinheit(iDataReaderEx, "fpLieferzeit");
-				num = iDataReaderEx.GetNullsafeInt("Variantenid", 0);
+				if (iDataReaderEx.Read())
+				{
+					wertEinheit2 = WE.GetWertEinheit(iDataReaderEx, "fpLieferzeit");
+					num = iDataReaderEx.GetNullsafeInt("Variantenid", 0);
+				}
 			}
 			if (wertEinheit2 != null)
 			{
@@ -1644,10 +1646,12 @@ namespace WaWi.Artikel.Lieferantenkatalog
 			// and the item has a variant ID above 1.
 			if (wertEinheit.Wert == decimal.Zero && StammartikelPrüfen && num > 1)
 			{
-				iDataReaderEx = DbConnection.Current.getResultReaderEx("SELECT fpOffsetBestell, fpOffsetBestellWE FROM varianten WHERE variantenid = " + num);
-				if (iDataReaderEx.Read())
+				using (IDataReaderEx iDataReaderEx = DbConnection.Current.getResultReaderEx("SELECT fpOffsetBestell, fpOffsetBestellWE FROM varianten WHERE variantenid = " + num))
 				{
-					wertEinheit2 = WE.GetWertEinheit(iDataReaderEx, "fpOffsetBestell");
+					if (iDataReaderEx.Read())
+					{
+						wertEinheit2 = WE.GetWertEinheit(iDataReaderEx, "fpOffsetBestell");
+					}
 				}
 				if (wertEinheit2 != null)
 				{
