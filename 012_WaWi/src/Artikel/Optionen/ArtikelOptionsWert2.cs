@@ -206,7 +206,7 @@ namespace WaWi.Artikel.Optionen
       // of the option, because an option needs at least one value.
       if (Variantenvorhanden())
         throw new ZephirConstraintException(WindowsControlLibrary.Globalization.Sprachtools.Translate("Die Artikeloption oder eine ihrer Werte kann nicht gelöscht werden da sie noch verwendet wird."));
-      if (artikelOption.optionsWerte.Count == 1)
+      if (Option.OptionsWerte.Count == 1)
         throw new System.InvalidOperationException(WindowsControlLibrary.Globalization.Sprachtools.Translate("Der Artikeloptionswert kann nicht gelöscht werden da er der letzte gültige Wert für die Option ist. Löschen Sie die Artikeloption wenn Sie den Wert löschen wollen."));
       dbConn.DeleteRow("ArtikelOptionsWerte", "ArtikelOptionsWerteID=" + artikelOptionsWertID.ToString());
       // Removal from the in-memory list happens only after the row is deleted, so a failing delete
