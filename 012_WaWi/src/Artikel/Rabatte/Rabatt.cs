@@ -1272,6 +1272,8 @@ namespace WaWi.Artikel.Rabatte
 					new Parameter("lieferzeit", this.Lieferzeit.Wert),
 					new Parameter("lieferzeitWE", this.Lieferzeit.AktEinheit));
 				DbConnection.Current.BeginTransaction_OBSOLETE();
+				try
+				{
                 if (this.isNew)
                 {
                     this.id = DbConnection.Current.InsertValues_ID(Fenvito.Dal.Schema.Tables.Rabatte.TableName, (Parameter[])parameter);
@@ -1282,11 +1284,21 @@ namespace WaWi.Artikel.Rabatte
                     DbConnection.Current.UpdateValues(Fenvito.Dal.Schema.Tables.Rabatte.TableName, "RabattID=" + this.id.ToString(), (Parameter[])parameter);
                 }
 				DbConnection.Current.Commit_OBSOLETE();
+				}
+				catch (ZephirDuplicateEntryException)
+				{
+					throw;
+				}
+				catch
+				{
+					DbConnection.Current.Rollback_OBSOLETE();
+					throw;
+				}
 			}
 			catch (ZephirDuplicateEntryException ex)
 			{
 				// Only a duplicate-key error from the database is rolled back here. Other
-				// exceptions leave this method without a rollback.
+				// database errors are rolled back where the transaction is opened.
 				DbConnection.Current.Rollback_OBSOLETE();
 
 				throw new ApplicationException("Ein Rabatt mit diesen Werten ist bereits vorhanden.".Translate(), ex);
@@ -1435,8 +1447,8 @@ namespace WaWi.Artikel.Rabatte
 			this.wawiBereich = FiBuModul.Base.WaWiBereich.GetByID(Convert.ToInt32(values["eWaWiBereich"]));
 			wawiBereichStatic = this.wawiBereich;
 			this.bemerkung = values["aBemerkung"].ToString();
-			this.DateVon = new ZephirDate(Convert.ToDateTime(values["dateVon"]));
-			this.DateBis = new ZephirDate(Convert.ToDateTime(values["dateBis"]));
+			this.DateVon = values["dateVon"] == null ? null : new ZephirDate(Convert.ToDateTime(values["dateVon"]));
+			this.DateBis = values["dateBis"] == null ? null : new ZephirDate(Convert.ToDateTime(values["dateBis"]));
 			// Only a null entry gives -1. A DBNull value would reach Convert.ToInt64 and throw.
 			this.preisQuelle = values["BelegNr"] != null ? Convert.ToInt64(values["BelegNr"]) : -1;
 			this.QuellBelegTyp = (BelegTyp)(values["BelegTyp"]);
