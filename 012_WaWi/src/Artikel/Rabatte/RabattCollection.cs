@@ -435,7 +435,7 @@ namespace WaWi.Artikel.Rabatte
                 // fixed tier from quantity 1. All six price levels use the catalogue price, the
                 // tier is valid from today with no end, and any error is swallowed.
                 using (IDataReaderEx reader = DbConnection.Current.getResultReaderEx("SELECT DISTINCT l.LieferantID,l.fpPreis,l.LieferantenartikelstammID,l.fpLieferzeit,l.fpLieferzeitWE,WaehrungID FROM lieferantenartikelstamm l WHERE VariantenID=" + Artikelid + " " +
-                                                                                     "AND LieferantID NOT IN(SELECT DISTINCT r.LieferantID FROM Rabatte r WHERE VariantenID=" + Artikelid + ")"))
+                                                                                     "AND LieferantID NOT IN(SELECT DISTINCT r.LieferantID FROM Rabatte r WHERE VariantenID=" + Artikelid + " AND r.LieferantID IS NOT NULL)"))
                 {
                     while (reader.Read())
                     {
@@ -498,7 +498,7 @@ namespace WaWi.Artikel.Rabatte
                 // Same fallback as for material positions, but the new single tier is bound to the
                 // technology position.
                 using (IDataReaderEx reader = DbConnection.Current.getResultReaderEx("SELECT DISTINCT l.LieferantID,l.fpPreis,l.LieferantenartikelstammID,l.fpLieferzeit,l.fpLieferzeitWE,WaehrungID FROM lieferantenartikelstamm l WHERE VariantenID=" + OriginalArtikelID.ToString() + " " +
-                                                                                 "AND LieferantID NOT IN(SELECT DISTINCT r.LieferantID FROM Rabatte r WHERE VariantenID=" + OriginalArtikelID.ToString() + ")"))
+                                                                                 "AND LieferantID NOT IN(SELECT DISTINCT r.LieferantID FROM Rabatte r WHERE VariantenID=" + OriginalArtikelID.ToString() + " AND r.LieferantID IS NOT NULL)"))
                 {
                     while (reader.Read())
                     {
@@ -868,7 +868,7 @@ namespace WaWi.Artikel.Rabatte
                 res.query += " AND ld.bAuftragssperre=0";
 
             res.query += GültigkeitsBedingung();
-            res.LoadRabatte(0, MengenBezug.Automatisch);
+            res.LoadRabatte(Menge, MengenBezug.Automatisch);
             return res;
         }
         /// <summary>
