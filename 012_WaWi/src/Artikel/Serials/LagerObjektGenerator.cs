@@ -180,7 +180,7 @@ namespace WaWi.Artikel.Serials
 
                         // With a place filter, every row belongs to that place, so the given
                         // object is reused instead of being looked up again.
-                        if (LagerPlatz == null)
+                        if (LagerPlatz == null || LagerAusschliessen)
                             o.LagerPlatz = LagerManager.GetLagerPlatz(ir.GetInt32("LagerplatzID"));
                         else
                             o.LagerPlatz = LagerPlatz;
@@ -192,6 +192,7 @@ namespace WaWi.Artikel.Serials
 
                         switch (LagerObjekteDarstellung)
                         {
+                            case LagerObjekteDarstellung.ArtikelZusammenfassen:
                             case LagerObjekteDarstellung.Automatisch:
                                 // The location counts come from the grouped row. One location with
                                 // several areas shows the location, and one area shows the area.
