@@ -432,6 +432,7 @@ namespace WaWi.Artikel.Serials
                              " WHERE obj.fpMenge IS NOT NULL ";
 
             string zeitbereichforst = ZeitbereichFormatieren("stklst.dateDatum");
+            query += zeitbereichforst;
 
             if (artikel != null)
                 query += " AND " + "pos.ArtikelID=" + artikel.ID.ToString();
@@ -559,21 +560,22 @@ namespace WaWi.Artikel.Serials
             {
                 if (dateBis != null)
                 {
-                    string query = " AND {0} BETWEEN {1} AND {2}";
+                    string query = " AND {0}>={1} AND {0}<{2}";
 
-                    // Reversed bounds are swapped so BETWEEN always gets the smaller date first.
-                    // For example, 31.03 to 01.03 becomes BETWEEN 01.03 AND 31.03.
+                    // Reversed bounds are swapped so the smaller date comes first, and the later
+                    // date counts as a whole day. For example, 31.03 to 01.03 runs from 01.03 up to
+                    // 01.04, excluding 01.04.
                     if (dateVon < dateBis)
-                        return String.Format(query, Feld, DbTools.DateToDBValue(dateVon), DbTools.DateToDBValue(dateBis));
+                        return String.Format(query, Feld, DbTools.DateToDBValue(dateVon), DbTools.DateToDBValue(dateBis.Datum.Date.AddDays(1)));
                     else
-                        return String.Format(query, Feld, DbTools.DateToDBValue(dateBis), DbTools.DateToDBValue(dateVon));
+                        return String.Format(query, Feld, DbTools.DateToDBValue(dateBis), DbTools.DateToDBValue(dateVon.Datum.Date.AddDays(1)));
                 }
                 else
                     return String.Format(" AND {0}>={1}", Feld, DbTools.DateToDBValue(dateVon));
             }
             else if (dateBis != null)
             {
-                return String.Format(" AND {0}<={1}", Feld, DbTools.DateToDBValue(dateBis));
+                return String.Format(" AND {0}<{1}", Feld, DbTools.DateToDBValue(dateBis.Datum.Date.AddDays(1)));
             }
             else
                 return "";
