@@ -286,7 +286,6 @@ namespace WaWi.Belege.Allgemein
 				}
 
 				string SubQuery = "";
-				LefSuchmodus = LEFsuchmodus.Egal;
 
 				// One pass, or two passes joined by UNION, depending on LefSuchmodus.
 				for (int SubQueryIndex = 0; SubQueryIndex < ((LefSuchmodus == LEFsuchmodus.LefUndFeVerknüpft) ? 2 : 1); SubQueryIndex++)
@@ -742,10 +741,10 @@ b.bVorgangAbgeschlossen, b.bLieferfertig, b.bLieferfertigIndirekt, b.eTypSchlues
 			+ " JOIN einkaufbeleg p ON p.BelegID=eap.BelegID AND p.BelegID=" + FolgebelegID
 			+ " JOIN bestellungartikelpositionen bap ON bap.BestellungArtikelPositionenID=eap.BestellungArtikelPositionenID"
 			+ " JOIN einkaufbeleg b ON b.BelegID=bap.BestellungID"
-			+ " LEFT JOIN " + User.Current.table + " u ON u.UserID=p.BearbeiterID "
-			+ " LEFT JOIN ansprechpartner an ON an.AnspID=p.AnspID "
-			+ " LEFT JOIN zahlungsbedingungen z ON z.zbedID=p.ZahlungsbedID"
-			+ " LEFT JOIN projekte pr ON pr.ProjektID=p.DefaultProjektID "
+			+ " LEFT JOIN " + User.Current.table + " u ON u.UserID=b.BearbeiterID "
+			+ " LEFT JOIN ansprechpartner an ON an.AnspID=b.AnspID "
+			+ " LEFT JOIN zahlungsbedingungen z ON z.zbedID=b.ZahlungsbedID"
+			+ " LEFT JOIN projekte pr ON pr.ProjektID=b.DefaultProjektID "
 			+ " LEFT JOIN aufgaben au ON au.AufgabenID = pr.HauptaufgabenID "
 			+ " LEFT JOIN vertraege v ON v.hauptbelegID=bap.BestellungID "
 			+ " LEFT JOIN vertreter ver ON ver.vertreterid = b.DefaultVertreterID1 "
