@@ -427,13 +427,13 @@ namespace WaWi.Belege.Allgemein
                 string ret = "";
                 // The combined VDA code is a fixed 3-character plant part padded with spaces,
                 // followed by up to 5 characters of unloading point; e.g. plant "AB" and point
-                // "12345" give "AB 12345", while an empty plant and point "12" give "   12", which
-                // the final Trim reduces to "12".
+                // "12345" give "AB 12345", while an empty plant and point "12" give "   12", whose
+                // leading padding is kept; only trailing spaces are trimmed.
                 for (int i = 0; i < 3; i++)
                     ret += (i < vdaWerk.Length ? vdaWerk[i] : ' ');
                 for (int i = 0; i < 5 && i < vdaAbladestelle.Length; i++)
                     ret += vdaAbladestelle[i];
-                return ret.Trim();
+                return ret.TrimEnd();
             }
             set
             {
@@ -571,38 +571,46 @@ namespace WaWi.Belege.Allgemein
 
         public void insert()
         {
-            dbConn.BeginTransaction_OBSOLETE();
-
-            Anschrift.Save();
-
-            // Lieferanschrift muss verknüpft werden, bevor der Beleg in die Historie geschrieben wird
-            // Wird sonst blockiert, siehe: BelegHistorie.ItemHinzugefügt()
-
-            if (!Beleg.Lieferanschriften.Contains(this))
+            try
             {
-                Beleg.Lieferanschriften.Add(this);
-            }
+                dbConn.BeginTransaction_OBSOLETE();
 
-            // Unlike the constructor path, the ID comes from the insert itself, so the row is
-            // created with all values in one step.
-            id = dbConn.InsertValues_ID("bestellunglieferanschriften",
-                new Parameter("KundenID", (IDatabaseRow)Geschäftspartner),
-                new Parameter("BelegID", Beleg.ID),
-                new Parameter("aBez", Bezeichnung),
-                new Parameter("aBez2", Bezeichnung2),
-                new Parameter("aBez3", Bezeichnung3),
-                new Parameter("TransportartID", Transportart),
-                new Parameter("AnschriftID", Anschrift.ID),
-                new Parameter("aVersandInfo", jsonversandinfo.JSON),
-                new Parameter("aTransportversicherung", jsontransportversicherung.JSON),
-                new Parameter("aPaketnummer", PaketNummer),
-                new Parameter("aTelefon", Telefon),
-                new Parameter("aAnsprechpartner", AnsprechpartnerName),
-                new Parameter("AnsprechpartnerID", DbConnection.NullsafeInt(anspID)),
-                new Parameter("LieferbedingungID", Lieferbedingung),
-                new Parameter("aVDAcode", vdaCode)
-                );
-            dbConn.Commit_OBSOLETE();
+                Anschrift.Save();
+
+                // Lieferanschrift muss verknüpft werden, bevor der Beleg in die Historie geschrieben wird
+                // Wird sonst blockiert, siehe: BelegHistorie.ItemHinzugefügt()
+
+                if (!Beleg.Lieferanschriften.Contains(this))
+                {
+                    Beleg.Lieferanschriften.Add(this);
+                }
+
+                // Unlike the constructor path, the ID comes from the insert itself, so the row is
+                // created with all values in one step.
+                id = dbConn.InsertValues_ID("bestellunglieferanschriften",
+                    new Parameter("KundenID", (IDatabaseRow)Geschäftspartner),
+                    new Parameter("BelegID", Beleg.ID),
+                    new Parameter("aBez", Bezeichnung),
+                    new Parameter("aBez2", Bezeichnung2),
+                    new Parameter("aBez3", Bezeichnung3),
+                    new Parameter("TransportartID", Transportart),
+                    new Parameter("AnschriftID", Anschrift.ID),
+                    new Parameter("aVersandInfo", jsonversandinfo.JSON),
+                    new Parameter("aTransportversicherung", jsontransportversicherung.JSON),
+                    new Parameter("aPaketnummer", PaketNummer),
+                    new Parameter("aTelefon", Telefon),
+                    new Parameter("aAnsprechpartner", AnsprechpartnerName),
+                    new Parameter("AnsprechpartnerID", DbConnection.NullsafeInt(anspID)),
+                    new Parameter("LieferbedingungID", Lieferbedingung),
+                    new Parameter("aVDAcode", vdaCode)
+                    );
+                dbConn.Commit_OBSOLETE();
+            }
+            catch (Exception)
+            {
+                dbConn.Rollback_OBSOLETE();
+                throw;
+            }
 
             BelegHistorie.ItemHinzugefügt(Beleg, this, false);
         }
