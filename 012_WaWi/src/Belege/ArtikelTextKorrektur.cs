@@ -21,8 +21,11 @@ namespace WaWi.Belege
             ZephirDataTable zdt = new ZephirDataTable(db, "SELECT DISTINCT b.basisartikelid,b.kurzBeschrID\n FROM basisartikel b\n JOIN basisartikel b2 ON b.kurzBeschrID=b2.kurzBeschrID AND b.BasisArtikelID<>b2.BasisArtikelID\n WHERE b.BasisArtikelID<>1");
             if (zdt.RowCount == 0)
             {
-                Daten.VerweisManager.SendMessage(Sprachtools.Translate("Es wurden keine mehrfachen Textzuordnungen gefunden,\r\nes ist somit keine Korrektur notwendig."), Sprachtools.S_Hinweis);
-                return;
+                if (new ZephirDataTable(db, "SELECT DISTINCT b.basisartikelid,b.langBeschrID\n FROM basisartikel b\n JOIN basisartikel b2 ON b.langBeschrID=b2.langBeschrID AND b.BasisArtikelID<>b2.BasisArtikelID\n WHERE b.BasisArtikelID<>1").RowCount == 0)
+                {
+                    Daten.VerweisManager.SendMessage(Sprachtools.Translate("Es wurden keine mehrfachen Textzuordnungen gefunden,\r\nes ist somit keine Korrektur notwendig."), Sprachtools.S_Hinweis);
+                    return;
+                }
             }
             else if (zdt.RowCount == 1)
             {
