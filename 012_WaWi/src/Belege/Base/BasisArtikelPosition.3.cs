@@ -412,7 +412,7 @@ namespace WaWi.Belege.Base
                     // The position owns a copy of the parts list, so the old copy and its stock
                     // planning are deleted before a new copy is made. A failed delete is only
                     // traced and the replacement still goes ahead.
-                    if (stückliste != null && !DatensatzToolkit.Vergleich(stückliste, value))
+                    if (Stückliste != null && !DatensatzToolkit.Vergleich(stückliste, value))
                     {
                         try
                         {
@@ -568,7 +568,7 @@ namespace WaWi.Belege.Base
                         // key is used.
                         if (BelegTypen.IstEinkaufbeleg(beleg.BelegTyp))
                         {
-                            if (artikel == null)
+                            if (Artikel == null)
                                 steuerschlüssel = beleg.Steuerschlüssel[0];
                             else
                                 steuerschlüssel = artikel.BasisArtikel.SteuerschlüsselEK;
@@ -583,7 +583,7 @@ namespace WaWi.Belege.Base
                         }
                         else
                         {
-                            if (artikel == null)
+                            if (Artikel == null)
                                 steuerschlüssel = beleg.Steuerschlüssel[0];
                             else
                                 steuerschlüssel = artikel.BasisArtikel.SteuerschlüsselVK;
@@ -650,6 +650,7 @@ namespace WaWi.Belege.Base
                 }
 
                 artikel = value;
+                artikelID = DatensatzToolkit.GetNullSafeID(value);
                 // Articles without best-before tracking clear any best-before date.
                 if (artikel != null && artikel.BasisArtikel != null && !artikel.BasisArtikel.MHD)
                     MHD = null;
@@ -671,7 +672,6 @@ namespace WaWi.Belege.Base
                     if (value == null && Lieferantenartikel == null)
                         einheit = WaWiEinheit.StandardEinheit;
                 }
-                artikelID = DatensatzToolkit.GetNullSafeID(value);
             }
         }
 
