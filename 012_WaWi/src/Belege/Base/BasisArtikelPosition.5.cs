@@ -886,6 +886,7 @@ namespace WaWi.Belege.Base
 					{
 						while (dr2.Read())
 						{
+							tempGewicht = new WertEinheit();
 							using (IDataReaderEx dr3 = dbConn.getResultReaderEx(
 									"SELECT v.fpGewicht,v.fpGewichtWE,f.fpFaktorEkZuVk,f.bFaktorVkZuEk " +
 									"FROM varianten v JOIN basisartikel b ON v.BasisArtikelID=b.BasisArtikelID JOIN einkauffaktor f ON b.EKFaktorID=f.EKFaktorID " +
@@ -912,8 +913,8 @@ namespace WaWi.Belege.Base
 									}
 								}
 							}
-							// Added once per line read. If no weight row matched, tempGewicht from
-							// the previous line is added again.
+							// Added once per line read. If no weight row matched, tempGewicht is
+							// empty for this line.
 							stucklistenGewicht += tempGewicht;
 						}
 					}
