@@ -267,7 +267,7 @@ namespace WaWi.Belege.Base
 				// This is set once any storage place has sale-side serial or batch handling, which
 				// switches the final result to the summed amount.
 				bool SNCN = false;
-				decimal SinnvollMenge = ArtikelPosition.Menge;
+				decimal SinnvollMenge = 0;
 				foreach (ArtikelObjekt B0B in Belege.BasisPositionsArtikelIDListe(ArtikelPosition, au_position, ArtikelPosition.Menge, true))
 				{
 					if (B0B.BasisArtikel.Bestandführung)
@@ -376,9 +376,9 @@ namespace WaWi.Belege.Base
 						}
 						else
 						{
-							// When serial, batch or drawing number handling is on, each storage
-							// place adds to the total instead of replacing it.
-							maxMenge += Math.Min(ArtikelPosition.Menge, akZugriffsMenge);
+							// When serial, batch or drawing number handling is on, the amount of
+							// this storage place is taken, capped at the position quantity.
+							maxMenge = Math.Min(ArtikelPosition.Menge, akZugriffsMenge);
 						}
 						// For a plain position this returns on the first stock entry, so later
 						// entries are never weighed.
@@ -415,8 +415,8 @@ namespace WaWi.Belege.Base
 					{
 						return Position;
 					}
-					Position = Position.VorgängerPosition;
 				}
+				Position = Position.VorgängerPosition;
 			}
 			// This is reached when the chain of predecessors ends without a main document.
 			return null;
@@ -487,6 +487,7 @@ namespace WaWi.Belege.Base
 				foreach (FolgeartikelBelegzuordnung FAB in FolgeartikelBelegzuordnung.GetFolgeartikelPositionen(p,true))
 				{
 					BasisArtikelPosition Beleg = FAB.Belegposition;
+					lpv = LPTyp;
 					// Follow positions that do not reserve hold plans of type Verfügt instead of
 					// Reserviert.
 					if (LPTyp == LagerplanungsTyp.Reserviert && (FAB.Belegposition.PositionReservieren == false))
@@ -510,7 +511,7 @@ namespace WaWi.Belege.Base
 		public static decimal LoadStammartikelMenge(int BasisArtikelPositionID)
 		{
 			using (IDataReaderEx Stammartikel = DbConnection.Current.getResultReaderEx(
-				"SELECT p.fpMenge,ekf.fpFaktorEkZuVk,IFNULL(ekf.bFaktorVkZuEk,0) FROM bestellungartikelpositionen p " +
+				"SELECT p.fpMenge,ekf.fpFaktorEkZuVk,IFNULL(ekf.bFaktorVkZuEk,0) AS bFaktorVkZuEk FROM bestellungartikelpositionen p " +
 				"LEFT JOIN lieferantenartikelstamm las ON las.LieferantenartikelstammID=p.LieferantenartikelstammID " +
 				"LEFT JOIN einkauffaktor ekf ON ekf.EkFaktorID=las.EkFaktorID " +
 				"WHERE p.BestellungartikelpositionenID=" + BasisArtikelPositionID.ToString()))
