@@ -96,6 +96,7 @@ namespace WaWi.Belege.Base
                                         // free room 3 give assignment +3, a new object of 2, and
                                         // the original object reduced by 2.
                                         zuordnung.Menge += gebindeObjektRest;
+                                        zuordnung.Save();
                                         rest -= gebindeObjektRest;
                                         gebindeObjektRest -= gebindeObjektRest;
                                         PositionsEinzelObjekt zuordnungsObjekt = zuordObjekt as PositionsEinzelObjekt; //(explizite Wandlung wg. neu zu erzeugendem Objekt)
@@ -277,19 +278,18 @@ namespace WaWi.Belege.Base
                 // object is added to the candidates and the loop tries again.
                 while (!ungebunden)
                 {
-                    foreach (IPositionsEinzelObjekt überschüssigesObjekt in überschüssigeGebindeObjekte)
+                    foreach (IPositionsEinzelObjekt überschüssigesObjekt in überschüssigeGebindeObjekte.ToList())
                     {
                         decimal artObjektMenge = unverteiltesObjekt.Menge;
-                        // Only the first candidate is checked per pass, because of the break
-                        // below.
+                        // Candidates are checked in turn until one accepts the object.
                         bool zusammenfassungMöglich = PrüfeGebindeObjektVerteilungZusammenfassungMöglich(artikelposition, unverteiltesObjekt, überschüssigesObjekt);
 
                         decimal belegteMenge = GebindeBestellungArtikelObjektZuordnung.GetGebindeObjektBelegteMenge(überschüssigesObjekt.BestellungArtikelObjektID);
                         //Feststellen, ob Gebindeobjekt voll ist, falls ja, dann ist dieses "verbrannt" und darf nicht (mehr) genutzt werden, weil ja alle Artikelobjekte geprüft werden
                         if ((kapazität - belegteMenge) <= 0)
                         {
-                            // Removing from the list being enumerated works here only because the
-                            // loop always breaks right after this pass.
+                            // Removing from the list works here because the loop enumerates a
+                            // copy of it.
                             überschüssigeGebindeObjekte.Remove(überschüssigesObjekt);
                         }
                         //Feststellen, ob unverteiltes Objekt vollständig einem vorhandenen Gebindeobjekt zugewiesen wird, falls ja, "verbrennt" dieses
@@ -308,7 +308,8 @@ namespace WaWi.Belege.Base
                             // placed.
                             artikelMenge -= (artObjektMenge - unverteiltesObjekt.Menge);
                         }
-                        break;
+                        if (ungebunden)
+                            break;
                     }
                     if (!ungebunden)
                     {
