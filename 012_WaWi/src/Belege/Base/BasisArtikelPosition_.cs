@@ -34,8 +34,15 @@ namespace WaWi.Belege.Base
                 {
                 return Folgepositionen;
                 }
+            bool vorDieserPosition = !Belegüberführung && !IstStücklistenDialogAktiv;
             foreach (var Artikelposition in beleg.ArtikelPositionen)
                 {
+                if (vorDieserPosition)
+                    {
+                    if (ReferenceEquals(Artikelposition, this))
+                        vorDieserPosition = false;
+                    continue;
+                    }
                 if (Artikelposition is BasisArtikelPosition)
                     {
                     BasisArtikelPosition Position = (BasisArtikelPosition)Artikelposition;
@@ -485,6 +492,8 @@ namespace WaWi.Belege.Base
             for (int i = ausser.Count - 1; i >= 0; i--)
                 {
                 ArtikelObjekt artikelobjekt = ausser[i];
+                if (artikelobjekt.LagerplanungsObjekt == null)
+                    continue;
                 decimal M = artikelobjekt.Menge;
                 LagerplanungsTyp Planungstyp = LagerplanungsTyp.GetPlanungstyp(BelDef, positionsTyp, (StklstMenge ?? menge), positionReservieren, out bool bChangeQty);
                 // Undoes with the same planning type that booking would derive, using the
@@ -493,7 +502,7 @@ namespace WaWi.Belege.Base
 
                 if (artikelobjekt.VerkaufKonsignation && beleg.BelegTyp == BelegTyp.LieferscheinKonsi && !RüstscheinErzeugen)
                     { // Vorplanung im Kundenkonsignationslager löschen
-                    artikelobjekt.LagerplanungsObjekt.Lagerplanen(LagerplanungsTyp.Verfügt, M, DateTime.MinValue, beleg, id, artikelobjekt, LagerManager.Get_LagerDefaultPlatz(LagerTyp.Kundenkonsignationslager), Option.Rückgängig, positionReservieren, bChangeQty);
+                    artikelobjekt.LagerplanungsObjekt.Lagerplanen(LagerplanungsTyp.Bestellt, M, DateTime.MinValue, beleg, id, artikelobjekt, LagerManager.Get_LagerDefaultPlatz(LagerTyp.Kundenkonsignationslager), Option.Rückgängig, positionReservieren, bChangeQty);
                     }
                 }
             return;
