@@ -251,7 +251,11 @@ namespace WaWi.Belege.Base
             }
             // Without update permission, the method returns silently and nothing is written.
             if (!User.Current.RollePermission(BelegTypen.IstEinkaufbeleg(belegTyp) ? Rolle.WaWi_Einkauf_Belege : Rolle.WaWi_Verkauf_Belege, RolleAccess.Update))
+            {
+                if (needQueryEditmode)
+                    LeaveEditmode(false, this);
                 return;
+            }
 
             // The dummy transaction keeps Rollback in the catch harmless when the exception
             // happens before a real transaction has started.
@@ -521,6 +525,7 @@ namespace WaWi.Belege.Base
 
             var TRA = DummyTransaction.Instance;
             bool GaebModusOld = GaebModus;
+            bool warNeu = this.isnew;
 
             // GAEB mode holds changes back from the database, so it is switched off for the save
             // and restored in finally.
@@ -537,8 +542,8 @@ namespace WaWi.Belege.Base
                 if (this.isnew)
                 {
                     this.isnew = false;
-                    // isnew is cleared before the insert. If the insert throws, the object stays
-                    // marked as not new even though the transaction is rolled back.
+                    // isnew is cleared before the insert. If the save fails, the catch blocks
+                    // restore it when the transaction is rolled back.
                     this.belegID = this.dbConn.InsertValues_ID("einkaufbeleg", GetParams());
 
                     this.rowLocker = this.CreateDataRowLocker();
@@ -671,12 +676,14 @@ namespace WaWi.Belege.Base
                     this.dbConn.nonquery($"DELETE FROM belegnummern_pool WHERE BelegTyp={(int)this.belegTyp} AND Belegnummer={this.belegnummer}");
 
                 TRA.Rollback();
+                this.isnew = warNeu;
                 throw new ApplicationException(Sprachtools.Translate("Die Belegnummer ist bereits vergeben."));
 
             }
             catch (Exception)
             {
                 TRA.Rollback();
+                this.isnew = warNeu;
                 throw;
             }
             finally
