@@ -525,16 +525,18 @@ namespace WaWi.Belege.Base
                     preisliste = kunde.Preisliste;
                     if (changedValue)
                     {
-                        if (!BelegTypen.IstRechnungsbeleg(belegTyp) && BelegTypen.IstGutschriftbeleg(belegTyp))
+                        if (!BelegTypen.IstRechnungsbeleg(belegTyp) && !BelegTypen.IstGutschriftbeleg(belegTyp))
                         {
                             // Iterating backwards keeps the remaining indexes valid while entries
-                            // are removed. Addresses still referenced elsewhere raise
-                            // ZephirConstraintException and are silently kept.
+                            // are removed. Addresses still used by an article line, or referenced
+                            // elsewhere (ZephirConstraintException), are silently kept.
                             for (int index = Lieferanschriften.Count - 1; index >= 0; index--)
                             {
                                 try
                                 {
                                     Lieferanschrift lieferanschrift = lieferAnschriften[index];
+                                    if (lieferanschrift.LieferanschriftenSchonVerwendet())
+                                        continue;
                                     lieferanschrift.Delete();
                                     lieferAnschriften.Remove(lieferanschrift);
                                 }
@@ -719,12 +721,14 @@ namespace WaWi.Belege.Base
                                         artikelPosition2.Save();
                                     }
                                     int anzahl = Lieferanschriften.Count;
-                                    int index = 0;
-                                    for (; index < anzahl; index++)
+                                    int index = anzahl - 1;
+                                    for (; index >= 0; index--)
                                     {
-                                        if (lieferAnschriften[0].ID != lieferanschrift.ID)
+                                        Lieferanschrift vorhandeneLieferanschrift = lieferAnschriften[index];
+                                        if (vorhandeneLieferanschrift.ID != lieferanschrift.ID)
                                         {
-                                            lieferAnschriften[0].Delete();
+                                            vorhandeneLieferanschrift.Delete();
+                                            lieferAnschriften.Remove(vorhandeneLieferanschrift);
                                         }
                                     }
                                     firstLieferanschrift = lieferAnschriften[0];
