@@ -460,10 +460,10 @@ namespace WaWi.Belege.Base
 
       set
       {
-        // Changing Buchungsmodus clears needStatsUpdate, so the next total is taken from the
-        // cached statistics and not recalculated.
+        // Changing Buchungsmodus sets needStatsUpdate, so the next total is recalculated and not
+        // taken from the cached statistics.
         this.buchungsmodus = value;
-        needStatsUpdate = false;
+        needStatsUpdate = true;
       }
     }
 
@@ -1158,7 +1158,7 @@ namespace WaWi.Belege.Base
     {
       // Both terms convert the same way in Buchungsmodus, so the result stays in one currency. For
       // example, 119.00 gross minus 2.38 Skonto gives a base of 116.62.
-      get { return BruttoGesamtWert - QStGesamtBetrag; }
+      get { return BruttoGesamtWert - (Buchungsmodus && IstFremdwährung ? WindowsControlLibrary.Misc.FMath.Round(QStGesamtBetrag / Kurs, 2) : QStGesamtBetrag); }
     }
 
     /// <summary>
@@ -1166,7 +1166,7 @@ namespace WaWi.Belege.Base
     /// </summary>
     public decimal BasisBetragSkontoGaeb
     {
-      get { return BruttoGesamtWertGaeb - QStGesamtBetrag; }
+      get { return BruttoGesamtWertGaeb - (Buchungsmodus && IstFremdwährung ? WindowsControlLibrary.Misc.FMath.Round(QStGesamtBetrag / Kurs, 2) : QStGesamtBetrag); }
     }
 
     /// <summary>
@@ -1222,11 +1222,11 @@ namespace WaWi.Belege.Base
           UpdateStats();
 
           retValue = bruttoGesamtwert;
+          // The conversion runs only outside the GAEB branch. BruttoGesamtWertGaeb already
+          // converts in Buchungsmodus.
+          if (Buchungsmodus && IstFremdwährung)
+            retValue = WindowsControlLibrary.Misc.FMath.Round(retValue / Kurs, 2);
         }
-        // The conversion runs after the GAEB branch. BruttoGesamtWertGaeb already converts in
-        // Buchungsmodus, so in GaebModus the value is divided by Kurs a second time.
-        if (Buchungsmodus && IstFremdwährung)
-          retValue = WindowsControlLibrary.Misc.FMath.Round(retValue / Kurs, 2);
         return retValue;
       }
     }
@@ -1337,12 +1337,12 @@ namespace WaWi.Belege.Base
           UpdateStats();
 
           retValue = nettoGesamtwert;
-        }
 
-        // Same double conversion as in BruttoGesamtWert: in GaebModus, NettoGesamtWertGaeb has
-        // already divided by Kurs in Buchungsmodus.
-        if (Buchungsmodus && IstFremdwährung)
-          retValue = WindowsControlLibrary.Misc.FMath.Round(retValue / Kurs, 2);
+          // Same as in BruttoGesamtWert: in GaebModus, NettoGesamtWertGaeb has already divided by
+          // Kurs in Buchungsmodus.
+          if (Buchungsmodus && IstFremdwährung)
+            retValue = WindowsControlLibrary.Misc.FMath.Round(retValue / Kurs, 2);
+        }
         return retValue;
       }
     }
