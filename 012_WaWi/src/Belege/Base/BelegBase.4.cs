@@ -496,7 +496,7 @@ namespace WaWi.Belege.Base {
 					UpdateStats();
 					Result = steuerBetrag;
 				}
-				if (Buchungsmodus && IstFremdwährung) {
+				if (GaebModus != true && Buchungsmodus && IstFremdwährung) {
 					Result = FMath.Round(Result / kurs, 2);
 				}
 				return Result;
