@@ -191,7 +191,7 @@ namespace WaWi.Belege.Base
                     {
                         foreach (IArtikelPosition einkGrundPos in ((IPosition)Zielposition).Beleg.ArtikelPositionen)
                         {
-                            if (einkGrundPos.VorgängerPosition.ID == basisEkPos.ID)
+                            if (einkGrundPos.VorgängerPosition != null && einkGrundPos.VorgängerPosition.ID == basisEkPos.ID)
                             {
                                 List<Gebindedefinition> defList = Gebindedefinition.GetGebindeDefinitionenArtikelGebindeArtikel(einkGrundPos.ArtikelID, Zielposition.ArtikelID, DbConnection.Current);
                                 if (defList.Count > 0)
@@ -220,7 +220,7 @@ namespace WaWi.Belege.Base
                     }
                 }
 
-                if (Zielposition.Artikel != null || Zielposition.Stückliste != null)
+                if (Zielposition.Artikel != null)
                     PositionsToolkit.FolgeartikelPositionenZuPositionEinfügen(QuellPos, Zielposition, true, false, true, verschiedenebeleg, true);
                 else if (Zielposition.Stückliste != null)
                     PositionsToolkit.FolgeartikelPositionenZuStücklistenPositionEinfügen(Zielposition);
@@ -500,7 +500,7 @@ namespace WaWi.Belege.Base
         }
         public void ChangeBelegController(BelegController Belegcontroller, bool TransferiereAuchHauptbelege)
         {
-            ChangeBelegController(Belegcontroller, false);
+            ChangeBelegController(belegController, Belegcontroller);
         }
         public void ChangeBelegController(BelegController BelegcontrollerOld, BelegController BelegcontrollerNew)
         {
