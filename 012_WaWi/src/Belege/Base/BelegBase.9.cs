@@ -51,7 +51,6 @@ public abstract partial class BelegBase : BelegExt, IBeleg, IDatensatzExt, IDate
 					geschäftspartner = QuellBeleg.RechnungGeschäftspartner;
 					ansprechpartner = ((QuellBeleg.RechnungAnsp != null) ? QuellBeleg.RechnungAnsp : QuellBeleg.Ansprechpartner);
 					apName = QuellBeleg.RechnungAnspBezeichnung;
-					ansprechpartner = QuellBeleg.RechnungAnsp;
 				}
 				else if ((kopfGeschäftspartner?.ZahlungAn) != null)
 				{
@@ -568,7 +567,7 @@ public abstract partial class BelegBase : BelegExt, IBeleg, IDatensatzExt, IDate
 			{
 				foreach (IArtikelPosition artikelPosition in ArtikelPositionen)
 				{
-					if (artikelPosition.Lieferanschrift.ID == standardLieferanschrift.ID)
+					if (artikelPosition.Lieferanschrift != null && artikelPosition.Lieferanschrift.ID == standardLieferanschrift.ID)
 					{
 						standardVerwendet = true;
 						break;
@@ -593,7 +592,7 @@ public abstract partial class BelegBase : BelegExt, IBeleg, IDatensatzExt, IDate
 			{
 				foreach (IArtikelPosition artikelPosition2 in ArtikelPositionen)
 				{
-					if (artikelPosition2.Lieferanschrift.ID != standardLieferanschrift.ID)
+					if (artikelPosition2.Lieferanschrift != null && artikelPosition2.Lieferanschrift.ID != standardLieferanschrift.ID)
 					{
 						DefaultLieferanschriftID = artikelPosition2.Lieferanschrift.ID;
 						Save();
