@@ -48,11 +48,11 @@ namespace WaWi.Belege.Base
             if (Temporary)
             {
                 this.Name += string.Format(" [TMP #{0}]", Nummer);
-                dictTempBelegController.Add(Nummer, new WeakReference(this));
+                lock (locker) dictTempBelegController.Add(Nummer, new WeakReference(this));
             }
             else
             {
-                dictBelegController.Add(Nummer, new WeakReference(this));
+                lock (locker) dictBelegController.Add(Nummer, new WeakReference(this));
             }
             Trace.WriteLine("ctor " + TRACE_Kennung(), tagFish);
         }
@@ -328,13 +328,12 @@ namespace WaWi.Belege.Base
                 try
                 {
                     // A result of 2 from Add_or_Replace_Beleg triggers a SYNC of this controller.
-                    // Any exception from adding or from removing at the source is swallowed. The
-                    // document may then sit in both controllers, or in neither, and the
-                    // main-document step below still runs.
+                    // Any exception from adding or from removing at the source is passed on to the
+                    // caller, and the main-document step below does not run.
                     if (Add_or_Replace_Beleg(Beleg, IgnoriereAlteBelege) == 2) SYNC();
                     QuellBelegController.Remove_Beleg(Beleg, false);
                 }
-                catch { }
+                catch { throw; }
                 if (TransferiereAuchHauptbelege)
                 {
                     // Main documents go over recursively with the flag still set. Ones already
