@@ -280,10 +280,9 @@ namespace WaWi.Belege.Base
 		private string ConvertNumberToText(decimal Zahl, string Iso, Währung Währung)
 		{
 			string S1;
-			// Formats the amount with two decimals and splits it at the comma. Under a culture
-			// with a comma separator, 1234.5m gives "1234,50", so Teile[0] is "1234" and Teile[1]
-			// is "50".
-			string[] Teile = Zahl.ToString("f2").Split(new char[] { ',' });
+			// Formats the absolute amount with two decimals in the invariant culture and splits it
+			// at the dot. 1234.5m gives "1234.50", so Teile[0] is "1234" and Teile[1] is "50".
+			string[] Teile = Math.Abs(Zahl).ToString("f2", CultureInfo.InvariantCulture).Split(new char[] { '.' });
 
 			// Holds the whole-number part despite its name. If parsing fails, TryParse leaves 0.
 			ulong.TryParse(Teile[0].Trim(), out var NachKommastellenWert);
