@@ -484,7 +484,7 @@ WHERE {belegID.ToString()} IN (e1.BelegID,e2.BelegID,e3.BelegID) ORDER BY 1"))
     public bool RealEditiermodus { get { return rowLocker.RealEditiermodus; } }
     public bool RechnungErhalten { get { return zdt.GetBoolean("bRechnungErhalten"); } set { throw new NotImplementedException("Set RechnungErhalten in Beleg_aus_DB ist noch nicht implementiert"); } }
     public bool Repariert { get { throw new NotImplementedException("Get Repariert in Beleg_aus_DB ist noch nicht implementiert"); } set { throw new NotImplementedException("Set Repariert in Beleg_aus_DB ist noch nicht implementiert"); } }
-    public bool RowLockerVersionChanged { get { return !rowLocker.VersionChanged; } }
+    public bool RowLockerVersionChanged { get { return rowLocker.VersionChanged; } }
     public bool TempEditiermodus
     {
       get { return rowLocker.TempEditiermodus; }
@@ -1524,12 +1524,13 @@ WHERE b.BestellungID={ belegID.ToString()}" + (belegPositionID.IsValidID() ? " A
         if (ss != null && stSchlWerte.ContainsKey(ss.ID))
         {
           // For net documents the tax is added on top of the discountable value. For gross
-          // documents it is taken out. The whole withholding total is subtracted once for every
-          // tax key that contributes.
+          // documents it is taken out. The whole withholding total is subtracted once, with the
+          // first tax key that contributes.
           if (BruttoNetto == WindowsControlLibrary.Belege.BruttoNetto.Netto)
             skontoGesamtwert += Misc.FMath.Round(Misc.FMath.NettoSteuernAufschlagen(stSchlWerte[ss.ID] * rabFaktor * energieFaktor, ss.Steuersatz) - qStGewinnBetrag, nks);
           else
             skontoGesamtwert += Misc.FMath.Round(Misc.FMath.BruttoSteuernAbschlagen(stSchlWerte[ss.ID] * rabFaktor * energieFaktor, ss.Steuersatz) - qStGewinnBetrag, nks);
+          qStGewinnBetrag = 0.0M;
         }
       }
       // Both discount levels are worked out on the same base, using the first and second discount
@@ -1537,11 +1538,10 @@ WHERE b.BestellungID={ belegID.ToString()}" + (belegPositionID.IsValidID() ? " A
       skontoBetrag1 = Misc.FMath.Round(Misc.FMath.SkontoBerechnen(skontoGesamtwert, Zahlungsbedingung.SkontoSatz), nks);
       skontoBetrag2 = Misc.FMath.Round(Misc.FMath.SkontoBerechnen(skontoGesamtwert, Zahlungsbedingung.SkontoSatz2), nks);
       nks = NksBelegwährung;
-      // Both discount amounts are divided by fpKurs here, whatever belegInFremdwährung is. The
-      // Skontobetrag and Skontiert getters later apply the rate again when the record is in a
-      // foreign currency.
-      skontoBetrag1 = Misc.FMath.Round(skontoBetrag1 / kurs, nks);
-      skontoBetrag2 = Misc.FMath.Round(skontoBetrag2 / kurs, nks);
+      // Both discount amounts stay unconverted here, like skontoGesamtwert. The Skontobetrag and
+      // Skontiert getters apply the rate when the record is in a foreign currency.
+      skontoBetrag1 = Misc.FMath.Round(skontoBetrag1, nks);
+      skontoBetrag2 = Misc.FMath.Round(skontoBetrag2, nks);
     }
     public IArtikelPosition ArtikelPositionsÜberführung(IArtikelPosition QuellPos, decimal Abrufmenge) { throw new NotImplementedException("ArtikelPositionsÜberführung(IArtikelPosition quellPos, decimal abrufmenge) in Beleg_aus_DB ist noch nicht implementiert"); }
     public void BelegVerifizieren() { throw new NotImplementedException("BelegVerifizieren() in Beleg_aus_DB ist noch nicht implementiert"); }
