@@ -216,7 +216,7 @@ public partial class Belegdruck
         }
         // Outside purchase documents, and for purchase positions that are not returns, the label
         // depends only on whether the position is a reservation recall.
-        return Apos.PositionsTyp == PositionsTyp.ReservierungsRückruf ? Sprachtools.Translate("Erwarteter Eingang: ") : Sprachtools.Translate("Voraussichtlicher Liefertermin: ");
+        return Apos?.PositionsTyp == PositionsTyp.ReservierungsRückruf ? Sprachtools.Translate("Erwarteter Eingang: ") : Sprachtools.Translate("Voraussichtlicher Liefertermin: ");
     }
 
     /// <summary>
