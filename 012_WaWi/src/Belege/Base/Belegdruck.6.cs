@@ -117,7 +117,7 @@ namespace WaWi.Belege.Base
 
 		private void CombineDataSetForABRDruck(DataSet ds)
 		{
-			DataSet OriginalData = ds.Clone();
+			DataSet OriginalData = ds.Copy();
 			DataTable dt;
 
 			try
@@ -195,7 +195,7 @@ namespace WaWi.Belege.Base
 						dt.Rows.RemoveAt(i + 3);
 						// Steps back so the merged block is checked again against any block that
 						// follows it.
-						i -= 3;
+						i = Math.Max(i - 3, -1);
 					}
 				}
 
@@ -219,7 +219,8 @@ namespace WaWi.Belege.Base
 			}
 			catch
 			{
-				ds = OriginalData;
+				ds.Clear();
+				ds.Merge(OriginalData);
 			}
 		}
 
