@@ -703,8 +703,8 @@ namespace WaWi.Belege.Base
                 bez = GetBelegBezeichnung(druckeinst, Beleg.BelegTyp);
 
             parameterList.Add(new FormularModul.FormParam("Belegbezeichnung", bez));
-            // Payment terms are only prepared when prices are printed.
-            if (!OhnePreise)
+            // Payment terms are only prepared when prices are printed and a payment term exists.
+            if (!OhnePreise && Beleg.Zahlungsbedingung is not null)
             {
                 // Zahlungsbedingungen
                 string zahlungsbedingung2 = "";
