@@ -72,9 +72,9 @@ namespace WaWi.Belege.Base
 		public ICollection<long> GetBelegAuftragsnummern(IBeleg Beleg)
 		{
 			ISet<long> aufanr = new HashSet<long>();
-			// Positions whose order position has no document are left out, so BestellungsPosition
-			// must not be null here.
-			IEnumerable<IArtikelPosition> apos_mit_ab = Beleg.ArtikelPositionen.Where(pos => pos.BestellungsPosition.Beleg != null);
+			// Positions without an order position, or whose order position has no document, are
+			// left out.
+			IEnumerable<IArtikelPosition> apos_mit_ab = Beleg.ArtikelPositionen.Where(pos => pos.BestellungsPosition?.Beleg != null);
 			foreach (IArtikelPosition pos in apos_mit_ab)
 			{
 				IBeleg beleg = pos.BestellungsPosition.Beleg;
@@ -746,7 +746,7 @@ namespace WaWi.Belege.Base
 			// The form is loaded and prepared only when it has no cached report document yet.
 			if (fZ2.RDH == null || fZ2.RDH.ReportDoc == null)
 			{
-				using (ReportDocumentHolder rdh = kernel.LoadFormular(fZ2.id, fZ2.timestamp, fZ2.version))
+				ReportDocumentHolder rdh = kernel.LoadFormular(fZ2.id, fZ2.timestamp, fZ2.version);
 				{
 					rdh.aFilialdateiXML = fZ2.RDH.aFilialdateiXML;
 
