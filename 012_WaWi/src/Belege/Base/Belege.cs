@@ -858,6 +858,7 @@ namespace WaWi.Belege.Base
 				 + " JOIN bestellungartikelpositionen p ON p.BestellungartikelPositionenID=e.BestellungartikelPositionenID \n"
 				 + " LEFT JOIN kunden k ON k.KundenID = b.GeschaeftspartnerID \n" + " LEFT JOIN anschrift a ON a.AnschriftID = k.AnschriftID \n"
 				 + " LEFT JOIN einkauffaktor ekf ON ekf.EkFaktorID=p.EkFaktorID \n"
+				 + " LEFT JOIN ppseinheit eh ON eh.EinheitID=ekf.EkEinheitID \n"
 				 + " WHERE e.VorgaengerPositionID IS NULL AND e.BestellungartikelPositionenID IN (" + PosIDListeHauptbeleg + ")";
 				using (IDataReaderEx Reader = DB.getResultReaderEx(Sql1))
 				{
