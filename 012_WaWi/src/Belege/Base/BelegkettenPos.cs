@@ -213,8 +213,13 @@ public class BelegkettenPos
         {
             // Rethrows the exception with its original stack trace, so the return false after it
             // is never reached.
+            transaction.Rollback();
             ExceptionDispatchInfo.Capture(ex).Throw();
             return false;
+        }
+        finally
+        {
+            transaction.Dispose();
         }
     }
 }
