@@ -362,7 +362,7 @@ namespace WaWi.Belege.Base
                             @"SELECT SUM(fpMenge) 
 FROM einkaufartikelpositionen ep
 " +
-                            $"WHERE VorgaengerPositionID = {VorgängerPositionID} AND ep.EinkaufArtikelPositionenID <>{VorgängerPositionID}";
+                            $"WHERE VorgaengerPositionID = {VorgängerPositionID} AND ep.EinkaufArtikelPositionenID <>{ID}";
 
                                 decimal nurNochLoeschen;
 
