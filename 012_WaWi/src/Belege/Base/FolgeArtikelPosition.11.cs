@@ -586,7 +586,7 @@ namespace WaWi.Belege.Base {
                         var gebindezuordnungen = GebindeBestellungArtikelObjektZuordnung.GetZugeordneteArtikelZuordnungen(vorgängervkdienstleistung.BestellungGebindeObjektID, DatabaseLibrary.DbConnection.Current);
                         foreach (var gebindezuordnung in gebindezuordnungen) {
                             foreach (var artikelObjektInKonsignation in VorgängerVerkaufArtikelPosition.EinzelObjekte) {
-                                if (gebindezuordnung.BestellungGebindeObjektID == vorgängervkdienstleistung.BestellungGebindeObjektID && artikelObjektInKonsignation.BestellungArtikelObjektID == obj.VorgängerObjekt.BestellungArtikelObjektID) {
+                                if (gebindezuordnung.BestellungGebindeObjektID == vorgängervkdienstleistung.BestellungGebindeObjektID && gebindezuordnung.BestellungArtikelObjektID == artikelObjektInKonsignation.BestellungArtikelObjektID && artikelObjektInKonsignation.BestellungArtikelObjektID == obj.VorgängerObjekt.BestellungArtikelObjektID) {
                                     var gefundeneVorgängerGebindeklss = einkaufdienstleistungObj as FolgePositionsObjekt;
                                     var gefundeneVorgängerArtikelKlss = obj as FolgePositionsObjekt;
                                     new GebindeEinkaufArtikelObjektZuordnung() {
