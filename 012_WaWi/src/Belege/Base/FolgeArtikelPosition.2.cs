@@ -284,7 +284,7 @@ namespace WaWi.Belege.Base
             // invoiced or the new document is a return order. In every other case it starts at
             // zero.
             inRechnung = (QuellPos.InRechnung == QuellPos.Menge || WindowsControlLibrary.Belege.BelegTypen.IstRetoureauftrag(PositionsBelegTyp)) ?
-                         menge :
+                         Menge :
                          0.0M;
 
             // Cancellation documents (except for GAEB documents), consumption documents and pro
@@ -561,7 +561,7 @@ namespace WaWi.Belege.Base
             // The source storage follows the direction of the quantity. For aftermarket delivery
             // notes the zero quantity goes the other way than for all other types.
             if (PositionsBelegTyp == BelegTyp.Belegtyp_Aftermarketlieferschein)
-                ausgangslager = (menge <= 0) ? QuellPos.Ausgangslager : QuellPos.ZielLager;
+                ausgangslager = (menge <= 0) ? QuellPos.ZielLager : QuellPos.Ausgangslager;
             else
                 ausgangslager = (menge >= 0) ? QuellPos.Ausgangslager : QuellPos.ZielLager;
 #endregion
