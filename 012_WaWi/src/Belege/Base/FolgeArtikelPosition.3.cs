@@ -365,12 +365,12 @@ namespace WaWi.Belege.Base
 		{
 			get
 			{
-				// Lazy reload for a position whose document reference was lost. The order line's
-				// controller is used if it has one, otherwise the document is loaded standalone.
+				// Lazy reload for a position whose document reference was lost. The order line
+				// cannot be reached without a document, so the document is loaded standalone.
 				if (null == beleg)
 				{
 					Trace.WriteLine("FolgeArtikelPosition.Beleg == null !!!", "><<°>");
-					IBeleg hauptBeleg = BestellungsPosition.Beleg;
+					IBeleg hauptBeleg = null;
 					if (null == hauptBeleg || null == hauptBeleg.Belegcontroller)
 					{
 						beleg = BelegController.BelegLaden(belegID, false);
