@@ -865,11 +865,10 @@ namespace WaWi.Belege.Base
         /// <inheritdoc/>
         public virtual string FLNotiz
         {
-            // Same override pattern as the language variants, but VorgängerPosition is
-            // dereferenced without a null check, so a missing predecessor throws here. KurzText
-            // and LangText behave the same way.
-            get { return (flnotiz ?? VorgängerPosition.FLNotiz); }
-            set { flnotiz = value == VorgängerPosition.FLNotiz ? null : value; }
+            // Same override pattern as the language variants, so a missing predecessor gives
+            // null here. KurzText and LangText behave the same way.
+            get { return (flnotiz ?? VorgängerPosition?.FLNotiz); }
+            set { flnotiz = value == VorgängerPosition?.FLNotiz ? null : value; }
         }
 
         /// <inheritdoc/>
@@ -896,8 +895,8 @@ namespace WaWi.Belege.Base
         /// <inheritdoc/>
         public virtual string KurzText
         {
-            get { return (kurzText ?? VorgängerPosition.KurzText); }
-            set { kurzText = value == VorgängerPosition.KurzText ? null : value; }
+            get { return (kurzText ?? VorgängerPosition?.KurzText); }
+            set { kurzText = value == VorgängerPosition?.KurzText ? null : value; }
         }
 
         /// <inheritdoc/>
@@ -910,8 +909,8 @@ namespace WaWi.Belege.Base
         /// <inheritdoc/>
         public virtual string LangText
         {
-            get { return (langText ?? VorgängerPosition.LangText); }
-            set { langText = (value == VorgängerPosition.LangText) ? null : value; }
+            get { return (langText ?? VorgängerPosition?.LangText); }
+            set { langText = (value == VorgängerPosition?.LangText) ? null : value; }
         }
 
         /// <inheritdoc/>
