@@ -53,9 +53,9 @@ namespace WaWi.Belege.Base
 				// Verknüpfte Folgeposition im selben Beleg mitlöschen
 				if (VerknuepfteFolgeArtikelPosition != null)
 				{
-					foreach (FolgeArtikelPosition ap in beleg.ArtikelPositionen)
+					foreach (IArtikelPosition iapVerknüpft in beleg.ArtikelPositionen)
 					{
-						if (ap.ID == VerknuepfteFolgeArtikelPosition.ID)
+						if (iapVerknüpft is FolgeArtikelPosition ap && ap.ID == VerknuepfteFolgeArtikelPosition.ID)
 						{
 							// A recursive delete that runs in the same transaction. The break is
 							// needed because the delete changes ArtikelPositionen while it is
@@ -255,9 +255,9 @@ namespace WaWi.Belege.Base
 
 					best.KomplettPrüfung();
 
-					IBeleg vgpos = vorgängerPosition.Beleg;
+					IBeleg vgpos = vorgängerPosition?.Beleg;
 
-					if (best.ID != vgpos.ID)
+					if (vgpos != null && best.ID != vgpos.ID)
 					{
 						vgpos.KomplettPrüfung();
 					}
@@ -514,7 +514,7 @@ namespace WaWi.Belege.Base
 
 			// Booking waits until the predecessor has booked its target warehouse. The user is
 			// told, and nothing is booked.
-			if (BestellungsPosition.Bestandsführung && !VorgängerPosition.Lagerbebucht && VorgängerPosition.ZielLager != null)
+			if (BestellungsPosition.Bestandsführung && VorgängerPosition != null && !VorgängerPosition.Lagerbebucht && VorgängerPosition.ZielLager != null)
 			{
 				VerweisManager.SendMessage(
 					Sprachtools.Translate(
