@@ -24,8 +24,8 @@ namespace WaWi.Belege.Base
         public decimal GesamtpreisSchlussrechnung;
         public decimal GesamtpreisNetto;
         /// <summary>
-        /// Reads the negated net total; the setter stores the value as given, without negating, so
-        /// writing and then reading back does not return the same value.
+        /// Reads the negated net total; the setter negates the given value before storing it, so
+        /// writing and then reading back returns the same value.
         /// </summary>
         public decimal GesamtpreisNettoNegativ
         {
@@ -35,7 +35,7 @@ namespace WaWi.Belege.Base
             }
             set
             {
-                GesamtpreisNetto = value;
+                GesamtpreisNetto = value * -1;
             }
         }
         public decimal gesamtpreisNettoGaeb;
