@@ -92,14 +92,14 @@ namespace WaWi.Belege.Base
                             // Text positions without a number sort under their main position: "-1"
                             // places them before the main position's first subpart, and
                             // BelegPosition keeps their order. Example: main "3" gives "3.-1.7".
-                            sA = pTextPos.GaebHauptPosNr + ".-1." + A.BelegPosition.ToString();
+                            sA = (pTextPos.GaebHauptPosNr ?? "").Replace('-', '±') + ".-1." + A.BelegPosition.ToString();
                         }
                         else
                         {
                             // Other unnumbered positions sort with their main position, or with
                             // themselves when none is set.
                             IPosition pHauptPos = A.GaebHauptPos ?? A;
-                            sA = pHauptPos.BelegPositionsNummerAlternativ + ".-1." + pHauptPos.BelegPosition.ToString();
+                            sA = pHauptPos.BelegPositionsNummerAlternativ.Replace('-', '±') + ".-1." + pHauptPos.BelegPosition.ToString();
                         }
                         break;
                     }
@@ -113,12 +113,12 @@ namespace WaWi.Belege.Base
 
                         if (pTextPos != null)
                         {
-                            sB = pTextPos.GaebHauptPosNr + ".-1." + B.BelegPosition.ToString();
+                            sB = (pTextPos.GaebHauptPosNr ?? "").Replace('-', '±') + ".-1." + B.BelegPosition.ToString();
                         }
                         else
                         {
                             IPosition pHauptPos = B.GaebHauptPos ?? B;
-                            sB = pHauptPos.BelegPositionsNummerAlternativ + ".-1." + pHauptPos.BelegPosition.ToString();
+                            sB = pHauptPos.BelegPositionsNummerAlternativ.Replace('-', '±') + ".-1." + pHauptPos.BelegPosition.ToString();
                         }
                         break;
                     }
