@@ -348,7 +348,11 @@ namespace WaWi.Belege.Base
         /// <param name="predicate">zurück geben, ob eine Position zu löschen ist</param>
         public void RemoveWhere(Predicate<IPosition> predicate)
         {
-            positionen.RemoveAll(predicate);
+            if (artPosCollBase is null)
+                positionen.RemoveAll(predicate);
+            else
+                foreach (var pos in positionen.FindAll(predicate))
+                    Remove(pos);
         }
 
 
@@ -1098,7 +1102,8 @@ namespace WaWi.Belege.Base
                     {
                         if (dictArtPositionen_B.TryGetValue(ID, out var bpos))
                         {
-                            dictArtPositionen_B[Item.ID] = bpos;
+                            dictArtPositionen_B.Remove(ID);
+                            dictArtPositionen_B[Item.ID] = (BasisArtikelPosition)Item;
                             artpos = bpos;
                         }
 
@@ -1109,7 +1114,8 @@ namespace WaWi.Belege.Base
                     {
                         if (dictArtPositionen_F.TryGetValue(ID, out var fpos))
                         {
-                            dictArtPositionen_F[Item.ID] = fpos;
+                            dictArtPositionen_F.Remove(ID);
+                            dictArtPositionen_F[Item.ID] = (FolgeArtikelPosition)Item;
                             artpos = fpos;
                         }
 
@@ -1120,7 +1126,8 @@ namespace WaWi.Belege.Base
                     {
                         if (dictArtPositionen_X.TryGetValue(ID, out var xpos))
                         {
-                            dictArtPositionen_X[Item.ID] = xpos;
+                            dictArtPositionen_X.Remove(ID);
+                            dictArtPositionen_X[Item.ID] = (Artikel_aus_DB)Item;
                             artpos = xpos;
                         }
 
@@ -1152,6 +1159,11 @@ namespace WaWi.Belege.Base
         public PosViewCollection(IBeleg Beleg) : base(Beleg) { return; }
 
         public PosViewCollection(IBeleg Beleg, out ArtikelPositionsCollection Artikelpositionen) : base(Beleg, out Artikelpositionen) { return; }
+
+        /// <summary>
+        /// Gibt die Anzahl der Positionen in der gefilterten Ansicht zurück.
+        /// </summary>
+        public new int Count => positionen.FindAll(PosViewCollectionEx.FindAll_Super).Count;
 
         /// <summary>
         /// Gibt die gewünschte Position zurück.
@@ -1243,7 +1255,7 @@ namespace WaWi.Belege.Base
 
 
 
-        public void Add(IPosition Item) => liste.Add(Item);
+        public void Add(IPosition Item) => collection.Add(Item);
         public int IndexOf(IPosition Item) => this.liste.IndexOf(Item);
         public void Insert(int Index, IPosition Item)
         {
@@ -1255,9 +1267,7 @@ namespace WaWi.Belege.Base
         {
             if (this.liste.Contains(Item))
             {
-                this.liste.Remove(Item);
-                this.liste.Insert(Index, Item);
-                return true;
+                return this.collection.MoveTo(Item, Index);
             }
 
             return false;
