@@ -2341,7 +2341,7 @@ namespace WaWi.Belege.Base
 
         public override bool Vorgangabgeschlossen()
         {
-            return First_B();
+            return First?.Vorgangabgeschlossen() ?? false;
         }
 
         #endregion Public-Methoden
