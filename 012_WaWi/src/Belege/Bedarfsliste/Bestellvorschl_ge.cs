@@ -160,12 +160,12 @@ namespace WaWi.Belege.Bedarfsliste
                         else
                         {
                             // An entry that has a real place takes precedence over one that only
-                            // fell back to the standard store. The article's inner map is rebuilt
-                            // holding just this entry.
+                            // fell back to the standard store. The entry for this place is
+                            // replaced by this entry.
                             if (einkaufsvorschlägeVarianten2[id][LagerplatzID].LeeresLager && !ekv.LeeresLager)
                             {
-                                einkaufsvorschlägeVarianten2.Remove(id);
-                                einkaufsvorschlägeVarianten2.Add(id, new ZDictionary<int, Einkaufsvorschlag>() { { LagerplatzID, ekv } });
+                                einkaufsvorschlägeVarianten2[id].Remove(LagerplatzID);
+                                einkaufsvorschlägeVarianten2[id].Add(LagerplatzID, ekv);
                             }
                         }
                     }
@@ -192,6 +192,9 @@ namespace WaWi.Belege.Bedarfsliste
                     // With splitting off, all places share key -1, so stock, minimum, maximum and
                     // norm are summed over every place. Example: places with stock 4 and 6 give a
                     // stock of 10.
+                    bool ersteZeile = ekv.ExtendedLagerInfos.Count == 0;
+                    decimal bestelltVorher = ersteZeile ? 0 : ekv.Bestellt;
+                    decimal verfügtVorher = ersteZeile ? 0 : ekv.Verfügt;
                     ekv.Bestand += lagerART.Bestand;
                     ekv.MinBestand += lagerART.Min;
                     ekv.MaxBestand += lagerART.Max;
@@ -243,13 +246,14 @@ namespace WaWi.Belege.Bedarfsliste
                                     (lagersplitten && ((e.Lager == null && ekv.Lager == null) ||
                                                         (e.Lager != null && ekv.Lager != null && e.Lager.ID == ekv.Lager.ID))))
                                 {
-                                    e.Bestellt += ekv.Bestellt;
-                                    e.Verfügt += ekv.Verfügt;
-                                    e.Reserviert += ekv.Reserviert;
-                                    e.Bestand += ekv.Bestand;
-                                    e.MinBestand += ekv.MinBestand;
-                                    e.MaxBestand += ekv.MaxBestand;
-                                    e.NormBestand += ekv.NormBestand;
+                                    e.Bestellt += ekv.Bestellt - bestelltVorher;
+                                    e.Verfügt += ekv.Verfügt - verfügtVorher;
+                                    if (ersteZeile)
+                                        e.Reserviert += ekv.Reserviert;
+                                    e.Bestand += lagerART.Bestand;
+                                    e.MinBestand += lagerART.Min;
+                                    e.MaxBestand += lagerART.Max;
+                                    e.NormBestand += lagerART.Norm;
                                     e.ExtendedLagerInfos.Add(lagerART);
                                 }
                             }
@@ -364,7 +368,7 @@ namespace WaWi.Belege.Bedarfsliste
                   joinStr1 +
                   "JOIN stklst_positionen sp1 ON sp1.StuecklistenID=p.StuecklisteID AND sp1.Art=" + (int)PositionsTyp.Produktionsartikel +
                   " JOIN stklst_positionen sp2 ON sp2.StuecklistenID=sp1.artikelID AND sp2.Art=" + (int)PositionsTyp.Zusatzposition +
-                  " JOIN einkauffaktor ekf ON ekf.EkFaktorID=sp2.EkFaktorID " + joinStr3 + " AND IFNULL(sp1.ArtikelID,0)=0";
+                  " JOIN einkauffaktor ekf ON ekf.EkFaktorID=sp2.EkFaktorID " + joinStr3 + " AND IFNULL(sp2.ArtikelID,0)=0";
             if (suchstring != "")
                 selStr += " AND " + SucheToolkit.GetSuchString(new string[] { "sp2.aArtikelnummer", "sp2.aBezeichnung" }, suchstring);
             // Coupling rows link an order position to the purchase order position placed for it.
@@ -390,13 +394,14 @@ namespace WaWi.Belege.Bedarfsliste
                     string BE_BAP_Str = BE_BAP.ToString();
                     int NormalID = -1;
                     int PermanentID = -1;
-                    decimal AU_Menge = Koppler.GetDecimal("auMenge") - (decimal)Bedarfsliste["Abrufmenge"];
+                    decimal AU_Menge = Koppler.GetDecimal("auMenge");
                     decimal BE_Menge = Koppler.GetDecimal("beMenge");
                     // A coupling only takes effect when the order position is among the loaded
                     // rows.
                     if (Bedarfsliste.Locate("BapID", AU_BAP_Str))
                     {
                         NormalID = Bedarfsliste.Cursor;
+                        AU_Menge -= (decimal)Bedarfsliste["Abrufmenge"];
                         // Both positions are loaded, so the order quantity is reduced by what has
                         // already been ordered for it.
                         if (Bedarfsliste.Locate("BapID", BE_BAP_Str))
@@ -485,6 +490,8 @@ namespace WaWi.Belege.Bedarfsliste
                     {
                         einkaufsvorschlag = new Einkaufsvorschlag(false, lagersplitten);
                         einkaufsvorschlag.ArtikelBedarfsAlgorithmus = this.ArtikelBedarfsAlgorithmus;
+                        if (bestellnummer != "*")
+                            DirektArtikel.Add(new HashKeyGenerator(new HashKeyGenerator(new HashKeyGenerator(bez1, bez2), e.Kategorie), LieferantID), einkaufsvorschlag);
                         Ergebnisliste.Add(einkaufsvorschlag);
                     }
                 }
@@ -1062,7 +1069,7 @@ namespace WaWi.Belege.Bedarfsliste
             sqlVerknüpft += " FROM bedarfsliste b JOIN varianten v ON v.VariantenID=b.VariantenID JOIN basisartikel ba ON ba.BasisartikelID=v.BasisartikelID {0} " +
                             "LEFT JOIN fremdleistung fl ON fl.einkaufvorschlagid=b.bedarfslisteid";
             sqlLieferant += " FROM bedarfsliste b " +
-                            "LEFT JOIN lieferantenartikelstamm lak ON lak.LieferantenArtikelstammID=b.LieferantenArtikelstammID " +
+                            "LEFT JOIN lieferantenartikelstamm lak ON lak.LieferantenArtikelstammID=b.LieferantenArtikelstammID {0} " +
                             "LEFT JOIN fremdleistung fl ON fl.einkaufvorschlagid=b.bedarfslisteid";
             sqlFremd += " FROM bedarfsliste b " +
                             "LEFT JOIN fremdleistung fl ON fl.einkaufvorschlagid=b.bedarfslisteid " +
@@ -1098,7 +1105,7 @@ namespace WaWi.Belege.Bedarfsliste
                 sqlVerknüpft = string.Format(sqlVerknüpft, " JOIN ArtikelKategorienzuordnung agz ON v.BasisArtikelID=agz.BasisArtikelID JOIN Kategorien ka ON agz.KategorienID=ka.KategorienID",
                                             " ka.lft>=" + artikelkategorie.Left.ToString() + " AND ka.rgt<=" + artikelkategorie.Right.ToString() + " AND ka.root =" + artikelkategorie.KategorieTyp.ID.ToString());
 
-                sqlLieferant = string.Format(sqlVerknüpft, " JOIN lieferantenartikelkategorienzuordnung lgz ON lak.LieferantenArtikelstammID=lgz.LieferantenArtikelstammID JOIN Kategorien ka ON lgz.KategorienID=ka.KategorienID",
+                sqlLieferant = string.Format(sqlLieferant, " JOIN lieferantenartikelkategorienzuordnung lgz ON lak.LieferantenArtikelstammID=lgz.LieferantenArtikelstammID JOIN Kategorien ka ON lgz.KategorienID=ka.KategorienID",
                                             " ka.lft>=" + artikelkategorie.Left.ToString() + " AND ka.rgt<=" + artikelkategorie.Right.ToString() + " AND ka.root =" + artikelkategorie.KategorieTyp.ID.ToString());
             }
             else
