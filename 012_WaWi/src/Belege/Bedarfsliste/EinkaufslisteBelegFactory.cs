@@ -403,6 +403,7 @@ namespace WaWi.Belege.Bedarfsliste
 				foreach (int lieferantsid in LieferantenZuordnung.Keys)
 				{
 					BelegBase beleg = null;
+					fehler = false;
 					// One controller is shared for all suppliers and cleared for each one, so
 					// documents from the previous supplier are not carried over.
 					bc.Clear();
@@ -495,9 +496,9 @@ namespace WaWi.Belege.Bedarfsliste
 									// External work orders are sent to the production module by
 									// reflection; an empty message means success.
 									string meldung = (string)ObjectSupport.InvokeStaticMethod(Dlls.Daten_Pps, "PPS.Fertigungsaufträge.Fremdleistung.FremdleistungController", "BestellungAuslösenAusWawi", new object[] { Vorschlag, beleg });
-									// needSave reflects only the last proposal handled this way,
-									// so a failing one after a success clears it.
-									needSave = meldung == "";
+									// needSave stays set once any proposal handled this way
+									// succeeds.
+									needSave = needSave || meldung == "";
 									if (meldung != "")
 									{
 										Sammeltext += meldung + "\r\n";
