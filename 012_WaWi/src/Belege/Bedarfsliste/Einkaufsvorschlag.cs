@@ -1015,6 +1015,7 @@ namespace WaWi.Belege.Bedarfsliste
                 return;
             }
 
+            bool eingefügt = false;
             try
             {
                 dbConn.BeginTransaction_OBSOLETE();
@@ -1024,6 +1025,7 @@ namespace WaWi.Belege.Bedarfsliste
                 {
                     Insert();
                     isnew = false;
+                    eingefügt = true;
                 }
 
                 var parameters = new ParameterArray(new Parameter("LieferantenartikelstammID", Lieferantenartikel),
@@ -1059,8 +1061,12 @@ namespace WaWi.Belege.Bedarfsliste
             catch (Exception)
             {
                 // Any failure rolls back the whole transaction, including a fresh insert, and the
-                // exception is then rethrown. In that case isnew has already been set to false.
+                // exception is then rethrown. A rolled-back insert marks the position as new again.
                 dbConn.Rollback_OBSOLETE();
+                if (eingefügt)
+                {
+                    isnew = true;
+                }
                 throw;
             }
         }
