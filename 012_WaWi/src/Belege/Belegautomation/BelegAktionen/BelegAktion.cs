@@ -101,7 +101,7 @@ namespace WaWi.Belege.Belegautomation.BelegAktionen
             }
             else
             {
-                dbConn.DeleteMultipleRows("belegaktiontrigger", $"BelegAktionsID = {ID}");
+                dbConn.DeleteMultipleRows("belegaktiontrigger", $"BelegAktionID = {ID}");
             }
             var effektSerializer = new XmlSerializer(typeof(BelegAktionEffekt));
             if (Effekte.Count > 0)
@@ -121,7 +121,7 @@ namespace WaWi.Belege.Belegautomation.BelegAktionen
             }
             else
             {
-                dbConn.DeleteMultipleRows("belegaktioneffekte", $"BelegAktionsID = {ID}");
+                dbConn.DeleteMultipleRows("belegaktioneffekte", $"BelegAktionID = {ID}");
             }
 
 
