@@ -145,10 +145,10 @@ namespace WaWi.Belege.Belegautomation
 						// Step width is menge*ep/gp, which is 1 when gp equals menge*ep. Example:
 						// menge 10, invoiced 4, ep 2.50, gp 25 gives step 1 and offen 6, so ep is
 						// added six times = 15. A fractional offen rounds up by whole steps: offen
-						// 2.5 adds ep three times. gp must not be 0 here, since decimal division
-						// by zero throws.
-						decimal einzelpreisanzahl = ((menge*ep)/gp);
-						for(decimal x=0; x<offen; x+=einzelpreisanzahl)
+						// 2.5 adds ep three times. With gp or ep at 0 nothing is added for the
+						// position.
+						decimal einzelpreisanzahl = (gp != 0 ? ((menge*ep)/gp) : 0);
+						for(decimal x=0; einzelpreisanzahl != 0 && x<offen; x+=einzelpreisanzahl)
 						{
 							betrag += ep;
 						}
