@@ -113,13 +113,13 @@ namespace WaWi.Belege.GAEB
                         return;
                     }
                 }
-                // Every item line, Bedarfspositionen included, must find its alternative position
+                // Every item line except a Bedarfsposition must find its alternative position
                 // number among the price keys, so a count match with foreign numbers still aborts
                 // before any price is assigned.
                 foreach (var aPos in bPosCol)
                 {
                     decimal dummy;
-                    if (!matchPos.TryGetValue(aPos.BelegPositionsNummerAlternativ, out dummy))
+                    if (!matchPos.TryGetValue(aPos.BelegPositionsNummerAlternativ, out dummy) && !aPos.IsBedarfsposition)
                     {
                         VerweisManager.SendMessage(Sprachtools.Translate("Ein oder mehrere Positionsnummern aus der Preisdatei" +
                             " stimmen nicht mit den Positionsnummern der Artikelpositionen überein"),
