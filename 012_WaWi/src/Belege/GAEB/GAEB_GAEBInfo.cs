@@ -37,6 +37,7 @@ namespace WaWi.Belege.GAEB {
                         // node is another start element, the do-loop handles it here instead of
                         // losing it to the next RD.Read().
                         if (RD.IsEmptyElement == false) Level++;
+                        weiter = false;
 
                         if (RD.Name == "Version") {
                             Info.Version = RD.ReadString();
