@@ -516,7 +516,7 @@ namespace WaWi.Belege.GAEB
 
         [System.Xml.Serialization.XmlChoiceIdentifier("ItemChoiceType")]
         [System.Xml.Serialization.XmlElementAttribute("Remark", typeof(Remark))]
-        [System.Xml.Serialization.XmlElementAttribute("PerfDescr", typeof(BeschreibungAusführung))]
+        [System.Xml.Serialization.XmlElementAttribute("PerfDescr", typeof(Ausführungsbeschreibung))]
         [System.Xml.Serialization.XmlElementAttribute("Item", typeof(Item2))]
         [System.Xml.Serialization.XmlElementAttribute("MarkupItem", typeof(MarkupItem))]
         [System.Xml.Serialization.XmlElementAttribute("MastAgrItems", typeof(RahmenvertragItem))]
@@ -573,8 +573,8 @@ namespace WaWi.Belege.GAEB
     }
 
     /// <summary>
-    /// Adds CtlgAssign to the base description; used where a PerfDescr element is read, both in
-    /// Itemlist and in Ausführungsbeschreibung.
+    /// Adds CtlgAssign to the base description; used as the Description of
+    /// Ausführungsbeschreibung, into which a PerfDescr element is read.
     /// </summary>
     public class BeschreibungAusführung : Beschreibung {
         [System.Xml.Serialization.XmlElementAttribute("CtlgAssign")]
