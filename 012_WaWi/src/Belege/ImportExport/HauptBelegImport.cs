@@ -766,9 +766,12 @@ namespace WaWi.Belege.ImportExport
                 this.zielBeleg.ZeichnungsnummerVorgabe = this.belegXML.eZeichnungsnummerVorgabe;
                 this.zielBeleg.IstFremdwährung = !(this.zielBeleg.Währung.ID == Mandant.Current.Währung.ID);
 
-                // The indexer throws KeyNotFoundException when the weight unit from the file was
-                // not resolved while loading the units.
-                this.zielBeleg.Gesamtgewicht = new WertEinheit(this.belegXML.fpGesamtgewicht, this.listEinheitenNachImportIDs[this.belegXML.fpGesamtgewichtWE]);
+                // The total weight is only taken over when the weight unit from the file was
+                // resolved while loading the units.
+                if (this.listEinheitenNachImportIDs.ContainsKey(this.belegXML.fpGesamtgewichtWE))
+                {
+                    this.zielBeleg.Gesamtgewicht = new WertEinheit(this.belegXML.fpGesamtgewicht, this.listEinheitenNachImportIDs[this.belegXML.fpGesamtgewichtWE]);
+                }
                 this.zielBeleg.TypSchlüssel = this.belegXML.eTypSchluessel;
 
                 // Positionen
