@@ -170,12 +170,13 @@ namespace WaWi.Belege.Kommissionierlisten
                 {
                     //Vgl mit jeder Position
                     //wenn noch nicht in Liste dann hinzufügen
+                    treffer2 = true;
                     foreach (int liefanid in liefanidlist)
                     {
                         // treffer stays true only while the list is still empty, so the first
-                        // position's address is always added. treffer2 is never reset to true per
-                        // position, so once any match occurs, later positions without a match are
-                        // not added.
+                        // position's address is always added. treffer2 is reset to true per
+                        // position and set to false when the position matches an address already
+                        // in the list.
                         treffer = false;
                         Lieferanschrift liefan = null;
                         if (liefanid != position.LiefAnschrID)
@@ -644,8 +645,9 @@ namespace WaWi.Belege.Kommissionierlisten
 
         /// <summary>
         /// Picks the checked position with the latest date among those with a delivery quantity
-        /// above zero. The first position in the list is always taken as the starting value, even
-        /// if its quantity is zero. Returns null when no checked position matches.
+        /// above zero. The first position in the list is taken as the starting value; if its
+        /// quantity is zero, any position with a quantity above zero replaces it. Returns null when
+        /// no checked position matches.
         /// </summary>
         private KommissionierlistenPosition MaxLieferterminMitLiefermenge(int ArtikelID, int LiefanschrID)
         {
@@ -659,7 +661,7 @@ namespace WaWi.Belege.Kommissionierlisten
                     continue;
                 }
 
-                if (position.Termin > koli.Termin && position.Liefermenge > 0)
+                if (position.Liefermenge > 0 && (koli.Liefermenge <= 0 || position.Termin > koli.Termin))
                 {
                     koli = position;
                 }
@@ -1180,6 +1182,7 @@ namespace WaWi.Belege.Kommissionierlisten
             //Fälligkeit berechnen
             verkbeleg.FälligkeitsDatumBerechnen();
             //LieferscheinPositionsÜberführung durchführen
+            Dictionary<KommissionierlistenPosition, decimal> überführt = new Dictionary<KommissionierlistenPosition, decimal>();
 
             foreach (KommissionierlistenPosition position in CheckedPositions.Values)
             {
@@ -1198,6 +1201,7 @@ namespace WaWi.Belege.Kommissionierlisten
                         // positions that were not yet transferred untouched.
                         verkbeleg.ArtikelPositionsÜberführung(bap, position.Liefermenge);
                         //Menge wurde überführt, liefermenge auf 0 setzen
+                        überführt[position] = position.Liefermenge;
                         position.Liefermenge = 0.000m;
                     }
                     catch (Artikel.Lagerverwaltung.LagerbestandWirdNegativException)
@@ -1206,6 +1210,10 @@ namespace WaWi.Belege.Kommissionierlisten
                         if (AbortMessage != string.Empty) AbortMessage += "#";
                         AbortMessage += Sprachtools.Translate("Der Lagerbestand des Artikels '{0}' ({1}) darf nicht unter Null gehen.", new object[] { bap.Artikel.Bezeichnung, bap.Artikel.Artikelnummer });
                         AbortMessage += Sprachtools.Translate("Lagerbestand droht negativ zu werden.");
+                        foreach (KeyValuePair<KommissionierlistenPosition, decimal> eintrag in überführt)
+                        {
+                            eintrag.Key.Liefermenge = eintrag.Value;
+                        }
                         dbConn.Rollback_OBSOLETE();
                         return null;
                     }
