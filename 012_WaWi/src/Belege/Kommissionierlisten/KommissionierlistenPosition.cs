@@ -323,6 +323,9 @@ namespace WaWi.Belege.Kommissionierlisten
     /// </summary>
     public void LeaveEditMode()
     {
+      if (this.Artikelposition == null)
+        return;
+
       int hbBelegID = this.Artikelposition.BelegID;
 
       if (!this.kommissionierliste.BelegpositionChecked(hbBelegID))
