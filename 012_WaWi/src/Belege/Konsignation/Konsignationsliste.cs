@@ -946,6 +946,7 @@ namespace WaWi.Belege.Konsignation
             IBeleg neuerBeleg = null;
 			Boolean mwStUmgestellt = false;
 			IBeleg[] KonvertButtons = new IBeleg[1];
+			Boolean übernommen = false;
 
 			IBeleg BEw = null;
 			try
@@ -996,6 +997,7 @@ namespace WaWi.Belege.Konsignation
                                                                             gesamtMwStumstellung, fibuParam);
 
                 
+                Dictionary<KonsignationslistenPosition, decimal> abgerufen = new Dictionary<KonsignationslistenPosition, decimal>();
                 foreach (KonsignationslistenPosition position in CheckedPositions.Values)
                 {
                     aktPosition = position;
@@ -1008,6 +1010,7 @@ namespace WaWi.Belege.Konsignation
                             neuerBeleg.ArtikelPositionsÜberführung(offeneAufträgePosition, position.Abrufmenge);
                             // The call-off quantity is set to zero only after a successful
                             // transfer, so a second run does not transfer the same quantity again.
+                            abgerufen[position] = position.Abrufmenge;
                             position.Abrufmenge = 0;
                         }
                         catch (LagerbestandWirdNegativException)
@@ -1024,12 +1027,17 @@ namespace WaWi.Belege.Konsignation
                                 "Der Lagerbestand des Artikels '{0}' ({1}) darf nicht unter Null gehen.#",
                                 offeneAufträgePosition.Artikel.Bezeichnung, offeneAufträgePosition.Artikel.Artikelnummer);
                             abortMessage += Sprachtools.Translate("Lagerbestand droht negativ zu werden");
+                            foreach (KeyValuePair<KonsignationslistenPosition, decimal> eintrag in abgerufen)
+                            {
+                                eintrag.Key.Abrufmenge = eintrag.Value;
+                            }
                             dbConn.Rollback_OBSOLETE();
                             return null;
                         }
                     }
                 }
                 dbConn.Commit_OBSOLETE();
+                übernommen = true;
             }
 			catch (Exception e)
 			{
@@ -1056,10 +1064,16 @@ namespace WaWi.Belege.Konsignation
 						BEw.LeaveEditmode();
 					}
 				}
-                // This runs on every exit from the try block, including the early return after a
-                // rollback and a rethrown exception.
-                neuerBeleg.Save();
-				neuerBeleg.LeaveEditmode();
+                // The document is saved only after a successful commit. Edit mode is left on
+                // every exit from the try block, including a rollback and a rethrown exception.
+                if (übernommen)
+                {
+                    neuerBeleg.Save();
+                }
+                if (neuerBeleg != null)
+                {
+				    neuerBeleg.LeaveEditmode();
+                }
 			}
             neuerBeleg.HauptBelege_KomplettPrüfung();
             return neuerBeleg;
@@ -1123,6 +1137,7 @@ namespace WaWi.Belege.Konsignation
             IBeleg neuerBeleg = null;
             Boolean mwStUmgestellt = false;
             IBeleg[] KonvertButtons = new IBeleg[1];
+            Boolean übernommen = false;
             IBeleg BEw = null;
             try
             {
@@ -1180,6 +1195,7 @@ namespace WaWi.Belege.Konsignation
                 mwStUmgestellt = Belegüberführung.Mehrwertsteueränderung(BEw, neuerBeleg, fibuBelegTypen,
                                                                             gesamtMwStumstellung, fibuParam);
 
+                Dictionary<KonsignationslistenPosition, decimal> abgerufen = new Dictionary<KonsignationslistenPosition, decimal>();
                 foreach (KonsignationslistenPosition position in CheckedPositions.Values)
                 {
                     aktPosition = position;
@@ -1221,6 +1237,7 @@ namespace WaWi.Belege.Konsignation
 
                             // The call-off quantity is set to zero only after a successful
                             // transfer, so a second run does not transfer the same quantity again.
+                            abgerufen[position] = position.Abrufmenge;
                             position.Abrufmenge = 0;
                         }
                         catch (LagerbestandWirdNegativException)
@@ -1236,12 +1253,17 @@ namespace WaWi.Belege.Konsignation
                                 "Der Lagerbestand des Artikels '{0}' ({1}) darf nicht unter Null gehen.#",
                                 lfsPosition.Artikel.Bezeichnung, lfsPosition.Artikel.Artikelnummer);
                             abortMessage += Sprachtools.Translate("Lagerbestand droht negativ zu werden");
+                            foreach (KeyValuePair<KonsignationslistenPosition, decimal> eintrag in abgerufen)
+                            {
+                                eintrag.Key.Abrufmenge = eintrag.Value;
+                            }
                             dbConn.Rollback_OBSOLETE();
                             return null;
                         }
                     }
                 }
                 dbConn.Commit_OBSOLETE();
+                übernommen = true;
             }
             catch (Exception e)
             {
@@ -1268,10 +1290,16 @@ namespace WaWi.Belege.Konsignation
                         BEw.LeaveEditmode();
                     }
                 }
-                // This runs on every exit from the try block, including the early return after a
-                // rollback and a rethrown exception.
-                neuerBeleg.Save();
-                neuerBeleg.LeaveEditmode();
+                // The document is saved only after a successful commit. Edit mode is left on
+                // every exit from the try block, including a rollback and a rethrown exception.
+                if (übernommen)
+                {
+                    neuerBeleg.Save();
+                }
+                if (neuerBeleg != null)
+                {
+                    neuerBeleg.LeaveEditmode();
+                }
             }
             neuerBeleg.HauptBelege_KomplettPrüfung();
             return neuerBeleg;
