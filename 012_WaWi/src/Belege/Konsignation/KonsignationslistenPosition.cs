@@ -350,6 +350,11 @@ namespace WaWi.Belege.Konsignation
 		/// </summary>
 		public void LeaveEditMode()
 		{
+			if( this.Artikelposition == null )
+			{
+				return;
+			}
+
 			if( this.Konsignationsliste.BelegpositionChecked( this.Artikelposition.BelegID ) )
 			{
 				// Dieser Beleg ist noch für andere Konsis ausgewählt
