@@ -178,7 +178,7 @@ namespace WaWi.Belege.Konsignation
                                     Verbrauchsobjekt.aktualisierenVerbrauchsmeldung(true);
                                     menge -= Verbrauchsobjekt.Menge;
                                 }
-                                else if (menge < Verbrauchsobjekt.Menge)
+                                else if (menge > 0 && menge < Verbrauchsobjekt.Menge)
                                 {
                                     Verbrauchsobjekt.Menge -= menge;
                                     Verbrauchsobjekt.aktualisierenMenge(Verbrauchsobjekt.Menge);
@@ -186,10 +186,8 @@ namespace WaWi.Belege.Konsignation
                                     // carries the moved quantity, and is marked as reported and
                                     // not deletable.
                                     new Verbrauchsobjekte(Verbrauchsobjekt) { Löschbar = false, Verbrauchsmeldungerstellt = true, Menge = menge }.speichern();
-                                    // Once the remainder is used up, every further record in the
-                                    // loop reaches neither branch with a positive quantity; menge
-                                    // 0 still satisfies the first condition, so later records are
-                                    // also marked as reported with nothing subtracted.
+                                    // Once the remainder is used up, every further record with a
+                                    // positive quantity reaches neither branch and stays as it is.
                                     menge = 0;
                                 }
                                 i++;
@@ -237,7 +235,7 @@ namespace WaWi.Belege.Konsignation
                                 Verbrauchsobjekt.aktualisierenVerbrauchsmeldung(true);
                                 menge -= Verbrauchsobjekt.Menge;
                             }
-                            else if (menge < Verbrauchsobjekt.Menge)
+                            else if (menge > 0 && menge < Verbrauchsobjekt.Menge)
                             {
                                 Verbrauchsobjekt.Menge -= menge;
                                 Verbrauchsobjekt.aktualisierenMenge(Verbrauchsobjekt.Menge);
