@@ -146,13 +146,18 @@ namespace WaWi.Belege.Serials
                 #region Sonderfall
 
                 // A single start number, or none at all, skips the copying from stock objects and
-                // is only used as the reference for counting up. Startnummern[0] is read without a
-                // null check.
+                // is only used as the reference for counting up. Startnummern[0] is only read when
+                // a start number is present.
                 if (Startnummern != null && Startnummern.Length > 1)
                 {
                     if (StücklistenLagerobjekt || (!StücklistenLagerobjekt && ((PositionsEinzelObjekt)Obj2).Position != null && ((PositionsEinzelObjekt)Obj2).Position.EinzelObjekte != null))
                     {
                         // Es sind einzelne Eintraege vorhanden, je der Eintrag ist schon individuell einem Eintrag in EO zugeordnet
+                        if (ErsteNummerAusgeben)
+                        {
+                            ErsteNummer = Startnummern[0];
+                            return null;
+                        }
 
                         //Bei Einkaufsbelegen immer auf dem 1. Index vorhandender Lagereinzel-Objekte beginnen
                         for (int i = 0; i < Startnummern.Length; i++) //nur wenn eigene Chargennummern im Eingabedialog eingegeben wurden, wird der Chargen-Generator verwendet
@@ -265,13 +270,13 @@ namespace WaWi.Belege.Serials
                             else
                             {
                                 //Nach der Stücklistenänderung dürfte es keine Wiederholungen der Serials mehr geben.
-                                ILagerObjekt lastSingleObject = null;
+                                ILagerObjekt lastSingleObject = (ILagerObjekt)Obj2;
                                 if (StücklistenPos.Count != 0)
                                 {
                                     lastSingleObject = StücklistenPos.LastObject();
                                 }
-                                // lastSingleObject stays null when StücklistenPos is empty, and
-                                // LagerplatzID is read from it straight away.
+                                // lastSingleObject keeps the template when StücklistenPos is empty,
+                                // and LagerplatzID is read from it straight away.
                                 Neu = StücklistenPos.New(lastSingleObject.LagerplatzID, StücklistenPos);
                             }
                             Neu.Menge = Menge;
@@ -412,7 +417,7 @@ namespace WaWi.Belege.Serials
                 }
                 else
                 {
-                    RefStart = Startnummern[0];
+                    RefStart = Startnummern != null && Startnummern.Length > 0 ? Startnummern[0] : "";
                 }
                 #endregion
 
@@ -486,9 +491,9 @@ namespace WaWi.Belege.Serials
                     SubtrahierendeMenge = Menge;
                     // The step is clamped to the range 0 to Menge, so a step larger than the whole
                     // quantity yields one object with the full quantity. With a negative Menge the
-                    // upper bound is below zero.
-                    SchrittweiteNichtZufielAbgezogen = FMath.Clamp(Schrittweite, 0, Menge);
-                    decimal restmenge = Menge > 0 ? -SchrittweiteNichtZufielAbgezogen: SchrittweiteNichtZufielAbgezogen;
+                    // absolute quantity bounds the step, which then carries the sign of Menge.
+                    SchrittweiteNichtZufielAbgezogen = Math.Sign(Menge) * FMath.Clamp(Schrittweite, 0, Math.Abs(Menge));
+                    decimal restmenge = -SchrittweiteNichtZufielAbgezogen;
 
                     bool ummerubernehmen = false;
                     do
@@ -565,7 +570,7 @@ namespace WaWi.Belege.Serials
                         }
                         else
                         {
-                            ILagerObjekt lastSingleObject = null;
+                            ILagerObjekt lastSingleObject = (ILagerObjekt)Obj2;
                             if (StücklistenPos.Count != 0)
                             {
                                 lastSingleObject = StücklistenPos.LastObject();
