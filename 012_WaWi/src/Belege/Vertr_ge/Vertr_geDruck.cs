@@ -42,6 +42,7 @@ namespace WaWi.Belege.Verträge
 			DataColumn geschäftspartnernum = vertraege.Columns.Add("GeschäftspartnerNummer", typeof(int));
 
 			DataRow vertrag = vertraege.NewRow();
+			vertrag[id] = this.vertrag.ID;
 			vertrag[vertragsnummer] = this.vertrag.Vertragsnummer;
 			vertrag[bezeichnung] = this.vertrag.Bezeichnung;
 			vertrag[notizen] = this.vertrag.Notizen;
@@ -79,6 +80,7 @@ namespace WaWi.Belege.Verträge
 				while (items.Read())
 				{
 					DataRow item = belege.NewRow();
+					item["VertragID"] = vertrag[id];
 					// Reader values are read as strings and stored in long and decimal columns.
 					// DataRow converts them on assignment and throws if the text does not parse.
 					item[nummern] = items.GetString(Fenvito.Dal.Schema.Tables.Einkaufbeleg.BelegNummer.ColumnName);
