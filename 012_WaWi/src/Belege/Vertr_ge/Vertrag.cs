@@ -395,8 +395,8 @@ namespace WaWi.Belege.Verträge
 				parameter[2] = new Parameter("aZusatzText", String.IsNullOrWhiteSpace(this.zusatzText) ? null : this.zusatzText);
 				parameter[3] = new Parameter("aBezeichnung", this.Bezeichnung);
 				parameter[4] = new Parameter("aBemerkungen", this.Notizen);
-				parameter[5] = new Parameter("VorlageBelegID", this.VorlageBeleg);
-				parameter[6] = new Parameter("HauptBelegID", this.HauptBeleg);
+				parameter[5] = new Parameter("VorlageBelegID", this.vorlageBeleg);
+				parameter[6] = new Parameter("HauptBelegID", this.hauptBeleg);
 				parameter[7] = new Parameter("dateStart", this.StartDatum);
 				parameter[8] = new Parameter("dateEnde", this.EndeDatum);
 				parameter[9] = new Parameter("dateKuendbarAb", this.KündbarAb);
@@ -1425,7 +1425,7 @@ namespace WaWi.Belege.Verträge
 			ZephirDataTable dtTextposBeginnNextPeriode = new ZephirDataTable(this.dbConn, "bestellungtextpositionen",
 				"SELECT BestellungTextPositionenID,aText FROM bestellungtextpositionen "
 				+ $"WHERE BestellungID={hauptBelegID} "
-				+ "ORDER BY VertragsPeriode DESC LIMIT 1", (ColumnDescriptor[])null, new string[] { "BestellungTextPositionenID" });
+				+ "ORDER BY VertragsPeriode DESC", (ColumnDescriptor[])null, new string[] { "BestellungTextPositionenID" });
 			dtTextposBeginnNextPeriode.First();
 			while (!dtTextposBeginnNextPeriode.EOF)
 			{
