@@ -284,10 +284,10 @@ namespace WaWi.Belege.WaWiEinrichtung
 			get
 			{
 				// An ID of 0 means no cost centre is set. Otherwise the object is loaded on first
-				// access and cached. Assigning a value does not change the ID field.
+				// access and cached. Assigning a value also updates the ID field.
 				return defaultKSTEK ?? (defaultKSTEKID == 0 ? null : defaultKSTEK = new Kostenstelle(User.Current, defaultKSTEKID));
 			}
-			set { defaultKSTEK = value; }
+			set { defaultKSTEK = value; defaultKSTEKID = (value == null ? 0 : value.ID); }
 		}
 
 		/// <summary>
@@ -299,7 +299,7 @@ namespace WaWi.Belege.WaWiEinrichtung
 			{
 				return defaultKSTVK ?? (defaultKSTVKID == 0 ? null : defaultKSTVK = new Kostenstelle(User.Current, defaultKSTVKID));
 			}
-			set { defaultKSTVK = value; }
+			set { defaultKSTVK = value; defaultKSTVKID = (value == null ? 0 : value.ID); }
 		}
 
 		/// <summary>
@@ -311,7 +311,7 @@ namespace WaWi.Belege.WaWiEinrichtung
 			{
 				return defaultKTREK ?? (defaultKTREKID == 0 ? null : defaultKTREK = new Kostenstelle(User.Current, defaultKTREKID));
 			}
-			set { defaultKTREK = value; }
+			set { defaultKTREK = value; defaultKTREKID = (value == null ? 0 : value.ID); }
 		}
 
 		/// <summary>
@@ -323,7 +323,7 @@ namespace WaWi.Belege.WaWiEinrichtung
 			{
 				return defaultKTRVK ?? (defaultKTRVKID == 0 ? null : defaultKTRVK = new Kostenstelle(User.Current, defaultKTRVKID));
 			}
-			set { defaultKTRVK = value; }
+			set { defaultKTRVK = value; defaultKTRVKID = (value == null ? 0 : value.ID); }
 		}
 
 		public decimal EnergieZuschlag { get; set; }
@@ -952,12 +952,12 @@ namespace WaWi.Belege.WaWiEinrichtung
 
 		public void SetBelegtypDruckparameter(BelegTyp Typ, BelegtypDruckparameter Parms)
 		{
-			// Lookup uses the mapped type, but a new row stores the unmapped Typ. The field
+			// Lookup uses the mapped type, and a new row stores the mapped type too. The field
 			// assignments that follow write to the current row of the table.
 			if(!dtBelegDruckeinstellungen.Locate("BelegTyp", ((int)BelegTypen.Map(Typ)).ToString()))
 			{
 				var row = dtBelegDruckeinstellungen.AddDataRow();
-				row["BelegTyp"] = (int)Typ;
+				row["BelegTyp"] = (int)BelegTypen.Map(Typ);
 			}
 			
 			dtBelegDruckeinstellungen["ArtikelDruckAnsicht"] = (int)Parms.ArtikelDruckAnsicht;
