@@ -192,7 +192,6 @@ namespace WaWi.Belege.Zugferd
                 || (Beleg.Geschäftspartner.Anschrift.LändercodeIntrastat.Contains("FI"))
                 || (Beleg.Geschäftspartner.Anschrift.LändercodeIntrastat.Contains("FR"))
                 || (Beleg.Geschäftspartner.Anschrift.LändercodeIntrastat.Contains("GR"))
-                || (Beleg.Geschäftspartner.Anschrift.LändercodeIntrastat.Contains("GB"))
                 || (Beleg.Geschäftspartner.Anschrift.LändercodeIntrastat.Contains("IE"))
                 || (Beleg.Geschäftspartner.Anschrift.LändercodeIntrastat.Contains("IT"))
                 || (Beleg.Geschäftspartner.Anschrift.LändercodeIntrastat.Contains("HR"))
@@ -312,8 +311,8 @@ namespace WaWi.Belege.Zugferd
             {
                 // Orders are keyed by their document number as a string. The first document seen
                 // for a number wins, and later positions with the same number are ignored.
-                string schlüssel = pos != null ? pos.BestellungsPosition.Beleg.BelegNummer.ToString() : "";
-                if (!Belegnummern.ContainsKey(schlüssel))
+                string schlüssel = pos != null && pos.BestellungsPosition != null && pos.BestellungsPosition.Beleg != null ? pos.BestellungsPosition.Beleg.BelegNummer.ToString() : "";
+                if (schlüssel != "" && !Belegnummern.ContainsKey(schlüssel))
                 {
                     Belegnummern.Add(schlüssel, pos.BestellungsPosition.Beleg);
                 }
@@ -497,11 +496,13 @@ namespace WaWi.Belege.Zugferd
                     #endregion
                     #region SpecifiedLineTradeAgreement
                     XML = XML + EscapesequenzErstellen(at + 3) + "<ram:SpecifiedLineTradeAgreement>";
-                    // This reads BestellungsPosition.Beleg without a null check. A position
-                    // without an order position fails here, although the buyer order check below
-                    // tests for null.
-                    XML = XML + EscapesequenzErstellen(at + 4) + "<ram:SellerOrderReferencedDocument>" + EscapesequenzErstellen(at + 5) + "<ram:IssuerAssignedID>" + ArtikelPosition.BestellungsPosition.Beleg.BelegNummer + "</ram:IssuerAssignedID>" + EscapesequenzErstellen(at + 5) + "<ram:LineID>" + System.Security.SecurityElement.Escape(ArtikelPosition.BestellungsPosition.BelegPositionsNummer) + "</ram:LineID>"
-                                            + EscapesequenzErstellen(at + 5) + "<ram:FormattedIssueDateTime>" + EscapesequenzErstellen(at + 6) + "<qdt:DateTimeString format=\"102\">" + XmlConvert.ToString(ArtikelPosition.BestellungsPosition.Beleg.BelegDatum.Datum, "yyyyMMdd") + "</qdt:DateTimeString>" + EscapesequenzErstellen(at + 5) + "</ram:FormattedIssueDateTime>" + EscapesequenzErstellen(at + 4) + "</ram:SellerOrderReferencedDocument>";
+                    // The seller order reference is written only for positions that have an
+                    // order position with a document, like the buyer order check below.
+                    if (ArtikelPosition.BestellungsPosition != null && ArtikelPosition.BestellungsPosition.Beleg != null)
+                    {
+                        XML = XML + EscapesequenzErstellen(at + 4) + "<ram:SellerOrderReferencedDocument>" + EscapesequenzErstellen(at + 5) + "<ram:IssuerAssignedID>" + ArtikelPosition.BestellungsPosition.Beleg.BelegNummer + "</ram:IssuerAssignedID>" + EscapesequenzErstellen(at + 5) + "<ram:LineID>" + System.Security.SecurityElement.Escape(ArtikelPosition.BestellungsPosition.BelegPositionsNummer) + "</ram:LineID>"
+                                                + EscapesequenzErstellen(at + 5) + "<ram:FormattedIssueDateTime>" + EscapesequenzErstellen(at + 6) + "<qdt:DateTimeString format=\"102\">" + XmlConvert.ToString(ArtikelPosition.BestellungsPosition.Beleg.BelegDatum.Datum, "yyyyMMdd") + "</qdt:DateTimeString>" + EscapesequenzErstellen(at + 5) + "</ram:FormattedIssueDateTime>" + EscapesequenzErstellen(at + 4) + "</ram:SellerOrderReferencedDocument>";
+                    }
                     if (ArtikelPosition.BestellungsPosition != null && ArtikelPosition.BestellungsPosition.Beleg != null && !string.IsNullOrEmpty(ArtikelPosition.BestellungsPosition.Beleg.BelegNummer2))
                     {
                         XML = XML + EscapesequenzErstellen(at + 4) + "<ram:BuyerOrderReferencedDocument>" + EscapesequenzErstellen(at + 5) + "<ram:IssuerAssignedID>" + System.Security.SecurityElement.Escape(ArtikelPosition.BestellungsPosition.Beleg.BelegNummer2) + "</ram:IssuerAssignedID>" + EscapesequenzErstellen(at + 4) + "</ram:BuyerOrderReferencedDocument>";
@@ -1233,10 +1234,9 @@ namespace WaWi.Belege.Zugferd
                             if (pos.Steuerschlüssel.Steuersatz == Beleg.Steuerschlüssel[i].Steuersatz)
                             {
                                 SteuergruppenPreis += pos.GesamtPreisNetto;
-                                // Adds the full group net times (1 + surcharge/100), not just the
-                                // surcharge share. Example: 100.00 net with a 5 % surcharge gives
-                                // 105.00.
-                                SteuergruppenPreisRabatt += pos.GesamtPreisNetto * (1.00M + Beleg.EnergiekostenZuschlag / 100);
+                                // Adds only the surcharge share of the group net. Example: 100.00
+                                // net with a 5 % surcharge gives 5.00.
+                                SteuergruppenPreisRabatt += pos.GesamtPreisNetto * (Beleg.EnergiekostenZuschlag / 100);
                             }
                         }
 
