@@ -60,6 +60,9 @@ namespace WaWi.Berichtsgenerator
                 // The copy belongs to the user who makes it, not to the creator of the original.
                 erstelltVon = User.Current;
                 zugriffsrecht = Original.zugriffsrecht;
+                eindeutigeDatensätze = Original.eindeutigeDatensätze;
+                datensätzeEinschränken = Original.datensätzeEinschränken;
+                reportDefDrucken = Original.reportDefDrucken;
 
                 // Sprachvarianten
                 if (Original.bezeichnungID.IsValidID())
