@@ -126,8 +126,7 @@ namespace WaWi.Berichtsgenerator
 			if (field == null) return false;
 			// Two fields count as equal when the IDs match and either column name ends with the
 			// other. This lets an alias-qualified name such as "a.Menge" match "Menge".
-			// GetHashCode does not follow this rule, so hashed collections can treat equal fields
-			// as different.
+			// GetHashCode uses only the ID, so equal fields share a hash code.
 			return (((ID == field.ID) && ((column.ColumnName.EndsWith(field.column.ColumnName)) || (field.column.ColumnName.EndsWith(column.ColumnName)))));
 		}
 
@@ -137,9 +136,8 @@ namespace WaWi.Berichtsgenerator
 		/// <returns></returns>
 		public override int GetHashCode()
 		{
-			// This returns the reference hash, so two fields that are equal by Equals usually land
-			// in different buckets.
-			return base.GetHashCode();
+			// Only the ID is hashed, because Equals matches column names by suffix.
+			return id.GetHashCode();
 		}
 
 		/// <summary>
