@@ -132,7 +132,7 @@ namespace WaWi.Berichtsgenerator
 		/// <returns></returns>
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			return tabelle.TableName?.GetHashCode() ?? 0;
 		}
 
 		/// <summary>
