@@ -110,18 +110,17 @@ namespace WaWi.Berichtsgenerator
 			{
 				ArrayList erg = new ArrayList();
 				
-				// The headers are translated before splitting, so a translation containing ';'
-				// would yield extra list entries.
-				string[] headers = Header.Split(new []{';'});
+				// The header constants in the order of Header, with their Write flags.
+				string[] headers = new string[]{HeaderBelegTyp, HeaderBelegnummer, HeaderBezahlt, HeaderVerbucht, HeaderArtikelnummer, HeaderBezeichnung1, HeaderBezeichnung2, HeaderMenge, HeaderGesamtpreis, HeaderAnteilSteuer, HeaderSteuerschlüssel, HeaderKonto, HeaderKostenstelle, HeaderKostenträger, HeaderEinzelpreis, HeaderRabatt, HeaderLieferdatum, HeaderBelegdatum, HeaderGeschäftspartner, HeaderLieferadresseStraße, HeaderLieferadresseOrt, HeaderLieferadresseLand, HeaderMandant, HeaderBearbeiter};
+				bool[] writes = new bool[]{WriteBelegTyp, WriteBelegnummer, WriteBezahlt, WriteVerbucht, WriteArtikelnummer, WriteBezeichnung1, WriteBezeichnung2, WriteMenge, WriteGesamtpreis, WriteAnteilSteuer, WriteSteuerschlüssel, WriteKonto, WriteKostenstelle, WriteKostenträger, WriteEinzelpreis, WriteRabatt, WriteLieferdatum, WriteBelegdatum, WriteGeschäftspartner, WriteLieferadresseStraße, WriteLieferadresseOrt, WriteLieferadresseLand, WriteMandant, WriteBearbeiter};
 
-				// Index 0 is the ID column, which is always written and so is not offered for
-				// switching off. The list holds only the columns whose Write flag is currently
-				// set, because it is taken from Header.
-				for (int i=1; i< headers.Length; i++)
+				// The ID column is always written and so is not offered for switching off.
+				// Every other column is listed, checked according to its Write flag.
+				for (int i=0; i< headers.Length; i++)
 				{
 					ListViewItem newItem = new ListViewItem(new string[1]);
 					newItem.SubItems[0].Text = Sprachtools.TranslateVar (headers[i]);
-					newItem.Checked = true;
+					newItem.Checked = writes[i];
 					erg.Add(newItem);
 				}
 				
@@ -131,57 +130,57 @@ namespace WaWi.Berichtsgenerator
 
 			set
 			{
-				// Items whose text matches no header constant are ignored, and flags whose header
-				// is absent from the collection keep their current value.
+				// Items whose text matches no translated header constant are ignored, and flags
+				// whose header is absent from the collection keep their current value.
 				foreach (ListViewItem i in value)
 				{
-					if (i.Text==HeaderBelegTyp)
+					if (i.Text==Sprachtools.TranslateVar(HeaderBelegTyp))
 						WriteBelegTyp = i.Checked;
-					else if (i.Text==HeaderBelegnummer)
+					else if (i.Text==Sprachtools.TranslateVar(HeaderBelegnummer))
 						WriteBelegnummer = i.Checked;
-					else if (i.Text==HeaderBezahlt)
+					else if (i.Text==Sprachtools.TranslateVar(HeaderBezahlt))
 						WriteBezahlt = i.Checked;
-					else if (i.Text==HeaderVerbucht)
+					else if (i.Text==Sprachtools.TranslateVar(HeaderVerbucht))
 						WriteVerbucht = i.Checked;
-					else if (i.Text==HeaderArtikelnummer)
+					else if (i.Text==Sprachtools.TranslateVar(HeaderArtikelnummer))
 						WriteArtikelnummer = i.Checked; 
-					else if (i.Text==HeaderBezeichnung1)
+					else if (i.Text==Sprachtools.TranslateVar(HeaderBezeichnung1))
 						WriteBezeichnung1 = i.Checked; 
-					else if (i.Text==HeaderBezeichnung2)
+					else if (i.Text==Sprachtools.TranslateVar(HeaderBezeichnung2))
 						WriteBezeichnung2 = i.Checked;
-					else if (i.Text==HeaderMenge)
+					else if (i.Text==Sprachtools.TranslateVar(HeaderMenge))
 						WriteMenge = i.Checked;
-					else if (i.Text==HeaderGesamtpreis)
+					else if (i.Text==Sprachtools.TranslateVar(HeaderGesamtpreis))
 						WriteGesamtpreis = i.Checked;
-					else if (i.Text==HeaderAnteilSteuer)
+					else if (i.Text==Sprachtools.TranslateVar(HeaderAnteilSteuer))
 						WriteAnteilSteuer = i.Checked;
-					else if (i.Text==HeaderSteuerschlüssel)
+					else if (i.Text==Sprachtools.TranslateVar(HeaderSteuerschlüssel))
 						WriteSteuerschlüssel = i.Checked;
-					else if (i.Text==HeaderKonto)
+					else if (i.Text==Sprachtools.TranslateVar(HeaderKonto))
 						WriteKonto = i.Checked;
-					else if (i.Text==HeaderKostenstelle)
+					else if (i.Text==Sprachtools.TranslateVar(HeaderKostenstelle))
 						WriteKostenstelle = i.Checked;
-					else if (i.Text==HeaderKostenträger)
+					else if (i.Text==Sprachtools.TranslateVar(HeaderKostenträger))
 						WriteKostenträger = i.Checked;
-					else if (i.Text==HeaderEinzelpreis)
+					else if (i.Text==Sprachtools.TranslateVar(HeaderEinzelpreis))
 						WriteEinzelpreis = i.Checked;
-					else if (i.Text==HeaderRabatt)
+					else if (i.Text==Sprachtools.TranslateVar(HeaderRabatt))
 						WriteRabatt = i.Checked;
-					else if (i.Text==HeaderLieferdatum)
+					else if (i.Text==Sprachtools.TranslateVar(HeaderLieferdatum))
 						WriteLieferdatum = i.Checked;
-					else if (i.Text==HeaderBelegdatum)
+					else if (i.Text==Sprachtools.TranslateVar(HeaderBelegdatum))
 						WriteBelegdatum = i.Checked;
-					else if (i.Text==HeaderGeschäftspartner)
+					else if (i.Text==Sprachtools.TranslateVar(HeaderGeschäftspartner))
 						WriteGeschäftspartner = i.Checked;
-					else if (i.Text==HeaderLieferadresseStraße)
+					else if (i.Text==Sprachtools.TranslateVar(HeaderLieferadresseStraße))
 						WriteLieferadresseStraße = i.Checked;
-					else if (i.Text==HeaderLieferadresseOrt)
+					else if (i.Text==Sprachtools.TranslateVar(HeaderLieferadresseOrt))
 						WriteLieferadresseOrt = i.Checked;
-					else if (i.Text==HeaderLieferadresseLand)
+					else if (i.Text==Sprachtools.TranslateVar(HeaderLieferadresseLand))
 						WriteLieferadresseLand = i.Checked;
-					else if (i.Text==HeaderMandant)
+					else if (i.Text==Sprachtools.TranslateVar(HeaderMandant))
 						WriteMandant = i.Checked;
-					else if (i.Text==HeaderBearbeiter)
+					else if (i.Text==Sprachtools.TranslateVar(HeaderBearbeiter))
 						WriteBearbeiter = i.Checked;					
 				}
 			}
