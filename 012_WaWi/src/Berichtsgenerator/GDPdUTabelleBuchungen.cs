@@ -20,126 +20,127 @@ namespace WaWi.Berichtsgenerator
 
 		}
 		/// <summary>
-		/// Getter: gives one checked item per header column from index 1 on, so the running number
-		/// column is never offered and is always written. The list is built from the current
-		/// Header, so columns already switched off do not appear again.
+		/// Getter: gives one item per column after the running number, which is never offered and
+		/// is always written. Every column is listed in the order of Header, checked according to
+		/// its Write flag, so columns switched off can be switched on again.
 		/// </summary>
 		public override System.Collections.ICollection ListViewItems{
 			get{
 				ArrayList ret = new ArrayList();
-				string[] h = Header.Split(';');
-				for(int i=1;i<h.Length;i++)
+				string[] h = {HeaderBuchungsnummer, HeaderBelegnummer1, HeaderBelegdatum, HeaderWährung, HeaderKonto, HeaderGegenkonto, HeaderUmsatzSoll, HeaderUmsatzHaben, HeaderBuchungstext, HeaderSteuerschlüssel, HeaderSteuersatz, HeaderBuchungsperiode, HeaderBPJahr, HeaderBPMonat, HeaderBPQuartal, HeaderBPStatus, HeaderBPAbgeschlossen, HeaderGeschäftsjahrVon, HeaderGeschäftsjahrBis, HeaderBuchungsdatum, HeaderKontobezeichnung, HeaderGegenkontobezeichnung, HeaderMandant, HeaderBearbeiter, HeaderBelegTyp};
+				bool[] w = {WriteBuchungsnummer, WriteBelegnummer1, WriteBelegdatum, WriteWährung, WriteKonto, WriteGegenkonto, WriteUmsatzSoll, WriteUmsatzHaben, WriteBuchungstext, WriteSteuerschlüssel, WriteSteuersatz, WriteBuchungsperiode, WriteBPJahr, WriteBPMonat, WriteBPQuartal, WriteBPStatus, WriteBPAbgeschlossen, WriteGeschäftsjahrVon, WriteGeschäftsjahrBis, WriteBuchungsdatum, WriteKontobezeichnung, WriteGegenkontobezeichnung, WriteMandant, WriteBearbeiter, WriteBelegTyp};
+				for(int i=0;i<h.Length;i++)
 				{
 					ListViewItem toadd = new ListViewItem(new string[1]);
 					toadd.SubItems[0].Text = Sprachtools.TranslateVar(h[i]);
-					toadd.Checked = true;
+					toadd.Checked = w[i];
 					ret.Add(toadd);
 				}
 				return ret;
 			}
-			// Setter: matches items against the Header constants by text. An item whose text
+			// Setter: matches items against the translated Header constants by text. An item whose text
 			// matches none is ignored. Columns with no item in the list keep their current
 			// setting.
 			set{
 				foreach(ListViewItem LVI in value)
 				{
-					if(LVI.Text == HeaderBuchungsnummer)
+					if(LVI.Text == Sprachtools.TranslateVar(HeaderBuchungsnummer))
 					{
 						this.WriteBuchungsnummer = LVI.Checked;
 					}
-						else if(LVI.Text == HeaderBelegnummer1)
+						else if(LVI.Text == Sprachtools.TranslateVar(HeaderBelegnummer1))
 					{
 						this.WriteBelegnummer1 = LVI.Checked;
 					}
-						else if(LVI.Text == HeaderBelegdatum)
+						else if(LVI.Text == Sprachtools.TranslateVar(HeaderBelegdatum))
 					{
 						this.WriteBelegdatum = LVI.Checked;
 					}
-						else if(LVI.Text == HeaderWährung)
+						else if(LVI.Text == Sprachtools.TranslateVar(HeaderWährung))
 					{
 						this.WriteWährung = LVI.Checked;
 					}
-						else if(LVI.Text == HeaderKonto)
+						else if(LVI.Text == Sprachtools.TranslateVar(HeaderKonto))
 					{
 						this.WriteKonto = LVI.Checked;
 					}
-						else if(LVI.Text == HeaderGegenkonto)
+						else if(LVI.Text == Sprachtools.TranslateVar(HeaderGegenkonto))
 					{
 						this.WriteGegenkonto = LVI.Checked;
 					}
-						else if(LVI.Text == HeaderUmsatzSoll)
+						else if(LVI.Text == Sprachtools.TranslateVar(HeaderUmsatzSoll))
 					{
 						this.WriteUmsatzSoll = LVI.Checked;
 					}
-						else if(LVI.Text == HeaderUmsatzHaben)
+						else if(LVI.Text == Sprachtools.TranslateVar(HeaderUmsatzHaben))
 					{
 						this.WriteUmsatzHaben = LVI.Checked;
 					}
-						else if(LVI.Text == HeaderBuchungstext)
+						else if(LVI.Text == Sprachtools.TranslateVar(HeaderBuchungstext))
 					{
 						this.WriteBuchungstext = LVI.Checked;
 					}
-						else if(LVI.Text == HeaderSteuerschlüssel)
+						else if(LVI.Text == Sprachtools.TranslateVar(HeaderSteuerschlüssel))
 					{
 						this.WriteSteuerschlüssel = LVI.Checked;
 					}
-						else if(LVI.Text == HeaderSteuersatz)
+						else if(LVI.Text == Sprachtools.TranslateVar(HeaderSteuersatz))
 					{
 						this.WriteSteuersatz = LVI.Checked;
 					}
-						else if(LVI.Text == HeaderBuchungsperiode)
+						else if(LVI.Text == Sprachtools.TranslateVar(HeaderBuchungsperiode))
 					{
 						this.WriteBuchungsperiode = LVI.Checked;
 					}
-						else if(LVI.Text == HeaderBPJahr)
+						else if(LVI.Text == Sprachtools.TranslateVar(HeaderBPJahr))
 					{
 						this.WriteBPJahr = LVI.Checked;
 					}
-						else if(LVI.Text == HeaderBPMonat)
+						else if(LVI.Text == Sprachtools.TranslateVar(HeaderBPMonat))
 					{
 						this.WriteBPMonat = LVI.Checked;
 					}
-						else if(LVI.Text == HeaderBPQuartal)
+						else if(LVI.Text == Sprachtools.TranslateVar(HeaderBPQuartal))
 					{
 						this.WriteBPQuartal = LVI.Checked;
 					}
-						else if(LVI.Text == HeaderBPStatus)
+						else if(LVI.Text == Sprachtools.TranslateVar(HeaderBPStatus))
 					{
 						this.WriteBPStatus = LVI.Checked;
 					}
-						else if(LVI.Text == HeaderBPAbgeschlossen)
+						else if(LVI.Text == Sprachtools.TranslateVar(HeaderBPAbgeschlossen))
 					{
 						this.WriteBPAbgeschlossen = LVI.Checked;
 					}
-						else if(LVI.Text == HeaderGeschäftsjahrVon)
+						else if(LVI.Text == Sprachtools.TranslateVar(HeaderGeschäftsjahrVon))
 					{
 						this.WriteGeschäftsjahrVon = LVI.Checked;
 					}
-						else if(LVI.Text == HeaderGeschäftsjahrBis)
+						else if(LVI.Text == Sprachtools.TranslateVar(HeaderGeschäftsjahrBis))
 					{
 						this.WriteGeschäftsjahrBis = LVI.Checked;
 					}
-						else if(LVI.Text == HeaderBuchungsdatum)
+						else if(LVI.Text == Sprachtools.TranslateVar(HeaderBuchungsdatum))
 					{
 						this.WriteBuchungsdatum = LVI.Checked;
 					}
-						else if(LVI.Text == HeaderKontobezeichnung)
+						else if(LVI.Text == Sprachtools.TranslateVar(HeaderKontobezeichnung))
 					{
 						this.WriteKontobezeichnung = LVI.Checked;
 					}
-						else if(LVI.Text == HeaderGegenkontobezeichnung)
+						else if(LVI.Text == Sprachtools.TranslateVar(HeaderGegenkontobezeichnung))
 					{
 						this.WriteGegenkontobezeichnung = LVI.Checked;
 					}
-						else if(LVI.Text == HeaderMandant)
+						else if(LVI.Text == Sprachtools.TranslateVar(HeaderMandant))
 					{
 						this.WriteMandant = LVI.Checked;
 					}
-						else if(LVI.Text == HeaderBearbeiter)
+						else if(LVI.Text == Sprachtools.TranslateVar(HeaderBearbeiter))
 					{
 						this.WriteBearbeiter = LVI.Checked;
 					}
-						else if(LVI.Text == HeaderBelegTyp)
+						else if(LVI.Text == Sprachtools.TranslateVar(HeaderBelegTyp))
 					{
 						this.WriteBelegTyp = LVI.Checked;
 					}
@@ -501,23 +502,23 @@ namespace WaWi.Berichtsgenerator
 				}
 				if(WriteKontobezeichnung)
 				{
-					ret+=RowKontobezeichnung+";";
+					ret+=ReplaceInvalidChars(RowKontobezeichnung)+";";
 				}
 				if(WriteGegenkontobezeichnung)
 				{
-					ret+=RowGegenkontobezeichnung+";";
+					ret+=ReplaceInvalidChars(RowGegenkontobezeichnung)+";";
 				}
 				if(WriteMandant)
 				{
-					ret+=RowMandant+";";
+					ret+=ReplaceInvalidChars(RowMandant)+";";
 				}
 				if(WriteBearbeiter)
 				{
-					ret+=RowBearbeiter+";";
+					ret+=ReplaceInvalidChars(RowBearbeiter)+";";
 				}
 				if(WriteBelegTyp)
 				{
-					ret+=RowBelegTyp+";";
+					ret+=ReplaceInvalidChars(RowBelegTyp)+";";
 				}
 				// Drops the trailing semicolon. With every column off, only RowID remains.
 				if(ret.Length>1)
