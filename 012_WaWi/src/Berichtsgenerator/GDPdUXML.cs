@@ -60,12 +60,11 @@ namespace WaWi.Berichtsgenerator
             Location.InnerText = SupplierLocation;
             DataSupplier.AppendChild(Location);
 
-            // Comment is only added when it is not empty, even though the DTD lists Comment as
-            // required inside DataSupplier.
-            if (SupplierComment != null && SupplierComment != "")
+            // Comment is always added, since the DTD lists Comment as required inside
+            // DataSupplier; it stays empty when no comment is given.
             {
                 XmlNode Comment = xmlDoc.CreateElement("Comment");
-                Comment.InnerText = SupplierComment;
+                Comment.InnerText = SupplierComment == null ? "" : SupplierComment;
                 DataSupplier.AppendChild(Comment);
             }
 
