@@ -487,7 +487,7 @@ namespace WaWi.Berichtsgenerator
                     // condition.
                     foreach (var l in agrp.ToList()) //<- ToList um die Col während des Iterierens zu manipulieren.
                     {
-                        foreach (var fc in l.Value)
+                        foreach (var fc in l.Value.ToList())
                         {
                             if ((fc.BenutzerlistenFeld.FriendlyName == "Vertreter 1") || (fc.BenutzerlistenFeld.FriendlyName == "Vertreter 2"))
                             {
@@ -495,13 +495,21 @@ namespace WaWi.Berichtsgenerator
                                 {
                                     vts.Add(fc);
                                     vqualified = fc.BenutzerlistenFeld.Qualified;
-                                    agrp.Remove(vqualified);
+                                    l.Value.Remove(fc);
+                                    if (l.Value.Count == 0)
+                                        agrp.Remove(vqualified);
                                 }
                             }
                         }
                     }
                     if (vts.Count > 0)
-                        agrp.Add(vqualified, vts);
+                    {
+                        List<FilterCondition> rest;
+                        if (agrp.TryGetValue(vqualified, out rest))
+                            rest.AddRange(vts);
+                        else
+                            agrp.Add(vqualified, vts);
+                    }
 
 
 
