@@ -217,13 +217,13 @@ namespace WaWi.Berichtsgenerator
                 joinKurztextText.JoinColumn = joinKurztextText.GetBoundBenutzerlistenFeld(Schema.Tables.Sprachtext.TexteID);
                 Report.TableJoins.Add(joinKurztextText);
 
-                // Attached to the base article. The bound field is taken from the Einkauffaktor
-                // schema through the Basisartikel join.
+                // Attached to the base article. Basisartikel carries EKFaktorID, so the field is
+                // bound on the Basisartikel join.
                 TableJoin joinEinkaufFaktor = new TableJoin(Report);
                 joinEinkaufFaktor.Tabelle = BenutzerlistenTabelle.GetBenutzerlistenTabelle(Schema.Tables.Einkauffaktor).CreateAlias("ekf");
                 joinEinkaufFaktor.JoinType = JoinType.LeftJoin;
                 joinEinkaufFaktor.JoinTabelle = joinBasisartikel;
-                joinEinkaufFaktor.JoinColumn = joinBasisartikel.GetBoundBenutzerlistenFeld(Schema.Tables.Einkauffaktor.EKFaktorID);
+                joinEinkaufFaktor.JoinColumn = joinBasisartikel.GetBoundBenutzerlistenFeld(Schema.Tables.Basisartikel.EKFaktorID);
                 Report.TableJoins.Add(joinEinkaufFaktor);
             }
             else if (Report.Modul == Modul.Lieferantenkatalog)
