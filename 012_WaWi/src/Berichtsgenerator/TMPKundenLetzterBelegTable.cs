@@ -29,7 +29,7 @@ namespace WaWi.Berichtsgenerator
                 if (Where == null || Where.Trim() == "")
                     @Where = "TRUE";
                 DbConn.nonquery("DROP TEMPORARY TABLE IF EXISTS " + this.internalName);
-                StringBuilder stringBuilder = new StringBuilder("CREATE TEMPORARY TABLE " + this.internalName + " SELECT e.GeschaeftspartnerID AS KundenID,MAX(e.dateErstellung) AS dateErstellung,e.BelegTyp FROM kunden k JOIN einkaufbeleg e ON e.GeschaeftspartnerID=k.KundenID");
+                StringBuilder stringBuilder = new StringBuilder("CREATE TEMPORARY TABLE " + this.internalName + " SELECT e.GeschaeftspartnerID AS KundenID,MAX(e.dateErstellung) AS dateErstellung,SUBSTRING_INDEX(GROUP_CONCAT(e.BelegTyp ORDER BY e.dateErstellung DESC,e.BelegID ASC SEPARATOR ','),',',1) AS BelegTyp FROM kunden k JOIN einkaufbeleg e ON e.GeschaeftspartnerID=k.KundenID");
                 if (!string.IsNullOrEmpty(@Where))
                     stringBuilder.Append(" WHERE ").Append(@Where);
                 stringBuilder.Append(" GROUP BY e.GeschaeftspartnerID");
