@@ -150,7 +150,7 @@ namespace WaWi.Berichtsgenerator
                     // and the column named for each pass are left out.
                     for (int t = 0; t < 2; t++)
                     {
-                        c.Clear();
+                        var cp = new List<FilterCondition>();
                         for (int i = 0; i < FCC.Count; i++)
                         {
                             bbf = FCC[i].BenutzerlistenFeld;
@@ -159,6 +159,7 @@ namespace WaWi.Berichtsgenerator
                                 if (bbf.Tabelle.Table.TableName != "tmp_belege_an_au"
                                     || (!lExclude.Contains(bbf.TableColumn.ColumnName) && (bbf.TableColumn.ColumnName != l1[t]) && (bbf.TableColumn.ColumnName != l2[t])))    // nur bei Tabelle relevant
                                 {
+                                    cp.Add(FCC[i]);
                                     c.Add(FCC[i]);
                                     var tmp = bbf.TableJoin.Tabelle.Table as TmpTable;
                                     tmp.opmode = OpMode.Create;
@@ -167,12 +168,12 @@ namespace WaWi.Berichtsgenerator
                                 }
                             }
                         }
-                        if (c.Count > 0)
+                        if (cp.Count > 0)
                         {
                             if (t == 0)
-                                Querygenerator.WhereBuilder(c, ref W);
+                                Querygenerator.WhereBuilder(cp, ref W);
                             else
-                                Querygenerator.WhereBuilder(c, ref W2);
+                                Querygenerator.WhereBuilder(cp, ref W2);
                         }
                     }
                     // Conditions on columns in lExclude stay active, so the outer query still
