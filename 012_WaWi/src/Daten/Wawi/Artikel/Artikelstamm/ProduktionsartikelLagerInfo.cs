@@ -132,13 +132,13 @@ namespace Daten.Wawi.Artikel.Artikelstamm
                 {
                     if (abrufeDataReader.GetInt32("BelegTyp") == (int)WindowsControlLibrary.Belege.BelegTyp.Auftrags_Abrufbestellung_PPS)
                     {
-                        // The sum is read as Int32, although fpMenge is summed and the field is
-                        // decimal; when no row exists the value stays 0.
-                        VerfügtAbruf = abrufeDataReader.GetInt32("menge");
+                        // The sum is read as decimal, like the summed fpMenge and the field;
+                        // when no row exists the value stays 0.
+                        VerfügtAbruf = abrufeDataReader.GetDecimal("menge");
                     }
                     else if (abrufeDataReader.GetInt32("BelegTyp") == (int)WindowsControlLibrary.Belege.BelegTyp.AbrufBestellung)
                     {
-                        BestelltAbruf = abrufeDataReader.GetInt32("menge");
+                        BestelltAbruf = abrufeDataReader.GetDecimal("menge");
                     }
                 }
             }
