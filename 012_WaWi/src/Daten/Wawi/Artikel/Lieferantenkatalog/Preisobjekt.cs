@@ -147,19 +147,19 @@ namespace Daten.Wawi.Artikel.Lieferantenkatalog
                 Betrag = temp.Substring(0, temp.Length - 3);
                 Cent = temp.Substring(temp.Length - 3, 2);
             }
-            // A comma is inserted as the decimal separator, and TryParse uses the current culture,
-            // so the result is only correct where the comma is the decimal separator.
-            string preisstring = Betrag + "," + Cent;
+            // A period is inserted as the decimal separator, and TryParse uses the invariant culture,
+            // so the result does not depend on the machine's culture.
+            string preisstring = Betrag + "." + Cent;
 
             if (isEinkaufpreis)
             {
-                if (!decimal.TryParse(preisstring, out einkaufspreis))
+                if (!decimal.TryParse(preisstring, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out einkaufspreis))
                 {
                     Fehler = Sprachtools.Translate("Zeile {0} enthält keine Zahl als Einkaufspreis.", new object[] { (nr + 1).ToString() });
                     return;
                 }
             }
-            else if (!decimal.TryParse(preisstring, out verkaufspreis))
+            else if (!decimal.TryParse(preisstring, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out verkaufspreis))
             {
                 Fehler = Sprachtools.Translate("Zeile {0} enthält keine Zahl als Verkaufspreis.", new object[] { (nr + 1).ToString() });
                 return;
