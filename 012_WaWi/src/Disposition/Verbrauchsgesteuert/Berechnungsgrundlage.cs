@@ -198,10 +198,11 @@ namespace Disposition.Verbrauchsgesteuert
 		{
 			if (prog == PrognoseVerfahrenAuswahl.GleitMittelwert)
 			{
+				bedarfGleitMittelwert = 0;
 				foreach (decimal mittel in selektArtObj.PeriodenMengenObjekt)
 				{
-					// Each addition is a running sum that is never reset, so calling this again
-					// adds to the previous result. Example: 10, 20 and 30 over 3 periods give 20.
+					// Each addition is a running sum that starts from 0 on every call, so calling
+					// this again recomputes the result. Example: 10, 20 and 30 over 3 periods give 20.
 					bedarfGleitMittelwert += mittel / anzahlPerGleit;
 				}
 			}
