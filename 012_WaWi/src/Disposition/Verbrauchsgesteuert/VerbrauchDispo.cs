@@ -213,11 +213,11 @@ JOIN ppseinheit eh ON eh.EinheitID=ba.VkEinheitID";
                 query += " AND var.VariantenID = " + artikelIdent.ToString();
             }
 
-            // UNION (not UNION ALL) drops rows identical in every column. Each half groups by item
+            // UNION ALL keeps rows identical in every column. Each half groups by item
             // and period, so each half yields one sum per pair.
             query += @"
 GROUP BY bap.ArtikelID, Periode
-UNION
+UNION ALL
 SELECT fap.KomponentenID, var.aArtikelNummer, var.aBez, IFNULL(ELT(ba.eVkEinheitModus,eh.aEinheitenzeichen,eh.aBez,eh.aBezeichnungMZ),eh.aEinheitenzeichen) AS aVkEinheit, SUM(eez.fpMenge)
 AS MengePeriode, DATEDIFF(eez.dateEintrag, """ + von + @""") DIV 31 AS Periode
 FROM fertigungsauftragsposition fap
