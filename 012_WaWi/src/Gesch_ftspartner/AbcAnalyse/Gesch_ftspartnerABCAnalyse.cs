@@ -169,17 +169,20 @@ namespace WaWi.Geschäftspartner.AbcAnalyse
             #region Vorauswahl
             //Belegarten für Kunden bzw Belege für Lieferant 
             BelegTyp subtrahiendType;
+            BelegTyp subtrahiendType2;
             BelegTyp minuendType;
             if (typ == GeschäftspartnerTyp.Kunde)
             {
-                // Credit documents are subtracted from final invoices. The two credit types are
-                // combined as flags into one value.
-                subtrahiendType = BelegTyp.Gutschriftsanforderung_an_Kunde | BelegTyp.GutschriftRechnung_an_Kunde;
+                // Credit documents are subtracted from final invoices. Both credit types are
+                // matched.
+                subtrahiendType = BelegTyp.Gutschriftsanforderung_an_Kunde;
+                subtrahiendType2 = BelegTyp.GutschriftRechnung_an_Kunde;
                 minuendType = BelegTyp.Schlussrechnung_an_Kunde;
             }
             else
             {
-                subtrahiendType = BelegTyp.GutschriftRechnung_von_Lieferant | BelegTyp.Gutschriftsanforderung_an_Lieferant;
+                subtrahiendType = BelegTyp.GutschriftRechnung_von_Lieferant;
+                subtrahiendType2 = BelegTyp.Gutschriftsanforderung_an_Lieferant;
                 minuendType = BelegTyp.Schlussrechnung_von_Lieferant;
             }
 
@@ -191,7 +194,7 @@ namespace WaWi.Geschäftspartner.AbcAnalyse
             if (DatumBis != null)
                 whereBuilder += " AND b1.dateAusgang<='" + DatumBis + " 23:59:59'";
 
-            string whereBuilder2 = "b2.belegtyp=" + ((int) subtrahiendType);
+            string whereBuilder2 = "b2.belegtyp IN (" + ((int) subtrahiendType) + "," + ((int) subtrahiendType2) + ")";
             if (DatumVon != null)
                 whereBuilder2 += " AND b2.dateAusgang>='" + DatumVon + "'";
             if (DatumBis != null)
@@ -298,17 +301,18 @@ namespace WaWi.Geschäftspartner.AbcAnalyse
 
             // warenausgang für kunden, wareneingang für lieferanten
             BelegTyp subtrahiendType;
+            BelegTyp subtrahiendType2;
             BelegTyp minuendType;
             if (typ == GeschäftspartnerTyp.Kunde)
             {
-                subtrahiendType = BelegTyp.Gutschriftsanforderung_an_Kunde |
-                                  BelegTyp.GutschriftRechnung_an_Kunde;
+                subtrahiendType = BelegTyp.Gutschriftsanforderung_an_Kunde;
+                subtrahiendType2 = BelegTyp.GutschriftRechnung_an_Kunde;
                 minuendType = BelegTyp.Schlussrechnung_an_Kunde;
             }
             else
             {
-                subtrahiendType = BelegTyp.GutschriftRechnung_von_Lieferant |
-                                  BelegTyp.Gutschriftsanforderung_an_Lieferant;
+                subtrahiendType = BelegTyp.GutschriftRechnung_von_Lieferant;
+                subtrahiendType2 = BelegTyp.Gutschriftsanforderung_an_Lieferant;
                 minuendType = BelegTyp.Schlussrechnung_von_Lieferant;
             }
 
@@ -320,7 +324,7 @@ namespace WaWi.Geschäftspartner.AbcAnalyse
             if (DatumBis != null)
                 whereBuilder += " AND b1.dateAusgang<='" + DatumBis + " 23:59:59'";
 
-            string whereBuilder2 = "b2.belegtyp=" + ((int)subtrahiendType);
+            string whereBuilder2 = "b2.belegtyp IN (" + ((int)subtrahiendType) + "," + ((int)subtrahiendType2) + ")";
             if (DatumVon != null)
                 whereBuilder2 += " AND b2.dateAusgang>='" + DatumVon + "'";
             if (DatumBis != null)
