@@ -72,7 +72,8 @@ namespace WaWi.Geschäftspartner.Ansprechpartner
         /// <summary>
         /// The combined VDA code is the plant code padded to exactly 3 characters, followed by at
         /// most 5 characters of the unloading point. For example, plant "AB" with unloading point
-        /// "12345" gives "AB 12345". Both parts empty give an empty string after the final Trim.
+        /// "12345" gives "AB 12345". Both parts empty give an empty string after the final TrimEnd,
+        /// which keeps the leading padding of an empty plant code ("   12").
         /// </summary>
         private string vdaCode
         {
@@ -89,7 +90,7 @@ namespace WaWi.Geschäftspartner.Ansprechpartner
                 {
                     CodeX += vdaAbladestelle[i].ToString();
                 }
-                return CodeX.Trim();
+                return CodeX.TrimEnd();
             }
             // This setter is the reverse split: characters 0 to 2 become the plant code and
             // characters 3 to 7 the unloading point, and anything after position 8 is dropped.
@@ -562,10 +563,10 @@ namespace WaWi.Geschäftspartner.Ansprechpartner
         public int AnzahlOffenerAufträgePrüfen()
         {
             // This counts customer orders of this partner that have no invoice received and whose
-            // RechnungAnsprechID differs from this contact person.
+            // RechnungAnsprechID is this contact person.
             var result = dbConn.getSingleColumn_Int32(String.Format("SELECT COUNT(*) FROM einkaufbeleg WHERE BelegTyp={0}",
                 (int)BelegTyp.Auftrag) +
-                String.Format(" AND bRechnungerhalten=0 AND RechnungAnsprechID<>{0} AND GeschaeftspartnerID={1}",
+                String.Format(" AND bRechnungerhalten=0 AND RechnungAnsprechID={0} AND GeschaeftspartnerID={1}",
                 this.ID, this.Firma.ID));
 
             // No result row counts as zero open orders.
