@@ -1018,6 +1018,7 @@ namespace FiBuModul.Sachkonto
                         kontoKlasse = dataReaderX.GetInt32("KontoKlasse");
                     }
                     skrNummer = dataReaderX.GetInt32("SKRNummer");
+                    base.Load(dataReaderX);
                     umsatzSoll2VorJahr = dataReaderX.GetDecimal("fpUmsatzSoll2VorJahr");
                     umsatzHaben2VorJahr = dataReaderX.GetDecimal("fpUmsatzHaben2VorJahr");
                     vortragBase = dataReaderX.GetDecimal("fpVortrag");
