@@ -313,7 +313,7 @@ KEY I_RefLagerplanungID (RefLagerplanungID)) ENGINE=MYISAM");
  LEFT JOIN tmp_einkauffaktor ek ON bap.EKFaktorID=ek.EKFaktorID
  WHERE bap.ePositionsTyp IN({0}) AND eb.bWareErhalten=0 AND  ((eb.BelegTyp IN({1}) AND bap.fpMenge >=0) OR (eb.BelegTyp IN({2}) AND bap.fpMenge <0)) " + sqlNurAbgeschlosseneBelege + @" AND
  bap.BestellungArtikelPositionenID BETWEEN {3} AND {4}
-" + (ArtikelAnalyse ? " AND v.VariantenID = " + artikelID.ToString() : " ") + " HAVING ABS(fpVerfuegt_Soll)>=1E-4 AND (VariantenID IS NOT NULL OR StklstPosID IS NOT NULL)");
+" + (ArtikelAnalyse ? " AND (v.VariantenID = " + artikelID.ToString() + " OR bap.StuecklisteID IS NOT NULL)" : " ") + " HAVING ABS(fpVerfuegt_Soll)>=1E-4 AND (VariantenID IS NOT NULL OR StklstPosID IS NOT NULL)");
                 @dbConn.nonquery(String.Format(sql, PosTypen, BelegTypen, BelegTypenNegativ, PosStart, PosStart + PosDelta - 1));
 
                 PosStart += PosDelta;
@@ -345,7 +345,7 @@ IF(sp1.Art=" + ((int)eStklstPositionsarten.Stuecklisten).ToString() + ",sp1.Arti
  LEFT JOIN varianten v ON (v.VariantenID=sp1.ArtikelID AND sp1.Art=" + ((int)eStklstPositionsarten.Artikel).ToString() + @")OR(lk.VariantenID=v.VariantenID AND sp1.Art=" + ((int)eStklstPositionsarten.LieferantenArtikel).ToString() + @")
  LEFT JOIN basisartikel ba ON v.BasisartikelID=ba.BasisartikelID
  WHERE tv.RefLagerplanungID=-1
-" + (ArtikelAnalyse ? " AND v.VariantenID = " + artikelID.ToString() : " ") + " HAVING (StklstPosID IS NOT NULL OR VariantenID IS NOT NULL)";
+" + (ArtikelAnalyse ? " AND (v.VariantenID = " + artikelID.ToString() + " OR sp1.Art=" + ((int)eStklstPositionsarten.Stuecklisten).ToString() + ")" : " ") + " HAVING (StklstPosID IS NOT NULL OR VariantenID IS NOT NULL)";
             @dbConn.nonquery(String.Format(sql, PosTypen));
 
             @dbConn.nonquery("INSERT INTO tmp_verfuegt SELECT * FROM tmp_verfuegt2");
