@@ -440,7 +440,7 @@ namespace WaWi.Artikel.Lagerverwaltung.Konsistenzcheck
                 + " AND ((eb.BelegTyp IN({1}) AND bap.fpMenge >=0)"
                 + " OR (eb.BelegTyp IN({2}) AND bap.fpMenge <0) )"
                 + sqlNurAbgeschlosseneBelege + " AND\n bap.BestellungArtikelPositionenID BETWEEN {3} AND {4}"
-                + "\n" + (ArtikelAnalyse ? " AND v.VariantenID = " + artikelID : " ")
+                + "\n" + (ArtikelAnalyse ? " AND (v.VariantenID = " + artikelID + " OR bap.StuecklisteID IS NOT NULL)" : " ")
                 + " HAVING ABS(fpBestellt_Soll)>=" + "1E-4"
                 + " AND (VariantenID IS NOT NULL OR StklstPosID IS NOT NULL) ",
                   PosTypen
@@ -480,7 +480,7 @@ namespace WaWi.Artikel.Lagerverwaltung.Konsistenzcheck
             + "\n LEFT JOIN varianten v ON (v.VariantenID=sp1.ArtikelID AND sp1.Art=10)OR(lk.VariantenID=v.VariantenID AND sp1.Art=50)"
             + "\n LEFT JOIN basisartikel ba ON v.BasisartikelID=ba.BasisartikelID"
             + "\n WHERE tv.RefLagerplanungID=-1"
-            + "\n" + (ArtikelAnalyse ? " AND v.VariantenID = " + artikelID : " ")
+            + "\n" + (ArtikelAnalyse ? " AND (v.VariantenID = " + artikelID + " OR sp1.Art=20)" : " ")
             + " HAVING (StklstPosID IS NOT NULL OR VariantenID IS NOT NULL)"
             , PosTypen));
 
