@@ -867,8 +867,8 @@ namespace WaWi.Artikel.Inventur {
                         lagerBereichBezeichnung = DefBereich ? "" : RD.GetString("LagerBereichBez");
                         lagerOrtNummer = RD.GetString("LagerOrtNummer");
                         lagerOrtBezeichnung = RD.GetString("LagerOrtBez");
-                        // The stock is read as a whole number.
-                        sollMenge = RD.GetInt32("fpBestand");
+                        // The stock is read as a decimal.
+                        sollMenge = RD.GetDecimal("fpBestand");
                         lagerPlatzID = RD.GetInt32("LagerplatzID");
                         DefPlatz = RD.GetBoolean("Standardlagerplatz");
                         lagerPlatzNummer = DefPlatz ? 0 : RD.GetInt32("Nummer");
