@@ -61,6 +61,7 @@ namespace WaWi.Belege.GAEB {
 
                     do {
                         if (RD.IsEmptyElement == false) Level++;
+                        weiter = false;
 
                         if (RD.Name == "Cat") {
                             Info.Cat = RD.ReadString();
@@ -192,6 +193,7 @@ namespace WaWi.Belege.GAEB {
 
                     do {
                         if (RD.IsEmptyElement == false) Level++;
+                        weiter = false;
 
                         if (RD.Name == "Name") {
                             Info.Name = RD.ReadString();
@@ -300,6 +302,7 @@ namespace WaWi.Belege.GAEB {
 
                     do {
                         if (RD.IsEmptyElement == false) Level++;
+                        weiter = false;
 
                         if (RD.Name == "CtlgID") {
                             Info.CtlgID = RD.ReadString();
@@ -343,6 +346,7 @@ namespace WaWi.Belege.GAEB {
 
                     do {
                         if (RD.IsEmptyElement == false) Level++;
+                        weiter = false;
 
                         if (RD.Name == "CtlgID") {
                             Info.CtlgID = RD.ReadString();
@@ -402,6 +406,7 @@ namespace WaWi.Belege.GAEB {
 
                     do {
                         if (RD.IsEmptyElement == false) Level++;
+                        weiter = false;
 
                         if (RD.Name == "Qty") {
                             try {
@@ -609,6 +614,7 @@ namespace WaWi.Belege.GAEB {
 
                     do {
                         if (RD.IsEmptyElement == false) Level++;
+                        weiter = false;
 
                         if (RD.Name == "Type") {
                             BoQBkdn.Type = RD.ReadString();
@@ -658,6 +664,7 @@ namespace WaWi.Belege.GAEB {
 
                     do {
                         if (RD.IsEmptyElement == false) Level++;
+                        weiter = false;
 
                         if (RD.Name == "Question") {
                             Info.Question = RD.ReadString();
