@@ -31,6 +31,7 @@ namespace WaWi.Belege.GAEB {
                     bool weiter = false;
                     do {
                         if (RD.IsEmptyElement == false) Level++;
+                        weiter = false;
 
                         if (RD.Name == "NamePrj") {
                             Info.NamePrj = RD.ReadString();
