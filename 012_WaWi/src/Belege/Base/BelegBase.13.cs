@@ -67,10 +67,11 @@ namespace WaWi.Belege.Base
             EcoDmsDokument ecoDmsDokument = new EcoDmsDokument();
             long? nullable = new long?();
             // A main document uses its own number. Any other document uses the number of the main
-            // document behind its first position. With no positions the field is left empty.
+            // document behind its first position. With no positions, or a first position without
+            // an order position, the field is left empty.
             if (BelegTypen.IstHauptbeleg(Beleg.BelegTyp))
                 nullable = new long?(Beleg.BelegNummer);
-            else if (Beleg.ArtikelPositionen != null && Beleg.ArtikelPositionen.Count > 0)
+            else if (Beleg.ArtikelPositionen != null && Beleg.ArtikelPositionen.Count > 0 && Beleg.ArtikelPositionen[0].BestellungsPosition?.Beleg != null)
                 nullable = new long?(Beleg.ArtikelPositionen[0].BestellungsPosition.Beleg.BelegNummer);
             string s1 = Sprachtools.Translate("[{0}] Dokument <ecodms> zu {1} {2} zugeordnet.", (object)DateTime.Now.ToString(), (object)Beleg.BelegTyp.ToString(), (object)Beleg.BelegNummer);
             string str1 = Beleg.Ansprechpartner?.VollName ?? string.Empty;
