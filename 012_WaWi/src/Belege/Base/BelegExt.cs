@@ -187,6 +187,8 @@ namespace WaWi.Belege.Base
             qSt = stat.QStGewinnSteuerBetrag + stat.QStMwStSteuerBetrag + stat.QStGwStSteuerBetrag;
 
             decimal skontoBasis = 0M, skontoBasisGaeb = 0M;
+            // die Quellensteuer geht nur einmal ab, beim ersten Steuerschlüssel mit skontierbarem Wert (wie in Beleg_aus_DB)
+            int ersterSkonto = Array.FindIndex(skontierbar, w => w != 0M), ersterSkontoGaeb = Array.FindIndex(skontierbarGaeb, w => w != 0M);
             for (int i = 0; i < AnzahlSteuerschlüssel; i++)
             {
                 decimal satz = i < Steuerschlüssel.Length && Steuerschlüssel[i] != null ? Steuerschlüssel[i].Steuersatz : 0M;
@@ -203,9 +205,9 @@ namespace WaWi.Belege.Base
                 stat.RohGesamtWertBrutto += FMath.Round(FMath.NettoSteuernAufschlagen(netto[i], satz), nks);
                 stat.RohGesamtWertBruttoGaeb += FMath.Round(FMath.NettoSteuernAufschlagen(nettoGaeb[i], satz), nks);
                 if (skontierbar[i] != 0M)
-                    skontoBasis += FMath.Round(FMath.NettoSteuernAufschlagen(skontierbar[i] * rabFaktor * energieFaktor, satz) - qSt, nks);
+                    skontoBasis += FMath.Round(FMath.NettoSteuernAufschlagen(skontierbar[i] * rabFaktor * energieFaktor, satz) - (i == ersterSkonto ? qSt : 0M), nks);
                 if (skontierbarGaeb[i] != 0M)
-                    skontoBasisGaeb += FMath.Round(FMath.NettoSteuernAufschlagen(skontierbarGaeb[i] * rabFaktor * energieFaktor, satz) - qSt, nks);
+                    skontoBasisGaeb += FMath.Round(FMath.NettoSteuernAufschlagen(skontierbarGaeb[i] * rabFaktor * energieFaktor, satz) - (i == ersterSkontoGaeb ? qSt : 0M), nks);
             }
             // Positionen ohne einen Steuerschlüssel des Kopfs zählen steuerfrei mit
             stat.NettoGesamtWert += FMath.Round(ohneSchlüssel * rabFaktor * energieFaktor, nks);
