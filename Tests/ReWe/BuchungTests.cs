@@ -857,6 +857,115 @@ namespace Tests.ReWe
             Assert.Equal(vorher, Umsatz());
             Assert.Equal(7, Convert.ToInt32(m.Prüfung.getScalar("SELECT Nummer FROM buchungsvorgang WHERE BuchungVorgangID=?", new Parameter("id", zeile))));
         }
+
+        // Issue 46: eine neue Mahnstufe übernimmt Kulanztage und das Kennzeichen der letzten Stufe aus der Stufe davor (das Laden
+        // liest das Kennzeichen mit); den Zinssatz der Einrichtung tragen erst die Stufen ab der Zinsmahnstufe
+        [Fact]
+        public void NeueMahnstufenUebernehmenKulanztageUndKennzeichenUndZinsenAbDerZinsstufe()
+        {
+            int n = Convert.ToInt32(m.Prüfung.getScalar("SELECT IFNULL(MAX(Nummer), 0) FROM mahnstufe")) + 1;
+            var fp = FiBuModul.FiBuEinrichtung.FiBuParameter.GetFibuParameter(u);
+            int zinsStufe = fp.ZinsenMahnStufe;
+            decimal zinssatz = fp.Zinssatz;
+            fp.ZinsenMahnStufe = n + 2;
+            fp.Zinssatz = 5m;
+            try
+            {
+                var stufe = new FiBuModul.FiBuEinrichtung.MahnStufe(u, n) { Kulanztage = 7, MaxMahnStufe = true };
+                stufe.Save();
+                Assert.True(new FiBuModul.FiBuEinrichtung.MahnStufe(u, n).MaxMahnStufe);
+
+                var neu = new FiBuModul.FiBuEinrichtung.MahnStufe(u, n + 3);
+                Assert.Equal((7, true, 5m), (neu.Kulanztage, neu.MaxMahnStufe, neu.Zinssatz));
+                Assert.Equal(0m, Convert.ToDecimal(m.Prüfung.getScalar("SELECT fpZinssatz FROM mahnstufe WHERE Nummer=?", new Parameter("n", n + 1))));
+            }
+            finally
+            {
+                fp.ZinsenMahnStufe = zinsStufe;
+                fp.Zinssatz = zinssatz;
+            }
+        }
+
+        // Issue 46: der Importschlüssel zum Umsatzsteuerschlüssel 19 % bekommt die freie Nummer unter der höchsten Lücke und merkt
+        // sich die Nummer des Originals
+        [Fact]
+        public void ImportschluesselAusDemUmsatzsteuerschluessel()
+        {
+            int stschl = Convert.ToInt32(m.Prüfung.getScalar("SELECT StSchlVerkaufID FROM fibuparameter"));
+            var original = new Steuerschlüssel(u, stschl);
+
+            var import = Steuerschlüssel.CreateImportSchlüssel(stschl, 16m);
+
+            var geladen = new Steuerschlüssel(u, import.ID);
+            Assert.NotEqual(stschl, geladen.ID);
+            Assert.Equal((16m, original.StSchlNr), (geladen.Steuersatz, geladen.StSchlNrOriginal));
+        }
+
+        // Issue 46: die Kopie eines geladenen Steuerschlüssels behält sein Befreiungskonto, auch gespeichert
+        [Fact]
+        public void KopieEinesSteuerschluesselsBehaeltDasBefreiungskonto()
+        {
+            int befreiung = Konto("1591", "Befreiung Quellensteuer", KontoFunktion.KeineUmsatzbuchung);
+            int id = m.Prüfung.InsertValues_ID("steuerschluessel", new Parameter("Nummer", 93), new Parameter("aBezeichnung", "Umsatzsteuer 5 %"), new Parameter("SKRNummer", 3),
+                new Parameter("bAktiv", true), new Parameter("fpSteuersatz", 5m), new Parameter("eSchluesselart", SchlüsselArt.Mehrwertsteuer.ID), new Parameter("Befreiungskonto", befreiung));
+
+            var kopie = Steuerschlüssel.Clone(new Steuerschlüssel(u, id));
+            Assert.Equal(befreiung, kopie.Befreiungskonto?.ID);
+            kopie.Save();
+            Assert.Equal(befreiung, Convert.ToInt32(m.Prüfung.getScalar("SELECT Befreiungskonto FROM steuerschluessel WHERE SteuerschluesselID=?", new Parameter("id", id))));
+        }
+
+        // Issue 46: eine über ihre Bezeichnung wiedergefundene Zahlungsbedingung lässt sich bearbeiten
+        [Fact]
+        public void WiedergefundeneZahlungsbedingungLaesstSichBearbeiten()
+        {
+            var zb = new FiBuModul.Zahlungsbedingungen.Zahlungsbedingung(u) { Bezeichnung = "21 Tage netto", NettoTage = 21 };
+            zb.Save();
+            string bezeichnung = m.Prüfung.gettext("SELECT aBezeichnung FROM zahlungsbedingungen WHERE ZBedID=?", new Parameter("id", zb.ID));
+
+            var gefunden = FiBuModul.Zahlungsbedingungen.Zahlungsbedingung.LadenOderErstellen(u, bezeichnung, "21", "", "", "", "");
+            Assert.Equal(zb.ID, gefunden.ID);
+            gefunden.QueryEditmode();
+            gefunden.NettoTage = 28;
+            gefunden.Save();
+            gefunden.LeaveEditmode();
+            Assert.Equal(28, new FiBuModul.Zahlungsbedingungen.Zahlungsbedingung(u, zb.ID).NettoTage);
+        }
+
+        // Issue 46: ein über Nummer und Kontenrahmen geladenes Sachkonto bringt seine Umsätze mit
+        [Fact]
+        public void SachkontoUeberNummerUndKontenrahmenMitUmsaetzen()
+        {
+            int id = m.Prüfung.InsertValues_ID("sachkonto", new Parameter("Nummer", "4652"), new Parameter("SKRNummer", 3), new Parameter("Jahr", 2026),
+                new Parameter("aBezeichnung", "Bewirtung"), new Parameter("fpUmsatzSollJahr", 250m), new Parameter("fpUmsatzHabenJahr", 40m));
+
+            var konto = new SachKonto(4652, 3);
+            Assert.True(konto.Kontoexistiert);
+            Assert.Equal((id, 250m, 40m), (konto.ID, konto.UmsatzSollJahr, konto.UmsatzHabenJahr));
+        }
+
+        // Issue 46: Gewerbesteuer-Quellensteuer ohne Artikel mit dem Ort des Belegkopfs: es gilt der Schlüssel der Restriktion an diesem Ort
+        [Fact]
+        public void GewerbesteuerOhneArtikelNimmtDenSchluesselDerRestriktion()
+        {
+            PersonKonto kunde = Kunde(10146, "Cali Comercial S.A.");
+            int ort = m.Prüfung.InsertValues_ID("ort", new Parameter("aOrt", "Cali"), new Parameter("LandID", 0), new Parameter("aPLZ", ""), new Parameter("aVorwahl", ""));
+            int gwst = m.Prüfung.InsertValues_ID("steuerschluessel", new Parameter("Nummer", 92), new Parameter("aBezeichnung", "ICA Cali"), new Parameter("SKRNummer", 3),
+                new Parameter("bAktiv", true), new Parameter("fpSteuersatz", 0.7m), new Parameter("eSchluesselart", SchlüsselArt.QuellensteuerGwSt.ID), new Parameter("OrtID", ort));
+            int restriktion = m.Prüfung.InsertValues_ID("steuerrestriktionen", new Parameter("eSchluesselart", SchlüsselArt.QuellensteuerGwSt.ID),
+                new Parameter("eSteuerregelungKunde", kunde.Steuerregelung.ID), new Parameter("eSteuerregelungLieferant", WindowsControlLibrary.Mandanten.Mandant.Current.Steuerregelung.ID),
+                new Parameter("QStSchlID", gwst));
+            try
+            {
+                var schlüssel = FiBuModul.Steuerschlüssel.Quellensteuerschlüssel.QuellenSteuerschlüsselRestriktion.QuellensteuerschlüsselAusgabe(SchlüsselArt.QuellensteuerGwSt,
+                    kunde, null, true, FiBuModul.FiBuEinrichtung.FiBuParameter.GetFibuParameter(u), "", "", "Cali");
+                Assert.Equal(gwst, schlüssel?.ID);
+            }
+            finally
+            {
+                m.Prüfung.nonquery("DELETE FROM steuerrestriktionen WHERE SteuerrestriktionenID=?", new Parameter("id", restriktion));
+            }
+        }
     }
 
     // Mahnwesen (Issue 14, Job 9) mit eigenem Mandanten: MahnVorschlag.DatumLtzBuch liest das Datum der letzten Geldkontobuchung

@@ -483,5 +483,58 @@ namespace Tests.ReWe
             gut.Veränderungen.Add(Teil(AnlagenBuchhaltung.AnlageTeile.AkVeränderung.Teilabgang));
             Assert.Equal(0m, gut.ZusatzkostenBerechnen());
         }
+
+        // Issue 46: SEPA-Überweisungsdatei einer Position; den leeren Verwendungszweck und unzulässige Zeichen berichtigt der Anwender im Dialog
+        private string SepaUeberweisung(string Kontoinhaber, string VZweck)
+        {
+            var zahlung = new ReWeModul.Buchung.Data.Zahlung(u, ZahlungsArt.Überweisung) { IBAN = "DE02 1203 0000 0000 2020 51", SWIFT = "BYLADEM1001", GesamtBetrag = 10m };
+            var zp = new ReWeModul.Buchung.Data.Zahlungsposition(u, zahlung) { Betrag = 10m, Kontoinhaber = Kontoinhaber, VZweck1 = VZweck };
+            zp.IBAN = "DE89370400440532013000";
+            var vorher = Daten.Rewe.Zahlungsverkehr.VerweisManager.Instanz;
+            Daten.Rewe.Zahlungsverkehr.VerweisManager.Instanz = new SepaDialog();
+            try
+            {
+                return new Zahlungsverkehr.SEPA.SepaXML(zahlung, new System.Collections.Generic.List<ReWeModul.Buchung.Data.Zahlungsposition> { zp }, u,
+                    Zahlungsverkehr.SEPA.SepaXML.SEPAZahlungsart.Überweisung, Zahlungsverkehr.SEPA.SepaXML.Lastschriftart.KeineLastschrift).xml;
+            }
+            finally
+            {
+                Daten.Rewe.Zahlungsverkehr.VerweisManager.Instanz = vorher;
+            }
+        }
+
+        private static string SepaWert(string Xml, string Name) =>
+            System.Linq.Enumerable.Single(System.Xml.Linq.XDocument.Parse(Xml).Descendants(), e => e.Name.LocalName == Name).Value;
+
+        // die Eingaben des Anwenders: ein Verwendungszweck mit &, und Text ohne die spitzen Klammern, die SEPA nicht zulässt
+        private sealed class SepaDialog : Daten.Rewe.Zahlungsverkehr.VerweisManager
+        {
+            public override string ShowZeichenkettenDialog(string Zeichenkette) => "Miete & Nebenkosten";
+            public override string ShowZeichenkettenDialog(string Zeichenkette, string Sonderzeichen) => Zeichenkette.Replace("<", "").Replace(">", "");
+        }
+
+        // Issue 46: ein langer Name mit einem unzulässigen Zeichen wird geprüft und im Dialog berichtigt, ohne dass die Prüfung hängt
+        [Fact]
+        public void SepaNameMitUnzulaessigemZeichenWirdBerichtigt()
+        {
+            var datei = System.Threading.Tasks.Task.Run(() => SepaUeberweisung("Gebäudereinigung Müller und Söhne Köln-Deutz Nord <GmbH>", "RE 4711"));
+            Assert.True(datei.Wait(TimeSpan.FromSeconds(60)), "die Zeichenprüfung hängt");
+            Assert.Equal("Gebäudereinigung Müller und Söhne Köln-Deutz Nord GmbH", SepaWert(datei.Result, "Cdtr"));
+        }
+
+        // Issue 46: ein & an der Grenze von 140 Zeichen wird nicht mitten in seiner Maskierung abgeschnitten
+        [Fact]
+        public void SepaVerwendungszweckWirdVorEinemMaskiertenZeichenGekuerzt()
+        {
+            string xml = SepaUeberweisung("Lieferant A", new string('A', 137) + "&B");
+            Assert.Equal(new string('A', 137), SepaWert(xml, "Ustrd"));
+        }
+
+        // Issue 46: den leeren Verwendungszweck gibt der Anwender ein; sein & wird maskiert
+        [Fact]
+        public void SepaEingegebenerVerwendungszweckWirdMaskiert()
+        {
+            Assert.Equal("Miete & Nebenkosten", SepaWert(SepaUeberweisung("Lieferant A", ""), "Ustrd"));
+        }
     }
 }

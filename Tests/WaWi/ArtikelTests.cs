@@ -536,5 +536,286 @@ namespace Tests.WaWi
             liste.DataTable["fpEPMenge"] = 1m;
             pos.Menge = menge;
         }
+
+        // Issue 46 (Alternativartikel.cs): ein geladener Alternativartikel, dessen FolgeArtikel nie gelesen wurde, behält
+        // beim Speichern seinen Verweis auf den Alternativartikel.
+        [Fact]
+        public void GeladenerAlternativartikelBehaeltBeimSpeichernSeinenVerweis()
+        {
+            m.Sql("INSERT INTO basisartikel (BasisArtikelID, EKFaktorID, VkEinheitID, PPSEinheitID) VALUES (4601, 1, 32, 32), (4602, 1, 32, 32);\n" +
+                  "INSERT INTO varianten (VariantenID, BasisArtikelID, aAddon, aArtikelNummer, aBez) VALUES (4601, 4601, '', 'AL-4601', 'Lampe'), (4602, 4602, '', 'AL-4602', 'Lampe LED');\n" +
+                  "INSERT INTO folgeartikel (ArtikelID, FolgeArtikelID, eTyp, eWaWiBereich, fpMenge) VALUES (4601, 4602, 2, 2, 1);");
+            User u = m.Anmelden();
+            try
+            {
+                var alternative = (Alternativartikel)FolgeverarbeitungsObjekt.GetFolgeverarbeitungsObjekte(Variante.Load(4601)).Single();
+                alternative.Menge = 2;
+                alternative.Save();
+                Assert.Equal("4602:2", m.Prüfung.gettext("SELECT CONCAT(IFNULL(FolgeArtikelID, 'NULL'), ':', CAST(fpMenge AS DOUBLE)) FROM folgeartikel WHERE ArtikelID=4601"));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Issue 46 (Alternativartikel.cs): unter einem Folgeartikel erscheinen nur dessen eigene Folgeartikel, nicht seine
+        // Gebindeträger.
+        [Fact]
+        public void VerschachtelteFolgeartikelOhneGebindetraeger()
+        {
+            m.Sql("INSERT INTO basisartikel (BasisArtikelID, EKFaktorID, VkEinheitID, PPSEinheitID) VALUES (4611, 1, 32, 32), (4612, 1, 32, 32), (4613, 1, 32, 32);\n" +
+                  "INSERT INTO varianten (VariantenID, BasisArtikelID, aAddon, aArtikelNummer, aBez) VALUES (4611, 4611, '', 'FA-4611', 'Farbe'), (4612, 4612, '', 'FA-4612', 'Pinsel'), (4613, 4613, '', 'FA-4613', 'Palette');\n" +
+                  "INSERT INTO folgeartikel (ArtikelID, FolgeArtikelID, eTyp, eWaWiBereich, fpMenge) VALUES (4611, 4612, 1, 2, 1), (4612, 4613, 7, 2, 1);");
+            User u = m.Anmelden();
+            try
+            {
+                var objekte = FolgeverarbeitungsObjekt.GetFolgeverarbeitungsObjekte(Variante.Load(4611));
+                Assert.Equal(new[] { "Folgeartikel:4612" }, objekte.Select(o => o.GetType().Name + ":" + ((Folgeartikel)o).FolgeArtikel.ID).ToArray());
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Issue 46 (Alternativartikel.cs): zwei Folgeartikel, die einander nennen, werden aufgelistet, ohne dass die
+        // Auflösung endlos weiterläuft.
+        [Fact]
+        public void FolgeartikelImKreisEnden()
+        {
+            m.Sql("INSERT INTO basisartikel (BasisArtikelID, EKFaktorID, VkEinheitID, PPSEinheitID) VALUES (4621, 1, 32, 32), (4622, 1, 32, 32);\n" +
+                  "INSERT INTO varianten (VariantenID, BasisArtikelID, aAddon, aArtikelNummer, aBez) VALUES (4621, 4621, '', 'KR-4621', 'Dübel'), (4622, 4622, '', 'KR-4622', 'Schraube');\n" +
+                  "INSERT INTO folgeartikel (ArtikelID, FolgeArtikelID, eTyp, eWaWiBereich, fpMenge) VALUES (4621, 4622, 1, 2, 1), (4622, 4621, 1, 2, 1);");
+            User u = m.Anmelden();
+            try
+            {
+                var objekte = FolgeverarbeitungsObjekt.GetFolgeverarbeitungsObjekte(Variante.Load(4621));
+                Assert.Equal(new[] { 4622, 4621 }, objekte.Take(2).Select(o => ((Folgeartikel)o).FolgeArtikel.ID).ToArray());
+                Assert.True(objekte.Length < 5);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Issue 46 (Folgeartikel.cs): Schwellenwerte mit Nachkommastellen werden gespeichert und unverändert geladen.
+        [Fact]
+        public void FolgeartikelSchwellenwerteMitNachkommastellen()
+        {
+            m.Sql("INSERT INTO basisartikel (BasisArtikelID, EKFaktorID, VkEinheitID, PPSEinheitID) VALUES (4631, 1, 32, 32), (4632, 1, 32, 32);\n" +
+                  "INSERT INTO varianten (VariantenID, BasisArtikelID, aAddon, aArtikelNummer, aBez) VALUES (4631, 4631, '', 'SW-4631', 'Rohr'), (4632, 4632, '', 'SW-4632', 'Muffe');");
+            User u = m.Anmelden();
+            try
+            {
+                new Folgeartikel(Variante.Load(4631)) { FolgeArtikel = Variante.Load(4632), UnterSchwellenwert = 2.5m, OberSchwellenwert = 7.25m }.Save();
+                var folge = (Folgeartikel)FolgeverarbeitungsObjekt.GetFolgeverarbeitungsObjekte(Variante.Load(4631)).Single();
+                Assert.Equal((2.5m, 7.25m), (folge.UnterSchwellenwert, folge.OberSchwellenwert));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Issue 46 (ArtikelImport.cs): der Import ändert die Lagereinheitenmenge eines vorhandenen Artikels ohne Bestand,
+        // Bestellungen und Technologien und meldet keinen Bestand.
+        [Fact]
+        public void ImportAendertLagereinheitEinesArtikelsOhneBestand()
+        {
+            m.Sql("INSERT INTO basisartikel (BasisArtikelID, EKFaktorID, VkEinheitID, PPSEinheitID, aMatchCode, fpVKMenge) VALUES (4641, 1, 32, 32, 'LEIS', 1);\n" +
+                  "INSERT INTO varianten (VariantenID, BasisArtikelID, aAddon, aArtikelNummer, aArtikelNummer2, aBez, aBeschr, aBarcode) VALUES (4641, 4641, '', 'IM-4641', '', 'Leiste', '', '');");
+            string datei = Path.GetTempFileName();
+            User u = m.Anmelden();
+            try
+            {
+                new ArtikelExport(new SortedList<int, Basisartikel> { { 4641, Variante.Load(4641).BasisArtikel } }, false, false, false, false, false, false, false, false).SpeichereXML(datei);
+                var ds = new DataSet();
+                ds.ReadXml(datei);
+                ds.Tables.Cast<DataTable>().Single(t => t.Columns.Contains(BasisArtikelXML.ColName_fpVKMenge)).Rows[0][BasisArtikelXML.ColName_fpVKMenge] = 4m;
+                var import = new ArtikelImport(ds);
+                Assert.True(import.LadeXML());
+                string meldungen = import.Importieren(Daten.ProgressDialogNone.Instanz, 64, 0);
+
+                Assert.DoesNotContain("Bestand", meldungen);
+                Assert.Equal(4m, Convert.ToDecimal(m.Prüfung.getScalar("SELECT fpVKMenge FROM basisartikel WHERE BasisArtikelID=4641")));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+                File.Delete(datei);
+            }
+        }
+
+        // Issue 46 (Variante.cs): wird die Lagerführung der Standardvariante gelöscht, bleibt der Bestand der anderen
+        // Varianten desselben Artikels.
+        [Fact]
+        public void LagerfuehrungLoeschenLaesstAndereVariantenStehen()
+        {
+            m.Sql("INSERT INTO basisartikel (BasisArtikelID, EKFaktorID, VkEinheitID, PPSEinheitID) VALUES (4651, 1, 32, 32);\n" +
+                  "INSERT INTO varianten (VariantenID, BasisArtikelID, aAddon, aArtikelNummer, aBez, fpBestand) VALUES (4651, 4651, '', 'LF-4651', 'Kette', 5), (4652, 4651, 'VA', 'LF-4651-VA', 'Kette', 5);");
+            User u = m.Anmelden();
+            try
+            {
+                Variante.Load(4651).LagerführungLöschen();
+                Assert.Equal("4651:0 4652:5", m.Prüfung.gettext("SELECT GROUP_CONCAT(VariantenID, ':', CAST(fpBestand AS DOUBLE) ORDER BY VariantenID SEPARATOR ' ') FROM varianten WHERE BasisArtikelID=4651"));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Issue 46 (Variante.cs): beim Speichern stehen letzter EKP und letzter EKP des Hauptlieferanten je mit ihrem
+        // eigenen Wert (hier keine Eingangsrechnung, aber ein Katalogpreis des Hauptlieferanten).
+        [Fact]
+        public void LetzterEkpUndEkpDesHauptlieferantenGetrenntGespeichert()
+        {
+            m.Sql("INSERT INTO kunden (KundenID, Nummer, aFirm1, eTyp) VALUES (4661, 74661, 'Lieferant Krause', 2);\n" +
+                  "INSERT INTO basisartikel (BasisArtikelID, EKFaktorID, VkEinheitID, PPSEinheitID, DefaultLieferantID) VALUES (4661, 1, 32, 32, 4661);\n" +
+                  "INSERT INTO varianten (VariantenID, BasisArtikelID, aAddon, aArtikelNummer, aBez) VALUES (4661, 4661, '', 'HL-4661', 'Klemme');");
+            User u = m.Anmelden();
+            try
+            {
+                var katalog = new Lieferantenkatalog { Lieferant = new Lieferant(4661), Artikel = Variante.Load(4661), Bestellnummer = "K-1", Bezeichnung1 = "Klemme", Listenpreis = 2.5m };
+                katalog.Save();
+                katalog.LeaveEditmode();
+
+                Basisartikel ba = Variante.Load(4661).BasisArtikel;
+                ba.QueryEditmode();
+                ba.DefaultVariante.Bezeichnung = "Klemme 4 mm";
+                ba.Save();
+                ba.LeaveEditmode();
+                Assert.Equal("0:2.5", m.Prüfung.gettext("SELECT CONCAT(CAST(fpLetzterEKP AS DOUBLE), ':', CAST(fpLetzterEKPHauptlief AS DOUBLE)) FROM varianten WHERE VariantenID=4661"));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Issue 46 (Gebindedefinition.cs): Einkaufs- und Verkaufsmenge einer Gebindedefinition werden geladen und beim
+        // Ändern gespeichert.
+        [Fact]
+        public void GebindedefinitionMengenGeladenUndGeaendert()
+        {
+            m.Sql("INSERT INTO basisartikel (BasisArtikelID, EKFaktorID, VkEinheitID, PPSEinheitID) VALUES (4671, 1, 32, 32);\n" +
+                  "INSERT INTO varianten (VariantenID, BasisArtikelID, aAddon, aArtikelNummer, aBez) VALUES (4671, 4671, '', 'GD-4671', 'Sand');");
+            User u = m.Anmelden();
+            try
+            {
+                var sack = new Gebindedefinition { VariantenID = 4671, Bezeichnung = "Sack", Kapazität = 25, MengeEK = 5, MengeVK = 2 };
+                sack.Speichern(u.Datenbankverbindung);
+                var geladen = Gebindedefinition.GetGebindedefinition(sack.ID, u.Datenbankverbindung);
+                Assert.Equal((5m, 2m), (geladen.MengeEK, geladen.MengeVK));
+                geladen.MengeEK = 10;
+                geladen.Speichern(u.Datenbankverbindung);
+                Assert.Equal(10m, Gebindedefinition.GetGebindedefinition(sack.ID, u.Datenbankverbindung).MengeEK);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Issue 46 (GlobaleOption.cs): eine gespeicherte Option bleibt beim Verwerfen späterer Änderungen erhalten und wird
+        // mit der Vorgabe-Warengruppe (Artikel) wieder geladen.
+        [Fact]
+        public void GespeicherteOptionBleibtBeimVerwerfen()
+        {
+            User u = m.Anmelden();
+            try
+            {
+                var option = new GlobaleOption(u) { Bezeichnung = "Größe" };
+                option.Save();
+                option.Bezeichnung = "Größe alt";
+                option.Discard();
+                var geladen = new GlobaleOption(u, option.ID);
+                Assert.Equal("Größe", geladen.Bezeichnung);
+                Assert.Equal((int)(WindowsControlLibrary.Base.EnumWrapper)WindowsControlLibrary.KategorienControls.KategorieTyp.Artikel, geladen.WarengruppeID);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Issue 46 (GlobalerWert.cs): ein geladener Optionswert behält beim Speichern sein Bild, auch wenn es nicht gelesen
+        // wurde; ein gespeicherter neuer Wert bleibt beim Verwerfen erhalten.
+        [Fact]
+        public void OptionswertBehaeltBildUndBleibtBeimVerwerfen()
+        {
+            User u = m.Anmelden();
+            try
+            {
+                var option = new GlobaleOption(u) { Bezeichnung = "Muster" };
+                option.Save();
+                var wert = new GlobalerWert(u, option) { Bezeichnung = "kariert", AddOn = "KA" };
+                wert.Save();
+                wert.Discard();
+                m.Prüfung.nonquery("INSERT INTO optionswerticon (OptionsWertIconID, blobIcon) VALUES (?, 'ICON-Daten')", new Parameter("id", wert.ID));
+
+                GlobalerWert geladen = new GlobaleOption(u, option.ID).OptionsWerte.Single();
+                geladen.Bezeichnung = "kariert grob";
+                geladen.Save();
+                Assert.Equal("kariert grob", m.Prüfung.gettext("SELECT aWert FROM globalewerte WHERE WerteID=?", new Parameter("id", wert.ID)));
+                Assert.Equal("ICON-Daten", Encoding.ASCII.GetString((byte[])m.Prüfung.getScalar("SELECT blobIcon FROM optionswerticon WHERE OptionsWertIconID=?", new Parameter("id", wert.ID))));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Issue 46 (Mehrfachkalkulation.cs): die Vorschau über Katalogartikel rechnet den Einkaufspreis des Katalogartikels
+        // um 10 % auf und zeigt die Verkaufspreise seines Artikels, nicht die eines Artikels mit der ID des Katalogartikels.
+        [Fact]
+        public void MehrfachkalkulationUeberKatalogartikelZeigtDessenArtikel()
+        {
+            m.Sql("INSERT INTO basisartikel (BasisArtikelID, EKFaktorID, VkEinheitID, PPSEinheitID) VALUES (4682, 1, 32, 32);\n" +
+                  "INSERT INTO varianten (VariantenID, BasisArtikelID, aAddon, aArtikelNummer, aBez, fpPL1) VALUES (4682, 4682, '', 'MK-4682', 'Schlauch', 12.5);\n" +
+                  "INSERT INTO lieferantenartikelstamm (LieferantenArtikelstammID, VariantenID, aBezeichnung1, fpPreis) VALUES (4683, 4682, 'Schlauch 1/2 Zoll', 4);\n" +
+                  "SET @var = (SELECT TabelleID FROM tabelle WHERE aTabellenName='varianten'), @las = (SELECT TabelleID FROM tabelle WHERE aTabellenName='lieferantenartikelstamm');\n" +
+                  "SET @variante = (SELECT DatenbankfeldID FROM datenbankfelder WHERE TabelleID=@las AND aFeld='VariantenID');\n" +
+                  "INSERT INTO benutzerreport (BenutzerReportID, aBezeichnung, ModulID) VALUES (4684, 'Katalogkalkulation', 10);\n" +
+                  "INSERT INTO tablejoin (TableJoinID, BenutzerReportID, TabelleID, aAlias, eJoinType, JoinTableID, JoinColumnID) VALUES (4685, 4684, @las, 'las', 0, NULL, NULL), (4686, 4684, @var, 'var', 1, 4685, @variante);");
+            User u = m.Anmelden();
+            try
+            {
+                // die Kalkulationsarten lesen beim ersten Zugriff die Mandantenwährung: erst nach der Anmeldung berühren
+                Mehrfachkalkulation Aufschlag() => new Mehrfachkalkulation(new BenutzerReport(4684)) { EkpKalkulationsArt = EkpKalkulationsArt.ProzentAufschlagen, EkpKalkulationsWert = 10 };
+                var erg = Aufschlag().GetVorschauListe(new BenutzerReport(4684), true).Single(e => e.ArtikelID == 4683);
+                Assert.Equal((4m, 4.4m, 12.5m), (erg.OldEkp, erg.NewEkp, erg.OldVkp[0]));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Issue 46 (Variante.cs): die Kopie eines Artikels mit mehrsprachiger Bezeichnung erhält eine eigene Kopie der Texte.
+        [Fact]
+        public void ArtikelkopieErhaeltEigeneMehrsprachigeBezeichnung()
+        {
+            m.Sql("INSERT INTO textzuordnung (TextzuordnungID) VALUES (4691);\n" +
+                  "INSERT INTO sprachtext (TexteID, SprachID, aText) VALUES (4691, 1, 'Scharnier'), (4691, 2, 'Hinge');\n" +
+                  "INSERT INTO basisartikel (BasisArtikelID, EKFaktorID, VkEinheitID, PPSEinheitID) VALUES (4691, 1, 32, 32);\n" +
+                  "INSERT INTO varianten (VariantenID, BasisArtikelID, aAddon, aArtikelNummer, aBez, ArtikelbezeichnungID) VALUES (4691, 4691, '', 'MT-4691', 'Scharnier', 4691);");
+            User u = m.Anmelden();
+            try
+            {
+                var kopie = new Basisartikel(Variante.Load(4691).BasisArtikel, false, false);
+                kopie.Save();
+                kopie.LeaveEditmode();
+                var texte = m.Prüfung.getSingleColumn("SELECT CONCAT(v.ArtikelbezeichnungID <> 4691, ':', s.aText) FROM varianten v JOIN sprachtext s ON s.TexteID=v.ArtikelbezeichnungID WHERE v.BasisArtikelID=? ORDER BY s.SprachID", new Parameter("id", kopie.ID));
+                Assert.Equal(new[] { "1:Scharnier", "1:Hinge" }, texte.Cast<object>().Select(o => o.ToString()).ToArray());
+                Assert.Equal(2L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM sprachtext WHERE TexteID=4691")));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
     }
 }

@@ -208,5 +208,99 @@ namespace Tests.WaWi
         private string[] Lagerbestand(int VariantenID) =>
             m.Prüfung.getSingleColumn("SELECT CONCAT(LagerplatzID, ':', SUM(fpMenge)) FROM lagereinzelobjekte WHERE VariantenID=? GROUP BY LagerplatzID HAVING SUM(fpMenge)<>0 ORDER BY LagerplatzID",
                 new Parameter("v", VariantenID)).Cast<object>().Select(o => o.ToString()).ToArray();
+
+        // Issue 46 (Belege, Allgemein/Base): eine Lieferanschrift mit leerem VDA-Werk und Abladestelle "12" hat geladen
+        // wieder das leere Werk und die Abladestelle "12" (der gespeicherte Code behält seine führenden Leerzeichen).
+        [Fact]
+        public void LieferanschriftBehaeltAbladestelleOhneWerk()
+        {
+            VerkaufsBeleg angebot = Angebot();
+            var lieferanschrift = new global::WaWi.Belege.Allgemein.Lieferanschrift(angebot) { VDAas = "12" };
+            lieferanschrift.Save();
+            angebot.LeaveEditmode();
+            var geladen = new global::WaWi.Belege.Allgemein.Lieferanschrift(lieferanschrift.ID);
+            Assert.Equal(("", "12"), (geladen.VDAwk, geladen.VDAas));
+        }
+
+        // Issue 46: die Hauptbelege eines Lieferscheins zeigen die Zahlungsbedingung des Auftrags, nicht die des Lieferscheins.
+        [Fact]
+        public void HauptbelegZeigtSeineZahlungsbedingung()
+        {
+            var auftrag = new VerkaufsBeleg(BelegTyp.Auftrag);
+            Position(auftrag);
+            auftrag.LeaveEditmode();
+            BelegBase ls = new Belegüberführung().Komplettüberführung(null, auftrag, BelegTyp.Lieferschein, false, null, null);
+            int zb = m.Prüfung.InsertValues_ID("zahlungsbedingungen", new Parameter("aBezeichnung", "14 Tage netto"), new Parameter("NettoTage", 14));
+            ls.Zahlungsbedingung = new FiBuModul.Zahlungsbedingungen.Zahlungsbedingung(u, zb);
+            ls.Save();
+            ls.LeaveEditmode();
+            string erwartet = m.Prüfung.gettext("SELECT z.aBezeichnung FROM einkaufbeleg b JOIN zahlungsbedingungen z ON z.ZBedID=b.ZahlungsbedID WHERE b.BelegID=" + auftrag.ID);
+            Assert.NotEqual("14 Tage netto", erwartet);
+            using (IDataReaderEx hauptbelege = u.Datenbankverbindung.getResultReaderEx(global::WaWi.Belege.Allgemein.BelegSuche.HauptBelegeQuery(ls.ID)))
+            {
+                Assert.True(hauptbelege.Read());
+                Assert.Equal((auftrag.ID, erwartet), (hauptbelege.GetInt32("BelegID"), hauptbelege.GetString("zahlungsbedingung")));
+                Assert.False(hauptbelege.Read());
+            }
+        }
+
+        // Issue 46: wechselt der Kunde eines Auftrags, gehen die Lieferanschriften des alten Kunden, die keine Position mehr
+        // nutzt; die der Position bleibt, und der geladene Auftrag liest sie.
+        [Fact]
+        public void KundenwechselEntferntUnbenutzteLieferanschriften()
+        {
+            var auftrag = new VerkaufsBeleg(BelegTyp.Auftrag);
+            Position(auftrag);
+            new global::WaWi.Belege.Allgemein.Lieferanschrift(auftrag) { Bezeichnung = "Lager Süd" }.Save();
+            auftrag.Geschäftspartner = global::WaWi.Geschäftspartner.Geschäftspartner.GeschäftspartnerLaden(Neukunde("Wechsel GmbH"));
+            auftrag.Save();
+            auftrag.LeaveEditmode();
+            BelegBase geladen = BelegController.BelegLaden(auftrag.ID, BelegController.CreateBelegControllerWeak(), true);
+            Assert.DoesNotContain(geladen.Lieferanschriften, l => l.Bezeichnung == "Lager Süd");
+            Assert.Contains(geladen.Lieferanschriften, l => l.Bezeichnung == "Wechsel GmbH");
+            Assert.Equal("Beleg GmbH", Assert.Single(geladen.ArtikelPositionen.Items).Lieferanschrift.Bezeichnung);
+        }
+
+        // Issue 46: ändert sich eine Position und danach der Buchungsmodus, wird der Gesamtwert neu berechnet (6 x 9,00 = 54,00).
+        [Fact]
+        public void BuchungsmodusBerechnetGeaenderteSummen()
+        {
+            VerkaufsBeleg angebot = Angebot();
+            Assert.Equal(27m, angebot.NettoGesamtWert);
+            global::WaWi.Belege.Interfaces.IArtikelPosition pos = Assert.Single(angebot.ArtikelPositionen.Items);
+            pos.Menge = 6m;
+            pos.Save();
+            angebot.Buchungsmodus = false;
+            Assert.Equal(54m, angebot.NettoGesamtWert);
+            angebot.LeaveEditmode();
+        }
+
+        // Issue 46: die Stammartikelmenge einer Position mit Einkaufsfaktor (3 Stück, Faktor 4) ist 12.
+        [Fact]
+        public void StammartikelmengeMitEinkaufsfaktor()
+        {
+            VerkaufsBeleg angebot = Angebot();
+            angebot.LeaveEditmode();
+            int ekf = m.Prüfung.InsertValues_ID("einkauffaktor", new Parameter("fpFaktorEkZuVk", 4m));
+            int las = m.Prüfung.InsertValues_ID("lieferantenartikelstamm", new Parameter("EKFaktorID", ekf));
+            int pos = m.Prüfung.InsertValues_ID("bestellungartikelpositionen", new Parameter("BestellungID", angebot.ID), new Parameter("fpMenge", 3m),
+                new Parameter("LieferantenArtikelstammID", las));
+            Assert.Equal(12m, BasisArtikelPosition.LoadStammartikelMenge(pos));
+        }
+
+        // Issue 46: das Aufräumen der Lieferanschriften mit neuer Standardanschrift übergeht eine Position ohne Lieferanschrift
+        // und löscht die unbenutzte zweite Anschrift.
+        [Fact]
+        public void LieferanschriftenLoeschenMitPositionOhneAnschrift()
+        {
+            VerkaufsBeleg angebot = Angebot();
+            global::WaWi.Belege.Interfaces.IArtikelPosition pos = Assert.Single(angebot.ArtikelPositionen.Items);
+            pos.Lieferanschrift = null;
+            pos.Save();
+            new global::WaWi.Belege.Allgemein.Lieferanschrift(angebot) { Bezeichnung = "Lager Nord" }.Save();
+            angebot.LieferanschriftenLöschen(true);
+            angebot.LeaveEditmode();
+            Assert.Equal("0", m.Prüfung.gettext("SELECT COUNT(*) FROM bestellunglieferanschriften WHERE BelegID=" + angebot.ID + " AND aBez='Lager Nord'"));
+        }
     }
 }

@@ -3,6 +3,7 @@ using System.Linq;
 using DatabaseLibrary;
 using Tests.ReWe;
 using WaWi.Belege.Base;
+using WaWi.Belege.Interfaces;
 using WaWi.Belege.Kommissionierlisten;
 using WaWi.Belege.Verkauf;
 using WindowsControlLibrary.Belege;
@@ -161,6 +162,111 @@ namespace Tests.WaWi
             int abruf = Convert.ToInt32(m.Prüfung.getScalar("SELECT MAX(BelegID) FROM einkaufbeleg WHERE BelegTyp=?", new Parameter("t", BelegTyp.Auftrag)));
             Assert.Equal(2m, Convert.ToDecimal(m.Prüfung.getScalar("SELECT SUM(fpMenge) FROM einkaufartikelpositionen WHERE BelegID=?", new Parameter("b", abruf))));
             Assert.Equal(2m, Convert.ToDecimal(m.Prüfung.getScalar("SELECT fpAbgerufeneMenge FROM einkaufartikelpositionen WHERE EinkaufArtikelPositionenID=?", new Parameter("p", pos.ArtikelpositionID))));
+        }
+
+        // Issue 46 (Belege.cs): der Abrufauftrag aus der Konsignationsliste (2 von 5 Stück des Lieferscheins) zeigt
+        // als Folgebeleg den Lieferschein des ursprünglichen Auftrags (die Abfrage las die Einheit aus einem nicht verbundenen Alias).
+        [Fact]
+        public void FolgebelegeEinesAbrufauftragsZeigenDenLieferschein()
+        {
+            VerkaufsBeleg auftrag = Beleg(BelegTyp.Auftrag, 5m, true);
+            auftrag.LeaveEditmode();
+            BelegBase ls = new Belegüberführung().Komplettüberführung(null, auftrag, BelegTyp.Lieferschein, false, null, null);
+            ls.LeaveEditmode();
+            var kunde = (global::WaWi.Geschäftspartner.Kunde)auftrag.Geschäftspartner;
+            var liste = new global::WaWi.Belege.Konsignation.Konsignationsliste(kunde, null, null, null);
+            liste.Initialisiere();
+            liste.AuslesenVerkauf(new WindowsControlLibrary.Base.Helper.ZephirBackgroundWorker_OBSOLETE(), new System.ComponentModel.DoWorkEventArgs(new global::WaWi.Belege.Konsignation.ThreadSteuerelementDaten()));
+            Assert.Single(liste.Positionen.Values, p => p.BelegID == ls.ID).Abrufmenge = 2m;
+            Assert.True(liste.AbrufErzeugen(kunde.ID, kunde));
+            liste.DatensatzsperrenAufheben();
+            int abruf = Convert.ToInt32(m.Prüfung.getScalar("SELECT MAX(BelegID) FROM einkaufbeleg WHERE BelegTyp=?", new Parameter("t", BelegTyp.Auftrag)));
+
+            var folge = Belege.FolgeBelegPosInfosLaden(BelegController.BelegLaden(abruf, false));
+            var info = Assert.Single(folge.Values);
+            Assert.Equal(ls.ID, info.BelegID);
+            Assert.Equal(5m, info.Menge);
+        }
+
+        // Issue 46 (PositionsCollection.cs): RemoveWhere nimmt die Artikelposition eines Auftrags auch aus dessen
+        // Artikelpositionen (sie blieb dort und in den ID-Verzeichnissen stehen).
+        [Fact]
+        public void RemoveWhereNimmtDieArtikelpositionAusDerArtikelansicht()
+        {
+            VerkaufsBeleg auftrag = Beleg(BelegTyp.Auftrag, 5m);
+            IArtikelPosition pos = Assert.Single(auftrag.ArtikelPositionen);
+            auftrag.Positionen.RemoveWhere(p => p == pos);
+            Assert.Empty(auftrag.ArtikelPositionen);
+            Assert.Null(auftrag.ArtikelPositionen.GetByID(pos.ID, true));
+            auftrag.LeaveEditmode();
+        }
+
+        // Issue 46 (FolgeArtikelPosition.3.cs und PositionsCollection.cs): eine Lieferscheinposition, deren Beleg
+        // freigegeben wurde, lädt ihn beim Lesen neu (das warf eine NullReferenceException) und steht dann selbst in seinen
+        // Artikelpositionen, auch unter ihrer ID (das ID-Verzeichnis hielt die geladene Kopie).
+        [Fact]
+        public void FolgepositionOhneBelegLaedtIhnNeu()
+        {
+            VerkaufsBeleg auftrag = Beleg(BelegTyp.Auftrag, 5m);
+            auftrag.LeaveEditmode();
+            BelegBase ls = new Belegüberführung().Komplettüberführung(null, auftrag, BelegTyp.Lieferschein, false, null, null);
+            ls.LeaveEditmode();
+            var pos = (FolgeArtikelPosition)Assert.Single(BelegController.BelegLaden(ls.ID, false).ArtikelPositionen);
+            pos.Dispose();
+            IBeleg geladen = pos.Beleg;
+            Assert.Equal(ls.ID, geladen.ID);
+            Assert.Same(pos, Assert.Single(geladen.ArtikelPositionen));
+            Assert.Same(pos, geladen.ArtikelPositionen.GetByID(pos.ID, false));
+        }
+
+        // Issue 46 (SuperPosition.cs): ein Positionsset aus einer Lieferscheinposition meldet, ob der Vorgang
+        // abgeschlossen ist, wie seine Position (das warf eine KeyNotFoundException).
+        [Fact]
+        public void PositionssetMeldetVorgangabgeschlossenSeinerPosition()
+        {
+            VerkaufsBeleg auftrag = Beleg(BelegTyp.Auftrag, 5m);
+            auftrag.LeaveEditmode();
+            BelegBase ls = new Belegüberführung().Komplettüberführung(null, auftrag, BelegTyp.Lieferschein, false, null, null);
+            ls.LeaveEditmode();
+            var pos = (FolgeArtikelPosition)Assert.Single(BelegController.BelegLaden(ls.ID, false).ArtikelPositionen);
+            Assert.Equal(pos.Vorgangabgeschlossen(), new SuperPosition(pos).Vorgangabgeschlossen());
+        }
+
+        // Issue 46 (IPositionsSorter.cs): bei Ausschreibungsnummern mit Strich steht die Textposition ohne Nummer
+        // unter ihrer Hauptposition 01-2 und vor deren Nachbarn 01-3 (sie sortierte hinter 01-3).
+        [Fact]
+        public void GaebTextpositionSortiertUnterIhrerHauptposition()
+        {
+            var beleg = new VerkaufsBeleg(BelegTyp.Auftrag);
+            var haupt = new BestellungTextPosition(beleg) { BelegPositionsNummerAlternativ = "01-2", BelegPosition = 1 };
+            var nachbar = new BestellungTextPosition(beleg) { BelegPositionsNummerAlternativ = "01-3", BelegPosition = 2 };
+            var text = new BestellungTextPosition(beleg) { GaebHauptPosNr = "01-2", BelegPosition = 3 };
+            var liste = new System.Collections.Generic.List<IPosition> { nachbar, text, haupt };
+            liste.Sort(IPositionsSorter.CompareGaeb);
+            Assert.Equal(new IPosition[] { haupt, text, nachbar }, liste);
+        }
+
+        // Issue 46 (BelegExt.cs): ein Angebot mit 30,00 und 21,00 netto auf zwei Steuerschlüsseln zu 19 %, 1,00 Quellensteuer
+        // und 10 % Skonto hat 5,97 Skonto (59,69 × 10 %); die Quellensteuer ging je Steuerschlüssel ab (5,87).
+        [Fact]
+        public void QuellensteuerMindertSkontobasisNurEinmal()
+        {
+            int stschl2 = m.Prüfung.InsertValues_ID("steuerschluessel", new Parameter("Nummer", 46), new Parameter("aBezeichnung", "Umsatzsteuer 19 % (2)"),
+                new Parameter("eSchluesselart", 1), new Parameter("fpSteuersatz", 19m), new Parameter("SKRNummer", 3));
+            int zb = m.Prüfung.InsertValues_ID("zahlungsbedingungen", new Parameter("aBezeichnung", "10 Tage 10 % Skonto"), new Parameter("SkontoTage", 10), new Parameter("fpSkonto", 10m));
+            var angebot = new VerkaufsBeleg(BelegTyp.Angebot);
+            angebot.Geschäftspartner = global::WaWi.Geschäftspartner.Geschäftspartner.GeschäftspartnerLaden(kunde);
+            angebot.Zahlungsbedingung = new FiBuModul.Zahlungsbedingungen.Zahlungsbedingung(WindowsControlLibrary.Benutzerverwaltung.User.Current, zb);
+            foreach (var (preis, schlüssel, qSt) in new[] { (30m, stschl, 1m), (21m, stschl2, 0m) })
+            {
+                var pos = new BasisArtikelPosition(angebot, PositionsTyp.Artikel) { ArtikelNummer = "*", Bezeichnung1 = "Schraube", Menge = 1m, EinzelPreis = preis };
+                pos.Steuerschlüssel = angebot.SteuerschlüsselTest(schlüssel);
+                pos.QStGewinnBetrag = qSt;
+                pos.Save();
+            }
+            angebot.Save();
+            Assert.Equal(5.97m, angebot.Skontobetrag1);
+            angebot.LeaveEditmode();
         }
     }
 }

@@ -581,5 +581,285 @@ namespace Tests.WaWi
             k.LeaveEditmode();
             return k.ID;
         }
+
+        // Issue 46 (Belegautomation): der offene Betrag eines teilberechneten Lieferscheins zählt den Einzelpreis je offener
+        // Menge (10 Stück, 4 berechnet, 2,50 = 15,00); eine teilberechnete Position mit Gesamtpreis 0 zählt nichts (sie teilte durch 0).
+        [Fact]
+        public void OffenerBetragMitGesamtpreisNull()
+        {
+            int ls = m.Prüfung.InsertValues_ID("einkaufbeleg", new Parameter("BelegTyp", (int)BelegTyp.Lieferschein), new Parameter("BelegNummer", 9201));
+            m.Prüfung.nonquery($"INSERT INTO einkaufartikelpositionen (BelegID, fpMenge, fpInRechnung, fpEinzelpreis, fpGesamtpreis) VALUES ({ls}, 10, 4, 2.5, 25), ({ls}, 10, 4, 2.5, 0)");
+            Type typ = typeof(BelegBase).Assembly.GetType("WaWi.Belege.Belegautomation.Belegautomation");
+            Assert.Equal(15m, (decimal)typ.GetMethod("ErrechneTeilbetrag").Invoke(Activator.CreateInstance(typ), new object[] { ls }));
+        }
+
+        // Issue 46 (HauptBelegImport): ein Auftrag ohne Gewichtseinheit (die Datei führt keine Einheit, Gewichtseinheit 0) wird als
+        // Bestellung importiert, ohne Gesamtgewicht (der Import brach mit KeyNotFoundException ab).
+        [Fact]
+        public void ImportOhneGewichtseinheit()
+        {
+            var lieferant = new global::WaWi.Geschäftspartner.Lieferant { FirmBez1 = "Gewicht AG" };
+            lieferant.QueryEditmode();
+            lieferant.Save();
+            lieferant.LeaveEditmode();
+            var auftrag = new VerkaufsBeleg(BelegTyp.Auftrag);
+            Position(auftrag);
+            auftrag.Gesamtgewicht = new WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit();
+            auftrag.Save();
+            auftrag.LeaveEditmode();
+            string datei = System.IO.Path.GetTempFileName();
+            try
+            {
+                new global::WaWi.Belege.ImportExport.HauptBelegExport(auftrag).SpeichereXML(datei);
+                var ds = new System.Data.DataSet();
+                ds.ReadXml(datei);
+                Assert.Equal(0, ds.Tables[global::WaWi.Belege.ImportExport.BelegBaseXML.TableName].Rows[0][global::WaWi.Belege.ImportExport.BelegBaseXML.ColName_fpGesamtgewichtWE]);
+                var import = new global::WaWi.Belege.ImportExport.HauptBelegImport(ds, true);
+                import.LadeXML();
+                import.Geschäftspartner = global::WaWi.Geschäftspartner.Geschäftspartner.GeschäftspartnerLaden(lieferant.ID);
+                string meldung = import.Importieren();
+                IBeleg bestellung = import.ZielBeleg;
+                Assert.True(bestellung.ID > 0, meldung);
+                BelegBase geladen = BelegController.BelegLaden(bestellung.ID, BelegController.CreateBelegControllerWeak(), true);
+                Assert.Equal(BelegTyp.Bestellung, geladen.BelegTyp);
+                Assert.Equal(27m, geladen.Gesamtwert);
+            }
+            finally
+            {
+                System.IO.File.Delete(datei);
+            }
+        }
+
+        // Issue 46 (Kommissionier- und Konsignationslistenposition): eine Position ohne Artikelposition (ID 0) nimmt die Menge 0
+        // an und lässt sich kopieren (LeaveEditMode las die Artikelposition ohne Prüfung auf null).
+        [Fact]
+        public void ListenpositionOhneArtikelpositionNimmtMengeNull()
+        {
+            var koli = new global::WaWi.Belege.Kommissionierlisten.KommissionierlistenPosition();
+            koli.Liefermenge = 0m;
+            Assert.Equal(0m, new global::WaWi.Belege.Kommissionierlisten.KommissionierlistenPosition(koli).Liefermenge);
+            var konsi = new global::WaWi.Belege.Konsignation.KonsignationslistenPosition();
+            konsi.Abrufmenge = 0m;
+            Assert.Equal(0m, konsi.Abrufmenge);
+        }
+
+        // ein Auftrag an den Kunden mit je einer Position der Variante und Menge, mit Lagerplanung
+        private VerkaufsBeleg Kommissionsauftrag(params (int VariantenID, decimal Menge)[] Positionen)
+        {
+            var auftrag = new VerkaufsBeleg(BelegTyp.Auftrag);
+            auftrag.Geschäftspartner = global::WaWi.Geschäftspartner.Geschäftspartner.GeschäftspartnerLaden(kunde);
+            foreach (var p in Positionen)
+            {
+                var pos = new BasisArtikelPosition(auftrag, PositionsTyp.Artikel);
+                pos.Artikel = global::WaWi.Artikel.Artikelstamm.Variante.Load(p.VariantenID);
+                pos.Menge = p.Menge;
+                pos.EinzelPreis = 10m;
+                pos.Steuerschlüssel = auftrag.SteuerschlüsselTest(stschl);
+                pos.Save();
+                pos.Lagerplanung_buchen(true);
+            }
+            auftrag.Save();
+            auftrag.LeaveEditmode();
+            return auftrag;
+        }
+
+        // die Positionen der Kommissionierliste des Kunden aus dem Auftrag, in der Reihenfolge der Liste
+        private static global::WaWi.Belege.Kommissionierlisten.KommissionierlistenPosition[] Kommissionspositionen(global::WaWi.Belege.Kommissionierlisten.Kommissionierliste Liste, BelegBase Auftrag) =>
+            Liste.Positionen.Values.Where(p => p.BelegID == Auftrag.ID).ToArray();
+
+        // Issue 46 (Kommissionierliste): drei gewählte Positionen, die ersten beiden (ein Auftrag) mit derselben Lieferanschrift,
+        // die dritte (zweiter Auftrag) mit einer abweichenden: beide Anschriften stehen in der Liste zum Vergleich (die
+        // abweichende fehlte, sobald eine frühere Position eine Anschrift der Liste getroffen hatte).
+        [Fact]
+        public void KommissionierlisteFuehrtJedeAbweichendeLieferanschrift()
+        {
+            VerkaufsBeleg a1 = Kommissionsauftrag((1, 2m), (1, 3m));
+            VerkaufsBeleg a2 = Kommissionsauftrag((1, 4m));
+            var kundeA = (global::WaWi.Geschäftspartner.Kunde)a1.Geschäftspartner;
+            var liste = new global::WaWi.Belege.Kommissionierlisten.Kommissionierliste(kundeA, null, null, null, new WindowsControlLibrary.Base.Helper.Token());
+            liste.Auslesen(Daten.ProgressDialogNone.Instanz);
+            var p1 = Kommissionspositionen(liste, a1);
+            var p2 = Assert.Single(Kommissionspositionen(liste, a2));
+            Assert.Equal(2, p1.Length);
+            m.Prüfung.nonquery("UPDATE bestellunglieferanschriften SET aPaketnummer='Tor 2' WHERE BestellungLieferanschriftenID=?", new Parameter("id", p2.LiefAnschrID));
+            try
+            {
+                foreach (var p in p1.Append(p2))
+                    p.Liefermenge = 1m;
+                Assert.Equal(new[] { p1[0].LiefAnschrID, p2.LiefAnschrID }, liste.LiefAnIdListzumVergleich.ToArray());
+            }
+            finally
+            {
+                liste.DatensatzsperrenAufheben();
+            }
+        }
+
+        // Issue 46 (Kommissionierliste): ein Auftrag über 3 Stück eines Artikels mit Bestand und 2 Stück eines ohne Bestand; der
+        // Lieferschein scheitert am negativen Bestand, und beide Positionen behalten ihre Liefermenge (die zuerst überführte
+        // stand danach auf 0).
+        [Fact]
+        public void KommissionierlisteBehaeltLiefermengenWennDerLieferscheinScheitert()
+        {
+            int genug = Lagerartikel("Scheibe", 5m);
+            int leer = Lagerartikel("Feder", 0m);
+            VerkaufsBeleg auftrag = Kommissionsauftrag((genug, 3m), (leer, 2m));
+            var kundeA = (global::WaWi.Geschäftspartner.Kunde)auftrag.Geschäftspartner;
+            var liste = new global::WaWi.Belege.Kommissionierlisten.Kommissionierliste(kundeA, null, null, null, new WindowsControlLibrary.Base.Helper.Token());
+            liste.Auslesen(Daten.ProgressDialogNone.Instanz);
+            var positionen = Kommissionspositionen(liste, auftrag);
+            try
+            {
+                Assert.Equal(new[] { genug, leer }, positionen.Select(p => p.ArtikelID));
+                positionen[0].Liefermenge = 3m;
+                positionen[1].Liefermenge = 2m;
+                Assert.False(liste.LieferscheinErzeugen(positionen[0].LiefAnschrID, kundeA));
+                Assert.NotEqual(string.Empty, liste.AbortMessage);
+                Assert.Equal(new[] { 3m, 2m }, positionen.Select(p => p.Liefermenge));
+            }
+            finally
+            {
+                liste.DatensatzsperrenAufheben();
+            }
+        }
+
+        // Issue 46 (Vertrag): ein neuer, nie gespeicherter Vertrag lässt sich verwerfen, ohne dass ein Vorlagebeleg entsteht
+        // (Delete las die Vorlage über ihren Getter, der für einen neuen Vertrag eine Ausnahme wirft).
+        [Fact]
+        public void NeuerVertragLaesstSichVerwerfen()
+        {
+            var vertrag = new global::WaWi.Belege.Verträge.Vertrag(FiBuModul.Base.WaWiBereich.Verkauf, BelegController.CreateBelegControllerWeak(), new WindowsControlLibrary.Base.Helper.Token())
+            {
+                Bezeichnung = "Entwurf",
+            };
+            vertrag.Discard();
+            Assert.False(vertrag.VorlageBelegErzeugt);
+        }
+
+        private static void EinrichtungNeuLaden() =>
+            typeof(WaWiEinrichtung).GetField("einrichtung", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+
+        // Issue 46 (WaWiEinrichtung): die gespeicherte Vorgabe-Kostenstelle für den Einkauf lässt sich wieder leeren (der Getter
+        // lud sie aus der unveränderten ID neu, und das Speichern schrieb sie zurück).
+        [Fact]
+        public void VorgabeKostenstelleLaesstSichLeeren()
+        {
+            string vorher = m.Prüfung.gettext("SELECT IFNULL(defaultKSTIDEK, 0) FROM wawieinrichtung WHERE WaWiEinrichtungID=1");
+            var kst = new FiBuModul.Kostenstelle.Kostenstelle(u, FiBuModul.Kostenstelle.KstKtrTyp.Kostenstelle);
+            kst.Save();
+            WaWiEinrichtung w = WaWiEinrichtung.GetEinrichtung();
+            w.QueryEditmode();
+            w.DefaultKSTEK = kst;
+            w.Save();
+            w.LeaveEditmode();
+            try
+            {
+                EinrichtungNeuLaden();
+                w = WaWiEinrichtung.GetEinrichtung();
+                Assert.Equal(kst.ID, w.DefaultKSTEK.ID);
+                w.QueryEditmode();
+                w.DefaultKSTEK = null;
+                w.Save();
+                w.LeaveEditmode();
+                Assert.Equal("0", m.Prüfung.gettext("SELECT IFNULL(defaultKSTIDEK, 0) FROM wawieinrichtung WHERE WaWiEinrichtungID=1"));
+            }
+            finally
+            {
+                m.Prüfung.nonquery("UPDATE wawieinrichtung SET defaultKSTIDEK=? WHERE WaWiEinrichtungID=1", new Parameter("k", vorher == "0" ? null : (object)Convert.ToInt32(vorher)));
+                EinrichtungNeuLaden();
+            }
+        }
+
+        // Issue 46 (WaWiEinrichtung): die Druckeinstellungen des Rückgabeauftrags (Folgebeleg, abgebildet auf den Hauptbeleg)
+        // werden zweimal gespeichert: eine Zeile, und die zweite Bezeichnung gilt (die Zeile trug den nicht abgebildeten Typ,
+        // wurde nie gefunden, und jedes Speichern legte eine weitere an).
+        [Fact]
+        public void DruckeinstellungenEinesAbgebildetenBelegtyps()
+        {
+            string typen = (int)BelegTyp.RückgabeauftragFB + "," + (int)BelegTyp.RückgabeauftragHB;
+            WaWiEinrichtung w = WaWiEinrichtung.GetEinrichtung();
+            try
+            {
+                foreach (string bezeichnung in new[] { "Retoure", "Rücksendung" })
+                {
+                    w.QueryEditmode();
+                    w.SetBelegtypDruckparameter(BelegTyp.RückgabeauftragFB, new BelegtypDruckparameter { Belegdruckbezeichnung = bezeichnung });
+                    w.Save();
+                    w.LeaveEditmode();
+                }
+                EinrichtungNeuLaden();
+                Assert.Equal("Rücksendung", WaWiEinrichtung.GetEinrichtung().GetBelegtypDruckparameter(BelegTyp.RückgabeauftragFB).Belegdruckbezeichnung);
+                Assert.Equal("1", m.Prüfung.gettext("SELECT COUNT(*) FROM belegdruckeinstellungen WHERE BelegTyp IN (" + typen + ")"));
+            }
+            finally
+            {
+                m.Prüfung.nonquery("DELETE FROM belegdruckeinstellungen WHERE BelegTyp IN (" + typen + ")");
+                EinrichtungNeuLaden();
+            }
+        }
+
+        // Issue 46 (Zugferd): eine Rechnung über 27,00 netto mit 5 % Energiezuschlag wird exportiert: der Zuschlag ist
+        // 5 % von 27,00 = 1,35 (er war das Netto samt Zuschlag, 28,35).
+        [Fact]
+        public void ZugferdMitEnergiezuschlag()
+        {
+            var auftrag = new VerkaufsBeleg(BelegTyp.Auftrag);
+            Position(auftrag);
+            auftrag.LeaveEditmode();
+            BelegBase rechnung = new Belegüberführung().Komplettüberführung(null, auftrag, BelegTyp.Ausgangsrechnung, false, null, null);
+            rechnung.EnergiekostenZuschlag = 5m;
+            rechnung.Zahlungsart = FiBuModul.Base.ZahlungsArt.Bar;
+            // die Angaben des Mandanten, die der Export verlangt, nur im Speicher
+            var mandant = WindowsControlLibrary.Mandanten.Mandant.Current;
+            string[] vorher = { mandant.UST_ID, mandant.SteuerNr, mandant.Anschrift.Plz, mandant.Anschrift.Ort, mandant.Anschrift.LändercodeIntrastat };
+            mandant.UST_ID = "DE123456789";
+            mandant.SteuerNr = "214/5678/0123";
+            mandant.Anschrift.Plz = "50667";
+            mandant.Anschrift.Ort = "Köln";
+            mandant.Anschrift.LändercodeIntrastat = "DE";
+            try
+            {
+                string xml = new global::WaWi.Belege.Zugferd.ZugferdXMLExport(u, rechnung, WaWiEinrichtung.GetEinrichtung(), false).XML;
+                Assert.Contains("<ram:ActualAmount>1.35</ram:ActualAmount>", xml);
+            }
+            finally
+            {
+                mandant.UST_ID = vorher[0];
+                mandant.SteuerNr = vorher[1];
+                mandant.Anschrift.Plz = vorher[2];
+                mandant.Anschrift.Ort = vorher[3];
+                mandant.Anschrift.LändercodeIntrastat = vorher[4];
+                rechnung.LeaveEditmode();
+            }
+        }
+
+        // Issue 46 (Objektnummern): Chargen einer Stücklistenposition mit Schrittweite 1 ergeben drei Objekte zu 1, auch wenn die
+        // Objekte der Position noch leer sind (das zweite Objekt las den Lagerplatz eines fehlenden letzten Objekts); eine
+        // Rückgabe über -3 ergibt drei Objekte zu -1 (die Schrittweite klemmte auf 0: 0, 0 und -3).
+        [Fact]
+        public void ChargenEinerStuecklistenpositionMitSchrittweite()
+        {
+            int posID = new Random().Next(100000, 1000000);
+            var vm = Daten.VerweisManager.Instanz;
+            Daten.VerweisManager.Instanz = new Logik.LogVerweisManager(Tools.ZephirPaket.Services, true);
+            try
+            {
+                var vorlage = new global::WaWi.Stückliste.SingleObjects(0, posID, null, 3m).New(1);
+                var neue = new System.Collections.Generic.List<global::WaWi.Artikel.Serials.ILagerObjektEx>();
+                var objekte = global::WaWi.Belege.Serials.ObjektnummernGenerator.CN_ZN_Generator(vorlage, new[] { "C-1" }, 3m, 1, false, out _, false, out _, ref neue,
+                    global::WaWi.Artikel.Serials.Objektmodus.Chargennummern, null, 3m, false, 3m, global::WaWi.Belege.Serials.SerialBehandlung.Keine, 0m,
+                    new global::WaWi.Stückliste.SingleObjects(0, posID, null, 3m));
+                Assert.Equal(new[] { 1m, 1m, 1m }, objekte.Select(o => o.Menge));
+
+                var rückgabe = new global::WaWi.Stückliste.SingleObjects(0, posID, null, -3m);
+                objekte = global::WaWi.Belege.Serials.ObjektnummernGenerator.CN_ZN_Generator(rückgabe.New(1), new[] { "R-1" }, -3m, 1, false, out _, false, out _, ref neue,
+                    global::WaWi.Artikel.Serials.Objektmodus.Chargennummern, null, 3m, false, -3m, global::WaWi.Belege.Serials.SerialBehandlung.Keine, 0m, rückgabe);
+                Assert.Equal(new[] { -1m, -1m, -1m }, objekte.Select(o => o.Menge));
+            }
+            finally
+            {
+                Daten.VerweisManager.Instanz = vm;
+                m.Prüfung.nonquery("DELETE FROM stklst_posobj WHERE StklstPosID=?", new Parameter("p", posID));
+            }
+        }
     }
 }

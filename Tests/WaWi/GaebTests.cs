@@ -141,5 +141,57 @@ namespace Tests.WaWi
                 Daten.VerweisManager.Instanz = vm;
             }
         }
+
+        // Issue 46: die Preisdatei nennt nur die Preise der Teilleistungen ohne die Bedarfsposition (01.0020 ohne Preis): der
+        // Preis von 01.0010 kommt trotzdem in den Beleg (der Abgleich verlangte auch für die Bedarfsposition einen Preis und brach ab).
+        [Fact]
+        public void PreisdateiOhneBedarfspositionGibtDieUebrigenPreise()
+        {
+            var vm = Daten.VerweisManager.Instanz;
+            Daten.VerweisManager.Instanz = new Logik.LogVerweisManager(Tools.ZephirPaket.Services, true);
+            try
+            {
+                VerkaufsBeleg beleg = Angebot();
+                string x84 = X84.Replace("<Item ID=\"I2\" RNoPart=\"0020\"><Qty>3</Qty><UP>7.00</UP></Item>", "");
+                Assert.Equal(3, GAEBImportBeleg.FülleBeleg(beleg, Datei("bedarf.x83", X83), Datei("bedarf.x84", x84)));
+                var artikel = beleg.ArtikelPositionen.Items.OrderBy(p => p.BelegPositionsNummerAlternativ).ToArray();
+                Assert.Equal(new[] { "01.0010", "01.0020" }, artikel.Select(p => p.BelegPositionsNummerAlternativ));
+                Assert.Equal(2.4m, artikel[0].EinzelPreis);
+            }
+            finally
+            {
+                Daten.VerweisManager.Instanz = vm;
+            }
+        }
+
+        // Issue 46: ein Dateikopf (GAEBInfo), in dem direkt hinter dem Text eines gelesenen Felds ein unbekanntes Element steht,
+        // wird zu Ende gelesen (die Schleife blieb auf dem unbekannten Element stehen und endete nie).
+        [Fact]
+        public void DateikopfMitUnbekanntemElementHinterDemFeldtext()
+        {
+            const string xml = "<GAEB><GAEBInfo><Version>3.3<Zusatz>a</Zusatz></Version><ProgName>Test</ProgName></GAEBInfo></GAEB>";
+            var lesen = System.Threading.Tasks.Task.Run(() =>
+            {
+                using (var rd = new System.Xml.XmlTextReader(new StringReader(xml)))
+                {
+                    while (rd.Read() && rd.Name != "GAEBInfo") { }
+                    int level = 1;
+                    return GAEB_GAEBInfo.Read(rd, "GAEBInfo", ref level);
+                }
+            });
+            Assert.True(lesen.Wait(TimeSpan.FromSeconds(10)), "GAEBInfo wird nicht zu Ende gelesen");
+            Assert.Equal("3.3 Test", lesen.Result.Version + " " + lesen.Result.ProgName);
+        }
+
+        // Issue 46: eine Preisdatei (.x84), in der direkt hinter dem Text eines gelesenen Felds ein unbekanntes Element steht,
+        // wird zu Ende gelesen wie der Dateikopf (die Schleife des Award-Lesers blieb auf dem unbekannten Element stehen).
+        [Fact]
+        public void PreisdateiMitUnbekanntemElementHinterDemFeldtext()
+        {
+            string x84 = Datei("zusatz.x84", X84.Replace("<UP>2.40</UP>", "<UP>2.40<Zusatz>a</Zusatz></UP>"));
+            var lesen = System.Threading.Tasks.Task.Run(() => new GAEBXMLData().ImportPreiseVonDatei(x84));
+            Assert.True(lesen.Wait(TimeSpan.FromSeconds(10)), "die Preisdatei wird nicht zu Ende gelesen");
+            Assert.Equal("01.0010=2.40 01.0020=7.00", string.Join(" ", lesen.Result.Select(p => p.Key + "=" + p.Value.ToString(System.Globalization.CultureInfo.InvariantCulture))));
+        }
     }
 }

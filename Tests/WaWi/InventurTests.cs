@@ -1,3 +1,4 @@
+using DatabaseLibrary;
 using WaWi.Artikel.Inventur;
 using WaWi.Artikel.Lagerverwaltung;
 using Xunit;
@@ -23,5 +24,80 @@ namespace Tests.WaWi
             var geladen = Assert.Single(InventurVariante.Auflisten(u, new Zählliste(u, liste)));
             Assert.Equal((iv.InventurVarianteID, 5m, 1), (geladen.InventurVarianteID, geladen.SollMenge, geladen.LagerplatzID));
         }
+
+        // Issue 46 (Inventur.cs): die Fehlmengenbasis einer gespeicherten Inventur wird geladen und beim Speichern der
+        // Rahmenwerte nicht durch die Vorgabe ersetzt.
+        [Fact]
+        public void InventurBehaeltIhreFehlmengenbasis()
+        {
+            var inv = new Inventur(u) { Bezeichnung = "Fehlmengen", Fehlmengenbasis = Fehlmengenbasis.GroessterEKP };
+            inv.Save();
+            inv.RahmenwerteSpeichern();
+            var geladen = new Inventur(u, inv.InventurID);
+            Assert.Equal(Fehlmengenbasis.GroessterEKP, geladen.Fehlmengenbasis);
+            geladen.InventurBeiNullbestand = true;
+            geladen.RahmenwerteSpeichern();
+            Assert.Equal(Fehlmengenbasis.GroessterEKP, new Inventur(u, inv.InventurID).Fehlmengenbasis);
+        }
+
+        // Issue 46 (LagerbuchungAuswahl.cs, Umlagerungsliste.cs): zwei gespeicherte Umlagerungen einer Inventur (derselbe
+        // Artikel ohne Chargen- und Zeichnungsnummer, Platz 1 nach Platz 2) werden aufgelistet und stehen in der
+        // Umlagerungsliste auch bei Aufzählung nach Charge und Zeichnung in einer Zeile.
+        [Fact]
+        public void UmlagerungenEinerInventurAufgelistet()
+        {
+            int artikel = Neu("INSERT INTO basisartikel (EKFaktorID, VkEinheitID) VALUES (1, 32)");
+            int variante = Neu("INSERT INTO varianten (BasisArtikelID, aAddon, aArtikelNummer, aBez) VALUES (?, '', 'UL-4701', 'Scharnier')", new Parameter("a", artikel));
+            var inv = new Inventur(u) { Bezeichnung = "Umlagerung" };
+            inv.Save();
+            foreach (decimal menge in new[] { 2m, 3m })
+                m.Prüfung.nonquery("INSERT INTO inventurlagerbuchung (InventurID, VariantenID, AusgangsLOPlatzID, ZielLOPlatzID, fpUmlagerungsmenge, aVariantenBezeichnung, aVariantenBezeichnung2, " +
+                    "aVariantenNummer, aHerstellernummer, aKommentar, aAusgangsLagerBezeichnung, aZielLagerBezeichnung, aSeriennummer, aChargennummer, aZeichnungsnummer, aZeichnungsnummerStamm, dateAusgang, dateEingang) " +
+                    "VALUES (?, ?, 1, 2, ?, 'Scharnier', '', 'UL-4701', '', '', '', '', '', '', '', '', NOW(), NOW())", new Parameter("inv", inv.InventurID), new Parameter("v", variante), new Parameter("menge", menge));
+
+            var auswahl = new LagerbuchungAuswahl();
+            auswahl.Auflisten(u, inv.InventurID);
+            Assert.Equal(2, auswahl.InventurVarianteList.Count);
+
+            var liste = new Umlagerungsliste(u, inv.InventurID);
+            foreach (var art in new[] { AufzählungsArt.ChargeZeichnung, AufzählungsArt.SerieChargeZeichnung })
+            {
+                liste.aufzählart = art;
+                liste.ErmittleArtikelpositionen();
+                Assert.Equal(2, Assert.Single(liste.Artikelpositionen).InvLBListe.Count);
+            }
+        }
+
+        // Issue 46 (Z_hllistenPositionsTag.cs): eine der Position zugewiesene Istmenge wird von ihr auch zurückgegeben.
+        [Fact]
+        public void ZaehllistenpositionNimmtIstmengeAn()
+        {
+            int artikel = Neu("INSERT INTO basisartikel (EKFaktorID, VkEinheitID) VALUES (1, 32)");
+            int variante = Neu("INSERT INTO varianten (BasisArtikelID, aAddon, aArtikelNummer, aBez) VALUES (?, '', 'ZP-4711', 'Riegel')", new Parameter("a", artikel));
+            int objekt = Neu("INSERT INTO lagereinzelobjekte (VariantenID, LagerplatzID, fpMenge) VALUES (?, 1, 5)", new Parameter("v", variante));
+            var inv = new Inventur(u) { Bezeichnung = "Istmenge" };
+            inv.Save();
+            var position = new ZähllistenPositionsTag(new InventurVariante(inv, new LagerEinzelobjekt(objekt)));
+            position.IstMenge = 7;
+            Assert.Equal(7m, position.IstMenge);
+        }
+
+        // Issue 46 (InventurVariante.cs, wie Folgeartikel): die Inventurvariante einer Lagervariante mit 2,5 Stück Bestand
+        // übernimmt 2,5 als Sollmenge (und Istmenge), nicht die ganze Zahl 2.
+        [Fact]
+        public void InventurvarianteEinerLagervarianteMitNachkommastellen()
+        {
+            int artikel = Neu("INSERT INTO basisartikel (EKFaktorID, VkEinheitID) VALUES (1, 32)");
+            int variante = Neu("INSERT INTO varianten (BasisArtikelID, aAddon, aArtikelNummer, aBez) VALUES (?, '', 'IV-4721', 'Kabel')", new Parameter("a", artikel));
+            int lagervariante = Neu("INSERT INTO lagervariante (VariantenID, LagerplatzID, fpBestand) VALUES (?, 1, 2.5)", new Parameter("v", variante));
+            var inv = new Inventur(u) { Bezeichnung = "Meterware" };
+            inv.Save();
+            var iv = new InventurVariante(inv, variante, lagervariante);
+            Assert.Equal((2.5m, 2.5m, 1), (iv.SollMenge, iv.IstMenge, iv.LagerplatzID));
+        }
+
+        // legt eine Zeile an und gibt ihre vergebene ID zurück (feste IDs stoßen mit den IDs zusammen, die das Programm
+        // in anderen Tests desselben Mandanten vergibt)
+        private int Neu(string sql, params Parameter[] werte) => System.Convert.ToInt32(m.Prüfung.getScalar(sql + "; SELECT LAST_INSERT_ID()", werte));
     }
 }

@@ -185,5 +185,222 @@ namespace Tests.WaWi
                 u.LogoutEx(true);
             }
         }
+
+        // Issue 46 (Lagerbewegung): "bis" mit dem heutigen Tag zeigt auch die heutigen Bewegungen, die mit Uhrzeit gebucht sind.
+        [Fact]
+        public void LagerhistorieBisHeuteZeigtDieHeutigenBewegungen()
+        {
+            User u = m.Anmelden();
+            try
+            {
+                var bo = new Bewegungsobjekt("Inventur", "INV-41", 41, 0, Bewegungsbereich.Inventur);
+                Lagerbewegung.LagerBewegungBuchen(u.Datenbankverbindung, 4, 0, "Haupt/Inventurlager", 3, bo, "V-1", 1, "", "C41", "", "", "", true);
+                var filter = new Lagerbewegung { LagerPlatzID = 3, DateBis = new ZephirDate(u.Datenbankverbindung.GetDate()) };
+                Assert.Equal("1", u.Datenbankverbindung.gettext("SELECT COUNT(*) FROM (" + filter.ErstelleBewegungsAbfrage() + ") x WHERE aChargenNummer='C41'"));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Issue 46 (Lagerkonsistenz.11): eine Variante mit Bestand auf zwei Plätzen, Lagereinzelobjekte und Lagervarianten
+        // stimmen überein; der Vergleich meldet sie nicht.
+        [Fact]
+        public void LagervarianteUndLeoVergleichUeberMehrerePlaetze()
+        {
+            m.Sql("INSERT INTO varianten (VariantenID, BasisArtikelID, aArtikelNummer, aBez) VALUES (42, 1, 'V-42', 'Scheibe');\n" +
+                  "INSERT INTO lagereinzelobjekte (VariantenID, LagerplatzID, fpMenge) VALUES (42, 1, 3), (42, 2, 2);\n" +
+                  "INSERT INTO lagervariante (VariantenID, LagerplatzID, fpBestand) VALUES (42, 1, 3), (42, 2, 2);");
+            User u = m.Anmelden();
+            try
+            {
+                Assert.Equal("0", u.Datenbankverbindung.gettext("SELECT COUNT(*) FROM (" + Lagerkonsistenz.LagerVarUndLeoVergleichen() + ") x WHERE leoVariante=42"));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Issue 46 (LagerEinzelobjekt): der Abgleich der Chargen löscht nur Objekte desselben Artikels und Platzes, deren
+        // Mengen sich aufheben, nicht die gleichnamige Charge eines anderen Artikels.
+        [Fact]
+        public void ChargenabgleichLoeschtKeineFremdenArtikel()
+        {
+            m.Sql("INSERT INTO varianten (VariantenID, BasisArtikelID, aArtikelNummer, aBez) VALUES (43, 1, 'V-43', 'Stift'), (44, 1, 'V-44', 'Hülse');\n" +
+                  "INSERT INTO lagereinzelobjekte (VariantenID, LagerplatzID, fpMenge, aChargennummer) VALUES " +
+                  "(43, 1, 3, 'CH-43'), (44, 1, -3, 'CH-43'), (43, 2, 2, 'CH-44'), (43, 2, -2, 'CH-44');");
+            User u = m.Anmelden();
+            try
+            {
+                LagerEinzelobjekt.MatcheUndLöschePositivNegativNummernobjektMengen();
+                Assert.Equal("2", u.Datenbankverbindung.gettext("SELECT COUNT(*) FROM lagereinzelobjekte WHERE aChargennummer='CH-43'"));
+                Assert.Equal("0", u.Datenbankverbindung.gettext("SELECT COUNT(*) FROM lagereinzelobjekte WHERE aChargennummer='CH-44'"));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Issue 46 (LagerEinzelobjekt): die Suche der Lagereinzelobjekte ohne Gebinde läuft und findet das Objekt.
+        [Fact]
+        public void LagereinzelobjekteOhneGebindeWerdenGefunden()
+        {
+            m.Sql("INSERT INTO varianten (VariantenID, BasisArtikelID, aArtikelNummer, aBez) VALUES (45, 1, 'V-45', 'Dorn');\n" +
+                  "INSERT INTO lagereinzelobjekte (VariantenID, LagerplatzID, fpMenge, aBezeichnung, EKFaktorID) VALUES (45, 1, 6, 'Dorn', 1);");
+            User u = m.Anmelden();
+            try
+            {
+                var liste = LagerEinzelobjekt.GetLagereinzelobjekteOhneGebindeObjekte(45, null, LEOTyp.Bestand);
+                Assert.Single(liste);
+                Assert.Equal(6m, liste[0].Menge);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Issue 46 (LagerEinzelobjekt): ein über Laden gelesenes freies Objekt (Nullmengen-Flag 0) bleibt nach dem
+        // Speichern frei.
+        [Fact]
+        public void LagereinzelobjektBehaeltBeimSpeichernDasNullmengenFlag()
+        {
+            m.Sql("INSERT INTO varianten (VariantenID, BasisArtikelID, aArtikelNummer, aBez) VALUES (46, 1, 'V-46', 'Niete');\n" +
+                  "INSERT INTO lagereinzelobjekte (LagerObjektID, VariantenID, LagerplatzID, fpMenge, aBezeichnung, EKFaktorID, xNullMengeFlag) VALUES (4601, 46, 1, 2, 'Niete', 1, 0);");
+            User u = m.Anmelden();
+            try
+            {
+                var leo = new LagerEinzelobjekt();
+                leo.Laden("SELECT * FROM lagereinzelobjekte WHERE LagerObjektID=4601");
+                leo.Save();
+                Assert.Equal("0", u.Datenbankverbindung.gettext("SELECT xNullMengeFlag FROM lagereinzelobjekte WHERE LagerObjektID=4601"));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Issue 46 (LagerEinzelobjekt): der Negativmengen-Sammler fasst nur Objekte ohne Nummer zusammen; ein negatives
+        // Seriennummernobjekt auf demselben Platz bleibt erhalten.
+        [Fact]
+        public void NegativmengenSammlerLaesstSeriennummernobjekteStehen()
+        {
+            m.Sql("INSERT INTO varianten (VariantenID, BasisArtikelID, aArtikelNummer, aBez) VALUES (48, 1, 'V-48', 'Bolzen');\n" +
+                  "INSERT INTO lagereinzelobjekte (LagerObjektID, VariantenID, LagerplatzID, fpMenge, aBezeichnung, EKFaktorID, aSeriennummer) VALUES " +
+                  "(4801, 48, 1, -1, 'Bolzen', 1, 'NR-48'), (4802, 48, 1, -1, 'Bolzen', 1, ''), (4803, 48, 1, -2, 'Bolzen', 1, '');");
+            User u = m.Anmelden();
+            try
+            {
+                LagerEinzelobjekt.Negativmengen_Collector(48);
+                Assert.Equal("-1.000000", u.Datenbankverbindung.gettext("SELECT CONCAT(fpMenge) FROM lagereinzelobjekte WHERE aSeriennummer='NR-48'"));
+                Assert.Equal("-3.000000", u.Datenbankverbindung.gettext("SELECT CONCAT(SUM(fpMenge)) FROM lagereinzelobjekte WHERE VariantenID=48 AND aSeriennummer=''"));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Issue 46 (Lagerplanung): die Bestandsplanung nur der verfügten oder (für heute) nur der bestellten Mengen
+        // gibt ohne Planung 0.
+        [Fact]
+        public void BestandsplanungMitEinzelnenArten()
+        {
+            User u = m.Anmelden();
+            try
+            {
+                System.DateTime heute = u.Datenbankverbindung.GetDate();
+                Assert.Equal(0m, global::WaWi.Artikel.Lagerverwaltung.Lagerplanung.Lagerplanung.GetBestandsplanung(49, null, heute.AddDays(7), 0, false, null, null, false, true, false, false));
+                Assert.Equal(0m, global::WaWi.Artikel.Lagerverwaltung.Lagerplanung.Lagerplanung.GetBestandsplanung(49, null, heute, 0, false, null, null, true, false, false, false));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Issue 46 (LagerObjektGenerator): die Übersicht "Artikel zusammenfassen" ohne den ausgeschlossenen Platz zeigt
+        // den Platz, auf dem der Bestand liegt.
+        [Fact]
+        public void LagerobjekteJeArtikelOhneAusgeschlossenenPlatz()
+        {
+            m.Sql("INSERT INTO varianten (VariantenID, BasisArtikelID, aArtikelNummer, aBez, fpInventurwert) VALUES (47, 1, 'V-47', 'Mutter', 0);\n" +
+                  "INSERT INTO lagervariante (VariantenID, LagerplatzID, fpBestand) VALUES (47, 2, 5);\n" +
+                  "INSERT INTO lagereinzelobjekte (VariantenID, LagerplatzID, fpMenge, aBezeichnung) VALUES (47, 2, 5, 'Mutter');");
+            User u = m.Anmelden();
+            try
+            {
+                var gen = new LagerObjektGenerator(null, null, LagerManager.GetLagerPlatz(1),
+                    LagerObjekteDarstellung.ArtikelZusammenfassen, null, true, null, null, null);
+                var objekt = Assert.Single(gen.SuchergebnisObjekte, o => o.Artikelnummer == "V-47");
+                Assert.Equal(2, objekt.LagerPlatz.ID);
+                Assert.Equal(5m, ((LagerObjekt)objekt).Bestandlagereinheit);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Issue 46 (Lager): die Kopie eines Lagers ist ein Zusatzlager, kein Hauptlager.
+        [Fact]
+        public void KopieEinesLagersIstZusatzlager()
+        {
+            User u = m.Anmelden();
+            try
+            {
+                var kopie = new Lager(new Lager(1), false);
+                Assert.True(kopie.IstZusatzlagerOrt);
+                Assert.False(kopie.IstHauptlagerOrt);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Issue 46 (LagerEinrichtung): der Lohnkostensatz bleibt beim Speichern der Lagereinrichtung erhalten.
+        [Fact]
+        public void LagereinrichtungSpeichertDenLohnkostensatz()
+        {
+            User u = m.Anmelden();
+            try
+            {
+                LagerEinrichtung e = LagerEinrichtung.GetEinrichtung();
+                e.QueryEditmode();
+                e.Lohnkostensatz = 42.5m;
+                e.Save();
+                e.LeaveEditmode();
+                Assert.Equal("42.500000", u.Datenbankverbindung.gettext("SELECT CONCAT(fpLohnkostensatz) FROM lagereinrichtung WHERE LagerEinrichtungID=1"));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Issue 46 (LagerBereich, wie Folgeartikel): Höhe, Länge, Breite und Tragkraft eines Lagerbereichs mit
+        // Nachkommastellen werden beim Laden nicht auf ganze Zahlen gekürzt.
+        [Fact]
+        public void LagerbereichLaedtMasseMitNachkommastellen()
+        {
+            User u = m.Anmelden();
+            try
+            {
+                int ort = m.Prüfung.InsertValues_ID("lagerort", new Parameter("aBez", "Regallager"));
+                int bereich = m.Prüfung.InsertValues_ID("lagerbereich", new Parameter("LagerOrtID", ort), new Parameter("aBez", "Fach"),
+                    new Parameter("fpHoehe", 2.5m), new Parameter("fpLaenge", 1.25m), new Parameter("fpBreite", 0.75m), new Parameter("tragkraft", 12.5m));
+                LagerBereich lb = LagerManager.GetLagerBereich(bereich);
+                Assert.Equal((2.5m, 1.25m, 0.75m, 12.5m), (lb.Höhe.Wert, lb.Länge.Wert, lb.Breite.Wert, lb.Tragkraft));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
     }
 }

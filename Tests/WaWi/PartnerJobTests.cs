@@ -693,5 +693,28 @@ namespace Tests.WaWi
                 u.LogoutEx(true);
             }
         }
+
+        // Issue 46 (Ansprechpartner.cs): ein Ansprechpartner mit leerem VDA-Werk und Abladestelle "12" hat geladen wieder das
+        // leere Werk und die Abladestelle "12" (der gespeicherte Code behält seine führenden Leerzeichen).
+        [Fact]
+        public void AnsprechpartnerBehaeltAbladestelleOhneWerk()
+        {
+            User u = m.Anmelden();
+            try
+            {
+                var kunde = new Kunde { FirmBez1 = "Abladestelle GmbH" };
+                kunde.QueryEditmode();
+                var ap = new Ansprechpartner(kunde) { Nachname = "Werkslos", AnredeID = 2, TitelID = 1, VDAas = "12" };
+                ap.Save();
+                kunde.Save();
+                kunde.LeaveEditmode();
+                var geladen = new Ansprechpartner(u, ap.ID);
+                Assert.Equal(("", "12"), (geladen.VDAwk, geladen.VDAas));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
     }
 }

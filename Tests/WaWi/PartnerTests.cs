@@ -129,5 +129,47 @@ namespace Tests.WaWi
                 u.LogoutEx(true);
             }
         }
+
+        // Issue 46 (Geschäftspartner)
+
+        // 46, GeschäftspartnerABCAnalyse (einfacher Umsatzvergleich, A ab 100, B ab 10): eine Schlussrechnung über 500 und eine
+        // Gutschriftsrechnung über 450 im März 2026 ergeben 50 Umsatz, also B.
+        [Fact]
+        public void KundenAbcAnalyseZiehtGutschriftsrechnungAb()
+        {
+            m.Sql("INSERT INTO kunden (KundenID, Nummer, aFirm1, eTyp) VALUES (4691, 46910, 'Gutschrift KG', 1);\n" +
+                  $"INSERT INTO einkaufbeleg (BelegID, BelegTyp, GeschaeftspartnerID, dateAusgang, fpGesamtwert) VALUES (4691, {(int)WindowsControlLibrary.Belege.BelegTyp.Schlussrechnung_an_Kunde}, 4691, '2026-03-10', 500), " +
+                  $"(4692, {(int)WindowsControlLibrary.Belege.BelegTyp.GutschriftRechnung_an_Kunde}, 4691, '2026-03-12', 450);");
+            User u = m.Anmelden();
+            try
+            {
+                var analyse = new global::WaWi.Geschäftspartner.AbcAnalyse.GeschäftspartnerABCAnalyse
+                {
+                    GeschäftspartnerTyp = FiBuModul.Base.GeschäftspartnerTyp.Kunde,
+                    BerechnungsArt = global::WaWi.Artikel.Auswertung.AbcAnalyse.BerechnungsArt.EinfacherUmsatzvergleich,
+                    AuswertungsArt = global::WaWi.Artikel.Auswertung.AbcAnalyse.AuswertungsArt.Umsatz,
+                    UntergrenzeA = 100m,
+                    UntergrenzeB = 10m,
+                    DatumVon = new DatabaseLibrary.ZephirDate(new DateTime(2026, 3, 1)),
+                    DatumBis = new DatabaseLibrary.ZephirDate(new DateTime(2026, 3, 31)),
+                };
+                analyse.DeleteTempTable();
+                analyse.AnalyseDurchführen();
+                // die erste Spalte der Abfrage je Klasse ist die Kundennummer
+                List<int> Nummern(char Klasse)
+                {
+                    var nummern = new List<int>();
+                    foreach (object nummer in u.Datenbankverbindung.getSingleColumn(analyse.GetQuery(Klasse)))
+                        nummern.Add(Convert.ToInt32(nummer));
+                    return nummern;
+                }
+                Assert.Contains(46910, Nummern('B'));
+                Assert.DoesNotContain(46910, Nummern('A'));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
     }
 }

@@ -161,5 +161,255 @@ namespace Tests.WaWi
                 u.LogoutEx(true);
             }
         }
+
+        // Issue 46 (Berichtsgenerator, Daten, Disposition)
+
+        // 46, BenutzerReport: die Kopie eines Berichts behält "eindeutige Datensätze", "Datensätze einschränken" und
+        // "Reportdefinition drucken" (eZugriffsflag 1 + 4 + 8 + 16 = 29).
+        [Fact]
+        public void BerichtskopieBehaeltIhreSchalter()
+        {
+            m.Sql("INSERT INTO benutzerreport (BenutzerReportID, aBezeichnung, ModulID, eZugriffsflag) VALUES (4601, 'Original 46', 3, 29);");
+            User u = m.Anmelden();
+            try
+            {
+                var kopie = new global::WaWi.Berichtsgenerator.BenutzerReport(new global::WaWi.Berichtsgenerator.BenutzerReport(4601));
+                Assert.NotEqual(4601, kopie.ID);
+                Assert.Equal("29", m.Prüfung.gettext($"SELECT eZugriffsflag FROM benutzerreport WHERE BenutzerReportID={kopie.ID}"));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // 46, Querygenerator: zu "Vertreter 1 = 5" kommt die UND-verknüpfte Bedingung "Vertreter 1 = 9" desselben Felds; sie
+        // bleibt im Bericht (Position mit Vertreter 9 dabei, die mit Vertreter 7 nicht).
+        [Fact]
+        public void VertreterbedingungMitUndBedingungBleibtImBericht()
+        {
+            m.Sql("INSERT INTO einkaufbeleg (BelegID, BelegTyp) VALUES (4611, -2147483646);\n" +
+                  "INSERT INTO bestellungartikelpositionen (BestellungArtikelPositionenID, BestellungID, VertreterID1) VALUES (4611, 4611, 5), (4612, 4611, 9), (4613, 4611, 7);\n" +
+                  "SET @bap = (SELECT TabelleID FROM tabelle WHERE aTabellenName='bestellungartikelpositionen');\n" +
+                  "SET @v1 = (SELECT DatenbankfeldID FROM datenbankfelder WHERE TabelleID=@bap AND aFeld='VertreterID1');\n" +
+                  "INSERT INTO benutzerreport (BenutzerReportID, aBezeichnung, ModulID) VALUES (4611, 'Vertreter 46', 3);\n" +
+                  "INSERT INTO tablejoin (TableJoinID, BenutzerReportID, TabelleID, aAlias, eJoinType, JoinTableID, JoinColumnID) VALUES (4611, 4611, @bap, 'bap', 0, NULL, NULL);\n" +
+                  "INSERT INTO filtercondition (BenutzerReportID, TableID, FieldID, eConditionType, aWert1, aAnzeigeWert1, aWert2, aAnzeigeWert2) VALUES " +
+                  "(4611, 4611, @v1, 1, '5', '5', '', ''), (4611, 4611, @v1, 65, '9', '9', '', '');");
+            User u = m.Anmelden();
+            try
+            {
+                var bericht = new global::WaWi.Berichtsgenerator.BenutzerReport(4611);
+                var felder = global::WaWi.Berichtsgenerator.BenutzerlistenFeld.ListBoundFields(bericht.TableJoins["bap"]).Cast<global::WaWi.Berichtsgenerator.BoundBenutzerlistenFeld>()
+                    .Where(f => f.FriendlyName == "BestellungArtikelPositionenID").ToList();
+                string sql = new global::WaWi.Berichtsgenerator.Querygenerator(bericht, felder, new List<string>(), 1, System.Windows.Forms.SortOrder.Ascending).QueryString;
+                var ids = u.Datenbankverbindung.getSingleColumn(sql).Cast<object>().Select(Convert.ToInt32).Where(id => id >= 4611 && id <= 4613).OrderBy(id => id);
+                Assert.Equal(new[] { 4611, 4612 }, ids.ToArray());
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // legt eine temporäre Tabelle des Berichtsgenerators ohne Bedingungen an (TmpTable.Create, wie Create(FilterConditionCollection)
+        // es ruft) und gibt ihren Namen in der Datenbank zurück
+        static string TmpTabelleAnlegen(global::WaWi.Berichtsgenerator.TmpTable Tabelle, DbConnection Db)
+        {
+            var create = typeof(global::WaWi.Berichtsgenerator.TmpTable).GetMethods(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Single(mi => mi.Name == "Create" && mi.GetParameters().Length == 4);
+            Assert.True((bool)create.Invoke(Tabelle, new object[] { Db, "", "", null }));
+            return (string)typeof(global::WaWi.Berichtsgenerator.TmpTable).GetField("internalName", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Tabelle);
+        }
+
+        // 46, TMPKundenLetzterBelegTable: ein Kunde mit Angebot (Januar) und Auftrag (Februar): der letzte Beleg ist der Auftrag,
+        // mit dessen Datum und Belegtyp.
+        [Fact]
+        public void LetzterBelegEinesKundenTraegtSeinenBelegtyp()
+        {
+            m.Sql("INSERT INTO kunden (KundenID, Nummer, aFirm1, eTyp) VALUES (4621, 46210, 'Letzter Beleg KG', 1);\n" +
+                  "INSERT INTO einkaufbeleg (BelegID, BelegTyp, GeschaeftspartnerID, dateErstellung) VALUES (4621, -2147483647, 4621, '2026-01-10'), (4622, -2147483646, 4621, '2026-02-10');");
+            User u = m.Anmelden();
+            try
+            {
+                string tabelle = TmpTabelleAnlegen(new global::WaWi.Berichtsgenerator.TMPKundenLetzterBelegTable(null), u.Datenbankverbindung);
+                Assert.Equal("-2147483646 2026-02-10", u.Datenbankverbindung.gettext($"SELECT CONCAT(BelegTyp, ' ', DATE(dateErstellung)) FROM {tabelle} WHERE KundenID=4621"));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // 46, TMPBelege_AN2AUTable: ein Auftrag mit zwei Positionen desselben Artikels aus zwei Angebotspositionen (60 und 40)
+        // zählt mit seinem ganzen Wert 100 und Rohertrag 10.
+        [Fact]
+        public void AuftragAusAngebotZaehltAllePositionenDesArtikels()
+        {
+            m.Sql("INSERT INTO kunden (KundenID, Nummer, aFirm1, eTyp) VALUES (4631, 46310, 'Angebot AG', 1);\n" +
+                  "INSERT INTO einkaufbeleg (BelegID, BelegTyp, BelegNummer, GeschaeftspartnerID, dateErstellung) VALUES (4631, -2147483647, 4631, 4631, '2026-03-01'), (4632, -2147483646, 4632, 4631, '2026-03-05');\n" +
+                  "INSERT INTO bestellungartikelpositionen (BestellungArtikelPositionenID, BestellungID, ArtikelID, fpMenge, fpGesamtPreis, fpRohertrag, VorgaengerArtikelPositionenID) VALUES " +
+                  "(4631, 4631, 4631, 6, 60, 6, NULL), (4632, 4631, 4631, 4, 40, 4, NULL), (4633, 4632, 4631, 6, 60, 6, 4631), (4634, 4632, 4631, 4, 40, 4, 4632);");
+            User u = m.Anmelden();
+            try
+            {
+                string tabelle = TmpTabelleAnlegen(new global::WaWi.Berichtsgenerator.TMPBelege_AN2AUTable(null), u.Datenbankverbindung);
+                Assert.Equal(100m, Convert.ToDecimal(u.Datenbankverbindung.getScalar($"SELECT fpGesamtPreisAU FROM {tabelle} WHERE KundenID=4631")));
+                Assert.Equal(10m, Convert.ToDecimal(u.Datenbankverbindung.getScalar($"SELECT fpRohertragAU FROM {tabelle} WHERE KundenID=4631")));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // 46, GDPdU: eine abgewählte Spalte (Menge bzw. Konto) steht in der Spaltenliste wieder, nicht angehakt, und lässt sich dort
+        // wieder anwählen.
+        [Fact]
+        public void GoBDAbgewaehlteSpalteLaesstSichWiederAnwaehlen()
+        {
+            void Pruefe(global::WaWi.Berichtsgenerator.GDPdUTabelle Tabelle, string Spalte, Func<bool> Schreiben)
+            {
+                string text = WindowsControlLibrary.Globalization.Sprachtools.TranslateVar(Spalte);
+                var liste = Tabelle.ListViewItems.Cast<System.Windows.Forms.ListViewItem>().ToList();
+                liste.Single(i => i.Text == text).Checked = false;
+                Tabelle.ListViewItems = liste;
+                Assert.False(Schreiben());
+                liste = Tabelle.ListViewItems.Cast<System.Windows.Forms.ListViewItem>().ToList();
+                var eintrag = liste.Single(i => i.Text == text);
+                Assert.False(eintrag.Checked);
+                eintrag.Checked = true;
+                Tabelle.ListViewItems = liste;
+                Assert.True(Schreiben());
+            }
+            User u = m.Anmelden();
+            try
+            {
+                var positionen = new global::WaWi.Berichtsgenerator.GDPdUTabelleBelegpositionen();
+                Pruefe(positionen, global::WaWi.Berichtsgenerator.GDPdUTabelleBelegpositionen.HeaderMenge, () => positionen.WriteMenge);
+                var buchungen = new global::WaWi.Berichtsgenerator.GDPdUTabelleBuchungen();
+                Pruefe(buchungen, global::WaWi.Berichtsgenerator.GDPdUTabelleBuchungen.HeaderKonto, () => buchungen.WriteKonto);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // 46, GDPdUTabelleBuchungen: ein Mandant mit Semikolon im Namen bleibt eine Spalte der Buchungszeile (in Anführungszeichen).
+        [Fact]
+        public void GoBDBuchungszeileMitSemikolonImMandanten()
+        {
+            User u = m.Anmelden();
+            try
+            {
+                var buchungen = new global::WaWi.Berichtsgenerator.GDPdUTabelleBuchungen { RowID = "1", RowMandant = "Muster; Söhne" };
+                Assert.Contains("\"Muster; Söhne\"", buchungen.Row);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // 46, GDPdUXML: ohne Kommentar des Datenlieferanten steht das Pflichtelement Comment (leer) in der index.xml.
+        [Fact]
+        public void GoBDIndexOhneKommentarHatCommentElement()
+        {
+            User u = m.Anmelden();
+            try
+            {
+                var xml = (System.Xml.XmlDocument)typeof(global::WaWi.Berichtsgenerator.GDPdUTyp).Assembly.GetType("WaWi.Berichtsgenerator.GDPdUXML").GetMethod("ErzeugeXml")
+                    .Invoke(null, new object[] { "1.0", "Muster GmbH", "Hauptstr. 1, Berlin", "", new global::WaWi.Berichtsgenerator.GDPdUTabelle[] { new global::WaWi.Berichtsgenerator.GDPdUTabelleBuchungen() },
+                        new ZephirDate(new DateTime(2026, 1, 1)), new ZephirDate(new DateTime(2026, 12, 31)) });
+                var comment = xml.SelectSingleNode("/DataSet/DataSupplier/Comment");
+                Assert.NotNull(comment);
+                Assert.Equal("", comment.InnerText);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // 46, ProduktionsartikelLagerInfo: eine Abrufbestellung über 2,5 Einheiten zählt als 2,5 bestellt auf Abruf, nicht 2.
+        [Fact]
+        public void BestelltAufAbrufMitBruchteil()
+        {
+            m.Sql($"INSERT INTO einkaufbeleg (BelegID, BelegTyp) VALUES (4641, {(int)WindowsControlLibrary.Belege.BelegTyp.AbrufBestellung});\n" +
+                  "INSERT INTO lagerplanung (VariantenID, WaWiBelegID, fpMenge) VALUES (4641, 4641, 2.5);");
+            User u = m.Anmelden();
+            try
+            {
+                var info = (global::Daten.Wawi.Artikel.Artikelstamm.ProduktionsartikelLagerInfo)typeof(global::Daten.Wawi.Artikel.Artikelstamm.ProduktionsartikelLagerInfo)
+                    .GetConstructor(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance, null, new[] { typeof(int) }, null).Invoke(new object[] { 4641 });
+                Assert.Equal(2.5m, info.BestelltAbruf);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // 46, Preisobjekt: die Preiszeile "12345;" ist 123,45, auch wenn der Rechner den Punkt als Dezimaltrenner nutzt.
+        [Fact]
+        public void KatalogpreisUnabhaengigVonDerKultur()
+        {
+            var kultur = System.Threading.Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-US");
+                var preis = new global::Daten.Wawi.Artikel.Lieferantenkatalog.Preisobjekt("K;4711;1;x;12345;", 0);
+                Assert.Equal("", preis.Fehler);
+                Assert.Equal(123.45m, preis.Verkaufspreis);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = kultur;
+            }
+        }
+
+        // 46, VerbrauchDispo: ein Artikel mit Wareneingang 4 und Materialentnahme 4 am selben Tag verbraucht 8.
+        [Fact]
+        public void VerbrauchAusEinkaufUndFertigungMitGleicherMenge()
+        {
+            m.Sql("INSERT INTO basisartikel (BasisArtikelID, VkEinheitID, eVkEinheitModus) VALUES (4651, 32, 1);\n" +
+                  "INSERT INTO varianten (VariantenID, BasisArtikelID, aArtikelNummer, aBez, eDispositionsTyp) VALUES (4651, 4651, 'VD-46', 'Kabel', 2);\n" +
+                  "INSERT INTO einkaufbeleg (BelegID, BelegTyp, dateAusgang) VALUES (4651, 536870917, CURDATE() - INTERVAL 10 DAY);\n" +
+                  "INSERT INTO bestellungartikelpositionen (BestellungArtikelPositionenID, BestellungID, ArtikelID, fpMenge, eAlternativPosition) VALUES (4651, 4651, 4651, 4, 0);\n" +
+                  "INSERT INTO einkaufartikelpositionen (BelegID, BestellungArtikelPositionenID) VALUES (4651, 4651);\n" +
+                  $"INSERT INTO fertigungsauftragsposition (PositionID, KomponentenID, eTyp) VALUES (4651, 4651, {WindowsControlLibrary.Interfaces.FapTyp.Material.ID});\n" +
+                  "INSERT INTO entnahmeeinlagerungzuo (PositionID, fpMenge, dateEintrag) VALUES (4651, 4, CURDATE() - INTERVAL 10 DAY);");
+            User u = m.Anmelden();
+            try
+            {
+                var dispo = new Disposition.Verbrauchsgesteuert.VerbrauchDispo(Disposition.Verbrauchsgesteuert.PrognoseVerfahrenAuswahl.GleitMittelwert, 3, 0, 0) { ArtikelIdent = 4651 };
+                Assert.Equal(8m, Convert.ToDecimal(u.Datenbankverbindung.getScalar("SELECT SUM(MengePeriode) FROM (" + dispo.GetQueryString() + ") x WHERE VariantenID=4651")));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // 46, Berechnungsgrundlage: der gleitende Mittelwert über 10, 20 und 30 ist 20, auch beim zweiten Rechnen.
+        [Fact]
+        public void GleitenderMittelwertZweimalGerechnet()
+        {
+            User u = m.Anmelden();
+            try
+            {
+                var artikel = new Disposition.Verbrauchsgesteuert.ArtikelObjekte();
+                var grundlage = new Disposition.Verbrauchsgesteuert.Berechnungsgrundlage(artikel, Disposition.Verbrauchsgesteuert.PrognoseVerfahrenAuswahl.GleitMittelwert, 3, 0, 0, null, 0, null);
+                artikel.PeriodenMengenObjekt = new[] { 10m, 20m, 30m };
+                grundlage.Berechnung_Formel();
+                grundlage.Berechnung_Formel();
+                Assert.Equal(20m, grundlage.BedarfGleitMittelwert);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
     }
 }

@@ -243,5 +243,66 @@ namespace Tests.WaWi
                 u.LogoutEx(true);
             }
         }
+        // Issue 46 (ArtikelOptionsWert2): ein nur über seine ID geladener Optionswert lässt sich löschen, solange seine
+        // Option noch einen weiteren Wert hat.
+        [Fact]
+        public void OptionswertNurUeberIdGeladenLaesstSichLoeschen()
+        {
+            m.Sql("INSERT INTO basisartikel (BasisArtikelID, EKFaktorID, VkEinheitID, PPSEinheitID, eVkEinheitModus, fpVKMenge) VALUES (61, 1, 32, 32, 1, 1);\n" +
+                  "INSERT INTO globaleoptionen (OptionenID, aBez, aNummer) VALUES (61, 'Farbe', '61');\n" +
+                  "INSERT INTO globalewerte (WerteID, OptionenID, aWert, aBeschreibung, aKuerzel, aNummer) VALUES (611, 61, 'rot', '', 'R', '1'), (612, 61, 'blau', '', 'B', '2');\n" +
+                  "INSERT INTO artikeloption (ArtikelOptionID, BasisArtikelID, OptionenID, aBezeichnung) VALUES (61, 61, 61, 'Farbe');\n" +
+                  "INSERT INTO artikeloptionswerte (ArtikelOptionsWerteID, ArtikelOptionID, WerteID) VALUES (611, 61, 611), (612, 61, 612);");
+            User u = m.Anmelden();
+            try
+            {
+                new global::WaWi.Artikel.Optionen.ArtikelOptionsWert2(u, 611).Delete();
+                Assert.Equal("612", u.Datenbankverbindung.gettext("SELECT GROUP_CONCAT(ArtikelOptionsWerteID) FROM artikeloptionswerte WHERE ArtikelOptionID=61"));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+        // Issue 46 (RabattCollection): ein Lieferant des Katalogs ohne Staffel bekommt beim Übernehmen auf eine
+        // Materialposition seine Staffel, auch wenn der Artikel eine Staffel ohne Lieferanten (Verkauf) hat.
+        [Fact]
+        public void MaterialpositionErhaeltStaffelDesKatalogLieferanten()
+        {
+            m.Sql("INSERT INTO varianten (VariantenID, BasisArtikelID, aArtikelNummer, aBez) VALUES (62, 1, 'V-62', 'Blech');\n" +
+                  "INSERT INTO rabatte (VariantenID, LieferantID, fpAbMenge, fpPL1, eWaWiBereich, eRabattTyp) VALUES (62, NULL, 1, 9, 2, 1);\n" +
+                  "INSERT INTO lieferantenartikelstamm (LieferantID, VariantenID, fpPreis) VALUES (620, 62, 7.5);");
+            User u = m.Anmelden();
+            try
+            {
+                global::WaWi.Artikel.Rabatte.RabattCollection.ArtikelRabatteZuMaterialPositionKopieren(62, "Blech", 621, 0);
+                Assert.Equal("1", u.Datenbankverbindung.gettext("SELECT COUNT(*) FROM rabatte WHERE VariantenID=62 AND LieferantID=620 AND MatEigenleistungID=621"));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+        // Issue 46 (Lieferantenkatalog): ein geladener Katalogartikel ohne Stammartikel schreibt beim Speichern in seine
+        // Rabatte keine Variante (NULL, nicht -1).
+        [Fact]
+        public void KatalogartikelOhneStammartikelSpeichertRabatteOhneVariante()
+        {
+            m.Sql("INSERT INTO kunden (KundenID, Nummer, aFirm1, eTyp) VALUES (630, 70630, 'Lief GmbH', 2);\n" +
+                  "INSERT INTO lieferantenartikelstamm (LieferantenArtikelstammID, LieferantID, VariantenID, fpPreis, EKFaktorID, WaehrungID, aBestellnummer, fpLieferzeitWE) VALUES (630, 630, NULL, 5, 1, 1, 'B-630', 14);\n" +
+                  "INSERT INTO rabatte (LieferantenartikelID, LieferantID, VariantenID, fpAbMenge, fpPL1, eWaWiBereich, eRabattTyp) VALUES (630, 630, NULL, 1, 4, 1, 1);");
+            User u = m.Anmelden();
+            try
+            {
+                var katalogartikel = new global::WaWi.Artikel.Lieferantenkatalog.Lieferantenkatalog(630);
+                katalogartikel.QueryEditmode();
+                katalogartikel.Save();
+                Assert.Equal("0", u.Datenbankverbindung.gettext("SELECT COUNT(*) FROM rabatte WHERE LieferantenartikelID=630 AND VariantenID IS NOT NULL"));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
     }
 }
