@@ -697,6 +697,7 @@ CREATE TABLE IF NOT EXISTS `arbeitsgang` (
   `bEigenleistbar` TINYINT(1) NOT NULL DEFAULT 0,
   `bFremd` TINYINT(1) NOT NULL DEFAULT 0,
   `KategorieID` INT NOT NULL DEFAULT 0,
+  `StrukturID` INT,
   `AGHash` VARCHAR(255),
   `xUeberfuehrungsflag` INT NOT NULL DEFAULT 0,
   `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,

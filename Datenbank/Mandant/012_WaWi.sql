@@ -759,6 +759,14 @@ CREATE TABLE IF NOT EXISTS `lieferantenartikelstamm` (
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `LieferantenArtikelstamm` AS SELECT * FROM `lieferantenartikelstamm`', 'DO 0');
 
+-- Kategorien je Katalogartikel (Lieferantenkatalog.KategorienListe; Kategorie.Delete zählt ihre Verwendung; beide Spalten bilden den Schlüssel)
+CREATE TABLE IF NOT EXISTS `lieferantenartikelkategorienzuordnung` (
+  `KategorienID` INT NOT NULL,
+  `LieferantenArtikelstammID` INT NOT NULL,
+  PRIMARY KEY (`KategorienID`, `LieferantenArtikelstammID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `LieferantenartikelKategorienZuordnung` AS SELECT * FROM `lieferantenartikelkategorienzuordnung`', 'DO 0');
+
 -- wawieinrichtung (WaWiEinrichtung.Load); 013_Dienst.sql creates the same table with bAutomaticImport only
 CREATE TABLE IF NOT EXISTS `wawieinrichtung` (
   `WaWiEinrichtungID` INT NOT NULL,

@@ -115,6 +115,13 @@ CREATE TABLE IF NOT EXISTS `stuecklisten` (
   PRIMARY KEY (`StuecklistenID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
+-- Kategorien je Stückliste (Stückliste.KategorienListe; Kategorie.Delete zählt ihre Verwendung; beide Spalten bilden den Schlüssel)
+CREATE TABLE IF NOT EXISTS `stuecklistenkategorienzuordnung` (
+  `KategorienID` INT NOT NULL,
+  `StuecklistenID` INT NOT NULL,
+  PRIMARY KEY (`KategorienID`, `StuecklistenID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
 CREATE TABLE IF NOT EXISTS `stklst_positionen` (
   `Stklst_PosID` INT NOT NULL AUTO_INCREMENT,
   `StuecklistenID` INT,

@@ -817,5 +817,24 @@ namespace Tests.WaWi
                 u.LogoutEx(true);
             }
         }
+    
+
+        // Eine neue Artikelgruppe unter dem Stamm der Artikelkategorien läßt sich wieder löschen (Kategorie.Delete zählt
+        // vorher ihre Verwendung in allen Zuordnungstabellen, auch denen der Stücklisten und der Katalogartikel).
+        [Fact]
+        public void UnbenutzteArtikelgruppeLaesstSichLoeschen()
+        {
+            User u = m.Anmelden();
+            try
+            {
+                var gruppe = new WindowsControlLibrary.KategorienControls.Kategorie(WindowsControlLibrary.KategorienControls.KategorieTyp.Artikel.ID).AddChild("Restposten");
+                Assert.True(gruppe.Delete());
+                Assert.Equal(0L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM kategorien WHERE KategorienID=?", new Parameter("id", gruppe.ID))));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
     }
 }
