@@ -169,6 +169,8 @@ CREATE TABLE IF NOT EXISTS `lagerplanung` (
   `BelegPosition` INT,
   `ePlanungsTyp` INT NOT NULL DEFAULT 0,
   `ePrioritaet` INT NOT NULL DEFAULT 0,
+  -- Markierung der Lagerkonsistenzprüfung (Lagerkonsistenz.GetBestelltVerfügtAbweichnungen, Make_Tmp*, korrektur_FirstMatch)
+  `CheckTag` INT NOT NULL DEFAULT 0,
   `CheckTag2` INT NOT NULL DEFAULT 0,
   `fpMenge` DECIMAL(20,6) NOT NULL DEFAULT 0,
   `MengePPSEinheit` DECIMAL(20,6),

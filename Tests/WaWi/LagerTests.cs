@@ -402,5 +402,28 @@ namespace Tests.WaWi
                 u.LogoutEx(true);
             }
         }
+
+        // Job 9 (Lagerkonsistenz, Abgleich bestellt/verfügt): eine Bestellt-Planung von 5 Stück ohne Bestellung wird als
+        // Abweichung der Lagerplanung gemeldet (Ist 5, Soll 0).
+        [Fact]
+        public void KonsistenzpruefungMeldetBestelltPlanungOhneBestellung()
+        {
+            User u = m.Anmelden();
+            try
+            {
+                var ba = new global::WaWi.Artikel.Artikelstamm.Basisartikel(u) { Bestandführung = true };
+                ba.DefaultVariante.Bezeichnung = "Keil";
+                ba.Save();
+                ba.LeaveEditmode();
+                int v = ba.DefaultVariante.ID;
+                m.Prüfung.nonquery("INSERT INTO lagerplanung (VariantenID, LagerplatzID, ePlanungsTyp, fpMenge) VALUES (?, 1, 1, 5)", new Parameter("v", v));
+                var abweichung = Assert.Single(new Lagerkonsistenz().GetBestelltVerfügtAbweichnungen(v));
+                Assert.Equal((v, 5m, 0m), (abweichung.ArtikelID, abweichung.BestelltIst, abweichung.BestelltSoll));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
     }
 }
