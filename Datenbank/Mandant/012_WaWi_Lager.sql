@@ -127,6 +127,41 @@ CREATE TABLE IF NOT EXISTS `lagereinzelobjekte` (
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 SET FOREIGN_KEY_CHECKS=1;
 
+-- Verbrauchsobjekte der Konsignation: Kopien der aus dem Lieferantenkonsignationslager entnommenen Lagereinzelobjekte
+-- (Verbrauchsobjekte.speichern aus Lagerverwaltung und Materialentnahmeschein; VerbrauchsobjektListe liest sie je Einkaufs-
+-- bzw. Verkaufsposition für Verbrauchsmeldung und Konsignationsliste)
+CREATE TABLE IF NOT EXISTS `verbrauchsobjekte` (
+  `ObjektID` INT NOT NULL AUTO_INCREMENT,
+  `VariantenID` INT,
+  `VerkaufsBelegID` INT,
+  `VerkaufArtikelPositionenID` INT,
+  `EinkaufsBelegID` INT,
+  `EinkaufArtikelPositionenID` INT,
+  `FapID` INT,
+  `EKFaktorID` INT,
+  `LieferantID` INT,
+  `HerstellerID` INT,
+  `bLoschbar` TINYINT(1) NOT NULL DEFAULT 0,
+  `bMeldungerstellt` TINYINT(1) NOT NULL DEFAULT 0,
+  `xNullMengeFlag` TINYINT(1) NOT NULL DEFAULT 0,
+  `aSeriennummer` VARCHAR(255) NOT NULL DEFAULT '',
+  `aChargenNummer` VARCHAR(255) NOT NULL DEFAULT '',
+  `aZeichnungsnummer` VARCHAR(255) NOT NULL DEFAULT '',
+  `aVersion` VARCHAR(255) NOT NULL DEFAULT '',
+  `aBezeichnung` VARCHAR(255),
+  `aBemerkungen` TEXT,
+  `fpMenge` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpEKP` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `dateLagerbewegung` DATETIME,
+  `dateEinkauf` DATETIME,
+  `dateHerstellung` DATETIME,
+  `dateMHD` DATETIME,
+  `dateVerfall` DATETIME,
+  PRIMARY KEY (`ObjektID`),
+  KEY (`EinkaufArtikelPositionenID`),
+  KEY (`VerkaufArtikelPositionenID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
 CREATE TABLE IF NOT EXISTS `lagerbewegung` (
   `LagerbewegungID` INT NOT NULL AUTO_INCREMENT,
   `VariantenID` INT,

@@ -425,5 +425,42 @@ namespace Tests.WaWi
                 u.LogoutEx(true);
             }
         }
+    
+
+        // Job 22 (Konsignation, Lieferant): die Entnahme von 3 Stück aus dem Lieferantenkonsignationslager (Auslagern_Inv2,
+        // wie Inventur und Kardex-Abgleich buchen) legt ein Verbrauchsobjekt der Wareneingangsposition an; die Verbrauchsliste
+        // der Position (VerbrauchsobjektListe, wie Verbrauchsmeldung und Konsignationsliste sie laden) führt es als noch nicht
+        // gemeldet mit 3 Stück.
+        [Fact]
+        public void EntnahmeAusKonsignationslagerErscheintInDerVerbrauchsliste()
+        {
+            User u = m.Anmelden();
+            try
+            {
+                var ba = new global::WaWi.Artikel.Artikelstamm.Basisartikel(u) { Bestandführung = true };
+                ba.DefaultVariante.Bezeichnung = "Lager-Dichtung";
+                ba.Save();
+                ba.LeaveEditmode();
+                int v = ba.DefaultVariante.ID;
+                LagerPlatz platz = LagerManager.Get_LagerDefaultPlatz(LagerTyp.Lieferantenkonsignationslager);
+                int beleg = m.Prüfung.InsertValues_ID("einkaufbeleg", new Parameter("BelegTyp", (int)WindowsControlLibrary.Belege.BelegTyp.Wareneingang));
+                int position = m.Prüfung.InsertValues_ID("einkaufartikelpositionen", new Parameter("BelegID", beleg), new Parameter("fpMenge", 5m));
+                m.Prüfung.InsertValues_ID("lagereinzelobjekte", new Parameter("VariantenID", v), new Parameter("LagerplatzID", platz.ID), new Parameter("fpMenge", 5m),
+                    new Parameter("aBezeichnung", "Lager-Dichtung"), new Parameter("EKFaktorID", 1), new Parameter("EinkaufsBelegID", beleg), new Parameter("EinkaufArtikelPositionenID", position));
+                m.Prüfung.InsertValues_ID("lagervariante", new Parameter("VariantenID", v), new Parameter("LagerplatzID", platz.ID), new Parameter("fpBestand", 5m));
+
+                Lagerverwaltung.Auslagern_Inv2(global::WaWi.Artikel.Artikelstamm.Variante.Load(v), platz, Lagerhaltungsstrategien.GrößterEKP, 3m,
+                    new Bewegungsobjekt("Inventur", "INV-22", 0, 0, Bewegungsbereich.Inventur));
+
+                var liste = new global::WaWi.Belege.Konsignation.VerbrauchsobjektListe(u, beleg, position, false);
+                var objekt = Assert.Single(liste.Positionen);
+                Assert.Equal((v, 3m, false), (objekt.VariantenID, objekt.Menge, objekt.Verbrauchsmeldungerstellt));
+                Assert.Equal(3m, liste.menge);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
     }
 }
