@@ -266,6 +266,19 @@ CREATE TABLE IF NOT EXISTS `gebinde_bilder` (
   PRIMARY KEY (`GebindebildID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
+-- Verteilung der Artikelobjekte einer Belegposition auf die Gebindeobjekte ihrer Gebindeträgerposition (beides
+-- bestellungartikelobjekt; GebindeBestellungArtikelObjektZuordnung aus BasisArtikelPosition.SetzeGebindeObjektVerteilungVorschlag
+-- und FolgeArtikelPosition.ÜberführeGebindePositionsObjekte)
+CREATE TABLE IF NOT EXISTS `gebindebestellungartikelobjektzuordnung` (
+  `GebindeBestellungArtikelObjektZuordnungID` INT NOT NULL AUTO_INCREMENT,
+  `BestellungGebindeObjektID` INT,
+  `BestellungArtikelObjektID` INT,
+  `fpMenge` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  PRIMARY KEY (`GebindeBestellungArtikelObjektZuordnungID`),
+  KEY (`BestellungGebindeObjektID`),
+  KEY (`BestellungArtikelObjektID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
 -- Staffeldefinitionen: benannte Mengenstaffeln mit je sechs VK-Preisen (Staffeldefinition, StaffeldefinitionenEintrag)
 CREATE TABLE IF NOT EXISTS `staffeldefinition` (
   `StaffeldefinitionID` INT NOT NULL AUTO_INCREMENT,

@@ -462,5 +462,38 @@ namespace Tests.WaWi
                 u.LogoutEx(true);
             }
         }
+    
+
+        // Job 7/14 (Gebinde in Belegpositionen): die Gebindeverteilung ordnet ein Artikelobjekt (4 Stück) einem Gebindeobjekt
+        // der Gebindeträgerposition zu und erhöht die Zuordnung später um 2, wie BasisArtikelPosition
+        // (SetzeGebindeObjektVerteilungVorschlag, PrüfeGebindeObjektVerteilungZusammenfassungMöglich) sie speichert und liest;
+        // das Gebindeobjekt ist dann mit 6 belegt und führt die eine Zuordnung.
+        [Fact]
+        public void GebindeverteilungSpeichertUndLiestDieZuordnung()
+        {
+            User u = m.Anmelden();
+            try
+            {
+                int gebindeObjekt = m.Prüfung.InsertValues_ID("bestellungartikelobjekt", new Parameter("fpMenge", 1m));
+                int artikelObjekt = m.Prüfung.InsertValues_ID("bestellungartikelobjekt", new Parameter("fpMenge", 4m));
+                var zuordnung = new global::WaWi.Artikel.Gebindeverwaltung.GebindeBestellungArtikelObjektZuordnung(DbConnection.Current)
+                {
+                    BestellungGebindeObjektID = gebindeObjekt,
+                    BestellungArtikelObjektID = artikelObjekt,
+                    Menge = 4m
+                };
+                zuordnung.Save();
+                zuordnung.Menge += 2m;
+                zuordnung.Save();
+
+                Assert.Equal(6m, global::WaWi.Artikel.Gebindeverwaltung.GebindeBestellungArtikelObjektZuordnung.GetGebindeObjektBelegteMenge(gebindeObjekt));
+                var geladen = Assert.Single(global::WaWi.Artikel.Gebindeverwaltung.GebindeBestellungArtikelObjektZuordnung.GetZugeordneteArtikelZuordnungen(gebindeObjekt, DbConnection.Current));
+                Assert.Equal((zuordnung.ID, artikelObjekt, 6m), (geladen.ID, geladen.BestellungArtikelObjektID, geladen.Menge));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
     }
 }
