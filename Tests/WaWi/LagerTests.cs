@@ -419,6 +419,7 @@ namespace Tests.WaWi
                 m.Prüfung.nonquery("INSERT INTO lagerplanung (VariantenID, LagerplatzID, ePlanungsTyp, fpMenge) VALUES (?, 1, 1, 5)", new Parameter("v", v));
                 var abweichung = Assert.Single(new Lagerkonsistenz().GetBestelltVerfügtAbweichnungen(v));
                 Assert.Equal((v, 5m, 0m), (abweichung.ArtikelID, abweichung.BestelltIst, abweichung.BestelltSoll));
+                ArtikelEntfernen(ba.ID, v);
             }
             finally
             {
@@ -456,6 +457,10 @@ namespace Tests.WaWi
                 var objekt = Assert.Single(liste.Positionen);
                 Assert.Equal((v, 3m, false), (objekt.VariantenID, objekt.Menge, objekt.Verbrauchsmeldungerstellt));
                 Assert.Equal(3m, liste.menge);
+                m.Prüfung.nonquery("DELETE FROM verbrauchsobjekte WHERE EinkaufArtikelPositionenID=?", new Parameter("p", position));
+                m.Prüfung.nonquery("DELETE FROM einkaufartikelpositionen WHERE EinkaufArtikelPositionenID=?", new Parameter("p", position));
+                m.Prüfung.nonquery("DELETE FROM einkaufbeleg WHERE BelegID=?", new Parameter("b", beleg));
+                ArtikelEntfernen(ba.ID, v);
             }
             finally
             {
@@ -494,6 +499,16 @@ namespace Tests.WaWi
             {
                 u.LogoutEx(true);
             }
+        }
+    
+
+        // ein im Test angelegter Artikel mit seinen Lagerdaten geht wieder, damit seine Nummer frei ist für die Tests dieser
+        // Klasse, die Varianten mit fester Nummer anlegen
+        private void ArtikelEntfernen(int BasisArtikelID, int VariantenID)
+        {
+            foreach (string tabelle in new[] { "lagerplanung", "lagereinzelobjekte", "lagervariante", "lagerbewegung", "varianten" })
+                m.Prüfung.nonquery($"DELETE FROM {tabelle} WHERE VariantenID=?", new Parameter("v", VariantenID));
+            m.Prüfung.nonquery("DELETE FROM basisartikel WHERE BasisArtikelID=?", new Parameter("b", BasisArtikelID));
         }
     }
 }
