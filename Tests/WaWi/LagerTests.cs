@@ -500,7 +500,6 @@ namespace Tests.WaWi
                 u.LogoutEx(true);
             }
         }
-    
 
         // ein im Test angelegter Artikel mit seinen Lagerdaten geht wieder, damit seine Nummer frei ist für die Tests dieser
         // Klasse, die Varianten mit fester Nummer anlegen
