@@ -426,7 +426,6 @@ namespace Tests.WaWi
                 u.LogoutEx(true);
             }
         }
-    
 
         // Job 22 (Konsignation, Lieferant): die Entnahme von 3 Stück aus dem Lieferantenkonsignationslager (Auslagern_Inv2,
         // wie Inventur und Kardex-Abgleich buchen) legt ein Verbrauchsobjekt der Wareneingangsposition an; die Verbrauchsliste
@@ -467,7 +466,6 @@ namespace Tests.WaWi
                 u.LogoutEx(true);
             }
         }
-    
 
         // Job 7/14 (Gebinde in Belegpositionen): die Gebindeverteilung ordnet ein Artikelobjekt (4 Stück) einem Gebindeobjekt
         // der Gebindeträgerposition zu und erhöht die Zuordnung später um 2, wie BasisArtikelPosition
