@@ -986,6 +986,9 @@ CREATE TABLE IF NOT EXISTS `bedarfsliste` (
   `FremdleistungFapID` INT,
   `aArtikelnummer` VARCHAR(255),
   `aBemerkungen` TEXT,
+  -- Bezeichnungen der Position (Einkaufsvorschlag.Save/Load, ProduktionsvorschlagPPS.Save; die Bestellvorschläge suchen in aBez1)
+  `aBez1` VARCHAR(255),
+  `aBez2` VARCHAR(255),
   `aEinheit` VARCHAR(255),
   `bKonditionsartikel` TINYINT(1) NOT NULL DEFAULT 0,
   `bPreisanfrageErstellt` TINYINT(1) NOT NULL DEFAULT 0,

@@ -268,5 +268,20 @@ namespace Tests.WaWi
             Assert.Equal(5.97m, angebot.Skontobetrag1);
             angebot.LeaveEditmode();
         }
+
+        // Bestellvorschläge: ein dauerhafter Einkaufsvorschlag (Freitext ohne Artikel) wird gespeichert und steht mit seinen
+        // Bezeichnungen wieder in den Bestellvorschlägen (Einkaufsvorschlag.Save schrieb aBez1 und aBez2, die bedarfsliste nicht hatte).
+        [Fact]
+        public void DauerhafterEinkaufsvorschlagWirdGespeichert()
+        {
+            var vorschlag = new global::WaWi.Belege.Bedarfsliste.Einkaufsvorschlag(true) { Bez1 = "Dübel", Bez2 = "8 mm", Einheit = "Stk", MengeVK = 4m };
+            vorschlag.Save();
+            var liste = new global::WaWi.Belege.Bedarfsliste.Bestellvorschläge().BestellvorschlägeLaden(global::WaWi.Belege.Bedarfsliste.ArtikelBedarfsAlgorithmus.NurNachAufträgen,
+                false, false, false, false, true, false, false, false, false, false, null, -1, 0, false, 0, "", false);
+            var geladen = Assert.Single(liste, v => v.ID == vorschlag.ID);
+            Assert.True(geladen.Permanent);
+            Assert.Equal(new[] { "Dübel", "8 mm" }, new[] { geladen.Bez1, geladen.Bez2 });
+            Assert.Equal(4m, geladen.MengeVK);
+        }
     }
 }
