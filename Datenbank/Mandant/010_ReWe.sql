@@ -870,7 +870,8 @@ EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Kass
 EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Kassenblatt` AS SELECT * FROM `kassenblatt`', 'DO 0');
 EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Kassenbuchuser` AS SELECT * FROM `kassenbuchuser`', 'DO 0');
 -- Anlagenbuchhaltung: Ab- und Zuschreibungen eines Anlageguts (AbZuschreibung) und seine Teile/AK-Veränderungen
--- (AnlageTeil); der Code schreibt die Namen in SQL-Text gemischt
+-- (AnlageTeil); der Code schreibt die Namen in SQL-Text gemischt; VersionHash für den Zeilensperrer (DataRowLocker) beider
+-- Klassen beim Laden und Bearbeiten (Anlagengut.AbZuschreibungen/Veränderungen im Abschreibungsplan, AnlageTeil.Save)
 CREATE TABLE IF NOT EXISTS `abzuschreibung` (
   `AbZuschreibungID` INT NOT NULL AUTO_INCREMENT,
   `AnlagegutID` INT,
@@ -879,6 +880,7 @@ CREATE TABLE IF NOT EXISTS `abzuschreibung` (
   `dateAbZuschreibung` DATETIME,
   `fpBetrag` DECIMAL(18,4) NOT NULL DEFAULT 0,
   `fpProzentsatz` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
   PRIMARY KEY (`AbZuschreibungID`),
   KEY `AnlagegutID` (`AnlagegutID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
@@ -897,6 +899,7 @@ CREATE TABLE IF NOT EXISTS `anlageteile` (
   `fpANK` DECIMAL(18,4) NOT NULL DEFAULT 0,
   `fpPreisnachlass` DECIMAL(18,4) NOT NULL DEFAULT 0,
   `fpVerkaufspreis` DECIMAL(18,4) NOT NULL DEFAULT 0,
+  `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
   PRIMARY KEY (`AnlageTeileID`),
   KEY `AnlagegutID` (`AnlagegutID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

@@ -966,6 +966,39 @@ namespace Tests.ReWe
                 m.Prüfung.nonquery("DELETE FROM steuerrestriktionen WHERE SteuerrestriktionenID=?", new Parameter("id", restriktion));
             }
         }
+
+        // Job 12: der Abschreibungsplan eines gespeicherten Anlageguts lädt seine Ab- und Zuschreibungen und Veränderungen mit
+        // Zeilensperre (VersionHash); ein Zugang wird gespeichert, eine außerplanmäßige Abschreibung mindert den Buchwert ihres Jahres
+        [Fact]
+        public void AbschreibungsplanMitGespeicherterAbschreibungUndZugang()
+        {
+            int kategorie = m.Prüfung.InsertValues_ID("anlagenkategorien", new Parameter("KategorieNr", 9), new Parameter("aKategorieName", "Maschinen"));
+            var gut = new AnlagenBuchhaltung.AnlagenGüter.Anlagengut
+            {
+                Kategorie = new AnlagenBuchhaltung.Kategorien.AnlagenKategorie(u, kategorie), InventarNr = "9-0001", Bezeichnung = "Drehbank",
+                NutzerTyp = AnlagenBuchhaltung.AnlagenGüter.NutzerTyp.Personal, Einkaufspreis = 12000m, Nutzungsdauer = 4, DateKaufdatum = new ZephirDate(new DateTime(2026, 1, 1))
+            };
+            gut.Save();
+            var zugang = new AnlagenBuchhaltung.AnlageTeile.AnlageTeil(gut)
+            {
+                AkVeränderung = AnlagenBuchhaltung.AnlageTeile.AkVeränderung.Bestandteil, Bezeichnung = "Grundgerät", Einkaufspreis = 12000m,
+                DateKaufdatum = new ZephirDate(new DateTime(2026, 1, 1))
+            };
+            zugang.Save();
+            var abschreibung = new AnlagenBuchhaltung.AbZuschreibungen.AbZuschreibung(gut)
+            {
+                AbZuschrArt = AnlagenBuchhaltung.AnlagenGüter.AbZuschreibungsArt.Außerplanmäßig, AbZuschrBetrag = 1000m, AbZuschrGrund = "Wasserschaden"
+            };
+            abschreibung.dateAbZuschr = new ZephirDate(new DateTime(2027, 12, 31));
+            abschreibung.Save();
+
+            var geladen = new AnlagenBuchhaltung.AnlagenGüter.Anlagengut(gut.ID);
+            Assert.Single(geladen.AbZuschreibungen);
+            Assert.Single(geladen.Veränderungen);
+            var jahre = new AnlagenBuchhaltung.Abschreibungsplan.AbschreibungsplanListe(geladen, AnlagenBuchhaltung.Abschreibungsplan.PeriodenTyp.Jährlich).AbschreibungsPerioden;
+            var j2027 = System.Linq.Enumerable.Single(jahre, p => p.Jahr == 2027);
+            Assert.Equal(1000m, j2027.AußerplanmäßgigeAbschreibungen);
+        }
     }
 
     // Mahnwesen (Issue 14, Job 9) mit eigenem Mandanten: MahnVorschlag.DatumLtzBuch liest das Datum der letzten Geldkontobuchung
