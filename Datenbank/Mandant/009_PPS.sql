@@ -167,6 +167,22 @@ CREATE TABLE IF NOT EXISTS `arbeitskraft` (
   KEY `RessourcenHeaderID` (`RessourcenHeaderID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
+-- Arbeitskraftgruppe (Team/Gespann; Kopf in ressourcenheader, RessourcenID = ArbeitskraftGruppenID, Mitglieder über arbeitskraft.TeamID):
+-- ArbeitskraftGruppe, RessourcenFactory.CreateRessource, Arbeitskraft.Team, FertigungsauftragPosition (Fenvito.Dal.Schema.ArbeitskraftgruppeTable)
+CREATE TABLE IF NOT EXISTS `arbeitskraftgruppe` (
+  `ArbeitskraftGruppenID` INT NOT NULL AUTO_INCREMENT,
+  `RessourcenHeaderID` INT,
+  `fpProduktivitat` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpSolloutput` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpIstoutput` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `OrganisationsebeneID` INT,
+  `aBemerkung` TEXT,
+  `aBemerkungHistory` TEXT,
+  `eStatus` INT NOT NULL DEFAULT 0,
+  PRIMARY KEY (`ArbeitskraftGruppenID`),
+  KEY `RessourcenHeaderID` (`RessourcenHeaderID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
 -- Kalkulation (Vor-/Nachkalkulation einer Technologie) mit Mengenstaffeln; Spalten aus Fenvito.Dal.Schema.KalkulationTable,
 -- KalkmengenstaffelTable und den Klassen Kalkulation, KalkMengenStaffel, KalkulationsEinstellungen.
 CREATE TABLE IF NOT EXISTS `kalkulation` (

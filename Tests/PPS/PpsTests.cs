@@ -336,6 +336,31 @@ namespace Tests.Pps
                 u.LogoutEx(true);
             }
         }
+
+        // Job 10: eine Arbeitskraftgruppe (Team) wird mit laufender Nummer angelegt und gespeichert; die Ressourcenfabrik (wie
+        // Eigenleistung und Feinplanung sie aus dem Ressourcenkopf bilden) und die Suche über die Nummer laden sie wieder.
+        [Fact]
+        public void ArbeitskraftgruppeAnlegenUndUeberDenRessourcenkopfLaden()
+        {
+            User u = m.Anmelden();
+            try
+            {
+                WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.Neuladen();
+                var gruppe = new ArbeitskraftGruppe { Bezeichnung = "Montageteam", SpStatus = SpezifikationStatus.Team };
+                gruppe.Save();
+                gruppe.LeaveEditmode();
+
+                var geladen = Assert.IsType<ArbeitskraftGruppe>(PPS.Ressourcen.RessourcenFactory.CreateRessource(gruppe.RessourcenHeaderID));
+                Assert.Equal(gruppe.ID, geladen.ID);
+                Assert.Equal("Montageteam", geladen.Bezeichnung);
+                Assert.Same(SpezifikationStatus.Team, geladen.SpStatus);
+                Assert.Equal(gruppe.ID, new ArbeitskraftGruppe(gruppe.Nummer).ID);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
     }
 
     // Issue 12, Job 3 (Teil): die Technologie, aus der Fertigungsauftrag.CreateFertigungsauftrag einen Auftrag erstellt
