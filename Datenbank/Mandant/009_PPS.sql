@@ -520,6 +520,21 @@ CREATE TABLE IF NOT EXISTS `entnahmevorschlag` (
   KEY (`FapID`), KEY (`ReservID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
+-- archivierte Entnahmevorschläge einer gelöschten Material-/Technologieposition (Entnahmevorschlag.InArchiviertenEintragUmwandeln
+-- schreibt, EintragAusArchivWiederherstellen liest und löscht; FertigungsauftragPosition.LagerentnahmeArchivieren/-Wiederherstellen)
+CREATE TABLE IF NOT EXISTS `entnahmevorschlagarchiv` (
+  `EntnahmevorschlagArchivID` INT NOT NULL AUTO_INCREMENT,
+  `EntnahmeVorschlagID` INT,
+  `VarID` INT,
+  `LagerplatzID` INT,
+  `FapID` INT,
+  `fpMenge` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpMengeWE` INT,
+  `aBezeichnung` VARCHAR(255),
+  PRIMARY KEY (`EntnahmevorschlagArchivID`),
+  KEY (`FapID`), KEY (`EntnahmeVorschlagID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
 -- Benutzereinstellungen je Modul (User.GetValue/SetValue; PPSEinrichtung liest und schreibt zwei davon) suchen das
 -- Modul über programmmodul.aModul, das die Tabelle aus 015 nicht hat. Angelegt und ergänzt, so dass die Spalte in
 -- jeder Reihenfolge der Schemadateien entsteht (015 sortiert nach dieser Datei).

@@ -361,6 +361,32 @@ namespace Tests.Pps
                 u.LogoutEx(true);
             }
         }
+
+        // Job 6: wird eine Materialposition eines Fertigungsauftrags gelöscht, wandert ihr Entnahmevorschlag ins Archiv
+        // (FertigungsauftragPosition.LagerentnahmeArchivieren): der Vorschlag verschwindet, das Archiv hat Menge und Verweis.
+        [Fact]
+        public void EntnahmevorschlagDerGeloeschtenPositionWandertInsArchiv()
+        {
+            User u = m.Anmelden();
+            try
+            {
+                WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.Neuladen();
+                var stück = WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.GetEinheitByID(32);
+                int fapID = m.Prüfung.InsertValues_ID("fertigungsauftragsposition", new Parameter("TechPosID", 0));
+                var vorschlag = new Entnahmevorschlag(5, 2, fapID, new WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit(4m, stück), 9) { ReservID = 77 };
+                vorschlag.Save();
+
+                Assert.True(Entnahmevorschlag.InArchiviertenEintragUmwandeln(fapID));
+                Assert.Equal(0L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM entnahmevorschlag WHERE FapID = ?", new Parameter("f", fapID))));
+                var archiv = m.Prüfung.getSingleRow_Raw("SELECT EntnahmeVorschlagID, fpMenge FROM entnahmevorschlagarchiv WHERE FapID = ?", new Parameter("f", fapID));
+                Assert.Equal(vorschlag.ID, Convert.ToInt32(archiv[0]));
+                Assert.Equal(4m, Convert.ToDecimal(archiv[1]));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
     }
 
     // Issue 12, Job 3 (Teil): die Technologie, aus der Fertigungsauftrag.CreateFertigungsauftrag einen Auftrag erstellt
