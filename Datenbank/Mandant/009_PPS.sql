@@ -167,6 +167,22 @@ CREATE TABLE IF NOT EXISTS `arbeitskraft` (
   KEY `RessourcenHeaderID` (`RessourcenHeaderID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
+-- Arbeitskraftgruppe (Team/Gespann; Kopf in ressourcenheader, RessourcenID = ArbeitskraftGruppenID, Mitglieder über arbeitskraft.TeamID):
+-- ArbeitskraftGruppe, RessourcenFactory.CreateRessource, Arbeitskraft.Team, FertigungsauftragPosition (Fenvito.Dal.Schema.ArbeitskraftgruppeTable)
+CREATE TABLE IF NOT EXISTS `arbeitskraftgruppe` (
+  `ArbeitskraftGruppenID` INT NOT NULL AUTO_INCREMENT,
+  `RessourcenHeaderID` INT,
+  `fpProduktivitat` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpSolloutput` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `fpIstoutput` DECIMAL(20,6) NOT NULL DEFAULT 0,
+  `OrganisationsebeneID` INT,
+  `aBemerkung` TEXT,
+  `aBemerkungHistory` TEXT,
+  `eStatus` INT NOT NULL DEFAULT 0,
+  PRIMARY KEY (`ArbeitskraftGruppenID`),
+  KEY `RessourcenHeaderID` (`RessourcenHeaderID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
 -- Kalkulation (Vor-/Nachkalkulation einer Technologie) mit Mengenstaffeln; Spalten aus Fenvito.Dal.Schema.KalkulationTable,
 -- KalkmengenstaffelTable und den Klassen Kalkulation, KalkMengenStaffel, KalkulationsEinstellungen.
 CREATE TABLE IF NOT EXISTS `kalkulation` (
@@ -502,6 +518,21 @@ CREATE TABLE IF NOT EXISTS `entnahmevorschlag` (
   `bDurchgefuehrt` TINYINT(1) NOT NULL DEFAULT 0,
   PRIMARY KEY (`EntnahmeVorschlagID`),
   KEY (`FapID`), KEY (`ReservID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- archivierte Entnahmevorschläge einer gelöschten Material-/Technologieposition (Entnahmevorschlag.InArchiviertenEintragUmwandeln
+-- schreibt, EintragAusArchivWiederherstellen liest und löscht; FertigungsauftragPosition.LagerentnahmeArchivieren/-Wiederherstellen)
+CREATE TABLE IF NOT EXISTS `entnahmevorschlagarchiv` (
+  `EntnahmevorschlagArchivID` INT NOT NULL AUTO_INCREMENT,
+  `EntnahmeVorschlagID` INT,
+  `VarID` INT,
+  `LagerplatzID` INT,
+  `FapID` INT,
+  `fpMenge` DECIMAL(18,6) NOT NULL DEFAULT 0,
+  `fpMengeWE` INT,
+  `aBezeichnung` VARCHAR(255),
+  PRIMARY KEY (`EntnahmevorschlagArchivID`),
+  KEY (`FapID`), KEY (`EntnahmeVorschlagID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- Benutzereinstellungen je Modul (User.GetValue/SetValue; PPSEinrichtung liest und schreibt zwei davon) suchen das
