@@ -847,6 +847,16 @@ CREATE TABLE IF NOT EXISTS `alternativelohnkosten` (
   PRIMARY KEY (`aLohnkostenID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
+-- Passbild je Person (PersonalBase.ImageData: ReadBlob/WriteBlob über die ID-Spalte des Mitarbeiters oder Leiharbeiters)
+CREATE TABLE IF NOT EXISTS `pers_bild` (
+  `PersBildID` INT NOT NULL AUTO_INCREMENT,
+  `PersID` INT,
+  `LeihArbID` INT,
+  `blobPassbild` LONGBLOB,
+  PRIMARY KEY (`PersBildID`),
+  KEY (`PersID`), KEY (`LeihArbID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
 -- Kategorien je Person (PersonalBase.KategorienListe; neue Personen erben die der Vorlage PersID 1)
 CREATE TABLE IF NOT EXISTS `personalkategorienzuordnung` (
   `PersonalKategorienZuordnungID` INT NOT NULL AUTO_INCREMENT,

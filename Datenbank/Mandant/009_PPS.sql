@@ -589,6 +589,13 @@ CREATE TABLE IF NOT EXISTS `maschine_bild` (
   PRIMARY KEY (`MaschineID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
+-- Bild eines Werkzeugs (Werkzeug: ReadBlob/WriteBlob)
+CREATE TABLE IF NOT EXISTS `werkzeug_bild` (
+  `WerkzeugID` INT NOT NULL,
+  `blobBild` LONGBLOB,
+  PRIMARY KEY (`WerkzeugID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
 -- Wartungsdaten einer Maschine (Wartung): Inspektion, Prüflauf und Wartung mit Terminen und Intervallen
 CREATE TABLE IF NOT EXISTS `wartungsdaten` (
   `WartungID` INT NOT NULL AUTO_INCREMENT,

@@ -83,6 +83,21 @@ namespace Tests.ReWe
             Assert.Throws<ZephirDuplicateEntryException>(() => Gut().Save());
         }
 
+        // Job 12: das Bild eines neuen Anlageguts wird mit ihm gespeichert und wieder geladen (die Bildtabelle erhält ihre
+        // Zeile beim ersten Schreiben)
+        [Fact]
+        public void AnlagegutMitBildSpeichernUndLaden()
+        {
+            int kategorie = m.Prüfung.InsertValues_ID("anlagenkategorien", new Parameter("KategorieNr", 6), new Parameter("aKategorieName", "Werkstatt"));
+            new AnlagenBuchhaltung.AnlagenGüter.Anlagengut
+            {
+                Kategorie = new AnlagenBuchhaltung.Kategorien.AnlagenKategorie(u, kategorie), InventarNr = "6-0001", Bezeichnung = "Werkbank",
+                NutzerTyp = AnlagenBuchhaltung.AnlagenGüter.NutzerTyp.Personal, Einkaufspreis = 800m, Nutzungsdauer = 5,
+                DateKaufdatum = new ZephirDate(new DateTime(2026, 7, 1)), ImageData = new byte[] { 0x89, 0x50, 0x4E, 0x47 }
+            }.Save();
+            Assert.Equal(new byte[] { 0x89, 0x50, 0x4E, 0x47 }, AnlagenBuchhaltung.AnlagenGüter.Anlagengut.Load("6-0001").ImageData);
+        }
+
         // Job 3: Quellensteuerkategorien eines Ortes teilen sich das Meldeintervall: die zweite Kategorie setzt es für beide;
         // dieselbe Kategorie am selben Ort gilt als Duplikat
         [Fact]

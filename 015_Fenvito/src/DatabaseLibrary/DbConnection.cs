@@ -203,8 +203,12 @@ namespace DatabaseLibrary
             return o as byte[];
         }
 
+        /// <summary>Schreibt das Blob des Datensatzes; die Bildtabellen (Maschine_Bild, AnlagegutBild, …) erhalten ihre Zeile beim ersten Schreiben.</summary>
         public void WriteBlob(string Tabelle, string Spalte, string IDSpalte, int ID, byte[] Daten)
-            => nonquery("UPDATE " + Tab(Tabelle) + " SET " + Spalte + "=? WHERE " + IDSpalte + "=?", new Parameter(Spalte, Daten), new Parameter(IDSpalte, ID));
+        {
+            if (nonquery("UPDATE " + Tab(Tabelle) + " SET " + Spalte + "=? WHERE " + IDSpalte + "=?", new Parameter(Spalte, Daten), new Parameter(IDSpalte, ID)) == 0)
+                nonquery("INSERT INTO " + Tab(Tabelle) + " (" + IDSpalte + ", " + Spalte + ") VALUES (?, ?)", new Parameter(IDSpalte, ID), new Parameter(Spalte, Daten));
+        }
 
         public void UnlockTables() => nonquery("UNLOCK TABLES");
         #endregion
