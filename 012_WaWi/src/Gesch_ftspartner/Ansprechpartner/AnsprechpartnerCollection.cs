@@ -66,9 +66,9 @@ namespace WaWi.Geschäftspartner.Ansprechpartner
         public Ansprechpartner this[int index]
         {
             // A null slot is filled on first read by loading the contact for the stored ID. The
-            // setter replaces only the object; the ID in that slot stays unchanged.
+            // setter replaces the object and the ID in that slot together.
             get { return _ansprechpartner[index] ??= new Ansprechpartner(_gp, _ansprechpartnerIds[index]); }
-            set { _ansprechpartner[index] = value; }
+            set { _ansprechpartnerIds[index] = value.ID; _ansprechpartner[index] = value; }
         }
 
         /// <summary>
