@@ -1563,7 +1563,7 @@ namespace WaWi.Geschäftspartner
                     kontoID = personKonto.ID;
                 }
                 dbConn.BeginTransaction_OBSOLETE();
-                dbConn.UpdateValues("kunden", "KundenID=" + id.ToString(), new Parameter("KontoID", DbConnection.NullsafeInt(kontoID)), new Parameter("eStatus", (int)status));
+                dbConn.UpdateValues("kunden", "KundenID=" + id.ToString(), new Parameter("KontoID", DbConnection.NullsafeInt(kontoID)), new Parameter("eStatus", (int)Status));
 
                 dbConn.Commit_OBSOLETE();
             }
@@ -2576,7 +2576,7 @@ namespace WaWi.Geschäftspartner
                     {
                         ret = int.Parse(S);
                     }
-                    else
+                    else if (nanIndex > 0)
                     {
                         string hinter = S.Substring(S.IndexOfAny(nonNumeric)).ToUpper();
                         int vor = int.Parse(S.Substring(0, nanIndex));
