@@ -766,6 +766,8 @@ namespace WaWi.Geschäftspartner.Kundenbewertung
             beleglisteJeLieferantJeBestellposition.Clear();
             beleglisteAuswertung.Clear();
             belegliste.Clear();
+            bestellpositionenOhneBeistellung.Clear();
+            Gesamtanzahl = 0;
             foreach (Daten.Wawi.Geschäftspartner.Kundenbewertung.Kundenbewertungsmerkmal kbm in merkmale)
             {
                 kbm.WerteZurückSetzen();
