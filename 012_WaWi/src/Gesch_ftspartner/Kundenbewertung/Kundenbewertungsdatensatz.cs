@@ -137,12 +137,14 @@ namespace WaWi.Geschäftspartner.Kundenbewertung
                             }
 
                             // A position already marked by a credit note is not added as returned;
-                            // otherwise any row without returns marks it as faithful.
+                            // a returned position leaves the faithful bucket, and a row without
+                            // returns marks it as faithful only if it is in no other bucket.
                             if (record.FolgeRetourenmenge != 0 && !listZuSpät.Contains(record.BasisArtikelPositionenID) && !listZuFrüh.Contains(record.BasisArtikelPositionenID))
                             {
                                 listZuSpät.Add(record.BasisArtikelPositionenID);
+                                listWerktreu.Remove(record.BasisArtikelPositionenID);
                             }
-                            else if (record.FolgeRetourenmenge == 0 && !listWerktreu.Contains(record.BasisArtikelPositionenID))
+                            else if (record.FolgeRetourenmenge == 0 && !listWerktreu.Contains(record.BasisArtikelPositionenID) && !listZuSpät.Contains(record.BasisArtikelPositionenID) && !listZuFrüh.Contains(record.BasisArtikelPositionenID))
                             {
                                 listWerktreu.Add(record.BasisArtikelPositionenID);
 
