@@ -391,7 +391,7 @@ public class GeschäftspartnerDruck
     {
         try
         {
-            using MemoryStream stream = new MemoryStream(MyByteArray, 0, MyByteArray.Length);
+            MemoryStream stream = new MemoryStream(MyByteArray, 0, MyByteArray.Length);
             stream.Write(MyByteArray, 0, MyByteArray.Length);
             return Image.FromStream(stream, useEmbeddedColorManagement: true);
         }
@@ -673,9 +673,9 @@ public class GeschäftspartnerDruck
             {
                 foreach (Kontakt anspKontakt in Kontakt.AnsprechpartnerKontakte(ansprechpartner, (AnspKontakteVon != DateTime.MinValue) ? new ZephirDate(AnspKontakteVon) : null, (AnspKontakteBis != DateTime.MinValue) ? new ZephirDate(AnspKontakteBis) : null))
                 {
-                    // Contact person contacts are added only while NurAusgewähltenKontaktAnzeigen
-                    // is on, and then without the ID check used for partner contacts above.
-                    if (!NurAusgewähltenKontaktAnzeigen)
+                    // With NurAusgewähltenKontaktAnzeigen on, only the contact with the current
+                    // contact's ID is kept, as for partner contacts above.
+                    if (NurAusgewähltenKontaktAnzeigen && anspKontakt.ID != aktuellerKontakt.ID)
                     {
                         continue;
                     }
