@@ -109,6 +109,11 @@ namespace WaWi.Geschäftspartner.MarketingModul
         this.ansprechID = Kontakt.ansprechID;
         bearbeiterID = Kontakt.bearbeiterID;
         this.firma = Kontakt.firma;
+        this.dauer = Kontakt.dauer;
+        this.projektID = Kontakt.projektID;
+        this.anhang = Kontakt.anhang;
+        this.gesendet = Kontakt.gesendet;
+        this.archiv = Kontakt.archiv;
 
         int kArtID = 0;
         string beleg = "";
