@@ -468,7 +468,7 @@ namespace WaWi.Geschäftspartner.ProvisionsgruppenModul
                         // 1 a share of 70 and representative 2 a share of 30.
                         if (vertreterNummer == 0)
                         {
-                            if (DatensatzToolkit.IsValidID(vertreterID1))
+                            if (vertreterID == vertreterID1 && DatensatzToolkit.IsValidID(vertreterID1))
                             {
                                 vBeleg.Anteil = 100 - ZDTArtikelPos.GetSByte("ProzentFuerVertreter2");
                             }
@@ -644,7 +644,8 @@ namespace WaWi.Geschäftspartner.ProvisionsgruppenModul
                         // Deletes the current row.
                         ZDTVertreter.DeleteRow();
                     }
-                    ZDTVertreter.Next();
+                    else
+                        ZDTVertreter.Next();
 
                 }
 
