@@ -24,6 +24,7 @@ namespace WaWi.Geschäftspartner.ProvisionsgruppenModul
 			this.dbConn = User.Datenbankverbindung;
 			this.vertreterID = VertreterID;
 			this.vertreter = new Vertreter(User, vertreterID);
+			this.IDs = new ArrayList(new string[] { VertreterID.ToString() });
 		}
 		public Periodenabschluss(WindowsControlLibrary.Benutzerverwaltung.User User, IList IDs)
 		{
