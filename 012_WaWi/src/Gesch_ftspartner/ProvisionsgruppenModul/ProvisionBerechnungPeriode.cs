@@ -203,12 +203,12 @@ namespace WaWi.Geschäftspartner.ProvisionsgruppenModul
 				return 0;
 
 			// Excludes the current calculation period, so only earlier recorded periods count; MIN
-			// over no rows may come back as DBNull, which Convert.ToInt32 rejects.
+			// over no rows may come back as DBNull, which is returned as 0.
 			object x =	DbConnection.Current.getScalar("SELECT MIN(ProvisionberechnungperiodeID) "+
 														"FROM vertreterprovisionberechnungperiode " +
 														" WHERE ProvisionberechnungperiodeID<>"+
 														WaWi.Belege.WaWiEinrichtung.WaWiEinrichtung.GetEinrichtung().AktBerechnungPeriode.ID.ToString());
-			if(x!=null)
+			if(x!=null && x!=DBNull.Value)
 				return Convert.ToInt32(x);
 
 			return 0;
@@ -245,7 +245,7 @@ namespace WaWi.Geschäftspartner.ProvisionsgruppenModul
 														" FROM vertreterprovisionberechnungperiode " +
 														" WHERE ProvisionberechnungperiodeID<>"+
 														WaWi.Belege.WaWiEinrichtung.WaWiEinrichtung.GetEinrichtung().AktBerechnungPeriode.ID.ToString());
-			if(x!=null)
+			if(x!=null && x!=DBNull.Value)
 				return Convert.ToInt32(x);
 
 			return 0;
