@@ -435,6 +435,7 @@ namespace WaWi.Geschäftspartner.ProvisionsgruppenModul
                 // falls Mindestrohertrag nicht gesetzt ist ... 
                 
                 Provision = 0.00m;
+                hgMarge = 0.00m;
                 
                 // In AlleBereiche mode every matching entry applies to the whole gross profit of
                 // the row, so overlapping ranges each pay.
