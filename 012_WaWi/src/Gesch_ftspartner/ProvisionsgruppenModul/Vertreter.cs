@@ -630,6 +630,7 @@ namespace WaWi.Geschäftspartner.ProvisionsgruppenModul
             {
                 // A duplicate number is reported as a readable message instead of the database
                 // error.
+                dbConn.Rollback_OBSOLETE();
                 throw new ApplicationException(Sprachtools.Translate("Vertreternummer schon vergeben!"));
             }
             catch (Exception e)
@@ -648,8 +649,9 @@ namespace WaWi.Geschäftspartner.ProvisionsgruppenModul
                 // The total is recomputed from its four parts rather than taken from
                 // gesamtprovision. Example: booked 100 plus gross profit 20, revenue 5 and margin
                 // 3 gives 128. Runs without a transaction of its own.
+                gesamtprovision = gebuchteprovision + provisionAufRohgewinn + provisionAufUmsatz + provisionAufMarge;
                 dbConn.UpdateValues("Vertreter", "vertreterID = " + vertreterID,
-                new Parameter("fpGesamtprovision", gebuchteprovision + provisionAufRohgewinn + provisionAufUmsatz + provisionAufMarge),
+                new Parameter("fpGesamtprovision", gesamtprovision),
                 new Parameter("fpGebuchteprovision", gebuchteprovision),
                 new Parameter("fpProvisionAufRohgewinn", provisionAufRohgewinn),
                 new Parameter("fpProvisionAufMarge", provisionAufMarge),
