@@ -387,9 +387,10 @@ namespace WaWi.Geschäftspartner.ProvisionsgruppenModul
         /// </summary>
         public void Save_verbucht()
         {
-            // Always stores true regardless of the Verbucht property, which is neither read nor
-            // updated here.
+            // Always stores true regardless of the Verbucht property, which is not read here but
+            // is set to true afterwards.
             dbConn.UpdateValues("vertreterprovision", "VertreterprovisionID=" + vertreterprovisionID, new Parameter("bVerbucht", true));
+            verbucht = true;
         }
 
         #endregion
