@@ -213,6 +213,11 @@ namespace WaWi.Geschäftspartner.VerkaufsgebieteModul
                 dbConn.Rollback_OBSOLETE();
                 throw new ApplicationException(Sprachtools.Translate("Verkaufsgebietnummer schon vergeben!"));
             }
+            catch (Exception)
+            {
+                dbConn.Rollback_OBSOLETE();
+                throw;
+            }
         }
 
         /// <summary>
