@@ -234,9 +234,9 @@ ORDER BY KID,Nummer");
                             {
                                 value = RichTextConverter.ConvertRtfToText(value);
                             }
-                            // Embedded quotes are not doubled, so a value containing " or line
-                            // breaks changes the CSV structure.
-                            CSV.Append('\"').Append(value).Append('\"');
+                            // Embedded quotes are doubled, so a value containing " or line
+                            // breaks stays within its quoted field.
+                            CSV.Append('\"').Append(value.Replace("\"", "\"\"")).Append('\"');
                         }
                         else if (ft.Equals(typeof(bool)))
                         {
