@@ -270,7 +270,8 @@ namespace WaWi.ImportExport.Kardex
 
 			// The lock helper is created after the row exists, so it is also built on the first
 			// run after the defaults were inserted.
-			rowVersionInfo = CreateRowVersionInfo();
+			if(rowVersionInfo == null)
+				rowVersionInfo = CreateRowVersionInfo();
 			}
 
 		#endregion
