@@ -210,7 +210,7 @@ namespace Logistik.Intrastat
         public void Kopieren(IntraMeldPos Pos)
         {
             BelegTyp = Pos.BelegTyp;
-            BestimmungsUrsprungsRegion = Pos.BestimmungsUrsprungsRegion;
+            zdr["aBestimmungsUrsprungsRegion"] = Pos.BestimmungsUrsprungsRegion;
             EigenMasse = Pos.EigenMasse;
             GeschaeftsArt = Pos.GeschaeftsArt;
             Inventurschlüssel = Pos.Inventurschlüssel;
@@ -218,9 +218,9 @@ namespace Logistik.Intrastat
             Positionsschlüssel = Pos.Positionsschlüssel;
             RechnungsBetrag = Pos.RechnungsBetrag;
             StatistischerWarenwert = Pos.StatistischerWarenwert;
-            UrsprungsLand = Pos.UrsprungsLand;
+            zdr["aUrsprungsLand"] = Pos.UrsprungsLand;
             VariantenID = Pos.VariantenID;
-            VersendungsBestimmungsLand = Pos.VersendungsBestimmungsLand;
+            zdr["aVersendungsBestimmungsLand"] = Pos.VersendungsBestimmungsLand;
             WarenBezeichnung = Pos.WarenBezeichnung;
             WarenNummer = Pos.WarenNummer;
         }
