@@ -151,6 +151,11 @@ namespace Logistik.Intrastat
 				dbConn.Rollback_OBSOLETE();
 				throw new ApplicationException(e.Message);
 			}
+			catch (Exception)
+			{
+				dbConn.Rollback_OBSOLETE();
+				throw;
+			}
 		}
 
 		public void LeaveEditmode()
@@ -185,7 +190,6 @@ namespace Logistik.Intrastat
 					// Reloads the fields after the lock is won, so edits start from the stored row
 					// rather than from possibly stale values.
 					Load(IntraWarenNrID);
-					rowLocker = CreateDataRowLocker();
 					return true;
 				}
 				return false;
@@ -233,8 +237,8 @@ namespace Logistik.Intrastat
 				{
 					dbConn.UpdateValues("IntrastatWarenNummern", "WarenNummernID= " + IntraWarenNrID.ToString(), parameter);
 				}
-				// Runs for both insert and update, inside the same transaction as the write.
-				rowLocker.Modify();
+				// Runs for both insert and update when a locker exists, inside the same transaction as the write.
+				rowLocker?.Modify();
 
 				dbConn.Commit_OBSOLETE();
 
