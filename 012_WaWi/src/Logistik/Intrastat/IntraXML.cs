@@ -73,11 +73,18 @@ namespace Logistik.Intrastat
 			return Escape;
 		}
 
+		private string XmlText(string Wert)
+		{
+			if (Wert == null)
+				return "";
+			return Wert.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;");
+		}
+
 		private string GruppenKopfErstellen()
 		{
 			string GruppenKopf = "";
-			// Values are concatenated without XML escaping, so an ampersand or less-than sign in
-			// these fields yields malformed XML.
+			// Free-text values (remark, street, city) are escaped with XmlText; the others are
+			// concatenated as they are.
 			GruppenKopf	+= EscapesequenzErstellen(at+2) + "<envelopeId>"	+ (dateiname)																			+ "</envelopeId>";
 			GruppenKopf	+= EscapesequenzErstellen(at+2) + "<DateTime>";
 			GruppenKopf += EscapesequenzErstellen(at+3) + "<date>"			+ (XmlConvert.ToString(aktIntrastat.IntraDatum.Date, "yyyy-MM-dd"))		+ "</date>";
@@ -100,11 +107,11 @@ namespace Logistik.Intrastat
 			GruppenKopf	+= EscapesequenzErstellen(at+2) + "<Party partyType=\"PSI\" partyRole=\"sender\">";
 			GruppenKopf	+= EscapesequenzErstellen(at+3) + "<partyId>" +mID+ "</partyId>";
 			GruppenKopf += EscapesequenzErstellen(at+3) + "<partyName>" + (Mandant.Current.Datenbank)									+ "</partyName>";
-			GruppenKopf += EscapesequenzErstellen(at+3) + "<interchangeAgreementId>"+ (aktIntrastat.Bemerkungen)						+ "</interchangeAgreementId>";
+			GruppenKopf += EscapesequenzErstellen(at+3) + "<interchangeAgreementId>"+ XmlText(aktIntrastat.Bemerkungen)						+ "</interchangeAgreementId>";
 			GruppenKopf += EscapesequenzErstellen(at+3) + "<Address>";
-			GruppenKopf += EscapesequenzErstellen(at+4) + "<streetName>" + (Mandant.Current.Anschrift.Straße)							+ "</streetName>";
+			GruppenKopf += EscapesequenzErstellen(at+4) + "<streetName>" + XmlText(Mandant.Current.Anschrift.Straße)							+ "</streetName>";
 			GruppenKopf += EscapesequenzErstellen(at+4) + "<postalCode>" + (Mandant.Current.Anschrift.Plz)								+ "</postalCode>";
-			GruppenKopf += EscapesequenzErstellen(at+4) + "<cityName>"+ (Mandant.Current.Anschrift.Ort)									+ "</cityName>";
+			GruppenKopf += EscapesequenzErstellen(at+4) + "<cityName>"+ XmlText(Mandant.Current.Anschrift.Ort)									+ "</cityName>";
 			GruppenKopf += EscapesequenzErstellen(at+4) + "<countryName>" + (Mandant.Current.Anschrift.Landname)						+ "</countryName>";
 			// Phone, fax and e-mail are written only when non-empty.
 			if (!string.IsNullOrEmpty(Mandant.Current.Telefon))
@@ -294,7 +301,7 @@ namespace Logistik.Intrastat
 						PositionsGruppe += EscapesequenzErstellen(at+4) + "<CN8>";
 						PositionsGruppe += EscapesequenzErstellen(at+5) + "<CN8Code>"					+ (MeldPosition.WarenNummer)											+ "</CN8Code>";
 						PositionsGruppe += EscapesequenzErstellen(at+4) + "</CN8>";
-						PositionsGruppe += EscapesequenzErstellen(at+4) + "<goodsDescription>"			+ (MeldPosition.WarenBezeichnung)										+ "</goodsDescription>";
+						PositionsGruppe += EscapesequenzErstellen(at+4) + "<goodsDescription>"			+ XmlText(MeldPosition.WarenBezeichnung)										+ "</goodsDescription>";
 						PositionsGruppe += EscapesequenzErstellen(at+4) + "<MSConsDestCode>"			+ (MeldPosition.VersendungsBestimmungsLand)								+ "</MSConsDestCode>";
 						PositionsGruppe += EscapesequenzErstellen(at+4) + "<countryOfOriginCode>"		+ (MeldPosition.UrsprungsLand)											+ "</countryOfOriginCode>";
 						PositionsGruppe += EscapesequenzErstellen(at+4) + "<netMass>"					+ (MeldPosition.EigenMasse.ToString())									+ "</netMass>";
@@ -353,7 +360,7 @@ namespace Logistik.Intrastat
 						PositionsGruppe += EscapesequenzErstellen(at+4) + "<CN8>";
 						PositionsGruppe += EscapesequenzErstellen(at+5) + "<CN8Code>"					+ (MeldPosition.WarenNummer)											+ "</CN8Code>";
 						PositionsGruppe += EscapesequenzErstellen(at+4) + "</CN8>";
-						PositionsGruppe += EscapesequenzErstellen(at+4) + "<goodsDescription>"			+ (MeldPosition.WarenBezeichnung)										+ "</goodsDescription>";
+						PositionsGruppe += EscapesequenzErstellen(at+4) + "<goodsDescription>"			+ XmlText(MeldPosition.WarenBezeichnung)										+ "</goodsDescription>";
 						PositionsGruppe += EscapesequenzErstellen(at+4) + "<MSConsDestCode>"			+ (MeldPosition.VersendungsBestimmungsLand)								+ "</MSConsDestCode>";
 						PositionsGruppe += EscapesequenzErstellen(at+4) + "<netMass>"					+ (MeldPosition.EigenMasse.ToString())									+ "</netMass>";
 						PositionsGruppe += EscapesequenzErstellen(at+4) + "<quantityInSU>"				+ (MeldPosition.Menge.ToString())										+ "</quantityInSU>";
