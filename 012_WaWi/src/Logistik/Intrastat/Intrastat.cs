@@ -239,8 +239,8 @@ namespace Logistik.Intrastat
     }
 
     /// <summary>
-    /// Deletes the header row only. Only ZephirDuplicateEntryException is rolled back and rewrapped
-    /// here.
+    /// Deletes the header row only. Any failure is rolled back. Only ZephirDuplicateEntryException
+    /// is rewrapped here.
     /// </summary>
     public void Delete()
     {
@@ -255,6 +255,11 @@ namespace Logistik.Intrastat
       {
         dbConn.Rollback_OBSOLETE();
         throw new ApplicationException(ex.Message);
+      }
+      catch
+      {
+        dbConn.Rollback_OBSOLETE();
+        throw;
       }
     }
 
@@ -305,7 +310,11 @@ namespace Logistik.Intrastat
         var queryUmlagerung = @"SELECT  v.aBez as aWarenbezeichnung, if (zl.LandID = 4 and vl.LandArtID = 1, vl.LandID, zl.LandID) as VersendungsBestimmungsLandID, if (zl.LandID = 4 and vl.LandArtID = 1, zbl.BundID, vbl.BundID) as BestimmungsUrsprungsRegionID, ba.aWarenNr as aWarenNummer, ul.LandID as UrsprungslandID, v.fpGewicht as Eigenmasse, v.fpGewichtWE as fpGewichtWE, v.VariantenID, ilb.fpUmlagerungsMenge as Menge, v.fpInventurWert * ilb.fpUmlagerungsMenge as StatistischerWarenwert, if (zl.LandId = 4 and vl.LandArtID = 1, " +
                               (int) BelegTyp.GutschriftVK +
                               ", " + (int) BelegTyp.Wareneingang +
-                              @") as BelegTyp, ilb.InventurLagerBuchungID, 2 as GeschaeftsArtID FROM InventurLagerBuchung ilb LEFT JOIN Varianten v ON ilb.VariantenID=v.VariantenID LEFT JOIN Basisartikel ba ON v.BasisArtikelID=ba.BasisArtikelID LEFT JOIN Land ul ON ba.IntraLandID=ul.LandID LEFT JOIN Lagerort vlo ON ilb.AusgangsLagerOrtID=vlo.LagerOrtID LEFT JOIN Anschrift van ON van.AnschriftID=vlo.AnschriftID LEFT JOIN Bundesland vbl ON vbl.BundID=van.BundeslandID LEFT JOIN Land vl ON vl.LandID=van.LandID  LEFT JOIN Lagerort zlo ON ilb.ZielLagerOrtID=zlo.LagerOrtID LEFT JOIN Anschrift zan ON zan.AnschriftID=zlo.AnschriftID LEFT JOIN Bundesland zbl ON zbl.BundID=zan.BundeslandID LEFT JOIN Land zl ON zl.LandID=zan.LandID WHERE (zl.LandID<>" +
+                              @") as BelegTyp, ilb.InventurLagerBuchungID, 2 as GeschaeftsArtID FROM InventurLagerBuchung ilb LEFT JOIN Varianten v ON ilb.VariantenID=v.VariantenID LEFT JOIN Basisartikel ba ON v.BasisArtikelID=ba.BasisArtikelID LEFT JOIN Land ul ON ba.IntraLandID=ul.LandID LEFT JOIN Lagerort vlo ON ilb.AusgangsLagerOrtID=vlo.LagerOrtID LEFT JOIN Anschrift van ON van.AnschriftID=vlo.AnschriftID LEFT JOIN Bundesland vbl ON vbl.BundID=van.BundeslandID LEFT JOIN Land vl ON vl.LandID=van.LandID  LEFT JOIN Lagerort zlo ON ilb.ZielLagerOrtID=zlo.LagerOrtID LEFT JOIN Anschrift zan ON zan.AnschriftID=zlo.AnschriftID LEFT JOIN Bundesland zbl ON zbl.BundID=zan.BundeslandID LEFT JOIN Land zl ON zl.LandID=zan.LandID" +
+                              (aktualisieren
+                                ? ""
+                                : " LEFT JOIN intrastatmeldungspositionen imp ON imp.InventurLagerBuchungID = ilb.InventurLagerBuchungID") +
+                              " WHERE" + (!aktualisieren ? " imp.IntraMeldungsID = " + ID + " AND" : "") + " (zl.LandID<>" +
                               Mandant.Current.Anschrift.LandID +
                               " OR vl.LandID<>" + Mandant.Current.Anschrift.LandID + @") AND ((zl.LandID=" +
                               Mandant.Current.Anschrift.LandID + @" and (vl.LandArtID=" +
@@ -316,8 +325,8 @@ namespace Logistik.Intrastat
                               @" and (vl.LandArtID=" + (int) LandArt.MitgliedEU +
                               @" or vl.aLandName='Monaco'),  ilb.dateEingang between '" +
                               DbConnection.DateTimeToDBString(Von.Datum) +
-                              "' and '" + DbConnection.DateTimeToDBString(Bis.Datum) +
-                              @"',  ilb.dateAusgang between '" +
+                              @" 00:00:00' and '" + DbConnection.DateTimeToDBString(Bis.Datum) +
+                              @" 23:59:59',  ilb.dateAusgang between '" +
                               DbConnection.DateTimeToDBString(Von.Datum) +
                               @" 00:00:00' and '" +
                               DbConnection.DateTimeToDBString(Bis.Datum) +
@@ -421,7 +430,7 @@ namespace Logistik.Intrastat
               new ColumnDescriptor("VersendungsBestimmungsLandID"),
               new ColumnDescriptor("BestimmungsUrsprungsRegionID"),
               new ColumnDescriptor("UrsprungsLandID"),
-              new ColumnDescriptor("GeschaefsArtID"), new ColumnDescriptor("Eigenmasse"),
+              new ColumnDescriptor("GeschaeftsArtID"), new ColumnDescriptor("Eigenmasse"),
               new ColumnDescriptor("Menge"), new ColumnDescriptor("RechnungsBetrag"),
               new ColumnDescriptor("StatistischerWarenwert"), new ColumnDescriptor("BelegTyp"),
               new ColumnDescriptor("VariantenID"), new ColumnDescriptor("EinkaufArtikelPositionenID"),
@@ -455,7 +464,7 @@ namespace Logistik.Intrastat
     }
 
     /// <summary>
-    /// Reads the header fields and recreates the row lock for the loaded ID.
+    /// Reads the header fields and creates the row lock for the loaded ID if none exists yet.
     /// </summary>
     public void Load(int ID)
     {
@@ -472,7 +481,8 @@ namespace Logistik.Intrastat
         }
         else throw new ZephirRecordNotFoundException(Sprachtools.Translate("Die Meldung wurde nicht gefunden"));
       }
-      rowLocker = CreateRowVersionInfo();
+      if (rowLocker == null)
+        rowLocker = CreateRowVersionInfo();
     }
 
     /// <summary>
@@ -508,8 +518,8 @@ namespace Logistik.Intrastat
 
     /// <summary>
     /// The header update, marking documents as reported when the report is closed, and the lock
-    /// version update all run in one transaction. Flags are cleared only after the commit. Only
-    /// ZephirIllegalOperationException causes a rollback here.
+    /// version update all run in one transaction. Flags are cleared only after the commit. Any
+    /// failure causes a rollback. Only ZephirIllegalOperationException is rewrapped here.
     /// </summary>
     public void Save()
     {
@@ -532,6 +542,11 @@ namespace Logistik.Intrastat
       {
         dbConn.Rollback_OBSOLETE();
         throw new ApplicationException(ex.Message);
+      }
+      catch
+      {
+        dbConn.Rollback_OBSOLETE();
+        throw;
       }
       
     }
