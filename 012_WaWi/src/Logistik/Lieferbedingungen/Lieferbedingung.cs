@@ -133,8 +133,7 @@ namespace Logistik.Lieferbedingungen
         }
 
         /// <summary>
-        /// The row and its multilingual text are removed in one transaction; MehrsprachenText must
-        /// not be null here.
+        /// The row and its multilingual text, if any, are removed in one transaction.
         /// </summary>
         public void Delete()
         {
@@ -144,7 +143,7 @@ namespace Logistik.Lieferbedingungen
 
                 dbConn.nonquery("DELETE FROM lieferbedingung WHERE LieferbedingungID=" + LieferbedingungID.ToString());
 
-                MehrsprachenText.Delete();
+                MehrsprachenText?.Delete();
 
                 dbConn.Commit_OBSOLETE();
 
