@@ -153,9 +153,9 @@ namespace Logistik.Reisen
                 routenID = value;
                 // Only replaces a route that is already loaded; if none was loaded yet, the getter
                 // will load the new ID on demand.
-                if (route != null && DatensatzToolkit.IsValidID(routenID) && route.ID != routenID)
+                if (route != null && route.ID != routenID)
                 {
-                    route = new Route(user, routenID);
+                    route = DatensatzToolkit.IsValidID(routenID) ? new Route(user, routenID) : null;
                 }
             }
         }
