@@ -539,15 +539,15 @@ public class Auswertung
         DateTime afaEnde = beginnAfA.AddMonths(fz.DauerAfA - 1);
         if (afaEnde > bis)
         {
-            // Counts months by month number only. For example March to May gives 3. The year is
-            // not considered.
-            monateImBericht = bis.Month - von.Month + 1;
+            // Counts calendar months including the year. For example March to May gives 3,
+            // November to February gives 4.
+            monateImBericht = (bis.Year - von.Year) * 12 + bis.Month - von.Month + 1;
         }
         else
         {
-            monateImBericht = bis.Month - von.Month + 1;
+            monateImBericht = (bis.Year - von.Year) * 12 + bis.Month - von.Month + 1;
             // Removes the months of the period that fall after depreciation has ended.
-            while (afaEnde.Month < bis.Month)
+            while (monateImBericht > 0 && afaEnde.Year * 12 + afaEnde.Month < bis.Year * 12 + bis.Month)
             {
                 monateImBericht--;
                 afaEnde = afaEnde.AddMonths(1);
@@ -556,7 +556,7 @@ public class Auswertung
 
         // The depreciation share is amount / DauerAfA × months in the report. For example 12 000 /
         // 36 × 3 = 1 000. DauerAfA = 0 gives 0 instead of dividing by zero.
-        dtKopf.Rows.Add(fz.Kennzeichen, fz.Marke + " " + fz.Typ, von, bis, FBToolkit.GetWährung(), fz.HalterName, anschriftHalter.Straße, anschriftHalter.Plz + " - " + anschriftHalter.Ort, abschreibungsbetrag, (fz.DauerAfA == 0) ? 0m : (abschreibungsbetrag / (decimal)fz.DauerAfA * (decimal)monateImBericht), kmGesamt, fz.DauerAfA.ToString(), fz.BeginnAfA.Datum.AddMonths(fz.DauerAfA - 1), (fz.DauerAfA == 0) ? 0m : (abschreibungsbetrag / (decimal)fz.DauerAfA), monateImBericht.ToString(), kostenBrutto, (kostenBrutto - ustAbzugsfähig), fz.USTVorabzug, ustAbzugsfähig, ustGesamt, kmPrivat, kmWA, fz.Listenpreis, 1000m);
+        dtKopf.Rows.Add(fz.Kennzeichen, fz.Marke + " " + fz.Typ, von, bis, FBToolkit.GetWährung(), fz.HalterName, anschriftHalter.Straße, anschriftHalter.Plz + " - " + anschriftHalter.Ort, abschreibungsbetrag, (fz.DauerAfA == 0) ? 0m : (abschreibungsbetrag / (decimal)fz.DauerAfA * (decimal)monateImBericht), kmGesamt, fz.DauerAfA.ToString(), fz.BeginnAfA.Datum.AddMonths(fz.DauerAfA - 1), (fz.DauerAfA == 0) ? 0m : (abschreibungsbetrag / (decimal)fz.DauerAfA), monateImBericht.ToString(), kostenBrutto, (kostenBrutto - ustAbzugsfähig), fz.UST, ustAbzugsfähig, ustGesamt, kmPrivat, kmWA, fz.Listenpreis, 1000m);
         ds.Tables.Add(dtKopf);
     }
 
