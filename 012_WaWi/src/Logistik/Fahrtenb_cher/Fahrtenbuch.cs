@@ -579,7 +579,7 @@ namespace Logistik.Fahrtenbücher
 				}
 				// A true result from the toolkit means another trip of this vehicle overlaps the
 				// given time span.
-				if (FBToolkit.CheckFahrtzeit(fahrzeugid, abfahrt, ankunft))
+				if (FBToolkit.CheckFahrtzeit(fahrzeugid, abfahrt, ankunft, fahrtenbuchID))
 				{
 					throw new ArgumentException(Sprachtools.Translate("Die Fahrtzeit überschneidet sich mit einer anderen Fahrt."));
 				}

@@ -313,25 +313,25 @@ namespace Logistik.Tools
         /// <summary>
         /// Prüft ob Fahrt Zeiten sich mit den Bereich einer anderen Fahrt überschneiden.
         /// </summary>
-        public static bool CheckFahrtzeit(int FahrzeugID, DateTime Anfang, DateTime Ende)
+        public static bool CheckFahrtzeit(int FahrzeugID, DateTime Anfang, DateTime Ende, int FahrtenbuchID = 0)
         {
             if (FahrzeugID == 0)
                 throw new ArgumentException(Sprachtools.Translate("FahrzeugID nicht gesetzt."));
 
             DateTime FahrtenbuchAnfang = new DateTime(); DateTime FahrtenbuchEnde = new DateTime();
 
-            ZephirDataTable dt = new ZephirDataTable(DbConnection.Current, "SELECT datetimeAbfahrt, datetimeAnkunft FROM fahrtenbuch WHERE bStorniert = 0 AND bVerbucht = 0 AND FahrzeugID = " + FahrzeugID);
+            ZephirDataTable dt = new ZephirDataTable(DbConnection.Current, "SELECT datetimeAbfahrt, datetimeAnkunft, FahrtenbuchID FROM fahrtenbuch WHERE bStorniert = 0 AND bVerbucht = 0 AND FahrzeugID = " + FahrzeugID);
 
             // Darf nicht Anfangen, Vorhanden Fahrten aufzugreifen.
             for (int i = 0; i < dt.RowCount; i++)
             {
                 FahrtenbuchAnfang = Convert.ToDateTime(dt[i, 0]);
                 FahrtenbuchEnde = Convert.ToDateTime(dt[i, 1]);
-                if (Anfang > FahrtenbuchAnfang && Anfang < FahrtenbuchEnde ||
-                    Ende > FahrtenbuchAnfang && Ende < FahrtenbuchEnde)
+                if (Anfang < FahrtenbuchEnde &&
+                    Ende > FahrtenbuchAnfang && Convert.ToInt32(dt[i, 2]) != FahrtenbuchID)
                 {
                     // Dürfen sich aber andocken
-                    if (Anfang != FahrtenbuchAnfang && Ende != FahrtenbuchEnde)
+                    if (Anfang != FahrtenbuchEnde && Ende != FahrtenbuchAnfang)
                     {
                         return true;
                     }
