@@ -277,6 +277,7 @@ namespace Logistik.Tools
 				// This is cleared only after a successful commit. On failure the edits stay marked
 				// as unsaved.
 				modified = false;
+				isnew = false;
 			}
 			catch(Exception exp)
 			{
