@@ -236,7 +236,7 @@ namespace WaWi.Pakete
                         zuÜberführendeMenge_gesamt -= hineinzulegende_verpackungsmenge;
                         // Depth 1 starts below the existing outer container, so no new outer
                         // container is created for it.
-                        Create(pos, PPZ, hineinzulegende_verpackungsmenge, füllmengeArtikel_je_Verpackung, 1, true);
+                        Create(pos, PPZ, hineinzulegende_verpackungsmenge, PPZ.Gesamtmenge / pposArtikel.Menge, 1, true);
                     }
                 }
                 if (zuÜberführendeMenge_gesamt > 0)
@@ -393,8 +393,6 @@ namespace WaWi.Pakete
                         ls3p2n.RemoveAt(0);
                     }
                 }
-                //normales befüllen
-                pos.Nummern.AddRange(ls3p2n);
                 Sendung3Position2Nummer.Save(pos);
             }
             //Übernimmt weitere Daten der Eltern- und Folgebelege in die aktuelle Position 
