@@ -453,15 +453,15 @@ namespace WaWi.Pakete
                 // back to the shipment's own values.
                 foreach (Sendung3Position s3p in f.sendung.ArtikelPositionen)
                 {
-                    k5 = s3p.Lieferschein.VDAwerk;
-                    k6 = s3p.Lieferschein.VDAabladestelle;
+                    k5 = s3p.Lieferschein?.VDAwerk ?? "";
+                    k6 = s3p.Lieferschein?.VDAabladestelle ?? "";
                     // The text is split at CRLF. The first part is the customer number and the
                     // second the name. If the text has no line break, kk[1] throws.
                     string[] kk = Sendung3Lieferschein.KundenNrBezAusLieferschein(s3p.HauptbelegPositionID).Split(new string[] { "\r\n" }, StringSplitOptions.None);
                     k1 = kk[0];
                     k2 = kk[1];
-                    k3 = s3p.Lieferschein.Straße;
-                    k4 = s3p.Lieferschein.PLZ + " " + s3p.Lieferschein.Ort;
+                    k3 = s3p.Lieferschein?.Straße ?? "";
+                    k4 = s3p.Lieferschein is null ? "" : s3p.Lieferschein.PLZ + " " + s3p.Lieferschein.Ort;
                     break;
                 }
                 for (int i = 0; i < AnzahlSeiten; ++i)
