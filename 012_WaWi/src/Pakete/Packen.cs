@@ -319,7 +319,8 @@ namespace WaWi.Pakete
         }
         public PackplanPosition(Packplan Packplan, PackplanPosition P)
         {
-            Artikel = P.Artikel;
+            variantenID = P.variantenID;
+            artikel = P.artikel;
             Menge = P.Menge;
             VDAlabelkennung = P.VDAlabelkennung;
             VDApackkennung = P.VDApackkennung;
