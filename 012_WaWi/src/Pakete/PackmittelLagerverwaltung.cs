@@ -573,8 +573,8 @@ namespace WaWi.Pakete
 
         /// <summary>
         /// Sums movement quantities for one position and variant, optionally narrowed to one
-        /// storage place when LpID is not 0. Entries subtract and withdrawals add, so 5 taken and 2
-        /// returned gives 3. Despite its name it totals fpmenge, not fpekpgesamt.
+        /// storage place when LpID is not 0. Entries subtract and withdrawals add. It totals the
+        /// stored cost fpekpgesamt of the linked withdrawal rows.
         /// </summary>
         public static decimal GetEKPentnommen(int S3pID, int VarID, int LpID)
         {
@@ -585,9 +585,9 @@ namespace WaWi.Pakete
             {
                 while (re.Read())
                     if (re.GetInt16("bbewegungtyp") == 1)
-                        EK -= re.GetDecimal("fpmenge");
+                        EK -= re.GetDecimal("fpekpgesamt");
                     else
-                        EK += re.GetDecimal("fpmenge");
+                        EK += re.GetDecimal("fpekpgesamt");
             }
             return EK;
         }
