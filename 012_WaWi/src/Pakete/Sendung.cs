@@ -89,7 +89,7 @@ namespace WaWi.Pakete
                     );;
 
                 rowLocker = ErzeugeDataRowLocker();
-                QueryEditmode();
+                rowLocker.QueryEditmode();
 
                 dbConn.Commit_OBSOLETE();
             }
@@ -324,6 +324,11 @@ namespace WaWi.Pakete
                 dbConn.Rollback_OBSOLETE();
                 throw new System.ApplicationException(ex.Message);
             }
+            catch (Exception)
+            {
+                dbConn.Rollback_OBSOLETE();
+                throw;
+            }
         }
         private DataRowLocker ErzeugeDataRowLocker()
         {
@@ -416,9 +421,11 @@ namespace WaWi.Pakete
 
         public void Save()
         {
+            bool transaktionOffen = false;
             try
             {
                 this.dbConn.BeginTransaction_OBSOLETE();
+                transaktionOffen = true;
 
                 this.dbConn.UpdateValues(
                     "sendung",
@@ -436,6 +443,7 @@ namespace WaWi.Pakete
 
                 rowLocker.Modify();
                 dbConn.Commit_OBSOLETE();
+                transaktionOffen = false;
 
                 if (laufNummer != null && laufNummer.Nummer == sendeNummer)
                 {
@@ -449,6 +457,13 @@ namespace WaWi.Pakete
             catch (ZephirIllegalOperationException ex)
             {
                 throw new ApplicationException(ex.Message);
+            }
+            finally
+            {
+                if (transaktionOffen)
+                {
+                    dbConn.Rollback_OBSOLETE();
+                }
             }
         }
 
