@@ -223,7 +223,7 @@ namespace WaWi.Pakete
             else if (verladungID == verladung.ID)
                return;
 
-            verladungID = value.ID;
+            verladungID = value == null ? 0 : value.ID;
             SetModified();
          }
       }
@@ -1197,6 +1197,7 @@ namespace WaWi.Pakete
 
                //hier einordnen
                Results.Add(S3p);
+               break;
             }
          }
          return Results;
@@ -1571,8 +1572,8 @@ namespace WaWi.Pakete
                bool besave = modified;
                this.SendungKundenID = kid;
                sendungKundeFirmBez = WaWi.Geschäftspartner.Geschäftspartner.FirmenBezeichnung(kid, ref sendungKundeNummer);
-               // The column receives the master customer ID, while the in-memory field holds kid.
-               dbConn.nonquery("UPDATE sendung3 SET kundeid=" + mastkid.ToString() + " WHERE sendung3id=" +
+               // The column receives the same customer ID as the in-memory field, kid.
+               dbConn.nonquery("UPDATE sendung3 SET kundeid=" + kid.ToString() + " WHERE sendung3id=" +
                                this.id.ToString());
                modified = besave;
             }
@@ -1712,6 +1713,7 @@ namespace WaWi.Pakete
             {
                dbConn.Rollback_OBSOLETE();
                id = idCache;
+               throw;
             }
 
             // All positions are saved first, and only then is each save finished.
