@@ -109,7 +109,7 @@ namespace WaWi.Pakete
           str += (this.VDAwerk.Length > index ? this.VDAwerk[index] : ' ').ToString();
         for (int index = 0; index < 5 && index < this.VDAabladestelle.Length; ++index)
           str += this.VDAabladestelle[index].ToString();
-        return str.Trim();
+        return str.TrimEnd();
       }
       set
       {
@@ -309,8 +309,11 @@ namespace WaWi.Pakete
       using (IDataReaderEx resultReaderEx = Current.getResultReaderEx(Query2))
       {
         Sendung3Lieferschein.BoolWrapper wrapper;
-        while (((IDataReader) resultReaderEx).Read() && !((IDataRecordEx) resultReaderEx).IsDBNull("Sendung3LsID") && sortedList.TryGetValue(((IDataRecordEx) resultReaderEx).GetInt32("Sendung3LsID"), out wrapper))
-          wrapper.Value = true;
+        while (((IDataReader) resultReaderEx).Read())
+        {
+          if (!((IDataRecordEx) resultReaderEx).IsDBNull("Sendung3LsID") && sortedList.TryGetValue(((IDataRecordEx) resultReaderEx).GetInt32("Sendung3LsID"), out wrapper))
+            wrapper.Value = true;
+        }
       }
       string Text = "";
       for (int index = 0; index < sortedList.Count; ++index)
