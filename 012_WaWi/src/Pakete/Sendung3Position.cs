@@ -372,7 +372,7 @@ namespace WaWi.Pakete
 					Cursor = (Sendung3Position)Cursor.Parent;
                     // Searches upwards for the nearest package whose label is "M". Without one,
                     // the topmost line position is returned, which may be this line itself.
-                    if (Cursor.GetEnumLabelkennung(bLabelAuto) == EnumLabelkennung.M)
+                    if (Cursor.GetEnumLabelkennung(Cursor.bLabelAuto) == EnumLabelkennung.M)
 					{
 						break;
 					}
@@ -1923,6 +1923,7 @@ namespace WaWi.Pakete
                 {
                     dbConn.Rollback_OBSOLETE();
                     id = AlteID;
+                    throw;
                 }
             }
             foreach (Sendung3Position pos in positionen)
@@ -2158,9 +2159,8 @@ namespace WaWi.Pakete
                 {
                     bool Mittlere = Master.einzelmenge > 1;
                     Sendung3Position flach = Master.FlacheKopie(Mittlere);
-                    // Pre-increments the shared counter here, whereas the recursive path
-                    // post-increments it, so the first ID handed out differs between the two
-                    // paths.
+                    // Pre-increments the shared counter here, as the recursive path does, so
+                    // every copy gets its own ID.
                     flach.ID_FürVda4913 = ++IDwrapper.Value;
                     if (!Packstücknummern.TryGetValue(Master.ID, out Current))
                     {
@@ -2214,7 +2214,7 @@ namespace WaWi.Pakete
                     {
                         bool Mittlere = Position.einzelmenge > 1;
                         Sendung3Position flach = Position.FlacheKopie(Mittlere);
-                        flach.ID_FürVda4913 = IDwrapper.Value++;
+                        flach.ID_FürVda4913 = ++IDwrapper.Value;
                         if (!Packstücknummern.TryGetValue(Position.ID, out Current))
                         {
                             Current = new IntWrapper();
@@ -2223,6 +2223,7 @@ namespace WaWi.Pakete
                         flach.psnVon += Current.Value;
                         flach.psnBis = flach.psnVon;
                         flach.parent = Parent;
+                        flach.Einzelmenge = 1;
                         ret.Add(flach);
                         foreach (Sendung3Position pos in Liste)
                         {
@@ -2368,14 +2369,14 @@ namespace WaWi.Pakete
             // Expects at least two lines separated by CRLF; the second line is the customer.
             string vKunde = ls.Split(new string[] {"\r\n"}, StringSplitOptions.None)[1];
             LabelClass.Empfänger = vKunde != string.Empty ? vKunde : this.Sendung.SendungKundeBez;
-            if (ArtikelPosition.Lieferschein.VDAwerk != "")
+            if (ArtikelPosition.Lieferschein != null && ArtikelPosition.Lieferschein.VDAwerk != "")
             {
                 LabelClass.EmpfängerStrasse = ArtikelPosition.Lieferschein.Straße;
                 LabelClass.EmpfängerOrt = ArtikelPosition.Lieferschein.PLZ + " " + ArtikelPosition.Lieferschein.Ort;
             }
             LabelClass.Lieferant1 = LieferantBezeichnung;
             LabelClass.Lieferant2 = LieferantAdresse;
-            LabelClass.Abladestelle = ArtikelPosition.Lieferschein.VDAabladestelle;
+            LabelClass.Abladestelle = ArtikelPosition.Lieferschein?.VDAabladestelle ?? "";
             LabelClass.PackmittelNummer = Sachnummer;
             LabelClass.LieferantenNr = Verladung.Sendernummer;
             LabelClass.HerstellerNummer = ArtikelPosition.artikel == null ? ArtikelPosition.ColHerstellerNr : ArtikelPosition.artikel.Herstellernummer;
@@ -2428,8 +2429,8 @@ namespace WaWi.Pakete
                 LabelClass.ChargenNr = ChargenNr;
                 LabelClass.MHD = MHD;
                 LabelClass.Änderung = Änderung;
-                LabelClass.Lagerort = ArtikelPosition.Lieferschein.LagerKunde;
-                LabelClass.Zeichenkunde = ArtikelPosition.Lieferschein.ZeichenKunde;     
+                LabelClass.Lagerort = ArtikelPosition.Lieferschein?.LagerKunde ?? "";
+                LabelClass.Zeichenkunde = ArtikelPosition.Lieferschein?.ZeichenKunde ?? "";     
             }
 
 			decimal Brutto = 0;
@@ -2518,6 +2519,7 @@ namespace WaWi.Pakete
                         neu.Menge = DieseMenge;
                         sczNummern.Insert(0, neu);
                     }
+                    break;
                 }
             }
             Sendung3Position2Nummer.Save(P);
@@ -2559,12 +2561,12 @@ namespace WaWi.Pakete
                 if (p.typ == Sendung3PositionTyp.Artikel)
                 {
                     // Articles always count. Sub-packages count only when printing labels and this
-                    // package's last computed label is "M".
+                    // package's label is "M".
                     Füllmenge += p.mengeInSendungPosition;
                 }
                 else if (p.typ == Sendung3PositionTyp.Verpackung & Labeldruck)
                 {
-                    if (Position.Label == EnumLabelkennung.M)
+                    if (Position.GetEnumLabelkennung(Position.bLabelAuto) == EnumLabelkennung.M)
                     {
                         Füllmenge += FüllMengeBestimmen(p, Labeldruck);
                     }
@@ -2573,7 +2575,7 @@ namespace WaWi.Pakete
             if (!Labeldruck)
             {
                 // Without label printing, only single-label packages report a quantity.
-                if (Position.Label != EnumLabelkennung.S)
+                if (Position.GetEnumLabelkennung(Position.bLabelAuto) != EnumLabelkennung.S)
                 {
                     Füllmenge = 0;
                 }
