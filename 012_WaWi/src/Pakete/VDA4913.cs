@@ -550,8 +550,8 @@ namespace WaWi.Pakete
 								if (aPos.EntsprichtArtikelStand(Artikelposition))
 								{
 									// AufzählungCount is the position's index in PositionListe and
-									// is used to index SatzAListe.
-									satzA = SatzAListe[AufzählungCount];
+									// is used to index satzLS.Positionen, which grows with it.
+									satzA = satzLS.Positionen[AufzählungCount];
 									satzA.Menge1 += Artikelposition.MengeInSendungPosition;
 									break;
 								}
@@ -572,6 +572,17 @@ namespace WaWi.Pakete
 
 							Artikelposition.ParentTreeFür_VDA4913_Export(PositionsNr, BearbeitetePositionen);
 						}
+					}
+					foreach (VDA4913.Satz713 satz in SatzLSListe)
+					{
+						if (satz.Positionen.Count > 0)
+						{
+							satzS.Lieferscheine.Add(satz);
+						}
+					}
+					if (satzS.Lieferscheine.Count > 0)
+					{
+						Sendungen.Add(satzS);
 					}
 				}
 			}
