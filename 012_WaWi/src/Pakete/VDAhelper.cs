@@ -601,7 +601,7 @@ namespace WaWi.Pakete
             catch
             {
                 DB.Rollback_OBSOLETE();
-
+                throw;
             }
 
             return neuKundenID;
