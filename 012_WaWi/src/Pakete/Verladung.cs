@@ -65,6 +65,7 @@ namespace WaWi.Pakete
 		private DateTime übertragungsdatum = DateTime.MinValue;
 		private List<Sendung3> zuLöschendeSendungen = new List<Sendung3>();
 		private bool gedruckt;
+		private bool neuErzeugt;
 
 
 		#region Konstruktoren
@@ -84,6 +85,7 @@ namespace WaWi.Pakete
 			//Paket erzeugen und direkt als neu speichern
 			jahr = dbConn.GetDate().Year;
 			Save();
+			neuErzeugt = true;
 
 			ErzeugeSendung();
 		}
@@ -93,6 +95,7 @@ namespace WaWi.Pakete
 			jahr = dbConn.GetDate().Year;
 			this.MasterKunde = MasterKunde;
 			Save();
+			neuErzeugt = true;
 		}
 
 		/// <summary>
@@ -578,6 +581,7 @@ namespace WaWi.Pakete
 				var leoNeuesEntnahme = new LagerEinzelobjekt(Leo);
 
 				leoNeuesEntnahme.Menge = Menge;
+				Leo.Menge -= Menge;
 
 				leoNeuesEntnahme.Save();
 				Leo.Save();
@@ -741,10 +745,10 @@ namespace WaWi.Pakete
 					break;
 				}
 
-			// Without a gap the number after the highest used one is taken. With an empty list or
-			// a single used number the result is always 1, even when that one number is 1.
+			// Without a gap the number after the highest used one is taken. With an empty list the
+			// result is 1.
 			if (neu == 0)
-				if (list.Count > 1)
+				if (list.Count > 0)
 					neu = list[list.Count - 1] + 1;
 				else
 					neu = 1;
@@ -1036,7 +1040,7 @@ namespace WaWi.Pakete
 		{
 			// A new batch was already inserted by its constructor, so discarding it removes the
 			// row and frees its numbers.
-			if (IsNew)
+			if (IsNew || neuErzeugt)
 				Delete();
 			else
 				for (var i = sendungen.Count - 1; i >= 0; i--)
@@ -1059,6 +1063,9 @@ namespace WaWi.Pakete
 			// it the call returns silently.
 			if (IsNew == false && Editiermodus == false)
 				return;
+
+			if (!modified)
+				neuErzeugt = false;
 
 			var isnew = IsNew;
 
@@ -1132,6 +1139,7 @@ namespace WaWi.Pakete
 					dbConn.Commit_OBSOLETE();
 
 					modified = false;
+					neuErzeugt = false;
 
 					// Remembers the stored prefix, year, customer and number so that Delete
 					// releases the values actually in the database.
@@ -1155,32 +1163,38 @@ namespace WaWi.Pakete
 						id = 0;
 					}
 
-					// The checks below only add hints to the error message; customer, carrier and
-					// number are reset whether or not the lookup found them.
+					// The checks below add hints to the error message; customer, carrier and
+					// number are reset only when the lookup finds them missing or already taken.
 					if (masterKundeID > 0)
 						using (var r = dbConn.getResultReaderEx("SELECT kundenid FROM kunden WHERE kundenid=" + masterKundeID))
 						{
 							if (r.Read() == false)
+							{
 								msg += "\r\n" + Sprachtools.Translate("Der Kunde konnte nicht gefunden werden.", new object[0]);
 
-							masterKundeID = 0;
+								masterKundeID = 0;
+							}
 						}
 
 					if (transportdienstID > 0)
 						using (var r = dbConn.getResultReaderEx("SELECT gltransportdienstid FROM transportdienste WHERE gltransportdienstid=" + transportdienstID))
 						{
 							if (r.Read() == false)
+							{
 								msg += "\r\n" + Sprachtools.Translate("Der Transportdienst konnte nicht gefunden werden.", new object[0]);
 
-							transportdienstID = 0;
+								transportdienstID = 0;
+							}
 						}
 
 					using (var r = dbConn.getResultReaderEx("SELECT nummer FROM verladung WHERE nummer=" + nummer + " AND NOT verladungid=" + id))
 					{
 						if (r.Read())
+						{
 							msg += "\r\n" + Sprachtools.Translate("Die Nummer {0} ist bereits vergeben.", nummer.ToString());
 
-						nummer = long.Parse(Laufnummer.GetLaufendeNummer(lfdNrBez, Tables.Verladung, Tables.Verladung.Nummer));
+							nummer = long.Parse(Laufnummer.GetLaufendeNummer(lfdNrBez, Tables.Verladung, Tables.Verladung.Nummer));
+						}
 					}
 
 					throw new ApplicationException(msg);
