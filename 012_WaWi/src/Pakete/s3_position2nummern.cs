@@ -232,6 +232,7 @@ namespace WaWi.Pakete
                             mz.Sendung3Nummer = "0" + mz.Sendung3Nummer;
                         }
                         mz.Sendung3PositionID = R.GetInt32("sendung3positionid");
+                        mz.Sendung3ID = R.GetInt32("sendung3id");
                         mz.VollePositionsnummer = R.GetString("avolleposition");
                         // Only the value 1 counts as delivered.
                         mz.Geliefert = (R.GetInt16("bgeliefert") == 1);
