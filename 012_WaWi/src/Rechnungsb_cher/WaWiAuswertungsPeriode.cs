@@ -70,7 +70,7 @@ namespace WaWi.Rechnungsbücher
 		}
 		public bool Editiermodus
 		{
-			get { return rowVersionInfo.Editiermodus; }
+			get { return rowVersionInfo != null && rowVersionInfo.Editiermodus; }
 		}
 
 		public bool IsDeleted
