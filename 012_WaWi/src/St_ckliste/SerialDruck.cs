@@ -140,7 +140,7 @@ namespace WaWi.Stückliste {
                         bool FoundCharge = false;
                         bool FoundZeichnung = false;
                         decimal sum = 0;
-                        if (Pos.Objekte != null) {
+                        if (Pos.Objekte != null && Pos.Objekte.Count > 0) {
                             foreach (SingleObject Obj in Pos.Objekte) {
                                 if (!string.IsNullOrEmpty(Obj.Serial)) {
                                     serial.Append(Obj.Serial).Append(", ");
@@ -530,7 +530,7 @@ namespace WaWi.Stückliste {
                     buffer1.Length = 0;
                     buffer2.Length = 0;
                     if (iMax > 1)
-                        i += iMax;
+                        i += iMax - 1;
                 }
                 Hilfe = dr.ItemArray;
                 if (bCounter > 0) {
