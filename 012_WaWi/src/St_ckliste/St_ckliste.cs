@@ -985,7 +985,7 @@ namespace WaWi.Stückliste
 			o = User.Datenbankverbindung.getScalar(
 				"SELECT fpRabatt FROM stklst_positionen WHERE Stklst_PosID=?",
 				new Parameter("Stklst_PosID", PosID));
-			return DbTools.ToNullsafeInt(o);
+			return o == null || o == DBNull.Value ? decimal.Zero : Convert.ToDecimal(o);
 		}
 
 		/// <summary>
@@ -2243,7 +2243,8 @@ namespace WaWi.Stückliste
 			}
 			catch
 			{
-				DBConn.Rollback_OBSOLETE();
+				if (ownTransaction)
+					DBConn.Rollback_OBSOLETE();
 				throw;
 			}
 			// History entries are removed only when Nummer is given, and only after the rows are
