@@ -819,7 +819,7 @@ namespace WaWi.Stückliste
 				lp.DatumErstellt = Beleg.Erstellt.Datum;
 				lp.WaWiBelegID = Beleg.ID;
 				lp.WaWiBelegPosID = PosID;
-				lp.StklstPosID = ArtikelObjekt.ArtikelID;
+				lp.StklstPosID = ArtikelObjekt.LagerplanungsObjekt is StücklistenPosition ? ((StücklistenPosition)ArtikelObjekt.LagerplanungsObjekt).ID : 0;
 			}
 			lp.Save();
 			if (lp.ID == 0)
