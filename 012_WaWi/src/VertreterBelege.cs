@@ -624,10 +624,11 @@ namespace WaWi {
 			/// </summary>
 			public void Save_Verbucht() {
 				try {
-					// This writes true to the database without updating the verbucht field in
-					// memory, so Verbucht stays stale until the next load.
+					// This writes true to the database and then sets the verbucht field in
+					// memory to match.
 					this.dbConn.UpdateValues("vertreterbelege", "BelegeID=" + vertreterbelegeID,
 						new Parameter("bVerbucht", true));
+					verbucht = true;
 				} catch(Exception e) {
 					throw e;
 				}
