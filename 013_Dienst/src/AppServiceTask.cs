@@ -264,7 +264,7 @@ namespace Dienst
                     {
                         VerweisManager.SendException(ex, Nachricht: "Fehler bei der Anfrage-Verarbeitung", MessageType: ex is RequestException ? MessageType.Information : MessageType.Error);
 
-                        response.StatusCode = (int?)((ex as RequestException)?.StatusCode) ?? (int)HttpStatusCode.InternalServerError;
+                        try { response.StatusCode = (int?)((ex as RequestException)?.StatusCode) ?? (int)HttpStatusCode.InternalServerError; } catch { }
 
                         try { response.StatusDescription = ex.Message; } catch { }
 
