@@ -245,22 +245,33 @@ namespace Dienst
 										// Records are saved only after all events of this person
 										// are processed, attendance before its breaks. Warnings
 										// follow, so Anwesenheit.ID is set when they are saved.
-										foreach (var neueAnwesenheit in neueAnwesenheiten)
+										using (var personTransaction = Transaction.Wrap(DbConnection.Current))
 										{
-											neueAnwesenheit.Save();
-											foreach (var neueUnterbrechung in neueAnwesenheit.Unterbrechungen)
-												neueUnterbrechung.Save();
+											try
+											{
+												foreach (var neueAnwesenheit in neueAnwesenheiten)
+												{
+													neueAnwesenheit.Save();
+													foreach (var neueUnterbrechung in neueAnwesenheit.Unterbrechungen)
+														neueUnterbrechung.Save();
+												}
+
+												foreach (var (Anwesenheit, Text) in wirtschaftsmeldungen)
+													new ZeitwirtschaftMeldung(Anwesenheit.RessourceTyp, Anwesenheit.PersonalID, Anwesenheit.SchichttagDatum, Meldungstyp.RalvenorTerminal, Anwesenheit.ID) { Text = Text }.Save();
+
+												// The last processed sequence number is stored only after
+												// the saves succeed, so a failed person is fetched again
+												// on the next run.
+												DbConnection.Current.UpdateValues(ressourceTyp == RessourceTyp.Mitarbeiter ? "personal" : "leiharbeiter",
+													$"{(ressourceTyp == RessourceTyp.Mitarbeiter ? "PersID=" : "LeiharbID=")}{personalID}",
+													new Parameter("RalvenorLfdNummer", lfd));
+											}
+											catch
+											{
+												personTransaction.Rollback();
+												throw;
+											}
 										}
-
-										foreach (var (Anwesenheit, Text) in wirtschaftsmeldungen)
-											new ZeitwirtschaftMeldung(Anwesenheit.RessourceTyp, Anwesenheit.PersonalID, Anwesenheit.SchichttagDatum, Meldungstyp.RalvenorTerminal, Anwesenheit.ID) { Text = Text }.Save();
-
-										// The last processed sequence number is stored only after
-										// the saves succeed, so a failed person is fetched again
-										// on the next run.
-										DbConnection.Current.UpdateValues(ressourceTyp == RessourceTyp.Mitarbeiter ? "personal" : "leiharbeiter",
-											$"{(ressourceTyp == RessourceTyp.Mitarbeiter ? "PersID=" : "LeiharbID=")}{personalID}",
-											new Parameter("RalvenorLfdNummer", lfd));
 									}
 									catch (Exception ex)
 									{
