@@ -125,7 +125,12 @@ namespace Logik.Web.REST
         {
             // Wenn das Warten oder Warten des Kreisbrechers abgebrochen wird, dann soll kein raus geworfen werden
             var abbruch = false;
+            var inhaltBytes = Inhalt?.ReadAsByteArrayAsync().GetAwaiter().GetResult();
+            var vorherWiederholungen = wiederversuchRichtlinie.MaxWiederholungen;
+            var vorherKreisWiederholungen = kreisBrecher.MaxWiederholungen;
 
+            try
+            {
             return wiederversuchRichtlinie.Execute(
                 () => kreisBrecher.Execute(
                     () =>
@@ -133,7 +138,14 @@ namespace Logik.Web.REST
                         try
                         {
 
-                            return httpClient.PostAsync(URL, Inhalt, AbbruchToken).GetAwaiter().GetResult();
+                            HttpContent kopie = null;
+                            if (inhaltBytes != null)
+                            {
+                                kopie = new ByteArrayContent(inhaltBytes);
+                                foreach (var kopf in Inhalt.Headers)
+                                    kopie.Headers.TryAddWithoutValidation(kopf.Key, kopf.Value);
+                            }
+                            return httpClient.PostAsync(URL, kopie, AbbruchToken).GetAwaiter().GetResult();
                         }
                         catch (ThreadAbortException ex)
                         {
@@ -161,6 +173,12 @@ namespace Logik.Web.REST
                             throw new OperationCanceledException(Sprachtools.Translate("Fehler beim Senden der Anfrage an {0}. {1}", URL, ex.Message), ex);
                         }
                     }));
+            }
+            finally
+            {
+                wiederversuchRichtlinie.MaxWiederholungen = vorherWiederholungen;
+                kreisBrecher.MaxWiederholungen = vorherKreisWiederholungen;
+            }
         }
 
         public string PostDatei(string URL, string DateiPfad, string DateiName, bool Kreisbrecher = true)
