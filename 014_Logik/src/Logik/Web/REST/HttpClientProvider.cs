@@ -72,7 +72,7 @@ namespace Logik.Web.REST
             //muss der Client ein Zertifikat senden?
             if (ServerZertifikatPrüfungAktivieren)
             {
-                ServicePointManager.ServerCertificateValidationCallback = ServerZertifikatPrüfung;
+                ServicePointManager.ServerCertificateValidationCallback = null;
                 servicePoint.Expect100Continue = true;
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
             }
