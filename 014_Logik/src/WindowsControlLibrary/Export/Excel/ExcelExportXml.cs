@@ -276,7 +276,6 @@ namespace WindowsControlLibrary.Export.Excel
                 // "[", or repeat another sheet name. The TableName is written unchanged.
                 Schreiber.WriteAttributeString("ss", "Name", null, worksheetName);
                 Schreiber.WriteAttributeString("ss", "Protected", null, (Protected ? "1" : "0"));
-                HeaderFixieren(Schreiber);
                 Schreiber.WriteStartElement("Table");
                 Schreiber.WriteAttributeString("ss", "ExpandedColumnCount", null, MyDataTable.Columns.Count.ToString());
                 // Adds one to the row count for the header row. For example, 10 data rows give
@@ -587,10 +586,10 @@ namespace WindowsControlLibrary.Export.Excel
         /// <returns></returns>
         private static string GetDatentyp(object Wert)
         {
-            // Maps a CLR value to a SpreadsheetML Data Type. Types not listed here, such as
-            // double, fall through to "String" and are written as text. This list must agree with
+            // Maps a CLR value to a SpreadsheetML Data Type. Types not listed here fall through to
+            // "String" and are written as text. This list must agree with
             // GetStyleID, or a cell's Type and style will disagree.
-            if (Wert is int || Wert is long || Wert is byte || Wert is short || Wert is decimal || Wert is float)
+            if (Wert is int || Wert is long || Wert is byte || Wert is short || Wert is decimal || Wert is float || Wert is double)
                 return "Number";
             if (Wert is bool)
                 return "Boolean";
@@ -615,7 +614,7 @@ namespace WindowsControlLibrary.Export.Excel
                     return Protect ? ExcelExportXml.IntegerProtectedEvenStyle : ExcelExportXml.IntegerUnprotectedEvenStyle;
                 return Protect ? ExcelExportXml.IntegerProtectedOddStyle : ExcelExportXml.IntegerUnprotectedOddStyle;
             }
-            else if (Wert is decimal || Wert is float)
+            else if (Wert is decimal || Wert is float || Wert is double)
             {
                 if (even)
                     return Protect ? ExcelExportXml.DecimalProtectedEvenStyle : ExcelExportXml.DecimalUnprotectedEvenStyle;
@@ -823,11 +822,11 @@ namespace WindowsControlLibrary.Export.Excel
             // Adds a sheet next to the workbook's default sheets. Setting Name fails if TableName
             // is not a valid, unused sheet name.
             object objSheet = objSheets.GetType().InvokeMember("Add", BindingFlags.InvokeMethod | BindingFlags.OptionalParamBinding, null, objSheets, new object[] { });
-            objSheet.GetType().InvokeMember("Name", BindingFlags.SetProperty, null, objSheet, new object[] { DT.TableName });
 
 
             try
             {
+                objSheet.GetType().InvokeMember("Name", BindingFlags.SetProperty, null, objSheet, new object[] { DT.TableName });
                 int count = 0;
 
                 foreach (DataColumn dc in DT.Columns)
