@@ -273,8 +273,9 @@ HAVING TelefonMitLandvorwahl = ?
                     using (var ms = new System.IO.MemoryStream(blob, 0, blob.Length))
                     {
                         // GDI+ normally needs its source stream for the whole life of the image,
-                        // so disposing the stream here matters if the image is used later.
-                        return Image.FromStream(ms);
+                        // so a copy is returned that does not depend on the disposed stream.
+                        using (var img = Image.FromStream(ms))
+                            return new Bitmap(img);
                     }
                 }
             }
@@ -288,7 +289,8 @@ HAVING TelefonMitLandvorwahl = ?
                     byte[] blob = reader.GetBlob("blobBild");
                     using (var ms = new System.IO.MemoryStream(blob, 0, blob.Length))
                     {
-                        return Image.FromStream(ms);
+                        using (var img = Image.FromStream(ms))
+                            return new Bitmap(img);
                     }
                 }
             }
