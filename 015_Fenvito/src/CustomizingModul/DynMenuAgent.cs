@@ -79,6 +79,7 @@ namespace CustomizingModul
 			this.aDynControlPK = AktDynSynapse.aDynControlPK;
 			this.aDynControlDestination = AktDynSynapse.aDynControlDestination;
 			this.aDynControlSource = AktDynSynapse.aDynControlSource;
+			this.aDynControlConfig = AktDynSynapse.aDynControlConfig;
 			this.TabIndex = AktDynSynapse.TabIndex;
 			this.bSynapseEnabled = AktDynSynapse.bSynapseEnabled;
 			this.aPfad = AktDynSynapse.aPfad;
@@ -253,7 +254,7 @@ namespace CustomizingModul
 
 				// Runs after the update, so it changes only the value in memory, not the stored
 				// path.
-				this.aPfad = this.aPfad.Replace("\\\\", "\\");
+				this.aPfad = this.aPfad.StartsWith("\\\\") ? "\\" + this.aPfad.Substring(1).Replace("\\\\", "\\") : this.aPfad.Replace("\\\\", "\\");
 				
 			}
 			catch (Exception ex)
@@ -479,7 +480,7 @@ namespace CustomizingModul
 				this.modifiziert = false;
 				// Affects only the value in memory; the value already stored keeps its doubled
 				// backslashes.
-				aDll = aDll.Replace("\\\\", "\\");
+				aDll = aDll.StartsWith("\\\\") ? "\\" + aDll.Substring(1).Replace("\\\\", "\\") : aDll.Replace("\\\\", "\\");
 			}
 			catch (Exception ex)
 			{
