@@ -210,8 +210,8 @@ namespace CustomizingModul
 				istneu=false;
 				modifiziert=false;			
                 // Runs after the write: it only changes the in-memory path, turning each doubled
-                // backslash into a single one.
-                aPfad = aPfad.Replace("\\\\", "\\");
+                // backslash into a single one, except the leading pair of a network path.
+                aPfad = aPfad.StartsWith("\\\\") ? "\\" + aPfad.Substring(1).Replace("\\\\", "\\") : aPfad.Replace("\\\\", "\\");
 			}
 			catch(Exception ex)
 			{
