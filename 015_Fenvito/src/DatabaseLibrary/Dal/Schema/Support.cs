@@ -34,7 +34,7 @@ namespace DatabaseLibrary.Dal.Schema
 			// guarded against concurrent first calls.
 			if (tableNames == null)
 				{
-				tableNames = new List<String>();
+				List<String> names = new List<String>();
 				System.Type[] types = new System.Type[0];
 				// Type loading is tried up to three times, 250 ms apart. On the last failure the
 				// first non-null loader exception is rethrown as the inner exception.
@@ -60,10 +60,11 @@ namespace DatabaseLibrary.Dal.Schema
 					// Only types directly in Zephir.Dal.Schema count as tables.
 					if (type.Namespace == "Fenvito.Dal.Schema")
 						{
-						tableNames.Add(type.Name);
+						names.Add(type.Name);
 						dictTables.Add(type.Name, type);
 						}
 					}
+				tableNames = names;
 				}
 			return tableNames.AsReadOnly();
 			}
