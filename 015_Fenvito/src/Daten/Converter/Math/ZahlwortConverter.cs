@@ -345,7 +345,7 @@ namespace Daten.Converter.Math
             }
             else if (number > 100 && number < 200)
             {
-                builder.Append("CIENTO");
+                builder.Append("CIENTO ");
             }
             else if (number >= 500 && number <= 599)
             {
