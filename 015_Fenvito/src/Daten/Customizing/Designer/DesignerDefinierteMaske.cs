@@ -100,7 +100,7 @@ namespace Daten.Customizing.Designer
                 kategorienID = this.kategorienID,
                 nummernkreis = this.nummernkreis,
                 aktiv = this.aktiv,
-                Felder = Felder.Select(s => s.CreateCopy()).ToList()
+                Felder = Felder?.Select(s => s.CreateCopy()).ToList()
             };
         }
 
@@ -153,7 +153,7 @@ namespace Daten.Customizing.Designer
         protected override void SavePost(bool OnlyIfModified)
         {
             dbConn.DeleteMultipleRows("DesignerDefinierteFeld", "MaskenID=" + this.ID.ToString());
-            foreach(DesignerDefinierteFeld Feld in this.Felder)
+            foreach(DesignerDefinierteFeld Feld in this.Felder ?? new List<DesignerDefinierteFeld>())
             {
                 DesignerDefinierteFeld FeldCopy = Feld.CreateCopy();
                 FeldCopy.MaskenID = this.ID;
