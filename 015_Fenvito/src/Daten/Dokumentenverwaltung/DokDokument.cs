@@ -441,7 +441,7 @@ namespace Daten.Dokumentenverwaltung
                     }
                     else
                     {
-                        // The dot is added only after the first part.
+                        // The dot is added after every part but the last.
                         Hoch1 = Hoch2[i] + ".";
                     }
                 }
@@ -451,8 +451,8 @@ namespace Daten.Dokumentenverwaltung
                 }
                 else
                 {
-                    // Middle parts get no dot, so "1.2.3" becomes "1.24", not "1.2.4".
-                    Hoch1 = Hoch1 + Hoch2[i];
+                    // Middle parts keep their dot, so "1.2.3" becomes "1.2.4".
+                    Hoch1 = Hoch1 + Hoch2[i] + ".";
                 }
             }
 
@@ -507,6 +507,10 @@ namespace Daten.Dokumentenverwaltung
             // Lange Pfade ab 260 Zeichen mit dem Prefix für lange Pfade versehen
             if (fullPath.Length >= 260)
             {
+                if (fullPath.StartsWith(@"\\"))
+                {
+                    return @"\\?\UNC\" + fullPath.Substring(2);
+                }
                 return @"\\?\" + fullPath;
             }
 
