@@ -109,11 +109,12 @@ namespace Daten.HallOfFame
                 // A missing file is not an error; Foto keeps whatever value it had before.
                 if (File.Exists(dmsBildpfad))
                 {
-                    // The stream is closed right after FromStream; with GDI+ an image may need its
-                    // source stream later, so drawing or saving this Foto can fail.
+                    // The stream is closed after loading; the image is copied into a new Bitmap so
+                    // Foto does not depend on the closed source stream.
                     using (var fs = new FileStream(dmsBildpfad, FileMode.Open, FileAccess.Read))
+                    using (var geladen = Image.FromStream(fs))
                     {
-                        Foto = Image.FromStream(fs);
+                        Foto = new Bitmap(geladen);
                     }
                 }
             }
