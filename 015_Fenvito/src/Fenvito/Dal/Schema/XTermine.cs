@@ -347,6 +347,7 @@ namespace Fenvito.Dal.Schema {
             aBezeichnung = new DatabaseLibrary.Dal.TableColumn(this, "aBezeichnung");
             aKennzeichen = new DatabaseLibrary.Dal.TableColumn(this, "aKennzeichen");
             bLeer = new DatabaseLibrary.Dal.TableColumn(this, "bLeer");
+            bDuplikat = new DatabaseLibrary.Dal.TableColumn(this, "bDuplikat");
             BerechtigungsID = new DatabaseLibrary.Dal.TableColumn(this, "BerechtigungsID");
         }
     }
