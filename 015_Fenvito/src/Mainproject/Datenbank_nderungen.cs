@@ -126,7 +126,7 @@ namespace Mainproject
 				int widthOrdinal = rdr1.GetOrdinal("Width");
 				int nameOrdinal = rdr1.GetOrdinal("aName");
 				ZephirDataTable tmpListe = rdr1.CreateTemplate(conn);
-				Dictionary<int, int> werte = new Dictionary<int, int>();
+				SortedDictionary<int, int> werte = new SortedDictionary<int, int>();
 				int schnitt = 0;				
 				int PhysIndex = 0;
 				foreach (KeyValuePair<int, KeyValuePair<int, int>> pair in liste)
@@ -158,23 +158,25 @@ namespace Mainproject
 						{
 							werte.Clear();
 							rdr1.MoveTo(schnitt);
+							PhysIndex = schnitt;
 							break;
 						}
 						schnitt = rdr1.Cursor;
 						// Each new virtual index is the position of the old VirtualIndex in the
 						// group, so the old order survives with the gaps closed. Example: old
 						// values 2, 5, 9 become 0, 1, 2.
+						int rang = 0;
 						foreach (KeyValuePair<int, int> pair2 in werte)
 						{
 							rdr1.MoveTo(PhysIndex);
 							for (int k = 0; k < pair.Value.Value; k++)
 							{
-								int tmp = rdr1.GetInt32(PhysIndexOrdinal);
+								int tmp = rdr1.GetInt32(virtIndexOrdinal);
 								if (pair2.Key == tmp)
 								{
 									tmpListe.AddRow();
 									tmpListe[PhysIndexOrdinal] = rdr1.GetInt32(PhysIndexOrdinal);
-									tmpListe[virtIndexOrdinal] = pair2.Value;
+									tmpListe[virtIndexOrdinal] = rang;
 									tmpListe[visibleOrdinal] = rdr1.GetInt32(visibleOrdinal);
 									tmpListe[widthOrdinal] = rdr1.GetInt32(widthOrdinal);
 									tmpListe[nameOrdinal] = rdr1.GetString(nameOrdinal);
@@ -183,15 +185,16 @@ namespace Mainproject
 								}
 								rdr1.Next();
 							}
+							rang++;
 						}
 						werte.Clear();
-						rdr1.MoveTo(schnitt);
-						PhysIndex = rdr1.Cursor;
-						// Stops at the last row so the cursor is not moved beyond the table.
-						if (schnitt == rdr1.RowCount - 1)
+						// Stops after the last row so the cursor is not moved beyond the table.
+						if (schnitt >= rdr1.RowCount)
 						{
 							break;
 						}
+						rdr1.MoveTo(schnitt);
+						PhysIndex = rdr1.Cursor;
 					}
 				}
 				// All old rows are deleted and the rebuilt rows written inside the same
