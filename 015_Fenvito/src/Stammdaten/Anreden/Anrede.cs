@@ -248,6 +248,7 @@ namespace Stammdaten.Anreden
                     new Parameter("AnredeID", AnredeID)
                 };
                 dbConn.InsertValues("anrede", par);
+                rowVersionInfo = CreateRowVersionInfo();
                 isnew = false;
                 modified = false;
             }
@@ -348,7 +349,8 @@ namespace Stammdaten.Anreden
             Geschlecht = Geschlechter.GetByID(Convert.ToInt32(singleRow_Raw[1]));
             Briefanrede = Convert.ToString(singleRow_Raw[2]);
             Textanrede = Convert.ToString(singleRow_Raw[3]);
-            rowVersionInfo = CreateRowVersionInfo();
+            if (rowVersionInfo == null)
+                rowVersionInfo = CreateRowVersionInfo();
         }
 
         public void Modify()
