@@ -120,6 +120,7 @@ namespace Stammdaten.Länder
             bundeslandname = RD.GetString(t.aBundname.ColumnName);
 
             Name_DE = bundeslandname;
+            bundeslandname_old = bundeslandname;
             Name_EN = RD.GetString(t.aBundnameENG.ColumnName);
             Name_ES = RD.GetString(t.aBundnameSPA.ColumnName);
             Name_FR = RD.GetString(t.aBundnameFRE.ColumnName);
