@@ -53,6 +53,7 @@ namespace WindowsControlLibrary.AnschriftControls
         public Anschrift(
             Shopware_6.Data.Singular.ShopwareKundenadresse SwAdresse
         ) {
+            user = User.Current;
             Plz = SwAdresse.PLZ;
             Ort = SwAdresse.Stadt;
             Straße = SwAdresse.Strasse;
