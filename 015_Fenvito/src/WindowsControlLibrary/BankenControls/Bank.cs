@@ -108,7 +108,7 @@ namespace WindowsControlLibrary.BankenControls
                     this.Anschrift = new Anschrift(true);
                 }
                 this.BankID = this.dbConn.NextAvailableID("bank", "BankID");
-                this.dbConn.nonquery("INSERT INTO bank (BankID,AnschriftID) VALUES (" + this.BankID + "," + this.Anschrift.ID + ")");
+                this.dbConn.nonquery(this.Anschrift != null ? "INSERT INTO bank (BankID,AnschriftID) VALUES (" + this.BankID + "," + this.Anschrift.ID + ")" : "INSERT INTO bank (BankID) VALUES (" + this.BankID + ")");
                 this.rowVersionInfo = this.CreateRowVersionInfo();
                 this.dbConn.Commit();
                 this.modified = true;
