@@ -946,7 +946,6 @@ namespace WindowsControlLibrary.Base.Helper
                     this.counter = 0;
                     this.editiermodus = false;
                     this.state = State.Init;
-                    this.soli.Clear();
                 }
                 else
                 {
