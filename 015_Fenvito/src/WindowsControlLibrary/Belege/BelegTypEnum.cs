@@ -675,13 +675,12 @@ namespace WindowsControlLibrary.Belege
 		}
 
 		/// <summary>
-		/// An ID that is not in the dictionary throws KeyNotFoundException from the indexer instead
-		/// of returning null. The lazy check has no lock.
+		/// An ID that is not in the dictionary returns null. The lazy check has no lock.
 		/// </summary>
 		public static BelegTypWrapper GetWrapper(int ID)
 		{
 			if (typen == null) { CreateTypen(); }
-			return typen[ID];
+			return typen.TryGetValue(ID, out BelegTypWrapper W) ? W : null;
 		}
 
 		public static BelegTypWrapper GetWrapper(BelegTyp BelegTyp)
@@ -690,7 +689,7 @@ namespace WindowsControlLibrary.Belege
 		}
 
 		/// <summary>
-		/// This calls GetWrapper, so an unknown ID throws before the null check is reached.
+		/// This calls GetWrapper, so an unknown ID gives an empty string.
 		/// </summary>
 		public static string GetWrapperBezeichner(int ID)
 		{
