@@ -479,26 +479,29 @@ namespace WindowsControlLibrary.Benutzerverwaltung
                     int GruppenID = this.ID;
 
                     byte[] dlb = zdtGroup.GetArray(iRollenRechte);
-                    // The stored blob has a 3-byte header; it is replaced by the 4-byte group ID
-                    // before encryption, e.g. a 20-byte blob gives 17 + 4 = 21 bytes.
-                    byte[] dlb2 = new byte[dlb.Length - 3 + 4];
-                    Array.Copy(BitConverter.GetBytes(GruppenID), 0, dlb2, 0, 4);
-                    Array.Copy(dlb, 3, dlb2, 4, dlb2.Length - 4);
-
-                    var crypted = CallaTia.Basis.PublicCryptoClass.Encrypt(dlb2, null, 2);
-                    byte[] final;
-                    // The written blob is a 2-byte magic header, a 1-byte version and the
-                    // encrypted payload, so it has the same 3-byte prefix that is stripped above.
-                    using (var ms = new WindowsControlLibrary.Misc.MemoryStreamEx(crypted.Length + 3))
+                    if (dlb != null && dlb.Length >= 3)
                     {
-                        ms.WriteUInt16(Rolle.magicHeader);
-                        ms.WriteByte(Rolle.RechteBlobVersion3);
-                        ms.Write(crypted, 0, crypted.Length);
-                        final = ms.ToArray();
-                    }
+                        // The stored blob has a 3-byte header; it is replaced by the 4-byte group ID
+                        // before encryption, e.g. a 20-byte blob gives 17 + 4 = 21 bytes.
+                        byte[] dlb2 = new byte[dlb.Length - 3 + 4];
+                        Array.Copy(BitConverter.GetBytes(GruppenID), 0, dlb2, 0, 4);
+                        Array.Copy(dlb, 3, dlb2, 4, dlb2.Length - 4);
 
-                    dbConn.UpdateValues("benutzergruppen", "GruppenID=" + GruppenID,
-                        new Parameter("blobRollenRechte", final));
+                        var crypted = CallaTia.Basis.PublicCryptoClass.Encrypt(dlb2, null, 2);
+                        byte[] final;
+                        // The written blob is a 2-byte magic header, a 1-byte version and the
+                        // encrypted payload, so it has the same 3-byte prefix that is stripped above.
+                        using (var ms = new WindowsControlLibrary.Misc.MemoryStreamEx(crypted.Length + 3))
+                        {
+                            ms.WriteUInt16(Rolle.magicHeader);
+                            ms.WriteByte(Rolle.RechteBlobVersion3);
+                            ms.Write(crypted, 0, crypted.Length);
+                            final = ms.ToArray();
+                        }
+
+                        dbConn.UpdateValues("benutzergruppen", "GruppenID=" + GruppenID,
+                            new Parameter("blobRollenRechte", final));
+                    }
                 }
 
 
