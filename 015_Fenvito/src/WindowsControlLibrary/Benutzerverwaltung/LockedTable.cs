@@ -51,15 +51,18 @@ namespace WindowsControlLibrary.Benutzerverwaltung {
                             }
                         }
                         // The row is missing or held by someone else, so the commit releases the
-                        // row lock before checking the holder.
+                        // row lock before checking the holder. A missing row leaves Locked false.
                         dbConn.Commit();
+                        if (l == null) {
+                            break;
+                        }
                     } catch (Exception) {
                         dbConn.Rollback();
                         throw;
                     }
 
-                    // If no row exists, uid stays 0. A user with ID 0 is then looked up, and if
-                    // not logged in, the loop sets avoid to 0 and queries again.
+                    // The holder is looked up, and if not logged in, the loop sets avoid to the
+                    // holder's ID and queries again.
                     User lu = new User(uid, false);
                     // A lock already held by this same user, for example from an earlier session,
                     // is not treated as a conflict.
