@@ -188,12 +188,11 @@ namespace WindowsControlLibrary.Benutzerverwaltung {
                     menu_list.Add(s1);
                 else menu_list.Add(s2 + "\\" + s1);
                 // A ">" at a position greater than 0 means children follow. The entry itself
-                // becomes the new parent path, and "<" on the same line is ignored.
+                // becomes the new parent path, and a "<" on the same line then closes levels.
                 if (S.LastIndexOf('>') > 0) {
                     if (s2 == "")
                         s2 = s1;
                     else s2 += "\\" + s1;
-                    continue;
                 }
                 if (S.LastIndexOf('<') > 0) {
                     s1 = S;
