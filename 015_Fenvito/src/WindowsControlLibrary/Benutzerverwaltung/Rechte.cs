@@ -57,10 +57,6 @@ namespace WindowsControlLibrary.Benutzerverwaltung
             // Sofern die Zugriffsrechte unverändert sind, ohne Protest wieder zurückkehren
             if (this.RechteAccess == RechteAccess)
                 return;
-            // Zwischenspeichern
-            this.RechteAccess = RechteAccess;
-            // Datenbankberechtigungsinfo ändern
-            dbConn.nonquery(string.Format("UPDATE user SET Rechte_UsrGrpMnd={0} WHERE UserID={1}", (int)RechteAccess, User.ID));
             // Applikationsberechtigungen für die Benutzer in der Datenbank aktualisieren
             if (dbConn.DbType == DB_TYPE.MARIADB)
             {
@@ -82,7 +78,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
                         Revoke("GRANT OPTION ON mysql" + _host);
                         Revoke("GRANT OPTION ON " + dbConn.Database + _host);
                         // Neue Berechtigungen setzen
-                        List<string> grants = GetGrants(this.RechteAccess, Username, User.EncryptedLogin, dbConn.Database);
+                        List<string> grants = GetGrants(RechteAccess, Username, User.EncryptedLogin, dbConn.Database);
                         foreach (string grant in grants)
                         {
                             // Called before every statement so that each failing grant reaches the
@@ -90,6 +86,11 @@ namespace WindowsControlLibrary.Benutzerverwaltung
                             dbConn.EnableExceptions();
                             dbConn.nonquery(grant);
                         }
+                        // Datenbankberechtigungsinfo ändern
+                        dbConn.EnableExceptions();
+                        dbConn.nonquery(string.Format("UPDATE user SET Rechte_UsrGrpMnd={0} WHERE UserID={1}", (int)RechteAccess, User.ID));
+                        // Zwischenspeichern
+                        this.RechteAccess = RechteAccess;
                     }
                     catch (Exception e)
                     {
