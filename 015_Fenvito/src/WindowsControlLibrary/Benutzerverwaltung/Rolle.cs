@@ -477,7 +477,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
 
 				try
 				{
-					// Bytes before the first entry: 7 for versions 2 and 3, and 3 for version 1.
+					// Bytes before the first entry: 7 for version 3, and 3 for versions 1 and 2.
 					int hdrLen = 7;
 					byte version = msx.ReadByte();
 					if (version == RechteBlobVersion3)
@@ -493,6 +493,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
 					else if (version == RechteBlobVersion2)
 					{
 						msx = Rolle.Decrypt_V2(msx);
+						hdrLen = 3;
 					}
 					else if (version == RechteBlobVersion1)
 					{
@@ -507,13 +508,13 @@ namespace WindowsControlLibrary.Benutzerverwaltung
 					while (restLen >= 3)
 					{
 						Rolle r = Rolle.Value2Rolle(msx.ReadUInt16());
+						RolleAccess ra = (RolleAccess)msx.ReadByte();
 						if (r != null)
 						{
-							// The access byte is read only after the role number is resolved,
-							// keeping the stream aligned for known roles.
-							rv.Add(new KeyValuePair<Rolle, RolleAccess>(r, (RolleAccess)msx.ReadByte()));
-							restLen -= 3;
+							// The access byte is read for every entry, keeping the stream aligned.
+							rv.Add(new KeyValuePair<Rolle, RolleAccess>(r, ra));
 						}
+						restLen -= 3;
 					}
 				}
 				catch (EndOfStreamException)
@@ -623,7 +624,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
 
 				try
 				{
-					// Header length for versions 2 and 3. It is reused below as the remaining byte
+					// Header length for version 3. It is reused below as the remaining byte
 					// count.
 					int restLen = 7;
 					//Version bestimmen
@@ -640,6 +641,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
 					else if (version == RechteBlobVersion2)
 					{
 						msx = Rolle.Decrypt_V2(msx);
+						restLen = 3;
 					}
 					else if (version == RechteBlobVersion1)
 					{
@@ -652,9 +654,10 @@ namespace WindowsControlLibrary.Benutzerverwaltung
 					while (restLen >= 3)
 					{
 						r = Rolle.Value2Rolle(msx.ReadUInt16());
+						byte access = msx.ReadByte();
 						if (r != null)
 						{
-							rollen.Add_Update(r, (RolleAccess)msx.ReadByte());
+							rollen.Add_Update(r, (RolleAccess)access);
 						}
 						// The count drops for every entry, so unknown roles do not stop the loop.
 						restLen -= 3;
