@@ -318,7 +318,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
             string UICultName = CultureName;
             if (string.IsNullOrEmpty(UICultName))
             {
-                UICultName = (isoCode == null ? Current.isoCode : isoCode).ToString() switch
+                UICultName = (isoCode == null ? Current.IsoCode : isoCode).ToString() switch
                 {
                     "deu" => KulturDEDE,
                     "esp" or "spa" => KulturSPAKOL,
@@ -925,6 +925,8 @@ namespace WindowsControlLibrary.Benutzerverwaltung
                 string sql;
                 if (Datenbankverbindung.DbType == DB_TYPE.MySql)
                     sql = $"SELECT COUNT(*) FROM mysql.user WHERE User='{cNew_name}'";
+                else if (Datenbankverbindung.DbType == DB_TYPE.PostgreSql)
+                    sql = $"SELECT COUNT(*) FROM pg_roles WHERE rolname='{cNew_name.ToLower()}'";
                 else
                     throw new NotSupportedException(Datenbankverbindung.DbType.ToString());
                 string userTableQuery = $"SELECT COUNT(*) FROM {table} WHERE aUserName={DbTools.ValueToDBValue(New_name)}";
@@ -935,7 +937,8 @@ namespace WindowsControlLibrary.Benutzerverwaltung
                     return true;
                 }
                 Convert.ToInt32(Datenbankverbindung.getScalar(sql));
-                Convert.ToInt32(Datenbankverbindung.getScalar($"SELECT COUNT(*) FROM mysql.db WHERE User='{cNew_name}' AND db='{Datenbankverbindung.Database}'"));
+                if (Datenbankverbindung.DbType == DB_TYPE.MySql)
+                    Convert.ToInt32(Datenbankverbindung.getScalar($"SELECT COUNT(*) FROM mysql.db WHERE User='{cNew_name}' AND db='{Datenbankverbindung.Database}'"));
                 if (Datenbankverbindung.gettext(userTableQuery) != "0" || Datenbankverbindung.gettext(sql) != "0")
                 {
                     if (MsgBox)
@@ -1360,6 +1363,8 @@ namespace WindowsControlLibrary.Benutzerverwaltung
                 BereichsID = sdr.GetNullsafeInt("BereicheID", 0);
 
                 crypt_user = CryptoClass.Crypt(username + "@" + mandantbez);
+                if (Datenbankverbindung.DbType == DB_TYPE.PostgreSql)
+                    crypt_user = crypt_user.ToLower();
 
                 smtpUsername = sdr.GetNullsafeString("aSMTP_User");
                 smtpPassword = CryptoClass.DecryptPass(sdr.GetArray("blobSMTP_Password"));
