@@ -368,13 +368,14 @@ namespace WindowsControlLibrary.FinanzamtControls
                 dbconn.BeginTransaction();
                 // Every field is written, including the current tenant's LandID, so saving moves
                 // the record to Mandant.Current.LandID. Ergaenzung_FAName appears twice in the
-                // list, and Postfach_Nr is not written.
+                // list.
                 dbconn.UpdateValues("finanzaemter", "finanzamtid=" + FinanzamtID, new Parameter("Bufa_Nr", Bufa_nr), 
                                                                                                      new Parameter("LandID", Mandant.Current.LandID),
                                                                                                      new Parameter("Ergaenzung_FAName", Ergänzung),
                                                                                                      new Parameter("Finanzamtsname", Bezeichnung),
                                                                                                      new Parameter("Ergaenzung_FAName", Ergänzung),
                                                                                                      new Parameter("Strasse", strasse),
+                                                                                                     new Parameter("Postfach_Nr", postfach),
                                                                                                      new Parameter("PLZ", plz),
                                                                                                      new Parameter("Ort", ort),
                                                                                                      new Parameter("Telefon", telefon),
