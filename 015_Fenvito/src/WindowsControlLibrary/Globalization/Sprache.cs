@@ -143,9 +143,12 @@ namespace WindowsControlLibrary.Globalization
 				if (string.IsNullOrEmpty(csvkürzel))
 				{
 					// An empty value is replaced by the current user's language's CSVkürzel and
-					// kept. If that language is this same instance with an empty value, the getter
-					// calls itself without end.
-					csvkürzel = User.Current.Sprache.CSVkürzel;
+					// kept. If that language is this same instance, the value stays empty.
+					Sprache userSprache = User.Current.Sprache;
+					if (!ReferenceEquals(userSprache, this))
+					{
+						csvkürzel = userSprache.CSVkürzel;
+					}
 				}
 				return csvkürzel;
 			}
@@ -827,13 +830,12 @@ namespace WindowsControlLibrary.Globalization
 		}
 
 		/// <summary>
-		/// Text goes into the query string without URL encoding, so characters such as &amp; or #
-		/// change the request. The result is cut out of the returned HTML between markers chosen by
+		/// Text goes into the query string URL-encoded. The result is cut out of the returned HTML between markers chosen by
 		/// the target language's script direction and page layout.
 		/// </summary>
 		public static string WebTranslateMulti(string Text, string OrigSprache, string FRSprache)
 		{
-			string text = getHTML("https://translate.google.com/m?hl=de&sl=" + SpracheFuerGoogleUebersetzer(OrigSprache) + "&tl=" + SpracheFuerGoogleUebersetzer(FRSprache) + "&ie=UTF-8&prev=_m&q=" + Text);
+			string text = getHTML("https://translate.google.com/m?hl=de&sl=" + SpracheFuerGoogleUebersetzer(OrigSprache) + "&tl=" + SpracheFuerGoogleUebersetzer(FRSprache) + "&ie=UTF-8&prev=_m&q=" + Uri.EscapeDataString(Text ?? ""));
 			string text2 = "";
 			// Start and end begin at 26, the length of the opening div marker, so the Substring
 			// below yields an empty string if neither is reassigned.
