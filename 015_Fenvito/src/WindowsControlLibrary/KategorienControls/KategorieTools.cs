@@ -76,7 +76,7 @@ namespace WindowsControlLibrary.KategorienControls
                 // the current node, not only its direct children.
                 while (index < path.Length)
                 {
-                    statement = "SELECT KategorienID FROM kategorien WHERE root=" + Typ.ID.ToString() +
+                    statement = "SELECT KategorienID FROM kategorien WHERE root=" + (root ?? Typ.ID).ToString() +
                         " AND lft>" + kategorie.Left.ToString() + " AND rgt<" + kategorie.Right.ToString() + " AND aBez LIKE ?" +
                         " AND LieferantID " + (LieferantID == null ? "IS NULL" : "=" + LieferantID.ToString()) + " ORDER BY lft ASC LIMIT 1";
                     kategorie = new Kategorie(Convert.ToInt32(DbConnection.Current.getScalar(statement, new Parameter("aBez", "%\"" + DbTools.Escape(path[index]) + "\"%"))));
