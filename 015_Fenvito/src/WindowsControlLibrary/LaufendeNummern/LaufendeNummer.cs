@@ -135,7 +135,7 @@ namespace WindowsControlLibrary.LaufendeNummern
             {
                 try
                 {
-                    dbConn.nonquery("UPDATE " + table + " SET " + column + "=" + DbTools.ValueToDBValue(Num) + " WHERE " + cond);
+                    dbConn.nonquery("UPDATE " + table + " SET " + column + "=" + DbTools.ValueToDBValue(Num) + " WHERE (" + cond + ") AND " + column + "=" + DbTools.ValueToDBValue(Nummer));
                     Nummer = Num;
                     erfolg = true;
                 }
