@@ -121,7 +121,7 @@ namespace WindowsControlLibrary.Mandanten
       }
       set
       {
-        if ( währung != null ) {
+        if ( value != null ) {
           währung = value;
           zdtMandant[ "WaehrungID" ] = währung.ID;
         }
