@@ -37,6 +37,7 @@ namespace WindowsControlLibrary.Misc
         private List<int> unkownFontListIndex = new List<int>();
         private StringBuilder richtigeRTF = new StringBuilder();
         private int lastLIndex, lastRIndex;
+        private int nextBodyIndex; //--> Erster Body-Index, den SetTheFontSize noch nicht kopiert hat.
         private int leftKlammerCount;
         private int rightKlammerCount;
 
@@ -458,9 +459,8 @@ namespace WindowsControlLibrary.Misc
                             else
                             {
 
-                                // Reads only one digit after \f, so IDs of 10 or more are cut to
-                                // their first digit.
-                                int IDKey = (((WRTF[item.LeftIndex + 2] == 'f') && (Char.IsDigit(WRTF[item.LeftIndex + 3]))) ? (WRTF[item.LeftIndex + 3] - 48) : nullPlane);
+                                // Reads all digits after \f as the font ID.
+                                int IDKey = (((WRTF[item.LeftIndex + 2] == 'f') && (Char.IsDigit(WRTF[item.LeftIndex + 3]))) ? extractNumberFromString(WRTF, item.LeftIndex + 1) : nullPlane);
                                 foreach (var item2 in fontTabelle)
                                 {
                                     if (item2.Key.Equals(IDKey))
@@ -505,9 +505,8 @@ namespace WindowsControlLibrary.Misc
         public StringBuilder FillAllOtherText(StringBuilder RichtigeRTF, string WRTF)
         {
             int TheLastRightIndex = 0;
-            // Copies from just after the last \fs control word; if there is none this call fails
-            // on the empty dictionary.
-            TheLastRightIndex = this.FontSizeIndexesInBody.SchlüsselVonElementIndex(((this.FontSizeIndexesInBody.Count > 0) ? (this.FontSizeIndexesInBody.Count - 1) : 0)).RightIndex;
+            // Continues from the first body character that SetTheFontSize has not copied yet.
+            TheLastRightIndex = this.nextBodyIndex - 1;
             int WRTFLastIndex = WRTF.Length - 1;
             #region Vermeide ein Leerzeichen am Ende für der Richtigen RTFString
             // A trailing "\r\n" or "\n" is left out of the result.
@@ -729,7 +728,7 @@ namespace WindowsControlLibrary.Misc
                                 break;
                             }
                         }
-                        NIndex = (nInnerIndex > 0) ? fSII.Key.RightIndex : (fSII.Key.RightIndex + 1);
+                        NIndex = (nInnerIndex > 0) ? fSII.Key.RightIndex : (fSII.Key.LeftIndex + 1);
                         bIndex++;
                     }
                     else if (f4a.Key.RightIndex < fSII.Key.LeftIndex)//--> Die zwei Reihenfügen wo fs kommt offensichtlich vor der f zu kommen.
@@ -795,6 +794,7 @@ namespace WindowsControlLibrary.Misc
                 }
                 nIndex++;
             }
+            this.nextBodyIndex = NIndex;
             return RichtigeRTF;
         }
     }
