@@ -168,9 +168,18 @@ namespace WindowsControlLibrary.Misc
 			{
 				// HashSet.Add already ignores duplicates, so this check only avoids a second
 				// lookup.
-				if( !Rechtschreibung.IgnorierteWörter.Contains( s ) )
-					Rechtschreibung.IgnorierteWörter.Add( s );
+				lock( Rechtschreibung.IgnorierteWörter )
+				{
+					if( !Rechtschreibung.IgnorierteWörter.Contains( s ) )
+						Rechtschreibung.IgnorierteWörter.Add( s );
+				}
 			}
+		}
+
+		private static bool IstIgnoriert(string wort)
+		{
+			lock( IgnorierteWörter )
+				return IgnorierteWörter.Contains( wort );
 		}
 
 		private static void RessourcenFreigeben(object sender, EventArgs e)
@@ -217,7 +226,7 @@ namespace WindowsControlLibrary.Misc
 						{
 							string s = m.Value;
 
-							if( IgnorierteWörter.Contains( StelleWortFrei( s ) ) )
+							if( IstIgnoriert( StelleWortFrei( s ) ) )
 							{ }
 							else if ( !SpellCheckWort( StelleWortFrei( s ), ISOcode ) )
 							{
@@ -250,7 +259,7 @@ namespace WindowsControlLibrary.Misc
 						{
 							string s = m.Value;
 
-							if( IgnorierteWörter.Contains( StelleWortFrei( s ) ) )
+							if( IstIgnoriert( StelleWortFrei( s ) ) )
 							{ }
 							else if( !SpellCheckWort( StelleWortFrei( s ), ISOcode ) && !SpellCheckWort( StelleWortFrei( s ), ISOeng ) )
 							{
