@@ -130,13 +130,14 @@ namespace WindowsControlLibrary.Misc
                 {
                     // If SelectedRtf rejects RTF2, it is encoded as plain text and appended to the
                     // Rtf string.
+                    string bisher = RichTextBox.Rtf;
                     string temp = ConvertTextToRtf(RTF2);
-                    RichTextBox.Rtf += temp;
+                    RichTextBox.Rtf = bisher + temp;
                 }
 
                 // When a font is given, the last line feed is removed from the text before the RTF
                 // is read back.
-                if (Font != null) { RichTextBox.Text = RichTextBox.Text.ErsetzeLetztes("\n", ""); }
+                if (Font != null) { int pos = RichTextBox.Text.LastIndexOf('\n'); if (pos >= 0) { RichTextBox.Select(pos, 1); RichTextBox.SelectedText = ""; } }
                 return RichTextBox.Rtf;
             });
         }
@@ -216,7 +217,7 @@ namespace WindowsControlLibrary.Misc
                                           // The text is set first so that the font applied next
                                           // covers all of it. The style is always Regular and the
                                           // character set is 0.
-                                          RichTextBox.Text = Text;
+                                          if (IsRichText(Text)) { RichTextBox.Rtf = Text; } else { RichTextBox.Text = Text; }
                                           RichTextBox.Font = new Font(SchriftartVoreinstellungen.BelegTextzeilen.Font.FontFamily,
                                                                       SchriftartVoreinstellungen.BelegTextzeilen.Font.SizeInPoints,
                                                                       FontStyle.Regular,
