@@ -327,7 +327,7 @@ namespace WindowsControlLibrary.Misc
             break;
           }
         // The minimum digit count given here is 2, but the layout check itself requires eleven
-        // digits after "FR".
+        // characters after "FR".
         case "FRA":
           {
             AnzahlBuchstaben = 2;
@@ -587,7 +587,7 @@ namespace WindowsControlLibrary.Misc
     private static bool PrüfeBGUStId(string Nummer, string Landprüfkürzel)
     {
       // BG9999999999
-      return Regex.IsMatch(Nummer, @"^" + Landprüfkürzel + @"\d{10}$");
+      return Regex.IsMatch(Nummer, @"^" + Landprüfkürzel + @"\d{9,10}$");
     }
 
     /// <summary>
@@ -717,11 +717,11 @@ namespace WindowsControlLibrary.Misc
     private static bool PrüfeFRUStId(string Nummer, string Landprüfkürzel)
     {
       // FR99999999999
-      if (!Regex.IsMatch(Nummer, @"^" + Landprüfkürzel + @"\d{2}" + @"\d{9}$"))
+      if (!Regex.IsMatch(Nummer, @"^" + Landprüfkürzel + @"[A-Z0-9]{2}" + @"\d{9}$"))
         return false;
 
-      // The two groups together require eleven digits after "FR". Letters in the first two
-      // positions are not accepted.
+      // The two groups together require eleven characters after "FR". Letters are accepted in the
+      // first two positions only.
       return true;
     }
 
