@@ -91,6 +91,7 @@ namespace WindowsControlLibrary
                         // writes in Save.
                         this.SchriftFarbe = Color.FromArgb(idr.GetInt32("SchriftFarbe"));
                         this.FontFamily = idr.GetString("aFontFamily");
+                        this.isNew = false;
                         return;
                     }
 
