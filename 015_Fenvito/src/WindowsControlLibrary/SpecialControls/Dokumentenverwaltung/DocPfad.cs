@@ -139,9 +139,8 @@ namespace WindowsControlLibrary.SpecialControls.Dokumentenverwaltung
             bNeuInitialisiert = false;
 
             // After the first full load, later instances return here. They still see the static
-            // paths, but they do not run DokTabelleSetzen, so their own DocPfadZuordnung stays
-            // empty.
-            if (initialized) { return; }
+            // paths and fill their own DocPfadZuordnung from them.
+            if (initialized) { DokTabelleSetzen(); return; }
 
             if (zdt == null)
             {
@@ -499,6 +498,10 @@ namespace WindowsControlLibrary.SpecialControls.Dokumentenverwaltung
                 if (String.IsNullOrEmpty(belegeinrichtung))
                 {
                     belegeinrichtung = allgemein + @"Belegeinrichtung\";
+                }
+                if (String.IsNullOrEmpty(technologie))
+                {
+                    technologie = artikel;
                 }
             }
         }
