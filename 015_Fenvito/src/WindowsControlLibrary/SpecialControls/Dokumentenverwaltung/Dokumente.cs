@@ -127,13 +127,13 @@ namespace WindowsControlLibrary.SpecialControls.Dokumentenverwaltung
                ZDT.Next();
             }
             ZDT.Update();
-            // After the rename the table is reloaded for rows whose target folder equals the old
+            // After the rename the table is reloaded for rows whose target folder equals the new
             // name exactly, so the caller receives a fresh table rather than the edited one.
             if (me > 0)
-               ZDT = this.Suche("aZielVerzeichnis = '" + DbTools.Escape(AlterName.Replace('\\', '/')) + "' AND DokumenteNID=" + Did.ToString());
+               ZDT = this.Suche("aZielVerzeichnis = '" + DbTools.Escape(NeuerName.Replace('\\', '/')) + "' AND DokumenteNID=" + Did.ToString());
             else
             {
-                ZDT = this.Suche("aZielVerzeichnis = '" + DbTools.Escape(AlterName.Replace('\\', '/')) + "' and DokumenteNID IS NULL ");
+                ZDT = this.Suche("aZielVerzeichnis = '" + DbTools.Escape(NeuerName.Replace('\\', '/')) + "' and DokumenteNID IS NULL ");
             }
             return ZDT;
          }
@@ -162,8 +162,8 @@ namespace WindowsControlLibrary.SpecialControls.Dokumentenverwaltung
          // The file is deleted first and the row afterwards; the row is removed even when the file
          // no longer existed, and the return value reports only the file result.
          bool K = KillFile(Pfad, Meldung);
-         this.Suche("ID", ID.ToString(), ZDT);
-         ZDT.DeleteRow();
+         if (this.Suche("ID", ID.ToString(), ZDT))
+            ZDT.DeleteRow();
          ZDT.Update();
          return K;
       }
@@ -313,9 +313,9 @@ namespace WindowsControlLibrary.SpecialControls.Dokumentenverwaltung
          // File names are stored in lower case and the lookup below uses that lower-cased name, so
          // the same name in different case updates the existing row.
          Dateiname = Dateiname?.ToLower() ?? "";
-         // Suche positions ZDT on an existing row with that name; only when none is found a new
+         // Locate positions ZDT on an existing row with that name; only when none is found a new
          // row is added, so saving the same file name again overwrites its record.
-         if (!Suche("aDateiName", Dateiname, ZDT))
+         if (!ZDT.Locate("aDateiName", Dateiname))
          {
             ZDT.AddRow();
          }
