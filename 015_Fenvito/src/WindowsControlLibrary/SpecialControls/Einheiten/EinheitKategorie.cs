@@ -254,7 +254,7 @@ namespace WindowsControlLibrary.SpecialControls.Einheiten
             this.bezeichnungMehrzahlID = RD.GetNullsafeInt("BezeichnungMehrzahlID", 0);
             this.zeichenID = RD.GetNullsafeInt("EinheitZeichenID", 0);
 
-            bezeichnung_old = bezeichnung;
+            History.Enabled = true;
 
 
 
@@ -282,6 +282,7 @@ namespace WindowsControlLibrary.SpecialControls.Einheiten
             S = RD.GetString("aBez");
             this.jsonBez = new ZJson(curIsoCode, S ?? "");
             this.bezeichnung = jsonBez.GetString() ?? S;
+            bezeichnung_old = bezeichnung;
 
             S = RD.GetString("aBezeichnungMZ");
             this.jsonBezMz = new ZJson(curIsoCode, S ?? "");
@@ -532,6 +533,7 @@ namespace WindowsControlLibrary.SpecialControls.Einheiten
                 var newValue = RichTextConverter.ConvertRtfToText(value);
 
                 jsonBez.SetString(curIsoCode, newValue);
+                this.bezeichnung = newValue;
 
                 if (this.BezeichnungSprachvarianten != null)
                 {
@@ -769,11 +771,11 @@ namespace WindowsControlLibrary.SpecialControls.Einheiten
                 else
                 {
 
-                    // Two stored codes are rewritten on read, KGM to KMK and PCE to H87. The
+                    // KGM is kept as it is, and PCE is rewritten to H87 on read. The
                     // rewrite is kept in the field and saved on the next SpeichereDatensatz.
                     if (this.codeZugferd == "KGM")
                     {
-                        codeZugferd = "KMK";
+                        codeZugferd = "KGM";
                     }
                     else if (this.codeZugferd == "PCE")
                     {
