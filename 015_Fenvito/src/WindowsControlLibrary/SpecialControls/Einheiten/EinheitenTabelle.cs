@@ -435,10 +435,9 @@ namespace WindowsControlLibrary.SpecialControls.Einheiten
                 }
             //wenn diese nicht vorhanden ist, dann wird sie angelegt.
             Einheit Kilometer = new Einheit(aktEinheitenliste);
-            // Factors are relative to a shared base. With a liter factor of 0.001, this gives 1000
-            // / 0.001 = 1,000,000. That figure is consistent only if the base is the same unit the
-            // liter factor is expressed in.
-            Kilometer.Faktor = ((decimal)1000 / LadeEinheitDurchID(LITER).Faktor);
+            // Factors are relative to a shared base. A cubic meter holds 1000 liters, so its
+            // factor is 1000 times the liter factor.
+            Kilometer.Faktor = ((decimal)1000 * LadeEinheitDurchID(LITER).Faktor);
             Kilometer.Bezeichnung = Sprachtools.Translate("Kubikmeter", null);
             Kilometer.Einheitenzeichen = "m³";
             Kilometer.Kategorie = EinheitKategorie.Volumen;
