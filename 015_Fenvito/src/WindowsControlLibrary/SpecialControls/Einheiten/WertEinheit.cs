@@ -328,7 +328,7 @@ namespace WindowsControlLibrary.SpecialControls.Einheiten
 
         /// <summary>
         /// Strict comparison: the units must have the same ID and the raw values must match, with
-        /// no conversion. If this has a unit but WE has none, dereferencing WE's unit throws.
+        /// no conversion. If this has a unit but WE has none, the values are not identical.
         /// </summary>
         public bool IsIdentical(WertEinheit WE)
         {
@@ -344,7 +344,7 @@ namespace WindowsControlLibrary.SpecialControls.Einheiten
                     return false;
                 }
             }
-            else if (WE.aktEinheit.ID != this.aktEinheit.ID)
+            else if (WE.aktEinheit == null || WE.aktEinheit.ID != this.aktEinheit.ID)
             {
                 return false;
             }
@@ -757,9 +757,9 @@ namespace WindowsControlLibrary.SpecialControls.Einheiten
             WertEinheit We = new WertEinheit(WE);
             if (E != null)
             {
-                // A WE without a unit throws here. Units of another category are left unconverted
-                // instead of throwing.
-                if (We.aktEinheit.ID != E.ID && We.aktEinheit.Kategorie.ID == E.Kategorie.ID)
+                // A WE without a unit is left unconverted. Units of another category are left
+                // unconverted instead of throwing.
+                if (We.aktEinheit != null && We.aktEinheit.ID != E.ID && We.aktEinheit.Kategorie.ID == E.Kategorie.ID)
                     We.ConvertTo(E);
             }
 
@@ -1047,9 +1047,9 @@ namespace WindowsControlLibrary.SpecialControls.Einheiten
             {
                 if (jahre > 0)
                 {
-                    // The days in ts.Days already include the full years, so adding jahre * 365
-                    // counts them twice.
-                    tage = tage + jahre * 365;
+                    // The days in ts.Days already include the full years, so the total days are
+                    // shown as they are.
+                    tage = ts.Days;
                 }
                 // TAGE
             }
@@ -1149,8 +1149,7 @@ namespace WindowsControlLibrary.SpecialControls.Einheiten
             if (Neu != null)
             {
                 decimal	d;
-                // Below the standard unit's factor, the value is multiplied by the product of the
-                // factors instead of divided by their ratio.
+                // In both cases the value is divided by the ratio of the factors.
                 if (eAlt.Faktor >= StandardEinheit.Faktor)
                 {
                     d = Neu.Faktor / eAlt.Faktor;
@@ -1161,8 +1160,8 @@ namespace WindowsControlLibrary.SpecialControls.Einheiten
                 // wenn von groß nach klein gerechnet wird
                 else
                 {
-                    d = Neu.Faktor * eAlt.Faktor;
-                    wert *= d;
+                    d = Neu.Faktor / eAlt.Faktor;
+                    wert /= d;
                     eAlt = Neu;
                 }
                 // Rounded to 6 decimal places, matching the scale stored by
