@@ -105,6 +105,7 @@ namespace WindowsControlLibrary.SpecialControls
 				return;
 			this.user = MehrsprachenText.user;
 			this.MandantenspracheModus = MehrsprachenText.MandantenspracheModus;
+			this.mehrsprachenTextModus = MehrsprachenText.mehrsprachenTextModus;
 			Init();
 			this.Texte = new List<SprachText>(MehrsprachenText.Texte.Count);
 			foreach (SprachText spr in MehrsprachenText.Texte)
@@ -153,6 +154,7 @@ namespace WindowsControlLibrary.SpecialControls
 			if(ID == 0)
 				{
 				Init();
+				this.mehrsprachenTextModus = MehrsprachenTextModus;
 				new SprachText(this, PrefferedSpracheID);
 				return;
 				}
@@ -178,7 +180,8 @@ namespace WindowsControlLibrary.SpecialControls
 			// text.
 			for (int i = 0; i < rc; i++)
 				{
-				this.MehrsprachenTextModus = (eMehrsprachenTextModus)this.zdt.GetInt32("eMehrsprachentextmodus");
+				if (!textChanged)
+					this.mehrsprachenTextModus = (eMehrsprachenTextModus)this.zdt.GetInt32("eMehrsprachentextmodus");
 				if (this.zdt.GetInt32("SprachID") != PrefferedSpracheID)
 					{
 					SprachText st = new SprachText(this, this.zdt.CurrentDataRow);
@@ -210,7 +213,7 @@ namespace WindowsControlLibrary.SpecialControls
 						if (mehrsprachenTextModus != this.MehrsprachenTextModus)
 							{
 							textChanged = true;
-							this.MehrsprachenTextModus = mehrsprachenTextModus;
+							this.mehrsprachenTextModus = mehrsprachenTextModus;
 							}
 						}
 					}
@@ -223,10 +226,9 @@ namespace WindowsControlLibrary.SpecialControls
 				this.zdt.First();
 				for (int i = 0; i < rc; i++)
 					{
-					// These wrappers are added to Texte again, so after a conversion Texte holds
-					// more than one entry per loaded row.
-					SprachText st = new SprachText(this, this.zdt.CurrentDataRow);
-					st.MehrsprachenTextModus = this.MehrsprachenTextModus;
+					// The mode is written straight into the row, so Texte keeps one entry per
+					// loaded row.
+					this.zdt.CurrentDataRow["eMehrsprachentextmodus"] = (int)this.MehrsprachenTextModus;
 					this.zdt.Next();
 					}
 				}
@@ -263,9 +265,9 @@ namespace WindowsControlLibrary.SpecialControls
 						this.zdt.First();
 						for (int i = 0; i < rc; i++)
 							{
-							SprachText st = new SprachText(this, this.zdt.CurrentDataRow);
-							if (st.MehrsprachenTextModus != value)
-								st.MehrsprachenTextModus = value;
+							ZephirDataRow row = this.zdt.CurrentDataRow;
+							if ((eMehrsprachenTextModus)row["eMehrsprachentextmodus"] != value)
+								row["eMehrsprachentextmodus"] = (int)value;
 							this.zdt.Next();
 							}
 						}
@@ -482,8 +484,7 @@ namespace WindowsControlLibrary.SpecialControls
 				// that ID before the update.
 				if (this.id == 0)
 					{
-					// GenerateID returns 0 on failure, so the rows would then be saved under
-					// TexteID 0.
+					// A failure in GenerateID is passed on to the caller.
 					this.id = GenerateID(DbConnection.Current);
 					zdt.First();
 					while (zdt.EOF == false)
@@ -583,10 +584,18 @@ namespace WindowsControlLibrary.SpecialControls
 		public static int Duplicate(DbConnection DbConn, int TexteID)
 			{
 			DbConn.BeginTransaction();
-			int NewTexteID = GenerateID(DbConn);
-			DbConn.InsertSelect("sprachtext", "sprachtext", string.Format("TexteID={0}", TexteID), new Parameter("TexteID", NewTexteID), new Parameter("SprachID", null), new Parameter("aText", null));
-			DbConn.Commit();
-			return NewTexteID;
+			try
+				{
+				int NewTexteID = GenerateID(DbConn);
+				DbConn.InsertSelect("sprachtext", "sprachtext", string.Format("TexteID={0}", TexteID), new Parameter("TexteID", NewTexteID), new Parameter("SprachID", null), new Parameter("aText", null));
+				DbConn.Commit();
+				return NewTexteID;
+				}
+			catch
+				{
+				DbConn.Rollback();
+				throw;
+				}
 			}
 
 		private static int GenerateID(DbConnection DbConn)
@@ -595,7 +604,7 @@ namespace WindowsControlLibrary.SpecialControls
 				{
 				return DbConn.InsertValues_ID("Textzuordnung");
 				}
-			catch { return 0; }
+			catch { throw; }
 			}
 		}
 
@@ -620,7 +629,6 @@ namespace WindowsControlLibrary.SpecialControls
 				throw new InvalidOperationException(Sprachtools.Translate("Ein Sprachtext darf nur einmal existieren!"));
 			mst.Texte.Add(this);
 			zdr = Zdr;
-			MehrsprachenTextModus = mst.MehrsprachenTextModus;
 			}
 
 		public SprachText(MehrsprachenText Mst, int SprachID)
