@@ -138,10 +138,10 @@ namespace WindowsControlLibrary.Strukturen
         {
             try
             {
-                // Clearing the JSON first means the new child stores only the name in the current
+                // A fresh JSON means the new child stores only the name in the current
                 // language, not the parent's other translations.
-                zjBezeichnung.JSON = null;
-                Bezeichnung = Name;
+                ZJson zjNeu = new ZJson(User.Current.IsoCode);
+                zjNeu.SetString(Name);
                 dbConn.BeginTransaction_OBSOLETE();
                 // Every node right of the parent's right edge shifts by 2, and the parent's own
                 // rgt (the >= test) grows too, which opens a gap for the new leaf. For example,
@@ -155,11 +155,12 @@ namespace WindowsControlLibrary.Strukturen
                 // The child takes the parent's old Right and Right+1, so it becomes the last
                 // child. All three statements share one transaction, so a failure rolls back the
                 // shifts as well.
-                ID = dbConn.InsertValues_ID("strukturtyp", new Parameter("aBezeichnung", zjBezeichnung.JSON),
+                int neueID = dbConn.InsertValues_ID("strukturtyp", new Parameter("aBezeichnung", zjNeu.JSON),
                         new Parameter("root", RootID), new Parameter("lft", Right),
                         new Parameter("rgt", Right + 1));
                 dbConn.Commit_OBSOLETE();
-                return new Struktur(ID, Name);
+                Right += 2;
+                return new Struktur(neueID, Name);
             }
             catch
             {
@@ -223,7 +224,7 @@ namespace WindowsControlLibrary.Strukturen
                         // root whose lft/rgt lie inside its range, which is the whole subtree.
                         user.Datenbankverbindung.nonquery(
                             "DELETE alle FROM strukturtyp this,strukturtyp alle WHERE alle.lft>=this.lft AND alle.rgt<=this.rgt AND this.strukturtypid="
-                            + ID.ToString() + " AND alle.root=" + RootID.ToString());
+                            + ST.ID.ToString() + " AND alle.root=" + ST.RootID.ToString());
                         return true;
                 }
 
@@ -409,7 +410,7 @@ namespace WindowsControlLibrary.Strukturen
                 // The quick route is a lookup in the precomputed aFullSubPath. The level-by-level
                 // search below runs only when that finds nothing.
                 object erg = User.Datenbankverbindung.getScalar("SELECT StrukturTypID FROM strukturtyp WHERE aFullSubPath LIKE "
-                    + DbTools.ValueToDBValue(ZJson.SubSearchString(null, Path)));
+                    + DbTools.ValueToDBValue(ZJson.SubSearchString(null, Path)) + " AND root=" + StrukturTyp);
                 if (erg != null)
                     return Convert.ToInt32(erg);
                 List<Struktur> liste = Struktur.GetListe_JSON(User, StrukturTyp);
