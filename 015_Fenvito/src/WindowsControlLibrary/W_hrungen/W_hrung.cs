@@ -197,7 +197,7 @@ namespace WindowsControlLibrary.Währungen
         {
             // Reciprocal of the client rate. Example: a rate of 1.25 gives 0.8.
             get => 1 / KursmandantenWährung;
-            set => kursmandantenWährung = value;
+            set => KursmandantenWährung = 1 / value;
         }
 
         public string WKZ
