@@ -146,12 +146,13 @@ namespace WindowsControlLibrary.ZephirEinrichtung
         {
             int PID = this.profile.ID;
             //sichergehen, dass profilID für alle Zeilen auf Profile ID gesetzt ist
-            if (this.zdt.RowCount > 0 && this.zdt.GetInt32("ProfileID") != PID)
+            if (this.zdt.RowCount > 0)
             {
                 this.zdt.First();
                 while (!this.zdt.EOF)
                 {
-                    this.zdt["ProfileID"] = PID;
+                    if (this.zdt.GetInt32("ProfileID") != PID)
+                        this.zdt["ProfileID"] = PID;
                     this.zdt.Next();
                 }
             }
