@@ -165,6 +165,7 @@ namespace WindowsControlLibrary.ZephirEinrichtung
                 if (value != null)
                 {
                     this.alternativsprache = value;
+                    this.alternativSprachID = value.ID;
                 }
             }
         }
