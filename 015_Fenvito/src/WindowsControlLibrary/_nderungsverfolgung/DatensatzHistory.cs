@@ -71,7 +71,7 @@ namespace WindowsControlLibrary.Änderungsverfolgung
 
         /// <summary>
         /// Within one session a field keeps a single FeldGeändert entry whose value is overwritten.
-        /// If that entry is already in unsavedEntries it is added there a second time.
+        /// If that entry is already in unsavedEntries it is not added there a second time.
         /// </summary>
         public void LogFeldGeändert(string Feld, object NeuerWert, bool InstantSave = false)
         {
@@ -184,14 +184,20 @@ namespace WindowsControlLibrary.Änderungsverfolgung
         {
             if (Enabled)
             {
-                sessionEntries.Add(HistoryEntry);
+                if (!sessionEntries.Contains(HistoryEntry))
+                {
+                    sessionEntries.Add(HistoryEntry);
+                }
                 if (InstantSave)
                 {
                     HistoryEntry.Save();
                 }
                 else
                 {
-                    unsavedEntries.Add(HistoryEntry);
+                    if (!unsavedEntries.Contains(HistoryEntry))
+                    {
+                        unsavedEntries.Add(HistoryEntry);
+                    }
                 }
             }
         }
