@@ -88,12 +88,15 @@ public class History
 	{
 		if (Enabled)
 		{
-			sessionEntries.Add(Entry);
+			if (!sessionEntries.Contains(Entry))
+			{
+				sessionEntries.Add(Entry);
+			}
 			if (InstantSave)
 			{
 				Entry.Save();
 			}
-			else
+			else if (!unsavedEntries.Contains(Entry))
 			{
 				unsavedEntries.Add(Entry);
 			}
@@ -609,7 +612,7 @@ public class History
 			text = ((text2 == null) ? "" : (text2 + " UNION ")) + ((selectQuery3 == null) ? "" : (selectQuery3.QueryString + " UNION ")) + ((selectQuery10 == null) ? "" : (selectQuery10.QueryString + " UNION ")) + ((selectQuery == null) ? "" : (selectQuery.QueryString + " UNION ")) + ((selectQuery9 == null) ? "" : (selectQuery9.QueryString + " UNION ")) + ((selectQuery4 == null) ? "" : (selectQuery4.QueryString + " UNION ")) + ((selectQuery5 == null) ? "" : (selectQuery5.QueryString + " UNION ")) + ((selectQuery8 == null) ? "" : (selectQuery8.QueryString + " UNION ")) + ((selectQuery7 == null) ? "" : (selectQuery7.QueryString + " UNION ")) + ((selectQuery6 == null) ? "" : (selectQuery6.QueryString + " UNION ")) + ((selectQuery2 == null) ? "" : selectQuery2.QueryString);
 		}
 		// Appended to whichever query text was chosen, including an empty one.
-		text = text + " Group BY history." + hist.HistoryID.ColumnName + " DESC";
+		text = text + " ORDER BY " + hist.HistoryID.ColumnName + " DESC";
 		return text;
 	}
 
