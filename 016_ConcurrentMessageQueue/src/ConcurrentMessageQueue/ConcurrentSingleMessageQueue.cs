@@ -52,15 +52,16 @@ namespace ConcurrentMessageQueue
             }
 
             // Nothing queued: the slot is given back at once because no Dequeue will release it.
-            if (PeekDestination() < 0)
+            int dest = PeekDestination();
+            if (dest < 0)
             {
                 semaBusy.Release();
                 return true;
             }
 
             // The busy slot stays taken until a Dequeue releases it, so only one signal is pending
-            // at a time.
-            if (server)
+            // at a time. The side the head entry is addressed to is signalled.
+            if (dest == 1)
             {
                 ccServer?.Sema_Release();
             }
@@ -113,6 +114,7 @@ namespace ConcurrentMessageQueue
                     // Frees the busy slot taken in Signal; a release without a prior take throws
                     // and is ignored here.
                     semaBusy.Release();
+                    Signal(PeekDestination() == 1);
                 }
                 catch (Exception Exc)
                 {
