@@ -18,7 +18,7 @@ namespace ConcurrentMessageQueue
     public class ConcurrentSingleMessageQueueServer : CCSMQ_Base
     {
         public ConcurrentQueue<string> QueueTxt = new();
-        public SemaphoreSlim QueueSema = new(0, 10);
+        public SemaphoreSlim QueueSema = new(0);
         static int uid;
 
         public ConcurrentSingleMessageQueueServer(ConcurrentSingleMessageQueue<string> queue)
@@ -43,8 +43,7 @@ namespace ConcurrentMessageQueue
                         // A failed dequeue is stored as an empty string so QueueTxt and QueueSema
                         // stay in step.
                         QueueTxt.Enqueue(txt != null ? txt : "");
-                        // QueueSema allows at most 10 unread entries; one more throws and stops
-                        // the worker.
+                        // QueueSema counts the unread entries in QueueTxt.
                         QueueSema.Release();
                         DebugHelper.DebugMsgStc($"[{Thread.CurrentThread.ManagedThreadId}] CCsMQ-Server::ReceiveText<WorkerEx>: {txt}");
                     }
