@@ -58,7 +58,7 @@ namespace Shopware_6.Data.Plural
         fi
       });
       var ords = GetOrderIDs(fi);
-      return ords.Select(oo => oo.Guid).ToArray();
+      return ords?.Select(oo => oo.Guid).ToArray() ?? new Guid[0];
     }
 
     /// <summary>
