@@ -24,7 +24,7 @@ namespace Shopware_6.Data.Plural
     }
 
     public static Hersteller[] Alle()
-      => GetAllItems(HttpHelper2<Hersteller_Plrl>.AllObjects("product-manufacturer-translation", SwDeliveryRangeUrl.Q500P1));
+      => GetAllItems(HttpHelper2<Hersteller_Plrl>.AllObjects("product-manufacturer", SwDeliveryRangeUrl.Q500P1));
 
     static Hersteller? dlgt4Laden(Guid ID, bool Caching = true) => AdminApi_Loader.Load<Hersteller>(ID);
   }
