@@ -38,6 +38,7 @@ namespace Shopware_6.Data.Plural
 
       string rootPath = "";
       if (RootKat.Path is null) rootPath = $"|{RootKat.Id.ToHexString()}|";
+      else rootPath = $"{RootKat.Path}{RootKat.Id.ToHexString()}|";
 
       int levelToRemove = RootKat.Level;
       string separator = Separator.ToString();
