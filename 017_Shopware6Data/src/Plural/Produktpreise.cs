@@ -57,7 +57,15 @@ namespace Shopware_6.Data.Plural
                 HttpClientWrapper hcw = HttpHelper.GetHttpClientWrapperJson();
                 using (Task<HttpResponseMessage> task = hcw.HttpClient.SendAsync(hrm))
                 {
-                    task.Wait();
+                    try
+                    {
+                        task.Wait();
+                    }
+                    catch
+                    {
+                        HttpHelper.ReturnHttpClientWrapperJson(hcw);
+                        throw;
+                    }
                     HttpResponseMessage httpResponseMessage = task.Result;
                     // The client wrapper is returned as soon as the response arrives, before the
                     // body is read.
