@@ -30,9 +30,8 @@ namespace Shopware_6.Data.Plural
         /// </summary>
         public static ShopwareHersteller[] Alle()
         {
-            // The type argument here is the plural class, unlike the sibling classes, which pass
-            // the singular item type.
-            return GetAllItems(HttpHelper2<ShopwareHersteller_Plrl>.AllObjects("product-manufacturer"));
+            // The type argument here is the singular item type, as in the sibling classes.
+            return GetAllItems(HttpHelper2<ShopwareHersteller>.AllObjects("product-manufacturer"));
         }
 
         private static ShopwareHersteller? dlgt4Laden(Guid ID, bool Caching = true)
