@@ -26,8 +26,8 @@ namespace Shopware_6.Data.Plural
         static ShopwareNummernkreise()
         {
             LadeItemDlgt = dlgt4Laden;
-            // Registers the cache entry under typeof(ShopwareMediumOrdner).
-            DictCacheTO.Add(typeof(ShopwareMediumOrdner), new(CacheMode, CacheRefresh));
+            // Registers the cache entry under typeof(ShopwareNummernkreis).
+            DictCacheTO.Add(typeof(ShopwareNummernkreis), new(CacheMode, CacheRefresh));
         }
 
         /// <summary>
