@@ -50,9 +50,10 @@ namespace Shopware_6.Data.Plural
         /// <returns>Singular.ShopwareSteuer[]</returns>
         public static ShopwareSteuer[] Alle()
         {
-            // Every entry is appended on each call and the index is never cleared, so repeated
-            // calls add the same groups again.
+            // The index is cleared and rebuilt on each call, so repeated calls do not add the
+            // same groups again.
             ShopwareSteuer[] rückgabe= GetAllItems(HttpHelper2<ShopwareSteuer>.AllObjects(ShopwareSteuer.StaticApiAlias, ShopwareDeliveryRangeUrl.Q500P1));
+            _dictTaxes.Clear();
 
             foreach (var item in rückgabe)
 			{
