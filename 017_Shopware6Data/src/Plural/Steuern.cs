@@ -27,12 +27,12 @@ namespace Shopware_6.Data.Plural
         }
 
         /// <summary>
-        /// Every call appends the fetched taxes again without clearing, so repeated calls repeat
-        /// entries within a rate list.
+        /// Every call rebuilds the rate lists from the fetched taxes, replacing earlier entries.
         /// </summary>
         public static Steuer[] Alle()
         {
             var itemList = GetAllItems(HttpHelper2<Steuer>.AllObjects("tax"));
+            _dictTaxes.Clear();
             foreach (var item in itemList)
             {
                 if (!_dictTaxes.TryGetValue(item.Steuersatz, out List<Steuer> taxList))
