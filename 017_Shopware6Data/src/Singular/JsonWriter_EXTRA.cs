@@ -56,7 +56,7 @@ namespace Shopware_6.Data.Singular
                     else if ((fi != null && fi.FieldType.IsArray) || (pi != null && pi.PropertyType.IsArray))
                     {
                         var jsonObjecte = wert as System.Array;
-                        if (jsonObjecte != null && jsonObjecte.Length > 0)
+                        if (jsonObjecte != null)
                         {
                             jtw.WriteStartArray();
                             for (int i = 0; i < jsonObjecte.Length; ++i)
