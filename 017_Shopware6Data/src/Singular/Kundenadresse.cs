@@ -117,14 +117,12 @@ namespace Shopware_6.Data.Singular
         /// Field.
         /// </summary>
         [JsonProperty("additionalAddressLine1")]
-        [Newtonsoft.Json.JsonConverter(typeof(CompressedGuidConverter))]
         public string? Adresszusatz1;
 
         /// <summary>
         /// Field.
         /// </summary>
         [JsonProperty("additionalAddressLine2")]
-        [Newtonsoft.Json.JsonConverter(typeof(CompressedGuidConverter))]
         public string? Adresszusatz2;
 
         /// <summary>
@@ -137,7 +135,6 @@ namespace Shopware_6.Data.Singular
         /// Field.
         /// </summary>
         [JsonProperty("phoneNumber")]
-        [Newtonsoft.Json.JsonConverter(typeof(CompressedGuidConverter))]
         public string? Telefon;
 
         /// <summary>
