@@ -145,9 +145,9 @@ namespace Shopware_6.Data.Singular
             set
             {
                 Dateiname = Path.GetFileNameWithoutExtension(value);
-                // Path.GetExtension keeps the leading dot, so "bild.png" stores ".png", unlike
-                // Neu, which stores "png".
-                Dateierweiterung = Path.GetExtension(value);
+                // The leading dot from Path.GetExtension is dropped, so "bild.png" stores "png",
+                // the dotless form that Neu also stores.
+                Dateierweiterung = Path.GetExtension(value).TrimStart('.');
             }
         }
 
