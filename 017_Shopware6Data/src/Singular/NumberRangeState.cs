@@ -19,7 +19,7 @@ namespace Shopware_6.Data.Singular
 
         public const string className = nameof(NumberRangeState);
 
-        [JsonProperty("nameRange")] public Nummernkreis Nummernkreis;
+        [JsonProperty("numberRange")] public Nummernkreis Nummernkreis;
 
         [JsonProperty("numberRangeId")]
         [JsonConverter(typeof(CompressedGuidConverter))]
