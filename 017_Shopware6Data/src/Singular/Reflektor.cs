@@ -38,13 +38,17 @@ namespace Shopware_6.Data.Singular
                     else if (attrib.AttributeType.Equals(typeof(Newtonsoft.Json.JsonPropertyAttribute)))
                     {
                         valid = true;
+                        if (attrib.ConstructorArguments.Count > 0)
+                        {
+                            TranslatedName = attrib.ConstructorArguments[0].Value as string;
+                        }
                         for (int i = 0; i < attrib.NamedArguments.Count; i++)
                         {
                             var na = attrib.NamedArguments[i];
                             if (na.MemberName == "PropertyName")
                             {
                                 // A JsonProperty given only a constructor argument has no named
-                                // arguments, so no JSON name is recorded for it.
+                                // arguments; its name comes from the constructor argument above.
                                 TranslatedName = na.TypedValue.Value.ToString();
                                 break;
                             }
@@ -83,12 +87,19 @@ namespace Shopware_6.Data.Singular
                     else if (attrib.AttributeType.Equals(typeof(Newtonsoft.Json.JsonPropertyAttribute)))
                     {
                         valid = true;
-                        if (attrib.NamedArguments.Count > 0)
+                        if (attrib.ConstructorArguments.Count > 0)
                         {
-                            // Unlike the property loop, this takes the first named argument
-                            // whatever its name, so another named setting listed first would be
-                            // read as the JSON name.
-                            TranslatedName = attrib.NamedArguments[0].TypedValue.Value.ToString();
+                            TranslatedName = attrib.ConstructorArguments[0].Value as string;
+                        }
+                        for (int i = 0; i < attrib.NamedArguments.Count; i++)
+                        {
+                            // As in the property loop, only the PropertyName setting is read as
+                            // the JSON name.
+                            if (attrib.NamedArguments[i].MemberName == "PropertyName")
+                            {
+                                TranslatedName = attrib.NamedArguments[i].TypedValue.Value.ToString();
+                                break;
+                            }
                         }
                     }
                 }
