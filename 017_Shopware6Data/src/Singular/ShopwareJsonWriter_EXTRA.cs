@@ -60,10 +60,10 @@ namespace Shopware_6.Data.Singular
 						||(prpRef is not null && prpRef.PropertyType.IsArray))
 					{
 						Array? ar = value as Array;
-						// An empty array, once the property name is written, gets no value after
-						// it; only elements that implement ShopwareIToJsonString are written,
+						// An empty array is written as an empty JSON array;
+						// only elements that implement ShopwareIToJsonString are written,
 						// others are skipped.
-						if(ar is not null && ar.Length > 0)
+						if(ar is not null)
 						{
 							jtw.WriteStartArray();
 							for (int ii = 0; ii < ar.Length; ii++)
