@@ -123,7 +123,7 @@ namespace Shopware_6.Data.Singular
         public string Filename
         {
             get { return Dateiname + "." + Dateierweiterung; }
-            set { Dateiname = Path.GetFileNameWithoutExtension(value); Dateierweiterung = Path.GetExtension(value); }
+            set { Dateiname = Path.GetFileNameWithoutExtension(value); Dateierweiterung = Path.GetExtension(value).TrimStart('.'); }
         }
 
         [JsonProperty("title")]
