@@ -39,6 +39,8 @@ namespace Shopware_6.Data.Singular
                         add = true;
 
                         // falls alias vorgegeben ist den selben auch scannen
+                        if (attr.ConstructorArguments.Count > 0)
+                            key = attr.ConstructorArguments[0].Value as string;
                         for (int i=0; i< attr.NamedArguments.Count; i++)
                         {
                             var name = attr.NamedArguments[i];
@@ -94,6 +96,8 @@ namespace Shopware_6.Data.Singular
                         add = true;
 
                         // falls alias vorgegeben ist den selben auch scannen
+                        if (attr.ConstructorArguments.Count > 0)
+                            key = attr.ConstructorArguments[0].Value as string;
                         for (int i = 0; i < attr.NamedArguments.Count; i++)
                         {
                             var name = attr.NamedArguments[i];
