@@ -244,7 +244,7 @@ namespace Forms.Hilfe.Services
 
                         // Lines other than "event:", "data:" or blank, such as comments or id
                         // fields, are ignored.
-                        while (!reader.EndOfStream)
+                        while (true)
                         {
                             cancellationToken.ThrowIfCancellationRequested();
 
@@ -581,6 +581,9 @@ namespace Forms.Hilfe.Services
                 JToken token = JToken.Parse(data);
                 if (token.Type == JTokenType.String)
                     return token.Value<string>() ?? string.Empty;
+
+                if (!(token is JObject))
+                    return data ?? string.Empty;
 
                 // Key order decides precedence when several are present: text wins over chunk,
                 // answer and delta.
