@@ -140,21 +140,8 @@ public class LabelListForm : Form
 			// timer, and the Tick makes the box read-only again.
 			Timer timer = new Timer();
 			timer.Interval = 500;
-			timer.Tick += delegate
-			{
-				if (!tb.IsDisposed)
-				{
-					timer.Stop();
-					timer.Dispose();
-					tb.ReadOnly = true;
-					if (index >= 0 && tb.Text != originalText)
-					{
-						ItemTexte[index] = tb.Text;
-						miBearbeiten_Click(null, null);
-					}
-				}
-			};
-			tb.TextChanged += delegate
+			EventHandler onTextChanged = null;
+			onTextChanged = delegate
 			{
 				if (!tb.IsDisposed)
 				{
@@ -162,6 +149,21 @@ public class LabelListForm : Form
 					timer.Start();
 				}
 			};
+			timer.Tick += delegate
+			{
+				if (!tb.IsDisposed)
+				{
+					timer.Stop();
+					timer.Dispose();
+					tb.TextChanged -= onTextChanged;
+					tb.ReadOnly = true;
+					if (index >= 0 && tb.Text != originalText)
+					{
+						ItemTexte[index] = tb.Text;
+					}
+				}
+			};
+			tb.TextChanged += onTextChanged;
 		}
 	}
 
