@@ -773,6 +773,7 @@ namespace Forms._BaseControls.TextBox
             }
         }
         private bool tooltipShown = false;
+        private bool lostFocusCheckQueued = false;
 
         private void textbox_Leave(object sender, EventArgs e)
         {
@@ -782,11 +783,16 @@ namespace Forms._BaseControls.TextBox
             AddRemainingText();
             // The check is deferred until focus has settled; LostFocusAction fires only if focus
             // really left this control, not when it moved to a tag.
-            BeginInvoke(new Action(() =>
+            if (!lostFocusCheckQueued)
             {
-                if (!ContainsInputFocus)
-                    LostFocusAction?.Invoke(this);
-            }));
+                lostFocusCheckQueued = true;
+                BeginInvoke(new Action(() =>
+                {
+                    lostFocusCheckQueued = false;
+                    if (!ContainsInputFocus)
+                        LostFocusAction?.Invoke(this);
+                }));
+            }
         }
 
         /// <summary>
@@ -803,11 +809,16 @@ namespace Forms._BaseControls.TextBox
             // Add remaining text to the item collection if the text box loses focus
             AddRemainingText();
 
-            BeginInvoke(new Action(() =>
+            if (!lostFocusCheckQueued)
             {
-                if (!ContainsInputFocus)
-                    LostFocusAction?.Invoke(this);
-            }));
+                lostFocusCheckQueued = true;
+                BeginInvoke(new Action(() =>
+                {
+                    lostFocusCheckQueued = false;
+                    if (!ContainsInputFocus)
+                        LostFocusAction?.Invoke(this);
+                }));
+            }
         }
 
         private void textbox_VisibleChanged(object sender, EventArgs e)
