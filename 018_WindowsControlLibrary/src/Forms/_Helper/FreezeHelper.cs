@@ -175,8 +175,16 @@ namespace Forms._Helper
                 }
                 finally
                 {
-                    // Stops the fallback loop and waits for it before the events are disposed by
-                    // the using blocks.
+                    // Resumes the target in case the normal path was interrupted, then stops the
+                    // fallback loop and waits for it before the events are disposed by the using blocks.
+                    try
+                    {
+                        targetThread.Resume();
+                    }
+                    catch (Exception)
+                    {
+                        // The target was not suspended; nothing to resume.
+                    }
                     exitedSafely.Set();
                     fallbackThread.Join();
                 }
