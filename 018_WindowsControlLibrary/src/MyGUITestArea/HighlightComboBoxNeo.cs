@@ -12,7 +12,7 @@ namespace MyGUITestArea
         private ComboBox comboBox1;
         private Color _previousBgColor;
         private Color _highlightColor = SystemColors.GradientInactiveCaption;
-        private ComboBoxStyle _dropDownStyle;
+        private ComboBoxStyle _dropDownStyle = ComboBoxStyle.DropDownList;
 
         public ComboBoxStyle DropDownStyle
         {
@@ -65,16 +65,18 @@ namespace MyGUITestArea
                 }
                 else
                 {
-                    _previousBgColor = this.BackColor;
+                    _previousBgColor = comboBox1.BackColor;
                     comboBox1.BackColor = HighlightColor;
                     comboBox1.Select(0, comboBox1.SelectedItem?.ToString()?.Length ?? 0);
                 }
             };
             comboBox1.LostFocus += (s, e) => 
             {
-                // Only the UserControl background is restored, because the colour saved on focus
-                // was taken from this control.
-                this.BackColor = _previousBgColor; 
+                // The background that was coloured on focus is restored to the colour saved then.
+                if (_dropDownStyle == ComboBoxStyle.DropDownList)
+                    this.BackColor = _previousBgColor; 
+                else
+                    comboBox1.BackColor = _previousBgColor;
             }; 
         }
 
