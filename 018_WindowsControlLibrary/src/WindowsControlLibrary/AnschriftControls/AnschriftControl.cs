@@ -214,7 +214,7 @@ namespace WindowsControlLibrary.AnschriftControls
 			int id = (int)(cobLand.SelectedItem as EnumWrapper4DataSource).ValueMember;
 			System.Collections.IList source = null;
 			if (id != -1)
-				source = dbConn.getSingleRow_Raw("SELECT IFNULL(b.aBezeichnungEinzahl, '-?-'), IFNULL(b.aBezeichnungMehrzahl, '-?-')\r\n\t\t\t\t\t\t\t\t\t\t\t\t\tFROM land l\r\n\t\t\t\t\t\t\t\t\t\t\t\t\tLEFT JOIN bundeslandbezeichnung b ON l.BundeslandBezeichnungID=b.BundeslandBezeichnungID\r\n\t\t\t\t\t\t\t\t\t\t\t\t\tWHERE LandID=17");
+				source = dbConn.getSingleRow_Raw("SELECT IFNULL(b.aBezeichnungEinzahl, '-?-'), IFNULL(b.aBezeichnungMehrzahl, '-?-')\r\n\t\t\t\t\t\t\t\t\t\t\t\t\tFROM land l\r\n\t\t\t\t\t\t\t\t\t\t\t\t\tLEFT JOIN bundeslandbezeichnung b ON l.BundeslandBezeichnungID=b.BundeslandBezeichnungID\r\n\t\t\t\t\t\t\t\t\t\t\t\t\tWHERE LandID=?", new Parameter("LandID", id));
 			if (id != -1 && source != null && source.Count > 0)
 			{
 				// The label text is captured before the state list is reloaded and written back as
