@@ -113,25 +113,26 @@ public class BankverbSuchDialog : MdiToolbarForm
 
         if (Bankverbindung != null)
         {
-            using (var dlg = new BankverbindungEintragFormular(Bankverbindung, mandantenverbindung))
+            var bearbeitet = bankverbindung;
+            using (var dlg = new BankverbindungEintragFormular(bearbeitet, mandantenverbindung))
             {
                 if (dlg.ShowDialog(this) == DialogResult.OK)
                 {
                     // Reloading rebuilds every row and selects the default entry. The edited
                     // account is then selected again by its tag, if it is still listed.
                     bankverbSuchPanel1.LadenListView(bankverbindungen);
-                    var item = bankverbSuchPanel1.lvBankverb1.FindByTag(Bankverbindung);
+                    var item = bankverbSuchPanel1.lvBankverb1.FindByTag(bearbeitet);
                     if (item != null)
                         item.Selected = true;
 
                     UpdateButtons();
                     // History is written only after OK and only when a bank is set, because the
                     // bank name is the text that gets logged.
-                    if (geschäftspartnerHistory != null && bankverbindung.Bank != null)
+                    if (geschäftspartnerHistory != null && bearbeitet.Bank != null)
                     {
                         geschäftspartnerHistory.LogPositionGeändert(
                             Sprachtools.Translate("Bankverbindung"),
-                            bankverbindung.Bank.Name, true);
+                            bearbeitet.Bank.Name, true);
                     }
                 }
             }
@@ -354,7 +355,11 @@ public class BankverbSuchDialog : MdiToolbarForm
         // Saving happens only after the default check has passed and only for OK.
         if (DialogResult.OK == this.DialogResult)
         {
-            Speichern();
+            if (!Speichern())
+            {
+                e.Cancel = true;
+                return;
+            }
         }
 
         base.OnClosing(e);
