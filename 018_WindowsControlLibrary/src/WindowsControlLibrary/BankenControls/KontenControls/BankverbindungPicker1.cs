@@ -476,7 +476,7 @@ namespace WindowsControlLibrary.BankenControls.KontenControls
                             _Bankverbindung.IBANverifiziertOP = !zbBestätigen.Enabled;
                             _Bankverbindung.Kontonummer = tbKontoNr.Text;
                             _Bankverbindung.Bank = ucBLZ.Bank;
-                            _Bankverbindung.IBAN = tbIBAN.Text;
+                            _Bankverbindung.IBAN = tbIBAN.Text.Replace(" ", "");
                             _Bankverbindung.SWIFT = tbSWIFT.Text;
                             _Bankverbindung.Standard = standardverbindungenanzeigen;
                             OnAuswahlGeändert();
