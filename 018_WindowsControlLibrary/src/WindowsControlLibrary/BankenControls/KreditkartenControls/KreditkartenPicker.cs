@@ -45,7 +45,7 @@ namespace WindowsControlLibrary.BankenControls.KreditkartenControls
 			if (User.Current == null)
 				return;
 			this.user = User.Current;
-			this.kreditkarten = Kreditkarten;
+			this.Kreditkarten = Kreditkarten;
 		}
 
 		/// <summary>
