@@ -139,7 +139,7 @@ public class BasePicker : ZephirUserControl, IZephirControl, IProtectableControl
             if (value)
             {
                 BezeichnungVisible     = true;
-                tbNummer.Visible       = false;
+                (allowAlpha ? (Control)tbNummer : tbCode).Visible = false;
                 buSuchen.Dock         = DockStyle.Right;
                 tbBezeichnung.Dock    = DockStyle.Fill;
                 tbBezeichnung.Protected = true;
@@ -248,7 +248,7 @@ public class BasePicker : ZephirUserControl, IZephirControl, IProtectableControl
 
     public void SetzeAnzeigeBezeichnung(string bezeichnung)
     {
-        tbNummer.Text          = "";
+        (allowAlpha ? (Control)tbNummer : tbCode).Text = "";
         tbBezeichnung.Text = bezeichnung ?? string.Empty;
     }
 
@@ -287,7 +287,7 @@ public class BasePicker : ZephirUserControl, IZephirControl, IProtectableControl
             catch (NullReferenceException ex)
             {
                 error.SetError(this, ex.Message);
-                tbNummer.Text = "";
+                (allowAlpha ? (Control)tbNummer : tbCode).Text = "";
             }
 
             error.SetError(this, "");
