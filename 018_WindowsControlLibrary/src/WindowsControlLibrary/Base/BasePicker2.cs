@@ -144,9 +144,14 @@ namespace WindowsControlLibrary.Base {
                     this.buSuchen.Dock = System.Windows.Forms.DockStyle.Right;
                     this.tbBezeichnung.Dock = System.Windows.Forms.DockStyle.Fill;
                     this.tbBezeichnung.Protected = true;
-                    // This dereferences tbNummer, which is null when the picker was built with
-                    // AllowAlpha false.
-                    this.tbNummer.Visible = false;
+                    // Hides whichever entry box exists; tbNummer is null when the picker was built
+                    // with AllowAlpha false.
+                    if(this.tbNummer != null) {
+                        this.tbNummer.Visible = false;
+                    }
+                    else {
+                        this.tbCode.Visible = false;
+                    }
                 }
             }
         }
@@ -353,10 +358,9 @@ namespace WindowsControlLibrary.Base {
 
             this.isValidating = true;
             System.ComponentModel.CancelEventArgs e = new System.ComponentModel.CancelEventArgs();
-            // base.OnValidating is called directly, so this picker's own OnValidating override is
-            // not run. Only handlers attached to the Validating event see the event, and the
-            // result is true unless one of them sets Cancel.
-            base.OnValidating(e);
+            // This picker's own OnValidating override is run, which also raises the Validating
+            // event. The result is true unless the validation or a handler sets Cancel.
+            this.OnValidating(e);
             this.isValidating = false;
             return !e.Cancel;
         }
