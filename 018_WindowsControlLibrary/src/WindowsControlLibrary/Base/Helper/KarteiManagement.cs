@@ -54,6 +54,7 @@ namespace WindowsControlLibrary.Base.Helper
             }
             catch (Exception ex)
             {
+                dbConn.Rollback();
                 Daten.VerweisManager.SendeNachricht(Sprachtools.Translate("Kartei konnte nicht gelöscht werden: {0}", ex.Message));
             }
         }
