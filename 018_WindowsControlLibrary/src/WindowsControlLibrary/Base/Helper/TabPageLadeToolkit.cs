@@ -73,7 +73,7 @@ namespace WindowsControlLibrary.Base.Helper
 
         public void SichtbareTabpageAnzeigen()
         {
-            if (this.tc != null)
+            if (this.tc != null && this.tc.SelectedTab != null)
             {
                 // SelectedTab is null when there are no pages, and TryGetValue throws on a null
                 // key.
