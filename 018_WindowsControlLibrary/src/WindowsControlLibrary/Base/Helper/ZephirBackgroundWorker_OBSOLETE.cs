@@ -109,6 +109,12 @@ namespace WindowsControlLibrary.Base.Helper
 			this.asyncOp = (AsyncOperation)ZephirBackgroundWorker_OBSOLETE.fi_asyncOperation.GetValue(this);
 		}
 
+        protected override void OnDoWork(DoWorkEventArgs e)
+		{
+			this.InitAsyncOp();
+			base.OnDoWork(e);
+		}
+
         public void PerformStep()
 		{
 			this.Sleep();
