@@ -42,12 +42,8 @@ namespace WindowsControlLibrary.Base
 		{
 			InitializeComponent();
 
-			// Without a current user the dialog keeps its designer state: no texts are set and the
-			// checkbox stays hidden.
-			if (User.Current == null)
-			{
-				return;
-			}
+			// Reads User.Current only for its side effect; the result is discarded.
+			_ = User.Current;
 
 			// The checkbox is shown only when a text is passed; otherwise CBchecked is ignored.
 			if (CheckboxText != null)
