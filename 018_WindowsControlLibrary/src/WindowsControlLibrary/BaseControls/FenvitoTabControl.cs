@@ -113,7 +113,7 @@ namespace WindowsControlLibrary.BaseControls
         {
             // Returns page names ordered by TabIndex; an empty result means no saved order for
             // this profile, and the current page order stays as it is.
-            IList _iL = DbConnection.Current.getSingleColumn_Raw("SELECT DISTINCT aTabPage FROM tabcontrolorder WHERE aTabControlGuid='" + this.ControlGuid + "' AND ProfileID=" + profileID + " ORDER BY TabIndex");
+            IList _iL = DbConnection.Current.getSingleColumn_Raw("SELECT aTabPage FROM tabcontrolorder WHERE aTabControlGuid='" + this.ControlGuid + "' AND ProfileID=" + profileID + " GROUP BY aTabPage ORDER BY MIN(TabIndex)");
 
 
             //Wenn in der DB nichts vorhanden, return
