@@ -192,7 +192,7 @@ public class BaseColorListView : ListView
             }
             else
             {
-                e.SubItem.ForeColor = isProtected ? ZephirColors.ProtectedFontColor : ZephirColors.DefaultFontColor;
+                e.SubItem.ForeColor = e.Item.Selected ? Color.White : isProtected ? ZephirColors.ProtectedFontColor : ZephirColors.DefaultFontColor;
             }
         }
         else
