@@ -272,8 +272,9 @@ namespace WindowsControlLibrary.BaseControls.ListViewControl
                 if (User.Current != null && value && !contextMenu.MenuItems.Contains(miDrucken))
                 {
                     contextMenu.MenuItems.Add(miDrucken);
-                    miDrucken.Visible = value;
                 }
+
+                if (miDrucken != null) miDrucken.Visible = value;
             }
         }
 
@@ -4070,7 +4071,7 @@ namespace WindowsControlLibrary.BaseControls.ListViewControl
                     if (ascend)
                         return string.Compare(Tag1 as string, Tag2 as string);
                     else
-                        string.Compare(Tag2 as string, Tag1 as string);
+                        return string.Compare(Tag2 as string, Tag1 as string);
                 }
 
                 return 0;
