@@ -202,8 +202,8 @@ public class ListViewColumnEditor : Form
             return;
         if (((ColumnInfo)lbSpalten.SelectedItems[0]).geschützt)
         {
-            // Required columns are forced to unchecked and get neither button.
-            e.NewValue = CheckState.Unchecked;
+            // Required columns are forced to checked and get neither button.
+            e.NewValue = CheckState.Checked;
             buAusblenden.Visible = false;
             buEinblenden.Visible = false;
         }
