@@ -442,7 +442,7 @@ namespace WindowsControlLibrary.BaseControls.ListViewControl
 
             // Indexes past the current row count, for example after rows were removed since the
             // last search, restart the search at the top.
-            if (sIndex > connectedListView.Items.Count || pIndex > connectedListView.Items.Count)
+            if (sIndex > connectedListView.Items.Count || pIndex >= connectedListView.Items.Count)
             {
                 pIndex = -1;
                 sIndex = 0;
@@ -539,7 +539,7 @@ namespace WindowsControlLibrary.BaseControls.ListViewControl
                             pIndex = sIndex;
                         }
 
-                        if (sIndex <= connectedListView.Items.Count)
+                        if (sIndex < connectedListView.Items.Count)
                         {
                             deselectPreviousZeile(sIndex);
 
@@ -603,7 +603,7 @@ namespace WindowsControlLibrary.BaseControls.ListViewControl
                 return;
             }
 
-            if (sIndex > connectedListView.Items.Count || pIndex > connectedListView.Items.Count)
+            if (sIndex > connectedListView.Items.Count || pIndex >= connectedListView.Items.Count)
             {
                 pIndex = -1;
                 sIndex = 0;
@@ -673,7 +673,7 @@ namespace WindowsControlLibrary.BaseControls.ListViewControl
                                 pIndex = sIndex;
                             }
 
-                            if (sIndex <= connectedListView.Items.Count)
+                            if (sIndex < connectedListView.Items.Count)
                             {
                                 deselectPreviousZeile(sIndex);
 
