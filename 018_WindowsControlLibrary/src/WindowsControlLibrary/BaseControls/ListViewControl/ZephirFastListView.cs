@@ -189,8 +189,9 @@ namespace WindowsControlLibrary.BaseControls.ListViewControl
                 //
                 // 1) Schnellster Weg: Suche ueber IndexTabelle
                 //
-                if (DatensatzID.HasValue && DatensatzToolkit.IsValidID(DatensatzID))
-                    LV.IndexTabelle.TryGetValue(DatensatzID, out virtuellerIndex);
+                if (DatensatzID.HasValue && DatensatzToolkit.IsValidID(DatensatzID) &&
+                    !LV.IndexTabelle.TryGetValue(DatensatzID, out virtuellerIndex))
+                    virtuellerIndex = -1;
 
                 //
                 // 2) Fallback: ueber Index
@@ -644,9 +645,9 @@ namespace WindowsControlLibrary.BaseControls.ListViewControl
                 }
 
                 InitialisiereNeuItem();
-                // The index table is not rebuilt here; if the size did not change, IndexTabelle
-                // stays as Empty left it until a later synchronisation.
-                SynchronisiereZustand(false, false);
+                // The index table is rebuilt here, since InitialisiereNeuItem has already set the
+                // list size.
+                SynchronisiereZustand(false);
             }
             finally
             {
@@ -739,9 +740,9 @@ namespace WindowsControlLibrary.BaseControls.ListViewControl
             if (SelectedIndices.Count == 0)
                 return -1;
 
-            // The selected list index is used as a virtual index without the new-entry shift.
+            // The selected list index is returned as a list index, including the new-entry row.
             Int32 index = SelectedIndices[0];
-            if (index < 0 || index >= VirtuelleItems.Count)
+            if (index < 0 || index >= VirtuelleItems.Count + (HatNeuItem ? 1 : 0))
                 return -1;
 
             return index;
@@ -850,7 +851,7 @@ namespace WindowsControlLibrary.BaseControls.ListViewControl
             SelectedIndices.Clear();
             for (int i = 0; i < VirtuelleItems.Count; i++)
                 if (selektiert.Contains(VirtuelleItems[i].Datensatz))
-                    SelectedIndices.Add(i);
+                    SelectedIndices.Add(i + (HatNeuItem ? 1 : 0));
 
             if (SelectedIndices.Count > 0)
                 EnsureVisible(SelectedIndices[0]);
