@@ -328,6 +328,8 @@ namespace WindowsControlLibrary.BaseControls
         private void tsmiCopy_Click( object sender, EventArgs e )
         {
             // Copies the whole text; no selection is possible in this box.
+            if( String.IsNullOrEmpty( Text ) )
+                return;
             System.Windows.Forms.Clipboard.SetText( Text );
         } 
         #endregion
