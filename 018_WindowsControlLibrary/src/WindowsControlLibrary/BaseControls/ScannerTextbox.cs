@@ -201,7 +201,7 @@ namespace WindowsControlLibrary.BaseControls
             ztbScanner.Text = "";
             ztbScanner.Select();
             ztbScanner.Focus();
-            ztbScanner.BackColor = SystemColors.Window;
+            SetScanComplete(false);
             if (Clear != null)
                 Clear(this, e);
             // Focus is returned to the inner box so the next scan goes straight into it.
