@@ -90,6 +90,7 @@ namespace WindowsControlLibrary.BaseControls
 
 		public void InitItems<T>(List<KeyValuePair<T, string>> Items)
 		{
+			lastItemCheckEventArgs = null;
 			base.DataSource = Items;
 			base.ValueMember = "Key";
 			base.DisplayMember = "Value";
