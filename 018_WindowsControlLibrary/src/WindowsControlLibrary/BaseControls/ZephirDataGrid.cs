@@ -218,7 +218,7 @@ namespace WindowsControlLibrary.BaseControls
             // The last column gets whatever space is left. For example, a client width of 404
             // gives 400 usable pixels; with hidden row headers and the first columns summing to
             // 300, the last column becomes 100 wide. If the others already fill the width, the
-            // last column keeps its width. With zero columns, indexing gridwidth - 1 fails.
+            // last column keeps its width. With zero columns nothing is changed.
             int mycw = ClientSize.Width - 4;
             int tw = TableStyles[GetCurrentTableStyle()].RowHeadersVisible ? TableStyles[GetCurrentTableStyle()].RowHeaderWidth : 0;
 
@@ -227,7 +227,7 @@ namespace WindowsControlLibrary.BaseControls
                 tw += TableStyles[GetCurrentTableStyle()].GridColumnStyles[i].Width;
             }
 
-            if (tw < mycw)
+            if (gridwidth > 0 && tw < mycw)
                 TableStyles[GetCurrentTableStyle()].GridColumnStyles[gridwidth - 1].Width = mycw - tw;
 
             for (int c = 0; c < TableStyles[GetCurrentTableStyle()].GridColumnStyles.Count; c++)
@@ -384,12 +384,6 @@ namespace WindowsControlLibrary.BaseControls
 
 
             // -------------------------------------------------
-            // Änderungen in der Tabelle annehmen
-            if (Table != null)
-                Table.AcceptChanges();
-
-
-            // -------------------------------------------------
             CancelEventArgs mE = new CancelEventArgs();
             // Raises the normal Validating event so subscribers can veto by setting Cancel.
             OnValidating(mE);
@@ -398,7 +392,15 @@ namespace WindowsControlLibrary.BaseControls
             if (Table != null && Table.HasErrors)
                 return false;
 
-            return !mE.Cancel;
+            if (mE.Cancel)
+                return false;
+
+            // -------------------------------------------------
+            // Änderungen in der Tabelle annehmen
+            if (Table != null)
+                Table.AcceptChanges();
+
+            return true;
         }
 
         #endregion
