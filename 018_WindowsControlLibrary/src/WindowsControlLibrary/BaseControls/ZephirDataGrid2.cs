@@ -113,7 +113,7 @@ namespace WindowsControlLibrary.BaseControls
 
                 // Same calculation as in ZephirDataGrid: the last column takes the client width
                 // minus 4, minus the row header and the other columns, and only grows into free
-                // space. A style with no columns would index -1.
+                // space. A style with no columns is left as it is.
                 int mycw = ClientSize.Width - 4;
                 int tw = TableStyles[GetCurrentTableStyle()].RowHeadersVisible ? TableStyles[GetCurrentTableStyle()].RowHeaderWidth : 0;
 
@@ -122,7 +122,7 @@ namespace WindowsControlLibrary.BaseControls
                     tw += TableStyles[GetCurrentTableStyle()].GridColumnStyles[i].Width;
                 }
 
-                if (tw < mycw)
+                if (gridwidth > 0 && tw < mycw)
                     TableStyles[GetCurrentTableStyle()].GridColumnStyles[gridwidth - 1].Width = mycw - tw;
             }
         }
