@@ -160,7 +160,7 @@ namespace WindowsControlLibrary.BaseControls
 
                 if (this.DataSetChange != null)
                 {
-                    DataSetChange(this, new ZephirDataGrid3DataSetChageEventArgs(dataSet, value));
+                    DataSetChange(this, new ZephirDataGrid3DataSetChageEventArgs(value, n));
                 }
             }
         }
@@ -899,10 +899,9 @@ namespace WindowsControlLibrary.BaseControls
 							{
 								List<Control> list = new List<Control>(this.Controls.OfType<Control>());
 								this.zdg3cc.Focus(sender, new EventArgs());
-								// The target column is the row's item count minus one, plus the
-								// scroll bar offset. For example, with 5 items and 2 scroll bars
-								// this gives column 6.
-								this.CurrentDataGrid3Cell = new DataGridCell(base.CurrentCell.RowNumber - 1, base.CurrentRow.ItemArray.Length - 1 + this.GetFirstCellIndex(list));
+								// The target column is the row's item count minus one. For
+								// example, with 5 items this gives column 4.
+								this.CurrentDataGrid3Cell = new DataGridCell(base.CurrentCell.RowNumber - 1, base.CurrentRow.ItemArray.Length - 1);
 							}
 							else
 							{
@@ -1091,8 +1090,8 @@ namespace WindowsControlLibrary.BaseControls
                     if (LastRowIndex != -1)
                     {
                         LeaveEditMode(new Point(base.CurrentCell.ColumnNumber, base.CurrentCell.RowNumber), base.CurrentRow.ItemArray[base.CurrentCell.ColumnNumber]);
-                        LastRowIndex = base.CurrentRowIndex;
                     }
+                    LastRowIndex = base.CurrentRowIndex;
                 }
                 else
                 {
@@ -1281,7 +1280,7 @@ namespace WindowsControlLibrary.BaseControls
                 }
                 else
                 {
-                    this.CurrentDataGrid3Cell = new DataGridCell(base.CurrentCell.RowNumber - 1, base.CurrentCell.ColumnNumber);
+                    this.CurrentDataGrid3Cell = new DataGridCell(base.CurrentCell.RowNumber, base.CurrentCell.ColumnNumber);
                     this.Select(base.CurrentCell.RowNumber);
                 }
                 this.sel = MSelect.up;
