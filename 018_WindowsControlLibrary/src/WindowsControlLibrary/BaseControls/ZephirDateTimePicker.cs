@@ -345,8 +345,8 @@ namespace WindowsControlLibrary.BaseControls
 				// "ddMMyyyy" for "10102022", then with a two-digit year, e.g. "101022", and
 				// finally a culture parse, which throws on failure and sets the error.
 				DateTime neueZeit = DateTime.TryParseExact(Value, this.format, null, System.Globalization.DateTimeStyles.None, out result) ? result :
-													DateTime.TryParseExact(Value, new string(format.Except(Block.Trennzeichen).ToArray()), null, System.Globalization.DateTimeStyles.None, out result) ? result :
-													DateTime.TryParseExact(Value, new string(format.Replace("yyyy", "yy").Except(Block.Trennzeichen).ToArray()), null, System.Globalization.DateTimeStyles.None, out result) ? result :
+													DateTime.TryParseExact(Value, new string(format.Where(c => !Block.Trennzeichen.Contains(c)).ToArray()), null, System.Globalization.DateTimeStyles.None, out result) ? result :
+													DateTime.TryParseExact(Value, new string(format.Replace("yyyy", "yy").Where(c => !Block.Trennzeichen.Contains(c)).ToArray()), null, System.Globalization.DateTimeStyles.None, out result) ? result :
 													DateTime.Parse(Value, Thread.CurrentThread.CurrentCulture);
 
 				return this.SetSelectedValue(neueZeit.Add(hilfszeit), true, true);
