@@ -119,7 +119,7 @@ namespace WindowsControlLibrary.BaseControls
 			List <Control>sichtbareListe = new List<Control>();
 			int maxY,minY,maxX;
 			maxY=this.Location.Y;
-			minY=this.Height;
+			minY=this.Location.Y+this.Height;
 
 			//laufendesFilterControl auszählen
 			foreach(Control dc in this.Parent.Controls)
@@ -172,7 +172,7 @@ namespace WindowsControlLibrary.BaseControls
 			List <Control>sichtbareListe = new List<Control>();
 			int maxY,minY,maxX;
 			maxY=this.Location.Y;
-			minY=this.Height;
+			minY=this.Location.Y+this.Height;
 			//laufendesFilterControl auszählen
 			foreach(Control dc in this.Parent.Controls)
 			{
