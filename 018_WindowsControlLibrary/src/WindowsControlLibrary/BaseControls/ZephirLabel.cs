@@ -198,7 +198,7 @@ namespace WindowsControlLibrary.BaseControls
 				IDataObject ido = Clipboard.GetDataObject();
 				daobj = null;
 				string ss;
-				if (ido.GetDataPresent(DataFormats.Text, true) == true)
+				if (ido != null && ido.GetDataPresent(DataFormats.Text, true) == true)
 				{
 					if (daobj == null)
 					{
@@ -213,7 +213,7 @@ namespace WindowsControlLibrary.BaseControls
 						}
 					}
 				}
-				if (ido.GetDataPresent(DataFormats.UnicodeText, true) == true)
+				if (ido != null && ido.GetDataPresent(DataFormats.UnicodeText, true) == true)
 				{
 					if (daobj == null)
 					{
@@ -228,7 +228,7 @@ namespace WindowsControlLibrary.BaseControls
 						}
 					}
 				}
-				if (ido.GetDataPresent(DataFormats.Rtf, true) == true)
+				if (ido != null && ido.GetDataPresent(DataFormats.Rtf, true) == true)
 				{
 					if (daobj == null)
 					{
