@@ -162,6 +162,11 @@ namespace WindowsControlLibrary.BaseControls
             g.DrawLine( p, PunktDreieckA, PunktDreieckB );
             g.DrawLine( p, PunktDreieckA, PunktDreieckC );
             g.DrawLine( p, PunktDreieckB, PunktDreieckC );
+            p.Dispose();
+            gb.Dispose();
+            pgb.Dispose();
+            path.Dispose();
+            g.Dispose();
         }
         #endregion
 
@@ -311,7 +316,7 @@ namespace WindowsControlLibrary.BaseControls
                 // event from collapsing the list straight away.
                 selektion = false;
                 this.SelectedItem = selektierterEintrag;
-                selektion = false;
+                selektion = true;
             }
         }
         #endregion
