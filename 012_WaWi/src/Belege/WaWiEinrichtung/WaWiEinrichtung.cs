@@ -796,9 +796,10 @@ namespace WaWi.Belege.WaWiEinrichtung
 				CITec = reader.GetString("UBLXMLCITec");
 				ERechnungFormularID = reader.GetNullsafeInt("ERechnungFormularID", 0);
 			}
-			// The lock helper and the print-settings table are recreated on every load. This
+			// The lock helper is kept; the print-settings table is recreated on every load. This
 			// discards any unsaved changes to print settings.
-			rowVersionInfo = CreateRowVersionInfo();
+			if(rowVersionInfo == null)
+				rowVersionInfo = CreateRowVersionInfo();
 			dtBelegDruckeinstellungen = new ZephirDataTable(dbConn, "belegdruckeinstellungen", "SELECT * FROM belegdruckeinstellungen", null, "DruckAnsichtsOptionenID");
 		}
 
