@@ -788,10 +788,7 @@ namespace Logik.Basis.Dms.ecoDMS
             try
             {
                 byte[] thumbnailBytes = await GetBytesAsync($"thumbnail/{DokID}/page/{Seite}/height/{Höhe}");
-                using (System.IO.MemoryStream stream = new System.IO.MemoryStream(thumbnailBytes, 0, thumbnailBytes.Length))
-                {
-                    return System.Drawing.Image.FromStream(stream);
-                }
+                return System.Drawing.Image.FromStream(new System.IO.MemoryStream(thumbnailBytes, 0, thumbnailBytes.Length));
             }
             catch (Exception)
             {
@@ -801,10 +798,7 @@ namespace Logik.Basis.Dms.ecoDMS
                     // also fails, null is returned instead of an exception.
                     Höhe = Höhe - 1;
                     byte[] thumbnailBytes = await GetBytesAsync($"thumbnail/{DokID}/page/{Seite}/height/{Höhe}");
-                    using (System.IO.MemoryStream stream = new System.IO.MemoryStream(thumbnailBytes, 0, thumbnailBytes.Length))
-                    {
-                        return System.Drawing.Image.FromStream(stream);
-                    }
+                    return System.Drawing.Image.FromStream(new System.IO.MemoryStream(thumbnailBytes, 0, thumbnailBytes.Length));
                 }
                 catch (Exception)
                 {
