@@ -771,10 +771,10 @@ namespace WindowsControlLibrary.SpecialControls.Einheiten
                         }
                         else
                         {
-                            // Below the standard unit, the value is multiplied by the product of
-                            // the two factors.
-                            umrechnungswert = eN.Faktor * eO.Faktor;
-                            wert = wert * umrechnungswert;
+                            // Below the standard unit, the value is divided by the ratio of the
+                            // two factors as well.
+                            umrechnungswert = eN.Faktor / eO.Faktor;
+                            wert = wert / umrechnungswert;
 
                         }
                         WertEinheit = new WertEinheit(wert, eN);
