@@ -318,6 +318,8 @@ namespace WindowsControlLibrary.BaseControls
         /// <param name="e">Any event information passed back from the event.</param>
         private void tsmiCopy_Click( object sender, EventArgs e )
         {
+            if( String.IsNullOrEmpty( Text ) )
+                return;
             System.Windows.Forms.Clipboard.SetText( Text );
         }
         #endregion
