@@ -25,7 +25,7 @@ namespace Shopware_6.Data.Singular
         #endregion
 
         #region Properties
-        [JsonProperty("nameRange")]
+        [JsonProperty("numberRange")]
         public ShopwareNummernkreis Nummernkreis;
         [JsonProperty("numberRangeId")]
         [JsonConverter(typeof(CompressedGuidConverter))]
