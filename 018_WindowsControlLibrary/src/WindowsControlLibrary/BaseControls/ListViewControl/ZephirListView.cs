@@ -231,8 +231,8 @@ namespace WindowsControlLibrary.BaseControls.ListViewControl
                 if (User.Current != null && value && !this.contextMenu.MenuItems.Contains(this.miDrucken))
                 {
                     this.contextMenu.MenuItems.Add(this.miDrucken);
-                    this.miDrucken.Visible = value;
                 }
+                if (this.miDrucken != null) this.miDrucken.Visible = value;
             }
         }
 
