@@ -85,12 +85,20 @@ namespace Shopware_6.Data.Plural
                 using Task<System.Net.Http.HttpResponseMessage> task = httpClient.HttpClient.SendAsync(request);
 
                 // Blocks the calling thread until the response arrives.
-                task.Wait();
+                try
+                {
+                    task.Wait();
+                }
+                catch
+                {
+                    HttpHelper.ReturnHttpClientWrapperJson(httpClient);
+                    throw;
+                }
 
                 System.Net.Http.HttpResponseMessage result = task.Result;
 
-                // The wrapper is only handed back when the send succeeds; if Wait throws, the call
-                // jumps to catch first.
+                // The wrapper is handed back once the response arrives; a failed send hands it
+                // back above.
                 HttpHelper.ReturnHttpClientWrapperJson(httpClient);
 
                 // On a failed status the body is decoded for the message, then
