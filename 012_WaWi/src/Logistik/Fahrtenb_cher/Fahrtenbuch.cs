@@ -358,9 +358,9 @@ namespace Logistik.Fahrtenbücher
 				routenID = value;
 				// A route already loaded for another ID is reloaded so Route matches RoutenID; if
 				// none was loaded yet, the getter loads it lazily.
-				if (route != null && routenID.IsValidID() && route.ID != routenID)
+				if (route != null && route.ID != routenID)
 				{
-					route = new(user, routenID);
+					route = routenID.IsValidID() ? new(user, routenID) : null;
 				}
 			}
 		}
