@@ -111,7 +111,7 @@ namespace WaWi.Pakete
                 // The first position with a non-empty VDA plant supplies all customer header data.
                 // If no position has one, these fields stay empty and the recipient falls back to
                 // SendungKundeBez.
-                if (Sendungsposition.Lieferschein.VDAwerk != "")
+                if (Sendungsposition.Lieferschein != null && Sendungsposition.Lieferschein.VDAwerk != "")
                 {
                     KVDAwerk = Sendungsposition.Lieferschein.VDAwerk;
                     KVDAabladestelle = Sendungsposition.Lieferschein.VDAabladestelle;
