@@ -439,3 +439,34 @@ CREATE TABLE IF NOT EXISTS `vda4905artikelzuordnung` (
   PRIMARY KEY (`variantenID`, `kundenID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `VDA4905artikelzuordnung` AS SELECT * FROM `vda4905artikelzuordnung`', 'DO 0');
+
+-- VDA-Kunden- und Lieferantennummern, unter denen der führende Kunde einer VDA-Gruppe geführt wird (Pakete/VDAhelper.cs)
+CREATE TABLE IF NOT EXISTS `vda4905gpzuordnung` (
+  `kundeID` INT NOT NULL,
+  `kundennr` VARCHAR(255) NOT NULL DEFAULT '',
+  `lieferantennr` VARCHAR(255) NOT NULL DEFAULT '',
+  KEY (`kundeID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `VDA4905gpzuordnung` AS SELECT * FROM `vda4905gpzuordnung`', 'DO 0');
+
+-- VDA-4905-Übertragungsnummer je führendem Kunden (Pakete/VDAhelper.cs)
+CREATE TABLE IF NOT EXISTS `vda4905uenummer` (
+  `kundeID` INT NOT NULL,
+  `uenummer` INT NOT NULL DEFAULT 0,
+  PRIMARY KEY (`kundeID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- VDA-4913-Sendungsnummer je führendem Kunden und Jahr (Pakete/VDAhelper.cs, Verladung.cs)
+CREATE TABLE IF NOT EXISTS `vda4913snum` (
+  `kundeID` INT NOT NULL,
+  `jahr` INT NOT NULL,
+  `sendung` INT NOT NULL DEFAULT 0,
+  PRIMARY KEY (`kundeID`, `jahr`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- VDA-4913-Übertragungsnummer je führendem Kunden (Pakete/VDAhelper.cs)
+CREATE TABLE IF NOT EXISTS `vda4913uenum` (
+  `kundeID` INT NOT NULL,
+  `uenum` INT NOT NULL DEFAULT 0,
+  PRIMARY KEY (`kundeID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
