@@ -108,5 +108,102 @@ namespace Tests.Dienste
             var ex = Assert.Throws<System.Reflection.TargetInvocationException>(() => anmelden.Invoke(null, new object[] { new TAPI3Lib.ITAddress[] { new Leitung() } }));
             Assert.Equal("Stand-in: kein TAPI-Dienst vorhanden.", ex.InnerException.Message);
         }
+
+        [Fact]
+        public void REST_Post_wiederholt_mit_vollem_Inhalt_und_behaelt_Wiederholungen_nach_Abbruch()
+        {
+            // Ein Server, der die erste Verbindung sofort schließt und danach den empfangenen Inhalt zurückgibt.
+            var tcp = new TcpListener(IPAddress.Loopback, 0);
+            tcp.Start();
+            int versuche = 0;
+            var annahme = new Thread(() =>
+            {
+                try
+                {
+                    while (true)
+                    {
+                        using var c = tcp.AcceptTcpClient();
+                        if (Interlocked.Increment(ref versuche) == 1) continue;
+                        var s = c.GetStream();
+                        var kopf = new System.Text.StringBuilder();
+                        while (!kopf.ToString().EndsWith("\r\n\r\n")) { int b = s.ReadByte(); if (b < 0) break; kopf.Append((char)b); }
+                        var zeile = kopf.ToString().Split(new[] { "\r\n" }, StringSplitOptions.None).FirstOrDefault(z => z.StartsWith("Content-Length:", StringComparison.OrdinalIgnoreCase));
+                        var inhalt = new byte[zeile == null ? 0 : int.Parse(zeile.Substring(15).Trim())];
+                        for (int n = 0; n < inhalt.Length;) { int r = s.Read(inhalt, n, inhalt.Length - n); if (r <= 0) break; n += r; }
+                        var antwort = System.Text.Encoding.ASCII.GetBytes($"HTTP/1.1 200 OK\r\nContent-Type: application/json\r\nContent-Length: {inhalt.Length}\r\nConnection: close\r\n\r\n");
+                        s.Write(antwort, 0, antwort.Length);
+                        s.Write(inhalt, 0, inhalt.Length);
+                    }
+                }
+                catch (SocketException) { }
+                catch (ObjectDisposedException) { }
+            }) { IsBackground = true };
+            annahme.Start();
+            try
+            {
+                string url = $"http://127.0.0.1:{((IPEndPoint)tcp.LocalEndpoint).Port}/api/upload";
+                var client = new RestClient(new RetryPolicy(TimeSpan.FromMilliseconds(10)), new CircuitBreaker(TimeSpan.FromMinutes(1)));
+                // die Wiederholung nach dem ersten Verbindungsabbruch sendet den vollen Inhalt
+                Assert.Equal("{\"Artikel\":\"Schraube M8\",\"Menge\":250}", client.PostObjektAlsJson(url, new Lieferung { Artikel = "Schraube M8", Menge = 250 }));
+
+                // ein abgebrochenes Senden nimmt späteren Aufrufen ihre Wiederholungen nicht
+                Assert.ThrowsAny<OperationCanceledException>(() => client.Post(url, new StringContent("{}"), new CancellationToken(true)));
+                tcp.Stop();
+                var fehler = new TcpListener(IPAddress.Loopback, 0);
+                fehler.Start();
+                int fehlversuche = 0;
+                new Thread(() => { try { while (true) { var c = fehler.AcceptTcpClient(); Interlocked.Increment(ref fehlversuche); c.Close(); } } catch (SocketException) { } }) { IsBackground = true }.Start();
+                try
+                {
+                    Assert.Throws<CircuitBreakerOpenException>(() => client.GetString($"http://127.0.0.1:{((IPEndPoint)fehler.LocalEndpoint).Port}/api/status"));
+                    Assert.Equal(9, fehlversuche);
+                }
+                finally { fehler.Stop(); }
+            }
+            finally { tcp.Stop(); }
+        }
+
+        [Fact]
+        public void Warteschlange_stellt_rasch_folgende_Nachrichten_alle_zu()
+        {
+            var queue = new ConcurrentMessageQueue.ConcurrentSingleMessageQueue<string>();
+            var server = new ConcurrentMessageQueue.ConcurrentSingleMessageQueueServer(queue);
+            var client = new ConcurrentMessageQueue.ConcurrentSingleMessageQueueClient(queue);
+            server.Run();
+            client.Run();
+            try
+            {
+                var gesendet = Enumerable.Range(1, 12).Select(i => "Buchung " + i).ToArray();
+                foreach (var text in gesendet)
+                    client.PushText(text);
+                // erst lesen, wenn der Server alles angenommen hat
+                SpinWait.SpinUntil(() => server.QueueTxt.Count == gesendet.Length, 5000);
+                Assert.Equal(gesendet, server.QueueTxt.ToArray());
+                foreach (var _ in gesendet)
+                    Assert.True(server.QueueSema.Wait(5000));
+            }
+            finally { queue.Clear(); }
+        }
+
+        [Fact]
+        public void Excel_XML_Export_schreibt_Kommazahlen_als_Zahl()
+        {
+            var dt = new DataTable("Messwerte");
+            dt.Columns.Add("Gewicht", typeof(double));
+            dt.Rows.Add(2.5);
+            var ds = new DataSet();
+            ds.Tables.Add(dt);
+            string datei = Path.GetTempFileName();
+            try
+            {
+                ExcelExportXml.DatenexportExcelXML(ds, datei, false);
+                XNamespace ss = "urn:schemas-microsoft-com:office:spreadsheet";
+                var zelle = XDocument.Load(datei).Descendants(ss + "Row").ElementAt(1).Element(ss + "Cell");
+                Assert.Equal("Number", (string)zelle.Element(ss + "Data").Attribute(ss + "Type"));
+                Assert.Equal(2.5, double.Parse(zelle.Element(ss + "Data").Value, System.Globalization.CultureInfo.InvariantCulture));
+                Assert.StartsWith("Decimal", (string)zelle.Attribute(ss + "StyleID"));
+            }
+            finally { File.Delete(datei); }
+        }
 }
 }

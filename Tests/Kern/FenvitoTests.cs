@@ -388,5 +388,61 @@ namespace Tests.Fenvito
                 admin.LogoutEx(true);
             }
         }
+
+        // Betrag in Worten auf dem spanischen Beleg (BelegDruck.ConvertNumberToText): nach den Hundertern ein Leerzeichen
+        [Fact]
+        public void SpanischesZahlwortMitHundertern()
+        {
+            var z = new global::Daten.Converter.Math.ZahlwortConverter();
+            Assert.Equal("CIENTO VEINTITRES ", z.AsSpanischesZahlwort(123UL));
+        }
+
+        // Benutzergruppe ohne Rollenrechte anlegen (Gruppe.Add mit null): sie wird gespeichert
+        [Fact]
+        public void BenutzergruppeOhneRollenrechteWirdGespeichert()
+        {
+            User admin = m.Anmelden();
+            try
+            {
+                var gruppe = new Gruppe();
+                gruppe.QueryEditmode();
+                gruppe.Add("Ohne Rechte", "", null);
+                gruppe.Save();
+                gruppe.LeaveEditmode();
+                Assert.Equal(1L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM benutzergruppen WHERE aName='Ohne Rechte'")));
+            }
+            finally
+            {
+                admin.LogoutEx(true);
+            }
+        }
+
+        // Sachkonto zum zweiten Mal bearbeiten: der Eintrag der Mehrzeilensperre (mrl_pskontos) hält wieder das Konto
+        [Fact]
+        public void SachkontoZweitesBearbeitenSperrtWiederDasKonto()
+        {
+            int id = m.Prüfung.InsertValues_ID("sachkonto", new Parameter("Nummer", "4980"), new Parameter("SKRNummer", 3), new Parameter("Jahr", 2026),
+                new Parameter("aBezeichnung", "Sperrtest"));
+            User admin = m.Anmelden();
+            try
+            {
+                var konto = new global::FiBuModul.Sachkonto.SachKonto(id);
+                konto.QueryEditmode();
+                konto.LeaveEditmode();
+                konto.QueryEditmode();
+                try
+                {
+                    Assert.Equal(id, Convert.ToInt32(m.Prüfung.getScalar("SELECT ID1 FROM mrl_pskontos WHERE UserID=?", new Parameter("u", admin.ID))));
+                }
+                finally
+                {
+                    konto.LeaveEditmode();
+                }
+            }
+            finally
+            {
+                admin.LogoutEx(true);
+            }
+        }
     }
 }

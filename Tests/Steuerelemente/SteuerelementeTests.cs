@@ -200,6 +200,69 @@ namespace Tests.Steuerelemente
                 System.IO.Directory.Delete(basis, true);
             }
         }
+        [Fact]
+        public void HilfeChatZeigtEinenAbschnittAusNurEinerZahl()
+        {
+            // Der Hilfe-Chat streamt die Antwort in Abschnitten; ein Abschnitt "31" ist JSON, aber kein Objekt,
+            // und wird wie jeder andere Text gezeigt, statt die Antwort abzubrechen.
+            var frei = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            frei.Start();
+            int port = ((System.Net.IPEndPoint)frei.LocalEndpoint).Port;
+            frei.Stop();
+            using (var server = new System.Net.HttpListener())
+            {
+                server.Prefixes.Add("http://127.0.0.1:" + port + "/");
+                server.Start();
+                var senden = System.Threading.Tasks.Task.Run(() =>
+                {
+                    var anfrage = server.GetContext();
+                    byte[] strom = System.Text.Encoding.UTF8.GetBytes(
+                        "event: chunk\ndata: Ein Monat hat höchstens \n\nevent: chunk\ndata: 31\n\nevent: done\ndata: {}\n\n");
+                    anfrage.Response.ContentType = "text/event-stream";
+                    anfrage.Response.OutputStream.Write(strom, 0, strom.Length);
+                    anfrage.Response.Close();
+                });
+                var texte = new System.Collections.Generic.List<string>();
+                bool fertig = false;
+                using (var dienst = new Forms.Hilfe.Services.RagDienst("http://127.0.0.1:" + port, 10))
+                    dienst.FrageStreamen("Wie viele Tage hat ein Monat?", ereignis =>
+                    {
+                        if (ereignis.Typ == Forms.Hilfe.Services.Models.RagStreamEreignisTyp.Chunk) texte.Add(ereignis.Text);
+                        if (ereignis.Typ == Forms.Hilfe.Services.Models.RagStreamEreignisTyp.Done) fertig = true;
+                        return System.Threading.Tasks.Task.CompletedTask;
+                    }, System.Threading.CancellationToken.None).GetAwaiter().GetResult();
+                senden.Wait();
+                Assert.Equal(new[] { "Ein Monat hat höchstens ", "31" }, texte);
+                Assert.True(fertig);
+            }
+        }
+        [Fact]
+        public void DatumsfeldNimmtEinDatumOhneTrennzeichenAn()
+        {
+            // Ein Datum darf ohne Punkte getippt werden: 10102022 bzw. 031122 wird zum 10.10.2022 bzw. 03.11.2022.
+            var kultur = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                using (var träger = new Form())
+                using (var datum = new ZephirDatePicker_OBSOLETE())
+                {
+                    träger.Controls.Add(datum);
+                    träger.Show();
+                    var eingabe = System.Linq.Enumerable.Single(System.Linq.Enumerable.OfType<ZephirTextBox>(datum.Controls));
+                    eingabe.Text = "10102022";
+                    Assert.True(datum.ValidateAndAcceptChanges());
+                    Assert.Equal(new DateTime(2022, 10, 10), datum.SelectedValue);
+                    eingabe.Text = "031122";
+                    Assert.True(datum.ValidateAndAcceptChanges());
+                    Assert.Equal(new DateTime(2022, 11, 3), datum.SelectedValue);
+                }
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = kultur;
+            }
+        }
     }
 
     // Fenster über dem Mandanten: Wahl der Sprache für eine neue Sprachvariante (Formulare, Mehrsprachentexte)

@@ -283,5 +283,129 @@ namespace Tests.WaWi
             Assert.Equal(new[] { "Dübel", "8 mm" }, new[] { geladen.Bez1, geladen.Bez2 });
             Assert.Equal(4m, geladen.MengeVK);
         }
+
+        // ein neuer Artikel (Stück) mit der Bezeichnung, seine Varianten-ID
+        private int NeuerArtikel(string Bezeichnung)
+        {
+            var ba = new global::WaWi.Artikel.Artikelstamm.Basisartikel(WindowsControlLibrary.Benutzerverwaltung.User.Current) { Bestandführung = true, LagerplatzFührung = true };
+            ba.DefaultVariante.Bezeichnung = Bezeichnung;
+            ba.Save();
+            ba.LeaveEditmode();
+            return ba.DefaultVariante.ID;
+        }
+
+        // eine gespeicherte Verladung ohne Kunden mit einer Sendung (an den Kunden oder ohne Kunden); je Lieferschein und Menge eine
+        // Kiste mit einer Position des Artikels
+        private global::WaWi.Pakete.Verladung Verladung(int Artikel, bool MitKunde, params (global::WaWi.Pakete.Sendung3Lieferschein Ls, decimal Menge)[] Positionen)
+        {
+            var verladung = new global::WaWi.Pakete.Verladung((global::WaWi.Geschäftspartner.Kunde)null);
+            verladung.QueryEditmode();
+            verladung.Save();
+            global::WaWi.Pakete.Sendung3 sendung = verladung.ErzeugeSendung();
+            int kiste = NeuerArtikel("Kiste");
+            foreach (var (ls, menge) in Positionen)
+            {
+                if (ls.ID == 0)
+                {
+                    ls.SendungID = sendung.ID;
+                    ls.Save();
+                }
+                var verpackung = sendung.ErzeugePosition(global::WaWi.Pakete.Sendung3PositionTyp.Verpackung);
+                verpackung.Artikel = global::WaWi.Artikel.Artikelstamm.Variante.Load(kiste);
+                var pos = verpackung.ErzeugePosition(global::WaWi.Pakete.Sendung3PositionTyp.Artikel);
+                pos.Artikel = global::WaWi.Artikel.Artikelstamm.Variante.Load(Artikel);
+                pos.MengeInSendungPosition = menge;
+                pos.Lieferschein = ls;
+            }
+            if (MitKunde)
+                sendung.SendungKunde = (global::WaWi.Geschäftspartner.Kunde)global::WaWi.Geschäftspartner.Geschäftspartner.GeschäftspartnerLaden(kunde);
+            sendung.SetModified();
+            verladung.AktualisiereSendungenModified();
+            verladung.Save();
+            return verladung;
+        }
+
+        // Issue 48 (VDA4913.cs): die VDA-4913-Übertragung mit Aufzählung einer Verladung führt deren Sendung (712) mit beiden
+        // Lieferscheinen (713) und je einem Artikelsatz (714); der zweite Lieferschein fasst seine zwei Positionen zu 7 Stück
+        // zusammen (heraus kamen nur Vor- und Nachsatz, und die zweite Menge ging auf den Satz des ersten Lieferscheins).
+        [Fact]
+        public void Vda4913MitAufzaehlungFuehrtSendungUndLieferscheine()
+        {
+            var ls1 = new global::WaWi.Pakete.Sendung3Lieferschein { LieferscheinNr = "LS-481" };
+            var ls2 = new global::WaWi.Pakete.Sendung3Lieferschein { LieferscheinNr = "LS-482" };
+            var verladung = Verladung(NeuerArtikel("Bolzen"), true, (ls1, 2m), (ls2, 3m), (ls2, 4m));
+
+            string text = new global::WaWi.Pakete.VDA4913(DateTime.Today, verladung, 1, 2).ErzeugeStringMitAufzählung();
+            string[] sätze = Enumerable.Range(0, text.Length / 128).Select(i => text.Substring(i * 128, 128)).ToArray();
+            Assert.Equal(new[] { "711", "712", "713", "714", "713", "714", "719" }, sätze.Select(z => z.Substring(0, 3)).ToArray());
+            Assert.StartsWith("71303" + "00000481", sätze[2]);
+            Assert.StartsWith("71303" + "00000482", sätze[4]);
+            string Menge(string Satz) => Satz.Substring(27 + 22 + 3, 12);
+            Assert.Equal(new[] { "000000000200", "000000000700" }, new[] { Menge(sätze[3]), Menge(sätze[5]) });
+        }
+
+        // Issue 48 (Sendung3Lieferschein.cs): ein Lieferschein mit der Abladestelle "T3", aber ohne Werk, hat nach dem Laden
+        // seiner Verladung wieder die Abladestelle "T3" und kein Werk (die Abladestelle stand danach im Werk).
+        [Fact]
+        public void LieferscheinOhneWerkBehaeltSeineAbladestelle()
+        {
+            var ls = new global::WaWi.Pakete.Sendung3Lieferschein { LieferscheinNr = "LS-483", VDAabladestelle = "T3" };
+            var verladung = Verladung(NeuerArtikel("Stift"), true, (ls, 1m));
+            verladung.LeaveEditmode();
+
+            var geladen = new global::WaWi.Pakete.Verladung(verladung.ID);
+            geladen.LadeLieferscheine();
+            var geladenerLs = Assert.Single(Assert.Single(geladen.Sendungen).ArtikelPositionen).Lieferschein;
+            Assert.Equal(ls.ID, geladenerLs.ID);
+            Assert.Equal(("", "T3"), (geladenerLs.VDAwerk, geladenerLs.VDAabladestelle));
+        }
+
+        // Issue 48 (Verladung.cs): eine Verladung entnimmt 4 von 10 Stück eines Lagerobjekts, 6 bleiben im Lager (es blieben 10
+        // liegen); eine neue Verladung, die verworfen wird, ist danach nicht mehr gespeichert (ihre Zeile und Nummer blieben).
+        [Fact]
+        public void VerladungEntnimmtTeilmengeUndVerwirftNeue()
+        {
+            int v = NeuerArtikel("Palette");
+            int leo = m.Prüfung.InsertValues_ID("lagereinzelobjekte", new Parameter("VariantenID", v), new Parameter("LagerplatzID", 1), new Parameter("fpMenge", 10m));
+            m.Prüfung.nonquery("INSERT INTO lagervariante (VariantenID, LagerplatzID, fpBestand) VALUES (?, 1, 10)", new Parameter("v", v));
+            m.Prüfung.nonquery("UPDATE varianten SET fpBestand=10 WHERE VariantenID=?", new Parameter("v", v));
+            var verladung = new global::WaWi.Pakete.Verladung((global::WaWi.Geschäftspartner.Kunde)null);
+            verladung.QueryEditmode();
+            verladung.Save();
+
+            verladung.EinzelobjektEntnehmen(new global::WaWi.Artikel.Lagerverwaltung.LagerEinzelobjekt(leo), 4m, verladung.Nummer.ToString());
+            Assert.Equal(6m, Convert.ToDecimal(m.Prüfung.getScalar("SELECT SUM(fpMenge) FROM lagereinzelobjekte WHERE VariantenID=?", new Parameter("v", v))));
+            verladung.LeaveEditmode();
+
+            var neu = new global::WaWi.Pakete.Verladung((global::WaWi.Geschäftspartner.Kunde)null);
+            int id = neu.ID;
+            Assert.True(id > 0);
+            neu.Discard();
+            Assert.Equal(0L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM verladung WHERE verladungid=?", new Parameter("id", id))));
+        }
+
+        // Issue 48 (Sendung3.cs): eine Sendung ohne Kunden, deren Position aus einem Lieferschein des Kunden stammt, bekommt beim
+        // Laden ihrer Verladung diesen Kunden, auch gespeichert (gespeichert wurde der VDA-Masterkunde, hier keiner).
+        [Fact]
+        public void SendungOhneKundenBekommtDenKundenIhresLieferscheins()
+        {
+            VerkaufsBeleg auftrag = Beleg(BelegTyp.Auftrag, 5m);
+            auftrag.LeaveEditmode();
+            BelegBase lieferschein = new Belegüberführung().Komplettüberführung(null, auftrag, BelegTyp.Lieferschein, false, null, null);
+            lieferschein.LeaveEditmode();
+            int lsPos = Assert.Single(BelegController.BelegLaden(lieferschein.ID, false).ArtikelPositionen).ID;
+            var ls = new global::WaWi.Pakete.Sendung3Lieferschein { LieferscheinNr = "LS-484" };
+            var verladung = Verladung(NeuerArtikel("Schraube"), false, (ls, 5m));
+            var pos = Assert.Single(Assert.Single(verladung.Sendungen).ArtikelPositionen);
+            pos.FolgebelegPositionID = lsPos;
+            pos.Sendung.SetModified();
+            verladung.AktualisiereSendungenModified();
+            verladung.Save();
+            verladung.LeaveEditmode();
+            int sendung = Assert.Single(verladung.Sendungen).ID;
+
+            Assert.Equal(kunde, Assert.Single(new global::WaWi.Pakete.Verladung(verladung.ID).Sendungen).SendungKundenID);
+            Assert.Equal(kunde, Convert.ToInt32(m.Prüfung.getScalar("SELECT kundeid FROM sendung3 WHERE sendung3id=?", new Parameter("s", sendung))));
+        }
     }
 }

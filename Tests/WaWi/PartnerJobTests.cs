@@ -17,6 +17,8 @@ using WaWi.Geschäftspartner.Ansprechpartner;
 using WaWi.Geschäftspartner.Kundenbewertung;
 using WaWi.Geschäftspartner.MarketingModul;
 using WaWi.Geschäftspartner.ProvisionsgruppenModul;
+using WaWi.ImportExport;
+using WaWi.ImportExport.Kardex;
 using WaWi.MehrwertsteuerUmstellung;
 using WaWi.Rechnungsbücher;
 using WindowsControlLibrary.Benutzerverwaltung;
@@ -713,6 +715,163 @@ namespace Tests.WaWi
             }
             finally
             {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Issue 48 (Provisionsberechnung.cs): bei "eigener Provisionssatz je Bewertungsbereich" zahlt eine Margen-Provisionsgruppe
+        // (10 % ohne Margenbereich) jede Direktzuweisung nach ihrer eigenen Marge: zwei Belege mit Marge 30 und je 100 Rohgewinn
+        // geben 2 x 10; der zweite fällt nicht heraus, weil der erste schon dieselbe Marge abgerechnet hat.
+        [Fact]
+        public void MargenprovisionZahltJedeDirektzuweisung()
+        {
+            var einrichtung = typeof(global::WaWi.Belege.WaWiEinrichtung.WaWiEinrichtung).GetField("einrichtung", BindingFlags.NonPublic | BindingFlags.Static);
+            einrichtung.SetValue(null, null); // die Einrichtung eines anderen Mandanten nicht weiterverwenden
+            User u = m.Anmelden();
+            try
+            {
+                var db = u.Datenbankverbindung;
+                int gruppe = db.InsertValues_ID("provisionsgruppen", new Parameter("aBezeichnung", "Marge 10 %"));
+                db.InsertValues("provisionsgruppeneintrag", new Parameter("ProvisionsgruppenID", gruppe), new Parameter("eProvisionBasis", ProvisionBasis.Marge.ID), new Parameter("fpProvisionSatz", 10m));
+                var wawi = global::WaWi.Belege.WaWiEinrichtung.WaWiEinrichtung.GetEinrichtung();
+                wawi.AktBerechnungPeriode = new ProvisionBerechnungPeriode(u) { MonatAnfang = 4, MonatEnde = 4, JahrAnfang = 2026, JahrEnde = 2026 };
+                wawi.Abrechnungsablauf = Abrechnungsablauf.JeBereich;
+                var vertreter = new Vertreter(u) { Name = "Margen Vertreter", Direkt_ProvGrID = gruppe };
+                vertreter.Save();
+                for (int beleg = 1; beleg <= 2; beleg++)
+                    db.InsertValues("vertreterbelege", new Parameter("VertreterID", vertreter.ID), new Parameter("eHerkunft", 0), new Parameter("Belegnummer", beleg),
+                        new Parameter("fpRohgewinn", 100m), new Parameter("fpMarge", 30m), new Parameter("Anteil", 100));
+
+                new Provisionsberechnung(vertreter, u);
+
+                var geladen = new Vertreter(u, vertreter.ID);
+                Assert.Equal(20m, geladen.ProvisionAufMarge);
+                Assert.Equal(20m, geladen.Gesamtprovision);
+            }
+            finally
+            {
+                einrichtung.SetValue(null, null);
+                u.LogoutEx(true);
+            }
+        }
+
+        // Issue 48 (Kundenbewertung.cs, Kundenbewertungsdatensatz.cs): eine Bestellposition mit zwei Folgepositionen, die zweite
+        // mit Retoure, zählt in der Werktreue nur als retourniert, nicht zugleich als werktreu; ein zweiter Lauf der Bewertung
+        // zählt die Bestellungen neu und nicht auf die des ersten.
+        [Fact]
+        public void LieferantenbewertungZaehltRetourePositionEinmalUndJedenLaufNeu()
+        {
+            User u = m.Anmelden();
+            int lieferant = 0;
+            try
+            {
+                var db = u.Datenbankverbindung;
+                lieferant = db.InsertValues_ID("kunden", new Parameter("Nummer", 70048), new Parameter("aFirm1", "Retouren KG"), new Parameter("eTyp", 2));
+                int bestellung = db.InsertValues_ID("einkaufbeleg", new Parameter("BelegTyp", (int)WindowsControlLibrary.Belege.BelegTyp.Bestellung), new Parameter("BelegNummer", 5048),
+                    new Parameter("GeschaeftspartnerID", lieferant), new Parameter("Kundennummer", 70048), new Parameter("aLieferantenBez", "Retouren KG"), new Parameter("dateAusgang", new DateTime(2026, 4, 1)));
+                int position = db.InsertValues_ID("bestellungartikelpositionen", new Parameter("BestellungID", bestellung), new Parameter("aArtikelNummer", "R-1"),
+                    new Parameter("ePositionsTyp", 10), new Parameter("fpMenge", 10m));
+                foreach (var (menge, retoure) in new[] { (6m, 0m), (4m, 1m) })
+                {
+                    int folge = db.InsertValues_ID("einkaufbeleg", new Parameter("BelegTyp", (int)WindowsControlLibrary.Belege.BelegTyp.Auftrag), new Parameter("GeschaeftspartnerID", lieferant),
+                        new Parameter("Kundennummer", 70048), new Parameter("aLieferantenBez", ""), new Parameter("dateAusgang", new DateTime(2026, 4, 10)));
+                    db.InsertValues("einkaufartikelpositionen", new Parameter("BelegID", folge), new Parameter("BestellungArtikelPositionenID", position),
+                        new Parameter("fpMenge", menge), new Parameter("fpRetouremenge", retoure));
+                }
+                db.InsertValues("datehistory", new Parameter("dateZeit", new DateTime(2026, 4, 1)), new Parameter("datefaellig", new DateTime(2026, 4, 9)), new Parameter("PositionsID", position));
+
+                var bewertung = new Kundenbewertung { GeschäftspartnerIDVon = lieferant };
+                bewertung.AnalyseDurchführen();
+                int ersterLauf = bewertung.Gesamtanzahl;
+                var ergebnis = Assert.Single(bewertung.Ergebnisliste);
+                Assert.Equal(new[] { 0m, 1m, 0m }, ergebnis.Merkmalliste[0].Ausprägungen.Select(a => (decimal)a.AnalyseAnzahl).ToArray());
+                bewertung.AnalyseDurchführen();
+                Assert.Equal(4, ersterLauf);
+                Assert.Equal(ersterLauf, bewertung.Gesamtanzahl);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+                // die Bestellung nicht in den ungefilterten Bewertungen der anderen Fälle lassen
+                if (lieferant != 0)
+                    m.Sql($"DELETE FROM datehistory WHERE PositionsID IN (SELECT BestellungArtikelPositionenID FROM bestellungartikelpositionen WHERE BestellungID IN (SELECT BelegID FROM einkaufbeleg WHERE GeschaeftspartnerID={lieferant}));\n" +
+                          $"DELETE FROM einkaufartikelpositionen WHERE BelegID IN (SELECT BelegID FROM einkaufbeleg WHERE GeschaeftspartnerID={lieferant});\n" +
+                          $"DELETE FROM bestellungartikelpositionen WHERE BestellungID IN (SELECT BelegID FROM einkaufbeleg WHERE GeschaeftspartnerID={lieferant});\n" +
+                          $"DELETE FROM einkaufbeleg WHERE GeschaeftspartnerID={lieferant};\nDELETE FROM kunden WHERE KundenID={lieferant};");
+            }
+        }
+
+        // Issue 48 (CSV_Exporter.cs): ein Anführungszeichen in einem Textfeld (Notiz eines Ansprechpartners) wird im CSV-Export
+        // verdoppelt, so bleibt die Notiz ein Feld.
+        [Fact]
+        public void CsvExportVerdoppeltAnfuehrungszeichen()
+        {
+            string vorlagen = Path.GetTempFileName();
+            User u = m.Anmelden();
+            try
+            {
+                var kunde = new Kunde { FirmBez1 = "Notiz GmbH" };
+                kunde.QueryEditmode();
+                var ap = new Ansprechpartner(kunde) { Vorname = "Erika", Nachname = "Zitat", AnredeID = 2, TitelID = 1, Notizen = "Erreichbar \"nur vormittags\"" };
+                ap.Save();
+                kunde.Save();
+                kunde.LeaveEditmode();
+
+                var exporter = new CSV_Exporter(u.Datenbankverbindung);
+                exporter.InitDataSet(vorlagen);
+                exporter.LoadDataSet(vorlagen);
+                var zdt = exporter.LoadDataFromDB(exporter.GetSQL("Ansprechpartner"), out int ergebnis);
+                Assert.Equal(1, ergebnis);
+                string zeile = exporter.Process(zdt, true, ';').Split(new[] { Environment.NewLine }, StringSplitOptions.None).Single(z => z.StartsWith(ap.ID + ";"));
+                Assert.Contains(";\"Erreichbar \"\"nur vormittags\"\"\";", zeile);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+                File.Delete(vorlagen);
+            }
+        }
+
+        // Issue 48 (MsSQLEinrichtung.cs, WaWiEinrichtung.cs): hat ein anderer die Einrichtung inzwischen gespeichert, lädt
+        // QueryEditmode sie neu und behält dabei die Sperre: sie steht im Editiermodus, speichert und gibt die Sperre wieder frei.
+        [Fact]
+        public void EinrichtungBehaeltSperreNachFremderAenderung()
+        {
+            var kardex = typeof(MsSQLEinrichtung).GetField("einrichtung", BindingFlags.NonPublic | BindingFlags.Static);
+            var einrichtung = typeof(global::WaWi.Belege.WaWiEinrichtung.WaWiEinrichtung).GetField("einrichtung", BindingFlags.NonPublic | BindingFlags.Static);
+            einrichtung.SetValue(null, null);
+            User u = m.Anmelden();
+            try
+            {
+                var lift = new MsSQLEinrichtung(u);
+                var andere = new MsSQLEinrichtung(u);
+                andere.QueryEditmode();
+                andere.Datenbank = "lager";
+                andere.Save();
+                andere.LeaveEditmode();
+                lift.QueryEditmode();
+                Assert.Equal("lager", lift.Datenbank);
+                Assert.True(lift.Editiermodus);
+                lift.Datenbank = "lift";
+                lift.Save();
+                lift.LeaveEditmode();
+                Assert.False(lift.Editiermodus);
+                Assert.Equal("lift", new MsSQLEinrichtung(u).Datenbank);
+
+                var wawi = global::WaWi.Belege.WaWiEinrichtung.WaWiEinrichtung.GetEinrichtung();
+                var fremd = new WindowsControlLibrary.Base.Helper.DataRowLocker(u, "wawieinrichtung", "WaWiEinrichtungID", 1);
+                fremd.QueryEditmode();
+                fremd.Modify();
+                fremd.LeaveEditmode();
+                Assert.True(wawi.QueryEditmode());
+                Assert.True(wawi.Editiermodus);
+                wawi.LeaveEditmode();
+                Assert.False(wawi.Editiermodus);
+            }
+            finally
+            {
+                kardex.SetValue(null, null);
+                einrichtung.SetValue(null, null);
                 u.LogoutEx(true);
             }
         }

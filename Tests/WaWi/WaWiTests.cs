@@ -304,5 +304,122 @@ namespace Tests.WaWi
                 u.LogoutEx(true);
             }
         }
+
+        // Issue 48 (St_ckliste.cs): ändert man an einer geladenen Stückliste die Menge einer Position mit 2,5 % Rabatt, bleibt der
+        // Rabatt 2,5 % (nicht auf ganze Prozent abgeschnitten) und wird so wieder gespeichert.
+        [Fact]
+        public void StuecklistenpositionBehaeltIhrenRabattBeimAendernDerMenge()
+        {
+            int basis = m.Prüfung.InsertValues_ID("basisartikel", new Parameter("EKFaktorID", 1), new Parameter("VkEinheitID", 32), new Parameter("PPSEinheitID", 32));
+            int artikel = m.Prüfung.InsertValues_ID("varianten", new Parameter("BasisArtikelID", basis), new Parameter("aAddon", ""), new Parameter("aArtikelNummer", "RB-48"), new Parameter("aBez", "Winkel"));
+            User u = m.Anmelden();
+            try
+            {
+                var liste = new global::WaWi.Stückliste.Stückliste(u.Datenbankverbindung) { SL_Bezeichnung = "Rahmen" };
+                var pos = new global::WaWi.Stückliste.StücklistenPosition(liste) { Art = WindowsControlLibrary.Belege.PositionsTyp.Direktartikel, Position = 1, ArtikelID = artikel };
+                foreach (string spalte in new[] { "fpEinzelpreis", "fpEinzelpreisRabattiert", "fpGesamtpreis", "fpEK" })
+                    liste.DataTable[spalte] = 0m;
+                liste.DataTable["fpEPMenge"] = 1m;
+                pos.Menge = 4m;
+                pos.Rabatt = 2.5m;
+                liste.Save();
+                liste.LeaveEditmode();
+
+                var geladen = new global::WaWi.Stückliste.Stückliste(u.Datenbankverbindung, liste.SL_ID);
+                geladen.Edit();
+                geladen.DataTable.First();
+                geladen.Current.Menge = 5m;
+                geladen.Save();
+                geladen.LeaveEditmode();
+                Assert.Equal("5.000000 2.500000", u.Datenbankverbindung.gettext("SELECT CONCAT(fpMenge, ' ', fpRabatt) FROM stklst_positionen WHERE StuecklistenID=?", new Parameter("id", liste.SL_ID)));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Issue 48 (FBToolkit.cs): eine Fahrt, die eine gespeicherte Fahrt desselben Fahrzeugs ganz umschließt, wird nicht
+        // gespeichert; die gespeicherte Fahrt selbst lässt sich mit unveränderten Zeiten wieder speichern.
+        [Fact]
+        public void UmschliessendeFahrtWirdAbgewiesenDieEigeneFahrtNicht()
+        {
+            User u = m.Anmelden();
+            try
+            {
+                var fahrzeug = new Logistik.Fuhrpark.Fahrzeug(u) { Fahrzeugnr = "48", Marke = "VW", Typ = "Caddy", Kennzeichen = "K-FB 48", HalterName = "Fuhrpark GmbH" };
+                fahrzeug.AnschriftHalter.Straße = "Ring 1";
+                fahrzeug.AnschriftHalter.Plz = "50667";
+                fahrzeug.AnschriftHalter.Ort = "Köln";
+                fahrzeug.Save();
+                Logistik.Fahrtenbücher.Fahrtenbuch Fahrt(int von, int bis)
+                {
+                    var f = new Logistik.Fahrtenbücher.Fahrtenbuch(u) { Fahrzeugid = fahrzeug.ID, Abfahrt = new DateTime(2026, 6, 3, von, 0, 0), Ankunft = new DateTime(2026, 6, 3, bis, 0, 0), Entfernung = 40m };
+                    f.AnschriftVon.Plz = "50667";
+                    f.AnschriftVon.Ort = "Köln";
+                    f.AnschriftNach.Plz = "53111";
+                    f.AnschriftNach.Ort = "Bonn";
+                    f.Save();
+                    return f;
+                }
+                var erste = Fahrt(9, 10);
+                Assert.True(erste.ID > 0);
+                Fahrt(8, 11);
+                Assert.Equal("1", u.Datenbankverbindung.gettext("SELECT COUNT(*) FROM fahrtenbuch WHERE FahrzeugID=?", new Parameter("id", fahrzeug.ID)));
+
+                var geladen = new Logistik.Fahrtenbücher.Fahrtenbuch(u, erste.ID);
+                geladen.QueryEditmode();
+                geladen.Bemerkungen = "Kunde besucht";
+                geladen.Save();
+                geladen.LeaveEditmode();
+                Assert.Equal("Kunde besucht", u.Datenbankverbindung.gettext("SELECT aBemerkungen FROM fahrtenbuch WHERE FahrtenbuchID=?", new Parameter("id", erste.ID)));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Issue 48 (IntraMeldPos.cs, IntraXML.cs): liegt der Lieferant einer schon übernommenen Belegzeile inzwischen in Österreich,
+        // übernimmt das erneute Aktualisieren der Meldung das neue Land in die gespeicherte Position; die INSTAT/XML-Datei mit der
+        // Warenbezeichnung "Schrauben & Muttern" ist wohlgeformt und nennt Bezeichnung und Land.
+        [Fact]
+        public void IntrastatAktualisierenUebernimmtNeuesLandUndSchreibtGueltigesXml()
+        {
+            m.Sql("UPDATE mandant SET aSteuerNr='123/456/78901' WHERE IFNULL(aSteuerNr, '')='';");
+            int anschrift = m.Prüfung.InsertValues_ID("anschrift", new Parameter("LandID", Convert.ToInt32(m.Prüfung.getScalar("SELECT LandID FROM land WHERE aIntrastatKrzZeichen='BE'"))));
+            int beleg = m.Prüfung.InsertValues_ID("einkaufbeleg", new Parameter("BelegTyp", (int)WindowsControlLibrary.Belege.BelegTyp.Wareneingang),
+                new Parameter("dateAusgang", new DateTime(2026, 6, 10)), new Parameter("AnschriftID", anschrift));
+            int bestellpos = m.Prüfung.InsertValues_ID("bestellungartikelpositionen", new Parameter("BestellungID", beleg), new Parameter("aBez1", "Schrauben & Muttern"), new Parameter("fpMenge", 30m));
+            int position = m.Prüfung.InsertValues_ID("einkaufartikelpositionen", new Parameter("BelegID", beleg), new Parameter("BestellungArtikelPositionenID", bestellpos),
+                new Parameter("fpMenge", 30m), new Parameter("fpEinzelpreis", 2m));
+            User u = m.Anmelden();
+            try
+            {
+                var meldung = new Logistik.Intrastat.Intrastat("Meldung Juni", new ZephirDate(new DateTime(2026, 6, 1)), new ZephirDate(new DateTime(2026, 6, 30)));
+                meldung.Aktualisieren();
+                Assert.Equal(position, Assert.Single(meldung.MeldungPositionsListe).Positionsschlüssel);
+                meldung.GetSavedPositions(true);
+
+                m.Sql($"UPDATE anschrift SET LandID=(SELECT LandID FROM land WHERE aIntrastatKrzZeichen='AT') WHERE AnschriftID={anschrift};");
+                meldung.Aktualisieren();
+                Assert.Single(meldung.MeldungPositionsListe).GeschaeftsArt = 11;
+                meldung.GetSavedPositions(true);
+                meldung.Save();
+                meldung.LeaveEditmode();
+                Assert.Equal("AT", u.Datenbankverbindung.gettext("SELECT l.aIntrastatKrzZeichen FROM intrastatmeldungspositionen i JOIN land l ON l.LandID=i.VersendungsBestimmungsLandID WHERE i.IntraMeldungsID=?", new Parameter("id", meldung.ID)));
+
+                var geladen = new Logistik.Intrastat.Intrastat(meldung.ID) { MeldungPositionsListe = new System.Collections.Generic.List<Logistik.Intrastat.IntraMeldPos>(), EnthältEingänge = true, EnthältVersendungen = true };
+                geladen.GetSavedPositions(false);
+                var doc = new System.Xml.XmlDocument();
+                doc.LoadXml(new Logistik.Intrastat.IntraXML(geladen, "XGTEST0048", true).xml);
+                Assert.Equal("Schrauben & Muttern", doc.SelectSingleNode("//Item/goodsDescription").InnerText);
+                Assert.Equal("AT", doc.SelectSingleNode("//Item/MSConsDestCode").InnerText);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
     }
 }
