@@ -469,6 +469,10 @@ CREATE TABLE IF NOT EXISTS `einkaufartikelpositionen` (
   `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
   PRIMARY KEY (`EinkaufArtikelPositionenID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+-- lagerplanung.WaWiBelegPosID führt die IDs beider Positionstabellen (FolgeArtikelPosition liest ihre Planung über die
+-- Hauptposition, ihre eigene und die Vorgängerposition): die Folgepositionen zählen ab 1000000000, damit keine ID einer
+-- Hauptposition gleicht (sonst gab ein Rüstschein die Verfügung einer fremden Auftragsposition frei)
+ALTER TABLE `einkaufartikelpositionen` AUTO_INCREMENT=1000000000;
 
 -- Textpositionen der Hauptbelege (BestellungTextPosition) und der Folgebelege (BelegTextPosition; ohne eigenen Text der des Hauptbelegs)
 CREATE TABLE IF NOT EXISTS `bestellungtextpositionen` (
