@@ -706,7 +706,8 @@ namespace Tests.WaWi
             var kundeA = (global::WaWi.Geschäftspartner.Kunde)auftrag.Geschäftspartner;
             var liste = new global::WaWi.Belege.Kommissionierlisten.Kommissionierliste(kundeA, null, null, null, new WindowsControlLibrary.Base.Helper.Token());
             liste.Auslesen(Daten.ProgressDialogNone.Instanz);
-            var positionen = Kommissionspositionen(liste, auftrag);
+            // beide Positionen ohne Artikelnummer aus einem Auftrag: die Liste ordnet sie nicht, der Test nach Artikel
+            var positionen = Kommissionspositionen(liste, auftrag).OrderBy(p => p.ArtikelID).ToArray();
             try
             {
                 Assert.Equal(new[] { genug, leer }, positionen.Select(p => p.ArtikelID));
