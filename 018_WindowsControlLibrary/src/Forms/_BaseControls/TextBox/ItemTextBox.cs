@@ -775,14 +775,9 @@ namespace Forms._BaseControls.TextBox
         private bool tooltipShown = false;
         private bool lostFocusCheckQueued = false;
 
-        private void textbox_Leave(object sender, EventArgs e)
+        // Leave and LostFocus both end here; the check is queued once per focus loss.
+        private void QueueLostFocusCheck()
         {
-            // The selection is saved before AddRemainingText can clear the box.
-            lastSelectionStart = textbox.SelectionStart;
-            lastSelectionLength = textbox.SelectionLength;
-            AddRemainingText();
-            // The check is deferred until focus has settled; LostFocusAction fires only if focus
-            // really left this control, not when it moved to a tag.
             if (!lostFocusCheckQueued)
             {
                 lostFocusCheckQueued = true;
@@ -793,6 +788,17 @@ namespace Forms._BaseControls.TextBox
                         LostFocusAction?.Invoke(this);
                 }));
             }
+        }
+
+        private void textbox_Leave(object sender, EventArgs e)
+        {
+            // The selection is saved before AddRemainingText can clear the box.
+            lastSelectionStart = textbox.SelectionStart;
+            lastSelectionLength = textbox.SelectionLength;
+            AddRemainingText();
+            // The check is deferred until focus has settled; LostFocusAction fires only if focus
+            // really left this control, not when it moved to a tag.
+            QueueLostFocusCheck();
         }
 
         /// <summary>
@@ -809,16 +815,7 @@ namespace Forms._BaseControls.TextBox
             // Add remaining text to the item collection if the text box loses focus
             AddRemainingText();
 
-            if (!lostFocusCheckQueued)
-            {
-                lostFocusCheckQueued = true;
-                BeginInvoke(new Action(() =>
-                {
-                    lostFocusCheckQueued = false;
-                    if (!ContainsInputFocus)
-                        LostFocusAction?.Invoke(this);
-                }));
-            }
+            QueueLostFocusCheck();
         }
 
         private void textbox_VisibleChanged(object sender, EventArgs e)
