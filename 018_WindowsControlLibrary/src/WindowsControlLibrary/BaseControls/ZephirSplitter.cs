@@ -142,10 +142,10 @@ namespace WindowsControlLibrary.BaseControls
         }
 
         /// <summary>
-        /// Both width and height are compared with the same combined minimum, whatever the dock
-        /// direction.
+        /// The extent along the split direction (width for Left/Right, height otherwise) is
+        /// compared with the combined minimum.
         /// </summary>
-        private bool FilledControlVisible { get { return FilledControl != null && FilledControl.Width >= MinSizeCombined && FilledControl.Height >= MinSizeCombined; } }
+        private bool FilledControlVisible { get { return FilledControl != null && ((Dock == DockStyle.Left || Dock == DockStyle.Right) ? FilledControl.Width : FilledControl.Height) >= MinSizeCombined; } }
 
         private int MinSizeCombined
         {
@@ -329,6 +329,16 @@ namespace WindowsControlLibrary.BaseControls
             }
         }
 
+        protected override void OnHandleCreated(EventArgs e)
+        {
+            base.OnHandleCreated(e);
+
+            // When the handle is created again, the form handlers removed in OnHandleDestroyed
+            // are attached again through ParentForm.
+            if (parentForm != null)
+                _ = ParentForm;
+        }
+
         protected override void OnHandleDestroyed(EventArgs e)
         {
             // Only the resize handlers are removed here. The Activated and Deactivate handlers
@@ -342,16 +352,17 @@ namespace WindowsControlLibrary.BaseControls
 
             base.OnHandleDestroyed(e);
 
-            // Reading ParentForm calls FindForm again if no form was cached, and that can attach
-            // handlers once more during teardown. The position is saved under the form type and
+            // The cached form is used, or FindForm if none was cached, so no handlers are attached
+            // during teardown. The position is saved under the form type and
             // the Name, so two splitters with the same Name on one form type overwrite each
             // other's value.
-            if (User.Current != null && ParentForm != null)
+            Form form = parentForm ?? FindForm();
+            if (User.Current != null && form != null)
             {
                 try
                 {
                     if (rememberSplitPosition)
-                        User.Current.SetIntValue(ParentForm.GetType(), Name, SplitPosition);
+                        User.Current.SetIntValue(form.GetType(), Name, SplitPosition);
                 }
                 catch (NullReferenceException) { } // wg. Deinit Anspiegelung
             }
