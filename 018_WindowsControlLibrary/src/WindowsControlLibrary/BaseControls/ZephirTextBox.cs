@@ -527,7 +527,7 @@ namespace WindowsControlLibrary.BaseControls
     }
     protected override void OnKeyDown(KeyEventArgs e)
     {
-      // KeyValue is a key code, not the typed character; the result is only remembered here and
+      // KeyValue is a key code, not the typed character; the typed character is checked again and
       // the input itself is suppressed in OnKeyPress, where Handled blocks the character.
       if (this.restrictedChars.Contains((char)e.KeyValue))
       {
@@ -572,15 +572,17 @@ namespace WindowsControlLibrary.BaseControls
               e.KeyChar == 24 ||                   // Strg+X -> ausschneiden ?
               e.KeyChar == 3 ||                    // Strg+C -> copy it ?
               e.KeyChar == 22) ||                  // Strg+V -> paste it ?
-              char.IsDigit(e.KeyChar) && Text.Length > 12) // zahl aber auch grenze im Textblock
+              char.IsDigit(e.KeyChar) && Text.Replace(".", "").Replace("-", "").Length >= 12) // zahl aber auch grenze im Textblock
         {
           e.Handled = true;
         }
       }
 
       // alle Input verhindern, wenn das Zeichen verboten wurde
+      this.isForbiddenChar = this.restrictedChars.Contains(e.KeyChar);
       if (this.isForbiddenChar)
       {
+        this.forbiddenCharTooltip.SetToolTip(this, Sprachtools.Translate("Dieses Zeichen ist für diese Textbox nicht erlaubt."));
         e.Handled = true;
       }
 
