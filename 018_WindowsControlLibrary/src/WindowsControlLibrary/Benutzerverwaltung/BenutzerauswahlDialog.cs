@@ -59,9 +59,12 @@ namespace WindowsControlLibrary.Benutzerverwaltung
 
 			selUser = Vorauswahl;
 			selUsers = new List<User>();
-			// The list holds the preselection even when it is null, so a caller that reads
+			// The list holds the preselection if there is one, so a caller that reads
 			// AusgewählterUsers without any selection change gets that single entry.
-			selUsers.Add(Vorauswahl);
+			if (Vorauswahl != null)
+			{
+				selUsers.Add(Vorauswahl);
+			}
 
 			tbSuche.Text = "*";
 			Suchen();
