@@ -914,7 +914,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
         private bool UserHaveLinkedProfiles()
         {
             return Convert.ToInt32(DbConnection.Current.getScalar(String.Format(
-                    "SELECT COUNT(*) FROM profiles pro WHERE pro.ProfileID={0}", this.selUser.UserID))) > 0;
+                    "SELECT COUNT(*) FROM profiles pro WHERE pro.UserID={0}", this.selUser.UserID))) > 0;
         }
 
         private bool ProfileCanBeDeleted(Profile P)
