@@ -446,6 +446,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
 
                     foreach (ListViewItem li in zlvRollen1.Items)
                     {
+                        li.SubItems[1].Text = "";
                         zlvRollen1.DeleteItem(li, true);
                         zlvRollen2.Items.Add(li);
                     }
@@ -496,6 +497,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
                         DeleteRole(pair.Rolle);
 
                         ListViewItem li = pair.ListViewItem;
+                        li.SubItems[1].Text = "";
                         zlvRollen1.DeleteItem(li, true);
                         zlvRollen2.Items.Add(li);
                         // Moved items stay selected in the target list, so a further click can
