@@ -149,7 +149,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
             {
                 // Viewers only ever see their own account; the blocked filter is applied only when
                 // the box is fully checked.
-                query = query + "aUserName='" + SqlText(user.Username) + (!cbGesperrte.Checked ? "'" : "' AND bGesperrt=1");
+                query = query + "aUserName='" + SqlText(user.Username) + (cbGesperrte.CheckState != CheckState.Checked ? "'" : "' AND bGesperrt=1");
             }
             else return;
 
@@ -200,7 +200,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
             isLoading = true;
             tbSuche.Text = Nummer;
             isLoading = false;
-            ladenListViewUser(Nummer, cobSuchArt.Text);
+            ladenListViewUser(Nummer, strNr);
             // Assumes the user is among the results; FindByTag returning nothing would make this
             // line throw.
             lvBenutzer.FindByTag(Userid).Selected = true;
