@@ -69,6 +69,8 @@ public class SendBugDialog : Form
     {
         try
         {
+            bugReporter.BenutzerBeschreibung = tbZusatzInfo.Text;
+            bugReporter.Dateianhang          = tbAnhang.Text;
             var dialog = new SaveFileDialog();
             // Hyphens replace colons in the time because Windows file names cannot contain colons.
             // The fixed-width format also sorts file names chronologically.
@@ -82,9 +84,14 @@ public class SendBugDialog : Form
                     sw.WriteLine(bugReporter.GetBody());
                 }
             }
+            else
+            {
+                DialogResult = DialogResult.None;
+            }
         }
         catch (Exception ex)
         {
+            DialogResult = DialogResult.None;
             VerweisManager.SendeAusnahme(ex);
         }
     }
