@@ -138,7 +138,7 @@ namespace WindowsControlLibrary.KategorienControls
         {
             // A label equal (case-sensitive) to an existing child name is rejected, and editing
             // reopens on the same node.
-            if ((e.Node.Parent == null ? e.Node : e.Node.Parent).Nodes.OfType<TreeNode>().Any(n => n.Text == e.Label))
+            if ((e.Node.Parent == null ? this.tvKategorien.Nodes : e.Node.Parent.Nodes).OfType<TreeNode>().Any(n => n.Text == e.Label))
             {
                 Daten.VerweisManager.SendeNachricht(Globalization.Sprachtools.Translate("Die Bezeichnung wurde bereits an eine Unterkategorie dieser Kategorie vergeben."));
                 e.CancelEdit = true;
