@@ -237,7 +237,7 @@ namespace WindowsControlLibrary.KategorienControls
                             Dateiname += ".csv";
 
                         // Written in the system ANSI code page, the same encoding
-                        // File.ReadAllLines falls back to when there is no byte order mark.
+                        // ReadCsv uses when there is no byte order mark.
                         File.WriteAllLines(Dateiname, Daten.ToArray(), Encoding.Default);
                         VerweisManager.SendeNachricht_OBSOLETE(Sprachtools.Translate("Kategorienexport erfolgreich abgeschlossen."), Sprachtools.Translate("Datei"), MessageBoxButtons.OK, MessageBoxIcon.Information);
                     }
@@ -566,7 +566,7 @@ namespace WindowsControlLibrary.KategorienControls
         /// </summary>
         private string ReadCsv(string FileName)
         {
-            var tmp = File.ReadAllLines(FileName);
+            var tmp = File.ReadAllLines(FileName, Encoding.Default);
 
             // A file that holds only the header, or is empty, is rejected.
             if ((tmp.Length - 1) < 1)
@@ -1029,6 +1029,7 @@ namespace WindowsControlLibrary.KategorienControls
                 this.PerDragNDropGewählterKnoten = (TreeNode)e.Item;
                 if (this.PerDragNDropGewählterKnoten != null)
                 {
+                    this.tvKategorie1.SelectedNode = this.PerDragNDropGewählterKnoten;
                     this.PfadZusammenbauen(ref this.DragNDroppfadlinks, ref this.DragNDropTaglinks, ref this.DragNDropOberKnoten);
                     this.tvKategorie1.DoDragDrop(this.PerDragNDropGewählterKnoten, DragDropEffects.Copy);
                 }
