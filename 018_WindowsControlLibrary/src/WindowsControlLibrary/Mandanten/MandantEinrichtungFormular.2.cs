@@ -59,9 +59,9 @@ namespace WindowsControlLibrary.Mandanten
             {
                 cobPConSystem.SelectedIndex = mandant.KonfiguratorID;
             }
-            if (cobAbwKonfig.Items.Count > 0 && cobAbwKonfig.Items.Count > mandant.KonfiguratorID)
+            if (cobAbwKonfig.Items.Count > 0 && cobAbwKonfig.Items.Count > User.Current.Profile.KonfiguratorID)
             {
-                cobAbwKonfig.SelectedItem = User.Current.Profile.KonfiguratorID;
+                cobAbwKonfig.SelectedIndex = User.Current.Profile.KonfiguratorID;
             }
 
             // DMS
