@@ -63,7 +63,7 @@ namespace WindowsControlLibrary.Mandanten
                         Logik.Basis.Dms.DmsManager.Instanz.InitClient();
                     }
 
-                    dmsConnectionLED.Activated = !buAktivierungDmsSchnittstelle.Checked;
+                    Base.Helper.InvokeHelper.InvokeIfRequired_OBSOLETE(this, () => { dmsConnectionLED.Activated = !buAktivierungDmsSchnittstelle.Checked; }, false);
 
                     string msg = !buAktivierungDmsSchnittstelle.Checked ? Globalization.Sprachtools.Translate("Verbindung zum DMS-Server wurde erfolgreich hergestellt.") : Globalization.Sprachtools.Translate("Verbindung zum DMS-Server wurde erfolgreich getrennt.");
 
@@ -79,7 +79,7 @@ namespace WindowsControlLibrary.Mandanten
                     // state, so the saved flag and the live client do not disagree.
                     Logik.Basis.Dms.DmsManager.Instanz.DmsKonfig.IstDMSAktiviert = false;
                     Logik.Basis.Dms.DmsManager.Instanz.InitClient();
-                    dmsConnectionLED.Activated = false;
+                    Base.Helper.InvokeHelper.InvokeIfRequired_OBSOLETE(this, () => { dmsConnectionLED.Activated = false; }, false);
 
                     Daten.VerweisManager.SendeAusnahme(ex);
                 }
