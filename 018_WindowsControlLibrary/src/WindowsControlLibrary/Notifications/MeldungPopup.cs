@@ -24,7 +24,9 @@ namespace WindowsControlLibrary.Notifications {
 
             // Created stopped; only Show starts it. The callback runs on a thread-pool thread.
             aliveTimer = new Timer(delegate {
-                Thread.CurrentThread.Name = "NotificationPopup.AliveTimer";
+                if (Thread.CurrentThread.Name == null) {
+                    Thread.CurrentThread.Name = "NotificationPopup.AliveTimer";
+                }
                 Dispose();
             }, null, Timeout.Infinite, Timeout.Infinite);
         }
