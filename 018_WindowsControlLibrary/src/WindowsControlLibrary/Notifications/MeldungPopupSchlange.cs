@@ -78,7 +78,9 @@ namespace WindowsControlLibrary.Notifications {
         }
 
         private void SchlangeCheck() {
-            Thread.CurrentThread.Name = "NotificationPopupQueue.QueueCheckTimer";
+            if (Thread.CurrentThread.Name == null) {
+                Thread.CurrentThread.Name = "NotificationPopupQueue.QueueCheckTimer";
+            }
             try {
                 // At most one popup per tick, so a burst appears 100 ms apart.
                 if (wartendeMeldungen.Count > 0 && zeigeMeldungen.Count < 3 && wartendeMeldungen.TryDequeue(out MeldungPopup Popup)) {
