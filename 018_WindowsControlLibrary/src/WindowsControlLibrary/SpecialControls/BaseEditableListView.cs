@@ -432,11 +432,12 @@ namespace WindowsControlLibrary.SpecialControls
         public override void SortBy(int Column, sbyte Direction, bool Neuladen)
         {
             // AllowNew is switched off so the new row is out of the list while base sorting runs.
-            // Switching it on again reinserts the row at index 0. Afterwards AllowNew is always
-            // true.
+            // Switching it on again reinserts the row at index 0. Afterwards AllowNew has its
+            // previous value again.
+            bool tempAllowNew = AllowNew;
             AllowNew = false;
             base.SortBy(Column, Direction, Neuladen);
-            AllowNew = true;
+            AllowNew = tempAllowNew;
         }
 
         protected virtual void UpdateCheckBoxVerdecker()
