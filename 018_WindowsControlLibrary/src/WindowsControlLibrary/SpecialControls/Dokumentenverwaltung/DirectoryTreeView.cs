@@ -71,6 +71,12 @@ namespace WindowsControlLibrary.SpecialControls.Dokumentenverwaltung
 	        InitializeComponent();
 
 	        WindowsControlLibrary.Benutzerverwaltung.User curUser = WindowsControlLibrary.Benutzerverwaltung.User.Current;
+	        if (curUser == null)
+		        return;
+
+	        LabelEdit = false;
+	        CustomContextMenuItemsHinzufügen();
+	        ContextMenu = contextMenu;
 		}
 
 		/// <summary>
@@ -411,7 +417,7 @@ namespace WindowsControlLibrary.SpecialControls.Dokumentenverwaltung
 			
 
 // The top node cannot be deleted by key.
-if (e.KeyData == Keys.Delete && SelectedNode != TopNode)
+if (e.KeyData == Keys.Delete && SelectedNode.Parent != null)
 			{
 				DirectoryTreeView_VerzeichnisLöschen(sender, EventArgs.Empty);
 			}
@@ -429,7 +435,7 @@ if (e.KeyData == Keys.Delete && SelectedNode != TopNode)
 			if (e.KeyData == Keys.Insert)
 			{
 				// On the top node Insert creates a folder, elsewhere a subfolder.
-				if (SelectedNode != TopNode)
+				if (SelectedNode.Parent != null)
 					DirectoryTreeView_UnterverzeichnisErstellen(sender, EventArgs.Empty);
 				else
 					DirectoryTreeView_VerzeichnisErstellen(sender, EventArgs.Empty);
