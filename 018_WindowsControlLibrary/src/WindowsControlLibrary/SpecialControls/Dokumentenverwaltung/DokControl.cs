@@ -461,9 +461,9 @@ namespace WindowsControlLibrary.SpecialControls.Dokumentenverwaltung
 		public void Activate(int DID, string RootName, string Serverpfad, int Defaultid, bool IsNächsterKnoten)
 		{
 			DatenFürAnzeigeFertigungArtikel item = new DatenFürAnzeigeFertigungArtikel(TabellenName, RootName, DID, Serverpfad);
-			// Contains uses reference equality here, so a freshly created item is never found and
-			// repeated calls add duplicate entries.
-			if (!arrdfafa.Contains(item))
+			// Entries are compared by their values, so repeated calls for the same record add no
+			// duplicate entries.
+			if (!arrdfafa.Any(d => d.Tabelle == item.Tabelle && d.RootName == item.RootName && d.DokumentID == item.DokumentID && d.Serverpfad == item.Serverpfad))
 			{
 				arrdfafa.Add(item);
 			}
@@ -640,9 +640,9 @@ namespace WindowsControlLibrary.SpecialControls.Dokumentenverwaltung
 					}
 				}
 			}
-			// With DatensatzID 0 this gives rootdir "0", or "0_T".
-			rootdir = (DatensatzID).ToString();
-			if (TabellenName == "TechnologieDokumente")
+			// With DatensatzID 0 the files lie directly in the server root, so rootdir stays empty.
+			rootdir = (DatensatzID == 0) ? "" : (DatensatzID).ToString();
+			if (DatensatzID != 0 && TabellenName == "TechnologieDokumente")
 			{
 				rootdir += "_T";
 			}
@@ -1007,8 +1007,8 @@ namespace WindowsControlLibrary.SpecialControls.Dokumentenverwaltung
 		{
 			try
 			{
-				// The top node is the record root and may not be renamed.
-				DTV.LabelEdit = DTV.SelectedNode != DTV.TopNode;
+				// A root node is the record root and may not be renamed.
+				DTV.LabelEdit = DTV.SelectedNode.Parent != null;
 				if (IsNächsterKnoten)
 				{
 					foreach (DatenFürAnzeigeFertigungArtikel item in arrdfafa)
@@ -1469,9 +1469,15 @@ namespace WindowsControlLibrary.SpecialControls.Dokumentenverwaltung
 				if (data.GetType() == typeof(string[]))
 				{
 					DateiNamen = (string[])data;
+					kvpDokumente = new KeyValuePair<string, Dokumente>[DateiNamen.Length];
+					for (int k = 0; k < DateiNamen.Length; k++)
+					{
+						kvpDokumente[k] = new KeyValuePair<string, Dokumente>(DateiNamen[k], null);
+					}
 				}
 				else if (data is KeyValuePair<string, Dokumente>[] array)
 				{
+					kvpDokumente = array;
 					DateiNamen = new string[array.Length];
 					for (int i = 0; i < array.Length; i++)
 					{
@@ -1948,7 +1954,7 @@ namespace WindowsControlLibrary.SpecialControls.Dokumentenverwaltung
 					dokumente.SetzeDateiInformation();
 					dokumente.Bewegen = true;
 					Dokumente vorlage = null;
-					foreach (Dokumente dokList in this.dokList)
+					foreach (Dokumente dokList in this.dokList ?? new List<Dokumente>())
 					{
 						if (key.Contains(dokList.Dateiname))
 						{
@@ -2098,7 +2104,16 @@ namespace WindowsControlLibrary.SpecialControls.Dokumentenverwaltung
 					// An Acrobat process that exits within one second of starting is treated as a
 					// hand-off to an already running instance; the entry stays in anwendungen so
 					// the real exit is not taken as the end of editing.
-					if ((process.ProcessName == "Acrobat" || process.ProcessName == "AcroRd32") && Math.Abs((process.StartTime - process.ExitTime).TotalSeconds) <= 1.0)
+					bool übergabe;
+					try
+					{
+						übergabe = (process.ProcessName == "Acrobat" || process.ProcessName == "AcroRd32") && Math.Abs((process.StartTime - process.ExitTime).TotalSeconds) <= 1.0;
+					}
+					catch (InvalidOperationException)
+					{
+						übergabe = false;
+					}
+					if (übergabe)
 					{
 						return;
 					}
