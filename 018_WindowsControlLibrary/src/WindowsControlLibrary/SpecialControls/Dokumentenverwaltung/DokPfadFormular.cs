@@ -1675,6 +1675,7 @@ namespace WindowsControlLibrary.SpecialControls.Dokumentenverwaltung
 			this.tbRechnungswesen.Size = new System.Drawing.Size(548, 21);
 			this.tbRechnungswesen.TabIndex = 65;
 			this.tbRechnungswesen.TabStop = false;
+			this.tbRechnungswesen.TextChanged += new System.EventHandler(this.verändert);
 			this.buRechnungswesen.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
 			this.buRechnungswesen.Image = ((System.Drawing.Image)(resources.GetObject("buRechnungswesen.Image")));
 			this.buRechnungswesen.ImageAlign = System.Drawing.ContentAlignment.MiddleRight;
