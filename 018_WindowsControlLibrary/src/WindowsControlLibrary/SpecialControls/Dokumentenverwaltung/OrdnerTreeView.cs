@@ -103,11 +103,13 @@ namespace WindowsControlLibrary.SpecialControls.Dokumentenverwaltung
       TN.Nodes.Clear();
 
       var dir = TN.FullPath;
-      // Strips the root node's text, so "Root\A\B" becomes "A\B" relative to GesetztesVerzeichnis;
+      // Strips the root node's text, so "Root\A\B" becomes "A\B" relative to the root's base directory;
       // a root node itself yields its own text unchanged because IndexOf returns -1.
       dir = dir.Remove(0, dir.IndexOf("\\") + 1);
 
-      var di = new System.IO.DirectoryInfo(GesetztesVerzeichnis + "\\" + dir);
+      var wurzel = TN;
+      while (wurzel.Parent != null) wurzel = wurzel.Parent;
+      var di = new System.IO.DirectoryInfo((wurzel.Tag as string ?? GesetztesVerzeichnis + "\\") + dir);
       DirectoryInfo[] dirCollection;
       try
       {
@@ -189,7 +191,7 @@ namespace WindowsControlLibrary.SpecialControls.Dokumentenverwaltung
 			if (!IsNächsterKnoten)
 				Nodes.Clear();
 
-			TreeNode TN = new TreeNode(Name, 0, 0);
+			TreeNode TN = new TreeNode(Name, 0, 0) { Tag = Pfad };
 			Nodes.Add(TN);
 			TN.Nodes.Clear();
 
@@ -322,9 +324,9 @@ namespace WindowsControlLibrary.SpecialControls.Dokumentenverwaltung
 			AusgewählterKnotenPfad = SelectedNode.FullPath;
 			AusgewählterKnoten = SelectedNode;
 
-			// Delete and Insert are not applied to TopNode, which is the root while the tree is
-			// scrolled to the top.
-			if ((e.KeyData == Keys.Delete) && (SelectedNode != TopNode))
+			// Delete is not applied to a root node; Insert on a root node creates a folder, elsewhere
+			// a subfolder.
+			if ((e.KeyData == Keys.Delete) && (SelectedNode.Parent != null))
 				DirectoryTreeView_VerzeichnisLöschen(sender, EventArgs.Empty);
 
 			if (e.KeyData == Keys.F11)
@@ -339,7 +341,7 @@ namespace WindowsControlLibrary.SpecialControls.Dokumentenverwaltung
 
 			if (e.KeyData == Keys.Insert)
 			{
-				if (SelectedNode != TopNode)
+				if (SelectedNode.Parent != null)
 					DirectoryTreeView_UnterverzeichnisErstellen(sender, EventArgs.Empty);
 				else
 					DirectoryTreeView_VerzeichnisErstellen(sender, EventArgs.Empty);
