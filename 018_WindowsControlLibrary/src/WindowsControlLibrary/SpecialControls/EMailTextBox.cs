@@ -32,9 +32,6 @@ namespace WindowsControlLibrary.SpecialControls
         {
             InitializeComponent();
 
-            if (User.Current == null)
-                return;
-
             // Errors are shown at the box itself unless another host is set.
             ErrorProviderHost = this;
             this.MaxLength = 100;
@@ -127,9 +124,16 @@ namespace WindowsControlLibrary.SpecialControls
             if (!this.Protected)
             {
                 string Adress = this.Text.Trim();
-                // An empty or whitespace-only address is not checked at all, whatever AllowEmpty
-                // says.
-                if (!String.IsNullOrEmpty(Adress))
+                // An empty or whitespace-only address is only rejected when AllowEmpty is false.
+                if (String.IsNullOrEmpty(Adress))
+                {
+                    if (!allowEmpty)
+                    {
+                        e.Cancel = true;
+                        errorProvider1.SetError(this.ErrorProviderHost, Sprachtools.Translate("Bitte geben Sie eine E-Mail-Adresse ein."));
+                    }
+                }
+                else
                 {
                     // CheckValidAddress returns the invalid part, or an empty string when the
                     // address is accepted.
