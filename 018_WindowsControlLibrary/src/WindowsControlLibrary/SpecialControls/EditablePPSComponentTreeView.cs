@@ -301,7 +301,7 @@ namespace WindowsControlLibrary.SpecialControls
             // Activation on a protected list falls through to the base class, so no command runs.
             if (!Protected && SelectedItems.Count != 0)
             {
-                if (SelectedItems[0].Tag == NeuItemTag)
+                if (SelectedItems[0] == NeuItem)
                     OnNeu(this, new EventArgs());
                 else
                     OnBearbeiten(this, new EventArgs());
