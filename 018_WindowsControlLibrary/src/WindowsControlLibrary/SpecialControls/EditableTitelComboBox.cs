@@ -154,6 +154,7 @@ namespace WindowsControlLibrary.SpecialControls
 					    // before and 4 after moves index 3 to 2; the text check below corrects a
 					    // wrong guess.
 					    Index -= oldCount - Items.Count;
+					    Index = Math.Max(Index, Items.Count > 0 ? 0 : -1);
 					}
                     base.SelectedIndex = Index;
 					bool Gefunden = Items.Cast<object>().Any(item => item.ToString() == itemString);
