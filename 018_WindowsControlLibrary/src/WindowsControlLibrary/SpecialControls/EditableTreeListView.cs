@@ -374,7 +374,7 @@ namespace WindowsControlLibrary.SpecialControls
         protected override void OnMouseUp(System.Windows.Forms.MouseEventArgs e)
         {
             base.OnMouseUp(e);
-            if (e.Button == MouseButtons.Right && !this.Protected)
+            if (e.Button == MouseButtons.Right && !this.Protected && menuNeu != null)
             {
                 TreeListViewItem item = GetItemAt(e.X, e.Y);
                 // A right click on empty space or on the NeuItem disables edit and delete; other
