@@ -410,6 +410,7 @@ namespace WindowsControlLibrary.SpecialControls
 
 		private void OnDuplizieren(object sender, EventArgs e)
 		{
+			if (!CanExecuteCommand(ControlCommand.Duplizieren)) return;
 			ListViewItem Item = SelectedItems[0];
 			// The copy is a new row titled "<Copy>" that gets the source entry's Tag. It is
 			// selected in place of the source and then handed to the ItemBearbeiten handlers.
