@@ -680,6 +680,7 @@ namespace WindowsControlLibrary.SpecialControls.Einheiten
             this.textBox9.Size = new Size(190, 21);
             this.textBox9.TabIndex = 2;
             this.textBox9.TabStop = false;
+            this.textBox9.Click += new EventHandler(this.textBox_Click);
             //
             // textBox8
             //
@@ -696,6 +697,7 @@ namespace WindowsControlLibrary.SpecialControls.Einheiten
             this.textBox8.Size = new Size(190, 21);
             this.textBox8.TabIndex = 1;
             this.textBox8.TabStop = false;
+            this.textBox8.Click += new EventHandler(this.textBox_Click);
             //
             // textBox7
             //
@@ -713,6 +715,7 @@ namespace WindowsControlLibrary.SpecialControls.Einheiten
             this.textBox7.TabIndex = 0;
             this.textBox7.TabStop = false;
             this.textBox7.TextAlign = HorizontalAlignment.Center;
+            this.textBox7.Click += new EventHandler(this.textBox_Click);
             //
             // panelControl
             //
