@@ -96,6 +96,7 @@ namespace WindowsControlLibrary.SpecialControls.Einheiten
                     return;
 
                 kategorie = value;
+                standardEinheit = null;
                 AktEinheiten = EinheitenTabelle.LadeEinheitenDurchKategorie(kategorie);
                 this.cobEinheit.Items.Clear();
                 // For categories that allow no unit, an empty string is the first entry. The
@@ -544,11 +545,11 @@ namespace WindowsControlLibrary.SpecialControls.Einheiten
             // control is protected.
             if (!EinheitenUmrechnen || Protected) return;
 
-            // Tag holds the last value converted into the standard unit, truncated to an int. That
+            // Tag holds the last value converted into the standard unit as a decimal. That
             // value is converted into the newly chosen unit, so switching units rescales the
-            // number instead of keeping it. Fractions below one standard unit are lost by the int
-            // cast.
-            var tempEinheit = new WertEinheit((int)this.Tag, StandardEinheit);
+            // number instead of keeping it.
+            if (this.Tag == null) return;
+            var tempEinheit = new WertEinheit((decimal)this.Tag, StandardEinheit);
             this.Wert = tempEinheit.Convert(Einheit).Wert;
         }
 
@@ -563,15 +564,15 @@ namespace WindowsControlLibrary.SpecialControls.Einheiten
             // current value with a unit exist.
             if (!EinheitenUmrechnen || this.StandardEinheit == null || this.WertEinheit == null) return;
 
-            // Stores the current value expressed in the standard unit as an int. OnEinheitGeändert
-            // later reads it back through a direct cast to int.
+            // Stores the current value expressed in the standard unit as a decimal. OnEinheitGeändert
+            // later reads it back through a direct cast to decimal.
             if (this.Tag == null)
-                this.Tag = (int)this.WertEinheit.Convert(StandardEinheit).Wert;
+                this.Tag = this.WertEinheit.Convert(StandardEinheit).Wert;
             else
             {
-                var faktorvergleich = (int)this.WertEinheit.Convert(StandardEinheit).Wert;
+                var faktorvergleich = this.WertEinheit.Convert(StandardEinheit).Wert;
 
-                if (faktorvergleich != ((int)Tag))
+                if (faktorvergleich != ((decimal)Tag))
                     this.Tag = faktorvergleich;
             }
         }
@@ -611,6 +612,8 @@ namespace WindowsControlLibrary.SpecialControls.Einheiten
 
         private void buBerechnen_Click(object sender, EventArgs e)
         {
+            if (this.aktWertEinheit == null)
+                this.aktWertEinheit = this.WertEinheit;
             // Only area and volume have a calculation dialog. For any other category a click does
             // nothing.
             if (kategorie == EinheitKategorie.Fläche)
@@ -708,6 +711,7 @@ namespace WindowsControlLibrary.SpecialControls.Einheiten
         {
             // Each menu item carries a unit ID in Tag. That unit is loaded and the current value
             // is converted into it.
+            if (this.WertEinheit == null) return;
             this.WertEinheit = this.WertEinheit.Convert(EinheitenTabelle.LadeEinheitDurchID((int)((ZephirMenuItem)sender).Tag));
         }
 
