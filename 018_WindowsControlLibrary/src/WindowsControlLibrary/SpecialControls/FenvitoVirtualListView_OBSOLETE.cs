@@ -645,11 +645,11 @@ namespace WindowsControlLibrary.SpecialControls
 				if (num < this.CacheSize)
 				{
 					Array.Copy(this.item_list, num + 1, array3, num, this.CacheSize - num - 1);
-					for (int j = num + 1; j < this.CacheSize - num; num++)
+					for (int j = num; j < this.CacheSize; j++)
 					{
-						if (array3[num] != null)
+						if (array3[j] != null)
 						{
-							FenvitoVirtualListView_OBSOLETE.fiLastIndex.SetValue(array3[num], num2++);
+							FenvitoVirtualListView_OBSOLETE.fiLastIndex.SetValue(array3[j], num2++);
 						}
 					}
 				}
@@ -706,6 +706,10 @@ namespace WindowsControlLibrary.SpecialControls
 				{
 					Array.Copy(this.item_list, 0, array2, 0, num2);
 				}
+				if (num2 < this.CacheSize)
+				{
+					Array.Copy(this.item_list, num2 + 1, array2, num2, this.CacheSize - num2 - 1);
+				}
 				this.item_list = array2;
 				int results = this.Results;
 				this.Results = results - 1;
@@ -717,7 +721,7 @@ namespace WindowsControlLibrary.SpecialControls
 				object[] array3 = new object[this.CacheSize];
 				if (num2 > 0)
 				{
-					Array.Copy(this.obj_list, 0, array3, 0, 500);
+					Array.Copy(this.obj_list, 0, array3, 0, this.CacheSize);
 				}
 				if (num2 < this.CacheSize)
 				{
@@ -727,7 +731,7 @@ namespace WindowsControlLibrary.SpecialControls
 				ListViewItem[] array4 = new ListViewItem[this.CacheSize];
 				if (num2 > 0)
 				{
-					Array.Copy(this.item_list, 0, array4, 0, 500);
+					Array.Copy(this.item_list, 0, array4, 0, this.CacheSize);
 				}
 				this.item_list = array4;
 				int results = this.Results;
@@ -1511,7 +1515,7 @@ namespace WindowsControlLibrary.SpecialControls
 							{
 								if (this.vcaa[j] == num6)
 								{
-									this.sqlSortColumn = num6;
+									this.sqlSortColumn = num6 + 1;
 									this.SetSortedColumnImage(j, base.akt_sortierRichtung, false);
 									break;
 								}
@@ -2157,7 +2161,7 @@ namespace WindowsControlLibrary.SpecialControls
 		{
 			// A click on a column marked not sortable re-sorts by the current column instead. The
 			// recursion ends because the current column is then equal to Column.
-			if (this.sortable != null && !this.sortable[Column])
+			if (this.sortable != null && Column >= 0 && Column < this.sortable.Length && !this.sortable[Column])
 			{
 				if (base.SortierSpalte != Column)
 				{
