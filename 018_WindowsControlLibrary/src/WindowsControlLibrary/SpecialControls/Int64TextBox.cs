@@ -262,9 +262,15 @@ namespace WindowsControlLibrary.SpecialControls
                 {
                     if ((Text != "") || (AllowEmpty == false))
                     {
-                        // Reading Value returns 0 after an out-of-range error, so this overwrites
-                        // the text with 0 and does not cancel validation.
-                        Text = Value.ToString(Format);
+                        // The text is parsed here directly, so an out-of-range value throws and
+                        // cancels validation instead of being replaced by 0.
+                        long parsed = Int64.Parse(
+                            Text, System.Globalization.NumberStyles.AllowLeadingSign | System.Globalization.NumberStyles.AllowThousands);
+                        if ((parsed > max) || (parsed < min))
+                        {
+                            throw new OverflowException();
+                        }
+                        Text = parsed.ToString(Format);
                     }
                 }
                 catch (FormatException fe)
