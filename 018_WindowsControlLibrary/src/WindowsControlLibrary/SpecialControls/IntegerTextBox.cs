@@ -315,7 +315,10 @@ namespace WindowsControlLibrary.SpecialControls
 		            // stays empty.
 		            if (base.Text != "" || !this.AllowEmpty)
 		            {
-		                base.Text = this.Value.ToString(this.Format);
+		                int parsed = int.Parse(base.Text, NumberStyles.AllowLeadingSign | NumberStyles.AllowThousands);
+		                if (parsed > this.max || parsed < this.min)
+		                    throw new OverflowException();
+		                base.Text = parsed.ToString(this.Format);
 		            }
 		        }
 		        catch (FormatException)
