@@ -72,9 +72,9 @@ namespace WindowsControlLibrary.SpecialControls
 
         public int IndexOf(ListViewItem LVI)
         {
-            // If the item is not found, list.IndexOf returns -1 and the result is one below the
-            // first local position, not -1.
-            return owner.ItemCount - list.Count + list.IndexOf(LVI);
+            // If the item is not found in the local list, -1 is returned.
+            int localIdx = list.IndexOf(LVI);
+            return localIdx < 0 ? -1 : owner.ItemCount - list.Count + localIdx;
         }
 
         private int InternalIndex(int IDX)
