@@ -219,6 +219,8 @@ namespace WindowsControlLibrary.SpecialControls.ProgressDialoge
         private void ShowProgressDialogThread()
         {
             isThreadRunning = true;
+            try
+            {
             CreateDialog();
 
             while (mStatus != ProgressDialogStatus_OBSOLETE.KillThread)
@@ -283,7 +285,12 @@ namespace WindowsControlLibrary.SpecialControls.ProgressDialoge
                                 // another thread changes the status.
                                 while (mStatus == ProgressDialogStatus_OBSOLETE.Active)
                                 {
-                                    mProgressDialog.DoUpdate();
+                                    var dialog = mProgressDialog;
+                                    if (dialog == null)
+                                    {
+                                        break;
+                                    }
+                                    dialog.DoUpdate();
 
                                     Application.DoEvents();
                                     System.Threading.Thread.Sleep(mWait);
@@ -314,12 +321,16 @@ namespace WindowsControlLibrary.SpecialControls.ProgressDialoge
                 }
             }
 
-            if (mProgressDialog != null)
-            {
-                mProgressDialog.DoClose(mParentHandle);
             }
+            finally
+            {
+                if (mProgressDialog != null)
+                {
+                    mProgressDialog.DoClose(mParentHandle);
+                }
 
-            isThreadRunning = false;
+                isThreadRunning = false;
+            }
         }
 
         public void StartProgressbar(Form Parent, string Title)
