@@ -38,6 +38,9 @@ public class TimeProgressDialog_OBSOLETE : Form
 
 	public TimeProgressDialog_OBSOLETE(bool BCanCancel, bool BHasRange, bool BShowTime)
 	{
+		bCanCancel = BCanCancel;
+		bHasRange = BHasRange;
+		bShowTime = BShowTime;
 		this.Init(BCanCancel, BHasRange, BShowTime);
 	}
 	public TimeProgressDialog_OBSOLETE(bool BCanCancel, bool BHasRange, bool BShowTime, bool setzen)
@@ -271,10 +274,9 @@ public class TimeProgressDialog_OBSOLETE : Form
 			if (current != 0.00)
 			{
 				double elapsedSeconds = dtDifference.TotalSeconds;
-				// Example with Maximum 20: Value 10 after 4 s gives max(10 - 4, 1) = 6 and 4 * 20
-				// / 6 = 13.3, shown as 00:00:13.
-				double remaining = Math.Max(current - elapsedSeconds, 1.0);
-				double total = elapsedSeconds * (double)this.progressBar.Maximum / remaining;
+				// Example with Maximum 20: Value 10 after 4 s gives 4 * 20 / 10 = 8, shown as
+				// 00:00:08.
+				double total = elapsedSeconds * (double)this.progressBar.Maximum / current;
 				long ticks = TimeSpan.TicksPerSecond * (long)total;
 				if (ticks < 0)
 				{
