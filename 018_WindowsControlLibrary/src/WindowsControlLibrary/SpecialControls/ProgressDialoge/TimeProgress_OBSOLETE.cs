@@ -24,18 +24,18 @@ public class TimeProgress_OBSOLETE : IDisposable
 
 	}
 
-	public bool IsAborting => dlg.IsAborting;
+	public bool IsAborting => dlg != null && dlg.IsAborting;
 
 	public string Text
 	{
-		get => dlg.Text;
-		set => dlg.Text = value;
+		get => dlg?.Text;
+		set { if (dlg != null) { dlg.Text = value; } }
 	}
 
 	public bool TopMost
 	{
-		get => dlg.TopMost;
-		set => dlg.TopMost = value;
+		get => dlg != null && dlg.TopMost;
+		set { if (dlg != null) { dlg.TopMost = value; } }
 	}
 
 	public void Close()
@@ -104,7 +104,7 @@ public class TimeProgress_OBSOLETE : IDisposable
 		// once it is visible.
 		this.thread = new Thread(new ThreadStart(this.Runner));
 		this.thread.Start();
-		while (!this.dlg.Visible)
+		while (this.dlg != null && !this.dlg.Visible)
 		{
 			Thread.Sleep(0);
 		}
