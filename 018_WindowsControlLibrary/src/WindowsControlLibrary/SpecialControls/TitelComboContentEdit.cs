@@ -22,6 +22,7 @@ namespace WindowsControlLibrary.SpecialControls
 	{
 		protected EditableTitelComboBox ecob;
 		int i;
+		private bool labelEditAktiv;
 		private System.ComponentModel.IContainer components;
 		protected System.Windows.Forms.Button buNeu;
 		protected System.Windows.Forms.Button buLöschen;
@@ -164,6 +165,7 @@ namespace WindowsControlLibrary.SpecialControls
 
 		protected void listView_AfterLabelEdit(object sender, LabelEditEventArgs e)
 		{
+			labelEditAktiv = false;
 			if (e.Label == "" || e.Label == null)
 			{
 				e.CancelEdit = true;
@@ -194,6 +196,7 @@ namespace WindowsControlLibrary.SpecialControls
 
 		protected void listView_BeforeLabelEdit(object sender, LabelEditEventArgs e)
 		{
+			labelEditAktiv = true;
 			AcceptButton = null;
 		}
 
@@ -229,6 +232,10 @@ namespace WindowsControlLibrary.SpecialControls
 
 		protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
 		{
+			if (labelEditAktiv)
+			{
+				return base.ProcessCmdKey(ref msg, keyData);
+			}
 			if (keyData == Keys.Delete)
 			{
 				buLöschen_Click(this, new EventArgs());
