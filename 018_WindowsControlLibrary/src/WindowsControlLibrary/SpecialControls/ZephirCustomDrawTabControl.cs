@@ -23,7 +23,11 @@ namespace WindowsControlLibrary.SpecialControls
         #region WinAPI
         [DllImport("user32.dll")]
         public extern static IntPtr SendMessage(IntPtr HWnd, uint Msg, IntPtr WParam , IntPtr LParam);
+        [DllImport("gdi32.dll")]
+        private extern static bool DeleteObject(IntPtr hObject);
         #endregion
+
+        IntPtr _hFont = IntPtr.Zero;
 
         public bool customPaint = true;
 
@@ -107,6 +111,11 @@ namespace WindowsControlLibrary.SpecialControls
 					_buffer = null;
 				}
 			base.Dispose(Disposing);
+			if (_hFont != IntPtr.Zero)
+			{
+				DeleteObject(_hFont);
+				_hFont = IntPtr.Zero;
+			}
 		}
 		// Draw a tab.
 		private void DrawTab(Graphics G, int I)
@@ -264,9 +273,12 @@ namespace WindowsControlLibrary.SpecialControls
 		/// <param name="e"></param>
 		protected override void OnFontChanged(EventArgs e) 
 		{ 
-            
+			base.OnFontChanged(e);
 			IntPtr hFont = this.Font.ToHfont(); 
 			ZephirCustomDrawTabControl.SendMessage (this.Handle, 0x0030 /*WM_SETFONT*/, hFont, new IntPtr(-1));
+			if (_hFont != IntPtr.Zero)
+				DeleteObject(_hFont);
+			_hFont = hFont;
             ZephirCustomDrawTabControl.SendMessage(this.Handle, /*WM_FONTCHANGE*/0x001D, IntPtr.Zero, IntPtr.Zero);
 			this.UpdateStyles();
 			// Rebuild the off-screen buffer when visible.
