@@ -301,10 +301,18 @@ namespace WindowsControlLibrary.SpecialControls
 
         private void SetListViewToListBoxSelected()
         {
-            for (int i = 0; i < this.listBox.Items.Count; i++)
+            this.isUpdating = true;
+            try
             {
-                // Relies on the ListBox and Items sharing order and count.
-                this.listBox.SetSelected(i, this.Items[i].Selected);
+                for (int i = 0; i < this.listBox.Items.Count; i++)
+                {
+                    // Relies on the ListBox and Items sharing order and count.
+                    this.listBox.SetSelected(i, this.Items[i].Selected);
+                }
+            }
+            finally
+            {
+                this.isUpdating = false;
             }
         }
 
@@ -439,9 +447,8 @@ namespace WindowsControlLibrary.SpecialControls
                     int num2 = -GetScrollPos(base.Handle, ScrollBar.Horz);
                     for (int i = 0; (i < base.Columns.Count) && (i < item.SubItems.Count); num2 += base.Columns[i].Width)
                     {
-                        // Reads the raw field, so this throws if no column control was ever set
-                        // and ColumnControls was never read.
-                        if ((this.columnControls[i] != null) && (this.columnControls[i] is CheckBox))
+                        // Reads through ColumnControls, so the array is created on first use.
+                        if ((this.ColumnControls[i] != null) && (this.ColumnControls[i] is CheckBox))
                         {
                             if (base.Columns[i].Width > 0)
                             {
