@@ -241,6 +241,7 @@ namespace WindowsControlLibrary.Strukturen
 			try
 			{
 				new Struktur(user, (int) e.Node.Tag).Rename(e.Label == null ? e.Node.Text : e.Label);
+				ausgewählt = false;
 			}
 			catch (ApplicationException ex)
 			{
