@@ -142,7 +142,7 @@ namespace WindowsControlLibrary.Änderungsverfolgung
 						listViewItem.SubItems[chPosition.Index].Text = dataReaderEx.GetString("position");
 						listViewItem.SubItems[chPositionAlt.Index].Text = dataReaderEx.GetString("positionAlt");
 						// Drops the last two characters of the customer position number.
-						listViewItem.SubItems[chKundenpositionsnummer.Index].Text = dataReaderEx.GetString("Kundenpos").Remove(dataReaderEx.GetString("Kundenpos").Length - 2);
+						listViewItem.SubItems[chKundenpositionsnummer.Index].Text = dataReaderEx.GetString("Kundenpos").Substring(0, Math.Max(0, dataReaderEx.GetString("Kundenpos").Length - 2));
 						listViewItem.SubItems[chArtikelnummer.Index].Text = dataReaderEx.GetString("nummer");
 						listViewItem.SubItems[chArtikelbezeichnung.Index].Text = dataReaderEx.GetString("bez");
 						// The tag holds the history ID and the relevance flag; deletion relies on
