@@ -146,6 +146,10 @@ namespace WindowsControlLibrary.Änderungsverfolgung
         }
         private void ÄnderungsübersichtFormular_FormClosing(object sender, FormClosingEventArgs e)
         {
+            if (User.Current == null)
+            {
+                return;
+            }
             Int64 Value = -1;
             if (this.dateVon.SelectedValue_OBSOLETE == null)
             {
