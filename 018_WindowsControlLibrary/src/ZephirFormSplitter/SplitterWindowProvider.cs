@@ -80,6 +80,8 @@ namespace ZephirFormSplitter
         /// <summary>aktualisiert den label, size und enable/visibility-Status der Buttons im DetailSplitter-Bereich</summary>
         private void UpdateMiniButtons ()
         {
+            if (buttons[0] == null)
+                return;
             SplitterStatus status = DetectSplitterStatus(out bool minmin);
             buttons[0].Text = status == SplitterStatus.PatInvisible ? pfeilLinks : pfeilRechts;
             buttons[3].Text = status == SplitterStatus.InRestrictedModus ? "T" : "I";
