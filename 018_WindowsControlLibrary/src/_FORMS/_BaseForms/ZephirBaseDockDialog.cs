@@ -537,6 +537,8 @@ namespace _FORMS._BaseForms
                             DockTo(((DockableFormKandidat as IDockableForm)),
                                 (DockingBorder)Border);
                             ((DockableFormKandidat as IDockableForm)).OnDockchildDockedOn(this, new EventArgs());
+                            if (DockParent != null)
+                                break;
                         }
 
                     }
