@@ -893,10 +893,10 @@ public class FormularEinrichtung2 : ZephirBaseDialog
             {
                 ps.Landscape = pp_curr.Querformat;
 
-                ps.Margins.Top = pp_curr.RandOben;
-                ps.Margins.Left = pp_curr.RandLinks;
-                ps.Margins.Right = pp_curr.RandRechts;
-                ps.Margins.Bottom = pp_curr.RandUnten;
+                ps.Margins.Top = PrinterUnitConvert.Convert(pp_curr.RandOben, PrinterUnit.TenthsOfAMillimeter, PrinterUnit.Display);
+                ps.Margins.Left = PrinterUnitConvert.Convert(pp_curr.RandLinks, PrinterUnit.TenthsOfAMillimeter, PrinterUnit.Display);
+                ps.Margins.Right = PrinterUnitConvert.Convert(pp_curr.RandRechts, PrinterUnit.TenthsOfAMillimeter, PrinterUnit.Display);
+                ps.Margins.Bottom = PrinterUnitConvert.Convert(pp_curr.RandUnten, PrinterUnit.TenthsOfAMillimeter, PrinterUnit.Display);
             }
             pp_curr.PrtSet.PrinterName = pp_curr.Druckername;
 
