@@ -282,7 +282,7 @@ namespace FormularModul.CRXI_R2
         /// <summary>Email?</summary>
         bool isEmail;
 
-        int currIdx;
+        int currIdx = -1;
         /// <summary>Support für Reload</summary>
         int formularID;
 
@@ -340,7 +340,7 @@ namespace FormularModul.CRXI_R2
                 return;
 
             InitForm(default(HandBuchTyp?), true);
-            FormClosed += (sender, e) => { PreviewClosed(sender, e); };
+            FormClosed += (sender, e) => { PreviewClosed?.Invoke(sender, e); };
             ControlÜbersetzen(this);
         }
         internal Formularansicht2(User User, ModulNummer ModulID, FormularModul.Formularmasken.Maske MaskeID,
@@ -555,7 +555,7 @@ namespace FormularModul.CRXI_R2
                           bool EmailModalÖffnen, bool TempdateienLöschen, params SubreportDataSource[] Parms)
         {
             Laden_(User, ModulID, MaskeID, SubMaskeID, Variante, DocParams, DS, EMHeader, KomplettesDataset,
-                   null, 0, Orte, SprachID, FormularID, EmailModalÖffnen, TempdateienLöschen, Parms);
+                   ReportDocumentErzeugt, 0, Orte, SprachID, FormularID, EmailModalÖffnen, TempdateienLöschen, Parms);
         }
         
         void Laden_(User User, ModulNummer ModulID, FormularModul.Formularmasken.Maske MaskeID, FormularModul.Formularmasken.SubMaske SubMaskeID, int Variante,
