@@ -256,9 +256,11 @@ namespace FormularModul.CRXI_R2
 			catch (Exception exc)
 			{
 				VerweisManager.SendException(exc);
-				Debugger.Break();
+				if (Debugger.IsAttached)
+					Debugger.Break();
+				return false;
 			}
-			// Returns true even when Export threw; the exception is only passed to VerweisManager.
+			// Returns false when Export threw; the exception is passed to VerweisManager.
 			return true;
 		}
 		public List<string> ExtractGroupFieldNames(object Report)
@@ -813,7 +815,7 @@ namespace FormularModul.CRXI_R2
 										if (parTyp == 3)
 										{
 											if (vals.Count >= 3)
-												valX = vals[3];
+												valX = vals[2];
 										}
 										else if (vals.Count > 0)
 										{
@@ -844,7 +846,7 @@ namespace FormularModul.CRXI_R2
 										if (vals.Count >= 2)
 										{
 											parmFld.AddCurrentRange(vals[0], vals[1], CRAXDRT.CRRangeInfo.crRangeNotIncludeUpperLowerBound);
-											iEvalProtektion.Add(i, p.name);
+											iEvalProtektion[i] = p.name;
 											continue;
 										}
 										else
