@@ -174,10 +174,9 @@ namespace FormularModul.CRXI_R2
 
 			try
 			{
-				// The report's paper source value is one higher than the raw tray kind read
-				// through fiPSrcKind, so 1 is subtracted before comparing; a report value of 16
-				// matches tray kind 15.
-				nDummy = (int)PrintOpt.PaperSource - 1;
+				// The report's paper source value holds the raw tray kind read through
+				// fiPSrcKind, as WinToCR writes it, so it is compared directly.
+				nDummy = (int)PrintOpt.PaperSource;
 				pp.Papierquelle = "";
 
 				foreach (System.Drawing.Printing.PaperSource ps in Printers2.GetPaperSources(pp))
@@ -316,8 +315,10 @@ namespace FormularModul.CRXI_R2
 									}
 								}
 							}
-							catch
+							catch (Exception exp)
 							{
+								rc = MessageOption.DialogInactive;
+								errMsg = exp.Message;
 							}
 							finally
 							{
