@@ -609,7 +609,7 @@ namespace FormularModul
 					if (!Löschlisteemail.Contains(Pfad))
 						Löschlisteemail.Add(Pfad);
 
-					ListViewItem lvi = new ListViewItem(ausgewähltesDokument.Dateiname) { Tag = new KeyValuePair<string, IEcoDmsDokument>(ausgewähltesDokument.Dateiname, ausgewähltesDokument) };
+					ListViewItem lvi = new ListViewItem(ausgewähltesDokument.Dateiname) { Tag = new KeyValuePair<string, IEcoDmsDokument>(Pfad, ausgewähltesDokument) };
 
 					lvDateien.Items.Add(lvi);
 					VorhandeneEcoDokIDs.Add(ausgewähltesDokument.DokumentInfo.ID, lvi);
@@ -1543,6 +1543,13 @@ namespace FormularModul
 				{
 					fehler = EmailHelper.ValidateAddresses(itbCc.Items);
 
+					if (fehler.Count() > 0)
+					{
+						VerweisManager.SendeNachricht(WindowsControlLibrary.Globalization.Sprachtools.Translate("Die folgenden Adressen sind ungültig:") + string.Join("\r\n\t• ", fehler));
+						itbCc.Focus();
+						return false;
+					}
+
 					if (t == "true")
 					{
 						VerweisManager.SendeNachricht(WindowsControlLibrary.Globalization.Sprachtools.Translate("Der Cc-Empfänger enthält ungültige Umlaute."));
@@ -1564,6 +1571,13 @@ namespace FormularModul
 				if (itbBcc.HasItems())
 				{
 					fehler = EmailHelper.ValidateAddresses(itbBcc.Items);
+
+					if (fehler.Count() > 0)
+					{
+						VerweisManager.SendeNachricht(WindowsControlLibrary.Globalization.Sprachtools.Translate("Die folgenden Adressen sind ungültig:") + string.Join("\r\n\t• ", fehler));
+						itbBcc.Focus();
+						return false;
+					}
 
 					if (t == "true")
 					{
@@ -1719,7 +1733,7 @@ namespace FormularModul
 						// goes to all recipients.
 						if (tempAnreden?.Count > 0 && AutoAnrede)
 						{
-							foreach (MailAddress mail in mailMsg.BCC)
+							foreach (MailAddress mail in mailMsg.BCC.Union(mailMsg.CC))
 							{
 								if (tempAnreden.ContainsKey(mail.ToString()))
 								{
@@ -1727,12 +1741,15 @@ namespace FormularModul
 								}
 							}
 
-							// Cc and Bcc recipients are taken out of the shared message. Each one
-							// that has a salutation later gets its own copy with a personalised
-							// body.
-							List<EMailAdresse> tempEmpfänger = new(mailMsg.BCC.Union(mailMsg.CC));
-							mailMsg.BCC.Clear();
-							mailMsg.CC.Clear();
+							// Cc and Bcc recipients that have a salutation are taken out of the
+							// shared message. Each one later gets its own copy with a personalised
+							// body; the others stay in the shared message.
+							List<EMailAdresse> tempEmpfänger = new(mailMsg.BCC.Union(mailMsg.CC).Where(m => m.Anrede != null));
+							foreach (EMailAdresse adresse in tempEmpfänger)
+							{
+								mailMsg.BCC.Remove(adresse);
+								mailMsg.CC.Remove(adresse);
+							}
 							cacheEmpfänger.Distinct();
 							for (int i = 0; i < mailMsg.Empfänger.Count; i++)
 							{
@@ -1784,9 +1801,9 @@ namespace FormularModul
 								}
 							}
 
-							// The shared message is sent only if some To recipients have no
-							// salutation. Otherwise only the personalised copies go out.
-							if (mailMsg.Empfänger.Count > 0)
+							// The shared message is sent only if some To, Cc or Bcc recipients
+							// have no salutation. Otherwise only the personalised copies go out.
+							if (mailMsg.Empfänger.Count > 0 || mailMsg.CC.Count > 0 || mailMsg.BCC.Count > 0)
 							{
 								emailListe.Add(mailMsg);
 							}
@@ -1803,7 +1820,8 @@ namespace FormularModul
 								{
 									tempRTB.Font = rtbNachricht.Font;
 									tempRTB.Rtf = rtbNachricht.Rtf;
-									tempRTB.Text = tempRTB.Text.Insert(0, item.Anrede.Replace(@"\par", "\n"));
+									tempRTB.Select(0, 0);
+									tempRTB.SelectedText = item.Anrede.Replace(@"\par", "\n");
 									string HtmlStrMail = "<!DOCTYPE html><html><head></head><body>" +
 										RtfPipe.Rtf.ToHtml(Regex.Replace(tempRTB.Rtf, @"\\ulwave", "")) +
 										"</body></html>";
@@ -1813,6 +1831,8 @@ namespace FormularModul
 								rtbNachricht.Text = temp;
 
 								tempMail.Empfänger.Clear();
+								tempMail.CC.Clear();
+								tempMail.BCC.Clear();
 								tempMail.Empfänger.Add(item);
 								emailListe.Add(tempMail);
 							}
@@ -1853,9 +1873,9 @@ namespace FormularModul
 						throw sendeException;
 					}
 				}
-				DialogResult = DialogResult.OK;
 				if (flag)
 				{
+					DialogResult = DialogResult.OK;
 
 
 					speichern = false;
@@ -2335,7 +2355,7 @@ namespace FormularModul
 						if (!Löschlisteemail.Contains(Pfad))
 							Löschlisteemail.Add(Pfad);
 
-						ListViewItem lvi = new ListViewItem(ausgewähltesDokument.Dateiname) { Tag = new KeyValuePair<string, IEcoDmsDokument>(ausgewähltesDokument.Dateiname, ausgewähltesDokument) };
+						ListViewItem lvi = new ListViewItem(ausgewähltesDokument.Dateiname) { Tag = new KeyValuePair<string, IEcoDmsDokument>(Pfad, ausgewähltesDokument) };
 
 						lvDateien.Items.Add(lvi);
 						VorhandeneEcoDokIDs.Add(((EcoDmsDokument)ausgewähltesDokument).DokumentInfo.ID, lvi);
@@ -2386,6 +2406,8 @@ namespace FormularModul
 				{
 					foreach (string FileName in dlg.FileNames)
 					{
+						if (AnhängeEmail.ContainsKey(FileName))
+							continue;
 						ListViewItem Item = new ListViewItem(new FileInfo(FileName).Name);
 						KeyValuePair<string, IEcoDmsDokument> item = new KeyValuePair<string, IEcoDmsDokument>(FileName, null);
 						Item.Tag = item;
@@ -2843,6 +2865,8 @@ namespace FormularModul
 				{
 					foreach (string FileName in Dateien)
 					{
+						if (AnhängeEmail.ContainsKey(FileName))
+							continue;
 						ListViewItem Item = new ListViewItem(new FileInfo(FileName).Name);
 						KeyValuePair<string, IEcoDmsDokument> item = new KeyValuePair<string, IEcoDmsDokument>(FileName, null);
 						Item.Tag = item;
