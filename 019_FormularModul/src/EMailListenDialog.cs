@@ -122,7 +122,7 @@ namespace FormularModul
         /// </summary>
         public void BenutzereinstellungenSpeichern()
         {
-            if (lvEmail == null)
+            if (User.Current == null)
             {
                 return;
             }
@@ -355,7 +355,7 @@ namespace FormularModul
             {
                 if (!lvEmail.Focused)
                 {
-                    if (lvEmail.SelectedIndices.Count == 0)
+                    if (lvEmail.SelectedIndices.Count == 0 && lvEmail.VirtuelleItems.Count > 0)
                     {
                         lvEmail.SelectedIndices.Add(0);
                     }
@@ -376,7 +376,7 @@ namespace FormularModul
             {
                 index = lvEmail.SelectedIndices[0];
                 index--;
-                if (index <= 0)
+                if (index < 0)
                 {
                     // Returning true marks the key as handled, so the base class does not process
                     // it further.
