@@ -243,10 +243,10 @@ private System.Windows.Forms.Label label11;
                 if (pp.Benutzerdef)
                 {
                     ppsdef.Landscape      = pp.Querformat;
-                    ppsdef.Margins.Top    = pp.RandOben;
-                    ppsdef.Margins.Left   = pp.RandLinks;
-                    ppsdef.Margins.Right  = pp.RandRechts;
-                    ppsdef.Margins.Bottom = pp.RandUnten;
+                    ppsdef.Margins.Top    = PrinterUnitConvert.Convert(pp.RandOben,   PrinterUnit.TenthsOfAMillimeter, PrinterUnit.Display);
+                    ppsdef.Margins.Left   = PrinterUnitConvert.Convert(pp.RandLinks,  PrinterUnit.TenthsOfAMillimeter, PrinterUnit.Display);
+                    ppsdef.Margins.Right  = PrinterUnitConvert.Convert(pp.RandRechts, PrinterUnit.TenthsOfAMillimeter, PrinterUnit.Display);
+                    ppsdef.Margins.Bottom = PrinterUnitConvert.Convert(pp.RandUnten,  PrinterUnit.TenthsOfAMillimeter, PrinterUnit.Display);
                 }
                 return true;
             }
@@ -438,7 +438,7 @@ private System.Windows.Forms.Label label11;
                 // leaves Schnelldruck false.
                 pp.Schnelldruck = bQuick == 1;
 
-                btDelete.Enabled = pp.Schnelldruck;
+                btDelete.Enabled = !pp.Schnelldruck;
                 btSave.Enabled = false;
 
             }
