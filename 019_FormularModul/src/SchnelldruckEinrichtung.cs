@@ -578,7 +578,7 @@ public partial class SchnelldruckEinrichtung : WindowsControlLibrary.Base.MdiSpl
 				base.IsEditiermodus = false;
 				break;
 			case 1:
-				bHasRights = userPicker.UserID != -1 || bAdmin;
+				bHasRights = (userPicker.UserID != -1 && userPicker.UserID != 0) || bAdmin;
 				tsNeu.Enabled = true;
 				tsBearbeiten.Enabled = bHasRights;
 				tsKopieren.Enabled = true;
