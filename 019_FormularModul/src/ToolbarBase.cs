@@ -1141,6 +1141,8 @@ namespace FormularModul
           if (WindowsControlLibrary.Benutzerverwaltung.User.Current.EMail == null || (WindowsControlLibrary.Benutzerverwaltung.User.Current.EMail.Trim() == string.Empty))
           {
             VerweisManager.SendeNachricht(Sprachtools.Translate("Es wurde keine E-Mail-Adresse im Benutzer gefunden. Bitte tragen Sie unter Datei/Benutzer bei Ihrem Benutzer eine E-Mail-Adresse ein."));
+            ((Form) this.email).Close();
+            this.email = (EMailFormular) null;
             return false;
           }
           if (this.emailHeader == null)
@@ -1237,10 +1239,16 @@ namespace FormularModul
           WindowsControlLibrary.SmtpMail.I_MAPI instance = WindowsControlLibrary.SmtpMail.MAPIFactory.Instance;
           if (instance != null)
           {
-            flag1 = instance.Logon(current.SMTP_Username, current.SMTP_Password, this.Handle);
-            // The wait window refuses to close until this flag is cleared.
-            warteWinObsolete.BDenyClosing = false;
-            ((Form) warteWinObsolete).Close();
+            try
+            {
+              flag1 = instance.Logon(current.SMTP_Username, current.SMTP_Password, this.Handle);
+            }
+            finally
+            {
+              // The wait window refuses to close until this flag is cleared.
+              warteWinObsolete.BDenyClosing = false;
+              ((Form) warteWinObsolete).Close();
+            }
             // Sending is only attempted after a successful logon. Logoff still runs after a failed
             // send.
             if (flag1)
@@ -1253,6 +1261,8 @@ namespace FormularModul
           }
           else
           {
+            warteWinObsolete.BDenyClosing = false;
+            ((Form) warteWinObsolete).Close();
             VerweisManager.SendeNachricht_OBSOLETE(Sprachtools.Translate("Die Anmeldung ist fehlgeschlagen an das externe E-Mail-Programm."), Sprachtools.Translate("E-Mail-Versand"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
           }
           ((Form) this.email).Close();
@@ -1302,6 +1312,11 @@ namespace FormularModul
       {
         // Any exception reports false to the caller.
         VerweisManager.SendeAusnahme(ex, (string) null, Sprachtools.S_Achtung);
+        if (this.email != null && !((Form) this.email).Visible)
+        {
+          ((Form) this.email).Close();
+          this.email = (EMailFormular) null;
+        }
         flag1 = false;
       }
       return flag1;
