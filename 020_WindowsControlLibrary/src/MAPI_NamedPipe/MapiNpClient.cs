@@ -118,12 +118,12 @@ namespace MAPI_NamedPipe
             Instruction instr = new Instruction(MapiCmd.Logon);
             instr.SetParamsPayload_PB(ms.ToArray(), PayloadTypeMAPI.Logon);
             // The reply text is discarded; only the OK/error result decides below.
-            ok = Send_Cmd_Stat_OkErr(instr, out string msg, NamedPipeSupport.Logging);
+            errorcode = Send_Cmd_Stat(instr, NamedPipeSupport.Logging);
+            ok = errorcode == NamedPipe_KVP.Status.OK;
          }
 
-         // errorcode is not set by this call, so it may still hold the status of an earlier
-         // command.
-         if (ok || errorcode == NamedPipe_KVP.Status.OK)
+         // errorcode holds the status of this logon.
+         if (ok)
             statusFlags |= StatusFlags.Logon;
 
          return errorcode;
