@@ -169,7 +169,7 @@ namespace WindowsControlLibrary.SmtpMail
                 // become cid:imageN; replacing all at once would give every image the same name.
                 HTML = r.Replace(HTML, $"alt=\"{filename}\" src=\"cid:{filename}\"", 1);
 
-                using MemoryStream memoryStream = new(Convert.FromBase64String(base64value));
+                MemoryStream memoryStream = new(Convert.FromBase64String(base64value));
                 memoryStream.Position = 0;
 
                 Image image = Image.FromStream(memoryStream);
