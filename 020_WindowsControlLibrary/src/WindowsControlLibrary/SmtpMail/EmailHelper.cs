@@ -92,7 +92,7 @@ public static class EmailHelper
                 // Splitting on '<' and '>' with empty entries removed gives ["Name ", "a@b"] for
                 // "Name <a@b>". A bare "<a@b>" gives one element and takes the Length == 1 branch.
                 var adreine = adr.Split(brackets, System.StringSplitOptions.RemoveEmptyEntries);
-                if (adreine.Length == 2)
+                if (adreine.Length >= 2)
                 {
                     if (adreine[1].IndexOf('@') > 0)
                     {
@@ -127,6 +127,8 @@ public static class EmailHelper
                     else
                         neu.Error = bishher;
                 }
+                else
+                    neu.Error = bishher;
             }
             else if (intStart == -1 && intStop == -1 && adr.IndexOf('@') > 0) // Name mail@adre sse
             {
@@ -304,7 +306,7 @@ public static class EmailHelper
             if (intStart != -1 && intStart < intStop) // Name <mail@adresse>
             {
                 var adreine = adrString.Split(brackets, System.StringSplitOptions.RemoveEmptyEntries);
-                if (adreine.Length == 2)
+                if (adreine.Length >= 2)
                 {
                     if (adreine[1].IndexOf('@') > 0)
                     {
@@ -337,6 +339,8 @@ public static class EmailHelper
                     else
                         error = bishher;
                 }
+                else
+                    error = bishher;
             }
             else if (intStart == -1 && intStop == -1 && adrString.IndexOf('@') > 0) // Name mail@adre sse
             {
@@ -485,7 +489,7 @@ public static class EmailHelper
 
         var ungültig = new Collection<string>();
         var addressList = string.Join(";", adressen);
-        var extrahierteAdressen = ExtractMailAddresses(addressList).Select(adr => adr.Address);
+        var extrahierteAdressen = ExtractMailAddresses(addressList)?.Select(adr => adr.Address) ?? Enumerable.Empty<string>();
         foreach (var adresse in extrahierteAdressen)
         {
             if (string.IsNullOrEmpty(adresse) || adresse.Contains(".."))
