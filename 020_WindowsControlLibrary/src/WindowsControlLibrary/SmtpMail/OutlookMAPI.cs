@@ -10,6 +10,7 @@ using System.Net.Mail;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text.RegularExpressions;
+using System.Threading;
 using System.Web;
 using Daten;
 using Daten._Datentypen;
@@ -34,6 +35,7 @@ namespace WindowsControlLibrary.SmtpMail
 
         public OutlookMAPI()
         {
+            Interlocked.Increment(ref instanceCount);
             try
             {
                 // The ??= reuses an Outlook session that is already open. A COM failure is
@@ -53,14 +55,14 @@ namespace WindowsControlLibrary.SmtpMail
         }
 
         /// <summary>
-        /// The finalizer logs off the shared static namespace, which can end the session for other
-        /// instances that still use it.
+        /// The finalizer logs off the shared static namespace only when the last instance goes away.
         /// </summary>
         ~OutlookMAPI()
         {
             try
             {
-                nspc?.Logoff();
+                if (Interlocked.Decrement(ref instanceCount) == 0)
+                    nspc?.Logoff();
             }
             catch (Exception ex)
             {
@@ -383,6 +385,7 @@ namespace WindowsControlLibrary.SmtpMail
         private _MailItem mailItem = null;
         private static Application app = null;
         private static NameSpace nspc = null;
+        private static int instanceCount = 0;
     }
 
 }
