@@ -28,6 +28,9 @@ namespace System.PowerManagement
 		private static bool enableExceptions = true;
 		private static int lastError = 0;
 
+		[DllImport( "kernel32.dll", SetLastError = true )]
+		private static extern bool CloseHandle( IntPtr hObject );
+
 		/// <summary>
 		/// Static constructor
 		/// </summary>
@@ -83,6 +86,7 @@ namespace System.PowerManagement
 					// clear is never retried.
 					if( PowerClearRequest( currentPowerRequest, PowerRequestType.PowerRequestSystemRequired ) )
 					{
+						CloseHandle( currentPowerRequest );
 						currentPowerRequest = IntPtr.Zero;
 						Trace.WriteLine( @"Powermanagement ==> Enable Standby (PowerClearRequest)" );
 					}
