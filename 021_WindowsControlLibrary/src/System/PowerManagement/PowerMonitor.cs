@@ -1,4 +1,5 @@
 using System.Diagnostics;
+using System.Threading;
 
 using Microsoft.Win32;
 
@@ -20,6 +21,7 @@ namespace System.PowerManagement
 		private static int baseTC;
 		private static int lastResumeTC;
 		private static int lastSuspendTC;
+		private static int instanceCount;
 
 		static PowerMonitor()
 		{
@@ -44,6 +46,7 @@ namespace System.PowerManagement
 		{
 			// Only the first instance subscribes to PowerModeChanged; later instances share the
 			// state.
+			Interlocked.Increment( ref instanceCount );
 			if( !init )
 			{
 				init = true;
@@ -58,12 +61,12 @@ namespace System.PowerManagement
 		}
 
 		/// <summary>
-		/// The first finalized instance unsubscribes for every instance, and a later instance can
+		/// The last finalized instance unsubscribes for every instance, and a later instance can
 		/// subscribe again.
 		/// </summary>
 		~PowerMonitor()
 		{
-			if( init )
+			if( Interlocked.Decrement( ref instanceCount ) == 0 && init )
 			{
 				init = false;
 				if( !Disabled )
