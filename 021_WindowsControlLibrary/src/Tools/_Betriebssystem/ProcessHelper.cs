@@ -16,7 +16,7 @@ namespace Tools._Betriebssystem
 			}
 			// If the command fails, the window stays open for 7 seconds and then exits with code
 			// 1, so a failure always gives a nonzero exit code.
-			prozess.StartInfo.Arguments = "/c " + Command + " || timeout 7 && exit 1";
+			prozess.StartInfo.Arguments = "/c " + Command + " || ( timeout 7 & exit 1 )";
 			prozess.StartInfo.UseShellExecute = true;
 
 			prozess.Start();
