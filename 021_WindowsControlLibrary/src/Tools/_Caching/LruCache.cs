@@ -105,20 +105,23 @@ namespace Tools._Caching
 		}
 
 		/// <summary>
-		/// Returns null both for a missing key and for a stored null. This method does not take the
+		/// Returns null both for a missing key and for a stored null. This method takes the same
 		/// lock used by Cache.
 		/// </summary>
 		public object Get( TKey Schlüssel )
 		{
-			if( !gecachdeWerte.ContainsKey( Schlüssel ) )
+			lock( gecachdeWerte )
 			{
-				return null;
-			}
-			// Wert im Cacheverlauf nach vorne setzen
-			cacheSchlüsselOrdnung.Remove( Schlüssel );
-			cacheSchlüsselOrdnung.AddFirst( Schlüssel );
+				if( !gecachdeWerte.ContainsKey( Schlüssel ) )
+				{
+					return null;
+				}
+				// Wert im Cacheverlauf nach vorne setzen
+				cacheSchlüsselOrdnung.Remove( Schlüssel );
+				cacheSchlüsselOrdnung.AddFirst( Schlüssel );
 
-			return gecachdeWerte[ Schlüssel ];
+				return gecachdeWerte[ Schlüssel ];
+			}
 		}
 
 		/// <summary>
@@ -130,24 +133,31 @@ namespace Tools._Caching
 		/// <returns></returns>
 		public TType GetAs<TType>( TKey Schlüssel )
 		{
-			if( gecachdeWerte == null || !gecachdeWerte.TryGetValue( Schlüssel, out var vWert ) )
+			if( gecachdeWerte == null )
 			{
 				return default;
 			}
-			// A stored null also throws here, even when TType is a reference type.
-			if( vWert == null || !typeof( TType ).IsAssignableFrom( vWert.GetType() ) )
+			lock( gecachdeWerte )
 			{
-				throw new InvalidCastException( $"Der Wert kann nicht in ein Objekt vom Typen {typeof( TType )} umgewandelt werden." );
-			}
+				if( !gecachdeWerte.TryGetValue( Schlüssel, out var vWert ) )
+				{
+					return default;
+				}
+				// A stored null also throws here, even when TType is a reference type.
+				if( vWert == null || !typeof( TType ).IsAssignableFrom( vWert.GetType() ) )
+				{
+					throw new InvalidCastException( $"Der Wert kann nicht in ein Objekt vom Typen {typeof( TType )} umgewandelt werden." );
+				}
 
-			if( cacheSchlüsselOrdnung != null )
-			{
-				// Wert im Cacheverlauf nach vorne setzen
-				cacheSchlüsselOrdnung.Remove( Schlüssel );
-				cacheSchlüsselOrdnung.AddFirst( Schlüssel );
-			}
+				if( cacheSchlüsselOrdnung != null )
+				{
+					// Wert im Cacheverlauf nach vorne setzen
+					cacheSchlüsselOrdnung.Remove( Schlüssel );
+					cacheSchlüsselOrdnung.AddFirst( Schlüssel );
+				}
 
-			return (TType)vWert;
+				return (TType)vWert;
+			}
 		}
 	}
 }
