@@ -37,18 +37,22 @@ namespace Tools._Gui
 				// Right now, pixels holds all of the pixel data from the image.
 
 				double Test = 0.0f;
-				// Summing every byte is cheaper than computing a real average.
-				foreach( byte Byte in pixels )
+				// Summing every pixel byte is cheaper than computing a real average.
+				int rowBytes = bitmap.Width * Fb;
+				for( int row = 0; row < bitmap.Height; row++ )
 				{
-					//Durchschnitt ist zu Aufwändig
-					Test += Byte;
+					for( int i = 0; i < rowBytes; i++ )
+					{
+						//Durchschnitt ist zu Aufwändig
+						Test += pixels[row * Math.Abs( bdat.Stride ) + i];
+					}
 				}
 				// Worked example: a 10x10 image at 4 bytes per pixel with every byte 255 has a
 				// deficit of 0, so 0 < 0.0001 and it counts as blank.
 				long Pixelzahl = bitmap.Height * bitmap.Width;
 				// The ratio is the share of brightness missing from full white. Padding bytes are
-				// counted in the numerator but not the denominator.
-				return ( ( ( 255L * pixels.Length ) - Test ) / ( Pixelzahl * Fb * 255 ) ) <
+				// counted in neither the numerator nor the denominator.
+				return ( ( ( 255L * Pixelzahl * Fb ) - Test ) / ( Pixelzahl * Fb * 255 ) ) <
 					errorTolerancePercent;
 			}
 			catch
