@@ -822,9 +822,9 @@ namespace WindowsControlLibrary.Misc
         {
             var SBNeu = new StringBuilder();
 
-            // INIT must be positive and MAX must be below Length. Otherwise the result is empty.
+            // INIT must not be negative and MAX must not exceed Length. Otherwise the result is empty.
             // The copied range is [INIT, MAX).
-            if (INIT > 0 && MAX > 0 && !SB.IstLeer() && MAX < SB.Length)
+            if (INIT >= 0 && MAX > 0 && !SB.IstLeer() && MAX <= SB.Length)
             {
                 for (var i = INIT; i < MAX; i++) { SBNeu.Append(SB[i]); }
 
@@ -884,10 +884,10 @@ namespace WindowsControlLibrary.Misc
                     var AttributeKopieren = PIKopieren.Attributes;
                     var TypeKopieren = PIKopieren.PropertyType;
 
-                    if (NameAktuell != NameKopieren || AttributeAktuell != AttributeKopieren || TypeAktuell != TypeKopieren) continue;
+                    if (NameAktuell != NameKopieren || AttributeAktuell != AttributeKopieren || TypeAktuell != TypeKopieren || !PIKopieren.CanWrite) continue;
 
-                    // Read-only or indexed properties that match throw here. No filter on CanWrite
-                    // or index parameters is applied.
+                    // Target properties without a setter are skipped. Indexed properties that match
+                    // throw here. No filter on index parameters is applied.
                     PIKopieren.SetValue(KopierenZu, PIAktuell.GetValue(Aktuell));
                 }
             }
@@ -1188,7 +1188,7 @@ namespace WindowsControlLibrary.Misc
             {
                 swapped = false;
 
-                for (int i = start; i < end - 1; --end, ++i)
+                for (int i = start; i < end - 1; ++i)
                 {
                     var i0 = (int)ArrayZumSortieren[i];
                     var i1 = (int)ArrayZumSortieren[i + 1];
@@ -1202,11 +1202,12 @@ namespace WindowsControlLibrary.Misc
                     }
                     else
                         _ = Sortierung.Add(i0);
-
-                    if (!swapped)
-                        break;
-                    swapped = false;
                 }
+
+                if (!swapped)
+                    break;
+                swapped = false;
+                --end;
 
                 for (int i = end - 1; i > start; --i)
                 {
@@ -1297,6 +1298,8 @@ namespace WindowsControlLibrary.Misc
             for (var i = 0; i < S.Length; i += N) { yield return S.Substring(i, Min(N, S.Length - i)); }
         }
 
+        [ThreadStatic] private static List<object> ToStringExPfad;
+
         /// <summary>
         /// Erweitert die ToString() Methode. Die vorherige Implementation führt bei komplexen Objekten nicht zu
         /// einem lesbaren Ergebnis. Diese Erweiterten ToString() verbessert dies deutlich.
@@ -1348,8 +1351,8 @@ namespace WindowsControlLibrary.Misc
                             }
                         case not null:
                             break;
-                        // Value-type properties take this path. The name is written twice: once
-                        // with the property value, once with O.ToString.
+                        // Value-type properties take this path. The name is written once, with
+                        // the property value, or with O.ToString if reading it fails.
                         case null when prop.PropertyType.IsValueType:
                             {
                                 var xxx = O.ToString();
@@ -1362,22 +1365,32 @@ namespace WindowsControlLibrary.Misc
 
 
                                 builder.Append(prop.Name + "=" + xxx);
-
-                                builder.Append($"{prop.Name}={O}");
                                 break;
                             }
                         default:
                             {
                                 // Every non-object type is a subclass of object, so reference
                                 // types end up here and are expanded recursively. Null values
-                                // write nothing, but the separator is still appended.
+                                // write nothing, but the separator is still appended. Values
+                                // already being expanded further up also write nothing.
                                 switch (prop.PropertyType.IsSubclassOf(typeof(object)))
                                 {
                                     case true:
                                         {
                                             var value = prop.GetValue(O);
-                                            if (value != null)
-                                                builder.Append(prop.Name + "=" + value.ToStringEx());
+                                            ToStringExPfad ??= new List<object>();
+                                            if (value != null && !ToStringExPfad.Any(x => ReferenceEquals(x, value) || ReferenceEquals(x, O)))
+                                            {
+                                                ToStringExPfad.Add(O);
+                                                try
+                                                {
+                                                    builder.Append(prop.Name + "=" + value.ToStringEx());
+                                                }
+                                                finally
+                                                {
+                                                    ToStringExPfad.RemoveAt(ToStringExPfad.Count - 1);
+                                                }
+                                            }
                                             break;
                                         }
                                     default:
@@ -1706,9 +1719,8 @@ namespace WindowsControlLibrary.Misc
 
             foreach (var item in ArrayListe)
             {
-                // This checks whether T can be assigned to the item's type, not the other way
-                // round. A null item throws.
-                if (item.GetType().IsAssignableFrom(t))
+                // This checks whether the item's type can be assigned to T. A null item throws.
+                if (t.IsAssignableFrom(item.GetType()))
                     list.Add((T)item);
             }
 
