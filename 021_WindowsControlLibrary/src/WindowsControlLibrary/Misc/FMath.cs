@@ -49,10 +49,12 @@ namespace WindowsControlLibrary.Misc;
 			else
 			{
 				Summe1 = Gesamtbetrag;
-				// If this rounds to 0, for a small Summe1 and a large rate, the division below
-				// throws DivideByZeroException.
+				// If this rounds to 0, for a small Summe1 and a large rate, no ratio can be
+				// formed and the old rate is kept.
 				Fremdsumme1 = Round(Summe1 / AlterKurs);
 			}
+			if (Fremdsumme1 == 0)
+				return AlterKurs;
 			return Round(Summe1 / Fremdsumme1, 8);
 		}
 
