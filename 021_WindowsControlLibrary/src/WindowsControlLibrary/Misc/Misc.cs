@@ -47,8 +47,8 @@ namespace WindowsControlLibrary.Misc
                     else if (_opposite.ContainsValue(key)) return;
                     else
                     {
-                        _main.Add(key, value);
                         _opposite.Add(value, key);
+                        _main.Add(key, value);
                     }
                     break;
                 case MirroredDictionaryAddOrder.ValueKey:
@@ -97,7 +97,12 @@ namespace WindowsControlLibrary.Misc
             set
             {
                 if (!_main.ContainsKey(index)) throw new KeyNotFoundException(Sprachtools2.Translate("Schlüssel {0} konnte nicht in _main gefunden werden", index));
-                else _main[index] = value;
+                else
+                {
+                    _opposite.Remove(_main[index]);
+                    _main[index] = value;
+                    _opposite[value] = index;
+                }
             }
         }
         public TKey this[TValue index]
@@ -111,7 +116,12 @@ namespace WindowsControlLibrary.Misc
             set
             {
                 if (!_opposite.ContainsKey(index)) throw new KeyNotFoundException(Sprachtools2.Translate("Schlüssel {0} konnte nicht in _side gefunden werden", index));
-                else _opposite[index] = value;
+                else
+                {
+                    _main.Remove(_opposite[index]);
+                    _opposite[index] = value;
+                    _main[value] = index;
+                }
             }
         }
     }
