@@ -433,7 +433,7 @@ namespace FormularModul.CRXI_PrintLib
 				zdt["aBaseCC"] = BaseCC.Name;
 			}
 			MemoryStream ms = new MemoryStream();
-			StreamWriter S = new StreamWriter(ms);
+			StreamWriter S = new StreamWriter(ms, System.Text.Encoding.Default);
 			S.WriteLine("S1 " + Font1);
 			S.WriteLine("S2 " + Font2);
 			S.WriteLine("S3 " + Font3);
