@@ -16,12 +16,13 @@ namespace FormularModul.CRXI_R2 {
             // behind it.
             rs.CursorLocation = ADODB.CursorLocationEnum.adUseClient;
             rs.DataMember = DataTable.TableName;
+            System.Collections.Generic.List<System.Data.DataColumn> mapped = new System.Collections.Generic.List<System.Data.DataColumn>();
             foreach (System.Data.DataColumn dc in DataTable.Columns) {
                 try {
                     ADODB.DataTypeEnum adoType = ConvertToADOType(dc.DataType);
                     int size;
                     ADODB.FieldAttributeEnum fieldAttributeEnum;
-                    if (adoType == ADODB.DataTypeEnum.adWChar) {
+                    if (adoType == ADODB.DataTypeEnum.adVarWChar) {
                         // String columns get a fixed maximum width of 65534, since the width is
                         // set per field and not per value.
                         size = 65534;
@@ -32,6 +33,7 @@ namespace FormularModul.CRXI_R2 {
                         fieldAttributeEnum = ADODB.FieldAttributeEnum.adFldMayBeNull | ADODB.FieldAttributeEnum.adFldIsNullable;
                     }
                     rs.Fields.Append(dc.ColumnName, adoType, size, fieldAttributeEnum, null);
+                    mapped.Add(dc);
                 } catch (Exception ex) {
                     System.Diagnostics.Trace.WriteLine(dc.ColumnName + " / " + dc.DataType.ToString() + " / " + ex.Message);
                 }
@@ -41,13 +43,14 @@ namespace FormularModul.CRXI_R2 {
             // fields must be appended before this call.
             rs.Open(System.Reflection.Missing.Value, System.Reflection.Missing.Value, ADODB.CursorTypeEnum.adOpenStatic, ADODB.LockTypeEnum.adLockOptimistic, 0);
 
-            int colCount = DataTable.Columns.Count;
+            int colCount = mapped.Count;
             foreach (System.Data.DataRow dr in DataTable.Rows) {
                 // Each row starts a new record, and the field assignments below fill it in.
                 rs.AddNew(0, 0);
                 // Values are copied by column position.
                 for (int i = 0; i < colCount; i++) {
-                    rs.Fields[i].Value = dr[i];
+                    object value = dr[mapped[i]];
+                    rs.Fields[i].Value = value is TimeSpan ? (object)((TimeSpan)value).Ticks : value;
                 }
             }
             return rs;
@@ -88,7 +91,7 @@ namespace FormularModul.CRXI_R2 {
                 return ADODB.DataTypeEnum.adSingle;
             }
             if (DataColumn_DataType.Equals(typeof(string))) {
-                return ADODB.DataTypeEnum.adWChar;
+                return ADODB.DataTypeEnum.adVarWChar;
             }
             if (DataColumn_DataType.Equals(typeof(TimeSpan))) {
                 // TimeSpan has no matching ADO type, so it is given a 64-bit integer field.
