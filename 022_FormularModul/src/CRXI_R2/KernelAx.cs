@@ -260,7 +260,7 @@ namespace FormularModul.CRXI_R2
 				eo.ExcelExportAllPages = true;				
 				eo.ExcelUseConstantColumnWidth = false;
 
-				eo.FormatType = CRExportFormatType.crEFTEditableRTF;
+				eo.FormatType = CRExportFormatType.crEFTExcel97;
 			}
 			else if (Format == ExportFormatType2.PortableDocFormat)
 			{
@@ -287,7 +287,11 @@ namespace FormularModul.CRXI_R2
 			catch (Exception ex)
 			{
 				VerweisManager.SendeAusnahme(ex);
-                Debugger.Break();
+                if (Debugger.IsAttached)
+                {
+                    Debugger.Break();
+                }
+				return false;
 			}
 
 			return true;
@@ -1001,7 +1005,7 @@ namespace FormularModul.CRXI_R2
 										{
 											if (valList.Count >= 3)
 											{
-												val = valList[3];
+												val = valList[2];
 											}
 										}
 										else if (valList.Count > 0)
@@ -1035,7 +1039,7 @@ namespace FormularModul.CRXI_R2
 											pfield.AddCurrentRange(valList3[0],
 																	valList3[1],
 																	CRRangeInfo.crRangeNotIncludeUpperLowerValue);
-											_params.Add(i, fp.name);
+											_params[i] = fp.name;
 											continue;
 										}
 										else
