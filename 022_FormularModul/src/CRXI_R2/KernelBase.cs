@@ -35,13 +35,12 @@ namespace FormularModul.CRXI_R2
         private static readonly bool faxLizenz = false;
         protected bool loginTableOK;
         protected static bool logKernelBase = false;
+        protected static readonly double f_margin = 5.669291338582678;
         /// <summary>
-        /// This reads f_margin while static fields are being initialised in textual order, and
-        /// f_margin is still 0.0 at that point. 1d / 0.0 therefore yields positive infinity, not
-        /// the reciprocal of 5.669291338582678.
+        /// Static fields are initialised in textual order, and f_margin is declared above, so this
+        /// yields the reciprocal of 5.669291338582678.
         /// </summary>
         protected static readonly double f_i_mrgn = 1d / f_margin;
-        protected static readonly double f_margin = 5.669291338582678;
         private readonly int iBlobDaten;
         private readonly int iFilename;
         private readonly int iFormularGrpID;
@@ -508,6 +507,7 @@ namespace FormularModul.CRXI_R2
             }
             catch (Exception exc)
             {
+                bufferOut = null;
                 VerweisManager.SendeAusnahme(exc, null, Sprachtools.Translate("Fehler beim Laden des Formulars"));
             }
             return bufferOut;
@@ -996,8 +996,11 @@ namespace FormularModul.CRXI_R2
                                     ReportDocumentErzeugtEventArgs arg = new ReportDocumentErzeugtEventArgs { RDH = RDH };
                                     ReportDocumentErzeugt(this, arg);
                                 }
-                                PrepareReport(RDH, DatenbankAnmeldung, KomplettesDataset, null, DataSet, SubReportDataSources, DocParams, ReportName);
-                                if (!WinToCR(RDH))
+                                if (!PrepareReport(RDH, DatenbankAnmeldung, KomplettesDataset, null, DataSet, SubReportDataSources, DocParams, ReportName))
+                                {
+                                    s = Sprachtools.Translate("Das Formular konnte nicht vorbereitet werden.");
+                                }
+                                else if (!WinToCR(RDH))
                                 {
                                     s = Sprachtools.Translate("Die Druckparameter konnten nicht gesetzt werden.");
                                 }
@@ -1091,19 +1094,6 @@ namespace FormularModul.CRXI_R2
 
         public bool StdPrint(IProgressDialog ProgressManager, ReportDocumentHolder RDH, int MaxPage, int CurrPage, ArrayList DocParams, bool Fax)
         {
-            // This runs before the null check on RDH below, so a null RDH with a copies parameter
-            // throws here. The copies are also written into RDH.PP before PP is checked for null.
-            if (DocParams != null)
-            {
-                foreach (FormParam p in DocParams)
-                {
-                    if (p.sp == FormParam.SpecialParam.Copies)
-                    {
-                        long val = Convert.ToInt64(p.val);
-                        RDH.PP.Kopien = (short)(val > MaxCopies ? MaxCopies : val < 0 ? 1 : Convert.ToInt16(val));
-                    }
-                }
-            }
             Trace.WriteLineIf(logKernelBase, "KernelBase::StdPrint", "|\\/|");
             if ((RDH == null) || (PrinterSettings.InstalledPrinters.Count == 0))
             {
@@ -1119,6 +1109,17 @@ namespace FormularModul.CRXI_R2
             if (PP == null)
             {
                 return false;
+            }
+            if (DocParams != null)
+            {
+                foreach (FormParam p in DocParams)
+                {
+                    if (p.sp == FormParam.SpecialParam.Copies)
+                    {
+                        long val = Convert.ToInt64(p.val);
+                        RDH.PP.Kopien = (short)(val > MaxCopies ? MaxCopies : val < 0 ? 1 : Convert.ToInt16(val));
+                    }
+                }
             }
             if (!Daten.Basis.Formulare.VerweisManager.Instanz.ShowFormularDruckKernelBase(EmailHeader, PP, MaxPage, CurrPage, Fax))
             {
