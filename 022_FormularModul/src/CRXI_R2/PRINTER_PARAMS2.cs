@@ -105,6 +105,8 @@ namespace FormularModul.CRXI_R2
                 RandRechts = RandRechts,
                 SeiteAnfang = SeiteAnfang,
                 SeiteEnde = SeiteEnde,
+                Faxmodus = Faxmodus,
+                AlleSeiten = AlleSeiten,
                 Sortieren = Sortieren
             };
 
