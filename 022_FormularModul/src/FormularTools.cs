@@ -391,13 +391,14 @@ namespace FormularModul
 			{
 				string s = CSV[0];
 				int id;
-				IDataReaderEx rdrNachste = DbConnection.Current.getResultReaderEx(
-				$"SELECT glSprachID FROM sprache WHERE ISO639_2B='{SqlMaskieren(SprachkürzelISO)}' AND csvDefaultCultureNames LIKE '{SqlMaskieren(s)}%'");
-
-				while (rdrNachste.Read())
+				using (IDataReaderEx rdrNachste = DbConnection.Current.getResultReaderEx(
+				$"SELECT glSprachID FROM sprache WHERE ISO639_2B='{SqlMaskieren(SprachkürzelISO)}' AND csvDefaultCultureNames LIKE '{SqlMaskieren(s)}%'"))
 				{
-					id = rdrNachste.GetNullsafeInt("glSprachID", 0);
-					SprachIDs.Add(id);
+					while (rdrNachste.Read())
+					{
+						id = rdrNachste.GetNullsafeInt("glSprachID", 0);
+						SprachIDs.Add(id);
+					}
 				}
 			}
 			return SprachIDs;
