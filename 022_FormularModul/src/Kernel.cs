@@ -565,10 +565,9 @@ namespace FormularModul
 			// #############################################################################
 			try
 			{
-				// The Crystal source value, minus one, is compared with the reflected Windows
-				// "kind" field. For example, a Crystal source of 2 matches the printer source
-				// whose kind is 1.
-				paperkind = (int)popt.PaperSource - 1;
+				// The Crystal source value is compared with the reflected Windows "kind" field.
+				// For example, a Crystal source of 2 matches the printer source whose kind is 2.
+				paperkind = (int)popt.PaperSource;
 				pp.Papierquelle = "";
 
 				foreach (PaperSource p in printerset.PaperSources)
@@ -652,9 +651,9 @@ namespace FormularModul
 
 			try
 			{
-				// Same minus-one offset as above. Without a match the page settings keep their
+				// Same direct comparison as above. Without a match the page settings keep their
 				// current paper source.
-				paperkind = (int)popt.PaperSource - 1;
+				paperkind = (int)popt.PaperSource;
 				foreach (PaperSource p in printerset.PaperSources)
 				{
 					if (Convert.ToInt32(fiPSrcKind.GetValue(p)) == paperkind)
@@ -891,8 +890,11 @@ namespace FormularModul
 								prpt.SaveAs(ss);
 								prpt.Close();
 				
-								LoadFormularFromFile(ref zdt_form, false,
+								ReportDocumentHolder saved = LoadFormularFromFile(ref zdt_form, false,
 									ss, drx.GetInt32(0));
+								ReportDocument savedDoc = saved == null ? null : saved.ReportDoc as ReportDocument;
+								if (savedDoc != null)
+									savedDoc.Close();
 							}
 							catch (Exception exc)
 							{
@@ -1396,6 +1398,7 @@ namespace FormularModul
 			}
 			catch (Exception exc)
 			{
+				buffer_out = null;
 				VerweisManager.SendeAusnahme(exc, null,
 					Globalization.Sprachtools.Translate("Fehler beim Laden des Formulars"));
 			}
@@ -2095,13 +2098,22 @@ namespace FormularModul
 					m1 += "\r" + Globalization.Sprachtools.Translate("Sie können diese unter 'Datei/Administration/Schnelldruck' ändern.");
 
 					VerweisManager.SendeNachricht_OBSOLETE(m1, Globalization.Sprachtools.Translate("Schnelldruck"), MessageBoxButtons.OK, MessageBoxIcon.Error);
+					if (doc != null)
+						doc.Close();
 					return false;
 				}
 				// Quick print always prints all pages: 0 to 0 is the full range for PrintIt, as
 				// the existing comments say.
 				pp.SeiteAnfang = 0;	// Startseite bei Schnelldruck immer auf 1
 				pp.SeiteEnde = 0;	// Endseite - bei Schnelldruck immer auf Ende
-				return this.PrintIt(doc, pp, false);
+				try
+				{
+					return this.PrintIt(doc, pp, false);
+				}
+				finally
+				{
+					doc.Close();
+				}
 			}
 		}
 		#endregion;
@@ -2880,8 +2892,8 @@ namespace FormularModul
 				int paperkind;
 				try
 				{
-					// The tray is mapped to its raw kind through reflection. Unlike CRToWin, the
-					// value is used without the minus-one offset.
+					// The tray is mapped to its raw kind through reflection. As in CRToWin, the
+					// value is used without an offset.
 					paperkind = Convert.ToInt32(fiPSrcKind.GetValue(
 						Printers.GetPaperSource(printerset, pp.Papierquelle)));
 				}
