@@ -192,7 +192,7 @@ namespace FormularModul
 
                     // An empty name gives the default printer's settings, but they are not cached
                     // under "".
-                    if (Name != "")
+                    if (Name != "" && sl_printers.ContainsKey(Name))
                     {
                         sl_printers[Name] = PS;
                         System.Diagnostics.Trace.WriteLine(Name, "Prt NEW");
