@@ -58,6 +58,8 @@ namespace FormularModul.SyncPDF
                 // bMtxOwner is false and the method returns false at once instead of waiting. Each
                 // call creates a new Mutex object and overwrites mtx.
                 mtx = new Mutex(true, "zephir_syncpdf", out bMtxOwner);
+                if (!bMtxOwner)
+                    bMtxOwner = mtx.WaitOne(0);
                 if (bMtxOwner)
                 {
                     mtx_counter++;
