@@ -134,6 +134,12 @@ namespace Daten.Basis.IPC.IO
                                 curAsPos += cpSize;
                                 position += cpSize;
                             }
+                            if (intRead == 0 && size <= 0 && listIndex + 1 < list.Count)
+                            {
+                                ++listIndex;
+                                curAsPos = 0;
+                                continue;
+                            }
                             // Nothing copied means the current segment is used up and nothing
                             // follows it; the loop stops and returns 0.
                             if (intRead == 0)
