@@ -283,8 +283,16 @@ public class RalvenorCore_WebSocket_Client : IDisposable, IRalvenorCore_WebSocke
     string str = DebugHelper.Array2HexString(msg);
     DebugHelper.DebugMsgStc($"*** Clt-WRITE Ws:\r\n{str}");
 
-    // Unlike SendBinary, this bypasses the write lock and has no timeout beyond the session token.
-    webSocket.SendAsync(new ArraySegment<byte>(msg), WebSocketMessageType.Text, true, CtsSession.Token).Wait(CtsSession.Token);
+    // Unlike SendBinary, this has no timeout beyond the session token.
+    semaWriteLock.Wait(CtsSession.Token);
+    try
+    {
+      webSocket.SendAsync(new ArraySegment<byte>(msg), WebSocketMessageType.Text, true, CtsSession.Token).Wait(CtsSession.Token);
+    }
+    finally
+    {
+      semaWriteLock.Release();
+    }
   }
   public int SendBinary(byte[] data)
   {
@@ -297,8 +305,17 @@ public class RalvenorCore_WebSocket_Client : IDisposable, IRalvenorCore_WebSocke
 
       // Wait(ms, token) returns false on timeout while the send keeps running; the caller gets
       // Err_Timeout but the frame may still go out.
-      bool wait = webSocket.SendAsync(new ArraySegment<byte>(data), WebSocketMessageType.Binary, true, CtsSession.Token)
-                           .Wait(WriteTimeout, CtsSession.Token);
+      if (!semaWriteLock.Wait(WriteTimeout, CtsSession.Token)) return Err_Timeout;
+      bool wait;
+      try
+      {
+        wait = webSocket.SendAsync(new ArraySegment<byte>(data), WebSocketMessageType.Binary, true, CtsSession.Token)
+                        .Wait(WriteTimeout, CtsSession.Token);
+      }
+      finally
+      {
+        semaWriteLock.Release();
+      }
 
       if (wait) return No_Error;
       return Err_Timeout;
