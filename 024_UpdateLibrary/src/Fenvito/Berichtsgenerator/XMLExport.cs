@@ -414,7 +414,10 @@ namespace Fenvito.Berichtsgenerator
 			foreach (DataRow dr in dt.Rows)
 				sb.AppendFormat("'{0}',", SqlText(dr["Name"]));
 			// Overwrites the trailing comma. For example, ('a','b', becomes ('a','b').
-			sb[sb.Length - 1] = ')';
+			if (sb.Length > 1)
+				sb[sb.Length - 1] = ')';
+			else
+				sb.Append("NULL)");
 
 			int TableID;
 			vztr = new ZephirDataTable(Dbc, "SELECT " + tbt.TabelleID.ColumnName + ", " + tbt.aTabellenName.ColumnName + 
