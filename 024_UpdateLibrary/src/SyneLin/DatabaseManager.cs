@@ -144,10 +144,10 @@ namespace SyneLin
 						sw.WriteLine($"-- PARTS={String.Join("|", scriptParts.Select(s => s.Key))}");
 						sw.WriteLine($"-- DB-VERSION={MeSource.DatenbankVersion.Format(false, '.')}");
 						// Six quoted fields separated by ';' must remain; characters that would
-						// break splitting are replaced. In TARGET only quotes and line breaks are
-						// replaced, so a ';' there breaks the six-field check.
+						// break splitting are replaced. In TARGET the same characters are
+						// replaced as in SOURCE.
 						sw.WriteLine($"-- SOURCE=\"{MeSource.Host}\";\"{MeSource.Port}\";\"{MeSource.Interface.ToString()}\";\"{MeSource.Datenbank}\";\"{MeSource.Bezeichnung?.Replace(';', ' ').Replace('"', ' ').Replace('\n', ' ').Replace("\r", "")}\";\"{MeSource.Beschreibung?.Replace(';', ' ').Replace('"', ' ').Replace('\n', ' ').Replace("\r", "")}\"");
-						if (meTarget != null) sw.WriteLine($"-- TARGET=\"{meTarget.Host}\";\"{meTarget.Port}\";\"{meTarget.Interface.ToString()}\";\"{meTarget.Datenbank}\";\"{meTarget.Bezeichnung?.Replace('"', ' ').Replace('\n', ' ').Replace("\r", "")}\";\"{meTarget.Beschreibung?.Replace('"', ' ').Replace('\n', ' ').Replace("\r", "")}\"");
+						if (meTarget != null) sw.WriteLine($"-- TARGET=\"{meTarget.Host}\";\"{meTarget.Port}\";\"{meTarget.Interface.ToString()}\";\"{meTarget.Datenbank}\";\"{meTarget.Bezeichnung?.Replace(';', ' ').Replace('"', ' ').Replace('\n', ' ').Replace("\r", "")}\";\"{meTarget.Beschreibung?.Replace(';', ' ').Replace('"', ' ').Replace('\n', ' ').Replace("\r", "")}\"");
 						else sw.WriteLine($"-- TARGET=UNKNOWN");
 
 						if (scriptParts.Contains(ScriptPart.CreateDatabase) && meTarget != null)
