@@ -515,7 +515,7 @@ namespace SyneLin
                         sw.WriteLine($"-- SOURCE=\"{MeQuelle.Host}\";\"{MeQuelle.Port}\";\"{MeQuelle.Schnittstelle}\";\"{MeQuelle.Datenbank}\";\"{MeQuelle.Bezeichnung?.Replace(';', ' ').Replace('"', ' ').Replace('\n', ' ').Replace("\r", "")}\";\"{MeQuelle.Beschreibung?.Replace(';', ' ').Replace('"', ' ').Replace('\n', ' ').Replace("\r", "")}\"");
 
                         if (meZiel != null)
-                            sw.WriteLine($"-- TARGET=\"{meZiel.Host}\";\"{meZiel.Port}\";\"{meZiel.Schnittstelle}\";\"{meZiel.Datenbank}\";\"{meZiel.Bezeichnung?.Replace('"', ' ').Replace('\n', ' ').Replace("\r", "")}\";\"{meZiel.Beschreibung?.Replace('"', ' ').Replace('\n', ' ').Replace("\r", "")}\"");
+                            sw.WriteLine($"-- TARGET=\"{meZiel.Host}\";\"{meZiel.Port}\";\"{meZiel.Schnittstelle}\";\"{meZiel.Datenbank}\";\"{meZiel.Bezeichnung?.Replace(';', ' ').Replace('"', ' ').Replace('\n', ' ').Replace("\r", "")}\";\"{meZiel.Beschreibung?.Replace(';', ' ').Replace('"', ' ').Replace('\n', ' ').Replace("\r", "")}\"");
                         else
                             sw.WriteLine("-- TARGET=UNKNOWN");
 
@@ -766,12 +766,11 @@ namespace SyneLin
 
                 #region mysqldump.exe
 
-                // The password is only passed with -p when it is not empty, so an empty password
-                // does not make mysqldump prompt for one.
+                // The password is only passed through MYSQL_PWD when it is not empty, so an empty
+                // password does not make mysqldump prompt for one.
                 var pwString = MeQuelle.Passwort;
 
                 var args = $"-u\"{EscapeArgument(MeQuelle.Username)}\" -P{MeQuelle.Port} -h\"{EscapeArgument(MeQuelle.Host)}\" " +
-                    (!string.IsNullOrEmpty(pwString) ? $"-p\"{EscapeArgument(pwString)}\" " : null) +
                     // Parameter 
                     "--default-character-set=latin1 " +    // Zeichensatz latin1
                     "--max_allowed_packet=1024M " +        // max Paketgröße
@@ -800,6 +799,9 @@ namespace SyneLin
                     RedirectStandardError = true,
                     CreateNoWindow = true
                 };
+
+                if (!string.IsNullOrEmpty(pwString))
+                    pProcess.EnvironmentVariables["MYSQL_PWD"] = pwString;
 
                 exes = new Process { StartInfo = pProcess };
 
@@ -992,7 +994,6 @@ namespace SyneLin
                 // Kommando generieren & ausführen
                 var args = $"-u\"{EscapeArgument(MeZiel.Username)}\" -P{MeZiel.Port} -h\"{EscapeArgument(MeZiel.Host)}\" " +
                 (VerwendeDatenbank ? $"-D\"{EscapeArgument(MeZiel.Datenbank)}\" " : null) +
-                (!string.IsNullOrEmpty(MeZiel.Passwort) ? $"-p\"{EscapeArgument(MeZiel.Passwort)}\" " : null) +
                 $"--default-character-set=utf8 --max_allowed_packet=4M -C " +
                 $"-e\"\\. {DateiPfad}\"";
 
@@ -1004,6 +1005,9 @@ namespace SyneLin
                     RedirectStandardError = true,
                     CreateNoWindow = true
                 };
+
+                if (!string.IsNullOrEmpty(MeZiel.Passwort))
+                    pProcess.EnvironmentVariables["MYSQL_PWD"] = MeZiel.Passwort;
 
                 exes = new Process { StartInfo = pProcess };
 
