@@ -281,14 +281,22 @@ namespace SyneLin
 				var ZubDownload = !File.Exists(TargetFile);
 				if (!ZubDownload)
 				{
-					using (var Web = UpdHelper.LadeWebAnwort(UpdElement.Url))
+					try
 					{
-						var LokalGrösse = new FileInfo(TargetFile).Length;
-						var WebGrösse = Web.ContentLength;
-						// A negative ContentLength means the server gave no length, so the file is
-						// fetched again rather than trusted. Only the size is compared, so a
-						// change that keeps the byte count is not detected.
-						ZubDownload = WebGrösse < 0 || LokalGrösse != WebGrösse;
+						using (var Web = UpdHelper.LadeWebAnwort(UpdElement.Url))
+						{
+							var LokalGrösse = new FileInfo(TargetFile).Length;
+							var WebGrösse = Web.ContentLength;
+							// A negative ContentLength means the server gave no length, so the file is
+							// fetched again rather than trusted. Only the size is compared, so a
+							// change that keeps the byte count is not detected.
+							ZubDownload = WebGrösse < 0 || LokalGrösse != WebGrösse;
+						}
+					}
+					catch (Exception ex)
+					{
+						// Without a server connection the local copy is used as it is.
+						VerweisManager.SendeAusnahme(ex, "Größenprüfung von Datei '" + TargetFile + "' fehlgeschlagen, lokale Kopie wird verwendet.");
 					}
 				}
 				if (ZubDownload)
@@ -330,7 +338,7 @@ namespace SyneLin
 			{
 				// The downloaded PDF is opened with the default handler registered for its file
 				// type.
-				Process.Start(DownloadWennNötig(ProgressDialog));
+				Process.Start(new ProcessStartInfo(DownloadWennNötig(ProgressDialog)) { UseShellExecute = true });
 			}
 		}
 	}
