@@ -74,7 +74,8 @@ namespace SyneLin
                     {
                         dateiDownloader(zielDatei, andererZielOrdner);
                         if (!File.Exists(andererZielOrdner) && VorlageExistent)
-                            if (vorlageOrdner == sicherungsOrdner)
+                            if (vorlageOrdner == sicherungsOrdner
+                                && (loginOrdner == null || !Util.IsParentDirectory(loginOrdner, Path.GetDirectoryName(andererVorlageOrdner))))
                                 FlugZeugVorlage.MoveTo(andererZielOrdner);
                             else
                                 FlugZeugVorlage.CopyTo(andererZielOrdner);
