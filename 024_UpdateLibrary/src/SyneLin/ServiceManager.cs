@@ -416,14 +416,15 @@ namespace SyneLin
 			{
 				throw new InvalidOperationException("Der Service wurde von einem anderen PC aus installiert!");
 			}
-			StoppeDienst();
+			StoppeDienst(TimeoutSekunden);
 		}
 
 		/// <summary>
-		/// sc stop is given one second. On a timeout, on success while the process is still
-		/// running, or on exit code 1061, the process is killed. Any other exit code throws.
+		/// sc stop and the service are each given the Stop timeout. On a timeout, on success while
+		/// the process is still running after that time, or on exit code 1061, the process is
+		/// killed. Any other exit code throws.
 		/// </summary>
-		private void StoppeDienst()
+		private void StoppeDienst(int TimeoutSekunden)
 		{
 			using (Process scProcess = new Process())
 			{
@@ -434,7 +435,7 @@ namespace SyneLin
 				scProcess.StartInfo.UseShellExecute = true;
 				scProcess.StartInfo.Verb = "runas";
 				scProcess.Start();
-				if (!scProcess.WaitForExit(1000))
+				if (!scProcess.WaitForExit(TimeoutSekunden * 1000))
 				{
 					try
 					{
@@ -448,6 +449,16 @@ namespace SyneLin
 				}
 				else if (scProcess.ExitCode == 0)
 				{
+					using (ServiceController sc = new ServiceController(ZephirService.ServiceName))
+					{
+						try
+						{
+							sc.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromSeconds(TimeoutSekunden));
+						}
+						catch (System.ServiceProcess.TimeoutException)
+						{
+						}
+					}
 					if (DienstprozessLäuft())
 					{
 						BeendeDienstProzess();
@@ -605,7 +616,11 @@ namespace SyneLin
 		/// </summary>
 		public static void StoppeAlleServices(IProgressDialog ProgressDialog, IEnumerable<ServiceManager> Services, bool ErfordertExeDateiFrei = false)
 		{
-			List<ServiceManager> LauffähigeServices = Services.Where(w => w.LadeStatus() != ServiceStatus.Stopped).ToList();
+			List<ServiceManager> LauffähigeServices = Services.Where(w =>
+			{
+				ServiceStatus st = w.LadeStatus();
+				return st != ServiceStatus.Stopped && st != ServiceStatus.NichtInstalliert && st != ServiceStatus.InstalledOtherPC && st != ServiceStatus.NotFound;
+			}).ToList();
 			if (LauffähigeServices.Count > 0)
 			{
 				using (IProgressIncrement ProgressIncrement = ProgressDialog.UseIncrement(LauffähigeServices.Count, "Services", "werden beendet"))
