@@ -135,7 +135,7 @@ namespace UpdateLibrary
                     Array.Copy(tblDef, tblNeu, tblSize);
                     tblDef = tblNeu;
                 }
-                if(viewDef.Length == 0)
+                if(View != null && viewDef.Length != View.Count)
                 {
                     if(View != null && View.Count > 0)
                     {
@@ -230,6 +230,7 @@ namespace UpdateLibrary
                             // Load Datenbankdefinition:
                             DatabankDef DD = (DatabankDef)formatter.Deserialize(DefaultStream);
                             this.tblDef = DD.tblDef;
+                            this.viewDef = DD.viewDef;
                         }
                         else
                         {
@@ -736,7 +737,8 @@ namespace UpdateLibrary
                     if (zJson_B.IsEmpty)
                     {
                         zdtB[iStatus] = 1;
-                        ++RpCounter;
+                        if (iSt != 1)
+                            ++RpCounter;
                         zdtB.Next();
                         continue;
                     }
@@ -787,9 +789,10 @@ namespace UpdateLibrary
                 {
                     zdtB.AddRow();
                     zdtB[iStatus] = 2;
-                    zdtB[iData] = A.value;
+                    zdtB[iData] = new ZJson(IC, A.value);
                     zdtB[A.fieldname] = A.value;
 
+                    if (A.fields != null)
                     foreach (string key in A.fields.Keys)
                     {
                         if (key.Length > 0 && key[0] == '@' && key[key.Length - 1] == '@')
