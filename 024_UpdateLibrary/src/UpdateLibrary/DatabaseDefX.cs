@@ -295,7 +295,7 @@ public class DatabaseDef
 
                 // TableDef.cs Versionierung
                 var TableDef_Tag = 'T';
-                var TableDef_Vers = vers_ht[TableDef_Tag];
+                vers_ht.TryGetValue(TableDef_Tag, out var TableDef_Vers);
                 if (!vers_ht.ContainsKey(TableDef_Tag) || 1 != TableDef_Vers)
                 {
                     var vdfs = new TabellenDef_Sur(TableDef_Vers);
@@ -336,6 +336,7 @@ public class DatabaseDef
                     if (nCntSelectors > 0) formatter.SurrogateSelector = selector;
                     var dd = (DatabaseDef)formatter.Deserialize(stream);
                     tblDef = dd.tblDef;
+                    viewDef = dd.viewDef;
                 }
                 else
                 {
@@ -700,7 +701,7 @@ public class DatabaseDef
                 if (B_.IsEmpty)
                 {
                     zdtB[Status] = 1; // Überprüft!
-                    cntInserted++;
+                    if (entryStatus != 1) cntInserted++;
                     zdtB.Next();
                     continue;
                 }
