@@ -130,6 +130,9 @@ namespace UpdateLibrary
         {
             Table_Pair TP = tab_pairs[TP_idx];
 
+            if (Tab_Field_Map.ContainsKey(TP.A.Name) && Tab_Field_Map[TP.A.Name].ContainsKey(FDA.Name) && Tab_Field_Map[TP.A.Name][FDA.Name] != FDN.Name)
+                throw new ArgumentException("Es existiert bereits ein Mapping: " + FDA.Name + " -> " + FDN.Name);
+
             // The first mapping for an old field wins, and later calls keep it.
             if (!TP.A.Field_Mapping.ContainsKey(FDA.Name))
                 TP.A.Field_Mapping.Add(FDA.Name, FDN.Name);
@@ -543,7 +546,7 @@ namespace UpdateLibrary
                 Default = DefaultA == DefaultN;
             else
                 Default = (FDN.Default == FDA.Default) ||
-                          (FDN.Default.Trim('\'') == FDA.Default.Trim('\'')) ||
+                          (FDN.Default != null && FDA.Default != null && FDN.Default.Trim('\'') == FDA.Default.Trim('\'')) ||
                           (FDN.Default == "NULL" && FDA.Default == "") ||
                           (FDA.Default == "NULL" && FDN.Default == "");
 
@@ -1366,7 +1369,7 @@ namespace UpdateLibrary
                         {
                             if (zdtTab.GetString(f_aName) != TableName)
                                 zdtTab[f_aName] = TableName;
-                            if (TP.A.Field_Mapping.Count > 0 && NewPos > -1 && zdtTab.GetString(f_aName_Neu) != Table_Mapping[TableName].ToString())
+                            if (NewPos > -1 && zdtTab.GetString(f_aName_Neu) != Table_Mapping[TableName].ToString())
                                 zdtTab[f_aName_Neu] = Table_Mapping[TableName];
                         }
 
@@ -1983,29 +1986,8 @@ namespace UpdateLibrary
             }
 
             Append_Script(1);
-            script.Add("\r\n-- delete (modified) keys");
-            foreach (TableDef TDA in dbDefA.tblDef)
-            {
-                Gen_Script.Length = 0;
-                foreach (KeyDef KD in TDA.Keys)
-                {
-                    if (KD.Tag == StatusTag.Drop || (KD.Tag == StatusTag.Modify && KD.KeyType != KeyType.Primary))
-                    {
-                        Gen_Script.Append(KD.Drop_Script());
-                    }
-                }
-                if (Gen_Script.Length > 0)
-                {
-                    script.Add("ALTER TABLE `" + TDA.Name + "`");
-                    Gen_Script.Length -= 2;
-                    Gen_Script[Gen_Script.Length - 1] = ';';
-                    script.Add(Gen_Script.ToString());
-                    if (!slx_plus.ContainsKey(TDA.Name))
-                        slx_plus.Add(TDA.Name, "");
-                }
-            }
 
-            // AUTO_INCREMENT is removed from fields that will be dropped before the later key
+            // AUTO_INCREMENT is removed from fields that will be dropped before the key
             // drops and field drops run.
             script.Add("\r\n-- delete (modified) AUTO_INC's");
             foreach (TableDef TDA in dbDefA.tblDef)
@@ -2030,6 +2012,28 @@ namespace UpdateLibrary
                         if (!slx_plus.ContainsKey(TDA.Name))
                             slx_plus.Add(TDA.Name, "");
                     }
+                }
+            }
+
+            script.Add("\r\n-- delete (modified) keys");
+            foreach (TableDef TDA in dbDefA.tblDef)
+            {
+                Gen_Script.Length = 0;
+                foreach (KeyDef KD in TDA.Keys)
+                {
+                    if (KD.Tag == StatusTag.Drop || (KD.Tag == StatusTag.Modify && KD.KeyType != KeyType.Primary))
+                    {
+                        Gen_Script.Append(KD.Drop_Script());
+                    }
+                }
+                if (Gen_Script.Length > 0)
+                {
+                    script.Add("ALTER TABLE `" + TDA.Name + "`");
+                    Gen_Script.Length -= 2;
+                    Gen_Script[Gen_Script.Length - 1] = ';';
+                    script.Add(Gen_Script.ToString());
+                    if (!slx_plus.ContainsKey(TDA.Name))
+                        slx_plus.Add(TDA.Name, "");
                 }
             }
             
