@@ -608,6 +608,8 @@ namespace UpdateLibrary
 		{
 			Tabellen_Paar tp = tab_pairs[TP_idx];
 			tp.A.Field_Mapping.Remove(tp.FP[FP_idx].A.Name);
+			if (Tab_Field_Map.ContainsKey(tp.A.Name))
+				Tab_Field_Map[tp.A.Name].Remove(tp.FP[FP_idx].A.Name);
 
 			tp.FP[FP_idx].N.Old_Name = "";
 			tp.FP[FP_idx].N.Tag = Toolz.IstCstm(tp.FP[FP_idx].N.Name) ? StatusTag.Cstm : StatusTag.Add;
@@ -628,8 +630,7 @@ namespace UpdateLibrary
 
 			tab_pairs[TP_idx] = tp;
 
-			// The entry is removed only when already empty; this method never removes the field's
-			// entry from Tab_Field_Map.
+			// The table's entry is removed from Tab_Field_Map once its field map is empty.
 			if (Tab_Field_Map.ContainsKey(tp.A.Name) && Tab_Field_Map[tp.A.Name].Count == 0)
 				Tab_Field_Map.Remove(tp.A.Name);
 		}
@@ -1056,7 +1057,7 @@ namespace UpdateLibrary
 							if (zdtTab.GetString(iName) != key)
 								zdtTab[iName] = key;
 
-							if (tp.A.Field_Mapping.Count > 0 && idx_map > -1 && (zdtTab.GetString(iName_Neu) != Table_Mapping[key].ToString()))
+							if (idx_map > -1 && (zdtTab.GetString(iName_Neu) != Table_Mapping[key].ToString()))
 								zdtTab[iName_Neu] = Table_Mapping[key];
 						}
 						zdtTab["Exists"] = 1;
@@ -2259,7 +2260,7 @@ namespace UpdateLibrary
 				b = string.CompareOrdinal(d_a, d_n) == 0;
 			else
 				b = (FDN.Default == FDA.Default) ||
-				(FDN.Default.Trim(new Char[] { '\'' }) == FDA.Default.Trim(new Char[] { '\'' })) ||
+				(FDN.Default != null && FDA.Default != null && FDN.Default.Trim(new Char[] { '\'' }) == FDA.Default.Trim(new Char[] { '\'' })) ||
 				((FDN.Default == "NULL") && (FDA.Default == "")) ||
 				((FDA.Default == "NULL") && (FDN.Default == ""));
 
