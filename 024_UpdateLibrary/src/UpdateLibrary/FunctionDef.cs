@@ -31,9 +31,9 @@ namespace UpdateLibrary
 
 		protected override string Baue(string SQL)
 		{
-			// The incoming SQL is replaced with this fixed text, so the ErstelleDef argument has
-			// no effect on the result.
-			SQL = "CREATE DEFINER=`root`@`localhost` FUNCTION `simplefunc`(s CHAR(20)) RETURNS char(50) CHARSET latin1\n"+
+			// An example of the text this parser accepts; the incoming SQL itself is what gets
+			// parsed.
+			string beispiel = "CREATE DEFINER=`root`@`localhost` FUNCTION `simplefunc`(s CHAR(20)) RETURNS char(50) CHARSET latin1\n"+
 					"LANGUAGE SQL\n"+
 					"NOT DETERMINISTIC\n\n\r"+
 					"\r\n"+
