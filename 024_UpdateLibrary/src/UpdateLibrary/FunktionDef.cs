@@ -34,7 +34,7 @@ namespace UpdateLibrary
         {
 
             //////////////////////////////////////////////////// Test-SQL
-            SQL = "CREATE DEFINER=`root`@`localhost` FUNCTION `simplefunc`(s CHAR(20)) RETURNS char(50) CHARSET latin1\nLANGUAGE SQL\nNOT DETERMINISTIC\n\n\r\r\n\r\n\n\nCONTAINS SQL\nSQL SECURITY INVOKER\nCOMMENT 'string'\nBEGIN   RETURN CONCAT('Hello, ',s,'!');\nEND ";
+            //SQL = "CREATE DEFINER=`root`@`localhost` FUNCTION `simplefunc`(s CHAR(20)) RETURNS char(50) CHARSET latin1\nLANGUAGE SQL\nNOT DETERMINISTIC\n\n\r\r\n\r\n\n\nCONTAINS SQL\nSQL SECURITY INVOKER\nCOMMENT 'string'\nBEGIN   RETURN CONCAT('Hello, ',s,'!');\nEND ";
             ////////////////////////////////////////////////////
 
             int i;
