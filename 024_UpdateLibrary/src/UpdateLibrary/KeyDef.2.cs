@@ -104,9 +104,9 @@ namespace UpdateLibrary
             if( pos == -1 )
                 throw new Exception("KEY error #2.");
 
-            // Only the outer parentheses are trimmed. A column with a prefix length such as
-            // "c(10)" keeps an unbalanced "(10" in its token.
-            def = def.Trim( new char[] { '(', ')' } );
+            // Only the outer pair of parentheses is removed, so a column with a prefix length
+            // such as "c(10)" keeps its parentheses balanced in its token.
+            def = def.Substring( 1, def.LastIndexOf( ')' ) - 1 );
 
             // At most 64 columns fit; more overflow this buffer.
             string[] spalten = new string[64];
@@ -126,7 +126,9 @@ namespace UpdateLibrary
                 else
                     token = def;
 
-                spalten[cols] = Toolz.Säuberer( token );
+                // A prefix length stays behind the cleaned name: "`c`(10)" gives "c(10)".
+                int klammer = token.IndexOf( '(' );
+                spalten[cols] = klammer > 0 ? Toolz.Säuberer( token.Substring( 0, klammer ) ) + token.Substring( klammer ) : Toolz.Säuberer( token );
                 cols++;
 
             } while( pos > -1 );
@@ -181,7 +183,8 @@ namespace UpdateLibrary
             sb.Append('(');
 
             foreach( string i in Spalten )
-                sb.Append("`" + i + "`,");
+                // A prefix length stays outside the quotes: "c(10)" gives `c`(10).
+                sb.Append( i.IndexOf( '(' ) > 0 ? "`" + i.Insert( i.IndexOf( '(' ), "`" ) + "," : "`" + i + "`," );
 
             // The trailing comma after the last column is turned into the closing parenthesis.
             // This needs at least one column, which the parsing above always yields.
@@ -241,7 +244,7 @@ namespace UpdateLibrary
             foreach( string n in Spalten )
             {
 
-                int j = tabdef.sl_fielddef.IndexOfKey( n );
+                int j = tabdef.sl_fielddef.IndexOfKey( n.Split( '(' )[0] );
                 if( j > -1 )
                 {
 
