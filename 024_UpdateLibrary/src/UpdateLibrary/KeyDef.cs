@@ -78,9 +78,8 @@ INDEX [<key_name>] (<cols>)									Index:=INDEX
 			if ((i=s.IndexOf(')')) == -1)	// keine Felder angegeben !
 				throw new Exception("KEY error #2.");	// Fehlerhafte Definition
 
-			// Strips only the outer parentheses, so column options in parentheses would damage the
-			// list.
-			s = s.Trim(new Char[]{'(', ')'});
+			// Strips only the outer parentheses.
+			s = s.Substring(1, s.Length - (s.EndsWith(")") ? 2 : 1));
 
 
 			// slist holds at most 64 columns; a longer list throws.
@@ -96,7 +95,9 @@ INDEX [<key_name>] (<cols>)									Index:=INDEX
 				}
 				else
 					cmp = s;
-				slist[ci] = Toolz.Säuberer(cmp);
+				// A prefix length stays behind the cleaned name: "`c`(10)" gives "c(10)".
+				int klammer = cmp.IndexOf('(');
+				slist[ci] = klammer > 0 ? Toolz.Säuberer(cmp.Substring(0, klammer)) + cmp.Substring(klammer) : Toolz.Säuberer(cmp);
 				ci++;
 			}while (i > -1);
 	
@@ -151,7 +152,8 @@ INDEX [<key_name>] (<cols>)									Index:=INDEX
 
 			foreach (string s in Columns)
 			{
-				sb.Append("`"+s+"`,");
+				// A prefix length stays outside the quotes: "c(10)" gives `c`(10).
+				sb.Append(s.IndexOf('(') > 0 ? "`" + s.Insert(s.IndexOf('('), "`") + "," : "`"+s+"`,");
 			}
 
 			// Turns the trailing comma after the last column into the closing parenthesis; Columns
@@ -206,7 +208,7 @@ INDEX [<key_name>] (<cols>)									Index:=INDEX
 
 			foreach (string c in Columns)
 			{
-				i = tabdef.sl_fielddef.IndexOfKey(c);
+				i = tabdef.sl_fielddef.IndexOfKey(c.Split('(')[0]);
 				if (i > -1)
 				{
 					ref_fields[s_i] = tabdef.sl_fielddef.Values[i] as FieldDef;
