@@ -291,8 +291,8 @@ namespace UpdateLibrary
 			sb.AppendFormat(" PROCEDURE `{0}`", name);
 			if (proc_param != "")
 			{
-				// Puts another pair of parentheses around proc_param, which already holds its own.
-				sb.Append('(').Append(proc_param).Append(')');
+				// proc_param already holds its own parentheses.
+				sb.Append(proc_param);
 			}
 
 			return Gen_Skript("CREATE", sb.Append("\r\n").ToString());
