@@ -35,7 +35,7 @@ namespace UpdateLibrary
         {
 
             //////////////////////////////////////////////////// Test-SQL
-            SQL = "CREATE DEFINER=`root`@`localhost` PROCEDURE `simpleproc`(OUT param1 INT)\nLANGUAGE SQL\nNOT DETERMINISTIC\n\n\r\r\n\r\n\n\nCONTAINS SQL\nSQL SECURITY INVOKER\nCOMMENT 'string'\nBEGIN          SELECT COUNT(*) INTO param1\nFROM test;\n         SELECT COUNT(*) INTO param1\nFROM test;\nEND ";
+            //SQL = "CREATE DEFINER=`root`@`localhost` PROCEDURE `simpleproc`(OUT param1 INT)\nLANGUAGE SQL\nNOT DETERMINISTIC\n\n\r\r\n\r\n\n\nCONTAINS SQL\nSQL SECURITY INVOKER\nCOMMENT 'string'\nBEGIN          SELECT COUNT(*) INTO param1\nFROM test;\n         SELECT COUNT(*) INTO param1\nFROM test;\nEND ";
             ////////////////////////////////////////////////////
 
             int i;
@@ -341,10 +341,9 @@ namespace UpdateLibrary
 
             sb.AppendFormat( " PROCEDURE `{0}`", name );
 
-            // prok_param already contains its parentheses from parsing, so this wraps it in a
-            // second pair.
+            // prok_param already contains its parentheses from parsing, so it is appended as is.
             if( prok_param != "" )
-                sb.Append( '(' ).Append( prok_param ).Append( ')' );
+                sb.Append( prok_param );
 
 
             return Gen_Skript( "CREATE", sb.Append( "\r\n" ).ToString() );
