@@ -21,11 +21,11 @@ namespace UpdateLibrary
 
             Type Tx = typeof(string);
 
-            // Strings compare ordinally as they are; any other T is compared by its ToString text.
+            // Strings compare ordinally ignoring case; any other T is compared by its ToString text.
             if (Tx.Equals(typeof(T)))
-                return string.CompareOrdinal(Obj1 as string, Obj2 as string);
+                return string.Compare(Obj1 as string, Obj2 as string, StringComparison.OrdinalIgnoreCase);
             else
-                return string.CompareOrdinal(Obj1.ToString(), Obj2.ToString());
+                return string.Compare(Obj1.ToString(), Obj2.ToString(), StringComparison.OrdinalIgnoreCase);
         }
     }
 }
