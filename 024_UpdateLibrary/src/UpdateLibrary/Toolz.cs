@@ -309,7 +309,7 @@ namespace UpdateLibrary
             {
                 int vs = 0;
                 //  MD50"UpdateLibrary__,xx_XX_Release__	
-                if (System.Text.Encoding.Default.GetString(buf, 23, 14) == "__UpdateLibrary__,")
+                if (System.Text.Encoding.Default.GetString(buf, 23, 14) == "UpdateLibrary,")
                 {
                     // alte MD5 Hash Kennung überspringen
                     vs = buf[22] + 22 + 1;
