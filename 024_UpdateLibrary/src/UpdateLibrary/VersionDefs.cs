@@ -283,7 +283,7 @@ namespace UpdateLibrary
 						else if (temp2.StartsWith("CHARACTER"))
 						{
 							x++;
-							Charset = communique[x].Remove(0, temp2.IndexOf('=') + 1).Trim();
+							Charset = communique[x].Remove(0, communique[x].IndexOf('=') + 1).Trim();
 							if (communique.Length - 1 > x)
 								x++;
 							temp2 = communique[x].ToUpper();
@@ -514,8 +514,8 @@ namespace UpdateLibrary
 			}
 			else if (Version == 1)
 			{
-				if (Info.MemberCount != 999)
-					throw new SerializationException("TableDef V1: 999 Member erwartet und " + Info.MemberCount.ToString() + " Member übergeben.");
+				if (Info.MemberCount != 8)
+					throw new SerializationException("TableDef V1: 8 Member erwartet und " + Info.MemberCount.ToString() + " Member übergeben.");
 			}
 
 			e = Info.GetEnumerator();
@@ -679,7 +679,7 @@ namespace UpdateLibrary
 				sb.Append("  DEFINER=" + definer + "\r\n");
 			if (security_type != "")
 				sb.Append("  SQL SECURITY " + security_type + "\r\n");
-			sb.Append("  VIEW `" + Name + "`\r\n");
+			sb.Append("  VIEW `" + Name + "` AS\r\n");
 			sb.Append("  " + definition + "\r\n");
 			if (check_option != "")
 				sb.Append("  WITH " + check_option + " CHECK OPTION");
