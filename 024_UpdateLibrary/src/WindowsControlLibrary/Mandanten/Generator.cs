@@ -843,8 +843,8 @@ namespace WindowsControlLibrary.Mandanten
                                 {
                                     bWrite = true;
                                     erg = erg.Substring("$IGNORE_1_EXCEPTION$".Length).TrimStart(new char[] { ' ' });
+                                    zeile = rest;
                                     rest = "";
-                                    zeile = "";
                                     // If only the marker was left, the next loop step carries the
                                     // flag over to the following statement.
                                     if(erg.Trim() == "") continue;
