@@ -47,7 +47,7 @@ namespace Forms.Basis.Dms
 			dokArtZuordnungenBelege = new EcoDMSDokumentArtZuordnungen(dokArtZuordnungenalle.DokuArtZuordnungsListe.Where(l => l.DmsOrdner == DmsOrdner.Belege).ToList());
 			dokArtZuordnungenSonst = new EcoDMSDokumentArtZuordnungen(dokArtZuordnungenalle.DokuArtZuordnungsListe.Where(l => l.DmsOrdner != DmsOrdner.Belege).ToList());
 			dokArtZuordnungenBelege.DokuArtZuordnungsListe.Sort((x, y) => string.Compare(x.Belegtypbez, y.Belegtypbez));
-			dokArtZuordnungenSonst.DokuArtZuordnungsListe.Sort((x, y) => x.DmsOrdner.Bezeichnung.CompareTo(y.DmsOrdner.Bezeichnung));
+			dokArtZuordnungenSonst.DokuArtZuordnungsListe.Sort((x, y) => string.Compare(x.DmsOrdner?.Bezeichnung, y.DmsOrdner?.Bezeichnung));
 
 			foreach(var DokuZuordnung in dokArtZuordnungenBelege.DokuArtZuordnungsListe)
 			{
