@@ -195,7 +195,7 @@ namespace Forms.Basis.Dms.ecoDMS
 
         private void dpDateBis_AuswahlGeändert( object sender, EventArgs e )
         {
-            this.OnDateVonGeändert(sender, e);
+            this.OnDateBisGeändert(sender, e);
         }
 
         private void dpDateVon_AuswahlGeändert( object sender, EventArgs e )
