@@ -936,13 +936,13 @@ namespace Logik.Basis.Dms.ecoDMS
 
                         if (ablaufDatum > DateTime.Now)
                         {
-                            // Deletion is refused only when the message is shown. With
-                            // Meldunganzeigen false, an unexpired document is still deleted.
+                            // The message is shown only when Meldunganzeigen is true. An
+                            // unexpired document is never deleted.
                             if (Meldunganzeigen)
                             {
                                 Daten.VerweisManager.SendMessage(Sprachtools.Translate("Die Aufbewahrungsfrist: {0}, ist größer als das aktuelle Datum {1}.", ablaufDatum.ToShortDateString(), DateTime.Now.ToShortDateString()), Sprachtools.Translate("Fehler beim Löschen von Dokument"), MessageType.Error, MessageOptions.Ok);
-                                return false;
                             }
+                            return false;
                         }
                     }
                     try
@@ -967,6 +967,7 @@ namespace Logik.Basis.Dms.ecoDMS
                 {
                     new EcoDmsDocument(Dok.DmsID, Dok.KlassifizierungsdokumentID).Löschen();
                 }
+                gelöscht = löschen;
 
             }
             catch (Exception ex)
