@@ -164,9 +164,8 @@ namespace WindowsControlLibrary.KategorienControls
 
 		private void tvGrouptree_AfterLabelEdit(object sender, NodeLabelEditEventArgs e)
 		{
-			// Checks the edited node's siblings; for a top-level node its own children are checked
-			// instead.
-			if ((e.Node.Parent == null ? e.Node : e.Node.Parent).Nodes.OfType<TreeNode>().Any(n => n.Text == e.Label))
+			// Checks the edited node's siblings; for a top-level node the other top-level nodes.
+			if ((e.Node.Parent == null ? tvGrouptree.Nodes : e.Node.Parent.Nodes).OfType<TreeNode>().Any(n => n.Text == e.Label))
 			{
 				VerweisManager.SendMessage(Sprachtools.Translate("Die Bezeichnung wurde bereits an eine Unterkategorie dieser Kategorie vergeben."));
 				e.CancelEdit = true;
