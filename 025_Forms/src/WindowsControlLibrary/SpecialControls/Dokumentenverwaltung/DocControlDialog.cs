@@ -98,8 +98,8 @@ namespace WindowsControlLibrary.SpecialControls.Dokumentenverwaltung
             if (!tsBearbeiten.Enabled)
                 return;
             
-            // Verzeichnis bearbeiten       || docControl1.dtv.SelectedNode != TopNode
-            if (focuseddtv && docControl1.DTV.SelectedNode != null && docControl1.DTV.SelectedNode != docControl1.DTV.TopNode)
+            // Verzeichnis bearbeiten       || docControl1.dtv.SelectedNode.Parent != null
+            if (focuseddtv && docControl1.DTV.SelectedNode != null && docControl1.DTV.SelectedNode.Parent != null)
                 docControl1.DTV.DirectoryTreeView_VerzeichnisUmbenennen(null, null);
             // Dokument bearbeiten          || Kein oder einzelnes selektiertes Dokument && nicht Neu-Item
             else if (focusedlvdateien && docControl1.lvDateien.SelectedItems.Count == 1 && docControl1.lvDateien.SelectedItems[0] != docControl1.lvDateien.NeuItem)
@@ -171,8 +171,8 @@ namespace WindowsControlLibrary.SpecialControls.Dokumentenverwaltung
 
             if (!DmsManager.EcoDmsClientAktiv)
             {
-                    // Verzeichnis löschen          || docControl1.dtv.SelectedNode != TopNode
-                    if (focuseddtv && docControl1.DTV.SelectedNode != null && docControl1.DTV.SelectedNode != docControl1.DTV.TopNode)
+                    // Verzeichnis löschen          || docControl1.dtv.SelectedNode.Parent != null
+                    if (focuseddtv && docControl1.DTV.SelectedNode != null && docControl1.DTV.SelectedNode.Parent != null)
                         docControl1.DTV.DirectoryTreeView_VerzeichnisLöschen(null, null);
 
                     // Dokument löschen             || Kein oder einzelnes selektiertes Dokument && nicht NeuItem
@@ -192,8 +192,8 @@ namespace WindowsControlLibrary.SpecialControls.Dokumentenverwaltung
             {
                 if (focuseddtv)
                 {
-                    //Neues Unterverzeichnis          || docControl1.dtv.SelectedNode != TopNode
-                    if (docControl1.DTV.SelectedNode != null && docControl1.DTV.SelectedNode != docControl1.DTV.TopNode)
+                    //Neues Unterverzeichnis          || docControl1.dtv.SelectedNode.Parent != null
+                    if (docControl1.DTV.SelectedNode != null && docControl1.DTV.SelectedNode.Parent != null)
                         docControl1.DTV.DirectoryTreeView_UnterverzeichnisErstellen(null, null);
                     //Neues Verzeichnis
                     else
@@ -226,7 +226,7 @@ namespace WindowsControlLibrary.SpecialControls.Dokumentenverwaltung
             // Löschen und Bearbeiten sind erlaubt, wenn der TreeView den Focus hat und ein Knoten selektiert ist || oder die Dokumentenliste den Focus hat,
             //                                                                                               und es ein einzelnes ausgewähltes Dokument gibt
             bool speichern = ((docControl1.DTV.Focused && docControl1.DTV.SelectedNode != null 
-                && (docControl1.DTV.SelectedNode != docControl1.DTV.TopNode) && !docControl1.lvDateien.Focused) || //Datenträger und Unterordner || 
+                && (docControl1.DTV.SelectedNode.Parent != null) && !docControl1.lvDateien.Focused) || //Datenträger und Unterordner || 
                               (docControl1.lvDateien.Focused && docControl1.lvDateien.SelectedItems.Count == 1 
                 && docControl1.lvDateien.SelectedItems[0] != docControl1.lvDateien.NeuItem && !docControl1.DTV.Focused)); // Dokumente
             
