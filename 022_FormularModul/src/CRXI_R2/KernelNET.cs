@@ -142,10 +142,10 @@ namespace FormularModul.CRXI_R2
             // Zugriff auf PrinterSourcenKind, ggf. Standardfach verwenden
             try
             {
-                // The template tray code is one higher than the driver's raw kind, so 1 is
-                // subtracted before the comparison. For example, template tray 15 is matched
-                // against raw kind 14.
-                pg = Convert.ToInt32(Opt.PaperSource) - 1;
+                // The template tray code holds the driver's raw kind, as WinToCR writes it, so
+                // it is compared directly. For example, template tray 15 is matched against
+                // raw kind 15.
+                pg = Convert.ToInt32(Opt.PaperSource);
                 pp.Papierquelle = "";
                 foreach (PaperSource PapSrc in Printers2.GetPaperSources(pp))
                     if (Convert.ToInt32(fiPSrcKind.GetValue(PapSrc)) == pg)
@@ -286,8 +286,10 @@ namespace FormularModul.CRXI_R2
                                     fehler = result.Value;
                                 }
                             }
-                            catch
+                            catch (Exception exp)
                             {
+                                option = MessageOption.Cancel;
+                                fehler = exp.Message;
                             }
                             finally
                             {
