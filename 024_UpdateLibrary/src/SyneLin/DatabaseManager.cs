@@ -786,13 +786,12 @@ namespace SyneLin
 				}
 
 				// Values are wrapped in double quotes without escaping, so a quote inside user
-				// name, host or password breaks the argument list.
+				// name or host breaks the argument list.
 				string parameters = $"-u\"{MeTarget.Username}\" -P{MeTarget.Port} -h\"{MeTarget.Host}\" ";
 				if (UseDatabase)
 				{
 					parameters += $"-D\"{MeTarget.Datenbank}\" ";
 				}
-				if (!String.IsNullOrEmpty(MeTarget.Password)) parameters += $"-p\"{MeTarget.Password}\" ";
 				// mysql runs the file through the source command (\.), so FilePath is given to
 				// mysql as is and must not contain a double quote.
 				parameters += @"--default-character-set=utf8 --max_allowed_packet=4M -C -e""\. " + FilePath + "\"";
@@ -806,6 +805,8 @@ namespace SyneLin
 					RedirectStandardError = true,
 					CreateNoWindow = true
 				};
+
+				if (!String.IsNullOrEmpty(MeTarget.Password)) info.EnvironmentVariables["MYSQL_PWD"] = MeTarget.Password;
 
 				process = new Process() { StartInfo = info };
 
@@ -948,7 +949,6 @@ namespace SyneLin
 				}
 
 				string parameters = $"-u\"{ MeSource.Username}\" -P{MeSource.Port} -h\"{ MeSource.Host}\" ";
-				if (!String.IsNullOrEmpty(MeSource.Password)) parameters += $"-p\"{ MeSource.Password}\" ";
 				int netbuff = 4096;
 				// latin1 matches the DEFAULT CHARACTER SET written by AddCreateDatabase and SET
 				// NAMES in AddMandantEntry. --no-data or --no-create-info splits the dump into the
@@ -967,6 +967,8 @@ namespace SyneLin
 					RedirectStandardError = true,
 					CreateNoWindow = true
 				};
+
+				if (!String.IsNullOrEmpty(MeSource.Password)) info.EnvironmentVariables["MYSQL_PWD"] = MeSource.Password;
 
 				process = new Process() { StartInfo = info };
 
