@@ -750,8 +750,9 @@ public class DatabaseDef
             {
                 zdtB.AddRow();
                 zdtB[Status] = 2;
-                zdtB[JSON] = A.value;
+                zdtB[JSON] = new ZJson(isogerman, A.value);
                 zdtB[A.fieldname] = A.value;
+                if (A.fields != null)
                 foreach (var key in A.fields.Keys)
                     if (key.StartsWith("@") && key.EndsWith("@"))
                     {
