@@ -506,8 +506,11 @@ namespace UpdateLibrary
 		{
 			Tabellen_Paar tp = tab_pairs[TP_idx];
 
-			// An existing mapping entry for the old field is left unchanged here; Tab_Field_Map
-			// below throws when it conflicts.
+			// A conflicting mapping in Tab_Field_Map throws before anything is changed. An
+			// existing mapping entry for the old field is left unchanged here.
+			if (Tab_Field_Map.ContainsKey(tp.A.Name) && Tab_Field_Map[tp.A.Name].ContainsKey(FDA.Name) && Tab_Field_Map[tp.A.Name][FDA.Name] != FDN.Name)
+				throw (new ArgumentException("Es existiert bereits ein Mapping: " + FDA.Name + " -> " + FDN.Name));
+
 			if (!tp.A.Field_Mapping.ContainsKey(FDA.Name))
 				tp.A.Field_Mapping.Add(FDA.Name, FDN.Name);
 
@@ -1455,31 +1458,6 @@ namespace UpdateLibrary
 			}
 			Erweitere_Skript((int)DLLPosition.BeforeStructural_Begin); // DLLPos.BeforeStructural_Begin
 
-			// Schlüssel löschen
-			script.Add("\r\n-- delete (modified) keys");
-			foreach (TableDef tda in dbDefA.tblDef)
-			{
-				sb.Length = 0;
-				foreach (KeyDef kd in tda.Keys)
-				{
-					// Primary keys being modified are not dropped here; they are rebuilt together
-					// with their fields in the create/rename phase, where Modifiziere_Skript
-					// replaces them in one statement.
-					if (kd.Tag == StatusTag.Drop || ((kd.Tag == StatusTag.Modify) && (kd.KeyType != KeyType.Primary)))
-						sb.Append(kd.Lösche_Script());
-				}
-
-				if (sb.Length > 0)
-				{
-					script.Add("ALTER TABLE `" + tda.Name + "`");
-
-					sb.Length -= 2;
-					sb[sb.Length - 1] = ';';
-					script.Add(sb.ToString());
-					if (!slx_plus.ContainsKey(tda.Name)) slx_plus.Add(tda.Name, "");
-				}
-			}
-
 			// autoinc-flags löschen
 			script.Add("\r\n-- delete (modified) AUTO_INC's");
 			foreach (TableDef tda in dbDefA.tblDef)
@@ -1505,6 +1483,31 @@ namespace UpdateLibrary
 						script.Add(sb.ToString());
 						if (!slx_plus.ContainsKey(tda.Name)) slx_plus.Add(tda.Name, "");
 					}
+				}
+			}
+
+			// Schlüssel löschen
+			script.Add("\r\n-- delete (modified) keys");
+			foreach (TableDef tda in dbDefA.tblDef)
+			{
+				sb.Length = 0;
+				foreach (KeyDef kd in tda.Keys)
+				{
+					// Primary keys being modified are not dropped here; they are rebuilt together
+					// with their fields in the create/rename phase, where Modifiziere_Skript
+					// replaces them in one statement.
+					if (kd.Tag == StatusTag.Drop || ((kd.Tag == StatusTag.Modify) && (kd.KeyType != KeyType.Primary)))
+						sb.Append(kd.Lösche_Script());
+				}
+
+				if (sb.Length > 0)
+				{
+					script.Add("ALTER TABLE `" + tda.Name + "`");
+
+					sb.Length -= 2;
+					sb[sb.Length - 1] = ';';
+					script.Add(sb.ToString());
+					if (!slx_plus.ContainsKey(tda.Name)) slx_plus.Add(tda.Name, "");
 				}
 			}
 
