@@ -923,6 +923,8 @@ namespace UpdateLibrary
         {
             Table_Pair TP = tab_pairs[TP_idx];
             TP.A.Field_Mapping.Remove(TP.FP[FP_idx].A.Name);
+            if (Tab_Field_Map.ContainsKey(TP.A.Name))
+                Tab_Field_Map[TP.A.Name].Remove(TP.FP[FP_idx].A.Name);
             FieldDef FD = TP.FP[FP_idx].N;
             FD.Old_Name = "";
             FD.Tag = Toolz.IstCstm(FD.Name) ? StatusTag.Cstm : StatusTag.Add;
@@ -941,8 +943,7 @@ namespace UpdateLibrary
             TP.FP = FP;
             tab_pairs[TP_idx] = TP;
             
-            // The Tab_Field_Map entry is removed only when it is already empty. The entry for this
-            // field is not removed here.
+            // The table's entry is removed from Tab_Field_Map once its field map is empty.
             if (Tab_Field_Map.ContainsKey(TP.A.Name) && Tab_Field_Map[TP.A.Name].Count == 0)
                 Tab_Field_Map.Remove(TP.A.Name);
         }
