@@ -29,9 +29,9 @@ namespace UpdateLibrary
 
 		protected override string Baue(string SQL)
 		{
-			// The incoming SQL is replaced with this fixed text, so the ErstellDef argument has no
-			// effect on the result.
-			SQL = "CREATE DEFINER=`root`@`localhost` PROCEDURE `simpleproc`(OUT param1 INT)\n"+
+			// An example of the text this parser accepts; the incoming SQL itself is what gets
+			// parsed.
+			string beispiel = "CREATE DEFINER=`root`@`localhost` PROCEDURE `simpleproc`(OUT param1 INT)\n"+
 					"LANGUAGE SQL\n"+
 					"NOT DETERMINISTIC\n\n\r"+
 					"\r\n"+
