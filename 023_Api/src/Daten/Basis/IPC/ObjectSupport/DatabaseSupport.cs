@@ -111,6 +111,7 @@ public static class WaitHandle_STA
       }
 
       int tlmzt, limit0;
+      int deadline = 0;
       if (millisecondsTimeout == -1)
       {
         tlmzt = int.MaxValue;  // wenn urgent erscheint
@@ -118,11 +119,11 @@ public static class WaitHandle_STA
       }
       else
       {
-        // Splits the total timeout evenly over the num waits; the remainder is added before the
-        // last wait. Example: 1000 ms for 3 handles gives 333 ms each, the last gets 334. Below
-        // one ms per handle each wait uses 1 ms.
+        // The total timeout is a deadline; each wait uses the time still left before it, so
+        // time not used by early signals carries over to later waits.
         tlmzt = Math.DivRem(millisecondsTimeout, num, out limit0);
         if (tlmzt == 0) tlmzt = 1;
+        deadline = unchecked(Environment.TickCount + millisecondsTimeout);
       }
 
       WaitHandle[] waitHandles;
@@ -139,6 +140,11 @@ public static class WaitHandle_STA
         }
 
         waitHandles = waitHandles0.ToArray();
+        if (millisecondsTimeout > -1)
+        {
+          tlmzt = unchecked(deadline - Environment.TickCount);
+          if (tlmzt < 0) tlmzt = 0;
+        }
         // WaitAny may return the urgent handle's index too; it then aborts with false and urgentFlag set.
         int index = WaitHandle.WaitAny(waitHandles, tlmzt);
         if (index >= 0 && index < waitHandles0.Count)
@@ -161,8 +167,8 @@ public static class WaitHandle_STA
         // consumes its time slice.
         if (millisecondsTimeout > -1)
         {
-          // At i == num - 2 the remainder is added for the final iteration; with one handle this
-          // never runs and the remainder is lost.
+          // At i == num - 2 the remainder is added; each wait recomputes its time from the
+          // deadline, so this has no further effect.
           if (i == num - 2)
           {
             tlmzt += limit0;
