@@ -37,16 +37,17 @@ namespace System.Threading {
 				if (Urgent != null)
 					WaitHandles.Add(Urgent);
 				var cnt = WaitHandlesExtern.Count;
-				int toShare, t;
+				int toShare, t, deadline = 0;
 				if (MillisecondsTimeout == -1) {
 					toShare = Int32.MaxValue;
 					t = Int32.MaxValue;
 				} else {
-					// Example: 1000 ms over 3 handles gives 333 ms per wait, and the remainder 1
-					// is added to the last wait. Shares below 1 ms become 1 ms.
+					// The total timeout is a deadline; each wait gets the time still left, so time
+					// not used by early signals carries over to later waits.
 					toShare = Math.DivRem(MillisecondsTimeout, cnt, out t);
 					if (toShare == 0)
 						toShare = 1;
+					deadline = unchecked(Environment.TickCount + MillisecondsTimeout);
 				}
 				for (int i = 0; i < cnt; i++) {
 					if (Urgent != null)
@@ -55,6 +56,8 @@ namespace System.Threading {
 							return false;
 						}
 					var wait = WaitHandles.ToArray();
+					if (MillisecondsTimeout > -1)
+						toShare = Math.Max(0, unchecked(deadline - Environment.TickCount));
 					var ret = WaitHandle.WaitAny(wait, toShare);
 					if (ret >= 0 && ret < WaitHandles.Count) {
 						if (Urgent != null && wait[ret] == Urgent) {
