@@ -361,6 +361,8 @@ namespace Tests.Dms
                 info.KlassifizierungsWerte["docart"] = "2";
                 client.KlassifiziereDokumentAsync(info).GetAwaiter().GetResult();
                 Assert.False(Task.Run(() => client.LöscheDok(dok)).GetAwaiter().GetResult());
+                // ohne Meldung (wie beim Löschen der Dokumente eines gelöschten Belegs) ebenso
+                Assert.False(Task.Run(() => client.LöscheDok(dok, false)).GetAwaiter().GetResult());
                 Assert.Equal(id, client.GetDokumentInfo(id, info.ClassifyDocID).ID);
 
                 // "Dokument" hat keine Frist
@@ -398,6 +400,28 @@ namespace Tests.Dms
             finally
             {
                 Directory.Delete(ordner, true);
+            }
+        }
+
+        // Eine gespeicherte Zuordnung, deren Ordner es nicht (mehr) gibt: die Einstellungstafel baut sich auf und zeigt sie nicht.
+        [Fact]
+        public void EinstellungstafelMitZuordnungOhneOrdner()
+        {
+            var client = Einrichten();
+            MitMandantenServer(() => Task.Run(client.ErzeugeGgfDMSstruktur).GetAwaiter().GetResult());
+            int id = db.Db.InsertValues_ID("ecodmsdokartenzuordnung", new Parameter("dokArtID", 1), new Parameter("dokPfadID", 99));
+            try
+            {
+                using (var tafel = new Forms.Basis.Dms.DmsEinstellungstafel())
+                {
+                    var zuordnungen = tafel.pSonst.Controls.OfType<System.Windows.Forms.ComboBox>().Select(c => ((Daten.Basis.Dms.ecoDMS.EcoDMSDokumentArtZuordnung)c.Tag).ID).ToList();
+                    Assert.NotEmpty(zuordnungen);
+                    Assert.DoesNotContain(id, zuordnungen);
+                }
+            }
+            finally
+            {
+                db.Db.nonquery("DELETE FROM ecodmsdokartenzuordnung WHERE dokZuoID = ?", new Parameter("id", id));
             }
         }
     }

@@ -124,5 +124,61 @@ namespace Tests.Druck
                     File.Delete(datei);
             }
         }
+
+        // PDF über den PDF-Drucker (KernelNET.ExportToDisk): solange ein anderer Druck den Mutex hält, gibt es ihn nicht;
+        // ist er wieder frei, bekommt ihn der nächste Versuch
+        [Fact]
+        public void PdfDruckerMutexWirdNachDerFreigabeErhalten()
+        {
+            var gehalten = new System.Threading.ManualResetEvent(false);
+            var freigeben = new System.Threading.ManualResetEvent(false);
+            var andererDruck = new System.Threading.Thread(() =>
+            {
+                using (var mutex = new System.Threading.Mutex(false, "zephir_syncpdf"))
+                {
+                    mutex.WaitOne();
+                    gehalten.Set();
+                    freigeben.WaitOne();
+                    mutex.ReleaseMutex();
+                }
+            });
+            andererDruck.Start();
+            gehalten.WaitOne();
+            try
+            {
+                Assert.False(FormularModul.SyncPDF.SyncPDF.GetMutex());
+                freigeben.Set();
+                andererDruck.Join();
+                Assert.True(FormularModul.SyncPDF.SyncPDF.GetMutex());
+            }
+            finally
+            {
+                freigeben.Set();
+                andererDruck.Join();
+                FormularModul.SyncPDF.SyncPDF.FreeMutex();
+            }
+        }
+
+        // Vorlage als .rpt speichern (ToolbarBase, Export RPT): Daten, die keine Berichtsdatei sind, gibt der Kernel nach
+        // der Fehlermeldung nicht als Vorlage heraus
+        [Fact]
+        public void DatenOhneBerichtsdateiWerdenNichtAlsVorlageHerausgegeben()
+        {
+            Anmeldung.Anmelden(db);
+            IKernel kernel = KernelBase.CreateKernel();
+            var vm = Daten.VerweisManager.Instanz;
+            var alt = Console.Out;
+            try
+            {
+                Daten.VerweisManager.Instanz = new Logik.LogVerweisManager(Tools.ZephirPaket.Services, true);
+                Console.SetOut(new StringWriter());
+                Assert.Null(kernel.LoadFormularDataFromArray(new byte[] { 1, 2, 3 }));
+            }
+            finally
+            {
+                Console.SetOut(alt);
+                Daten.VerweisManager.Instanz = vm;
+            }
+        }
     }
 }

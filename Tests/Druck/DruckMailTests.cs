@@ -83,5 +83,14 @@ namespace Tests.Druck
             Assert.NotNull(WindowsControlLibrary.SmtpMail.EmailHelper.CheckValidAddress("max@firma..de"));
             Assert.NotNull(WindowsControlLibrary.SmtpMail.EmailHelper.CheckValidAddress("max@firma@de"));
         }
+
+        [Fact]
+        public void EintragMitTextHinterDerKlammerWirdGeprüft()
+        {
+            // Leerzeichen vor dem Trenner: die Adresse gilt; Text hinter der Klammer: der Eintrag ist ein Fehler
+            Assert.Null(WindowsControlLibrary.SmtpMail.EmailHelper.CheckValidAddress("Max Müller <max@firma.de> ; erika@firma.de"));
+            var liste = WindowsControlLibrary.SmtpMail.EmailHelper.ExtractAddresses("Max Müller <max@firma.de> Büro");
+            Assert.Equal("Max Müller <max@firma.de> Büro", Assert.Single(liste).Error);
+        }
     }
 }

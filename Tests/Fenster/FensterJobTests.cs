@@ -457,5 +457,61 @@ namespace Tests.Fenster
             mandant.Save();
             Assert.Equal($"DE123456789\t{fa.ID}\t2201", Sql("SELECT aUmstID, FinanzamtID, BUFA_Nr FROM mandant;"));
         }
+
+        // Benutzersuche: die Vorauswahl über die Benutzernummer findet und markiert den Benutzer, auch wenn als Suchart gerade
+        // der Vorname eingestellt ist
+        [Fact]
+        public void BenutzersucheWaehltDenBenutzerUeberSeineNummerVor()
+        {
+            var u = m.Anmelden();
+            int id = int.Parse(Sql("INSERT INTO user (aUserName, aUsernummer, aName, aVName) VALUES ('vogel', 'V42', 'Vogel', 'Vera'); SELECT LAST_INSERT_ID();"));
+            try
+            {
+                using (var träger = new Form())
+                using (var panel = new WindowsControlLibrary.Benutzerverwaltung.UserSuchPanel { User = u })
+                {
+                    träger.Controls.Add(panel);
+                    träger.Show();
+                    panel.cobSuchArt.SelectedIndex = 2;   // Vorname
+                    panel.VorauswahlSetzen("V42", id);
+                    Assert.Equal(id, Assert.Single(panel.lvBenutzer.SelectedItems.Cast<ListViewItem>()).Tag);
+                }
+            }
+            finally
+            {
+                Sql($"DELETE FROM user WHERE UserID={id};");
+            }
+        }
+
+        // Rechtematrix: eine Rolle mit Leserecht entfernt und wieder übernommen zeigt keine Rechte mehr an, wie sie auch
+        // keine mehr hält
+        [Fact]
+        public void RechtematrixZeigtNachEntfernenUndWiederuebernehmenKeineAltenRechte()
+        {
+            m.Anmelden();
+            var rolle = WindowsControlLibrary.Benutzerverwaltung.Rolle.FiBu_Admin;
+            using (var träger = new WindowsControlLibrary.Base.MdiToolbarForm(CallaTia.Basis.LizenzTyp._Undefiniert, WindowsControlLibrary.Benutzerverwaltung.Rolle.System_Benutzer_Admin))
+            using (var matrix = new WindowsControlLibrary.Benutzerverwaltung.RollenRechteControl())
+            {
+                träger.Controls.Add(matrix);   // wie im Benutzerfenster (die Auswahl der Rollenliste fragt das Fenster)
+                träger.Show();
+                matrix.Editiermodus = true;
+                matrix.GetType().GetMethod("MaskenLaden", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(matrix, null);
+                var zugeordnet = Feld<ListView>(matrix, "zlvRollen1");
+                var verfügbar = Feld<ListView>(matrix, "zlvRollen2");
+                var eintrag = verfügbar.Items.Cast<ListViewItem>().Single(i => i.Tag == rolle);
+                eintrag.Selected = true;
+                Aufruf(matrix, "zbPlusRolle_Click");
+                var lesen = Feld<CheckBox>(matrix, "cbRoleRead_A");
+                lesen.Checked = true;
+                matrix.GetType().GetMethod("cbRole_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(matrix, new object[] { lesen, EventArgs.Empty });
+                Assert.Equal(WindowsControlLibrary.Benutzerverwaltung.RolleHelper.Format(WindowsControlLibrary.Benutzerverwaltung.RolleAccess.Read), eintrag.SubItems[1].Text);
+                Aufruf(matrix, "zbMinusRolle_Click");
+                Assert.Same(verfügbar, eintrag.ListView);
+                Aufruf(matrix, "zbPlusRolle_Click");
+                Assert.Same(zugeordnet, eintrag.ListView);
+                Assert.Equal(".  .  .  .", eintrag.SubItems[1].Text);
+            }
+        }
     }
 }

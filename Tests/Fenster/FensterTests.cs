@@ -401,5 +401,42 @@ namespace Tests.Fenster
             Assert.True(offen);
             Assert.Equal(DialogResult.Cancel, Anmeldung((d, takt) => Feld<Button>(d, "buAbbrechen").PerformClick()));
         }
+
+        // Ganzzahlfeld: ein Wert außerhalb von MinValue/MaxValue bleibt beim Verlassen stehen und die Prüfung schlägt fehl,
+        // statt still durch 0 ersetzt zu werden
+        [Fact]
+        public void GanzzahlfeldBehaeltWertAusserhalbDesBereichsUndLehntIhnAb()
+        {
+            using (var träger = new Form())
+            using (var tb = new IntegerTextBox { MinValue = 0, MaxValue = 100 })
+            {
+                träger.Controls.Add(tb);
+                tb.Text = "500";
+                Assert.False(tb.ValidateAndAcceptChanges());
+                Assert.Equal("500", tb.Text);
+                tb.Text = "42";
+                Assert.True(tb.ValidateAndAcceptChanges());
+                Assert.Equal("42", tb.Text);
+            }
+        }
+
+        // Verlauf der bestätigten Liefertermine eines Belegs: Positionen ohne Kundenpositionsnummer (der Normalfall, Vorgabe '')
+        // erscheinen mit leerer Spalte, die anderen ohne die letzten zwei Zeichen
+        [Fact]
+        public void LieferterminverlaufListetPositionenOhneKundenpositionsnummer()
+        {
+            m.Anmelden();
+            MandantFixture.Mysql($"USE `{m.Name}`; INSERT INTO einkaufbeleg (BelegID, BelegTyp, BelegNummer) VALUES (95, -1073741822, 9501);\n" +
+                "INSERT INTO bestellungartikelpositionen (BestellungArtikelPositionenID, BestellungID, aArtikelNummer, aKundenpositionsnummer, dateFaellig2) VALUES " +
+                "(951, 95, 'A-1', '', '2026-05-09'), (952, 95, 'A-2', '10.1', '2026-05-09');\n" +
+                "INSERT INTO datehistory (dateZeit, datefaellig, PositionsID) VALUES ('2026-05-01', '2026-05-09', 951), ('2026-05-01', '2026-05-09', 952);");
+            using (var dlg = new WindowsControlLibrary.Änderungsverfolgung.HistoryAnzeigeDialog(9501, WindowsControlLibrary.Belege.BelegTyp.Bestellung, 95))
+            {
+                var lv = Feld<ListView>(Feld<Control>(dlg, "ucHistory"), "lvHistory");
+                var spalte = Feld<ColumnHeader>(Feld<Control>(dlg, "ucHistory"), "chKundenpositionsnummer").Index;
+                Assert.Equal(new[] { "", "10" }, System.Linq.Enumerable.ToArray(System.Linq.Enumerable.OrderBy(
+                    System.Linq.Enumerable.Select(System.Linq.Enumerable.Cast<ListViewItem>(lv.Items), i => i.SubItems[spalte].Text), t => t)));
+            }
+        }
     }
 }

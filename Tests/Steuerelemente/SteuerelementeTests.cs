@@ -263,6 +263,67 @@ namespace Tests.Steuerelemente
                 System.Threading.Thread.CurrentThread.CurrentCulture = kultur;
             }
         }
+        [Fact]
+        public void OrdnerbaumLiestDieUnterordnerJederWurzelAusIhremVerzeichnis()
+        {
+            // Zwei Datensätze nebeneinander (nächster Knoten): die erste Wurzel zeigt beim Aufklappen die Unterordner aus ihrem
+            // eigenen Verzeichnis, nicht aus dem zuletzt gesetzten.
+            string basis = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "ordnerbaum_" + Guid.NewGuid().ToString("N"));
+            System.IO.Directory.CreateDirectory(System.IO.Path.Combine(basis, "1", "Angebote", "2024"));
+            System.IO.Directory.CreateDirectory(System.IO.Path.Combine(basis, "2", "Rechnungen"));
+            try
+            {
+                using (var träger = new Form())
+                using (var tv = new WindowsControlLibrary.SpecialControls.Dokumentenverwaltung.OrdnerTreeView())
+                {
+                    träger.Controls.Add(tv);
+                    träger.Show();
+                    tv.GesetztesVerzeichnis = System.IO.Path.Combine(basis, "1");
+                    tv.GesetzterWurzelName = "Artikel 1";
+                    tv.GetDirs(false);
+                    tv.GesetztesVerzeichnis = System.IO.Path.Combine(basis, "2");
+                    tv.GesetzterWurzelName = "Artikel 2";
+                    tv.GetDirs(true);
+                    tv.Nodes[0].Collapse();
+                    tv.Nodes[0].Expand();
+                    var angebote = tv.Nodes[0].Nodes[0];
+                    Assert.Equal("Angebote", angebote.Text);
+                    Assert.Equal("2024", Assert.Single(System.Linq.Enumerable.Cast<TreeNode>(angebote.Nodes)).Text);
+                }
+            }
+            finally
+            {
+                System.IO.Directory.Delete(basis, true);
+            }
+        }
+        [Fact]
+        public void TextfeldNimmtZwoelfNitZiffernUndWeistEinVerbotenesZeichenAb()
+        {
+            var taste = typeof(ZephirTextBox).GetMethod("OnKeyPress", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            var unten = typeof(ZephirTextBox).GetMethod("OnKeyDown", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            using (var tb = new ZephirTextBox())
+            {
+                // Die NIT hat zwölf Ziffern (123.456.789-012): nach elf Ziffern samt Trennzeichen kommt die zwölfte noch hinein.
+                tb.Nitmodus = true;
+                tb.Text = "123.456.789-01";
+                var zwölfte = new KeyPressEventArgs('2');
+                taste.Invoke(tb, new object[] { zwölfte });
+                Assert.False(zwölfte.Handled);
+                tb.Text = "123.456.789-012";
+                var dreizehnte = new KeyPressEventArgs('3');
+                taste.Invoke(tb, new object[] { dreizehnte });
+                Assert.True(dreizehnte.Handled);
+            }
+            using (var tb = new ZephirTextBox())
+            {
+                // Das Semikolon kommt über die Taste OemSemicolon, deren Tastencode nicht das Zeichen ist.
+                tb.VerbieteZeichen(';');
+                unten.Invoke(tb, new object[] { new KeyEventArgs(Keys.OemSemicolon) });
+                var semikolon = new KeyPressEventArgs(';');
+                taste.Invoke(tb, new object[] { semikolon });
+                Assert.True(semikolon.Handled);
+            }
+        }
     }
 
     // Fenster über dem Mandanten: Wahl der Sprache für eine neue Sprachvariante (Formulare, Mehrsprachentexte)

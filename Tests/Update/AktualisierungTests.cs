@@ -96,5 +96,77 @@ namespace Tests.Update
                 Lösche(refDb, mandDb);
             }
         }
+
+        [Fact]
+        public void SkriptEinesViewsLaeuftAufDemServer()
+        {
+            string db = Lauf + "_view";
+            try
+            {
+                var dbc = NeueDatenbank(db,
+                    "CREATE TABLE artikel (ArtikelID INT NOT NULL PRIMARY KEY, aName VARCHAR(40)) ENGINE=InnoDB",
+                    "CREATE VIEW v_artikel AS SELECT ArtikelID, aName FROM artikel");
+
+                dbc.nonquery(new ViewDef(dbc, "v_artikel").Alter_Skript());
+
+                Assert.Equal("1", dbc.gettext("SELECT COUNT(*) FROM information_schema.VIEWS WHERE TABLE_SCHEMA='" + db + "' AND TABLE_NAME='v_artikel'"));
+            }
+            finally
+            {
+                Lösche(db);
+            }
+        }
+
+        [Fact]
+        public void AutoIncrementSpalteFaelltMitIhremPrimaerschluessel()
+        {
+            string refDb = Lauf + "_aref", mandDb = Lauf + "_amand";
+            try
+            {
+                var referenz = NeueDatenbank(refDb,
+                    "CREATE TABLE mandant (MandantID INT NOT NULL PRIMARY KEY, aZephirVersion VARCHAR(20)) ENGINE=InnoDB",
+                    "INSERT INTO mandant VALUES (1, '1.0.1')",
+                    "CREATE TABLE protokoll (Nr INT NOT NULL, aText VARCHAR(40)) ENGINE=InnoDB");
+                var mandant = NeueDatenbank(mandDb,
+                    "CREATE TABLE mandant (MandantID INT NOT NULL PRIMARY KEY, aZephirVersion VARCHAR(20)) ENGINE=InnoDB",
+                    "INSERT INTO mandant VALUES (1, '1.0.0')",
+                    "CREATE TABLE protokoll (ProtokollID INT NOT NULL AUTO_INCREMENT, Nr INT NOT NULL, aText VARCHAR(40), PRIMARY KEY (ProtokollID, Nr)) ENGINE=InnoDB",
+                    "INSERT INTO protokoll (Nr, aText) VALUES (1, 'Start')");
+
+                var paar = new DatenbankPaar(referenz, mandant, null, new Version(1, 0, 1), false, false, false, false, false);
+                Assert.False(paar.TabulaRasa(ProgressDialogNone.Instanz, true));
+                paar.TueUpdateDatenbank(ProgressDialogNone.Instanz);
+
+                // die Spalte fällt samt Primärschlüssel, die Zeile bleibt
+                Assert.Equal("0", mandant.gettext("SELECT COUNT(*) FROM information_schema.COLUMNS WHERE TABLE_SCHEMA='" + mandDb + "' AND TABLE_NAME='protokoll' AND COLUMN_NAME='ProtokollID'"));
+                Assert.Equal("0", mandant.gettext("SELECT COUNT(*) FROM information_schema.STATISTICS WHERE TABLE_SCHEMA='" + mandDb + "' AND TABLE_NAME='protokoll' AND INDEX_NAME='PRIMARY'"));
+                Assert.Equal("Start", mandant.gettext("SELECT aText FROM protokoll"));
+            }
+            finally
+            {
+                Lösche(refDb, mandDb);
+            }
+        }
+
+        [Fact]
+        public void SchluesselMitPraefixlaengeWirdWiederAngelegt()
+        {
+            string db = Lauf + "_key";
+            try
+            {
+                var dbc = NeueDatenbank(db,
+                    "CREATE TABLE notiz (NotizID INT NOT NULL PRIMARY KEY, aText TEXT, KEY `Text` (`NotizID`,`aText`(20))) ENGINE=InnoDB");
+                var td = new TableDef(dbc, "notiz");
+                dbc.nonquery(td.Drop_Skript());
+
+                dbc.nonquery(td.Erstelle_Skript());
+
+                Assert.Equal("20", dbc.gettext("SELECT SUB_PART FROM information_schema.STATISTICS WHERE TABLE_SCHEMA='" + db + "' AND TABLE_NAME='notiz' AND INDEX_NAME='Text' AND COLUMN_NAME='aText'"));
+            }
+            finally
+            {
+                Lösche(db);
+            }
+        }
     }
 }
