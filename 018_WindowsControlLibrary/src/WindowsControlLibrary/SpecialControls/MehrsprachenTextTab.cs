@@ -638,15 +638,12 @@ public class MehrsprachenTextTab : FenvitoTabControl, IZephirControl, IProtectab
 
     public bool Speichern()
     {
-        // With no text assigned, or with a tab above SIZELIMIT, SpeichernVorbereiten shows the
+        SpeichernVorbereiten();
+        // With no text assigned, or with a tab above SIZELIMIT, SpeichernVorbereiten has shown the
         // message and nothing is saved.
         if (mehrsprachenText == null || TabPages.Cast<TabPage>().Skip(1).Any(tp => ((FenvitoRichTextBox)tp.Controls[0]).Rtf.Length > SIZELIMIT))
-        {
-            SpeichernVorbereiten();
             return false;
-        }
 
-        SpeichernVorbereiten();
         mehrsprachenText.Save();
         return true;
     }
