@@ -6,8 +6,14 @@ import re, subprocess, sys, os, collections
 root = os.path.dirname(os.path.dirname(os.path.abspath(__file__)))
 liste = os.path.join(root, 'Programm', 'Ausgeschlossen.txt')
 muster = re.compile(r'^(.+?\.cs)\((\d+),(\d+)\): error (CS\d+): (.*?) \[.*\]$')
-erster = set(subprocess.run(['git', 'ls-tree', '-r', '--name-only', 'b6e2a40'], cwd=root,
+erster = set(subprocess.run(['git', '-c', 'core.quotepath=off', 'ls-tree', '-r', '--name-only', 'b6e2a40'], cwd=root,
                             capture_output=True, text=True).stdout.split('\n'))
+# verschobene und umbenannte Dateien des ersten Commits unter ihrem heutigen Pfad
+for zeile in subprocess.run(['git', '-c', 'core.quotepath=off', 'diff', '--name-status', '-M', 'b6e2a40', 'HEAD'], cwd=root,
+                            capture_output=True, text=True).stdout.splitlines():
+    teile = zeile.split('\t')
+    if teile[0].startswith('R') and teile[1] in erster:
+        erster.add(teile[2])
 
 def laden():
     d = {}

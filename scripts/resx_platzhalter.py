@@ -79,8 +79,10 @@ def resx(pfad, eintraege):
 
 aufruf = re.compile(r'\(\s*\(?\s*(?:System\.Drawing\.|System\.Windows\.Forms\.)?(Image|Icon|Bitmap|ImageListStreamer)\s*\)\s*\(?\s*(\w+)\.GetObject\(\s*"([^"]+)"')
 items = []
+quellen = sorted(d for d in glob.glob(os.path.join(root, 'Programm/**/*.cs'), recursive=True)
+                 if not re.search(r'/Programm/(bin|obj)/', d))
 ausgeschlossen = {l.split('#')[0].strip() for l in open(os.path.join(root, 'Programm', 'Ausgeschlossen.txt'), encoding='utf-8')}
-for datei in sorted(glob.glob(os.path.join(root, '0*/src/**/*.cs'), recursive=True)):
+for datei in quellen:
     if os.path.relpath(datei, root) in ausgeschlossen:
         continue
     s = open(datei, encoding='utf-8-sig', errors='replace').read()
@@ -104,9 +106,9 @@ for datei in sorted(glob.glob(os.path.join(root, '0*/src/**/*.cs'), recursive=Tr
 # <Namespace>.Properties.Resources (Forms, FormularModul): Bilder, die die Dateien über den Klassennamen lesen
 alle_namen = []
 # (eigener Dateiname je Namensraum: die Zwischendatei heißt nach dem Dateinamen, zwei Resources.resx kollidieren)
-for ns, datei_resx in (('Forms', '018_WindowsControlLibrary/src/Forms/Properties/Resources.resx'), ('FormularModul', '019_FormularModul/src/Properties/FormularModulResources.resx')):
+for ns, datei_resx in (('Forms', 'Programm/Forms/Properties/Resources.resx'), ('FormularModul', 'Programm/FormularModul/Properties/FormularModulResources.resx')):
     namen = set()
-    for datei in glob.glob(os.path.join(root, '0*/src/**/*.cs'), recursive=True):
+    for datei in quellen:
         namen |= set(re.findall(r'(?<![\w])' + ns + r'\.Properties\.Resources\.(\w+)', open(datei, encoding='utf-8', errors='replace').read()))
         if 'using ' + ns + '.Properties;' in open(datei, encoding='utf-8', errors='replace').read():
             namen |= set(re.findall(r'(?<![\w.])Resources\.(\w+)', open(datei, encoding='utf-8', errors='replace').read()))
