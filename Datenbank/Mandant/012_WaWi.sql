@@ -1016,7 +1016,7 @@ CREATE TABLE IF NOT EXISTS `bedarfsliste_zuo` (
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- Druckzeilen eines Belegdrucks je Sitzung (Belegdruck.TempDruckBelegErstellen kopiert nur die Spalten, die die Tabelle hat;
--- Belegdruck.7 liest die Liefertexte zurück) und der Belegkopf (DataSetAusBelegstammErweitern); gelöscht nach dem Druck
+-- Belegdruck.Formularparameter liest die Liefertexte zurück) und der Belegkopf (DataSetAusBelegstammErweitern); gelöscht nach dem Druck
 CREATE TABLE IF NOT EXISTS `druckbeleg` (
   `DruckBelegID` INT NOT NULL AUTO_INCREMENT,
   `DruckBelegSessionID` INT NOT NULL,

@@ -1,319 +1,687 @@
+namespace FiBuModul.Kostenstelle;
+
+using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Text;
 using DatabaseLibrary;
 using DatabaseLibrary.Base;
-using WindowsControlLibrary;
+using FiBuModul.Base;
+using FiBuModul.Buchungsperiode;
+using FiBuModul.FiBuEinrichtung;
+using FiBuModul.Sachkonto;
 using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.Globalization;
+using WindowsControlLibrary.LaufendeNummern;
+using static DatabaseLibrary.DbConnection;
+using static DatabaseLibrary.DbTools;
 
-#nullable enable
 
-namespace FiBuModul.Kostenstelle
+
+public class Kostenstelle : KontoBase2, IDatensatz
 {
-    /// <summary>
-    /// Kostenstellentypen.
-    /// </summary>
-    public class KstKtrTyp : EnumWrapper
-    {
-        /// <summary>
-        /// Kostenstelle.
-        /// </summary>
-        public static readonly KstKtrTyp Kostenstelle = new KstKtrTyp(0, Sprachtools.Translate("Kostenstelle"), "Kostenstelle");
+	User user;
+	DbConnection dbConn;
 
-        /// <summary>
-        ///	Kostenträger.
-        /// </summary>
-        public static readonly KstKtrTyp Kostenträger = new KstKtrTyp(1, Sprachtools.Translate("Kostenträger"), "Kostenträger");
+	FreieLaufendeNummer kstnummer;
 
-        /// <summary>
-        /// Konstruktor.
-        /// </summary>
-        private KstKtrTyp(int id, string bez, string GenericName) : base(id, bez, true, GenericName) { }
+	FiBuParameter fibuParam;
+	KstKtrTyp typ;
+	bool aktiv;
 
-        /// <summary>
-        /// Gibt einen bestimmten Wert zurück.
-        /// </summary>
-        /// <param name="val">Der ID-Wert</param>
-        public static KstKtrTyp GetByID(int val) => (KstKtrTyp)EnumWrapper.GetByID(typeof(KstKtrTyp), val);
 
-        /// <summary>Gibt alle (vordefinierten) Kostenstellentypen zurück.</summary>
-        public static KstKtrTyp[] GetValues() => (KstKtrTyp[])EnumWrapper.GetValues(typeof(KstKtrTyp));
-    }
+	public bool kostenstelleexistiert;
+	bool isnew;
+	bool modified;
+	int kostenBereichID;
+	int kostenstelleID;
+	int nummer;
 
-    /// <summary>
-    /// Basisklasse zu Kosten- und Kostenträgerstellen.
-    /// </summary>
-    public abstract class KontoBase1
-    {
-        /// <summary>
-        /// Each value is kept as a loaded base plus a pending difference. The property returns base
-        /// + diff, and the setter stores only value - base. Example: if base is 100 and the
-        /// property is set to 130, diff becomes 30 and the getter returns 130.
-        /// </summary>
-        protected decimal saldo2VorJahrBase;
-        protected decimal saldo2VorJahrDiff;
+	string beschreibung = "";
+	string bezeichnung = "";
 
-        protected decimal umsatzHabenAktPeriodeBase;
-        protected decimal umsatzHabenAktPeriodeDiff;
+	int version;
+	decimal lohnkostenZuschlagsSatzBase;
+	decimal lohnkostenZuschlagsSatzDiff;
+	static Dictionary<int, Kostenstelle> ht_cacheKostenstelle;
 
-        protected decimal umsatzHabenFolgePeriodeBase;
-        protected decimal umsatzHabenFolgePeriodeDiff;
 
-        protected decimal umsatzHabenJahrBase;
-        protected decimal umsatzHabenJahrDiff;
+	/// <summary>
+	/// Copies the data into a new record with a new number and ID. That record is inserted at once
+	/// by InsertNew.
+	/// </summary>
+	public Kostenstelle(Kostenstelle AktKostenstelle)
+	{
+		dbConn = AktKostenstelle.dbConn;
+		this.Bezeichnung = AktKostenstelle.Bezeichnung;
+		this.Beschreibung = AktKostenstelle.Beschreibung;
+		this.PlanVorjahr = AktKostenstelle.PlanVorjahr;
+		this.PlanAktJahr = AktKostenstelle.PlanAktJahr;
+		this.PlanGesamt = AktKostenstelle.PlanGesamt;
+		this.kostenBereichID = AktKostenstelle.KostenbereichID;
+		aktiv = AktKostenstelle.Aktiv;
+		typ = AktKostenstelle.typ;
+		this.InsertNew();
+	}
 
-        protected decimal umsatzHabenLMVorJahrBase;
-        protected decimal umsatzHabenLMVorJahrDiff;
+	/// <summary>
+	/// Konstruktor für bestehende Kostenstelle Objekte
+	/// </summary>
+	public Kostenstelle(int Nummer, KstKtrTyp Typ)
+	{
+		user = User.Current;
+		dbConn = user.Datenbankverbindung;
 
-        protected decimal umsatzHabenVorJahrBase;
-        protected decimal umsatzHabenVorJahrDiff;
+		nummer = Nummer;
+		try
+		{
+			// When no row matches, no exception is thrown. kostenstelleexistiert stays false and
+			// the fields keep their defaults.
+			using (IDataReaderEx rd = dbConn.getResultReaderEx("SELECT * FROM kostenstelle WHERE Nummer=" + nummer + " AND kostenstelle.eTyp = " + Typ.ID))
+				if (rd.Read())
+				{
+					base.Load(rd);
+					kostenstelleID = rd.GetInt32("KostenstelleID");
+					nummer = rd.GetInt32("Nummer");
 
-        protected decimal umsatzHabenVorPeriodeBase;
-        protected decimal umsatzHabenVorPeriodeDiff;
+					bezeichnung = rd.GetString("aName");
+					beschreibung = rd.GetString("aBeschreibung");
+					aktiv = rd.GetBoolean("bAktiv");
+					kostenBereichID = rd.GetNullsafeInt("KostenbereichID");
+					version = rd.GetInt32("VersionHash");
+					typ = KstKtrTyp.GetByID(rd.GetInt32("eTyp"));
+					lohnkostenZuschlagsSatzBase = rd.GetDecimal("fpLohnkostenZuschlagsSatz");
+					lohnkostenZuschlagsSatzDiff = 0;
+					kostenstelleexistiert = true;
+				}
+		}
+		catch (Exception)
+	{
+		throw new ApplicationException(Sprachtools.Translate("Fehler beim Laden der Kostenstelle aufgetreten"));
+	}
 
-        protected decimal umsatzSollAktPeriodeBase;
-        protected decimal umsatzSollAktPeriodeDiff;
+	}
 
-        protected decimal umsatzSollFolgePeriodeBase;
-        protected decimal umsatzSollFolgePeriodeDiff;
 
-        protected decimal umsatzSollJahrBase;
-        protected decimal umsatzSollJahrDiff;
+	Kostenstelle(User User, string Name)
+	{
+		user = User;
+		dbConn = user.Datenbankverbindung;
 
-        protected decimal umsatzSollLMVorJahrBase;
-        protected decimal umsatzSollLMVorJahrDiff;
+	}
 
-        protected decimal umsatzSollVorJahrBase;
-        protected decimal umsatzSollVorJahrDiff;
+	/// <summary>
+	/// Creates a new, active record without a cost area right away, through InsertNew.
+	/// </summary>
+	public Kostenstelle(User User, KstKtrTyp Typ)
+	{
+		user = User;
+		dbConn = user.Datenbankverbindung;
 
-        protected decimal umsatzSollVorPeriodeBase;
-        protected decimal umsatzSollVorPeriodeDiff;
+		typ = Typ;
 
-        /// <summary>
-        /// Setting the property to the loaded value makes the diff zero again, so PreSave writes no
-        /// column for it.
-        /// </summary>
-        public decimal Saldo2VorJahr { get => saldo2VorJahrBase + saldo2VorJahrDiff; set => saldo2VorJahrDiff = value - this.saldo2VorJahrBase; }
+		this.aktiv = true;
+		this.kostenBereichID = 0;
+		this.InsertNew();
+	}
 
-        public decimal UmsatzHabenAktPeriode { get => umsatzHabenAktPeriodeBase + umsatzHabenAktPeriodeDiff; set => umsatzHabenAktPeriodeDiff = value - this.umsatzHabenAktPeriodeBase; }
+	public Kostenstelle(User User, int ID)
+	{
+		user = User;
+		dbConn = user.Datenbankverbindung;
 
-        public decimal UmsatzHabenFolgePeriode { get => umsatzHabenFolgePeriodeBase + umsatzHabenFolgePeriodeDiff; set => umsatzHabenFolgePeriodeDiff = value - this.umsatzHabenFolgePeriodeBase; }
+		kostenstelleID = ID;
+		try
+		{
+			using (IDataReaderEx rd = dbConn.getResultReaderEx(string.Format("SELECT * FROM kostenstelle WHERE KostenstelleID={0}", ID)))
+				if (rd.Read())
+				{
+					base.Load(rd);
+					aktiv = rd.GetBoolean("bAktiv");
+					nummer = rd.GetInt32("Nummer");
+					bezeichnung = rd.GetString("aName");
+					beschreibung = rd.GetString("aBeschreibung");
+					kostenBereichID = rd.GetNullsafeInt("KostenbereichID");
+					typ = KstKtrTyp.GetByID(rd.GetInt32("eTyp"));
+					version = rd.GetInt32("VersionHash");
+					lohnkostenZuschlagsSatzBase = rd.GetDecimal("fpLohnkostenZuschlagsSatz");
+					lohnkostenZuschlagsSatzDiff = 0;
+				}
+				else
+				{
+					throw new ApplicationException(Sprachtools.Translate("{0} wurde nicht gefunden", typ));
+				}
+		}
+		catch (Exception)
+	{
+		throw new ApplicationException(Sprachtools.Translate("Fehler beim Laden aufgetreten"));
+	}
+	}
 
-        public decimal UmsatzHabenJahr { get => umsatzHabenJahrBase + umsatzHabenJahrDiff; set => umsatzHabenJahrDiff = value - this.umsatzHabenJahrBase; }
+	/// <summary>
+	/// gibt Typ der Kostenstelle zurück
+	/// </summary>
+	public KstKtrTyp Typ => typ;
 
-        public decimal UmsatzHabenLMVorJahr { get => umsatzHabenLMVorJahrBase + umsatzHabenLMVorJahrDiff; set => umsatzHabenLMVorJahrDiff = value - this.umsatzHabenLMVorJahrBase; }
+	public FiBuParameter FibuParam => fibuParam ?? (fibuParam = FiBuParameter.GetFibuParameter());
 
-        public decimal UmsatzHabenVorJahr { get => umsatzHabenVorJahrBase + umsatzHabenVorJahrDiff; set => umsatzHabenVorJahrDiff = value - this.umsatzHabenVorJahrBase; }
 
-        public decimal UmsatzHabenVorPeriode { get => umsatzHabenVorPeriodeBase + umsatzHabenVorPeriodeDiff; set => umsatzHabenVorPeriodeDiff = value - this.umsatzHabenVorPeriodeBase; }
+	/// <summary>
+	/// Gibt zurück oder setzt ob Kostenstelle aktiv ist
+	/// </summary>
+	public bool Aktiv
+	{
+		get { return aktiv; }
+		set { aktiv = value; }
+	}
 
-        public decimal UmsatzSollAktPeriode { get => umsatzSollAktPeriodeBase + umsatzSollAktPeriodeDiff; set => umsatzSollAktPeriodeDiff = value - this.umsatzSollAktPeriodeBase; }
+	/// <summary>
+	/// CacheFähige Datensätze werden beim erstellen/laden aus dem cache gezogen
+	/// oder in den Cache geschrieben
+	/// </summary>
+	public static bool CacheDataFromDB_Kostenstelle
+	{
+		get => ht_cacheKostenstelle != null;
+		set
+		{
+			if (value)
+			{
+				ht_cacheKostenstelle ??= new Dictionary<int, Kostenstelle>();
+			}
+			else if (ht_cacheKostenstelle != null)
+			{
+				ht_cacheKostenstelle.Clear();
+				ht_cacheKostenstelle = null;
+			}
+		}
+	}
 
-        public decimal UmsatzSollFolgePeriode { get => umsatzSollFolgePeriodeBase + umsatzSollFolgePeriodeDiff; set => umsatzSollFolgePeriodeDiff = value - this.umsatzSollFolgePeriodeBase; }
+	/// <summary>
+	/// Gibt zurück ob datensatz neu erstellt
+	/// Wird nur ein Datensatz neu erstellt, wird in die Datenbank geschrieben.
+	/// </summary>
+	public bool IsNew
+	{
+		set { isnew = value; }
+		get { return isnew; }
+	}
 
-        public decimal UmsatzSollJahr { get => umsatzSollJahrBase + umsatzSollJahrDiff; set => umsatzSollJahrDiff = value - this.umsatzSollJahrBase; }
+	/// <summary>
+	/// Gibt zurück, ob der Datensatz geändert wurde.
+	/// Wird nur ein Datensatz geändert, wird in die Datenbank zurückgeschrieben
+	/// </summary>
+	public bool Modified
+	{
+		get { return modified; }
+		set { modified = value; }
+	}
 
-        public decimal UmsatzSollLMVorJahr { get => umsatzSollLMVorJahrBase + umsatzSollLMVorJahrDiff; set => umsatzSollLMVorJahrDiff = value - this.umsatzSollLMVorJahrBase; }
+	public decimal LohnkostenZuschlagsSatz
+	{
+		get { return lohnkostenZuschlagsSatzBase + lohnkostenZuschlagsSatzDiff; }
+		// Only the difference to the loaded base is kept, e.g. base 10 and a new value of 12 give
+		// a difference of 2. Save writes the rate only when that difference is not 0.
+		set { lohnkostenZuschlagsSatzDiff = value - lohnkostenZuschlagsSatzBase; }
+	}
+	public int ID => kostenstelleID;
 
-        public decimal UmsatzSollVorJahr { get => umsatzSollVorJahrBase + umsatzSollVorJahrDiff; set => umsatzSollVorJahrDiff = value - this.umsatzSollVorJahrBase; }
+	public int KostenbereichID
+	{
+		get { return kostenBereichID; }
+		set { kostenBereichID = value; }
+	}
 
-        public decimal UmsatzSollVorPeriode { get => umsatzSollVorPeriodeBase + umsatzSollVorPeriodeDiff; set => umsatzSollVorPeriodeDiff = value - this.umsatzSollVorPeriodeBase; }
+	/// <summary>
+	/// Kostenstellen Nummer
+	/// </summary>
+	public int Nummer
+	{
+		get { return nummer; }
+		set { nummer = value; }
+	}
 
-        /// <summary>
-        /// Fills only the base fields from the reader and then zeroes every diff, so a freshly
-        /// loaded record has nothing to save.
-        /// </summary>
-        protected virtual void Load(IDataReaderEx Reader)
-        {
-            umsatzSollJahrBase = Reader.GetDecimal("fpUmsatzSollJahr");
-            umsatzSollVorJahrBase = Reader.GetDecimal("fpUmsatzSollVorJahr");
-            umsatzSollLMVorJahrBase = Reader.GetDecimal("fpUmsatzSollLMVorJahr");
-            umsatzSollVorPeriodeBase = Reader.GetDecimal("fpUmsatzSollVorPeriode");
-            umsatzSollAktPeriodeBase = Reader.GetDecimal("fpUmsatzSollAktPeriode");
-            umsatzSollFolgePeriodeBase = Reader.GetDecimal("fpUmsatzSollFolgePeriode");
-            umsatzHabenJahrBase = Reader.GetDecimal("fpUmsatzHabenJahr");
-            umsatzHabenVorJahrBase = Reader.GetDecimal("fpUmsatzHabenVorJahr");
-            umsatzHabenLMVorJahrBase = Reader.GetDecimal("fpUmsatzHabenLMVorJahr");
-            umsatzHabenVorPeriodeBase = Reader.GetDecimal("fpUmsatzHabenVorPeriode");
-            umsatzHabenAktPeriodeBase = Reader.GetDecimal("fpUmsatzHabenAktPeriode");
-            umsatzHabenFolgePeriodeBase = Reader.GetDecimal("fpUmsatzHabenFolgePeriode");
-            saldo2VorJahrBase = Reader.GetDecimal("fpSaldo2Vorjahr");
-            // ResetDiff is private, so this call clears only this class's diffs. A derived
-            // override has to clear its own.
-            ResetDiff();
-        }
+	public int Version => version;
 
-        /// <summary>
-        /// Appends one "column=column+diff," fragment per changed value, each on its own line.
-        /// Every fragment ends in a comma, so the caller must strip the last one. If nothing
-        /// changed, nothing is appended. Because the database adds the difference to its current
-        /// value instead of overwriting it, other changes saved in the meantime are kept. Example:
-        /// a stored 500, a loaded base of 400 and a diff of 30 give 530.
-        /// </summary>
-        protected virtual void PreSave(ref StringBuilder SB)
-        {
-            // {0} is the column name, used on both sides. {1} is the formatted difference.
-            string repstr = "\r\n {0}={0}+{1},";
+	#region IDatensatz Members
 
-            // Values whose diff is zero are skipped, so an unchanged column is never touched.
-            if (umsatzHabenVorPeriodeDiff != 0) SB.AppendFormat(repstr, "fpUmsatzHabenVorPeriode", DbTools.ValueToDBValue(umsatzHabenVorPeriodeDiff));
-            if (umsatzSollVorPeriodeDiff != 0) SB.AppendFormat(repstr, "fpUmsatzSollVorPeriode", DbTools.ValueToDBValue(umsatzSollVorPeriodeDiff));
+	/// <summary>
+	/// Beschreibung der Kostenstelle
+	/// </summary>
+	public string Beschreibung
+	{
+		get => beschreibung; set => beschreibung = value;
+	}
 
-            if (umsatzHabenAktPeriodeDiff != 0) SB.AppendFormat(repstr, "fpUmsatzHabenAktPeriode", DbTools.ValueToDBValue(umsatzHabenAktPeriodeDiff));
-            if (umsatzSollAktPeriodeDiff != 0) SB.AppendFormat(repstr, "fpUmsatzSollAktPeriode", DbTools.ValueToDBValue(umsatzSollAktPeriodeDiff));
+	/// <summary>
+	/// Bezeichnung der Kostenstelle
+	/// </summary>
+	public string Bezeichnung
+	{
+		get => bezeichnung; set => bezeichnung = value;
+	}
 
-            if (umsatzHabenFolgePeriodeDiff != 0) SB.AppendFormat(repstr, "fpUmsatzHabenFolgePeriode", DbTools.ValueToDBValue(umsatzHabenFolgePeriodeDiff));
-            if (umsatzSollFolgePeriodeDiff != 0) SB.AppendFormat(repstr, "fpUmsatzSollFolgePeriode", DbTools.ValueToDBValue(umsatzSollFolgePeriodeDiff));
+	public void Delete()
+	{
+		try
+		{
+			dbConn.nonquery(string.Format("DELETE FROM kostenstelle WHERE KostenstelleID={0}", this.ID));
+		}
+		catch (ZephirConstraintException err)
+		{
+			throw new ApplicationException(
+				this.Typ == KstKtrTyp.Kostenstelle
+				? Sprachtools.Translate("Die Kostenstelle kann nicht gelöscht werden, da sie bereits verwendet wird.")
+				: Sprachtools.Translate("Der Kostenträger kann nicht gelöscht werden, da er bereits verwendet wird."), err);
+		}
+	}
 
-            if (umsatzHabenJahrDiff != 0) SB.AppendFormat(repstr, "fpUmsatzHabenJahr", DbTools.ValueToDBValue(umsatzHabenJahrDiff));
-            if (umsatzSollJahrDiff != 0) SB.AppendFormat(repstr, "fpUmsatzSollJahr", DbTools.ValueToDBValue(umsatzSollJahrDiff));
+	public void InsertNew()
+	{
+		// The next free number is counted separately per type, so cost centres and cost units can
+		// share numbers.
+		kstnummer = new FreieLaufendeNummer(typ.GenericName, "kostenstelle", "Nummer", "eTyp=" + typ.ID);
+		nummer = (int)kstnummer.Nummer;
+		// The row is inserted at once, so a new object already has an ID. Discard deletes it again
+		// while it is still new.
+		kostenstelleID = dbConn.InsertValues_ID(
+			"kostenstelle",
+			new Parameter("aName", bezeichnung),
+			new Parameter("aBeschreibung", beschreibung),
+			new Parameter("eTyp", typ),
+			new Parameter("bAktiv", aktiv),
+			new Parameter("Nummer", nummer),
+			new Parameter("KostenbereichID", NullsafeInt(kostenBereichID))
+		);
 
-            if (umsatzHabenVorJahrDiff != 0) SB.AppendFormat(repstr, "fpUmsatzHabenVorJahr", DbTools.ValueToDBValue(umsatzHabenVorJahrDiff));
-            if (umsatzSollVorJahrDiff != 0) SB.AppendFormat(repstr, "fpUmsatzSollVorJahr", DbTools.ValueToDBValue(umsatzSollVorJahrDiff));
+		this.modified = true;
+		this.isnew = true;
+	}
 
-            if (umsatzHabenLMVorJahrDiff != 0) SB.AppendFormat(repstr, "fpUmsatzHabenLMVorJahr", DbTools.ValueToDBValue(umsatzHabenLMVorJahrDiff));
-            if (umsatzSollLMVorJahrDiff != 0) SB.AppendFormat(repstr, "fpUmsatzSollLMVorJahr", DbTools.ValueToDBValue(umsatzSollLMVorJahrDiff));
+	/// <summary>
+	/// überprüft ob Nummer bereits im Typ vorhanden ist
+	/// </summary>
+	public bool NummerExist(int NR)
+	{
+		return dbConn.getScalar(string.Format("SELECT KostenstelleID FROM kostenstelle WHERE Nummer={0} AND eTyp ={1}", NR, Typ.ID)) != null;
+	}
 
-            if (saldo2VorJahrDiff != 0) SB.AppendFormat(repstr, "fpSaldo2Vorjahr", DbTools.ValueToDBValue(saldo2VorJahrDiff));
-        }
+	/// <summary>
+	/// Setzt die Aenderungen wieder zurueck.
+	/// </summary>
+	public void Discard()
+	{
+		// A new record already exists in the database since InsertNew, so discarding it means
+		// deleting the row.
+		if (isnew)
+		{
+			this.Delete();
+		}
+		Modified = false;
+	}
 
-        /// <summary>
-        /// Folds each diff into its base once the increments have been written, so the property
-        /// value stays the same and a second save sends nothing. This must run only after a
-        /// successful write, or the next save would leave these differences out.
-        /// </summary>
-        protected virtual void PostSave()
-        {
-            umsatzSollJahrBase += umsatzSollJahrDiff;
-            umsatzSollVorJahrBase += umsatzSollVorJahrDiff;
-            umsatzSollLMVorJahrBase += umsatzSollLMVorJahrDiff;
-            umsatzSollVorPeriodeBase += umsatzSollVorPeriodeDiff;
-            umsatzSollAktPeriodeBase += umsatzSollAktPeriodeDiff;
-            umsatzSollFolgePeriodeBase += umsatzSollFolgePeriodeDiff;
-            umsatzHabenJahrBase += umsatzHabenJahrDiff;
-            umsatzHabenVorJahrBase += umsatzHabenVorJahrDiff;
-            umsatzHabenLMVorJahrBase += umsatzHabenLMVorJahrDiff;
-            umsatzHabenVorPeriodeBase += umsatzHabenVorPeriodeDiff;
-            umsatzHabenAktPeriodeBase += umsatzHabenAktPeriodeDiff;
-            umsatzHabenFolgePeriodeBase += umsatzHabenFolgePeriodeDiff;
-            saldo2VorJahrBase += saldo2VorJahrDiff;
-            ResetDiff();
-        }
+	public void Save()
+	{
+		try
+		{
+			dbConn.BeginTransaction_OBSOLETE();
 
-        private void ResetDiff()
-        {
-            umsatzSollJahrDiff = 0;
-            umsatzSollVorJahrDiff = 0;
-            umsatzSollLMVorJahrDiff = 0;
-            umsatzSollVorPeriodeDiff = 0;
-            umsatzSollAktPeriodeDiff = 0;
-            umsatzSollFolgePeriodeDiff = 0;
-            umsatzHabenJahrDiff = 0;
-            umsatzHabenVorJahrDiff = 0;
-            umsatzHabenLMVorJahrDiff = 0;
-            umsatzHabenVorPeriodeDiff = 0;
-            umsatzHabenAktPeriodeDiff = 0;
-            umsatzHabenFolgePeriodeDiff = 0;
-            saldo2VorJahrDiff = 0;
-        }
-    }
+			StringBuilder sbUpdate = new StringBuilder("UPDATE kostenstelle SET");
+			const string c_UpdParam = "\r\n {0}={1},";
 
-    /// <summary>
-    /// Adds opening value, plan and total-turnover figures on top of the period and year turnovers.
-    /// These use the same base-plus-difference scheme.
-    /// </summary>
-    public abstract class KontoBase2 : KontoBase1
-    {
-        protected decimal eröffnungswertBase;
+			sbUpdate.AppendFormat(c_UpdParam, "Nummer", nummer);
+			sbUpdate.AppendFormat(c_UpdParam, "aName", ValueToDBValue(bezeichnung));
+			sbUpdate.AppendFormat(c_UpdParam, "aBeschreibung", ValueToDBValue(beschreibung));
+			sbUpdate.AppendFormat(c_UpdParam, "bAktiv", ValueToDBValue(aktiv));
+			sbUpdate.AppendFormat(c_UpdParam, "KostenbereichID", ValueToDBValue(NullsafeInt(kostenBereichID)));
+			base.PreSave(ref sbUpdate);
+			// The rate column is written only when it changed, so a rate changed by others in the
+			// meantime is not overwritten.
+			if (lohnkostenZuschlagsSatzDiff != 0)
+			{
+				sbUpdate.AppendFormat(c_UpdParam, "fpLohnkostenZuschlagsSatz", ValueToDBValue(LohnkostenZuschlagsSatz));
+			}
+			// The version hash is always set to 1 here, while the closing updates increment it.
+			sbUpdate.AppendFormat(c_UpdParam, "VersionHash", 1);
+			// Removes the trailing comma left by the last "{0}={1}," fragment.
+			sbUpdate.Length--;
+			dbConn.nonquery(sbUpdate.Append("\r\n WHERE KostenstelleID=" + kostenstelleID).ToString());
+			dbConn.Commit_OBSOLETE();
 
-        protected decimal eröffnungswertDiff;
+			base.PostSave();
+			// Folds the saved difference into the base after the commit, so a second Save does not
+			// write it again.
+			lohnkostenZuschlagsSatzBase += lohnkostenZuschlagsSatzDiff;
+			lohnkostenZuschlagsSatzDiff = 0;
+			// The sequential number is saved only after the row update was committed.
+			kstnummer?.Save();
+		}
+		catch (ZephirDuplicateEntryException)
+		{
+			dbConn.Rollback_OBSOLETE();
+			throw new ApplicationException(Sprachtools.Translate("Fehler beim Speichern der Nummer aufgetreten"));
+		}
+		catch (Exception e)
+		{
+			dbConn.Rollback_OBSOLETE();
+			throw e;
+		}
+	}
 
-        protected decimal planAktJahrBase;
-        protected decimal planAktJahrDiff;
+	public void SetModified()
+	{
+		modified = true;
+	}
 
-        protected decimal planGesamtBase;
-        protected decimal planGesamtDiff;
+	#endregion
 
-        protected decimal planVorjahrBase;
-        protected decimal planVorjahrDiff;
+	public override string ToString()
+	{
+		return this.nummer.ToString();
+	}
 
-        protected decimal umsatzHabenGesamtBase;
-        protected decimal umsatzHabenGesamtDiff;
+	/// <summary>
+	/// Bucht in der Kostenstelle/Kostenträger und im Konto spezifischen Kst-Kt-Zuordnungsobjekt
+	/// </summary>
+	public void UmsatzBuchen(SachKonto Konto, decimal UmsatzSoll, decimal UmsatzHaben, BuchungPeriode BuchPeriode)
+	{
+		
+		// A locked period throws here through MeldungUmsätzeAusgeben, so the check below is always
+		// true after this point.
+		if (BuchPeriode.Gesperrt)
+		{
+			MeldungUmsätzeAusgeben(Sprachtools.Translate("Die Buchungsperiode ({0}.{1}) ist bereits abgeschlossen.)", BuchPeriode.Monat, BuchPeriode.Jahr));
+		}
 
-        protected decimal umsatzSollGesamtBase;
-        protected decimal umsatzSollGesamtDiff;
+		try
+		{
+			if (!BuchPeriode.Gesperrt)
+			{
+				// Each posting goes to exactly one period bucket. The year or previous-year totals
+				// are raised alongside it, and the overall total is always raised.
+				if (BuchPeriode.PeriodeStatus == BPStatus.Aktuell)
+				{
+					UmsatzHabenAktPeriode += UmsatzHaben;
+					UmsatzSollAktPeriode += UmsatzSoll;
+					UmsatzHabenJahr += UmsatzHaben;
+					UmsatzSollJahr += UmsatzSoll;
+				}
+				else if (BuchPeriode.PeriodeStatus == BPStatus.Folgeperiode)
+				{
+					UmsatzHabenFolgePeriode += UmsatzHaben;
+					UmsatzSollFolgePeriode += UmsatzSoll;
+					UmsatzHabenJahr += UmsatzHaben;
+					UmsatzSollJahr += UmsatzSoll;
+				}
+				else if (BuchPeriode.PeriodeStatus == BPStatus.Vorperiode)
+				{
+					UmsatzHabenVorPeriode += UmsatzHaben;
+					UmsatzSollVorPeriode += UmsatzSoll;
+					UmsatzHabenJahr += UmsatzHaben;
+					UmsatzSollJahr += UmsatzSoll;
+				}
+				else if (BuchPeriode.PeriodeStatus == BPStatus.LtzMonVorjahr)
+				{
+					UmsatzHabenLMVorJahr += UmsatzHaben;
+					UmsatzSollLMVorJahr += UmsatzSoll;
+					UmsatzHabenVorJahr += UmsatzHaben;
+					UmsatzSollVorJahr += UmsatzSoll;
+				}
+				else if (BuchPeriode.Jahresabschluss == Jahresabschluss.Vorläufig)
+				{
+					UmsatzHabenVorJahr += UmsatzHaben;
+					UmsatzSollVorJahr += UmsatzSoll;
+					if (BuchPeriode.Monat == 12)
+					{
+						UmsatzHabenLMVorJahr += UmsatzHaben;
+						UmsatzSollLMVorJahr += UmsatzSoll;
+					}
+				}
+				else if (BuchPeriode.Geschäftsjahr.JahrTyp.ID == JahrTyp.Vorjahr.ID)
+				{
+					UmsatzHabenVorJahr += UmsatzHaben;
+					UmsatzSollVorJahr += UmsatzSoll;
+					if (BuchPeriode.Monat == 12)
+					{
+						UmsatzHabenLMVorJahr += UmsatzHaben;
+						UmsatzSollLMVorJahr += UmsatzSoll;
+					}
+				}
+				else if (BuchPeriode.Geschäftsjahr.JahrTyp.ID == JahrTyp.Aktuell.ID)
+				{
+					UmsatzHabenJahr += UmsatzHaben;
+					UmsatzSollJahr += UmsatzSoll;
+				}
 
-        public decimal Eröffnungswert { get => eröffnungswertBase + eröffnungswertDiff; set => eröffnungswertDiff = value - this.eröffnungswertBase; }
+				UmsatzHabenGesamt += UmsatzHaben;
+				UmsatzSollGesamt += UmsatzSoll;
+				// The matching account assignment is posted before Save, which writes the changed
+				// totals of this cost centre.
+				KstKontoZuordnung zuordnung = new KstKontoZuordnung(user, this, Konto);
+				zuordnung.UmsatzBuchen(UmsatzSoll, UmsatzHaben, BuchPeriode);
+				this.Save();
+			}
+		}
+		catch (ApplicationException exc)
+		{
+			throw exc;
+		}
+	}
 
-        public decimal PlanAktJahr { get => planAktJahrBase + planAktJahrDiff; set => planAktJahrDiff = value - this.planAktJahrBase; }
+	/// <summary>
+	/// Löscht in der Kostenstelle/Kostenträger und im Konto spezifischen Kst-Kt-Zuordnungsobjekt
+	/// </summary>
+	public void UmsatzLöschen(SachKonto Konto, decimal UmsatzSoll, decimal UmsatzHaben, BuchungPeriode BuchPeriode)
+	{
+		if (BuchPeriode.Gesperrt)
+		{
+			MeldungUmsätzeAusgeben(Sprachtools.Translate("Die Buchungsperiode ({0}.{1}) ist bereits abgeschlossen.)", BuchPeriode.Monat, BuchPeriode.Jahr));
+		}
 
-        public decimal PlanGesamt { get => planGesamtBase + planGesamtDiff; set => planGesamtDiff = value - this.planGesamtBase; }
+		// Here the assignment is reversed before the locked check, unlike in UmsatzBuchen. The
+		// exception above still stops a locked period first.
+		KstKontoZuordnung zuordnung = new KstKontoZuordnung(user, this, Konto);
+		zuordnung.UmsatzLöschen(UmsatzSoll, UmsatzHaben, BuchPeriode);
 
-        public decimal PlanVorjahr { get => planVorjahrBase + planVorjahrDiff; set => planVorjahrDiff = value - this.planVorjahrBase; }
+		if (!BuchPeriode.Gesperrt)
+		{
+			// Mirrors the buckets of UmsatzBuchen with subtraction, so a reversal must use the
+			// same period as the posting.
+			if (BuchPeriode.PeriodeStatus == BPStatus.Aktuell)
+			{
+				UmsatzHabenAktPeriode -= UmsatzHaben;
+				UmsatzSollAktPeriode -= UmsatzSoll;
+				UmsatzHabenJahr -= UmsatzHaben;
+				UmsatzSollJahr -= UmsatzSoll;
+			}
+			else if (BuchPeriode.PeriodeStatus == BPStatus.Folgeperiode)
+			{
+				UmsatzHabenFolgePeriode -= UmsatzHaben;
+				UmsatzSollFolgePeriode -= UmsatzSoll;
+				UmsatzHabenJahr -= UmsatzHaben;
+				UmsatzSollJahr -= UmsatzSoll;
+			}
+			else if (BuchPeriode.PeriodeStatus == BPStatus.Vorperiode)
+			{
+				UmsatzHabenVorPeriode -= UmsatzHaben;
+				UmsatzSollVorPeriode -= UmsatzSoll;
+				UmsatzHabenJahr -= UmsatzHaben;
+				UmsatzSollJahr -= UmsatzSoll;
+			}
+			else if (BuchPeriode.PeriodeStatus == BPStatus.LtzMonVorjahr)
+			{
+				UmsatzHabenLMVorJahr -= UmsatzHaben;
+				UmsatzSollLMVorJahr -= UmsatzSoll;
+				UmsatzHabenVorJahr -= UmsatzHaben;
+				UmsatzSollVorJahr -= UmsatzSoll;
+			}
+			else if (BuchPeriode.Jahresabschluss == Jahresabschluss.Vorläufig)
+			{
+				UmsatzHabenVorJahr -= UmsatzHaben;
+				UmsatzSollVorJahr -= UmsatzSoll;
+				if (BuchPeriode.Monat == 12)
+				{
+					UmsatzHabenLMVorJahr -= UmsatzHaben;
+					UmsatzSollLMVorJahr -= UmsatzSoll;
+				}
+			}
+			else if (BuchPeriode.Geschäftsjahr.JahrTyp.ID == JahrTyp.Vorjahr.ID)
+			{
+				UmsatzHabenVorJahr -= UmsatzHaben;
+				UmsatzSollVorJahr -= UmsatzSoll;
+				if (BuchPeriode.Monat == 12)
+				{
+					UmsatzHabenLMVorJahr -= UmsatzHaben;
+					UmsatzSollLMVorJahr -= UmsatzSoll;
+				}
+			}
+			else if (BuchPeriode.Geschäftsjahr.JahrTyp.ID == JahrTyp.Aktuell.ID)
+			{
+				UmsatzHabenJahr -= UmsatzHaben;
+				UmsatzSollJahr -= UmsatzSoll;
+			}
 
-        public decimal UmsatzHabenGesamt { get => umsatzHabenGesamtBase + umsatzHabenGesamtDiff; set => umsatzHabenGesamtDiff = value - this.umsatzHabenGesamtBase; }
+			UmsatzHabenGesamt -= UmsatzHaben;
+			UmsatzSollGesamt -= UmsatzSoll;
+			this.Save();
+		}
+	}
 
-        public decimal UmsatzSollGesamt { get => umsatzSollGesamtBase + umsatzSollGesamtDiff; set => umsatzSollGesamtDiff = value - this.umsatzSollGesamtBase; }
+	/// <summary>
+	/// Gibt die kleinste verwendete Nummer für Kst oder Kt zurück
+	/// </summary>
+	public static int ErsteNummer(KstKtrTyp Typ)
+	{
+		// MIN over an empty set returns DBNull, which Convert.ToInt32 does not turn into 0.
+		return Convert.ToInt32(DbConnection.Current.getScalar(string.Format("SELECT MIN(Nummer) FROM kostenstelle WHERE eTyp={0}", Typ.ID)));
+	}
 
-        protected override void Load(IDataReaderEx Reader)
-        {
-            base.Load(Reader);
-            planGesamtBase = Reader.GetDecimal("fpPlanGesamt");
-            planVorjahrBase = Reader.GetDecimal("fpPlanVorjahr");
-            planAktJahrBase = Reader.GetDecimal("fpPlanAktjahr");
-            // saldo2VorJahrBase was already read in base.Load, and the call to base.Load has also
-            // zeroed its diff.
-            saldo2VorJahrBase = Reader.GetDecimal("fpSaldo2Vorjahr");
-            eröffnungswertBase = Reader.GetDecimal("fpEroeffnungsWert");
-            umsatzSollGesamtBase = Reader.GetDecimal("fpUmsatzSollGesamt");
-            umsatzHabenGesamtBase = Reader.GetDecimal("fpUmsatzHabenGesamt");
-            ResetDiff();
-        }
+	public static Kostenstelle GetKostenstelle(User User, int KostenstelleID)
+	{
+		// Without a cache a new object is loaded every time. With a cache the first loaded
+		// instance is shared by all callers.
+		return ht_cacheKostenstelle == null
+			? new Kostenstelle(User, KostenstelleID)
+			: ht_cacheKostenstelle.ContainsKey(KostenstelleID)
+			? ht_cacheKostenstelle[KostenstelleID]
+			: (ht_cacheKostenstelle[KostenstelleID] = new Kostenstelle(User, KostenstelleID));
+	}
 
-        protected override void PreSave(ref StringBuilder SB)
-        {
-            // The base fragments come first, and all fragments share the trailing-comma format.
-            base.PreSave(ref SB);
-            string repstr = "\r\n {0}={0}+{1},";
+	public static Kostenstelle KostenstelleLaden(User User, int Nummer, KstKtrTyp Typ)
+	{
+		object ValObj = User.Datenbankverbindung.getScalar(string.Format("SELECT KostenstelleID FROM kostenstelle WHERE Nummer={0} AND eTyp={1}", Nummer, Typ.ID));
+		// An unknown number leads to loading ID -1, so the constructor throws.
+		return ValObj == null
+			? new Kostenstelle(User, -1)
+			: new Kostenstelle(User, Convert.ToInt32(ValObj));
+	}
 
-            if (planGesamtDiff != 0) SB.AppendFormat(repstr, "fpPlanGesamt", DbTools.ValueToDBValue(planGesamtDiff));
-            if (planVorjahrDiff != 0) SB.AppendFormat(repstr, "fpPlanVorjahr", DbTools.ValueToDBValue(planVorjahrDiff));
-            if (planAktJahrDiff != 0) SB.AppendFormat(repstr, "fpPlanAktJahr", DbTools.ValueToDBValue(planAktJahrDiff));
-            // base.PreSave already appends fpSaldo2Vorjahr when its diff is non-zero, so this line
-            // adds the same column a second time.
-            if (saldo2VorJahrDiff != 0) SB.AppendFormat(repstr, "fpSaldo2Vorjahr", DbTools.ValueToDBValue(saldo2VorJahrDiff));
-            if (eröffnungswertDiff != 0) SB.AppendFormat(repstr, "fpEroeffnungsWert", DbTools.ValueToDBValue(eröffnungswertDiff));
-            if (umsatzSollGesamtDiff != 0) SB.AppendFormat(repstr, "fpUmsatzSollGesamt", DbTools.ValueToDBValue(umsatzSollGesamtDiff));
-            if (umsatzHabenGesamtDiff != 0) SB.AppendFormat(repstr, "fpUmsatzHabenGesamt", DbTools.ValueToDBValue(umsatzHabenGesamtDiff));
-        }
+	/// <summary>
+	/// Finds a record by name, of any type. If none exists, a new cost centre with that name is
+	/// created and saved. Reading errors also lead to creation.
+	/// </summary>
+	public static int LadenOderErstellen(User User, string Name)
+	{
+		Kostenstelle kst = new Kostenstelle(User, Name);
 
-        protected override void PostSave()
-        {
-            // Folds the inherited diffs, including saldo2VorJahrDiff, before this class folds its
-            // own.
-            base.PostSave();
+		try
+		{
+			using (IDataReaderEx rd = kst.dbConn.getResultReaderEx("SELECT KostenstelleID FROM kostenstelle WHERE aName=@aName LIMIT 1", new Parameter("@aName", Name)))
+			{
+				if (rd.Read())
+				{
+					kst.kostenstelleID = rd.GetInt32(0);
+					return kst.ID;
+				}
+			}
 
-            planGesamtBase += planGesamtDiff;
-            planVorjahrBase += planVorjahrDiff;
-            planAktJahrBase += planAktJahrDiff;
-            eröffnungswertBase += eröffnungswertDiff;
-            umsatzSollGesamtBase += umsatzSollGesamtDiff;
-            umsatzHabenGesamtBase += umsatzHabenGesamtDiff;
-            ResetDiff();
-        }
+		}
+		catch
+		{
+		}
+		kst = new Kostenstelle(User, KstKtrTyp.Kostenstelle) { Bezeichnung = Name };
+		kst.Save();
+		return kst.ID;
+	}
 
-        /// <summary>
-        /// Hides the private ResetDiff of KontoBase1 and clears only the six fields declared here.
-        /// </summary>
-        private void ResetDiff()
-        {
-            planGesamtDiff =
-            planVorjahrDiff =
-            planAktJahrDiff =
-            eröffnungswertDiff =
-            umsatzSollGesamtDiff =
-            umsatzHabenGesamtDiff = 0;
-        }
-    }
+	/// <summary>
+	/// Gibt die größte verwendete Nummer für Kst oder Kt zurück
+	/// </summary>
+	public static int LetzteNummer(KstKtrTyp Typ)
+	{
+		object ValObj = DbConnection.Current.getScalar(string.Format("SELECT MAX(Nummer) FROM kostenstelle WHERE eTyp={0}", Typ.ID));
+		// MAX over an empty set gives DBNull; like a null result it gives 0.
+		return ValObj == null || ValObj == DBNull.Value ? 0 : Convert.ToInt32(ValObj);
+	}
+
+	public static void MeldungUmsätzeAusgeben(string Text)
+	{
+		throw new ApplicationException(Text);
+	}
+
+	public static void PeriodenAbschluss(DbConnection DBConn)
+	{
+		// Shifts periods by one: current becomes previous, following becomes current, following is
+		// zeroed. Each SET reads the row's values from before the update, so the order of
+		// assignments does not matter. VersionHash is raised so loaded copies are seen as stale.
+		DBConn.nonquery("UPDATE kostenstelle SET fpUmsatzHabenVorPeriode=fpUmsatzHabenAktPeriode, fpUmsatzSollVorPeriode=fpUmsatzSollAktPeriode, fpUmsatzHabenAktPeriode=fpUmsatzHabenFolgePeriode, fpUmsatzSollAktPeriode=fpUmsatzSollFolgePeriode, fpUmsatzHabenFolgePeriode=0, fpUmsatzSollFolgePeriode=0, VersionHash=VersionHash+1");
+		// Keeps the per-account assignments aligned with the totals shifted above.
+		KstKontoZuordnung.PeriodenAbschluss(DBConn);
+	}
+
+	public static void VorlJahresAbschluss(DbConnection DBConn)
+	{
+		// Provisional year-end closing. The balance is taken from the old previous-year turnover
+		// before it is overwritten. The year totals minus the following period become previous
+		// year, e.g. year debit 1200 with following 100 gives previous-year debit 1100 and a new
+		// year debit of 100. The current period becomes the last month of the previous year.
+		DBConn.nonquery("UPDATE kostenstelle SET fpSaldo2VorJahr=fpUmsatzHabenVorJahr-fpUmsatzSollVorJahr, fpUmsatzSollVorJahr=fpUmsatzSollJahr-fpUmsatzSollFolgePeriode, fpUmsatzHabenVorJahr=fpUmsatzHabenJahr-fpUmsatzHabenFolgePeriode, fpUmsatzSollJahr=fpUmsatzSollFolgePeriode, fpUmsatzHabenJahr=fpUmsatzHabenFolgePeriode, fpUmsatzSollVorPeriode=0, fpUmsatzHabenVorPeriode=0, fpUmsatzSollLMVorjahr=fpUmsatzSollAktPeriode, fpUmsatzHabenLMVorjahr=fpUmsatzHabenAktPeriode, fpUmsatzSollAktPeriode=fpUmsatzSollFolgePeriode, fpUmsatzHabenAktPeriode=fpUmsatzHabenFolgePeriode, fpUmsatzSollFolgePeriode=0, fpUmsatzHabenFolgePeriode=0, VersionHash=VersionHash+1");
+		// The account-specific assignments must be shifted the same way, or their totals stop
+		// matching the cost centre totals.
+		KstKontoZuordnung.VorlJahresAbschluss(DBConn);
+	}
+
+	public static bool WirdVerwendet(int SachkontoID = 0, bool KSTPrüfen = false, bool KTRPrüfen = false)
+	{
+		// Without any type to check, it reports "not used" without asking the database.
+		if (!KSTPrüfen && !KTRPrüfen)
+		{
+			return false;
+		}
+
+		bool ret = false;
+		string sql = "SELECT COUNT(*) FROM wiederkehrendebuchung b WHERE (1=1)";
+
+		// When an account is given, it checks usage on that account with either type, and the two
+		// flags do not narrow it.
+		if (SachkontoID > 0)
+		{
+			sql += " AND ((KontoSollID = " + SachkontoID + " AND  (KostenstelleSollID > 0 OR KostentraegerSollID > 0)) OR (KontoHabenID = " + SachkontoID + " AND (KostenstelleHabenID > 0 OR KostentraegerHabenID > 0)))";
+		}
+		else
+		{
+			// Builds "(cost centre condition OR cost unit condition)" from the flags that are set.
+			sql += "AND (" + (KSTPrüfen ? " (KostenstelleSollID > 0 OR KostenstelleHabenID > 0)" : "");
+
+			if (KSTPrüfen & KTRPrüfen)
+			{
+				sql += " OR ";
+			}
+
+			if (KTRPrüfen)
+			{
+				sql += "(KostentraegerSollID > 0 OR KostentraegerHabenID > 0)";
+			}
+
+			sql += ")";
+		}
+		IList<int> l = DbConnection.Current.getSingleColumn_Int32(sql);
+		if ((l != null) && (l.Count > 0))
+		{
+			ret = (l[0] > 0);
+		}
+
+		return ret;
+	}
+
 }

@@ -4,7 +4,7 @@ namespace WindowsControlLibrary.Misc
 {
 	/// <summary>
 	/// Kleine Helfer für Optionsbits, Vergleiche, Datumswerte und Schlüssel.
-	/// Pfade und Zeitstempel: Util.2.cs.
+	/// Pfade und Zeitstempel: Util.Pfade.cs.
 	/// </summary>
 	public static partial class Util
 	{
