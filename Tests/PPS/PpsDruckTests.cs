@@ -21,7 +21,7 @@ using Xunit;
 
 namespace Tests.Pps
 {
-    // Issue 12, Job 11: Drucke der Produktionsplanung (Technologie, Kalkulation, Laufkarten) und Spezialberichte, hinter der
+    // Drucke der Produktionsplanung (Technologie, Kalkulation, Laufkarten) und Spezialberichte, hinter der
     // Anmeldung. Die Druckvorschau (Formularfenster aus 019) verweigert ohne Lizenz; geprüft werden die Verweigerung und die
     // Daten, die der Druck zeigen würde.
     public class PpsDruckTests : IClassFixture<PpsFixture>
@@ -151,7 +151,7 @@ namespace Tests.Pps
 
         // Fertigungsauftrag (Typ 1) zur Technologie als Zeilen, wie Fertigungsauftrag.Save sie schreibt: Hauptposition mit Ist- und
         // Mehrmenge, je Arbeitsgang eine Unterposition (Soll, Ist), dazu Positionen anderer Typen. Einen Auftrag über
-        // Fertigungsauftrag.CreateFertigungsauftrag anzulegen, bricht im Mandanten der Tests noch ab (Job 3).
+        // Fertigungsauftrag.CreateFertigungsauftrag anzulegen, bricht im Mandanten der Tests noch ab.
         private int NeuerAuftrag(int techID, int nummer, int status, decimal ist, decimal mehr, params (int typ, int komponente, decimal soll, decimal ist)[] positionen)
         {
             var p = m.Prüfung;

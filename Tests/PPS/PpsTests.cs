@@ -22,14 +22,14 @@ namespace Tests.Pps
     {
     }
 
-    // Jobs der Produktionsplanung hinter der Anmeldung, im Mandanten von PpsFixture
+    // Abläufe der Produktionsplanung hinter der Anmeldung, im Mandanten von PpsFixture
     public class PpsTests : IClassFixture<PpsFixture>
     {
         private readonly PpsFixture m;
 
         public PpsTests(PpsFixture f) => m = f;
 
-        // Issue 44: KW-Terminierung über den Jahreswechsel: das Ende Freitag, 1.1.2027, liegt in der KW 53 von 2026;
+        // KW-Terminierung über den Jahreswechsel: das Ende Freitag, 1.1.2027, liegt in der KW 53 von 2026;
         // der Schritt bekommt Montag, 28.12.2026, bis Freitag, 1.1.2027, nicht Tage ein Jahr später.
         [Fact]
         public void KwTerminierungUeberDenJahreswechsel()
@@ -56,7 +56,7 @@ namespace Tests.Pps
             }
         }
 
-        // Issue 44: die Plantafel lädt auch einen Auftrag, dessen Belegung vor dem Zeitraum beginnt und nach ihm endet;
+        // die Plantafel lädt auch einen Auftrag, dessen Belegung vor dem Zeitraum beginnt und nach ihm endet;
         // einer, der vorher endet, bleibt draußen.
         [Fact]
         public void PlantafelLaedtAuftragDerDenZeitraumUeberspannt()
@@ -78,7 +78,7 @@ namespace Tests.Pps
             }
         }
 
-        // Issue 44: hat ein anderer die Maschine inzwischen gespeichert, lädt QueryEditmode sie neu und behält dabei die
+        // hat ein anderer die Maschine inzwischen gespeichert, lädt QueryEditmode sie neu und behält dabei die
         // Sperre; die eigene Änderung lässt sich speichern und die Sperre wieder freigeben.
         [Fact]
         public void NachFremderAenderungBleibtDieSperreBeimNeuladen()
@@ -107,7 +107,7 @@ namespace Tests.Pps
             }
         }
 
-        // Issue 44: eine Kalkulation wird mit dem Umrechnungsfaktor ihrer Fremdleistung neu geladen, auch wenn er
+        // eine Kalkulation wird mit dem Umrechnungsfaktor ihrer Fremdleistung neu geladen, auch wenn er
         // Nachkommastellen hat (2,5), nicht auf eine ganze Zahl abgeschnitten.
         [Fact]
         public void KalkulationBehaeltDenFaktorIhrerFremdleistung()
@@ -132,7 +132,7 @@ namespace Tests.Pps
             }
         }
 
-        // Issue 44: ein Pool, den es unter der ID oder der Nummer nicht gibt, ergibt null.
+        // ein Pool, den es unter der ID oder der Nummer nicht gibt, ergibt null.
         [Fact]
         public void UnbekannterPoolErgibtNull()
         {
@@ -148,7 +148,7 @@ namespace Tests.Pps
             }
         }
 
-        // Issue 12, Job 12: Änderungsprotokoll: ein Eintrag wird mit dem angemeldeten Anwender geschrieben und zum Datensatz gelesen.
+        // Änderungsprotokoll: ein Eintrag wird mit dem angemeldeten Anwender geschrieben und zum Datensatz gelesen.
         [Fact]
         public void AenderungsprotokollSchreibenUndLesen()
         {
@@ -192,7 +192,7 @@ namespace Tests.Pps
                 u.LogoutEx(true);
             }
         }
-        // Issue 12, Job 5: Ausschussgründe: angelegt, über den Code und über die Bezeichnung wiedergefunden;
+        // Ausschussgründe: angelegt, über den Code und über die Bezeichnung wiedergefunden;
         // ein zweiter Grund mit demselben Code wird abgewiesen (Rollback, nichts gespeichert).
         [Fact]
         public void AusschussgrundAnlegenFindenDoppeltenCodeAbweisen()
@@ -217,7 +217,7 @@ namespace Tests.Pps
                 u.LogoutEx(true);
             }
         }
-        // Issue 12, Job 12: Werkbereich: neu mit laufender Nummer angelegt, gespeichert (Neuanlage im Änderungsprotokoll),
+        // Werkbereich: neu mit laufender Nummer angelegt, gespeichert (Neuanlage im Änderungsprotokoll),
         // über die Nummer mit seinem Bereich geladen; eine schon vergebene Nummer wird abgewiesen.
         [Fact]
         public void WerkbereichAnlegenLadenNummerEindeutig()
@@ -246,7 +246,7 @@ namespace Tests.Pps
                 u.LogoutEx(true);
             }
         }
-        // Issue 12, Job 5: laufende Zeiterfassung der BDE: Rüsten für Position, Arbeitskraft und Maschine begonnen (ein zweiter
+        // laufende Zeiterfassung der BDE: Rüsten für Position, Arbeitskraft und Maschine begonnen (ein zweiter
         // Start behält die erste Startzeit), beim Beenden werden die Sekunden aufgezählt und der Historieneintrag geschlossen.
         [Fact]
         public void LaufendeZeiterfassungRuestenBeginnenUndBeenden()
@@ -276,7 +276,7 @@ namespace Tests.Pps
                 u.LogoutEx(true);
             }
         }
-        // Issue 12, Job 1: ein Arbeitsgang wird mit laufender Nummer angelegt, benannt, gespeichert (als mögliche Eigenleistung
+        // ein Arbeitsgang wird mit laufender Nummer angelegt, benannt, gespeichert (als mögliche Eigenleistung
         // nur mit Eigenleistungsdaten) und über die ID geladen; die Kopie bekommt eine eigene Zeile und übernimmt die Bezeichnung.
         [Fact]
         public void ArbeitsgangAnlegenSpeichernKopieren()
@@ -306,7 +306,7 @@ namespace Tests.Pps
                 u.LogoutEx(true);
             }
         }
-        // Issue 12, Job 6: ein Entnahmevorschlag der Disposition wird beim Anlegen sofort eingetragen; ohne Reservierung lässt er
+        // ein Entnahmevorschlag der Disposition wird beim Anlegen sofort eingetragen; ohne Reservierung lässt er
         // sich nicht speichern, mit ihr werden Menge und Reservierung geschrieben und wieder geladen; ein neuer, verworfener
         // Vorschlag verschwindet wieder.
         [Fact]
@@ -337,7 +337,7 @@ namespace Tests.Pps
             }
         }
 
-        // Job 10: eine Arbeitskraftgruppe (Team) wird mit laufender Nummer angelegt und gespeichert; die Ressourcenfabrik (wie
+        // eine Arbeitskraftgruppe (Team) wird mit laufender Nummer angelegt und gespeichert; die Ressourcenfabrik (wie
         // Eigenleistung und Feinplanung sie aus dem Ressourcenkopf bilden) und die Suche über die Nummer laden sie wieder.
         [Fact]
         public void ArbeitskraftgruppeAnlegenUndUeberDenRessourcenkopfLaden()
@@ -362,7 +362,7 @@ namespace Tests.Pps
             }
         }
 
-        // Job 6: wird eine Materialposition eines Fertigungsauftrags gelöscht, wandert ihr Entnahmevorschlag ins Archiv
+        // wird eine Materialposition eines Fertigungsauftrags gelöscht, wandert ihr Entnahmevorschlag ins Archiv
         // (FertigungsauftragPosition.LagerentnahmeArchivieren): der Vorschlag verschwindet, das Archiv hat Menge und Verweis.
         [Fact]
         public void EntnahmevorschlagDerGeloeschtenPositionWandertInsArchiv()
@@ -389,7 +389,7 @@ namespace Tests.Pps
         }
     }
 
-    // Issue 12, Job 3 (Teil): die Technologie, aus der Fertigungsauftrag.CreateFertigungsauftrag einen Auftrag erstellt
+    // die Technologie, aus der Fertigungsauftrag.CreateFertigungsauftrag einen Auftrag erstellt
     // (Aufträge mit Basisartikel: PpsAuftragTests).
     public class PpsFertigungsauftragTests : IClassFixture<PpsFixture>
     {
@@ -454,7 +454,7 @@ namespace Tests.Pps
         }
     }
 
-    // Issue 12, Jobs 3 und 4: Fertigungsaufträge aus einer Technologie mit Basisartikel
+    // Fertigungsaufträge aus einer Technologie mit Basisartikel
     public class PpsAuftragTests : IClassFixture<PpsFixture>
     {
         private readonly PpsFixture m;
@@ -519,7 +519,7 @@ namespace Tests.Pps
             return fa;
         }
 
-        // Job 3: ein Auftrag über 5 Stück wird aus der Technologie erstellt: er bekommt eine Auftragskopie der Technologie,
+        // ein Auftrag über 5 Stück wird aus der Technologie erstellt: er bekommt eine Auftragskopie der Technologie,
         // die Hauptposition trägt Menge und Bezeichnung, darunter der Arbeitsgang; gespeichert, neu geladen, eine neue Menge
         // auf die Positionen verrechnet, gelöscht.
         [Fact]
@@ -547,7 +547,7 @@ namespace Tests.Pps
                     new WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit(8m, geladen.Sollmenge.AktEinheit), null, false);
                 Assert.Equal(8m, ag.SollGesamtmenge.Wert);
                 Assert.Equal(8m, ag.SollAgDurchläufe);
-                // Issue 29.2: auch die Hauptposition des Auftrags trägt die neue Menge, gespeichert
+                // auch die Hauptposition des Auftrags trägt die neue Menge, gespeichert
                 Assert.Equal(8m, new PPS.Fertigungsaufträge.Fertigungsauftrag(fa.ID).HauptPosition.SollGesamtmenge.Wert);
 
                 // gelöscht: der Auftrag mit seinen Positionen und seiner Technologiekopie, die Stammtechnologie bleibt
@@ -564,7 +564,7 @@ namespace Tests.Pps
             }
         }
 
-        // Job 3: eine Technologie, deren Arbeitsgang die Baugruppe "Zapfen" (eigene Technologie, je Stück 2) verbaut, ergibt
+        // eine Technologie, deren Arbeitsgang die Baugruppe "Zapfen" (eigene Technologie, je Stück 2) verbaut, ergibt
         // einen Auftrag mit Unterauftrag über 10 Zapfen; 8 statt 5 Stück im Hauptauftrag geben 16 im Unterauftrag.
         [Fact]
         public void AuftragMitBaugruppeErzeugtUnterauftragMitMenge()
@@ -597,7 +597,7 @@ namespace Tests.Pps
             }
         }
 
-        // Issue 29.3: die Disposition eines Auftrags, aus dem schon Material entnommen wurde, wird gelöscht: die Entnahme geht
+        // die Disposition eines Auftrags, aus dem schon Material entnommen wurde, wird gelöscht: die Entnahme geht
         // mit einer Gegenbuchung (durchgeführt 3) zum Zeitpunkt des Löschens zurück.
         [Fact]
         public void DispositionNachEntnahmeGeloescht()
@@ -622,7 +622,7 @@ namespace Tests.Pps
             }
         }
 
-        // Issue 26: der Materialentnahmeschein eines Auftrags entsteht beim ersten Abruf mit der nächsten Nummer und wird danach
+        // der Materialentnahmeschein eines Auftrags entsteht beim ersten Abruf mit der nächsten Nummer und wird danach
         // mit seinem Auftrag wiedergefunden.
         [Fact]
         public void MaterialentnahmescheinZumAuftrag()
@@ -644,7 +644,7 @@ namespace Tests.Pps
             }
         }
 
-        // Job 7: eine Auftragsbestätigung über 5 Stück des Produktionsartikels, von denen 2 abgerufen sind, ergibt einen
+        // eine Auftragsbestätigung über 5 Stück des Produktionsartikels, von denen 2 abgerufen sind, ergibt einen
         // Produktionsvorschlag für den Artikel mit einer Bedingung über 3 Stück aus diesem Beleg; ein Angebot zählt nicht.
         [Fact]
         public void ProduktionsvorschlagAusAuftragsbestaetigung()
@@ -682,7 +682,7 @@ namespace Tests.Pps
             }
         }
 
-        // Job 11: der Kalkulationsdruck rechnet die Mengenstaffel einer gerechneten Kalkulation in die Staffeltabelle des
+        // der Kalkulationsdruck rechnet die Mengenstaffel einer gerechneten Kalkulation in die Staffeltabelle des
         // Berichts; die Vorschau selbst (Formularfenster aus 019) verweigert ohne Lizenz, der Technologiedruck gibt dann nichts.
         [Fact]
         public void KalkulationsdruckDatenUndVorschauNurMitLizenz()
@@ -708,7 +708,7 @@ namespace Tests.Pps
             }
         }
 
-        // Issue 29.1: die Kalkulation rechnet das Material der Positionen: 3 Zapfen je Stück (manueller EKP 2,50) geben nach dem
+        // die Kalkulation rechnet das Material der Positionen: 3 Zapfen je Stück (manueller EKP 2,50) geben nach dem
         // Lagerdurchschnitt (Vorgabe; der Zapfen hat keinen Bestand) 0, mit dem Schema "EKP manuell" ab 10 Stück 75,00.
         [Fact]
         public void KalkulationRechnetDasMaterial()
@@ -742,7 +742,7 @@ namespace Tests.Pps
             }
         }
 
-        // Job 10 (Regel): eine Preisanfrage für die Fremdleistung einer Technologieposition ohne Preisstaffel eines Lieferanten
+        // Regel: eine Preisanfrage für die Fremdleistung einer Technologieposition ohne Preisstaffel eines Lieferanten
         // wird abgewiesen; es entsteht weder ein WaWi-Beleg noch eine Zuordnung der Preisanfrage.
         [Fact]
         public void FremdleistungPreisanfrageOhneLieferantenstaffelAbgewiesen()
@@ -762,7 +762,7 @@ namespace Tests.Pps
             }
         }
 
-        // Job 10: eine Technologieposition mit der Preisstaffel (Festpreis ab 10 Stück) eines Lieferanten löst eine Preisanfrage
+        // eine Technologieposition mit der Preisstaffel (Festpreis ab 10 Stück) eines Lieferanten löst eine Preisanfrage
         // aus: ein Bestellbeleg an den Lieferanten mit einer Position über die Staffelmenge, der die Preisanfrage zugeordnet ist.
         [Fact]
         public void FremdleistungPreisanfrageErzeugtWaWiBeleg()
@@ -785,7 +785,7 @@ namespace Tests.Pps
             }
         }
 
-        // Job 11 (Spezialbericht): offene Fertigungsaufträge nach Werkbereich zeigen den Auftrag mit Nummer, Bezeichnung
+        // Spezialbericht: offene Fertigungsaufträge nach Werkbereich zeigen den Auftrag mit Nummer, Bezeichnung
         // und Sollmenge; ein gelöschter Auftrag fehlt.
         [Fact]
         public void WerkbereichBerichtZeigtOffeneAuftraege()
@@ -820,7 +820,7 @@ namespace Tests.Pps
                     Daten.MessageOption.OK, (PPS.Fertigungsaufträge.Steuerung.EinsteuernVoreinstellung.Überspringen, PPS.Fertigungsaufträge.Steuerung.EinsteuernVoreinstellung.Überspringen, false));
         }
 
-        // Job 4: ein erstellter Auftrag lässt sich nicht abschließen (Statuswechsel außer der Reihe abgewiesen); eingesteuert
+        // ein erstellter Auftrag lässt sich nicht abschließen (Statuswechsel außer der Reihe abgewiesen); eingesteuert
         // (ohne Oberfläche: Vorkalkulation, Terminierung, Disposition automatisch) ist er eingesteuert, ausgesteuert wieder
         // ausgesteuert, und das zweite Aussteuern wird abgewiesen; eingesteuert lässt er sich nicht löschen.
         [Fact]
@@ -848,7 +848,7 @@ namespace Tests.Pps
             }
         }
 
-        // Job 3: ein eingesteuerter Auftrag wird (ohne Fertigstellen-Dialog: Abgleich auf die Sollmenge) abgeschlossen und
+        // ein eingesteuerter Auftrag wird (ohne Fertigstellen-Dialog: Abgleich auf die Sollmenge) abgeschlossen und
         // bekommt sein Fertigstellungsdatum; archiviert werden die vor einem Datum fertiggestellten Aufträge.
         [Fact]
         public void AuftragAbschliessenUndArchivieren()
@@ -876,7 +876,7 @@ namespace Tests.Pps
             }
         }
 
-        // Issue 44: ein geladener Ausschussgrund wird geändert und gespeichert: sein Text (aText) bleibt, und der beim Laden
+        // ein geladener Ausschussgrund wird geändert und gespeichert: sein Text (aText) bleibt, und der beim Laden
         // neu angelegte Sprachtext wird vor seiner ID gespeichert, so dass die Zeile auf ihn zeigt.
         [Fact]
         public void AusschussgrundGeladenUndGespeichertBehaeltText()
@@ -900,7 +900,7 @@ namespace Tests.Pps
             }
         }
 
-        // Issue 44: Code und Text eines Ausschussgrunds für die BDE-Historie: ohne Text in der Mandantensprache bleibt der
+        // Code und Text eines Ausschussgrunds für die BDE-Historie: ohne Text in der Mandantensprache bleibt der
         // Platzhalter, mit Text kommt dessen Inhalt.
         [Fact]
         public void AusschussgrundDatenFuerBdeHistorie()
@@ -922,7 +922,7 @@ namespace Tests.Pps
             }
         }
 
-        // Issue 44: zwei Mitarbeiter rüsten zugleich an derselben Auftragsposition; die Zeiterfassungen der Position werden
+        // zwei Mitarbeiter rüsten zugleich an derselben Auftragsposition; die Zeiterfassungen der Position werden
         // beendet: keine läuft mehr.
         [Fact]
         public void ZeiterfassungenDerPositionAlleBeendet()
@@ -948,7 +948,7 @@ namespace Tests.Pps
             }
         }
 
-        // Issue 44: die Disposition eines Auftrags wird gelöscht: nur seine eigenen Entnahmen bekommen eine Gegenbuchung, die
+        // die Disposition eines Auftrags wird gelöscht: nur seine eigenen Entnahmen bekommen eine Gegenbuchung, die
         // Entnahme eines anderen Auftrags bleibt, wie sie ist.
         [Fact]
         public void DispositionLoeschenBuchtNurDenEigenenAuftragZurueck()
@@ -971,7 +971,7 @@ namespace Tests.Pps
             }
         }
 
-        // Issue 44: ein neuer Werkbereich, mit SaveInsert gespeichert, füllt die beim Anlegen reservierte Zeile: ID und Nummer
+        // ein neuer Werkbereich, mit SaveInsert gespeichert, füllt die beim Anlegen reservierte Zeile: ID und Nummer
         // bleiben, eine zweite Zeile entsteht nicht.
         [Fact]
         public void WerkbereichSaveInsertFuelltReservierteZeile()
@@ -996,7 +996,7 @@ namespace Tests.Pps
         }
     }
 
-    // Issue 12, Job 2 (Kalkulation) hinter der Anmeldung.
+    // Kalkulation hinter der Anmeldung.
     public class PpsKalkulationTests : IClassFixture<PpsFixture>
     {
         private readonly PpsFixture m;
@@ -1058,7 +1058,7 @@ namespace Tests.Pps
                 u.LogoutEx(true);
             }
         }
-        // Issue 29.1: eine Technologie mit zwei Arbeitsgängen an einer Maschine (Rüsten 1,20, Bearbeiten 1,50 je Minute), wie
+        // eine Technologie mit zwei Arbeitsgängen an einer Maschine (Rüsten 1,20, Bearbeiten 1,50 je Minute), wie
         // das Auftragsfenster sie kalkuliert (CreateKalkulation, eine weitere Staffel mit dem Kalkulator): Rüsten 10 + 10 min,
         // Bearbeiten 1 + 2 min je Stück geben ab 10 Stück 24 + 45 = 69,00, ab 25 Stück 24 + 112,50 = 136,50 Maschinenkosten.
         [Fact]
@@ -1115,7 +1115,7 @@ namespace Tests.Pps
         }
     }
 
-    // Issue 12, Job 9 (Ressourcen) hinter der Anmeldung, im eigenen Mandanten
+    // Ressourcen hinter der Anmeldung, im eigenen Mandanten
     public class PpsRessourcenTests : IClassFixture<PpsFixture>
     {
         private readonly PpsFixture m;
@@ -1155,7 +1155,7 @@ namespace Tests.Pps
             }
         }
 
-        // Issue 26: ein Maschinenpool wird mit laufender Nummer angelegt und bekommt eine Maschine als Mitglied; über seine Nummer
+        // ein Maschinenpool wird mit laufender Nummer angelegt und bekommt eine Maschine als Mitglied; über seine Nummer
         // geladen hat er sie. Eine zweite Maschine mit der Nummer der ersten wird abgewiesen.
         [Fact]
         public void MaschinenpoolMitMaschineUndEindeutigeMaschinennummer()
@@ -1186,7 +1186,7 @@ namespace Tests.Pps
         }
     }
 
-    // Issue 12, Job 8 (Feinplanung) hinter der Anmeldung, im eigenen Mandanten
+    // Feinplanung hinter der Anmeldung, im eigenen Mandanten
     public class PpsFeinplanungTests : IClassFixture<PpsFixture>
     {
         private readonly PpsFixture m;
@@ -1227,7 +1227,7 @@ namespace Tests.Pps
         }
     }
 
-    // Issue 12, Job 12 (PPS-Einrichtung) hinter der Anmeldung, im eigenen Mandanten
+    // PPS-Einrichtung hinter der Anmeldung, im eigenen Mandanten
     public class PpsEinrichtungTests : IClassFixture<PpsFixture>
     {
         private readonly PpsFixture m;
