@@ -15,8 +15,8 @@ using Steuerschlüssel = FiBuModul.Steuerschlüssel.Steuerschlüssel;
 
 namespace Tests.ReWe
 {
-    // Jahreserklärung und Bescheidabholung über ELSTER (Job 10), kolumbianische Bilanz und Kapitalflussrechnung (Job 11),
-    // Wahl des Quellensteuerschlüssels nach den Steuerregeln (Job 3) hinter der Anmeldung; die Buchungshilfen sind die von BuchungTests
+    // Jahreserklärung und Bescheidabholung über ELSTER, kolumbianische Bilanz und Kapitalflussrechnung,
+    // Wahl des Quellensteuerschlüssels nach den Steuerregeln hinter der Anmeldung; die Buchungshilfen sind die von BuchungTests
     public class AuswertungTests : IClassFixture<ReWeMandant>, IDisposable
     {
         private readonly BuchungTests b;
@@ -32,7 +32,7 @@ namespace Tests.ReWe
 
         public void Dispose() => b.Dispose();
 
-        // Job 10: die Umsatzsteuer-Jahreserklärung wird über ERiC (Stand-in) zur ELSTER-Datei; ohne Zertifikat fehlt Feld 3000013,
+        // die Umsatzsteuer-Jahreserklärung wird über ERiC (Stand-in) zur ELSTER-Datei; ohne Zertifikat fehlt Feld 3000013,
         // leere Felder fehlen, ein Betragsfeld "0" wird "0,00", Felder ab 3104201 bleiben wie eingegeben
         [Fact]
         public void UStJahreserklaerungWirdElsterDatei()
@@ -56,7 +56,7 @@ namespace Tests.ReWe
             Assert.DoesNotContain("3103901", datei);
         }
 
-        // Job 10: die Abholung der Bescheide liest die Ids aus der Antwort auf die Anfrage und holt jeden in einem eigenen
+        // die Abholung der Bescheide liest die Ids aus der Antwort auf die Anfrage und holt jeden in einem eigenen
         // Nutzdatenblock ab; eine Antwort ohne Id ergibt keine Datei
         [Fact]
         public void BescheidabholungJeIdDerAntwortEinBlock()
@@ -113,7 +113,7 @@ namespace Tests.ReWe
 
         private int Kasse() => Konto("110505", "Caja general", 1, "1|Activos", "11|Disponible", "1105|Caja");
 
-        // Job 11: die kolumbianische Bilanz (PUC 97) stellt Kasse 1000 gegen Lieferanten 600 und Kapital 400: Positionen unter
+        // die kolumbianische Bilanz (PUC 97) stellt Kasse 1000 gegen Lieferanten 600 und Kapital 400: Positionen unter
         // Klasse und Gruppe, Aktiva umlaufend/nicht umlaufend, Summen der Aktiva, Passiva und Passiva mit Eigenkapital
         [Fact]
         public void KolumbianischeBilanzGleichtAktivaGegenPassivaUndEigenkapital()
@@ -140,7 +140,7 @@ namespace Tests.ReWe
             finally { fp.SKR = skr; }
         }
 
-        // Job 11: die direkte Kapitalflussrechnung (PUC 97) beginnt mit der Kasse der Vorperiode, führt die Erlöse der Periode unter
+        // die direkte Kapitalflussrechnung (PUC 97) beginnt mit der Kasse der Vorperiode, führt die Erlöse der Periode unter
         // ihrer Gruppe und endet mit der Kasse der Periode (die Beträge wie der Bericht sie rechnet: Haben - Soll)
         [Fact]
         public void KolumbianischeKapitalflussrechnungVomAnfangsZumEndbestand()
@@ -169,7 +169,7 @@ namespace Tests.ReWe
             finally { fp.SKR = skr; }
         }
 
-        // Job 3: der Quellensteuerschlüssel folgt der Restriktion zu den Steuerregelungen von Lieferant und Kunde (beim Verkauf der
+        // der Quellensteuerschlüssel folgt der Restriktion zu den Steuerregelungen von Lieferant und Kunde (beim Verkauf der
         // Mandant als Lieferant); eine Restriktion ohne Schlüssel verweist auf die FiBu-Einrichtung, ohne Restriktion oder bei
         // Steuerzahlertyp "Sonstige" gibt es keinen. Quellensteuer ist lizenzpflichtig: der Test beginnt hinter der Prüfung
         [Fact]
@@ -215,7 +215,7 @@ namespace Tests.ReWe
             }
         }
 
-        // Job 11: die direkte Kapitalflussrechnung (PUC 97) führt die Lieferanten der Vorperiode unter ihrer Gruppe 22 des Vorjahres
+        // die direkte Kapitalflussrechnung (PUC 97) führt die Lieferanten der Vorperiode unter ihrer Gruppe 22 des Vorjahres
         // und das eingezahlte Kapital der Periode unter Gruppe 31 bei der Kapitalisierung
         [Fact]
         public void KolumbianischeKapitalflussrechnungFuehrtVorjahrUndKapitalUnterIhrenGruppen()

@@ -12,7 +12,7 @@ using Steuerschlüssel = FiBuModul.Steuerschlüssel.Steuerschlüssel;
 
 namespace Tests.ReWe
 {
-    // Buchungskern von 010 (Issue 14, Jobs 5 und 6) hinter der Anmeldung: Standardbuchung mit Umsatzsteuer und ihr Storno, gesperrte Periode, SEPA-Überweisungsdatei einer Zahlung
+    // Buchungskern von 010 hinter der Anmeldung: Standardbuchung mit Umsatzsteuer und ihr Storno, gesperrte Periode, SEPA-Überweisungsdatei einer Zahlung
     public class BuchungTests : IClassFixture<ReWeMandant>, IDisposable
     {
         internal readonly ReWeMandant m;
@@ -26,7 +26,7 @@ namespace Tests.ReWe
 
         public void Dispose() => u.LogoutEx(true);
 
-        // Issue 44: der Kunde steht im Soll (Erstattung einer Gutschrift unter Abzug von 2 % Skonto), und der Steuerschlüssel nennt
+        // der Kunde steht im Soll (Erstattung einer Gutschrift unter Abzug von 2 % Skonto), und der Steuerschlüssel nennt
         // kein Skontokonto: das Skonto geht auf das Kundenskontokonto der Einrichtung, nicht auf das der Lieferanten
         [Fact]
         public void SkontoEinerErstattungAnDenKundenGehtAufDasKundenskontokonto()
@@ -79,7 +79,7 @@ namespace Tests.ReWe
             }
         }
 
-        // Issue 44: wird die letzte Buchung eines Geschäftsjahres gelöscht, behält die später gespeicherte Buchung eines anderen
+        // wird die letzte Buchung eines Geschäftsjahres gelöscht, behält die später gespeicherte Buchung eines anderen
         // Jahres ihre Nummer (die Neunummerierung bleibt im Jahr der gelöschten Buchung)
         [Fact]
         public void LoeschenDerLetztenBuchungDesJahresLaesstDieNummerEinesAnderenJahresStehen()
@@ -109,7 +109,7 @@ namespace Tests.ReWe
             }
         }
 
-        // Issue 44: eine Buchung, die zwei Zahlungen trägt, steht im Export einmal; als Sammelzahlung mit Beleg zerlegt sie die
+        // eine Buchung, die zwei Zahlungen trägt, steht im Export einmal; als Sammelzahlung mit Beleg zerlegt sie die
         // Aufbereitung einmal in ihre Buchungszeilen, auch wenn beide Aufbereitungen gewählt sind
         [Fact]
         public void FibuExportFuehrtEineBuchungMitZweiZahlungenEinmal()
@@ -139,7 +139,7 @@ namespace Tests.ReWe
             Assert.All(zeilen, z => Assert.StartsWith("\"" + buchung.ID + "\";\"" + buchung.Nummer + "-", z));
         }
 
-        // Issue 44: der Betrag eines Kassenbelegs mitten im Blatt wird geändert: sein Bestand rechnet mit dem neuen Betrag, die
+        // der Betrag eines Kassenbelegs mitten im Blatt wird geändert: sein Bestand rechnet mit dem neuen Betrag, die
         // folgenden Belege werden weitergeführt, und der Beleg behält beim Speichern seinen Betrag
         [Fact]
         public void KassenbelegMittenImBlattRechnetMitSeinemGeaendertenBetrag()
@@ -423,7 +423,7 @@ namespace Tests.ReWe
             Assert.Equal(guv.Z1, Convert.ToDecimal(m.Prüfung.getScalar("SELECT fpwert1 FROM kontenauswertung WHERE PositionID=1 AND SachkontoID=?", new Parameter("k", erlöse))));
         }
 
-        // Job 5: eine Buchung in den letzten Monat des Vorjahres wird bei automatischem Saldenvortrag ins laufende Jahr vorgetragen:
+        // eine Buchung in den letzten Monat des Vorjahres wird bei automatischem Saldenvortrag ins laufende Jahr vorgetragen:
         // das Konto mit Saldoübernahme erhält dort 100 gegen das Saldenvortragskonto der Sachkonten
         [Fact]
         public void BuchungImVorjahrWirdInsLaufendeJahrVorgetragen()
@@ -460,7 +460,7 @@ namespace Tests.ReWe
             }
         }
 
-        // Job 11: die kolumbianische GuV (PUC 97) des Jahres und einer Periode führt die Erlöse eines Kontos unter seiner Position,
+        // die kolumbianische GuV (PUC 97) des Jahres und einer Periode führt die Erlöse eines Kontos unter seiner Position,
         // Gruppe 41 und Klasse 4 und im Ergebnis des Geschäftsjahres
         [Fact]
         public void KolumbianischeGuVFuehrtErloeseUnterGruppeKlasseUndErgebnis()
@@ -538,7 +538,7 @@ namespace Tests.ReWe
             Assert.Equal(new[] { "DE02120300000000202051", "DE89370400440532013000", "DE89370400440532013000" }, Werte("IBAN"));
         }
 
-        // Job 6: der Zahlungseingang über 119 gleicht den offenen Posten der Rechnung aus (Bank an Kunde)
+        // der Zahlungseingang über 119 gleicht den offenen Posten der Rechnung aus (Bank an Kunde)
         [Fact]
         public void ZahlungseingangGleichtDenOffenenPostenDerRechnungAus()
         {
@@ -571,7 +571,7 @@ namespace Tests.ReWe
             Assert.Equal(119m, Assert.Single(new Zahlung(u, zahlungID).Zahlungsposition).Betrag);
         }
 
-        // Job 5: der Kunde zieht 2 % Skonto ab und zahlt 116,62 statt 119: netto 2,00 gehen auf das Skontokonto des Steuerschlüssels,
+        // der Kunde zieht 2 % Skonto ab und zahlt 116,62 statt 119: netto 2,00 gehen auf das Skontokonto des Steuerschlüssels,
         // 0,38 mindern die Umsatzsteuer, der Posten ist ausgeglichen
         [Fact]
         public void ZahlungMitSkontoBuchtSkontoUndSteuerkorrektur()
@@ -604,7 +604,7 @@ namespace Tests.ReWe
             Assert.Equal(0.38m, Saldo(ust) - ustVorher);
         }
 
-        // Job 4: die Bonität des Kunden gibt 1000 Kreditlimit; mit der offenen Rechnung über 119 reicht der Kredit für weitere 881, nicht für 882
+        // die Bonität des Kunden gibt 1000 Kreditlimit; mit der offenen Rechnung über 119 reicht der Kredit für weitere 881, nicht für 882
         [Fact]
         public void KreditlimitDerBonitaetZaehltDieOffenenPostenMit()
         {
@@ -624,7 +624,7 @@ namespace Tests.ReWe
             Assert.False(firma.KreditAusreichend(882m));
         }
 
-        // Job 10: die Umsatzsteuer-Voranmeldung des Monats führt die Nettoerlöse des einer Formularzeile zugeordneten Kontos unter deren Kennzahl
+        // die Umsatzsteuer-Voranmeldung des Monats führt die Nettoerlöse des einer Formularzeile zugeordneten Kontos unter deren Kennzahl
         [Fact]
         public void UStVoranmeldungFuehrtDieErloeseUnterIhrerKennzahl()
         {
@@ -640,7 +640,7 @@ namespace Tests.ReWe
             Assert.Equal(100m, Kz81() - vorher);
         }
 
-        // Job 10: die Umsatzsteuer der Erlöse 19 % (1776) geht in die Steuerspalte ihrer Zeile und damit in die Zahllast (Kennzahl 83)
+        // die Umsatzsteuer der Erlöse 19 % (1776) geht in die Steuerspalte ihrer Zeile und damit in die Zahllast (Kennzahl 83)
         [Fact]
         public void UStVoranmeldungFuehrtDieUmsatzsteuerInDerZahllast()
         {
@@ -658,7 +658,7 @@ namespace Tests.ReWe
         private int Formularzeile(FiBuModul.FiBuEinrichtung.FiBuParameter fp, int Kennzahl) => Convert.ToInt32(m.Prüfung.getScalar(
             "SELECT UStID FROM ustpositionen WHERE eTyp=0 AND UStSpalte=1 AND Kennzahl=? AND eSKR=?", new Parameter("k", Kennzahl), new Parameter("s", fp.SKR.ID)));
 
-        // Jobs 3/5: Quellensteuer gibt es nur mit einem kolumbianischen Kontenrahmen und der Lizenz SBK_PTK; ohne Lizenz (der
+        // Quellensteuer gibt es nur mit einem kolumbianischen Kontenrahmen und der Lizenz SBK_PTK; ohne Lizenz (der
         // Dongle-Stand-in verweigert sie) ist sie auch mit PUC 98 nicht möglich. Hinter der Prüfung, wie die Buchungsmaske nach ihr:
         // ein Gewinn-Quellensteuerschlüssel 2,5 % vom Netto hält bei der Rechnung über 119 brutto 2,50 auf seinem Konto zurück
         [Fact]
@@ -686,7 +686,7 @@ namespace Tests.ReWe
             Assert.Equal(2.5m, Saldo(qstKonto));
         }
 
-        // Job 10: die monatliche Quellensteuermeldung (PUC 98) führt die Habenbuchung des zugeordneten Kontos in ihrer Formularzeile;
+        // die monatliche Quellensteuermeldung (PUC 98) führt die Habenbuchung des zugeordneten Kontos in ihrer Formularzeile;
         // Zeile 8 trägt 15 % Zuschlag zur Zahllast bei; gespeichert und wieder geladen bleibt beides
         [Fact]
         public void QuellensteuermeldungDesMonatsSpeichernUndLaden()
@@ -724,7 +724,7 @@ namespace Tests.ReWe
             finally { fp.SKR = skr; }
         }
 
-        // Job 10: die zusammenfassende Meldung des Quartals führt die steuerfreie Lieferung an einen Kunden in Österreich unter
+        // die zusammenfassende Meldung des Quartals führt die steuerfreie Lieferung an einen Kunden in Österreich unter
         // seiner USt-IdNr.; ihre ELSTER-Datei wird über ERiC (Stand-in) mit Transferkopf gebaut, geprüft und geschrieben
         [Fact]
         public void ZusammenfassendeMeldungUndIhreElsterDatei()
@@ -756,7 +756,7 @@ namespace Tests.ReWe
             System.IO.File.Delete(elster.pathkomplett);
         }
 
-        // Job 7: eine abgeschlossene WaWi-Rechnung über 100 netto mit 19 % wird verbucht: Erlöse 100, Umsatzsteuer 19 und ein offener
+        // eine abgeschlossene WaWi-Rechnung über 100 netto mit 19 % wird verbucht: Erlöse 100, Umsatzsteuer 19 und ein offener
         // Posten über 119 beim Kunden; der Beleg gilt danach als verbucht. Läuft grün, sobald ZDictionary (015) fehlende Schlüssel
         // als default liefert, wie BelegControllerWeak es erwartet (sonst wirft schon das Laden des Auftrags beim Sperren)
         [Fact]
@@ -806,7 +806,7 @@ namespace Tests.ReWe
             Assert.True(Convert.ToBoolean(m.Prüfung.getScalar("SELECT bVerbucht FROM einkaufbeleg WHERE BelegID=?", new Parameter("id", beleg))));
         }
 
-        // Job 6: die GuV des Geschäftsjahres zählt wie die einer Periode die Saldenvorträge (Herkunft 4) nicht mit
+        // die GuV des Geschäftsjahres zählt wie die einer Periode die Saldenvorträge (Herkunft 4) nicht mit
         [Fact]
         public void GuVDesGeschaeftsjahresOhneSaldenvortraege()
         {
@@ -831,7 +831,7 @@ namespace Tests.ReWe
             }
         }
 
-        // Job 5: eine Buchung gegen das Saldenvortragskonto der Sachkonten wird gelöscht: der Jahresumsatz des bebuchten Kontos geht
+        // eine Buchung gegen das Saldenvortragskonto der Sachkonten wird gelöscht: der Jahresumsatz des bebuchten Kontos geht
         // zurück, und die laufende Nummer einer später gespeicherten Zeile des Folgejahres bleibt stehen
         [Fact]
         public void GeloeschteBuchungGegenDasSaldenvortragskontoNimmtIhrenUmsatzZurueck()
@@ -858,7 +858,7 @@ namespace Tests.ReWe
             Assert.Equal(7, Convert.ToInt32(m.Prüfung.getScalar("SELECT Nummer FROM buchungsvorgang WHERE BuchungVorgangID=?", new Parameter("id", zeile))));
         }
 
-        // Issue 46: eine neue Mahnstufe übernimmt Kulanztage und das Kennzeichen der letzten Stufe aus der Stufe davor (das Laden
+        // eine neue Mahnstufe übernimmt Kulanztage und das Kennzeichen der letzten Stufe aus der Stufe davor (das Laden
         // liest das Kennzeichen mit); den Zinssatz der Einrichtung tragen erst die Stufen ab der Zinsmahnstufe
         [Fact]
         public void NeueMahnstufenUebernehmenKulanztageUndKennzeichenUndZinsenAbDerZinsstufe()
@@ -886,7 +886,7 @@ namespace Tests.ReWe
             }
         }
 
-        // Issue 46: der Importschlüssel zum Umsatzsteuerschlüssel 19 % bekommt die freie Nummer unter der höchsten Lücke und merkt
+        // der Importschlüssel zum Umsatzsteuerschlüssel 19 % bekommt die freie Nummer unter der höchsten Lücke und merkt
         // sich die Nummer des Originals
         [Fact]
         public void ImportschluesselAusDemUmsatzsteuerschluessel()
@@ -901,7 +901,7 @@ namespace Tests.ReWe
             Assert.Equal((16m, original.StSchlNr), (geladen.Steuersatz, geladen.StSchlNrOriginal));
         }
 
-        // Issue 46: die Kopie eines geladenen Steuerschlüssels behält sein Befreiungskonto, auch gespeichert
+        // die Kopie eines geladenen Steuerschlüssels behält sein Befreiungskonto, auch gespeichert
         [Fact]
         public void KopieEinesSteuerschluesselsBehaeltDasBefreiungskonto()
         {
@@ -915,7 +915,7 @@ namespace Tests.ReWe
             Assert.Equal(befreiung, Convert.ToInt32(m.Prüfung.getScalar("SELECT Befreiungskonto FROM steuerschluessel WHERE SteuerschluesselID=?", new Parameter("id", id))));
         }
 
-        // Issue 46: eine über ihre Bezeichnung wiedergefundene Zahlungsbedingung lässt sich bearbeiten
+        // eine über ihre Bezeichnung wiedergefundene Zahlungsbedingung lässt sich bearbeiten
         [Fact]
         public void WiedergefundeneZahlungsbedingungLaesstSichBearbeiten()
         {
@@ -932,7 +932,7 @@ namespace Tests.ReWe
             Assert.Equal(28, new FiBuModul.Zahlungsbedingungen.Zahlungsbedingung(u, zb.ID).NettoTage);
         }
 
-        // Issue 46: ein über Nummer und Kontenrahmen geladenes Sachkonto bringt seine Umsätze mit
+        // ein über Nummer und Kontenrahmen geladenes Sachkonto bringt seine Umsätze mit
         [Fact]
         public void SachkontoUeberNummerUndKontenrahmenMitUmsaetzen()
         {
@@ -944,7 +944,7 @@ namespace Tests.ReWe
             Assert.Equal((id, 250m, 40m), (konto.ID, konto.UmsatzSollJahr, konto.UmsatzHabenJahr));
         }
 
-        // Issue 46: Gewerbesteuer-Quellensteuer ohne Artikel mit dem Ort des Belegkopfs: es gilt der Schlüssel der Restriktion an diesem Ort
+        // Gewerbesteuer-Quellensteuer ohne Artikel mit dem Ort des Belegkopfs: es gilt der Schlüssel der Restriktion an diesem Ort
         [Fact]
         public void GewerbesteuerOhneArtikelNimmtDenSchluesselDerRestriktion()
         {
@@ -967,7 +967,7 @@ namespace Tests.ReWe
             }
         }
 
-        // Job 12: der Abschreibungsplan eines gespeicherten Anlageguts lädt seine Ab- und Zuschreibungen und Veränderungen mit
+        // der Abschreibungsplan eines gespeicherten Anlageguts lädt seine Ab- und Zuschreibungen und Veränderungen mit
         // Zeilensperre (VersionHash); ein Zugang wird gespeichert, eine außerplanmäßige Abschreibung mindert den Buchwert ihres Jahres
         [Fact]
         public void AbschreibungsplanMitGespeicherterAbschreibungUndZugang()
@@ -1001,7 +1001,7 @@ namespace Tests.ReWe
         }
     }
 
-    // Mahnwesen (Issue 14, Job 9) mit eigenem Mandanten: MahnVorschlag.DatumLtzBuch liest das Datum der letzten Geldkontobuchung
+    // Mahnwesen mit eigenem Mandanten: MahnVorschlag.DatumLtzBuch liest das Datum der letzten Geldkontobuchung
     // über DbConnection.gettext als Text der Anwenderkultur, den DBStringToDate (invariant) nicht lesen kann; in diesem Mandanten
     // gibt es keine Geldkontobuchung. Die Buchungshilfen sind die von BuchungTests.
     public class MahnwesenTests : IClassFixture<ReWeMandant>, IDisposable
@@ -1019,7 +1019,7 @@ namespace Tests.ReWe
 
         public void Dispose() => b.Dispose();
 
-        // Issue 44: ein gestundeter Posten, dessen neues Fälligkeitsdatum noch aussteht, bleibt nach dem Mahnlauf gestundet
+        // ein gestundeter Posten, dessen neues Fälligkeitsdatum noch aussteht, bleibt nach dem Mahnlauf gestundet
         // und wird nicht gemahnt
         [Fact]
         public void GestundeterPostenBleibtNachDemMahnlaufGestundet()
@@ -1035,7 +1035,7 @@ namespace Tests.ReWe
             Assert.False(geladen.Mahnen);
         }
 
-        // Job 9: ein seit der ersten Mahnung fälliger Posten wird zur nächsten Mahnung vorgeschlagen; der Mahnvorschlag des Kunden
+        // ein seit der ersten Mahnung fälliger Posten wird zur nächsten Mahnung vorgeschlagen; der Mahnvorschlag des Kunden
         // trägt Firma, Betrag, Gebühr der zweiten Stufe und das Zahlungsziel
         [Fact]
         public void MahnvorschlagFuerDenUeberfaelligenPostenEinesKunden()
@@ -1065,7 +1065,7 @@ namespace Tests.ReWe
             Assert.Equal(vorschlag.DatumAktMahn.Date.AddDays(14), vorschlag.DatumZahlungsziel.Date);
         }
 
-        // Issue 29.4: jede Mahnung hebt den gemahnten Posten auf ihre Stufe: nach der Zahlungserinnerung (Stufe 0) führen zwei
+        // jede Mahnung hebt den gemahnten Posten auf ihre Stufe: nach der Zahlungserinnerung (Stufe 0) führen zwei
         // Mahnläufe (Vorschlag und Mahnung, dazwischen vergehen 30 Tage) den Posten auf Stufe 1 und dann auf Stufe 2
         [Fact]
         public void ZweiMahnlaeufeHebenDenPostenAufStufeEinsUndZwei()

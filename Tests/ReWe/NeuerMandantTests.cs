@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests.ReWe
 {
-    // Erste Schritte auf einem Mandanten nur aus Datenbank/ (Issue 26, Asked 3): Geschäftspartner, die das Programm anlegt,
+    // Erste Schritte auf einem Mandanten nur aus Datenbank/: Geschäftspartner, die das Programm anlegt,
     // und das erste Kassenbuch, hinter der Anmeldung
     public class NeuerMandantTests : IClassFixture<ReWeMandant>, IDisposable
     {

@@ -58,7 +58,7 @@ namespace Tests.ReWe
             Assert.Equal(new[] { 9000m, 6000m, 3000m, 0m }, System.Linq.Enumerable.Select(jahre, p => p.Buchwert));
         }
 
-        // Job 12: ein Anlagegut wird gespeichert und über seine Inventarnummer mit Kategorie, Anschaffungskosten und Ende der
+        // ein Anlagegut wird gespeichert und über seine Inventarnummer mit Kategorie, Anschaffungskosten und Ende der
         // linearen Abschreibung wieder geladen; ein zweites mit derselben Nummer weist das Speichern ab
         [Fact]
         public void AnlagegutSpeichernUndUeberDieInventarnummerLaden()
@@ -83,7 +83,7 @@ namespace Tests.ReWe
             Assert.Throws<ZephirDuplicateEntryException>(() => Gut().Save());
         }
 
-        // Job 12: das Bild eines neuen Anlageguts wird mit ihm gespeichert und wieder geladen (die Bildtabelle erhält ihre
+        // das Bild eines neuen Anlageguts wird mit ihm gespeichert und wieder geladen (die Bildtabelle erhält ihre
         // Zeile beim ersten Schreiben)
         [Fact]
         public void AnlagegutMitBildSpeichernUndLaden()
@@ -98,7 +98,7 @@ namespace Tests.ReWe
             Assert.Equal(new byte[] { 0x89, 0x50, 0x4E, 0x47 }, AnlagenBuchhaltung.AnlagenGüter.Anlagengut.Load("6-0001").ImageData);
         }
 
-        // Job 3: Quellensteuerkategorien eines Ortes teilen sich das Meldeintervall: die zweite Kategorie setzt es für beide;
+        // Quellensteuerkategorien eines Ortes teilen sich das Meldeintervall: die zweite Kategorie setzt es für beide;
         // dieselbe Kategorie am selben Ort gilt als Duplikat
         [Fact]
         public void QuellensteuerkategorienEinesOrtesTeilenDasIntervall()
@@ -119,7 +119,7 @@ namespace Tests.ReWe
             Assert.False(erste.ExistiertDuplikat(true, "Medellín", "Industria 101", "101"));
         }
 
-        // Job 12: der Zugangsbericht des Jahres rechnet die Abschreibung jedes Anlageguts und geht dann in die Druckvorschau
+        // der Zugangsbericht des Jahres rechnet die Abschreibung jedes Anlageguts und geht dann in die Druckvorschau
         // (Formularfenster, wie das Programm es einsetzt); die verweigert ohne Lizenz
         [Fact]
         public void ZugangsberichtRechnetUndDieVorschauVerweigertOhneLizenz()
@@ -247,7 +247,7 @@ namespace Tests.ReWe
             Assert.Equal("Kunde Muster", geladen.Wert);
         }
 
-        // Issue 29.6: ein DATEV-Bewegungssatz wird in dieselbe Tabelle gespeichert, aus der er geladen und gesperrt wird
+        // ein DATEV-Bewegungssatz wird in dieselbe Tabelle gespeichert, aus der er geladen und gesperrt wird
         [Fact]
         public void DatevBewegungsdatenSpeichernUndLaden()
         {
@@ -485,7 +485,7 @@ namespace Tests.ReWe
             return new BuchungPeriode(u, BPStatus.Aktuell);
         }
 
-        // Job 12: die Zusatzkosten eines Anlageguts rechnen jede Veränderung mit Einkaufspreis + Nebenkosten - Nachlass; ein
+        // die Zusatzkosten eines Anlageguts rechnen jede Veränderung mit Einkaufspreis + Nebenkosten - Nachlass; ein
         // Zugang und ein Teilabgang desselben Teils heben sich auf
         [Fact]
         public void ZugangUndTeilabgangDesselbenTeilsHebenSichInDenZusatzkostenAuf()
@@ -499,7 +499,7 @@ namespace Tests.ReWe
             Assert.Equal(0m, gut.ZusatzkostenBerechnen());
         }
 
-        // Issue 46: SEPA-Überweisungsdatei einer Position; den leeren Verwendungszweck und unzulässige Zeichen berichtigt der Anwender im Dialog
+        // SEPA-Überweisungsdatei einer Position; den leeren Verwendungszweck und unzulässige Zeichen berichtigt der Anwender im Dialog
         private string SepaUeberweisung(string Kontoinhaber, string VZweck)
         {
             var zahlung = new ReWeModul.Buchung.Data.Zahlung(u, ZahlungsArt.Überweisung) { IBAN = "DE02 1203 0000 0000 2020 51", SWIFT = "BYLADEM1001", GesamtBetrag = 10m };
@@ -528,7 +528,7 @@ namespace Tests.ReWe
             public override string ShowZeichenkettenDialog(string Zeichenkette, string Sonderzeichen) => Zeichenkette.Replace("<", "").Replace(">", "");
         }
 
-        // Issue 46: ein langer Name mit einem unzulässigen Zeichen wird geprüft und im Dialog berichtigt, ohne dass die Prüfung hängt
+        // ein langer Name mit einem unzulässigen Zeichen wird geprüft und im Dialog berichtigt, ohne dass die Prüfung hängt
         [Fact]
         public void SepaNameMitUnzulaessigemZeichenWirdBerichtigt()
         {
@@ -537,7 +537,7 @@ namespace Tests.ReWe
             Assert.Equal("Gebäudereinigung Müller und Söhne Köln-Deutz Nord GmbH", SepaWert(datei.Result, "Cdtr"));
         }
 
-        // Issue 46: ein & an der Grenze von 140 Zeichen wird nicht mitten in seiner Maskierung abgeschnitten
+        // ein & an der Grenze von 140 Zeichen wird nicht mitten in seiner Maskierung abgeschnitten
         [Fact]
         public void SepaVerwendungszweckWirdVorEinemMaskiertenZeichenGekuerzt()
         {
@@ -545,7 +545,7 @@ namespace Tests.ReWe
             Assert.Equal(new string('A', 137), SepaWert(xml, "Ustrd"));
         }
 
-        // Issue 46: den leeren Verwendungszweck gibt der Anwender ein; sein & wird maskiert
+        // den leeren Verwendungszweck gibt der Anwender ein; sein & wird maskiert
         [Fact]
         public void SepaEingegebenerVerwendungszweckWirdMaskiert()
         {
