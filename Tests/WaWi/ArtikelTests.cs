@@ -28,7 +28,7 @@ using Xunit;
 
 namespace Tests.WaWi
 {
-    // Artikeljobs der Warenwirtschaft (Issue 9) hinter der Anmeldung; eigener Mandant je Testklasse.
+    // Artikel der Warenwirtschaft hinter der Anmeldung; eigener Mandant je Testklasse.
     public class ArtikelTests : IClassFixture<WaWiMandant>
     {
         private readonly WaWiMandant m;
@@ -40,7 +40,7 @@ namespace Tests.WaWi
             m.Sql("ALTER TABLE basisartikel AUTO_INCREMENT=100000; ALTER TABLE varianten AUTO_INCREMENT=100000; ALTER TABLE einkauffaktor AUTO_INCREMENT=100000;");
         }
 
-        // Job 1: ein neuer Artikel entsteht aus den Artikel-Voreinstellungen (Satz 1) und erhält über die Option "Farbe"
+        // ein neuer Artikel entsteht aus den Artikel-Voreinstellungen (Satz 1) und erhält über die Option "Farbe"
         // zwei Varianten (Nummer des Artikels mit dem Kürzel des Optionswerts); er wird gespeichert, geladen, gesperrt,
         // kopiert und gelöscht.
         [Fact]
@@ -93,7 +93,7 @@ namespace Tests.WaWi
                 Basisartikel.Delete(kopie.ID);
                 Assert.Equal(0L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM basisartikel WHERE BasisArtikelID=?", new Parameter("id", kopie.ID))));
                 Assert.Equal(0L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM varianten WHERE BasisArtikelID=?", new Parameter("id", kopie.ID))));
-                // Issue 33.7: die Optionseinträge der Kopie gehen mit ihr
+                // die Optionseinträge der Kopie gehen mit ihr
                 Assert.Equal(0L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM artikeloption WHERE BasisArtikelID=?", new Parameter("id", kopie.ID))));
                 Assert.Throws<ApplicationException>(() => Basisartikel.Delete(1));
             }
@@ -103,7 +103,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Job 1: ein Artikel mit Bestand (5 Stück auf dem Standardplatz) lässt sich nicht löschen; Artikel und Bestand bleiben.
+        // ein Artikel mit Bestand (5 Stück auf dem Standardplatz) lässt sich nicht löschen; Artikel und Bestand bleiben.
         [Fact]
         public void ArtikelMitBestandWirdNichtGeloescht()
         {
@@ -122,7 +122,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Job 2: die Artikelsuche findet nach Bezeichnung je Basisartikel die Standardvariante (ohne Varianten-Lizenz
+        // die Artikelsuche findet nach Bezeichnung je Basisartikel die Standardvariante (ohne Varianten-Lizenz
         // nur deren Felder), ohne archivierte Artikel; Artikel 1 erscheint als "Artikel Voreinstellungen".
         [Fact]
         public void ArtikelsucheFindetStandardvarianteOhneArchiv()
@@ -150,7 +150,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Job 5, Regel Staffelpreis: der Einkaufspreis für eine Menge ist der günstigste gültige Festpreis der Staffeln,
+        // Regel Staffelpreis: der Einkaufspreis für eine Menge ist der günstigste gültige Festpreis der Staffeln,
         // deren Ab-Menge erreicht ist; abgelaufene Staffeln zählen nicht, unter Menge 1 gilt keine Staffel ab 1 (EKP).
         [Fact]
         public void EinkaufspreisWaehltDieErreichteStaffel()
@@ -174,7 +174,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Job 5 (Mehrfachkalkulation): über einen Benutzerbericht auf Varianten und Basisartikel rechnet die Vorschau den
+        // Mehrfachkalkulation: über einen Benutzerbericht auf Varianten und Basisartikel rechnet die Vorschau den
         // Einkaufspreis je Artikel nach dessen EKP-Schema (hier manuell bzw. letzter EKP) um 10 % auf.
         [Fact]
         public void MehrfachkalkulationSchlaegtDenEinkaufspreisAuf()
@@ -201,7 +201,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Job 5 (Kundenkonditionen): ein Kundenpreis ab Menge 10 wird gespeichert, derselbe noch einmal abgewiesen; geladen
+        // Kundenkonditionen: ein Kundenpreis ab Menge 10 wird gespeichert, derselbe noch einmal abgewiesen; geladen
         // gilt er erst ab seiner Menge und nimmt den Preis der Preisliste des Kunden (hier Preisliste 2).
         [Fact]
         public void KundenpreisNachPreislisteDesKunden()
@@ -229,7 +229,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Job 5 (Staffeldefinitionen): eine neue Staffeldefinition erhält eine laufende Nummer und wird mit zwei Staffeln
+        // Staffeldefinitionen: eine neue Staffeldefinition erhält eine laufende Nummer und wird mit zwei Staffeln
         // gespeichert und nach ihrer Nummer geladen.
         [Fact]
         public void StaffeldefinitionMitStaffelnGespeichertUndGeladen()
@@ -260,7 +260,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Job 5 und Regel Einheitenumrechnung: ein gespeichertes Kalkulationsschema (Aufschlag auf den Selbstkostenpreis
+        // Regel Einheitenumrechnung: ein gespeichertes Kalkulationsschema (Aufschlag auf den Selbstkostenpreis
         // je Preisliste) rechnet den Einkaufspreis einer Einkaufseinheit von 10 Stück erst auf ein Stück um.
         [Fact]
         public void KalkulationsschemaRechnetAufschlagAufDieLagereinheit()
@@ -293,7 +293,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Job 12: zwei Stücklisten werden gespeichert und geladen; die Auflösung in Stammartikel multipliziert die Mengen
+        // zwei Stücklisten werden gespeichert und geladen; die Auflösung in Stammartikel multipliziert die Mengen
         // einer enthaltenen Stückliste mit ihrer Positionsmenge und nennt den Positionspfad.
         [Fact]
         public void StuecklisteGespeichertGeladenUndAufgeloest()
@@ -327,7 +327,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Job 3: ein Artikel wird als DataSet-XML mit Schema und Bild (Base64) exportiert und daraus (seine Nummer trägt
+        // ein Artikel wird als DataSet-XML mit Schema und Bild (Base64) exportiert und daraus (seine Nummer trägt
         // inzwischen kein Artikel mehr) als neuer Artikel mit Bezeichnung, Matchcode, VK-Preis und Bild wieder angelegt.
         [Fact]
         public void ArtikelXmlExportUndImport()
@@ -363,7 +363,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Job 4: Folge-, Alternativartikel und Kupferzuschlag eines Artikels werden gespeichert (ein zweiter Zuschlag desselben
+        // Folge-, Alternativartikel und Kupferzuschlag eines Artikels werden gespeichert (ein zweiter Zuschlag desselben
         // Rohstoffs wird abgewiesen) und als Folgeverarbeitung geladen: erst die Zuschläge, dann Folgeartikel (mit deren eigenen Zuschlägen), dann
         // Alternativen; KBS und LBS stehen als Bits im Vorschlagsfeld.
         [Fact]
@@ -398,7 +398,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Job 6: eine benutzerdefinierte Satzbeschreibung (Ursprungssatz "$$A" mit Artikelnummer, Kurztext und Einheit,
+        // eine benutzerdefinierte Satzbeschreibung (Ursprungssatz "$$A" mit Artikelnummer, Kurztext und Einheit,
         // Preissatz "$P" mit Artikelnummer und Bruttopreis in Cent) wird gespeichert, geladen und liest eine Preisdatei:
         // je Artikel ein Datensatz aus beiden Sätzen; Zeilen eines unbekannten Satztyps werden gemeldet.
         [Fact]
@@ -439,7 +439,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Job 6 (Lieferantenkatalog): ein Katalogartikel eines Lieferanten mit Einkaufspreis wird für einen Stammartikel
+        // Lieferantenkatalog: ein Katalogartikel eines Lieferanten mit Einkaufspreis wird für einen Stammartikel
         // gespeichert und über den Stammartikel wieder geladen; ein archivierter zählt beim Filter nach aktiven nicht.
         [Fact]
         public void KatalogartikelFuerStammartikelGespeichertUndGeladen()
@@ -467,7 +467,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Job 6 (Kundenkatalog): die Artikelnummer eines Kunden für einen Artikel wird gespeichert, nach Nummer geladen und
+        // Kundenkatalog: die Artikelnummer eines Kunden für einen Artikel wird gespeichert, nach Nummer geladen und
         // von der Artikelsuche im Feld Kundenartikel-Nr. gefunden.
         [Fact]
         public void KundenkatalogNummerGespeichertUndGesucht()
@@ -493,7 +493,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Job 7: eine Gebindedefinition (Palette mit Kapazität) wird gespeichert und geladen; neue Gebinde eines Artikels
+        // eine Gebindedefinition (Palette mit Kapazität) wird gespeichert und geladen; neue Gebinde eines Artikels
         // sind fortlaufend nach seiner Artikelnummer nummeriert und werden mit ihrer Definition und Menge (12,5) gespeichert
         // und geladen; die zugeordnete Definition lässt sich nicht löschen.
         [Fact]
@@ -537,7 +537,7 @@ namespace Tests.WaWi
             pos.Menge = menge;
         }
 
-        // Issue 46 (Alternativartikel.cs): ein geladener Alternativartikel, dessen FolgeArtikel nie gelesen wurde, behält
+        // Alternativartikel.cs: ein geladener Alternativartikel, dessen FolgeArtikel nie gelesen wurde, behält
         // beim Speichern seinen Verweis auf den Alternativartikel.
         [Fact]
         public void GeladenerAlternativartikelBehaeltBeimSpeichernSeinenVerweis()
@@ -559,7 +559,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Issue 46 (Alternativartikel.cs): unter einem Folgeartikel erscheinen nur dessen eigene Folgeartikel, nicht seine
+        // Alternativartikel.cs: unter einem Folgeartikel erscheinen nur dessen eigene Folgeartikel, nicht seine
         // Gebindeträger.
         [Fact]
         public void VerschachtelteFolgeartikelOhneGebindetraeger()
@@ -579,7 +579,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Issue 46 (Alternativartikel.cs): zwei Folgeartikel, die einander nennen, werden aufgelistet, ohne dass die
+        // Alternativartikel.cs: zwei Folgeartikel, die einander nennen, werden aufgelistet, ohne dass die
         // Auflösung endlos weiterläuft.
         [Fact]
         public void FolgeartikelImKreisEnden()
@@ -600,7 +600,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Issue 46 (Folgeartikel.cs): Schwellenwerte mit Nachkommastellen werden gespeichert und unverändert geladen.
+        // Folgeartikel.cs: Schwellenwerte mit Nachkommastellen werden gespeichert und unverändert geladen.
         [Fact]
         public void FolgeartikelSchwellenwerteMitNachkommastellen()
         {
@@ -619,7 +619,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Issue 46 (ArtikelImport.cs): der Import ändert die Lagereinheitenmenge eines vorhandenen Artikels ohne Bestand,
+        // ArtikelImport.cs: der Import ändert die Lagereinheitenmenge eines vorhandenen Artikels ohne Bestand,
         // Bestellungen und Technologien und meldet keinen Bestand.
         [Fact]
         public void ImportAendertLagereinheitEinesArtikelsOhneBestand()
@@ -648,7 +648,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Issue 46 (Variante.cs): wird die Lagerführung der Standardvariante gelöscht, bleibt der Bestand der anderen
+        // Variante.cs: wird die Lagerführung der Standardvariante gelöscht, bleibt der Bestand der anderen
         // Varianten desselben Artikels.
         [Fact]
         public void LagerfuehrungLoeschenLaesstAndereVariantenStehen()
@@ -667,7 +667,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Issue 46 (Variante.cs): beim Speichern stehen letzter EKP und letzter EKP des Hauptlieferanten je mit ihrem
+        // Variante.cs: beim Speichern stehen letzter EKP und letzter EKP des Hauptlieferanten je mit ihrem
         // eigenen Wert (hier keine Eingangsrechnung, aber ein Katalogpreis des Hauptlieferanten).
         [Fact]
         public void LetzterEkpUndEkpDesHauptlieferantenGetrenntGespeichert()
@@ -695,7 +695,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Issue 46 (Gebindedefinition.cs): Einkaufs- und Verkaufsmenge einer Gebindedefinition werden geladen und beim
+        // Gebindedefinition.cs: Einkaufs- und Verkaufsmenge einer Gebindedefinition werden geladen und beim
         // Ändern gespeichert.
         [Fact]
         public void GebindedefinitionMengenGeladenUndGeaendert()
@@ -719,7 +719,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Issue 46 (GlobaleOption.cs): eine gespeicherte Option bleibt beim Verwerfen späterer Änderungen erhalten und wird
+        // GlobaleOption.cs: eine gespeicherte Option bleibt beim Verwerfen späterer Änderungen erhalten und wird
         // mit der Vorgabe-Warengruppe (Artikel) wieder geladen.
         [Fact]
         public void GespeicherteOptionBleibtBeimVerwerfen()
@@ -741,7 +741,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Issue 46 (GlobalerWert.cs): ein geladener Optionswert behält beim Speichern sein Bild, auch wenn es nicht gelesen
+        // GlobalerWert.cs: ein geladener Optionswert behält beim Speichern sein Bild, auch wenn es nicht gelesen
         // wurde; ein gespeicherter neuer Wert bleibt beim Verwerfen erhalten.
         [Fact]
         public void OptionswertBehaeltBildUndBleibtBeimVerwerfen()
@@ -768,7 +768,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Issue 46 (Mehrfachkalkulation.cs): die Vorschau über Katalogartikel rechnet den Einkaufspreis des Katalogartikels
+        // Mehrfachkalkulation.cs: die Vorschau über Katalogartikel rechnet den Einkaufspreis des Katalogartikels
         // um 10 % auf und zeigt die Verkaufspreise seines Artikels, nicht die eines Artikels mit der ID des Katalogartikels.
         [Fact]
         public void MehrfachkalkulationUeberKatalogartikelZeigtDessenArtikel()
@@ -794,7 +794,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Issue 46 (Variante.cs): die Kopie eines Artikels mit mehrsprachiger Bezeichnung erhält eine eigene Kopie der Texte.
+        // Variante.cs: die Kopie eines Artikels mit mehrsprachiger Bezeichnung erhält eine eigene Kopie der Texte.
         [Fact]
         public void ArtikelkopieErhaeltEigeneMehrsprachigeBezeichnung()
         {

@@ -15,7 +15,7 @@ using Xunit;
 
 namespace Tests.WaWi
 {
-    // Issue 30.7: DMS-Dokumente eines Belegs, mit dem Mandanten und der Anmeldung der BelegJobTests und dem ecoDMS-Ersatz
+    // DMS-Dokumente eines Belegs, mit dem Mandanten und der Anmeldung der BelegJobTests und dem ecoDMS-Ersatz
     public partial class BelegJobTests
     {
         // Ein vorhandenes DMS-Dokument, mit dem Beleg verknüpft, steht in der Dokumentliste des Belegs; das Löschen des Belegs

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Tests.WaWi
 {
-    // Issue 28: Fehler der Belege, mit dem Mandanten und der Anmeldung der BelegJobTests
+    // Fehler der Belege, mit dem Mandanten und der Anmeldung der BelegJobTests
     public partial class BelegJobTests
     {
         // 28.1: die Rechnung aus einem Lieferschein trägt die berechnete Menge in die Kette (Lieferschein- und
@@ -87,7 +87,7 @@ namespace Tests.WaWi
             Assert.Equal("0", m.Prüfung.getScalar("SELECT COUNT(*) FROM einkaufbeleg WHERE BelegID=?", new Parameter("id", angebot.ID)).ToString());
         }
 
-        // Issue 33.1: ein Lagerartikel wird bestellt (100 Stück); der Wareneingang bucht sie auf den Standardplatz des Lagers
+        // ein Lagerartikel wird bestellt (100 Stück); der Wareneingang bucht sie auf den Standardplatz des Lagers
         // und steht als offener Wareneingang in der Belegkorrektur; die Eingangsrechnung zum Wareneingang bucht ohne
         // Lagerbewegung, die 100 Stück bleiben auf Platz 1, und der berechnete Wareneingang ist abgeschlossen.
         [Fact]
@@ -110,7 +110,7 @@ namespace Tests.WaWi
             Assert.Equal(1, Convert.ToInt32(m.Prüfung.getScalar("SELECT bVorgangabgeschlossen FROM einkaufbeleg WHERE BelegID=?", new Parameter("id", we.ID))));
         }
 
-        // Issue 33.5: ein Rücknahmeauftrag des Kunden über 2 Stück eines Lagerartikels zu 15,00 wird in eine Gutschrift
+        // ein Rücknahmeauftrag des Kunden über 2 Stück eines Lagerartikels zu 15,00 wird in eine Gutschrift
         // überführt (die Summe der schon gutgeschriebenen Mengen ist dabei leer); sie hat 30,00 und bucht die 2 Stück ein.
         [Fact]
         public void RuecknahmeauftragZurGutschrift()
@@ -137,7 +137,7 @@ namespace Tests.WaWi
                 new Parameter("v", ba.DefaultVariante.ID)).Cast<object>().Select(o => o.ToString()).ToArray());
         }
 
-        // Issue 33 (Rückgängig): mit Einlagerung bucht der Wareneingang 10 Stück eines Lagerartikels auf den Standardplatz des
+        // Rückgängig: mit Einlagerung bucht der Wareneingang 10 Stück eines Lagerartikels auf den Standardplatz des
         // Wareneingangs (2), die Einlagerung sie auf Platz 1; das Löschen der Einlagerung bringt sie auf Platz 2 zurück, das
         // Löschen des Wareneingangs nimmt sie dort heraus (LagerUpdatenRückgängig prüft die Artikelpositionen wie LagerUpdaten).
         [Fact]
@@ -174,7 +174,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Issue 33 (Spiegel): die Gutschrift zu einem Rücknahmeauftrag bucht 2 Stück auf Platz 1 ein; ihr Löschen bucht sie wieder
+        // Spiegel: die Gutschrift zu einem Rücknahmeauftrag bucht 2 Stück auf Platz 1 ein; ihr Löschen bucht sie wieder
         // aus (LagerUpdatenRückgängig nannte die Gutschrift an den Spiegelstellen von LagerUpdaten 'Retouren', einen Wert ohne Beleg).
         [Fact]
         public void GutschriftLoeschenBuchtAus()
@@ -209,7 +209,7 @@ namespace Tests.WaWi
             m.Prüfung.getSingleColumn("SELECT CONCAT(LagerplatzID, ':', SUM(fpMenge)) FROM lagereinzelobjekte WHERE VariantenID=? GROUP BY LagerplatzID HAVING SUM(fpMenge)<>0 ORDER BY LagerplatzID",
                 new Parameter("v", VariantenID)).Cast<object>().Select(o => o.ToString()).ToArray();
 
-        // Issue 46 (Belege, Allgemein/Base): eine Lieferanschrift mit leerem VDA-Werk und Abladestelle "12" hat geladen
+        // Belege, Allgemein/Base: eine Lieferanschrift mit leerem VDA-Werk und Abladestelle "12" hat geladen
         // wieder das leere Werk und die Abladestelle "12" (der gespeicherte Code behält seine führenden Leerzeichen).
         [Fact]
         public void LieferanschriftBehaeltAbladestelleOhneWerk()
@@ -222,7 +222,7 @@ namespace Tests.WaWi
             Assert.Equal(("", "12"), (geladen.VDAwk, geladen.VDAas));
         }
 
-        // Issue 46: die Hauptbelege eines Lieferscheins zeigen die Zahlungsbedingung des Auftrags, nicht die des Lieferscheins.
+        // die Hauptbelege eines Lieferscheins zeigen die Zahlungsbedingung des Auftrags, nicht die des Lieferscheins.
         [Fact]
         public void HauptbelegZeigtSeineZahlungsbedingung()
         {
@@ -244,7 +244,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Issue 46: wechselt der Kunde eines Auftrags, gehen die Lieferanschriften des alten Kunden, die keine Position mehr
+        // wechselt der Kunde eines Auftrags, gehen die Lieferanschriften des alten Kunden, die keine Position mehr
         // nutzt; die der Position bleibt, und der geladene Auftrag liest sie.
         [Fact]
         public void KundenwechselEntferntUnbenutzteLieferanschriften()
@@ -261,7 +261,7 @@ namespace Tests.WaWi
             Assert.Equal("Beleg GmbH", Assert.Single(geladen.ArtikelPositionen.Items).Lieferanschrift.Bezeichnung);
         }
 
-        // Issue 46: ändert sich eine Position und danach der Buchungsmodus, wird der Gesamtwert neu berechnet (6 x 9,00 = 54,00).
+        // ändert sich eine Position und danach der Buchungsmodus, wird der Gesamtwert neu berechnet (6 x 9,00 = 54,00).
         [Fact]
         public void BuchungsmodusBerechnetGeaenderteSummen()
         {
@@ -275,7 +275,7 @@ namespace Tests.WaWi
             angebot.LeaveEditmode();
         }
 
-        // Issue 46: die Stammartikelmenge einer Position mit Einkaufsfaktor (3 Stück, Faktor 4) ist 12.
+        // die Stammartikelmenge einer Position mit Einkaufsfaktor (3 Stück, Faktor 4) ist 12.
         [Fact]
         public void StammartikelmengeMitEinkaufsfaktor()
         {
@@ -288,7 +288,7 @@ namespace Tests.WaWi
             Assert.Equal(12m, BasisArtikelPosition.LoadStammartikelMenge(pos));
         }
 
-        // Issue 46: das Aufräumen der Lieferanschriften mit neuer Standardanschrift übergeht eine Position ohne Lieferanschrift
+        // das Aufräumen der Lieferanschriften mit neuer Standardanschrift übergeht eine Position ohne Lieferanschrift
         // und löscht die unbenutzte zweite Anschrift.
         [Fact]
         public void LieferanschriftenLoeschenMitPositionOhneAnschrift()

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Tests.WaWi
 {
-    // Issue 10, Jobs 8 und 9 der Belege; Mandant, Anmeldung und Stammdaten richtet BelegJobTests ein, Artikel 1 ist die Artikelvorlage des Schemas.
+    // weitere Abläufe der Belege (Lager, Kommissionierung, Konsignation, Versand); Mandant, Anmeldung und Stammdaten richtet BelegJobTests ein, Artikel 1 ist die Artikelvorlage des Schemas.
     public class BelegJob2Tests : IClassFixture<ReWeMandant>, IDisposable
     {
         private readonly ReWeMandant m;
@@ -78,7 +78,7 @@ namespace Tests.WaWi
                 new Parameter("v", v)).Cast<object>().Select(o => o.ToString()).ToArray());
         }
 
-        // Issue 26: ein Lagerartikel mit 5 Stück auf dem Standardplatz wird beauftragt (3, ohne Konsignation); der Lieferschein
+        // ein Lagerartikel mit 5 Stück auf dem Standardplatz wird beauftragt (3, ohne Konsignation); der Lieferschein
         // aus dem Auftrag bucht die 3 Stück vom Standardplatz auf den Standardplatz des Warenausgangs (Lagertyp 3) um, die
         // Rechnung zum Lieferschein bucht sie dort aus; die Lagerbewegungen zeigen beide Schritte.
         [Fact]
@@ -116,7 +116,7 @@ namespace Tests.WaWi
         private string[] Spalte(string Sql, int VariantenID) =>
             m.Prüfung.getSingleColumn(Sql, new Parameter("v", VariantenID)).Cast<object>().Select(o => o.ToString()).ToArray();
 
-        // Job 8: die Kommissionierliste des Kunden liest die offene Auftragsposition (5 Stück); 3 davon werden geliefert,
+        // die Kommissionierliste des Kunden liest die offene Auftragsposition (5 Stück); 3 davon werden geliefert,
         // der erzeugte Lieferschein trägt sie, und die Auftragsposition hat danach 3 abgerufen.
         [Fact]
         public void KommissionierlisteWirdZumLieferschein()
@@ -137,7 +137,7 @@ namespace Tests.WaWi
             Assert.Equal(3m, Convert.ToDecimal(m.Prüfung.getScalar("SELECT fpAbgerufeneMenge FROM bestellungartikelpositionen WHERE BestellungArtikelPositionenID=?", new Parameter("p", pos.ArtikelpositionID))));
         }
 
-        // Job 9: ein Auftrag in Verkaufskonsignation (5 Stück) wird zum Lieferschein; die Konsignationsliste des Kunden führt
+        // ein Auftrag in Verkaufskonsignation (5 Stück) wird zum Lieferschein; die Konsignationsliste des Kunden führt
         // dessen Position mit 5 offen, der Kunde meldet 2 verbraucht, und der Abruf erzeugt einen Auftrag über 2 Stück,
         // die als abgerufen an der Lieferscheinposition stehen (28.4: Artikel 1 hat kein Gewicht).
         [Fact]
@@ -164,7 +164,7 @@ namespace Tests.WaWi
             Assert.Equal(2m, Convert.ToDecimal(m.Prüfung.getScalar("SELECT fpAbgerufeneMenge FROM einkaufartikelpositionen WHERE EinkaufArtikelPositionenID=?", new Parameter("p", pos.ArtikelpositionID))));
         }
 
-        // Issue 46 (Belege.cs): der Abrufauftrag aus der Konsignationsliste (2 von 5 Stück des Lieferscheins) zeigt
+        // Belege.cs: der Abrufauftrag aus der Konsignationsliste (2 von 5 Stück des Lieferscheins) zeigt
         // als Folgebeleg den Lieferschein des ursprünglichen Auftrags (die Abfrage las die Einheit aus einem nicht verbundenen Alias).
         [Fact]
         public void FolgebelegeEinesAbrufauftragsZeigenDenLieferschein()
@@ -188,7 +188,7 @@ namespace Tests.WaWi
             Assert.Equal(5m, info.Menge);
         }
 
-        // Issue 46 (PositionsCollection.cs): RemoveWhere nimmt die Artikelposition eines Auftrags auch aus dessen
+        // PositionsCollection.cs: RemoveWhere nimmt die Artikelposition eines Auftrags auch aus dessen
         // Artikelpositionen (sie blieb dort und in den ID-Verzeichnissen stehen).
         [Fact]
         public void RemoveWhereNimmtDieArtikelpositionAusDerArtikelansicht()
@@ -201,7 +201,7 @@ namespace Tests.WaWi
             auftrag.LeaveEditmode();
         }
 
-        // Issue 46 (FolgeArtikelPosition.3.cs und PositionsCollection.cs): eine Lieferscheinposition, deren Beleg
+        // FolgeArtikelPosition.3.cs und PositionsCollection.cs: eine Lieferscheinposition, deren Beleg
         // freigegeben wurde, lädt ihn beim Lesen neu (das warf eine NullReferenceException) und steht dann selbst in seinen
         // Artikelpositionen, auch unter ihrer ID (das ID-Verzeichnis hielt die geladene Kopie).
         [Fact]
@@ -219,7 +219,7 @@ namespace Tests.WaWi
             Assert.Same(pos, geladen.ArtikelPositionen.GetByID(pos.ID, false));
         }
 
-        // Issue 46 (SuperPosition.cs): ein Positionsset aus einer Lieferscheinposition meldet, ob der Vorgang
+        // SuperPosition.cs: ein Positionsset aus einer Lieferscheinposition meldet, ob der Vorgang
         // abgeschlossen ist, wie seine Position (das warf eine KeyNotFoundException).
         [Fact]
         public void PositionssetMeldetVorgangabgeschlossenSeinerPosition()
@@ -232,7 +232,7 @@ namespace Tests.WaWi
             Assert.Equal(pos.Vorgangabgeschlossen(), new SuperPosition(pos).Vorgangabgeschlossen());
         }
 
-        // Issue 46 (IPositionsSorter.cs): bei Ausschreibungsnummern mit Strich steht die Textposition ohne Nummer
+        // IPositionsSorter.cs: bei Ausschreibungsnummern mit Strich steht die Textposition ohne Nummer
         // unter ihrer Hauptposition 01-2 und vor deren Nachbarn 01-3 (sie sortierte hinter 01-3).
         [Fact]
         public void GaebTextpositionSortiertUnterIhrerHauptposition()
@@ -246,7 +246,7 @@ namespace Tests.WaWi
             Assert.Equal(new IPosition[] { haupt, text, nachbar }, liste);
         }
 
-        // Issue 46 (BelegExt.cs): ein Angebot mit 30,00 und 21,00 netto auf zwei Steuerschlüsseln zu 19 %, 1,00 Quellensteuer
+        // BelegExt.cs: ein Angebot mit 30,00 und 21,00 netto auf zwei Steuerschlüsseln zu 19 %, 1,00 Quellensteuer
         // und 10 % Skonto hat 5,97 Skonto (59,69 × 10 %); die Quellensteuer ging je Steuerschlüssel ab (5,87).
         [Fact]
         public void QuellensteuerMindertSkontobasisNurEinmal()
@@ -325,7 +325,7 @@ namespace Tests.WaWi
             return verladung;
         }
 
-        // Issue 48 (VDA4913.cs): die VDA-4913-Übertragung mit Aufzählung einer Verladung führt deren Sendung (712) mit beiden
+        // VDA4913.cs: die VDA-4913-Übertragung mit Aufzählung einer Verladung führt deren Sendung (712) mit beiden
         // Lieferscheinen (713) und je einem Artikelsatz (714); der zweite Lieferschein fasst seine zwei Positionen zu 7 Stück
         // zusammen (heraus kamen nur Vor- und Nachsatz, und die zweite Menge ging auf den Satz des ersten Lieferscheins).
         [Fact]
@@ -344,7 +344,7 @@ namespace Tests.WaWi
             Assert.Equal(new[] { "000000000200", "000000000700" }, new[] { Menge(sätze[3]), Menge(sätze[5]) });
         }
 
-        // Issue 48 (Sendung3Lieferschein.cs): ein Lieferschein mit der Abladestelle "T3", aber ohne Werk, hat nach dem Laden
+        // Sendung3Lieferschein.cs: ein Lieferschein mit der Abladestelle "T3", aber ohne Werk, hat nach dem Laden
         // seiner Verladung wieder die Abladestelle "T3" und kein Werk (die Abladestelle stand danach im Werk).
         [Fact]
         public void LieferscheinOhneWerkBehaeltSeineAbladestelle()
@@ -360,7 +360,7 @@ namespace Tests.WaWi
             Assert.Equal(("", "T3"), (geladenerLs.VDAwerk, geladenerLs.VDAabladestelle));
         }
 
-        // Issue 48 (Verladung.cs): eine Verladung entnimmt 4 von 10 Stück eines Lagerobjekts, 6 bleiben im Lager (es blieben 10
+        // Verladung.cs: eine Verladung entnimmt 4 von 10 Stück eines Lagerobjekts, 6 bleiben im Lager (es blieben 10
         // liegen); eine neue Verladung, die verworfen wird, ist danach nicht mehr gespeichert (ihre Zeile und Nummer blieben).
         [Fact]
         public void VerladungEntnimmtTeilmengeUndVerwirftNeue()
@@ -384,7 +384,7 @@ namespace Tests.WaWi
             Assert.Equal(0L, Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM verladung WHERE verladungid=?", new Parameter("id", id))));
         }
 
-        // Issue 48 (Sendung3.cs): eine Sendung ohne Kunden, deren Position aus einem Lieferschein des Kunden stammt, bekommt beim
+        // Sendung3.cs: eine Sendung ohne Kunden, deren Position aus einem Lieferschein des Kunden stammt, bekommt beim
         // Laden ihrer Verladung diesen Kunden, auch gespeichert (gespeichert wurde der VDA-Masterkunde, hier keiner).
         [Fact]
         public void SendungOhneKundenBekommtDenKundenIhresLieferscheins()

@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Tests.WaWi
 {
-    // Issue 10, Jobs der Belege hinter der Anmeldung; der Mandant ist der eingerichtete von ReWeMandant (FiBu-Parameter, Euro).
+    // Abläufe der Belege hinter der Anmeldung; der Mandant ist der eingerichtete von ReWeMandant (FiBu-Parameter, Euro).
     public partial class BelegJobTests : IClassFixture<ReWeMandant>, IDisposable
     {
         private readonly ReWeMandant m;
@@ -73,7 +73,7 @@ namespace Tests.WaWi
             beleg.Save();
         }
 
-        // Job 1: ein Angebot wird über Auftrag und Lieferschein in eine Rechnung überführt; jede Stufe trägt Menge, Netto 27,00,
+        // ein Angebot wird über Auftrag und Lieferschein in eine Rechnung überführt; jede Stufe trägt Menge, Netto 27,00,
         // Steuer 5,13 und Brutto 32,13 weiter, und der geladene Rechnungsbeleg hat dieselben Summen.
         [Fact]
         public void AngebotUeberAuftragUndLieferscheinZurRechnung()
@@ -117,7 +117,7 @@ namespace Tests.WaWi
             beleg.LeaveEditmode();
         }
     
-        // Job 4: ein Angebot bekommt eine zweite Lieferanschrift, die es geladen wieder hat; die Belegsuche nach seiner
+        // ein Angebot bekommt eine zweite Lieferanschrift, die es geladen wieder hat; die Belegsuche nach seiner
         // Nummer findet es, und seine Historie führt die Erstellung und die hinzugefügte Artikelposition.
         [Fact]
         public void LieferanschriftSucheUndHistorieEinesBelegs()
@@ -138,7 +138,7 @@ namespace Tests.WaWi
             Assert.Contains(historie, h => h.Feld == "Artikelposition");
         }
     
-        // Job 7: ein monatlicher Verkaufsvertrag; sein Vorlagebeleg bekommt eine Position. Die Aktivierung der nächsten Periode
+        // ein monatlicher Verkaufsvertrag; sein Vorlagebeleg bekommt eine Position. Die Aktivierung der nächsten Periode
         // überführt die Position als Periode 1 in den (leer angelegten) Hauptauftrag des Vertrags.
         [Fact]
         public void VertragErzeugtSeinenNaechstenAuftrag()
@@ -167,7 +167,7 @@ namespace Tests.WaWi
             vertrag.LeaveEditmode();
         }
     
-        // Job 11: zwei Lieferscheine (je aus einem Auftrag des Kunden) werden in einer Sammelrechnung abgerechnet: sie trägt
+        // zwei Lieferscheine (je aus einem Auftrag des Kunden) werden in einer Sammelrechnung abgerechnet: sie trägt
         // beide Positionen mit ihrer offenen Menge, netto 54,00 und 10,26 Steuer.
         [Fact]
         public void SammelrechnungAusZweiLieferscheinen()
@@ -199,7 +199,7 @@ namespace Tests.WaWi
             Assert.Equal(10.26m, geladen.SteuerBetrag);
         }
     
-        // Job 11, Belegkorrektur: von zwei offenen Eingangsbelegen wird nur der abgeschlossen (Vorgang und Ware), dessen
+        // Belegkorrektur: von zwei offenen Eingangsbelegen wird nur der abgeschlossen (Vorgang und Ware), dessen
         // Positionen alle voll berechnet sind.
         [Fact]
         public void BelegkorrekturSchliesstVollBerechneteEingangsbelege()
@@ -225,7 +225,7 @@ namespace Tests.WaWi
             Assert.Equal("0 0", m.Prüfung.gettext($"SELECT CONCAT(bVorgangabgeschlossen, ' ', bWareErhalten) FROM einkaufbeleg WHERE BelegID={teil}"));
         }
     
-        // Job 12: die WaWi-Einrichtung speichert ihre Vorgaben in ihre Zeile (Positionsnummern-Schrittweite, Zahlungsbedingung
+        // die WaWi-Einrichtung speichert ihre Vorgaben in ihre Zeile (Positionsnummern-Schrittweite, Zahlungsbedingung
         // für Verkaufsbelege), und ein neuer Verkaufsbeleg übernimmt die Zahlungsbedingung.
         [Fact]
         public void WaWiEinrichtungGibtNeuenBelegenIhreVorgaben()
@@ -255,7 +255,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Job 5: ein Auftrag wird als XML exportiert und im Mandanten des Kunden (hier derselbe, mit dem exportierenden Mandanten
+        // ein Auftrag wird als XML exportiert und im Mandanten des Kunden (hier derselbe, mit dem exportierenden Mandanten
         // als Lieferant) als Bestellung beim Lieferanten importiert, mit Position, Menge, Preis und Rabatt.
         [Fact]
         public void AuftragAlsXmlExportiertUndAlsBestellungImportiert()
@@ -296,7 +296,7 @@ namespace Tests.WaWi
             }
         }
     
-        // Job 10: ein Angebot über 3 Stück des Artikels 1 (der Artikelvorlage des Schemas) wird zum Auftrag überführt, der die Menge
+        // ein Angebot über 3 Stück des Artikels 1 (der Artikelvorlage des Schemas) wird zum Auftrag überführt, der die Menge
         // als verfügt plant; der offene Auftrag erscheint in den Bestellvorschlägen (nur nach Aufträgen, ohne Zeithorizont: -1) als Bedarf des Artikels.
         [Fact]
         public void BestellvorschlagFuerArtikelEinesAuftrags()
@@ -320,7 +320,7 @@ namespace Tests.WaWi
             Assert.Equal(3m, vorschlag.MengeVK);
         }
     
-        // Job 2: ein Angebot wird ohne Vorschau als PDF gedruckt (Belegdruck.Belegdrucken mit dem Belegformular aus "formulare",
+        // ein Angebot wird ohne Vorschau als PDF gedruckt (Belegdruck.Belegdrucken mit dem Belegformular aus "formulare",
         // Crystal-Ersatz): die PDF-Datei liegt unter dem Namen aus Kunden- und Belegnummer im Temp-Verzeichnis (der Ersatz zeigt
         // ohne echte Formularvorlage keine Felder, daher nur die Datei).
         [Fact]
@@ -356,7 +356,7 @@ namespace Tests.WaWi
             }
         }
     
-        // Job 11, Bestellobligo: eine Bestellung über 10 Stück zu 5,00 (10 % Rabatt), davon 6 geliefert (Wareneingang) und 2
+        // Bestellobligo: eine Bestellung über 10 Stück zu 5,00 (10 % Rabatt), davon 6 geliefert (Wareneingang) und 2
         // berechnet, ergibt zwei Obligozeilen: bestellt 4 x 4,50 = 18,00 und geliefert, nicht berechnet 4 x 4,50 = 18,00, fällig
         // nach den Standard-Zahlungsbedingungen ab dem Liefertermin (30 Tage netto, 10 Tage 2 % Skonto).
         [Fact]
@@ -457,7 +457,7 @@ namespace Tests.WaWi
         private string Planung(int VariantenID) =>
             m.Prüfung.gettext("SELECT CONCAT_WS(' ', CAST(fpVerfuegt AS SIGNED), CAST(IFNULL(fpReserviert, 0) AS SIGNED), CAST(fpBestellt AS SIGNED)) FROM varianten WHERE VariantenID=?", new Parameter("v", VariantenID));
 
-        // Issue 38.2: Auftrag (3 von 5 Stück auf Platz 1, verfügt) -> Lieferschein (Platz 1 -> Warenausgang 4, gibt die Verfügung frei)
+        // Auftrag (3 von 5 Stück auf Platz 1, verfügt) -> Lieferschein (Platz 1 -> Warenausgang 4, gibt die Verfügung frei)
         // -> Rechnung (bucht aus Platz 4 aus); das Löschen der Rechnung und des Lieferscheins stellt jeden Stand davor wieder her
         // (LagerUpdatenRückgängig buchte den Lieferschein als Auslagerung zurück: 3 Stück mehr auf Platz 1, Platz 4 blieb belegt).
         [Fact]
@@ -481,7 +481,7 @@ namespace Tests.WaWi
             Assert.Equal("3 0 0", Planung(v));
         }
 
-        // Issue 38.2: Auftrag (3 von 3 Stück auf Platz 1) -> Rüstschein (Platz 1 -> Warenausgang 4, gibt die Verfügung frei) ->
+        // Auftrag (3 von 3 Stück auf Platz 1) -> Rüstschein (Platz 1 -> Warenausgang 4, gibt die Verfügung frei) ->
         // Lieferschein (bucht nichts mehr um) -> Rechnung (bucht aus Platz 4 aus); das Löschen der Belege von hinten stellt
         // jeden Stand davor wieder her (der Lieferschein buchte ein zweites Mal um: LagerbestandWirdNegativException; die
         // Verfügung blieb stehen, das Löschen des Rüstscheins plante sie ein zweites Mal).
@@ -511,7 +511,7 @@ namespace Tests.WaWi
             Assert.Equal("3 0 0", Planung(v));
         }
 
-        // Issue 38.3: ein Lagerartikel mit 5 Stück auf Platz 1 und Mindestbestand 20 wird mit 15 vorgeschlagen; eine Bestellung
+        // ein Lagerartikel mit 5 Stück auf Platz 1 und Mindestbestand 20 wird mit 15 vorgeschlagen; eine Bestellung
         // über 8 Stück plant sie als bestellt und senkt den Vorschlag auf 7, ihr Wareneingang bucht die 8 ein und gibt die
         // Planung frei (die Bestellung plante nichts: GetPlanungstyp plante Bestellt für einen Belegtyp, den kein Beleg trägt).
         [Fact]
@@ -537,7 +537,7 @@ namespace Tests.WaWi
             return Assert.Single(liste, x => x.ArtikelID == VariantenID).MengeVK;
         }
 
-        // Issue 41.1: der Partnerdruck zeigt Datum und Netto des neueren von zwei Angeboten und des Auftrags eines Kunden (die
+        // der Partnerdruck zeigt Datum und Netto des neueren von zwei Angeboten und des Auftrags eines Kunden (die
         // letzten Werte lasen Belegtypen, die kein Beleg trägt, und fanden nur die Rechnung).
         [Fact]
         public void PartnerdruckZeigtLetztesAngebotUndLetztenAuftrag()
@@ -553,7 +553,7 @@ namespace Tests.WaWi
             Assert.Equal($"{heute:d} 27 {heute:d} 15", $"{zeile["LetztesAngebot"]:d} {zeile["LetzteAngebotSumme"]:0.##} {zeile["LetzterAuftrag"]:d} {zeile["LetzterAuftragSumme"]:0.##}");
         }
 
-        // Issue 41.2: Geschäftspartner.Delete löscht die Angebote eines Partners ohne Auftrag mit ihren Positionen; die Positionen
+        // Geschäftspartner.Delete löscht die Angebote eines Partners ohne Auftrag mit ihren Positionen; die Positionen
         // jedes anderen Belegs (hier einer Bestellung beim Lieferanten) verweigern es, Beleg und Position bleiben.
         [Fact]
         public void LieferantMitBestellungBleibtKundeMitAngebotGehtMitIhm()
@@ -582,7 +582,7 @@ namespace Tests.WaWi
             return k.ID;
         }
 
-        // Issue 46 (Belegautomation): der offene Betrag eines teilberechneten Lieferscheins zählt den Einzelpreis je offener
+        // Belegautomation: der offene Betrag eines teilberechneten Lieferscheins zählt den Einzelpreis je offener
         // Menge (10 Stück, 4 berechnet, 2,50 = 15,00); eine teilberechnete Position mit Gesamtpreis 0 zählt nichts (sie teilte durch 0).
         [Fact]
         public void OffenerBetragMitGesamtpreisNull()
@@ -593,7 +593,7 @@ namespace Tests.WaWi
             Assert.Equal(15m, (decimal)typ.GetMethod("ErrechneTeilbetrag").Invoke(Activator.CreateInstance(typ), new object[] { ls }));
         }
 
-        // Issue 46 (HauptBelegImport): ein Auftrag ohne Gewichtseinheit (die Datei führt keine Einheit, Gewichtseinheit 0) wird als
+        // HauptBelegImport: ein Auftrag ohne Gewichtseinheit (die Datei führt keine Einheit, Gewichtseinheit 0) wird als
         // Bestellung importiert, ohne Gesamtgewicht (der Import brach mit KeyNotFoundException ab).
         [Fact]
         public void ImportOhneGewichtseinheit()
@@ -630,7 +630,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Issue 46 (Kommissionier- und Konsignationslistenposition): eine Position ohne Artikelposition (ID 0) nimmt die Menge 0
+        // Kommissionier- und Konsignationslistenposition: eine Position ohne Artikelposition (ID 0) nimmt die Menge 0
         // an und lässt sich kopieren (LeaveEditMode las die Artikelposition ohne Prüfung auf null).
         [Fact]
         public void ListenpositionOhneArtikelpositionNimmtMengeNull()
@@ -667,7 +667,7 @@ namespace Tests.WaWi
         private static global::WaWi.Belege.Kommissionierlisten.KommissionierlistenPosition[] Kommissionspositionen(global::WaWi.Belege.Kommissionierlisten.Kommissionierliste Liste, BelegBase Auftrag) =>
             Liste.Positionen.Values.Where(p => p.BelegID == Auftrag.ID).ToArray();
 
-        // Issue 46 (Kommissionierliste): drei gewählte Positionen, die ersten beiden (ein Auftrag) mit derselben Lieferanschrift,
+        // Kommissionierliste: drei gewählte Positionen, die ersten beiden (ein Auftrag) mit derselben Lieferanschrift,
         // die dritte (zweiter Auftrag) mit einer abweichenden: beide Anschriften stehen in der Liste zum Vergleich (die
         // abweichende fehlte, sobald eine frühere Position eine Anschrift der Liste getroffen hatte).
         [Fact]
@@ -694,7 +694,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Issue 46 (Kommissionierliste): ein Auftrag über 3 Stück eines Artikels mit Bestand und 2 Stück eines ohne Bestand; der
+        // Kommissionierliste: ein Auftrag über 3 Stück eines Artikels mit Bestand und 2 Stück eines ohne Bestand; der
         // Lieferschein scheitert am negativen Bestand, und beide Positionen behalten ihre Liefermenge (die zuerst überführte
         // stand danach auf 0).
         [Fact]
@@ -723,7 +723,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Issue 46 (Vertrag): ein neuer, nie gespeicherter Vertrag lässt sich verwerfen, ohne dass ein Vorlagebeleg entsteht
+        // Vertrag: ein neuer, nie gespeicherter Vertrag lässt sich verwerfen, ohne dass ein Vorlagebeleg entsteht
         // (Delete las die Vorlage über ihren Getter, der für einen neuen Vertrag eine Ausnahme wirft).
         [Fact]
         public void NeuerVertragLaesstSichVerwerfen()
@@ -739,7 +739,7 @@ namespace Tests.WaWi
         private static void EinrichtungNeuLaden() =>
             typeof(WaWiEinrichtung).GetField("einrichtung", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 
-        // Issue 46 (WaWiEinrichtung): die gespeicherte Vorgabe-Kostenstelle für den Einkauf lässt sich wieder leeren (der Getter
+        // WaWiEinrichtung: die gespeicherte Vorgabe-Kostenstelle für den Einkauf lässt sich wieder leeren (der Getter
         // lud sie aus der unveränderten ID neu, und das Speichern schrieb sie zurück).
         [Fact]
         public void VorgabeKostenstelleLaesstSichLeeren()
@@ -770,7 +770,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Issue 46 (WaWiEinrichtung): die Druckeinstellungen des Rückgabeauftrags (Folgebeleg, abgebildet auf den Hauptbeleg)
+        // WaWiEinrichtung: die Druckeinstellungen des Rückgabeauftrags (Folgebeleg, abgebildet auf den Hauptbeleg)
         // werden zweimal gespeichert: eine Zeile, und die zweite Bezeichnung gilt (die Zeile trug den nicht abgebildeten Typ,
         // wurde nie gefunden, und jedes Speichern legte eine weitere an).
         [Fact]
@@ -798,7 +798,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Issue 46 (Zugferd): eine Rechnung über 27,00 netto mit 5 % Energiezuschlag wird exportiert: der Zuschlag ist
+        // Zugferd: eine Rechnung über 27,00 netto mit 5 % Energiezuschlag wird exportiert: der Zuschlag ist
         // 5 % von 27,00 = 1,35 (er war das Netto samt Zuschlag, 28,35).
         [Fact]
         public void ZugferdMitEnergiezuschlag()
@@ -833,7 +833,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Issue 46 (Objektnummern): Chargen einer Stücklistenposition mit Schrittweite 1 ergeben drei Objekte zu 1, auch wenn die
+        // Objektnummern: Chargen einer Stücklistenposition mit Schrittweite 1 ergeben drei Objekte zu 1, auch wenn die
         // Objekte der Position noch leer sind (das zweite Objekt las den Lagerplatz eines fehlenden letzten Objekts); eine
         // Rückgabe über -3 ergibt drei Objekte zu -1 (die Schrittweite klemmte auf 0: 0, 0 und -3).
         [Fact]

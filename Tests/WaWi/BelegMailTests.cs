@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Tests.WaWi
 {
-    // Issue 10, Job 2: Beleg per E-Mail, mit dem Mandanten und der Anmeldung der BelegJobTests
+    // Beleg per E-Mail, mit dem Mandanten und der Anmeldung der BelegJobTests
     public partial class BelegJobTests
     {
         // Gemailt wird ein Beleg aus seiner Vorschau (Formularfenster aus 019), die ohne Lizenz verweigert; darunter baut der

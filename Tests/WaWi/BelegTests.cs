@@ -7,14 +7,14 @@ using Xunit;
 
 namespace Tests.WaWi
 {
-    // Issue 10, Belegkern (Jobs 1 und 4) hinter der Anmeldung; der Mandant ist der von WaWiMandant.
+    // Belegkern hinter der Anmeldung; der Mandant ist der von WaWiMandant.
     public class BelegTests : IClassFixture<WaWiMandant>
     {
         private readonly WaWiMandant m;
 
         public BelegTests(WaWiMandant f) => m = f;
 
-        // Job 4: Belegkette eines Auftrags. Folgebelege sind die Belege, deren Positionen auf seine Positionen zeigen;
+        // Belegkette eines Auftrags. Folgebelege sind die Belege, deren Positionen auf seine Positionen zeigen;
         // ein Belegtyp grenzt sie ein, ein Beleg ohne Typ (0) zählt nie.
         [Fact]
         public void FolgebelegeEinesAuftragsUeberSeinePositionen()
@@ -35,7 +35,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Job 1, Regel der Konsistenzprüfung: gleich ist fehlerfrei, innerhalb der Toleranz (in Prozent) ein Rundungsfehler,
+        // Regel der Konsistenzprüfung: gleich ist fehlerfrei, innerhalb der Toleranz (in Prozent) ein Rundungsfehler,
         // darüber oder mit anderem Vorzeichen der Fehler der Prüfung.
         [Fact]
         public void KonsistenzpruefungUnterscheidetRundungVonFehler()

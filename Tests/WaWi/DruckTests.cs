@@ -22,7 +22,7 @@ namespace Tests.WaWi
 
         public DruckTests(DatenbankFixture f) => db = f;
 
-        // Issue 15, Job 2 (Export) für einen Beleg: das Belegformular aus "formulare" wird mit dem DataSet des Belegs
+        // Export für einen Beleg: das Belegformular aus "formulare" wird mit dem DataSet des Belegs
         // als PDF exportiert, die Rechnungs-XML liegt als factur-x.xml darin (ZUGFeRD).
         [Fact]
         public void ZugferdExportLegtDieRechnungsXmlInsPdfDesBelegformulars()

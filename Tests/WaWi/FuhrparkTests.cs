@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Tests.WaWi
 {
-    // Issue 11, Job 33 (Fuhrpark), mit dem Mandanten und der Anmeldung der BelegJobTests (Mandantenwährung und FiBu-Vorgaben
+    // Fuhrpark, mit dem Mandanten und der Anmeldung der BelegJobTests (Mandantenwährung und FiBu-Vorgaben
     // liest das Fahrtenbuch)
     public partial class BelegJobTests
     {

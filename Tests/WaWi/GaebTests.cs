@@ -14,7 +14,7 @@ using Xunit;
 
 namespace Tests.WaWi
 {
-    // Issue 10, Job 6: GAEB-Ausschreibung (GAEB DA XML) in ein Angebot, hinter der Anmeldung; der Mandant ist der eingerichtete von ReWeMandant.
+    // GAEB-Ausschreibung (GAEB DA XML) in ein Angebot, hinter der Anmeldung; der Mandant ist der eingerichtete von ReWeMandant.
     public class GaebTests : IClassFixture<ReWeMandant>, IDisposable
     {
         private readonly ReWeMandant m;
@@ -98,7 +98,7 @@ namespace Tests.WaWi
             return beleg;
         }
 
-        // Job 6: das Leistungsverzeichnis wird ein Angebot: der Bereich eine Textposition mit seiner OZ, jede Teilleistung ein
+        // das Leistungsverzeichnis wird ein Angebot: der Bereich eine Textposition mit seiner OZ, jede Teilleistung ein
         // Direktartikel mit OZ, Kurz- und Langtext, Menge und Einheit; die Preise der .x84 kommen über die OZ dazu
         // (12,5 x 2,40 + 3 x 7,00 = 51,00).
         [Fact]
@@ -142,7 +142,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Issue 46: die Preisdatei nennt nur die Preise der Teilleistungen ohne die Bedarfsposition (01.0020 ohne Preis): der
+        // die Preisdatei nennt nur die Preise der Teilleistungen ohne die Bedarfsposition (01.0020 ohne Preis): der
         // Preis von 01.0010 kommt trotzdem in den Beleg (der Abgleich verlangte auch für die Bedarfsposition einen Preis und brach ab).
         [Fact]
         public void PreisdateiOhneBedarfspositionGibtDieUebrigenPreise()
@@ -164,7 +164,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Issue 46: ein Dateikopf (GAEBInfo), in dem direkt hinter dem Text eines gelesenen Felds ein unbekanntes Element steht,
+        // ein Dateikopf (GAEBInfo), in dem direkt hinter dem Text eines gelesenen Felds ein unbekanntes Element steht,
         // wird zu Ende gelesen (die Schleife blieb auf dem unbekannten Element stehen und endete nie).
         [Fact]
         public void DateikopfMitUnbekanntemElementHinterDemFeldtext()
@@ -183,7 +183,7 @@ namespace Tests.WaWi
             Assert.Equal("3.3 Test", lesen.Result.Version + " " + lesen.Result.ProgName);
         }
 
-        // Issue 46: eine Preisdatei (.x84), in der direkt hinter dem Text eines gelesenen Felds ein unbekanntes Element steht,
+        // eine Preisdatei (.x84), in der direkt hinter dem Text eines gelesenen Felds ein unbekanntes Element steht,
         // wird zu Ende gelesen wie der Dateikopf (die Schleife des Award-Lesers blieb auf dem unbekannten Element stehen).
         [Fact]
         public void PreisdateiMitUnbekanntemElementHinterDemFeldtext()

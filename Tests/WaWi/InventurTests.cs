@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Tests.WaWi
 {
-    // Issue 9, Job 10 (Inventur), mit dem Mandanten und der Anmeldung der BelegJobTests (die Inventurvariante liest die
+    // Inventur, mit dem Mandanten und der Anmeldung der BelegJobTests (die Inventurvariante liest die
     // Mandantenwährung)
     public partial class BelegJobTests
     {
@@ -25,7 +25,7 @@ namespace Tests.WaWi
             Assert.Equal((iv.InventurVarianteID, 5m, 1), (geladen.InventurVarianteID, geladen.SollMenge, geladen.LagerplatzID));
         }
 
-        // Issue 46 (Inventur.cs): die Fehlmengenbasis einer gespeicherten Inventur wird geladen und beim Speichern der
+        // Inventur.cs: die Fehlmengenbasis einer gespeicherten Inventur wird geladen und beim Speichern der
         // Rahmenwerte nicht durch die Vorgabe ersetzt.
         [Fact]
         public void InventurBehaeltIhreFehlmengenbasis()
@@ -40,7 +40,7 @@ namespace Tests.WaWi
             Assert.Equal(Fehlmengenbasis.GroessterEKP, new Inventur(u, inv.InventurID).Fehlmengenbasis);
         }
 
-        // Issue 46 (LagerbuchungAuswahl.cs, Umlagerungsliste.cs): zwei gespeicherte Umlagerungen einer Inventur (derselbe
+        // LagerbuchungAuswahl.cs, Umlagerungsliste.cs: zwei gespeicherte Umlagerungen einer Inventur (derselbe
         // Artikel ohne Chargen- und Zeichnungsnummer, Platz 1 nach Platz 2) werden aufgelistet und stehen in der
         // Umlagerungsliste auch bei Aufzählung nach Charge und Zeichnung in einer Zeile.
         [Fact]
@@ -68,7 +68,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Issue 46 (Z_hllistenPositionsTag.cs): eine der Position zugewiesene Istmenge wird von ihr auch zurückgegeben.
+        // Z_hllistenPositionsTag.cs: eine der Position zugewiesene Istmenge wird von ihr auch zurückgegeben.
         [Fact]
         public void ZaehllistenpositionNimmtIstmengeAn()
         {
@@ -82,7 +82,7 @@ namespace Tests.WaWi
             Assert.Equal(7m, position.IstMenge);
         }
 
-        // Issue 46 (InventurVariante.cs, wie Folgeartikel): die Inventurvariante einer Lagervariante mit 2,5 Stück Bestand
+        // InventurVariante.cs, wie Folgeartikel: die Inventurvariante einer Lagervariante mit 2,5 Stück Bestand
         // übernimmt 2,5 als Sollmenge (und Istmenge), nicht die ganze Zahl 2.
         [Fact]
         public void InventurvarianteEinerLagervarianteMitNachkommastellen()

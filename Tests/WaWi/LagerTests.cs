@@ -11,14 +11,14 @@ using Xunit;
 
 namespace Tests.WaWi
 {
-    // Lagerjobs der Warenwirtschaft (Issue 9) hinter der Anmeldung; eigener Mandant (WaWiMandant) je Testklasse.
+    // Lager der Warenwirtschaft hinter der Anmeldung; eigener Mandant (WaWiMandant) je Testklasse.
     public class LagerTests : IClassFixture<WaWiMandant>
     {
         private readonly WaWiMandant m;
 
         public LagerTests(WaWiMandant f) => m = f;
 
-        // Job 8: Einlagerung und Auslagerung schreiben die Lagerhistorie; die Bewegungsabfrage zeigt die Auslagerung
+        // Einlagerung und Auslagerung schreiben die Lagerhistorie; die Bewegungsabfrage zeigt die Auslagerung
         // negativ und den Saldo aus Vorbestand und Menge.
         [Fact]
         public void EinUndAuslagerungSchreibenDieLagerhistorie()
@@ -50,7 +50,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Job 8: Bestand einer Charge aus den Lagereinzelobjekten: ohne Fertigungsauftrags- und Nullmengen-Objekte,
+        // Bestand einer Charge aus den Lagereinzelobjekten: ohne Fertigungsauftrags- und Nullmengen-Objekte,
         // je Lagerplatz oder (Lagerplatz 0) über alle Plätze.
         [Fact]
         public void BestandEinerChargeZaehltNurFreieObjekte()
@@ -69,7 +69,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Job 11: die Seriennummernsuche im Lager findet die Lagereinzelobjekte, deren Seriennummer den Suchtext enthält,
+        // die Seriennummernsuche im Lager findet die Lagereinzelobjekte, deren Seriennummer den Suchtext enthält,
         // ohne leere Objekte.
         [Fact]
         public void SeriennummernsucheFindetLagerobjekte()
@@ -93,7 +93,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Job 9: die LEO/LV-Prüfung findet einen Bestand, der beim Lagerplatz der Lagervariante steht, dessen
+        // die LEO/LV-Prüfung findet einen Bestand, der beim Lagerplatz der Lagervariante steht, dessen
         // Lagereinzelobjekt aber auf einem anderen Platz liegt, und die Korrektur legt das Objekt auf den Platz um.
         [Fact]
         public void KonsistenzpruefungFindetUndKorrigiertFalschenLagerplatz()
@@ -117,7 +117,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Job 8 (Lieferbarkeit): die Lieferbarkeit aller offenen Bestellungen; eine Position eines Artikels mit 4 Stück Bestand
+        // Lieferbarkeit: die Lieferbarkeit aller offenen Bestellungen; eine Position eines Artikels mit 4 Stück Bestand
         // ist mit dieser Menge lieferbar, ihr Beleg lieferfertig.
         [Fact]
         public void LieferbarkeitOffenerBestellungenAusDemBestand()
@@ -137,7 +137,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Job 10: eine gespeicherte Inventur lädt Art, Nummer und Einstellungen; ihre Lagerbewegungen buchen gegen sie
+        // eine gespeicherte Inventur lädt Art, Nummer und Einstellungen; ihre Lagerbewegungen buchen gegen sie
         // (immer Bereich Inventur, Inventurnummer, InventurID).
         [Fact]
         public void InventurLaedtUndBuchtGegenSich()
@@ -162,7 +162,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Issue 33.6: ein neuer Lagerartikel mit 9 Stück auf dem Standardplatz des ausgelieferten Lagers und Mindestbestand 10
+        // ein neuer Lagerartikel mit 9 Stück auf dem Standardplatz des ausgelieferten Lagers und Mindestbestand 10
         // erscheint in den Bestellvorschlägen nach Mindestbestand.
         [Fact]
         public void BestellvorschlagUnterMindestbestandImStandardlager()
@@ -186,7 +186,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Issue 46 (Lagerbewegung): "bis" mit dem heutigen Tag zeigt auch die heutigen Bewegungen, die mit Uhrzeit gebucht sind.
+        // Lagerbewegung: "bis" mit dem heutigen Tag zeigt auch die heutigen Bewegungen, die mit Uhrzeit gebucht sind.
         [Fact]
         public void LagerhistorieBisHeuteZeigtDieHeutigenBewegungen()
         {
@@ -204,7 +204,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Issue 46 (Lagerkonsistenz.11): eine Variante mit Bestand auf zwei Plätzen, Lagereinzelobjekte und Lagervarianten
+        // Lagerkonsistenz.11: eine Variante mit Bestand auf zwei Plätzen, Lagereinzelobjekte und Lagervarianten
         // stimmen überein; der Vergleich meldet sie nicht.
         [Fact]
         public void LagervarianteUndLeoVergleichUeberMehrerePlaetze()
@@ -223,7 +223,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Issue 46 (LagerEinzelobjekt): der Abgleich der Chargen löscht nur Objekte desselben Artikels und Platzes, deren
+        // LagerEinzelobjekt: der Abgleich der Chargen löscht nur Objekte desselben Artikels und Platzes, deren
         // Mengen sich aufheben, nicht die gleichnamige Charge eines anderen Artikels.
         [Fact]
         public void ChargenabgleichLoeschtKeineFremdenArtikel()
@@ -244,7 +244,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Issue 46 (LagerEinzelobjekt): die Suche der Lagereinzelobjekte ohne Gebinde läuft und findet das Objekt.
+        // LagerEinzelobjekt: die Suche der Lagereinzelobjekte ohne Gebinde läuft und findet das Objekt.
         [Fact]
         public void LagereinzelobjekteOhneGebindeWerdenGefunden()
         {
@@ -263,7 +263,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Issue 46 (LagerEinzelobjekt): ein über Laden gelesenes freies Objekt (Nullmengen-Flag 0) bleibt nach dem
+        // LagerEinzelobjekt: ein über Laden gelesenes freies Objekt (Nullmengen-Flag 0) bleibt nach dem
         // Speichern frei.
         [Fact]
         public void LagereinzelobjektBehaeltBeimSpeichernDasNullmengenFlag()
@@ -284,7 +284,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Issue 46 (LagerEinzelobjekt): der Negativmengen-Sammler fasst nur Objekte ohne Nummer zusammen; ein negatives
+        // LagerEinzelobjekt: der Negativmengen-Sammler fasst nur Objekte ohne Nummer zusammen; ein negatives
         // Seriennummernobjekt auf demselben Platz bleibt erhalten.
         [Fact]
         public void NegativmengenSammlerLaesstSeriennummernobjekteStehen()
@@ -305,7 +305,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Issue 46 (Lagerplanung): die Bestandsplanung nur der verfügten oder (für heute) nur der bestellten Mengen
+        // Lagerplanung: die Bestandsplanung nur der verfügten oder (für heute) nur der bestellten Mengen
         // gibt ohne Planung 0.
         [Fact]
         public void BestandsplanungMitEinzelnenArten()
@@ -323,7 +323,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Issue 46 (LagerObjektGenerator): die Übersicht "Artikel zusammenfassen" ohne den ausgeschlossenen Platz zeigt
+        // LagerObjektGenerator: die Übersicht "Artikel zusammenfassen" ohne den ausgeschlossenen Platz zeigt
         // den Platz, auf dem der Bestand liegt.
         [Fact]
         public void LagerobjekteJeArtikelOhneAusgeschlossenenPlatz()
@@ -346,7 +346,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Issue 46 (Lager): die Kopie eines Lagers ist ein Zusatzlager, kein Hauptlager.
+        // Lager: die Kopie eines Lagers ist ein Zusatzlager, kein Hauptlager.
         [Fact]
         public void KopieEinesLagersIstZusatzlager()
         {
@@ -363,7 +363,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Issue 46 (LagerEinrichtung): der Lohnkostensatz bleibt beim Speichern der Lagereinrichtung erhalten.
+        // LagerEinrichtung: der Lohnkostensatz bleibt beim Speichern der Lagereinrichtung erhalten.
         [Fact]
         public void LagereinrichtungSpeichertDenLohnkostensatz()
         {
@@ -383,7 +383,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Issue 46 (LagerBereich, wie Folgeartikel): Höhe, Länge, Breite und Tragkraft eines Lagerbereichs mit
+        // LagerBereich, wie Folgeartikel: Höhe, Länge, Breite und Tragkraft eines Lagerbereichs mit
         // Nachkommastellen werden beim Laden nicht auf ganze Zahlen gekürzt.
         [Fact]
         public void LagerbereichLaedtMasseMitNachkommastellen()
@@ -403,7 +403,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Job 9 (Lagerkonsistenz, Abgleich bestellt/verfügt): eine Bestellt-Planung von 5 Stück ohne Bestellung wird als
+        // Lagerkonsistenz, Abgleich bestellt/verfügt: eine Bestellt-Planung von 5 Stück ohne Bestellung wird als
         // Abweichung der Lagerplanung gemeldet (Ist 5, Soll 0).
         [Fact]
         public void KonsistenzpruefungMeldetBestelltPlanungOhneBestellung()
@@ -427,7 +427,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Job 22 (Konsignation, Lieferant): die Entnahme von 3 Stück aus dem Lieferantenkonsignationslager (Auslagern_Inv2,
+        // Konsignation, Lieferant: die Entnahme von 3 Stück aus dem Lieferantenkonsignationslager (Auslagern_Inv2,
         // wie Inventur und Kardex-Abgleich buchen) legt ein Verbrauchsobjekt der Wareneingangsposition an; die Verbrauchsliste
         // der Position (VerbrauchsobjektListe, wie Verbrauchsmeldung und Konsignationsliste sie laden) führt es als noch nicht
         // gemeldet mit 3 Stück.
@@ -467,7 +467,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Job 7/14 (Gebinde in Belegpositionen): die Gebindeverteilung ordnet ein Artikelobjekt (4 Stück) einem Gebindeobjekt
+        // Gebinde in Belegpositionen: die Gebindeverteilung ordnet ein Artikelobjekt (4 Stück) einem Gebindeobjekt
         // der Gebindeträgerposition zu und erhöht die Zuordnung später um 2, wie BasisArtikelPosition
         // (SetzeGebindeObjektVerteilungVorschlag, PrüfeGebindeObjektVerteilungZusammenfassungMöglich) sie speichert und liest;
         // das Gebindeobjekt ist dann mit 6 belegt und führt die eine Zuordnung.

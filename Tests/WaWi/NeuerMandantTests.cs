@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Tests.WaWi
 {
-    // Jobs der Warenwirtschaft, wie ein neuer Anwender sie auf dem ausgelieferten Mandanten (nur Datenbank/ und erster Anwender)
+    // Abläufe der Warenwirtschaft, wie ein neuer Anwender sie auf dem ausgelieferten Mandanten (nur Datenbank/ und erster Anwender)
     // beginnt: alles, was der Test braucht, legt er über die Klassen des Programms an
     public class NeuerMandantTests : IClassFixture<WaWiMandant>
     {

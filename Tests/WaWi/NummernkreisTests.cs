@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests.WaWi
 {
-    // Issue 27: mit dem Mandanten und der Anmeldung der BelegJobTests (Nummernkreise aus Datenbank/)
+    // mit dem Mandanten und der Anmeldung der BelegJobTests (Nummernkreise aus Datenbank/)
     public partial class BelegJobTests
     {
         // Ein neues Angebot, ein Auftrag und eine Rechnung ziehen ihre Nummer je aus dem Nummernkreis unter dem Namen ihres

@@ -27,7 +27,7 @@ using Xunit;
 
 namespace Tests.WaWi
 {
-    // Issue 11: Berichtsgenerator, GDPdU-Export und die übrigen Jobs der Partner/Logistik hinter der Anmeldung.
+    // Berichtsgenerator, GDPdU-Export und die übrigen Abläufe der Partner/Logistik hinter der Anmeldung.
     public class PartnerJobTests : IClassFixture<WaWiMandant>
     {
         private readonly WaWiMandant m;
@@ -37,7 +37,7 @@ namespace Tests.WaWi
             m = f;
         }
 
-        // Job 8: ein Benutzerbericht "Kunden mit Ansprechpartnern" (innere Verknüpfung über ansprechpartner.KundenID,
+        // ein Benutzerbericht "Kunden mit Ansprechpartnern" (innere Verknüpfung über ansprechpartner.KundenID,
         // Bedingung Name wie "Mu*") liefert nur die passenden Zeilen; Kunden ohne Ansprechpartner fallen heraus.
         [Fact]
         public void BenutzerberichtMitVerknuepfungLiefertDieErwartetenZeilen()
@@ -77,7 +77,7 @@ namespace Tests.WaWi
                     new object[] { Daten.ProgressDialogNone.Instanz, pfad, query, "id", 0, new GDPdUTyp(GDPdUTyp.BUCHUNGEN), "1.0",
                         "Muster GmbH", "Hauptstr. 1, Berlin", "Prüfung 2026", false, new ZephirDate(new DateTime(2026, 1, 1)), new ZephirDate(new DateTime(2026, 12, 31)) });
 
-        // Job 9: der GoBD-Export der Buchungen schreibt Buchungen.csv (Kopfzeile und eine Zeile je Buchungsvorgang) und die
+        // der GoBD-Export der Buchungen schreibt Buchungen.csv (Kopfzeile und eine Zeile je Buchungsvorgang) und die
         // index.xml, die diese Datei nennt; ohne Buchungen im Auswahl-Query entsteht keine Datei ("  ").
         [Fact]
         public void GoBDExportSchreibtIndexXmlMitIhrerCsvDatei()
@@ -113,7 +113,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Job 3: die Lieferantenbewertung über Bestellungen (ausgelieferte Merkmale und Intervalle) zählt je Bestellposition ihre
+        // die Lieferantenbewertung über Bestellungen (ausgelieferte Merkmale und Intervalle) zählt je Bestellposition ihre
         // Folgepositionen nach Werktreue (ohne Retoure 100 Punkte, mit 0) und Mengentreue (vollständig 100) und ordnet die Summe
         // der Durchschnitte einem Intervall zu; ohne Fälligkeit zählt die Termintreue nichts. Folgebelege zählen nur als
         // Auftrag, Projekt oder Rechnung: die Position mit Wareneingang als Folgebeleg fällt heraus. Das Intervall wird die ABC-Klasse
@@ -150,7 +150,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Job 1: ein neuer Kunde (nach der Vorlage KundenID 1) mit Ansprechpartner, Kreditlimit und SEPA-Mandat wird
+        // ein neuer Kunde (nach der Vorlage KundenID 1) mit Ansprechpartner, Kreditlimit und SEPA-Mandat wird
         // gespeichert und vollständig wieder geladen; das Kreditlimit trägt einen Auftrag bis zu seiner Höhe.
         [Fact]
         public void KundeMitAnsprechpartnerKreditlimitUndSepaMandat()
@@ -183,7 +183,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Job 2: die Provisionsberechnung eines Vertreters für die aktuelle Periode: 5 % Umsatzprovision auf die offenen
+        // die Provisionsberechnung eines Vertreters für die aktuelle Periode: 5 % Umsatzprovision auf die offenen
         // Belege seiner Kondition (nach Anteil: 1000 + 50 % von 500) und auf seine Direktzuweisungen (200); verbuchte
         // Belege zählen nicht. Ergebnis je Basis und gesamt am Vertreter.
         [Fact]
@@ -222,7 +222,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Job 4: ein Marketing-Kontakt (Telefonat) mit einem Kunden wird gespeichert und unter den Kontakten des Kunden im
+        // ein Marketing-Kontakt (Telefonat) mit einem Kunden wird gespeichert und unter den Kontakten des Kunden im
         // Zeitraum mit Art, Betreff, Uhrzeit und Dauer wieder geladen; eine unbekannte Kontaktart speichert er nicht.
         [Fact]
         public void KontaktMitKundeGespeichertUndImZeitraumGefunden()
@@ -263,7 +263,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Job 11, Regeln der Verbuchung der Rechnungsbücher: in einer gespeicherten Auswertungsperiode (März bis April)
+        // Regeln der Verbuchung der Rechnungsbücher: in einer gespeicherten Auswertungsperiode (März bis April)
         // sind nur die noch nicht gebuchten Ausgangsrechnungen dieses Zeitraums zu buchen; ohne solche Belege oder mit einer
         // falschen Periode bricht das Verbuchen ab.
         [Fact]
@@ -294,7 +294,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Job 10: die Mehrwertsteuerumstellung (16 % -> 19 %, SKR der FiBu) stellt Artikel und Kunden mit den alten
+        // die Mehrwertsteuerumstellung (16 % -> 19 %, SKR der FiBu) stellt Artikel und Kunden mit den alten
         // Steuerschlüsseln auf die neuen um und setzt die Erlös- und Kostenkonten der Artikel auf die neuen Konten; ein fehlendes
         // altes Konto hält sie vorher an, ohne Schlüssel nimmt sie keinen alten an.
         [Fact]
@@ -330,7 +330,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Job 6: die Intrastat-Meldung für März mit ihren gespeicherten Positionen wird als INSTAT/XML-Datei (iso-8859-1)
+        // die Intrastat-Meldung für März mit ihren gespeicherten Positionen wird als INSTAT/XML-Datei (iso-8859-1)
         // geschrieben: Wareneingänge unter flowCode A, Rechnungen und Lieferscheine unter D, die Kennung aus der Steuernummer
         // des Mandanten; abgeschlossen markiert sie ihre Wareneingangspositionen als gemeldet.
         [Fact]
@@ -375,7 +375,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Issue 33.8: die Meldung für Mai übernimmt den Wareneingang aus Belgien (eine Belegzeile, ohne Inventurbuchung) beim
+        // die Meldung für Mai übernimmt den Wareneingang aus Belgien (eine Belegzeile, ohne Inventurbuchung) beim
         // Aktualisieren, speichert ihn als Position und markiert ihn abgeschlossen als gemeldet; die nächste Meldung findet ihn nicht mehr.
         [Fact]
         public void IntrastatSpeichertPositionenAusBelegen()
@@ -408,7 +408,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Job 13 (006 Gebäudemanagement): der Export (GManagementExport, Datei "_cs") schreibt Mandant, Anschrift und die
+        // 006 Gebäudemanagement: der Export (GManagementExport, Datei "_cs") schreibt Mandant, Anschrift und die
         // gewählten Bereiche als XML mit Schema; der Import liest aus dieser Datei Standort und Gebäude wieder ein.
         [Fact]
         public void GebaeudemanagementExportDateiWirdVomImportGelesen()
@@ -437,7 +437,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Job 13: der Datensatzkopierer legt einen Ansprechpartner bei einem anderen Kunden neu an, mit Namen, Kontaktdaten
+        // der Datensatzkopierer legt einen Ansprechpartner bei einem anderen Kunden neu an, mit Namen, Kontaktdaten
         // und (gleicher Partnertyp) den Belegzuordnungen des Originals; das Original bleibt.
         [Fact]
         public void DatensatzkopiererKopiertAnsprechpartnerZuAnderemKunden()
@@ -461,7 +461,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Job 13 (Postbuch): mit der Zusammenfassung eines Postbucheintrags wird der daran hängende Kontakt eines Kunden zum
+        // Postbuch: mit der Zusammenfassung eines Postbucheintrags wird der daran hängende Kontakt eines Kunden zum
         // manuellen Kontakt mit Firma und Ansprechpartner als Text; Posteintrag und Kontakt finden einander.
         [Fact]
         public void PostbucheintragMachtSeinenKontaktManuell()
@@ -488,7 +488,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Job 5 (Packpläne): ein Packplan "Gitterbox" mit zwei Verpackungsebenen und je einem Packhilfsmittel wird gespeichert
+        // Packpläne: ein Packplan "Gitterbox" mit zwei Verpackungsebenen und je einem Packhilfsmittel wird gespeichert
         // und über seine Nummer geladen; das automatische Label ist groß (M) für die äußere, klein (S) für die innerste Ebene und
         // ihr Packhilfsmittel, Packkennung und feste Labelart des anderen Hilfsmittels bleiben, Menge 0 wird 1.
         [Fact]
@@ -529,7 +529,7 @@ namespace Tests.WaWi
                   "INSERT IGNORE INTO varianten (VariantenID, BasisArtikelID, aArtikelNummer, aBez) VALUES (1601, 1601, 'V-1', 'Schraube'), (1602, 1602, 'K-2', 'Karton');");
         }
 
-        // Job 5 (Packmittellager): 10 Kartons einer Verpackungsposition werden ins Lager zurückgenommen; die Bewegung hängt an
+        // Packmittellager: 10 Kartons einer Verpackungsposition werden ins Lager zurückgenommen; die Bewegung hängt an
         // der Position (netto -10 entnommen), der Bestand des Platzes steigt; eine negative Entnahmemenge wird abgewiesen.
         [Fact]
         public void PackmittelEinerSendungZurueckgenommen()
@@ -564,7 +564,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Job 6 (VDA 4913): die Übertragungsdatei einer Verladung mit einer Sendung besteht aus Vorsatz 711 mit Empfänger-,
+        // VDA 4913: die Übertragungsdatei einer Verladung mit einer Sendung besteht aus Vorsatz 711 mit Empfänger-,
         // Sender- und Frachtführernummer, alter und neuer Übertragungsnummer und Datum, den Sätzen 712-716 der Sendung und
         // Nachsatz 719 mit den Satzzählern, je
         // 128 Zeichen, in EBCDIC (IBM273) geschrieben; die Übertragung wird mit ihrem Inhalt gespeichert.
@@ -625,7 +625,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Issue 38.4: die Art des Geschäfts, an einer Position der Meldung gesetzt (11), steht nach Speichern und Laden wieder
+        // die Art des Geschäfts, an einer Position der Meldung gesetzt (11), steht nach Speichern und Laden wieder
         // dort und in der INSTAT/XML-Datei (A-Code 1, B-Code 1); die Bemerkung, mit der die Meldung angelegt wird, übersteht
         // ihr erstes Speichern.
         [Fact]
@@ -696,7 +696,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Issue 46 (Ansprechpartner.cs): ein Ansprechpartner mit leerem VDA-Werk und Abladestelle "12" hat geladen wieder das
+        // Ansprechpartner.cs: ein Ansprechpartner mit leerem VDA-Werk und Abladestelle "12" hat geladen wieder das
         // leere Werk und die Abladestelle "12" (der gespeicherte Code behält seine führenden Leerzeichen).
         [Fact]
         public void AnsprechpartnerBehaeltAbladestelleOhneWerk()
@@ -719,7 +719,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Issue 48 (Provisionsberechnung.cs): bei "eigener Provisionssatz je Bewertungsbereich" zahlt eine Margen-Provisionsgruppe
+        // Provisionsberechnung.cs: bei "eigener Provisionssatz je Bewertungsbereich" zahlt eine Margen-Provisionsgruppe
         // (10 % ohne Margenbereich) jede Direktzuweisung nach ihrer eigenen Marge: zwei Belege mit Marge 30 und je 100 Rohgewinn
         // geben 2 x 10; der zweite fällt nicht heraus, weil der erste schon dieselbe Marge abgerechnet hat.
         [Fact]
@@ -755,7 +755,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Issue 48 (Kundenbewertung.cs, Kundenbewertungsdatensatz.cs): eine Bestellposition mit zwei Folgepositionen, die zweite
+        // Kundenbewertung.cs, Kundenbewertungsdatensatz.cs: eine Bestellposition mit zwei Folgepositionen, die zweite
         // mit Retoure, zählt in der Werktreue nur als retourniert, nicht zugleich als werktreu; ein zweiter Lauf der Bewertung
         // zählt die Bestellungen neu und nicht auf die des ersten.
         [Fact]
@@ -801,7 +801,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Issue 48 (CSV_Exporter.cs): ein Anführungszeichen in einem Textfeld (Notiz eines Ansprechpartners) wird im CSV-Export
+        // CSV_Exporter.cs: ein Anführungszeichen in einem Textfeld (Notiz eines Ansprechpartners) wird im CSV-Export
         // verdoppelt, so bleibt die Notiz ein Feld.
         [Fact]
         public void CsvExportVerdoppeltAnfuehrungszeichen()
@@ -832,7 +832,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Issue 48 (MsSQLEinrichtung.cs, WaWiEinrichtung.cs): hat ein anderer die Einrichtung inzwischen gespeichert, lädt
+        // MsSQLEinrichtung.cs, WaWiEinrichtung.cs: hat ein anderer die Einrichtung inzwischen gespeichert, lädt
         // QueryEditmode sie neu und behält dabei die Sperre: sie steht im Editiermodus, speichert und gibt die Sperre wieder frei.
         [Fact]
         public void EinrichtungBehaeltSperreNachFremderAenderung()

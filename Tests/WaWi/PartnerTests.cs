@@ -8,14 +8,14 @@ using Xunit;
 
 namespace Tests.WaWi
 {
-    // Issue 11 (Partner, Logistik) hinter der Anmeldung, mit Klassen des WaWi-Knotens; der Mandant ist der von WaWiMandant.
+    // Partner und Logistik hinter der Anmeldung, mit Klassen des WaWi-Knotens; der Mandant ist der von WaWiMandant.
     public class PartnerTests : IClassFixture<WaWiMandant>
     {
         private readonly WaWiMandant m;
 
         public PartnerTests(WaWiMandant f) => m = f;
 
-        // Job 5: eine neue Sendung bekommt den Standard-Transportdienst der Logistikeinrichtung und eine Sendenummer,
+        // eine neue Sendung bekommt den Standard-Transportdienst der Logistikeinrichtung und eine Sendenummer,
         // wird gespeichert und über ihre ID mit Dienst und Bemerkung wieder geladen.
         [Fact]
         public void SendungMitStandardTransportdienstGespeichertUndGeladen()
@@ -63,7 +63,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Issue 11, Job 6 (VDA 4905): das Importprotokoll der Lieferabrufe speichert neue und geänderte Abrufpositionen mit
+        // VDA 4905: das Importprotokoll der Lieferabrufe speichert neue und geänderte Abrufpositionen mit
         // Menge und Einheit; gefiltert nach Kunde und Änderung kommt nur die geänderte zurück, mit der Mengendifferenz.
         [Fact]
         public void Vda4905ImportprotokollNachKundeUndAenderung()
@@ -95,7 +95,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Job 5 (Pakete): ein Paket einer Sendung bekommt Standard-Transportart und -Packer der Logistikeinrichtung und eine
+        // Pakete: ein Paket einer Sendung bekommt Standard-Transportart und -Packer der Logistikeinrichtung und eine
         // Nummer; mit Gewicht und Bemerkung gespeichert, wird es so wieder geladen.
         [Fact]
         public void PaketEinerSendungMitGewichtGespeichertUndGeladen()
@@ -130,7 +130,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Issue 46 (Geschäftspartner)
+        // Geschäftspartner
 
         // 46, GeschäftspartnerABCAnalyse (einfacher Umsatzvergleich, A ab 100, B ab 10): eine Schlussrechnung über 500 und eine
         // Gutschriftsrechnung über 450 im März 2026 ergeben 50 Umsatz, also B.

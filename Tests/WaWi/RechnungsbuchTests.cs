@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Tests.WaWi
 {
-    // Rechnungsbücher (Issue 11, Job 11) mit eigenem Mandanten der Buchhaltung; die Buchungshilfen sind die von BuchungTests
+    // Rechnungsbücher mit eigenem Mandanten der Buchhaltung; die Buchungshilfen sind die von BuchungTests
     public class RechnungsbuchTests : IClassFixture<ReWeMandant>, IDisposable
     {
         private readonly BuchungTests b;
@@ -31,7 +31,7 @@ namespace Tests.WaWi
         private object Hilfe(string Name, object[] Argumente) =>
             typeof(BuchungTests).GetMethod(Name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(b, Argumente);
 
-        // Job 11: die offene Rechnung (100 netto, 19 %) der Periode Januar 2026 wird über das Rechnungsbuch abgeschlossen und in
+        // die offene Rechnung (100 netto, 19 %) der Periode Januar 2026 wird über das Rechnungsbuch abgeschlossen und in
         // die FiBu gebucht: Erlöse 100, Umsatzsteuer 19, ein offener Posten über 119; danach gilt sie als abgeschlossen und verbucht
         [Fact]
         public void RechnungDerPeriodeWirdAbgeschlossenUndVerbucht()

@@ -16,7 +16,7 @@ using Xunit;
 
 namespace Tests.WaWi
 {
-    // Issue 28: Fehler der Warenwirtschaft hinter der Anmeldung
+    // Fehler der Warenwirtschaft hinter der Anmeldung
     public class WaWiFehlerTests : IClassFixture<WaWiMandant>
     {
         private readonly WaWiMandant m;
@@ -162,7 +162,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Issue 46 (Berichtsgenerator, Daten, Disposition)
+        // Berichtsgenerator, Daten, Disposition
 
         // 46, BenutzerReport: die Kopie eines Berichts behält "eindeutige Datensätze", "Datensätze einschränken" und
         // "Reportdefinition drucken" (eZugriffsflag 1 + 4 + 8 + 16 = 29).

@@ -16,20 +16,20 @@ using Xunit;
 namespace Tests.WaWi
 {
     // Der Mandant von Tests.Fenvito.MandantFixture; die Tests melden "admin" an wie das Programm (new User(LogonData))
-    // und rufen dahinter die Jobs auf.
+    // und rufen dahinter die Klassen des Programms auf.
     public sealed class WaWiMandant : Tests.Fenvito.MandantFixture
     {
         public void Sql(string sql) => Mysql($"USE `{Name}`;\n{sql}");
     }
 
-    // Jobs der Warenwirtschaft hinter der Anmeldung
+    // Abläufe der Warenwirtschaft hinter der Anmeldung
     public class WaWiTests : IClassFixture<WaWiMandant>
     {
         private readonly WaWiMandant m;
 
         public WaWiTests(WaWiMandant f) => m = f;
 
-        // Issue 9, Job 13: verbrauchsgesteuerte Disposition zählt nur Wareneingänge (BelegTyp 536870917) im Zeitraum,
+        // verbrauchsgesteuerte Disposition zählt nur Wareneingänge (BelegTyp 536870917) im Zeitraum,
         // ohne Alternativpositionen, und nur für Artikel mit Dispositionstyp 2.
         [Fact]
         public void VerbrauchsDispositionSummiertWareneingaengeImZeitraum()
@@ -52,7 +52,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Issue 11, Job 13: CSV-Export der Ansprechpartner (Vorlagen als DataSet-XML, Abfrage, CSV mit WAHR/FALSCH).
+        // CSV-Export der Ansprechpartner (Vorlagen als DataSet-XML, Abfrage, CSV mit WAHR/FALSCH).
         [Fact]
         public void CsvExportDerAnsprechpartner()
         {
@@ -85,7 +85,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Issue 11, Job 7: ein Transportdienst mit zwei Transportarten gespeichert und über den Matchcode wieder geladen.
+        // ein Transportdienst mit zwei Transportarten gespeichert und über den Matchcode wieder geladen.
         [Fact]
         public void TransportdienstMitTransportartenGespeichertUndGeladen()
         {
@@ -112,7 +112,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Issue 11, Job 7: eine Reise des Fahrtenbuchs wird mit Nummer, Name und Aufschlag gespeichert und über ihre ID
+        // eine Reise des Fahrtenbuchs wird mit Nummer, Name und Aufschlag gespeichert und über ihre ID
         // wieder geladen; ohne Namen nimmt sie keinen an.
         [Fact]
         public void ReiseGespeichertUndGeladen()
@@ -136,7 +136,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Issue 11, Job 2: eine Provisionsgruppe richtet sich nach ihrem ersten gespeicherten Eintrag (Marge -> NurMarge),
+        // eine Provisionsgruppe richtet sich nach ihrem ersten gespeicherten Eintrag (Marge -> NurMarge),
         // und neue Einträge der wieder geladenen Gruppe übernehmen diese Basis.
         [Fact]
         public void ProvisionsgruppeFolgtDerBasisIhresErstenEintrags()
@@ -166,7 +166,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Issue 11, Job 1: ein Verkaufsgebiet zieht seine Nummer, wird mit Bild gespeichert und über die Nummer wieder geladen.
+        // ein Verkaufsgebiet zieht seine Nummer, wird mit Bild gespeichert und über die Nummer wieder geladen.
         [Fact]
         public void VerkaufsgebietMitBildUeberNummerGeladen()
         {
@@ -191,7 +191,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Issue 11, Job 13: die Importsperre einer anderen Arbeitsstation gilt für jeden Pfad mit demselben Dateinamen,
+        // die Importsperre einer anderen Arbeitsstation gilt für jeden Pfad mit demselben Dateinamen,
         // bis deren Verbindung abgemeldet ist; dann räumt die nächste Prüfung sie weg.
         [Fact]
         public void ImportsperreEinerAnderenVerbindungBisZuDerenAbmeldung()
@@ -218,7 +218,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Issue 11, Job 1: die Partnersuche findet den Kunden über den Namen seines Ansprechpartners (nur Kunden, ohne Archiv).
+        // die Partnersuche findet den Kunden über den Namen seines Ansprechpartners (nur Kunden, ohne Archiv).
         [Fact]
         public void PartnersucheFindetKundenUeberAnsprechpartner()
         {
@@ -243,7 +243,7 @@ namespace Tests.WaWi
                 u.LogoutEx(true);
             }
         }
-        // Issue 46 (ArtikelOptionsWert2): ein nur über seine ID geladener Optionswert lässt sich löschen, solange seine
+        // ArtikelOptionsWert2: ein nur über seine ID geladener Optionswert lässt sich löschen, solange seine
         // Option noch einen weiteren Wert hat.
         [Fact]
         public void OptionswertNurUeberIdGeladenLaesstSichLoeschen()
@@ -264,7 +264,7 @@ namespace Tests.WaWi
                 u.LogoutEx(true);
             }
         }
-        // Issue 46 (RabattCollection): ein Lieferant des Katalogs ohne Staffel bekommt beim Übernehmen auf eine
+        // RabattCollection: ein Lieferant des Katalogs ohne Staffel bekommt beim Übernehmen auf eine
         // Materialposition seine Staffel, auch wenn der Artikel eine Staffel ohne Lieferanten (Verkauf) hat.
         [Fact]
         public void MaterialpositionErhaeltStaffelDesKatalogLieferanten()
@@ -283,7 +283,7 @@ namespace Tests.WaWi
                 u.LogoutEx(true);
             }
         }
-        // Issue 46 (Lieferantenkatalog): ein geladener Katalogartikel ohne Stammartikel schreibt beim Speichern in seine
+        // Lieferantenkatalog: ein geladener Katalogartikel ohne Stammartikel schreibt beim Speichern in seine
         // Rabatte keine Variante (NULL, nicht -1).
         [Fact]
         public void KatalogartikelOhneStammartikelSpeichertRabatteOhneVariante()
@@ -305,7 +305,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Issue 48 (St_ckliste.cs): ändert man an einer geladenen Stückliste die Menge einer Position mit 2,5 % Rabatt, bleibt der
+        // St_ckliste.cs: ändert man an einer geladenen Stückliste die Menge einer Position mit 2,5 % Rabatt, bleibt der
         // Rabatt 2,5 % (nicht auf ganze Prozent abgeschnitten) und wird so wieder gespeichert.
         [Fact]
         public void StuecklistenpositionBehaeltIhrenRabattBeimAendernDerMenge()
@@ -339,7 +339,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Issue 48 (FBToolkit.cs): eine Fahrt, die eine gespeicherte Fahrt desselben Fahrzeugs ganz umschließt, wird nicht
+        // FBToolkit.cs: eine Fahrt, die eine gespeicherte Fahrt desselben Fahrzeugs ganz umschließt, wird nicht
         // gespeichert; die gespeicherte Fahrt selbst lässt sich mit unveränderten Zeiten wieder speichern.
         [Fact]
         public void UmschliessendeFahrtWirdAbgewiesenDieEigeneFahrtNicht()
@@ -380,7 +380,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Issue 48 (IntraMeldPos.cs, IntraXML.cs): liegt der Lieferant einer schon übernommenen Belegzeile inzwischen in Österreich,
+        // IntraMeldPos.cs, IntraXML.cs: liegt der Lieferant einer schon übernommenen Belegzeile inzwischen in Österreich,
         // übernimmt das erneute Aktualisieren der Meldung das neue Land in die gespeicherte Position; die INSTAT/XML-Datei mit der
         // Warenbezeichnung "Schrauben & Muttern" ist wohlgeformt und nennt Bezeichnung und Land.
         [Fact]
