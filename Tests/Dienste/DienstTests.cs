@@ -80,7 +80,7 @@ namespace Tests.Dienste
             Assert.Contains("Testmandant", daten.Values);
         }
 
-        // Issue 18, Jobs 1 und 2: die Schleife des Dienstes (ServiceHost.Start im Testmodus) führt die Wartung einmal aus.
+        // die Schleife des Dienstes (ServiceHost.Start im Testmodus) führt die Wartung einmal aus.
         // Die Dienstanmeldung endet hier an der Lizenz; der Test meldet an und gibt dem Host Profil und Aufgabe, wie Login
         // sie für ein Wartungsprofil wählt. Alte Meldungen (außer Fehlern), abgelaufene Sitzungen und Planungsvarianten über
         // dem Limit werden gelöscht, die einmaligen Korrekturen vermerkt, das Lebenszeichen gestempelt; Stop meldet ab.
@@ -126,7 +126,7 @@ namespace Tests.Dienste
             }
         }
 
-        // Issue 18, Job 5: die Feinplanungsaufgabe des Dienstes (FlsServiceTask) lädt hinter der Anmeldung die Historie der
+        // die Feinplanungsaufgabe des Dienstes (FlsServiceTask) lädt hinter der Anmeldung die Historie der
         // Feinplanung neu: Werkbereiche, Zeitraum aus der PPS-Einrichtung (Tage zurück und voraus), Einsatzplanung der Maschinen.
         [Fact]
         public void Feinplanungsdienst_laedt_die_Historie_im_eingestellten_Zeitraum()
@@ -164,7 +164,7 @@ namespace Tests.Dienste
             }
         }
 
-        // Issue 18, Job 4: die Zeiterfassungsaufgabe des Dienstes (RalvenorServiceTask) holt hinter der Anmeldung die Buchungen
+        // die Zeiterfassungsaufgabe des Dienstes (RalvenorServiceTask) holt hinter der Anmeldung die Buchungen
         // je Person über den RalvenorClient vom Zeitserver (Ersatz auf einer lokalen Pipe) und macht aus Kommen und Gehen eine
         // Anwesenheit; die laufende Nummer der letzten Buchung bleibt an ihr, ein zweiter Lauf legt nichts doppelt an.
         [Fact]

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests.Dienste
 {
-    // Kardex-Anbindung: Einrichtung (Issue 11, Job 12) und Abgleichsdienst (Issue 18, Job 5), hinter der Anmeldung.
+    // Kardex-Anbindung: Einrichtung und Abgleichsdienst, hinter der Anmeldung.
     // Die Kardex-Datenbank ist der Stand-in aus stubs/Kardex: eine eigene Datenbank auf dem MariaDB-Server.
     public class KardexTests : IClassFixture<MandantFixture>
     {

@@ -32,7 +32,7 @@ namespace Tests.Dms
             Assert.Single(Daten.Basis.Dms.ecoDMS.EcoDmsDokument.DokumenteLaden($"WHERE dok.eTabellenname = {DmsOrdnerEnum.Standardbuchung.ID} AND dok.DatensatzID = 12"));
         }
 
-        // Issue 34.6: die Dokumente eines Belegs, wie die Buchung sie mit sich verknüpft (IEcoDmsDokument), kommen mit Name, Art und Status zu ihr
+        // die Dokumente eines Belegs, wie die Buchung sie mit sich verknüpft (IEcoDmsDokument), kommen mit Name, Art und Status zu ihr
         [Fact]
         public void DokumentDesBelegsWirdMitSeinenFeldernVerknuepft()
         {

@@ -363,7 +363,7 @@ namespace Tests.Fenster
             }
         }
 
-        // Issue 37.3: die Anmeldung beim Start (ZephirDialog, modal) lehnt OK ohne Benutzernamen in ihrer Schließen-Prüfung ab;
+        // die Anmeldung beim Start (ZephirDialog, modal) lehnt OK ohne Benutzernamen in ihrer Schließen-Prüfung ab;
         // unter Mono bleibt sie dann mit der Eingabe offen, das nächste OK mit Benutzernamen liefert OK, Abbrechen liefert Cancel
         [Fact]
         public void AbgelehntesOkLaesstDenDialogOffen()

@@ -39,7 +39,7 @@ namespace Tests.Fenvito
             }
         }
 
-        // Issue 34.5: nach dem Import in einen neuen Mandanten "Verknüpfungen zurücksetzen" (DatenbankManager.StarteSkript): das
+        // nach dem Import in einen neuen Mandanten "Verknüpfungen zurücksetzen" (DatenbankManager.StarteSkript): das
         // reset_mandantcopy.sql des Programmordners leert Ralvenor-Server, -Mandant und -Melder, den ecoDMS-Server und die ZEPHIR-Dienste
         [Fact]
         public void VerknuepfungenZuExternenKomponentenWerdenZurueckgesetzt()

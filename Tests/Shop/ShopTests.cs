@@ -137,7 +137,7 @@ namespace Tests.Shop
             Assert.Equal(ShopwareStateMachineState.ShopwareOrderStateMachine.In_Progress, Shopware6Data.Deserialize(gelesen.ShopwareJson).Order_State.State);
         }
 
-        // Issue 34.7: die Shop-ID eines Landes (SwGuid) kommt mit allen Bytes zurück, auch denen ab 0x80
+        // die Shop-ID eines Landes (SwGuid) kommt mit allen Bytes zurück, auch denen ab 0x80
         [Fact]
         public void LandWirdUeberSeineShopIdGefundenUndLiestSieZurueck()
         {
@@ -152,7 +152,7 @@ namespace Tests.Shop
             Assert.Equal(id, Stammdaten.Länder.Land.LandLaden(id).ShopwareId);
         }
 
-        // Issue 34.8: _action/sync (HttpHelper.Action_Sync) legt an, ändert und löscht im Shop
+        // _action/sync (HttpHelper.Action_Sync) legt an, ändert und löscht im Shop
         [Fact]
         public void SyncLegtAnAendertUndLoescht()
         {
@@ -244,7 +244,7 @@ namespace Tests.Shop
             Assert.Equal(ShopwareProduktSichtbarkeit.ShopwareSichtbarkeitsFlags.Visible, ShopwareProduktSichtbarkeit.Laden(sicht.Id).Sichtbarkeit);
         }
 
-        // Issue 17, Job 2: der Verbindungstest der Mandanteneinrichtung (MandantEinrichtungFormular.4,
+        // der Verbindungstest der Mandanteneinrichtung (MandantEinrichtungFormular.4,
         // buShopwareVerbindungstest_Click) in seinen Schritten; das Fenster öffnet nur mit Lizenz (LizenzTyp.Mandant).
         [Fact]
         public void VerbindungstestDerMandanteneinrichtungLiefertDieServerversion()

@@ -207,7 +207,7 @@ namespace Tests.Update
                 programm.ShowNeuerMandantDialog(Titel, MeVorlage, out MeNeu, out ZephirPasswort, ErlaubeDefinitionZumImport, NurLesen);
         }
 
-        // Issue 37.2: Kopie über den Dialog "Neuer Mandant": der Anwender nimmt "erst beim Import definieren" heraus, gibt die neue
+        // Kopie über den Dialog "Neuer Mandant": der Anwender nimmt "erst beim Import definieren" heraus, gibt die neue
         // Datenbank und das Kennwort ein, wählt die eine angebotene Schnittstelle und bestätigt; der Import legt den Mandanten an,
         // und die Anmeldung mit seinem Eintrag aus der Mandantenliste (wie MainHelper.Anmelden) gelingt
         [Fact]
