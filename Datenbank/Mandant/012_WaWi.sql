@@ -1,4 +1,4 @@
--- Mandantendatenbank, Teil 012_WaWi: Tabellen der Warenwirtschaft, soweit ihre Jobs sie lesen und schreiben.
+-- Mandantendatenbank, Teil 012_WaWi: Tabellen der Warenwirtschaft, soweit das Programm sie liest und schreibt.
 -- Spaltennamen aus Fenvito.Dal.Schema und dem SQL im Code, Typen nach den Namensvorsilben
 -- (a… Text, b… Flag, fp… Dezimal, date… Datum/Zeit, e… Enum, …ID Zahl).
 

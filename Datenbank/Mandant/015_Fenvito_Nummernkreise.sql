@@ -51,7 +51,7 @@ INSERT IGNORE INTO `laufendenummern` (`aBez`, `aBeschreibung`, `aWert`) VALUES
   ('Verbrauchsmeldung', 'Verbrauchsmeldung', '1'),
   ('Fremdleistung', 'Fremdleistung', '1');
 
--- Issue 33.4: die übrigen Belegtypen, in die eine Überführung einen Beleg anlegt (Komplettüberführung: Erzeuge_Beleg vor
+-- die übrigen Belegtypen, in die eine Überführung einen Beleg anlegt (Komplettüberführung: Erzeuge_Beleg vor
 -- der Prüfung des Quellbelegs): die Typen, die Belege.VorgängerBelegTypen als Zielbeleg kennt, die der Überführungsketten
 -- (BelegBase.überführungsArten) und die Stornierung einer Rechnung (RechnungStorno). Ohne Kreis brach der Konstruktor mit
 -- ArgumentNullException ab.
