@@ -1,5 +1,5 @@
 #!/usr/bin/env python3
-# Stand-in for the update server (PLAN.md section 5): a small working replacement that serves the
+# Stand-in for the update server: a small working replacement that serves the
 # update packages, manuals and index files from a folder on 127.0.0.1. A folder is answered with a
 # directory list in the form UpdHelper.SucheOrdner reads: one '<a href="name">name</a> yyyy-MM-dd HH:mm'
 # line per entry. The program finds it through the setting

@@ -1,6 +1,6 @@
 // Ersatz (Stand-in) für den Zeiterfassungs-Server und seine Terminals: eine lokale Named Pipe
 // "VALNEFEN\<Name>\Slot_Info" nennt den freien Slot, auf "VALNEFEN\<Name>\Slot01" laufen Begrüßung,
-// Schlüsseltausch (ECDH P-521, danach AES) und die Kommandos, die die Jobs brauchen: NOOP, UMND,
+// Schlüsseltausch (ECDH P-521, danach AES) und die Kommandos, die das Programm braucht: NOOP, UMND,
 // GREC (Zeitbuchungen), SREC (Buchung melden), GLEL/GGEL/GVEL (Ereignisliste Kommen, Gehen, Pause),
 // EXIT, LOFF. Buchungen kommen über Stempeln() oder SREC statt von Terminals.
 using System;
