@@ -11,11 +11,11 @@ using Xunit;
 namespace Tests.Fenster
 {
     // Fenster des Fenster-Rahmens (018) hinter der Anmeldung, je eines mit seiner Arbeit auf MariaDB
-    public class FensterJobTests : IClassFixture<XvfbAnzeige>, IClassFixture<MandantFixture>
+    public class FensterMitDatenbankTests : IClassFixture<XvfbAnzeige>, IClassFixture<MandantFixture>
     {
         private readonly MandantFixture m;
 
-        public FensterJobTests(XvfbAnzeige x, MandantFixture f) => m = f;
+        public FensterMitDatenbankTests(XvfbAnzeige x, MandantFixture f) => m = f;
 
         private static T Feld<T>(object f, string name) =>
             (T)f.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(f);
@@ -238,7 +238,7 @@ namespace Tests.Fenster
             Directory.CreateDirectory(ordner);
             foreach (var datei in Dateien)
                 File.WriteAllText(Path.Combine(ordner, datei), datei);
-            string wurzel = Path.GetDirectoryName(typeof(FensterJobTests).Assembly.Location);
+            string wurzel = Path.GetDirectoryName(typeof(FensterMitDatenbankTests).Assembly.Location);
             while (!Directory.Exists(Path.Combine(wurzel, "stubs", "UpdateServer"))) wurzel = Path.GetDirectoryName(wurzel);
             var l = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
             l.Start();

@@ -15,8 +15,8 @@ using Xunit;
 
 namespace Tests.WaWi
 {
-    // DMS-Dokumente eines Belegs, mit dem Mandanten und der Anmeldung der BelegJobTests und dem ecoDMS-Ersatz
-    public partial class BelegJobTests
+    // DMS-Dokumente eines Belegs, mit dem Mandanten und der Anmeldung der BelegAblaufTests und dem ecoDMS-Ersatz
+    public partial class BelegAblaufTests
     {
         // Ein vorhandenes DMS-Dokument, mit dem Beleg verknüpft, steht in der Dokumentliste des Belegs; das Löschen des Belegs
         // löscht es lokal und legt es auf dem Server in den Papierkorb.

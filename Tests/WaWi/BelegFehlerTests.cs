@@ -10,8 +10,8 @@ using Xunit;
 
 namespace Tests.WaWi
 {
-    // Fehler der Belege, mit dem Mandanten und der Anmeldung der BelegJobTests
-    public partial class BelegJobTests
+    // Fehler der Belege, mit dem Mandanten und der Anmeldung der BelegAblaufTests
+    public partial class BelegAblaufTests
     {
         // 28.1: die Rechnung aus einem Lieferschein trägt die berechnete Menge in die Kette (Lieferschein- und
         // Auftragsposition); derselbe Lieferschein ergibt danach keine zweite Rechnung.

@@ -11,17 +11,17 @@ using Xunit;
 
 namespace Tests.WaWi
 {
-    // weitere Abläufe der Belege (Lager, Kommissionierung, Konsignation, Versand); Mandant, Anmeldung und Stammdaten richtet BelegJobTests ein, Artikel 1 ist die Artikelvorlage des Schemas.
-    public class BelegJob2Tests : IClassFixture<ReWeMandant>, IDisposable
+    // weitere Abläufe der Belege (Lager, Kommissionierung, Konsignation, Versand); Mandant, Anmeldung und Stammdaten richtet BelegAblaufTests ein, Artikel 1 ist die Artikelvorlage des Schemas.
+    public class BelegLagerVersandTests : IClassFixture<ReWeMandant>, IDisposable
     {
         private readonly ReWeMandant m;
-        private readonly BelegJobTests einrichtung;
+        private readonly BelegAblaufTests einrichtung;
         private readonly int kunde, stschl;
 
-        public BelegJob2Tests(ReWeMandant f)
+        public BelegLagerVersandTests(ReWeMandant f)
         {
             m = f;
-            einrichtung = new BelegJobTests(f);
+            einrichtung = new BelegAblaufTests(f);
             kunde = Convert.ToInt32(m.Prüfung.getScalar("SELECT KundenID FROM kunden WHERE Nummer=10001"));
             stschl = Convert.ToInt32(m.Prüfung.getScalar("SELECT StSchlVerkaufID FROM fibuparameter"));
         }

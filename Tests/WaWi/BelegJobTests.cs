@@ -14,13 +14,13 @@ using Xunit;
 namespace Tests.WaWi
 {
     // Abläufe der Belege hinter der Anmeldung; der Mandant ist der eingerichtete von ReWeMandant (FiBu-Parameter, Euro).
-    public partial class BelegJobTests : IClassFixture<ReWeMandant>, IDisposable
+    public partial class BelegAblaufTests : IClassFixture<ReWeMandant>, IDisposable
     {
         private readonly ReWeMandant m;
         private readonly User u;
         private readonly int kunde, stschl;
 
-        public BelegJobTests(ReWeMandant f)
+        public BelegAblaufTests(ReWeMandant f)
         {
             m = f;
             Daten.Wawi.VerweisManager.Instanz ??= new Forms.Wawi.VerweisManager();

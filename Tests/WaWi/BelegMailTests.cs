@@ -12,8 +12,8 @@ using Xunit;
 
 namespace Tests.WaWi
 {
-    // Beleg per E-Mail, mit dem Mandanten und der Anmeldung der BelegJobTests
-    public partial class BelegJobTests
+    // Beleg per E-Mail, mit dem Mandanten und der Anmeldung der BelegAblaufTests
+    public partial class BelegAblaufTests
     {
         // Gemailt wird ein Beleg aus seiner Vorschau (Formularfenster aus 019), die ohne Lizenz verweigert; darunter baut der
         // Belegdruck den Mailkopf (Absender der Anwender, Empfänger die Adresse des Kunden, Betreff der Beleg), der mit dem

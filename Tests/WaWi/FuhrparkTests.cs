@@ -5,9 +5,9 @@ using Xunit;
 
 namespace Tests.WaWi
 {
-    // Fuhrpark, mit dem Mandanten und der Anmeldung der BelegJobTests (Mandantenwährung und FiBu-Vorgaben
+    // Fuhrpark, mit dem Mandanten und der Anmeldung der BelegAblaufTests (Mandantenwährung und FiBu-Vorgaben
     // liest das Fahrtenbuch)
-    public partial class BelegJobTests
+    public partial class BelegAblaufTests
     {
         // Ein Fahrzeug (Halter mit Anschrift, 12.000 km bei Anschaffung) wird gespeichert; eine Fahrt seines Fahrtenbuchs über
         // 85 km wird gespeichert und geladen, und der aktuelle km-Stand des Fahrzeugs ist ihr Ende.

@@ -5,9 +5,9 @@ using Xunit;
 
 namespace Tests.WaWi
 {
-    // Inventur, mit dem Mandanten und der Anmeldung der BelegJobTests (die Inventurvariante liest die
+    // Inventur, mit dem Mandanten und der Anmeldung der BelegAblaufTests (die Inventurvariante liest die
     // Mandantenwährung)
-    public partial class BelegJobTests
+    public partial class BelegAblaufTests
     {
         // Eine neue Inventur nimmt ein Lagereinzelobjekt (5 Stück auf dem Standardplatz) als Inventurvariante auf; die
         // Startzählliste übernimmt sie, und die Positionen der Zählliste laden sie mit Sollmenge und Lagerplatz.

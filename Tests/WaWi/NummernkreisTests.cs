@@ -7,8 +7,8 @@ using Xunit;
 
 namespace Tests.WaWi
 {
-    // mit dem Mandanten und der Anmeldung der BelegJobTests (Nummernkreise aus Datenbank/)
-    public partial class BelegJobTests
+    // mit dem Mandanten und der Anmeldung der BelegAblaufTests (Nummernkreise aus Datenbank/)
+    public partial class BelegAblaufTests
     {
         // Ein neues Angebot, ein Auftrag und eine Rechnung ziehen ihre Nummer je aus dem Nummernkreis unter dem Namen ihres
         // Belegtyps (BelegBase.GetNummernBez); das Speichern zählt nur diesen Kreis weiter, die beiden anderen bleiben stehen.

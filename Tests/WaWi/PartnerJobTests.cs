@@ -28,11 +28,11 @@ using Xunit;
 namespace Tests.WaWi
 {
     // Berichtsgenerator, GDPdU-Export und die übrigen Abläufe der Partner/Logistik hinter der Anmeldung.
-    public class PartnerJobTests : IClassFixture<WaWiMandant>
+    public class PartnerLogistikTests : IClassFixture<WaWiMandant>
     {
         private readonly WaWiMandant m;
 
-        public PartnerJobTests(WaWiMandant f)
+        public PartnerLogistikTests(WaWiMandant f)
         {
             m = f;
         }
@@ -677,7 +677,7 @@ namespace Tests.WaWi
             User u = m.Anmelden();
             try
             {
-                int mitAuftrag = BelegJobTests.Neukunde("Auftrag GmbH"), ohneBeleg = BelegJobTests.Neukunde("Ohne Beleg KG");
+                int mitAuftrag = BelegAblaufTests.Neukunde("Auftrag GmbH"), ohneBeleg = BelegAblaufTests.Neukunde("Ohne Beleg KG");
                 var auftrag = global::WaWi.Belege.Base.BelegController.BelegErzeugen(WindowsControlLibrary.Belege.BelegTyp.Auftrag, null);
                 auftrag.Geschäftspartner = Geschäftspartner.GeschäftspartnerLaden(mitAuftrag);
                 auftrag.Save();
