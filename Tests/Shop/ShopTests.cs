@@ -244,7 +244,7 @@ namespace Tests.Shop
             Assert.Equal(ShopwareProduktSichtbarkeit.ShopwareSichtbarkeitsFlags.Visible, ShopwareProduktSichtbarkeit.Laden(sicht.Id).Sichtbarkeit);
         }
 
-        // der Verbindungstest der Mandanteneinrichtung (MandantEinrichtungFormular.4,
+        // der Verbindungstest der Mandanteneinrichtung (MandantEinrichtungFormular.ShopwareVerbindungstest,
         // buShopwareVerbindungstest_Click) in seinen Schritten; das Fenster öffnet nur mit Lizenz (LizenzTyp.Mandant).
         [Fact]
         public void VerbindungstestDerMandanteneinrichtungLiefertDieServerversion()

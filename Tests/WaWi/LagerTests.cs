@@ -204,7 +204,7 @@ namespace Tests.WaWi
             }
         }
 
-        // Lagerkonsistenz.11: eine Variante mit Bestand auf zwei Plätzen, Lagereinzelobjekte und Lagervarianten
+        // Lagerkonsistenz.Bestandsanalyse: eine Variante mit Bestand auf zwei Plätzen, Lagereinzelobjekte und Lagervarianten
         // stimmen überein; der Vergleich meldet sie nicht.
         [Fact]
         public void LagervarianteUndLeoVergleichUeberMehrerePlaetze()

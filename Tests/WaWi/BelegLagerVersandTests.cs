@@ -201,7 +201,7 @@ namespace Tests.WaWi
             auftrag.LeaveEditmode();
         }
 
-        // FolgeArtikelPosition.3.cs und PositionsCollection.cs: eine Lieferscheinposition, deren Beleg
+        // FolgeArtikelPosition.Objekteigenschaften.cs und PositionsCollection.cs: eine Lieferscheinposition, deren Beleg
         // freigegeben wurde, lädt ihn beim Lesen neu (das warf eine NullReferenceException) und steht dann selbst in seinen
         // Artikelpositionen, auch unter ihrer ID (das ID-Verzeichnis hielt die geladene Kopie).
         [Fact]
