@@ -61,16 +61,16 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
       // numeric text.
       using (IDataReaderEx materialentnahmescheinReader = dbConn.getResultReaderEx("SELECT aMaterialentnahmescheinnummer FROM Materialentnahmeschein"))
       {
-        int num = 0;
+        int hoechsteNummer = 0;
         while (materialentnahmescheinReader.Read())
         {
-          int int32 = materialentnahmescheinReader.GetInt32(0);
-          if (int32 > num)
-            num = int32;
+          int nummer = materialentnahmescheinReader.GetInt32(0);
+          if (nummer > hoechsteNummer)
+            hoechsteNummer = nummer;
         }
         // Example: existing numbers 3, 9 and 5 give 9, so the new slip gets "10".
-        ++num;
-        aMaterialentnahmescheinnummer = num.ToString();
+        ++hoechsteNummer;
+        aMaterialentnahmescheinnummer = hoechsteNummer.ToString();
       }
       bearbeiter = User.Current;
     }
@@ -258,18 +258,18 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
         {
           if (!entnahmeEinlagerungZuo.WurdeDurchgeführt && entnahmeEinlagerungZuo.EntnahmeVorschlagID > 0)
           {
-            bool flag = false;
+            bool kardexGleichtAb = false;
             // When the storage-system link syncs this storage place by itself and stock is not
             // booked here, the position is left alone so it is not booked twice.
             if (MsSQLEinrichtung.KardexMöglich)
             {
               MsSQLEinrichtung msSqlEinrichtung = new MsSQLEinrichtung(User.Current);
-              flag = msSqlEinrichtung.Vollständig;
-              flag = flag && msSqlEinrichtung.AutomatischerAbgleich;
-              flag = flag && msSqlEinrichtung.Lagerplatz == entnahmeEinlagerungZuo.Lagerplatz;
-              flag = flag && !MsSQLEinrichtung.LagerBuchen;
+              kardexGleichtAb = msSqlEinrichtung.Vollständig;
+              kardexGleichtAb = kardexGleichtAb && msSqlEinrichtung.AutomatischerAbgleich;
+              kardexGleichtAb = kardexGleichtAb && msSqlEinrichtung.Lagerplatz == entnahmeEinlagerungZuo.Lagerplatz;
+              kardexGleichtAb = kardexGleichtAb && !MsSQLEinrichtung.LagerBuchen;
             }
-            if (!flag)
+            if (!kardexGleichtAb)
             {
               Entnahmevorschlag entnahmevorschlag = new Entnahmevorschlag(entnahmeEinlagerungZuo.EntnahmeVorschlagID);
               // Positions with a zero quantity are skipped completely.
@@ -309,7 +309,7 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
                       decimal wert1 = 0.0M;
                       WertEinheit wertEinheit1 = new WertEinheit(Decimal.Zero, basisArtikel.PPSEinheit);
                       entnahmeEinlagerungZuo.Menge.ConvertTo(basisArtikel.PPSEinheit);
-                      bool flag2 = false;
+                      bool einzelobjektGewaehlt = false;
                       ZephirDate zephirDate = (ZephirDate)null;
                       // Adds up the quantity of the selected stock items and finds the earliest
                       // best-before date among them. Stock items already bound to an order
@@ -332,12 +332,12 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
                           // lagerEinzelobjekt1 keeps a stock item only when exactly one was
                           // selected; a second one clears it, so the messages show the position
                           // data instead.
-                          if (flag2)
+                          if (einzelobjektGewaehlt)
                             lagerEinzelobjekt1 = (LagerEinzelobjekt) null;
                           else
                           {
                             lagerEinzelobjekt1 = lagerEinzelobjekt2;
-                            flag2 = true;
+                            einzelobjektGewaehlt = true;
                           }
                           if (lagerEinzelobjekt2.FertigungsauftragpositionID != 0)
                             lagerEinzelobjekt2.Menge = Decimal.Zero;
@@ -357,20 +357,20 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
                       // For automatic withdrawal during production data capture with a known
                       // storage strategy, availability is checked across all places (null) instead
                       // of only the position's place.
-                      decimal num = Lagerplanung.VerfügbarerLagerbestandAnDatum(entnahmevorschlag.VarID, AutoEntnahmeBeiBDE && PPSEinrichtung.GetEinrichtung().Lagerhaltungsstrategie != Lagerhaltungsstrategien.Unbekannt ? (LagerPlatz)null : entnahmeEinlagerungZuo.Lagerplatz, dbConn.GetDateTime(), 100, true, (IList<Lagerplanung>)lagerplanungList, kundenIds);
-                      if (num < Decimal.Zero)
-                        num = 0.0M;
+                      decimal verfuegbar = Lagerplanung.VerfügbarerLagerbestandAnDatum(entnahmevorschlag.VarID, AutoEntnahmeBeiBDE && PPSEinrichtung.GetEinrichtung().Lagerhaltungsstrategie != Lagerhaltungsstrategien.Unbekannt ? (LagerPlatz)null : entnahmeEinlagerungZuo.Lagerplatz, dbConn.GetDateTime(), 100, true, (IList<Lagerplanung>)lagerplanungList, kundenIds);
+                      if (verfuegbar < Decimal.Zero)
+                        verfuegbar = 0.0M;
                       Variante variante = Variante.Load(entnahmevorschlag.VarID);
                       if (variante.ID > 1 && variante.ID == entnahmeEinlagerungZuo.Auftragsposition.WaWiArtikel.ID)
                         entnahmeEinlagerungZuo.Auftragsposition.WaWiArtikel = variante;
-                      WertEinheit wertEinheit2 = new WertEinheit(variante.BasisArtikel.VkEinheitZuPpsEinheit(num), variante.BasisArtikel.PPSEinheit);
+                      WertEinheit wertEinheit2 = new WertEinheit(variante.BasisArtikel.VkEinheitZuPpsEinheit(verfuegbar), variante.BasisArtikel.PPSEinheit);
                       if (wertEinheit2.Wert < Decimal.Zero)
                         wertEinheit2.Wert = Decimal.Zero;
                       // The limit is the smaller of the selected item quantity and the available
-                      // stock. flag3 is true when the selected items set the limit, meaning an
+                      // stock. auswahlBegrenzt is true when the selected items set the limit, meaning an
                       // item quantity has changed.
-                      bool flag3 = wertEinheit1 < wertEinheit2;
-                      WertEinheit wertEinheit3 = flag3 ? wertEinheit1 : wertEinheit2;
+                      bool auswahlBegrenzt = wertEinheit1 < wertEinheit2;
+                      WertEinheit wertEinheit3 = auswahlBegrenzt ? wertEinheit1 : wertEinheit2;
                       if (entnahmeEinlagerungZuo.Menge > wertEinheit3)
                       {
                         Form progressbar = (Form) null;
@@ -386,7 +386,7 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
                           {
                             if (entnahmeEinlagerungZuo.Lagerplatz != (LagerPlatz) null && entnahmeEinlagerungZuo.Lagerplatz.Lager.Lagersperre)
                               VerweisManager.SendMessage_OBSOLETE(Sprachtools.Translate("Die Entnahme von {0} ist nicht möglich, weil das Lager {1} gesperrt ist.", (object)matBgPos.Bezeichnung, (object)entnahmeEinlagerungZuo.LagerPlatzBezeichnungKomplett), Sprachtools.S_Achtung, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
-                            else if (flag3)
+                            else if (auswahlBegrenzt)
                             {
                               StringBuilder stringBuilder = new StringBuilder();
                               stringBuilder.AppendLine(Sprachtools.Translate("Eine Lagerobjektmenge für {0} hat sich geändert und es würde mit dieser Entnahme eine negative Menge entstehen.", (object)matBgPos.Bezeichnung));
@@ -410,7 +410,7 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
                           }
                           progressbar = VerweisManager.Instanz.SuspendProgressbar_OBSOLETE();
                           StringBuilder stringBuilder1 = new StringBuilder();
-                          if (flag3)
+                          if (auswahlBegrenzt)
                           {
                             stringBuilder1.AppendLine(Sprachtools.Translate("Eine Lagerobjektmenge für {0} hat sich geändert und es würde mit dieser Entnahme eine negative Menge entstehen.", (object)matBgPos.Bezeichnung));
                             stringBuilder1.AppendLine(Sprachtools.Translate("Objektdaten:", new object[0]));
@@ -443,7 +443,7 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
                         {
                           progressbar = VerweisManager.Instanz.SuspendProgressbar_OBSOLETE();
                           StringBuilder stringBuilder = new StringBuilder();
-                          if (flag3)
+                          if (auswahlBegrenzt)
                           {
                             stringBuilder.AppendLine(Sprachtools.Translate("Eine Lagerobjektmenge für {0} hat sich geändert und es würde mit dieser Entnahme eine negative Menge entstehen.", (object)matBgPos.Bezeichnung));
                             stringBuilder.AppendLine(Sprachtools.Translate("Objektdaten:", new object[0]));
@@ -1090,29 +1090,29 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
       WertEinheit wertEinheit = new WertEinheit(ZUO.Auftragsposition.SollGesamtmenge - ZUO.Auftragsposition.IstMenge);
       if (wertEinheit.AktEinheit != Artikel.BasisArtikel.PPSEinheit && Artikel.VariantenID != 1)
         wertEinheit.ConvertTo(Artikel.BasisArtikel.PPSEinheit);
-      decimal num1 = Artikel.BasisArtikel.FaktorLagerZuPPS == Decimal.Zero ? wertEinheit.Wert : wertEinheit.Wert / Artikel.BasisArtikel.FaktorLagerZuPPS;
+      decimal restMenge = Artikel.BasisArtikel.FaktorLagerZuPPS == Decimal.Zero ? wertEinheit.Wert : wertEinheit.Wert / Artikel.BasisArtikel.FaktorLagerZuPPS;
       decimal ReservierteMengeVKEinheit;
       List<Lagerplanung> reservierungen = this.GetReservierungen(Artikel.ID, ZUO.Auftragsposition.ID, out ReservierteMengeVKEinheit);
       // Example: 5 remaining against reservations of 3 and 4 keeps the 3 and trims the 4 to 2.
       // With nothing remaining, all reservations are deleted.
-      if (num1 < ReservierteMengeVKEinheit)
+      if (restMenge < ReservierteMengeVKEinheit)
       {
-        if (num1 > Decimal.Zero)
+        if (restMenge > Decimal.Zero)
         {
           foreach (Lagerplanung lagerplanung in reservierungen)
           {
-            if (num1 <= Decimal.Zero)
+            if (restMenge <= Decimal.Zero)
               return;
-            if (lagerplanung.Menge <= num1)
+            if (lagerplanung.Menge <= restMenge)
             {
-              num1 -= lagerplanung.Menge;
+              restMenge -= lagerplanung.Menge;
               lagerplanung.Delete(lagerplanung.LagerplanungsTyp);
             }
             else
             {
-              lagerplanung.Menge = num1;
+              lagerplanung.Menge = restMenge;
               lagerplanung.Save();
-              num1 = Decimal.Zero;
+              restMenge = Decimal.Zero;
               return;
             }
           }
@@ -1145,27 +1145,27 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
       WertEinheit wertEinheit = new WertEinheit(ZUO.Auftragsposition.SollGesamtmenge - ZUO.Auftragsposition.IstMenge);
       if (wertEinheit.AktEinheit != basisArtikel.PPSEinheit)
         wertEinheit.ConvertTo(basisArtikel.PPSEinheit);
-      decimal num1 = basisArtikel.FaktorLagerZuPPS == Decimal.Zero ? wertEinheit.Wert : wertEinheit.Wert / basisArtikel.FaktorLagerZuPPS;
+      decimal restMenge = basisArtikel.FaktorLagerZuPPS == Decimal.Zero ? wertEinheit.Wert : wertEinheit.Wert / basisArtikel.FaktorLagerZuPPS;
       decimal ReservierteMengeVKEinheit;
       List<Lagerplanung> reservierungen = this.GetReservierungen(Artikel.ID, ZUO.Auftragsposition.ID, out ReservierteMengeVKEinheit);
-      decimal num2 = num1 - ReservierteMengeVKEinheit;
-      if (num2 > Decimal.Zero)
+      decimal fehlMenge = restMenge - ReservierteMengeVKEinheit;
+      if (fehlMenge > Decimal.Zero)
       {
         foreach (Lagerplanung lagerplanung in reservierungen)
         {
           if (lagerplanung.LagerPlatz.ID == ZUO.LagerplatzID)
           {
-            lagerplanung.Menge += num2;
+            lagerplanung.Menge += fehlMenge;
             lagerplanung.Save();
-            num2 = Decimal.Zero;
+            fehlMenge = Decimal.Zero;
             break;
           }
         }
-        if (num2 > Decimal.Zero && ZUO.Auftragsposition.Auftrag.Status != FertigungsauftragStatus.Abgeschlossen)
+        if (fehlMenge > Decimal.Zero && ZUO.Auftragsposition.Auftrag.Status != FertigungsauftragStatus.Abgeschlossen)
         {
           Lagerplanung lagerplanung = new Lagerplanung(LagerplanungsTyp.Reserviert);
           lagerplanung.Artikel = Artikel;
-          lagerplanung.Menge = num2;
+          lagerplanung.Menge = fehlMenge;
           lagerplanung.LagerPlatz = ZUO.Lagerplatz;
           lagerplanung.FertigungsauftragID = ZUO.AuftragID;
           lagerplanung.Priorität = 100;
@@ -1326,11 +1326,11 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
         while (readerEx.Read())
           arrayList.Add((object) readerEx.GetInt32("positionid"));
       }
-      foreach (int num1 in arrayList)
+      foreach (int positionID in arrayList)
       {
-        string sql = " SELECT lp.fpmenge, lp.lagerplanungid, fap.fpSollmenge, fap.fpSollmengeWE, fap.fpIstmenge, fap.fpIstmengeWE, IF (ba.fpfaktorvkzupps = 0, 1, ba.fpfaktorvkzupps) AS fpfaktorvkzupps, ba.ppseinheitid  FROM fertigungsauftragsposition fap  JOIN fertigungsauftrag f ON fap.auftragid = f.auftragid AND fap.positionid = " + (object) num1 + " JOIN lagerplanung lp ON f.auftragid = lp.fertigungsauftragid AND f.estatus = 3 AND lp.eplanungstyp = 3 AND lp.variantenid = fap.komponentenid  JOIN entnahmevorschlag ev ON ev.fapid = fap.positionid AND ev.reservid = lp.lagerplanungid  JOIN varianten v ON v.variantenid = lp.variantenid  JOIN basisartikel ba ON ba.basisartikelid = v.basisartikelid  ORDER BY lagerplanungid DESC";
-        decimal num2 = 0.0M;
-        decimal d = 0.0M;
+        string sql = " SELECT lp.fpmenge, lp.lagerplanungid, fap.fpSollmenge, fap.fpSollmengeWE, fap.fpIstmenge, fap.fpIstmengeWE, IF (ba.fpfaktorvkzupps = 0, 1, ba.fpfaktorvkzupps) AS fpfaktorvkzupps, ba.ppseinheitid  FROM fertigungsauftragsposition fap  JOIN fertigungsauftrag f ON fap.auftragid = f.auftragid AND fap.positionid = " + (object) positionID + " JOIN lagerplanung lp ON f.auftragid = lp.fertigungsauftragid AND f.estatus = 3 AND lp.eplanungstyp = 3 AND lp.variantenid = fap.komponentenid  JOIN entnahmevorschlag ev ON ev.fapid = fap.positionid AND ev.reservid = lp.lagerplanungid  JOIN varianten v ON v.variantenid = lp.variantenid  JOIN basisartikel ba ON ba.basisartikelid = v.basisartikelid  ORDER BY lagerplanungid DESC";
+        decimal reservierteMenge = 0.0M;
+        decimal restMenge = 0.0M;
         List<Lagerplanung> lagerplanungList = new List<Lagerplanung>();
         using (IDataReaderEx readerEx = DbConnection.Current.getResultReaderEx(sql))
         {
@@ -1347,11 +1347,11 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
                 WertEinheit wertEinheit = new WertEinheit(WE.GetWertEinheit((IDataReaderEx) readerEx, "fpSollMenge") - WE.GetWertEinheit((IDataReaderEx) readerEx, "fpIstMenge"));
                 if (wertEinheit.AktEinheit != einheitById)
                   wertEinheit.ConvertTo(einheitById);
-                d = readerEx.GetDecimal("fpfaktorvkzupps") == Decimal.Zero ? wertEinheit.Wert : wertEinheit.Wert / readerEx.GetDecimal("fpfaktorvkzupps");
+                restMenge = readerEx.GetDecimal("fpfaktorvkzupps") == Decimal.Zero ? wertEinheit.Wert : wertEinheit.Wert / readerEx.GetDecimal("fpfaktorvkzupps");
                 flag = false;
               }
               lagerplanungList.Add(new Lagerplanung(readerEx.GetInt32("lagerplanungid"), true));
-              num2 += readerEx.GetDecimal("fpMenge");
+              reservierteMenge += readerEx.GetDecimal("fpMenge");
             }
             catch (Exception)
             {
@@ -1360,34 +1360,34 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
         }
         // Same trimming as in ReservierungenAngleichenBeiBDE, newest reservation first. With
         // nothing remaining, all reservations are deleted in one statement.
-        if (d < num2)
+        if (restMenge < reservierteMenge)
         {
-          if (d > Decimal.Zero)
+          if (restMenge > Decimal.Zero)
           {
             foreach (Lagerplanung lagerplanung in lagerplanungList)
             {
-              if (d <= Decimal.Zero)
+              if (restMenge <= Decimal.Zero)
                 break;
-              if (lagerplanung.Menge <= d)
+              if (lagerplanung.Menge <= restMenge)
               {
-                d -= lagerplanung.Menge;
+                restMenge -= lagerplanung.Menge;
                 lagerplanung.Delete(lagerplanung.LagerplanungsTyp);
               }
               else
               {
-                lagerplanung.Menge = d;
+                lagerplanung.Menge = restMenge;
                 lagerplanung.Save();
-                d = Decimal.Zero;
+                restMenge = Decimal.Zero;
                 break;
               }
             }
           }
           else if (lagerplanungList.Count > 0)
           {
-            string str1 = "DELETE FROM lagerplanung WHERE LagerplanungID IN (" + lagerplanungList[0].ID.ToString();
+            string deleteSql = "DELETE FROM lagerplanung WHERE LagerplanungID IN (" + lagerplanungList[0].ID.ToString();
             for (int index = 1; index < lagerplanungList.Count; ++index)
-              str1 = str1 + "," + lagerplanungList[index].ID.ToString();
-            DbConnection.Current.nonquery(str1 + ")");
+              deleteSql = deleteSql + "," + lagerplanungList[index].ID.ToString();
+            DbConnection.Current.nonquery(deleteSql + ")");
           }
         }
       }
