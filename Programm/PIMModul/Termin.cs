@@ -460,10 +460,10 @@ namespace PIMModul
 		/// </summary>
 		public bool TerminNochNichtBestätigt()
 		{
-			object obj = DatabaseLibrary.DbConnection.Current.getScalar("SELECT COUNT(*) FROM termineversendung WHERE TerminID=" + ID);
-			if (obj != null)
+			object anzahl = DatabaseLibrary.DbConnection.Current.getScalar("SELECT COUNT(*) FROM termineversendung WHERE TerminID=" + ID);
+			if (anzahl != null)
 			{
-				return Convert.ToInt32(obj) > 0;
+				return Convert.ToInt32(anzahl) > 0;
 			}
 			return false;
 		}
@@ -506,8 +506,8 @@ namespace PIMModul
 		/// </summary>
 		public bool TerminVerpasst()
 		{
-			DateTime dateTime = DatabaseLibrary.DbConnection.Current.GetDateTime();
-			if (Erledigt || (!(dateTime > TerminBeginn) || OhneUhrzeit) && (!(dateTime.Date > Datum) || !OhneUhrzeit))
+			DateTime jetzt = DatabaseLibrary.DbConnection.Current.GetDateTime();
+			if (Erledigt || (!(jetzt > TerminBeginn) || OhneUhrzeit) && (!(jetzt.Date > Datum) || !OhneUhrzeit))
 			{
 				return false;
 			}
@@ -518,23 +518,23 @@ namespace PIMModul
 		{
 			// Only customer/prospect and supplier/manufacturer participants count as business
 			// partners. A null Von or Bis leaves that side of the range open.
-			string text = "SELECT terminID FROM termine WHERE (eTeilnehmerTyp = " + TeilnehmerTyp.KundeInteressent.ID + " OR eTeilnehmerTyp = " + TeilnehmerTyp.LieferantHersteller.ID + ") AND TeilnehmerID=" + GeschäftspartnerID;
+			string sql = "SELECT terminID FROM termine WHERE (eTeilnehmerTyp = " + TeilnehmerTyp.KundeInteressent.ID + " OR eTeilnehmerTyp = " + TeilnehmerTyp.LieferantHersteller.ID + ") AND TeilnehmerID=" + GeschäftspartnerID;
 			if (Von != null)
 			{
-				text = text + " AND dateDatum>=" + DbTools.ValueToDBValue(Von.Datum);
+				sql = sql + " AND dateDatum>=" + DbTools.ValueToDBValue(Von.Datum);
 			}
 			if (Bis != null)
 			{
-				text = text + " AND dateDatum<=" + DbTools.ValueToDBValue(Bis.Datum);
+				sql = sql + " AND dateDatum<=" + DbTools.ValueToDBValue(Bis.Datum);
 			}
-			text += " ORDER BY dateDatum, bOhneUhrzeit DESC, dateuhrzeit, ePrioritaet";
-			List<int> list = DatabaseLibrary.DbConnection.Current.getSingleColumn_Int32(text);
-			List<Termin> list2 = new List<Termin>();
-			foreach (int item in list)
+			sql += " ORDER BY dateDatum, bOhneUhrzeit DESC, dateuhrzeit, ePrioritaet";
+			List<int> terminIDs = DatabaseLibrary.DbConnection.Current.getSingleColumn_Int32(sql);
+			List<Termin> termine = new List<Termin>();
+			foreach (int terminID in terminIDs)
 			{
-				list2.Add(new Termin(item));
+				termine.Add(new Termin(terminID));
 			}
-			return list2.ToArray();
+			return termine.ToArray();
 		}
 
 		public static void TerminErstellen(string Betreff, DateTime Datum, string Beschreibung, int ErinnerungID)
@@ -555,17 +555,17 @@ namespace PIMModul
 		public static List<ITermin> AufgabenTermine(List<int> AufgabenIDs, DateTime? Von, DateTime? Bis)
 		{
 			// An empty list gives "IN()", which the SQL will reject.
-			string text = "SELECT terminID FROM termine WHERE AufgabenID IN(" + string.Join(",", AufgabenIDs) + ")";
+			string sql = "SELECT terminID FROM termine WHERE AufgabenID IN(" + string.Join(",", AufgabenIDs) + ")";
 			if (Von.HasValue)
 			{
-				text = text + " AND dateDatum>=" + DbTools.ValueToDBValue(Von);
+				sql = sql + " AND dateDatum>=" + DbTools.ValueToDBValue(Von);
 			}
 			if (Bis.HasValue)
 			{
-				text = text + " AND dateDatum<=" + DbTools.ValueToDBValue(Bis);
+				sql = sql + " AND dateDatum<=" + DbTools.ValueToDBValue(Bis);
 			}
-			text += " ORDER BY dateDatum, bOhneUhrzeit DESC, dateuhrzeit, ePrioritaet";
-			return DatabaseLibrary.DbConnection.Current.getSingleColumn_Int32(text).Select((int s) => new Termin(s) as ITermin).ToList();
+			sql += " ORDER BY dateDatum, bOhneUhrzeit DESC, dateuhrzeit, ePrioritaet";
+			return DatabaseLibrary.DbConnection.Current.getSingleColumn_Int32(sql).Select((int s) => new Termin(s) as ITermin).ToList();
 		}
 
 		/// <summary>
@@ -589,8 +589,8 @@ namespace PIMModul
 				current.GetDateTime();
 				// The date and time are compared with database-side expressions, so the server
 				// clock decides what is due, not the client clock.
-				string text = " SELECT * FROM termine WHERE bDeleted=0 AND UserID=" + User.Current.UserID + " AND bErledigt=0 AND (    (bErinnerung=0 AND dateDatum<" + expressionString + ") OR (bErinnerung=0 AND dateDatum=" + expressionString + " AND bOhneUhrzeit=0 AND dateUhrzeit<" + expressionString2 + ") OR (bErinnerung=0 AND dateDatum=" + expressionString + " AND bOhneUhrzeit=1) OR (bErinnerung=1 AND dateErinnerungDatum<" + expressionString + ") OR (bErinnerung=1 AND dateErinnerungDatum=" + expressionString + " AND dateErinnerungUhrzeit<" + expressionString2 + ")) ORDER BY dateErinnerungDatum, dateErinnerungUhrzeit";
-				using (IDataReaderEx iDataReaderEx = Measure.WithOmit(() => current.getResultReaderEx(text)))
+				string sql = " SELECT * FROM termine WHERE bDeleted=0 AND UserID=" + User.Current.UserID + " AND bErledigt=0 AND (    (bErinnerung=0 AND dateDatum<" + expressionString + ") OR (bErinnerung=0 AND dateDatum=" + expressionString + " AND bOhneUhrzeit=0 AND dateUhrzeit<" + expressionString2 + ") OR (bErinnerung=0 AND dateDatum=" + expressionString + " AND bOhneUhrzeit=1) OR (bErinnerung=1 AND dateErinnerungDatum<" + expressionString + ") OR (bErinnerung=1 AND dateErinnerungDatum=" + expressionString + " AND dateErinnerungUhrzeit<" + expressionString2 + ")) ORDER BY dateErinnerungDatum, dateErinnerungUhrzeit";
+				using (IDataReaderEx iDataReaderEx = Measure.WithOmit(() => current.getResultReaderEx(sql)))
 				{
 					while (iDataReaderEx.Read())
 					{
