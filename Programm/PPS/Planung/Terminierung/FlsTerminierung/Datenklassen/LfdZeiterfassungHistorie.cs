@@ -68,12 +68,12 @@ public class LfdZeiterfassungHistorie : IDatabaseRow
         {
             return 0u;
         }
-        DateTime dateTime = ((Läuft || utcBis <= EndeZeit) ? utcBis : EndeZeit);
-        if (dateTime <= StartZeit)
+        DateTime ende = ((Läuft || utcBis <= EndeZeit) ? utcBis : EndeZeit);
+        if (ende <= StartZeit)
         {
             return 0u;
         }
-        return (uint)(dateTime - StartZeit).TotalSeconds;
+        return (uint)(ende - StartZeit).TotalSeconds;
     }
 
     /// <summary>
@@ -82,13 +82,13 @@ public class LfdZeiterfassungHistorie : IDatabaseRow
     /// </summary>
     public uint SekundenVonBis(DateTime utcVon, DateTime utcBis, bool laufendeBegrenzen)
     {
-        DateTime dateTime = (((Läuft && !laufendeBegrenzen) || utcBis <= EndeZeit) ? utcBis : EndeZeit);
-        DateTime dateTime2 = ((!(utcVon >= StartZeit)) ? StartZeit : utcVon);
-        if (dateTime <= dateTime2)
+        DateTime ende = (((Läuft && !laufendeBegrenzen) || utcBis <= EndeZeit) ? utcBis : EndeZeit);
+        DateTime start = ((!(utcVon >= StartZeit)) ? StartZeit : utcVon);
+        if (ende <= start)
         {
             return 0u;
         }
-        return (uint)(dateTime - dateTime2).TotalSeconds;
+        return (uint)(ende - start).TotalSeconds;
     }
 
     private static List<LfdZeiterfassungHistorie> Load(string query, bool setRessourcenHeaderIDs)
@@ -98,7 +98,7 @@ public class LfdZeiterfassungHistorie : IDatabaseRow
         {
             // The database time is read once per load, so every running entry in this result gets
             // the same provisional EndeZeit.
-            DateTime dateTime = DbConnection.Current.GetDateTime().ToUniversalTime();
+            DateTime jetzt = DbConnection.Current.GetDateTime().ToUniversalTime();
             while (((IDataReader)dataReaderEx).Read())
             {
                 LfdZeiterfassungHistorie lfdZeiterfassungHistorie = new LfdZeiterfassungHistorie();
@@ -113,7 +113,7 @@ public class LfdZeiterfassungHistorie : IDatabaseRow
                 if (((IDataRecordEx)dataReaderEx).IsDBNull("dtEnde"))
                 {
                     lfdZeiterfassungHistorie.Läuft = true;
-                    lfdZeiterfassungHistorie.EndeZeit = dateTime;
+                    lfdZeiterfassungHistorie.EndeZeit = jetzt;
                 }
                 else
                 {
@@ -181,9 +181,9 @@ public class LfdZeiterfassungHistorie : IDatabaseRow
         {
             return null;
         }
-        DateTime dateTime = monatLokal.AddMonths(1);
+        DateTime folgemonat = monatLokal.AddMonths(1);
         DateTime startZeit = new DateTime(monatLokal.Year, monatLokal.Month, 1);
-        DateTime endeZeit = new DateTime(dateTime.Year, dateTime.Month, 1);
+        DateTime endeZeit = new DateTime(folgemonat.Year, folgemonat.Month, 1);
         List<LfdZeiterfassungHistorie> list = Load(" SELECT z.*, fap.AuftragID  FROM laufendezeiterfassung z " + ((ressource.FapTyp == FapTyp.Maschine) ? ("JOIN maschine m ON m.maschinenid = z.MaschineID AND m.maschinenid=" + ressource.ID) : ("JOIN arbeitskraft ak on ak.ARBEITSKRAFTID=z.ArbeitskraftID AND z.ArbeitskraftID=" + ressource.ID)) + " JOIN fertigungsauftragsposition fap on fap.PositionID = z.FapAgID WHERE z.dtStart < " + DbTools.DateToDBValue((object)endeZeit) + " AND (z.dtEnde > " + DbTools.DateToDBValue((object)startZeit) + " OR (z.dtEnde IS NULL AND " + DbTools.DateToDBValue((object)startZeit) + " <= " + DbTools.DateToDBValue((object)DbConnection.Current.GetDateTime()) + "))", false);
         // Entries are clipped to the month and marked as not running, so the durations count only
         // time inside the month; a running entry then ends at the database time taken during the
