@@ -60,14 +60,14 @@ namespace AnlagenBuchhaltung.Berichte
 				{
 					Anlagengut anlagengut = new Anlagengut(dataReaderEx.GetInt32("anlagegutID"));
 					AbschreibungsplanListe abschreibungsplanListe = new AbschreibungsplanListe(anlagengut, bis.Month == 0 ? PeriodenTyp.Jährlich : PeriodenTyp.Monatlich);
-					decimal num = 0m;
-					decimal num2 = 0m;
-					decimal num3 = 0m;
-					decimal num4 = 0m;
-					decimal num5 = 0m;
-					decimal num6 = 0m;
-					decimal num7 = 0m;
-					decimal num8 = 0m;
+					decimal abgänge = 0m;
+					decimal zuschreibungen = 0m;
+					decimal abschreibungen = 0m;
+					decimal restbuchwert = 0m;
+					decimal zugänge = 0m;
+					decimal abschreibungenPeriode = 0m;
+					decimal restbuchwertVorperiode = 0m;
+					decimal anschaffungskosten = 0m;
 					foreach (AbschreibungsPeriode current in abschreibungsplanListe.AbschreibungsPerioden)
 					{
 						// Opening book value is the value at the end of the month before von. For
@@ -75,15 +75,15 @@ namespace AnlagenBuchhaltung.Berichte
 						// takes period 2023/12.
 						if (von.Month == 1 && current.Jahr == von.Year - 1 && current.Monat == 12)
 						{
-							num7 = current.Buchwert;
+							restbuchwertVorperiode = current.Buchwert;
 						}
 						else if (von.Month > 1 && current.Jahr == von.Year && current.Monat == von.Month - 1)
 						{
-							num7 = current.Buchwert;
+							restbuchwertVorperiode = current.Buchwert;
 						}
 						else if (von.Year > anlagengut.EndeAbschreibung.Year && anlagengut.Restwert > 0m)
 						{
-							num7 = abschreibungsplanListe.AbschreibungsPerioden[abschreibungsplanListe.AbschreibungsPerioden.GetLength(0) - 1].Buchwert;
+							restbuchwertVorperiode = abschreibungsplanListe.AbschreibungsPerioden[abschreibungsplanListe.AbschreibungsPerioden.GetLength(0) - 1].Buchwert;
 						}
 						// A range of a single month takes only that month's depreciation.
 						// Otherwise every month from von's month to bis's month is summed,
@@ -91,7 +91,7 @@ namespace AnlagenBuchhaltung.Berichte
 						// 2023-11..2024-02 sums 2023/11, 2023/12, 2024/1 and 2024/2.
 						if (von.Year == bis.Year && von.Month == bis.Month && current.Jahr == von.Year && current.Monat == von.Month)
 						{
-							num6 = current.Abschreibungsbetrag + current.AußerplanmäßgigeAbschreibungen + current.Sonderabschreibungen;
+							abschreibungenPeriode = current.Abschreibungsbetrag + current.AußerplanmäßgigeAbschreibungen + current.Sonderabschreibungen;
 						}
 						else if (current.Jahr >= von.Year && current.Jahr <= bis.Year)
 						{
@@ -99,19 +99,19 @@ namespace AnlagenBuchhaltung.Berichte
 							{
 								if (current.Monat <= bis.Month && (current.Jahr != von.Year || current.Monat >= von.Month))
 								{
-									num6 += current.Abschreibungsbetrag + current.AußerplanmäßgigeAbschreibungen + current.Sonderabschreibungen;
+									abschreibungenPeriode += current.Abschreibungsbetrag + current.AußerplanmäßgigeAbschreibungen + current.Sonderabschreibungen;
 								}
 							}
 							else if (current.Jahr == von.Year)
 							{
 								if (current.Monat >= von.Month)
 								{
-									num6 += current.Abschreibungsbetrag + current.AußerplanmäßgigeAbschreibungen + current.Sonderabschreibungen;
+									abschreibungenPeriode += current.Abschreibungsbetrag + current.AußerplanmäßgigeAbschreibungen + current.Sonderabschreibungen;
 								}
 							}
 							else
 							{
-								num6 += current.Abschreibungsbetrag + current.AußerplanmäßgigeAbschreibungen + current.Sonderabschreibungen;
+								abschreibungenPeriode += current.Abschreibungsbetrag + current.AußerplanmäßgigeAbschreibungen + current.Sonderabschreibungen;
 							}
 						}
 					}
@@ -124,18 +124,18 @@ namespace AnlagenBuchhaltung.Berichte
 						{
 							if (current2.Verschrottung > 0m)
 							{
-								num = anlagengut.Anschaffungskosten;
+								abgänge = anlagengut.Anschaffungskosten;
 								break;
 							}
 							if (current2.Verkauf > 0m)
 							{
-								num = anlagengut.Anschaffungskosten;
+								abgänge = anlagengut.Anschaffungskosten;
 								break;
 							}
-							num += current2.Abgänge;
-							num5 += current2.Zugänge;
+							abgänge += current2.Abgänge;
+							zugänge += current2.Zugänge;
 							// Acquisition cost is taken from the last period reached in the range.
-							num8 = current2.Anschaffungskosten;
+							anschaffungskosten = current2.Anschaffungskosten;
 							continue;
 						}
 						else if (current2.Jahr >= von.Year && current2.Jahr <= bis.Year)
@@ -146,17 +146,17 @@ namespace AnlagenBuchhaltung.Berichte
 								{
 									if (current2.Verschrottung > 0m)
 									{
-										num = anlagengut.Anschaffungskosten;
+										abgänge = anlagengut.Anschaffungskosten;
 										break;
 									}
 									if (current2.Verkauf > 0m)
 									{
-										num = anlagengut.Anschaffungskosten;
+										abgänge = anlagengut.Anschaffungskosten;
 										break;
 									}
-									num += current2.Abgänge;
-									num5 += current2.Zugänge;
-									num8 = current2.Anschaffungskosten;
+									abgänge += current2.Abgänge;
+									zugänge += current2.Zugänge;
+									anschaffungskosten = current2.Anschaffungskosten;
 									continue;
 								}
 								else
@@ -170,17 +170,17 @@ namespace AnlagenBuchhaltung.Berichte
 								{
 									if (current2.Verschrottung > 0m)
 									{
-										num = anlagengut.Anschaffungskosten;
+										abgänge = anlagengut.Anschaffungskosten;
 										break;
 									}
 									if (current2.Verkauf > 0m)
 									{
-										num = anlagengut.Anschaffungskosten;
+										abgänge = anlagengut.Anschaffungskosten;
 										break;
 									}
-									num += current2.Abgänge;
-									num5 += current2.Zugänge;
-									num8 = current2.Anschaffungskosten;
+									abgänge += current2.Abgänge;
+									zugänge += current2.Zugänge;
+									anschaffungskosten = current2.Anschaffungskosten;
 									continue;
 								}
 								else
@@ -196,17 +196,17 @@ namespace AnlagenBuchhaltung.Berichte
 								}
 								if (current2.Verschrottung > 0m)
 								{
-									num = anlagengut.Anschaffungskosten;
+									abgänge = anlagengut.Anschaffungskosten;
 									break;
 								}
 								if (current2.Verkauf > 0m)
 								{
-									num = anlagengut.Anschaffungskosten;
+									abgänge = anlagengut.Anschaffungskosten;
 									break;
 								}
-								num += current2.Abgänge;
-								num5 += current2.Zugänge;
-								num8 = current2.Anschaffungskosten;
+								abgänge += current2.Abgänge;
+								zugänge += current2.Zugänge;
+								anschaffungskosten = current2.Anschaffungskosten;
 								continue;
 							}
 						}
@@ -218,7 +218,7 @@ namespace AnlagenBuchhaltung.Berichte
 							{
 								continue;
 							}
-							num8 = current2.Anschaffungskosten;
+							anschaffungskosten = current2.Anschaffungskosten;
 						}
 					}
 					// Scheduled depreciation is accumulated up to bis's month, and the loop stops
@@ -229,12 +229,12 @@ namespace AnlagenBuchhaltung.Berichte
 					{
 						if (current3.Jahr < bis.Year || (current3.Jahr == bis.Year && current3.Monat <= bis.Month))
 						{
-							num3 += current3.Abschreibungsbetrag;
+							abschreibungen += current3.Abschreibungsbetrag;
 						}
-						num4 = current3.Buchwert;
+						restbuchwert = current3.Buchwert;
 						if (current3.Jahr == bis.Year && current3.Monat == bis.Month)
 						{
-							num2 = current3.Zuschreibungen;
+							zuschreibungen = current3.Zuschreibungen;
 							break;
 						}
 					}
@@ -246,39 +246,39 @@ namespace AnlagenBuchhaltung.Berichte
 						System.DateTime datum = anlagengut.DateKaufdatum.Datum;
 						if (month >= datum.Month)
 						{
-							num5 += anlagengut.Anschaffungskosten;
+							zugänge += anlagengut.Anschaffungskosten;
 						}
 					}
 					// These four are rounded to whole units with halves away from zero: 12.5
 					// becomes 13 and -12.5 becomes -13. Additions, disposals, write-ups and cost
 					// stay unrounded.
-					num6 = System.Math.Round(num6, 0, MidpointRounding.AwayFromZero);
-					num7 = System.Math.Round(num7, 0, MidpointRounding.AwayFromZero);
-					num3 = System.Math.Round(num3, 0, MidpointRounding.AwayFromZero);
-					num4 = System.Math.Round(num4, 0, MidpointRounding.AwayFromZero);
-					bool flag = false;
+					abschreibungenPeriode = System.Math.Round(abschreibungenPeriode, 0, MidpointRounding.AwayFromZero);
+					restbuchwertVorperiode = System.Math.Round(restbuchwertVorperiode, 0, MidpointRounding.AwayFromZero);
+					abschreibungen = System.Math.Round(abschreibungen, 0, MidpointRounding.AwayFromZero);
+					restbuchwert = System.Math.Round(restbuchwert, 0, MidpointRounding.AwayFromZero);
+					bool imZeitraum = false;
 					// An asset is listed if its purchase date lies in the range. Unless only new
 					// additions are wanted, it is also listed if any of its parts was bought in
 					// the range.
 					if (anlagengut.DateKaufdatum >= von && anlagengut.DateKaufdatum <= bis)
 					{
-						flag = true;
+						imZeitraum = true;
 					}
 					else
 					{
-						flag = false;
+						imZeitraum = false;
 						if (!nurNeuzugänge)
 						{
 							foreach (AnlageTeil current4 in anlagengut.Bestandteile)
 							{
 								if (current4.DateKaufdatum >= von && current4.DateKaufdatum <= bis)
 								{
-									flag = true;
+									imZeitraum = true;
 								}
 							}
 						}
 					}
-					if (!flag)
+					if (!imZeitraum)
 					{
 						continue;
 					}
@@ -286,44 +286,44 @@ namespace AnlagenBuchhaltung.Berichte
 					dataRow[dataColumn] = anlagengut.InventarNr;
 					dataRow[dataColumn2] = anlagengut.Bezeichnung;
 					dataRow[dataColumn3] = anlagengut.BeginnAbschreibung;
-					dataRow[dataColumn4] = num8;
+					dataRow[dataColumn4] = anschaffungskosten;
 					dataRow[dataColumn5] = anlagengut.Nutzungsdauer;
 					dataRow[dataColumn6] = anlagengut.GetAfaSatz(bis.Year);
-					dataRow[dataColumn8] = num5;
-					dataRow[dataColumn9] = num;
-					dataRow[dataColumn10] = num2;
-					dataRow[dataColumn11] = num3;
-					dataRow[dataColumn14] = num6;
-					dataRow[dataColumn13] = num4;
-					dataRow[dataColumn12] = num7;
+					dataRow[dataColumn8] = zugänge;
+					dataRow[dataColumn9] = abgänge;
+					dataRow[dataColumn10] = zuschreibungen;
+					dataRow[dataColumn11] = abschreibungen;
+					dataRow[dataColumn14] = abschreibungenPeriode;
+					dataRow[dataColumn13] = restbuchwert;
+					dataRow[dataColumn12] = restbuchwertVorperiode;
 					dataRow[dataColumn15] = dataReaderEx.GetNullsafeInt("Nummer", 0);
 					dataRow[dataColumn16] = anlagengut.Kategorie.GetParent().KategorieName;
 					dataRow[dataColumn17] = anlagengut.Kategorie.KategorieName;
-					string text = "";
+					string afaArt = "";
 					int id = anlagengut.GetAbschreibungsMethode(bis.Year).ID;
 					// ID 3 and any ID not listed leave the method text empty.
 					switch (id)
 					{
 					case 0:
-						text = Sprachtools.Translate("linear");
+						afaArt = Sprachtools.Translate("linear");
 						break;
 					case 1:
-						text = Sprachtools.Translate("degressiv");
+						afaArt = Sprachtools.Translate("degressiv");
 						break;
 					case 2:
-						text = Sprachtools.Translate("nach Leist.");
+						afaArt = Sprachtools.Translate("nach Leist.");
 						break;
 					case 3:
-						text = "";
+						afaArt = "";
 						break;
 					case 4:
-						text = Sprachtools.Translate("GWG sofort");
+						afaArt = Sprachtools.Translate("GWG sofort");
 						break;
 					case 5:
-						text = Sprachtools.Translate("GWG-Pool");
+						afaArt = Sprachtools.Translate("GWG-Pool");
 						break;
 					}
-					dataRow[dataColumn7] = text;
+					dataRow[dataColumn7] = afaArt;
 					dataTable.Rows.Add(dataRow);
 				}
 			}
