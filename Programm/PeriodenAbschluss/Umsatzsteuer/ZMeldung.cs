@@ -192,8 +192,8 @@ namespace PeriodenAbschluss.Umsatzsteuer
             row["Ort"] = (object)Mandant.Current.Anschrift.Ort;
             // Rounds up the number of sheets, e.g. 36 rows / 35 gives 2. Padding rows are counted
             // too.
-            Decimal num = System.Math.Ceiling(Convert.ToDecimal(this.dtpositionen.Rows.Count) / (Decimal)this.anzahl);
-            row["Einlagebogenanzahl"] = (object)num.ToString();
+            Decimal bogenAnzahl = System.Math.Ceiling(Convert.ToDecimal(this.dtpositionen.Rows.Count) / (Decimal)this.anzahl);
+            row["Einlagebogenanzahl"] = (object)bogenAnzahl.ToString();
             // The flags are written as "1" or as an empty string, as the form fields expect.
             row["MonatlicheAbgabe"] = this.anzeige ? (object)"1" : (object)"";
             row["Widerruf"] = this.widerruf ? (object)"1" : (object)"";
@@ -224,159 +224,159 @@ namespace PeriodenAbschluss.Umsatzsteuer
             this.dtpositionen.Columns.Add("UStIdNr", typeof(string));
             this.dtpositionen.Columns.Add("Betrag", typeof(string));
             this.dtpositionen.Columns.Add("DreiecksgeschäftKZ", typeof(string));
-            int num1 = 0;
-            int num2 = 0;
+            int nummer = 0;
+            int zeilenAnzahl = 0;
             // The query groups by customer account, so several accounts with the same VAT ID each
             // return a row. These are merged here through the dictionary.
-            string str1 = "SELECT k.UST,k.Nummer,SUM(fpUmsatzHaben-fpUmsatzSoll) AS Betrag " + this.CreateQuery() + " AND ustpos.UStZeile IN ({0},{1})\n GROUP BY k.kontoid";
-            string str2 = "";
-            string str3 = "";
-            string str4 = "";
-            Decimal d;
-            Decimal num3 = new Decimal();
+            string sqlWarenlieferung = "SELECT k.UST,k.Nummer,SUM(fpUmsatzHaben-fpUmsatzSoll) AS Betrag " + this.CreateQuery() + " AND ustpos.UStZeile IN ({0},{1})\n GROUP BY k.kontoid";
+            string ustId = "";
+            string länderkennzeichen = "";
+            string ustIdNr = "";
+            Decimal betrag;
+            Decimal summe = new Decimal();
             System.Collections.Generic.Dictionary<string, Decimal> dictionary = new System.Collections.Generic.Dictionary<string, Decimal>();
-            using (IDataReaderEx idataReaderEx = this.dbConn.getResultReaderEx(string.Format(str1, (object)this.UStZeile_Warenlieferung, (object)this.UStZeile_Warenlieferung2)))
+            using (IDataReaderEx idataReaderEx = this.dbConn.getResultReaderEx(string.Format(sqlWarenlieferung, (object)this.UStZeile_Warenlieferung, (object)this.UStZeile_Warenlieferung2)))
             {
                 while (idataReaderEx.Read())
                 {
                     ((DataRecordEx)idataReaderEx).GetString("Nummer");
-                    d = ((DataRecordEx)idataReaderEx).GetDecimal("Betrag");
-                    str2 = ((DataRecordEx)idataReaderEx).GetNullsafeString("UST");
+                    betrag = ((DataRecordEx)idataReaderEx).GetDecimal("Betrag");
+                    ustId = ((DataRecordEx)idataReaderEx).GetNullsafeString("UST");
                     // When the VAT ID was seen before, the running total is written back into
                     // every row that has this complete VAT ID.
-                    if (dictionary.ContainsKey(str2))
+                    if (dictionary.ContainsKey(ustId))
                     {
-                        num3 = dictionary[str2] + d;
-                        dictionary[str2] = num3;
+                        summe = dictionary[ustId] + betrag;
+                        dictionary[ustId] = summe;
                         foreach (DataRow row in this.dtpositionen.Rows)
                         {
-                            if (row["UStIdKomplett"].ToString() == str2)
-                                row["Betrag"] = (object)num3.ToString("F0");
+                            if (row["UStIdKomplett"].ToString() == ustId)
+                                row["Betrag"] = (object)summe.ToString("F0");
                         }
-                        num3 = new Decimal();
+                        summe = new Decimal();
                     }
                     else
                     {
-                        ++num1;
-                        ++num2;
-                        dictionary.Add(str2, d);
+                        ++nummer;
+                        ++zeilenAnzahl;
+                        dictionary.Add(ustId, betrag);
                         // The number wraps to 1 after passing anzahl: with 35 it runs 1..35 and then
                         // 1 again.
-                        if (num1 > this.anzahl)
-                            num1 = 1;
+                        if (nummer > this.anzahl)
+                            nummer = 1;
                         DataRow row = this.dtpositionen.NewRow();
-                        row["Nummer"] = (object)num1;
+                        row["Nummer"] = (object)nummer;
                         // Splits off a two-letter country prefix, e.g. "ATU123" gives "AT" and
                         // "U123". An ID of two characters or fewer leaves both parts empty.
-                        if (str2.Length > 2)
+                        if (ustId.Length > 2)
                         {
-                            str3 = str2.Substring(0, 2);
-                            str4 = str2.Substring(2, str2.Length - 2);
+                            länderkennzeichen = ustId.Substring(0, 2);
+                            ustIdNr = ustId.Substring(2, ustId.Length - 2);
                         }
                         else
                         {
-                            str3 = "";
-                            str4 = "";
+                            länderkennzeichen = "";
+                            ustIdNr = "";
                         }
-                        row["Länderkennzeichen"] = (object)str3;
-                        row["UStIdNr"] = (object)str4;
-                        row["UStIdKomplett"] = (object)str2;
+                        row["Länderkennzeichen"] = (object)länderkennzeichen;
+                        row["UStIdNr"] = (object)ustIdNr;
+                        row["UStIdKomplett"] = (object)ustId;
                         // Amounts are rounded to whole units with no decimals, following the F0
                         // format.
-                        row["Betrag"] = (object)d.ToString("F0");
+                        row["Betrag"] = (object)betrag.ToString("F0");
                         row["DreiecksgeschäftKZ"] = (object)"";
                         this.dtpositionen.Rows.Add(row);
                     }
                 }
             }
             dictionary.Clear();
-            string str5 = "SELECT k.UST,k.Nummer,SUM(fpUmsatzHaben-fpUmsatzSoll) AS Betrag " + this.CreateQuery() + " AND ustpos.UStZeile={0}\n GROUP BY k.kontoid";
-            using (IDataReaderEx idataReaderEx = this.dbConn.getResultReaderEx(string.Format(str5, (object)this.UStZeile_Dreiecksgeschäft)))
+            string sqlZeile = "SELECT k.UST,k.Nummer,SUM(fpUmsatzHaben-fpUmsatzSoll) AS Betrag " + this.CreateQuery() + " AND ustpos.UStZeile={0}\n GROUP BY k.kontoid";
+            using (IDataReaderEx idataReaderEx = this.dbConn.getResultReaderEx(string.Format(sqlZeile, (object)this.UStZeile_Dreiecksgeschäft)))
             {
                 while (idataReaderEx.Read())
                 {
                     ((DataRecordEx)idataReaderEx).GetString("Nummer");
-                    d = ((DataRecordEx)idataReaderEx).GetDecimal("Betrag");
-                    str2 = ((DataRecordEx)idataReaderEx).GetNullsafeString("UST");
-                    if (dictionary.ContainsKey(str2))
+                    betrag = ((DataRecordEx)idataReaderEx).GetDecimal("Betrag");
+                    ustId = ((DataRecordEx)idataReaderEx).GetNullsafeString("UST");
+                    if (dictionary.ContainsKey(ustId))
                     {
-                        num3 = dictionary[str2] + d;
-                        dictionary[str2] = num3;
+                        summe = dictionary[ustId] + betrag;
+                        dictionary[ustId] = summe;
                         foreach (DataRow row in this.dtpositionen.Rows)
                         {
-                            if (row["UStIdKomplett"].ToString() == str2)
-                                row["Betrag"] = (object)num3.ToString("F0");
+                            if (row["UStIdKomplett"].ToString() == ustId)
+                                row["Betrag"] = (object)summe.ToString("F0");
                         }
-                        num3 = new Decimal();
+                        summe = new Decimal();
                     }
                     else
                     {
-                        ++num2;
-                        ++num1;
-                        if (num1 > this.anzahl)
-                            num1 = 1;
+                        ++zeilenAnzahl;
+                        ++nummer;
+                        if (nummer > this.anzahl)
+                            nummer = 1;
                         DataRow row = this.dtpositionen.NewRow();
-                        row["Nummer"] = (object)num1;
-                        if (str2.Length > 2)
+                        row["Nummer"] = (object)nummer;
+                        if (ustId.Length > 2)
                         {
-                            str3 = str2.Substring(0, 2);
-                            str4 = str2.Substring(2, str2.Length - 2);
+                            länderkennzeichen = ustId.Substring(0, 2);
+                            ustIdNr = ustId.Substring(2, ustId.Length - 2);
                         }
                         else
                         {
-                            str3 = "";
-                            str4 = "";
+                            länderkennzeichen = "";
+                            ustIdNr = "";
                         }
-                        row["Länderkennzeichen"] = (object)str3;
-                        row["UStIdNr"] = (object)str4;
-                        row["UStIdKomplett"] = (object)str2;
-                        row["Betrag"] = (object)d.ToString("F0");
+                        row["Länderkennzeichen"] = (object)länderkennzeichen;
+                        row["UStIdNr"] = (object)ustIdNr;
+                        row["UStIdKomplett"] = (object)ustId;
+                        row["Betrag"] = (object)betrag.ToString("F0");
                         row["DreiecksgeschäftKZ"] = (object)"2";
                         this.dtpositionen.Rows.Add(row);
                     }
                 }
             }
             dictionary.Clear();
-            using (IDataReaderEx idataReaderEx = this.dbConn.getResultReaderEx(string.Format(str5, (object)this.UStZeile_SonstigeLeistungen)))
+            using (IDataReaderEx idataReaderEx = this.dbConn.getResultReaderEx(string.Format(sqlZeile, (object)this.UStZeile_SonstigeLeistungen)))
             {
                 while (idataReaderEx.Read())
                 {
                     ((DataRecordEx)idataReaderEx).GetString("Nummer");
-                    d = ((DataRecordEx)idataReaderEx).GetDecimal("Betrag");
-                    str2 = ((DataRecordEx)idataReaderEx).GetNullsafeString("UST");
-                    if (dictionary.ContainsKey(str2))
+                    betrag = ((DataRecordEx)idataReaderEx).GetDecimal("Betrag");
+                    ustId = ((DataRecordEx)idataReaderEx).GetNullsafeString("UST");
+                    if (dictionary.ContainsKey(ustId))
                     {
-                        num3 = dictionary[str2] + d;
-                        dictionary[str2] = num3;
+                        summe = dictionary[ustId] + betrag;
+                        dictionary[ustId] = summe;
                         foreach (DataRow row in this.dtpositionen.Rows)
                         {
-                            if (row["UStIdKomplett"].ToString() == str2)
-                                row["Betrag"] = (object)num3.ToString("F0");
+                            if (row["UStIdKomplett"].ToString() == ustId)
+                                row["Betrag"] = (object)summe.ToString("F0");
                         }
-                        num3 = new Decimal();
+                        summe = new Decimal();
                     }
                     else
                     {
-                        ++num2;
-                        ++num1;
-                        if (num1 > this.anzahl)
-                            num1 = 1;
+                        ++zeilenAnzahl;
+                        ++nummer;
+                        if (nummer > this.anzahl)
+                            nummer = 1;
                         DataRow row = this.dtpositionen.NewRow();
-                        row["Nummer"] = (object)num1;
-                        if (str2.Length > 2)
+                        row["Nummer"] = (object)nummer;
+                        if (ustId.Length > 2)
                         {
-                            str3 = str2.Substring(0, 2);
-                            str4 = str2.Substring(2, str2.Length - 2);
+                            länderkennzeichen = ustId.Substring(0, 2);
+                            ustIdNr = ustId.Substring(2, ustId.Length - 2);
                         }
                         else
                         {
-                            str3 = "";
-                            str4 = "";
+                            länderkennzeichen = "";
+                            ustIdNr = "";
                         }
-                        row["Länderkennzeichen"] = (object)str3;
-                        row["UStIdNr"] = (object)str4;
-                        row["UStIdKomplett"] = (object)str2;
-                        row["Betrag"] = (object)d.ToString("F0");
+                        row["Länderkennzeichen"] = (object)länderkennzeichen;
+                        row["UStIdNr"] = (object)ustIdNr;
+                        row["UStIdKomplett"] = (object)ustId;
+                        row["Betrag"] = (object)betrag.ToString("F0");
                         row["DreiecksgeschäftKZ"] = (object)"1";
                         this.dtpositionen.Rows.Add(row);
                     }
@@ -385,9 +385,9 @@ namespace PeriodenAbschluss.Umsatzsteuer
             dictionary.Clear();
             // Pads the last sheet with empty numbered rows up to anzahl. With no rows at all, a
             // full blank sheet of numbers 1..35 is produced.
-            if (num2 % this.anzahl != 0 || num2 == 0)
+            if (zeilenAnzahl % this.anzahl != 0 || zeilenAnzahl == 0)
             {
-                for (int index = num1 + 1; index < this.anzahl + 1; ++index)
+                for (int index = nummer + 1; index < this.anzahl + 1; ++index)
                 {
                     DataRow row = this.dtpositionen.NewRow();
                     row["Nummer"] = (object)index;
@@ -416,8 +416,8 @@ namespace PeriodenAbschluss.Umsatzsteuer
             (object) this.jahr
                     }));
                 idataReaderEx.Read();
-                string str = ((DataRecordEx)idataReaderEx).GetString("Jahr");
-                if (str == "0")
+                string ustJahr = ((DataRecordEx)idataReaderEx).GetString("Jahr");
+                if (ustJahr == "0")
                     throw new ZephirException(Sprachtools.Translate("Es sind keine Positions-Daten für eine Umsatzsteuer-Voranmeldung <= {0} vorhanden.", new object[1]
                     {
             (object) this.jahr
@@ -425,7 +425,7 @@ namespace PeriodenAbschluss.Umsatzsteuer
                 StringBuilder stringBuilder = new StringBuilder();
                 // Matches customers either through the contra account of the booking line or
                 // through the booking's credit account. Origin 4 is excluded.
-                stringBuilder.AppendFormat("FROM buchungsvorgang bv\n LEFT JOIN sachkonto sk ON bv.KontoID=sk.SachkontoID AND bv.eKontoArtKonto=" + ((EnumWrapper)KontoArt.Sachkonto).ID.ToString() + "\n LEFT JOIN buchung b ON bv.BuchungID=b.BuchungID\n JOIN ustvakontozuordnung uvk ON uvk.SkID=sk.SachkontoID JOIN ustpositionen ustpos ON ustpos.eSKR = " + ((EnumWrapper)this.skr).ID.ToString() + " AND ustpos.UStID=uvk.UStID AND ustpos.eTyp=0 AND ustpos.UStZeile<>0 AND ustpos.UStSpalte = 1 AND ustpos.Jahr=" + str + " JOIN kunden k ON ((bv.GegenKontoID=k.KontoID AND bv.eKontoartGegenkonto={0}) OR (b.KontoHabenID=k.KontoID AND b.eKontoartHaben={0})) \n LEFT JOIN buchungsperiode bp ON b.PeriodeID=bp.PeriodeID\n WHERE b.eHerkunft<>{1} AND sk.SKRNummer={2} AND sk.bUStVA=1 AND bp.Jahr={3}", new object[4]
+                stringBuilder.AppendFormat("FROM buchungsvorgang bv\n LEFT JOIN sachkonto sk ON bv.KontoID=sk.SachkontoID AND bv.eKontoArtKonto=" + ((EnumWrapper)KontoArt.Sachkonto).ID.ToString() + "\n LEFT JOIN buchung b ON bv.BuchungID=b.BuchungID\n JOIN ustvakontozuordnung uvk ON uvk.SkID=sk.SachkontoID JOIN ustpositionen ustpos ON ustpos.eSKR = " + ((EnumWrapper)this.skr).ID.ToString() + " AND ustpos.UStID=uvk.UStID AND ustpos.eTyp=0 AND ustpos.UStZeile<>0 AND ustpos.UStSpalte = 1 AND ustpos.Jahr=" + ustJahr + " JOIN kunden k ON ((bv.GegenKontoID=k.KontoID AND bv.eKontoartGegenkonto={0}) OR (b.KontoHabenID=k.KontoID AND b.eKontoartHaben={0})) \n LEFT JOIN buchungsperiode bp ON b.PeriodeID=bp.PeriodeID\n WHERE b.eHerkunft<>{1} AND sk.SKRNummer={2} AND sk.bUStVA=1 AND bp.Jahr={3}", new object[4]
                 {
           (object) ((EnumWrapper) KontoArt.Kunde).ID,
           (object) 4,
@@ -447,8 +447,8 @@ namespace PeriodenAbschluss.Umsatzsteuer
                         // Codes 18 to 21 map to the first two months of a quarter, e.g. 19 gives
                         // (1*3+1)=4, so April and May. Code 17 and codes above 21 add no period
                         // filter.
-                        int num = (this.quartal - 18) * 3 + 1;
-                        stringBuilder.AppendFormat(" AND bp.Monat IN ({0},{1})", (object)num, (object)(num + 1));
+                        int ersterMonat = (this.quartal - 18) * 3 + 1;
+                        stringBuilder.AppendFormat(" AND bp.Monat IN ({0},{1})", (object)ersterMonat, (object)(ersterMonat + 1));
                     }
                 }
                 return stringBuilder.ToString();
