@@ -514,11 +514,11 @@ JOIN buchungsperiode bp ON bp.PeriodeID = b.PeriodeID
                 }
                 // This loop carries forward the balance of every general-ledger account in the
                 // active chart that is flagged for balance transfer.
-                foreach (object obj1 in DB.getSingleColumn_Raw(@"SELECT DISTINCT SachkontoID 
+                foreach (object sachkontoID in DB.getSingleColumn_Raw(@"SELECT DISTINCT SachkontoID 
  FROM sachkonto 
  WHERE SKRNummer=" + FiBuParameter.GetFibuParameter().SKR.ID.ToString() + " AND bSaldouebernahme=1"))
                 {
-                    IKontoInterface AktSachkonto = KontoFactory.CreateKonto(User, Convert.ToInt32(obj1), KontoArt.Sachkonto);
+                    IKontoInterface AktSachkonto = KontoFactory.CreateKonto(User, Convert.ToInt32(sachkontoID), KontoArt.Sachkonto);
                     Standardbuchung AktBuchung = new Standardbuchung(User);
                     AktBuchung.AktSitzung = akt_sitzung;
                     decimal Saldo = AktSachkonto.SaldoVorJahr;
