@@ -363,12 +363,12 @@ namespace ReWeModul.Kassenbuch
 				{
 					return "";
 				}
-				decimal num = Convert.ToDecimal(scalar);
-				if (num == anfangsbestand)
+				decimal vorherigerEndbestand = Convert.ToDecimal(scalar);
+				if (vorherigerEndbestand == anfangsbestand)
 				{
 					return "";
 				}
-				return Sprachtools.Translate("Der Anfangsbestand ({0}) stimmt nicht mit dem Endbestand des vorherigen Kassenbuches ({1}) überein!\n", anfangsbestand, num);
+				return Sprachtools.Translate("Der Anfangsbestand ({0}) stimmt nicht mit dem Endbestand des vorherigen Kassenbuches ({1}) überein!\n", anfangsbestand, vorherigerEndbestand);
 			}
 		}
 
@@ -433,7 +433,7 @@ namespace ReWeModul.Kassenbuch
 		/// </summary>
 		public decimal Ausrechnen_Kassenbuch()
 		{
-			bool flag = false;
+			bool editiermodusBetreten = false;
 			try
 			{
 				// Enters edit mode only if the caller has not done so, and leaves it only in that
@@ -441,7 +441,7 @@ namespace ReWeModul.Kassenbuch
 				if (!Editiermodus)
 				{
 					QueryEditmode();
-					flag = true;
+					editiermodusBetreten = true;
 				}
 				using (IDataReaderEx dataReaderEx = dbConn.getResultReaderEx("SELECT SUM(bg.fpEinnahmen) AS Einnahmen,SUM(bg.fpAusgaben) AS Ausgaben FROM kassenbuch bu JOIN kassenblatt bl ON bu.KassenbuchID=bl.KassenbuchID JOIN kassenbeleg bg ON bl.KassenblattID=bg.KassenblattID WHERE bu.KassenbuchID=" + kassenbuchID + " GROUP BY bu.KassenbuchID"))
 				{
@@ -462,7 +462,7 @@ namespace ReWeModul.Kassenbuch
 				endbestand = anfangsbestand + einnahmenBetrag - ausgabenBetrag;
 				dbConn.UpdateValues("kassenbuch", "KassenbuchID=" + kassenbuchID, new Parameter("fpEinnahme_Betrag", einnahmenBetrag), new Parameter("fpAusgabe_Betrag", ausgabenBetrag), new Parameter("fpEndbestand", endbestand));
 				rowVersionInfo.Modify();
-				if (flag)
+				if (editiermodusBetreten)
 				{
 					LeaveEditmode();
 				}
@@ -476,12 +476,12 @@ namespace ReWeModul.Kassenbuch
 
 		public bool BeständePrüfen()
 		{
-			int num = Convert.ToInt32(dbConn.getScalar("SELECT COUNT(*) FROM Kassenbeleg k LEFT JOIN kassenblatt kb ON kb.KassenblattID=k.KassenblattID WHERE KassenbuchID=" + kassenbuchID));
+			int belegAnzahl = Convert.ToInt32(dbConn.getScalar("SELECT COUNT(*) FROM Kassenbeleg k LEFT JOIN kassenblatt kb ON kb.KassenblattID=k.KassenblattID WHERE KassenbuchID=" + kassenbuchID));
 			// Checks the running balance after each document number from 1 to the document count.
 			// It fails as soon as any prefix sum drops below zero. Example: a start of 100, then
 			// +50 and -200, gives -50 at number 2, so the result is false. The loop assumes
 			// document numbers run 1..count within this book.
-			for (int i = 1; i <= num; i++)
+			for (int i = 1; i <= belegAnzahl; i++)
 			{
 				// SUM over an empty prefix yields NULL. Convert.ToDecimal turns a DBNull value
 				// into a conversion error, not 0.
@@ -528,20 +528,17 @@ namespace ReWeModul.Kassenbuch
 				// numbers 3, 4 and 5 into 2, 3 and 4. This assumes the numbers run 1..COUNT
 				// without gaps.
 				int nummer = Nummer;
-				int num = int.Parse(dbConn.gettext("SELECT COUNT(*) FROM kassenbuch"));
+				int buchAnzahl = int.Parse(dbConn.gettext("SELECT COUNT(*) FROM kassenbuch"));
 				// The last-numbered book, or the only book, is deleted without renumbering,
 				// because no higher number exists to shift.
-				if (nummer != num && num > 1)
+				if (nummer != buchAnzahl && buchAnzahl > 1)
 				{
 					dbConn.nonquery("DELETE FROM kassenbuch WHERE KassenbuchID=" + kassenbuchID);
-					int num2 = nummer + 1;
-					int num3 = num;
 					// Runs in ascending order, so each target number is already free when a row
 					// moves into it. Going downward would put two rows on the same number at once.
-					for (int i = num2; i <= num3; i++)
+					for (int i = nummer + 1; i <= buchAnzahl; i++)
 					{
-						int value = i - 1;
-						dbConn.UpdateValues("kassenbuch", "Nummer=" + i, new Parameter("Nummer", value));
+						dbConn.UpdateValues("kassenbuch", "Nummer=" + i, new Parameter("Nummer", i - 1));
 					}
 				}
 				else
@@ -611,9 +608,9 @@ namespace ReWeModul.Kassenbuch
 		public List<Kassenbuchuser> GetKBUser()
 		{
 			List<Kassenbuchuser> list = new List<Kassenbuchuser>();
-			foreach (int int32 in dbConn.getSingleColumn_Int32("SELECT KassenbuchuserID FROM kassenbuchuser WHERE KassenbuchID=" + kassenbuchID))
+			foreach (int kassenbuchuserID in dbConn.getSingleColumn_Int32("SELECT KassenbuchuserID FROM kassenbuchuser WHERE KassenbuchID=" + kassenbuchID))
 			{
-				list.Add(new Kassenbuchuser(user, int32));
+				list.Add(new Kassenbuchuser(user, kassenbuchuserID));
 			}
 			return list;
 		}
@@ -647,10 +644,9 @@ namespace ReWeModul.Kassenbuch
 		public List<Kassenblatt> Kassenblätter()
 		{
 			einträge = new List<Kassenblatt>();
-			foreach (int int32 in user.Datenbankverbindung.getSingleColumn_Int32("SELECT KassenblattID FROM kassenblatt WHERE KassenbuchID=" + ID + " ORDER BY NUMMER"))
+			foreach (int kassenblattID in user.Datenbankverbindung.getSingleColumn_Int32("SELECT KassenblattID FROM kassenblatt WHERE KassenbuchID=" + ID + " ORDER BY NUMMER"))
 			{
-				Kassenblatt item = new Kassenblatt(user, int32);
-				einträge.Add(item);
+				einträge.Add(new Kassenblatt(user, kassenblattID));
 			}
 			return einträge;
 		}
@@ -665,18 +661,18 @@ namespace ReWeModul.Kassenbuch
 
 		private void Load()
 		{
-			string text = "SELECT kb.* FROM kassenbuch kb";
-			string text2 = " WHERE kb.KassenbuchID=" + kassenbuchID;
+			string sqlSelect = "SELECT kb.* FROM kassenbuch kb";
+			string sqlWhere = " WHERE kb.KassenbuchID=" + kassenbuchID;
 			int userID = user.UserID;
 			// Users above ID 2 without the admin role only see books they are assigned to through
 			// kassenbuchuser. For them a book they are not assigned to loads as not found. The
 			// GROUP BY collapses duplicate join rows to one book.
 			if (userID > 2 && !user.RollePermission(Rolle.Fibu_Kassenbuch_Admin, RolleAccess.AdmWrite | RolleAccess.NoAccess | RolleAccess.WriteRead))
 			{
-				text += " JOIN kassenbuchuser kbu ON kb.KassenbuchID=kbu.KassenbuchID";
-				text2 = text2 + " AND kbu.UserID=" + userID;
+				sqlSelect += " JOIN kassenbuchuser kbu ON kb.KassenbuchID=kbu.KassenbuchID";
+				sqlWhere = sqlWhere + " AND kbu.UserID=" + userID;
 			}
-			using (IDataReaderEx dataReaderEx = dbConn.getResultReaderEx(text + text2 + " GROUP BY kb.KassenbuchID"))
+			using (IDataReaderEx dataReaderEx = dbConn.getResultReaderEx(sqlSelect + sqlWhere + " GROUP BY kb.KassenbuchID"))
 			{
 				if (!dataReaderEx.Read())
 				{
@@ -754,12 +750,12 @@ namespace ReWeModul.Kassenbuch
 			// account (ID 0) skips this check. An existing book excludes itself from the count.
 			if (kontoID != 0)
 			{
-				string text = "SELECT COUNT(*) FROM kassenbuch WHERE bAbgeschlossen=0 AND KontoID=" + kontoID;
+				string sql = "SELECT COUNT(*) FROM kassenbuch WHERE bAbgeschlossen=0 AND KontoID=" + kontoID;
 				if (!isNew)
 				{
-					text = text + " AND KassenbuchID<>" + kassenbuchID;
+					sql = sql + " AND KassenbuchID<>" + kassenbuchID;
 				}
-				if (Convert.ToInt32(dbConn.getScalar(text)) > 0)
+				if (Convert.ToInt32(dbConn.getScalar(sql)) > 0)
 				{
 					Daten.VerweisManager.SendMessage_OBSOLETE(WindowsControlLibrary.Globalization.Sprachtools.Translate("Es existiert bereits offenes Kassenbuch mit diesem Sachkonto.\nWählen Sie bitte ein anderes Sachkonto."), WindowsControlLibrary.Globalization.Sprachtools.S_Hinweis, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
 					return false;
