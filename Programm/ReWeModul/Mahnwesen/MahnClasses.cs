@@ -156,9 +156,9 @@ namespace ReWeModul.Mahnwesen
 					IList list = DbConnection.Current.getSingleColumn("SELECT OPID FROM opmahnungzuordnung WHERE MahnungID=" + mahnungID.ToString());
 					if (list != null && list.Count > 0)
 					{
-						foreach (object obj2 in list)
+						foreach (object opID in list)
 						{
-							opIDList.Add(Convert.ToInt32(obj2));
+							opIDList.Add(Convert.ToInt32(opID));
 						}
 					}
 				}
@@ -237,10 +237,10 @@ namespace ReWeModul.Mahnwesen
 			{
 				// Returns null when the customer has no reminded item, since MAX yields no date
 				// then.
-				object obj2 = dbConn.getScalar("SELECT MAX(dateLtzMahn) FROM offene_posten WHERE Mahnstufe>0 AND KundenID=" + KundenID.ToString());
-				if (obj2 != null)
+				object datum = dbConn.getScalar("SELECT MAX(dateLtzMahn) FROM offene_posten WHERE Mahnstufe>0 AND KundenID=" + KundenID.ToString());
+				if (datum != null)
 				{
-					return new ZephirDate(Convert.ToDateTime(obj2));
+					return new ZephirDate(Convert.ToDateTime(datum));
 				}
 				return null;
 			}
@@ -299,10 +299,10 @@ namespace ReWeModul.Mahnwesen
 			{
 				// Only items whose status is not 0 count; if none match, MAX gives no value and
 				// the result is 0.
-				object obj2 = dbConn.getScalar("SELECT MAX(Mahnstufe) FROM offene_posten WHERE KundenID=" + KundenID.ToString() + " AND eStatus<>" + 0.ToString());
-				if (obj2 != null)
+				object mahnstufe = dbConn.getScalar("SELECT MAX(Mahnstufe) FROM offene_posten WHERE KundenID=" + KundenID.ToString() + " AND eStatus<>" + 0.ToString());
+				if (mahnstufe != null)
 				{
-					return Convert.ToInt32(obj2);
+					return Convert.ToInt32(mahnstufe);
 				}
 				return 0;
 			}
