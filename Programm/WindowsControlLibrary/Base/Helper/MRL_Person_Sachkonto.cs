@@ -37,48 +37,48 @@ namespace WindowsControlLibrary.Base.Helper
 			{
 				skRowDs = new Dictionary<int, ILockableDatensatz3>();
 			}
-			bool flag = false;
+			bool bereitsGehalten = false;
 			if (PkRowDs != null)
 			{
-				foreach (ILockableDatensatz3 value in PkRowDs.Values)
+				foreach (ILockableDatensatz3 pkDatensatz in PkRowDs.Values)
 				{
-					IDatabaseRow pkRowD = (IDatabaseRow)value;
-					foreach (ILockableDatensatz3 item in pkRowDs.Values)
+					IDatabaseRow pkRowD = (IDatabaseRow)pkDatensatz;
+					foreach (ILockableDatensatz3 gehaltener in pkRowDs.Values)
 					{
-						if (((IDatabaseRow)item).ID != pkRowD.ID)
+						if (((IDatabaseRow)gehaltener).ID != pkRowD.ID)
 						{
 							continue;
 						}
-						flag = true;
+						bereitsGehalten = true;
 						break;
 					}
-					if (!flag)
+					if (!bereitsGehalten)
 					{
-						pkRowDs.Add(pkRowD.ID, value);
+						pkRowDs.Add(pkRowD.ID, pkDatensatz);
 					}
-					flag = false;
+					bereitsGehalten = false;
 				}
 			}
-			flag = false;
+			bereitsGehalten = false;
 			if (SkRowDs != null)
 			{
-				foreach (ILockableDatensatz3 value2 in SkRowDs.Values)
+				foreach (ILockableDatensatz3 skDatensatz in SkRowDs.Values)
 				{
-					IDatabaseRow skRowD = (IDatabaseRow)value2;
-					foreach (ILockableDatensatz3 item in skRowDs.Values)
+					IDatabaseRow skRowD = (IDatabaseRow)skDatensatz;
+					foreach (ILockableDatensatz3 gehaltener in skRowDs.Values)
 					{
-						if (((IDatabaseRow)item).ID != skRowD.ID)
+						if (((IDatabaseRow)gehaltener).ID != skRowD.ID)
 						{
 							continue;
 						}
-						flag = true;
+						bereitsGehalten = true;
 						break;
 					}
-					if (!flag)
+					if (!bereitsGehalten)
 					{
-						skRowDs.Add(skRowD.ID, value2);
+						skRowDs.Add(skRowD.ID, skDatensatz);
 					}
-					flag = false;
+					bereitsGehalten = false;
 				}
 			}
 			// The lock group is built from every row held so far, not only the rows passed in this
@@ -88,18 +88,18 @@ namespace WindowsControlLibrary.Base.Helper
 			{
 				// Each row gets a reference back to this locker, so edits on any one row go
 				// through the whole group.
-				foreach (ILockableDatensatz3 value3 in pkRowDs.Values)
+				foreach (ILockableDatensatz3 pkDatensatz in pkRowDs.Values)
 				{
-					(value3 as IMultiRowLockerSupport).SetMultiRowLocker(this);
+					(pkDatensatz as IMultiRowLockerSupport).SetMultiRowLocker(this);
 				}
 			}
 			if (skRowDs == null)
 			{
 				return;
 			}
-			foreach (ILockableDatensatz3 value4 in skRowDs.Values)
+			foreach (ILockableDatensatz3 skDatensatz in skRowDs.Values)
 			{
-				(value4 as IMultiRowLockerSupport).SetMultiRowLocker(this);
+				(skDatensatz as IMultiRowLockerSupport).SetMultiRowLocker(this);
 			}
 		}
 
@@ -110,16 +110,16 @@ namespace WindowsControlLibrary.Base.Helper
 		{
 			if (pkRowDs != null)
 			{
-				foreach (ILockableDatensatz3 value in pkRowDs.Values)
+				foreach (ILockableDatensatz3 pkDatensatz in pkRowDs.Values)
 				{
-					value.SetTempEditiermodus(on: false);
+					pkDatensatz.SetTempEditiermodus(on: false);
 				}
 			}
 			if (skRowDs != null)
 			{
-				foreach (ILockableDatensatz3 value2 in skRowDs.Values)
+				foreach (ILockableDatensatz3 skDatensatz in skRowDs.Values)
 				{
-					value2.SetTempEditiermodus(on: false);
+					skDatensatz.SetTempEditiermodus(on: false);
 				}
 			}
 			base.LeaveEditMode();
@@ -137,26 +137,26 @@ namespace WindowsControlLibrary.Base.Helper
 			}
 			if (pkRowDs != null)
 			{
-				foreach (ILockableDatensatz3 value in pkRowDs.Values)
+				foreach (ILockableDatensatz3 pkDatensatz in pkRowDs.Values)
 				{
 					// Rows that changed elsewhere are reloaded before temp edit mode starts, so
 					// editing never begins on stale data.
-					if (value.VersionChanged)
+					if (pkDatensatz.VersionChanged)
 					{
-						value.Reload();
+						pkDatensatz.Reload();
 					}
-					value.SetTempEditiermodus(true, -1);
+					pkDatensatz.SetTempEditiermodus(true, -1);
 				}
 			}
 			if (skRowDs != null)
 			{
-				foreach (ILockableDatensatz3 value2 in skRowDs.Values)
+				foreach (ILockableDatensatz3 skDatensatz in skRowDs.Values)
 				{
-					if (value2.VersionChanged)
+					if (skDatensatz.VersionChanged)
 					{
-						value2.Reload();
+						skDatensatz.Reload();
 					}
-					value2.SetTempEditiermodus(true, -1);
+					skDatensatz.SetTempEditiermodus(true, -1);
 				}
 			}
 			return result;
