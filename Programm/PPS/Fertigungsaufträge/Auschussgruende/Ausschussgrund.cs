@@ -355,10 +355,10 @@ namespace PPS.Fertigungsaufträge.Auschussgruende
 
         public static bool ConfirmInDB(int ID)
         {
-            object obj = DbConnection.Current.getScalar("SELECT AusschussgrundID FROM ausschussgrund WHERE AusschussgrundID=" + ID);
+            object gefundeneID = DbConnection.Current.getScalar("SELECT AusschussgrundID FROM ausschussgrund WHERE AusschussgrundID=" + ID);
 
             // Any returned value counts as existing. A missing row yields null and gives false.
-            if (obj != null)
+            if (gefundeneID != null)
                 return true;
             else
                 return false;
