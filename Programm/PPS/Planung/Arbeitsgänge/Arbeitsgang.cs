@@ -1618,10 +1618,10 @@ namespace PPS.Planung.Arbeitsgänge
         {
             // Example: with copies 0, 1 and 2 for the number, the result is 3. With no row at all,
             // COALESCE yields 0.
-            object obj = dbconn.getScalar("SELECT COALESCE(MAX(KopieNummer) + 1, 0) FROM arbeitsgang WHERE aArbeitsgangnummer=" + DbTools.ValueToDBValue(this.agnummer));
-            if (obj != null)
+            object naechsteNummer = dbconn.getScalar("SELECT COALESCE(MAX(KopieNummer) + 1, 0) FROM arbeitsgang WHERE aArbeitsgangnummer=" + DbTools.ValueToDBValue(this.agnummer));
+            if (naechsteNummer != null)
             {
-                return Convert.ToInt32(obj);
+                return Convert.ToInt32(naechsteNummer);
             }
             return 0;
         }
@@ -1631,11 +1631,11 @@ namespace PPS.Planung.Arbeitsgänge
         /// </summary>
         public static int GetStammArbeitsgangID(int agID)
         {
-            object obj = DbConnection.Current.getScalar("SELECT stamm.ArbeitsgangID FROM arbeitsgang stamm " +
+            object stammID = DbConnection.Current.getScalar("SELECT stamm.ArbeitsgangID FROM arbeitsgang stamm " +
                 "JOIN arbeitsgang ag ON ag.aArbeitsgangNummer=stamm.aArbeitsgangNummer AND stamm.Kopienummer=0 AND ag.ArbeitsgangID=" + agID.ToString());
-            if (obj != null)
+            if (stammID != null)
             {
-                return Convert.ToInt32(obj);
+                return Convert.ToInt32(stammID);
             }
             return 0;
         }
