@@ -3776,14 +3776,14 @@ namespace PPS.Planung.Technologien
 		else if (this.kurztextID == 0)
 		{
 			this.kurzBeschr = new MehrsprachenText(true);
-			bool flag = false;
+			bool spracheVorhanden = false;
 			foreach (SprachText st in this.kurzBeschr.Texte)
 				if (st.SprachID == Mandant.Current.SprachID)
 				{
-					flag = true;
+					spracheVorhanden = true;
 					break;
 				}
-			if (!flag)
+			if (!spracheVorhanden)
 				new SprachText(this.kurzBeschr, Mandant.Current.SprachID);
 			if (!this.beschreibungRTF.StartsWith(@"{\rtf"))
 				this.beschreibungRTF = RichTextConverter.ConvertTextToRtf(this.beschreibungRTF, null);
