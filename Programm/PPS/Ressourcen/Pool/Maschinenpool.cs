@@ -147,15 +147,15 @@ namespace PPS.Ressourcen.Pool
         /// Returns true as soon as one member is decommissioned; false for an empty pool.
         /// </summary>
         public bool EsM() {
-            bool flag = false;
+            bool stillgelegt = false;
 
             foreach (Ressource i in this.MemberList) {
-                flag = ((Maschine)i).MaschineStillgelegt;
+                stillgelegt = ((Maschine)i).MaschineStillgelegt;
 
-                if (flag == true) {break;}
+                if (stillgelegt == true) {break;}
             }
 
-            return flag;
+            return stillgelegt;
         }
 
         /// <summary>
@@ -164,12 +164,12 @@ namespace PPS.Ressourcen.Pool
         /// [a, b(stillgelegt), c] → b removed at i=1, i goes back to 0, then 1 checks c.
         /// </summary>
         public void StllglLöschen() {
-            bool flag = false;
+            bool stillgelegt = false;
 
             for (int i = 0; i < this.MemberList.Count; i++) {
-                flag = ((Maschine)this.MemberList[i]).MaschineStillgelegt;
+                stillgelegt = ((Maschine)this.MemberList[i]).MaschineStillgelegt;
 
-                if (flag) {
+                if (stillgelegt) {
                     PoolMemberEntfernen((Maschine)this.MemberList[i]);
                     i--;
                 }
