@@ -32,8 +32,7 @@ namespace AnlagenBuchhaltung.AnlageTeile
 		{
 			EnumWrapper[] values = EnumWrapper.GetValues(typeof(AkVeränderung));
 			System.Collections.ArrayList arrayList = new System.Collections.ArrayList();
-			EnumWrapper[] array = values;
-			foreach (EnumWrapper enumWrapper in array)
+			foreach (EnumWrapper enumWrapper in values)
 			{
 				if (enumWrapper.ID != 0)
 				{
