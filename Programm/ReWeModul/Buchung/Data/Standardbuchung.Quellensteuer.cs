@@ -94,7 +94,7 @@ namespace ReWeModul.Buchung.Data
 			// Buchungsvorgang on the side chosen below.
 			if (Quellensteuerbuchen)
 			{
-				string text = "";
+				string buchungstext = "";
 				FiBuModul.Base.IKontoInterface Konto = null;
 				FiBuModul.Base.IKontoInterface PersKonto = null;
 				// Buchungsvorgang, Konto, PersKonto, Ortsname and OrtPK are not reset between the
@@ -161,7 +161,7 @@ namespace ReWeModul.Buchung.Data
 
 					if (Buchungsvorgang)
 					{
-						// The place name is appended to the text only when a municipal tax amount
+						// The place name is appended to the buchungstext only when a municipal tax amount
 						// exists. A manually entered Ort takes precedence over the place of the
 						// municipal tax key.
 						if (Ort != null || QStSchlüsselGwSt != null)
@@ -172,10 +172,10 @@ namespace ReWeModul.Buchung.Data
 								OrtPK = (Ort != null ? Ort.ID : QStSchlüsselGwSt.OrtID);
 							}
 						}
-						text = Sprachtools.Translate("QSt Gewinn aus ") + BuchungText + Ortsname;
+						buchungstext = Sprachtools.Translate("QSt Gewinn aus ") + BuchungText + Ortsname;
 
 						new Buchungsvorgang(this, Konto, PersKonto, QStGewinnBetrag, kontoSeite,
-							null, null, null, text, null, QStSchlüsselGewinn,
+							null, null, null, buchungstext, null, QStSchlüsselGewinn,
 							null, null, OrtPK, 0);
 					}
 				}
@@ -221,10 +221,10 @@ namespace ReWeModul.Buchung.Data
 								OrtPK = (Ort != null ? Ort.ID : QStSchlüsselGwSt.OrtID);
 							}
 						}
-						text = Sprachtools.Translate("QSt MwSt aus ") + BuchungText + Ortsname;
+						buchungstext = Sprachtools.Translate("QSt MwSt aus ") + BuchungText + Ortsname;
 
 						new Buchungsvorgang(this, Konto, PersKonto, QStMwStBetrag, kontoSeite,
-							null, null, null, text, null, null,
+							null, null, null, buchungstext, null, null,
 							QStSchlüsselMwSt, null, OrtPK, 0);
 					}
 				}
@@ -274,11 +274,11 @@ namespace ReWeModul.Buchung.Data
 									OrtPK = (Ort != null ? Ort.ID : QStSchlüsselGwSt.OrtID);
 								}
 							}
-							text = Sprachtools.Translate("QSt GwSt aus ") + BuchungText + Ortsname;
+							buchungstext = Sprachtools.Translate("QSt GwSt aus ") + BuchungText + Ortsname;
 
 							// Only the municipal line passes the tax rate; the other two pass 0.
 							new Buchungsvorgang(this, Konto, PersKonto, QStGwStBetrag, kontoSeite,
-								null, null, null, text, null, null,
+								null, null, null, buchungstext, null, null,
 								null, QStSchlüsselGwSt, OrtPK, QStGwStSteuersatz);
 						}
 					}
