@@ -245,19 +245,19 @@ namespace ReWeModul
 						// With zero reminder days the loop never runs and the due date itself is
 						// the reminder date.
 						int AnzTage = anzTageVorherErinnern;
-						DateTime dateTime = nächsterTermin.Datum;
+						DateTime erinnerungsDatum = nächsterTermin.Datum;
 						// A minimum date is returned unchanged, because stepping back from it
 						// would fall below DateTime.MinValue and throw.
-						if (dateTime != DateTime.MinValue)
+						if (erinnerungsDatum != DateTime.MinValue)
 						{
 							while (AnzTage != 0)
 							{
-								if (((dateTime.DayOfWeek != DayOfWeek.Saturday) && (dateTime.DayOfWeek != DayOfWeek.Sunday)) && !Mgmt.Kalender.FeiertagTools.IsGültigerFeiertag(dateTime))
+								if (((erinnerungsDatum.DayOfWeek != DayOfWeek.Saturday) && (erinnerungsDatum.DayOfWeek != DayOfWeek.Sunday)) && !Mgmt.Kalender.FeiertagTools.IsGültigerFeiertag(erinnerungsDatum))
 									AnzTage--;
-								dateTime = dateTime.AddDays(-1);
+								erinnerungsDatum = erinnerungsDatum.AddDays(-1);
 							}
 						}
-						return new ZephirDate(dateTime);
+						return new ZephirDate(erinnerungsDatum);
 					}
 				}
 
