@@ -68,18 +68,18 @@ namespace AnlagenBuchhaltung.Berichte
 					decimal abschreibungenPeriode = 0m;
 					decimal restbuchwertVorperiode = 0m;
 					decimal anschaffungskosten = 0m;
-					foreach (AbschreibungsPeriode current in abschreibungsplanListe.AbschreibungsPerioden)
+					foreach (AbschreibungsPeriode periode in abschreibungsplanListe.AbschreibungsPerioden)
 					{
 						// Opening book value is the value at the end of the month before von. For
 						// example, von in March 2024 takes period 2024/3, and von in January 2024
 						// takes period 2023/12.
-						if (von.Month == 1 && current.Jahr == von.Year - 1 && current.Monat == 12)
+						if (von.Month == 1 && periode.Jahr == von.Year - 1 && periode.Monat == 12)
 						{
-							restbuchwertVorperiode = current.Buchwert;
+							restbuchwertVorperiode = periode.Buchwert;
 						}
-						else if (von.Month > 1 && current.Jahr == von.Year && current.Monat == von.Month - 1)
+						else if (von.Month > 1 && periode.Jahr == von.Year && periode.Monat == von.Month - 1)
 						{
-							restbuchwertVorperiode = current.Buchwert;
+							restbuchwertVorperiode = periode.Buchwert;
 						}
 						else if (von.Year > anlagengut.EndeAbschreibung.Year && anlagengut.Restwert > 0m)
 						{
@@ -89,74 +89,74 @@ namespace AnlagenBuchhaltung.Berichte
 						// Otherwise every month from von's month to bis's month is summed,
 						// including unscheduled and special depreciation. For example,
 						// 2023-11..2024-02 sums 2023/11, 2023/12, 2024/1 and 2024/2.
-						if (von.Year == bis.Year && von.Month == bis.Month && current.Jahr == von.Year && current.Monat == von.Month)
+						if (von.Year == bis.Year && von.Month == bis.Month && periode.Jahr == von.Year && periode.Monat == von.Month)
 						{
-							abschreibungenPeriode = current.Abschreibungsbetrag + current.AußerplanmäßgigeAbschreibungen + current.Sonderabschreibungen;
+							abschreibungenPeriode = periode.Abschreibungsbetrag + periode.AußerplanmäßgigeAbschreibungen + periode.Sonderabschreibungen;
 						}
-						else if (current.Jahr >= von.Year && current.Jahr <= bis.Year)
+						else if (periode.Jahr >= von.Year && periode.Jahr <= bis.Year)
 						{
-							if (current.Jahr == bis.Year)
+							if (periode.Jahr == bis.Year)
 							{
-								if (current.Monat <= bis.Month && (current.Jahr != von.Year || current.Monat >= von.Month))
+								if (periode.Monat <= bis.Month && (periode.Jahr != von.Year || periode.Monat >= von.Month))
 								{
-									abschreibungenPeriode += current.Abschreibungsbetrag + current.AußerplanmäßgigeAbschreibungen + current.Sonderabschreibungen;
+									abschreibungenPeriode += periode.Abschreibungsbetrag + periode.AußerplanmäßgigeAbschreibungen + periode.Sonderabschreibungen;
 								}
 							}
-							else if (current.Jahr == von.Year)
+							else if (periode.Jahr == von.Year)
 							{
-								if (current.Monat >= von.Month)
+								if (periode.Monat >= von.Month)
 								{
-									abschreibungenPeriode += current.Abschreibungsbetrag + current.AußerplanmäßgigeAbschreibungen + current.Sonderabschreibungen;
+									abschreibungenPeriode += periode.Abschreibungsbetrag + periode.AußerplanmäßgigeAbschreibungen + periode.Sonderabschreibungen;
 								}
 							}
 							else
 							{
-								abschreibungenPeriode += current.Abschreibungsbetrag + current.AußerplanmäßgigeAbschreibungen + current.Sonderabschreibungen;
+								abschreibungenPeriode += periode.Abschreibungsbetrag + periode.AußerplanmäßgigeAbschreibungen + periode.Sonderabschreibungen;
 							}
 						}
 					}
 					// This second pass collects disposals, additions and cost within the range. A
 					// scrapping or sale in range sets disposals to the full acquisition cost and
 					// ends the pass, so later additions are not counted.
-					foreach (AbschreibungsPeriode current2 in abschreibungsplanListe.AbschreibungsPerioden)
+					foreach (AbschreibungsPeriode periode in abschreibungsplanListe.AbschreibungsPerioden)
 					{
-						if (von.Year == bis.Year && von.Month == bis.Month && current2.Jahr == von.Year && current2.Monat == von.Month)
+						if (von.Year == bis.Year && von.Month == bis.Month && periode.Jahr == von.Year && periode.Monat == von.Month)
 						{
-							if (current2.Verschrottung > 0m)
+							if (periode.Verschrottung > 0m)
 							{
 								abgänge = anlagengut.Anschaffungskosten;
 								break;
 							}
-							if (current2.Verkauf > 0m)
+							if (periode.Verkauf > 0m)
 							{
 								abgänge = anlagengut.Anschaffungskosten;
 								break;
 							}
-							abgänge += current2.Abgänge;
-							zugänge += current2.Zugänge;
+							abgänge += periode.Abgänge;
+							zugänge += periode.Zugänge;
 							// Acquisition cost is taken from the last period reached in the range.
-							anschaffungskosten = current2.Anschaffungskosten;
+							anschaffungskosten = periode.Anschaffungskosten;
 							continue;
 						}
-						else if (current2.Jahr >= von.Year && current2.Jahr <= bis.Year)
+						else if (periode.Jahr >= von.Year && periode.Jahr <= bis.Year)
 						{
-							if (current2.Jahr == bis.Year && bis.Year != von.Year)
+							if (periode.Jahr == bis.Year && bis.Year != von.Year)
 							{
-								if (current2.Monat <= bis.Month)
+								if (periode.Monat <= bis.Month)
 								{
-									if (current2.Verschrottung > 0m)
+									if (periode.Verschrottung > 0m)
 									{
 										abgänge = anlagengut.Anschaffungskosten;
 										break;
 									}
-									if (current2.Verkauf > 0m)
+									if (periode.Verkauf > 0m)
 									{
 										abgänge = anlagengut.Anschaffungskosten;
 										break;
 									}
-									abgänge += current2.Abgänge;
-									zugänge += current2.Zugänge;
-									anschaffungskosten = current2.Anschaffungskosten;
+									abgänge += periode.Abgänge;
+									zugänge += periode.Zugänge;
+									anschaffungskosten = periode.Anschaffungskosten;
 									continue;
 								}
 								else
@@ -164,23 +164,23 @@ namespace AnlagenBuchhaltung.Berichte
 									continue;
 								}
 							}
-							else if (current2.Jahr == von.Year && von.Year != bis.Year)
+							else if (periode.Jahr == von.Year && von.Year != bis.Year)
 							{
-								if (current2.Monat >= von.Month)
+								if (periode.Monat >= von.Month)
 								{
-									if (current2.Verschrottung > 0m)
+									if (periode.Verschrottung > 0m)
 									{
 										abgänge = anlagengut.Anschaffungskosten;
 										break;
 									}
-									if (current2.Verkauf > 0m)
+									if (periode.Verkauf > 0m)
 									{
 										abgänge = anlagengut.Anschaffungskosten;
 										break;
 									}
-									abgänge += current2.Abgänge;
-									zugänge += current2.Zugänge;
-									anschaffungskosten = current2.Anschaffungskosten;
+									abgänge += periode.Abgänge;
+									zugänge += periode.Zugänge;
+									anschaffungskosten = periode.Anschaffungskosten;
 									continue;
 								}
 								else
@@ -190,23 +190,23 @@ namespace AnlagenBuchhaltung.Berichte
 							}
 							else
 							{
-								if (current2.Jahr != von.Year || von.Year != bis.Year || current2.Monat < von.Month || current2.Monat > bis.Month)
+								if (periode.Jahr != von.Year || von.Year != bis.Year || periode.Monat < von.Month || periode.Monat > bis.Month)
 								{
 									continue;
 								}
-								if (current2.Verschrottung > 0m)
+								if (periode.Verschrottung > 0m)
 								{
 									abgänge = anlagengut.Anschaffungskosten;
 									break;
 								}
-								if (current2.Verkauf > 0m)
+								if (periode.Verkauf > 0m)
 								{
 									abgänge = anlagengut.Anschaffungskosten;
 									break;
 								}
-								abgänge += current2.Abgänge;
-								zugänge += current2.Zugänge;
-								anschaffungskosten = current2.Anschaffungskosten;
+								abgänge += periode.Abgänge;
+								zugänge += periode.Zugänge;
+								anschaffungskosten = periode.Anschaffungskosten;
 								continue;
 							}
 						}
@@ -214,27 +214,27 @@ namespace AnlagenBuchhaltung.Berichte
 						{
 							// Periods before von's year still set the cost, so an asset with no
 							// period in range shows its earlier cost.
-							if (current2.Jahr >= von.Year || current2.Jahr >= bis.Year)
+							if (periode.Jahr >= von.Year || periode.Jahr >= bis.Year)
 							{
 								continue;
 							}
-							anschaffungskosten = current2.Anschaffungskosten;
+							anschaffungskosten = periode.Anschaffungskosten;
 						}
 					}
 					// Scheduled depreciation is accumulated up to bis's month, and the loop stops
 					// there. So the write-up is only that month's value, and the book value is the
 					// one at bis. If the plan has no period for bis, the last period's book value
 					// remains.
-					foreach (AbschreibungsPeriode current3 in abschreibungsplanListe.AbschreibungsPerioden)
+					foreach (AbschreibungsPeriode periode in abschreibungsplanListe.AbschreibungsPerioden)
 					{
-						if (current3.Jahr < bis.Year || (current3.Jahr == bis.Year && current3.Monat <= bis.Month))
+						if (periode.Jahr < bis.Year || (periode.Jahr == bis.Year && periode.Monat <= bis.Month))
 						{
-							abschreibungen += current3.Abschreibungsbetrag;
+							abschreibungen += periode.Abschreibungsbetrag;
 						}
-						restbuchwert = current3.Buchwert;
-						if (current3.Jahr == bis.Year && current3.Monat == bis.Month)
+						restbuchwert = periode.Buchwert;
+						if (periode.Jahr == bis.Year && periode.Monat == bis.Month)
 						{
-							zuschreibungen = current3.Zuschreibungen;
+							zuschreibungen = periode.Zuschreibungen;
 							break;
 						}
 					}
@@ -269,9 +269,9 @@ namespace AnlagenBuchhaltung.Berichte
 						imZeitraum = false;
 						if (!nurNeuzugänge)
 						{
-							foreach (AnlageTeil current4 in anlagengut.Bestandteile)
+							foreach (AnlageTeil bestandteil in anlagengut.Bestandteile)
 							{
-								if (current4.DateKaufdatum >= von && current4.DateKaufdatum <= bis)
+								if (bestandteil.DateKaufdatum >= von && bestandteil.DateKaufdatum <= bis)
 								{
 									imZeitraum = true;
 								}
