@@ -250,7 +250,7 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
     {
       IDbTransaction dbTransaction = (IDbTransaction) null;
       List<Variante> varianteList = new List<Variante>();
-      LagerEinzelobjekt lagerEinzelobjekt1 = (LagerEinzelobjekt)null;
+      LagerEinzelobjekt einzigesEinzelobjekt = (LagerEinzelobjekt)null;
       try
       {
         dbTransaction = dbConn.BeginTransaction_OBSOLETE();
@@ -306,50 +306,50 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
                         kundenIds = fertigungsauftrag.GetKundenIDs();
                       Variante waWiArtikel = entnahmeEinlagerungZuo.Auftragsposition.WaWiArtikel;
                       Basisartikel basisArtikel = waWiArtikel.BasisArtikel;
-                      decimal wert1 = 0.0M;
-                      WertEinheit wertEinheit1 = new WertEinheit(Decimal.Zero, basisArtikel.PPSEinheit);
+                      decimal auswahlSumme = 0.0M;
+                      WertEinheit auswahlMenge = new WertEinheit(Decimal.Zero, basisArtikel.PPSEinheit);
                       entnahmeEinlagerungZuo.Menge.ConvertTo(basisArtikel.PPSEinheit);
                       bool einzelobjektGewaehlt = false;
                       ZephirDate zephirDate = (ZephirDate)null;
                       // Adds up the quantity of the selected stock items and finds the earliest
                       // best-before date among them. Stock items already bound to an order
                       // position count as zero.
-                      foreach (object current in entnahmeEinlagerungZuo.EntnahmeEinzelobjekte)
+                      foreach (object einzelobjekt in entnahmeEinlagerungZuo.EntnahmeEinzelobjekte)
                       {
-                        if (current is Gebinde)
+                        if (einzelobjekt is Gebinde)
                         {
-                          Gebinde gebinde = (Gebinde) current;
-                          wert1 += gebinde.Menge;
+                          Gebinde gebinde = (Gebinde) einzelobjekt;
+                          auswahlSumme += gebinde.Menge;
                           if (gebinde.LagerEinzelObjekt != null && (zephirDate == null || gebinde.LagerEinzelObjekt.MHD < zephirDate))
                             zephirDate = gebinde.LagerEinzelObjekt.MHD;
                         }
-                        else if (current is LagerEinzelobjekt)
+                        else if (einzelobjekt is LagerEinzelobjekt)
                         {
-                          LagerEinzelobjekt lagerEinzelobjekt2 = (LagerEinzelobjekt) current;
-                          lagerEinzelobjekt2.Refresh();
-                          if (zephirDate == null || lagerEinzelobjekt2.MHD < zephirDate)
-                            zephirDate = lagerEinzelobjekt2.MHD;
-                          // lagerEinzelobjekt1 keeps a stock item only when exactly one was
+                          LagerEinzelobjekt lagerEinzelobjekt = (LagerEinzelobjekt) einzelobjekt;
+                          lagerEinzelobjekt.Refresh();
+                          if (zephirDate == null || lagerEinzelobjekt.MHD < zephirDate)
+                            zephirDate = lagerEinzelobjekt.MHD;
+                          // einzigesEinzelobjekt keeps a stock item only when exactly one was
                           // selected; a second one clears it, so the messages show the position
                           // data instead.
                           if (einzelobjektGewaehlt)
-                            lagerEinzelobjekt1 = (LagerEinzelobjekt) null;
+                            einzigesEinzelobjekt = (LagerEinzelobjekt) null;
                           else
                           {
-                            lagerEinzelobjekt1 = lagerEinzelobjekt2;
+                            einzigesEinzelobjekt = lagerEinzelobjekt;
                             einzelobjektGewaehlt = true;
                           }
-                          if (lagerEinzelobjekt2.FertigungsauftragpositionID != 0)
-                            lagerEinzelobjekt2.Menge = Decimal.Zero;
-                          wert1 += lagerEinzelobjekt2.Menge;
+                          if (lagerEinzelobjekt.FertigungsauftragpositionID != 0)
+                            lagerEinzelobjekt.Menge = Decimal.Zero;
+                          auswahlSumme += lagerEinzelobjekt.Menge;
                         }
                       }
                       entnahmeEinlagerungZuo.MHD = zephirDate;
                       // The summed quantity is in sales units and is converted to PPS units; a
                       // negative result is clamped to 0.
-                      wertEinheit1 = new WertEinheit(basisArtikel.VkEinheitZuPpsEinheit(wert1), basisArtikel.PPSEinheit);
-                      if (wertEinheit1.Wert < Decimal.Zero)
-                        wertEinheit1.Wert = Decimal.Zero;
+                      auswahlMenge = new WertEinheit(basisArtikel.VkEinheitZuPpsEinheit(auswahlSumme), basisArtikel.PPSEinheit);
+                      if (auswahlMenge.Wert < Decimal.Zero)
+                        auswahlMenge.Wert = Decimal.Zero;
                       List<Lagerplanung> lagerplanungList = new List<Lagerplanung>();
                       // This proposal's own reservation is passed along, which presumably keeps it
                       // from lowering the stock it reserved.
@@ -363,26 +363,26 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
                       Variante variante = Variante.Load(entnahmevorschlag.VarID);
                       if (variante.ID > 1 && variante.ID == entnahmeEinlagerungZuo.Auftragsposition.WaWiArtikel.ID)
                         entnahmeEinlagerungZuo.Auftragsposition.WaWiArtikel = variante;
-                      WertEinheit wertEinheit2 = new WertEinheit(variante.BasisArtikel.VkEinheitZuPpsEinheit(verfuegbar), variante.BasisArtikel.PPSEinheit);
-                      if (wertEinheit2.Wert < Decimal.Zero)
-                        wertEinheit2.Wert = Decimal.Zero;
+                      WertEinheit verfuegbareMenge = new WertEinheit(variante.BasisArtikel.VkEinheitZuPpsEinheit(verfuegbar), variante.BasisArtikel.PPSEinheit);
+                      if (verfuegbareMenge.Wert < Decimal.Zero)
+                        verfuegbareMenge.Wert = Decimal.Zero;
                       // The limit is the smaller of the selected item quantity and the available
                       // stock. auswahlBegrenzt is true when the selected items set the limit, meaning an
                       // item quantity has changed.
-                      bool auswahlBegrenzt = wertEinheit1 < wertEinheit2;
-                      WertEinheit wertEinheit3 = auswahlBegrenzt ? wertEinheit1 : wertEinheit2;
-                      if (entnahmeEinlagerungZuo.Menge > wertEinheit3)
+                      bool auswahlBegrenzt = auswahlMenge < verfuegbareMenge;
+                      WertEinheit grenzMenge = auswahlBegrenzt ? auswahlMenge : verfuegbareMenge;
+                      if (entnahmeEinlagerungZuo.Menge > grenzMenge)
                       {
                         Form progressbar = (Form) null;
                         // The shortfall: for example, requesting 10 with 7 available gives 3. When
                         // nothing is available, the whole request is the shortfall.
-                        WertEinheit wertEinheit4 = wertEinheit3.Wert <= Decimal.Zero ? entnahmeEinlagerungZuo.Menge : entnahmeEinlagerungZuo.Menge - wertEinheit3;
+                        WertEinheit fehlMenge = grenzMenge.Wert <= Decimal.Zero ? entnahmeEinlagerungZuo.Menge : entnahmeEinlagerungZuo.Menge - grenzMenge;
                         if (!variante.BasisArtikel.NegativbestandZulassen)
                         {
                           // When negative stock is not allowed and nothing is available, the
                           // position is deleted and skipped after a message that depends on the
                           // cause: a locked warehouse, a changed item, or negative stock.
-                          if (wertEinheit3.Wert <= Decimal.Zero)
+                          if (grenzMenge.Wert <= Decimal.Zero)
                           {
                             if (entnahmeEinlagerungZuo.Lagerplatz != (LagerPlatz) null && entnahmeEinlagerungZuo.Lagerplatz.Lager.Lagersperre)
                               VerweisManager.SendMessage_OBSOLETE(Sprachtools.Translate("Die Entnahme von {0} ist nicht möglich, weil das Lager {1} gesperrt ist.", (object)matBgPos.Bezeichnung, (object)entnahmeEinlagerungZuo.LagerPlatzBezeichnungKomplett), Sprachtools.S_Achtung, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
@@ -394,10 +394,10 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
                               stringBuilder.AppendLine(Sprachtools.Translate("Bitte prüfen Sie diesen Zusammenhang und führen Sie eventuell eine weitere Materialentnahme durch.", new object[0]));
                               stringBuilder.AppendLine(Sprachtools.Translate("Objektdaten:", new object[0]));
                               stringBuilder.AppendLine();
-                              stringBuilder.Append(lagerEinzelobjekt1 != null ? this.GetLagereinzelobjektInformation(lagerEinzelobjekt1) : this.GetEntnahmeZuordnungInformation(entnahmeEinlagerungZuo));
+                              stringBuilder.Append(einzigesEinzelobjekt != null ? this.GetLagereinzelobjektInformation(einzigesEinzelobjekt) : this.GetEntnahmeZuordnungInformation(entnahmeEinlagerungZuo));
                               stringBuilder.AppendLine();
                               stringBuilder.AppendLine(Sprachtools.Translate("Entnahmemenge:    {0}", (object)entnahmeEinlagerungZuo.Menge.ToString()));
-                              stringBuilder.AppendLine(Sprachtools.Translate("Verfügbare Menge: {0}", (object)wertEinheit3.ToString()));
+                              stringBuilder.AppendLine(Sprachtools.Translate("Verfügbare Menge: {0}", (object)grenzMenge.ToString()));
                               VerweisManager.SendMessage_OBSOLETE(stringBuilder.ToString(), Sprachtools.S_Achtung, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                             }
                             else
@@ -409,26 +409,26 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
                             continue;
                           }
                           progressbar = VerweisManager.Instanz.SuspendProgressbar_OBSOLETE();
-                          StringBuilder stringBuilder1 = new StringBuilder();
+                          StringBuilder frage = new StringBuilder();
                           if (auswahlBegrenzt)
                           {
-                            stringBuilder1.AppendLine(Sprachtools.Translate("Eine Lagerobjektmenge für {0} hat sich geändert und es würde mit dieser Entnahme eine negative Menge entstehen.", (object)matBgPos.Bezeichnung));
-                            stringBuilder1.AppendLine(Sprachtools.Translate("Objektdaten:", new object[0]));
-                            stringBuilder1.AppendLine();
-                            stringBuilder1.Append(lagerEinzelobjekt1 != null ? this.GetLagereinzelobjektInformation(lagerEinzelobjekt1) : this.GetEntnahmeZuordnungInformation(entnahmeEinlagerungZuo));
-                            stringBuilder1.AppendLine();
-                            stringBuilder1.AppendLine(Sprachtools.Translate("Entnahmemenge:    {0}", (object)entnahmeEinlagerungZuo.Menge.ToString()));
-                            stringBuilder1.AppendLine(Sprachtools.Translate("Verfügbare Menge: {0}", (object)wertEinheit3.ToString()));
-                            stringBuilder1.AppendLine();
+                            frage.AppendLine(Sprachtools.Translate("Eine Lagerobjektmenge für {0} hat sich geändert und es würde mit dieser Entnahme eine negative Menge entstehen.", (object)matBgPos.Bezeichnung));
+                            frage.AppendLine(Sprachtools.Translate("Objektdaten:", new object[0]));
+                            frage.AppendLine();
+                            frage.Append(einzigesEinzelobjekt != null ? this.GetLagereinzelobjektInformation(einzigesEinzelobjekt) : this.GetEntnahmeZuordnungInformation(entnahmeEinlagerungZuo));
+                            frage.AppendLine();
+                            frage.AppendLine(Sprachtools.Translate("Entnahmemenge:    {0}", (object)entnahmeEinlagerungZuo.Menge.ToString()));
+                            frage.AppendLine(Sprachtools.Translate("Verfügbare Menge: {0}", (object)grenzMenge.ToString()));
+                            frage.AppendLine();
                           }
                           else
                           {
-                            stringBuilder1.AppendLine(Sprachtools.Translate("Die Entnahme von {0} würde einen negativen Lagerbestand erzeugen.", (object)matBgPos.Bezeichnung));
+                            frage.AppendLine(Sprachtools.Translate("Die Entnahme von {0} würde einen negativen Lagerbestand erzeugen.", (object)matBgPos.Bezeichnung));
                           }
-                          stringBuilder1.AppendLine(Sprachtools.Translate("Soll stattdessen nur die verfügbare Menge ({0} statt {1}) entnommen werden?", (object)wertEinheit3.ToString("n4"), (object)entnahmeEinlagerungZuo.Menge.ToString("n4")));
+                          frage.AppendLine(Sprachtools.Translate("Soll stattdessen nur die verfügbare Menge ({0} statt {1}) entnommen werden?", (object)grenzMenge.ToString("n4"), (object)entnahmeEinlagerungZuo.Menge.ToString("n4")));
                           // Yes takes only the available quantity, No drops the position, and
                           // Cancel aborts and rolls back the whole slip.
-                          DialogResult dialogResult = VerweisManager.SendMessage_OBSOLETE(stringBuilder1.ToString(), Sprachtools.S_Achtung, MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question);
+                          DialogResult dialogResult = VerweisManager.SendMessage_OBSOLETE(frage.ToString(), Sprachtools.S_Achtung, MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question);
                           if (dialogResult == DialogResult.No)
                           {
                             entnahmeEinlagerungZuo.Delete();
@@ -437,7 +437,7 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
                           }
                           if (dialogResult == DialogResult.Cancel)
                             throw new ApplicationException(Sprachtools.Translate("Abbruch durch Benutzer", new object[0]));
-                          entnahmeEinlagerungZuo.Menge = wertEinheit3;
+                          entnahmeEinlagerungZuo.Menge = grenzMenge;
                         }
                         else if (variante.BasisArtikel.Negativbestandwarnung)
                         {
@@ -448,10 +448,10 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
                             stringBuilder.AppendLine(Sprachtools.Translate("Eine Lagerobjektmenge für {0} hat sich geändert und es würde mit dieser Entnahme eine negative Menge entstehen.", (object)matBgPos.Bezeichnung));
                             stringBuilder.AppendLine(Sprachtools.Translate("Objektdaten:", new object[0]));
                             stringBuilder.AppendLine();
-                            stringBuilder.Append(lagerEinzelobjekt1 != null ? this.GetLagereinzelobjektInformation(lagerEinzelobjekt1) : this.GetEntnahmeZuordnungInformation(entnahmeEinlagerungZuo));
+                            stringBuilder.Append(einzigesEinzelobjekt != null ? this.GetLagereinzelobjektInformation(einzigesEinzelobjekt) : this.GetEntnahmeZuordnungInformation(entnahmeEinlagerungZuo));
                             stringBuilder.AppendLine();
                             stringBuilder.AppendLine(Sprachtools.Translate("Entnahmemenge:    {0}", (object)entnahmeEinlagerungZuo.Menge.ToString()));
-                            stringBuilder.AppendLine(Sprachtools.Translate("Verfügbare Menge: {0}", (object)wertEinheit3.ToString()));
+                            stringBuilder.AppendLine(Sprachtools.Translate("Verfügbare Menge: {0}", (object)grenzMenge.ToString()));
                             stringBuilder.AppendLine();
                           }
                           else
@@ -460,10 +460,10 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
                             stringBuilder.AppendLine(Sprachtools.Translate("Der Lagerbestand würde negativ werden.", new object[0]));
                             stringBuilder.AppendLine();
                           }
-                          stringBuilder.AppendLine(Sprachtools.Translate("Soll die fehlende Menge {0} trotzdem aus dem Lager entnommen werden?", (object)wertEinheit4.ToString("n4")));
+                          stringBuilder.AppendLine(Sprachtools.Translate("Soll die fehlende Menge {0} trotzdem aus dem Lager entnommen werden?", (object)fehlMenge.ToString("n4")));
                           DialogResult dialogResult = VerweisManager.SendMessage_OBSOLETE(stringBuilder.ToString(), Sprachtools.S_Achtung, MessageBoxButtons.YesNoCancel, MessageBoxIcon.Exclamation);
                           if (dialogResult == DialogResult.No)
-                            entnahmeEinlagerungZuo.Menge = wertEinheit3;
+                            entnahmeEinlagerungZuo.Menge = grenzMenge;
                           if (dialogResult == DialogResult.Cancel)
                             throw new ApplicationException(Sprachtools.Translate("Abbruch durch Benutzer", new object[0]));
                         }
@@ -646,7 +646,7 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
     {
       Fertigungsauftrag fertigungsauftrag = new Fertigungsauftrag(auftragID, true);
       FertigungsauftragPosition position = fertigungsauftrag.GetPosition(fapID);
-      WertEinheit menge1 = new WertEinheit(menge, position.SollGesamtmenge.AktEinheit);
+      WertEinheit restMenge = new WertEinheit(menge, position.SollGesamtmenge.AktEinheit);
       List<EntnahmeEinlagerungZuo> entnahmeEinlagerungZuoList = new List<EntnahmeEinlagerungZuo>();
       Basisartikel basisArtikel = position.WaWiArtikel.BasisArtikel;
       PPSEinrichtung einrichtung = PPSEinrichtung.GetEinrichtung();
@@ -668,7 +668,7 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
           break;
         }
       }
-      entnahmevorschlag.ZuEntnehmendeMenge = menge1;
+      entnahmevorschlag.ZuEntnehmendeMenge = restMenge;
       if (lagerplatzid == 0)
         lagerplatzid = entnahmevorschlag.LagerPlatzID;
       if (istEntnahme)
@@ -692,20 +692,20 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
               WertEinheit wertEinheit = new WertEinheit(basisArtikel.VkEinheitZuPpsEinheit(lagerEinzelobjekt.Menge), basisArtikel.PPSEinheit);
               if (!(wertEinheit.Wert <= Decimal.Zero))
               {
-                WertEinheit wertEinheit2 = (WertEinheit) null;
+                WertEinheit entnahmeMenge = (WertEinheit) null;
                 if (index == lagereinzelobjekte.Count - 1)
-                  wertEinheit2 = new WertEinheit(entnahmevorschlag.ZuEntnehmendeMenge);
+                  entnahmeMenge = new WertEinheit(entnahmevorschlag.ZuEntnehmendeMenge);
                 else if (wertEinheit >= entnahmevorschlag.ZuEntnehmendeMenge)
                 {
-                  wertEinheit2 = new WertEinheit(entnahmevorschlag.ZuEntnehmendeMenge);
+                  entnahmeMenge = new WertEinheit(entnahmevorschlag.ZuEntnehmendeMenge);
                   entnahmevorschlag.ZuEntnehmendeMenge.Wert = Decimal.Zero;
                 }
                 else
                 {
-                  wertEinheit2 = wertEinheit;
+                  entnahmeMenge = wertEinheit;
                   entnahmevorschlag.ZuEntnehmendeMenge -= wertEinheit;
                 }
-                EntnahmeEinlagerungZuo entnahmeEinlagerungZuo = new EntnahmeEinlagerungZuo(position, auftragID, LagerManager.GetLagerPlatz(lagerplatzid).ID, wertEinheit2);
+                EntnahmeEinlagerungZuo entnahmeEinlagerungZuo = new EntnahmeEinlagerungZuo(position, auftragID, LagerManager.GetLagerPlatz(lagerplatzid).ID, entnahmeMenge);
                 entnahmeEinlagerungZuo.EntnahmeEinzelobjekte = arrayList;
                 entnahmeEinlagerungZuo.IstEntnahme = istEntnahme;
                 entnahmeEinlagerungZuoList.Add(entnahmeEinlagerungZuo);
@@ -743,18 +743,18 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
             WertEinheit wertEinheit = new WertEinheit(basisArtikel.VkEinheitZuPpsEinheit(lagerEinzelobjekt.Menge), basisArtikel.PPSEinheit);
             if (!(wertEinheit.Wert <= Decimal.Zero))
             {
-              WertEinheit wertEinheit2;
+              WertEinheit entnahmeMenge;
               if (wertEinheit >= entnahmevorschlag.ZuEntnehmendeMenge)
               {
-                wertEinheit2 = new WertEinheit(entnahmevorschlag.ZuEntnehmendeMenge);
+                entnahmeMenge = new WertEinheit(entnahmevorschlag.ZuEntnehmendeMenge);
                 entnahmevorschlag.ZuEntnehmendeMenge.Wert = Decimal.Zero;
               }
               else
               {
-                wertEinheit2 = wertEinheit;
+                entnahmeMenge = wertEinheit;
                 entnahmevorschlag.ZuEntnehmendeMenge -= wertEinheit;
               }
-              EntnahmeEinlagerungZuo entnahmeEinlagerungZuo = new EntnahmeEinlagerungZuo(position, auftragID, LagerManager.GetLagerPlatz(lagerplatzid).ID, wertEinheit2);
+              EntnahmeEinlagerungZuo entnahmeEinlagerungZuo = new EntnahmeEinlagerungZuo(position, auftragID, LagerManager.GetLagerPlatz(lagerplatzid).ID, entnahmeMenge);
               entnahmeEinlagerungZuo.EntnahmeEinzelobjekte = arrayList;
               entnahmeEinlagerungZuo.IstEntnahme = istEntnahme;
               entnahmeEinlagerungZuoList.Add(entnahmeEinlagerungZuo);
@@ -770,25 +770,25 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
           if (einEinzelobjekt is LagerEinzelobjekt)
             leoList.Add((LagerEinzelobjekt) einEinzelobjekt);
         }
-        foreach (LagerEinzelobjekt current in leoList)
+        foreach (LagerEinzelobjekt lagerEinzelobjekt in leoList)
         {
-          if (menge1.Wert == Decimal.Zero)
+          if (restMenge.Wert == Decimal.Zero)
             break;
           ArrayList arrayList = new ArrayList();
           EntnahmeEinlagerungZuo entnahmeEinlagerungZuo = new EntnahmeEinlagerungZuo(position, auftragID, lagerplatzid, new WertEinheit(Decimal.Zero, basisArtikel.PPSEinheit));
           entnahmeEinlagerungZuo.IstEntnahme = istEntnahme;
-          WertEinheit wertEinheit = new WertEinheit(basisArtikel.VkEinheitZuPpsEinheit(current.Menge), basisArtikel.PPSEinheit);
-          if (menge1 > wertEinheit)
+          WertEinheit wertEinheit = new WertEinheit(basisArtikel.VkEinheitZuPpsEinheit(lagerEinzelobjekt.Menge), basisArtikel.PPSEinheit);
+          if (restMenge > wertEinheit)
           {
             entnahmeEinlagerungZuo.Menge += wertEinheit;
-            menge1 -= wertEinheit;
+            restMenge -= wertEinheit;
           }
           else
           {
-            entnahmeEinlagerungZuo.Menge = new WertEinheit(menge1);
-            menge1.Wert = Decimal.Zero;
+            entnahmeEinlagerungZuo.Menge = new WertEinheit(restMenge);
+            restMenge.Wert = Decimal.Zero;
           }
-          arrayList.Add((object) current);
+          arrayList.Add((object) lagerEinzelobjekt);
           entnahmeEinlagerungZuo.EntnahmeEinzelobjekte = arrayList;
           entnahmeEinlagerungZuoList.Add(entnahmeEinlagerungZuo);
         }
