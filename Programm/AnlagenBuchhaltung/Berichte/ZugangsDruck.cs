@@ -26,23 +26,23 @@ namespace AnlagenBuchhaltung.Berichte
 		{
 			DataSet dataSet = new DataSet("Anlagespiegel");
 			DataTable dataTable = new DataTable("Anlagespiegel");
-			DataColumn dataColumn = dataTable.Columns.Add("Inventarnummer", typeof (string));
-			DataColumn dataColumn2 = dataTable.Columns.Add("Bezeichnung", typeof (string));
-			DataColumn dataColumn3 = dataTable.Columns.Add("Anschaffungsdatum", typeof (System.DateTime));
-			DataColumn dataColumn4 = dataTable.Columns.Add("Anschaffungskosten", typeof (decimal));
-			DataColumn dataColumn5 = dataTable.Columns.Add("Laufzeit", typeof (int));
-			DataColumn dataColumn6 = dataTable.Columns.Add("AfaSatz", typeof (decimal));
-			DataColumn dataColumn7 = dataTable.Columns.Add("AfaArt", typeof (string));
-			DataColumn dataColumn8 = dataTable.Columns.Add("Zugänge", typeof (decimal));
-			DataColumn dataColumn9 = dataTable.Columns.Add("Abgänge", typeof (decimal));
-			DataColumn dataColumn10 = dataTable.Columns.Add("Zuschreibungen", typeof (decimal));
-			DataColumn dataColumn11 = dataTable.Columns.Add("Abschreibungen", typeof (decimal));
-			DataColumn dataColumn12 = dataTable.Columns.Add("RestbuchwertVorperiode", typeof (decimal));
-			DataColumn dataColumn13 = dataTable.Columns.Add("Restbuchwert", typeof (decimal));
-			DataColumn dataColumn14 = dataTable.Columns.Add("AbschreibungenPeriode", typeof (decimal));
-			DataColumn dataColumn15 = dataTable.Columns.Add("Anlagekonto", typeof(int));
-			DataColumn dataColumn16 = dataTable.Columns.Add("Kategorie", typeof(string));
-			DataColumn dataColumn17 = dataTable.Columns.Add("Unterkategorie", typeof(string));
+			DataColumn spalteInventarnummer = dataTable.Columns.Add("Inventarnummer", typeof (string));
+			DataColumn spalteBezeichnung = dataTable.Columns.Add("Bezeichnung", typeof (string));
+			DataColumn spalteAnschaffungsdatum = dataTable.Columns.Add("Anschaffungsdatum", typeof (System.DateTime));
+			DataColumn spalteAnschaffungskosten = dataTable.Columns.Add("Anschaffungskosten", typeof (decimal));
+			DataColumn spalteLaufzeit = dataTable.Columns.Add("Laufzeit", typeof (int));
+			DataColumn spalteAfaSatz = dataTable.Columns.Add("AfaSatz", typeof (decimal));
+			DataColumn spalteAfaArt = dataTable.Columns.Add("AfaArt", typeof (string));
+			DataColumn spalteZugänge = dataTable.Columns.Add("Zugänge", typeof (decimal));
+			DataColumn spalteAbgänge = dataTable.Columns.Add("Abgänge", typeof (decimal));
+			DataColumn spalteZuschreibungen = dataTable.Columns.Add("Zuschreibungen", typeof (decimal));
+			DataColumn spalteAbschreibungen = dataTable.Columns.Add("Abschreibungen", typeof (decimal));
+			DataColumn spalteRestbuchwertVorperiode = dataTable.Columns.Add("RestbuchwertVorperiode", typeof (decimal));
+			DataColumn spalteRestbuchwert = dataTable.Columns.Add("Restbuchwert", typeof (decimal));
+			DataColumn spalteAbschreibungenPeriode = dataTable.Columns.Add("AbschreibungenPeriode", typeof (decimal));
+			DataColumn spalteAnlagekonto = dataTable.Columns.Add("Anlagekonto", typeof(int));
+			DataColumn spalteKategorie = dataTable.Columns.Add("Kategorie", typeof(string));
+			DataColumn spalteUnterkategorie = dataTable.Columns.Add("Unterkategorie", typeof(string));
 			dataSet.Tables.Add(dataTable);
 			StringBuilder stringBuilder = new StringBuilder();
 			// Assets are read by asset account number and then purchase date, so table rows come
@@ -283,22 +283,22 @@ namespace AnlagenBuchhaltung.Berichte
 						continue;
 					}
 					System.Data.DataRow dataRow = dataTable.NewRow();
-					dataRow[dataColumn] = anlagengut.InventarNr;
-					dataRow[dataColumn2] = anlagengut.Bezeichnung;
-					dataRow[dataColumn3] = anlagengut.BeginnAbschreibung;
-					dataRow[dataColumn4] = anschaffungskosten;
-					dataRow[dataColumn5] = anlagengut.Nutzungsdauer;
-					dataRow[dataColumn6] = anlagengut.GetAfaSatz(bis.Year);
-					dataRow[dataColumn8] = zugänge;
-					dataRow[dataColumn9] = abgänge;
-					dataRow[dataColumn10] = zuschreibungen;
-					dataRow[dataColumn11] = abschreibungen;
-					dataRow[dataColumn14] = abschreibungenPeriode;
-					dataRow[dataColumn13] = restbuchwert;
-					dataRow[dataColumn12] = restbuchwertVorperiode;
-					dataRow[dataColumn15] = dataReaderEx.GetNullsafeInt("Nummer", 0);
-					dataRow[dataColumn16] = anlagengut.Kategorie.GetParent().KategorieName;
-					dataRow[dataColumn17] = anlagengut.Kategorie.KategorieName;
+					dataRow[spalteInventarnummer] = anlagengut.InventarNr;
+					dataRow[spalteBezeichnung] = anlagengut.Bezeichnung;
+					dataRow[spalteAnschaffungsdatum] = anlagengut.BeginnAbschreibung;
+					dataRow[spalteAnschaffungskosten] = anschaffungskosten;
+					dataRow[spalteLaufzeit] = anlagengut.Nutzungsdauer;
+					dataRow[spalteAfaSatz] = anlagengut.GetAfaSatz(bis.Year);
+					dataRow[spalteZugänge] = zugänge;
+					dataRow[spalteAbgänge] = abgänge;
+					dataRow[spalteZuschreibungen] = zuschreibungen;
+					dataRow[spalteAbschreibungen] = abschreibungen;
+					dataRow[spalteAbschreibungenPeriode] = abschreibungenPeriode;
+					dataRow[spalteRestbuchwert] = restbuchwert;
+					dataRow[spalteRestbuchwertVorperiode] = restbuchwertVorperiode;
+					dataRow[spalteAnlagekonto] = dataReaderEx.GetNullsafeInt("Nummer", 0);
+					dataRow[spalteKategorie] = anlagengut.Kategorie.GetParent().KategorieName;
+					dataRow[spalteUnterkategorie] = anlagengut.Kategorie.KategorieName;
 					string afaArt = "";
 					int id = anlagengut.GetAbschreibungsMethode(bis.Year).ID;
 					// ID 3 and any ID not listed leave the method text empty.
@@ -323,7 +323,7 @@ namespace AnlagenBuchhaltung.Berichte
 						afaArt = Sprachtools.Translate("GWG-Pool");
 						break;
 					}
-					dataRow[dataColumn7] = afaArt;
+					dataRow[spalteAfaArt] = afaArt;
 					dataTable.Rows.Add(dataRow);
 				}
 			}
