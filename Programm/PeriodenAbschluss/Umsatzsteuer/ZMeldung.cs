@@ -200,12 +200,10 @@ namespace PeriodenAbschluss.Umsatzsteuer
             row["Berichtigung"] = this.berichtigung ? (object)"1" : (object)"";
             // This stores the internal period code, not the Elsterquartal value.
             row["Meldezeitraum"] = (object)this.quartal.ToString();
-            DataRow dataRow1 = row;
-            string columnName1 = "Unterschriftsdatum";
             // The signing date comes from the database connection, not from the local clock.
             DateTime date = this.user.Datenbankverbindung.GetDate();
             string shortDateString = date.Date.ToShortDateString();
-            dataRow1[columnName1] = (object)shortDateString;
+            row["Unterschriftsdatum"] = (object)shortDateString;
             this.dtkopf.Rows.Add(row);
             return this.dtkopf;
         }
