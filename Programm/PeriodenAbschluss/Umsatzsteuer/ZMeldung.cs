@@ -110,7 +110,7 @@ namespace PeriodenAbschluss.Umsatzsteuer
             }
             // CreateQuery can throw when no positions exist, so construction fails for such a
             // year. Rows are sorted by customer VAT ID, then by line.
-            string str = string.Format("SELECT fpUmsatzHaben-fpUmsatzSoll AS Summ,fpsteuerbetrag1,fpsteuersatz1,dateBelegdatum,b.aBelegNr1,ustpos.UStZeile AS UStZeile,ustpos.UStSpalte AS UStSpalte,k.Nummer,k.aFirm1,k.aFirm2,k.UST\n{0} AND ustpos.UStZeile IN ({1},{2},{3},{4})\nORDER BY k.USt,ustpos.UStZeile", (object)this.CreateQuery(), (object)this.UStZeile_Warenlieferung, (object)this.UStZeile_Dreiecksgeschäft, (object)this.UStZeile_SonstigeLeistungen, (object)this.UStZeile_Warenlieferung2);
+            string str = string.Format("SELECT fpUmsatzHaben-fpUmsatzSoll AS Summ,fpsteuerbetrag1,fpsteuersatz1,dateBelegdatum,b.aBelegNr1,ustpos.UStZeile AS UStZeile,ustpos.UStSpalte AS UStSpalte,k.Nummer,k.aFirm1,k.aFirm2,k.UST\n{0} AND ustpos.UStZeile IN ({1},{2},{3},{4})\nORDER BY k.USt,ustpos.UStZeile", this.CreateQuery(), this.UStZeile_Warenlieferung, this.UStZeile_Dreiecksgeschäft, this.UStZeile_SonstigeLeistungen, this.UStZeile_Warenlieferung2);
             this.positionen = new ZephirDataTable(this.dbConn, str);
         }
 
@@ -184,26 +184,26 @@ namespace PeriodenAbschluss.Umsatzsteuer
             this.dtkopf.Columns.Add("Meldezeitraum", typeof(string));
             this.dtkopf.Columns.Add("Unterschriftsdatum", typeof(string));
             DataRow row = this.dtkopf.NewRow();
-            row["Jahr"] = (object)this.jahr.ToString();
-            row["UStIdNrKomplett"] = (object)Mandant.Current.UST_ID;
-            row["Firmenname"] = (object)Mandant.Current.Firma;
-            row["Straße"] = (object)Mandant.Current.Anschrift.Straße;
-            row["PLZ"] = (object)Mandant.Current.Anschrift.Plz;
-            row["Ort"] = (object)Mandant.Current.Anschrift.Ort;
+            row["Jahr"] = this.jahr.ToString();
+            row["UStIdNrKomplett"] = Mandant.Current.UST_ID;
+            row["Firmenname"] = Mandant.Current.Firma;
+            row["Straße"] = Mandant.Current.Anschrift.Straße;
+            row["PLZ"] = Mandant.Current.Anschrift.Plz;
+            row["Ort"] = Mandant.Current.Anschrift.Ort;
             // Rounds up the number of sheets, e.g. 36 rows / 35 gives 2. Padding rows are counted
             // too.
             Decimal bogenAnzahl = System.Math.Ceiling(Convert.ToDecimal(this.dtpositionen.Rows.Count) / (Decimal)this.anzahl);
-            row["Einlagebogenanzahl"] = (object)bogenAnzahl.ToString();
+            row["Einlagebogenanzahl"] = bogenAnzahl.ToString();
             // The flags are written as "1" or as an empty string, as the form fields expect.
-            row["MonatlicheAbgabe"] = this.anzeige ? (object)"1" : (object)"";
-            row["Widerruf"] = this.widerruf ? (object)"1" : (object)"";
-            row["Berichtigung"] = this.berichtigung ? (object)"1" : (object)"";
+            row["MonatlicheAbgabe"] = this.anzeige ? "1" : "";
+            row["Widerruf"] = this.widerruf ? "1" : "";
+            row["Berichtigung"] = this.berichtigung ? "1" : "";
             // This stores the internal period code, not the Elsterquartal value.
-            row["Meldezeitraum"] = (object)this.quartal.ToString();
+            row["Meldezeitraum"] = this.quartal.ToString();
             // The signing date comes from the database connection, not from the local clock.
             DateTime date = this.user.Datenbankverbindung.GetDate();
             string shortDateString = date.Date.ToShortDateString();
-            row["Unterschriftsdatum"] = (object)shortDateString;
+            row["Unterschriftsdatum"] = shortDateString;
             this.dtkopf.Rows.Add(row);
             return this.dtkopf;
         }
@@ -233,7 +233,7 @@ namespace PeriodenAbschluss.Umsatzsteuer
             Decimal betrag;
             Decimal summe = new Decimal();
             System.Collections.Generic.Dictionary<string, Decimal> dictionary = new System.Collections.Generic.Dictionary<string, Decimal>();
-            using (IDataReaderEx idataReaderEx = this.dbConn.getResultReaderEx(string.Format(sqlWarenlieferung, (object)this.UStZeile_Warenlieferung, (object)this.UStZeile_Warenlieferung2)))
+            using (IDataReaderEx idataReaderEx = this.dbConn.getResultReaderEx(string.Format(sqlWarenlieferung, this.UStZeile_Warenlieferung, this.UStZeile_Warenlieferung2)))
             {
                 while (idataReaderEx.Read())
                 {
@@ -249,7 +249,7 @@ namespace PeriodenAbschluss.Umsatzsteuer
                         foreach (DataRow row in this.dtpositionen.Rows)
                         {
                             if (row["UStIdKomplett"].ToString() == ustId)
-                                row["Betrag"] = (object)summe.ToString("F0");
+                                row["Betrag"] = summe.ToString("F0");
                         }
                         summe = new Decimal();
                     }
@@ -263,7 +263,7 @@ namespace PeriodenAbschluss.Umsatzsteuer
                         if (nummer > this.anzahl)
                             nummer = 1;
                         DataRow row = this.dtpositionen.NewRow();
-                        row["Nummer"] = (object)nummer;
+                        row["Nummer"] = nummer;
                         // Splits off a two-letter country prefix, e.g. "ATU123" gives "AT" and
                         // "U123". An ID of two characters or fewer leaves both parts empty.
                         if (ustId.Length > 2)
@@ -276,20 +276,20 @@ namespace PeriodenAbschluss.Umsatzsteuer
                             länderkennzeichen = "";
                             ustIdNr = "";
                         }
-                        row["Länderkennzeichen"] = (object)länderkennzeichen;
-                        row["UStIdNr"] = (object)ustIdNr;
-                        row["UStIdKomplett"] = (object)ustId;
+                        row["Länderkennzeichen"] = länderkennzeichen;
+                        row["UStIdNr"] = ustIdNr;
+                        row["UStIdKomplett"] = ustId;
                         // Amounts are rounded to whole units with no decimals, following the F0
                         // format.
-                        row["Betrag"] = (object)betrag.ToString("F0");
-                        row["DreiecksgeschäftKZ"] = (object)"";
+                        row["Betrag"] = betrag.ToString("F0");
+                        row["DreiecksgeschäftKZ"] = "";
                         this.dtpositionen.Rows.Add(row);
                     }
                 }
             }
             dictionary.Clear();
             string sqlZeile = "SELECT k.UST,k.Nummer,SUM(fpUmsatzHaben-fpUmsatzSoll) AS Betrag " + this.CreateQuery() + " AND ustpos.UStZeile={0}\n GROUP BY k.kontoid";
-            using (IDataReaderEx idataReaderEx = this.dbConn.getResultReaderEx(string.Format(sqlZeile, (object)this.UStZeile_Dreiecksgeschäft)))
+            using (IDataReaderEx idataReaderEx = this.dbConn.getResultReaderEx(string.Format(sqlZeile, this.UStZeile_Dreiecksgeschäft)))
             {
                 while (idataReaderEx.Read())
                 {
@@ -303,7 +303,7 @@ namespace PeriodenAbschluss.Umsatzsteuer
                         foreach (DataRow row in this.dtpositionen.Rows)
                         {
                             if (row["UStIdKomplett"].ToString() == ustId)
-                                row["Betrag"] = (object)summe.ToString("F0");
+                                row["Betrag"] = summe.ToString("F0");
                         }
                         summe = new Decimal();
                     }
@@ -314,7 +314,7 @@ namespace PeriodenAbschluss.Umsatzsteuer
                         if (nummer > this.anzahl)
                             nummer = 1;
                         DataRow row = this.dtpositionen.NewRow();
-                        row["Nummer"] = (object)nummer;
+                        row["Nummer"] = nummer;
                         if (ustId.Length > 2)
                         {
                             länderkennzeichen = ustId.Substring(0, 2);
@@ -325,17 +325,17 @@ namespace PeriodenAbschluss.Umsatzsteuer
                             länderkennzeichen = "";
                             ustIdNr = "";
                         }
-                        row["Länderkennzeichen"] = (object)länderkennzeichen;
-                        row["UStIdNr"] = (object)ustIdNr;
-                        row["UStIdKomplett"] = (object)ustId;
-                        row["Betrag"] = (object)betrag.ToString("F0");
-                        row["DreiecksgeschäftKZ"] = (object)"2";
+                        row["Länderkennzeichen"] = länderkennzeichen;
+                        row["UStIdNr"] = ustIdNr;
+                        row["UStIdKomplett"] = ustId;
+                        row["Betrag"] = betrag.ToString("F0");
+                        row["DreiecksgeschäftKZ"] = "2";
                         this.dtpositionen.Rows.Add(row);
                     }
                 }
             }
             dictionary.Clear();
-            using (IDataReaderEx idataReaderEx = this.dbConn.getResultReaderEx(string.Format(sqlZeile, (object)this.UStZeile_SonstigeLeistungen)))
+            using (IDataReaderEx idataReaderEx = this.dbConn.getResultReaderEx(string.Format(sqlZeile, this.UStZeile_SonstigeLeistungen)))
             {
                 while (idataReaderEx.Read())
                 {
@@ -349,7 +349,7 @@ namespace PeriodenAbschluss.Umsatzsteuer
                         foreach (DataRow row in this.dtpositionen.Rows)
                         {
                             if (row["UStIdKomplett"].ToString() == ustId)
-                                row["Betrag"] = (object)summe.ToString("F0");
+                                row["Betrag"] = summe.ToString("F0");
                         }
                         summe = new Decimal();
                     }
@@ -360,7 +360,7 @@ namespace PeriodenAbschluss.Umsatzsteuer
                         if (nummer > this.anzahl)
                             nummer = 1;
                         DataRow row = this.dtpositionen.NewRow();
-                        row["Nummer"] = (object)nummer;
+                        row["Nummer"] = nummer;
                         if (ustId.Length > 2)
                         {
                             länderkennzeichen = ustId.Substring(0, 2);
@@ -371,11 +371,11 @@ namespace PeriodenAbschluss.Umsatzsteuer
                             länderkennzeichen = "";
                             ustIdNr = "";
                         }
-                        row["Länderkennzeichen"] = (object)länderkennzeichen;
-                        row["UStIdNr"] = (object)ustIdNr;
-                        row["UStIdKomplett"] = (object)ustId;
-                        row["Betrag"] = (object)betrag.ToString("F0");
-                        row["DreiecksgeschäftKZ"] = (object)"1";
+                        row["Länderkennzeichen"] = länderkennzeichen;
+                        row["UStIdNr"] = ustIdNr;
+                        row["UStIdKomplett"] = ustId;
+                        row["Betrag"] = betrag.ToString("F0");
+                        row["DreiecksgeschäftKZ"] = "1";
                         this.dtpositionen.Rows.Add(row);
                     }
                 }
@@ -388,11 +388,11 @@ namespace PeriodenAbschluss.Umsatzsteuer
                 for (int index = nummer + 1; index < this.anzahl + 1; ++index)
                 {
                     DataRow row = this.dtpositionen.NewRow();
-                    row["Nummer"] = (object)index;
-                    row["Länderkennzeichen"] = (object)"";
-                    row["UStIdNr"] = (object)"";
-                    row["Betrag"] = (object)"";
-                    row["DreiecksgeschäftKZ"] = (object)"";
+                    row["Nummer"] = index;
+                    row["Länderkennzeichen"] = "";
+                    row["UStIdNr"] = "";
+                    row["Betrag"] = "";
+                    row["DreiecksgeschäftKZ"] = "";
                     this.dtpositionen.Rows.Add(row);
                 }
             }
@@ -411,24 +411,24 @@ namespace PeriodenAbschluss.Umsatzsteuer
                 if (idataReaderEx.Rows == 0)
                     throw new ZephirException(Sprachtools.Translate("Für das Jahr <= {0} sind keine Umsatzsteuerpositionen vorhanden.", new object[1]
                     {
-            (object) this.jahr
+            this.jahr
                     }));
                 idataReaderEx.Read();
                 string ustJahr = ((DataRecordEx)idataReaderEx).GetString("Jahr");
                 if (ustJahr == "0")
                     throw new ZephirException(Sprachtools.Translate("Es sind keine Positions-Daten für eine Umsatzsteuer-Voranmeldung <= {0} vorhanden.", new object[1]
                     {
-            (object) this.jahr
+            this.jahr
                     }));
                 StringBuilder stringBuilder = new StringBuilder();
                 // Matches customers either through the contra account of the booking line or
                 // through the booking's credit account. Origin 4 is excluded.
                 stringBuilder.AppendFormat("FROM buchungsvorgang bv\n LEFT JOIN sachkonto sk ON bv.KontoID=sk.SachkontoID AND bv.eKontoArtKonto=" + ((EnumWrapper)KontoArt.Sachkonto).ID.ToString() + "\n LEFT JOIN buchung b ON bv.BuchungID=b.BuchungID\n JOIN ustvakontozuordnung uvk ON uvk.SkID=sk.SachkontoID JOIN ustpositionen ustpos ON ustpos.eSKR = " + ((EnumWrapper)this.skr).ID.ToString() + " AND ustpos.UStID=uvk.UStID AND ustpos.eTyp=0 AND ustpos.UStZeile<>0 AND ustpos.UStSpalte = 1 AND ustpos.Jahr=" + ustJahr + " JOIN kunden k ON ((bv.GegenKontoID=k.KontoID AND bv.eKontoartGegenkonto={0}) OR (b.KontoHabenID=k.KontoID AND b.eKontoartHaben={0})) \n LEFT JOIN buchungsperiode bp ON b.PeriodeID=bp.PeriodeID\n WHERE b.eHerkunft<>{1} AND sk.SKRNummer={2} AND sk.bUStVA=1 AND bp.Jahr={3}", new object[4]
                 {
-          (object) ((EnumWrapper) KontoArt.Kunde).ID,
-          (object) 4,
-          (object) ((EnumWrapper) FiBuParameter.GetFibuParameter().SKR).ID,
-          (object) this.jahr
+          ((EnumWrapper) KontoArt.Kunde).ID,
+          4,
+          ((EnumWrapper) FiBuParameter.GetFibuParameter().SKR).ID,
+          this.jahr
                 });
                 if (this.quartal > 0)
                 {
@@ -446,7 +446,7 @@ namespace PeriodenAbschluss.Umsatzsteuer
                         // (1*3+1)=4, so April and May. Code 17 and codes above 21 add no period
                         // filter.
                         int ersterMonat = (this.quartal - 18) * 3 + 1;
-                        stringBuilder.AppendFormat(" AND bp.Monat IN ({0},{1})", (object)ersterMonat, (object)(ersterMonat + 1));
+                        stringBuilder.AppendFormat(" AND bp.Monat IN ({0},{1})", ersterMonat, ersterMonat + 1);
                     }
                 }
                 return stringBuilder.ToString();
