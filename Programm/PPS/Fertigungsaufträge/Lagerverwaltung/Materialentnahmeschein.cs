@@ -236,7 +236,7 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
         }
         catch (Exception ex)
         {
-          throw new ApplicationException(Sprachtools.Translate("Fehler beim Löschen des Materialentnahmescheines:\n{0}", (object)ex.Message));
+          throw new ApplicationException(Sprachtools.Translate("Fehler beim Löschen des Materialentnahmescheines:\n{0}", ex.Message));
         }
       }
     }
@@ -248,9 +248,9 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
     /// </summary>
     public void Entnahme(bool AutoEntnahmeBeiBDE)
     {
-      IDbTransaction dbTransaction = (IDbTransaction) null;
+      IDbTransaction dbTransaction = null;
       List<Variante> varianteList = new List<Variante>();
-      LagerEinzelobjekt einzigesEinzelobjekt = (LagerEinzelobjekt)null;
+      LagerEinzelobjekt einzigesEinzelobjekt = null;
       try
       {
         dbTransaction = dbConn.BeginTransaction_OBSOLETE();
@@ -292,7 +292,7 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
                   // nor, for a sub-order, its root order has a document link to a customer.
                   if (matBgPos.IsKundenbeistellung && fertigungsauftrag.BelegZuordnungCollection.Count == 0 && (fertigungsauftrag.Art != FertigungsauftragArt.Unterauftrag || fertigungsauftrag.BelegZuordnungCollectionRootauftrag.Count == 0))
                   {
-                    VerweisManager.SendMessage(Sprachtools.Translate("Kundenbeistellungen dürfen nur innerhalb eines Kundenauftrags verwendet werden: {0} - {1}", (object)matBgPos.Nummer, (object)matBgPos.Bezeichnung), null, null, null, null, MessageOutput.MessageBox);
+                    VerweisManager.SendMessage(Sprachtools.Translate("Kundenbeistellungen dürfen nur innerhalb eines Kundenauftrags verwendet werden: {0} - {1}", matBgPos.Nummer, matBgPos.Bezeichnung), null, null, null, null, MessageOutput.MessageBox);
                   }
                   else
                   {
@@ -301,7 +301,7 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
                     // actual quantity below.
                     if (matBgPos.VariantenID > 1 && entnahmeEinlagerungZuo.Auftragsposition.WaWiArtikel.BasisArtikel.Bestandführung)
                     {
-                      int[] kundenIds = (int[])null;
+                      int[] kundenIds = null;
                       if (matBgPos.IsKundenbeistellung)
                         kundenIds = fertigungsauftrag.GetKundenIDs();
                       Variante waWiArtikel = entnahmeEinlagerungZuo.Auftragsposition.WaWiArtikel;
@@ -310,7 +310,7 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
                       WertEinheit auswahlMenge = new WertEinheit(Decimal.Zero, basisArtikel.PPSEinheit);
                       entnahmeEinlagerungZuo.Menge.ConvertTo(basisArtikel.PPSEinheit);
                       bool einzelobjektGewaehlt = false;
-                      ZephirDate zephirDate = (ZephirDate)null;
+                      ZephirDate zephirDate = null;
                       // Adds up the quantity of the selected stock items and finds the earliest
                       // best-before date among them. Stock items already bound to an order
                       // position count as zero.
@@ -333,7 +333,7 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
                           // selected; a second one clears it, so the messages show the position
                           // data instead.
                           if (einzelobjektGewaehlt)
-                            einzigesEinzelobjekt = (LagerEinzelobjekt) null;
+                            einzigesEinzelobjekt = null;
                           else
                           {
                             einzigesEinzelobjekt = lagerEinzelobjekt;
@@ -373,7 +373,7 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
                       WertEinheit grenzMenge = auswahlBegrenzt ? auswahlMenge : verfuegbareMenge;
                       if (entnahmeEinlagerungZuo.Menge > grenzMenge)
                       {
-                        Form progressbar = (Form) null;
+                        Form progressbar = null;
                         // The shortfall: for example, requesting 10 with 7 available gives 3. When
                         // nothing is available, the whole request is the shortfall.
                         WertEinheit fehlMenge = grenzMenge.Wert <= Decimal.Zero ? entnahmeEinlagerungZuo.Menge : entnahmeEinlagerungZuo.Menge - grenzMenge;
@@ -385,24 +385,24 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
                           if (grenzMenge.Wert <= Decimal.Zero)
                           {
                             if (entnahmeEinlagerungZuo.Lagerplatz != (LagerPlatz) null && entnahmeEinlagerungZuo.Lagerplatz.Lager.Lagersperre)
-                              VerweisManager.SendMessage_OBSOLETE(Sprachtools.Translate("Die Entnahme von {0} ist nicht möglich, weil das Lager {1} gesperrt ist.", (object)matBgPos.Bezeichnung, (object)entnahmeEinlagerungZuo.LagerPlatzBezeichnungKomplett), Sprachtools.S_Achtung, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                              VerweisManager.SendMessage_OBSOLETE(Sprachtools.Translate("Die Entnahme von {0} ist nicht möglich, weil das Lager {1} gesperrt ist.", matBgPos.Bezeichnung, entnahmeEinlagerungZuo.LagerPlatzBezeichnungKomplett), Sprachtools.S_Achtung, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                             else if (auswahlBegrenzt)
                             {
                               StringBuilder stringBuilder = new StringBuilder();
-                              stringBuilder.AppendLine(Sprachtools.Translate("Eine Lagerobjektmenge für {0} hat sich geändert und es würde mit dieser Entnahme eine negative Menge entstehen.", (object)matBgPos.Bezeichnung));
+                              stringBuilder.AppendLine(Sprachtools.Translate("Eine Lagerobjektmenge für {0} hat sich geändert und es würde mit dieser Entnahme eine negative Menge entstehen.", matBgPos.Bezeichnung));
                               stringBuilder.AppendLine(Sprachtools.Translate("Die Entnahme wird für dieses Lagerobjekt nicht durchgeführt.", new object[0]));
                               stringBuilder.AppendLine(Sprachtools.Translate("Bitte prüfen Sie diesen Zusammenhang und führen Sie eventuell eine weitere Materialentnahme durch.", new object[0]));
                               stringBuilder.AppendLine(Sprachtools.Translate("Objektdaten:", new object[0]));
                               stringBuilder.AppendLine();
                               stringBuilder.Append(einzigesEinzelobjekt != null ? this.GetLagereinzelobjektInformation(einzigesEinzelobjekt) : this.GetEntnahmeZuordnungInformation(entnahmeEinlagerungZuo));
                               stringBuilder.AppendLine();
-                              stringBuilder.AppendLine(Sprachtools.Translate("Entnahmemenge:    {0}", (object)entnahmeEinlagerungZuo.Menge.ToString()));
-                              stringBuilder.AppendLine(Sprachtools.Translate("Verfügbare Menge: {0}", (object)grenzMenge.ToString()));
+                              stringBuilder.AppendLine(Sprachtools.Translate("Entnahmemenge:    {0}", entnahmeEinlagerungZuo.Menge.ToString()));
+                              stringBuilder.AppendLine(Sprachtools.Translate("Verfügbare Menge: {0}", grenzMenge.ToString()));
                               VerweisManager.SendMessage_OBSOLETE(stringBuilder.ToString(), Sprachtools.S_Achtung, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                             }
                             else
                             {
-                              VerweisManager.SendMessage_OBSOLETE(Sprachtools.Translate("Die Entnahme von {0} würde einen negativen Lagerbestand erzeugen!\nBitte überprüfen sie die eingetragenen Mengen.\nDie Entnahme wird abgebrochen.", (object)matBgPos.Bezeichnung), Sprachtools.S_Achtung, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                              VerweisManager.SendMessage_OBSOLETE(Sprachtools.Translate("Die Entnahme von {0} würde einen negativen Lagerbestand erzeugen!\nBitte überprüfen sie die eingetragenen Mengen.\nDie Entnahme wird abgebrochen.", matBgPos.Bezeichnung), Sprachtools.S_Achtung, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                             }
                             entnahmeEinlagerungZuo.Delete();
                             VerweisManager.Instanz.ResumeProgressbar_OBSOLETE(progressbar);
@@ -412,20 +412,20 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
                           StringBuilder frage = new StringBuilder();
                           if (auswahlBegrenzt)
                           {
-                            frage.AppendLine(Sprachtools.Translate("Eine Lagerobjektmenge für {0} hat sich geändert und es würde mit dieser Entnahme eine negative Menge entstehen.", (object)matBgPos.Bezeichnung));
+                            frage.AppendLine(Sprachtools.Translate("Eine Lagerobjektmenge für {0} hat sich geändert und es würde mit dieser Entnahme eine negative Menge entstehen.", matBgPos.Bezeichnung));
                             frage.AppendLine(Sprachtools.Translate("Objektdaten:", new object[0]));
                             frage.AppendLine();
                             frage.Append(einzigesEinzelobjekt != null ? this.GetLagereinzelobjektInformation(einzigesEinzelobjekt) : this.GetEntnahmeZuordnungInformation(entnahmeEinlagerungZuo));
                             frage.AppendLine();
-                            frage.AppendLine(Sprachtools.Translate("Entnahmemenge:    {0}", (object)entnahmeEinlagerungZuo.Menge.ToString()));
-                            frage.AppendLine(Sprachtools.Translate("Verfügbare Menge: {0}", (object)grenzMenge.ToString()));
+                            frage.AppendLine(Sprachtools.Translate("Entnahmemenge:    {0}", entnahmeEinlagerungZuo.Menge.ToString()));
+                            frage.AppendLine(Sprachtools.Translate("Verfügbare Menge: {0}", grenzMenge.ToString()));
                             frage.AppendLine();
                           }
                           else
                           {
-                            frage.AppendLine(Sprachtools.Translate("Die Entnahme von {0} würde einen negativen Lagerbestand erzeugen.", (object)matBgPos.Bezeichnung));
+                            frage.AppendLine(Sprachtools.Translate("Die Entnahme von {0} würde einen negativen Lagerbestand erzeugen.", matBgPos.Bezeichnung));
                           }
-                          frage.AppendLine(Sprachtools.Translate("Soll stattdessen nur die verfügbare Menge ({0} statt {1}) entnommen werden?", (object)grenzMenge.ToString("n4"), (object)entnahmeEinlagerungZuo.Menge.ToString("n4")));
+                          frage.AppendLine(Sprachtools.Translate("Soll stattdessen nur die verfügbare Menge ({0} statt {1}) entnommen werden?", grenzMenge.ToString("n4"), entnahmeEinlagerungZuo.Menge.ToString("n4")));
                           // Yes takes only the available quantity, No drops the position, and
                           // Cancel aborts and rolls back the whole slip.
                           DialogResult dialogResult = VerweisManager.SendMessage_OBSOLETE(frage.ToString(), Sprachtools.S_Achtung, MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question);
@@ -445,22 +445,22 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
                           StringBuilder stringBuilder = new StringBuilder();
                           if (auswahlBegrenzt)
                           {
-                            stringBuilder.AppendLine(Sprachtools.Translate("Eine Lagerobjektmenge für {0} hat sich geändert und es würde mit dieser Entnahme eine negative Menge entstehen.", (object)matBgPos.Bezeichnung));
+                            stringBuilder.AppendLine(Sprachtools.Translate("Eine Lagerobjektmenge für {0} hat sich geändert und es würde mit dieser Entnahme eine negative Menge entstehen.", matBgPos.Bezeichnung));
                             stringBuilder.AppendLine(Sprachtools.Translate("Objektdaten:", new object[0]));
                             stringBuilder.AppendLine();
                             stringBuilder.Append(einzigesEinzelobjekt != null ? this.GetLagereinzelobjektInformation(einzigesEinzelobjekt) : this.GetEntnahmeZuordnungInformation(entnahmeEinlagerungZuo));
                             stringBuilder.AppendLine();
-                            stringBuilder.AppendLine(Sprachtools.Translate("Entnahmemenge:    {0}", (object)entnahmeEinlagerungZuo.Menge.ToString()));
-                            stringBuilder.AppendLine(Sprachtools.Translate("Verfügbare Menge: {0}", (object)grenzMenge.ToString()));
+                            stringBuilder.AppendLine(Sprachtools.Translate("Entnahmemenge:    {0}", entnahmeEinlagerungZuo.Menge.ToString()));
+                            stringBuilder.AppendLine(Sprachtools.Translate("Verfügbare Menge: {0}", grenzMenge.ToString()));
                             stringBuilder.AppendLine();
                           }
                           else
                           {
-                            stringBuilder.AppendLine(Sprachtools.Translate("Für das Material '{0}' steht im Lager '{1}' nicht die komplette Menge bereit.", (object) variante.Bezeichnung, (object) entnahmeEinlagerungZuo.LagerPlatzBezeichnungKomplett));
+                            stringBuilder.AppendLine(Sprachtools.Translate("Für das Material '{0}' steht im Lager '{1}' nicht die komplette Menge bereit.", variante.Bezeichnung, entnahmeEinlagerungZuo.LagerPlatzBezeichnungKomplett));
                             stringBuilder.AppendLine(Sprachtools.Translate("Der Lagerbestand würde negativ werden.", new object[0]));
                             stringBuilder.AppendLine();
                           }
-                          stringBuilder.AppendLine(Sprachtools.Translate("Soll die fehlende Menge {0} trotzdem aus dem Lager entnommen werden?", (object)fehlMenge.ToString("n4")));
+                          stringBuilder.AppendLine(Sprachtools.Translate("Soll die fehlende Menge {0} trotzdem aus dem Lager entnommen werden?", fehlMenge.ToString("n4")));
                           DialogResult dialogResult = VerweisManager.SendMessage_OBSOLETE(stringBuilder.ToString(), Sprachtools.S_Achtung, MessageBoxButtons.YesNoCancel, MessageBoxIcon.Exclamation);
                           if (dialogResult == DialogResult.No)
                             entnahmeEinlagerungZuo.Menge = grenzMenge;
@@ -572,31 +572,31 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
       EntnahmeEinlagerungZuo ZUO)
     {
       StringBuilder stringBuilder = new StringBuilder();
-      stringBuilder.AppendLine(Sprachtools.Translate(" • Bezeichnung: {0}", (object)ZUO.Bezeichnung));
+      stringBuilder.AppendLine(Sprachtools.Translate(" • Bezeichnung: {0}", ZUO.Bezeichnung));
       if (!string.IsNullOrEmpty(ZUO.Serial))
-        stringBuilder.AppendLine(Sprachtools.Translate(" • Seriennummer: {0}", (object)ZUO.Serial));
+        stringBuilder.AppendLine(Sprachtools.Translate(" • Seriennummer: {0}", ZUO.Serial));
       if (!string.IsNullOrEmpty(ZUO.Charge))
-        stringBuilder.AppendLine(Sprachtools.Translate(" • Charge: {0}", (object)ZUO.Charge));
+        stringBuilder.AppendLine(Sprachtools.Translate(" • Charge: {0}", ZUO.Charge));
       if (!string.IsNullOrEmpty(ZUO.Zeichnungsnummer))
-        stringBuilder.AppendLine(Sprachtools.Translate(" • Zeichnungsnummer: {0}", (object)ZUO.Zeichnungsnummer));
+        stringBuilder.AppendLine(Sprachtools.Translate(" • Zeichnungsnummer: {0}", ZUO.Zeichnungsnummer));
       if (!string.IsNullOrEmpty(ZUO.Version))
-        stringBuilder.AppendLine(Sprachtools.Translate(" • Version: {0}", (object)ZUO.Version));
+        stringBuilder.AppendLine(Sprachtools.Translate(" • Version: {0}", ZUO.Version));
       if (!string.IsNullOrEmpty(ZUO.LagerPlatzBezeichnungKomplett))
-        stringBuilder.AppendLine(Sprachtools.Translate(" • Lagerplatz: {0} - {1}", (object)ZUO.LagerPlatzNummerKomplett, (object)ZUO.LagerPlatzBezeichnungKomplett));
+        stringBuilder.AppendLine(Sprachtools.Translate(" • Lagerplatz: {0} - {1}", ZUO.LagerPlatzNummerKomplett, ZUO.LagerPlatzBezeichnungKomplett));
       if (ZUO.Hersteller != null)
-        stringBuilder.AppendLine(Sprachtools.Translate(" • Hersteller: {0}", (object)((Geschäftspartner)ZUO.Hersteller).Firmenname));
+        stringBuilder.AppendLine(Sprachtools.Translate(" • Hersteller: {0}", ((Geschäftspartner)ZUO.Hersteller).Firmenname));
       if (ZUO.HerstellungsDatum != (ZephirDate) null)
-        stringBuilder.AppendLine(Sprachtools.Translate(" • Herstellungsdatum: {0}", (object)ZUO.HerstellungsDatum.Datum.ToShortDateString()));
+        stringBuilder.AppendLine(Sprachtools.Translate(" • Herstellungsdatum: {0}", ZUO.HerstellungsDatum.Datum.ToShortDateString()));
       if (ZUO.MHD != (ZephirDate) null)
-        stringBuilder.AppendLine(Sprachtools.Translate(" • Mindesthaltbarkeitsdatum: {0}", (object)ZUO.MHD.Datum.ToShortDateString()));
+        stringBuilder.AppendLine(Sprachtools.Translate(" • Mindesthaltbarkeitsdatum: {0}", ZUO.MHD.Datum.ToShortDateString()));
       if (ZUO.Lieferant != null)
-        stringBuilder.AppendLine(Sprachtools.Translate(" • Lieferant: {0}", (object)((Geschäftspartner)ZUO.Lieferant).Firmenname));
+        stringBuilder.AppendLine(Sprachtools.Translate(" • Lieferant: {0}", ((Geschäftspartner)ZUO.Lieferant).Firmenname));
       if (ZUO.EinkaufsDatum != (ZephirDate) null)
-        stringBuilder.AppendLine(Sprachtools.Translate(" • Einkaufsdatum: {0}", (object)ZUO.EinkaufsDatum.Datum.ToShortDateString()));
+        stringBuilder.AppendLine(Sprachtools.Translate(" • Einkaufsdatum: {0}", ZUO.EinkaufsDatum.Datum.ToShortDateString()));
       if (ZUO.VerfallsDatum != (ZephirDate) null)
-        stringBuilder.AppendLine(Sprachtools.Translate(" • Verfallsdatum: {0}", (object)ZUO.VerfallsDatum.Datum.ToShortDateString()));
+        stringBuilder.AppendLine(Sprachtools.Translate(" • Verfallsdatum: {0}", ZUO.VerfallsDatum.Datum.ToShortDateString()));
       if (ZUO.EKP != 0.0M)
-        stringBuilder.AppendLine(Sprachtools.Translate(" • EKP: {0}", (object)Format.Einzelpreis(ZUO.EKP, ZephirEinrichtung.GetEinrichtung().EinzelpreiseNKS)));
+        stringBuilder.AppendLine(Sprachtools.Translate(" • EKP: {0}", Format.Einzelpreis(ZUO.EKP, ZephirEinrichtung.GetEinrichtung().EinzelpreiseNKS)));
       return stringBuilder;
     }
 
@@ -604,31 +604,31 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
       LagerEinzelobjekt LEO)
     {
       StringBuilder stringBuilder = new StringBuilder();
-      stringBuilder.AppendLine(Sprachtools.Translate(" • Bezeichnung: {0}", (object)LEO.Bezeichnung));
+      stringBuilder.AppendLine(Sprachtools.Translate(" • Bezeichnung: {0}", LEO.Bezeichnung));
       if (!string.IsNullOrEmpty(LEO.Serial))
-        stringBuilder.AppendLine(Sprachtools.Translate(" • Seriennummer: {0}", (object)LEO.Serial));
+        stringBuilder.AppendLine(Sprachtools.Translate(" • Seriennummer: {0}", LEO.Serial));
       if (!string.IsNullOrEmpty(LEO.Charge))
-        stringBuilder.AppendLine(Sprachtools.Translate(" • Charge: {0}", (object)LEO.Charge));
+        stringBuilder.AppendLine(Sprachtools.Translate(" • Charge: {0}", LEO.Charge));
       if (!string.IsNullOrEmpty(LEO.Zeichnungsnummer))
-        stringBuilder.AppendLine(Sprachtools.Translate(" • Zeichnungsnummer: {0}", (object)LEO.Zeichnungsnummer));
+        stringBuilder.AppendLine(Sprachtools.Translate(" • Zeichnungsnummer: {0}", LEO.Zeichnungsnummer));
       if (!string.IsNullOrEmpty(LEO.Version))
-        stringBuilder.AppendLine(Sprachtools.Translate(" • Version: {0}", (object)LEO.Version));
+        stringBuilder.AppendLine(Sprachtools.Translate(" • Version: {0}", LEO.Version));
       if (!string.IsNullOrEmpty(LEO.GetLagerNummer()))
-        stringBuilder.AppendLine(Sprachtools.Translate(" • Lagerplatz: {0} - {1}", (object)LEO.GetLagerNummer(), (object)LEO.GetLager()));
+        stringBuilder.AppendLine(Sprachtools.Translate(" • Lagerplatz: {0} - {1}", LEO.GetLagerNummer(), LEO.GetLager()));
       if (!string.IsNullOrEmpty(LEO.HerstellerBezeichnung))
-        stringBuilder.AppendLine(Sprachtools.Translate(" • Hersteller: {0}", (object)LEO.HerstellerBezeichnung));
+        stringBuilder.AppendLine(Sprachtools.Translate(" • Hersteller: {0}", LEO.HerstellerBezeichnung));
       if (LEO.HerstellungsDatum != (ZephirDate) null)
-        stringBuilder.AppendLine(Sprachtools.Translate(" • Herstellungsdatum: {0}", (object)LEO.HerstellungsDatum.Datum.ToShortDateString()));
+        stringBuilder.AppendLine(Sprachtools.Translate(" • Herstellungsdatum: {0}", LEO.HerstellungsDatum.Datum.ToShortDateString()));
       if (LEO.MHD != (ZephirDate) null)
-        stringBuilder.AppendLine(Sprachtools.Translate(" • Mindesthaltbarkeitsdatum: {0}", (object)LEO.MHD.Datum.ToShortDateString()));
+        stringBuilder.AppendLine(Sprachtools.Translate(" • Mindesthaltbarkeitsdatum: {0}", LEO.MHD.Datum.ToShortDateString()));
       if (!string.IsNullOrEmpty(LEO.LieferantenBezeichnung))
-        stringBuilder.AppendLine(Sprachtools.Translate(" • Lieferant: {0}", (object)LEO.LieferantenBezeichnung));
+        stringBuilder.AppendLine(Sprachtools.Translate(" • Lieferant: {0}", LEO.LieferantenBezeichnung));
       if (LEO.EinkaufsDatum != (ZephirDate) null)
-        stringBuilder.AppendLine(Sprachtools.Translate(" • Einkaufsdatum: {0}", (object)LEO.EinkaufsDatum.Datum.ToShortDateString()));
+        stringBuilder.AppendLine(Sprachtools.Translate(" • Einkaufsdatum: {0}", LEO.EinkaufsDatum.Datum.ToShortDateString()));
       if (LEO.VerfallsDatum != (ZephirDate) null)
-        stringBuilder.AppendLine(Sprachtools.Translate(" • Verfallsdatum: {0}", (object)LEO.VerfallsDatum.Datum.ToShortDateString()));
+        stringBuilder.AppendLine(Sprachtools.Translate(" • Verfallsdatum: {0}", LEO.VerfallsDatum.Datum.ToShortDateString()));
       if (LEO.EKP != 0.0M)
-        stringBuilder.AppendLine(Sprachtools.Translate(" • EKP: {0}", (object)Format.Einzelpreis(LEO.EKP, ZephirEinrichtung.GetEinrichtung().EinzelpreiseNKS)));
+        stringBuilder.AppendLine(Sprachtools.Translate(" • EKP: {0}", Format.Einzelpreis(LEO.EKP, ZephirEinrichtung.GetEinrichtung().EinzelpreiseNKS)));
       return stringBuilder;
     }
 
@@ -688,11 +688,11 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
                 break;
               LagerEinzelobjekt lagerEinzelobjekt = lagereinzelobjekte[index];
               ArrayList arrayList = new ArrayList();
-              arrayList.Add((object) lagerEinzelobjekt);
+              arrayList.Add(lagerEinzelobjekt);
               WertEinheit wertEinheit = new WertEinheit(basisArtikel.VkEinheitZuPpsEinheit(lagerEinzelobjekt.Menge), basisArtikel.PPSEinheit);
               if (!(wertEinheit.Wert <= Decimal.Zero))
               {
-                WertEinheit entnahmeMenge = (WertEinheit) null;
+                WertEinheit entnahmeMenge = null;
                 if (index == lagereinzelobjekte.Count - 1)
                   entnahmeMenge = new WertEinheit(entnahmevorschlag.ZuEntnehmendeMenge);
                 else if (wertEinheit >= entnahmevorschlag.ZuEntnehmendeMenge)
@@ -723,7 +723,7 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
             lagerEinzelobjekt.DB = dbConn;
             lagerEinzelobjekt.Save();
             ArrayList arrayList = new ArrayList();
-            arrayList.Add((object) lagerEinzelobjekt);
+            arrayList.Add(lagerEinzelobjekt);
             EntnahmeEinlagerungZuo entnahmeEinlagerungZuo = new EntnahmeEinlagerungZuo(position, auftragID, LagerManager.GetLagerPlatz(lagerplatzid).ID, entnahmevorschlag.ZuEntnehmendeMenge);
             entnahmeEinlagerungZuo.EntnahmeEinzelobjekte = arrayList;
             entnahmeEinlagerungZuo.IstEntnahme = istEntnahme;
@@ -739,7 +739,7 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
             if (entnahmevorschlag.ZuEntnehmendeMenge.Wert <= Decimal.Zero)
               break;
             ArrayList arrayList = new ArrayList();
-            arrayList.Add((object) lagerEinzelobjekt);
+            arrayList.Add(lagerEinzelobjekt);
             WertEinheit wertEinheit = new WertEinheit(basisArtikel.VkEinheitZuPpsEinheit(lagerEinzelobjekt.Menge), basisArtikel.PPSEinheit);
             if (!(wertEinheit.Wert <= Decimal.Zero))
             {
@@ -788,7 +788,7 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
             entnahmeEinlagerungZuo.Menge = new WertEinheit(restMenge);
             restMenge.Wert = Decimal.Zero;
           }
-          arrayList.Add((object) lagerEinzelobjekt);
+          arrayList.Add(lagerEinzelobjekt);
           entnahmeEinlagerungZuo.EntnahmeEinzelobjekte = arrayList;
           entnahmeEinlagerungZuoList.Add(entnahmeEinlagerungZuo);
         }
@@ -812,10 +812,10 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
     public static Materialentnahmeschein GenerateMaterialEntnahmescheinFürAuftragID(
       int auftragID)
     {
-      Materialentnahmeschein entnahmeschein = (Materialentnahmeschein) null;
+      Materialentnahmeschein entnahmeschein = null;
       if (DbConnection.Current == null || User.Current == null)
         return entnahmeschein;
-      using (IDataReaderEx readerEx = DbConnection.Current.getResultReaderEx("SELECT MaterialentnahmescheinID FROM Materialentnahmeschein WHERE AuftragID = " + (object) auftragID))
+      using (IDataReaderEx readerEx = DbConnection.Current.getResultReaderEx("SELECT MaterialentnahmescheinID FROM Materialentnahmeschein WHERE AuftragID = " + auftragID))
       {
         if (readerEx.Read())
           return new Materialentnahmeschein(readerEx.GetInt32("MaterialentnahmescheinID"));
@@ -854,7 +854,7 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
       if (FAAuftrag.Art != FertigungsauftragArt.Kundenauftrag)
       {
         int num = (int) VerweisManager.SendMessage_OBSOLETE(Sprachtools.Translate("Dieser Fertigungsauftrag ist Unterauftrag eines Lagerauftrags.\r\nKundenbeistellungen können darin nicht verwendet werden, da diese immer einen speziellen Kunden zugeordnet sind.", new object[0]), Sprachtools.S_Achtung, MessageBoxButtons.OK, MessageBoxIcon.Hand);
-        return (List<BelegZuordnung>) null;
+        return null;
       }
       return FAAuftrag.BelegZuordnungCollection;
     }
@@ -1021,7 +1021,7 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
       }
       catch (Exception ex)
       {
-        throw new ApplicationException(Sprachtools.Translate("Fehler beim Laden des Materialentnahmescheines:\n{0}", (object)ex.Message));
+        throw new ApplicationException(Sprachtools.Translate("Fehler beim Laden des Materialentnahmescheines:\n{0}", ex.Message));
       }
     }
 
@@ -1054,7 +1054,7 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
       }
       catch (EditmodeFailedException ex)
       {
-        throw new ApplicationException(Sprachtools.Translate("Der Bereich kann nicht bearbeitet werden da er bereits von {0} bearbeitet wird", (object)ex.User.VollName));
+        throw new ApplicationException(Sprachtools.Translate("Der Bereich kann nicht bearbeitet werden da er bereits von {0} bearbeitet wird", ex.User.VollName));
       }
     }
 
@@ -1267,10 +1267,10 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
         return;
       Parameter[] parameter = new Parameter[4]
       {
-        new Parameter("aMaterialentnahmescheinnummer", (object) aMaterialentnahmescheinnummer),
-        new Parameter("AuftragID", (object) auftragID),
-        new Parameter("dateAngelegt", (object) dateAngelegt),
-        new Parameter("Bearbeiter", (object) bearbeiter.ID)
+        new Parameter("aMaterialentnahmescheinnummer", aMaterialentnahmescheinnummer),
+        new Parameter("AuftragID", auftragID),
+        new Parameter("dateAngelegt", dateAngelegt),
+        new Parameter("Bearbeiter", bearbeiter.ID)
       };
       try
       {
@@ -1286,7 +1286,7 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
       }
       catch (Exception ex)
       {
-        throw new ApplicationException(Sprachtools.Translate("Fehler beim Speichern des Materialentnahmescheins:\n{0}", (object)ex.Message));
+        throw new ApplicationException(Sprachtools.Translate("Fehler beim Speichern des Materialentnahmescheins:\n{0}", ex.Message));
       }
       geändert = false;
       neu = false;
@@ -1310,10 +1310,10 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
       }
       Parameter[] parameter = new Parameter[4]
       {
-        new Parameter("eTyp", (object) 2),
-        new Parameter("Zeitpunkt", (object) DbConnection.Current.GetDateTime()),
-        new Parameter("aVersion", (object) "2.1.02"),
-        new Parameter("aBemerkung", (object) "Korrektur Reservierungen")
+        new Parameter("eTyp", 2),
+        new Parameter("Zeitpunkt", DbConnection.Current.GetDateTime()),
+        new Parameter("aVersion", "2.1.02"),
+        new Parameter("aBemerkung", "Korrektur Reservierungen")
       };
       DbConnection.Current.InsertValues_ID("dbwartung", parameter);
       // Finds positions of orders with status 3 whose reservations of type 3 exceed the remaining
@@ -1324,11 +1324,11 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
       using (IDataReaderEx readerEx = DbConnection.Current.getResultReaderEx(str))
       {
         while (readerEx.Read())
-          arrayList.Add((object) readerEx.GetInt32("positionid"));
+          arrayList.Add(readerEx.GetInt32("positionid"));
       }
       foreach (int positionID in arrayList)
       {
-        string sql = " SELECT lp.fpmenge, lp.lagerplanungid, fap.fpSollmenge, fap.fpSollmengeWE, fap.fpIstmenge, fap.fpIstmengeWE, IF (ba.fpfaktorvkzupps = 0, 1, ba.fpfaktorvkzupps) AS fpfaktorvkzupps, ba.ppseinheitid  FROM fertigungsauftragsposition fap  JOIN fertigungsauftrag f ON fap.auftragid = f.auftragid AND fap.positionid = " + (object) positionID + " JOIN lagerplanung lp ON f.auftragid = lp.fertigungsauftragid AND f.estatus = 3 AND lp.eplanungstyp = 3 AND lp.variantenid = fap.komponentenid  JOIN entnahmevorschlag ev ON ev.fapid = fap.positionid AND ev.reservid = lp.lagerplanungid  JOIN varianten v ON v.variantenid = lp.variantenid  JOIN basisartikel ba ON ba.basisartikelid = v.basisartikelid  ORDER BY lagerplanungid DESC";
+        string sql = " SELECT lp.fpmenge, lp.lagerplanungid, fap.fpSollmenge, fap.fpSollmengeWE, fap.fpIstmenge, fap.fpIstmengeWE, IF (ba.fpfaktorvkzupps = 0, 1, ba.fpfaktorvkzupps) AS fpfaktorvkzupps, ba.ppseinheitid  FROM fertigungsauftragsposition fap  JOIN fertigungsauftrag f ON fap.auftragid = f.auftragid AND fap.positionid = " + positionID + " JOIN lagerplanung lp ON f.auftragid = lp.fertigungsauftragid AND f.estatus = 3 AND lp.eplanungstyp = 3 AND lp.variantenid = fap.komponentenid  JOIN entnahmevorschlag ev ON ev.fapid = fap.positionid AND ev.reservid = lp.lagerplanungid  JOIN varianten v ON v.variantenid = lp.variantenid  JOIN basisartikel ba ON ba.basisartikelid = v.basisartikelid  ORDER BY lagerplanungid DESC";
         decimal reservierteMenge = 0.0M;
         decimal restMenge = 0.0M;
         List<Lagerplanung> lagerplanungList = new List<Lagerplanung>();
@@ -1344,7 +1344,7 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
               if (flag)
               {
                 Einheit einheitById = EinheitenTabelle.GetEinheitByID(readerEx.GetInt32("ppseinheitid"));
-                WertEinheit wertEinheit = new WertEinheit(WE.GetWertEinheit((IDataReaderEx) readerEx, "fpSollMenge") - WE.GetWertEinheit((IDataReaderEx) readerEx, "fpIstMenge"));
+                WertEinheit wertEinheit = new WertEinheit(WE.GetWertEinheit(readerEx, "fpSollMenge") - WE.GetWertEinheit(readerEx, "fpIstMenge"));
                 if (wertEinheit.AktEinheit != einheitById)
                   wertEinheit.ConvertTo(einheitById);
                 restMenge = readerEx.GetDecimal("fpfaktorvkzupps") == Decimal.Zero ? wertEinheit.Wert : wertEinheit.Wert / readerEx.GetDecimal("fpfaktorvkzupps");
