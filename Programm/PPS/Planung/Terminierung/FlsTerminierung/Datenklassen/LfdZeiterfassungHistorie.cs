@@ -221,11 +221,11 @@ public class LfdZeiterfassungHistorie : IDatabaseRow
                 {
                     Parameter[] pars = new Parameter[6]
                     {
-                        new Parameter("FapAgID", (object)agFapID),
-                        new Parameter("MaschineID", (object)maschid),
-                        new Parameter("ArbeitskraftID", (object)akid),
-                        new Parameter("eArbeitsschritt", (object)(byte)(int)arbeitsschritt),
-                        new Parameter("dtStart", (object)startUTC),
+                        new Parameter("FapAgID", agFapID),
+                        new Parameter("MaschineID", maschid),
+                        new Parameter("ArbeitskraftID", akid),
+                        new Parameter("eArbeitsschritt", (byte)(int)arbeitsschritt),
+                        new Parameter("dtStart", startUTC),
                         new Parameter("dtEnde", DBNull.Value)
                     };
                     DbConnection.Current.InsertValues_ID("laufendezeiterfassung", pars);
