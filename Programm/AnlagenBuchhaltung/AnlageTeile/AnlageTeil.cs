@@ -385,16 +385,16 @@ namespace AnlagenBuchhaltung.AnlageTeile
 				{
 					new Parameter("AnlagegutID", DbConnection.NullsafeInt(anlagengutID)),
 					new Parameter("aBezeichnung", aBezeichnung),
-					new Parameter("dateKaufdatum", (object)dateKaufdatum),
-					new Parameter("dateVerkaufdatum", (object)dateVerkaufsdatum),
-					new Parameter("fpVerkaufspreis", (object)verkaufspreis),
-					new Parameter("fpEinkaufspreis", (object)einkaufspreis),
-					new Parameter("fpANK", (object)ank),
-					new Parameter("fpPreisnachlass", (object)preisnachlass),
-					new Parameter("dateBaubeginn", (object)dateBaubeginn),
-					new Parameter("dateBauende", (object)dateBauende),
+					new Parameter("dateKaufdatum", dateKaufdatum),
+					new Parameter("dateVerkaufdatum", dateVerkaufsdatum),
+					new Parameter("fpVerkaufspreis", verkaufspreis),
+					new Parameter("fpEinkaufspreis", einkaufspreis),
+					new Parameter("fpANK", ank),
+					new Parameter("fpPreisnachlass", preisnachlass),
+					new Parameter("dateBaubeginn", dateBaubeginn),
+					new Parameter("dateBauende", dateBauende),
 					new Parameter("lieferantID", DbConnection.NullsafeInt(lieferantID)),
-					new Parameter("BelegNr", (object)belegNr),
+					new Parameter("BelegNr", belegNr),
 					new Parameter("ArtAkVeraenderungID", AkVeränderung.ID)
 				};
 				if (IsNew)
