@@ -153,7 +153,7 @@ namespace PeriodenAbschluss.Umsatzsteuer
         /// </summary>
         public void Save()
         {
-            this.UStPosID = this.dbConn.InsertValues_ID("ustvapositionen", new Parameter("UStVAID", (object)this.UStVAID), new Parameter("aBezeichnung", (object)this.Bezeichnung), new Parameter("fpBetrag", (object)this.Betrag), new Parameter("Kennzahl", (object)this.Kennzahl), new Parameter("UStZeile", (object)this.UStZeile), new Parameter("UStSpalte", (object)this.UStSpalte));
+            this.UStPosID = this.dbConn.InsertValues_ID("ustvapositionen", new Parameter("UStVAID", this.UStVAID), new Parameter("aBezeichnung", this.Bezeichnung), new Parameter("fpBetrag", this.Betrag), new Parameter("Kennzahl", this.Kennzahl), new Parameter("UStZeile", this.UStZeile), new Parameter("UStSpalte", this.UStSpalte));
         }
 
         public void SetModified()
