@@ -132,8 +132,8 @@ namespace PeriodenAbschluss.Umsatzsteuer
             {
                 if (this.ds == null)
                 {
-                    this.dtkopf = (DataTable)null;
-                    this.dtpositionen = (DataTable)null;
+                    this.dtkopf = null;
+                    this.dtpositionen = null;
                     this.ds = new DataSet("ZusammenfassendeMeldung");
                     // Positions must be added before the header, because CreateDataTableKopf
                     // divides dtpositionen.Rows.Count and would fail if it were null.
