@@ -64,7 +64,7 @@ namespace Mgmt.Kalender
                 throw new InvalidOperationException($"Invalide Schichtplan-ID {rd.GetInt32("SchichtplanID")} statt {Schichtplan.ID}");
 
             SchichtID = rd.GetNullableInt("SchichtID");
-            Wochennummer = (byte)rd.GetByte("Wochennummer");
+            Wochennummer = rd.GetByte("Wochennummer");
             Wochentag = EnumWrapper.GetByID<Wochentag>(rd.GetInt32("eWochentag"));
 
             GültigVonDatum = rd.GetDateTime("dateGueltigVon");

@@ -65,11 +65,11 @@ namespace Mgmt.Kalender
             GültigVonDatum = rd.GetDateTime("dateGueltigVon");
             // A null end date in the database means the range is open-ended.
             GültigBisDatum = rd.IsDBNull("dateGueltigBis") ? (DateTime?)null : rd.GetDateTime("dateGueltigBis");
-            AnfangsWochennummer = (byte)rd.GetByte("AnfangsWochennummer");
+            AnfangsWochennummer = rd.GetByte("AnfangsWochennummer");
             ArbeitsplatzID = rd.GetNullsafeInt("ArbeitsplatzID");
             // Negative stored minutes are clamped to zero, so the value is never negative after
             // loading.
-            UrlaubstagFixeMinuten = Math.Max(0, (int)rd.GetInt32("UrlaubstagMinuten"));
+            UrlaubstagFixeMinuten = Math.Max(0, rd.GetInt32("UrlaubstagMinuten"));
 
             Änderungsdatum = rd.GetDateTime("dateGeaendert");
         }

@@ -148,7 +148,7 @@ namespace PPS.Fertigungsaufträge
 			{
 				if (ReturnValue.Read())
 				{
-					return (int)ReturnValue.GetInt32("AuftragID");
+					return ReturnValue.GetInt32("AuftragID");
 				}
 			}
 			// 0 means no order has this number.
