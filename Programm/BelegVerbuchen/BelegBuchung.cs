@@ -1596,7 +1596,7 @@ namespace BelegVerbuchen
 				// close the open item against a money account; 6 is the Yes result.
 				if (aktBeleg.Gesamtwert == 0)
 				{
-					if (6 == (int)Daten.VerweisManager.SendMessage(Sprachtools.Translate("Es liegt eine 0 {0} Rechnung vor.\nMöchten Sie jetzt den Offenen Posten automatisch buchen?", Mandant.Current.Währung.WKZ != "" ? Mandant.Current.Währung.WKZ : Mandant.Current.Währung.Kurzbez),
+					if (Daten.MessageOption.Yes == Daten.VerweisManager.SendMessage(Sprachtools.Translate("Es liegt eine 0 {0} Rechnung vor.\nMöchten Sie jetzt den Offenen Posten automatisch buchen?", Mandant.Current.Währung.WKZ != "" ? Mandant.Current.Währung.WKZ : Mandant.Current.Währung.Kurzbez),
 																		Sprachtools.Translate("Folgebuchung"), null, MessageOptions.YesNo))
 					{
 						Daten.VerweisManager.SendMessage(Sprachtools.Translate("Bitte wählen Sie ein Geldkonto aus."), Sprachtools.Translate("Sachkontoauswahl"));
