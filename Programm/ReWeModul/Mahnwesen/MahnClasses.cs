@@ -299,7 +299,7 @@ namespace ReWeModul.Mahnwesen
 			{
 				// Only items whose status is not 0 count; if none match, MAX gives no value and
 				// the result is 0.
-				object mahnstufe = dbConn.getScalar("SELECT MAX(Mahnstufe) FROM offene_posten WHERE KundenID=" + KundenID.ToString() + " AND eStatus<>" + 0.ToString());
+				object mahnstufe = dbConn.getScalar("SELECT MAX(Mahnstufe) FROM offene_posten WHERE KundenID=" + KundenID.ToString() + " AND eStatus<>" + ((int)OPStatus.ausgeglichen).ToString());
 				if (mahnstufe != null)
 				{
 					return Convert.ToInt32(mahnstufe);

@@ -581,7 +581,7 @@ namespace ReWeModul.Buchung.Data
 			{
 				return Convert.ToInt32(
 					this.dbConn.getScalar("SELECT MAX(MAHNSTUFE) FROM offene_posten WHERE KundenID=" + this.kundenID.ToString() +
-					                      " AND eStatus<>" + 0.ToString()));
+					                      " AND eStatus<>" + ((int)OPStatus.ausgeglichen).ToString()));
 			}
 		}
 
