@@ -990,10 +990,10 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
     /// </summary>
     private void Load()
     {
-      string str = "SELECT ms.AuftragID,ms.aMaterialentnahmescheinnummer,ms.dateAngelegt,ms.Bearbeiter,f.aAuftragnummer FROM materialentnahmeschein ms, fertigungsauftrag f WHERE ms.AuftragID=f.AuftragID AND MaterialentnahmescheinID=" + materialentnahmescheinID.ToString();
+      string sql = "SELECT ms.AuftragID,ms.aMaterialentnahmescheinnummer,ms.dateAngelegt,ms.Bearbeiter,f.aAuftragnummer FROM materialentnahmeschein ms, fertigungsauftrag f WHERE ms.AuftragID=f.AuftragID AND MaterialentnahmescheinID=" + materialentnahmescheinID.ToString();
       try
       {
-        using (DataReaderEx dataReaderEx = dbConn.getResultReaderEx(str))
+        using (DataReaderEx dataReaderEx = dbConn.getResultReaderEx(sql))
         {
           while (dataReaderEx.Read())
           {
@@ -1319,9 +1319,9 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
       // Finds positions of orders with status 3 whose reservations of type 3 exceed the remaining
       // planned quantity. LIMIT with the largest unsigned 64-bit value forces the ORDER BY in the
       // subquery to be kept.
-      string str = "SELECT DISTINCT positionid FROM ( SELECT SUM(lp.fpmenge) AS fpReserv, fap.positionid, fap.fpSollmenge, fap.fpSollmengeWE, fap.fpIstmenge, fap.fpIstmengeWE FROM lagerplanung lp JOIN fertigungsauftrag f ON f.auftragid = lp.fertigungsauftragid AND f.estatus = 3 AND lp.eplanungstyp = 3 JOIN fertigungsauftragsposition fap ON fap.auftragid = f.auftragid AND lp.variantenid = fap.komponentenid AND fap.etyp = 6 AND lp.variantenid > 1 JOIN entnahmevorschlag ev ON ev.fapid = fap.positionid AND ev.reservid = lp.lagerplanungid GROUP BY fap.PositionID ORDER BY LagerplanungID DESC LIMIT 18446744073709551615) AS t WHERE fpSollmenge - fpIstmenge < fpReserv AND fpReserv > 0";
+      string positionenSql = "SELECT DISTINCT positionid FROM ( SELECT SUM(lp.fpmenge) AS fpReserv, fap.positionid, fap.fpSollmenge, fap.fpSollmengeWE, fap.fpIstmenge, fap.fpIstmengeWE FROM lagerplanung lp JOIN fertigungsauftrag f ON f.auftragid = lp.fertigungsauftragid AND f.estatus = 3 AND lp.eplanungstyp = 3 JOIN fertigungsauftragsposition fap ON fap.auftragid = f.auftragid AND lp.variantenid = fap.komponentenid AND fap.etyp = 6 AND lp.variantenid > 1 JOIN entnahmevorschlag ev ON ev.fapid = fap.positionid AND ev.reservid = lp.lagerplanungid GROUP BY fap.PositionID ORDER BY LagerplanungID DESC LIMIT 18446744073709551615) AS t WHERE fpSollmenge - fpIstmenge < fpReserv AND fpReserv > 0";
       ArrayList arrayList = new ArrayList();
-      using (IDataReaderEx readerEx = DbConnection.Current.getResultReaderEx(str))
+      using (IDataReaderEx readerEx = DbConnection.Current.getResultReaderEx(positionenSql))
       {
         while (readerEx.Read())
           arrayList.Add(readerEx.GetInt32("positionid"));
