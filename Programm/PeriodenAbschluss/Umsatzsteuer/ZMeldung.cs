@@ -110,8 +110,8 @@ namespace PeriodenAbschluss.Umsatzsteuer
             }
             // CreateQuery can throw when no positions exist, so construction fails for such a
             // year. Rows are sorted by customer VAT ID, then by line.
-            string str = string.Format("SELECT fpUmsatzHaben-fpUmsatzSoll AS Summ,fpsteuerbetrag1,fpsteuersatz1,dateBelegdatum,b.aBelegNr1,ustpos.UStZeile AS UStZeile,ustpos.UStSpalte AS UStSpalte,k.Nummer,k.aFirm1,k.aFirm2,k.UST\n{0} AND ustpos.UStZeile IN ({1},{2},{3},{4})\nORDER BY k.USt,ustpos.UStZeile", this.CreateQuery(), this.UStZeile_Warenlieferung, this.UStZeile_Dreiecksgeschäft, this.UStZeile_SonstigeLeistungen, this.UStZeile_Warenlieferung2);
-            this.positionen = new ZephirDataTable(this.dbConn, str);
+            string sql = string.Format("SELECT fpUmsatzHaben-fpUmsatzSoll AS Summ,fpsteuerbetrag1,fpsteuersatz1,dateBelegdatum,b.aBelegNr1,ustpos.UStZeile AS UStZeile,ustpos.UStSpalte AS UStSpalte,k.Nummer,k.aFirm1,k.aFirm2,k.UST\n{0} AND ustpos.UStZeile IN ({1},{2},{3},{4})\nORDER BY k.USt,ustpos.UStZeile", this.CreateQuery(), this.UStZeile_Warenlieferung, this.UStZeile_Dreiecksgeschäft, this.UStZeile_SonstigeLeistungen, this.UStZeile_Warenlieferung2);
+            this.positionen = new ZephirDataTable(this.dbConn, sql);
         }
 
         public ZephirDataTable ZM_Positionen
