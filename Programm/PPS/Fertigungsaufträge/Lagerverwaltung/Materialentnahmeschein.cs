@@ -853,7 +853,7 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
         return this.KundenUnterauftrag(new Fertigungsauftrag(Fertigungsauftrag.LoadAbsoluteRootID(FAAuftrag.ParentFaID), true));
       if (FAAuftrag.Art != FertigungsauftragArt.Kundenauftrag)
       {
-        int num = (int) VerweisManager.SendMessage_OBSOLETE(Sprachtools.Translate("Dieser Fertigungsauftrag ist Unterauftrag eines Lagerauftrags.\r\nKundenbeistellungen können darin nicht verwendet werden, da diese immer einen speziellen Kunden zugeordnet sind.", new object[0]), Sprachtools.S_Achtung, MessageBoxButtons.OK, MessageBoxIcon.Hand);
+        VerweisManager.SendMessage_OBSOLETE(Sprachtools.Translate("Dieser Fertigungsauftrag ist Unterauftrag eines Lagerauftrags.\r\nKundenbeistellungen können darin nicht verwendet werden, da diese immer einen speziellen Kunden zugeordnet sind.", new object[0]), Sprachtools.S_Achtung, MessageBoxButtons.OK, MessageBoxIcon.Hand);
         return null;
       }
       return FAAuftrag.BelegZuordnungCollection;
