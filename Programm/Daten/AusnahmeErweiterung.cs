@@ -7,7 +7,7 @@ namespace Daten
     /// </summary>
     public static class AusnahmeErweiterung
     {
-        /// <param name="text2">Text der Meldung; ohne ihn die Meldung der Ausnahme.</param>
-        public static MessageOption SendeAusnahme(this Exception Ex, string text2 = null) => VerweisManager.SendeAusnahme(Ex, text2);
+        /// <param name="Nachricht">Text der Meldung; ohne ihn die Meldung der Ausnahme.</param>
+        public static MessageOption SendeAusnahme(this Exception Ex, string Nachricht = null) => VerweisManager.SendeAusnahme(Ex, Nachricht);
     }
 }

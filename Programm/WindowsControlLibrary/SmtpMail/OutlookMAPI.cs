@@ -253,7 +253,7 @@ namespace WindowsControlLibrary.SmtpMail
                 catch (SmtpException e)
                 {
                     e.SendeAusnahme(
-                        text2: WindowsControlLibrary.Globalization.Sprachtools.Translate("Der E-Mail-Versand wurde abgebrochen, da der E-Mail-Server nicht antwortet."));
+                        Nachricht: WindowsControlLibrary.Globalization.Sprachtools.Translate("Der E-Mail-Versand wurde abgebrochen, da der E-Mail-Server nicht antwortet."));
                 }
 
                 try
@@ -270,7 +270,7 @@ namespace WindowsControlLibrary.SmtpMail
                 }
                 catch (Exception exc)
                 {
-                    exc.SendeAusnahme(text2:
+                    exc.SendeAusnahme(Nachricht:
                         WindowsControlLibrary.Globalization.Sprachtools.Translate(
                             "Beim Löschen von temporären Dateien ist ein Fehler aufgetreten. Ihre E-Mail wurde trotzdem ordnungsgemäß versendet."));
 
