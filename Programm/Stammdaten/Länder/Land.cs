@@ -86,8 +86,7 @@ namespace Stammdaten.Länder
                     List<Bundesland> list = new List<Bundesland>();
                     foreach (int item in dbConn.getSingleColumn_Raw("SELECT " + dbConn.Functions.SQL_Cache.ExpressionString + " BundID FROM bundesland WHERE LandID=" + base.ID))
                     {
-                        Bundesland item2 = new Bundesland(this, item);
-                        list.Add(item2);
+                        list.Add(new Bundesland(this, item));
                     }
                     bundesländer = list.ToArray();
                 }
