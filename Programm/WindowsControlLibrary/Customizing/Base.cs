@@ -121,17 +121,17 @@ public class Base
 			});
 			if (list != null)
 			{
-				string text = list[0].ToString();
-				string text2 = list[1].ToString();
+				string pfad = list[0].ToString();
+				string klasse = list[1].ToString();
 				// A disabled row or an empty path or class lets the step go on without loading
 				// anything.
-				if (list[2].ToString() == "0" || text == "" || text2 == "")
+				if (list[2].ToString() == "0" || pfad == "" || klasse == "")
 				{
 					return true;
 				}
 				// Loaded in the current AppDomain, so the add-in stays loaded for the life of the
 				// process.
-				ISynapse synapse = ObjectSupport.LoadDLLFromPathWithoutAppDomain(text, text2) as ISynapse;
+				ISynapse synapse = ObjectSupport.LoadDLLFromPathWithoutAppDomain(pfad, klasse) as ISynapse;
 				if (synapse == null)
 				{
 					throw new InvalidCastException(Sprachtools.Translate("Das Laden der Synapse ist fehlgeschlagen.\r\n\r\nDie Synapse \"{0}.{1}.{2}\" ist nicht vom Typ \"Zephir.Interfaces.ISynapse\".", new object[3] { AktModul, AktForm, AktMethode }));
@@ -220,10 +220,10 @@ public class Base
 			// Takes the first quoted identifier from the database error. If it starts with
 			// Custom_, the prefix is removed and that column is named to the user.
 			Match Treffer = Regex.Match(ex.Message, "'[a-zA-Z0-9_]+'");
-			string text = ((Treffer.Success && Treffer.Value.Length > CustomColumnPrefix.Length) ? Treffer.Value.Substring(1, Treffer.Value.Length - 2) : null);
-			if (text != null && Regex.IsMatch(text, "^" + CustomColumnPrefix))
+			string spalte = ((Treffer.Success && Treffer.Value.Length > CustomColumnPrefix.Length) ? Treffer.Value.Substring(1, Treffer.Value.Length - 2) : null);
+			if (spalte != null && Regex.IsMatch(spalte, "^" + CustomColumnPrefix))
 			{
-				VerweisManager.SendeNachricht_OBSOLETE(Sprachtools.Translate("Die Daten der Custom-Steuerelemente können nicht gespeichert werden:\r\n\r\nDie Spalte \"{0}\" existiert nicht mehr.", new object[1] { text.Substring(CustomColumnPrefix.Length) }), Sprachtools.Translate("Spalte existiert nicht"), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+				VerweisManager.SendeNachricht_OBSOLETE(Sprachtools.Translate("Die Daten der Custom-Steuerelemente können nicht gespeichert werden:\r\n\r\nDie Spalte \"{0}\" existiert nicht mehr.", new object[1] { spalte.Substring(CustomColumnPrefix.Length) }), Sprachtools.Translate("Spalte existiert nicht"), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
 			}
 			else
 			{
