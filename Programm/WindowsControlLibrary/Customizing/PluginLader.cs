@@ -26,13 +26,13 @@ internal class PluginLader
 			});
 			if (list != null)
 			{
-				string text = list[0].ToString();
-				string text2 = list[1].ToString();
-				if (text.Length == 0 || list[2].ToString() == "0")
+				string pfad = list[0].ToString();
+				string klasse = list[1].ToString();
+				if (pfad.Length == 0 || list[2].ToString() == "0")
 				{
 					return default(T);
 				}
-				object obj = ObjectSupport.LoadDLLFromPathWithoutAppDomain(text, text2);
+				object obj = ObjectSupport.LoadDLLFromPathWithoutAppDomain(pfad, klasse);
 				if (obj == null)
 				{
 					return default(T);
