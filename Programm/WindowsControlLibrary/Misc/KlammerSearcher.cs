@@ -461,9 +461,9 @@ namespace WindowsControlLibrary.Misc
 
                                 // Reads all digits after \f as the font ID.
                                 int IDKey = (((WRTF[item.LeftIndex + 2] == 'f') && (Char.IsDigit(WRTF[item.LeftIndex + 3]))) ? extractNumberFromString(WRTF, item.LeftIndex + 1) : nullPlane);
-                                foreach (var item2 in fontTabelle)
+                                foreach (var font in fontTabelle)
                                 {
-                                    if (item2.Key.Equals(IDKey))
+                                    if (font.Key.Equals(IDKey))
                                     {
                                         // A repeated font ID stops parsing.
                                         throw new ArgumentException();
