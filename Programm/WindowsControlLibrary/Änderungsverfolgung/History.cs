@@ -578,18 +578,18 @@ public class History
 			select(selectQuery9);
 			text = selectQuery9.QueryString;
 		}
-		string text2 = null;
+		string einheitenSql = null;
 		if (Modul == null || Modul == HistoryModul.Einheit)
 		{
 			// Written as raw SQL, but with the same column order as the other branches so it can
 			// take part in the UNION. The always-true "(1=1)" terms keep the AND chain valid when
 			// a filter is absent.
-			text2 = "SELECT 'Einheiten' AS Modul,COALESCE(einheit.aBez,history.aWert) AS Bezeichnung,history.dateZeit AS Datum,history.aFeld AS Änderung,CONCAT(user.aVName,\" \",user.aName) AS Username,history.*  FROM history JOIN " + User.Current.table + " ON user.UserID=history.UserID JOIN einheithistoryzuordnung ON einheithistoryzuordnung.HistoryID=history.HistoryID LEFT JOIN ppseinheit einheit ON einheithistoryzuordnung.EinheitID=einheit.EinheitID WHERE " + ((Von == null) ? "(1=1)" : ("history.dateZeit>='" + Von?.ToString() + "'")) + ((Bis == null) ? " AND (1=1)" : (" AND history.dateZeit<='" + Bis?.ToString() + "'")) + ((Änderung != null) ? (" AND history.eStatus=" + Änderung.ID) : " AND (1=1)");
+			einheitenSql = "SELECT 'Einheiten' AS Modul,COALESCE(einheit.aBez,history.aWert) AS Bezeichnung,history.dateZeit AS Datum,history.aFeld AS Änderung,CONCAT(user.aVName,\" \",user.aName) AS Username,history.*  FROM history JOIN " + User.Current.table + " ON user.UserID=history.UserID JOIN einheithistoryzuordnung ON einheithistoryzuordnung.HistoryID=history.HistoryID LEFT JOIN ppseinheit einheit ON einheithistoryzuordnung.EinheitID=einheit.EinheitID WHERE " + ((Von == null) ? "(1=1)" : ("history.dateZeit>='" + Von?.ToString() + "'")) + ((Bis == null) ? " AND (1=1)" : (" AND history.dateZeit<='" + Bis?.ToString() + "'")) + ((Änderung != null) ? (" AND history.eStatus=" + Änderung.ID) : " AND (1=1)");
 			if (User != null)
 			{
-				text2 = text2 + " AND history.UserID=" + User.ID;
+				einheitenSql = einheitenSql + " AND history.UserID=" + User.ID;
 			}
-			text = text2;
+			text = einheitenSql;
 		}
 		SelectQuery selectQuery10 = null;
 		if (Modul == null || Modul == HistoryModul.Projekt)
@@ -609,7 +609,7 @@ public class History
 		// trailing UNION. When no branch ran, every part is null and text stays empty.
 		if (!(text != "") || Modul == null)
 		{
-			text = ((text2 == null) ? "" : (text2 + " UNION ")) + ((selectQuery3 == null) ? "" : (selectQuery3.QueryString + " UNION ")) + ((selectQuery10 == null) ? "" : (selectQuery10.QueryString + " UNION ")) + ((selectQuery == null) ? "" : (selectQuery.QueryString + " UNION ")) + ((selectQuery9 == null) ? "" : (selectQuery9.QueryString + " UNION ")) + ((selectQuery4 == null) ? "" : (selectQuery4.QueryString + " UNION ")) + ((selectQuery5 == null) ? "" : (selectQuery5.QueryString + " UNION ")) + ((selectQuery8 == null) ? "" : (selectQuery8.QueryString + " UNION ")) + ((selectQuery7 == null) ? "" : (selectQuery7.QueryString + " UNION ")) + ((selectQuery6 == null) ? "" : (selectQuery6.QueryString + " UNION ")) + ((selectQuery2 == null) ? "" : selectQuery2.QueryString);
+			text = ((einheitenSql == null) ? "" : (einheitenSql + " UNION ")) + ((selectQuery3 == null) ? "" : (selectQuery3.QueryString + " UNION ")) + ((selectQuery10 == null) ? "" : (selectQuery10.QueryString + " UNION ")) + ((selectQuery == null) ? "" : (selectQuery.QueryString + " UNION ")) + ((selectQuery9 == null) ? "" : (selectQuery9.QueryString + " UNION ")) + ((selectQuery4 == null) ? "" : (selectQuery4.QueryString + " UNION ")) + ((selectQuery5 == null) ? "" : (selectQuery5.QueryString + " UNION ")) + ((selectQuery8 == null) ? "" : (selectQuery8.QueryString + " UNION ")) + ((selectQuery7 == null) ? "" : (selectQuery7.QueryString + " UNION ")) + ((selectQuery6 == null) ? "" : (selectQuery6.QueryString + " UNION ")) + ((selectQuery2 == null) ? "" : selectQuery2.QueryString);
 		}
 		// Appended to whichever query text was chosen, including an empty one.
 		text = text + " ORDER BY " + hist.HistoryID.ColumnName + " DESC";
