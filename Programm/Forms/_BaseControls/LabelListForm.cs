@@ -105,7 +105,7 @@ public class LabelListForm : Form
 	{
 		// The scroll position is kept across the rebuild and clamped to the new maximum, so a
 		// shorter list does not leave it out of range.
-		int value = itemPanel.VerticalScroll.Value;
+		int scrollPosition = itemPanel.VerticalScroll.Value;
 		itemPanel.SuspendLayout();
 		ClearItems();
 		// An empty list hides the whole form instead of showing an empty panel.
@@ -117,10 +117,9 @@ public class LabelListForm : Form
 		}
 		foreach (string itemTexte in ItemTexte)
 		{
-			System.Windows.Forms.TextBox value2 = CreateItem(itemTexte);
-			itemPanel.Controls.Add(value2);
+			itemPanel.Controls.Add(CreateItem(itemTexte));
 		}
-		itemPanel.VerticalScroll.Value = Math.Min(value, itemPanel.VerticalScroll.Maximum);
+		itemPanel.VerticalScroll.Value = Math.Min(scrollPosition, itemPanel.VerticalScroll.Maximum);
 		itemPanel.PerformLayout();
 		itemPanel.ResumeLayout();
 	}
