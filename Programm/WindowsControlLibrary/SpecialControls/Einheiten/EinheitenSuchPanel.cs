@@ -103,44 +103,44 @@ public class EinheitenSuchPanel : SuchPanel
     private void SucheBeginnen(object Art)
     {
         List<Einheit> list = EinheitenTabelle.LadeEinheitenDurchKategorie(Art as EinheitKategorie);
-        List<ListViewItem> list2 = new List<ListViewItem>(100);
+        List<ListViewItem> treffer = new List<ListViewItem>(100);
         // The text is trimmed once. "*" lists every unit of the category.
-        string text = tbSuche.Text.Trim();
-        foreach (Einheit item in list)
+        string suchText = tbSuche.Text.Trim();
+        foreach (Einheit einheit in list)
         {
-            bool flag = false;
-            if (text.Trim() == "" || text == "*")
+            bool gefunden = false;
+            if (suchText.Trim() == "" || suchText == "*")
             {
-                flag = true;
+                gefunden = true;
             }
 
-            foreach (string item2 in item.Einheitenzeichen_Liste)
+            foreach (string zeichen in einheit.Einheitenzeichen_Liste)
             {
                 // Symbols compare case-sensitively while names ignore case. Any variant in either
                 // list that starts with the text counts as a match.
-                if (item2.StartsWith(text, ignoreCase: false, CultureInfo.InvariantCulture))
+                if (zeichen.StartsWith(suchText, ignoreCase: false, CultureInfo.InvariantCulture))
                 {
-                    flag = true;
+                    gefunden = true;
                     break;
                 }
             }
 
-            foreach (string item3 in item.Bezeichnung_Liste)
+            foreach (string bezeichnung in einheit.Bezeichnung_Liste)
             {
-                if (item3.StartsWith(text, ignoreCase: true, CultureInfo.InvariantCulture))
+                if (bezeichnung.StartsWith(suchText, ignoreCase: true, CultureInfo.InvariantCulture))
                 {
-                    flag = true;
+                    gefunden = true;
                     break;
                 }
             }
 
-            if (flag)
+            if (gefunden)
             {
                 // One empty sub-item is created per column, so UpdateListViewItem can write by
                 // header index.
                 ListViewItem listViewItem = new ListViewItem(new string[lvEinheiten.Columns.Count]);
-                UpdateListViewItem(listViewItem, item);
-                list2.Add(listViewItem);
+                UpdateListViewItem(listViewItem, einheit);
+                treffer.Add(listViewItem);
             }
         }
 
@@ -148,9 +148,9 @@ public class EinheitenSuchPanel : SuchPanel
         // Rows are added between BeginUpdate and EndUpdate to avoid a repaint per row. SortBy then
         // reapplies the list's sort.
         lvEinheiten.BeginUpdate();
-        foreach (ListViewItem item4 in list2)
+        foreach (ListViewItem zeile in treffer)
         {
-            lvEinheiten.Items.Add(item4);
+            lvEinheiten.Items.Add(zeile);
         }
 
         lvEinheiten.SortBy();
