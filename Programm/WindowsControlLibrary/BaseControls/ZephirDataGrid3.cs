@@ -923,10 +923,10 @@ namespace WindowsControlLibrary.BaseControls
 					}
 					this.sel = MSelect.none;
 					UnSelectOllEnthris();
-					List<Control> list2 = new List<Control>(this.Controls.OfType<Control>());
+					List<Control> steuerelemente = new List<Control>(this.Controls.OfType<Control>());
 					// The last column is the child control count minus the scroll bar offset minus
 					// one. For example, 7 controls with 2 scroll bars puts the last column at 4.
-					if (base.CurrentCell.ColumnNumber < this.Controls.Count - this.GetFirstCellIndex(list2) - 1)
+					if (base.CurrentCell.ColumnNumber < this.Controls.Count - this.GetFirstCellIndex(steuerelemente) - 1)
 					{
 						this.zdg3cc.Focus(sender, new EventArgs());
 						this.CurrentDataGrid3Cell = new DataGridCell(base.CurrentCell.RowNumber, base.CurrentCell.ColumnNumber + 1);
@@ -935,7 +935,7 @@ namespace WindowsControlLibrary.BaseControls
 					{
 						// In the last column, Right wraps to column 0 of the next row. In the last
 						// row it re-enters the same cell.
-						if (base.CurrentCell.ColumnNumber == this.Controls.Count - this.GetFirstCellIndex(list2) - 1 && base.CurrentCell.RowNumber < base.CurrentRow.Table.Rows.Count - 1)
+						if (base.CurrentCell.ColumnNumber == this.Controls.Count - this.GetFirstCellIndex(steuerelemente) - 1 && base.CurrentCell.RowNumber < base.CurrentRow.Table.Rows.Count - 1)
 						{
 							this.zdg3cc.Focus(sender, new EventArgs());
 							this.CurrentDataGrid3Cell = new DataGridCell(base.CurrentCell.RowNumber + 1, 0);
