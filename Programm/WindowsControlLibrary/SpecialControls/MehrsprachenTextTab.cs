@@ -302,14 +302,14 @@ public class MehrsprachenTextTab : FenvitoTabControl, IZephirControl, IProtectab
     {
         if (TabPages.Count > 1)
         {
-            string text = Sprachtools.TranslateVar(TabPages[1].Text) + "→";
-            string text2 = Sprachtools.Translate("Englisch") + "→";
-            string str = Sprachtools.TranslateVar(lastTabName(TabPages.Count - 1));
+            string quelle = Sprachtools.TranslateVar(TabPages[1].Text) + "→";
+            string ueberEnglisch = Sprachtools.Translate("Englisch") + "→";
+            string ziel = Sprachtools.TranslateVar(lastTabName(TabPages.Count - 1));
             CM.MenuItems.Add("-");
-            CM.MenuItems.Add(new MenuItem(Sprachtools.Translate("Google Übersetzung ") + text + str, RTBuebersetzer));
-            if (str != Sprachtools.Translate("Englisch"))
+            CM.MenuItems.Add(new MenuItem(Sprachtools.Translate("Google Übersetzung ") + quelle + ziel, RTBuebersetzer));
+            if (ziel != Sprachtools.Translate("Englisch"))
             {
-                CM.MenuItems.Add(new MenuItem(Sprachtools.Translate("Google Übersetzung ") + text + text2 + str, RTBUmweguebersetzer));
+                CM.MenuItems.Add(new MenuItem(Sprachtools.Translate("Google Übersetzung ") + quelle + ueberEnglisch + ziel, RTBUmweguebersetzer));
             }
         }
 
@@ -665,45 +665,45 @@ public class MehrsprachenTextTab : FenvitoTabControl, IZephirControl, IProtectab
 
     public void SpeichernVorbereiten(bool? OverrideRtfModus = null)
     {
-        ArrayList arrayList = new ArrayList();
+        ArrayList sprachIDs = new ArrayList();
         // Index 0 is tabPageNeu and has no rich text box. Every other page must hold a
         // FenvitoRichTextBox tagged with a SprachText.
         for (int i = 1; i < TabPages.Count; i++)
         {
             Control control = TabPages[i].Controls[0];
             FenvitoRichTextBox zephirRichTextBox = (FenvitoRichTextBox)control;
-            string text = zephirRichTextBox.Rtf;
+            string rtf = zephirRichTextBox.Rtf;
             // The limit is SIZELIMIT (1 MiB of RTF). The method returns without writing the
             // following tabs and without the deletion pass, while tabs before this one are already
             // written into their records.
-            if (text.Length > 1048576)
+            if (rtf.Length > 1048576)
             {
                 VerweisManager.SendeNachricht_OBSOLETE(Sprachtools.Translate("Die maximale zulässige Größe für Textbausteine beträgt 1 Megabyte."), Sprachtools.Translate("Textbaustein zu groß"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 return;
             }
 
-            string text2 = zephirRichTextBox.Text;
+            string klartext = zephirRichTextBox.Text;
             SprachText sprachText = (SprachText)control.Tag;
-            sprachText.Text = text2;
-            sprachText.Rtf = text;
-            arrayList.Add(sprachText.SprachID);
+            sprachText.Text = klartext;
+            sprachText.Rtf = rtf;
+            sprachIDs.Add(sprachText.SprachID);
             if (sprachText.zdr.IsModified)
             {
                 // An explicit OverrideRtfModus takes precedence over the text's own RtfModus in
                 // choosing whether column 2 receives the RTF or the plain text.
                 if (!OverrideRtfModus.HasValue ? sprachText.RtfModus : OverrideRtfModus.Value)
                 {
-                    sprachText.zdr[2] = text ?? "";
+                    sprachText.zdr[2] = rtf ?? "";
                 }
                 else
                 {
-                    sprachText.zdr[2] = text2 ?? "";
+                    sprachText.zdr[2] = klartext ?? "";
                 }
             }
 
             // A record not yet saved (key 0) whose text is empty stores an empty string, not an
             // empty RTF frame.
-            if (sprachText.zdr.GetInt32(0) == 0 && text2 == "")
+            if (sprachText.zdr.GetInt32(0) == 0 && klartext == "")
             {
                 sprachText.zdr[2] = "";
             }
@@ -719,17 +719,17 @@ public class MehrsprachenTextTab : FenvitoTabControl, IZephirControl, IProtectab
         // tab was closed are deleted from the text.
         for (int num = mehrsprachenText.Texte.Count - 1; num >= 0; num--)
         {
-            bool flag = false;
-            foreach (int item in arrayList)
+            bool tabVorhanden = false;
+            foreach (int sprachID in sprachIDs)
             {
-                if (mehrsprachenText.Texte[num].SprachID == item)
+                if (mehrsprachenText.Texte[num].SprachID == sprachID)
                 {
-                    flag = true;
+                    tabVorhanden = true;
                     break;
                 }
             }
 
-            if (!flag)
+            if (!tabVorhanden)
             {
                 mehrsprachenText.Texte[num].Delete();
             }
