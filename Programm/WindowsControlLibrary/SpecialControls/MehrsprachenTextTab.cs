@@ -676,7 +676,7 @@ public class MehrsprachenTextTab : FenvitoTabControl, IZephirControl, IProtectab
             // The limit is SIZELIMIT (1 MiB of RTF). The method returns without writing the
             // following tabs and without the deletion pass, while tabs before this one are already
             // written into their records.
-            if (rtf.Length > 1048576)
+            if (rtf.Length > SIZELIMIT)
             {
                 VerweisManager.SendeNachricht_OBSOLETE(Sprachtools.Translate("Die maximale zulässige Größe für Textbausteine beträgt 1 Megabyte."), Sprachtools.Translate("Textbaustein zu groß"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 return;
