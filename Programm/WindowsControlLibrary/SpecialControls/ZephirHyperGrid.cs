@@ -367,7 +367,7 @@ namespace WindowsControlLibrary.SpecialControls
                     // ListView, vertical from the ListBox. Example: row index 5 with vertical
                     // scroll 3 and ItemHeight 20 gives y = 20 * (5 - 3) = 40.
                     int x = -GetScrollPos(base.Handle, ScrollBar.Horz);
-                    int num2 = -GetScrollPos(this.listBox.Handle, ScrollBar.Vert);
+                    int rowOffset = -GetScrollPos(this.listBox.Handle, ScrollBar.Vert);
                     for (int i = 0; i < base.Columns.Count; i++)
                     {
                         // Protected grids never place or show edit controls.
@@ -387,7 +387,7 @@ namespace WindowsControlLibrary.SpecialControls
                                     this.ColumnControls[i].Text = lvi.SubItems[i].Text;
                                 }
                             }
-                            this.ColumnControls[i].Location = new Point(x, this.listBox.ItemHeight * (lvi.Index + num2));
+                            this.ColumnControls[i].Location = new Point(x, this.listBox.ItemHeight * (lvi.Index + rowOffset));
                             this.ColumnControls[i].Width = base.Columns[i].Width;
                             // The third column's control is always set to right-to-left.
                             if (i == 2)
@@ -439,13 +439,13 @@ namespace WindowsControlLibrary.SpecialControls
             if ((e.Index != -1) && (e.Index < this.Items.Count))
             {
                 ListViewItem item = this.Items[e.Index];
-                int num = 0;
+                int pass = 0;
                 // Two passes: the first draws all columns, the second only redraws checkboxes,
                 // breaking at the first text column or after the first drawn checkbox.
-                while (num < 2)
+                while (pass < 2)
                 {
-                    int num2 = -GetScrollPos(base.Handle, ScrollBar.Horz);
-                    for (int i = 0; (i < base.Columns.Count) && (i < item.SubItems.Count); num2 += base.Columns[i].Width)
+                    int x = -GetScrollPos(base.Handle, ScrollBar.Horz);
+                    for (int i = 0; (i < base.Columns.Count) && (i < item.SubItems.Count); x += base.Columns[i].Width)
                     {
                         // Reads through ColumnControls, so the array is created on first use.
                         if ((this.ColumnControls[i] != null) && (this.ColumnControls[i] is CheckBox))
@@ -454,8 +454,8 @@ namespace WindowsControlLibrary.SpecialControls
                             {
                                 // Checkbox cell: shown checked only for text "True", 13 pixels
                                 // high, two pixels below the row top.
-                                ControlPaint.DrawCheckBox(e.Graphics, num2 - 1, e.Bounds.Y + 2, base.Columns[i].Width, 13, (item.SubItems[i].Text == bool.TrueString) ? ButtonState.Checked : ButtonState.Normal);
-                                if (num == 1)
+                                ControlPaint.DrawCheckBox(e.Graphics, x - 1, e.Bounds.Y + 2, base.Columns[i].Width, 13, (item.SubItems[i].Text == bool.TrueString) ? ButtonState.Checked : ButtonState.Normal);
+                                if (pass == 1)
                                 {
                                     break;
                                 }
@@ -463,14 +463,14 @@ namespace WindowsControlLibrary.SpecialControls
                         }
                         else
                         {
-                            if (num == 1)
+                            if (pass == 1)
                             {
                                 break;
                             }
                             if (base.Columns[i].Width > 0)
                             {
-                                RectangleF layoutRectangle = new RectangleF((float) num2, e.Bounds.Y + 4, (float) base.Columns[i].Width, (float) this.listBox.ItemHeight);
-                                new Rectangle(num2, e.Bounds.Y, base.Columns[i].Width, this.listBox.ItemHeight - 1);
+                                RectangleF layoutRectangle = new RectangleF((float) x, e.Bounds.Y + 4, (float) base.Columns[i].Width, (float) this.listBox.ItemHeight);
+                                new Rectangle(x, e.Bounds.Y, base.Columns[i].Width, this.listBox.ItemHeight - 1);
                                 StringFormat format = new StringFormat(StringFormatFlags.NoWrap | StringFormatFlags.FitBlackBox) {
                                     Trimming = StringTrimming.EllipsisCharacter,
                                     LineAlignment = StringAlignment.Near
@@ -480,7 +480,7 @@ namespace WindowsControlLibrary.SpecialControls
                         }
                         i++;
                     }
-                    num++;
+                    pass++;
                 }
                 if ((e.State & DrawItemState.Focus) != DrawItemState.None)
                 {
