@@ -2089,9 +2089,9 @@ namespace FormularModul
 					break;
 				}
 
-				ListViewItem item2 = new ListViewItem(new FileInfo(anhang.Substring(0, p)).Name);
-				item2.Tag = new KeyValuePair<string, IEcoDmsDokument>(anhang.Substring(0, p), null);
-				lvDateien.Items.Add(item2);
+				ListViewItem anhangItem = new ListViewItem(new FileInfo(anhang.Substring(0, p)).Name);
+				anhangItem.Tag = new KeyValuePair<string, IEcoDmsDokument>(anhang.Substring(0, p), null);
+				lvDateien.Items.Add(anhangItem);
 				anhang = anhang.Substring(p + 1);
 			}
 
