@@ -311,7 +311,7 @@ namespace WindowsControlLibrary.Mandanten
             foreach (strukkyL2 L2 in A.strL2)
             {
                 ZJson json1 = new ZJson(isoCode, L2.refWerte[0]);
-                string str1 = json1.GetString(isoCode);
+                string refText = json1.GetString(isoCode);
                 // The loop repeats only while again < 0. again is only ever incremented, so each
                 // strukkyL2 is searched exactly once.
                 int again;
@@ -336,7 +336,7 @@ namespace WindowsControlLibrary.Mandanten
                             dt.Next();
                             continue;
                         }
-                        else if (string.Compare(json2.GetString(isoCode), str1, upd.strCmp) == 0)
+                        else if (string.Compare(json2.GetString(isoCode), refText, upd.strCmp) == 0)
                         {
                             json1 = new ZJson(isoCode, L2.updWert);
 
