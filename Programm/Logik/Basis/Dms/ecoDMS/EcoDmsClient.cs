@@ -154,11 +154,11 @@ namespace Logik.Basis.Dms.ecoDMS
             bool EnthältRolle = false;
             if (Rollen != null && Rollen.Length > 0)
             {
-                foreach (string item in Rollen)
+                foreach (string rolle in Rollen)
                 {
-                    foreach (var item2 in Customrollen)
+                    foreach (var customRolle in Customrollen)
                     {
-                        if (item2 == item)
+                        if (customRolle == rolle)
                         {
                             EnthältRolle = true;
                             break;
