@@ -261,10 +261,10 @@ namespace WindowsControlLibrary.Globalization
 			{
 				return Key;
 			}
-			string text = Key.TrimStart(' ');
-			int num = Key.Length - text.Length;
-			string text2 = Key.TrimEnd(' ');
-			int num2 = Key.Length - text2.Length;
+			string linksGekürzt = Key.TrimStart(' ');
+			int führendeLeerzeichen = Key.Length - linksGekürzt.Length;
+			string rechtsGekürzt = Key.TrimEnd(' ');
+			int folgendeLeerzeichen = Key.Length - rechtsGekürzt.Length;
 			// Tabs in the converted key are stored escaped as "\t" in the database, so the key is
 			// escaped the same way before the lookup. Stored "\n", "\r" and "\t" sequences in the
 			// text are turned back into real control characters below.
@@ -273,15 +273,15 @@ namespace WindowsControlLibrary.Globalization
 			// Leading and trailing spaces of the key are carried over to the translation. For
 			// example, the key "  Name " gives a translation with exactly two leading spaces and
 			// one trailing space, whatever padding the stored text had.
-			if (num > 0)
+			if (führendeLeerzeichen > 0)
 			{
 				value = value.TrimStart(' ');
-				value = value.PadLeft(value.Length + num);
+				value = value.PadLeft(value.Length + führendeLeerzeichen);
 			}
-			if (num2 > 0)
+			if (folgendeLeerzeichen > 0)
 			{
 				value = value.TrimEnd(' ');
-				value = value.PadRight(value.Length + num2);
+				value = value.PadRight(value.Length + folgendeLeerzeichen);
 			}
 			// A translation that is empty or only whitespace yields the key itself, so the
 			// interface never shows a blank text.
@@ -725,9 +725,9 @@ namespace WindowsControlLibrary.Globalization
 		/// </summary>
 		public static int SpracheSuchen(int LandID, int SprachID, string SprachkürzelISO = "", ZephirEinrichtung.ZephirEinrichtung Einrichtung = null, bool Unterspracheausgeben = true, bool MeldungAusgeben = false)
 		{
-			int num = SprachID;
-			int num2 = 0;
-			string text = SprachkürzelISO;
+			int gefundeneSprachID = SprachID;
+			int ergebnisID = 0;
+			string iso = SprachkürzelISO;
 			ZephirEinrichtung.ZephirEinrichtung zephirEinrichtung = Einrichtung;
 			DbConnection current = DbConnection.Current;
 			if (zephirEinrichtung == null)
@@ -738,76 +738,76 @@ namespace WindowsControlLibrary.Globalization
 			{
 				// The OR also matches a tenant language by ISO code when the SprachID has no
 				// entry.
-				string text2 = "SELECT " + current.Functions.SQL_Cache.ExpressionString + " MandantenspracheID \nFROM mandantensprache \nWHERE SprachID=" + SprachID + ((string.IsNullOrEmpty(text) ? "" : (" OR ISO639_2B=" + DatabaseLibrary.DbTools.ValueToDBValue((object)text))));
-				num2 = Convert.ToInt32(current.getScalar(text2));
-				if (Unterspracheausgeben && DatabaseLibrary.Base.DatensatzToolkit.IsValidID(num2))
+				string sql = "SELECT " + current.Functions.SQL_Cache.ExpressionString + " MandantenspracheID \nFROM mandantensprache \nWHERE SprachID=" + SprachID + ((string.IsNullOrEmpty(iso) ? "" : (" OR ISO639_2B=" + DatabaseLibrary.DbTools.ValueToDBValue((object)iso))));
+				ergebnisID = Convert.ToInt32(current.getScalar(sql));
+				if (Unterspracheausgeben && DatabaseLibrary.Base.DatensatzToolkit.IsValidID(ergebnisID))
 				{
-					return num;
+					return gefundeneSprachID;
 				}
 			}
 			// The country lookup runs whenever no tenant language was found. This includes the
-			// case where SprachID was invalid and num2 is still 0.
-			if (num2 == 0)
+			// case where SprachID was invalid and ergebnisID is still 0.
+			if (ergebnisID == 0)
 			{
 				IList singleRow = current.getSingleRow("SELECT " + current.Functions.SQL_Cache.ExpressionString + " SprachID,ISO639_2B FROM land LEFT JOIN sprache ON sprache.glSprachID=land.SprachID WHERE LandID=" + LandID);
 				if (singleRow != null && ((ICollection)singleRow).Count != 0)
 				{
-					num2 = Convert.ToInt32(singleRow[0]);
-					text = ((singleRow[1] == null) ? "" : singleRow[1].ToString());
-					num = num2;
+					ergebnisID = Convert.ToInt32(singleRow[0]);
+					iso = ((singleRow[1] == null) ? "" : singleRow[1].ToString());
+					gefundeneSprachID = ergebnisID;
 				}
-				num2 = Convert.ToInt32(current.getScalar("SELECT " + current.Functions.SQL_Cache.ExpressionString + " MandantenspracheID FROM mandantensprache WHERE SprachID=" + num2 + ((string.IsNullOrEmpty(text) ? "" : (" OR ISO639_2B=" + DatabaseLibrary.DbTools.ValueToDBValue((object)text))))));
-				if (Unterspracheausgeben && DatabaseLibrary.Base.DatensatzToolkit.IsValidID(num2))
+				ergebnisID = Convert.ToInt32(current.getScalar("SELECT " + current.Functions.SQL_Cache.ExpressionString + " MandantenspracheID FROM mandantensprache WHERE SprachID=" + ergebnisID + ((string.IsNullOrEmpty(iso) ? "" : (" OR ISO639_2B=" + DatabaseLibrary.DbTools.ValueToDBValue((object)iso))))));
+				if (Unterspracheausgeben && DatabaseLibrary.Base.DatensatzToolkit.IsValidID(ergebnisID))
 				{
-					return num;
+					return gefundeneSprachID;
 				}
 			}
-			if (num2 == 0 && DatabaseLibrary.Base.DatensatzToolkit.IsValidID(zephirEinrichtung.AlternativSprachID))
+			if (ergebnisID == 0 && DatabaseLibrary.Base.DatensatzToolkit.IsValidID(zephirEinrichtung.AlternativSprachID))
 			{
-				num2 = zephirEinrichtung.AlternativSprachID;
-				if (Unterspracheausgeben && DatabaseLibrary.Base.DatensatzToolkit.IsValidID(num2))
+				ergebnisID = zephirEinrichtung.AlternativSprachID;
+				if (Unterspracheausgeben && DatabaseLibrary.Base.DatensatzToolkit.IsValidID(ergebnisID))
 				{
 					return zephirEinrichtung.Alternativsprache.BasisSprachID;
 				}
 			}
-			if (num2 == 0)
+			if (ergebnisID == 0)
 			{
-				num2 = Mandant.Current.SprachID;
-				IList singleRow2 = current.getSingleRow("SELECT " + current.Functions.SQL_Cache.ExpressionString + " m.MandantenspracheID,s.glSprachID FROM mandantensprache m JOIN sprache s ON s.glSprachID=m.SprachID WHERE m.SprachID=" + num2 + " Limit 1");
+				ergebnisID = Mandant.Current.SprachID;
+				IList singleRow2 = current.getSingleRow("SELECT " + current.Functions.SQL_Cache.ExpressionString + " m.MandantenspracheID,s.glSprachID FROM mandantensprache m JOIN sprache s ON s.glSprachID=m.SprachID WHERE m.SprachID=" + ergebnisID + " Limit 1");
 				if (singleRow2 != null && ((ICollection)singleRow2).Count > 0)
 				{
-					num2 = Convert.ToInt32(singleRow2[0]);
-					num = Convert.ToInt32(singleRow2[1]);
+					ergebnisID = Convert.ToInt32(singleRow2[0]);
+					gefundeneSprachID = Convert.ToInt32(singleRow2[1]);
 				}
-				if (Unterspracheausgeben && DatabaseLibrary.Base.DatensatzToolkit.IsValidID(num2))
+				if (Unterspracheausgeben && DatabaseLibrary.Base.DatensatzToolkit.IsValidID(ergebnisID))
 				{
 					if (MeldungAusgeben)
 					{
 						VerweisManager.SendeNachricht(Sprachtools.Translate("Die Sprache wurde nicht gefunden.\nEs werden die Formulare der Mandantensprache oder keiner Sprache geladen."));
 					}
-					return num;
+					return gefundeneSprachID;
 				}
 			}
 			Sprache sprache = User.Current.Profile.Sprache;
-			if (num2 == 0 && sprache != null)
+			if (ergebnisID == 0 && sprache != null)
 			{
-				num2 = sprache.ID;
-				if (Unterspracheausgeben && DatabaseLibrary.Base.DatensatzToolkit.IsValidID(num2))
+				ergebnisID = sprache.ID;
+				if (Unterspracheausgeben && DatabaseLibrary.Base.DatensatzToolkit.IsValidID(ergebnisID))
 				{
 					return sprache.BasisSprachID;
 				}
 			}
 			// Last fallback: MandantenspracheID 1, or SprachID 17 when a SprachID is requested.
-			if (num2 == 0)
+			if (ergebnisID == 0)
 			{
-				num2 = 1;
+				ergebnisID = 1;
 				if (Unterspracheausgeben)
 				{
-					num = 17;
+					gefundeneSprachID = 17;
 					return 17;
 				}
 			}
-			return num2;
+			return ergebnisID;
 		}
 
 		/// <summary>
@@ -835,15 +835,15 @@ namespace WindowsControlLibrary.Globalization
 		/// </summary>
 		public static string WebTranslateMulti(string Text, string OrigSprache, string FRSprache)
 		{
-			string text = getHTML("https://translate.google.com/m?hl=de&sl=" + SpracheFuerGoogleUebersetzer(OrigSprache) + "&tl=" + SpracheFuerGoogleUebersetzer(FRSprache) + "&ie=UTF-8&prev=_m&q=" + Uri.EscapeDataString(Text ?? ""));
-			string text2 = "";
+			string html = getHTML("https://translate.google.com/m?hl=de&sl=" + SpracheFuerGoogleUebersetzer(OrigSprache) + "&tl=" + SpracheFuerGoogleUebersetzer(FRSprache) + "&ie=UTF-8&prev=_m&q=" + Uri.EscapeDataString(Text ?? ""));
+			string ergebnis = "";
 			// Start and end begin at 26, the length of the opening div marker, so the Substring
 			// below yields an empty string if neither is reassigned.
-			int num = 26;
-			int num2 = 26;
+			int start = 26;
+			int ende = 26;
 			if (Text == "")
 			{
-				text2 = "";
+				ergebnis = "";
 			}
 			else
 			{
@@ -913,8 +913,8 @@ namespace WindowsControlLibrary.Globalization
 				case "ZULU":
 				case "ALBANISCH":
 				case "USBEKISCH":
-					num = text.IndexOf("<div dir=\"ltr\" class=\"t0\">");
-					num2 = text.LastIndexOf("</div><form action=\"/m?hl=de&amp;");
+					start = html.IndexOf("<div dir=\"ltr\" class=\"t0\">");
+					ende = html.LastIndexOf("</div><form action=\"/m?hl=de&amp;");
 					break;
 				case "JAPANISCH":
 				case "AMHARISCH":
@@ -947,13 +947,13 @@ namespace WindowsControlLibrary.Globalization
 				case "THAILÄNDISCH":
 				case "UKRAINISCH":
 				case "WEIßRUSSISCH":
-					num = text.IndexOf("<div dir=\"ltr\" class=\"t0\">");
-					num2 = text.LastIndexOf("</div><div dir=\"ltr\" class=\"o1\">");
+					start = html.IndexOf("<div dir=\"ltr\" class=\"t0\">");
+					ende = html.LastIndexOf("</div><div dir=\"ltr\" class=\"o1\">");
 					break;
 				case "ARABISCH":
 				case "JIDDISCH":
-					num = text.IndexOf("<div dir=\"rtl\" class=\"t0\">");
-					num2 = text.LastIndexOf("</div><div dir=\"rtl\" class=\"o1\">");
+					start = html.IndexOf("<div dir=\"rtl\" class=\"t0\">");
+					ende = html.LastIndexOf("</div><div dir=\"rtl\" class=\"o1\">");
 					break;
 				case "HEBRÄISCH":
 				case "KURDISCH":
@@ -961,31 +961,31 @@ namespace WindowsControlLibrary.Globalization
 				case "PERSISCH":
 				case "SINDHI":
 				case "URDU":
-					num = text.IndexOf("<div dir=\"rtl\" class=\"t0\">");
-					num2 = text.LastIndexOf("</div><form action=\"/m?hl=de&amp;");
+					start = html.IndexOf("<div dir=\"rtl\" class=\"t0\">");
+					ende = html.LastIndexOf("</div><form action=\"/m?hl=de&amp;");
 					break;
 				default:
 					Daten.VerweisManager.SendeNachricht(Sprachtools.Translate("Die Übersetzung auf die genannte Sprache wird von Google nicht angeboten"));
 					// For unsupported target languages a stub page is used, so the extraction
 					// below gives a single space.
-					text = "<div dir=\"ltr\" class=\"t0\"> </div><form action=\"/m?hl=de&amp;";
-					num = text.IndexOf("<div dir=\"ltr\" class=\"t0\">");
-					num2 = text.LastIndexOf("</div><form action=\"/m?hl=de&amp;");
+					html = "<div dir=\"ltr\" class=\"t0\"> </div><form action=\"/m?hl=de&amp;";
+					start = html.IndexOf("<div dir=\"ltr\" class=\"t0\">");
+					ende = html.LastIndexOf("</div><form action=\"/m?hl=de&amp;");
 					break;
 				}
 				try
 				{
 					bool ergebnisGefunden = false;
-					if (num == -1)
+					if (start == -1)
 					{
 						// If the mobile-page marker is missing, the newer result-container layout
 						// is tried. 30 is the length of "<div class=\"result-container\">".
-						num = text.IndexOf("<div class=\"result-container\">");
-						if (num > -1)
+						start = html.IndexOf("<div class=\"result-container\">");
+						if (start > -1)
 						{
-							num += 30;
-							num2 = text.IndexOf("</div>", num);
-							text2 = text.Substring(num, num2 - num);
+							start += 30;
+							ende = html.IndexOf("</div>", start);
+							ergebnis = html.Substring(start, ende - start);
 							ergebnisGefunden = true;
 						}
 					}
@@ -993,9 +993,9 @@ namespace WindowsControlLibrary.Globalization
 					{
 						// Skips the 26-character opening marker. A missing end marker gives a
 						// negative length and lands in the catch.
-						text2 = text.Substring(num + 26, num2 - num - 26);
+						ergebnis = html.Substring(start + 26, ende - start - 26);
 					}
-					text2 = text2.Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "\"")
+					ergebnis = ergebnis.Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "\"")
 						.Replace("&#39;", "'")
 						.Replace("&#8226;", "•")
 						.Replace("&#216;", "Ø")
@@ -1005,17 +1005,17 @@ namespace WindowsControlLibrary.Globalization
 						.Replace("&#7909;", "ụ")
 						.Replace("{", "geschweifteklammerersatz1")
 						.Replace("}", "geschweifteklammerersatz2");
-					text2 = text2[0].ToString().ToUpper() + text2.Substring(1);
-					text2 = text2.Replace("geschweifteklammerersatz1", "{").Replace("geschweifteklammerersatz2", "}");
+					ergebnis = ergebnis[0].ToString().ToUpper() + ergebnis.Substring(1);
+					ergebnis = ergebnis.Replace("geschweifteklammerersatz1", "{").Replace("geschweifteklammerersatz2", "}");
 				}
 				catch (Exception ex)
 				{
 					Daten.VerweisManager.SendeNachricht(Sprachtools.Translate("Geben Sie bitte eine Übersetzung für diesen Text selbst ein. Der Text enthält eine Zeichenfolge, deren automatische Übersetzung einen Programmfehler verursachen könnte."));
 					Console.WriteLine("Geben Sie bitte eine Übersetzung für diesen Text selbst ein. Der Text enthält eine Zeichenfolge, deren automatische Übersetzung einen Programmfehler verursachen könnte.", ex);
-					text2 = "";
+					ergebnis = "";
 				}
 			}
-			return text2;
+			return ergebnis;
 		}
 
 		/// <summary>
