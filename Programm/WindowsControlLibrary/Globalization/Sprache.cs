@@ -118,7 +118,7 @@ namespace WindowsControlLibrary.Globalization
 			}
 			set
 			{
-				if (value == null || ((string)value).Trim() == "")
+				if (value == null || value.Trim() == "")
 				{
 					throw new ArgumentException(Sprachtools.Translate("Bezeichnung darf nicht null oder leer sein"));
 				}
@@ -285,7 +285,7 @@ namespace WindowsControlLibrary.Globalization
 			}
 			// A translation that is empty or only whitespace yields the key itself, so the
 			// interface never shows a blank text.
-			if (((string)value).Trim() == "")
+			if (value.Trim() == "")
 			{
 				return Key;
 			}
