@@ -670,21 +670,21 @@ namespace FormularModul
     /// </summary>
     internal void ExportPDF()
     {
-      string str1 = "";
+      string dateiname = "";
       if (this.emailHeader != null)
-        str1 = this.emailHeader.Betreff.Trim();
-      if (str1 == "")
-        str1 = this.saveFileDlg.FileName;
-      this.saveFileDlg.FileName = ToolbarBase.CleanFileName(str1, ".pdf");
+        dateiname = this.emailHeader.Betreff.Trim();
+      if (dateiname == "")
+        dateiname = this.saveFileDlg.FileName;
+      this.saveFileDlg.FileName = ToolbarBase.CleanFileName(dateiname, ".pdf");
       this.saveFileDlg.Filter = "Adobe Acrobat (*.pdf)|*.pdf";
       if (this.saveFileDlg.ShowDialog((IWin32Window) this) != DialogResult.OK)
         return;
       try
       {
-        string str2 = FileSupport.GetValidFilename(this.saveFileDlg.FileName, '_');
-        if (!str2.EndsWith(".pdf"))
-          str2 += ".pdf";
-        this.kbase.ExportToDisk(this.RDH, ExportFormatType2.PortableDocFormat, str2);
+        string pfad = FileSupport.GetValidFilename(this.saveFileDlg.FileName, '_');
+        if (!pfad.EndsWith(".pdf"))
+          pfad += ".pdf";
+        this.kbase.ExportToDisk(this.RDH, ExportFormatType2.PortableDocFormat, pfad);
       }
       catch (Exception ex)
       {
@@ -1100,7 +1100,7 @@ namespace FormularModul
     /// </summary>
     public bool SendMailTask()
     {
-      bool flag1 = false;
+      bool erfolg = false;
       try
       {
         // Only one e-mail form per toolbar is allowed. An open non-modal form is restored and
@@ -1122,8 +1122,8 @@ namespace FormularModul
         }
         // Default attachment names. They are replaced below only when the header already carries
         // attachments.
-        string str1 = "zephir_av.pdf";
-        string str2 = "zephir_av.xml";
+        string pdfName = "zephir_av.pdf";
+        string xmlName = "zephir_av.xml";
         this.email.Ursprungsbelegtyp = this.UrsprungsbelegTyp;
         this.email.UrsprungsbelegID = this.UrsprungsbelegID;
         this.email.EcoDmsDokument = this.EcoDmsDokument;
@@ -1159,41 +1159,41 @@ namespace FormularModul
             // PDF name.
             if (this.ElektronischeRechnungMöglich && this.XRechnungMöglich)
             {
-              str2 = this.XRechnungXMLName;
-              if (!str2.EndsWith(".xml"))
-                str2 += ".xml";
+              xmlName = this.XRechnungXMLName;
+              if (!xmlName.EndsWith(".xml"))
+                xmlName += ".xml";
             }
             else if (this.ElektronischeRechnungMöglich)
             {
-              str1 = this.XMLPDFName;
-              if (!str1.EndsWith(".pdf"))
-                str1 += ".pdf";
+              pdfName = this.XMLPDFName;
+              if (!pdfName.EndsWith(".pdf"))
+                pdfName += ".pdf";
             }
             else
             {
-              str1 = this.emailHeader.AnhängeAsString();
-              if (!str1.EndsWith(".pdf"))
-                str1 += ".pdf";
+              pdfName = this.emailHeader.AnhängeAsString();
+              if (!pdfName.EndsWith(".pdf"))
+                pdfName += ".pdf";
             }
           }
           this.emailHeader.Anhänge = new List<WindowsControlLibrary.SmtpMail.MailAttachment>();
           Dictionary<string, IEcoDmsDokument> dictionary = new Dictionary<string, IEcoDmsDokument>();
-          string path2;
+          string anhangPfad;
           // With XRechnung active, the XML name is used; otherwise the PDF name. With a DMS
           // client, the file goes to its temp directory, else to the system temp path.
           if (this.dmsClient != null && !this.XRechnungMöglich)
-            path2 = Path.Combine(this.dmsClient.TempVerzeichnispfad, str1);
+            anhangPfad = Path.Combine(this.dmsClient.TempVerzeichnispfad, pdfName);
           else if (this.dmsClient != null && this.XRechnungMöglich)
-            path2 = Path.Combine(this.dmsClient.TempVerzeichnispfad, str2);
+            anhangPfad = Path.Combine(this.dmsClient.TempVerzeichnispfad, xmlName);
           else if (this.XRechnungMöglich)
-            path2 = Path.GetTempPath() + str2;
+            anhangPfad = Path.GetTempPath() + xmlName;
           else
-            path2 = Path.GetTempPath() + str1;
+            anhangPfad = Path.GetTempPath() + pdfName;
           // The file is queued for deletion once no e-mail form still needs it; see
           // LöscheTempDateien.
-          if (!this.löschlisteemail.Contains(path2))
-            this.löschlisteemail.Add(path2);
-          dictionary.Add(path2, (IEcoDmsDokument) null);
+          if (!this.löschlisteemail.Contains(anhangPfad))
+            this.löschlisteemail.Add(anhangPfad);
+          dictionary.Add(anhangPfad, (IEcoDmsDokument) null);
           this.emailPDF_Dateinamen = dictionary;
           if (this.ElektronischeRechnungMöglich)
           {
@@ -1241,7 +1241,7 @@ namespace FormularModul
           {
             try
             {
-              flag1 = instance.Logon(current.SMTP_Username, current.SMTP_Password, this.Handle);
+              erfolg = instance.Logon(current.SMTP_Username, current.SMTP_Password, this.Handle);
             }
             finally
             {
@@ -1251,9 +1251,9 @@ namespace FormularModul
             }
             // Sending is only attempted after a successful logon. Logoff still runs after a failed
             // send.
-            if (flag1)
-              flag1 = instance.SendDocuments(Enumerable.First<string>((IEnumerable<string>) this.emailPDF_Dateinamen.Keys));
-            if (!flag1)
+            if (erfolg)
+              erfolg = instance.SendDocuments(Enumerable.First<string>((IEnumerable<string>) this.emailPDF_Dateinamen.Keys));
+            if (!erfolg)
             {
               VerweisManager.SendeNachricht_OBSOLETE(Sprachtools.Translate("Das externe E-Mail-Programm meldete einen Fehler:\r\r{0}", (object) instance.Error()), Sprachtools.Translate("E-Mail-Versand"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
             }
@@ -1283,8 +1283,8 @@ namespace FormularModul
             Form form = this.FindForm();
             if (form != null && form is IPreviewForm && (form.Modal || this.EmailModalÖffnen))
             {
-              flag1 = ((Form) this.email).ShowDialog((IWin32Window) this) == DialogResult.OK;
-              if (flag1)
+              erfolg = ((Form) this.email).ShowDialog((IWin32Window) this) == DialogResult.OK;
+              if (erfolg)
                 this.Ausgedruckt = true;
               this.LöschlistenAbgleich();
               this.email = (EMailFormular) null;
@@ -1294,14 +1294,14 @@ namespace FormularModul
               ((Form) this.email).FormClosed += new FormClosedEventHandler(this.email_FormClosed);
               MdiHelper.AddChild((MdiBaseForm) this.email);
               // Reports true because the form was opened, not because anything was sent.
-              flag1 = true;
+              erfolg = true;
             }
           }
           else
           {
             // Outside quick print, the form always opens modally, and only OK counts as printed.
-            flag1 = ((Form) this.email).ShowDialog((IWin32Window) this) == DialogResult.OK;
-            if (flag1)
+            erfolg = ((Form) this.email).ShowDialog((IWin32Window) this) == DialogResult.OK;
+            if (erfolg)
               this.Ausgedruckt = true;
             this.LöschlistenAbgleich();
             this.email = (EMailFormular) null;
@@ -1317,9 +1317,9 @@ namespace FormularModul
           ((Form) this.email).Close();
           this.email = (EMailFormular) null;
         }
-        flag1 = false;
+        erfolg = false;
       }
-      return flag1;
+      return erfolg;
     }
 
     public void SetCRToolbar_RptExport(bool Enabled) => this.tsExportRPT.Enabled = Enabled;
@@ -1392,13 +1392,13 @@ namespace FormularModul
       // The ID is an int, so the concatenated SQL holds digits only. Row 0 of the first result is
       // expected to exist; an unknown ID fails on index 0.
       IList singleRowRaw = current.getSingleRow_Raw("SELECT aNummer,aBezeichnung,dateDatum FROM Stuecklisten WHERE StuecklistenID=" + ID.ToString(), Array.Empty<DatabaseLibrary.Parameter>());
-      ZephirDataTable zephirDataTable1 = new ZephirDataTable(current, "SELECT Art,aBezeichnung,fpMenge,pe.aBez,DSZ,Stklst_PosID,SerialChargenType FROM stklst_positionen sp LEFT JOIN ppseinheit pe ON sp.EinheitID=pe.EinheitID WHERE StuecklistenID=" + ID.ToString() + " ORDER BY Position");
+      ZephirDataTable positionen = new ZephirDataTable(current, "SELECT Art,aBezeichnung,fpMenge,pe.aBez,DSZ,Stklst_PosID,SerialChargenType FROM stklst_positionen sp LEFT JOIN ppseinheit pe ON sp.EinheitID=pe.EinheitID WHERE StuecklistenID=" + ID.ToString() + " ORDER BY Position");
       // The ORDER BY StklstPosID, ObjID is required. The loops below read rows for one position as
       // a consecutive run after Locate.
-      ZephirDataTable zephirDataTable2 = new ZephirDataTable(current, "SELECT StklstPosID,aSerial,aCharge FROM stklst_posobj WHERE StuecklistenID=" + ID.ToString() + " ORDER BY StklstPosID,ObjID");
+      ZephirDataTable serienChargen = new ZephirDataTable(current, "SELECT StklstPosID,aSerial,aCharge FROM stklst_posobj WHERE StuecklistenID=" + ID.ToString() + " ORDER BY StklstPosID,ObjID");
       using (StreamWriter sw = new StreamWriter(Filename, false, Encoding.Default))
       {
-        string str1 = "";
+        string leer = "";
         sw.Write("F E R T I G U N G S P R O T O K O L L (");
         sw.WriteLine(singleRowRaw[0].ToString() + ")");
         sw.WriteLine(WindowsControlLibrary.Mandanten.Mandant.Current.Firma1);
@@ -1406,24 +1406,24 @@ namespace FormularModul
         sw.WriteLine("Seite: 1");
         sw.WriteLine();
         sw.Write("Serienartikel: " + singleRowRaw[0].ToString());
-        sw.WriteLine(str1.PadLeft(18, ' ') + singleRowRaw[1].ToString());
+        sw.WriteLine(leer.PadLeft(18, ' ') + singleRowRaw[1].ToString());
         sw.WriteLine();
-        sw.WriteLine("Bezeichnung" + str1.PadLeft(46, ' ') + "Menge  Einheit");
-        sw.WriteLine(str1.PadLeft(71, '-'));
+        sw.WriteLine("Bezeichnung" + leer.PadLeft(46, ' ') + "Menge  Einheit");
+        sw.WriteLine(leer.PadLeft(71, '-'));
         IsoCode isoCode = WindowsControlLibrary.Benutzerverwaltung.User.Current.IsoCode;
         StringBuilder stringBuilder = new StringBuilder();
-        while (!zephirDataTable1.EOF)
+        while (!positionen.EOF)
         {
-          switch (((DataRecordEx) zephirDataTable1).GetInt32(0))
+          switch (((DataRecordEx) positionen).GetInt32(0))
           {
             case 10:
             case 20:
               // Only positions of types 10 and 20 with this bit set in the DSZ column are printed.
               // All others are skipped without output.
-              if ((((DataRecordEx) zephirDataTable1).GetInt32(4) & 262144) != 0)
+              if ((((DataRecordEx) positionen).GetInt32(4) & 262144) != 0)
               {
                 stringBuilder.Length = 0;
-                stringBuilder.Append(((DataRecordEx) zephirDataTable1).GetString(1));
+                stringBuilder.Append(((DataRecordEx) positionen).GetString(1));
                 // The name is cut or padded to exactly 56 characters, so the quantity always
                 // starts at column 57.
                 if (stringBuilder.Length >= 56)
@@ -1431,39 +1431,39 @@ namespace FormularModul
                 else
                   stringBuilder.Append(new string(' ', 56 - stringBuilder.Length));
                 // For example, 2.5 is printed as "   2.5", right-aligned in 6 characters.
-                stringBuilder.Append(((DataRecordEx) zephirDataTable1).GetDecimal(2).ToString("F1").PadLeft(6, ' '));
+                stringBuilder.Append(((DataRecordEx) positionen).GetDecimal(2).ToString("F1").PadLeft(6, ' '));
                 stringBuilder.Append("  ");
                 // The unit column holds a JSON text, resolved for the user's ISO code.
-                stringBuilder.Append(new ZJson(isoCode, ((DataRecordEx) zephirDataTable1).GetString(3)).GetString());
+                stringBuilder.Append(new ZJson(isoCode, ((DataRecordEx) positionen).GetString(3)).GetString());
                 sw.WriteLine(stringBuilder.ToString());
-                int serialChargenTyp = ((DataRecordEx) zephirDataTable1).GetInt32(6);
+                int serialChargenTyp = ((DataRecordEx) positionen).GetInt32(6);
                 if (serialChargenTyp != 0)
                 {
-                  int posId = ((DataRecordEx) zephirDataTable1).GetInt32(5);
-                  if (zephirDataTable2.Locate("StklstPosID", posId.ToString()))
+                  int posId = ((DataRecordEx) positionen).GetInt32(5);
+                  if (serienChargen.Locate("StklstPosID", posId.ToString()))
                   {
                     // With both mask groups set, every object gets its own line with charge and
                     // serial number. With only one set, all values are joined on a single line.
                     if ((serialChargenTyp & 3) != 0 && (serialChargenTyp & 48) != 0)
                     {
-                      while (!zephirDataTable2.EOF && ((DataRecordEx) zephirDataTable2).GetInt32(0) == posId)
+                      while (!serienChargen.EOF && ((DataRecordEx) serienChargen).GetInt32(0) == posId)
                       {
                         stringBuilder.Length = 0;
                         stringBuilder.Append("C/N: ");
-                        stringBuilder.Append(((DataRecordEx) zephirDataTable2).GetString(2));
+                        stringBuilder.Append(((DataRecordEx) serienChargen).GetString(2));
                         stringBuilder.Append(" / ");
                         stringBuilder.Append("S/N: ");
-                        stringBuilder.Append(((DataRecordEx) zephirDataTable2).GetString(1));
+                        stringBuilder.Append(((DataRecordEx) serienChargen).GetString(1));
                         sw.WriteLine(stringBuilder.ToString());
-                        zephirDataTable2.Next();
+                        serienChargen.Next();
                       }
                     }
                     else if ((serialChargenTyp & 3) != 0)
                     {
                       stringBuilder.Length = 0;
-                      for (; !zephirDataTable2.EOF && ((DataRecordEx) zephirDataTable2).GetInt32(0) == posId; zephirDataTable2.Next())
+                      for (; !serienChargen.EOF && ((DataRecordEx) serienChargen).GetInt32(0) == posId; serienChargen.Next())
                       {
-                        stringBuilder.Append(((DataRecordEx) zephirDataTable2).GetString(1));
+                        stringBuilder.Append(((DataRecordEx) serienChargen).GetString(1));
                         stringBuilder.Append(',');
                       }
                       // Drops the trailing comma; for example, "A1,A2," becomes "A1,A2". An empty
@@ -1476,9 +1476,9 @@ namespace FormularModul
                     else if ((serialChargenTyp & 48) != 0)
                     {
                       stringBuilder.Length = 0;
-                      for (; !zephirDataTable2.EOF && ((DataRecordEx) zephirDataTable2).GetInt32(0) == posId; zephirDataTable2.Next())
+                      for (; !serienChargen.EOF && ((DataRecordEx) serienChargen).GetInt32(0) == posId; serienChargen.Next())
                       {
-                        stringBuilder.Append(((DataRecordEx) zephirDataTable2).GetString(2));
+                        stringBuilder.Append(((DataRecordEx) serienChargen).GetString(2));
                         stringBuilder.Append(',');
                       }
                       if (stringBuilder.Length > 0)
@@ -1491,20 +1491,20 @@ namespace FormularModul
               }
               break;
             case 30:
-              string str2 = ((DataRecordEx) zephirDataTable1).GetString(1);
-              if (str2.StartsWith("S/N:") || str2.StartsWith("Lizenznummer:") || str2.StartsWith("MAC-Adresse:"))
+              string positionsText = ((DataRecordEx) positionen).GetString(1);
+              if (positionsText.StartsWith("S/N:") || positionsText.StartsWith("Lizenznummer:") || positionsText.StartsWith("MAC-Adresse:"))
               {
                 // Text positions longer than the 71-column ruler are cut to its width. Only lines
                 // with these three prefixes are copied.
-                if (str2.Length > 71)
-                  str2 = str2.Substring(0, 71);
-                sw.WriteLine(str2);
+                if (positionsText.Length > 71)
+                  positionsText = positionsText.Substring(0, 71);
+                sw.WriteLine(positionsText);
               }
               break;
           }
-          zephirDataTable1.Next();
+          positionen.Next();
         }
-        sw.WriteLine(str1.PadLeft(71, '='));
+        sw.WriteLine(leer.PadLeft(71, '='));
       }
     }
 
