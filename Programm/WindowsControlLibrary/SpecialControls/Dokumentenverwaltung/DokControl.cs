@@ -612,27 +612,27 @@ namespace WindowsControlLibrary.SpecialControls.Dokumentenverwaltung
 			{
 				throw new ZephirIllegalOperationException(Sprachtools.Translate("DocControl nicht initialisiert"));
 			}
-			string text = ServerPfad + "\\";
-			if (ServerPfad + "\\" + RootDir == text || !(text != standardpfad))
+			string zielVerzeichnis = ServerPfad + "\\";
+			if (ServerPfad + "\\" + RootDir == zielVerzeichnis || !(zielVerzeichnis != standardpfad))
 			{
 				return;
 			}
-			if (!Directory.Exists(text))
+			if (!Directory.Exists(zielVerzeichnis))
 			{
-				Directory.Move(ServerPfad + "\\" + RootDir, text);
+				Directory.Move(ServerPfad + "\\" + RootDir, zielVerzeichnis);
 			}
 			else
 			{
 				string[] files = Directory.GetFiles(ServerPfad + "\\" + RootDir);
 				for (int i = 0; i < files.Length; i++)
 				{
-					string text2 = text + Path.GetFileName(files[i]);
-					string text3 = files[i];
-					if (text3 != text2)
+					string ziel = zielVerzeichnis + Path.GetFileName(files[i]);
+					string quelle = files[i];
+					if (quelle != ziel)
 					{
 						try
 						{
-							File.Move(text3, text2);
+							File.Move(quelle, ziel);
 						}
 						catch
 						{
@@ -1139,9 +1139,9 @@ namespace WindowsControlLibrary.SpecialControls.Dokumentenverwaltung
 				// The old rows are deleted against the source node's data table, so the source
 				// node must be selected again first.
 				DTV.SelectedNode = selectedNode;
-				foreach (Dokumente item2 in dokList)
+				foreach (Dokumente dokument in dokList)
 				{
-					Dokumente = item2;
+					Dokumente = dokument;
 					akt_dateiname = Path.Combine(akt_dir, Dokumente.Dateiname);
 					Dokumente.KillDatei(Dokumente.ID, akt_dateiname, DocDataTable, Meldung: false);
 				}
@@ -1181,32 +1181,32 @@ namespace WindowsControlLibrary.SpecialControls.Dokumentenverwaltung
 					akt_dir = null;
 					if (IsNächsterKnoten)
 					{
-						bool flag = false;
-						foreach (DatenFürAnzeigeFertigungArtikel item in arrdfafa)
+						bool fertigungGeladen = false;
+						foreach (DatenFürAnzeigeFertigungArtikel daten in arrdfafa)
 						{
-							if (item.Tabelle == "FertigungsDokumente")
+							if (daten.Tabelle == "FertigungsDokumente")
 							{
-								DTV.GesetztesVerzeichnis = $"{item.Serverpfad}\\{item.DokumentID}";
-								DTV.GesetzterWurzelName = item.RootName;
+								DTV.GesetztesVerzeichnis = $"{daten.Serverpfad}\\{daten.DokumentID}";
+								DTV.GesetzterWurzelName = daten.RootName;
 								DTV.GetDirs(IsNächsterKnoten: false);
-								flag = true;
+								fertigungGeladen = true;
 							}
 						}
-						foreach (DatenFürAnzeigeFertigungArtikel item2 in arrdfafa)
+						foreach (DatenFürAnzeigeFertigungArtikel daten in arrdfafa)
 						{
-							if (item2.Tabelle == "TechnologieDokumente")
+							if (daten.Tabelle == "TechnologieDokumente")
 							{
-								DTV.GesetztesVerzeichnis = $"{item2.Serverpfad}\\{item2.DokumentID}_T";
-								DTV.GesetzterWurzelName = item2.RootName;
-								DTV.GetDirs(flag);
+								DTV.GesetztesVerzeichnis = $"{daten.Serverpfad}\\{daten.DokumentID}_T";
+								DTV.GesetzterWurzelName = daten.RootName;
+								DTV.GetDirs(fertigungGeladen);
 							}
 						}
-						foreach (DatenFürAnzeigeFertigungArtikel item3 in arrdfafa)
+						foreach (DatenFürAnzeigeFertigungArtikel daten in arrdfafa)
 						{
-							if (item3.Tabelle == "ArtikelDokumente")
+							if (daten.Tabelle == "ArtikelDokumente")
 							{
-								DTV.GesetztesVerzeichnis = $"{item3.Serverpfad}\\{item3.DokumentID}";
-								DTV.GesetzterWurzelName = item3.RootName;
+								DTV.GesetztesVerzeichnis = $"{daten.Serverpfad}\\{daten.DokumentID}";
+								DTV.GesetzterWurzelName = daten.RootName;
 								DTV.GetDirs(IsNächsterKnoten: true);
 							}
 						}
@@ -1249,16 +1249,16 @@ namespace WindowsControlLibrary.SpecialControls.Dokumentenverwaltung
 						// "Verzeichnis" and picks the next free number, e.g. with "Verzeichnis1"
 						// and "Verzeichnis2" present it tries "Verzeichnis3" and counts up while
 						// that exists.
-						int num2 = directoryInfo.GetDirectories().Select((DirectoryInfo d) => d.Name).Where((string s) => s.Contains(verzeichnisString))
+						int nummer = directoryInfo.GetDirectories().Select((DirectoryInfo d) => d.Name).Where((string s) => s.Contains(verzeichnisString))
 							.Count();
-						num2++;
-						pfad = $"{directoryInfo.FullName}\\{verzeichnisString}{num2}";
+						nummer++;
+						pfad = $"{directoryInfo.FullName}\\{verzeichnisString}{nummer}";
 						while (Directory.Exists(pfad))
 						{
-							num2++;
-							pfad = $"{directoryInfo.FullName}\\{verzeichnisString}{num2}";
+							nummer++;
+							pfad = $"{directoryInfo.FullName}\\{verzeichnisString}{nummer}";
 						}
-						pfad = $"{directoryInfo.FullName}\\{verzeichnisString}{num2}";
+						pfad = $"{directoryInfo.FullName}\\{verzeichnisString}{nummer}";
 					}
 					else
 					{
@@ -1276,32 +1276,32 @@ namespace WindowsControlLibrary.SpecialControls.Dokumentenverwaltung
 			// root was loaded first.
 			if (IsNächsterKnoten)
 			{
-				bool flag = false;
-				foreach (DatenFürAnzeigeFertigungArtikel item in arrdfafa)
+				bool fertigungGeladen = false;
+				foreach (DatenFürAnzeigeFertigungArtikel daten in arrdfafa)
 				{
-					if (item.Tabelle == "FertigungsDokumente")
+					if (daten.Tabelle == "FertigungsDokumente")
 					{
-						DTV.GesetztesVerzeichnis = $"{item.Serverpfad}\\{item.DokumentID}";
-						DTV.GesetzterWurzelName = item.RootName;
+						DTV.GesetztesVerzeichnis = $"{daten.Serverpfad}\\{daten.DokumentID}";
+						DTV.GesetzterWurzelName = daten.RootName;
 						DTV.GetDirs(IsNächsterKnoten: false);
-						flag = true;
+						fertigungGeladen = true;
 					}
 				}
-				foreach (DatenFürAnzeigeFertigungArtikel item2 in arrdfafa)
+				foreach (DatenFürAnzeigeFertigungArtikel daten in arrdfafa)
 				{
-					if (item2.Tabelle == "TechnologieDokumente")
+					if (daten.Tabelle == "TechnologieDokumente")
 					{
-						DTV.GesetztesVerzeichnis = $"{item2.Serverpfad}\\{item2.DokumentID}_T";
-						DTV.GesetzterWurzelName = item2.RootName;
-						DTV.GetDirs(flag);
+						DTV.GesetztesVerzeichnis = $"{daten.Serverpfad}\\{daten.DokumentID}_T";
+						DTV.GesetzterWurzelName = daten.RootName;
+						DTV.GetDirs(fertigungGeladen);
 					}
 				}
-				foreach (DatenFürAnzeigeFertigungArtikel item3 in arrdfafa)
+				foreach (DatenFürAnzeigeFertigungArtikel daten in arrdfafa)
 				{
-					if (item3.Tabelle == "ArtikelDokumente")
+					if (daten.Tabelle == "ArtikelDokumente")
 					{
-						DTV.GesetztesVerzeichnis = $"{item3.Serverpfad}\\{item3.DokumentID}";
-						DTV.GesetzterWurzelName = item3.RootName;
+						DTV.GesetztesVerzeichnis = $"{daten.Serverpfad}\\{daten.DokumentID}";
+						DTV.GesetzterWurzelName = daten.RootName;
 						DTV.GetDirs(IsNächsterKnoten: true);
 					}
 				}
@@ -1359,32 +1359,32 @@ namespace WindowsControlLibrary.SpecialControls.Dokumentenverwaltung
 			Directory.CreateDirectory(pfad);
 			if (IsNächsterKnoten)
 			{
-				bool flag = false;
-				foreach (DatenFürAnzeigeFertigungArtikel item in arrdfafa)
+				bool fertigungGeladen = false;
+				foreach (DatenFürAnzeigeFertigungArtikel daten in arrdfafa)
 				{
-					if (item.Tabelle == "FertigungsDokumente")
+					if (daten.Tabelle == "FertigungsDokumente")
 					{
-						DTV.GesetztesVerzeichnis = $"{item.Serverpfad}\\{item.DokumentID}";
-						DTV.GesetzterWurzelName = item.RootName;
+						DTV.GesetztesVerzeichnis = $"{daten.Serverpfad}\\{daten.DokumentID}";
+						DTV.GesetzterWurzelName = daten.RootName;
 						DTV.GetDirs(IsNächsterKnoten: false);
-						flag = true;
+						fertigungGeladen = true;
 					}
 				}
-				foreach (DatenFürAnzeigeFertigungArtikel item2 in arrdfafa)
+				foreach (DatenFürAnzeigeFertigungArtikel daten in arrdfafa)
 				{
-					if (item2.Tabelle == "TechnologieDokumente")
+					if (daten.Tabelle == "TechnologieDokumente")
 					{
-						DTV.GesetztesVerzeichnis = $"{item2.Serverpfad}\\{item2.DokumentID}_T";
-						DTV.GesetzterWurzelName = item2.RootName;
-						DTV.GetDirs(flag);
+						DTV.GesetztesVerzeichnis = $"{daten.Serverpfad}\\{daten.DokumentID}_T";
+						DTV.GesetzterWurzelName = daten.RootName;
+						DTV.GetDirs(fertigungGeladen);
 					}
 				}
-				foreach (DatenFürAnzeigeFertigungArtikel item3 in arrdfafa)
+				foreach (DatenFürAnzeigeFertigungArtikel daten in arrdfafa)
 				{
-					if (item3.Tabelle == "ArtikelDokumente")
+					if (daten.Tabelle == "ArtikelDokumente")
 					{
-						DTV.GesetztesVerzeichnis = $"{item3.Serverpfad}\\{item3.DokumentID}";
-						DTV.GesetzterWurzelName = item3.RootName;
+						DTV.GesetztesVerzeichnis = $"{daten.Serverpfad}\\{daten.DokumentID}";
+						DTV.GesetzterWurzelName = daten.RootName;
 						DTV.GetDirs(IsNächsterKnoten: true);
 					}
 				}
@@ -1429,19 +1429,19 @@ namespace WindowsControlLibrary.SpecialControls.Dokumentenverwaltung
 			{
 				return;
 			}
-			List<string> list = new List<string>();
+			List<string> pfade = new List<string>();
 			List<KeyValuePair<string, Dokumente>> list2 = new List<KeyValuePair<string, Dokumente>>();
 			foreach (ListViewItem item in lvDateien.SelectedItems)
 			{
 				if (item.Tag is Dokumente dokumente)
 				{
-					string text = ServerPfad + "\\" + RootDir + subdir + "\\" + dokumente.Dateiname;
-					list.Add(text);
-					list2.Add(new KeyValuePair<string, Dokumente>(text, dokumente));
+					string pfad = ServerPfad + "\\" + RootDir + subdir + "\\" + dokumente.Dateiname;
+					pfade.Add(pfad);
+					list2.Add(new KeyValuePair<string, Dokumente>(pfad, dokumente));
 				}
 			}
 			LokalDrop = true;
-			DataObject data = new DataObject(DataFormats.FileDrop, list.ToArray());
+			DataObject data = new DataObject(DataFormats.FileDrop, pfade.ToArray());
 			DoDragDrop(data, DragDropEffects.Copy | DragDropEffects.Move);
 		}
 
@@ -1513,8 +1513,8 @@ namespace WindowsControlLibrary.SpecialControls.Dokumentenverwaltung
 			{
 				return;
 			}
-			string text3 = akt_dateiname = Path.Combine(akt_dir, lvDateien.SelectedItems[0].SubItems[0].Text);
-			if (!File.Exists(text3))
+			string dateipfad = akt_dateiname = Path.Combine(akt_dir, lvDateien.SelectedItems[0].SubItems[0].Text);
+			if (!File.Exists(dateipfad))
 			{
 				return;
 			}
@@ -1526,7 +1526,7 @@ namespace WindowsControlLibrary.SpecialControls.Dokumentenverwaltung
 				try
 				{
 					originalErstellt = dokumente.Erstellt;
-					string path = text3;
+					string path = dateipfad;
 					string extension = Path.GetExtension(path);
 					string fileName = "";
 					string arguments = "";
