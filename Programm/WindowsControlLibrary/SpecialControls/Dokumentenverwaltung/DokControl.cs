@@ -1430,14 +1430,12 @@ namespace WindowsControlLibrary.SpecialControls.Dokumentenverwaltung
 				return;
 			}
 			List<string> pfade = new List<string>();
-			List<KeyValuePair<string, Dokumente>> list2 = new List<KeyValuePair<string, Dokumente>>();
 			foreach (ListViewItem item in lvDateien.SelectedItems)
 			{
 				if (item.Tag is Dokumente dokumente)
 				{
 					string pfad = ServerPfad + "\\" + RootDir + subdir + "\\" + dokumente.Dateiname;
 					pfade.Add(pfad);
-					list2.Add(new KeyValuePair<string, Dokumente>(pfad, dokumente));
 				}
 			}
 			LokalDrop = true;
