@@ -491,15 +491,15 @@ namespace WindowsControlLibrary.SpecialControls
 
 		public void addItem(int Belegid, string Sql)
 		{
-			List<ListViewItem> list = new List<ListViewItem>();
+			List<ListViewItem> addedItems = new List<ListViewItem>();
 			ZephirDataTable fenvitoDataTable = new ZephirDataTable(this.dbConn, Sql);
 			int columnCount = fenvitoDataTable.ColumnCount;
-			ListViewItem[] array = new ListViewItem[this.SeachRegion + 1];
-			object[] array2 = new object[this.SeachRegion + 1];
+			ListViewItem[] newItemList = new ListViewItem[this.SeachRegion + 1];
+			object[] newObjList = new object[this.SeachRegion + 1];
 			foreach (ZephirDataRow current in fenvitoDataTable)
 			{
-				string[] array3 = new string[columnCount];
-				this.lviNeu = new ListViewItem(array3);
+				string[] texts = new string[columnCount];
+				this.lviNeu = new ListViewItem(texts);
 				this.lviNeu.Tag = Belegid;
 				// The new row takes index 0 and is placed in front of the cache. Existing cached
 				// rows move down one slot, and only the first SeachRegion of them are kept.
@@ -507,24 +507,24 @@ namespace WindowsControlLibrary.SpecialControls
 				this.QueryItem(this.lviNeu, current);
 				for (int i = 0; i < this.maxFields; i++)
 				{
-					array3[i] = this.lviNeu.SubItems[i].Text;
+					texts[i] = this.lviNeu.SubItems[i].Text;
 				}
 				FenvitoVirtualListView_OBSOLETE.fiListView.SetValue(this.lviNeu, this);
-				array[0] = this.lviNeu;
-				array2[0] = array3;
-				list.Add(this.lviNeu);
+				newItemList[0] = this.lviNeu;
+				newObjList[0] = texts;
+				addedItems.Add(this.lviNeu);
 			}
 			// This assumes item_list has at least SeachRegion + 1 slots, which Init guarantees
 			// with a minimum CacheSize of 100.
 			for (int j = 1; j <= this.SeachRegion; j++)
 			{
-				array[j] = this.item_list[j - 1];
-				array2[j] = this.obj_list[j - 1];
+				newItemList[j] = this.item_list[j - 1];
+				newObjList[j] = this.obj_list[j - 1];
 			}
-			for (int k = 0; k <= array.Length - 1; k++)
+			for (int k = 0; k <= newItemList.Length - 1; k++)
 			{
-				this.item_list[k] = array[k];
-				this.obj_list[k] = array2[k];
+				this.item_list[k] = newItemList[k];
+				this.obj_list[k] = newObjList[k];
 			}
 			// ItemCount and Results both grow by one, so the extra row stays inside the
 			// cache-served range.
@@ -535,7 +535,7 @@ namespace WindowsControlLibrary.SpecialControls
 			this.SetFocusSelection(0, true);
 			if (this.QueryAdditionalData != null)
 			{
-				this.QueryAdditionalData(this, list);
+				this.QueryAdditionalData(this, addedItems);
 			}
 		}
 
@@ -548,32 +548,32 @@ namespace WindowsControlLibrary.SpecialControls
 			ZephirDataTable fenvitoDataTable = new ZephirDataTable(this.dbConn, SQL);
 			int columnCount = fenvitoDataTable.ColumnCount;
 			int ordinal = fenvitoDataTable.GetOrdinal(this._pidx_);
-			int num = 1;
+			int rowIndex = 1;
 			foreach (ZephirDataRow current in fenvitoDataTable)
 			{
-				string[] array = new string[columnCount];
-				ListViewItem listViewItem = new ListViewItem(array);
+				string[] texts = new string[columnCount];
+				ListViewItem listViewItem = new ListViewItem(texts);
 				listViewItem.Tag = current[ordinal];
-				FenvitoVirtualListView_OBSOLETE.fiLastIndex.SetValue(listViewItem, num);
+				FenvitoVirtualListView_OBSOLETE.fiLastIndex.SetValue(listViewItem, rowIndex);
 				this.QueryItem(listViewItem, current);
 				for (int i = 0; i < this.maxFields; i++)
 				{
-					array[i] = listViewItem.SubItems[i].Text;
+					texts[i] = listViewItem.SubItems[i].Text;
 				}
 				FenvitoVirtualListView_OBSOLETE.fiListView.SetValue(listViewItem, this);
-				this.item_list[num] = listViewItem;
-				this.obj_list[num] = array;
-				num++;
+				this.item_list[rowIndex] = listViewItem;
+				this.obj_list[rowIndex] = texts;
+				rowIndex++;
 			}
 			FenvitoVirtualListView_OBSOLETE.fiLastIndex.SetValue(this.lviNeu, 0);
-			string[] array2 = new string[columnCount];
+			string[] newItemTexts = new string[columnCount];
 			for (int j = 0; j < this.maxFields; j++)
 			{
-				array2[j] = this.lviNeu.SubItems[j].Text;
+				newItemTexts[j] = this.lviNeu.SubItems[j].Text;
 			}
 			FenvitoVirtualListView_OBSOLETE.fiListView.SetValue(this.lviNeu, this);
 			this.item_list[0] = this.lviNeu;
-			this.obj_list[0] = array2;
+			this.obj_list[0] = newItemTexts;
 			base.Focus();
 			this.EnsureVisible(0);
 			this.SetFocusSelection(0, true);
@@ -610,67 +610,67 @@ namespace WindowsControlLibrary.SpecialControls
 		public override void DeleteItem(ListViewItem LVI, bool Selektion = true)
 		{
 			int index = LVI.Index;
-			int num = 0;
-			int num2;
-			ListViewItem[] array = this.item_list;
-			for (int i = 0; i < array.Length; i++)
+			int slot = 0;
+			int nextIndex;
+			ListViewItem[] cachedItems = this.item_list;
+			for (int i = 0; i < cachedItems.Length; i++)
 			{
-				ListViewItem listViewItem = array[i];
+				ListViewItem listViewItem = cachedItems[i];
 				if (listViewItem == LVI)
 				{
 					break;
 				}
-				num++;
+				slot++;
 			}
 			// The cached arrays are rebuilt without the deleted slot, and later rows move up one.
 			// Items2 extra rows then get indices that continue after the cache.
-			if (num < this.item_list.Length)
+			if (slot < this.item_list.Length)
 			{
-				object[] array2 = new object[this.CacheSize];
-				if (num > 0)
+				object[] newObjList = new object[this.CacheSize];
+				if (slot > 0)
 				{
-					Array.Copy(this.obj_list, 0, array2, 0, num);
+					Array.Copy(this.obj_list, 0, newObjList, 0, slot);
 				}
-				if (num < this.CacheSize)
+				if (slot < this.CacheSize)
 				{
-					Array.Copy(this.obj_list, num + 1, array2, num, this.CacheSize - num - 1);
+					Array.Copy(this.obj_list, slot + 1, newObjList, slot, this.CacheSize - slot - 1);
 				}
-				this.obj_list = array2;
-				num2 = this.item_list[num].Index;
-				ListViewItem[] array3 = new ListViewItem[this.CacheSize];
-				if (num > 0)
+				this.obj_list = newObjList;
+				nextIndex = this.item_list[slot].Index;
+				ListViewItem[] newItemList = new ListViewItem[this.CacheSize];
+				if (slot > 0)
 				{
-					Array.Copy(this.item_list, 0, array3, 0, num);
+					Array.Copy(this.item_list, 0, newItemList, 0, slot);
 				}
-				if (num < this.CacheSize)
+				if (slot < this.CacheSize)
 				{
-					Array.Copy(this.item_list, num + 1, array3, num, this.CacheSize - num - 1);
-					for (int j = num; j < this.CacheSize; j++)
+					Array.Copy(this.item_list, slot + 1, newItemList, slot, this.CacheSize - slot - 1);
+					for (int j = slot; j < this.CacheSize; j++)
 					{
-						if (array3[j] != null)
+						if (newItemList[j] != null)
 						{
-							FenvitoVirtualListView_OBSOLETE.fiLastIndex.SetValue(array3[j], num2++);
+							FenvitoVirtualListView_OBSOLETE.fiLastIndex.SetValue(newItemList[j], nextIndex++);
 						}
 					}
 				}
-				this.item_list = array3;
+				this.item_list = newItemList;
 				for (int k = 0; k < this.Items2.AddListCount; k++)
 				{
-					FenvitoVirtualListView_OBSOLETE.fiLastIndex.SetValue(this.Items[k], num2++);
+					FenvitoVirtualListView_OBSOLETE.fiLastIndex.SetValue(this.Items[k], nextIndex++);
 				}
 				int results = this.Results;
 				this.Results = results - 1;
-				Trace.WriteLine("VLV: Delete Array " + num.ToString());
+				Trace.WriteLine("VLV: Delete Array " + slot.ToString());
 				this.OnLVItemCollChanged(LVI, 0, -2);
 			}
 			else if (this.Items2.AddListCount > 0)
 			{
-				Trace.WriteLine("VLV: Delete Array EXTRA " + num.ToString());
-				num2 = this.Items[0].Index;
+				Trace.WriteLine("VLV: Delete Array EXTRA " + slot.ToString());
+				nextIndex = this.Items[0].Index;
 				this.Items.Remove(LVI);
 				for (int k = 0; k < this.Items2.AddListCount; k++)
 				{
-					FenvitoVirtualListView_OBSOLETE.fiLastIndex.SetValue(this.Items[k], num2++);
+					FenvitoVirtualListView_OBSOLETE.fiLastIndex.SetValue(this.Items[k], nextIndex++);
 				}
 			}
 			// Selection moves to the same position or the new last row, whichever is smaller.
@@ -687,53 +687,53 @@ namespace WindowsControlLibrary.SpecialControls
 
 		public override void DeleteItem(int LVIindex, bool Select)
 		{
-			int num = LVIindex;
-			int num2 = LVIindex;
-			if (num2 < this.item_list.Length)
+			int selectionIndex = LVIindex;
+			int slot = LVIindex;
+			if (slot < this.item_list.Length)
 			{
-				object[] array = new object[this.CacheSize];
-				if (num2 > 0)
+				object[] newObjList = new object[this.CacheSize];
+				if (slot > 0)
 				{
-					Array.Copy(this.obj_list, 0, array, 0, num2);
+					Array.Copy(this.obj_list, 0, newObjList, 0, slot);
 				}
-				if (num2 < this.CacheSize)
+				if (slot < this.CacheSize)
 				{
-					Array.Copy(this.obj_list, num2 + 1, array, num2, this.CacheSize - num2 - 1);
+					Array.Copy(this.obj_list, slot + 1, newObjList, slot, this.CacheSize - slot - 1);
 				}
-				this.obj_list = array;
-				ListViewItem[] array2 = new ListViewItem[this.CacheSize];
-				if (num2 > 0)
+				this.obj_list = newObjList;
+				ListViewItem[] newItemList = new ListViewItem[this.CacheSize];
+				if (slot > 0)
 				{
-					Array.Copy(this.item_list, 0, array2, 0, num2);
+					Array.Copy(this.item_list, 0, newItemList, 0, slot);
 				}
-				if (num2 < this.CacheSize)
+				if (slot < this.CacheSize)
 				{
-					Array.Copy(this.item_list, num2 + 1, array2, num2, this.CacheSize - num2 - 1);
+					Array.Copy(this.item_list, slot + 1, newItemList, slot, this.CacheSize - slot - 1);
 				}
-				this.item_list = array2;
+				this.item_list = newItemList;
 				int results = this.Results;
 				this.Results = results - 1;
-				Trace.WriteLine("VLV: Delete Array " + num2.ToString());
+				Trace.WriteLine("VLV: Delete Array " + slot.ToString());
 				this.OnLVItemCollChanged(null, 0, -2);
 			}
 			else
 			{
-				object[] array3 = new object[this.CacheSize];
-				if (num2 > 0)
+				object[] newObjList = new object[this.CacheSize];
+				if (slot > 0)
 				{
-					Array.Copy(this.obj_list, 0, array3, 0, this.CacheSize);
+					Array.Copy(this.obj_list, 0, newObjList, 0, this.CacheSize);
 				}
-				if (num2 < this.CacheSize)
+				if (slot < this.CacheSize)
 				{
-					Array.Copy(this.obj_list, num2 + 1, array3, num2, this.CacheSize - num2 - 1);
+					Array.Copy(this.obj_list, slot + 1, newObjList, slot, this.CacheSize - slot - 1);
 				}
-				this.obj_list = array3;
-				ListViewItem[] array4 = new ListViewItem[this.CacheSize];
-				if (num2 > 0)
+				this.obj_list = newObjList;
+				ListViewItem[] newItemList = new ListViewItem[this.CacheSize];
+				if (slot > 0)
 				{
-					Array.Copy(this.item_list, 0, array4, 0, this.CacheSize);
+					Array.Copy(this.item_list, 0, newItemList, 0, this.CacheSize);
 				}
-				this.item_list = array4;
+				this.item_list = newItemList;
 				int results = this.Results;
 				this.Results = results - 1;
 				Trace.WriteLine("VLV: Delete Array " + 500.ToString());
@@ -741,12 +741,12 @@ namespace WindowsControlLibrary.SpecialControls
 			}
 			if (this.itemCount > 0 && Select)
 			{
-				if (num >= this.itemCount)
+				if (selectionIndex >= this.itemCount)
 				{
-					num = this.itemCount - 1;
+					selectionIndex = this.itemCount - 1;
 				}
-				this.SetFocusSelection(num, true);
-				this.EnsureVisible(num);
+				this.SetFocusSelection(selectionIndex, true);
+				this.EnsureVisible(selectionIndex);
 			}
 		}
 
@@ -769,200 +769,200 @@ namespace WindowsControlLibrary.SpecialControls
 		public override void ExcelExport()
 		{
 			this.OnPrepareExcelExport_Helper();
-			int num = 15;
+			int minWidth = 15;
 			DataSet dataSet = new DataSet("ExcelExport");
 			DataTable dataTable = new DataTable(this.ListenDruckTitel);
 			dataSet.Tables.Add(dataTable);
 			int[] columnOrder = this.GetColumnOrder();
-			Dictionary<int, string> dictionary = new Dictionary<int, string>();
+			Dictionary<int, string> columnNames = new Dictionary<int, string>();
 			for (int i = 0; i < this.Columns.Count; i++)
 			{
-				int num2 = columnOrder[i];
-				ColumnHeader columnHeader = this.Columns[num2];
-				if (columnHeader.Width >= num)
+				int columnIndex = columnOrder[i];
+				ColumnHeader columnHeader = this.Columns[columnIndex];
+				if (columnHeader.Width >= minWidth)
 				{
-					string text = columnHeader.Text.Replace(C1, "").Replace(C2, "");
-					int num3 = 0;
-					string text2 = text;
-					while (dataTable.Columns.Contains(text2))
+					string columnName = columnHeader.Text.Replace(C1, "").Replace(C2, "");
+					int suffix = 0;
+					string uniqueName = columnName;
+					while (dataTable.Columns.Contains(uniqueName))
 					{
-						text2 = text + "_" + ++num3;
+						uniqueName = columnName + "_" + ++suffix;
 					}
-					text = text2;
-					dictionary.Add(num2, text);
+					columnName = uniqueName;
+					columnNames.Add(columnIndex, columnName);
 					DataColumn dataColumn;
-					ZephirColumnTypes fenvitoColumnTypes;
+					ZephirColumnTypes columnType;
 					if (this.Types != null)
 					{
-						fenvitoColumnTypes = this.Types[this.Columns[num2]];
-						switch (fenvitoColumnTypes)
+						columnType = this.Types[this.Columns[columnIndex]];
+						switch (columnType)
 						{
 						case ZephirColumnTypes.DATE:
-							dataColumn = dataTable.Columns.Add(text, typeof(DateTime));
+							dataColumn = dataTable.Columns.Add(columnName, typeof(DateTime));
 							break;
 						case ZephirColumnTypes.DATETIME:
-							dataColumn = dataTable.Columns.Add(text, typeof(DateTime));
+							dataColumn = dataTable.Columns.Add(columnName, typeof(DateTime));
 							break;
 						case ZephirColumnTypes.TIME:
-							dataColumn = dataTable.Columns.Add(text, typeof(TimeSpan));
+							dataColumn = dataTable.Columns.Add(columnName, typeof(TimeSpan));
 							break;
 						case ZephirColumnTypes.DECIMAL:
 						{
 							// A decimal column becomes text if the first cached row holds "=" or
 							// the translated "Neu", since such cells cannot be parsed as numbers.
-							bool flag = true;
+							bool isNumeric = true;
 							if (this.item_list != null && this.item_list.Length != 0)
 							{
-								string text3 = (this.item_list[0] != null) ? this.item_list[0].SubItems[num2].Text : "";
-								flag = (text3.IndexOf("=") == -1 && text3.IndexOf(Sprachtools.Translate("Neu", new object[0])) == -1);
+								string sample = (this.item_list[0] != null) ? this.item_list[0].SubItems[columnIndex].Text : "";
+								isNumeric = (sample.IndexOf("=") == -1 && sample.IndexOf(Sprachtools.Translate("Neu", new object[0])) == -1);
 							}
-							dataColumn = (flag ? dataTable.Columns.Add(text, typeof(decimal)) : dataTable.Columns.Add(text, typeof(string)));
+							dataColumn = (isNumeric ? dataTable.Columns.Add(columnName, typeof(decimal)) : dataTable.Columns.Add(columnName, typeof(string)));
 							break;
 						}
 						case ZephirColumnTypes.INT:
-							dataColumn = dataTable.Columns.Add(text, typeof(int));
+							dataColumn = dataTable.Columns.Add(columnName, typeof(int));
 							break;
 						case ZephirColumnTypes.BOOLEAN:
-							dataColumn = dataTable.Columns.Add(text, typeof(bool));
+							dataColumn = dataTable.Columns.Add(columnName, typeof(bool));
 							break;
 						case ZephirColumnTypes.STRING:
-							dataColumn = dataTable.Columns.Add(text, typeof(string));
+							dataColumn = dataTable.Columns.Add(columnName, typeof(string));
 							break;
 						default:
-							dataColumn = dataTable.Columns.Add(text, typeof(string));
+							dataColumn = dataTable.Columns.Add(columnName, typeof(string));
 							break;
 						}
 					}
 					else
 					{
-						dataColumn = dataTable.Columns.Add(text, typeof(string));
-						fenvitoColumnTypes = ZephirColumnTypes.STRING;
+						dataColumn = dataTable.Columns.Add(columnName, typeof(string));
+						columnType = ZephirColumnTypes.STRING;
 					}
-					dataColumn.ExtendedProperties.Add("SubTyp", fenvitoColumnTypes);
+					dataColumn.ExtendedProperties.Add("SubTyp", columnType);
 				}
 			}
-			string text4 = this.SQL;
-			if (text4 == null)
+			string sql = this.SQL;
+			if (sql == null)
 			{
-				text4 = this._sql2_;
+				sql = this._sql2_;
 			}
-			if (text4.IndexOf("ORDER BY") < 0)
+			if (sql.IndexOf("ORDER BY") < 0)
 			{
-				text4 += this.OrderBy();
+				sql += this.OrderBy();
 			}
-			ZephirDataTable fenvitoDataTable = new ZephirDataTable(this.dbConn, text4);
+			ZephirDataTable fenvitoDataTable = new ZephirDataTable(this.dbConn, sql);
 			IList singleRow_Raw = this.dbConn.getSingleRow_Raw("SELECT FOUND_ROWS()", new Parameter[0]);
 			this.Results = Convert.ToInt32(singleRow_Raw[0]);
 			int columnCount = fenvitoDataTable.ColumnCount;
 			int ordinal = fenvitoDataTable.GetOrdinal(this._pidx_);
 			this.maxFields = ((this.Columns.Count < columnCount) ? this.Columns.Count : columnCount);
-			bool flag2 = false;
-			string text5;
+			bool hadException = false;
+			string targetColumn;
 			try
 			{
 				foreach (ZephirDataRow current in fenvitoDataTable)
 				{
-					string[] array = new string[columnCount];
-					this.FillRow(ref array, current);
-					ListViewItem listViewItem = new ListViewItem(array);
+					string[] texts = new string[columnCount];
+					this.FillRow(ref texts, current);
+					ListViewItem listViewItem = new ListViewItem(texts);
 					listViewItem.Tag = current[ordinal];
 					DataRow dataRow = dataTable.NewRow();
 					for (int j = 0; j < this.Columns.Count; j++)
 					{
-						int num4 = columnOrder[j];
-						if (dictionary.TryGetValue(num4, out text5))
+						int columnIndex = columnOrder[j];
+						if (columnNames.TryGetValue(columnIndex, out targetColumn))
 						{
-							DataColumn dataColumn2 = dataTable.Columns[text5];
-							if (dataColumn2 != null)
+							DataColumn dataColumn = dataTable.Columns[targetColumn];
+							if (dataColumn != null)
 							{
-								string text6;
-								if (this.Types != null && (this.Types[this.Columns[num4]] == ZephirColumnTypes.DATE || this.Types[this.Columns[num4]] == ZephirColumnTypes.DATETIME))
+								string cellText;
+								if (this.Types != null && (this.Types[this.Columns[columnIndex]] == ZephirColumnTypes.DATE || this.Types[this.Columns[columnIndex]] == ZephirColumnTypes.DATETIME))
 								{
 									// Placeholder and minimum dates and "-" are exported as empty
 									// cells.
-									text6 = (listViewItem.SubItems[num4].Text.Contains("MMyyyy") || listViewItem.SubItems[num4].Text == "ddMMyyyy" || listViewItem.SubItems[num4].Text == "01.01.0001" || listViewItem.SubItems[num4].Text == "0001/01/01" || listViewItem.SubItems[num4].Text == "0001-01-01" || listViewItem.SubItems[num4].Text == "01.01.0001 00:00:00" || listViewItem.SubItems[num4].Text == "0001/01/01 00:00:00" || listViewItem.SubItems[num4].Text == "0001-01-01 00:00:00") ? "" : listViewItem.SubItems[num4].Text;
-									if (text6 == "-")
+									cellText = (listViewItem.SubItems[columnIndex].Text.Contains("MMyyyy") || listViewItem.SubItems[columnIndex].Text == "ddMMyyyy" || listViewItem.SubItems[columnIndex].Text == "01.01.0001" || listViewItem.SubItems[columnIndex].Text == "0001/01/01" || listViewItem.SubItems[columnIndex].Text == "0001-01-01" || listViewItem.SubItems[columnIndex].Text == "01.01.0001 00:00:00" || listViewItem.SubItems[columnIndex].Text == "0001/01/01 00:00:00" || listViewItem.SubItems[columnIndex].Text == "0001-01-01 00:00:00") ? "" : listViewItem.SubItems[columnIndex].Text;
+									if (cellText == "-")
 									{
-										text6 = "";
+										cellText = "";
 									}
 								}
 								else
 								{
-									text6 = listViewItem.SubItems[num4].Text;
+									cellText = listViewItem.SubItems[columnIndex].Text;
 								}
-								if (text6 == "")
+								if (cellText == "")
 								{
-									dataRow[dataColumn2] = DBNull.Value;
+									dataRow[dataColumn] = DBNull.Value;
 								}
-								else if (dataColumn2.DataType == typeof(bool))
+								else if (dataColumn.DataType == typeof(bool))
 								{
-									dataRow[dataColumn2] = (listViewItem.SubItems[num4].Text != "0");
+									dataRow[dataColumn] = (listViewItem.SubItems[columnIndex].Text != "0");
 								}
 								else
 								{
-									if (dataColumn2.DataType == typeof(TimeSpan))
+									if (dataColumn.DataType == typeof(TimeSpan))
 									{
 										try
 										{
-											string[] array2 = text6.Split(new char[]
+											string[] parts = cellText.Split(new char[]
 											{
 												' '
 											});
 											try
 											{
-												dataRow[dataColumn2] = TimeSpan.Parse((array2.Length == 1) ? array2[0] : array2[1]).ToString();
+												dataRow[dataColumn] = TimeSpan.Parse((parts.Length == 1) ? parts[0] : parts[1]).ToString();
 											}
 											catch
 											{
-												dataRow[dataColumn2] = ((array2.Length == 1) ? array2[0] : array2[1]);
+												dataRow[dataColumn] = ((parts.Length == 1) ? parts[0] : parts[1]);
 											}
 											continue;
 										}
 										catch
 										{
-											dataRow[dataColumn2] = DBNull.Value;
+											dataRow[dataColumn] = DBNull.Value;
 											continue;
 										}
 									}
-									if (dataColumn2.DataType == typeof(decimal))
+									if (dataColumn.DataType == typeof(decimal))
 									{
 										// Thousands separators and currency codes are removed
 										// before parsing. This assumes "." is the group separator,
 										// so "1.234,50 EUR" becomes "1234,50".
-										text6 = text6.Replace("%", "");
-										text6 = text6.Replace(".", "");
-										text6 = ((Mandant.Current.Währung.WKZ == "") ? text6.Replace(Mandant.Current.Währung.Kurzbez, "") : text6.Replace(Mandant.Current.Währung.WKZ, ""));
-										dataRow[dataColumn2] = ((text6.IndexOf("=") != -1) ? text6 : (object)Convert.ToDecimal(text6));
+										cellText = cellText.Replace("%", "");
+										cellText = cellText.Replace(".", "");
+										cellText = ((Mandant.Current.Währung.WKZ == "") ? cellText.Replace(Mandant.Current.Währung.Kurzbez, "") : cellText.Replace(Mandant.Current.Währung.WKZ, ""));
+										dataRow[dataColumn] = ((cellText.IndexOf("=") != -1) ? cellText : (object)Convert.ToDecimal(cellText));
 									}
-									else if (dataColumn2.DataType == typeof(DateTime))
+									else if (dataColumn.DataType == typeof(DateTime))
 									{
 										DateTime d = DateTime.MinValue;
-										if (!string.IsNullOrEmpty(text6))
+										if (!string.IsNullOrEmpty(cellText))
 										{
-											d = DateTime.Parse(text6);
+											d = DateTime.Parse(cellText);
 										}
-										dataRow[dataColumn2] = d;
+										dataRow[dataColumn] = d;
 									}
-									else if (this.Excelmapping.Count > 0 && this.Excelmapping.ContainsKey(num4))
+									else if (this.Excelmapping.Count > 0 && this.Excelmapping.ContainsKey(columnIndex))
 									{
-										bool flag3 = false;
-										foreach (Wertpaar current3 in this.Excelmapping[num4])
+										bool mapped = false;
+										foreach (Wertpaar pair in this.Excelmapping[columnIndex])
 										{
-											if (current3.Zahl.ToString() == text6)
+											if (pair.Zahl.ToString() == cellText)
 											{
-												dataRow[dataColumn2] = current3.Wert;
-												flag3 = true;
+												dataRow[dataColumn] = pair.Wert;
+												mapped = true;
 												break;
 											}
 										}
-										if (!flag3)
+										if (!mapped)
 										{
-											dataRow[dataColumn2] = text6;
+											dataRow[dataColumn] = cellText;
 										}
 									}
 									else
 									{
-										dataRow[dataColumn2] = (ZJson.IsJSON(text6) ? new ZJson(User.Current.IsoCode, text6).GetString() : text6);
+										dataRow[dataColumn] = (ZJson.IsJSON(cellText) ? new ZJson(User.Current.IsoCode, cellText).GetString() : cellText);
 									}
 								}
 							}
@@ -971,16 +971,16 @@ namespace WindowsControlLibrary.SpecialControls
 					dataTable.Rows.Add(dataRow);
 				}
 			}
-			catch (Exception current2)
+			catch (Exception ex)
 			{
-				flag2 = true;
-				VerweisManager.SendeAusnahme(current2, Sprachtools.Translate("Fehler beim Exportieren der Listendaten nach Microsoft® Office Excel®.\r\n\r\nUrsache: {0}\r\n({1})", new object[]
+				hadException = true;
+				VerweisManager.SendeAusnahme(ex, Sprachtools.Translate("Fehler beim Exportieren der Listendaten nach Microsoft® Office Excel®.\r\n\r\nUrsache: {0}\r\n({1})", new object[]
 				{
-					current2.GetType().ToString(),
-					current2.Message
+					ex.GetType().ToString(),
+					ex.Message
 				}), null, null, null, null, false, MessageOutput.MessageBoxEx);
 			}
-			if (!flag2)
+			if (!hadException)
 			{
 				bool exportToOneSheet = false;
 				using (SaveFileDialog saveFileDialog = new SaveFileDialog())
@@ -996,11 +996,11 @@ namespace WindowsControlLibrary.SpecialControls
 							string fileName = saveFileDialog.FileName;
 							// The data is always written as XML first. For .xlsx or .xls it is
 							// converted through Excel and the temporary XML file is deleted.
-							string fileName2 = fileName + (fileName.EndsWith(".xml") ? "" : ".xml");
-							ExcelExportXml.DatenexportExcelXML(dataSet, fileName2, exportToOneSheet);
+							string xmlFileName = fileName + (fileName.EndsWith(".xml") ? "" : ".xml");
+							ExcelExportXml.DatenexportExcelXML(dataSet, xmlFileName, exportToOneSheet);
 							if (saveFileDialog.FilterIndex != 3)
 							{
-								excelConnection = new ExcelConnection(fileName2, false);
+								excelConnection = new ExcelConnection(xmlFileName, false);
 								if (exportToOneSheet)
 								{
 									excelConnection.SheetsSchützen();
@@ -1016,14 +1016,14 @@ namespace WindowsControlLibrary.SpecialControls
 								}
 								excelConnection.Close();
 								excelConnection = null;
-								File.Delete(fileName2);
+								File.Delete(xmlFileName);
 							}
 						}
-						catch (COMException current4)
+						catch (COMException comEx)
 						{
-							VerweisManager.SendeAusnahme(current4, Sprachtools.Translate("Es konnte keine Verbindung mit Microsoft® Office Excel® hergestellt werden.\r\rUrsache: COM-Exception\r({0})", new object[]
+							VerweisManager.SendeAusnahme(comEx, Sprachtools.Translate("Es konnte keine Verbindung mit Microsoft® Office Excel® hergestellt werden.\r\rUrsache: COM-Exception\r({0})", new object[]
 							{
-								current4.Message
+								comEx.Message
 							}), null, null, null, null, false, MessageOutput.MessageBoxEx);
 						}
 						catch (Exception ex)
@@ -1052,46 +1052,46 @@ namespace WindowsControlLibrary.SpecialControls
 		{
 			for (int i = 0; i < this.maxFields; i++)
 			{
-				int num = (this.vcaa.Length > i) ? this.vcaa[i] : i;
+				int sourceColumn = (this.vcaa.Length > i) ? this.vcaa[i] : i;
 				STR[i] = null;
 				if (this.vcfa.Length > i && this.vcfa[i] != null)
 				{
 					try
 					{
-						Type fieldType = DR.GetFieldType(num);
+						Type fieldType = DR.GetFieldType(sourceColumn);
 						if (fieldType == typeof(decimal))
 						{
-							STR[i] = DR.GetDecimal(num).ToString(this.vcfa[i]);
+							STR[i] = DR.GetDecimal(sourceColumn).ToString(this.vcfa[i]);
 						}
 						else if (fieldType == typeof(double))
 						{
-							STR[i] = DR.GetDouble(num).ToString(this.vcfa[i]);
+							STR[i] = DR.GetDouble(sourceColumn).ToString(this.vcfa[i]);
 						}
 						else if (fieldType == typeof(float))
 						{
-							STR[i] = DR.GetFloat(num).ToString(this.vcfa[i]);
+							STR[i] = DR.GetFloat(sourceColumn).ToString(this.vcfa[i]);
 						}
 						else if (fieldType == typeof(int) || fieldType == typeof(short) || fieldType == typeof(sbyte))
 						{
-							STR[i] = DR.GetInt32(num).ToString(this.vcfa[i]);
+							STR[i] = DR.GetInt32(sourceColumn).ToString(this.vcfa[i]);
 						}
 						else if (fieldType == typeof(uint) || fieldType == typeof(ushort) || fieldType == typeof(byte))
 						{
 							// Unsigned values go through Convert because the row offers no
 							// unsigned getter.
-							STR[i] = Convert.ToUInt32(DR.GetValue(num)).ToString(this.vcfa[i]);
+							STR[i] = Convert.ToUInt32(DR.GetValue(sourceColumn)).ToString(this.vcfa[i]);
 						}
 						else if (fieldType == typeof(long))
 						{
-							STR[i] = DR.GetInt64(num).ToString(this.vcfa[i]);
+							STR[i] = DR.GetInt64(sourceColumn).ToString(this.vcfa[i]);
 						}
 						else if (fieldType == typeof(ulong))
 						{
-							STR[i] = Convert.ToUInt64(DR.GetValue(num)).ToString(this.vcfa[i]);
+							STR[i] = Convert.ToUInt64(DR.GetValue(sourceColumn)).ToString(this.vcfa[i]);
 						}
 						else if (fieldType == typeof(DateTime))
 						{
-							STR[i] = DR.GetDateTime(num).ToString(this.vcfa[i]);
+							STR[i] = DR.GetDateTime(sourceColumn).ToString(this.vcfa[i]);
 						}
 					}
 					catch (Exception ex)
@@ -1101,18 +1101,18 @@ namespace WindowsControlLibrary.SpecialControls
 				}
 				if (STR[i] == null)
 				{
-					if (DR[num] == null)
+					if (DR[sourceColumn] == null)
 					{
 						STR[i] = "";
 					}
-					else if (DR[num].GetType() == typeof(DateTime))
+					else if (DR[sourceColumn].GetType() == typeof(DateTime))
 					{
-						DateTime dateTime = (DateTime)DR[num];
+						DateTime dateTime = (DateTime)DR[sourceColumn];
 						STR[i] = ((dateTime.Hour == 0 && dateTime.Minute == 0 && dateTime.Second == 0) ? dateTime.ToShortDateString() : dateTime.ToString());
 					}
 					else
 					{
-						STR[i] = (ZJson.IsJSON(DR[num].ToString()) ? new ZJson(User.Current.IsoCode, DR[num].ToString()).GetString() : DR[num].ToString());
+						STR[i] = (ZJson.IsJSON(DR[sourceColumn].ToString()) ? new ZJson(User.Current.IsoCode, DR[sourceColumn].ToString()).GetString() : DR[sourceColumn].ToString());
 					}
 				}
 			}
@@ -1128,10 +1128,10 @@ namespace WindowsControlLibrary.SpecialControls
 			{
 				return null;
 			}
-			ListViewItem[] array = this.item_list;
-			for (int i = 0; i < array.Length; i++)
+			ListViewItem[] cachedItems = this.item_list;
+			for (int i = 0; i < cachedItems.Length; i++)
 			{
-				ListViewItem listViewItem = array[i];
+				ListViewItem listViewItem = cachedItems[i];
 				if (listViewItem != null)
 				{
 					if ((Tag == null && listViewItem.Tag == null) || (listViewItem.Tag != null && listViewItem.Tag.Equals(Tag)))
@@ -1240,18 +1240,18 @@ namespace WindowsControlLibrary.SpecialControls
 				// ref_dt, plus the local millisecond divided by 10. Two Init calls inside the same
 				// hundredth of a second can therefore produce the same cursor name.
 				TimeSpan timeSpan = this.dbConn.GetDateTime(false).Subtract(FenvitoVirtualListView_OBSOLETE.ref_dt);
-				long num = Convert.ToInt64(timeSpan.TotalSeconds * 100.0 + DateTime.Now.Millisecond / 10);
+				long cursorNumber = Convert.ToInt64(timeSpan.TotalSeconds * 100.0 + DateTime.Now.Millisecond / 10);
 				StringBuilder stringBuilder = new StringBuilder(16);
 				stringBuilder.Append("crs_");
-				// If num is 0, the loop never runs and the name stays just "crs_".
-				while (num != 0L)
+				// If cursorNumber is 0, the loop never runs and the name stays just "crs_".
+				while (cursorNumber != 0L)
 				{
-					byte b = Convert.ToByte(num % 36L);
-					// Digits are appended least significant first, so the name reads reversed: num
-					// = 37 gives remainders 1 then 1 and the name "crs_11". A remainder below 10
+					byte b = Convert.ToByte(cursorNumber % 36L);
+					// Digits are appended least significant first, so the name reads reversed:
+					// cursorNumber = 37 gives remainders 1 then 1 and the name "crs_11". A remainder below 10
 					// maps to '0'..'9' (48 + b), and 10..35 maps to 'a'..'z' (87 + 10 = 97 = 'a').
 					stringBuilder.Append((char)(b + ((b < 10) ? 48 : 87)));
-					num /= 36L;
+					cursorNumber /= 36L;
 				}
 				this.dbCursor = stringBuilder.ToString();
 			}
@@ -1269,20 +1269,20 @@ namespace WindowsControlLibrary.SpecialControls
 				{
 					this.lviheight = 16;
 				}
-				int num2 = base.ClientSize.Height / this.lviheight;
-				if (num2 + scrollOffset <= this.itemCount)
+				int rowsPerPage = base.ClientSize.Height / this.lviheight;
+				if (rowsPerPage + scrollOffset <= this.itemCount)
 				{
 					// This targets the last fully visible row at the old offset, so the control
 					// scrolls it into the bottom of the view. The - 2 keeps a margin.
-					this.EnsureVisible(num2 + scrollOffset - 2);
+					this.EnsureVisible(rowsPerPage + scrollOffset - 2);
 				}
-				int num3 = scrollOffset - this.ScrollBarOffsetY();
-				if (num3 > 0 && this.lviheight > 0)
+				int scrollDelta = scrollOffset - this.ScrollBarOffsetY();
+				if (scrollDelta > 0 && this.lviheight > 0)
 				{
 					this.lviheight--;
 					return;
 				}
-				if (num3 < 0)
+				if (scrollDelta < 0)
 				{
 					this.lviheight++;
 				}
@@ -1323,9 +1323,9 @@ namespace WindowsControlLibrary.SpecialControls
 			}
 			if (this.vcfa != null && this.vcfa.Length < this.Columns.Count)
 			{
-				string[] array = new string[this.Columns.Count];
-				this.vcfa.CopyTo(array, 0);
-				this.vcfa = array;
+				string[] newFormats = new string[this.Columns.Count];
+				this.vcfa.CopyTo(newFormats, 0);
+				this.vcfa = newFormats;
 				return;
 			}
 			this.vcfa = new string[this.Columns.Count];
@@ -1352,68 +1352,68 @@ namespace WindowsControlLibrary.SpecialControls
 			{
 				return;
 			}
-			List<ListViewItem> list = new List<ListViewItem>();
+			List<ListViewItem> loadedItems = new List<ListViewItem>();
 			// Reload subscribers run before the cache is cleared and the cursor closed.
 			// ResetCacheData also closes an open cursor before a new one with the same name is
 			// declared below.
 			this.OnReload();
 			this.ResetCacheData();
 			// The first page covers SeachRegion rows starting at IFrom, capped to CacheSize. With
-			// IFrom = 0 and the defaults, num = 49 and num2 = 50.
-			int num = IFrom + this.SeachRegion - 1;
+			// IFrom = 0 and the defaults, lastRow = 49 and pageSize = 50.
+			int lastRow = IFrom + this.SeachRegion - 1;
 			this.FirstIndex = IFrom;
 			this.maxCache = IFrom + this.CacheSize - 1;
-			int num2 = num - IFrom + 1;
-			if (num2 > this.CacheSize)
+			int pageSize = lastRow - IFrom + 1;
+			if (pageSize > this.CacheSize)
 			{
-				num2 = this.CacheSize;
-				num = IFrom + num2 - 1;
+				pageSize = this.CacheSize;
+				lastRow = IFrom + pageSize - 1;
 			}
 			this.OldFirstIndex = IFrom;
-			this.OldLastIndex = num;
+			this.OldLastIndex = lastRow;
 			if (this._sql_ != null)
 			{
 				this._sql2_ = this._sql_.Trim();
 			}
 			if (this.dbType == DB_TYPE.SQLServerDotNet)
 			{
-				int num3 = this._sql2_.ToUpper().IndexOf("SELECT");
+				int selectPos = this._sql2_.ToUpper().IndexOf("SELECT");
 				// The offset of 7 assumes "SELECT" is followed by exactly one character before the
 				// inserted text. SQL_CALC_FOUND_ROWS is what makes the later "SELECT FOUND_ROWS()"
 				// return the unlimited row count.
-				this._sql2_ = this._sql2_.Insert(num3 + 7, "SQL_CALC_FOUND_ROWS ");
+				this._sql2_ = this._sql2_.Insert(selectPos + 7, "SQL_CALC_FOUND_ROWS ");
 			}
-			// Any trailing LIMIT is stripped from _sql2_ here, and its number is kept in num4 (-1
+			// Any trailing LIMIT is stripped from _sql2_ here, and its number is kept in userLimit (-1
 			// if there is none or it does not parse). The control then applies its own paging
 			// limit.
-			int num4 = this.UnLIMITer(ref this._sql2_);
-			string text = this._sql2_ + this.OrderBy();
+			int userLimit = this.UnLIMITer(ref this._sql2_);
+			string sql = this._sql2_ + this.OrderBy();
 			if (this.dbType == DB_TYPE.SQLServerDotNet)
 			{
-				this.UnLIMITer(ref text);
-				int amount = (num2 == 0) ? this.SeachRegion : num2;
-				if (num4 > -1)
+				this.UnLIMITer(ref sql);
+				int amount = (pageSize == 0) ? this.SeachRegion : pageSize;
+				if (userLimit > -1)
 				{
-					// The user's own LIMIT caps paging. For example, with num4 = 20, IFrom = 25 is
+					// The user's own LIMIT caps paging. For example, with userLimit = 20, IFrom = 25 is
 					// pulled back to 20 with an amount of 1, and IFrom = 15 with amount 10 becomes
 					// amount 15 + 10 - 20 = 5.
-					if (IFrom > num4)
+					if (IFrom > userLimit)
 					{
-						IFrom = num4;
+						IFrom = userLimit;
 						amount = 1;
 					}
-					else if (IFrom + amount > num4)
+					else if (IFrom + amount > userLimit)
 					{
-						amount = IFrom + amount - num4;
+						amount = IFrom + amount - userLimit;
 					}
 				}
-				text += this.dbConn.Functions.Limit(IFrom, amount);
+				sql += this.dbConn.Functions.Limit(IFrom, amount);
 			}
 			else
 			{
 				// WITH HOLD keeps the cursor usable after the declaring transaction ends. Scroll
 				// fetches in UpdateCacheData rely on it surviving between window messages.
-				this.dbConn.nonquery("DECLARE " + this.dbCursor + " SCROLL CURSOR WITH HOLD FOR " + text, new Parameter[0]);
+				this.dbConn.nonquery("DECLARE " + this.dbCursor + " SCROLL CURSOR WITH HOLD FOR " + sql, new Parameter[0]);
 				this.bCursorOpen = true;
 			}
 			try
@@ -1421,7 +1421,7 @@ namespace WindowsControlLibrary.SpecialControls
 				ZephirDataTable fenvitoDataTable;
 				if (this.dbType == DB_TYPE.SQLServerDotNet)
 				{
-					fenvitoDataTable = new ZephirDataTable(this.dbConn, text);
+					fenvitoDataTable = new ZephirDataTable(this.dbConn, sql);
 					IList singleRow_Raw = this.dbConn.getSingleRow_Raw("SELECT FOUND_ROWS()", new Parameter[0]);
 					this.Results = Convert.ToInt32(singleRow_Raw[0]);
 				}
@@ -1434,9 +1434,9 @@ namespace WindowsControlLibrary.SpecialControls
 					// After MOVE ABSOLUTE IFrom, the FETCH below returns rows starting right after
 					// that position.
 					this.dbConn.nonquery("MOVE ABSOLUTE " + IFrom.ToString() + " IN " + this.dbCursor, new Parameter[0]);
-					fenvitoDataTable = new ZephirDataTable(this.dbConn, "FETCH " + num2.ToString() + " FROM " + this.dbCursor);
+					fenvitoDataTable = new ZephirDataTable(this.dbConn, "FETCH " + pageSize.ToString() + " FROM " + this.dbCursor);
 				}
-				int num5 = IFrom;
+				int rowIndex = IFrom;
 				int columnCount = fenvitoDataTable.ColumnCount;
 				int ordinal = fenvitoDataTable.GetOrdinal(this._pidx_);
 				this.maxFields = ((this.Columns.Count < columnCount) ? this.Columns.Count : columnCount);
@@ -1450,36 +1450,36 @@ namespace WindowsControlLibrary.SpecialControls
 				}
 				foreach (ZephirDataRow current in fenvitoDataTable)
 				{
-					string[] array = new string[columnCount];
+					string[] texts = new string[columnCount];
 					ListViewItem listViewItem;
 					if (this.QueryItem != null)
 					{
-						listViewItem = new ListViewItem(array);
+						listViewItem = new ListViewItem(texts);
 						listViewItem.Tag = current[ordinal];
-						FenvitoVirtualListView_OBSOLETE.fiLastIndex.SetValue(listViewItem, num5);
+						FenvitoVirtualListView_OBSOLETE.fiLastIndex.SetValue(listViewItem, rowIndex);
 						this.QueryItem(listViewItem, current);
 						for (int i = 0; i < this.maxFields; i++)
 						{
-							array[i] = listViewItem.SubItems[i].Text;
+							texts[i] = listViewItem.SubItems[i].Text;
 						}
 					}
 					else
 					{
-						this.FillRow(ref array, current);
-						listViewItem = new ListViewItem(array);
+						this.FillRow(ref texts, current);
+						listViewItem = new ListViewItem(texts);
 						listViewItem.Tag = current[ordinal];
-						FenvitoVirtualListView_OBSOLETE.fiLastIndex.SetValue(listViewItem, num5);
+						FenvitoVirtualListView_OBSOLETE.fiLastIndex.SetValue(listViewItem, rowIndex);
 					}
 					FenvitoVirtualListView_OBSOLETE.fiListView.SetValue(listViewItem, this);
 					// item_list and obj_list are indexed by absolute row here, which matches the
 					// cache slot only because InitCacheData is always called from this file with
 					// IFrom = 0. UpdateCacheData uses row minus FirstIndex instead.
-					this.item_list[num5] = listViewItem;
-					this.obj_list[num5] = array;
-					num5++;
+					this.item_list[rowIndex] = listViewItem;
+					this.obj_list[rowIndex] = texts;
+					rowIndex++;
 					if (listViewItem != null)
 					{
-						list.Add(listViewItem);
+						loadedItems.Add(listViewItem);
 					}
 				}
 				// ItemCount is set to 0 first, then to Results, so the native control receives two
@@ -1488,7 +1488,7 @@ namespace WindowsControlLibrary.SpecialControls
 				this.ItemCount = 0;
 				this.ItemCount = this.Results;
 				this.minSeach = IFrom;
-				this.maxSeach = num;
+				this.maxSeach = lastRow;
 				// A sort given by column name (sqlSortColumn 0) is mapped back to a displayed
 				// column through vcaa so the header can show the sort arrow. Failures are only
 				// traced.
@@ -1496,16 +1496,16 @@ namespace WindowsControlLibrary.SpecialControls
 				{
 					try
 					{
-						int num6 = -1;
+						int resultColumn = -1;
 						for (int j = 0; j < fenvitoDataTable.ColumnCount + fenvitoDataTable.AuxColumnCount; j++)
 						{
 							if (string.Compare(this.sortColumnString, fenvitoDataTable.GetColumnDescr(j).Name, true) == 0)
 							{
-								num6 = j;
+								resultColumn = j;
 								break;
 							}
 						}
-						if (num6 >= 0)
+						if (resultColumn >= 0)
 						{
 							if (this.vcaa == null)
 							{
@@ -1513,9 +1513,9 @@ namespace WindowsControlLibrary.SpecialControls
 							}
 							for (int j = 0; j < this.vcaa.Length; j++)
 							{
-								if (this.vcaa[j] == num6)
+								if (this.vcaa[j] == resultColumn)
 								{
-									this.sqlSortColumn = num6 + 1;
+									this.sqlSortColumn = resultColumn + 1;
 									this.SetSortedColumnImage(j, base.akt_sortierRichtung, false);
 									break;
 								}
@@ -1529,12 +1529,12 @@ namespace WindowsControlLibrary.SpecialControls
 				}
 				if (this.QueryAdditionalData != null)
 				{
-					this.QueryAdditionalData(this, list);
+					this.QueryAdditionalData(this, loadedItems);
 				}
 			}
-			catch (Exception ex2)
+			catch (Exception ex)
 			{
-				VerweisManager.SendeAusnahme(ex2, null, null, null, null, null, false, MessageOutput.MessageBoxEx);
+				VerweisManager.SendeAusnahme(ex, null, null, null, null, null, false, MessageOutput.MessageBoxEx);
 			}
 		}
 
@@ -1648,15 +1648,15 @@ namespace WindowsControlLibrary.SpecialControls
 					ImageIndex = -1;
 					return;
 				}
-				int num = Item - this.FirstIndex;
-				if (num > this.maxCache)
+				int slot = Item - this.FirstIndex;
+				if (slot > this.maxCache)
 				{
 					ImageIndex = -1;
 					return;
 				}
 				try
 				{
-					ImageIndex = ((this.item_list[num] == null) ? -1 : this.item_list[num].ImageIndex);
+					ImageIndex = ((this.item_list[slot] == null) ? -1 : this.item_list[slot].ImageIndex);
 				}
 				catch (Exception)
 				{
@@ -1694,17 +1694,17 @@ namespace WindowsControlLibrary.SpecialControls
 					Text = null;
 					return;
 				}
-				int num = Item - this.FirstIndex;
-				if (num > this.maxCache)
+				int slot = Item - this.FirstIndex;
+				if (slot > this.maxCache)
 				{
 					Text = null;
 					return;
 				}
 				try
 				{
-					if (this.item_list[num] != null)
+					if (this.item_list[slot] != null)
 					{
-						Text = this.item_list[num].SubItems[SubItem].Text;
+						Text = this.item_list[slot].SubItems[SubItem].Text;
 					}
 					else
 					{
@@ -1830,15 +1830,15 @@ namespace WindowsControlLibrary.SpecialControls
 				this.SetFocusSelection(this.Items2[0], true);
 				return;
 			}
-			int num = this.SelectedIndices[0];
-			int num2 = base.ClientSize.Height / this.Items[0].Bounds.Height;
-			int num3 = num + num2;
-			if (num3 >= this.Items.Count)
+			int selected = this.SelectedIndices[0];
+			int rowsPerPage = base.ClientSize.Height / this.Items[0].Bounds.Height;
+			int target = selected + rowsPerPage;
+			if (target >= this.Items.Count)
 			{
-				num3 = this.Items.Count - 1;
+				target = this.Items.Count - 1;
 			}
-			this.SetFocusSelection(this.Items2[num3], true);
-			this.EnsureVisible(num3);
+			this.SetFocusSelection(this.Items2[target], true);
+			this.EnsureVisible(target);
 		}
 
 		public override void PageUp()
@@ -1852,15 +1852,15 @@ namespace WindowsControlLibrary.SpecialControls
 				this.SetFocusSelection(this.Items2[0], true);
 				return;
 			}
-			int num = this.SelectedIndices[0];
-			int num2 = base.ClientSize.Height / this.Items[0].Bounds.Height;
-			int num3 = num - num2;
-			if (num3 < 0)
+			int selected = this.SelectedIndices[0];
+			int rowsPerPage = base.ClientSize.Height / this.Items[0].Bounds.Height;
+			int target = selected - rowsPerPage;
+			if (target < 0)
 			{
-				num3 = 0;
+				target = 0;
 			}
-			this.SetFocusSelection(this.Items2[num3], true);
-			this.EnsureVisible(num3);
+			this.SetFocusSelection(this.Items2[target], true);
+			this.EnsureVisible(target);
 		}
 
 		/// <summary>
@@ -1955,12 +1955,12 @@ namespace WindowsControlLibrary.SpecialControls
 				this.SetFocusSelection(this.Items2[0], true);
 				return true;
 			}
-			int num = this.SelectedIndices[0] + 1;
+			int index = this.SelectedIndices[0] + 1;
 			this.UnselectAll();
-			if (num >= 0 && num < this.Items2.Count)
+			if (index >= 0 && index < this.Items2.Count)
 			{
-				this.SetFocusSelection(this.Items2[num], true);
-				this.EnsureVisible(num);
+				this.SetFocusSelection(this.Items2[index], true);
+				this.EnsureVisible(index);
 				return true;
 			}
 			return false;
@@ -1977,12 +1977,12 @@ namespace WindowsControlLibrary.SpecialControls
 				this.SetSelection(this.Items2[0], true);
 				return true;
 			}
-			int num = this.SelectedIndices[0] - 1;
+			int index = this.SelectedIndices[0] - 1;
 			this.UnselectAll();
-			if (num >= 0 && num < this.Items2.Count)
+			if (index >= 0 && index < this.Items2.Count)
 			{
-				this.SetFocusSelection(this.Items2[num], true);
-				this.EnsureVisible(num);
+				this.SetFocusSelection(this.Items2[index], true);
+				this.EnsureVisible(index);
 				return true;
 			}
 			return false;
@@ -2208,12 +2208,12 @@ namespace WindowsControlLibrary.SpecialControls
 			if (this.dbType == DB_TYPE.SQLServerDotNet)
 			{
 				string text = Sql;
-				int num = text.Length - 20;
-				num = text.IndexOf(" LIMIT ", (num < 0) ? 0 : num, StringComparison.OrdinalIgnoreCase) + 1;
-				if (num > 0)
+				int limitPos = text.Length - 20;
+				limitPos = text.IndexOf(" LIMIT ", (limitPos < 0) ? 0 : limitPos, StringComparison.OrdinalIgnoreCase) + 1;
+				if (limitPos > 0)
 				{
-					Sql = text.Substring(0, num - 1);
-					if (!int.TryParse(text.Substring(num).ToUpper().Replace("LIMIT", ""), out result))
+					Sql = text.Substring(0, limitPos - 1);
+					if (!int.TryParse(text.Substring(limitPos).ToUpper().Replace("LIMIT", ""), out result))
 					{
 						result = -1;
 					}
@@ -2236,9 +2236,9 @@ namespace WindowsControlLibrary.SpecialControls
 
 		private void UpdateCacheData(int IFrom, int ITo, bool BOpt)
 		{
-			// The flag records whether the visible window moved upward compared with the last
+			// movedUp records whether the visible window moved upward compared with the last
 			// fetch. It decides later whether a too-small fetch is widened backward or forward.
-			bool flag = this.OldFirstIndex > IFrom && this.OldLastIndex > ITo;
+			bool movedUp = this.OldFirstIndex > IFrom && this.OldLastIndex > ITo;
 			// The cache hint can report ITo equal to the row count; it is clamped to the last
 			// valid row index.
 			if (ITo == this.Results)
@@ -2250,47 +2250,47 @@ namespace WindowsControlLibrary.SpecialControls
 			{
 				return;
 			}
-			int num = ITo - IFrom + 1;
-			if (num > this.CacheSize)
+			int count = ITo - IFrom + 1;
+			if (count > this.CacheSize)
 			{
-				num = this.CacheSize;
-				ITo = IFrom + num - 1;
+				count = this.CacheSize;
+				ITo = IFrom + count - 1;
 			}
-			int num2 = -1;
-			int num3 = -1;
-			// Scrolling up past the cache start shifts the cached rows down by num4 slots and
+			int firstMissing = -1;
+			int lastMissing = -1;
+			// Scrolling up past the cache start shifts the cached rows down by shift slots and
 			// frees the top ones. At least MinSeachRegion rows are freed so that small scrolls do
-			// not fetch one row at a time. For example, FirstIndex = 100 and IFrom = 95 gives num4
+			// not fetch one row at a time. For example, FirstIndex = 100 and IFrom = 95 gives shift
 			// = 5, which widens to 10 with IFrom = 90.
 			if (IFrom < this.FirstIndex)
 			{
 				if (ITo >= this.FirstIndex)
 				{
-					int num4 = this.FirstIndex - IFrom;
-					if (num4 < this.MinSeachRegion)
+					int shift = this.FirstIndex - IFrom;
+					if (shift < this.MinSeachRegion)
 					{
 						if (IFrom > this.MinSeachRegion)
 						{
-							IFrom -= this.MinSeachRegion - num4;
-							num4 = this.MinSeachRegion;
+							IFrom -= this.MinSeachRegion - shift;
+							shift = this.MinSeachRegion;
 						}
 						else
 						{
-							num4 += IFrom;
+							shift += IFrom;
 							IFrom = 0;
 						}
 						BOpt = true;
 					}
-					if (num4 > this.CacheSize)
+					if (shift > this.CacheSize)
 					{
-						num4 = this.CacheSize;
+						shift = this.CacheSize;
 					}
-					object[] array = new object[this.CacheSize];
-					Array.Copy(this.obj_list, 0, array, num4, this.CacheSize - num4);
-					this.obj_list = array;
-					ListViewItem[] array2 = new ListViewItem[this.CacheSize];
-					Array.Copy(this.item_list, 0, array2, num4, this.CacheSize - num4);
-					this.item_list = array2;
+					object[] newObjList = new object[this.CacheSize];
+					Array.Copy(this.obj_list, 0, newObjList, shift, this.CacheSize - shift);
+					this.obj_list = newObjList;
+					ListViewItem[] newItemList = new ListViewItem[this.CacheSize];
+					Array.Copy(this.item_list, 0, newItemList, shift, this.CacheSize - shift);
+					this.item_list = newItemList;
 				}
 				else
 				{
@@ -2301,30 +2301,30 @@ namespace WindowsControlLibrary.SpecialControls
 				this.FirstIndex = IFrom;
 				this.maxCache = this.FirstIndex + this.CacheSize - 1;
 			}
-			// Scrolling down past maxCache shifts the cache toward lower slots by num4, with the
+			// Scrolling down past maxCache shifts the cache toward lower slots by shift, with the
 			// same minimum of MinSeachRegion rows. The window is then re-anchored so that ITo is
 			// the last cached row.
 			if (ITo > this.maxCache)
 			{
 				if (IFrom <= this.maxCache)
 				{
-					int num4 = ITo - this.maxCache;
-					if (num4 < this.MinSeachRegion)
+					int shift = ITo - this.maxCache;
+					if (shift < this.MinSeachRegion)
 					{
-						ITo += this.MinSeachRegion - num4;
-						num4 = this.MinSeachRegion;
+						ITo += this.MinSeachRegion - shift;
+						shift = this.MinSeachRegion;
 						BOpt = true;
 					}
-					if (num4 > this.CacheSize)
+					if (shift > this.CacheSize)
 					{
-						num4 = this.CacheSize;
+						shift = this.CacheSize;
 					}
-					object[] array = new object[this.CacheSize];
-					Array.Copy(this.obj_list, num4, array, 0, this.CacheSize - num4);
-					this.obj_list = array;
-					ListViewItem[] array2 = new ListViewItem[this.CacheSize];
-					Array.Copy(this.item_list, num4, array2, 0, this.CacheSize - num4);
-					this.item_list = array2;
+					object[] newObjList = new object[this.CacheSize];
+					Array.Copy(this.obj_list, shift, newObjList, 0, this.CacheSize - shift);
+					this.obj_list = newObjList;
+					ListViewItem[] newItemList = new ListViewItem[this.CacheSize];
+					Array.Copy(this.item_list, shift, newItemList, 0, this.CacheSize - shift);
+					this.item_list = newItemList;
 				}
 				else
 				{
@@ -2337,50 +2337,50 @@ namespace WindowsControlLibrary.SpecialControls
 			}
 			if (IFrom > this.maxCache || ITo < this.FirstIndex)
 			{
-				num2 = IFrom;
-				num3 = ITo;
+				firstMissing = IFrom;
+				lastMissing = ITo;
 			}
 			else
 			{
 				if (IFrom < this.FirstIndex)
 				{
-					num2 = IFrom;
+					firstMissing = IFrom;
 				}
-				// Only slots whose obj_list entry is null are fetched. num2 is the first missing
-				// absolute row and num3 the last missing slot, which is converted to an absolute
+				// Only slots whose obj_list entry is null are fetched. firstMissing is the first missing
+				// absolute row and lastMissing the last missing slot, which is converted to an absolute
 				// row right after the loop.
 				for (int i = IFrom - this.FirstIndex; i <= ITo - this.FirstIndex; i++)
 				{
 					if (this.obj_list[i] == null)
 					{
-						if (num2 == -1)
+						if (firstMissing == -1)
 						{
-							num2 = i + this.FirstIndex;
+							firstMissing = i + this.FirstIndex;
 						}
-						num3 = i;
+						lastMissing = i;
 					}
 				}
-				if (num2 == -1)
+				if (firstMissing == -1)
 				{
 					return;
 				}
-				num3 += this.FirstIndex;
+				lastMissing += this.FirstIndex;
 			}
-			num = num3 - num2 + 1;
-			if (num <= 0)
+			count = lastMissing - firstMissing + 1;
+			if (count <= 0)
 			{
 				return;
 			}
 			if (this.firstneusetzen != 0)
 			{
-				num2--;
+				firstMissing--;
 			}
 			// A gap smaller than MinSeachRegion at the edge of the window is widened by
 			// SeachRegionOfs (backward if scrolling up, otherwise forward but not past the last
 			// row). The method then retries once with BOpt set, which prevents further recursion.
-			if (!BOpt && (num2 == IFrom || num3 == ITo) && num < this.MinSeachRegion)
+			if (!BOpt && (firstMissing == IFrom || lastMissing == ITo) && count < this.MinSeachRegion)
 			{
-				if (flag)
+				if (movedUp)
 				{
 					IFrom = ((IFrom > this.SeachRegionOfs) ? (IFrom - this.SeachRegionOfs) : 0);
 				}
@@ -2399,94 +2399,94 @@ namespace WindowsControlLibrary.SpecialControls
 			// test on the next call.
 			this.OldFirstIndex = IFrom;
 			this.OldLastIndex = ITo;
-			string text = this._sql2_ + this.OrderBy();
-			bool flag2 = false;
+			string sql = this._sql2_ + this.OrderBy();
+			bool useAddOldItems = false;
 			Measure.AddInfo("Scroll", this.FindForm(), this);
 			if (this.dbConn.DbType == DB_TYPE.SQLServerDotNet)
 			{
-				int num7 = text.Length - 20;
-				int num6 = text.IndexOf("LIMIT", (num7 < 0) ? 0 : num7, StringComparison.OrdinalIgnoreCase);
-				if (num6 != -1)
+				int searchStart = sql.Length - 20;
+				int limitPos = sql.IndexOf("LIMIT", (searchStart < 0) ? 0 : searchStart, StringComparison.OrdinalIgnoreCase);
+				if (limitPos != -1)
 				{
-					text = text.Remove(num6);
+					sql = sql.Remove(limitPos);
 				}
 				// A start row below 0 can only come from the firstneusetzen shift. That path
 				// fetches one row fewer and hands the rows to addoldItems instead of the cache
 				// loop.
-				if (num2 < 0)
+				if (firstMissing < 0)
 				{
-					num2 = 0;
-					flag2 = true;
-					num--;
+					firstMissing = 0;
+					useAddOldItems = true;
+					count--;
 				}
-				text += this.dbConn.Functions.Limit(num2, (num == 0) ? this.SeachRegion : num);
+				sql += this.dbConn.Functions.Limit(firstMissing, (count == 0) ? this.SeachRegion : count);
 			}
 			else
 			{
 				// This text is only used for the addoldItems path. The normal cursor path uses a
-				// relative FETCH below, which relies on the cursor already standing before num2.
-				text = "FETCH ABSOLUTE " + num2.ToString() + " FROM " + this.dbCursor;
+				// relative FETCH below, which relies on the cursor already standing before firstMissing.
+				sql = "FETCH ABSOLUTE " + firstMissing.ToString() + " FROM " + this.dbCursor;
 			}
 			try
 			{
-				if (this.firstneusetzen != 0 && !flag2)
+				if (this.firstneusetzen != 0 && !useAddOldItems)
 				{
-					num2++;
+					firstMissing++;
 				}
-				if (!flag2)
+				if (!useAddOldItems)
 				{
-					List<ListViewItem> list = new List<ListViewItem>();
+					List<ListViewItem> loadedItems = new List<ListViewItem>();
 					ZephirDataTable fenvitoDataTable;
 					if (this.dbType == DB_TYPE.SQLServerDotNet)
 					{
-						fenvitoDataTable = new ZephirDataTable(this.dbConn, text);
+						fenvitoDataTable = new ZephirDataTable(this.dbConn, sql);
 					}
 					else
 					{
-						fenvitoDataTable = new ZephirDataTable(this.dbConn, "FETCH " + num.ToString() + " FROM " + this.dbCursor);
+						fenvitoDataTable = new ZephirDataTable(this.dbConn, "FETCH " + count.ToString() + " FROM " + this.dbCursor);
 					}
 					// The target slot is the absolute row minus FirstIndex, so the fetched rows
 					// land at their cache positions after the shifts above.
-					int num6 = num2 - this.FirstIndex;
+					int slot = firstMissing - this.FirstIndex;
 					int columnCount = fenvitoDataTable.ColumnCount;
 					int ordinal = fenvitoDataTable.GetOrdinal(this._pidx_);
 					foreach (ZephirDataRow current in fenvitoDataTable)
 					{
-						string[] array = new string[columnCount];
+						string[] texts = new string[columnCount];
 						ListViewItem listViewItem;
 						if (this.QueryItem != null)
 						{
-							listViewItem = new ListViewItem(array);
+							listViewItem = new ListViewItem(texts);
 							listViewItem.Tag = current[ordinal];
-							FenvitoVirtualListView_OBSOLETE.fiLastIndex.SetValue(listViewItem, num2);
+							FenvitoVirtualListView_OBSOLETE.fiLastIndex.SetValue(listViewItem, firstMissing);
 							this.QueryItem(listViewItem, current);
 							for (int i = 0; i < this.maxFields; i++)
 							{
-								array[i] = listViewItem.SubItems[i].Text;
+								texts[i] = listViewItem.SubItems[i].Text;
 							}
 						}
 						else
 						{
-							this.FillRow(ref array, current);
-							listViewItem = new ListViewItem(array);
+							this.FillRow(ref texts, current);
+							listViewItem = new ListViewItem(texts);
 							listViewItem.Tag = current[ordinal];
-							FenvitoVirtualListView_OBSOLETE.fiLastIndex.SetValue(listViewItem, num2);
+							FenvitoVirtualListView_OBSOLETE.fiLastIndex.SetValue(listViewItem, firstMissing);
 						}
 						FenvitoVirtualListView_OBSOLETE.fiListView.SetValue(listViewItem, this);
-						this.item_list[num6] = listViewItem;
-						this.obj_list[num6] = array;
-						num6++;
-						num2++;
-						list.Add(listViewItem);
+						this.item_list[slot] = listViewItem;
+						this.obj_list[slot] = texts;
+						slot++;
+						firstMissing++;
+						loadedItems.Add(listViewItem);
 					}
 					if (this.QueryAdditionalData != null)
 					{
-						this.QueryAdditionalData(this, list);
+						this.QueryAdditionalData(this, loadedItems);
 					}
 				}
 				else
 				{
-					this.addoldItems(num, text);
+					this.addoldItems(count, sql);
 				}
 				// FOUND_ROWS is queried on every fetch, including the cursor path, and any failure
 				// is only traced.
@@ -2533,18 +2533,18 @@ namespace WindowsControlLibrary.SpecialControls
 				{
 					try
 					{
-						int num = Math.Min(lVDISPINFO.item.cchTextMax - 1, text.Length);
-						char[] array = new char[num + 1];
-						text.CopyTo(0, array, 0, num);
-						array[num] = '\0';
+						int length = Math.Min(lVDISPINFO.item.cchTextMax - 1, text.Length);
+						char[] buffer = new char[length + 1];
+						text.CopyTo(0, buffer, 0, length);
+						buffer[length] = '\0';
 						if (useAnsi)
 						{
-							byte[] bytes = this.ansi_encoding.GetBytes(array, 0, array.Length);
+							byte[] bytes = this.ansi_encoding.GetBytes(buffer, 0, buffer.Length);
 							Marshal.Copy(bytes, 0, lVDISPINFO.item.pszText, bytes.Length);
 						}
 						else
 						{
-							Marshal.Copy(array, 0, lVDISPINFO.item.pszText, array.Length);
+							Marshal.Copy(buffer, 0, lVDISPINFO.item.pszText, buffer.Length);
 						}
 					}
 					catch (Exception)
@@ -2604,8 +2604,8 @@ namespace WindowsControlLibrary.SpecialControls
 		{
 			try
 			{
-				int num = LVI.iItem;
-				if (num == -1)
+				int index = LVI.iItem;
+				if (index == -1)
 				{
 					if (this.selectedLVI != null)
 					{
@@ -2618,17 +2618,17 @@ namespace WindowsControlLibrary.SpecialControls
 				else
 				{
 					uint uNewState = LVI.uNewState;
-					bool flag = this.selectedLVI != null;
-					if (num < this.Results)
+					bool hadSelection = this.selectedLVI != null;
+					if (index < this.Results)
 					{
-						if (num >= this.FirstIndex && num <= this.maxCache)
+						if (index >= this.FirstIndex && index <= this.maxCache)
 						{
-							num -= this.FirstIndex;
+							index -= this.FirstIndex;
 						}
 						else if (uNewState != 0u)
 						{
-							this.UpdateCacheData(num, num + this.maxSeach - 1, true);
-							num -= this.FirstIndex;
+							this.UpdateCacheData(index, index + this.maxSeach - 1, true);
+							index -= this.FirstIndex;
 						}
 					}
 					if ((uNewState & 1u) == 0u)
@@ -2638,13 +2638,13 @@ namespace WindowsControlLibrary.SpecialControls
 							this.focusedLVI = null;
 						}
 					}
-					else if (num < this.Results)
+					else if (index < this.Results)
 					{
-						this.focusedLVI = this.item_list[num];
+						this.focusedLVI = this.item_list[index];
 					}
 					else
 					{
-						this.focusedLVI = this.Items2[num];
+						this.focusedLVI = this.Items2[index];
 					}
 					if ((uNewState & 2u) == 0u)
 					{
@@ -2657,21 +2657,21 @@ namespace WindowsControlLibrary.SpecialControls
 					}
 					else
 					{
-						if (num < this.Results)
+						if (index < this.Results)
 						{
-							this.selectedLVI = this.item_list[num];
+							this.selectedLVI = this.item_list[index];
 						}
 						else
 						{
-							this.selectedLVI = this.Items2[num];
+							this.selectedLVI = this.Items2[index];
 						}
 						this.lvic_s.Clear();
 						this.lvic_s.Add(this.selectedLVI);
 						this.lvic_sid.Clear();
-						// The native index is stored, not the cache slot held in num.
+						// The native index is stored, not the cache slot that index may hold.
 						this.lvic_sid.Add(LVI.iItem);
 					}
-					if (flag || this.selectedLVI != null)
+					if (hadSelection || this.selectedLVI != null)
 					{
 						this.OnSelectedIndexChanged(new EventArgs());
 					}
@@ -2695,23 +2695,23 @@ namespace WindowsControlLibrary.SpecialControls
 		}
 
 		/// <summary>
-		/// Handled messages set flag and skip the base procedure. Any exception in the handlers is
+		/// Handled messages set handled and skip the base procedure. Any exception in the handlers is
 		/// swallowed so painting and notifications never throw out of the message loop.
 		/// </summary>
 		protected override void WndProc(ref Message m)
 		{
-			bool flag = false;
+			bool handled = false;
 			try
 			{
 				switch (m.Msg)
 				{
 				case 4101:
 				case 4171:
-					flag = true;
+					handled = true;
 					break;
 				case 4102:
 				case 4172:
-					flag = true;
+					handled = true;
 					break;
 				case 4109:
 				case 4179:
@@ -2719,7 +2719,7 @@ namespace WindowsControlLibrary.SpecialControls
 					// The result is WParam + 1, reported without asking the base control.
 					int value = m.WParam.ToInt32() + 1;
 					m.Result = (IntPtr)value;
-					flag = true;
+					handled = true;
 					break;
 				}
 				case 4142:
@@ -2728,11 +2728,11 @@ namespace WindowsControlLibrary.SpecialControls
 					LVITEM lVITEM = (LVITEM)m.GetLParam(typeof(LVITEM));
 					if (lVITEM.iItem != -1 && lVITEM.iSubItem != -1)
 					{
-						string value2 = Marshal.PtrToStringAuto(lVITEM.pszText);
+						string editedText = Marshal.PtrToStringAuto(lVITEM.pszText);
 						ListViewItem listViewItem = this.Items2[lVITEM.iItem];
 						// Edited text is written into the sub-item's private text field to avoid
 						// the public setter, and only that row's rectangle is repainted.
-						FenvitoVirtualListView_OBSOLETE.fiText.SetValue(listViewItem.SubItems[lVITEM.iSubItem], value2);
+						FenvitoVirtualListView_OBSOLETE.fiText.SetValue(listViewItem.SubItems[lVITEM.iSubItem], editedText);
 						RECT rECT = new RECT
 						{
 							left = 0
@@ -2741,7 +2741,7 @@ namespace WindowsControlLibrary.SpecialControls
 						{
 							base.Invalidate(Rectangle.FromLTRB(rECT.left, rECT.top, rECT.right, rECT.bottom));
 						}
-						flag = true;
+						handled = true;
 					}
 					break;
 				}
@@ -2751,33 +2751,33 @@ namespace WindowsControlLibrary.SpecialControls
 					{
 					case -177:
 						this.OnDispInfoNotice(ref m, false);
-						flag = true;
+						handled = true;
 						break;
 					case -178:
 					case -151:
-						flag = true;
+						handled = true;
 						break;
 					case -150:
 						this.OnDispInfoNotice(ref m, true);
-						flag = true;
+						handled = true;
 						break;
 					case -113:
 					{
 						NMLVCACHEHINT nMLVCACHEHINT = (NMLVCACHEHINT)m.GetLParam(typeof(NMLVCACHEHINT));
 						this.OnCacheHint(nMLVCACHEHINT.iFrom, nMLVCACHEHINT.iTo);
-						flag = true;
+						handled = true;
 						break;
 					}
 					case -101:
 					{
 						NMLISTVIEW nMLISTVIEW = (NMLISTVIEW)m.GetLParam(typeof(NMLISTVIEW));
 						this.OnItemChanged(ref nMLISTVIEW);
-						flag = true;
+						handled = true;
 						break;
 					}
 					case -114:
 						this.OnItemActivate(new EventArgs());
-						flag = true;
+						handled = true;
 						break;
 					}
 					break;
@@ -2787,7 +2787,7 @@ namespace WindowsControlLibrary.SpecialControls
 			catch (Exception)
 			{
 			}
-			if (!flag)
+			if (!handled)
 			{
 				try
 				{
