@@ -658,8 +658,7 @@ namespace WindowsControlLibrary.SpecialControls
 				{
 					FenvitoVirtualListView_OBSOLETE.fiLastIndex.SetValue(this.Items[k], nextIndex++);
 				}
-				int results = this.Results;
-				this.Results = results - 1;
+				this.Results--;
 				Trace.WriteLine("VLV: Delete Array " + slot.ToString());
 				this.OnLVItemCollChanged(LVI, 0, -2);
 			}
@@ -711,8 +710,7 @@ namespace WindowsControlLibrary.SpecialControls
 					Array.Copy(this.item_list, slot + 1, newItemList, slot, this.CacheSize - slot - 1);
 				}
 				this.item_list = newItemList;
-				int results = this.Results;
-				this.Results = results - 1;
+				this.Results--;
 				Trace.WriteLine("VLV: Delete Array " + slot.ToString());
 				this.OnLVItemCollChanged(null, 0, -2);
 			}
@@ -734,8 +732,7 @@ namespace WindowsControlLibrary.SpecialControls
 					Array.Copy(this.item_list, 0, newItemList, 0, this.CacheSize);
 				}
 				this.item_list = newItemList;
-				int results = this.Results;
-				this.Results = results - 1;
+				this.Results--;
 				Trace.WriteLine("VLV: Delete Array " + 500.ToString());
 				this.OnLVItemCollChanged(null, 0, -2);
 			}
@@ -1545,8 +1542,7 @@ namespace WindowsControlLibrary.SpecialControls
 		public override ListViewItem InsertNewItem(object Tag, bool Select = true)
 		{
 			this.UnselectAll();
-			string[] array = new string[this.Columns.Count];
-			ListViewItem listViewItem = new ListViewItem(array);
+			ListViewItem listViewItem = new ListViewItem(new string[this.Columns.Count]);
 			listViewItem.Tag = Tag;
 			this.Items.Add(listViewItem);
 			int internalListCount = this.Items2.InternalListCount;
@@ -2690,8 +2686,7 @@ namespace WindowsControlLibrary.SpecialControls
 		/// </summary>
 		private void OnResize(object Sender, EventArgs e)
 		{
-			int num = ListViewMessage.SendMessage(this.Handle, LVM.GETTOPINDEX, 0, 0);
-			this.visibleRows = num + 1;
+			this.visibleRows = ListViewMessage.SendMessage(this.Handle, LVM.GETTOPINDEX, 0, 0) + 1;
 		}
 
 		/// <summary>
