@@ -439,7 +439,7 @@ namespace Mehrsprachigkeit
 									tabSprachstring["hCRC32"] = st.tCRC32;
 									tabSprachstring.Update(false);
 								}
-								else if ((int)tabStringkey.GetInt32(hVersionOrdinal) <= this.importVersion_I32 && sDataBaseText != st.aText)
+								else if (tabStringkey.GetInt32(hVersionOrdinal) <= this.importVersion_I32 && sDataBaseText != st.aText)
 								{
 									//Datenbank wird mit den Übersetzungsstrings der XML-Datei aktualisiert, diese wurden noch nicht importiert oder wurden in einer neuereren Version verändert
 									tabSprachstring["aText"] = st.aText;
@@ -558,7 +558,7 @@ namespace Mehrsprachigkeit
 						if (this.MandSprachID == 1)
 							tabStringkey["Version"] = (int)FlagX.NoUpdate; //Wert 256
 
-						if (hVersionOrdinal > -1 && (int)tabStringkey.GetInt32(hVersionOrdinal) < this.importVersion_I32)
+						if (hVersionOrdinal > -1 && tabStringkey.GetInt32(hVersionOrdinal) < this.importVersion_I32)
 							tabStringkey[hVersionOrdinal] = this.importVersion_I32;
 					}
 
