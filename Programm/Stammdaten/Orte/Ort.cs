@@ -223,7 +223,7 @@ namespace Stammdaten.Orte
 			// wins.
 			if (id?.Count > 0)
 			{
-				ortId = (int)id[0];
+				ortId = id[0];
 			}
 
 			return ortId;
