@@ -347,7 +347,7 @@ namespace WindowsControlLibrary.BankenControls.KontenControls
                     this.bankVerbindungenID = -1;
                 }
                 foreach (ZephirDataRow row in this.DataTable)
-                    ((ZephirDataRow)row)["BankverbindungenID"] = this.BankverbindungenID;
+                    row["BankverbindungenID"] = this.BankverbindungenID;
 
                 table.Update();
                 transaktion.Commit();
