@@ -277,7 +277,7 @@ namespace WindowsControlLibrary.BankenControls.KreditkartenControls
                     kreditkartenID = -1;
                 }
                 foreach (ZephirDataRow row in table)
-                    ((ZephirDataRow)row)["KreditkartenID"] = KreditkartenID;
+                    row["KreditkartenID"] = KreditkartenID;
 
                 table.Update();
                 dbConn.Commit();
