@@ -126,11 +126,11 @@ namespace WindowsControlLibrary.Base.Helper
                 if (this.editiermodus)
                 {
                     int verbindungsID = User.Current.VerbindungsID;
-                    result |= (ulong)((long)((long)(verbindungsID & 2130706432) << 32) + (long)(verbindungsID & 16777215));
+                    result |= (ulong)(((long)(verbindungsID & 2130706432) << 32) + (long)(verbindungsID & 16777215));
                 }
                 else
                 {
-                    result |= (ulong)((long)((long)(this.verbID & 2130706432) << 32) + (long)(this.verbID & 16777215));
+                    result |= (ulong)(((long)(this.verbID & 2130706432) << 32) + (long)(this.verbID & 16777215));
                 }
                 result |= ((ulong)this.version & DataRowLocker.usVersionMask) << (int)DataRowLocker.VersionMaskShift;
                 return result;
