@@ -65,7 +65,7 @@ public static class InvokeHelper
     public static object? InvokeIfRequired_OBSOLETE(Control Control, Delegate Function, bool SuspendProgressManager = false) => InvokeIfRequired(Function, SuspendProgressManager);
 
     [Obsolete("Control oben im Parameter wird nicht gebraucht, raus damit!")]
-    public static T InvokeIfRequired_OBSOLETE<T>(Control Control, Func<T> Func, bool SuspendProgressManager = false) => (T)InvokeIfRequired(Func, SuspendProgressManager);
+    public static T InvokeIfRequired_OBSOLETE<T>(Control Control, Func<T> Func, bool SuspendProgressManager = false) => InvokeIfRequired(Func, SuspendProgressManager);
 
     [Obsolete("Control wird nicht gebraucht, Funktion zeigt nicht an!")]
     public static void InvokeIfRequired_OBSOLETE(Control Control, Action Action, bool SuspendProgressManager = false) => InvokeIfRequired(Action, SuspendProgressManager);
