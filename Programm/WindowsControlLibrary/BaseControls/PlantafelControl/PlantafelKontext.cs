@@ -171,7 +171,7 @@ namespace WindowsControlLibrary.BaseControls.PlantafelControl
             // A warning is kept only if its priority bit is set in the priority mask, its type bit
             // 2^Typ is set in the type mask, and its affected element is not filtered out. Type 3,
             // for example, needs bit 8 in MeldungTypFilterung.
-            MeldungenGefiltert = LadeMeldungen().Where(w => (PlantafelEinstellungen.MeldungPrioritätFilterung & w.Priorität.Bit) == w.Priorität.Bit && (PlantafelEinstellungen.MeldungTypFilterung & (int)Math.Pow(2, (int)w.Typ)) == (int)Math.Pow(2, (int)w.Typ) && !PlantafelTools.FokusElementIsAusgefiltert(w.BetroffenesFokusElement, this)).ToList();
+            MeldungenGefiltert = LadeMeldungen().Where(w => (PlantafelEinstellungen.MeldungPrioritätFilterung & w.Priorität.Bit) == w.Priorität.Bit && (PlantafelEinstellungen.MeldungTypFilterung & (int)Math.Pow(2, w.Typ)) == (int)Math.Pow(2, w.Typ) && !PlantafelTools.FokusElementIsAusgefiltert(w.BetroffenesFokusElement, this)).ToList();
             // Only non-Info warnings highlight data elements. The set holds each element once, and
             // FokusObjekt compares this set's reference to decide when to refresh its cache.
             MeldungenHervorgehoben = MeldungenGefiltert.Where(w => w.Priorität != MeldungPriorität.Info).SelectMany(s => s.BetroffeneDatenElemente).Distinct().ToHashSet();
