@@ -1227,22 +1227,22 @@ namespace WindowsControlLibrary.SpecialControls.Einheiten
     public class EinheitKategorie : EnumWrapper
     {
 
-        public static EinheitKategorie Länge = new EinheitKategorie((int)1, Sprachtools.Translate("Länge"));
-        public static EinheitKategorie Zeit = new EinheitKategorie((int)2, Sprachtools.Translate("Zeit"));
-        public static EinheitKategorie Gewicht = new EinheitKategorie((int)3, Sprachtools.Translate("Masse (Gewicht)"));
-        public static EinheitKategorie Fläche = new EinheitKategorie((int)4, Sprachtools.Translate("Fläche"));
-        public static EinheitKategorie Volumen = new EinheitKategorie((int)5, Sprachtools.Translate("Volumen"));
-        public static EinheitKategorie Menge = new EinheitKategorie((int)6, Sprachtools.Translate("Menge"));
-        public static EinheitKategorie Sonstige = new EinheitKategorie((int)7, Sprachtools.Translate("Sonstige"));
-        public static EinheitKategorie Zeitraum = new EinheitKategorie((int)8, Sprachtools.Translate("Zeitraum"));
-        public static EinheitKategorie Verpackung = new EinheitKategorie((int)9, Sprachtools.Translate("Verpackung (Behälter)"));
+        public static EinheitKategorie Länge = new EinheitKategorie(1, Sprachtools.Translate("Länge"));
+        public static EinheitKategorie Zeit = new EinheitKategorie(2, Sprachtools.Translate("Zeit"));
+        public static EinheitKategorie Gewicht = new EinheitKategorie(3, Sprachtools.Translate("Masse (Gewicht)"));
+        public static EinheitKategorie Fläche = new EinheitKategorie(4, Sprachtools.Translate("Fläche"));
+        public static EinheitKategorie Volumen = new EinheitKategorie(5, Sprachtools.Translate("Volumen"));
+        public static EinheitKategorie Menge = new EinheitKategorie(6, Sprachtools.Translate("Menge"));
+        public static EinheitKategorie Sonstige = new EinheitKategorie(7, Sprachtools.Translate("Sonstige"));
+        public static EinheitKategorie Zeitraum = new EinheitKategorie(8, Sprachtools.Translate("Zeitraum"));
+        public static EinheitKategorie Verpackung = new EinheitKategorie(9, Sprachtools.Translate("Verpackung (Behälter)"));
         /// <summary>
         /// Categories in this list accept an empty unit.
         /// </summary>
         public static System.Collections.Generic.List<EinheitKategorie> LeereEinheitZulässig = new System.Collections.Generic.List<EinheitKategorie>() { EinheitKategorie.Sonstige };
 
         private EinheitKategorie(int Val, string Name)
-            : base((int)Val, Name, null)
+            : base(Val, Name, null)
         {
         }
 
