@@ -119,7 +119,7 @@ namespace WindowsControlLibrary.BaseControls.ListViewControl
 		public static ColumnType<T> EnumWrapper<T>(Func<int, int>? IdSelector = null) where T : EnumWrapper
 		{
 			IdSelector ??= i => i;
-			return new ColumnType<T>(v => v?.Bezeichnung, ZephirColumnTypes.STRING, (dr, c) => dr!.IsDBNull(c) ? default(T) : (T?)WindowsControlLibrary.Base.EnumWrapper.GetByID<T>(IdSelector(dr.GetInt32(c))), v => v?.Bezeichnung);
+			return new ColumnType<T>(v => v?.Bezeichnung, ZephirColumnTypes.STRING, (dr, c) => dr!.IsDBNull(c) ? default(T) : WindowsControlLibrary.Base.EnumWrapper.GetByID<T>(IdSelector(dr.GetInt32(c))), v => v?.Bezeichnung);
 		}
 		/// <summary>
 		/// Reads value and unit from two adjacent select columns, i and i + 1.
