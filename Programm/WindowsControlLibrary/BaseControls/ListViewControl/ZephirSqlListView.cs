@@ -48,7 +48,7 @@ namespace WindowsControlLibrary.BaseControls.ListViewControl
 		public void InitSpalte<TKey, TValue>(ColumnHeader Spaltenkopf, ColumnType<TValue> SpaltenTyp, int SqlIndex)
 		{
 			int spalte = Spaltenkopf.Index;
-			spaltenLeser[spalte] = dr => SpaltenTyp.SqlSelector != null ? SpaltenTyp.SqlSelector(dr, SqlIndex) : (object)dr[SqlIndex];
+			spaltenLeser[spalte] = dr => SpaltenTyp.SqlSelector != null ? SpaltenTyp.SqlSelector(dr, SqlIndex) : dr[SqlIndex];
 			InitSpalte(new ColumnDescriptor<TKey, TValue>(Spaltenkopf, SpaltenTyp,
 				item => ((SqlZeile<TKey>)item).Werte.TryGetValue(spalte, out object w) && w is TValue t ? t : default,
 				null, SqlIndex));
