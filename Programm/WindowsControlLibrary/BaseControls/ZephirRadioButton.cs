@@ -193,7 +193,7 @@ public class ZephirRadioButton : RadioButton, IZephirControl, IProtectableContro
     {
 
         // radius
-        int r = (int)(durchmesser / 2);
+        int r = durchmesser / 2;
 
         // circle centre
         int x0 = xStart + r;
@@ -213,7 +213,7 @@ public class ZephirRadioButton : RadioButton, IZephirControl, IProtectableContro
                     // x,y are within circle
                     // get original colour
                     Color sourceColor = BM.GetPixel(x, y);
-                    int gray = (int)((sourceColor.R + sourceColor.G + sourceColor.B) / 3);
+                    int gray = (sourceColor.R + sourceColor.G + sourceColor.B) / 3;
                     Color color = Color.FromArgb(((gray * Col.R) / 255), ((gray * Col.G) / 255), ((gray * Col.B) / 255));
 
                     BM.SetPixel(x, y, color);
