@@ -159,9 +159,9 @@ namespace WindowsControlLibrary.Benutzerverwaltung
                 {
                     ListViewItem LVIBenutzer = new(new string[lvBenutzer.Columns.Count]);
 
-                    LVIBenutzer.SubItems[chNr.Index].Text = (string)READER.GetString("aUsernummer");
-                    LVIBenutzer.SubItems[chName.Index].Text = (string)READER.GetString("aName");
-                    LVIBenutzer.SubItems[chVorname.Index].Text = (string)READER.GetString("aVName");
+                    LVIBenutzer.SubItems[chNr.Index].Text = READER.GetString("aUsernummer");
+                    LVIBenutzer.SubItems[chName.Index].Text = READER.GetString("aName");
+                    LVIBenutzer.SubItems[chVorname.Index].Text = READER.GetString("aVName");
                     LVIBenutzer.SubItems[this.chUsername.Index].Text = READER.GetString("aUsername");
                     LVIBenutzer.SubItems[chSperre.Index].Text = READER.GetBoolean("bGesperrt") ? Globalization.Sprachtools.S_Ja : "";
                     LVIBenutzer.SubItems[chBenutzertyp.Index].Text = EnumWrapper.GetByID<Benutzertyp>(READER.GetInt32("eTyp")).Bezeichnung;
