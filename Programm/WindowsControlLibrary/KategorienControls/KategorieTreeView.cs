@@ -484,7 +484,7 @@ namespace WindowsControlLibrary.KategorienControls
         protected override void DefWndProc(ref Message m)
         {
             // Hide the double click messages from the TreeView base class.
-            if (m.Msg != (int) WM_LBUTTONDBLCLK)
+            if (m.Msg != WM_LBUTTONDBLCLK)
                 base.DefWndProc(ref m);
         }
 
