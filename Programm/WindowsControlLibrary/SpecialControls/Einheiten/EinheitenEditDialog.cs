@@ -136,7 +136,7 @@ namespace WindowsControlLibrary.SpecialControls.Einheiten {
 		/// unit.
 		/// </summary>
 		private void ChangeVisibility() {
-			bool visible = cobKategorie.SelectedIndex < (int) EinheitKategorie.Sonstige.ID - 1;
+			bool visible = cobKategorie.SelectedIndex < EinheitKategorie.Sonstige.ID - 1;
 			tbFaktor.Visible = visible;
 			textFaktor.Visible = visible;
 			lbUmrechnung.Visible = visible;
@@ -593,7 +593,7 @@ namespace WindowsControlLibrary.SpecialControls.Einheiten {
 				LeereMaskeLaden(tabPageEinheit);
 				Editiermodus(true);
 				// New units start in category Sonstige, whose combo index is its ID minus 1.
-				cobKategorie.SelectedIndex = (int) EinheitKategorie.Sonstige.ID - 1;
+				cobKategorie.SelectedIndex = EinheitKategorie.Sonstige.ID - 1;
 				cobKategorie.ProtectedSperre = false;
 				cobKategorie.Protected = false;
 				ucEinheitPanel.ztbEinheitenzeichen.ProtectedSperre = false;
