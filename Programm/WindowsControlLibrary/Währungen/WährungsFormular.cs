@@ -308,7 +308,7 @@ namespace WindowsControlLibrary.Währungen {
 
 			if (!DateTime.TryParse(swDatum, DbTools.CI_de_DE, System.Globalization.DateTimeStyles.None, out Referenzdatum)) {
 				swDatum = tokens[0].Substring(tokens[0].Length - 9, 9);
-				Referenzdatum = (DateTime)DateTime.Parse(swDatum);
+				Referenzdatum = DateTime.Parse(swDatum);
 			}
 			tbReferenzdatum.Text = Referenzdatum.ToLongDateString();
 			// This is a state machine over the cells after the header cell containing
