@@ -343,16 +343,16 @@ namespace FormularModul
                                 // Every heading is at least 60 twips wide, even after it is cut at
                                 // the page edge.
                                 FObj.Width = w > 60 ? w : 60;
-                                ((CRAXDRT.IFieldObject)FObj).HorAlignment = al;
+                                FObj.HorAlignment = al;
 
                                 // The detail field copies the heading field's position and width,
                                 // so the data lines up under its heading.
-                                FObj1.Left = (int)RObj.Left;
-                                FObj1.Width = (int)RObj.Width;
+                                FObj1.Left = RObj.Left;
+                                FObj1.Width = RObj.Width;
                                 FObj1.HorAlignment = al;
                                 // Each field starts 75 twips after the right edge of the one
                                 // before it, which leaves a gap between the columns.
-                                przz += (int)RObj.Width + 75;
+                                przz += RObj.Width + 75;
 
                                 // The last visible column loses its right separator line, so the
                                 // table does not close with a stray border.
