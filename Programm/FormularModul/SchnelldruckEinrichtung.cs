@@ -54,18 +54,18 @@ public partial class SchnelldruckEinrichtung : WindowsControlLibrary.Base.MdiSpl
 		sl_printers = new SortedList(PrinterSettings.InstalledPrinters.Count);
 		foreach(string strPrt in PrinterSettings.InstalledPrinters)
 		{
-			((ZephirComboBox)cbPrinters).Items.Add((object)strPrt);
+			cbPrinters.Items.Add((object)strPrt);
 			((IDictionary)sl_printers).Add((object)strPrt, (object)null);
 		}
-		((ZephirComboBox)cbPrinters).Items.Add((object)EmailPrinter);
+		cbPrinters.Items.Add((object)EmailPrinter);
 		((IDictionary)sl_printers).Add((object)EmailPrinter, (object)null);
-		((ListControl)(ZephirComboBox)cbPrinters).SelectedIndex = -1;
+		((ListControl)cbPrinters).SelectedIndex = -1;
 		cbPrinters.EndUpdate();
-		((ZephirComboBox)zcbDuplex).BeginUpdate();
-		((ZephirComboBox)zcbDuplex).Items.Add((object)Duplex.Simplex);
-		((ZephirComboBox)zcbDuplex).Items.Add((object)Duplex.Vertical);
-		((ZephirComboBox)zcbDuplex).Items.Add((object)Duplex.Horizontal);
-		((ZephirComboBox)zcbDuplex).EndUpdate();
+		zcbDuplex.BeginUpdate();
+		zcbDuplex.Items.Add((object)Duplex.Simplex);
+		zcbDuplex.Items.Add((object)Duplex.Vertical);
+		zcbDuplex.Items.Add((object)Duplex.Horizontal);
+		zcbDuplex.EndUpdate();
 		LeereMaskeLaden(true);
 		SwitchButtons(0);
 		base.ChangedHandlerInstallieren((Control)gbMain);
@@ -137,7 +137,7 @@ public partial class SchnelldruckEinrichtung : WindowsControlLibrary.Base.MdiSpl
 		{
 			LoadFormularParam(-1);
 		}
-		((ZephirComboBox)cbPrinters).DropDownStyle = ComboBoxStyle.DropDownList;
+		cbPrinters.DropDownStyle = ComboBoxStyle.DropDownList;
 		// With no loaded row, the empty name is passed on and resolved by PrinterNameTerminal for
 		// this session. A different, non-empty result replaces the text shown.
 		string prnName = (zdtDruckerparameter.RowCount < 1) ? "" : zdtDruckerparameter.GetString("aDruckerName");
@@ -155,16 +155,16 @@ public partial class SchnelldruckEinrichtung : WindowsControlLibrary.Base.MdiSpl
 		{
 			Printers.Fill_PaperSize(currPS, (ComboBox)comboPaperSize);
 			Printers.Fill_PaperSource(currPS, (ComboBox)comboPaperSource);
-			((ZephirComboBox)zcbDuplex).DropDownStyle = ComboBoxStyle.DropDownList;
+			zcbDuplex.DropDownStyle = ComboBoxStyle.DropDownList;
 			zcbDuplex.Protected = !currPS.CanDuplex;
 			return;
 		}
 		else
 		{
 			string strError = Sprachtools.Translate("Nicht verfügbar");
-			((ZephirComboBox)comboPaperSize).DropDownStyle = ComboBoxStyle.Simple;
+			comboPaperSize.DropDownStyle = ComboBoxStyle.Simple;
 			((Control)comboPaperSize).Text = strError;
-			((ZephirComboBox)comboPaperSource).DropDownStyle = ComboBoxStyle.Simple;
+			comboPaperSource.DropDownStyle = ComboBoxStyle.Simple;
 			((Control)comboPaperSource).Text = strError;
 		}
 		((Control)ckbSortieren).Enabled = !isMail;
@@ -296,17 +296,17 @@ public partial class SchnelldruckEinrichtung : WindowsControlLibrary.Base.MdiSpl
 			((ListControl)cbFormTyp).SelectedIndex = bFound ? i : 0;
 		}
 		userPicker.UserID = zdtDruckerparameter.GetNullsafeInt("UserID", 0);
-		((ZephirComboBox)cbPrinters).DropDownStyle = ComboBoxStyle.Simple;
+		cbPrinters.DropDownStyle = ComboBoxStyle.Simple;
 		((Control)cbPrinters).Text = zdtDruckerparameter.GetString("aDruckerName");
-		((ZephirComboBox)comboPaperSize).DropDownStyle = ComboBoxStyle.Simple;
+		comboPaperSize.DropDownStyle = ComboBoxStyle.Simple;
 		((Control)comboPaperSize).Text = zdtDruckerparameter.GetString("aPapierName");
-		((ZephirComboBox)comboPaperSource).DropDownStyle = ComboBoxStyle.Simple;
+		comboPaperSource.DropDownStyle = ComboBoxStyle.Simple;
 		((Control)comboPaperSource).Text = zdtDruckerparameter.GetString("aPapierQuelle");
 		((CheckBox)cbCustomFormat).Checked = zdtDruckerparameter.GetBoolean("bCustomFormat");
 		rbQuerfmt.Checked = zdtDruckerparameter.GetBoolean("bQuerformat");
 		rbHochfmt.Checked = !rbQuerfmt.Checked;
 		int iDupleks = zdtDruckerparameter.GetInt32("eDuplex");
-		((ZephirComboBox)zcbDuplex).SelectedItem = (Duplex)((iDupleks > 0) ? iDupleks : 1);
+		zcbDuplex.SelectedItem = (Duplex)((iDupleks > 0) ? iDupleks : 1);
 		itbKopien.Value = zdtDruckerparameter.GetInt32("Kopien");
 		((CheckBox)ckbSortieren).Checked = zdtDruckerparameter.GetBoolean("bSortierung");
 		decimal div = new decimal(10);
@@ -462,7 +462,7 @@ public partial class SchnelldruckEinrichtung : WindowsControlLibrary.Base.MdiSpl
 			strSel = strSel + " AND d.aParamName='" + SqlText(((ListControl)cbFormTyp).SelectedValue?.ToString()) + "'";
 			strSel = strSel + " AND f.SpracheID" + (!formularPicker.Formular.SpracheID.HasValue ? " IS NULL " : "=" + formularPicker.Formular.SpracheID.ToString());
 		}
-		if(((ZephirComboBox)cbPrinters).SelectedItem.ToString() == EmailPrinter)
+		if(cbPrinters.SelectedItem.ToString() == EmailPrinter)
 		{
 			strSel = strSel + " AND d.aDruckerName='" + SqlText(EmailPrinter) + "'";
 		}
@@ -518,7 +518,7 @@ public partial class SchnelldruckEinrichtung : WindowsControlLibrary.Base.MdiSpl
 		zdtDruckerparameter["bQuerformat"] = rbQuerfmt.Checked;
 		// The stored value is the list position plus one, so the first entry (Simplex) is saved as
 		// 1. The order of the items added in the constructor therefore fixes the stored numbers.
-		zdtDruckerparameter["eDuplex"] = (int)((ListControl)zcbDuplex).SelectedIndex + 1;
+		zdtDruckerparameter["eDuplex"] = ((ListControl)zcbDuplex).SelectedIndex + 1;
 		// An empty or sub-1 copy count is forced to 1 before saving.
 		if(itbKopien.Value < 1 || ((Control)itbKopien).Text == "")
 		{
@@ -711,7 +711,7 @@ public partial class SchnelldruckEinrichtung : WindowsControlLibrary.Base.MdiSpl
 				}
 				Printers.Fill_PaperSize(currPS, (ComboBox)comboPaperSize);
 				Printers.Fill_PaperSource(currPS, (ComboBox)comboPaperSource);
-				((ZephirComboBox)zcbDuplex).DropDownStyle = ComboBoxStyle.DropDownList;
+				zcbDuplex.DropDownStyle = ComboBoxStyle.DropDownList;
 				zcbDuplex.Protected = !currPS.CanDuplex;
 				System.Diagnostics.Trace.WriteLine(strPrt, "Prt is valid");
 			}
@@ -721,8 +721,8 @@ public partial class SchnelldruckEinrichtung : WindowsControlLibrary.Base.MdiSpl
 				LeereMaskeLaden(false);
 				((Control)comboPaperSize).Text = strError;
 				((Control)comboPaperSource).Text = strError;
-				((ZephirComboBox)comboPaperSize).DropDownStyle = ComboBoxStyle.Simple;
-				((ZephirComboBox)comboPaperSource).DropDownStyle = ComboBoxStyle.Simple;
+				comboPaperSize.DropDownStyle = ComboBoxStyle.Simple;
+				comboPaperSource.DropDownStyle = ComboBoxStyle.Simple;
 				cbPrinters.Protected = false;
 				// Only the name is set on the kept settings object. This leaves IsValid false for
 				// the check in Speichern.
