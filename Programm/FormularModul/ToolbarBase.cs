@@ -713,7 +713,7 @@ namespace FormularModul
               filename += ".txt";
             // The parameter value must be a boxed int. Any other type throws and ends in the error
             // message below.
-            this.Textexport_Stückliste(filename, (int) (object) docParam.val);
+            this.Textexport_Stückliste(filename, (int) docParam.val);
             break;
           }
         }
@@ -1609,7 +1609,7 @@ namespace FormularModul
       if (e.NewZoomFactor == 1 || e.NewZoomFactor == 2 || this.crystalViewer.ZoomLevel2 != (short) -1 || this.crystalViewer.ZoomLevel2 != (short) -1 && this.specZoomLevel != (short) -1)
       {
         if (e.NewZoomFactor == 1 || e.NewZoomFactor == 2)
-          this.specZoomLevel = Convert.ToInt16((int) e.NewZoomFactor);
+          this.specZoomLevel = Convert.ToInt16(e.NewZoomFactor);
         string str;
         if (e.NewZoomFactor == 1 || (int) this.specZoomLevel == 1 || this.crystalViewer.ZoomLevel2 == (short) 1)
           str = Sprachtools.Translate("Seitenbreite");
@@ -1617,7 +1617,7 @@ namespace FormularModul
           str = Sprachtools.Translate("Ganze Seite");
         else if ((int) this.specZoomLevel == -1 && this.kbase.CRViewerType == CRViewerType.dotNet)
         {
-          this.zoom = Convert.ToInt16((int) e.NewZoomFactor);
+          this.zoom = Convert.ToInt16(e.NewZoomFactor);
           str = this.zoom.ToString() + "%";
         }
         else
@@ -1628,7 +1628,7 @@ namespace FormularModul
       else
       {
         this.specZoomLevel = (short) -1;
-        this.zoom = Convert.ToInt16((int) e.NewZoomFactor);
+        this.zoom = Convert.ToInt16(e.NewZoomFactor);
         this.tsZoomComboBox.Text = ((object) this.zoom).ToString() + "%";
         Trace.WriteLine("SET zoomCBX (3)");
       }
