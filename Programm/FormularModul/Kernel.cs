@@ -1686,7 +1686,7 @@ namespace FormularModul
 				// For quick print the low 10 bits of the form ID are masked out, so all forms that
 				// differ only there share one setting. Example: ID 5123 (0x1403) and ID 5120
 				// (0x1400) both search for 5120.
-				sb.Append("(FormularID & " + ((int)0x7FFFFC00).ToString() + ")=" +
+				sb.Append("(FormularID & " + 0x7FFFFC00.ToString() + ")=" +
 					(RDH.FormID & 0x7FFFFC00).ToString() + " AND bQuick=1 AND " +
 					"(UserID=" + WindowsControlLibrary.Benutzerverwaltung.User.Current.UserID.ToString() + " OR UserID IS NULL) AND " +
 					(string.IsNullOrEmpty(RDH.ParamName) ? "(aParamName IS NULL OR aParamName='')" : "aParamName='" + EscapeSqlText(RDH.ParamName) + "'") +
@@ -1727,7 +1727,7 @@ namespace FormularModul
 						// Zero or negative duplex values count as 1. This keeps the Duplex value
 						// valid even for unset columns.
 						PP.Dplx = (Duplex)(dplx > 0 ? dplx : 1);
-						PP.Kopien = (short)drx.GetInt16("Kopien");
+						PP.Kopien = drx.GetInt16("Kopien");
 						PP.Sortieren = drx.GetBoolean("bSortierung");
 						PP.Querformat = drx.GetBoolean("bQuerformat");
 						PP.Benutzerdef = drx.GetBoolean("bCustomFormat");
@@ -2553,7 +2553,7 @@ namespace FormularModul
 								break;
 							case ParameterValueKind.NumberParameter:
 							case ParameterValueKind.CurrencyParameter:
-								param_val = (double)0.0;
+								param_val = 0.0;
 								break;
 							case ParameterValueKind.DateParameter:
 							case ParameterValueKind.DateTimeParameter:
@@ -2741,7 +2741,7 @@ namespace FormularModul
 								break;
 							case ParameterValueKind.NumberParameter:
 							case ParameterValueKind.CurrencyParameter:
-								param_val = (double)0.0;
+								param_val = 0.0;
 								break;
 							case ParameterValueKind.DateParameter:
 							case ParameterValueKind.DateTimeParameter:
