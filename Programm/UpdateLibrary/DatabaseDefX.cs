@@ -395,15 +395,15 @@ public class DatabaseDef
             var ms = new MemoryStream();
             Toolz.SchreibeMagischenKopf(ref ms);
             // Schreibe Header der Datei in OutStream1
-            ms.WriteByte((byte)Database_Tag);
+            ms.WriteByte(Database_Tag);
             ms.WriteByte(DatabaseDef_Vers);
-            ms.WriteByte((byte)Table_Tag);
+            ms.WriteByte(Table_Tag);
             ms.WriteByte(TableDef_Vers);
-            ms.WriteByte((byte)Field_Tag);
+            ms.WriteByte(Field_Tag);
             ms.WriteByte(FieldDef_Vers);
-            ms.WriteByte((byte)Key_Tag);
+            ms.WriteByte(Key_Tag);
             ms.WriteByte(KeyDef_Vers);
-            ms.WriteByte((byte)Constraint_Tag);
+            ms.WriteByte(Constraint_Tag);
             ms.WriteByte(ConstraintDef_Vers);
             Toolz.SchreibeKopfGröße(ref ms);
             var headerMS = ms.ToArray();
