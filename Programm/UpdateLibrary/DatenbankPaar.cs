@@ -531,7 +531,7 @@ namespace UpdateLibrary
 
 			tp.FP = FP;
 
-			tab_pairs[TP_idx] = (Tabellen_Paar)tp;
+			tab_pairs[TP_idx] = tp;
 
 
 			SortedList<string, string> sl;
@@ -2148,11 +2148,11 @@ namespace UpdateLibrary
 
 				if (idx > -1)
 				{
-					FieldDef fda = (FieldDef)FeldA.Values[idx];
+					FieldDef fda = FeldA.Values[idx];
 					fda.Tag = StatusTag.Checked;
 					
-					Paare[i2].N = (FieldDef)fdn;
-					Paare[i2].A = (FieldDef)fda;
+					Paare[i2].N = fdn;
+					Paare[i2].A = fda;
 
 
 					// Two custom fields always count as equal, whatever their definitions, so
@@ -2426,8 +2426,8 @@ namespace UpdateLibrary
 					tda.Tag = StatusTag.Checked;
 
 					TP = Paare[i];
-					TP.N = (TableDef)tdn;
-					TP.A = (TableDef)tda;
+					TP.N = tdn;
+					TP.A = tda;
 					TP.Tag = StatusTag.None;
 
 					TP.FP = VergleicheFelder(tda, tdn.sl_fielddef, ref PS);
@@ -2452,7 +2452,7 @@ namespace UpdateLibrary
 						tdn.Tag = tdn.Tag == StatusTag.Rename ? StatusTag.Ren_Mdfy : StatusTag.Modify;
 
 					// Tabellen_Paar is a struct; the edited copy must be written back.
-					Paare[i] = (Tabellen_Paar)TP;
+					Paare[i] = TP;
 					i++;
 				}
 
@@ -2516,8 +2516,8 @@ namespace UpdateLibrary
 					vda.Tag = StatusTag.Checked;
 
 					VP = Paare[i];
-					VP.N = (ViewDef)vdn;
-					VP.A = (ViewDef)vda;
+					VP.N = vdn;
+					VP.A = vda;
 					VP.Tag = StatusTag.None;
 
 					// Views are compared only by attributes and definition text; a difference
@@ -2532,7 +2532,7 @@ namespace UpdateLibrary
 					else
 						vdn.Tag = StatusTag.Modify;
 
-					Paare[i] = (View_Paar)VP;
+					Paare[i] = VP;
 					i++;
 				}
 
