@@ -67,21 +67,21 @@ namespace Forms.Basis.Dms
             // Each document's classification values must contain the read key. A value that does
             // not parse shows an empty cell, and the "ZA-" prefix is cut from the type name.
             lvDokumente.InitSpalte(chDokumentart, ColumnType.String,
-                (EcoDmsDocument dok) => int.TryParse(((Dictionary<string, object>)dok.DokumentInfo.KlassifizierungsWerte)["docart"].ToString(), out var value) ? dokumenttypen[value].Name.Replace("ZA-", "") : "");
+                (EcoDmsDocument dok) => int.TryParse(dok.DokumentInfo.KlassifizierungsWerte["docart"].ToString(), out var value) ? dokumenttypen[value].Name.Replace("ZA-", "") : "");
             lvDokumente.InitSpalte(chDokumentstatus, ColumnType.String,
-                (EcoDmsDocument dok) => int.TryParse(((Dictionary<string, object>)dok.DokumentInfo.KlassifizierungsWerte)["status"].ToString(), out var value) ? status[value].Name : "");
+                (EcoDmsDocument dok) => int.TryParse(dok.DokumentInfo.KlassifizierungsWerte["status"].ToString(), out var value) ? status[value].Name : "");
             // Dates that do not parse give null, which leaves the cell empty instead of failing.
-            lvDokumente.InitSpalte(chArchivierungsdatum, ColumnType.Date, (EcoDmsDocument dok) => DateTime.TryParse(((Dictionary<string, object>)dok.DokumentInfo.KlassifizierungsWerte)["cdate"].ToString(), out var value) ? value : (DateTime?)null);
-            lvDokumente.InitSpalte(chWiedervorlagedatum, ColumnType.Date, (EcoDmsDocument dok) => DateTime.TryParse(((Dictionary<string, object>)dok.DokumentInfo.KlassifizierungsWerte)["defdate"].ToString(), out var value) ? value : (DateTime?)null);
-            lvDokumente.InitSpalte(chÄnderungsdatum, ColumnType.Date, (EcoDmsDocument dok) => DateTime.TryParse(((Dictionary<string, object>)dok.DokumentInfo.KlassifizierungsWerte)["ctimestamp"].ToString(), out var value) ? value : (DateTime?)null);
-            lvDokumente.InitSpalte(chBemerkung, ColumnType.String, (EcoDmsDocument dok) => ((Dictionary<string, object>)dok.DokumentInfo.KlassifizierungsWerte)["bemerkung"].ToString());
-            lvDokumente.InitSpalte(chGültigAb, ColumnType.Date, (EcoDmsDocument dok) => DateTime.TryParse(((Dictionary<string, object>)dok.DokumentInfo.KlassifizierungsWerte)[klassifizierungsDetailsGültigAb.ID].ToString(), out var value) ? value : (DateTime?)null);
-            lvDokumente.InitSpalte(chGültigBis, ColumnType.Date, (EcoDmsDocument dok) => DateTime.TryParse(((Dictionary<string, object>)dok.DokumentInfo.KlassifizierungsWerte)[klassifizierungsDetailsGültigBis.ID].ToString(), out var value) ? value : (DateTime?)null);
+            lvDokumente.InitSpalte(chArchivierungsdatum, ColumnType.Date, (EcoDmsDocument dok) => DateTime.TryParse(dok.DokumentInfo.KlassifizierungsWerte["cdate"].ToString(), out var value) ? value : (DateTime?)null);
+            lvDokumente.InitSpalte(chWiedervorlagedatum, ColumnType.Date, (EcoDmsDocument dok) => DateTime.TryParse(dok.DokumentInfo.KlassifizierungsWerte["defdate"].ToString(), out var value) ? value : (DateTime?)null);
+            lvDokumente.InitSpalte(chÄnderungsdatum, ColumnType.Date, (EcoDmsDocument dok) => DateTime.TryParse(dok.DokumentInfo.KlassifizierungsWerte["ctimestamp"].ToString(), out var value) ? value : (DateTime?)null);
+            lvDokumente.InitSpalte(chBemerkung, ColumnType.String, (EcoDmsDocument dok) => dok.DokumentInfo.KlassifizierungsWerte["bemerkung"].ToString());
+            lvDokumente.InitSpalte(chGültigAb, ColumnType.Date, (EcoDmsDocument dok) => DateTime.TryParse(dok.DokumentInfo.KlassifizierungsWerte[klassifizierungsDetailsGültigAb.ID].ToString(), out var value) ? value : (DateTime?)null);
+            lvDokumente.InitSpalte(chGültigBis, ColumnType.Date, (EcoDmsDocument dok) => DateTime.TryParse(dok.DokumentInfo.KlassifizierungsWerte[klassifizierungsDetailsGültigBis.ID].ToString(), out var value) ? value : (DateTime?)null);
 
             // Nur beim Belegaufruf macht es Sinn, die Hauptbelegnummer-Spalte anzuzeigen
             if (belegaufruf)
             {
-                lvDokumente.InitSpalte(chHauptbelegNr, ColumnType.String, (EcoDmsDocument dok) => ((Dictionary<string, object>)dok.DokumentInfo.KlassifizierungsWerte)[klassifizierungsDetailsHauptbelegnummer.ID].ToString());
+                lvDokumente.InitSpalte(chHauptbelegNr, ColumnType.String, (EcoDmsDocument dok) => dok.DokumentInfo.KlassifizierungsWerte[klassifizierungsDetailsHauptbelegnummer.ID].ToString());
             }
             else
             {
