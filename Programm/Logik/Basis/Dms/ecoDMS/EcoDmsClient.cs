@@ -920,7 +920,7 @@ namespace Logik.Basis.Dms.ecoDMS
 
                     foreach (var item in await DmsManager.Instanz.GetClient<EcoDmsClient>().GetDokumentTypenAsync())
                     {
-                        if (item.ID == Convert.ToInt32(((Dictionary<string, object>)dmsDokinfo.KlassifizierungsWerte)["docart"]))
+                        if (item.ID == Convert.ToInt32(dmsDokinfo.KlassifizierungsWerte["docart"]))
                         {
                             eDokArt = item;
                             break;
@@ -931,7 +931,7 @@ namespace Logik.Basis.Dms.ecoDMS
                     // 0 months and days expires on 2030-03-10.
                     if (eDokArt != null && eDokArt.Ablauf.Type == "P")
                     {
-                        DateTime cdate = Convert.ToDateTime(((Dictionary<string, object>)dmsDokinfo.KlassifizierungsWerte)["cdate"]);
+                        DateTime cdate = Convert.ToDateTime(dmsDokinfo.KlassifizierungsWerte["cdate"]);
                         var ablaufDatum = cdate.AddYears(eDokArt.Ablauf.Jahre).AddMonths(eDokArt.Ablauf.Monate).AddDays(eDokArt.Ablauf.Tage);
 
                         if (ablaufDatum > DateTime.Now)
@@ -1184,7 +1184,7 @@ namespace Logik.Basis.Dms.ecoDMS
                     //Neu: das neue Dokument muss vor dem Speichern erst als klassifizierungsdokument klassifiziert werden bevor es mit dem alten Dokument verlinkt werden kann
                     EcoDmsDocumentInfo neueKlassifizierung = await KlassifiziereDokumentNeuAsync(dok.DokumentInfo);
 
-                    var doc = new DokDokument(dok.DokID, dok.Dateiname, dok.DatumGeändert, dok.GültigAbDatum, dok.GültigBisDatum, dok.DateiTyp, dok.Dateigröße, dok.ComputerName, dok.DatumArchiv, ObjektID, neueKlassifizierung.ClassifyDocID, dok.WiedervorlageDatum, dok.Beschreibung, dok.DokartID, dok.BelegDatum, false, dok.DokstatusID, dok.Belegnummer, dok.Firma, dok.Kundennummer, dok.Ansprechpartnername, dok.Rechnungsnummer, ((Dictionary<string, object>)neueKlassifizierung.KlassifizierungsWerte)["revision"].ToString(), dok.Hauptbelegnummer, dok.Dokumentart, dok.Dokumentstatus, 0, null, 0, false, default);
+                    var doc = new DokDokument(dok.DokID, dok.Dateiname, dok.DatumGeändert, dok.GültigAbDatum, dok.GültigBisDatum, dok.DateiTyp, dok.Dateigröße, dok.ComputerName, dok.DatumArchiv, ObjektID, neueKlassifizierung.ClassifyDocID, dok.WiedervorlageDatum, dok.Beschreibung, dok.DokartID, dok.BelegDatum, false, dok.DokstatusID, dok.Belegnummer, dok.Firma, dok.Kundennummer, dok.Ansprechpartnername, dok.Rechnungsnummer, neueKlassifizierung.KlassifizierungsWerte["revision"].ToString(), dok.Hauptbelegnummer, dok.Dokumentart, dok.Dokumentstatus, 0, null, 0, false, default);
                     new EcoDmsDocument(dok.DokID, neueKlassifizierung.ClassifyDocID, Ordner, ObjektID, dok.Dateiname, dok.Dateigröße, dok.DateiTyp, dok.DatumGeändert, dok.DatumArchiv, dok.ComputerName, dok.GültigAbDatum, dok.GültigBisDatum, dok.WiedervorlageDatum, dok.Beschreibung, dok.DokartID, doc.BelegDatum, doc.Original, doc.DokstatusID, doc.Belegnummer, doc.Firma, doc.Kundennummer, doc.Ansprechpartnername, doc.Rechnungsnummer, doc.Revision, dok.Hauptbelegnummer, doc.Dokumentart, doc.Dokumentstatus).Speichern(true);
 
                     neuDoks.Add(doc);
