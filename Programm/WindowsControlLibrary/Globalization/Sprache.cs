@@ -749,11 +749,11 @@ namespace WindowsControlLibrary.Globalization
 			// case where SprachID was invalid and ergebnisID is still 0.
 			if (ergebnisID == 0)
 			{
-				IList singleRow = current.getSingleRow("SELECT " + current.Functions.SQL_Cache.ExpressionString + " SprachID,ISO639_2B FROM land LEFT JOIN sprache ON sprache.glSprachID=land.SprachID WHERE LandID=" + LandID);
-				if (singleRow != null && ((ICollection)singleRow).Count != 0)
+				IList landZeile = current.getSingleRow("SELECT " + current.Functions.SQL_Cache.ExpressionString + " SprachID,ISO639_2B FROM land LEFT JOIN sprache ON sprache.glSprachID=land.SprachID WHERE LandID=" + LandID);
+				if (landZeile != null && ((ICollection)landZeile).Count != 0)
 				{
-					ergebnisID = Convert.ToInt32(singleRow[0]);
-					iso = ((singleRow[1] == null) ? "" : singleRow[1].ToString());
+					ergebnisID = Convert.ToInt32(landZeile[0]);
+					iso = ((landZeile[1] == null) ? "" : landZeile[1].ToString());
 					gefundeneSprachID = ergebnisID;
 				}
 				ergebnisID = Convert.ToInt32(current.getScalar("SELECT " + current.Functions.SQL_Cache.ExpressionString + " MandantenspracheID FROM mandantensprache WHERE SprachID=" + ergebnisID + ((string.IsNullOrEmpty(iso) ? "" : (" OR ISO639_2B=" + DatabaseLibrary.DbTools.ValueToDBValue((object)iso))))));
@@ -773,11 +773,11 @@ namespace WindowsControlLibrary.Globalization
 			if (ergebnisID == 0)
 			{
 				ergebnisID = Mandant.Current.SprachID;
-				IList singleRow2 = current.getSingleRow("SELECT " + current.Functions.SQL_Cache.ExpressionString + " m.MandantenspracheID,s.glSprachID FROM mandantensprache m JOIN sprache s ON s.glSprachID=m.SprachID WHERE m.SprachID=" + ergebnisID + " Limit 1");
-				if (singleRow2 != null && ((ICollection)singleRow2).Count > 0)
+				IList mandantZeile = current.getSingleRow("SELECT " + current.Functions.SQL_Cache.ExpressionString + " m.MandantenspracheID,s.glSprachID FROM mandantensprache m JOIN sprache s ON s.glSprachID=m.SprachID WHERE m.SprachID=" + ergebnisID + " Limit 1");
+				if (mandantZeile != null && ((ICollection)mandantZeile).Count > 0)
 				{
-					ergebnisID = Convert.ToInt32(singleRow2[0]);
-					gefundeneSprachID = Convert.ToInt32(singleRow2[1]);
+					ergebnisID = Convert.ToInt32(mandantZeile[0]);
+					gefundeneSprachID = Convert.ToInt32(mandantZeile[1]);
 				}
 				if (Unterspracheausgeben && DatabaseLibrary.Base.DatensatzToolkit.IsValidID(ergebnisID))
 				{
