@@ -1137,13 +1137,13 @@ namespace WindowsControlLibrary.SpecialControls
 					}
 				}
 			}
-			foreach (ListViewItem listViewItem2 in this.Items2)
+			foreach (ListViewItem extraItem in this.Items2)
 			{
-				if (listViewItem2 != null)
+				if (extraItem != null)
 				{
-					if ((Tag == null && listViewItem2.Tag == null) || (listViewItem2.Tag != null && listViewItem2.Tag.Equals(Tag)))
+					if ((Tag == null && extraItem.Tag == null) || (extraItem.Tag != null && extraItem.Tag.Equals(Tag)))
 					{
-						return listViewItem2;
+						return extraItem;
 					}
 				}
 			}
