@@ -14,7 +14,7 @@ public class ZephirPictureBox : PictureBox
 		get
 		{
 			CreateParams createParams = base.CreateParams;
-			createParams.ClassStyle |= 131072;
+			createParams.ClassStyle |= CS_DROPSHADOW;
 			return createParams;
 		}
 	}
