@@ -1519,8 +1519,8 @@ namespace WindowsControlLibrary.BaseControls {
       var MausX = PointToClient(Cursor.Position).X;
       var MausY = PointToClient(Cursor.Position).Y;
       // Twips to pixels: 2880 twips at 96 DPI gives 2880 / 1440 × 96 = 192 px.
-      var lBildbreiteTwips = (int)Math.Round(bildbreiteTwip / (decimal)1440 * (decimal)xDpi);
-      var lBildhöheTwips = (int)Math.Round(bildhöheTwip / (decimal)1440 * (decimal)yDpi);
+      var lBildbreiteTwips = (int)Math.Round(bildbreiteTwip / (decimal)TWIPS_PER_INCH * (decimal)xDpi);
+      var lBildhöheTwips = (int)Math.Round(bildhöheTwip / (decimal)TWIPS_PER_INCH * (decimal)yDpi);
       var ldoucPosX = 0;
       var ldoucPosY = 0;
 
