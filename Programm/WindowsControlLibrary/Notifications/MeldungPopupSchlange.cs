@@ -96,7 +96,7 @@ namespace WindowsControlLibrary.Notifications {
             this.MeldungsPosition = MeldungsPosition;
             IstAktiv = true;
             // First check runs at once, then every 100 ms.
-            wartendeCheckTimer.Change(0, 100);
+            wartendeCheckTimer.Change(0, SCHLANGE_CHECK_INTERVAL_MILLISEKUNDEN);
         }
 
         public void StoppeSchlange() {
