@@ -793,8 +793,8 @@ namespace FormularModul
               VerweisManager.SendeNachricht_OBSOLETE(Sprachtools.Translate("Das Reportdokument wurde nicht gefunden."), Sprachtools.Translate("Export abgebrochen"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
               return;
             }
-            Stream excelStream = reportDocument.ExportToStream(ExportFormatType.PortableDocFormat);
-            new ZugferdExporter(path, this.XML, excelStream).Exportieren();
+            Stream pdfStream = reportDocument.ExportToStream(ExportFormatType.PortableDocFormat);
+            new ZugferdExporter(path, this.XML, pdfStream).Exportieren();
           }
         }
         catch (IOException)
@@ -835,8 +835,8 @@ namespace FormularModul
         path += ".pdf";
       try
       {
-        Stream excelStream = reportDocument.ExportToStream(ExportFormatType.PortableDocFormat);
-        new ZugferdExporter(path, this.XML, excelStream).Exportieren();
+        Stream pdfStream = reportDocument.ExportToStream(ExportFormatType.PortableDocFormat);
+        new ZugferdExporter(path, this.XML, pdfStream).Exportieren();
       }
       catch (IOException)
       {
@@ -1212,8 +1212,8 @@ namespace FormularModul
                 VerweisManager.SendeNachricht_OBSOLETE(Sprachtools.Translate("Das Reportdokument wurde nicht gefunden."), Sprachtools.Translate("Export abgebrochen"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 return false;
               }
-              Stream excelStream = reportDocument.ExportToStream(ExportFormatType.PortableDocFormat);
-              new ZugferdExporter(Enumerable.First<string>((IEnumerable<string>) this.emailPDF_Dateinamen.Keys), this.XML, excelStream).Exportieren();
+              Stream pdfStream = reportDocument.ExportToStream(ExportFormatType.PortableDocFormat);
+              new ZugferdExporter(Enumerable.First<string>((IEnumerable<string>) this.emailPDF_Dateinamen.Keys), this.XML, pdfStream).Exportieren();
             }
           }
           else if (!this.kbase.ExportToDisk(this.crystalViewer.ReportSource, ExportFormatType2.PortableDocFormat, Enumerable.First<string>((IEnumerable<string>) this.emailPDF_Dateinamen.Keys)))
