@@ -36,8 +36,8 @@ namespace WaWi.Belege.Base
             Einheit einheit = EinheitenTabelle.GetEinheitByID(Einheit?.ID ?? Beleg.Wawieinrichtung.GewichtseinheitID);
             // Only the unit is taken over from the document's total weight. The value is reset to
             // zero before the positions are summed.
-            WertEinheit wertEinheit1 = new WertEinheit(Beleg.Gesamtgewicht).Convert(einheit);
-            wertEinheit1.Wert = Decimal.Zero;
+            WertEinheit gesamtGewicht = new WertEinheit(Beleg.Gesamtgewicht).Convert(einheit);
+            gesamtGewicht.Wert = Decimal.Zero;
             foreach (IArtikelPosition artikelPosition in (IEnumerable<IArtikelPosition>)Beleg.ArtikelPositionen)
             {
                 // A stored total weight on a position takes priority. A bill of materials is
@@ -47,19 +47,19 @@ namespace WaWi.Belege.Base
                     WertEinheit gewichtGesamt = artikelPosition.GewichtGesamt;
                     // A position weight is converted only when its unit differs, so the addition
                     // is always done in a single unit.
-                    if (artikelPosition.GewichtGesamt.AktEinheit.ID != wertEinheit1.AktEinheit.ID)
-                        gewichtGesamt = artikelPosition.GewichtGesamt.Convert(wertEinheit1.AktEinheit);
-                    wertEinheit1 += gewichtGesamt;
+                    if (artikelPosition.GewichtGesamt.AktEinheit.ID != gesamtGewicht.AktEinheit.ID)
+                        gewichtGesamt = artikelPosition.GewichtGesamt.Convert(gesamtGewicht.AktEinheit);
+                    gesamtGewicht += gewichtGesamt;
                 }
                 else if (artikelPosition.PositionsTyp == PositionsTyp.Stückliste)
-                    wertEinheit1 += artikelPosition.BerechneStücklistenGewicht(artikelPosition.Stückliste, artikelPosition.Menge);
+                    gesamtGewicht += artikelPosition.BerechneStücklistenGewicht(artikelPosition.Stückliste, artikelPosition.Menge);
                 else
                 {
-                    WertEinheit wertEinheit2 = Belege.PositionsGewichtBerechnen(artikelPosition, Beleg, artikelPosition.Menge).Convert(einheit);
-                    wertEinheit1 += wertEinheit2;
+                    WertEinheit positionsGewicht = Belege.PositionsGewichtBerechnen(artikelPosition, Beleg, artikelPosition.Menge).Convert(einheit);
+                    gesamtGewicht += positionsGewicht;
                 }
             }
-            return wertEinheit1;
+            return gesamtGewicht;
         }
 
         public static EcoDmsDokument EcoDokumentErstellen(IBeleg Beleg, bool ERechnung)
@@ -73,31 +73,30 @@ namespace WaWi.Belege.Base
                 nullable = new long?(Beleg.BelegNummer);
             else if (Beleg.ArtikelPositionen != null && Beleg.ArtikelPositionen.Count > 0 && Beleg.ArtikelPositionen[0].BestellungsPosition?.Beleg != null)
                 nullable = new long?(Beleg.ArtikelPositionen[0].BestellungsPosition.Beleg.BelegNummer);
-            string s1 = Sprachtools.Translate("[{0}] Dokument <ecodms> zu {1} {2} zugeordnet.", (object)DateTime.Now.ToString(), (object)Beleg.BelegTyp.ToString(), (object)Beleg.BelegNummer);
-            string str1 = Beleg.Ansprechpartner?.VollName ?? string.Empty;
-            string str2 = Beleg.Geschäftspartner?.FirmBez1 ?? string.Empty;
+            string beschreibung = Sprachtools.Translate("[{0}] Dokument <ecodms> zu {1} {2} zugeordnet.", (object)DateTime.Now.ToString(), (object)Beleg.BelegTyp.ToString(), (object)Beleg.BelegNummer);
+            string ansprechpartnername = Beleg.Ansprechpartner?.VollName ?? string.Empty;
+            string firma = Beleg.Geschäftspartner?.FirmBez1 ?? string.Empty;
             WaWi.Geschäftspartner.Geschäftspartner geschäftspartner = Beleg.Geschäftspartner;
-            string s2;
+            string nummer;
             if (geschäftspartner == null)
             {
-                s2 = (string)null;
+                nummer = null;
             }
             else
             {
-                long num2 = geschäftspartner.Nummer;
-                s2 = num2.ToString();
+                nummer = geschäftspartner.Nummer.ToString();
             }
-            if (s2 == null)
-                s2 = string.Empty;
-            string str3 = s2;
+            if (nummer == null)
+                nummer = string.Empty;
+            string kundennummer = nummer;
             // The invoice number is filled only for invoice documents and is empty otherwise.
-            string str4 = BelegTypen.IstRechnungsbeleg(Beleg.BelegTyp) ? Beleg.BelegNummer.ToString() : string.Empty;
+            string rechnungsnummer = BelegTypen.IstRechnungsbeleg(Beleg.BelegTyp) ? Beleg.BelegNummer.ToString() : string.Empty;
             ecoDmsDokument.Hauptbelegnummer = nullable.HasValue ? nullable.ToString() : "";
-            ecoDmsDokument.Beschreibung = s1;
-            ecoDmsDokument.Ansprechpartnername = str1;
-            ecoDmsDokument.Firma = str2;
-            ecoDmsDokument.Kundennummer = str3;
-            ecoDmsDokument.Rechnungsnummer = str4;
+            ecoDmsDokument.Beschreibung = beschreibung;
+            ecoDmsDokument.Ansprechpartnername = ansprechpartnername;
+            ecoDmsDokument.Firma = firma;
+            ecoDmsDokument.Kundennummer = kundennummer;
+            ecoDmsDokument.Rechnungsnummer = rechnungsnummer;
             ecoDmsDokument.Belegnummer = Beleg.BelegNummer.ToString();
             ecoDmsDokument.BelegDatum = new DateTime?(Beleg.BelegDatum.Datum);
             ecoDmsDokument.ERechnung = ERechnung;
@@ -168,9 +167,9 @@ namespace WaWi.Belege.Base
 
         public static BelegTyp GetBelegTyp(DbConnection DBConn, int BelegID)
         {
-            object databaseRow = DBConn.getScalar("SELECT BelegTyp FROM einkaufbeleg WHERE BelegID=" + BelegID.ToString());
+            object wert = DBConn.getScalar("SELECT BelegTyp FROM einkaufbeleg WHERE BelegID=" + BelegID.ToString());
             // An unknown BelegID returns type 0.
-            return databaseRow != null ? (BelegTyp)Convert.ToInt32(databaseRow) : (BelegTyp)0;
+            return wert != null ? (BelegTyp)Convert.ToInt32(wert) : (BelegTyp)0;
         }
 
         public static List<string> GetPPSconstraints(IList<IArtikelPosition> PosList)
@@ -182,10 +181,10 @@ namespace WaWi.Belege.Base
             {
                 foreach (IArtikelPosition pos in (IEnumerable<IArtikelPosition>)PosList)
                 {
-                    int[] numArray = pos.ConstraintFeAuftragBelegZuordnungIDs();
-                    if (numArray != null)
+                    int[] zuordnungIDs = pos.ConstraintFeAuftragBelegZuordnungIDs();
+                    if (zuordnungIDs != null)
                     {
-                        foreach (int idFeAuftragBelegZuordnung in numArray)
+                        foreach (int idFeAuftragBelegZuordnung in zuordnungIDs)
                         {
                             LightweightFertigungsauftrag byFeAuftragBelegZuordnung = LightweightFertigungsauftrag.GetByFeAuftragBelegZuordnung(idFeAuftragBelegZuordnung);
                             if (byFeAuftragBelegZuordnung != null)
@@ -246,10 +245,10 @@ namespace WaWi.Belege.Base
         {
             if (Beleg == null)
                 throw new ArgumentNullException();
-            bool flag1 = true;
-            bool flag2 = true;
-            bool flag3 = true;
-            bool flag4 = true;
+            bool wareKomplett = true;
+            bool wareKomplettMitEinl = true;
+            bool vorgangAbgeschlossen = true;
+            bool rechnungKomplett = true;
             BelegTyp belegTyp = Beleg.belegTyp;
             // Cancellation, invoice and credit-note documents, Retoure and EingangAbnahmeschein
             // skip every check. All four flags stay true for them, so they are stored as received
@@ -258,14 +257,14 @@ namespace WaWi.Belege.Base
             {
                 DbConnection current = DbConnection.Current;
                 int ID = Beleg.ID;
-                int num1 = 0;
-                int num2 = 0;
+                int anzahlHauptbelegPositionen = 0;
+                int anzahlPositionen = 0;
                 // A template document is never marked as goods received or invoiced. Its Vorgang
                 // status stays false because no positions were counted.
                 if (BelegTypen.IstVorlagebeleg(Beleg.BelegTyp))
                 {
-                    flag1 = false;
-                    flag4 = false;
+                    wareKomplett = false;
+                    rechnungKomplett = false;
                 }
                 else if (BelegTypen.IstHauptbeleg(belegTyp))
                 {
@@ -273,155 +272,155 @@ namespace WaWi.Belege.Base
                     {
                         if (resultReaderEx.Read())
                         {
-                            num1 = resultReaderEx.GetNullsafeInt("Cnt", 0);
+                            anzahlHauptbelegPositionen = resultReaderEx.GetNullsafeInt("Cnt", 0);
                             // A main document with no positions counts as neither delivered nor
                             // invoiced.
-                            if (num1 > 0)
+                            if (anzahlHauptbelegPositionen > 0)
                             {
                                 if (resultReaderEx.GetInt32("NichtKomplett") > 0)
-                                    flag1 = false;
+                                    wareKomplett = false;
                                 if (resultReaderEx.GetInt32("NichtInRechnung") > 0)
-                                    flag4 = false;
+                                    rechnungKomplett = false;
                             }
                             else
                             {
-                                flag1 = false;
-                                flag4 = false;
+                                wareKomplett = false;
+                                rechnungKomplett = false;
                             }
                         }
                     }
                 }
                 else
                 {
-                    string str1 = " eap.fpAbgerufeneMenge <> eap.fpMenge";
-                    string str2 = " eap.fpAbgerufeneMenge = eap.fpMenge";
+                    string abfrageAbrufMengeUngleich = " eap.fpAbgerufeneMenge <> eap.fpMenge";
+                    string abfrageAbrufMengeGleich = " eap.fpAbgerufeneMenge = eap.fpMenge";
                     string query = "SELECT COUNT(*) FROM einkaufartikelpositionen eap JOIN bestellungartikelpositionen bap ON eap.BestellungArtikelPositionenID=bap.BestellungArtikelPositionenID AND eap.BelegID = " + ID.ToString() + " WHERE ";
                     // For inquiries there is no separate delivery check. The delivery flag simply
                     // mirrors the call-off result.
                     if (belegTyp == BelegTyp.AusgangAnfrage || belegTyp == BelegTyp.EingangAnfrage)
                     {
-                        if (Convert.ToInt32(current.getScalar(query + str1)) != 0)
-                            flag1 = false;
-                        flag2 = flag1;
+                        if (Convert.ToInt32(current.getScalar(query + abfrageAbrufMengeUngleich)) != 0)
+                            wareKomplett = false;
+                        wareKomplettMitEinl = wareKomplett;
                     }
                     else
                     {
-                        string oneOf = "=";
-                        string str4 = "<>";
+                        string gleich = "=";
+                        string ungleich = "<>";
                         // The {0} placeholder is filled with "=" for the goods check and with "<>"
                         // for the delivery check. This selects positions with or without bit 2 of
                         // LagerbelegeErzeugen set.
                         string format = " (bap.LagerbelegeErzeugen&" + 2.ToString() + " {0} 0)";
                         // For an Auftragsbestätigung, return positions are left out of the goods
                         // check only, not out of the delivery check.
-                        string str5 = belegTyp == BelegTyp.Auftrag ? " eap.bRetourePos<>1 AND " : "";
-                        string str6 = teilabfrageKomplettprüfung(belegTyp, false, format, str1, str2);
-                        string command = string.Format(query + str5 + str6, (object)oneOf);
+                        string ohneRetourePos = belegTyp == BelegTyp.Auftrag ? " eap.bRetourePos<>1 AND " : "";
+                        string teilabfrageWare = teilabfrageKomplettprüfung(belegTyp, false, format, abfrageAbrufMengeUngleich, abfrageAbrufMengeGleich);
+                        string command = string.Format(query + ohneRetourePos + teilabfrageWare, (object)gleich);
                         if (Convert.ToInt32(current.getScalar(command)) != 0)
-                            flag1 = false;
-                        string str7 = teilabfrageKomplettprüfung(belegTyp, true, format, str1, str2);
-                        string str9 = string.Format(query + str7, (object)str4);
-                        if (Convert.ToInt32(current.getScalar(str9)) != 0)
-                            flag2 = false;
+                            wareKomplett = false;
+                        string teilabfrageEinlagerung = teilabfrageKomplettprüfung(belegTyp, true, format, abfrageAbrufMengeUngleich, abfrageAbrufMengeGleich);
+                        string commandEinlagerung = string.Format(query + teilabfrageEinlagerung, (object)ungleich);
+                        if (Convert.ToInt32(current.getScalar(commandEinlagerung)) != 0)
+                            wareKomplettMitEinl = false;
                     }
-                    string str10 = "e";
-                    using (IDataReaderEx resultReaderEx = current.getResultReaderEx("SELECT COUNT(*) AS Cnt,IFNULL(SUM(IF(" + str10 + ".fpMenge<>" + str10 + ".fpInRechnung,1,0)),0) AS NichtKomplett FROM einkaufartikelpositionen e WHERE e.BelegID=" + ID.ToString()))
+                    string einkaufAlias = "e";
+                    using (IDataReaderEx resultReaderEx = current.getResultReaderEx("SELECT COUNT(*) AS Cnt,IFNULL(SUM(IF(" + einkaufAlias + ".fpMenge<>" + einkaufAlias + ".fpInRechnung,1,0)),0) AS NichtKomplett FROM einkaufartikelpositionen e WHERE e.BelegID=" + ID.ToString()))
                     {
                         if (resultReaderEx.Read())
                         {
-                            num2 = resultReaderEx.GetInt32("Cnt");
+                            anzahlPositionen = resultReaderEx.GetInt32("Cnt");
                             if (resultReaderEx.GetInt32("NichtKomplett") > 0)
-                                flag4 = false;
+                                rechnungKomplett = false;
                         }
                     }
-                    bool flag5 = Beleg.BelegTyp == BelegTyp.Auftrag | Beleg.BelegTyp == BelegTyp.Lieferschein | Beleg.BelegTyp == BelegTyp.Warenrückgabe | Beleg.BelegTyp == BelegTyp.Lieferscheinstorno | Beleg.BelegTyp == BelegTyp.GutschriftVK;
+                    bool bestellPositionenPrüfen = Beleg.BelegTyp == BelegTyp.Auftrag | Beleg.BelegTyp == BelegTyp.Lieferschein | Beleg.BelegTyp == BelegTyp.Warenrückgabe | Beleg.BelegTyp == BelegTyp.Lieferscheinstorno | Beleg.BelegTyp == BelegTyp.GutschriftVK;
                     // For these types, an open invoice quantity is checked again on the linked
                     // order positions while ignoring their return positions. The result then
-                    // replaces flag4 and the position count.
-                    if (!flag4 & flag5)
+                    // replaces rechnungKomplett and the position count.
+                    if (!rechnungKomplett & bestellPositionenPrüfen)
                     {
-                        string str11 = "b";
-                        using (IDataReaderEx resultReaderEx = current.getResultReaderEx("SELECT COUNT(*) AS Cnt,IFNULL(SUM(IF(" + str11 + ".fpMenge<>" + str11 + ".fpInRechnung AND " + str11 + ".bRetourePos = 0,1,0)),0) AS NichtKomplett FROM einkaufartikelpositionen e JOIN bestellungartikelpositionen b ON b.BestellungartikelpositionenID=e.BestellungartikelpositionenID WHERE e.BelegID=" + ID.ToString()))
+                        string bestellAlias = "b";
+                        using (IDataReaderEx resultReaderEx = current.getResultReaderEx("SELECT COUNT(*) AS Cnt,IFNULL(SUM(IF(" + bestellAlias + ".fpMenge<>" + bestellAlias + ".fpInRechnung AND " + bestellAlias + ".bRetourePos = 0,1,0)),0) AS NichtKomplett FROM einkaufartikelpositionen e JOIN bestellungartikelpositionen b ON b.BestellungartikelpositionenID=e.BestellungartikelpositionenID WHERE e.BelegID=" + ID.ToString()))
                         {
                             if (resultReaderEx.Read())
                             {
-                                num2 = resultReaderEx.GetInt32("Cnt");
-                                flag4 = resultReaderEx.GetInt32("NichtKomplett") == 0;
+                                anzahlPositionen = resultReaderEx.GetInt32("Cnt");
+                                rechnungKomplett = resultReaderEx.GetInt32("NichtKomplett") == 0;
                             }
                         }
                     }
                 }
-                int num3 = 0;
-                int num4 = 0;
-                // Counts return positions up to the first non-return position, then stops, so num4
+                int anzahlRetourePositionen = 0;
+                int anzahlAnderePositionen = 0;
+                // Counts return positions up to the first non-return position, then stops, so anzahlAnderePositionen
                 // is at most 1. It only tells whether every position is a return position.
                 foreach (IArtikelPosition artikelPosition in (IEnumerable<IArtikelPosition>)Beleg.ArtikelPositionen)
                 {
                     if (artikelPosition.IstRetourePos)
-                        ++num3;
+                        ++anzahlRetourePositionen;
                     else
                     {
-                        ++num4;
+                        ++anzahlAnderePositionen;
                         break;
                     }
                 }
-                // Status is false whenever neither query found a position (num1 and num2 both 0).
+                // Status is false whenever neither query found a position (anzahlHauptbelegPositionen and anzahlPositionen both 0).
                 // A Retoure, or an Auftragsbestätigung whose goods are complete and whose
                 // positions are only return positions, counts as closed. Everything else is
                 // decided by Belege.VorgangIsAbgeschlossen from the goods, invoice and delivery
                 // flags.
-                flag3 = num1 != 0 || num2 != 0 ? (belegTyp != BelegTyp.Retoure ? (!(flag1 && belegTyp == BelegTyp.Auftrag && (num4 == 0 && num3 > 0)) ? Belege.VorgangIsAbgeschlossen(belegTyp, flag1, flag4, flag2) : true) : true) : false;
+                vorgangAbgeschlossen = anzahlHauptbelegPositionen != 0 || anzahlPositionen != 0 ? (belegTyp != BelegTyp.Retoure ? (!(wareKomplett && belegTyp == BelegTyp.Auftrag && (anzahlAnderePositionen == 0 && anzahlRetourePositionen > 0)) ? Belege.VorgangIsAbgeschlossen(belegTyp, wareKomplett, rechnungKomplett, wareKomplettMitEinl) : true) : true) : false;
             }
             // Nothing is written when all three stored flags already match the computed values.
             // Saving takes place only on an actual change.
-            if (Beleg.RechnungErhalten == flag4 && Beleg.VorgangAbgeschlossen == flag3 && Beleg.WareErhalten == (flag1 & flag2))
+            if (Beleg.RechnungErhalten == rechnungKomplett && Beleg.VorgangAbgeschlossen == vorgangAbgeschlossen && Beleg.WareErhalten == (wareKomplett & wareKomplettMitEinl))
                 return;
-            bool flag6 = false;
+            bool tempEditiermodus = false;
             // A document that is not in edit mode is put into temporary edit mode for the quick
             // save and left again afterwards. A document the caller already has in edit mode stays
             // in edit mode.
             if (!Beleg.Editiermodus)
             {
                 Beleg.SetTempEditiermodus(Beleg, true);
-                flag6 = true;
+                tempEditiermodus = true;
             }
-            Beleg.RechnungErhalten = flag4;
-            Beleg.VorgangAbgeschlossen = flag3;
-            Beleg.WareErhalten = flag1 & flag2;
+            Beleg.RechnungErhalten = rechnungKomplett;
+            Beleg.VorgangAbgeschlossen = vorgangAbgeschlossen;
+            Beleg.WareErhalten = wareKomplett & wareKomplettMitEinl;
             Beleg.QuickSave(QuickSaveEnumBeleg.StatusFlags);
-            if (!flag6)
+            if (!tempEditiermodus)
                 return;
             Beleg.LeaveEditmode(false, (IBeleg)null);
         }
 
         public static Decimal MaxAbschlagsMenge(BelegTyp QuellBelegTyp, TypSchlüssel QbTypSchlüssel, BelegTyp ZielBelegTyp, TypSchlüssel ZbTypSchlüssel, IArtikelPosition Pos, bool WarnungenAnzeigen)
         {
-            Decimal num2 = new Decimal();
-            Decimal num3;
+            Decimal abschlagsmenge = new Decimal();
+            Decimal maxMenge;
             // Once something has been invoiced, the limit is the quantity not yet invoiced. It is
             // capped at the quantity not yet called off. Example: Menge 10, InRechnung 4,
             // AbgerufeneMenge 7 gives Clamp(6, 0, 3) = 3.
             if (Pos.InRechnung > Decimal.Zero)
             {
-                num3 = FMath.Clamp(Pos.Menge - Pos.InRechnung, Decimal.Zero, Pos.Menge - Pos.AbgerufeneMenge);
+                maxMenge = FMath.Clamp(Pos.Menge - Pos.InRechnung, Decimal.Zero, Pos.Menge - Pos.AbgerufeneMenge);
             }
             else
             {
-                Decimal abschlagsmenge1 = Pos.Abschlagsmenge;
-                Decimal abschlagsmenge2 = Pos.BestellungsPosition.Abschlagsmenge;
-                Decimal num4 = Pos.BestellungsPosition.Menge - abschlagsmenge2;
-                Decimal num5 = Pos.Menge - abschlagsmenge1;
+                Decimal abschlagsmengePos = Pos.Abschlagsmenge;
+                Decimal abschlagsmengeBestellung = Pos.BestellungsPosition.Abschlagsmenge;
+                Decimal offenBestellung = Pos.BestellungsPosition.Menge - abschlagsmengeBestellung;
+                Decimal offenPosition = Pos.Menge - abschlagsmengePos;
                 if (BelegTypen.IstHauptbeleg(QuellBelegTyp))
                 {
-                    num2 = abschlagsmenge2;
-                    num3 = FMath.Clamp(Pos.Menge - num2, Decimal.Zero, Pos.Menge - Pos.AbgerufeneMenge);
+                    abschlagsmenge = abschlagsmengeBestellung;
+                    maxMenge = FMath.Clamp(Pos.Menge - abschlagsmenge, Decimal.Zero, Pos.Menge - Pos.AbgerufeneMenge);
                 }
-                else if (Pos.BestellungsPosition.Menge - abschlagsmenge2 - num5 < Decimal.Zero)
-                    num3 = FMath.Clamp(Math.Min(num4, num5), Decimal.Zero, Pos.Menge - Pos.AbgerufeneMenge);
+                else if (Pos.BestellungsPosition.Menge - abschlagsmengeBestellung - offenPosition < Decimal.Zero)
+                    maxMenge = FMath.Clamp(Math.Min(offenBestellung, offenPosition), Decimal.Zero, Pos.Menge - Pos.AbgerufeneMenge);
                 else
                 {
-                    num2 = abschlagsmenge1;
-                    num3 = FMath.Clamp(Pos.Menge - num2, Decimal.Zero, Pos.Menge - Pos.AbgerufeneMenge);
+                    abschlagsmenge = abschlagsmengePos;
+                    maxMenge = FMath.Clamp(Pos.Menge - abschlagsmenge, Decimal.Zero, Pos.Menge - Pos.AbgerufeneMenge);
                 }
             }
             // For these cases the quantity already placed on order-acceptance documents for this
@@ -429,12 +428,12 @@ namespace WaWi.Belege.Base
             if (QuellBelegTyp == BelegTyp.Ausgangsrechnung || QuellBelegTyp == BelegTyp.GutschriftEK || BelegTypen.IstProformarechnung(ZielBelegTyp))
             {
                 BelegTyp belegTyp = !BelegTypen.IstEinkaufbeleg(ZielBelegTyp) ? BelegTyp.Bestellannahme : BelegTyp.EingangBestellannahme;
-                string str1 = "SELECT SUM(fpMenge) \r\nFROM einkaufartikelpositionen eap \r\nLEFT JOIN einkaufbeleg eb ON eb.BelegID = eap.BelegID \r\n" + string.Format("WHERE BestellungArtikelPositionenID = {0} AND eb.BelegTyp = {1}", (object)Pos.ID, (object)(int)belegTyp);
-                IList singleColumn = DbConnection.Current.getSingleColumn(str1);
-                Decimal num1 = new Decimal();
+                string query = "SELECT SUM(fpMenge) \r\nFROM einkaufartikelpositionen eap \r\nLEFT JOIN einkaufbeleg eb ON eb.BelegID = eap.BelegID \r\n" + string.Format("WHERE BestellungArtikelPositionenID = {0} AND eb.BelegTyp = {1}", (object)Pos.ID, (object)(int)belegTyp);
+                IList singleColumn = DbConnection.Current.getSingleColumn(query);
+                Decimal bestellannahmeMenge = new Decimal();
                 if (singleColumn != null && singleColumn.Count > 0 && singleColumn[0] != null)
-                    num1 = Convert.ToDecimal(singleColumn[0]);
-                return num3 - num1;
+                    bestellannahmeMenge = Convert.ToDecimal(singleColumn[0]);
+                return maxMenge - bestellannahmeMenge;
             }
             bool flag;
             if (BelegTypen.IstVerkaufbeleg(QuellBelegTyp))
@@ -449,9 +448,8 @@ namespace WaWi.Belege.Base
             {
                 // The partial quantity is also limited by the regular transfer maximum for the
                 // target type.
-                Decimal val1 = PositionsToolkit.MaxÜberführungsMenge(Pos, ZielBelegTyp, ZbTypSchlüssel, false);
-                Decimal num7 = Math.Min(num3, val1);
-                return num7;
+                Decimal maxÜberführungsMenge = PositionsToolkit.MaxÜberführungsMenge(Pos, ZielBelegTyp, ZbTypSchlüssel, false);
+                return Math.Min(maxMenge, maxÜberführungsMenge);
             }
             if (QuellBelegTyp == BelegTyp.Ausgangsrechnung || QuellBelegTyp == BelegTyp.Eingangsrechnung)
             {
@@ -481,22 +479,22 @@ namespace WaWi.Belege.Base
                         return 0M;
                 }
             }
-            Decimal num = PositionsToolkit.MaxÜberführungsMenge(Pos, QuellBeleg, ZB_TypSchlüssel, false);
+            Decimal maxMenge = PositionsToolkit.MaxÜberführungsMenge(Pos, QuellBeleg, ZB_TypSchlüssel, false);
             // Return targets are limited only by the quantity not yet returned, which replaces the
             // general maximum.
             if (BelegTypen.IstRetoureauftrag(ZielBeleg))
-                num = Pos.Menge - Pos.RetoureMenge;
+                maxMenge = Pos.Menge - Pos.RetoureMenge;
             else if (BelegTyp.Warenrückgabe == ZielBeleg)
-                num = Pos.Menge - Pos.RetoureMenge;
+                maxMenge = Pos.Menge - Pos.RetoureMenge;
             bool hautpbelegübergabe = BelegTypen.IstHauptbeleg(Pos.Beleg.BelegTyp);
             // Each step of the transfer chain may only lower the quantity, and it never goes below
             // zero.
             foreach (BelegTyp Typ in Überführungskette(Pos.Beleg, ZielBeleg))
             {
-                Decimal val2 = MaxÜberführungsmenge(Typ, Pos, WarnungenAnzeigen, hautpbelegübergabe, ZB_TypSchlüssel);
-                num = FMath.Clamp(num, Decimal.Zero, val2);
+                Decimal maxMengeTyp = MaxÜberführungsmenge(Typ, Pos, WarnungenAnzeigen, hautpbelegübergabe, ZB_TypSchlüssel);
+                maxMenge = FMath.Clamp(maxMenge, Decimal.Zero, maxMengeTyp);
             }
-            return num;
+            return maxMenge;
         }
 
         public static Decimal MaxÜberführungsmenge(BelegTyp Typ, IArtikelPosition Pos, bool WarnungenAnzeigen, bool Hautpbelegübergabe, TypSchlüssel ZB_TypSchlüssel = TypSchlüssel.Unknown)
@@ -508,13 +506,13 @@ namespace WaWi.Belege.Base
                 return PositionsToolkit.MaxÜberführungsMenge(Pos, Typ, ZB_TypSchlüssel, Hautpbelegübergabe);
             if (ZB_TypSchlüssel == TypSchlüssel.Abschlagsforderung)
                 return Pos.Menge - Pos.Abschlagsmenge;
-            Decimal val1 = Pos.Menge - Pos.AbgerufeneMenge;
+            Decimal offeneMenge = Pos.Menge - Pos.AbgerufeneMenge;
             Decimal lieferMenge = Pos.GetMaxLieferMenge(LieferbarkeitsTyp.Total, WarnungenAnzeigen, true);
             // The deliverable quantity is capped at the quantity not yet called off. The
             // comparison uses its absolute value, so a negative deliverable quantity within that
             // range is returned unchanged.
-            if (Math.Abs(lieferMenge) > val1)
-                return val1;
+            if (Math.Abs(lieferMenge) > offeneMenge)
+                return offeneMenge;
             return lieferMenge;
         }
 
