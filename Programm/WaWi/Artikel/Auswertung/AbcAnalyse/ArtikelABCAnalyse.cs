@@ -208,9 +208,9 @@ namespace WaWi.Artikel.Auswertung.AbcAnalyse
 			gesamtrohertrag = GesamtrohertragBerechnen();
 			// The limits are applied to profit or to turnover depending on AuswertungsArt. This is
 			// the same choice SortCriteria makes for the ordering column.
-			decimal num = ((AuswertungsArt == WaWi.Artikel.Auswertung.AbcAnalyse.AuswertungsArt.Rohertrag) ? gesamtrohertrag : gesamtumsatz);
-			decimal num2;
-			decimal num3;
+			decimal gesamtwert = ((AuswertungsArt == WaWi.Artikel.Auswertung.AbcAnalyse.AuswertungsArt.Rohertrag) ? gesamtrohertrag : gesamtumsatz);
+			decimal grenzeA;
+			decimal grenzeB;
 			if (BerechnungsArt == WaWi.Artikel.Auswertung.AbcAnalyse.BerechnungsArt.ProzentualGesamtumsatz)
 			{
 				// In percent mode A and B are shares of the total, so together they may not exceed
@@ -219,8 +219,8 @@ namespace WaWi.Artikel.Auswertung.AbcAnalyse
 				{
 					throw new InvalidOperationException(Sprachtools.Translate("Die Summe Grenze A und Grenze B soll auf 100% kommen."));
 				}
-				num2 = num * UntergrenzeA / 100m;
-				num3 = num * UntergrenzeB / 100m;
+				grenzeA = gesamtwert * UntergrenzeA / 100m;
+				grenzeB = gesamtwert * UntergrenzeB / 100m;
 			}
 			else
 			{
@@ -232,23 +232,23 @@ namespace WaWi.Artikel.Auswertung.AbcAnalyse
 				}
 				// In this mode A and B are absolute amounts, and their sum may not exceed the
 				// computed total.
-				if (UntergrenzeA + UntergrenzeB > num)
+				if (UntergrenzeA + UntergrenzeB > gesamtwert)
 				{
 					throw new InvalidOperationException(Sprachtools.Translate("Die Summe Grenze A und Grenze B soll auf den Gesamtumsatz kommen."));
 				}
-				num2 = UntergrenzeA;
-				num3 = UntergrenzeB;
+				grenzeA = UntergrenzeA;
+				grenzeB = UntergrenzeB;
 			}
 			// This must run on the same connection and directly before the CREATE below. Otherwise
 			// @summe keeps the total from an earlier run and every item ends up in a later group.
 			DbConnection.Current.nonquery("SET @summe=0");
 			// The running total depends on the user variable being reset first and on the inner
 			// ORDER BY ... DESC, so items are accumulated from the largest value down. An item is
-			// 'A' while the cumulative sum is still within num2, 'B' while it is within num2+num3,
+			// 'A' while the cumulative sum is still within grenzeA, 'B' while it is within grenzeA+grenzeB,
 			// and 'C' after that. For example, with a total of 1000, A=80 and B=15 in percent
-			// mode, num2=800 and num3=150. Items pushing the running sum up to 800 are A, up to
+			// mode, grenzeA=800 and grenzeB=150. Items pushing the running sum up to 800 are A, up to
 			// 950 are B, and the rest are C.
-			string text = "CREATE TEMPORARY TABLE ArtikelAbcZuordnung SELECT *, @summe:=@summe+" + SortCriteria() + " AS counter,IF (@summe<=" + DbTools.ValueToDBValue(num2) + ", 'A',IF (@summe<=" + DbTools.ValueToDBValue(num3 + num2) + ", 'B', 'C')) AS newAbc FROM(";
+			string text = "CREATE TEMPORARY TABLE ArtikelAbcZuordnung SELECT *, @summe:=@summe+" + SortCriteria() + " AS counter,IF (@summe<=" + DbTools.ValueToDBValue(grenzeA) + ", 'A',IF (@summe<=" + DbTools.ValueToDBValue(grenzeB + grenzeA) + ", 'B', 'C')) AS newAbc FROM(";
 			text += "SELECT nummer, aBez, SUM(anzahlPos)AS anzahlPos, SUM(umsatz) AS umsatz,SUM(rohgewinn) AS rohgewinn, oldAbc, ArtikelID FROM(";
 			text += GetQueryEinfach();
 			text += ")AS zusammenfassung GROUP BY artikelID ";
@@ -303,197 +303,197 @@ namespace WaWi.Artikel.Auswertung.AbcAnalyse
 
 		private string GetQueryEinfach()
 		{
-			WindowsControlLibrary.Belege.BelegTyp belegTyp;
-			WindowsControlLibrary.Belege.BelegTyp belegTyp2;
+			WindowsControlLibrary.Belege.BelegTyp rechnungTyp;
+			WindowsControlLibrary.Belege.BelegTyp gutschriftTyp;
 			if (wawiBereich == WaWiBereich.Verkauf)
 			{
-				belegTyp = WindowsControlLibrary.Belege.BelegTyp.Ausgangsrechnung;
-				belegTyp2 = WindowsControlLibrary.Belege.BelegTyp.GutschriftVK;
+				rechnungTyp = WindowsControlLibrary.Belege.BelegTyp.Ausgangsrechnung;
+				gutschriftTyp = WindowsControlLibrary.Belege.BelegTyp.GutschriftVK;
 			}
 			else
 			{
-				belegTyp = WindowsControlLibrary.Belege.BelegTyp.Eingangsrechnung;
-				belegTyp2 = WindowsControlLibrary.Belege.BelegTyp.GutschriftEK;
+				rechnungTyp = WindowsControlLibrary.Belege.BelegTyp.Eingangsrechnung;
+				gutschriftTyp = WindowsControlLibrary.Belege.BelegTyp.GutschriftEK;
 			}
 			// Both the invoice type and the credit-note type of the chosen area are included. The
 			// date range is attached as further AND conditions.
-			string text = "(eb.belegtyp=" + ((int)belegTyp).ToString() + " OR eb.belegtyp=" + ((int)belegTyp2).ToString() + ") " + ZwischenTest("eb.dateausgang", DatumVon, DatumBis, Datum: true) + " ";
+			string bedingung = "(eb.belegtyp=" + ((int)rechnungTyp).ToString() + " OR eb.belegtyp=" + ((int)gutschriftTyp).ToString() + ") " + ZwischenTest("eb.dateausgang", DatumVon, DatumBis, Datum: true) + " ";
 			// A nonzero final-invoice total replaces the normal position total. Only the
 			// BelegTyp.GutschriftVK type is sign-flipped here.
-			string text2 = " SUM(IF(eb.belegtyp=" + ((int)WindowsControlLibrary.Belege.BelegTyp.GutschriftVK).ToString() + ", -IF(eap.fpGesamtpreisSchlussrechnung <> 0, eap.fpGesamtpreisSchlussrechnung, eap.fpGesamtpreis), IF(eap.fpGesamtpreisSchlussrechnung <> 0, eap.fpGesamtpreisSchlussrechnung, eap.fpGesamtpreis))) ";
-			string text3 = " SUM(IF(eb.belegtyp=" + ((int)WindowsControlLibrary.Belege.BelegTyp.GutschriftVK).ToString() + ", -eap.fpRohertrag,eap.fpRohertrag)) ";
-			string text4 = "SELECT  v.aArtikelNummer AS nummer, v.aBez, COUNT(v.VariantenID) AS anzahlPos, " + text2 + " AS umsatz, " + text3 + " AS rohgewinn, v.aABC AS oldAbc,v.VariantenID AS ArtikelID FROM einkaufbeleg eb JOIN einkaufartikelpositionen eap ON eap.BelegID=eb.belegID JOIN bestellungartikelpositionen bap ON eap.BestellungArtikelPositionenID=bap.BestellungArtikelPositionenID";
-			text4 += " JOIN Varianten v ON v.variantenID=bap.ArtikelID ";
+			string umsatz = " SUM(IF(eb.belegtyp=" + ((int)WindowsControlLibrary.Belege.BelegTyp.GutschriftVK).ToString() + ", -IF(eap.fpGesamtpreisSchlussrechnung <> 0, eap.fpGesamtpreisSchlussrechnung, eap.fpGesamtpreis), IF(eap.fpGesamtpreisSchlussrechnung <> 0, eap.fpGesamtpreisSchlussrechnung, eap.fpGesamtpreis))) ";
+			string rohgewinn = " SUM(IF(eb.belegtyp=" + ((int)WindowsControlLibrary.Belege.BelegTyp.GutschriftVK).ToString() + ", -eap.fpRohertrag,eap.fpRohertrag)) ";
+			string query = "SELECT  v.aArtikelNummer AS nummer, v.aBez, COUNT(v.VariantenID) AS anzahlPos, " + umsatz + " AS umsatz, " + rohgewinn + " AS rohgewinn, v.aABC AS oldAbc,v.VariantenID AS ArtikelID FROM einkaufbeleg eb JOIN einkaufartikelpositionen eap ON eap.BelegID=eb.belegID JOIN bestellungartikelpositionen bap ON eap.BestellungArtikelPositionenID=bap.BestellungArtikelPositionenID";
+			query += " JOIN Varianten v ON v.variantenID=bap.ArtikelID ";
 			if (StücklistenAuflösen)
 			{
 				// LEFT JOINs keep positions that have no bill of materials. They also let the
 				// number filter below match either the item itself or a position of its bill of
 				// materials with art 10. One bill of materials with several positions yields
 				// several joined rows per item position.
-				text4 += " LEFT JOIN Stuecklisten s ON bap.StuecklisteID = s.StuecklistenID LEFT JOIN stklst_positionen spos ON s.StuecklistenID = spos.StuecklistenID";
+				query += " LEFT JOIN Stuecklisten s ON bap.StuecklisteID = s.StuecklistenID LEFT JOIN stklst_positionen spos ON s.StuecklistenID = spos.StuecklistenID";
 			}
 			if (Kategorie != null)
 			{
-				text4 = text4 + " JOIN ArtikelKategorienzuordnung akz ON v.BasisArtikelID=akz.BasisArtikelID JOIN Kategorien kat ON akz.KategorienID=kat.KategorienID AND kat.KategorienID=" + Kategorie.ID.ToString();
+				query = query + " JOIN ArtikelKategorienzuordnung akz ON v.BasisArtikelID=akz.BasisArtikelID JOIN Kategorien kat ON akz.KategorienID=kat.KategorienID AND kat.KategorienID=" + Kategorie.ID.ToString();
 			}
-			text4 = text4 + " WHERE " + text;
+			query = query + " WHERE " + bedingung;
 			if (!string.IsNullOrEmpty(NummerVon) || !string.IsNullOrEmpty(NummerBis))
 			{
 				// The bounds are optional independently of each other. Only the ones that are set
 				// are emitted, joined by AND when both are present.
-				text4 = text4 + " AND ((" + (string.IsNullOrEmpty(NummerVon) ? "" : ("v.aArtikelnummer >='" + SqlEscape(NummerVon) + "'")) + ((!string.IsNullOrEmpty(NummerBis)) ? (" " + ((!string.IsNullOrEmpty(NummerVon)) ? " AND " : "") + "v.aArtikelnummer <='" + SqlEscape(NummerBis) + "'") : "");
-				text4 += ")";
+				query = query + " AND ((" + (string.IsNullOrEmpty(NummerVon) ? "" : ("v.aArtikelnummer >='" + SqlEscape(NummerVon) + "'")) + ((!string.IsNullOrEmpty(NummerBis)) ? (" " + ((!string.IsNullOrEmpty(NummerVon)) ? " AND " : "") + "v.aArtikelnummer <='" + SqlEscape(NummerBis) + "'") : "");
+				query += ")";
 				if (StücklistenAuflösen)
 				{
-					text4 = text4 + " OR (spos.art = " + 10.ToString() + " ";
-					text4 = text4 + "AND (" + (string.IsNullOrEmpty(NummerVon) ? "" : ("spos.aArtikelnummer >='" + SqlEscape(NummerVon) + "'")) + ((!string.IsNullOrEmpty(NummerBis)) ? (" " + ((!string.IsNullOrEmpty(NummerVon)) ? " AND " : "") + "spos.aArtikelnummer <='" + SqlEscape(NummerBis) + "'") : "");
-					text4 += "))";
+					query = query + " OR (spos.art = " + 10.ToString() + " ";
+					query = query + "AND (" + (string.IsNullOrEmpty(NummerVon) ? "" : ("spos.aArtikelnummer >='" + SqlEscape(NummerVon) + "'")) + ((!string.IsNullOrEmpty(NummerBis)) ? (" " + ((!string.IsNullOrEmpty(NummerVon)) ? " AND " : "") + "spos.aArtikelnummer <='" + SqlEscape(NummerBis) + "'") : "");
+					query += "))";
 				}
-				text4 += ")";
+				query += ")";
 			}
-			text4 += " GROUP BY v.VariantenID ";
+			query += " GROUP BY v.VariantenID ";
 			// This drops items whose grouped row count is zero.
-			text4 += " HAVING anzahlPos!=0";
-			return text4;
+			query += " HAVING anzahlPos!=0";
+			return query;
 		}
 
 		private decimal GesamtrohertragBerechnen()
 		{
-			WindowsControlLibrary.Belege.BelegTyp belegTyp;
-			WindowsControlLibrary.Belege.BelegTyp belegTyp2;
+			WindowsControlLibrary.Belege.BelegTyp rechnungTyp;
+			WindowsControlLibrary.Belege.BelegTyp gutschriftTyp;
 			if (wawiBereich == WaWiBereich.Verkauf)
 			{
-				belegTyp = WindowsControlLibrary.Belege.BelegTyp.Ausgangsrechnung;
-				belegTyp2 = WindowsControlLibrary.Belege.BelegTyp.GutschriftVK;
+				rechnungTyp = WindowsControlLibrary.Belege.BelegTyp.Ausgangsrechnung;
+				gutschriftTyp = WindowsControlLibrary.Belege.BelegTyp.GutschriftVK;
 			}
 			else
 			{
-				belegTyp = WindowsControlLibrary.Belege.BelegTyp.Eingangsrechnung;
-				belegTyp2 = WindowsControlLibrary.Belege.BelegTyp.GutschriftEK;
+				rechnungTyp = WindowsControlLibrary.Belege.BelegTyp.Eingangsrechnung;
+				gutschriftTyp = WindowsControlLibrary.Belege.BelegTyp.GutschriftEK;
 			}
 			// The invoices and the credit notes are filtered by separate aliases. Their sums are
 			// subtracted in one SELECT below.
-			string text = "b1.belegtyp=" + ((int)belegTyp).ToString() + " " + ZwischenTest("b1.dateausgang", DatumVon, DatumBis, Datum: true);
-			string text2 = "b2.belegtyp=" + ((int)belegTyp2).ToString() + " " + ZwischenTest("b2.dateausgang", DatumVon, DatumBis, Datum: true);
-			string text3 = "";
+			string bedingungRechnung = "b1.belegtyp=" + ((int)rechnungTyp).ToString() + " " + ZwischenTest("b1.dateausgang", DatumVon, DatumBis, Datum: true);
+			string bedingungGutschrift = "b2.belegtyp=" + ((int)gutschriftTyp).ToString() + " " + ZwischenTest("b2.dateausgang", DatumVon, DatumBis, Datum: true);
+			string kategorieJoin = "";
 			if (Kategorie != null)
 			{
-				text3 = text3 + " JOIN ArtikelKategorienzuordnung akz ON v.BasisArtikelID=akz.BasisArtikelID JOIN Kategorien kat ON akz.KategorienID=kat.KategorienID AND kat.KategorienID=" + Kategorie.ID.ToString();
+				kategorieJoin = kategorieJoin + " JOIN ArtikelKategorienzuordnung akz ON v.BasisArtikelID=akz.BasisArtikelID JOIN Kategorien kat ON akz.KategorienID=kat.KategorienID AND kat.KategorienID=" + Kategorie.ID.ToString();
 			}
 			// Each side is summed per item and then totalled. IFNULL turns an empty side into 0,
 			// so a period without credit notes still yields the invoice sum.
-			string text4 = "SELECT IFNULL((SELECT SUM(gesamt) FROM (SELECT SUM(eap.fpRohertrag) AS gesamt  FROM einkaufbeleg b1 JOIN einkaufartikelpositionen eap ON eap.BelegID=b1.belegID JOIN bestellungartikelpositionen bap ON eap.BestellungArtikelPositionenID=bap.BestellungArtikelPositionenID JOIN Varianten v ON v.variantenID=bap.ArtikelID " + text3;
+			string query = "SELECT IFNULL((SELECT SUM(gesamt) FROM (SELECT SUM(eap.fpRohertrag) AS gesamt  FROM einkaufbeleg b1 JOIN einkaufartikelpositionen eap ON eap.BelegID=b1.belegID JOIN bestellungartikelpositionen bap ON eap.BestellungArtikelPositionenID=bap.BestellungArtikelPositionenID JOIN Varianten v ON v.variantenID=bap.ArtikelID " + kategorieJoin;
 			if (StücklistenAuflösen)
 			{
-				text4 += " LEFT JOIN Stuecklisten s ON bap.StuecklisteID = s.StuecklistenID LEFT JOIN stklst_positionen spos ON s.StuecklistenID = spos.StuecklistenID";
+				query += " LEFT JOIN Stuecklisten s ON bap.StuecklisteID = s.StuecklistenID LEFT JOIN stklst_positionen spos ON s.StuecklistenID = spos.StuecklistenID";
 			}
-			text4 = text4 + " WHERE " + text;
+			query = query + " WHERE " + bedingungRechnung;
 			if (!string.IsNullOrEmpty(NummerVon) || !string.IsNullOrEmpty(NummerBis))
 			{
-				text4 = text4 + " AND ((" + (string.IsNullOrEmpty(NummerVon) ? "" : ("v.aArtikelnummer >='" + SqlEscape(NummerVon) + "'")) + ((!string.IsNullOrEmpty(NummerBis)) ? (" " + ((!string.IsNullOrEmpty(NummerVon)) ? " AND " : "") + "v.aArtikelnummer <='" + SqlEscape(NummerBis) + "'") : "");
-				text4 += ")";
+				query = query + " AND ((" + (string.IsNullOrEmpty(NummerVon) ? "" : ("v.aArtikelnummer >='" + SqlEscape(NummerVon) + "'")) + ((!string.IsNullOrEmpty(NummerBis)) ? (" " + ((!string.IsNullOrEmpty(NummerVon)) ? " AND " : "") + "v.aArtikelnummer <='" + SqlEscape(NummerBis) + "'") : "");
+				query += ")";
 				if (StücklistenAuflösen)
 				{
-					text4 = text4 + " OR (spos.art = " + 10.ToString() + " ";
-					text4 = text4 + "AND (" + (string.IsNullOrEmpty(NummerVon) ? "" : ("spos.aArtikelnummer >='" + SqlEscape(NummerVon) + "'")) + ((!string.IsNullOrEmpty(NummerBis)) ? (" " + ((!string.IsNullOrEmpty(NummerVon)) ? " AND " : "") + "spos.aArtikelnummer <='" + SqlEscape(NummerBis) + "'") : "");
-					text4 += "))";
+					query = query + " OR (spos.art = " + 10.ToString() + " ";
+					query = query + "AND (" + (string.IsNullOrEmpty(NummerVon) ? "" : ("spos.aArtikelnummer >='" + SqlEscape(NummerVon) + "'")) + ((!string.IsNullOrEmpty(NummerBis)) ? (" " + ((!string.IsNullOrEmpty(NummerVon)) ? " AND " : "") + "spos.aArtikelnummer <='" + SqlEscape(NummerBis) + "'") : "");
+					query += "))";
 				}
-				text4 += ")";
+				query += ")";
 			}
-			text4 = text4 + " GROUP BY v.VariantenID) AS liste),0) -\tIFNULL((SELECT SUM(gesamt) FROM ( SELECT SUM(eap.fpRohertrag) AS gesamt FROM einkaufbeleg b2 JOIN einkaufartikelpositionen eap ON eap.BelegID=b2.belegID JOIN bestellungartikelpositionen bap ON eap.BestellungArtikelPositionenID=bap.BestellungArtikelPositionenID JOIN Varianten v ON v.variantenID=bap.ArtikelID " + text3;
+			query = query + " GROUP BY v.VariantenID) AS liste),0) -\tIFNULL((SELECT SUM(gesamt) FROM ( SELECT SUM(eap.fpRohertrag) AS gesamt FROM einkaufbeleg b2 JOIN einkaufartikelpositionen eap ON eap.BelegID=b2.belegID JOIN bestellungartikelpositionen bap ON eap.BestellungArtikelPositionenID=bap.BestellungArtikelPositionenID JOIN Varianten v ON v.variantenID=bap.ArtikelID " + kategorieJoin;
 			if (StücklistenAuflösen)
 			{
-				text4 += " LEFT JOIN Stuecklisten s ON bap.StuecklisteID = s.StuecklistenID LEFT JOIN stklst_positionen spos ON s.StuecklistenID = spos.StuecklistenID";
+				query += " LEFT JOIN Stuecklisten s ON bap.StuecklisteID = s.StuecklistenID LEFT JOIN stklst_positionen spos ON s.StuecklistenID = spos.StuecklistenID";
 			}
-			text4 = text4 + " WHERE " + text2;
+			query = query + " WHERE " + bedingungGutschrift;
 			if (!string.IsNullOrEmpty(NummerVon) || !string.IsNullOrEmpty(NummerBis))
 			{
-				text4 = text4 + " AND ((" + (string.IsNullOrEmpty(NummerVon) ? "" : ("v.aArtikelnummer >='" + SqlEscape(NummerVon) + "'")) + ((!string.IsNullOrEmpty(NummerBis)) ? (" " + ((!string.IsNullOrEmpty(NummerVon)) ? " AND " : "") + "v.aArtikelnummer <='" + SqlEscape(NummerBis) + "'") : "");
-				text4 += ")";
+				query = query + " AND ((" + (string.IsNullOrEmpty(NummerVon) ? "" : ("v.aArtikelnummer >='" + SqlEscape(NummerVon) + "'")) + ((!string.IsNullOrEmpty(NummerBis)) ? (" " + ((!string.IsNullOrEmpty(NummerVon)) ? " AND " : "") + "v.aArtikelnummer <='" + SqlEscape(NummerBis) + "'") : "");
+				query += ")";
 				if (StücklistenAuflösen)
 				{
-					text4 = text4 + " OR (spos.art = " + 10.ToString() + " ";
-					text4 = text4 + "AND (" + (string.IsNullOrEmpty(NummerVon) ? "" : ("spos.aArtikelnummer >='" + SqlEscape(NummerVon) + "'")) + ((!string.IsNullOrEmpty(NummerBis)) ? (" " + ((!string.IsNullOrEmpty(NummerVon)) ? " AND " : "") + "spos.aArtikelnummer <='" + SqlEscape(NummerBis) + "'") : "");
-					text4 += "))";
+					query = query + " OR (spos.art = " + 10.ToString() + " ";
+					query = query + "AND (" + (string.IsNullOrEmpty(NummerVon) ? "" : ("spos.aArtikelnummer >='" + SqlEscape(NummerVon) + "'")) + ((!string.IsNullOrEmpty(NummerBis)) ? (" " + ((!string.IsNullOrEmpty(NummerVon)) ? " AND " : "") + "spos.aArtikelnummer <='" + SqlEscape(NummerBis) + "'") : "");
+					query += "))";
 				}
-				text4 += ")";
+				query += ")";
 			}
-			text4 += " GROUP BY v.VariantenID) AS liste),0)";
-			string text5 = DbConnection.Current.gettext(text4);
+			query += " GROUP BY v.VariantenID) AS liste),0)";
+			string ergebnis = DbConnection.Current.gettext(query);
 			// A null result from gettext is read as a total of 0.
-			if (text5 == null)
+			if (ergebnis == null)
 			{
 				return 0m;
 			}
-			return decimal.Parse(text5);
+			return decimal.Parse(ergebnis);
 		}
 
 		private decimal GesamtwertErrechnen()
 		{
-			WindowsControlLibrary.Belege.BelegTyp belegTyp;
-			WindowsControlLibrary.Belege.BelegTyp belegTyp2;
+			WindowsControlLibrary.Belege.BelegTyp rechnungTyp;
+			WindowsControlLibrary.Belege.BelegTyp gutschriftTyp;
 			if (wawiBereich == WaWiBereich.Verkauf)
 			{
-				belegTyp = WindowsControlLibrary.Belege.BelegTyp.Ausgangsrechnung;
-				belegTyp2 = WindowsControlLibrary.Belege.BelegTyp.GutschriftVK;
+				rechnungTyp = WindowsControlLibrary.Belege.BelegTyp.Ausgangsrechnung;
+				gutschriftTyp = WindowsControlLibrary.Belege.BelegTyp.GutschriftVK;
 			}
 			else
 			{
-				belegTyp = WindowsControlLibrary.Belege.BelegTyp.Eingangsrechnung;
-				belegTyp2 = WindowsControlLibrary.Belege.BelegTyp.GutschriftEK;
+				rechnungTyp = WindowsControlLibrary.Belege.BelegTyp.Eingangsrechnung;
+				gutschriftTyp = WindowsControlLibrary.Belege.BelegTyp.GutschriftEK;
 			}
-			string text = "b1.belegtyp=" + ((int)belegTyp).ToString() + " " + ZwischenTest("b1.dateausgang", DatumVon, DatumBis, Datum: true);
-			string text2 = "b2.belegtyp=" + ((int)belegTyp2).ToString() + " " + ZwischenTest("b2.dateausgang", DatumVon, DatumBis, Datum: true);
-			string text3 = "";
+			string bedingungRechnung = "b1.belegtyp=" + ((int)rechnungTyp).ToString() + " " + ZwischenTest("b1.dateausgang", DatumVon, DatumBis, Datum: true);
+			string bedingungGutschrift = "b2.belegtyp=" + ((int)gutschriftTyp).ToString() + " " + ZwischenTest("b2.dateausgang", DatumVon, DatumBis, Datum: true);
+			string kategorieJoin = "";
 			if (Kategorie != null)
 			{
-				text3 = text3 + " JOIN ArtikelKategorienzuordnung akz ON v.BasisArtikelID=akz.BasisArtikelID JOIN Kategorien kat ON akz.KategorienID=kat.KategorienID AND kat.KategorienID=" + Kategorie.ID.ToString();
+				kategorieJoin = kategorieJoin + " JOIN ArtikelKategorienzuordnung akz ON v.BasisArtikelID=akz.BasisArtikelID JOIN Kategorien kat ON akz.KategorienID=kat.KategorienID AND kat.KategorienID=" + Kategorie.ID.ToString();
 			}
 			// The total uses the same final-invoice rule as the per-item turnover. This keeps the
 			// A/B limits on the same scale as the running sum.
-			string text4 = "SELECT IFNULL((SELECT SUM(gesamt) FROM (SELECT SUM(IF(eap.fpGesamtpreisSchlussrechnung <> 0, eap.fpGesamtpreisSchlussrechnung, eap.fpGesamtpreis)) AS gesamt  FROM einkaufbeleg b1 JOIN einkaufartikelpositionen eap ON eap.BelegID=b1.belegID JOIN bestellungartikelpositionen bap ON eap.BestellungArtikelPositionenID=bap.BestellungArtikelPositionenID JOIN Varianten v ON v.variantenID=bap.ArtikelID " + text3;
+			string query = "SELECT IFNULL((SELECT SUM(gesamt) FROM (SELECT SUM(IF(eap.fpGesamtpreisSchlussrechnung <> 0, eap.fpGesamtpreisSchlussrechnung, eap.fpGesamtpreis)) AS gesamt  FROM einkaufbeleg b1 JOIN einkaufartikelpositionen eap ON eap.BelegID=b1.belegID JOIN bestellungartikelpositionen bap ON eap.BestellungArtikelPositionenID=bap.BestellungArtikelPositionenID JOIN Varianten v ON v.variantenID=bap.ArtikelID " + kategorieJoin;
 			if (StücklistenAuflösen)
 			{
-				text4 += " LEFT JOIN Stuecklisten s ON bap.StuecklisteID = s.StuecklistenID LEFT JOIN stklst_positionen spos ON s.StuecklistenID = spos.StuecklistenID";
+				query += " LEFT JOIN Stuecklisten s ON bap.StuecklisteID = s.StuecklistenID LEFT JOIN stklst_positionen spos ON s.StuecklistenID = spos.StuecklistenID";
 			}
-			text4 = text4 + " WHERE " + text;
+			query = query + " WHERE " + bedingungRechnung;
 			if (!string.IsNullOrEmpty(NummerVon) || !string.IsNullOrEmpty(NummerBis))
 			{
-				text4 = text4 + " AND ((" + (string.IsNullOrEmpty(NummerVon) ? "" : ("v.aArtikelnummer >='" + SqlEscape(NummerVon) + "'")) + ((!string.IsNullOrEmpty(NummerBis)) ? (" " + ((!string.IsNullOrEmpty(NummerVon)) ? " AND " : "") + "v.aArtikelnummer <='" + SqlEscape(NummerBis) + "'") : "");
-				text4 += ")";
+				query = query + " AND ((" + (string.IsNullOrEmpty(NummerVon) ? "" : ("v.aArtikelnummer >='" + SqlEscape(NummerVon) + "'")) + ((!string.IsNullOrEmpty(NummerBis)) ? (" " + ((!string.IsNullOrEmpty(NummerVon)) ? " AND " : "") + "v.aArtikelnummer <='" + SqlEscape(NummerBis) + "'") : "");
+				query += ")";
 				if (StücklistenAuflösen)
 				{
-					text4 = text4 + " OR (spos.art = " + 10.ToString() + " ";
-					text4 = text4 + "AND (" + (string.IsNullOrEmpty(NummerVon) ? "" : ("spos.aArtikelnummer >='" + SqlEscape(NummerVon) + "'")) + ((!string.IsNullOrEmpty(NummerBis)) ? (" " + ((!string.IsNullOrEmpty(NummerVon)) ? " AND " : "") + "spos.aArtikelnummer <='" + SqlEscape(NummerBis) + "'") : "");
-					text4 += "))";
+					query = query + " OR (spos.art = " + 10.ToString() + " ";
+					query = query + "AND (" + (string.IsNullOrEmpty(NummerVon) ? "" : ("spos.aArtikelnummer >='" + SqlEscape(NummerVon) + "'")) + ((!string.IsNullOrEmpty(NummerBis)) ? (" " + ((!string.IsNullOrEmpty(NummerVon)) ? " AND " : "") + "spos.aArtikelnummer <='" + SqlEscape(NummerBis) + "'") : "");
+					query += "))";
 				}
-				text4 += ")";
+				query += ")";
 			}
-			text4 = text4 + " GROUP BY v.VariantenID) AS liste),0) -\tIFNULL((SELECT SUM(gesamt) FROM ( SELECT SUM(IF(eap.fpGesamtpreisSchlussrechnung <> 0, eap.fpGesamtpreisSchlussrechnung, eap.fpGesamtpreis)) AS gesamt FROM einkaufbeleg b2 JOIN einkaufartikelpositionen eap ON eap.BelegID=b2.belegID JOIN bestellungartikelpositionen bap ON eap.BestellungArtikelPositionenID=bap.BestellungArtikelPositionenID JOIN Varianten v ON v.variantenID=bap.ArtikelID " + text3;
+			query = query + " GROUP BY v.VariantenID) AS liste),0) -\tIFNULL((SELECT SUM(gesamt) FROM ( SELECT SUM(IF(eap.fpGesamtpreisSchlussrechnung <> 0, eap.fpGesamtpreisSchlussrechnung, eap.fpGesamtpreis)) AS gesamt FROM einkaufbeleg b2 JOIN einkaufartikelpositionen eap ON eap.BelegID=b2.belegID JOIN bestellungartikelpositionen bap ON eap.BestellungArtikelPositionenID=bap.BestellungArtikelPositionenID JOIN Varianten v ON v.variantenID=bap.ArtikelID " + kategorieJoin;
 			if (StücklistenAuflösen)
 			{
-				text4 += " LEFT JOIN Stuecklisten s ON bap.StuecklisteID = s.StuecklistenID LEFT JOIN stklst_positionen spos ON s.StuecklistenID = spos.StuecklistenID";
+				query += " LEFT JOIN Stuecklisten s ON bap.StuecklisteID = s.StuecklistenID LEFT JOIN stklst_positionen spos ON s.StuecklistenID = spos.StuecklistenID";
 			}
-			text4 = text4 + " WHERE " + text2;
+			query = query + " WHERE " + bedingungGutschrift;
 			if (!string.IsNullOrEmpty(NummerVon) || !string.IsNullOrEmpty(NummerBis))
 			{
-				text4 = text4 + " AND ((" + (string.IsNullOrEmpty(NummerVon) ? "" : ("v.aArtikelnummer >='" + SqlEscape(NummerVon) + "'")) + ((!string.IsNullOrEmpty(NummerBis)) ? (" " + ((!string.IsNullOrEmpty(NummerVon)) ? " AND " : "") + "v.aArtikelnummer <='" + SqlEscape(NummerBis) + "'") : "");
-				text4 += ")";
+				query = query + " AND ((" + (string.IsNullOrEmpty(NummerVon) ? "" : ("v.aArtikelnummer >='" + SqlEscape(NummerVon) + "'")) + ((!string.IsNullOrEmpty(NummerBis)) ? (" " + ((!string.IsNullOrEmpty(NummerVon)) ? " AND " : "") + "v.aArtikelnummer <='" + SqlEscape(NummerBis) + "'") : "");
+				query += ")";
 				if (StücklistenAuflösen)
 				{
-					text4 = text4 + " OR (spos.art = " + 10.ToString() + " ";
-					text4 = text4 + "AND (" + (string.IsNullOrEmpty(NummerVon) ? "" : ("spos.aArtikelnummer >='" + SqlEscape(NummerVon) + "'")) + ((!string.IsNullOrEmpty(NummerBis)) ? (" " + ((!string.IsNullOrEmpty(NummerVon)) ? " AND " : "") + "spos.aArtikelnummer <='" + SqlEscape(NummerBis) + "'") : "");
-					text4 += "))";
+					query = query + " OR (spos.art = " + 10.ToString() + " ";
+					query = query + "AND (" + (string.IsNullOrEmpty(NummerVon) ? "" : ("spos.aArtikelnummer >='" + SqlEscape(NummerVon) + "'")) + ((!string.IsNullOrEmpty(NummerBis)) ? (" " + ((!string.IsNullOrEmpty(NummerVon)) ? " AND " : "") + "spos.aArtikelnummer <='" + SqlEscape(NummerBis) + "'") : "");
+					query += "))";
 				}
-				text4 += ")";
+				query += ")";
 			}
-			text4 += " GROUP BY v.VariantenID) AS liste),0)";
-			string text5 = DbConnection.Current.gettext(text4);
-			if (text5 == null)
+			query += " GROUP BY v.VariantenID) AS liste),0)";
+			string ergebnis = DbConnection.Current.gettext(query);
+			if (ergebnis == null)
 			{
 				return 0m;
 			}
-			return decimal.Parse(text5);
+			return decimal.Parse(ergebnis);
 		}
 
 		public string GetQuery(char ABC)
