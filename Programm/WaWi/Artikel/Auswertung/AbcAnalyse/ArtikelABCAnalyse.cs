@@ -345,7 +345,7 @@ namespace WaWi.Artikel.Auswertung.AbcAnalyse
 				query += ")";
 				if (StücklistenAuflösen)
 				{
-					query = query + " OR (spos.art = " + 10.ToString() + " ";
+					query = query + " OR (spos.art = " + ((int)WindowsControlLibrary.Belege.PositionsTyp.Artikel).ToString() + " ";
 					query = query + "AND (" + (string.IsNullOrEmpty(NummerVon) ? "" : ("spos.aArtikelnummer >='" + SqlEscape(NummerVon) + "'")) + ((!string.IsNullOrEmpty(NummerBis)) ? (" " + ((!string.IsNullOrEmpty(NummerVon)) ? " AND " : "") + "spos.aArtikelnummer <='" + SqlEscape(NummerBis) + "'") : "");
 					query += "))";
 				}
@@ -394,7 +394,7 @@ namespace WaWi.Artikel.Auswertung.AbcAnalyse
 				query += ")";
 				if (StücklistenAuflösen)
 				{
-					query = query + " OR (spos.art = " + 10.ToString() + " ";
+					query = query + " OR (spos.art = " + ((int)WindowsControlLibrary.Belege.PositionsTyp.Artikel).ToString() + " ";
 					query = query + "AND (" + (string.IsNullOrEmpty(NummerVon) ? "" : ("spos.aArtikelnummer >='" + SqlEscape(NummerVon) + "'")) + ((!string.IsNullOrEmpty(NummerBis)) ? (" " + ((!string.IsNullOrEmpty(NummerVon)) ? " AND " : "") + "spos.aArtikelnummer <='" + SqlEscape(NummerBis) + "'") : "");
 					query += "))";
 				}
@@ -412,7 +412,7 @@ namespace WaWi.Artikel.Auswertung.AbcAnalyse
 				query += ")";
 				if (StücklistenAuflösen)
 				{
-					query = query + " OR (spos.art = " + 10.ToString() + " ";
+					query = query + " OR (spos.art = " + ((int)WindowsControlLibrary.Belege.PositionsTyp.Artikel).ToString() + " ";
 					query = query + "AND (" + (string.IsNullOrEmpty(NummerVon) ? "" : ("spos.aArtikelnummer >='" + SqlEscape(NummerVon) + "'")) + ((!string.IsNullOrEmpty(NummerBis)) ? (" " + ((!string.IsNullOrEmpty(NummerVon)) ? " AND " : "") + "spos.aArtikelnummer <='" + SqlEscape(NummerBis) + "'") : "");
 					query += "))";
 				}
@@ -463,7 +463,7 @@ namespace WaWi.Artikel.Auswertung.AbcAnalyse
 				query += ")";
 				if (StücklistenAuflösen)
 				{
-					query = query + " OR (spos.art = " + 10.ToString() + " ";
+					query = query + " OR (spos.art = " + ((int)WindowsControlLibrary.Belege.PositionsTyp.Artikel).ToString() + " ";
 					query = query + "AND (" + (string.IsNullOrEmpty(NummerVon) ? "" : ("spos.aArtikelnummer >='" + SqlEscape(NummerVon) + "'")) + ((!string.IsNullOrEmpty(NummerBis)) ? (" " + ((!string.IsNullOrEmpty(NummerVon)) ? " AND " : "") + "spos.aArtikelnummer <='" + SqlEscape(NummerBis) + "'") : "");
 					query += "))";
 				}
@@ -481,7 +481,7 @@ namespace WaWi.Artikel.Auswertung.AbcAnalyse
 				query += ")";
 				if (StücklistenAuflösen)
 				{
-					query = query + " OR (spos.art = " + 10.ToString() + " ";
+					query = query + " OR (spos.art = " + ((int)WindowsControlLibrary.Belege.PositionsTyp.Artikel).ToString() + " ";
 					query = query + "AND (" + (string.IsNullOrEmpty(NummerVon) ? "" : ("spos.aArtikelnummer >='" + SqlEscape(NummerVon) + "'")) + ((!string.IsNullOrEmpty(NummerBis)) ? (" " + ((!string.IsNullOrEmpty(NummerVon)) ? " AND " : "") + "spos.aArtikelnummer <='" + SqlEscape(NummerBis) + "'") : "");
 					query += "))";
 				}
