@@ -146,16 +146,16 @@ namespace WaWi.Artikel.Auswertung.Historie
       // invoice-only sum.
       this.von = new DatabaseLibrary.ZephirDate(new DateTime(dateTime.Year - 1, 1, 1));
       this.bis = new DatabaseLibrary.ZephirDate(new DateTime(dateTime.Year - 1, 12, 31, 23, 59, 59));
-      string query1 = !this.isartikel ? this.GesamtAbfrageStücklisten(true, true) : this.GesamtAbfrageArtikel(true, true);
+      string abfrageVorjahr = !this.isartikel ? this.GesamtAbfrageStücklisten(true, true) : this.GesamtAbfrageArtikel(true, true);
 
-      using (IDataReaderEx dataReaderEx1 = this.dbConn.getResultReaderEx(query1))
+      using (IDataReaderEx reader = this.dbConn.getResultReaderEx(abfrageVorjahr))
       {
         // The sum query returns one row. If several rows came back, the last one would win.
-        while (((IDataReader)dataReaderEx1).Read())
+        while (((IDataReader)reader).Read())
         {
-          this.MengeVorjahr = ((IDataRecordEx)dataReaderEx1).GetNullsafeDecimal("Menge");
-          this.WertVorjahr = ((IDataRecordEx)dataReaderEx1).GetNullsafeDecimal("Wert");
-          this.RohErtragVJ = ((IDataRecordEx)dataReaderEx1).GetNullsafeDecimal("Rohertrag");
+          this.MengeVorjahr = ((IDataRecordEx)reader).GetNullsafeDecimal("Menge");
+          this.WertVorjahr = ((IDataRecordEx)reader).GetNullsafeDecimal("Wert");
+          this.RohErtragVJ = ((IDataRecordEx)reader).GetNullsafeDecimal("Rohertrag");
         }
       }
 
@@ -163,15 +163,15 @@ namespace WaWi.Artikel.Auswertung.Historie
       this.von = new DatabaseLibrary.ZephirDate(new DateTime(dateTime.Year, 1, 1));
       this.bis = new DatabaseLibrary.ZephirDate(new DateTime(dateTime.Year, 12, 31, 23, 59, 59));
 
-      string query2 = !this.isartikel ? this.GesamtAbfrageStücklisten(true, true) : this.GesamtAbfrageArtikel(true, true);
+      string abfrageLfdJahr = !this.isartikel ? this.GesamtAbfrageStücklisten(true, true) : this.GesamtAbfrageArtikel(true, true);
 
-      using (IDataReaderEx dataReaderEx1 = this.dbConn.getResultReaderEx(query2))
+      using (IDataReaderEx reader = this.dbConn.getResultReaderEx(abfrageLfdJahr))
       {
-        while (((IDataReader)dataReaderEx1).Read())
+        while (((IDataReader)reader).Read())
         {
-          this.MengeLfdJahr = ((IDataRecordEx)dataReaderEx1).GetNullsafeDecimal("Menge");
-          this.WertLfdJahr = ((IDataRecordEx)dataReaderEx1).GetNullsafeDecimal("Wert");
-          this.RohErtragAktJahr = ((IDataRecordEx)dataReaderEx1).GetNullsafeDecimal("Rohertrag");
+          this.MengeLfdJahr = ((IDataRecordEx)reader).GetNullsafeDecimal("Menge");
+          this.WertLfdJahr = ((IDataRecordEx)reader).GetNullsafeDecimal("Wert");
+          this.RohErtragAktJahr = ((IDataRecordEx)reader).GetNullsafeDecimal("Rohertrag");
         }
       }
 
@@ -181,15 +181,15 @@ namespace WaWi.Artikel.Auswertung.Historie
       this.von = new DatabaseLibrary.ZephirDate(new DateTime(dateTime.Month == 1 ? dateTime.Year - 1 : dateTime.Year, dateTime.Month != 1 ? dateTime.Month - 1 : 12, 1));
       this.bis = new DatabaseLibrary.ZephirDate(this.von.Datum.AddMonths(1).AddSeconds(-1.0));
 
-      string query3 = !this.isartikel ? this.GesamtAbfrageStücklisten(true, true) : this.GesamtAbfrageArtikel(true, true);
+      string abfrageVormonat = !this.isartikel ? this.GesamtAbfrageStücklisten(true, true) : this.GesamtAbfrageArtikel(true, true);
 
-      using (IDataReaderEx dataReaderEx1 = this.dbConn.getResultReaderEx(query3))
+      using (IDataReaderEx reader = this.dbConn.getResultReaderEx(abfrageVormonat))
       {
-        while (((IDataReader)dataReaderEx1).Read())
+        while (((IDataReader)reader).Read())
         {
-          this.MengeVormonat = ((IDataRecordEx)dataReaderEx1).GetNullsafeDecimal("Menge");
-          this.WertVormonat = ((IDataRecordEx)dataReaderEx1).GetNullsafeDecimal("Wert");
-          this.RohErtragVM = ((IDataRecordEx)dataReaderEx1).GetNullsafeDecimal("Rohertrag");
+          this.MengeVormonat = ((IDataRecordEx)reader).GetNullsafeDecimal("Menge");
+          this.WertVormonat = ((IDataRecordEx)reader).GetNullsafeDecimal("Wert");
+          this.RohErtragVM = ((IDataRecordEx)reader).GetNullsafeDecimal("Rohertrag");
         }
       }
 
@@ -198,68 +198,68 @@ namespace WaWi.Artikel.Auswertung.Historie
       this.von = new DatabaseLibrary.ZephirDate(new DateTime(dateTime.Year, dateTime.Month, 1));
       this.bis = new DatabaseLibrary.ZephirDate(this.von.Datum.AddMonths(1).AddSeconds(-1.0));
 
-      string query4 = !this.isartikel ? this.GesamtAbfrageStücklisten(true, true) : this.GesamtAbfrageArtikel(true, true);
+      string abfrageLfdMonat = !this.isartikel ? this.GesamtAbfrageStücklisten(true, true) : this.GesamtAbfrageArtikel(true, true);
 
-      using (IDataReaderEx dataReaderEx1 = this.dbConn.getResultReaderEx(query4))
+      using (IDataReaderEx reader = this.dbConn.getResultReaderEx(abfrageLfdMonat))
       {
-        while (((IDataReader)dataReaderEx1).Read())
+        while (((IDataReader)reader).Read())
         {
-          this.MengeLfdMonat = ((IDataRecordEx)dataReaderEx1).GetNullsafeDecimal("Menge");
-          this.WertLfdMonat = ((IDataRecordEx)dataReaderEx1).GetNullsafeDecimal("Wert");
-          this.RohErtragAktMonat = ((IDataRecordEx)dataReaderEx1).GetNullsafeDecimal("Rohertrag");
+          this.MengeLfdMonat = ((IDataRecordEx)reader).GetNullsafeDecimal("Menge");
+          this.WertLfdMonat = ((IDataRecordEx)reader).GetNullsafeDecimal("Wert");
+          this.RohErtragAktMonat = ((IDataRecordEx)reader).GetNullsafeDecimal("Rohertrag");
         }
       }
 
       // Null dates drop the date conditions entirely, so this sum covers all time.
-      this.von = (DatabaseLibrary.ZephirDate)null;
-      this.bis = (DatabaseLibrary.ZephirDate)null;
+      this.von = null;
+      this.bis = null;
 
-      string query5 = !this.isartikel ? this.GesamtAbfrageStücklisten(true, true) : this.GesamtAbfrageArtikel(true, true);
+      string abfrageGesamt = !this.isartikel ? this.GesamtAbfrageStücklisten(true, true) : this.GesamtAbfrageArtikel(true, true);
 
-      using (IDataReaderEx dataReaderEx1 = this.dbConn.getResultReaderEx(query5))
+      using (IDataReaderEx reader = this.dbConn.getResultReaderEx(abfrageGesamt))
       {
-        while (((IDataReader)dataReaderEx1).Read())
+        while (((IDataReader)reader).Read())
         {
-          this.MengeGesamt = ((IDataRecordEx)dataReaderEx1).GetNullsafeDecimal("Menge");
-          this.WertGesamt = ((IDataRecordEx)dataReaderEx1).GetNullsafeDecimal("Wert");
-          this.RohErtragGesamt = ((IDataRecordEx)dataReaderEx1).GetNullsafeDecimal("Rohertrag");
+          this.MengeGesamt = ((IDataRecordEx)reader).GetNullsafeDecimal("Menge");
+          this.WertGesamt = ((IDataRecordEx)reader).GetNullsafeDecimal("Wert");
+          this.RohErtragGesamt = ((IDataRecordEx)reader).GetNullsafeDecimal("Rohertrag");
         }
       }
 
-      this.von = (DatabaseLibrary.ZephirDate)null;
-      this.bis = (DatabaseLibrary.ZephirDate)null;
+      this.von = null;
+      this.bis = null;
 
       // NurRechnungsbelege is false here, so this sum uses the normal type filter and the plain
       // columns without sign flips. No Rohertrag is read from it.
-      string query6 = !this.isartikel ? this.GesamtAbfrageStücklisten(true, false) : this.GesamtAbfrageArtikel(true, false);
+      string abfragePositionen = !this.isartikel ? this.GesamtAbfrageStücklisten(true, false) : this.GesamtAbfrageArtikel(true, false);
 
-      using (IDataReaderEx dataReaderEx1 = this.dbConn.getResultReaderEx(query6))
+      using (IDataReaderEx reader = this.dbConn.getResultReaderEx(abfragePositionen))
       {
-        while (((IDataReader)dataReaderEx1).Read())
+        while (((IDataReader)reader).Read())
         {
-          this.MengeGesamtPositionen = ((IDataRecordEx)dataReaderEx1).GetNullsafeDecimal("Menge");
-          this.WertGesamtPositionen = ((IDataRecordEx)dataReaderEx1).GetNullsafeDecimal("Wert");
+          this.MengeGesamtPositionen = ((IDataRecordEx)reader).GetNullsafeDecimal("Menge");
+          this.WertGesamtPositionen = ((IDataRecordEx)reader).GetNullsafeDecimal("Wert");
         }
       }
       // Stock figures need one concrete variant. In bill-of-materials mode, or without an article,
       // Bestand and VerfügtBestellt stay zero.
       if (!this.isartikel || this.artikel == null)
         return;
-      string query7 = "SELECT SUM(lv.fpBestand) AS Bestand,SUM(lv.fpBestellt) AS Bestellt,SUM(lv.fpVerfuegt) AS Verfuegt FROM lagervariante lv WHERE lv.VariantenID=" + this.artikel.ID.ToString();
+      string abfrageBestand = "SELECT SUM(lv.fpBestand) AS Bestand,SUM(lv.fpBestellt) AS Bestellt,SUM(lv.fpVerfuegt) AS Verfuegt FROM lagervariante lv WHERE lv.VariantenID=" + this.artikel.ID.ToString();
 
-      using (IDataReaderEx dataReaderEx1 = this.dbConn.getResultReaderEx(query7))
+      using (IDataReaderEx reader = this.dbConn.getResultReaderEx(abfrageBestand))
       {
-        while (((IDataReader)dataReaderEx1).Read())
+        while (((IDataReader)reader).Read())
         {
           // Purchasing shows the ordered quantity and sales shows the reserved quantity. SUM over
           // no stock rows yields NULL, and that case maps to zero.
-          if (this.wawiBereich == FiBuModul.Base.WaWiBereich.Einkauf && !((IDataRecordEx)dataReaderEx1).IsDBNull("Bestellt"))
-            this.VerfügtBestellt = ((IDataRecordEx)dataReaderEx1).GetNullsafeDecimal("Bestellt");
-          else if (this.wawiBereich == FiBuModul.Base.WaWiBereich.Verkauf && !((IDataRecordEx)dataReaderEx1).IsDBNull("Verfuegt"))
-            this.VerfügtBestellt = ((IDataRecordEx)dataReaderEx1).GetNullsafeDecimal("Verfuegt");
+          if (this.wawiBereich == FiBuModul.Base.WaWiBereich.Einkauf && !((IDataRecordEx)reader).IsDBNull("Bestellt"))
+            this.VerfügtBestellt = ((IDataRecordEx)reader).GetNullsafeDecimal("Bestellt");
+          else if (this.wawiBereich == FiBuModul.Base.WaWiBereich.Verkauf && !((IDataRecordEx)reader).IsDBNull("Verfuegt"))
+            this.VerfügtBestellt = ((IDataRecordEx)reader).GetNullsafeDecimal("Verfuegt");
           else
             this.VerfügtBestellt = 0M;
-          this.Bestand = ((IDataRecordEx)dataReaderEx1).GetNullsafeDecimal("Bestand");
+          this.Bestand = ((IDataRecordEx)reader).GetNullsafeDecimal("Bestand");
         }
       }
     }
@@ -280,56 +280,56 @@ namespace WaWi.Artikel.Auswertung.Historie
     /// </summary>
     private string ArtikelAnfrageBauen(bool HauptbelegeSuchen, ProjektModul.Projekt Projekt, WindowsControlLibrary.Belege.BelegTyp BelegTyp, FiBuModul.Base.WaWiBereich WawiBereich, DatabaseLibrary.ZephirDate Von, DatabaseLibrary.ZephirDate Bis, DatabaseLibrary.ZephirDate VonFällig, DatabaseLibrary.ZephirDate BisFällig, WindowsControlLibrary.KategorienControls.Kategorie GeschäftspartnerGruppe, WaWi.Geschäftspartner.Geschäftspartner Geschäftspartner, WindowsControlLibrary.KategorienControls.Kategorie ArtikelGruppe, List<int> Artikel, List<int> Lieferartikel, WaWi.Artikel.Artikelstamm.Variante FLArtikel, bool OffeneBelege, bool FremdLeistungsArtikelSuchen, int FertigungsauftragID, int[] FAStatus, bool AuchTechnologien, bool Zusammenfassung, bool NurRechnungsbelege)
     {
-      string str1 = !HauptbelegeSuchen ? this.tablesFolgebeleg : this.tablesHauptbeleg;
-      string str2;
+      string tabellenBasis = !HauptbelegeSuchen ? this.tablesFolgebeleg : this.tablesHauptbeleg;
+      string spalten;
       if (!Zusammenfassung)
       {
         // Column order and aliases must match StücklistenAnfrageBauen and the other branch,
         // because of the UNION. When bills of materials are resolved, some columns come from the
         // position joins s and spos, which BedingungenErstellen adds. DISTINCT is used for
         // external-service search because the production-order joins can repeat a line.
-        str2 = ((FremdLeistungsArtikelSuchen ? " DISTINCT " : "") + " b.dateAusgang,b.BelegTyp,b.BelegNummer,b.BelegNummer2,bap.ePositionsTyp" + (HauptbelegeSuchen ? ",bap.aBelegPositionsNummer+0 AS aBelegPositionsNummer" : ",eap.aBelegPositionsNummer+0 AS aBelegPositionsNummer")) + ",bap.aArtikelNummer" + (this.stücklistenAuflösen ? ",NULL AS aArtikelNummer2" : ",bap.aArtikelNummer2") + ",bap.aZeichnungsnummer" + (this.stücklistenAuflösen ? ",NULL AS aVersion" : ",bap.aVersion") + (HauptbelegeSuchen ? ",bap.fpMenge AS fpMengeLagereinheit" : ",eap.fpMenge AS fpMengeLagereinheit") + ",ba.VkEinheitID AS aVKEinheitID" + (HauptbelegeSuchen ? ",bap.fpMenge AS fpMengeEKeinheit" : ",eap.fpMenge AS fpMengeEKeinheit") + ",ba.VkEinheitID  AS aEKEinheitID,bap.datelieferfrist,bap.datefaellig2,b.Kundennummer,b.aLieferantenBez" + (HauptbelegeSuchen ? ",(bap.fpGesamtPreis" : ",(eap.fpGesamtPreis") + "*(1 - b.fpRabatt / 100)) AS fpGesamtPreis" + (HauptbelegeSuchen ? ",bap.fpEinzelpreis" : ",eap.fpEinzelpreis") + ",bap.fpRabatt" + (this.stücklistenAuflösen ? ",s.aNummer AS StlNummer" : ",NULL AS StlNummer") + (HauptbelegeSuchen ? this.SpalteRechnungsrestHinzufügenHauptbelege(BelegTyp) : this.SpalteRechnungsrestHinzufügenFolgebelege(BelegTyp)) + ",b.ebruttonetto" + (this.stücklistenAuflösen ? ",spos.Position AS StlPos" : ",NULL AS StlPos") + (this.stücklistenAuflösen ? ",spos.fpEinzelpreis AS StlEP" : ",NULL AS StlEP") + (this.stücklistenAuflösen ? ",spos.fpGesamtpreis AS StlGP" : ",NULL AS StlGP") + ",bap.aBez1,bap.aBez2,b.fpRabatt as BelegRabatt" + (HauptbelegeSuchen ? ",bap.fpVKPreis" : ",eap.fpVKPreis") + (HauptbelegeSuchen ? ",bap.fpMenge AS fpMengePPSLagereinheit" : ",eap.fpMenge AS fpMengePPSLagereinheit") + ",ba.PPSEinheitID AS aPPSEinheitID" + (FremdLeistungsArtikelSuchen ? ",fert.aAuftragnummer,fert.auftragID,fert.eArt,fert.eStatus, " : ",NULL AS auftragID,NULL AS aAuftragnummer,NULL AS eArt,NULL AS eStatus, ") + "bap.fpEinzelGewicht, bap.fpEinzelGewichtWE,b.aNotizen, bap.aArtikelbezeichnungSprache, bap.aArtikelbezeichnung2Sprache,b.belegID" + (HauptbelegeSuchen ? ",bap.BestellungArtikelPositionenID AS BelegPositionID" : ",eap.EinkaufArtikelPositionenID AS BelegPositionID") + (this.stücklistenAuflösen ? ",spos.fpMenge AS StlPosMengeLagereinheit" : ",NULL AS StlPosMengeLagereinheit") + (this.stücklistenAuflösen ? ",spos.fpMenge AS StlPosMengeEKeinheit" : ",NULL AS StlPosMengeEKeinheit") + (this.stücklistenAuflösen ? ",spos.fpMenge AS StlPosMengePPSeinheit" : ",NULL AS StlPosMengePPSeinheit") + ",eh.aEinheitenzeichen AS aVKEinheit,ba.EKFaktorID, ba.eEkEinheitModus, ba.PPSEinheitID, ba.fpFaktorVKzuPPS, ba.VkEinheitID, ba.eVkEinheitModus";
+        spalten = ((FremdLeistungsArtikelSuchen ? " DISTINCT " : "") + " b.dateAusgang,b.BelegTyp,b.BelegNummer,b.BelegNummer2,bap.ePositionsTyp" + (HauptbelegeSuchen ? ",bap.aBelegPositionsNummer+0 AS aBelegPositionsNummer" : ",eap.aBelegPositionsNummer+0 AS aBelegPositionsNummer")) + ",bap.aArtikelNummer" + (this.stücklistenAuflösen ? ",NULL AS aArtikelNummer2" : ",bap.aArtikelNummer2") + ",bap.aZeichnungsnummer" + (this.stücklistenAuflösen ? ",NULL AS aVersion" : ",bap.aVersion") + (HauptbelegeSuchen ? ",bap.fpMenge AS fpMengeLagereinheit" : ",eap.fpMenge AS fpMengeLagereinheit") + ",ba.VkEinheitID AS aVKEinheitID" + (HauptbelegeSuchen ? ",bap.fpMenge AS fpMengeEKeinheit" : ",eap.fpMenge AS fpMengeEKeinheit") + ",ba.VkEinheitID  AS aEKEinheitID,bap.datelieferfrist,bap.datefaellig2,b.Kundennummer,b.aLieferantenBez" + (HauptbelegeSuchen ? ",(bap.fpGesamtPreis" : ",(eap.fpGesamtPreis") + "*(1 - b.fpRabatt / 100)) AS fpGesamtPreis" + (HauptbelegeSuchen ? ",bap.fpEinzelpreis" : ",eap.fpEinzelpreis") + ",bap.fpRabatt" + (this.stücklistenAuflösen ? ",s.aNummer AS StlNummer" : ",NULL AS StlNummer") + (HauptbelegeSuchen ? this.SpalteRechnungsrestHinzufügenHauptbelege(BelegTyp) : this.SpalteRechnungsrestHinzufügenFolgebelege(BelegTyp)) + ",b.ebruttonetto" + (this.stücklistenAuflösen ? ",spos.Position AS StlPos" : ",NULL AS StlPos") + (this.stücklistenAuflösen ? ",spos.fpEinzelpreis AS StlEP" : ",NULL AS StlEP") + (this.stücklistenAuflösen ? ",spos.fpGesamtpreis AS StlGP" : ",NULL AS StlGP") + ",bap.aBez1,bap.aBez2,b.fpRabatt as BelegRabatt" + (HauptbelegeSuchen ? ",bap.fpVKPreis" : ",eap.fpVKPreis") + (HauptbelegeSuchen ? ",bap.fpMenge AS fpMengePPSLagereinheit" : ",eap.fpMenge AS fpMengePPSLagereinheit") + ",ba.PPSEinheitID AS aPPSEinheitID" + (FremdLeistungsArtikelSuchen ? ",fert.aAuftragnummer,fert.auftragID,fert.eArt,fert.eStatus, " : ",NULL AS auftragID,NULL AS aAuftragnummer,NULL AS eArt,NULL AS eStatus, ") + "bap.fpEinzelGewicht, bap.fpEinzelGewichtWE,b.aNotizen, bap.aArtikelbezeichnungSprache, bap.aArtikelbezeichnung2Sprache,b.belegID" + (HauptbelegeSuchen ? ",bap.BestellungArtikelPositionenID AS BelegPositionID" : ",eap.EinkaufArtikelPositionenID AS BelegPositionID") + (this.stücklistenAuflösen ? ",spos.fpMenge AS StlPosMengeLagereinheit" : ",NULL AS StlPosMengeLagereinheit") + (this.stücklistenAuflösen ? ",spos.fpMenge AS StlPosMengeEKeinheit" : ",NULL AS StlPosMengeEKeinheit") + (this.stücklistenAuflösen ? ",spos.fpMenge AS StlPosMengePPSeinheit" : ",NULL AS StlPosMengePPSeinheit") + ",eh.aEinheitenzeichen AS aVKEinheit,ba.EKFaktorID, ba.eEkEinheitModus, ba.PPSEinheitID, ba.fpFaktorVKzuPPS, ba.VkEinheitID, ba.eVkEinheitModus";
       }
       else
-        str2 = !NurRechnungsbelege ? (HauptbelegeSuchen ? " SUM(bap.fpMenge) AS Menge" : " SUM(eap.fpMenge) AS Menge") + ",SUM( " + (HauptbelegeSuchen ? "bap.fpGesamtPreis" : "eap.fpGesamtPreis") + "*(1 - b.fpRabatt / 100)) AS Wert" + (HauptbelegeSuchen ? ",SUM(bap.fpRohertrag) AS Rohertrag" : ",SUM(eap.fpRohertrag) AS Rohertrag") : " SUM(IF(b.belegtyp=" + (WawiBereich == FiBuModul.Base.WaWiBereich.Einkauf ? 1073741831 : 7).ToString() + ", -eap.fpMenge, eap.fpMenge)) AS Menge,SUM((IF(b.belegtyp=" + (WawiBereich == FiBuModul.Base.WaWiBereich.Einkauf ? 1073741831 : 7).ToString() + ", -eap.fpGesamtpreis, eap.fpGesamtpreis))*(1 - b.fpRabatt / 100)) AS Wert,SUM(IF(b.belegtyp=" + (WawiBereich == FiBuModul.Base.WaWiBereich.Einkauf ? 1073741831 : 7).ToString() + ", -eap.fpRohertrag,eap.fpRohertrag)) AS Rohertrag";
-      string str3 = "1=1 ";
+        spalten = !NurRechnungsbelege ? (HauptbelegeSuchen ? " SUM(bap.fpMenge) AS Menge" : " SUM(eap.fpMenge) AS Menge") + ",SUM( " + (HauptbelegeSuchen ? "bap.fpGesamtPreis" : "eap.fpGesamtPreis") + "*(1 - b.fpRabatt / 100)) AS Wert" + (HauptbelegeSuchen ? ",SUM(bap.fpRohertrag) AS Rohertrag" : ",SUM(eap.fpRohertrag) AS Rohertrag") : " SUM(IF(b.belegtyp=" + (WawiBereich == FiBuModul.Base.WaWiBereich.Einkauf ? 1073741831 : 7).ToString() + ", -eap.fpMenge, eap.fpMenge)) AS Menge,SUM((IF(b.belegtyp=" + (WawiBereich == FiBuModul.Base.WaWiBereich.Einkauf ? 1073741831 : 7).ToString() + ", -eap.fpGesamtpreis, eap.fpGesamtpreis))*(1 - b.fpRabatt / 100)) AS Wert,SUM(IF(b.belegtyp=" + (WawiBereich == FiBuModul.Base.WaWiBereich.Einkauf ? 1073741831 : 7).ToString() + ", -eap.fpRohertrag,eap.fpRohertrag)) AS Rohertrag";
+      string statusBedingung = "1=1 ";
       // With technologies, the production-order joins become LEFT so that positions without an
       // order remain. That is why a NULL status is then accepted at the status filter below.
-      string str4 = AuchTechnologien ? " LEFT" : "";
+      string joinArt = AuchTechnologien ? " LEFT" : "";
 
       if (FremdLeistungsArtikelSuchen)
       {
         // This document type is linked through the price-request table to the technology position.
         // Other types are linked through the external-service table to the order position.
         if ((int)BelegTyp == -1073741823)
-          str1 = str1 + " JOIN fremdleistungpreisanfrage fl ON fl.bapid = bap.BestellungArtikelPositionenID  JOIN techposition tepos ON tepos.PositionID = fl.techposid " + str4 + " JOIN fertigungsauftragsposition flfap ON tepos.PositionID = flfap.techposid " + str4 + " JOIN fertigungsauftrag fert ON fert.AuftragID = flfap.AuftragID ";
+          tabellenBasis = tabellenBasis + " JOIN fremdleistungpreisanfrage fl ON fl.bapid = bap.BestellungArtikelPositionenID  JOIN techposition tepos ON tepos.PositionID = fl.techposid " + joinArt + " JOIN fertigungsauftragsposition flfap ON tepos.PositionID = flfap.techposid " + joinArt + " JOIN fertigungsauftrag fert ON fert.AuftragID = flfap.AuftragID ";
         else
-          str1 = str1 + " JOIN fremdleistung fl ON fl.bapid = bap.BestellungArtikelPositionenID  JOIN fertigungsauftragsposition flfap ON flfap.PositionID = fl.fapid  JOIN techposition tepos ON tepos.PositionID = flfap.techposid  JOIN fertigungsauftrag fert ON fert.AuftragID = flfap.AuftragID ";
+          tabellenBasis = tabellenBasis + " JOIN fremdleistung fl ON fl.bapid = bap.BestellungArtikelPositionenID  JOIN fertigungsauftragsposition flfap ON flfap.PositionID = fl.fapid  JOIN techposition tepos ON tepos.PositionID = flfap.techposid  JOIN fertigungsauftrag fert ON fert.AuftragID = flfap.AuftragID ";
         if (FertigungsauftragID != 0)
         {
           // This text is appended to the table list, so it becomes part of the ON condition of the
           // last production-order join.
-          str1 = str1 + " AND fert.AuftragID = " + FertigungsauftragID.ToString() + " ";
+          tabellenBasis = tabellenBasis + " AND fert.AuftragID = " + FertigungsauftragID.ToString() + " ";
         }
         else if (FAStatus.Length > 0)
         {
           // Builds "eStatus IN(a,b,...)" from the status array, using the first element and then
           // commas. This needs at least one element, which the Length check above guarantees.
-          str3 = str3 + " AND (fert.eStatus IN(" + FAStatus[0].ToString();
+          statusBedingung = statusBedingung + " AND (fert.eStatus IN(" + FAStatus[0].ToString();
           for (int index = 1; index < FAStatus.Length; ++index)
-            str3 = str3 + "," + FAStatus[index].ToString();
-          str3 = !AuchTechnologien ? str3 + ")) " : str3 + ") OR fert.eStatus IS NULL) ";
+            statusBedingung = statusBedingung + "," + FAStatus[index].ToString();
+          statusBedingung = !AuchTechnologien ? statusBedingung + ")) " : statusBedingung + ") OR fert.eStatus IS NULL) ";
         }
       }
       // The type filter always starts with "AND", so the base condition "1=1 " must come first.
-      string str5 = str3 + this.BedingungBelegtypHinzufügen(WawiBereich, BelegTyp, NurRechnungsbelege);
+      string bedingungBasis = statusBedingung + this.BedingungBelegtypHinzufügen(WawiBereich, BelegTyp, NurRechnungsbelege);
       // The open-items filter is not used for the invoice-only sums.
       if (OffeneBelege && !NurRechnungsbelege)
-        str5 = this.BedingungInRechnung(!HauptbelegeSuchen, str5, BelegTyp);
-      string Tabellen = str1;
-      string Bedingungen = str5;
+        bedingungBasis = this.BedingungInRechnung(!HauptbelegeSuchen, bedingungBasis, BelegTyp);
+      string Tabellen = tabellenBasis;
+      string Bedingungen = bedingungBasis;
       this.BedingungenErstellen(Projekt, Von, Bis, VonFällig, BisFällig, GeschäftspartnerGruppe, ArtikelGruppe, Artikel, Lieferartikel, FLArtikel, Geschäftspartner, FremdLeistungsArtikelSuchen, AuchTechnologien, ref Bedingungen, ref Tabellen, NurRechnungsbelege);
-      return string.Format("SELECT {0} FROM {1} WHERE {2}", (object)str2, (object)Tabellen, (object)Bedingungen);
+      return string.Format("SELECT {0} FROM {1} WHERE {2}", (object)spalten, (object)Tabellen, (object)Bedingungen);
     }
 
     /// <summary>
@@ -339,23 +339,23 @@ namespace WaWi.Artikel.Auswertung.Historie
     /// </summary>
     private string BedingungBelegtypHinzufügen(FiBuModul.Base.WaWiBereich WawiBereich, WindowsControlLibrary.Belege.BelegTyp BelegTyp, bool NurRechnungsbelege)
     {
-      string str = "";
+      string bedingung = "";
       if (NurRechnungsbelege)
       {
-        str = str + "AND (b.BelegTyp=" + (WawiBereich == FiBuModul.Base.WaWiBereich.Einkauf ? 1610612741 : 536870917).ToString() + " OR b.BelegTyp =" + (WawiBereich == FiBuModul.Base.WaWiBereich.Einkauf ? 1073741831 : 7).ToString() + ")";
+        bedingung = bedingung + "AND (b.BelegTyp=" + (WawiBereich == FiBuModul.Base.WaWiBereich.Einkauf ? 1610612741 : 536870917).ToString() + " OR b.BelegTyp =" + (WawiBereich == FiBuModul.Base.WaWiBereich.Einkauf ? 1073741831 : 7).ToString() + ")";
       }
       else if ((int)BelegTyp != 0)
       {
-        str = str + "AND b.BelegTyp=" + ((int)BelegTyp).ToString();
+        bedingung = bedingung + "AND b.BelegTyp=" + ((int)BelegTyp).ToString();
       }
       else
       {
         if (WawiBereich == FiBuModul.Base.WaWiBereich.Einkauf)
-          str = str + "AND b.BelegTyp IN(" + (-1073741813).ToString() + "," + 1073741824.ToString() + "," + (-1073741822).ToString() + "," + 1610612741.ToString() + "," + 1073741828.ToString() + "," + 1073741831.ToString() + "," + (-1073741823).ToString() + "," + 1610612744.ToString() + "," + (-1073741815).ToString() + "," + 1073741833.ToString() + "," + 1073741837.ToString() + "," + 1073741836.ToString() + "," + 1073741839.ToString() + "," + 1073741838.ToString() + "," + 1073741840.ToString() + "," + (-1073741814).ToString() + "," + 1073741827.ToString() + "," + 1073741830.ToString() + ")";
+          bedingung = bedingung + "AND b.BelegTyp IN(" + (-1073741813).ToString() + "," + 1073741824.ToString() + "," + (-1073741822).ToString() + "," + 1610612741.ToString() + "," + 1073741828.ToString() + "," + 1073741831.ToString() + "," + (-1073741823).ToString() + "," + 1610612744.ToString() + "," + (-1073741815).ToString() + "," + 1073741833.ToString() + "," + 1073741837.ToString() + "," + 1073741836.ToString() + "," + 1073741839.ToString() + "," + 1073741838.ToString() + "," + 1073741840.ToString() + "," + (-1073741814).ToString() + "," + 1073741827.ToString() + "," + 1073741830.ToString() + ")";
         else if (WawiBereich == FiBuModul.Base.WaWiBereich.Verkauf)
-          str = str + "AND b.BelegTyp IN(" + (-2147483637).ToString() + "," + 17.ToString() + "," + (-2147483647).ToString() + "," + (-2147483646).ToString() + "," + 536870917.ToString() + "," + 13.ToString() + "," + 14.ToString() + "," + 12.ToString() + "," + 7.ToString() + "," + 4.ToString() + "," + 536870920.ToString() + "," + (-2147483639).ToString() + "," + 9.ToString() + "," + 3.ToString() + "," + 16.ToString() + "," + 15.ToString() + "," + (-2147483638).ToString() + "," + 6.ToString() + ")";
+          bedingung = bedingung + "AND b.BelegTyp IN(" + (-2147483637).ToString() + "," + 17.ToString() + "," + (-2147483647).ToString() + "," + (-2147483646).ToString() + "," + 536870917.ToString() + "," + 13.ToString() + "," + 14.ToString() + "," + 12.ToString() + "," + 7.ToString() + "," + 4.ToString() + "," + 536870920.ToString() + "," + (-2147483639).ToString() + "," + 9.ToString() + "," + 3.ToString() + "," + 16.ToString() + "," + 15.ToString() + "," + (-2147483638).ToString() + "," + 6.ToString() + ")";
       }
-      return str;
+      return bedingung;
     }
 
     /// <summary>
@@ -399,30 +399,30 @@ namespace WaWi.Artikel.Auswertung.Historie
       Bedingungen = Bedingungen + " AND (1=1";
       // The id lists start with "0", so IN(...) is never empty. A list that is still "0" means no
       // article filter was given.
-      string str1 = "0";
-      string str2 = "0";
+      string artikelIDs = "0";
+      string lieferartikelIDs = "0";
       if (ArtikelList != null && ArtikelList.Count > 0)
       {
-        foreach (int num in ArtikelList)
+        foreach (int id in ArtikelList)
         {
           // Ids of 1 or less are skipped, which leaves the list at "0" for those.
-          if (num > 1)
-            str1 = str1 + "," + num.ToString();
+          if (id > 1)
+            artikelIDs = artikelIDs + "," + id.ToString();
         }
       }
       if (LieferantenArtikelList != null && LieferantenArtikelList.Count > 0)
       {
-        foreach (int num in LieferantenArtikelList)
-          str2 = str2 + "," + num.ToString();
+        foreach (int id in LieferantenArtikelList)
+          lieferartikelIDs = lieferartikelIDs + "," + id.ToString();
       }
       if (FremdLeistungsArtikelSuchen)
       {
         if (this.stücklistenAuflösen)
           Tabellen = ((Tabellen + " LEFT JOIN Stuecklisten s ON bap.StuecklisteID = s.StuecklistenID") + " LEFT JOIN stklst_positionen spos ON s.StuecklistenID = spos.StuecklistenID");
-        // When only FLArtikel is set, str4 is empty. When only the list is set, str3 is empty and
+        // When only FLArtikel is set, flVariantenBedingung is empty. When only the list is set, flArtikelBedingung is empty and
         // the "AND" is omitted. At least one of the two is present, so the parentheses never end
         // up empty.
-        if (str1 != "0" || FLArtikel != null && FLArtikel.ID > 1)
+        if (artikelIDs != "0" || FLArtikel != null && FLArtikel.ID > 1)
         {
           // With technologies, the variant is matched through the technology number of the
           // position. Otherwise it is matched through the order's original technology.
@@ -430,23 +430,23 @@ namespace WaWi.Artikel.Auswertung.Historie
             Tabellen = Tabellen + " LEFT JOIN technologie tx1 ON tx1.technologieid = tepos.technologieid  LEFT JOIN varianten flvar ON flvar.aArtikelNummer = tx1.aTechnologieNummer ";
           else
             Tabellen = Tabellen + " JOIN varianten flvar ON flvar.TechnologieID = fert.OriginalTechnologieID ";
-          string str3 = !(FLArtikel != null && FLArtikel.ID > 1) ? "" : "((bap.ArtikelID=" + FLArtikel.ID.ToString() + ")" + (this.stücklistenAuflösen ? "OR (spos.ArtikelID = " + FLArtikel.ID.ToString() + ")" : "") + ")";
-          string str4 = !(str1 != "0") ? "" : " " + (str3 == "" ? "" : "AND") + " (flvar.variantenID IN (" + str1 + "))";
-          Bedingungen = Bedingungen + " AND (" + str3 + str4 + ")";
+          string flArtikelBedingung = !(FLArtikel != null && FLArtikel.ID > 1) ? "" : "((bap.ArtikelID=" + FLArtikel.ID.ToString() + ")" + (this.stücklistenAuflösen ? "OR (spos.ArtikelID = " + FLArtikel.ID.ToString() + ")" : "") + ")";
+          string flVariantenBedingung = !(artikelIDs != "0") ? "" : " " + (flArtikelBedingung == "" ? "" : "AND") + " (flvar.variantenID IN (" + artikelIDs + "))";
+          Bedingungen = Bedingungen + " AND (" + flArtikelBedingung + flVariantenBedingung + ")";
         }
       }
       else
       {
         if (this.stücklistenAuflösen)
           Tabellen = ((Tabellen + " LEFT JOIN Stuecklisten s ON bap.StuecklisteID = s.StuecklistenID") + " LEFT JOIN stklst_positionen spos ON s.StuecklistenID = spos.StuecklistenID");
-        if (str1 != "0")
+        if (artikelIDs != "0")
         {
           // When bills of materials are resolved, a line also matches when one of its positions
           // holds the article (art 10) or a supplier article (art 50).
           if (this.stücklistenAuflösen)
-            Bedingungen = Bedingungen + " AND ((spos.ArtikelID IN (" + str1 + ") AND spos.art = " + 10.ToString() + ") OR (spos.ArtikelID IN (" + str2 + ") AND spos.art = " + 50.ToString() + ") OR (bap.ArtikelID IN (" + str1 + ") OR bap.lieferantenartikelstammid IN (" + str2 + "))) ";
+            Bedingungen = Bedingungen + " AND ((spos.ArtikelID IN (" + artikelIDs + ") AND spos.art = " + 10.ToString() + ") OR (spos.ArtikelID IN (" + lieferartikelIDs + ") AND spos.art = " + 50.ToString() + ") OR (bap.ArtikelID IN (" + artikelIDs + ") OR bap.lieferantenartikelstammid IN (" + lieferartikelIDs + "))) ";
           else
-            Bedingungen = Bedingungen + " AND (bap.ArtikelID IN (" + str1 + ") OR bap.lieferantenartikelstammid IN (" + str2 + ")) ";
+            Bedingungen = Bedingungen + " AND (bap.ArtikelID IN (" + artikelIDs + ") OR bap.lieferantenartikelstammid IN (" + lieferartikelIDs + ")) ";
         }
       }
       Bedingungen = Bedingungen + ")";
@@ -477,9 +477,9 @@ namespace WaWi.Artikel.Auswertung.Historie
     /// </summary>
     private string BedingungInRechnung(bool Folgebeleg, string Bedingung, WindowsControlLibrary.Belege.BelegTyp BelegTyp)
     {
-      string str = "";
-      str = WindowsControlLibrary.Belege.BelegTypen.IstRechnungsrestbeleg(BelegTyp) ? "fpInrechnung" : "fpAbgerufeneMenge";
-      Bedingung = Bedingung + (Folgebeleg ? " AND eap.fpMenge<>eap." : " AND bap.fpMenge<>bap.") + str;
+      string mengenSpalte = "";
+      mengenSpalte = WindowsControlLibrary.Belege.BelegTypen.IstRechnungsrestbeleg(BelegTyp) ? "fpInrechnung" : "fpAbgerufeneMenge";
+      Bedingung = Bedingung + (Folgebeleg ? " AND eap.fpMenge<>eap." : " AND bap.fpMenge<>bap.") + mengenSpalte;
       return Bedingung;
     }
 
@@ -489,19 +489,19 @@ namespace WaWi.Artikel.Auswertung.Historie
     /// </summary>
     private List<int> GetLieferArtikel(List<int> Artikelids)
     {
-      List<int> intList = new List<int>();
+      List<int> lieferartikelIDs = new List<int>();
       if (Artikelids != null && Artikelids.Count != 0)
       {
-        string str = Artikelids[0].ToString() ?? "";
+        string idListe = Artikelids[0].ToString() ?? "";
         for (int index = 1; index < Artikelids.Count; ++index)
-          str = str + "," + Artikelids[index].ToString();
-        using (IDataReaderEx dataReaderEx = DbConnection.Current.getResultReaderEx("SELECT DISTINCT lieferantenartikelstammid FROM lieferantenartikelstamm WHERE variantenid IN (" + str + ")"))
+          idListe = idListe + "," + Artikelids[index].ToString();
+        using (IDataReaderEx dataReaderEx = DbConnection.Current.getResultReaderEx("SELECT DISTINCT lieferantenartikelstammid FROM lieferantenartikelstamm WHERE variantenid IN (" + idListe + ")"))
         {
           while (((IDataReader)dataReaderEx).Read())
-            intList.Add(((IDataRecordEx)dataReaderEx).GetInt32("lieferantenartikelstammid"));
+            lieferartikelIDs.Add(((IDataRecordEx)dataReaderEx).GetInt32("lieferantenartikelstammid"));
         }
       }
-      return intList;
+      return lieferartikelIDs;
     }
 
     /// <summary>
@@ -511,37 +511,37 @@ namespace WaWi.Artikel.Auswertung.Historie
     /// </summary>
     private string GesamtAbfrageArtikel(bool Summenbildung, bool NurRechnungsbelege)
     {
-      string str1;
-      string str2 = "";
+      string abfrage;
+      string folgebelegAbfrage = "";
       if (Summenbildung & NurRechnungsbelege)
       {
-        str1 = this.ArtikelAnfrageBauen(false, this.projekt, this.belegTyp, this.wawiBereich, this.von, this.bis, this.vonFällig, this.bisFällig, this.geschäftspartnerGruppe, this.geschäftspartner, this.artikelGruppe, this.artikelList, this.lieferartikelList, this.flArtikel, this.offeneBelege, this.nachFremdleistungSuchen, this.fertigungsauftragID, this.faStatus, this.auchTechnnologien, Summenbildung, NurRechnungsbelege);
+        abfrage = this.ArtikelAnfrageBauen(false, this.projekt, this.belegTyp, this.wawiBereich, this.von, this.bis, this.vonFällig, this.bisFällig, this.geschäftspartnerGruppe, this.geschäftspartner, this.artikelGruppe, this.artikelList, this.lieferartikelList, this.flArtikel, this.offeneBelege, this.nachFremdleistungSuchen, this.fertigungsauftragID, this.faStatus, this.auchTechnnologien, Summenbildung, NurRechnungsbelege);
       }
       else
       {
         // Type 0 (all types) counts as main documents for this first part.
-        string str3 = this.ArtikelAnfrageBauen((int)this.belegTyp == 0 || WindowsControlLibrary.Belege.BelegTypen.IstHauptbeleg(this.belegTyp), this.projekt, this.belegTyp, this.wawiBereich, this.von, this.bis, this.vonFällig, this.bisFällig, this.geschäftspartnerGruppe, this.geschäftspartner, this.artikelGruppe, this.artikelList, this.lieferartikelList, this.flArtikel, this.offeneBelege, this.nachFremdleistungSuchen, this.fertigungsauftragID, this.faStatus, this.auchTechnnologien, Summenbildung, NurRechnungsbelege);
+        string hauptbelegAbfrage = this.ArtikelAnfrageBauen((int)this.belegTyp == 0 || WindowsControlLibrary.Belege.BelegTypen.IstHauptbeleg(this.belegTyp), this.projekt, this.belegTyp, this.wawiBereich, this.von, this.bis, this.vonFällig, this.bisFällig, this.geschäftspartnerGruppe, this.geschäftspartner, this.artikelGruppe, this.artikelList, this.lieferartikelList, this.flArtikel, this.offeneBelege, this.nachFremdleistungSuchen, this.fertigungsauftragID, this.faStatus, this.auchTechnnologien, Summenbildung, NurRechnungsbelege);
         // For all types, and for the two types listed, a follow-up part is added. For those two
         // types, the area decides which follow-up type is queried.
         if ((int)this.belegTyp == 0 || (int)this.belegTyp == -2147483639 || (int)this.belegTyp == -1073741815)
         {
-          WindowsControlLibrary.Belege.BelegTyp belegTyp = (WindowsControlLibrary.Belege.BelegTyp)((int)this.belegTyp == 0 ? (int)this.belegTyp : (this.wawiBereich == FiBuModul.Base.WaWiBereich.Einkauf ? 1073741833 : 9));
-          str2 = this.ArtikelAnfrageBauen(false, this.projekt, belegTyp, this.wawiBereich, this.von, this.bis, this.vonFällig, this.bisFällig, this.geschäftspartnerGruppe, this.geschäftspartner, this.artikelGruppe, this.artikelList, this.lieferartikelList, this.flArtikel, this.offeneBelege, this.nachFremdleistungSuchen, this.fertigungsauftragID, this.faStatus, this.auchTechnnologien, Summenbildung, NurRechnungsbelege);
+          WindowsControlLibrary.Belege.BelegTyp folgebelegTyp = (WindowsControlLibrary.Belege.BelegTyp)((int)this.belegTyp == 0 ? (int)this.belegTyp : (this.wawiBereich == FiBuModul.Base.WaWiBereich.Einkauf ? 1073741833 : 9));
+          folgebelegAbfrage = this.ArtikelAnfrageBauen(false, this.projekt, folgebelegTyp, this.wawiBereich, this.von, this.bis, this.vonFällig, this.bisFällig, this.geschäftspartnerGruppe, this.geschäftspartner, this.artikelGruppe, this.artikelList, this.lieferartikelList, this.flArtikel, this.offeneBelege, this.nachFremdleistungSuchen, this.fertigungsauftragID, this.faStatus, this.auchTechnnologien, Summenbildung, NurRechnungsbelege);
         }
         // UNION without ALL removes identical rows. In summary mode each part yields one row, so
         // UNION ALL is used there to keep equal subtotals.
-        str1 = !string.IsNullOrEmpty(str2) ? str3 + (Summenbildung ? " UNION ALL " : " UNION ") + str2 : str3;
+        abfrage = !string.IsNullOrEmpty(folgebelegAbfrage) ? hauptbelegAbfrage + (Summenbildung ? " UNION ALL " : " UNION ") + folgebelegAbfrage : hauptbelegAbfrage;
         // For all types with external-service search, price-request documents are added as a
         // separate part.
         if ((int)this.belegTyp == 0 && this.nachFremdleistungSuchen && this.artikel != null)
         {
-          string str4 = this.ArtikelAnfrageBauen(WindowsControlLibrary.Belege.BelegTypen.IstHauptbeleg((WindowsControlLibrary.Belege.BelegTyp)(-1073741823)), this.projekt, (WindowsControlLibrary.Belege.BelegTyp)(-1073741823), this.wawiBereich, this.von, this.bis, this.vonFällig, this.bisFällig, this.geschäftspartnerGruppe, this.geschäftspartner, this.artikelGruppe, this.artikelList, this.lieferartikelList, this.flArtikel, this.offeneBelege, this.nachFremdleistungSuchen, this.fertigungsauftragID, this.faStatus, this.auchTechnnologien, Summenbildung, NurRechnungsbelege);
-          str1 = str1 + (Summenbildung ? " UNION ALL " : " UNION ") + str4;
+          string preisanfrageAbfrage = this.ArtikelAnfrageBauen(WindowsControlLibrary.Belege.BelegTypen.IstHauptbeleg((WindowsControlLibrary.Belege.BelegTyp)(-1073741823)), this.projekt, (WindowsControlLibrary.Belege.BelegTyp)(-1073741823), this.wawiBereich, this.von, this.bis, this.vonFällig, this.bisFällig, this.geschäftspartnerGruppe, this.geschäftspartner, this.artikelGruppe, this.artikelList, this.lieferartikelList, this.flArtikel, this.offeneBelege, this.nachFremdleistungSuchen, this.fertigungsauftragID, this.faStatus, this.auchTechnnologien, Summenbildung, NurRechnungsbelege);
+          abfrage = abfrage + (Summenbildung ? " UNION ALL " : " UNION ") + preisanfrageAbfrage;
         }
         if (Summenbildung)
-          str1 = "SELECT SUM(Menge) AS Menge,SUM(Wert) AS Wert,SUM(Rohertrag) AS Rohertrag FROM(" + str1 + ") AS abfrage";
+          abfrage = "SELECT SUM(Menge) AS Menge,SUM(Wert) AS Wert,SUM(Rohertrag) AS Rohertrag FROM(" + abfrage + ") AS abfrage";
       }
-      return str1;
+      return abfrage;
     }
 
     /// <summary>
@@ -550,22 +550,22 @@ namespace WaWi.Artikel.Auswertung.Historie
     /// </summary>
     private string GesamtAbfrageStücklisten(bool Summenbildung, bool NurRechnungsbelege)
     {
-      string str1;
-      string str2 = "";
+      string abfrage;
+      string folgebelegAbfrage = "";
       if (Summenbildung & NurRechnungsbelege)
       {
-        str1 = this.StücklistenAnfrageBauen(false, this.projekt, this.belegTyp, this.wawiBereich, this.von, this.bis, this.geschäftspartnerGruppe, this.geschäftspartner, this.artikelGruppe, this.sl, this.offeneBelege, Summenbildung, NurRechnungsbelege);
+        abfrage = this.StücklistenAnfrageBauen(false, this.projekt, this.belegTyp, this.wawiBereich, this.von, this.bis, this.geschäftspartnerGruppe, this.geschäftspartner, this.artikelGruppe, this.sl, this.offeneBelege, Summenbildung, NurRechnungsbelege);
       }
       else
       {
-        string str3 = this.StücklistenAnfrageBauen((int)this.belegTyp == 0 || WindowsControlLibrary.Belege.BelegTypen.IstHauptbeleg(this.belegTyp), this.projekt, this.belegTyp, this.wawiBereich, this.von, this.bis, this.geschäftspartnerGruppe, this.geschäftspartner, this.artikelGruppe, this.sl, this.offeneBelege, Summenbildung, NurRechnungsbelege);
+        string hauptbelegAbfrage = this.StücklistenAnfrageBauen((int)this.belegTyp == 0 || WindowsControlLibrary.Belege.BelegTypen.IstHauptbeleg(this.belegTyp), this.projekt, this.belegTyp, this.wawiBereich, this.von, this.bis, this.geschäftspartnerGruppe, this.geschäftspartner, this.artikelGruppe, this.sl, this.offeneBelege, Summenbildung, NurRechnungsbelege);
         if ((int)this.belegTyp == 0)
-          str2 = this.StücklistenAnfrageBauen(false, this.projekt, this.belegTyp, this.wawiBereich, this.von, this.bis, this.geschäftspartnerGruppe, this.geschäftspartner, this.artikelGruppe, this.sl, this.offeneBelege, Summenbildung, NurRechnungsbelege);
-        str1 = !string.IsNullOrEmpty(str2) ? str3 + (Summenbildung ? " UNION ALL " : " UNION ") + str2 : str3;
-        if (Summenbildung && !string.IsNullOrEmpty(str2))
-          str1 = "SELECT SUM(Menge) AS Menge, SUM(Wert) AS Wert, SUM(Rohertrag) AS Rohertrag FROM(" + str1 + ") AS abfrage";
+          folgebelegAbfrage = this.StücklistenAnfrageBauen(false, this.projekt, this.belegTyp, this.wawiBereich, this.von, this.bis, this.geschäftspartnerGruppe, this.geschäftspartner, this.artikelGruppe, this.sl, this.offeneBelege, Summenbildung, NurRechnungsbelege);
+        abfrage = !string.IsNullOrEmpty(folgebelegAbfrage) ? hauptbelegAbfrage + (Summenbildung ? " UNION ALL " : " UNION ") + folgebelegAbfrage : hauptbelegAbfrage;
+        if (Summenbildung && !string.IsNullOrEmpty(folgebelegAbfrage))
+          abfrage = "SELECT SUM(Menge) AS Menge, SUM(Wert) AS Wert, SUM(Rohertrag) AS Rohertrag FROM(" + abfrage + ") AS abfrage";
       }
-      return str1;
+      return abfrage;
     }
 
     /// <summary>
@@ -575,13 +575,13 @@ namespace WaWi.Artikel.Auswertung.Historie
     /// </summary>
     private string SpalteRechnungsrestHinzufügenFolgebelege(WindowsControlLibrary.Belege.BelegTyp BelegTyp)
     {
-      string str1 = "";
-      string str2 = !WindowsControlLibrary.Belege.BelegTypen.IstRechnungsrestbeleg(BelegTyp) ? "fpAbgerufeneMenge" : "fpInrechnung";
+      string spalte = "";
+      string mengenSpalte = !WindowsControlLibrary.Belege.BelegTypen.IstRechnungsrestbeleg(BelegTyp) ? "fpAbgerufeneMenge" : "fpInrechnung";
       if ((int)BelegTyp == 0)
-        str1 = str1 + ", IF(b.BelegTyp IN(" + (-2147483639).ToString() + "," + 9.ToString() + "," + (-1073741815).ToString() + "," + 1073741833.ToString() + "," + 3.ToString() + "," + 1073741837.ToString() + "," + 1073741836.ToString() + "," + 1073741828.ToString() + "," + 14.ToString() + "," + 12.ToString() + "," + 1073741830.ToString() + "," + 6.ToString() + "," + 4.ToString() + "," + 1073741824.ToString() + "," + 1073741827.ToString() + "," + 13.ToString() + "," + 15.ToString() + "," + 1073741838.ToString() + "," + 1073741840.ToString() + "),eap.fpMenge-eap." + str2 + ",NULL) AS Warenrest";
+        spalte = spalte + ", IF(b.BelegTyp IN(" + (-2147483639).ToString() + "," + 9.ToString() + "," + (-1073741815).ToString() + "," + 1073741833.ToString() + "," + 3.ToString() + "," + 1073741837.ToString() + "," + 1073741836.ToString() + "," + 1073741828.ToString() + "," + 14.ToString() + "," + 12.ToString() + "," + 1073741830.ToString() + "," + 6.ToString() + "," + 4.ToString() + "," + 1073741824.ToString() + "," + 1073741827.ToString() + "," + 13.ToString() + "," + 15.ToString() + "," + 1073741838.ToString() + "," + 1073741840.ToString() + "),eap.fpMenge-eap." + mengenSpalte + ",NULL) AS Warenrest";
       else
-        str1 = (int)BelegTyp == -2147483639 || (int)BelegTyp == 9 || (int)BelegTyp == -1073741815 || (int)BelegTyp == 1073741833 || (int)BelegTyp == 3 || (int)BelegTyp == 1073741837 || (int)BelegTyp == 1073741836 || (int)BelegTyp == 1073741828 || (int)BelegTyp == 14 || (int)BelegTyp == 12 || (int)BelegTyp == 1073741830 || (int)BelegTyp == 6 || (int)BelegTyp == 1073741827 || (int)BelegTyp == 13 || (int)BelegTyp == 4 || (int)BelegTyp == 1073741824 || (int)BelegTyp == 15 || (int)BelegTyp == 1073741838 || (int)BelegTyp == 1073741840 ? str1 + ",eap.fpMenge-eap." + str2 + " AS Warenrest" : str1 + ",NULL AS Warenrest";
-      return str1;
+        spalte = (int)BelegTyp == -2147483639 || (int)BelegTyp == 9 || (int)BelegTyp == -1073741815 || (int)BelegTyp == 1073741833 || (int)BelegTyp == 3 || (int)BelegTyp == 1073741837 || (int)BelegTyp == 1073741836 || (int)BelegTyp == 1073741828 || (int)BelegTyp == 14 || (int)BelegTyp == 12 || (int)BelegTyp == 1073741830 || (int)BelegTyp == 6 || (int)BelegTyp == 1073741827 || (int)BelegTyp == 13 || (int)BelegTyp == 4 || (int)BelegTyp == 1073741824 || (int)BelegTyp == 15 || (int)BelegTyp == 1073741838 || (int)BelegTyp == 1073741840 ? spalte + ",eap.fpMenge-eap." + mengenSpalte + " AS Warenrest" : spalte + ",NULL AS Warenrest";
+      return spalte;
     }
 
     /// <summary>
@@ -589,14 +589,13 @@ namespace WaWi.Artikel.Auswertung.Historie
     /// </summary>
     private string SpalteRechnungsrestHinzufügenHauptbelege(WindowsControlLibrary.Belege.BelegTyp BelegTyp)
     {
-      string str1 = "";
-      string str2 = "";
-      string str3 = !WindowsControlLibrary.Belege.BelegTypen.IstRechnungsrestbeleg(BelegTyp) ? "fpAbgerufeneMenge" : "fpInrechnung";
+      string spalte = "";
+      string mengenSpalte = !WindowsControlLibrary.Belege.BelegTypen.IstRechnungsrestbeleg(BelegTyp) ? "fpAbgerufeneMenge" : "fpInrechnung";
       if ((int)BelegTyp == 0)
-        str1 = str1 + ", IF(b.BelegTyp IN(" + (-1073741822).ToString() + "," + (-2147483646).ToString() + "," + (-2147483637).ToString() + "," + (-1073741813).ToString() + "," + (-2147483639).ToString() + "," + 9.ToString() + "," + (-1073741815).ToString() + "," + 1073741833.ToString() + "),bap.fpMenge-bap." + str3 + ",NULL) AS Warenrest";
+        spalte = spalte + ", IF(b.BelegTyp IN(" + (-1073741822).ToString() + "," + (-2147483646).ToString() + "," + (-2147483637).ToString() + "," + (-1073741813).ToString() + "," + (-2147483639).ToString() + "," + 9.ToString() + "," + (-1073741815).ToString() + "," + 1073741833.ToString() + "),bap.fpMenge-bap." + mengenSpalte + ",NULL) AS Warenrest";
       else
-        str1 = (int)BelegTyp == -2147483646 || (int)BelegTyp == -1073741822 || (int)BelegTyp == -2147483637 || (int)BelegTyp == -1073741813 || (int)BelegTyp == -2147483639 || (int)BelegTyp == 9 || (int)BelegTyp == -1073741815 || (int)BelegTyp == 1073741833 ? str1 + ",bap.fpMenge-bap." + str3 + " AS Warenrest" : str1 + ",NULL AS Warenrest";
-      return str1;
+        spalte = (int)BelegTyp == -2147483646 || (int)BelegTyp == -1073741822 || (int)BelegTyp == -2147483637 || (int)BelegTyp == -1073741813 || (int)BelegTyp == -2147483639 || (int)BelegTyp == 9 || (int)BelegTyp == -1073741815 || (int)BelegTyp == 1073741833 ? spalte + ",bap.fpMenge-bap." + mengenSpalte + " AS Warenrest" : spalte + ",NULL AS Warenrest";
+      return spalte;
     }
 
     /// <summary>
@@ -606,23 +605,22 @@ namespace WaWi.Artikel.Auswertung.Historie
     /// </summary>
     private string StücklistenAnfrageBauen(bool HauptbelegeSuchen, ProjektModul.Projekt Projekt, WindowsControlLibrary.Belege.BelegTyp BelegTyp, FiBuModul.Base.WaWiBereich WawiBereich, DatabaseLibrary.ZephirDate Von, DatabaseLibrary.ZephirDate Bis, WindowsControlLibrary.KategorienControls.Kategorie GeschäftspartnerGruppe, WaWi.Geschäftspartner.Geschäftspartner Geschäftspartner, WindowsControlLibrary.KategorienControls.Kategorie ArtikelGruppe, WaWi.Stückliste.Stückliste SL, bool OffeneBelege, bool Zusammenfassung, bool NurRechnungsbelege)
     {
-      string str1 = HauptbelegeSuchen ? this.tablesHauptbeleg : this.tablesFolgebeleg;
-      string str2;
-      string s = HauptbelegeSuchen ? "bap." : "eap.";
+      string tabellenBasis = HauptbelegeSuchen ? this.tablesHauptbeleg : this.tablesFolgebeleg;
+      string spalten;
+      string präfix = HauptbelegeSuchen ? "bap." : "eap.";
       if (!Zusammenfassung)
       {
-        str2 = (" b.dateAusgang,b.BelegTyp,b.BelegNummer,b.BelegNummer2,bap.ePositionsTyp" + (HauptbelegeSuchen ? ",bap.aBelegPositionsNummer+0 AS aBelegPositionsNummer" : ",eap.aBelegPositionsNummer+0 AS aBelegPositionsNummer")) + ",bap.aArtikelNummer,bap.aArtikelNummer2,bap.aZeichnungsnummer,bap.aVersion," + s + "fpMenge AS fpMengeLagereinheit,ba.VkEinheitID AS aVKEinheitID," + s + "fpMenge AS fpMengeEKeinheit,ba.VkEinheitID  AS aEKEinheitID,bap.datelieferfrist,bap.datefaellig2,b.Kundennummer,b.aLieferantenBez,(" + s + "fpGesamtPreis*(1 - b.fpRabatt / 100)) AS fpGesamtPreis," + s + "fpEinzelpreis,bap.fpRabatt,bsl.aNummer AS StlNummer" + (HauptbelegeSuchen ? this.SpalteRechnungsrestHinzufügenHauptbelege(BelegTyp) : this.SpalteRechnungsrestHinzufügenFolgebelege(BelegTyp)) + ",b.eBruttoNetto," + s + "aBelegPositionsNummer AS StlPos," + s + "fpEinzelPreis AS StlEP," + s + "fpGesamtPreis AS StlGP,NULL AS aBez1,NULL AS aBez2,b.fpRabatt as BelegRabatt," + s + "fpVKPreis," + s + "fpMenge AS fpMengePPSLagereinheit,ba.PPSEinheitID AS aPPSEinheitID,eh.aEinheitenzeichen AS aVKEinheit,ba.EKFaktorID, ba.eEkEinheitModus, ba.PPSEinheitID, ba.fpFaktorVKzuPPS, ba.VkEinheitID, ba.eVkEinheitModus,b.belegID," + (HauptbelegeSuchen ? "bap.Bestellung" : "eap.Einkauf") + "ArtikelPositionenID AS BelegPositionID";
+        spalten = (" b.dateAusgang,b.BelegTyp,b.BelegNummer,b.BelegNummer2,bap.ePositionsTyp" + (HauptbelegeSuchen ? ",bap.aBelegPositionsNummer+0 AS aBelegPositionsNummer" : ",eap.aBelegPositionsNummer+0 AS aBelegPositionsNummer")) + ",bap.aArtikelNummer,bap.aArtikelNummer2,bap.aZeichnungsnummer,bap.aVersion," + präfix + "fpMenge AS fpMengeLagereinheit,ba.VkEinheitID AS aVKEinheitID," + präfix + "fpMenge AS fpMengeEKeinheit,ba.VkEinheitID  AS aEKEinheitID,bap.datelieferfrist,bap.datefaellig2,b.Kundennummer,b.aLieferantenBez,(" + präfix + "fpGesamtPreis*(1 - b.fpRabatt / 100)) AS fpGesamtPreis," + präfix + "fpEinzelpreis,bap.fpRabatt,bsl.aNummer AS StlNummer" + (HauptbelegeSuchen ? this.SpalteRechnungsrestHinzufügenHauptbelege(BelegTyp) : this.SpalteRechnungsrestHinzufügenFolgebelege(BelegTyp)) + ",b.eBruttoNetto," + präfix + "aBelegPositionsNummer AS StlPos," + präfix + "fpEinzelPreis AS StlEP," + präfix + "fpGesamtPreis AS StlGP,NULL AS aBez1,NULL AS aBez2,b.fpRabatt as BelegRabatt," + präfix + "fpVKPreis," + präfix + "fpMenge AS fpMengePPSLagereinheit,ba.PPSEinheitID AS aPPSEinheitID,eh.aEinheitenzeichen AS aVKEinheit,ba.EKFaktorID, ba.eEkEinheitModus, ba.PPSEinheitID, ba.fpFaktorVKzuPPS, ba.VkEinheitID, ba.eVkEinheitModus,b.belegID," + (HauptbelegeSuchen ? "bap.Bestellung" : "eap.Einkauf") + "ArtikelPositionenID AS BelegPositionID";
       }
       else
-        str2 = !NurRechnungsbelege ? (HauptbelegeSuchen ? " SUM(bap.fpMenge) AS Menge" : " SUM(eap.fpMenge) AS Menge") + ",SUM(" + (HauptbelegeSuchen ? "bap.fpGesamtPreis" : "eap.fpGesamtPreis") + "*(1 - b.fpRabatt / 100)) AS Wert" + (HauptbelegeSuchen ? ",SUM(bap.fpRohertrag) AS Rohertrag" : ",SUM(eap.fpRohertrag) AS Rohertrag") : " SUM(IF(b.belegtyp=" + (WawiBereich == FiBuModul.Base.WaWiBereich.Einkauf ? 1073741831 : 7).ToString() + ", -eap.fpMenge, eap.fpMenge)) AS Menge,SUM((IF(b.belegtyp=" + (WawiBereich == FiBuModul.Base.WaWiBereich.Einkauf ? 1073741831 : 7).ToString() + ", -eap.fpGesamtpreis, eap.fpGesamtpreis)) *(1 - b.fpRabatt / 100)) AS Wert,SUM(IF(b.belegtyp=" + (WawiBereich == FiBuModul.Base.WaWiBereich.Einkauf ? 1073741831 : 7).ToString() + ", -eap.fpRohertrag,eap.fpRohertrag)) AS Rohertrag";
-      string str3 = "1=1 ";
-      string str4 = str3 + this.BedingungBelegtypHinzufügen(WawiBereich, BelegTyp, NurRechnungsbelege);
+        spalten = !NurRechnungsbelege ? (HauptbelegeSuchen ? " SUM(bap.fpMenge) AS Menge" : " SUM(eap.fpMenge) AS Menge") + ",SUM(" + (HauptbelegeSuchen ? "bap.fpGesamtPreis" : "eap.fpGesamtPreis") + "*(1 - b.fpRabatt / 100)) AS Wert" + (HauptbelegeSuchen ? ",SUM(bap.fpRohertrag) AS Rohertrag" : ",SUM(eap.fpRohertrag) AS Rohertrag") : " SUM(IF(b.belegtyp=" + (WawiBereich == FiBuModul.Base.WaWiBereich.Einkauf ? 1073741831 : 7).ToString() + ", -eap.fpMenge, eap.fpMenge)) AS Menge,SUM((IF(b.belegtyp=" + (WawiBereich == FiBuModul.Base.WaWiBereich.Einkauf ? 1073741831 : 7).ToString() + ", -eap.fpGesamtpreis, eap.fpGesamtpreis)) *(1 - b.fpRabatt / 100)) AS Wert,SUM(IF(b.belegtyp=" + (WawiBereich == FiBuModul.Base.WaWiBereich.Einkauf ? 1073741831 : 7).ToString() + ", -eap.fpRohertrag,eap.fpRohertrag)) AS Rohertrag";
+      string bedingungBasis = "1=1 " + this.BedingungBelegtypHinzufügen(WawiBereich, BelegTyp, NurRechnungsbelege);
       if (OffeneBelege && !NurRechnungsbelege)
-        str4 = this.BedingungInRechnung(!HauptbelegeSuchen, str4, BelegTyp);
-      string Tabellen = str1;
-      string Bedingungen = str4;
+        bedingungBasis = this.BedingungInRechnung(!HauptbelegeSuchen, bedingungBasis, BelegTyp);
+      string Tabellen = tabellenBasis;
+      string Bedingungen = bedingungBasis;
       this.BedingungenErstellen(Projekt, Von, Bis, GeschäftspartnerGruppe, SL, Geschäftspartner, ArtikelGruppe, ref Bedingungen, ref Tabellen, NurRechnungsbelege);
-      return string.Format("SELECT {0} FROM {1} WHERE {2}", (object)str2, (object)Tabellen, (object)Bedingungen);
+      return string.Format("SELECT {0} FROM {1} WHERE {2}", (object)spalten, (object)Tabellen, (object)Bedingungen);
     }
   }
 }
