@@ -22,53 +22,53 @@ namespace WaWi.Artikel.Lagerverwaltung
         public static List<BestellungenInfo> GetBestellungenInfos(int ArtikelID, string ArtikelBezeichnung, int LagerID, DateTime ObereSchranke)
         {
             List<BestellungenInfo> list = new List<BestellungenInfo>();
-            DateTime dateTime = DbConnection.Current.GetDate();
+            DateTime vonDatum = DbConnection.Current.GetDate();
             // The lower bound is the database date minus 14 days, so orders that are up to two
             // weeks overdue still appear. The guard skips the shift when the server returns
             // MinValue, which would otherwise underflow.
-            if (dateTime > DateTime.MinValue)
-                dateTime = Util.AddDays(dateTime, -14d);
+            if (vonDatum > DateTime.MinValue)
+                vonDatum = Util.AddDays(vonDatum, -14d);
             // The upper bound is ObereSchranke, or the database date when none is given, plus 730
             // days. For example, 1 March gives a bound about two years later.
-            DateTime dateTime1 = ObereSchranke != DateTime.MinValue ? ObereSchranke : DbConnection.Current.GetDate();
-            if (dateTime1 > DateTime.MinValue)
-                dateTime1 = Util.AddDays(dateTime1, 730d);
+            DateTime bisDatum = ObereSchranke != DateTime.MinValue ? ObereSchranke : DbConnection.Current.GetDate();
+            if (bisDatum > DateTime.MinValue)
+                bisDatum = Util.AddDays(bisDatum, 730d);
             // Which document type counts as "received" depends on the setup. It is the put-away
             // document when that is generated, otherwise the goods receipt.
-            int num = WaWiEinrichtung.GetEinrichtung().EinlagerungErzeugen ? BelegTypWrapper.BelegTypAsInt(BelegTyp.Einlagerung) : BelegTypWrapper.BelegTypAsInt(BelegTyp.Wareneingang);
-            string sqlstr1 = "";
+            int erhaltBelegTyp = WaWiEinrichtung.GetEinrichtung().EinlagerungErzeugen ? BelegTypWrapper.BelegTypAsInt(BelegTyp.Einlagerung) : BelegTypWrapper.BelegTypAsInt(BelegTyp.Wareneingang);
+            string lagerplatzFilter = "";
             // This builds the storage-location filter for the given warehouse. If the warehouse
-            // has no locations, sqlstr1 stays empty and no location filter is applied at all, so
+            // has no locations, lagerplatzFilter stays empty and no location filter is applied at all, so
             // every location is included.
             using (IDataReaderEx dataReaderEx = DbConnection.Current.getResultReaderEx("SELECT LagerplatzID FROM lagerplatz WHERE LagerortID=" + (object)LagerID))
             {
-                bool flag = true;
+                bool ersteID = true;
                 while (dataReaderEx.Read())
                 {
                     // The first ID opens the IN list and later IDs are appended with a comma. The
                     // bracket is closed only if at least one ID was read.
-                    if (flag)
-                        sqlstr1 = "AND p.LagerplatzID IN(" + dataReaderEx.GetInt32("LagerplatzID").ToString();
+                    if (ersteID)
+                        lagerplatzFilter = "AND p.LagerplatzID IN(" + dataReaderEx.GetInt32("LagerplatzID").ToString();
                     else
-                        sqlstr1 = sqlstr1 + "," + dataReaderEx.GetInt32("LagerplatzID").ToString();
-                    flag = false;
+                        lagerplatzFilter = lagerplatzFilter + "," + dataReaderEx.GetInt32("LagerplatzID").ToString();
+                    ersteID = false;
                 }
-                if (sqlstr1 != "")
-                    sqlstr1 += ") ";
+                if (lagerplatzFilter != "")
+                    lagerplatzFilter += ") ";
             }
-            string str2;
+            string artikelFilter;
             // Article ID 1 is matched by description instead of ID, both on the order position and
             // on parts-list positions with article ID -1. The description is escaped because it is
             // inserted into the SQL text.
             if (ArtikelID == 1)
-                str2 = "WHERE (p.artikelid = 1 AND p.aBez1 = '" + DbTools.Escape(ArtikelBezeichnung) + "' OR (spos.artikelid = -1 AND spos.art = " + ((int)StuecklistenPositionsArt.Artikel).ToString() + " AND spos.aBezeichnung = '" + DbTools.Escape(ArtikelBezeichnung) + "')) ";
+                artikelFilter = "WHERE (p.artikelid = 1 AND p.aBez1 = '" + DbTools.Escape(ArtikelBezeichnung) + "' OR (spos.artikelid = -1 AND spos.art = " + ((int)StuecklistenPositionsArt.Artikel).ToString() + " AND spos.aBezeichnung = '" + DbTools.Escape(ArtikelBezeichnung) + "')) ";
             else
-                str2 = "WHERE (p.artikelid = " + (object)ArtikelID + " OR (spos.artikelid = " + (object)ArtikelID + " AND spos.art = " + ((int)StuecklistenPositionsArt.Artikel).ToString() + ") OR (spos.art = " + ((int)StuecklistenPositionsArt.LieferantenartikelStamm).ToString() + " AND spos.artikelid IN (SELECT lieferantenartikelstammid FROM lieferantenartikelstamm WHERE variantenid = " + (object)ArtikelID + "))) ";
+                artikelFilter = "WHERE (p.artikelid = " + (object)ArtikelID + " OR (spos.artikelid = " + (object)ArtikelID + " AND spos.art = " + ((int)StuecklistenPositionsArt.Artikel).ToString() + ") OR (spos.art = " + ((int)StuecklistenPositionsArt.LieferantenartikelStamm).ToString() + " AND spos.artikelid IN (SELECT lieferantenartikelstammid FROM lieferantenartikelstamm WHERE variantenid = " + (object)ArtikelID + "))) ";
             // Open positions only: the purchase order must be unfinished, due or confirmed after
             // the lower bound and before the upper bound. Quantity already received is subtracted
             // per position, and rows whose rest is zero or negative are dropped. Results are
             // sorted by the effective delivery date.
-            string SQLStr = "SELECT t.bestellungid, t.bestellungartikelpositionenid, t.LagerplatzID, t.artikelid, t.belegnummer, t.fpfaktorekzuvk, t.faktor2, t.bFaktorVkZuEk, t.bFaktorVkZuEk2, IF (t.fpMengeAbzug IS NULL, t.fpMenge, t.fpMenge - t.fpMengeAbzug) as fpMenge, t.fpMengeSL, IF (t.dateFaellig2 IS NULL, t.dateLieferfrist, t.dateFaellig2) AS dateLiefer, IF (t.dateFaellig2 IS NULL, 0, 1) AS bestaetigt, t.dateFaellig2, dateLieferfrist " + "FROM (SELECT p.bestellungid, p.bestellungartikelpositionenid, p.LagerplatzID, p.artikelid, p.lieferantenartikelstammid, hb.belegnummer, ekf.fpfaktorekzuvk, ekf.bFaktorVkZuEk, ekf2.fpfaktorekzuvk as faktor2, ekf2.bFaktorVkZuEk AS bFaktorVkZuEk2," + "p.fpMenge, spos.fpMenge AS fpMengeSL, SUM(e.fpmenge) AS fpMengeAbzug, p.dateLieferfrist, p.dateFaellig2 " + "FROM bestellungartikelpositionen p JOIN einkaufbeleg hb ON hb.belegid = p.bestellungid AND hb.belegtyp = " + BelegTypWrapper.BelegTypAsInt(BelegTyp.Bestellung).ToString() + " AND hb.bvorgangabgeschlossen = 0" + " AND (p.datefaellig2 > " + DbTools.DateToDBValue(dateTime) + " OR p.datelieferfrist > " + DbTools.DateToDBValue(dateTime) + ") AND (p.datefaellig2 < " + DbTools.DateToDBValue(dateTime1) + " OR p.datelieferfrist < " + DbTools.DateToDBValue(dateTime1) + ") " + sqlstr1 + "JOIN einkauffaktor ekf ON p.ekfaktorid = ekf.ekfaktorid " + "LEFT JOIN einkaufartikelpositionen e ON e.bestellungartikelpositionenid = p.bestellungartikelpositionenid AND e.belegid IN (SELECT belegid FROM einkaufbeleg WHERE belegtyp = " + num.ToString() + ") " + "LEFT JOIN stuecklisten s on p.stuecklisteid = s.stuecklistenid " + "LEFT JOIN stklst_positionen spos ON s.stuecklistenid = spos.stuecklistenid LEFT JOIN lieferantenartikelstamm l ON l.lieferantenartikelstammid = spos.artikelid AND spos.art = " + ((int)StuecklistenPositionsArt.LieferantenartikelStamm).ToString() + " LEFT JOIN einkauffaktor ekf2 ON l.ekfaktorid = ekf2.ekfaktorid " + str2 + "GROUP BY p.bestellungartikelpositionenid) AS t WHERE fpMenge > 0 " + "ORDER BY dateLiefer";
+            string SQLStr = "SELECT t.bestellungid, t.bestellungartikelpositionenid, t.LagerplatzID, t.artikelid, t.belegnummer, t.fpfaktorekzuvk, t.faktor2, t.bFaktorVkZuEk, t.bFaktorVkZuEk2, IF (t.fpMengeAbzug IS NULL, t.fpMenge, t.fpMenge - t.fpMengeAbzug) as fpMenge, t.fpMengeSL, IF (t.dateFaellig2 IS NULL, t.dateLieferfrist, t.dateFaellig2) AS dateLiefer, IF (t.dateFaellig2 IS NULL, 0, 1) AS bestaetigt, t.dateFaellig2, dateLieferfrist " + "FROM (SELECT p.bestellungid, p.bestellungartikelpositionenid, p.LagerplatzID, p.artikelid, p.lieferantenartikelstammid, hb.belegnummer, ekf.fpfaktorekzuvk, ekf.bFaktorVkZuEk, ekf2.fpfaktorekzuvk as faktor2, ekf2.bFaktorVkZuEk AS bFaktorVkZuEk2," + "p.fpMenge, spos.fpMenge AS fpMengeSL, SUM(e.fpmenge) AS fpMengeAbzug, p.dateLieferfrist, p.dateFaellig2 " + "FROM bestellungartikelpositionen p JOIN einkaufbeleg hb ON hb.belegid = p.bestellungid AND hb.belegtyp = " + BelegTypWrapper.BelegTypAsInt(BelegTyp.Bestellung).ToString() + " AND hb.bvorgangabgeschlossen = 0" + " AND (p.datefaellig2 > " + DbTools.DateToDBValue(vonDatum) + " OR p.datelieferfrist > " + DbTools.DateToDBValue(vonDatum) + ") AND (p.datefaellig2 < " + DbTools.DateToDBValue(bisDatum) + " OR p.datelieferfrist < " + DbTools.DateToDBValue(bisDatum) + ") " + lagerplatzFilter + "JOIN einkauffaktor ekf ON p.ekfaktorid = ekf.ekfaktorid " + "LEFT JOIN einkaufartikelpositionen e ON e.bestellungartikelpositionenid = p.bestellungartikelpositionenid AND e.belegid IN (SELECT belegid FROM einkaufbeleg WHERE belegtyp = " + erhaltBelegTyp.ToString() + ") " + "LEFT JOIN stuecklisten s on p.stuecklisteid = s.stuecklistenid " + "LEFT JOIN stklst_positionen spos ON s.stuecklistenid = spos.stuecklistenid LEFT JOIN lieferantenartikelstamm l ON l.lieferantenartikelstammid = spos.artikelid AND spos.art = " + ((int)StuecklistenPositionsArt.LieferantenartikelStamm).ToString() + " LEFT JOIN einkauffaktor ekf2 ON l.ekfaktorid = ekf2.ekfaktorid " + artikelFilter + "GROUP BY p.bestellungartikelpositionenid) AS t WHERE fpMenge > 0 " + "ORDER BY dateLiefer";
             using (IDataReaderEx dataReaderEx = DbConnection.Current.getResultReaderEx(SQLStr))
             {
                 while (dataReaderEx.Read())
@@ -83,23 +83,23 @@ namespace WaWi.Artikel.Lagerverwaltung
                         bestellungenInfo.DateBestätigt = dataReaderEx.GetDateTime("dateFaellig2");
                     bestellungenInfo.DateLieferdatum = dataReaderEx.GetDateTime("dateLieferfrist");
                     bestellungenInfo.WarenrestVKE = dataReaderEx.GetDecimal("fpMenge");
-                    bool flag1 = false;
-                    bool flag2 = false;
+                    bool faktorUmgekehrt = false;
+                    bool faktor2Umgekehrt = false;
                     if (!dataReaderEx.IsDBNull("bFaktorVkZuEk"))
-                        flag1 = dataReaderEx.GetBoolean("bFaktorVkZuEk");
+                        faktorUmgekehrt = dataReaderEx.GetBoolean("bFaktorVkZuEk");
                     if (!dataReaderEx.IsDBNull("bFaktorVkZuEk2"))
-                        flag2 = dataReaderEx.GetBoolean("bFaktorVkZuEk2");
+                        faktor2Umgekehrt = dataReaderEx.GetBoolean("bFaktorVkZuEk2");
                     // This converts the purchase quantity into sales units with the position's
                     // factor. When bFaktorVkZuEk is set, the factor is stored the other way round
                     // and is divided instead. For example, 10 with factor 4 gives 40, or 2.5 when
                     // inverted. Zero, negative or null factors are skipped to avoid division by
                     // zero.
                     if (!dataReaderEx.IsDBNull("fpfaktorekzuvk") && dataReaderEx.GetDecimal("fpfaktorekzuvk") > Decimal.Zero)
-                        bestellungenInfo.WarenrestVKE *= flag1 ? Decimal.One / dataReaderEx.GetDecimal("fpfaktorekzuvk") : dataReaderEx.GetDecimal("fpfaktorekzuvk");
+                        bestellungenInfo.WarenrestVKE *= faktorUmgekehrt ? Decimal.One / dataReaderEx.GetDecimal("fpfaktorekzuvk") : dataReaderEx.GetDecimal("fpfaktorekzuvk");
                     // The second factor comes from the supplier article of a parts-list position
                     // and is applied the same way, on top of the first.
                     if (!dataReaderEx.IsDBNull("faktor2") && dataReaderEx.GetDecimal("faktor2") > Decimal.Zero)
-                        bestellungenInfo.WarenrestVKE *= flag2 ? Decimal.One / dataReaderEx.GetDecimal("faktor2") : dataReaderEx.GetDecimal("faktor2");
+                        bestellungenInfo.WarenrestVKE *= faktor2Umgekehrt ? Decimal.One / dataReaderEx.GetDecimal("faktor2") : dataReaderEx.GetDecimal("faktor2");
                     // For parts-list matches the rest is multiplied by the quantity per parts-list
                     // position. For example, 40 units with 3 per set gives 120.
                     if (!dataReaderEx.IsDBNull("fpMengeSL") && dataReaderEx.GetDecimal("fpMengeSL") > Decimal.Zero)
@@ -122,19 +122,19 @@ namespace WaWi.Artikel.Lagerverwaltung
                 return GP;
             if (PositionsTyp == PositionsTyp.Kommentar || FPO != null && FPO.Position.PositionsTyp == PositionsTyp.Kommentar)
                 return null;
-            bool flag = false;
+            bool istEinkaufbeleg = false;
             // Enum.Parse would throw on a name that is not a BelegTyp, so it is checked first. An
             // undefined string skips the parse and is treated as not a purchasing document.
             if (Enum.IsDefined(typeof(BelegTyp), Belegtyp))
             {
-                BelegTyp key = (BelegTyp)Enum.Parse(typeof(BelegTyp), Belegtyp, false);
+                BelegTyp typ = (BelegTyp)Enum.Parse(typeof(BelegTyp), Belegtyp, false);
                 // An undetermined type, or the default location of the supplier-provided store,
                 // yields no partner.
-                if (key == BelegTyp.Unknown || LP == Lager.GetLieferantenbeistellLager().DefaultLagerPlatz)
+                if (typ == BelegTyp.Unknown || LP == Lager.GetLieferantenbeistellLager().DefaultLagerPlatz)
                     return null;
-                flag = BelegTypen.IstEinkaufbeleg(key);
+                istEinkaufbeleg = BelegTypen.IstEinkaufbeleg(typ);
             }
-            if (!flag)
+            if (!istEinkaufbeleg)
                 return FPO?.Lieferant;
             return GP;
         }
@@ -278,8 +278,8 @@ namespace WaWi.Artikel.Lagerverwaltung
             {
                 while (dataReaderEx.Read())
                 {
-                    int int32 = dataReaderEx.GetInt32(7);
-                    if (!dictionary.ContainsKey(int32))
+                    int variantenID = dataReaderEx.GetInt32(7);
+                    if (!dictionary.ContainsKey(variantenID))
                     {
                         LagerInfo lagerInfo = new LagerInfo();
                         lagerInfo.Bestand = dataReaderEx.GetDecimal("Bestand");
@@ -292,7 +292,7 @@ namespace WaWi.Artikel.Lagerverwaltung
                         lagerInfo.Max = dataReaderEx.GetDecimal("MaxBestand");
                         lagerInfo.Norm = dataReaderEx.GetDecimal("NormBestand");
                         lagerInfo.Reserviert = dataReaderEx.GetDecimal("Reserviert");
-                        dictionary.Add(int32, lagerInfo);
+                        dictionary.Add(variantenID, lagerInfo);
                     }
                 }
             }
@@ -333,11 +333,11 @@ namespace WaWi.Artikel.Lagerverwaltung
                 {
                     while (dataReaderEx.Read())
                     {
-                        int int32 = dataReaderEx.GetInt32("ArtikelID");
-                        Decimal @decimal = dataReaderEx.GetDecimal("Verfügt");
+                        int artikelID = dataReaderEx.GetInt32("ArtikelID");
+                        Decimal verfügt = dataReaderEx.GetDecimal("Verfügt");
                         LagerInfo lagerInfo;
-                        if (dictionary.TryGetValue(int32, out lagerInfo))
-                            lagerInfo.Verfügt = @decimal > Decimal.Zero ? @decimal : Decimal.Zero;
+                        if (dictionary.TryGetValue(artikelID, out lagerInfo))
+                            lagerInfo.Verfügt = verfügt > Decimal.Zero ? verfügt : Decimal.Zero;
                     }
                 }
             }
@@ -354,10 +354,10 @@ namespace WaWi.Artikel.Lagerverwaltung
             {
                 while (dataReaderEx.Read())
                 {
-                    int int32 = dataReaderEx.GetInt32("VariantenID");
-                    Decimal @decimal = dataReaderEx.GetDecimal("Reserviert");
+                    int variantenID = dataReaderEx.GetInt32("VariantenID");
+                    Decimal reserviert = dataReaderEx.GetDecimal("Reserviert");
                     LagerInfo lagerInfo;
-                    if (dictionary.TryGetValue(int32, out lagerInfo))
+                    if (dictionary.TryGetValue(variantenID, out lagerInfo))
                     {
                         BelegTyp belegTyp = (BelegTyp)dataReaderEx.GetInt32("BelegTyp");
                         // In offer mode, order reservations are removed from Reserviert, and offer
@@ -365,9 +365,9 @@ namespace WaWi.Artikel.Lagerverwaltung
                         // there. Otherwise offer reservations are removed from Reserviert. For
                         // example, Reserviert 10 with 3 on offers gives 7.
                         if (Angebote && belegTyp == BelegTyp.Auftrag || !Angebote && belegTyp == BelegTyp.Angebot)
-                            lagerInfo.Reserviert -= @decimal;
+                            lagerInfo.Reserviert -= reserviert;
                         else if (Angebote)
-                            lagerInfo.Verfügt -= @decimal;
+                            lagerInfo.Verfügt -= reserviert;
                     }
                 }
             }
