@@ -192,7 +192,7 @@ namespace WaWi.Pakete
       // otherwise each conflicting loading and shipment appears on its own line.
       if (string.IsNullOrEmpty(LieferscheinNr))
         return "";
-      string str1 = "";
+      string meldung = "";
       // The note's own row is excluded by ID, and only loadings in the same year as the given
       // shipment are compared. With ID 0 no stored row is excluded.
       string Query = "SELECT v.nummer,v.sendungsnummer,s.slbnummerpostfix FROM sendung3 s JOIN sendung3ls ls ON ls.sendung3id=s.sendung3id AND NOT (ls.sendung3lsid=" + ID.ToString() + ") AND ls.alsnummer='" + DbTools.Escape(LieferscheinNr) + "' JOIN verladung v ON v.verladungid=s.verladungid JOIN sendung3 thiss ON thiss.sendung3id=" + SendungID.ToString() + " JOIN verladung thisv ON thisv.verladungid=thiss.verladungid AND thisv.jahr=v.jahr";
@@ -202,20 +202,20 @@ namespace WaWi.Pakete
         {
           // The shipment label is sendungsnummer * 100 + slbnummerpostfix, padded to 8 digits.
           // Example: 123 and 4 give 12304, padded to "0000012304" and cut to "00012304".
-          string str2 = "00000" + (100 * ((IDataRecordEx) RD).GetInt32("sendungsnummer") + ((IDataRecordEx) RD).GetInt32("slbnummerpostfix")).ToString();
-          if (str2.Length > 8)
-            str2 = str2.Substring(str2.Length - 8, 8);
-          str1 = str1 + Sprachtools.Translate("Verladung {0};", (object) ((IDataRecordEx) RD).GetInt64("nummer")) + Sprachtools.Translate("Sendung {0}\r\n", (object) str2);
+          string sendungsKennung = "00000" + (100 * ((IDataRecordEx) RD).GetInt32("sendungsnummer") + ((IDataRecordEx) RD).GetInt32("slbnummerpostfix")).ToString();
+          if (sendungsKennung.Length > 8)
+            sendungsKennung = sendungsKennung.Substring(sendungsKennung.Length - 8, 8);
+          meldung = meldung + Sprachtools.Translate("Verladung {0};", (object) ((IDataRecordEx) RD).GetInt64("nummer")) + Sprachtools.Translate("Sendung {0}\r\n", (object) sendungsKennung);
         }
       }
-      return str1;
+      return meldung;
     }
 
     public static string KundenNrBezAusLieferschein(int Hauptbelegposid)
     {
       DbConnection Current = DbConnection.Current;
-      string str1 = "";
-      string str2 = "";
+      string kundennummer = "";
+      string bezeichnung = "";
       string Query = "SELECT k.Nummer, blan.aBez FROM bestellunglieferanschriften blan ";
       Query += "JOIN BestellungartikelPositionen bap ON blan.BestellungLieferanschriftenID = bap.LieferanschriftID ";
       Query += "JOIN kunden k ON k.kundenid=blan.kundenid ";
@@ -224,12 +224,12 @@ namespace WaWi.Pakete
       {
         if (((IDataReader) RD).Read())
         {
-          str1 = ((IDataRecordEx) RD).GetString("Nummer");
-          str2 = ((IDataRecordEx) RD).GetString("abez");
+          kundennummer = ((IDataRecordEx) RD).GetString("Nummer");
+          bezeichnung = ((IDataRecordEx) RD).GetString("abez");
         }
       }
       // If no row is found, both parts stay empty and only the line break is returned.
-      return str1 + "\r\n" + str2;
+      return kundennummer + "\r\n" + bezeichnung;
     }
 
     public static Sendung3Lieferschein LadeLieferschein(string LieferscheinNr, string postfach, string Straße, string plz, string ort, string LagerKunde, string ZeichenKunde, string Zusatzdaten, string VDAcode, VDAversandart Versandart, int SendungID, bool erzeugen)
