@@ -1366,30 +1366,30 @@ namespace WaWi.Artikel.Lieferantenkatalog
 		{
 			// Loops until the master article is saved. A duplicate number or an illegal operation
 			// rolls back and asks for a new number, and cancelling returns null.
-			bool flag = false;
+			bool gespeichert = false;
 			LaufnummerAlpha autoNrForArtikel = Variante.ArtikelNummerVorschlagen();
-			string text = "";
-			string text2 = "";
-			text = autoNrForArtikel.Nummer;
-			text2 = bestellnummer;
-			if (!VerweisManager.Instanz.ShowArtikelnummerEingabeDialog(ref text, ref text2, true))
+			string artikelnummer = "";
+			string artikelnummer2 = "";
+			artikelnummer = autoNrForArtikel.Nummer;
+			artikelnummer2 = bestellnummer;
+			if (!VerweisManager.Instanz.ShowArtikelnummerEingabeDialog(ref artikelnummer, ref artikelnummer2, true))
 			{
 				return null;
 			}
 			try
 			{
 				Basisartikel basisartikel = null;
-				while (!flag)
+				while (!gespeichert)
 				{
 					try
 					{
 						DbConnection.Current.BeginTransaction_OBSOLETE();
 						basisartikel = new Basisartikel(User.Current);
 						basisartikel.QueryEditmode();
-						basisartikel.DefaultVariante.Artikelnummer = text;
+						basisartikel.DefaultVariante.Artikelnummer = artikelnummer;
 						// The order number becomes the second article number, unless it was
 						// already used as the first.
-						basisartikel.DefaultVariante.Artikelnummer2 = ((text == Bestellnummer) ? "" : bestellnummer);
+						basisartikel.DefaultVariante.Artikelnummer2 = ((artikelnummer == Bestellnummer) ? "" : bestellnummer);
 						basisartikel.DefaultVariante.Bezeichnung = Bezeichnung1;
 						basisartikel.DefaultVariante.Beschreibung = Bezeichnung2;
 						basisartikel.DefaultVariante.Herstellernummer = Herstellernummer;
@@ -1420,13 +1420,13 @@ namespace WaWi.Artikel.Lieferantenkatalog
 							kategorieListe.Add(item.ID);
 						}
 						Artikel = basisartikel.DefaultVariante;
-						flag = true;
+						gespeichert = true;
 					}
 					catch (ZephirDuplicateEntryException)
 					{
 						DbConnection.Current.Rollback_OBSOLETE();
-						text = Bestellnummer;
-						if (!VerweisManager.Instanz.ShowArtikelnummerEingabeDialog(ref text, ref text2, true))
+						artikelnummer = Bestellnummer;
+						if (!VerweisManager.Instanz.ShowArtikelnummerEingabeDialog(ref artikelnummer, ref artikelnummer2, true))
 						{
 							return null;
 						}
@@ -1434,8 +1434,8 @@ namespace WaWi.Artikel.Lieferantenkatalog
 					catch (ZephirIllegalOperationException)
 					{
 						DbConnection.Current.Rollback_OBSOLETE();
-						text = Bestellnummer;
-						if (!VerweisManager.Instanz.ShowArtikelnummerEingabeDialog(ref text, ref text2, false))
+						artikelnummer = Bestellnummer;
+						if (!VerweisManager.Instanz.ShowArtikelnummerEingabeDialog(ref artikelnummer, ref artikelnummer2, false))
 						{
 							return null;
 						}
@@ -1553,38 +1553,38 @@ namespace WaWi.Artikel.Lieferantenkatalog
 
 		public static decimal GetFaktorEkZuLager(int ID)
 		{
-			decimal num = 1m;
-			if (ht_cacheFaktor != null && ht_cacheFaktor.TryGetValue(ID, out num))
+			decimal faktor = 1m;
+			if (ht_cacheFaktor != null && ht_cacheFaktor.TryGetValue(ID, out faktor))
 			{
-				return num;
+				return faktor;
 			}
 			string cmd_text = "SELECT ekf.fpfaktorekzuvk,ekf.bFaktorVkZuEk FROM lieferantenartikelstamm las JOIN einkauffaktor ekf ON ekf.ekfaktorid=las.ekfaktorid AND lieferantenartikelstammid=" + ID;
 			using (IDataReaderEx iDataReaderEx = DbConnection.Current.getResultReaderEx(cmd_text))
 			{
 				if (iDataReaderEx.Read())
 				{
-					bool flag = false;
+					bool faktorUmgekehrt = false;
 					if (!iDataReaderEx.IsDBNull("bFaktorVkZuEk"))
 					{
-						flag = iDataReaderEx.GetBoolean("bFaktorVkZuEk");
+						faktorUmgekehrt = iDataReaderEx.GetBoolean("bFaktorVkZuEk");
 					}
-					if (flag)
+					if (faktorUmgekehrt)
 					{
 						// The inverted factor is used only when it is positive. Zero or a negative
 						// value falls back to 1.
-						num = ((iDataReaderEx.GetNullsafeDecimal("fpfaktorekzuvk") > decimal.Zero) ? (1m / iDataReaderEx.GetNullsafeDecimal("fpfaktorekzuvk")) : 1m);
+						faktor = ((iDataReaderEx.GetNullsafeDecimal("fpfaktorekzuvk") > decimal.Zero) ? (1m / iDataReaderEx.GetNullsafeDecimal("fpfaktorekzuvk")) : 1m);
 					}
 					else
 					{
-						num = iDataReaderEx.GetNullsafeDecimal("fpfaktorekzuvk");
+						faktor = iDataReaderEx.GetNullsafeDecimal("fpfaktorekzuvk");
 					}
 				}
 			}
 			// A missing row or a zero factor becomes 1, so callers can always multiply by the
 			// result.
-			if (num == decimal.Zero)
+			if (faktor == decimal.Zero)
 			{
-				num = 1m;
+				faktor = 1m;
 			}
 			// The result is cached per ID only while GetFaktorEkZuLager_Cache is on. Switching the
 			// cache off discards every cached entry.
@@ -1592,9 +1592,9 @@ namespace WaWi.Artikel.Lieferantenkatalog
 			{
 				// Add is used rather than an indexer. The lookup above returns early for known
 				// IDs, so an ID reaches this line only once while the cache lives.
-				ht_cacheFaktor.Add(ID, num);
+				ht_cacheFaktor.Add(ID, faktor);
 			}
-			return num;
+			return faktor;
 		}
 
 		public static int[] GetLieferantenartikelIDs(int GeschäftspartnerID)
@@ -1716,11 +1716,9 @@ namespace WaWi.Artikel.Lieferantenkatalog
 		{
 			IList ids = DbConnection.Current.getSingleColumn_Raw("SELECT LieferantenArtikelstammID FROM lieferantenartikelstamm WHERE VariantenID=" + ArtikelID);
 			List<Lieferantenkatalog> list = new List<Lieferantenkatalog>(ids.Count);
-			foreach (object item2 in ids)
+			foreach (object id in ids)
 			{
-				int iD = (int)item2;
-				Lieferantenkatalog item = new Lieferantenkatalog(iD);
-				list.Add(item);
+				list.Add(new Lieferantenkatalog((int)id));
 			}
 			return list.ToArray();
 		}
@@ -1732,11 +1730,9 @@ namespace WaWi.Artikel.Lieferantenkatalog
 			string str = (ArchivStatus == CheckState.Indeterminate) ? "" : (" AND bArchiv=" + FMath.Clamp((int)ArchivStatus, 0, 1));
 			IList ids = DbConnection.Current.getSingleColumn_Raw("SELECT LieferantenArtikelstammID FROM lieferantenartikelstamm WHERE VariantenID=" + ArtikelID + str);
 			List<Lieferantenkatalog> list = new List<Lieferantenkatalog>(ids.Count);
-			foreach (object item2 in ids)
+			foreach (object id in ids)
 			{
-				int iD = (int)item2;
-				Lieferantenkatalog item = new Lieferantenkatalog(iD);
-				list.Add(item);
+				list.Add(new Lieferantenkatalog((int)id));
 			}
 			return list.ToArray();
 		}
@@ -1745,11 +1741,9 @@ namespace WaWi.Artikel.Lieferantenkatalog
 		{
 			IList ids = DbConnection.Current.getSingleColumn_Raw("SELECT LieferantenArtikelstammID FROM lieferantenartikelstamm WHERE VariantenID=" + ArtikelID + " AND LieferantID=" + LieferantID);
 			List<Lieferantenkatalog> list = new List<Lieferantenkatalog>(ids.Count);
-			foreach (object item2 in ids)
+			foreach (object id in ids)
 			{
-				int iD = (int)item2;
-				Lieferantenkatalog item = new Lieferantenkatalog(iD);
-				list.Add(item);
+				list.Add(new Lieferantenkatalog((int)id));
 			}
 			return list.ToArray();
 		}
@@ -1760,8 +1754,7 @@ namespace WaWi.Artikel.Lieferantenkatalog
 			Lieferantenkatalog lieferantenkatalog = null;
 			if (ids.Count > 0)
 			{
-				int iD = (int)ids[0];
-				lieferantenkatalog = new Lieferantenkatalog(iD);
+				lieferantenkatalog = new Lieferantenkatalog((int)ids[0]);
 			}
 			// More only says whether at least one row was found. Because of LIMIT 1 it can never
 			// signal a second match.
