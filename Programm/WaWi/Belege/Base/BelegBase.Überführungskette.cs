@@ -49,37 +49,37 @@ public abstract partial class BelegBase : BelegExt, IBeleg, IDatensatzExt, IDate
     /// Einlagerung and Einlagerungsschein only with it; all other types fall through to the generic
     /// storage-document and quantity condition.
     /// </summary>
-    private static string teilabfrageKomplettprüfung(BelegTyp BelegTyp, bool Einlagerung, string abfrageLagerbeleg, string abfrageAbrufMengeUngleich, string abfrageAbrugMengeGleich)
+    private static string teilabfrageKomplettprüfung(BelegTyp BelegTyp, bool Einlagerung, string abfrageLagerbeleg, string abfrageAbrufMengeUngleich, string abfrageAbrufMengeGleich)
     {
-        string text = "";
+        string bedingung = "";
         if (BelegTyp == BelegTyp.Wareneingang && !Einlagerung)
         {
-            text = "bap.ePositionsTyp<>" + 80.ToString() + " AND " + abfrageAbrufMengeUngleich + " AND " + abfrageLagerbeleg;
+            bedingung = "bap.ePositionsTyp<>" + 80.ToString() + " AND " + abfrageAbrufMengeUngleich + " AND " + abfrageLagerbeleg;
         }
         else if (BelegTyp == BelegTyp.Einlagerung && Einlagerung)
         {
-            text = "bap.ePositionsTyp<>" + 80.ToString() + " AND " + abfrageAbrufMengeUngleich + " AND " + abfrageLagerbeleg;
+            bedingung = "bap.ePositionsTyp<>" + 80.ToString() + " AND " + abfrageAbrufMengeUngleich + " AND " + abfrageLagerbeleg;
         }
         else if (BelegTyp == BelegTyp.Lieferschein)
         {
-            text = "bap.ePositionsTyp<>" + 70.ToString() + " AND " + abfrageAbrufMengeUngleich + " AND " + abfrageLagerbeleg;
+            bedingung = "bap.ePositionsTyp<>" + 70.ToString() + " AND " + abfrageAbrufMengeUngleich + " AND " + abfrageLagerbeleg;
         }
         else if (BelegTyp == BelegTyp.Produktion)
         {
             // For production, items with bBeistellEigentum = 1 and bit 2 set in
             // LagerbelegeErzeugen qualify without the storage-document condition.
-            text = "bap.ePositionsTyp=" + 70.ToString() + " AND ((" + abfrageAbrufMengeUngleich + " AND " + abfrageLagerbeleg + ") OR (bap.bBeistellEigentum = 1 AND bap.LagerbelegeErzeugen&" + 2.ToString() + " <> 0 AND " + abfrageAbrufMengeUngleich + "))";
+            bedingung = "bap.ePositionsTyp=" + 70.ToString() + " AND ((" + abfrageAbrufMengeUngleich + " AND " + abfrageLagerbeleg + ") OR (bap.bBeistellEigentum = 1 AND bap.LagerbelegeErzeugen&" + 2.ToString() + " <> 0 AND " + abfrageAbrufMengeUngleich + "))";
         }
         else if (BelegTyp == BelegTyp.Produktionsauftrag)
         {
-            text = "bap.ePositionsTyp=" + 70.ToString() + " AND ((" + abfrageAbrufMengeUngleich + " AND " + abfrageLagerbeleg + ") OR (bap.bBeistellEigentum = 1 AND bap.LagerbelegeErzeugen&" + 2.ToString() + " <> 0 AND " + abfrageAbrufMengeUngleich + "))";
+            bedingung = "bap.ePositionsTyp=" + 70.ToString() + " AND ((" + abfrageAbrufMengeUngleich + " AND " + abfrageLagerbeleg + ") OR (bap.bBeistellEigentum = 1 AND bap.LagerbelegeErzeugen&" + 2.ToString() + " <> 0 AND " + abfrageAbrufMengeUngleich + "))";
         }
         else
         {
-            text = abfrageLagerbeleg + " AND " + abfrageAbrufMengeUngleich;
+            bedingung = abfrageLagerbeleg + " AND " + abfrageAbrufMengeUngleich;
         }
 
-        return text;
+        return bedingung;
     }
 
     /// <summary>
@@ -90,8 +90,8 @@ public abstract partial class BelegBase : BelegExt, IBeleg, IDatensatzExt, IDate
     public static BelegTyp[] Überführungskette(IBeleg QuellBeleg, BelegTyp ZielBelegTyp)
     {
         _ = WaWi.Belege.WaWiEinrichtung.WaWiEinrichtung.GetEinrichtung();
-        bool flag = BelegBase.Prüfe_ob_EinlagerungsscheinErzeugen(QuellBeleg);
-        bool flag2 = BelegBase.Prüfe_ob_RüstscheinErzeugen(QuellBeleg);
+        bool einlagerungsscheinErzeugen = BelegBase.Prüfe_ob_EinlagerungsscheinErzeugen(QuellBeleg);
+        bool rüstscheinErzeugen = BelegBase.Prüfe_ob_RüstscheinErzeugen(QuellBeleg);
         List<BelegTyp> list = new List<BelegTyp>();
         BelegTyp belegTyp = QuellBeleg.BelegTyp;
         // Return delivery notes are mapped to their invoice-return types because only those types
@@ -106,36 +106,35 @@ public abstract partial class BelegBase : BelegExt, IBeleg, IDatensatzExt, IDate
                 break;
         }
 
-        BelegTyp[][] array = überführungsArten;
-        foreach (BelegTyp[] array2 in array)
+        foreach (BelegTyp[] kette in überführungsArten)
         {
-            int num = Array.IndexOf(array2, belegTyp);
+            int quellIndex = Array.IndexOf(kette, belegTyp);
             // LastIndexOf lets the row Rechnung → Rechnung match with a source index of 0 and a
             // target index of 1.
-            int num2 = Array.LastIndexOf(array2, ZielBelegTyp);
-            if (num <= -1 || num2 <= -1 || num >= num2)
+            int zielIndex = Array.LastIndexOf(kette, ZielBelegTyp);
+            if (quellIndex <= -1 || zielIndex <= -1 || quellIndex >= zielIndex)
             {
                 continue;
             }
 
             // When storage is required, a Retourenauftrag delivered to Lieferschein or Rüstschein
             // may use only the four-element chain that contains RetourenEinlagerungsschein.
-            if (belegTyp == BelegTyp.Retourenauftrag && (ZielBelegTyp == BelegTyp.Lieferschein || ZielBelegTyp == BelegTyp.Rüstschein) && flag && array2.Length != 4)
+            if (belegTyp == BelegTyp.Retourenauftrag && (ZielBelegTyp == BelegTyp.Lieferschein || ZielBelegTyp == BelegTyp.Rüstschein) && einlagerungsscheinErzeugen && kette.Length != 4)
             {
                 continue;
             }
 
-            for (int j = num + 1; j <= num2; j++)
+            for (int j = quellIndex + 1; j <= zielIndex; j++)
             {
-                BelegTyp belegTyp2 = array2[j];
+                BelegTyp schrittTyp = kette[j];
 
-                switch (belegTyp2)
+                switch (schrittTyp)
                 {
                     case BelegTyp.Rüstschein:
                     case BelegTyp.Retourenrüstschein:
                     case BelegTyp.Beistellrüstschein:
                         {
-                            if (!flag2)
+                            if (!rüstscheinErzeugen)
                             {
                                 // This continue applies to the for loop, so the pick-list step is
                                 // skipped and not added.
@@ -145,12 +144,12 @@ public abstract partial class BelegBase : BelegExt, IBeleg, IDatensatzExt, IDate
                             break;
                         }
                 }
-                if (!flag && (belegTyp2 == BelegTyp.Einlagerung || belegTyp2 == BelegTyp.RetourenEinlagerungsschein || belegTyp2 == BelegTyp.Produktion))
+                if (!einlagerungsscheinErzeugen && (schrittTyp == BelegTyp.Einlagerung || schrittTyp == BelegTyp.RetourenEinlagerungsschein || schrittTyp == BelegTyp.Produktion))
                 {
                     continue;
                 }
 
-                list.Add(belegTyp2);
+                list.Add(schrittTyp);
             }
 
             // Only the first matching row is used, even if filtering has emptied the list.
