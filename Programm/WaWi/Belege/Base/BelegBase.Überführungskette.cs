@@ -54,25 +54,25 @@ public abstract partial class BelegBase : BelegExt, IBeleg, IDatensatzExt, IDate
         string bedingung = "";
         if (BelegTyp == BelegTyp.Wareneingang && !Einlagerung)
         {
-            bedingung = "bap.ePositionsTyp<>" + 80.ToString() + " AND " + abfrageAbrufMengeUngleich + " AND " + abfrageLagerbeleg;
+            bedingung = "bap.ePositionsTyp<>" + ((int)PositionsTyp.Lieferantenbeistellung).ToString() + " AND " + abfrageAbrufMengeUngleich + " AND " + abfrageLagerbeleg;
         }
         else if (BelegTyp == BelegTyp.Einlagerung && Einlagerung)
         {
-            bedingung = "bap.ePositionsTyp<>" + 80.ToString() + " AND " + abfrageAbrufMengeUngleich + " AND " + abfrageLagerbeleg;
+            bedingung = "bap.ePositionsTyp<>" + ((int)PositionsTyp.Lieferantenbeistellung).ToString() + " AND " + abfrageAbrufMengeUngleich + " AND " + abfrageLagerbeleg;
         }
         else if (BelegTyp == BelegTyp.Lieferschein)
         {
-            bedingung = "bap.ePositionsTyp<>" + 70.ToString() + " AND " + abfrageAbrufMengeUngleich + " AND " + abfrageLagerbeleg;
+            bedingung = "bap.ePositionsTyp<>" + ((int)PositionsTyp.Kundenbeistellung).ToString() + " AND " + abfrageAbrufMengeUngleich + " AND " + abfrageLagerbeleg;
         }
         else if (BelegTyp == BelegTyp.Produktion)
         {
             // For production, items with bBeistellEigentum = 1 and bit 2 set in
             // LagerbelegeErzeugen qualify without the storage-document condition.
-            bedingung = "bap.ePositionsTyp=" + 70.ToString() + " AND ((" + abfrageAbrufMengeUngleich + " AND " + abfrageLagerbeleg + ") OR (bap.bBeistellEigentum = 1 AND bap.LagerbelegeErzeugen&" + 2.ToString() + " <> 0 AND " + abfrageAbrufMengeUngleich + "))";
+            bedingung = "bap.ePositionsTyp=" + ((int)PositionsTyp.Kundenbeistellung).ToString() + " AND ((" + abfrageAbrufMengeUngleich + " AND " + abfrageLagerbeleg + ") OR (bap.bBeistellEigentum = 1 AND bap.LagerbelegeErzeugen&" + 2.ToString() + " <> 0 AND " + abfrageAbrufMengeUngleich + "))";
         }
         else if (BelegTyp == BelegTyp.Produktionsauftrag)
         {
-            bedingung = "bap.ePositionsTyp=" + 70.ToString() + " AND ((" + abfrageAbrufMengeUngleich + " AND " + abfrageLagerbeleg + ") OR (bap.bBeistellEigentum = 1 AND bap.LagerbelegeErzeugen&" + 2.ToString() + " <> 0 AND " + abfrageAbrufMengeUngleich + "))";
+            bedingung = "bap.ePositionsTyp=" + ((int)PositionsTyp.Kundenbeistellung).ToString() + " AND ((" + abfrageAbrufMengeUngleich + " AND " + abfrageLagerbeleg + ") OR (bap.bBeistellEigentum = 1 AND bap.LagerbelegeErzeugen&" + 2.ToString() + " <> 0 AND " + abfrageAbrufMengeUngleich + "))";
         }
         else
         {
