@@ -534,9 +534,9 @@ namespace WaWi.Pakete
 		private static void Drucklieferschein_Sortieren_Zeilen(Druck_Lieferscheinposition DLSP)
 		{
 			//Sortiere Verpackungszeilen "nach oben" und verschiebe Packhilfsmittelzeilen des höchsten Levels in die unterste Reihe nach unten
-			List<Druck_Lieferscheinzeile> list1 = new List<Druck_Lieferscheinzeile>();
-			List<Druck_Lieferscheinzeile> list2 = new List<Druck_Lieferscheinzeile>();
-			int Plon1 = 0;
+			List<Druck_Lieferscheinzeile> zeilen = new List<Druck_Lieferscheinzeile>();
+			List<Druck_Lieferscheinzeile> packhilfsmittelZeilen = new List<Druck_Lieferscheinzeile>();
+			int einfügePosition = 0;
 
 			foreach (var pos in DLSP.Zeilen)
 			{
@@ -544,23 +544,23 @@ namespace WaWi.Pakete
 				{
 					if (pos.LevelArtikel)
 					{
-						// Plon1 is the insert point just after the last article-level row, which
+						// einfügePosition is the insert point just after the last article-level row, which
 						// keeps those rows in their original order.
-						list1.Insert(Plon1, pos);
-						++Plon1;
+						zeilen.Insert(einfügePosition, pos);
+						++einfügePosition;
 					}
 					else
-						list1.Add(pos);
+						zeilen.Add(pos);
 				}
 				else if (pos.Typ == Sendung3PositionTyp.Packhilfsmittel)
 				{
-					list2.Add(pos);
+					packhilfsmittelZeilen.Add(pos);
 				}
 			}
-			list1.AddRange(list2);
+			zeilen.AddRange(packhilfsmittelZeilen);
 			// Index must match the position in Zeilen, because lookups use DLSP.Zeilen[DLZ.Index].
-			DrucklieferscheinzeilenNeuIndizieren(list1);
-			DLSP.Zeilen = list1;
+			DrucklieferscheinzeilenNeuIndizieren(zeilen);
+			DLSP.Zeilen = zeilen;
 		}
 
 		private static void DrucklieferscheinzeilenNeuIndizieren(List<Druck_Lieferscheinzeile> List)
