@@ -116,25 +116,25 @@ namespace WaWi.Artikel.Lagerverwaltung
         {
             DataRow row = dtLager.NewRow();
             // A null storage place falls back to ID 1 here and prints blank location fields below.
-            string text = (LagerPlatz?.ID ?? 1).ToString();
+            string barcode = (LagerPlatz?.ID ?? 1).ToString();
             // IDs shorter than six digits are zero-padded, e.g. 42 becomes "000042". Longer IDs
             // are kept as they are and never truncated.
-            text = ((text.Length < 6) ? text.PadLeft(6, '0') : text);
-            string text2 = GeneriereBarcodeUndGrafik_Code128(text, KleinerBC: false, Labelsize);
+            barcode = ((barcode.Length < 6) ? barcode.PadLeft(6, '0') : barcode);
+            string grafikpfad = GeneriereBarcodeUndGrafik_Code128(barcode, KleinerBC: false, Labelsize);
             // An empty path means the image could not be created; the row then has no image path
             // and nothing is queued for deletion.
-            if (text2 != "")
+            if (grafikpfad != "")
             {
-                row[dcGrafikpfad_C128] = text2;
+                row[dcGrafikpfad_C128] = grafikpfad;
                 if (PictureFiles != null)
                 {
-                    PictureFiles.Add(text2);
+                    PictureFiles.Add(grafikpfad);
                 }
             }
-            row[dcBarcode] = Misc.Encode4RTF(text);
-            row[dcBarcode_C128] = Misc.Encode4RTF(Code128.Encode(text));
+            row[dcBarcode] = Misc.Encode4RTF(barcode);
+            row[dcBarcode_C128] = Misc.Encode4RTF(Code128.Encode(barcode));
             // The "99:" prefix gives a second barcode variant that carries the same padded ID.
-            row[dcBarcode_C128_PPS] = Misc.Encode4RTF(Code128.Encode("99:" + text));
+            row[dcBarcode_C128_PPS] = Misc.Encode4RTF(Code128.Encode("99:" + barcode));
             row[dcLagerOrtNr] = (object)LagerPlatz?.Lager.Nummer ?? "";
             row[dcLagerOrt] = (object)LagerPlatz?.Lager.Bezeichnung ?? "";
             LagerBereich lagerBereich = LagerPlatz?.LagerBereich;
@@ -146,11 +146,11 @@ namespace WaWi.Artikel.Lagerverwaltung
             }
             else
             {
-                string text3 = lagerBereich.Bezeichnung.Trim();
+                string bereichBezeichnung = lagerBereich.Bezeichnung.Trim();
                 row[dcLagerBereichNr] = lagerBereich.Nummer;
                 // Falls back to the area number when the trimmed name is empty, so the label never
                 // shows a blank area name.
-                row[dcLagerBereich] = (string.IsNullOrEmpty(text3) ? lagerBereich.Nummer : text3);
+                row[dcLagerBereich] = (string.IsNullOrEmpty(bereichBezeichnung) ? lagerBereich.Nummer : bereichBezeichnung);
             }
             if (LagerPlatz == null || LagerPlatz.IsDefault)
             {
@@ -161,9 +161,9 @@ namespace WaWi.Artikel.Lagerverwaltung
             }
             else
             {
-                string text4 = LagerPlatz.Bezeichnung.Trim();
+                string platzBezeichnung = LagerPlatz.Bezeichnung.Trim();
                 row[dcLagerPlatzNr] = LagerPlatz.Nummer;
-                row[dcLagerPlatz] = (string.IsNullOrEmpty(text4) ? LagerPlatz.Nummer.ToString() : text4);
+                row[dcLagerPlatz] = (string.IsNullOrEmpty(platzBezeichnung) ? LagerPlatz.Nummer.ToString() : platzBezeichnung);
             }
             dtLager.Rows.Add(row);
             return dtLager;
