@@ -1704,8 +1704,8 @@ namespace WaWi.Artikel.Inventur {
 
         public static SerienNrVerw SerienNrVerw(User User, int VariantenID) {
             try {
-                object obj2 = User.Datenbankverbindung.getScalar("SELECT b.eSerienNrVerw FROM varianten v, basisartikel b WHERE v.BasisArtikelID=b.BasisArtikelID AND v.VariantenID=" + VariantenID.ToString());
-                return (obj2 == null) ? WaWi.Artikel.Artikelstamm.SerienNrVerw.Keine : WaWi.Artikel.Artikelstamm.SerienNrVerw.GetByID(Convert.ToInt32(obj2));
+                object wert = User.Datenbankverbindung.getScalar("SELECT b.eSerienNrVerw FROM varianten v, basisartikel b WHERE v.BasisArtikelID=b.BasisArtikelID AND v.VariantenID=" + VariantenID.ToString());
+                return (wert == null) ? WaWi.Artikel.Artikelstamm.SerienNrVerw.Keine : WaWi.Artikel.Artikelstamm.SerienNrVerw.GetByID(Convert.ToInt32(wert));
             } catch (Exception) {
                 throw new ApplicationException("");
             }
