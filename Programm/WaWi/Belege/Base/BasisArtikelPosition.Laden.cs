@@ -153,9 +153,9 @@ namespace WaWi.Belege.Base
       this.gewichtGesamt = WertEinheit.GetWertEinheit(RD.GetDecimal("fpGesamtgewicht"), RD.GetInt32("fpEinzelGewichtWE") == 0 ? 19 : RD.GetInt32("fpEinzelGewichtWE"));
       // LagerbelegeErzeugen is a bit set: bit 1 requests a picking slip, bit 2 a put-away
       // document.
-      int int32 = RD.GetInt32("LagerbelegeErzeugen");
-      this.rüstscheinErzeugen = (int32 & 1) == 1;
-      this.einlagerungErzeugen = (int32 & 2) == 2;
+      int lagerbelegeErzeugen = RD.GetInt32("LagerbelegeErzeugen");
+      this.rüstscheinErzeugen = (lagerbelegeErzeugen & 1) == 1;
+      this.einlagerungErzeugen = (lagerbelegeErzeugen & 2) == 2;
       this.projektID = RD.GetNullsafeInt("projektID", 0);
       this.BelegPositionsNummer = RD.GetString("aBelegPositionsNummer");
       this.BelegPositionsNummerAlternativ = RD.GetString("aBelegPositionsNummerAlternativ");
@@ -294,15 +294,15 @@ namespace WaWi.Belege.Base
       }
       if (AbgerufeneMenge.HasValue)
       {
-        Decimal num = AbgerufeneMenge.Value + this.abgerufeneMenge;
-        this.abgerufeneMenge = num.Clamp<decimal>(Decimal.Zero, this.menge);
+        Decimal neueAbgerufeneMenge = AbgerufeneMenge.Value + this.abgerufeneMenge;
+        this.abgerufeneMenge = neueAbgerufeneMenge.Clamp<decimal>(Decimal.Zero, this.menge);
         if (this.dbConn.UpdateValues("bestellungartikelpositionen", "BestellungartikelpositionenID=" + ((IDatabaseRow) this).ID.ToString(), new DatabaseLibrary.Parameter("fpAbgerufeneMenge", (object) this.abgerufeneMenge)) > 0)
           ((IDatensatzExt) this.beleg).SetModifiedExt();
       }
       if (!InRechnung.HasValue)
         return;
-      Decimal num1 = InRechnung.Value + this.inRechnung;
-      this.inRechnung = num1.Clamp<decimal>(Decimal.Zero, this.menge + this.überlieferungsmenge);
+      Decimal neueInRechnung = InRechnung.Value + this.inRechnung;
+      this.inRechnung = neueInRechnung.Clamp<decimal>(Decimal.Zero, this.menge + this.überlieferungsmenge);
       if (this.dbConn.UpdateValues("bestellungartikelpositionen", "BestellungartikelpositionenID=" + ((IDatabaseRow) this).ID.ToString(), new DatabaseLibrary.Parameter("fpInRechnung", (object) this.inRechnung)) <= 0)
         return;
       ((IDatensatzExt) this.beleg).SetModifiedExt();
