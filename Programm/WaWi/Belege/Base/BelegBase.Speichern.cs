@@ -190,20 +190,20 @@ namespace WaWi.Belege.Base
                         return false;
                     }
                 }
-                bool flag = false;
+                bool gesperrt = false;
                 if (this.rowLocker.QueryEditmode(Token))
                 {
                     // Existing positions are kept, so the header is loaded without reloading
                     // positions, and links and positions are synced instead. With no positions the
                     // header load may load them itself.
-                    bool flag2 = this.positionen?.Count > 0;
-                    this.LadeBelegkopf(!flag2, false);
-                    if (flag2)
+                    bool hatPositionen = this.positionen?.Count > 0;
+                    this.LadeBelegkopf(!hatPositionen, false);
+                    if (hatPositionen)
                     {
                         this.FindeVerknüpfteBelegIDs(false);
                         this.Sync_Belegpositionen_Intern();
                     }
-                    flag = true;
+                    gesperrt = true;
                 }
                 this.AddGesperrtenBeleg(this.belegID);
                 // For invoice documents, the catalogue timestamps are captured at lock time. Save
@@ -211,7 +211,7 @@ namespace WaWi.Belege.Base
                 if (BelegTypen.IstRechnungsbeleg(belegTyp))
                     LfKatIDs = Lieferantenkatalog.PrepareEKVK_Timestamp(this, BsArtIDs);
 
-                return flag;
+                return gesperrt;
             }
             catch (EditmodeFailedException ex)
             {
