@@ -590,18 +590,18 @@ public abstract partial class BelegBase : BelegExt, IBeleg, IDatensatzExt, IDate
 			// flag is cleared.
 			if (!standardVerwendet && standardLieferanschrift != null)
 			{
-				foreach (IArtikelPosition artikelPosition2 in ArtikelPositionen)
+				foreach (IArtikelPosition artikelPosition in ArtikelPositionen)
 				{
-					if (artikelPosition2.Lieferanschrift != null && artikelPosition2.Lieferanschrift.ID != standardLieferanschrift.ID)
+					if (artikelPosition.Lieferanschrift != null && artikelPosition.Lieferanschrift.ID != standardLieferanschrift.ID)
 					{
-						DefaultLieferanschriftID = artikelPosition2.Lieferanschrift.ID;
+						DefaultLieferanschriftID = artikelPosition.Lieferanschrift.ID;
 						Save();
-						artikelPosition2.Lieferanschrift.IsDefault = true;
-						foreach (Lieferanschrift item2 in Lieferanschriften)
+						artikelPosition.Lieferanschrift.IsDefault = true;
+						foreach (Lieferanschrift lieferanschrift in Lieferanschriften)
 						{
-							if (item2.ID == standardLieferanschrift.ID)
+							if (lieferanschrift.ID == standardLieferanschrift.ID)
 							{
-								item2.IsDefault = false;
+								lieferanschrift.IsDefault = false;
 								break;
 							}
 						}
@@ -610,11 +610,11 @@ public abstract partial class BelegBase : BelegExt, IBeleg, IDatensatzExt, IDate
 				}
 			}
 		}
-		foreach (Lieferanschrift item3 in ÜberflüssigeLAsuchen())
+		foreach (Lieferanschrift überflüssigeLieferanschrift in ÜberflüssigeLAsuchen())
 		{
 			// An unused address is only deleted if no position of another order references it. For
 			// example, a count of 2 keeps it and a count of 0 deletes it.
-			string select = $"SELECT COUNT(*) FROM bestellungartikelpositionen WHERE LieferanschriftID = {item3.ID} AND BestellungID <>{ID}";
+			string select = $"SELECT COUNT(*) FROM bestellungartikelpositionen WHERE LieferanschriftID = {überflüssigeLieferanschrift.ID} AND BestellungID <>{ID}";
 			List<int> anzahl = dbConn.getSingleColumn_Int32(select, Array.Empty<Parameter>());
 			bool anderweitigVerwendet = false;
 			if (anzahl != null && anzahl.Count > 0)
@@ -623,7 +623,7 @@ public abstract partial class BelegBase : BelegExt, IBeleg, IDatensatzExt, IDate
 			}
 			if (!anderweitigVerwendet)
 			{
-				item3.Delete();
+				überflüssigeLieferanschrift.Delete();
 			}
 		}
 	}
