@@ -895,15 +895,15 @@ namespace WaWi.Belege.Base
                                 row[dcVariantenID] = artikel == null ? 0 : ap.Artikel.ID;
                                 if (drAnsicht.IsFlagSet(ArtikelDruckAnsicht.Artikelnummer))
                                 {
-                                    var num = (ap.PositionsTyp != PositionsTyp.Kalkulationsartikel) ? ap.ArtikelNummer : (artikel?.Artikelnummer ?? "*");
-                                    row[dcNum] = "Art.-Nr.: {0}".Translate(num);
+                                    var artikelNummer = (ap.PositionsTyp != PositionsTyp.Kalkulationsartikel) ? ap.ArtikelNummer : (artikel?.Artikelnummer ?? "*");
+                                    row[dcNum] = "Art.-Nr.: {0}".Translate(artikelNummer);
                                 }
                             }
                             if (drAnsicht.IsFlagSet(ArtikelDruckAnsicht.Artikelnummer2))
                             {
-                                var num2 = ap.ArtikelNummer2;
-                                if (num2 != "")
-                                    row[dcNum2] = "Art.-Nr.2: {0}".Translate(num2);
+                                var artikelNummer2 = ap.ArtikelNummer2;
+                                if (artikelNummer2 != "")
+                                    row[dcNum2] = "Art.-Nr.2: {0}".Translate(artikelNummer2);
                             }
 
                             if (drAnsicht.IsFlagSet(ArtikelDruckAnsicht.Kundenartikelnummer))
