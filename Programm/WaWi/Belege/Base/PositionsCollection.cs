@@ -633,8 +633,8 @@ namespace WaWi.Belege.Base
                     break;
                 }
 
-                case Artikel_aus_DB item1:
-                    dictArtPositionen_X.Add(APos.ID, item1);
+                case Artikel_aus_DB item:
+                    dictArtPositionen_X.Add(APos.ID, item);
                     break;
 
                 // Every IArtikelPosition must be one of the three known types. Any other type
