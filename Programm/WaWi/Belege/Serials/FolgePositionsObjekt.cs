@@ -663,21 +663,21 @@ namespace WaWi.Belege.Serials
             if (Position.PositionsTyp != PositionsTyp.Gebindeträger)
                 return list;
             FolgePositionsObjekt folgePositionsObjekt = this;
-            string objektIds = "SELECT EinkaufArtikelObjektID AS ID FROM GebindeEinkaufArtikelObjektZuordnung " + "WHERE EinkaufGebindeObjektID = " + folgePositionsObjekt.EinkaufGebindeObjektID.ToString();
-            List<int> intList = new List<int>();
-            using (IDataReaderEx resultReaderEx = DbConnection.Current.getResultReaderEx(objektIds))
+            string abfrage = "SELECT EinkaufArtikelObjektID AS ID FROM GebindeEinkaufArtikelObjektZuordnung " + "WHERE EinkaufGebindeObjektID = " + folgePositionsObjekt.EinkaufGebindeObjektID.ToString();
+            List<int> objektIDs = new List<int>();
+            using (IDataReaderEx resultReaderEx = DbConnection.Current.getResultReaderEx(abfrage))
             {
                 while (resultReaderEx.Read())
                 {
-                    int int32 = resultReaderEx.GetInt32("ID");
+                    int objektID = resultReaderEx.GetInt32("ID");
                     // Duplicate assignments are added only once.
-                    if (!intList.Contains(int32))
-                        intList.Add(int32);
+                    if (!objektIDs.Contains(objektID))
+                        objektIDs.Add(objektID);
                 }
             }
             foreach (IPositionsEinzelObjekt einzelObjekt in artikelposition.EinzelObjekte)
             {
-                if (einzelObjekt is FolgePositionsObjekt && intList.Contains(((FolgePositionsObjekt) einzelObjekt).EinkaufArtikelObjektID))
+                if (einzelObjekt is FolgePositionsObjekt && objektIDs.Contains(((FolgePositionsObjekt) einzelObjekt).EinkaufArtikelObjektID))
                     list.Add(einzelObjekt);
             }
             return list;
