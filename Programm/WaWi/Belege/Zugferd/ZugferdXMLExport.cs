@@ -1424,38 +1424,38 @@ namespace WaWi.Belege.Zugferd
 
 
             bool useFallback;
-            string text = Belege.Base.Belege.SprachTextHolen(Beleg.Zahlungsbedingung.MehrsprachenText, sprachID, Beleg.Ansprechpartner != null ? Beleg.Ansprechpartner.Sprachkürzeliso : "", Beleg.Ansprechpartner != null ? Beleg.Ansprechpartner.Sprachkürzelcsv : "", out useFallback);
-            string text1 = text;
-            string text2 = text;
-            text = RichTextConverter.ConvertRtfToText(text);
+            string nettoText = Belege.Base.Belege.SprachTextHolen(Beleg.Zahlungsbedingung.MehrsprachenText, sprachID, Beleg.Ansprechpartner != null ? Beleg.Ansprechpartner.Sprachkürzeliso : "", Beleg.Ansprechpartner != null ? Beleg.Ansprechpartner.Sprachkürzelcsv : "", out useFallback);
+            string skonto1Text = nettoText;
+            string skonto2Text = nettoText;
+            nettoText = RichTextConverter.ConvertRtfToText(nettoText);
 
-            if (text == "")
+            if (nettoText == "")
             {
-                text = Beleg.Zahlungsbedingung.BezeichnungÜbersetzt;
+                nettoText = Beleg.Zahlungsbedingung.BezeichnungÜbersetzt;
             }
             if (Beleg.Zahlungsbedingung.SkontoSatz > 0.0m || Beleg.Zahlungsbedingung.SkontoSatz2 > 0.0m)
             {
                 // With discount terms present, the text is split at commas so that each term gets
                 // its own part. This happens only if the part count fits: two parts for one
                 // discount level, three for two. Otherwise each term repeats the full text.
-                string[] Bedingungsteiltext = text.Split(new string[] { ",", }, StringSplitOptions.RemoveEmptyEntries);
+                string[] Bedingungsteiltext = nettoText.Split(new string[] { ",", }, StringSplitOptions.RemoveEmptyEntries);
 
                 if ((Bedingungsteiltext.Length == 2) && Beleg.Zahlungsbedingung.SkontoSatz2 == 0)
                 {
-                    text = Bedingungsteiltext[0].Trim();
-                    text1 = Bedingungsteiltext[1].Trim();
+                    nettoText = Bedingungsteiltext[0].Trim();
+                    skonto1Text = Bedingungsteiltext[1].Trim();
                 }
                 else if ((Bedingungsteiltext.Length == 3) && Beleg.Zahlungsbedingung.SkontoSatz2 != 0)
                 {
-                    text = Bedingungsteiltext[0].Trim();
-                    text1 = Bedingungsteiltext[1].Trim();
-                    text2 = Bedingungsteiltext[2].Trim();
+                    nettoText = Bedingungsteiltext[0].Trim();
+                    skonto1Text = Bedingungsteiltext[1].Trim();
+                    skonto2Text = Bedingungsteiltext[2].Trim();
                 }
 
             }
 
             // The first term is always the net term, with discount percent and amount 0.00.
-            XML = XML + EscapesequenzErstellen(at + 3) + "<ram:SpecifiedTradePaymentTerms>" + EscapesequenzErstellen(at + 4) + "<ram:Description>" + System.Security.SecurityElement.Escape(text) + "</ram:Description>" + EscapesequenzErstellen(at + 4) + "<ram:DueDateDateTime>" + EscapesequenzErstellen(at + 5) + "<udt:DateTimeString format=\"102\">" + XmlConvert.ToString(faelligkeit, "yyyyMMdd") + "</udt:DateTimeString>" + EscapesequenzErstellen(at + 4) + "</ram:DueDateDateTime>";
+            XML = XML + EscapesequenzErstellen(at + 3) + "<ram:SpecifiedTradePaymentTerms>" + EscapesequenzErstellen(at + 4) + "<ram:Description>" + System.Security.SecurityElement.Escape(nettoText) + "</ram:Description>" + EscapesequenzErstellen(at + 4) + "<ram:DueDateDateTime>" + EscapesequenzErstellen(at + 5) + "<udt:DateTimeString format=\"102\">" + XmlConvert.ToString(faelligkeit, "yyyyMMdd") + "</udt:DateTimeString>" + EscapesequenzErstellen(at + 4) + "</ram:DueDateDateTime>";
 
             if (Beleg.Zahlungsart.ID == ZahlungsArt.Lastschrift.ID)
             {
@@ -1475,7 +1475,7 @@ namespace WaWi.Belege.Zugferd
             if (Beleg.Zahlungsbedingung.SkontoSatz > 0.0M)
             {
                 DateTime skontofaelligkeit = Zahlungsbedingung.Fälligkeitsdatumausrechnen(Beleg.BelegDatum, Beleg.Zahlungsbedingung.SkontoTage, Beleg.Zahlungsbedingung.FixeTermine, Beleg.Zahlungsbedingung.Folgemonat).Datum;
-                XML = XML + EscapesequenzErstellen(at + 3) + "<ram:SpecifiedTradePaymentTerms>" + EscapesequenzErstellen(at + 4) + "<ram:Description>" + System.Security.SecurityElement.Escape(text1) + "</ram:Description>" + EscapesequenzErstellen(at + 4) + "<ram:DueDateDateTime>"
+                XML = XML + EscapesequenzErstellen(at + 3) + "<ram:SpecifiedTradePaymentTerms>" + EscapesequenzErstellen(at + 4) + "<ram:Description>" + System.Security.SecurityElement.Escape(skonto1Text) + "</ram:Description>" + EscapesequenzErstellen(at + 4) + "<ram:DueDateDateTime>"
                                + EscapesequenzErstellen(at + 5) + "<udt:DateTimeString format=\"102\">" + XmlConvert.ToString(skontofaelligkeit, "yyyyMMdd") + "</udt:DateTimeString>" + EscapesequenzErstellen(at + 4) + "</ram:DueDateDateTime>";
 
                 if (Beleg.Zahlungsart.ID == ZahlungsArt.Lastschrift.ID)
@@ -1492,7 +1492,7 @@ namespace WaWi.Belege.Zugferd
             if (Beleg.Zahlungsbedingung.SkontoSatz2 > 0.0M)
             {
                 DateTime skonto2faelligkeit = Zahlungsbedingung.Fälligkeitsdatumausrechnen(Beleg.BelegDatum, Beleg.Zahlungsbedingung.SkontoTage2, Beleg.Zahlungsbedingung.FixeTermine, Beleg.Zahlungsbedingung.Folgemonat).Datum;
-                XML = XML + EscapesequenzErstellen(at + 3) + "<ram:SpecifiedTradePaymentTerms>" + EscapesequenzErstellen(at + 4) + "<ram:Description>" + System.Security.SecurityElement.Escape(text2) + "</ram:Description>" + EscapesequenzErstellen(at + 4) + "<ram:DueDateDateTime>"
+                XML = XML + EscapesequenzErstellen(at + 3) + "<ram:SpecifiedTradePaymentTerms>" + EscapesequenzErstellen(at + 4) + "<ram:Description>" + System.Security.SecurityElement.Escape(skonto2Text) + "</ram:Description>" + EscapesequenzErstellen(at + 4) + "<ram:DueDateDateTime>"
                                + EscapesequenzErstellen(at + 5) + "<udt:DateTimeString format=\"102\">" + XmlConvert.ToString(skonto2faelligkeit, "yyyyMMdd") + "</udt:DateTimeString>" + EscapesequenzErstellen(at + 4) + "</ram:DueDateDateTime>";
 
                 if (Beleg.Zahlungsart.ID == ZahlungsArt.Lastschrift.ID)
