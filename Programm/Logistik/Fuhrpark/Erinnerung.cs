@@ -158,7 +158,7 @@ namespace Logistik.Fuhrpark
         {
             // Captures the state before the insert clears isNew, so the appointment step below
             // still knows this was a new reminder.
-            bool flag = isNew;
+            bool warNeu = isNew;
 
             try
             {
@@ -201,7 +201,7 @@ namespace Logistik.Fuhrpark
             // saved reminder row, and it runs even when that save failed.
             try
             {
-                bool flag2 = false;
+                bool terminErstellen = false;
                 dbConn.BeginTransaction_OBSOLETE();
                 if (anzeigen)
                 {
@@ -211,18 +211,18 @@ namespace Logistik.Fuhrpark
                     {
                         // A reminder inserted just now cannot have an appointment yet, so the
                         // count query is skipped.
-                        if (flag)
+                        if (warNeu)
                         {
-                            flag2 = true;
+                            terminErstellen = true;
                         }
                         else
                         {
-                            IList list = dbConn.getSingleColumn("SELECT COUNT(*) FROM termine WHERE FahrzeugErinnerungID =" + erinnerungID.ToString());
+                            IList terminAnzahl = dbConn.getSingleColumn("SELECT COUNT(*) FROM termine WHERE FahrzeugErinnerungID =" + erinnerungID.ToString());
                             // Creates one only when none exists, so saving a shown reminder again
                             // does not add duplicate appointments.
-                            if (list != null && list.Count > 0 && Convert.ToInt32(list[0]) < 1)
+                            if (terminAnzahl != null && terminAnzahl.Count > 0 && Convert.ToInt32(terminAnzahl[0]) < 1)
                             {
-                                flag2 = true;
+                                terminErstellen = true;
                             }
                         }
                     }
@@ -230,13 +230,13 @@ namespace Logistik.Fuhrpark
                 // Hiding a reminder removes every appointment linked to its ID.
                 if (!anzeigen)
                 {
-                    IList list2 = dbConn.getSingleColumn("SELECT COUNT(*) FROM termine WHERE FahrzeugErinnerungID =" + erinnerungID.ToString());
-                    if (list2 != null && list2.Count > 0 && Convert.ToInt32(list2[0]) > 0)
+                    IList terminAnzahl = dbConn.getSingleColumn("SELECT COUNT(*) FROM termine WHERE FahrzeugErinnerungID =" + erinnerungID.ToString());
+                    if (terminAnzahl != null && terminAnzahl.Count > 0 && Convert.ToInt32(terminAnzahl[0]) > 0)
                     {
                         dbConn.nonquery("DELETE FROM termine WHERE FahrzeugErinnerungID =" + erinnerungID.ToString());
                     }
                 }
-                if (flag2)
+                if (terminErstellen)
                 {
                     // Called by name through the PIM library; the reminder ID is passed so the
                     // appointment can later be found and deleted by FahrzeugErinnerungID.
