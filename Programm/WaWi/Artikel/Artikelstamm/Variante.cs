@@ -2964,14 +2964,14 @@ namespace WaWi.Artikel.Artikelstamm
 				return "";
 			}
 
-			string s1, s2, s3;
+			string nummer, nummer2, sachnummer;
 
 			using (DataReaderEx dr = DbConnection.Current.getResultReaderEx(string.Format("SELECT aArtikelnummer,aArtikelnummer2 FROM varianten WHERE variantenid={0}", VariantenID)))
 			{
 				if (dr.Read())
 				{
-					s1 = dr.GetString("aArtikelnummer");
-					s2 = dr.GetString("aArtikelnummer2");
+					nummer = dr.GetString("aArtikelnummer");
+					nummer2 = dr.GetString("aArtikelnummer2");
 				}
 				else
 				{
@@ -2979,25 +2979,25 @@ namespace WaWi.Artikel.Artikelstamm
 				}
 			}
 
-			s3 = s2 == "" ? s1 : s2;
+			sachnummer = nummer2 == "" ? nummer : nummer2;
 
 			string where = string.Format(" WHERE variantenID={0} AND kundenID={1}", VariantenID, MasterKundenID);
 			using (DataReaderEx dr = DbConnection.Current.getResultReaderEx("SELECT aSachnummerKunde FROM VDA4905artikelzuordnung" + where))
 			{
 				if (dr.Read())
 				{
-					string s4 = dr.GetNullsafeString("aSachnummerKunde");
-					string s5 = s3;
+					string sachnummerKunde = dr.GetNullsafeString("aSachnummerKunde");
+					string vergleichsnummer = sachnummer;
 					// The customer part number is compared against at most 22 characters of the
 					// article number, with the secondary number preferred when it is set.
-					if (s5.Length > 22)
+					if (vergleichsnummer.Length > 22)
 					{
-						s5 = s5.Substring(0, 22);
-						s5 = s5.TrimEnd(Array.Empty<char>());
+						vergleichsnummer = vergleichsnummer.Substring(0, 22);
+						vergleichsnummer = vergleichsnummer.TrimEnd(Array.Empty<char>());
 					}
-					if (s4 == s5 && s4 != "")
+					if (sachnummerKunde == vergleichsnummer && sachnummerKunde != "")
 					{
-						return s4;
+						return sachnummerKunde;
 					}
 				}
 				if (!TryCreate)
@@ -3005,20 +3005,20 @@ namespace WaWi.Artikel.Artikelstamm
 					return "";
 				}
 			}
-			s3 = s3.Trim();
-			if (s3.Length > 22)
+			sachnummer = sachnummer.Trim();
+			if (sachnummer.Length > 22)
 			{
-				s3 = s3.Substring(0, 22);
-				s3 = s3.TrimEnd(Array.Empty<char>());
+				sachnummer = sachnummer.Substring(0, 22);
+				sachnummer = sachnummer.TrimEnd(Array.Empty<char>());
 			}
 			// An existing mapping for the same part number and customer blocks creation, and an
 			// empty string is returned.
-			if (GetVariantenIDausVDAsachnummer(MasterKundenID, s3) != 0)
+			if (GetVariantenIDausVDAsachnummer(MasterKundenID, sachnummer) != 0)
 			{
 				return "";
 			}
-			SetVDAsachnummer(VariantenID, MasterKundenID, s3);
-			return s3;
+			SetVDAsachnummer(VariantenID, MasterKundenID, sachnummer);
+			return sachnummer;
 
 		}
 
