@@ -145,11 +145,11 @@ namespace WaWi.Artikel.Lagerverwaltung
         /// </summary>
         private static int[] GetKundenIDsFürBeistellungen(int FertigungsauftragsID)
         {
-            List<int> intList = new List<int>();
+            List<int> kundenIDs = new List<int>();
             using (IDataReaderEx dataReaderEx = DbConnection.Current.getResultReaderEx("SELECT DISTINCT KundenID FROM feauftragbelegzuordnung WHERE FeAuftragID=" + (object)FertigungsauftragsID))
             {
                 while (dataReaderEx.Read())
-                    intList.Add(dataReaderEx.GetInt32("KundenID"));
+                    kundenIDs.Add(dataReaderEx.GetInt32("KundenID"));
             }
             int FAID = FertigungsauftragsID;
             // The loop follows root links until a row has no distinct root or its root is 0. The
@@ -172,12 +172,12 @@ namespace WaWi.Artikel.Lagerverwaltung
                 {
                     while (dataReaderEx.Read())
                     {
-                        if (!intList.Contains(dataReaderEx.GetInt32("KundenID")))
-                            intList.Add(dataReaderEx.GetInt32("KundenID"));
+                        if (!kundenIDs.Contains(dataReaderEx.GetInt32("KundenID")))
+                            kundenIDs.Add(dataReaderEx.GetInt32("KundenID"));
                     }
                 }
             }
-            return intList.ToArray();
+            return kundenIDs.ToArray();
         }
 
         /// <summary>
