@@ -162,20 +162,20 @@ namespace WaWi.Belege.Base
       // aKundenPositionsNummer packs up to five newline-separated fields: customer position
       // number, customer mark, customer store, usage key digit and source document id; missing
       // trailing fields become empty.
-      string[] strArray = RD.GetString("aKundenPositionsNummer").Split(new char[1]
+      string[] felder = RD.GetString("aKundenPositionsNummer").Split(new char[1]
       {
         '\n'
       });
-      this.KundenPositionsNummer = strArray.Length != 0 ? strArray[0] : "";
-      this.ZeichenKunde = strArray.Length > 1 ? strArray[1] : "";
-      this.LagerKunde = strArray.Length > 2 ? strArray[2] : "";
+      this.KundenPositionsNummer = felder.Length != 0 ? felder[0] : "";
+      this.ZeichenKunde = felder.Length > 1 ? felder[1] : "";
+      this.LagerKunde = felder.Length > 2 ? felder[2] : "";
       // Only a leading digit 1 to 8 is parsed as a usage key; anything else, including an empty
       // field, falls back to Serie.
-      if (strArray.Length > 3 && strArray[3].Length > 0 && (strArray[3][0] > '0' && strArray[3][0] <= '8'))
+      if (felder.Length > 3 && felder[3].Length > 0 && (felder[3][0] > '0' && felder[3][0] <= '8'))
       {
         try
         {
-          this.vdaVerwSchl = VDAverwendungsschlüssel.GetByID(int.Parse(strArray[3].Substring(0, 1)));
+          this.vdaVerwSchl = VDAverwendungsschlüssel.GetByID(int.Parse(felder[3].Substring(0, 1)));
         }
         catch
         {
@@ -184,7 +184,7 @@ namespace WaWi.Belege.Base
       }
       else
         this.vdaVerwSchl = VDAverwendungsschlüssel.Serie;
-      this.quellBelegIdOhneQuellbeleg = strArray.Length > 4 && strArray[4].Trim().Length > 0 ? strArray[4].Trim() : "";
+      this.quellBelegIdOhneQuellbeleg = felder.Length > 4 && felder[4].Trim().Length > 0 ? felder[4].Trim() : "";
       this.KurzText = RD.GetString("aKurzText");
       this.LangText = RD.GetString("aLangText");
       this.FLNotiz = RD.GetString("aFlNotiz");
@@ -328,42 +328,42 @@ namespace WaWi.Belege.Base
       {
         try
         {
-          List<int> intList1 = new List<int>();
-          List<int> intList2 = new List<int>();
-          string str = string.Empty;
+          List<int> gefundeneBelegIDs = new List<int>();
+          List<int> gefundenePosIDs = new List<int>();
+          string eapIDListe = string.Empty;
           string Command = "SELECT eap.EinkaufArtikelPositionenID as eapID,b.BelegID AS BelegID,b.Belegtyp as Belegtyp  FROM einkaufartikelpositionen eap LEFT JOIN einkaufbeleg b ON eap.BelegID = b.BelegID WHERE eap.BestellungArtikelPositionenID =" + this.BestellungsPositionID.ToString();
           using (IDataReaderEx resultReaderEx = this.dbConn.getResultReaderEx(Command))
           {
             while (((IDataReader) resultReaderEx).Read())
             {
-              intList1.Add(((IDataRecordEx) resultReaderEx).GetInt32("BelegID"));
-              intList2.Add(((IDataRecordEx) resultReaderEx).GetInt32("eapID"));
-              if (!string.IsNullOrWhiteSpace(str))
-                str += ",";
-              str += ((IDataRecordEx) resultReaderEx).GetInt32("eapID").ToString();
+              gefundeneBelegIDs.Add(((IDataRecordEx) resultReaderEx).GetInt32("BelegID"));
+              gefundenePosIDs.Add(((IDataRecordEx) resultReaderEx).GetInt32("eapID"));
+              if (!string.IsNullOrWhiteSpace(eapIDListe))
+                eapIDListe += ",";
+              eapIDListe += ((IDataRecordEx) resultReaderEx).GetInt32("eapID").ToString();
             }
           }
           // No linked positions means no update and no saving.
-          if (string.IsNullOrWhiteSpace(str))
+          if (string.IsNullOrWhiteSpace(eapIDListe))
             return;
-          this.user.Datenbankverbindung.nonquery("UPDATE einkaufartikelpositionen eap LEFT JOIN einkaufbeleg b ON eap.BelegID = b.BelegID SET fpEinzelpreis = IF(b.belegtyp IN(3, 4)," + DbTools.ValueToDBValue((object) this.EinzelPreis) + ", fpeinzelpreis), fpvkpreis = IF(b.belegtyp IN(3, 4), 0, fpvkpreis),  eap.fpRabatt = IF(b.belegtyp IN(3, 4)," + DbTools.ValueToDBValue((object) this.Rabatt) + ", eap.fpRabatt),  eap.fpEKRabatt = IF(b.belegtyp IN(3, 4), " + DbTools.ValueToDBValue((object) this.Lieferantenrabatt) + ", eap.fpEKRabatt),  fpEkp = " + DbTools.ValueToDBValue((object) this.EKP) + " WHERE EinkaufArtikelPositionenID in(" + str + ")");
+          this.user.Datenbankverbindung.nonquery("UPDATE einkaufartikelpositionen eap LEFT JOIN einkaufbeleg b ON eap.BelegID = b.BelegID SET fpEinzelpreis = IF(b.belegtyp IN(3, 4)," + DbTools.ValueToDBValue((object) this.EinzelPreis) + ", fpeinzelpreis), fpvkpreis = IF(b.belegtyp IN(3, 4), 0, fpvkpreis),  eap.fpRabatt = IF(b.belegtyp IN(3, 4)," + DbTools.ValueToDBValue((object) this.Rabatt) + ", eap.fpRabatt),  eap.fpEKRabatt = IF(b.belegtyp IN(3, 4), " + DbTools.ValueToDBValue((object) this.Lieferantenrabatt) + ", eap.fpEKRabatt),  fpEkp = " + DbTools.ValueToDBValue((object) this.EKP) + " WHERE EinkaufArtikelPositionenID in(" + eapIDListe + ")");
           // Inside an order the affected documents are saved at once; otherwise their ids are
           // collected without duplicates so the caller can save them later.
           if (ImAuftrag)
           {
-            BasisArtikelPosition.BelegPositionenSpeichern(this.beleg, intList1, intList2);
+            BasisArtikelPosition.BelegPositionenSpeichern(this.beleg, gefundeneBelegIDs, gefundenePosIDs);
           }
           else
           {
-            foreach (int num in intList1)
+            foreach (int id in gefundeneBelegIDs)
             {
-              if (!belegIDs.Contains(num))
-                belegIDs.Add(num);
+              if (!belegIDs.Contains(id))
+                belegIDs.Add(id);
             }
-            foreach (int num in intList2)
+            foreach (int id in gefundenePosIDs)
             {
-              if (!posIDs.Contains(num))
-                posIDs.Add(num);
+              if (!posIDs.Contains(id))
+                posIDs.Add(id);
             }
           }
         }
