@@ -65,14 +65,14 @@ namespace WaWi.Belege.Base
         public static EcoDmsDokument EcoDokumentErstellen(IBeleg Beleg, bool ERechnung)
         {
             EcoDmsDokument ecoDmsDokument = new EcoDmsDokument();
-            long? nullable = new long?();
+            long? hauptbelegnummer = new long?();
             // A main document uses its own number. Any other document uses the number of the main
             // document behind its first position. With no positions, or a first position without
             // an order position, the field is left empty.
             if (BelegTypen.IstHauptbeleg(Beleg.BelegTyp))
-                nullable = new long?(Beleg.BelegNummer);
+                hauptbelegnummer = new long?(Beleg.BelegNummer);
             else if (Beleg.ArtikelPositionen != null && Beleg.ArtikelPositionen.Count > 0 && Beleg.ArtikelPositionen[0].BestellungsPosition?.Beleg != null)
-                nullable = new long?(Beleg.ArtikelPositionen[0].BestellungsPosition.Beleg.BelegNummer);
+                hauptbelegnummer = new long?(Beleg.ArtikelPositionen[0].BestellungsPosition.Beleg.BelegNummer);
             string beschreibung = Sprachtools.Translate("[{0}] Dokument <ecodms> zu {1} {2} zugeordnet.", (object)DateTime.Now.ToString(), (object)Beleg.BelegTyp.ToString(), (object)Beleg.BelegNummer);
             string ansprechpartnername = Beleg.Ansprechpartner?.VollName ?? string.Empty;
             string firma = Beleg.Geschäftspartner?.FirmBez1 ?? string.Empty;
@@ -91,7 +91,7 @@ namespace WaWi.Belege.Base
             string kundennummer = nummer;
             // The invoice number is filled only for invoice documents and is empty otherwise.
             string rechnungsnummer = BelegTypen.IstRechnungsbeleg(Beleg.BelegTyp) ? Beleg.BelegNummer.ToString() : string.Empty;
-            ecoDmsDokument.Hauptbelegnummer = nullable.HasValue ? nullable.ToString() : "";
+            ecoDmsDokument.Hauptbelegnummer = hauptbelegnummer.HasValue ? hauptbelegnummer.ToString() : "";
             ecoDmsDokument.Beschreibung = beschreibung;
             ecoDmsDokument.Ansprechpartnername = ansprechpartnername;
             ecoDmsDokument.Firma = firma;
@@ -174,7 +174,7 @@ namespace WaWi.Belege.Base
 
         public static List<string> GetPPSconstraints(IList<IArtikelPosition> PosList)
         {
-            List<string> stringList = new List<string>();
+            List<string> meldungen = new List<string>();
             // Any exception while collecting ends the search quietly. The messages gathered up to
             // that point are still returned.
             try
@@ -188,7 +188,7 @@ namespace WaWi.Belege.Base
                         {
                             LightweightFertigungsauftrag byFeAuftragBelegZuordnung = LightweightFertigungsauftrag.GetByFeAuftragBelegZuordnung(idFeAuftragBelegZuordnung);
                             if (byFeAuftragBelegZuordnung != null)
-                                stringList.Add(Sprachtools.Translate("Position {0} ist Fertigungsauftrag {1} zugeordnet.", (object)pos.BelegPositionsNummer, (object)byFeAuftragBelegZuordnung.VolleNummer));
+                                meldungen.Add(Sprachtools.Translate("Position {0} ist Fertigungsauftrag {1} zugeordnet.", (object)pos.BelegPositionsNummer, (object)byFeAuftragBelegZuordnung.VolleNummer));
                         }
                     }
                     int fremdleistungId = pos.ConstraintFremdleistungID();
@@ -199,9 +199,9 @@ namespace WaWi.Belege.Base
                         if (byFremdleistung != null)
                         {
                             if (pos != null)
-                                stringList.Add(Sprachtools.Translate("Position {0} ist einer Fremdleistung in Fertigungsauftrag {1} zugeordnet.", (object)pos.BelegPositionsNummer, (object)byFremdleistung.VolleNummer));
+                                meldungen.Add(Sprachtools.Translate("Position {0} ist einer Fremdleistung in Fertigungsauftrag {1} zugeordnet.", (object)pos.BelegPositionsNummer, (object)byFremdleistung.VolleNummer));
                             else
-                                stringList.Add(Sprachtools.Translate("Eine Textposition ist einer Fremdleistung in Fertigungsauftrag {0} zugeordnet.", (object)byFremdleistung.VolleNummer));
+                                meldungen.Add(Sprachtools.Translate("Eine Textposition ist einer Fremdleistung in Fertigungsauftrag {0} zugeordnet.", (object)byFremdleistung.VolleNummer));
                         }
                     }
                 }
@@ -209,7 +209,7 @@ namespace WaWi.Belege.Base
             catch
             {
             }
-            return stringList;
+            return meldungen;
         }
 
         /// <summary>
