@@ -300,7 +300,7 @@ namespace WaWi.Pakete
     {
       DbConnection Current = DbConnection.Current;
       SortedList<int, Sendung3Lieferschein.BoolWrapper> sortedList = new SortedList<int, Sendung3Lieferschein.BoolWrapper>();
-      List<int> intList = new List<int>();
+      List<int> gelöschteIDs = new List<int>();
       using (IDataReaderEx RD = Current.getResultReaderEx(Query1))
       {
         while (((IDataReader) RD).Read() && !((IDataRecordEx) RD).IsDBNull("Sendung3LsID"))
@@ -322,7 +322,7 @@ namespace WaWi.Pakete
         if (!sortedList.Values[index].Value)
         {
           Text += "," + sortedList.Keys[index].ToString();
-          intList.Add(sortedList.Keys[index]);
+          gelöschteIDs.Add(sortedList.Keys[index]);
         }
         // Deletes are sent in batches of at most 500 IDs to keep the IN list bounded. The batch is
         // also flushed at the last entry, so no collected ID is left over.
@@ -335,7 +335,7 @@ namespace WaWi.Pakete
           }
         }
       }
-      return intList;
+      return gelöschteIDs;
     }
 
     /// <summary>
