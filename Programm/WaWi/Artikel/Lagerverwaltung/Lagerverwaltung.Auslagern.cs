@@ -105,7 +105,7 @@ namespace WaWi.Artikel.Lagerverwaltung
                     // Lots are read in pages of nr rows. The loop stops when a page comes back
                     // short or when the remaining demand x has been covered.
                     const int nr = 20;
-                    bool flag = false;
+                    bool letzteSeite = false;
                     int js = 0;
                     int übersprungen = 0;
                     decimal x = Menge;
@@ -130,7 +130,7 @@ namespace WaWi.Artikel.Lagerverwaltung
                         LEOList tab = LagerEinzelobjekt.LoadMultipleDataSets(sb2.ToString());
                         if (tab.Count < nr)
                         {
-                            flag = true;
+                            letzteSeite = true;
                         }
 
                         foreach (LagerEinzelobjekt loe in tab)
@@ -167,7 +167,7 @@ namespace WaWi.Artikel.Lagerverwaltung
                                     decimal Test = loe.Menge;
                                     loe.Menge = x;
                                     x = 0;
-                                    flag = true;
+                                    letzteSeite = true;
 
                                     if (loe.LagerplatzID == TempPlatz.ID)
                                     {
@@ -217,7 +217,7 @@ namespace WaWi.Artikel.Lagerverwaltung
                             }
                         }
                     }
-                    while (!flag);
+                    while (!letzteSeite);
                     // The summary stock is lowered by the full requested quantity, including any
                     // part not covered by lots.
                     lv.BestandAnpassen(-Menge);
