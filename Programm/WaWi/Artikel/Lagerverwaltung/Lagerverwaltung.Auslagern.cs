@@ -125,7 +125,7 @@ namespace WaWi.Artikel.Lagerverwaltung
                             sb2 = sb2.Remove(startIndex, length - startIndex);
                             sb2 = sb2.AppendFormat("LIMIT {0},{1}", übersprungen, nr);
                         }
-                        js += 20;
+                        js += nr;
 
                         LEOList tab = LagerEinzelobjekt.LoadMultipleDataSets(sb2.ToString());
                         if (tab.Count < nr)
