@@ -606,7 +606,7 @@ namespace WaWi.Artikel.Lieferantenkatalog
 			{
 				// Rounds to whichever is larger, the configured decimal places for unit prices or
 				// the company currency's decimal places.
-				int num = (ZephirEinrichtung.GetEinrichtung().EinzelpreiseNKS >= Mandant.Current.Währung.Nachkommastellen) ? ZephirEinrichtung.GetEinrichtung().EinzelpreiseNKS : Mandant.Current.Währung.Nachkommastellen;
+				int nachkommastellen = (ZephirEinrichtung.GetEinrichtung().EinzelpreiseNKS >= Mandant.Current.Währung.Nachkommastellen) ? ZephirEinrichtung.GetEinrichtung().EinzelpreiseNKS : Mandant.Current.Währung.Nachkommastellen;
 				// Which value is authoritative depends on Preisvorschlagen. When it is off, the
 				// value entered is the purchase price and the list price is derived from it.
 				// Example: 90 at 10% discount gives EVP 90 / 0.9 = 100. A Rabattgruppe of exactly
@@ -614,12 +614,12 @@ namespace WaWi.Artikel.Lieferantenkatalog
 				if (!Preisvorschlagen)
 				{
 					Einkaufspreis = value;
-					EVP = FMath.Round(Einkaufspreis / (1m - Rabattgruppe / 100m), num);
+					EVP = FMath.Round(Einkaufspreis / (1m - Rabattgruppe / 100m), nachkommastellen);
 				}
 				else
 				{
 					EVP = value;
-					Einkaufspreis = FMath.Round(EVP - EVP * (Rabattgruppe / 100m), num);
+					Einkaufspreis = FMath.Round(EVP - EVP * (Rabattgruppe / 100m), nachkommastellen);
 				}
 			}
 		}
@@ -1463,13 +1463,13 @@ namespace WaWi.Artikel.Lieferantenkatalog
 				// Converts each volume price from its own rebate currency into the new one using
 				// the ratio of the exchange rates. Example: rates 2 and 1 double every price. The
 				// catalogue item's own currency is not changed here.
-				decimal num = Währung.GetByID(rabatt.WährungID).FremdwährungsKurs / Neu.FremdwährungsKurs;
-				rabatt.Preisliste[0] *= num;
-				rabatt.Preisliste[1] *= num;
-				rabatt.Preisliste[2] *= num;
-				rabatt.Preisliste[3] *= num;
-				rabatt.Preisliste[4] *= num;
-				rabatt.Preisliste[5] *= num;
+				decimal kursFaktor = Währung.GetByID(rabatt.WährungID).FremdwährungsKurs / Neu.FremdwährungsKurs;
+				rabatt.Preisliste[0] *= kursFaktor;
+				rabatt.Preisliste[1] *= kursFaktor;
+				rabatt.Preisliste[2] *= kursFaktor;
+				rabatt.Preisliste[3] *= kursFaktor;
+				rabatt.Preisliste[4] *= kursFaktor;
+				rabatt.Preisliste[5] *= kursFaktor;
 				rabatt.Save();
 			}
 		}
@@ -1628,34 +1628,34 @@ namespace WaWi.Artikel.Lieferantenkatalog
 		{
 			// The default is zero in unit 14, the same unit the constructor uses.
 			WertEinheit wertEinheit = new WertEinheit(decimal.Zero, EinheitenTabelle.GetEinheitByID(14));
-			WertEinheit wertEinheit2 = null;
-			int num = 0;
+			WertEinheit gefundeneLieferzeit = null;
+			int variantenID = 0;
 			using (IDataReaderEx iDataReaderEx = DbConnection.Current.getResultReaderEx("SELECT fpLieferzeit, fpLieferzeitWE,VariantenID FROM lieferantenartikelstamm WHERE LieferantenartikelstammID=" + KatalogartikelID))
 			{
 				if (iDataReaderEx.Read())
 				{
-					wertEinheit2 = WE.GetWertEinheit(iDataReaderEx, "fpLieferzeit");
-					num = iDataReaderEx.GetNullsafeInt("Variantenid", 0);
+					gefundeneLieferzeit = WE.GetWertEinheit(iDataReaderEx, "fpLieferzeit");
+					variantenID = iDataReaderEx.GetNullsafeInt("Variantenid", 0);
 				}
 			}
-			if (wertEinheit2 != null)
+			if (gefundeneLieferzeit != null)
 			{
-				wertEinheit = wertEinheit2;
+				wertEinheit = gefundeneLieferzeit;
 			}
 			// Falls back to the variant's order lead time only when the catalogue value is zero
 			// and the item has a variant ID above 1.
-			if (wertEinheit.Wert == decimal.Zero && StammartikelPrüfen && num > 1)
+			if (wertEinheit.Wert == decimal.Zero && StammartikelPrüfen && variantenID > 1)
 			{
-				using (IDataReaderEx iDataReaderEx = DbConnection.Current.getResultReaderEx("SELECT fpOffsetBestell, fpOffsetBestellWE FROM varianten WHERE variantenid = " + num))
+				using (IDataReaderEx iDataReaderEx = DbConnection.Current.getResultReaderEx("SELECT fpOffsetBestell, fpOffsetBestellWE FROM varianten WHERE variantenid = " + variantenID))
 				{
 					if (iDataReaderEx.Read())
 					{
-						wertEinheit2 = WE.GetWertEinheit(iDataReaderEx, "fpOffsetBestell");
+						gefundeneLieferzeit = WE.GetWertEinheit(iDataReaderEx, "fpOffsetBestell");
 					}
 				}
-				if (wertEinheit2 != null)
+				if (gefundeneLieferzeit != null)
 				{
-					wertEinheit = wertEinheit2;
+					wertEinheit = gefundeneLieferzeit;
 				}
 			}
 			return wertEinheit;
@@ -1782,13 +1782,13 @@ namespace WaWi.Artikel.Lieferantenkatalog
 			string text = "SELECT LieferantenArtikelstammID FROM LieferantenArtikelstamm " + $"WHERE LieferantID={LieferantID} AND VariantenID" + (DatensatzToolkit.IsValidID(ArtikelID) ? $" = {ArtikelID}" : " IS NULL") + (string.IsNullOrEmpty(Bestellnummer) ? "" : " AND aBestellnummer = ?") + " AND bArchiv = 0";
 			Parameter[] parameter = string.IsNullOrEmpty(Bestellnummer) ? new Parameter[0] : new Parameter[] { new Parameter("aBestellnummer", Bestellnummer) };
 			IList ids = DbConnection.Current.getSingleColumn_Raw(text, parameter);
-			Lieferantenkatalog[] array = new Lieferantenkatalog[ids.Count];
-			int num = 0;
+			Lieferantenkatalog[] katalogartikel = new Lieferantenkatalog[ids.Count];
+			int index = 0;
 			foreach (int item in ids)
 			{
-				array[num++] = new Lieferantenkatalog(item);
+				katalogartikel[index++] = new Lieferantenkatalog(item);
 			}
-			return array;
+			return katalogartikel;
 		}
 
 		public static Lieferantenkatalog Laden(Lieferant Lieferant, string Nummer)
