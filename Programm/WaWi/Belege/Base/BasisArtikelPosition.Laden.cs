@@ -80,19 +80,19 @@ namespace WaWi.Belege.Base
       else
       {
         BelegTyp belegTyp = this.beleg.BelegTyp;
-        bool flag;
+        bool nurFälligkeit2;
         switch (belegTyp)
         {
           case BelegTyp.Angebot:
           case BelegTyp.Anfrage:
           case BelegTyp.VorlageBelegEK:
-            flag = true;
+            nurFälligkeit2 = true;
             break;
           default:
-            flag = false;
+            nurFälligkeit2 = false;
             break;
         }
-        if (flag)
+        if (nurFälligkeit2)
         {
           this.FälligkeitsDatum2 = RD.GetZephirDate("dateFaellig2");
           this.FälligkeitsDatumBestätigt = null;
@@ -231,12 +231,12 @@ namespace WaWi.Belege.Base
       {
         // The call-off quantity is worked out without this line; in Normal mode this line is added
         // back, so reversing leaves it out.
-        Decimal num = BasisArtikelPosition.AbrufmengeErmitteln(this.dbConn, this, vorgängerPosition, belegTyp);
+        Decimal abgerufeneMenge = BasisArtikelPosition.AbrufmengeErmitteln(this.dbConn, this, vorgängerPosition, belegTyp);
         if (Option == WaWi.Artikel.Lagerverwaltung.Option.Normal)
-          num += this.menge;
+          abgerufeneMenge += this.menge;
         // Clamped to 0..predecessor quantity before saving, then the predecessor's stock planning
         // is rebooked with the new value.
-        vorgängerPosition.AbgerufeneMenge = num.Clamp<decimal>(Decimal.Zero, vorgängerPosition.Menge);
+        vorgängerPosition.AbgerufeneMenge = abgerufeneMenge.Clamp<decimal>(Decimal.Zero, vorgängerPosition.Menge);
         vorgängerPosition.QuickSave(QuickSaveEnumPos.fpAbgerufeneMenge, this.beleg.RowLockerToken);
         vorgängerPosition.Lagerplanung_buchen(true, false);
       }
@@ -257,14 +257,14 @@ namespace WaWi.Belege.Base
       BelegTyp belegTyp = beleg.BelegTyp;
       if (belegTyp == BelegTyp.Angebot || belegTyp == BelegTyp.Anfrage)
         return;
-      bool flag = Option == WaWi.Artikel.Lagerverwaltung.Option.Normal;
+      bool hinzufügen = Option == WaWi.Artikel.Lagerverwaltung.Option.Normal;
       // In Normal mode the signed amount is the own quantity, otherwise its negation, so one path
       // both adds and takes back a call-off.
-      Decimal num = Option == WaWi.Artikel.Lagerverwaltung.Option.Normal ? this.menge : Decimal.Negate(this.menge);
+      Decimal übertragMenge = Option == WaWi.Artikel.Lagerverwaltung.Option.Normal ? this.menge : Decimal.Negate(this.menge);
       // Only the adding direction is checked: a call-off that would push the predecessor's
       // called-off quantity past its ordered quantity (compared as absolute values, so negative
       // lines work too) throws instead of being stored.
-      if (flag && Math.Abs(vorgängerPosition.AbgerufeneMenge + num) > Math.Abs(vorgängerPosition.Menge))
+      if (hinzufügen && Math.Abs(vorgängerPosition.AbgerufeneMenge + übertragMenge) > Math.Abs(vorgängerPosition.Menge))
         throw new ApplicationException(Sprachtools.Translate("Achtung die abgerufene Menge ist zu groß"));
       if (!BelegTypen.IstAbrufbeleg(this.beleg.BelegTyp))
       {
@@ -275,7 +275,7 @@ namespace WaWi.Belege.Base
           beleg.QueryEditmode(false, this.beleg.RowLockerToken, this.beleg.GesperrteHauptBelegeIDs_List);
           (this.beleg as BelegBase).AddGesperrtenBeleg(((IDatabaseRow) beleg).ID);
         }
-        PositionsToolkit.ResteVerwerter(this.dbConn, vorgängerPosition.Beleg.BelegTyp, this.beleg.BelegTyp, vorgängerPosition, num, Decimal.Zero, WaWi.Artikel.Lagerverwaltung.Option.Rückgängig);
+        PositionsToolkit.ResteVerwerter(this.dbConn, vorgängerPosition.Beleg.BelegTyp, this.beleg.BelegTyp, vorgängerPosition, übertragMenge, Decimal.Zero, WaWi.Artikel.Lagerverwaltung.Option.Rückgängig);
       }
     }
 
@@ -392,13 +392,13 @@ namespace WaWi.Belege.Base
       }
       else
       {
-        bool flag = false;
+        bool tempEditiermodus = false;
         if (!((ILockableDatensatz) this.beleg).Editiermodus)
         {
           this.beleg.QueryEditmode(false, Token);
           if (!((ILockableDatensatz) this.beleg).Editiermodus)
             throw new ApplicationException(Sprachtools.Translate("Der Beleg kann nicht gespeichert werden, da er sich nicht im Bearbeitungsmodus befindet."));
-          flag = true;
+          tempEditiermodus = true;
         }
         // Without write permission for the purchase or sales document role the method returns
         // silently and saves nothing.
@@ -457,7 +457,7 @@ namespace WaWi.Belege.Base
         }
         finally
         {
-          if (flag)
+          if (tempEditiermodus)
           {
             try
             {
