@@ -390,35 +390,35 @@ namespace WaWi.Belege.Base
                 return;
                 }
 
-            BelegTyp a = beleg.BelegTyp;
-            bool flag;
-            LagerplanungsTyp lagerplanungsTyp = LagerplanungsTyp.GetPlanungstyp(a, positionsTyp, menge, positionReservieren, out flag);
+            BelegTyp belegTyp = beleg.BelegTyp;
+            bool mengeNegiert;
+            LagerplanungsTyp lagerplanungsTyp = LagerplanungsTyp.GetPlanungstyp(belegTyp, positionsTyp, menge, positionReservieren, out mengeNegiert);
             // Negation forces the quantity-change flag regardless of what the planning type lookup
             // returned.
             if (Negiert)
                 {
-                flag = true;
+                mengeNegiert = true;
                 }
             // Consignment delivery notes always plan as disposed; without a picking slip they
             // additionally plan the ordered quantity, matching the second undo in
             // LagerplanungLöschen2.
-            if (a == BelegTyp.LieferscheinKonsi && VerkaufKonsignation)
+            if (belegTyp == BelegTyp.LieferscheinKonsi && VerkaufKonsignation)
                 {
                 lagerplanungsTyp = LagerplanungsTyp.Verfügt;
                 if (!EinkaufKonsignation)
                     {
                     ZielLager = (this.Artikel.BasisArtikel.DefaultLager != null) ? this.Artikel.BasisArtikel.DefaultLager : beleg.DefaultLagerplatz;
                     }
-                Lagerplanen_(lagerplanungsTyp, flag);
+                Lagerplanen_(lagerplanungsTyp, mengeNegiert);
                 if (!rüstscheinErzeugen)
                     {
                     lagerplanungsTyp = LagerplanungsTyp.Bestellt;
-                    Lagerplanen_(lagerplanungsTyp, flag);
+                    Lagerplanen_(lagerplanungsTyp, mengeNegiert);
                     }
                 }
             else if (lagerplanungsTyp != LagerplanungsTyp.None)
                 {
-                Lagerplanen_(lagerplanungsTyp, flag);
+                Lagerplanen_(lagerplanungsTyp, mengeNegiert);
                 if (Auch_Folgeartikel_planen)
                     {
                     foreach (FolgeartikelBelegzuordnung zuordnung in FolgeartikelBelegzuordnung.GetFolgeartikelPositionen(this, true))
@@ -428,11 +428,11 @@ namespace WaWi.Belege.Base
                         // instead of reserved.
                         if (lagerplanungsTyp == LagerplanungsTyp.Reserviert && !position.positionReservieren)
                             {
-                            position.Lagerplanen_(LagerplanungsTyp.Verfügt, flag);
+                            position.Lagerplanen_(LagerplanungsTyp.Verfügt, mengeNegiert);
                             }
                         else
                             {
-                            position.Lagerplanen_(lagerplanungsTyp, flag);
+                            position.Lagerplanen_(lagerplanungsTyp, mengeNegiert);
                             }
                         }
                     }
