@@ -435,16 +435,16 @@ namespace WaWi.Belege.Base
                     bestellannahmeMenge = Convert.ToDecimal(singleColumn[0]);
                 return maxMenge - bestellannahmeMenge;
             }
-            bool flag;
+            bool überführungBegrenzen;
             if (BelegTypen.IstVerkaufbeleg(QuellBelegTyp))
             {
-                flag = Pos.Beleg.BelegTyp == BelegTyp.Auftrag;
+                überführungBegrenzen = Pos.Beleg.BelegTyp == BelegTyp.Auftrag;
             }
             else
             {
-                flag = Pos.EinkaufKonsignation && QuellBelegTyp == BelegTyp.GutschriftVK || !Pos.EinkaufKonsignation && (QuellBelegTyp == BelegTyp.Lieferscheinstorno || QuellBelegTyp == BelegTyp.Lieferschein && !Pos.Beleg.EinlagerungErzeugen);
+                überführungBegrenzen = Pos.EinkaufKonsignation && QuellBelegTyp == BelegTyp.GutschriftVK || !Pos.EinkaufKonsignation && (QuellBelegTyp == BelegTyp.Lieferscheinstorno || QuellBelegTyp == BelegTyp.Lieferschein && !Pos.Beleg.EinlagerungErzeugen);
             }
-            if (flag)
+            if (überführungBegrenzen)
             {
                 // The partial quantity is also limited by the regular transfer maximum for the
                 // target type.
