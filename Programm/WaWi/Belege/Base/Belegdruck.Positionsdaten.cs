@@ -908,11 +908,11 @@ namespace WaWi.Belege.Base
 
                             if (drAnsicht.IsFlagSet(ArtikelDruckAnsicht.Kundenartikelnummer))
                             {
-                                var num = ap.Kundenartikelnummer;
-                                if (num != "")
+                                var kundenArtikelnummer = ap.Kundenartikelnummer;
+                                if (kundenArtikelnummer != "")
                                 {
-                                    row[dcKNum] = "Kunden-Art.-Nr.: {0}".Translate(num);
-                                    row[dcKNumGrafikpfad] = LagerBarcode.GeneriereBarcodeUndGrafik_Code128(num, 130, labelSize);
+                                    row[dcKNum] = "Kunden-Art.-Nr.: {0}".Translate(kundenArtikelnummer);
+                                    row[dcKNumGrafikpfad] = LagerBarcode.GeneriereBarcodeUndGrafik_Code128(kundenArtikelnummer, 130, labelSize);
                                 }
                             }
 
