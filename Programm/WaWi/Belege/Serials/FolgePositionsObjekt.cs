@@ -116,10 +116,10 @@ namespace WaWi.Belege.Serials
             {
                 if (zdr.IsDBNull("LagerplatzID"))
                     return null;
-                int num = zdr.GetInt32("LagerplatzID");
-                if (num != 0)
-                    return LagerManager.GetLagerPlatz(num);
-                return  (LagerPlatz) null;
+                int lagerplatzID = zdr.GetInt32("LagerplatzID");
+                if (lagerplatzID != 0)
+                    return LagerManager.GetLagerPlatz(lagerplatzID);
+                return  null;
             }
             set
             {
