@@ -34,12 +34,12 @@ namespace WaWi.Belege.Serials
 		{
 			get
 			{
-				decimal num = 0m;
+				decimal summe = 0m;
 				foreach (IPositionsEinzelObjekt item in this)
 				{
-					num += item.Menge;
+					summe += item.Menge;
 				}
-				return num;
+				return summe;
 			}
 		}
 
