@@ -2276,17 +2276,17 @@ namespace WaWi.Geschäftspartner
         public static Geschäftspartner CreateGeschäftspartner(int ID)
         {
             var typ = DbConnection.Current.getScalar("SELECT eTyp FROM kunden WHERE KundenID=" + ID.ToString());
-            int tt;
+            int typID;
             if (typ is null)
             {
-                tt = 1;
+                typID = 1;
                 ID = -1;
             }
             else
             {
-                tt = Convert.ToInt32(typ);
+                typID = Convert.ToInt32(typ);
             }
-            if (GeschäftspartnerTyp.GetByID(tt) == GeschäftspartnerTyp.Kunde)
+            if (GeschäftspartnerTyp.GetByID(typID) == GeschäftspartnerTyp.Kunde)
             {
                 return new Kunde(ID);
             }
@@ -2408,12 +2408,12 @@ namespace WaWi.Geschäftspartner
         public static Geschäftspartner GeschäftspartnerLaden(int ID)
         {
             var obj = DbConnection.Current.getScalar("SELECT eTyp FROM kunden WHERE KundenID=" + ID.ToString());
-            int tt = obj is null ? 0 : Convert.ToInt32(obj);
-            if (tt == 0)
+            int typID = obj is null ? 0 : Convert.ToInt32(obj);
+            if (typID == 0)
             {
                 return null;
             }
-            var GPTyp = GeschäftspartnerTyp.GetByID(tt);
+            var GPTyp = GeschäftspartnerTyp.GetByID(typID);
             if (GPTyp == GeschäftspartnerTyp.Kunde)
             {
                 return new Kunde(ID);
@@ -2434,21 +2434,21 @@ namespace WaWi.Geschäftspartner
         /// </summary>
         public static Geschäftspartner GeschäftspartnerLaden(string Nummer)
         {
-            int num = Convert.ToInt32(Nummer);
-            var obj = DbConnection.Current.getScalar("SELECT eTyp FROM kunden WHERE Nummer=" + num.ToString());
-            int tt = obj is null ? 0 : Convert.ToInt32(obj);
-            if (tt == 0)
+            int nummer = Convert.ToInt32(Nummer);
+            var obj = DbConnection.Current.getScalar("SELECT eTyp FROM kunden WHERE Nummer=" + nummer.ToString());
+            int typID = obj is null ? 0 : Convert.ToInt32(obj);
+            if (typID == 0)
             {
                 throw new ZephirRecordNotFoundException();
             }
-            var GPTyp = GeschäftspartnerTyp.GetByID(tt);
+            var GPTyp = GeschäftspartnerTyp.GetByID(typID);
             if (GPTyp == GeschäftspartnerTyp.Kunde)
             {
-                return Kunde.KundeLaden(num);
+                return Kunde.KundeLaden(nummer);
             }
             else if (GPTyp == GeschäftspartnerTyp.Lieferant)
             {
-                return Lieferant.LieferantLaden(num);
+                return Lieferant.LieferantLaden(nummer);
             }
             else
             {
