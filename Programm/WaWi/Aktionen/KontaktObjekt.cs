@@ -173,7 +173,7 @@ namespace WaWi.Aktionen
                 if(gp.GeschäftspartnerID != null)
                 {
                     empfängerPrimaryKey = ((int)gp.GeschäftspartnerID);
-                    typEmpfänger = (bool)(TypE == EmpfängerTyp.Kunde) ? EmpfängerTyp.Kunde : EmpfängerTyp.Lieferant;
+                    typEmpfänger = (TypE == EmpfängerTyp.Kunde) ? EmpfängerTyp.Kunde : EmpfängerTyp.Lieferant;
                     anschriftID = gp.GeschäftspartnerAnschriftID;
                     // A selected contact person takes priority, so the name and e-mail come from
                     // that person rather than from the company.
@@ -268,7 +268,7 @@ namespace WaWi.Aktionen
                 if (a.Firma != null && a.Firma.Typ != GeschäftspartnerTyp.Kein)
                 {
                     empfängerPrimaryKey = a.Firma.ID;
-                    typEmpfänger = (bool)(a.Firma.Typ == GeschäftspartnerTyp.Kunde) ? EmpfängerTyp.Kunde : EmpfängerTyp.Lieferant;
+                    typEmpfänger = (a.Firma.Typ == GeschäftspartnerTyp.Kunde) ? EmpfängerTyp.Kunde : EmpfängerTyp.Lieferant;
                     AnsprechpartnerID = a.ID;
                     AnsprechpartnerVollName = a.VollName;
                 }
