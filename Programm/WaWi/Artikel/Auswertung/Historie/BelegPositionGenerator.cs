@@ -373,9 +373,9 @@ namespace WaWi.Artikel.Auswertung.Historie
       Bedingungen = Bedingungen + ")";
       if ((object)Projekt != null)
         Bedingungen = Bedingungen + " AND bap.ProjektID=" + ((DatabaseLibrary.Base.Datensatz)Projekt).ID.ToString();
-      if (Von != (DatabaseLibrary.ZephirDate)null)
+      if (Von != null)
         Bedingungen = Bedingungen + " AND b.dateAusgang>='" + ((object)Von).ToString() + "'";
-      if (Bis != (DatabaseLibrary.ZephirDate)null)
+      if (Bis != null)
         Bedingungen = Bedingungen + " AND b.dateAusgang<='" + ((object)Bis).ToString() + " 23:59:59'";
       // The root categories for suppliers and customers mean no partner group, so their join is
       // skipped.
@@ -452,13 +452,13 @@ namespace WaWi.Artikel.Auswertung.Historie
       Bedingungen = Bedingungen + ")";
       if ((object)Projekt != null)
         Bedingungen = Bedingungen + " AND bap.ProjektID=" + ((DatabaseLibrary.Base.Datensatz)Projekt).ID.ToString();
-      if (Von != (DatabaseLibrary.ZephirDate)null)
+      if (Von != null)
         Bedingungen = Bedingungen + " AND b.dateAusgang>='" + ((object)Von).ToString() + "'";
-      if (Bis != (DatabaseLibrary.ZephirDate)null)
+      if (Bis != null)
         Bedingungen = Bedingungen + " AND b.dateAusgang<='" + ((object)Bis).ToString() + " 23:59:59'";
-      if (VonFällig != (DatabaseLibrary.ZephirDate)null)
+      if (VonFällig != null)
         Bedingungen = Bedingungen + " AND bap.datelieferfrist>='" + ((object)VonFällig).ToString() + "'";
-      if (BisFällig != (DatabaseLibrary.ZephirDate)null)
+      if (BisFällig != null)
         Bedingungen = Bedingungen + " AND bap.datelieferfrist<='" + ((object)BisFällig).ToString() + " 23:59:59'";
       // The root article category means no group filter. The join uses v, so lines without a
       // variant drop out once a group is set.
