@@ -495,7 +495,7 @@ namespace WaWi.Belege.Base
     /// </summary>
     internal void Reset_ChargenNrVerw()
     {
-      this.chargenNrVerwOhneArtikelLaden = (ChargenNrVerw) null;
+      this.chargenNrVerwOhneArtikelLaden = null;
     }
 
     /// <summary>
@@ -503,7 +503,7 @@ namespace WaWi.Belege.Base
     /// </summary>
     internal void Reset_SerienNrVerw()
     {
-      this.serienNrVerwOhneArtikelLaden = (SerienNrVerw) null;
+      this.serienNrVerwOhneArtikelLaden = null;
     }
   }
 }
