@@ -481,14 +481,14 @@ namespace WaWi.Belege.Base
 				}
 				// Only the confirmed date is copied here, and only when the position has none of
 				// its own yet, so a value that is already present is never overwritten.
-				if (Beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.PreisAnfrageVorkasse && Beleg.FälligkeitsDatumBestätigt != (ZephirDate)null && FälligkeitsDatumBestätigt == (ZephirDate)null)
+				if (Beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.PreisAnfrageVorkasse && Beleg.FälligkeitsDatumBestätigt != null && FälligkeitsDatumBestätigt == null)
 				{
 					FälligkeitsDatumBestätigt = Beleg.FälligkeitsDatumBestätigt;
 				}
 			}
 			// A confirmed due date on a quote or prepayment price enquiry marks the position as
 			// confirmed for saving.
-			if (FälligkeitsDatumBestätigt != (ZephirDate)null && (Beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Angebot || Beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.PreisAnfrageVorkasse))
+			if (FälligkeitsDatumBestätigt != null && (Beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Angebot || Beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.PreisAnfrageVorkasse))
 			{
 				bestätigtZumSpeichern = true;
 			}
