@@ -45,7 +45,7 @@ namespace WaWi.Belege.Base
         else
         {
           Bankverbindung = null;
-          if (BelegTypen.IstEinkaufbeleg((BelegTyp)belegTyp))
+          if (BelegTypen.IstEinkaufbeleg(belegTyp))
             Zahlungsart = Wawieinrichtung.EKZahlungsart;
           else
             Zahlungsart = Wawieinrichtung.VKZahlungsart;
@@ -204,7 +204,7 @@ namespace WaWi.Belege.Base
       {
         //Bestätigung kann nicht mehr auf Anfragen gesetzt werden
         if (belegTyp == BelegTyp.Anfrage ||
-          (BelegTypen.IstRetoureauftrag((BelegTyp)belegTyp)))
+          (BelegTypen.IstRetoureauftrag(belegTyp)))
           this.fälligkeitsDatumBestätigt = null;
         else
         {
@@ -282,14 +282,14 @@ namespace WaWi.Belege.Base
         if (value == true)
         {
           /* Preise aktualisieren */
-          if (BelegTypen.IstRechnungsbeleg((BelegTyp)belegTyp) && BelegTypen.IstEinkaufbeleg((BelegTyp)belegTyp)) // Gutschrift oder Rechnung
+          if (BelegTypen.IstRechnungsbeleg(belegTyp) && BelegTypen.IstEinkaufbeleg(belegTyp)) // Gutschrift oder Rechnung
             foreach (IArtikelPosition pos in ArtikelPositionen)
               pos.Artikel?.EkpAktualisieren((Lieferant)this.Geschäftspartner, pos.Menge, pos.GesamtPreis, pos.MengeProPreis);
 
           // Planning is booked here only when the setup defers stock planning until closing, and
           // only for main documents. Otherwise planning is handled elsewhere.
           if (Wawieinrichtung.LagerplanungErstNachBelegabschluss)
-            if (BelegTypen.IstHauptbeleg((BelegTyp)this.belegTyp))
+            if (BelegTypen.IstHauptbeleg(this.belegTyp))
             {
               foreach (IArtikelPosition pos in ArtikelPositionen)
               {
@@ -306,7 +306,7 @@ namespace WaWi.Belege.Base
         else
         {
           if (Wawieinrichtung.LagerplanungErstNachBelegabschluss)
-            if (BelegTypen.IstHauptbeleg((BelegTyp)this.belegTyp))
+            if (BelegTypen.IstHauptbeleg(this.belegTyp))
             {
               foreach (IArtikelPosition pos in ArtikelPositionen)
               {
@@ -751,11 +751,11 @@ namespace WaWi.Belege.Base
       get
       {
         return belegTyp == (BelegTypen.dbBestandsRetoure)
-         || BelegTypen.IstRüstbeleg((BelegTyp)belegTyp)
-         || BelegTypen.IstLieferschein((BelegTyp)belegTyp)
-         || BelegTypen.IstBeistellbeleg((BelegTyp)belegTyp)
-         || BelegTypen.IstEinlagerungsbeleg((BelegTyp)belegTyp)
-         || BelegTypen.IstWarenrücknahmerückgabe((BelegTyp)belegTyp);
+         || BelegTypen.IstRüstbeleg(belegTyp)
+         || BelegTypen.IstLieferschein(belegTyp)
+         || BelegTypen.IstBeistellbeleg(belegTyp)
+         || BelegTypen.IstEinlagerungsbeleg(belegTyp)
+         || BelegTypen.IstWarenrücknahmerückgabe(belegTyp);
       }
     }
 
