@@ -301,7 +301,7 @@ namespace WaWi.Belege.Base {
             var tmpEcodms = dbConn.getSingleColumn_Int32(sqlEcodms);
             if (tmpEcodms != null) {
                 if (tmpEcodms.Count > 0) {
-                    ret = (int)tmpEcodms[0] > 0;
+                    ret = tmpEcodms[0] > 0;
                 }
             }
 
