@@ -36,7 +36,7 @@ public partial class Belegdruck
         // FindeOptionaleBelegbezeichnung, read this.beleg rather than a parameter.
         beleg = Beleg;
         IKontaktObjekt kontObj = (IKontaktObjekt)new KontaktObjekt();
-        Lieferanschrift lieferanschrift = (Lieferanschrift)null;
+        Lieferanschrift lieferanschrift = null;
         BelegtypDruckparameter belegdruckparameter = this.wawiEinrichtung.GetBelegtypDruckparameter(beleg.BelegTyp, false);
         string Absendername = belegdruckparameter.AbsenderName;
         string absenderEMail = belegdruckparameter.AbsenderEMail;
@@ -51,7 +51,7 @@ public partial class Belegdruck
         if (string.IsNullOrEmpty(absenderEMail))
         {
             if (string.IsNullOrEmpty(User.Current.EMail))
-                return (ZephirMailMessage)null;
+                return null;
             absenderEMail = User.Current.EMail;
             Absendername = User.Current.VollName;
         }
