@@ -1595,7 +1595,7 @@ namespace WaWi.Belege.Base
 			// Rounds up to whole carriers; for example, 25 units with a capacity of 10 gives 3.
 			// With overflow allowed, one carrier is used.
 			if (!gebdef.HasÜbermenge)
-				return (decimal)Math.Ceiling(artikelposition.Menge / gebdef.Kapazität);
+				return Math.Ceiling(artikelposition.Menge / gebdef.Kapazität);
 			else
 				return 1m;
 		}
