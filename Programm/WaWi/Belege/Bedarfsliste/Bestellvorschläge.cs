@@ -562,7 +562,7 @@ namespace WaWi.Belege.Bedarfsliste
                 artikelBestandsbedingung.BelegPosID = Bedarfsliste.GetNullsafeInt("BapID", 0);
                 // Order confirmations still in progress are listed as purchase orders. All other
                 // documents are listed as orders.
-                if (AuftragOder == (BelegTyp)BelegTyp.Bestellung)
+                if (AuftragOder == BelegTyp.Bestellung)
                     einkaufsvorschlag.Bestellungen.Add(artikelBestandsbedingung);
                 else
                     einkaufsvorschlag.Aufträge.Add(artikelBestandsbedingung);
