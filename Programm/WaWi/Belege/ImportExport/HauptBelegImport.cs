@@ -212,37 +212,37 @@ namespace WaWi.Belege.ImportExport
                 {
                     switch (belegtyp)
                     {
-                        case (BelegTyp)Belegtyp.Bestellung:
+                        case Belegtyp.Bestellung:
                             {
                                 belegtyp = Belegtyp.Auftrag;
                                 break;
                             }
 
-                        case (BelegTyp)Belegtyp.Eingangslieferschein:
+                        case Belegtyp.Eingangslieferschein:
                             {
                                 belegtyp = Belegtyp.Versandlieferschein;
                                 break;
                             }
 
-                        case (BelegTyp)Belegtyp.Eingangsrechnung:
+                        case Belegtyp.Eingangsrechnung:
                             {
                                 belegtyp = Belegtyp.Ausgangsrechnung;
                                 break;
                             }
 
-                        case (BelegTyp)Belegtyp.Auftrag:
+                        case Belegtyp.Auftrag:
                             {
                                 belegtyp = Belegtyp.Bestellung;
                                 break;
                             }
 
-                        case (BelegTyp)Belegtyp.Versandlieferschein:
+                        case Belegtyp.Versandlieferschein:
                             {
                                 belegtyp = Belegtyp.Eingangslieferschein;
                                 break;
                             }
 
-                        case (BelegTyp)Belegtyp.Ausgangsrechnung:
+                        case Belegtyp.Ausgangsrechnung:
                             {
                                 belegtyp = Belegtyp.Eingangsrechnung;
                                 break;
