@@ -133,7 +133,7 @@ namespace WaWi.Belege.Serials
             {
                 IPositionsEinzelObjekt vorgängerObjekt = VorgängerObjekt;
                 if (vorgängerObjekt == null)
-                    return  (LagerPlatz) null;
+                    return  null;
                 return vorgängerObjekt.Lagerplatz;
             }
         }
