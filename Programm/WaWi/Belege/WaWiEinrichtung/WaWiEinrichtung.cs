@@ -965,8 +965,8 @@ namespace WaWi.Belege.WaWiEinrichtung
 			dtBelegDruckeinstellungen["ArtikelDruckAnsichtVorbeleg"] = (int)Parms.ArtikelDruckAnsichtVorbeleg;
 			dtBelegDruckeinstellungen["Belegdruckbezeichnung"] = Parms.Belegdruckbezeichnung;
 			dtBelegDruckeinstellungen["DruckParameter"] = (int)Parms.BelegDruckeinstellungen;
-			dtBelegDruckeinstellungen["BelegfussTextID"] = DbTools.NullSafeID((int) Parms.BelegfussTextID);
-			dtBelegDruckeinstellungen["BelegBezTextID"] = DbTools.NullSafeID((int) Parms.BelegBezTextID);
+			dtBelegDruckeinstellungen["BelegfussTextID"] = DbTools.NullSafeID(Parms.BelegfussTextID);
+			dtBelegDruckeinstellungen["BelegBezTextID"] = DbTools.NullSafeID(Parms.BelegBezTextID);
 			dtBelegDruckeinstellungen["aAbsenderEMail"] = Parms.AbsenderEMail;
 			dtBelegDruckeinstellungen["aAbsenderName"] = Parms.AbsenderName;
 			dtBelegDruckeinstellungen["Belegfuss"] = Parms.BelegfussRtf;
