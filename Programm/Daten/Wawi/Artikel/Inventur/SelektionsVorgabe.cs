@@ -158,7 +158,7 @@ namespace Daten.Wawi.Artikel.Inventur
 
                 // The new preset ID is kept in ZuordnungsID and becomes the parent ID of every
                 // warehouse assignment inserted below.
-                this.ZuordnungsID = (int)dbConn.InsertValues_ID("selektionsvorgaben", new Parameter[] 
+                this.ZuordnungsID = dbConn.InsertValues_ID("selektionsvorgaben", new Parameter[] 
                     { 
                         new Parameter("eArt",(int)vorgArt),
                         new Parameter("aName",Name),             //Name der Vorgabe
