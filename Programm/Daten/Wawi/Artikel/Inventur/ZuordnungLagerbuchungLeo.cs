@@ -100,7 +100,7 @@ namespace Daten.Wawi.Artikel.Inventur
             try
             {
                 this.dbConn.BeginTransaction_OBSOLETE();
-                this.ZuordnungLagerbuchungselektionID = (int)dbConn.InsertValues_ID("zuordnunglagerbuchungleo",
+                this.ZuordnungLagerbuchungselektionID = dbConn.InsertValues_ID("zuordnunglagerbuchungleo",
                     new Parameter[] 
                     { 
                         new Parameter("SelektionsID" ,this.selektionsID),
