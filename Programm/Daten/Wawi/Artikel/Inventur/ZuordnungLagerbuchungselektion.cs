@@ -123,7 +123,7 @@ namespace Daten.Wawi.Artikel.Inventur
             try
             {
                 dbConn.BeginTransaction_OBSOLETE();
-                this.ZuordnungLagerbuchungselektionID = (int)dbConn.InsertValues_ID("zuordnunglagerbuchungselektion",
+                this.ZuordnungLagerbuchungselektionID = dbConn.InsertValues_ID("zuordnunglagerbuchungselektion",
                     new Parameter[] 
                     { 
                         new Parameter("InventurID" ,this.InventurID),    
