@@ -98,7 +98,7 @@ namespace Daten.Wawi.Artikel.Inventur
             try
             {
                 dbConn.BeginTransaction_OBSOLETE();
-                LagerSelektionsID = (int)dbConn.InsertValues_ID("zuordnunglagerselektion",
+                LagerSelektionsID = dbConn.InsertValues_ID("zuordnunglagerselektion",
                     new Parameter[] 
                     { 
                         new Parameter("ZuordnungID",zuordnungid),    
