@@ -27,7 +27,7 @@ namespace Logistik.Intrastat
             // one unit.
             if (zdr.GetNullsafeInt("fpGewichtWE", 0) != 0)
             {
-                var WE = new WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit((decimal)zdr.GetDecimal("Eigenmasse"), WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.LadeEinheitDurchID(zdr.GetNullsafeInt("fpGewichtWE", 0)));
+                var WE = new WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit(zdr.GetDecimal("Eigenmasse"), WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.LadeEinheitDurchID(zdr.GetNullsafeInt("fpGewichtWE", 0)));
                 WE.ConvertTo(WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.LadeEinheitDurchID(19));
                 zdr["Eigenmasse"] = WE.Wert;
             }
