@@ -307,7 +307,7 @@ namespace WaWi.Artikel.Lagerverwaltung.Konsistenzcheck
 
                 // These document types are only included when the line quantity is zero or more.
                 // The negative list takes only lines with a negative quantity.
-                string BelegTypen = (-1073741822) + "," + (-1073741813);
+                string BelegTypen = (int)WindowsControlLibrary.Belege.BelegTyp.Bestellung + "," + (int)WindowsControlLibrary.Belege.BelegTyp.AbrufBestellung;
                 string BelegTypenNegativ = (Int32.MinValue + 1) + "," + (Int32.MinValue + 2);
 
                 //
