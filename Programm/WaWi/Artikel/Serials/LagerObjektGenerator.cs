@@ -53,7 +53,7 @@ namespace WaWi.Artikel.Serials
                 " JOIN bestellungartikelpositionen p ON e.BestellungArtikelPositionenID=p.BestellungArtikelPositionenID " +
                 " JOIN einkaufbeleg eb ON eb.BelegID=e.BelegID " +
                 " JOIN einkauffaktor ekf ON p.EKFaktorID=ekf.EKFaktorID " +
-                " WHERE e.fpMenge>0 AND p.ArtikelID=v.VariantenID AND eb.BelegTyp=" + 1610612741 + " AND dateAusgang < " + DatabaseLibrary.DbTools.DateTimeToDBValueApostr(Datum == null ? DateTime.MaxValue : ((DateTime)Datum).Date.AddDays(1)) + " ORDER BY eb.dateAusgang DESC, eb.BelegNummer DESC " +
+                " WHERE e.fpMenge>0 AND p.ArtikelID=v.VariantenID AND eb.BelegTyp=" + (int)WindowsControlLibrary.Belege.BelegTyp.Eingangsrechnung + " AND dateAusgang < " + DatabaseLibrary.DbTools.DateTimeToDBValueApostr(Datum == null ? DateTime.MaxValue : ((DateTime)Datum).Date.AddDays(1)) + " ORDER BY eb.dateAusgang DESC, eb.BelegNummer DESC " +
                 " LIMIT 1)) AS LetzterPreis, " +
                 " MAX(( SELECT r.fppl1 FROM rabatte r WHERE r.variantenID = v.VariantenID AND r.dateVon <= " + DatabaseLibrary.DbTools.DateTimeToDBValueApostr(Datum ?? today) +
                 " AND (r.dateBis IS NULL || r.dateBis >= " + DatabaseLibrary.DbTools.DateTimeToDBValueApostr(Datum ?? today) + ") AND r.KundenID IS NOT NULL ORDER BY r.rabattid DESC LIMIT 1)) AS LetzterVKP " +
