@@ -447,7 +447,7 @@ namespace WaWi.Belege.Base
             var returnlist = dbConn.getSingleColumn_Int32($"SELECT COUNT(DISTINCT eb.belegid) FROM bestellungartikelpositionen bap" +
                 $" JOIN einkaufartikelpositionen eap ON eap.BestellungArtikelPositionenID=bap.BestellungArtikelPositionenID AND bap.BestellungID={ID}" +
                 $" JOIN einkaufbeleg eb ON eb.BelegID=eap.BelegID" +
-                $" WHERE eb.belegtyp IN({536870917},{1610612741},{(int)BelegTyp.ProformarechnungVK},{(int)BelegTyp.Ausgangsrechnung},{(int)BelegTyp.Teilrechnung},{(int)BelegTyp.Schlussrechnung})");
+                $" WHERE eb.belegtyp IN({(int)BelegTyp.Ausgangsrechnung},{(int)BelegTyp.Eingangsrechnung},{(int)BelegTyp.ProformarechnungVK},{(int)BelegTyp.Ausgangsrechnung},{(int)BelegTyp.Teilrechnung},{(int)BelegTyp.Schlussrechnung})");
             return returnlist?.Count > 0 ? Convert.ToInt32(returnlist[0]) : 0;
         }
 
