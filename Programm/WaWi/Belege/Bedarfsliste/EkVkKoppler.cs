@@ -287,7 +287,7 @@ namespace WaWi.Belege.Bedarfsliste
                                 " JOIN einkaufartikelpositionen eap ON bap.BestellungArtikelPositionenID = eap.BestellungArtikelPositionenID" +
                                 " JOIN einkaufbeleg eb ON eap.BelegID = eb.BelegID" +
                                 " WHERE bap.BestellungArtikelPositionenID IN (" + sqllist + ")" +
-                                       " AND eb.BelegTyp =" + 1073741833.ToString();
+                                       " AND eb.BelegTyp =" + ((int)WindowsControlLibrary.Belege.BelegTyp.RückgabeauftragFB).ToString();
 
                             RetourenMenge = Convert.ToDecimal(cn.getScalar(sql));
                         }
