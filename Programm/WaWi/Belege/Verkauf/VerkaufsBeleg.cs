@@ -38,7 +38,7 @@ namespace WaWi.Belege.Verkauf
         {
             // The number is escaped because it is embedded as a quoted string literal, while the
             // customer ID is an int and needs no quoting. Only the first matching row is used.
-            var belegNummer = "SELECT BelegID FROM einkaufbeleg WHERE GeschaeftspartnerID=" + KundenID.ToString() + " AND BelegTyp=" + (-2147483646).ToString() + " AND Belegnummer2='" + DbTools.Escape(BelegNummer2) + "' AND bArchiv=" + false.ToString();
+            var belegNummer = "SELECT BelegID FROM einkaufbeleg WHERE GeschaeftspartnerID=" + KundenID.ToString() + " AND BelegTyp=" + ((int)BelegTyp.Auftrag).ToString() + " AND Belegnummer2='" + DbTools.Escape(BelegNummer2) + "' AND bArchiv=" + false.ToString();
             var current = DbConnection.Current;
             VerkaufsBeleg belegExists = null;
             // The read runs inside a transaction. Any exception rolls it back and is swallowed, so
