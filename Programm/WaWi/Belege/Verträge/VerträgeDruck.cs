@@ -71,7 +71,7 @@ namespace WaWi.Belege.Verträge
 
 			// Only follow-up documents whose BelegTyp column equals this fixed type value are
 			// listed.
-			string condition = Fenvito.Dal.Schema.Tables.Einkaufbeleg.BelegTyp.ColumnName + "=" + 536870917.ToString();
+			string condition = Fenvito.Dal.Schema.Tables.Einkaufbeleg.BelegTyp.ColumnName + "=" + ((int)WindowsControlLibrary.Belege.BelegTyp.Ausgangsrechnung).ToString();
 			// Without a main document, ID 0 is passed to the query.
 			string query = WaWi.Belege.Allgemein.BelegSuche.FolgeBelegeQuery(this.vertrag.HauptBeleg == null ? 0 : this.vertrag.HauptBeleg.ID, true, condition, true);
 
