@@ -140,7 +140,7 @@ namespace WaWi.Berichtsgenerator
                         if (AppendAbschlagsmengeOnce)
                         {
                             if ((f.Qualified == "fbp.fpRohertrag") || (f.Qualified == "hbp.fpRohertrag") || (f.Qualified == "hbp.fpGesamtPreis") || f.Qualified == "fbp.fpGesamtpreis")
-                                qualifiedName = String.Format("IF(b.BelegTyp = {0} OR b.BelegTyp = {1},-{2},{3})", 7, 1073741831, qualifiedName, qualifiedName);
+                                qualifiedName = String.Format("IF(b.BelegTyp = {0} OR b.BelegTyp = {1},-{2},{3})", (int)BelegTyp.GutschriftVK, (int)BelegTyp.GutschriftEK, qualifiedName, qualifiedName);
                         }
 
                         SB.Append(qualifiedName);
@@ -320,9 +320,9 @@ namespace WaWi.Berichtsgenerator
                                         // second type code also matches; any other value is
                                         // compared directly, and 0 is treated as missing.
                                         if (FromDB == "-1073741815") //NL Belege sollen auch Avisos haben.
-                                            ConditionString.Append(string.Format("{0} IN({1},{2})", fieldName, 1073741833, FromDB));
+                                            ConditionString.Append(string.Format("{0} IN({1},{2})", fieldName, (int)BelegTyp.RückgabeauftragFB, FromDB));
                                         else if (FromDB == "-2147483639")
-                                            ConditionString.Append(string.Format("{0} IN({1},{2})", fieldName, 9, FromDB));
+                                            ConditionString.Append(string.Format("{0} IN({1},{2})", fieldName, (int)BelegTyp.RücknahmeauftragFB, FromDB));
                                         else if (FromDB == "0")
                                             ConditionString.Append(fieldName + " IS NULL");
                                         else
