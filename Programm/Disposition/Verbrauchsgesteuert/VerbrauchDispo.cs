@@ -186,7 +186,7 @@ JOIN ppseinheit eh ON eh.EinheitID=ba.VkEinheitID";
             }
             // Only purchase documents of this type, non-alternative order lines and items with
             // disposition type 2 count as consumption.
-            query += " WHERE b.BelegTyp = " + 536870917 + @" AND bap.eAlternativPosition = 0 AND var.eDispositionsTyp = 2";
+            query += " WHERE b.BelegTyp = " + (int)WindowsControlLibrary.Belege.BelegTyp.Ausgangsrechnung + @" AND bap.eAlternativPosition = 0 AND var.eDispositionsTyp = 2";
             if (von != null)
             {
                 query += " AND b.dateAusgang>='" + von.ToString() + "'";
