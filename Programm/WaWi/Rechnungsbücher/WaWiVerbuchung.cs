@@ -377,18 +377,18 @@ namespace WaWi.Rechnungsbücher
 			// Without a matching type the text ends in WHERE alone and the query is invalid; null
 			// means every type.
 			if(Typ == VerbuchungsTyp.REEingang)
-				result += "(BelegTyp=" + 1610612741 + " OR BelegTyp=" + 1610612744 + " " +
-				          "OR BelegTyp=" + 1073741831 + ")";
+				result += "(BelegTyp=" + (int)BelegTyp.Eingangsrechnung + " OR BelegTyp=" + (int)BelegTyp.ProformarechnungEK + " " +
+				          "OR BelegTyp=" + (int)BelegTyp.GutschriftEK + ")";
 			else if(Typ == VerbuchungsTyp.REAusgang)
-				result += "(BelegTyp=" + 536870917 + " OR BelegTyp=" + 536870920 + " " +
-				          "OR BelegTyp=" + 7 + ")";
+				result += "(BelegTyp=" + (int)BelegTyp.Ausgangsrechnung + " OR BelegTyp=" + (int)BelegTyp.ProformarechnungVK + " " +
+				          "OR BelegTyp=" + (int)BelegTyp.GutschriftVK + ")";
 			else if(Typ == VerbuchungsTyp.VKAuftrag)
-				result += "BelegTyp=" + (-2147483646);
+				result += "BelegTyp=" + (int)BelegTyp.Auftrag;
 			else if(Typ == null)
-				result += "(BelegTyp=" + 1610612741 + " OR BelegTyp=" + 536870917 + " " +
-				          "OR BelegTyp=" + 1610612744 + " OR BelegTyp=" + 536870920 + " " +
-				          "OR BelegTyp=" + 1073741831 + " OR BelegTyp=" + 7 + " " +
-				          "OR BelegTyp=" + (-2147483646) + ")";
+				result += "(BelegTyp=" + (int)BelegTyp.Eingangsrechnung + " OR BelegTyp=" + (int)BelegTyp.Ausgangsrechnung + " " +
+				          "OR BelegTyp=" + (int)BelegTyp.ProformarechnungEK + " OR BelegTyp=" + (int)BelegTyp.ProformarechnungVK + " " +
+				          "OR BelegTyp=" + (int)BelegTyp.GutschriftEK + " OR BelegTyp=" + (int)BelegTyp.GutschriftVK + " " +
+				          "OR BelegTyp=" + (int)BelegTyp.Auftrag + ")";
 
 			if(Von != null)
 				result += " AND e.dateAusgang >= '" + DbConnection.DateToDBString(Von.Datum) + "'";
