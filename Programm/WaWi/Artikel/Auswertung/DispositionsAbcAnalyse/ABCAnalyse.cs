@@ -173,7 +173,7 @@ namespace WaWi.Artikel.Auswertung.DispositionsAbcAnalyse
                 // Rows whose document type is the first constant add quantity and value; rows of
                 // every other type that gets through the WHERE filter subtract them. Average and
                 // min/max prices are divided by the purchase factor so they are per purchase unit.
-                query = query + "var.aArtikelNummer, var.aBez, SUM(IF(b.belegtyp=" + 0x60000005 + ",eap.fpMenge, -eap.fpMenge)) AS Mengensumme,IFNULL(ELT(bap.eEinheitModus,eh.aEinheitenzeichen,eh.aBez,eh.aBezeichnungMZ),eh.aEinheitenzeichen) AS aEkEinheit,MIN(eap.fpEinzelPreis/ekf.fpEKMenge) AS minimalerEinzelpreis,Max(eap.fpEinzelPreis/ekf.fpEKMenge) AS maximalerEinzelpreis,AVG(eap.fpeinzelpreis/ekf.fpEKMenge) AS durchschnittlicherPreis,SUM(IF(b.belegtyp=" + 0x60000005 + ",eap.fpGesamtPreis,-eap.fpGesamtPreis)) AS Gesamtsumme,";
+                query = query + "var.aArtikelNummer, var.aBez, SUM(IF(b.belegtyp=" + (int)WindowsControlLibrary.Belege.BelegTyp.Eingangsrechnung + ",eap.fpMenge, -eap.fpMenge)) AS Mengensumme,IFNULL(ELT(bap.eEinheitModus,eh.aEinheitenzeichen,eh.aBez,eh.aBezeichnungMZ),eh.aEinheitenzeichen) AS aEkEinheit,MIN(eap.fpEinzelPreis/ekf.fpEKMenge) AS minimalerEinzelpreis,Max(eap.fpEinzelPreis/ekf.fpEKMenge) AS maximalerEinzelpreis,AVG(eap.fpeinzelpreis/ekf.fpEKMenge) AS durchschnittlicherPreis,SUM(IF(b.belegtyp=" + (int)WindowsControlLibrary.Belege.BelegTyp.Eingangsrechnung + ",eap.fpGesamtPreis,-eap.fpGesamtPreis)) AS Gesamtsumme,";
                 if(verfAuswahl == VerfahrenAuswahl.EinzelPreis)
                 {
                     // The label uses the same boundaries as the HAVING clause: >= A gives "A", > C
@@ -185,7 +185,7 @@ namespace WaWi.Artikel.Auswertung.DispositionsAbcAnalyse
                 {
                     // This classification uses the same signed sum as the Gesamtsumme column and its
                     // HAVING filter.
-                    query = query + "IF(SUM(IF(b.belegtyp=" + 0x60000005 + ",eap.fpGesamtPreis,-eap.fpGesamtPreis))>=" + DbConnection.DecimalToDBDecimal(kzahlA) + ",\"A\",IF(SUM(IF(b.belegtyp=" + 0x60000005 + ",eap.fpGesamtPreis,-eap.fpGesamtPreis))>" 
+                    query = query + "IF(SUM(IF(b.belegtyp=" + (int)WindowsControlLibrary.Belege.BelegTyp.Eingangsrechnung + ",eap.fpGesamtPreis,-eap.fpGesamtPreis))>=" + DbConnection.DecimalToDBDecimal(kzahlA) + ",\"A\",IF(SUM(IF(b.belegtyp=" + (int)WindowsControlLibrary.Belege.BelegTyp.Eingangsrechnung + ",eap.fpGesamtPreis,-eap.fpGesamtPreis))>" 
                         + DbConnection.DecimalToDBDecimal(kzahlC) + ",\"B\",\"C\")) AS abcWert,";
                 }
                 query = query + "var.VariantenID ";
@@ -200,7 +200,7 @@ namespace WaWi.Artikel.Auswertung.DispositionsAbcAnalyse
                 }
                 else
                 {
-                    query = query + "SUM(IF(b.belegtyp=" + 0x60000005 + ",eap.fpGesamtPreis,-eap.fpGesamtPreis)) AS Gesamtsumme,var.VariantenID ";
+                    query = query + "SUM(IF(b.belegtyp=" + (int)WindowsControlLibrary.Belege.BelegTyp.Eingangsrechnung + ",eap.fpGesamtPreis,-eap.fpGesamtPreis)) AS Gesamtsumme,var.VariantenID ";
                 }
             }
 
@@ -217,8 +217,8 @@ namespace WaWi.Artikel.Auswertung.DispositionsAbcAnalyse
             // Left join on the purchase factor, but the following inner join on the unit still
             // drops positions whose factor is missing. Alternative positions and the excluded
             // position type never count.
-            query = query + " LEFT JOIN Einkauffaktor ekf ON bap.EKFaktorID=ekf.EKFaktorID JOIN ppseinheit eh ON eh.EinheitID=ekf.EkEinheitID WHERE (b.BelegTyp = " + 0x60000005 + " OR b.BelegTyp = " + 0x40000007 +
-                ") AND bap.eAlternativPosition = 0 AND bap.ePositionsTyp<>" + 0x50 + "";
+            query = query + " LEFT JOIN Einkauffaktor ekf ON bap.EKFaktorID=ekf.EKFaktorID JOIN ppseinheit eh ON eh.EinheitID=ekf.EkEinheitID WHERE (b.BelegTyp = " + (int)WindowsControlLibrary.Belege.BelegTyp.Eingangsrechnung + " OR b.BelegTyp = " + (int)WindowsControlLibrary.Belege.BelegTyp.GutschriftEK +
+                ") AND bap.eAlternativPosition = 0 AND bap.ePositionsTyp<>" + (int)WindowsControlLibrary.Belege.PositionsTyp.Lieferantenbeistellung + "";
             // Item number bounds are compared as text and are inclusive. An empty or null bound
             // means no limit.
             if(!String.IsNullOrEmpty(artikelvon))
