@@ -144,7 +144,7 @@ namespace WaWi.Belege.Base
                     {
                         if (!resultReaderEx.GetBoolean("bBezahlt"))
                             IstBezahlt = false;
-                        ProformaRechnungen proformaRechnungen2 = new ProformaRechnungen()
+                        ProformaRechnungen weitereProformaRechnung = new ProformaRechnungen()
                         {
                             BelegNummer = resultReaderEx.GetNullsafeString("BelegNummer"),
                             BelegTyp = (BelegTyp)resultReaderEx.GetInt32("BelegTyp"),
@@ -152,7 +152,7 @@ namespace WaWi.Belege.Base
                             ProformaRechnungBetrag = resultReaderEx.GetNullsafeDecimal("fpProformarechnungsbetrag"),
                             BezahlterBetrag = resultReaderEx.GetNullsafeDecimal("fpBezahlt")
                         };
-                        ProformaRechnung.Add(proformaRechnungen2);
+                        ProformaRechnung.Add(weitereProformaRechnung);
                         GezahlterBetrag += resultReaderEx.GetNullsafeDecimal("fpBezahlt");
                     }
                     return true;
