@@ -1846,10 +1846,10 @@ namespace WaWi.Belege.Base
 
                         if (drAnsicht.IsFlagSet(ArtikelDruckAnsicht.Proformabezug) && DatensatzToolkit.IsValidID(proformaBelegID) && quellBelegTyp != (int)druckBeleg.BelegTyp)
                         {
-                            DruckBelegInfo belegInfo2 = null;
+                            DruckBelegInfo proformaBelegInfo = null;
                             if (!lieferscheine.ContainsKey(proformaBelegID))
                             {
-                                belegInfo2 = new DruckBelegInfo();
+                                proformaBelegInfo = new DruckBelegInfo();
 
                                 var query = new SelectQuery();
                                 query.From(Tables.Einkaufbeleg);
@@ -1860,18 +1860,18 @@ namespace WaWi.Belege.Base
                                 {
                                     if (reader.Read())
                                     {
-                                        belegInfo2.Belegnummer = reader.GetInt64(Tables.Einkaufbeleg.BelegNummer.ColumnName);
-                                        belegInfo2.Belegnummer2 = reader.GetString(Tables.Einkaufbeleg.BelegNummer2.ColumnName);
-                                        belegInfo2.Belegdatum = reader.GetZephirDate(Tables.Einkaufbeleg.dateAusgang.ColumnName);
-                                        belegInfo2.Faelligkeitsdatum = reader.GetZephirDate(Tables.Einkaufbeleg.dateFaellig.ColumnName);
-                                        belegInfo2.BelegTyp = (BelegTyp)reader.GetInt32(Tables.Einkaufbeleg.BelegTyp.ColumnName);
+                                        proformaBelegInfo.Belegnummer = reader.GetInt64(Tables.Einkaufbeleg.BelegNummer.ColumnName);
+                                        proformaBelegInfo.Belegnummer2 = reader.GetString(Tables.Einkaufbeleg.BelegNummer2.ColumnName);
+                                        proformaBelegInfo.Belegdatum = reader.GetZephirDate(Tables.Einkaufbeleg.dateAusgang.ColumnName);
+                                        proformaBelegInfo.Faelligkeitsdatum = reader.GetZephirDate(Tables.Einkaufbeleg.dateFaellig.ColumnName);
+                                        proformaBelegInfo.BelegTyp = (BelegTyp)reader.GetInt32(Tables.Einkaufbeleg.BelegTyp.ColumnName);
                                     }
                                 }
 
-                                lieferscheine.Add(proformaBelegID, belegInfo2);
+                                lieferscheine.Add(proformaBelegID, proformaBelegInfo);
                             }
                             else
-                                belegInfo2 = lieferscheine[proformaBelegID];
+                                proformaBelegInfo = lieferscheine[proformaBelegID];
 
                             DruckBelegInfo proformarechnung = null;
                             // Looks up the prepayment invoice for the order. It is stored under
