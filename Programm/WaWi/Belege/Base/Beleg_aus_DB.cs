@@ -1902,15 +1902,15 @@ WHERE b.BestellungID={ belegID.ToString()}" + (belegPositionID.IsValidID() ? " A
           }
           // The comparison uses NettoGesamtWertFremdwährung, but the "found" text shows
           // NettoGesamtWertFremdwährungOhneGaeb. In GAEB mode these two can differ.
-          KonsistenzFehlerTyp typ1 = BelegBase.WertÜberprüfen(z[szid].NettoGesamtWert, NettoGesamtWertFremdwährung, KonsistenzFehlerTyp.Anderes);
-          if (typ1 != KonsistenzFehlerTyp.KeineFehler)
+          KonsistenzFehlerTyp fehlerTyp = BelegBase.WertÜberprüfen(z[szid].NettoGesamtWert, NettoGesamtWertFremdwährung, KonsistenzFehlerTyp.Anderes);
+          if (fehlerTyp != KonsistenzFehlerTyp.KeineFehler)
           {
-            AddWarning(Sprachtools.Translate("Der Nettogesamtwert stimmt nicht. Errechnet: ") + z[szid].NettoGesamtWert.ToString("n" + NksBelegwährung.ToString()) + Sprachtools.Translate(" Gefunden: ") + NettoGesamtWertFremdwährungOhneGaeb.ToString("n" + NksBelegwährung.ToString()), typ1);
+            AddWarning(Sprachtools.Translate("Der Nettogesamtwert stimmt nicht. Errechnet: ") + z[szid].NettoGesamtWert.ToString("n" + NksBelegwährung.ToString()) + Sprachtools.Translate(" Gefunden: ") + NettoGesamtWertFremdwährungOhneGaeb.ToString("n" + NksBelegwährung.ToString()), fehlerTyp);
           }
-          typ1 = BelegBase.WertÜberprüfen(z[szid].SteuerBetrag, SteuerBetragFremdwährung, KonsistenzFehlerTyp.Anderes);
-          if (typ1 != KonsistenzFehlerTyp.KeineFehler)
+          fehlerTyp = BelegBase.WertÜberprüfen(z[szid].SteuerBetrag, SteuerBetragFremdwährung, KonsistenzFehlerTyp.Anderes);
+          if (fehlerTyp != KonsistenzFehlerTyp.KeineFehler)
           {
-            AddWarning(Sprachtools.Translate("Der Steuerbetrag stimmt nicht. Errechnet: ") + z[szid].SteuerBetrag.ToString("n" + NksBelegwährung.ToString()) + Sprachtools.Translate(" Gefunden: ") + SteuerBetragFremdwährungOhneGaeb.ToString("n" + NksBelegwährung.ToString()), typ1);
+            AddWarning(Sprachtools.Translate("Der Steuerbetrag stimmt nicht. Errechnet: ") + z[szid].SteuerBetrag.ToString("n" + NksBelegwährung.ToString()) + Sprachtools.Translate(" Gefunden: ") + SteuerBetragFremdwährungOhneGaeb.ToString("n" + NksBelegwährung.ToString()), fehlerTyp);
           }
         }
       }
