@@ -36,11 +36,11 @@ namespace WaWi.Belege.Base
                 // the order address is used instead.
                 try
                 {
-                    IBeleg beleg2 = ((IPosition)VorgängerPosition).Beleg;
-                    int fixeLieferanschriftID2 = beleg2.FixeLieferanschriftID;
-                    if (fixeLieferanschriftID2 != 0)
+                    IBeleg vorgängerBeleg = ((IPosition)VorgängerPosition).Beleg;
+                    int fixeLieferanschriftID = vorgängerBeleg.FixeLieferanschriftID;
+                    if (fixeLieferanschriftID != 0)
                     {
-                        Lieferanschrift lieferanschrift = beleg2.GetLieferanschriftFromID(fixeLieferanschriftID2);
+                        Lieferanschrift lieferanschrift = vorgängerBeleg.GetLieferanschriftFromID(fixeLieferanschriftID);
                         // The address is added only if no equal entry exists, compared with
                         // IstGleich rather than by reference, so repeated loads add no duplicate.
                         if (Beleg.Lieferanschriften.Where((Lieferanschrift lt) => lt.IstGleich(lieferanschrift)).Count() == 0)
