@@ -65,25 +65,25 @@ namespace WaWi.Berichtsgenerator
         protected override bool Create(DbConnection DbConn, string @Where, string Where2, out List<RestLimit> RestLimits)
         {
             RestLimits = (new List<RestLimit>());
-            StringBuilder stringBuilder1 = new StringBuilder(@Where);
-            stringBuilder1.Replace("b.KundenID", "b.GeschaeftspartnerID");
-            stringBuilder1.Replace("b.fpBelegPreisAN", "b.fpGesamtwert");
-            stringBuilder1.Replace("b.dateErstellungAN", "b.dateErstellung");
-            StringBuilder stringBuilder2 = new StringBuilder(Where2);
-            stringBuilder2.Replace("b.fpBelegPreisAU", "b2.fpGesamtwert");
-            stringBuilder2.Replace("b.dateErstellungAU", "b2.dateErstellung");
-            if (stringBuilder1.ToString().Trim() != "")
-                stringBuilder1.Append(" AND");
-            if (stringBuilder2.ToString().Trim() != "")
-                stringBuilder2.Append(" AND");
+            StringBuilder angebotBedingung = new StringBuilder(@Where);
+            angebotBedingung.Replace("b.KundenID", "b.GeschaeftspartnerID");
+            angebotBedingung.Replace("b.fpBelegPreisAN", "b.fpGesamtwert");
+            angebotBedingung.Replace("b.dateErstellungAN", "b.dateErstellung");
+            StringBuilder auftragBedingung = new StringBuilder(Where2);
+            auftragBedingung.Replace("b.fpBelegPreisAU", "b2.fpGesamtwert");
+            auftragBedingung.Replace("b.dateErstellungAU", "b2.dateErstellung");
+            if (angebotBedingung.ToString().Trim() != "")
+                angebotBedingung.Append(" AND");
+            if (auftragBedingung.ToString().Trim() != "")
+                auftragBedingung.Append(" AND");
             try
             {
                 DbConn.nonquery("DROP TEMPORARY TABLE IF EXISTS tmp_angebot");
                 DbConn.nonquery("CREATE TEMPORARY TABLE tmp_angebot ( KundenID INT NOT NULL DEFAULT 0, BestellungID INT NOT NULL DEFAULT 0, BestellungArtikelPositionenID INT NOT NULL DEFAULT 0, fpMenge DECIMAL(12,4) NOT NULL DEFAULT 0, ANNr INT NOT NULL DEFAULT 0, AUNr INT NOT NULL DEFAULT 0, fpGesamtPreis DECIMAL(15,4) NOT NULL DEFAULT 0, fpRohertrag DECIMAL(15,4) NOT NULL DEFAULT 0, KEY(KundenID),KEY(BestellungID))");
-                DbConn.nonquery("INSERT INTO tmp_angebot SELECT b.GeschaeftspartnerID AS KundenID,p.BestellungID,p.BestellungArtikelPositionenID,fpMenge,b.BelegNummer AS ANNr,0 AS AUNr,p.fpGesamtPreis,p.fpRohertrag FROM bestellungartikelpositionen p JOIN einkaufbeleg b ON b.BelegID=p.BestellungID WHERE " + stringBuilder1.ToString() + " b.BelegTyp=-2147483647");
+                DbConn.nonquery("INSERT INTO tmp_angebot SELECT b.GeschaeftspartnerID AS KundenID,p.BestellungID,p.BestellungArtikelPositionenID,fpMenge,b.BelegNummer AS ANNr,0 AS AUNr,p.fpGesamtPreis,p.fpRohertrag FROM bestellungartikelpositionen p JOIN einkaufbeleg b ON b.BelegID=p.BestellungID WHERE " + angebotBedingung.ToString() + " b.BelegTyp=-2147483647");
                 DbConn.nonquery("DROP TEMPORARY TABLE IF EXISTS tmp_auftrag");
                 DbConn.nonquery("CREATE TEMPORARY TABLE tmp_auftrag LIKE tmp_angebot");
-                DbConn.nonquery("INSERT INTO tmp_auftrag SELECT b2.GeschaeftspartnerID AS KundenID,p2.BestellungID,p2.BestellungArtikelPositionenID,SUM(p2.fpMenge) AS fpMenge,b.ANNr,b2.BelegNummer AS AUNr,SUM(p2.fpGesamtPreis) AS fpGesamtPreis,SUM(p2.fpRohertrag) AS fpRohertrag FROM bestellungartikelpositionen p2 JOIN einkaufbeleg b2 ON b2.BelegID=p2.BestellungID JOIN tmp_angebot b ON b.BestellungArtikelPositionenID=p2.VorgaengerArtikelPositionenID WHERE " + stringBuilder2.ToString() + " b2.GeschaeftspartnerID=b.KundenID AND b2.BelegTyp=-2147483646 GROUP BY p2.BestellungID,p2.ArtikelID");
+                DbConn.nonquery("INSERT INTO tmp_auftrag SELECT b2.GeschaeftspartnerID AS KundenID,p2.BestellungID,p2.BestellungArtikelPositionenID,SUM(p2.fpMenge) AS fpMenge,b.ANNr,b2.BelegNummer AS AUNr,SUM(p2.fpGesamtPreis) AS fpGesamtPreis,SUM(p2.fpRohertrag) AS fpRohertrag FROM bestellungartikelpositionen p2 JOIN einkaufbeleg b2 ON b2.BelegID=p2.BestellungID JOIN tmp_angebot b ON b.BestellungArtikelPositionenID=p2.VorgaengerArtikelPositionenID WHERE " + auftragBedingung.ToString() + " b2.GeschaeftspartnerID=b.KundenID AND b2.BelegTyp=-2147483646 GROUP BY p2.BestellungID,p2.ArtikelID");
                 DbConn.nonquery("DROP TEMPORARY TABLE IF EXISTS " + this.internalName);
                 DbConn.nonquery("CREATE TEMPORARY TABLE " + this.internalName + " ( KundenID INT NOT NULL DEFAULT 0, CountAN INT NOT NULL DEFAULT 0, CountAU INT NOT NULL DEFAULT 0, CountAUall INT NOT NULL DEFAULT 0, fpRatio DECIMAL(10,2) NOT NULL DEFAULT 0, fpGesamtPreisAN DECIMAL(15,4) NOT NULL DEFAULT 0, fpRohertragAN DECIMAL(15,4) NOT NULL DEFAULT 0, fpGesamtPreisAU DECIMAL(15,4) NOT NULL DEFAULT 0, fpRohertragAU DECIMAL(15,4) NOT NULL DEFAULT 0, dateErstellungAN DATE NOT NULL, KEY (KundenID))");
                 DbConn.nonquery("INSERT INTO " + this.internalName + " SELECT b.KundenID, b.AN,IFNULL(a.AU,0), IFNULL(z.CountAUall,0), ROUND((IFNULL(a.AU,0)*100 / (b.AN+1E-20)),2), b.GP, b.RE, IFNULL(a.GP,0), IFNULL(a.RE,0), IFNULL(z.dateErstellung,'0001-01-01') FROM (SELECT COUNT(DISTINCT BestellungID) AS AN,KundenID,SUM(fpGesamtPreis) AS GP,SUM(fpRohertrag) AS RE FROM tmp_angebot GROUP BY KundenID) b LEFT JOIN (SELECT IFNULL(COUNT(e.BelegID),0) AS CountAUall, e.GeschaeftspartnerID, e.dateErstellung FROM einkaufbeleg e WHERE e.BelegTyp=-2147483646 GROUP BY GeschaeftspartnerID) z ON z.GeschaeftspartnerID=b.KundenID LEFT JOIN (SELECT COUNT(DISTINCT BestellungID) AS AU,KundenID,SUM(fpGesamtPreis) AS GP,SUM(fpRohertrag) AS RE FROM tmp_auftrag WHERE fpMenge>0 GROUP BY KundenID) a ON a.KundenID=b.KundenID");
