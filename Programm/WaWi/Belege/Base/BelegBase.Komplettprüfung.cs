@@ -468,10 +468,10 @@ namespace WaWi.Belege.Base
         {
             if (BelegTypen.IstStornobeleg(ZielBeleg) && Pos.Beleg.IstGaebBeleg)
             {
-                int[] hautbelegIds = Belegdruck.GetHautbelegIDs(Pos.Beleg);
-                if (hautbelegIds != null && hautbelegIds.Length != 0)
+                int[] hauptbelegIds = Belegdruck.GetHautbelegIDs(Pos.Beleg);
+                if (hauptbelegIds != null && hauptbelegIds.Length != 0)
                 {
-                    Dictionary<int, GaebPosition> gaebPositionen = GaebSupport.ABRUndStornobelege(Pos.Beleg.ID, Pos.Beleg.BelegDatum, hautbelegIds[0], out ZephirDataTable _, "0", "0", true, false, true, true, false);
+                    Dictionary<int, GaebPosition> gaebPositionen = GaebSupport.ABRUndStornobelege(Pos.Beleg.ID, Pos.Beleg.BelegDatum, hauptbelegIds[0], out ZephirDataTable _, "0", "0", true, false, true, true, false);
                     // A GAEB document linked to main documents cannot be cancelled once ABR or
                     // cancellation positions exist for it. More than one entry, or a single entry
                     // with a valid ID, blocks it.
@@ -486,12 +486,12 @@ namespace WaWi.Belege.Base
                 maxMenge = Pos.Menge - Pos.RetoureMenge;
             else if (BelegTyp.Warenrückgabe == ZielBeleg)
                 maxMenge = Pos.Menge - Pos.RetoureMenge;
-            bool hautpbelegübergabe = BelegTypen.IstHauptbeleg(Pos.Beleg.BelegTyp);
+            bool hauptbelegübergabe = BelegTypen.IstHauptbeleg(Pos.Beleg.BelegTyp);
             // Each step of the transfer chain may only lower the quantity, and it never goes below
             // zero.
             foreach (BelegTyp Typ in Überführungskette(Pos.Beleg, ZielBeleg))
             {
-                Decimal maxMengeTyp = MaxÜberführungsmenge(Typ, Pos, WarnungenAnzeigen, hautpbelegübergabe, ZB_TypSchlüssel);
+                Decimal maxMengeTyp = MaxÜberführungsmenge(Typ, Pos, WarnungenAnzeigen, hauptbelegübergabe, ZB_TypSchlüssel);
                 maxMenge = FMath.Clamp(maxMenge, Decimal.Zero, maxMengeTyp);
             }
             return maxMenge;
