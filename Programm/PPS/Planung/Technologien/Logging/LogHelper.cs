@@ -86,10 +86,10 @@ namespace PPS.Planung.Technologien.Logging
             {
                 foreach (HistoryCheckEntry entry in historyCheckEntries)
                 {
-                    // Only the new value (str2) appears in the text, and the old value is not
+                    // Only the new value (neuerWert) appears in the text, and the old value is not
                     // logged. The filterString serves as the field name.
                     History.SaveLogInfo(
-                        BuildPraefixString() + "'" + entry.filterString + "' " + Sprachtools.Translate("wurde geändert") + ": " + entry.str2.ToString(),
+                        BuildPraefixString() + "'" + entry.filterString + "' " + Sprachtools.Translate("wurde geändert") + ": " + entry.neuerWert.ToString(),
                         logDatensatz,
                         histTable);
                 }
@@ -153,16 +153,16 @@ namespace PPS.Planung.Technologien.Logging
                 {
                     // An identical entry (same old, new and field) is removed first, so adding it
                     // twice leaves one copy.
-                    historyCheckEntries.RemoveAll(loop => loop.str1 == entry.str1 && loop.str2 == entry.str2 && loop.filterString == entry.filterString);
+                    historyCheckEntries.RemoveAll(loop => loop.alterWert == entry.alterWert && loop.neuerWert == entry.neuerWert && loop.filterString == entry.filterString);
                     // Unchanged values are not recorded when checking is on.
-                    if (entry.str1 != entry.str2)
+                    if (entry.alterWert != entry.neuerWert)
                     {
                         historyCheckEntries.Add(entry);
                     }
                 }
                 else
                 {
-                    historyCheckEntries.RemoveAll(loop => loop.str1 == entry.str1 && loop.str2 == entry.str2 && loop.filterString == entry.filterString);
+                    historyCheckEntries.RemoveAll(loop => loop.alterWert == entry.alterWert && loop.neuerWert == entry.neuerWert && loop.filterString == entry.filterString);
                     historyCheckEntries.Add(entry);
                 }
             }
@@ -197,7 +197,7 @@ namespace PPS.Planung.Technologien.Logging
     /// </summary>
     public class HistoryCheckEntry
     {
-        public string str1, str2;
+        public string alterWert, neuerWert;
         public string filterString;
 
         /// <summary>
@@ -205,14 +205,14 @@ namespace PPS.Planung.Technologien.Logging
         /// </summary>
         public HistoryCheckEntry(string s1, string s2, string filter)
         {
-            this.str1 = s1;
-            this.str2 = s2;
+            this.alterWert = s1;
+            this.neuerWert = s2;
             this.filterString = filter;
 
             // Nulls become "", so a null and an empty value compare equal and are treated as
             // unchanged.
-            if (str1 == null) str1 = "";
-            if (str2 == null) str2 = "";
+            if (alterWert == null) alterWert = "";
+            if (neuerWert == null) neuerWert = "";
             if (filterString == null) filterString = "";
         }
 
@@ -221,19 +221,19 @@ namespace PPS.Planung.Technologien.Logging
         /// </summary>
         public HistoryCheckEntry(decimal d1, decimal d2, string filter)
         {
-            str1 = Format.NKSMinAnzeige(d1);
-            str2 = Format.NKSMinAnzeige(d2);
+            alterWert = Format.NKSMinAnzeige(d1);
+            neuerWert = Format.NKSMinAnzeige(d2);
 
             // Both formatted decimals are padded to equal length with trailing zeros, so that only
             // values that differ numerically compare unequal. Example: "1,5" and "1,50" become
             // "1,50" and "1,50".
-            if (str1.Length < str2.Length)
+            if (alterWert.Length < neuerWert.Length)
             {
-                this.str1 = machLaengeGleich(this.str1, this.str2);
+                this.alterWert = machLaengeGleich(this.alterWert, this.neuerWert);
             }
             else
             {
-                this.str2 = machLaengeGleich(this.str2, this.str1);
+                this.neuerWert = machLaengeGleich(this.neuerWert, this.alterWert);
             }
 
             this.filterString = filter;
