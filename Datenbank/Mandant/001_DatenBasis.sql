@@ -143,7 +143,7 @@ CREATE TABLE IF NOT EXISTS `vertraege_einkauf_dokumente` LIKE `kundendokumente`;
 CREATE TABLE IF NOT EXISTS `vertraege_verkauf_dokumente` LIKE `kundendokumente`;
 CREATE TABLE IF NOT EXISTS `belegdruckeinstellungendokumente` LIKE `kundendokumente`;
 
--- Gelesen von der Mandanteneinrichtung (018 MandantEinrichtungFormular, Auswahl der Transportversicherung).
+-- Gelesen von der Mandanteneinrichtung (MandantEinrichtungFormular, Auswahl der Transportversicherung).
 CREATE TABLE IF NOT EXISTS `transportversicherung` (
   `TransportversicherungID` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
   `aTransportversicherung` TEXT

@@ -550,7 +550,7 @@ CREATE TABLE IF NOT EXISTS `schliessungen_zuo` (
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 
--- Personalstamm (006 PersonalBase/Mitarbeiter): Spalten, die GetSaveParameter schreibt
+-- Personalstamm (PersonalBase/Mitarbeiter): Spalten, die GetSaveParameter schreibt
 CREATE TABLE IF NOT EXISTS `personal` (
   `PersID` INT NOT NULL AUTO_INCREMENT,
   `SchichtModellSetID` INT,
@@ -635,7 +635,7 @@ CREATE TABLE IF NOT EXISTS `personal` (
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 
--- Leiharbeiter (006 Leiharbeiter: Spalten von PersonalBase und die eigenen)
+-- Leiharbeiter (Leiharbeiter: Spalten von PersonalBase und die eigenen)
 CREATE TABLE IF NOT EXISTS `leiharbeiter` (
   `LeihArbID` INT NOT NULL AUTO_INCREMENT,
   `SchichtModellSetID` INT,
@@ -702,7 +702,7 @@ CREATE TABLE IF NOT EXISTS `leiharbeiter` (
 INSERT IGNORE INTO `personal` (`PersID`, `aName`, `aVName`, `Nummer`) VALUES (1, 'Vorlage', '', 0);
 INSERT IGNORE INTO `leiharbeiter` (`LeihArbID`, `aName`, `aVName`, `Nummer`) VALUES (1, 'Vorlage', '', 0);
 
--- Projekte (008): die Hauptaufgabe trägt Nummer und Bezeichnung
+-- Projekte: die Hauptaufgabe trägt Nummer und Bezeichnung
 CREATE TABLE IF NOT EXISTS `projekte` (
   `ProjektID` INT NOT NULL AUTO_INCREMENT,
   `bSperre` TINYINT(1) NOT NULL DEFAULT 0,
@@ -721,7 +721,7 @@ CREATE TABLE IF NOT EXISTS `projektplanung` (
   PRIMARY KEY (`ProjektPlanungID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
--- Einstellungen Marketing/Projekte (008 MarketingEinrichtung, ein Datensatz mit ID 1)
+-- Einstellungen Marketing/Projekte (MarketingEinrichtung, ein Datensatz mit ID 1)
 CREATE TABLE IF NOT EXISTS `marketingeinrichtung` (
   `MarketingeinrichtungID` INT NOT NULL AUTO_INCREMENT,
   `KontakteArchivierenAb` INT NOT NULL DEFAULT 0,
@@ -809,7 +809,7 @@ EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Abte
 EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Funktion` AS SELECT * FROM `funktion`', 'DO 0');
 EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Personengruppe` AS SELECT * FROM `personengruppe`', 'DO 0');
 
--- Bankverbindungen eines Mitarbeiters (personal.BankVerbindungenID; 015 BankenControls.KontenControls.Bankverbindungen/Bankverbindung,
+-- Bankverbindungen eines Mitarbeiters (personal.BankVerbindungenID; BankenControls.KontenControls.Bankverbindungen/Bankverbindung,
 -- die der Mitarbeiter beim Speichern mitspeichert); ein Satz je Konto, blobIBAN verschlüsselt, aIBAN nur alt
 CREATE TABLE IF NOT EXISTS `bankverbindungen` (
   `BankverbindungenID` INT NOT NULL AUTO_INCREMENT,

@@ -70,7 +70,7 @@ CREATE TABLE IF NOT EXISTS `dbwartung` (
 -- (ArtikeltendenzEKPaktualisieren) und die Zeilennummer des Leistungsprotokolls (CleanDatabaseLogs: pidx).
 ALTER TABLE `varianten` ADD COLUMN IF NOT EXISTS `fpTendenz` DECIMAL(18,6) NOT NULL DEFAULT 0,
   ADD COLUMN IF NOT EXISTS `dateTendenz` DATETIME, ADD COLUMN IF NOT EXISTS `fpEP` DECIMAL(18,6) NOT NULL DEFAULT 0;
--- perflog gehört zu 015 (Datei sortiert danach): hier gleich angelegt, damit die Spalte in jeder Reihenfolge entsteht.
+-- perflog gehört zu 015_Fenvito.sql (Datei sortiert danach): hier gleich angelegt, damit die Spalte in jeder Reihenfolge entsteht.
 CREATE TABLE IF NOT EXISTS `perflog` (
   `PerflogID` INT NOT NULL AUTO_INCREMENT,
   `UserID` INT,
@@ -83,10 +83,10 @@ CREATE TABLE IF NOT EXISTS `perflog` (
   PRIMARY KEY (`PerflogID`)
 );
 -- pidx liest nur die Wartung (Kürzen auf die letzten 500000 Einträge); eine berechnete Spalte kann
--- der Strukturvergleich des Updates (024 FieldDef) nicht lesen, daher eine einfache Spalte.
+-- der Strukturvergleich des Updates (FieldDef) nicht lesen, daher eine einfache Spalte.
 ALTER TABLE `perflog` ADD COLUMN IF NOT EXISTS `pidx` INT;
 
--- Kardex-Abgleich (012 ImportExport/Kardex): die Einrichtung (MsSQLEinrichtung, Zeile 2) und das Protokoll der Läufe.
+-- Kardex-Abgleich (WaWi.ImportExport.Kardex): die Einrichtung (MsSQLEinrichtung, Zeile 2) und das Protokoll der Läufe.
 CREATE TABLE IF NOT EXISTS `postgresqlverbindung` (
   `PostgresqlverbindungID` BIGINT UNSIGNED NOT NULL AUTO_INCREMENT,
   `aServerIP` CHAR(30),

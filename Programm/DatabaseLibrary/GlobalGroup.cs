@@ -7,7 +7,7 @@ namespace DatabaseLibrary
     {
         None = 0,
         Measure = 1,
-        // Paketstände, die die Paketverwaltung (024 PaketManager) selbst pflegt
+        // Paketstände, die die Paketverwaltung (PaketManager) selbst pflegt
         Intern = 2,
         Performance = 4,
         Diagnose = 5,

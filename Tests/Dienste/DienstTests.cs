@@ -22,7 +22,7 @@ using ZephirEinrichtung = WindowsControlLibrary.ZephirEinrichtung.ZephirEinricht
 
 namespace Tests.Dienste
 {
-    // Aufgaben des ZEPHIR-Dienstes (013), hinter der Anmeldung
+    // Aufgaben des ZEPHIR-Dienstes, hinter der Anmeldung
     public class DienstTests
     {
         private static HttpResponseMessage Anfrage(HttpClient http, string url, string benutzer, string kennwort)

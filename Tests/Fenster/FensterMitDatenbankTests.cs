@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Tests.Fenster
 {
-    // Fenster des Fenster-Rahmens (018) hinter der Anmeldung, je eines mit seiner Arbeit auf MariaDB
+    // Fenster des Fenster-Rahmens hinter der Anmeldung, je eines mit seiner Arbeit auf MariaDB
     public class FensterMitDatenbankTests : IClassFixture<XvfbAnzeige>, IClassFixture<MandantFixture>
     {
         private readonly MandantFixture m;

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Tests.Fenster
 {
-    // Fenster und Steuerelemente des Fenster-Rahmens (018) hinter der Anmeldung
+    // Fenster und Steuerelemente des Fenster-Rahmens hinter der Anmeldung
     public class FensterTests : IClassFixture<XvfbAnzeige>, IClassFixture<MandantFixture>
     {
         private readonly MandantFixture m;

@@ -757,7 +757,7 @@ namespace Tests.ReWe
         }
 
         // eine abgeschlossene WaWi-Rechnung über 100 netto mit 19 % wird verbucht: Erlöse 100, Umsatzsteuer 19 und ein offener
-        // Posten über 119 beim Kunden; der Beleg gilt danach als verbucht. Läuft grün, sobald ZDictionary (015) fehlende Schlüssel
+        // Posten über 119 beim Kunden; der Beleg gilt danach als verbucht. Läuft grün, sobald ZDictionary fehlende Schlüssel
         // als default liefert, wie BelegControllerWeak es erwartet (sonst wirft schon das Laden des Auftrags beim Sperren)
         [Fact]
         public void WaWiRechnungVerbuchenLegtErloeseSteuerUndOffenenPostenAn()

@@ -35,7 +35,7 @@ namespace Tests.Shop
         public void Dispose() => Server.Dispose();
     }
 
-    // Shop-Anbindung (Teil 017) gegen den Ersatz-Server
+    // Shop-Anbindung gegen den Ersatz-Server
     public class ShopTests : IClassFixture<ShopFixture>, IClassFixture<DatenbankFixture>
     {
         private readonly ShopFixture fx;

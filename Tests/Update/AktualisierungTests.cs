@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests.Update
 {
-    // Datenbank-Aktualisierung (024): Skript-Generator und Strukturvergleich Referenz -> Mandant.
+    // Datenbank-Aktualisierung: Skript-Generator und Strukturvergleich Referenz -> Mandant.
     // Jeder Test arbeitet in eigenen Datenbanken (upd_<lauf>_...), die er am Ende löscht.
     public class AktualisierungTests
     {

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Tests.Update
 {
-    // Benutzerberichte (024 XMLExport): Export in eine XBR-Datei über den Speichern-Dialog, Import als neuer Bericht
+    // Benutzerberichte (XMLExport): Export in eine XBR-Datei über den Speichern-Dialog, Import als neuer Bericht
     public class BerichtTests : IClassFixture<MandantFixture>
     {
         private readonly MandantFixture m;

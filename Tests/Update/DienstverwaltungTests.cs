@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests.Update
 {
-    // An- und Abmeldung der Dienste (024 ServiceManager), wie der Dienst-Host sie ruft
+    // An- und Abmeldung der Dienste (ServiceManager), wie der Dienst-Host sie ruft
     public class DienstverwaltungTests : IClassFixture<MandantFixture>
     {
         private readonly MandantFixture m;

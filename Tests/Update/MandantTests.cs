@@ -17,7 +17,7 @@ using Xunit;
 
 namespace Tests.Update
 {
-    // Die Mandantenverwaltung (024 DatenbankManager) mit den echten mysql/mysqldump-Programmen: ein eigenes
+    // Die Mandantenverwaltung (DatenbankManager) mit den echten mysql/mysqldump-Programmen: ein eigenes
     // Verwaltungskonto und eigene Datenbanken je Lauf (upd_<lauf>_...), am Ende mit Konten und Mandanten-Zeilen gelöscht.
     public class MandantTests : IDisposable
     {

@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Tests.Update
 {
-    // Update-Pakete (024): der PaketManager findet ein Paket auf dem Update-Server-Ersatz
+    // Update-Pakete: der PaketManager findet ein Paket auf dem Update-Server-Ersatz
     // (stubs/UpdateServer), lädt Index und Zip-Paket und entpackt sie in den Zielordner.
     public class PaketTests
     {

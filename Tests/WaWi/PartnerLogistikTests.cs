@@ -408,7 +408,7 @@ namespace Tests.WaWi
             }
         }
 
-        // 006 Gebäudemanagement: der Export (GManagementExport, Datei "_cs") schreibt Mandant, Anschrift und die
+        // Gebäudemanagement: der Export (GManagementExport, Datei "_cs") schreibt Mandant, Anschrift und die
         // gewählten Bereiche als XML mit Schema; der Import liest aus dieser Datei Standort und Gebäude wieder ein.
         [Fact]
         public void GebaeudemanagementExportDateiWirdVomImportGelesen()

@@ -1,7 +1,7 @@
 // Ersatz-Server für die ecoDMS-REST-API (Stand-in, kein echtes Archiv): ein HttpListener auf 127.0.0.1,
 // Port als Einstellung, HTTP-Basic-Anmeldung bei jedem Aufruf. Er hält Ordner, Dokumentarten, Stati,
 // Dokumente mit ihren Versionen, Klassifizierungen und Verknüpfungen im Speicher und antwortet unter
-// http://127.0.0.1:{port}/api/ genau mit den JSON-Feldern, die die DTOs des Clients (001 DMS/ecoDMS/DTOs) kennen.
+// http://127.0.0.1:{port}/api/ genau mit den JSON-Feldern, die die DTOs des Clients (Daten.Basis.Dms.ecoDms.DTOs) kennen.
 // Jede Klassifizierung führt alle Klassifizierungsfelder (leer, wenn nicht gesetzt) und den Änderungszeitpunkt
 // ctimestamp; dazu die eigenen Felder (dyn_*) eines für das Programm eingerichteten Archivs (ZA-GültigAb, ...).
 // Start: new EcoDmsErsatz(port, benutzer, passwort).Start() oder das Konsolenprogramm daneben (Programm.cs).

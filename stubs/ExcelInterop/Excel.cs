@@ -1,4 +1,4 @@
-// Stand-in (plain) für die Excel-COM-Interop-Typen: nur die Schnittstellen und Aufzählungen, die 014 ExcelConnection
+// Stand-in (plain) für die Excel-COM-Interop-Typen: nur die Schnittstellen und Aufzählungen, die ExcelConnection
 // nennt, ohne Verhalten. Excel selbst gibt es hier nicht: das Anlegen über die COM-CLSID scheitert, der Export meldet den Fehler.
 using System.Collections;
 

@@ -1,5 +1,5 @@
 // Plain stand-in for the COM library "Windows Script Host Object Model" (IWshRuntimeLibrary), which
-// exists only on Windows. It carries the members 021 WindowsTools.CreateDesktopShortcut calls; saving a
+// exists only on Windows. It carries the members WindowsTools.CreateDesktopShortcut calls; saving a
 // shortcut throws PlatformNotSupportedException, which the caller wraps in its own error message.
 using System;
 

@@ -1,5 +1,5 @@
 // Stand-in (plain) für den MS-SQL-Client (Microsoft.Data.SqlClient), über den der Kardex-Abgleich
-// (012 WaWi.ImportExport.Kardex.KardexAbgleich) die Datenbank des Kardex-Lagersystems liest. Einen MS-SQL-Server
+// (WaWi.ImportExport.Kardex.KardexAbgleich) die Datenbank des Kardex-Lagersystems liest. Einen MS-SQL-Server
 // gibt es hier nicht: die Verbindungsangaben der Kardex-Einrichtung (Server, Datenbank, Benutzer, Kennwort) öffnen
 // eine Datenbank auf dem MariaDB-Server; deren Tabellen legt Kardex.sql daneben an. Nur die Namen, die der Abgleich nutzt.
 using System;

@@ -1,5 +1,5 @@
 // Replacement for NHunspell, whose Hunspell class wraps native Hunspell DLLs that do not run under Mono.
-// It carries the members 015 Rechtschreibung calls (constructor with .aff/.dic paths, Spell, Suggest,
+// It carries the members Rechtschreibung calls (constructor with .aff/.dic paths, Spell, Suggest,
 // Dispose) and does the work with the managed Hunspell port WeCantSpell.Hunspell on the same dictionaries.
 using System;
 using System.Collections.Generic;

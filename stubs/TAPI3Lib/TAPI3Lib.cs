@@ -1,5 +1,5 @@
 // Stand-in (plain) für die TAPI-3-COM-Bibliothek von Windows: dieselben Namen wie die Interop-Assembly, soweit
-// 014 TAPI sie nutzt. Es gibt keinen Telefonie-Dienst: TAPIClass kennt keine Leitungen, Anrufe werden abgelehnt.
+// WindowsControlLibrary.TAPI sie nutzt. Es gibt keinen Telefonie-Dienst: TAPIClass kennt keine Leitungen, Anrufe werden abgelehnt.
 using System;
 
 namespace TAPI3Lib

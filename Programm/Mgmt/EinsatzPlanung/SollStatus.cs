@@ -5,7 +5,7 @@ using Globalization = WindowsControlLibrary.Globalization;
 
 namespace Mgmt.EinsatzPlanung
 {
-    // Aus 005 EinsatzplanungListe.cs übernommen (nur dort definiert).
+    // Aus der älteren Fassung Kopien/EinsatzplanungListe.cs übernommen (nur dort definiert).
     public class SollStatus : EnumWrapper
     {
 

@@ -11,7 +11,7 @@ using Feiertag = Daten.Mgmt.Kalender.Feiertag;
 
 namespace Mgmt.Kalender
 {
-  // Aus 005 Schicht.cs übernommen: die 006-Fassung von Schicht und Feiertag ruft FeiertagTools auf.
+  // Aus der älteren Fassung Kopien/Schicht.cs übernommen: die gebaute Fassung von Schicht und Feiertag ruft FeiertagTools auf.
   public static class FeiertagTools
   {
     #region Reguläre Arbeitstage

@@ -9,7 +9,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
 	public enum RolleAccess : byte
 	{
 		None = 0,
-		// Namen, wie das Kassenbuch (010) sie nennt: kein Recht, Lesen und Schreiben, Schreiben auf der Admin-Rolle
+		// Namen, wie das Kassenbuch sie nennt: kein Recht, Lesen und Schreiben, Schreiben auf der Admin-Rolle
 		NoAccess = None,
 		WriteRead = Read | Write,
 		AdmWrite = Write,

@@ -222,7 +222,7 @@ namespace WindowsControlLibrary.ZephirEinrichtung
 
         public Boolean HtmlDeaktiviert{ get; set; }
 
-        /// <summary>Geschlossene Fenster versteckt aufheben und wiederverwenden (018 FormCache); je Benutzer, Vorgabe: aus</summary>
+        /// <summary>Geschlossene Fenster versteckt aufheben und wiederverwenden (FormCache); je Benutzer, Vorgabe: aus</summary>
         public Boolean FormCache { get; private set; }
 
         public Boolean IsNew

@@ -46,7 +46,7 @@ namespace Fenvito.Dal.Schema
         public static readonly FilterconditionTable Filtercondition = new FilterconditionTable(null);
         public static readonly FremdleistungTable Fremdleistung = new FremdleistungTable(null);
         public static readonly FremdleistungtechposzuoTable Fremdleistungtechposzuo = new FremdleistungtechposzuoTable(null);
-        // Gebäudemanagement (006): die XML-Import/-Export-Klassen greifen unter dem Namen der Tabellenklasse zu
+        // Gebäudemanagement: die XML-Import/-Export-Klassen greifen unter dem Namen der Tabellenklasse zu
         public static readonly GebaeudeTable GebaeudeTable = new GebaeudeTable(null);
         public static readonly GebaeudebereicheTable GebaeudebereicheTable = new GebaeudebereicheTable(null);
         public static readonly RaeumeTable RaeumeTable = new RaeumeTable(null);

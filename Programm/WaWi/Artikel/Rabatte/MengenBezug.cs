@@ -11,7 +11,7 @@ namespace WaWi.Artikel.Rabatte
         PPS,
         /// <summary>Menge in Verkaufseinheiten (RabattCollection rechnet die Staffelgrenze mit den Faktoren aus Lieferantenkatalog und Einkaufsvorlage um).</summary>
         VK,
-        /// <summary>Menge einer Technologieposition (009 Kalkulator).</summary>
+        /// <summary>Menge einer Technologieposition (Kalkulator).</summary>
         Technologiemenge
     }
 }
