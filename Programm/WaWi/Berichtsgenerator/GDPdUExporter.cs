@@ -277,7 +277,7 @@ namespace WaWi.Berichtsgenerator
 				
 				// The unit-price setting is capped at 2 decimal places. A setting of 4 gives "n2",
 				// a setting of 1 gives "n1".
-				string einzelPreisFormat = "n"+Math.Min(2, (int)ZephirEinrichtung.GetEinrichtung().EinzelpreiseNKS).ToString();
+				string einzelPreisFormat = "n"+Math.Min(2, ZephirEinrichtung.GetEinrichtung().EinzelpreiseNKS).ToString();
 
 				Hashtable stSchl = new Hashtable();
 				Hashtable konten1 = new Hashtable();
@@ -519,7 +519,7 @@ namespace WaWi.Berichtsgenerator
 				FileWriter = new StreamWriter(Pfad + lastFileName, false, System.Text.Encoding.Default);
 				FileWriter.AutoFlush = false;
 				FileWriter.WriteLine(Zeile.Header);
-				string einzelPreisFormat = "n"+Math.Min(2, (int)ZephirEinrichtung.GetEinrichtung().EinzelpreiseNKS).ToString();
+				string einzelPreisFormat = "n"+Math.Min(2, ZephirEinrichtung.GetEinrichtung().EinzelpreiseNKS).ToString();
 				using(var increment = ProgressManager.UseIncrement(cnt, Sprachtools.Translate("Datensätze"), Sprachtools.Translate("werden exportiert"), 0))
 				// Führe solange aus bis ein Query weniger Datensätze als die angegeben Grenze enthält.
 				do

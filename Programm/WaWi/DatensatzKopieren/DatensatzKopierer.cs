@@ -72,7 +72,7 @@ namespace WaWi.DatensatzKopieren
 
             // The document routing flags are copied only when the target partner has the same type
             // as the source partner. Otherwise they keep the defaults of the new contact.
-            if ((EnumWrapper) Neu.Firma.Typ == (EnumWrapper) Ansp.Firma.Typ)
+            if (Neu.Firma.Typ == Ansp.Firma.Typ)
             {
                 Neu.VersandInfo = Ansp.VersandInfo;
                 Neu.Rueckgabe = Ansp.Rueckgabe;

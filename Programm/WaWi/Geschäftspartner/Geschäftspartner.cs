@@ -2599,7 +2599,7 @@ namespace WaWi.Geschäftspartner
 
                                 // Months count as 30.5 days and are cut to whole days, so 1M gives
                                 // 30 and 2M gives 61.
-                                ret = (int)(30.5 * (double)vor);
+                                ret = (int)(30.5 * vor);
                                 break;
 
                             case "T":

@@ -74,7 +74,7 @@ namespace WaWi.Pakete
             get
             {
                 if (anschrift == null && anschriftID != 0)
-                    anschrift = new WindowsControlLibrary.AnschriftControls.Anschrift(anschriftID, (WindowsControlLibrary.Änderungsverfolgung.DatensatzHistory)null);
+                    anschrift = new WindowsControlLibrary.AnschriftControls.Anschrift(anschriftID, null);
                 return anschrift;
             }
             set

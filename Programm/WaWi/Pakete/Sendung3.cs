@@ -1136,7 +1136,7 @@ namespace WaWi.Pakete
             {
                zuÜberführen -= wirdUeberfuehrt;
                //Artikel an gegebenen Parent in neuem Sendung3-Objekt anlegen
-               Belegpos.Create((IVersendungPosition) S3p, PPZ, wirdUeberfuehrt, PPZ.Gesamtmenge, PP.Tiefe, false);
+               Belegpos.Create(S3p, PPZ, wirdUeberfuehrt, PPZ.Gesamtmenge, PP.Tiefe, false);
             }
          }
 
@@ -1345,7 +1345,7 @@ namespace WaWi.Pakete
                         : füllmenge;
                      ZuÜberführendeMenge -= wirdUeberfuehrt;
 
-                     Belegpos.Create((IVersendungPosition) S3p, PPZ, wirdUeberfuehrt, einzelmengeneinheiten, i, false);
+                     Belegpos.Create(S3p, PPZ, wirdUeberfuehrt, einzelmengeneinheiten, i, false);
                   }
                }
                else

@@ -141,7 +141,7 @@ namespace WaWi.Pakete
 
     public void Save()
     {
-      Parameter[] Params = new Parameter[]{ new Parameter("sendung3id", (object) this.SendungID), new Parameter("alandname", (object) ""), new Parameter("alsnummer", (object) this.LieferscheinNr), new Parameter("apostfach", (object) this.Postfach), new Parameter("astrasse", (object) this.Straße), new Parameter("aplz", (object) this.PLZ), new Parameter("aort", (object) this.Ort), new Parameter("alagerkunde", (object) this.LagerKunde), new Parameter("azeichenkunde", (object) this.ZeichenKunde), new Parameter("azusatz", (object) this.Zusatzdaten), new Parameter("avdacode", (object) this.VDAcode), new Parameter("versandart", (object) this.Versandart.ID), new Parameter("egedruckt", (object) (this.Gedruckt ? 1 : 0)) };
+      Parameter[] Params = new Parameter[]{ new Parameter("sendung3id", this.SendungID), new Parameter("alandname", ""), new Parameter("alsnummer", this.LieferscheinNr), new Parameter("apostfach", this.Postfach), new Parameter("astrasse", this.Straße), new Parameter("aplz", this.PLZ), new Parameter("aort", this.Ort), new Parameter("alagerkunde", this.LagerKunde), new Parameter("azeichenkunde", this.ZeichenKunde), new Parameter("azusatz", this.Zusatzdaten), new Parameter("avdacode", this.VDAcode), new Parameter("versandart", this.Versandart.ID), new Parameter("egedruckt", (this.Gedruckt ? 1 : 0)) };
       // An ID of 0 means the note is not stored yet. The insert returns the new key, and later
       // calls update that row.
       if (this.id == 0)
@@ -152,12 +152,12 @@ namespace WaWi.Pakete
 
     private static Sendung3Lieferschein GetLieferschein(string Query)
     {
-      Sendung3Lieferschein lieferschein = (Sendung3Lieferschein) null;
+      Sendung3Lieferschein lieferschein = null;
       using (IDataReaderEx RD = DbConnection.Current.getResultReaderEx(Query))
       {
         // Only the first matching row is used, and the result is null when nothing matches.
-        if (((IDataReader) RD).Read())
-          lieferschein = Sendung3Lieferschein.Row2Ls((IDataReaderEx) RD);
+        if (RD.Read())
+          lieferschein = Sendung3Lieferschein.Row2Ls(RD);
       }
       return lieferschein;
     }
@@ -166,21 +166,21 @@ namespace WaWi.Pakete
     {
       DbConnection Current = DbConnection.Current;
       SortedList<int, SortedList<int, Sendung3Lieferschein>> lieferscheine = new SortedList<int, SortedList<int, Sendung3Lieferschein>>();
-      SortedList<int, Sendung3Lieferschein> sortedList = (SortedList<int, Sendung3Lieferschein>) null;
+      SortedList<int, Sendung3Lieferschein> sortedList = null;
       // Notes that no position refers to are deleted first, so they never appear in the result.
       Sendung3Lieferschein.VerwaisteEinträgeLöschen(Verladung);
       string Query = "SELECT ls.* FROM sendung3ls ls JOIN sendung3 s ON s.Sendung3ID=ls.Sendung3ID AND s.VerladungID=" + Verladung.ID.ToString() + " ORDER BY ls.Sendung3ID,Sendung3LsID";
       using (IDataReaderEx RD = Current.getResultReaderEx(Query))
       {
-        while (((IDataReader) RD).Read())
+        while (RD.Read())
         {
-          int Int32 = ((IDataRecordEx) RD).GetInt32("Sendung3ID");
+          int Int32 = RD.GetInt32("Sendung3ID");
           if (!lieferscheine.TryGetValue(Int32, out sortedList))
           {
             sortedList = new SortedList<int, Sendung3Lieferschein>();
             lieferscheine.Add(Int32, sortedList);
           }
-          sortedList.Add(((IDataRecordEx) RD).GetInt32("Sendung3LsID"), Sendung3Lieferschein.Row2Ls((IDataReaderEx) RD));
+          sortedList.Add(RD.GetInt32("Sendung3LsID"), Sendung3Lieferschein.Row2Ls(RD));
         }
       }
       return lieferscheine;
@@ -198,14 +198,14 @@ namespace WaWi.Pakete
       string Query = "SELECT v.nummer,v.sendungsnummer,s.slbnummerpostfix FROM sendung3 s JOIN sendung3ls ls ON ls.sendung3id=s.sendung3id AND NOT (ls.sendung3lsid=" + ID.ToString() + ") AND ls.alsnummer='" + DbTools.Escape(LieferscheinNr) + "' JOIN verladung v ON v.verladungid=s.verladungid JOIN sendung3 thiss ON thiss.sendung3id=" + SendungID.ToString() + " JOIN verladung thisv ON thisv.verladungid=thiss.verladungid AND thisv.jahr=v.jahr";
       using (IDataReaderEx RD = DbConnection.Current.getResultReaderEx(Query))
       {
-        while (((IDataReader) RD).Read())
+        while (RD.Read())
         {
           // The shipment label is sendungsnummer * 100 + slbnummerpostfix, padded to 8 digits.
           // Example: 123 and 4 give 12304, padded to "0000012304" and cut to "00012304".
-          string sendungsKennung = "00000" + (100 * ((IDataRecordEx) RD).GetInt32("sendungsnummer") + ((IDataRecordEx) RD).GetInt32("slbnummerpostfix")).ToString();
+          string sendungsKennung = "00000" + (100 * RD.GetInt32("sendungsnummer") + RD.GetInt32("slbnummerpostfix")).ToString();
           if (sendungsKennung.Length > 8)
             sendungsKennung = sendungsKennung.Substring(sendungsKennung.Length - 8, 8);
-          meldung = meldung + Sprachtools.Translate("Verladung {0};", (object) ((IDataRecordEx) RD).GetInt64("nummer")) + Sprachtools.Translate("Sendung {0}\r\n", (object) sendungsKennung);
+          meldung = meldung + Sprachtools.Translate("Verladung {0};", RD.GetInt64("nummer")) + Sprachtools.Translate("Sendung {0}\r\n", sendungsKennung);
         }
       }
       return meldung;
@@ -222,10 +222,10 @@ namespace WaWi.Pakete
       Query += "WHERE bap.BestellungArtikelpositionenID=" + Hauptbelegposid.ToString();
       using (IDataReaderEx RD = Current.getResultReaderEx(Query))
       {
-        if (((IDataReader) RD).Read())
+        if (RD.Read())
         {
-          kundennummer = ((IDataRecordEx) RD).GetString("Nummer");
-          bezeichnung = ((IDataRecordEx) RD).GetString("abez");
+          kundennummer = RD.GetString("Nummer");
+          bezeichnung = RD.GetString("abez");
         }
       }
       // If no row is found, both parts stay empty and only the line break is returned.
@@ -265,7 +265,7 @@ namespace WaWi.Pakete
     private static Sendung3Lieferschein Row2Ls(IDataReaderEx RD)
     {
       // Gedruckt is true only when the stored flag equals 1.
-      return new Sendung3Lieferschein() { id = ((IDataRecordEx) RD).GetInt32("sendung3lsid"), SendungID = ((IDataRecordEx) RD).GetInt32("sendung3id"), LieferscheinNr = ((IDataRecordEx) RD).GetString("alsnummer"), Postfach = ((IDataRecordEx) RD).GetString("apostfach"), Straße = ((IDataRecordEx) RD).GetString("astrasse"), PLZ = ((IDataRecordEx) RD).GetString("aplz"), Ort = ((IDataRecordEx) RD).GetString("aort"), LagerKunde = ((IDataRecordEx) RD).GetString("alagerkunde"), ZeichenKunde = ((IDataRecordEx) RD).GetString("azeichenkunde"), Zusatzdaten = ((IDataRecordEx) RD).GetString("azusatz"), VDAcode = ((IDataRecordEx) RD).GetString("avdacode"), Versandart = VDAversandart.GetByID(((IDataRecordEx) RD).GetInt32("versandart")), Gedruckt = ((IDataRecordEx) RD).GetInt16("egedruckt") == (short) 1 };
+      return new Sendung3Lieferschein() { id = RD.GetInt32("sendung3lsid"), SendungID = RD.GetInt32("sendung3id"), LieferscheinNr = RD.GetString("alsnummer"), Postfach = RD.GetString("apostfach"), Straße = RD.GetString("astrasse"), PLZ = RD.GetString("aplz"), Ort = RD.GetString("aort"), LagerKunde = RD.GetString("alagerkunde"), ZeichenKunde = RD.GetString("azeichenkunde"), Zusatzdaten = RD.GetString("azusatz"), VDAcode = RD.GetString("avdacode"), Versandart = VDAversandart.GetByID(RD.GetInt32("versandart")), Gedruckt = RD.GetInt16("egedruckt") == 1 };
     }
 
     private static string VDACodeAusLieferschein(string Lsnr)
@@ -303,15 +303,15 @@ namespace WaWi.Pakete
       List<int> gelöschteIDs = new List<int>();
       using (IDataReaderEx RD = Current.getResultReaderEx(Query1))
       {
-        while (((IDataReader) RD).Read() && !((IDataRecordEx) RD).IsDBNull("Sendung3LsID"))
-          sortedList.Add(((IDataRecordEx) RD).GetInt32("Sendung3LsID"), new Sendung3Lieferschein.BoolWrapper());
+        while (RD.Read() && !RD.IsDBNull("Sendung3LsID"))
+          sortedList.Add(RD.GetInt32("Sendung3LsID"), new Sendung3Lieferschein.BoolWrapper());
       }
       using (IDataReaderEx resultReaderEx = Current.getResultReaderEx(Query2))
       {
         Sendung3Lieferschein.BoolWrapper wrapper;
-        while (((IDataReader) resultReaderEx).Read())
+        while (resultReaderEx.Read())
         {
-          if (!((IDataRecordEx) resultReaderEx).IsDBNull("Sendung3LsID") && sortedList.TryGetValue(((IDataRecordEx) resultReaderEx).GetInt32("Sendung3LsID"), out wrapper))
+          if (!resultReaderEx.IsDBNull("Sendung3LsID") && sortedList.TryGetValue(resultReaderEx.GetInt32("Sendung3LsID"), out wrapper))
             wrapper.Value = true;
         }
       }

@@ -1882,12 +1882,12 @@ namespace WaWi.Pakete
                     bool OhneLabel = labelkennung == VDAlabelkennung.keine;
                     Parameter[] Werte = new Parameter[]
                     {
-                        new Parameter("parentid", parentID > 0 ? (object)parentID : null),
-                        new Parameter("variantenid", variantenID > 0 ? (object)variantenID : null),
-                        new Parameter("einkaufartikelpositionenid", ekpID > 0 ? (object)ekpID : null),
-                        new Parameter("sendung3lsid", lieferscheinID > 0 ? (object)lieferscheinID : null),
-                        new Parameter("lagerplatzid", lagerplatzID > 0 ? (object)lagerplatzID : null),
-                        new Parameter("datehaltbar", mhd == DateTime.MinValue ? null : (object)mhd),
+                        new Parameter("parentid", parentID > 0 ? parentID : null),
+                        new Parameter("variantenid", variantenID > 0 ? variantenID : null),
+                        new Parameter("einkaufartikelpositionenid", ekpID > 0 ? ekpID : null),
+                        new Parameter("sendung3lsid", lieferscheinID > 0 ? lieferscheinID : null),
+                        new Parameter("lagerplatzid", lagerplatzID > 0 ? lagerplatzID : null),
+                        new Parameter("datehaltbar", mhd == DateTime.MinValue ? null : mhd),
                         new Parameter("fpmenge", mengeGeändert ? einzelmenge : Einzelmenge),
                         new Parameter("fpmengeinsendung", mengeGeändert ? mengeInSendungPosition : MengeInSendungPosition),
                         new Parameter("psnVon", OhneLabel ? 0 : psnVon),

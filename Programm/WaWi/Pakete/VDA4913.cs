@@ -700,7 +700,7 @@ namespace WaWi.Pakete
 			decimal D = Dezimal;
 			for (int i = 0; i < Nks; i++)
 			{
-				D *= (decimal)10;
+				D *= 10;
 			}
 			string str = ((long)Math.Round(D)).ToString();
 			if (str.Length > Length)

@@ -237,9 +237,9 @@ namespace WaWi.Pakete
 
 				if (value != null)
 				{
-					if (transportdienstID != ((Datensatz)value).ID)
+					if (transportdienstID != value.ID)
 					{
-						transportdienstID = ((Datensatz)value).ID;
+						transportdienstID = value.ID;
 						SetModified();
 					}
 
@@ -1096,14 +1096,14 @@ namespace WaWi.Pakete
 						masterKundeID == 0
 							? new Parameter("kundeid", null)
 							: new Parameter("kundeid", masterKundeID),
-						new("abeschreibung", (object)notiz),
+						new("abeschreibung", notiz),
 						new("nummer", nummer),
 						new("aempfnr", empfängernummer),
 						new("asendnr", sendernummer),
 						new("bgeliefert", geliefert ? 1 : 0),
 						new("dtuebertragung", übertragungsdatum),
 						new("uebertragungsnummer", übertragungsnummer),
-						new("afrachtfnr", (object)frachtführerNr),
+						new("afrachtfnr", frachtführerNr),
 						new("eschluessel", ((int)lieferKennung << 2) | (int)lhSchlüssel),
 						transportdienstID == 0
 							? new Parameter("transportdienstid", null)
@@ -1333,7 +1333,7 @@ namespace WaWi.Pakete
 				var sql = "SELECT v.nummer,fb.belegnummer,fb.belegtyp,e2.abelegpositionsnummer " +
 				          "FROM einkaufartikelpositionen e1 " +
 				          "JOIN bestellungartikelpositionen p ON p.bestellungartikelpositionenid=e1.bestellungartikelpositionenid AND e1.belegid=" +
-				          ((IDatabaseRow)Beleg).ID + " " +
+				          Beleg.ID + " " +
 				          "JOIN einkaufartikelpositionen e2 ON p.bestellungartikelpositionenid=e2.bestellungartikelpositionenid " +
 				          "JOIN einkaufbeleg fb ON e2.belegid=fb.belegid AND (NOT fb.belegtyp=" + (int)Beleg.BelegTyp + ") " +
 				          "JOIN sendung3position sp ON e2.einkaufartikelpositionenid=sp.einkaufartikelpositionenid " +

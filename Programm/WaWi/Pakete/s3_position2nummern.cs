@@ -323,7 +323,7 @@ namespace WaWi.Pakete
             beleg = Beleg;
             // Quantities already moved into loadings are read once here and are not refreshed for
             // the lifetime of this object.
-            mengenInVerladungVKE = MengenZuordnungen.InVerladungÜberführteMengenVKE(((IDatabaseRow)Beleg).ID);
+            mengenInVerladungVKE = MengenZuordnungen.InVerladungÜberführteMengenVKE(Beleg.ID);
         }
         /// <summary>
         /// der Lieferschein bzw. Rüstschein

@@ -245,7 +245,7 @@ namespace WaWi.Stückliste
 		/// </summary>
 		private static object IDoderNull(int ID)
 		{
-			return ID > 0 ? (object)ID : null;
+			return ID > 0 ? ID : null;
 		}
 	}
 }

@@ -34,7 +34,7 @@ namespace WaWi.Stückliste
 		/// Position kommen mit <see cref="Add"/> dazu.
 		/// </summary>
 		public SingleObjects(int StücklistenID, int PosID, ZephirDataRow Row, ZephirDataTable Tabelle, decimal Menge)
-			: this(StücklistenID, PosID, (Variante)null, Menge)
+			: this(StücklistenID, PosID, null, Menge)
 		{
 			Add(Row);
 		}

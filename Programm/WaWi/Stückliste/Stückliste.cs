@@ -711,7 +711,7 @@ namespace WaWi.Stückliste
 			set
 			{
 				// A text ID of 0 is stored as NULL.
-				zdt1[iTexteID] = value == 0 ? DBNull.Value : (object)value;
+				zdt1[iTexteID] = value == 0 ? DBNull.Value : value;
 			}
 		}
 

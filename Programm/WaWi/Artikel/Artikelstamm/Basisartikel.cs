@@ -444,7 +444,7 @@ namespace WaWi.Artikel.Artikelstamm
                     bekFaktorBezugGeändert = false;
 
                     // Stored in tenths of a minute; a column value of 125 loads as 12.5 minutes.
-                    lohnminuten = dr.GetDecimal("deziLohnminuten") / (decimal)10;
+                    lohnminuten = dr.GetDecimal("deziLohnminuten") / 10;
 
                     bArchiv = dr.GetBoolean("bArchiv");
                     löschsperre = dr.GetBoolean("bLoeschsperre");

@@ -2637,7 +2637,7 @@ namespace WaWi.Artikel.Artikelstamm
 				string query = "UPDATE techposmatzuordnung SET " +
 									" fpEKP=" + DbTools.ValueToDBValue(EKP) +
 									",fpLieferzeit=" + DbTools.ValueToDBValue(lieferzeit.Wert) +
-									",fpLieferzeitWE=" + (int)lieferzeit.AktEinheit.ID +
+									",fpLieferzeitWE=" + lieferzeit.AktEinheit.ID +
 									",LieferantID=" + lieferantID;
 
 				// The list starts with 0 so the IN clause stays valid; an empty list has already

@@ -39,7 +39,7 @@ public class Gebindeträger : FolgeverarbeitungsObjekt
 	/// Copy constructor. It calls the GebindeträgerArtikel getter, which can hit the database when
 	/// the source has an ID but no loaded item yet.
 	/// </summary>
-	public Gebindeträger(Gebindeträger GT) : base((FolgeverarbeitungsObjekt)GT)
+	public Gebindeträger(Gebindeträger GT) : base(GT)
 	{ 
 	gebindeträgerArtikel = GT.GebindeträgerArtikel;
 	fbaa = GT.FolgeartikelAnwendung;

@@ -41,7 +41,7 @@ namespace WaWi.Artikel.GlobaleOptionen
 					 herstellerID,
 					 optionenID,
 					 position,
-					 warengruppeID = (int)(EnumWrapper)KategorieTyp.Artikel;
+					 warengruppeID = (int)KategorieTyp.Artikel;
 
 		protected string bemerkung,
 						  bezeichnung;
@@ -343,7 +343,7 @@ namespace WaWi.Artikel.GlobaleOptionen
 				// A NULL column is read as 0 by GetNullsafeInt.
 				this.warengruppeID = readEx.GetNullsafeInt("WarengruppeID");
 				if (this.warengruppeID == 0)
-					this.warengruppeID = (int)(EnumWrapper)KategorieTyp.Artikel;
+					this.warengruppeID = (int)KategorieTyp.Artikel;
 				this.herstellerID = readEx.GetNullsafeInt("HerstellerID");
 				this.folgeOptionID = readEx.GetNullsafeInt("FolgeOptionenID");
 
@@ -376,8 +376,8 @@ namespace WaWi.Artikel.GlobaleOptionen
 		{
 			this.dbConn.UpdateValues("GlobaleOptionen", "OptionenID=" + this.optionenID.ToString(),
 				new Parameter("aBez", this.Bezeichnung), new Parameter("aBemerkung", this.Bemerkung),
-				new Parameter("WarengruppeID", this.WarengruppeID == (int)(EnumWrapper)KategorieTyp.Artikel ? 0 : this.warengruppeID),
-				new Parameter("HerstellerID", this.Hersteller == null ? null : (object)this.Hersteller.ID),
+				new Parameter("WarengruppeID", this.WarengruppeID == (int)KategorieTyp.Artikel ? 0 : this.warengruppeID),
+				new Parameter("HerstellerID", this.Hersteller == null ? null : this.Hersteller.ID),
 				new Parameter("FolgeOptionenID", this.folgeOptionID), new Parameter("aNummer", this.Nummer),
 				new Parameter("Position", this.Position), new Parameter("Stellen", this.Stellen));
 

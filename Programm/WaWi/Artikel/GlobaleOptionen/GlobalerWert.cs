@@ -456,7 +456,7 @@ namespace WaWi.Artikel.GlobaleOptionen
                 new Parameter("optionenid", this.globaleOption.ID),
                 new Parameter("aWert", this.bezeichnung),
                 new Parameter("aBeschreibung", this.beschreibung),
-                new Parameter("FolgeOptionenID", this.folgeOptionID == 0 ? null : (object)this.folgeOptionID),
+                new Parameter("FolgeOptionenID", this.folgeOptionID == 0 ? null : this.folgeOptionID),
                 new Parameter("aKuerzel", this.addOn), new Parameter("aNummer", this.lNummer.Nummer),
                 new Parameter("fpPL1", this.PL[0]), new Parameter("fpPL2", this.PL[1]), new Parameter("fpPL3", this.PL[2]),
                 new Parameter("fpPL4", this.PL[3]), new Parameter("fpPL5", this.PL[4]), new Parameter("fpPL6", this.PL[5]),

@@ -1116,7 +1116,7 @@ namespace WaWi.Artikel.Inventur {
                         string cmd4 = "SELECT b.eArtikelTyp FROM varianten v JOIN basisartikel b ON v.BasisArtikelID=b.BasisArtikelID WHERE v.VariantenID=" + VariantenID.ToString();
                         // Only production articles are valued from a calculation. All others fall
                         // back to the inventory value.
-                        if ((ArtikelTyp)ArtikelTyp.GetByID(Convert.ToInt32(dbConn.getSingleColumn(cmd4)[0])) == ArtikelTyp.Produktionsartikel) {
+                        if (ArtikelTyp.GetByID(Convert.ToInt32(dbConn.getSingleColumn(cmd4)[0])) == ArtikelTyp.Produktionsartikel) {
                             // Takes the current calculation, with quantity scales, of the most
                             // recently finished production order for the variant's technology.
                             string cmd5 = "SELECT COUNT(ks.KalkMengenStaffelID) AS anzahl, k.Kalkulationsid FROM Kalkulation k LEFT JOIN KalkMengenStaffel ks ON k.KalkulationsID = ks.KalkulationsID JOIN fertigungsauftragsposition fap ON k.TechnologieID = fap.KomponentenID JOIN fertigungsauftrag f ON f.auftragid = fap.auftragid JOIN technologie t2 ON t2.TechnologieID = fap.KomponentenID JOIN technologie t1 ON t1.aTechnologienummer = t2.aTechnologienummer JOIN varianten v ON  v.technologieID = t1.technologieid WHERE v.VariantenID =" + VariantenID.ToString() + " AND fap.eTyp =2 AND  k.bAktuell = 1 GROUP BY k.KalkulationsID HAVING COUNT(ks.KalkMengenStaffelID) >0 ORDER BY f.datefertiggestellt DESC LIMIT 1";
@@ -1299,7 +1299,7 @@ namespace WaWi.Artikel.Inventur {
                 // Count list IDs of 0 or less are stored as NULL.
                 inventurVarianteID = dbConn.InsertValues_ID("InventurVariante",
                     new Parameter("InventurID", inventurID),
-                    new Parameter("ZaehllisteID", zähllisteID <= 0 ? null : (object)zähllisteID),
+                    new Parameter("ZaehllisteID", zähllisteID <= 0 ? null : zähllisteID),
                     new Parameter("fpSollwert", sollWert),
                     new Parameter("fpSollMenge", sollMenge),
                     new Parameter("fpIstMenge", istMenge),

@@ -103,8 +103,8 @@ namespace WaWi.Artikel.Inventur {
                         // Variants managed by serial number in stock and sales get one row per
                         // booking and are never merged. All other variants fall back to grouping
                         // by variant and places.
-                        if ((EnumWrapper)InventurVariante.SerienNrVerw(user, IvLagerb.VariantenID)
-                            == (EnumWrapper)WaWi.Artikel.Artikelstamm.SerienNrVerw.LagerPlusVerkauf) {
+                        if (InventurVariante.SerienNrVerw(user, IvLagerb.VariantenID)
+                            == WaWi.Artikel.Artikelstamm.SerienNrVerw.LagerPlusVerkauf) {
                             artikelpositionen.Add(new UmlagerungsListeTag(IvLagerb));
                         } else {
                             bool gleich4 = false;
@@ -122,8 +122,8 @@ namespace WaWi.Artikel.Inventur {
                     case AufzählungsArt.SerieCharge:
                         // This is the same serial-number rule as in the Serien case, but the
                         // fallback groups by batch number instead.
-                        if ((EnumWrapper)InventurVariante.SerienNrVerw(user, IvLagerb.VariantenID)
-                            == (EnumWrapper)WaWi.Artikel.Artikelstamm.SerienNrVerw.LagerPlusVerkauf) {
+                        if (InventurVariante.SerienNrVerw(user, IvLagerb.VariantenID)
+                            == WaWi.Artikel.Artikelstamm.SerienNrVerw.LagerPlusVerkauf) {
                             artikelpositionen.Add(new UmlagerungsListeTag(IvLagerb));
                         } else {
                             bool gleich4 = false;
@@ -141,8 +141,8 @@ namespace WaWi.Artikel.Inventur {
                     case AufzählungsArt.SerieZeichnung:
                         // This is the same serial-number rule again, with the fallback grouping by
                         // drawing number.
-                        if ((EnumWrapper)InventurVariante.SerienNrVerw(user, IvLagerb.VariantenID)
-                            == (EnumWrapper)WaWi.Artikel.Artikelstamm.SerienNrVerw.LagerPlusVerkauf) {
+                        if (InventurVariante.SerienNrVerw(user, IvLagerb.VariantenID)
+                            == WaWi.Artikel.Artikelstamm.SerienNrVerw.LagerPlusVerkauf) {
                             artikelpositionen.Add(new UmlagerungsListeTag(IvLagerb));
                         } else {
                             bool gleich4 = false;
@@ -160,8 +160,8 @@ namespace WaWi.Artikel.Inventur {
                     case AufzählungsArt.ChargeZeichnung:
                         // Batch management is checked first. A variant managed by both batch and
                         // drawing number is therefore grouped by batch alone in this mode.
-                        if ((EnumWrapper)InventurVariante.ChargenNrVerw(user, IvLagerb.VariantenID)
-                            == (EnumWrapper)WaWi.Artikel.Artikelstamm.ChargenNrVerw.LagerPlusVerkauf) {
+                        if (InventurVariante.ChargenNrVerw(user, IvLagerb.VariantenID)
+                            == WaWi.Artikel.Artikelstamm.ChargenNrVerw.LagerPlusVerkauf) {
                             bool gleich5 = false;
                             foreach (var artikelpos in artikelpositionen) {
                                 if (artikelpos.SelbeCharge(IvLagerb)) {
@@ -172,8 +172,8 @@ namespace WaWi.Artikel.Inventur {
                             if (!gleich5) {
                                 artikelpositionen.Add(new UmlagerungsListeTag(IvLagerb));
                             }
-                        } else if ((EnumWrapper)InventurVariante.ZeichnungsNrVerw(user, IvLagerb.VariantenID)
-                            == (EnumWrapper)WaWi.Artikel.Artikelstamm.ZeichnungsNrVerw.LagerPlusVerkauf) {
+                        } else if (InventurVariante.ZeichnungsNrVerw(user, IvLagerb.VariantenID)
+                            == WaWi.Artikel.Artikelstamm.ZeichnungsNrVerw.LagerPlusVerkauf) {
                             bool gleich4 = false;
                             foreach (var artikelpos in artikelpositionen) {
                                 if (artikelpos.SelbeZeichnung(IvLagerb)) {
@@ -201,13 +201,13 @@ namespace WaWi.Artikel.Inventur {
                         // The checks run in order: serial number first, then batch and drawing
                         // together, then batch alone, then drawing alone. The first check that
                         // matches decides how the booking is grouped.
-                        if ((EnumWrapper)InventurVariante.SerienNrVerw(user, IvLagerb.VariantenID)
-                            == (EnumWrapper)WaWi.Artikel.Artikelstamm.SerienNrVerw.LagerPlusVerkauf) {
+                        if (InventurVariante.SerienNrVerw(user, IvLagerb.VariantenID)
+                            == WaWi.Artikel.Artikelstamm.SerienNrVerw.LagerPlusVerkauf) {
                             artikelpositionen.Add(new UmlagerungsListeTag(IvLagerb));
-                        } else if ((EnumWrapper)InventurVariante.ChargenNrVerw(user, IvLagerb.VariantenID)
-                            == (EnumWrapper)WaWi.Artikel.Artikelstamm.ChargenNrVerw.LagerPlusVerkauf
-                            && (EnumWrapper)InventurVariante.ZeichnungsNrVerw(user, IvLagerb.VariantenID)
-                            == (EnumWrapper)WaWi.Artikel.Artikelstamm.ZeichnungsNrVerw.LagerPlusVerkauf) {
+                        } else if (InventurVariante.ChargenNrVerw(user, IvLagerb.VariantenID)
+                            == WaWi.Artikel.Artikelstamm.ChargenNrVerw.LagerPlusVerkauf
+                            && InventurVariante.ZeichnungsNrVerw(user, IvLagerb.VariantenID)
+                            == WaWi.Artikel.Artikelstamm.ZeichnungsNrVerw.LagerPlusVerkauf) {
                             bool gleich6 = false;
                             foreach (var artikelpos in artikelpositionen) {
                                 // Both the batch and the drawing number must match the row's first
@@ -222,8 +222,8 @@ namespace WaWi.Artikel.Inventur {
                                 artikelpositionen.Add(new UmlagerungsListeTag(IvLagerb));
                             }
                         }
-                        else if ((EnumWrapper)InventurVariante.ChargenNrVerw(user, IvLagerb.VariantenID)
-                            == (EnumWrapper)WaWi.Artikel.Artikelstamm.ChargenNrVerw.LagerPlusVerkauf) {
+                        else if (InventurVariante.ChargenNrVerw(user, IvLagerb.VariantenID)
+                            == WaWi.Artikel.Artikelstamm.ChargenNrVerw.LagerPlusVerkauf) {
                             bool gleich4 = false;
                             foreach (var artikelpos in artikelpositionen) {
                                 if (artikelpos.SelbeCharge(IvLagerb)) {
@@ -235,8 +235,8 @@ namespace WaWi.Artikel.Inventur {
                                 artikelpositionen.Add(new UmlagerungsListeTag(IvLagerb));
                             }
                         }
-                        else if ((EnumWrapper)InventurVariante.ZeichnungsNrVerw(user, IvLagerb.VariantenID)
-                            == (EnumWrapper)WaWi.Artikel.Artikelstamm.ZeichnungsNrVerw.LagerPlusVerkauf) {
+                        else if (InventurVariante.ZeichnungsNrVerw(user, IvLagerb.VariantenID)
+                            == WaWi.Artikel.Artikelstamm.ZeichnungsNrVerw.LagerPlusVerkauf) {
                             bool gleich4 = false;
                             foreach (var artikelpos in artikelpositionen) {
                                 if (artikelpos.SelbeZeichnung(IvLagerb)) {
@@ -342,8 +342,8 @@ namespace WaWi.Artikel.Inventur {
             get {
                 // Only the first position's variant is checked. This relies on every position in a
                 // row having the same VariantenID, which all the Selbe* checks require.
-                return (EnumWrapper)InventurVariante.ChargenNrVerw(user, ivlb[0].VariantenID)
-                    == (EnumWrapper)WaWi.Artikel.Artikelstamm.ChargenNrVerw.LagerPlusVerkauf ? true : false;
+                return InventurVariante.ChargenNrVerw(user, ivlb[0].VariantenID)
+                    == WaWi.Artikel.Artikelstamm.ChargenNrVerw.LagerPlusVerkauf ? true : false;
             }
         }
         /// <summary>
@@ -370,8 +370,8 @@ namespace WaWi.Artikel.Inventur {
         /// </summary>
         public bool SerienNrVerw {
             get {
-                return (EnumWrapper)InventurVariante.SerienNrVerw(user, ivlb[0].VariantenID)
-                    == (EnumWrapper)WaWi.Artikel.Artikelstamm.SerienNrVerw.LagerPlusVerkauf ? true : false;
+                return InventurVariante.SerienNrVerw(user, ivlb[0].VariantenID)
+                    == WaWi.Artikel.Artikelstamm.SerienNrVerw.LagerPlusVerkauf ? true : false;
             }
         }
         /// <summary>
@@ -379,8 +379,8 @@ namespace WaWi.Artikel.Inventur {
         /// </summary>
         public bool ZeichnungsNrVerw {
             get {
-                return (EnumWrapper)InventurVariante.ZeichnungsNrVerw(user, ivlb[0].VariantenID)
-                    == (EnumWrapper)WaWi.Artikel.Artikelstamm.ZeichnungsNrVerw.LagerPlusVerkauf ? true : false;
+                return InventurVariante.ZeichnungsNrVerw(user, ivlb[0].VariantenID)
+                    == WaWi.Artikel.Artikelstamm.ZeichnungsNrVerw.LagerPlusVerkauf ? true : false;
             }
         }
         /// <summary>

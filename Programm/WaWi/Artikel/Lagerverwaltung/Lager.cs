@@ -405,7 +405,7 @@ namespace WaWi.Artikel.Lagerverwaltung
             {
                 while (Reader.Read())
                 {
-                    str += Sprachtools.Translate("Artikel {0} hat noch Lagerbestand oder Lagerplanungen.", new object[] { "'" + ((DatabaseLibrary.IDataRecordEx)Reader).GetString("aartikelnummer") + " - " + ((DatabaseLibrary.IDataRecordEx)Reader).GetString("abez") + "'" }) + "\r\n";
+                    str += Sprachtools.Translate("Artikel {0} hat noch Lagerbestand oder Lagerplanungen.", new object[] { "'" + Reader.GetString("aartikelnummer") + " - " + Reader.GetString("abez") + "'" }) + "\r\n";
                 }
             }
 
@@ -431,7 +431,7 @@ namespace WaWi.Artikel.Lagerverwaltung
                 {
                     // The document is shown as its type letter followed by its number, for example
                     // type letter plus 1042.
-                    str += Sprachtools.Translate("Beleg {0} verwendet das Lager.", new object[] { BelegeToolkit.BelegTypKurzzeichen((BelegTyp)((DatabaseLibrary.IDataRecordEx)Reader).GetInt32("BelegTyp")) + ((DatabaseLibrary.IDataRecordEx)Reader).GetInt64("belegnummer").ToString() }) + "\r\n";
+                    str += Sprachtools.Translate("Beleg {0} verwendet das Lager.", new object[] { BelegeToolkit.BelegTypKurzzeichen((BelegTyp)Reader.GetInt32("BelegTyp")) + Reader.GetInt64("belegnummer").ToString() }) + "\r\n";
                 }
             }
             sb.Clear();
@@ -450,7 +450,7 @@ namespace WaWi.Artikel.Lagerverwaltung
             {
                 while (Reader.Read())
                 {
-                    str += Sprachtools.Translate("Fertigungsauftrag {0} verwendet das Lager in Position {1}.", new object[] { ((DatabaseLibrary.IDataRecordEx)Reader).GetString("aauftragnummer"), ((DatabaseLibrary.IDataRecordEx)Reader).GetString("apositionsnummer") }) + "\r\n";
+                    str += Sprachtools.Translate("Fertigungsauftrag {0} verwendet das Lager in Position {1}.", new object[] { Reader.GetString("aauftragnummer"), Reader.GetString("apositionsnummer") }) + "\r\n";
                 }
             }
             return str;
@@ -533,26 +533,26 @@ namespace WaWi.Artikel.Lagerverwaltung
                     {
                         throw new System.ApplicationException(Sprachtools.Translate("Das Lager #{0}\" wurde nicht gefunden", new object[] { lagerID }));
                     }
-                    eTyp = ((DatabaseLibrary.IDataRecordEx)Reader).GetInt32("eTyp");
-                    lagernummer = ((DatabaseLibrary.IDataRecordEx)Reader).GetString("aNummer");
-                    BearbeiterID = ((DatabaseLibrary.IDataRecordEx)Reader).GetNullsafeInt("PersIDSachbearbeiter", 0);
-                    bezeichnung = ((DatabaseLibrary.IDataRecordEx)Reader).GetString("aBez");
-                    Durchlaufzeit = ((DatabaseLibrary.IDataRecordEx)Reader).GetInt32("Durchlaufzeit");
-                    Email = ((DatabaseLibrary.IDataRecordEx)Reader).GetString("aEmail");
-                    MobilVorw = ((DatabaseLibrary.IDataRecordEx)Reader).GetString("aMobilVorw");
-                    Mobil = ((DatabaseLibrary.IDataRecordEx)Reader).GetString("aMobil");
-                    Vorw = ((DatabaseLibrary.IDataRecordEx)Reader).GetString("aVorw");
-                    Tel = ((DatabaseLibrary.IDataRecordEx)Reader).GetString("aTel");
-                    Fax = ((DatabaseLibrary.IDataRecordEx)Reader).GetString("aFax");
-                    Notizen = ((DatabaseLibrary.IDataRecordEx)Reader).GetString("aNotizen");
-                    anschriftID = ((DatabaseLibrary.IDataRecordEx)Reader).GetInt32("AnschriftID");
-                    Lagersperre = ((DatabaseLibrary.IDataRecordEx)Reader).GetBoolean("bLagersperre");
-                    Bedarfsliste = ((DatabaseLibrary.IDataRecordEx)Reader).GetBoolean("bBedarfsliste");
-                    AngelegtAm = ((DatabaseLibrary.IDataRecordEx)Reader).GetZephirDate("AngelegtAm");
-                    Archiviert = ((DatabaseLibrary.IDataRecordEx)Reader).GetBoolean("bArchiv");
+                    eTyp = Reader.GetInt32("eTyp");
+                    lagernummer = Reader.GetString("aNummer");
+                    BearbeiterID = Reader.GetNullsafeInt("PersIDSachbearbeiter", 0);
+                    bezeichnung = Reader.GetString("aBez");
+                    Durchlaufzeit = Reader.GetInt32("Durchlaufzeit");
+                    Email = Reader.GetString("aEmail");
+                    MobilVorw = Reader.GetString("aMobilVorw");
+                    Mobil = Reader.GetString("aMobil");
+                    Vorw = Reader.GetString("aVorw");
+                    Tel = Reader.GetString("aTel");
+                    Fax = Reader.GetString("aFax");
+                    Notizen = Reader.GetString("aNotizen");
+                    anschriftID = Reader.GetInt32("AnschriftID");
+                    Lagersperre = Reader.GetBoolean("bLagersperre");
+                    Bedarfsliste = Reader.GetBoolean("bBedarfsliste");
+                    AngelegtAm = Reader.GetZephirDate("AngelegtAm");
+                    Archiviert = Reader.GetBoolean("bArchiv");
                 }
                 rowLocker = CreateRowVersionInfo();
-                anschrift = new Anschrift(anschriftID, (WindowsControlLibrary.Änderungsverfolgung.DatensatzHistory)null);
+                anschrift = new Anschrift(anschriftID, null);
                 LagerBereiche = new List<LagerBereich>();
                 foreach (object o in dbConn.getSingleColumn("SELECT LagerBereichID FROM lagerbereich WHERE LagerOrtID=" + lagerID.ToString(), new DatabaseLibrary.Parameter[0]))
                 {

@@ -86,7 +86,7 @@ namespace WaWi.Artikel.Lagerverwaltung
                     int nDrittelID = FormularModul.Tools.EncodeID(ModulNummer.Benutzerlisten, MaskeID, SubmaskeID, VarianteID);
                     VerweisManager.Instanz.StarteProgressManager(delegate (IProgressDialog progressDialog)
                     {
-                        KernelBase.CreateKernel().QuickPrint(progressDialog, nDrittelID, (string)null, DocParams, true, true, null, dsLager, null, "");
+                        KernelBase.CreateKernel().QuickPrint(progressDialog, nDrittelID, null, DocParams, true, true, null, dsLager, null, "");
                     }, ProgressDialogTyp.Synchron);
                     // Runs after the synchronous progress dialog has finished, so the printing
                     // pass has used the temp images before they are deleted.

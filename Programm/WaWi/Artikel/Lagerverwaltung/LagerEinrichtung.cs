@@ -223,7 +223,7 @@ namespace WaWi.Artikel.Lagerverwaltung
                 // Upper bound of band B sits one smallest currency unit below A's threshold, so it
                 // is derived and has no setter. Example: with 2 decimal places and VorKzahlA =
                 // 100, this returns 100 - 0.01 = 99.99.
-                return vorKzahlA - (decimal)(1.0 / Math.Pow(10.0, (double)WindowsControlLibrary.ZephirEinrichtung.ZephirEinrichtung.GetEinrichtung().WährungsangabenNKS));
+                return vorKzahlA - (decimal)(1.0 / Math.Pow(10.0, WindowsControlLibrary.ZephirEinrichtung.ZephirEinrichtung.GetEinrichtung().WährungsangabenNKS));
             }
         }
 
@@ -235,7 +235,7 @@ namespace WaWi.Artikel.Lagerverwaltung
                 // Example: with 2 decimal places and VorKzahlC = 10, this returns 10.01. Both
                 // derived values follow VorKzahlA and VorKzahlC at once, so the fields vorKzahlB1
                 // and vorKzahlB2 are not read here.
-                return vorKzahlC + (decimal)(1.0 / Math.Pow(10.0, (double)WindowsControlLibrary.ZephirEinrichtung.ZephirEinrichtung.GetEinrichtung().WährungsangabenNKS));
+                return vorKzahlC + (decimal)(1.0 / Math.Pow(10.0, WindowsControlLibrary.ZephirEinrichtung.ZephirEinrichtung.GetEinrichtung().WährungsangabenNKS));
             }
         }
 
@@ -451,8 +451,8 @@ namespace WaWi.Artikel.Lagerverwaltung
                                         new Parameter("ArtikelUmsatzAbcBerechnungsArt", ArtikelUmsatzAbcBerechnungsArt),
                                         new Parameter("fpGemeinkostenZuschlag", gemeinkostenZuschlag),
                                         new Parameter("fpGewinnUndRisikoZuschlag", gewinnUndRisikoZuschlag),
-                                        new Parameter("KalkulationsschemaVerkauf", (verkaufsschema == null ? null : (object)verkaufsschema.ID)),
-                                        new Parameter("KalkulationsschemaProduktion", (produktionsschema == null ? null : (object)produktionsschema.ID)),
+                                        new Parameter("KalkulationsschemaVerkauf", (verkaufsschema == null ? null : verkaufsschema.ID)),
+                                        new Parameter("KalkulationsschemaProduktion", (produktionsschema == null ? null : produktionsschema.ID)),
                                         new Parameter("fpLohnkostensatz", lohnkostensatz)
                                         );
                 }

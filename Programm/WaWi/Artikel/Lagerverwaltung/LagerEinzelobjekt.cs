@@ -887,7 +887,7 @@ namespace WaWi.Artikel.Lagerverwaltung
             DB.EnableExceptions();
             try
             {
-                var ll = (IList)DB.getSingleRow_Raw(Query);
+                var ll = DB.getSingleRow_Raw(Query);
                 if ((ll != null) && (ll.Count > 0) && (ll[0] != null))
                 {
                     l = ll[0].ToString();
@@ -2003,7 +2003,7 @@ namespace WaWi.Artikel.Lagerverwaltung
         public static LagerEinzelobjekt Suchen(Variante Artikel, string Serial,
             string Charge, string Zeichnungsnummer, string Version, LEOTyp LeoTyp)
         {
-            return Suchen(Artikel, (LagerPlatz) null, Serial, Charge, Zeichnungsnummer, Version, LeoTyp);
+            return Suchen(Artikel, null, Serial, Charge, Zeichnungsnummer, Version, LeoTyp);
         }
 
         /// <summary>

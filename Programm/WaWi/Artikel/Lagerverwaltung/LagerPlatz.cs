@@ -312,7 +312,7 @@ namespace WaWi.Artikel.Lagerverwaltung
 			// the name.
 			paramList.Add(new Parameter("aBez", bezeichnung));
 			paramList.Add(new Parameter("Kapazitaet", kapazität));
-			paramList.Add(new Parameter("VariantenID", artikel == null ? null : (object)artikel.VariantenID));
+			paramList.Add(new Parameter("VariantenID", artikel == null ? null : artikel.VariantenID));
 			paramList.Add(new Parameter("bArchiv", Archiviert));
 			paramList.Add(new Parameter("bLagerplatzSperre", LagerplatzSperre));
 			paramList.AddRange(WertEinheitParameter.ParameterArray("fpHoehe", höhe));
@@ -422,7 +422,7 @@ namespace WaWi.Artikel.Lagerverwaltung
 					new EinheitParameter("fpLaengeWE", Neuerplatz.länge),
 					new EinheitParameter("fpBreiteWE", Neuerplatz.breite),
 					new EinheitParameter("fpTragkraftWE", Neuerplatz.tragkraft),
-					new Parameter("VariantenID", Neuerplatz.artikel == null ? null : (object)Neuerplatz.artikel.VariantenID)
+					new Parameter("VariantenID", Neuerplatz.artikel == null ? null : Neuerplatz.artikel.VariantenID)
 				);
 				// LagerManager always gets the copy. The target area's list gets it only when
 				// Lagerplätzehinzufügen is true.

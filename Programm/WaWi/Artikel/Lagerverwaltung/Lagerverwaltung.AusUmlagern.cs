@@ -243,7 +243,7 @@ namespace WaWi.Artikel.Lagerverwaltung {
                                                                     LagerObjekt == null ? EinkaufDaten == null ? null : EinkaufDaten.EinkaufDatum : LagerObjekt.EinkaufsDatum,
                                                                     LagerObjekt == null ? null : LagerObjekt.HerstellungsDatum,
                                                                     LagerObjekt == null ? null : LagerObjekt.VerfallsDatum,
-                                                                    LagerObjekt == null ? EinkaufDaten == null ? -1 : (decimal)EinkaufDaten.EKP : (decimal)LagerObjekt.EKP,
+                                                                    LagerObjekt == null ? EinkaufDaten == null ? -1 : EinkaufDaten.EKP : LagerObjekt.EKP,
                                                                     Menge,
                                                                     false, // Lieferant einbeziehen
                                                                     false, // Kunde einbeziehen

@@ -447,7 +447,7 @@ namespace WaWi.Artikel.Lagerverwaltung
 								// returns order.
 								if(!Bewegungsobjekt.ArtPos.EinkaufKonsignation || !Bewegungsobjekt.ArtPos.VerkaufKonsignation ||
 								   !Bewegungsobjekt.ArtPos.EinlagerungErzeugen ||
-								   (Bewegungsobjekt.ArtPos as IPosition).Beleg.BelegTyp != BelegTyp.RetourenAuftrag)
+								   Bewegungsobjekt.ArtPos.Beleg.BelegTyp != BelegTyp.RetourenAuftrag)
 									VbObjekt.aktualisieren(EinkaufsbelegID, EinkaufspositionID);
 							}
 						}

@@ -40,7 +40,7 @@ namespace WaWi.Artikel.Lagerverwaltung
             // This builds the storage-location filter for the given warehouse. If the warehouse
             // has no locations, lagerplatzFilter stays empty and no location filter is applied at all, so
             // every location is included.
-            using (IDataReaderEx dataReaderEx = DbConnection.Current.getResultReaderEx("SELECT LagerplatzID FROM lagerplatz WHERE LagerortID=" + (object)LagerID))
+            using (IDataReaderEx dataReaderEx = DbConnection.Current.getResultReaderEx("SELECT LagerplatzID FROM lagerplatz WHERE LagerortID=" + LagerID))
             {
                 bool ersteID = true;
                 while (dataReaderEx.Read())
@@ -63,7 +63,7 @@ namespace WaWi.Artikel.Lagerverwaltung
             if (ArtikelID == 1)
                 artikelFilter = "WHERE (p.artikelid = 1 AND p.aBez1 = '" + DbTools.Escape(ArtikelBezeichnung) + "' OR (spos.artikelid = -1 AND spos.art = " + ((int)StuecklistenPositionsArt.Artikel).ToString() + " AND spos.aBezeichnung = '" + DbTools.Escape(ArtikelBezeichnung) + "')) ";
             else
-                artikelFilter = "WHERE (p.artikelid = " + (object)ArtikelID + " OR (spos.artikelid = " + (object)ArtikelID + " AND spos.art = " + ((int)StuecklistenPositionsArt.Artikel).ToString() + ") OR (spos.art = " + ((int)StuecklistenPositionsArt.LieferantenartikelStamm).ToString() + " AND spos.artikelid IN (SELECT lieferantenartikelstammid FROM lieferantenartikelstamm WHERE variantenid = " + (object)ArtikelID + "))) ";
+                artikelFilter = "WHERE (p.artikelid = " + ArtikelID + " OR (spos.artikelid = " + ArtikelID + " AND spos.art = " + ((int)StuecklistenPositionsArt.Artikel).ToString() + ") OR (spos.art = " + ((int)StuecklistenPositionsArt.LieferantenartikelStamm).ToString() + " AND spos.artikelid IN (SELECT lieferantenartikelstammid FROM lieferantenartikelstamm WHERE variantenid = " + ArtikelID + "))) ";
             // Open positions only: the purchase order must be unfinished, due or confirmed after
             // the lower bound and before the upper bound. Quantity already received is subtracted
             // per position, and rows whose rest is zero or negative are dropped. Results are
@@ -79,7 +79,7 @@ namespace WaWi.Artikel.Lagerverwaltung
                     bestellungenInfo.Belegnummer = dataReaderEx.GetInt32("belegnummer");
                     // The confirmed date is set only when the position has a confirmed due date.
                     // Otherwise DateBestätigt keeps its default.
-                    if (dataReaderEx.GetInt16("bestaetigt") == (short)1)
+                    if (dataReaderEx.GetInt16("bestaetigt") == 1)
                         bestellungenInfo.DateBestätigt = dataReaderEx.GetDateTime("dateFaellig2");
                     bestellungenInfo.DateLieferdatum = dataReaderEx.GetDateTime("dateLieferfrist");
                     bestellungenInfo.WarenrestVKE = dataReaderEx.GetDecimal("fpMenge");
@@ -146,7 +146,7 @@ namespace WaWi.Artikel.Lagerverwaltung
         private static int[] GetKundenIDsFürBeistellungen(int FertigungsauftragsID)
         {
             List<int> kundenIDs = new List<int>();
-            using (IDataReaderEx dataReaderEx = DbConnection.Current.getResultReaderEx("SELECT DISTINCT KundenID FROM feauftragbelegzuordnung WHERE FeAuftragID=" + (object)FertigungsauftragsID))
+            using (IDataReaderEx dataReaderEx = DbConnection.Current.getResultReaderEx("SELECT DISTINCT KundenID FROM feauftragbelegzuordnung WHERE FeAuftragID=" + FertigungsauftragsID))
             {
                 while (dataReaderEx.Read())
                     kundenIDs.Add(dataReaderEx.GetInt32("KundenID"));
@@ -157,7 +157,7 @@ namespace WaWi.Artikel.Lagerverwaltung
             // to itself.
             while (FAID != 0)
             {
-                using (IDataReaderEx dataReaderEx = DbConnection.Current.getResultReaderEx("SELECT Root FROM fertigungsauftrag WHERE (NOT AuftragID=root) AND AuftragID=" + (object)FAID))
+                using (IDataReaderEx dataReaderEx = DbConnection.Current.getResultReaderEx("SELECT Root FROM fertigungsauftrag WHERE (NOT AuftragID=root) AND AuftragID=" + FAID))
                 {
                     if (!dataReaderEx.Read() || dataReaderEx.GetNullsafeInt("root", 0) == 0)
                         break;
@@ -168,7 +168,7 @@ namespace WaWi.Artikel.Lagerverwaltung
             // it is not queried again.
             if (FAID != 0 && FAID != FertigungsauftragsID)
             {
-                using (IDataReaderEx dataReaderEx = DbConnection.Current.getResultReaderEx("SELECT DISTINCT KundenID FROM feauftragbelegzuordnung WHERE FeAuftragID=" + (object)FAID))
+                using (IDataReaderEx dataReaderEx = DbConnection.Current.getResultReaderEx("SELECT DISTINCT KundenID FROM feauftragbelegzuordnung WHERE FeAuftragID=" + FAID))
                 {
                     while (dataReaderEx.Read())
                     {
@@ -188,7 +188,7 @@ namespace WaWi.Artikel.Lagerverwaltung
         public static LagerInfoMAC GetLageInfoImManuLagerwahlLager(int ArtikelID)
         {
             LagerInfoMAC lagerInfoMac = new LagerInfoMAC();
-            IList singleRow = DbConnection.Current.getSingleRow("SELECT SUM(lv.fpBestand),SUM(fpBestellt),SUM(fpVerfuegt),SUM(fpMinbestand),SUM(fpMaxbestand),SUM(fpNormbestand),SUM(IFNULL(lv.fpReserviert,0)),SUM(IFNULL(lv.fpRetoureEK,0)),SUM(IFNULL(lv.fpRetoureVK,0)) FROM lagervariante lv JOIN lagerplatz lp ON lp.LagerplatzID=lv.LagerplatzID JOIN lagerbereich lb ON lb.LagerbereichID=lp.LagerbereichID JOIN lagerort lo ON lo.lagerortid=lb.lagerortID WHERE lv.VariantenID=" + (object)ArtikelID + " AND lb.eTyp=" + LagerTyp.ManuelleLagerwahl.ID.ToString() + " AND lb.bBereichsperre=0 AND lo.bLagerSperre=0 GROUP BY lv.VariantenID");
+            IList singleRow = DbConnection.Current.getSingleRow("SELECT SUM(lv.fpBestand),SUM(fpBestellt),SUM(fpVerfuegt),SUM(fpMinbestand),SUM(fpMaxbestand),SUM(fpNormbestand),SUM(IFNULL(lv.fpReserviert,0)),SUM(IFNULL(lv.fpRetoureEK,0)),SUM(IFNULL(lv.fpRetoureVK,0)) FROM lagervariante lv JOIN lagerplatz lp ON lp.LagerplatzID=lv.LagerplatzID JOIN lagerbereich lb ON lb.LagerbereichID=lp.LagerbereichID JOIN lagerort lo ON lo.lagerortid=lb.lagerortID WHERE lv.VariantenID=" + ArtikelID + " AND lb.eTyp=" + LagerTyp.ManuelleLagerwahl.ID.ToString() + " AND lb.bBereichsperre=0 AND lo.bLagerSperre=0 GROUP BY lv.VariantenID");
             if (singleRow != null)
             {
                 // The indexes follow the SELECT order: 0 stock, 1 ordered, 2 committed, 3 to 5
@@ -217,7 +217,7 @@ namespace WaWi.Artikel.Lagerverwaltung
         public static LagerInfoMAC GetLagerBestandKundenbeistellungen(int ArtikelID, int LieferantID, int FEAutragID)
         {
             LagerInfoMAC lagerInfoMac = new LagerInfoMAC();
-            IList singleRow = DbConnection.Current.getSingleRow_Raw("SELECT IF(fpMenge IS NULL,0,fpMenge) AS fpMenge FROM (SELECT SUM(leo.fpMenge) AS fpMenge FROM lagereinzelobjekte leo JOIN lagerplatz pl ON leo.LagerplatzID=pl.LagerplatzID" + (FEAutragID > 0 ? " JOIN feauftragbelegzuordnung faz ON faz.FeAuftragID=" + (object)FEAutragID + " AND leo.LieferantID=faz.KundenID" : "") + " JOIN lagerbereich lb ON lb.LagerbereichID=pl.LagerbereichID AND lb.eTyp=" + ((int)(EnumWrapper)LagerTyp.Kundenbeistelllager).ToString() + " WHERE leo.FapID IS NULL AND leo.VariantenID=" + (object)ArtikelID + (LieferantID > 0 ? " AND leo.LieferantID=" + (object)LieferantID : "") + ") AS t");
+            IList singleRow = DbConnection.Current.getSingleRow_Raw("SELECT IF(fpMenge IS NULL,0,fpMenge) AS fpMenge FROM (SELECT SUM(leo.fpMenge) AS fpMenge FROM lagereinzelobjekte leo JOIN lagerplatz pl ON leo.LagerplatzID=pl.LagerplatzID" + (FEAutragID > 0 ? " JOIN feauftragbelegzuordnung faz ON faz.FeAuftragID=" + FEAutragID + " AND leo.LieferantID=faz.KundenID" : "") + " JOIN lagerbereich lb ON lb.LagerbereichID=pl.LagerbereichID AND lb.eTyp=" + ((int)LagerTyp.Kundenbeistelllager).ToString() + " WHERE leo.FapID IS NULL AND leo.VariantenID=" + ArtikelID + (LieferantID > 0 ? " AND leo.LieferantID=" + LieferantID : "") + ") AS t");
             if (singleRow != null)
             {
                 // Only the quantity is known for provided stock, so every other figure is set
@@ -243,7 +243,7 @@ namespace WaWi.Artikel.Lagerverwaltung
         public static LagerInfoMAC GetLagerBestandLieferantenbeistellungen(int ArtikelID, int KundenID, int FEAutragID)
         {
             LagerInfoMAC lagerInfoMac = new LagerInfoMAC();
-            IList singleRow = DbConnection.Current.getSingleRow_Raw("SELECT IF(fpMenge IS NULL,0,fpMenge) AS fpMenge FROM (SELECT SUM(leo.fpMenge) AS fpMenge  FROM lagereinzelobjekte leo JOIN lagerplatz pl ON leo.LagerplatzID=pl.LagerplatzID" + (FEAutragID > 0 ? " JOIN feauftragbelegzuordnung faz ON faz.FeAuftragID=" + (object)FEAutragID + " AND leo.LieferantID=faz.KundenID" : "") + " JOIN lagerbereich lb ON lb.LagerbereichID=pl.LagerbereichID AND lb.eTyp=" + ((int)(EnumWrapper)LagerTyp.Lieferantenbeistelllager).ToString() + " WHERE leo.FapID IS NULL AND leo.VariantenID=" + (object)ArtikelID + (KundenID > 0 ? " AND leo.LieferantID=" + (object)KundenID : "") + ") AS t");
+            IList singleRow = DbConnection.Current.getSingleRow_Raw("SELECT IF(fpMenge IS NULL,0,fpMenge) AS fpMenge FROM (SELECT SUM(leo.fpMenge) AS fpMenge  FROM lagereinzelobjekte leo JOIN lagerplatz pl ON leo.LagerplatzID=pl.LagerplatzID" + (FEAutragID > 0 ? " JOIN feauftragbelegzuordnung faz ON faz.FeAuftragID=" + FEAutragID + " AND leo.LieferantID=faz.KundenID" : "") + " JOIN lagerbereich lb ON lb.LagerbereichID=pl.LagerbereichID AND lb.eTyp=" + ((int)LagerTyp.Lieferantenbeistelllager).ToString() + " WHERE leo.FapID IS NULL AND leo.VariantenID=" + ArtikelID + (KundenID > 0 ? " AND leo.LieferantID=" + KundenID : "") + ") AS t");
             if (singleRow != null)
             {
                 lagerInfoMac.Bestand = Convert.ToDecimal(singleRow[0].ToString());
@@ -452,7 +452,7 @@ namespace WaWi.Artikel.Lagerverwaltung
         public static LagerInfo GetLagerInfo(int ArtikelID)
         {
             LagerInfo lagerInfo = new LagerInfo();
-            IList singleRow = DbConnection.Current.getSingleRow_Raw("SELECT SUM(lv.fpBestand),SUM(fpBestellt),SUM(fpVerfuegt),SUM(fpMinbestand),SUM(fpMaxbestand),SUM(fpNormbestand),SUM(IFNULL(lv.fpReserviert,0)),SUM(IFNULL(lv.fpRetoureEK,0)),SUM(IFNULL(lv.fpRetoureVK,0)) FROM lagervariante lv JOIN Lagerplatz lp ON lp.LagerplatzID=lv.LagerplatzID AND lv.VariantenID=" + (object)ArtikelID + " JOIN lagerbereich lb ON lb.LagerbereichID=lp.LagerbereichID JOIN lagerort lo ON lo.lagerortid=lb.lagerortID WHERE lb.bBereichsperre=0 AND lo.bLagerSperre=0  AND lp.bLagerplatzSperre = 0 AND lb.eTyp<>" + LagerTyp.Warenausgangslager.ID.ToString() + " AND lb.eTyp<>" + LagerTyp.Kundenbeistelllager.ID.ToString() + " AND lb.eTyp<>" + LagerTyp.Lieferantenbeistelllager.ID.ToString() + " GROUP BY lv.VariantenID");
+            IList singleRow = DbConnection.Current.getSingleRow_Raw("SELECT SUM(lv.fpBestand),SUM(fpBestellt),SUM(fpVerfuegt),SUM(fpMinbestand),SUM(fpMaxbestand),SUM(fpNormbestand),SUM(IFNULL(lv.fpReserviert,0)),SUM(IFNULL(lv.fpRetoureEK,0)),SUM(IFNULL(lv.fpRetoureVK,0)) FROM lagervariante lv JOIN Lagerplatz lp ON lp.LagerplatzID=lv.LagerplatzID AND lv.VariantenID=" + ArtikelID + " JOIN lagerbereich lb ON lb.LagerbereichID=lp.LagerbereichID JOIN lagerort lo ON lo.lagerortid=lb.lagerortID WHERE lb.bBereichsperre=0 AND lo.bLagerSperre=0  AND lp.bLagerplatzSperre = 0 AND lb.eTyp<>" + LagerTyp.Warenausgangslager.ID.ToString() + " AND lb.eTyp<>" + LagerTyp.Kundenbeistelllager.ID.ToString() + " AND lb.eTyp<>" + LagerTyp.Lieferantenbeistelllager.ID.ToString() + " GROUP BY lv.VariantenID");
             if (singleRow != null)
             {
                 lagerInfo.Min = Convert.ToDecimal(singleRow[3]);

@@ -187,7 +187,7 @@ namespace WaWi.Artikel.Optionen
             {
               // With no linked value the foreign key is written as NULL; the insert branch needs
               // aow to be set.
-              dbconn.UpdateValues("variantenppszuordnung", "VariantenPPSZuordnungID = " + zuoID.ToString(), new Parameter("ArtikelOptionsWerteID", aow == null ? null : (object)aow.ID),
+              dbconn.UpdateValues("variantenppszuordnung", "VariantenPPSZuordnungID = " + zuoID.ToString(), new Parameter("ArtikelOptionsWerteID", aow == null ? null : aow.ID),
                   new Parameter("PPSObjektID", ppsObjektID), new Parameter("eTyp", typID));
             }
 

@@ -445,7 +445,7 @@ namespace WaWi.Artikel.Rabatte
                         decimal lieferzeit = reader.GetDecimal("fpLieferzeit");
                         int lieferzeitWE = reader.GetInt32("fpLieferzeitWE");
                         int LieferantenartikelID = reader.GetInt32("LieferantenartikelstammID");
-                        Parameter waehrung = new Parameter("WaehrungID", reader.IsDBNull("WaehrungID") ? null : (object)reader.GetInt32("WaehrungID")); 
+                        Parameter waehrung = new Parameter("WaehrungID", reader.IsDBNull("WaehrungID") ? null : reader.GetInt32("WaehrungID")); 
                         DbConnection.Current.InsertValues_ID("rabatte", new Parameter("VariantenID", Artikelid),
                                                    new Parameter("LieferantID", lieferantenId),
                                                    new Parameter("fpPL1", preis), new Parameter("fpPL2", preis), new Parameter("fpPL3", preis),
@@ -508,7 +508,7 @@ namespace WaWi.Artikel.Rabatte
                         decimal lieferzeit = reader.GetDecimal("fpLieferzeit");
                         int lieferzeitWE = reader.GetInt32("fpLieferzeitWE");
                         int LieferantenartikelID = reader.GetInt32("LieferantenartikelstammID");
-                        Parameter waehrung = new Parameter("WaehrungID", reader.IsDBNull("WaehrungID") ? null : (object)reader.GetInt32("WaehrungID"));
+                        Parameter waehrung = new Parameter("WaehrungID", reader.IsDBNull("WaehrungID") ? null : reader.GetInt32("WaehrungID"));
                         DbConnection.Current.InsertValues_ID("rabatte", new Parameter("LieferantID", lieferantenId), new Parameter("VariantenID", OriginalArtikelID),
                                                    new Parameter("fpPL1", preis), new Parameter("fpPL2", preis), new Parameter("fpPL3", preis),
                         new Parameter("fpPL4", preis), new Parameter("fpPL5", preis), new Parameter("fpPL6", preis),

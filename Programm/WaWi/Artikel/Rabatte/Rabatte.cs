@@ -136,7 +136,7 @@ namespace WaWi.Artikel.Rabatte
 		public readonly static string ColName_TechposID = Fenvito.Dal.Schema.Tables.Rabatte.TechposID.ColumnName.ToUpper();
 		public readonly static string ColName_VariantenID = Fenvito.Dal.Schema.Tables.Rabatte.VariantenID.ColumnName.ToUpper();
 		public readonly static string ColName_Waehrung = "_WAEHRUNG";
-		public readonly static string TableName = ((DatabaseLibrary.Dal.Table)Fenvito.Dal.Schema.Tables.Rabatte).TableName.ToUpper();
+		public readonly static string TableName = Fenvito.Dal.Schema.Tables.Rabatte.TableName.ToUpper();
 
 		public RabattXML(DataTable DT, int Index)
 		{

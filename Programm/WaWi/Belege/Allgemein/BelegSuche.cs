@@ -784,7 +784,7 @@ b.bVorgangAbgeschlossen, b.bLieferfertig, b.bLieferfertigIndirekt, b.eTypSchlues
 		public static string ProjektBelegeLaden(int ProjektID, ZephirDate Von, ZephirDate Bis)
 		{
 			List<BelegTyp> BelegTypen = new List<BelegTyp>();
-			BelegTypen.Add((BelegTyp)0);
+			BelegTypen.Add(0);
 			return BelegeLaden("", null, null, null, ProjektID, Von, Bis, WaWiBereich.EinkaufUndVerkauf, true, true,
 				false, true, false, false, Suchart.AlleFelder, BelegTypen, null, 0, false, LEFsuchmodus.Egal, XMLsuchmodus.ALLE, false, false);
 		}

@@ -135,7 +135,7 @@ namespace WaWi.Belege.Allgemein
         /// Im Aufruf wird die Lieferanschrift im Beleg verankert.
         /// </remarks>
         public Lieferanschrift(IBeleg Beleg)
-            : this(Beleg, (Anschrift)null)
+            : this(Beleg, null)
         {
         }
 
@@ -588,7 +588,7 @@ namespace WaWi.Belege.Allgemein
                 // Unlike the constructor path, the ID comes from the insert itself, so the row is
                 // created with all values in one step.
                 id = dbConn.InsertValues_ID("bestellunglieferanschriften",
-                    new Parameter("KundenID", (IDatabaseRow)Geschäftspartner),
+                    new Parameter("KundenID", Geschäftspartner),
                     new Parameter("BelegID", Beleg.ID),
                     new Parameter("aBez", Bezeichnung),
                     new Parameter("aBez2", Bezeichnung2),
@@ -916,7 +916,7 @@ namespace WaWi.Belege.Allgemein
         private void UpdateValues()
         {
             dbConn.UpdateValues("bestellunglieferanschriften", "BestellungLieferanschriftenID=" + ID,
-                new Parameter("KundenID", (IDatabaseRow)Geschäftspartner),
+                new Parameter("KundenID", Geschäftspartner),
                 new Parameter("aBez", Bezeichnung),
                 new Parameter("aBez2", Bezeichnung2),
                 new Parameter("aBez3", Bezeichnung3),

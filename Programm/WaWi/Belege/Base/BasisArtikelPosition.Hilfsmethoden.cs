@@ -162,7 +162,7 @@ namespace WaWi.Belege.Base
 			{
 				
 				BelegController BelegCon = aktBeleg.Belegcontroller;
-				((ILockableDatensatz)aktBeleg).LeaveEditmode();
+				aktBeleg.LeaveEditmode();
 				foreach (int ID in BelegIDs)
 				{
 					var B = BelegCon.Lade_Beleg(ID, false);
@@ -184,7 +184,7 @@ namespace WaWi.Belege.Base
 					// kept loaded.
 					BelegCon.Remove_Beleg(B, false);
 				}
-				((ILockableDatensatz)aktBeleg).QueryEditmode();
+				aktBeleg.QueryEditmode();
 			}
 			catch (Exception ex)
 			{
@@ -546,9 +546,9 @@ namespace WaWi.Belege.Base
 
 			// The loop runs from the end so that indices stay valid if Delete removes entries from
 			// the list.
-			for(int i= ((ILagerplanung)Pos).Lagerplanungen.Count-1;i>=0;i--)
+			for(int i= Pos.Lagerplanungen.Count-1;i>=0;i--)
 			{
-				Lagerplanung LP = ((ILagerplanung)Pos).Lagerplanungen[i];
+				Lagerplanung LP = Pos.Lagerplanungen[i];
 				if (LP != null)
 				{
 					if (LP.Menge == 0)
@@ -630,7 +630,7 @@ namespace WaWi.Belege.Base
 			{
 				// The object is split. For example, capacity 10 with 6 already used leaves 4 free.
 				// An object of 7 yields a new object of 4 in the container, and 3 stay behind.
-				var pos = (BasisArtikelPosition)(IArtikelPosition)artikelposition;
+				var pos = (BasisArtikelPosition)artikelposition;
 				PositionsEinzelObjekt pao = (PositionsEinzelObjekt)artikelobjekt;
 				var neuesObjekt = new PositionsEinzelObjekt(pos, pao);
 				neuesObjekt.Menge = verbleibend;

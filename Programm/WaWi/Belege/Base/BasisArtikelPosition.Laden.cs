@@ -273,7 +273,7 @@ namespace WaWi.Belege.Base
         if (!BelegTypen.IstHauptbeleg(belegTyp))
         {
           beleg.QueryEditmode(false, this.beleg.RowLockerToken, this.beleg.GesperrteHauptBelegeIDs_List);
-          (this.beleg as BelegBase).AddGesperrtenBeleg(((IDatabaseRow) beleg).ID);
+          (this.beleg as BelegBase).AddGesperrtenBeleg(beleg.ID);
         }
         PositionsToolkit.ResteVerwerter(this.dbConn, vorgängerPosition.Beleg.BelegTyp, this.beleg.BelegTyp, vorgängerPosition, übertragMenge, Decimal.Zero, WaWi.Artikel.Lagerverwaltung.Option.Rückgängig);
       }
@@ -289,23 +289,23 @@ namespace WaWi.Belege.Base
       if (Lagerbebucht.HasValue)
       {
         this.lagerbebucht = Lagerbebucht.Value;
-        if (this.dbConn.UpdateValues("bestellungartikelpositionen", "BestellungartikelpositionenID=" + ((IDatabaseRow) this).ID.ToString(), new DatabaseLibrary.Parameter("bLagerBebucht", (object) this.lagerbebucht)) > 0)
-          ((IDatensatzExt) this.beleg).SetModifiedExt();
+        if (this.dbConn.UpdateValues("bestellungartikelpositionen", "BestellungartikelpositionenID=" + ((IDatabaseRow) this).ID.ToString(), new DatabaseLibrary.Parameter("bLagerBebucht", this.lagerbebucht)) > 0)
+          this.beleg.SetModifiedExt();
       }
       if (AbgerufeneMenge.HasValue)
       {
         Decimal neueAbgerufeneMenge = AbgerufeneMenge.Value + this.abgerufeneMenge;
         this.abgerufeneMenge = neueAbgerufeneMenge.Clamp<decimal>(Decimal.Zero, this.menge);
-        if (this.dbConn.UpdateValues("bestellungartikelpositionen", "BestellungartikelpositionenID=" + ((IDatabaseRow) this).ID.ToString(), new DatabaseLibrary.Parameter("fpAbgerufeneMenge", (object) this.abgerufeneMenge)) > 0)
-          ((IDatensatzExt) this.beleg).SetModifiedExt();
+        if (this.dbConn.UpdateValues("bestellungartikelpositionen", "BestellungartikelpositionenID=" + ((IDatabaseRow) this).ID.ToString(), new DatabaseLibrary.Parameter("fpAbgerufeneMenge", this.abgerufeneMenge)) > 0)
+          this.beleg.SetModifiedExt();
       }
       if (!InRechnung.HasValue)
         return;
       Decimal neueInRechnung = InRechnung.Value + this.inRechnung;
       this.inRechnung = neueInRechnung.Clamp<decimal>(Decimal.Zero, this.menge + this.überlieferungsmenge);
-      if (this.dbConn.UpdateValues("bestellungartikelpositionen", "BestellungartikelpositionenID=" + ((IDatabaseRow) this).ID.ToString(), new DatabaseLibrary.Parameter("fpInRechnung", (object) this.inRechnung)) <= 0)
+      if (this.dbConn.UpdateValues("bestellungartikelpositionen", "BestellungartikelpositionenID=" + ((IDatabaseRow) this).ID.ToString(), new DatabaseLibrary.Parameter("fpInRechnung", this.inRechnung)) <= 0)
         return;
-      ((IDatensatzExt) this.beleg).SetModifiedExt();
+      this.beleg.SetModifiedExt();
     }
 
     public void Only4Import_SetzeParameterFürRohstoffPosition(int VorgängerPositionID)
@@ -334,19 +334,19 @@ namespace WaWi.Belege.Base
           string Command = "SELECT eap.EinkaufArtikelPositionenID as eapID,b.BelegID AS BelegID,b.Belegtyp as Belegtyp  FROM einkaufartikelpositionen eap LEFT JOIN einkaufbeleg b ON eap.BelegID = b.BelegID WHERE eap.BestellungArtikelPositionenID =" + this.BestellungsPositionID.ToString();
           using (IDataReaderEx resultReaderEx = this.dbConn.getResultReaderEx(Command))
           {
-            while (((IDataReader) resultReaderEx).Read())
+            while (resultReaderEx.Read())
             {
-              gefundeneBelegIDs.Add(((IDataRecordEx) resultReaderEx).GetInt32("BelegID"));
-              gefundenePosIDs.Add(((IDataRecordEx) resultReaderEx).GetInt32("eapID"));
+              gefundeneBelegIDs.Add(resultReaderEx.GetInt32("BelegID"));
+              gefundenePosIDs.Add(resultReaderEx.GetInt32("eapID"));
               if (!string.IsNullOrWhiteSpace(eapIDListe))
                 eapIDListe += ",";
-              eapIDListe += ((IDataRecordEx) resultReaderEx).GetInt32("eapID").ToString();
+              eapIDListe += resultReaderEx.GetInt32("eapID").ToString();
             }
           }
           // No linked positions means no update and no saving.
           if (string.IsNullOrWhiteSpace(eapIDListe))
             return;
-          this.user.Datenbankverbindung.nonquery("UPDATE einkaufartikelpositionen eap LEFT JOIN einkaufbeleg b ON eap.BelegID = b.BelegID SET fpEinzelpreis = IF(b.belegtyp IN(3, 4)," + DbTools.ValueToDBValue((object) this.EinzelPreis) + ", fpeinzelpreis), fpvkpreis = IF(b.belegtyp IN(3, 4), 0, fpvkpreis),  eap.fpRabatt = IF(b.belegtyp IN(3, 4)," + DbTools.ValueToDBValue((object) this.Rabatt) + ", eap.fpRabatt),  eap.fpEKRabatt = IF(b.belegtyp IN(3, 4), " + DbTools.ValueToDBValue((object) this.Lieferantenrabatt) + ", eap.fpEKRabatt),  fpEkp = " + DbTools.ValueToDBValue((object) this.EKP) + " WHERE EinkaufArtikelPositionenID in(" + eapIDListe + ")");
+          this.user.Datenbankverbindung.nonquery("UPDATE einkaufartikelpositionen eap LEFT JOIN einkaufbeleg b ON eap.BelegID = b.BelegID SET fpEinzelpreis = IF(b.belegtyp IN(3, 4)," + DbTools.ValueToDBValue(this.EinzelPreis) + ", fpeinzelpreis), fpvkpreis = IF(b.belegtyp IN(3, 4), 0, fpvkpreis),  eap.fpRabatt = IF(b.belegtyp IN(3, 4)," + DbTools.ValueToDBValue(this.Rabatt) + ", eap.fpRabatt),  eap.fpEKRabatt = IF(b.belegtyp IN(3, 4), " + DbTools.ValueToDBValue(this.Lieferantenrabatt) + ", eap.fpEKRabatt),  fpEkp = " + DbTools.ValueToDBValue(this.EKP) + " WHERE EinkaufArtikelPositionenID in(" + eapIDListe + ")");
           // Inside an order the affected documents are saved at once; otherwise their ids are
           // collected without duplicates so the caller can save them later.
           if (ImAuftrag)
@@ -393,10 +393,10 @@ namespace WaWi.Belege.Base
       else
       {
         bool tempEditiermodus = false;
-        if (!((ILockableDatensatz) this.beleg).Editiermodus)
+        if (!this.beleg.Editiermodus)
         {
           this.beleg.QueryEditmode(false, Token);
-          if (!((ILockableDatensatz) this.beleg).Editiermodus)
+          if (!this.beleg.Editiermodus)
             throw new ApplicationException(Sprachtools.Translate("Der Beleg kann nicht gespeichert werden, da er sich nicht im Bearbeitungsmodus befindet."));
           tempEditiermodus = true;
         }
@@ -414,31 +414,31 @@ namespace WaWi.Belege.Base
             switch (quickSaveEnumPos)
             {
               case QuickSaveEnumPos.fpAbgerufeneMenge:
-                parameterArray.Add(new DatabaseLibrary.Parameter("fpAbgerufeneMenge", (object) this.AbgerufeneMenge));
+                parameterArray.Add(new DatabaseLibrary.Parameter("fpAbgerufeneMenge", this.AbgerufeneMenge));
                 continue;
               case QuickSaveEnumPos.fpInRechnung:
-                parameterArray.Add(new DatabaseLibrary.Parameter("fpInRechnung", (object) this.InRechnung));
+                parameterArray.Add(new DatabaseLibrary.Parameter("fpInRechnung", this.InRechnung));
                 continue;
               case QuickSaveEnumPos.fpRetoureMenge:
-                parameterArray.Add(new DatabaseLibrary.Parameter("fpRetoureMenge", (object) this.retoureMenge));
+                parameterArray.Add(new DatabaseLibrary.Parameter("fpRetoureMenge", this.retoureMenge));
                 continue;
               case QuickSaveEnumPos.fpAbschlagsMenge:
-                parameterArray.Add(new DatabaseLibrary.Parameter("fpAbschlagMenge", (object) this.abschlagsMenge.NullSafeDecimal()));
+                parameterArray.Add(new DatabaseLibrary.Parameter("fpAbschlagMenge", this.abschlagsMenge.NullSafeDecimal()));
                 continue;
               case QuickSaveEnumPos.fpGesamtPreisGaeb:
-                parameterArray.Add(new DatabaseLibrary.Parameter("fpGesamtpreisSchlussrechnung", (object) this.GesamtPreisGaeb));
+                parameterArray.Add(new DatabaseLibrary.Parameter("fpGesamtpreisSchlussrechnung", this.GesamtPreisGaeb));
                 continue;
               case QuickSaveEnumPos.fpAbschlagswert:
-                parameterArray.Add(new DatabaseLibrary.Parameter("fpAbschlagswert", (object) this.Abschlagswert));
+                parameterArray.Add(new DatabaseLibrary.Parameter("fpAbschlagswert", this.Abschlagswert));
                 continue;
               case QuickSaveEnumPos.fpÜberlieferungsmenge:
-                parameterArray.Add(new DatabaseLibrary.Parameter("fpueberlieferungmenge", (object) this.überlieferungsmenge));
+                parameterArray.Add(new DatabaseLibrary.Parameter("fpueberlieferungmenge", this.überlieferungsmenge));
                 continue;
               case QuickSaveEnumPos.MHD:
-                parameterArray.Add(new DatabaseLibrary.Parameter("dateMHD", (object) this.mhd));
+                parameterArray.Add(new DatabaseLibrary.Parameter("dateMHD", this.mhd));
                 continue;
               case QuickSaveEnumPos.fpRohertrag:
-                parameterArray.Add(new DatabaseLibrary.Parameter("fpRohertrag", (object) this.Rohertrag_BW));
+                parameterArray.Add(new DatabaseLibrary.Parameter("fpRohertrag", this.Rohertrag_BW));
                 continue;
               default:
                 continue;
@@ -446,7 +446,7 @@ namespace WaWi.Belege.Base
           }
           if (parameterArray.Count > 0)
             this.dbConn.UpdateValues("bestellungartikelpositionen", "BestellungArtikelPositionenID=" + this.id.ToString(), parameterArray.ToArray());
-          ((IDatensatz) this.beleg).SetModified();
+          this.beleg.SetModified();
           dbTransaction.Commit();
           this.beleg.ResetModified();
         }
@@ -461,7 +461,7 @@ namespace WaWi.Belege.Base
           {
             try
             {
-              this.beleg.LeaveEditmode(false, (IBeleg) this.beleg);
+              this.beleg.LeaveEditmode(false, this.beleg);
             }
             catch
             {
@@ -484,9 +484,9 @@ namespace WaWi.Belege.Base
     {
       using (IDataReaderEx resultReaderEx = this.dbConn.getResultReaderEx("SELECT bap.*,bapv.BestellungID AS VgBelegID, o.aOrt FROM bestellungartikelpositionen bap LEFT JOIN bestellungartikelpositionen bapv ON bap.VorgaengerArtikelPositionenID=bapv.BestellungArtikelPositionenID LEFT JOIN ort o ON o.OrtID = bap.OrtID  WHERE bap.BestellungArtikelPositionenID=" + this.ID.ToString()))
       {
-        if (!((IDataReader) resultReaderEx).Read())
+        if (!resultReaderEx.Read())
           throw new ApplicationException(Sprachtools.Translate("Position nicht in Datenbank vorhanden"));
-        this.Load((IDataRecordEx) resultReaderEx);
+        this.Load(resultReaderEx);
       }
     }
 

@@ -72,7 +72,7 @@ namespace WaWi.Belege.Base
             // follow-up line.
             isFolgeArtikelPosition = false;
 
-            using (DataReaderEx dre = (DataReaderEx)dbConn.getResultReaderEx("SELECT DISTINCT BestellPosID,eParam FROM folgeartikelbelegzuordnung WHERE FolgeartikelPosID=" + id))
+            using (DataReaderEx dre = dbConn.getResultReaderEx("SELECT DISTINCT BestellPosID,eParam FROM folgeartikelbelegzuordnung WHERE FolgeartikelPosID=" + id))
                 {
                 if (!dre.Read()) { return false; }
                 int Position = dre.GetInt32("BestellPosID");
@@ -131,7 +131,7 @@ namespace WaWi.Belege.Base
                 return 0;
                 }
 
-            using (var dre = (DataReaderEx)dbConn.getResultReaderEx(Query))
+            using (var dre = dbConn.getResultReaderEx(Query))
                 {
                 if (dre.Read())
                     {
@@ -290,7 +290,7 @@ namespace WaWi.Belege.Base
                 new DatabaseLibrary.Parameter("LieferanschriftID", Lieferanschrift),
                 new DatabaseLibrary.Parameter("ePositionsTyp", positionsTyp),
                 new DatabaseLibrary.Parameter("EKFaktorID", ekf.ID),
-                new DatabaseLibrary.Parameter("LagerPlatzID", zielLager == null ? null : (object)zielLager.ID),
+                new DatabaseLibrary.Parameter("LagerPlatzID", zielLager == null ? null : zielLager.ID),
                 new DatabaseLibrary.Parameter("LagerbelegeErzeugen", (rüstscheinErzeugen ? 1 : 0) + (einlagerungErzeugen ? 2 : 0))
                 );
 
@@ -522,7 +522,7 @@ namespace WaWi.Belege.Base
             // A partner delivery time other than zero takes precedence; otherwise the sales or
             // purchase default applies, and other document types get no date.
             if (beleg.Geschäftspartner != null && beleg.Geschäftspartner.LieferfristTage != 0)
-                return beleg.BelegDatum.AddDays((double)beleg.Geschäftspartner.LieferfristTage);
+                return beleg.BelegDatum.AddDays(beleg.Geschäftspartner.LieferfristTage);
             return (BelegTypen.IstVerkaufbeleg(beleg.BelegTyp) ? beleg.BelegDatum.AddDays(WawiEinrichtung.Lieferfrist) : (BelegTypen.IstEinkaufbeleg(beleg.BelegTyp) ? beleg.BelegDatum.AddDays(beleg.EinlagerungErzeugen ? WawiEinrichtung.Einlagerungsfrist : WawiEinrichtung.EKLieferfrist) : null));
             }
         }

@@ -1114,7 +1114,7 @@ namespace WaWi.Belege.Base
 					IArtikelPosition p = VorgängerPosition;
 					if (p != null)
 					{
-						WindowsControlLibrary.Belege.BelegTyp vorgängerTyp = ((IPosition)p).Beleg.BelegTyp;
+						WindowsControlLibrary.Belege.BelegTyp vorgängerTyp = p.Beleg.BelegTyp;
 
 						// Carried-over quantities are only reversed for production order from
 						// workshop order and for delivery note from commission.

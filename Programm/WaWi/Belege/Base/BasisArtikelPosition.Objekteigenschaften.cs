@@ -129,7 +129,7 @@ namespace WaWi.Belege.Base
         /// Stock is tracked on the parts list for parts list positions and on the article for every
         /// other type.
         /// </summary>
-        public IDatensatz LagerführungsDatensatz => positionsTyp != PositionsTyp.Stückliste ? (IDatensatz)Artikel : Stückliste;
+        public IDatensatz LagerführungsDatensatz => positionsTyp != PositionsTyp.Stückliste ? Artikel : Stückliste;
 
         public PositionsTyp PositionsTyp
         {

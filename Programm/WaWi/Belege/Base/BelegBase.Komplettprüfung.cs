@@ -73,7 +73,7 @@ namespace WaWi.Belege.Base
                 hauptbelegnummer = new long?(Beleg.BelegNummer);
             else if (Beleg.ArtikelPositionen != null && Beleg.ArtikelPositionen.Count > 0 && Beleg.ArtikelPositionen[0].BestellungsPosition?.Beleg != null)
                 hauptbelegnummer = new long?(Beleg.ArtikelPositionen[0].BestellungsPosition.Beleg.BelegNummer);
-            string beschreibung = Sprachtools.Translate("[{0}] Dokument <ecodms> zu {1} {2} zugeordnet.", (object)DateTime.Now.ToString(), (object)Beleg.BelegTyp.ToString(), (object)Beleg.BelegNummer);
+            string beschreibung = Sprachtools.Translate("[{0}] Dokument <ecodms> zu {1} {2} zugeordnet.", DateTime.Now.ToString(), Beleg.BelegTyp.ToString(), Beleg.BelegNummer);
             string ansprechpartnername = Beleg.Ansprechpartner?.VollName ?? string.Empty;
             string firma = Beleg.Geschäftspartner?.FirmBez1 ?? string.Empty;
             WaWi.Geschäftspartner.Geschäftspartner geschäftspartner = Beleg.Geschäftspartner;
@@ -122,7 +122,7 @@ namespace WaWi.Belege.Base
             // documents through their own purchase positions. Either way the query reaches every
             // proforma invoice sharing an order position, and GROUP BY returns each invoice once.
             string command = BelegTypen.IstHauptbeleg(Beleg.BelegTyp) ? "SELECT pr.fpBezahlt,pr.BelegID AS ID,pr.bBezahlt,pr.bBezahlt,pr.BelegNummer,pr.BelegTyp,pr.dateAusgang,pr.fpProformarechnungsbetrag FROM bestellungartikelpositionen rpos,einkaufartikelpositionen prpos,einkaufbeleg pr WHERE rpos.BestellungID=? AND rpos.BestellungArtikelPositionenID=prpos.BestellungArtikelPositionenID AND (pr.BelegTyp=? OR pr.BelegTyp=?) AND prpos.BelegID=pr.BelegID GROUP by pr.BelegID" : "SELECT pr.fpBezahlt,pr.BelegID AS ID,pr.bBezahlt,pr.BelegNummer,pr.BelegTyp,pr.dateAusgang,pr.fpProformarechnungsbetrag  FROM einkaufartikelpositionen rpos,einkaufartikelpositionen prpos,einkaufbeleg pr WHERE rpos.BelegID=? AND rpos.BestellungArtikelPositionenID=prpos.BestellungArtikelPositionenID AND (pr.BelegTyp=? OR pr.BelegTyp=?) AND prpos.BelegID=pr.BelegID GROUP by pr.BelegID";
-            using (IDataReaderEx resultReaderEx = DbConnection.Current.getResultReaderEx(command, new Parameter("BelegID", (object)Beleg.ID), new Parameter("BelegTyp", (object)BelegTyp.ProformarechnungVK), new Parameter("BelegTyp", (object)BelegTyp.ProformarechnungAusgangsrechnung)))
+            using (IDataReaderEx resultReaderEx = DbConnection.Current.getResultReaderEx(command, new Parameter("BelegID", Beleg.ID), new Parameter("BelegTyp", BelegTyp.ProformarechnungVK), new Parameter("BelegTyp", BelegTyp.ProformarechnungAusgangsrechnung)))
             {
                 if (resultReaderEx.Read())
                 {
@@ -169,7 +169,7 @@ namespace WaWi.Belege.Base
         {
             object wert = DBConn.getScalar("SELECT BelegTyp FROM einkaufbeleg WHERE BelegID=" + BelegID.ToString());
             // An unknown BelegID returns type 0.
-            return wert != null ? (BelegTyp)Convert.ToInt32(wert) : (BelegTyp)0;
+            return wert != null ? (BelegTyp)Convert.ToInt32(wert) : 0;
         }
 
         public static List<string> GetPPSconstraints(IList<IArtikelPosition> PosList)
@@ -188,7 +188,7 @@ namespace WaWi.Belege.Base
                         {
                             LightweightFertigungsauftrag byFeAuftragBelegZuordnung = LightweightFertigungsauftrag.GetByFeAuftragBelegZuordnung(idFeAuftragBelegZuordnung);
                             if (byFeAuftragBelegZuordnung != null)
-                                meldungen.Add(Sprachtools.Translate("Position {0} ist Fertigungsauftrag {1} zugeordnet.", (object)pos.BelegPositionsNummer, (object)byFeAuftragBelegZuordnung.VolleNummer));
+                                meldungen.Add(Sprachtools.Translate("Position {0} ist Fertigungsauftrag {1} zugeordnet.", pos.BelegPositionsNummer, byFeAuftragBelegZuordnung.VolleNummer));
                         }
                     }
                     int fremdleistungId = pos.ConstraintFremdleistungID();
@@ -199,9 +199,9 @@ namespace WaWi.Belege.Base
                         if (byFremdleistung != null)
                         {
                             if (pos != null)
-                                meldungen.Add(Sprachtools.Translate("Position {0} ist einer Fremdleistung in Fertigungsauftrag {1} zugeordnet.", (object)pos.BelegPositionsNummer, (object)byFremdleistung.VolleNummer));
+                                meldungen.Add(Sprachtools.Translate("Position {0} ist einer Fremdleistung in Fertigungsauftrag {1} zugeordnet.", pos.BelegPositionsNummer, byFremdleistung.VolleNummer));
                             else
-                                meldungen.Add(Sprachtools.Translate("Eine Textposition ist einer Fremdleistung in Fertigungsauftrag {0} zugeordnet.", (object)byFremdleistung.VolleNummer));
+                                meldungen.Add(Sprachtools.Translate("Eine Textposition ist einer Fremdleistung in Fertigungsauftrag {0} zugeordnet.", byFremdleistung.VolleNummer));
                         }
                     }
                 }
@@ -315,11 +315,11 @@ namespace WaWi.Belege.Base
                         // check only, not out of the delivery check.
                         string ohneRetourePos = belegTyp == BelegTyp.Auftrag ? " eap.bRetourePos<>1 AND " : "";
                         string teilabfrageWare = teilabfrageKomplettprüfung(belegTyp, false, format, abfrageAbrufMengeUngleich, abfrageAbrufMengeGleich);
-                        string command = string.Format(query + ohneRetourePos + teilabfrageWare, (object)gleich);
+                        string command = string.Format(query + ohneRetourePos + teilabfrageWare, gleich);
                         if (Convert.ToInt32(current.getScalar(command)) != 0)
                             wareKomplett = false;
                         string teilabfrageEinlagerung = teilabfrageKomplettprüfung(belegTyp, true, format, abfrageAbrufMengeUngleich, abfrageAbrufMengeGleich);
-                        string commandEinlagerung = string.Format(query + teilabfrageEinlagerung, (object)ungleich);
+                        string commandEinlagerung = string.Format(query + teilabfrageEinlagerung, ungleich);
                         if (Convert.ToInt32(current.getScalar(commandEinlagerung)) != 0)
                             wareKomplettMitEinl = false;
                     }
@@ -390,7 +390,7 @@ namespace WaWi.Belege.Base
             Beleg.QuickSave(QuickSaveEnumBeleg.StatusFlags);
             if (!tempEditiermodus)
                 return;
-            Beleg.LeaveEditmode(false, (IBeleg)null);
+            Beleg.LeaveEditmode(false, null);
         }
 
         public static Decimal MaxAbschlagsMenge(BelegTyp QuellBelegTyp, TypSchlüssel QbTypSchlüssel, BelegTyp ZielBelegTyp, TypSchlüssel ZbTypSchlüssel, IArtikelPosition Pos, bool WarnungenAnzeigen)
@@ -428,7 +428,7 @@ namespace WaWi.Belege.Base
             if (QuellBelegTyp == BelegTyp.Ausgangsrechnung || QuellBelegTyp == BelegTyp.GutschriftEK || BelegTypen.IstProformarechnung(ZielBelegTyp))
             {
                 BelegTyp belegTyp = !BelegTypen.IstEinkaufbeleg(ZielBelegTyp) ? BelegTyp.Bestellannahme : BelegTyp.EingangBestellannahme;
-                string query = "SELECT SUM(fpMenge) \r\nFROM einkaufartikelpositionen eap \r\nLEFT JOIN einkaufbeleg eb ON eb.BelegID = eap.BelegID \r\n" + string.Format("WHERE BestellungArtikelPositionenID = {0} AND eb.BelegTyp = {1}", (object)Pos.ID, (object)(int)belegTyp);
+                string query = "SELECT SUM(fpMenge) \r\nFROM einkaufartikelpositionen eap \r\nLEFT JOIN einkaufbeleg eb ON eb.BelegID = eap.BelegID \r\n" + string.Format("WHERE BestellungArtikelPositionenID = {0} AND eb.BelegTyp = {1}", Pos.ID, (int)belegTyp);
                 IList singleColumn = DbConnection.Current.getSingleColumn(query);
                 Decimal bestellannahmeMenge = new Decimal();
                 if (singleColumn != null && singleColumn.Count > 0 && singleColumn[0] != null)

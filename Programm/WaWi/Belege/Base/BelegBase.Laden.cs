@@ -148,17 +148,17 @@ public abstract partial class BelegBase : BelegExt, IBeleg, IDatensatzExt, IDate
 			}
 			// The partner is only assigned when it differs, which avoids re-triggering the
 			// property setter on an unchanged record.
-			if (!DatensatzToolkit.Vergleich((IDatabaseRow)this.Geschäftspartner, (IDatabaseRow)geschäftspartner))
+			if (!DatensatzToolkit.Vergleich(this.Geschäftspartner, geschäftspartner))
 			{
 				this.Geschäftspartner = geschäftspartner;
 			}
 			// A contact person is only accepted if it belongs to the partner now set, so a contact
 			// from a different company is never attached.
-			if (ansprechpartner != null && DatensatzToolkit.Vergleich((IDatabaseRow)this.Geschäftspartner, (IDatabaseRow)ansprechpartner.Firma))
+			if (ansprechpartner != null && DatensatzToolkit.Vergleich(this.Geschäftspartner, ansprechpartner.Firma))
 			{
 				this.Ansprechpartner = ansprechpartner;
 			}
-			if (BelegAdressKopf != null && (object)BelegAdressKopf.Anschrift != null && ansprechpartner != null && anschriftÜbernehmen)
+			if (BelegAdressKopf != null && BelegAdressKopf.Anschrift != null && ansprechpartner != null && anschriftÜbernehmen)
 			{
 				anschrift.Übernehmen(BelegAdressKopf.Anschrift);
 			}
@@ -474,7 +474,7 @@ public abstract partial class BelegBase : BelegExt, IBeleg, IDatensatzExt, IDate
 				// documents not in edit mode are skipped.
 				foreach (BelegBase value in belegController.Belege.Values)
 				{
-					if (value == null || (MasterBeleg != null && value.ID == ((IDatabaseRow)MasterBeleg).ID) || gesperrteHauptBelege.ContainsKey(value.ID) || !value.Editiermodus)
+					if (value == null || (MasterBeleg != null && value.ID == MasterBeleg.ID) || gesperrteHauptBelege.ContainsKey(value.ID) || !value.Editiermodus)
 					{
 						continue;
 					}

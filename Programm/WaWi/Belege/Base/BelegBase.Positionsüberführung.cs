@@ -43,9 +43,9 @@ namespace WaWi.Belege.Base
                 // The target and source share one main document type, and the source already has a
                 // main-document predecessor. In that case the new position's predecessor link is
                 // cleared, so the chain starts again at the new position.
-                if (BelegTypen.IstHauptbeleg(BelegTyp) && BelegTypen.IstHauptbeleg(((IPosition)QuellPos).Beleg.BelegTyp)
-                    && BelegTyp == ((IPosition)QuellPos).Beleg.BelegTyp
-                    && QuellPos.VorgängerPosition != null && BelegTypen.IstHauptbeleg(((IPosition)QuellPos.VorgängerPosition).Beleg.BelegTyp))
+                if (BelegTypen.IstHauptbeleg(BelegTyp) && BelegTypen.IstHauptbeleg(QuellPos.Beleg.BelegTyp)
+                    && BelegTyp == QuellPos.Beleg.BelegTyp
+                    && QuellPos.VorgängerPosition != null && BelegTypen.IstHauptbeleg(QuellPos.VorgängerPosition.Beleg.BelegTyp))
                 {
                     ((BasisArtikelPosition)Zielposition).SetVorgängerPosition(0, 0);
                 }
@@ -79,7 +79,7 @@ namespace WaWi.Belege.Base
                 // them whether the transfer succeeds or fails.
                 GebindeObjektZuordnungen.CanClear = false;
 
-                BelegTyp sourceBT = ((IPosition)QuellPos).Beleg.BelegTyp;
+                BelegTyp sourceBT = QuellPos.Beleg.BelegTyp;
                 BelegTyp targetBT = belegTyp;
                 bool isVerkauf = BelegTypen.IstVerkaufbeleg(sourceBT);
                 bool isEinkauf = BelegTypen.IstEinkaufbeleg(targetBT);
@@ -167,7 +167,7 @@ namespace WaWi.Belege.Base
                 // The total weight must be set before the save so that it is stored. For example,
                 // a unit weight of 2.5 and a quantity of 4 give 10.
                 Zielposition.GewichtGesamt = Zielposition.GewichtEinzel * Zielposition.Menge;
-                ((IPosition)Zielposition).Save();
+                Zielposition.Save();
 
 
                 // The called-off quantity on the predecessor is updated by the save. It is copied
@@ -181,15 +181,15 @@ namespace WaWi.Belege.Base
                 // position. The purchase-side base positions of this document that follow that
                 // purchase position get their parameters from the first matching container
                 // definition.
-                if (((IPosition)Zielposition).PositionsTyp == PositionsTyp.GebindeGrundposition)
+                if (Zielposition.PositionsTyp == PositionsTyp.GebindeGrundposition)
                 {
                     // Annahme: Grundposition kommt vom Auftrag, EK-Position ist verknüpft
                     IArtikelPosition basisGrundPos = Zielposition.VorgängerPosition;
-                    IArtikelPosition basisEkPos = ((IPosition)basisGrundPos).Beleg.GetVerknüpftePosition(basisGrundPos);
+                    IArtikelPosition basisEkPos = basisGrundPos.Beleg.GetVerknüpftePosition(basisGrundPos);
                     // falls einkaufbezogene Gebindedefinition vorhanden:
                     if (basisEkPos != null)
                     {
-                        foreach (IArtikelPosition einkGrundPos in ((IPosition)Zielposition).Beleg.ArtikelPositionen)
+                        foreach (IArtikelPosition einkGrundPos in Zielposition.Beleg.ArtikelPositionen)
                         {
                             if (einkGrundPos.VorgängerPosition != null && einkGrundPos.VorgängerPosition.ID == basisEkPos.ID)
                             {
@@ -198,7 +198,7 @@ namespace WaWi.Belege.Base
                                 {
                                     Gebindedefinition def = defList[0];
                                     einkGrundPos.SetzeParameterFürGebindePosition(Zielposition, def);
-                                    ((IPosition)einkGrundPos).Save();
+                                    einkGrundPos.Save();
 
                                     FolgeArtikelPosition.ÜberführeGebindePositionsObjekte(einkGrundPos, Zielposition, def);
                                 }
@@ -210,7 +210,7 @@ namespace WaWi.Belege.Base
                 // Stock planning is booked right away for follow-up positions, for documents that
                 // are already closed, or when planning is not deferred to document close.
                 // Down-payment invoices never get it.
-                if (!IsAbschlagsrechnung(((IPosition)Zielposition).Beleg)) // issue #2070: für Verwendung der Abschlagsrechnung im Sinne VAT wird vorerst keine Lagerplanung gesetzt
+                if (!IsAbschlagsrechnung(Zielposition.Beleg)) // issue #2070: für Verwendung der Abschlagsrechnung im Sinne VAT wird vorerst keine Lagerplanung gesetzt
                 {
                     if (Zielposition is FolgeArtikelPosition ||
                         abgeschlossen ||
@@ -228,10 +228,10 @@ namespace WaWi.Belege.Base
                 #region Bedarfsliste - Verknüpfungen tauschen
                 // innerhalb eines Bereichs wird hier ein Tausch der Verknüpfungen vorgenommen
                 // Vorgängerposition druch neue (Zielposition) ausgetauscht
-                if (((IPosition)QuellPos).Beleg.BelegTyp == BelegTyp.Angebot &&
+                if (QuellPos.Beleg.BelegTyp == BelegTyp.Angebot &&
                     belegTyp == BelegTyp.Auftrag)
                     EkVkKoppler.Verknüpfungs_Tauscher(QuellPos.ID, Zielposition.ID, QuellPos.BelegID, Zielposition.BelegID, true);
-                else if (((IPosition)QuellPos).Beleg.BelegTyp == BelegTyp.Eingangsrechnung && belegTyp == BelegTyp.Wareneingang)
+                else if (QuellPos.Beleg.BelegTyp == BelegTyp.Eingangsrechnung && belegTyp == BelegTyp.Wareneingang)
                     EkVkKoppler.Verknüpfungs_Tauscher(QuellPos.ID, Zielposition.ID, QuellPos.BelegID, Zielposition.BelegID, false);
                 else
                 {
@@ -239,8 +239,8 @@ namespace WaWi.Belege.Base
 
                     if (belegTyp == BelegTyp.Wareneingang || belegTyp == BelegTyp.Eingangsrechnung)
                     {
-                        if (((IPosition)QuellPos).Beleg.BelegTyp == BelegTyp.Auftrag
-                            || ((IPosition)QuellPos).Beleg.BelegTyp == BelegTyp.Angebot)
+                        if (QuellPos.Beleg.BelegTyp == BelegTyp.Auftrag
+                            || QuellPos.Beleg.BelegTyp == BelegTyp.Angebot)
                             EkVkKoppler.AU_BE_Verknüpfer(
                                 QuellPos.ID,
                                 Zielposition.ID,
@@ -255,8 +255,8 @@ namespace WaWi.Belege.Base
                     else if (belegTyp == BelegTyp.Auftrag ||
                              belegTyp == BelegTyp.Angebot)
                     {
-                        if (((IPosition)QuellPos).Beleg.BelegTyp == BelegTyp.Wareneingang
-                            || ((IPosition)QuellPos).Beleg.BelegTyp == BelegTyp.Eingangsrechnung)
+                        if (QuellPos.Beleg.BelegTyp == BelegTyp.Wareneingang
+                            || QuellPos.Beleg.BelegTyp == BelegTyp.Eingangsrechnung)
 
                             EkVkKoppler.AU_BE_Verknüpfer(
                                 Zielposition.ID,
@@ -494,7 +494,7 @@ namespace WaWi.Belege.Base
         public void BelegVerifizieren()
         {
             if (this.Geschäftspartner == null) throw new ZephirIllegalOperationException(Sprachtools.Translate("Der Beleg ist unvollständig. Geben sie einen {0} an.", GeschäftspartnerBez));
-            if ((object)Zahlungsbedingung == null) throw new ZephirIllegalOperationException(Sprachtools.Translate("Der Beleg ist unvollständig. Geben sie eine Zahlungsbedingung ein."));
+            if (Zahlungsbedingung == null) throw new ZephirIllegalOperationException(Sprachtools.Translate("Der Beleg ist unvollständig. Geben sie eine Zahlungsbedingung ein."));
             if (bearbeiterID == 0) throw new ZephirIllegalOperationException(Sprachtools.Translate("Der Beleg ist unvollständig. Geben sie einen Bearbeiter ein."));
             if (BelegDatum == null) throw new ZephirIllegalOperationException(Sprachtools.Translate("Der Beleg ist unvollständig. Geben sie ein Belegdatum ein."));
         }
@@ -518,11 +518,11 @@ namespace WaWi.Belege.Base
         }
         public sbyte CheckEditmode()
         {
-            return ((DataRowLocker)rowLocker).CheckEditmode();
+            return rowLocker.CheckEditmode();
         }
         public sbyte CheckEditmode(int BelegID)
         {
-            return ((DataRowLocker)rowLocker).CheckEditmode(BelegID);
+            return rowLocker.CheckEditmode(BelegID);
         }
         internal bool ClearBelegController(bool Notify)
         {

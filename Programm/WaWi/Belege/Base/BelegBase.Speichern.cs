@@ -422,7 +422,7 @@ namespace WaWi.Belege.Base
                 SQL = "UPDATE einkaufbeleg " +
                     "SET RechnungGeschaeftspartnerID=" + (this.rechnunggeschäftspartnerID.IsValidID() ? this.rechnunggeschäftspartnerID.ToString() : "NULL") +
                     ",RechnungAnsprechID=" + (this.rechnungansprID.IsValidID() ? this.rechnungansprID.ToString() : "NULL") +
-                    $",eZahlungsart={(int)(EnumWrapper)this.Zahlungsart}" +
+                    $",eZahlungsart={(int)this.Zahlungsart}" +
                     ",BankVerbindungID=" + (this.bankverbindungID.IsValidID() ? this.bankverbindungID.ToString() : "NULL") +
                     ",aRechnungAnspBez=" + DbTools.ValueToDBValue(RechnungAnspBezeichnung) +
                     " WHERE BelegID IN (" + IDs + ")";
@@ -665,7 +665,7 @@ namespace WaWi.Belege.Base
                 if (BelegTypen.IstRechnungsbeleg(belegTyp) && LfKatIDs != null)
                 {
                     // Timestamps aktualisieren für Artikel aus RechnungsPositioen
-                    LfKatIDs.TryAddRange((List<int>)Lieferantenkatalog.PrepareEKVK_Timestamp(this, BsArtIDs));
+                    LfKatIDs.TryAddRange(Lieferantenkatalog.PrepareEKVK_Timestamp(this, BsArtIDs));
                     Lieferantenkatalog.UpdateEKVK_Timestamp(dbConn, belegTyp, LfKatIDs, BsArtIDs);
                 }
             }

@@ -698,7 +698,7 @@ namespace WaWi.Belege.Base
           {
             foreach (IArtikelPosition pos in ArtikelPositionen)
             {
-              if (pos.VorgängerPosition != null && BelegTypen.IstHauptbeleg(((IPosition)pos.VorgängerPosition).Beleg.BelegTyp))
+              if (pos.VorgängerPosition != null && BelegTypen.IstHauptbeleg(pos.VorgängerPosition.Beleg.BelegTyp))
               {
                 returnvalue = true;
                 break;

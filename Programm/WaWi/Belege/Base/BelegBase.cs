@@ -444,8 +444,8 @@ public abstract partial class BelegBase : BelegExt, IBeleg, ILockableDatensatz2,
 
             // Both values start equal; GetLaufendeNummer may change newVergabeart through the ref
             // parameter, and only then is the new numbering mode written back to the settings.
-            int oldVergabeart = ((EnumWrapper)w.Nummernvergabeart).ID;
-            int newVergabeart = ((EnumWrapper)w.Nummernvergabeart).ID;
+            int oldVergabeart = w.Nummernvergabeart.ID;
+            int newVergabeart = w.Nummernvergabeart.ID;
 
             // The running number comes back as a string and is parsed to long, so a non-numeric
             // result throws here and rolls back the transaction.
@@ -788,7 +788,7 @@ public abstract partial class BelegBase : BelegExt, IBeleg, ILockableDatensatz2,
         {
             // Print-setting changes are logged only under a general label, without old and new
             // value, and only when the underlying ID actually changes.
-            if (((EnumWrapper)defaultArtikelDruckAnsicht).ID != ((EnumWrapper)value).ID)
+            if (defaultArtikelDruckAnsicht.ID != value.ID)
                 History.LogFeldGeändertUnbekannt(Sprachtools.Translate("Druckeinstellung"));
             defaultArtikelDruckAnsicht = value;
         }
@@ -802,7 +802,7 @@ public abstract partial class BelegBase : BelegExt, IBeleg, ILockableDatensatz2,
     {
         set
         {
-            if (((EnumWrapper)defaultArtikelDruckAnsichtVorbeleg).ID != ((EnumWrapper)value).ID)
+            if (defaultArtikelDruckAnsichtVorbeleg.ID != value.ID)
                 History.LogFeldGeändertUnbekannt(Sprachtools.Translate("Druckeinstellung"));
             defaultArtikelDruckAnsichtVorbeleg = value;
         }
@@ -816,7 +816,7 @@ public abstract partial class BelegBase : BelegExt, IBeleg, ILockableDatensatz2,
     {
         set
         {
-            if (((EnumWrapper)belegDruckeinstellungen).ID != ((EnumWrapper)value).ID)
+            if (belegDruckeinstellungen.ID != value.ID)
                 History.LogFeldGeändertUnbekannt(Sprachtools.Translate("Druckeinstellung"));
             belegDruckeinstellungen = value;
         }

@@ -515,7 +515,7 @@ namespace WaWi.Belege.Base
                         if (beleg.GaebVersion == WaWi.Belege.GAEB.GAEBInfo.GAEBversion.NO_GAEB)
                         {
                             beleg.GaebVersion = WaWi.Belege.GAEB.GAEBInfo.GAEBversion.GAEB_Manuell; // Ändern 7.7.2011
-                            ((IDatensatz)beleg).Save();
+                            beleg.Save();
 
                             List<int> belegIDs = new List<int>();
                             // Collects the purchase documents whose lines point to lines of this

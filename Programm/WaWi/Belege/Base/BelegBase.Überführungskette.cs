@@ -204,7 +204,7 @@ public abstract partial class BelegBase : BelegExt, IBeleg, IDatensatzExt, IDate
     public static ZahlungsArt ZahlungsartAusgeben(ZahlungsArt Zahlungsart, WaWi.Belege.WaWiEinrichtung.WaWiEinrichtung Einrichtung, bool Einkauf)
     {
         ZahlungsArt result = Zahlungsart;
-        if ((EnumWrapper)result == (EnumWrapper)ZahlungsArt.Kein)
+        if (result == ZahlungsArt.Kein)
         {
             if (Einkauf)
             {

@@ -301,7 +301,7 @@ namespace WaWi.Belege.Base
                             dataTableRuecksaetze.Rows.Add([blnFirst
                             ? $"{zdtABR.GetString("Belegnummer")} ({Sprachtools.Translate("Nettobetrag")}: {fpNettoWert})"
                             : ""]);
-                            dataTableRuecksaetze.Rows.Add([blnFirst ? Sprachtools.Translate("Anteil dieser Rechnungspositionen") : "", -fpWert2, -fpWert, fpRabatt, -SteuerbetraegeBeleg[i - 1], zdtABR.GetDecimal("fpSteuersatz" + i), -fpWert2 - SteuerbetraegeBeleg[i - 1], indexZdtTSR, dateLetzteZahlung != null ? (object)dateLetzteZahlung.Datum : null]);
+                            dataTableRuecksaetze.Rows.Add([blnFirst ? Sprachtools.Translate("Anteil dieser Rechnungspositionen") : "", -fpWert2, -fpWert, fpRabatt, -SteuerbetraegeBeleg[i - 1], zdtABR.GetDecimal("fpSteuersatz" + i), -fpWert2 - SteuerbetraegeBeleg[i - 1], indexZdtTSR, dateLetzteZahlung != null ? dateLetzteZahlung.Datum : null]);
 
                             string tooltipSteuer1 = "";
                             string tooltipText1 = "";
@@ -421,7 +421,7 @@ namespace WaWi.Belege.Base
                             // For a progress invoice, the undiscounted value and rate-based tax
                             // are used. Otherwise the discounted value and tax are used. All
                             // amounts are negated because they are deductions.
-                            dataTableRuecksaetze.Rows.Add([blnFirst ? zdtABR.GetString("Belegnummer") ?? "" : "", isTSR ? -zdtABR.GetDecimal("fpGesamtpreis") * (100 - zdtABR.GetDecimal("fpRabatt")) / 100 : -fpWert2, isTSR ? -fpNettoWertOhneRabatt : -fpWert, fpRabatt, isTSR ? -zdtABR.GetNullsafeDecimal("fpSteuersatz" + i) * zdtABR.GetDecimal("fpGesamtwert") / 100 : -SteuerbetraegeBeleg[i - 1], zdtABR.GetDecimal("fpSteuersatz" + i), -(isTSR ? fpNettoWertOhneRabatt : fpWert2) - (isTSR ? zdtABR.GetNullsafeDecimal("fpSteuersatz" + i) * zdtABR.GetDecimal("fpGesamtwert") / 100 : SteuerbetraegeBeleg[i - 1]), indexZdtTSR, dateLetzteZahlung != null ? (object)dateLetzteZahlung.Datum : null]);
+                            dataTableRuecksaetze.Rows.Add([blnFirst ? zdtABR.GetString("Belegnummer") ?? "" : "", isTSR ? -zdtABR.GetDecimal("fpGesamtpreis") * (100 - zdtABR.GetDecimal("fpRabatt")) / 100 : -fpWert2, isTSR ? -fpNettoWertOhneRabatt : -fpWert, fpRabatt, isTSR ? -zdtABR.GetNullsafeDecimal("fpSteuersatz" + i) * zdtABR.GetDecimal("fpGesamtwert") / 100 : -SteuerbetraegeBeleg[i - 1], zdtABR.GetDecimal("fpSteuersatz" + i), -(isTSR ? fpNettoWertOhneRabatt : fpWert2) - (isTSR ? zdtABR.GetNullsafeDecimal("fpSteuersatz" + i) * zdtABR.GetDecimal("fpGesamtwert") / 100 : SteuerbetraegeBeleg[i - 1]), indexZdtTSR, dateLetzteZahlung != null ? dateLetzteZahlung.Datum : null]);
                         }
                         blnFirst = false;
                     }

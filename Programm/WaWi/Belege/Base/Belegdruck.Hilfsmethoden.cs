@@ -566,7 +566,7 @@ namespace WaWi.Belege.Base
 							Ausgedruckt = true;
 							// Value holds the checkbox "Eintrag in Postbuch?", so the print can be
 							// confirmed without logging it.
-							if ((Boolean)res.Value)
+							if (res.Value)
 							{
 								belegPDFPfad = form.ToolbarBase.SpeicherePDF();
 								Daten.Wawi.VerweisManager.Instanz.InsPostbuchEintragen(beleg, belegPDFPfad);
@@ -761,7 +761,7 @@ namespace WaWi.Belege.Base
 				}
 			}
 
-			using (ReportDocument rd = (ReportDocument)kernel.GetReportDocument(fZ2.RDH))
+			using (ReportDocument rd = kernel.GetReportDocument(fZ2.RDH))
 			{
 				if (rd == null)
 				{
@@ -769,7 +769,7 @@ namespace WaWi.Belege.Base
 				}
 				// The export stream is returned to the caller, who must dispose it. The report
 				// holder and document are closed right after export.
-				Stream pdf = (Stream)rd.ExportToStream(ExportFormatType.PortableDocFormat);
+				Stream pdf = rd.ExportToStream(ExportFormatType.PortableDocFormat);
 				fZ2.RDH.Dispose();
 				rd.Close();
 

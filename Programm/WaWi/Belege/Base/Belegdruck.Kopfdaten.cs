@@ -35,7 +35,7 @@ public partial class Belegdruck
         // The field is set first because other methods of this class, such as
         // FindeOptionaleBelegbezeichnung, read this.beleg rather than a parameter.
         beleg = Beleg;
-        IKontaktObjekt kontObj = (IKontaktObjekt)new KontaktObjekt();
+        IKontaktObjekt kontObj = new KontaktObjekt();
         Lieferanschrift lieferanschrift = null;
         BelegtypDruckparameter belegdruckparameter = this.wawiEinrichtung.GetBelegtypDruckparameter(beleg.BelegTyp, false);
         string Absendername = belegdruckparameter.AbsenderName;
@@ -102,7 +102,7 @@ public partial class Belegdruck
                     // One e-mail field may hold several addresses. Each extracted address becomes
                     // its own recipient, and all of them share Empfängername.
                     List<AdressObjekt> adressen = EmailHelper.ExtractAddresses(lieferanschrift.Ansprechpartner.EMail).ToList<AdressObjekt>();
-                    empfängerAdressen.AddRange(adressen.ToList<AdressObjekt>().Select<AdressObjekt, string>((System.Func<AdressObjekt, string>)(k => k.Adresse)));
+                    empfängerAdressen.AddRange(adressen.ToList<AdressObjekt>().Select<AdressObjekt, string>((k => k.Adresse)));
                 }
                 kontObj.AnsprechpartnerID = lieferanschrift.Ansprechpartner.ID;
                 kontObj.AnsprechpartnerVollName = lieferanschrift.Ansprechpartner.VollName;
@@ -113,7 +113,7 @@ public partial class Belegdruck
                 if (!string.IsNullOrEmpty(geschäftspartner.Email))
                 {
                     List<AdressObjekt> adressen = EmailHelper.ExtractAddresses(geschäftspartner.Email).ToList<AdressObjekt>();
-                    empfängerAdressen.AddRange(adressen.ToList<AdressObjekt>().Select<AdressObjekt, string>((System.Func<AdressObjekt, string>)(k => k.Adresse)));
+                    empfängerAdressen.AddRange(adressen.ToList<AdressObjekt>().Select<AdressObjekt, string>((k => k.Adresse)));
                 }
                 // When falling back to the partner, the name becomes the company name of the
                 // delivery address's partner instead of the contact's name.
@@ -126,7 +126,7 @@ public partial class Belegdruck
             if (!string.IsNullOrEmpty(beleg.Ansprechpartner.EMail))
             {
                 List<AdressObjekt> adressen = EmailHelper.ExtractAddresses(beleg.Ansprechpartner.EMail).ToList<AdressObjekt>();
-                empfängerAdressen.AddRange(adressen.ToList<AdressObjekt>().Select<AdressObjekt, string>((System.Func<AdressObjekt, string>)(k => k.Adresse)));
+                empfängerAdressen.AddRange(adressen.ToList<AdressObjekt>().Select<AdressObjekt, string>((k => k.Adresse)));
             }
             kontObj.AnsprechpartnerID = beleg.Ansprechpartner.ID;
             kontObj.AnsprechpartnerVollName = beleg.Ansprechpartner.VollName;
@@ -137,7 +137,7 @@ public partial class Belegdruck
             if (!string.IsNullOrEmpty(geschäftspartner.Email))
             {
                 List<AdressObjekt> adressen = EmailHelper.ExtractAddresses(geschäftspartner.Email).ToList<AdressObjekt>();
-                empfängerAdressen.AddRange(adressen.ToList<AdressObjekt>().Select<AdressObjekt, string>((System.Func<AdressObjekt, string>)(k => k.Adresse)));
+                empfängerAdressen.AddRange(adressen.ToList<AdressObjekt>().Select<AdressObjekt, string>((k => k.Adresse)));
             }
             // Outside the delivery-address case, the partner fallback names the recipient by
             // LieferantenBez, not by the partner record.
@@ -156,7 +156,7 @@ public partial class Belegdruck
         // Subject example: with the short company name shown as "ACME", title "Rechnung" and
         // number 4711, betreffBasis is "ACME Rechnung 4711". A second number X-12 makes the
         // subject "ACME Rechnung 4711 ( X-12 )".
-        string betreffBasis = (Mandant.Current.FirmenKurzbezAnzeigen && !string.IsNullOrEmpty(Mandant.Current.Firmenkurzbez) ? Mandant.Current.Firmenkurzbez + " " : "") + belegBez + " " + (object)beleg.BelegNummer;
+        string betreffBasis = (Mandant.Current.FirmenKurzbezAnzeigen && !string.IsNullOrEmpty(Mandant.Current.Firmenkurzbez) ? Mandant.Current.Firmenkurzbez + " " : "") + belegBez + " " + beleg.BelegNummer;
         string emailBetreff = beleg.BelegNummer2 == "" ? betreffBasis : betreffBasis + " ( " + beleg.BelegNummer2 + " )";
         // Only for an order confirmation printed as such, and only if the translated word already
         // occurs in the title. The whole title is then replaced by the bare translated word in
@@ -169,7 +169,7 @@ public partial class Belegdruck
         ZephirMailMessage mailMessage = new ZephirMailMessage(absenderEMail, Absendername);
         // With no extracted addresses the recipient list is empty rather than null, so consumers
         // can enumerate it without a null check.
-        if (!((IEnumerable<string>)empfängerAdressen).Any<string>())
+        if (!empfängerAdressen.Any<string>())
         {
             mailMessage.Empfänger = new List<EMailAdresse>();
         }
@@ -291,15 +291,15 @@ public partial class Belegdruck
         DataRow row = AnschriftBelegkopf_DT.NewRow();
         // An empty invoice number leaves the cell as DBNull instead of "".
         if (!string.IsNullOrEmpty(RechnungsNrDesBeleg))
-            row[RechNr] = (object)RechnungsNrDesBeleg;
-        row[AuftNr] = (object)AuftraegeDesBeleg;
-        row[columnPLZ] = (object)Anschrift.Plz;
-        row[columnOrt] = (object)Anschrift.Ort;
-        row[columnStrasse] = (object)Anschrift.Straße;
-        row[columnPostfach] = (object)Anschrift.Postfach;
+            row[RechNr] = RechnungsNrDesBeleg;
+        row[AuftNr] = AuftraegeDesBeleg;
+        row[columnPLZ] = Anschrift.Plz;
+        row[columnOrt] = Anschrift.Ort;
+        row[columnStrasse] = Anschrift.Straße;
+        row[columnPostfach] = Anschrift.Postfach;
         // The country name is upper-cased to match the upper-cased translations read from the land
         // table.
-        row[columnLand] = (object)Anschrift.Landname.ToUpper();
+        row[columnLand] = Anschrift.Landname.ToUpper();
         // LandID is numeric and is appended as its string form. Columns are read by position 0 to
         // 6, so the select list order must match the indexes below.
         IList landZeile = Belegdruck.dbConn.getSingleRow_Raw("SELECT " + Belegdruck.dbConn.Functions.SQL_Cache.ExpressionString + " UPPER(aLandname),UPPER(aLandnameENG),UPPER(aLandnameSPA),UPPER(aLandnameFRE),LandArtID,LandRegionID,aIntrastatKrzZeichen FROM land WHERE LandID=" + Anschrift.LandID.ToString());
@@ -307,34 +307,34 @@ public partial class Belegdruck
         // Intrastat code stay DBNull.
         if (landZeile != null && landZeile.Count > 0)
         {
-            row[LandGER] = landZeile[0] ?? (object)"";
-            row[columnLandENG] = landZeile[1] ?? (object)"";
-            row[columnLandESP] = landZeile[2] ?? (object)"";
-            row[columnLandFRE] = landZeile[3] ?? (object)"";
-            row[columnLandArtID] = (object)FMath.Convert<int>(landZeile[4]);
-            row[columnLandRegionID] = (object)FMath.Convert<int>(landZeile[5]);
-            row[columnLandIntrastatKrzZeichen] = landZeile[6] ?? (object)"";
+            row[LandGER] = landZeile[0] ?? "";
+            row[columnLandENG] = landZeile[1] ?? "";
+            row[columnLandESP] = landZeile[2] ?? "";
+            row[columnLandFRE] = landZeile[3] ?? "";
+            row[columnLandArtID] = FMath.Convert<int>(landZeile[4]);
+            row[columnLandRegionID] = FMath.Convert<int>(landZeile[5]);
+            row[columnLandIntrastatKrzZeichen] = landZeile[6] ?? "";
         }
-        row[columnBundesland] = (object)Anschrift.Bundesland;
-        IList bundeslandZeile = (IList)null;
+        row[columnBundesland] = Anschrift.Bundesland;
+        IList bundeslandZeile = null;
         if (Anschrift.BundeslandID.HasValue)
         {
             bundeslandZeile = Belegdruck.dbConn.getSingleRow_Raw("SELECT " + Belegdruck.dbConn.Functions.SQL_Cache.ExpressionString + " aBundname,aBundnameENG,aBundnameSPA,aBundnameFRE FROM bundesland WHERE BundID=" + Anschrift.BundeslandID.Value.ToString());
             // An empty result is treated like no state at all, so the translated state columns
             // below become "" rather than DBNull.
             if (bundeslandZeile != null && bundeslandZeile.Count == 0)
-                bundeslandZeile = (IList)null;
+                bundeslandZeile = null;
         }
         // Each state translation is "" when there is no state ID, no row, or a null value in the
         // row.
-        row[BundGer] = (bundeslandZeile != null ? bundeslandZeile[0] : null) ?? (object)"";
-        row[columnBundeslandENG] = (bundeslandZeile != null ? bundeslandZeile[1] : null) ?? (object)"";
-        row[columnBundeslandESP] = (bundeslandZeile != null ? bundeslandZeile[2] : null) ?? (object)"";
-        row[columnBundeslandFRE] = (bundeslandZeile != null ? bundeslandZeile[3] : null) ?? (object)"";
-        row[Fa1] = (object)Firma1;
-        row[Fa2] = (object)Firma2;
-        row[Fa3] = (object)Firma3;
-        row[columnAuftraggeber] = (object)Kontakt;
+        row[BundGer] = (bundeslandZeile != null ? bundeslandZeile[0] : null) ?? "";
+        row[columnBundeslandENG] = (bundeslandZeile != null ? bundeslandZeile[1] : null) ?? "";
+        row[columnBundeslandESP] = (bundeslandZeile != null ? bundeslandZeile[2] : null) ?? "";
+        row[columnBundeslandFRE] = (bundeslandZeile != null ? bundeslandZeile[3] : null) ?? "";
+        row[Fa1] = Firma1;
+        row[Fa2] = Firma2;
+        row[Fa3] = Firma3;
+        row[columnAuftraggeber] = Kontakt;
         AnschriftBelegkopf_DT.Rows.Add(row);
         return AnschriftBelegkopf_DT;
     }

@@ -1161,7 +1161,7 @@ namespace WaWi.Belege.Base
                                         drow[dcbSerienNummerStücklisteGrafikpfad] = "";
                                         drow[dcbPosID] = ap.ID;
 
-                                        drow[dcbPosNummer] = pos.BelegPositionsNummerAlternativ != "" ? pos.BelegPositionsNummerAlternativ : (object)pos.BelegPosition;
+                                        drow[dcbPosNummer] = pos.BelegPositionsNummerAlternativ != "" ? pos.BelegPositionsNummerAlternativ : pos.BelegPosition;
                                         drow[dcbKundenArtikelNummer] = ap.Kundenartikelnummer;
 
                                         if (eO.MHD != null && ((int)drAnsicht & (int)ArtikelDruckAnsicht.MHD) != 0)
@@ -1450,7 +1450,7 @@ namespace WaWi.Belege.Base
                                 var ohneBestätigung = apos.FälligkeitsDatumBestätigt == null && apos.FälligkeitsDatum != null
                                                       && (AbweichendeLieferfrist || istAuftragOderBestellung);
                                 var lieferterminNachtragen = ohneBestätigung
-                                                             && (AbweichenderBestTermin || beleg.ArtikelPositionen.Where(x => ((ILagerplanung)x).Positionstyp == PositionsTyp.Artikel && x.FälligkeitsDatumBestätigt != null).Count() == 0)
+                                                             && (AbweichenderBestTermin || beleg.ArtikelPositionen.Where(x => x.Positionstyp == PositionsTyp.Artikel && x.FälligkeitsDatumBestätigt != null).Count() == 0)
                                                              && (istAngebotOderAnfrage || istAuftragOderBestellung);
 
                                 if (lieferterminNachtragen && string.IsNullOrEmpty(row[dcFälligkeitsdatum].ToString()) && string.IsNullOrEmpty(row[dcFälligkeitsdatum2].ToString()) && ((int)drAnsicht & (int)ArtikelDruckAnsicht.Fälligkeitsdatum) != 0 && ((int)drAnsicht & (int)ArtikelDruckAnsicht.Fälligkeitsdatum2) != 0)
@@ -1636,7 +1636,7 @@ namespace WaWi.Belege.Base
                             }
 
                             var textRtf = textPos.Rtf?.Replace("\\ulwave", "") ?? string.Empty;
-                            row[dcText1] = textPos.Text == "" ? RichTextConverter.ConvertTextToRtf("", (SchriftartVoreinstellungen)null) : RichTextConverter.BulletKorrektur(textRtf);
+                            row[dcText1] = textPos.Text == "" ? RichTextConverter.ConvertTextToRtf("", null) : RichTextConverter.BulletKorrektur(textRtf);
 
                             if (!string.IsNullOrEmpty(textPos.BelegPositionsNummerAlternativ) && !belegDruckeinstellungen.IsFlagSet(BelegDruckeinstellungen.Text_Ohne_Position))
                                 row[dcPositionsanzeige] = textPos.BelegPositionsNummerAlternativ;
@@ -1890,7 +1890,7 @@ namespace WaWi.Belege.Base
                                         proformarechnung.Belegnummer = pfreader.GetInt32("BelegNummer");
                                         proformarechnung.Proformabetrag = pfreader.GetDecimal("fpProformarechnungsbetrag");
                                         proformarechnung.Belegdatum = pfreader.GetZephirDate("dateAusgang");
-                                        proformarechnung.BelegTyp = (BelegTyp)(druckBeleg.BelegTyp.IstEinkaufbeleg() ? BelegTyp.Proformagutschrift : BelegTyp.ProformarechnungVK);
+                                        proformarechnung.BelegTyp = (druckBeleg.BelegTyp.IstEinkaufbeleg() ? BelegTyp.Proformagutschrift : BelegTyp.ProformarechnungVK);
                                         proformarechnung.WährungKurzbezeichnung = pfreader.GetString("Waehrung");
                                     }
                                 }

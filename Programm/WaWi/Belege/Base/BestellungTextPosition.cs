@@ -446,7 +446,7 @@ namespace WaWi.Belege.Base
                 new Parameter("TextBausteinID", DbConnection.NullsafeInt(textBausteinID)),
                 new Parameter("aPositionsnummer", DbConnection.NullsafeString(positionsnummer)),
                 new Parameter("eFormatLiniePositionsTyp", formatPositionsTyp == FormatPositionsTyp.Linie ? formatLiniePositionsTyp : null),
-                new Parameter("VertragsPeriode", vertragsPeriode > -1 ? (object)vertragsPeriode : null),
+                new Parameter("VertragsPeriode", vertragsPeriode > -1 ? vertragsPeriode : null),
                 new Parameter("eFormatPositionsTyp", formatPositionsTyp),
                 new Parameter("eVertragsstatus", vertragsStatus),
 

@@ -36,7 +36,7 @@ namespace WaWi.Belege.Base
                 // the order address is used instead.
                 try
                 {
-                    IBeleg vorgängerBeleg = ((IPosition)VorgängerPosition).Beleg;
+                    IBeleg vorgängerBeleg = VorgängerPosition.Beleg;
                     int fixeLieferanschriftID = vorgängerBeleg.FixeLieferanschriftID;
                     if (fixeLieferanschriftID != 0)
                     {

@@ -320,7 +320,7 @@ namespace WaWi.Belege.Base
 
 		private Bewegungsobjekt GetBewegungsObjekt()
 		{
-			Bewegungsobjekt bwobj = ((ILagerbewegung)beleg).GetBewegungsObjekt(null);
+			Bewegungsobjekt bwobj = beleg.GetBewegungsObjekt(null);
 
 			bwobj.WirdGelöscht = wirdGelöscht;
 

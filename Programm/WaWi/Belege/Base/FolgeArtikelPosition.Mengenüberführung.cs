@@ -534,7 +534,7 @@ FROM einkaufartikelpositionen ep
                                                                 +$" AND BelegPosition={ VgPosition.BestellungsPosition.BelegPosition + I }", NeuWert);
                                 if (anzahl > 0)
                                 {
-                                    ((IDatensatzExt)VgPosition.Beleg).SetModifiedExt();
+                                    VgPosition.Beleg.SetModifiedExt();
                                 }
                                 I++;
                             }
@@ -678,7 +678,7 @@ FROM einkaufartikelpositionen ep
                                 int[] Hautbelege = Belegdruck.GetHautbelegIDs(this.Beleg);
                                 if (Hautbelege != null && Hautbelege.Length != 0)
                                 {
-                                    var AbrPositionen = GaebSupport.ABRUndStornobelege(((IDatabaseRow)(Beleg)).ID, this.Beleg.BelegDatum, Hautbelege[0], out DatabaseLibrary.ZephirDataTable StornoTabelle,
+                                    var AbrPositionen = GaebSupport.ABRUndStornobelege(((Beleg)).ID, this.Beleg.BelegDatum, Hautbelege[0], out DatabaseLibrary.ZephirDataTable StornoTabelle,
                                         BestellungsPositionID.ToString(), VorgängerPositionID.ToString(), false, false, true, false, false);
                                     foreach ( var Eintrag in AbrPositionen )
                                     {
@@ -837,11 +837,11 @@ FROM einkaufartikelpositionen ep
                 // come from a delivery note or from an order without stock-in.
                 if ( h )
                     if ( BelegTypen.IstVerkaufbeleg( Beleg.BelegTyp ) )
-                        h = ( (IArtikelPosition)VorgängerPosition ).Beleg.BelegTyp == BelegTyp.VerkaufAnforderung;
+                        h = VorgängerPosition.Beleg.BelegTyp == BelegTyp.VerkaufAnforderung;
                     else
-                        h = VorgängerPosition.EinkaufKonsignation && ( (IArtikelPosition)VorgängerPosition ).Beleg.BelegTyp == BelegTyp.EinkaufKonsignation
-                            || ( (!VorgängerPosition.EinkaufKonsignation) && ( ( (IArtikelPosition)VorgängerPosition ).Beleg.BelegTyp == BelegTyp.Wareneingang
-                            ||  ( (IArtikelPosition)VorgängerPosition ).Beleg.BelegTyp == BelegTyp.Bestellung
+                        h = VorgängerPosition.EinkaufKonsignation && VorgängerPosition.Beleg.BelegTyp == BelegTyp.EinkaufKonsignation
+                            || ( (!VorgängerPosition.EinkaufKonsignation) && ( VorgängerPosition.Beleg.BelegTyp == BelegTyp.Wareneingang
+                            ||  VorgängerPosition.Beleg.BelegTyp == BelegTyp.Bestellung
                             && (!Beleg.EinlagerungErzeugen) ) );
                 return h;
             }

@@ -1257,7 +1257,7 @@ namespace WaWi.Belege.Base
 					// On a down-payment invoice the stored value is ignored and recomputed from
 					// the line total with document discount and energy surcharge. Example: 1000 at
 					// 10 % discount and 5 % surcharge gives 1000 * 0.9 * 1.05 = 945.
-					retParam = GesamtPreis * ((decimal)1 - beleg.BelegRabatt / (decimal)100) * ((decimal)1 + beleg.EnergiekostenZuschlag / (decimal)100);
+					retParam = GesamtPreis * (1 - beleg.BelegRabatt / 100) * (1 + beleg.EnergiekostenZuschlag / 100);
 				}
 				return retParam;
 			}

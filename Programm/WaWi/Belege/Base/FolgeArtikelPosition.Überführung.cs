@@ -81,7 +81,7 @@ namespace WaWi.Belege.Base
                 if (DatensatzToolkit.Vergleich(basispos.Kostenstelle, value) == false)
                 {
                     basispos.Kostenstelle = value;
-                    Setze_BestellungsPosition(hauptBelegTable.KostenstelleID, value == null ? null : (object)value.ID);
+                    Setze_BestellungsPosition(hauptBelegTable.KostenstelleID, value == null ? null : value.ID);
                 }
             }
         }
@@ -98,7 +98,7 @@ namespace WaWi.Belege.Base
                 if (DatensatzToolkit.Vergleich(basispos.Kostenträger, value) == false)
                 {
                     basispos.Kostenträger = value;
-                    Setze_BestellungsPosition(hauptBelegTable.KostentraegerID, value == null ? null : (object)value.ID);
+                    Setze_BestellungsPosition(hauptBelegTable.KostentraegerID, value == null ? null : value.ID);
                 }
             }
         }
@@ -115,7 +115,7 @@ namespace WaWi.Belege.Base
                 if (DatensatzToolkit.Vergleich(basispos.ZugeordneterGeschäftspartner, value) == false)
                 {
                     basispos.ZugeordneterGeschäftspartner = value;
-                    Setze_BestellungsPosition(hauptBelegTable.ZugeordneterGeschaeftspartnerID, value == null ? null : (object)value.ID);
+                    Setze_BestellungsPosition(hauptBelegTable.ZugeordneterGeschaeftspartnerID, value == null ? null : value.ID);
                 }
             }
         }

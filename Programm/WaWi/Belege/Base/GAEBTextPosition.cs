@@ -21,7 +21,7 @@ namespace WaWi.Belege.Base
 		{
 			this.beleg.SetModified();
 			string text = this.Rtf == null ? "" : this.Rtf;
-			bool isLinie = (EnumWrapper)formatPositionsTyp == (EnumWrapper)FormatPositionsTyp.Linie;
+			bool isLinie = formatPositionsTyp == FormatPositionsTyp.Linie;
 
 			DatabaseLibrary.Parameter[] parameter = new Parameter[11];
 			parameter[0] = new Parameter("QuellBelegID", DbConnection.NullsafeInt(quellBelegID));

@@ -518,12 +518,12 @@ namespace WaWi.Belege.Base
             // has no plain texts without an alternative number and every article position has one.
             // Otherwise a missing number could not be placed.
             if (letzteABR.Positionen.ToCloneArray().Count(p => p is ITextPosition iv && !iv.isDruckPrioText() && string.IsNullOrEmpty(
-                    ((IPosition)iv).BelegPositionsNummerAlternativ)) == 0) // Die alternativen Pos.Nr müssen übernommen werden.
+                    iv.BelegPositionsNummerAlternativ)) == 0) // Die alternativen Pos.Nr müssen übernommen werden.
                 // normale Texte in der letzten Rechung gibt es nicht
             {
                 if (auftrag.Positionen.ToCloneArray().Count(p => p is IArtikelPosition iv &&
                                                                  string.IsNullOrEmpty(
-                                                                     ((IPosition)iv).BelegPositionsNummerAlternativ)) == 0)
+                                                                     iv.BelegPositionsNummerAlternativ)) == 0)
                 {
                     // jetzt das erster Problem nlösen,sollte nur in den Rechnungspositionen erfolgen. Sonst vermischt sich alles im HBD
                     List<IPosition> sortierteList = letzteABR.Positionen.ToCloneArray().Where(p => p is ITextPosition).Concat(auftrag.Positionen.ToCloneArray()).OrderBy(p => p.BelegPositionsNummerAlternativ, Comparer<string>.Create(

@@ -315,9 +315,9 @@ namespace WaWi.Belege.Base
 							if (rohstoff.FolgeverarbeitungsTyp == FolgeverarbeitungsTyp.FolgeArtikel)
 							{
 								darfrohstoffanpassen = true;
-								if (rohstoff is Folgeartikel && (BelegTypen.IstEinkaufbeleg(EkVk.BelegTyp) && (EnumWrapper)((Folgeartikel)rohstoff).GültigkeitsBereich == RohstoffAufschlägeAusweisen.Einkauf
-								|| (EnumWrapper)((Folgeartikel)rohstoff).GültigkeitsBereich == WaWiBereich.EinkaufUndVerkauf
-								|| BelegTypen.IstVerkaufbeleg(EkVk.BelegTyp) && (EnumWrapper)((Folgeartikel)rohstoff).GültigkeitsBereich == RohstoffAufschlägeAusweisen.Verkauf))
+								if (rohstoff is Folgeartikel && (BelegTypen.IstEinkaufbeleg(EkVk.BelegTyp) && ((Folgeartikel)rohstoff).GültigkeitsBereich == RohstoffAufschlägeAusweisen.Einkauf
+								|| ((Folgeartikel)rohstoff).GültigkeitsBereich == WaWiBereich.EinkaufUndVerkauf
+								|| BelegTypen.IstVerkaufbeleg(EkVk.BelegTyp) && ((Folgeartikel)rohstoff).GültigkeitsBereich == RohstoffAufschlägeAusweisen.Verkauf))
 								{
 									anderernohstoffpreisvorhanden = true;
 								}
@@ -433,7 +433,7 @@ namespace WaWi.Belege.Base
 						istRohstoffPreisGeändert = IsRohstoffWertChanged(Pos, originalRohstoffPreis, rohstoffaufpreisUndGesamtgewicht.Rohstoffaufpreis);
 
 						var rohstoffpreis = rohstoffaufpreisUndGesamtgewicht.Rohstoffaufpreis.Rohstoffpreis;
-						var rohstoffZuschlag = rohstoffaufpreisUndGesamtgewicht.Rohstoffaufpreis as WaWi.Artikel.Artikelstamm.Folgeverarbeitung.RohstoffZuschlag;
+						var rohstoffZuschlag = rohstoffaufpreisUndGesamtgewicht.Rohstoffaufpreis;
 
 						// The key has the form "ID;basis/per-kg", formatted with n2, the same
 						// format used in KupferSummiererStückliste, so both dictionaries share

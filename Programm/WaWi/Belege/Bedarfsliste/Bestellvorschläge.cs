@@ -549,7 +549,7 @@ namespace WaWi.Belege.Bedarfsliste
                 if (TageVorVorlauf != -1 && lieferfrist != DateTime.MinValue)
                 {
                     // A negative lead time in the settings counts as 0.
-                    decimal lz = (decimal)(WaWiEinrichtung.WaWiEinrichtung.GetEinrichtung().Liefervorlaufzeit > 0 ? WaWiEinrichtung.WaWiEinrichtung.GetEinrichtung().Liefervorlaufzeit : 0);
+                    decimal lz = (WaWiEinrichtung.WaWiEinrichtung.GetEinrichtung().Liefervorlaufzeit > 0 ? WaWiEinrichtung.WaWiEinrichtung.GetEinrichtung().Liefervorlaufzeit : 0);
                     if (Util.AddDays(AktDatum, (double)(lz + TageVorVorlauf)) < lieferfrist.Date)
                     {
                         Bedarfsliste.Next();
@@ -671,7 +671,7 @@ namespace WaWi.Belege.Bedarfsliste
                         // The buffer moves the start date earlier, exactly as for the open
                         // positions above.
                         zd = zd.AddDays(-lieferzeitpuffer);
-                        decimal lz = (decimal)(WaWiEinrichtung.WaWiEinrichtung.GetEinrichtung().Liefervorlaufzeit > 0 ? WaWiEinrichtung.WaWiEinrichtung.GetEinrichtung().Liefervorlaufzeit : 0);
+                        decimal lz = (WaWiEinrichtung.WaWiEinrichtung.GetEinrichtung().Liefervorlaufzeit > 0 ? WaWiEinrichtung.WaWiEinrichtung.GetEinrichtung().Liefervorlaufzeit : 0);
                         if (Util.AddDays(AktDatum, (double)(lz + TageVorVorlauf)) < zd.Datum)
                             continue;
                     }
@@ -920,7 +920,7 @@ namespace WaWi.Belege.Bedarfsliste
                                 vlz = dlzoff.Convert(EinheitenTabelle.GetEinheitByID(14)).Wert;
                             else
                             {
-                                vlz = (decimal)(WaWiEinrichtung.WaWiEinrichtung.GetEinrichtung().Liefervorlaufzeit > 0 ? WaWiEinrichtung.WaWiEinrichtung.GetEinrichtung().Liefervorlaufzeit : 0);
+                                vlz = (WaWiEinrichtung.WaWiEinrichtung.GetEinrichtung().Liefervorlaufzeit > 0 ? WaWiEinrichtung.WaWiEinrichtung.GetEinrichtung().Liefervorlaufzeit : 0);
                             }
                             vlz += GetVorlaufZeitLieferantenartikel(VariaKey);
                             if (Util.AddDays(AktDatum, (double)(vlz + TageVorVorlauf)) < Termin.Datum)

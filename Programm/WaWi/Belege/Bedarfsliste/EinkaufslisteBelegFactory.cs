@@ -221,7 +221,7 @@ namespace WaWi.Belege.Bedarfsliste
 			// Rounds the quantity up, never down, to MengenangabenNKS decimal places. With 2
 			// places, 3.141 becomes ceil(314.1)/100 = 3.15, so the order never falls short of the
 			// demand.
-			bPos.Menge = Math.Ceiling(PositionsToolkit.GetArtikelpositionMengeDividiert(bPos, Vorschlag.MengeVK, bPos.EinheitUmrechnungsFaktorZurBerechnung) * (decimal)Math.Pow(10d, (double)ZephirEinrichtung.GetEinrichtung().MengenangabenNKS)) / (decimal)Math.Pow(10d, (double)ZephirEinrichtung.GetEinrichtung().MengenangabenNKS); //Auf den MengenangabenNks runden
+			bPos.Menge = Math.Ceiling(PositionsToolkit.GetArtikelpositionMengeDividiert(bPos, Vorschlag.MengeVK, bPos.EinheitUmrechnungsFaktorZurBerechnung) * (decimal)Math.Pow(10d, ZephirEinrichtung.GetEinrichtung().MengenangabenNKS)) / (decimal)Math.Pow(10d, ZephirEinrichtung.GetEinrichtung().MengenangabenNKS); //Auf den MengenangabenNks runden
 			// Rate used to convert the purchase price into the document currency. Without a
 			// supplier currency it is the document rate alone; otherwise the document rate is
 			// divided by the foreign currency rate.
@@ -276,7 +276,7 @@ namespace WaWi.Belege.Bedarfsliste
 					{
 						bPos.Rabatt = kArtikel.Rabattgruppe;
 					}
-					decimal nks=(decimal)Math.Pow(10d, (double)ZephirEinrichtung.GetEinrichtung().MengenangabenNKS);
+					decimal nks=(decimal)Math.Pow(10d, ZephirEinrichtung.GetEinrichtung().MengenangabenNKS);
 					// Same rounding up, but the sales quantity is first converted with the
 					// catalogue factor. For example, 10 units with factor 3 and 2 places gives
 					// ceil(1000/3)/100 = 3.34.

@@ -1041,10 +1041,10 @@ namespace WaWi.Belege.Bedarfsliste
                     new Parameter("aBez1", Bez1),
                     new Parameter("aBez2", Bez2),
                     new Parameter("aEinheit", Einheit),
-                    new Parameter("VariantenID", ArtikelID == 0 ? null : (object)ArtikelID),
-                    new Parameter("LieferantID", LieferantID == 0 ? null : (object)LieferantID),
-                    new Parameter("KundenID", KundenID == 0 ? null : (object)KundenID),
-                    new Parameter("FremdleistungFapID", FremdleistungFAPID == 0 ? null : (object)FremdleistungFAPID)
+                    new Parameter("VariantenID", ArtikelID == 0 ? null : ArtikelID),
+                    new Parameter("LieferantID", LieferantID == 0 ? null : LieferantID),
+                    new Parameter("KundenID", KundenID == 0 ? null : KundenID),
+                    new Parameter("FremdleistungFapID", FremdleistungFAPID == 0 ? null : FremdleistungFAPID)
                 );
 
                 // A null delivery date is left out of the update, so any date already stored stays

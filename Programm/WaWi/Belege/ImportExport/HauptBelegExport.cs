@@ -43,7 +43,7 @@ namespace WaWi.Belege.ImportExport
 
             // Without a business partner the own-number value is exported as an empty string
             // rather than failing.
-            MandantXML.AddMandant(ds, Mandant.Current, Beleg.Geschäftspartner == null ? "" : Beleg.Geschäftspartner.EigeneNummer, ((EnumWrapper)FiBuParameter.GetFibuParameter().SKR).ID);
+            MandantXML.AddMandant(ds, Mandant.Current, Beleg.Geschäftspartner == null ? "" : Beleg.Geschäftspartner.EigeneNummer, FiBuParameter.GetFibuParameter().SKR.ID);
 
             // The company address is added before the document address, so both land in the data
             // set in that order.

@@ -312,7 +312,7 @@ namespace WaWi.Belege.ImportExport
             // ID, tax number. The first hit wins. KundenID>2 leaves out the IDs up to 2.
             GeschäftspartnerTyp gpt = this.importAlsVKBeleg ? GeschäftspartnerTyp.Kunde : GeschäftspartnerTyp.Lieferant;
             string sql = "SELECT KundenID FROM kunden WHERE ";
-            string postsql = " AND eTyp=" + ((EnumWrapper)gpt).ID + " AND KundenID>2 LIMIT 1";
+            string postsql = " AND eTyp=" + gpt.ID + " AND KundenID>2 LIMIT 1";
 
             object gp = null;
             int id = 0;
@@ -394,7 +394,7 @@ namespace WaWi.Belege.ImportExport
             {
                 // The rate is written with the invariant culture, so the decimal point stays a
                 // point, for example 19.00, whatever the user's culture is.
-                using (DataReaderEx sreader = this.dbConn.getResultReaderEx("SELECT SteuerschluesselID,Kostenkonto FROM steuerschluessel WHERE eSchluesselArt=" + ((int)(EnumWrapper)WindowsControlLibrary.Belege.SchlüsselArt.Vorsteuer) + " AND fpSteuersatz='" + SsatzInProzent.ToString(System.Globalization.CultureInfo.InvariantCulture) + "'"))
+                using (DataReaderEx sreader = this.dbConn.getResultReaderEx("SELECT SteuerschluesselID,Kostenkonto FROM steuerschluessel WHERE eSchluesselArt=" + ((int)WindowsControlLibrary.Belege.SchlüsselArt.Vorsteuer) + " AND fpSteuersatz='" + SsatzInProzent.ToString(System.Globalization.CultureInfo.InvariantCulture) + "'"))
                 {
                     if (sreader.Read())
                     {
@@ -408,7 +408,7 @@ namespace WaWi.Belege.ImportExport
             }
             else
             {
-                using (DataReaderEx sreader = this.dbConn.getResultReaderEx("SELECT SteuerschluesselID,Erloeskonto FROM steuerschluessel WHERE eSchluesselArt=" + ((int)(EnumWrapper)WindowsControlLibrary.Belege.SchlüsselArt.Mehrwertsteuer) + " AND fpSteuersatz='" + SsatzInProzent.ToString(System.Globalization.CultureInfo.InvariantCulture) + "'"))
+                using (DataReaderEx sreader = this.dbConn.getResultReaderEx("SELECT SteuerschluesselID,Erloeskonto FROM steuerschluessel WHERE eSchluesselArt=" + ((int)WindowsControlLibrary.Belege.SchlüsselArt.Mehrwertsteuer) + " AND fpSteuersatz='" + SsatzInProzent.ToString(System.Globalization.CultureInfo.InvariantCulture) + "'"))
                 {
                     if (sreader.Read())
                     {
@@ -930,7 +930,7 @@ namespace WaWi.Belege.ImportExport
                 table.Rows.RemoveAt(0);
                 // A different chart of accounts only produces a warning, and the import still goes
                 // on.
-                if (this.mandantXML.SKRNummer != ((EnumWrapper)FiBuParameter.GetFibuParameter().SKR).ID)
+                if (this.mandantXML.SKRNummer != FiBuParameter.GetFibuParameter().SKR.ID)
                 {
                     Daten.VerweisManager.SendMessage(Sprachtools.Translate("Achtung! Der Sachkontenrahmen ist abweichend, es können Probleme beim Abgleich der Sachkonten auftreten."), Sprachtools.Translate("Beleg-Import"), Daten.MessageType.Warning, null, null, Daten.MessageOutput.MessageBox);
                 }

@@ -8,10 +8,10 @@ namespace WaWi.Belege.ImportExport
     /// </summary>
     public enum Positionstyp
     {
-        Artikelposition = (int)PositionsTyp.Artikel,
-        Stückliste = (int)PositionsTyp.Stückliste,
-        PositionsInformation = (int)PositionsTyp.PositionsInformation,
-        Positionsrabatt = (int)PositionsTyp.Positionsrabatt,
-        Positionsaufschlag = (int)PositionsTyp.Positionsaufschlag,
+        Artikelposition = PositionsTyp.Artikel,
+        Stückliste = PositionsTyp.Stückliste,
+        PositionsInformation = PositionsTyp.PositionsInformation,
+        Positionsrabatt = PositionsTyp.Positionsrabatt,
+        Positionsaufschlag = PositionsTyp.Positionsaufschlag,
     }
 }

@@ -337,7 +337,7 @@ namespace WaWi.Belege.Kommissionierlisten
           return;
         }
 
-        ((ILockableDatensatz)hauptBeleg).LeaveEditmode();
+        hauptBeleg.LeaveEditmode();
         this.kommissionierliste.BetroffeneBelege.Remove(hauptBeleg);
       }
     }

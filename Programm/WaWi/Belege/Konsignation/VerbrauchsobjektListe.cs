@@ -55,7 +55,7 @@ namespace WaWi.Belege.Konsignation
             {
                 // For a return order delivered via a goods issue document, the chain is two or
                 // three positions deeper than for other origins.
-                if(((Belege.Interfaces.IPosition)Bo.ArtPos.VorgängerPosition.VorgängerPosition).Beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Warenausgangsbeleg)
+                if(Bo.ArtPos.VorgängerPosition.VorgängerPosition.Beleg.BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Warenausgangsbeleg)
                 {
                     if (Bo.ArtPos.RüstscheinErzeugen)
                         verkaufpositionID = Bo.ArtPos.VorgängerPosition.VorgängerPosition.VorgängerPosition.VorgängerPosition.ID;

@@ -21,7 +21,7 @@ namespace WaWi.Belege.Serials
 				{
 					throw new ArgumentOutOfRangeException(WindowsControlLibrary.Globalization.Sprachtools.Translate("index"), WindowsControlLibrary.Globalization.Sprachtools.Translate("diese serial existiert nicht in der collection"));
 				}
-				return (IPositionsEinzelObjekt)((ZephirDataRow)zdt.CurrentDataRow)[zdt.CurrentDataRow.ObjektIndex];
+				return (IPositionsEinzelObjekt)zdt.CurrentDataRow[zdt.CurrentDataRow.ObjektIndex];
 			}
 		}
 		public ZephirDataTable SerialsTable => zdt;
@@ -51,7 +51,7 @@ namespace WaWi.Belege.Serials
 			{
 				new ColumnDescriptor("Objekt", "int")
 			};
-			if (((Interfaces.IPosition)pos).PositionsTyp == PositionsTyp.Gebindeträger)
+			if (pos.PositionsTyp == PositionsTyp.Gebindeträger)
 			{
 				zdt = new ZephirDataTable(DbConnection.Current, "bestellunggebindeobjekt", "SELECT * FROM bestellunggebindeobjekt WHERE BestellungGebindePositionenID=" + pos.ID.ToString(), columns, new string[1]
 				{

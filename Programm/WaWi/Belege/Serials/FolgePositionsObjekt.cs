@@ -123,7 +123,7 @@ namespace WaWi.Belege.Serials
             }
             set
             {
-                zdr["LagerplatzID"] =  value == null || value.ID == 0 ? (object) null : (object) value.ID;
+                zdr["LagerplatzID"] =  value == null || value.ID == 0 ? null : value.ID;
             }
         }
 
@@ -188,7 +188,7 @@ namespace WaWi.Belege.Serials
         {
             [DebuggerStepThrough] get
             {
-                return  (IArtikelPosition) pos;
+                return  pos;
             }
         }
 
@@ -229,7 +229,7 @@ namespace WaWi.Belege.Serials
                 }
                 else
                     return objekt;
-                return  (IPositionsEinzelObjekt) null;
+                return  null;
             }
         }
 
@@ -420,7 +420,7 @@ namespace WaWi.Belege.Serials
             set
             {
                 if (value == 0)
-                    zdr["LagerplatzID"] = (object) null;
+                    zdr["LagerplatzID"] = null;
                 else
                     zdr["LagerplatzID"] = value;
             }
@@ -529,20 +529,20 @@ namespace WaWi.Belege.Serials
         {
             pos = Pos;
             zdr = ZDR;
-            zdr[zdr.ObjektIndex] = (object) this;
+            zdr[zdr.ObjektIndex] = this;
             foreach (PositionsEinzelObjekt einzelObjekt in pos.BestellungsPosition.EinzelObjekte)
             {
                 if (pos.PositionsTyp == PositionsTyp.Gebindeträger)
                 {
                     if (einzelObjekt.BestellungGebindeObjektID == BestellungGebindeObjektID)
                     {
-                        objekt = (IPositionsEinzelObjekt) einzelObjekt;
+                        objekt = einzelObjekt;
                         break;
                     }
                 }
                 else if (einzelObjekt.BestellungArtikelObjektID == BestellungArtikelObjektID)
                 {
-                    objekt = (IPositionsEinzelObjekt) einzelObjekt;
+                    objekt = einzelObjekt;
                     break;
                 }
             }
@@ -593,7 +593,7 @@ namespace WaWi.Belege.Serials
             }
             else
             {
-                IPositionsEinzelObjekt einzelObjekt = (IPositionsEinzelObjekt) null;
+                IPositionsEinzelObjekt einzelObjekt = null;
                 // For return orders the source object itself is used. Otherwise the predecessor
                 // chain is walked back until a base object, a take-back order or its end is
                 // reached.
@@ -690,7 +690,7 @@ namespace WaWi.Belege.Serials
         /// </summary>
         public bool EntsprichtIdentifikationsdaten(IPositionsEinzelObjekt vergleichsobjekt)
         {
-            if (Charge == vergleichsobjekt.Charge && (object) Artikel == (object) vergleichsobjekt.Artikel && (EinkaufsDatum == vergleichsobjekt.EinkaufsDatum && EKP == vergleichsobjekt.EKP) && (object) Geschäftspartner == (object) vergleichsobjekt.Geschäftspartner && (object) Hersteller == (object) vergleichsobjekt.Hersteller && (HerstellungsDatum == vergleichsobjekt.HerstellungsDatum && MHD == vergleichsobjekt.MHD) && Lagerplatz == vergleichsobjekt.Lagerplatz && (object) Lieferant == (object) vergleichsobjekt.Lieferant && (object) Position == (object) vergleichsobjekt.Position && Serial == vergleichsobjekt.Serial && (VerfallsDatum == vergleichsobjekt.VerfallsDatum && Version == vergleichsobjekt.Version) && (Zeichnungsnummer == vergleichsobjekt.Zeichnungsnummer && BestellungArtikelObjektID == vergleichsobjekt.BestellungArtikelObjektID && (object) VorgängerObjekt == (object) vergleichsobjekt.VorgängerObjekt))
+            if (Charge == vergleichsobjekt.Charge && Artikel == vergleichsobjekt.Artikel && (EinkaufsDatum == vergleichsobjekt.EinkaufsDatum && EKP == vergleichsobjekt.EKP) && Geschäftspartner == vergleichsobjekt.Geschäftspartner && Hersteller == vergleichsobjekt.Hersteller && (HerstellungsDatum == vergleichsobjekt.HerstellungsDatum && MHD == vergleichsobjekt.MHD) && Lagerplatz == vergleichsobjekt.Lagerplatz && Lieferant == vergleichsobjekt.Lieferant && Position == vergleichsobjekt.Position && Serial == vergleichsobjekt.Serial && (VerfallsDatum == vergleichsobjekt.VerfallsDatum && Version == vergleichsobjekt.Version) && (Zeichnungsnummer == vergleichsobjekt.Zeichnungsnummer && BestellungArtikelObjektID == vergleichsobjekt.BestellungArtikelObjektID && VorgängerObjekt == vergleichsobjekt.VorgängerObjekt))
                 return true;
             else
                 return false;

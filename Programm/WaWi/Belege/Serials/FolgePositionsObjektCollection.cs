@@ -23,7 +23,7 @@ namespace WaWi.Belege.Serials
 				{
 					// The row keeps its entry object in the "Objekt" column added by the
 					// constructor.
-					return (IPositionsEinzelObjekt)((ZephirDataRow)zdt.CurrentDataRow)[zdt.CurrentDataRow.ObjektIndex];
+					return (IPositionsEinzelObjekt)zdt.CurrentDataRow[zdt.CurrentDataRow.ObjektIndex];
 				}
 				throw new ArgumentOutOfRangeException("Index");
 			}

@@ -270,7 +270,7 @@ namespace WaWi.Belege.Serials
                             else
                             {
                                 //Nach der Stücklistenänderung dürfte es keine Wiederholungen der Serials mehr geben.
-                                ILagerObjekt lastSingleObject = (ILagerObjekt)Obj2;
+                                ILagerObjekt lastSingleObject = Obj2;
                                 if (StücklistenPos.Count != 0)
                                 {
                                     lastSingleObject = StücklistenPos.LastObject();
@@ -570,7 +570,7 @@ namespace WaWi.Belege.Serials
                         }
                         else
                         {
-                            ILagerObjekt lastSingleObject = (ILagerObjekt)Obj2;
+                            ILagerObjekt lastSingleObject = Obj2;
                             if (StücklistenPos.Count != 0)
                             {
                                 lastSingleObject = StücklistenPos.LastObject();

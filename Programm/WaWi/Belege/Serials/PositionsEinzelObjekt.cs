@@ -186,19 +186,19 @@ namespace WaWi.Belege.Serials
         public int HerstellerID
         {
             get => zdr.GetNullsafeInt("HerstellerID", 0);
-            set => zdr["HerstellerID"] = value == 0 ? null : (object)value;
+            set => zdr["HerstellerID"] = value == 0 ? null : value;
         }
 
         public int LieferantID
         {
             get => zdr.GetNullsafeInt("LieferantID", 0);
-            set => zdr["LieferantID"] = value == 0 ? null : (object)value;
+            set => zdr["LieferantID"] = value == 0 ? null : value;
         }
 
         public int LagerplatzID
         {
             get => zdr.GetNullsafeInt("LagerplatzID", 0);
-            set => zdr["LagerplatzID"] = value == 0 ? null : (object)value;
+            set => zdr["LagerplatzID"] = value == 0 ? null : value;
         }
 
         /// <summary>
@@ -272,17 +272,17 @@ namespace WaWi.Belege.Serials
         /// </summary>
         public bool EntsprichtIdentifikationsdaten(IPositionsEinzelObjekt vergleichsobjekt)
         {
-            return Charge == vergleichsobjekt.Charge && (object)Artikel == (object)vergleichsobjekt.Artikel
+            return Charge == vergleichsobjekt.Charge && Artikel == vergleichsobjekt.Artikel
                 && EinkaufsDatum == vergleichsobjekt.EinkaufsDatum && EKP == vergleichsobjekt.EKP
-                && (object)Geschäftspartner == (object)vergleichsobjekt.Geschäftspartner
-                && (object)Hersteller == (object)vergleichsobjekt.Hersteller
+                && Geschäftspartner == vergleichsobjekt.Geschäftspartner
+                && Hersteller == vergleichsobjekt.Hersteller
                 && HerstellungsDatum == vergleichsobjekt.HerstellungsDatum && MHD == vergleichsobjekt.MHD
-                && Lagerplatz == vergleichsobjekt.Lagerplatz && (object)Lieferant == (object)vergleichsobjekt.Lieferant
-                && (object)Position == (object)vergleichsobjekt.Position && Serial == vergleichsobjekt.Serial
+                && Lagerplatz == vergleichsobjekt.Lagerplatz && Lieferant == vergleichsobjekt.Lieferant
+                && Position == vergleichsobjekt.Position && Serial == vergleichsobjekt.Serial
                 && VerfallsDatum == vergleichsobjekt.VerfallsDatum && Version == vergleichsobjekt.Version
                 && Zeichnungsnummer == vergleichsobjekt.Zeichnungsnummer
                 && BestellungArtikelObjektID == vergleichsobjekt.BestellungArtikelObjektID
-                && (object)VorgängerObjekt == (object)vergleichsobjekt.VorgängerObjekt;
+                && VorgängerObjekt == vergleichsobjekt.VorgängerObjekt;
         }
 
         /// <summary>

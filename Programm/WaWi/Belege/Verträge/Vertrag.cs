@@ -1425,7 +1425,7 @@ namespace WaWi.Belege.Verträge
 			ZephirDataTable dtTextposBeginnNextPeriode = new ZephirDataTable(this.dbConn, "bestellungtextpositionen",
 				"SELECT BestellungTextPositionenID,aText FROM bestellungtextpositionen "
 				+ $"WHERE BestellungID={hauptBelegID} "
-				+ "ORDER BY VertragsPeriode DESC", (ColumnDescriptor[])null, new string[] { "BestellungTextPositionenID" });
+				+ "ORDER BY VertragsPeriode DESC", null, new string[] { "BestellungTextPositionenID" });
 			dtTextposBeginnNextPeriode.First();
 			while (!dtTextposBeginnNextPeriode.EOF)
 			{

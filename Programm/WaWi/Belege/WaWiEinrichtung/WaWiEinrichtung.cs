@@ -638,7 +638,7 @@ namespace WaWi.Belege.WaWiEinrichtung
 				Value.ArtikelDruckAnsichtVorbeleg = (ArtikelDruckAnsicht)dtBelegDruckeinstellungen.GetInt32("ArtikelDruckAnsichtVorbeleg");
 				Value.BelegDruckeinstellungen = (BelegDruckeinstellungen)dtBelegDruckeinstellungen.GetInt32("DruckParameter");
 				// For quick printing, the German type name replaces the stored print label.
-				Value.Belegdruckbezeichnung = (Schnelldruck) ? ((BelegTypenEnumDeutsch)BelegTypenEnumDeutsch.GetByID(Typ)).Bezeichnung : dtBelegDruckeinstellungen.GetString("Belegdruckbezeichnung");
+				Value.Belegdruckbezeichnung = (Schnelldruck) ? BelegTypenEnumDeutsch.GetByID(Typ).Bezeichnung : dtBelegDruckeinstellungen.GetString("Belegdruckbezeichnung");
                 Value.ID = dtBelegDruckeinstellungen.GetInt32("DruckAnsichtsOptionenID");
 			}
 			return Value;

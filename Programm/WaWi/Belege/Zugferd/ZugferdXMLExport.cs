@@ -1087,7 +1087,7 @@ namespace WaWi.Belege.Zugferd
                         XML = XML + EscapesequenzErstellen(at + 4) + "<ram:Reason>Belegrabatt " + (i + 1).ToString() + "</ram:Reason>" + EscapesequenzErstellen(at + 4) + "<ram:CategoryTradeTax>" + EscapesequenzErstellen(at + 5) + "<ram:TypeCode>VAT</ram:TypeCode>";
 
                         #region Code
-                        steuercode = SteuerCodeBestimmen(Beleg.Steuerschlüssel[i].Steuersatz, null as Artikel.Artikelstamm.Variante);
+                        steuercode = SteuerCodeBestimmen(Beleg.Steuerschlüssel[i].Steuersatz, null);
                         #endregion
 
                         XML = XML + EscapesequenzErstellen(at + 5) + "<ram:CategoryCode>" + steuercode + "</ram:CategoryCode>" + EscapesequenzErstellen(at + 5) + "<ram:RateApplicablePercent>" + (Beleg.Steuerschlüssel[i].Steuersatz).ToString("f2").Replace(",", ".") + "</ram:RateApplicablePercent>"
@@ -1115,7 +1115,7 @@ namespace WaWi.Belege.Zugferd
                         }
                     }
                     #region Code
-                    string code = SteuerCodeBestimmen(firstitem.Steuersatz, null as Artikel.Artikelstamm.Variante);
+                    string code = SteuerCodeBestimmen(firstitem.Steuersatz, null);
                     #endregion
                     XML = XML + EscapesequenzErstellen(at + 5) + "<ram:CategoryCode>" + code + "</ram:CategoryCode>" + EscapesequenzErstellen(at + 5) + "<ram:RateApplicablePercent>" + (firstitem.Steuersatz).ToString("f2").Replace(",", ".") + "</ram:RateApplicablePercent>";
                     XML = XML + EscapesequenzErstellen(at + 4) + "</ram:CategoryTradeTax>" + EscapesequenzErstellen(at + 3) + "</ram:SpecifiedTradeAllowanceCharge>";
@@ -1266,7 +1266,7 @@ namespace WaWi.Belege.Zugferd
                         XML = XML + EscapesequenzErstellen(at + 5) + "<ram:Reason>Zuschlag " + (i + 1).ToString() + "</ram:Reason>" + EscapesequenzErstellen(at + 4) + "<ram:CategoryTradeTax>" + EscapesequenzErstellen(at + 5) + "<ram:TypeCode>VAT</ram:TypeCode>";
 
                         #region Code
-                        steuercode = SteuerCodeBestimmen(Beleg.Steuerschlüssel[i].Steuersatz, null as Artikel.Artikelstamm.Variante);
+                        steuercode = SteuerCodeBestimmen(Beleg.Steuerschlüssel[i].Steuersatz, null);
                         #endregion
 
                         XML = XML + EscapesequenzErstellen(at + 5) + "<ram:CategoryCode>" + steuercode + "</ram:CategoryCode>" + EscapesequenzErstellen(at + 5) + "<ram:RateApplicablePercent>" + (Beleg.Steuerschlüssel[i].Steuersatz).ToString("f2").Replace(",", ".") + "</ram:RateApplicablePercent>"

@@ -375,7 +375,7 @@ public class GeschäftspartnerDruck
                     // Net amounts are stored as they are; otherwise tax is added and the sum is
                     // formatted with two decimals, after which the decimal column converts the
                     // text back using the current culture.
-                    dataRow[colGesamtwert] = (bruttoNetto == BruttoNetto.Netto) ? (object)gesamtwert : (gesamtwert + reader.GetDecimal("fpSteuerBetrag")).ToString("n2");
+                    dataRow[colGesamtwert] = (bruttoNetto == BruttoNetto.Netto) ? gesamtwert : (gesamtwert + reader.GetDecimal("fpSteuerBetrag")).ToString("n2");
                     dtBelege.Rows.Add(dataRow);
                 }
             }
@@ -745,23 +745,23 @@ public class GeschäftspartnerDruck
     {
         if (Source != null)
         {
-            double faktorX = (double)Width / (double)Source.Width;
+            double faktorX = Width / (double)Source.Width;
             // The non-short-circuit & evaluates both sides; a capped factor also shrinks the
             // target size, which changes the frame size when Absolut is set.
             if (faktorX > MaxFactorX & (MaxFactorX > -1.0))
             {
-                Width = (int)((double)Source.Width * MaxFactorX);
+                Width = (int)(Source.Width * MaxFactorX);
                 faktorX = MaxFactorX;
             }
-            double faktorY = (double)Height / (double)Source.Height;
+            double faktorY = Height / (double)Source.Height;
             if (faktorY > MaxFactorY & (MaxFactorY > -1.0))
             {
-                Height = (int)((double)Source.Height * MaxFactorY);
+                Height = (int)(Source.Height * MaxFactorY);
                 faktorY = MaxFactorY;
             }
             double faktor = ((faktorX < faktorY) ? faktorX : faktorY);
-            int neueBreite = (int)((double)Source.Width * faktor);
-            int neueHöhe = (int)((double)Source.Height * faktor);
+            int neueBreite = (int)(Source.Width * faktor);
+            int neueHöhe = (int)(Source.Height * faktor);
             Bitmap bitmap;
             int offsetX;
             int offsetY;

@@ -56,11 +56,11 @@ namespace WaWi.Geschäftspartner.ProvisionsgruppenModul
 							"Der Datensatz \"{0}\" konnte nicht gefunden werden!",provisionberechnungperiodeID));
 					}
 
-					this.name = ((IDataRecordEx)sqlResult).GetString("aBezeichnung");
-					this.monatAnfang =((IDataRecordEx)sqlResult).GetInt32("monatAnfang");
-					this.monatEnde =((IDataRecordEx)sqlResult).GetInt32("monatEnde");
-					this.jahrAnfang =((IDataRecordEx)sqlResult).GetInt32("jahrAnfang");
-					this.jahrEnde=((IDataRecordEx)sqlResult).GetInt32("jahrEnde");
+					this.name = sqlResult.GetString("aBezeichnung");
+					this.monatAnfang =sqlResult.GetInt32("monatAnfang");
+					this.monatEnde =sqlResult.GetInt32("monatEnde");
+					this.jahrAnfang =sqlResult.GetInt32("jahrAnfang");
+					this.jahrEnde=sqlResult.GetInt32("jahrEnde");
 						
 					// Out-of-range stored months and years are clamped to month 1 and year 1900;
 					// e.g. month 0 of year 0 loads as 1 / 1900.

@@ -53,7 +53,7 @@ namespace WaWi.Artikel.Artikelstamm.ImportExportXML
         /// spelling, whatever case the schema uses. Lookups go through these fields, so a change
         /// here must apply to both directions.
         /// </summary>
-        public static readonly string TableName = ((Table)Fenvito.Dal.Schema.Tables.Varianten).TableName.ToUpper();
+        public static readonly string TableName = Fenvito.Dal.Schema.Tables.Varianten.TableName.ToUpper();
 
         public static readonly string ColName_VariantenID = Fenvito.Dal.Schema.Tables.Varianten.VariantenID.ColumnName.ToUpper();
         public static readonly string ColName_BasisArtikelID = Fenvito.Dal.Schema.Tables.Varianten.BasisArtikelID.ColumnName.ToUpper();

@@ -37,7 +37,7 @@ namespace WaWi.Artikel.Artikelstamm.ImportExportXML
         /// Unlike the variant table, the name here comes from the BasisartikelBilder schema. Only
         /// one picture per base item is carried.
         /// </summary>
-        public static readonly string TableName = ((Table)Schema.Tables.BasisartikelBilder).TableName.ToUpper();
+        public static readonly string TableName = Schema.Tables.BasisartikelBilder.TableName.ToUpper();
 
         public static readonly string ColName_BasisArtikelID = Schema.Tables.BasisartikelBilder.BasisArtikelID.ColumnName.ToUpper();
 

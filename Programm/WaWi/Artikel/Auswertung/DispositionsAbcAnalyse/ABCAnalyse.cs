@@ -78,13 +78,13 @@ namespace WaWi.Artikel.Auswertung.DispositionsAbcAnalyse
             // Upper edge of the B band as displayed: A threshold minus one unit of the last
             // currency decimal place. With 2 currency decimals the step is 1/10^2 = 0.01, so A =
             // 100 gives 99.99.
-            get { return kzahlA - (decimal)(1d / Math.Pow(10d, (double)ZephirEinrichtung.GetEinrichtung().WährungsangabenNKS));}
+            get { return kzahlA - (decimal)(1d / Math.Pow(10d, ZephirEinrichtung.GetEinrichtung().WährungsangabenNKS));}
         }
         public decimal KzahlB2
         {
             // Lower edge of the B band as displayed: C threshold plus one currency step. With 2
             // decimals and C = 10 this gives 10.01, so B covers 10.01 to 99.99.
-            get { return kzahlC + (decimal)(1d / Math.Pow(10d, (double)ZephirEinrichtung.GetEinrichtung().WährungsangabenNKS));}
+            get { return kzahlC + (decimal)(1d / Math.Pow(10d, ZephirEinrichtung.GetEinrichtung().WährungsangabenNKS));}
         }
         public decimal KzahlC
         {

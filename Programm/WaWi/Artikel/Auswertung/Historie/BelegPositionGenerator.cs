@@ -151,11 +151,11 @@ namespace WaWi.Artikel.Auswertung.Historie
       using (IDataReaderEx reader = this.dbConn.getResultReaderEx(abfrageVorjahr))
       {
         // The sum query returns one row. If several rows came back, the last one would win.
-        while (((IDataReader)reader).Read())
+        while (reader.Read())
         {
-          this.MengeVorjahr = ((IDataRecordEx)reader).GetNullsafeDecimal("Menge");
-          this.WertVorjahr = ((IDataRecordEx)reader).GetNullsafeDecimal("Wert");
-          this.RohErtragVJ = ((IDataRecordEx)reader).GetNullsafeDecimal("Rohertrag");
+          this.MengeVorjahr = reader.GetNullsafeDecimal("Menge");
+          this.WertVorjahr = reader.GetNullsafeDecimal("Wert");
+          this.RohErtragVJ = reader.GetNullsafeDecimal("Rohertrag");
         }
       }
 
@@ -167,11 +167,11 @@ namespace WaWi.Artikel.Auswertung.Historie
 
       using (IDataReaderEx reader = this.dbConn.getResultReaderEx(abfrageLfdJahr))
       {
-        while (((IDataReader)reader).Read())
+        while (reader.Read())
         {
-          this.MengeLfdJahr = ((IDataRecordEx)reader).GetNullsafeDecimal("Menge");
-          this.WertLfdJahr = ((IDataRecordEx)reader).GetNullsafeDecimal("Wert");
-          this.RohErtragAktJahr = ((IDataRecordEx)reader).GetNullsafeDecimal("Rohertrag");
+          this.MengeLfdJahr = reader.GetNullsafeDecimal("Menge");
+          this.WertLfdJahr = reader.GetNullsafeDecimal("Wert");
+          this.RohErtragAktJahr = reader.GetNullsafeDecimal("Rohertrag");
         }
       }
 
@@ -185,11 +185,11 @@ namespace WaWi.Artikel.Auswertung.Historie
 
       using (IDataReaderEx reader = this.dbConn.getResultReaderEx(abfrageVormonat))
       {
-        while (((IDataReader)reader).Read())
+        while (reader.Read())
         {
-          this.MengeVormonat = ((IDataRecordEx)reader).GetNullsafeDecimal("Menge");
-          this.WertVormonat = ((IDataRecordEx)reader).GetNullsafeDecimal("Wert");
-          this.RohErtragVM = ((IDataRecordEx)reader).GetNullsafeDecimal("Rohertrag");
+          this.MengeVormonat = reader.GetNullsafeDecimal("Menge");
+          this.WertVormonat = reader.GetNullsafeDecimal("Wert");
+          this.RohErtragVM = reader.GetNullsafeDecimal("Rohertrag");
         }
       }
 
@@ -202,11 +202,11 @@ namespace WaWi.Artikel.Auswertung.Historie
 
       using (IDataReaderEx reader = this.dbConn.getResultReaderEx(abfrageLfdMonat))
       {
-        while (((IDataReader)reader).Read())
+        while (reader.Read())
         {
-          this.MengeLfdMonat = ((IDataRecordEx)reader).GetNullsafeDecimal("Menge");
-          this.WertLfdMonat = ((IDataRecordEx)reader).GetNullsafeDecimal("Wert");
-          this.RohErtragAktMonat = ((IDataRecordEx)reader).GetNullsafeDecimal("Rohertrag");
+          this.MengeLfdMonat = reader.GetNullsafeDecimal("Menge");
+          this.WertLfdMonat = reader.GetNullsafeDecimal("Wert");
+          this.RohErtragAktMonat = reader.GetNullsafeDecimal("Rohertrag");
         }
       }
 
@@ -218,11 +218,11 @@ namespace WaWi.Artikel.Auswertung.Historie
 
       using (IDataReaderEx reader = this.dbConn.getResultReaderEx(abfrageGesamt))
       {
-        while (((IDataReader)reader).Read())
+        while (reader.Read())
         {
-          this.MengeGesamt = ((IDataRecordEx)reader).GetNullsafeDecimal("Menge");
-          this.WertGesamt = ((IDataRecordEx)reader).GetNullsafeDecimal("Wert");
-          this.RohErtragGesamt = ((IDataRecordEx)reader).GetNullsafeDecimal("Rohertrag");
+          this.MengeGesamt = reader.GetNullsafeDecimal("Menge");
+          this.WertGesamt = reader.GetNullsafeDecimal("Wert");
+          this.RohErtragGesamt = reader.GetNullsafeDecimal("Rohertrag");
         }
       }
 
@@ -235,10 +235,10 @@ namespace WaWi.Artikel.Auswertung.Historie
 
       using (IDataReaderEx reader = this.dbConn.getResultReaderEx(abfragePositionen))
       {
-        while (((IDataReader)reader).Read())
+        while (reader.Read())
         {
-          this.MengeGesamtPositionen = ((IDataRecordEx)reader).GetNullsafeDecimal("Menge");
-          this.WertGesamtPositionen = ((IDataRecordEx)reader).GetNullsafeDecimal("Wert");
+          this.MengeGesamtPositionen = reader.GetNullsafeDecimal("Menge");
+          this.WertGesamtPositionen = reader.GetNullsafeDecimal("Wert");
         }
       }
       // Stock figures need one concrete variant. In bill-of-materials mode, or without an article,
@@ -249,17 +249,17 @@ namespace WaWi.Artikel.Auswertung.Historie
 
       using (IDataReaderEx reader = this.dbConn.getResultReaderEx(abfrageBestand))
       {
-        while (((IDataReader)reader).Read())
+        while (reader.Read())
         {
           // Purchasing shows the ordered quantity and sales shows the reserved quantity. SUM over
           // no stock rows yields NULL, and that case maps to zero.
-          if (this.wawiBereich == FiBuModul.Base.WaWiBereich.Einkauf && !((IDataRecordEx)reader).IsDBNull("Bestellt"))
-            this.VerfügtBestellt = ((IDataRecordEx)reader).GetNullsafeDecimal("Bestellt");
-          else if (this.wawiBereich == FiBuModul.Base.WaWiBereich.Verkauf && !((IDataRecordEx)reader).IsDBNull("Verfuegt"))
-            this.VerfügtBestellt = ((IDataRecordEx)reader).GetNullsafeDecimal("Verfuegt");
+          if (this.wawiBereich == FiBuModul.Base.WaWiBereich.Einkauf && !reader.IsDBNull("Bestellt"))
+            this.VerfügtBestellt = reader.GetNullsafeDecimal("Bestellt");
+          else if (this.wawiBereich == FiBuModul.Base.WaWiBereich.Verkauf && !reader.IsDBNull("Verfuegt"))
+            this.VerfügtBestellt = reader.GetNullsafeDecimal("Verfuegt");
           else
             this.VerfügtBestellt = 0M;
-          this.Bestand = ((IDataRecordEx)reader).GetNullsafeDecimal("Bestand");
+          this.Bestand = reader.GetNullsafeDecimal("Bestand");
         }
       }
     }
@@ -329,7 +329,7 @@ namespace WaWi.Artikel.Auswertung.Historie
       string Tabellen = tabellenBasis;
       string Bedingungen = bedingungBasis;
       this.BedingungenErstellen(Projekt, Von, Bis, VonFällig, BisFällig, GeschäftspartnerGruppe, ArtikelGruppe, Artikel, Lieferartikel, FLArtikel, Geschäftspartner, FremdLeistungsArtikelSuchen, AuchTechnologien, ref Bedingungen, ref Tabellen, NurRechnungsbelege);
-      return string.Format("SELECT {0} FROM {1} WHERE {2}", (object)spalten, (object)Tabellen, (object)Bedingungen);
+      return string.Format("SELECT {0} FROM {1} WHERE {2}", spalten, Tabellen, Bedingungen);
     }
 
     /// <summary>
@@ -344,7 +344,7 @@ namespace WaWi.Artikel.Auswertung.Historie
       {
         bedingung = bedingung + "AND (b.BelegTyp=" + ((int)(WawiBereich == FiBuModul.Base.WaWiBereich.Einkauf ? WindowsControlLibrary.Belege.BelegTyp.Eingangsrechnung : WindowsControlLibrary.Belege.BelegTyp.Ausgangsrechnung)).ToString() + " OR b.BelegTyp =" + ((int)(WawiBereich == FiBuModul.Base.WaWiBereich.Einkauf ? WindowsControlLibrary.Belege.BelegTyp.GutschriftEK : WindowsControlLibrary.Belege.BelegTyp.GutschriftVK)).ToString() + ")";
       }
-      else if ((int)BelegTyp != 0)
+      else if (BelegTyp != 0)
       {
         bedingung = bedingung + "AND b.BelegTyp=" + ((int)BelegTyp).ToString();
       }
@@ -371,18 +371,18 @@ namespace WaWi.Artikel.Auswertung.Historie
       // Joined even when SL is null, because the item-group join below refers to bsl.
       Tabellen = Tabellen + " JOIN stuecklisten bsl ON bsl.stuecklistenID=bap.StuecklisteID";
       Bedingungen = Bedingungen + ")";
-      if ((object)Projekt != null)
-        Bedingungen = Bedingungen + " AND bap.ProjektID=" + ((DatabaseLibrary.Base.Datensatz)Projekt).ID.ToString();
+      if (Projekt != null)
+        Bedingungen = Bedingungen + " AND bap.ProjektID=" + Projekt.ID.ToString();
       if (Von != null)
-        Bedingungen = Bedingungen + " AND b.dateAusgang>='" + ((object)Von).ToString() + "'";
+        Bedingungen = Bedingungen + " AND b.dateAusgang>='" + Von.ToString() + "'";
       if (Bis != null)
-        Bedingungen = Bedingungen + " AND b.dateAusgang<='" + ((object)Bis).ToString() + " 23:59:59'";
+        Bedingungen = Bedingungen + " AND b.dateAusgang<='" + Bis.ToString() + " 23:59:59'";
       // The root categories for suppliers and customers mean no partner group, so their join is
       // skipped.
-      if ((object)GPGruppe != null && GPGruppe.ID != (int)(EnumWrapper)KategorieTyp.Lieferanten && GPGruppe.ID != (int)(EnumWrapper)KategorieTyp.Kunden)
+      if (GPGruppe != null && GPGruppe.ID != (int)KategorieTyp.Lieferanten && GPGruppe.ID != (int)KategorieTyp.Kunden)
         Tabellen = Tabellen + " LEFT JOIN kunden knd ON b.GeschaeftspartnerID=knd.KundenID JOIN kundenkategorienzuordnung kkz ON knd.KundenID=kkz.KundenID JOIN kategorien kg ON kkz.KategorienID=kg.KategorienID AND kg.KategorienID =" + GPGruppe.ID.ToString();
       // The root bill-of-materials category means no item group.
-      if ((object)ArtikelGruppe != null && ArtikelGruppe.ID != (int)(EnumWrapper)KategorieTyp.Stücklisten)
+      if (ArtikelGruppe != null && ArtikelGruppe.ID != (int)KategorieTyp.Stücklisten)
         Tabellen = Tabellen + " JOIN stuecklistenkategorienzuordnung skz ON bsl.stuecklistenID=skz.StuecklistenID JOIN Kategorien k ON skz.KategorienID=k.KategorienID AND k.KategorienID=" + ArtikelGruppe.ID.ToString();
       if (GeschPartner == null)
         return;
@@ -450,21 +450,21 @@ namespace WaWi.Artikel.Auswertung.Historie
         }
       }
       Bedingungen = Bedingungen + ")";
-      if ((object)Projekt != null)
-        Bedingungen = Bedingungen + " AND bap.ProjektID=" + ((DatabaseLibrary.Base.Datensatz)Projekt).ID.ToString();
+      if (Projekt != null)
+        Bedingungen = Bedingungen + " AND bap.ProjektID=" + Projekt.ID.ToString();
       if (Von != null)
-        Bedingungen = Bedingungen + " AND b.dateAusgang>='" + ((object)Von).ToString() + "'";
+        Bedingungen = Bedingungen + " AND b.dateAusgang>='" + Von.ToString() + "'";
       if (Bis != null)
-        Bedingungen = Bedingungen + " AND b.dateAusgang<='" + ((object)Bis).ToString() + " 23:59:59'";
+        Bedingungen = Bedingungen + " AND b.dateAusgang<='" + Bis.ToString() + " 23:59:59'";
       if (VonFällig != null)
-        Bedingungen = Bedingungen + " AND bap.datelieferfrist>='" + ((object)VonFällig).ToString() + "'";
+        Bedingungen = Bedingungen + " AND bap.datelieferfrist>='" + VonFällig.ToString() + "'";
       if (BisFällig != null)
-        Bedingungen = Bedingungen + " AND bap.datelieferfrist<='" + ((object)BisFällig).ToString() + " 23:59:59'";
+        Bedingungen = Bedingungen + " AND bap.datelieferfrist<='" + BisFällig.ToString() + " 23:59:59'";
       // The root article category means no group filter. The join uses v, so lines without a
       // variant drop out once a group is set.
-      if ((object)ArtGruppe != null && ArtGruppe.ID != (int)(EnumWrapper)KategorieTyp.Artikel)
+      if (ArtGruppe != null && ArtGruppe.ID != (int)KategorieTyp.Artikel)
         Tabellen = Tabellen + " JOIN ArtikelKategorienzuordnung ak ON v.BasisArtikelID=ak.BasisArtikelID JOIN Kategorien k ON ak.KategorienID=k.KategorienID AND k.KategorienID=" + ArtGruppe.ID.ToString();
-      if ((object)GPGruppe != null && GPGruppe.ID != (int)(EnumWrapper)KategorieTyp.Lieferanten && GPGruppe.ID != (int)(EnumWrapper)KategorieTyp.Kunden)
+      if (GPGruppe != null && GPGruppe.ID != (int)KategorieTyp.Lieferanten && GPGruppe.ID != (int)KategorieTyp.Kunden)
         Tabellen = Tabellen + " LEFT JOIN Kunden knd ON b.GeschaeftspartnerID=knd.KundenID JOIN KundenKategorienZuordnung kkz ON knd.KundenID=kkz.KundenID JOIN kategorien kg ON kkz.KategorienID=kg.KategorienID AND kg.KategorienID =" + GPGruppe.ID.ToString();
       if (GeschPartner == null)
         return;
@@ -497,8 +497,8 @@ namespace WaWi.Artikel.Auswertung.Historie
           idListe = idListe + "," + Artikelids[index].ToString();
         using (IDataReaderEx dataReaderEx = DbConnection.Current.getResultReaderEx("SELECT DISTINCT lieferantenartikelstammid FROM lieferantenartikelstamm WHERE variantenid IN (" + idListe + ")"))
         {
-          while (((IDataReader)dataReaderEx).Read())
-            lieferartikelIDs.Add(((IDataRecordEx)dataReaderEx).GetInt32("lieferantenartikelstammid"));
+          while (dataReaderEx.Read())
+            lieferartikelIDs.Add(dataReaderEx.GetInt32("lieferantenartikelstammid"));
         }
       }
       return lieferartikelIDs;
@@ -520,12 +520,12 @@ namespace WaWi.Artikel.Auswertung.Historie
       else
       {
         // Type 0 (all types) counts as main documents for this first part.
-        string hauptbelegAbfrage = this.ArtikelAnfrageBauen((int)this.belegTyp == 0 || WindowsControlLibrary.Belege.BelegTypen.IstHauptbeleg(this.belegTyp), this.projekt, this.belegTyp, this.wawiBereich, this.von, this.bis, this.vonFällig, this.bisFällig, this.geschäftspartnerGruppe, this.geschäftspartner, this.artikelGruppe, this.artikelList, this.lieferartikelList, this.flArtikel, this.offeneBelege, this.nachFremdleistungSuchen, this.fertigungsauftragID, this.faStatus, this.auchTechnnologien, Summenbildung, NurRechnungsbelege);
+        string hauptbelegAbfrage = this.ArtikelAnfrageBauen(this.belegTyp == 0 || WindowsControlLibrary.Belege.BelegTypen.IstHauptbeleg(this.belegTyp), this.projekt, this.belegTyp, this.wawiBereich, this.von, this.bis, this.vonFällig, this.bisFällig, this.geschäftspartnerGruppe, this.geschäftspartner, this.artikelGruppe, this.artikelList, this.lieferartikelList, this.flArtikel, this.offeneBelege, this.nachFremdleistungSuchen, this.fertigungsauftragID, this.faStatus, this.auchTechnnologien, Summenbildung, NurRechnungsbelege);
         // For all types, and for the two types listed, a follow-up part is added. For those two
         // types, the area decides which follow-up type is queried.
-        if ((int)this.belegTyp == 0 || this.belegTyp == WindowsControlLibrary.Belege.BelegTyp.RücknahmeauftragHB || this.belegTyp == WindowsControlLibrary.Belege.BelegTyp.RückgabeauftragHB)
+        if (this.belegTyp == 0 || this.belegTyp == WindowsControlLibrary.Belege.BelegTyp.RücknahmeauftragHB || this.belegTyp == WindowsControlLibrary.Belege.BelegTyp.RückgabeauftragHB)
         {
-          WindowsControlLibrary.Belege.BelegTyp folgebelegTyp = (int)this.belegTyp == 0 ? this.belegTyp : (this.wawiBereich == FiBuModul.Base.WaWiBereich.Einkauf ? WindowsControlLibrary.Belege.BelegTyp.RückgabeauftragFB : WindowsControlLibrary.Belege.BelegTyp.RücknahmeauftragFB);
+          WindowsControlLibrary.Belege.BelegTyp folgebelegTyp = this.belegTyp == 0 ? this.belegTyp : (this.wawiBereich == FiBuModul.Base.WaWiBereich.Einkauf ? WindowsControlLibrary.Belege.BelegTyp.RückgabeauftragFB : WindowsControlLibrary.Belege.BelegTyp.RücknahmeauftragFB);
           folgebelegAbfrage = this.ArtikelAnfrageBauen(false, this.projekt, folgebelegTyp, this.wawiBereich, this.von, this.bis, this.vonFällig, this.bisFällig, this.geschäftspartnerGruppe, this.geschäftspartner, this.artikelGruppe, this.artikelList, this.lieferartikelList, this.flArtikel, this.offeneBelege, this.nachFremdleistungSuchen, this.fertigungsauftragID, this.faStatus, this.auchTechnnologien, Summenbildung, NurRechnungsbelege);
         }
         // UNION without ALL removes identical rows. In summary mode each part yields one row, so
@@ -533,7 +533,7 @@ namespace WaWi.Artikel.Auswertung.Historie
         abfrage = !string.IsNullOrEmpty(folgebelegAbfrage) ? hauptbelegAbfrage + (Summenbildung ? " UNION ALL " : " UNION ") + folgebelegAbfrage : hauptbelegAbfrage;
         // For all types with external-service search, price-request documents are added as a
         // separate part.
-        if ((int)this.belegTyp == 0 && this.nachFremdleistungSuchen && this.artikel != null)
+        if (this.belegTyp == 0 && this.nachFremdleistungSuchen && this.artikel != null)
         {
           string preisanfrageAbfrage = this.ArtikelAnfrageBauen(WindowsControlLibrary.Belege.BelegTypen.IstHauptbeleg(WindowsControlLibrary.Belege.BelegTyp.Preisanfrage), this.projekt, WindowsControlLibrary.Belege.BelegTyp.Preisanfrage, this.wawiBereich, this.von, this.bis, this.vonFällig, this.bisFällig, this.geschäftspartnerGruppe, this.geschäftspartner, this.artikelGruppe, this.artikelList, this.lieferartikelList, this.flArtikel, this.offeneBelege, this.nachFremdleistungSuchen, this.fertigungsauftragID, this.faStatus, this.auchTechnnologien, Summenbildung, NurRechnungsbelege);
           abfrage = abfrage + (Summenbildung ? " UNION ALL " : " UNION ") + preisanfrageAbfrage;
@@ -558,8 +558,8 @@ namespace WaWi.Artikel.Auswertung.Historie
       }
       else
       {
-        string hauptbelegAbfrage = this.StücklistenAnfrageBauen((int)this.belegTyp == 0 || WindowsControlLibrary.Belege.BelegTypen.IstHauptbeleg(this.belegTyp), this.projekt, this.belegTyp, this.wawiBereich, this.von, this.bis, this.geschäftspartnerGruppe, this.geschäftspartner, this.artikelGruppe, this.sl, this.offeneBelege, Summenbildung, NurRechnungsbelege);
-        if ((int)this.belegTyp == 0)
+        string hauptbelegAbfrage = this.StücklistenAnfrageBauen(this.belegTyp == 0 || WindowsControlLibrary.Belege.BelegTypen.IstHauptbeleg(this.belegTyp), this.projekt, this.belegTyp, this.wawiBereich, this.von, this.bis, this.geschäftspartnerGruppe, this.geschäftspartner, this.artikelGruppe, this.sl, this.offeneBelege, Summenbildung, NurRechnungsbelege);
+        if (this.belegTyp == 0)
           folgebelegAbfrage = this.StücklistenAnfrageBauen(false, this.projekt, this.belegTyp, this.wawiBereich, this.von, this.bis, this.geschäftspartnerGruppe, this.geschäftspartner, this.artikelGruppe, this.sl, this.offeneBelege, Summenbildung, NurRechnungsbelege);
         abfrage = !string.IsNullOrEmpty(folgebelegAbfrage) ? hauptbelegAbfrage + (Summenbildung ? " UNION ALL " : " UNION ") + folgebelegAbfrage : hauptbelegAbfrage;
         if (Summenbildung && !string.IsNullOrEmpty(folgebelegAbfrage))
@@ -577,7 +577,7 @@ namespace WaWi.Artikel.Auswertung.Historie
     {
       string spalte = "";
       string mengenSpalte = !WindowsControlLibrary.Belege.BelegTypen.IstRechnungsrestbeleg(BelegTyp) ? "fpAbgerufeneMenge" : "fpInrechnung";
-      if ((int)BelegTyp == 0)
+      if (BelegTyp == 0)
         spalte = spalte + ", IF(b.BelegTyp IN(" + ((int)WindowsControlLibrary.Belege.BelegTyp.RücknahmeauftragHB).ToString() + "," + ((int)WindowsControlLibrary.Belege.BelegTyp.RücknahmeauftragFB).ToString() + "," + ((int)WindowsControlLibrary.Belege.BelegTyp.RückgabeauftragHB).ToString() + "," + ((int)WindowsControlLibrary.Belege.BelegTyp.RückgabeauftragFB).ToString() + "," + ((int)WindowsControlLibrary.Belege.BelegTyp.Rüstschein).ToString() + "," + ((int)WindowsControlLibrary.Belege.BelegTyp.RüstscheinLBS).ToString() + "," + ((int)WindowsControlLibrary.Belege.BelegTyp.RüstscheinWR).ToString() + "," + ((int)WindowsControlLibrary.Belege.BelegTyp.Einlagerung).ToString() + "," + ((int)WindowsControlLibrary.Belege.BelegTyp.EinlagerungKBS).ToString() + "," + ((int)WindowsControlLibrary.Belege.BelegTyp.EinlagerungWR).ToString() + "," + ((int)WindowsControlLibrary.Belege.BelegTyp.Warenrückgabe).ToString() + "," + ((int)WindowsControlLibrary.Belege.BelegTyp.Warenrücknahme).ToString() + "," + ((int)WindowsControlLibrary.Belege.BelegTyp.Lieferschein).ToString() + "," + ((int)WindowsControlLibrary.Belege.BelegTyp.Beistelllieferschein).ToString() + "," + ((int)WindowsControlLibrary.Belege.BelegTyp.Wareneingang).ToString() + "," + ((int)WindowsControlLibrary.Belege.BelegTyp.Beistelleingang).ToString() + "," + ((int)WindowsControlLibrary.Belege.BelegTyp.VerbrauchsmeldungKBS).ToString() + "," + ((int)WindowsControlLibrary.Belege.BelegTyp.VerbrauchsmeldungLBS).ToString() + "," + ((int)WindowsControlLibrary.Belege.BelegTyp.VerbrauchsmeldungLKL).ToString() + "),eap.fpMenge-eap." + mengenSpalte + ",NULL) AS Warenrest";
       else
         spalte = BelegTyp == WindowsControlLibrary.Belege.BelegTyp.RücknahmeauftragHB || BelegTyp == WindowsControlLibrary.Belege.BelegTyp.RücknahmeauftragFB || BelegTyp == WindowsControlLibrary.Belege.BelegTyp.RückgabeauftragHB || BelegTyp == WindowsControlLibrary.Belege.BelegTyp.RückgabeauftragFB || BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Rüstschein || BelegTyp == WindowsControlLibrary.Belege.BelegTyp.RüstscheinLBS || BelegTyp == WindowsControlLibrary.Belege.BelegTyp.RüstscheinWR || BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Einlagerung || BelegTyp == WindowsControlLibrary.Belege.BelegTyp.EinlagerungKBS || BelegTyp == WindowsControlLibrary.Belege.BelegTyp.EinlagerungWR || BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Warenrückgabe || BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Warenrücknahme || BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Wareneingang || BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Beistelleingang || BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Lieferschein || BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Beistelllieferschein || BelegTyp == WindowsControlLibrary.Belege.BelegTyp.VerbrauchsmeldungKBS || BelegTyp == WindowsControlLibrary.Belege.BelegTyp.VerbrauchsmeldungLBS || BelegTyp == WindowsControlLibrary.Belege.BelegTyp.VerbrauchsmeldungLKL ? spalte + ",eap.fpMenge-eap." + mengenSpalte + " AS Warenrest" : spalte + ",NULL AS Warenrest";
@@ -591,7 +591,7 @@ namespace WaWi.Artikel.Auswertung.Historie
     {
       string spalte = "";
       string mengenSpalte = !WindowsControlLibrary.Belege.BelegTypen.IstRechnungsrestbeleg(BelegTyp) ? "fpAbgerufeneMenge" : "fpInrechnung";
-      if ((int)BelegTyp == 0)
+      if (BelegTyp == 0)
         spalte = spalte + ", IF(b.BelegTyp IN(" + ((int)WindowsControlLibrary.Belege.BelegTyp.Bestellung).ToString() + "," + ((int)WindowsControlLibrary.Belege.BelegTyp.Auftrag).ToString() + "," + ((int)WindowsControlLibrary.Belege.BelegTyp.AbrufAuftrag).ToString() + "," + ((int)WindowsControlLibrary.Belege.BelegTyp.AbrufBestellung).ToString() + "," + ((int)WindowsControlLibrary.Belege.BelegTyp.RücknahmeauftragHB).ToString() + "," + ((int)WindowsControlLibrary.Belege.BelegTyp.RücknahmeauftragFB).ToString() + "," + ((int)WindowsControlLibrary.Belege.BelegTyp.RückgabeauftragHB).ToString() + "," + ((int)WindowsControlLibrary.Belege.BelegTyp.RückgabeauftragFB).ToString() + "),bap.fpMenge-bap." + mengenSpalte + ",NULL) AS Warenrest";
       else
         spalte = BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Auftrag || BelegTyp == WindowsControlLibrary.Belege.BelegTyp.Bestellung || BelegTyp == WindowsControlLibrary.Belege.BelegTyp.AbrufAuftrag || BelegTyp == WindowsControlLibrary.Belege.BelegTyp.AbrufBestellung || BelegTyp == WindowsControlLibrary.Belege.BelegTyp.RücknahmeauftragHB || BelegTyp == WindowsControlLibrary.Belege.BelegTyp.RücknahmeauftragFB || BelegTyp == WindowsControlLibrary.Belege.BelegTyp.RückgabeauftragHB || BelegTyp == WindowsControlLibrary.Belege.BelegTyp.RückgabeauftragFB ? spalte + ",bap.fpMenge-bap." + mengenSpalte + " AS Warenrest" : spalte + ",NULL AS Warenrest";
@@ -620,7 +620,7 @@ namespace WaWi.Artikel.Auswertung.Historie
       string Tabellen = tabellenBasis;
       string Bedingungen = bedingungBasis;
       this.BedingungenErstellen(Projekt, Von, Bis, GeschäftspartnerGruppe, SL, Geschäftspartner, ArtikelGruppe, ref Bedingungen, ref Tabellen, NurRechnungsbelege);
-      return string.Format("SELECT {0} FROM {1} WHERE {2}", (object)spalten, (object)Tabellen, (object)Bedingungen);
+      return string.Format("SELECT {0} FROM {1} WHERE {2}", spalten, Tabellen, Bedingungen);
     }
   }
 }

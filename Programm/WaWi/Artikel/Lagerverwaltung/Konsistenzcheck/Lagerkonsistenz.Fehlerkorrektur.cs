@@ -333,7 +333,7 @@ namespace WaWi.Artikel.Lagerverwaltung.Konsistenzcheck
                             new Parameter("aBelegnummer", (aBelegnummer == null) ? Format_Belegnummer(zdt_Q) : aBelegnummer),
                             new Parameter("dateErstellt", dateErstellt),
                             new Parameter("dateTermin", dateTermin),
-                            new Parameter("FertigungsAuftragID", (zdt_Q.IsDBNull("FertigungsAuftragID")) ? null : (object)zdt_Q.GetInt32("FertigungsAuftragID")),
+                            new Parameter("FertigungsAuftragID", (zdt_Q.IsDBNull("FertigungsAuftragID")) ? null : zdt_Q.GetInt32("FertigungsAuftragID")),
                             new Parameter("ePlanungstyp", (int)LagerplanungsTyp.Reserviert),
                             new Parameter("ePrioritaet", (int)EKarteiPriorität.Normal),
                             new Parameter("CheckTag2", (int)CheckTag2.Reserviert));
@@ -468,9 +468,9 @@ namespace WaWi.Artikel.Lagerverwaltung.Konsistenzcheck
                     new Parameter("fpBestellt", zdtLVDiff.GetNullsafeDecimal("fpBestellt_Soll")),
                     new Parameter("fpVerfuegt", zdtLVDiff.GetNullsafeDecimal("fpVerfuegt_Soll")),
                     new Parameter("fpInProduktion", zdtLVDiff.GetNullsafeDecimal("fpInProduktion_Soll")),
-                    new Parameter("fpReserviert", (zdtLVDiff.GetNullsafeDecimal("fpReserviert_Soll") == 0) ? null : (object)zdtLVDiff.GetValue("fpReserviert_Soll")),
-                    new Parameter("fpRetoureEK", (zdtLVDiff.GetNullsafeDecimal("fpRetoureEK_Soll") == 0) ? null : (object)zdtLVDiff.GetValue("fpRetoureEK_Soll")),
-                    new Parameter("fpRetoureVK", (zdtLVDiff.GetNullsafeDecimal("fpRetoureVK_Soll") == 0) ? null : (object)zdtLVDiff.GetValue("fpRetoureVK_Soll"))
+                    new Parameter("fpReserviert", (zdtLVDiff.GetNullsafeDecimal("fpReserviert_Soll") == 0) ? null : zdtLVDiff.GetValue("fpReserviert_Soll")),
+                    new Parameter("fpRetoureEK", (zdtLVDiff.GetNullsafeDecimal("fpRetoureEK_Soll") == 0) ? null : zdtLVDiff.GetValue("fpRetoureEK_Soll")),
+                    new Parameter("fpRetoureVK", (zdtLVDiff.GetNullsafeDecimal("fpRetoureVK_Soll") == 0) ? null : zdtLVDiff.GetValue("fpRetoureVK_Soll"))
                 );
 
                 // With no existing storage-variant record, a new one is inserted with the target

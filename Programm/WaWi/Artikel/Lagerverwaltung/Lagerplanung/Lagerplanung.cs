@@ -607,7 +607,7 @@ namespace WaWi.Artikel.Lagerverwaltung.Lagerplanung
 				whereClause.Append( " AND lb.bBereichSperre=0 AND lo.bLagerSperre=0" );
 			}
 
-			object scalarResultObj = DbConnection.Current.getScalar( query.Append( (object)whereClause ).ToString() );
+			object scalarResultObj = DbConnection.Current.getScalar( query.Append( whereClause ).ToString() );
 
 			if( scalarResultObj != null && scalarResultObj != DBNull.Value )
 				return Convert.ToDecimal( scalarResultObj );
