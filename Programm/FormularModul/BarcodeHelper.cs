@@ -59,7 +59,7 @@ namespace FormularModul
                     File.Copy(vorhanden.Key, Dateipfad, true);
 
                 if (InZeileSchreiben && Bildspalte != null && Zeile != null)
-                    Zeile[Bildspalte] = Bildspalte.DataType == typeof(byte[]) ? (object)File.ReadAllBytes(Dateipfad) : Dateipfad;
+                    Zeile[Bildspalte] = Bildspalte.DataType == typeof(byte[]) ? File.ReadAllBytes(Dateipfad) : Dateipfad;
                 return true;
             }
             catch (Exception ex)

@@ -71,7 +71,7 @@ namespace FormularModul
                 new Parameter("aFormcodes", Formcode),
                 new Parameter("bGesperrt", Gesperrt),
                 new Parameter("blobDaten", (object)Daten ?? DBNull.Value),
-                new Parameter("Timestamp", Änderungsdatum == null ? DBNull.Value : (object)Änderungsdatum.Datum),
+                new Parameter("Timestamp", Änderungsdatum == null ? DBNull.Value : Änderungsdatum.Datum),
                 new Parameter("Version", Version),
                 new Parameter("SpracheID", (object)SpracheID ?? DBNull.Value),
             };

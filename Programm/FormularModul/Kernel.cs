@@ -1033,7 +1033,7 @@ namespace FormularModul
 			// An empty formulare table with FormularID as key. DoIt fills it through Resync, one
 			// form at a time.
 			zdt_form = new ZephirDataTable(dbConn, "Formulare", "SELECT * FROM Formulare WHERE FALSE",
-				(ColumnDescriptor[])null, false, new string[] { "FormularID" });
+				null, false, new string[] { "FormularID" });
 
 			// Clears the subreport cache so object data from an earlier run is not reused.
 			this.slZDT.Clear();

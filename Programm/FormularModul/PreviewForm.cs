@@ -85,7 +85,7 @@ namespace FormularModul
         public PreviewForm(User User, ModulNummer ModulID, Formularmasken.Maske MaskeID, Formularmasken.SubMaske SubMaskeID, int Variante
                     , bool KomplettesDataset, List<int> Orte, int SprachID, DataSet DS, int FormularID
                     , bool EmailModalÖffnen, bool TempdateienLöschen) :
-            this(User, ModulID, MaskeID, SubMaskeID, Variante, (ArrayList)null, (string)null, DS, (ZephirMailMessage)null, KomplettesDataset, false, true, (ReportDocumentErzeugtHandler)null
+            this(User, ModulID, MaskeID, SubMaskeID, Variante, null, null, DS, null, KomplettesDataset, false, true, null
                 , Orte, SprachID, null, FormularID
                 , EmailModalÖffnen, TempdateienLöschen, string.Empty, string.Empty, Array.Empty<SubreportDataSource>())
         {
@@ -123,7 +123,7 @@ namespace FormularModul
         public PreviewForm(User User, ModulNummer ModulID, Formularmasken.Maske MaskeID, Formularmasken.SubMaske SubMaskeID, int Variante
                                              , List<int> Orte, int SprachID, int FormularID
                                              , bool EmailModalÖffnen, bool TempdateienLöschen, ArrayList DocParams) :
-            this(User, ModulID, MaskeID, SubMaskeID, Variante, DocParams, (string)null, (DataSet)null, (ZephirMailMessage)null, false, false, true, (ReportDocumentErzeugtHandler)null
+            this(User, ModulID, MaskeID, SubMaskeID, Variante, DocParams, null, null, null, false, false, true, null
                     , Orte, SprachID, null, FormularID
                     , EmailModalÖffnen, TempdateienLöschen)
         {
@@ -133,7 +133,7 @@ namespace FormularModul
         public PreviewForm(User User, ModulNummer ModulID, Formularmasken.Maske MaskeID, Formularmasken.SubMaske SubMaskeID, int Variante, ArrayList DocParams
                                              , List<int> Orte, int SprachID, DataSet DS, int FormularID
                                              , bool EmailModalÖffnen, bool TempdateienLöschen) :
-            this(User, ModulID, MaskeID, SubMaskeID, Variante, DocParams, (string)null, DS, (ZephirMailMessage)null, false, false, true, (ReportDocumentErzeugtHandler)null
+            this(User, ModulID, MaskeID, SubMaskeID, Variante, DocParams, null, DS, null, false, false, true, null
                     , Orte, SprachID, null, FormularID
                     , EmailModalÖffnen, TempdateienLöschen)
         {
@@ -147,7 +147,7 @@ namespace FormularModul
         public PreviewForm(User User, ModulNummer ModulID, Formularmasken.Maske MaskeID, Formularmasken.SubMaske SubMaskeID, int Variante, ArrayList DocParams, DataSet DS, ZephirMailMessage EMHeader
                                             , ReportDocumentErzeugtHandler ReportDocumentErzeugt, List<int> Orte, int SprachID, int FormularID, bool EmailModalÖffnen
                                             , bool TempdateienLöschen, params SubreportDataSource[] Parms) :
-            this(User, ModulID, MaskeID, SubMaskeID, Variante, DocParams, (string)null, DS, EMHeader, false, false, true, ReportDocumentErzeugt
+            this(User, ModulID, MaskeID, SubMaskeID, Variante, DocParams, null, DS, EMHeader, false, false, true, ReportDocumentErzeugt
                     , Orte, SprachID, null, FormularID, EmailModalÖffnen
                     , TempdateienLöschen, string.Empty, string.Empty, Parms)
         {
@@ -162,8 +162,8 @@ namespace FormularModul
             , DataSet DS, ZephirMailMessage EMHeader, bool KomplettesDataset
             , List<int> Orte, int SprachID, int FormularID, bool EmailModalÖffnen
             , bool TempdateienLöschen, params SubreportDataSource[] Parms) :
-            this(User, ModulID, MaskeID, SubMaskeID, Variante, DocParams, (string)null, DS, EMHeader, KomplettesDataset, false, true
-                    , (ReportDocumentErzeugtHandler)null, Orte, SprachID, null
+            this(User, ModulID, MaskeID, SubMaskeID, Variante, DocParams, null, DS, EMHeader, KomplettesDataset, false, true
+                    , null, Orte, SprachID, null
                     , FormularID, EmailModalÖffnen, TempdateienLöschen, string.Empty, string.Empty, Parms)
         {
             DatenbankAnmeldung = !KomplettesDataset;
@@ -244,7 +244,7 @@ namespace FormularModul
         {
             get
             {
-                return (IToolbarBase)null;
+                return null;
             }
         }
 

@@ -54,21 +54,21 @@ public partial class SchnelldruckEinrichtung : WindowsControlLibrary.Base.MdiSpl
 		sl_printers = new SortedList(PrinterSettings.InstalledPrinters.Count);
 		foreach(string strPrt in PrinterSettings.InstalledPrinters)
 		{
-			cbPrinters.Items.Add((object)strPrt);
-			((IDictionary)sl_printers).Add((object)strPrt, (object)null);
+			cbPrinters.Items.Add(strPrt);
+			((IDictionary)sl_printers).Add(strPrt, null);
 		}
-		cbPrinters.Items.Add((object)EmailPrinter);
-		((IDictionary)sl_printers).Add((object)EmailPrinter, (object)null);
-		((ListControl)cbPrinters).SelectedIndex = -1;
+		cbPrinters.Items.Add(EmailPrinter);
+		((IDictionary)sl_printers).Add(EmailPrinter, null);
+		cbPrinters.SelectedIndex = -1;
 		cbPrinters.EndUpdate();
 		zcbDuplex.BeginUpdate();
-		zcbDuplex.Items.Add((object)Duplex.Simplex);
-		zcbDuplex.Items.Add((object)Duplex.Vertical);
-		zcbDuplex.Items.Add((object)Duplex.Horizontal);
+		zcbDuplex.Items.Add(Duplex.Simplex);
+		zcbDuplex.Items.Add(Duplex.Vertical);
+		zcbDuplex.Items.Add(Duplex.Horizontal);
 		zcbDuplex.EndUpdate();
 		LeereMaskeLaden(true);
 		SwitchButtons(0);
-		base.ChangedHandlerInstallieren((Control)gbMain);
+		base.ChangedHandlerInstallieren(gbMain);
 
 		// Nur für Administratoren
 		bAdmin = User.Current.IsInRolle(Rolle.System_Formulare_Admin);
@@ -144,17 +144,17 @@ public partial class SchnelldruckEinrichtung : WindowsControlLibrary.Base.MdiSpl
 		string prnDef = FormularModul.CRXI_R2.KernelBase.PrinterNameTerminal(FormularModul.CRXI_R2.KernelBase.GetSessionID(), prnName);
 		if(prnDef != prnName && !string.IsNullOrEmpty(prnDef))
 		{
-			((Control)cbPrinters).Text = prnDef;
+			cbPrinters.Text = prnDef;
 		}
-		bool isMail = ((Control)cbPrinters).Text == EmailPrinter;
+		bool isMail = cbPrinters.Text == EmailPrinter;
 
 		// When the printer is valid, this branch returns early. The e-mail enabling below and the
 		// warning then run only when the printer cannot be resolved.
 		currPS = Printers.GetPrinterSettings(prnDef);
 		if(currPS.IsValid)
 		{
-			Printers.Fill_PaperSize(currPS, (ComboBox)comboPaperSize);
-			Printers.Fill_PaperSource(currPS, (ComboBox)comboPaperSource);
+			Printers.Fill_PaperSize(currPS, comboPaperSize);
+			Printers.Fill_PaperSource(currPS, comboPaperSource);
 			zcbDuplex.DropDownStyle = ComboBoxStyle.DropDownList;
 			zcbDuplex.Protected = !currPS.CanDuplex;
 			return;
@@ -163,20 +163,20 @@ public partial class SchnelldruckEinrichtung : WindowsControlLibrary.Base.MdiSpl
 		{
 			string strError = Sprachtools.Translate("Nicht verfügbar");
 			comboPaperSize.DropDownStyle = ComboBoxStyle.Simple;
-			((Control)comboPaperSize).Text = strError;
+			comboPaperSize.Text = strError;
 			comboPaperSource.DropDownStyle = ComboBoxStyle.Simple;
-			((Control)comboPaperSource).Text = strError;
+			comboPaperSource.Text = strError;
 		}
-		((Control)ckbSortieren).Enabled = !isMail;
-		((Control)cbCustomFormat).Enabled = !isMail;
-		((Control)itbKopien).Enabled = !isMail;
-		((Control)zcbDuplex).Enabled = !isMail;
-		((Control)comboPaperSize).Enabled = !isMail;
-		((Control)comboPaperSource).Enabled = !isMail;
+		ckbSortieren.Enabled = !isMail;
+		cbCustomFormat.Enabled = !isMail;
+		itbKopien.Enabled = !isMail;
+		zcbDuplex.Enabled = !isMail;
+		comboPaperSize.Enabled = !isMail;
+		comboPaperSource.Enabled = !isMail;
 
 		if(Warning && !isMail)
 		{
-			Daten.VerweisManager.SendeNachricht_OBSOLETE(Sprachtools.Translate("Der ausgewählte Drucker '{0}' ist auf ihrem System nicht (mehr) verfügbar.", (object)zdtDruckerparameter.GetString("aDruckerName")), Sprachtools.Translate("Schnelldruck Einrichtung"), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+			Daten.VerweisManager.SendeNachricht_OBSOLETE(Sprachtools.Translate("Der ausgewählte Drucker '{0}' ist auf ihrem System nicht (mehr) verfügbar.", zdtDruckerparameter.GetString("aDruckerName")), Sprachtools.Translate("Schnelldruck Einrichtung"), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
 		}
 	}
 
@@ -193,29 +193,29 @@ public partial class SchnelldruckEinrichtung : WindowsControlLibrary.Base.MdiSpl
 			formularPicker.FormularID = 0;
 			cbFormTyp.Clear();
 			userPicker.UserID = 0;
-			((ListControl)cbPrinters).SelectedIndex = -1;
-			ZephirDialogHelper.SetEditable((System.Windows.Forms.Control)gbMain, false);
+			cbPrinters.SelectedIndex = -1;
+			ZephirDialogHelper.SetEditable(gbMain, false);
 		}
 		else
 		{
 			ProtectControls(true);
 		}
-		errorProvider1.SetError((Control)userPicker, "");
-		errorProvider1.SetError((Control)formularPicker, "");
-		errorProvider1.SetError((Control)cbPrinters, "");
-		((ListControl)comboPaperSize).SelectedIndex = -1;
-		((ListControl)comboPaperSource).SelectedIndex = -1;
-		((CheckBox)cbCustomFormat).Checked = false;
+		errorProvider1.SetError(userPicker, "");
+		errorProvider1.SetError(formularPicker, "");
+		errorProvider1.SetError(cbPrinters, "");
+		comboPaperSize.SelectedIndex = -1;
+		comboPaperSource.SelectedIndex = -1;
+		cbCustomFormat.Checked = false;
 		rbHochfmt.Checked = false;
 		rbQuerfmt.Checked = false;
-		((ListControl)zcbDuplex).SelectedIndex = -1;
-		((Control)itbKopien).Text = "";
-		((CheckBox)ckbSortieren).Checked = false;
+		zcbDuplex.SelectedIndex = -1;
+		itbKopien.Text = "";
+		ckbSortieren.Checked = false;
 
-		((Control)dtbOben).Text = "";
-		((Control)dtbUnten).Text = "";
-		((Control)dtbLinks).Text = "";
-		((Control)dtbRechts).Text = "";
+		dtbOben.Text = "";
+		dtbUnten.Text = "";
+		dtbLinks.Text = "";
+		dtbRechts.Text = "";
 	}
 
 	protected override void Löschen()
@@ -251,11 +251,11 @@ public partial class SchnelldruckEinrichtung : WindowsControlLibrary.Base.MdiSpl
 		{
 			if(Index < 0)
 			{
-				((ListControl)cbFormTyp).SelectedIndex = 0;
+				cbFormTyp.SelectedIndex = 0;
 			}
 			else
 			{
-				((ListControl)cbFormTyp).SelectedIndex = Index;
+				cbFormTyp.SelectedIndex = Index;
 			}
 		}
 		cbFormTyp.EndUpdate();
@@ -263,9 +263,9 @@ public partial class SchnelldruckEinrichtung : WindowsControlLibrary.Base.MdiSpl
 
 	protected override void MaskenLaden()
 	{
-		errorProvider1.SetError((Control)userPicker, "");
-		errorProvider1.SetError((Control)formularPicker, "");
-		errorProvider1.SetError((Control)cbPrinters, "");
+		errorProvider1.SetError(userPicker, "");
+		errorProvider1.SetError(formularPicker, "");
+		errorProvider1.SetError(cbPrinters, "");
 		// Items tagged -1 are unsaved, so the table already holds their row and no resync is done.
 		int DruckerParamID = (int)ucSchnellDruck.lvSchnelldruck.SelectedItems[0].Tag;
 		if(DruckerParamID != -1)
@@ -274,7 +274,7 @@ public partial class SchnelldruckEinrichtung : WindowsControlLibrary.Base.MdiSpl
 		}
 		formularPicker.FormularID = zdtDruckerparameter.GetInt32("FormularID");
 		LoadFormularParam(-1);
-		if(((ComboBox)cbFormTyp).Items.Count > 0)
+		if(cbFormTyp.Items.Count > 0)
 		{
 			int i = 0;
 			bool bFound = false;
@@ -288,27 +288,27 @@ public partial class SchnelldruckEinrichtung : WindowsControlLibrary.Base.MdiSpl
 				}
 				// i stops at the last index, so even when nothing matches, it stays a valid
 				// position. bFound then picks 0 instead.
-				if(i <= ((ComboBox)cbFormTyp).Items.Count - 2)
+				if(i <= cbFormTyp.Items.Count - 2)
 				{
 					i++;
 				}
 			}
-			((ListControl)cbFormTyp).SelectedIndex = bFound ? i : 0;
+			cbFormTyp.SelectedIndex = bFound ? i : 0;
 		}
 		userPicker.UserID = zdtDruckerparameter.GetNullsafeInt("UserID", 0);
 		cbPrinters.DropDownStyle = ComboBoxStyle.Simple;
-		((Control)cbPrinters).Text = zdtDruckerparameter.GetString("aDruckerName");
+		cbPrinters.Text = zdtDruckerparameter.GetString("aDruckerName");
 		comboPaperSize.DropDownStyle = ComboBoxStyle.Simple;
-		((Control)comboPaperSize).Text = zdtDruckerparameter.GetString("aPapierName");
+		comboPaperSize.Text = zdtDruckerparameter.GetString("aPapierName");
 		comboPaperSource.DropDownStyle = ComboBoxStyle.Simple;
-		((Control)comboPaperSource).Text = zdtDruckerparameter.GetString("aPapierQuelle");
-		((CheckBox)cbCustomFormat).Checked = zdtDruckerparameter.GetBoolean("bCustomFormat");
+		comboPaperSource.Text = zdtDruckerparameter.GetString("aPapierQuelle");
+		cbCustomFormat.Checked = zdtDruckerparameter.GetBoolean("bCustomFormat");
 		rbQuerfmt.Checked = zdtDruckerparameter.GetBoolean("bQuerformat");
 		rbHochfmt.Checked = !rbQuerfmt.Checked;
 		int iDupleks = zdtDruckerparameter.GetInt32("eDuplex");
 		zcbDuplex.SelectedItem = (Duplex)((iDupleks > 0) ? iDupleks : 1);
 		itbKopien.Value = zdtDruckerparameter.GetInt32("Kopien");
-		((CheckBox)ckbSortieren).Checked = zdtDruckerparameter.GetBoolean("bSortierung");
+		ckbSortieren.Checked = zdtDruckerparameter.GetBoolean("bSortierung");
 		decimal div = new decimal(10);
 		// This reverses the storage in tenths of a millimetre. For example, the default 100 is
 		// shown as 10.0 mm.
@@ -428,19 +428,19 @@ public partial class SchnelldruckEinrichtung : WindowsControlLibrary.Base.MdiSpl
 	{
 		if(formularPicker.FormularID == 0)
 		{
-			errorProvider1.SetError((Control)formularPicker, Sprachtools.Translate("Kein Formular ausgewählt."));
+			errorProvider1.SetError(formularPicker, Sprachtools.Translate("Kein Formular ausgewählt."));
 			return false;
 		}
-		errorProvider1.SetError((Control)formularPicker, "");
+		errorProvider1.SetError(formularPicker, "");
 		// An empty printer text fails. So does any printer whose settings were not valid, except
 		// e-mail dispatch. The invalid branch of cbPrinters_SelectedIndexChanged leaves currPS
 		// invalid so that this check catches it.
-		if((((Control)cbPrinters).Text == "") || (!currPS.IsValid && ((Control)cbPrinters).Text != EmailPrinter))
+		if((cbPrinters.Text == "") || (!currPS.IsValid && cbPrinters.Text != EmailPrinter))
 		{
-			errorProvider1.SetError((Control)cbPrinters, Sprachtools.Translate("Kein (verfügbarer) Drucker ausgewählt."));
+			errorProvider1.SetError(cbPrinters, Sprachtools.Translate("Kein (verfügbarer) Drucker ausgewählt."));
 			return false;
 		}
-		errorProvider1.SetError((Control)cbPrinters, "");
+		errorProvider1.SetError(cbPrinters, "");
 		// The query looks for an existing quick-print row for the same form group, user, form
 		// type, language and kind of dispatch (printer or e-mail). A match with a different
 		// DruckerParamID counts as a duplicate. If several rows match, the last one read decides
@@ -457,9 +457,9 @@ public partial class SchnelldruckEinrichtung : WindowsControlLibrary.Base.MdiSpl
 		{
 			strSel += " IS NULL";
 		}
-		if(((Control)cbFormTyp).Text != "")
+		if(cbFormTyp.Text != "")
 		{
-			strSel = strSel + " AND d.aParamName='" + SqlText(((ListControl)cbFormTyp).SelectedValue?.ToString()) + "'";
+			strSel = strSel + " AND d.aParamName='" + SqlText(cbFormTyp.SelectedValue?.ToString()) + "'";
 			strSel = strSel + " AND f.SpracheID" + (!formularPicker.Formular.SpracheID.HasValue ? " IS NULL " : "=" + formularPicker.Formular.SpracheID.ToString());
 		}
 		if(cbPrinters.SelectedItem.ToString() == EmailPrinter)
@@ -488,7 +488,7 @@ public partial class SchnelldruckEinrichtung : WindowsControlLibrary.Base.MdiSpl
 		if(strVorhandeneID != null && strVorhandeneID != "" && strVorhandeneID != zdtDruckerparameter.GetString("DruckerParamID"))
 		{
 			string formName = base.DbConn.gettext("SELECT aName FROM formulare WHERE FormularID=" + strFormID);
-			if(Daten.VerweisManager.SendeNachricht_OBSOLETE(Sprachtools.Translate("Das Formular '{0}' ist bereits für den Schnelldruck registriert.", (object)formName) + "\n" +
+			if(Daten.VerweisManager.SendeNachricht_OBSOLETE(Sprachtools.Translate("Das Formular '{0}' ist bereits für den Schnelldruck registriert.", formName) + "\n" +
 				Sprachtools.Translate("Möchten sie nun dieses Formular für den Schnelldruck verwenden?"), Sprachtools.Translate(" Speichern"), MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
 			{
 				base.DbConn.DeleteMultipleRows("DruckerParam", "DruckerParamID=" + strVorhandeneID);
@@ -496,31 +496,31 @@ public partial class SchnelldruckEinrichtung : WindowsControlLibrary.Base.MdiSpl
 			}
 			else
 			{
-				errorProvider1.SetError((Control)userPicker, Sprachtools.Translate("Diese Formular/Benutzer-Kombination existiert schon."));
+				errorProvider1.SetError(userPicker, Sprachtools.Translate("Diese Formular/Benutzer-Kombination existiert schon."));
 				return false;
 			}
 		}
 		else
 		{
-			errorProvider1.SetError((Control)userPicker, "");
+			errorProvider1.SetError(userPicker, "");
 		}
 		datensatz.Save();
 		zdtDruckerparameter["FormularID"] = formularPicker.FormularID;
 		// A UserID of 0 or -1 means the row applies to all users and is stored as NULL.
-		zdtDruckerparameter["UserID"] = ((usr != -1) && (usr != 0)) ? ((object)usr) : ((object)DBNull.Value);
+		zdtDruckerparameter["UserID"] = ((usr != -1) && (usr != 0)) ? usr : DBNull.Value;
 		// A protected type box means the form has no parameters, so no parameter name is stored.
-		zdtDruckerparameter["aParamName"] = cbFormTyp.Protected ? (object)DBNull.Value : ((ListControl)cbFormTyp).SelectedValue;
+		zdtDruckerparameter["aParamName"] = cbFormTyp.Protected ? DBNull.Value : cbFormTyp.SelectedValue;
 
-		zdtDruckerparameter["aDruckerName"] = ((Control)cbPrinters).Text;
-		zdtDruckerparameter["aPapierName"] = ((Control)comboPaperSize).Text;
-		zdtDruckerparameter["aPapierQuelle"] = ((Control)comboPaperSource).Text;
+		zdtDruckerparameter["aDruckerName"] = cbPrinters.Text;
+		zdtDruckerparameter["aPapierName"] = comboPaperSize.Text;
+		zdtDruckerparameter["aPapierQuelle"] = comboPaperSource.Text;
 		zdtDruckerparameter["bCustomFormat"] = cbCustomFormat.Checked;
 		zdtDruckerparameter["bQuerformat"] = rbQuerfmt.Checked;
 		// The stored value is the list position plus one, so the first entry (Simplex) is saved as
 		// 1. The order of the items added in the constructor therefore fixes the stored numbers.
-		zdtDruckerparameter["eDuplex"] = ((ListControl)zcbDuplex).SelectedIndex + 1;
+		zdtDruckerparameter["eDuplex"] = zcbDuplex.SelectedIndex + 1;
 		// An empty or sub-1 copy count is forced to 1 before saving.
-		if(itbKopien.Value < 1 || ((Control)itbKopien).Text == "")
+		if(itbKopien.Value < 1 || itbKopien.Text == "")
 		{
 			itbKopien.Value = 1;
 		}
@@ -546,8 +546,8 @@ public partial class SchnelldruckEinrichtung : WindowsControlLibrary.Base.MdiSpl
 		if(lvi != null)
 		{
 			lvi.SubItems[0].Text = this.formularPicker.Bezeichnung;
-			lvi.SubItems[1].Text = ((Control)cbFormTyp).Text;
-			lvi.SubItems[2].Text = ((Control)cbPrinters).Text;
+			lvi.SubItems[1].Text = cbFormTyp.Text;
+			lvi.SubItems[2].Text = cbPrinters.Text;
 			lvi.SubItems[3].Text = ((userPicker.UserID == -1) ? "" : userPicker.Benutzer.Username);
 			if(dpid == -1)
 			{
@@ -693,13 +693,13 @@ public partial class SchnelldruckEinrichtung : WindowsControlLibrary.Base.MdiSpl
 	}
 	private void cbPrinters_SelectedIndexChanged(object sender, EventArgs e)
 	{
-		if(((ListControl)cbPrinters).SelectedIndex == -1)
+		if(cbPrinters.SelectedIndex == -1)
 		{
 			LeereMaskeLaden(false);
 		}
 		else if(base.IsEditiermodus)
 		{
-			string strPrt = ((Control)cbPrinters).Text;
+			string strPrt = cbPrinters.Text;
 			PrinterSettings ps = null;
 			ps = Printers.GetPrinterSettings(strPrt);
 			if(ps.IsValid)
@@ -709,8 +709,8 @@ public partial class SchnelldruckEinrichtung : WindowsControlLibrary.Base.MdiSpl
 				{
 					ProtectControls(false);
 				}
-				Printers.Fill_PaperSize(currPS, (ComboBox)comboPaperSize);
-				Printers.Fill_PaperSource(currPS, (ComboBox)comboPaperSource);
+				Printers.Fill_PaperSize(currPS, comboPaperSize);
+				Printers.Fill_PaperSource(currPS, comboPaperSource);
 				zcbDuplex.DropDownStyle = ComboBoxStyle.DropDownList;
 				zcbDuplex.Protected = !currPS.CanDuplex;
 				System.Diagnostics.Trace.WriteLine(strPrt, "Prt is valid");
@@ -719,8 +719,8 @@ public partial class SchnelldruckEinrichtung : WindowsControlLibrary.Base.MdiSpl
 			{
 				string strError = Sprachtools.Translate("Nicht verfügbar");
 				LeereMaskeLaden(false);
-				((Control)comboPaperSize).Text = strError;
-				((Control)comboPaperSource).Text = strError;
+				comboPaperSize.Text = strError;
+				comboPaperSource.Text = strError;
 				comboPaperSize.DropDownStyle = ComboBoxStyle.Simple;
 				comboPaperSource.DropDownStyle = ComboBoxStyle.Simple;
 				cbPrinters.Protected = false;
@@ -730,13 +730,13 @@ public partial class SchnelldruckEinrichtung : WindowsControlLibrary.Base.MdiSpl
 				System.Diagnostics.Trace.WriteLine(strPrt, "Prt NOT VALID");
 				return;
 			}
-			bool isMail = ((Control)cbPrinters).Text == EmailPrinter;
-			((Control)ckbSortieren).Enabled = !isMail;
-			((Control)cbCustomFormat).Enabled = !isMail;
-			((Control)itbKopien).Enabled = !isMail;
-			((Control)zcbDuplex).Enabled = !isMail;
-			((Control)comboPaperSize).Enabled = !isMail;
-			((Control)comboPaperSource).Enabled = !isMail;
+			bool isMail = cbPrinters.Text == EmailPrinter;
+			ckbSortieren.Enabled = !isMail;
+			cbCustomFormat.Enabled = !isMail;
+			itbKopien.Enabled = !isMail;
+			zcbDuplex.Enabled = !isMail;
+			comboPaperSize.Enabled = !isMail;
+			comboPaperSource.Enabled = !isMail;
 			SetModified();
 		}
 	}
@@ -845,7 +845,7 @@ public partial class SchnelldruckEinrichtung : WindowsControlLibrary.Base.MdiSpl
 					}
 					ps.DefaultPageSettings.Margins = new Margins(dtr.GetInt32("RandLinks"), dtr.GetInt32("RandRechts"),
 						dtr.GetInt32("RandOben"), dtr.GetInt32("RandUnten"));
-					ps.Copies = (short)dtr.GetByte("Kopien");
+					ps.Copies = dtr.GetByte("Kopien");
 					ps.Collate = dtr.GetBoolean("bSortierung");
 					ps.DefaultPageSettings.Landscape = dtr.GetBoolean("bQuerformat");
 					ps.PrintToFile = false;

@@ -83,16 +83,16 @@ namespace FormularModul
     /// </summary>
     private short[] zooms = new short[10]
     {
-      (short) 1,
-      (short) 2,
-      (short) 400,
-      (short) 300,
-      (short) 200,
-      (short) 150,
-      (short) 100,
-      (short) 75,
-      (short) 50,
-      (short) 25
+      1,
+      2,
+      400,
+      300,
+      200,
+      150,
+      100,
+      75,
+      50,
+      25
     };
     private string xmlPDFName = "";
     private string xrechnungXMLName = "";
@@ -160,19 +160,19 @@ namespace FormularModul
         return;
       this.tsZoomComboBox.Items.AddRange(new object[10]
       {
-        (object) Sprachtools.Translate("Seitenbreite"),
-        (object) Sprachtools.Translate("Ganze Seite"),
-        (object) "400%",
-        (object) "300%",
-        (object) "200%",
-        (object) "150%",
-        (object) "100%",
-        (object) "75%",
-        (object) "50%",
-        (object) "25%"
+        Sprachtools.Translate("Seitenbreite"),
+        Sprachtools.Translate("Ganze Seite"),
+        "400%",
+        "300%",
+        "200%",
+        "150%",
+        "100%",
+        "75%",
+        "50%",
+        "25%"
       });
-      SprachtoolsHelper.ControlÜbersetzen((Control) this);
-      this.SetCRToolbarStatus((sbyte) 0);
+      SprachtoolsHelper.ControlÜbersetzen(this);
+      this.SetCRToolbarStatus(0);
       this.formDate = DateTime.MinValue;
       this.ShowWarningButton = WindowsControlLibrary.Benutzerverwaltung.User.Current == null;
       this.tsExportXML.Visible = false;
@@ -212,7 +212,7 @@ namespace FormularModul
 
     [Browsable(false)]
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-    public Control Control => (Control) this;
+    public Control Control => this;
 
     [Browsable(false)]
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
@@ -251,12 +251,12 @@ namespace FormularModul
           this.crystalViewer.DocChanged = true;
           // Without AutoZoom, a new document always opens at 100%.
           this.crystalViewer.ZoomLevel = this.bAutoZoom ? this.Zoom : (short) 100;
-          this.SetCRToolbarStatus((sbyte) 1);
+          this.SetCRToolbarStatus(1);
         }
         else
         {
           this.toolStrip1.Enabled = true;
-          this.SetCRToolbarStatus((sbyte) 0);
+          this.SetCRToolbarStatus(0);
         }
       }
     }
@@ -432,12 +432,12 @@ namespace FormularModul
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
     public object GenericEmailHeader
     {
-      get => (object) this.emailHeader;
+      get => this.emailHeader;
     }
 
     [Browsable(false)]
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-    internal object ReportViewer => (object) this.crystalViewer;
+    internal object ReportViewer => this.crystalViewer;
 
     [Browsable(false)]
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
@@ -445,22 +445,22 @@ namespace FormularModul
     {
       // While a special level (1 = page width, 2 = whole page) is active, it takes precedence over
       // the stored percentage. Callers can therefore see 1 or 2 here, not only 25 to 400.
-      get => this.specZoomLevel != (short) -1 ? this.specZoomLevel : this.zoom;
+      get => this.specZoomLevel != -1 ? this.specZoomLevel : this.zoom;
       set
       {
         this.zoom = value;
         // The special codes 1 and 2 pass through unchanged. Any other value outside 25 to 400
         // falls back to 100 rather than being clamped, so 500 becomes 100, not 400.
-        if (this.zoom != (short) 1 && this.zoom != (short) 2)
+        if (this.zoom != 1 && this.zoom != 2)
         {
-          if (this.zoom < (short) 25 || this.zoom > (short) 400)
-            this.zoom = (short) 100;
+          if (this.zoom < 25 || this.zoom > 400)
+            this.zoom = 100;
         }
         this.crystalViewer.ZoomLevel = this.zoom;
         // Setting the combo text can raise SelectedIndexChanged. The flag makes that handler
         // ignore the change, so the viewer is not zoomed a second time.
         this.bZoomChanging = true;
-        this.tsZoomComboBox.Text = ((object) this.zoom).ToString() + "%";
+        this.tsZoomComboBox.Text = this.zoom.ToString() + "%";
         Trace.WriteLine("SET zoomCBX (1)");
         this.bZoomChanging = false;
       }
@@ -552,22 +552,22 @@ namespace FormularModul
 
     public void Do_EMailPDF()
     {
-      this.toolStrip1_ItemClicked((object) this, new ToolStripItemClickedEventArgs((ToolStripItem) this.tsEmailPDF));
+      this.toolStrip1_ItemClicked(this, new ToolStripItemClickedEventArgs(this.tsEmailPDF));
     }
 
     public void Do_Fax()
     {
-      this.toolStrip1_ItemClicked((object) this, new ToolStripItemClickedEventArgs((ToolStripItem) this.tsFax));
+      this.toolStrip1_ItemClicked(this, new ToolStripItemClickedEventArgs(this.tsFax));
     }
 
     public void Do_Print()
     {
-      this.toolStrip1_ItemClicked((object) this, new ToolStripItemClickedEventArgs((ToolStripItem) this.tsDrucken));
+      this.toolStrip1_ItemClicked(this, new ToolStripItemClickedEventArgs(this.tsDrucken));
     }
 
     public void Do_PrintSetup()
     {
-      this.toolStrip1_ItemClicked((object) this, new ToolStripItemClickedEventArgs((ToolStripItem) this.tsPagePrinterSetup));
+      this.toolStrip1_ItemClicked(this, new ToolStripItemClickedEventArgs(this.tsPagePrinterSetup));
     }
 
     /// <summary>
@@ -578,7 +578,7 @@ namespace FormularModul
     {
       this.saveFileDlg.FileName = ToolbarBase.CleanFileName(this.saveFileDlg.FileName, ".rpt");
       this.saveFileDlg.Filter = "Crystal Reports (*.rpt)|*.rpt";
-      if (this.saveFileDlg.ShowDialog((IWin32Window) this) != DialogResult.OK)
+      if (this.saveFileDlg.ShowDialog(this) != DialogResult.OK)
         return;
       try
       {
@@ -593,7 +593,7 @@ namespace FormularModul
           {
             MemoryStream memoryStream = new MemoryStream(numArray);
             FileStream fileStream = new FileStream(path, FileMode.Create, FileAccess.Write);
-            memoryStream.WriteTo((Stream) fileStream);
+            memoryStream.WriteTo(fileStream);
             fileStream.Close();
             memoryStream.Close();
           }
@@ -645,7 +645,7 @@ namespace FormularModul
         // the name. The exported file can then differ from the queued path.
         if (!this.löschlisteemail.Contains(str + ".pdf"))
           this.löschlisteemail.Add(str + ".pdf");
-        keyValuePair = new KeyValuePair<string, IEcoDmsDokument>(str, (IEcoDmsDokument) null);
+        keyValuePair = new KeyValuePair<string, IEcoDmsDokument>(str, null);
       }
       try
       {
@@ -653,9 +653,9 @@ namespace FormularModul
         // end the method here.
         if (string.IsNullOrEmpty(Path.GetFileNameWithoutExtension(keyValuePair.Key)))
           return keyValuePair;
-        keyValuePair = new KeyValuePair<string, IEcoDmsDokument>(FileSupport.GetValidFilename(keyValuePair.Key, '_'), (IEcoDmsDokument) null);
+        keyValuePair = new KeyValuePair<string, IEcoDmsDokument>(FileSupport.GetValidFilename(keyValuePair.Key, '_'), null);
         if (!keyValuePair.Key.EndsWith(".pdf"))
-          keyValuePair = new KeyValuePair<string, IEcoDmsDokument>(keyValuePair.Key + ".pdf", (IEcoDmsDokument) null);
+          keyValuePair = new KeyValuePair<string, IEcoDmsDokument>(keyValuePair.Key + ".pdf", null);
         this.kbase.ExportToDisk(this.RDH, ExportFormatType2.PortableDocFormat, keyValuePair.Key);
       }
       catch (Exception ex)
@@ -677,7 +677,7 @@ namespace FormularModul
         dateiname = this.saveFileDlg.FileName;
       this.saveFileDlg.FileName = ToolbarBase.CleanFileName(dateiname, ".pdf");
       this.saveFileDlg.Filter = "Adobe Acrobat (*.pdf)|*.pdf";
-      if (this.saveFileDlg.ShowDialog((IWin32Window) this) != DialogResult.OK)
+      if (this.saveFileDlg.ShowDialog(this) != DialogResult.OK)
         return;
       try
       {
@@ -696,7 +696,7 @@ namespace FormularModul
     {
       this.saveFileDlg.FileName = ToolbarBase.CleanFileName(this.saveFileDlg.FileName, ".txt");
       this.saveFileDlg.Filter = "Text (*.txt)|*.txt";
-      if (this.saveFileDlg.ShowDialog((IWin32Window) this) != DialogResult.OK)
+      if (this.saveFileDlg.ShowDialog(this) != DialogResult.OK)
         return;
       try
       {
@@ -733,7 +733,7 @@ namespace FormularModul
     {
       this.saveFileDlg.FileName = ToolbarBase.CleanFileName(this.saveFileDlg.FileName, ".xls");
       this.saveFileDlg.Filter = "Microsoft Excel (*.xls)|*.xls";
-      if (this.saveFileDlg.ShowDialog((IWin32Window) this) != DialogResult.OK)
+      if (this.saveFileDlg.ShowDialog(this) != DialogResult.OK)
         return;
       try
       {
@@ -745,7 +745,7 @@ namespace FormularModul
       }
       catch (IOException ex)
       {
-        VerweisManager.SendeAusnahme((Exception) ex);
+        VerweisManager.SendeAusnahme(ex);
       }
     }
 
@@ -758,7 +758,7 @@ namespace FormularModul
     {
       if (!string.IsNullOrEmpty(this.DokPfadERechnungExport) && !Directory.Exists(this.DokPfadERechnungExport))
       {
-        VerweisManager.SendeNachricht_OBSOLETE(Sprachtools.Translate("Das Verzeichnis '{0}' existiert nicht,\rbitte überprüfen Sie den Verzeichnispfad in der WaWi-Einrichtung oder im Nutzerprofil.", (object) this.DokPfadERechnungExport), Sprachtools.Translate("Export abgebrochen"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+        VerweisManager.SendeNachricht_OBSOLETE(Sprachtools.Translate("Das Verzeichnis '{0}' existiert nicht,\rbitte überprüfen Sie den Verzeichnispfad in der WaWi-Einrichtung oder im Nutzerprofil.", this.DokPfadERechnungExport), Sprachtools.Translate("Export abgebrochen"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
       }
       this.saveFileDlg.FileName = ToolbarBase.CleanFileName(this.XRechnungXMLName, ".xml");
       this.saveFileDlg.Filter = "XML Dateien (*.xml)|*.xml";
@@ -774,7 +774,7 @@ namespace FormularModul
       }
       else
       {
-        if (this.saveFileDlg.ShowDialog((IWin32Window) this) != DialogResult.OK)
+        if (this.saveFileDlg.ShowDialog(this) != DialogResult.OK)
           return;
         string path = FileSupport.GetValidFilename(this.saveFileDlg.FileName, '_');
         try
@@ -783,7 +783,7 @@ namespace FormularModul
           {
             // Ready-made XRechnung XML is written as UTF-8 without BOM. Otherwise a PDF/A-3 with
             // the invoice XML is produced, despite the .xml filter.
-            System.IO.File.WriteAllText(path, this.XRechnungXML, (Encoding) new UTF8Encoding(false));
+            System.IO.File.WriteAllText(path, this.XRechnungXML, new UTF8Encoding(false));
           }
           else
           {
@@ -799,7 +799,7 @@ namespace FormularModul
         }
         catch (IOException)
         {
-          VerweisManager.SendeNachricht(Sprachtools.Translate("Die Datei {0} konnte nicht gespeichert werden, da Sie bereits geöffnet ist.\nBitte schließen Sie die Datei und versuchen Sie es erneut.", (object) path), Sprachtools.Translate("Datei gesperrt"), Daten.MessageType.Warning, Daten.MessageOptions.Ok);
+          VerweisManager.SendeNachricht(Sprachtools.Translate("Die Datei {0} konnte nicht gespeichert werden, da Sie bereits geöffnet ist.\nBitte schließen Sie die Datei und versuchen Sie es erneut.", path), Sprachtools.Translate("Datei gesperrt"), Daten.MessageType.Warning, Daten.MessageOptions.Ok);
         }
         catch (Exception ex)
         {
@@ -816,7 +816,7 @@ namespace FormularModul
     {
       if (!string.IsNullOrEmpty(this.DokPfadERechnungExport) && !Directory.Exists(this.DokPfadERechnungExport))
       {
-        VerweisManager.SendeNachricht_OBSOLETE(Sprachtools.Translate("Das Verzeichnis '{0}' existiert nicht,\rbitte überprüfen Sie den Verzeichnispfad in der WaWi-Einrichtung oder im Nutzerprofil.", (object) this.DokPfadERechnungExport), Sprachtools.Translate("Export abgebrochen"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+        VerweisManager.SendeNachricht_OBSOLETE(Sprachtools.Translate("Das Verzeichnis '{0}' existiert nicht,\rbitte überprüfen Sie den Verzeichnispfad in der WaWi-Einrichtung oder im Nutzerprofil.", this.DokPfadERechnungExport), Sprachtools.Translate("Export abgebrochen"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
       }
       ReportDocument reportDocument = this.kbase.GetReportDocument(this.RDH);
       if (reportDocument == null)
@@ -828,7 +828,7 @@ namespace FormularModul
       this.saveFileDlg.Filter = "Adobe Acrobat (*.pdf)|*.pdf";
       if (!string.IsNullOrEmpty(this.DokPfadERechnungExport))
         this.saveFileDlg.InitialDirectory = this.DokPfadERechnungExport;
-      if (this.saveFileDlg.ShowDialog((IWin32Window) this) != DialogResult.OK)
+      if (this.saveFileDlg.ShowDialog(this) != DialogResult.OK)
         return;
       string path = FileSupport.GetValidFilename(this.saveFileDlg.FileName, '_');
       if (!path.EndsWith(".pdf"))
@@ -840,7 +840,7 @@ namespace FormularModul
       }
       catch (IOException)
       {
-        VerweisManager.SendeNachricht(Sprachtools.Translate("Die Datei {0} konnte nicht gespeichert werden, da Sie bereits geöffnet ist.\nBitte schließen Sie die Datei und versuchen Sie es erneut.", (object) path), Sprachtools.Translate("Datei gesperrt"), Daten.MessageType.Warning, Daten.MessageOptions.Ok);
+        VerweisManager.SendeNachricht(Sprachtools.Translate("Die Datei {0} konnte nicht gespeichert werden, da Sie bereits geöffnet ist.\nBitte schließen Sie die Datei und versuchen Sie es erneut.", path), Sprachtools.Translate("Datei gesperrt"), Daten.MessageType.Warning, Daten.MessageOptions.Ok);
       }
       catch (Exception ex)
       {
@@ -862,7 +862,7 @@ namespace FormularModul
       }
       if (Printers2.GetPrinterSettings(faxdrucker) != null)
         return true;
-      VerweisManager.SendeNachricht(Sprachtools.Translate("Der Faxdrucker ({0}) konnte nicht initialisiert werden.", (object) faxdrucker), Sprachtools.Translate("Dokument faxen"), Daten.MessageType.Warning, Daten.MessageOptions.Ok);
+      VerweisManager.SendeNachricht(Sprachtools.Translate("Der Faxdrucker ({0}) konnte nicht initialisiert werden.", faxdrucker), Sprachtools.Translate("Dokument faxen"), Daten.MessageType.Warning, Daten.MessageOptions.Ok);
       return false;
     }
 
@@ -879,7 +879,7 @@ namespace FormularModul
       this.kbase = Kernel;
       RptViewer.Visible = true;
       RptViewer.Dock = DockStyle.Fill;
-      this.SetCRToolbarStatus((sbyte) 0);
+      this.SetCRToolbarStatus(0);
       this.crystalViewer.CR_Loaded += new EventHandler(this.crystalViewer_CR_Loaded);
       this.crystalViewer.Navigate_EH += new CRViewerEvents_Navigate(this.crystalViewer_Navigate);
       this.crystalViewer.ChangeFocus_EH += new FormularModul.CRXI_R2.ChangeFocus(this.crystalViewer_ChangeFocus);
@@ -980,10 +980,10 @@ namespace FormularModul
       {
         this.crystalViewer.DocChanged = true;
         this.crystalViewer.ZoomLevel = this.bAutoZoom ? this.zoom : (short) 100;
-        this.SetCRToolbarStatus((sbyte) 1);
+        this.SetCRToolbarStatus(1);
       }
       else
-        this.SetCRToolbarStatus((sbyte) 0);
+        this.SetCRToolbarStatus(0);
     }
 
     /// <summary>
@@ -1000,17 +1000,17 @@ namespace FormularModul
         // disposal runs by default, and any other value skips it.
         using (Microsoft.Win32.RegistryKey subKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("SOFTWARE\\Valnefen\\ZEPHIR"))
         {
-          if (subKey.GetValue("RPT_Disposer", (object) "1").ToString() != "1")
+          if (subKey.GetValue("RPT_Disposer", "1").ToString() != "1")
             return true;
         }
         // Assumes a NETReportViewer. An ActiveX viewer makes this cast yield null, which throws
         // and returns false.
         CrystalReportViewer crystalViewer = (this.crystalViewer as NETReportViewer).rflCrystalReportViewer;
-        ReportDocumentManager reportDocumentManager = ((CrystalDecisions.Windows.Forms.PageView) ToolbarBase.fiCRV.GetValue((object) crystalViewer)).ReportDocumentManager;
+        ReportDocumentManager reportDocumentManager = ((CrystalDecisions.Windows.Forms.PageView) ToolbarBase.fiCRV.GetValue(crystalViewer)).ReportDocumentManager;
         if (reportDocumentManager == null)
           return true;
         ReportDocumentBase mainReportDocument = reportDocumentManager.GetMainReportDocument(reportDocumentManager.ActiveMainDocumentIndex);
-        foreach (PageObject PgObj in ToolbarBase.fiPages.GetValue((object) mainReportDocument) as PageObjects)
+        foreach (PageObject PgObj in ToolbarBase.fiPages.GetValue(mainReportDocument) as PageObjects)
           this.PageObjectDisposer(PgObj);
         // Only with InklRV is the viewer control itself disposed; otherwise it stays usable for a
         // refresh.
@@ -1043,7 +1043,7 @@ namespace FormularModul
         this.kbase.InitPrinterSettings(this.RDH);
       using (FormularEinrichtung2 formularEinrichtung2 = new FormularEinrichtung2(this.RDH))
       {
-        if (formularEinrichtung2.Fehler || formularEinrichtung2.ShowDialog((IWin32Window) this) != DialogResult.OK)
+        if (formularEinrichtung2.Fehler || formularEinrichtung2.ShowDialog(this) != DialogResult.OK)
           return;
         if (this.crystalViewer.ViewerType == CRViewerType.ActiveX)
         {
@@ -1107,10 +1107,10 @@ namespace FormularModul
         // brought to the front instead of creating a second one, and the call reports false.
         if (this.email != null)
         {
-          if (!((Form) this.email).Modal)
+          if (!this.email.Modal)
           {
-            ((Form) this.email).WindowState = FormWindowState.Normal;
-            ((Control) this.email).BringToFront();
+            this.email.WindowState = FormWindowState.Normal;
+            this.email.BringToFront();
             return false;
           }
         }
@@ -1134,15 +1134,15 @@ namespace FormularModul
         // throws on an empty dictionary. The emailPDF_generiert check must come first, so First is
         // only reached after a successful export has filled the dictionary. A cached attachment is
         // reused only while its file still exists and a header is present.
-        if (!this.emailPDF_generiert || string.IsNullOrEmpty(Enumerable.First<string>((IEnumerable<string>) this.emailPDF_Dateinamen.Keys)) || !System.IO.File.Exists(Enumerable.First<string>((IEnumerable<string>) this.emailPDF_Dateinamen.Keys)) || this.emailHeader == null)
+        if (!this.emailPDF_generiert || string.IsNullOrEmpty(Enumerable.First<string>(this.emailPDF_Dateinamen.Keys)) || !System.IO.File.Exists(Enumerable.First<string>(this.emailPDF_Dateinamen.Keys)) || this.emailHeader == null)
         {
           // Without a sender address on the current user, no attachment is generated and the form
           // is not shown.
           if (WindowsControlLibrary.Benutzerverwaltung.User.Current.EMail == null || (WindowsControlLibrary.Benutzerverwaltung.User.Current.EMail.Trim() == string.Empty))
           {
             VerweisManager.SendeNachricht(Sprachtools.Translate("Es wurde keine E-Mail-Adresse im Benutzer gefunden. Bitte tragen Sie unter Datei/Benutzer bei Ihrem Benutzer eine E-Mail-Adresse ein."));
-            ((Form) this.email).Close();
-            this.email = (EMailFormular) null;
+            this.email.Close();
+            this.email = null;
             return false;
           }
           if (this.emailHeader == null)
@@ -1193,7 +1193,7 @@ namespace FormularModul
           // LöscheTempDateien.
           if (!this.löschlisteemail.Contains(anhangPfad))
             this.löschlisteemail.Add(anhangPfad);
-          dictionary.Add(anhangPfad, (IEcoDmsDokument) null);
+          dictionary.Add(anhangPfad, null);
           this.emailPDF_Dateinamen = dictionary;
           if (this.ElektronischeRechnungMöglich)
           {
@@ -1202,7 +1202,7 @@ namespace FormularModul
             // report.
             if (this.xrechnungXMLName.EndsWith(".xml", StringComparison.OrdinalIgnoreCase))
             {
-              System.IO.File.WriteAllText(Enumerable.First<string>((IEnumerable<string>) this.emailPDF_Dateinamen.Keys), this.XRechnungXML, (Encoding) new UTF8Encoding(false));
+              System.IO.File.WriteAllText(Enumerable.First<string>(this.emailPDF_Dateinamen.Keys), this.XRechnungXML, new UTF8Encoding(false));
             }
             else
             {
@@ -1213,14 +1213,14 @@ namespace FormularModul
                 return false;
               }
               Stream pdfStream = reportDocument.ExportToStream(ExportFormatType.PortableDocFormat);
-              new ZugferdExporter(Enumerable.First<string>((IEnumerable<string>) this.emailPDF_Dateinamen.Keys), this.XML, pdfStream).Exportieren();
+              new ZugferdExporter(Enumerable.First<string>(this.emailPDF_Dateinamen.Keys), this.XML, pdfStream).Exportieren();
             }
           }
-          else if (!this.kbase.ExportToDisk(this.crystalViewer.ReportSource, ExportFormatType2.PortableDocFormat, Enumerable.First<string>((IEnumerable<string>) this.emailPDF_Dateinamen.Keys)))
+          else if (!this.kbase.ExportToDisk(this.crystalViewer.ReportSource, ExportFormatType2.PortableDocFormat, Enumerable.First<string>(this.emailPDF_Dateinamen.Keys)))
           {
             this.emailPDF_generiert = false;
-            ((Form) this.email).Close();
-            this.email = (EMailFormular) null;
+            this.email.Close();
+            this.email = null;
             return false;
           }
           // Marks the attachment as reusable by the next SendMailTask call; see the check above.
@@ -1235,7 +1235,7 @@ namespace FormularModul
           WindowsControlLibrary.SpecialControls.WarteWin_OBSOLETE warteWinObsolete = new WindowsControlLibrary.SpecialControls.WarteWin_OBSOLETE(Sprachtools.Translate("Anmeldung am ext. E-Mail Programm"), true);
           warteWinObsolete.progressBar1.Step = 5;
           ((Form) warteWinObsolete).Show();
-          ((Control) warteWinObsolete).Refresh();
+          warteWinObsolete.Refresh();
           WindowsControlLibrary.SmtpMail.I_MAPI instance = WindowsControlLibrary.SmtpMail.MAPIFactory.Instance;
           if (instance != null)
           {
@@ -1247,27 +1247,27 @@ namespace FormularModul
             {
               // The wait window refuses to close until this flag is cleared.
               warteWinObsolete.BDenyClosing = false;
-              ((Form) warteWinObsolete).Close();
+              warteWinObsolete.Close();
             }
             // Sending is only attempted after a successful logon. Logoff still runs after a failed
             // send.
             if (erfolg)
-              erfolg = instance.SendDocuments(Enumerable.First<string>((IEnumerable<string>) this.emailPDF_Dateinamen.Keys));
+              erfolg = instance.SendDocuments(Enumerable.First<string>(this.emailPDF_Dateinamen.Keys));
             if (!erfolg)
             {
-              VerweisManager.SendeNachricht_OBSOLETE(Sprachtools.Translate("Das externe E-Mail-Programm meldete einen Fehler:\r\r{0}", (object) instance.Error()), Sprachtools.Translate("E-Mail-Versand"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+              VerweisManager.SendeNachricht_OBSOLETE(Sprachtools.Translate("Das externe E-Mail-Programm meldete einen Fehler:\r\r{0}", instance.Error()), Sprachtools.Translate("E-Mail-Versand"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
             }
             instance.Logoff();
           }
           else
           {
             warteWinObsolete.BDenyClosing = false;
-            ((Form) warteWinObsolete).Close();
+            warteWinObsolete.Close();
             VerweisManager.SendeNachricht_OBSOLETE(Sprachtools.Translate("Die Anmeldung ist fehlgeschlagen an das externe E-Mail-Programm."), Sprachtools.Translate("E-Mail-Versand"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
           }
-          ((Form) this.email).Close();
+          this.email.Close();
           this.LöschlistenAbgleich();
-          this.email = (EMailFormular) null;
+          this.email = null;
         }
         else
         {
@@ -1283,16 +1283,16 @@ namespace FormularModul
             Form form = this.FindForm();
             if (form != null && form is IPreviewForm && (form.Modal || this.EmailModalÖffnen))
             {
-              erfolg = ((Form) this.email).ShowDialog((IWin32Window) this) == DialogResult.OK;
+              erfolg = ((Form) this.email).ShowDialog(this) == DialogResult.OK;
               if (erfolg)
                 this.Ausgedruckt = true;
               this.LöschlistenAbgleich();
-              this.email = (EMailFormular) null;
+              this.email = null;
             }
             else
             {
-              ((Form) this.email).FormClosed += new FormClosedEventHandler(this.email_FormClosed);
-              MdiHelper.AddChild((MdiBaseForm) this.email);
+              this.email.FormClosed += new FormClosedEventHandler(this.email_FormClosed);
+              MdiHelper.AddChild(this.email);
               // Reports true because the form was opened, not because anything was sent.
               erfolg = true;
             }
@@ -1300,22 +1300,22 @@ namespace FormularModul
           else
           {
             // Outside quick print, the form always opens modally, and only OK counts as printed.
-            erfolg = ((Form) this.email).ShowDialog((IWin32Window) this) == DialogResult.OK;
+            erfolg = ((Form) this.email).ShowDialog(this) == DialogResult.OK;
             if (erfolg)
               this.Ausgedruckt = true;
             this.LöschlistenAbgleich();
-            this.email = (EMailFormular) null;
+            this.email = null;
           }
         }
       }
       catch (Exception ex)
       {
         // Any exception reports false to the caller.
-        VerweisManager.SendeAusnahme(ex, (string) null, Sprachtools.S_Achtung);
-        if (this.email != null && !((Form) this.email).Visible)
+        VerweisManager.SendeAusnahme(ex, null, Sprachtools.S_Achtung);
+        if (this.email != null && !this.email.Visible)
         {
-          ((Form) this.email).Close();
-          this.email = (EMailFormular) null;
+          this.email.Close();
+          this.email = null;
         }
         erfolg = false;
       }
@@ -1333,8 +1333,8 @@ namespace FormularModul
     {
       if (this.IsDisposed)
         return;
-      bool flag = Status == (sbyte) 1;
-      this.toolStrip1.Enabled = Status != (sbyte) 0;
+      bool flag = Status == 1;
+      this.toolStrip1.Enabled = Status != 0;
       this.panel1.Visible = !flag;
       this.tsPageNrTextBox.Enabled = flag;
       this.tsLastPageLabel.Enabled = flag;
@@ -1345,7 +1345,7 @@ namespace FormularModul
       this.tsExportXML.Enabled = flag;
       this.tsExportPDF.Enabled = flag;
       this.tsExportXLS.Enabled = flag;
-      this.tsExportRPT.Enabled = Status != (sbyte) 0;
+      this.tsExportRPT.Enabled = Status != 0;
       // The text export is only offered for reports tagged with an EXP_TXT_ keyword.
       this.tsExportTXT.Enabled = flag && this.IsTextFormat();
       this.tsWarnung.Enabled = flag;
@@ -1359,11 +1359,11 @@ namespace FormularModul
         this.tsNext.Enabled = false;
         this.tsLast.Enabled = false;
       }
-      this.tsLoad.Enabled = flag || Status == (sbyte) -2;
+      this.tsLoad.Enabled = flag || Status == -2;
       // Refreshes the printer list once when it is empty. If it is still empty, print, fax and
       // setup stay disabled regardless of status.
       if (Printers2.Count == 0)
-        Printers2.RefreshPrinterList((IProgressDialog) null);
+        Printers2.RefreshPrinterList(null);
       if (Printers2.Count == 0)
       {
         this.tsPagePrinterSetup.Enabled = false;
@@ -1414,16 +1414,16 @@ namespace FormularModul
         StringBuilder stringBuilder = new StringBuilder();
         while (!positionen.EOF)
         {
-          switch (((DataRecordEx) positionen).GetInt32(0))
+          switch (positionen.GetInt32(0))
           {
             case 10:
             case 20:
               // Only positions of types 10 and 20 with this bit set in the DSZ column are printed.
               // All others are skipped without output.
-              if ((((DataRecordEx) positionen).GetInt32(4) & 262144) != 0)
+              if ((positionen.GetInt32(4) & 262144) != 0)
               {
                 stringBuilder.Length = 0;
-                stringBuilder.Append(((DataRecordEx) positionen).GetString(1));
+                stringBuilder.Append(positionen.GetString(1));
                 // The name is cut or padded to exactly 56 characters, so the quantity always
                 // starts at column 57.
                 if (stringBuilder.Length >= 56)
@@ -1431,29 +1431,29 @@ namespace FormularModul
                 else
                   stringBuilder.Append(new string(' ', 56 - stringBuilder.Length));
                 // For example, 2.5 is printed as "   2.5", right-aligned in 6 characters.
-                stringBuilder.Append(((DataRecordEx) positionen).GetDecimal(2).ToString("F1").PadLeft(6, ' '));
+                stringBuilder.Append(positionen.GetDecimal(2).ToString("F1").PadLeft(6, ' '));
                 stringBuilder.Append("  ");
                 // The unit column holds a JSON text, resolved for the user's ISO code.
-                stringBuilder.Append(new ZJson(isoCode, ((DataRecordEx) positionen).GetString(3)).GetString());
+                stringBuilder.Append(new ZJson(isoCode, positionen.GetString(3)).GetString());
                 sw.WriteLine(stringBuilder.ToString());
-                int serialChargenTyp = ((DataRecordEx) positionen).GetInt32(6);
+                int serialChargenTyp = positionen.GetInt32(6);
                 if (serialChargenTyp != 0)
                 {
-                  int posId = ((DataRecordEx) positionen).GetInt32(5);
+                  int posId = positionen.GetInt32(5);
                   if (serienChargen.Locate("StklstPosID", posId.ToString()))
                   {
                     // With both mask groups set, every object gets its own line with charge and
                     // serial number. With only one set, all values are joined on a single line.
                     if ((serialChargenTyp & 3) != 0 && (serialChargenTyp & 48) != 0)
                     {
-                      while (!serienChargen.EOF && ((DataRecordEx) serienChargen).GetInt32(0) == posId)
+                      while (!serienChargen.EOF && serienChargen.GetInt32(0) == posId)
                       {
                         stringBuilder.Length = 0;
                         stringBuilder.Append("C/N: ");
-                        stringBuilder.Append(((DataRecordEx) serienChargen).GetString(2));
+                        stringBuilder.Append(serienChargen.GetString(2));
                         stringBuilder.Append(" / ");
                         stringBuilder.Append("S/N: ");
-                        stringBuilder.Append(((DataRecordEx) serienChargen).GetString(1));
+                        stringBuilder.Append(serienChargen.GetString(1));
                         sw.WriteLine(stringBuilder.ToString());
                         serienChargen.Next();
                       }
@@ -1461,9 +1461,9 @@ namespace FormularModul
                     else if ((serialChargenTyp & 3) != 0)
                     {
                       stringBuilder.Length = 0;
-                      for (; !serienChargen.EOF && ((DataRecordEx) serienChargen).GetInt32(0) == posId; serienChargen.Next())
+                      for (; !serienChargen.EOF && serienChargen.GetInt32(0) == posId; serienChargen.Next())
                       {
-                        stringBuilder.Append(((DataRecordEx) serienChargen).GetString(1));
+                        stringBuilder.Append(serienChargen.GetString(1));
                         stringBuilder.Append(',');
                       }
                       // Drops the trailing comma; for example, "A1,A2," becomes "A1,A2". An empty
@@ -1476,9 +1476,9 @@ namespace FormularModul
                     else if ((serialChargenTyp & 48) != 0)
                     {
                       stringBuilder.Length = 0;
-                      for (; !serienChargen.EOF && ((DataRecordEx) serienChargen).GetInt32(0) == posId; serienChargen.Next())
+                      for (; !serienChargen.EOF && serienChargen.GetInt32(0) == posId; serienChargen.Next())
                       {
-                        stringBuilder.Append(((DataRecordEx) serienChargen).GetString(2));
+                        stringBuilder.Append(serienChargen.GetString(2));
                         stringBuilder.Append(',');
                       }
                       if (stringBuilder.Length > 0)
@@ -1491,7 +1491,7 @@ namespace FormularModul
               }
               break;
             case 30:
-              string positionsText = ((DataRecordEx) positionen).GetString(1);
+              string positionsText = positionen.GetString(1);
               if (positionsText.StartsWith("S/N:") || positionsText.StartsWith("Lizenznummer:") || positionsText.StartsWith("MAC-Adresse:"))
               {
                 // Text positions longer than the 71-column ruler are cut to its width. Only lines
@@ -1527,15 +1527,15 @@ namespace FormularModul
       TimeSpan timeSpan = DateTime.Now.Subtract(this.kbase.StartTick);
       string message = Sprachtools.Translate("Formular-Ladezeit = ") + timeSpan.TotalSeconds.ToString("0.0##");
       Trace.WriteLine(message);
-      Log.Logger(string.Format("{0:yyyy-MM-ddTHH:mm:ss.fff} [CR_Loaded ({1})]", (object) DateTime.Now, (object) message), true);
+      Log.Logger(string.Format("{0:yyyy-MM-ddTHH:mm:ss.fff} [CR_Loaded ({1})]", DateTime.Now, message), true);
       short zoomLevel = this.crystalViewer.ZoomLevel;
       // Feeds the current level as both old and new factor, so the combo shows the zoom the viewer
       // loaded with.
-      this.crystalViewer_ZoomLevelChanged(new FormularModul.CRXI_R2.Zoom_EventArgs((int) zoomLevel, (int) zoomLevel));
+      this.crystalViewer_ZoomLevelChanged(new FormularModul.CRXI_R2.Zoom_EventArgs(zoomLevel, zoomLevel));
       this.tsPageNrTextBox.Text = this.crystalViewer.GetCurrentPageNumber().ToString();
       if (this.CR_Loaded2 == null)
         return;
-      this.CR_Loaded2((object) this, e);
+      this.CR_Loaded2(this, e);
     }
 
     /// <summary>
@@ -1548,7 +1548,7 @@ namespace FormularModul
       this.lastPage = this.crystalViewer.GetLastPageNumber();
       if (this.lastPage == 0)
       {
-        this.SetCRToolbarStatus((sbyte) 0);
+        this.SetCRToolbarStatus(0);
         this.toolStrip1.Enabled = true;
         this.tsExit.Enabled = true;
         this.tsInfo.Enabled = true;
@@ -1556,7 +1556,7 @@ namespace FormularModul
       }
       else
       {
-        this.tsLastPageLabel.Text = "/ " + ((object) this.lastPage).ToString();
+        this.tsLastPageLabel.Text = "/ " + this.lastPage.ToString();
         // A single page leaves next and last disabled. First and previous are handled by
         // CRV_Navigate.
         if (this.lastPage > 1)
@@ -1576,11 +1576,11 @@ namespace FormularModul
           // The 20 only serves as the current factor in the event args. It gives the handler a
           // factor that differs from the stored zoom, so the combo text is refreshed for the .NET
           // viewer.
-          this.crystalViewer_ZoomLevelChanged(new FormularModul.CRXI_R2.Zoom_EventArgs(20, (int) this.zoom));
-          if (this.specZoomLevel != (short) -1)
-            this.specZoomLevel = (short) ((int) this.specZoomLevel % 2 + 1);
+          this.crystalViewer_ZoomLevelChanged(new FormularModul.CRXI_R2.Zoom_EventArgs(20, this.zoom));
+          if (this.specZoomLevel != -1)
+            this.specZoomLevel = (short) (this.specZoomLevel % 2 + 1);
         }
-        Log.Logger(string.Format("{0:yyyy-MM-ddTHH:mm:ss.fff} [LastPageKnown ({1})]", (object) DateTime.Now, (object) this.lastPage), true);
+        Log.Logger(string.Format("{0:yyyy-MM-ddTHH:mm:ss.fff} [LastPageKnown ({1})]", DateTime.Now, this.lastPage), true);
       }
     }
 
@@ -1599,23 +1599,23 @@ namespace FormularModul
     {
       this.Cursor = Cursors.Default;
       if (e.CurrentZoomFactor != e.NewZoomFactor)
-        Trace.WriteLine("crystalViewer_ZoomLevelChanged " + ((object) e.NewZoomFactor).ToString(), "€vent");
+        Trace.WriteLine("crystalViewer_ZoomLevelChanged " + e.NewZoomFactor.ToString(), "€vent");
       // Same guard as in the Zoom setter: text written to the combo here must not feed back into
       // tsZoomComboBox_SelectedIndexChanged.
       this.bZoomChanging = true;
       // The special branch applies when the new factor is a special code or when the viewer
       // reports its own special level through ZoomLevel2. A plain percentage resets the special
       // level to -1 in the else branch.
-      if (e.NewZoomFactor == 1 || e.NewZoomFactor == 2 || this.crystalViewer.ZoomLevel2 != (short) -1 || this.crystalViewer.ZoomLevel2 != (short) -1 && this.specZoomLevel != (short) -1)
+      if (e.NewZoomFactor == 1 || e.NewZoomFactor == 2 || this.crystalViewer.ZoomLevel2 != -1 || this.crystalViewer.ZoomLevel2 != -1 && this.specZoomLevel != -1)
       {
         if (e.NewZoomFactor == 1 || e.NewZoomFactor == 2)
           this.specZoomLevel = Convert.ToInt16(e.NewZoomFactor);
         string str;
-        if (e.NewZoomFactor == 1 || (int) this.specZoomLevel == 1 || this.crystalViewer.ZoomLevel2 == (short) 1)
+        if (e.NewZoomFactor == 1 || this.specZoomLevel == 1 || this.crystalViewer.ZoomLevel2 == 1)
           str = Sprachtools.Translate("Seitenbreite");
-        else if (e.NewZoomFactor == 2 || (int) this.specZoomLevel == 2 || this.crystalViewer.ZoomLevel2 == (short) 2)
+        else if (e.NewZoomFactor == 2 || this.specZoomLevel == 2 || this.crystalViewer.ZoomLevel2 == 2)
           str = Sprachtools.Translate("Ganze Seite");
-        else if ((int) this.specZoomLevel == -1 && this.kbase.CRViewerType == CRViewerType.dotNet)
+        else if (this.specZoomLevel == -1 && this.kbase.CRViewerType == CRViewerType.dotNet)
         {
           this.zoom = Convert.ToInt16(e.NewZoomFactor);
           str = this.zoom.ToString() + "%";
@@ -1623,13 +1623,13 @@ namespace FormularModul
         else
           str = "? ? ?";
         this.tsZoomComboBox.Text = str;
-        Trace.WriteLine("SET zoomCBX (2) " + ((object) this.specZoomLevel).ToString() + " $ " + ((object) e.CurrentZoomFactor).ToString());
+        Trace.WriteLine("SET zoomCBX (2) " + this.specZoomLevel.ToString() + " $ " + e.CurrentZoomFactor.ToString());
       }
       else
       {
-        this.specZoomLevel = (short) -1;
+        this.specZoomLevel = -1;
         this.zoom = Convert.ToInt16(e.NewZoomFactor);
-        this.tsZoomComboBox.Text = ((object) this.zoom).ToString() + "%";
+        this.tsZoomComboBox.Text = this.zoom.ToString() + "%";
         Trace.WriteLine("SET zoomCBX (3)");
       }
       this.bZoomChanging = false;
@@ -1643,17 +1643,17 @@ namespace FormularModul
     {
       if (this.email == null)
         return;
-      if (((Form) this.email).DialogResult == DialogResult.OK)
+      if (this.email.DialogResult == DialogResult.OK)
         this.Ausgedruckt = true;
       this.LöschlistenAbgleich();
-      this.email = (EMailFormular) null;
+      this.email = null;
     }
 
     protected virtual void OnToolBar_ButtonClick(ToolBarButtonClickEventArgs e)
     {
       if (this.CR_TB_Click == null)
         return;
-      this.CR_TB_Click((object) this, e);
+      this.CR_TB_Click(this, e);
     }
 
     protected virtual void OnToolStripItemClick(ToolStripItemClickedEventArgs e)
@@ -1662,7 +1662,7 @@ namespace FormularModul
       // handler is attached.
       if (this.CR_TS_Click != null)
       {
-        this.CR_TS_Click((object) this, e);
+        this.CR_TS_Click(this, e);
       }
       else
       {
@@ -1672,10 +1672,10 @@ namespace FormularModul
         // example, "tsFax" becomes "tbFax". This relies on every item name starting with a
         // two-character prefix.
         string str = "tb" + e.ClickedItem.Name.Substring(2);
-        this.CR_TB_Click((object) this, new ToolBarButtonClickEventArgs(new ToolBarButton()
+        this.CR_TB_Click(this, new ToolBarButtonClickEventArgs(new ToolBarButton()
         {
           Name = str,
-          Tag = (object) str
+          Tag = str
         }));
       }
     }
@@ -1694,7 +1694,7 @@ namespace FormularModul
     {
       if (keyData == Keys.Escape)
       {
-        this.OnToolStripItemClick(new ToolStripItemClickedEventArgs((ToolStripItem) this.tsExit));
+        this.OnToolStripItemClick(new ToolStripItemClickedEventArgs(this.tsExit));
         return true;
       }
       if (keyData == (Keys.E | Keys.Control))
@@ -1734,24 +1734,24 @@ namespace FormularModul
         // A Zoom below 25 can only be special level 1 or 2. Stepping from there has no percentage
         // base, so it restarts at 100. Otherwise the zoom steps by 10, capped at 400; for example,
         // 395 becomes 400.
-        if ((int) this.Zoom < 25)
+        if (this.Zoom < 25)
         {
-          this.specZoomLevel = (short) -1;
-          this.Zoom = (short) 100;
+          this.specZoomLevel = -1;
+          this.Zoom = 100;
         }
         else
-          this.Zoom = (short) Math.Min((int) this.Zoom + 10, 400);
+          this.Zoom = (short) Math.Min(this.Zoom + 10, 400);
         return true;
       }
       if (keyData == (Keys.Subtract | Keys.Control))
       {
-        if ((int) this.Zoom < 25)
+        if (this.Zoom < 25)
         {
-          this.specZoomLevel = (short) -1;
-          this.Zoom = (short) 100;
+          this.specZoomLevel = -1;
+          this.Zoom = 100;
         }
         else
-          this.Zoom = (short) Math.Max((int) this.Zoom - 10, 25);
+          this.Zoom = (short) Math.Max(this.Zoom - 10, 25);
         return true;
       }
       if (keyData == (Keys.F | Keys.Control))
@@ -1811,31 +1811,31 @@ namespace FormularModul
       if (keyData == (Keys.I | Keys.Control))
       {
         if (this.tsInfo.Enabled)
-          this.toolStrip1_ItemClicked((object) this, new ToolStripItemClickedEventArgs((ToolStripItem) this.tsInfo));
+          this.toolStrip1_ItemClicked(this, new ToolStripItemClickedEventArgs(this.tsInfo));
         return true;
       }
       if (keyData == (Keys.L | Keys.Control))
       {
         if (this.tsLoad.Enabled)
-          this.toolStrip1_ItemClicked((object) this, new ToolStripItemClickedEventArgs((ToolStripItem) this.tsLoad));
+          this.toolStrip1_ItemClicked(this, new ToolStripItemClickedEventArgs(this.tsLoad));
         return true;
       }
       if (keyData == (Keys.N | Keys.Control))
       {
         if (this.tsPagePrinterSetup.Enabled)
-          this.toolStrip1_ItemClicked((object) this, new ToolStripItemClickedEventArgs((ToolStripItem) this.tsPagePrinterSetup));
+          this.toolStrip1_ItemClicked(this, new ToolStripItemClickedEventArgs(this.tsPagePrinterSetup));
         return true;
       }
       if (keyData == (Keys.O | Keys.Control))
       {
         if (this.tsZoom.Enabled)
-          this.toolStrip1_ItemClicked((object) this, new ToolStripItemClickedEventArgs((ToolStripItem) this.tsZoom));
+          this.toolStrip1_ItemClicked(this, new ToolStripItemClickedEventArgs(this.tsZoom));
         return true;
       }
       if (keyData == (Keys.W | Keys.Control))
       {
         if (this.tsWarnung.Enabled && this.tsWarnung.Visible)
-          this.toolStrip1_ItemClicked((object) this, new ToolStripItemClickedEventArgs((ToolStripItem) this.tsWarnung));
+          this.toolStrip1_ItemClicked(this, new ToolStripItemClickedEventArgs(this.tsWarnung));
         return true;
       }
       return base.ProcessCmdKey(ref msg, keyData);
@@ -1859,13 +1859,13 @@ namespace FormularModul
       {
         if (e.ClickedItem == this.tsZoom)
         {
-          Trace.WriteLine("tsZoom +++ " + ((object) this.specZoomLevel).ToString());
+          Trace.WriteLine("tsZoom +++ " + this.specZoomLevel.ToString());
           // This toggles between the two special levels. From percentage mode (-1), or while the
           // box shows whole page, it switches to page width (1). Otherwise it switches to whole
           // page (2).
-          this.specZoomLevel = this.specZoomLevel == (short) -1 || this.tsZoomComboBox.Text == Sprachtools.Translate("Ganze Seite") ? (short) 1 : (short) 2;
+          this.specZoomLevel = this.specZoomLevel == -1 || this.tsZoomComboBox.Text == Sprachtools.Translate("Ganze Seite") ? (short) 1 : (short) 2;
           this.crystalViewer.ZoomLevel = this.specZoomLevel;
-          Trace.WriteLine("tsZoom --- " + ((object) this.specZoomLevel).ToString());
+          Trace.WriteLine("tsZoom --- " + this.specZoomLevel.ToString());
         }
         else if (e.ClickedItem == this.tsPagePrinterSetup)
           this.SeiteEinrichten();
@@ -1912,7 +1912,7 @@ namespace FormularModul
             Tools.DecodeID(this.RDH.FormID, out modulNummer, out maske, out subMaske, out variante);
             using (Info2 info2 = string.IsNullOrEmpty(this.formCodes) ? new Info2() : new Info2(this.formCodes))
             {
-              info2.lbModul.Text = ((object) modulNummer).ToString();
+              info2.lbModul.Text = modulNummer.ToString();
               info2.lbMaske.Text = maske.ToString().Substring(1);
               info2.lbSubmaske.Text = subMaske.ToString().Substring(1);
               info2.lbVariante.Text = variante.ToString();
@@ -1926,7 +1926,7 @@ namespace FormularModul
                 info2.lbParameter.Text = this.RDH.ParamName;
               }
               info2.lbViewertype.Text = this.crystalViewer.ViewerType == CRViewerType.ActiveX ? "[ActiveX]" : "[.NET]";
-              info2.ShowDialog((IWin32Window) this);
+              info2.ShowDialog(this);
             }
           }
           else if (e.ClickedItem == this.tsHelp)
@@ -1972,8 +1972,8 @@ namespace FormularModul
       // Indexes 0 and 1 are the special modes, which SelectedIndexChanged already set. Only
       // percentage picks clear the special level here.
       if (this.tsZoomComboBox.SelectedIndex > 1)
-        this.specZoomLevel = (short) -1;
-      Trace.WriteLine("CbxClosed " + ((object) this.specZoomLevel).ToString() + " " + ((object) this.crystalViewer.ZoomLevel).ToString());
+        this.specZoomLevel = -1;
+      Trace.WriteLine("CbxClosed " + this.specZoomLevel.ToString() + " " + this.crystalViewer.ZoomLevel.ToString());
     }
 
     private void tsZoomComboBox_KeyDown(object sender, KeyEventArgs e)
@@ -1987,11 +1987,11 @@ namespace FormularModul
         // catch then restores the viewer's current zoom as text. Valid input is clamped to 25 to
         // 400 here, while the Zoom setter resets out-of-range values to 100 instead.
         short zoom = Convert.ToInt16(str);
-        if (zoom < (short) 25)
-          zoom = (short) 25;
-        else if (zoom > (short) 400)
-          zoom = (short) 400;
-        this.specZoomLevel = (short) -1;
+        if (zoom < 25)
+          zoom = 25;
+        else if (zoom > 400)
+          zoom = 400;
+        this.specZoomLevel = -1;
         this.crystalViewer.ZoomLevel = zoom;
         this.SetFocus();
       }

@@ -206,13 +206,13 @@ namespace FormularModul
 		/// </summary>
 		public static int EncodeID(ModulNummer ModulID, Formularmasken.Maske Maske, Formularmasken.SubMaske SubMaske)
 		{
-			return ((int)((EnumWrapper)ModulID) << 24 & ModulBits) +
+			return ((int)ModulID << 24 & ModulBits) +
 					((int)Maske << 16 & MaskeBits) +
 					((int)SubMaske << 10 & SubMaskeBits);
 		}
 		public static int EncodeID(ModulNummer ModulID, Formularmasken.Maske Maske, Formularmasken.SubMaske SubMaske, int Variante)
 		{
-			return ((int)((EnumWrapper)ModulID) << 24 & ModulBits) +
+			return ((int)ModulID << 24 & ModulBits) +
 					((int)Maske << 16 & MaskeBits) +
 					((int)SubMaske << 10 & SubMaskeBits) +
 					(Variante & VarianteBits);

@@ -210,11 +210,11 @@ namespace FormularModul.CRXI_PrintLib
 			Font Schrift12Fett=null;
 			try
 			{
-				Schrift12Fett = new System.Drawing.Font("Tahoma", 12, FontStyle.Bold, GraphicsUnit.Pixel, (byte)0);
+				Schrift12Fett = new System.Drawing.Font("Tahoma", 12, FontStyle.Bold, GraphicsUnit.Pixel, 0);
 			}
 			catch
 			{
-				Schrift12Fett = new System.Drawing.Font("Arial", 12, FontStyle.Bold, GraphicsUnit.Pixel, (byte)0);
+				Schrift12Fett = new System.Drawing.Font("Arial", 12, FontStyle.Bold, GraphicsUnit.Pixel, 0);
 			}
 			// Entry fields in the details group get 12 px bold Tahoma, or Arial if Tahoma cannot
 			// be created. The test-file path keeps the normal font.

@@ -70,7 +70,7 @@ namespace FormularModul.CRXI_PrintLib
 		{
 			// Zero and negative moves become 1, so at least one command is always emitted.
 			if (YPos < 1) YPos = 1;
-			byte[] index = new byte[] { 0x1B, 0x28, 0x76, 0x02, ((byte)0x00) };
+			byte[] index = new byte[] { 0x1B, 0x28, 0x76, 0x02, 0x00 };
 			MemoryStream bs = new MemoryStream();
 			while (YPos > 0)
 			{

@@ -50,7 +50,7 @@ namespace FormularModul.CRXI_R2 {
                 // Values are copied by column position.
                 for (int i = 0; i < colCount; i++) {
                     object value = dr[mapped[i]];
-                    rs.Fields[i].Value = value is TimeSpan ? (object)((TimeSpan)value).Ticks : value;
+                    rs.Fields[i].Value = value is TimeSpan ? ((TimeSpan)value).Ticks : value;
                 }
             }
             return rs;

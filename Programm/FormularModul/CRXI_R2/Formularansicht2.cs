@@ -752,7 +752,7 @@ namespace FormularModul.CRXI_R2
         }
         public DialogResult ShowDialog()
         {
-            return ShowDialog((object)MainWindowHelper.MainWindow);
+            return ShowDialog(MainWindowHelper.MainWindow);
         }
         public DialogResult ShowDialog(object Owner)
         {
@@ -921,7 +921,7 @@ namespace FormularModul.CRXI_R2
                 if (prefFormPrefID == null)
                 {
                     parms.Add(new Parameter("UserID", User.Current.ID));
-                    parms.Add(new Parameter("aParamName", !string.IsNullOrEmpty(parameter) ? (object)parameter : DBNull.Value));
+                    parms.Add(new Parameter("aParamName", !string.IsNullOrEmpty(parameter) ? parameter : DBNull.Value));
                     dbConn.InsertValues("formular_pref", parms);
                 }
                 else

@@ -566,7 +566,7 @@ namespace FormularModul.CRXI_R2
 					s.Druckername = pp.Druckername;
 
 					s.Betreff = this.EmailHeader.Betreff.Trim();
-					s.Username = ((System.Net.Mail.MailAddress)this.EmailHeader.Absender).DisplayName.Trim();
+					s.Username = this.EmailHeader.Absender.DisplayName.Trim();
 					s.ZielNummer = this.EmailHeader.Fax.Trim();
 
 					// Temporäre Datei für den Faxdruck
