@@ -42,7 +42,7 @@ namespace WindowsControlLibrary
                 get
                 {
                     // Builds a new Font on every read, so callers own it and should dispose it.
-                    return new Font(this.fontFamily, (float)this.fontSize);
+                    return new Font(this.fontFamily, this.fontSize);
                 }
             }
 

@@ -71,7 +71,7 @@ namespace WindowsControlLibrary.AnschriftControls
 		}
 
 		[Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-		[DefaultValue((string)null)]
+		[DefaultValue(null)]
 		public Anschrift Anschrift
 		{
 			set

@@ -397,7 +397,7 @@ namespace WindowsControlLibrary.BankenControls
             // A null BBID is read as 0. BBID is only read and is never written back by
             // SpeichereDatensatz.
             this.bbID = ((singleRow_Raw[10] == null) ? 0 : Convert.ToInt32(singleRow_Raw[10]));
-            this.anschrift = new Anschrift(Convert.ToInt32(singleRow_Raw[11]), (DatensatzHistory)null);
+            this.anschrift = new Anschrift(Convert.ToInt32(singleRow_Raw[11]), null);
             this.rowVersionInfo = this.CreateRowVersionInfo();
         }
 

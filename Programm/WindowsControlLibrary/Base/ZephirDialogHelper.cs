@@ -162,10 +162,10 @@ namespace WindowsControlLibrary.Base
 				// Descends to the innermost focused control first, then climbs to the nearest
 				// TabControl that encloses the focus.
 				while (C != null && (C is ContainerControl) && (((ContainerControl)C).ActiveControl != null))
-					C = (C as ContainerControl).ActiveControl as Control;
+					C = (C as ContainerControl).ActiveControl;
 
 				while (C != null && !(C is TabControl) && C.Parent != null)
-					C = C.Parent as Control;
+					C = C.Parent;
 
 				if (C is TabControl TC)
 				{
@@ -227,10 +227,10 @@ namespace WindowsControlLibrary.Base
 				Control C = Form.ActiveControl;
 
 				while (C != null && (C is ContainerControl) && (((ContainerControl)C).ActiveControl != null))
-					C = (C as ContainerControl).ActiveControl as Control;
+					C = (C as ContainerControl).ActiveControl;
 
 				while (C != null && !(C is TabControl) && C.Parent != null)
-					C = C.Parent as Control;
+					C = C.Parent;
 
 				if (C is TabControl TC)
 					return TC.SelectedTab;

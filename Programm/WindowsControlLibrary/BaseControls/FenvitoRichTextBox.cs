@@ -890,10 +890,10 @@ namespace WindowsControlLibrary.BaseControls {
 
     private string GetImagePrefix(Image _Image) {
       //aspect to keep
-      var width = (int)Math.Round(_Image.Width / faktor / xDpi * (float)HMM_PER_INCH);
-      var height = (int)Math.Round(_Image.Height / faktor / yDpi * (float)HMM_PER_INCH);
-      var desiredWidth = (int)Math.Round(_Image.Width / faktor / xDpi * (float)TWIPS_PER_INCH);
-      var desiredHeight = (int)Math.Round(_Image.Height / faktor / yDpi * (float)TWIPS_PER_INCH);
+      var width = (int)Math.Round(_Image.Width / faktor / xDpi * HMM_PER_INCH);
+      var height = (int)Math.Round(_Image.Height / faktor / yDpi * HMM_PER_INCH);
+      var desiredWidth = (int)Math.Round(_Image.Width / faktor / xDpi * TWIPS_PER_INCH);
+      var desiredHeight = (int)Math.Round(_Image.Height / faktor / yDpi * TWIPS_PER_INCH);
 
       var rtfImagePrefix = new StringBuilder();
       rtfImagePrefix.Append(@"{\pict\wmetafile8");

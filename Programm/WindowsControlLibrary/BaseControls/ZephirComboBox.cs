@@ -542,7 +542,7 @@ namespace WindowsControlLibrary.BaseControls
             else if (keyCode >= Keys.NumPad0 && keyCode <= Keys.NumPad9)
             {
                 // Numpad digits are mapped onto '0'..'9'; NumPad3 gives '3'.
-                return (char)((int)'0' + ((int)keyCode - (int)Keys.NumPad0));
+                return (char)('0' + ((int)keyCode - (int)Keys.NumPad0));
             }
 
             switch (keyCode)

@@ -227,7 +227,7 @@ namespace WindowsControlLibrary.BaseControls
 		void IEmptyableControl.Empty()
 		{
 			if (this.Emptyable)
-				SetSelectedValue(this.AllowNull ? (DateTime?)null : DateTime.Now, false, true);
+				SetSelectedValue(this.AllowNull ? null : DateTime.Now, false, true);
 		}
 		private Block GetSelectedBlock(out List<Block> Blöcke)
 		{
@@ -267,7 +267,7 @@ namespace WindowsControlLibrary.BaseControls
 				// On first setup the value starts empty when null is allowed; in the designer it
 				// shows the current time so the layout has sample text.
 				if (SetDefault)
-					this.SetSelectedValue(!this.AllowNull || this.DesignMode ? DateTime.Now : (DateTime?)null, false);
+					this.SetSelectedValue(!this.AllowNull || this.DesignMode ? DateTime.Now : null, false);
 				else
 					this.SetSelectedValue(!this.AllowNull && this.SelectedValue == null ? DateTime.Now : this.SelectedValue, false);
 
@@ -371,7 +371,7 @@ namespace WindowsControlLibrary.BaseControls
 				{
 					Wert = Wert?.Date;
 					if (Wert < this.MinDate.Date)
-						Wert = this.AllowNull ? (DateTime?)null : this.MinDate.Date;
+						Wert = this.AllowNull ? null : this.MinDate.Date;
 				}
 
 				// Only the date part is compared, so any time on MaxDate is still accepted.

@@ -488,7 +488,7 @@ namespace WindowsControlLibrary.Belege
 		{
 			// Zero is treated as neither purchasing nor sales. Any nonzero value that shares no
 			// bit with the purchasing mask counts as sales.
-			return (Int32)Typ != 0 && (Typ & BelegTyp.Beistelllieferschein) == 0;
+			return Typ != 0 && (Typ & BelegTyp.Beistelllieferschein) == 0;
 		}
 
 		#endregion IstVerkaufbeleg()

@@ -1069,7 +1069,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
                     {
                         // Decrypten
                         int small;
-                        byte[] abDecrypted = ((MemoryStream)Rolle.Decrypt_V3(ms, out small)).ToArray();
+                        byte[] abDecrypted = Rolle.Decrypt_V3(ms, out small).ToArray();
                         u.blobRollenRechte = new byte[abDecrypted.Length - 4];
                         // Key entfernen
                         Array.Copy(abDecrypted, 0, u.blobRollenRechte, 0, 3);
@@ -1755,7 +1755,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
                 Read_User_Gruppen();
             byte enu = (byte)AC;
             if (dictRollenRechteEff.TryGetValue(Rolle, out RolleAccess AC2))
-                if ((((byte)AC2) & enu) == enu || (byte)AC == 0)
+                if ((((byte)AC2) & enu) == enu || AC == 0)
                     return;
                 else
                 {

@@ -164,12 +164,12 @@ public class Base
 		}
 		catch (DllNotFoundException)
 		{
-			VerweisManager.SendeNachricht(Sprachtools.Translate("Die Synapse konnte nicht geladen werden\r\nder Vorgang wird abgebrochen.\r\n\r\nUrsache:\r\n- Die Pfadangabe stimmt nicht."), (string)null, (MessageType)null, (MessageOptions)null, (string)null, MessageOutput.Dialog);
+			VerweisManager.SendeNachricht(Sprachtools.Translate("Die Synapse konnte nicht geladen werden\r\nder Vorgang wird abgebrochen.\r\n\r\nUrsache:\r\n- Die Pfadangabe stimmt nicht."), null, null, null, null, MessageOutput.Dialog);
 			return false;
 		}
 		catch (Exception)
 		{
-			VerweisManager.SendeNachricht(Sprachtools.Translate("Die Synapse konnte nicht geladen werden\r\nder Vorgang wird abgebrochen.\r\n\r\nMögliche Ursachen:\r\n- Die Angabe des Namespaces oder der Klasse stimmt nicht\r\n- Die Klasse implementiert nicht die benötigten Methoden oder Schnittstellen."), (string)null, (MessageType)null, (MessageOptions)null, (string)null, MessageOutput.Dialog);
+			VerweisManager.SendeNachricht(Sprachtools.Translate("Die Synapse konnte nicht geladen werden\r\nder Vorgang wird abgebrochen.\r\n\r\nMögliche Ursachen:\r\n- Die Angabe des Namespaces oder der Klasse stimmt nicht\r\n- Die Klasse implementiert nicht die benötigten Methoden oder Schnittstellen."), null, null, null, null, MessageOutput.Dialog);
 			return false;
 		}
 	}

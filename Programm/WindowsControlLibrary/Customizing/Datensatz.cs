@@ -72,7 +72,7 @@ public class Datensatz : IDaten
 			using DataReaderEx dataReaderEx = DbConnection.Current.getResultReaderEx("SELECT " + text + " FROM " + Entitätsparameter.TableName + " WHERE " + Entitätsparameter.PrimaryColumnName + "=" + basisDatensatz.ID);
 			if (dataReaderEx.Read())
 			{
-				return ((DataRecordEx)dataReaderEx).GetString(text);
+				return dataReaderEx.GetString(text);
 			}
 			throw new Exception();
 		}

@@ -39,7 +39,7 @@ internal class PluginLader
 				}
 				if (!typeof(T).IsAssignableFrom(obj.GetType()))
 				{
-					VerweisManager.SendeNachricht(Sprachtools.Translate("Das ausgewählt Objekt muss folgende Schnittstelle unterstützen: {0}", typeof(T).FullName), (string)null, (MessageType)null, (MessageOptions)null, (string)null, MessageOutput.Dialog);
+					VerweisManager.SendeNachricht(Sprachtools.Translate("Das ausgewählt Objekt muss folgende Schnittstelle unterstützen: {0}", typeof(T).FullName), null, null, null, null, MessageOutput.Dialog);
 					return default(T);
 				}
 				return obj as T;
@@ -48,12 +48,12 @@ internal class PluginLader
 		}
 		catch (DllNotFoundException)
 		{
-			VerweisManager.SendeNachricht(Sprachtools.Translate("Die Synapse konnte nicht geladen werden\r\nder Vorgang wird abgebrochen.\r\n\r\nUrsache:\r\n- Die Pfadangabe stimmt nicht."), (string)null, (MessageType)null, (MessageOptions)null, (string)null, MessageOutput.Dialog);
+			VerweisManager.SendeNachricht(Sprachtools.Translate("Die Synapse konnte nicht geladen werden\r\nder Vorgang wird abgebrochen.\r\n\r\nUrsache:\r\n- Die Pfadangabe stimmt nicht."), null, null, null, null, MessageOutput.Dialog);
 			return default(T);
 		}
 		catch (Exception)
 		{
-			VerweisManager.SendeNachricht(Sprachtools.Translate("Die Synapse konnte nicht geladen werden\r\nder Vorgang wird abgebrochen.\r\n\r\nMögliche Ursachen:\r\n- Die Angabe des Namespaces oder der Klasse stimmt nicht\r\n- Die Klasse implementiert nicht die benötigten Methoden oder Schnittstellen."), (string)null, (MessageType)null, (MessageOptions)null, (string)null, MessageOutput.Dialog);
+			VerweisManager.SendeNachricht(Sprachtools.Translate("Die Synapse konnte nicht geladen werden\r\nder Vorgang wird abgebrochen.\r\n\r\nMögliche Ursachen:\r\n- Die Angabe des Namespaces oder der Klasse stimmt nicht\r\n- Die Klasse implementiert nicht die benötigten Methoden oder Schnittstellen."), null, null, null, null, MessageOutput.Dialog);
 			return default(T);
 		}
 	}

@@ -15,7 +15,7 @@ public class Telephonie
 	{
 		string text = ((e.Number == "") ? Sprachtools.Translate("Sie werden von einer unbekannten Nummer aus angerufen.") : Sprachtools.Translate("Sie werden von der Nummer {0} aus angerufen.", e.Number));
 		string titel = Sprachtools.Translate("Eingehender Anruf");
-		VerweisManager.SendeNachricht(text, titel, (MessageType)null, (MessageOptions)null, (string)null, MessageOutput.Notification);
+		VerweisManager.SendeNachricht(text, titel, null, null, null, MessageOutput.Notification);
 	}
 
 	/// <summary>

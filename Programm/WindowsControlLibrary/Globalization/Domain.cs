@@ -42,7 +42,7 @@ namespace WindowsControlLibrary.Globalization
     /// Prefix is the first letter of the translated name, so it changes with the language; domain 0
     /// (Frei) has no prefix.
     /// </summary>
-    public char? Prefix { get => this.ID == 0 ? (char?)null : this.Bezeichnung[0]; }
+    public char? Prefix { get => this.ID == 0 ? null : this.Bezeichnung[0]; }
     public string Name { get => this.Bezeichnung; }
 
     public static Domain GetByID(int Val)

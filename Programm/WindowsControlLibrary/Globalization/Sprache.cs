@@ -53,7 +53,7 @@ namespace WindowsControlLibrary.Globalization
 		{
 			get
 			{
-				if ((object)_dictStrings != null)
+				if (_dictStrings != null)
 				{
 					return _dictStrings;
 				}
@@ -62,21 +62,21 @@ namespace WindowsControlLibrary.Globalization
 				// after the dictionary is fully filled, so readers never see a partial dictionary.
 				lock (lockObject)
 				{
-					if ((object)_dictStrings == null)
+					if (_dictStrings == null)
 					{
 						SprachstringTable tabelle = Tables.Sprachstring;
 						StringkeyTable tabelle2 = Tables.Stringkey;
 						DbConnection current = DbConnection.Current;
 						// Counts the rows first to size the dictionary before filling it. Keys
 						// with an empty aKey are excluded in both queries.
-						SelectQuery selectQuery = new SelectQuery().Select(current.Functions.Count()).From(tabelle, tabelle2).Where(tabelle2.StringKeyID == tabelle.StringKeyID & tabelle.MandantenspracheID == (object)ID & tabelle2.aKey != (object)"");
+						SelectQuery selectQuery = new SelectQuery().Select(current.Functions.Count()).From(tabelle, tabelle2).Where(tabelle2.StringKeyID == tabelle.StringKeyID & tabelle.MandantenspracheID == (object)ID & tabelle2.aKey != "");
 						ZDictionary<string, string> zDictionary = new ZDictionary<string, string>(Convert.ToInt32(current.gettext(selectQuery.QueryString, new Parameter[0])));
-						selectQuery = new SelectQuery().Select(tabelle2.aKey, tabelle.aText).From(tabelle, tabelle2).Where(tabelle2.StringKeyID == tabelle.StringKeyID & tabelle.MandantenspracheID == (object)ID & tabelle2.aKey != (object)"");
+						selectQuery = new SelectQuery().Select(tabelle2.aKey, tabelle.aText).From(tabelle, tabelle2).Where(tabelle2.StringKeyID == tabelle.StringKeyID & tabelle.MandantenspracheID == (object)ID & tabelle2.aKey != "");
 						using (IDataReaderEx dataReaderEx = current.getResultReaderEx(selectQuery.QueryString, new Parameter[0]))
 						{
-							while (((IDataReader)dataReaderEx).Read())
+							while (dataReaderEx.Read())
 							{
-								((Dictionary<string, string>)zDictionary).Add(((IDataRecordEx)dataReaderEx).GetString(tabelle2.aKey.Alias), ((IDataRecordEx)dataReaderEx).GetString(tabelle.aText.Alias));
+								zDictionary.Add(dataReaderEx.GetString(tabelle2.aKey.Alias), dataReaderEx.GetString(tabelle.aText.Alias));
 							}
 						}
 						_dictStrings = zDictionary;
@@ -92,7 +92,7 @@ namespace WindowsControlLibrary.Globalization
 			set;
 		}
 
-		public bool IsoCode_Ready => ((IEnumerable<IsoCode>)EnumWrapper.GetValues<IsoCode>()).Where((IsoCode w) => w.Code == this.IsoCode.Code).Any();
+		public bool IsoCode_Ready => EnumWrapper.GetValues<IsoCode>().Where((IsoCode w) => w.Code == this.IsoCode.Code).Any();
 
 		public int BasisSprachID
 		{
@@ -173,7 +173,7 @@ namespace WindowsControlLibrary.Globalization
 					// The temporary table name is cached per ID in a static dictionary, so every
 					// Sprache instance with the same ID reuses the first table created. The table
 					// lives only as long as the database session that created it.
-					if (!((Dictionary<int, string>)tmpTableDict).TryGetValue(ID, out value))
+					if (!tmpTableDict.TryGetValue(ID, out value))
 					{
 						SpracheTable spracheTable = new SpracheTable("s");
 						value = "TEMP_" + Guid.NewGuid().ToString("N");
@@ -183,11 +183,11 @@ namespace WindowsControlLibrary.Globalization
 						// falling back to the text of MandantenspracheID 1 when that is null or
 						// empty. Only keys whose source file path matches the sprache table's
 						// aSprache column take part.
-						dbConn.nonquery("CREATE TEMPORARY TABLE " + value + " SELECT sp.glSprachID,IF((ISNULL(spst2.aText) OR spst2.aText=''),spst1.aText,spst2.aText) AS aSprache, sp.ISO639_2B FROM stringkeysourcefiles sksf JOIN sprachstringfile ssf ON ssf.FileID=sksf.FileID JOIN stringkey sk ON ssf.StringKeyID=sk.StringKeyID JOIN sprachstring spst1 ON sk.StringKeyID=spst1.StringKeyID AND spst1.MandantenspracheID=1 LEFT JOIN sprachstring spst2 ON sk.StringKeyID=spst2.StringKeyID AND spst2.MandantenspracheID=" + ID + " JOIN sprache sp ON sp.aSprache=spst1.aText WHERE sksf.Filepath LIKE" + DbTools.ValueToDBValue((object)("datenbank%" + spracheTable.TableName + "%" + spracheTable.aSprache.ColumnName)));
+						dbConn.nonquery("CREATE TEMPORARY TABLE " + value + " SELECT sp.glSprachID,IF((ISNULL(spst2.aText) OR spst2.aText=''),spst1.aText,spst2.aText) AS aSprache, sp.ISO639_2B FROM stringkeysourcefiles sksf JOIN sprachstringfile ssf ON ssf.FileID=sksf.FileID JOIN stringkey sk ON ssf.StringKeyID=sk.StringKeyID JOIN sprachstring spst1 ON sk.StringKeyID=spst1.StringKeyID AND spst1.MandantenspracheID=1 LEFT JOIN sprachstring spst2 ON sk.StringKeyID=spst2.StringKeyID AND spst2.MandantenspracheID=" + ID + " JOIN sprache sp ON sp.aSprache=spst1.aText WHERE sksf.Filepath LIKE" + DbTools.ValueToDBValue(("datenbank%" + spracheTable.TableName + "%" + spracheTable.aSprache.ColumnName)));
 						// Adds the row with glSprachID 0 from the base sprache table, which the
 						// translated join above does not produce.
 						dbConn.nonquery("INSERT INTO " + value + " SELECT glSprachID, aSprache,ISO639_2B FROM sprache WHERE glSprachID=0");
-						((Dictionary<int, string>)tmpTableDict).Add(ID, value);
+						tmpTableDict.Add(ID, value);
 					}
 				}
 				catch
@@ -308,16 +308,16 @@ namespace WindowsControlLibrary.Globalization
 
 		protected override void LoadFieldsRaw(IDataReaderEx RD)
 		{
-			basisSprachID = ((IDataRecordEx)RD).GetInt32(mst.SprachID.ColumnName);
-			zjBezeichnung.JSON = ((IDataRecordEx)RD).GetString(mst.aBezeichnung.ColumnName);
+			basisSprachID = RD.GetInt32(mst.SprachID.ColumnName);
+			zjBezeichnung.JSON = RD.GetString(mst.aBezeichnung.ColumnName);
 			// Without aCultureName the CSV abbreviation stays empty. The CSVkürzel getter then
 			// takes the current user's language value.
-			csvkürzel = ((IDataRecordEx)RD).GetNullsafeString("aCultureName");
+			csvkürzel = RD.GetNullsafeString("aCultureName");
 			try
 			{
 				// An ISO code that cannot be resolved makes the language German with the CSV
 				// culture "de".
-				IsoCode = IsoCode.GetByCode(((IDataRecordEx)RD).GetString(st.Iso6392b.ColumnName), true);
+				IsoCode = IsoCode.GetByCode(RD.GetString(st.Iso6392b.ColumnName), true);
 			}
 			catch
 			{
@@ -330,7 +330,7 @@ namespace WindowsControlLibrary.Globalization
 		{
 			// Only changes keys that are already loaded and never writes to the database. Returns
 			// false when the key is unknown.
-			if (((Dictionary<string, string>)DictStrings).ContainsKey(Key))
+			if (DictStrings.ContainsKey(Key))
 			{
 				_dictStrings[Key] = Value;
 				return true;
@@ -354,14 +354,14 @@ namespace WindowsControlLibrary.Globalization
 		/// </summary>
 		public bool Upsert_SprachString(string Key, string Value)
 		{
-			if (((Dictionary<string, string>)DictStrings).ContainsKey(Key))
+			if (DictStrings.ContainsKey(Key))
 			{
 				_dictStrings[Key] = Value;
 				return false;
 			}
 			try
 			{
-				((Dictionary<string, string>)_dictStrings).Add(Key, Value);
+				_dictStrings.Add(Key, Value);
 			}
 			catch
 			{
@@ -387,7 +387,7 @@ namespace WindowsControlLibrary.Globalization
 			}
 			StreamReader streamReader = new StreamReader(((WebResponse)(object)obj).GetResponseStream(), encoding);
 			string result = streamReader.ReadToEnd();
-			((TextReader)streamReader).Close();
+			streamReader.Close();
 			((WebResponse)(object)obj).Close();
 			return result;
 		}
@@ -738,7 +738,7 @@ namespace WindowsControlLibrary.Globalization
 			{
 				// The OR also matches a tenant language by ISO code when the SprachID has no
 				// entry.
-				string sql = "SELECT " + current.Functions.SQL_Cache.ExpressionString + " MandantenspracheID \nFROM mandantensprache \nWHERE SprachID=" + SprachID + ((string.IsNullOrEmpty(iso) ? "" : (" OR ISO639_2B=" + DatabaseLibrary.DbTools.ValueToDBValue((object)iso))));
+				string sql = "SELECT " + current.Functions.SQL_Cache.ExpressionString + " MandantenspracheID \nFROM mandantensprache \nWHERE SprachID=" + SprachID + ((string.IsNullOrEmpty(iso) ? "" : (" OR ISO639_2B=" + DatabaseLibrary.DbTools.ValueToDBValue(iso))));
 				ergebnisID = Convert.ToInt32(current.getScalar(sql));
 				if (Unterspracheausgeben && DatabaseLibrary.Base.DatensatzToolkit.IsValidID(ergebnisID))
 				{
@@ -750,13 +750,13 @@ namespace WindowsControlLibrary.Globalization
 			if (ergebnisID == 0)
 			{
 				IList landZeile = current.getSingleRow("SELECT " + current.Functions.SQL_Cache.ExpressionString + " SprachID,ISO639_2B FROM land LEFT JOIN sprache ON sprache.glSprachID=land.SprachID WHERE LandID=" + LandID);
-				if (landZeile != null && ((ICollection)landZeile).Count != 0)
+				if (landZeile != null && landZeile.Count != 0)
 				{
 					ergebnisID = Convert.ToInt32(landZeile[0]);
 					iso = ((landZeile[1] == null) ? "" : landZeile[1].ToString());
 					gefundeneSprachID = ergebnisID;
 				}
-				ergebnisID = Convert.ToInt32(current.getScalar("SELECT " + current.Functions.SQL_Cache.ExpressionString + " MandantenspracheID FROM mandantensprache WHERE SprachID=" + ergebnisID + ((string.IsNullOrEmpty(iso) ? "" : (" OR ISO639_2B=" + DatabaseLibrary.DbTools.ValueToDBValue((object)iso))))));
+				ergebnisID = Convert.ToInt32(current.getScalar("SELECT " + current.Functions.SQL_Cache.ExpressionString + " MandantenspracheID FROM mandantensprache WHERE SprachID=" + ergebnisID + ((string.IsNullOrEmpty(iso) ? "" : (" OR ISO639_2B=" + DatabaseLibrary.DbTools.ValueToDBValue(iso))))));
 				if (Unterspracheausgeben && DatabaseLibrary.Base.DatensatzToolkit.IsValidID(ergebnisID))
 				{
 					return gefundeneSprachID;
@@ -774,7 +774,7 @@ namespace WindowsControlLibrary.Globalization
 			{
 				ergebnisID = Mandant.Current.SprachID;
 				IList mandantZeile = current.getSingleRow("SELECT " + current.Functions.SQL_Cache.ExpressionString + " m.MandantenspracheID,s.glSprachID FROM mandantensprache m JOIN sprache s ON s.glSprachID=m.SprachID WHERE m.SprachID=" + ergebnisID + " Limit 1");
-				if (mandantZeile != null && ((ICollection)mandantZeile).Count > 0)
+				if (mandantZeile != null && mandantZeile.Count > 0)
 				{
 					ergebnisID = Convert.ToInt32(mandantZeile[0]);
 					gefundeneSprachID = Convert.ToInt32(mandantZeile[1]);
@@ -816,7 +816,7 @@ namespace WindowsControlLibrary.Globalization
 		/// </summary>
 		public static string SprachnameAufDe(string JeweiligerName)
 		{
-			string queryString = "SELECT aKey FROM stringkey INNER JOIN sprachstring ON stringkey.StringKeyID=sprachstring.StringKeyID WHERE sprachstring.aText=" + DatabaseLibrary.DbTools.ValueToDBValue((object)JeweiligerName);
+			string queryString = "SELECT aKey FROM stringkey INNER JOIN sprachstring ON stringkey.StringKeyID=sprachstring.StringKeyID WHERE sprachstring.aText=" + DatabaseLibrary.DbTools.ValueToDBValue(JeweiligerName);
 			return DatabaseLibrary.DbConnection.Current.getScalar(queryString).ToString();
 		}
 
@@ -1029,9 +1029,9 @@ namespace WindowsControlLibrary.Globalization
 			{
 				while (((IDataReader)dataReaderEx).Read())
 				{
-					if (!sortedList.ContainsKey(((DataRecordEx)dataReaderEx).GetInt32("glSprachID")))
+					if (!sortedList.ContainsKey(dataReaderEx.GetInt32("glSprachID")))
 					{
-						sortedList.Add(((DataRecordEx)dataReaderEx).GetInt32("glSprachID"), ((DataRecordEx)dataReaderEx).GetString("aSprache"));
+						sortedList.Add(dataReaderEx.GetInt32("glSprachID"), dataReaderEx.GetString("aSprache"));
 					}
 				}
 			}
@@ -1045,9 +1045,9 @@ namespace WindowsControlLibrary.Globalization
 			{
 				while (((IDataReader)dataReaderEx).Read())
 				{
-					if (!sortedList.ContainsKey(((DataRecordEx)dataReaderEx).GetString("aSprache")))
+					if (!sortedList.ContainsKey(dataReaderEx.GetString("aSprache")))
 					{
-						sortedList.Add(((DataRecordEx)dataReaderEx).GetString("aSprache"), ((DataRecordEx)dataReaderEx).GetInt32("glSprachID"));
+						sortedList.Add(dataReaderEx.GetString("aSprache"), dataReaderEx.GetInt32("glSprachID"));
 					}
 				}
 			}
@@ -1065,7 +1065,7 @@ namespace WindowsControlLibrary.Globalization
 			string text = DatabaseLibrary.DbConnection.Current.getScalar(string.Format("SELECT ISO639_2B FROM mandantensprache WHERE MandantenspracheID = {0}", MandantspracheID))?.ToString();
 			// Returns null when the code is unknown. SingleOrDefault throws if two enum values
 			// share the code.
-			return ((IEnumerable<IsoCode>)EnumWrapper.GetValues<IsoCode>()).Where((IsoCode w) => w.CodeUpper == text?.ToUpper()).SingleOrDefault();
+			return EnumWrapper.GetValues<IsoCode>().Where((IsoCode w) => w.CodeUpper == text?.ToUpper()).SingleOrDefault();
 		}
 
 		public static IsoCode GetIsoCodeBySprachID(int SprachID)

@@ -1955,7 +1955,7 @@ namespace WindowsControlLibrary.Globalization
             // An existing link supplies the FileID. Otherwise the file is linked now, so the key
             // stays tied to its master data table.
             if (Sprachfiles.Locate("Filepath", Path))
-                PathId = ((DataRecordEx)Sprachfiles).GetInt32("FileID");
+                PathId = Sprachfiles.GetInt32("FileID");
             else if (PathId != 0)//wenn eine neue source datei hinzugefügt wird
                 DBConn.InsertValues("sprachstringfile", new Parameter("StringKeyID", StringKeyID), new Parameter("FileID", PathId));
 

@@ -18,7 +18,7 @@ public class BriefRechte : EnumWrapper
 	public static BriefRechte Private = new BriefRechte(2, Sprachtools.Translate("privat"));
 
 	private BriefRechte(int Val, string Name)
-		: base(Val, Name, (string)null)
+		: base(Val, Name, null)
 	{
 		table[Val] = this;
 	}

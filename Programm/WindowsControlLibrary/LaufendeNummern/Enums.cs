@@ -11,10 +11,10 @@ namespace WindowsControlLibrary.LaufendeNummern
 	{
 		public enum BelegartenFB
 		{
-			RechnungVerkauf = (int)BelegTyp.Ausgangsrechnung,
+			RechnungVerkauf = BelegTyp.Ausgangsrechnung,
 			Rechnung = RechnungVerkauf,
-			GutschriftVerkauf = (int)BelegTyp.GutschriftVK,
-			RechnungEingang = (int)BelegTyp.Eingangsrechnung
+			GutschriftVerkauf = BelegTyp.GutschriftVK,
+			RechnungEingang = BelegTyp.Eingangsrechnung
 		}
 
 		public enum BelegartenHB

@@ -354,7 +354,7 @@ namespace WindowsControlLibrary.Mandanten
                                 // If updFelde is also a reference field, its GER text is the
                                 // search key and must not change, otherwise later scripts would no
                                 // longer find the row.
-                                if (iso == (EnumWrapper)IsoCode.GER && upd.refFelder.Contains(upd.updFelde))
+                                if (iso == IsoCode.GER && upd.refFelder.Contains(upd.updFelde))
                                 {   // Schonen wir GER, wenn der beim "Suchen" auch ein Referenzfeld ist
                                     isoUpd++;
                                     continue;

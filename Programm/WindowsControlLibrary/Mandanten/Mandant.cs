@@ -220,7 +220,7 @@ namespace WindowsControlLibrary.Mandanten
     {
       get
       {
-        return zdtMandant.IsDBNull( "dateShopwareErstelldatumBestellung" ) ? null : (DateTime?)zdtMandant.GetDateTime( "dateShopwareErstelldatumBestellung" );
+        return zdtMandant.IsDBNull( "dateShopwareErstelldatumBestellung" ) ? null : zdtMandant.GetDateTime( "dateShopwareErstelldatumBestellung" );
       }
       set
       {
@@ -446,7 +446,7 @@ namespace WindowsControlLibrary.Mandanten
 
     public int? ShopwarePort
     {
-      get { return zdtMandant.IsDBNull( "ShopwarePort" ) ? null : (int?)zdtMandant.GetInt32( "ShopwarePort" ); }
+      get { return zdtMandant.IsDBNull( "ShopwarePort" ) ? null : zdtMandant.GetInt32( "ShopwarePort" ); }
       set
       {
         if ( ShopwarePort != value )
@@ -576,7 +576,7 @@ namespace WindowsControlLibrary.Mandanten
       {
         // The basket credentials are stored as encrypted bytes, not Base64 text. The getter
         // decrypts only when the blob is not null.
-        zdtMandant[ "aClientIDBasket" ] = string.IsNullOrEmpty( value ) ? (object)"" : PublicCryptoClass.EncryptString( value );
+        zdtMandant[ "aClientIDBasket" ] = string.IsNullOrEmpty( value ) ? "" : PublicCryptoClass.EncryptString( value );
       }
     }
 
@@ -585,7 +585,7 @@ namespace WindowsControlLibrary.Mandanten
       get => zdtMandant.GetBlob( "aEmailBasket" ) == null ? "" : PublicCryptoClass.DecryptString( zdtMandant.GetBlob( "aEmailBasket" ) );
       set
       {
-        zdtMandant[ "aEmailBasket" ] = string.IsNullOrEmpty( value ) ? (object)"" : PublicCryptoClass.EncryptString( value );
+        zdtMandant[ "aEmailBasket" ] = string.IsNullOrEmpty( value ) ? "" : PublicCryptoClass.EncryptString( value );
       }
     }
 
@@ -594,7 +594,7 @@ namespace WindowsControlLibrary.Mandanten
       get => zdtMandant.GetBlob( "aGatekeeperIDBasket" ) == null ? "" : PublicCryptoClass.DecryptString( zdtMandant.GetBlob( "aGatekeeperIDBasket" ) );
       set
       {
-        zdtMandant[ "aGatekeeperIDBasket" ] = string.IsNullOrEmpty( value ) ? (object)"" : PublicCryptoClass.EncryptString( value );
+        zdtMandant[ "aGatekeeperIDBasket" ] = string.IsNullOrEmpty( value ) ? "" : PublicCryptoClass.EncryptString( value );
       }
     }
 
@@ -603,7 +603,7 @@ namespace WindowsControlLibrary.Mandanten
       get => zdtMandant.GetBlob( "aPasswortBasket" ) == null ? "" : PublicCryptoClass.DecryptString( zdtMandant.GetBlob( "aPasswortBasket" ) );
       set
       {
-        zdtMandant[ "aPasswortBasket" ] = string.IsNullOrEmpty( value ) ? (object)"" : PublicCryptoClass.EncryptString( value );
+        zdtMandant[ "aPasswortBasket" ] = string.IsNullOrEmpty( value ) ? "" : PublicCryptoClass.EncryptString( value );
       }
     }
 

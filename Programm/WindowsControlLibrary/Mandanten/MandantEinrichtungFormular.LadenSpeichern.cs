@@ -88,8 +88,8 @@ namespace WindowsControlLibrary.Mandanten
             dateTimePicker_ValueChanged(null, null);
 
             cobWährung.SelectedID = mandant.WährungID;
-            LabelUStIDArt.ItemSelektieren(((EnumWrapper)mandant.UStIDArt).ID);
-            LabelSteuerNrArt.ItemSelektieren(((EnumWrapper)mandant.SteuernummerArt).ID);
+            LabelUStIDArt.ItemSelektieren(mandant.UStIDArt.ID);
+            LabelSteuerNrArt.ItemSelektieren(mandant.SteuernummerArt.ID);
             tbUSTID.Nitmodus = LabelUStIDArt.SelektiertesItem != null && (UmsatzsteuerIDArt)LabelUStIDArt.SelektiertesItem == UmsatzsteuerIDArt.NIT;
             // These controls are shown only for DefaultLandID 480. Speichern writes
             // Wirtschaftstätigkeit back only under the same condition, so the stored value is kept
@@ -171,7 +171,7 @@ namespace WindowsControlLibrary.Mandanten
             foreach (object item in cobDmsSystem.Items)
             {
                 KeyValuePair<object, string> kvp = (KeyValuePair<object, string>)item;
-                if (((EnumWrapper)kvp.Key).ID == ((EnumWrapper)DmsManager.Instanz.DmsKonfig.DmsSystem).ID)
+                if (((EnumWrapper)kvp.Key).ID == DmsManager.Instanz.DmsKonfig.DmsSystem.ID)
                 {
                     cobDmsSystem.SelectedItem = item;
                     break;
@@ -215,7 +215,7 @@ namespace WindowsControlLibrary.Mandanten
             foreach (object item in cobShopwareVersion.Items)
             {
                 KeyValuePair<object, string> kvp = (KeyValuePair<object, string>)item;
-                if (((EnumWrapper)kvp.Key).ID == ((EnumWrapper)mandant.ShopwareVersion).ID)
+                if (((EnumWrapper)kvp.Key).ID == mandant.ShopwareVersion.ID)
                 {
                     cobShopwareVersion.SelectedItem = item;
                     break;
@@ -408,7 +408,7 @@ namespace WindowsControlLibrary.Mandanten
             mandant.ShopwareAktiv = cbShopwareAktiv.Checked;
             mandant.ShopwareImportIntervallMinuten = tbShopwareImportIntervall.Value;
             mandant.ShopwareZeitabweichungSekunden = tbShopwareZeitabweichung.Value;
-            mandant.ShopwareErstelldatumBestellung = dateShopwareErstelldatum.Checked ? dateShopwareErstelldatum.Value : (DateTime?)null;
+            mandant.ShopwareErstelldatumBestellung = dateShopwareErstelldatum.Checked ? dateShopwareErstelldatum.Value : null;
             #endregion
 
             mandant.Save();
@@ -557,7 +557,7 @@ namespace WindowsControlLibrary.Mandanten
 
             bool editing = IsEditiermodus;
             // Throws if no version is selected, because SelectedItem is cast without a null check.
-            bool shopware6Selected = ((EnumWrapper)((KeyValuePair<object, string>)cobShopwareVersion.SelectedItem).Key).ID == ((EnumWrapper)ShopwareVersion.Shopware6).ID;
+            bool shopware6Selected = ((EnumWrapper)((KeyValuePair<object, string>)cobShopwareVersion.SelectedItem).Key).ID == ShopwareVersion.Shopware6.ID;
             // Fields can only be edited in edit mode with Shopware 6 selected. The connection test
             // also works outside edit mode, as long as a URL is entered.
             bool enabled = editing && shopware6Selected;

@@ -83,7 +83,7 @@ namespace WindowsControlLibrary.Mandanten
                         // Shopware-spezifische Objekte initialisieren
                         var shopware = new Shopware_6.Data.Singular.ShopwareService(url, clientId, clientSecret);
 
-                        (_, object response) = Shopware_6.Base.HttpHelper2<string>.AllObjects(@"_info/version", (Shopware_6.Base.ShopwareDeliveryRangeUrl)null);
+                        (_, object response) = Shopware_6.Base.HttpHelper2<string>.AllObjects(@"_info/version", null);
 
                         // Serverversion extrahieren
                         string serverVersion;

@@ -203,7 +203,7 @@ namespace WindowsControlLibrary.Mandanten
                     if (DbcMandanten.Server != rk.GetValue(DbConnectionRaw.RK_SERVER)?.ToString()) { rk.SetValue(DbConnectionRaw.RK_SERVER, DbcMandanten.Server); }
                     // A port that is missing or cannot be parsed counts as different, so the value
                     // is written.
-                    if (DbcMandanten.Port != (uint.TryParse(rk.GetValue(DbConnectionRaw.RK_PORT)?.ToString() ?? "", out uint tPort) ? (uint?)tPort : null)) { rk.SetValue(DbConnectionRaw.RK_PORT, DbcMandanten.Port); }
+                    if (DbcMandanten.Port != (uint.TryParse(rk.GetValue(DbConnectionRaw.RK_PORT)?.ToString() ?? "", out uint tPort) ? tPort : null)) { rk.SetValue(DbConnectionRaw.RK_PORT, DbcMandanten.Port); }
                     if (DbcMandanten.Database != rk.GetValue(DbConnectionRaw.RK_DATABASE)?.ToString()) { rk.SetValue(DbConnectionRaw.RK_DATABASE, DbcMandanten.Database); }
                     if (DbcMandanten.User != rk.GetValue(DbConnectionRaw.RK_USER)?.ToString()) { rk.SetValue(DbConnectionRaw.RK_USER, DbcMandanten.User); }
                     if (DbcMandanten.Interface.ToString() != rk.GetValue(DbConnectionRaw.RK_INTERFACE)?.ToString()) { rk.SetValue(DbConnectionRaw.RK_INTERFACE, DbcMandanten.Interface.ToString()); }

@@ -955,7 +955,7 @@ namespace WindowsControlLibrary.Misc
             if (Enum.GetName(Type, Wert) is string strWert)
             {
                 var FI = Type.GetField(strWert);
-                if (FI != (FieldInfo)null)
+                if (FI != null)
                     if (Attribute.GetCustomAttribute(FI, typeof(DescriptionAttribute)) is DescriptionAttribute Beschreibung)
                         return Beschreibung.Description;
             }

@@ -68,7 +68,7 @@ namespace WindowsControlLibrary.Misc;
 		{
 			// Margin on the selling price: EK 80 and VK 100 give 20. EK above VK gives a negative
 			// value, and VK 0 returns 0 instead of dividing.
-			return !(VK == 0) ? (((decimal)1 - EK / VK) * (decimal)100) : VK;
+			return !(VK == 0) ? ((1 - EK / VK) * 100) : VK;
 		}
 
 		/// <summary>
@@ -80,7 +80,7 @@ namespace WindowsControlLibrary.Misc;
 		public static decimal MargeVonRohgewinn(decimal RG, decimal VK)
 		{
 			// RG 25 and VK 200 give 12.5; VK 0 returns 0.
-			return !(VK == 0) ? (((decimal)100 * RG / VK)) : VK;
+			return !(VK == 0) ? ((100 * RG / VK)) : VK;
 		}
 
     /// <summary>

@@ -50,7 +50,7 @@ public static class GuiTools
     {
         // 96 is returned when the control's Graphics can't be created; any exception there is
         // swallowed.
-        float dpi = (float)96;
+        float dpi = 96;
 
         try
         {

@@ -401,7 +401,7 @@ namespace WindowsControlLibrary.Misc
 				para.Add( new Parameter( "aTyp", Typ ) );
 				para.Add( new Parameter( "bStandard", this.Flags ) );
 				// A frame ID that is null, zero or negative is stored as DBNull.
-				para.Add( new Parameter( "RahmenID", this.rahmenID > 0 ? (object)this.rahmenID : DBNull.Value ) );
+				para.Add( new Parameter( "RahmenID", this.rahmenID > 0 ? this.rahmenID : DBNull.Value ) );
 
 				// An image ID of 0 means the row does not exist yet. Only then is the parent
 				// column written, and the new ID returned by the insert is kept in bildID.

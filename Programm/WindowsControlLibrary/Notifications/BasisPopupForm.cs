@@ -16,7 +16,7 @@ namespace WindowsControlLibrary.Notifications {
                 return;
             }
 
-            laZephir.Text = ((EnumWrapper)ZephirPaket.Avenue).Bezeichnung;
+            laZephir.Text = ZephirPaket.Avenue.Bezeichnung;
             // Stays above other windows and keeps no taskbar entry.
             TopMost = true;
             ShowInTaskbar = false;

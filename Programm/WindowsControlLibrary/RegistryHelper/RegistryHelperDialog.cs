@@ -37,7 +37,7 @@ namespace WindowsControlLibrary.RegistryHelper
 			for (int i=0; i < Schlüssel.Count;i++)
 			{
 				string zeichenkette = Schlüssel[i].ToString();
-				object defaultwert = (object)"";
+				object defaultwert = "";
 				// Backslashes are doubled before quotes are escaped, so the backslash added for a
 				// quote is not doubled again: C:\a"b becomes C:\\a\"b. A value missing under an
 				// existing key reads as null and is written as "".
@@ -54,7 +54,7 @@ namespace WindowsControlLibrary.RegistryHelper
 			for (int i=0; i < Schlüssel.Count;i++)
 			{
 				string zeichenkette = Schlüssel[i].ToString();
-				object defaultwert = (object)"";
+				object defaultwert = "";
 				string zeichenfolge = Convert.ToString(RegUtils.ReadValue(RegUtils.RegistryRootKeys.HKEY_CURRENT_USER,@"SOFTWARE\Valnefen\ZEPHIR\MySQL_Direct", zeichenkette, defaultwert)).Replace("\\", "\\\\").Replace("\"", "\\\"");
 				Reg.Add("\"" + zeichenkette + "\"=\"" + zeichenfolge + "\"");
 			} 
@@ -69,7 +69,7 @@ namespace WindowsControlLibrary.RegistryHelper
 			for (int i=0; i < Schlüssel.Count;i++)
 			{
 				string zeichenkette = Schlüssel[i].ToString();
-				object defaultwert = (object)"";
+				object defaultwert = "";
 				string zeichenfolge = Convert.ToString(RegUtils.ReadValue(RegUtils.RegistryRootKeys.HKEY_CURRENT_USER,@"SOFTWARE\Valnefen\ZEPHIR", zeichenkette, defaultwert)).Replace("\\", "\\\\").Replace("\"", "\\\"");
 				Reg.Add("\"" + zeichenkette + "\"=\"" + zeichenfolge + "\"");
 			} 

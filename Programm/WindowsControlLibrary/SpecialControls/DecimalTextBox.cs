@@ -130,7 +130,7 @@ namespace WindowsControlLibrary.SpecialControls
         /// <summary>
         /// Hier kann das Ausgabeformat angegeben werden (z.B. "n2").
         /// </summary>
-        [DefaultValue((string)null)]
+        [DefaultValue(null)]
         public string Format
         {
             get { return this.format; }

@@ -929,7 +929,7 @@ namespace WindowsControlLibrary.SpecialControls
 										cellText = cellText.Replace("%", "");
 										cellText = cellText.Replace(".", "");
 										cellText = ((Mandant.Current.Währung.WKZ == "") ? cellText.Replace(Mandant.Current.Währung.Kurzbez, "") : cellText.Replace(Mandant.Current.Währung.WKZ, ""));
-										dataRow[dataColumn] = ((cellText.IndexOf("=") != -1) ? cellText : (object)Convert.ToDecimal(cellText));
+										dataRow[dataColumn] = ((cellText.IndexOf("=") != -1) ? cellText : Convert.ToDecimal(cellText));
 									}
 									else if (dataColumn.DataType == typeof(DateTime))
 									{

@@ -152,7 +152,7 @@ namespace WindowsControlLibrary.SpecialControls
         }
 
         // Wirtd verwendet um den Wert der Textbox anzupassen (z. B. 02 statt 2)
-        [DefaultValue((string)null)]
+        [DefaultValue(null)]
         public string Format
         {
             get { return format; }

@@ -173,7 +173,7 @@ namespace WindowsControlLibrary.SpecialControls
         /// <summary>
         /// Hier kann das Ausgabeformat angegeben werden.
         /// </summary>
-        [DefaultValue((string)null)]
+        [DefaultValue(null)]
         public string Format
         {
             get

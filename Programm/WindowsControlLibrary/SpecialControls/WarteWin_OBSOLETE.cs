@@ -83,7 +83,7 @@ namespace WindowsControlLibrary.SpecialControls
 
 
                 // ... und mit kleinerer Schrift schreiben
-                label1.Font = new Font("Arial", 16, FontStyle.Bold, GraphicsUnit.Pixel, (byte)0);
+                label1.Font = new Font("Arial", 16, FontStyle.Bold, GraphicsUnit.Pixel, 0);
             }
             if (Autoinit)
             {

@@ -469,7 +469,7 @@ namespace WindowsControlLibrary.SpecialControls
                             }
                             if (base.Columns[i].Width > 0)
                             {
-                                RectangleF layoutRectangle = new RectangleF((float) x, e.Bounds.Y + 4, (float) base.Columns[i].Width, (float) this.listBox.ItemHeight);
+                                RectangleF layoutRectangle = new RectangleF(x, e.Bounds.Y + 4, base.Columns[i].Width, this.listBox.ItemHeight);
                                 new Rectangle(x, e.Bounds.Y, base.Columns[i].Width, this.listBox.ItemHeight - 1);
                                 StringFormat format = new StringFormat(StringFormatFlags.NoWrap | StringFormatFlags.FitBlackBox) {
                                     Trimming = StringTrimming.EllipsisCharacter,

@@ -64,7 +64,7 @@ public static class MeasureLog
 			{
 				// Converts stopwatch ticks to milliseconds. For example, 30000 ticks at a
 				// frequency of 10000000 per second gives 3.0 ms.
-				double durationMs = (double)root.ElapsedTicksRecursive / (double)Stopwatch.Frequency * 1000.0;
+				double durationMs = root.ElapsedTicksRecursive / (double)Stopwatch.Frequency * 1000.0;
 				// Sequences shorter than 3 ms, or with fewer than two spans, are not logged.
 				if (!(durationMs < 3.0) && root.CountRecursive >= 2)
 				{
@@ -84,7 +84,7 @@ public static class MeasureLog
 					foreach (IGrouping<string, Measure.Span> item in from g in root.GetChildrenRecursive()
 						group g by g.Key)
 					{
-						double groupDurationMs = (double)item.Sum((Measure.Span s) => s.Stopwatch.ElapsedTicks) / (double)Stopwatch.Frequency * 1000.0;
+						double groupDurationMs = item.Sum((Measure.Span s) => s.Stopwatch.ElapsedTicks) / (double)Stopwatch.Frequency * 1000.0;
 						XmlElement groupElement = xmlDocument.CreateElement("g");
 						xmlElement.AppendChild(groupElement);
 						groupElement.SetAttribute("k", item.Key ?? string.Empty);
@@ -94,7 +94,7 @@ public static class MeasureLog
 						{
 							XmlElement spanElement = xmlDocument.CreateElement("s");
 							groupElement.AppendChild(spanElement);
-							spanElement.SetAttribute("d", ((double)current.Stopwatch.ElapsedTicks / (double)Stopwatch.Frequency * 1000.0).ToString("0.000", CultureInfo.InvariantCulture));
+							spanElement.SetAttribute("d", (current.Stopwatch.ElapsedTicks / (double)Stopwatch.Frequency * 1000.0).ToString("0.000", CultureInfo.InvariantCulture));
 							string description = current.Description1;
 							if (description != null)
 							{

@@ -575,8 +575,8 @@ namespace WindowsControlLibrary.ZephirEinrichtung
                 if (MeasureLog)
                 {
                     if (User.Current.Benutzertyp.IsTerminalUser
-                    || (EnumWrapper)User.Current.Benutzertyp == (EnumWrapper)Benutzertyp.Kasse_POS
-                    || (EnumWrapper)User.Current.Benutzertyp == (EnumWrapper)Benutzertyp.Service
+                    || User.Current.Benutzertyp == Benutzertyp.Kasse_POS
+                    || User.Current.Benutzertyp == Benutzertyp.Service
                       )
                     {
                         MeasureLog = false;

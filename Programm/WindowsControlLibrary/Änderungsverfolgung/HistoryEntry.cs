@@ -60,7 +60,7 @@ namespace WindowsControlLibrary.Änderungsverfolgung
     /// DatensatzHistory and must not be used on such an entry.
     /// </summary>
     internal HistoryEntry()
-      : base((IDatensatz)null)
+      : base(null)
     {
     }
 
@@ -213,7 +213,7 @@ namespace WindowsControlLibrary.Änderungsverfolgung
         new Parameter("dateZeit", Zeit),
         new Parameter("UserID", UserID),
         new Parameter("eHistoryModul", this.DatensatzHistory.HistoryModul),
-        new Parameter("DatensatzID", Änderungsstatus == Änderungsverfolgung.Änderungsstatus.DatensatzGelöscht ? null : (object)this.DatensatzHistory.Datensatz.ID)
+        new Parameter("DatensatzID", Änderungsstatus == Änderungsverfolgung.Änderungsstatus.DatensatzGelöscht ? null : this.DatensatzHistory.Datensatz.ID)
       };
     }
     protected override void LoadFieldsRaw(IDataReaderEx RD)

@@ -29,7 +29,7 @@ namespace WindowsControlLibrary.Base.Helper
         /// Covers bits 24..54 of VersionHash, the 31-bit version field; 0x7FFFFFFF &lt;&lt; 24 =
         /// 0x007FFFFFFF000000.
         /// </summary>
-        public static readonly ulong VersionMask = 2147483647UL << (int)VersionMaskShift;
+        public static readonly ulong VersionMask = 2147483647UL << VersionMaskShift;
         /// <summary>
         /// 0x7FFFFFFF: the version is kept to 31 bits, so a non-negative int always fits the field.
         /// </summary>
@@ -126,13 +126,13 @@ namespace WindowsControlLibrary.Base.Helper
                 if (this.editiermodus)
                 {
                     int verbindungsID = User.Current.VerbindungsID;
-                    result |= (ulong)(((long)(verbindungsID & 2130706432) << 32) + (long)(verbindungsID & 16777215));
+                    result |= (ulong)(((long)(verbindungsID & 2130706432) << 32) + (verbindungsID & 16777215));
                 }
                 else
                 {
-                    result |= (ulong)(((long)(this.verbID & 2130706432) << 32) + (long)(this.verbID & 16777215));
+                    result |= (ulong)(((long)(this.verbID & 2130706432) << 32) + (this.verbID & 16777215));
                 }
-                result |= ((ulong)this.version & DataRowLocker.usVersionMask) << (int)DataRowLocker.VersionMaskShift;
+                result |= ((ulong)this.version & DataRowLocker.usVersionMask) << DataRowLocker.VersionMaskShift;
                 return result;
             }
             // Reverses the getter. For 0x0100000003000005: (v>>32)&0x7F000000 = 0x01000000, OR
@@ -141,7 +141,7 @@ namespace WindowsControlLibrary.Base.Helper
             set
             {
                 this.verbID = (int)((value >> 32 & 2130706432UL) | (value & 16777215UL));
-                this.version = (int)((value >> (int)DataRowLocker.VersionMaskShift & (ulong)DataRowLocker.usVersionMask));
+                this.version = (int)((value >> DataRowLocker.VersionMaskShift & DataRowLocker.usVersionMask));
             }
         }
         private static int _id_;

@@ -76,11 +76,11 @@ namespace WindowsControlLibrary.Base.Helper
 			if (HilfeToolkit.dokumentPath == null || (DateTime.Now - HilfeToolkit.lastAccess).TotalMinutes > 60.0)
 			{
 				ZephirProgressDialog progressDialog = new ZephirProgressDialog(MainWindowHelper.MainParent, ProgressDialogTyp.Standard, Sprachtools.Translate("Handbuch abrufen"));
-				progressDialog.Run((System.Action)(() =>
+				progressDialog.Run((() =>
 				{
 					try
 					{
-						HilfeToolkit.dokumentPath = new SyneLin.DokumentationManager((IProgressDialog)progressDialog, CurrentAnwendung.RalvenorStandloneModus ? ZephirDokumentation.AvenueRalvenor : ZephirDokumentation.Avenue, IstAdminConsole, true).LadeAktuellesDokument(true).DownloadWennNötig((IProgressDialog)progressDialog);
+						HilfeToolkit.dokumentPath = new SyneLin.DokumentationManager(progressDialog, CurrentAnwendung.RalvenorStandloneModus ? ZephirDokumentation.AvenueRalvenor : ZephirDokumentation.Avenue, IstAdminConsole, true).LadeAktuellesDokument(true).DownloadWennNötig(progressDialog);
 						HilfeToolkit.lastAccess = DateTime.Now;
 					}
 					catch (Exception ex)
@@ -95,14 +95,14 @@ namespace WindowsControlLibrary.Base.Helper
 				return;
 			try
 			{
-				InvokeHelper.InvokeIfRequired_OBSOLETE((Control)MainWindowHelper.MainParent, (Delegate)(System.Action)(() =>
+				InvokeHelper.InvokeIfRequired_OBSOLETE(MainWindowHelper.MainParent, (Delegate)(() =>
 				{
 					// One shared help window is reused and recreated only after it has been
 					// disposed.
 					if (HilfeToolkit.hilfeFormular == null || HilfeToolkit.hilfeFormular.Disposing || HilfeToolkit.hilfeFormular.IsDisposed)
 					{
 						HilfeToolkit.hilfeFormular = new HilfeFormular(HilfeToolkit.dokumentPath);
-						HilfeToolkit.hilfeFormular.Text = Sprachtools.Translate("Handbuch") + " " + ((EnumWrapper)ZephirPaket.Avenue).Bezeichnung;
+						HilfeToolkit.hilfeFormular.Text = Sprachtools.Translate("Handbuch") + " " + ZephirPaket.Avenue.Bezeichnung;
 					}
 					if (!string.IsNullOrEmpty(Sprungmarke))
 					{
@@ -141,10 +141,10 @@ namespace WindowsControlLibrary.Base.Helper
 
         public static void SprungMarkenTest(string Formular, string Sprungmarke)
 		{
-			if (VerweisManager.SendeNachricht(Sprachtools.Translate("Sprungmarke: {0}\n\nFormular: {1}", (object)Sprungmarke, (object)Formular), Sprachtools.Translate("Sprungmarkenausgabe"), (MessageType)null, MessageOptions.OkCancel, null, MessageOutput.MessageBox) != MessageOption.OK)
+			if (VerweisManager.SendeNachricht(Sprachtools.Translate("Sprungmarke: {0}\n\nFormular: {1}", Sprungmarke, Formular), Sprachtools.Translate("Sprungmarkenausgabe"), null, MessageOptions.OkCancel, null, MessageOutput.MessageBox) != MessageOption.OK)
 				return;
 			// Copies the label to the clipboard only when the user confirms with OK.
-			Clipboard.SetDataObject((object)Sprungmarke);
+			Clipboard.SetDataObject(Sprungmarke);
 		}
 	}
 }

@@ -42,10 +42,10 @@ namespace WindowsControlLibrary.Base.Helper
 			{
 				foreach (ILockableDatensatz3 pkDatensatz in PkRowDs.Values)
 				{
-					IDatabaseRow pkRowD = (IDatabaseRow)pkDatensatz;
+					IDatabaseRow pkRowD = pkDatensatz;
 					foreach (ILockableDatensatz3 gehaltener in pkRowDs.Values)
 					{
-						if (((IDatabaseRow)gehaltener).ID != pkRowD.ID)
+						if (gehaltener.ID != pkRowD.ID)
 						{
 							continue;
 						}
@@ -64,10 +64,10 @@ namespace WindowsControlLibrary.Base.Helper
 			{
 				foreach (ILockableDatensatz3 skDatensatz in SkRowDs.Values)
 				{
-					IDatabaseRow skRowD = (IDatabaseRow)skDatensatz;
+					IDatabaseRow skRowD = skDatensatz;
 					foreach (ILockableDatensatz3 gehaltener in skRowDs.Values)
 					{
-						if (((IDatabaseRow)gehaltener).ID != skRowD.ID)
+						if (gehaltener.ID != skRowD.ID)
 						{
 							continue;
 						}
@@ -172,12 +172,12 @@ namespace WindowsControlLibrary.Base.Helper
 			if (PkRowDs != null)
 			{
 				list.AddRange(from i in PkRowDs.Values
-					select -((IDatabaseRow)i).ID);
+					select -i.ID);
 			}
 			if (SkRowDs != null)
 			{
 				list.AddRange(from i in SkRowDs.Values
-					select ((IDatabaseRow)i).ID);
+					select i.ID);
 			}
 			return list;
 		}

@@ -56,7 +56,7 @@ namespace WindowsControlLibrary.Base.Helper
 			// Increment, SetText and the other worker calls reach no handler.
 			if (User.Current == null)
 				return;
-			SprachtoolsHelper.ControlÜbersetzen((Control)this);
+			SprachtoolsHelper.ControlÜbersetzen(this);
 			this.zephirBackgroundWorker.DoDispatcher = new Action<object, DispatcherEventArgs>(this.zephirBackgroundWorker_DoDispatcher);
 			if (string.IsNullOrEmpty(Beschriftung))
 				return;
@@ -226,7 +226,7 @@ namespace WindowsControlLibrary.Base.Helper
 			this.SizeForm();
 			if (!this.AutoStart)
 				return;
-			this.StartWorker((object)null);
+			this.StartWorker(null);
 		}
 
 		private void tbVerlaufsanzeige_TextChanged(object sender, EventArgs e)
@@ -260,7 +260,7 @@ namespace WindowsControlLibrary.Base.Helper
 			switch (e.Task)
 			{
 				case WorkerTask.Increment:
-					InvokeHelper.InvokeIfRequired_OBSOLETE(this, (Delegate)(MethodInvoker)(() =>
+					InvokeHelper.InvokeIfRequired_OBSOLETE(this, (MethodInvoker)(() =>
 					{
 						// Unlike the timer, an increment past Maximum clamps there rather than
 						// wrapping, and a drop below Minimum jumps to Maximum.
@@ -273,19 +273,19 @@ namespace WindowsControlLibrary.Base.Helper
 					}), false);
 					break;
 				case WorkerTask.PerformStep:
-					InvokeHelper.InvokeIfRequired_OBSOLETE(this, (Delegate)(MethodInvoker)(() => this.progressBar.PerformStep()), false);
+					InvokeHelper.InvokeIfRequired_OBSOLETE(this, (MethodInvoker)(() => this.progressBar.PerformStep()), false);
 					break;
 				case WorkerTask.SetMaximum:
-					InvokeHelper.InvokeIfRequired_OBSOLETE(this, (Delegate)(MethodInvoker)(() => this.progressBar.Maximum = (int)e.Arg), false);
+					InvokeHelper.InvokeIfRequired_OBSOLETE(this, (MethodInvoker)(() => this.progressBar.Maximum = (int)e.Arg), false);
 					break;
 				case WorkerTask.SetMinimum:
-					InvokeHelper.InvokeIfRequired_OBSOLETE(this, (Delegate)(MethodInvoker)(() => this.progressBar.Minimum = (int)e.Arg), false);
+					InvokeHelper.InvokeIfRequired_OBSOLETE(this, (MethodInvoker)(() => this.progressBar.Minimum = (int)e.Arg), false);
 					break;
 				case WorkerTask.SetStep:
-					InvokeHelper.InvokeIfRequired_OBSOLETE(this, (Delegate)(MethodInvoker)(() => this.progressBar.Step = (int)e.Arg), false);
+					InvokeHelper.InvokeIfRequired_OBSOLETE(this, (MethodInvoker)(() => this.progressBar.Step = (int)e.Arg), false);
 					break;
 				case WorkerTask.SetText:
-					InvokeHelper.InvokeIfRequired_OBSOLETE(this, (Delegate)(MethodInvoker)(() =>
+					InvokeHelper.InvokeIfRequired_OBSOLETE(this, (MethodInvoker)(() =>
 					{
 						// Guards against setting the label from a non-UI thread if the helper ran
 						// the delegate directly.
@@ -295,16 +295,16 @@ namespace WindowsControlLibrary.Base.Helper
 					}), false);
 					break;
 				case WorkerTask.SetValue:
-					InvokeHelper.InvokeIfRequired_OBSOLETE(this, (Delegate)(MethodInvoker)(() => this.progressBar.Value = (int)e.Arg), false);
+					InvokeHelper.InvokeIfRequired_OBSOLETE(this, (MethodInvoker)(() => this.progressBar.Value = (int)e.Arg), false);
 					break;
 				case WorkerTask.ShowMe:
-					InvokeHelper.InvokeIfRequired_OBSOLETE(this, (Delegate)(MethodInvoker)(() => this.DoShowMe()), false);
+					InvokeHelper.InvokeIfRequired_OBSOLETE(this, (MethodInvoker)(() => this.DoShowMe()), false);
 					break;
 				case WorkerTask.HideMe:
-					InvokeHelper.InvokeIfRequired_OBSOLETE(this, (Delegate)(MethodInvoker)(() => this.DoHideMe()), false);
+					InvokeHelper.InvokeIfRequired_OBSOLETE(this, (MethodInvoker)(() => this.DoHideMe()), false);
 					break;
 				case WorkerTask.CloseDialog:
-					InvokeHelper.InvokeIfRequired_OBSOLETE(this, (Delegate)(MethodInvoker)(() =>
+					InvokeHelper.InvokeIfRequired_OBSOLETE(this, (MethodInvoker)(() =>
 					{
 						// A true argument marks the job as cancelled before deciding whether to
 						// close.
@@ -323,7 +323,7 @@ namespace WindowsControlLibrary.Base.Helper
 					}), false);
 					break;
 				case WorkerTask.ShowMessageBox:
-					InvokeHelper.InvokeIfRequired_OBSOLETE(this, (Delegate)(MethodInvoker)(() =>
+					InvokeHelper.InvokeIfRequired_OBSOLETE(this, (MethodInvoker)(() =>
 					{
 						// Moves the dialog out of the way while the message box is shown, then
 						// restores it.

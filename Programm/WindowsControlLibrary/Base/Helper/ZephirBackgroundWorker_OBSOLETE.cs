@@ -181,7 +181,7 @@ namespace WindowsControlLibrary.Base.Helper
 		{
 			if (this.DoDispatcher == null)
 				return;
-			this.DoDispatcher((object)this, e);
+			this.DoDispatcher(this, e);
 		}
 	}
 

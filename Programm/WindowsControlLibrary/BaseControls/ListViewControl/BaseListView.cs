@@ -776,7 +776,7 @@ namespace WindowsControlLibrary.BaseControls.ListViewControl
 
             string temptxt = string.Empty;
 
-            bool isIList = (object)Items is ListViewItemCollection2;
+            bool isIList = Items is ListViewItemCollection2;
             ListViewItemsBase exportItems = Items;
 
             try
@@ -1611,7 +1611,7 @@ namespace WindowsControlLibrary.BaseControls.ListViewControl
 
                         if (dr.Read())
                         {
-                            SortierSpalte = ((DataRecordEx)dr).GetInt32(0);
+                            SortierSpalte = dr.GetInt32(0);
                             akt_sortierRichtung = dr.GetSByte(1);
 
                             if (Sortieren)
@@ -2543,7 +2543,7 @@ namespace WindowsControlLibrary.BaseControls.ListViewControl
                 {
                     if (dr.Read())
                     {
-                        SortierSpalte = ((DataRecordEx)dr).GetInt32(0);
+                        SortierSpalte = dr.GetInt32(0);
                         akt_sortierRichtung = dr.GetSByte(1);
                     }
                 }
@@ -2781,7 +2781,7 @@ namespace WindowsControlLibrary.BaseControls.ListViewControl
                         // flat lists.
                         if (this is TreeListView tlv)
                         {
-                            tlv.TreeViewItemSorter = comparer == null ? null : (BaseComparer)comparer;
+                            tlv.TreeViewItemSorter = comparer == null ? null : comparer;
                         }
                         else
                         {

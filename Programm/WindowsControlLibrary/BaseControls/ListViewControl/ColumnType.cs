@@ -26,18 +26,18 @@ namespace WindowsControlLibrary.BaseControls.ListViewControl
 		/// </summary>
 		public static ColumnType<string> JsonString { get; } = new ColumnType<string>(Formatter: v => v, ZephirColumnType: ZephirColumnTypes.STRING, SqlSelector: (dr, c) => new ZJson(User.Current.IsoCode, dr!.GetString(c)).GetString());
 
-		public static ColumnType<DateTime?> Date { get; } = new ColumnType<DateTime?>(Formatter: v => v == null ? (string?)null : v.Value.ToString("dd.MM.yyyy"), ZephirColumnType: ZephirColumnTypes.DATE, SqlSelector: (dr, i) => DbTools.ToNullableDateTime(dr![i]));
+		public static ColumnType<DateTime?> Date { get; } = new ColumnType<DateTime?>(Formatter: v => v == null ? null : v.Value.ToString("dd.MM.yyyy"), ZephirColumnType: ZephirColumnTypes.DATE, SqlSelector: (dr, i) => DbTools.ToNullableDateTime(dr![i]));
 
 		/// <summary>
 		/// Zeit, formatiert HH:mm.
 		/// </summary>
-		public static ColumnType<DateTime?> Time { get; } = new ColumnType<DateTime?>(Formatter: v => v == null ? (string?)null : v.Value.ToString("HH:mm"), ZephirColumnType: ZephirColumnTypes.TIME, SqlSelector: (dr, i) => DbTools.ToNullableDateTime(dr![i]));
+		public static ColumnType<DateTime?> Time { get; } = new ColumnType<DateTime?>(Formatter: v => v == null ? null : v.Value.ToString("HH:mm"), ZephirColumnType: ZephirColumnTypes.TIME, SqlSelector: (dr, i) => DbTools.ToNullableDateTime(dr![i]));
 
 		/// <summary>
 		/// Formats with the current culture's default pattern, so the text differs between machines
 		/// and includes seconds where that pattern does.
 		/// </summary>
-		public static ColumnType<DateTime?> DateTime { get; } = new ColumnType<DateTime?>(Formatter: v => v == null ? (string?)null : v.Value.ToString(), ZephirColumnType: ZephirColumnTypes.DATETIME, SqlSelector: (dr, i) => DbTools.ToNullableDateTime(dr![i]));
+		public static ColumnType<DateTime?> DateTime { get; } = new ColumnType<DateTime?>(Formatter: v => v == null ? null : v.Value.ToString(), ZephirColumnType: ZephirColumnTypes.DATETIME, SqlSelector: (dr, i) => DbTools.ToNullableDateTime(dr![i]));
 
 		private static GregorianCalendar calendar = new GregorianCalendar(GregorianCalendarTypes.Localized);
 
@@ -45,7 +45,7 @@ namespace WindowsControlLibrary.BaseControls.ListViewControl
 		/// Week number by the first-four-day rule with Monday as first day; e.g. Thursday 1 January
 		/// gives week 1, Friday 1 January belongs to the last week of the previous year.
 		/// </summary>
-		public static ColumnType<DateTime?> CalendarWeek { get; } = new ColumnType<DateTime?>(Formatter: v => v == null ? (string?)null : calendar.GetWeekOfYear(v.Value, CalendarWeekRule.FirstFourDayWeek, DayOfWeek.Monday).ToString(), ZephirColumnType: ZephirColumnTypes.STRING, SqlSelector: (dr, i) => DbTools.ToNullableDateTime(dr![i]));
+		public static ColumnType<DateTime?> CalendarWeek { get; } = new ColumnType<DateTime?>(Formatter: v => v == null ? null : calendar.GetWeekOfYear(v.Value, CalendarWeekRule.FirstFourDayWeek, DayOfWeek.Monday).ToString(), ZephirColumnType: ZephirColumnTypes.STRING, SqlSelector: (dr, i) => DbTools.ToNullableDateTime(dr![i]));
 
 
 
@@ -77,22 +77,22 @@ namespace WindowsControlLibrary.BaseControls.ListViewControl
 		/// 14:30 with 90 minutes sorts as 01:30 of that day. A null Zeitpunkt sorts as null, and
 		/// null Minuten count as 0.
 		/// </summary>
-		public static readonly ColumnType<(DateTime? Zeitpunkt, int? Minuten)> ZeitpunktString = new ColumnType<(DateTime? Zeitpunkt, int? Minuten)>(Formatter: ele => ele.Zeitpunkt == null ? (string?)null : Mgmt.EinsatzPlanung.Spanne.GetZeitpunktString(ele.Zeitpunkt.Value, ele.Minuten), ZephirColumnType: ZephirColumnTypes.DATE, null, Comparer: ele => (object?)ele.Zeitpunkt?.Date.AddMinutes(ele.Minuten ?? 0));
+		public static readonly ColumnType<(DateTime? Zeitpunkt, int? Minuten)> ZeitpunktString = new ColumnType<(DateTime? Zeitpunkt, int? Minuten)>(Formatter: ele => ele.Zeitpunkt == null ? null : Mgmt.EinsatzPlanung.Spanne.GetZeitpunktString(ele.Zeitpunkt.Value, ele.Minuten), ZephirColumnType: ZephirColumnTypes.DATE, null, Comparer: ele => ele.Zeitpunkt?.Date.AddMinutes(ele.Minuten ?? 0));
 		/// <summary>
 		/// Same sort key as ZeitpunktString; MinutenRef affects only the text in brackets, not the
 		/// order.
 		/// </summary>
-		public static readonly ColumnType<(DateTime? Zeitpunkt, int? Minuten, int? MinutenRef)> ZeitpunktStringMitRef = new ColumnType<(DateTime? Zeitpunkt, int? Minuten, int? MinutenRef)>(Formatter: ele => ele.Zeitpunkt == null ? (string?)null : Mgmt.EinsatzPlanung.Spanne.GetZeitpunktString(ele.Zeitpunkt.Value, ele.Minuten) + " (" + Mgmt.EinsatzPlanung.Spanne.GetZeitpunktString(ele.Zeitpunkt.Value, ele.MinutenRef) + ")", ZephirColumnType: ZephirColumnTypes.DATE, null, Comparer: ele => (object?)ele.Zeitpunkt?.Date.AddMinutes(ele.Minuten ?? 0));
+		public static readonly ColumnType<(DateTime? Zeitpunkt, int? Minuten, int? MinutenRef)> ZeitpunktStringMitRef = new ColumnType<(DateTime? Zeitpunkt, int? Minuten, int? MinutenRef)>(Formatter: ele => ele.Zeitpunkt == null ? null : Mgmt.EinsatzPlanung.Spanne.GetZeitpunktString(ele.Zeitpunkt.Value, ele.Minuten) + " (" + Mgmt.EinsatzPlanung.Spanne.GetZeitpunktString(ele.Zeitpunkt.Value, ele.MinutenRef) + ")", ZephirColumnType: ZephirColumnTypes.DATE, null, Comparer: ele => ele.Zeitpunkt?.Date.AddMinutes(ele.Minuten ?? 0));
 
 		/// <summary>
 		/// A tick for true and a dot for false keep the column narrow; null shows nothing.
 		/// </summary>
-		public static ColumnType<bool?> Bool { get; } = new ColumnType<bool?>(Formatter: v => v == true ? "✔" : v == false ? "·" : (string?)null, ZephirColumnType: ZephirColumnTypes.BOOLEAN, SqlSelector: (dr, i) => DbTools.ToNullableBool(dr![i]));
+		public static ColumnType<bool?> Bool { get; } = new ColumnType<bool?>(Formatter: v => v == true ? "✔" : v == false ? "·" : null, ZephirColumnType: ZephirColumnTypes.BOOLEAN, SqlSelector: (dr, i) => DbTools.ToNullableBool(dr![i]));
 
-		public static ColumnType<int?> Int { get; } = new ColumnType<int?>(Formatter: v => v == null ? (string?)null : v.Value.ToString(), ZephirColumnType: ZephirColumnTypes.INT, SqlSelector: (dr, i) => DbTools.ToNullableInt(dr![i]));
-		public static ColumnType<long?> Long { get; } = new ColumnType<long?>(Formatter: v => v == null ? (string?)null : v.Value.ToString(), ZephirColumnType: ZephirColumnTypes.INT, SqlSelector: (dr, i) => DbTools.ToNullableLong(dr![i]));
+		public static ColumnType<int?> Int { get; } = new ColumnType<int?>(Formatter: v => v == null ? null : v.Value.ToString(), ZephirColumnType: ZephirColumnTypes.INT, SqlSelector: (dr, i) => DbTools.ToNullableInt(dr![i]));
+		public static ColumnType<long?> Long { get; } = new ColumnType<long?>(Formatter: v => v == null ? null : v.Value.ToString(), ZephirColumnType: ZephirColumnTypes.INT, SqlSelector: (dr, i) => DbTools.ToNullableLong(dr![i]));
 
-		public static ColumnType<decimal?> Decimal { get; } = new ColumnType<decimal?>(Formatter: v => v == null ? (string?)null : v.Value.ToString(), ZephirColumnType: ZephirColumnTypes.DECIMAL, SqlSelector: (dr, i) => DbTools.ToNullableDecimal(dr![i]));
+		public static ColumnType<decimal?> Decimal { get; } = new ColumnType<decimal?>(Formatter: v => v == null ? null : v.Value.ToString(), ZephirColumnType: ZephirColumnTypes.DECIMAL, SqlSelector: (dr, i) => DbTools.ToNullableDecimal(dr![i]));
 
 		/// <summary>
 		/// NullText is shown for null; Suffix is appended only to real values, never to NullText.

@@ -851,7 +851,7 @@ namespace WindowsControlLibrary.BaseControls.PlantafelControl
             // outer edge, scaled to 0–100. Example: inner 480, outer 550, mouse at 515 gives 35 /
             // 70 = 0.5, so the speed is 50. It returns true only when the mouse lies strictly
             // inside the band.
-            var speed = (double)(MausPosition - GrenzPositionInnen) / (double)(GrenzPositionAußen - GrenzPositionInnen);
+            var speed = (MausPosition - GrenzPositionInnen) / (double)(GrenzPositionAußen - GrenzPositionInnen);
             Speed = (int)(speed * 100);
             return speed > 0 && speed < 1;
         }

@@ -70,7 +70,7 @@ namespace WindowsControlLibrary.BaseControls.PlantafelControl
                         x.Max(originalStart),
                         x.AddDays(DateTime.DaysInMonth(x.Year, x.Month)).Min(endeDatum),
                         txt,
-                        Kontext.Zeitanzeigemodus == Zeitanzeigemodus.Monat_groß ? (float)10 : 8,
+                        Kontext.Zeitanzeigemodus == Zeitanzeigemodus.Monat_groß ? 10 : 8,
                         Color.Black));
                 }
             }
@@ -90,7 +90,7 @@ namespace WindowsControlLibrary.BaseControls.PlantafelControl
                         x.Max(originalStart),
                         x.AddDays(7).Min(endeDatum),
                         txt,
-                        Kontext.Zeitanzeigemodus == Zeitanzeigemodus.Woche_groß ? (float)10 : 8,
+                        Kontext.Zeitanzeigemodus == Zeitanzeigemodus.Woche_groß ? 10 : 8,
                         Color.Black));
                 }
             }
@@ -118,7 +118,7 @@ namespace WindowsControlLibrary.BaseControls.PlantafelControl
                         x.Max(originalStart),
                         x.AddHours(1).Min(endeDatum),
                         x.ToShortDateString() + "\r\n" + x.ToString("HH:mm"),
-                        Kontext.Zeitanzeigemodus == Zeitanzeigemodus.Stunde_groß ? (float)10 : 8,
+                        Kontext.Zeitanzeigemodus == Zeitanzeigemodus.Stunde_groß ? 10 : 8,
                         Kontext.Feiertage.ContainsKey(x.Date) ? Color.Red : Color.Black));
                 }
             }

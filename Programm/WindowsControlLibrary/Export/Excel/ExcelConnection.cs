@@ -136,7 +136,7 @@ namespace WindowsControlLibrary.Export.Excel
             if (myWorkBook == null)
                 AddWorkBook(System.Reflection.Missing.Value);
             myWorkBook.SaveAs(filename,
-                filterindex == 1 ? XlFileFormat.xlOpenXMLWorkbook : (object)XlFileFormat.xlWorkbookNormal,
+                filterindex == 1 ? XlFileFormat.xlOpenXMLWorkbook : XlFileFormat.xlWorkbookNormal,
                 Type.Missing, Type.Missing, Type.Missing, Type.Missing, XlSaveAsAccessMode.xlExclusive, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
         }
 

@@ -198,7 +198,7 @@ namespace WindowsControlLibrary.SpecialControls.Dokumentenverwaltung
 			{
 				return;
 			}
-			Enumerable.ToList(Enumerable.Except(Enumerable.Cast<Control>((IEnumerable)Controls), new Control[]
+			Enumerable.ToList(Enumerable.Except(Enumerable.Cast<Control>(Controls), new Control[]
 			{
 				laAllgemein,
 				tbSucheAllgemein,

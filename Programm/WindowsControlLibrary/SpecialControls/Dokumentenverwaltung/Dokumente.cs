@@ -271,7 +271,7 @@ namespace WindowsControlLibrary.SpecialControls.Dokumentenverwaltung
          }
 
          int Count = 0;
-         double dimensionlosGroesse = (double)Größe;
+         double dimensionlosGroesse = Größe;
          string[] groessenbezeichner =
          {
             "Byte", "KB", "MB", "GB", "TB"

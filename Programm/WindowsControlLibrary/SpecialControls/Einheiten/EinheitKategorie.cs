@@ -221,7 +221,7 @@ namespace WindowsControlLibrary.SpecialControls.Einheiten
             History.Enabled = false;
             this.einheiten = Einheiten;
             this.isnew = true;
-            this.flags = (Flags)0;
+            this.flags = 0;
             var curIsoCode = User.Current.IsoCode;
             jsonEz = new ZJson(curIsoCode);
             jsonBez = new ZJson(curIsoCode);

@@ -665,7 +665,7 @@ namespace WindowsControlLibrary.SpecialControls.Einheiten
             {
                 // A nonzero value needs a unit. A unit whose category is null is routed to the
                 // catch block and reported as an invalid unit.
-                if (this.tbWert.Text != "" && this.tbWert.Value != (decimal)0)// Wert eingegeben ?
+                if (this.tbWert.Text != "" && this.tbWert.Value != 0)// Wert eingegeben ?
                 {
                     if (this.Einheit == null)
                     {

@@ -437,7 +437,7 @@ namespace WindowsControlLibrary.SpecialControls.Einheiten
             Einheit Kilometer = new Einheit(aktEinheitenliste);
             // Factors are relative to a shared base. A cubic meter holds 1000 liters, so its
             // factor is 1000 times the liter factor.
-            Kilometer.Faktor = ((decimal)1000 * LadeEinheitDurchID(LITER).Faktor);
+            Kilometer.Faktor = (1000 * LadeEinheitDurchID(LITER).Faktor);
             Kilometer.Bezeichnung = Sprachtools.Translate("Kubikmeter", null);
             Kilometer.Einheitenzeichen = "m³";
             Kilometer.Kategorie = EinheitKategorie.Volumen;

@@ -119,7 +119,7 @@ private void Berechnen()
   finally
     {
     // Waste is a percentage on top: e=10 multiplies by 1.1 and e=0 keeps the volume.
-    volumen*=((decimal)1+e/(decimal)100);
+    volumen*=(1+e/100);
     }// finally
   }// private void Berechnen()
 

@@ -592,13 +592,13 @@ namespace WindowsControlLibrary.SpecialControls.Einheiten
         #region *
         public static WertEinheit operator *(WertEinheit W1, int I)
         {
-            return new WertEinheit(W1.wert * (decimal)I, W1.aktEinheit);
+            return new WertEinheit(W1.wert * I, W1.aktEinheit);
         }
         #endregion *
         #region /
         public static WertEinheit operator /(WertEinheit W1, int I)
         {
-            return new WertEinheit(W1.wert / (decimal)I, W1.aktEinheit);
+            return new WertEinheit(W1.wert / I, W1.aktEinheit);
         }
         #endregion /
 
@@ -807,7 +807,7 @@ namespace WindowsControlLibrary.SpecialControls.Einheiten
             // The sign is kept apart and reapplied at the end, because the unit search below works
             // on the absolute whole seconds. Fractional seconds are dropped by the int cast.
             int Vorzeichen = Math.Sign(Sekunden);
-            decimal rgb = (decimal)(int)Math.Abs(Sekunden);
+            decimal rgb = (int)Math.Abs(Sekunden);
             Einheit e = EinheitenTabelle.LadeEinheitDurchID(11);
 
             // Seconds move up to the next unit when they exceed 3600 or divide evenly by 60. Zero
@@ -1006,8 +1006,8 @@ namespace WindowsControlLibrary.SpecialControls.Einheiten
                     // The fraction is rounded to the configured number of decimal places. If it
                     // rounds away, the plain integer seconds remain.
                     decimal NKSummiert = decimal.Round(
-                        NK + (decimal)sekunden, ZephirEinrichtung.ZephirEinrichtung.GetEinrichtung().MengenAngabenNKS_PPS);
-                    if (NKSummiert != (decimal)sekunden)
+                        NK + sekunden, ZephirEinrichtung.ZephirEinrichtung.GetEinrichtung().MengenAngabenNKS_PPS);
+                    if (NKSummiert != sekunden)
                     {
                         Sekunden = NKSummiert.ToString();
                     }
@@ -1036,7 +1036,7 @@ namespace WindowsControlLibrary.SpecialControls.Einheiten
             int minuten = ts.Minutes;
             int sekunden = ts.Seconds;
             // A year counts as 365 days; leap days are not considered.
-            int jahre = (int)System.Math.Floor((decimal)ts.Days / (new decimal(365)));
+            int jahre = (int)System.Math.Floor(ts.Days / (new decimal(365)));
 
             if (MaxEinheit == 15 && jahre > 0)
             {
@@ -1089,8 +1089,8 @@ namespace WindowsControlLibrary.SpecialControls.Einheiten
                 if (NK > decimal.Zero)
                 {
                     decimal NKSummiert = decimal.Round(
-                        NK + (decimal)sekunden, ZephirEinrichtung.ZephirEinrichtung.GetEinrichtung().MengenAngabenNKS_PPS);
-                    if (NKSummiert != (decimal)sekunden)
+                        NK + sekunden, ZephirEinrichtung.ZephirEinrichtung.GetEinrichtung().MengenAngabenNKS_PPS);
+                    if (NKSummiert != sekunden)
                     {
                         Sekunden = NKSummiert.ToString();
                     }

@@ -51,7 +51,7 @@ public ProgressDialog2_OBSOLETE(ProgressDialogAsync_OBSOLETE Parent, string Text
 
     this.label.Text = Text;
 
-  SprachtoolsHelper.ControlÜbersetzen((Control)this);
+  SprachtoolsHelper.ControlÜbersetzen(this);
   }// public ProgressDialog2_OBSOLETE(ProgressDialogAsync_OBSOLETE Parent, string Text)
 
 /// <summary>
@@ -70,7 +70,7 @@ public ProgressDialog2_OBSOLETE(string Text)
 
   this.label.Text = Text;
 
-  SprachtoolsHelper.ControlÜbersetzen((Control)this);
+  SprachtoolsHelper.ControlÜbersetzen(this);
   }// public ProgressDialog2_OBSOLETE(string Text)
 
 

@@ -118,7 +118,7 @@ namespace WindowsControlLibrary.SpecialControls.ProgressDialoge
         void GetGesamtFortschritt(int Einzellinc)
         {
             // Decimal keeps the fraction of the division below, e.g. 1500 gives c = 1.5.
-            decimal c = (long)EinzelMax;
+            decimal c = EinzelMax;
             if (EinzelMax >= 1000)
             {
                 c = c / 1000;
@@ -132,7 +132,7 @@ namespace WindowsControlLibrary.SpecialControls.ProgressDialoge
             else
             {
                 DifCurrent = DifCurrent + Einzellinc;
-                if (DifCurrent >= (decimal)EinzelMax)
+                if (DifCurrent >= EinzelMax)
                 {
                     pbGesamt.Increment(1000);
                     DifCurrent = DifCurrent - EinzelMax; ;

@@ -276,7 +276,7 @@ public class TimeProgressDialog_OBSOLETE : Form
 				double elapsedSeconds = dtDifference.TotalSeconds;
 				// Example with Maximum 20: Value 10 after 4 s gives 4 * 20 / 10 = 8, shown as
 				// 00:00:08.
-				double total = elapsedSeconds * (double)this.progressBar.Maximum / current;
+				double total = elapsedSeconds * this.progressBar.Maximum / current;
 				long ticks = TimeSpan.TicksPerSecond * (long)total;
 				if (ticks < 0)
 				{

@@ -86,10 +86,10 @@ public class ImportExportPfadHandler
 		mExportPfade.Clear();
 		mImportPfad = null;
 		using IDataReaderEx dataReaderEx = DatabaseLibrary.DbConnection.Current.getResultReaderEx("SELECT * FROM ImportExportPfad");
-		while (((IDataReader)dataReaderEx).Read())
+		while (dataReaderEx.Read())
 		{
-			PfadTyp pfadTyp = (PfadTyp)((IDataRecordEx)dataReaderEx).GetInt32("ePfadTyp");
-			ImportExportPfad importExportPfad = new ImportExportPfad(((IDataRecordEx)dataReaderEx).GetInt32("ImportExportPfadID"), pfadTyp, ((IDataRecordEx)dataReaderEx).GetString("aPfad"), ((IDataRecordEx)dataReaderEx).GetString("aBezeichnung"));
+			PfadTyp pfadTyp = (PfadTyp)dataReaderEx.GetInt32("ePfadTyp");
+			ImportExportPfad importExportPfad = new ImportExportPfad(dataReaderEx.GetInt32("ImportExportPfadID"), pfadTyp, dataReaderEx.GetString("aPfad"), dataReaderEx.GetString("aBezeichnung"));
 			switch (pfadTyp)
 			{
 			case PfadTyp.Export:
