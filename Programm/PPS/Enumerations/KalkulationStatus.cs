@@ -13,7 +13,7 @@ namespace PPS.Enumerations
     /// </summary>
     public class KalkulationStatus : EnumWrapper
     {
-        private KalkulationStatus(int val, String bez) : base(val, bez, (string)null)
+        private KalkulationStatus(int val, String bez) : base(val, bez, null)
         {
         }
 

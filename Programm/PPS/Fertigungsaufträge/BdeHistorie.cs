@@ -236,7 +236,7 @@ namespace PPS.Fertigungsaufträge
 				{
 					PoolGröße = 1;
 				}
-				return (decimal)PoolGröße;
+				return PoolGröße;
 			}
 		}
 

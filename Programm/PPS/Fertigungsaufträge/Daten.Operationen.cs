@@ -202,7 +202,7 @@ WHERE " + WhereBedingung;
                     MengenObjekt mo = new MengenObjekt()
                     {
                         PositionID = dr2.GetInt32("PositionID"),
-                        Status = WindowsControlLibrary.Base.EnumWrapper.GetByID<PPS.Fertigungsaufträge.Enum.FapStatus>((int) dr2.GetInt16("eStatus")),
+                        Status = WindowsControlLibrary.Base.EnumWrapper.GetByID<PPS.Fertigungsaufträge.Enum.FapStatus>(dr2.GetInt16("eStatus")),
                         IstMenge = WindowsControlLibrary.Misc.WE.GetWertEinheit(dr2, "fpIstmenge"),
                         Nacharbeit = WindowsControlLibrary.Misc.WE.GetWertEinheit(dr2, "fpNacharbeit"),
                         Mehrarbeit = WindowsControlLibrary.Misc.WE.GetWertEinheit(dr2, "fpMehrarbeit"),

@@ -241,7 +241,7 @@ namespace PPS.Fertigungsaufträge
                     WertEinheit newMenge =  tmpsub.SollGesamtmenge.Wert / tmp.SollGesamtmenge.Wert * tmp.IstAusschuss;
                     // Rounds up, so a fraction of a scrapped part still asks for a whole extra
                     // part upstream. A result of 2.1 becomes 3.
-                    newMenge.Wert = (decimal)Math.Ceiling(newMenge.Wert);
+                    newMenge.Wert = Math.Ceiling(newMenge.Wert);
                     // The increment is target + share - current actual, so after adding it the
                     // actual equals target + share, whatever it was before.
                     tmpsub.IstMenge += new WertEinheit(tmpsub.SollGesamtmenge.Wert + newMenge.Wert - tmpsub.IstMenge.Wert, tmpsub.IstMenge.AktEinheit);
@@ -543,8 +543,8 @@ namespace PPS.Fertigungsaufträge
                     }
                     else
                     {
-                        FaStart = !dr.IsDBNull("dateFaStart") ? dr.GetDateTime("dateFaStart") : (DateTime?)null;
-                        FaEnde = !dr.IsDBNull("dateFaEnde") ? dr.GetDateTime("dateFaEnde") : (DateTime?)null;
+                        FaStart = !dr.IsDBNull("dateFaStart") ? dr.GetDateTime("dateFaStart") : null;
+                        FaEnde = !dr.IsDBNull("dateFaEnde") ? dr.GetDateTime("dateFaEnde") : null;
                     }
 
                     WunschStart = dr.GetZephirDate("dateWunschStart");

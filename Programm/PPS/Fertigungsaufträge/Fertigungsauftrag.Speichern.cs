@@ -154,10 +154,10 @@ namespace PPS.Fertigungsaufträge
                         new Parameter(Tables.Fertigungsauftrag.LohnZeit.ColumnName, AKZeit.Wert),
                         new Parameter(Tables.Fertigungsauftrag.fpAusschuss.ColumnName, mAusschuss.Wert),
                         new Parameter(Tables.Fertigungsauftrag.fpAusschussWE.ColumnName, mAusschuss.AktEinheit.ID),
-                        new Parameter(Tables.Fertigungsauftrag.ParentFAPID.ColumnName, (ParentMatPosID > 0) ? (object)ParentMatPosID : DBNull.Value),
-                        new Parameter(Tables.Fertigungsauftrag.ParentFAP.ColumnName, (ParentFapID > 0) ? (object)ParentFapID : DBNull.Value),
-                        new Parameter(Tables.Fertigungsauftrag.Root.ColumnName, (ParentFaID > 0) ? (object)ParentFaID : DBNull.Value),
-                        new Parameter("OriginalTechnologieID", (OriginalTechnologieID != 0) ? OriginalTechnologieID : (object)null),
+                        new Parameter(Tables.Fertigungsauftrag.ParentFAPID.ColumnName, (ParentMatPosID > 0) ? ParentMatPosID : DBNull.Value),
+                        new Parameter(Tables.Fertigungsauftrag.ParentFAP.ColumnName, (ParentFapID > 0) ? ParentFapID : DBNull.Value),
+                        new Parameter(Tables.Fertigungsauftrag.Root.ColumnName, (ParentFaID > 0) ? ParentFaID : DBNull.Value),
+                        new Parameter("OriginalTechnologieID", (OriginalTechnologieID != 0) ? OriginalTechnologieID : null),
                     };
                     if (neu)
                     {
@@ -431,7 +431,7 @@ namespace PPS.Fertigungsaufträge
                 {
                     if (fa.IstSeriennummerpflichtig)
                     {
-                        if (fa.SeriennrMenge.Wert == (decimal)0 || fa.SollMengeEF.Wert % fa.SeriennrMenge.Wert != (decimal)0)
+                        if (fa.SeriennrMenge.Wert == 0 || fa.SollMengeEF.Wert % fa.SeriennrMenge.Wert != 0)
                         {
                             ok = false;
                             break;
@@ -568,7 +568,7 @@ namespace PPS.Fertigungsaufträge
             HauptPosition.Typ = FapTyp.Technologie;
             HauptPosition.DefaultLagerbereichÜbernehmen();
             // The serial-number quantity of the main position is reset to 1 in the lot-size unit.
-            HauptPosition.SeriennrMenge = new WertEinheit((decimal)1, Technologie.Losgröße.AktEinheit);
+            HauptPosition.SeriennrMenge = new WertEinheit(1, Technologie.Losgröße.AktEinheit);
             TechnologieÜbernehmen(HauptPosition);
         }
 

@@ -610,7 +610,7 @@ namespace PPS.Fertigungsaufträge
         {
             get
             {
-                return (WertEinheit)mAusschuss;
+                return mAusschuss;
             }
             set
             {
@@ -758,7 +758,7 @@ namespace PPS.Fertigungsaufträge
             get
             {
                 // Sums target and extra quantity through the unit type's addition operator.
-                return ((fpSollmenge + fpZusatzmenge) as WertEinheit);
+                return ((fpSollmenge + fpZusatzmenge));
             }
         }
 
@@ -769,7 +769,7 @@ namespace PPS.Fertigungsaufträge
         {
             get
             {
-                return (WertEinheit)fpMinSollmenge;
+                return fpMinSollmenge;
             }
             set
             {
@@ -784,7 +784,7 @@ namespace PPS.Fertigungsaufträge
         {
             get
             {
-                return (WertEinheit)fpSollmenge;
+                return fpSollmenge;
             }
             set
             {
@@ -796,7 +796,7 @@ namespace PPS.Fertigungsaufträge
         {
             get
             {
-                return (WertEinheit)fpZusatzmenge;
+                return fpZusatzmenge;
             }
             set
             {

@@ -584,14 +584,14 @@ namespace PPS.Fertigungsaufträge
           {
             ProtokollCache.BeginCache(false);
             Daten.VerweisManager.SendMessage(WindowsControlLibrary.Globalization.Sprachtools.Translate("Es sind einige Bedingungen noch nicht erfüllt um alle Positionen abzugleichen:", new object[] { }),
-                                            null, (MessageType) null, (MessageOptions) null, null, MessageOutput.FlowDocument);
+                                            null, null, null, null, MessageOutput.FlowDocument);
             Daten.VerweisManager.SendMessage(WindowsControlLibrary.Globalization.Sprachtools.Translate("\n", new object[] { }),
-                                            null, (MessageType) null, (MessageOptions) null, null, MessageOutput.FlowDocument);
+                                            null, null, null, null, MessageOutput.FlowDocument);
             foreach (object ObjMessage in badPositions)
             {
-              Daten.VerweisManager.SendMessage((String) ObjMessage, null, (MessageType) null, (MessageOptions) null, null, MessageOutput.FlowDocument);
+              Daten.VerweisManager.SendMessage((String) ObjMessage, null, null, null, null, MessageOutput.FlowDocument);
               Daten.VerweisManager.SendMessage(WindowsControlLibrary.Globalization.Sprachtools.Translate("\n", new object[] { }),
-                                              null, (MessageType) null, (MessageOptions) null, null, MessageOutput.FlowDocument);
+                                              null, null, null, null, MessageOutput.FlowDocument);
             }
             ProtokollCache.EndCache(true, null);
             conn.Rollback_OBSOLETE();

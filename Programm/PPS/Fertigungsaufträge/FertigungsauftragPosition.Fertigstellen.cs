@@ -630,15 +630,15 @@ namespace PPS.Fertigungsaufträge
 		{
 			if (Typ == FapTyp.Arbeitskraftgruppe)
 			{
-				return (decimal)ArbeitskraftGruppe.GetAnzahlSubRessourcen(komponentenID);
+				return ArbeitskraftGruppe.GetAnzahlSubRessourcen(komponentenID);
 			}
 			else if (Typ == FapTyp.Arbeitskraftpool)
 			{
-				return (decimal)ArbeitskraftPool.GetAnzahlSubRessourcen(komponentenID);
+				return ArbeitskraftPool.GetAnzahlSubRessourcen(komponentenID);
 			}
 			else if (Typ == FapTyp.Maschinenpool)
 			{
-				return (decimal)Maschinenpool.GetAnzahlSubRessourcen(komponentenID);
+				return Maschinenpool.GetAnzahlSubRessourcen(komponentenID);
 			}
 			else
 			{

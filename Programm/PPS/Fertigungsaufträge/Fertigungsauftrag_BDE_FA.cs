@@ -573,7 +573,7 @@ namespace PPS.Fertigungsaufträge
                 return;
 
             // TechnologieGeändertWarnung nur dann auf false setzen, wenn zuvor bereits auf true gesetzt wurde, oder die Position bereits in der Kalk vorhanden war
-            TechnologieGeändertWarnung = vorkalkulation == null ? false : ((bool)TechnologieGeändertWarnung || lvpt.Value.Item1);
+            TechnologieGeändertWarnung = vorkalkulation == null ? false : (TechnologieGeändertWarnung || lvpt.Value.Item1);
 
             // Exactly one of in-house or outsourced must be chosen; both or neither cancels
             // closing the dialog.

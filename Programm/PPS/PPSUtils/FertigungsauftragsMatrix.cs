@@ -230,8 +230,8 @@ namespace PPS.PPSUtils
 				{
 					// Positions without conditions are chained to their predecessor in sort order
 					// with weight 101, which is 100 % done plus OFFSET.
-					this[i - 1, i] = (Int16) (101);
-					this[i, i - 1] = (Int16) (101);
+					this[i - 1, i] = (101);
+					this[i, i - 1] = (101);
 				}
 			}
 		}
@@ -739,7 +739,7 @@ namespace PPS.PPSUtils
 				if(gutMenge2.AktEinheit.Kategorie != fap.SollGesamtmenge.AktEinheit.Kategorie)
 					VerweisManager.SendMessage(Sprachtools.Translate("Die Einheit der Ausbringmenge ({0}) des letzten Arbeitsganges und der Losgröße ({1}) stimmen nicht überein!", 
 					                                                 gutMenge2.AktEinheit.ToString(), 
-					                                                 fap.SollGesamtmenge.AktEinheit.ToString()), null, (MessageType)null, (MessageOptions) null, null, (MessageOutput)MessageOutput.Forms);
+					                                                 fap.SollGesamtmenge.AktEinheit.ToString()), null, null, null, null, MessageOutput.Forms);
 				else if(gutMenge2 >= fap.SollGesamtmenge)
 				{
 					// Only the local reference is dropped; the operation's own fixed-scrap object
@@ -845,10 +845,10 @@ namespace PPS.PPSUtils
 					                                                 gutMenge2.AktEinheit.ToString(), 
 					                                                 fap.SollGesamtmenge.AktEinheit.ToString()), 
 					                           null, 
-					                           (MessageType) null, 
-					                           (MessageOptions) null, 
 					                           null, 
-					                           (MessageOutput) MessageOutput.Forms);
+					                           null, 
+					                           null, 
+					                           MessageOutput.Forms);
 				else if(gutMenge2 >= fap.SollGesamtmenge)
 				{
 					if(ausschuss_fix != null)

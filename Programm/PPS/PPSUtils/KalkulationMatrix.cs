@@ -201,7 +201,7 @@ namespace PPS.PPSUtils
                     {
                         short connChar = 0;
                         if (condition.BedingungsTyp == BedingungsTyp.ProzentFertig)
-                            connChar = (short)((decimal)OFFSET + condition.BedingungswertProzent);
+                            connChar = (short)(OFFSET + condition.BedingungswertProzent);
                         else if (condition.BedingungsTyp == BedingungsTyp.Gleichzeitig)
                             connChar = GLEICHZEITIG;
 

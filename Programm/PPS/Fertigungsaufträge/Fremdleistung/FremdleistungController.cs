@@ -197,7 +197,7 @@ namespace PPS.Fertigungsaufträge.Fremdleistung
                 {
                     //5
                     Beleg = Belege.BelegErzeugen(BelegTyp.Fremdleistung);
-                    Beleg.Geschäftspartner = (Geschäftspartner)Rabatt.Lieferant;
+                    Beleg.Geschäftspartner = Rabatt.Lieferant;
                     Beleg.Ansprechpartner = Belege.AnspVorauswahl(Beleg.BelegTyp, Beleg.Geschäftspartner, false);
                     Beleg.BelegNummer2 = Rabatt.AngebotNr;
                 }
@@ -317,7 +317,7 @@ namespace PPS.Fertigungsaufträge.Fremdleistung
                     }
                     if (AufrufAusPPS)
                     {
-                        var Wae = (Rabatt.WährungID == 0 || typ == PositionsTyp.Lieferantenartikel) ? (Währung)WindowsControlLibrary.Mandanten.Mandant.Current.Währung : Währung.GetByIDnullSafe(Rabatt.WährungID);
+                        var Wae = (Rabatt.WährungID == 0 || typ == PositionsTyp.Lieferantenartikel) ? WindowsControlLibrary.Mandanten.Mandant.Current.Währung : Währung.GetByIDnullSafe(Rabatt.WährungID);
                         //umrechnungsdeckung von variante oder lieferantenartikel
                         decimal Umrechnung = 1;
                         // The tier value is stated in the unit of the catalogue item or item it
@@ -597,7 +597,7 @@ namespace PPS.Fertigungsaufträge.Fremdleistung
 
                     //anlegen
                     WaWi.Belege.Base.BelegBase WABeleg = WaWi.Belege.Base.Belege.BelegErzeugen(BelegTyp.Bestellung);
-                    WABeleg.Geschäftspartner = (Geschäftspartner)Rabatte[0].Lieferant;
+                    WABeleg.Geschäftspartner = Rabatte[0].Lieferant;
                     if (WABeleg.Geschäftspartner == null) throw new ApplicationException(Sprachtools.Translate("Es wurde kein Lieferant gefunden."));
                     WABeleg.Ansprechpartner = Belege.AnspVorauswahl(WABeleg.BelegTyp, WABeleg.Geschäftspartner, false);
                     int Zaehler = 1;
@@ -683,16 +683,16 @@ namespace PPS.Fertigungsaufträge.Fremdleistung
                             }
                         }
                         //ausführung für alle abgearbeiteten rabatte
-                        if (i + 1 == Rabatte.Length || ((Geschäftspartner)R.Lieferant).ID != ((Geschäftspartner)Rabatte[i + 1].Lieferant).ID)
+                        if (i + 1 == Rabatte.Length || R.Lieferant.ID != Rabatte[i + 1].Lieferant.ID)
                         {
                             WABeleg.Save();
                             WABeleg.LeaveEditmode();
 
                             //Nächster Lieferant, neuer preisanfragenbeleg
-                            if (i + 1 != Rabatte.Length && ((Geschäftspartner)R.Lieferant).ID != ((Geschäftspartner)Rabatte[i + 1].Lieferant).ID)
+                            if (i + 1 != Rabatte.Length && R.Lieferant.ID != Rabatte[i + 1].Lieferant.ID)
                             {
                                 WABeleg = Belege.BelegErzeugen(BelegTyp.Bestellung);
-                                WABeleg.Geschäftspartner = (Geschäftspartner)Rabatte[i + 1].Lieferant;
+                                WABeleg.Geschäftspartner = Rabatte[i + 1].Lieferant;
                                 WABeleg.Ansprechpartner = Belege.AnspVorauswahl(WABeleg.BelegTyp, WABeleg.Geschäftspartner, false);
                                 Zaehler++;
                             }
@@ -734,7 +734,7 @@ namespace PPS.Fertigungsaufträge.Fremdleistung
                         // supplier, the one with the largest quantity. For example, tiers with
                         // supplier IDs 3, 3, 7 in that order give the two entries at index 1 and
                         // 2. That in turn gives one request for supplier 3 and one for supplier 7.
-                        if (i + 1 == Rabatte.Length || ((Geschäftspartner)Rabatte[i].Lieferant).ID != ((Geschäftspartner)Rabatte[i + 1].Lieferant).ID)
+                        if (i + 1 == Rabatte.Length || Rabatte[i].Lieferant.ID != Rabatte[i + 1].Lieferant.ID)
                         {
                             neueLieferanten.Add(Rabatte[i]);
                             /*für jeden lieferanten kann man rabatte anlegen aber nur für jeden einen beleg*/
@@ -756,7 +756,7 @@ namespace PPS.Fertigungsaufträge.Fremdleistung
                     foreach (Rabatt r in neueLieferanten)
                     {
                         WaWi.Belege.Base.BelegBase WABeleg = WaWi.Belege.Base.Belege.BelegErzeugen(BelegTyp.Bestellung);
-                        WABeleg.Geschäftspartner = (Geschäftspartner)r.Lieferant;
+                        WABeleg.Geschäftspartner = r.Lieferant;
                         WABeleg.Ansprechpartner = Belege.AnspVorauswahl(WABeleg.BelegTyp, WABeleg.Geschäftspartner, false);
                         BasisArtikelPosition ArtPos = new BasisArtikelPosition(WABeleg, PositionsTyp.Artikel, true);
                         ArtPos.EinheitUmrechnungsFaktor = 1;
@@ -907,8 +907,8 @@ namespace PPS.Fertigungsaufträge.Fremdleistung
                 Rabatt Z1 = X as Rabatt;
                 Rabatt Z2 = Y as Rabatt;
                 if (Z1.Lieferant == null || Z2.Lieferant == null) throw new ApplicationException(Sprachtools.Translate("Einer Staffel wurde kein Lieferant hinterlegt."));
-                if (((Geschäftspartner)Z1.Lieferant).ID < ((Geschäftspartner)Z2.Lieferant).ID) return -1;
-                if (((Geschäftspartner)Z1.Lieferant).ID > ((Geschäftspartner)Z2.Lieferant).ID) return 1;
+                if (Z1.Lieferant.ID < Z2.Lieferant.ID) return -1;
+                if (Z1.Lieferant.ID > Z2.Lieferant.ID) return 1;
                 if (Z1.Menge < Z2.Menge) return -1;
                 if (Z1.Menge > Z2.Menge) return 1;
                 return 0;

@@ -357,7 +357,7 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
                       // For automatic withdrawal during production data capture with a known
                       // storage strategy, availability is checked across all places (null) instead
                       // of only the position's place.
-                      decimal verfuegbar = Lagerplanung.VerfügbarerLagerbestandAnDatum(entnahmevorschlag.VarID, AutoEntnahmeBeiBDE && PPSEinrichtung.GetEinrichtung().Lagerhaltungsstrategie != Lagerhaltungsstrategien.Unbekannt ? (LagerPlatz)null : entnahmeEinlagerungZuo.Lagerplatz, dbConn.GetDateTime(), 100, true, (IList<Lagerplanung>)lagerplanungList, kundenIds);
+                      decimal verfuegbar = Lagerplanung.VerfügbarerLagerbestandAnDatum(entnahmevorschlag.VarID, AutoEntnahmeBeiBDE && PPSEinrichtung.GetEinrichtung().Lagerhaltungsstrategie != Lagerhaltungsstrategien.Unbekannt ? null : entnahmeEinlagerungZuo.Lagerplatz, dbConn.GetDateTime(), 100, true, lagerplanungList, kundenIds);
                       if (verfuegbar < Decimal.Zero)
                         verfuegbar = 0.0M;
                       Variante variante = Variante.Load(entnahmevorschlag.VarID);
@@ -384,7 +384,7 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
                           // cause: a locked warehouse, a changed item, or negative stock.
                           if (grenzMenge.Wert <= Decimal.Zero)
                           {
-                            if (entnahmeEinlagerungZuo.Lagerplatz != (LagerPlatz) null && entnahmeEinlagerungZuo.Lagerplatz.Lager.Lagersperre)
+                            if (entnahmeEinlagerungZuo.Lagerplatz != null && entnahmeEinlagerungZuo.Lagerplatz.Lager.Lagersperre)
                               VerweisManager.SendMessage_OBSOLETE(Sprachtools.Translate("Die Entnahme von {0} ist nicht möglich, weil das Lager {1} gesperrt ist.", matBgPos.Bezeichnung, entnahmeEinlagerungZuo.LagerPlatzBezeichnungKomplett), Sprachtools.S_Achtung, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                             else if (auswahlBegrenzt)
                             {
@@ -584,16 +584,16 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
       if (!string.IsNullOrEmpty(ZUO.LagerPlatzBezeichnungKomplett))
         stringBuilder.AppendLine(Sprachtools.Translate(" • Lagerplatz: {0} - {1}", ZUO.LagerPlatzNummerKomplett, ZUO.LagerPlatzBezeichnungKomplett));
       if (ZUO.Hersteller != null)
-        stringBuilder.AppendLine(Sprachtools.Translate(" • Hersteller: {0}", ((Geschäftspartner)ZUO.Hersteller).Firmenname));
-      if (ZUO.HerstellungsDatum != (ZephirDate) null)
+        stringBuilder.AppendLine(Sprachtools.Translate(" • Hersteller: {0}", ZUO.Hersteller.Firmenname));
+      if (ZUO.HerstellungsDatum != null)
         stringBuilder.AppendLine(Sprachtools.Translate(" • Herstellungsdatum: {0}", ZUO.HerstellungsDatum.Datum.ToShortDateString()));
-      if (ZUO.MHD != (ZephirDate) null)
+      if (ZUO.MHD != null)
         stringBuilder.AppendLine(Sprachtools.Translate(" • Mindesthaltbarkeitsdatum: {0}", ZUO.MHD.Datum.ToShortDateString()));
       if (ZUO.Lieferant != null)
-        stringBuilder.AppendLine(Sprachtools.Translate(" • Lieferant: {0}", ((Geschäftspartner)ZUO.Lieferant).Firmenname));
-      if (ZUO.EinkaufsDatum != (ZephirDate) null)
+        stringBuilder.AppendLine(Sprachtools.Translate(" • Lieferant: {0}", ZUO.Lieferant.Firmenname));
+      if (ZUO.EinkaufsDatum != null)
         stringBuilder.AppendLine(Sprachtools.Translate(" • Einkaufsdatum: {0}", ZUO.EinkaufsDatum.Datum.ToShortDateString()));
-      if (ZUO.VerfallsDatum != (ZephirDate) null)
+      if (ZUO.VerfallsDatum != null)
         stringBuilder.AppendLine(Sprachtools.Translate(" • Verfallsdatum: {0}", ZUO.VerfallsDatum.Datum.ToShortDateString()));
       if (ZUO.EKP != 0.0M)
         stringBuilder.AppendLine(Sprachtools.Translate(" • EKP: {0}", Format.Einzelpreis(ZUO.EKP, ZephirEinrichtung.GetEinrichtung().EinzelpreiseNKS)));
@@ -617,15 +617,15 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
         stringBuilder.AppendLine(Sprachtools.Translate(" • Lagerplatz: {0} - {1}", LEO.GetLagerNummer(), LEO.GetLager()));
       if (!string.IsNullOrEmpty(LEO.HerstellerBezeichnung))
         stringBuilder.AppendLine(Sprachtools.Translate(" • Hersteller: {0}", LEO.HerstellerBezeichnung));
-      if (LEO.HerstellungsDatum != (ZephirDate) null)
+      if (LEO.HerstellungsDatum != null)
         stringBuilder.AppendLine(Sprachtools.Translate(" • Herstellungsdatum: {0}", LEO.HerstellungsDatum.Datum.ToShortDateString()));
-      if (LEO.MHD != (ZephirDate) null)
+      if (LEO.MHD != null)
         stringBuilder.AppendLine(Sprachtools.Translate(" • Mindesthaltbarkeitsdatum: {0}", LEO.MHD.Datum.ToShortDateString()));
       if (!string.IsNullOrEmpty(LEO.LieferantenBezeichnung))
         stringBuilder.AppendLine(Sprachtools.Translate(" • Lieferant: {0}", LEO.LieferantenBezeichnung));
-      if (LEO.EinkaufsDatum != (ZephirDate) null)
+      if (LEO.EinkaufsDatum != null)
         stringBuilder.AppendLine(Sprachtools.Translate(" • Einkaufsdatum: {0}", LEO.EinkaufsDatum.Datum.ToShortDateString()));
-      if (LEO.VerfallsDatum != (ZephirDate) null)
+      if (LEO.VerfallsDatum != null)
         stringBuilder.AppendLine(Sprachtools.Translate(" • Verfallsdatum: {0}", LEO.VerfallsDatum.Datum.ToShortDateString()));
       if (LEO.EKP != 0.0M)
         stringBuilder.AppendLine(Sprachtools.Translate(" • EKP: {0}", Format.Einzelpreis(LEO.EKP, ZephirEinrichtung.GetEinrichtung().EinzelpreiseNKS)));
@@ -887,7 +887,7 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
         LEO.Save();
         // Withdrawals from supplier consignment are recorded as consumption.
         if (lagerEinzelobjekt.LagerplatzID == lagerPlatz.ID)
-          new Verbrauchsobjekte(lagerEinzelobjekt, (Bewegungsobjekt) null, false, false);
+          new Verbrauchsobjekte(lagerEinzelobjekt, null, false, false);
         WertEinheit menge = new WertEinheit(ZUO.Menge.Wert, ZUO.Auftragsposition.WaWiArtikel.BasisArtikel.PPSEinheit);
         ZUO.Auftragsposition.Lagerentnahme(menge, lagerEinzelobjekt, LEO, this, ZUO.EntnahmeVorschlagID, LEOTyp.Auftragsgebunden);
         ZUO.Auftragsposition.SaveMengen();
@@ -897,9 +897,9 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
         LEO.FertigungsauftragpositionID = ZUO.Auftragsposition.ID;
         LEO.Save();
         if (LEO.LagerplatzID == lagerPlatz.ID)
-          new Verbrauchsobjekte(LEO, (Bewegungsobjekt) null, false, false);
+          new Verbrauchsobjekte(LEO, null, false, false);
         WertEinheit menge = new WertEinheit(ZUO.Auftragsposition.WaWiArtikel.BasisArtikel.VkEinheitZuPpsEinheit(LEO.Menge), ZUO.Auftragsposition.WaWiArtikel.BasisArtikel.PPSEinheit);
-        ZUO.Auftragsposition.Lagerentnahme(menge, LEO, (LagerEinzelobjekt) null, this, ZUO.EntnahmeVorschlagID, LEOTyp.Auftragsgebunden);
+        ZUO.Auftragsposition.Lagerentnahme(menge, LEO, null, this, ZUO.EntnahmeVorschlagID, LEOTyp.Auftragsgebunden);
         ZUO.Auftragsposition.SaveMengen();
       }
     }
@@ -1172,9 +1172,9 @@ namespace PPS.Fertigungsaufträge.Lagerverwaltung
           lagerplanung.MatPosID = ZUO.Materialschein.ID;
           lagerplanung.DatumErstellt = DateTime.Now;
           ZephirDate eingesteuertAm = ZUO.Auftragsposition.Auftrag.EingesteuertAm;
-          lagerplanung.DatumBenötigt = eingesteuertAm == (ZephirDate) null ? lagerplanung.DatumErstellt : eingesteuertAm.Datum;
+          lagerplanung.DatumBenötigt = eingesteuertAm == null ? lagerplanung.DatumErstellt : eingesteuertAm.Datum;
           lagerplanung.Belegnummer = ZUO.Auftragsposition.Auftrag.VolleNummer;
-          lagerplanung.Geschäftspartner = string.Join(", ", ZUO.Auftragsposition.Auftrag.BelegZuordnungCollection.Select<BelegZuordnung, string>((Func<BelegZuordnung, string>) (s => s.KundenBez)).Distinct<string>());
+          lagerplanung.Geschäftspartner = string.Join(", ", ZUO.Auftragsposition.Auftrag.BelegZuordnungCollection.Select<BelegZuordnung, string>((s => s.KundenBez)).Distinct<string>());
           // This overwrites the MatPosID set above with the material assignment of the order
           // position.
           lagerplanung.MatPosID = ZUO.Auftragsposition.TechPosMatZuordnungID;

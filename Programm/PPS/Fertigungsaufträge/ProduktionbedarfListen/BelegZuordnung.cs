@@ -295,9 +295,9 @@ WHERE fabz.FEAUftragID = " + FaID;
                             // it may be null. Other types prefer the purchase position's due date,
                             // then dateFaellig2, then dateLieferfrist.
                             if (belegTyp == BelegTyp.Bestellung)
-                                liefertermin = dr.IsDBNull("bap_dateFaellig2") ? (DateTime?)null : dr.GetDateTime("bap_dateFaellig2");
+                                liefertermin = dr.IsDBNull("bap_dateFaellig2") ? null : dr.GetDateTime("bap_dateFaellig2");
                             else
-                                liefertermin = !dr.IsDBNull("eap_dateFaellig1") ? dr.GetDateTime("eap_dateFaellig1") : !dr.IsDBNull("bap_dateFaellig2") ? dr.GetDateTime("bap_dateFaellig2") : dr.IsDBNull("bap_dateLieferfrist") ? (DateTime?)null : dr.GetDateTime("bap_dateLieferfrist");
+                                liefertermin = !dr.IsDBNull("eap_dateFaellig1") ? dr.GetDateTime("eap_dateFaellig1") : !dr.IsDBNull("bap_dateFaellig2") ? dr.GetDateTime("bap_dateFaellig2") : dr.IsDBNull("bap_dateLieferfrist") ? null : dr.GetDateTime("bap_dateLieferfrist");
 
                             int bestellungAPPosID = dr.GetInt32("bestellungArtikelPositionenID");
                             WertEinheit menge = WE.GetWertEinheit(dr, "fpMenge");

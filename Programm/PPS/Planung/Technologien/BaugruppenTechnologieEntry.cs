@@ -105,8 +105,8 @@ namespace PPS.Planung.Technologien
             /// </summary>
             int IComparer<BaugruppenTechnologieEntry>.Compare(BaugruppenTechnologieEntry a, BaugruppenTechnologieEntry b)
             {
-                BaugruppenTechnologieEntry x = (BaugruppenTechnologieEntry)a;
-                BaugruppenTechnologieEntry y = (BaugruppenTechnologieEntry)b;
+                BaugruppenTechnologieEntry x = a;
+                BaugruppenTechnologieEntry y = b;
 
                 if (x.LetzteEinbettendeTechnologie > y.LetzteEinbettendeTechnologie)
                 {

@@ -2157,7 +2157,7 @@ namespace PPS.Planung.Technologien
 				// mapped through the copy table, and it is deleted when no mapping exists. Both
 				// helper tables are cleared at the end, so this may run only once per copy
 				// operation.
-				returnValue = (Positioncollection.PositionByID(newValue) != null) ? (object)newValue : (object)Positioncollection.TechPosIDCopyTable[bp.PositionID];
+				returnValue = (Positioncollection.PositionByID(newValue) != null) ? newValue : Positioncollection.TechPosIDCopyTable[bp.PositionID];
 				if (returnValue == null)
 				{
 					deleteBPs.Add(newBP);

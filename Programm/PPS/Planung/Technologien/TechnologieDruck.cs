@@ -134,7 +134,7 @@ namespace PPS.Planung.Technologien
             }
             catch (Exception ex)
             {
-                VerweisManager.SendException(ex, null, null, (MessageType)null, null, null, false, MessageOutput.MessageBox);
+                VerweisManager.SendException(ex, null, null, null, null, null, false, MessageOutput.MessageBox);
                 return null;
             }
         }
@@ -309,7 +309,7 @@ namespace PPS.Planung.Technologien
                     kalkStRow.KostenGesamtMitZuschlag = kms.SelbstkostenMitZuschlag;
                     #endregion
                     #region Durchlaufzeit
-                    kalkStRow.GesamtDurchlaufzeit = WertEinheit.Time2String((decimal)kms.GesamtDurchlaufzeit, PPSEinrichtung.GetEinrichtung().MaxZeitEinheit);
+                    kalkStRow.GesamtDurchlaufzeit = WertEinheit.Time2String(kms.GesamtDurchlaufzeit, PPSEinrichtung.GetEinrichtung().MaxZeitEinheit);
                     #endregion
                     #region Kurztext
                     if ((kalk.DruckFlags & (int)KalkPrintOptions.TechnologieKurztext) != 0)
@@ -453,7 +453,7 @@ namespace PPS.Planung.Technologien
             }
             catch (Exception ex)
             {
-                VerweisManager.SendException(ex, null, null, (MessageType)null, null, null, false, MessageOutput.MessageBox);
+                VerweisManager.SendException(ex, null, null, null, null, null, false, MessageOutput.MessageBox);
                 return null;
             }
         }

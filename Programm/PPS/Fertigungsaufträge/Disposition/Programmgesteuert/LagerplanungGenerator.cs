@@ -50,7 +50,7 @@ namespace PPS.Fertigungsaufträge.Disposition.Programmgesteuert
                             lapa.LagerplanungsTyp = LagerplanungsTyp.Reserviert;
                             lapa.FertigungsauftragID = auftrag.ID;
                             // Customer names of all linked documents, each once, joined with ", ".
-                            lapa.Geschäftspartner = String.Join(", ", ((IEnumerable<PPS.Fertigungsaufträge.ProduktionbedarfListen.BelegZuordnung>)auftrag.BelegZuordnungCollection).Select(s => s.KundenBez).Distinct());
+                            lapa.Geschäftspartner = String.Join(", ", auftrag.BelegZuordnungCollection.Select(s => s.KundenBez).Distinct());
                             lapa.Belegnummer = auftrag.VolleNummer;
                             lapa.Save();
                             // The reservation ID is written back to the proposal only after a

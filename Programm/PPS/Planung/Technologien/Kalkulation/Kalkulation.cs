@@ -93,7 +93,7 @@ namespace PPS.Planung.Technologien.Kalkulation
 			MaschinenKosten = einrichtung.MaschinenKosten;
 			FremdleistungsKosten = einrichtung.FremdleistungsKosten;
 			kalkulationsSchema = einrichtung.GetPPSKalkulationsSchema();
-			DruckFlags = (int)einrichtung.KalkDruckOptionen.ID;
+			DruckFlags = einrichtung.KalkDruckOptionen.ID;
 		}
 
 		private static int AktuelleKalkulationID(Technologie Technologie)

@@ -847,7 +847,7 @@ namespace PPS.Planung.Technologien.Kalkulation
 				{
 					// Suppliers with an order lock are skipped, and so is any supplier that
 					// already has a tiered price.
-					if(Lieferantendic.ContainsKey(Kat.LieferantenID) == false && (Kat.Lieferant as Geschäftspartner).Auftragssperre == false)
+					if(Lieferantendic.ContainsKey(Kat.LieferantenID) == false && Kat.Lieferant.Auftragssperre == false)
 					{
 						LieferantenData LieferantenData = new LieferantenData();
 						LieferantenData.LieferantenID = Kat.LieferantenID;

@@ -446,7 +446,7 @@ namespace PPS.Planung.Technologien.PositionenUndCollections
 				// The change flags are read above, before the row is written here.
 				table.Update(true);
 				// artName is set here.
-				var artName = ((WindowsControlLibrary.Base.EnumWrapper)FapTyp.Arbeitsgang).Bezeichnung;
+				var artName = FapTyp.Arbeitsgang.Bezeichnung;
 				if (tPos.Arbeitsgang != null)
 				{
 					string sPosnr;

@@ -167,7 +167,7 @@ namespace PPS.Planung.Terminierung.FlsTerminierung
                     BreitePixelPerDay = db.GetInt32("AnsichtBreite");
 
                     //Filterung
-                    ZeilenWerkbereichID = db.IsDBNull("WerkbereichID") ? null : (int?)db.GetNullsafeInt("WerkbereichID", 0);
+                    ZeilenWerkbereichID = db.IsDBNull("WerkbereichID") ? null : db.GetNullsafeInt("WerkbereichID", 0);
                     AnsichtFilterung = db.GetInt32("eAnsichtFilterung");
                     BelegungQuelleFilterung = db.GetInt32("eBelegungQuelleFilterung");
                     ArbeitsschrittFilterung = db.GetInt32("eArbeitsschrittFilterung");

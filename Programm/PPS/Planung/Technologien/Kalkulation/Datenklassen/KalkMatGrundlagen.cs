@@ -261,7 +261,7 @@ namespace PPS.Planung.Technologien.Kalkulation.Datenklassen
 
         #region Overrides
 
-        public override TableDefinition TableDefinition { get; } = new TableDefinition((Table)Schema.Tables.Kalkmatgrundlagen, Sprachtools.Translate("Materialkalkulationgrundlage"), null, null);
+        public override TableDefinition TableDefinition { get; } = new TableDefinition(Schema.Tables.Kalkmatgrundlagen, Sprachtools.Translate("Materialkalkulationgrundlage"), null, null);
 
         #endregion
 

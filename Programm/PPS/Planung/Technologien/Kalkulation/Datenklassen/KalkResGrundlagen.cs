@@ -117,7 +117,7 @@ namespace PPS.Planung.Technologien.Kalkulation.Datenklassen
 
         #region Overrides
 
-        public override TableDefinition TableDefinition { get; } = new TableDefinition((Table)Schema.Tables.Kalkresgrundlagen, Sprachtools.Translate("Ressourcenkalkulationgrundlage"), null, null);
+        public override TableDefinition TableDefinition { get; } = new TableDefinition(Schema.Tables.Kalkresgrundlagen, Sprachtools.Translate("Ressourcenkalkulationgrundlage"), null, null);
 
         #endregion
 

@@ -27,7 +27,7 @@ namespace PPS.Planung.Terminierung.FlsTerminierung.Datenklassen
         /// it; AgNummer is not used here.
         /// </summary>
         public FlsBelegung(FlsAuftrag FlsAuftrag, int FapAgID, int TechPosID, string AgNummer)
-            : this(FlsAuftrag, (long)FlsAuftrag.FlsPlantafel.NextNegativUniqueID(), FapAgID, TechPosID)
+            : this(FlsAuftrag, FlsAuftrag.FlsPlantafel.NextNegativUniqueID(), FapAgID, TechPosID)
         { }
     }
 }

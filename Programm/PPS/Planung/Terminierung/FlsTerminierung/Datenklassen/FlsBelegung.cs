@@ -51,7 +51,7 @@ namespace PPS.Planung.Terminierung.FlsTerminierung.Datenklassen
         {
             // Gives null when the net value is a quantity rather than a time; unit 12 is the unit
             // every time is converted to here, and the fraction is truncated by the cast.
-            get => NettoWert?.AktEinheit.Kategorie == EinheitKategorie.Zeit ? (int)NettoWert.Convert(EinheitenTabelle.GetEinheitByID(12)).Wert : (int?)null;
+            get => NettoWert?.AktEinheit.Kategorie == EinheitKategorie.Zeit ? (int)NettoWert.Convert(EinheitenTabelle.GetEinheitByID(12)).Wert : null;
             set => NettoWert = value is null ? null : new WertEinheit(value.Value, EinheitenTabelle.GetEinheitByID(12));
         }
 
@@ -71,7 +71,7 @@ namespace PPS.Planung.Terminierung.FlsTerminierung.Datenklassen
         /// Null for subcontract steps, which have no own window; otherwise open as long as either
         /// end of the window is missing.
         /// </summary>
-        public bool? IsOffen => Arbeitsschritt == Arbeitsschritt.Unterauftrag ? (bool?)null : BruttoStart is null || BruttoEnde is null;
+        public bool? IsOffen => Arbeitsschritt == Arbeitsschritt.Unterauftrag ? null : BruttoStart is null || BruttoEnde is null;
         public int? FolgeNummer { get; set; }
         public bool Modified { get; set; }
         public bool Deleted { get; set; }

@@ -81,7 +81,7 @@ public class FlsHistorie
         Werkbereiche = Enumerable.ToDictionary(PPS.Organisationseinheiten.Werkbereich.GetAlleWerkbereiche(null), (PPS.Organisationseinheiten.Werkbereich k) => k.ID, (PPS.Organisationseinheiten.Werkbereich v) => v);
         // Number of five-day sections over history days plus planning days plus today, rounded
         // half away from zero; for example 10 + 21 + 1 = 32 days gives 6.4, so 6 sections.
-        AbschnittCount = (int)Math.Round((double)(eINRICHTUNG.FlsHistorieAnzahlTage + eINRICHTUNG.FlsPlanungAnzahlTage + 1) / 5.0, MidpointRounding.AwayFromZero);
+        AbschnittCount = (int)Math.Round((eINRICHTUNG.FlsHistorieAnzahlTage + eINRICHTUNG.FlsPlanungAnzahlTage + 1) / 5.0, MidpointRounding.AwayFromZero);
         PlanungMitReservierung = eINRICHTUNG.FlsPlanungMitReservierung;
         PlanungMitSchichten = eINRICHTUNG.FlsPlanungMitSchichten;
         FlsPlantafelVorlage = new FlsPlantafel(this);

@@ -256,7 +256,7 @@ namespace PPS.Planung.Terminierung.FlsTerminierung.Datenklassen
 
             ZeitErstellung = DR.GetDateTime("dtErstellung");
             ZeitBearbeitung = DR.GetDateTime("dtBearbeitung");
-            ZeitEinchecken = DR.IsDBNull("dtEinchecken") ? null : (DateTime?)DR.GetDateTime("dtEinchecken");
+            ZeitEinchecken = DR.IsDBNull("dtEinchecken") ? null : DR.GetDateTime("dtEinchecken");
             Bin.Clear();
 
             // Orders are loaded only when recursion is asked for and at least one FLS server

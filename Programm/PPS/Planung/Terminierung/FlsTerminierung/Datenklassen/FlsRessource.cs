@@ -76,7 +76,7 @@ namespace PPS.Planung.Terminierung.FlsTerminierung.Datenklassen
         /// </summary>
         public override int? WerkbereichID
         {
-            get { return WrappedElement?.FapTyp.IsElementarRessource == true ? WrappedElement.WerkbereichID : (int?) null; }
+            get { return WrappedElement?.FapTyp.IsElementarRessource == true ? WrappedElement.WerkbereichID : null; }
         }
         #endregion
 

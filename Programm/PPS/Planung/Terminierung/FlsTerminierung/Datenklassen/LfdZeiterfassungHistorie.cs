@@ -99,33 +99,33 @@ public class LfdZeiterfassungHistorie : IDatabaseRow
             // The database time is read once per load, so every running entry in this result gets
             // the same provisional EndeZeit.
             DateTime jetzt = DbConnection.Current.GetDateTime().ToUniversalTime();
-            while (((IDataReader)dataReaderEx).Read())
+            while (dataReaderEx.Read())
             {
                 LfdZeiterfassungHistorie lfdZeiterfassungHistorie = new LfdZeiterfassungHistorie();
-                lfdZeiterfassungHistorie.ID = ((IDataRecordEx)dataReaderEx).GetInt32("LaufendeZeiterfassungID");
-                lfdZeiterfassungHistorie.StartZeit = ((IDataRecordEx)dataReaderEx).GetDateTime("dtStart");
-                lfdZeiterfassungHistorie.FapAgID = ((IDataRecordEx)dataReaderEx).GetInt32("FapAgID");
-                lfdZeiterfassungHistorie.Arbeitsschritt = EnumWrapper.GetByID<Arbeitsschritt>((int)((IDataRecordEx)dataReaderEx).GetByte("eArbeitsschritt"));
-                lfdZeiterfassungHistorie.MaschineID = ((IDataRecordEx)dataReaderEx).GetInt32("MaschineID");
-                lfdZeiterfassungHistorie.ArbeitskraftID = ((IDataRecordEx)dataReaderEx).GetInt32("ArbeitskraftID");
+                lfdZeiterfassungHistorie.ID = dataReaderEx.GetInt32("LaufendeZeiterfassungID");
+                lfdZeiterfassungHistorie.StartZeit = dataReaderEx.GetDateTime("dtStart");
+                lfdZeiterfassungHistorie.FapAgID = dataReaderEx.GetInt32("FapAgID");
+                lfdZeiterfassungHistorie.Arbeitsschritt = EnumWrapper.GetByID<Arbeitsschritt>(dataReaderEx.GetByte("eArbeitsschritt"));
+                lfdZeiterfassungHistorie.MaschineID = dataReaderEx.GetInt32("MaschineID");
+                lfdZeiterfassungHistorie.ArbeitskraftID = dataReaderEx.GetInt32("ArbeitskraftID");
                 // A NULL end marks a running entry; its EndeZeit is set to the current database
                 // time, so the duration calculations see it as ending now.
-                if (((IDataRecordEx)dataReaderEx).IsDBNull("dtEnde"))
+                if (dataReaderEx.IsDBNull("dtEnde"))
                 {
                     lfdZeiterfassungHistorie.Läuft = true;
                     lfdZeiterfassungHistorie.EndeZeit = jetzt;
                 }
                 else
                 {
-                    lfdZeiterfassungHistorie.EndeZeit = ((IDataRecordEx)dataReaderEx).GetDateTime("dtEnde");
+                    lfdZeiterfassungHistorie.EndeZeit = dataReaderEx.GetDateTime("dtEnde");
                 }
-                lfdZeiterfassungHistorie.FaID = ((IDataRecordEx)dataReaderEx).GetInt32("AuftragID");
+                lfdZeiterfassungHistorie.FaID = dataReaderEx.GetInt32("AuftragID");
                 // Only queries that return both resource header columns may set this flag;
                 // otherwise those IDs stay 0.
                 if (setRessourcenHeaderIDs)
                 {
-                    lfdZeiterfassungHistorie.MaschineRessourcenHeaderID = ((IDataRecordEx)dataReaderEx).GetInt32("MaschineRessourcenHeaderID");
-                    lfdZeiterfassungHistorie.ArbeitskraftRessourcenHeaderID = ((IDataRecordEx)dataReaderEx).GetInt32("ArbeitskraftRessourcenHeaderID");
+                    lfdZeiterfassungHistorie.MaschineRessourcenHeaderID = dataReaderEx.GetInt32("MaschineRessourcenHeaderID");
+                    lfdZeiterfassungHistorie.ArbeitskraftRessourcenHeaderID = dataReaderEx.GetInt32("ArbeitskraftRessourcenHeaderID");
                 }
                 list.Add(lfdZeiterfassungHistorie);
             }
@@ -146,10 +146,10 @@ public class LfdZeiterfassungHistorie : IDatabaseRow
         using DataReaderEx dataReaderEx = DbConnection.Current.getResultReaderEx(" SELECT fa.aauftragnummer, fa.eart, fap.apositionsnummer, v.aartikelnummer, v.abez FROM fertigungsauftrag fa  JOIN fertigungsauftragsposition fap ON fap.auftragid=fa.auftragid AND fap.positionid=" + agfapid + " JOIN varianten v ON v.technologieid=fa.originaltechnologieid");
         if (((IDataReader)dataReaderEx).Read())
         {
-            faVolleNummer = FertigungsauftragArt.GetByID(((DataRecordEx)dataReaderEx).GetInt32("eArt")).Kürzel + ((DataRecordEx)dataReaderEx).GetString("aauftragnummer");
-            fapPosNum = ((DataRecordEx)dataReaderEx).GetString("apositionsnummer");
-            artNum = ((DataRecordEx)dataReaderEx).GetString("aartikelnummer");
-            artBez = ((DataRecordEx)dataReaderEx).GetString("abez");
+            faVolleNummer = FertigungsauftragArt.GetByID(dataReaderEx.GetInt32("eArt")).Kürzel + dataReaderEx.GetString("aauftragnummer");
+            fapPosNum = dataReaderEx.GetString("apositionsnummer");
+            artNum = dataReaderEx.GetString("aartikelnummer");
+            artBez = dataReaderEx.GetString("abez");
         }
     }
 
@@ -167,7 +167,7 @@ public class LfdZeiterfassungHistorie : IDatabaseRow
     /// </summary>
     public static List<LfdZeiterfassungHistorie> LadeEinträgeFA(IList<int> faids)
     {
-        return Load(" SELECT * FROM laufendezeiterfassung e  JOIN fertigungsauftragsposition fap ON fap.PositionID=e.FapAgID  WHERE fap.AuftragID IN(" + string.Join(",", (IEnumerable<int>)faids) + ") ORDER BY e.dtStart", false);
+        return Load(" SELECT * FROM laufendezeiterfassung e  JOIN fertigungsauftragsposition fap ON fap.PositionID=e.FapAgID  WHERE fap.AuftragID IN(" + string.Join(",", faids) + ") ORDER BY e.dtStart", false);
     }
 
     /// <summary>
@@ -217,7 +217,7 @@ public class LfdZeiterfassungHistorie : IDatabaseRow
             {
                 // A new entry is inserted only when no open entry exists for the same machine,
                 // worker, work step and operation, so repeated starts do not create duplicates.
-                if (!((IDataReader)val).Read())
+                if (!val.Read())
                 {
                     Parameter[] pars = new Parameter[6]
                     {
@@ -249,16 +249,16 @@ public class LfdZeiterfassungHistorie : IDatabaseRow
             IDataReaderEx val = DbConnection.Current.getResultReaderEx("SELECT LaufendeZeiterfassungID FROM laufendezeiterfassung WHERE dtEnde IS NULL AND MaschineID=" + maschid + " AND FapAgID = " + agFapID + " AND eArbeitsschritt=" + (byte)(int)bearbeitungstyp + " AND ArbeitskraftID=" + akid + " ORDER BY LaufendeZeiterfassungID DESC");
             try
             {
-                if (((IDataReader)val).Read())
+                if (val.Read())
                 {
                     // The end time is the database time converted to UTC, matching the UTC start
                     // times.
-                    DbConnection.Current.nonquery("UPDATE laufendezeiterfassung SET dtEnde='" + DbTools.DateTimeToDBValue(DbConnection.Current.GetDateTime().ToUniversalTime()) + "' WHERE LaufendeZeiterfassungID=" + ((IDataRecordEx)val).GetInt32("LaufendeZeiterfassungID"));
+                    DbConnection.Current.nonquery("UPDATE laufendezeiterfassung SET dtEnde='" + DbTools.DateTimeToDBValue(DbConnection.Current.GetDateTime().ToUniversalTime()) + "' WHERE LaufendeZeiterfassungID=" + val.GetInt32("LaufendeZeiterfassungID"));
                     // Any older open entries for the same key are deleted rather than closed,
                     // leaving at most one closed entry.
-                    while (((IDataReader)val).Read())
+                    while (val.Read())
                     {
-                        DbConnection.Current.nonquery("DELETE FROM laufendezeiterfassung WHERE LaufendeZeiterfassungID=" + ((IDataRecordEx)val).GetInt32("LaufendeZeiterfassungID"));
+                        DbConnection.Current.nonquery("DELETE FROM laufendezeiterfassung WHERE LaufendeZeiterfassungID=" + val.GetInt32("LaufendeZeiterfassungID"));
                     }
                 }
             }
