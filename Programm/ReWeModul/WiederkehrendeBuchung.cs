@@ -795,7 +795,7 @@ namespace ReWeModul
 						{
 							// A new record gets its ID first. Only then can the row lock and the
 							// visibility entry refer to it.
-							BuchungID = (int)dbConn.InsertValues_ID("WiederkehrendeBuchung", parlst);
+							BuchungID = dbConn.InsertValues_ID("WiederkehrendeBuchung", parlst);
 							rowVersionInfo = CreateDataRowLocker();
 							rowVersionInfo.QueryEditmode();
 

@@ -122,7 +122,7 @@ namespace ReWeModul.Kassenbuch {
             this.nummer                  = new LaufendeNummer(dbConn, false, "kassenblatt", "Nummer", " 1=1", false);
             // The row is inserted at construction time, so every new instance already has a
             // database ID. Discard deletes that row again while the sheet is still new.
-            kassenblattID                = (int)dbConn.InsertValues_ID("kassenblatt",
+            kassenblattID                = dbConn.InsertValues_ID("kassenblatt",
                                                                        new Parameter("GeoeffnetBearbeiterID", GeoeffnetBearbeiter.UserID),
                                                                        new Parameter("dateEroeffnet", dateEroeffnet),
                                                                        new Parameter("bVerbucht", verbucht),
@@ -464,7 +464,7 @@ namespace ReWeModul.Kassenbuch {
             // An invoice (Rechnung) is booked as it is. Any other document type is first converted
             // fully: a return order becomes a Retoure, everything else becomes a Rechnung.
             if (Beleg.BelegTyp == BelegTyp.Ausgangsrechnung) {
-                upBeleg = Beleg as BelegBase;
+                upBeleg = Beleg;
             } else {
                 Belegüberführung belegüberführung = new Belegüberführung();
                 Storno = BelegTypen.IstRücknahmeauftrag(Beleg.BelegTyp);

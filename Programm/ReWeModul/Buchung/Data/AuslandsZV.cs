@@ -259,7 +259,7 @@ namespace ReWeModul.Buchung.Data
                         // The casts to EnumWrapper force reference comparison against the
                         // registered WS91 instance rather than a comparison through the int
                         // operator.
-                        if ((EnumWrapper)sc == (EnumWrapper)ReWeModul.Buchung.Data.Weisungsschlüssel.WS91)
+                        if (sc == ReWeModul.Buchung.Data.Weisungsschlüssel.WS91)
                         {
                             return true;
                         }

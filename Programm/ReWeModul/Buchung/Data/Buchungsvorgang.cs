@@ -523,9 +523,9 @@ namespace ReWeModul.Buchung.Data
 					new Parameter("aBelegNr2", AktBuchung.Belegnummer2),
 					new Parameter("Nummer", nummer),
 					new Parameter("Konto", Konto.KontoNr),
-					new Parameter("KontoID", DbConnection.NullsafeInt(((IDatabaseRow)Konto).ID)),
+					new Parameter("KontoID", DbConnection.NullsafeInt(Konto.ID)),
 					new Parameter("GegenKonto", GegenKonto.KontoNr),
-					new Parameter("GegenKontoID", DbConnection.NullsafeInt(((IDatabaseRow)GegenKonto).ID)),
+					new Parameter("GegenKontoID", DbConnection.NullsafeInt(GegenKonto.ID)),
 					new Parameter("eKontoArtKonto", Konto.KontoArt),
 					new Parameter("eKontoArtGegenKonto", GegenKonto.KontoArt),
 					new Parameter("SteuerschluesselID", DbConnection.NullsafeInt(this.stSchlID)),
@@ -547,7 +547,7 @@ namespace ReWeModul.Buchung.Data
 					{
 						// wenn das Konto nicht verplombt wurde gegebenenfalls MRLs aufräumen
 						if ((Konto as IMultiRowLockerSupport).GetMultiRowLocker() == null)
-							Konto = KontoFactory.CreateKonto(User.Current, ((IDatabaseRow)Konto).ID, Konto.KontoArt);
+							Konto = KontoFactory.CreateKonto(User.Current, Konto.ID, Konto.KontoArt);
 					}
 					// Sachkonten wurden bereits verplombt, alles andere hier nacharbeiten mit Kaltstart
 					else if ((Konto as IMultiRowLockerSupport).GetMultiRowLocker() == null)
@@ -556,7 +556,7 @@ namespace ReWeModul.Buchung.Data
 				else
 				{
 					if (Konto.KontoArt == KontoArt.Sachkonto)
-						Konto = KontoFactory.CreateKonto(User.Current, ((IDatabaseRow)Konto).ID, Konto.KontoArt);
+						Konto = KontoFactory.CreateKonto(User.Current, Konto.ID, Konto.KontoArt);
 					else
 						Konto = KontoFactory.CreateKonto(User.Current, Konto.KontoNr, Konto.KontoArt);
 				}

@@ -27,18 +27,18 @@ namespace ReWeModul.Buchung.Data
         // The account is rebuilt when an ID exists, or when a loaded account has a valid ID and a
         // known kind. It is also rebuilt when its row-locker version has changed. Otherwise the
         // cached instance is returned.
-        if (kontoSollID != 0 || kontoSoll != null && ((IDatabaseRow)kontoSoll).ID.IsValidID() &&
-            kontoArtSoll != (EnumWrapper)null)
+        if (kontoSollID != 0 || kontoSoll != null && kontoSoll.ID.IsValidID() &&
+            kontoArtSoll != null)
         {
           if (kontoSoll == null || kontoSoll is SachKonto && ((SachKonto)kontoSoll).RowLockerVersionChanged ||
               kontoSoll is PersonKonto && ((PersonKonto)kontoSoll).RowLockerVersionChanged)
           {
             // General-ledger accounts (Sachkonto) are loaded by ID, and customer and supplier
             // accounts by account number. Any other kind yields null.
-            if ((EnumWrapper)kontoArtSoll == (EnumWrapper)KontoArt.Sachkonto)
+            if (kontoArtSoll == KontoArt.Sachkonto)
               kontoSoll = KontoFactory.CreateKonto(user, kontoSollID, kontoArtSoll);
-            else if ((EnumWrapper)kontoArtSoll == (EnumWrapper)KontoArt.Kunde ||
-                     (EnumWrapper)kontoArtSoll == (EnumWrapper)KontoArt.Lieferant)
+            else if (kontoArtSoll == KontoArt.Kunde ||
+                     kontoArtSoll == KontoArt.Lieferant)
               kontoSoll = KontoFactory.CreateKonto(user, kontoSollNr, kontoArtSoll);
             else
               kontoSoll = null;
@@ -48,7 +48,7 @@ namespace ReWeModul.Buchung.Data
         {
           // With no ID but with a number, only personal accounts can be resolved. A general-ledger
           // account without an ID throws instead.
-          if ((EnumWrapper)kontoArtSoll != (EnumWrapper)KontoArt.Sachkonto)
+          if (kontoArtSoll != KontoArt.Sachkonto)
             kontoSoll = KontoFactory.CreateKonto(user, kontoSollNr, kontoArtSoll);
           else
             throw new ApplicationException(Sprachtools.Translate(
@@ -66,7 +66,7 @@ namespace ReWeModul.Buchung.Data
         {
           kontoSollNr = kontoSoll.KontoNr;
           kontoArtSoll = kontoSoll.KontoArt;
-          kontoSollID = ((IDatabaseRow)kontoSoll).ID;
+          kontoSollID = kontoSoll.ID;
         }
         else
         {
@@ -86,11 +86,11 @@ namespace ReWeModul.Buchung.Data
         {
           // A customer on either side selects the sales collective account (VK). This is checked
           // before the supplier test, so a booking with both kinds resolves to VK.
-          if (((EnumWrapper)KontoSoll.KontoArt).ID == ((EnumWrapper)KontoArt.Kunde).ID ||
-              ((EnumWrapper)KontoHaben.KontoArt).ID == ((EnumWrapper)KontoArt.Kunde).ID)
+          if (KontoSoll.KontoArt.ID == KontoArt.Kunde.ID ||
+              KontoHaben.KontoArt.ID == KontoArt.Kunde.ID)
             return SammelkontoVK;
-          if (((EnumWrapper)KontoSoll.KontoArt).ID == ((EnumWrapper)KontoArt.Lieferant).ID ||
-              ((EnumWrapper)KontoHaben.KontoArt).ID == ((EnumWrapper)KontoArt.Lieferant).ID)
+          if (KontoSoll.KontoArt.ID == KontoArt.Lieferant.ID ||
+              KontoHaben.KontoArt.ID == KontoArt.Lieferant.ID)
             return SammelkontoEK;
         }
 
@@ -102,14 +102,14 @@ namespace ReWeModul.Buchung.Data
         // cleared. If either account or the value is missing, both are cleared.
         if (KontoHaben != null && KontoSoll != null && value != null)
         {
-          if (((EnumWrapper)KontoSoll.KontoArt).ID == ((EnumWrapper)KontoArt.Kunde).ID ||
-              ((EnumWrapper)KontoHaben.KontoArt).ID == ((EnumWrapper)KontoArt.Kunde).ID)
+          if (KontoSoll.KontoArt.ID == KontoArt.Kunde.ID ||
+              KontoHaben.KontoArt.ID == KontoArt.Kunde.ID)
           {
             SammelkontoVK = value;
             SammelkontoEK = null;
           }
-          else if (((EnumWrapper)KontoSoll.KontoArt).ID == ((EnumWrapper)KontoArt.Lieferant).ID ||
-                   ((EnumWrapper)KontoHaben.KontoArt).ID == ((EnumWrapper)KontoArt.Lieferant).ID)
+          else if (KontoSoll.KontoArt.ID == KontoArt.Lieferant.ID ||
+                   KontoHaben.KontoArt.ID == KontoArt.Lieferant.ID)
           {
             SammelkontoEK = value;
             SammelkontoVK = null;
@@ -143,12 +143,12 @@ namespace ReWeModul.Buchung.Data
           else
           {
             sammelkontoEK = fibuParameter.Verbindlichkeitenkonto;
-            sammelkontoEKID = ((IDatabaseRow)sammelkontoEK).ID;
+            sammelkontoEKID = sammelkontoEK.ID;
           }
         }
         else if (sammelkontoEKID == 0)
         {
-          sammelkontoEKID = ((IDatabaseRow)sammelkontoEK).ID;
+          sammelkontoEKID = sammelkontoEK.ID;
         }
 
         return sammelkontoEK;
@@ -157,7 +157,7 @@ namespace ReWeModul.Buchung.Data
       {
         sammelkontoEK = value;
         if (sammelkontoEK != null)
-          sammelkontoEKID = ((IDatabaseRow)sammelkontoEK).ID;
+          sammelkontoEKID = sammelkontoEK.ID;
         else
           sammelkontoEKID = 0;
       }
@@ -178,12 +178,12 @@ namespace ReWeModul.Buchung.Data
           else
           {
             sammelkontoVK = fibuParameter.Forderungenkonto;
-            sammelkontoVKID = ((IDatabaseRow)sammelkontoVK).ID;
+            sammelkontoVKID = sammelkontoVK.ID;
           }
         }
         else if (sammelkontoVKID == 0)
         {
-          sammelkontoVKID = ((IDatabaseRow)sammelkontoVK).ID;
+          sammelkontoVKID = sammelkontoVK.ID;
         }
 
         return sammelkontoVK;
@@ -192,7 +192,7 @@ namespace ReWeModul.Buchung.Data
       {
         sammelkontoVK = value;
         if (sammelkontoVK != null)
-          sammelkontoVKID = ((IDatabaseRow)sammelkontoVK).ID;
+          sammelkontoVKID = sammelkontoVK.ID;
         else
           sammelkontoVKID = 0;
       }
@@ -462,13 +462,13 @@ namespace ReWeModul.Buchung.Data
           if (vorgang.GegenKonto != null && vorgang.GegenKonto is SachKonto)
             if (((SachKonto)vorgang.GegenKonto).Funktion == KontoFunktion.Mehrwertst ||
                 ((SachKonto)vorgang.GegenKonto).Funktion == KontoFunktion.Vorst)
-              if (!sachkontenliste.ContainsKey(((IDatabaseRow)vorgang.GegenKonto).ID))
-                sachkontenliste.Add(((IDatabaseRow)vorgang.GegenKonto).ID, (SachKonto)vorgang.GegenKonto);
+              if (!sachkontenliste.ContainsKey(vorgang.GegenKonto.ID))
+                sachkontenliste.Add(vorgang.GegenKonto.ID, (SachKonto)vorgang.GegenKonto);
           if (vorgang.Konto != null && vorgang.Konto is SachKonto)
             if (((SachKonto)vorgang.Konto).Funktion == KontoFunktion.Mehrwertst ||
                 ((SachKonto)vorgang.Konto).Funktion == KontoFunktion.Vorst)
-              if (!sachkontenliste.ContainsKey(((IDatabaseRow)vorgang.Konto).ID))
-                sachkontenliste.Add(((IDatabaseRow)vorgang.Konto).ID, (SachKonto)vorgang.Konto);
+              if (!sachkontenliste.ContainsKey(vorgang.Konto.ID))
+                sachkontenliste.Add(vorgang.Konto.ID, (SachKonto)vorgang.Konto);
           // Splitbuchung walks all steps on every loop iteration, so each step re-checks the split
           // state.
           if (sachkontenliste.Count > 1 && !Splitbuchung)

@@ -58,7 +58,7 @@ namespace ReWeModul.Buchung.Data
                 : KontoSoll is FiBuModul.Sachkonto.SachKonto asKonto && asKonto.Steuerschlüssel != null && asKonto.Folgebuchung && asKonto.MwStKonto != null &&
                   asKonto.VstKonto != null
                     ? KontoSoll
-                    : (FiBuModul.Base.IKontoInterface)null;
+                    : null;
 
             if (konto != null && Steuerschlüssel != null)
             {

@@ -149,7 +149,7 @@ namespace ReWeModul.Buchung.Data
                         // configured purchase key. Other suppliers get an input-tax key found
                         // through Zahlung. In both cases the result is also written back to the
                         // open item.
-                        if (((WaWi.Geschäftspartner.Geschäftspartner)new WaWi.Geschäftspartner.Lieferant((KontoSoll.KontoArt == FiBuModul.Base.KontoArt.Lieferant ? KontoSoll.KundenID : KontoHaben.KundenID))).Anschrift.LändercodeIntrastat == "DE")
+                        if ((new WaWi.Geschäftspartner.Lieferant((KontoSoll.KontoArt == FiBuModul.Base.KontoArt.Lieferant ? KontoSoll.KundenID : KontoHaben.KundenID))).Anschrift.LändercodeIntrastat == "DE")
                         {
                             returnStSchl = new FiBuModul.Steuerschlüssel.Steuerschlüssel(user, fibuParameter.StSchlEinkaufID);
                             aktOP.Skontosteuerschlüssel = returnStSchl;
@@ -171,7 +171,7 @@ namespace ReWeModul.Buchung.Data
                     {
                         // Domestic customers get the configured sales key. Foreign customers get a
                         // sales-tax key found through Zahlung.
-                        if (((WaWi.Geschäftspartner.Geschäftspartner)new WaWi.Geschäftspartner.Kunde((KontoHaben.KontoArt == FiBuModul.Base.KontoArt.Kunde ? KontoHaben.KundenID : KontoSoll.KundenID))).Anschrift.LändercodeIntrastat == "DE")
+                        if ((new WaWi.Geschäftspartner.Kunde((KontoHaben.KontoArt == FiBuModul.Base.KontoArt.Kunde ? KontoHaben.KundenID : KontoSoll.KundenID))).Anschrift.LändercodeIntrastat == "DE")
                         {
                             returnStSchl = new FiBuModul.Steuerschlüssel.Steuerschlüssel(user, fibuParameter.StSchlVerkaufID);
                             aktOP.Skontosteuerschlüssel = returnStSchl;
@@ -399,7 +399,7 @@ namespace ReWeModul.Buchung.Data
                                         else
                                         {
                                             // OP-Restwert muss wieder aufaddiert werden
-                                            op.Restbetrag += ((tmpBetrag > 0) ? ((decimal)-1) * (tmpBetrag + op.SkontoAbzug) : ((decimal)-1) * (tmpBetrag - op.SkontoAbzug));
+                                            op.Restbetrag += ((tmpBetrag > 0) ? (-1) * (tmpBetrag + op.SkontoAbzug) : (-1) * (tmpBetrag - op.SkontoAbzug));
                                         }
                                     }
                                 }
@@ -428,7 +428,7 @@ namespace ReWeModul.Buchung.Data
                                         // assignment still exists, so its absolute amount is
                                         // subtracted from the recalculated sum.
                                         tmpBeleg.BereitsBezahlt = this.BereitsBezahlt(op) - Math.Abs(opz.ZahlungsBetrag);
-                                        if (tmpBeleg.BereitsBezahlt == 0 && WindowsControlLibrary.Belege.BelegTypen.IstProformarechnung(((WaWi.Belege.Base.BelegExt)tmpBeleg).BelegTyp))
+                                        if (tmpBeleg.BereitsBezahlt == 0 && WindowsControlLibrary.Belege.BelegTypen.IstProformarechnung(tmpBeleg.BelegTyp))
                                         {
                                             tmpBeleg.Verbucht = false;
                                         }

@@ -224,7 +224,7 @@ namespace ReWeModul.Buchung.Data
 				new Parameter("fpGesamtbetrag", GesamtBetrag),
 				new Parameter("AnzahlDatensaetze", AnzahlDatensätze),
 				new Parameter("bVerbucht", Verbucht),
-				new Parameter("BuchungID", DatensatzToolkit.IsValidID(BuchungID) ? (object)BuchungID : DBNull.Value),
+				new Parameter("BuchungID", DatensatzToolkit.IsValidID(BuchungID) ? BuchungID : DBNull.Value),
 				new Parameter("dateErstellt", DatumErstellt.Datum),
 				new Parameter("dateFaellig", DatumFällig.Datum),
 				new Parameter("WaehrungID", währungID),

@@ -404,8 +404,8 @@ namespace ReWeModul.Buchung.Export
                         from += " LEFT JOIN Kunden ku ON ku.Nummer = bv.Konto ";
                         from += " LEFT JOIN Anschrift an ON an.AnschriftID = ku.AnschriftID ";
                         from += " LEFT JOIN Land la ON la.LandID = an.LandID ";
-                        from += " LEFT JOIN Kostenstelle kst ON bv.KostenstelleID = kst.KostenstelleID AND kst.eTyp=" + (int)(EnumWrapper)FiBuModul.Kostenstelle.KstKtrTyp.Kostenstelle;
-                        from +=" LEFT JOIN Kostenstelle ktr ON bv.KostentraegerID = ktr.KostenstelleID AND ktr.eTyp=" + (int)(EnumWrapper)FiBuModul.Kostenstelle.KstKtrTyp.Kostenträger;
+                        from += " LEFT JOIN Kostenstelle kst ON bv.KostenstelleID = kst.KostenstelleID AND kst.eTyp=" + (int)FiBuModul.Kostenstelle.KstKtrTyp.Kostenstelle;
+                        from +=" LEFT JOIN Kostenstelle ktr ON bv.KostentraegerID = ktr.KostenstelleID AND ktr.eTyp=" + (int)FiBuModul.Kostenstelle.KstKtrTyp.Kostenträger;
                         // The id is an int from the database, so joining it straight into the SQL
                         // text cannot change the query.
                         string where = " WHERE BuchungID = " + aFibuE.id;
