@@ -152,9 +152,9 @@ namespace DatabaseLibrary
         public string GetNullsafeString(int i, string Vorgabe = "") => IsDBNull(i) ? Vorgabe : GetString(i);
         public string GetNullsafeString(string Name, string Vorgabe = "") => GetNullsafeString(GetOrdinal(Name), Vorgabe);
         public DateTime GetNullsafeDateTime(string Name, DateTime Vorgabe) { int i = GetOrdinal(Name); return IsDBNull(i) ? Vorgabe : GetDateTime(i); }
-        public int? GetNullableInt(int i) => IsDBNull(i) ? (int?)null : GetInt32(i);
+        public int? GetNullableInt(int i) => IsDBNull(i) ? null : GetInt32(i);
         public int? GetNullableInt(string Name) => GetNullableInt(GetOrdinal(Name));
-        public decimal? GetNullableDecimal(string Name) { int i = GetOrdinal(Name); return IsDBNull(i) ? (decimal?)null : GetDecimal(i); }
-        public DateTime? GetNullableDateTime(string Name) { int i = GetOrdinal(Name); return IsDBNull(i) ? (DateTime?)null : GetDateTime(i); }
+        public decimal? GetNullableDecimal(string Name) { int i = GetOrdinal(Name); return IsDBNull(i) ? null : GetDecimal(i); }
+        public DateTime? GetNullableDateTime(string Name) { int i = GetOrdinal(Name); return IsDBNull(i) ? null : GetDateTime(i); }
     }
 }

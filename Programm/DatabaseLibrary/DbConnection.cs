@@ -276,13 +276,13 @@ namespace DatabaseLibrary
         #region Umwandlungen
         public static int NullsafeInt(object Wert) => Wert == null || Wert is DBNull ? 0 : Convert.ToInt32(Wert);
         /// <summary>Eine ID als Parameterwert: keine gültige ID (0, -1) wird NULL (Fremdschlüssel ohne Verweis; Aufrufer vergleichen mit null und suchen mit IS NULL).</summary>
-        public static object NullsafeInt(int Wert) => Wert > 0 ? (object)Wert : null;
+        public static object NullsafeInt(int Wert) => Wert > 0 ? Wert : null;
         public static string NullsafeString(object Wert) => Wert == null || Wert is DBNull ? "" : Convert.ToString(Wert);
         /// <summary>NULL wird -1 (kein Verweis): die Aufrufer prüfen darauf, z.B. Standardbuchung.Load, BelegBase.Laden, ProduktionsvorschlagPPS.</summary>
         public static int DBToInt(object Wert) => Wert == null || Wert is DBNull ? -1 : Convert.ToInt32(Wert);
 
         /// <summary>0 wird NULL (für Fremdschlüssel ohne Verweis).</summary>
-        public static object IntToDB(int Wert) => Wert == 0 ? (object)DBNull.Value : Wert;
+        public static object IntToDB(int Wert) => Wert == 0 ? DBNull.Value : Wert;
 
         /// <summary>Datum als Text für SQL ohne Anführungszeichen, z.B. 2024-03-01.</summary>
         public static string DateTimeToDBString(DateTime Wert) => Wert.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);

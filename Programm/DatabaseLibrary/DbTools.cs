@@ -127,27 +127,27 @@ namespace DatabaseLibrary
         public static int ToNullsafeInt(this object Wert, int Vorgabe = 0) => IstNull(Wert) ? Vorgabe : Convert.ToInt32(Wert, CultureInfo.InvariantCulture);
         public static string ToNullsafeString(this object Wert, string Vorgabe = "") => IstNull(Wert) ? Vorgabe : Convert.ToString(Wert, CultureInfo.InvariantCulture);
         public static decimal ToNullsafeDecimal(this object Wert, decimal Vorgabe = 0m) => IstNull(Wert) ? Vorgabe : Convert.ToDecimal(Wert, CultureInfo.InvariantCulture);
-        public static int? ToNullableInt(this object Wert) => IstNull(Wert) ? (int?)null : Convert.ToInt32(Wert, CultureInfo.InvariantCulture);
-        public static long? ToNullableLong(object Wert) => IstNull(Wert) ? (long?)null : Convert.ToInt64(Wert, CultureInfo.InvariantCulture);
-        public static decimal? ToNullableDecimal(object Wert) => IstNull(Wert) ? (decimal?)null : Convert.ToDecimal(Wert, CultureInfo.InvariantCulture);
-        public static bool? ToNullableBool(this object Wert) => IstNull(Wert) ? (bool?)null : Convert.ToBoolean(Wert, CultureInfo.InvariantCulture);
-        public static DateTime? ToNullableDateTime(this object Wert) => IstNull(Wert) ? (DateTime?)null : Convert.ToDateTime(Wert, CultureInfo.InvariantCulture);
+        public static int? ToNullableInt(this object Wert) => IstNull(Wert) ? null : Convert.ToInt32(Wert, CultureInfo.InvariantCulture);
+        public static long? ToNullableLong(object Wert) => IstNull(Wert) ? null : Convert.ToInt64(Wert, CultureInfo.InvariantCulture);
+        public static decimal? ToNullableDecimal(object Wert) => IstNull(Wert) ? null : Convert.ToDecimal(Wert, CultureInfo.InvariantCulture);
+        public static bool? ToNullableBool(this object Wert) => IstNull(Wert) ? null : Convert.ToBoolean(Wert, CultureInfo.InvariantCulture);
+        public static DateTime? ToNullableDateTime(this object Wert) => IstNull(Wert) ? null : Convert.ToDateTime(Wert, CultureInfo.InvariantCulture);
 
         /// <summary>Fremdschlüssel: 0 oder kleiner wird NULL.</summary>
-        public static object NullSafeID(this int ID) => ID <= 0 ? (object)DBNull.Value : ID;
+        public static object NullSafeID(this int ID) => ID <= 0 ? DBNull.Value : ID;
         public static object NullSafeID(this int? ID) => ID.HasValue ? NullSafeID(ID.Value) : DBNull.Value;
 
         /// <summary>Fremdschlüssel als Parameterwert (Belege: Vorgabe -1 oder 0 heißt "keiner"): 0 oder kleiner wird NULL.</summary>
         public static object NullsafeInt(this int Wert) => NullSafeID(Wert);
 
         /// <summary>Fremdschlüssel: 0 wird NULL.</summary>
-        public static object CheckDBNull0(int Wert) => Wert == 0 ? (object)DBNull.Value : Wert;
+        public static object CheckDBNull0(int Wert) => Wert == 0 ? DBNull.Value : Wert;
 
-        public static object NullSafeDecimal(this decimal? Wert) => Wert.HasValue ? (object)Wert.Value : DBNull.Value;
+        public static object NullSafeDecimal(this decimal? Wert) => Wert.HasValue ? Wert.Value : DBNull.Value;
         public static object NullSafeDecimal(this decimal Wert) => Wert;
 
         /// <summary>Text als Parameterwert: null wird NULL.</summary>
-        public static object NullsafeString(this string Wert) => Wert == null ? (object)DBNull.Value : Wert;
+        public static object NullsafeString(this string Wert) => Wert == null ? DBNull.Value : Wert;
 
         /// <summary>Kultur zum Namen; ist er leer oder unbekannt, die erste gültige aus der Komma-Liste, sonst die aktuelle.</summary>
         public static CultureInfo GetCurrentCulture(string CultureName, string CsvKulturen)

@@ -522,7 +522,7 @@ namespace UpdateLibrary
 
 			int i = tp.FP.Length;
 			Feld_Paar[] FP = new Feld_Paar[i + 1];
-			Array.Copy((Array)tp.FP, FP, i);
+			Array.Copy(tp.FP, FP, i);
 
 			// Feld_Paar is a struct, so the new array element can be assigned field by field.
 			FP[i].N = FDN;
@@ -570,7 +570,7 @@ namespace UpdateLibrary
 
 			int i = tab_pairs.Length;
 			Tabellen_Paar[] TP = new Tabellen_Paar[i + 1];
-			Array.Copy((Array)tab_pairs, TP, i);
+			Array.Copy(tab_pairs, TP, i);
 
 			TP[i].N = TDN;
 			TP[i].A = TDA;
@@ -627,7 +627,7 @@ namespace UpdateLibrary
 
 			Feld_Paar[] FP = new Feld_Paar[i];
 			if (i > 0)
-				Array.Copy((Array)tp.FP, FP, i);
+				Array.Copy(tp.FP, FP, i);
 
 			tp.FP = FP;
 
@@ -654,7 +654,7 @@ namespace UpdateLibrary
 
 			Tabellen_Paar[] TP = new Tabellen_Paar[i];
 			if (i > 0)
-				Array.Copy((Array)tab_pairs, TP, i);
+				Array.Copy(tab_pairs, TP, i);
 
 			tab_pairs = TP;
 		}
@@ -2074,7 +2074,7 @@ namespace UpdateLibrary
 				return Paare;
 
 			Bedingung_Paar[] Paare1 = new Bedingung_Paar[i2];
-			Array.Copy((Array)Paare, Paare1, i2);
+			Array.Copy(Paare, Paare1, i2);
 
 			return Paare1;
 		}
@@ -2195,7 +2195,7 @@ namespace UpdateLibrary
 			{
 				// Old fields left untouched by the loop above had no partner; custom ones are
 				// kept, all others are dropped.
-				if ((int)fda.Tag == (int)StatusTag.None)
+				if (fda.Tag == (int)StatusTag.None)
 				{
 					fda.Tag = Toolz.IstCstm(fda.Name) ? StatusTag.Cstm : StatusTag.Drop;
 
@@ -2208,7 +2208,7 @@ namespace UpdateLibrary
 				return Paare;
 
 			Feld_Paar[] Paare1 = new Feld_Paar[i2];
-			Array.Copy((Array)Paare, Paare1, i2);
+			Array.Copy(Paare, Paare1, i2);
 
 			return Paare1;
 		}
@@ -2343,7 +2343,7 @@ namespace UpdateLibrary
 			#region
 			foreach (KeyDef kda in SchlüsselA)
 			{
-				if ((int)kda.Tag == (int)StatusTag.None)
+				if (kda.Tag == (int)StatusTag.None)
 				{
 					kda.Tag = Toolz.IstCstm(kda.Name) ? StatusTag.Cstm : StatusTag.Drop;
 
@@ -2356,7 +2356,7 @@ namespace UpdateLibrary
 				return Paare;
 
 			Schlüssel_Paar[] Paare1 = new Schlüssel_Paar[i2];
-			Array.Copy((Array)Paare, Paare1, i2);
+			Array.Copy(Paare, Paare1, i2);
 
 			return Paare1;
 		}
@@ -2471,7 +2471,7 @@ namespace UpdateLibrary
 
 			foreach (TableDef tda in TabellenA)
 			{
-				if ((int)tda.Tag == (int)StatusTag.None)
+				if (tda.Tag == (int)StatusTag.None)
 				{
 					tda.Tag = Toolz.IstCstm(tda.Name) ? StatusTag.Cstm : StatusTag.Drop;
 				}
@@ -2481,7 +2481,7 @@ namespace UpdateLibrary
 				return Paare;
 
 			Tabellen_Paar[] Paare1 = new Tabellen_Paar[i];
-			Array.Copy((Array)Paare, Paare1, i);
+			Array.Copy(Paare, Paare1, i);
 
 			return Paare1;
 		}
@@ -2544,7 +2544,7 @@ namespace UpdateLibrary
 
 			foreach (ViewDef vda in ViewsA)
 			{
-				if ((int)vda.Tag == (int)StatusTag.None)
+				if (vda.Tag == (int)StatusTag.None)
 				{
 					vda.Tag = Toolz.IstCstm(vda.Name) ? StatusTag.Cstm : StatusTag.Drop;
 				}
@@ -2554,7 +2554,7 @@ namespace UpdateLibrary
 				return Paare;
 
 			View_Paar[] Paare1 = new View_Paar[i];
-			Array.Copy((Array)Paare, Paare1, i);
+			Array.Copy(Paare, Paare1, i);
 
 			return Paare1;
 		}

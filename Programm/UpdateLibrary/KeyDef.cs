@@ -211,7 +211,7 @@ INDEX [<key_name>] (<cols>)									Index:=INDEX
 				i = tabdef.sl_fielddef.IndexOfKey(c.Split('(')[0]);
 				if (i > -1)
 				{
-					ref_fields[s_i] = tabdef.sl_fielddef.Values[i] as FieldDef;
+					ref_fields[s_i] = tabdef.sl_fielddef.Values[i];
 					s_i++;
 				}
 				else

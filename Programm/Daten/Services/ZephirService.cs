@@ -88,7 +88,7 @@ namespace Daten.Services
             var result = dbConn.getScalar("SELECT dtAliveSuccess FROM zephirService WHERE eZephirAnwendung = " + ZephirServiceTyp.ID.ToString());
             // A null scalar leaves the time unset. Any other value must be convertible to
             // DateTime.
-            ZeitLetzteAusführung = (result == null) ? null : (DateTime?)Convert.ToDateTime(result);
+            ZeitLetzteAusführung = (result == null) ? null : Convert.ToDateTime(result);
         }
 
         public void Delete()
@@ -128,7 +128,7 @@ namespace Daten.Services
                         ServicePfad = reader.GetString("aServicePath"),
                         PcName = reader.GetString("aPcName"),
                         Version = VersionHelper.TryParse(reader.GetString("aVersion"), true),
-                        ZeitLetzteAusführung = (reader.IsDBNull("dtAliveSuccess")) ? null : (DateTime?)reader.GetDateTime("dtAliveSuccess"),
+                        ZeitLetzteAusführung = (reader.IsDBNull("dtAliveSuccess")) ? null : reader.GetDateTime("dtAliveSuccess"),
                     };
                     // Dictionary.Add throws on a duplicate key, so the selected rows may hold at
                     // most one row per eZephirAnwendung.

@@ -31,7 +31,7 @@ namespace Logik.Mgmt
                 if (reader.Read())
                 {
                     server = reader.IsDBNull("RalvenorServer") ? null : reader.GetString("RalvenorServer");
-                    mandant = !reader.IsDBNull("RalvenorMandantGuid") && Guid.TryParse(reader.GetString("RalvenorMandantGuid"), out Guid g) ? g : (Guid?)null;
+                    mandant = !reader.IsDBNull("RalvenorMandantGuid") && Guid.TryParse(reader.GetString("RalvenorMandantGuid"), out Guid g) ? g : null;
                 }
             if (mandant == null)
                 throw new InvalidOperationException("In der Personal-Einrichtung ist kein Ralvenor-Mandant eingetragen.");

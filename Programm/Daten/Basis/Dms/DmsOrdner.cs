@@ -27,7 +27,7 @@ namespace Daten.Basis.Dms
         /// DokPfadID may be null for areas with no document path; then DokTabelle and
         /// DokTabelleVertragVerkauf stay null.
         /// </summary>
-        private DmsOrdner(int Val, string Bez, string DmsOrdnerName, int? DokPfadID, IList<string> Rollen, int DokPfadeIDVertragVerkauf = 0) : base(Val, Bez, (string)null)
+        private DmsOrdner(int Val, string Bez, string DmsOrdnerName, int? DokPfadID, IList<string> Rollen, int DokPfadeIDVertragVerkauf = 0) : base(Val, Bez, null)
         {
             this.DmsOrdnerName = DmsOrdnerName;
             this.DokPfadID = DokPfadID;

@@ -51,7 +51,7 @@ namespace Daten.Basis.RALVENOR
       {
       // Coordinates are printed only when Status is Valid (0); for any other status the text shows
       // just the status.
-      return $"[Status: {Status}" + ((byte)Status == 0 ? $"; Lat.: {Latitude}; Long.:{Longitude}" : null) + "]";
+      return $"[Status: {Status}" + (Status == 0 ? $"; Lat.: {Latitude}; Long.:{Longitude}" : null) + "]";
       }
     }
   }

@@ -174,7 +174,7 @@ namespace Daten.Basis.RALVENOR
           this.GeoLocation = new GeoLocation (GeoLocation.eStatus.Empty);
 
         bw.Write ((byte)this.GeoLocation.Status);
-        if ((byte)this.GeoLocation.Status == 0)
+        if (this.GeoLocation.Status == 0)
           {
           // A Valid location without coordinates is sent as 0.0, which the receiver cannot tell
           // apart from a real 0.

@@ -98,7 +98,7 @@ namespace Daten.Basis.RALVENOR
 		{
 			try
 			{
-				bw.Write((byte)DataVersion);
+				bw.Write(DataVersion);
 
 				if (InternalData) bw.Write(MandantID);
 

@@ -51,7 +51,7 @@ namespace Daten.Basis.RALVENOR
 		public byte LicensePriority { 
 			get => licensePriority; 
 			// Values outside 1..3 are clamped, e.g. 0 becomes 1 and 9 becomes 3.
-			set => licensePriority = (byte)FMath.Clamp((int)value, 1, 3); 
+			set => licensePriority = (byte)FMath.Clamp(value, 1, 3); 
 		}
 
 		public bool Aktiv { get; set; } = true;
@@ -98,7 +98,7 @@ namespace Daten.Basis.RALVENOR
 			if (MandantGuid == Guid.Empty) Trace.WriteLine($"{IPC.NamedPipeSupport.NPTag} SubSerialize PSN1 (MandantGUID ist leer)");
 			try
 			{
-				bw.Write((byte)DataVersion);
+				bw.Write(DataVersion);
 				bw.Write(PersonGuid.ToByteArray());
 				bw.Write(MandantGuid.ToByteArray());
 				EncodeWriteString(bw, Vollname);

@@ -32,7 +32,7 @@ namespace Daten.Mgmt.Kalender
 
         #region Konstruktoren
 
-        public Feiertag(int? BundeslandID) : base((IDatensatz)null)
+        public Feiertag(int? BundeslandID) : base(null)
         {
             this.BundeslandID = BundeslandID;
         }
@@ -162,7 +162,7 @@ namespace Daten.Mgmt.Kalender
                     {
                         DateTime? k = F.GetDatum(Jahr);
                         // BezugTage may be negative; e.g. a base of 1 June with -3 gives 29 May.
-                        r = k == null ? null : (DateTime?)k.Value.AddDays(BezugTage);
+                        r = k == null ? null : k.Value.AddDays(BezugTage);
                     }
                 }
             }

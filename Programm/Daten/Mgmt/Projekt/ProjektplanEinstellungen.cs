@@ -101,10 +101,10 @@ namespace Daten.Mgmt.Projekt
                 new Parameter("AnsichtBreite", BreitePixelPerDay),
                 new Parameter("KategorieID", KategorieFilter),
                 new Parameter("UeberaufgabeIDFilter", OberaufgabeIDFilter),
-                new Parameter("VerantwortlichMitarbeiterID", (VerantwortlichFilter?.Item1 == PersonalTable.Mitarbeiter) ? (int?)VerantwortlichFilter?.Item2 : null),
-                new Parameter("VerantwortlichLeiharbeiterID", (VerantwortlichFilter?.Item1 == PersonalTable.Leiharbeiter) ? (int?)VerantwortlichFilter?.Item2 : null),
-                new Parameter("RessourceMitarbeiterID", (RessourceFilter?.Item1 == PersonalTable.Mitarbeiter) ? (int?)RessourceFilter?.Item2 : null),
-                new Parameter("RessourceLeiharbeiterID", (RessourceFilter?.Item1 == PersonalTable.Leiharbeiter) ? (int?)RessourceFilter?.Item2 : null),
+                new Parameter("VerantwortlichMitarbeiterID", (VerantwortlichFilter?.Item1 == PersonalTable.Mitarbeiter) ? VerantwortlichFilter?.Item2 : null),
+                new Parameter("VerantwortlichLeiharbeiterID", (VerantwortlichFilter?.Item1 == PersonalTable.Leiharbeiter) ? VerantwortlichFilter?.Item2 : null),
+                new Parameter("RessourceMitarbeiterID", (RessourceFilter?.Item1 == PersonalTable.Mitarbeiter) ? RessourceFilter?.Item2 : null),
+                new Parameter("RessourceLeiharbeiterID", (RessourceFilter?.Item1 == PersonalTable.Leiharbeiter) ? RessourceFilter?.Item2 : null),
                 new Parameter("eAnsichtFilterung", AnsichtFilterung),
                 new Parameter("eAufgabenPrioritaetFilterung", AufgabenPrioritätFilterung),
                 new Parameter("AufgabenStatusFilterung", string.Join("|", AufgabenStatusFilterung)),
@@ -130,8 +130,8 @@ namespace Daten.Mgmt.Projekt
             OberaufgabeIDFilter = RD.GetNullableInt("UeberaufgabeIDFilter");
             // If the temporary-worker column is null, the staff column is read; otherwise the
             // temporary-worker column wins.
-            VerantwortlichFilter = (RD.IsDBNull("VerantwortlichMitarbeiterID") && RD.IsDBNull("VerantwortlichLeiharbeiterID")) ? ((PersonalTable, int)?)null : ((RD.IsDBNull("VerantwortlichLeiharbeiterID")) ? (PersonalTable.Mitarbeiter, RD.GetInt32("VerantwortlichMitarbeiterID")) : (PersonalTable.Leiharbeiter, RD.GetInt32("VerantwortlichLeiharbeiterID")));
-            RessourceFilter = (RD.IsDBNull("RessourceMitarbeiterID") && RD.IsDBNull("RessourceLeiharbeiterID")) ? ((PersonalTable, int)?)null : ((RD.IsDBNull("RessourceLeiharbeiterID")) ? (PersonalTable.Mitarbeiter, RD.GetInt32("RessourceMitarbeiterID")) : (PersonalTable.Leiharbeiter, RD.GetInt32("RessourceLeiharbeiterID")));
+            VerantwortlichFilter = (RD.IsDBNull("VerantwortlichMitarbeiterID") && RD.IsDBNull("VerantwortlichLeiharbeiterID")) ? null : ((RD.IsDBNull("VerantwortlichLeiharbeiterID")) ? (PersonalTable.Mitarbeiter, RD.GetInt32("VerantwortlichMitarbeiterID")) : (PersonalTable.Leiharbeiter, RD.GetInt32("VerantwortlichLeiharbeiterID")));
+            RessourceFilter = (RD.IsDBNull("RessourceMitarbeiterID") && RD.IsDBNull("RessourceLeiharbeiterID")) ? null : ((RD.IsDBNull("RessourceLeiharbeiterID")) ? (PersonalTable.Mitarbeiter, RD.GetInt32("RessourceMitarbeiterID")) : (PersonalTable.Leiharbeiter, RD.GetInt32("RessourceLeiharbeiterID")));
             AnsichtFilterung = RD.GetInt32("eAnsichtFilterung");
             AufgabenPrioritätFilterung = RD.GetInt32("eAufgabenPrioritaetFilterung");
             // Parts that cannot be parsed become -1 instead of throwing. An empty stored string

@@ -116,7 +116,7 @@ namespace Daten.Basis.Dms.ecoDMS
 				if (isNew)
 				{
 					// Dokumentart must be set before saving, or this throws.
-					id = (int)dbConn.InsertValues("ecodmsdokartenzuordnung",
+					id = dbConn.InsertValues("ecodmsdokartenzuordnung",
 					new Parameter("dokArtID", dokumentart.ID),
 					new Parameter("dokPfadID", dokPfadID),
 					new Parameter("BelegTyp", DbConnection.NullsafeInt(belegtyp == 0 ? 0 : (int)belegtyp)),

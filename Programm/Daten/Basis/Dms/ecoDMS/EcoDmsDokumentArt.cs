@@ -60,7 +60,7 @@ namespace Daten.Basis.Dms.ecoDMS
 		{
 			// Always inserts a new row and takes the generated ID. Only the name is written, so
 			// Standard is not stored.
-			ID = (int)dbConn.InsertValues_ID("ecodmsdokumentarten",
+			ID = dbConn.InsertValues_ID("ecodmsdokumentarten",
 				new Parameter("aBezeichnung", bezeichnung));
 		}
 

@@ -433,7 +433,7 @@ namespace Daten.Mgmt.Personal.Gebäudemanagement
                     bereichTyp = reader.GetString("aBereicheTyp");
                     // The building is created anew on each load, so the area is added to that new
                     // instance's list rather than to one already held elsewhere.
-                    gebäude = new Gebäude((int)reader.GetNullsafeInt("GebaeudeID"), false);
+                    gebäude = new Gebäude(reader.GetNullsafeInt("GebaeudeID"), false);
                     OberBereichID = reader.GetNullsafeInt("OberbereichID");
                     BerechtigungsID = reader.GetNullableInt("BerechtigungsID");
                     if ((gebäude != null) && (!gebäude.Gebäudebereiche.Contains(this)))
@@ -493,7 +493,7 @@ namespace Daten.Mgmt.Personal.Gebäudemanagement
                     new Parameter("aBezeichnung", bezeichnung),
                     new Parameter("aBereicheTyp", bereichTyp ?? ""),
                     new Parameter("bLeer", isEmpty),
-                    new Parameter("BerechtigungsID", berechtigungsID == 0 ? (int?) null : berechtigungsID),
+                    new Parameter("BerechtigungsID", berechtigungsID == 0 ? null : berechtigungsID),
                     new Parameter("GebaeudeID", Gebäude != null ? Gebäude.ID : 0),
                     new Parameter("OberbereichID", OberBereichID));
                 // The permission is saved together with the area only when it has a valid ID.

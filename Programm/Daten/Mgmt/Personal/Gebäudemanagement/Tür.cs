@@ -217,7 +217,7 @@ namespace Daten.Mgmt.Personal.Gebäudemanagement
             {
                 schließberechtigung = value;
                 // Wert wird aber nicht in db geschrieben (wird nur als referenz gesetzt)
-                berechtigungsID = (int)(value == null ? 0 : value.ID);
+                berechtigungsID = (value == null ? 0 : value.ID);
             }
         }
 

@@ -132,7 +132,7 @@ GROUP BY f.AuftragID";
                         FertigungsauftragArt.GetByID(rd.GetInt32("eArt")),
                         FertigungsauftragStatus.GetByID(rd.GetInt32("eStatus")),
                         rd.GetInt32("aAuftragnummer"),
-                        rd.IsDBNull("parent_eArt") ? (FertigungsauftragArt)null
+                        rd.IsDBNull("parent_eArt") ? null
                           : FertigungsauftragArt.GetByID(rd.GetInt32("parent_eArt")),
                         rd.GetNullableInt("parent_aAuftragnummer"),
                         rd.GetString("aArtikelNummer"),
@@ -153,7 +153,7 @@ GROUP BY f.AuftragID";
                         rd.GetString("MaterialBez2AusMateriallager"),
                         rd.GetNullsafeDecimal("BestandKardex"),
                         rd.IsDBNull("VkEinheitID")
-                           ? (WaWiEinheit)null
+                           ? null
                            : new WaWiEinheit(EinheitenTabelle.GetEinheitByID(rd.GetInt32("VkEinheitID")), (WaWiEinheitModus)rd.GetInt32("eVkEinheitModus")),
                         rd
                             .GetNullsafeString("MaschinenpoolIDs")

@@ -154,7 +154,7 @@ namespace Daten.Wawi.Artikel.Artikelstamm
                              "Basisartikel ba ON v.BasisartikelID = ba.BasisartikelID JOIN " +
                              "fertigungsauftragsposition fap ON fap.barchiv=0 AND (fap.oberpositionID IS NULL) AND fe.AuftragID = fap.AuftragID " +
                              "WHERE v.VariantenID = " + ArtikelID + " AND " +
-                             $"(NOT (fe.eStatus ={((int)(EnumWrapper)WindowsControlLibrary.Interfaces.FertigungsauftragStatus.Abgeschlossen)})) " +
+                             $"(NOT (fe.eStatus ={((int)WindowsControlLibrary.Interfaces.FertigungsauftragStatus.Abgeschlossen)})) " +
                              "AND fe.bFertigungsauftragTyp = 1";
 
             using (IDataReaderEx zeile = DbConnection.Current.getResultReaderEx(sql))

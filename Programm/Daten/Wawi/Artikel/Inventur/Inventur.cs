@@ -336,7 +336,7 @@ namespace Daten.Wawi.Artikel.Inventur
                 // generated ZuordnungsID.
                 ZuordnungsID = dbConn.InsertValues_ID("zuordnungselektionsvorgabe",
                     new Parameter("InventurID", InventurID),
-                    new Parameter("eArt", (int)(GenericEnumWrapper<SelektionsArt>)vorgArt),
+                    new Parameter("eArt", (int)vorgArt),
                     new Parameter("aVon", VonString),
                     new Parameter("aBis", BisString),
                     new Parameter("eVerknuepfung", (int)vorgVerknuepfung),
@@ -439,7 +439,7 @@ namespace Daten.Wawi.Artikel.Inventur
                     dbConn.BeginTransaction_OBSOLETE();
 
                     dbConn.UpdateValues("zuordnungselektionsvorgabe", "ZuordnungId=" + ZuordnungsID,
-                        new Parameter("eArt", (int)(GenericEnumWrapper<SelektionsArt>)vorgArt),
+                        new Parameter("eArt", (int)vorgArt),
                         new Parameter("aVon", VonString),
                         new Parameter("aBis", BisString),
                         new Parameter("eVerknuepfung", (int)vorgVerknuepfung),

@@ -117,7 +117,7 @@ namespace Daten.Wawi.Artikel.Inventur
                 long tempID = 0;
 
                 tempID = dbConn.InsertValues_ID("lagerbuchungselektion", new Parameter[] {
-                   new Parameter("eArt", (int)(GenericEnumWrapper<SelektionsArt>)vorgArt),
+                   new Parameter("eArt", (int)vorgArt),
                    new Parameter("aName", Name),
                    new Parameter("fpVon", VonID),
                    new Parameter("fpBis", BisID),
@@ -148,7 +148,7 @@ namespace Daten.Wawi.Artikel.Inventur
                 dbConn.BeginTransaction_OBSOLETE();
 
                 dbConn.UpdateValues("lagerbuchungselektion", "LagerbuchungselektionID=" + ZuordnungsID.ToString(), new Parameter[] {
-                       new Parameter("eArt", (int)(GenericEnumWrapper<SelektionsArt>)vorgArt),
+                       new Parameter("eArt", (int)vorgArt),
                        new Parameter("eVerknuepfung", (int)vorgVerknuepfung),
                        new Parameter("AusgangsLagerOrtID", ausgangsLagerOrtID),
                        new Parameter("AusgangsLOBereichID", ausgangsLOBereichID),

@@ -136,7 +136,7 @@ namespace Daten.Wawi.Artikel.Inventur
                         new Parameter("ZiellagerOrtID" ,this.ziellagerOrtID),
                         new Parameter("ZielLOBereichID" ,this.zielLOBereichID),
                         new Parameter("ZielLOPlatzID" ,this.zielLOPlatzID),
-                        new Parameter("ZielAusstattungsID" ,this.ZielAusstattungsID <= 0 ? null : (object)this.ZielAusstattungsID),
+                        new Parameter("ZielAusstattungsID" ,this.ZielAusstattungsID <= 0 ? null : this.ZielAusstattungsID),
                     });
                 // Stock objects are inserted after the parent row so they can take its new ID as
                 // SelektionsID.
@@ -240,7 +240,7 @@ namespace Daten.Wawi.Artikel.Inventur
                         new Parameter("ZiellagerOrtID" ,this.ziellagerOrtID),
                         new Parameter("ZielLOBereichID" ,this.zielLOBereichID),
                         new Parameter("ZielLOPlatzID" ,this.zielLOPlatzID),
-                        new Parameter("ZielAusstattungsID" ,this.ZielAusstattungsID <= 0 ? null : (object)this.ZielAusstattungsID),
+                        new Parameter("ZielAusstattungsID" ,this.ZielAusstattungsID <= 0 ? null : this.ZielAusstattungsID),
                     });
                 // With an empty list the stored stock objects are left untouched, so an empty list
                 // cannot clear them through Update.

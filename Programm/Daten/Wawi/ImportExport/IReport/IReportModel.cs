@@ -104,7 +104,7 @@ namespace Daten.Wawi.ImportExport.IReport
                 CultureInfo invariantCulture = CultureInfo.InvariantCulture;
                 // An unparsable or missing discount yields 0, so a bad value reads as "no
                 // discount". Parsing is culture-invariant, so "2.5" is 2.5 regardless of locale.
-                if (float.TryParse(this.BelegRabattString, System.Globalization.NumberStyles.Number, (System.IFormatProvider)invariantCulture, out var result))
+                if (float.TryParse(this.BelegRabattString, System.Globalization.NumberStyles.Number, invariantCulture, out var result))
                 {
                     return result;
                 }
@@ -180,7 +180,7 @@ namespace Daten.Wawi.ImportExport.IReport
                 CultureInfo invariantCulture = CultureInfo.InvariantCulture;
                 // Unlike the discounts, a missing or unparsable price yields null, so callers can
                 // tell "no price" from a price of 0.
-                if (float.TryParse(this.ArtikelpreisString, System.Globalization.NumberStyles.Number, (System.IFormatProvider)invariantCulture, out var result))
+                if (float.TryParse(this.ArtikelpreisString, System.Globalization.NumberStyles.Number, invariantCulture, out var result))
                 {
                     return result;
                 }
@@ -202,7 +202,7 @@ namespace Daten.Wawi.ImportExport.IReport
                 CultureInfo invariantCulture = CultureInfo.InvariantCulture;
                 // Same rule as BelegRabatt: unparsable text becomes 0. NumberStyles.Number allows
                 // thousands separators, so "1,000.5" parses as 1000.5.
-                if (float.TryParse(this.PositionsRabattString, System.Globalization.NumberStyles.Number, (System.IFormatProvider)invariantCulture, out var result))
+                if (float.TryParse(this.PositionsRabattString, System.Globalization.NumberStyles.Number, invariantCulture, out var result))
                 {
                     return result;
                 }

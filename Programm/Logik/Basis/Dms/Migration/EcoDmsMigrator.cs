@@ -79,10 +79,10 @@ namespace Logik.Basis.Dms.Migration
                     var angaben = new EcoDmsDokument
                     {
                         Beschreibung = dr.GetNullsafeString("aBeschreibung", null),
-                        GültigAbDatum = dr.IsDBNull(dr.GetOrdinal("dateRunAt")) ? (DateTime?)null : dr.GetDateTime(dr.GetOrdinal("dateRunAt")),
-                        GültigBisDatum = dr.IsDBNull(dr.GetOrdinal("dateRunTo")) ? (DateTime?)null : dr.GetDateTime(dr.GetOrdinal("dateRunTo")),
+                        GültigAbDatum = dr.IsDBNull(dr.GetOrdinal("dateRunAt")) ? null : dr.GetDateTime(dr.GetOrdinal("dateRunAt")),
+                        GültigBisDatum = dr.IsDBNull(dr.GetOrdinal("dateRunTo")) ? null : dr.GetDateTime(dr.GetOrdinal("dateRunTo")),
                     };
-                    zeilen.Add((dr.GetInt32(dr.GetOrdinal("ID")), datensatz == 0 ? (int?)null : datensatz,
+                    zeilen.Add((dr.GetInt32(dr.GetOrdinal("ID")), datensatz == 0 ? null : datensatz,
                         dr.GetNullsafeString("aZielVerzeichnis", ""), dr.GetNullsafeString("aPfad", ""), angaben));
                 }
             if (zeilen.Count == 0)

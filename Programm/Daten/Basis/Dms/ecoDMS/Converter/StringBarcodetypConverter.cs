@@ -30,7 +30,7 @@ namespace Daten.Basis.Dms.ecoDms.Converter
 				"QRCODE" => DTOs.EcoDmsBarcodeType.QRCODE,
 				"UPCA" => DTOs.EcoDmsBarcodeType.UPCA,
 				"UPCE" => DTOs.EcoDmsBarcodeType.UPCE,
-				_ => (object)null,
+				_ => null,
 			};
 
 		/// <inheritdoc />

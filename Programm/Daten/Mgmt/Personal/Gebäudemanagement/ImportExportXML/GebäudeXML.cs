@@ -32,7 +32,7 @@ namespace Daten.Mgmt.Personal.Gebäudemanagement.ImportExportXML
             this.BerechtigungsID = (int)dt.Rows[index][dt.Columns[GebäudeXML.ColName_BerechtigungsID]];
         }
 
-        public static readonly string TableName = ((DatabaseLibrary.Dal.Table)Fenvito.Dal.Schema.Tables.GebaeudeTable).TableName.ToUpper();
+        public static readonly string TableName = Fenvito.Dal.Schema.Tables.GebaeudeTable.TableName.ToUpper();
         public static readonly string ColName_GebaeudeID = Fenvito.Dal.Schema.Tables.GebaeudeTable.GebaeudeID.ColumnName.ToUpper();
         public static readonly string ColName_Bezeichnung = Fenvito.Dal.Schema.Tables.GebaeudeTable.aBezeichnung.ColumnName.ToUpper();
         public static readonly string ColName_Kennzeichen = Fenvito.Dal.Schema.Tables.GebaeudeTable.aKennzeichen.ColumnName.ToUpper();

@@ -38,7 +38,7 @@ namespace Daten.Mgmt.Personal.Gebäudemanagement.ImportExportXML
             this.BerechtigungsID = (int)dt.Rows[index][dt.Columns[GebäudebereichXML.ColName_BerechtigungsID]];                       
         }
 
-        public static readonly string TableName = ((DatabaseLibrary.Dal.Table)Fenvito.Dal.Schema.Tables.GebaeudebereicheTable).TableName.ToUpper();
+        public static readonly string TableName = Fenvito.Dal.Schema.Tables.GebaeudebereicheTable.TableName.ToUpper();
         public static readonly string ColName_GebaeudebereichID = Fenvito.Dal.Schema.Tables.GebaeudebereicheTable.GebaeudebereichID.ColumnName.ToUpper();
         public static readonly string ColName_Bezeichnung = Fenvito.Dal.Schema.Tables.GebaeudebereicheTable.aBezeichnung.ColumnName.ToUpper();
         public static readonly string ColName_Kennzeichen = Fenvito.Dal.Schema.Tables.GebaeudebereicheTable.aKennzeichen.ColumnName.ToUpper();

@@ -8,7 +8,7 @@ namespace Daten.Mgmt.Personal.Gebäudemanagement.ImportExportXML
     public class RaumXML
     {
         #region fields
-        public static readonly string TableName = ((DatabaseLibrary.Dal.Table)Fenvito.Dal.Schema.Tables.RaeumeTable).TableName.ToUpper();
+        public static readonly string TableName = Fenvito.Dal.Schema.Tables.RaeumeTable.TableName.ToUpper();
         public static readonly string ColName_RaumID = Fenvito.Dal.Schema.Tables.RaeumeTable.RaumID.ColumnName.ToUpper();
         public static readonly string ColName_Bezeichnung = Fenvito.Dal.Schema.Tables.RaeumeTable.aBezeichnung.ColumnName.ToUpper();
         public static readonly string ColName_Kennzeichen = Fenvito.Dal.Schema.Tables.RaeumeTable.aKennzeichen.ColumnName.ToUpper();

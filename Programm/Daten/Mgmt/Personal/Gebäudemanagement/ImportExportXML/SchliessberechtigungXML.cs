@@ -26,7 +26,7 @@ namespace Daten.Mgmt.Personal.Gebäudemanagement.ImportExportXML
             this.AnlagenTyp = (string)dt.Rows[index][dt.Columns[ColName_AnlagenTyp]];                       
         }
         
-        public static readonly string TableName = ((DatabaseLibrary.Dal.Table)Fenvito.Dal.Schema.Tables.SchliessberechtigungenTable).TableName.ToUpper();
+        public static readonly string TableName = Fenvito.Dal.Schema.Tables.SchliessberechtigungenTable.TableName.ToUpper();
         public static readonly string ColName_BerechtigungsID = Fenvito.Dal.Schema.Tables.SchliessberechtigungenTable.BerechtigungsID.ColumnName.ToUpper();
         public static readonly string ColName_Bezeichnung = Fenvito.Dal.Schema.Tables.SchliessberechtigungenTable.aBezeichnung.ColumnName.ToUpper();
         public static readonly string ColName_Kennzeichen = Fenvito.Dal.Schema.Tables.SchliessberechtigungenTable.aKennzeichen.ColumnName.ToUpper();
