@@ -970,7 +970,7 @@ namespace BelegVerbuchen
 			// up a second time is not locked again; it only gets the shared multi-row locker,
 			// which avoids locking the same record twice.
 			mehrfach2.Add(BuchungKonto);
-			daten2.Add(Personkonto.ID, (ILockableDatensatz3)Personkonto);
+			daten2.Add(Personkonto.ID, Personkonto);
 			for (int i = 0; i < 3; i++)
 			{
 				if (aktBeleg.Steuerschlüssel[i] != null)
@@ -983,7 +983,7 @@ namespace BelegVerbuchen
 					// second occurrence is only given the shared locker.
 					if (!daten.ContainsKey(einkauf ? aktBeleg.Steuerschlüssel[i].VstKonto.ID : aktBeleg.Steuerschlüssel[i].MwStKonto.ID))
 					{
-						daten.Add(einkauf ? aktBeleg.Steuerschlüssel[i].VstKonto.ID : aktBeleg.Steuerschlüssel[i].MwStKonto.ID, (ILockableDatensatz3)(einkauf ? aktBeleg.Steuerschlüssel[i].VstKonto : aktBeleg.Steuerschlüssel[i].MwStKonto));
+						daten.Add(einkauf ? aktBeleg.Steuerschlüssel[i].VstKonto.ID : aktBeleg.Steuerschlüssel[i].MwStKonto.ID, (einkauf ? aktBeleg.Steuerschlüssel[i].VstKonto : aktBeleg.Steuerschlüssel[i].MwStKonto));
 					}
 					else
 					{
@@ -991,7 +991,7 @@ namespace BelegVerbuchen
 					}
 					if (!daten.ContainsKey(einkauf ? aktBeleg.Steuerschlüssel[i].Kostenkonto.ID : aktBeleg.Steuerschlüssel[i].Erlöskonto.ID))
 					{
-						daten.Add(einkauf ? aktBeleg.Steuerschlüssel[i].Kostenkonto.ID : aktBeleg.Steuerschlüssel[i].Erlöskonto.ID, (ILockableDatensatz3)(einkauf ? aktBeleg.Steuerschlüssel[i].Kostenkonto : aktBeleg.Steuerschlüssel[i].Erlöskonto));
+						daten.Add(einkauf ? aktBeleg.Steuerschlüssel[i].Kostenkonto.ID : aktBeleg.Steuerschlüssel[i].Erlöskonto.ID, (einkauf ? aktBeleg.Steuerschlüssel[i].Kostenkonto : aktBeleg.Steuerschlüssel[i].Erlöskonto));
 					}
 					else
 					{
@@ -1004,7 +1004,7 @@ namespace BelegVerbuchen
 			{
 				if (!daten.ContainsKey(z.FiBuKonto.ID))
 				{
-					daten.Add(z.FiBuKonto.ID, (ILockableDatensatz3)z.FiBuKonto);
+					daten.Add(z.FiBuKonto.ID, z.FiBuKonto);
 				}
 				else
 				{
@@ -1014,12 +1014,12 @@ namespace BelegVerbuchen
 
 			if (!daten.ContainsKey(sammelkonto.ID))
 			{
-				daten.Add(sammelkonto.ID, (ILockableDatensatz3)sammelkonto);
+				daten.Add(sammelkonto.ID, sammelkonto);
 			}
 
 			if (!daten.ContainsKey(skontosteuerschlüssel.SkontoKonto.ID))
 			{
-				daten.Add(skontosteuerschlüssel.SkontoKonto.ID, (ILockableDatensatz3)skontosteuerschlüssel.SkontoKonto);
+				daten.Add(skontosteuerschlüssel.SkontoKonto.ID, skontosteuerschlüssel.SkontoKonto);
 			}
 
 			foreach (IArtikelPosition pos in aktBeleg.ArtikelPositionen)
@@ -1028,7 +1028,7 @@ namespace BelegVerbuchen
 				{
 					if (!daten.ContainsKey(pos.FiBuKonto.ID))
 					{
-						daten.Add(pos.FiBuKonto.ID, (ILockableDatensatz3)pos.FiBuKonto);
+						daten.Add(pos.FiBuKonto.ID, pos.FiBuKonto);
 					}
 					else
 					{
@@ -1038,7 +1038,7 @@ namespace BelegVerbuchen
 
 				if (!daten.ContainsKey(einkauf ? pos.Steuerschlüssel.Kostenkonto.ID : pos.Steuerschlüssel.Erlöskonto.ID))
 				{
-					daten.Add(einkauf ? pos.Steuerschlüssel.Kostenkonto.ID : pos.Steuerschlüssel.Erlöskonto.ID, (ILockableDatensatz3)(einkauf ? pos.Steuerschlüssel.Kostenkonto : pos.Steuerschlüssel.Erlöskonto));
+					daten.Add(einkauf ? pos.Steuerschlüssel.Kostenkonto.ID : pos.Steuerschlüssel.Erlöskonto.ID, (einkauf ? pos.Steuerschlüssel.Kostenkonto : pos.Steuerschlüssel.Erlöskonto));
 				}
 				else
 				{
@@ -1047,7 +1047,7 @@ namespace BelegVerbuchen
 
 				if (!daten.ContainsKey(einkauf ? pos.Steuerschlüssel.VstKonto.ID : pos.Steuerschlüssel.MwStKonto.ID))
 				{
-					daten.Add(einkauf ? pos.Steuerschlüssel.VstKonto.ID : pos.Steuerschlüssel.MwStKonto.ID, (ILockableDatensatz3)(einkauf ? pos.Steuerschlüssel.VstKonto : pos.Steuerschlüssel.MwStKonto));
+					daten.Add(einkauf ? pos.Steuerschlüssel.VstKonto.ID : pos.Steuerschlüssel.MwStKonto.ID, (einkauf ? pos.Steuerschlüssel.VstKonto : pos.Steuerschlüssel.MwStKonto));
 				}
 				else
 				{

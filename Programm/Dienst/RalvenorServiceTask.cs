@@ -371,8 +371,8 @@ namespace Dienst
 							// The limits are in hours and scaled by 60 (SCHICHT_POST_MINUTEN) to
 							// minutes. Example: limit -10 h gives -600, so -601 minutes warns. A
 							// null limit makes the comparison false, so no warning is raised.
-							bool minus = monatsDiffMin < 0 && (decimal)monatsDiffMin < (fpMaxMinusstunden * sollIstSchichtEndeDiff);
-							bool plus = monatsDiffMin > 0 && (decimal)monatsDiffMin > (fpMaxUeberstunden * sollIstSchichtEndeDiff);
+							bool minus = monatsDiffMin < 0 && monatsDiffMin < (fpMaxMinusstunden * sollIstSchichtEndeDiff);
+							bool plus = monatsDiffMin > 0 && monatsDiffMin > (fpMaxUeberstunden * sollIstSchichtEndeDiff);
 							AddOrUpdateOrDeleteMeldung(minus || plus, gestern, Meldungstyp.Stundensaldo, minus ? Sprachtools.Translate("{0} Minusstunden", Spanne.GetMinutenString(-monatsDiffMin)) : Sprachtools.Translate("{0} Überstunden", Spanne.GetMinutenString(monatsDiffMin)));
 
 							foreach (var tag in er.EinsatzplanungTage)

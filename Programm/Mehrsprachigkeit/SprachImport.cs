@@ -363,7 +363,7 @@ namespace Mehrsprachigkeit
 															// An empty translation is stored as NULL. Failures
 															// are swallowed, so a bad country update does not
 															// abort the import.
-															dbc.nonquery(sUpdLandname + DbTools.ValueToDBValue(Ling == "" ? (object)DBNull.Value : Ling) + " WHERE aLandname=" + DbTools.ValueToDBValue(st.aMasterText));
+															dbc.nonquery(sUpdLandname + DbTools.ValueToDBValue(Ling == "" ? DBNull.Value : Ling) + " WHERE aLandname=" + DbTools.ValueToDBValue(st.aMasterText));
 														}
 														catch
 														{
@@ -382,7 +382,7 @@ namespace Mehrsprachigkeit
 														{
 															string Bund = fremdspracheString;
 															dbc.EnableExceptions();
-															dbc.nonquery(sUpdBundname + DbTools.ValueToDBValue(Bund == "" ? (object)DBNull.Value : Bund) + " WHERE aBundname=" + DbTools.ValueToDBValue(st.aMasterText));
+															dbc.nonquery(sUpdBundname + DbTools.ValueToDBValue(Bund == "" ? DBNull.Value : Bund) + " WHERE aBundname=" + DbTools.ValueToDBValue(st.aMasterText));
 														}
 														catch
 														{

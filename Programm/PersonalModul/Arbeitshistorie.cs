@@ -44,8 +44,8 @@ namespace PersonalModul
             {
                 new Parameter("dateEintritt", EintrittsDatum),
                 new Parameter("dateAustritt", AustrittsDatum),
-                new Parameter("PersID", PersonalArt == PersonalArt.Leiharbeiter ? null : (object)PersonalBaseID),
-                new Parameter("LeihArbID", PersonalArt != PersonalArt.Leiharbeiter ? null : (object)PersonalBaseID),
+                new Parameter("PersID", PersonalArt == PersonalArt.Leiharbeiter ? null : PersonalBaseID),
+                new Parameter("LeihArbID", PersonalArt != PersonalArt.Leiharbeiter ? null : PersonalBaseID),
                 new Parameter("eArt", PersonalArt.ID),
             };
         }

@@ -130,7 +130,7 @@ namespace PersonalModul
 			this.SchichtplanSetID = SchichtplanZuordnung.CreateSchichtplanSet();
 			try
 			{   //hier passiert die Kopie der Schichtpläne vom eingestellten Schichtmodell beim Personalanlegen
-				SchichtplanZuordnung.CreateCopies(Convert.ToInt32(dbConn.getScalar("SELECT SchichtmodellsetID FROM " + this.TableDefinition.TableName + " WHERE " + this.TableDefinition.PrimaryColumnName + "=" + ((int)1).ToString())), this.SchichtplanSetID, EintrittsDatum.Datum, true);
+				SchichtplanZuordnung.CreateCopies(Convert.ToInt32(dbConn.getScalar("SELECT SchichtmodellsetID FROM " + this.TableDefinition.TableName + " WHERE " + this.TableDefinition.PrimaryColumnName + "=" + 1.ToString())), this.SchichtplanSetID, EintrittsDatum.Datum, true);
 			}
 			catch (Exception exep)
 			{
@@ -586,7 +586,7 @@ namespace PersonalModul
 			this.maxMinusstunden = rd.GetNullableDecimal("fpMaxMinusstunden");
 			this.SchichtplanSetID = rd.GetNullsafeInt("SchichtModellSetID");
 			// A stored GUID that is not valid text becomes null, just like a database NULL.
-			this.RalvenorUserGuid = rd.IsDBNull("RalvenorUserGuid") ? null : Guid.TryParse(rd.GetString("RalvenorUserGuid"), out Guid tempGuid) ? (Guid?)tempGuid : null;
+			this.RalvenorUserGuid = rd.IsDBNull("RalvenorUserGuid") ? null : Guid.TryParse(rd.GetString("RalvenorUserGuid"), out Guid tempGuid) ? tempGuid : null;
 			this.RalvenorLfdNummer = rd.GetNullableInt("RalvenorLfdNummer");
 			// Bit 1 of eOptionen is RalvenorPerApp and bit 2 is RalvenorPerAvenue. GetSaveParameter packs
 			// the two flags back the same way.
@@ -621,8 +621,8 @@ namespace PersonalModul
 			this.KostenträgerID = rd.GetNullsafeInt("KostentraegerID");
 			this.SozialversNr = rd.GetString("sozialvers_nr");
 			this.SteuerID = rd.GetNullsafeString("SteuerID");
-			this.EintrittsDatum = (ZephirDate)rd.GetZephirDate("dateEintritt");
-			this.AustrittsDatum = (ZephirDate)rd.GetZephirDate("dateAustritt");
+			this.EintrittsDatum = rd.GetZephirDate("dateEintritt");
+			this.AustrittsDatum = rd.GetZephirDate("dateAustritt");
 			this.AnschriftID = rd.GetNullsafeInt("AnschriftID");
 			this.BereichID = rd.GetNullsafeInt("BereichID");
 			this.AustrittsGrundID = rd.GetNullsafeInt("AusGrundId");
@@ -636,8 +636,8 @@ namespace PersonalModul
 			this.MonatsabschlussID = rd.GetInt32("PMonatsabschlussID");
 			// A year of 0 from the LEFT JOIN means there is no closing. The month closing is kept
 			// as the first day of its month.
-			this.Abschlussjahr = rd.GetInt32("pj_jahr") != 0 ? (int?)rd.GetInt32("pj_jahr") : null;
-			this.Abschlussmonat = rd.GetInt32("pm_jahr") != 0 ? new DateTime(rd.GetInt32("pm_jahr"), rd.GetInt32("pm_eMonat"), 1) : (DateTime?)null;
+			this.Abschlussjahr = rd.GetInt32("pj_jahr") != 0 ? rd.GetInt32("pj_jahr") : null;
+			this.Abschlussmonat = rd.GetInt32("pm_jahr") != 0 ? new DateTime(rd.GetInt32("pm_jahr"), rd.GetInt32("pm_eMonat"), 1) : null;
 		}
 		/// <summary>
 		/// String-Repräsentation

@@ -214,7 +214,7 @@ namespace SyneLin
         /// </summary>
         public string LadeVersionsÜbersicht(Version AktuelleAvenueVersion)
         {
-            var verMsg = Sprachtools.Translate("Patch-Kanal") + $": \t{((EnumWrapper)this.PatchKanal).Bezeichnung}";
+            var verMsg = Sprachtools.Translate("Patch-Kanal") + $": \t{this.PatchKanal.Bezeichnung}";
 
             // Without an explicit minimum, the target's base version serves as minimum.
             var avMinVer = this.AvenueMinVersion ?? (this.AvenueZielVersion != null ? Tools.VersionHelper.Convert(this.AvenueZielVersion, 0) : null);

@@ -21,7 +21,7 @@ namespace AnlagenBuchhaltung.AnlageTeile
 		public static readonly AkVeränderung Teilabgang = new AkVeränderung(5, Sprachtools.Translate("Teilabgang"));
 
 		public AkVeränderung(int val, string bez)
-			: base(val, bez, (string)null)
+			: base(val, bez, null)
 		{
 		}
 

@@ -9,7 +9,7 @@ namespace AnlagenBuchhaltung.AnlagenGüter
     /// </summary>
     public class Abschrsatz : EnumWrapper
     {
-        public Abschrsatz(int val, string bez) : base(val, bez, (string)null)
+        public Abschrsatz(int val, string bez) : base(val, bez, null)
         {
         }
 
@@ -45,7 +45,7 @@ namespace AnlagenBuchhaltung.AnlagenGüter
     /// </summary>
     public class AbZuschreibungsArt : EnumWrapper
     {
-        public AbZuschreibungsArt(int val, string bez) : base(val, bez, (string)null)
+        public AbZuschreibungsArt(int val, string bez) : base(val, bez, null)
         {
         }
 
@@ -77,7 +77,7 @@ namespace AnlagenBuchhaltung.AnlagenGüter
     /// </summary>
     public class AbschreibungsMethode : EnumWrapper
     {
-        public AbschreibungsMethode(int val, string bez) : base(val, bez, (string)null)
+        public AbschreibungsMethode(int val, string bez) : base(val, bez, null)
         {
         }
 
@@ -108,7 +108,7 @@ namespace AnlagenBuchhaltung.AnlagenGüter
     /// </summary>
     public class NutzerTyp : EnumWrapper
     {
-        public NutzerTyp(int val, string bez) : base(val, bez, (string)null)
+        public NutzerTyp(int val, string bez) : base(val, bez, null)
         {
         }
 

@@ -201,7 +201,7 @@ public class Datevschlüssel : DatabaseLibrary.Base.IDatensatz, DatabaseLibrary.
     try {
       dbConn.BeginTransaction_OBSOLETE(); 
 
-      dstSchlID = (int)dbConn.InsertValues_ID("datevsteuerschluessel",
+      dstSchlID = dbConn.InsertValues_ID("datevsteuerschluessel",
         new Parameter("Nummer", DstSchlNr),
         new Parameter("aBezeichnung", Bezeichnung),
         new Parameter("fpSteuersatz", Steuersatz),

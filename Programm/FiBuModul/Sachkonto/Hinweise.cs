@@ -38,9 +38,9 @@ namespace FiBuModul.Sachkonto
                 {
                     while (reader.Read())
                     {
-                        name = ((IDataRecordEx)reader).GetString("name");
-                        erklärung = ((IDataRecordEx)reader).GetString("erklaerung");
-                        skraktualisierungid = ((IDataRecordEx)reader).GetInt32("skraktualisierungid");
+                        name = reader.GetString("name");
+                        erklärung = reader.GetString("erklaerung");
+                        skraktualisierungid = reader.GetInt32("skraktualisierungid");
                     }
                 }
                 // IDs of 0 or below mean no linked update, so none is loaded.

@@ -111,12 +111,12 @@ namespace FiBuModul.Sachkonto
 					while(subreader.Read())
 					{
                         historieeintrag = new Historyeintrag();
-                        historieeintrag.userid = ((IDataRecordEx)subreader).GetInt32("userid");
-                        historieeintrag.datum = ((IDataRecordEx)subreader).GetZephirDate("dateZeit");
-                        historieeintrag.feld = ((IDataRecordEx)subreader).GetString("aFeld");
-                        historieeintrag.wert = ((IDataRecordEx)subreader).GetString("aWert");
-                        historieeintrag.id = ((IDataRecordEx)subreader).GetInt32("HistoryID");
-                        historieeintrag.username = ((IDataRecordEx)subreader).GetString("aUsername");
+                        historieeintrag.userid = subreader.GetInt32("userid");
+                        historieeintrag.datum = subreader.GetZephirDate("dateZeit");
+                        historieeintrag.feld = subreader.GetString("aFeld");
+                        historieeintrag.wert = subreader.GetString("aWert");
+                        historieeintrag.id = subreader.GetInt32("HistoryID");
+                        historieeintrag.username = subreader.GetString("aUsername");
                         this.historyliste.Add(historieeintrag);
                         historieeintrag = null;
 					}
@@ -138,8 +138,8 @@ namespace FiBuModul.Sachkonto
 				{
                     while (subreader.Read())
                     {
-                        this.Bezeichnung = ((IDataRecordEx)subreader).GetString("Bezeichnung");
-                        this.Jahr = ((IDataRecordEx)subreader).GetInt32("Jahr");
+                        this.Bezeichnung = subreader.GetString("Bezeichnung");
+                        this.Jahr = subreader.GetInt32("Jahr");
                     }
 				}
 			} 
@@ -159,9 +159,9 @@ namespace FiBuModul.Sachkonto
                 {
                     while (subreader.Read())
                     {
-                        string bez = ((IDataRecordEx)subreader).GetString("Bezeichnung");
+                        string bez = subreader.GetString("Bezeichnung");
                         if (!EnthältNummer(bez, Nummer.ToString())) continue;
-                        this.ID = ((IDataRecordEx)subreader).GetInt32("id");
+                        this.ID = subreader.GetInt32("id");
                         this.Bezeichnung = bez;
                     }
                 }

@@ -430,11 +430,11 @@ namespace FiBuModul.Sachkonto
         {
             get
             {
-                if (FibuParam.SaldenvortragKukonto != null && kontoID == ((IDatabaseRow)FibuParam.SaldenvortragKukonto).ID)
+                if (FibuParam.SaldenvortragKukonto != null && kontoID == FibuParam.SaldenvortragKukonto.ID)
                     return true;
-                else if (FibuParam.SaldenvortragLikonto != null && kontoID == ((IDatabaseRow)FibuParam.SaldenvortragLikonto).ID)
+                else if (FibuParam.SaldenvortragLikonto != null && kontoID == FibuParam.SaldenvortragLikonto.ID)
                     return true;
-                else if (FibuParam.SaldenvortragSKkonto != null && kontoID == ((IDatabaseRow)FibuParam.SaldenvortragSKkonto).ID)
+                else if (FibuParam.SaldenvortragSKkonto != null && kontoID == FibuParam.SaldenvortragSKkonto.ID)
                     return true;
                 return false;
             }
@@ -805,7 +805,7 @@ namespace FiBuModul.Sachkonto
 
         public IMultiRowLocker GetMultiRowLocker()
         {
-            return this.mrl_psk as IMultiRowLocker;
+            return this.mrl_psk;
         }
 
         /// <summary>

@@ -52,7 +52,7 @@ namespace Forms.Einheiten
             if (String.IsNullOrEmpty(ztbEinheitenzeichen.Text))
             {
                 ztbEinheitenzeichen.Focus();
-                VerweisManager.SendeNachricht(Sprachtools.Translate("Einheitenzeichen muss vorhanden sein."), (string)null, (MessageType)null, (MessageOptions)null, (string)null,
+                VerweisManager.SendeNachricht(Sprachtools.Translate("Einheitenzeichen muss vorhanden sein."), null, null, null, null,
                     MessageOutput.MessageBox);
                 return;
             }
@@ -71,7 +71,7 @@ namespace Forms.Einheiten
             }
             else
                 VerweisManager.SendeNachricht(Sprachtools.Translate("Das Einheitenzeichen ist bereits in Einheit {0} vorhanden.", einheit.Bezeichnung),
-                    (string)null, (MessageType)null, (MessageOptions)null, (string)null, MessageOutput.MessageBox);
+                    null, null, null, null, MessageOutput.MessageBox);
         }
         #endregion
     }

@@ -274,7 +274,7 @@ namespace Forms.Wawi
                         int belegID = Convert.ToInt32(((DataRowView)tabelle.CurrentRow.DataBoundItem)["BelegID"]);
                         return (dr, BelegController.BelegLaden(belegID));
                     }
-                    return (dr, (BelegBase)null);
+                    return (dr, null);
                 }
             });
         }

@@ -229,13 +229,13 @@ namespace Logistik.Intrastat
     private DataRowLocker CreateDataRowLocker()
     {
       return new DataRowLocker(WindowsControlLibrary.Benutzerverwaltung.User.Current, "IntrastatMeldungen",
-        "IntraMeldungsID", (int) ID);
+        "IntraMeldungsID", ID);
     }
 
     private DataRowLocker CreateRowVersionInfo()
     {
       return new DataRowLocker(WindowsControlLibrary.Benutzerverwaltung.User.Current, "IntrastatMeldungen",
-        "IntraMeldungsID", (int) ID);
+        "IntraMeldungsID", ID);
     }
 
     /// <summary>

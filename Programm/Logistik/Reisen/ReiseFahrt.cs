@@ -212,8 +212,8 @@ namespace Logistik.Reisen
                     entfernung = IDR.GetDecimal("fpEntfernung");
                     routenID = IDR.GetNullsafeInt("FahrzeugRouteID", 0);
                     bemerkungen = IDR.GetString("aBemerkungen");
-                    anschriftVon = new Anschrift(IDR.GetInt32("AnschriftVonID"), (DatensatzHistory)null);
-                    anschriftNach = new Anschrift(IDR.GetInt32("AnschriftNachID"), (DatensatzHistory)null);
+                    anschriftVon = new Anschrift(IDR.GetInt32("AnschriftVonID"), null);
+                    anschriftNach = new Anschrift(IDR.GetInt32("AnschriftNachID"), null);
                     reiseID = IDR.GetInt32("ReiseID");
                     sequence = IDR.GetInt32("Sequence");
                 }

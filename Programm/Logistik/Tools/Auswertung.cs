@@ -556,7 +556,7 @@ public class Auswertung
 
         // The depreciation share is amount / DauerAfA × months in the report. For example 12 000 /
         // 36 × 3 = 1 000. DauerAfA = 0 gives 0 instead of dividing by zero.
-        dtKopf.Rows.Add(fz.Kennzeichen, fz.Marke + " " + fz.Typ, von, bis, FBToolkit.GetWährung(), fz.HalterName, anschriftHalter.Straße, anschriftHalter.Plz + " - " + anschriftHalter.Ort, abschreibungsbetrag, (fz.DauerAfA == 0) ? 0m : (abschreibungsbetrag / (decimal)fz.DauerAfA * (decimal)monateImBericht), kmGesamt, fz.DauerAfA.ToString(), fz.BeginnAfA.Datum.AddMonths(fz.DauerAfA - 1), (fz.DauerAfA == 0) ? 0m : (abschreibungsbetrag / (decimal)fz.DauerAfA), monateImBericht.ToString(), kostenBrutto, (kostenBrutto - ustAbzugsfähig), fz.UST, ustAbzugsfähig, ustGesamt, kmPrivat, kmWA, fz.Listenpreis, 1000m);
+        dtKopf.Rows.Add(fz.Kennzeichen, fz.Marke + " " + fz.Typ, von, bis, FBToolkit.GetWährung(), fz.HalterName, anschriftHalter.Straße, anschriftHalter.Plz + " - " + anschriftHalter.Ort, abschreibungsbetrag, (fz.DauerAfA == 0) ? 0m : (abschreibungsbetrag / fz.DauerAfA * monateImBericht), kmGesamt, fz.DauerAfA.ToString(), fz.BeginnAfA.Datum.AddMonths(fz.DauerAfA - 1), (fz.DauerAfA == 0) ? 0m : (abschreibungsbetrag / fz.DauerAfA), monateImBericht.ToString(), kostenBrutto, (kostenBrutto - ustAbzugsfähig), fz.UST, ustAbzugsfähig, ustGesamt, kmPrivat, kmWA, fz.Listenpreis, 1000m);
         ds.Tables.Add(dtKopf);
     }
 

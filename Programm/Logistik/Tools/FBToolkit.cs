@@ -378,7 +378,7 @@ namespace Logistik.Tools
             {
                 while (RD.Read())
                 {
-                    Fahrtzeit = Fahrtzeit.Add(new TimeSpan(((IDataRecordEx)RD).GetZephirDate("zeit").Datum.Hour, ((IDataRecordEx)RD).GetZephirDate("zeit").Datum.Minute, ((IDataRecordEx)RD).GetZephirDate("zeit").Datum.Second));
+                    Fahrtzeit = Fahrtzeit.Add(new TimeSpan(RD.GetZephirDate("zeit").Datum.Hour, RD.GetZephirDate("zeit").Datum.Minute, RD.GetZephirDate("zeit").Datum.Second));
                 }
             }
             return Fahrtzeit;

@@ -82,13 +82,13 @@ public class TransportSoftware
 		ZephirDataTable fenvitoDataTable = new ZephirDataTable(dbConn, "TransportSoftware", "select * from TransportSoftware where TransportSoftwareId = " + ID, null, new string[] { "TransportSoftwareId" });
 		if (fenvitoDataTable.RowCount != 0)
 		{
-			programmPfad = ((DataRecordEx)fenvitoDataTable).GetString("aProgrammPfad");
-			importVerzeichnis = ((DataRecordEx)fenvitoDataTable).GetString("aImportVerzeichnis");
-			bezeichnung = ((DataRecordEx)fenvitoDataTable).GetString("aBezeichnung");
+			programmPfad = fenvitoDataTable.GetString("aProgrammPfad");
+			importVerzeichnis = fenvitoDataTable.GetString("aImportVerzeichnis");
+			bezeichnung = fenvitoDataTable.GetString("aBezeichnung");
 			// The ID is taken from the row, not from the argument, so it is only set when the row
 			// exists.
-			softwareId = ((DataRecordEx)fenvitoDataTable).GetInt32("TransportSoftwareID");
-			tableName = ((DataRecordEx)fenvitoDataTable).GetString("aTableName");
+			softwareId = fenvitoDataTable.GetInt32("TransportSoftwareID");
+			tableName = fenvitoDataTable.GetString("aTableName");
 		}
 	}
 

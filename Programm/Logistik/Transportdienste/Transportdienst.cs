@@ -237,7 +237,7 @@ public class Transportdienst : LockableDatensatz
 				new Parameter("aFaxVorw", FaxVorw),
 				new Parameter("aFax", Fax),
 				new Parameter("glanschriftID", Anschrift.ID),
-				new Parameter("TransportSoftwareID", (object)null)
+				new Parameter("TransportSoftwareID", null)
 			};
 		}
 		// With software set, both tracking parts and the software ID are included, so 13

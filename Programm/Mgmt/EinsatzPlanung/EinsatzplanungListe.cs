@@ -470,7 +470,7 @@ namespace Mgmt.EinsatzPlanung
 											   };
 
 							aktuelleZuordnung.GültigBisDatum = reader.IsDBNull( "dateGueltigBis" ) ? null
-																								   : ( DateTime? )reader.GetDateTime( "dateGueltigBis" );
+																								   : reader.GetDateTime( "dateGueltigBis" );
 
 							// The columns read here come from the joined assignment row. A NULL in
 							// them would make these non-nullable getters fail.

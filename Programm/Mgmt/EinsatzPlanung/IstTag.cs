@@ -141,7 +141,7 @@ namespace Mgmt.EinsatzPlanung
                 // Missing attendance is flagged only on days with planned hours up to today;
                 // future days show no status.
                 var erwartet = Parent.Zeitkonto.Soll > 0 && Parent.Datum <= DateTime.Today;
-                SetStatus(erwartet ? IstStatus.AnwesenheitErwartet : IstStatus.KeineAnwesenheit, erwartet ? IstStatus.AnwesenheitErwartet.Bezeichnung : null, erwartet ? Parent.Parent.Parent.PersonalEinrichtung.AnwesenheitErwartetColor : (Color?)null, erwartet ? "!" : null);
+                SetStatus(erwartet ? IstStatus.AnwesenheitErwartet : IstStatus.KeineAnwesenheit, erwartet ? IstStatus.AnwesenheitErwartet.Bezeichnung : null, erwartet ? Parent.Parent.Parent.PersonalEinrichtung.AnwesenheitErwartetColor : null, erwartet ? "!" : null);
             }
             else
             {

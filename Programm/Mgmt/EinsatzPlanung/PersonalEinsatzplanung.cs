@@ -94,7 +94,7 @@ namespace Mgmt.EinsatzPlanung
 						byte wochenanzahl = CurSchichtplanZuordnung.Schichtplan.GetWochenanzahl(cur.Datum);
 						// Rotates through the plan's weeks: with AnfangsWochennummer 3, two weeks
 						// elapsed and 4 plan weeks, (5-1)%4+1 gives week 1.
-						cur.Soll = new SollTag(cur, CurSchichtplanZuordnung, (byte?)((curWochennummer - 1) % wochenanzahl + 1), (byte?)wochenanzahl);
+						cur.Soll = new SollTag(cur, CurSchichtplanZuordnung, (byte?)((curWochennummer - 1) % wochenanzahl + 1), wochenanzahl);
 					}
 					else
 					{

@@ -135,7 +135,7 @@ namespace Mgmt.Kalender
             KontextID = rd.GetInt32("KontextID");
             // The dates are reduced to day precision so BetrifftTag can compare whole days.
             DatumVon = rd.GetDateTime("dateStart").Date;
-            DatumBis = rd.IsDBNull("dateEnde") ? (DateTime?)null : rd.GetDateTime("dateEnde").Date;
+            DatumBis = rd.IsDBNull("dateEnde") ? null : rd.GetDateTime("dateEnde").Date;
 
             Uhrzeit = new Spanne(rd.GetInt32("MinutenVon"), rd.GetInt32("MinutenBis"));
             AbweichungKontext = EnumWrapper.GetByID<AbweichungKontext>(rd.GetInt32("eAbweichungKontext"));

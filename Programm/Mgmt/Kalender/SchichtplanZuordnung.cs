@@ -64,7 +64,7 @@ namespace Mgmt.Kalender
             SchichtplanID = rd.GetInt32("SchichtplanID");
             GültigVonDatum = rd.GetDateTime("dateGueltigVon");
             // A null end date in the database means the range is open-ended.
-            GültigBisDatum = rd.IsDBNull("dateGueltigBis") ? (DateTime?)null : rd.GetDateTime("dateGueltigBis");
+            GültigBisDatum = rd.IsDBNull("dateGueltigBis") ? null : rd.GetDateTime("dateGueltigBis");
             AnfangsWochennummer = rd.GetByte("AnfangsWochennummer");
             ArbeitsplatzID = rd.GetNullsafeInt("ArbeitsplatzID");
             // Negative stored minutes are clamped to zero, so the value is never negative after
@@ -148,7 +148,7 @@ namespace Mgmt.Kalender
                     SchichtplanZuordnung.ArbeitsplatzBezeichnung = new DatabaseLibrary.JSON.ZJson(WindowsControlLibrary.Benutzerverwaltung.User.Current.IsoCode, rd.GetString("ArbeitsplatzBezeichnung")).GetString();
                     if (WithRessourceInfos)
                     {
-                        SchichtplanZuordnung.RessourceID = rd.IsDBNull("RessourceID") ? (int?)null : rd.GetInt32("RessourceID");
+                        SchichtplanZuordnung.RessourceID = rd.IsDBNull("RessourceID") ? null : rd.GetInt32("RessourceID");
                         SchichtplanZuordnung.RessourceNummer = rd.GetString("RessourceNummer");
                         SchichtplanZuordnung.RessourceBezeichnung1 = rd.GetString("RessourceBezeichnung1");
                         SchichtplanZuordnung.RessourceBezeichnung2 = rd.GetString("RessourceBezeichnung2");

@@ -986,7 +986,7 @@ namespace PeriodenAbschluss.Elster
             // For quarterly filing, the period (month number 1–12) is mapped to the codes 41–44.
             // For example, period 5 gives 42. For monthly filing the month is zero-padded to two
             // digits, for example "03".
-            if ((BaseEnum)UStVA.Intervall == (BaseEnum)Abrechnungsintervall.Vierteljährliche)
+            if (UStVA.Intervall == Abrechnungsintervall.Vierteljährliche)
             {
                 if (Convert.ToInt32(quartal) <= 3)
                     nutzdatenustvoranmeldung = nutzdatenustvoranmeldung + "<Zeitraum>41</Zeitraum>" + EscapesequenzErstellen(at + 4);

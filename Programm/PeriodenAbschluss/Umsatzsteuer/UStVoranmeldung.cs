@@ -241,7 +241,7 @@ namespace PeriodenAbschluss.Umsatzsteuer {
 					}
 				}
 
-				uStVAID = (int)dbConn.InsertValues_ID("ustva",
+				uStVAID = dbConn.InsertValues_ID("ustva",
 				                                      new Parameter("dateDatum", DatumUStVAAbschluss), new Parameter("Periode", this.Periode), new Parameter("Jahr", Jahr),
 				                                      new Parameter("eSteuerart", Art), new Parameter("eTyp", Intervall), new Parameter("eSKR", skr.ID));
 				isNew = true;
@@ -319,7 +319,7 @@ namespace PeriodenAbschluss.Umsatzsteuer {
 					}
 				}
 
-				uStVAID = (int)dbConn.InsertValues_ID("ustva",
+				uStVAID = dbConn.InsertValues_ID("ustva",
 				                                      new Parameter("dateDatum", DatumUStVAAbschluss), new Parameter("Periode", Periode), new Parameter("Jahr",
 					Jahr),
 				                                      new Parameter("eSteuerart", this.Art), new Parameter("eTyp", Intervall), new Parameter("eSKR", skr.ID));
@@ -385,7 +385,7 @@ namespace PeriodenAbschluss.Umsatzsteuer {
 
 				}
 
-				uStVAID = (int)dbConn.InsertValues_ID("ustva",
+				uStVAID = dbConn.InsertValues_ID("ustva",
 				                                      new Parameter("dateDatum", DatumUStVAAbschluss), new Parameter("Periode", Periode),
 				                                      new Parameter("Jahr", Jahr),
 				                                      new Parameter("eSteuerart", this.Art), new Parameter("eTyp", this.Intervall), new Parameter("eSKR", skr.ID));
@@ -829,7 +829,7 @@ namespace PeriodenAbschluss.Umsatzsteuer {
 						int ustzeile = zdtZahlung.GetInt32("ustzeile");
 						int ustspalte = zdtZahlung.GetInt32("ustspalte");
 						int kennzahl = zdtZahlung.GetInt32("kennzahl");
-						decimal steuersatz = (decimal)zdtZahlung.GetNullsafeInt("Steuersatz", 0);
+						decimal steuersatz = zdtZahlung.GetNullsafeInt("Steuersatz", 0);
 						options = zdtZahlung.GetInt32("options");
 
 						bool wurdeEingebucht = false;
@@ -842,7 +842,7 @@ namespace PeriodenAbschluss.Umsatzsteuer {
 							int zustzeile = zdt.GetInt32("ustzeile");
 							int zustspalte = zdt.GetInt32("ustspalte");
 							int zkennzahl = zdt.GetInt32("kennzahl");
-							decimal zsteuersatz = (decimal)zdt.GetNullsafeInt("Steuersatz", 0);
+							decimal zsteuersatz = zdt.GetNullsafeInt("Steuersatz", 0);
 							decimal zsumme = !zdt.IsDBNull("Summ") ? zdt.GetDecimal("Summ") : 0.0m;
 
 							if (zustzeile == ustzeile && zustspalte == ustspalte && zkennzahl == kennzahl) {
@@ -895,7 +895,7 @@ namespace PeriodenAbschluss.Umsatzsteuer {
 						int ustzeile = zdtZahlungEU.GetInt32("ustzeile");
 						int ustspalte = zdtZahlungEU.GetInt32("ustspalte");
 						int kennzahl = zdtZahlungEU.GetInt32("kennzahl");
-						decimal steuersatz = (decimal)zdtZahlungEU.GetNullsafeInt("Steuersatz", 0);
+						decimal steuersatz = zdtZahlungEU.GetNullsafeInt("Steuersatz", 0);
 						options = zdtZahlungEU.GetInt32("options");
 
 						bool wurdeEingebucht = false;
@@ -905,7 +905,7 @@ namespace PeriodenAbschluss.Umsatzsteuer {
 							int zustzeile = zdt.GetInt32("ustzeile");
 							int zustspalte = zdt.GetInt32("ustspalte");
 							int zkennzahl = zdt.GetInt32("kennzahl");
-							decimal zsteuersatz = (decimal)zdt.GetNullsafeInt("Steuersatz", 0);
+							decimal zsteuersatz = zdt.GetNullsafeInt("Steuersatz", 0);
 							decimal zsumme = !zdt.IsDBNull("Summ") ? zdt.GetDecimal("Summ") : 0.0m;
 
 							if (zustzeile == ustzeile && zustspalte == ustspalte && zkennzahl == kennzahl) {
@@ -957,7 +957,7 @@ namespace PeriodenAbschluss.Umsatzsteuer {
 						int ustzeile = zdtZahlung2.GetInt32("ustzeile");
 						int ustspalte = zdtZahlung2.GetInt32("ustspalte");
 						int kennzahl = zdtZahlung2.GetInt32("kennzahl");
-						decimal steuersatz = (decimal)zdtZahlung2.GetNullsafeInt("Steuersatz", 0);
+						decimal steuersatz = zdtZahlung2.GetNullsafeInt("Steuersatz", 0);
 						options = zdtZahlung2.GetInt32("options");
 
 						bool wurdeEingebucht = false;
@@ -967,7 +967,7 @@ namespace PeriodenAbschluss.Umsatzsteuer {
 							int zustzeile = zdt.GetInt32("ustzeile");
 							int zustspalte = zdt.GetInt32("ustspalte");
 							int zkennzahl = zdt.GetInt32("kennzahl");
-							decimal zsteuersatz = (decimal)zdt.GetNullsafeInt("Steuersatz", 0);
+							decimal zsteuersatz = zdt.GetNullsafeInt("Steuersatz", 0);
 							decimal zsumme = !zdt.IsDBNull("Summ") ? zdt.GetDecimal("Summ") : 0.0m;
 
 							if (zustzeile == ustzeile && zustspalte == ustspalte && zkennzahl == kennzahl) {
@@ -1110,7 +1110,7 @@ namespace PeriodenAbschluss.Umsatzsteuer {
                 decimal satz = 0;
 
 				if (zeilentauschAktiv) {
-					satz = (decimal)zdt.GetNullsafeInt("Steuersatz", 0);		 
+					satz = zdt.GetNullsafeInt("Steuersatz", 0);		 
 				}
 
                 if (zeilentauschAktiv) {

@@ -22,7 +22,7 @@ namespace PeriodenAbschluss.Umsatzsteuer
     /// </summary>
     public class ZMeldung
     {
-        private static DateTimeFormatInfo dtfi = System.Globalization.DateTimeFormatInfo.GetInstance((IFormatProvider)new System.Globalization.CultureInfo(1031));
+        private static DateTimeFormatInfo dtfi = System.Globalization.DateTimeFormatInfo.GetInstance(new System.Globalization.CultureInfo(1031));
         public bool anzeige;
         public bool berichtigung;
         public int Elsterquartal;
@@ -192,7 +192,7 @@ namespace PeriodenAbschluss.Umsatzsteuer
             row["Ort"] = Mandant.Current.Anschrift.Ort;
             // Rounds up the number of sheets, e.g. 36 rows / 35 gives 2. Padding rows are counted
             // too.
-            Decimal bogenAnzahl = System.Math.Ceiling(Convert.ToDecimal(this.dtpositionen.Rows.Count) / (Decimal)this.anzahl);
+            Decimal bogenAnzahl = System.Math.Ceiling(Convert.ToDecimal(this.dtpositionen.Rows.Count) / this.anzahl);
             row["Einlagebogenanzahl"] = bogenAnzahl.ToString();
             // The flags are written as "1" or as an empty string, as the form fields expect.
             row["MonatlicheAbgabe"] = this.anzeige ? "1" : "";
@@ -406,7 +406,7 @@ namespace PeriodenAbschluss.Umsatzsteuer
         /// </summary>
         public string CreateQuery()
         {
-            using (DataReaderEx idataReaderEx = DbConnection.Current.getResultReaderEx("SELECT DISTINCT Jahr FROM ustpositionen WHERE Jahr <= " + this.jahr.ToString() + " AND eSKR = " + ((EnumWrapper)this.skr).ID.ToString() + " ORDER BY Jahr DESC LIMIT 1"))
+            using (DataReaderEx idataReaderEx = DbConnection.Current.getResultReaderEx("SELECT DISTINCT Jahr FROM ustpositionen WHERE Jahr <= " + this.jahr.ToString() + " AND eSKR = " + this.skr.ID.ToString() + " ORDER BY Jahr DESC LIMIT 1"))
             {
                 if (idataReaderEx.Rows == 0)
                     throw new ZephirException(Sprachtools.Translate("Für das Jahr <= {0} sind keine Umsatzsteuerpositionen vorhanden.", new object[1]
@@ -414,7 +414,7 @@ namespace PeriodenAbschluss.Umsatzsteuer
             this.jahr
                     }));
                 idataReaderEx.Read();
-                string ustJahr = ((DataRecordEx)idataReaderEx).GetString("Jahr");
+                string ustJahr = idataReaderEx.GetString("Jahr");
                 if (ustJahr == "0")
                     throw new ZephirException(Sprachtools.Translate("Es sind keine Positions-Daten für eine Umsatzsteuer-Voranmeldung <= {0} vorhanden.", new object[1]
                     {
@@ -423,11 +423,11 @@ namespace PeriodenAbschluss.Umsatzsteuer
                 StringBuilder stringBuilder = new StringBuilder();
                 // Matches customers either through the contra account of the booking line or
                 // through the booking's credit account. Origin 4 is excluded.
-                stringBuilder.AppendFormat("FROM buchungsvorgang bv\n LEFT JOIN sachkonto sk ON bv.KontoID=sk.SachkontoID AND bv.eKontoArtKonto=" + ((EnumWrapper)KontoArt.Sachkonto).ID.ToString() + "\n LEFT JOIN buchung b ON bv.BuchungID=b.BuchungID\n JOIN ustvakontozuordnung uvk ON uvk.SkID=sk.SachkontoID JOIN ustpositionen ustpos ON ustpos.eSKR = " + ((EnumWrapper)this.skr).ID.ToString() + " AND ustpos.UStID=uvk.UStID AND ustpos.eTyp=0 AND ustpos.UStZeile<>0 AND ustpos.UStSpalte = 1 AND ustpos.Jahr=" + ustJahr + " JOIN kunden k ON ((bv.GegenKontoID=k.KontoID AND bv.eKontoartGegenkonto={0}) OR (b.KontoHabenID=k.KontoID AND b.eKontoartHaben={0})) \n LEFT JOIN buchungsperiode bp ON b.PeriodeID=bp.PeriodeID\n WHERE b.eHerkunft<>{1} AND sk.SKRNummer={2} AND sk.bUStVA=1 AND bp.Jahr={3}", new object[4]
+                stringBuilder.AppendFormat("FROM buchungsvorgang bv\n LEFT JOIN sachkonto sk ON bv.KontoID=sk.SachkontoID AND bv.eKontoArtKonto=" + KontoArt.Sachkonto.ID.ToString() + "\n LEFT JOIN buchung b ON bv.BuchungID=b.BuchungID\n JOIN ustvakontozuordnung uvk ON uvk.SkID=sk.SachkontoID JOIN ustpositionen ustpos ON ustpos.eSKR = " + this.skr.ID.ToString() + " AND ustpos.UStID=uvk.UStID AND ustpos.eTyp=0 AND ustpos.UStZeile<>0 AND ustpos.UStSpalte = 1 AND ustpos.Jahr=" + ustJahr + " JOIN kunden k ON ((bv.GegenKontoID=k.KontoID AND bv.eKontoartGegenkonto={0}) OR (b.KontoHabenID=k.KontoID AND b.eKontoartHaben={0})) \n LEFT JOIN buchungsperiode bp ON b.PeriodeID=bp.PeriodeID\n WHERE b.eHerkunft<>{1} AND sk.SKRNummer={2} AND sk.bUStVA=1 AND bp.Jahr={3}", new object[4]
                 {
-          ((EnumWrapper) KontoArt.Kunde).ID,
+          KontoArt.Kunde.ID,
           4,
-          ((EnumWrapper) FiBuParameter.GetFibuParameter().SKR).ID,
+          FiBuParameter.GetFibuParameter().SKR.ID,
           this.jahr
                 });
                 if (this.quartal > 0)

@@ -234,7 +234,7 @@ namespace PersonalModul.Arbeitszeiterfassung
                     KrankmeldungTageVortrag = rd.GetInt32("krankVortrag");
                     // A missing closing year arrives through the LEFT JOIN as 0 and is stored as
                     // null.
-                    Abschlussjahr = rd.GetInt32("jahr") == 0 ? (int?)null : rd.GetInt32("jahr");
+                    Abschlussjahr = rd.GetInt32("jahr") == 0 ? null : rd.GetInt32("jahr");
                 }
                 else
                     throw new Exception(string.Format("Mitarbeiter mit ID {0} existiert nicht.", MitarbeiterID));
@@ -362,7 +362,7 @@ namespace PersonalModul.Arbeitszeiterfassung
                     UrlaubVortragVerfallen = rd.GetDecimal("fpVerfallenerUrl");
                     // A missing closing year arrives through the LEFT JOIN as 0 and is stored as
                     // null.
-                    Abschlussjahr = rd.GetInt32("jahr") == 0 ? (int?)null : rd.GetInt32("jahr");
+                    Abschlussjahr = rd.GetInt32("jahr") == 0 ? null : rd.GetInt32("jahr");
                 }
                 else
                     throw new Exception(string.Format("Mitarbeiter mit ID {0} existiert nicht.", MitarbeiterID));

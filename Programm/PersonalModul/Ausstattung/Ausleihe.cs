@@ -719,7 +719,7 @@ namespace PersonalModul.Ausstattung
                         new DatabaseLibrary.Parameter("LieferantenID", LieferantID),
                         new DatabaseLibrary.Parameter("KundenID", null),
                         new DatabaseLibrary.Parameter("BenutzerID", null),
-                        new DatabaseLibrary.Parameter("AnspID", AnspID > 0 ? (object)AnspID : null) });
+                        new DatabaseLibrary.Parameter("AnspID", AnspID > 0 ? AnspID : null) });
                 }
                 else if (KundenID != 0)
                 {
@@ -729,7 +729,7 @@ namespace PersonalModul.Ausstattung
                         new DatabaseLibrary.Parameter("LieferantenID", null),
                         new DatabaseLibrary.Parameter("KundenID", KundenID),
                         new DatabaseLibrary.Parameter("BenutzerID", null),
-                        new DatabaseLibrary.Parameter("AnspID", AnspID > 0 ? (object)AnspID : null) });
+                        new DatabaseLibrary.Parameter("AnspID", AnspID > 0 ? AnspID : null) });
                 }
                 else if (BenutzerID != 0)
                 {

@@ -44,8 +44,8 @@ namespace PersonalModul.Ausstattung
             ausl[Spalte_Invnr] = Ausleihe.Ausstattung.Inventarnummer;
             ausl[Spalte_Sernr] = Ausleihe.Ausstattung.Kennzeichen;
             // Missing dates are written as DBNull so that the DateTime column accepts them.
-            ausl[Spalte_AusgeliehenAm] = Ausleihe.DatumAusleihe == null ? System.DBNull.Value : (object)Ausleihe.DatumAusleihe.Datum;
-            ausl[Spalte_ZurückgebenBis] = Ausleihe.DatumRückgabefrist == null ? System.DBNull.Value : (object)Ausleihe.DatumRückgabefrist.Datum;
+            ausl[Spalte_AusgeliehenAm] = Ausleihe.DatumAusleihe == null ? System.DBNull.Value : Ausleihe.DatumAusleihe.Datum;
+            ausl[Spalte_ZurückgebenBis] = Ausleihe.DatumRückgabefrist == null ? System.DBNull.Value : Ausleihe.DatumRückgabefrist.Datum;
             ausl[Spalte_Bemerkungen] = Ausleihe.Bemerkungen;
             ausl[Spalte_Person] = Ausleihe.Vorname + " " + Ausleihe.Nachname;
             // Any loan without a valid PersID is labelled a contract-worker number, even for

@@ -60,7 +60,7 @@ namespace PersonalModul.PersonalEinrichtung
             {
                 new DatabaseLibrary.Parameter("dateVerfall", RestansprücheVerfallsdatum),
                 new DatabaseLibrary.Parameter("bAutoloeschen", (short)((AutoBereinigungZeitwirtschaft?1:0)+(AutoPersonalEntlassen?0:2))),
-                new DatabaseLibrary.Parameter("alterDaten", (Int32)BereinigungZeitwirtschaftJahre),
+                new DatabaseLibrary.Parameter("alterDaten", BereinigungZeitwirtschaftJahre),
                 new DatabaseLibrary.Parameter("RalvenorPause1Ab", RalvenorPause1Ab),
                 new DatabaseLibrary.Parameter("RalvenorPause2Ab", RalvenorPause2Ab),
                 new DatabaseLibrary.Parameter("RalvenorPause1", RalvenorPause1),
@@ -120,7 +120,7 @@ namespace PersonalModul.PersonalEinrichtung
 
             // A null column or text that does not parse as a Guid both yield null, so an
             // unreadable value is dropped without an error.
-            RalvenorMandantGuid = reader.IsDBNull("RalvenorMandantGuid") ? null : (Guid.TryParse(reader.GetString("RalvenorMandantGuid"), out Guid g) ? (Guid?)g : null);
+            RalvenorMandantGuid = reader.IsDBNull("RalvenorMandantGuid") ? null : (Guid.TryParse(reader.GetString("RalvenorMandantGuid"), out Guid g) ? g : null);
             RalvenorMandantKey = reader.IsDBNull("RalvenorMandantKey") ? null : reader.GetBlob("RalvenorMandantKey");
             RalvenorServer = reader.GetString("RalvenorServer");
             RalvenorImportIntervallMinuten = reader.GetInt32("RalvenorServiceIntervallMinuten");

@@ -395,8 +395,8 @@ namespace ProjektModul.Drucken
                     foreach (ITermin T in (List<ITermin>) ObjectSupport.InvokeStaticMethod(Dlls.Daten_Pim, "PIMModul.Termin", "AufgabenTermine", new object[]
                     {
                         P.Hauptaufgabe.Node.AllRekursiv.Select(s => s.ID).ToList(),
-                        TermineVon == DateTime.MinValue ? null : (object) TermineVon,
-                        TermineBis == DateTime.MinValue ? null : (object) TermineBis
+                        TermineVon == DateTime.MinValue ? null : TermineVon,
+                        TermineBis == DateTime.MinValue ? null : TermineBis
                     }))
                     {
                         DataRow R = t.NewRow();
@@ -457,7 +457,7 @@ namespace ProjektModul.Drucken
                             // Net documents keep the stored total. Otherwise the tax amount is
                             // added and the sum is stored as text with two decimals, which the
                             // decimal column parses back. Example: 100 plus 19 gives "119.00".
-                            R[Gesamtwert] = BN == BruttoNetto.Netto ? (object) Ganzewert : (Ganzewert + RD.GetDecimal("fpSteuerBetrag")).ToString("n2");
+                            R[Gesamtwert] = BN == BruttoNetto.Netto ? Ganzewert : (Ganzewert + RD.GetDecimal("fpSteuerBetrag")).ToString("n2");
                             t.Rows.Add(R);
                         }
                     }

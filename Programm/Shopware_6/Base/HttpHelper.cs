@@ -509,7 +509,7 @@ namespace Shopware_6.Base
             var result = getHttpResponseMessage_and_ObjectJAH<T>(Request, out Value, out PlainErrorMsg, out StatusCode, null, MitStandardSprache);
 
             Trace.WriteLine($"Shopware Response {Request.Method} {Request.RequestUri} Status={StatusCode}\r\n" +
-                                $"Value:\r\n{(Value != null ? Object2Json((object)Value) : "null")}");
+                                $"Value:\r\n{(Value != null ? Object2Json(Value) : "null")}");
 
             if (result == ResultCode.Error)
             {

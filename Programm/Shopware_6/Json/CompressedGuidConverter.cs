@@ -14,12 +14,12 @@ namespace Shopware_6.Json
 		public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
 		{
 			if (reader.TokenType == JsonToken.Null)
-				return objectType == typeof(Guid?) ? null : (object)Guid.Empty;
+				return objectType == typeof(Guid?) ? null : Guid.Empty;
 
 			var s = reader.Value?.ToString();
 
 			if (string.IsNullOrWhiteSpace(s))
-				return objectType == typeof(Guid?) ? null : (object)Guid.Empty;
+				return objectType == typeof(Guid?) ? null : Guid.Empty;
 
 			return Guid.Parse(s);
 		}

@@ -34,7 +34,7 @@ namespace Zahlungsverkehr.DTAZV
 			}
 			// Only foreign transfers get a Q record. Every other payment type throws before any
 			// field is appended.
-			if ((ZahlungsArt)AktZahlung.ZahlungsArt != ZahlungsArt.Auslandsüberweisung)
+			if (AktZahlung.ZahlungsArt != ZahlungsArt.Auslandsüberweisung)
 			{
 				throw new ApplicationException(Sprachtools.Translate("Diese Zahlungsart wird nicht unterstützt"));
 			}

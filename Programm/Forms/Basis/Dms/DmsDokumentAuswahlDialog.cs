@@ -60,7 +60,7 @@ namespace Forms.Basis.Dms
             klassifizierungsDetailsHauptbelegnummer = klassifizierungattribute.SingleOrDefault(k => k.Name == "ZA-Hauptbeleg");
             dokumenttypen = Dokumenttypen;
 
-            lvDokumente.InitSpalte(chID, ColumnType.Int, (EcoDmsDocument dok) => (int?)dok.DokumentInfo.ID);
+            lvDokumente.InitSpalte(chID, ColumnType.Int, (EcoDmsDocument dok) => dok.DokumentInfo.ID);
             lvDokumente.InitSpalte(chDateiname, ColumnType.String, (EcoDmsDocument dok) => dok.Dateiname);
 
 
@@ -71,12 +71,12 @@ namespace Forms.Basis.Dms
             lvDokumente.InitSpalte(chDokumentstatus, ColumnType.String,
                 (EcoDmsDocument dok) => int.TryParse(dok.DokumentInfo.KlassifizierungsWerte["status"].ToString(), out var value) ? status[value].Name : "");
             // Dates that do not parse give null, which leaves the cell empty instead of failing.
-            lvDokumente.InitSpalte(chArchivierungsdatum, ColumnType.Date, (EcoDmsDocument dok) => DateTime.TryParse(dok.DokumentInfo.KlassifizierungsWerte["cdate"].ToString(), out var value) ? value : (DateTime?)null);
-            lvDokumente.InitSpalte(chWiedervorlagedatum, ColumnType.Date, (EcoDmsDocument dok) => DateTime.TryParse(dok.DokumentInfo.KlassifizierungsWerte["defdate"].ToString(), out var value) ? value : (DateTime?)null);
-            lvDokumente.InitSpalte(chÄnderungsdatum, ColumnType.Date, (EcoDmsDocument dok) => DateTime.TryParse(dok.DokumentInfo.KlassifizierungsWerte["ctimestamp"].ToString(), out var value) ? value : (DateTime?)null);
+            lvDokumente.InitSpalte(chArchivierungsdatum, ColumnType.Date, (EcoDmsDocument dok) => DateTime.TryParse(dok.DokumentInfo.KlassifizierungsWerte["cdate"].ToString(), out var value) ? value : null);
+            lvDokumente.InitSpalte(chWiedervorlagedatum, ColumnType.Date, (EcoDmsDocument dok) => DateTime.TryParse(dok.DokumentInfo.KlassifizierungsWerte["defdate"].ToString(), out var value) ? value : null);
+            lvDokumente.InitSpalte(chÄnderungsdatum, ColumnType.Date, (EcoDmsDocument dok) => DateTime.TryParse(dok.DokumentInfo.KlassifizierungsWerte["ctimestamp"].ToString(), out var value) ? value : null);
             lvDokumente.InitSpalte(chBemerkung, ColumnType.String, (EcoDmsDocument dok) => dok.DokumentInfo.KlassifizierungsWerte["bemerkung"].ToString());
-            lvDokumente.InitSpalte(chGültigAb, ColumnType.Date, (EcoDmsDocument dok) => DateTime.TryParse(dok.DokumentInfo.KlassifizierungsWerte[klassifizierungsDetailsGültigAb.ID].ToString(), out var value) ? value : (DateTime?)null);
-            lvDokumente.InitSpalte(chGültigBis, ColumnType.Date, (EcoDmsDocument dok) => DateTime.TryParse(dok.DokumentInfo.KlassifizierungsWerte[klassifizierungsDetailsGültigBis.ID].ToString(), out var value) ? value : (DateTime?)null);
+            lvDokumente.InitSpalte(chGültigAb, ColumnType.Date, (EcoDmsDocument dok) => DateTime.TryParse(dok.DokumentInfo.KlassifizierungsWerte[klassifizierungsDetailsGültigAb.ID].ToString(), out var value) ? value : null);
+            lvDokumente.InitSpalte(chGültigBis, ColumnType.Date, (EcoDmsDocument dok) => DateTime.TryParse(dok.DokumentInfo.KlassifizierungsWerte[klassifizierungsDetailsGültigBis.ID].ToString(), out var value) ? value : null);
 
             // Nur beim Belegaufruf macht es Sinn, die Hauptbelegnummer-Spalte anzuzeigen
             if (belegaufruf)
@@ -85,7 +85,7 @@ namespace Forms.Basis.Dms
             }
             else
             {
-                ((BaseListView)lvDokumente).HideColumn(chHauptbelegNr);
+                lvDokumente.HideColumn(chHauptbelegNr);
             }
 
             // The list gets its own copy of the documents taken at this point.

@@ -43,7 +43,7 @@ namespace PersonalModul.PersonalEinrichtung.Urlaubsart
             jsonBeschreibung = new ZJson(user.IsoCode, rd.GetString("aBeschreibung"));
             // A NULL column gives null, and so does text that does not parse as a Guid. Guid.Empty
             // is never produced here.
-            RalvenorEventGuid = !rd.IsDBNull("RalvenorEventGuid") ? Guid.TryParse(rd.GetString("RalvenorEventGuid"), out Guid g) ? g : (Guid?)null : default;
+            RalvenorEventGuid = !rd.IsDBNull("RalvenorEventGuid") ? Guid.TryParse(rd.GetString("RalvenorEventGuid"), out Guid g) ? g : null : default;
             Sortierposition = rd.GetInt16("Sortierposition");
             // The bits are 1 for official and 2 for inactive, matching GetSaveParameter.
             var optionen = rd.GetInt32("eOptionen");

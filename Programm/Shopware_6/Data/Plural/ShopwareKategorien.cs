@@ -75,7 +75,7 @@ namespace Shopware_6.Data.Plural
                     DictKategorienIDs.Add(ka.Id, ka);
 
                     var level_joined_Strings
-                        = ((JContainer)ka.Breadcrumb)
+                        = ka.Breadcrumb
                               .Values<string>()
                               .ToList();
 

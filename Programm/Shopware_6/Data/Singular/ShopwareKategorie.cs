@@ -185,7 +185,7 @@ namespace Shopware_6.Data.Singular
             // only the ancestors. An empty breadcrumb gives an empty array.
             get
             {
-                var t = ((JToken)Breadcrumb).ToObject<List<string>>() ?? new List<string>();
+                var t = Breadcrumb.ToObject<List<string>>() ?? new List<string>();
 
                 if (t.Count > 0)
                 {
