@@ -495,7 +495,7 @@ namespace FormularModul
 
                                 FObj.Left = przz;
                                 FObj.Width = w > 60 ? w : 60;
-                                FObj.ObjectFormat.HorizontalAlignment = (al);
+                                FObj.ObjectFormat.HorizontalAlignment = al;
 
                                 FObj1.Left = FObj.Left;
                                 FObj1.Width = FObj.Width;

@@ -329,7 +329,7 @@ namespace AnlagenBuchhaltung.Abschreibungsplan
                 else if (AfA_EW.Methode == AbschreibungsMethode.SofortabschreibungGWG)
                     AfA_EW.Faktor = 100;
                 else if (AfA_EW.Methode == AbschreibungsMethode.AbschreibungGWGseit2008)
-                    AfA_EW.Faktor = (20);
+                    AfA_EW.Faktor = 20;
                 else if (AfA_EW.Methode == AbschreibungsMethode.keineAbschreibung)
                     AfA_EW.Faktor = 1;
 

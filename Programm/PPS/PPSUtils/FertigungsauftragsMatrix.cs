@@ -230,8 +230,8 @@ namespace PPS.PPSUtils
 				{
 					// Positions without conditions are chained to their predecessor in sort order
 					// with weight 101, which is 100 % done plus OFFSET.
-					this[i - 1, i] = (101);
-					this[i, i - 1] = (101);
+					this[i - 1, i] = 101;
+					this[i, i - 1] = 101;
 				}
 			}
 		}
