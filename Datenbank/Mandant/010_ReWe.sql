@@ -7,7 +7,7 @@ CREATE TABLE IF NOT EXISTS `fibuparameter` (
   `FiBuParameterID` INT NOT NULL AUTO_INCREMENT,
   `bKSTRechnung` TINYINT(1) NOT NULL DEFAULT 0,
   `bKTRRechnung` TINYINT(1) NOT NULL DEFAULT 0,
-  `eTorderelSchnittstelle` INT NOT NULL DEFAULT 0,
+  `eDatevSchnittstelle` INT NOT NULL DEFAULT 0,
   `eMaske` INT NOT NULL DEFAULT 0,
   `eAufteilung` INT NOT NULL DEFAULT 0,
   `Nachkomma` INT NOT NULL DEFAULT 0,
@@ -135,7 +135,7 @@ CREATE TABLE IF NOT EXISTS `sachkonto` (
   `bOPKonto` TINYINT(1) NOT NULL DEFAULT 0,
   `bSaldouebernahme` TINYINT(1) NOT NULL DEFAULT 0,
   `bSperre` TINYINT(1) NOT NULL DEFAULT 0,
-  `bTorderelAutomatikkonto` TINYINT(1) NOT NULL DEFAULT 0,
+  `bDatevAutomatikkonto` TINYINT(1) NOT NULL DEFAULT 0,
   `bUStVA` TINYINT(1) NOT NULL DEFAULT 0,
   `fpVortrag` DECIMAL(18,4) NOT NULL DEFAULT 0,
   `fpVortragVorJahr` DECIMAL(18,4) NOT NULL DEFAULT 0,
@@ -234,7 +234,7 @@ CREATE TABLE IF NOT EXISTS `kstkontozuordnung` (
   PRIMARY KEY (`KostenstelleKontoID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
--- die Konten, TORDEREL und NummerOriginal ohne Vorgabe: ein neuer Schlüssel (InsertNew) und Save schreiben NULL für
+-- die Konten, DATEV und NummerOriginal ohne Vorgabe: ein neuer Schlüssel (InsertNew) und Save schreiben NULL für
 -- "kein Konto"/"kein Originalschlüssel", gelesen wird NULL als 0 bzw. als leere Nummer
 CREATE TABLE IF NOT EXISTS `steuerschluessel` (
   `SteuerschluesselID` INT NOT NULL AUTO_INCREMENT,
@@ -248,7 +248,7 @@ CREATE TABLE IF NOT EXISTS `steuerschluessel` (
   `SkontoKonto` INT,
   `eKontenrahmenart` INT NOT NULL DEFAULT 0,
   `eSchluesselart` INT NOT NULL DEFAULT 0,
-  `TORDEREL` INT,
+  `DATEV` INT,
   `fpSteuersatz` DECIMAL(18,4) NOT NULL DEFAULT 0,
   `bAktiv` TINYINT(1) NOT NULL DEFAULT 0,
   `NummerOriginal` INT,
@@ -286,12 +286,12 @@ CREATE TABLE IF NOT EXISTS `zahlungsbedingungen` (
   `bFixTermine` TINYINT(1) NOT NULL DEFAULT 0,
   `bFolgemonat` TINYINT(1) NOT NULL DEFAULT 0,
   `bDatevsperre` TINYINT(1) NOT NULL DEFAULT 0,
-  `bTorderelAusgelagert` TINYINT(1) NOT NULL DEFAULT 0,
+  `bDatevAusgelagert` TINYINT(1) NOT NULL DEFAULT 0,
   PRIMARY KEY (`ZBedID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 CREATE TABLE IF NOT EXISTS `datevstammdaten` (
-  `TorderelStammdatenID` INT NOT NULL AUTO_INCREMENT,
+  `DatevStammdatenID` INT NOT NULL AUTO_INCREMENT,
   `Kennzeichen` BIGINT NOT NULL DEFAULT 0,
   `KontoID` INT,
   `aKennzeichenBezeichnung` VARCHAR(255),
@@ -299,7 +299,7 @@ CREATE TABLE IF NOT EXISTS `datevstammdaten` (
   `bAusgelagert` TINYINT(1) NOT NULL DEFAULT 0,
   `eDatenTyp` INT NOT NULL DEFAULT 0,
   `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
-  PRIMARY KEY (`TorderelStammdatenID`)
+  PRIMARY KEY (`DatevStammdatenID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 -- Mahnwesen-Einstellungen: die Schreibhelfer geben Tabellennamen klein weiter, gelesen wird sie als
 -- "MahnwesenEinrichtung"; auf einem Server mit Groß-/Kleinschreibung der Tabellennamen zeigt die Sicht
@@ -613,9 +613,9 @@ CREATE TABLE IF NOT EXISTS `buchung` (
   `ZahlungID` INT,
   `EUBuchungID` INT,
   `WiederkehrendeBuchungID` INT,
-  `bTorderelAktiv` TINYINT(1) NOT NULL DEFAULT 0,
-  `TorderelSteuerSchluessel` INT NOT NULL DEFAULT 0,
-  `TorderelNummer` INT,
+  `bDatevAktiv` TINYINT(1) NOT NULL DEFAULT 0,
+  `DatevSteuerSchluessel` INT NOT NULL DEFAULT 0,
+  `DatevNummer` INT,
   `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
   PRIMARY KEY (`BuchungID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
@@ -657,18 +657,18 @@ CREATE TABLE IF NOT EXISTS `buchungsvorgang` (
   `aBelegNr1` VARCHAR(255) NOT NULL DEFAULT '',
   `aBelegNr2` VARCHAR(255),
   `aBuchungsText` VARCHAR(255) NOT NULL DEFAULT '',
-  `bTorderelAusgelagert` TINYINT(1) NOT NULL DEFAULT 0,
+  `bDatevAusgelagert` TINYINT(1) NOT NULL DEFAULT 0,
   PRIMARY KEY (`BuchungVorgangID`),
   KEY `BuchungID` (`BuchungID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
--- DATEV-Steuerschlüssel (FiBuModul.Datevschlüssel); die Buchung liest ihren über TorderelSteuerschluessel
+-- DATEV-Steuerschlüssel (FiBuModul.Datevschlüssel); die Buchung liest ihren über DatevSteuerschluessel
 CREATE TABLE IF NOT EXISTS `datevsteuerschluessel` (
-  `TorderelStSchlID` INT NOT NULL AUTO_INCREMENT,
+  `DatevStSchlID` INT NOT NULL AUTO_INCREMENT,
   `Nummer` INT NOT NULL DEFAULT 0,
   `aBezeichnung` VARCHAR(255) NOT NULL DEFAULT '',
   `fpSteuersatz` DECIMAL(18,4) NOT NULL DEFAULT 0,
   `bBerichtigung` SMALLINT NOT NULL DEFAULT 0,
-  PRIMARY KEY (`TorderelStSchlID`)
+  PRIMARY KEY (`DatevStSchlID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 -- aufgeteilte Konten einer Buchung (Standardbuchung.AufgeteilteKontenSpeichern) und einer wiederkehrenden Buchung
 CREATE TABLE IF NOT EXISTS `buchungsplitkonto` (
@@ -716,9 +716,9 @@ CREATE TABLE IF NOT EXISTS `buchungsnummern_pool` (
   `Jahr` INT NOT NULL,
   PRIMARY KEY (`Buchungsnummer`, `Jahr`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
--- DATEV-Bewegungsdaten der Zahlungsbedingungen bis zur Auslagerung (Torderel.TorderelZahlungsbedingungen)
+-- DATEV-Bewegungsdaten der Zahlungsbedingungen bis zur Auslagerung (Datev.DatevZahlungsbedingungen)
 CREATE TABLE IF NOT EXISTS `datevzahlungsbedingungen` (
-  `TorderelZahlungsbedingungenID` INT NOT NULL AUTO_INCREMENT,
+  `DatevZahlungsbedingungenID` INT NOT NULL AUTO_INCREMENT,
   `ZBedID` INT,
   `aBezeichnung` VARCHAR(255) NOT NULL DEFAULT '',
   `NettoTage` INT NOT NULL DEFAULT 0,
@@ -730,15 +730,15 @@ CREATE TABLE IF NOT EXISTS `datevzahlungsbedingungen` (
   `bFolgemonat` TINYINT(1) NOT NULL DEFAULT 0,
   `bAusgelagert` TINYINT(1) NOT NULL DEFAULT 0,
   `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
-  PRIMARY KEY (`TorderelZahlungsbedingungenID`)
+  PRIMARY KEY (`DatevZahlungsbedingungenID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
--- Kennzahlen, TorderelEinrichtung und ZahlParameter lesen diese Tabellen unter gemischt geschriebenen Namen:
+-- Kennzahlen, DatevEinrichtung und ZahlParameter lesen diese Tabellen unter gemischt geschriebenen Namen:
 -- Sichten nur ohne lower_case_table_names=1 (scripts/db-start.sh)
 EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Kennzahlen` AS SELECT * FROM `kennzahlen`', 'DO 0');
--- DATEV-Bewegungsdaten (Torderel.TorderelBewegungsdaten: Spalten aus Save/Load; die Datumsspalten dateDatum, dateFaellig,
+-- DATEV-Bewegungsdaten (Datev.DatevBewegungsdaten: Spalten aus Save/Load; die Datumsspalten dateDatum, dateFaellig,
 -- dateLeistungsDatum und dateSteuerPeriodeDatum hält die Klasse als Zahl JJJJMMTT, 0 für kein Datum)
 CREATE TABLE IF NOT EXISTS `datevbewegungsdaten` (
-  `TorderelBewegungsdatenID` INT NOT NULL AUTO_INCREMENT,
+  `DatevBewegungsdatenID` INT NOT NULL AUTO_INCREMENT,
   `aUmsatzKennzeichen` VARCHAR(1) NOT NULL DEFAULT '',
   `fpUmsatz` DECIMAL(18,4) NOT NULL DEFAULT 0,
   `Buchungsschluessel` INT NOT NULL DEFAULT 0,
@@ -776,7 +776,7 @@ CREATE TABLE IF NOT EXISTS `datevbewegungsdaten` (
   `bFestschreibekennzeichen` TINYINT(1) NOT NULL DEFAULT 0,
   `dateExport` DATETIME,
   `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
-  PRIMARY KEY (`TorderelBewegungsdatenID`)
+  PRIMARY KEY (`DatevBewegungsdatenID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Datevbewegungsdaten` AS SELECT * FROM `datevbewegungsdaten`', 'DO 0');
 EXECUTE IMMEDIATE IF(@@lower_case_table_names = 0, 'CREATE OR REPLACE VIEW `Datevstammdaten` AS SELECT * FROM `datevstammdaten`', 'DO 0');
@@ -850,8 +850,8 @@ CREATE TABLE IF NOT EXISTS `kassenbeleg` (
   `SteuerschluesselID` INT,
   `fpSteuerSatz` DECIMAL(18,4) NOT NULL DEFAULT 0,
   `fpSteuerBetrag` DECIMAL(18,4) NOT NULL DEFAULT 0,
-  `bTorderelAusgelagert` TINYINT(1) NOT NULL DEFAULT 0,
-  `TorderelSteuerschluessel` INT NOT NULL DEFAULT 0,
+  `bDatevAusgelagert` TINYINT(1) NOT NULL DEFAULT 0,
+  `DatevSteuerschluessel` INT NOT NULL DEFAULT 0,
   `BearbeiterID` INT,
   `bVerbucht` TINYINT(1) NOT NULL DEFAULT 0,
   `VersionHash` BIGINT UNSIGNED NOT NULL DEFAULT 0,
@@ -988,9 +988,9 @@ CREATE TABLE IF NOT EXISTS `wiederkehrendebuchung` (
   `KostenstelleHabenID` INT,
   `KostentraegerSollID` INT,
   `KostentraegerHabenID` INT,
-  `TorderelSteuerSchluessel` INT NOT NULL DEFAULT 0,
+  `DatevSteuerSchluessel` INT NOT NULL DEFAULT 0,
   `fpSkonto` DECIMAL(18,4) NOT NULL DEFAULT 0,
-  `bTorderelAktiv` TINYINT(1) NOT NULL DEFAULT 0,
+  `bDatevAktiv` TINYINT(1) NOT NULL DEFAULT 0,
   `bSollbesteuerung` TINYINT(1) NOT NULL DEFAULT 0,
   `fpKurs` DECIMAL(18,6) NOT NULL DEFAULT 1,
   `WaehrungID` INT NOT NULL DEFAULT 0,

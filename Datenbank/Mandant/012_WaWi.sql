@@ -226,7 +226,7 @@ CREATE TABLE IF NOT EXISTS `einkaufbeleg` (
   `fpBezahlt` DECIMAL(20,6) NOT NULL DEFAULT 0,
   `fpRueckgeld` DECIMAL(20,6) NOT NULL DEFAULT 0,
   `dateLetzteZahlung` DATETIME,
-  `bTorderelAusgelagert` TINYINT(1) NOT NULL DEFAULT 0,
+  `bDatevAusgelagert` TINYINT(1) NOT NULL DEFAULT 0,
   `eUBLXMLExportstatus` INT NOT NULL DEFAULT 0,
   `bGebucht` TINYINT(1) NOT NULL DEFAULT 0,
   `bGeschuetzt` TINYINT(1) NOT NULL DEFAULT 0,
@@ -565,7 +565,7 @@ CREATE TABLE IF NOT EXISTS `kunden` (
   `eLieferantenTyp` INT NOT NULL DEFAULT 0,
   `StSchlID` INT,
   `kundenzuschussID` INT,
-  `TorderelNr` INT NOT NULL DEFAULT 0,
+  `DatevNr` INT NOT NULL DEFAULT 0,
   -- fahrt1: Web, Telefon, Fax und Mobil liest Geschäftspartner.Load mit GetString, ein neuer Partner übernimmt sie aus seiner
   -- Vorlage und jeder Beleg formatiert die Telefonnummer des Partners (Lieferanschrift.SetGeschäftspartner)
   `aWeb` VARCHAR(255) DEFAULT '',

@@ -863,10 +863,10 @@ namespace BelegVerbuchen
 				}
 				eurechnung.Herkunft = Herkunft.Unbestimmt;
 				eurechnung.AktSitzung = aktSitzung;
-				eurechnung.TorderelAktiv = false;
+				eurechnung.DatevAktiv = false;
 				eurechnung.AktStSchl = FiBuParameter.NullSteuerschlüssel;
 				eurechnung.SteuerBetrag[0] = 0;
-				eurechnung.TorderelSchl = 0;
+				eurechnung.DatevSchl = 0;
 				eurechnung.QStGewinnBetrag = 0;
 				eurechnung.QStMwStBetrag = 0;
 				eurechnung.QStGwStBetrag = 0;
@@ -936,10 +936,10 @@ namespace BelegVerbuchen
 			}
 			eurechnung.Herkunft = Herkunft.OPManager;
 			eurechnung.AktSitzung = aktSitzung;
-			eurechnung.TorderelAktiv = false;
+			eurechnung.DatevAktiv = false;
 			eurechnung.AktStSchl = FiBuParameter.NullSteuerschlüssel;
 			eurechnung.SteuerBetrag[0] = 0;
-			eurechnung.TorderelSchl = 0;
+			eurechnung.DatevSchl = 0;
 			eurechnung.QStGewinnBetrag = 0;
 			eurechnung.QStMwStBetrag = 0;
 			eurechnung.QStGwStBetrag = 0;

@@ -39,7 +39,7 @@ namespace ReWeModul
 					Herkunft = FiBuModul.Base.Herkunft.Rewe;
 					kurs = 1.00M;
 					isFremdwährung = false;
-					torderelAktiv = true;
+					datevAktiv = true;
 					IsNew = true;
 					Modified = true;
 					Aufteilen = false;
@@ -53,7 +53,7 @@ namespace ReWeModul
 				public WiederkehrendeBuchung(User User, int WiederkehrendeBuchungID) : base(User)
 				{
 					this.User = User;
-					base.TorderelAktiv = true;
+					base.DatevAktiv = true;
 					base.Aufteilen = false;
 					fibuParameter = FiBuModul.FiBuEinrichtung.FiBuParameter.GetFibuParameter(user);
 					dbConn = user.Datenbankverbindung;
@@ -429,7 +429,7 @@ namespace ReWeModul
 
 				protected override void Load()
 				{
-					using (IDataReaderEx rdr = dbConn.getResultReaderEx("SELECT *, ss.Nummer AS StNummer, ds.Nummer AS TorderelNummer FROM WiederkehrendeBuchung bu LEFT JOIN buchungsperiode p ON p.PeriodeID=bu.PeriodeID LEFT JOIN sitzung si ON si.SitzungID=bu.SitzungID LEFT JOIN steuerschluessel ss ON ss.SteuerschluesselID = bu.SteuerschluesselID1 LEFT JOIN datevsteuerschluessel ds ON bu.TorderelSteuerschluessel = ds.TorderelStSchlID WHERE bu.WiederkehrendeBuchungID= " + BuchungID.ToString()))
+					using (IDataReaderEx rdr = dbConn.getResultReaderEx("SELECT *, ss.Nummer AS StNummer, ds.Nummer AS DatevNummer FROM WiederkehrendeBuchung bu LEFT JOIN buchungsperiode p ON p.PeriodeID=bu.PeriodeID LEFT JOIN sitzung si ON si.SitzungID=bu.SitzungID LEFT JOIN steuerschluessel ss ON ss.SteuerschluesselID = bu.SteuerschluesselID1 LEFT JOIN datevsteuerschluessel ds ON bu.DatevSteuerschluessel = ds.DatevStSchlID WHERE bu.WiederkehrendeBuchungID= " + BuchungID.ToString()))
 					{
 						if (!rdr.Read())
 							throw new ApplicationException(Sprachtools.Translate("Der Datensatz konnte nicht gefunden werden"));
@@ -455,12 +455,12 @@ namespace ReWeModul
 						KTRSollID = rdr.GetNullsafeInt("KostentraegerSollID");
 						KTRHabenID = rdr.GetNullsafeInt("KostentraegerHabenID");
 						bearbeiterID = rdr.GetInt32("BearbeiterID");
-						TorderelSchl = rdr.GetInt32("TorderelSteuerschluessel");
+						DatevSchl = rdr.GetInt32("DatevSteuerschluessel");
 						Betrag = rdr.GetDecimal("fpBetrag");
 						SkontoBetrag = rdr.GetDecimal("fpSkonto");
 						periodeID = rdr.GetNullsafeInt("PeriodeID");
 						SitzungID = rdr.GetNullsafeInt("sitzungID");
-						torderelAktiv = rdr.GetBoolean("bTorderelAktiv");
+						datevAktiv = rdr.GetBoolean("bDatevAktiv");
 						kontoArtHaben = FiBuModul.Base.KontoArt.GetByID(rdr.GetInt32("eKontoArtHaben"));
 						Anzahlungsart = (FiBuModul.Base.Anzahlungsart)rdr.GetInt32("eAnzahlungsArt");
 						kontoArtSoll = FiBuModul.Base.KontoArt.GetByID(rdr.GetInt32("eKontoArtSoll"));
@@ -472,7 +472,7 @@ namespace ReWeModul
 						DatumMitSkonto2 = rdr.GetZephirDate("dateFaelligMitSK2");
 						DatumOhneSkonto = rdr.GetZephirDate("dateFaelligOhneSK");
 						zahlungsArt = FiBuModul.Base.ZahlungsArt.GetByID(rdr.GetInt32("eZahlungsart"));
-						torderelStSchlNummer = rdr.IsDBNull("TorderelNummer") ? "" : rdr.GetString("TorderelNummer");
+						datevStSchlNummer = rdr.IsDBNull("DatevNummer") ? "" : rdr.GetString("DatevNummer");
 						stSchlNummer = rdr.GetNullsafeInt("StNummer");
 						isFremdwährung = !(währungID == Mandant.Current.WährungID);
 						Aufteilen = rdr.GetBoolean("bAufgeteilt");
@@ -763,9 +763,9 @@ namespace ReWeModul
 							new Parameter("KostenstelleHabenID", DbTools.NullSafeID(KSTHabenID)),
 							new Parameter("KostentraegerSollID", DbTools.NullSafeID(KTRSollID)),
 							new Parameter("KostentraegerHabenID", DbTools.NullSafeID(KTRHabenID)),
-							new Parameter("TorderelSteuerSchluessel", TorderelSchl),
+							new Parameter("DatevSteuerSchluessel", DatevSchl),
 							new Parameter("fpSkonto", SkontoBetrag),
-							new Parameter("bTorderelAktiv", (fibuParameter.TorderelSchnittstelle == FiBuModul.FiBuEinrichtung.TorderelSchnittstelle.alleBuchungen ? TorderelAktiv : false)),
+							new Parameter("bDatevAktiv", (fibuParameter.DatevSchnittstelle == FiBuModul.FiBuEinrichtung.DatevSchnittstelle.alleBuchungen ? DatevAktiv : false)),
 							new Parameter("bSollbesteuerung", fibuParameter.SollBesteuerung),
 							new Parameter("fpKurs", Kurs),
 							new Parameter("WaehrungID", Währung),

@@ -5,7 +5,7 @@ using FiBuModul.Buchungsperiode;
 using FiBuModul.FiBuEinrichtung;
 using FiBuModul.Kostenstelle;
 using FiBuModul.Sachkonto;
-using Torderel;
+using Datev;
 using FiBuModul.Zahlungsbedingungen;
 using Zahlungsverkehr.Einrichtung;
 using WindowsControlLibrary.Benutzerverwaltung;
@@ -233,16 +233,16 @@ namespace Tests.ReWe
         [Fact]
         public void DatevStammdatenSpeichernLadenUndFeldlaengenPruefen()
         {
-            var stamm = new TorderelStammdaten(TorderelSchema.StammDebKred);
+            var stamm = new DatevStammdaten(DatevSchema.StammDebKred);
             stamm.Kennzeichen = 1234;
             stamm.Wert = "Kunde Muster";
-            Assert.Contains("max. 3", TorderelStammdaten.FelderLängenPrüfen(stamm));
+            Assert.Contains("max. 3", DatevStammdaten.FelderLängenPrüfen(stamm));
             stamm.Kennzeichen = 123;
-            Assert.Equal("", TorderelStammdaten.FelderLängenPrüfen(stamm));
+            Assert.Equal("", DatevStammdaten.FelderLängenPrüfen(stamm));
             stamm.Save();
 
-            var geladen = new TorderelStammdaten(stamm.ID);
-            Assert.Same(TorderelSchema.StammDebKred, geladen.Typ);
+            var geladen = new DatevStammdaten(stamm.ID);
+            Assert.Same(DatevSchema.StammDebKred, geladen.Typ);
             Assert.Equal(123L, geladen.Kennzeichen);
             Assert.Equal("Kunde Muster", geladen.Wert);
         }
@@ -251,11 +251,11 @@ namespace Tests.ReWe
         [Fact]
         public void DatevBewegungsdatenSpeichernUndLaden()
         {
-            var bewegung = new TorderelBewegungsdaten { Konto = 1200, Gegenkonto = 8400, Umsatz = 119m, Belegfeld1 = "RE1", WährungsKZUmsatz = "EUR",
+            var bewegung = new DatevBewegungsdaten { Konto = 1200, Gegenkonto = 8400, Umsatz = 119m, Belegfeld1 = "RE1", WährungsKZUmsatz = "EUR",
                 Datum = new ZephirDate(new DateTime(2026, 3, 5)) };
             bewegung.Save();
 
-            var geladen = new TorderelBewegungsdaten(bewegung.ID);
+            var geladen = new DatevBewegungsdaten(bewegung.ID);
             Assert.Equal((1200L, 8400L, 119m, "RE1", "EUR"), (geladen.Konto, geladen.Gegenkonto, geladen.Umsatz, geladen.Belegfeld1, geladen.WährungsKZUmsatz));
             Assert.Equal(new DateTime(2026, 3, 5), geladen.Datum.Datum);
             geladen.QueryEditmode();
@@ -468,14 +468,14 @@ namespace Tests.ReWe
             var geladen = new Zahlungsbedingung(u, zbID);
             // Monos RichTextBox liest das abschließende \par als Zeilenumbruch
             Assert.Equal("30 Tage netto", geladen.ToString().TrimEnd());
-            var datev = new TorderelZahlungsbedingungen(geladen);
+            var datev = new DatevZahlungsbedingungen(geladen);
             datev.Save();
-            Assert.Contains(TorderelZahlungsbedingungen.ZahlungsbedindungenLaden(0), d => d.ID == datev.ID && d.NettoTage == 30);
+            Assert.Contains(DatevZahlungsbedingungen.ZahlungsbedindungenLaden(0), d => d.ID == datev.ID && d.NettoTage == 30);
 
             datev.Save_AusgelagertSachkonten(new[] { zbID });
-            Assert.DoesNotContain(TorderelZahlungsbedingungen.ZahlungsbedindungenLaden(0), d => d.ID == datev.ID);
-            Assert.Contains(TorderelZahlungsbedingungen.ZahlungsbedindungenLaden(1), d => d.ID == datev.ID);
-            Assert.Equal(1, Convert.ToInt32(m.Prüfung.getScalar("SELECT bTorderelAusgelagert FROM zahlungsbedingungen WHERE ZBedID=?", new Parameter("id", zbID))));
+            Assert.DoesNotContain(DatevZahlungsbedingungen.ZahlungsbedindungenLaden(0), d => d.ID == datev.ID);
+            Assert.Contains(DatevZahlungsbedingungen.ZahlungsbedindungenLaden(1), d => d.ID == datev.ID);
+            Assert.Equal(1, Convert.ToInt32(m.Prüfung.getScalar("SELECT bDatevAusgelagert FROM zahlungsbedingungen WHERE ZBedID=?", new Parameter("id", zbID))));
         }
 
         private BuchungPeriode Periode()

@@ -6,8 +6,8 @@ using WindowsControlLibrary.Globalization;
 namespace FiBuModul.Datevschlüssel {
 
 /// <summary>
-/// Holds one TORDEREL tax key row: key number, description, tax rate and correction flag, keyed by
-/// TorderelStSchlID.
+/// Holds one DATEV tax key row: key number, description, tax rate and correction flag, keyed by
+/// DatevStSchlID.
 /// </summary>
 public class Datevschlüssel : DatabaseLibrary.Base.IDatensatz, DatabaseLibrary.IDatabaseRow
 {
@@ -32,7 +32,7 @@ public class Datevschlüssel : DatabaseLibrary.Base.IDatensatz, DatabaseLibrary.
     dbConn = user.Datenbankverbindung;
     dstSchlID = DstSchlID;
 
-    using (IDataReaderEx reader = dbConn.getResultReaderEx("select * from datevsteuerschluessel where TorderelStSchlID=" + dstSchlID.ToString())) {
+    using (IDataReaderEx reader = dbConn.getResultReaderEx("select * from datevsteuerschluessel where DatevStSchlID=" + dstSchlID.ToString())) {
       if(!reader.Read())
         throw new ApplicationException(Sprachtools.Translate("Datevschlüssel existiert nicht!"));
       dschlNr = reader.GetInt32("Nummer");
@@ -113,7 +113,7 @@ public class Datevschlüssel : DatabaseLibrary.Base.IDatensatz, DatabaseLibrary.
   /// </summary>
   public void Delete() {
     try {
-      dbConn.nonquery("DELETE FROM Datevsteuerschluessel WHERE TorderelStSchlID = " + dstSchlID.ToString());
+      dbConn.nonquery("DELETE FROM Datevsteuerschluessel WHERE DatevStSchlID = " + dstSchlID.ToString());
       
     } catch (DatabaseLibrary.ZephirConstraintException ex){
       throw new ApplicationException(Sprachtools.Translate("Der Datevschlüssel kann nicht gelöscht werden da er bereits verwendet wird."),ex); 
@@ -171,7 +171,7 @@ public class Datevschlüssel : DatabaseLibrary.Base.IDatensatz, DatabaseLibrary.
     try {
       dbConn.BeginTransaction_OBSOLETE();
 
-      dbConn.UpdateValues("datevsteuerschluessel", "TorderelStSchlID = " + dstSchlID.ToString(),
+      dbConn.UpdateValues("datevsteuerschluessel", "DatevStSchlID = " + dstSchlID.ToString(),
         new Parameter("Nummer", DstSchlNr),
         new Parameter("aBezeichnung", Bezeichnung),
         new Parameter("fpSteuersatz", Steuersatz),
@@ -240,7 +240,7 @@ public class Datevschlüssel : DatabaseLibrary.Base.IDatensatz, DatabaseLibrary.
   /// </summary>
   public static Datevschlüssel DatevschlüsselLaden(User User, int Nummer)
   {
-    string id = User.Datenbankverbindung.gettext("select TorderelStSchlID from Datevsteuerschluessel where Nummer="+Nummer.ToString());
+    string id = User.Datenbankverbindung.gettext("select DatevStSchlID from Datevsteuerschluessel where Nummer="+Nummer.ToString());
     if (id == null) return new Datevschlüssel(User, -1);
 
     return new Datevschlüssel(User, Int32.Parse(id));

@@ -63,23 +63,23 @@ namespace FiBuModul.FiBuEinrichtung
 	/// <summary>
 	/// Export options; 3 covers both incoming and outgoing documents and 4 covers all bookings.
 	/// </summary>
-	public class TorderelSchnittstelle : EnumWrapper
+	public class DatevSchnittstelle : EnumWrapper
 	{
-		public static readonly TorderelSchnittstelle alleBuchungen= new TorderelSchnittstelle(4, Sprachtools.Translate("alle Buchungen auslagern"));
-		public static readonly TorderelSchnittstelle Ausgangsbelege= new TorderelSchnittstelle(1, Sprachtools.Translate("Ausgangsbelege auslagern"));
-		public static readonly TorderelSchnittstelle Eingangsbelege = new TorderelSchnittstelle(2, Sprachtools.Translate("Eingangsbelege auslagern"));
-		public static readonly TorderelSchnittstelle EinUndAusgangsbelege = new TorderelSchnittstelle(3, Sprachtools.Translate("Ein- und Ausgangsbelege auslagern"));
-		public static readonly TorderelSchnittstelle keineAuslagerung = new TorderelSchnittstelle(0, Sprachtools.Translate("keine Auslagerung"));
+		public static readonly DatevSchnittstelle alleBuchungen= new DatevSchnittstelle(4, Sprachtools.Translate("alle Buchungen auslagern"));
+		public static readonly DatevSchnittstelle Ausgangsbelege= new DatevSchnittstelle(1, Sprachtools.Translate("Ausgangsbelege auslagern"));
+		public static readonly DatevSchnittstelle Eingangsbelege = new DatevSchnittstelle(2, Sprachtools.Translate("Eingangsbelege auslagern"));
+		public static readonly DatevSchnittstelle EinUndAusgangsbelege = new DatevSchnittstelle(3, Sprachtools.Translate("Ein- und Ausgangsbelege auslagern"));
+		public static readonly DatevSchnittstelle keineAuslagerung = new DatevSchnittstelle(0, Sprachtools.Translate("keine Auslagerung"));
 
-		private TorderelSchnittstelle(int ID, string Bez):base(ID,Bez, null){ }
-		public static TorderelSchnittstelle GetByID(int Val)
+		private DatevSchnittstelle(int ID, string Bez):base(ID,Bez, null){ }
+		public static DatevSchnittstelle GetByID(int Val)
 		{
-			return (TorderelSchnittstelle)GetByID(typeof(TorderelSchnittstelle),Val);
+			return (DatevSchnittstelle)GetByID(typeof(DatevSchnittstelle),Val);
 		}
 
-		public static TorderelSchnittstelle[] GetValues()
+		public static DatevSchnittstelle[] GetValues()
 		{
-			return (TorderelSchnittstelle[])EnumWrapper.GetValues(typeof(TorderelSchnittstelle));
+			return (DatevSchnittstelle[])EnumWrapper.GetValues(typeof(DatevSchnittstelle));
 		}
 	}
 }

@@ -55,7 +55,7 @@ namespace FiBuModul.FiBuEinrichtung
 			private Abrechnungsintervall ustVoranmeldung;
 			private Abrechnungsintervall qStintervall;
             private KennzeichenEinstellung kennzeichenEinstellung;
-            private TorderelSchnittstelle torderel;			
+            private DatevSchnittstelle datev;			
 			
 			public static Steuerschlüssel nullSteuerschlüssel;
 			private Steuerschlüssel qStSchlüsselGewinn;
@@ -362,18 +362,18 @@ namespace FiBuModul.FiBuEinrichtung
 			}
 		}
 
-		public TorderelSchnittstelle TorderelSchnittstelle {
+		public DatevSchnittstelle DatevSchnittstelle {
 
 			get{
-				if(torderel == null)
+				if(datev == null)
 				{
-					torderel = TorderelSchnittstelle.keineAuslagerung;
+					datev = DatevSchnittstelle.keineAuslagerung;
 				}
-				return torderel;
+				return datev;
 			}
 
 			set{
-				torderel = value;
+				datev = value;
 			}
 		}
 
@@ -1793,7 +1793,7 @@ namespace FiBuModul.FiBuEinrichtung
 				isNew=false;
 
 				fibuParameterID = reader.GetInt32("FiBuParameterID");
-                torderel = TorderelSchnittstelle.GetByID(reader.GetInt32("eTorderelSchnittstelle"));
+                datev = DatevSchnittstelle.GetByID(reader.GetInt32("eDatevSchnittstelle"));
 				aufteilung = AufteilungsTyp.GetByID(reader.GetInt32("eAufteilung"));
 				maske = (Maske) reader.GetInt32("eMaske");
 				UStVoranmeldung = Abrechnungsintervall.GetByID(reader.GetInt32("eUSTVoranmeldung"));
@@ -2073,7 +2073,7 @@ namespace FiBuModul.FiBuEinrichtung
 
 				ParameterArray data = new ParameterArray
 				                      	{
-				                      		new Parameter("eTorderelSchnittstelle", TorderelSchnittstelle),
+				                      		new Parameter("eDatevSchnittstelle", DatevSchnittstelle),
 				                      		new Parameter("eSKR", sKR.ID),
 				                      		new Parameter("eAufteilung", aufteilung),
 				                      		new Parameter("eMaske", maske),
@@ -2307,7 +2307,7 @@ namespace FiBuModul.FiBuEinrichtung
 						
                     // The column list must match the select list position by position. A column
                     // added to only one of the two lists shifts every value after it.
-                    dbConn.nonquery("INSERT INTO fibuparameter(FiBuParameterID,bKSTRechnung,bKTRRechnung,eTorderelSchnittstelle,eMaske,eAufteilung,Nachkomma,eUSTVoranmeldung,eSKR,KontoErloese,KontoForderungen,KontoHauptkasse,KontoKasse,KontoKosten,KontoKuSkonti,KontoKuSkontiService,KontoLiSkonti,KontoMwSt,KontoMwStService,KontoPosten,KontoVerbindlichkeiten,KontoVorsteuer,KontoVorsteuerService,KontoSaldenvortragKu,KontoSaldenvortragLi,KontoSaldenvortragSK,KontoErtraegeKursdiff,KontoAufwendungenKursdiff,dateFristSetzung,fpMinBetrag,MaxMahnStufe,ZinsenMahnStufe,MahnRhythmus,Zahlungsfrist,bSollbesteuerung,eBuchungPeriodik,bBelegeEinzeln,StSchlVerkaufID,StSchlEinkaufID,GeschaeftsJahrID,eKennzeichen,VersionHash,bNullBelegeVerbuchen,eKontonummern,bEingerichtet,KreditlimitJahre,dateStartFiBu,ZMOption, KontoQStGwStVerkauf, KontoQStGewinnVerkauf,KontoQStGewinnEinkauf, KontoQStMwStVerkauf, KontoQStMwStEinkauf, KontoQStGwStEinkauf,QStSchlMwStID, QStSchlGewinnID, QStSchlGwStID)SELECT 1,bKSTRechnung,bKTRRechnung,eTorderelSchnittstelle,eMaske,eAufteilung,Nachkomma,eUSTVoranmeldung,eSKR,KontoErloese,KontoForderungen,KontoHauptkasse,KontoKasse,KontoKosten,KontoKuSkonti,KontoKuSkontiService,KontoLiSkonti,KontoMwSt,KontoMwStService,KontoPosten,KontoVerbindlichkeiten,KontoVorsteuer,KontoVorsteuerService,KontoSaldenvortragKu,KontoSaldenvortragLi,KontoSaldenvortragSK,KontoErtraegeKursdiff,KontoAufwendungenKursdiff,dateFristSetzung,fpMinBetrag,MaxMahnStufe,ZinsenMahnStufe,MahnRhythmus,Zahlungsfrist,bSollbesteuerung,eBuchungPeriodik,bBelegeEinzeln,StSchlVerkaufID,StSchlEinkaufID,GeschaeftsJahrID,eKennzeichen," + this.rowVersionInfo.VersionHash.ToString() + ",bNullBelegeVerbuchen,eKontonummern,bEingerichtet,KreditlimitJahre,dateStartFiBu,ZMOption, KontoQStGwStVerkauf, KontoQStGewinnVerkauf, KontoQStGewinnEinkauf, KontoQStMwStVerkauf, KontoQStMwStEinkauf, KontoQStGwStEinkauf,QStSchlMwStID, QStSchlGewinnID, QStSchlGwStID FROM fibuparameter WHERE FiBuParameterID=" + vorhandeneParameterID.ToString());
+                    dbConn.nonquery("INSERT INTO fibuparameter(FiBuParameterID,bKSTRechnung,bKTRRechnung,eDatevSchnittstelle,eMaske,eAufteilung,Nachkomma,eUSTVoranmeldung,eSKR,KontoErloese,KontoForderungen,KontoHauptkasse,KontoKasse,KontoKosten,KontoKuSkonti,KontoKuSkontiService,KontoLiSkonti,KontoMwSt,KontoMwStService,KontoPosten,KontoVerbindlichkeiten,KontoVorsteuer,KontoVorsteuerService,KontoSaldenvortragKu,KontoSaldenvortragLi,KontoSaldenvortragSK,KontoErtraegeKursdiff,KontoAufwendungenKursdiff,dateFristSetzung,fpMinBetrag,MaxMahnStufe,ZinsenMahnStufe,MahnRhythmus,Zahlungsfrist,bSollbesteuerung,eBuchungPeriodik,bBelegeEinzeln,StSchlVerkaufID,StSchlEinkaufID,GeschaeftsJahrID,eKennzeichen,VersionHash,bNullBelegeVerbuchen,eKontonummern,bEingerichtet,KreditlimitJahre,dateStartFiBu,ZMOption, KontoQStGwStVerkauf, KontoQStGewinnVerkauf,KontoQStGewinnEinkauf, KontoQStMwStVerkauf, KontoQStMwStEinkauf, KontoQStGwStEinkauf,QStSchlMwStID, QStSchlGewinnID, QStSchlGwStID)SELECT 1,bKSTRechnung,bKTRRechnung,eDatevSchnittstelle,eMaske,eAufteilung,Nachkomma,eUSTVoranmeldung,eSKR,KontoErloese,KontoForderungen,KontoHauptkasse,KontoKasse,KontoKosten,KontoKuSkonti,KontoKuSkontiService,KontoLiSkonti,KontoMwSt,KontoMwStService,KontoPosten,KontoVerbindlichkeiten,KontoVorsteuer,KontoVorsteuerService,KontoSaldenvortragKu,KontoSaldenvortragLi,KontoSaldenvortragSK,KontoErtraegeKursdiff,KontoAufwendungenKursdiff,dateFristSetzung,fpMinBetrag,MaxMahnStufe,ZinsenMahnStufe,MahnRhythmus,Zahlungsfrist,bSollbesteuerung,eBuchungPeriodik,bBelegeEinzeln,StSchlVerkaufID,StSchlEinkaufID,GeschaeftsJahrID,eKennzeichen," + this.rowVersionInfo.VersionHash.ToString() + ",bNullBelegeVerbuchen,eKontonummern,bEingerichtet,KreditlimitJahre,dateStartFiBu,ZMOption, KontoQStGwStVerkauf, KontoQStGewinnVerkauf, KontoQStGewinnEinkauf, KontoQStMwStVerkauf, KontoQStMwStEinkauf, KontoQStGwStEinkauf,QStSchlMwStID, QStSchlGewinnID, QStSchlGwStID FROM fibuparameter WHERE FiBuParameterID=" + vorhandeneParameterID.ToString());
 						
 					this.SKR = SKR;
 					

@@ -912,7 +912,7 @@ namespace FiBuModul.Sachkonto
                     bezeichnung = dataReaderX.GetString("aBezeichnung");
                     funktion = KontoFunktion.GetByID(dataReaderX.GetInt32("eFunktion"));
                     kassekonto = dataReaderX.GetBoolean("bKassekonto");
-                    automatikkonto = dataReaderX.GetBoolean("bTorderelAutomatikkonto");
+                    automatikkonto = dataReaderX.GetBoolean("bDatevAutomatikkonto");
                     saldoübernahme = dataReaderX.GetBoolean("bSaldouebernahme");
                     opKonto = dataReaderX.GetBoolean("bOPKonto");
                     kSTRechnung = dataReaderX.GetBoolean("bKST");
@@ -985,7 +985,7 @@ namespace FiBuModul.Sachkonto
                     bezeichnung = dataReaderX.GetString("aBezeichnung");
                     funktion = KontoFunktion.GetByID(dataReaderX.GetInt32("eFunktion"));
                     kassekonto = dataReaderX.GetBoolean("bKassekonto");
-                    automatikkonto = dataReaderX.GetBoolean("bTorderelAutomatikkonto");
+                    automatikkonto = dataReaderX.GetBoolean("bDatevAutomatikkonto");
                     saldoübernahme = dataReaderX.GetBoolean("bSaldouebernahme");
                     opKonto = dataReaderX.GetBoolean("bOPKonto");
                     kSTRechnung = dataReaderX.GetBoolean("bKST");
@@ -1294,7 +1294,7 @@ namespace FiBuModul.Sachkonto
                     new Parameter("GuV", DbConnection.NullsafeInt(GuVID)),
                     new Parameter("KategorieID", DbConnection.NullsafeInt(KategorieID)),
                     new Parameter("bUStVA", UStVA),
-                    new Parameter("bTorderelAutomatikkonto", Automatikkonto),
+                    new Parameter("bDatevAutomatikkonto", Automatikkonto),
                     new Parameter("KontoKlasse", KontoKlasse),
                     new Parameter("fpUmsatzSoll2VorJahr", UmsatzSoll2VorJahr),
                     new Parameter("fpUmsatzHaben2VorJahr", UmsatzHaben2VorJahr),
@@ -1401,7 +1401,7 @@ namespace FiBuModul.Sachkonto
                                                            new Parameter("GuV", DbConnection.NullsafeInt(GuVID)),
                                                            new Parameter("KategorieID", DbConnection.NullsafeInt(KategorieID)),
                                                            new Parameter("bUStVA", UStVA),
-                                                           new Parameter("bTorderelAutomatikkonto", Automatikkonto),
+                                                           new Parameter("bDatevAutomatikkonto", Automatikkonto),
                                                            new Parameter("KontoKlasse", KontoKlasse),
                                                            new Parameter("fpUmsatzSoll2VorJahr", UmsatzSoll2VorJahr),
                                                            new Parameter("fpUmsatzHaben2VorJahr", UmsatzHaben2VorJahr),
@@ -1890,12 +1890,12 @@ namespace FiBuModul.Sachkonto
             return msg;
         }
 
-        public static bool LeistungsdatumPrüfen(ZephirDate LeistungsDatum, ZephirDate Belegdatum, IKontoInterface KontoSoll = null, IKontoInterface KontoHaben = null, bool Torderel = false, bool Belegverbuchen = false)
+        public static bool LeistungsdatumPrüfen(ZephirDate LeistungsDatum, ZephirDate Belegdatum, IKontoInterface KontoSoll = null, IKontoInterface KontoHaben = null, bool Datev = false, bool Belegverbuchen = false)
         {
-            // A note is due for a set service date when TORDEREL is off or the date lies before the
+            // A note is due for a set service date when DATEV is off or the date lies before the
             // document date, and only if neither account is a cash account. Belegverbuchen
             // replaces all of this with service date <= document date.
-            bool hinweis = LeistungsDatum != null && LeistungsDatum.Datum.Ticks > 0 && ((Torderel && (LeistungsDatum.Datum.Date < Belegdatum.Datum.Date)) || Torderel == false) && (KontoSoll == null || KontoHaben == null || ((!(KontoSoll is SachKonto) || (KontoSoll as SachKonto).Funktion != KontoFunktion.Geldkonto) && (!(KontoHaben is SachKonto) || (KontoHaben as SachKonto).Funktion != KontoFunktion.Geldkonto)));
+            bool hinweis = LeistungsDatum != null && LeistungsDatum.Datum.Ticks > 0 && ((Datev && (LeistungsDatum.Datum.Date < Belegdatum.Datum.Date)) || Datev == false) && (KontoSoll == null || KontoHaben == null || ((!(KontoSoll is SachKonto) || (KontoSoll as SachKonto).Funktion != KontoFunktion.Geldkonto) && (!(KontoHaben is SachKonto) || (KontoHaben as SachKonto).Funktion != KontoFunktion.Geldkonto)));
             if (Belegverbuchen)
             {
                 hinweis = LeistungsDatum != null && LeistungsDatum.Datum.Ticks > 0 && LeistungsDatum.Datum.Date <= Belegdatum.Datum.Date;

@@ -268,7 +268,7 @@ namespace FiBuModul.Steuerschlüssel {
         decimal maxBetrag;
         decimal minBetrag;
         decimal minBetragsFaktor;
-        int torderelID;
+        int datevID;
         int einkaufsKontoID;
         int erlöskontoID; // Konto-ID
         int kostenkontoID;
@@ -333,8 +333,8 @@ namespace FiBuModul.Steuerschlüssel {
             MinBetragsFaktor = AktSteuerschlüssel.MinBetragsFaktor;
             MaxBetrag = AktSteuerschlüssel.MaxBetrag;
 
-            // TORDEREL
-            TorderelID = AktSteuerschlüssel.TorderelID;
+            // DATEV
+            DatevID = AktSteuerschlüssel.DatevID;
 
             // Quellensteuer
             OrtID = AktSteuerschlüssel.OrtID;
@@ -402,8 +402,8 @@ namespace FiBuModul.Steuerschlüssel {
                 einkaufsKontoID = Reader.GetNullsafeInt("SteuerEinkaufskonto");
                 befreiungsKontoID = Reader.GetNullsafeInt("Befreiungskonto");
 
-                // TORDEREL
-                torderelID = Reader.GetNullsafeInt("Torderel");
+                // DATEV
+                datevID = Reader.GetNullsafeInt("Datev");
 
                 // Quellensteuer
                 ortID = Reader.GetNullsafeInt("OrtID");
@@ -516,9 +516,9 @@ namespace FiBuModul.Steuerschlüssel {
             get { return steuersatz2; }
             set { steuersatz2 = value; }
         }
-        public int TorderelID {
-            get { return torderelID; }
-            set { torderelID = value; }
+        public int DatevID {
+            get { return datevID; }
+            set { datevID = value; }
         }
         public int ID {
             [DebuggerStepThrough]
@@ -721,7 +721,7 @@ namespace FiBuModul.Steuerschlüssel {
                     new DatabaseLibrary.Parameter("MwStNFkonto", null),
                     new DatabaseLibrary.Parameter("KostenstelleID", null),
                     new DatabaseLibrary.Parameter("KostentraegerID", null),
-                    new DatabaseLibrary.Parameter("TORDEREL", null),
+                    new DatabaseLibrary.Parameter("DATEV", null),
                     new DatabaseLibrary.Parameter("SKRNummer", SKRNummer) });
 
                 // The public setter is used so the number in the row and schlNr stay equal.
@@ -834,7 +834,7 @@ namespace FiBuModul.Steuerschlüssel {
 
                     new DatabaseLibrary.Parameter("KostenstelleID", Kostenstelle),
                     new DatabaseLibrary.Parameter("KostentraegerID", Kostenträger),
-                    new DatabaseLibrary.Parameter("TORDEREL", DbConnection.NullsafeInt(TorderelID)),
+                    new DatabaseLibrary.Parameter("DATEV", DbConnection.NullsafeInt(DatevID)),
                     new DatabaseLibrary.Parameter("OrtID", DbConnection.NullsafeInt(OrtID)),
                     new DatabaseLibrary.Parameter("SKRNummer", skrNummer),
                     new DatabaseLibrary.Parameter("bAktiv", !sperre));
@@ -966,8 +966,8 @@ namespace FiBuModul.Steuerschlüssel {
                 MinBetragsFaktor = AktSteuerschlüssel.MinBetragsFaktor,
                 MaxBetrag = AktSteuerschlüssel.MaxBetrag,
 
-                // TORDEREL
-                TorderelID = AktSteuerschlüssel.TorderelID,
+                // DATEV
+                DatevID = AktSteuerschlüssel.DatevID,
 
                 // Quellensteuer
                 OrtID = AktSteuerschlüssel.OrtID,

@@ -67,9 +67,9 @@ namespace ReWeModul.Kassenbuch
 
 		private KontoArt kontoArt;
 
-		private int torderel;
+		private int datev;
 
-		private bool torderelAusgelagert;
+		private bool datevAusgelagert;
 
 		private int kst;
 
@@ -303,10 +303,10 @@ namespace ReWeModul.Kassenbuch
 			}
 		}
 
-		public bool TorderelAusgelagert
+		public bool DatevAusgelagert
 		{
-			get { return torderelAusgelagert; }
-			set { torderelAusgelagert = value; }
+			get { return datevAusgelagert; }
+			set { datevAusgelagert = value; }
 		}
 
 		public bool Deleted
@@ -356,10 +356,10 @@ namespace ReWeModul.Kassenbuch
 			set { steuer = value; }
 		}
 
-		public int TORDEREL
+		public int DATEV
 		{
-			get { return torderel; }
-			set { torderel = value; }
+			get { return datev; }
+			set { datev = value; }
 		}
 
 		public Int32 ID
@@ -562,8 +562,8 @@ namespace ReWeModul.Kassenbuch
 				new Parameter("SteuerschluesselID", stSchl),
 				new Parameter("fpSteuerSatz", steuersatz),
 				new Parameter("fpSteuerBetrag", steuer),
-				new Parameter("bTorderelAusgelagert", torderelAusgelagert),
-				new Parameter("TorderelSteuerschluessel", torderel),
+				new Parameter("bDatevAusgelagert", datevAusgelagert),
+				new Parameter("DatevSteuerschluessel", datev),
 				new Parameter("fpBestand", bestand),
 				new Parameter("bVerbucht", verbucht));
 		}
@@ -587,8 +587,8 @@ namespace ReWeModul.Kassenbuch
 			belegNr2 = Urkassenbeleg.belegNr2;
 			gegenkontoNr = Urkassenbeleg.gegenkontoNr;
 			stSchl = Urkassenbeleg.stSchl;
-			torderel = Urkassenbeleg.torderel;
-			torderelAusgelagert = Urkassenbeleg.torderelAusgelagert;
+			datev = Urkassenbeleg.datev;
+			datevAusgelagert = Urkassenbeleg.datevAusgelagert;
 			kst = Urkassenbeleg.kst;
 			ktr = Urkassenbeleg.ktr;
 			einnahme = Urkassenbeleg.einnahme;
@@ -640,8 +640,8 @@ namespace ReWeModul.Kassenbuch
 				belegNr1 = dr.GetString("aBelegNr1");
 				belegNr2 = dr.GetString("aBelegNr2");
 				stSchl = dr.GetNullsafeInt("SteuerschluesselID");
-				torderel = dr.GetInt32("TorderelSteuerschluessel");
-				torderelAusgelagert = dr.GetBoolean("bTorderelAusgelagert");
+				datev = dr.GetInt32("DatevSteuerschluessel");
+				datevAusgelagert = dr.GetBoolean("bDatevAusgelagert");
 				belegDatum = dr.GetZephirDate("dateBelegDatum");
 				leistungsdatum = dr.GetZephirDate("dateLeistungsDatum");
 				kst = dr.GetNullsafeInt("KostenstelleID");
@@ -782,8 +782,8 @@ namespace ReWeModul.Kassenbuch
 					new Parameter("SteuerschluesselID", stSchl),
 					new Parameter("fpSteuerSatz", steuersatz),
 					new Parameter("fpSteuerBetrag", steuer),
-					new Parameter("bTorderelAusgelagert", torderelAusgelagert),
-					new Parameter("TorderelSteuerschluessel", torderel),
+					new Parameter("bDatevAusgelagert", datevAusgelagert),
+					new Parameter("DatevSteuerschluessel", datev),
 					new Parameter("BearbeiterID", user.UserID),
 					new Parameter("fpBestand", bestand),
 					new Parameter("bVerbucht", Verbucht));

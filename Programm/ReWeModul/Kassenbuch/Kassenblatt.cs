@@ -523,7 +523,7 @@ namespace ReWeModul.Kassenbuch {
             buchung.Belegnummer2 = upBeleg.BelegNummer2;
             buchung.UrsprungsBelegnummer1 = buchung.Belegnummer1;
             buchung.AktStSchl = null;
-            buchung.TorderelSchl = 0;
+            buchung.DatevSchl = 0;
             if (Skonto != 0) {
                 buchung.SkontoEin = true;
                 buchung.SkontoBetrag = Skonto;
@@ -759,7 +759,7 @@ namespace ReWeModul.Kassenbuch {
             buchung.Belegnummer1 = kasenbeleg.BelegNr1;
             buchung.Belegnummer2 = kasenbeleg.BelegNr2;
             buchung.AktStSchl = kasenbeleg.Steuerschlüssel;
-            buchung.TorderelSchl = kasenbeleg.TORDEREL;
+            buchung.DatevSchl = kasenbeleg.DATEV;
             if (Skonto != 0) {
                 buchung.SkontoEin = true;
                 buchung.SkontoBetrag = Skonto;

@@ -1048,7 +1048,7 @@ namespace WaWi.Geschäftspartner
         public int AuftragsbestätigungsfristTage => IntCharToDays(Auftragsbestätigungsfrist);
 
         public int BetreuerID { get => betreuerid; set => betreuerid = value; }
-        public int TorderelNr { get => datevnr; set { History.OnUpdateValue(Sprachtools.Translate("TorderelNr"), datevnr, value); datevnr = value; } }
+        public int DatevNr { get => datevnr; set { History.OnUpdateValue(Sprachtools.Translate("DatevNr"), datevnr, value); datevnr = value; } }
         public int ID => id;
         public int KontoID => PersonKonto.ID;
         public int KontoNr => PersonKonto.KontoNr;
@@ -1794,7 +1794,7 @@ namespace WaWi.Geschäftspartner
                 kontoID = dr.GetNullsafeInt("kontoID", 0);
                 stSchlID = dr.GetNullsafeInt("StSchlID", 0);
                 zuschussID = dr.GetNullsafeInt("kundenzuschussID", 0);
-                datevnr = int.Parse(dr["TorderelNr"].ToString());
+                datevnr = int.Parse(dr["DatevNr"].ToString());
                 matchcode = dr.GetString("aMatchCode");
                 web = dr.GetString("aWeb");
                 telefon = dr.GetString("aTelefon");
@@ -2105,7 +2105,7 @@ namespace WaWi.Geschäftspartner
                     new Parameter("UST", UST),
                     new Parameter("aWirtschaftsID", DbConnection.NullsafeString(WirtschaftsID)),
                     new Parameter("WaehrungID", DbConnection.NullsafeInt(WaehrungID)),
-                    new Parameter("TorderelNr", datevnr),
+                    new Parameter("DatevNr", datevnr),
                     new Parameter("Preisliste", preisliste),
                     new Parameter("BetreuerID", DbConnection.NullsafeInt(BetreuerID)),
                     new Parameter("Angebotsfrist", angebotsFristID),

@@ -70,14 +70,14 @@ public class CSV_Exporter
 aFirm1 AS Firma,aFirm2 AS Firma2,an.aStrasse AS Straße,an.aPLZ AS PLZ,an.aOrt AS Ort,an.aPostfach AS Postfach,
 la.aLandname AS Land,bl.aBundname AS Bundesland,aWeb AS Webadresse,k.aEmail AS Email,
 k.aTelefonVorw AS TelefonVorwahl,k.aTelefon AS TelefonNr,k.aMobilVorw AS MobilVorwahl,k.aMobil AS MobilNr,k.aFaxVorw AS FaxVorwahl,k.aFax AS FaxNr,
-aVersicherung AS Versicherung,aEigeneNummer AS EigeneKdNr,TorderelNr,UST,aSteuernr AS SteuerNr,
+aVersicherung AS Versicherung,aEigeneNummer AS EigeneKdNr,DatevNr,UST,aSteuernr AS SteuerNr,
 Kulanztage1,Kulanztage2,Kulanztage3,MahnStufeID,MahnRhythmus,LieferMahnSt,Angebotsfrist,Auftragsbestaetigungsfrist,Lieferzeit,
 Preisliste,aABC AS ABC,aNotizen AS Notizen,aFakturaNotizen AS FakturaNotizen,aVersandInfo AS VersandInfo,k.aMatchCode AS MatchCode,
 (CASE WHEN eSteuerzahlerTyp=0 THEN 'juristische Person' WHEN eSteuerzahlerTyp=1 THEN 'natürliche Person' ELSE 'Sonstige' END) AS SteuerzahlerTyp,
 (CASE WHEN eMehrwertsteuerBerechnungsart=0 THEN 'Zuzüglich' WHEN eMehrwertsteuerBerechnungsart=1 THEN 'Inklusive'
 WHEN eMehrwertsteuerBerechnungsart=2 THEN 'Ohne' WHEN eMehrwertsteuerBerechnungsart=3 THEN '§ 13b UStG' ELSE 'Unbekannt' END) AS eMehrwertsteuerBerechnungsart,
 dateLtzZahlung AS LetzteZahlung,dateLtzMahnung AS LetzteMahnung,
-bMahnsperre,bLiefersperre,bLiefersperreLimit,bAuftragssperre,bTorderelAusgelagert,bKeinePreiseSpeichern,bArchiv,bDirektlieferung,bNurKomplettlieferung,
+bMahnsperre,bLiefersperre,bLiefersperreLimit,bAuftragssperre,bDatevAusgelagert,bKeinePreiseSpeichern,bArchiv,bDirektlieferung,bNurKomplettlieferung,
 zb.aBezeichnung AS Zahlungsbedingung,ss.Nummer AS StSchlNr,ss.aBezeichnung AS StSchlBez,w.aWaehrung AS Währung,w.aWKZ AS WKZ,
 za.aBez AS Zahlungsart,bo.fpKreditLimit AS KreditLimit,lb.aCode AS LiefBedCode,lb.aBeschreibung AS LiefBedBeschreibung
 FROM kunden k

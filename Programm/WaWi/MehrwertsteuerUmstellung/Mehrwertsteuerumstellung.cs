@@ -452,12 +452,12 @@ namespace WaWi.MehrwertsteuerUmstellung {
             if (ssek == null) {
                 ssek = new Steuerschlüssel(stSchlAltEinkauf);
             }
-            int torderelID = 0;
-            // The TORDEREL key is looked up by number, 8 when reduced and 9 otherwise, and the first
+            int datevID = 0;
+            // The DATEV key is looked up by number, 8 when reduced and 9 otherwise, and the first
             // row is taken. If no row matches, indexing [0] fails before ssek is saved, but the
             // new accounts created above are already stored.
-            torderelID = Convert.ToInt32(dbConn.getSingleColumn("SELECT TorderelStSchlID FROM datevsteuerschluessel WHERE Nummer =" + (ermäßigt ? "8" : "9"))[0]);
-            ssek.TorderelID = torderelID;
+            datevID = Convert.ToInt32(dbConn.getSingleColumn("SELECT DatevStSchlID FROM datevsteuerschluessel WHERE Nummer =" + (ermäßigt ? "8" : "9"))[0]);
+            ssek.DatevID = datevID;
             ssek.StSchlNr = stSchlEinkaufNeuNr;
             ssek.Steuersatz = NeuerSteuersatz;
             ssek.VstKonto = kontovorsteuerNeu;
@@ -472,10 +472,10 @@ namespace WaWi.MehrwertsteuerUmstellung {
             if (ssvk == null) {
                 ssvk = new Steuerschlüssel(stSchlAltVerkauf);
             }
-            // The sales side takes TORDEREL number 2 when reduced and 3 otherwise. As with purchases,
+            // The sales side takes DATEV number 2 when reduced and 3 otherwise. As with purchases,
             // an empty result fails at [0] after ssek has already been saved.
-            torderelID = Convert.ToInt32(dbConn.getSingleColumn("SELECT TorderelStSchlID FROM datevsteuerschluessel WHERE Nummer =" + (ermäßigt ? "2" : "3"))[0]);
-            ssvk.TorderelID = torderelID;
+            datevID = Convert.ToInt32(dbConn.getSingleColumn("SELECT DatevStSchlID FROM datevsteuerschluessel WHERE Nummer =" + (ermäßigt ? "2" : "3"))[0]);
+            ssvk.DatevID = datevID;
             ssvk.StSchlNr = stSchlVerkaufNeuNr;
             ssvk.Steuersatz = NeuerSteuersatz;
             ssvk.Erlöskonto = kontoerlöseNeu;

@@ -43,7 +43,7 @@ namespace Fenvito.Dal.Schema
         public readonly TableColumn bKomplettlieferung;
         public readonly TableColumn bKonsignation;
         public readonly TableColumn bRechnungErhalten;
-        public readonly TableColumn bTorderelAusgelagert;
+        public readonly TableColumn bDatevAusgelagert;
         public readonly TableColumn bVerbucht;
         public readonly TableColumn bVertreterAbgerechnet;
         public readonly TableColumn bVorgangabgeschlossen;
@@ -108,7 +108,7 @@ namespace Fenvito.Dal.Schema
             bKomplettlieferung = new TableColumn(this, "bKomplettlieferung");
             bKonsignation = new TableColumn(this, "bKonsignation");
             bRechnungErhalten = new TableColumn(this, "bRechnungErhalten");
-            bTorderelAusgelagert = new TableColumn(this, "bTorderelAusgelagert");
+            bDatevAusgelagert = new TableColumn(this, "bDatevAusgelagert");
             bVerbucht = new TableColumn(this, "bVerbucht");
             bVertreterAbgerechnet = new TableColumn(this, "bVertreterAbgerechnet");
             bVorgangabgeschlossen = new TableColumn(this, "bVorgangabgeschlossen");

@@ -15,7 +15,7 @@ namespace Fenvito.Dal.Schema
         /// <summary>0 - DTVF
         /// 1 - ADS-Finanz
         /// </summary>
-        public readonly TableColumn eTorderelSchnittstelle;
+        public readonly TableColumn eDatevSchnittstelle;
         /// <summary>0 - kein Standard (Mandant)
         /// 1 - Unternehmen (LuG)
         /// 2 - Privat (LuV)
@@ -190,7 +190,7 @@ namespace Fenvito.Dal.Schema
             AutoIncrement = true;
             bKSTRechnung = new TableColumn(this, "bKSTRechnung");
             bKTRRechnung = new TableColumn(this, "bKTRRechnung");
-            eTorderelSchnittstelle = new TableColumn(this, "eTorderelSchnittstelle");
+            eDatevSchnittstelle = new TableColumn(this, "eDatevSchnittstelle");
             eMaske = new TableColumn(this, "eMaske");
             eAufteilung = new TableColumn(this, "eAufteilung");
             Nachkomma = new TableColumn(this, "Nachkomma");

@@ -28,7 +28,7 @@ namespace Fenvito.Dal.Schema
 		public readonly TableColumn aBelegNr1;
 		public readonly TableColumn aBelegNr2;
 		public readonly TableColumn Nummer;
-		public readonly TableColumn bTorderelAusgelagert;
+		public readonly TableColumn bDatevAusgelagert;
 		public readonly TableColumn KontoID;
 		public readonly TableColumn GegenKontoID;
 		public readonly TableColumn QStGewinnID;
@@ -57,7 +57,7 @@ namespace Fenvito.Dal.Schema
 			aBelegNr1 = new TableColumn (this, "aBelegNr1"); 
 			aBelegNr2 = new TableColumn (this, "aBelegNr2"); 
 			Nummer = new TableColumn (this, "Nummer"); 
-			bTorderelAusgelagert = new TableColumn (this, "bTorderelAusgelagert"); 
+			bDatevAusgelagert = new TableColumn (this, "bDatevAusgelagert"); 
 			KontoID = new TableColumn (this, "KontoID"); 
 			GegenKontoID = new TableColumn (this, "GegenKontoID"); 
 			QStGewinnID = new TableColumn (this, "QStGewinnID"); 

@@ -26,9 +26,9 @@ namespace Fenvito.Dal.Schema
             SkontoKonto = new TableColumn (this, "SkontoKonto");            
             eKontenrahmenart = new TableColumn (this, "eKontenrahmenart");            
             eSchluesselart = new TableColumn (this, "eSchluesselart");            
-            // The field is named tordeRel, but the column string is "TORDEREL". Keep the string as it
+            // The field is named datev, but the column string is "DATEV". Keep the string as it
             // is, because queries use the string and not the field name.
-            tordeRel = new TableColumn (this, "TORDEREL");            
+            datev = new TableColumn (this, "DATEV");            
             fpSteuersatz = new TableColumn (this, "fpSteuersatz");            
             bAktiv = new TableColumn (this, "bAktiv");            
             // NummerOriginal is kept next to Nummer, so both values are stored on the same row.
@@ -64,7 +64,7 @@ namespace Fenvito.Dal.Schema
         public readonly TableColumn SkontoKonto;
         public readonly TableColumn eKontenrahmenart;
         public readonly TableColumn eSchluesselart;
-        public readonly TableColumn tordeRel;
+        public readonly TableColumn datev;
         public readonly TableColumn fpSteuersatz;
         public readonly TableColumn bAktiv;
         public readonly TableColumn NummerOriginal;

@@ -140,8 +140,8 @@ namespace Fenvito.Dal.Schema
         public readonly TableColumn SteuerschluesselID;
         public readonly TableColumn fpSteuerSatz;
         public readonly TableColumn fpSteuerBetrag;
-        public readonly TableColumn bTorderelAusgelagert;
-        public readonly TableColumn TorderelSteuerschluessel;
+        public readonly TableColumn bDatevAusgelagert;
+        public readonly TableColumn DatevSteuerschluessel;
         public readonly TableColumn BearbeiterID;
         public readonly TableColumn VersionHash;
         public readonly TableColumn fpBestand;
@@ -178,8 +178,8 @@ namespace Fenvito.Dal.Schema
             SteuerschluesselID = new TableColumn(this, "SteuerschluesselID");
             fpSteuerSatz = new TableColumn(this, "fpSteuerSatz");
             fpSteuerBetrag = new TableColumn(this, "fpSteuerBetrag");
-            bTorderelAusgelagert = new TableColumn(this, "bTorderelAusgelagert");
-            TorderelSteuerschluessel = new TableColumn(this, "TorderelSteuerschluessel");
+            bDatevAusgelagert = new TableColumn(this, "bDatevAusgelagert");
+            DatevSteuerschluessel = new TableColumn(this, "DatevSteuerschluessel");
             BearbeiterID = new TableColumn(this, "BearbeiterID");
             // VersionHash appears in most tables here, under the same column text each time. Code
             // that compares it can use the same name for each of these tables.

@@ -388,10 +388,10 @@ namespace ReWeModul.Buchung.Data
       set => aufteilen = value;
     }
 
-    public bool TorderelAktiv
+    public bool DatevAktiv
     {
-      get => torderelAktiv;
-      set => torderelAktiv = value;
+      get => datevAktiv;
+      set => datevAktiv = value;
     }
 
     public bool Deleted

@@ -201,7 +201,7 @@ namespace ReWeModul.Buchung.Data
                 steuerbuchung.Anzahlungsart = Anzahlungsart;
 
                 steuerbuchung.AktSitzung = AktSitzung;
-                steuerbuchung.TorderelAktiv = false;
+                steuerbuchung.DatevAktiv = false;
                 // The generated tax booking carries the zero tax key and zero tax amounts, so
                 // posting it cannot itself trigger another tax follow-up.
                 steuerbuchung.AktStSchl = FiBuModul.FiBuEinrichtung.FiBuParameter.NullSteuerschlüssel;
@@ -209,7 +209,7 @@ namespace ReWeModul.Buchung.Data
                 steuerbuchung.qStGewinnBetrag = 0;
                 steuerbuchung.qStMwStBetrag = 0;
                 steuerbuchung.qStGwStBetrag = 0;
-                steuerbuchung.TorderelSchl = 0;
+                steuerbuchung.DatevSchl = 0;
 
                 steuerbuchung.NeueErsteEUBuchung = true;
                 // The consistency checks read the database state that this posting produced, so
@@ -337,12 +337,12 @@ namespace ReWeModul.Buchung.Data
         protected virtual void Load()
         {
             string strSQL;
-            strSQL = "SELECT *, ss.Nummer AS StNummer, ds.Nummer AS TorderelNummer "
+            strSQL = "SELECT *, ss.Nummer AS StNummer, ds.Nummer AS DatevNummer "
                 + "FROM buchung bu "
                 + "INNER JOIN buchungsperiode p ON p.PeriodeID=bu.PeriodeID "
                 + "INNER JOIN sitzung si ON si.SitzungID=bu.SitzungID "
                 + "INNER JOIN steuerschluessel ss ON ss.SteuerschluesselID = bu.SteuerschluesselID1 "
-                + "LEFT JOIN datevsteuerschluessel ds ON bu.TorderelSteuerschluessel = ds.TorderelStSchlID "
+                + "LEFT JOIN datevsteuerschluessel ds ON bu.DatevSteuerschluessel = ds.DatevStSchlID "
                 + "WHERE bu.BuchungID= " + BuchungID.ToString();
 
             using (IDataReaderEx rdr = dbConn.getResultReaderEx(strSQL))
@@ -385,13 +385,13 @@ namespace ReWeModul.Buchung.Data
                 KTRSollID = rdr.GetNullsafeInt("KostentraegerSollID");
                 KTRHabenID = rdr.GetNullsafeInt("KostentraegerHabenID");
                 bearbeiterID = rdr.GetInt32("BearbeiterID");
-                TorderelSchl = rdr.GetInt32("TorderelSteuerschluessel");
+                DatevSchl = rdr.GetInt32("DatevSteuerschluessel");
                 Betrag = rdr.GetDecimal("fpBetrag");
                 SkontoBetrag = rdr.GetDecimal("fpSkonto");
                 periodeID = rdr.GetInt32("PeriodeID");
                 SitzungID = rdr.GetInt32("sitzungID");
                 PeriodischVerbuchen = rdr.GetBoolean("bPeriodischVerbuchen");
-                torderelAktiv = rdr.GetBoolean("bTorderelAktiv");
+                datevAktiv = rdr.GetBoolean("bDatevAktiv");
                 // BuchungID is overwritten from the row after it was used in the query. Both
                 // should be the same value.
                 BuchungID = rdr.GetInt32("BuchungID");
@@ -404,10 +404,10 @@ namespace ReWeModul.Buchung.Data
                 nummer = rdr.GetInt32("Nummer");
                 kurs = rdr.GetDecimal("fpKurs");
                 währungID = rdr.GetInt32("waehrungID");
-                if (rdr.IsDBNull("TorderelNummer"))
-                    torderelStSchlNummer = "";
+                if (rdr.IsDBNull("DatevNummer"))
+                    datevStSchlNummer = "";
                 else
-                    torderelStSchlNummer = rdr.GetString("TorderelNummer");
+                    datevStSchlNummer = rdr.GetString("DatevNummer");
                 // StNummer comes from the INNER JOIN on the first tax key. A booking without a
                 // valid SteuerschluesselID1 is therefore not found at all.
                 stSchlNummer = rdr.GetInt32("StNummer");
@@ -619,7 +619,7 @@ namespace ReWeModul.Buchung.Data
                 throw ex;
             }
 
-            return OPTorderelBuchung(restbetrag, zahlungsart, OPrestbetrag, bezahlt, Beleg, opListe, Bankverbindung);
+            return OPDatevBuchung(restbetrag, zahlungsart, OPrestbetrag, bezahlt, Beleg, opListe, Bankverbindung);
         }
 
         /// <summary>

@@ -552,8 +552,8 @@ namespace ReWeModul.Buchung.Data
 					new Parameter("aFakturaNotizen", DatabaseLibrary.DbConnection.NullsafeString(Fakturahinweis)),
 					new Parameter() { Name = "aBelegnr1", Value = this.Belegnummer1 },
 					new Parameter() { Name = "aBelegnr2", Value = this.Belegnummer2 },
-					new Parameter() { Name = "TorderelSteuerschluessel", Value = this.TorderelSchl },
-					new Parameter() { Name = "bTorderelAktiv", Value = this.TorderelAktiv },
+					new Parameter() { Name = "DatevSteuerschluessel", Value = this.DatevSchl },
+					new Parameter() { Name = "bDatevAktiv", Value = this.DatevAktiv },
 					new Parameter("KassenbelegID", DatabaseLibrary.DbConnection.NullsafeInt(KassenbelegID)));
 
 				// Each stored booking line gets the current booking text.
@@ -644,7 +644,7 @@ namespace ReWeModul.Buchung.Data
 			}
 		}
 
-        //Torderel-Berichtigung (zum nachbuchen, falls bemerkt wird, dass eine Standardbuchung/OP-Buchung nicht geändert werden darf)
+        //Datev-Berichtigung (zum nachbuchen, falls bemerkt wird, dass eine Standardbuchung/OP-Buchung nicht geändert werden darf)
         public void SetNotModified()
         {
             modified = false;

@@ -262,10 +262,10 @@ namespace ReWeModul.Buchung.Data
         {
             try
             {
-                // Torderel Verbuchung in der Bewegungsdatenbank Zahlungen aktiviert?
-                if (torderelAktiv && Herkunft == FiBuModul.Base.Herkunft.Torderel)
+                // Datev Verbuchung in der Bewegungsdatenbank Zahlungen aktiviert?
+                if (datevAktiv && Herkunft == FiBuModul.Base.Herkunft.Datev)
                 {
-                    throw new ZephirIllegalOperationException(Sprachtools.Translate("Die TORDEREL-Schnittstelle war beim Buchen aktiv!"));
+                    throw new ZephirIllegalOperationException(Sprachtools.Translate("Die DATEV-Schnittstelle war beim Buchen aktiv!"));
                 }
 
                 object tmp = null;
@@ -380,9 +380,9 @@ namespace ReWeModul.Buchung.Data
                                 }
                                 else
                                 {
-                                    decimal tmpBetrag = this.Herkunft == FiBuModul.Base.Herkunft.Torderel ? opz.ZahlungsBetrag : op.ZahlungsBetrag;
+                                    decimal tmpBetrag = this.Herkunft == FiBuModul.Base.Herkunft.Datev ? opz.ZahlungsBetrag : op.ZahlungsBetrag;
 
-                                    if (Herkunft != FiBuModul.Base.Herkunft.Torderel || op.Geschäftspartner.Typ == FiBuModul.Base.GeschäftspartnerTyp.Lieferant)
+                                    if (Herkunft != FiBuModul.Base.Herkunft.Datev || op.Geschäftspartner.Typ == FiBuModul.Base.GeschäftspartnerTyp.Lieferant)
                                     {
                                         // The sign of the amount added back follows the sign of
                                         // the payment. For example, -50 with a 2 discount gives
@@ -403,9 +403,9 @@ namespace ReWeModul.Buchung.Data
                                         }
                                     }
                                 }
-                                if (Herkunft != FiBuModul.Base.Herkunft.Torderel)
+                                if (Herkunft != FiBuModul.Base.Herkunft.Datev)
                                 {
-                                    // For postings that are not from TORDEREL, the paid amount is
+                                    // For postings that are not from DATEV, the paid amount is
                                     // rebuilt from turnover minus the remaining balance, and the
                                     // discount is cleared.
                                     op.ZahlungsBetrag = op.UmsatzSoll + op.UmsatzHaben - op.Restbetrag;

@@ -338,11 +338,11 @@ namespace ReWeModul.Buchung.Data
                 parameters.Add(new Parameter("KostentraegerSollID", DbTools.NullSafeID(KTRSollID)));
                 parameters.Add(new Parameter("KostentraegerHabenID", DbTools.NullSafeID(KTRHabenID)));
 
-                parameters.Add(new Parameter("TorderelSteuerSchluessel", TorderelSchl));
+                parameters.Add(new Parameter("DatevSteuerSchluessel", DatevSchl));
                 parameters.Add(new Parameter("fpSkonto", SkontoBetrag));
-                // The TORDEREL flag is stored only when the interface is set to export all bookings.
+                // The DATEV flag is stored only when the interface is set to export all bookings.
                 // In every other case it is false.
-                parameters.Add(new Parameter("bTorderelAktiv", fibuParameter.TorderelSchnittstelle == FiBuModul.FiBuEinrichtung.TorderelSchnittstelle.alleBuchungen ? TorderelAktiv : false));
+                parameters.Add(new Parameter("bDatevAktiv", fibuParameter.DatevSchnittstelle == FiBuModul.FiBuEinrichtung.DatevSchnittstelle.alleBuchungen ? DatevAktiv : false));
                 parameters.Add(new Parameter("bSollbesteuerung", fibuParameter.SollBesteuerung));
 
                 parameters.Add(new Parameter("fpKurs", Kurs));

@@ -134,10 +134,10 @@ namespace ReWeModul.Buchung.Data
 
         #region KleinBelowSection
 
-        public int TorderelSchl;
+        public int DatevSchl;
 
         private bool aufteilen;
-        protected bool torderelAktiv;
+        protected bool datevAktiv;
 
         private bool deleted;
         private int euBuchungID;
@@ -189,7 +189,7 @@ namespace ReWeModul.Buchung.Data
         public string Belegnummer1 = "";
         public string Belegnummer2 = "";
         public string BuchungText = "";
-        public string torderelStSchlNummer;
+        public string datevStSchlNummer;
         private string kostenstelle = "";
         private string kostenträger = "";
         public string Fakturahinweis;
@@ -605,7 +605,7 @@ namespace ReWeModul.Buchung.Data
             isFremdwährung = false;
             OPs = new List<int>();
 
-            torderelAktiv = true;
+            datevAktiv = true;
             isnew = true; modified = true;
             Aufteilen = false;
         }
@@ -613,7 +613,7 @@ namespace ReWeModul.Buchung.Data
         public Standardbuchung(User User, int BuchungID)
         {
             this.User = User;
-            torderelAktiv = true; Aufteilen = false;
+            datevAktiv = true; Aufteilen = false;
             fibuParameter = FiBuParameter.GetFibuParameter(user);
             dbConn = user.Datenbankverbindung;
             this.BuchungID = BuchungID;
@@ -638,7 +638,7 @@ namespace ReWeModul.Buchung.Data
             dbConn = User.Datenbankverbindung;
 
             BuchungID = 0;
-            torderelAktiv = true;
+            datevAktiv = true;
             stapelKennzeichen = 0;
             fibuParameter = Buchung.fibuParameter;
             isnew = true;
@@ -703,12 +703,12 @@ namespace ReWeModul.Buchung.Data
             KTRSoll = Storno ? Buchung.KTRHaben : Buchung.KTRSoll;
             KTRHaben = Storno ? Buchung.KTRSoll : Buchung.KTRHaben;
 
-            TorderelSchl = Buchung.TorderelSchl;
+            DatevSchl = Buchung.DatevSchl;
 
             SkontoBetrag = Buchung.SkontoBetrag;
             SkontoEin = Buchung.SkontoEin;
 
-            torderelAktiv = Buchung.torderelAktiv;
+            datevAktiv = Buchung.datevAktiv;
             urBelegID = Buchung.UrBelegID;
             // A copy never takes over the cash receipt link.
             kassenbelegID = 0;
@@ -756,7 +756,7 @@ namespace ReWeModul.Buchung.Data
 
             BuchungID = 0;
             Aufteilen = false;
-            torderelAktiv = true;
+            datevAktiv = true;
             stapelKennzeichen = 0;
             fibuParameter = Buchung.fibuParameter;
             OPs = new List<int>();
@@ -922,8 +922,8 @@ namespace ReWeModul.Buchung.Data
             // The carry-forward posting keeps the editor of the source posting instead of the
             // current user.
             bearbeiterID = Buchung.bearbeiterID;
-            TorderelSchl = Buchung.TorderelSchl;
-            torderelAktiv = Buchung.torderelAktiv;
+            DatevSchl = Buchung.DatevSchl;
+            datevAktiv = Buchung.datevAktiv;
             // The carry-forward posting has no source document, but it keeps the cash receipt
             // link.
             urBelegID = 0;

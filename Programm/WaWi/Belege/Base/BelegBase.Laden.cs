@@ -243,7 +243,7 @@ public abstract partial class BelegBase : BelegExt, IBeleg, IDatensatzExt, IDate
 				bezahlt = dataReaderEx.GetBoolean("bBezahlt");
 				bereitsBezahlt = dataReaderEx.GetNullsafeDecimal("fpBezahlt");
 				wechselgeld = dataReaderEx.GetNullsafeDecimal("fpRueckgeld");
-				torderelAusgelagert = dataReaderEx.GetBoolean("bTorderelAusgelagert");
+				datevAusgelagert = dataReaderEx.GetBoolean("bDatevAusgelagert");
 				rechnungexportiert = dataReaderEx.GetBoolean("eUBLXMLExportstatus");
 				vertreterAbgerechnet = dataReaderEx.GetBoolean("bVertreterabgerechnet");
 				istFix = dataReaderEx.GetBoolean("bFix");

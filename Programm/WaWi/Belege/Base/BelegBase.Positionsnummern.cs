@@ -261,7 +261,7 @@ namespace WaWi.Belege.Base
     new Parameter("fpBezahlt", DbTools.NullSafeDecimal(bereitsBezahlt)),
     new Parameter("fpRueckgeld", DbTools.NullSafeDecimal(wechselgeld)),
     new Parameter("dateLetzteZahlung", LetzteZahlung),
-    new Parameter("bTorderelAusgelagert", TorderelAusgelagert),
+    new Parameter("bDatevAusgelagert", DatevAusgelagert),
     new Parameter("eUBLXMLExportstatus", Rechnungexportiert),
     new Parameter("bGebucht", abgeschlossen),
     new Parameter("bGeschuetzt", geschützt),

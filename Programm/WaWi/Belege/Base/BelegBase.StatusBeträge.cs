@@ -467,21 +467,21 @@ namespace WaWi.Belege.Base
       }
     }
 
-    public bool TorderelAusgelagert
+    public bool DatevAusgelagert
     {
       get
       {
-        return torderelAusgelagert;
+        return datevAusgelagert;
       }
 
       set
       {
         History.OnUpdateValue(
-          Sprachtools.Translate("TORDEREL ausgelagert"),
-          this.torderelAusgelagert,
+          Sprachtools.Translate("DATEV ausgelagert"),
+          this.datevAusgelagert,
           value
         );
-        this.torderelAusgelagert = value;
+        this.datevAusgelagert = value;
       }
     }
 

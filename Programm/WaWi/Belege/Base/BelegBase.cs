@@ -198,7 +198,7 @@ public abstract partial class BelegBase : BelegExt, IBeleg, ILockableDatensatz2,
     private decimal bruttoGesamtwert;
     private decimal[] stSchlGesamtWert = new decimal[3];
     private decimal bruttoGesamtWertGaeb;
-    private bool torderelAusgelagert;
+    private bool datevAusgelagert;
     private bool direktLieferung;
     private bool disposed;
     private decimal energiekostenZuschlag;

@@ -419,7 +419,7 @@ WHERE {belegID.ToString()} IN (e1.BelegID,e2.BelegID,e3.BelegID) ORDER BY 1"))
       }
       set { zdt["bBezahlt"] = value; }
     }
-    public bool TorderelAusgelagert { get { return zdt.GetBoolean("bTorderelAusgelagert"); } set { throw new NotImplementedException("Set TorderelAusgelagert in Beleg_aus_DB ist noch nicht implementiert"); } }
+    public bool DatevAusgelagert { get { return zdt.GetBoolean("bDatevAusgelagert"); } set { throw new NotImplementedException("Set DatevAusgelagert in Beleg_aus_DB ist noch nicht implementiert"); } }
     public bool DirektLieferung { get { throw new NotImplementedException("Get DirektLieferung in Beleg_aus_DB ist noch nicht implementiert"); } set { throw new NotImplementedException("Set DirektLieferung in Beleg_aus_DB ist noch nicht implementiert"); } }
     public bool DruckAsAUBestätigung { get { throw new NotImplementedException("Get DruckAsAUBestätigung in Beleg_aus_DB ist noch nicht implementiert"); } set { throw new NotImplementedException("Set DruckAsAUBestätigung in Beleg_aus_DB ist noch nicht implementiert"); } }
     public bool Editiermodus { get { return rowLocker.Editiermodus; } }

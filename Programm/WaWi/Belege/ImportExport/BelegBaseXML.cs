@@ -73,7 +73,7 @@ namespace WaWi.Belege.ImportExport
         static public readonly string ColName_bWareErhalten = Einkaufbeleg.bWareErhalten.ColumnName.ToUpper();
         static public readonly string ColName_bVorgangabgeschlossen = Einkaufbeleg.bVorgangabgeschlossen.ColumnName.ToUpper();
         static public readonly string ColName_bVerbucht = Einkaufbeleg.bVerbucht.ColumnName.ToUpper();
-        static public readonly string ColName_bTorderelAusgelagert = Einkaufbeleg.bTorderelAusgelagert.ColumnName.ToUpper();
+        static public readonly string ColName_bDatevAusgelagert = Einkaufbeleg.bDatevAusgelagert.ColumnName.ToUpper();
         static public readonly string ColName_bVertreterAbgerechnet = Einkaufbeleg.bVertreterAbgerechnet.ColumnName.ToUpper();
         static public readonly string ColName_bKomplettlieferung = Einkaufbeleg.bKomplettlieferung.ColumnName.ToUpper();
         static public readonly string ColName_bKonsignation = Einkaufbeleg.bKonsignation.ColumnName.ToUpper();
@@ -129,7 +129,7 @@ namespace WaWi.Belege.ImportExport
         public bool bArchiv;
         public bool bBestaetigt;
         public bool bBezahlt;
-        public bool bTorderelAusgelagert;
+        public bool bDatevAusgelagert;
         public bool bDirektLieferung;
         public bool bGebucht;
         public bool bGeschuetzt;
@@ -248,7 +248,7 @@ namespace WaWi.Belege.ImportExport
             bWareErhalten = 1 == (int)DT.Rows[Index][DT.Columns[ColName_bWareErhalten]];
             bVorgangabgeschlossen = 1 == (int)DT.Rows[Index][DT.Columns[ColName_bVorgangabgeschlossen]];
             bVerbucht = 1 == (int)DT.Rows[Index][DT.Columns[ColName_bVerbucht]];
-            bTorderelAusgelagert = 1 == (int)DT.Rows[Index][DT.Columns[ColName_bTorderelAusgelagert]];
+            bDatevAusgelagert = 1 == (int)DT.Rows[Index][DT.Columns[ColName_bDatevAusgelagert]];
             bVertreterAbgerechnet = 1 == (int)DT.Rows[Index][DT.Columns[ColName_bVertreterAbgerechnet]];
             bKomplettlieferung = 1 == (int)DT.Rows[Index][DT.Columns[ColName_bKomplettlieferung]];
             bKonsignation = 1 == (int)DT.Rows[Index][DT.Columns[ColName_bKonsignation]];
@@ -304,7 +304,7 @@ namespace WaWi.Belege.ImportExport
             DataColumn ColVersion, ColeZahlungsart, ColeBruttoNetto;
             DataColumn ColaNotizen, ColaLieferantenBez, ColaLieferantenBez2, ColaLieferantenBez3, ColaLieferantenAnsp;
             DataColumn ColKundennummer, ColaFakturahinweis, ColaObjektBez, ColPositionen;
-            DataColumn ColbArchiv, ColbGebucht, ColbBestaetigt, ColbRechnungErhalten, ColbWareErhalten, ColbVorgangabgeschlossen, ColbVerbucht, ColbTorderelAusgelagert, ColbVertreterAbgerechnet, ColbKomplettlieferung, ColbKonsignation, ColbDirektLieferung, ColbGeschuetzt, ColbBezahlt;
+            DataColumn ColbArchiv, ColbGebucht, ColbBestaetigt, ColbRechnungErhalten, ColbWareErhalten, ColbVorgangabgeschlossen, ColbVerbucht, ColbDatevAusgelagert, ColbVertreterAbgerechnet, ColbKomplettlieferung, ColbKonsignation, ColbDirektLieferung, ColbGeschuetzt, ColbBezahlt;
             DataColumn ColfpProformarechnungsbetrag, ColfpBezahlt, ColdateLetzteZahlung;
             DataColumn ColeChargenVorgabe, ColChargenAddon, ColeSerialVorgabe, ColSerialAddon, ColeZeichnungsnummerVorgabe, ColZeichnungsAddon;
             DataColumn ColbIsFremdwaehrung, ColdateMHD, ColfpKurs, ColdateKursVom, ColdateAUbestAm, ColPositionsnummernSchrittweite, ColfpGesamtgewicht, ColfpGesamtgewichtWE, ColdateBestFaellig;
@@ -356,7 +356,7 @@ namespace WaWi.Belege.ImportExport
                 ColbWareErhalten = DT_Beleg.Columns[ColName_bWareErhalten];
                 ColbVorgangabgeschlossen = DT_Beleg.Columns[ColName_bVorgangabgeschlossen];
                 ColbVerbucht = DT_Beleg.Columns[ColName_bVerbucht];
-                ColbTorderelAusgelagert = DT_Beleg.Columns[ColName_bTorderelAusgelagert];
+                ColbDatevAusgelagert = DT_Beleg.Columns[ColName_bDatevAusgelagert];
                 ColbVertreterAbgerechnet = DT_Beleg.Columns[ColName_bVertreterAbgerechnet];
                 ColbKomplettlieferung = DT_Beleg.Columns[ColName_bKomplettlieferung];
                 ColbKonsignation = DT_Beleg.Columns[ColName_bKonsignation];
@@ -431,7 +431,7 @@ namespace WaWi.Belege.ImportExport
                 ColbWareErhalten = DT_Beleg.Columns.Add(ColName_bWareErhalten, typeof(int));
                 ColbVorgangabgeschlossen = DT_Beleg.Columns.Add(ColName_bVorgangabgeschlossen, typeof(int));
                 ColbVerbucht = DT_Beleg.Columns.Add(ColName_bVerbucht, typeof(int));
-                ColbTorderelAusgelagert = DT_Beleg.Columns.Add(ColName_bTorderelAusgelagert, typeof(int));
+                ColbDatevAusgelagert = DT_Beleg.Columns.Add(ColName_bDatevAusgelagert, typeof(int));
                 ColbVertreterAbgerechnet = DT_Beleg.Columns.Add(ColName_bVertreterAbgerechnet, typeof(int));
                 ColbKomplettlieferung = DT_Beleg.Columns.Add(ColName_bKomplettlieferung, typeof(int));
                 ColbKonsignation = DT_Beleg.Columns.Add(ColName_bKonsignation, typeof(int));
@@ -522,7 +522,7 @@ namespace WaWi.Belege.ImportExport
             NewDataRow[ColbWareErhalten] = Beleg.WareErhalten ? 1 : 0;
             NewDataRow[ColbVorgangabgeschlossen] = Beleg.VorgangAbgeschlossen ? 1 : 0;
             NewDataRow[ColbVerbucht] = Beleg.Verbucht ? 1 : 0;
-            NewDataRow[ColbTorderelAusgelagert] = Beleg.TorderelAusgelagert ? 1 : 0;
+            NewDataRow[ColbDatevAusgelagert] = Beleg.DatevAusgelagert ? 1 : 0;
             NewDataRow[ColbVertreterAbgerechnet] = Beleg.VertreterAbgerechnet ? 1 : 0;
             NewDataRow[ColbKomplettlieferung] = Beleg.KomplettLieferung ? 1 : 0;
             NewDataRow[ColbKonsignation] = Beleg.Konsignation ? 1 : 0;

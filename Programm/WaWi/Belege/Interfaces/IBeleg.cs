@@ -85,7 +85,7 @@ namespace WaWi.Belege.Interfaces
 
         int ChargenAddon { get; set; }
 
-        bool TorderelAusgelagert { get; set; }
+        bool DatevAusgelagert { get; set; }
 
         int DefaultLieferanschriftID { get; set; }
 

@@ -28,7 +28,7 @@ namespace ReWeModul.Buchung.Data
 		/// offenePostenListe. It returns true only after commit; any failure rolls the transaction
 		/// back and rethrows.
 		/// </summary>
-		public bool OPTorderelBuchung(RestbetragDialogResult Restbetrag, ZahlungsArt Zahlungsart, decimal OPrestbetrag, bool Bezahlt, IBeleg Beleg, List<OffenePosten> offenePostenListe, Bankverbindung Bankverbindung = null)
+		public bool OPDatevBuchung(RestbetragDialogResult Restbetrag, ZahlungsArt Zahlungsart, decimal OPrestbetrag, bool Bezahlt, IBeleg Beleg, List<OffenePosten> offenePostenListe, Bankverbindung Bankverbindung = null)
 		{
 			// AufNull is the only result allowed with an empty list; it builds its own open item
 			// through OPVerbuchen instead of reading one from the list.
@@ -396,13 +396,13 @@ namespace ReWeModul.Buchung.Data
 					}
 					else if (Restbetrag == RestbetragDialogResult.OPanlegen)
 					{
-						bool opTorderelHerkunft = Herkunft == Herkunft.OPTorderel;
+						bool opDatevHerkunft = Herkunft == Herkunft.OPDatev;
 						offenePosten = offenePostenListe[0];
 						SammelkontoEK = offenePosten.AktBuchung.SammelkontoEK;
 						SammelkontoVK = offenePosten.AktBuchung.SammelkontoVK;
-						// For an OPTorderel origin, the earlier settlement is reversed first; the
+						// For an OPDatev origin, the earlier settlement is reversed first; the
 						// amounts are negated further below.
-						if (opTorderelHerkunft)
+						if (opDatevHerkunft)
 						{
 							offenePosten.OPRückgängigAusbuchen(Betrag, SkontoBetrag);
 						}
@@ -441,14 +441,14 @@ namespace ReWeModul.Buchung.Data
 						opZahlungZuordnung.SkontoAbzug = offenePosten.SkontoAbzug;
 						opZahlungZuordnung.Save();
 						aktPosition.Betrag = Betrag;
-						if (!opTorderelHerkunft)
+						if (!opDatevHerkunft)
 						{
 							offenePosten.ZahlungsBetrag = Betrag;
 							offenePosten.Restbetrag = OPrestbetrag;
 						}
 						else
 						{
-							// Negating the amounts reverses the item's sign for the OPTorderel case,
+							// Negating the amounts reverses the item's sign for the OPDatev case,
 							// in place of setting the remaining amount supplied by the caller.
 							offenePosten.ZahlungsBetrag = offenePosten.ZahlungsBetrag * -1m;
 							offenePosten.Restbetrag = offenePosten.Restbetrag * -1m;

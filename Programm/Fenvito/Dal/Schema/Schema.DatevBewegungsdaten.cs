@@ -11,7 +11,7 @@ namespace Fenvito.Dal.Schema
 		/// Field names do not always match the column strings, such as Kost1 mapping to "KOST1";
 		/// SQL is built from the strings.
 		/// </summary>
-		public readonly TableColumn TorderelBewegungsdatenID;
+		public readonly TableColumn DatevBewegungsdatenID;
 		public readonly TableColumn aUmsatzKennzeichen;
 		public readonly TableColumn fpUmsatz;
 		public readonly TableColumn Buchungsschluessel;
@@ -51,7 +51,7 @@ namespace Fenvito.Dal.Schema
 		public DatevbewegungsdatenTable(string alias)
 			: base("datevbewegungsdaten", alias)
 		{
-			TorderelBewegungsdatenID = new TableColumn (this, "TorderelBewegungsdatenID");PrimaryKey = TorderelBewegungsdatenID;AutoIncrement = true; 
+			DatevBewegungsdatenID = new TableColumn (this, "DatevBewegungsdatenID");PrimaryKey = DatevBewegungsdatenID;AutoIncrement = true; 
 			aUmsatzKennzeichen = new TableColumn (this, "aUmsatzKennzeichen"); 
 			fpUmsatz = new TableColumn (this, "fpUmsatz"); 
 			Buchungsschluessel = new TableColumn (this, "Buchungsschluessel"); 

@@ -9,13 +9,13 @@ using WindowsControlLibrary.Base.Helper;
 using WindowsControlLibrary.Benutzerverwaltung;
 using WindowsControlLibrary.Globalization;
 
-namespace Torderel
+namespace Datev
 {
 	/// <summary>
 	/// One payment term as prepared for export; edits are guarded by a row lock on
-	/// datevzahlungsbedingungen keyed by TorderelZahlungsbedingungenID.
+	/// datevzahlungsbedingungen keyed by DatevZahlungsbedingungenID.
 	/// </summary>
-	public class TorderelZahlungsbedingungen : DatabaseLibrary.Base.ILockableDatensatz
+	public class DatevZahlungsbedingungen : DatabaseLibrary.Base.ILockableDatensatz
 	{
 		public DatabaseLibrary.DbConnection dbConn;
 
@@ -32,18 +32,18 @@ namespace Torderel
 		private bool isModified;
 		public decimal SkontoSatz;
 		public decimal SkontoSatz2;
-		public int TorderelZahlungsbedingungenID;
+		public int DatevZahlungsbedingungenID;
 		private int nettoTage;
 		private int skontoTage;
 		private int skontoTage2;
 		public int ZahlungsbedingungenID;
 		private string bezeichnung;
-		private TorderelSchema typ = TorderelSchema.Zahlungsbedingungen;
+		private DatevSchema typ = DatevSchema.Zahlungsbedingungen;
 
 		/// <summary>
 		/// Loads an existing row; throws when no row with this ID exists.
 		/// </summary>
-		public TorderelZahlungsbedingungen(int ID)
+		public DatevZahlungsbedingungen(int ID)
 		{
 			this.user = User.Current;
 			this.dbConn = this.user.Datenbankverbindung;
@@ -56,7 +56,7 @@ namespace Torderel
 		/// Copies a payment term into a new unsaved record with isNew and isModified set; no row
 		/// lock is created here, so Editiermodus and QueryEditmode need a locker before use.
 		/// </summary>
-		public TorderelZahlungsbedingungen(FiBuModul.Zahlungsbedingungen.Zahlungsbedingung ZB)
+		public DatevZahlungsbedingungen(FiBuModul.Zahlungsbedingungen.Zahlungsbedingung ZB)
 		{
 			this.user = User.Current;
 			this.dbConn = this.user.Datenbankverbindung;
@@ -76,7 +76,7 @@ namespace Torderel
 		public DatabaseLibrary.ZephirDate DatumFällig { get => this.datumFällig; set => this.datumFällig = value; }
 		public DatabaseLibrary.ZephirDate DatumSkonto1 { get => this.datumSkonto1; set => this.datumSkonto1 = value; }
 		public DatabaseLibrary.ZephirDate DatumSkonto2 { get => this.datumSkonto2; set => this.datumSkonto2 = value; }
-		public TorderelSchema Typ { get => this.typ; set => this.typ = value; }
+		public DatevSchema Typ { get => this.typ; set => this.typ = value; }
 		public bool Ausgelagert { get => this.ausgelagert; set => this.ausgelagert = value; }
 		public bool Deleted => this.isDeleted;
 		public bool Editiermodus => this.rowVersionInfo.Editiermodus;
@@ -86,9 +86,9 @@ namespace Torderel
 		public bool IsNew => this.isNew;
 		public bool Modified => this.isModified;
 		/// <summary>
-		/// ID and TorderelZahlungsbedingungenID are the same value; setting one changes the other.
+		/// ID and DatevZahlungsbedingungenID are the same value; setting one changes the other.
 		/// </summary>
-		public int ID { get => this.TorderelZahlungsbedingungenID; set => this.TorderelZahlungsbedingungenID = value; }
+		public int ID { get => this.DatevZahlungsbedingungenID; set => this.DatevZahlungsbedingungenID = value; }
 		public int NettoTage { get => this.nettoTage; set => this.nettoTage = value; }
 		public int SkontoTage { get => this.skontoTage; set => this.skontoTage = value; }
 		public int SkontoTage2 { get => this.skontoTage2; set => this.skontoTage2 = value; }
@@ -96,7 +96,7 @@ namespace Torderel
 
 		private DataRowLocker CreateDataRowLocker()
 		{
-			return new DataRowLocker(this.user, "datevzahlungsbedingungen", "TorderelZahlungsbedingungenID", this.TorderelZahlungsbedingungenID);
+			return new DataRowLocker(this.user, "datevzahlungsbedingungen", "DatevZahlungsbedingungenID", this.DatevZahlungsbedingungenID);
 		}
 
 		/// <summary>
@@ -115,7 +115,7 @@ namespace Torderel
 				this.QueryEditmode();
 
 				this.dbConn.BeginTransaction_OBSOLETE();
-				this.dbConn.DeleteRow("datevzahlungsbedingungen", "TorderelZahlungsbedingungenID=" + this.TorderelZahlungsbedingungenID);
+				this.dbConn.DeleteRow("datevzahlungsbedingungen", "DatevZahlungsbedingungenID=" + this.DatevZahlungsbedingungenID);
 				this.dbConn.Commit_OBSOLETE();
 				this.isDeleted = true;
 			}
@@ -146,7 +146,7 @@ namespace Torderel
 		/// </summary>
 		private void Laden()
 		{
-			using (DatabaseLibrary.IDataReaderEx idr = this.dbConn.getResultReaderEx("SELECT * FROM datevzahlungsbedingungen WHERE TorderelZahlungsbedingungenID = " + this.ID))
+			using (DatabaseLibrary.IDataReaderEx idr = this.dbConn.getResultReaderEx("SELECT * FROM datevzahlungsbedingungen WHERE DatevZahlungsbedingungenID = " + this.ID))
 			{
 				if (!idr.Read())
 				{
@@ -220,11 +220,11 @@ namespace Torderel
 					new DatabaseLibrary.Parameter("ZBedID",this.ZahlungsbedingungenID)};
 				if (this.isNew)
 				{
-					this.TorderelZahlungsbedingungenID = this.dbConn.InsertValues_ID("datevzahlungsbedingungen", p);
+					this.DatevZahlungsbedingungenID = this.dbConn.InsertValues_ID("datevzahlungsbedingungen", p);
 				}
 				else
 				{
-					this.dbConn.UpdateValues("datevzahlungsbedingungen", "TorderelZahlungsbedingungenID=" + this.TorderelZahlungsbedingungenID, p);
+					this.dbConn.UpdateValues("datevzahlungsbedingungen", "DatevZahlungsbedingungenID=" + this.DatevZahlungsbedingungenID, p);
 				}
 				this.dbConn.Commit_OBSOLETE();
 				this.isNew = false;
@@ -243,7 +243,7 @@ namespace Torderel
 		}
 
 		/// <summary>
-		/// Sets bTorderelAusgelagert on every given payment term, then marks every not-yet-exported
+		/// Sets bDatevAusgelagert on every given payment term, then marks every not-yet-exported
 		/// export row as exported, not only this record's; an empty array still marks all of them.
 		/// </summary>
 		public void Save_AusgelagertSachkonten(int[] ZBIDs)
@@ -252,7 +252,7 @@ namespace Torderel
 			{
 				for (int i = 0; i < ZBIDs.Length; i++)
 				{
-					this.dbConn.UpdateValues("zahlungsbedingungen", "ZBedID =" + ZBIDs[i], new DatabaseLibrary.Parameter("bTorderelAusgelagert", true));
+					this.dbConn.UpdateValues("zahlungsbedingungen", "ZBedID =" + ZBIDs[i], new DatabaseLibrary.Parameter("bDatevAusgelagert", true));
 				}
 				DatabaseLibrary.Parameter[] p = new DatabaseLibrary.Parameter[] { new DatabaseLibrary.Parameter("bAusgelagert", true) };
 				this.dbConn.UpdateValues("datevzahlungsbedingungen", "bAusgelagert= 0", p);
@@ -287,10 +287,10 @@ namespace Torderel
 		/// Ausgelagert is compared to bAusgelagert, so 0 gives pending rows and 1 exported ones;
 		/// each row is loaded again through its own query.
 		/// </summary>
-		public static List<TorderelZahlungsbedingungen> ZahlungsbedindungenLaden(int Ausgelagert)
+		public static List<DatevZahlungsbedingungen> ZahlungsbedindungenLaden(int Ausgelagert)
 		{
 			//Objekt erstellen
-			List<TorderelZahlungsbedingungen> Daten = new List<TorderelZahlungsbedingungen>();
+			List<DatevZahlungsbedingungen> Daten = new List<DatevZahlungsbedingungen>();
 
 			DatabaseLibrary.DbConnection dbConn = WindowsControlLibrary.Benutzerverwaltung.User.Current.Datenbankverbindung;
 			string sql = "SELECT * " +
@@ -302,7 +302,7 @@ namespace Torderel
 				//Zeilen durchlaufen
 				while (idr.Read())
 				{
-					TorderelZahlungsbedingungen Datum = new TorderelZahlungsbedingungen(idr.GetInt32("TorderelZahlungsbedingungenID"));
+					DatevZahlungsbedingungen Datum = new DatevZahlungsbedingungen(idr.GetInt32("DatevZahlungsbedingungenID"));
 					Daten.Add(Datum);
 				}
 			}

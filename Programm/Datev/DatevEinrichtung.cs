@@ -7,19 +7,19 @@ using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Base.Helper;
 using WindowsControlLibrary.Benutzerverwaltung;
 
-namespace Torderel
+namespace Datev
 {
 	/// <summary>
 	/// Diese Klasse ermöglicht Zugriff und Modifikation der bisher im Arbeitsbereich vorhandenen Einstellungen.
 	/// </summary>
-	public class TorderelEinrichtung: ILockableDatensatz
+	public class DatevEinrichtung: ILockableDatensatz
 	{
 		/// <summary>
 		/// Cache of the settings record, filled lazily by GetEinrichtung and replaced by every
 		/// successful Save. KontonummernPrüfen reads it directly, so it must be set before that
 		/// check runs.
 		/// </summary>
-		private static TorderelEinrichtung	einrichtung;
+		private static DatevEinrichtung	einrichtung;
 
 		/// <summary>Kontonummer.</summary>
 		private FiBuModul.Base.Kontonummern	kontoNr;
@@ -218,7 +218,7 @@ namespace Torderel
 		/// <summary>
 		/// Erstellt eine neue Einrichtung.
 		/// </summary>
-		public TorderelEinrichtung()
+		public DatevEinrichtung()
 		{
 			user = User.Current;
 			dbConn = user.Datenbankverbindung;
@@ -233,7 +233,7 @@ namespace Torderel
 		/// Erstellt eine neue Einrichtung von der vorhandenen Einrichtung.
 		/// </summary>
 		/// <param name="ID">Zu ladender Datensatz.</param>
-		public TorderelEinrichtung(int ID)
+		public DatevEinrichtung(int ID)
 		{
 			user = User.Current;
 			dbConn = user.Datenbankverbindung;
@@ -245,12 +245,12 @@ namespace Torderel
 		}
 
 		/// <summary>
-		/// Erstellt eine Instanz von DataRowLocker für Datensätze der Tabelle <c>TorderelEinrichtung</c>.
+		/// Erstellt eine Instanz von DataRowLocker für Datensätze der Tabelle <c>DatevEinrichtung</c>.
 		/// </summary>
 		/// <returns>Ein DataRowLocker-Objekt.</returns>
 		private DataRowLocker	CreateDataRowLocker()
 		{
-			return new DataRowLocker(user, "dateveinrichtung", "TorderelEinrichtungID", id);
+			return new DataRowLocker(user, "dateveinrichtung", "DatevEinrichtungID", id);
 		}
 
 		#region ILockableDatensatz Member
@@ -261,7 +261,7 @@ namespace Torderel
 			{
 				// Any failure here, including a missing connection, is reported as "still in use",
 				// because every exception is mapped to that message.
-				dbConn.DeleteRow("dateveinrichtung", "TorderelEinrichtungID=" + id.ToString());
+				dbConn.DeleteRow("dateveinrichtung", "DatevEinrichtungID=" + id.ToString());
 				isDeleted = true;
 				isModified = false;
 			}
@@ -291,7 +291,7 @@ namespace Torderel
 			string	cmd = "SELECT de.*, pv.PeriodeID AS VonPeriodeID, pb.PeriodeID AS BisPeriodeID "
 				+ "FROM dateveinrichtung de "
 				+ "LEFT JOIN buchungsperiode pv ON pv.PeriodeID=de.PeriodeIDVon LEFT JOIN buchungsperiode pb ON pb.PeriodeID=de.PeriodeIDBis "
-				+ "WHERE TorderelEinrichtungID=" + id.ToString();
+				+ "WHERE DatevEinrichtungID=" + id.ToString();
 
 			using (IDataReaderEx reader = dbConn.getResultReaderEx(cmd))
 			{
@@ -425,7 +425,7 @@ namespace Torderel
 				}
 				else
 				{
-					dbConn.UpdateValues("dateveinrichtung", "TorderelEinrichtungID=" + id.ToString(), parameters);
+					dbConn.UpdateValues("dateveinrichtung", "DatevEinrichtungID=" + id.ToString(), parameters);
 				}
 
 				dbConn.Commit_OBSOLETE();
@@ -455,43 +455,43 @@ namespace Torderel
 		}
 
 		/// <summary>
-		/// Methode, die einen einzigen Datensatz aus TorderelEinrichtung holt
+		/// Methode, die einen einzigen Datensatz aus DatevEinrichtung holt
 		/// </summary>
-		/// <returns>Ein TorderelEinrichtung-Datensatz.</returns>
-		 public static TorderelEinrichtung GetEinrichtung()
+		/// <returns>Ein DatevEinrichtung-Datensatz.</returns>
+		 public static DatevEinrichtung GetEinrichtung()
 		{
 			return GetEinrichtung(User.Current);
 		}
 
 		 /// <summary>
-		 /// Private Methode, die einen einzigen Datensatz aus TorderelEinrichtung holt
+		 /// Private Methode, die einen einzigen Datensatz aus DatevEinrichtung holt
 		 /// </summary>
 		 /// <param name="User">User</param>
-		 /// <returns>Ein TorderelEinrichtung-Datensatz.</returns>
-		private static TorderelEinrichtung GetEinrichtung(User User)
+		 /// <returns>Ein DatevEinrichtung-Datensatz.</returns>
+		private static DatevEinrichtung GetEinrichtung(User User)
 		{
 			// The user parameter is ignored. The record with ID 1 is always loaded once and then
 			// reused, and a failed Load leaves the cache empty so the next call tries again.
 			if (einrichtung == null)
 			{
-				einrichtung = new TorderelEinrichtung(1);
+				einrichtung = new DatevEinrichtung(1);
 			}
 			return einrichtung;
 		
 		}		
 
 		/// <summary>
-		/// Prüft ob alle Konten der Transferdatei in die TorderelEinrichtung passt
+		/// Prüft ob alle Konten der Transferdatei in die DatevEinrichtung passt
 		/// Kontoabrechnung ist eine feste Größe, wir hier nicht gebrauchen.
 		/// </summary>
 		/// <param name="Typ">Stammdaten oder Bewegungsdaten</param>
 		/// <returns>boolean wenn im Schema zu lange Daten gefunden werden</returns>
-		public static bool KontonummernPrüfen(TorderelSchema Typ)
+		public static bool KontonummernPrüfen(DatevSchema Typ)
 		{
 			string	x;
 			
 			//Bewegungsdaten
-			if (Typ == TorderelSchema.Bewegungsdaten)
+			if (Typ == DatevSchema.Bewegungsdaten)
 			{
 				x = DbConnection.Current.gettext("SELECT MAX(konto) FROM Datevbewegungsdaten "
 					+ "WHERE eDatenTyp = " + ((int)Typ).ToString());
@@ -511,7 +511,7 @@ namespace Torderel
 				}
 			}
 			//Stammdaten
-			else if (Typ == TorderelSchema.StammKonten || Typ == TorderelSchema.StammDebKred)
+			else if (Typ == DatevSchema.StammKonten || Typ == DatevSchema.StammDebKred)
 			{
 				// For master data the Kennzeichen column is checked against the same length limit
 				// as accounts.

@@ -7,15 +7,15 @@ using WindowsControlLibrary.Base;
 using WindowsControlLibrary.Base.Helper;
 using WindowsControlLibrary.Benutzerverwaltung;
 
-namespace Torderel
+namespace Datev
 {
 	/// <summary>
-	/// Diese Klasse hält die Stammdaten des Torderel Ex/Import-Interfaces.
+	/// Diese Klasse hält die Stammdaten des Datev Ex/Import-Interfaces.
 	/// </summary>
-	public class TorderelStammdaten: ILockableDatensatz
+	public class DatevStammdaten: ILockableDatensatz
 	{
 		/// <see cref="Typ"/>
-		private TorderelSchema	typ;
+		private DatevSchema	typ;
 
 		/// <see cref="Ausgelagert" />
 		private bool	ausgelagert;
@@ -58,7 +58,7 @@ namespace Torderel
 		/// <summary>
 		/// Der Typ der Stammdaten (Sachkonten / Deb/Kred)
 		/// </summary>
-		public TorderelSchema	Typ
+		public DatevSchema	Typ
 		{
 			get { return typ; }
 			set { typ = value; }
@@ -144,10 +144,10 @@ namespace Torderel
 
 		
 		/// <summary>
-		/// Erstellt einen neuen TorderelStammdaten.
+		/// Erstellt einen neuen DatevStammdaten.
 		/// </summary>
 		/// <param name="Typ">Der Typ.</param>
-		public TorderelStammdaten(TorderelSchema Typ)
+		public DatevStammdaten(DatevSchema Typ)
 		{
 			// A new record has no row locker. Editiermodus must not be read, and Delete must not
 			// be called until the record has been loaded by ID.
@@ -160,10 +160,10 @@ namespace Torderel
 		}
 
 		/// <summary>
-		/// Erstellt einen neuen TorderelStammdaten.
+		/// Erstellt einen neuen DatevStammdaten.
 		/// </summary>
 		/// <param name="ID">Zu ladender Datensatz.</param>
-		public TorderelStammdaten(int ID)
+		public DatevStammdaten(int ID)
 		{
 			user = User.Current;
 			dbConn = user.Datenbankverbindung;
@@ -174,12 +174,12 @@ namespace Torderel
 		}
 
 		/// <summary>
-		/// Erstellt eine Instanz von DataRowLocker für Datensätze der Tabelle <c>TorderelStammdaten</c>.
+		/// Erstellt eine Instanz von DataRowLocker für Datensätze der Tabelle <c>DatevStammdaten</c>.
 		/// </summary>
 		/// <returns>Ein DataRowLocker-Objekt.</returns>
 		private DataRowLocker	CreateDataRowLocker()
 		{
-			return new DataRowLocker(user, "datevstammdaten", "TorderelStammdatenID", id);
+			return new DataRowLocker(user, "datevstammdaten", "DatevStammdatenID", id);
 		}
 
 		#region IDatensatz Member
@@ -192,7 +192,7 @@ namespace Torderel
 				// lock held by another user also ends in the "still in use" message.
 				QueryEditmode();
 
-				dbConn.DeleteRow("datevstammdaten", "TorderelStammdatenID=" + id.ToString());
+				dbConn.DeleteRow("datevstammdaten", "DatevStammdatenID=" + id.ToString());
 
 				isDeleted = true;
 				isModified = false;
@@ -225,7 +225,7 @@ namespace Torderel
 		/// </summary>
 		private void Load()
 		{
-			string	cmd = "SELECT * FROM datevstammdaten WHERE TorderelStammdatenID=" + id.ToString();
+			string	cmd = "SELECT * FROM datevstammdaten WHERE DatevStammdatenID=" + id.ToString();
 
 			using (IDataReaderEx reader = dbConn.getResultReaderEx(cmd))
 			{
@@ -239,7 +239,7 @@ namespace Torderel
 				kontoID = reader.GetNullsafeInt("KontoID", 0);
 				// The stored integer is mapped back to a schema object, and Save stores typ in the
 				// same eDatenTyp column.
-				typ = TorderelSchema.GetByID(reader.GetInt32("eDatenTyp"));
+				typ = DatevSchema.GetByID(reader.GetInt32("eDatenTyp"));
 				wert = reader.GetString("aWert");
 				ausgelagert = reader.GetBoolean("bAusgelagert");
 
@@ -269,7 +269,7 @@ namespace Torderel
 		/// <see cref="DatabaseLibrary.Base.IDatensatz.Save" />
 		public void Save()
 		{
-			// Unlike TorderelEinrichtung.Save, no transaction is used here, and only the message text
+			// Unlike DatevEinrichtung.Save, no transaction is used here, and only the message text
 			// of a failure is passed on.
 			try
 			{
@@ -288,7 +288,7 @@ namespace Torderel
 				}
 				else
 				{
-					dbConn.UpdateValues("datevstammdaten", "TorderelStammdatenID=" + id.ToString(), parameters);
+					dbConn.UpdateValues("datevstammdaten", "DatevStammdatenID=" + id.ToString(), parameters);
 				}
 
 				isNew = false;
@@ -313,7 +313,7 @@ namespace Torderel
 				foreach (int i in KundenIDs)
 				{
 					dbConn.UpdateValues("Kunden", "KundenID =" + i.ToString(),
-						new Parameter[] { new Parameter("bTorderelAusgelagert", true)});
+						new Parameter[] { new Parameter("bDatevAusgelagert", true)});
 				}
 
 				Parameter[] parameters = new Parameter[] {
@@ -323,7 +323,7 @@ namespace Torderel
 				// Every debtor/creditor master record not yet flagged is marked as exported,
 				// whatever the given IDs are. This record's own field is not changed.
 				dbConn.UpdateValues("datevstammdaten",
-					"bAusgelagert= 0 AND eDatenTyp= " + TorderelSchema.StammDebKred.ID.ToString(), parameters);
+					"bAusgelagert= 0 AND eDatenTyp= " + DatevSchema.StammDebKred.ID.ToString(), parameters);
 				isModified = false;
 			}
 			catch (Exception exp)
@@ -343,7 +343,7 @@ namespace Torderel
 				for (int i= 0; i < KontenIDs.Length; i++)
 				{
 					dbConn.UpdateValues("Sachkonto", "SachkontoID =" + KontenIDs[i].ToString(),
-						new Parameter[] { new Parameter("bTorderelAusgelagert", true)});
+						new Parameter[] { new Parameter("bDatevAusgelagert", true)});
 				}
 
 				Parameter[] parameters = new Parameter[] {
@@ -353,7 +353,7 @@ namespace Torderel
 				// Same pattern as Save_Ausgelagert, but it applies to general ledger accounts and
 				// master records of the account type.
 				dbConn.UpdateValues("datevstammdaten",
-					"bAusgelagert= 0 AND eDatenTyp= " + TorderelSchema.StammKonten.ID.ToString(), parameters);
+					"bAusgelagert= 0 AND eDatenTyp= " + DatevSchema.StammKonten.ID.ToString(), parameters);
 				isModified =false;
 			}
 			catch (Exception exp)
@@ -372,19 +372,19 @@ namespace Torderel
 		}
 
 		/// <summary>
-		/// Die Methode FelderLängenPrüfen() überprüft die im Torderel File 
+		/// Die Methode FelderLängenPrüfen() überprüft die im Datev File 
 		/// vorgesehenen Feldlängen und dient auch der allgemeinen Korrektheitsbestätigung.
 		/// </summary>
 		/// <param name="Stamm">Datensatzbeschrieb</param>
 		/// <returns>String</returns>
-		public static string FelderLängenPrüfen(TorderelStammdaten Stamm)
+		public static string FelderLängenPrüfen(DatevStammdaten Stamm)
 		{
 			string	errors = "";
 
 			// Debtor/creditor records allow a code of up to 3 digits and a value of up to 60
 			// characters. All other types allow 9 and 40. For example, code 1234 fails for
 			// debtor/creditor but passes for accounts.
-			if (Stamm.typ == TorderelSchema.StammDebKred)
+			if (Stamm.typ == DatevSchema.StammDebKred)
 			{
 				if (Stamm.Kennzeichen.ToString().Length > 3)
 				{
@@ -424,7 +424,7 @@ namespace Torderel
 		/// </summary>
 		/// <param name="Stamm">Datensatzbeschrieb.</param>
 		/// <returns>Gibt True/False zurück.</returns>
-		public static bool PflichtFelderPrüfen(TorderelStammdaten Stamm)
+		public static bool PflichtFelderPrüfen(DatevStammdaten Stamm)
 		{
 			// A code of 0 or less counts as missing. A null Wert passes this check, because only
 			// the empty string is rejected.
@@ -436,7 +436,7 @@ namespace Torderel
 		/// </summary>
 		/// <param name="Stamm">Datensatzbeschrieb.</param>
 		/// <returns>Gibt True/False zurück</returns>
-		public static bool PflichtFelderPrüfennurWert(TorderelStammdaten Stamm)
+		public static bool PflichtFelderPrüfennurWert(DatevStammdaten Stamm)
 		{
 			return Stamm.Wert != "";
 		}

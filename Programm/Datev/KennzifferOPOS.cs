@@ -1,4 +1,4 @@
-namespace Torderel
+namespace Datev
 {
     /// <summary>
     /// Field codes of customer and supplier master records. The numeric ID is the code, and the

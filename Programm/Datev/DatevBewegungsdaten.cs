@@ -10,9 +10,9 @@ using WindowsControlLibrary.Globalization;
 
 
 
-namespace Torderel
+namespace Datev
 {
-	public class TorderelBewegungsdaten: DatabaseLibrary.Base.ILockableDatensatz
+	public class DatevBewegungsdaten: DatabaseLibrary.Base.ILockableDatensatz
 	{
 
 		private User user;
@@ -25,7 +25,7 @@ namespace Torderel
 		private ZephirDate datumSteuerPeriode;
 		private ZephirDate datumExport;
 		
-		private TorderelSchema typ;
+		private DatevSchema typ;
 		
 		private bool ausgelagert;
 		private bool festschreibekennzeichen;
@@ -70,7 +70,7 @@ namespace Torderel
 		private string währungsKZBasiswährung;
 		private string währungsKZUmsatz;
 
-		public TorderelBewegungsdaten()
+		public DatevBewegungsdaten()
 		{
 			user = User.Current;
 			dbConn = user.Datenbankverbindung;
@@ -116,7 +116,7 @@ namespace Torderel
 			buchungVorgangID = 0;
 			stapelkennzeichen = 0;
 			splitbuchung = 0;
-			typ = TorderelSchema.Bewegungsdaten;
+			typ = DatevSchema.Bewegungsdaten;
 			ausgelagert = false;
 			datumExport = null;
 			isNew = true;
@@ -127,7 +127,7 @@ namespace Torderel
 		/// Loads an existing row. A missing ID throws from Load. The row lock object is created
 		/// only on this path, so Editiermodus and QueryEditmode need a loaded record.
 		/// </summary>
-		public TorderelBewegungsdaten(int ID)
+		public DatevBewegungsdaten(int ID)
 		{
 			user = User.Current;
 			dbConn = user.Datenbankverbindung;
@@ -144,7 +144,7 @@ namespace Torderel
 		/// BelegID, BuchungVorgangID, the tax and currency fields, Ausgelagert and
 		/// Festschreibekennzeichen keep the defaults from this().
 		/// </summary>
-		public TorderelBewegungsdaten(TorderelBewegungsdaten Datensatz) : this()
+		public DatevBewegungsdaten(DatevBewegungsdaten Datensatz) : this()
 		{
 			Typ = Datensatz.Typ;
 			Datum = Datensatz.Datum;
@@ -205,7 +205,7 @@ namespace Torderel
 			set {datumSteuerPeriode = value;}
 		}
 		
-		public TorderelSchema Typ
+		public DatevSchema Typ
 		{
 			get {return typ;}
 			set {typ = value;}
@@ -473,7 +473,7 @@ namespace Torderel
 		
 		private DataRowLocker CreateDataRowLocker()
 		{
-			return new DataRowLocker(user, "datevbewegungsdaten", "TorderelBewegungsdatenID", id);
+			return new DataRowLocker(user, "datevbewegungsdaten", "DatevBewegungsdatenID", id);
 		}
 
 		public void Delete()
@@ -483,7 +483,7 @@ namespace Torderel
 				// The lock is requested before the row is removed. Any failure, including a lock
 				// held by another user, is reported as the "still in use" message.
 				QueryEditmode();
-				dbConn.DeleteRow("datevbewegungsdaten", "TorderelBewegungsdatenID=" + id.ToString());
+				dbConn.DeleteRow("datevbewegungsdaten", "DatevBewegungsdatenID=" + id.ToString());
 				isDeleted = true;
 				isModified = false;
 			}
@@ -535,7 +535,7 @@ namespace Torderel
 
 		private void Load()
 		{
-			string commandstr = @"SELECT * FROM datevbewegungsdaten WHERE TorderelBewegungsdatenID=" + id.ToString();
+			string commandstr = @"SELECT * FROM datevbewegungsdaten WHERE DatevBewegungsdatenID=" + id.ToString();
 			using (IDataReaderEx reader = dbConn.getResultReaderEx(commandstr))
 			{
 				if (!reader.Read())
@@ -603,7 +603,7 @@ namespace Torderel
 				basisWährungsBetrag = reader.GetDecimal("fpBasiswaehrungsBetrag");
 				währungsKZBasiswährung = reader.GetString("aWaehrungsKZBasiswaehrung");
 				währungsKurs = reader.GetDecimal("fpWaehrungskurs");
-				typ = TorderelSchema.GetByID(reader.GetInt32("eDatenTyp"));
+				typ = DatevSchema.GetByID(reader.GetInt32("eDatenTyp"));
 				ausgelagert = reader.GetBoolean("bAusgelagert");
 				sollhabenkennzeichen = reader.GetString("sollhabenkennzeichen");
 				belegID = reader.GetInt32("belegID");
@@ -706,7 +706,7 @@ namespace Torderel
 					id = dbConn.InsertValues_ID("datevbewegungsdaten",param);
 				} else
 				{
-					dbConn.UpdateValues("datevbewegungsdaten", "TorderelBewegungsdatenID=" + id.ToString(),param);
+					dbConn.UpdateValues("datevbewegungsdaten", "DatevBewegungsdatenID=" + id.ToString(),param);
 				}
 				
 				dbConn.Commit_OBSOLETE();
@@ -731,7 +731,7 @@ namespace Torderel
 		/// followed by a save confirmation question. This method only reports and does not shorten
 		/// any field.
 		/// </summary>
-		public static string FelderLängenPrüfen(TorderelBewegungsdaten Bewegung)
+		public static string FelderLängenPrüfen(DatevBewegungsdaten Bewegung)
 		{
 			string ret = "";
 			
@@ -783,7 +783,7 @@ namespace Torderel
 			return ret;
 		}
 
-		public static bool PflichtFelderPrüfen(TorderelBewegungsdaten Bewegung)
+		public static bool PflichtFelderPrüfen(DatevBewegungsdaten Bewegung)
 		{
 			// The record counts as complete only when both accounts are positive, a date is set,
 			// the amount is non-zero and a turnover currency is given. A null currency string is
@@ -794,13 +794,13 @@ namespace Torderel
 		/// <summary>
 		/// Markiert die Bewegungsdaten sowie zugehörige Belege und Buchungen als ausgelagert und setzt das Exportdatum.
 		/// </summary>
-		public static void Save_Ausgelagert(List<TorderelBewegungsdaten> Bewegungsdaten)
+		public static void Save_Ausgelagert(List<DatevBewegungsdaten> Bewegungsdaten)
 		{
 			try
 			{
 				DbConnection.Current.BeginTransaction_OBSOLETE();
 				
-				foreach(TorderelBewegungsdaten Bewegung in Bewegungsdaten)
+				foreach(DatevBewegungsdaten Bewegung in Bewegungsdaten)
 				{
 					Parameter[] param = new Parameter[]
 					{
@@ -808,19 +808,19 @@ namespace Torderel
 						new Parameter("dateExport", DbConnection.Current.GetDateTime(false))
 					};
 					
-					DbConnection.Current.UpdateValues("datevbewegungsdaten", "TorderelBewegungsdatenID=" + Bewegung.ID.ToString(),param);
+					DbConnection.Current.UpdateValues("datevbewegungsdaten", "DatevBewegungsdatenID=" + Bewegung.ID.ToString(),param);
 					
 					// A source document with ID 0 is not linked, so no update is made for it.
 					if(Bewegung.BelegID != 0)
-						DbConnection.Current.UpdateValues("Einkaufbeleg","BelegID ="+Bewegung.BelegID.ToString(), new Parameter("bTorderelAusgelagert", true));
+						DbConnection.Current.UpdateValues("Einkaufbeleg","BelegID ="+Bewegung.BelegID.ToString(), new Parameter("bDatevAusgelagert", true));
 					// A booking with a process ID is marked together with its process row in the
 					// next branch. A booking without a process ID is marked here on its own.
 					if(Bewegung.BuchungID != 0 && Bewegung.BuchungVorgangID == 0)
-						DbConnection.Current.UpdateValues("Buchung","BuchungID ="+Bewegung.BuchungID.ToString(), new Parameter("bTorderelAusgelagert", true));
+						DbConnection.Current.UpdateValues("Buchung","BuchungID ="+Bewegung.BuchungID.ToString(), new Parameter("bDatevAusgelagert", true));
 					if(Bewegung.BuchungVorgangID !=0 && Bewegung.BuchungID != 0)
 					{
-						DbConnection.Current.UpdateValues("buchungsvorgang","BuchungID ="+Bewegung.BuchungID.ToString(), new Parameter("bTorderelAusgelagert", true));
-						DbConnection.Current.UpdateValues("Buchung","BuchungID ="+Bewegung.BuchungID.ToString(), new Parameter("bTorderelAusgelagert", true));
+						DbConnection.Current.UpdateValues("buchungsvorgang","BuchungID ="+Bewegung.BuchungID.ToString(), new Parameter("bDatevAusgelagert", true));
+						DbConnection.Current.UpdateValues("Buchung","BuchungID ="+Bewegung.BuchungID.ToString(), new Parameter("bDatevAusgelagert", true));
 					}
 				}
 				
