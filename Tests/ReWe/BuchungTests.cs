@@ -386,6 +386,22 @@ namespace Tests.ReWe
             Assert.False(new ReWeModul.Kassenbuch.Kassenbuch(u, buch.ID).Abgeschlossen);
         }
 
+        // ein Kassenbeleg auf ein Konto mit Vorsteuer gegen ein Sachkonto, das kein Geldkonto ist (hier ein Sammelkonto), bekommt den Nullschlüssel
+        [Fact]
+        public void KassenbelegVorsteuerkontoGegenSammelkontoBekommtDenNullschluessel()
+        {
+            int kasse = Konto("1000", "Kasse", KontoFunktion.Geldkonto);
+            var buch = new ReWeModul.Kassenbuch.Kassenbuch(u) { Bezeichnung = "Nebenkasse", Anfangsbestand = 0m, Sachkonto = new SachKonto(kasse) };
+            var beleg = new ReWeModul.Kassenbuch.Kassenbeleg(u, new ReWeModul.Kassenbuch.Kassenblatt(u, buch));
+            var vorsteuer = new SachKonto(Konto("3400", "Wareneingang 19 % Vorsteuer", KontoFunktion.Vorst));
+            var sammel = new SachKonto(Konto("1400", "Forderungen", KontoFunktion.Sammelkonto));
+
+            beleg.SteuerschlüsselPrüfenKomplett(sammel, vorsteuer);
+
+            Assert.Equal(SchlüsselArt.NullSchlüssel, beleg.tmpSteuerschlüsselArt);
+            Assert.Equal(FiBuModul.FiBuEinrichtung.FiBuParameter.NullSteuerschlüssel.ID, beleg.tmpSteuerschlüssel);
+        }
+
         [Fact]
         public void DtazvKopfUndSchlussSatzEinerAuslandsueberweisung()
         {

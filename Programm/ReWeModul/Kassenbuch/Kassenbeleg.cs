@@ -934,7 +934,7 @@ namespace ReWeModul.Kassenbuch
 						return;
 					}
 				}
-				if (Gegenkonto.KontoArt == KontoArt.Sachkonto && ((SachKonto)Gegenkonto).Funktion == KontoFunktion.Geldkonto && ((SachKonto)Konto).Funktion == KontoFunktion.Mehrwertst || ((SachKonto)Konto).Funktion == KontoFunktion.Vorst)
+				if (Gegenkonto.KontoArt == KontoArt.Sachkonto && ((SachKonto)Gegenkonto).Funktion == KontoFunktion.Geldkonto && (((SachKonto)Konto).Funktion == KontoFunktion.Mehrwertst || ((SachKonto)Konto).Funktion == KontoFunktion.Vorst))
 				{					
 					tmpSteuerschlüssel = Konto.Steuerschlüssel.ID;
 					tmpSteuerschlüsselArt = (((SachKonto)Konto).Funktion == KontoFunktion.Mehrwertst) ? SchlüsselArt.Mehrwertsteuer : SchlüsselArt.Vorsteuer;
