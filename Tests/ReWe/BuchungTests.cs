@@ -386,7 +386,7 @@ namespace Tests.ReWe
             Assert.False(new ReWeModul.Kassenbuch.Kassenbuch(u, buch.ID).Abgeschlossen);
         }
 
-        // ein Kassenbeleg auf ein Konto mit Vorsteuer gegen ein Sachkonto, das kein Geldkonto ist (hier ein Sammelkonto), bekommt den Nullschlüssel
+        // ein Kassenbeleg (und eine Buchung) auf ein Konto mit Vorsteuer gegen ein Sachkonto, das kein Geldkonto ist (hier ein Sammelkonto), bekommt den Nullschlüssel
         [Fact]
         public void KassenbelegVorsteuerkontoGegenSammelkontoBekommtDenNullschluessel()
         {
@@ -400,6 +400,11 @@ namespace Tests.ReWe
 
             Assert.Equal(SchlüsselArt.NullSchlüssel, beleg.tmpSteuerschlüsselArt);
             Assert.Equal(FiBuModul.FiBuEinrichtung.FiBuParameter.NullSteuerschlüssel.ID, beleg.tmpSteuerschlüssel);
+
+            // ebenso eine Buchung mit dem Vorsteuerkonto im Soll gegen das Sammelkonto im Haben
+            var buchung = new Standardbuchung(u) { KontoSoll = vorsteuer, KontoHaben = sammel };
+            buchung.SteuerschlüsselPrüfen();
+            Assert.Equal(SchlüsselArt.NullSchlüssel, buchung.tmpSteuerschlüsselArt);
         }
 
         [Fact]

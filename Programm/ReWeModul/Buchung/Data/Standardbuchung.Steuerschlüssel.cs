@@ -89,11 +89,9 @@ namespace ReWeModul.Buchung.Data
                         return;
                     }
                 }
-                // Because && binds tighter than ||, this fires whenever the debit account has the
-                // input-tax function, whatever the credit account is. With a sales-tax debit
-                // account it also needs a credit cash account. Either way the debit account's tax
-                // key is taken.
-                if (KontoHaben.KontoArt == FiBuModul.Base.KontoArt.Sachkonto && ((FiBuModul.Sachkonto.SachKonto)KontoHaben).Funktion == FiBuModul.Base.KontoFunktion.Geldkonto && ((FiBuModul.Sachkonto.SachKonto)KontoSoll).Funktion == FiBuModul.Base.KontoFunktion.Mehrwertst || ((FiBuModul.Sachkonto.SachKonto)KontoSoll).Funktion == FiBuModul.Base.KontoFunktion.Vorst)
+                // A credit cash account against a debit account with sales tax or input tax takes
+                // the debit account's tax key.
+                if (KontoHaben.KontoArt == FiBuModul.Base.KontoArt.Sachkonto && ((FiBuModul.Sachkonto.SachKonto)KontoHaben).Funktion == FiBuModul.Base.KontoFunktion.Geldkonto && (((FiBuModul.Sachkonto.SachKonto)KontoSoll).Funktion == FiBuModul.Base.KontoFunktion.Mehrwertst || ((FiBuModul.Sachkonto.SachKonto)KontoSoll).Funktion == FiBuModul.Base.KontoFunktion.Vorst))
                 {
                     tmpSteuerschlüssel = KontoSoll.Steuerschlüssel.ID;
                     tmpSteuerschlüsselArt = ((FiBuModul.Sachkonto.SachKonto)KontoSoll).Funktion == FiBuModul.Base.KontoFunktion.Mehrwertst ? WindowsControlLibrary.Belege.SchlüsselArt.Mehrwertsteuer : WindowsControlLibrary.Belege.SchlüsselArt.Vorsteuer;
