@@ -669,7 +669,7 @@ public class DatabaseDef
     public static void Prepper(strukky A, strukky B)
     {
         if (dbConnB == null)
-            dbConnB = new DbConnection(new DbConnectionRaw("mand1", "localhost", 3306, "root", ""));
+            dbConnB = DbConnection.Current;
         zdtB = new ZephirDataTable(dbConnB, "urlaubsarten", "SELECT * FROM urlaubsarten", a_cd,
             new[] { "UArtID" });
         var Status = zdtB.GetOrdinal("-Status-");
