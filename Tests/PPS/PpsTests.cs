@@ -29,6 +29,30 @@ namespace Tests.Pps
 
         public PpsTests(PpsFixture f) => m = f;
 
+        #region Kalkulation, Änderungsprotokoll und Grobterminierung
+
+        // Materialmenge mit Bezug auf die Losgröße: ein Faktor (2) kleiner als die variable Menge (5) ergibt
+        // ein Stück, statt durch null zu teilen.
+        [Fact]
+        public void MaterialmengeMitFaktorKleinerAlsDieVariableMenge()
+        {
+            User u = m.Anmelden();
+            try
+            {
+                var stück = EinheitenTabelle.GetEinheitByID(32);
+                var grundlage = new PPS.Planung.Technologien.Kalkulation.Datenklassen.KalkMatGrundlagen(null)
+                { MaterialBezug = PPS.Enumerations.MatBgBezug.BezugAufLosgröße, MaterialFaktor = 2m, MengeVar = new WertEinheit(5m, stück) };
+
+                Assert.Equal(1m, grundlage.GetMengeVar(new WertEinheit(1m, stück), new WertEinheit(10m, stück), 10m).Wert);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        #endregion
+
         // KW-Terminierung über den Jahreswechsel: das Ende Freitag, 1.1.2027, liegt in der KW 53 von 2026;
         // der Schritt bekommt Montag, 28.12.2026, bis Freitag, 1.1.2027, nicht Tage ein Jahr später.
         [Fact]

@@ -183,10 +183,10 @@ namespace PPS.Planung.Technologien.Kalkulation.Datenklassen
                 if (MaterialFaktor != 0.0m)
                 {
                     WertEinheit result = new WertEinheit(this.mengeVar.AktEinheit);
-                    // There is no zero guard here, unlike the run-based branch. A ratio that
-                    // truncates to 0 makes the division below throw DivideByZeroException.
+                    // As in the run-based branch, a ratio that truncates to 0 fixes the result at
+                    // 0.1 before rounding, so the method returns 1 instead of dividing by zero.
                     int zahl = (int)(this.MaterialFaktor / this.mengeVar.Wert);
-                    result.Wert = mengeAGSoll / zahl;
+                    result.Wert = zahl == 0 ? 0.1m : mengeAGSoll / zahl;
                     Decimal restberechnung1 = result.Wert;
                     result.Wert = (Decimal)Math.Floor(Convert.ToDouble(result.Wert));
                     Decimal restberechnung2 = (int)restberechnung1;
