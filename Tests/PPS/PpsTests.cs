@@ -51,6 +51,28 @@ namespace Tests.Pps
             }
         }
 
+        // der Katalog eines Lieferanten wird je Artikel einmal geladen; die zweite Anfrage gibt dieselben Einträge zurück.
+        [Fact]
+        public void LieferantenkatalogKommtBeimZweitenMalAusDemCache()
+        {
+            User u = m.Anmelden();
+            try
+            {
+                m.Prüfung.InsertValues_ID("lieferantenartikelstamm", new Parameter("LieferantID", 9402), new Parameter("VariantenID", 9401),
+                    new Parameter("EKFaktorID", 1), new Parameter("WaehrungID", 1));
+                KalkulationLieferantenCache.ClearCache();
+
+                var katalog = KalkulationLieferantenCache.GetLieferantenkatalog(9401, 9402);
+                Assert.Single(katalog);
+                Assert.Same(katalog, KalkulationLieferantenCache.GetLieferantenkatalog(9401, 9402));
+            }
+            finally
+            {
+                KalkulationLieferantenCache.ClearCache();
+                u.LogoutEx(true);
+            }
+        }
+
         #endregion
 
         // KW-Terminierung über den Jahreswechsel: das Ende Freitag, 1.1.2027, liegt in der KW 53 von 2026;

@@ -408,9 +408,9 @@ namespace PPS.Planung.Technologien.Kalkulation
             // gibt es bereits
             foreach (Lieferantenkatalog[] Liefs in c.LieferantenkatalogArray)
             {
-                // This compares the first entry's ID with the supplier ID, and relies on the list
-                // only ever holding non-empty arrays.
-                if (Liefs[0].ID == LieferantID)
+                // This compares the first entry's supplier with the supplier ID, and relies on the
+                // list only ever holding non-empty arrays.
+                if (Liefs[0].LieferantenID == LieferantID)
                 {
                     return Liefs;
                 }
