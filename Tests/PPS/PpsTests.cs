@@ -73,6 +73,37 @@ namespace Tests.Pps
             }
         }
 
+        // fester Lieferant mit Staffelpreis in Fremdwährung (10 zum Kurs 1,25): der Einkaufspreis in Mandantenwährung ist 8.
+        [Fact]
+        public void StaffelpreisInFremdwaehrungWirdDurchDenKursGeteilt()
+        {
+            User u = m.Anmelden();
+            try
+            {
+                int währung = m.Prüfung.InsertValues_ID("waehrung", new Parameter("aWaehrung", "US-Dollar"), new Parameter("aKuerzel", "USD"), new Parameter("fpKurs", 0.8m),
+                    new Parameter("dateRefDatum", new DateTime(2026, 1, 1)), new Parameter("dateAktDatum", new DateTime(2026, 1, 1)));
+                m.Prüfung.nonquery("INSERT INTO kunden (KundenID, Nummer, aFirm1, eTyp) VALUES (9411, 79411, 'Lief Inc', 2)");
+                int basis = m.Prüfung.InsertValues_ID("basisartikel", new Parameter("EKFaktorID", 1), new Parameter("VkEinheitID", 32), new Parameter("PPSEinheitID", 32));
+                int artikel = m.Prüfung.InsertValues_ID("varianten", new Parameter("BasisArtikelID", basis), new Parameter("aAddon", ""), new Parameter("aArtikelNummer", "USD-1"), new Parameter("aBez", "Lager"));
+                int kat = m.Prüfung.InsertValues_ID("lieferantenartikelstamm", new Parameter("LieferantID", 9411), new Parameter("VariantenID", artikel),
+                    new Parameter("EKFaktorID", 1), new Parameter("WaehrungID", währung));
+                m.Prüfung.InsertValues_ID("rabatte", new Parameter("LieferantenartikelID", kat), new Parameter("LieferantID", 9411), new Parameter("VariantenID", artikel),
+                    new Parameter("fpAbMenge", 1m), new Parameter("fpPL1", 10m), new Parameter("eWaWiBereich", 1), new Parameter("eRabattTyp", 4));
+                KalkulationLieferantenCache.ClearCache();
+                var ekp = new PPS.Planung.Technologien.Kalkulation.Datenklassen.KalkEinkaufspreisGrundlagen.KalkEKP(null);
+
+                typeof(Kalkulator).GetMethod("FesterLieferant", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+                    .Invoke(null, new object[] { artikel, 5m, ekp, new global::WaWi.Geschäftspartner.Lieferant(9411), 0, 0, new System.Text.StringBuilder() });
+
+                Assert.Equal(8m, ekp.EK);
+            }
+            finally
+            {
+                KalkulationLieferantenCache.ClearCache();
+                u.LogoutEx(true);
+            }
+        }
+
         #endregion
 
         // KW-Terminierung über den Jahreswechsel: das Ende Freitag, 1.1.2027, liegt in der KW 53 von 2026;

@@ -603,10 +603,9 @@ namespace PPS.Planung.Technologien.Kalkulation
 					KalkEKP.EKinFremdwährung = (decimal)Itemlist[1];
 					KalkEKP.Lieferzeit = (WertEinheit)Itemlist[2];
 					KalkEKP.FremdwährungID = ((Währung)Itemlist[3]).ID;
-					// The first entry multiplies by the rate, while later entries and the fallback
-					// list divide by it, so entries in different currencies are not compared on
-					// one scale.
-					KalkEKP.EK = KalkEKP.EKinFremdwährung * ((Währung)Itemlist[3]).FremdwährungsKurs;
+					// The foreign-currency price is divided by the rate, as for later entries and the
+					// fallback list.
+					KalkEKP.EK = KalkEKP.EKinFremdwährung / ((Währung)Itemlist[3]).FremdwährungsKurs;
 					KalkEKP.Fremdwährungskurs = ((Währung)Itemlist[3]).FremdwährungsKurs;
 
 					//bei mehreren Katalogartikeln mit Staffelpreise den günstigsten heraussuchen
