@@ -104,6 +104,35 @@ namespace Tests.Pps
             }
         }
 
+        // zweimal geändert, dann gespeichert: nur die letzte Änderung des Feldes wird protokolliert; zurück auf den
+        // gespeicherten Wert geändert: keine.
+        [Fact]
+        public void AenderungsprotokollNurMitDerLetztenAenderungEinesFeldes()
+        {
+            User u = m.Anmelden();
+            try
+            {
+                const string einträge = "SELECT COUNT(*) FROM loggingtabelle WHERE TabellenID = 11 AND DatensatzID = ?";
+                var wb = new Werkbereich();
+                wb.MatchCode = "MONT";
+                wb.Save();
+
+                wb.MatchCode = "DREH";
+                wb.MatchCode = "FRAES";
+                wb.Save();
+                Assert.Equal(2L, Convert.ToInt64(m.Prüfung.getScalar(einträge, new Parameter("id", wb.ID))));
+
+                wb.MatchCode = "DREH";
+                wb.MatchCode = "FRAES";
+                wb.Save();
+                Assert.Equal(2L, Convert.ToInt64(m.Prüfung.getScalar(einträge, new Parameter("id", wb.ID))));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
         #endregion
 
         // KW-Terminierung über den Jahreswechsel: das Ende Freitag, 1.1.2027, liegt in der KW 53 von 2026;

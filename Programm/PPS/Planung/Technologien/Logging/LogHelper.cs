@@ -151,9 +151,14 @@ namespace PPS.Planung.Technologien.Logging
             {
                 if (pruefen)
                 {
-                    // An identical entry (same old, new and field) is removed first, so adding it
-                    // twice leaves one copy.
-                    historyCheckEntries.RemoveAll(loop => loop.alterWert == entry.alterWert && loop.neuerWert == entry.neuerWert && loop.filterString == entry.filterString);
+                    // An earlier entry for the same field is replaced, and the new entry keeps its
+                    // old value, so only the last change is logged and a change back logs nothing.
+                    HistoryCheckEntry vorher = historyCheckEntries.Find(loop => loop.filterString == entry.filterString);
+                    if (vorher != null)
+                    {
+                        entry.alterWert = vorher.alterWert;
+                    }
+                    historyCheckEntries.RemoveAll(loop => loop.filterString == entry.filterString);
                     // Unchanged values are not recorded when checking is on.
                     if (entry.alterWert != entry.neuerWert)
                     {
