@@ -133,6 +133,51 @@ namespace Tests.Pps
             }
         }
 
+        // Grobterminierung eines Arbeitsgangs mit 2 Stunden Durchschnittsdauer bis morgen: der erste Schritt beginnt in
+        // einer Stunde und dauert 23 Stunden, in Tagen gespeichert; der Arbeitsgang behält seine 2 Stunden.
+        [Fact]
+        public void GrobterminierungRechnetDieDauerInTagen()
+        {
+            User u = m.Anmelden();
+            var vm = Daten.VerweisManager.Instanz;
+            var ppsVm = Daten.Pps.VerweisManager.Instanz;
+            try
+            {
+                Daten.VerweisManager.Instanz = new Logik.LogVerweisManager(Tools.ZephirPaket.Services, true);
+                Daten.Pps.VerweisManager.Instanz = new Logik.Pps.VerweisManager();
+                EinheitenTabelle.Neuladen();
+                WindowsControlLibrary.ZephirEinrichtung.ZephirEinrichtung.ResetCache();
+                PPSEinrichtung.ResetCache();
+                var stück = EinheitenTabelle.GetEinheitByID(32);
+                var stunde = EinheitenTabelle.GetEinheitByID(13);
+                var ag = new PPS.Planung.Arbeitsgänge.Arbeitsgang { Bezeichnung = "Härten", CanEigen = false, DurchschnittDauer = new WertEinheit(2m, stunde) };
+                ag.Save();
+                var tech = new PPS.Planung.Technologien.Technologie(true) { Bezeichnung = "Bolzen", Suchbegriff = "BOLZEN", Bearbeiter = u, Losgröße = new WertEinheit(1m, stück) };
+                tech.Save(null, false);
+                tech.Positioncollection.UpdateSinglePosition(new PPS.Planung.Technologien.PositionenUndCollections.TechnologiePosition(tech.Positioncollection, tech)
+                    { PositionsNummer = 10, Arbeitsgang = ag, KomponentID = ag.ID, BenötigteMenge = new WertEinheit(1m, stück), MengeVar = 1m }, true);
+                tech.LeaveEditmode();
+                var fa = new PPS.Fertigungsaufträge.Fertigungsauftrag
+                { Sollmenge = new WertEinheit(1m, stück), Zusatzmenge = new WertEinheit(0m, stück), Bearbeiter = u, FertigungsauftragTyp = WindowsControlLibrary.Interfaces.FertigungsauftragTyp.Auftrag };
+                fa.CreateFertigungsauftrag(new PPS.Planung.Technologien.Technologie(tech.ID), false, false, false);
+                fa.Save();
+                fa = new PPS.Fertigungsaufträge.Fertigungsauftrag(fa.ID);
+
+                var helper = new PPS.Planung.Terminierung.Grobterminierung.GrobterminierungHelper(fa);
+                helper.Terminieren(m.Prüfung.GetDateTime().AddDays(1));
+
+                var pos = Assert.Single(helper.TerminiertePositionen);
+                Assert.Equal(23m, Math.Round(pos.Dauer.Convert(stunde).Wert, 1));
+                Assert.Equal(2m, fa.GetDirekteAGPositionen()[0].TechPosition.Arbeitsgang.DurchschnittDauer.Wert);
+            }
+            finally
+            {
+                Daten.VerweisManager.Instanz = vm;
+                Daten.Pps.VerweisManager.Instanz = ppsVm;
+                u.LogoutEx(true);
+            }
+        }
+
         #endregion
 
         // KW-Terminierung über den Jahreswechsel: das Ende Freitag, 1.1.2027, liegt in der KW 53 von 2026;

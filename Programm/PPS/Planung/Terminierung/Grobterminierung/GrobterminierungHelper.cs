@@ -129,7 +129,7 @@ namespace PPS.Planung.Terminierung.Grobterminierung
                             // past its end; its duration is recomputed in days.
                             var jetzt = dbConn.GetDateTime();
                             pos.DateStart = jetzt.AddHours(1) > pos.DateEnde ? (jetzt > pos.DateEnde ? pos.DateStart : jetzt) : jetzt.AddHours(1);
-                            pos.Dauer.Wert = (decimal)(pos.DateEnde - pos.DateStart).TotalDays;
+                            pos.Dauer = new WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit((decimal)(pos.DateEnde - pos.DateStart).TotalDays, WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.GetEinheitByID(14));
                         }
                         dateEnde = pos.DateStart;
 
@@ -163,7 +163,7 @@ namespace PPS.Planung.Terminierung.Grobterminierung
                             // few minutes after now.
                             pos.DateStart = pos.DateEnde.AddMinutes(-(gesamtMinuten / anzahlSchritte));
                             dateEnde = pos.DateStart;
-                            pos.Dauer.Wert = (decimal)(pos.DateEnde - pos.DateStart).TotalDays;
+                            pos.Dauer = new WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit((decimal)(pos.DateEnde - pos.DateStart).TotalDays, WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.GetEinheitByID(14));
 
                             TerminiertePositionen.Add(pos);
                         }
