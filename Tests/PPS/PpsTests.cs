@@ -73,7 +73,8 @@ namespace Tests.Pps
             }
         }
 
-        // fester Lieferant mit Staffelpreis in Fremdwährung (10 zum Kurs 1,25): der Einkaufspreis in Mandantenwährung ist 8.
+        // fester Lieferant mit Staffelpreis in Fremdwährung (10 zum Kurs 1,25): der Einkaufspreis in Mandantenwährung ist 8;
+        // von zwei Katalogartikeln wird der in Mandantenwährung günstigere genommen.
         [Fact]
         public void StaffelpreisInFremdwaehrungWirdDurchDenKursGeteilt()
         {
@@ -91,11 +92,20 @@ namespace Tests.Pps
                     new Parameter("fpAbMenge", 1m), new Parameter("fpPL1", 10m), new Parameter("eWaWiBereich", 1), new Parameter("eRabattTyp", 4));
                 KalkulationLieferantenCache.ClearCache();
                 var ekp = new PPS.Planung.Technologien.Kalkulation.Datenklassen.KalkEinkaufspreisGrundlagen.KalkEKP(null);
-
-                typeof(Kalkulator).GetMethod("FesterLieferant", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
-                    .Invoke(null, new object[] { artikel, 5m, ekp, new global::WaWi.Geschäftspartner.Lieferant(9411), 0, 0, new System.Text.StringBuilder() });
-
+                var festerLieferant = typeof(Kalkulator).GetMethod("FesterLieferant", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+                festerLieferant.Invoke(null, new object[] { artikel, 5m, ekp, new global::WaWi.Geschäftspartner.Lieferant(9411), 0, 0, new System.Text.StringBuilder() });
                 Assert.Equal(8m, ekp.EK);
+
+                // ein zweiter Katalogartikel zu 9 (7,20 in Mandantenwährung) ist günstiger und wird genommen
+                int kat2 = m.Prüfung.InsertValues_ID("lieferantenartikelstamm", new Parameter("LieferantID", 9411), new Parameter("VariantenID", artikel),
+                    new Parameter("EKFaktorID", 1), new Parameter("WaehrungID", währung));
+                m.Prüfung.InsertValues_ID("rabatte", new Parameter("LieferantenartikelID", kat2), new Parameter("LieferantID", 9411), new Parameter("VariantenID", artikel),
+                    new Parameter("fpAbMenge", 1m), new Parameter("fpPL1", 9m), new Parameter("eWaWiBereich", 1), new Parameter("eRabattTyp", 4));
+                KalkulationLieferantenCache.ClearCache();
+                ekp = new PPS.Planung.Technologien.Kalkulation.Datenklassen.KalkEinkaufspreisGrundlagen.KalkEKP(null);
+                festerLieferant.Invoke(null, new object[] { artikel, 5m, ekp, new global::WaWi.Geschäftspartner.Lieferant(9411), 0, 0, new System.Text.StringBuilder() });
+                Assert.Equal(7.2m, ekp.EK);
+                Assert.Equal(kat2, ekp.KatalogartikelID);
             }
             finally
             {

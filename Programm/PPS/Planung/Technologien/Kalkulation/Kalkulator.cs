@@ -613,9 +613,8 @@ namespace PPS.Planung.Technologien.Kalkulation
 					{
 						decimal eps = (decimal)Itemlist[(i + 1)];
 
-						// Compares the foreign-currency price of the entry against the
-						// client-currency EK of the current best.
-						if (eps < KalkEKP.EK)
+						// Compares the entry's price in the client currency against the EK of the current best.
+						if (eps / ((Währung)Itemlist[(i + 3)]).FremdwährungsKurs < KalkEKP.EK)
 						{
 							KalkEKP.KatalogartikelID = ((int)Itemlist[(i)]);
 							KalkEKP.EKinFremdwährung = eps;
@@ -641,7 +640,7 @@ namespace PPS.Planung.Technologien.Kalkulation
                     {
                         decimal eps = (decimal)SelItemlist[(i + 1)];
 
-                        if (eps < KalkEKP.EK)
+                        if (eps / ((Währung)SelItemlist[(i + 3)]).FremdwährungsKurs < KalkEKP.EK)
                         {
                             KalkEKP.KatalogartikelID = ((int)SelItemlist[(i)]);
                             KalkEKP.EKinFremdwährung = eps;
