@@ -119,6 +119,24 @@ namespace Tests.Personal
         }
 
         [Fact]
+        public void GebaeudebereichMitRaumImUnterbereichWirdNichtGeloescht()
+        {
+            var standort = new Standort { Kennzeichen = "U-" + Guid.NewGuid().ToString("N").Substring(0, 6), Bezeichnung = "Werk Süd" };
+            standort.Save();
+            var gebäude = new Gebäude(standort) { Kennzeichen = standort.Kennzeichen + "-G1", Bezeichnung = "Halle 2" };
+            gebäude.Save();
+            var bereich = new Gebäudebereich(gebäude) { Kennzeichen = standort.Kennzeichen + "-EG", Bezeichnung = "Erdgeschoss" };
+            bereich.Save();
+            var unterbereich = new Gebäudebereich(gebäude, bereich) { Kennzeichen = standort.Kennzeichen + "-EG-W", Bezeichnung = "Westflügel" };
+            unterbereich.Save();
+            new Raum(unterbereich) { Kennzeichen = standort.Kennzeichen + "-R1", Bezeichnung = "Lager" }.Save();
+
+            // der Raum liegt im Unterbereich: der bleibt mit seinem Raum erhalten
+            Assert.Throws<ApplicationException>(() => bereich.Delete());
+            Assert.True(Gebäudebereich.GebäudebereichExistiert(unterbereich.ID));
+        }
+
+        [Fact]
         public void StandortMitGebaeudeUeberXmlInDenMandantenImportiert()
         {
             string kz = "X-" + Guid.NewGuid().ToString("N").Substring(0, 6);

@@ -575,10 +575,14 @@ namespace Daten.Mgmt.Personal.Gebäudemanagement
                 {
                     // The child IDs are read from the database before each child is deleted; each
                     // child's Delete repeats this step, so the whole subtree below this area is
-                    // removed depth first.
+                    // removed depth first. A freshly loaded child has no rooms in memory, so its
+                    // rooms are read first and its room guard sees them.
                     foreach (var bereichID in dbConn.getmore($"SELECT GebaeudebereichID FROM gebaeudebereiche WHERE OberbereichID={this.ID}"))
                     {
-                        new Gebäudebereich((int)bereichID[0]).Delete();
+                        var unterbereich = new Gebäudebereich((int)bereichID[0]);
+                        foreach (var raumID in dbConn.getmore($"SELECT RaumID FROM raeume WHERE GebaeudebereichID={unterbereich.ID}"))
+                            unterbereich.Räume.Add(new Raum((int)raumID[0], true, true));
+                        unterbereich.Delete();
                     }
                 }
             }
