@@ -292,6 +292,31 @@ namespace Tests.Personal
         }
 
         [Fact]
+        public void AutomatischePauseNichtNachDemGehenGebucht()
+        {
+            var mittag = new PersonalModul.PersonalEinrichtung.Urlaubsart.Unterbrechungsart { Bezeichnung = "Mittag " + Guid.NewGuid().ToString("N").Substring(0, 6) };
+            mittag.Save();
+            var schicht = new Schicht { Bezeichnung = "Mittagsschicht", Pause1UnterbrechungsartID = mittag.ID };
+            foreach (var t in schicht.Schichttage)
+                t.Pause1 = new Spanne(12 * 60, 12 * 60 + 30);
+            schicht.Save();
+            var plan = new Schichtplan { Bezeichnung = "Montag" };
+            plan.SchichtZuordnungen.Single().SchichtID = schicht.ID;
+            plan.Save();
+            int persID = PersonalFixture.NeuerMitarbeiter("Früh", "Frieda");
+            int satz = SchichtplanZuordnung.CreateSchichtplanSet();
+            DbConnection.Current.nonquery("UPDATE personal SET SchichtModellSetID=? WHERE PersID=?", new Parameter("s", satz), new Parameter("p", persID));
+            new SchichtplanZuordnung { SchichtplanID = plan.ID, SchichtplanSetID = satz, GültigVonDatum = new DateTime(2026, 1, 1) }.Save();
+
+            // Montag 8:00 gekommen, 11:00 gegangen: die Pause um 12:00 liegt nach dem Gehen
+            var tag = new DateTime(2026, 3, 9);
+            var anw = new Anwesenheit(RessourceTyp.Mitarbeiter, persID) { SchichttagDatum = tag };
+            anw.SetVon(8 * 60, Erfassungsquelle.App);
+            anw.SchichtEnde(tag.AddHours(11), new System.Collections.Generic.List<(Anwesenheit, string)>(), Erfassungsquelle.App, null);
+            Assert.Empty(anw.Unterbrechungen);
+        }
+
+        [Fact]
         public void OffeneAnwesenheitAlsMeldungMitNummerUndNameGeladen()
         {
             int persID = PersonalFixture.NeuerMitarbeiter("Melder", "Marta");

@@ -365,8 +365,8 @@ namespace Mgmt.Kalender
 
         /// <summary>
         /// Books OffenePause minutes of the given type, starting at the scheduled break start but
-        /// never before the creditable start. The time is split around existing breaks that are not
-        /// on duty (not "Dienstlich").
+        /// never before the creditable start, and none from the creditable end on. The time is split
+        /// around existing breaks that are not on duty (not "Dienstlich").
         /// </summary>
         void PauseVervollständigen(int OffenePause, int SollPauseVon, Unterbrechungsart unterbrechungsart, List<(Anwesenheit, string)> Meldungen)
         {
@@ -379,17 +379,21 @@ namespace Mgmt.Kalender
                 {
                     zeitpunkt = i;
                 }
+                // Nothing is booked from the end of the attendance on.
+                if (zeitpunkt >= BisAnrechenbar)
+                    break;
 
                 // UnterbrechungStart closes any break that is still open at this point.
                 Unterbrechung pause = UnterbrechungStart(SchichttagDatum.AddMinutes(zeitpunkt), unterbrechungsart, Meldungen, Erfassungsquelle.Automatisch);
-                // The new break ends after the remaining open time or at the start of the next
-                // later break, whichever comes first. For example, with a start of 720, 30 minutes
-                // open and a break at 735, the new break ends at 735 and 15 minutes remain.
-                zeitpunkt = Util.Min(zeitpunkt + OffenePause, Unterbrechungen.Where(w => w.Von > zeitpunkt).Min(m => (int?)m.Von)).Value;
+                // The new break ends after the remaining open time, at the start of the next
+                // later break or at the end of the attendance, whichever comes first. For example,
+                // with a start of 720, 30 minutes open and a break at 735, the new break ends at
+                // 735 and 15 minutes remain.
+                zeitpunkt = Util.Min(Util.Min(zeitpunkt + OffenePause, Unterbrechungen.Where(w => w.Von > zeitpunkt).Min(m => (int?)m.Von)), BisAnrechenbar).Value;
                 pause.SetBis(zeitpunkt, Erfassungsquelle.Automatisch);
 
-                // The loop ends only once the booked minutes use up the open amount. A piece of
-                // zero length would leave the amount unchanged.
+                // The loop ends once the booked minutes use up the open amount or the attendance
+                // has ended. A piece of zero length would leave the amount unchanged.
                 OffenePause -= pause.Bis.Value - pause.Von;
             }
         }
