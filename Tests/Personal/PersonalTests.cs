@@ -601,6 +601,26 @@ namespace Tests.Personal
         }
 
         [Fact]
+        public void LeihscheinAnEinenLieferantenMitBuchstabenInDerNummer()
+        {
+            var anlage = new PersonalModul.Ausstattung.Ausstattung(WindowsControlLibrary.Benutzerverwaltung.User.Current, PersonalModul.Ausstattung.Ausstattungstyp.Bestandteile)
+            { Bezeichnung = "Hubwagen", Inventarnummer = "HW-1", Kennzeichen = "", Beschreibung = "", Gesamtmenge = 1 };
+            var ausleihe = new PersonalModul.Ausstattung.Ausleihe(anlage) { LieferantNummer = "L-100", Vorname = "", Nachname = "Spedition Meyer", Gesamtmenge = 1, Restmenge = 1 };
+
+            // der Leihschein erreicht die Druckvorschau, die ohne Lizenz verweigert
+            var vorher = Daten.Basis.Formulare.VerweisManager.Instanz;
+            Daten.Basis.Formulare.VerweisManager.Instanz = new Forms.Basis.Formulare.VerweisManager();
+            try
+            {
+                Assert.Throws<CallaTia.LicenseException>(() => new PersonalModul.Ausstattung.AusleiheDruck().Drucken(ausleihe));
+            }
+            finally
+            {
+                Daten.Basis.Formulare.VerweisManager.Instanz = vorher;
+            }
+        }
+
+        [Fact]
         public void ProjektplanSchritteFortlaufendJePlanNummeriert()
         {
             var benutzer = WindowsControlLibrary.Benutzerverwaltung.User.Current;

@@ -38,8 +38,8 @@ namespace PersonalModul.Ausstattung
 
             ausl[Spalte_A_ID] = Ausleihe.ID;
             // AusleiheNr is a string and may be a supplier or customer number or empty; the column
-            // is Int32, so a non-numeric value fails when assigned.
-            ausl[Spalte_A_Number] = Ausleihe.AusleiheNr;
+            // is Int32, so a non-numeric value is written as DBNull.
+            ausl[Spalte_A_Number] = int.TryParse(Ausleihe.AusleiheNr, out int nummer) ? nummer : System.DBNull.Value;
             ausl[Spalte_Bezeichnung] = Ausleihe.Ausstattung.Bezeichnung;
             ausl[Spalte_Invnr] = Ausleihe.Ausstattung.Inventarnummer;
             ausl[Spalte_Sernr] = Ausleihe.Ausstattung.Kennzeichen;
