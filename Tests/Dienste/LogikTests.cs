@@ -205,5 +205,23 @@ namespace Tests.Dienste
             }
             finally { File.Delete(datei); }
         }
+
+        [Fact]
+        public void Benannter_Client_mit_Zertifikatspruefung_laesst_kein_altes_TLS_zu()
+        {
+            var protokolle = ServicePointManager.SecurityProtocol;
+            var prüfung = ServicePointManager.ServerCertificateValidationCallback;
+            try
+            {
+                HttpClientProvider.GetNamedClient("Zertifikat", "https://127.0.0.1:8443/api/", true);
+                Assert.Equal((SecurityProtocolType)0, ServicePointManager.SecurityProtocol & (SecurityProtocolType.Tls | SecurityProtocolType.Tls11));
+            }
+            finally
+            {
+                HttpClientProvider.EntferneNamedClient("Zertifikat", "https://127.0.0.1:8443/api/");
+                ServicePointManager.SecurityProtocol = protokolle;
+                ServicePointManager.ServerCertificateValidationCallback = prüfung;
+            }
+        }
 }
 }

@@ -74,7 +74,7 @@ namespace Logik.Web.REST
             {
                 ServicePointManager.ServerCertificateValidationCallback = null;
                 servicePoint.Expect100Continue = true;
-                ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                ServicePointManager.SecurityProtocol = SecurityProtocolType.SystemDefault;
             }
             else
                 ServicePointManager.ServerCertificateValidationCallback = ServerZertifikatPrüfung;
