@@ -212,7 +212,7 @@ namespace Mgmt.Kalender
 
         /// <summary>
         /// Books OffenePause minutes from the scheduled pause start, or attendance start if later,
-        /// splitting around existing breaks so none overlap.
+        /// and none from the attendance end on, splitting around existing breaks so none overlap.
         /// </summary>
         private void PauseVervollständigen(int OffenePause, int SollPauseVon, Unterbrechungsart unterbrechungsart, List<(Anwesenheit, string)> Meldungen)
         {
@@ -224,11 +224,14 @@ namespace Mgmt.Kalender
                 // are ignored so they cannot stop the loop from moving.
                 while ((ende = Unterbrechungen.Where(w => zeitpunkt >= w.Von && zeitpunkt < w.Bis && w.Von != w.Bis).Max(m => m.Bis)).HasValue)
                     zeitpunkt = ende.Value;
+                // Nothing is booked from the end of the attendance on.
+                if (zeitpunkt >= Bis.Value)
+                    break;
 
                 Unterbrechung pause = UnterbrechungStart(SchichttagDatum.AddMinutes(zeitpunkt), unterbrechungsart, Meldungen, Erfassungsquelle.Automatisch);
-                // Each piece ends at the remaining pause length or at the next break's start,
-                // whichever comes first; the loop runs again for the rest.
-                zeitpunkt = Util.Min(zeitpunkt + OffenePause, Unterbrechungen.Where(w => w.Von > zeitpunkt).Min(m => (int?)m.Von)).Value;
+                // Each piece ends at the remaining pause length, at the next break's start or at
+                // the end of the attendance, whichever comes first; the loop runs again for the rest.
+                zeitpunkt = Util.Min(Util.Min(zeitpunkt + OffenePause, Unterbrechungen.Where(w => w.Von > zeitpunkt).Min(m => (int?)m.Von)), Bis).Value;
                 pause.SetBis(zeitpunkt, Erfassungsquelle.Automatisch);
                 OffenePause -= pause.Bis.Value - pause.Von;
             }
