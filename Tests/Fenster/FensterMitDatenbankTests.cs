@@ -369,6 +369,9 @@ namespace Tests.Fenster
                 panel.tbSuche.Text = "Innen";
                 panel.SucheBeginnen();
                 Assert.Equal("Vertrieb", Assert.Single(panel.lvGruppen.Items.Cast<ListViewItem>()).SubItems[panel.chName.Index].Text);
+                panel.tbSuche.Text = "Innen\\'";   // Rückstrich und Apostroph sind Text der Suche
+                panel.SucheBeginnen();
+                Assert.Empty(panel.lvGruppen.Items);
             }
         }
 

@@ -96,18 +96,16 @@ namespace WindowsControlLibrary.Benutzerverwaltung
       if (User.Rechte.HasPermission(RechteTemplate.Adminrechte.EinsehenGruppen))
         {
         SQLQuery = "SELECT GruppenID,aName,aBeschreibung FROM Benutzergruppen WHERE ";
-        Eingabe = Eingabe.Replace("'", "''");
         Eingabe = Eingabe.Replace("*", "%");
         Eingabe = Eingabe.Replace("?", "_");
         if (Art == strNr)
-          SQLQuery += "GruppenID LIKE '" + Eingabe + "%'";
+          SQLQuery += "GruppenID LIKE @Eingabe";
         else if (Art == strName)
-          SQLQuery += "aName LIKE '" + Eingabe + "%'";
+          SQLQuery += "aName LIKE @Eingabe";
         else if (Art == strBeschreibung)
-          SQLQuery += "aBeschreibung LIKE '" + Eingabe + "%'";
+          SQLQuery += "aBeschreibung LIKE @Eingabe";
         else
-          SQLQuery += "(GruppenID LIKE '" + Eingabe + "%' OR aName LIKE '" + Eingabe +
-                      "%'OR aBeschreibung LIKE '" + Eingabe + "%')";
+          SQLQuery += "(GruppenID LIKE @Eingabe OR aName LIKE @Eingabe OR aBeschreibung LIKE @Eingabe)";
 
         if (!User.Rechte.HasPermission(RechteTemplate.Adminrechte.EingeschraenktAufMandant))
           SQLQuery = SQLQuery ?? "";
@@ -115,7 +113,7 @@ namespace WindowsControlLibrary.Benutzerverwaltung
       else
         return;
 
-      foreach (IList values in dbConn.getmore(SQLQuery))
+      foreach (IList values in dbConn.getmore(SQLQuery, new Parameter("Eingabe", Eingabe + "%")))
         {
         ListViewItem lvi = new ListViewItem(values[0].ToString());
         lvi.SubItems.Add(values[1].ToString());
