@@ -1132,6 +1132,24 @@ namespace Tests.Pps
             }
         }
 
+        // ein Material wird über eine Artikelnummer mit Backslash (R\1) gefunden, wörtlich wie sie am Artikel steht.
+        [Fact]
+        public void MaterialUeberArtikelnummerMitBackslash()
+        {
+            User u = Anmelden();
+            try
+            {
+                int ba = m.Prüfung.InsertValues_ID("basisartikel", new Parameter("VkEinheitID", 32), new Parameter("eVkEinheitModus", 1), new Parameter("EKFaktorID", 1));
+                int id = m.Prüfung.InsertValues_ID("varianten", new Parameter("BasisArtikelID", ba), new Parameter("aArtikelNummer", @"R\1"), new Parameter("aBez", "Rohr"));
+
+                Assert.Equal(id, new PPS.Betriebsmittel.Material(@"R\1").ID);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
         // ein neuer Werkbereich, mit SaveInsert gespeichert, füllt die beim Anlegen reservierte Zeile: ID und Nummer
         // bleiben, eine zweite Zeile entsteht nicht.
         [Fact]

@@ -42,10 +42,9 @@ public class Material : AbstractDetaildatensatz, IMaterialInterface, DatabaseLib
 	{
 		user = WindowsControlLibrary.Benutzerverwaltung.User.Current;
 		dbConn = user.Datenbankverbindung;
-		// The article number is embedded in the SQL with single quotes doubled, so a number
-		// containing a quote still matches literally; a null number yields an empty string
-		// literal.
-		using (DatabaseLibrary.IDataReaderEx reader = dbConn.getResultReaderEx("SELECT v.aArtikelNummer,v.VariantenID FROM Varianten v WHERE v.aArtikelNummer = '" + MaterialNummer?.Replace("'", "''") + "'"))
+		// The article number is passed as a parameter, so a number containing a quote or a
+		// backslash still matches literally; a null number is looked up as an empty one.
+		using (DatabaseLibrary.IDataReaderEx reader = dbConn.getResultReaderEx("SELECT v.aArtikelNummer,v.VariantenID FROM Varianten v WHERE v.aArtikelNummer = @nummer", new DatabaseLibrary.Parameter("nummer", MaterialNummer ?? "")))
 		{
 			// An unknown article number throws ZephirRecordNotFoundException, so this constructor
 			// never yields a Material without a variant ID.
