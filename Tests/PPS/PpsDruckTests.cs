@@ -246,6 +246,34 @@ namespace Tests.Pps
             }
         }
 
+        // Spezialbericht nach Maschinenpool: liegt der Artikel auf zwei Plätzen im 'Kardex' mit gleichem Bestand (je 7),
+        // zeigt der Bericht beide zusammen (14).
+        [Fact]
+        public void FaMaschinenpoolBerichtZaehltGleicheKardexBestaende()
+        {
+            User u = Anmelden();
+            try
+            {
+                var (tech, _, _) = AuftragsTechnologie(u);
+                var p = m.Prüfung;
+                p.nonquery("UPDATE technologie SET aTechnologienummer = 'W-2' WHERE TechnologieID = ?", new Parameter("id", tech));
+                p.nonquery("UPDATE varianten SET aArtikelNummer = 'W-2' WHERE TechnologieID = ?", new Parameter("id", tech));
+                int fa = NeuerAuftrag(tech, 5103, 1, 0m, 0m, (FapTyp.Maschinenpool.ID, 7, 200m, 0m));
+                int ort = p.InsertValues_ID("lagerort", new Parameter("aBez", "Artikellager"));
+                int bereich = p.InsertValues_ID("lagerbereich", new Parameter("LagerOrtID", ort), new Parameter("aBez", "Kardex"));
+                for (int i = 0; i < 2; i++)
+                    p.nonquery("INSERT INTO lagervariante (VariantenID, LagerplatzID, fpBestand) SELECT VariantenID, ?, 7 FROM varianten WHERE TechnologieID = ?",
+                        new Parameter("platz", p.InsertValues_ID("lagerplatz", new Parameter("LagerbereichID", bereich), new Parameter("LagerortID", ort))), new Parameter("id", tech));
+
+                var zeile = Assert.Single(new Daten.Pps.Berichte.Spezialberichte.FaMaschinenpoolBericht().LoadFAs(), z => z.FaID == fa);
+                Assert.Equal(14m, zeile.Bestand);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
         // Laufkarten der Arbeitskräfte von-bis: nach dem Buchstaben verglichen, dann nach der Zahl dahinter (A5..A10 umfasst A10,
         // nicht A50 und nicht B7); der Barcode ist "07:<ID>".
         [Fact]

@@ -39,10 +39,11 @@ namespace Daten.Pps.Berichte.Spezialberichte
             var data = new List<FaMaschinenpoolData>();
 
             // One row per unfinished order (GROUP BY f.AuftragID). The joins fan out per pool,
-            // material, stock place and document, so per-order values are folded with GROUP_CONCAT
-            // DISTINCT, MIN or SUM. The machine pool join is an inner join, so orders without a
-            // machine pool position never appear. fertigZu is (Istmenge + Mehrarbeit) / Sollmenge
-            // of the main position, and 0 when Sollmenge is 0; for example, (80 + 20) / 200 = 0.5.
+            // material and document, so per-order values are folded with GROUP_CONCAT DISTINCT or
+            // MIN; the Kardex stock is summed per article before it is joined. The machine pool
+            // join is an inner join, so orders without a machine pool position never appear.
+            // fertigZu is (Istmenge + Mehrarbeit) / Sollmenge of the main position, and 0 when
+            // Sollmenge is 0; for example, (80 + 20) / 200 = 0.5.
             // Material names count only when a storage place is in 'Materiallager', and stock
             // counts only in area 'Kardex' of 'Artikellager'. Delivery dates are the earliest
             // across all linked order positions.
@@ -78,7 +79,7 @@ namespace Daten.Pps.Berichte.Spezialberichte
 	GROUP_CONCAT(DISTINCT CASE WHEN loMaterial.LagerOrtID IS NULL   THEN NULL ELSE vMaterial.aBez             END SEPARATOR '; ') AS MaterialBez1AusMateriallager,
 	GROUP_CONCAT(DISTINCT CASE WHEN loMaterial.LagerOrtID IS NULL   THEN NULL ELSE vMaterial.aBeschr          END SEPARATOR '; ') AS MaterialBez2AusMateriallager,
 	GROUP_CONCAT(DISTINCT CASE WHEN agMaschPool.aReferenzdaten = '' THEN NULL ELSE agMaschPool.aReferenzdaten END SEPARATOR '; ') AS AgReferenzdaten,
-	SUM(         DISTINCT CASE WHEN lagerort.LagerOrtID IS NULL     THEN NULL ELSE lagervariante.fpBestand    END)				 AS BestandKardex
+	MIN(kardex.fpBestand)				 AS BestandKardex
 				
 FROM fertigungsauftrag f
 JOIN fertigungsauftragsposition fapHauptpos ON fapHauptpos.AuftragID = f.AuftragID AND fapHauptpos.OberpositionID IS NULL
@@ -88,10 +89,12 @@ LEFT JOIN varianten v ON v.aartikelnummer = t.atechnologienummer
 LEFT JOIN basisartikel ba ON ba.BasisArtikelID = v.BasisArtikelID
 
 # Bestand im Lagerbereich 'Kardex'
-LEFT JOIN lagervariante ON lagervariante.VariantenID = v.VariantenID 
-LEFT JOIN lagerplatz ON lagerplatz.LagerplatzID = lagervariante.LagerplatzID 
-LEFT JOIN lagerbereich ON lagerbereich.LagerbereichID = lagerplatz.LagerbereichID AND lagerbereich.aBez = 'Kardex'
-LEFT JOIN lagerort ON lagerort.LagerortID = lagerbereich.LagerortID AND lagerort.aBez = 'Artikellager'
+LEFT JOIN (SELECT lagervariante.VariantenID, SUM(lagervariante.fpBestand) AS fpBestand
+	FROM lagervariante
+	JOIN lagerplatz ON lagerplatz.LagerplatzID = lagervariante.LagerplatzID
+	JOIN lagerbereich ON lagerbereich.LagerbereichID = lagerplatz.LagerbereichID AND lagerbereich.aBez = 'Kardex'
+	JOIN lagerort ON lagerort.LagerortID = lagerbereich.LagerortID AND lagerort.aBez = 'Artikellager'
+	GROUP BY lagervariante.VariantenID) kardex ON kardex.VariantenID = v.VariantenID
 												
 # WAWI-Beleg
 LEFT JOIN feauftragbelegzuordnung fabz ON fabz.FeAuftragID=f.AuftragID 
