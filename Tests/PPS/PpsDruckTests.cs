@@ -274,6 +274,34 @@ namespace Tests.Pps
             }
         }
 
+        // Spezialbericht nach Werkbereich: ein Auftrag mit Auftragsbeleg (100) und Lieferschein (30) zeigt als Belegpreis
+        // den noch nicht gelieferten Rest 70.
+        [Fact]
+        public void FaWerkbereichBerichtBelegpreisAusAuftragUndLieferschein()
+        {
+            User u = Anmelden();
+            try
+            {
+                var (tech, _, _) = AuftragsTechnologie(u);
+                int fa = NeuerAuftrag(tech, 5003, 1, 0m, 0m);
+                var p = m.Prüfung;
+                foreach (var (typ, preis) in new[] { (WindowsControlLibrary.Belege.BelegTyp.Auftrag, 100m), (WindowsControlLibrary.Belege.BelegTyp.Lieferschein, 30m) })
+                {
+                    int beleg = p.InsertValues_ID("einkaufbeleg", new Parameter("BelegTyp", (int)typ));
+                    int pos = p.InsertValues_ID("bestellungartikelpositionen", new Parameter("BestellungID", beleg), new Parameter("fpGesamtPreis", preis));
+                    p.InsertValues("feauftragbelegzuordnung", new Parameter("FeAuftragID", fa), new Parameter("WaWiBelegID", beleg), new Parameter("BestellungArtikelPositionenID", pos));
+                }
+
+                var bericht = new Daten.Pps.Berichte.Spezialberichte.FaWerkbereichBericht(0, 100, null, null,
+                    new List<LightweightKunde>(), new List<LightweightArtikel>(), new List<int>());
+                Assert.Equal(70m, Assert.Single(bericht.LoadFAs(), z => z.AuftragID == fa).GesamtBelegpreis);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
         // Laufkarten der Arbeitskräfte von-bis: nach dem Buchstaben verglichen, dann nach der Zahl dahinter (A5..A10 umfasst A10,
         // nicht A50 und nicht B7); der Barcode ist "07:<ID>".
         [Fact]

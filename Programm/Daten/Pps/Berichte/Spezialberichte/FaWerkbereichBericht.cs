@@ -258,14 +258,14 @@ LEFT JOIN (SELECT fabz.FeAuftragID, eb.BelegTyp, SUM(fpGesamtpreis) AS Gesamtpre
 	FROM feauftragbelegzuordnung fabz
 	JOIN bestellungartikelpositionen bap ON fabz.BestellungArtikelPositionenID = bap.BestellungArtikelPositionenID
 	JOIN einkaufbeleg eb ON fabz.WaWiBelegID = eb.BelegID
-	GROUP BY fabz.FeAuftragID
-	HAVING BelegTyp = -2147483646) auftragspreise ON auftragspreise.FeAuftragID = fabz.FeAuftragID
+	WHERE eb.BelegTyp = -2147483646
+	GROUP BY fabz.FeAuftragID) auftragspreise ON auftragspreise.FeAuftragID = fabz.FeAuftragID
 LEFT JOIN (SELECT fabz.FeAuftragID, eb.BelegTyp, SUM(fpGesamtpreis) AS Gesamtpreis
 	FROM feauftragbelegzuordnung fabz
 	JOIN bestellungartikelpositionen bap ON fabz.BestellungArtikelPositionenID = bap.BestellungArtikelPositionenID
 	JOIN einkaufbeleg eb ON fabz.WaWiBelegID = eb.BelegID
-	GROUP BY fabz.FeAuftragID
-	HAVING BelegTyp = 4) AS lieferscheinpreise ON lieferscheinpreise.FeAuftragID = fabz.FeAuftragID
+	WHERE eb.BelegTyp = 4
+	GROUP BY fabz.FeAuftragID) AS lieferscheinpreise ON lieferscheinpreise.FeAuftragID = fabz.FeAuftragID
 WHERE 
     t.kopienummer > 0 AND f.barchiv = 0 
     AND fapHauptpos.barchiv = 0
