@@ -1150,6 +1150,41 @@ namespace Tests.Pps
             }
         }
 
+        // ein Arbeitsgang (30 min Rüsten, 2 min je Stück) mit einem Pool aus zwei Arbeitskräften wird über 5 Stück
+        // abgeschlossen: die nach der Kostenmethode gewählte Arbeitskraft bekommt die ganze Zeit, 30 min Rüsten und 10 min.
+        [Fact]
+        public void PoolbuchungBeimAbschliessenBuchtDieGanzeZeit()
+        {
+            User u = Anmelden();
+            try
+            {
+                var pool = new PPS.Ressourcen.Pool.ArbeitskraftPool();
+                foreach (var (name, nummer) in new[] { ("Dreher", 11), ("Fräser", 12) })
+                {
+                    int persID = Tests.Personal.PersonalFixture.NeuerMitarbeiter(name, "Max");
+                    m.Prüfung.nonquery("UPDATE personal SET Nummer = ? WHERE PersID = ?", new Parameter("n", nummer), new Parameter("id", persID));
+                    new Arbeitskraft().CreatePpsArbeitskraft(persID, PersonalModul.PersonalTable.Mitarbeiter);
+                    var ma = new PersonalModul.Mitarbeiter(persID);
+                    pool.PoolMemberHinzufügen(new Arbeitskraft(ma.NummerKürzel + ma.Nummer));
+                }
+                pool.Save();
+                pool.LeaveEditmode();
+                var fap = NeuerAuftrag(u, NeueTechnologie(u, "Welle")).HauptPosition.UnterPositionen[0];
+                var ag = new PPS.Planung.Arbeitsgänge.Arbeitsgang(fap.KomponentenID);
+                new PPS.Planung.Arbeitsgänge.EigenleistungRessourcen(ag, ag.Eigenleistung.EigenleistungID) { Ressource = new PPS.Ressourcen.Pool.ArbeitskraftPool(pool.ID), Einrichter = true, Bearbeiter = true }.Save();
+
+                var stück = WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.GetEinheitByID(32);
+                typeof(PPS.Fertigungsaufträge.FertigungsauftragPosition).GetMethod("abschließen", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .Invoke(fap, new object[] { false, new WertEinheit(5m, stück) });
+                var minute = WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.GetEinheitByID(12);
+                Assert.Equal((30m, 10m), (fap.IstzeitTS.GetConverted(minute).Wert, fap.IstzeitTWP.GetConverted(minute).Wert));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
         // ein neuer Werkbereich, mit SaveInsert gespeichert, füllt die beim Anlegen reservierte Zeile: ID und Nummer
         // bleiben, eine zweite Zeile entsteht nicht.
         [Fact]

@@ -515,17 +515,17 @@ namespace PPS.Fertigungsaufträge
 						foreach (Arbeitskraft ar in Ressourcen)
 						{
 							// Pools book only to the member chosen by the cost method. That member
-							// still receives just its share of time divided by the member count.
+							// receives the full time; the member count is passed as the pool size.
 							if (zu == ar)
 							{
 								if (Ressource.Bearbeiter)
 								{
-									this.ZeitErfassen(zeitTWP * Faktor * this.SollAgDurchläufe / Ressourcen.Count, ar, null, false, Ressourcen.Count, false);
+									this.ZeitErfassen(zeitTWP * Faktor * this.SollAgDurchläufe, ar, null, false, Ressourcen.Count, false);
 								}
 
 								if (Ressource.Einrichter)
 								{
-									this.ZeitErfassen(zeitTS / Ressourcen.Count, ar, null, true, Ressourcen.Count, false);
+									this.ZeitErfassen(zeitTS, ar, null, true, Ressourcen.Count, false);
 								}
 							}
 						}
@@ -590,7 +590,7 @@ namespace PPS.Fertigungsaufträge
 							{
 								if (Ressource.Bearbeiter)
 								{
-									// Unlike worker pools, the chosen machine gets the full time,
+									// As with worker pools, the chosen machine gets the full time,
 									// not a share.
 									this.ZeitErfassen(zeitTMP * this.SollAgDurchläufe * Faktor, null, ma, false, Ressourcen.Count, false);
 								}
