@@ -1185,6 +1185,26 @@ namespace Tests.Pps
             }
         }
 
+        // eine Position mit 3 Stück Nacharbeit meldet 1 Stück, davon 1 Ausschuss: ihre Nacharbeit bleibt 3.
+        [Fact]
+        public void AusschussmeldungBehaeltDieNacharbeit()
+        {
+            User u = Anmelden();
+            try
+            {
+                var stück = WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.GetEinheitByID(32);
+                var fap = NeuerAuftrag(u, NeueTechnologie(u, "Welle")).HauptPosition.UnterPositionen[0];
+                fap.Nacharbeit = new WertEinheit(3m, stück);
+
+                fap.MengenMelden(new WertEinheit(1m, stück), new WertEinheit(1m, stück), new WertEinheit(0m, stück), new WertEinheit(0m, stück), null, null, 0);
+                Assert.Equal(3m, fap.Nacharbeit.Wert);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
         // ein neuer Werkbereich, mit SaveInsert gespeichert, füllt die beim Anlegen reservierte Zeile: ID und Nummer
         // bleiben, eine zweite Zeile entsteht nicht.
         [Fact]

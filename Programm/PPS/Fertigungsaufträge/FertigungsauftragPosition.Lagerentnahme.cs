@@ -426,9 +426,9 @@ namespace PPS.Fertigungsaufträge
                     WertEinheit weNacharbeit = this.Nacharbeit;
                     if (Status.ID != BdeHistorieArt.Nacharbeit.ID)
                     {
-                        // weNacharbeit refers to the same object as this.Nacharbeit, so setting
-                        // Wert to 0 changes the position's own rework value, not a copy.
-                        weNacharbeit.Wert = 0;
+                        // A new value 0 in the position's unit, so the position's own rework
+                        // value stays as it is.
+                        weNacharbeit = new WertEinheit(0, weNacharbeit.AktEinheit);
                         historieEintrag.Nacharbeit = weNacharbeit;
                     }
                     else
@@ -441,9 +441,9 @@ namespace PPS.Fertigungsaufträge
                     WertEinheit weAusschuss = this.IstAusschuss;
                     if (Status.ID != BdeHistorieArt.Ausschuss.ID)
                     {
-                        // As with rework, this sets the position's own scrap value to 0, since
-                        // weAusschuss is the same object as this.IstAusschuss.
-                        weAusschuss.Wert = 0;
+                        // As with rework, a new value 0, so the position's own scrap value
+                        // stays as it is.
+                        weAusschuss = new WertEinheit(0, weAusschuss.AktEinheit);
                         historieEintrag.Ausschuss = weAusschuss;
                     }
                     else
