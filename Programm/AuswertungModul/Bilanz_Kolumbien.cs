@@ -237,10 +237,14 @@ namespace AuswertungModul
                 // dcZeitraum.
                 aktJahr = ZDT.GetDecimal(0);
                 zeitraum = ZDT.GetDecimal(1);
-                // The sign is dropped, so debit and credit balances are both shown as positive
-                // amounts. Any later sum of these values adds magnitudes.
-                aktJahr = Math.Abs(aktJahr);
-                zeitraum = Math.Abs(zeitraum);
+                // Assets (class 1) are shown as debit minus credit, liabilities and equity as
+                // credit minus debit. A balance against its section's side, such as accumulated
+                // depreciation under assets, is negative and reduces the sums.
+                if (ZDT.GetInt32(2).ToString().StartsWith("1"))
+                {
+                    aktJahr = -aktJahr;
+                    zeitraum = -zeitraum;
+                }
                 intValueNumber = ZDT.GetInt32(2);
                 stringValue = intValueNumber.ToString();
 

@@ -239,5 +239,29 @@ namespace Tests.ReWe
             }
             finally { fp.SKR = skr; }
         }
+
+        // eine Position gegen die Seite ihres Abschnitts mindert ihn: die kumulierte Abschreibung (Haben) unter den Aktiva
+        // zieht sich von der Kasse ab, Kasse 1000 und Abschreibung 200 gegen Kapital 800 ergeben Aktiva 800
+        [Fact]
+        public void KolumbianischeBilanzZiehtDieKumulierteAbschreibungVonDenAktivaAb()
+        {
+            var fp = FiBuParameter.GetFibuParameter(u);
+            var skr = fp.SKR;
+            fp.SKR = SachKontoRahmen.KolumbienPuc97;
+            try
+            {
+                int periode = Periode(10);
+                Buchen(periode, Kasse(), 1000m, 0m);
+                Buchen(periode, Konto("159205", "Depreciación acumulada", 1, "1|Activos", "15|Propiedades, planta y equipo", "1592|Depreciación acumulada"), 0m, 200m);
+                Buchen(periode, Konto("310505", "Capital autorizado", 3, "3|Patrimonio", "31|Capital social", "3105|Capital suscrito y pagado"), 0m, 800m);
+
+                var bilanz = new AuswertungModul.Bilanz_Kolumbien(false, periode, periode, periode, periode, AuswertungsBereich.Alle, false, true, false);
+                var zeilen = bilanz.DS.Tables["Auswertung"].Rows.Cast<DataRow>().ToList();
+                Assert.Equal(new object[] { -200m, -200m }, zeilen.Where(z => (int)z["Nummer"] == 15 || (int)z["Nummer"] == 1592).Select(z => z["AktJahr"]));
+                Assert.Equal(new object[] { 800m, 800m }, new[] { "TOTAL ACTIVOS", "TOTAL PASIVOS  Y PATRIMONIO" }
+                    .Select(t => zeilen.Single(z => (string)z["Bezeichnung"] == t)["AktJahr"]));
+            }
+            finally { fp.SKR = skr; }
+        }
     }
 }
