@@ -263,5 +263,21 @@ namespace Tests.ReWe
             }
             finally { fp.SKR = skr; }
         }
+
+        // die monatliche Quellensteuermeldung einer Buchungsperiode speichert deren Monat als Periode
+        [Fact]
+        public void MonatlicheQuellensteuermeldungSpeichertDenMonat()
+        {
+            int ort = m.Prüfung.InsertValues_ID("ort", new Parameter("aOrt", "Cali"), new Parameter("LandID", 0), new Parameter("aPLZ", ""), new Parameter("aVorwahl", ""));
+            m.Prüfung.InsertValues("qstpositionen", new Parameter("Jahr", 2026), new Parameter("eSKR", SachKontoRahmen.KolumbienPuc98.ID), new Parameter("OrtID", ort),
+                new Parameter("QStZeile", 1), new Parameter("QStSpalte", 1), new Parameter("Kennzahl", 1));
+            // eine Periode des April, deren ID nicht zugleich 4 ist
+            int id = Periode(4);
+            if (id == 4) id = Periode(4);
+            var periode = new FiBuModul.Buchungsperiode.BuchungPeriode(u, id);
+
+            var meldung = new PeriodenAbschluss.Quellensteuer.QStMeldung(u, periode, BerichtigungsArtQStGwSt.Erklärung, SachKontoRahmen.KolumbienPuc98, new Stammdaten.Orte.Ort(ort));
+            Assert.Equal(4, Convert.ToInt32(m.Prüfung.getScalar("SELECT Periode FROM qstmeldung WHERE QStMeldungID=?", new Parameter("id", meldung.ID))));
+        }
     }
 }

@@ -174,7 +174,7 @@ namespace PeriodenAbschluss.Quellensteuer
                 // ZephirException leads to Discard, which deletes this row again.
                 qStID = dbConn.InsertValues_ID("qstmeldung",
                                                 new DatabaseLibrary.Parameter("dateDatum", DatumQStAbschluss),
-                                                new DatabaseLibrary.Parameter("Periode", Periode),
+                                                new DatabaseLibrary.Parameter("Periode", this.Periode),
                                                 new DatabaseLibrary.Parameter("Jahr", Jahr),
                                                 new DatabaseLibrary.Parameter("OrtID", OrtID),
                                                 new DatabaseLibrary.Parameter("eTyp", Intervall),
