@@ -279,5 +279,18 @@ namespace Tests.ReWe
             var meldung = new PeriodenAbschluss.Quellensteuer.QStMeldung(u, periode, BerichtigungsArtQStGwSt.Erklärung, SachKontoRahmen.KolumbienPuc98, new Stammdaten.Orte.Ort(ort));
             Assert.Equal(4, Convert.ToInt32(m.Prüfung.getScalar("SELECT Periode FROM qstmeldung WHERE QStMeldungID=?", new Parameter("id", meldung.ID))));
         }
+
+        // die Anrechnung der Sondervorauszahlung bleibt, wie sie gesetzt wurde: im Feld, beim Speichern und nach dem Laden
+        [Fact]
+        public void AnrechnungDerVoranmeldungBehaeltIhrVorzeichen()
+        {
+            var fp = FiBuParameter.GetFibuParameter(u);
+            var ustva = new UStVoranmeldung(u, new FiBuModul.Buchungsperiode.BuchungPeriode(u, Periode(11)), BerichtigungsArt.KeineBerichtigung, fp,
+                UStVoranmeldungSteuerart.Umsatzsteuer, null);
+            ustva.Anrechnung = 50m;
+            Assert.Equal(50m, ustva.Anrechnung);
+            ustva.Save();
+            Assert.Equal(50m, new UStVoranmeldung(u, ustva.ID, fp, null).Anrechnung);
+        }
     }
 }

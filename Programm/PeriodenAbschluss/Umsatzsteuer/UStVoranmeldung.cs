@@ -573,9 +573,6 @@ namespace PeriodenAbschluss.Umsatzsteuer {
 				if (Neuladen) {
 					dataSet.Tables[0].Rows[0][dcParamsAnrechnung] = value;
 					initialisierenDeutschUSt();
-					// After the rebuild the stored credit is negated. Setting 50 stores -50, and
-					// reading Anrechnung then returns -50.
-					this.anrechnung = -this.anrechnung;
 				}
 			}
 		}
@@ -1233,8 +1230,7 @@ namespace PeriodenAbschluss.Umsatzsteuer {
 						decimal betrag = !zdt.IsDBNull("Summ") ? zdt.GetDecimal("Summ") : 0.0m;
 
 						// Key figure 39 takes its amount from the credit set via Anrechnung, not
-						// from postings. That setter negates the stored field after rebuilding, so
-						// the sign seen here depends on how often the setter ran.
+						// from postings.
 						if (kennzahl == 39) {
 							betrag = this.anrechnung;
 						}
