@@ -718,7 +718,8 @@ namespace AnlagenBuchhaltung.Abschreibungsplan
 					foreach (var absplan in absplanListe.AbschreibungsPerioden)
 					{
 						// Periods are compared at the first of their month against bis normalized
-						// the same way, so the whole bis month is included.
+						// the same way, so the whole bis month is included. The previous-period
+						// book value is that of the last period before von's month.
 						if (new DateTime(absplan.Jahr, absplan.Monat, 1) <= bisDat)
 							abschreibungen += absplan.Abschreibungsbetrag;
 
@@ -728,7 +729,7 @@ namespace AnlagenBuchhaltung.Abschreibungsplan
 							zuschreibungen = absplan.Zuschreibungen;
 							break;
 						}
-						else
+						else if (new DateTime(absplan.Jahr, absplan.Monat, 1) < vonDat)
 							rbwVorPeriode = absplan.Buchwert;
 					}
 
