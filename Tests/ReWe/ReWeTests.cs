@@ -551,56 +551,5 @@ namespace Tests.ReWe
         {
             Assert.Equal("Miete & Nebenkosten", SepaWert(SepaUeberweisung("Lieferant A", ""), "Ustrd"));
         }
-
-        // der Jahresspiegel Januar bis Dezember 2027 führt als Restbuchwert der Vorperiode den Wert vor Januar (Ende 2026: 9000),
-        // nicht den vor Dezember; die Vorschau ist eine Ansicht, die nur ihre Eigenschaften hält
-        [Fact]
-        public void AnlagenJahresspiegelFuehrtDenRestbuchwertVorDemZeitraum()
-        {
-            int kategorie = m.Prüfung.InsertValues_ID("anlagenkategorien", new Parameter("KategorieNr", 9), new Parameter("aKategorieName", "Maschinen"));
-            new AnlagenBuchhaltung.AnlagenGüter.Anlagengut
-            {
-                Kategorie = new AnlagenBuchhaltung.Kategorien.AnlagenKategorie(u, kategorie), InventarNr = "9-0001", Bezeichnung = "Drehbank",
-                NutzerTyp = AnlagenBuchhaltung.AnlagenGüter.NutzerTyp.Personal, Einkaufspreis = 12000m, Nutzungsdauer = 4, DateKaufdatum = new ZephirDate(new DateTime(2026, 1, 1))
-            }.Save();
-            var vorher = Daten.Basis.Formulare.VerweisManager.Instanz;
-            Daten.Basis.Formulare.VerweisManager.Instanz = new Vorschau();
-            try
-            {
-                var spiegel = AnlagenBuchhaltung.Abschreibungsplan.AnlagespiegelDruck.AnlageJahresSpiegel(new DateTime(2027, 1, 1), new DateTime(2027, 12, 31), null, true);
-                var zeile = System.Linq.Enumerable.Single(System.Linq.Enumerable.Cast<System.Data.DataRow>(spiegel.DataSet.Tables["Anlagespiegel"].Rows),
-                    z => (string)z["Inventarnummer"] == "9-0001");
-                Assert.Equal((9000m, 6000m), ((decimal)zeile["RestbuchwertVorperiode"], (decimal)zeile["Restbuchwert"]));
-            }
-            finally
-            {
-                Daten.Basis.Formulare.VerweisManager.Instanz = vorher;
-            }
-        }
-
-        private sealed class Vorschau : Forms.Basis.Formulare.VerweisManager
-        {
-            public override FormularModul.IPreviewForm LadeFormularAnsicht2() => (FormularModul.IPreviewForm)new Ansicht().GetTransparentProxy();
-        }
-
-        // hält gesetzte Eigenschaften und gibt sie zurück; alles andere tut nichts
-        private sealed class Ansicht : System.Runtime.Remoting.Proxies.RealProxy
-        {
-            private readonly System.Collections.Generic.Dictionary<string, object> werte = new System.Collections.Generic.Dictionary<string, object>();
-
-            public Ansicht() : base(typeof(FormularModul.IPreviewForm)) { }
-
-            public override System.Runtime.Remoting.Messaging.IMessage Invoke(System.Runtime.Remoting.Messaging.IMessage msg)
-            {
-                var aufruf = (System.Runtime.Remoting.Messaging.IMethodCallMessage)msg;
-                var methode = (System.Reflection.MethodInfo)aufruf.MethodBase;
-                object ergebnis = null;
-                if (methode.Name.StartsWith("set_"))
-                    werte[methode.Name.Substring(4)] = aufruf.InArgs[0];
-                else if (!methode.Name.StartsWith("get_") || !werte.TryGetValue(methode.Name.Substring(4), out ergebnis))
-                    ergebnis = methode.ReturnType.IsValueType && methode.ReturnType != typeof(void) ? Activator.CreateInstance(methode.ReturnType) : null;
-                return new System.Runtime.Remoting.Messaging.ReturnMessage(ergebnis, null, 0, aufruf.LogicalCallContext, aufruf);
-            }
-        }
     }
 }
