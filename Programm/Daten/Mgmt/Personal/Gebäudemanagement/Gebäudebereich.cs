@@ -580,7 +580,7 @@ namespace Daten.Mgmt.Personal.Gebäudemanagement
                     foreach (var bereichID in dbConn.getmore($"SELECT GebaeudebereichID FROM gebaeudebereiche WHERE OberbereichID={this.ID}"))
                     {
                         var unterbereich = new Gebäudebereich((int)bereichID[0]);
-                        foreach (var raumID in dbConn.getmore($"SELECT RaumID FROM raeume WHERE GebaeudebereichID={unterbereich.ID}"))
+                        foreach (var raumID in dbConn.getmore("SELECT RaumID FROM raeume WHERE GebaeudebereichID=?", new Parameter("GebaeudebereichID", unterbereich.ID)))
                             unterbereich.Räume.Add(new Raum((int)raumID[0], true, true));
                         unterbereich.Delete();
                     }
