@@ -363,6 +363,28 @@ namespace Tests.WaWi
             }
         }
 
+        // Rabatte.cs: die Währung einer Staffel geht über die Tabelle des XML-Exports als Kürzel und kommt beim
+        // Lesen als dieselbe Währung zurück.
+        [Fact]
+        public void StaffelpreisBehaeltImXmlSeineWaehrung()
+        {
+            m.Sql("INSERT INTO basisartikel (BasisArtikelID, EKFaktorID, VkEinheitID, PPSEinheitID) VALUES (4702, 1, 32, 32);\n" +
+                  "INSERT INTO varianten (VariantenID, BasisArtikelID, aAddon, aArtikelNummer, aBez) VALUES (4702, 4702, '', 'ST-4702', 'Dübel');\n" +
+                  "INSERT INTO rabatte (VariantenID, eWaWiBereich, eRabattTyp, fpAbMenge, fpPL1, WaehrungID) SELECT 4702, 0, 4, 10, 2, WaehrungID FROM mandant;");
+            User u = m.Anmelden();
+            try
+            {
+                int währung = Convert.ToInt32(m.Prüfung.getScalar("SELECT WaehrungID FROM mandant"));
+                var ds = new DataSet();
+                RabattXML.AddRabatt(ds, RabattCollection.VerkaufArtikelStaffelpreise(Variante.Load(4702)).Rabatte.Single());
+                Assert.Equal(währung, new RabattXML(ds.Tables[RabattXML.TableName], 0).Waehrung?.ID);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
         // Folge-, Alternativartikel und Kupferzuschlag eines Artikels werden gespeichert (ein zweiter Zuschlag desselben
         // Rohstoffs wird abgewiesen) und als Folgeverarbeitung geladen: erst die Zuschläge, dann Folgeartikel (mit deren eigenen Zuschlägen), dann
         // Alternativen; KBS und LBS stehen als Bits im Vorschlagsfeld.
@@ -520,6 +542,26 @@ namespace Tests.WaWi
                 Gebinde geladen = Gebinde.LadenMitGebindeID(zweites.ID);
                 Assert.Equal(new object[] { "GR-90-2", "Sack 2", 90, 40m, 12.5m }, new object[] { geladen.Gebindenummer, geladen.Bezeichnung, geladen.Artikel.ID, geladen.Gebindedefinition.Kapazität, geladen.Menge });
                 Assert.Throws<ApplicationException>(() => definition.Löschen(u.Datenbankverbindung));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // Gebinde.cs: ein geladenes Gebinde mit Lagereinzelobjekt behält beim Speichern dessen Verweis.
+        [Fact]
+        public void GebindeBehaeltBeimSpeichernSeinLagereinzelobjekt()
+        {
+            m.Sql("INSERT INTO basisartikel (BasisArtikelID, EKFaktorID, VkEinheitID, PPSEinheitID) VALUES (4701, 1, 32, 32);\n" +
+                  "INSERT INTO varianten (VariantenID, BasisArtikelID, aAddon, aArtikelNummer, aBez) VALUES (4701, 4701, '', 'GB-4701', 'Kies');\n" +
+                  "INSERT INTO lagereinzelobjekte (LagerObjektID, VariantenID, LagerplatzID, fpMenge, aBezeichnung, EKFaktorID) VALUES (4701, 4701, 1, 3, 'Kies', 1);\n" +
+                  "INSERT INTO gebinde (GebindeID, VariantenID, LagerEinzelObjektID, aGebindenummer, aBezeichnung, aBeschreibung) VALUES (4701, 4701, 4701, 'GB-4701-1', 'Big Bag', '');");
+            User u = m.Anmelden();
+            try
+            {
+                Gebinde.LadenMitGebindeID(4701).Save();
+                Assert.Equal("4701", u.Datenbankverbindung.gettext("SELECT LagerEinzelObjektID FROM gebinde WHERE GebindeID=4701"));
             }
             finally
             {

@@ -137,6 +137,26 @@ namespace Tests.WaWi
             }
         }
 
+        // Lieferbarkeit: ein Artikel mit negativem Bestand macht seine Bestellung nicht lieferfertig; eine Bestellung
+        // mit einer Position ohne und einer mit Bestand ist lieferfertig, gleich in welcher Reihenfolge.
+        [Fact]
+        public void LieferfertigNachAllenPositionenUndNichtBeiNegativemBestand()
+        {
+            m.Sql("INSERT INTO varianten (VariantenID, BasisArtikelID, aArtikelNummer, aBez, fpBestand) VALUES (4701, 1, 'V-4701', 'Mutter', -2), (4702, 1, 'V-4702', 'Bolzen', 0), (4703, 1, 'V-4703', 'Feder', 4);\n" +
+                  $"INSERT INTO einkaufbeleg (BelegID, BelegTyp) VALUES (4701, {(int)WindowsControlLibrary.Belege.BelegTyp.Bestellung}), (4702, {(int)WindowsControlLibrary.Belege.BelegTyp.Bestellung});\n" +
+                  "INSERT INTO bestellungartikelpositionen (BestellungArtikelPositionenID, BestellungID, ArtikelID, fpMenge) VALUES (4701, 4701, 4701, 5), (4702, 4702, 4702, 5), (4703, 4702, 4703, 5);");
+            User u = m.Anmelden();
+            try
+            {
+                Lagerverwaltung.UpdateBelegeLieferbarkeit((global::WaWi.Belege.Interfaces.IBeleg)null);
+                Assert.Equal("4701:0 4702:1", u.Datenbankverbindung.gettext("SELECT GROUP_CONCAT(BelegID, ':', bLieferfertig ORDER BY BelegID SEPARATOR ' ') FROM einkaufbeleg WHERE BelegID IN (4701, 4702)"));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
         // eine gespeicherte Inventur lädt Art, Nummer und Einstellungen; ihre Lagerbewegungen buchen gegen sie
         // (immer Bereich Inventur, Inventurnummer, InventurID).
         [Fact]

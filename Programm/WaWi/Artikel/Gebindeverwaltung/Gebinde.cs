@@ -210,7 +210,7 @@ namespace WaWi.Artikel.Gebindeverwaltung
 
         public int ID { get; private set; }
 
-        public int LagereinzelObjektID { get; private set; }
+        public int LagereinzelObjektID { get { return lagereinzelobjektID; } }
 
         public int VariantenID { get; private set; }
 

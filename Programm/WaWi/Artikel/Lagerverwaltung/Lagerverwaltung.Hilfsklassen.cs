@@ -128,8 +128,8 @@ namespace WaWi.Artikel.Lagerverwaltung
           // value that ends up stored is not chosen by the statement.
           conn.nonquery("UPDATE einkaufbeleg b JOIN bestellungartikelpositionen p ON b.BelegID=p.BestellungID JOIN stklst_positionen sp1 on sp1.StuecklistenID=p.StuecklisteID JOIN stklst_positionen sp2 on sp1.Art=" + Convert.ToInt32(PositionsTyp.Stückliste).ToString() + " JOIN varianten v on v.VariantenID=sp2.ArtikelID JOIN basisartikel ba on ba.BasisartikelID=v.BasisartikelID SET p.Lieferfertig=v.fpBestand div (sp1.fpMenge * sp2.fpMenge) WHERE p.fpMenge<>p.fpAbgerufeneMenge AND bVorgangabgeschlossen=0 AND b.bWareErhalten=0 AND b.bGeschuetzt=0 AND b.Belegtyp=" + Convert.ToInt32(BelegTyp.Bestellung).ToString() + where + " AND sp2.StuecklistenID=sp1.ArtikelID");
           // Runs last so that the header flag sees the final position values. The flag is true
-          // when Lieferfertig is nonzero. A negative value therefore also counts as deliverable.
-          conn.nonquery("UPDATE einkaufbeleg b JOIN bestellungartikelpositionen p ON b.BelegID=p.BestellungID SET b.bLieferfertig=(p.Lieferfertig<>0) WHERE bVorgangabgeschlossen=0 AND b.bWareErhalten=0 AND b.bGeschuetzt=0 AND b.Belegtyp=" + Convert.ToInt32(BelegTyp.Bestellung).ToString() + where);
+          // when any position of the order has a positive Lieferfertig.
+          conn.nonquery("UPDATE einkaufbeleg b JOIN bestellungartikelpositionen p ON b.BelegID=p.BestellungID SET b.bLieferfertig=EXISTS(SELECT 1 FROM bestellungartikelpositionen p2 WHERE p2.BestellungID=b.BelegID AND p2.Lieferfertig>0) WHERE bVorgangabgeschlossen=0 AND b.bWareErhalten=0 AND b.bGeschuetzt=0 AND b.Belegtyp=" + Convert.ToInt32(BelegTyp.Bestellung).ToString() + where);
 
           conn.Commit_OBSOLETE();
           Commit = true;

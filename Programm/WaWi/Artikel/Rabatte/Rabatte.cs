@@ -304,9 +304,9 @@ namespace WaWi.Artikel.Rabatte
             dr[colaKundenArtikelnummer] = Rabatt.KundenArtikelnummer == null
 				? ""
 				: Rabatt.KundenArtikelnummer;
-            // WährungID is what this column receives, and the constructor treats it as a short
-            // code for LoadByKurzbez.
-            dr[colWaehrung] = Rabatt.WährungID;
+            // The column holds the currency's short code, which the constructor reads back through
+            // LoadByKurzbez; no currency gives an empty code.
+            dr[colWaehrung] = Rabatt.WährungID > 0 ? Währung.GetByID(Rabatt.WährungID).Kurzbez : "";
 			dr[colfpMinBestellwert] = Rabatt.MindestBestellwert;
 			dt.Rows.Add(dr);
 		}
