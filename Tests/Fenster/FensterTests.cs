@@ -187,6 +187,57 @@ namespace Tests.Fenster
             }
         }
 
+        // Gruppenfeld mit Liste: im Bearbeitungsmodus übernimmt das aktivierte Feld die Knöpfe, "Neu" legt in seiner Liste an
+        private class GruppenFenster : WindowsControlLibrary.Base.MdiToolbarForm
+        {
+            public readonly WindowsControlLibrary.BaseControls.FocusableGroupBox Feld = new WindowsControlLibrary.BaseControls.FocusableGroupBox();
+            public readonly BaseEditableListView Liste = new BaseEditableListView();
+            public bool FensterNeu;
+            public GruppenFenster() : base(CallaTia.Basis.LizenzTyp._Undefiniert, WindowsControlLibrary.Benutzerverwaltung.Rolle.System_Benutzer_Admin)
+            {
+                Feld.Controls.Add(Liste);
+                Controls.Add(Feld);
+            }
+            protected override void Neu() => FensterNeu = true;
+            public void Bearbeiten() => Editiermodus(true);
+            public void NeuKlick() => OnNeuBeide();
+        }
+
+        [Fact]
+        public void NeuImBearbeitungsmodusLegtImAktivenGruppenfeldAn()
+        {
+            m.Anmelden();
+            using (var f = new GruppenFenster())
+            {
+                bool listeNeu = false;
+                f.Liste.ItemHinzufügen += (s, e) => listeNeu = true;
+                f.Show();
+                f.Bearbeiten();
+                f.ActiveControl = f.Liste;
+                Assert.True(f.Feld.Activated);
+                f.NeuKlick();
+                Assert.True(listeNeu);
+                Assert.False(f.FensterNeu);
+            }
+        }
+
+        // Fortschrittsdialog vor der Anmeldung: der Start-Handler bekommt den Dialog, den er steuern soll
+        [Fact]
+        public void FortschrittsdialogOhneAnmeldungReichtSichAnDenStartHandler()
+        {
+            try { WindowsControlLibrary.Benutzerverwaltung.User.Current?.LogoutEx(false); } catch { }
+            using (var dlg = new WindowsControlLibrary.SpecialControls.ProgressDialoge.ProgressDialog1_OBSOLETE("Import"))
+            using (var gestartet = new System.Threading.ManualResetEventSlim())
+            {
+                object erhalten = null;
+                dlg.StartThread += (s, e) => { erhalten = e.IProgressDialog; gestartet.Set(); };
+                dlg.Show();
+                Assert.True(gestartet.Wait(5000));
+                Assert.Same(dlg, erhalten);
+                dlg.Close();
+            }
+        }
+
         // Dokumentenverwaltung: eine in die Dateiliste gezogene Datei wird in den Ordner des Datensatzes unter dem Serverpfad
         // kopiert und mit Name und Ordner in der Dokumententabelle geführt (kleiner Dateiname: MONO_IOMAP)
         [Fact]

@@ -1683,22 +1683,20 @@ namespace WindowsControlLibrary.Base {
         /// </summary>
         public void fgb_ActivatedChanged(object sender, EventArgs e)
         {
+            var fgb = (FocusableGroupBox) sender;
             if (currentFocusableGroupBox != null)
-            {
-                var fgb = (FocusableGroupBox) sender;
                 currentFocusableGroupBox.StateChanged -= currentFocusableGroupBox_StateChanged;
 
-                if (fgb.Activated && IsEditiermodus)
-                {
-                    currentFocusableGroupBox = fgb;
-                    currentFocusableGroupBox.StateChanged += currentFocusableGroupBox_StateChanged;
-                    UpdateCommandableControlButtons();
-                }
-                else
-                {
-                    currentFocusableGroupBox = null;
-                    UpdateButtons();
-                }
+            if (fgb.Activated && IsEditiermodus)
+            {
+                currentFocusableGroupBox = fgb;
+                currentFocusableGroupBox.StateChanged += currentFocusableGroupBox_StateChanged;
+                UpdateCommandableControlButtons();
+            }
+            else
+            {
+                currentFocusableGroupBox = null;
+                UpdateButtons();
             }
         }
 

@@ -11,9 +11,10 @@ namespace WindowsControlLibrary.Globalization
       : base(ID, Bez) { }
 
     /// <summary>
-    /// Uses System before its own field is initialised, so these names are translated with System
-    /// still null.
+    /// Declared first, so the names below are translated with it; its own name is translated while
+    /// it is still null.
     /// </summary>
+    public static readonly Domain System = new Domain(8, Sprachtools.TranslateDom(System, "System"));
     public static readonly Domain Artikel = new Domain(1, Sprachtools.TranslateDom(System, "Artikel"));
     public static readonly Domain Belege = new Domain(2, Sprachtools.TranslateDom(System, "Belege"));
     public static readonly Domain Fibu = new Domain(3, Sprachtools.TranslateDom(System, "Fibu"));
@@ -29,10 +30,6 @@ namespace WindowsControlLibrary.Globalization
     public static readonly Domain personal = new Domain(9, Sprachtools.TranslateDom(System, "personal"));
     public static readonly Domain PPS = new Domain(6, Sprachtools.TranslateDom(System, "PPS"));
     public static readonly Domain Rechte = new Domain(7, Sprachtools.TranslateDom(System, "Rechte"));
-    /// <summary>
-    /// System is declared after the fields above that reference it.
-    /// </summary>
-    public static readonly Domain System = new Domain(8, Sprachtools.TranslateDom(System, "System"));
     public static readonly Domain WaWi = new Domain(15, Sprachtools.TranslateDom(System, "WaWi"));
     public static readonly Domain Marketing = new Domain(16, Sprachtools.TranslateDom(System, "Marketing"));
     public static readonly Domain Zeit = new Domain(11, Sprachtools.TranslateDom(System, "Zeit"));

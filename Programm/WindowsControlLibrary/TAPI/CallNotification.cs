@@ -47,13 +47,13 @@ namespace WindowsControlLibrary.TAPI
             case CALL_STATE.CS_DISCONNECTED:
               System.Diagnostics.Trace.WriteLine("Aufgelegt");
               System.Console.WriteLine("Aufgelegt");
-
+              OnCallHangup?.Invoke(callInfo);
               break;
 
             case CALL_STATE.CS_OFFERING:
               System.Diagnostics.Trace.WriteLine("Jemand ruft an!");
               System.Console.WriteLine("Jemand ruft an!");
-              OnCallHangup?.Invoke(callInfo);
+
               break;
 
             case CALL_STATE.CS_IDLE:

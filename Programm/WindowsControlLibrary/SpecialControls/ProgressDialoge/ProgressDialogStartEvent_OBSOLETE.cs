@@ -1,5 +1,3 @@
-using WindowsControlLibrary.Benutzerverwaltung;
-
 namespace WindowsControlLibrary.SpecialControls.ProgressDialoge
 {
     /// <summary>
@@ -10,8 +8,6 @@ namespace WindowsControlLibrary.SpecialControls.ProgressDialoge
         private IProgressDialog1_OBSLETE ipd;
         public ProgressDialogStartEvent_OBSOLETE(IProgressDialog1_OBSLETE Ipd)
         {
-            // Without a current user the dialog is not stored and IProgressDialog returns null.
-            if (User.Current == null) { return; }
             this.ipd = Ipd;
         }
 

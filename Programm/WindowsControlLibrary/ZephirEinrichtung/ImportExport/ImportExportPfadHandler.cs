@@ -127,8 +127,8 @@ public class ImportExportPfadHandler
 	public void SpeicherePfade()
 	{
 		SpeichereExportPfade();
-		// Throws when no import path was loaded or set, because mImportPfad is still null.
-		mImportPfad.Save();
+		// Without a loaded or set import path only the export paths are saved.
+		mImportPfad?.Save();
 	}
 
 	public void SetzeUndSpeichereExportPfade(List<ImportExportPfad> ExportPfade)
