@@ -48,6 +48,31 @@ namespace Tests.Kern
             Assert.True(WindowsControlLibrary.Misc.Steuerfunktionen.PrüfeUStId(ust, "FRA", "FRK7399859412", ref buchstaben, ref zifferMin, ref zifferMax, ref kürzel));
         }
 
+        // Ein neu angelegter Dienst, der nach dem Stempeln der Version erneut gespeichert wird, bleibt eine Zeile.
+        [Fact]
+        public void NeuerDienstZweimalGespeichertBleibtEineZeile()
+        {
+            using var m = new Tests.Fenvito.MandantFixture();
+            var admin = m.Anmelden();
+            try
+            {
+                var dienst = new Daten.Services.ZephirService(ZephirServiceTyp.WartungsService, true)
+                {
+                    ServiceName = "ZephirWartung.1", AnzeigeName = "Wartung", PcName = "SERVER1", Version = VersionHelper.TryParse("4.22.1.7", true)
+                };
+                dienst.Save();
+                dienst.Version = VersionHelper.TryParse("4.22.1.8", true);
+                dienst.SetModified();
+                dienst.Save();
+                Assert.Equal("1", m.Prüfung.getScalar("SELECT COUNT(*) FROM zephirservice").ToString());
+                Assert.Equal(VersionHelper.TryParse("4.22.1.8", true), Daten.Services.ZephirService.Laden()[ZephirServiceTyp.WartungsService].Version);
+            }
+            finally
+            {
+                admin.LogoutEx(true);
+            }
+        }
+
         // Ein Finanzamt behält beim Speichern sein Postfach.
         [Fact]
         public void FinanzamtSpeichertPostfach()

@@ -73,10 +73,14 @@ namespace Daten.Services
 
         public void Save()
         {
-            // A new row is inserted whether or not it was modified. An existing row is written
-            // only after SetzeModifiziert, matched by service type alone.
+            // A new row is inserted whether or not it was modified, and the object then counts as
+            // existing. An existing row is written only after SetzeModifiziert, matched by service
+            // type alone.
             if (IsNew)
+            {
                 dbConn.InsertValues("zephirService", LadeSpeicherParameter());
+                IsNew = false;
+            }
             else if (Modified)
                 dbConn.UpdateValues("zephirService", string.Format("eZephirAnwendung = {0}", ZephirServiceTyp.ID), LadeSpeicherParameter());
             // Modifiziert is cleared after either branch, and also when nothing was written.

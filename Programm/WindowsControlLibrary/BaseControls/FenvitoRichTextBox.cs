@@ -1224,6 +1224,9 @@ namespace WindowsControlLibrary.BaseControls {
                 SelectionFont = new Font(f, f.Style & ~FontStyle.Underline);
               }
             }
+            // The caret goes back before the await, so text typed during the check is not typed
+            // over the last word.
+            Select(LetzteCursorPosition, 0);
 
             // Rtf and Text are captured before the await. The check and the marking both work on
             // this snapshot.
@@ -1254,19 +1257,22 @@ namespace WindowsControlLibrary.BaseControls {
               RTF = ÄndereTexterscheinungVonRechtschreibfehlern(result, RTF);
 
               // The marked RTF is written back only when textModified is set, which
-              // Timer_Abgelaufen does, and only if the control survived the await. A run started
-              // from the dictionary submenu before any timer tick checks the text but does not
-              // mark it.
-              if (!IsDisposed && !Disposing && textModified)
+              // Timer_Abgelaufen does, only if the control survived the await, and only if the text
+              // was not changed during the check. A run started from the dictionary submenu before
+              // any timer tick checks the text but does not mark it.
+              if (!IsDisposed && !Disposing && textModified && Text == text)
                 Rtf = RTF;
             }
 
               
-            // Caret, scroll and painting are restored only if the control still exists. isAmPrüfen
-            // is released last, so no new run starts while this state is being restored.
+            // Caret, scroll and painting are restored only if the control still exists; the caret
+            // only if the text was not changed during the check. isAmPrüfen is released last, so
+            // no new run starts while this state is being restored.
             if (!IsDisposed && !Disposing) {
-              SelectionStart = LetzteCursorPosition;
-              SelectionLength = 0;
+              if (Text == text) {
+                SelectionStart = LetzteCursorPosition;
+                SelectionLength = 0;
+              }
               SetScrollPoint(this, ptScroll);
               ResumePainting();
 

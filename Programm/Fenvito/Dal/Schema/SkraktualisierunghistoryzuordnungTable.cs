@@ -15,7 +15,6 @@ namespace Fenvito.Dal.Schema
             HistoryID = new(this, "HistoryID");
             primaryKey = HistoryID;
             SkrAktualisierungID = new(this, "SkrAktualisierungID");
-            primaryKey = SkrAktualisierungID;
         }
     }
 }
