@@ -302,5 +302,38 @@ namespace Tests.WaWi
             angebot.LeaveEditmode();
             Assert.Equal("0", m.Prüfung.gettext("SELECT COUNT(*) FROM bestellunglieferanschriften WHERE BelegID=" + angebot.ID + " AND aBez='Lager Nord'"));
         }
+
+        // ein Wert, der in der Anzeigewährung eingegeben wird (Druck nicht in Belegwährung), wird mit dem Kurs in die
+        // Belegwährung zurückgerechnet: 83,33 bei Kurs 1,2 gibt 99,996.
+        [Fact]
+        public void EingabeInAnzeigewaehrungMitKurs()
+        {
+            VerkaufsBeleg angebot = Angebot();
+            angebot.BelegDruckeinstellungen = angebot.BelegDruckeinstellungen & ~(int)BelegDruckeinstellungen.InBelegwährungDrucken;
+            angebot.Kurs = 1.2m;
+            Assert.Equal(99.996m, angebot.WertEingeben(83.33m));
+            angebot.LeaveEditmode();
+        }
+
+        // ein Kassenbon ohne Belegcontroller wird angelegt.
+        [Fact]
+        public void KassenbonOhneBelegcontroller()
+        {
+            var bon = new VerkaufsBeleg(BelegTyp.Kassenbon);
+            Assert.Equal(BelegTyp.Kassenbon, bon.BelegTyp);
+            bon.LeaveEditmode();
+        }
+
+        // der Export eines Belegs trägt das Datum der Auftragsbestätigung mit, der Import liest es wieder.
+        [Fact]
+        public void ExportBehaeltAuftragsbestaetigungsdatum()
+        {
+            VerkaufsBeleg angebot = Angebot();
+            angebot.AUbestätigtAm = new ZephirDate(new DateTime(2026, 3, 2));
+            var ds = new System.Data.DataSet();
+            global::WaWi.Belege.ImportExport.BelegBaseXML.AddBelegBase(ds, angebot, false);
+            angebot.LeaveEditmode();
+            Assert.Equal(new DateTime(2026, 3, 2), new global::WaWi.Belege.ImportExport.BelegBaseXML(ds.Tables[0], 0).dateAUbestAm);
+        }
     }
 }

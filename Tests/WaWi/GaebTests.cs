@@ -193,5 +193,15 @@ namespace Tests.WaWi
             Assert.True(lesen.Wait(TimeSpan.FromSeconds(10)), "die Preisdatei wird nicht zu Ende gelesen");
             Assert.Equal("01.0010=2.40 01.0020=7.00", string.Join(" ", lesen.Result.Select(p => p.Key + "=" + p.Value.ToString(System.Globalization.CultureInfo.InvariantCulture))));
         }
+
+        // die Summen des Leistungsverzeichnisses (BoQInfo/Totals) geben die Netto- und die Bruttosumme (TotalGross).
+        [Fact]
+        public void SummenDesLeistungsverzeichnisses()
+        {
+            string x83 = X83.Replace("<BoQ ID=\"B1\">", "<BoQ ID=\"B1\"><BoQInfo><Totals><TotalNet>51.00</TotalNet><TotalGross>60.69</TotalGross></Totals></BoQInfo>");
+            var daten = (GAEBXMLData)new GAEBImportBeleg().Datenausgeben83(".x83", Datei("summen.x83", x83), null);
+            Totals summen = daten.Award.Leistungsverzeichnis.LVInfo.Totals;
+            Assert.Equal(new[] { 51m, 60.69m }, new[] { summen.Nettosumme, summen.Gesamtsumme });
+        }
     }
 }

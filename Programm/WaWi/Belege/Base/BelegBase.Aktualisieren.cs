@@ -582,12 +582,12 @@ namespace WaWi.Belege.Base
 		/// <summary>
 		/// Entries in display currency are multiplied back to the document currency and kept at six
 		/// decimal places so that converting back loses little. For example, 83.33 at rate 1.2
-		/// becomes 100.0000 (rounded to six places). A rate of 0 is not caught here.
+		/// becomes 99.996 (rounded to six places). A rate of 0 is not caught here.
 		/// </summary>
 		public decimal WertEingeben(decimal Wert, int AnzNKS)
 		{
 			return !this.DruckInBelegwährung
-				? FMath.Round(Wert / Kurs, 6)
+				? FMath.Round(Wert * Kurs, 6)
 				: FMath.Round(Wert, AnzNKS);
 		}
 	}

@@ -463,7 +463,7 @@ public abstract partial class BelegBase : BelegExt, IBeleg, ILockableDatensatz2,
 
             // A till receipt created from the form named "KassenBelegEditFormular" uses the print
             // settings of the employee sale type instead of its own type.
-            var setting = w.GetBelegtypDruckparameter(this.belegTyp == BelegTyp.Kassenbon && Belegcontoller.Name == "KassenBelegEditFormular" ? BelegTyp.KASSENBELEG_Employee_Verkauf : this.belegTyp, false);
+            var setting = w.GetBelegtypDruckparameter(this.belegTyp == BelegTyp.Kassenbon && belegController.Name == "KassenBelegEditFormular" ? BelegTyp.KASSENBELEG_Employee_Verkauf : this.belegTyp, false);
 
             DefaultArtikelDruckAnsicht = setting.ArtikelDruckAnsicht;
             DefaultArtikelDruckAnsichtVorbeleg = setting.ArtikelDruckAnsichtVorbeleg;

@@ -975,7 +975,10 @@ namespace WaWi.Belege.Base
 
 
 					if (var == null)
+					{
+						t++;
 						continue;
+					}
 
 					foreach (FolgeverarbeitungsObjekt fo in var.FolgeverarbeitungsObjekte)
 					{

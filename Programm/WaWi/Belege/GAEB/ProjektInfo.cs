@@ -402,11 +402,9 @@ namespace WaWi.Belege.GAEB
         public decimal EinheitspreisanteileNetto{ get; set; }
 
         /// <summary>
-        /// This element name contains spaces, which are not allowed in an XML name; the serializer
-        /// will not accept it, so this mapping has to be changed before the element can be read or
-        /// written.
+        /// Gross total, after discounts and with VAT.
         /// </summary>
-        [System.Xml.Serialization.XmlElementAttribute("Mit Berücksichtigung von Nachlässen und Umsatzsteuer")]
+        [System.Xml.Serialization.XmlElementAttribute("TotalGross")]
         public decimal Gesamtsumme { get; set; }
 
         [System.Xml.Serialization.XmlElementAttribute("TotalNet")]

@@ -543,7 +543,7 @@ namespace WaWi.Belege.ImportExport
             NewDataRow[ColbIsFremdwaehrung] = Beleg.IstFremdwährung ? 1 : 0;
             NewDataRow[ColfpKurs] = Beleg.Kurs;
             NewDataRow[ColdateKursVom] = Beleg.KursDatum == null ? DbTools.DateTimeToDBValue(DateTime.MinValue) : DbTools.DateTimeToDBValue (Beleg.KursDatum.Datum);
-            NewDataRow[ColdateKursVom] = Beleg.KursDatum == null ? DbTools.DateTimeToDBValue(DateTime.MinValue) : DbTools.DateTimeToDBValue (Beleg.KursDatum.Datum);
+            NewDataRow[ColdateAUbestAm] = Beleg.AUbestätigtAm == null ? DbTools.DateTimeToDBValue(DateTime.MinValue) : DbTools.DateTimeToDBValue (Beleg.AUbestätigtAm.Datum);
             NewDataRow[ColdateMHD] = Beleg.MHD == null ? DbTools.DateTimeToDBValue(DateTime.MinValue) : DbTools.DateTimeToDBValue (Beleg.MHD.Datum);
             NewDataRow[ColPositionsnummernSchrittweite] = Beleg.PositionsnummernSchrittweite;
             // Weight value and unit are written together: both become 0 when there is no weight or
