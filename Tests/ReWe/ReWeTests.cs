@@ -230,6 +230,17 @@ namespace Tests.ReWe
             Assert.True(geladen.NummerExist(kst.Nummer));
         }
 
+        // 56: eine Änderung des Vorjahressaldos einer Kostenstelle wird beim Speichern einmal aufaddiert, nicht zweimal.
+        [Fact]
+        public void KostenstelleSpeichertDenVorjahressaldoEinmal()
+        {
+            var kst = new Kostenstelle(u, KstKtrTyp.Kostenstelle);
+            kst.Save();
+            kst.Saldo2VorJahr = 30m;
+            kst.Save();
+            Assert.Equal(30m, new Kostenstelle(u, kst.ID).Saldo2VorJahr);
+        }
+
         [Fact]
         public void DatevStammdatenSpeichernLadenUndFeldlaengenPruefen()
         {

@@ -263,6 +263,48 @@ namespace Tests.WaWi
             }
         }
 
+        // 56, TMPSummenANAUTable: zwei Angebote (100 und 200) und ein Auftrag (100) eines Kunden geben AnzAN 2 mit GesamtwertAN 300
+        // und AnzAU 1 mit GesamtwertAU 100.
+        [Fact]
+        public void AngeboteUndAuftraegeEinesKundenSummiert()
+        {
+            m.Sql("INSERT INTO kunden (KundenID, Nummer, aFirm1, eTyp) VALUES (5631, 56310, 'Angebotssumme KG', 1);\n" +
+                  "INSERT INTO einkaufbeleg (BelegID, BelegTyp, GeschaeftspartnerID, dateErstellung, fpGesamtwert) VALUES (5631, -2147483647, 5631, '2026-04-01', 100), " +
+                  "(5632, -2147483647, 5631, '2026-04-02', 200), (5633, -2147483646, 5631, '2026-04-03', 100);");
+            User u = m.Anmelden();
+            try
+            {
+                string tabelle = TmpTabelleAnlegen(new global::WaWi.Berichtsgenerator.TMPSummenANAUTable(null), u.Datenbankverbindung);
+                Assert.Equal("2 300 1 100", u.Datenbankverbindung.gettext($"SELECT CONCAT(AnzAN, ' ', ROUND(GesamtwertAN), ' ', AnzAU, ' ', ROUND(GesamtwertAU)) FROM {tabelle} WHERE KundenID=5631"));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // 56, Pakete: ein geladenes Paket, das ein anderer inzwischen geändert hat, trägt nach QueryEditmode die gespeicherten Werte.
+        [Fact]
+        public void PaketImEditiermodusNeuGeladen()
+        {
+            User u = m.Anmelden();
+            try
+            {
+                int packer = Tests.Personal.PersonalFixture.NeuerMitarbeiter("Packer", "Paul");
+                m.Sql($"INSERT INTO pakete (PaketID, Nummer, PackerID, BearbeiterID, aBemerkung) VALUES (5651, 56510, {packer}, {u.ID}, 'zwei Kartons');");
+                var paket = global::WaWi.Pakete.Pakete.Load(5651);
+                // gespeichert wie von DataRowLocker.Modify: die Version (ab Bit 24) steigt um 1
+                m.Sql("UPDATE pakete SET aBemerkung='drei Kartons', VersionHash=VersionHash+(1<<24) WHERE PaketID=5651;");
+                Assert.True(paket.QueryEditmode());
+                Assert.Equal("drei Kartons", paket.Bemerkung);
+                paket.LeaveEditmode();
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
         // 46, GDPdU: eine abgewählte Spalte (Menge bzw. Konto) steht in der Spaltenliste wieder, nicht angehakt, und lässt sich dort
         // wieder anwählen.
         [Fact]

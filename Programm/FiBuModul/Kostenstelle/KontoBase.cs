@@ -280,9 +280,6 @@ namespace FiBuModul.Kostenstelle
             if (planGesamtDiff != 0) SB.AppendFormat(repstr, "fpPlanGesamt", DbTools.ValueToDBValue(planGesamtDiff));
             if (planVorjahrDiff != 0) SB.AppendFormat(repstr, "fpPlanVorjahr", DbTools.ValueToDBValue(planVorjahrDiff));
             if (planAktJahrDiff != 0) SB.AppendFormat(repstr, "fpPlanAktJahr", DbTools.ValueToDBValue(planAktJahrDiff));
-            // base.PreSave already appends fpSaldo2Vorjahr when its diff is non-zero, so this line
-            // adds the same column a second time.
-            if (saldo2VorJahrDiff != 0) SB.AppendFormat(repstr, "fpSaldo2Vorjahr", DbTools.ValueToDBValue(saldo2VorJahrDiff));
             if (eröffnungswertDiff != 0) SB.AppendFormat(repstr, "fpEroeffnungsWert", DbTools.ValueToDBValue(eröffnungswertDiff));
             if (umsatzSollGesamtDiff != 0) SB.AppendFormat(repstr, "fpUmsatzSollGesamt", DbTools.ValueToDBValue(umsatzSollGesamtDiff));
             if (umsatzHabenGesamtDiff != 0) SB.AppendFormat(repstr, "fpUmsatzHabenGesamt", DbTools.ValueToDBValue(umsatzHabenGesamtDiff));

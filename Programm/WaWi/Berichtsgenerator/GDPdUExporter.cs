@@ -293,10 +293,9 @@ namespace WaWi.Berichtsgenerator
 						break;
 				
 					string dbQuery = firstQuery ? query : query2;
-					// LIMIT paging depends on a stable order. Rows with equal belegtyp and
-					// belegnummer have no defined order among themselves, so a page boundary
-					// falling inside such a group can shift rows between pages.
-					dbQuery += "ORDER BY belegtyp, belegnummer "+
+					// LIMIT paging depends on a stable order. The position ID orders rows with
+					// equal belegtyp and belegnummer, so no page boundary shifts rows between pages.
+					dbQuery += "ORDER BY belegtyp, belegnummer, id "+
 								"LIMIT "+startAt.ToString()+","+tempNum.ToString();
 					counter = 0;
 					// Row is the same object as Zeile, not a copy. Every record overwrites its
@@ -526,7 +525,7 @@ namespace WaWi.Berichtsgenerator
 				{
 					if (ProgressManager.HasAborted)
 						break;
-					string dbQuery = query + "ORDER BY Nummer "+
+					string dbQuery = query + "ORDER BY Nummer, buchungvorgangid "+
 										"LIMIT "+startAt.ToString()+","+tempNum.ToString();
 
 					counter = 0;

@@ -104,7 +104,7 @@ namespace WaWi.Berichtsgenerator
 SELECT KundenID,IFNULL(BID1,BID2) AS BelegID,dateErstellung,SUM(CntAN) AS AnzAN,SUM(CntAU) AS AnzAU,SUM(GesamtwertAN) AS GesamtwertAN,SUM(GesamtwertAU) AS GesamtwertAU
 FROM (SELECT GeschaeftspartnerID AS KundenID,BelegID AS BID1,NULL AS BID2,dateErstellung,COUNT(*) AS CntAN,0 AS CntAU,SUM(fpGesamtwert) AS GesamtwertAN,0 AS GesamtwertAU
   FROM einkaufbeleg
-  WHERE " + Where + @" AND BelegTyp=" + (int)BelegTyp.Auftragseingang + @"
+  WHERE " + Where + @" AND BelegTyp=" + (int)BelegTyp.Angebot + @"
   GROUP BY GeschaeftspartnerID, BelegTyp
  UNION
   SELECT GeschaeftspartnerID AS KundenID,NULL AS BID1,BelegID AS BID2,dateErstellung,0 AS CntAN,COUNT(*) AS CntAU,0 AS GesamtwertAN,SUM(fpGesamtwert) AS GesamtwertAU

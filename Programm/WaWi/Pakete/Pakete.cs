@@ -288,7 +288,7 @@ namespace WaWi.Pakete
             {
                 if (rowLocker.QueryEditmode())
                 {
-                    Load(ID);
+                    Load(ID, this);
                     return true;
                 }
                 return false;
@@ -366,11 +366,11 @@ namespace WaWi.Pakete
         #region Statische Methoden
         /// <summary>
         /// Returns null when the row does not exist; the loaded package is not new and not
-        /// modified.
+        /// modified. A given package is filled in place and keeps its row locker.
         /// </summary>
-        public static Pakete Load(int PaketId)
+        public static Pakete Load(int PaketId, Pakete paket = null)
         {
-            Pakete paket = new Pakete();
+            paket = paket ?? new Pakete();
             paket.user = WindowsControlLibrary.Benutzerverwaltung.User.Current;
             paket.dbConn = paket.user.Datenbankverbindung;
             ZephirDataTable ZDT = new ZephirDataTable(paket.dbConn, "pakete", "SELECT * FROM pakete WHERE PaketID=" + PaketId.ToString(),
@@ -404,7 +404,7 @@ namespace WaWi.Pakete
             paket.empfänger = ZDT.GetString("aEmpfaenger");
             paket.nummer = ZDT.GetInt32("Nummer");
             paket.versendet = ZDT.GetBoolean("bVersendet");
-            paket.rowLocker = paket.ErzeugeDataRowLocker();
+            paket.rowLocker = paket.rowLocker ?? paket.ErzeugeDataRowLocker();
             return paket;
         }
 
