@@ -171,6 +171,30 @@ namespace Tests.Steuerelemente
                 mandant.Dispose();
             }
         }
+        // Auswahl in der aufgeklappten Liste: beim Zuklappen erfahren die Abonnenten jede Änderung genau einmal
+        [Fact]
+        public void AuswahlInDerAufgeklapptenListeMeldetDieÄnderungBeimZuklappen()
+        {
+            using (var f = new Form())
+            using (var cb = new ZephirComboBox())
+            {
+                cb.Items.AddRange(new object[] { "A", "B", "C" });
+                f.Controls.Add(cb);
+                f.Show();
+                cb.SelectedIndex = 0;
+                int meldungen = 0;
+                cb.SelectedIndexChanged += (s, e) => meldungen++;
+                for (int i = 1; i <= 20; i++)
+                {
+                    cb.DroppedDown = true;
+                    Application.DoEvents();
+                    cb.SelectedIndex = i % 2 + 1;
+                    cb.DroppedDown = false;
+                    Application.DoEvents();
+                }
+                Assert.Equal(20, meldungen);
+            }
+        }
         [Fact]
         public void DokumentenordnerLegtUnterordnerAufDerPlatteUndUnterDerWurzelAn()
         {

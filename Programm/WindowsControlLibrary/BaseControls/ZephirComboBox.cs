@@ -413,11 +413,11 @@ namespace WindowsControlLibrary.BaseControls
         {
             this.ticks = DateTime.Now.Ticks;
             // When the list closes on a different item than it opened on, the suppressed change is
-            // raised now; ticks is refreshed after the call so a second change event arriving
-            // right after is still held back by the 10-tick window.
+            // raised now, past the filter in OnSelectedIndexChanged, which would hold it back
+            // within the 10-tick window just started.
             if (this.openIdx != this.SelectedIndex)
             {
-                this.OnSelectedIndexChanged(e);
+                base.OnSelectedIndexChanged(e);
                 this.ticks = DateTime.Now.Ticks;
                 this.openIdx = -1;
                 Trace.WriteLine("openIdx=-1");
