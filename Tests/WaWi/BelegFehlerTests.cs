@@ -6,6 +6,7 @@ using WaWi.Belege.Base;
 using WaWi.Belege.Bedarfsliste;
 using WaWi.Belege.Verkauf;
 using WindowsControlLibrary.Belege;
+using WindowsControlLibrary.Benutzerverwaltung;
 using Xunit;
 
 namespace Tests.WaWi
@@ -334,6 +335,56 @@ namespace Tests.WaWi
             global::WaWi.Belege.ImportExport.BelegBaseXML.AddBelegBase(ds, angebot, false);
             angebot.LeaveEditmode();
             Assert.Equal(new DateTime(2026, 3, 2), new global::WaWi.Belege.ImportExport.BelegBaseXML(ds.Tables[0], 0).dateAUbestAm);
+        }
+
+        // die Positionen eines Auftrags und seines Lieferscheins, die ein Anwender ohne Schreibrecht auf Verkaufsbelege schnell
+        // speichert, lassen die Belege, die nur dafür in den Bearbeitungsmodus kamen, wieder frei.
+        [Fact]
+        public void QuickSaveOhneSchreibrechtGibtDenBelegFrei()
+        {
+            var auftrag = new VerkaufsBeleg(BelegTyp.Auftrag);
+            Position(auftrag);
+            auftrag.LeaveEditmode();
+            BelegBase ls = new Belegüberführung().Komplettüberführung(null, auftrag, BelegTyp.Lieferschein, false, null, null);
+            ls.LeaveEditmode();
+            BelegBase[] belege = { BelegController.BelegLaden(auftrag.ID, BelegController.CreateBelegControllerWeak(), true), BelegController.BelegLaden(ls.ID, BelegController.CreateBelegControllerWeak(), true) };
+            var rechte = (Dictionary<Rolle, RolleAccess>)typeof(User).GetField("dictRollenRechteEff", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(u);
+            RolleAccess vorher = rechte[Rolle.WaWi_Verkauf_Belege];
+            rechte[Rolle.WaWi_Verkauf_Belege] = RolleAccess.Read;
+            try
+            {
+                foreach (BelegBase beleg in belege)
+                    Assert.Single(beleg.ArtikelPositionen.Items).QuickSave(QuickSaveEnumPos.fpInRechnung, new WindowsControlLibrary.Base.Helper.Token());
+            }
+            finally
+            {
+                rechte[Rolle.WaWi_Verkauf_Belege] = vorher;
+            }
+            Assert.Equal(new[] { false, false }, belege.Select(b => b.Editiermodus));
+        }
+
+        // eine Textposition eines Lieferscheins, der ein anderer eigenen Text gibt, bleibt beim Abgleich (Bearbeitungsmodus)
+        // und beim Laden erhalten.
+        [Fact]
+        public void TextpositionMitEigenemTextBleibt()
+        {
+            var auftrag = new VerkaufsBeleg(BelegTyp.Auftrag);
+            Position(auftrag);
+            auftrag.LeaveEditmode();
+            BelegBase ls = new Belegüberführung().Komplettüberführung(null, auftrag, BelegTyp.Lieferschein, false, null, null);
+            ls.LeaveEditmode();
+            int text = m.Prüfung.InsertValues_ID("einkauftextpositionen", new Parameter("BelegID", ls.ID), new Parameter("BelegPosition", 2), new Parameter("aBezeichnung", "Hinweis"));
+            BelegBase geladen = BelegController.BelegLaden(ls.ID, BelegController.CreateBelegControllerWeak(), true);
+            BelegBase anderer = BelegController.BelegLaden(ls.ID, BelegController.CreateBelegControllerWeak(), true);
+            anderer.QueryEditmode(false, new WindowsControlLibrary.Base.Helper.Token());
+            var pos = (BelegTextPosition)anderer.Positionen.GetByID(text);
+            pos.Rtf = "Eigener Text";
+            pos.Save();
+            anderer.LeaveEditmode();
+            geladen.QueryEditmode(false, new WindowsControlLibrary.Base.Helper.Token());
+            geladen.LeaveEditmode();
+            Assert.Equal("Eigener Text", (geladen.Positionen.GetByID(text) as BelegTextPosition)?.Rtf);
+            Assert.Equal("Eigener Text", (BelegController.BelegLaden(ls.ID, BelegController.CreateBelegControllerWeak(), true).Positionen.GetByID(text) as BelegTextPosition)?.Rtf);
         }
     }
 }

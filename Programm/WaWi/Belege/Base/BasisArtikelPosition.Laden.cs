@@ -400,13 +400,13 @@ namespace WaWi.Belege.Base
             throw new ApplicationException(Sprachtools.Translate("Der Beleg kann nicht gespeichert werden, da er sich nicht im Bearbeitungsmodus befindet."));
           tempEditiermodus = true;
         }
-        // Without write permission for the purchase or sales document role the method returns
-        // silently and saves nothing.
-        if (!User.Current.RollePermission(BelegTypen.IstEinkaufbeleg(this.beleg.BelegTyp) ? Rolle.WaWi_Einkauf_Belege : Rolle.WaWi_Verkauf_Belege, RolleAccess.Schreiben))
-          return;
         IDbTransaction dbTransaction = DummyTransaction.Instance;
         try
         {
+          // Without write permission for the purchase or sales document role the method returns
+          // silently and saves nothing.
+          if (!User.Current.RollePermission(BelegTypen.IstEinkaufbeleg(this.beleg.BelegTyp) ? Rolle.WaWi_Einkauf_Belege : Rolle.WaWi_Verkauf_Belege, RolleAccess.Schreiben))
+            return;
           dbTransaction = this.dbConn.BeginTransaction_OBSOLETE();
           ParameterArray parameterArray = new ParameterArray();
           foreach (QuickSaveEnumPos quickSaveEnumPos in Params)

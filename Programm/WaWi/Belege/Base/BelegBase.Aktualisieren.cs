@@ -174,10 +174,9 @@ namespace WaWi.Belege.Base
 						this.artikelPositionen.Add(new FolgeArtikelPosition(this, I));
 				}
 			}
-			// Only text lines without their own text are read here, taking the text from the
-			// linked order text line; text lines that carry their own text are not matched by this
-			// query.
-			using (DataReaderEx I = dbConn.getResultReaderEx("SELECT et.*,bt.aText AS aBestellungPosText FROM einkauftextpositionen et LEFT JOIN bestellungtextpositionen bt ON bt.BestellungTextPositionenID=et.BestellungTextPositionenID WHERE et.aText IS NULL AND et.BelegID=" + this.belegID.ToString()))
+			// Text lines without their own text take the text of the linked order text line; text
+			// lines that carry their own text keep it.
+			using (DataReaderEx I = dbConn.getResultReaderEx("SELECT et.*,bt.aText AS aBestellungPosText FROM einkauftextpositionen et LEFT JOIN bestellungtextpositionen bt ON bt.BestellungTextPositionenID=et.BestellungTextPositionenID AND et.aText IS NULL WHERE et.BelegID=" + this.belegID.ToString()))
 			{
 				while (I.Read())
 				{

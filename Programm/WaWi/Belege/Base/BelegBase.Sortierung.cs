@@ -52,10 +52,10 @@ namespace WaWi.Belege.Base
                     artikelPositionen.Add(new FolgeArtikelPosition(this, tmpReader));
             }
 
-            // Only follow-up text rows without their own aText are loaded, together with the text
-            // of the linked order text position.
+            // Follow-up text rows without their own aText are loaded with the text of the linked
+            // order text position; rows with their own aText keep it.
             using (DataReaderEx tmpReader = dbConn.getResultReaderEx("SELECT et.*,bt.aText AS aBestellungPosText FROM einkauftextpositionen et LEFT JOIN bestellungtextpositionen bt ON bt.BestellungTextPositionenID=et.BestellungTextPositionenID"
-                + string.Format(" WHERE et.aText IS NULL AND et.BelegID={0}", belegID)))
+                + string.Format(" AND et.aText IS NULL WHERE et.BelegID={0}", belegID)))
             {
                 while (tmpReader.Read())
                     positionen.Add(new BelegTextPosition(this, tmpReader));

@@ -134,14 +134,14 @@ namespace WaWi.Belege.Base {
                 EditmodeGesetzt = true;
             }
 
-            // Without modify permission for purchasing or sales documents (chosen by document
-            // type) the call returns silently; nothing is written and no exception is raised.
-            if (!User.Current.RollePermission(beleg.BelegTyp.IstEinkaufbeleg() ? Rolle.WaWi_Einkauf_Belege : Rolle.WaWi_Verkauf_Belege, RolleAccess.Modify)) {
-                return;
-            }
-
             IDbTransaction Transaktion = null;
             try {
+                // Without modify permission for purchasing or sales documents (chosen by document
+                // type) the call returns silently; nothing is written and no exception is raised.
+                if (!User.Current.RollePermission(beleg.BelegTyp.IstEinkaufbeleg() ? Rolle.WaWi_Einkauf_Belege : Rolle.WaWi_Verkauf_Belege, RolleAccess.Modify)) {
+                    return;
+                }
+
                 Transaktion = this.dbConn.BeginTransaction_OBSOLETE();
                 var parameter = new ParameterArray();
                 foreach (var param in Params) {
