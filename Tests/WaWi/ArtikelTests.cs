@@ -549,19 +549,20 @@ namespace Tests.WaWi
             }
         }
 
-        // Gebinde.cs: ein geladenes Gebinde mit Lagereinzelobjekt behält beim Speichern dessen Verweis.
+        // Gebinde.cs: ein geladenes Gebinde mit Lagereinzelobjekt, Lagerplatz und Fertigungsauftragsposition behält
+        // beim Speichern diese Verweise.
         [Fact]
         public void GebindeBehaeltBeimSpeichernSeinLagereinzelobjekt()
         {
             m.Sql("INSERT INTO basisartikel (BasisArtikelID, EKFaktorID, VkEinheitID, PPSEinheitID) VALUES (4701, 1, 32, 32);\n" +
                   "INSERT INTO varianten (VariantenID, BasisArtikelID, aAddon, aArtikelNummer, aBez) VALUES (4701, 4701, '', 'GB-4701', 'Kies');\n" +
                   "INSERT INTO lagereinzelobjekte (LagerObjektID, VariantenID, LagerplatzID, fpMenge, aBezeichnung, EKFaktorID) VALUES (4701, 4701, 1, 3, 'Kies', 1);\n" +
-                  "INSERT INTO gebinde (GebindeID, VariantenID, LagerEinzelObjektID, aGebindenummer, aBezeichnung, aBeschreibung) VALUES (4701, 4701, 4701, 'GB-4701-1', 'Big Bag', '');");
+                  "INSERT INTO gebinde (GebindeID, VariantenID, LagerEinzelObjektID, LagerPlatzID, FapID, aGebindenummer, aBezeichnung, aBeschreibung) VALUES (4701, 4701, 4701, 1, 4701, 'GB-4701-1', 'Big Bag', '');");
             User u = m.Anmelden();
             try
             {
                 Gebinde.LadenMitGebindeID(4701).Save();
-                Assert.Equal("4701", u.Datenbankverbindung.gettext("SELECT LagerEinzelObjektID FROM gebinde WHERE GebindeID=4701"));
+                Assert.Equal("4701 1 4701", u.Datenbankverbindung.gettext("SELECT CONCAT_WS(' ', LagerEinzelObjektID, LagerPlatzID, FapID) FROM gebinde WHERE GebindeID=4701"));
             }
             finally
             {

@@ -157,6 +157,27 @@ namespace Tests.WaWi
             }
         }
 
+        // Lagerinfo der Angebote: ein Angebot über 10 Stück mit einem Auftrag über 3 und einem Abrufauftrag über 4 als
+        // Folgepositionen verfügt ohne Abrufaufträge über 7 Stück, mit ihnen über 3.
+        [Fact]
+        public void AngebotsverfuegungZiehtNurDieGewaehltenFolgebelegeAb()
+        {
+            m.Sql("INSERT INTO varianten (VariantenID, BasisArtikelID, aArtikelNummer, aBez) VALUES (4711, 1, 'V-4711', 'Lasche');\n" +
+                  "INSERT INTO lagervariante (VariantenID, LagerplatzID, fpBestand) VALUES (4711, 1, 20);\n" +
+                  $"INSERT INTO einkaufbeleg (BelegID, BelegTyp) VALUES (4711, {(int)WindowsControlLibrary.Belege.BelegTyp.Angebot}), (4712, {(int)WindowsControlLibrary.Belege.BelegTyp.Auftrag}), (4713, {(int)WindowsControlLibrary.Belege.BelegTyp.AbrufAuftrag});\n" +
+                  "INSERT INTO bestellungartikelpositionen (BestellungArtikelPositionenID, BestellungID, ArtikelID, LagerplatzID, fpMenge, VorgaengerArtikelPositionenID) VALUES (4711, 4711, 4711, 1, 10, NULL), (4712, 4712, 4711, 1, 3, 4711), (4713, 4713, 4711, 1, 4, 4711);");
+            User u = m.Anmelden();
+            try
+            {
+                Assert.Equal(7m, Lagerverwaltung.GetLagerInfo("4711", true)[4711].Verfügt);
+                Assert.Equal(3m, Lagerverwaltung.GetLagerInfo("4711", true, true)[4711].Verfügt);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
         // eine gespeicherte Inventur lädt Art, Nummer und Einstellungen; ihre Lagerbewegungen buchen gegen sie
         // (immer Bereich Inventur, Inventurnummer, InventurID).
         [Fact]

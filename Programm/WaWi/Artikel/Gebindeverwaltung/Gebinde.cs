@@ -375,6 +375,8 @@ namespace WaWi.Artikel.Gebindeverwaltung
                 // Set on the field directly so loading does not reset Menge through the property
                 // setter.
                 neuesGebinde.gebindedefinitionID = res.GetNullsafeInt("GebindedefinitionID", 0);
+                neuesGebinde.LagerPlatz = LagerManager.GetLagerPlatz(res.GetNullsafeInt("LagerPlatzID", 0));
+                neuesGebinde.FertigungsauftragpositionID = res.GetNullsafeInt("FapID", -1);
                 
                 neuesGebinde.Datenbankverbindung = DatabaseLibrary.DbConnection.Current;
                 neuesGebinde.Image = new GebindeImage(neuesGebinde.ID);
@@ -428,6 +430,8 @@ namespace WaWi.Artikel.Gebindeverwaltung
                     // ID is 0.
                     neuesGebinde.lagereinzelobjekt = new LagerEinzelobjekt(neuesGebinde.lagereinzelobjektID);
                     neuesGebinde.gebindedefinitionID = res.GetNullsafeInt("GebindedefinitionID", 0);
+                    neuesGebinde.LagerPlatz = LagerManager.GetLagerPlatz(res.GetNullsafeInt("LagerPlatzID", 0));
+                    neuesGebinde.FertigungsauftragpositionID = res.GetNullsafeInt("FapID", -1);
                     neuesGebinde.Datenbankverbindung = DatabaseLibrary.DbConnection.Current;
                     neuesGebinde.Image = new GebindeImage(neuesGebinde.ID);
                     return neuesGebinde;

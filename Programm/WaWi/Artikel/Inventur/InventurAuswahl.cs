@@ -348,9 +348,12 @@ namespace WaWi.Artikel.Inventur
                         }
                         #endregion
 
-                        // A return of 0 from the cleaner is taken as success. Its corrections are
-                        // committed, every open transaction level is closed, and the run still
-                        // stops so the user can check stock and start again.
+                        // The count lines already written in this run are discarded first, so the
+                        // cleanup runs in a transaction of its own. A return of 0 from the cleaner
+                        // is taken as success. Its corrections are committed, every open
+                        // transaction level is closed, and the run still stops so the user can
+                        // check stock and start again.
+                        this.dbConn.Rollback_OBSOLETE();
                         if (Lagerkonsistenz.LEO_LV_Cleaner(_variantenid) == 0)
                         {
                             IPD.ShowMessageBox(

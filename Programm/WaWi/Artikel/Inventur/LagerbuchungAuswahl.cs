@@ -198,6 +198,9 @@ namespace WaWi.Artikel.Inventur
                         str += "\r\nLP: " + kvp.Key + " / Diff: " + kvp.Value.ToString("N4");
                     }
                     String artikel = ArtikelName(vID);
+                    // The bookings already written in this run are discarded first, so the
+                    // cleanup runs and is committed in a transaction of its own.
+                    dbConn.Rollback_OBSOLETE();
                     if (Lagerkonsistenz.LEO_LV_Cleaner(vID) == 0)
                     {
                         IPD.ShowMessageBox("Die automatische Lagerkorrektur (LEO/LV) hat die Lagerkonsistenz erfolgreich wieder hergestellt.\r\n" +
@@ -205,9 +208,8 @@ namespace WaWi.Artikel.Inventur
                                            "da sich ggf. die Lagerbestände verschoben haben\r\n\r\n" +
                                            "Artikel: " + artikel + str , "Lagerkonsistenz", MessageBoxIcon.Information);
                         IPD.Cancel = true;
-                        // After a successful cleanup every open transaction level is committed,
-                        // which keeps the cleanup. Any bookings already written in this run are
-                        // also kept.
+                        // The cleanup has committed its own transaction; any level still open is
+                        // committed as well.
                         while (dbConn.InTransaction)
                         {
                             dbConn.Commit_OBSOLETE();

@@ -306,7 +306,7 @@ namespace WaWi.Artikel.Lagerverwaltung
                 // of 10 with 4 ordered commits 6. The per-position grouping keeps each offer
                 // quantity counted once despite several follow-ups.
                 SQLStrBest = "SELECT Mega.ArtikelID, SUM(Menge) - IF(SUM(Folgemenge) IS NULL, 0, SUM(Folgemenge)) AS Verfügt FROM( "
-                + "SELECT bapAngebot.ArtikelID, bapAngebot.fpMenge AS Menge, SUM(bapFolge.fpMenge) AS Folgemenge "
+                + "SELECT bapAngebot.ArtikelID, bapAngebot.fpMenge AS Menge, SUM(IF(ebfolge.BelegID IS NULL, 0, bapFolge.fpMenge)) AS Folgemenge "
                 + "FROM bestellungartikelpositionen bapAngebot "
                 + "JOIN lagerplatz lp ON lp.LagerplatzID = bapAngebot.LagerplatzID "
                 + "JOIN lagerbereich lb ON lb.LagerbereichID = lp.LagerbereichID "
