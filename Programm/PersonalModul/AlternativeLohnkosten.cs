@@ -59,12 +59,12 @@ namespace PersonalModul
             // The template rows are always taken from the Mitarbeiter with ID 1, whatever employee
             // is passed.
             DatabaseLibrary.ZephirDataTable ctTable = GetAlternativeLohnkosten(new Mitarbeiter(1, false, true));
-            // One new ID is fetched and given to every copied row, so all copies share the same
-            // aLohnkostenID.
-            int uLohnkostenID = DbConnection.Current.InsertValues_ID("alternativelohnkosten");
+            // Every template row becomes a new row with its own aLohnkostenID; the template rows
+            // themselves stay with their employee.
             foreach (DatabaseLibrary.ZephirDataRow dr in ctTable)
             {
-                dr["aLohnkostenID"] = uLohnkostenID;
+                ctTable.Reset_IsNew(dr.Cursor);
+                dr["aLohnkostenID"] = 0;
                 dr["PersID"] = Mitarbeiter.ID;
                 // These reassignments write each value back through the typed getter, which makes
                 // the row count as changed for Update. eTyp is read as decimal.

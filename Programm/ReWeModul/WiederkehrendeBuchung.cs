@@ -891,7 +891,7 @@ namespace ReWeModul
 					List<WiederkehrendeBuchung> Buchungen = new List<WiederkehrendeBuchung>();
 					foreach (int a in BuchIDs)
 					{
-						WiederkehrendeBuchung AktBuchung = new WiederkehrendeBuchung(Bearbeiter, a);
+						WiederkehrendeBuchung AktBuchung = new WiederkehrendeBuchung(Bearbeiter ?? User.Current, a);
 						// Bookings loaded without a next date are left out of the result.
 						if (AktBuchung.NächsterTermin != null)
 						{

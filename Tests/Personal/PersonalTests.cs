@@ -248,6 +248,26 @@ namespace Tests.Personal
             Assert.Equal(("Elektroniker", "Gesellenbrief"), (qualifikation.Bezeichnung, qualifikation.Abschluss));
         }
 
+        // ein neuer Mitarbeiter bekommt eine Kopie der alternativen Lohnkosten der Vorlage PersID 1; die Vorlage behält ihre
+        [Fact]
+        public void NeuerMitarbeiterBekommtEineKopieDerAlternativenLohnkosten()
+        {
+            var db = DbConnection.Current;
+            int vorlage = db.InsertValues_ID("alternativelohnkosten", new Parameter("fpLohnkosten", 31.5m), new Parameter("PersID", 1), new Parameter("aBezeichnung", "Nachtzuschlag"));
+            try
+            {
+                var neu = new PersonalModul.Mitarbeiter(false);
+                neu.LeaveEditmode();
+                Assert.Equal(1, db.getScalar("SELECT PersID FROM alternativelohnkosten WHERE aLohnkostenID=?", new Parameter("id", vorlage)).ToNullsafeInt());
+                var kopie = db.getSingleRow_Raw("SELECT fpLohnkosten, aBezeichnung FROM alternativelohnkosten WHERE PersID=?", new Parameter("p", neu.ID));
+                Assert.Equal((31.5m, "Nachtzuschlag"), (Convert.ToDecimal(kopie[0]), (string)kopie[1]));
+            }
+            finally
+            {
+                db.nonquery("DELETE FROM alternativelohnkosten WHERE aLohnkostenID=?", new Parameter("id", vorlage));
+            }
+        }
+
         [Fact]
         public void GespeicherterMitarbeiterBehaeltFamilienstandUndKostenstelle()
         {

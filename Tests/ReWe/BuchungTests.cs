@@ -287,6 +287,18 @@ namespace Tests.ReWe
             Assert.Equal(-19m, Saldo(ust) - ustVorher);
         }
 
+        // das Storno einer aufgeteilten Buchung dreht die Seiten seiner eigenen Aufteilungszeilen, die der Buchung bleiben
+        [Fact]
+        public void StornoEinerAufgeteiltenBuchungLaesstDieZeilenDerBuchung()
+        {
+            var buchung = Barverkauf(out _, out _, out _);
+            buchung.SplitkontenAktualisieren();
+            buchung.Aufteilen = true;
+            var storno = new Standardbuchung(buchung, true);
+            Assert.Equal(new[] { KontoSeite.Soll, KontoSeite.Haben }, buchung.Splitkonten.ConvertAll(h => h.KontoSeite));
+            Assert.Equal(new[] { KontoSeite.Haben, KontoSeite.Soll }, storno.Splitkonten.ConvertAll(h => h.KontoSeite));
+        }
+
         [Fact]
         public void GesperrtePeriodeWeistDieBuchungGanzAb()
         {
@@ -533,6 +545,17 @@ namespace Tests.ReWe
             Assert.True(wb.AktivierungAusstehend);
             Assert.Throws<DatabaseLibrary.Base.ZephirIllegalOperationException>(() => wb.PeriodeAbschließen());
             Assert.Equal(new DateTime(2026, 2, 28), new WiederkehrendeBuchung(u, wb.ID).NächsterTermin.Datum);
+        }
+
+        // ohne Bearbeiter liefert die Abfrage jede fällige wiederkehrende Buchung
+        [Fact]
+        public void FaelligeWiederkehrendeBuchungenOhneBearbeiter()
+        {
+            var wb = new WiederkehrendeBuchung(u, Barverkauf(out _, out _, out _)) { Bezeichnung = "Fälliger Verkauf", PeriodenTyp = PeriodenTypWiederkehrendeBuchung.Monatlich,
+                PeriodenDauer = 1, StartDatum = new DateTime(2026, 1, 1), EndeDatum = new DateTime(2026, 2, 28) };
+            wb.NächsterTermin = wb.NächstenTerminBerechnen(null);
+            wb.Save();
+            Assert.Contains(wb.ID, Array.ConvertAll(WiederkehrendeBuchung.GetOffeneWiederkehrendeBuchungen(null), w => w.ID));
         }
 
         [Fact]

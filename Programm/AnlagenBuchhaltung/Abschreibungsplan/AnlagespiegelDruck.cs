@@ -547,14 +547,17 @@ namespace AnlagenBuchhaltung.Abschreibungsplan
 			anlageDaten.Tables.Add(anlageTabelle);
 
 
-			// Reads every asset regardless of the query argument, ordered by asset account and
-			// then purchase date so rows group by account. The LEFT JOINs keep assets without a
+			// As in the date-range overload, the caller's query from " FROM " on selects the
+			// assets; without a query every asset is read. Rows are ordered by asset account and
+			// then purchase date so they group by account. The LEFT JOINs keep assets without a
 			// category or account, and their account number reads as 0.
 			query = string.Concat(
 				"SELECT a.anlagegutID, sk.Nummer ",
-				"FROM anlagegut a ",
-				"LEFT JOIN anlagenkategorien k ON a.KategorieID = k.KategorieID ",
-				"LEFT JOIN sachkonto sk ON k.AnlageKontoID = sk.SachkontoID ",
+				string.IsNullOrEmpty(query)
+					? "FROM anlagegut a " +
+					  "LEFT JOIN anlagenkategorien k ON a.KategorieID = k.KategorieID " +
+					  "LEFT JOIN sachkonto sk ON k.AnlageKontoID = sk.SachkontoID "
+					: query.Substring(query.IndexOf(" FROM ")) + " ",
 				"ORDER BY sk.Nummer ASC, dateKaufdatum ASC"
 			);
 

@@ -46,12 +46,18 @@ namespace AnlagenBuchhaltung.Berichte
 			dataSet.Tables.Add(dataTable);
 			StringBuilder stringBuilder = new StringBuilder();
 			// Assets are read by asset account number and then purchase date, so table rows come
-			// grouped by account. The LEFT JOINs keep assets that have no category or account; for
-			// those, Nummer is later written as 0.
+			// grouped by account. The caller's query from " FROM " on selects the assets; without
+			// a query every asset is read. The LEFT JOINs keep assets that have no category or
+			// account; for those, Nummer is later written as 0.
 			stringBuilder.Append("SELECT a.anlagegutID, sk.Nummer ");
-			stringBuilder.Append("FROM anlagegut a ");
-			stringBuilder.Append("LEFT JOIN anlagenkategorien k ON a.KategorieID = k.KategorieID ");
-			stringBuilder.Append("LEFT JOIN sachkonto sk ON k.AnlageKontoID = sk.SachkontoID ");
+			if (string.IsNullOrEmpty(query))
+			{
+				stringBuilder.Append("FROM anlagegut a ");
+				stringBuilder.Append("LEFT JOIN anlagenkategorien k ON a.KategorieID = k.KategorieID ");
+				stringBuilder.Append("LEFT JOIN sachkonto sk ON k.AnlageKontoID = sk.SachkontoID ");
+			}
+			else
+				stringBuilder.Append(query.Substring(query.IndexOf(" FROM ")) + " ");
 			stringBuilder.Append("ORDER BY sk.Nummer ASC, dateKaufdatum ASC");
 			query = stringBuilder.ToString();
 			using (IDataReaderEx dataReaderEx = DbConnection.Current.getResultReaderEx(query))

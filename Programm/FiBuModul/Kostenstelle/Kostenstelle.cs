@@ -552,7 +552,7 @@ public class Kostenstelle : KontoBase2, IDatensatz
 	/// </summary>
 	public static int ErsteNummer(KstKtrTyp Typ)
 	{
-		// MIN over an empty set returns DBNull, which Convert.ToInt32 does not turn into 0.
+		// MIN over an empty set is NULL, which getScalar returns as null and Convert.ToInt32 as 0.
 		return Convert.ToInt32(DbConnection.Current.getScalar(string.Format("SELECT MIN(Nummer) FROM kostenstelle WHERE eTyp={0}", Typ.ID)));
 	}
 

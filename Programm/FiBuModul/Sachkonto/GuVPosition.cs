@@ -97,7 +97,7 @@ namespace FiBuModul.Sachkonto
             dbConn = user.Datenbankverbindung;
             isNew = true;
             modified = true;
-            dbConn.InsertValues("guv", new DatabaseLibrary.Parameter("fpBetrag", Betrag),
+            GuVPositionID = dbConn.InsertValues_ID("guv", new DatabaseLibrary.Parameter("fpBetrag", Betrag),
                 new DatabaseLibrary.Parameter("aBezeichnung", Bezeichnung)
             );
         }
@@ -163,11 +163,16 @@ namespace FiBuModul.Sachkonto
         }
 
         /// <summary>
-        /// Inserts a new row instead of updating, so each call adds another row to "guv".
+        /// Writes the values into the row the new-position constructor inserted; afterwards Discard
+        /// keeps the row.
         /// </summary>
-        public void Save() => dbConn.InsertValues("guv", new DatabaseLibrary.Parameter("fpBetrag", Betrag),
+        public void Save()
+        {
+            dbConn.UpdateValues("guv", "GuVPositionID=" + this.ID, new DatabaseLibrary.Parameter("fpBetrag", Betrag),
                 new DatabaseLibrary.Parameter("aBezeichnung", Bezeichnung)
             );
+            isNew = false;
+        }
 
         public void SetModified() => modified = true;
 

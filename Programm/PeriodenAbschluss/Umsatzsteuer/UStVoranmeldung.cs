@@ -1628,7 +1628,8 @@ namespace PeriodenAbschluss.Umsatzsteuer {
 		/// </summary>
 		private void initialisierenKolumbianischQSt() {
 			ZephirDataTable zdt = new ZephirDataTable(dbConn, query);
-			// UStZahllast is not reset here, so each rebuild adds onto the previous total.
+			// The payable total is summed afresh on each rebuild.
+			uStZahllast = 0;
 			UStVerprobung(zdt);
 			UstVAListPos.Clear();
 

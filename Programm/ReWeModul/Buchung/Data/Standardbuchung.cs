@@ -644,9 +644,9 @@ namespace ReWeModul.Buchung.Data
             isnew = true;
             modified = true;
             Aufteilen = Buchung.Aufteilen;
-            // Splitkonten refers to the same list as the source posting, so the side flip done
-            // below for a reversal also changes the Hilfskonto entries of the source.
-            Splitkonten = Buchung.Splitkonten;
+            // The split entries are copied, so the side flip done below for a reversal leaves the
+            // Hilfskonto entries of the source as they are.
+            Splitkonten = Buchung.Splitkonten.ConvertAll(hk => { var kopie = new Hilfskonto(); kopie.Kopieren(hk); return kopie; });
             OPs = new List<int>();
             // The AktSitzung setter also sets AktPeriode and periodeID. It must run before the
             // Laufnummer call below, which reads AktPeriode.JahrID.
