@@ -169,7 +169,7 @@ namespace FormularModul
 
         /// <summary>
         /// Returns a clone of the cached settings, so callers can change it without affecting the
-        /// cache. A newly created entry is returned uncloned and is itself stored in the cache. The
+        /// cache. A newly created entry is stored in the cache and a clone of it is returned. The
         /// result is null if an exception occurs.
         /// </summary>
         static public System.Drawing.Printing.PrinterSettings GetPrinterSettings(string Name)
@@ -195,6 +195,7 @@ namespace FormularModul
                     if (Name != "" && sl_printers.ContainsKey(Name))
                     {
                         sl_printers[Name] = PS;
+                        PS = PS.Clone() as System.Drawing.Printing.PrinterSettings;
                         System.Diagnostics.Trace.WriteLine(Name, "Prt NEW");
                     }
 

@@ -624,7 +624,7 @@ namespace WindowsControlLibrary.Währungen {
 			}
 
 			try {
-				if (tcFormular.SelectedTab == tcWährung) {
+				if (tcFormular.SelectedTab == tcWährung && währung != null) {
 					währung.Discard();
 					Editiermodus(false);
 					if (währung.Deleted) {

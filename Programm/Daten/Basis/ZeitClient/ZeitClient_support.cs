@@ -110,12 +110,14 @@ namespace Daten.Basis.ZeitClient
                     {
                         StatusMessage = "?<" + ioEx.Message + ">?";
                         // For this specific HRESULT one "net use" logon is tried and then a single
-                        // reconnect. The loop still goes on, because no break follows.
+                        // reconnect. If that connects, the loop ends as after a first connect.
                         if (ioEx.HResult == -2147023570 && NetUse4NamedPipeServer(Server, "RALVENOR <password>", false))
                         {
                             try
                             {
                                 _npZeitClientStream.Connect(ConnectionTimeout);
+                                StatusMessage = "";
+                                break;
                             }
                             catch (Exception retryEx)
                             {

@@ -81,7 +81,7 @@ namespace WindowsControlLibrary.SpecialControls.TreeListView
             InsertLimit(builder, _requestLimit);
             InsertOffset(builder, SuchRahmen.Item1);
 
-            using (var readerItmMgm = DBConn.getResultReaderEx(Sql))
+            using (var readerItmMgm = DBConn.getResultReaderEx(builder.ToString()))
             {
                 while (readerItmMgm.Read())
                 {
