@@ -133,7 +133,7 @@ namespace DatabaseLibrary
                 {
                     var werte = new object[rd.FieldCount];
                     rd.GetValues(werte);
-                    zeilen.Add(werte);
+                    zeilen.Add(new ArrayList(werte));
                 }
             return zeilen.ToArray();
         }

@@ -68,6 +68,32 @@ namespace Tests.WaWi
             }
         }
 
+        // LagerbuchungAuswahl.cs: zwei Artikel werden von Platz 1 nach Platz 2 umgelagert; beim zweiten liegt das
+        // Lagereinzelobjekt auf Platz 2, der Bestand auf Platz 1. Die Lagerkorrektur legt das Objekt nach Platz 1,
+        // das Speichern bricht ab, und die Umlagerung des ersten Artikels bleibt ungebucht.
+        [Fact]
+        public void UmlagerungNachLagerkorrekturOhneBuchungen()
+        {
+            var inv = new Inventur(u) { Bezeichnung = "Lagerkorrektur" };
+            inv.Save();
+            var auswahl = new LagerbuchungAuswahl(inv)
+            { ausgangsLagerOrtID = 1, ausgangsLOBereichID = 1, ausgangsLOPlatzID = 1, ziellagerOrtID = 1, zielLOBereichID = 2, zielLOPlatzID = 2, umlagerungsmenge = 2 };
+            int objekt = 0;
+            foreach (int leoPlatz in new[] { 1, 2 })
+            {
+                int artikel = Neu("INSERT INTO basisartikel (EKFaktorID, VkEinheitID) VALUES (1, 32)");
+                auswahl.varianteID = Neu("INSERT INTO varianten (BasisArtikelID, aAddon, aArtikelNummer, aBez) VALUES (?, '', ?, 'Winkel')", new Parameter("a", artikel), new Parameter("n", "LK-" + leoPlatz));
+                Neu("INSERT INTO lagervariante (VariantenID, LagerplatzID, fpBestand) VALUES (?, 1, 5)", new Parameter("v", auswahl.varianteID));
+                objekt = Neu("INSERT INTO lagereinzelobjekte (VariantenID, LagerplatzID, fpMenge) VALUES (?, ?, 5)", new Parameter("v", auswahl.varianteID), new Parameter("p", leoPlatz));
+                auswahl.Selektion();
+            }
+            Assert.Equal(2, auswahl.ArtikelIDList.Count);
+
+            Assert.False(auswahl.Save(new WindowsControlLibrary.Base.Helper.ZephirBackgroundWorker_OBSOLETE { WorkerSupportsCancellation = true }));
+            Assert.Equal((0L, 1), (System.Convert.ToInt64(m.Prüfung.getScalar("SELECT COUNT(*) FROM inventurlagerbuchung WHERE InventurID=?", new Parameter("i", inv.InventurID))),
+                System.Convert.ToInt32(m.Prüfung.getScalar("SELECT LagerplatzID FROM lagereinzelobjekte WHERE LagerObjektID=?", new Parameter("o", objekt)))));
+        }
+
         // Z_hllistenPositionsTag.cs: eine der Position zugewiesene Istmenge wird von ihr auch zurückgegeben.
         [Fact]
         public void ZaehllistenpositionNimmtIstmengeAn()
