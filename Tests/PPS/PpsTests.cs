@@ -143,6 +143,30 @@ namespace Tests.Pps
             }
         }
 
+        // eine Dezimalzahl mit Nachkommastellen auf eine ganze Zahl geändert (12,5 auf 3): protokolliert wird 3, nicht 300.
+        [Fact]
+        public void AenderungsprotokollGanzeZahlOhneAngehaengteNullen()
+        {
+            User u = m.Anmelden();
+            try
+            {
+                var wb = new Werkbereich();
+                wb.MatchCode = "LACK";
+                wb.FlächenKostenProQm = 12.5m;
+                wb.Save();
+
+                wb.FlächenKostenProQm = 3m;
+                wb.Save();
+                string text = Convert.ToString(m.Prüfung.getScalar("SELECT aBemerkung FROM loggingtabelle WHERE TabellenID = 11 AND DatensatzID = ? ORDER BY LogID DESC LIMIT 1",
+                    new Parameter("id", wb.ID)));
+                Assert.EndsWith(": 3", text);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
         // Grobterminierung eines Arbeitsgangs mit 2 Stunden Durchschnittsdauer bis morgen: der erste Schritt beginnt in
         // einer Stunde und dauert 23 Stunden, in Tagen gespeichert; der Arbeitsgang behält seine 2 Stunden.
         [Fact]
@@ -680,6 +704,28 @@ namespace Tests.Pps
             return fa;
         }
 
+        // die Kopie der Position 10 wird als Position 20 in die Technologie gespeichert und mit ihr geladen, mit der variablen Menge 1.
+        [Fact]
+        public void TechnologiepositionKopieGespeichert()
+        {
+            User u = Anmelden();
+            try
+            {
+                var tech = NeueTechnologie(u, "Nabe");
+                var original = tech.Positioncollection[0];
+                var kopie = new PPS.Planung.Technologien.PositionenUndCollections.TechnologiePosition(original, tech) { PositionsNummer = 20, KomponentID = original.KomponentID };
+                tech.Positioncollection.UpdateSinglePosition(kopie, true);
+
+                var geladen = new PPS.Planung.Technologien.Technologie(tech.ID);
+                Assert.Equal(2, geladen.Positioncollection.Count);
+                Assert.Equal((20, 1m), (geladen.Positioncollection[1].PositionsNummer, geladen.Positioncollection[1].MengeVar));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
         // ein Auftrag über 5 Stück wird aus der Technologie erstellt: er bekommt eine Auftragskopie der Technologie,
         // die Hauptposition trägt Menge und Bezeichnung, darunter der Arbeitsgang; gespeichert, neu geladen, eine neue Menge
         // auf die Positionen verrechnet, gelöscht.
@@ -806,7 +852,7 @@ namespace Tests.Pps
         }
 
         // eine Auftragsbestätigung über 5 Stück des Produktionsartikels, von denen 2 abgerufen sind, ergibt einen
-        // Produktionsvorschlag für den Artikel mit einer Bedingung über 3 Stück aus diesem Beleg; ein Angebot zählt nicht.
+        // Produktionsvorschlag für den Artikel mit einer Bedingung über 3 Stück aus diesem Beleg, verfügt 3; ein Angebot zählt nicht.
         [Fact]
         public void ProduktionsvorschlagAusAuftragsbestaetigung()
         {
@@ -836,6 +882,7 @@ namespace Tests.Pps
                 Assert.Equal(501, bedingung.BelegID);
                 Assert.Equal(artikel, bedingung.ArtikelID);
                 Assert.Equal(3m, bedingung.ProduktionMenge.Wert);
+                Assert.Equal(3m, vorschlag.VerfügtMenge);
             }
             finally
             {

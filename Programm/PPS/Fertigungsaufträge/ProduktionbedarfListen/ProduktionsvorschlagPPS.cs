@@ -687,7 +687,7 @@ namespace PPS.Fertigungsaufträge.ProduktionbedarfListen
 
         public int ArtikelID { get; private set; }
 
-        public decimal Menge { get; private set; }
+        public decimal Menge => ProduktionMenge?.Wert ?? 0;
         public WertEinheit ProduktionMenge { get; set; }
         public WertEinheit Restmenge { get; set; }
 

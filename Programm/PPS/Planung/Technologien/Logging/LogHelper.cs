@@ -229,9 +229,9 @@ namespace PPS.Planung.Technologien.Logging
             alterWert = Format.NKSMinAnzeige(d1);
             neuerWert = Format.NKSMinAnzeige(d2);
 
-            // Both formatted decimals are padded to equal length with trailing zeros, so that only
-            // values that differ numerically compare unequal. Example: "1,5" and "1,50" become
-            // "1,50" and "1,50".
+            // The shorter formatted decimal is padded with trailing zeros to the length of the
+            // other when it has decimal places, so that only values that differ numerically
+            // compare unequal. Example: "1,5" and "1,50" become "1,50" and "1,50"; "3" stays "3".
             if (alterWert.Length < neuerWert.Length)
             {
                 this.alterWert = machLaengeGleich(this.alterWert, this.neuerWert);
@@ -261,11 +261,13 @@ namespace PPS.Planung.Technologien.Logging
         }
 
         /// <summary>
-        /// Appends zeros on the right. This only keeps the value the same when the text already has
-        /// decimal places.
+        /// Appends zeros on the right, only when the text already has decimal places, so the
+        /// value stays the same.
         /// </summary>
         private string machLaengeGleich(string kurz, string lang)
         {
+            if (!kurz.Contains(System.Globalization.NumberFormatInfo.CurrentInfo.NumberDecimalSeparator))
+                return kurz;
             int diff = lang.Length - kurz.Length;
             for (int i = 0; i < diff; i++)
             {

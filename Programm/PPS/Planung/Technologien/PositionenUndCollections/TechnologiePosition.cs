@@ -458,6 +458,7 @@ namespace PPS.Planung.Technologien.PositionenUndCollections{
 		/// </summary>
 		/// <param name="copyPos"></param>
 		public TechnologiePosition(TechnologiePosition copyPos, Technologie tech)
+			: this(tech.Positioncollection, tech)
 		{
 			this.tech           = tech;
 			MengeFix            = copyPos.MengeFix;
