@@ -516,5 +516,30 @@ namespace Tests.Fenster
                 Assert.Equal(".  .  .  .", eintrag.SubItems[1].Text);
             }
         }
+
+        // Virtuelle Baumliste: Init zeigt die Zeilen, die ihre Abfrage liest
+        [Fact]
+        public void VirtuelleBaumlisteZeigtDieGelesenenZeilen()
+        {
+            m.Anmelden();
+            using (var lv = new WindowsControlLibrary.SpecialControls.TreeListView.VirtualTreeListView())
+            {
+                lv.Init(DatabaseLibrary.DbConnection.Current, "SELECT seq FROM seq_1_to_200", "", 100);
+                Assert.Equal(50, lv.Items.Count);
+            }
+        }
+
+        // Auswahlliste mit Filterspalte und Filterwert: geladen werden nur die Zeilen mit diesem Wert
+        [Fact]
+        public void AuswahllisteLaedtNurDieZeilenDesFilterwerts()
+        {
+            Sql("INSERT INTO bundesland (LandID, aBundname) VALUES (9001, 'Filterland Nord'), (9001, 'Filterland Süd'), (9002, 'Anderland');");
+            m.Anmelden();
+            using (var cb = new WindowsControlLibrary.BaseControls.ZephirComboBox())
+            {
+                cb.Laden("aBundname", "BundID", "bundesland", "", "LandID", "9001");
+                Assert.Equal(new[] { "Filterland Nord", "Filterland Süd" }, cb.Items.Cast<object>().Select(o => o.ToString()).ToArray());
+            }
+        }
     }
 }

@@ -201,6 +201,7 @@ namespace Tests.Fenster
             protected override void Neu() => FensterNeu = true;
             public void Bearbeiten() => Editiermodus(true);
             public void NeuKlick() => OnNeuBeide();
+            public void Taste(Keys Taste) { var msg = new Message(); ProcessCmdKey(ref msg, Taste); }
         }
 
         [Fact]
@@ -218,6 +219,20 @@ namespace Tests.Fenster
                 f.NeuKlick();
                 Assert.True(listeNeu);
                 Assert.False(f.FensterNeu);
+            }
+        }
+
+        // Suchdialog: die Abbrechen-Taste schließt ihn mit Cancel, der Aufrufer übernimmt keine Auswahl
+        [Fact]
+        public void AbbrechenTasteSchliesstDenSuchdialogMitCancel()
+        {
+            m.Anmelden();
+            using (var f = new GruppenFenster { SuchDialogModus = true })
+            using (var t = new Timer { Interval = 200 })
+            {
+                t.Tick += (s, e) => { if (f.Visible) { t.Stop(); f.Taste(WindowsControlLibrary.Misc.ZephirTastenBelegung.GetKey(WindowsControlLibrary.Misc.ZephirKeyActions.Allgemein_Abbrechen)); } };
+                t.Start();
+                Assert.Equal(DialogResult.Cancel, f.ShowDialog());
             }
         }
 

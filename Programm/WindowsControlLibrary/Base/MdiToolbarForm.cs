@@ -2108,7 +2108,7 @@ namespace WindowsControlLibrary.Base {
 
             if (keyData == ZephirTastenBelegung.GetKey(ZephirKeyActions.Allgemein_Abbrechen))
             {
-                DialogResult = DialogResult.OK;
+                DialogResult = DialogResult.Cancel;
                 Close();
                 
                 return false;

@@ -1211,16 +1211,17 @@ namespace WindowsControlLibrary.BaseControls {
             var ptScroll = GetScrollPoint(this);
             int LetzteCursorPosition = SelectionStart;
             var matches = Regex.Matches(Text, @"\w+");
-            // Every word loses its underline before checking, so words corrected since the last
-            // run lose their mark. The colour is read and written back unchanged, so each word
-            // keeps its own colour.
+            // Every word marked as misspelled (wavy underline) loses its underline before
+            // checking, so words corrected since the last run lose their mark; an underline the
+            // user set stays. The colour is read and written back unchanged, so each word keeps
+            // its own colour.
             foreach (Match match in matches) 
             {
               Select(match.Index, match.Value.Length);
               var c = SelectionColor;
               SelectionColor = c;
               var f = SelectionFont;
-              if (f != null) {
+              if (f != null && SelectedRtf.Contains(@"\ulwave")) {
                 SelectionFont = new Font(f, f.Style & ~FontStyle.Underline);
               }
             }

@@ -314,7 +314,7 @@ namespace WindowsControlLibrary.BaseControls
             int i = 0;
             int vid = 0;
 
-            using (IDataReaderEx reader = DbConnection.Current.getResultReaderEx(s))
+            using (IDataReaderEx reader = DbConnection.Current.getResultReaderEx(s, new Parameter("WhereWert", this.WhereWert)))
             {
                 while (reader.Read())
                 {
@@ -384,6 +384,12 @@ namespace WindowsControlLibrary.BaseControls
         {
             this.WhereSpalte = WhereSpalte;
             this.WhereWert = WhereWert;
+            // The filter column is matched against the filter value, which goes into the query as
+            // the parameter @WhereWert; a given condition must hold as well.
+            if (!string.IsNullOrEmpty(WhereSpalte))
+            {
+                Where = (string.IsNullOrEmpty(Where) ? "" : "(" + Where + ") AND ") + WhereSpalte + " = @WhereWert";
+            }
             this.Laden(Abfragespalte, AbfrageID, Tabelle, Where, false);
         }
 

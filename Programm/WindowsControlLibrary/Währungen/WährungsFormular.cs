@@ -335,10 +335,9 @@ namespace WindowsControlLibrary.Währungen {
 					wwarung = tokens[i].Substring(tokens[i].LastIndexOf(">") + 1, tokens[i].Length - tokens[i].LastIndexOf(">") - 1);
 					state++;
 				} else if (state == 5) {
-					// The dot is turned into a comma because the parse uses the current culture,
-					// which is expected to use a comma as decimal separator. A "1.0842" cell
-					// becomes 1,0842.
-					aktKurs = Decimal.Parse(tokens[i].Substring(tokens[i].LastIndexOf(">") + 1, tokens[i].Length - tokens[i].LastIndexOf(">") - 1).Replace(".", ","));
+					// The dot is turned into a comma because the parse uses the German culture,
+					// whose decimal separator is a comma. A "1.0842" cell becomes 1,0842.
+					aktKurs = Decimal.Parse(tokens[i].Substring(tokens[i].LastIndexOf(">") + 1, tokens[i].Length - tokens[i].LastIndexOf(">") - 1).Replace(".", ","), DbTools.CI_de_DE);
 					// The site gives one entry per code. Hashtable.Add throws on a repeated code,
 					// and so does the EUR entry added below if the page already lists EUR.
 					neueKurse.Add(wwkz, new UpdateWährung(wwkz, aktKurs, wwarung, wwarungLand, aktKurs));

@@ -92,6 +92,7 @@ namespace WindowsControlLibrary.SpecialControls.TreeListView
                     {
                         myrow.SubItems[Counter].Text = readerItmMgm[Counter].ToString();
                     }
+                    Items.Add(myrow);
                 }
                 EndUpdate();
             }
