@@ -570,6 +570,25 @@ namespace Tests.WaWi
             }
         }
 
+        // Gebinde.cs: zwei Varianten eines Artikels mit derselben Nummer; nach GV-6099-1 dieser Variante hat die andere
+        // GV-6099-2 und GV-6099-3 bekommen, ein neues Gebinde dieser Variante bekommt GV-6099-4.
+        [Fact]
+        public void GebindenummerUeberspringtSpaeterVergebeneNummernEinerAnderenVariante()
+        {
+            m.Sql("INSERT INTO basisartikel (BasisArtikelID, EKFaktorID, VkEinheitID, PPSEinheitID) VALUES (6099, 1, 32, 32);\n" +
+                  "INSERT INTO varianten (VariantenID, BasisArtikelID, aAddon, aArtikelNummer, aBez) VALUES (6098, 6099, 'rot', 'GV-6099', 'Kiste'), (6099, 6099, 'blau', 'GV-6099', 'Kiste');\n" +
+                  "INSERT INTO gebinde (GebindeID, VariantenID, aGebindenummer, aBezeichnung, aBeschreibung) VALUES (6097, 6098, 'GV-6099-1', 'Kiste', ''), (6098, 6099, 'GV-6099-2', 'Kiste', ''), (6099, 6099, 'GV-6099-3', 'Kiste', '');");
+            User u = m.Anmelden();
+            try
+            {
+                Assert.Equal("GV-6099-4", new Gebinde(Variante.Load(6098)).Gebindenummer);
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
         // eine Stücklistenposition, wie das Stücklistenfenster sie anlegt (Preise 0, je 1 Einheit)
         private static void Position(Stückliste liste, PositionsTyp art, int position, int artikelID, decimal menge)
         {

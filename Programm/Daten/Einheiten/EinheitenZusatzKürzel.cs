@@ -165,10 +165,10 @@ namespace Daten.Einheiten
                 {
                     dbConn.UpdateValues("ppseinheitzusatzeichen", "ID=" + id.ToString(), (Parameter[])parArray);
                 }
-                isnew = false;
-                modified = false;
 
                 dbConn.Commit();
+                isnew = false;
+                modified = false;
             }
             catch(System.Exception ex)
             {

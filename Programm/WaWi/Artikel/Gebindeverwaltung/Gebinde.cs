@@ -223,8 +223,9 @@ namespace WaWi.Artikel.Gebindeverwaltung
         /// Finds the next number in the form "&lt;item number&gt;-&lt;n&gt;". The first query takes
         /// the newest number with the item prefix across all variants, the second the newest for
         /// this variant. With neither found the result is "&lt;item number&gt;-1". If only the
-        /// prefix match exists, it is incremented. If incrementing the variant's latest gives the
-        /// prefix match, the prefix match is incremented to step past it. Otherwise the variant's
+        /// prefix match exists, it is incremented. If incrementing the variant's latest gives a
+        /// number already in use, e.g. by another variant numbered later, the prefix match is
+        /// incremented to step past it. Otherwise the variant's
         /// latest is incremented, e.g. "A100-4" becomes "A100-5", assuming Laufnummer.Increment
         /// raises the trailing counter.
         /// </summary>
@@ -263,7 +264,7 @@ namespace WaWi.Artikel.Gebindeverwaltung
             {
                 return Laufnummer.Increment(gebindenummer1);
             }
-            else if (Laufnummer.Increment(res.GetString("aGebindenummer")) == gebindenummer1)
+            else if (Datenbankverbindung.getScalar("SELECT GebindeID FROM gebinde WHERE aGebindenummer = ?", new DatabaseLibrary.Parameter("aGebindenummer", Laufnummer.Increment(res.GetString("aGebindenummer")))) != null)
             {
                 return Laufnummer.Increment(gebindenummer1);
             }

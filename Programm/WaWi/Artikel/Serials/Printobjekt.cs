@@ -378,14 +378,17 @@ namespace WaWi.Artikel.Serials
 
         /// <summary>
         /// Columns must exist before any row is added, so SET_DataTable runs first. Each entry
-        /// reloads the database values; fields SQL_query leaves untouched when a column is NULL or
-        /// no row is found keep the previous entry's value.
+        /// starts from cleared fields and reloads the database values; fields SQL_query leaves
+        /// untouched when a column is NULL or no row is found stay empty.
         /// </summary>
         private void Create_MultiPrint()
         {
             SET_DataTable();
             foreach (SuchergebnisObjekt current in this.PrintArray)
             {
+                // Nothing of the previous entry carries over; SQL_query fills the slots again.
+                this.Clear();
+                this.VKPreis = new string[6];
                 this.Artikelid = current.ArtikelID;
                 this.Artikelbezeichnung = current.Artikel.Bezeichnung;
                 this.Artnummer = current.Artikel.Artikelnummer;
