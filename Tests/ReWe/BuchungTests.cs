@@ -1133,5 +1133,21 @@ namespace Tests.ReWe
             Assert.Equal(1, Mahnlauf());
             Assert.Equal(2, Mahnlauf());
         }
+
+        // der im Vorschlag geänderte Mahntext wird mit der Mahnung gespeichert und mit ihr wieder geladen
+        [Fact]
+        public void GeladeneMahnungBehaeltIhrenMahntext()
+        {
+            PersonKonto kunde = b.Kunde(10109, "Mahntext OHG");
+            OffenePosten op = b.Rechnung(kunde, "R-109");
+            var firma = global::WaWi.Geschäftspartner.Geschäftspartner.CreateGeschäftspartner(kunde.KundenID);
+            ReWeModul.Mahnwesen.MahnVorschlag.UpdateOP(u, GeschäftspartnerTyp.Kunde);
+            var vorschlag = new ReWeModul.Mahnwesen.MahnVorschlag(u, firma, "SELECT COUNT(*) AS Anzahl, MAX(MahnStufe) AS Stufe, SUM(fpZinsen) AS Zinsen," +
+                " SUM(fpRestbetragSoll - fpRestbetragHaben) AS Restbetrag, MAX(WaehrungID) AS WaehrungID FROM offene_posten WHERE OPID=" + op.ID, 14);
+            vorschlag.MahnText = "Bitte zahlen Sie bis Freitag.";
+            var mahnung = new ReWeModul.Mahnwesen.Mahnung(u, vorschlag, new System.Collections.Generic.List<int> { op.ID });
+
+            Assert.Equal("Bitte zahlen Sie bis Freitag.", new ReWeModul.Mahnwesen.Mahnung(u, mahnung.MahnungID).MahnText);
+        }
     }
 }

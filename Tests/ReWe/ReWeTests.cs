@@ -173,6 +173,32 @@ namespace Tests.ReWe
             Assert.Same(ZahlungsArt.Überweisung, konto.ZahlungsArt);
         }
 
+        // ein Lieferant mit derselben Nummer wie der Kunde: das Laden als Kunde findet das Konto des Kunden
+        [Fact]
+        public void PersonenkontoDesKundenBeiGleicherNummerEinesLieferanten()
+        {
+            int lieferant = m.Prüfung.InsertValues_ID("personenkonto", new Parameter("fpVortrag", 0m));
+            m.Prüfung.InsertValues("kunden", new Parameter("Nummer", 10003), new Parameter("eTyp", FiBuModul.Base.GeschäftspartnerTyp.Lieferant.ID),
+                new Parameter("aFirm1", "Zulieferer"), new Parameter("KontoID", lieferant), new Parameter("eZahlungsart", ZahlungsArt.Überweisung.ID));
+            int kunde = m.Prüfung.InsertValues_ID("personenkonto", new Parameter("fpVortrag", 0m));
+            m.Prüfung.InsertValues("kunden", new Parameter("Nummer", 10003), new Parameter("eTyp", FiBuModul.Base.GeschäftspartnerTyp.Kunde.ID),
+                new Parameter("aFirm1", "Abnehmer"), new Parameter("KontoID", kunde), new Parameter("eZahlungsart", ZahlungsArt.Überweisung.ID));
+
+            Assert.Equal(kunde, PersonKonto.PersonKontoLaden(10003, KontoArt.Kunde).ID);
+        }
+
+        // eine geladene GuV-Position wird geändert und gespeichert: die Änderung steht in ihrer Zeile
+        [Fact]
+        public void GeladeneGuVPositionSpeichertInIhreZeile()
+        {
+            int id = m.Prüfung.InsertValues_ID("guvpositionen", new Parameter("GuVPosition", "99"), new Parameter("aGuVZeile", "99"), new Parameter("aBezeichnung", "Sonstiges"));
+            var position = new GuVPosition(u, id);
+            position.Bezeichnung = "Sonstige Steuern";
+            position.Save();
+
+            Assert.Equal("Sonstige Steuern", new GuVPosition(u, id).Bezeichnung);
+        }
+
         [Fact]
         public void GesperrtePeriodeWeistBuchungAb()
         {

@@ -271,7 +271,7 @@ namespace AnlagenBuchhaltung.Abschreibungsplan
 						}
 
 						// Anschaffungskosten addieren falls das Anschaffungsjahr im List-Zeitraum liegt
-						if (bis.Year == anlageGut.BeginnAbschreibung.Year) zugang += anlageGut.Anschaffungskosten;
+						if (anlageGut.BeginnAbschreibung.Year >= von.Year && anlageGut.BeginnAbschreibung.Year <= bis.Year) zugang += anlageGut.Anschaffungskosten;
 
 						bool zeigeNaechsteZeile = true;
 						// Fully depreciated assets without residual value are hidden once their
@@ -737,7 +737,7 @@ namespace AnlagenBuchhaltung.Abschreibungsplan
 					}
 
 					// Anschaffungskosten addieren falls das Anschaffungsjahr im List-Zeitraum liegt
-					if (bis.Year == anlageGut.BeginnAbschreibung.Year && bis.Month >= anlageGut.BeginnAbschreibung.Date.Month)
+					if (NormMonat(anlageGut.BeginnAbschreibung) >= vonDat && NormMonat(anlageGut.BeginnAbschreibung) <= bisDat)
 						zugang += anlageGut.Anschaffungskosten;
 
 					// The start and end of depreciation are normalized to the month for

@@ -1903,7 +1903,7 @@ namespace FiBuModul.Base
 		public static PersonKonto PersonKontoLaden(int Nummer, KontoArt KontoArt)
 		{
 			PersonKonto result;
-			IList row = DbConnection.Current.getSingleRow_Raw(string.Format("SELECT KundenID,KontoID,eTyp FROM kunden WHERE Nummer={0} OR UST={1} AND eTyp={2}", Nummer, Nummer, KontoArt.ID));
+			IList row = DbConnection.Current.getSingleRow_Raw(string.Format("SELECT KundenID,KontoID,eTyp FROM kunden WHERE (Nummer={0} OR UST={1}) AND eTyp={2}", Nummer, Nummer, KontoArt.ID));
 
 			if (row == null || row[0] == null)
 			{

@@ -2254,7 +2254,7 @@ namespace FiBuModul.FiBuEinrichtung
 					this.QStMwStEinkaufkonto = null;
 					this.QStGewinnVerkaufkonto = null;
 					this.QStGewinnEinkaufkonto = null;
-					this.qStGwStVerkaufkonto = null;
+					this.QStGwStVerkaufkonto = null;
 					this.QStGwStEinkaufkonto = null;
 					this.QStschlüsselGewinn = null;
 					this.QStschlüsselMwSt = null;
@@ -2571,7 +2571,7 @@ namespace FiBuModul.FiBuEinrichtung
 						this.QStMwStEinkaufkonto = null;
 						this.QStGewinnVerkaufkonto = null;
 						this.QStGewinnEinkaufkonto = null;
-						this.qStGwStVerkaufkonto = null;
+						this.QStGwStVerkaufkonto = null;
 						this.QStGwStEinkaufkonto = null;
 						this.Postenkonto = null;
 						this.PostenkontoKasse = null;

@@ -97,7 +97,7 @@ namespace FiBuModul.Sachkonto
             dbConn = user.Datenbankverbindung;
             isNew = true;
             modified = true;
-            GuVPositionID = dbConn.InsertValues_ID("guv", new DatabaseLibrary.Parameter("fpBetrag", Betrag),
+            GuVPositionID = dbConn.InsertValues_ID("guvpositionen", new DatabaseLibrary.Parameter("fpBetrag", Betrag),
                 new DatabaseLibrary.Parameter("aBezeichnung", Bezeichnung)
             );
         }
@@ -144,7 +144,7 @@ namespace FiBuModul.Sachkonto
         {
             try
             {
-                dbConn.nonquery($"DELETE FROM guv WHERE GuVPositionID={this.ID}");
+                dbConn.nonquery($"DELETE FROM guvpositionen WHERE GuVPositionID={this.ID}");
                 deleted = true;
             }
             catch (ApplicationException) { deleted = false; }
@@ -163,12 +163,12 @@ namespace FiBuModul.Sachkonto
         }
 
         /// <summary>
-        /// Writes the values into the row the new-position constructor inserted; afterwards Discard
-        /// keeps the row.
+        /// Writes the values into the position's guvpositionen row, the one loaded or the one the
+        /// new-position constructor inserted; afterwards Discard keeps the row.
         /// </summary>
         public void Save()
         {
-            dbConn.UpdateValues("guv", "GuVPositionID=" + this.ID, new DatabaseLibrary.Parameter("fpBetrag", Betrag),
+            dbConn.UpdateValues("guvpositionen", "GuVPositionID=" + this.ID, new DatabaseLibrary.Parameter("fpBetrag", Betrag),
                 new DatabaseLibrary.Parameter("aBezeichnung", Bezeichnung)
             );
             isNew = false;

@@ -69,7 +69,10 @@ namespace ReWeModul.Mahnwesen
 				mahnText = reader.GetString("aText");
 				Seitenumbruch = reader.GetBoolean("bSeitenumbruch");
 			}
+			// The stage text comes from the stage; the reminder keeps its stored individual text.
+			string text = mahnText;
 			MahnstufentextSetzen();
+			mahnText = text;
 			opMahnIDList = dbConn.getSingleColumn("SELECT OPMahnungID FROM opmahnungzuordnung WHERE MahnungID=" + mahnungID.ToString());
 		}
 
