@@ -386,5 +386,131 @@ namespace Tests.WaWi
             Assert.Equal("Eigener Text", (geladen.Positionen.GetByID(text) as BelegTextPosition)?.Rtf);
             Assert.Equal("Eigener Text", (BelegController.BelegLaden(ls.ID, BelegController.CreateBelegControllerWeak(), true).Positionen.GetByID(text) as BelegTextPosition)?.Rtf);
         }
+
+        // die Summen eines nach seiner ID geladenen Angebots, bevor jemand seine Positionen gelesen hat: netto 27,00 (die
+        // Statistik las die noch ungeladenen Positionen).
+        [Fact]
+        public void StatistikEinesGeladenenBelegs()
+        {
+            VerkaufsBeleg angebot = Angebot();
+            angebot.LeaveEditmode();
+            BelegBase geladen = BelegController.BelegKopfLaden(angebot.ID, BelegController.CreateBelegControllerWeak());
+            Assert.Equal(27m, geladen.BelegStat_BW.NettoGesamtWert);
+        }
+
+        // die Rechnung zu einem Auftrag ohne Angebot wird mit der Kundenauftragsnummer als PDF gedruckt: die Position trägt die
+        // Nummer des Auftrags (die Rechnung las die Vorgängerposition der Auftragsposition, die es nicht gibt, und brach den Druck ab).
+        [Fact]
+        public void RechnungDrucktKundenauftragsnummerDesAuftrags()
+        {
+            int formular = new Random().Next(100000, 1000000);
+            var rpt = new byte[4096];
+            new byte[] { 0xD0, 0xCF, 0x11, 0xE0, 0xA1, 0xB1, 0x1A, 0xE1 }.CopyTo(rpt, 0);
+            m.Prüfung.InsertValues("formulare", new Parameter("FormularID", formular), new Parameter("aFilename", "Rechnung.rpt"),
+                new Parameter("blobDaten", WindowsControlLibrary.Bzip2.BzipStream.Compress(rpt, 9)), new Parameter("Timestamp", new DateTime(2026, 12, 13)), new Parameter("Version", 0));
+            var auftrag = new VerkaufsBeleg(BelegTyp.Auftrag) { BelegNummer2 = "K-4711" };
+            Position(auftrag);
+            auftrag.LeaveEditmode();
+            BelegBase rechnung = new Belegüberführung().Komplettüberführung(null, auftrag, BelegTyp.Ausgangsrechnung, false, null, null);
+            rechnung.BelegDruckeinstellungen = rechnung.BelegDruckeinstellungen | (int)BelegDruckeinstellungen.BelegNr2;
+            rechnung.FormularID = formular;
+            u.EMail = "verkauf@example.org";
+            string pdf = System.IO.Path.Combine(Daten.Basis.Dms.ecoDMS.EcoDmsDokument.TempVerzeichnispfad, global::WaWi.Belege.Zugferd.ZugferdXMLExport.DateinamenAusgeben(rechnung));
+            var vm = Daten.VerweisManager.Instanz;
+            Daten.VerweisManager.Instanz = new Logik.LogVerweisManager(Tools.ZephirPaket.Services, true);
+            try
+            {
+                Belegdruck druck = Belegdruck.Belegdrucken(null, rechnung, null);
+                Assert.StartsWith("%PDF", System.IO.File.ReadAllText(pdf, System.Text.Encoding.GetEncoding(1252)));
+                var positionen = (System.Data.DataTable)typeof(Belegdruck).GetField("dt", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(druck);
+                Assert.Equal("K-4711", Assert.Single(positionen.Rows.Cast<System.Data.DataRow>())["BelegNr2"]);
+            }
+            finally
+            {
+                Daten.VerweisManager.Instanz = vm;
+                rechnung.LeaveEditmode();
+                System.IO.File.Delete(pdf);
+            }
+        }
+
+        // die Schlussrechnung über 32,13 brutto mit zwei Skontostufen (3 % und 2 %) druckt je Stufe ihren Zahlbetrag: 31,17
+        // und 31,49, im Text der Zahlungsbedingung und in den Skontodaten (die zweite Stufe zog den Betrag der ersten ab).
+        [Fact]
+        public void SchlussrechnungDrucktBeideSkontostufen()
+        {
+            int zb = m.Prüfung.InsertValues_ID("zahlungsbedingungen", new Parameter("aBezeichnung", "3 % 8 Tage, 2 % 14 Tage"), new Parameter("NettoTage", 30),
+                new Parameter("SkontoTage", 8), new Parameter("fpSkonto", 3m), new Parameter("SkontoTage2", 14), new Parameter("fpSkonto2", 2m));
+            var auftrag = new VerkaufsBeleg(BelegTyp.Auftrag);
+            Position(auftrag);
+            auftrag.LeaveEditmode();
+            BelegBase rechnung = new Belegüberführung().Komplettüberführung(null, auftrag, BelegTyp.Ausgangsrechnung, false, null, null);
+            // der Leistungswert der Schlussrechnung ist der der Position (netto 27,00)
+            ((FolgeArtikelPosition)Assert.Single(rechnung.ArtikelPositionen.Items)).GesamtPreisGaeb = 27m;
+            rechnung.Zahlungsbedingung = new FiBuModul.Zahlungsbedingungen.Zahlungsbedingung(u, zb);
+            rechnung.TypSchlüssel = TypSchlüssel.Schlussrechnung;
+            rechnung.NeuBerechnen();
+            u.EMail = "verkauf@example.org";
+            var vm = Daten.VerweisManager.Instanz;
+            Daten.VerweisManager.Instanz = new Logik.LogVerweisManager(Tools.ZephirPaket.Services, true);
+            try
+            {
+                Belegdruck druck = Belegdruck.Belegdrucken(null, rechnung, null);
+                var parameter = (List<FormularModul.FormParam>)typeof(Belegdruck).GetMethod("GetFormularParameter", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .Invoke(druck, new object[] { rechnung, false, false, false, false, false });
+                string zahlungsbedingung = (string)parameter.Single(p => p.name == "Zahlungsbedingung2").val;
+                Assert.Contains(31.17m.ToString("n2") + " ", zahlungsbedingung);
+                Assert.Contains(31.49m.ToString("n2") + " ", zahlungsbedingung);
+                var skonto = (System.Data.DataSet)typeof(Belegdruck).GetMethod("GeneriereDatenFürSkonto", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .Invoke(druck, new object[] { rechnung, new System.Data.DataSet() });
+                Assert.Equal(31.49m, skonto.Tables[0].Rows[0]["Zahlbetrag_Skonto2"]);
+            }
+            finally
+            {
+                Daten.VerweisManager.Instanz = vm;
+                rechnung.LeaveEditmode();
+            }
+        }
+
+        // die Importdaten einer Lieferscheinposition über 3 Stück mit 2 berechneten Stück: die Position hat danach 2 in
+        // Rechnung (die berechnete Menge blieb liegen).
+        [Fact]
+        public void ImportSetztBerechneteMengeDerFolgeposition()
+        {
+            var auftrag = new VerkaufsBeleg(BelegTyp.Auftrag);
+            Position(auftrag);
+            auftrag.LeaveEditmode();
+            BelegBase ls = new Belegüberführung().Komplettüberführung(null, auftrag, BelegTyp.Lieferschein, false, null, null);
+            var pos = (FolgeArtikelPosition)Assert.Single(ls.ArtikelPositionen.Items);
+            pos.Only4Import_SetData(null, null, 2m, null, null);
+            ls.LeaveEditmode();
+            Assert.Equal(2m, Convert.ToDecimal(m.Prüfung.getScalar("SELECT fpInRechnung FROM einkaufartikelpositionen WHERE EinkaufArtikelPositionenID=?", new Parameter("id", pos.ID))));
+        }
+
+        // der Rohstoffpreis einer Rechnungsposition, deren Auftragsposition keine Folgepositionen hat, ist der gespeicherte
+        // Preis des Zuschlags (er war leer).
+        [Fact]
+        public void RohstoffpreisEinerRechnungspositionBleibt()
+        {
+            int preis = m.Prüfung.InsertValues_ID("rohstoffpreise", new Parameter("aBezeichnung", "Kupfer R-80"), new Parameter("fpWert", 8.1m),
+                new Parameter("fpProKilogramm", 1m), new Parameter("dateLetzteAenderung", new DateTime(2020, 1, 2)));
+            var auftrag = new VerkaufsBeleg(BelegTyp.Auftrag);
+            Position(auftrag);
+            auftrag.LeaveEditmode();
+            BelegBase rechnung = new Belegüberführung().Komplettüberführung(null, auftrag, BelegTyp.Ausgangsrechnung, false, null, null);
+            try
+            {
+                var zuschlag = new global::WaWi.Artikel.Artikelstamm.Folgeverarbeitung.RohstoffZuschlag(global::WaWi.Artikel.Artikelstamm.Variante.Load(1))
+                {
+                    Rohstoffpreis = new Stammdaten.Rohstoffpreise.Rohstoffpreis(preis)
+                };
+                object neu = typeof(PositionsToolkit).GetMethod("RohstoffPreisAktualisieren", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+                    .Invoke(null, new object[] { Assert.Single(rechnung.ArtikelPositionen.Items), zuschlag });
+                Assert.Same(zuschlag.Rohstoffpreis, neu);
+            }
+            finally
+            {
+                rechnung.LeaveEditmode();
+            }
+        }
     }
 }

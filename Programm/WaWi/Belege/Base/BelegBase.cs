@@ -740,7 +740,7 @@ public abstract partial class BelegBase : BelegExt, IBeleg, ILockableDatensatz2,
             // Both statistics properties fill the same cached array: index 0 holds the figures in
             // document currency, index 1 those in the client currency.
             if (belegStat == null)
-                belegStat = GesamtWerteAktualisieren(artikelPositionen.Items, Steuerschlüssel, Währung, user, false);
+                belegStat = GesamtWerteAktualisieren(ArtikelPositionen.Items, Steuerschlüssel, Währung, user, false);
 
             return belegStat[0];
         }
@@ -774,7 +774,7 @@ public abstract partial class BelegBase : BelegExt, IBeleg, ILockableDatensatz2,
         {
             if (belegStat == null)
             {
-                belegStat = GesamtWerteAktualisieren(artikelPositionen.Items, Steuerschlüssel, Währung, user, false);
+                belegStat = GesamtWerteAktualisieren(ArtikelPositionen.Items, Steuerschlüssel, Währung, user, false);
             }
 
             return belegStat[1];

@@ -715,10 +715,10 @@ namespace WaWi.Belege.Base
                     var tz = Beleg.Zahlungsbedingung.SkontoSatz > 0.0m ? FiBuModul.Zahlungsbedingungen.Zahlungsbedingung.Fälligkeitsdatumausrechnen(Beleg.BelegDatum.Datum, Beleg.Zahlungsbedingung.SkontoTage, Beleg.Zahlungsbedingung.FixeTermine, Beleg.Zahlungsbedingung.Folgemonat).Datum.ToShortDateString() : FiBuModul.Zahlungsbedingungen.Zahlungsbedingung.Fälligkeitsdatumausrechnen(Beleg.BelegDatum.Datum, Beleg.Zahlungsbedingung.NettoTage, Beleg.Zahlungsbedingung.FixeTermine, Beleg.Zahlungsbedingung.Folgemonat).Datum.ToShortDateString();
                     var ua = Beleg.Zahlungsbedingung.SkontoSatz2 > 0.0m ? FiBuModul.Zahlungsbedingungen.Zahlungsbedingung.Fälligkeitsdatumausrechnen(Beleg.BelegDatum.Datum, Beleg.Zahlungsbedingung.SkontoTage2, Beleg.Zahlungsbedingung.FixeTermine, Beleg.Zahlungsbedingung.Folgemonat).Datum.ToShortDateString() : FiBuModul.Zahlungsbedingungen.Zahlungsbedingung.Fälligkeitsdatumausrechnen(Beleg.BelegDatum.Datum, Beleg.Zahlungsbedingung.NettoTage, Beleg.Zahlungsbedingung.FixeTermine, Beleg.Zahlungsbedingung.Folgemonat).Datum.ToShortDateString();
 
-                    // For final invoices the GAEB gross total and the first GAEB discount are
+                    // For final invoices the GAEB gross total and the GAEB discounts are
                     // used.
                     var betrag1 = Beleg.IstSchlussrechnung ? Beleg.BruttoGesamtWertGaeb - Beleg.Skontobetrag1GAEB : Beleg.BruttoGesamtWert - Beleg.Skontobetrag1;
-                    var betrag2 = Beleg.IstSchlussrechnung ? Beleg.BruttoGesamtWertGaeb - Beleg.Skontobetrag1GAEB : Beleg.BruttoGesamtWert - Beleg.Skontobetrag2;
+                    var betrag2 = Beleg.IstSchlussrechnung ? Beleg.BruttoGesamtWertGaeb - Beleg.Skontobetrag2GAEB : Beleg.BruttoGesamtWert - Beleg.Skontobetrag2;
                     // Placeholders: {0} net due date, {1} currency symbol, {2} and {3} first
                     // discount amount and date, {4} and {5} second discount amount and date.
                     zahlungsbedingung2 = WindowsControlLibrary.Globalization.Sprachtools.Translate("fällig ohne Skonto:") + " {0} (" + WindowsControlLibrary.Globalization.Sprachtools.Translate("mit Skonto:") + " {2:n" + Beleg.NksBelegwährung.ToString() + "} {1} " + WindowsControlLibrary.Globalization.Sprachtools.Translate("bis") + " {3},\n {4:n" + Beleg.NksBelegwährung.ToString() + "} {1} " + WindowsControlLibrary.Globalization.Sprachtools.Translate("bis") + " {5})";

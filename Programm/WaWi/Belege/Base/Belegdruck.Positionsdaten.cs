@@ -795,7 +795,8 @@ namespace WaWi.Belege.Base
                             // Finds the reference number (BelegNummer2) of the main document. It
                             // goes through a picking slip in between when there is one, and falls
                             // back to the order position or to the call-off contract. On plain
-                            // invoices it reads two predecessor levels without null checks.
+                            // invoices it reads two predecessor levels; an invoice straight from an
+                            // order position without a predecessor uses that order position.
                             if (referennummerdrucke)
                             {
                                 var _pos = ap.VorgängerPosition;
@@ -810,11 +811,11 @@ namespace WaWi.Belege.Base
                                 else if (beleg.BelegTyp == BelegTyp.Ausgangsrechnung)
                                 {
                                     p = ap.VorgängerPosition;
-                                    if (p.VorgängerPosition.Beleg.BelegTyp == BelegTyp.Rüstschein)
+                                    if (p.VorgängerPosition?.Beleg.BelegTyp == BelegTyp.Rüstschein)
                                         qpos = p.VorgängerPosition.VorgängerPosition;
                                     else
                                         qpos = p.VorgängerPosition;
-                                    if (p.VorgängerPosition.Beleg.BelegTyp == BelegTyp.Auftrag || p.VorgängerPosition.Beleg.BelegTyp == BelegTyp.Rüstschein)
+                                    if (p.VorgängerPosition?.Beleg.BelegTyp == BelegTyp.Auftrag || p.VorgängerPosition?.Beleg.BelegTyp == BelegTyp.Rüstschein)
                                     {
                                         _pos = qpos.VorgängerPosition;
                                         if (_pos == null)

@@ -75,13 +75,12 @@ namespace WaWi.Belege.Base
 				}
 				row["Zahlbar_bis_Skonto"] = zahlbar_bis_Skonto;
 				row["Zahlbar_bis_Skonto2"] = zahlbar_bis_Skonto2;
-				// Final invoices take the GAEB gross and the first GAEB discount for both
-				// discounted amounts, even for the second one.
+				// Final invoices take the GAEB gross and the GAEB discount of each tier.
 				row["Zahlbetrag_Skonto"] = this.beleg.IstSchlussrechnung
 						  ? this.beleg.BruttoGesamtWertGaeb - this.beleg.Skontobetrag1GAEB
 						  : this.beleg.BruttoGesamtWert - this.beleg.Skontobetrag1;
 				row["Zahlbetrag_Skonto2"] = this.beleg.IstSchlussrechnung
-						   ? this.beleg.BruttoGesamtWertGaeb - this.beleg.Skontobetrag1GAEB
+						   ? this.beleg.BruttoGesamtWertGaeb - this.beleg.Skontobetrag2GAEB
 						   : this.beleg.BruttoGesamtWert - this.beleg.Skontobetrag2;
 			}
 			else if (beleg.Skontobetrag1 != 0)

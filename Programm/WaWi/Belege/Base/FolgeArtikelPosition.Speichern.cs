@@ -90,6 +90,15 @@ namespace WaWi.Belege.Base {
                     this.beleg.SetModifiedExt();
                 }
             }
+            if (InRechnung.HasValue) {
+                decimal newInRechnung = InRechnung.Value + this.inRechnung;
+
+                this.inRechnung = newInRechnung.Clamp<decimal>(0, this.menge);
+                if (this.dbConn.UpdateValues("einkaufartikelpositionen", $"EinkaufArtikelPositionenID={ID}",
+                  new Parameter("fpInRechnung", this.inRechnung)) > 0) {
+                    this.beleg.SetModifiedExt();
+                }
+            }
             if (Retoure.HasValue) {
                 decimal newRetour = Retoure.Value + this.retoureMenge;
 

@@ -1981,7 +1981,7 @@ namespace WaWi.Belege.Base
 				}
 
 			}
-			return Rsp;
+			return Rsp ?? Ra.Rohstoffpreis;
 
 
 			#endregion
