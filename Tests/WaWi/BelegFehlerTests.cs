@@ -433,6 +433,42 @@ namespace Tests.WaWi
             }
         }
 
+        // eine direkt erfasste Rechnung und ein direkt erfasster Lieferschein (Positionen ohne Vorgänger) werden mit
+        // Referenznummern als PDF gedruckt, ohne fremde Nummer (der Druck las die fehlende Vorgängerposition und brach ab).
+        [Fact]
+        public void DirektErfassteBelegeDruckenMitReferenznummer()
+        {
+            int formular = new Random().Next(100000, 1000000);
+            var rpt = new byte[4096];
+            new byte[] { 0xD0, 0xCF, 0x11, 0xE0, 0xA1, 0xB1, 0x1A, 0xE1 }.CopyTo(rpt, 0);
+            m.Prüfung.InsertValues("formulare", new Parameter("FormularID", formular), new Parameter("aFilename", "Beleg.rpt"),
+                new Parameter("blobDaten", WindowsControlLibrary.Bzip2.BzipStream.Compress(rpt, 9)), new Parameter("Timestamp", new DateTime(2026, 12, 13)), new Parameter("Version", 0));
+            u.EMail = "verkauf@example.org";
+            var vm = Daten.VerweisManager.Instanz;
+            Daten.VerweisManager.Instanz = new Logik.LogVerweisManager(Tools.ZephirPaket.Services, true);
+            try
+            {
+                foreach (BelegTyp typ in new[] { BelegTyp.Ausgangsrechnung, BelegTyp.Lieferschein })
+                {
+                    var beleg = new VerkaufsBeleg(typ) { BelegNummer2 = "K-4712" };
+                    Position(beleg);
+                    beleg.BelegDruckeinstellungen = beleg.BelegDruckeinstellungen | (int)BelegDruckeinstellungen.BelegNr2;
+                    beleg.FormularID = formular;
+                    string pdf = System.IO.Path.Combine(Daten.Basis.Dms.ecoDMS.EcoDmsDokument.TempVerzeichnispfad, global::WaWi.Belege.Zugferd.ZugferdXMLExport.DateinamenAusgeben(beleg));
+                    Belegdruck druck = Belegdruck.Belegdrucken(null, beleg, null);
+                    beleg.LeaveEditmode();
+                    Assert.StartsWith("%PDF", System.IO.File.ReadAllText(pdf, System.Text.Encoding.GetEncoding(1252)));
+                    System.IO.File.Delete(pdf);
+                    var positionen = (System.Data.DataTable)typeof(Belegdruck).GetField("dt", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(druck);
+                    Assert.Equal("", Assert.Single(positionen.Rows.Cast<System.Data.DataRow>())["BelegNr2"].ToString());
+                }
+            }
+            finally
+            {
+                Daten.VerweisManager.Instanz = vm;
+            }
+        }
+
         // die Schlussrechnung über 32,13 brutto mit zwei Skontostufen (3 % und 2 %) druckt je Stufe ihren Zahlbetrag: 31,17
         // und 31,49, im Text der Zahlungsbedingung und in den Skontodaten (die zweite Stufe zog den Betrag der ersten ab).
         [Fact]

@@ -796,7 +796,8 @@ namespace WaWi.Belege.Base
                             // goes through a picking slip in between when there is one, and falls
                             // back to the order position or to the call-off contract. On plain
                             // invoices it reads two predecessor levels; an invoice straight from an
-                            // order position without a predecessor uses that order position.
+                            // order position without a predecessor uses that order position, and a
+                            // position entered without a predecessor its own document.
                             if (referennummerdrucke)
                             {
                                 var _pos = ap.VorgängerPosition;
@@ -811,11 +812,11 @@ namespace WaWi.Belege.Base
                                 else if (beleg.BelegTyp == BelegTyp.Ausgangsrechnung)
                                 {
                                     p = ap.VorgängerPosition;
-                                    if (p.VorgängerPosition?.Beleg.BelegTyp == BelegTyp.Rüstschein)
+                                    if (p?.VorgängerPosition?.Beleg.BelegTyp == BelegTyp.Rüstschein)
                                         qpos = p.VorgängerPosition.VorgängerPosition;
                                     else
-                                        qpos = p.VorgängerPosition;
-                                    if (p.VorgängerPosition?.Beleg.BelegTyp == BelegTyp.Auftrag || p.VorgängerPosition?.Beleg.BelegTyp == BelegTyp.Rüstschein)
+                                        qpos = p?.VorgängerPosition;
+                                    if (p?.VorgängerPosition?.Beleg.BelegTyp == BelegTyp.Auftrag || p?.VorgängerPosition?.Beleg.BelegTyp == BelegTyp.Rüstschein)
                                     {
                                         _pos = qpos.VorgängerPosition;
                                         if (_pos == null)
@@ -826,14 +827,14 @@ namespace WaWi.Belege.Base
                                 }
                                 else if (beleg.BelegTyp == BelegTyp.Lieferschein && ap.Beleg.BelegTyp == BelegTyp.Lieferschein)
                                 {
-                                    if (ap.VorgängerPosition.Beleg.BelegTyp == BelegTyp.Rüstschein)
+                                    if (ap.VorgängerPosition?.Beleg.BelegTyp == BelegTyp.Rüstschein)
                                     {
                                         qpos = ap.VorgängerPosition.VorgängerPosition;
                                     }
                                     else
                                         qpos = ap.VorgängerPosition;
 
-                                    if (qpos.Beleg.BelegTyp == BelegTyp.Auftrag)
+                                    if (qpos?.Beleg.BelegTyp == BelegTyp.Auftrag)
                                     {
                                         _pos = qpos.VorgängerPosition;
                                         if (_pos == null)

@@ -94,7 +94,7 @@ namespace WaWi.Belege.Base {
                 decimal newInRechnung = InRechnung.Value + this.inRechnung;
 
                 this.inRechnung = newInRechnung.Clamp<decimal>(0, this.menge);
-                if (this.dbConn.UpdateValues("einkaufartikelpositionen", $"EinkaufArtikelPositionenID={ID}",
+                if (this.dbConn.UpdateValues("einkaufartikelpositionen", "EinkaufArtikelPositionenID=" + ID.ToString(),
                   new Parameter("fpInRechnung", this.inRechnung)) > 0) {
                     this.beleg.SetModifiedExt();
                 }
