@@ -144,6 +144,52 @@ namespace Tests.Dienste
             finally { if (lauf.IsCompleted) zc.Disconnect(true); }
         }
 
+        /// <summary>Zeitserver, der nach jeder Begrüßung den Schlüssel des Clients abweist und wieder begrüßt.</summary>
+        private sealed class AbweisenderZeitserver : NamedPipeSupportWrapper
+        {
+            protected override System.IO.Pipes.PipeStream Stream { get; init; }
+
+            public AbweisenderZeitserver(System.IO.Pipes.PipeStream Pipe) : base('«', '»')
+            {
+                Stream = Pipe;
+                binStream = new NamedPipeStreamBinary(Pipe);
+            }
+
+            public void Laufen()
+            {
+                try
+                {
+                    while (true)
+                    {
+                        var hallo = new Instruction(LogonCmd.Hello);
+                        hallo.SetParamsPayload(NamedPipeSupport.Join_w_ArgSplt("PROT=2.0", "CDPG=65001"));
+                        Send_Cmd(hallo, Logging);
+                        Instruction ins;
+                        while ((ins = Read_Answer_Cmd(out _, out _, Logging)).C_Command != LogonCmd.Hello) { }
+                        Send_ACK(ins, null);
+                        Send_ACK_NACK(NamedPipe_KVP.KeyExchange.WrongPublicKey, Read_Answer_Cmd(out _, out _, Logging));
+                    }
+                }
+                catch (Exception) { }
+            }
+        }
+
+        // Weist der Zeitserver nach der Begrüßung den Schlüssel des Clients ab, scheitert die Anmeldung, statt endlos neu zu begrüßen.
+        [Fact]
+        public void Abgewiesener_Schluesseltausch_beendet_die_Anmeldung()
+        {
+            string name = "Test" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            using var info = new System.IO.Pipes.NamedPipeServerStream("VALNEFEN\\" + name + "\\Slot_Info", System.IO.Pipes.PipeDirection.Out);
+            using var slot = new System.IO.Pipes.NamedPipeServerStream("VALNEFEN\\" + name + "\\Slot01", System.IO.Pipes.PipeDirection.InOut);
+            Task.Run(() => { info.WaitForConnection(); info.Write(new[] { (byte)'0', (byte)'1' }, 0, 2); info.Flush(); });
+            Task.Run(() => { slot.WaitForConnection(); new AbweisenderZeitserver(slot).Laufen(); });
+            var zc = ZeitClient.Create(".", name);
+            Assert.Equal(NamedPipe_KVP.Status.OK, zc.Status);
+            var lauf = Task.Run(() => zc.LogonProcess(Guid.NewGuid()));
+            Assert.True(lauf.Wait(10000), "Anmeldung hängt");
+            Assert.False(lauf.Result);
+        }
+
         /// <summary>Kleinster WebSocket-Server (Monos HttpListener kann keine WebSockets): Handschlag, dann die erste Nachricht mit "echo:" davor zurück.</summary>
         private static Task<string> EchoWebSocketServer(TcpListener Listener) => Task.Run(() =>
         {

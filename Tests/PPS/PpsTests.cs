@@ -114,6 +114,43 @@ namespace Tests.Pps
             }
         }
 
+
+        // Staffelpreise einer Materialposition über zwei Katalogartikel: 10 US-Dollar (Kurs 1,25, also 8) und 9 Franken
+        // (Kurs 1): genommen wird der in Mandantenwährung günstigere zu 8.
+        [Fact]
+        public void MaterialstaffelInFremdwaehrungWirdNachDemPreisInMandantenwaehrungGewaehlt()
+        {
+            User u = m.Anmelden();
+            try
+            {
+                int usd = m.Prüfung.InsertValues_ID("waehrung", new Parameter("aWaehrung", "US-Dollar"), new Parameter("aKuerzel", "USD"), new Parameter("fpKurs", 0.8m),
+                    new Parameter("dateRefDatum", new DateTime(2026, 1, 1)), new Parameter("dateAktDatum", new DateTime(2026, 1, 1)));
+                int chf = m.Prüfung.InsertValues_ID("waehrung", new Parameter("aWaehrung", "Franken"), new Parameter("aKuerzel", "CHF"), new Parameter("fpKurs", 1m),
+                    new Parameter("dateRefDatum", new DateTime(2026, 1, 1)), new Parameter("dateAktDatum", new DateTime(2026, 1, 1)));
+                m.Prüfung.nonquery("INSERT INTO kunden (KundenID, Nummer, aFirm1, eTyp) VALUES (9412, 79412, 'Lief AG', 2)");
+                int basis = m.Prüfung.InsertValues_ID("basisartikel", new Parameter("EKFaktorID", 1), new Parameter("VkEinheitID", 32), new Parameter("PPSEinheitID", 32));
+                int artikel = m.Prüfung.InsertValues_ID("varianten", new Parameter("BasisArtikelID", basis), new Parameter("aAddon", ""), new Parameter("aArtikelNummer", "USD-2"), new Parameter("aBez", "Blech"));
+                int katUsd = 0;
+                foreach (var (währung, preis) in new[] { (usd, 10m), (chf, 9m) })
+                {
+                    int kat = m.Prüfung.InsertValues_ID("lieferantenartikelstamm", new Parameter("LieferantID", 9412), new Parameter("VariantenID", artikel),
+                        new Parameter("EKFaktorID", 1), new Parameter("WaehrungID", währung));
+                    m.Prüfung.InsertValues_ID("rabatte", new Parameter("MatEigenleistungID", 99412), new Parameter("LieferantenartikelID", kat), new Parameter("LieferantID", 9412),
+                        new Parameter("VariantenID", artikel), new Parameter("fpAbMenge", 1m), new Parameter("fpPL1", preis), new Parameter("eWaWiBereich", 1), new Parameter("eRabattTyp", 4));
+                    if (währung == usd) katUsd = kat;
+                }
+                KalkulationLieferantenCache.ClearCache();
+                var ekp = new PPS.Planung.Technologien.Kalkulation.Datenklassen.KalkEinkaufspreisGrundlagen.KalkEKP(null);
+                typeof(Kalkulator).GetMethod("ErmittleFestenAnbieterAusPPS", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+                    .Invoke(null, new object[] { artikel, "Blech", 9412, 99412, 0, 0, 5m, ekp, 0m, new System.Text.StringBuilder() });
+                Assert.Equal((8m, katUsd), (ekp.EK, ekp.KatalogartikelID));
+            }
+            finally
+            {
+                KalkulationLieferantenCache.ClearCache();
+                u.LogoutEx(true);
+            }
+        }
         // zweimal geändert, dann gespeichert: nur die letzte Änderung des Feldes wird protokolliert; zurück auf den
         // gespeicherten Wert geändert: keine.
         [Fact]
@@ -943,6 +980,67 @@ namespace Tests.Pps
                 einrichtung.LeaveEditmode();
                 kalk = Daten.Pps.VerweisManager.Instanz.CreateKalkulation(null, new WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit(10m, stück), new PPS.Planung.Technologien.Technologie(tech.ID), false, null);
                 Assert.Equal((75m, 75m), (kalk.KalkulationCollection[0].GesamtKostenMaterial, kalk.KalkulationCollection[0].Selbstkosten));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // eine Technologie, deren Position 10 das Verzinken fremd vergibt: ein Katalogartikel des Lieferanten in US-Dollar
+        // (Kurs 1,25) zum Listenpreis 10, seine Preisstaffel für die Position ab der Menge abMenge zu 10
+        private PPS.Planung.Technologien.Technologie FremdleistungInUsd(User u, int lieferant, decimal abMenge)
+        {
+            var verzinken = NeueTechnologie(u, "Verzinken").Variante;
+            var tech = NeueTechnologie(u, "Bolzen");
+            tech.QueryEditmode();
+            var pos = (PPS.Planung.Technologien.PositionenUndCollections.TechnologiePosition)tech.Positioncollection[0];
+            pos.Arbeitsgang.FremdleistungArtikel = verzinken;
+            pos.CanFremdleistung = true;
+            tech.Positioncollection.UpdateSinglePosition(pos, true);
+            tech.LeaveEditmode();
+            int währung = m.Prüfung.InsertValues_ID("waehrung", new Parameter("aWaehrung", "US-Dollar"), new Parameter("aKuerzel", "USD"), new Parameter("fpKurs", 0.8m),
+                new Parameter("dateRefDatum", new DateTime(2026, 1, 1)), new Parameter("dateAktDatum", new DateTime(2026, 1, 1)));
+            m.Prüfung.nonquery($"INSERT INTO kunden (KundenID, Nummer, aFirm1, eTyp) VALUES ({lieferant}, {lieferant + 70000}, 'Galvanik Inc', 2)");
+            int kat = m.Prüfung.InsertValues_ID("lieferantenartikelstamm", new Parameter("LieferantID", lieferant), new Parameter("VariantenID", verzinken.ID),
+                new Parameter("EKFaktorID", 1), new Parameter("WaehrungID", währung), new Parameter("fpEVP", 10m));
+            m.Prüfung.InsertValues_ID("rabatte", new Parameter("TechPosID", pos.ID), new Parameter("LieferantenartikelID", kat), new Parameter("LieferantID", lieferant),
+                new Parameter("VariantenID", verzinken.ID), new Parameter("fpAbMenge", abMenge), new Parameter("fpPL1", 10m), new Parameter("eWaWiBereich", 1), new Parameter("eRabattTyp", 4));
+            return new PPS.Planung.Technologien.Technologie(tech.ID);
+        }
+
+        // die Fremdleistung zum Staffelpreis (10 US-Dollar) kostet in Mandantenwährung 8, in der Fremdwährung bleibt sie 10.
+        [Fact]
+        public void FremdleistungAusKatalogartikelInFremdwaehrungWirdDurchDenKursGeteilt()
+        {
+            User u = Anmelden();
+            try
+            {
+                var stück = WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.GetEinheitByID(32);
+                var kalk = Daten.Pps.VerweisManager.Instanz.CreateKalkulation(null, new WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit(10m, stück), FremdleistungInUsd(u, 9102, 1m), false, null);
+                var ekp = kalk.KalkulationCollection[0].KalkEKPCollection.First(e => e.KalkFLGrundlagenID != 0);
+                Assert.Equal((8m, 10m), (ekp.EK, ekp.EKinFremdwährung));
+            }
+            finally
+            {
+                u.LogoutEx(true);
+            }
+        }
+
+        // passt die Staffel (ab 100) nicht zur Menge, nimmt die Kalkulation mit dem Lieferanten der Fremdleistung den Listenpreis
+        // des Katalogartikels (10 US-Dollar), in Mandantenwährung 8.
+        [Fact]
+        public void FremdleistungZumListenpreisInFremdwaehrungWirdDurchDenKursGeteilt()
+        {
+            User u = Anmelden();
+            try
+            {
+                var stück = WindowsControlLibrary.SpecialControls.Einheiten.EinheitenTabelle.GetEinheitByID(32);
+                var kalk = Daten.Pps.VerweisManager.Instanz.CreateKalkulation(null, new WindowsControlLibrary.SpecialControls.Einheiten.WertEinheit(10m, stück), FremdleistungInUsd(u, 9103, 100m), false, null);
+                var ag = (PPS.Planung.Technologien.Kalkulation.Datenklassen.KalkAGGrundlagen)kalk.KalkulationsGrundlagen[0];
+                ag.KalkFremdleistung.LieferantenID = 9103;
+                Kalkulator.KalkulierenOptional(kalk.KalkulationCollection[0], kalk, true);
+                Assert.Equal(8m, kalk.KalkulationCollection[0].KalkEKPCollection.Last(e => e.KalkFLGrundlagenID != 0).EK);
             }
             finally
             {

@@ -867,8 +867,8 @@ LIMIT 1";
 
     /// <summary>
     /// Writes the address, the bank details, the image, the head office and branch rows and the
-    /// mandant row in one transaction. Any exception is only traced and rolled back. The caller is
-    /// not told, and Modifiziert then stays as it was.
+    /// mandant row in one transaction. Any exception is traced, rolled back and passed on to the
+    /// caller, and Modifiziert then stays as it was.
     /// </summary>
     public void Save()
     {
@@ -939,6 +939,7 @@ LIMIT 1";
       {
         System.Diagnostics.Trace.WriteLine( "Mandant:Save " + ex.Message );
         if ( dbConn.InTransaction ) dbConn.Rollback();
+        throw;
       }
     }
 

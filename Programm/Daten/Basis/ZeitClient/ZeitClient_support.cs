@@ -285,6 +285,10 @@ namespace Daten.Basis.ZeitClient
                     NamedPipeSupport.Console_Splitter_WriteLine();
                     if (statusEx != Daten.Basis.IPC.NamedPipe_KVP.Status.Exit)
                     {
+                        // Only an OK exchange greets again; a failed one ends the loop with its
+                        // status.
+                        handshake = (statusEx == Daten.Basis.IPC.NamedPipe_KVP.Status.OK) ||
+                            (statusEx == Daten.Basis.IPC.NamedPipe_KVP.KeyExchange.OK);
                         break;
                     }
                     Status = statusEx;
@@ -327,7 +331,8 @@ namespace Daten.Basis.ZeitClient
                     }
                     _logonNpZeitClient.SessionCodepage = _logonNpZeitClient.SessionCodepage_TMP;
                     // Each round sends one key exchange. Exit disconnects and goes round again,
-                    // which re-greets on the now null stream. Any other status breaks to the outer
+                    // which returns at the Exit check. A failed exchange ends the logon as a failed
+                    // greeting does; an OK exchange without the complete state breaks to the outer
                     // loop and starts a new logon.
                     while (_handshake == true)
                     {
@@ -350,6 +355,11 @@ namespace Daten.Basis.ZeitClient
                         if (_statusEx == Daten.Basis.IPC.NamedPipe_KVP.Status.Exit)
                         {
                             Disconnect(true);
+                        }
+                        else if ((_statusEx != Daten.Basis.IPC.NamedPipe_KVP.Status.OK) &&
+                            (_statusEx != Daten.Basis.IPC.NamedPipe_KVP.KeyExchange.OK))
+                        {
+                            return false;
                         }
                         else
                         {

@@ -271,7 +271,7 @@ namespace PPS.Planung.Technologien.Kalkulation
 						}
 						else
 						{
-							Getestet = (RabEntry.Wert * Faktoren.WährungKat.FremdwährungsKurs) / (Faktoren.PreisProKat * Faktoren.FaktorEkZuLagerKatZurBerechnung * Faktoren.FaktorLagerZuPPS);
+							Getestet = (RabEntry.Wert / Faktoren.WährungKat.FremdwährungsKurs) / (Faktoren.PreisProKat * Faktoren.FaktorEkZuLagerKatZurBerechnung * Faktoren.FaktorLagerZuPPS);
 						}
 						if (Getestet == 0) continue;
 						if (MinDecimal == 0 || Getestet < MinDecimal || (Getestet <= MinDecimal && RabEntry.lieferantenartikelID > 0))
@@ -323,8 +323,7 @@ namespace PPS.Planung.Technologien.Kalkulation
                 if (uRabFaktoren.Fremdwährung)
                 {
                     Kalkekp.Fremdwährungskurs = uRabFaktoren.WährungKat.FremdwährungsKurs;
-                    // Here the foreign-currency price is EK times the rate. The outsourcing branch
-                    // divides by the rate.
+                    // The foreign-currency price is EK times the rate, as in the outsourcing branch.
                     Kalkekp.EKinFremdwährung = Kalkekp.Fremdwährungskurs * Kalkekp.EK;
                     Kalkekp.FremdwährungID = uRabFaktoren.WährungKat.ID;
                 }
@@ -1320,10 +1319,9 @@ namespace PPS.Planung.Technologien.Kalkulation
                     }
                     else
                     {
-                        // In this branch the catalogue price is multiplied by the exchange rate,
-                        // while the material variant in ErmittleFestenAnbieterAusPPS divides by
-                        // it.
-                        KalkEKP.EK = usedRabatt.Wert * uRabFaktoren.WährungKat.FremdwährungsKurs / uRabFaktoren.PreisProKat;
+                        // The catalogue price is divided by the exchange rate, as for materials in
+                        // ErmittleFestenAnbieterAusPPS.
+                        KalkEKP.EK = usedRabatt.Wert / (uRabFaktoren.PreisProKat * uRabFaktoren.WährungKat.FremdwährungsKurs);
                         KalkAGGrundl.KalkFremdleistung.FaktorZuPPSeinheit = uRabFaktoren.FaktorEkZuLagerKatZurBerechnung * uRabFaktoren.FaktorLagerZuPPS;
                     }
 					KalkAGGrundl.KalkFremdleistung.RabattID = usedRabatt.ID;
@@ -1351,7 +1349,7 @@ namespace PPS.Planung.Technologien.Kalkulation
                     if (uRabFaktoren.Fremdwährung)
                     {
                         KalkEKP.Fremdwährungskurs = uRabFaktoren.WährungKat.FremdwährungsKurs;
-                        KalkEKP.EKinFremdwährung = KalkEKP.EK / KalkEKP.Fremdwährungskurs;
+                        KalkEKP.EKinFremdwährung = KalkEKP.EK * KalkEKP.Fremdwährungskurs;
                         KalkEKP.FremdwährungID = uRabFaktoren.WährungKat.ID;
                     }
 					FremdleistungGefunden = true;
@@ -1381,10 +1379,10 @@ namespace PPS.Planung.Technologien.Kalkulation
 								// unit wins.
 								if (KatEKP == null || KatEKP.Preisvorschlagen == false || KatArt.Preisvorschlagen == true)
 								{
-									decimal EKP = (KatArt.EVP * Faktoren.WährungKat.FremdwährungsKurs) / (Faktoren.PreisProKat * Faktoren.FaktorEkZuLagerKatZurBerechnung * Faktoren.FaktorLagerZuPPS);
+									decimal EKP = (KatArt.EVP / Faktoren.WährungKat.FremdwährungsKurs) / (Faktoren.PreisProKat * Faktoren.FaktorEkZuLagerKatZurBerechnung * Faktoren.FaktorLagerZuPPS);
                                     // The comparison price for the current best is computed with
                                     // the new item's factors, not those of KatEKP.
-                                    if (FaktorenEKP == null || ((KatEKP.Preisvorschlagen == false && KatArt.Preisvorschlagen == true) || (KatEKP.EVP * Faktoren.WährungKat.FremdwährungsKurs) / (Faktoren.PreisProKat * Faktoren.FaktorEkZuLagerKatZurBerechnung*Faktoren.FaktorLagerZuPPS) > EKP))
+                                    if (FaktorenEKP == null || ((KatEKP.Preisvorschlagen == false && KatArt.Preisvorschlagen == true) || (KatEKP.EVP / Faktoren.WährungKat.FremdwährungsKurs) / (Faktoren.PreisProKat * Faktoren.FaktorEkZuLagerKatZurBerechnung*Faktoren.FaktorLagerZuPPS) > EKP))
 									{
 										FaktorenEKP = Faktoren;
 										KatEKP = KatArt;
@@ -1402,7 +1400,7 @@ namespace PPS.Planung.Technologien.Kalkulation
 							KalkEKP.Lieferzeit = KalkulationLieferantenCache.GetLieferzeit(KatEKP.ID);
 							KalkEKP.Lieferantenbezeichnung = KatEKP.Lieferant.FirmBez1;
 							KalkEKP.KatalogartikelID = KatEKP.ID;
-							KalkEKP.EK = KatEKP.EVP / FaktorenEKP.PreisProKat;
+							KalkEKP.EK = KatEKP.EVP / (FaktorenEKP.PreisProKat * FaktorenEKP.WährungKat.FremdwährungsKurs);
 							KalkAGGrundl.KalkFremdleistung.RabattID = TechRabatt.ID;
 							KalkAGGrundl.KalkFremdleistung.FaktorZuPPSeinheit = FaktorenEKP.FaktorEkZuLagerKatZurBerechnung*FaktorenEKP.FaktorLagerZuPPS;
 							FremdleistungGefunden = true;
