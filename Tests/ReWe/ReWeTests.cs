@@ -191,12 +191,11 @@ namespace Tests.ReWe
         [Fact]
         public void GeladeneGuVPositionSpeichertInIhreZeile()
         {
-            int id = m.Prüfung.InsertValues_ID("guvpositionen", new Parameter("GuVPosition", "99"), new Parameter("aGuVZeile", "99"), new Parameter("aBezeichnung", "Sonstiges"));
-            var position = new GuVPosition(u, id);
-            position.Bezeichnung = "Sonstige Steuern";
+            var position = GuVPosition.GuVPositionLaden(u, "1");
+            position.Bezeichnung = "Umsatzerlöse gesamt";
             position.Save();
 
-            Assert.Equal("Sonstige Steuern", new GuVPosition(u, id).Bezeichnung);
+            Assert.Equal("Umsatzerlöse gesamt", new GuVPosition(u, position.ID).Bezeichnung);
         }
 
         [Fact]
