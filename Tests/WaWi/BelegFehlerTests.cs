@@ -398,45 +398,11 @@ namespace Tests.WaWi
             Assert.Equal(27m, geladen.BelegStat_BW.NettoGesamtWert);
         }
 
-        // die Rechnung zu einem Auftrag ohne Angebot wird mit der Kundenauftragsnummer als PDF gedruckt: die Position trägt die
-        // Nummer des Auftrags (die Rechnung las die Vorgängerposition der Auftragsposition, die es nicht gibt, und brach den Druck ab).
+        // Referenznummern im Druck von Positionen ohne Vorgänger (der Druck las die fehlende Vorgängerposition und brach ab):
+        // die Rechnung zu einem Auftrag ohne Angebot trägt die Kundenauftragsnummer des Auftrags, eine direkt erfasste Rechnung
+        // und ein direkt erfasster Lieferschein keine fremde Nummer; jeder Beleg wird als PDF gedruckt.
         [Fact]
-        public void RechnungDrucktKundenauftragsnummerDesAuftrags()
-        {
-            int formular = new Random().Next(100000, 1000000);
-            var rpt = new byte[4096];
-            new byte[] { 0xD0, 0xCF, 0x11, 0xE0, 0xA1, 0xB1, 0x1A, 0xE1 }.CopyTo(rpt, 0);
-            m.Prüfung.InsertValues("formulare", new Parameter("FormularID", formular), new Parameter("aFilename", "Rechnung.rpt"),
-                new Parameter("blobDaten", WindowsControlLibrary.Bzip2.BzipStream.Compress(rpt, 9)), new Parameter("Timestamp", new DateTime(2026, 12, 13)), new Parameter("Version", 0));
-            var auftrag = new VerkaufsBeleg(BelegTyp.Auftrag) { BelegNummer2 = "K-4711" };
-            Position(auftrag);
-            auftrag.LeaveEditmode();
-            BelegBase rechnung = new Belegüberführung().Komplettüberführung(null, auftrag, BelegTyp.Ausgangsrechnung, false, null, null);
-            rechnung.BelegDruckeinstellungen = rechnung.BelegDruckeinstellungen | (int)BelegDruckeinstellungen.BelegNr2;
-            rechnung.FormularID = formular;
-            u.EMail = "verkauf@example.org";
-            string pdf = System.IO.Path.Combine(Daten.Basis.Dms.ecoDMS.EcoDmsDokument.TempVerzeichnispfad, global::WaWi.Belege.Zugferd.ZugferdXMLExport.DateinamenAusgeben(rechnung));
-            var vm = Daten.VerweisManager.Instanz;
-            Daten.VerweisManager.Instanz = new Logik.LogVerweisManager(Tools.ZephirPaket.Services, true);
-            try
-            {
-                Belegdruck druck = Belegdruck.Belegdrucken(null, rechnung, null);
-                Assert.StartsWith("%PDF", System.IO.File.ReadAllText(pdf, System.Text.Encoding.GetEncoding(1252)));
-                var positionen = (System.Data.DataTable)typeof(Belegdruck).GetField("dt", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(druck);
-                Assert.Equal("K-4711", Assert.Single(positionen.Rows.Cast<System.Data.DataRow>())["BelegNr2"]);
-            }
-            finally
-            {
-                Daten.VerweisManager.Instanz = vm;
-                rechnung.LeaveEditmode();
-                System.IO.File.Delete(pdf);
-            }
-        }
-
-        // eine direkt erfasste Rechnung und ein direkt erfasster Lieferschein (Positionen ohne Vorgänger) werden mit
-        // Referenznummern als PDF gedruckt, ohne fremde Nummer (der Druck las die fehlende Vorgängerposition und brach ab).
-        [Fact]
-        public void DirektErfassteBelegeDruckenMitReferenznummer()
+        public void ReferenznummernVonPositionenOhneVorgaenger()
         {
             int formular = new Random().Next(100000, 1000000);
             var rpt = new byte[4096];
@@ -444,23 +410,37 @@ namespace Tests.WaWi
             m.Prüfung.InsertValues("formulare", new Parameter("FormularID", formular), new Parameter("aFilename", "Beleg.rpt"),
                 new Parameter("blobDaten", WindowsControlLibrary.Bzip2.BzipStream.Compress(rpt, 9)), new Parameter("Timestamp", new DateTime(2026, 12, 13)), new Parameter("Version", 0));
             u.EMail = "verkauf@example.org";
+            string Referenznummer(BelegBase beleg)
+            {
+                beleg.BelegDruckeinstellungen = beleg.BelegDruckeinstellungen | (int)BelegDruckeinstellungen.BelegNr2;
+                beleg.FormularID = formular;
+                string pdf = System.IO.Path.Combine(Daten.Basis.Dms.ecoDMS.EcoDmsDokument.TempVerzeichnispfad, global::WaWi.Belege.Zugferd.ZugferdXMLExport.DateinamenAusgeben(beleg));
+                try
+                {
+                    Belegdruck druck = Belegdruck.Belegdrucken(null, beleg, null);
+                    Assert.StartsWith("%PDF", System.IO.File.ReadAllText(pdf, System.Text.Encoding.GetEncoding(1252)));
+                    var positionen = (System.Data.DataTable)typeof(Belegdruck).GetField("dt", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(druck);
+                    return Assert.Single(positionen.Rows.Cast<System.Data.DataRow>())["BelegNr2"].ToString();
+                }
+                finally
+                {
+                    beleg.LeaveEditmode();
+                    System.IO.File.Delete(pdf);
+                }
+            }
             var vm = Daten.VerweisManager.Instanz;
             Daten.VerweisManager.Instanz = new Logik.LogVerweisManager(Tools.ZephirPaket.Services, true);
             try
             {
+                var auftrag = new VerkaufsBeleg(BelegTyp.Auftrag) { BelegNummer2 = "K-4711" };
+                Position(auftrag);
+                auftrag.LeaveEditmode();
+                Assert.Equal("K-4711", Referenznummer(new Belegüberführung().Komplettüberführung(null, auftrag, BelegTyp.Ausgangsrechnung, false, null, null)));
                 foreach (BelegTyp typ in new[] { BelegTyp.Ausgangsrechnung, BelegTyp.Lieferschein })
                 {
                     var beleg = new VerkaufsBeleg(typ) { BelegNummer2 = "K-4712" };
                     Position(beleg);
-                    beleg.BelegDruckeinstellungen = beleg.BelegDruckeinstellungen | (int)BelegDruckeinstellungen.BelegNr2;
-                    beleg.FormularID = formular;
-                    string pdf = System.IO.Path.Combine(Daten.Basis.Dms.ecoDMS.EcoDmsDokument.TempVerzeichnispfad, global::WaWi.Belege.Zugferd.ZugferdXMLExport.DateinamenAusgeben(beleg));
-                    Belegdruck druck = Belegdruck.Belegdrucken(null, beleg, null);
-                    beleg.LeaveEditmode();
-                    Assert.StartsWith("%PDF", System.IO.File.ReadAllText(pdf, System.Text.Encoding.GetEncoding(1252)));
-                    System.IO.File.Delete(pdf);
-                    var positionen = (System.Data.DataTable)typeof(Belegdruck).GetField("dt", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(druck);
-                    Assert.Equal("", Assert.Single(positionen.Rows.Cast<System.Data.DataRow>())["BelegNr2"].ToString());
+                    Assert.Equal("", Referenznummer(beleg));
                 }
             }
             finally
