@@ -69,7 +69,7 @@ namespace ReWeModul.Mahnwesen
 				mahnText = reader.GetString("aText");
 				Seitenumbruch = reader.GetBoolean("bSeitenumbruch");
 			}
-			// The stage text comes from the stage; the reminder keeps its stored individual text.
+			// MahnstufentextSetzen writes the stage's default text; the reminder keeps its stored text.
 			string text = mahnText;
 			MahnstufentextSetzen();
 			mahnText = text;
